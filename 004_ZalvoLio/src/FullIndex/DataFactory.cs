@@ -1,0 +1,26 @@
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
+using System.Data.SqlClient;
+
+namespace ZalvoLio.FullIndex
+{
+    internal class DataFactory
+    {
+        private Database _instane = null;
+
+        public DataFactory(string con)
+        {
+            // Each instance wraps one SQL Server database for the given connection string; every
+            // DAL builds its own.
+            _instane = new SqlDatabase(con);
+        }
+
+        public Database DbInstance
+        {
+            get
+            {
+                return _instane;
+            }
+        }
+    }
+}

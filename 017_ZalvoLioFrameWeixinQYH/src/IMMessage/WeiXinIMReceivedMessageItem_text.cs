@@ -1,0 +1,3 @@
+namespace ZalvoLio.Frame.WeixinQYH.IMMessage
+{
+}

@@ -1,0 +1,271 @@
+using System.Collections.Generic;
+namespace ZalvoLio.Frame.WeixinQYH
+{
+    public static class WeiXinErrCodeMessageMap
+    {
+        private static readonly Dictionary<int, string> _dicts;
+        static WeiXinErrCodeMessageMap() {
+            _dicts = new Dictionary<int, string>();
+            _dicts.Add(-1, "系统繁忙");
+            _dicts.Add(0, "请求成功");
+            _dicts.Add(40001, "获取access_token时AppSecret错误，或者access_token无效");
+            _dicts.Add(40002, "不合法的凭证类型");
+            _dicts.Add(40003, "不合法的UserID");
+            _dicts.Add(40004, "不合法的媒体文件类型");
+            _dicts.Add(40005, "不合法的文件类型");
+            _dicts.Add(40006, "不合法的文件大小");
+            _dicts.Add(40007, "不合法的媒体文件id");
+            _dicts.Add(40008, "不合法的消息类型");
+            _dicts.Add(40013, "不合法的corpid");
+            _dicts.Add(40014, "不合法的access_token");
+            _dicts.Add(40015, "不合法的菜单类型");
+            _dicts.Add(40016, "不合法的按钮个数");
+            _dicts.Add(40017, "不合法的按钮类型");
+            _dicts.Add(40018, "不合法的按钮名字长度");
+            _dicts.Add(40019, "不合法的按钮KEY长度");
+            _dicts.Add(40020, "不合法的按钮URL长度");
+            _dicts.Add(40021, "不合法的菜单版本号");
+            _dicts.Add(40022, "不合法的子菜单级数");
+            _dicts.Add(40023, "不合法的子菜单按钮个数");
+            _dicts.Add(40024, "不合法的子菜单按钮类型");
+            _dicts.Add(40025, "不合法的子菜单按钮名字长度");
+            _dicts.Add(40026, "不合法的子菜单按钮KEY长度");
+            _dicts.Add(40027, "不合法的子菜单按钮URL长度");
+            _dicts.Add(40028, "不合法的自定义菜单使用用户");
+            _dicts.Add(40029, "不合法的oauth_code");
+            _dicts.Add(40031, "不合法的UserID列表");
+            _dicts.Add(40032, "不合法的UserID列表长度");
+            _dicts.Add(40033, "不合法的请求字符，不能包含\\uxxxx格式的字符");
+            _dicts.Add(40035, "不合法的参数");
+            _dicts.Add(40038, "不合法的请求格式");
+            _dicts.Add(40039, "不合法的URL长度");
+            _dicts.Add(40040, "不合法的插件token");
+            _dicts.Add(40041, "不合法的插件id");
+            _dicts.Add(40042, "不合法的插件会话");
+            _dicts.Add(40048, "url中包含不合法domain");
+            _dicts.Add(40054, "不合法的子菜单url域名");
+            _dicts.Add(40055, "不合法的按钮url域名");
+            _dicts.Add(40056, "不合法的agentid");
+            _dicts.Add(40057, "不合法的callbackurl");
+            _dicts.Add(40058, "不合法的红包参数");
+            _dicts.Add(40059, "不合法的上报地理位置标志位");
+            _dicts.Add(40060, "设置上报地理位置标志位时没有设置callbackurl");
+            _dicts.Add(40061, "设置应用头像失败");
+            _dicts.Add(40062, "不合法的应用模式");
+            _dicts.Add(40063, "红包参数为空");
+            _dicts.Add(40064, "管理组名字已存在");
+            _dicts.Add(40065, "不合法的管理组名字长度");
+            _dicts.Add(40066, "不合法的部门列表");
+            _dicts.Add(40067, "标题长度不合法");
+            _dicts.Add(40068, "不合法的标签ID");
+            _dicts.Add(40069, "不合法的标签ID列表");
+            _dicts.Add(40070, "列表中所有标签（用户）ID都不合法");
+            _dicts.Add(40071, "不合法的标签名字，标签名字已经存在");
+            _dicts.Add(40072, "不合法的标签名字长度");
+            _dicts.Add(40073, "不合法的openid");
+            _dicts.Add(40074, "news消息不支持指定为高保密消息");
+            _dicts.Add(40077, "不合法的预授权码");
+            _dicts.Add(40078, "不合法的临时授权码");
+            _dicts.Add(40079, "不合法的授权信息");
+            _dicts.Add(40080, "不合法的suitesecret");
+            _dicts.Add(40082, "不合法的suitetoken");
+            _dicts.Add(40083, "不合法的suiteid");
+            _dicts.Add(40084, "不合法的永久授权码");
+            _dicts.Add(40085, "不合法的suiteticket");
+            _dicts.Add(40086, "不合法的第三方应用appid");
+            _dicts.Add(40092, "导入文件存在不合法的内容");
+            _dicts.Add(41001, "缺少access_token参数");
+            _dicts.Add(41002, "缺少corpid参数");
+            _dicts.Add(41003, "缺少refresh_token参数");
+            _dicts.Add(41004, "缺少secret参数");
+            _dicts.Add(41005, "缺少多媒体文件数据");
+            _dicts.Add(41006, "缺少media_id参数");
+            _dicts.Add(41007, "缺少子菜单数据");
+            _dicts.Add(41008, "缺少oauth code");
+            _dicts.Add(41009, "缺少UserID");
+            _dicts.Add(41010, "缺少url");
+            _dicts.Add(41011, "缺少agentid");
+            _dicts.Add(41012, "缺少应用头像mediaid");
+            _dicts.Add(41013, "缺少应用名字");
+            _dicts.Add(41014, "缺少应用描述");
+            _dicts.Add(41015, "缺少Content");
+            _dicts.Add(41016, "缺少标题");
+            _dicts.Add(41017, "缺少标签ID");
+            _dicts.Add(41018, "缺少标签名字");
+            _dicts.Add(41021, "缺少suiteid");
+            _dicts.Add(41022, "缺少suitetoken");
+            _dicts.Add(41023, "缺少suiteticket");
+            _dicts.Add(41024, "缺少suitesecret");
+            _dicts.Add(41025, "缺少永久授权码");
+            _dicts.Add(42001, "access_token超时");
+            _dicts.Add(42002, "refresh_token超时");
+            _dicts.Add(42003, "oauth_code超时");
+            _dicts.Add(42004, "插件token超时");
+            _dicts.Add(42007, "预授权码失效");
+            _dicts.Add(42008, "临时授权码失效");
+            _dicts.Add(42009, "suitetoken失效");
+            _dicts.Add(43001, "需要GET请求");
+            _dicts.Add(43002, "需要POST请求");
+            _dicts.Add(43003, "需要HTTPS");
+            _dicts.Add(43004, "需要接收者关注");
+            _dicts.Add(43005, "需要好友关系");
+            _dicts.Add(43006, "需要订阅");
+            _dicts.Add(43007, "需要授权");
+            _dicts.Add(43008, "需要支付授权");
+            _dicts.Add(43010, "需要处于企业模式");
+            _dicts.Add(43011, "需要企业授权");
+            _dicts.Add(43013, "应用对成员不可见 ");
+            _dicts.Add(44001, "多媒体文件为空");
+            _dicts.Add(44002, "POST的数据包为空");
+            _dicts.Add(44003, "图文消息内容为空");
+            _dicts.Add(44004, "文本消息内容为空");
+            _dicts.Add(45001, "多媒体文件大小超过限制");
+            _dicts.Add(45002, "消息内容超过限制");
+            _dicts.Add(45003, "标题字段超过限制");
+            _dicts.Add(45004, "描述字段超过限制");
+            _dicts.Add(45005, "链接字段超过限制");
+            _dicts.Add(45006, "图片链接字段超过限制");
+            _dicts.Add(45007, "语音播放时间超过限制");
+            _dicts.Add(45008, "图文消息超过限制");
+            _dicts.Add(45009, "接口调用超过限制");
+            _dicts.Add(45010, "创建菜单个数超过限制");
+            _dicts.Add(45015, "回复时间超过限制");
+            _dicts.Add(45016, "系统分组，不允许修改");
+            _dicts.Add(45017, "分组名字过长");
+            _dicts.Add(45018, "分组数量超过上限");
+            _dicts.Add(45024, "账号数量超过上限");
+            _dicts.Add(45025, "同一个成员每周只能邀请一次");
+            _dicts.Add(45026, " 触发删除用户数的保护");
+            _dicts.Add(45027, " mpnews每天只能发送100次");
+            _dicts.Add(45028, "素材数量超过上限");
+            _dicts.Add(45029, "media_id对该应用不可见");
+            _dicts.Add(46001, "不存在媒体数据");
+            _dicts.Add(46002, "不存在的菜单版本");
+            _dicts.Add(46003, "不存在的菜单数据");
+            _dicts.Add(46004, "不存在的用户");
+            _dicts.Add(47001, "解析JSON/XML内容错误");
+            _dicts.Add(48001, "Api未授权");
+            _dicts.Add(48002, "Api禁用");
+            _dicts.Add(48003, "suitetoken无效");
+            _dicts.Add(48004, "授权关系无效");
+            _dicts.Add(50001, "用户未授权该api");
+            _dicts.Add(50002, "用户不在权限范围");
+            _dicts.Add(50003, "应用代理已停用");
+            _dicts.Add(50004, "用户状态不正确（未关注状态）");
+            _dicts.Add(50005, "企业已禁用");
+            _dicts.Add(60001, "部门长度不符合限制");
+            _dicts.Add(60002, "部门层级深度超过限制");
+            _dicts.Add(60003, "部门不存在");
+            _dicts.Add(60004, "父亲部门不存在");
+            _dicts.Add(60005, "不允许删除有成员的部门");
+            _dicts.Add(60006, "不允许删除有子部门的部门");
+            _dicts.Add(60007, "不允许删除根部门");
+            _dicts.Add(60008, "部门名称已存在");
+            _dicts.Add(60009, "部门名称含有非法字符");
+            _dicts.Add(60010, "部门存在循环关系");
+            _dicts.Add(60011, "管理员权限不足，（user/department/agent）无权限");
+            _dicts.Add(60012, "不允许删除默认应用");
+            _dicts.Add(60013, "不允许关闭应用");
+            _dicts.Add(60014, "不允许开启应用");
+            _dicts.Add(60015, "不允许修改默认应用可见范围");
+            _dicts.Add(60016, "不允许删除存在成员的标签");
+            _dicts.Add(60017, "不允许设置企业");
+            _dicts.Add(60019, "不允许设置应用地理位置上报开关");
+            _dicts.Add(60020, "访问ip不在白名单之中");
+            _dicts.Add(60023, "应用已授权予第三方，不允许通过分级管理员修改菜单");
+            _dicts.Add(60102, "UserID已存在");
+            _dicts.Add(60103, "手机号码不合法");
+            _dicts.Add(60104, "手机号码已存在");
+            _dicts.Add(60105, "邮箱不合法");
+            _dicts.Add(60106, "邮箱已存在");
+            _dicts.Add(60107, "微信号不合法");
+            _dicts.Add(60108, "微信号已存在");
+            _dicts.Add(60109, "QQ号已存在");
+            _dicts.Add(60110, "用户同时归属部门超过20个");
+            _dicts.Add(60111, "UserID不存在");
+            _dicts.Add(60112, "成员姓名不合法");
+            _dicts.Add(60113, "身份认证信息（微信号/手机/邮箱）不能同时为空");
+            _dicts.Add(60114, "性别不合法");
+            _dicts.Add(60115, "已关注成员微信不能修改");
+            _dicts.Add(60116, "扩展属性已存在");
+            _dicts.Add(60118, "成员无有效邀请字段");
+            _dicts.Add(60119, "成员已关注");
+            _dicts.Add(60120, "成员已禁用");
+            _dicts.Add(60121, "找不到该成员");
+            _dicts.Add(60122, "邮箱已被外部管理员使用");
+            _dicts.Add(60123, "无效的部门id");
+            _dicts.Add(60024, "无效的父部门id");
+            _dicts.Add(60025, "非法部门名字，长度超过限制、重名等");
+            _dicts.Add(60026, "创建部门失败");
+            _dicts.Add(60027, "缺少部门id");
+            _dicts.Add(60028, "字段不合法，可能存在主键冲突或者格式错误");
+            _dicts.Add(80001, "可信域名没有IPC备案，后续将不能在该域名下正常使用jssdk");
+            _dicts.Add(82001, "有消息接收人没有同步到微信企业号通讯录中，将无法收到微信消息");
+            _dicts.Add(82002, "不合法的PartyID列表长度");
+            _dicts.Add(82003, "不合法的TagID列表长度");
+            _dicts.Add(82004, "微信版本号过低");
+            _dicts.Add(85002, "包含不合法的词语");
+            _dicts.Add(86001, "不合法的会话ID");
+            _dicts.Add(86003, "不存在的会话ID");
+            _dicts.Add(86004, "不合法的会话名");
+            _dicts.Add(86005, "不合法的会话管理员");
+            _dicts.Add(86006, "不合法的成员列表大小");
+            _dicts.Add(86007, "不存在的成员");
+            _dicts.Add(86101, "需要会话管理员权限");
+            _dicts.Add(86201, "缺少会话ID");
+            _dicts.Add(86202, "缺少会话名");
+            _dicts.Add(86203, "缺少会话管理员");
+            _dicts.Add(86204, "缺少成员");
+            _dicts.Add(86205, "非法的会话ID长度");
+            _dicts.Add(86206, "非法的会话ID数值");
+            _dicts.Add(86207, "会话管理员不在用户列表中");
+            _dicts.Add(86208, "消息服务未开启");
+            _dicts.Add(86209, "缺少操作者");
+            _dicts.Add(86210, "缺少会话参数");
+            _dicts.Add(86211, "缺少会话类型（单聊或者群聊）");
+            _dicts.Add(86213, "缺少发件人");
+            _dicts.Add(86214, "非法的会话类型");
+            _dicts.Add(86215, "会话已存在");
+            _dicts.Add(86216, "非法会话成员");
+            _dicts.Add(86217, "会话操作者不在成员列表中");
+            _dicts.Add(86218, "非法会话发件人");
+            _dicts.Add(86219, "非法会话收件人");
+            _dicts.Add(86220, "非法会话操作者");
+            _dicts.Add(86221, "单聊模式下，发件人与收件人不能为同一人");
+            _dicts.Add(86222, "不允许消息服务访问的API");
+            _dicts.Add(90001, "未开通摇一摇周边");
+            _dicts.Add(90002, "缺少ticket参数");
+            _dicts.Add(90003, "ticket参数不合法");
+            _dicts.Add(90004, "ticket过期");
+        }
+        public static string getErrMsg(int index)
+        {
+            if (_dicts.ContainsKey(index))
+                return _dicts[index];
+            else
+                return "错误码：" + index;
+        }
+    }
+    /// <summary>
+    /// 微信接口的通用类
+    /// </summary>
+    public class WeiXinCommon
+    {
+        /// <summary>
+        /// 微信消息签名
+        /// </summary>
+        public const string SIGNATURE = "msg_signature";
+        /// <summary>
+        /// 时间戳
+        /// </summary>
+        public const string TIMESTAMP = "timestamp";
+        /// <summary>
+        /// 随机数
+        /// </summary>
+        public const string NONCE = "nonce";
+        /// <summary>
+        /// 加密的随机字符串
+        /// </summary>
+        public const string ECHOSTR = "echostr";
+    }
+}

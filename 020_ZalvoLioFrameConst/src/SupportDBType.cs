@@ -1,0 +1,21 @@
+namespace ZalvoLio.Frame.Const
+{
+    /// <summary>
+    /// 支持的数据库类型
+    /// </summary>
+    public enum SupportDBType
+    {
+        /// <summary>
+        /// Microsoft SQL Server
+        /// </summary>
+        MSSql = 0,
+        /// <summary>
+        /// Oracle 
+        /// </summary>
+        Oracle = 1,
+        /// <summary>
+        /// FireBird
+        /// </summary>
+        FireBird = 2,
+    }
+}

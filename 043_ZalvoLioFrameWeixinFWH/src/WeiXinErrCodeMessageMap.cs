@@ -1,0 +1,304 @@
+using System.Collections.Generic;
+
+namespace ZalvoLio.Frame.WeixinFWH
+{
+    /// <summary>
+    /// 微信错误代码匹配表
+    /// </summary>
+    public static class WeiXinErrCodeMessageMap
+    {
+        private static readonly Dictionary<int, string> _dicts;
+
+        /// <summary>
+        /// 静态构造函数
+        /// </summary>
+        static WeiXinErrCodeMessageMap()
+        {
+            _dicts = new Dictionary<int, string>();//定义一个字典集合
+            _dicts.Add(-1, "系统繁忙");
+            _dicts.Add(0, "请求成功");
+            _dicts.Add(40001, "获取access_token时AppSecret错误，或者access_token无效");
+            _dicts.Add(40002, "不合法的凭证类型");
+            _dicts.Add(40003, "非法的openid");
+            _dicts.Add(40004, "不合法的媒体文件类型");
+            _dicts.Add(40005, "不支持的媒体类型");
+            _dicts.Add(40006, "不合法的文件大小");
+            _dicts.Add(40007, "不合法的媒体文件id");
+            _dicts.Add(40008, "不合法的消息类型");
+            _dicts.Add(40009, "媒体文件长度不合法");
+            _dicts.Add(40013, "不合法的corpid");
+            _dicts.Add(40014, "不合法的access_token");
+            _dicts.Add(40015, "不合法的菜单类型");
+            _dicts.Add(40016, "不合法的按钮个数");
+            _dicts.Add(40017, "不合法的按钮类型");
+            _dicts.Add(40018, "不合法的按钮名字长度");
+            _dicts.Add(40019, "不合法的按钮KEY长度");
+            _dicts.Add(40020, "不合法的按钮URL长度");
+            _dicts.Add(40021, "不合法的菜单版本号");
+            _dicts.Add(40022, "不合法的子菜单级数");
+            _dicts.Add(40023, "不合法的子菜单按钮个数");
+            _dicts.Add(40024, "不合法的子菜单按钮类型");
+            _dicts.Add(40025, "不合法的子菜单按钮名字长度");
+            _dicts.Add(40026, "不合法的子菜单按钮KEY长度");
+            _dicts.Add(40027, "不合法的子菜单按钮URL长度");
+            _dicts.Add(40028, "不合法的自定义菜单使用用户");
+            _dicts.Add(40029, "不合法的oauth_code");
+            _dicts.Add(40031, "不合法的UserID列表");
+            _dicts.Add(40032, "不合法的UserID列表长度");
+            _dicts.Add(40033, "不合法的请求字符，不能包含\\uxxxx格式的字符");
+            _dicts.Add(40035, "不合法的参数");
+            _dicts.Add(40038, "不合法的请求格式");
+            _dicts.Add(40039, "不合法的URL长度");
+            _dicts.Add(40040, "不合法的插件token");
+            _dicts.Add(40041, "不合法的插件id");
+            _dicts.Add(40042, "不合法的插件会话");
+            _dicts.Add(40048, "url中包含不合法domain");
+            _dicts.Add(40054, "不合法的子菜单url域名");
+            _dicts.Add(40055, "不合法的按钮url域名");
+            _dicts.Add(40056, "不合法的agentid");
+            _dicts.Add(40057, "不合法的callbackurl");
+            _dicts.Add(40058, "不合法的红包参数");
+            _dicts.Add(40059, "不合法的上报地理位置标志位");
+            _dicts.Add(40060, "设置上报地理位置标志位时没有设置callbackurl");
+            _dicts.Add(40061, "设置应用头像失败");
+            _dicts.Add(40062, "不合法的应用模式");
+            _dicts.Add(40063, "红包参数为空");
+            _dicts.Add(40064, "管理组名字已存在");
+            _dicts.Add(40065, "不合法的管理组名字长度");
+            _dicts.Add(40066, "不合法的部门列表");
+            _dicts.Add(40067, "标题长度不合法");
+            _dicts.Add(40068, "不合法的标签ID");
+            _dicts.Add(40069, "不合法的标签ID列表");
+            _dicts.Add(40070, "列表中所有标签（用户）ID都不合法");
+            _dicts.Add(40071, "不合法的标签名字，标签名字已经存在");
+            _dicts.Add(40072, "不合法的标签名字长度");
+            _dicts.Add(40073, "不合法的openid");
+            _dicts.Add(40074, "news消息不支持指定为高保密消息");
+            _dicts.Add(40077, "不合法的预授权码");
+            _dicts.Add(40078, "不合法的临时授权码");
+            _dicts.Add(40079, "不合法的授权信息");
+            _dicts.Add(40080, "不合法的suitesecret");
+            _dicts.Add(40082, "不合法的suitetoken");
+            _dicts.Add(40083, "不合法的suiteid");
+            _dicts.Add(40084, "不合法的永久授权码");
+            _dicts.Add(40085, "不合法的suiteticket");
+            _dicts.Add(40086, "不合法的第三方应用appid");
+            _dicts.Add(40092, "导入文件存在不合法的内容");
+            _dicts.Add(41001, "缺少access_token参数");
+            _dicts.Add(41002, "缺少corpid参数");
+            _dicts.Add(41003, "缺少refresh_token参数");
+            _dicts.Add(41004, "缺少secret参数");
+            _dicts.Add(41005, "缺少多媒体文件数据");
+            _dicts.Add(41006, "缺少media_id参数");
+            _dicts.Add(41007, "缺少子菜单数据");
+            _dicts.Add(41008, "缺少oauth code");
+            _dicts.Add(41009, "缺少UserID");
+            _dicts.Add(41010, "缺少url");
+            _dicts.Add(41011, "缺少agentid");
+            _dicts.Add(41012, "缺少应用头像mediaid");
+            _dicts.Add(41013, "缺少应用名字");
+            _dicts.Add(41014, "缺少应用描述");
+            _dicts.Add(41015, "缺少Content");
+            _dicts.Add(41016, "缺少标题");
+            _dicts.Add(41017, "缺少标签ID");
+            _dicts.Add(41018, "缺少标签名字");
+            _dicts.Add(41021, "缺少suiteid");
+            _dicts.Add(41022, "缺少suitetoken");
+            _dicts.Add(41023, "缺少suiteticket");
+            _dicts.Add(41024, "缺少suitesecret");
+            _dicts.Add(41025, "缺少永久授权码");
+            _dicts.Add(42001, "access_token超时");
+            _dicts.Add(42002, "refresh_token超时");
+            _dicts.Add(42003, "oauth_code超时");
+            _dicts.Add(42004, "插件token超时");
+            _dicts.Add(42007, "预授权码失效");
+            _dicts.Add(42008, "临时授权码失效");
+            _dicts.Add(42009, "suitetoken失效");
+            _dicts.Add(43001, "需要GET请求");
+            _dicts.Add(43002, "需要POST请求");
+            _dicts.Add(43003, "需要HTTPS");
+            _dicts.Add(43004, "需要接收者关注");
+            _dicts.Add(43005, "需要好友关系");
+            _dicts.Add(43006, "需要订阅");
+            _dicts.Add(43007, "需要授权");
+            _dicts.Add(43008, "需要支付授权");
+            _dicts.Add(43010, "需要处于企业模式");
+            _dicts.Add(43011, "需要企业授权");
+            _dicts.Add(43013, "应用对成员不可见 ");
+            _dicts.Add(44001, "多媒体文件为空");
+            _dicts.Add(44002, "POST的数据包为空");
+            _dicts.Add(44003, "图文消息内容为空");
+            _dicts.Add(44004, "文本消息内容为空");
+            _dicts.Add(45001, "多媒体文件大小超过限制");
+            _dicts.Add(45002, "消息内容超过限制");
+            _dicts.Add(45003, "标题字段超过限制");
+            _dicts.Add(45004, "描述字段超过限制");
+            _dicts.Add(45005, "链接字段超过限制");
+            _dicts.Add(45006, "图片链接字段超过限制");
+            _dicts.Add(45007, "语音播放时间超过限制");
+            _dicts.Add(45008, "图文消息超过限制");
+            _dicts.Add(45009, "接口调用超过限制");
+            _dicts.Add(45010, "创建菜单个数超过限制");
+            _dicts.Add(45015, "回复时间超过限制");
+            _dicts.Add(45016, "系统分组，不允许修改");
+            _dicts.Add(45017, "分组名字过长");
+            _dicts.Add(45018, "分组数量超过上限");
+            _dicts.Add(45024, "账号数量超过上限");
+            _dicts.Add(45025, "同一个成员每周只能邀请一次");
+            _dicts.Add(45026, " 触发删除用户数的保护");
+            _dicts.Add(45027, " mpnews每天只能发送100次");
+            _dicts.Add(45028, "素材数量超过上限");
+            _dicts.Add(45029, "media_id对该应用不可见");
+            _dicts.Add(46001, "不存在媒体数据");
+            _dicts.Add(46002, "不存在的菜单版本");
+            _dicts.Add(46003, "不存在的菜单数据");
+            _dicts.Add(46004, "不存在的用户");
+            _dicts.Add(47001, "解析JSON/XML内容错误");
+            _dicts.Add(48001, "Api未授权");
+            _dicts.Add(48002, "Api禁用");
+            _dicts.Add(48003, "suitetoken无效");
+            _dicts.Add(48004, "授权关系无效");
+            _dicts.Add(48005, "api禁止删除被自动回复和自定义菜单引用的素材");
+            _dicts.Add(48006, "api禁止清零调用次数，因为清零次数达到上限");
+            _dicts.Add(50001, "用户未授权该api");
+            _dicts.Add(50002, "用户不在权限范围");
+            _dicts.Add(50003, "应用代理已停用");
+            _dicts.Add(50004, "用户状态不正确（未关注状态）");
+            _dicts.Add(50005, "企业已禁用");
+            _dicts.Add(60001, "部门长度不符合限制");
+            _dicts.Add(60002, "部门层级深度超过限制");
+            _dicts.Add(60003, "部门不存在");
+            _dicts.Add(60004, "父亲部门不存在");
+            _dicts.Add(60005, "不允许删除有成员的部门");
+            _dicts.Add(60006, "不允许删除有子部门的部门");
+            _dicts.Add(60007, "不允许删除根部门");
+            _dicts.Add(60008, "部门名称已存在");
+            _dicts.Add(60009, "部门名称含有非法字符");
+            _dicts.Add(60010, "部门存在循环关系");
+            _dicts.Add(60011, "管理员权限不足，（user/department/agent）无权限");
+            _dicts.Add(60012, "不允许删除默认应用");
+            _dicts.Add(60013, "不允许关闭应用");
+            _dicts.Add(60014, "不允许开启应用");
+            _dicts.Add(60015, "不允许修改默认应用可见范围");
+            _dicts.Add(60016, "不允许删除存在成员的标签");
+            _dicts.Add(60017, "不允许设置企业");
+            _dicts.Add(60019, "不允许设置应用地理位置上报开关");
+            _dicts.Add(60020, "访问ip不在白名单之中");
+            _dicts.Add(60023, "应用已授权予第三方，不允许通过分级管理员修改菜单");
+            _dicts.Add(60102, "UserID已存在");
+            _dicts.Add(60103, "手机号码不合法");
+            _dicts.Add(60104, "手机号码已存在");
+            _dicts.Add(60105, "邮箱不合法");
+            _dicts.Add(60106, "邮箱已存在");
+            _dicts.Add(60107, "微信号不合法");
+            _dicts.Add(60108, "微信号已存在");
+            _dicts.Add(60109, "QQ号已存在");
+            _dicts.Add(60110, "用户同时归属部门超过20个");
+            _dicts.Add(60111, "UserID不存在");
+            _dicts.Add(60112, "成员姓名不合法");
+            _dicts.Add(60113, "身份认证信息（微信号/手机/邮箱）不能同时为空");
+            _dicts.Add(60114, "性别不合法");
+            _dicts.Add(60115, "已关注成员微信不能修改");
+            _dicts.Add(60116, "扩展属性已存在");
+            _dicts.Add(60118, "成员无有效邀请字段");
+            _dicts.Add(60119, "成员已关注");
+            _dicts.Add(60120, "成员已禁用");
+            _dicts.Add(60121, "找不到该成员");
+            _dicts.Add(60122, "邮箱已被外部管理员使用");
+            _dicts.Add(60123, "无效的部门id");
+            _dicts.Add(60024, "无效的父部门id");
+            _dicts.Add(60025, "非法部门名字，长度超过限制、重名等");
+            _dicts.Add(60026, "创建部门失败");
+            _dicts.Add(60027, "缺少部门id");
+            _dicts.Add(60028, "字段不合法，可能存在主键冲突或者格式错误");
+            _dicts.Add(61451, "参数错误");
+            _dicts.Add(61452, "无效客服账号");
+            _dicts.Add(61453, "客服帐号已存在");
+            _dicts.Add(61454, "客服帐号名长度超过限制");
+            _dicts.Add(61455, "客服帐号名包含非法字符");
+            _dicts.Add(61456, "客服帐号个数超过限制(10个客服账号)");
+            _dicts.Add(61457, "无效头像文件类型");
+            _dicts.Add(61450, "系统错误");
+            _dicts.Add(61500, "日期格式错误");
+            _dicts.Add(65301, "不存在此menuid对应的个性化菜单");
+            _dicts.Add(65302, "没有相应的用户");
+            _dicts.Add(65303, "没有默认菜单，不能创建个性化菜单");
+            _dicts.Add(65304, "MatchRule信息为空");
+            _dicts.Add(65305, "个性化菜单数量受限");
+            _dicts.Add(65306, "不支持个性化菜单的帐号");
+            _dicts.Add(65307, "个性化菜单信息为空");
+            _dicts.Add(65308, "包含没有响应类型的button");
+            _dicts.Add(65309, "个性化菜单开关处于关闭状态");
+            _dicts.Add(65310, "填写了省份或城市信息，国家信息不能为空");
+            _dicts.Add(65311, "填写了城市信息，省份信息不能为空");
+            _dicts.Add(65312, "不合法的国家信息");
+            _dicts.Add(65313, "不合法的省份信息");
+            _dicts.Add(65314, "不合法的城市信息");
+            _dicts.Add(65316, "该公众号的菜单设置了过多的域名外跳");
+            _dicts.Add(65317, "不合法的URL");
+            _dicts.Add(65400, "API不可用，即没有开通/升级到新版客服功能 ");
+            _dicts.Add(65401, "无效客服帐号");
+            _dicts.Add(65403, "客服昵称不合法");
+            _dicts.Add(65404, "客服帐号不合法");
+            _dicts.Add(65405, "帐号数目已达到上限，不能继续添加 ");
+            _dicts.Add(65406, "已经存在的客服帐号");
+            _dicts.Add(65407, "邀请对象已经是该公众号客服");
+            _dicts.Add(65408, "本公众号已经有一个邀请给该微信");
+            _dicts.Add(65409, "无效的微信号");
+            _dicts.Add(65410, "邀请对象绑定公众号客服数达到上限（目前每个微信号可以绑定5个公众号客服帐号");
+            _dicts.Add(65411, "该帐号已经有一个等待确认的邀请，不能重复邀请");
+            _dicts.Add(65412, "该帐号已经绑定微信号，不能进行邀请");
+            _dicts.Add(65415, "指定的客服不在线");
+            _dicts.Add(65414, "粉丝正在被其他客服接待");
+            _dicts.Add(65413, "不存在对应用户的会话信息");
+            _dicts.Add(65402, "客服帐号尚未绑定微信号，不能投入使用");
+            _dicts.Add(65416, "查询参数不合法");
+            _dicts.Add(65417, "查询时间段超出限制");
+            _dicts.Add(9001001, "POST数据参数不合法");
+            _dicts.Add(9001002, "远端服务不可用");
+            _dicts.Add(9001003, "Ticket不合法"); 
+            _dicts.Add(9001004, "获取摇周边用户信息失败");
+            _dicts.Add(9001005, "获取商户信息失败");
+            _dicts.Add(9001006, "获取OpenID失败");
+            _dicts.Add(9001007, "上传文件缺失");
+            _dicts.Add(9001008, "上传素材的文件类型不合法");
+            _dicts.Add(9001009, "上传素材的文件尺寸不合法");
+            _dicts.Add(9001010, "上传失败");
+            _dicts.Add(9001020, "帐号不合法");
+            _dicts.Add(9001021, "已有设备激活率低于50%，不能新增设备");
+            _dicts.Add(9001022, "设备申请数不合法，必须为大于0的数字");
+            _dicts.Add(9001023, "已存在审核中的设备ID申请");
+            _dicts.Add(9001024, "一次查询设备ID数量不能超过50");
+            _dicts.Add(9001025, "设备ID不合法");
+            _dicts.Add(9001026, "页面ID不合法");
+            _dicts.Add(9001027, "页面参数不合法");
+            _dicts.Add(9001028, "一次删除页面ID数量不能超过10");
+            _dicts.Add(9001029, "页面已应用在设备中，请先解除应用关系再删除");
+            _dicts.Add(9001030, "一次查询页面ID数量不能超过50");
+            _dicts.Add(9001031, "时间区间不合法");
+            _dicts.Add(9001032, "保存设备与页面的绑定关系参数错误");
+            _dicts.Add(9001033, "门店ID不合法");
+            _dicts.Add(9001034, "设备备注信息过长");
+            _dicts.Add(9001035, "设备申请参数不合法");
+            _dicts.Add(9001036, "查询起始值begin不合法");
+        }
+
+        /// <summary>
+        /// 通过错误代码得到错误信息
+        /// </summary>
+        /// <param name="index"></param>
+        /// <returns></returns>
+        public static string getErrMsg(int index)
+        {
+            if (_dicts.ContainsKey(index))
+            {
+                return _dicts[index];
+            }
+            else
+            {
+                return "错误码：" + index;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace ZalvoLio.Component.Tree
+{
+	/// <summary>
+	/// CreateRootNode 的摘要说明。
+	/// </summary>
+	public delegate void CreateRootNodeHandler(object Sender,CreateRootNodeEventArgs e);
+}

@@ -1,0 +1,218 @@
+using Newtonsoft.Json;
+using ZalvoLio.Business.BBS;
+using ZalvoLio.Mobile.Map;
+using ZalvoLio.Mobile.Model;
+using ZalvoLio.Model;
+using ZalvoLio.PubBusiness.RightManage;
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+
+namespace ZalvoLio.Mobile.Bll
+{
+    /// <summary>
+    /// Reports which add/edit actions the signed-in user may take for one object type; every flag
+    /// not set by the matching branch stays false.
+    /// </summary>
+    public class GetPurviewInfo : BllBase
+    {
+        public override FetchResult Excute(string cmdJson)
+        {
+            try
+            {
+                CmdLight light = JsonConvert.DeserializeObject<CmdLight>(cmdJson);
+
+                // objectType is required; a missing key throws and becomes a failed result with
+                // the exception message.
+                string objectType = light.Parameters["objectType"] as string;
+                string createTypeId = "";
+                // Optional parameters default to empty; a present but whitespace-only value is
+                // treated the same as absent.
+                if (light.Parameters.ContainsKey("createTypeId") && !string.IsNullOrWhiteSpace(light.Parameters["createTypeId"].ToString()))
+                {
+                    createTypeId = light.Parameters["createTypeId"] as string;
+                }
+                string bbsCategoryConn = "";
+                if (light.Parameters.ContainsKey("style") && !string.IsNullOrWhiteSpace(light.Parameters["style"].ToString()))
+                {
+                    bbsCategoryConn = light.Parameters["style"] as string;
+                }
+                string taskId = "";
+                if (light.Parameters.ContainsKey("typeId") && !string.IsNullOrWhiteSpace(light.Parameters["typeId"].ToString()))
+                {
+                    taskId = light.Parameters["typeId"] as string;
+                }
+
+                #region 权限默认
+                bool hasRightAddBbs = false;
+                bool hasRightAddMyTask = false;
+                bool hasRightAddSchedule = false;
+                bool hasRightEditSchedule = false;
+                bool hasRightCanEditSchedule = false;
+                bool hasRightAddInterunit = false;
+                bool hasRightAddLinkMan = false;
+                bool hasRightAddActivity = false;
+                bool hasRightAddFee = false;
+                bool hasRightAddSalesTask = false;
+                bool hasRightAddServiceProcess = false;
+                #endregion
+
+                // objectType arrives as a numeric string, e.g. "3" is cast to the enum member with
+                // value 3; a non-numeric value throws.
+                CrmBizObjectType objType = (CrmBizObjectType)Convert.ToInt32(objectType);
+
+                RightManager rightManager = new RightManager(this.CurrentUser);
+
+                #region type
+                if (objType == CrmBizObjectType.BbsItem)
+                {
+                    BBsCategoryManager cateManager = new BBsCategoryManager(this.CurrentUser);
+                    var cate = cateManager.GetCategoryInfo(bbsCategoryConn);
+                    BbsRightType grantType = new RightManager(this.CurrentUser).GetBBSRight(bbsCategoryConn);
+                    // The grant is a bit mask, so each BbsRightType value is used directly as a
+                    // BitVector32 mask, not as a bit index.
+                    BitVector32 flag = new BitVector32((int)grantType);
+                    // Admins may always add; otherwise any one of the three grant bits is enough.
+                    hasRightAddBbs = (this.CurrentUser.IsAdmin || flag[(int)BbsRightType.CanEdit] || flag[(int)BbsRightType.ExistPublish] || flag[(int)BbsRightType.ExistPostItem]);
+                }
+                else if (objType == CrmBizObjectType.MyTask)
+                {
+                    // The result of this check is not used; the add flag also requires that the
+                    // requested creator is the current user.
+                    rightManager.CheckEmptyTaskRight(this.CurrentUser.TypeID, createTypeId);
+                    hasRightAddMyTask = ((rightManager.GetOperationRight(RightModuleOpType.MyTaskManage, "") & OperationRightType.Add) == OperationRightType.Add) && (createTypeId == this.CurrentUser.TypeID);
+                }
+                else if (objType == CrmBizObjectType.Schedule)
+                {
+                    // Adding a schedule needs both the licensed schedule module and any view right
+                    // on schedules.
+                    hasRightAddSchedule = (PubBusiness.ProductModules.ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUser.TypeID).Contains(ZalvoLio.Frame.Const.SoftWareMoudle.ScheduleManage) && rightManager.GetViewRight(RightModuleViewType.Schedule) != OperationRightType.None);
+
+                    // Edit checks only run when a record id is supplied; otherwise both edit flags
+                    // stay false.
+                    if (!string.IsNullOrWhiteSpace(taskId))
+                    {
+                        #region 编辑权限
+                        try
+                        {
+                            int rightValue = 0;
+                            string recordCreatorTypeId = "";
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Schedule, RightModuleOpType.ScheduleManage, RightModuleViewType.Schedule, taskId, out rightValue, out recordCreatorTypeId);
+                            var taskTypeRight = (OperationRightType)rightValue;
+                            // Modify applies only to records the user created; ModifyAll applies
+                            // to any record.
+                            hasRightEditSchedule = ((CurrentUser.TypeID == recordCreatorTypeId) && (taskTypeRight & (OperationRightType.Modify)) != 0)
+                                || (taskTypeRight & (OperationRightType.ModifyAll)) != 0;
+                            var right = rightManager.GetSpecialRight(RightModuleSpecialType.ScheduleProgressModify) == SpecialRightType.Can; //区分日程和项目任务权限
+                            // The special progress-modify right is required on top of the record
+                            // right.
+                            hasRightEditSchedule = hasRightEditSchedule && right;
+
+                            // Even with rights, the record must also pass the mobile edit check.
+                            if ((new Business.MyTask.ScheduleManager(CurrentUser)).CheckScheduleMobileCanEdit(taskId) && hasRightEditSchedule)
+                            {
+
+                                hasRightEditSchedule = true;
+                            }
+                            else
+                            {
+
+                                hasRightEditSchedule = false;
+
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            // Any failure while checking rights denies content editing, without
+                            // failing the whole request.
+                            hasRightEditSchedule = false;
+                        }
+                        #endregion
+
+                        #region 可以编辑
+                        // This part is outside the inner try, so a failure here fails the whole
+                        // request.
+                        var mgr = new Business.MyTask.ScheduleManager(CurrentUser);
+                        var coemployees = mgr.GetScheduleCoEmployeeList(taskId, ActionCoEmployeeType.ScheduleProgress);
+                        var schedule = mgr.GetSchedule(taskId);
+
+                        //判断是否日程的创建人
+                        var travelAgency = (CurrentUser.TypeID == schedule.CreatorTypeID);
+
+                        //判断是否有协同人
+                        var collarbonemployee = coemployees.Find(item => item.TypeID == CurrentUser.TypeID) != null;
+
+                        // Creator or co-employee on schedule progress may edit, independent of the
+                        // content-edit result.
+                        hasRightCanEditSchedule = travelAgency || collarbonemployee;
+
+                        #endregion
+                    }
+                }
+                else if (objType == CrmBizObjectType.Interunit)
+                {
+                    // Unlike the other add checks, this one passes the style parameter as the
+                    // operation-right key.
+                    hasRightAddInterunit = (rightManager.GetOperationRight(RightModuleOpType.AddInterunit, bbsCategoryConn) &
+                          OperationRightType.Add) == OperationRightType.Add;
+                }
+                else if (objType == CrmBizObjectType.Linkman)
+                {
+                    hasRightAddLinkMan = (rightManager.GetOperationRight(RightModuleOpType.AddLinkman, "") & OperationRightType.Add) == OperationRightType.Add;
+                }
+                else if (objType == CrmBizObjectType.Activity)
+                {
+                    hasRightAddActivity = (rightManager.GetOperationRight(RightModuleOpType.AddActivity, "") & OperationRightType.Add) == OperationRightType.Add;
+                }
+                else if (objType == CrmBizObjectType.Fee)
+                {
+                    hasRightAddFee = (rightManager.GetOperationRight(RightModuleOpType.AddFee, "") & OperationRightType.Add) == OperationRightType.Add;
+                }
+                else if (objType == CrmBizObjectType.Opptunity)
+                {
+                    hasRightAddSalesTask = (rightManager.GetOperationRight(RightModuleOpType.AddOpportunity, "") & OperationRightType.Add) == OperationRightType.Add;
+                }
+                else if (objType == CrmBizObjectType.ServiceProcess)
+                {
+                    // The operation-right result is not used; only the special related-contact
+                    // right sets the flag.
+                    rightManager.GetOperationRight(RightModuleOpType.AddServiceProcess, "");
+                    hasRightAddServiceProcess = rightManager.GetSpecialRight(RightModuleSpecialType.AddServiceProcessForRelatedContact) == SpecialRightType.Can;
+                }
+                #endregion
+
+                return (new FetchResult()
+                {
+                    IsSuccess = true,
+                    Entities = new List<object>() { 
+                        new PurviewInfo(){
+                             // EditSchedule carries the creator/co-employee result, and
+                             // IsModifyContent carries the rights-based result.
+                             AddBbs=hasRightAddBbs
+                            ,AddMyTask=hasRightAddMyTask
+                            ,AddSchedule=hasRightAddSchedule
+                            ,EditSchedule=hasRightCanEditSchedule
+                            ,IsModifyContent=hasRightEditSchedule
+                            ,AddInterunit=hasRightAddInterunit
+                            ,AddLinkMan=hasRightAddLinkMan
+                            ,AddActivity=hasRightAddActivity
+                            ,AddFee=hasRightAddFee
+                            ,AddSalesTask=hasRightAddSalesTask
+                            ,AddServiceProcess=hasRightAddServiceProcess
+                    }
+                    }
+                });
+            }
+            catch (Exception e)
+            {
+
+                return (new FetchResult()
+                {
+                    IsSuccess = false,
+                    Msg = e.Message
+                });
+            }
+        }
+    }
+}

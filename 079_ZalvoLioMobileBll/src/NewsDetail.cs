@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using ZalvoLio.Mobile.Map;
+using Newtonsoft.Json;
+using LorneDor.Bll;
+using ZalvoLio.PubBusiness.RightManage;
+using ZalvoLio.Model;
+using ZalvoLio.Business.SystemManage;
+using ZalvoLio.Business.OA;
+using System.Collections.Specialized;
+using ZalvoLio.PubBusiness.CheckAndSign;
+using ZalvoLio.PubBusiness.Integral;
+using ZalvoLio.Business.BBS;
+using ZalvoLio.Business.Gather;
+using ZalvoLio.Business.SalesManage;
+using ZalvoLio.Business.ServiceManage;
+using ZalvoLio.Business.MyTask;
+
+namespace ZalvoLio.Mobile.Bll
+{
+    /// <summary>
+    /// 获取文章详细信息
+    /// </summary>
+    public class NewsDetail : BllBase
+    {
+        public override FetchResult Excute(string cmdJson)
+        {
+            try
+            {
+                var param = JsonConvert.DeserializeObject<CmdLight>(cmdJson).Parameters;
+                string id = (param as IDictionary<string, object>)["typeId"] as string;
+                if (string.IsNullOrWhiteSpace(id))
+                    return new FetchResult() { IsSuccess = false, Msg = "文章编号无效。" };
+
+                RightManager rightmgr = new RightManager(CurrentUser);
+                BBsTopicManager mgr = new BBsTopicManager(CurrentUser);
+
+                //检查栏目权限
+                var topic = mgr.GetTopicInfo(id);
+                if (!string.IsNullOrWhiteSpace(topic.ParentTypeID))
+                    topic = mgr.GetTopicInfo(topic.ParentTypeID);
+                var isVisit = topic.IsVisit;
+                BbsRightType rightInt = rightmgr.GetBBSRight(topic.ColumnTypeID);
+
+                if (!CurrentUser.IsAdmin && topic.CreatorTypeID != CurrentUser.TypeID && !isVisit
+                    && !rightmgr.ObjectIsShare(CrmBizObjectType.BbsTopic, topic.TypeID, CurrentUser.TypeID))
+                {
+                    BitVector32 rightHere = new BitVector32((int)rightInt);
+                    bool hasRight = rightHere[(int)BbsRightType.IsPublic] || rightHere[(int)BbsRightType.IsManagerAll];
+                    if (!hasRight)
+                    {
+                        if (!rightHere[(int)BbsRightType.IsVisit] || !rightHere[(int)BbsRightType.IsCreateTopic])
+                            return new FetchResult() { IsSuccess = false, Msg = "您无权限查看此文章。" };
+                    }
+                }
+
+                bool hasManageRight = CurrentUser.IsAdmin || (rightInt & BbsRightType.IsManagerAll) != 0 || (rightInt & BbsRightType.IsPublic) != 0;
+                var isManager = hasManageRight || (rightInt & BbsRightType.IsManagerHalf) != 0 || topic.CreatorTypeID == CurrentUser.TypeID;
+
+                var EnableReply = isManager && (!topic.NeedAudit || topic.Status.Equals(CheckStateType.Approve.ToDBString()));
+
+                BBsCategoryManager bmg = new BBsCategoryManager(CurrentUser);
+                BbsCategoryInfo col = bmg.GetCategoryInfo(topic.ColumnTypeID);
+                topic.EnableReply = col.OptionFinish ? !topic.IsFinish ? EnableReply : false : EnableReply;
+
+                topic.Annexs = UtilityManager.GetAnnexList(CurrentUser, CrmBizObjectType.BbsTopic, topic.TypeID);
+                return new FetchResult()
+                {
+                    IsSuccess = true,
+                    RowCount =1,
+                    Entities = new List<object>() { topic }
+                };
+
+
+
+
+
+            }
+            catch (Exception ex)
+            {
+
+                return new FetchResult
+                {
+                    IsSuccess = false,
+                    Msg = ex.Message
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using ZalvoLio.Business.BBS;
+using ZalvoLio.Mobile.Map;
+using ZalvoLio.Model;
+using Newtonsoft.Json;
+
+namespace ZalvoLio.Mobile.Bll
+{
+    public class NewsFastSetReply:BllBase
+    {
+        public override FetchResult Excute(string cmdJson)
+        {
+            try
+            {
+                var topic = JsonConvert.DeserializeObject<CmdLight<BbsTopicInfo>>(cmdJson).Entities.FirstOrDefault();
+
+                if (topic == null)
+                {
+                    return new FetchResult {IsSuccess = false, Msg = "参数错误。"};
+                }
+                
+                if (string.IsNullOrWhiteSpace(topic.ParentTypeID))
+
+                    return new FetchResult() { IsSuccess = false, Msg = "文章编号无效。" };
+
+                if (!string.IsNullOrWhiteSpace(topic.Description))
+                {
+                    topic.Description = topic.Description.Replace("\r\n", "<br />").Replace("\n", "<br />");
+                }
+
+                topic.DataType = 20;
+
+                BBsTopicManager mgr = new BBsTopicManager(CurrentUser);
+                topic = mgr.Add(topic);
+                mgr.UpdateReplayCount(topic.ColumnTypeID, topic.ParentTypeID); //更新回复数
+
+                UtilityManager.EmployeeIntegral(CurrentUser,
+                    topic.ColumnTypeID, topic.TypeID, topic.ParentTypeID, topic.DataType == (int)BbsTopicType.TopicReply || topic.DataType == 20, mgr.GetTopicInfo(topic.ParentTypeID).CreatorTypeID);
+
+                return new FetchResult() { IsSuccess = true };
+
+
+            }
+            catch (Exception ex)
+            {
+                
+                 return new FetchResult() { IsSuccess = false, Msg = ex.Message };
+            }
+            
+        }
+    }
+}

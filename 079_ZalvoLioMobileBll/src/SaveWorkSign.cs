@@ -1,0 +1,233 @@
+using System;
+using System.Linq;
+using ZalvoLio.Mobile.Map;
+using ZalvoLio.Mobile.Model;
+using ZalvoLio.Model;
+using ZalvoLio.Plugin.WorkAttendance;
+using Newtonsoft.Json;
+using WorkSignInfo = ZalvoLio.Plugin.WorkAttendance.WorkSignInfo;
+
+namespace ZalvoLio.Mobile.Bll
+{
+    /// <summary>
+    /// 保存打卡信息
+    /// </summary>
+    public class SaveWorkSign : BllBase
+    {
+        /// <summary>
+        /// 执行
+        /// </summary>
+        /// <param name="cmdJson">参数</param>
+        /// <returns>结果</returns>
+        public override FetchResult Excute(string cmdJson)
+        {
+            try
+            {
+                var cmd = JsonConvert.DeserializeObject<CmdLight<ZalvoLio.Mobile.Model.WorkSignInfo>>(cmdJson);
+                var workSignInfo = cmd.Entities.FirstOrDefault();
+                if (workSignInfo == null)
+                {
+                    return new FetchResult()
+                    {
+                        IsSuccess = false,
+                        Msg = "参数错误。"
+                    };
+                }
+                var m_manager = new WorkAttendanceManager(CurrentUser);
+                DateTime? preSignInTime = null;
+                DateTime? preSignOutTime = null;
+                DateTime? preSignInTime1 = null;
+                DateTime? preSignOutTime1 = null;
+
+                string preSignInId = "";
+                string preSignOutId = "";
+                string preSignInId1 = "";
+                string preSignOutId1 = "";
+                var time = DateTime.Now.ToString("HH:mm");
+                LoginStyle loginStyle = LoginStyle.Mobile;
+                {
+                    //过滤出可用的类型
+                    if (CurrentUser.LoginStyle != LoginStyle.WeChat && CurrentUser.LoginStyle != LoginStyle.Mobile)
+                    {
+                        if (((int)CurrentUser.LoginStyle & (int)LoginStyle.Mobile) == (int)LoginStyle.Mobile)
+                        {
+                            loginStyle = LoginStyle.Mobile;
+                        }
+                        else if (((int)CurrentUser.LoginStyle & (int)LoginStyle.WeChat) == (int)LoginStyle.WeChat)
+                        {
+                            loginStyle = LoginStyle.WeChat;
+                        }
+                    }
+                }
+                if (workSignInfo.SignType == 0)     //签退
+                {
+                    if (!m_manager.isSignOut(out preSignOutTime, out preSignOutId))
+                    {
+                        var output = new WorkSignInfo()
+                        {
+                            SignTime = DateTime.Now,
+                            SignType = WorkSignType.SignOut,
+                            EmployeeTypeID = CurrentUser.TypeID,
+                            IPAddress = string.Empty,
+                            SignStartLongitude = 0,
+                            SignStartLatitude = 0,
+                            SignStartAdressName = string.Empty,
+
+                            SignEndLongitude = cmd.Token.Longitude,
+                            SignEndLatitude = cmd.Token.Latitude,
+                            SignEndAdressName = cmd.Token.AdressName,
+                            SignOutDeviceType = loginStyle,
+                        };
+                        m_manager.SignTime(output);
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "签退时间：" + time + "(考勤：" + output.CheckTime.Value.ToString("HH:mm") + ")",
+                            Tag = time
+                        };
+                    }
+                    else
+                    {
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "今天已经签退了。(每天只能签退一次。)"
+                        };
+                    }
+                }
+                else if (workSignInfo.SignType == 1)
+                {
+                    if (!m_manager.isSignIn(out preSignInTime, out preSignInId))
+                    {
+                        var output = new WorkSignInfo()
+                        {
+                            SignTime = DateTime.Now,
+                            SignType = WorkSignType.SignIn,
+                            EmployeeTypeID = CurrentUser.TypeID,
+                            IPAddress = string.Empty,
+
+                            SignStartLongitude = cmd.Token.Longitude,
+                            SignStartLatitude = cmd.Token.Latitude,
+                            SignStartAdressName = cmd.Token.AdressName,
+
+                            SignEndLongitude = 0,
+                            SignEndLatitude = 0,
+                            SignEndAdressName = string.Empty,
+                            SignInDeviceType = loginStyle,
+                        };
+
+                        m_manager.SignTime(output);
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "签到时间：" + time + "(考勤：" + output.CheckTime.Value.ToString("HH:mm") + ")",
+                            Tag = time
+                        };
+                    }
+                    else
+                    {
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "今天已经签到了。(每天只能签到一次。)"
+                        };
+                    }
+                }
+                else if (workSignInfo.SignType == 2)        //2014年7月10日新增签退1
+                {
+                    if (!m_manager.isSignOut1(out preSignOutTime1, out preSignOutId1))
+                    {
+                        var output = new WorkSignInfo()
+                        {
+                            SignTime = DateTime.Now,
+                            SignType = WorkSignType.SignOut1,
+                            EmployeeTypeID = CurrentUser.TypeID,
+                            IPAddress = string.Empty,
+
+                            SignStartLongitude1 = 0,
+                            SignStartLatitude1 = 0,
+                            SignStartAdressName1 = string.Empty,
+
+                            SignEndLongitude1 = cmd.Token.Longitude,
+                            SignEndLatitude1 = cmd.Token.Latitude,
+                            SignEndAdressName1 = cmd.Token.AdressName,
+                            SignOutDeviceType1 = loginStyle,
+                        };
+                        m_manager.SignTime(output);
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "签退时间1：" + time + "(考勤：" + output.CheckTime.Value.ToString("HH:mm") + ")",
+                            Tag = time
+                        };
+                    }
+                    else
+                    {
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "今天已经签退了。(每天只能签退一次。)"
+                        };
+                    }
+                }
+                else if (workSignInfo.SignType == 3)       //2014年7月10日新增签到1
+                {
+                    if (!m_manager.isSignIn1(out preSignInTime1, out preSignInId1))
+                    {
+                        var output = new WorkSignInfo()
+                        {
+                            SignTime = DateTime.Now,
+                            SignType = WorkSignType.SignIn1,
+                            EmployeeTypeID = CurrentUser.TypeID,
+                            IPAddress = string.Empty,
+
+                            SignStartLongitude1 = cmd.Token.Longitude,
+                            SignStartLatitude1 = cmd.Token.Latitude,
+                            SignStartAdressName1 = cmd.Token.AdressName,
+
+                            SignEndLongitude1 = 0,
+                            SignEndLatitude1 = 0,
+                            SignEndAdressName1 = string.Empty,
+                            SignInDeviceType1 = loginStyle,
+                        };
+
+                        m_manager.SignTime(output);
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "签到时间1：" + time + "(考勤：" + output.CheckTime.Value.ToString("HH:mm") + ")",
+                            Tag = time
+                        };
+                    }
+                    else
+                    {
+                        return new FetchResult()
+                        {
+                            IsSuccess = true,
+                            Msg = "今天已经签到了。(每天只能签到一次。)"
+                        };
+                    }
+
+                }
+                else
+                {
+                    return new FetchResult()
+                    {
+                        IsSuccess = false,
+                        Msg = "未知操作。"
+                    };
+                }
+            }
+            catch (Exception ex)
+            {
+                return new FetchResult()
+                {
+                    IsSuccess = false,
+                    Msg = ex.Message
+                };
+            }
+
+
+        }
+    }
+}

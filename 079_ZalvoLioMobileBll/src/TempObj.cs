@@ -1,0 +1,8 @@
+namespace ZalvoLio.Mobile.Bll
+{
+    public class TempObj
+    {
+        public TempObj() { }
+    }
+
+}

@@ -1,0 +1,21 @@
+namespace ZalvoLio.Frame.Plugin
+{
+    /// <summary>
+    /// Passed must stay first, because its zero value is the default for unset fields.
+    /// </summary>
+    public enum PluginInvalidateType
+    {
+        //验证通过
+        Passed,
+        //未找到相应的授权记录
+        NoFound,
+        //非法激活码
+        InvaliadteLicense,
+        //过期
+        Expired,
+        //未注册
+        NoRegister,
+        //等待审批
+        RegisterAuditing
+    }
+}

@@ -1,0 +1,296 @@
+using ZalvoLio.Common.Resources;
+namespace ZalvoLio.Common.Util
+{
+    /// <summary>
+    /// 枚举类型，使用在账套的EnumData表的EnumTypeno字段数据
+    /// </summary>
+    public enum EnumType : int
+    {
+        /// <summary>
+        /// EcmEmployee对应表EnumData的EnumTypeno=0 
+        /// </summary>
+        EmployeeClass = 0,
+
+        /// <summary>
+        /// Post对应表EnumData的EnumTypeno=1 
+        /// </summary>
+        PostClass = 1,
+
+        /// <summary>
+        /// SaleTask对应表EnumData的EnumTypeno=2 
+        /// </summary>
+        SaleTaskCategory = 2,
+
+        /// <summary>
+        /// Customer对应表EnumData的EnumTypeno=3 
+        /// </summary> 
+        CustomerTemplate = 3,
+
+        /// <summary>
+        /// General对应表EnumData的EnumTypeno=4 
+        /// </summary>
+        GeneralContentTemplate = 4,
+
+        /// <summary>
+        /// BBS对应表EnumData的EnumTypeno=5 
+        /// </summary>
+        BBSContentTemplate = 5,
+
+        /// <summary>
+        /// EcmTask对应表EnumData的EnumTypeno=6 
+        /// </summary>
+        TaskContentTemplate = 6,
+
+        /// <summary>
+        /// Mail对应表EnumData的EnumTypeno=7 
+        /// </summary>
+        MailContentTemplate = 7,
+
+        /// <summary>
+        /// Activity对应表EnumData的EnumTypeno=8 
+        /// </summary>
+        ActivityContentTemplate = 8,
+
+        /// <summary>
+        /// Fee对应表EnumData的EnumTypeno=9 
+        /// </summary>
+        FeeContentTemplate = 9,
+
+        /// <summary>
+        /// Schedule对应表EnumData的EnumTypeno=10 
+        /// </summary>
+        ScheduleContentTemplate = 10,
+
+        /// <summary>
+        /// Schedule对应表EnumData的EnumTypeno=11 
+        /// </summary>
+        ScheduleTitle = 11,
+
+        /// <summary>
+        /// EcmAssess对应表EnumData的EnumTypeno=12
+        /// </summary>
+        AssessTemplate = 12,
+
+        /// <summary>
+        /// EcmAssess对应表EnumData的EnumTypeno=13
+        /// </summary>
+        AssessResultType = 13,
+
+        /// <summary>
+        /// PrjEventTask对应表EnumData的EnumTypeno=14
+        /// </summary>
+        EventTaskType = 14,
+
+        /// <summary>
+        /// EcmServiceFee对应表EnumData的EnumTypeno=15
+        /// </summary>
+        ServiceFeeType = 15,
+
+        /// <summary>
+        /// EcmActivity对应表EnumData的EnumTypeno=16
+        /// </summary>
+        ActivityType = 16,
+
+        /// <summary>
+        /// EcmContract对应表EnumData的EnumTypeno=17
+        /// </summary>
+        ContractType = 17,
+
+        /// <summary>
+        /// EcmProductClass对应表EnumData的EnumTypeno=18
+        /// </summary>
+        ProductClass = 18,
+
+        /// <summary>
+        /// EcmProduct对应表EnumData的EnumTypeno=19
+        /// </summary>
+        ProductType = 19,
+
+        /// <summary>
+        /// EcmFeeType对应表EnumData的EnumTypeno=20
+        /// </summary>
+        FeeType = 20,
+        /// <summary>
+        /// EcmFee对应表EnumData的EnumTypeno=21
+        /// </summary>
+        FeeCoObjectType = 21,
+
+        /// <summary>
+        /// EcmActivity对应表EnumData的EnumTypeno=22
+        /// </summary>
+        ActivityRecordModeType = 22,
+
+        /// <summary>
+        /// EcmProject对应表EnumData的EnumTypeno=23
+        /// </summary>
+        ActivityProjtectType = 23,
+        /// <summary>
+        /// EcmProject对应表EnumData的EnumTypeno=24
+        /// </summary>
+        ServiceProecssState = 24,
+
+        /// <summary>
+        /// OaRequest对应表EnumData的EnumTypeno=25
+        /// </summary>
+        SaleTaskState = 25,
+
+        /// <summary>
+        /// OaRequest对应表EnumData的EnumTypeno=26
+        /// </summary>
+        ContractState = 26,
+
+        /// <summary>
+        /// OaRequest对应表EnumData的EnumTypeno=27
+        /// </summary>
+        PriceState = 27,
+
+        /// <summary>
+        /// OaRequest对应表EnumData的EnumTypeno=28
+        /// </summary>
+        ProductInventoryMethod = 28,
+
+        /// <summary>
+        /// OaWorkLog对应表EnumData的EnumTypeno=29
+        /// </summary>
+        ServiceTopic = 29,
+
+        /// <summary>
+        /// OaWorkLog对应表EnumData的EnumTypeno=30
+        /// </summary>
+        ContactRoleType = 30,
+
+        /// <summary>
+        /// OaWorkLog对应表EnumData的EnumTypeno=31
+        /// </summary>
+        ServiceNotifyState = 31,
+
+        /// <summary>
+        /// OaWorkLog对应表EnumData的EnumTypeno=32
+        /// </summary>
+        LinkManRole = 32,
+
+        /// <summary>
+        /// OaWorkLog对应表EnumData的EnumTypeno=33
+        /// </summary>
+        NewCustomForm = 33,
+
+        /// <summary>
+        /// OaWorkLog对应表EnumData的EnumTypeno=34
+        /// </summary>
+        MsgGroup = 34,
+
+        /// <summary>
+        /// OaAccessFeeDetail对应表EnumData的EnumTypeno=35
+        /// </summary>
+        ServiceQuality = 35,
+
+        /// <summary>
+        /// OaRequestDoc对应表EnumData的EnumTypeno=36
+        /// </summary>
+        ServiceCombox1 = 36,
+
+        /// <summary>
+        /// OaRequestDoc对应表EnumData的EnumTypeno=37
+        /// </summary>
+        ServiceCombox2 = 37,
+
+        /// <summary>
+        /// OaRequestDoc对应表EnumData的EnumTypeno=38
+        /// </summary>
+        PriceCombox1 = 38,
+
+        /// <summary>
+        /// OaRequestDoc对应表EnumData的EnumTypeno=39
+        /// </summary>
+        PriceCombox2 = 39,
+
+        /// <summary>
+        /// OaRequestDoc对应表EnumData的EnumTypeno=40
+        /// </summary>
+        ContractCombox1 = 40,
+
+        /// <summary>
+        /// OaRequestDoc对应表EnumData的EnumTypeno=41
+        /// </summary> 
+        ContractCombox2 = 41,
+
+        /// <summary>
+        /// PrjStockProductOut对应表EnumData的EnumTypeno=42
+        /// </summary>
+        MeetRoomFacility = 42,
+
+        /// <summary>
+        /// PrjStockProductOut对应表EnumData的EnumTypeno=43
+        /// </summary>
+        ScheduleLevel = 43,
+        /// <summary>
+        /// PrjStockProductOut对应表EnumData的EnumTypeno=44
+        /// </summary>
+        CustomType = 44,
+        /// <summary>
+        /// PrjStockProductOut对应表EnumData的EnumTypeno=45
+        /// </summary>
+        ServiceType = 45,
+        /// <summary>
+        /// PrjStockProductOut对应表EnumData的EnumTypeno=46
+        /// </summary>
+        ServiceUrgent = 46,
+        /// <summary>
+        /// prjActivity对应表EnumData的EnumTypeno=47
+        /// </summary>
+        ServiceContentTemplate = 47,
+        /// <summary>
+        /// prjActivity对应表EnumData的EnumTypeno=48
+        /// </summary>
+        SalesTaskContentTemplate = 48,
+        /// <summary>
+        /// prjActivity对应表EnumData的EnumTypeno=49
+        /// </summary>
+        None = 49,
+
+        /// <summary>
+        /// Each code is the value stored in the EnumTypeno column of EnumData, so a member's number
+        /// must never change or be reused, or existing rows would belong to the wrong category.
+        /// None above is code 49, a stored category like the others, not an empty value;
+        /// default(EnumType) is EmployeeClass, which is 0.
+        /// </summary>
+        RequestState = 50,
+
+        /// <summary>
+        /// The enum is backed by int, so casting an EnumTypeno read from the database never fails.
+        /// A code with no member here, such as 60, still converts, and Enum.IsDefined returns false
+        /// for it.
+        /// </summary>
+        WorkLeaveType = 51,
+        /// <summary>
+        /// Schedule日程安排的类型
+        /// </summary>
+        ScheduleType = 52,
+
+        /// <summary>
+        /// Only the number is kept in the database, so a member can be renamed without touching
+        /// stored data but cannot be renumbered.
+        /// </summary>
+        GatherType = 53,
+
+        /// <summary>
+        /// EcmActivity对应表EnumData的EnumTypeno=54
+        /// </summary>
+        ActivityCombox1 = 54,
+        /// <summary>
+        /// EcmActivity对应表EnumData的EnumTypeno=55
+        /// </summary>
+        ActivityCombox2 = 55,
+
+        /// <summary>
+        /// Combox1 and Combox2 are distinct codes, 56 and 57, so EnumTypeno keeps their rows in
+        /// EnumData apart.
+        /// </summary>
+        InterunitProductCombox1 = 56,
+        /// <summary>
+        /// The highest code in use is 57, so a new category takes the next free number, 58, and
+        /// every existing value stays unchanged.
+        /// </summary>
+        InterunitProductCombox2 = 57,
+    }
+}

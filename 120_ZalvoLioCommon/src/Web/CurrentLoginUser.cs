@@ -1,0 +1,32 @@
+using ZalvoLio.Common.Model;
+using ZalvoLio.Common.Exception;
+using System.Web;
+using System.Web.SessionState;
+using ZalvoLio.Common.Resources.UILang;
+
+namespace ZalvoLio.Common.Web
+{
+    public static class CurrentLoginUser
+    {
+        /// <summary>
+        /// With throwNotLoginException false, a missing session user returns null, and the caller
+        /// must check for it; unlike CrmBllBase, this path never signs out.
+        /// </summary>
+        public static LoginUserInfo Get(bool throwNotLoginException = true)
+        {
+            HttpSessionState Session = HttpContext.Current.Session;
+            if (Session["CRM_USERINFO"] != null)
+                return (LoginUserInfo)Session["CRM_USERINFO"];
+
+            if (throwNotLoginException)
+                throw new BusinessException(Resources.UILang.Base.USER_SESSION_LOST);
+            return null;
+        }
+
+        public static bool IsAuthenticated()
+        {
+            HttpSessionState Session = HttpContext.Current.Session;
+            return (Session["CRM_USERINFO"] != null);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZalvoLio.Frame.Fingerprint
+{
+  public class LicenceFile
+  {
+    public string LicenseInfo;
+    public string SignInfo;
+  }
+}

@@ -1,0 +1,23 @@
+namespace ZalvoLio.Frame.Service
+{
+    partial class ScheduleService
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new System.ComponentModel.Container();
+            this.ServiceName = "Service1";
+            this.CanPauseAndContinue = true;
+        }
+    }
+}

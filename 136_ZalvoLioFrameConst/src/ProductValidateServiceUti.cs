@@ -1,0 +1,18 @@
+using ZalvoLio.Frame.Common;
+using ZalvoLio.Frame.IPluginValidate;
+
+namespace ZalvoLio.Frame.Const
+{
+    public static class ProductValidateServiceUti
+    {
+        private static string signInfo;
+
+        /// <summary>
+        /// Callers must handle null, since this method currently always returns null.
+        /// </summary>
+        public static WCFClient<IProductValidateService> GetProductValidateService()
+        {
+            return null;
+        }
+    }
+}

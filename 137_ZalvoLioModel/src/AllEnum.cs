@@ -1,0 +1,62 @@
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// Values are plain numbers that other code stores and compares, so never renumber an entry.
+    /// Append new ones after 35.
+    /// </summary>
+    public enum TreeType
+    {
+        Department    = 1,    // 部门树
+        InterunitStyle = 2, // 往来单位类别
+        Interunit_Classification1Name = 3,    // 往来单位分类1
+        Interunit_Classification2Name = 4,    // 往来单位分类2
+        Interunit_Classification3Name = 5,    // 往来单位分类3
+        Interunit_Classification4Name = 6,    // 往来单位分类4
+        /// <summary>
+        /// There is no Classification5 entry, so from here on the number in a name no longer
+        /// matches its value. Classification6Name is 7.
+        /// </summary>
+        Interunit_Classification6Name = 7,    // 往来单位分类6
+        Interunit_Classification7Name = 8,    // 往来单位分类7
+        Interunit_Classification8Name = 9,    // 往来单位分类8
+        Interunit_Field26 = 10,               // 其他信息1
+        Interunit_Field27 = 11,               // 其他信息2
+        WorkFlowType = 12,                    // 工作流类型
+        CommodityStyle = 13,  // 商品类别
+        /// <summary>
+        /// Values 14 to 31 label trees that come from outside accounting and SaaS systems. The
+        /// internal trees are listed before them and after them.
+        /// </summary>
+        V3 = 14, // V3反写往来单位
+        A8 = 15, // A8往来单位
+        RENMETRA = 16, // 仓盟
+        GM   = 17, // 果蔓SaaS
+        HH   = 18, // 畅捷通
+        K3   = 19, // 金蝶K3
+        V3CommodityStyle = 20,  // V3反写商品类别
+        A8CommodityStyle = 21,  // A8商品类别
+        V3Department = 22, // V3反写部门
+        A8Department = 23, // A8部门
+        V3Employee = 24, // V3反写员工
+        ServiceCategory = 25,    // 服务类别树
+        SaleTaskCategory = 26,   // 销售任务类别
+        ServiceQuestionClassification = 27, // 问题分类
+        MessageSourceType = 28, //留言来源
+        U6Interunit  = 29, // 用友U6往来单位
+        U6Commity = 30,    // 用友U6商品类别
+        U6 = 31 , // 用友U6
+        UserGroup = 32,    // 用户组
+        FeeUseStyle = 33,    // 费用用途(来自费用或活动)
+        ActivityUseStyle = 34, // 活动用途(来自费用或活动)
+        QP = 35, // 64位
+    }
+
+	public enum UserExperienceFunType
+	{
+		/// <summary>
+		/// This is the only member. Its value 0 is also what default(UserExperienceFunType)
+		/// returns.
+		/// </summary>
+		UserExperience_MoudleMenu = 0  //客户管理（5月）
+	}
+}

@@ -1,0 +1,113 @@
+using System;
+using System.Data;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 平台表单模板实体类
+    /// </summary>
+    [Serializable]
+    public class CRMSystemTemplateInfo
+    {
+        /// <summary>
+        /// 表单模板ID
+        /// </summary>
+        public int TempletID { get; set; }
+
+        /// <summary>
+        /// 模板名称
+        /// </summary>
+        public string Name { get; set; }
+
+        public int SortOrder { get; set; }
+
+        public bool EnabledForm { get; set; }
+
+        public bool isDefault { get; set; }
+
+        public string TempletTypeName { get; set; }
+
+        public int UseFormID { get; set; }
+        /// <summary>
+        /// 必需验证字段
+        /// </summary>
+        public string HasValidateRequirementFields { get; set; }
+
+        public CrmBizObjectType CoObjectType { get; set; }
+
+        /// <summary>
+        /// 高级搜索时调用
+        /// </summary>
+        public string SubType { get; set; }
+
+        public int Flag { get; set; }
+
+        public int FlowID { get; set; }
+
+        public bool EnabledFlow { get; set; }
+
+        public bool EnabledQRcode { get; set; }
+
+        /// <summary>
+        /// 此表单的格式说明
+        /// </summary>
+        public string Description { get; set; }
+
+
+        /// <summary>
+        /// Empty constructor for callers that fill the properties themselves.
+        /// </summary>
+        public CRMSystemTemplateInfo()
+        {
+        }
+
+        /// <summary>
+        /// 将datarow数据库记录创建CRMSystemTemplateInfo对象。
+        /// </summary>
+        /// <param name="row">该表数据</param>
+        public CRMSystemTemplateInfo(DataRow row)
+        {
+            // A null row leaves every property at its default: 0, false, null.
+            if (row != null)
+            {
+                var reader = DbFieldReaderFactory.CreateReader(row);
+                // The nullable result is boxed into object so one temporary can hold int and bool
+                // reads; a database null becomes null and falls back to 0 or false.
+                object temple = reader.ReadInt("TempletID");
+                TempletID = temple == null ? 0 : (int)temple;
+                Name = reader.ReadString("TempletName");
+                temple = reader.ReadInt("SortOrder");
+                SortOrder = temple == null ? 0 : (int)temple;
+                temple = reader.ReadBool("EnabledForm");
+                EnabledForm = temple == null ? false : Convert.ToBoolean(temple);
+                temple = reader.ReadBool("isDefault");
+                isDefault = temple == null ? false : Convert.ToBoolean(temple);
+                // Unlike the other reads, this one has no null check: ToString on a null result
+                // throws NullReferenceException, so a row with no CobjectType cannot be loaded.
+                temple = reader.ReadString("CobjectType");
+                // The parsed type comes from the CobjectType column.
+                CoObjectType = CrmBizObjectTypeDBMap.FromDBString(temple.ToString());
+                temple = reader.ReadInt("Flag");
+                Flag = temple == null ? 0 : (int)temple;
+                temple = reader.ReadInt("FlowID");
+                FlowID = temple == null ? 0 : (int)temple;
+                temple = reader.ReadBool("EnabledFlow");
+                EnabledFlow = temple == null ? false : Convert.ToBoolean(temple);
+                temple = reader.ReadInt("UseFormID");
+                UseFormID = temple == null ? 0 : (int)temple;
+
+                // The plain string fields are copied as they are and stay null when the column is
+                // empty.
+                SubType = reader.ReadString("SubType");
+                HasValidateRequirementFields = reader.ReadString("HasValidateRequirementFields");
+                TempletTypeName = reader.ReadString("TempletTypeName");
+
+                temple = reader.ReadBool("EnabledQRcode");
+                EnabledQRcode = temple == null ? false : Convert.ToBoolean(temple);
+
+                Description = reader.ReadString("Description");
+            }
+        }
+    }
+}

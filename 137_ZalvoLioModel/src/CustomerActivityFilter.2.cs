@@ -1,0 +1,29 @@
+using System;
+using ZalvoLio.Model;
+using ZalvoLio.Common;
+using ZalvoLio.Common.DataReader;
+
+
+namespace ZalvoLio.Model
+{
+    #region Statistics过滤器
+    /// <summary>
+    /// Holds no criteria of its own beyond the base filter.
+    /// </summary>
+    [Serializable]
+    public class CustomerActivityStatisticsFilter : FilterBase
+    {
+        public CustomerActivityStatisticsFilter()
+        { }
+    }
+    /// <summary>
+    /// Holds no criteria of its own beyond the base filter.
+    /// </summary>
+    [Serializable]
+    public class CustomerDistributionInActivity_StatisticsFilter : FilterBase
+    {
+        public CustomerDistributionInActivity_StatisticsFilter()
+        { }
+    }
+    #endregion
+}

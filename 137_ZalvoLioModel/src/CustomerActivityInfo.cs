@@ -1,0 +1,28 @@
+using System;
+using ZalvoLio.Model;
+using ZalvoLio.Common;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    #region Statistics业务对象信息
+    /// <summary>
+    /// Holds no data members yet; only the type exists.
+    /// </summary>
+    [Serializable]
+    public class CustomerActivityStatisticsInfo
+    {
+        public CustomerActivityStatisticsInfo()
+        { }
+    }
+    /// <summary>
+    /// Holds no data members yet; only the type exists.
+    /// </summary>
+    [Serializable]
+    public class CustomerDistributionInActivity_StatisticsInfo
+    {
+        public CustomerDistributionInActivity_StatisticsInfo()
+        { }
+    }
+    #endregion
+}

@@ -1,0 +1,928 @@
+using System;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// Bill type codes; the values are not in order and must match the stored codes, so don't
+    /// renumber them.
+    /// </summary>
+    public enum A8BillType
+    {
+        Income = 4,
+        Payment = 66,
+        Sell = 11,
+        ReturnedSell = 45,
+        Purchase = 34,
+        ReturnedPurchase = 6,
+    }
+
+    /// <summary>
+    /// Values are powers of two, though the enum carries no Flags attribute.
+    /// </summary>
+    public enum ActionCoEmployeeType
+    {
+        Exector = 1,
+        Receiver = 2,
+        Creator = 4,
+    }
+
+    public enum AnnexAction
+    {
+        Add = 0,
+        Delete = 1,
+    }
+
+    public enum AnnexFileOrderType
+    {
+        UploadTime = 0,
+        Category = 1,
+        FileSize = 2,
+        FileName = 3,
+    }
+
+    public enum AnnexFileType
+    {
+        OfficeFile = 0,
+        Picture = 1,
+        Other = 2,
+    }
+
+    public enum AnnexPreviewFileType
+    {
+        PreviewFileType_Image = 0,
+        PreviewFileType_HTML = 1,
+        PreviewFileType_MP3 = 2,
+    }
+
+    public enum AnnexPreviewStatus
+    {
+        /// <summary>
+        /// Error is negative, so a check for greater than zero only counts processing, not needed
+        /// and OK.
+        /// </summary>
+        UploadFilePreview_ERR = -1,
+        UploadFilePreview_Not = 0,
+        UploadFilePreview_Processing = 1,
+        UploadFilePreview_NotNeed = 2,
+        UploadFilePreview_OK = 3,
+    }
+
+    public enum AppType
+    {
+        None = 0,
+        WeiXin = 1,
+        MobileApp = 2,
+    }
+
+    public enum ApplicationModuleType
+    {
+        CompanyPlatform = 0,
+        CustomerManage = 1,
+        SaleManage = 2,
+        ProductManage = 3,
+        ContractManage = 4,
+        PriceManage = 5,
+        ServiceManage = 6,
+        ServiceProcess = 7,
+        FeeManage = 8,
+        ActivityManage = 9,
+    }
+
+    public enum ApproveStatusType
+    {
+        NotApprove = 0,
+        PassApprove = 1,
+    }
+
+    /// <summary>
+    /// Score scales of 5, 10 and 100 points.
+    /// </summary>
+    public enum AssessScoreModeType
+    {
+        M5 = 0,
+        M10 = 1,
+        M100 = 2,
+    }
+
+    public enum BBSMethodType
+    {
+        Old = 1,
+        New = 2,
+    }
+
+    public enum BBsCategoryOptionType
+    {
+        NewsCount = 0,
+        Moderator = 1,
+        Limits = 2,
+        Locked = 3,
+        NotCopy = 4,
+        Order = 5,
+    }
+
+    public enum BbsArticleType
+    {
+        Add = 0,
+        Reply = 1,
+    }
+
+    public enum BbsReplyType
+    {
+        All = 0,
+        OneLevel = 1,
+        TwoLevel = 2,
+    }
+
+    public enum BbsRightIndex
+    {
+        Read = 0,
+        Write = 1,
+        Manage = 2,
+        Dock = 3,
+        View = 4,
+        ViewInfo = 5,
+        Edit = 6,
+        SetVisit = 7,
+        SetDigest = 8,
+        ViewTitle = 9,
+        ShowName = 10,
+        Reply = 11,
+        Lock = 12,
+        SetRecognition = 13,
+        Del = 14,
+    }
+
+    /// <summary>
+    /// Bit flags: combine with | and test with &amp;; each new right needs the next unused power of
+    /// two.
+    /// </summary>
+    [Flags]
+    public enum BbsRightType
+    {
+        None = 0,
+        ColumnVisible = 1,
+        Manage = 2,
+        TitleVisible = 4,
+        Read = 8,
+        WriteBack = 16,
+        CreateArticle = 32,
+        Edit = 64,
+        ViewDetail = 128,
+        Remove = 256,
+        Top = 512,
+        SetDemonstration = 1024,
+        SetBest = 2048,
+        SetAttention = 4096,
+        ProhibitEditAndRemove = 8192,
+        DisplayAuthor = 16384,
+        Master = 32768,
+    }
+
+    /// <summary>
+    /// Values are day offsets from today, e.g. -1 for yesterday, so they can be added to a date.
+    /// </summary>
+    public enum BbsSearchDateType
+    {
+        Today = 0,
+        Yesterday = -1,
+        BeforeYesterday = -2,
+        Tomorrow = 1,
+    }
+
+    public enum BbsTopicOperationType
+    {
+        Top = 0,
+        Elite = 1,
+        Important = 2,
+        ImportantArticle = 3,
+        Favorite = 4,
+        Observing = 5,
+        ForbidEditAndDelete = 6,
+        Concern = 7,
+        Subscription = 8,
+        Finish = 9,
+    }
+
+    /// <summary>
+    /// Bit flags; Title | Content = 5 searches both.
+    /// </summary>
+    [Flags]
+    public enum BbsTopicSearchRange
+    {
+        Title = 1,
+        Author = 2,
+        Content = 4,
+    }
+
+    /// <summary>
+    /// Values are day counts looking back, with 0 meaning no limit.
+    /// </summary>
+    public enum BbsTopicSearchTimeRange
+    {
+        All = 0,
+        LastWeek = 7,
+        LastMonth = 30,
+    }
+
+    public enum BehindTaskSortOrderFields
+    {
+        BehindTaskType = 0,
+        BehindTaskStateType = 1,
+        CreateDate = 2,
+    }
+
+    /// <summary>
+    /// Same codes as A8BillType; keep both in step.
+    /// </summary>
+    public enum CMBillType
+    {
+        Income = 4,
+        Payment = 66,
+        Sell = 11,
+        ReturnedSell = 45,
+        Purchase = 34,
+        ReturnedPurchase = 6,
+    }
+
+    public enum ChartDateRange
+    {
+        Day = 0,
+        Week = 1,
+        Month = 2,
+        Quarter = 3,
+        Year = 4,
+    }
+
+    public enum ChatType
+    {
+        single = 1,
+        group = 2,
+    }
+
+    public enum CheckActionType
+    {
+        Agree = 0,
+        Refuse = 1,
+        Checking = 2,
+        Cancel = 3,
+    }
+
+    public enum CheckMethodType
+    {
+        Simultaneity = 0,
+        Sequence = 1,
+    }
+
+    public enum CheckStateType
+    {
+        CheckBefore = 0,
+        Checking = 1,
+        CheckPass = 2,
+        CheckFailure = 3,
+        CheckFailureHistrory = 4,
+        WithoutCheck = 5,
+    }
+
+    public enum CircleStatusType
+    {
+        ALL = 0,
+        SELF = 1,
+        EmployType = 2,
+    }
+
+    public enum ClassificationType
+    {
+        Classification1 = 0,
+        Classification2 = 1,
+        Classification3 = 2,
+    }
+
+    public enum CoObjectDirection
+    {
+        AToB = 1,
+        BToA = 2,
+        Both = 3,
+    }
+
+    /// <summary>
+    /// Powers of two, up to 524288 = 2^19, so rights can be packed into one int even without a
+    /// Flags attribute.
+    /// </summary>
+    public enum CoObjectRight
+    {
+        Schedule = 1,
+        MyTask = 2,
+        Interunit = 4,
+        SalesTask = 8,
+        SalesRegister = 16,
+        Service = 32,
+        Activity = 64,
+        Price = 128,
+        Contract = 256,
+        Fee = 512,
+        BBS = 1024,
+        Annex = 2048,
+        Notepaper = 4096,
+        SMS = 8192,
+        Email = 16384,
+        Linkman = 32768,
+        AllCanReport = 65536,
+        Erp = 131072,
+        Calllog = 262144,
+        Form = 524288,
+    }
+
+    public enum CommonPersonalGroupType
+    {
+        None = 0,
+        Email = 1,
+        Message = 2,
+        Schedule = 3,
+        FeeCheck = 4,
+        FeeSign = 5,
+        Activity = 6,
+        ActivitySign = 7,
+        PriceCheck = 8,
+        PriceSign = 9,
+        ContractCheck = 10,
+        ContractSign = 11,
+        Task = 12,
+        SaleTask = 13,
+        Service = 14,
+        CarUseApplyCheck = 15,
+        CarUseApplySign = 16,
+        WorkLeaveCheck = 17,
+        WorkLeaveSign = 18,
+        OfficeInSign = 19,
+        OfficeOutSign = 20,
+        OfficeInCheck = 21,
+        OfficeOutCheck = 22,
+        CarMaintainSign = 23,
+        CarMaintainCheck = 24,
+        SalesTargetCheck = 25,
+        SalesTargetSign = 26,
+        OrderingCheck = 27,
+        OrderingSign = 28,
+        ReturnGoodsCheck = 29,
+        ReturnGoodsSign = 30,
+        Gather = 31,
+        SalesTaskRecordCheck = 32,
+        SalesTaskRecordSign = 33,
+        BudgetCheck = 34,
+        BudgetSign = 35,
+        GatherContractCheck = 36,
+        WorkOutCheck = 37,
+        WorkOutSign = 38,
+        WorkErrandCheck = 39,
+        WorkErrandSign = 40,
+    }
+
+    public enum ContentTemplateType
+    {
+        General = 0,
+        BBS = 1,
+        Task = 2,
+        Mail = 3,
+        /// <summary>
+        /// Value 4 is skipped.
+        /// </summary>
+        Activity = 5,
+        Fee = 6,
+        Schedule = 7,
+    }
+
+    public enum CrmBizEmployeeType
+    {
+        Null = 0,
+        Auditor = 1,
+        Signer = 2,
+        SalesTaskAssist = 3,
+        CopyTo = 4,
+        Executor = 5,
+        ServiceAssist = 6,
+        NotifyPerson = 7,
+    }
+
+    public enum CrmBizObjectType
+    {
+        /// <summary>
+        /// -1 means no object type; stored values from 0 upward must not be renumbered.
+        /// </summary>
+        None = -1,
+        Fee = 0,
+        Price = 1,
+        Contract = 2,
+        ContractExec = 3,
+        Activity = 4,
+        ActivityRecord = 5,
+        Interunit = 6,
+        Commodity = 7,
+        Project = 8,
+        Employee = 9,
+        Service = 10,
+        Form = 11,
+        Linkman = 12,
+        SalesTask = 13,
+        SalesRegister = 14,
+        Schedule = 15,
+        MyTask = 16,
+        AllCanReport = 17,
+        KPI = 18,
+        Bbs = 19,
+        Annex = 20,
+        Notepaper = 21,
+        SMS = 22,
+        Email = 23,
+        OutEmail = 24,
+        Erp = 25,
+        CallLog = 26,
+        Remind = 27,
+        Demand = 28,
+        Evolve = 29,
+        Corrival = 30,
+        SWOTAnalyze = 31,
+        WorkExperience = 32,
+        ReturnedMoneyLog = 33,
+        Common = 34,
+        HeadPicture = 35,
+        ProductPicture = 36,
+        ContactPicture = 37,
+        ServiceProcess = 38,
+        FeeRecord = 39,
+        SaleTaskRecord = 40,
+        ImMsg = 41,
+        CoOutEmail = 42,
+        Meet = 43,
+        MeetRoom = 44,
+        MeetRoomReserveRecord = 45,
+        OfficeProductStorageInBill = 46,
+        OfficeProductStorageOutBill = 47,
+        Car = 48,
+        CarUseApplyBill = 49,
+        CarMaintainBill = 50,
+        CarYearDetectionRecord = 51,
+        CarMaintainRecord = 52,
+        CarUseRecord = 53,
+        CarReserveRecord = 54,
+        CustomerActivity = 55,
+        ScheduleResult = 56,
+        EditorTemplate = 57,
+        DigitalWeekTask = 58,
+        ContractType = 59,
+        Requirement = 60,
+        ProductProject = 61,
+        Inspect = 62,
+        Inspected = 63,
+        EventTask = 64,
+        ServiceRequest = 65,
+        WorkLeave = 66,
+        Post = 67,
+        SalesTarget = 68,
+        SalesTargetAdjust = 69,
+        Ordering = 70,
+        ReturnGoods = 71,
+        Platform = 72,
+        GatherSalesRegiter = 73,
+        Recording = 74,
+        Budget = 75,
+        BudgetAdjust = 76,
+        SignIn = 77,
+        TaskSummary = 78,
+        V3SalesOrder = 79,
+        GatherContract = 80,
+        Gather = 81,
+        WorkOut = 82,
+        WorkErrand = 83,
+        WorkTrace = 84,
+        AttenNote = 85,
+        Communicate = 86,
+        CommunicateProgress = 87,
+        InterunitProduct = 88,
+        ServiceFee = 89,
+        ExpireFee = 90,
+        ServiceRequestProgress = 91,
+        ErpStock = 92,
+        Attendance = 93,
+        SalaryBill = 94,
+        /// <summary>
+        /// Alert message types start at 1001 to keep them apart from the business object codes.
+        /// </summary>
+        InterunitAlertMsg = 1001,
+        InterunitAlertTotalSubordinateMsg = 1002,
+        SalesTaskExceedAlertMsg = 1003,
+        SalesTaskExceedAlertSubordinateMsg = 1004,
+        AttendanceSignInAlertMsg = 1005,
+        AttendanceSignOutAlertMsg = 1006,
+        ServiceFeeWarningToCustomer = 1007,
+        ServiceFeeWarningToCustomerManager = 1008,
+        /// <summary>
+        /// Custom object types use 10000.
+        /// </summary>
+        Custorm = 10000,
+    }
+
+    public enum CrmMsgReceiveMethod
+    {
+        Queue = 0,
+        Signal = 1,
+    }
+
+    public enum CustomReportFieldType
+    {
+        FormCandidateField = 1,
+        SelectedField = 2,
+        RowField = 3,
+        ReportCandidateField = 4,
+        ColStatsField = 5,
+        ColdistributionField = 6,
+        FormJoinField = 7,
+    }
+
+    public enum CustomerAuditStatus
+    {
+        /// <summary>
+        /// -1 only selects all statuses in a query and is not a stored state.
+        /// </summary>
+        All = -1,
+        WaitingAudit = 0,
+        Audit = 1,
+        Veto = 2,
+    }
+
+    public enum CustomerCoObjectType
+    {
+        Detail = 0,
+        Contact = 1,
+        Sales = 2,
+        SaleTask = 3,
+        Fee = 4,
+        Activity = 5,
+        Services = 6,
+        Schedule = 7,
+        Customer = 8,
+        Contract = 9,
+        ShortMessage = 10,
+        Mail = 11,
+        Price = 12,
+        Annex = 13,
+        Note = 14,
+        Article = 15,
+        Task = 16,
+        Exchange = 17,
+        Telephone = 18,
+        WorkFlow = 19,
+        Form = 20,
+    }
+
+    [Serializable]
+    public enum CustomerQuickQueryType
+    {
+        NoContact = 0,
+        Contact = 1,
+        NoChange = 2,
+        Change = 3,
+        Add = 4,
+    }
+
+    public enum DataFormatType
+    {
+        number = 0,
+        mobilephone = 1,
+        telephone = 2,
+        url = 3,
+        postcode = 4,
+        email = 5,
+        date = 6,
+    }
+
+    public enum DaySummaryCreateTimeCheckType
+    {
+        Today = 0,
+        AfterDay = 1,
+    }
+
+    public enum DynamicEnumIDFieldDataType
+    {
+        AutoIncreaseID = 0,
+        StringTypeID = 1,
+    }
+
+    public enum EmployeeObjectStyle
+    {
+        Employee = 0,
+        Linkman = 1,
+    }
+
+    public enum EvaluateType
+    {
+        Praise = 1,
+        Poor = 2,
+    }
+
+    public enum ExcelFormatType
+    {
+        Format1 = 0,
+        Format2 = 1,
+    }
+
+    public enum ExchangeStateType
+    {
+        Complete = 1,
+        UnComplete = 2,
+    }
+
+    public enum FavoriteDataType
+    {
+        Receiver = 0,
+        Auditor = 1,
+        Signer = 2,
+        ToSchedule = 3,
+        Exector = 4,
+    }
+
+    public enum FavoriteType
+    {
+        Interunit = 0,
+        Commodity = 1,
+        Employee = 2,
+        Linkman = 3,
+        Bbs = 4,
+    }
+
+    public enum FeeInputFormat
+    {
+        SingleLine = 0,
+        MultiLine = 1,
+    }
+
+    public enum FeeTargetType
+    {
+        MonthTarget = 1,
+        QuarterTarget = 2,
+    }
+
+    public enum FeeYszt
+    {
+        DepartmentTarget = 1,
+        EmployeeTarget = 2,
+    }
+
+    public enum FestivalType
+    {
+        Spring = 0,
+        DragonBoat = 1,
+        MiddleAutumn = 2,
+    }
+
+    public enum FieldAbstractDataType
+    {
+        String = 0,
+        Number = 1,
+        DateTime = 2,
+        EnumableSingle = 3,
+        EnumableMulti = 4,
+    }
+
+    /// <summary>
+    /// All = 3 is SystemField | ExtendField.
+    /// </summary>
+    [Flags]
+    public enum FieldTemplateFieldType
+    {
+        SystemField = 1,
+        ExtendField = 2,
+        All = 3,
+    }
+
+    public enum FieldTemplateKeyType
+    {
+        TagObjectName = 0,
+        CoTableField = 1,
+    }
+
+    public enum FieldTemplateUsedType
+    {
+        ListUiUsed = 0,
+        ManageUiUsed = 1,
+        DetailsUiUsed = 2,
+        NewOrEditUiUsed = 3,
+        Print = 4,
+        ManageUiUsedWithDetails = 5,
+    }
+
+    public enum FieldValueFlag
+    {
+        Value0 = 0,
+        Value1 = 1,
+        Value2 = 2,
+    }
+
+    public enum FirstBuildFullIndexState
+    {
+        NotBuild = 0,
+        Building = 1,
+        BuildCompleted = 2,
+    }
+
+    public enum FlowCoEmployeeType
+    {
+        Principal = 0,
+        Sign = 1,
+        Check = 2,
+        /// <summary>
+        /// Value 3 is skipped, so these can be read as bits, with CC being 4.
+        /// </summary>
+        CC = 4,
+    }
+
+    /// <summary>
+    /// Powers of two, so sign results can be combined as bits.
+    /// </summary>
+    public enum FlowSign
+    {
+        Revocation = 1,
+        Veto = 2,
+        Agree = 4,
+        AllAgree = 8,
+    }
+
+    public enum FlowStatusType
+    {
+        Begin = 0,
+        Handling = 1,
+        End = 2,
+        /// <summary>
+        /// Ended states other than End are negative.
+        /// </summary>
+        Veto = -1,
+        TimeOutStop = -2,
+        Stop = -3,
+    }
+
+    public enum FlowType
+    {
+        Myself = 0,
+        Check = 1,
+        Sign = 2,
+        Myall = 3,
+        Deleted = 4,
+    }
+
+    public enum FlowUseType
+    {
+        Signatary = 1,
+        Receiver = 2,
+    }
+
+    public enum FormDataType
+    {
+        Report = 0,
+        BBS = 1,
+        TaskSummery = 2,
+        TaskContent = 3,
+        Interunit = 4,
+        Activity = 5,
+        Fee = 6,
+        TaskTemplete = 7,
+        Service = 8,
+        SalesTask = 9,
+        MyTask = 10,
+        Contract = 11,
+        WorkLeave = 12,
+        Ordering = 13,
+        ReturnGoods = 14,
+        Price = 15,
+        ScheduleContent = 16,
+        SalesTaskRecord = 17,
+        LinkMan = 18,
+    }
+
+    [Flags]
+    public enum FormFieldFlagType
+    {
+        Normal = 0,
+        CantModifyEnable = 1,
+        CantShowInList = 2,
+    }
+
+    public enum FormFieldShowType
+    {
+        ShortTextbox = 1,
+        LongTextbox = 2,
+        DropDownList = 3,
+        Radiobox = 4,
+        Checkbox = 5,
+        TimeBox = 6,
+        NumberTextbox = 7,
+        /// <summary>
+        /// 81 is out of order but separate from DatetimeTextbox = 8; keep both codes.
+        /// </summary>
+        DateWithTimeTextbox = 81,
+        DatetimeTextbox = 8,
+        CustomerSelectBox = 9,
+        EmployeeSelectBox = 10,
+        ProductSelectBox = 11,
+        InterunitTemplateImgInput = 12,
+        TreeSelectBox = 13,
+        ContactSelectBox = 20,
+        DepartmentSelectBox = 21,
+        RemarkTextbox = 30,
+        SmallText = 31,
+        CurrentUser = 32,
+        MobildPhone = 33,
+        PictureSelectBox = 34,
+        MyTaskSelectBox = 35,
+        ScheduleSelectBox = 36,
+        SalesTaskSelectBox = 37,
+        SalesRegisterSelectBox = 38,
+        ActivitySelectBox = 39,
+        FeeSelectBox = 40,
+        ContractSelectBox = 41,
+        PriceSelectBox = 42,
+        ServiceSelectBox = 43,
+        WorkFlowSelectBox = 44,
+        Email = 45,
+        Password = 46,
+        FieldType_InterunitList = 50,
+        FieldType_LinkManList = 51,
+        EmployeeCoBox = 52,
+        FieldType_DepartmentList = 53,
+        FieldType_ProductList = 54,
+        /// <summary>
+        /// Non-input display fields start at 100.
+        /// </summary>
+        FieldType_SumField = 100,
+        FieldType_LabelField = 101,
+        FieldType_StaticImage = 102,
+        FieldType_LinkField = 103,
+        FieldType_ChineseField = 104,
+        FieldType_InfoDisplayArea = 105,
+    }
+
+    public enum FormFieldType
+    {
+        CustomerField = 0,
+        ServiceField = 7,
+        EmployeeField = 8,
+        CommodityField = 9,
+        DigitalTaskField = 10,
+        DigitalTask_YearField = 11,
+        DigitalTask_QuarterField = 12,
+        DigitalTask_MonthField = 13,
+        DigitalTask_WeekField = 14,
+        DigitalTask_DayField = 15,
+        ContractField = 16,
+        PriceField = 17,
+        SalesTaskField = 18,
+        InterunitField = 19,
+        WorkLeaveField = 20,
+        OrderingField = 21,
+        ReturnGoodsField = 22,
+        FeeField = 23,
+        ActivityField = 24,
+        V3SalesOrderField = 25,
+        SalesRegisterField = 26,
+        InterunitProductField = 27,
+        ScheduleField = 28,
+        SalaryBillField = 29,
+        LinkManField = 30,
+    }
+
+    public enum FormType
+    {
+        Form = 0,
+        System = 1,
+        Service = 2,
+    }
+
+    /// <summary>
+    /// Same codes as A8BillType and CMBillType.
+    /// </summary>
+    public enum GMBillType
+    {
+        Income = 4,
+        Payment = 66,
+        Sell = 11,
+        ReturnedSell = 45,
+        Purchase = 34,
+        ReturnedPurchase = 6,
+    }
+
+    public enum GatherType
+    {
+        /// <summary>
+        /// -1 means no gathering source.
+        /// </summary>
+        None = -1,
+        Contract = 0,
+        SalesRecord = 1,
+    }
+
+    public enum GatheringDataSrcType
+    {
+        Trade = 1,
+        Erp = 2,
+        Contract = 3,
+        TradeContract = 4,
+    }
+}

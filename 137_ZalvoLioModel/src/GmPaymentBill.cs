@@ -1,0 +1,59 @@
+namespace ZalvoLio.Model
+{
+    using ZalvoLio.Common.DataReader;
+    using System.Data;
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// Row model for one account line of a payment bill.
+    /// </summary>
+    public class GmPaymentBill
+    {
+        public GmPaymentBill()
+        {
+        }
+
+        public GmPaymentBill(DataRow row)
+        {
+            if (row != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
+                this.AfullName = reader.ReadString("AfullName");
+                this.Ausercode = reader.ReadString("Ausercode");
+                this.Comment = reader.ReadString("Comment");
+                this.UsedType = reader.ReadString("UsedType");
+                // Total, LendTotal and DebitTotal each stay 0 when their column is null, so zero
+                // also stands for a missing value.
+                decimal? nullable = reader.ReadDecimal("Total");
+                if (nullable.HasValue)
+                {
+                    this.Total = nullable.Value;
+                }
+                nullable = reader.ReadDecimal("LendTotal");
+                if (nullable.HasValue)
+                {
+                    this.LendTotal = nullable.Value;
+                }
+                nullable = reader.ReadDecimal("DebitTotal");
+                if (nullable.HasValue)
+                {
+                    this.DebitTotal = nullable.Value;
+                }
+            }
+        }
+
+        public string AfullName { get; set; }
+
+        public string Ausercode { get; set; }
+
+        public string Comment { get; set; }
+
+        public decimal Total { get; set; }
+
+        public string UsedType { get; set; }
+
+        public decimal LendTotal { get; set; }
+
+        public decimal DebitTotal { get; set; }
+    }
+}

@@ -1,0 +1,1884 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using ZalvoLio.Common;
+using System.Web;
+using System.Web.Hosting;
+using System.Data.Common;
+using ZalvoLio.Common.Database;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// Marked serializable so values of this type can be carried in serialized objects; None is 0,
+    /// which is also default(GraspProductType).
+    /// </summary>
+    [Serializable]
+    public enum GraspProductType
+    {
+        /// <summary>
+        /// Zero is the value of an unset field of this type.
+        /// </summary>
+        None = 0,
+        HH = 1,
+        V3 = 2,
+        A8 = 3,
+        CM = 4,
+        GM = 5,
+        K3 = 6,
+        QP = 7,
+        U6 = 8
+    }
+
+    /// <summary>
+    /// 菜单打开方式
+    /// </summary>
+    public enum OpenType
+    {
+        /// <summary>
+        /// 弹出框
+        /// </summary>
+        Dialog = 1,
+
+        /// <summary>
+        /// TAB页
+        /// </summary>
+        TAB = 2
+    }
+
+    /// <summary>
+    /// 选中范围
+    /// </summary>
+    public enum SelectColorType
+    {
+        /// <summary>
+        /// 纯色
+        /// </summary>
+        Color = 1,
+
+        /// <summary>
+        /// 纯图片
+        /// </summary>
+        Image = 2,
+
+        /// <summary>
+        /// 颜色图片
+        /// </summary>
+        ColorAndImage = 3
+    }
+    /// <summary>
+    /// 消息类型
+    /// </summary>
+    public enum MessageType
+    {
+        /// <summary>
+        /// 系统消息
+        /// </summary>
+        System = 0,
+
+        /// <summary>
+        /// 普通消息
+        /// </summary>
+        Normal = 1
+    }
+
+    /// <summary>
+    /// 任务项类型
+    /// </summary>
+    public enum MyTaskItemCoType
+    {
+        /// <summary>
+        /// 参与人
+        /// </summary>
+        Receiver = 1,
+
+        /// <summary>
+        /// 关联单位
+        /// </summary>
+        Interunit = 2
+    }
+
+    /// <summary>
+    /// 同步消息类型
+    /// </summary>
+    public enum RemindMessageType
+    {
+        /// <summary>
+        /// 提醒消息
+        /// </summary>
+        Remind = 0
+    }
+
+    /// <summary>
+    /// 排序类型
+    /// </summary>
+    public enum SortOrderType : byte
+    {
+        /// <summary>
+        /// 升序
+        /// </summary>
+        Asc = 0,
+
+        /// <summary>
+        /// 倒序
+        /// </summary>
+        Desc = 1
+    }
+
+    /// <summary>
+    /// 报表类型
+    /// </summary>
+    public enum ReportType
+    {
+        /// <summary>
+        /// 简单
+        /// </summary>
+        Simple = 1,
+
+        /// <summary>
+        /// 矩阵
+        /// </summary>
+        Matrix = 2
+    }
+
+    /// <summary>
+    /// 单据类型
+    /// </summary>
+    [Serializable]
+    public enum RoutineType
+    {
+        /// <summary>
+        /// 日报
+        /// </summary>
+        Day = 1,
+
+        /// <summary>
+        /// 周报
+        /// </summary>
+        Week = 2,
+
+        /// <summary>
+        /// 月报
+        /// </summary>
+        Month = 3
+    }
+
+    /// <summary>
+    /// 评分模式
+    /// </summary>
+    public enum ScorePatternType
+    {
+        /// <summary>
+        /// 总体模式
+        /// </summary>
+        Total = 1,
+
+        /// <summary>
+        /// 明细模式
+        /// </summary>
+        Detail = 2,
+
+        /// <summary>
+        /// 平均值模式
+        /// </summary>
+        Average = 3
+    }
+
+    /// <summary>
+    /// 布局类型
+    /// </summary>
+    public enum LayoutType
+    {
+        /// <summary>
+        /// 左
+        /// </summary>
+        Left = 1,
+
+        /// <summary>
+        /// 右
+        /// </summary>
+        Right = 2,
+
+        /// <summary>
+        /// 整行
+        /// </summary>
+        FullRow = 3
+    }
+
+    /// <summary>
+    /// 模块关系操作类型
+    /// </summary>
+    public enum RightModuleOpType
+    {
+        /// <summary>
+        /// 单位调用者（多）
+        /// </summary>
+        InterUnitOper = 0,
+
+        /// <summary>
+        /// 联系人调用者（多）
+        /// </summary>
+        LinkManOper = 1,
+
+        /// <summary>
+        /// 计划任务调用者（多）
+        /// </summary>
+        SalesTaskOper = 2,
+
+        /// <summary>
+        /// 跟踪记录调用者（多）
+        /// </summary>
+        SalesRegisterOper = 3,
+
+        /// <summary>
+        /// 报价调用者（多）
+        /// </summary>
+        PriceOper = 4,
+
+        /// <summary>
+        /// 合同调用者（多）
+        /// </summary>
+        ContractOper = 5,
+
+        /// <summary>
+        /// 服务调用者（多）
+        /// </summary>
+        ServiceManageOper = 6,
+
+        /// <summary>
+        /// 回款调用者(多)
+        /// </summary>
+        FeeManageOper = 7,
+
+        /// <summary>
+        /// 任务汇报调用者（多）
+        /// </summary>
+        MyTaskOper = 8,
+
+        /// <summary>
+        /// 活动调用者（多）
+        /// </summary>
+        ActivityOper = 9,
+
+        /// <summary>
+        /// 员工调用者（多）
+        /// </summary>
+        EmployeeOper = 10,
+
+        /// <summary>
+        /// 产品调用者(多)
+        /// </summary>
+        CommodityOper = 11,
+        /// <summary>
+        /// 日程梗概
+        /// </summary>
+        ScheduleOper = 12,
+        /// <summary>
+        /// 用车申请
+        /// </summary>
+        CarApplyOper = 13,
+        /// <summary>
+        /// 保养维修
+        /// </summary>
+        CarMaintainOper = 14,
+        /// <summary>
+        /// 行政用品申请.入单
+        /// </summary>
+        OfficeProductBillOper = 15,
+        /// <summary>
+        /// 行政用品出单
+        /// </summary>
+        OfficeProductOutBillOper = 16,
+        /// <summary>
+        /// 单位拜访计划
+        /// </summary>
+        InterUnitActivityOper = 17,
+
+        /// <summary>
+        /// The number sits between InterUnitActivityOper and WorkFlowOper and is fixed explicitly
+        /// like every member here.
+        /// </summary>
+        BbsOper = 18,
+
+        /// <summary>
+        /// 工作流管理
+        /// </summary>
+        WorkFlowOper = 19,
+
+        /// <summary>
+        /// 考勤管理
+        /// </summary>
+        AttendanceOper = 20,
+
+        /// <summary>
+        /// 回款管理
+        /// </summary>
+        GatherOper = 21,
+        /// <summary>
+        /// 预算管理
+        /// </summary>
+        BudgetOper = 22,
+        /// <summary>
+        /// 回款对象管理
+        /// </summary>
+        GatherContractOper = 23,
+        /// <summary>
+        /// 收费管理
+        /// </summary>
+        ServiceFeeOper=24,
+        /// <summary>
+        /// 工资单管理
+        /// </summary>
+        SalaryBillOper = 25
+    }
+
+    /// <summary>
+    /// 模块关系查看类型
+    /// </summary>
+    public enum RightModuleViewType
+    {
+        /// <summary>
+        /// 论坛管理
+        /// </summary>
+        BBS = 0,
+
+        /// <summary>
+        /// 客户资料查看（自己的）
+        /// </summary>
+        InterUnitView = 1,
+
+        /// <summary>
+        /// 联系人确认（自己的）
+        /// </summary>
+        LinkManView = 2,
+
+        /// <summary>
+        /// 计划任务
+        /// </summary>
+        SalesTaskView = 3,
+
+        /// <summary>
+        /// 跟踪记录
+        /// </summary>
+        SalesRegisterView = 4,
+
+        /// <summary>
+        /// 报价
+        /// </summary>
+        PriceView = 5,
+
+        /// <summary>
+        /// 合同
+        /// </summary>
+        ContractView = 6,
+
+        /// <summary>
+        /// 服务
+        /// </summary>
+        ServiceManageView = 7,
+
+        /// <summary>
+        /// 日程
+        /// </summary>
+        ScheduleView = 8,
+
+        /// <summary>
+        /// 回款
+        /// </summary>
+        FeeManageView = 9,
+
+        /// <summary>
+        /// 任务汇报
+        /// </summary>
+        MyTaskView = 10,
+        /// <summary>
+        /// 活动
+        /// </summary>
+        ActivityView = 11,
+
+        /// <summary>
+        ///  普通人员使用 所有人
+        /// </summary>
+        EmployeeView = 12,
+        /// <summary>
+        /// 产品
+        /// </summary>
+        CommodityView = 13,
+        /// <summary>
+        ///  调用框人员选择使用 所有人
+        /// </summary>
+        EmployeeSelectView = 14,
+        /// <summary>
+        /// 调用框部门选择使用 所有部门
+        /// </summary>
+        DepartSelectView = 15,
+        /// <summary>
+        /// 调用框部产品选择使用 所有部产品
+        /// </summary>
+        CommoditySelectView = 16,
+
+        /// <summary>
+        /// 用车申请查看初始
+        /// </summary>
+        CarApplyView = 17,
+        /// <summary>
+        /// 保养维修查看初始
+        /// </summary>
+        CarMaintainView = 18,
+        /// <summary>
+        /// 行政用品入单查看初始
+        /// </summary>
+        OfficeProductBillView = 19,
+        /// <summary>
+        /// 行政用品出单查看初始
+        /// </summary>
+        OfficeProductOutBillView = 20,
+        /// <summary>
+        /// 客户活动
+        /// </summary>
+        InterUnitActivityView = 21   ,
+
+        /// <summary>
+        /// The values from here to the end stay consecutive; a new view type takes 32.
+        /// </summary>
+        ServiceRequestView = 22,
+
+        AllCanReportView = 23,
+
+        KpiSocreLogView = 24,
+
+        /// <summary>
+        /// 回款
+        /// </summary>
+        GatherView = 25,
+        /// <summary>
+        /// 预算管理
+        /// </summary>
+        BudgetView = 26,
+        /// <summary>
+        /// 回款计划
+        /// </summary>
+        GatherContractView = 27,
+
+        WorkTraceView = 28,
+
+        AttendanceView = 29,
+        /// <summary>
+        /// 收费管理
+        /// </summary>
+        ServiceFeeView = 30,
+        /// <summary>
+        /// 工资单管理
+        /// </summary>
+        SalaryBillView = 31
+    }
+    /// <summary>
+    /// Every member carries its own explicit number, so members can be reordered without changing
+    /// stored codes; new ones should use the next free value after 80.
+    /// </summary>
+    public enum RightModuleSpecialType
+    {
+        /// <summary>
+        /// 任务分解数据修改
+        /// </summary>
+        SalesTaskAnalyze = 0,
+
+        /// <summary>
+        /// 当前在线查询
+        /// </summary>
+        OnlineView = 1,
+
+        /// <summary>
+        /// 查看所有人
+        /// </summary>
+        AllManView = 2,
+
+        /// <summary>
+        /// 内部消息发送
+        /// </summary>
+        MessageSend = 3,
+
+        /// <summary>
+        /// 邮件发送
+        /// </summary>
+        MailSend = 4,
+
+        /// <summary>
+        /// 手机短信发送
+        /// </summary>
+        SMSSend = 5,
+
+        /// <summary>
+        /// 论坛投票管理
+        /// </summary>
+        BBSVote = 6,
+
+        /// <summary>
+        /// 论坛积分清零
+        /// </summary>
+        BBSIntegralClear = 7,
+
+        /// <summary>
+        /// 论坛管理封面主题
+        /// </summary>
+        BBSPictureTopicManage = 8,
+
+        /// <summary>
+        /// 论坛添加封面主题
+        /// </summary>
+        BBSPictureTopicAdd = 9,
+
+        /// <summary>
+        /// 论坛管理网摘主题
+        /// </summary>
+        BBSOuterTopicManage = 10,
+
+        /// <summary>
+        /// 论坛添加网摘主题
+        /// </summary>
+        BBSOuterTopicAdd = 11,
+
+        /// <summary>
+        /// 日KPI查看
+        /// </summary>
+        KPIDayView = 12,
+
+        /// <summary>
+        /// 绩效考核模版查看
+        /// </summary>
+        KPITemplateView = 13,
+
+        /// <summary>
+        /// 例行公事
+        /// </summary>
+        RoutineView = 14,
+
+        /// <summary>
+        /// 会议室管理
+        /// </summary>
+        MeetRoomManage = 15,
+        /// <summary>
+        /// 车辆管理
+        /// </summary>
+        CarManage = 16,
+        /// <summary>
+        /// 用车申请作废
+        /// </summary>
+        CarApplyCancel = 17,
+        /// <summary>
+        /// 车辆保养维修 作废
+        /// </summary>
+        CarMaintainCancel = 18,
+        /// <summary>
+        /// 车辆费用
+        /// </summary>
+        CarFeeView = 19,
+        /// <summary>
+        /// 行政用品统计
+        /// </summary>
+        OfficeProductReport = 20,
+        /// <summary>
+        /// 行政用品出入单统计
+        /// </summary>
+        OfficeProductOutBillReport = 21,
+        /// <summary>
+        /// 打印
+        /// </summary>
+        FormPrint = 22,
+        /// <summary>
+        /// 员工部门设置
+        /// </summary>
+        EmployeeDepartmentEdit = 23,
+        /// <summary>
+        /// 日程内容设置
+        /// </summary>
+        ScheduleTimeContentEdit = 24,
+
+        /// <summary>
+        /// 收费统计
+        /// </summary>
+        FeeTypeStatistic = 25,
+
+        ServiceRequest = 26,
+
+        ServiceVisit = 27,
+
+        ServiceToBBS = 28,
+
+        ServiceProcessAdd = 29,
+
+        ServiceAccountManage = 30,
+        /// <summary>
+        /// 跟踪进度历史记录
+        /// </summary>
+        SaleProcessOper = 31,
+        /// <summary>
+        /// 考勤统计
+        /// </summary>
+        AttendanceStatistics = 32,
+        /// <summary>
+        /// 用车申请代人车辆归还
+        /// </summary>
+        CarInsteadReturn = 33,
+
+        ScheduleType = 34,
+
+        ScheduleLevel = 35,
+
+        InspectNotice = 36,
+
+        InterunitTempleate = 37,
+
+        InterunitStyle = 38,
+
+        LinkManTempleate = 39,
+
+        InterunitExport = 40,
+
+        InterunitValidate = 41,
+
+        InterunitRegion = 42,
+
+        SalesTaskStyle = 43,
+
+        SalesTaskTempleate = 44,
+
+        /// <summary>
+        /// 同机构服务查询设置
+        /// </summary>
+        ServiceField = 45 ,
+
+        ServiceTempleate = 46,
+
+
+        ServiceStyle = 47,
+
+        ServiceProecssState = 48,
+
+        ServiceTopic = 49,
+
+        ServiceFeeType = 50,
+
+        ServiceQuality = 51,
+
+        ServiceKownLedge = 52,
+
+        ServiceSms = 53,
+
+        ActivityTempleate = 54,
+
+        ActivityType = 55,
+
+        ActivityTypeTempleate = 56,
+
+        FeeCoObjectType = 57,
+
+        SingleFeeType = 58,
+
+        FeeType = 59,
+
+        PriceTempleate = 60,
+
+        ContractField = 61,
+
+        ContractDefaultTempleate = 62,
+
+        ContractTypeTempleate = 63,
+
+        AllCanReport = 64,
+
+        BbsColumn = 65,
+        BbsColumnSort = 66,
+
+        FormSettings = 67,
+
+        ReportSettings = 68,
+
+        EditorTempleate = 69,
+
+        PostSettings = 70,
+
+        DepartmentSettings = 71,
+
+        EmployeeTempleate = 72,
+
+        SalesTargetSettings = 73,
+
+        DataSynch = 74,
+
+        TaskSchemeSettings = 75,
+
+        InterunitProductMaintain = 76,
+
+        SMSTempleateManage = 77,
+
+        AttendanceSetting = 78,
+
+        SalaryBillTemplateSetting=79,
+
+        SalaryBillListPasswordSetting=80
+
+    }
+
+    /// <summary>
+    /// Values start at 1 and are not in period length order: DayTask is 2 and WeekTask is 3, while
+    /// MonthTask is 1.
+    /// </summary>
+    public enum KPISchemeSourceType
+    {
+        MonthTask = 1,
+        DayTask = 2,
+        WeekTask = 3,
+        QuarterTask = 4,
+        YearTask = 5
+    }
+
+    /// <summary>
+    /// 系统消息类型 非流程消息
+    /// </summary>
+    public enum MessageSourceType
+    {
+        /// <summary>
+        /// 活动
+        /// </summary>
+        Activity = 0,
+
+        /// <summary>
+        /// 活动
+        /// </summary>
+        ActivityPostil = 1,
+
+        /// <summary>
+        /// 合同-等级-类型
+        /// </summary>
+        Contract = 2,
+
+        /// <summary>
+        /// 合同-等级-类型
+        /// </summary>
+        ContractPostil = 3,
+
+        /// <summary>
+        /// 合同-等级-类型
+        /// </summary>
+        ContractRecordPostil = 4,
+
+        /// <summary>
+        /// Each member has an explicit value; the list runs without gaps from 0 to 64, and a new
+        /// source type takes 65.
+        /// </summary>
+        DataSync=5,
+
+        /// <summary>
+        /// 邮件
+        /// </summary>
+        Email = 6,
+
+        EmailService = 7,
+        /// <summary>
+        /// 收费
+        /// </summary>
+        Fee = 8,
+        /// <summary>
+        /// 收费批注
+        /// </summary>
+        FeePostil = 9,
+        /// <summary>
+        /// 单位
+        /// </summary>
+        Interunit = 10,
+        InterunitPostil = 11,
+        /// <summary>
+        /// 任务
+        /// </summary>
+        MyTask = 12,
+        /// <summary>
+        /// 任务
+        /// </summary>
+        MyTaskPostil = 13,
+        /// <summary>
+        /// 任务汇报
+        /// </summary>
+        MyTaskSummary = 14,
+        /// <summary>
+        /// 任务汇报
+        /// </summary>
+        MyTaskSummayPostil = 15,
+        /// <summary>
+        /// 报价
+        /// </summary>
+        ProPrice = 16,
+        /// <summary>
+        /// 报价
+        /// </summary>
+        ProPricePostil = 17,
+        /// <summary>
+        /// 报表
+        /// </summary>
+        Report = 18,
+        /// <summary>
+        /// 报表
+        /// </summary>
+        ReportPostil = 19,
+        /// <summary>
+        /// 计划任务
+        /// </summary>
+        SaleTask = 20,
+        /// <summary>
+        /// 跟踪项
+        /// </summary>
+        SalesRegister = 21,
+        /// <summary>
+        /// 计划任务
+        /// </summary>
+        SaleTaskPostil = 22,
+        /// <summary>
+        /// 销售动态
+        /// </summary>
+        SalesTran = 23,
+        /// <summary>
+        /// 日程
+        /// </summary>
+        Schedule = 24,
+        /// <summary>
+        /// 日程
+        /// </summary>
+        SchedulePostil = 25,
+        /// <summary>
+        /// 服务
+        /// </summary>
+        ServiceManage = 26,
+        /// <summary>
+        /// 服务
+        /// </summary>
+        ServiceNotice = 27,
+        /// <summary>
+        /// 服务
+        /// </summary>
+        servicePostil = 28,
+        /// <summary>
+        /// 经理审批
+        /// </summary>
+        TaskCheckView = 29,
+        /// <summary>
+        /// 人员
+        /// </summary>
+        User = 30,
+
+        BBS = 31,
+
+        BBSReplay = 32,
+
+        BBSAudit = 33,
+
+        OfficeProductStorageInBill = 34,
+
+        OfficeProductStorageOutBill = 35,
+
+        Meet = 36,
+
+        CarUseApplyBill = 37,
+
+        CarMaintainBill = 38,
+
+        MeetRoom = 39,
+
+        Car = 40,
+
+        MyTaskCheck = 41,
+
+        WorkLeaveAudit = 42,
+        /// <summary>
+        /// 需求和状态
+        /// </summary>
+        RequirementCheck = 43,
+      /// <summary>
+      /// 产品项目
+      /// </summary>
+        ProductProjectCheck = 44,
+        /// <summary>
+        /// 销售目标
+        /// </summary>
+        SalesTarget=45 ,
+        
+        /// <summary>
+        /// 销售目标调整
+        /// </summary>
+        SalesTargetAdjust = 46,
+        /// <summary>
+        /// 工作提醒
+        /// </summary>
+        Remind = 47,
+        //订货审批
+        OrderingAudit=48,
+        /// <summary>
+        /// 退货审批
+        /// </summary>
+        ReturnGoodsAudit = 49,
+        /// <summary>
+        /// 回款
+        /// </summary>
+        Gather=50,
+
+        FileTransfer = 51,
+        /// <summary>
+        /// 计划审核
+        /// </summary>
+        SalesTaskRecordCheck = 52,
+        /// <summary>
+        /// 计划签到
+        /// </summary>
+        SalesTaskRecordSign = 53,
+
+        BudgetAudit = 54,
+
+        BudgetAdjustAudit = 55,
+
+        V3SalesOrderAudit = 56,
+
+        WeiXinAsyncTaskFinishedNotify = 57,
+        /// <summary>
+        /// 出差审批
+        /// </summary>
+        WorkOutAudit = 58,
+        /// <summary>
+        /// 加班审批
+        /// </summary>
+        WorkErrandAudit = 59,
+
+        /// <summary>
+        /// 外勤日志
+        /// </summary>
+        Communicate = 60,
+
+        CommunicateProgress = 61,
+
+        ServiceRequest = 62,
+
+        /// <summary>
+        /// 费用审批
+        /// </summary>
+        ServiceFeeAudit = 63,
+
+        /// <summary>
+        /// The trailing comma is legal in C#, so another member can be added after this one without
+        /// touching this line.
+        /// </summary>
+        WorkTraceSign = 64,
+    }
+
+    public enum ScheduleType
+    {
+        Event=1,
+        NewEvent=2
+    }
+
+    public enum SaleCoObjectType
+    {
+        /// <summary>
+        /// 计划任务信息
+        /// </summary>
+        Detail = 0,
+        /// <summary>
+        /// 客户需求
+        /// </summary>
+        NeedAnalysis = 1,
+        /// <summary>
+        /// 客户跟踪记录
+        /// </summary>
+        ProgressRecord = 2,
+        /// <summary>
+        /// 竞争对手
+        /// </summary>
+        Competitors = 3,
+        /// <summary>
+        /// SWTO分析
+        /// </summary>
+        SWOT = 4,
+        /// <summary>
+        /// 报价
+        /// </summary>
+        Price = 5,
+        /// <summary>
+        /// 销售ring
+        /// </summary>
+        SaleRecord = 6,
+        /// <summary>
+        /// 计划列表
+        /// </summary>
+        Schedule = 7,
+        /// <summary>
+        /// 收款
+        /// </summary>
+        Fee = 8,
+        /// <summary>
+        /// 活动
+        /// </summary>
+        Activity = 9,
+        /// <summary>
+        /// 服务
+        /// </summary>
+        Services = 10,
+        /// <summary>
+        /// 合同
+        /// </summary>
+        Contract = 11,
+        /// <summary>
+        /// 附件管理
+        /// </summary>
+        Annex = 12,
+    }
+
+
+    /// <summary>
+    /// The values are not sequential and not in declaration order, so each member must keep the
+    /// exact number it has.
+    /// </summary>
+    public enum HHBillType
+    {
+        /// <summary>
+        /// 收入单
+        /// </summary>
+        Income=4,
+           /// <summary>
+            /// 收款单
+           /// </summary>
+        Payment =  66,
+            
+           /// <summary>
+               /// 销售单
+           /// </summary>
+        Sell =11,
+            
+           /// <summary>
+               /// 退货单
+           /// </summary>
+        ReturnedSell =45,
+        /// <summary>
+        /// 采购单
+        /// </summary>
+        Purchase =34,
+
+        /// <summary>
+        /// 退仓单
+        /// </summary>
+        ReturnedPurchase =6
+    }
+
+    /// <summary>
+    /// 选择样式
+    /// </summary>
+    public enum SearchObjectRangeType
+    {
+
+        /// <summary>
+        /// 论坛
+        /// </summary>
+        BBS = 1,
+
+        /// <summary>
+        /// 客户
+        /// </summary>
+        Interunit = 2,
+
+        /// <summary>
+        /// 联系人
+        /// </summary>
+        LinkMan = 4,
+
+        /// <summary>
+        /// 任务
+        /// </summary>
+        MyTask = 8,
+
+        /// <summary>
+        /// 日程
+        /// </summary>
+        Schedule = 16,
+
+        /// <summary>
+        /// Each range member takes the next power of two; Interunit | SaleTask is 34.
+        /// </summary>
+        SaleTask = 32,
+
+        SalesLog = 64,
+
+        /// <summary>
+        /// 服务
+        /// </summary>
+        Service = 128,
+
+        /// <summary>
+        /// 活动
+        /// </summary>
+        Activity = 256,
+
+        Fee = 512,
+
+        WorkFlow = 1024,
+
+        /// <summary>
+        /// 使用记录
+        /// </summary>
+        Meet = 2048,
+
+        /// <summary>
+        /// 会议室
+        /// </summary>
+        MeetRoom = 4096,
+
+        /// <summary>
+        /// 车辆
+        /// </summary>
+        Car = 8192,
+
+        /// <summary>
+        /// 用车申请
+        /// </summary>
+        CarUse = 16384,
+
+        /// <summary>
+        /// 行政用品入单
+        /// </summary>
+        OfficeIn = 32768,
+
+        /// <summary>
+        /// 行政用品出单
+        /// </summary>
+        OfficeOut = 65536,
+
+        /// <summary>
+        /// 报价
+        /// </summary>
+        Price = 131072,
+
+        /// <summary>
+        /// 合同
+        /// </summary>
+        Contract = 262144
+    }
+
+    /// <summary>
+    /// 权限样式
+    /// </summary>
+    [Flags]
+    public enum OperationRightType
+    {
+        /// <summary>
+        /// 添加
+        /// </summary>
+        Add = 1,
+
+        /// <summary>
+        /// 编辑自己
+        /// </summary>
+        EditSelf = 2,
+
+        /// <summary>
+        /// 编辑所有
+        /// </summary>
+        EditAll = 4,
+
+        /// <summary>
+        /// 删除自己
+        /// </summary>
+        DelSelf = 8,
+
+        /// <summary>
+        /// 删除所有
+        /// </summary>
+        DelAll = 16,
+
+        /// <summary>
+        /// 打印
+        /// </summary>
+        Print = 256,
+
+        /// <summary>
+        /// 导出
+        /// </summary>
+        Export = 512,
+
+        /// <summary>
+        /// 查看隐私
+        /// </summary>
+        SeeSecrecy = 1024,
+
+        /// <summary>
+        /// 保护期
+        /// </summary>
+        ProtectTime = 2048,
+
+        /// <summary>
+        /// 责任人转移
+        /// </summary>
+        ChangeOwner = 4096,
+
+        /// <summary>
+        /// 审核
+        /// </summary>
+        Audit = 8192,
+
+        /// <summary>
+        /// 进销存
+        /// </summary>
+        Jxc = 16384,
+
+        /// <summary>
+        /// 分享
+        /// </summary>
+        Share = 32768,
+
+        /// <summary>
+        /// 能查看ERP凭证
+        /// </summary>
+        ViewErp = 65536 ,
+        /// <summary>
+        /// 可以上传文件
+        /// </summary>
+        UpLoadView = 131072,
+        /// <summary>
+        /// 可以删除文件
+        /// </summary>
+        UpLoadDel = 262144,
+        /// <summary>
+        /// 可以查看文件
+        /// </summary>
+        SeeTab=524288,
+        /// <summary>
+        /// 可以客户合并
+        /// </summary>
+        InterunitMerge = 1048576,
+        //
+        // 可以直接添加加入公海
+        AddNoAudit = 2097152,
+        /// <summary>
+        /// 导入
+        /// </summary>
+        Import = 4194304,
+        /// <summary>
+        /// 接收
+        /// </summary>
+        Receive = 8388608
+
+    }
+
+    /// <summary>
+    /// None is 0, so a field left at its default has no special right.
+    /// </summary>
+    public enum SpecialRightType
+    {
+        None = 0,
+
+        HasRight = 1
+    }
+
+    /// <summary>
+    /// Only the first 21 members and AddAllCanReport carry explicit numbers; every other member
+    /// takes the previous value plus one, so inserting or removing a member before AddAllCanReport
+    /// shifts all the implicit codes after it.
+    /// </summary>
+    public enum LogAction
+    {
+        /// <summary>
+        /// Values 0 to 20 are fixed explicitly; AddRoutine on the next line becomes 21 implicitly.
+        /// </summary>
+        Login = 0, LoginOut = 1, DelData = 2, MakeDelFlag = 3, Add = 4, Edit = 5, Move = 6, RightSet = 7, MakeEmployeeInActive = 8,
+        MakeEmployeeActive = 9, DataExport = 10, DataImport = 11, AddCategory = 12, EditCategory = 13, DelCategory = 14, MergeCategory = 15,
+        AuthorizeCategory = 16, SortCategory = 17, AddScheme = 18, EditScheme = 19, DelScheme = 20, AddRoutine, EditRoutine, DelRoutine,
+        AddScheduleType, EditScheduleType, DelScheduleType, SortScheduleType, AddScheduleLevel, EditScheduleLevel,
+        DelScheduleLevel, SortScheduleLevel, AddAssessResultType, EditAssessResultType, DelAssessResultType, SortAssessResultType,
+        AddInterunitTempleate, EditInterunitTempleate, DelInterunitTempleate, CopyInterunitTempleate, SettingInterunitExport, SettingInterunitValidate,
+        AddInterunitRegion, EditInterunitRegion, DelInterunitRegion, SortInterunitRegion, SetDefaultInterunitRegion, ClearDefaultInterunitRegion,
+        AddInterunitStyle, EditInterunitStyle, DelInterunitStyle, MergeInterunitStyle, AddInterunitStyleLabel, EditInterunitStyleLabel, DelInterunitStyleLabel,
+        SortInterunitStyleLabel, SettingInterunitStyleDetail, SortInterunitStyle,
+        LinkManTempleate, SettingSalesTaskTempleate,
+        AddSalesTaskStyle, EditSalesTaskStyle, DelSalesTaskStyle, MergeSalesTaskStyle, StageSalesTaskStyle, SortSalesTaskStyle, AddSaleTaskState, EditSaleTaskState, DelSaleTaskState, SortSaleTaskState,
+        AddServiceTempleate, EditServiceTempleate, DelServiceTempleate, OnGZLServiceTempleate, OffGZLServiceTempleate, EditGZLServiceTempleate, SettingServiceField,
+        AddServiceStyle, EditServiceStyle, DelServiceStyle, MergeServiceStyle, SortServiceStyle,
+        AddServiceType, EditServiceType, DelServiceType, SortServiceType,
+        AddServiceUrgent, EditServiceUrgent, DelServiceUrgent, SortServiceUrgent,
+        AddServiceCombox1, EditServiceCombox1, DelServiceCombox1, SortServiceCombox1,
+        AddServiceCombox2, EditServiceCombox2, DelServiceCombox2, SortServiceCombox2,
+        AddServiceProecssState, EditServiceProecssState, DelServiceProecssState, SortServiceProecssState,
+        AddServiceTopic, EditServiceTopic, DelServiceTopic, SortServiceTopic,
+        AddServiceFeeType, EditServiceFeeType, DelServiceFeeType, SortServiceFeeType,
+        AddServiceQuality, EditServiceQuality, DelServiceQuality, SortServiceQuality,
+        AddServiceKownLedge, EditServiceKownLedge, DelServiceKownLedge, SortServiceKownLedge, SettingServiceSms,
+        SettingActivityTempleate, AddActivityType, EditActivityType, DelActivityType, SortActivityType,
+        AddActivityTypeTempleate, EditActivityTypeTempleate, DelActivityTypeTempleate,
+        AddActivityRecordModeType, EditActivityRecordModeType, DelActivityRecordModeType, SortActivityRecordModeType,
+        AddActivityProjtectType, EditActivityProjtectType, DelActivityProjtectType,
+        OnGZLActivityTempleate, OffGZLActivityTempleate, SortActivityProjtectType,
+        AddFeeCoObjectType, EditFeeCoObjectType, DelFeeCoObjectType, SortFeeCoObjectType,
+        AddSingleFeeType, EditSingleFeeType, DelSingleFeeType,
+        AddFeeType, EditFeeType, DelFeeType, SortFeeType,
+        SettingPriceTempleate,
+        AddPriceState, EditPriceState, DelPriceState, SortPriceState,
+        AddPriceCombox1, EditPriceCombox1, DelPriceCombox1, SortPriceCombox1,
+        AddPriceCombox2, EditPriceCombox2, DelPriceCombox2, SortPriceCombox2,
+        AddContractType, EditContractType, DelContractType, SortContractType, SettingContractField, SettingContractDefaultTempleate,
+        AddContractTypeTempleate, EditContractTypeTempleate, DelContractTypeTempleate, ContentContractTypeTempleate, NumberContractTypeTempleate,
+        AddContractState, EditContractState, DelContractState, SortContractState,
+        AddContractCombox1, EditContractCombox1, DelContractCombox1, SortContractCombox1,
+        AddContractCombox2, EditContractCombox2, DelContractCombox2, SortContractCombox2,
+        /// <summary>
+        /// Pinned to 184 so this member and the implicit ones after it keep their codes even if the
+        /// list above changes length; AddContractCombox2 through SortContractCombox2 must still end
+        /// just below 184 or two names will share a value.
+        /// </summary>
+        AddAllCanReport=184, EditAllCanReport, DelAllCanReport, CopyAllCanReport,
+        OnAllCanReport, OffAllCanReport, StopAllCanReport,
+        AddForm, EditForm, DelForm, CopyForm, UseSetForm,
+        AddReport, EditReport, DelReport, AuthorizeReport,
+        AddEditorTempleate, EditEditorTempleate, DelEditorTempleate, AuthorizeEditorTempleate,
+        AddPostClass, EditPostClass, DelPostClass, SortPostClass,
+        AddDepartment, EditDepartment, DelDepartment, SortDepartment,
+        SettingEmployeeTempleate, AddEmployeeClass, EditEmployeeClass, DelEmployeeClass, SortEmployeeClass,
+
+        /// <summary>
+        /// Implicit values continue from the previous line, so new actions belong at the end to
+        /// keep the codes already in use unchanged.
+        /// </summary>
+        AddSalaryBillTempleate,EditSalaryBillTempleate,DelSalaryBillTempleate
+    }
+
+    /// <summary>
+    /// Flags enum: each member is a distinct power of two, so several sign-in channels can be
+    /// combined, e.g. PCWeb | Android is 3.
+    /// </summary>
+    [Flags]
+    public enum LoginStyle
+    {
+        /// <summary>
+        /// Zero means no flag is set; test for it with equality, since HasFlag(NULL) is true for
+        /// every value.
+        /// </summary>
+        NULL = 0,
+        PCWeb = 1,
+        Android = 2,
+        MobileWeb = 4,
+
+        /// <summary>
+        /// Value 8 keeps the bit sequence; a new channel must take the next unused power of two,
+        /// here 64.
+        /// </summary>
+        PCClient = 8,
+        Iphone = 16,
+        WeiXinApp = 32
+    }
+
+    public enum MailType
+    {
+        /// <summary>
+        /// The codes are not in declaration order: Sending is 10 and SendFailed is negative, so a
+        /// range check on the numbers would not follow the list order.
+        /// </summary>
+        Sending = 10,
+        Send = 0,
+        Reveive = 1,
+        Draft = 2,
+        SendFailed = -2
+    }
+
+    public enum MetroShowType
+    {
+        /// <summary>
+        /// 快捷方式
+        /// </summary>
+        ShortCut=1,
+        /// <summary>
+        /// 搜索
+        /// </summary>
+        Search=2,
+        /// <summary>
+        /// 列表
+        /// </summary>
+        List=4
+    }
+
+    public enum MetroSizeType
+    {
+        /// <summary>
+        /// 小字体
+        /// </summary>
+        Small=1,
+        /// <summary>
+        /// 中字体
+        /// </summary>
+        Middle=2,
+
+        /// <summary>
+        /// 大字体
+        /// </summary>
+        Big=3
+    }
+
+    public enum MyPlatformType
+    {
+        Default=1,
+
+        Windows8=2
+    }
+
+    public enum OperateReportType
+    {
+        TeamSchedule = 0,
+        InterunitManager = 1,
+        InterunitAdd = 2,
+        SalesTaskAdd = 3,
+        SalesTaskStatus = 4,
+        ExpectMoney = 5,
+        DealMoney = 6,
+        FeeStyle = 7,
+        FeeEmployee = 8,
+        AttendanceDetail = 9
+    }
+
+    public enum PurviewType
+    {
+        /// <summary>
+        /// 模块权限
+        /// </summary>
+        ModuleRange = 0,
+        /// <summary>
+        /// 部门权限
+        /// </summary>
+        Department = 1,
+        /// <summary>
+        /// 用户组权限
+        /// </summary>
+        UserGroup = 2,
+        /// <summary>
+        /// 人员权限
+        /// </summary>
+        Employee = 3
+    }
+
+    public enum RegisterType
+    {
+        Register=1,
+        /// <summary>
+        /// 追加登记
+        /// </summary>
+        RegisterAgain=2
+    }
+
+    public enum ReportCompareType
+    {
+        Raise=0,
+        Reduce=1,
+        Equal=2
+    }
+
+    /// <summary>
+    /// 处理状态
+    /// </summary>
+    public enum RequestState
+    {
+        /// <summary>
+        /// Request is 0, so an unset request state reads as Request.
+        /// </summary>
+        Request = 0,
+        handling = 1,
+        breakoff = 2,
+        end = 3
+    }
+
+    public enum SaleTargetType
+    {
+        /// <summary>
+        /// Zero is not defined, so default(SaleTargetType) does not match any named target.
+        /// </summary>
+        YearTarget=1,
+        SeasonTarget=2,
+        MonthTarget=3
+    }
+
+    public enum InsideMailDirectionType
+    {
+        Send = 0,
+        Receive = 1
+    }
+
+    public enum InspectOperationType
+    {
+        Inspect = 1,
+        AppendRevert = 2,
+        ChangeRevert = 3
+    }
+
+    public enum IntegralAction
+    {
+        BBS_AddTopic = 1,
+        BBS_ReplyTopic_Replyer = 2,
+        BBS_ReplyTopic_Author = 3,
+        BBS_SetTopicElite = 4,
+        BBS_ThreeToThreeDotFiveStar = 5,
+        BBS_ThreeDotFiveToFourStar = 6,
+        BBS_FourToFourDotFiveStar = 7,
+        BBS_FourDotFiveToFiveStar = 8
+    }
+
+    public enum InterunitDelFlagType
+    {
+        DelMarkAll = 0,
+        DelMark = 1,
+        DeleteAll = 2,
+        Delete = 3
+    }
+
+    public enum InterunitDetailObjectType
+    {
+        BasicInfo = 1,
+        Linkman = 2,
+        SalesTask = 3,
+        SalesRegister = 4,
+        Fee = 5,
+        Activity = 6,
+        Schedule = 7,
+        Interunit = 8,
+        Service = 9,
+        Contract = 10,
+        ProPrice = 11,
+        BusinessActivity = 12,
+        Uploadfile = 13,
+        Notepaper = 14,
+        Article = 15,
+        Report = 16,
+        Sms = 17,
+        MyTask = 18,
+        Email = 19,
+        Erp = 20,
+        nocontact = 21,
+        nochange = 22,
+        saletaskvsum = 23,
+        saletasksum = 24,
+        lastchange = 25,
+        ExtendInfo = 26,
+        CallLog = 27,
+        Form = 28,
+        ChangeItems = 29,
+        ShareInfo = 30,
+        Remind = 31,
+        Gather = 32,
+        SignIn = 33,
+        Communicate = 34,
+        InterunitProduct = 35,
+        ExpireFee = 36
+    }
+
+    /// <summary>
+    /// Flags enum: the members after None are bits, so NoContact | SaleTaskSum is 9.
+    /// </summary>
+    [Flags]
+    public enum InterunitListCoObjectType
+    {
+        /// <summary>
+        /// None is zero so that an empty combination has a name.
+        /// </summary>
+        None = 0,
+        NoContact = 1,
+        NoChange = 2,
+        SaleTaskvSum = 4,
+        SaleTaskSum = 8,
+        Label = 16
+    }
+
+    public enum InterunitProductSourceType
+    {
+        Service = 0,
+        Sales = 1,
+        Creator = 2,
+        Fee = 3,
+        Contract = 4
+    }
+
+    /// <summary>
+    /// All is -1 so it lies outside the real status codes 0 to 4.
+    /// </summary>
+    public enum InterunitProductStatusType
+    {
+        All = -1,
+        Valid = 0,
+        AfterSale = 1,
+        Remind = 2,
+        Upgrade = 3,
+        Change = 4
+    }
+
+    /// <summary>
+    /// All is -1 so it lies outside the price flags 0 to 5.
+    /// </summary>
+    public enum InterunitReceivableDetailFlag
+    {
+        All = -1,
+        TradPrice = 0,
+        ContractPrice = 1,
+        TradGatherPrice = 2,
+        ContractGatherPrice = 3,
+        TradAccountPrice = 4,
+        ContractAccountPrice = 5
+    }
+
+    /// <summary>
+    /// Checked is 1 and Check is 0, so default(IsCheckType) is Check.
+    /// </summary>
+    public enum IsCheckType
+    {
+        Checked = 1,
+        Check = 0
+    }
+
+    public enum MessageDirectionType
+    {
+        Send = 0,
+        Receive = 1
+    }
+
+    public enum MobileType
+    {
+        Android = 1,
+        WindowPhone = 2,
+        IOS = 3
+    }
+
+    public enum MsgGroupType
+    {
+        Employee = 0,
+        Contact = 1,
+        Interunit = 2
+    }
+
+    public enum NodeStatusType
+    {
+        IsEdit = 0,
+        IsCheckIng = 1
+    }
+
+    /// <summary>
+    /// Each value is a number of days, e.g. OneWeek is 7; OneMonth is fixed at 31 days, not a
+    /// calendar month.
+    /// </summary>
+    public enum PostileDateType
+    {
+        ThreeDays = 3,
+        OneWeek = 7,
+        OneMonth = 31
+    }
+
+    public enum PostileType
+    {
+        All = 0,
+        Schedule = 1,
+        MyTask = 2,
+        SalesTask = 3,
+        Service = 4,
+        Activity = 5,
+        Fee = 6,
+        Price = 7,
+        Contract = 8,
+        Meet = 9,
+        CarUse = 10,
+        CarMaintain = 11,
+        InBill = 12,
+        OutBill = 13,
+        CarDetectionRecord = 14,
+        Interunit = 15,
+        Gather = 16,
+        Budget = 17,
+        BudgetAdjust = 18,
+        SalesTarget = 19,
+        SalesTargetAdjust = 20
+    }
+
+    public enum Postion
+    {
+        Left = 0,
+        Right = 1
+    }
+
+    public enum ProductCycleUnitType
+    {
+        None = 0,
+        Day = 1,
+        Month = 2,
+        Year = 3
+    }
+
+    public enum RemindType
+    {
+        OnlyOne = 0,
+        Day = 1,
+        Week = 2,
+        Month = 3,
+        Year = 4
+    }
+
+    public enum SMSProviderType
+    {
+        CustormSMS = 0,
+        DefaultSMS = 1,
+        TenentSMS = 2
+    }
+
+    public enum SMSRecevierType
+    {
+        /// <summary>
+        /// Unkonw is -1 and ManualInput jumps to 10, so values 7 to 9 are not assigned.
+        /// </summary>
+        Unkonw = -1,
+        Employee = 1,
+        Contact = 2,
+        ServiceInerunit = 3,
+        ServiceExcutor = 4,
+        ServiceWarning = 5,
+        InterunitCircleMember = 6,
+        ManualInput = 10
+    }
+
+    public enum SalaryBillPwdType
+    {
+        MyPwd = 1,
+        DtListPwd = 2
+    }
+
+    public enum SaleDataSrcType
+    {
+        Finish = 1,
+        Trade = 2,
+        Erp = 3,
+        Contract = 4,
+        TradeContract = 5
+    }
+
+    public enum SalesTaskExceedStateType
+    {
+        Exceed = 1,
+        Normal = 2
+    }
+
+    public enum SalesType
+    {
+        SalesTask = 1,
+        SalesExceedList = 2,
+        SalesExchange = 3
+    }
+
+    public enum ScheduleViewRangeType
+    {
+        all = 0,
+        self = 1,
+        tome = 2,
+        noend = 3
+    }
+
+    public enum SendStatusType
+    {
+        INSIDE = 1,
+        OUTSIDE = 2
+    }
+
+    /// <summary>
+    /// The Description text is attached to each member through attributes and can be read by
+    /// reflection as a display label.
+    /// </summary>
+    public enum ServiceFieldType
+    {
+        [Description("服务部门")]
+        ServiceDepartment = 1,
+        [Description("服务处理人")]
+        ServiceEmployee = 2
+    }
+
+    public enum ServiceType
+    {
+        tel = 1,
+        scene = 2,
+        remote = 3,
+        other = 4
+    }
+
+    public enum SexType
+    {
+        /// <summary>
+        /// Null is 0, so an unset sex field reads as Null.
+        /// </summary>
+        Null = 0,
+        Male = 1,
+        FeMale = 2
+    }
+
+    public enum SignActionType
+    {
+        /// <summary>
+        /// NotSigned is 0, so an unset sign state reads as NotSigned.
+        /// </summary>
+        NotSigned = 0,
+        Signed = 1,
+        Cancel = 2
+    }
+
+    public enum SignInRageType
+    {
+        Schedule = 1,
+        SignIn = 2,
+        All = 3
+    }
+
+    public enum SignMethodType
+    {
+        BeforeSign = 0,
+        AfterSigned = 1
+    }
+
+    public enum SignStateType
+    {
+        SignBefore = 0,
+        Signing = 1,
+        SignPass = 2
+    }
+
+    public enum SmsTemplateCoObject
+    {
+        Private = 0,
+        ServiceInerunit = 1,
+        ServiceExcutor = 2,
+        InterunitCircleValidateCode = 3,
+        InterunitCircleFailApproved = 4,
+        Linkman = 5,
+        ServiceFeeWarning = 6,
+        InterunitCircleMember = 7,
+        Alert = 8,
+        CheckApply = 9,
+        CheckAgree = 10,
+        CheckPass = 11,
+        CheckNo = 12,
+        CheckNull = 13,
+        InterunitCheckNull = 14,
+        CheckCancel = 15,
+        CheckModify = 16,
+        SignApply = 17,
+        SignAgree = 18,
+        SignPass = 19,
+        SignNull = 20,
+        SignCancel = 21,
+        FlowWritorCommand = 22,
+        SequenceCheckNotice = 23
+    }
+
+    public enum Statisfied
+    {
+        Statisfied1 = 0,
+        Statisfied2 = 1,
+        UnStatisfied1 = 2,
+        UnStatisfied2 = 3
+    }
+
+    public enum SystemAlertType
+    {
+        AlertType_None = 0,
+        InterunitNoChange = 1,
+        InterunitCoCoSchedule = 2
+    }
+}

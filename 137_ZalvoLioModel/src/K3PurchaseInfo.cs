@@ -1,0 +1,90 @@
+namespace ZalvoLio.Model
+{
+    using ZalvoLio.Common.DataReader;
+    using System;
+    using System.Data;
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// Row model for one purchase-order header; dates are stored as yyyy-MM-dd strings.
+    /// </summary>
+    public class K3PurchaseInfo
+    {
+        public K3PurchaseInfo()
+        {
+        }
+
+        public K3PurchaseInfo(DataRow row)
+        {
+            if (row != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
+                this.FprintCount = reader.ReadString("FprintCount");
+                this.FpoModeName = reader.ReadString("FpoModeName");
+                DateTime? nullable = reader.ReadDateTime("Fdate");
+                if (nullable.HasValue)
+                {
+                    this.Fdate = nullable.Value.ToString("yyyy-MM-dd");
+                }
+                this.FSupplyIdName = reader.ReadString("FSupplyIdName");
+                this.FExplanation = reader.ReadString("FExplanation");
+                this.Fbillno = reader.ReadString("Fbillno");
+                this.FselTranTypeName = reader.ReadString("FselTranTypeName");
+                // FsmanagerIdName and FFManagerIDName are both read from "FselTranTypeName", so
+                // they match FselTranTypeName.
+                this.FsmanagerIdName = reader.ReadString("FselTranTypeName");
+                this.FFManagerIDName = reader.ReadString("FselTranTypeName");
+                this.FdeptIdname = reader.ReadString("FdeptIdname");
+                // FFmanagerIdName is a separate property, filled from its own column, and differs
+                // only in letter case from FFManagerIDName.
+                this.FFmanagerIdName = reader.ReadString("FFmanagerIdName");
+                this.FempIdName = reader.ReadString("FempIdName");
+                this.FcheckerIdname = reader.ReadString("FcheckerIdname");
+                nullable = reader.ReadDateTime("fcheckdate");
+                if (nullable.HasValue)
+                {
+                    this.fcheckdate = nullable.Value.ToString("yyyy-MM-dd");
+                }
+                this.fposterIdname = reader.ReadString("fposterIdname");
+                this.FbillerIdName = reader.ReadString("FbillerIdName");
+            }
+        }
+
+        public string FprintCount { get; set; }
+
+        public string FpoModeName { get; set; }
+
+        /// <summary>
+        /// FpoStyleName is never filled from the row.
+        /// </summary>
+        public string FpoStyleName { get; set; }
+
+        public string Fdate { get; set; }
+
+        public string FSupplyIdName { get; set; }
+
+        public string FExplanation { get; set; }
+
+        public string Fbillno { get; set; }
+
+        public string FselTranTypeName { get; set; }
+
+        public string FsmanagerIdName { get; set; }
+
+        public string FFManagerIDName { get; set; }
+
+        public string FdeptIdname { get; set; }
+
+        public string FFmanagerIdName { get; set; }
+
+        public string FempIdName { get; set; }
+
+        public string FcheckerIdname { get; set; }
+
+        public string fcheckdate { get; set; }
+
+        public string fposterIdname { get; set; }
+
+        public string FbillerIdName { get; set; }
+    }
+}

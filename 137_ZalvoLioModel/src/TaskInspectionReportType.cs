@@ -1,0 +1,57 @@
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 工作汇报类型
+    /// </summary>
+    public enum TaskInspectionReportType
+    {
+        /// <summary>
+        /// 日工作汇报
+        /// </summary>
+        DayReport = 0,
+        /// <summary>
+        /// 周工作汇报
+        /// </summary>
+        WeekReport = 1,
+        /// <summary>
+        /// 月工作汇报
+        /// </summary>
+        MonthReport = 2,
+    }
+
+    /// <summary>
+    /// 工作汇报排列方式
+    /// </summary>
+    public enum TaskInspectionReportDisplayType
+    {
+        /// <summary>
+        /// 员工列
+        /// </summary>
+        EmployeeColunm = 0,
+        /// <summary>
+        /// 员工行
+        /// </summary>
+        EmployeeRow = 1,
+    }
+
+    /// <summary>
+    /// This enum starts at 1 and runs Month, Day, Week. TaskInspectionReportType starts at 0 and
+    /// runs Day, Week, Month. Casting between the two mixes up periods; Day becomes WeekReport, for
+    /// example.
+    /// </summary>
+    public enum TaskAssessType
+    {
+        /// <summary>
+        /// 月
+        /// </summary>
+        Month = 1,
+        /// <summary>
+        /// 日
+        /// </summary>
+        Day = 2,
+        /// <summary>
+        /// 周
+        /// </summary>
+        Week = 3,
+    }
+}

@@ -1,0 +1,16 @@
+namespace ZalvoLio.Model
+{
+   /// <summary>
+   /// C# has no octal literals, so 04 and 06 are simply 4 and 6. The members are not in numeric
+   /// order.
+   /// </summary>
+   public enum V3BillType
+    {
+        Income = 04,
+        Payment = 66,
+        Sell = 11,
+        ReturnedSell = 45,
+        Purchase = 34,
+        ReturnedPurchase = 06
+    }
+}

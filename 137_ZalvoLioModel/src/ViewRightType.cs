@@ -1,0 +1,31 @@
+using System;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    ///  视图统计权限
+    /// </summary>
+    [Flags]
+    public enum ViewRightType
+    {
+        /// <summary>
+        /// 无权限
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// 我的
+        /// </summary>
+        Self = 1,
+                
+        /// <summary>
+        /// 本部门
+        /// </summary>
+        Department = 2,
+
+        /// <summary>
+        /// 所有
+        /// </summary>
+        All = 4
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using ZalvoLio.Model;
+
+
+namespace ZalvoLio.OA
+{
+    /// <summary>
+    /// Filter for the vehicle list; paging comes from the base filter.
+    /// </summary>
+    public class CarFilter : ZalvoLio.BLL.FilterBaseWithPager
+    {
+        public String  State { get; set; }
+    }
+}

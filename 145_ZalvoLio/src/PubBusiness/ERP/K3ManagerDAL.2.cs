@@ -1,0 +1,406 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using ZalvoLio.Common;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.ERP.Plugin;
+using ZalvoLio.Model;
+using ZalvoLio.Common.Resources;
+
+namespace ZalvoLio.PubBusiness.ERP
+{
+    /// <summary>
+    /// 金蝶管理报表数据访问类。
+    /// </summary>
+    public partial class K3ManagerDAL : ErpDalBase
+    {
+        #region 金蝶销售管理接口
+
+        /// <summary>
+        /// 获取某个销售单信息
+        /// </summary>
+        /// <param name="billId">金蝶销售出货单内码</param>
+        /// <returns></returns>
+        public DataTable SelectBillPurchaseInfo(string billId)
+        {
+            try
+            {
+
+                // The WHERE clause uses IN with a single bound parameter, so it matches exactly
+                // one FInterID. A comma-separated string arrives as one value and is not expanded
+                // into a list. The value is bound as a string and compared with the bill's
+                // internal code. If the database cannot convert it, the query fails and reaches
+                // the DbException handler below.
+                string stmt = @"SELECT
+        ICStockBill.FInterID,ICStockBill.Fdate,ICStockBill.FSupplyID, t001.FNumber as  FSupplyIDNumber, t001.FName as  FSupplyIDName,ICStockBill.FBillNo,ICStockBill.FDCStockID, t003.FNumber as  FDCStockIDNumber, t003.FName as  FDCStockIDName,ICStockBill.FCheckerID, t004.FDescription as  FCheckerIDNumber, t004.FName as  FCheckerIDName,ICStockBill.FCheckDate,ICStockBill.FPosterID, t006.FDescription as  FPosterIDNumber, t006.FName as  FPosterIDName,ICStockBill.FFManagerID, t007.FNumber as  FFManagerIDNumber, t007.FName as  FFManagerIDName,ICStockBill.FSManagerID, t008.FNumber as  FSManagerIDNumber, t008.FName as  FSManagerIDName,ICStockBill.FBillerID, t009.FDescription as  FBillerIDNumber, t009.FName as  FBillerIDName,ICStockBill.FPOStyle, t010.FID as  FPOStyleNumber, t010.FName as  FPOStyleName,ICStockBill.FMultiCheckDate1,ICStockBill.FMultiCheckDate2,ICStockBill.FMultiCheckDate3,ICStockBill.FMultiCheckDate4,ICStockBill.FVchInterID,ICStockBill.FMultiCheckDate5,ICStockBill.FMultiCheckDate6,ICStockBill.FRelateBrID, t018.FNumber as  FRelateBrIDNumber, t018.FName as  FRelateBrIDName,ICStockBill.FPOOrdBillNo,ICStockBill.FOrgBillInterID,ICStockBill.FSelTranType, t021.FName as  FSelTranTypeNumber, t021.FName as  FSelTranTypeName,ICStockBill.FBrID, t023.FNumber as  FBrIDNumber, t023.FName as  FBrIDName,ICStockBill.FExplanation,ICStockBill.FDeptID, t025.FNumber as  FDeptIDNumber, t025.FName as  FDeptIDName,ICStockBill.FManagerID, t026.FNumber as  FManagerIDNumber, t026.FName as  FManagerIDName,ICStockBill.FEmpID, t027.FNumber as  FEmpIDNumber, t027.FName as  FEmpIDName,ICStockBill.FCussentAcctID, t028.FNumber as  FCussentAcctIDNumber, t028.FFullName as  FCussentAcctIDName,ICStockBill.FManageType, t029.FNumber as  FManageTypeNumber, t029.FName as  FManageTypeName,ICStockBill.FSettleDate,ICStockBill.FPOMode, t031.FID as  FPOModeNumber, t031.FName as  FPOModeName,ICStockBill.FPrintCount,ICStockBill.FBrNo,ICStockBill.FTranType,ICStockBill.FCancellation,ICStockBill.FStatus,ICStockBill.FUpStockWhenSave,ICStockBill.FROB,ICStockBill.FHookStatus FROM ICStockBill   left join  t_Supplier  t001 on ICStockBill.FSupplyID= t001.FItemID  AND t001.FItemID<>0  left join t_Stock  t003 on ICStockBill.FDCStockID= t003.FItemID  AND t003.FItemID<>0  left join t_User  t004 on ICStockBill.FCheckerID= t004.FUserID  AND t004.FUserID<>0  left join t_User  t006 on ICStockBill.FPosterID= t006.FUserID  AND t006.FUserID<>0  left join t_Emp  t007 on ICStockBill.FFManagerID= t007.FItemID  AND t007.FItemID<>0  left join t_Emp  t008 on ICStockBill.FSManagerID= t008.FItemID  AND t008.FItemID<>0  left join t_User  t009 on ICStockBill.FBillerID= t009.FUserID  AND t009.FUserID<>0  left join t_SubMessage  t010 on ICStockBill.FPOStyle= t010.FInterID  AND t010.FInterID<>0  left join t_Item  t018 on ICStockBill.FRelateBrID= t018.FItemID  AND t018.FItemID<>0  left join v_ICTransType  t021 on ICStockBill.FSelTranType= t021.FInterID  AND t021.FInterID<>0  left join t_Item  t023 on ICStockBill.FBrID= t023.FItemID  AND t023.FItemID<>0  left join t_Department  t025 on ICStockBill.FDeptID= t025.FItemID  AND t025.FItemID<>0  left join t_Emp  t026 on ICStockBill.FManagerID= t026.FItemID  AND t026.FItemID<>0  left join t_Emp  t027 on ICStockBill.FEmpID= t027.FItemID  AND t027.FItemID<>0  left join t_Account  t028 on ICStockBill.FCussentAcctID= t028.FAccountID  AND t028.FAccountID<>0  left join t_BaseBondedManageType  t029 on ICStockBill.FManageType= t029.FID  AND t029.FID<>0  left join t_SubMessage  t031 on ICStockBill.FPOMode= t031.FInterID  AND t031.FInterID<>0 
+  WHERE ICStockBill.FInterID IN (@billId)";
+
+
+                // The command is disposed when the block ends, even when the method returns from
+                // inside it or throws.
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(stmt))
+                {
+                    DbInstance.AddInParameter(dbCommand, "billId", DbType.String, billId);
+                    // The statement has one SELECT, so the DataSet holds one table. An unknown
+                    // billId gives an empty table, not null and not an exception.
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                // This exception is rethrown unchanged. It is caught before the general handlers
+                // so that it is neither logged nor wrapped.
+                throw;
+            }
+            catch (DbException dbex)
+            {
+                // The log entry gets the full exception text, including the stack. The caller gets
+                // only the message.
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, dbex));
+                // Only the message is carried over into ProgramException, so callers cannot tell a
+                // database failure from other failures by exception type.
+                throw new ProgramException(dbex.Message);
+            }
+            catch (Exception ex)
+            {
+                // Any remaining error is logged under the unknown-error text. Because this handler
+                // comes after the DbException one, database errors never reach it.
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 获取某个采购费用对象单据的收入列表信息
+        /// </summary>
+        /// <param name="billId">金蝶采购单内码</param>
+        /// <returns></returns>
+        public DataTable SelectListGridIncome(string billId)
+        {
+            try
+            {
+                // The rows come from t_rp_ARBillOfSH, filtered by FBillID with plain equality, so
+                // the result is every entry of that one bill. The class-type join compares ABS of
+                // both ids, so a negative FClassID_SRC still finds its type, for example -5
+                // matches FID 5. Each other join excludes id 0, so entries without an account,
+                // item, auxiliary property, unit or budget item keep their row and get null names.
+                string stmt = @" SELECT 
+ t_rp_ARBillOfSH.FReceiveCyID AS FReceiveCyID_3
+,t_Rp_arbillofsh.FExchangeExpenseFor AS FExchangeExpenseFor3
+,t_rp_arbillofsh.FExchangeExpense AS FExchangeExpense3
+,t_rp_arbillofsh.FClassID_SRC
+,ICClassType.FName_CHS AS FClassID_SRC_FNDName
+,ICClassType.FName_CHS AS FClassID_SRC_DSPName
+,
+ t_rp_arbillofsh.FBillNo_SRC
+,t_rp_arbillofsh.FEntryID_SRC
+,t_rp_arbillofsh.FContractNo AS FEntryContractNo
+,t_rp_arbillofsh.FOrderNo AS FEntryOrderNo
+,t_rp_ARBillOfSH.FReceiveCyName
+,t_rp_ARBillOfSH.FReceiveAmountFor AS FReceiveAmountFor_3
+,
+ t_rp_ARBillOfSH.FReceiveAmount AS FReceiveAmount_3
+,t_rp_ARBillOfSH.FReceiveExchangeRate
+,t_rp_arbillofsh.FAmountFor_Entry
+,t_rp_arbillofsh.FBackAmountFor_Relative
+,t_rp_ARBillOfSH.FSettleCyName
+,t_rp_arbillofsh.Famount_Entry
+,
+ t_rp_arbillofsh.FBackAmount_Relative
+,t_rp_ARBillOfSH.FSettleQuantity
+,t_rp_ARBillOfSH.FSettleAmountFor AS FSettleAmountFor_3
+,t_rp_ARBillOfSH.FSettleAmount AS FSettleAmount_3
+,t_rp_ARBillOfSH.FDiscountFor AS FDiscountFor_3
+,t_rp_ARBillOfSH.FDiscount
+,
+ t_rp_ARBillOfSH.FSettleExchangeRate
+,t_rp_ARBillOfSH.FAccountID AS FEntryAccountID
+,t_Account1.FNumber AS FEntryAccountID_FNDName
+,t_Account1.FName AS FEntryAccountID_DSPName
+,t_rp_ARBillOfSH.FEntryID AS FEntryID3
+,t_rp_ARBillOfSH.FItemID
+,
+ t_ICItem.FNumber AS FItemID_FNDName
+,t_ICItem.FTrack AS FItemID_Track
+,t_ICItem.FBatchManager AS FItemID_BatchNoManage
+,t_ICItem.FQtyDecimal AS FItemID_FQtyDecimal
+,t_ICItem.FPriceDecimal AS FItemID_FPriceDecimal
+,t_ICItem.FUnitGroupID AS FItemID_UnitGroupID
+,
+ t_ICItem.FISKFPeriod AS FItemID_FISKFPeriod
+,t_ICItem.FNumber AS FItemID_DSPName
+,t_rp_ARBillOfSH.FBillID AS FBillID3
+,t_rp_ARBillOfSH.FIndex AS FIndex3
+,t_rp_ARBillOfSH.FItemID AS FBaseProperty
+,t_ICItem.FName AS FBaseProperty_DSPName
+,
+ t_rp_ARBillOfSH.FItemID AS FBaseProperty1
+,t_ICItem.FModel AS FBaseProperty1_DSPName
+,t_rp_ARBillOfSH.FAuxPropID
+,t_AuxItem.FNumber AS FAuxPropID_FNDName
+,t_AuxItem.FName AS FAuxPropID_DSPName
+,t_rp_ARBillOfSH.funitid AS FBase2
+,
+ t_Measureunit.FNumber AS FBase2_FNDName
+,t_Measureunit.FName AS FBase2_DSPName
+,t_rp_ARBillOfSH.FQuantity
+,t_rp_ARBillOfSH.FID_SRC
+,t_rp_arbillofsh.FLinkCheckQty
+,t_rp_ARBillOfSH.FSettleCyID AS FSettleCyID_3
+,
+ t_rp_arbillofsh.FLinkCheckAmountFor
+,t_rp_ARBillOfSH.FRemainAmountFor AS FRemainAmountFor3
+,t_rp_arbillofsh.FLinkCheckAmount
+,t_rp_ARBillOfSH.FRemainAmountFor_SRC
+,t_rp_ARBillOfSH.FRemainAmount AS FRemainAmount3
+,t_rp_ARBillOfSH.FRemainAmount_SRC
+,
+ t_rp_ARBillOfSH.FOrderEntryID
+,t_rp_ARBillOfSH.FContractEntryID
+,t_rp_ARBillOfSH.FTaxPrice
+,t_rp_ARBillOfSH.FAmountFor_SRC
+,t_rp_ARBillOfSH.Famount_SRC
+,t_rp_arbillofsh.FCheckAmountFor
+,
+ t_rp_arbillofsh.FCheckAmount
+,t_rp_arbillofsh.FRemainQty
+,t_rp_arbillofsh.FRemainAmountFor AS FRemainAmountForEntry
+,t_rp_arbillofsh.FRemainAmount AS FRemainAmountEntry
+,t_rp_arbillofsh.FOrderInterID
+,t_rp_arbillofsh.FFeeObjID
+,
+ t_Base_BudgetItem.FNumber AS FFeeObjID_FNDName
+,t_Base_BudgetItem.FNumber AS FFeeObjID_DSPName
+,t_rp_arbillofsh.FFeeObjID AS FFeeObjName
+,t_Base_BudgetItem.FName AS FFeeObjName_DSPName
+,t_rp_ARBillOfSH.FConfirmAdvice AS FConfirmAdviceEntry
+  FROM t_rp_ARBillOfSH
+   LEFT  JOIN ICClassType  ON ABS(t_rp_arbillofsh.FClassID_SRC)=ABS(ICClassType.FID) AND ICClassType.FID<>0 
+   LEFT  JOIN t_Account t_Account1 ON t_rp_ARBillOfSH.FAccountID=t_Account1.FAccountID AND t_Account1.FAccountID<>0 
+   LEFT  JOIN t_ICItem  ON t_rp_ARBillOfSH.FItemID=t_ICItem.FItemID AND t_ICItem.FItemID<>0 
+   LEFT  JOIN t_AuxItem  ON t_rp_ARBillOfSH.FAuxPropID=t_AuxItem.FItemID AND t_AuxItem.FItemID<>0 
+   LEFT  JOIN t_Measureunit  ON t_rp_ARBillOfSH.funitid=t_Measureunit.FItemID AND t_Measureunit.FItemID<>0 
+   LEFT  JOIN t_Base_BudgetItem  ON t_rp_arbillofsh.FFeeObjID=t_Base_BudgetItem.FItemID AND t_Base_BudgetItem.FItemID<>0 
+   WHERE t_rp_ARBillOfSH.FBillID=@billId ";
+
+
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(stmt))
+                {
+                    // The id is bound as a string parameter and never concatenated into the SQL
+                    // text.
+                    DbInstance.AddInParameter(dbCommand, "billId", DbType.String, billId);
+                    // No ORDER BY is given, so the row order is whatever the database returns.
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                // This exception passes through untouched, the same as in the other lookups.
+                throw;
+            }
+            catch (DbException dbex)
+            {
+                // Database errors are logged with the data-access text before being wrapped.
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, dbex));
+                throw new ProgramException(dbex.Message);
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+
+
+        /// <summary>
+        /// 获取某个采购费用对象单据的付款列表信息
+        /// </summary>
+        /// <param name="billId">金蝶采购单内码</param>
+        /// <returns></returns>
+        public DataTable SelectListGridPayment(string billId)
+        {
+            try
+            {
+                // This statement reads the same table with the same joins and columns as
+                // SelectListGridIncome, so both methods return tables with the same shape for the
+                // same bill id.
+                string stmt = @"SELECT 
+ t_rp_ARBillOfSH.FReceiveCyID AS FReceiveCyID_3
+,t_Rp_arbillofsh.FExchangeExpenseFor AS FExchangeExpenseFor3
+,t_rp_arbillofsh.FExchangeExpense AS FExchangeExpense3
+,t_rp_arbillofsh.FClassID_SRC
+,ICClassType.FName_CHS AS FClassID_SRC_FNDName
+,ICClassType.FName_CHS AS FClassID_SRC_DSPName
+,
+ t_rp_arbillofsh.FBillNo_SRC
+,t_rp_arbillofsh.FEntryID_SRC
+,t_rp_arbillofsh.FContractNo AS FEntryContractNo
+,t_rp_arbillofsh.FOrderNo AS FEntryOrderNo
+,t_rp_ARBillOfSH.FReceiveCyName
+,t_rp_ARBillOfSH.FReceiveAmountFor AS FReceiveAmountFor_3
+,
+ t_rp_ARBillOfSH.FReceiveAmount AS FReceiveAmount_3
+,t_rp_ARBillOfSH.FReceiveExchangeRate
+,t_rp_arbillofsh.FAmountFor_Entry
+,t_rp_arbillofsh.FBackAmountFor_Relative
+,t_rp_ARBillOfSH.FSettleCyName
+,t_rp_arbillofsh.Famount_Entry
+,
+ t_rp_arbillofsh.FBackAmount_Relative
+,t_rp_ARBillOfSH.FSettleQuantity
+,t_rp_ARBillOfSH.FSettleAmountFor AS FSettleAmountFor_3
+,t_rp_ARBillOfSH.FSettleAmount AS FSettleAmount_3
+,t_rp_ARBillOfSH.FDiscountFor AS FDiscountFor_3
+,t_rp_ARBillOfSH.FDiscount
+,
+ t_rp_ARBillOfSH.FSettleExchangeRate
+,t_rp_ARBillOfSH.FAccountID AS FEntryAccountID
+,t_Account1.FNumber AS FEntryAccountID_FNDName
+,t_Account1.FName AS FEntryAccountID_DSPName
+,t_rp_ARBillOfSH.FEntryID AS FEntryID3
+,t_rp_ARBillOfSH.FItemID
+,
+ t_ICItem.FNumber AS FItemID_FNDName
+,t_ICItem.FTrack AS FItemID_Track
+,t_ICItem.FBatchManager AS FItemID_BatchNoManage
+,t_ICItem.FQtyDecimal AS FItemID_FQtyDecimal
+,t_ICItem.FPriceDecimal AS FItemID_FPriceDecimal
+,t_ICItem.FUnitGroupID AS FItemID_UnitGroupID
+,
+ t_ICItem.FISKFPeriod AS FItemID_FISKFPeriod
+,t_ICItem.FNumber AS FItemID_DSPName
+,t_rp_ARBillOfSH.FBillID AS FBillID3
+,t_rp_ARBillOfSH.FIndex AS FIndex3
+,t_rp_ARBillOfSH.FItemID AS FBaseProperty
+,t_ICItem.FName AS FBaseProperty_DSPName
+,
+ t_rp_ARBillOfSH.FItemID AS FBaseProperty1
+,t_ICItem.FModel AS FBaseProperty1_DSPName
+,t_rp_ARBillOfSH.FAuxPropID
+,t_AuxItem.FNumber AS FAuxPropID_FNDName
+,t_AuxItem.FName AS FAuxPropID_DSPName
+,t_rp_ARBillOfSH.funitid AS FBase2
+,
+ t_Measureunit.FNumber AS FBase2_FNDName
+,t_Measureunit.FName AS FBase2_DSPName
+,t_rp_ARBillOfSH.FQuantity
+,t_rp_ARBillOfSH.FID_SRC
+,t_rp_arbillofsh.FLinkCheckQty
+,t_rp_ARBillOfSH.FSettleCyID AS FSettleCyID_3
+,
+ t_rp_arbillofsh.FLinkCheckAmountFor
+,t_rp_ARBillOfSH.FRemainAmountFor AS FRemainAmountFor3
+,t_rp_arbillofsh.FLinkCheckAmount
+,t_rp_ARBillOfSH.FRemainAmountFor_SRC
+,t_rp_ARBillOfSH.FRemainAmount AS FRemainAmount3
+,t_rp_ARBillOfSH.FRemainAmount_SRC
+,
+ t_rp_ARBillOfSH.FOrderEntryID
+,t_rp_ARBillOfSH.FContractEntryID
+,t_rp_ARBillOfSH.FTaxPrice
+,t_rp_ARBillOfSH.FAmountFor_SRC
+,t_rp_ARBillOfSH.Famount_SRC
+,t_rp_arbillofsh.FCheckAmountFor
+,
+ t_rp_arbillofsh.FCheckAmount
+,t_rp_arbillofsh.FRemainQty
+,t_rp_arbillofsh.FRemainAmountFor AS FRemainAmountForEntry
+,t_rp_arbillofsh.FRemainAmount AS FRemainAmountEntry
+,t_rp_arbillofsh.FOrderInterID
+,t_rp_arbillofsh.FFeeObjID
+,
+ t_Base_BudgetItem.FNumber AS FFeeObjID_FNDName
+,t_Base_BudgetItem.FNumber AS FFeeObjID_DSPName
+,t_rp_arbillofsh.FFeeObjID AS FFeeObjName
+,t_Base_BudgetItem.FName AS FFeeObjName_DSPName
+,t_rp_ARBillOfSH.FConfirmAdvice AS FConfirmAdviceEntry
+  FROM t_rp_ARBillOfSH
+   LEFT  JOIN ICClassType  ON ABS(t_rp_arbillofsh.FClassID_SRC)=ABS(ICClassType.FID) AND ICClassType.FID<>0 
+   LEFT  JOIN t_Account t_Account1 ON t_rp_ARBillOfSH.FAccountID=t_Account1.FAccountID AND t_Account1.FAccountID<>0 
+   LEFT  JOIN t_ICItem  ON t_rp_ARBillOfSH.FItemID=t_ICItem.FItemID AND t_ICItem.FItemID<>0 
+   LEFT  JOIN t_AuxItem  ON t_rp_ARBillOfSH.FAuxPropID=t_AuxItem.FItemID AND t_AuxItem.FItemID<>0 
+   LEFT  JOIN t_Measureunit  ON t_rp_ARBillOfSH.funitid=t_Measureunit.FItemID AND t_Measureunit.FItemID<>0 
+   LEFT  JOIN t_Base_BudgetItem  ON t_rp_arbillofsh.FFeeObjID=t_Base_BudgetItem.FItemID AND t_Base_BudgetItem.FItemID<>0 
+   WHERE t_rp_ARBillOfSH.FBillID= @billId";
+
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(stmt))
+                {
+                    DbInstance.AddInParameter(dbCommand, "billId", DbType.String, billId);
+                    // An id with no entries yields an empty table.
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException dbex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, dbex));
+                throw new ProgramException(dbex.Message);
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+
+
+        /// <summary>
+        /// 获取某个采购单物料信息
+        /// </summary>
+        /// <param name="billId">金蝶采购单内码</param>
+        /// <returns></returns>
+        public DataTable SelectListGridSell(string billId)
+        {
+            try
+            {
+
+                // t_ICItem is an inner join, so an entry whose FItemID is 0 or has no item row is
+                // left out of the result. All other joins are LEFT joins that keep the entry. The
+                // unit lookups differ by source. FBaseUnit and FSecUnitID come from the item's own
+                // units, while FUnitIDNumber and FUnitIDName come from the entry's FUnitID.
+                string stmt = @"SELECT
+ICStockBillEntry.FInterID,ICStockBillEntry.FEntryID,ICStockBillEntry.FEntryID,ICStockBillEntry.FMapNumber,ICStockBillEntry.FMapName,ICStockBillEntry.FItemID,t004.FQtyDecimal,t004.FPriceDecimal,t004.FUnitGroupID, t004.FNumber as  FItemIDNumber, t004.FName as  FItemIDName, t004.Fname as FItemName, t004.Fmodel as FItemModel,ICStockBillEntry.FAuxPropID, t007.FNumber as  FAuxPropIDNumber, t007.FName as  FAuxPropIDName, t008.FName as FBaseUnit,ICStockBillEntry.FBatchNo,ICStockBillEntry.FQty,ICStockBillEntry.FUnitID, t011.FNumber as  FUnitIDNumber, t011.FName as  FUnitIDName,ICStockBillEntry.FAuxQtyMust,ICStockBillEntry.Fauxqty, t014.FName as FSecUnitID,ICStockBillEntry.FSecCoefficient,ICStockBillEntry.FSecQty,ICStockBillEntry.FAuxPlanPrice,ICStockBillEntry.FPlanAmount,ICStockBillEntry.Fauxprice,ICStockBillEntry.Famount,ICStockBillEntry.Fnote,ICStockBillEntry.FKFDate,ICStockBillEntry.FKFPeriod,ICStockBillEntry.FPeriodDate,ICStockBillEntry.FIsVMI, t027.FID as  FIsVMINumber, t027.FName as  FIsVMIName,ICStockBillEntry.FEntrySupply, t028.FNumber as  FEntrySupplyNumber, t028.FName as  FEntrySupplyName,ICStockBillEntry.FDCStockID, t029.FNumber as  FDCStockIDNumber, t029.FName as  FDCStockIDName,ICStockBillEntry.FDCSPID, t030.FNumber as  FDCSPIDNumber, t030.FName as  FDCSPIDName,ICStockBillEntry.FConsignPrice,ICStockBillEntry.FDiscountRate,ICStockBillEntry.FDiscountAmount,ICStockBillEntry.FConsignAmount,ICStockBillEntry.FOrgBillEntryID,ICStockBillEntry.FSNListID,t004.FIsSNManage as FIsSNManage,ICStockBillEntry.FSourceBillNo,ICStockBillEntry.FSourceTranType,ICStockBillEntry.FSourceInterId,ICStockBillEntry.FSourceEntryID,ICStockBillEntry.FContractBillNo,ICStockBillEntry.FContractInterID,ICStockBillEntry.FContractEntryID,ICStockBillEntry.FOrderBillNo,ICStockBillEntry.FOrderInterID,ICStockBillEntry.FOrderEntryID,ICStockBillEntry.FAllHookQTY,ICStockBillEntry.FCurrentHookQTY,ICStockBillEntry.FQtyMust,ICStockBillEntry.FSepcialSaleId,ICStockBillEntry.FSecInvoiceQty,ICStockBillEntry.FAuxQtyInvoice,ICStockBillEntry.FQtyInvoice,t004.FAuxClassID as FAuxPropCls,ICStockBillEntry.FPlanMode, t058.FID as  FPlanModeNumber, t058.FName as  FPlanModeName,ICStockBillEntry.FMTONo,ICStockBillEntry.FClientOrderNo,ICStockBillEntry.FConfirmMemEntry,ICStockBillEntry.FClientEntryID,ICStockBillEntry.FChkPassItem, t063.FID as  FChkPassItemNumber, t063.FName as  FChkPassItemName,ICStockBillEntry.FSEOutBillNo,ICStockBillEntry.FSEOutEntryID,ICStockBillEntry.FSEOutInterID,ICStockBillEntry.FEntryID AS FInputOrderID, ICStockBillEntry.FEntryID AS FOldEntryID, 
+ICStockBillEntry.FBrNo FROM ICStockBillEntry 
+join   t_ICItem  t004 on t004.FItemID = ICStockBillEntry.FItemID AND t004.FItemID <>0  left join t_AuxItem  t007 on t007.FItemID = ICStockBillEntry.FAuxPropID AND t007.FItemID <>0 
+left join  t_MeasureUnit t008 on  t008.FItemID=t004.FUnitID  AND t008.FItemID<>0 left join t_MeasureUnit  t011 on t011.FItemID = ICStockBillEntry.FUnitID AND t011.FItemID <>0  left join t_MeasureUnit t014 on  t014.FItemID=t004.FSecUnitID  AND t014.FItemID<>0 
+left join t_SubMessage  t027 on t027.FInterID = ICStockBillEntry.FIsVMI AND t027.FInterID <>0  left join t_Supplier  t028 on t028.FItemID = ICStockBillEntry.FEntrySupply AND t028.FItemID <>0  left join t_Stock  t029 on t029.FItemID = ICStockBillEntry.FDCStockID AND t029.FItemID <>0  left join t_StockPlace  t030 on t030.FSPID = ICStockBillEntry.FDCSPID AND t030.FSPID <>0  left join t_SubMessage  t058 on t058.FInterID = ICStockBillEntry.FPlanMode AND t058.FInterID <>0  left join t_SubMessage  t063 on t063.FInterID = ICStockBillEntry.FChkPassItem AND t063.FInterID <>0  WHERE ICStockBillEntry.FInterID IN (@billId)
+ORDER BY ICStockBillEntry.FEntryID";
+
+
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(stmt))
+                {
+                    DbInstance.AddInParameter(dbCommand, "billId", DbType.String, billId);
+                    // The table holds one row per matching entry. It is empty when the bill has no
+                    // entries or none of its entries has an item.
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                // This exception is rethrown unchanged so it is not logged or wrapped.
+                throw;
+            }
+            catch (DbException dbex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, dbex));
+                throw new ProgramException(dbex.Message);
+            }
+            catch (Exception ex)
+            {
+                // The message is preserved but the original exception type is replaced by
+                // ProgramException. The detail survives only in the log written on the line above.
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+        #endregion
+
+    }
+}

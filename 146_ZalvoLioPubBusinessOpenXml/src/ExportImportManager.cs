@@ -1,0 +1,14 @@
+using DoddleReport;
+using System.Linq.Expressions;
+
+using DoddleReport.OpenXml;
+using OfficeOpenXml;
+using OfficeOpenXml.Style;
+
+using ZalvoLio.Model;
+
+
+
+namespace ZalvoLio.PubBusiness.OpenXml
+{
+}

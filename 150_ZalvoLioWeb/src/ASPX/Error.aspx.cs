@@ -1,0 +1,21 @@
+using System;
+using ZalvoLio.BLL;
+using ZalvoLio.Resources;
+using ZalvoLio.Util;
+
+namespace ZalvoLio.Web.ASPX
+{
+    public class Error : System.Web.UI.Page
+    {
+        protected System.Web.UI.HtmlControls.HtmlGenericControl lbError;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                lbError.InnerHtml = Server.GetLastError().GetBaseException().Message;
+                Server.ClearError();
+            }
+        }
+    }
+}

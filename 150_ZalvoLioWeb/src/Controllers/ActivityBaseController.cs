@@ -1,0 +1,53 @@
+using System.Linq.Expressions;
+using System.Web.Mvc;
+using ZalvoLio.BLL;
+using ZalvoLio.Frame;
+using ZalvoLio.Frame.Const;
+using ZalvoLio.Frame.Logger;
+using ZalvoLio.Model;
+using ZalvoLio.ProductModules;
+using ZalvoLio.Remind;
+using ZalvoLio.Util;
+using ZalvoLio.Web.Common;
+using Lornedor;
+using Lornedor.Const;
+using ZalvoLio.CustomizedCode;
+using ZalvoLio.Util.CommonHelpers;
+using ZalvoLio.ProductModules.DownloadWizard;
+using System.Web.Routing;
+using Resources;
+using ZalvoLio.Comment;
+using CheckAndSign = ZalvoLio.CheckAndSign;
+using System.Runtime.CompilerServices;
+using Microsoft.CSharp.RuntimeBinder;
+using System.Security.Cryptography;
+using System.Web;
+using ZalvoLio.Frame.IC;
+using ZalvoLio.Model.CustomizedCode;
+using ZalvoLio.Model.CommonCommand;
+using ZalvoLio.BLL.SaleReports;
+using ZalvoLio.Remind.Events;
+using System.Web.UI.DataVisualization.Charting;
+using ZalvoLio.Web.Models;
+
+namespace ZalvoLio.Web.Controllers
+{
+    /// <summary>
+    /// Base for activity controllers; every request is refused when the licensed edition does not
+    /// include the activity module.
+    /// </summary>
+    public class ActivityBaseController : CrmBaseController
+    {
+        protected override void Initialize(System.Web.Routing.RequestContext requestContext)
+        {
+            // The check runs before base.Initialize, so a disallowed edition throws
+            // BusinessException before any base setup takes place.
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.活动, CurrentUserInfo.TypeID))
+            {
+                throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledActivityModule);
+            }
+
+            base.Initialize(requestContext);
+        }
+    }
+}

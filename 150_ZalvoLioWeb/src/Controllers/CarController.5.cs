@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using System.Web.Mvc;
+using ZalvoLio.BLL;
+using ZalvoLio.Frame.Const;
+using ZalvoLio.Model;
+using ZalvoLio.OA;
+using ZalvoLio.ProductModules;
+
+namespace ZalvoLio.Web.Controllers
+{
+    public partial class CarController : OABaseController
+    {  
+        [HttpGet]
+        public ActionResult CarUseApplyBillDetail(int typeId)
+        {
+            try
+            {
+                var bill = new CarUseManager().GetBillInfo(typeId);
+                bool isCreateor = CurrentUserInfo.TypeID == bill.CreatorTypeID || CurrentUserInfo.TypeID == bill.ApplicantTypeID;
+                var activeModules = (ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID));
+                ViewBag.EnabledKH = activeModules.Contains(SoftWareMoudle.CustomerManagement);
+                bool enabledSign = (activeModules.Contains(SoftWareMoudle.ElectronicSignature));
+                BuildCoObjects(CrmBizObjectType.OA_CarUseApplyBill, typeId);
+
+                RightManager right = new RightManager();
+                int rightCodeOut = 0;
+                string rightCodeName = "";
+                right.GetSingleRecordRight(CrmBizObjectType.OA_CarUseApplyBill, RightModuleOpType.Administrator, RightModuleViewType.LIST1, typeId.ToString(), out rightCodeOut, out rightCodeName);
+                // The right code is a set of bit flags, so each right is tested by masking its
+                // bit.
+                OperationRightType rightCode = (OperationRightType)(int)rightCodeOut;
+
+                // && binds tighter than ||, so an administrator gets Edit even without the Edit
+                // bit or creator status.
+                ViewBag.Edit = (rightCode & OperationRightType.Edit) == OperationRightType.Edit && isCreateor || CurrentUserInfo.IsAdmin;
+                ViewBag.Delete = (rightCode & OperationRightType.Delete) == OperationRightType.Delete && isCreateor || CurrentUserInfo.IsAdmin;
+                // IsCheckor, IsSignPerson and FlowIsStart are read back from ViewBag here, so they
+                // must already be set when this runs; a missing one fails at runtime and ends in
+                // the catch below.
+                ViewBag.isCheck = !(bill.CheckState == CheckStateType.NoPass) && ViewBag.IsCheckor && (rightCode & OperationRightType.StartFlowAdmin) == OperationRightType.StartFlowAdmin;
+                ViewBag.isSign = !(bill.CheckState == CheckStateType.NoPass) && ViewBag.IsSignPerson && (rightCode & OperationRightType.SignPerson) == OperationRightType.SignPerson;
+                ViewBag.CacnelRight = right.HasOperationRight(RightModuleSpecialType.CancelFlowAdmin) || CurrentUserInfo.IsAdmin;
+                var rightCodec = right.GetOperationRight(RightModuleOpType.Create, "");
+                // Payment recording needs both the signature module and the Create permission.
+                enabledSign = enabledSign && ((rightCodec & OperationRightType.OperationAllow) == OperationRightType.OperationAllow);
+                ViewBag.AllowEdit = bill.ExecuteStateType != CarUseApplyBillExecuteStateType.Refuse && bill.ExecuteStateType != CarUseApplyBillExecuteStateType.Completed && !ViewBag.FlowIsStart && (isCreateor || CurrentUserInfo.IsAdmin);
+                // Before the flow starts anyone may delete; afterwards only an administrator, and
+                // only for an unapproved, returned or cancelled bill.
+                ViewBag.AllowDelete = !ViewBag.FlowIsStart
+                    || (ViewBag.FlowIsStart && bill.CheckState != CheckStateType.Pass && CurrentUserInfo.IsAdmin)
+                    || (bill.CheckState == CheckStateType.Pass && bill.ActualReturnDate.HasValue && CurrentUserInfo.IsAdmin)
+                    || (CurrentUserInfo.IsAdmin && bill.IsCancel);
+                ViewBag.AllowCancel = bill.CheckState == CheckStateType.Pass && !bill.ActualReturnDate.HasValue && !bill.IsCancel;
+                // Return can be recorded only by the creator or applicant while the trip is
+                // leaving or started.
+                ViewBag.AllowReturn = isCreateor && bill.ExecuteStateType != CarUseApplyBillExecuteStateType.Refuse && (bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Leaveing || bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Started);
+                ViewBag.AllowPayment = enabledSign && isCreateor && !bill.IsCancel && bill.ActualReturnDate != null && !bill.ActuaCost.HasValue;
+                return View(bill);
+            }
+            catch (Exception ex)
+            {
+                // Any failure, including a null bill at line 24, shows the error page with the
+                // exception message.
+                return RedirectToErrorPage(ex.Message);
+            }
+        }
+    }
+}

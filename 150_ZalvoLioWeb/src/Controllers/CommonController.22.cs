@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using ZalvoLio.BLL;
+using ZalvoLio.DAL;
+using ZalvoLio.Frame.Const;
+using ZalvoLio.Frame.Filters;
+using ZalvoLio.Model;
+using ZalvoLio.ProductModules;
+using ZalvoLio.Util;
+using ZalvoLio.Util.StructuredData;
+using ZalvoLio.Util.UserLogManagement;
+using Microsoft.Practices.EnterpriseLibrary.Logging;
+using ZalvoLio.Resources;
+using System.Web;
+using ZalvoLio.Util.AccessPermissions;
+using System.Web.Mvc;
+using DoddleReport;
+using DoddleReport.OpenXml;
+using ZalvoLio.Util.Web;
+
+namespace ZalvoLio.Web.Controllers
+{
+    public partial class CommonController : CrmBaseController
+    {
+        /// <summary>
+        /// Action for the search results page; every filter is nullable so missing query values
+        /// fall back to defaults here rather than failing model binding.
+        /// </summary>
+        public System.Web.Mvc.ActionResult SearchResultIndex(int tabindex, string s, BbsTopicSearchTimeRange? searchTimeRange,
+            bool? searchBBS, bool? searchInterunit, bool? searchLinkMan, bool? searchTitle, bool? searchAuthor, bool? searchContent,
+            bool? onlyEliteTopic, bool? onlyRecognitionTopic)
+        {
+            try
+            {
+                ViewBag.FullIndexSupported = true;
+                HashSet<SoftWareMoudle> softModules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+                ViewBag.InterunitEnabled = softModules.Contains(SoftWareMoudle.GroupService);
+                ViewBag.BBSEnabled = softModules.Contains(SoftWareMoudle.BBS);
+                // Full-text search is offered only when at least one of the GroupService or BBS
+                // modules is licensed for the user's type; the true set above is overwritten here.
+                ViewBag.FullIndexSupported = ViewBag.InterunitEnabled || ViewBag.BBSEnabled;
+
+                SystemConfigInfo sci = ConfigBuilder.Create<SystemConfigInfo>(false);
+                ViewBag.FullIndexEnable = sci.FullIndexEnable;
+                ViewBag.FirstBuildFullIndexState = sci.FirstBuildFullIndexState;
+
+                //关键字
+                ViewBag.KeyWords = s;
+                // A missing time range means no date limit.
+                if (searchTimeRange == null)
+                    searchTimeRange = BbsTopicSearchTimeRange.All;
+                ViewBag.SearchTimeRange = searchTimeRange;
+                ViewBag.SearchBBS = searchBBS == null ? false : (bool)searchBBS;
+                ViewBag.SearchInterunit = searchInterunit == null ? false : (bool)searchInterunit;
+                ViewBag.SearchLinkman = searchLinkMan == null ? false : (bool)searchLinkMan;
+                // Selecting no source is treated as selecting all three, so a bare keyword search
+                // covers forum, partner units and contacts.
+                if (!ViewBag.SearchBBS && !ViewBag.SearchInterunit && !ViewBag.SearchLinkman)
+                    ViewBag.SearchBBS = ViewBag.SearchInterunit = ViewBag.SearchLinkman = true;
+
+                //搜索范围
+                ViewBag.SearchRange = BbsTopicSearchRange.Title;
+                // Title is always searched; author and content are added as flags, e.g. both
+                // checked gives Title | Poster | Content.
+                if (searchAuthor != null && (bool)searchAuthor)
+                    ViewBag.SearchRange |= BbsTopicSearchRange.Poster;
+                if (searchContent != null && (bool)searchContent)
+                    ViewBag.SearchRange |= BbsTopicSearchRange.Content;
+
+                //贴选择
+                ViewBag.OnlyEliteTopic = onlyEliteTopic == null ? false : (bool)onlyEliteTopic;
+                ViewBag.OnlyRecognitionTopic = onlyRecognitionTopic == null ? false : (bool)onlyRecognitionTopic;
+
+                return View();
+            }
+            catch (Exception ex)
+            {
+                // On failure the same view is returned with only the message set, so the view must
+                // tolerate unset ViewBag values.
+                ViewBag.ErrorMsg = ex.Message;
+                return View();
+            }
+        }
+    }
+}

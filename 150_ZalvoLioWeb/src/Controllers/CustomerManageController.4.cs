@@ -1,0 +1,6 @@
+namespace ZalvoLio.Web.Controllers
+{
+    public partial class CustomerManageController : CustomerManageBaseController
+    {
+    }
+}

@@ -1,0 +1,40 @@
+using System.Web;
+using System.Web.Mvc;
+using ZalvoLio.Util;
+using ZalvoLio.CheckAndSign;
+using ZalvoLio.Base;
+using ZalvoLio.BLL;
+using ZalvoLio.DAL;
+using ZalvoLio.Model;
+using ZalvoLio.Frame.Const;
+using Newtonsoft.Json;
+using ZalvoLio.ProductModules;
+using ZalvoLio.Frame.BehindTask;
+using DoddleReport;
+using DoddleReport.OpenXml;
+using System.Web.UI.DataVisualization.Charting;
+using ZalvoLio.Frame.Configuration;
+using ZalvoLio.Comment;
+
+namespace ZalvoLio.Web.Controllers
+{
+    /// <summary>
+    /// 邮件处理控制器
+    /// </summary>
+    public partial class MailController : CrmBaseController
+    {
+
+        #region 邮件模板
+
+        /// <summary>
+        /// 邮件模板管理主页
+        /// </summary>
+        [HttpGet]
+        public ActionResult TemplateIndex()
+        {
+            return View();
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+using ZalvoLio.Base;
+using ZalvoLio.Frame.Const;
+using ZalvoLio.ProductModules;
+using ZalvoLio.Resources;
+using ZalvoLio.Util;
+using ZalvoLio.Web;
+using ZalvoLio.Web.Mvc;
+using ZalvoLio.Web.Utility;
+using System.Web.Routing;
+
+namespace ZalvoLio.Web.Controllers
+{
+    /// <summary>
+    /// 我的工作控制器基类
+    /// </summary>
+    public class MyTaskBaseController : CrmBaseController
+    {
+        public bool EnabledSchedule
+        {
+            get{
+                return ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FuncOA,
+                    base.CurrentUserInfo.TypeID);
+            }
+        }
+        protected override void Initialize( RequestContext requestContext )
+        {
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FuncMyTask, base.CurrentUserInfo.TypeID))
+            {
+                throw new BusinessException(UILang.Base.CRMVersion_DisabledMyTaskModule);
+            }
+            base.Initialize( requestContext );
+        }
+
+    }  
+}

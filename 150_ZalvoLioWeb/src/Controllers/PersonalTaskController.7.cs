@@ -1,0 +1,227 @@
+using ZalvoLio.BLL;
+using ZalvoLio.DAL;
+using ZalvoLio.Frame.Const;
+using ZalvoLio.Model;
+using ZalvoLio.ProductModules;
+using ZalvoLio.Util;
+using ZalvoLio.Web.Models.Config;
+using ZalvoLio.Web.Models.Security;
+using System;
+using System.Data;
+using System.Web.Mvc;
+namespace ZalvoLio.Web.Controllers
+{
+	/// <summary>
+	/// 我的任务控制器
+	/// </summary>
+	public partial class PersonalTaskController : MyTaskBaseController
+	{
+		/// <summary>
+		/// 我的任务界面
+		/// </summary>
+		/// <param name="taskType"></param>
+		/// <param name="TargetDate"></param>
+		/// <param name="olddate"></param>
+		/// <param name="creatortypeid"></param>
+		/// <param name="taskTypeId"></param>
+		/// <returns></returns>
+		[HttpGet]
+		public ActionResult TaskViewer(TaskType taskType, DateTime? TargetDate, DateTime? olddate, string creatortypeid, string taskTypeId)
+		{
+			ActionResult result;
+			try
+			{
+				global::System.Collections.Generic.HashSet<SoftWareMoudle> softWareMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+
+				base.ViewBag.EnabledRC = softWareMoudles.Contains(SoftWareMoudle.PersonalManage);
+				base.ViewBag.EnabledBJ = softWareMoudles.Contains(SoftWareMoudle.MarketManage);
+				base.ViewBag.EnabledHT = softWareMoudles.Contains(SoftWareMoudle.ContractManage);
+				base.ViewBag.EnabledFY = softWareMoudles.Contains(SoftWareMoudle.PerformanceManage);
+				base.ViewBag.EnabledFW = softWareMoudles.Contains(SoftWareMoudle.CustomerService);
+				base.ViewBag.EnabledHD = softWareMoudles.Contains(SoftWareMoudle.ArchivesManagement);
+				base.ViewBag.EnabledKH = softWareMoudles.Contains(SoftWareMoudle.CustomerManage);
+				base.ViewBag.EnabledMB = softWareMoudles.Contains(SoftWareMoudle.SaleManage);
+				base.ViewBag.EnabledGZL = softWareMoudles.Contains(SoftWareMoudle.WorkflowDesigner);
+				base.ViewBag.EnabledGSPT = softWareMoudles.Contains(SoftWareMoudle.EnterpriseWeibo);
+				base.ViewBag.EnabledXS = softWareMoudles.Contains(SoftWareMoudle.SalesChance);
+				if (!TargetDate.HasValue)
+				{
+					TargetDate = new DateTime?(DateTime.Today);
+				}
+				DateTime date;
+				if (olddate.HasValue)
+				{
+					date = olddate.Value;
+					if (date.Year != TargetDate.Value.Year || date.Month != TargetDate.Value.Month)
+					{
+						if (taskType == TaskType.RM)
+						{
+							TargetDate = new DateTime?(TargetDate.Value.FirstSundayDate());
+						}
+					}
+				}
+				if (string.IsNullOrWhiteSpace(creatortypeid))
+				{
+					creatortypeid = CurrentUserInfo.TypeID;
+				}
+				MyTaskManager myTaskManager = new MyTaskManager();
+				MyTaskDetailInfo myTaskDetailInfo = null;
+				base.ViewBag.TaskSummary = null;
+				base.ViewBag.TaskPostilList = null;
+				base.ViewBag.TaskSummaryPostilList = null;
+				base.ViewBag.Config = ConfigBuilder.Create<ActionConfigInfo>(true);
+				base.ViewBag.KPIScheme = null;
+				base.ViewBag.KPISchemeItems = null;
+				base.ViewBag.UserID = CurrentUserInfo.TypeID;
+				if (!string.IsNullOrWhiteSpace(taskTypeId))
+				{
+					myTaskDetailInfo = myTaskManager.GetMyTask(taskTypeId);
+					if (myTaskDetailInfo != null)
+					{
+						if (myTaskDetailInfo.Flag == TaskType.None)
+						{
+							return base.Redirect(string.Concat(new string[]
+							{
+								"~/ActionManage/Personal/GetTaskDetailsUI/?taskTypeId=",taskTypeId ,
+								"&dlgUID=",
+								base.Request["dlgUID"]
+							}));
+						}
+						taskType = myTaskDetailInfo.Flag.Value;
+					}
+				}
+				else
+				{
+					myTaskDetailInfo = myTaskManager.GetMyTask(creatortypeid, taskType, TargetDate.Value);
+				}
+				if (myTaskDetailInfo != null)
+				{
+					taskTypeId = myTaskDetailInfo.TypeID;
+					creatortypeid = myTaskDetailInfo.CreatorTypeID;
+					TargetDate = new DateTime?(MyTaskManager.TaskDateTranslate(taskType, myTaskDetailInfo.TargetDate.Value));
+					taskType = myTaskDetailInfo.Flag.Value;
+					SetParamDefaultValue(taskType, TargetDate.Value, myTaskDetailInfo.CreatorTypeID);
+				}
+				else
+				{
+					TargetDate = new DateTime?(MyTaskManager.TaskDateTranslate(taskType, TargetDate.Value));
+					SetParamDefaultValue(taskType, TargetDate.Value, creatortypeid);
+				}
+				RightManager rightManager = new RightManager();
+				int operateRight = 0;
+				OperationRightType operationRight;
+				if (!string.IsNullOrWhiteSpace(taskTypeId))
+				{
+					rightManager.GetSingleRecordRight(CrmBizObjectType.MYTASK, RightModuleOpType.LOOK, RightModuleViewType.RIGHT_TAB, taskTypeId, out operateRight, out creatortypeid);
+					operationRight = (OperationRightType)operateRight;
+				}
+				else
+				{
+					rightManager.CheckEmptyTaskRight(CurrentUserInfo.TypeID, creatortypeid);
+					operationRight = rightManager.GetOperationRight(RightModuleOpType.LOOK, "");
+				}
+				base.ViewBag.IsSelf = (creatortypeid == CurrentUserInfo.TypeID);
+				base.ViewBag.CanAdd = (base.ViewBag.IsSelf && ((int)operationRight & 1) == 1);
+				base.ViewBag.Edit = (((int)operationRight & 2) == 2 && base.ViewBag.IsSelf || ((int)operationRight & 4) == 4);
+				base.ViewBag.Delete = (((int)operationRight & 8) == 8 && base.ViewBag.IsSelf || ((int)operationRight & 16) == 16);
+				ViewRightType viewRight = rightManager.GetViewRight(RightModuleViewType.MASSINVITE);
+				SpecialRightType specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.TASK_INVITED);
+				base.ViewBag.Invite = (viewRight != ViewRightType.NONE && specialRight == SpecialRightType.ENABLE);
+				MyTaskManager myTaskManager2 = new MyTaskManager();
+				MyTaskSummaryManager myTaskSummaryManager = new MyTaskSummaryManager();
+				DataTable dataTable = null;
+				switch (taskType)
+				{
+				case TaskType.YM:
+					{
+						DateTime value = TargetDate.Value;
+						DateTime dateTime = value.AddMonths(1).AddDays(-1.0).ToLateNight();
+						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, value, dateTime);
+						base.ViewBag.StartDate = value;
+						base.ViewBag.EndDate = dateTime;
+						break;
+					}
+				case TaskType.RM:
+					{
+						DateTime value2 = TargetDate.Value.SundayDate();
+						DateTime dateTime2 = value2.AddDays(6.0).ToLateNight();
+						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, value2, dateTime2);
+						base.ViewBag.StartDate = value2;
+						base.ViewBag.EndDate = dateTime2;
+						break;
+					}
+				case TaskType.ZM:
+					{
+						DateTime value3 = TargetDate.Value;
+						DateTime dateTime3 = TargetDate.Value.ToLateNight();
+						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, value3, dateTime3);
+						base.ViewBag.StartDate = value3;
+						base.ViewBag.EndDate = dateTime3;
+						break;
+					}
+				}
+				base.ViewBag.WorkDetails = dataTable;
+				base.ViewBag.TargetDate = TargetDate.Value;
+				base.ViewBag.TaskType = taskType;
+				if (myTaskDetailInfo != null)
+				{
+					if (CurrentUserInfo.TypeID != myTaskDetailInfo.CreatorTypeID)
+					{
+						myTaskManager.SetRead(myTaskDetailInfo.TypeID);
+					}
+					MyTaskSummaryInfo myTaskSummary = myTaskSummaryManager.GetMyTaskSummary(myTaskDetailInfo.TypeID);
+					base.ViewBag.TaskSummary = myTaskSummary;
+					base.ViewBag.Attention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.MYTASK, myTaskDetailInfo.TypeID);
+					base.ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter
+					{
+						CobjectType = CrmBizObjectType.MYTASK,
+						CobjectTypeID = myTaskDetailInfo.TypeID
+					});
+				}
+				SetTaskCoObjectViewBag((myTaskDetailInfo == null) ? string.Empty : myTaskDetailInfo.TypeID, new TaskType?(TaskType.ZM));
+
+				if (taskType == TaskType.RM || taskType == TaskType.ZM)
+				{
+					TaskAssessSchemeManager taskAssessSchemeManager = new TaskAssessSchemeManager();
+					TaskAssessType taskAssessType = TaskAssessType.WEEK;
+					if (taskType == TaskType.ZM)
+					{
+						taskAssessType = TaskAssessType.WEEK;
+					}
+					else if (taskType == TaskType.RM)
+					{
+						taskAssessType = TaskAssessType.DAY;
+					}
+					TaskAssessSchemeInfo kPIScheme = taskAssessSchemeManager.GetKPIScheme(taskAssessType, creatortypeid);
+					if (kPIScheme != null)
+					{
+						base.ViewBag.KPIScheme = kPIScheme;
+						if (taskAssessType == TaskAssessType.WEEK)
+						{
+							base.ViewBag.KPISchemeItems = kPIScheme.DayKPIList;
+						}
+						else if (taskAssessType == TaskAssessType.DAY)
+						{
+							base.ViewBag.KPISchemeItems = kPIScheme.WeekKPIList;
+						}
+						base.ViewBag.Score = new TaskAssessScoreManager().GetKpiScore(TargetDate.Value, creatortypeid, kPIScheme.TypeID, taskType);
+						base.ViewBag.IsScorer = taskAssessSchemeManager.IsScorer(kPIScheme.TypeID, CurrentUserInfo.TypeID);
+					}
+				}
+				base.ViewBag.AnnexConfigInfo = ConfigBuilder.Create<AnnexConfigInfo>(true);
+				base.ViewBag.CurrentUserInfo = CurrentUserInfo;
+				base.ViewBag.SM = base.Request["sm"];
+				if (string.IsNullOrWhiteSpace(base.ViewBag.SM))
+				{
+					base.ViewBag.SM = "calender";
+				}
+				result = base.View(myTaskDetailInfo);
+			}
+			catch (Exception ex)
+			{
+				result = RedirectToErrorPage(ex.Message);
+			}
+			return result;
+		}
+	}
+}

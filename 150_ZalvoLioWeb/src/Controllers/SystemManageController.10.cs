@@ -1,0 +1,227 @@
+using DoddleReport;
+using ZalvoLio.BLL;
+using ZalvoLio.DAL;
+using ZalvoLio.Frame.Const;
+using ZalvoLio.Model;
+using ZalvoLio.ProductModules;
+using ZalvoLio.Resources;
+using ZalvoLio.Util;
+using ZalvoLio.Web.Filters;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Web.Mvc;
+
+namespace ZalvoLio.Web.Controllers
+{
+    public partial class SystemManageController : CrmBaseController
+    {
+        [HttpGet]
+        public  ActionResult ProductTemplateConfig()
+        {
+            try
+            {
+                ViewBag.TemplateId = 1;
+                ViewBag.CoObject = CrmBizObjectType.Product;
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.EnterpriseMoudle, CurrentUserInfo.TypeID);
+                    return View("ObjectTemplateSetting", new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
+                    {
+                        CobjectType = CrmBizObjectType.Product,
+                        FieldType = FieldTemplateFieldType.ListPage,
+                        TemplateId = 1,
+                        TemplateUsedType = FieldTemplateUsedType.Product
+                    }));
+            }
+            catch (Exception ex)
+            {
+                return RedirectToErrorPage(ex.Message.ToString());
+            }
+
+        }
+
+        [HttpPost]
+        [CrmHandleError]
+        public  ActionResult ProductFavorite(string productTypeId, int favalue)
+        {
+            try
+            {                
+                int _favident = 0;
+                if (favalue == 0)
+                {
+                        _favident = new BasicObjectManagerDAL().InsertFavorite( FavoriteType.Product, productTypeId);
+                }
+                else
+                {
+                     new BasicObjectManagerDAL().DeleteSingleFavoriteById( favalue);
+                }
+                return CrmJson(_favident);
+            }
+            catch (Exception ex)
+            {
+                return CrmJson(ex);
+            }
+        }
+
+        [HttpPost]
+        [CrmHandleError]
+        public  ActionResult ProductPhotoRemove(int id)
+        {
+            try
+            {  
+                    DeleteAnnex( id.ToString(), CrmBizObjectType.Annex);
+                return CrmJson(true);
+            }
+            catch (Exception ex)
+            {
+                return CrmJson(ex);
+            }
+        }
+        
+        [HttpGet]
+        public  ActionResult ProductDataExport(string typeId)
+        {
+            try
+            {
+                ViewBag.template =
+                   new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
+                   {
+                       CobjectType = CrmBizObjectType.Product,
+                       FieldType = FieldTemplateFieldType.ListPage,
+                       TemplateId = 1,
+                       TemplateUsedType = FieldTemplateUsedType.Product
+                   });
+                ViewBag.typeId = typeId;
+                this.ViewBag.AllowExportMaxPageCount = ConfigBuilder.Create<SystemConfigInfo>(true).AllowExportMaxPageCount;
+                return View();
+            }
+            catch (Exception ex)
+            {
+                return RedirectToErrorPage(ex.Message);
+            }
+        }
+
+        [CrmHandleError]
+        [HttpPost]
+        public  void ProductDataExportExe(string JSONFilter, List<string> columnName, DataExportType exportType, string typeId, int pageIndex, int pageSize)
+        {
+            try
+            {
+                Report report;
+                if (!string.IsNullOrEmpty(typeId))
+                {
+                    report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ProductManager().GetExportData(typeId, columnName)));
+                }
+                else
+                {
+                    var js = new JsonSerializer();
+                    var filter = js.Deserialize<ProductSearchFilter>(
+                        new JsonTextReader(new StringReader(JSONFilter)));
+                    report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ProductManager().GetAllExportData(columnName, filter, pageIndex, pageSize)));
+                }
+                this.Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, UILang.Product.PRODUCT_DATA_NAME), DataExportHelper.BuildReportFile(report, exportType)));
+            }
+            catch (Exception ex)
+            {
+                this.Response.Redirect(DataExportHelper.FailedUrlWrapin(ex.Message, this.Request.UrlReferrer.PathAndQuery));
+            }
+        }      
+        public  ActionResult CoProductDetal(string typeId)
+        {
+            try
+            {
+                ViewBag.TypeID = typeId;
+                var customerConfig =
+                    ConfigBuilder.Create<CustomerConfigInfo>(true);
+                ViewBag.CheckedCoObjectTypes = customerConfig.GetCoObjectTypes(true);
+                ViewBag.AllCoObjectTypes = customerConfig.GetCoObjectTypes(false);
+               return View();
+               
+            }
+            catch (Exception ex)
+            {
+                return RedirectToErrorPage(ex.Message);
+            }
+        }
+
+        [NonAction]
+        private  void SetColumnsViewBag(FieldTemplateUsedType UsedType)
+        {
+            var templateFieldManager = new TemplateFieldManager();
+           
+            var fieldListFilter = new FieldTemplateListQueryFilter
+            {
+                CobjectType = CrmBizObjectType.Employee,
+                FieldType = FieldTemplateFieldType.ListPage,
+                TemplateId = 1,
+                TemplateUsedType = UsedType
+            };
+            var c = templateFieldManager.GetFieldList(fieldListFilter, (UsedType == FieldTemplateUsedType.TelephonyList) ? new List<string> { "TAG_EMPLOYEE_CREATEDATE", "TAG_EMPLOYEE_MODIFYDATE" } : null);
+            ViewBag.ExperienceColumns = c.FindAll(item => item.CoTableField.Contains("InRecordExperience") || item.CoTableField.Contains("FimalExperience") || item.CoTableField.Contains("TranExperience") || item.CoTableField.Contains("EduExperience") || item.CoTableField.Contains("WorkExperience"));
+            c.RemoveAll(item => item.CoTableField.Contains("InRecordExperience") || item.CoTableField.Contains("FimalExperience") || item.CoTableField.Contains("TranExperience") || item.CoTableField.Contains("EduExperience") || item.CoTableField.Contains("WorkExperience"));
+            ViewBag.BaseColumns = c;
+        }
+
+        [HttpGet]
+        public ActionResult EmployeeIndex()
+        {
+            try
+            {
+                var rightManager = new RightManager();
+                OperationRightType RightValue = rightManager.GetOperationRight(RightModuleOpType.EmployeeOp, "");
+                ViewBag.Add = ((int)RightValue & (int)OperationRightType.Add) == (int)OperationRightType.Add;
+                ViewBag.Export = ((int)RightValue & (int)OperationRightType.Export) == (int)OperationRightType.Export;
+                ViewBag.ViewDisMission = ((int)RightValue & (int)OperationRightType.ViewMine) == (int)OperationRightType.ViewMine || ((int)RightValue & (int)OperationRightType.ViewFellow) == (int)OperationRightType.ViewFellow;
+                ViewBag.SMSSend = ZalvoLio.Util.RightHelper.SmsEnable();
+                ViewBag.IsModuleableVersion = ModuleValidateManager.Instance.IsModuleableVersion;
+                DataTable dtDep = new DepartmentManager().GetDepartments(true);
+                ViewBag.First = ConvertDataTableToJsonTreeData(dtDep, new CrmBaseController.DataTableToJsonTreeOption
+                {
+                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.DepartmentTree, 1).RootID,
+                    ParentFieldName = "ParentID",
+                    ValueFieldName = "TypeID",
+                    TextFieldName = "Summary",
+                    IsExpendFirstLevel = true,
+                    IsExpendSecondLevel = true
+                });
+                var fieldListFilter = new FieldTemplateListQueryFilter
+                 {
+                     CobjectType = CrmBizObjectType.Employee,
+                     FieldType = FieldTemplateFieldType.ListPage,
+                     TemplateId = 1,
+                     TemplateUsedType = FieldTemplateUsedType.Biz
+                 };
+                var c = new TemplateFieldManager().GetFieldList(fieldListFilter);
+                ViewBag.ColumnTemplates = DataViewHelper.GetEmployeeColumnBindString(c);
+                    return View(c);
+            }
+            catch (Exception ex)
+            {
+                return RedirectToErrorPage(ex.Message);
+            }
+        }        
+
+        [CrmHandleError]
+        [HttpPost]
+        public  ActionResult GetEmployeeList(EmployeeSearchFilter filter, int pageIndex, int pageSize)
+        {
+            try
+            {
+                ListAndTotalCount<EmployeeInfo> employeeList = new ListAndTotalCount<EmployeeInfo>();
+                var employee = new EmployeeManager();
+                filter.Object = "3";
+                if (!string.IsNullOrWhiteSpace(filter.Keywords))
+                {
+                    filter.Keywords = Server.UrlDecode(filter.Keywords);
+                }
+                    employeeList = employee.GetList(filter, pageIndex, pageSize, string.Empty, 0);
+                return CrmJson(employeeList);
+            }
+            catch (Exception ex)
+            {
+                return CrmJson(ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using ZalvoLio.Business.Flow;
+using ZalvoLio.Model;
+using ZalvoLio.PubBusiness.RightManage;
+using ZalvoLio.PubBusiness.Template;
+using ZalvoLio.WeiXinWeb;
+using System;
+using System.Collections.Generic;
+using System.Web.Mvc;
+using ZalvoLio.Plugin.WorkAttendance;
+
+namespace ZalvoLio.Web.Controllers
+{
+    public class WeiXinApp_WorkLeaveController : CRMWeiXinAppBaseController
+    {
+        [System.Web.Mvc.HttpGet]
+        public ActionResult AddWorkLeave()
+        {
+            ActionResult result;
+            try
+            {
+                // A missing user or missing add right returns a null result rather than an error
+                // page.
+                if (!base.UserExists())
+                {
+                    ViewResult result2 = null;
+                    return result2;
+                }
+                WorkLeaveManager workLeaveMgt = new WorkLeaveManager(base.CurrentUserInfo);
+                RightManager rightMgr = new RightManager(base.CurrentUserInfo);
+                if (!rightMgr.HasOperationRight(RightModuleOpType.OA_WorkLeaveList, OperationRightType.Add))
+                {
+                    ViewResult result3 = null;
+                    return result3;
+                }
+                base.ViewBag.WorkLeaveListUrl = base.GetWeiXinUrl("WorkLeaveList", null);
+                base.ViewBag.WorkLeaveDetailUrl = base.GetWeiXinUrl("WorkLeaveDetail", null);
+                CRMSystemTemplateInfo defaultSysTempInfoDetail = new CRMSystemTemplateManager(base.CurrentUserInfo).GetDefaultTemplate(CrmBizObjectType.WorkLeave, null);
+                // GetDefaultTemplate is assumed to return a template; a null would throw here and
+                // be sent to the error page.
+                int TempletIDDetail = defaultSysTempInfoDetail.TempletID;
+                List<ConstDefineCustomSettingInfo> list = new TemplateFieldManager(base.CurrentUserInfo).GetFieldList(new FieldTemplateListQueryFilter
+                {
+                    CobjectType = CrmBizObjectType.WorkLeave,
+                    TemplateUsedType = FieldTemplateUsedType.Edit,
+                    TemplateId = new int?(TempletIDDetail)
+                }, null, null);
+                base.ViewBag.EnabledFlow = false;
+                base.ViewBag.FlowID = 0;
+                base.ViewBag.WFInstanceId = "";
+                int CurNodeId = 0;
+                base.ViewBag.CurNodeStatus = 0;
+                base.ViewBag.IsEnd = 0;
+                List<string> lstNoDisplayLimitFields = new List<string>();
+                List<string> lstReadOnlyLimitFields = new List<string>();
+                List<string> lstNoShowLimitFields = new List<string>();
+                // Flow limits apply only when the default template has flow enabled and a positive
+                // FlowID; otherwise all three limit lists stay empty, so every field is shown and
+                // editable.
+                if (defaultSysTempInfoDetail.EnabledFlow && defaultSysTempInfoDetail.FlowID > 0)
+                {
+                    base.ViewBag.EnabledFlow = true;
+                    base.ViewBag.FlowID = defaultSysTempInfoDetail.FlowID;
+                    WorkFlowManager workFlowMgr = new WorkFlowManager(base.CurrentUserInfo);
+                    int FormID = 0;
+                    int bisinessId = 0;
+                    string wfInstanceId = "";
+                    // The empty instance id asks for the flow's current node for a new record;
+                    // only CurNodeId is used afterwards, while FormID, wfInstanceId and bisinessId
+                    // are discarded.
+                    workFlowMgr.GetFormIdByCurFlow("", defaultSysTempInfoDetail.FlowID, out FormID, out CurNodeId, out wfInstanceId, out bisinessId);
+                    workFlowMgr.GetLimitFieldsByNodeForm(new int?(CurNodeId), new int?(0), out lstNoDisplayLimitFields, out lstReadOnlyLimitFields, out lstNoShowLimitFields, CrmBizObjectType.WorkLeave, TempletIDDetail);
+                }
+                base.ViewBag.CurNodeId = CurNodeId;
+                bool isInReadOnly = false;
+                bool isInNoShow = false;
+                foreach (ConstDefineCustomSettingInfo info2 in list)
+                {
+                    // Start and end times are forced to DateTime so the form takes a time of day
+                    // as well as a date.
+                    if (info2.TagObjectName == "TAG_WorkLeave_StartTime" || info2.TagObjectName == "TAG_WorkLeave_EndTime")
+                    {
+                        info2.ShowType = new FormFieldShowType?(FormFieldShowType.DateTime);
+                    }
+                    // Fields are matched by CoTableField, not TagObjectName, so limit lists must
+                    // hold table column names.
+                    isInReadOnly = lstReadOnlyLimitFields.Contains(info2.CoTableField);
+                    isInNoShow = lstNoDisplayLimitFields.Contains(info2.CoTableField);
+                    // Each field's flags are overwritten from the lists every time, so template
+                    // values for IsSecrecy and CanEdit never survive. The no-show list is not
+                    // consulted here.
+                    info2.IsSecrecy = new int?(isInNoShow ? 1 : 0);
+                    info2.CanEdit = new int?(isInReadOnly ? 0 : 1);
+                }
+                // Executor, receiver and the work-transfer field are kept off the master form; the
+                // work-transfer field alone goes to the detail section.
+                base.ViewBag.MasterFileds = list.FindAll(item => (item.TagObjectName != "TAG_WorkLeave_Excutor" && item.TagObjectName != "TAG_WorkLeave_Receiver" && item.TagObjectName != "TAG_WorkLeave_Transfer_WorkAll"));
+                base.ViewBag.DetailFields = list.FindAll(item => item.TagObjectName == "TAG_WorkLeave_Transfer_WorkAll");
+                // The requester and department are pre-filled from the signed-in user.
+                WorkLeaveInfo workLeaveInfo = new WorkLeaveInfo()
+                {
+                    WorkLeaveUser = base.CurrentUserInfo.TypeID,
+                    WorkLeaveUserName = base.CurrentUserInfo.Name,
+                    Department = base.CurrentUserInfo.DepartmentTypeId,
+                    DepartmentName = base.CurrentUserInfo.DepartmentName
+                };
+                result = base.View(workLeaveInfo);
+            }
+            catch (Exception exp)
+            {
+                // Any failure, including template or flow lookups, sends the user to the error
+                // page with the exception message.
+                result = base.RedirectToErrorPage(exp.Message);
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Collections;
+
+namespace ZalvoLio.Web
+{
+    public class IdentifyingCodeManager
+    {
+        private static IdentifyingCodeManager _instacce;
+        private Hashtable _codeCache = new Hashtable();
+
+        private IdentifyingCodeManager() { }
+
+        public static IdentifyingCodeManager GetInstance()
+        {
+            if (_instacce == null)
+            {
+                _instacce = new IdentifyingCodeManager();
+            }
+            return _instacce;
+        }
+
+        public IdentifyingCodeInfo GetNewCode()
+        {
+            DateTime currentTime = DateTime.Now;
+
+            List<string> toRemoveKeys = new List<string>();
+
+            foreach (string key in _codeCache.Keys)
+            {
+                IdentifyingCodeInfo codeInfo = GetExistCode(key);
+                if (codeInfo != null && codeInfo.IsExpired)
+                {
+                    if ((codeInfo.ExpiredTime.AddMinutes(5) < currentTime))
+                    {
+                        toRemoveKeys.Add(key);
+                    }
+                }
+            }
+
+            foreach (string key in toRemoveKeys)
+            {
+                _codeCache.Remove(key);
+            }
+
+            IdentifyingCodeInfo newInfo = new IdentifyingCodeInfo();
+            _codeCache.Add(newInfo.Code.ToLower(), newInfo);
+
+            return newInfo;
+        }
+
+        public IdentifyingCodeInfo GetExistCode(string inputcode)
+        {
+            if (string.IsNullOrWhiteSpace(inputcode))
+            {
+                return null;
+            }
+
+            inputcode = inputcode.ToLower();
+            if (_codeCache.ContainsKey(inputcode))
+            {
+                return (IdentifyingCodeInfo)_codeCache[inputcode];
+            }
+            else
+            {
+                return null;
+            }
+        }
+
+        public void Remove(string inputcode)
+        {
+            if (string.IsNullOrWhiteSpace(inputcode))
+            {
+                return;
+            }
+
+            inputcode = inputcode.ToLower();
+            if (_codeCache.ContainsKey(inputcode))
+            {
+                _codeCache.Remove(inputcode);
+            }
+        }
+
+    }
+}

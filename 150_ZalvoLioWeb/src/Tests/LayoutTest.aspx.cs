@@ -1,0 +1,22 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using ZalvoLio.Resources;
+using ZalvoLio.BLL;
+using ZalvoLio.Util;
+using ZalvoLio.Frame.Configuration;
+
+namespace ZalvoLio.Web.Tests
+{
+    public class LayoutTest : System.Web.UI.Page
+    {
+        protected System.Web.UI.HtmlControls.HtmlHead Head1;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            
+        }
+    }
+}

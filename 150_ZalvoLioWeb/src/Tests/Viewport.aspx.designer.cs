@@ -1,0 +1,7 @@
+namespace ZalvoLio.Web.Tests
+{
+    public partial class Viewport
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
+    }
+}

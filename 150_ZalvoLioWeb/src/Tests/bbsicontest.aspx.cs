@@ -1,0 +1,17 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+
+namespace ZalvoLio.Web.Tests {
+    public class bbsicontest : System.Web.UI.Page {
+        protected HtmlForm form1;
+
+        protected void Page_Load( object sender, EventArgs e ) {
+
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+using ZalvoLio.Resources;
+using ZalvoLio.BLL;
+using ZalvoLio.Util;
+using ZalvoLio.Frame.Configuration;
+
+namespace ZalvoLio.Web.Tests
+{
+    public class scrollWidth : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            
+        }
+    }
+}
