@@ -1,0 +1,1 @@
+namespace Microsoft.Practices.EnterpriseLibrary.Logging { }
