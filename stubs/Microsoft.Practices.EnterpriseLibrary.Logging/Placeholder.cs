@@ -1,1 +1,0 @@
-namespace Microsoft.Practices.EnterpriseLibrary.Logging { }
