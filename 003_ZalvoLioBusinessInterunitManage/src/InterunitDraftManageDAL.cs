@@ -6,7 +6,7 @@ using ZalvoLio.Common;
 using System.Data.Common;
 using System.Data;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.Business.InterunitManage

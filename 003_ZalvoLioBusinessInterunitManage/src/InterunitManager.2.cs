@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.LogManage;

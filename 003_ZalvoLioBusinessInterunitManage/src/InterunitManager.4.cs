@@ -7,7 +7,7 @@ using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.PubBusiness.FullSearch;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Template;

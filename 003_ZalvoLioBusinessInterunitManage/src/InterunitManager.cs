@@ -8,7 +8,7 @@ using System.Reflection;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.DataAccessBase;
 

@@ -20,7 +20,9 @@ namespace ZalvoLio.IMProtocol
             Type[] types = Assembly.GetExecutingAssembly().GetTypes();
             foreach (Type t in types)
             {
-                if(!t.IsAbstract && !t.IsInterface)
+                // The protocol shares one assembly with the rest of the library here: only its own
+                // namespace's types are messages.
+                if(!t.IsAbstract && !t.IsInterface && t.Namespace == typeof(JsonPackage).Namespace)
                     mTables[t.Name] = t;
             }
         }

@@ -43,7 +43,7 @@ namespace ZalvoLio.Frame.Config
         }
         public void RefreshConfig()
         {
-            Settings settings = Config<Settings>.GetSettings(GetSettingsFile());
+            Settings settings = XmlSerializerHelper<Settings>.GetSettings(GetSettingsFile());
             m_DBType = settings.DBConfigInfo.CurrDbType;
             m_constr = settings.DBConfigInfo.Decrypt(settings.DBConfigInfo.ConStr);
             m_DALClass = settings.DBConfigInfo.DALClass;

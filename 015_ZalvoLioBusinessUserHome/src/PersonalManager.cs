@@ -10,7 +10,7 @@ using ZalvoLio.Business.MyTask;
 using ZalvoLio.Business.SystemManage;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Model;

@@ -4,7 +4,7 @@ using System.Data.Common;
 using System.Text;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using System.Collections.Generic;
 using System.Data;

@@ -3,7 +3,7 @@ using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Model;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;

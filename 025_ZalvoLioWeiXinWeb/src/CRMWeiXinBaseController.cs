@@ -14,7 +14,7 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Common;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.WeixinQYH.Model;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.WeiXinWeb
 {

@@ -4,7 +4,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
 using System.Data.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.Flow

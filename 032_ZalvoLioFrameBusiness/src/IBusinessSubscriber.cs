@@ -29,7 +29,9 @@ namespace ZalvoLio.Frame.Business
     /// </summary>
     public enum PersistOperation
     {
-        Add, Delete, Update
+        Add, Delete, Update,
+        // BusinessFlow's flags for writing (create) and removing (remove) its persisted rows
+        create, remove
     }
 
 

@@ -5,7 +5,7 @@ using System.Linq;
 using Dapper;
 using ZalvoLio.BaseClass;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.DapperDB;
 using ZalvoLio.Plugin.LorleVik;
 

@@ -8,7 +8,7 @@ using System.Data;
 
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 
 using ZalvoLio.Model;

@@ -5,7 +5,7 @@ using System.Data.Common;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using System.Runtime.Caching;
 using System.Timers;
 using ZalvoLio.Common.Util;

@@ -5,7 +5,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 
 using ZalvoLio.Model;

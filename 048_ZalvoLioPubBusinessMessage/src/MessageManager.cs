@@ -15,7 +15,7 @@ using ZalvoLio.Plugin.WorkAttendance;
 using ZalvoLio.PubBusiness.OnlineUser;
 using Microsoft.AspNet.SignalR;
 using Microsoft.AspNet.SignalR.Infrastructure;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using BaseUILang = ZalvoLio.Common.Resources.UILang.Base;
 
 

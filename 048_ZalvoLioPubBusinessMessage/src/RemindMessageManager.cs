@@ -1,7 +1,7 @@
 using System;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using System.Data;
 

@@ -5,7 +5,7 @@ using ZalvoLio.Model;
 using System.Data;
 using ZalvoLio.Frame.SMSService;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Model;
 using ZalvoLio.PubBusiness.RightManage;
 

@@ -6,7 +6,7 @@ using ZalvoLio.Common;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;

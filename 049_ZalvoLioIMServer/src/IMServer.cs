@@ -47,7 +47,7 @@ namespace ZalvoLio.IMServer
         {
             try
             {
-                IDataReader reader = new DbAccess().SelectAllUsers();
+                System.Data.IDataReader reader = new DbAccess().SelectAllUsers();
                 try
                 {
                     while (reader.Read())

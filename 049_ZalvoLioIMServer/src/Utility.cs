@@ -12,8 +12,45 @@ namespace ZalvoLio.IMServer
     {
         private static string _DbConnString;
 
-        [DllImport("kernel32")]
-        private static extern int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath);
+        /// <summary>
+        /// kernel32 的 GetPrivateProfileString 在 Mono（非 Windows）上不存在，这里按它的规则读 ini：
+        /// 节名、键名不分大小写，值去掉首尾空白和一对引号，找不到取 def，最多 size-1 个字符。
+        /// </summary>
+        private static int GetPrivateProfileString(string section, string key, string def, StringBuilder retVal, int size, string filePath)
+        {
+            string value = def ?? "";
+            if (File.Exists(filePath))
+            {
+                string current = null;
+                foreach (string raw in File.ReadAllLines(filePath, Encoding.Default))
+                {
+                    string line = raw.Trim();
+                    if (line.StartsWith("[") && line.EndsWith("]"))
+                    {
+                        current = line.Substring(1, line.Length - 2).Trim();
+                        continue;
+                    }
+                    int eq = line.IndexOf('=');
+                    if (line.StartsWith(";") || eq <= 0 || !string.Equals(current, section, StringComparison.OrdinalIgnoreCase)
+                        || !string.Equals(line.Substring(0, eq).Trim(), key, StringComparison.OrdinalIgnoreCase))
+                    {
+                        continue;
+                    }
+                    value = line.Substring(eq + 1).Trim();
+                    if (value.Length >= 2 && (value[0] == '"' || value[0] == '\'') && value[value.Length - 1] == value[0])
+                    {
+                        value = value.Substring(1, value.Length - 2);
+                    }
+                    break;
+                }
+            }
+            if (value.Length > size - 1)
+            {
+                value = value.Substring(0, size - 1);
+            }
+            retVal.Clear().Append(value);
+            return value.Length;
+        }
         [DllImport("kernel32")]
         private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.MyTask

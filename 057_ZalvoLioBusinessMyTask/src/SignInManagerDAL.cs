@@ -5,7 +5,7 @@ using System.Text;
 using System.Data.Common;
 using System.Data;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 

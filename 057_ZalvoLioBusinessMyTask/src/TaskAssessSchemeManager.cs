@@ -7,7 +7,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.LogManage;
 using System.Data;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Business.MyTask
 {

@@ -6,7 +6,7 @@ using System.Data.SqlClient;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Model;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.SystemManage

@@ -5,7 +5,7 @@ using System.Data.Common;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.SystemManage

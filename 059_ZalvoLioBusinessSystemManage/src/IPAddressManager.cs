@@ -4,7 +4,7 @@ using System.Data;
 using System.Net;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.Business.SystemManage

@@ -4,7 +4,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Model;
 using System.Data;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.SystemManage

@@ -4,7 +4,7 @@ using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Business.ServiceManage;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Business.InterunitManage;
 

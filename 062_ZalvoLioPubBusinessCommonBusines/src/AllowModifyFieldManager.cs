@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Template;
 #endregion

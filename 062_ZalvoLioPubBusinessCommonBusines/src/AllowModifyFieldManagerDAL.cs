@@ -7,7 +7,7 @@ using ZalvoLio.Common;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 #endregion
 

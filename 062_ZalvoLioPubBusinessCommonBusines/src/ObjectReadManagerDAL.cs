@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.Common;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.TreeManage;
 

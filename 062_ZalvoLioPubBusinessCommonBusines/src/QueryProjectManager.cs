@@ -5,7 +5,7 @@ using System.Data;
 using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

@@ -5,7 +5,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

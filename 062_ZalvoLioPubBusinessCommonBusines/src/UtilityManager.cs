@@ -6,7 +6,7 @@ using System.Linq;
 using ZalvoLio.Common.CommonManager;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.MultiVarLngString;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.TransCodeTool;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.WechatJsonModel;

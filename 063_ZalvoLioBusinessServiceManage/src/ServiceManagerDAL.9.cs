@@ -4,7 +4,7 @@ using System.Data.Common;
 using ZalvoLio.BaseClass;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 

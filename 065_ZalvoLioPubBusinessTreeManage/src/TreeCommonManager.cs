@@ -5,7 +5,7 @@ using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.Template;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.ProductModules;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ZalvoLio.Frame.IPluginValidate;
 using ZalvoLio.Frame.Plugin;
 
 namespace ZalvoLio.Frame.Plugin

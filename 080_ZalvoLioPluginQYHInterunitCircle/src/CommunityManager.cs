@@ -4,7 +4,7 @@ using System.Linq;
 using ZalvoLio.Business.BBS;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using System.Data.Common;
 using System.Data;
 

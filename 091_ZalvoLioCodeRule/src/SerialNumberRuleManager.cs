@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.CodeRule

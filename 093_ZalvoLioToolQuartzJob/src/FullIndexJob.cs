@@ -12,7 +12,7 @@ namespace ZalvoLio.Tool.QuartzJob
         /// 一次性处理所有的创建类型的全文索引
         /// </summary>
         /// <param name="Db">Sql数据库连接</param>
-        private void ExecuteFullIndexTask(Microsoft.Practices.EnterpriseLibrary.Data.Database Db, QuartzJob.CRMContext crm, System.Collections.Generic.List<ZalvoLio.FullIndex.BehindTaskInfo> tasks)
+        private void ExecuteFullIndexTask(Microsoft.Practices.EnterpriseLibrary.Data.Database Db, QuartzJob.CRMContext crm, System.Collections.Generic.List<ZalvoLio.Frame.BehindTask.BehindTaskInfo> tasks)
         {
             //执行数据插入
             if (tasks == null || tasks.Count == 0)
@@ -23,7 +23,7 @@ namespace ZalvoLio.Tool.QuartzJob
             ZalvoLio.FullIndex.BehindTaskManager manager = 
                 new ZalvoLio.FullIndex.BehindTaskManager(crm.DbConnectionStr);
 
-            foreach (ZalvoLio.FullIndex.BehindTaskInfo ti in tasks)
+            foreach (ZalvoLio.Frame.BehindTask.BehindTaskInfo ti in tasks)
             {
                 // A failing task is logged and skipped so the rest of the batch still runs; it is
                 // not counted.
@@ -136,13 +136,13 @@ namespace ZalvoLio.Tool.QuartzJob
                     // is still logged.
                     if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     {
-                        System.Collections.Generic.List<ZalvoLio.FullIndex.BehindTaskInfo> creates =
-                            new System.Collections.Generic.List<ZalvoLio.FullIndex.BehindTaskInfo>();
+                        System.Collections.Generic.List<ZalvoLio.Frame.BehindTask.BehindTaskInfo> creates =
+                            new System.Collections.Generic.List<ZalvoLio.Frame.BehindTask.BehindTaskInfo>();
 
                         foreach (System.Data.DataRow dr in ds.Tables[0].Rows)
                         {
-                            ZalvoLio.FullIndex.BehindTaskInfo ti =
-                                new ZalvoLio.FullIndex.BehindTaskInfo(dr);
+                            ZalvoLio.Frame.BehindTask.BehindTaskInfo ti =
+                                new ZalvoLio.Frame.BehindTask.BehindTaskInfo(dr);
 
                             //初始化第一次全文索引任务
                             if (ti.TaskType == ZalvoLio.Frame.BehindTask.BehindTaskType.IniFullIndex)
@@ -170,7 +170,7 @@ namespace ZalvoLio.Tool.QuartzJob
                             }
 
                             //保存后续的数据创建，做统一的批处理
-                            creates.Add(new ZalvoLio.FullIndex.BehindTaskInfo(dr));
+                            creates.Add(new ZalvoLio.Frame.BehindTask.BehindTaskInfo(dr));
                         }
 
                         // Everything that is not a first-build task is processed here in one

@@ -9,7 +9,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Resources.ServerLang;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Const;
 

@@ -4,7 +4,7 @@ using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources.ServerLang;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.LogManage;

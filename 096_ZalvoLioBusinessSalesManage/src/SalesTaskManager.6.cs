@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using UILang = ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using System.Collections.Generic;

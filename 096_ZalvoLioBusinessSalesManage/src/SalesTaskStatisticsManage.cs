@@ -7,7 +7,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
 using ZalvoLio.Common.DataCache;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.BaseClass;

@@ -15,7 +15,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using ZalvoLio.Frame.SqlHandle;
 using ZalvoLio.Frame.Config;
-using Campari.Software.Core; 
 using ZalvoLio.IISComponent;
 using ServiceConst;
 

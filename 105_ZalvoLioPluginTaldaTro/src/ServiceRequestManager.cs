@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 

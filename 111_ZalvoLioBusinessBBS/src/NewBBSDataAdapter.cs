@@ -4,7 +4,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Model;
 using System.Data;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Model;
 namespace ZalvoLio.Business.BBS
 {

@@ -3,7 +3,7 @@ using System.Data;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Util;
 using System.Collections;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.Business.OA

@@ -6,7 +6,7 @@ using System.Linq;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.CommonBusiness;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.LogManage.Logging;

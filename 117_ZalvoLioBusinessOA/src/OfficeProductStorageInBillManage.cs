@@ -8,7 +8,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.ExceptionMgr;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
 namespace ZalvoLio.Business.OA

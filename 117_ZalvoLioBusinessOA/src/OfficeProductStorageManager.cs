@@ -5,7 +5,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using System.Data.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common;
 using System.Data;
 

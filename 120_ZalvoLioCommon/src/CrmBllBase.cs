@@ -2,7 +2,7 @@ using ZalvoLio.Common.Util;
 using System.Web;
 using System.Web.SessionState;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Model;
 
 namespace ZalvoLio.Common

@@ -1,6 +1,6 @@
 using System;
 using System.Data.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Db;
 using Microsoft.Practices.EnterpriseLibrary.Data;

@@ -136,7 +136,7 @@ namespace ZalvoLio.Common.Web
                     else
                         return string.Format("{0}?v={1}", BuildPath(vpath), ((DateTime)lastDate).ToFileTime());
                 }
-                catch (Exception)
+                catch (System.Exception)
                 {
                     // On failure lastDate keeps whatever it held when the exception was thrown, so
                     // the version may be the time of the call rather than the file time.

@@ -1,4 +1,4 @@
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Const;

@@ -6,7 +6,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Frame.Configuration;
 using System.Threading;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.ERP.Plugin
 {

@@ -1,5 +1,5 @@
 using ZalvoLio.Frame.Common;
-using ZalvoLio.Frame.IPluginValidate;
+using ZalvoLio.Frame.Plugin;
 
 namespace ZalvoLio.Frame.Const
 {

@@ -1,7 +1,7 @@
 namespace ZalvoLio.Model
 {
     using ZalvoLio.Common.Exception;
-    using ZalvoLio.Common.Resources.UILang;
+    using static ZalvoLio.Common.Resources.UILang;
     using System;
 
     /// <summary>

@@ -4,7 +4,7 @@ using System.Data;
 using ZalvoLio.Common.DataReader;
 using System.ComponentModel.DataAnnotations;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Model
 {

@@ -6,7 +6,7 @@ using System.Web.Caching;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Common.Model;
 using System.Web.UI;
-using ZalvoLio.Frame.IPluginValidate;
+using ZalvoLio.Frame.Plugin;
 using System.ComponentModel.DataAnnotations;
 using ZalvoLio.Frame.BehindTask;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Model

@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations;
 using ZalvoLio.Common.ValidatorUtils;
 using ZalvoLio.Common.DataAccess.Filter;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.DataReader;
 namespace ZalvoLio.Model
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using System.Data;

@@ -11,7 +11,7 @@ namespace ZalvoLio.PubBusiness.Email
 
     using ZalvoLio.Common;
     using ZalvoLio.Common.Exception;
-    using ZalvoLio.Common.Resources.UILang;
+    using static ZalvoLio.Common.Resources.UILang;
     using ZalvoLio.PubBusiness.CommonBusiness;
 
     /// <summary>

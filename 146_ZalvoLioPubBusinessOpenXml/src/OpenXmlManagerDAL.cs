@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;

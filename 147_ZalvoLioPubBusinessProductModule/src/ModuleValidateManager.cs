@@ -6,7 +6,7 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Common.Exception;
 using System.Data;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.PubBusiness.ProductModules
 {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using System.Data.Common;
 using System.Data;
 using ZalvoLio.Model;

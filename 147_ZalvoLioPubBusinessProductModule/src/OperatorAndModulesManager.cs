@@ -5,7 +5,7 @@ using System.Text;
 using ZalvoLio.Model;
 using System.Data.Common;
 using System.Data;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Common.Util;

@@ -28,14 +28,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             this.dbProviderFactory = dbProviderFactory ?? throw new ArgumentNullException(nameof(dbProviderFactory));
         }
 
-        public string ConnectionString => connectionString;
-
-        public DbProviderFactory DbProviderFactory => dbProviderFactory;
-
         /// <summary>Index of the first parameter that takes a caller's value (after a return value).</summary>
         protected virtual int UserParametersStartIndex => 0;
 
-        public virtual DbConnection CreateConnection()
+        public DbConnection CreateConnection()
         {
             DbConnection connection = dbProviderFactory.CreateConnection();
             connection.ConnectionString = connectionString;
@@ -58,20 +54,17 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
         }
 
         /// <summary>A stored procedure command whose discovered parameters get the values in order.</summary>
-        public DbCommand GetStoredProcCommand(string storedProcedureName, params object[] parameterValues)
+        private DbCommand GetStoredProcCommandWithValues(string storedProcedureName, object[] parameterValues)
         {
             DbCommand command = GetStoredProcCommand(storedProcedureName);
-            if (parameterValues != null && parameterValues.Length > 0)
-            {
-                DiscoverParameters(command);
-                AssignParameters(command, parameterValues);
-            }
+            DiscoverParameters(command);
+            AssignParameters(command, parameterValues ?? new object[0]);
             return command;
         }
 
         // ---- parameters ----
 
-        public void AddParameter(DbCommand command, string name, DbType dbType, int size,
+        private void AddParameter(DbCommand command, string name, DbType dbType, int size,
             ParameterDirection direction, bool nullable, byte precision, byte scale,
             string sourceColumn, DataRowVersion sourceVersion, object value)
         {
@@ -118,20 +111,20 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
                 string.Empty, DataRowVersion.Default, DBNull.Value);
         }
 
-        public virtual void SetParameterValue(DbCommand command, string parameterName, object value)
+        public void SetParameterValue(DbCommand command, string parameterName, object value)
         {
             if (command == null) throw new ArgumentNullException(nameof(command));
             command.Parameters[BuildParameterName(parameterName)].Value = value ?? DBNull.Value;
         }
 
-        public virtual object GetParameterValue(DbCommand command, string name)
+        public object GetParameterValue(DbCommand command, string name)
         {
             if (command == null) throw new ArgumentNullException(nameof(command));
             return command.Parameters[BuildParameterName(name)].Value;
         }
 
         /// <summary>The name as the provider wants it; the base leaves it as given.</summary>
-        public virtual string BuildParameterName(string name)
+        protected virtual string BuildParameterName(string name)
         {
             return name;
         }
@@ -169,7 +162,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 
         // ---- DataSet ----
 
-        public virtual DataSet ExecuteDataSet(DbCommand command)
+        public DataSet ExecuteDataSet(DbCommand command)
         {
             using (DbConnection connection = OpenConnection())
             {
@@ -178,34 +171,22 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             }
         }
 
-        public virtual DataSet ExecuteDataSet(DbCommand command, DbTransaction transaction)
+        public DataSet ExecuteDataSet(DbCommand command, DbTransaction transaction)
         {
             PrepareCommand(command, transaction);
             return Fill(command);
         }
 
-        public virtual DataSet ExecuteDataSet(CommandType commandType, string commandText)
+        public DataSet ExecuteDataSet(CommandType commandType, string commandText)
         {
             using (DbCommand command = CreateCommand(commandType, commandText))
                 return ExecuteDataSet(command);
         }
 
-        public virtual DataSet ExecuteDataSet(DbTransaction transaction, CommandType commandType, string commandText)
+        public DataSet ExecuteDataSet(string storedProcedureName, params object[] parameterValues)
         {
-            using (DbCommand command = CreateCommand(commandType, commandText))
-                return ExecuteDataSet(command, transaction);
-        }
-
-        public virtual DataSet ExecuteDataSet(string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
+            using (DbCommand command = GetStoredProcCommandWithValues(storedProcedureName, parameterValues))
                 return ExecuteDataSet(command);
-        }
-
-        public virtual DataSet ExecuteDataSet(DbTransaction transaction, string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
-                return ExecuteDataSet(command, transaction);
         }
 
         /// <summary>
@@ -256,7 +237,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
 
         // ---- non-query ----
 
-        public virtual int ExecuteNonQuery(DbCommand command)
+        public int ExecuteNonQuery(DbCommand command)
         {
             using (DbConnection connection = OpenConnection())
             {
@@ -265,39 +246,27 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             }
         }
 
-        public virtual int ExecuteNonQuery(DbCommand command, DbTransaction transaction)
+        public int ExecuteNonQuery(DbCommand command, DbTransaction transaction)
         {
             PrepareCommand(command, transaction);
             return command.ExecuteNonQuery();
         }
 
-        public virtual int ExecuteNonQuery(CommandType commandType, string commandText)
+        public int ExecuteNonQuery(CommandType commandType, string commandText)
         {
             using (DbCommand command = CreateCommand(commandType, commandText))
                 return ExecuteNonQuery(command);
         }
 
-        public virtual int ExecuteNonQuery(DbTransaction transaction, CommandType commandType, string commandText)
+        public int ExecuteNonQuery(string storedProcedureName, params object[] parameterValues)
         {
-            using (DbCommand command = CreateCommand(commandType, commandText))
-                return ExecuteNonQuery(command, transaction);
-        }
-
-        public virtual int ExecuteNonQuery(string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
+            using (DbCommand command = GetStoredProcCommandWithValues(storedProcedureName, parameterValues))
                 return ExecuteNonQuery(command);
-        }
-
-        public virtual int ExecuteNonQuery(DbTransaction transaction, string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
-                return ExecuteNonQuery(command, transaction);
         }
 
         // ---- scalar ----
 
-        public virtual object ExecuteScalar(DbCommand command)
+        public object ExecuteScalar(DbCommand command)
         {
             using (DbConnection connection = OpenConnection())
             {
@@ -306,40 +275,22 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             }
         }
 
-        public virtual object ExecuteScalar(DbCommand command, DbTransaction transaction)
+        public object ExecuteScalar(DbCommand command, DbTransaction transaction)
         {
             PrepareCommand(command, transaction);
             return command.ExecuteScalar();
         }
 
-        public virtual object ExecuteScalar(CommandType commandType, string commandText)
+        public object ExecuteScalar(CommandType commandType, string commandText)
         {
             using (DbCommand command = CreateCommand(commandType, commandText))
                 return ExecuteScalar(command);
-        }
-
-        public virtual object ExecuteScalar(DbTransaction transaction, CommandType commandType, string commandText)
-        {
-            using (DbCommand command = CreateCommand(commandType, commandText))
-                return ExecuteScalar(command, transaction);
-        }
-
-        public virtual object ExecuteScalar(string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
-                return ExecuteScalar(command);
-        }
-
-        public virtual object ExecuteScalar(DbTransaction transaction, string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
-                return ExecuteScalar(command, transaction);
         }
 
         // ---- reader ----
 
         /// <summary>A reader whose connection closes when the reader is closed.</summary>
-        public virtual IDataReader ExecuteReader(DbCommand command)
+        public IDataReader ExecuteReader(DbCommand command)
         {
             DbConnection connection = OpenConnection();
             try
@@ -354,34 +305,10 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data
             }
         }
 
-        public virtual IDataReader ExecuteReader(DbCommand command, DbTransaction transaction)
-        {
-            PrepareCommand(command, transaction);
-            return command.ExecuteReader();
-        }
-
         public IDataReader ExecuteReader(CommandType commandType, string commandText)
         {
             using (DbCommand command = CreateCommand(commandType, commandText))
                 return ExecuteReader(command);
-        }
-
-        public IDataReader ExecuteReader(DbTransaction transaction, CommandType commandType, string commandText)
-        {
-            using (DbCommand command = CreateCommand(commandType, commandText))
-                return ExecuteReader(command, transaction);
-        }
-
-        public IDataReader ExecuteReader(string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
-                return ExecuteReader(command);
-        }
-
-        public IDataReader ExecuteReader(DbTransaction transaction, string storedProcedureName, params object[] parameterValues)
-        {
-            using (DbCommand command = GetStoredProcCommand(storedProcedureName, parameterValues))
-                return ExecuteReader(command, transaction);
         }
 
         // ---- helpers ----

@@ -5,7 +5,7 @@ using ZalvoLio.Frame;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Frame.BehindTask;
 
-namespace ZalvoLio.FullIndex
+namespace ZalvoLio.Frame.BehindTask
 {
     /// <summary>
     /// 后台任务信息

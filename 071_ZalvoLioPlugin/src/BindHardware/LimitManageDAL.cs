@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.Common;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Plugin.BindHardware
 {

@@ -4,7 +4,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Plugin.BindHardware
 {

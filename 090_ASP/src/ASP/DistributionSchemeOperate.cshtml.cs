@@ -23,8 +23,7 @@ namespace ASP
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Frame.Http;
     using ZalvoLio.Frame.IPlugin;
-    using ZalvoLio.Frame.IPluginValidate;
-    using ZalvoLio.Frame.PluginValidate;
+    using ZalvoLio.Frame.Plugin;
     using ZalvoLio.Frame.WeixinQYH;
     using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;

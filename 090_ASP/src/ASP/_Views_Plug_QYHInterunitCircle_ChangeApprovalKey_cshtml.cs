@@ -24,7 +24,7 @@ namespace ASP
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Frame.Http;
     using ZalvoLio.Frame.IPlugin;
-    using ZalvoLio.Frame.PluginValidate;
+    using ZalvoLio.Frame.Plugin;
     using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;
     using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;

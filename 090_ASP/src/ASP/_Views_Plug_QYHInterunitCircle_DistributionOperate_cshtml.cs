@@ -28,9 +28,8 @@ namespace ASP
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Frame.Http;
     using ZalvoLio.Frame.IPlugin;
-    using ZalvoLio.Frame.IPluginValidate;
+    using ZalvoLio.Frame.Plugin;
     using ZalvoLio.Frame.PluginData;
-    using ZalvoLio.Frame.PluginValidate;
     using ZalvoLio.Frame.WeixinQYH;
     using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;

@@ -1,5 +1,5 @@
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Db;

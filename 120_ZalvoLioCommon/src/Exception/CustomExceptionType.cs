@@ -20,6 +20,14 @@ namespace ZalvoLio.Common.Exception
         /// </summary>
         RightException = 2,
         /// <summary>
+        /// 无效调用: a message-only error sent by CrmJsonResult (code -1)
+        /// </summary>
+        INVALID_USE = 3,
+        /// <summary>
+        /// Ajax自定义错误: an error with the caller's own code sent by CrmJsonResult
+        /// </summary>
+        AJAX_CUSTOME_ERROR = 4,
+        /// <summary>
         /// 未知错误
         /// </summary>
         Unkonw = 0x64

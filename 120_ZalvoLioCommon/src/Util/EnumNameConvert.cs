@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Common.Util
 {
@@ -25,7 +25,7 @@ namespace ZalvoLio.Common.Util
         /// </summary>
         /// <param name="eField"></param>
         /// <returns></returns>
-        public static string GetNamedEnumItemDisplayName(Enum eField)
+        public static string GetNamedEnumItemDisplayName(this Enum eField)
         {
             return GetNamedEnumItemDisplayName(eField, GetNamedEnumNameDict(eField.GetType()));
         }

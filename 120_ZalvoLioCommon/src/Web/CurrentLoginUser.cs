@@ -2,7 +2,7 @@ using ZalvoLio.Common.Model;
 using ZalvoLio.Common.Exception;
 using System.Web;
 using System.Web.SessionState;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Common.Web
 {

@@ -15,7 +15,7 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.CustormReport;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Frame.ValidateSever;
-using ZalvoLio.Frame.IPluginValidate;
+using ZalvoLio.Frame.Plugin;
 using ZalvoLio.Model;
 using ZalvoLio.Web.Code;
 using ZalvoLio.Web.Code.HtmlHelpers;

@@ -5,7 +5,7 @@ using System.Web.Mvc;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Func;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.SystemInterfaces.Controller;
 using ZalvoLio.Web.Controllers;
 using ZalvoLio.ERP.Plugin;

@@ -13,7 +13,7 @@ using ZalvoLio.Business.OA;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.WeiXinWeb;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -10,7 +10,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Model.BusinessModel.UserHome;
 using ZalvoLio.Business.OA;
 using ZalvoLio.Business.MyTask;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Web.IOHelper;
 using ZalvoLio.Common.Logging;
 

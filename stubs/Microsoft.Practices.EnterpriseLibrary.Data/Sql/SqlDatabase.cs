@@ -16,7 +16,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Data.Sql
         /// <summary>Discovered parameters start with @RETURN_VALUE, which takes no caller value.</summary>
         protected override int UserParametersStartIndex => 1;
 
-        public override string BuildParameterName(string name)
+        protected override string BuildParameterName(string name)
         {
             if (string.IsNullOrEmpty(name) || name[0] == '@')
                 return name;

@@ -5,7 +5,7 @@ using System.Text;
 using ZalvoLio.ERP.Model;
 using ZalvoLio.ERP.Plugin;
 using ZalvoLio.Model;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Model;

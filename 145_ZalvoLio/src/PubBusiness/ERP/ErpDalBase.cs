@@ -4,7 +4,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Db;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace ZalvoLio.PubBusiness.ERP

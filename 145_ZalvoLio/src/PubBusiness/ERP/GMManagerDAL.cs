@@ -7,7 +7,7 @@ using System.Data.Common;
 using ZalvoLio.ERP.Plugin;
 
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 
 using ZalvoLio.Model;

@@ -9,7 +9,7 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Business.Common;
 
 using ZalvoLio.Frame.IPlugin;
-using ZalvoLio.Frame.IPluginValidate;
+using ZalvoLio.Frame.Plugin;
 using ZalvoLio.Model;
 using ZalvoLio.WeiXinWeb;
 using ZalvoLio.Frame.WeixinQYH.ClientModel;
@@ -36,7 +36,6 @@ using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;
 using ZalvoLio.Plugin.TaldaTro;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunity;
-using ZalvoLio.Frame.PluginValidate;
 
 namespace ZalvoLio.Plugin.QYHInterunitCircleDLL
 {

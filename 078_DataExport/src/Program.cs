@@ -1,0 +1,19 @@
+using System;
+using System.Windows.Forms;
+
+namespace DataExport
+{
+    static class DataImportProgram
+    {
+        /// <summary>
+        /// 应用程序的主入口点：数据导入（DataImport.exe）。
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new FrmDataImport());
+        }
+    }
+}

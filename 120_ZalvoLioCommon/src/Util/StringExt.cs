@@ -1,0 +1,148 @@
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace ZalvoLio.Common.Util
+{
+    /// <summary>
+    /// 字符串扩展. Except where noted, a null string throws NullReferenceException as the
+    /// string methods do, so callers pass empty text instead of null.
+    /// </summary>
+    public static class StringExt
+    {
+        private static readonly Regex HtmlTagRegex = new Regex(@"<[^>]*>", RegexOptions.Compiled);
+        private static readonly Regex HtmlBreakRegex = new Regex(@"<\s*br\s*/?\s*>|<\s*/\s*(p|div|li|tr|h[1-6])\s*>", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// 去除SQL注入字符: the single quote, ';', "--", "/*" and "*/" are removed, so the text
+        /// can stand inside a quoted SQL literal. "O'Neil; --x" becomes "ONeil x".
+        /// </summary>
+        public static string ReplaceSqlInjectChar(this string str)
+        {
+            return str.Replace("'", string.Empty)
+                      .Replace(";", string.Empty)
+                      .Replace("--", string.Empty)
+                      .Replace("/*", string.Empty)
+                      .Replace("*/", string.Empty);
+        }
+
+        /// <summary>
+        /// 去除HTML标签, keeping the text between them ("&lt;p&gt;Hello&lt;/p&gt;" gives "Hello");
+        /// entities such as &amp;nbsp; are left as they are. Null or empty text is returned as is.
+        /// </summary>
+        public static string ClearHtml(this string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            return HtmlTagRegex.Replace(str, string.Empty);
+        }
+
+        /// <summary>
+        /// 是否含有HTML标签.
+        /// </summary>
+        public static bool HasHtml(this string str)
+        {
+            return !string.IsNullOrEmpty(str) && HtmlTagRegex.IsMatch(str);
+        }
+
+        /// <summary>
+        /// 去除换行: CR and LF are removed. Null or empty text is returned as is.
+        /// </summary>
+        public static string ClearLine(this string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            return str.Replace("\r", string.Empty).Replace("\n", string.Empty);
+        }
+
+        /// <summary>
+        /// 将换行替换为&lt;br/&gt;: "\r\n", "\n" and a lone "\r" each become one "&lt;br/&gt;".
+        /// Null or empty text is returned as is.
+        /// </summary>
+        public static string LineToBR(this string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            return str.Replace("\r\n", "<br/>").Replace("\n", "<br/>").Replace("\r", "<br/>");
+        }
+
+        /// <summary>
+        /// 生成手机端显示的纯文本: line breaks, paragraph and block ends become "\n", other tags
+        /// are removed and HTML entities are decoded ("&lt;p&gt;a&amp;amp;b&lt;/p&gt;x" gives
+        /// "a&amp;b\nx"). Null or empty text is returned as is.
+        /// </summary>
+        public static string HtmlDataClearingForMobile(this string str)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            string text = HtmlBreakRegex.Replace(str, "\n");
+            text = HtmlTagRegex.Replace(text, string.Empty);
+            return HttpUtility.HtmlDecode(text).Replace('\u00a0', ' ').Trim();
+        }
+
+        /// <summary>
+        /// 转义后放入JSON或单引号JavaScript字符串: backslash, both quotes, CR, LF and tab are
+        /// escaped with a backslash. Null gives an empty string.
+        /// </summary>
+        public static string ReplaceJsonEscapeChar(this string str)
+        {
+            if (str == null)
+            {
+                return string.Empty;
+            }
+            return str.Replace("\\", "\\\\")
+                      .Replace("'", "\\'")
+                      .Replace("\"", "\\\"")
+                      .Replace("\r", "\\r")
+                      .Replace("\n", "\\n")
+                      .Replace("\t", "\\t");
+        }
+
+        /// <summary>
+        /// Base64编码(UTF-8).
+        /// </summary>
+        public static string Base64Encode(this string str)
+        {
+            return Base64Encode(str, "utf-8");
+        }
+
+        /// <summary>
+        /// 按指定编码名称(如"utf-8")进行标准Base64编码.
+        /// </summary>
+        public static string Base64Encode(this string str, string encodingName)
+        {
+            return Convert.ToBase64String(Encoding.GetEncoding(encodingName).GetBytes(str));
+        }
+
+        /// <summary>
+        /// MD5哈希: 32 lowercase hex digits of the UTF-8 bytes; blank text is returned as is.
+        /// </summary>
+        public static string GetMd5HashCode(this string str)
+        {
+            if (string.IsNullOrWhiteSpace(str))
+            {
+                return str;
+            }
+            using (MD5 md5 = MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(str));
+                StringBuilder sb = new StringBuilder(hash.Length * 2);
+                foreach (byte b in hash)
+                {
+                    sb.Append(b.ToString("x2"));
+                }
+                return sb.ToString();
+            }
+        }
+    }
+}
