@@ -12,6 +12,7 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using Resources = ZalvoLio.Common.Resources;
 
 #endregion
 

@@ -10,7 +10,6 @@ using ZalvoLio.Common.Utility;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.CommonConstants;
 using ZalvoLio.Model;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.TreeManage;

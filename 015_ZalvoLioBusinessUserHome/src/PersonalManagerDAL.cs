@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Business.UserHome
 {

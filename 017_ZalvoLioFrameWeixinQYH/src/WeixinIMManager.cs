@@ -1,5 +1,4 @@
 using ZalvoLio.Frame.Http;
-using ZalvoLio.Frame.WeixinQYH.Crypt;
 using ZalvoLio.Frame.WeixinQYH.IMMessage;
 using ZalvoLio.Frame.WeixinQYH.Model;
 using Newtonsoft.Json;

@@ -10,7 +10,6 @@ using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.PubBusiness.Models;
 
 namespace ZalvoLio.Plugin.WorkAttendance

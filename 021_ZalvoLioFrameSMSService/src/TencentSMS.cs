@@ -5,6 +5,7 @@ using System.Text;
 using Newtonsoft.Json;
 using System.IO;
 using System.Security.Cryptography;
+using ZalvoLio.Frame.Http;
 
 namespace ZalvoLio.Frame.SMSService
 {

@@ -12,7 +12,6 @@ using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.LoginUserInfo;
 
 namespace ZalvoLio.Business.Flow
 {

@@ -8,6 +8,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Common.Resources;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Business.Flow
 {

@@ -2,7 +2,6 @@ using ZalvoLio.Frame.Common;
 using System;
 using System.Linq;
 using System.Diagnostics;
-using ZalvoLio.Frame.Logger;
 using System.Security.Cryptography.X509Certificates;
 using ICSharpCode.SharpZipLib.Zip;
 

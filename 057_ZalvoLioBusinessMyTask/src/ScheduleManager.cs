@@ -8,7 +8,6 @@ namespace ZalvoLio.Business.MyTask
     using UILang = ZalvoLio.Common.Resources.UILang;
     using ZalvoLio.Common.Util;
     using ZalvoLio.Frame.Configuration;
-    using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;
     using ZalvoLio.PubBusiness.CoObject;
     using ZalvoLio.PubBusiness.CommonBusiness;

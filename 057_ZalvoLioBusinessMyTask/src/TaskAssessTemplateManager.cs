@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using System.Data;
 

@@ -12,7 +12,6 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.WechatJsonModel;
 using ZalvoLio.Common.WebServiceModel;
 using ZalvoLio.DataBaseUtility;
-using ZalvoLio.Frame.Configuration.Config.DistrTargetConfig;
 using ZalvoLio.Model;
 using ZalvoLio.Model.DistrTarget;
 using ZalvoLio.PubBusiness.BasicInfoManage;

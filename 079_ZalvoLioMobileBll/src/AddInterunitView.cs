@@ -11,7 +11,6 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Tree;
 using ZalvoLio.Business.OA;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Mobile.Map;
 using Newtonsoft.Json;

@@ -8,7 +8,6 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Frame;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Mobile.Map;
 
 namespace ZalvoLio.Mobile.Bll

@@ -3,7 +3,6 @@ using ZalvoLio.Common;
 using ZalvoLio.Frame;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Tree;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model.Mobile;
 using ZalvoLio.Mobile.Map;
 using Newtonsoft.Json;

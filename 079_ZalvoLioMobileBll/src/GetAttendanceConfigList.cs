@@ -2,7 +2,6 @@ using ZalvoLio.Common;
 using ZalvoLio.Frame;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model.Query;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Dict;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Mobile.Map;
 using Newtonsoft.Json;
 

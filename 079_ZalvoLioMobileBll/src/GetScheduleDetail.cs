@@ -1,5 +1,4 @@
 using ZalvoLio.Common.Util;
-using ZalvoLio.Frame.Base;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model;
 using ZalvoLio.Model;

@@ -1,4 +1,3 @@
-using ZalvoLio.Frame.Base;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Integral;

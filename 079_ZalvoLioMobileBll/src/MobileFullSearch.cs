@@ -10,7 +10,6 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Model.Mobile;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Business.SalesManage;
-using ZalvoLio.LoginUserInfo;
 using Newtonsoft.Json;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Dict;

@@ -6,7 +6,6 @@ using ZalvoLio.Frame;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Flow;
 using ZalvoLio.PubBusiness.Tree;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model.Mobile;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model;

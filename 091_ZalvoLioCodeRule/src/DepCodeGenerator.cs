@@ -1,7 +1,6 @@
 using ZalvoLio.Frame.CodeRule;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Extend;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Frame.CodeRule.ExtentionMethods;
 using System.Text.RegularExpressions;
 

@@ -3,7 +3,6 @@ using ZalvoLio.Frame.CodeRule;
 using ZalvoLio.Common;
 using System.Reflection;
 using ZalvoLio.Common.Extend;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Frame.CodeRule.ExtentionMethods;
 using System.Text.RegularExpressions;
 

@@ -7,6 +7,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Business.SalesManage
 {

@@ -6,7 +6,6 @@ using ZalvoLio.BaseClass;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Common.Util;

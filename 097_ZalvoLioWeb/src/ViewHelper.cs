@@ -6,7 +6,6 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.Plugin;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Comment;

@@ -8,7 +8,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 
 using ZalvoLio.Model;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;

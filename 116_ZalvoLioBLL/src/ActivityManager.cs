@@ -6,7 +6,8 @@ using System.Text;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Reflection;
 
 namespace ZalvoLio.BLL
@@ -55,7 +56,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -106,7 +107,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -157,7 +158,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -207,7 +208,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -232,7 +233,7 @@ namespace ZalvoLio.BLL
                 }
                 else
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.FlowManage.ACTIVITY_NOTFOUND, null, -1);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.ACTIVITY_NOTFOUND, null, -1);
                 }
             }
             catch (CrmCustomException)
@@ -241,7 +242,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -270,7 +271,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -293,7 +294,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -324,7 +325,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -366,15 +367,15 @@ namespace ZalvoLio.BLL
                     ActivityDetail oldInfo = GetActivityDetail(model.TypeID);
                     if (oldInfo.CheckStatus == CheckStateType.Checking)
                     {
-                        throw new BusinessException(ZalvoLio.Resources.UILang.FlowManage.ACTIVITY_SIGNING_NOT_EDIT, null, -1);
+                        throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.ACTIVITY_SIGNING_NOT_EDIT, null, -1);
                     }
                     if (oldInfo.CheckStatus == CheckStateType.Checked)
                     {
-                        throw new BusinessException(ZalvoLio.Resources.UILang.FlowManage.ACTIVITY_SIGNED_NOT_EDIT, null, -1);
+                        throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.ACTIVITY_SIGNED_NOT_EDIT, null, -1);
                     }
                     if (oldInfo.CheckStatus == CheckStateType.Vetoed)
                     {
-                        throw new BusinessException(ZalvoLio.Resources.UILang.FlowManage.ACTIVITY_VETO_NOT_EDIT, null, -1);
+                        throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.ACTIVITY_VETO_NOT_EDIT, null, -1);
                     }
 
                     ActivityManagerDAL dal = new ActivityManagerDAL();
@@ -411,7 +412,7 @@ namespace ZalvoLio.BLL
                     {
                         if (dal.SelectActivityTotal() >= 100)
                         {
-                            throw new BusinessException(String.Format(ZalvoLio.Resources.UILang.Base.TrialVer_MAXData_INFO, "工作活动", 100), null, -1);
+                            throw new BusinessException(String.Format(ZalvoLio.Common.Resources.UILang.Base.TrialVer_MAXData_INFO, "工作活动", 100), null, -1);
                         }
                     }
 
@@ -538,7 +539,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -578,7 +579,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -607,7 +608,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -702,7 +703,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -757,7 +758,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -852,7 +853,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -909,7 +910,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -937,7 +938,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -959,7 +960,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -984,7 +985,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }
@@ -1072,7 +1073,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception exp)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exp));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exp));
                 throw new ProgramException(exp.Message, null, -1);
             }
         }

@@ -3,12 +3,14 @@ using ZalvoLio.DAL;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Web;
 using System.IO;
 using System.Configuration;
 using System.Collections;
 using System.Linq;
+using Resources = ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     public class AnnexManager : CrmBllBase

@@ -4,9 +4,11 @@ using System.Linq;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using System.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.Configuration;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.BLL
 {

@@ -1,7 +1,8 @@
 using System;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Collections.Generic;
 using System.Collections;
 using ZalvoLio.DAL;

@@ -7,8 +7,9 @@ using System.Text;
 
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using UIException = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using UIException = ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.BLL

@@ -1,7 +1,8 @@
 using ZalvoLio.DAL;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,7 +1,8 @@
 using System;
 using System.Messaging;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.SessionMap;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;

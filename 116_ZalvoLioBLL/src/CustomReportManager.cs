@@ -2,8 +2,9 @@ namespace ZalvoLio.BLL
 {
     using ZalvoLio.DAL;
     using ZalvoLio.Model;
-    using ZalvoLio.Resources.UILang;
-    using ZalvoLio.Util;
+    using static ZalvoLio.Common.Resources.UILang;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using System;
     using System.Collections.Generic;
     using System.Data;

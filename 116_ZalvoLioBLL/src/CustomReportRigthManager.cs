@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.DAL;
 using ZalvoLio.ProductModules;
 
@@ -39,7 +40,7 @@ namespace ZalvoLio.BLL
 
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -91,7 +92,7 @@ namespace ZalvoLio.BLL
 
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -119,7 +120,7 @@ namespace ZalvoLio.BLL
 
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -146,7 +147,7 @@ namespace ZalvoLio.BLL
 
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
 
@@ -181,7 +182,7 @@ namespace ZalvoLio.BLL
 
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -209,7 +210,7 @@ namespace ZalvoLio.BLL
 
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -236,7 +237,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
 
@@ -266,7 +267,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
 

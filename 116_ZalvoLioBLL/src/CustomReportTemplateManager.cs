@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
 
 namespace ZalvoLio.BLL

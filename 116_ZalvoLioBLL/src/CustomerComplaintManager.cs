@@ -5,8 +5,9 @@ using System.Linq;
 using System.Web;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     public class CustomerComplaintManager : CrmBllBase

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.BLL
 {

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using System.Data;
 
 namespace ZalvoLio.BLL

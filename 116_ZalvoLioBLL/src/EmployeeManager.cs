@@ -5,8 +5,9 @@ using System.Linq;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.BLL

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using ZalvoLio.DAL;
 using System.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.BLL

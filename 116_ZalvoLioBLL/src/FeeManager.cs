@@ -5,9 +5,10 @@ using System.Text;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Collections;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using System.Data.SqlClient;
 using ZalvoLio.Frame.Configuration;
 using System.Reflection;
@@ -439,7 +440,7 @@ namespace ZalvoLio.BLL
                 //修复费用不能重复编号
                 if (returnValue == "-101")
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.FlowManage.FEE_SERIALNUMBERISEXIST);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.FEE_SERIALNUMBERISEXIST);
                 }
 
                 
@@ -640,7 +641,7 @@ namespace ZalvoLio.BLL
                 //修复费用不能重复编号
                 if (returnValue == "-101")
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.FlowManage.FEE_SERIALNUMBERISEXIST);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.FEE_SERIALNUMBERISEXIST);
                 }
                 #region 费用需要审批的通知代码逻辑处理
                 StringBuilder content = new StringBuilder();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
 using System.Data;
 using ZalvoLio.Model;

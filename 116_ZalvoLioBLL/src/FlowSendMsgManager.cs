@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Text;
 using ZalvoLio.Model;
 using System.Data;
-using ZalvoLio.Util.Helper;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 namespace ZalvoLio.BLL
 {
     /// <summary>

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

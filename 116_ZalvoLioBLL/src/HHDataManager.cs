@@ -1,9 +1,10 @@
 using System;
 using System.Data;
 using System.Collections.Generic;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
 
 namespace ZalvoLio.BLL

@@ -5,8 +5,9 @@ using System.Linq;
 
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using UILang = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using UILang = ZalvoLio.Common.Resources.UILang;
 using System.Net;
 
 namespace ZalvoLio.BLL

@@ -4,8 +4,9 @@ using System.Linq;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using System.Data;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.BehindTask;
 
 

@@ -30,7 +30,7 @@ namespace ZalvoLio.BLL
             {
                 DAL.Insert(employeeId, num);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 // Custom exceptions already carry a user-facing message, so they are rethrown
                 // as-is and not logged here.
@@ -38,10 +38,10 @@ namespace ZalvoLio.BLL
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 // Only the message survives into ProgramException; the full stack trace exists
                 // only in the log entry written above.
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             } 
         }
 
@@ -58,14 +58,14 @@ namespace ZalvoLio.BLL
                 // deleting the employee's whole record.
                 DAL.Delete(employeeId, num);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             } 
         }
 
@@ -81,14 +81,14 @@ namespace ZalvoLio.BLL
                 // so callers can check before adding a second one.
                 return DAL.IsExistRecord(employeeId, action, cobjectType, cobjectId);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             } 
         }
 
@@ -107,14 +107,14 @@ namespace ZalvoLio.BLL
                 // callers are expected to check IsExistRecord first to avoid duplicates.
                 DAL.InsertIntegralRecord(employeeId, action, cobjectType, cobjectId, Rate, Integral);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             } 
         }
 
@@ -131,14 +131,14 @@ namespace ZalvoLio.BLL
             {
                 return DAL.SelectIntegralRecord(action, cobjectType, cobjectId);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             } 
         }
 
@@ -157,14 +157,14 @@ namespace ZalvoLio.BLL
                 // type and object id.
                 return DAL.SelectRateAverage(action, cobjectType, cobjectId);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             } 
         }
 
@@ -199,14 +199,14 @@ namespace ZalvoLio.BLL
                     List = list
                 };
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
     }

@@ -4,8 +4,9 @@ using System.Data;
 
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.BLL
 {

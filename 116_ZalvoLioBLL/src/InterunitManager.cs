@@ -8,8 +8,9 @@ using ZalvoLio.DAL;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using Res = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using Res = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.BLL
 {

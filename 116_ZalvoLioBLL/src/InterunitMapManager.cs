@@ -1,7 +1,8 @@
 using System.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.DAL;
 
 namespace ZalvoLio.BLL

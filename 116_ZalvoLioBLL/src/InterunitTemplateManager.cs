@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 
 

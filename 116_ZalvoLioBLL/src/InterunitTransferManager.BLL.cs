@@ -6,8 +6,9 @@ using System.Text;
 
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 
 

@@ -14,8 +14,8 @@ namespace ZalvoLio.BLL
         /// <summary>
         /// 获得K3元数据表树型目录（仅客户、供应商）
         /// </summary>
-        /// <exception cref="ZalvoLio.Util.CrmCustomException">用户自定义异常</exception>
-        /// <exception cref="ZalvoLio.Util.ProgramException">未知异常</exception>
+        /// <exception cref="ZalvoLio.Common.Exception.CrmCustomException">用户自定义异常</exception>
+        /// <exception cref="ZalvoLio.Common.Exception.ProgramException">未知异常</exception>
         public DataTable SelectList(TreeTypeInfo typeInfo)
         {
             try
@@ -37,14 +37,14 @@ namespace ZalvoLio.BLL
                     }
                 };
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -116,14 +116,14 @@ namespace ZalvoLio.BLL
             {
                 return new K3ManagerDAL().SelectErpDayBook(btypeId, startDate, endDate);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -168,14 +168,14 @@ namespace ZalvoLio.BLL
                 }
                 return billList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         /// <summary>
@@ -200,14 +200,14 @@ namespace ZalvoLio.BLL
                 }
                 return billList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         /// <summary>
@@ -232,14 +232,14 @@ namespace ZalvoLio.BLL
                 }
                 return billList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         /// <summary>
@@ -264,14 +264,14 @@ namespace ZalvoLio.BLL
                 }
                 return billList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -289,14 +289,14 @@ namespace ZalvoLio.BLL
                 // which the catch below logs and rethrows as ProgramException.
                 return new K3IncomeInfo(table.Rows[0]);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -314,14 +314,14 @@ namespace ZalvoLio.BLL
                 // null return.
                 return new K3PaymentInfo(table.Rows[0]);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -338,14 +338,14 @@ namespace ZalvoLio.BLL
                 // A missing sales bill id surfaces as ProgramException through the Rows[0] access.
                 return new K3SellInfo(table.Rows[0]);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -363,14 +363,14 @@ namespace ZalvoLio.BLL
                 // access.
                 return new K3PurchaseInfo(table.Rows[0]);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -396,14 +396,14 @@ namespace ZalvoLio.BLL
                 }
                 return gridList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -427,14 +427,14 @@ namespace ZalvoLio.BLL
                 }
                 return gridList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -458,14 +458,14 @@ namespace ZalvoLio.BLL
                 }
                 return gridList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -489,14 +489,14 @@ namespace ZalvoLio.BLL
                 }
                 return gridList;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
     }

@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using System.Data;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 
 namespace ZalvoLio.BLL

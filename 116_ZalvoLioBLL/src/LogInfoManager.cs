@@ -4,9 +4,10 @@ using System.Data.Common;
 using System.Collections.Generic;
 
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     public class LogInfoManager : CrmBllBase

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using UILang = ZalvoLio.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.BLL
 {

@@ -2,11 +2,12 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     /// <summary>

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.BLL

@@ -4,8 +4,10 @@ using System.Linq;
 using System.Data;
 using ZalvoLio.DAL;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

@@ -14,7 +14,8 @@ using System.Data;
 
 
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 using ZalvoLio.Model;
 
@@ -82,12 +83,12 @@ namespace ZalvoLio.BLL
 
                 if (string.IsNullOrWhiteSpace(msg.Content))
 
-                    throw new BusinessException(ZalvoLio.Resources.UILang.CrmIm.CHATCONTENT_ISEMPTY, null, 100);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.CrmIm.CHATCONTENT_ISEMPTY, null, 100);
 
                 // Content longer than 1000 characters is rejected before anything is stored.
                 if (msg.Content.Length > 1000)
 
-                    throw new BusinessException(ZalvoLio.Resources.UILang.CrmIm.CHATCONTENT_TOOLEN);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.CrmIm.CHATCONTENT_TOOLEN);
 
 
 
@@ -324,7 +325,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -472,7 +473,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -546,7 +547,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -592,7 +593,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -632,7 +633,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -672,7 +673,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -712,7 +713,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -796,7 +797,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -888,7 +889,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -934,7 +935,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1002,7 +1003,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1048,7 +1049,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1092,7 +1093,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1156,7 +1157,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1216,7 +1217,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1288,7 +1289,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1334,7 +1335,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -1380,7 +1381,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 

@@ -3,11 +3,12 @@ using System.Linq;
 using System.Data;
 using System.Text;
 using System.Data.SqlClient;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Collections.Generic;
 
 namespace ZalvoLio.BLL
@@ -90,7 +91,7 @@ namespace ZalvoLio.BLL
                 {
                     if (contentForm == null || contentForm.Keys.Count <= 0)
                     {
-                        throw new BusinessException(ZalvoLio.Resources.UILang.ActionManage.TASK_FORMFIELD_ISEMPTY);
+                        throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASK_FORMFIELD_ISEMPTY);
                     }
                     fm = new FormValueManager();
                     allocFormValueId = fm.SetValue((int)task.ContentForm, task.TypeID, FormDataType.我的目标, contentForm);
@@ -154,7 +155,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -279,7 +280,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -310,7 +311,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -381,7 +382,7 @@ namespace ZalvoLio.BLL
                 {
                     if (contentForm == null || contentForm.Keys.Count <= 0)
                     {
-                        throw new BusinessException(ZalvoLio.Resources.UILang.ActionManage.TASK_FORMFIELD_ISEMPTY);
+                        throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASK_FORMFIELD_ISEMPTY);
                     }
                     fm = new FormValueManager();
                     allocFormValueId = fm.SetValue((int)task.ContentForm, task.TypeID, FormDataType.我的目标, contentForm);
@@ -451,7 +452,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -485,7 +486,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -512,7 +513,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         
         }
@@ -534,7 +535,7 @@ namespace ZalvoLio.BLL
                 // get a null goal back.
                 if (dr==null)
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.ActionManage.TASK_NOTFIND);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASK_NOTFIND);
                 }
                 return new MyTaskDetailInfo(dr);
             }
@@ -545,7 +546,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -635,7 +636,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -663,7 +664,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -699,7 +700,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -710,7 +711,7 @@ namespace ZalvoLio.BLL
         private void VerifyMyTaskInfo(MyTaskBaseInfo task)
         {
             // Subject is the only required field. Whitespace-only subjects are rejected.
-            if (string.IsNullOrWhiteSpace(task.Subject)) throw new BusinessException(ZalvoLio.Resources.UILang.ActionManage.TASK_SUBJECT_NOTEMPTY);
+            if (string.IsNullOrWhiteSpace(task.Subject)) throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASK_SUBJECT_NOTEMPTY);
         }
         /// <summary>
         /// 目标初始化
@@ -760,7 +761,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -784,7 +785,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         #endregion
@@ -805,7 +806,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -823,7 +824,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -847,7 +848,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -874,7 +875,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         public List<SalesTaskInfo> GetMyTaskCoSalesTaskList(string myTaskTypeId)
@@ -896,7 +897,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         public List<FeeInfo> GetMyTaskCoFeeList(string myTaskTypeId)
@@ -918,7 +919,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         public List<MyTaskBaseInfo> GetMyEventTaskCoMyTask(string taskTypeId)
@@ -940,7 +941,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         
@@ -1007,7 +1008,7 @@ namespace ZalvoLio.BLL
             {
                 if (string.IsNullOrWhiteSpace(postil.Content))
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.ActionManage.POSTIL_NOTEMPTY);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.POSTIL_NOTEMPTY);
                 }
                 DAL.InsertMyTaskComment(postil);
 
@@ -1047,7 +1048,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -1062,7 +1063,7 @@ namespace ZalvoLio.BLL
             {
                 if (string.IsNullOrWhiteSpace(postil.Content))
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.ActionManage.POSTIL_NOTEMPTY);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.POSTIL_NOTEMPTY);
                 }
                 // A null FormID is treated as 0, which selects the plain summary path below.
                 if (postil.FormID == null)
@@ -1135,7 +1136,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -1200,7 +1201,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         /// <summary>
@@ -1257,7 +1258,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)
             {
                 base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         #endregion

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Resources;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.BLL
 {

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data;
 using ZalvoLio.DAL;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

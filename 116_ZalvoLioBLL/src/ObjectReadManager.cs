@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
+using static ZalvoLio.Common.Resources.UILang;
 
 
 namespace ZalvoLio.BLL

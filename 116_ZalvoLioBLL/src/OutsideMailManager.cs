@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.BehindTask;
 using System.Data;
 

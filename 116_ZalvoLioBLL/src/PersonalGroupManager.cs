@@ -5,8 +5,9 @@ using System.Text;
 using ZalvoLio.DAL;
 using System.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 
 namespace ZalvoLio.BLL

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using UILang = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using UILang = ZalvoLio.Common.Resources.UILang;
 using System.Data;
 using System.Collections.Concurrent;
 

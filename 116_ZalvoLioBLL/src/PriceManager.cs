@@ -4,8 +4,9 @@ using System.Text;
 using System.Data;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Configuration;
 using System.Collections;
 
@@ -525,7 +526,7 @@ namespace ZalvoLio.BLL
                         {
                             // BusinessException is a CrmCustomException path here. It passes
                             // through the outer catch unwrapped and unlogged.
-                            throw new BusinessException(string.Format(ZalvoLio.Resources.UILang.Base.TrialVer_MAXData_INFO, "报价", 100));
+                            throw new BusinessException(string.Format(ZalvoLio.Common.Resources.UILang.Base.TrialVer_MAXData_INFO, "报价", 100));
                         }
                     }
                     #endregion

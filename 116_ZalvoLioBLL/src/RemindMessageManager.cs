@@ -1,6 +1,7 @@
 using System;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
 

@@ -7,8 +7,9 @@ using System.Collections;
 
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Configuration;
 

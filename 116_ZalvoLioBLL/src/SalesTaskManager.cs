@@ -4,8 +4,9 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using System.Configuration;
 using ZalvoLio.DAL;
 using System.Collections;
@@ -14,7 +15,7 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.Const;
 using System.Web;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     public class SalesTaskManager : CrmBllBase

@@ -4,8 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using System.Configuration;
 
 namespace ZalvoLio.BLL
@@ -53,12 +54,12 @@ namespace ZalvoLio.BLL
                 // refused.
                 if (ZalvoLio.Frame.Configuration.Configuration.Instance.isTrialVer && DAL.SelectScheduleTotal() >= 100)
                 {
-                    throw new ZalvoLio.Util.BusinessException(string.Format(ZalvoLio.Resources.UILang.Base.TrialVer_MAXData_INFO, "日程", 100));
+                    throw new ZalvoLio.Common.Exception.BusinessException(string.Format(ZalvoLio.Common.Resources.UILang.Base.TrialVer_MAXData_INFO, "日程", 100));
                 }
 
                 if (string.IsNullOrWhiteSpace(newInfo.Subject))
                 {
-                    throw new ZalvoLio.Util.BusinessException(UILang.ActionManage.SCHEDULE_SUBJECT_NOTEMPTY);
+                    throw new ZalvoLio.Common.Exception.BusinessException(UILang.ActionManage.SCHEDULE_SUBJECT_NOTEMPTY);
                 }
 
                 // This must run before the insert so that no nullable column goes in empty. It
@@ -164,14 +165,14 @@ namespace ZalvoLio.BLL
                 #endregion
 
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -191,7 +192,7 @@ namespace ZalvoLio.BLL
             {
                 if (string.IsNullOrWhiteSpace(newInfo.Subject))
                 {
-                    throw new ZalvoLio.Util.BusinessException(UILang.ActionManage.SCHEDULE_SUBJECT_NOTEMPTY);
+                    throw new ZalvoLio.Common.Exception.BusinessException(UILang.ActionManage.SCHEDULE_SUBJECT_NOTEMPTY);
                 }
 
                 //为模型缺少的数据赋初始值，防止修改时，模型中缺少数据。把数据库中相应字段的值变成NULL。
@@ -259,14 +260,14 @@ namespace ZalvoLio.BLL
                 #endregion
 
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -294,14 +295,14 @@ namespace ZalvoLio.BLL
                 coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, typeid, ZalvoLio.Model.CrmBizObjectType.Mytask, eventTaskLst);
                 coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, typeid, ZalvoLio.Model.CrmBizObjectType.SalesTask, salesTaskLst);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -333,14 +334,14 @@ namespace ZalvoLio.BLL
 
                 DAL.DeleteSchedules(typeIds);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -358,18 +359,18 @@ namespace ZalvoLio.BLL
                 // user-facing message rather than a logged error.
                 if (row == null)
                 {
-                    throw new ZalvoLio.Util.BusinessException(UILang.ActionManage.SCHEDULE_NOTFIND);
+                    throw new ZalvoLio.Common.Exception.BusinessException(UILang.ActionManage.SCHEDULE_NOTFIND);
                 }
                 return new ZalvoLio.Model.ScheduleDetailInfo(row);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -400,14 +401,14 @@ namespace ZalvoLio.BLL
                     List = list
                 };
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -431,14 +432,14 @@ namespace ZalvoLio.BLL
                 }
                 return list;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -467,14 +468,14 @@ namespace ZalvoLio.BLL
                 }
                 return result;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -580,14 +581,14 @@ namespace ZalvoLio.BLL
                     List = list
                 };
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -608,14 +609,14 @@ namespace ZalvoLio.BLL
                 }
                 return list;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -632,14 +633,14 @@ namespace ZalvoLio.BLL
                 // subject and comment checks.
                 DAL.UpdateResult(typeid, result);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -657,14 +658,14 @@ namespace ZalvoLio.BLL
                 // replace delete the old receivers first.
                 DAL.SetScheduleCoEmployee(scheduleTypeId, employeeType, employeeTypeIds);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -679,14 +680,14 @@ namespace ZalvoLio.BLL
             {
                 DAL.DelScheduleCoEmployee(scheduleTypeId, employeeType);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -708,14 +709,14 @@ namespace ZalvoLio.BLL
                 }
                 return list;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -739,14 +740,14 @@ namespace ZalvoLio.BLL
                 }
                 return list;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -768,14 +769,14 @@ namespace ZalvoLio.BLL
                 }
                 return list;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -797,14 +798,14 @@ namespace ZalvoLio.BLL
                 }
                 return list;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -830,14 +831,14 @@ namespace ZalvoLio.BLL
                     return null;
                 }
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -851,7 +852,7 @@ namespace ZalvoLio.BLL
             {
                 if (string.IsNullOrWhiteSpace(postil.Content))
                 {
-                    throw new ZalvoLio.Util.BusinessException(UILang.ActionManage.POSTIL_NOTEMPTY);
+                    throw new ZalvoLio.Common.Exception.BusinessException(UILang.ActionManage.POSTIL_NOTEMPTY);
                 }
 
                 // The comment is stored before the appointment is looked up. If the appointment is
@@ -896,14 +897,14 @@ namespace ZalvoLio.BLL
 
 
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -937,14 +938,14 @@ namespace ZalvoLio.BLL
                 }
                 return list;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
         #endregion

@@ -80,8 +80,8 @@ namespace ZalvoLio.BLL
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 

@@ -12,8 +12,9 @@ using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
 using System.Data;
 

@@ -4,8 +4,9 @@ using System.Web;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using System.Data;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

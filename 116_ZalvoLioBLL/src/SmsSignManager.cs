@@ -1,5 +1,6 @@
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.BLL

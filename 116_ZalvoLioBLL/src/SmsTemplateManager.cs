@@ -4,10 +4,11 @@ using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using ZalvoLio.Utility;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Messages;
 using ZalvoLio.SessionMap;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.BLL
 {

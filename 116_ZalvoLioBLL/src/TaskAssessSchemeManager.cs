@@ -5,8 +5,9 @@ using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.Messages;
 using ZalvoLio.SessionMap;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Utility;
 using System.Data;
 

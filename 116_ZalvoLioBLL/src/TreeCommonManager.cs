@@ -3,9 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
-using UILang = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 namespace ZalvoLio.BLL
 {
     /// <summary>

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
-using resx = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using resx = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.BLL
 {

@@ -11,7 +11,8 @@ using System.Data;
 
 
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 using ZalvoLio.Model;
 
@@ -90,15 +91,15 @@ namespace ZalvoLio.BLL
 
                         case UserAuthenticationErrorType.AccountNotExists:
 
-                            throw new BusinessException(ZalvoLio.Resources.UILang.Login.NOT_FIND_OPERATOR);
+                            throw new BusinessException(ZalvoLio.Common.Resources.UILang.Login.NOT_FIND_OPERATOR);
 
                         case UserAuthenticationErrorType.InvalidAccountOrPassword:
 
-                            throw new BusinessException(ZalvoLio.Resources.UILang.Login.ACCOUNTORPASSWRD_ERROR);
+                            throw new BusinessException(ZalvoLio.Common.Resources.UILang.Login.ACCOUNTORPASSWRD_ERROR);
 
                         case UserAuthenticationErrorType.FrozonAccount:
 
-                            throw new BusinessException(ZalvoLio.Resources.UILang.Login.ISLOCKLOGIN_ERROR);
+                            throw new BusinessException(ZalvoLio.Common.Resources.UILang.Login.ISLOCKLOGIN_ERROR);
 
                     }
 
@@ -122,7 +123,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -174,7 +175,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -216,7 +217,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -261,7 +262,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -297,7 +298,7 @@ namespace ZalvoLio.BLL
                 // other codes are not told apart.
                 if (result != 0)
 
-                    throw new BusinessException(string.Format("{0}", ZalvoLio.Resources.UILang.EmployeeManage.OLD_PASSWORD_ERROR));
+                    throw new BusinessException(string.Format("{0}", ZalvoLio.Common.Resources.UILang.EmployeeManage.OLD_PASSWORD_ERROR));
 
             }
 
@@ -311,7 +312,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -340,7 +341,7 @@ namespace ZalvoLio.BLL
                 // check is 10 >= 10, so the request is refused.
                 if (!ZalvoLio.ProductModules.ModuleValidateManager.Instance.IsModuleableVersion && GetUserTotal() >= ZalvoLio.Frame.Configuration.Configuration.Instance.PersonCount)
 
-                    throw new BusinessException(string.Format(ZalvoLio.Resources.UILang.EmployeeManage.USEROVER_INFO, ZalvoLio.Frame.Configuration.Configuration.Instance.PersonCount));
+                    throw new BusinessException(string.Format(ZalvoLio.Common.Resources.UILang.EmployeeManage.USEROVER_INFO, ZalvoLio.Frame.Configuration.Configuration.Instance.PersonCount));
 
 
 
@@ -350,7 +351,7 @@ namespace ZalvoLio.BLL
 
                 if (!base.CurrentUserInfo.IsAdmin)
 
-                    throw new BusinessException(ZalvoLio.Resources.UILang.EmployeeManage.EMPLOYEE_SETTING_ISNOTADMIN);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.EmployeeManage.EMPLOYEE_SETTING_ISNOTADMIN);
 
 
 
@@ -372,7 +373,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -402,7 +403,7 @@ namespace ZalvoLio.BLL
 
                 if (!base.CurrentUserInfo.IsAdmin)
 
-                    throw new BusinessException(ZalvoLio.Resources.UILang.EmployeeManage.EMPLOYEE_SETTING_ISNOTADMIN);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.EmployeeManage.EMPLOYEE_SETTING_ISNOTADMIN);
 
 
 
@@ -411,7 +412,7 @@ namespace ZalvoLio.BLL
                 // switch-off.
                 if (IsTodoList(typeId) && validateIsTodo)
 
-                    throw new BusinessException(ZalvoLio.Resources.UILang.EmployeeManage.NOT_SET_INACTIVE);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.EmployeeManage.NOT_SET_INACTIVE);
 
 
 
@@ -431,7 +432,7 @@ namespace ZalvoLio.BLL
 
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -545,7 +546,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 
@@ -581,7 +582,7 @@ namespace ZalvoLio.BLL
             catch (Exception ex)  //捕捉内部异常
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
 
                 throw new ProgramException(ex.Message);
 

@@ -34,14 +34,14 @@ namespace ZalvoLio.BLL
             {
                 DAL.SetSize(Employee, PageName, region, width, height);
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -104,14 +104,14 @@ namespace ZalvoLio.BLL
                 Reader.Dispose();
                 return returnValue;
             }
-            catch (ZalvoLio.Util.CrmCustomException)
+            catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
                 throw;
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             } 
         }
     }

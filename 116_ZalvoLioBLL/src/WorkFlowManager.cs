@@ -1,3 +1,4 @@
+using Resources = ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     #region  引用命名空间
@@ -8,8 +9,9 @@ namespace ZalvoLio.BLL
     using ZalvoLio.DAL;
     using ZalvoLio.Frame.Configuration;
     using ZalvoLio.Model;
-    using ZalvoLio.Resources.UILang;
-    using ZalvoLio.Util;
+    using static ZalvoLio.Common.Resources.UILang;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using ZalvoLio.Frame.Const;
 
     #endregion  引用命名空间

@@ -1,5 +1,6 @@
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Collections.Generic;
 using System.Collections;
@@ -7,7 +8,7 @@ using System.Linq;
 using System.Data;
 using System.Web.UI;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {
@@ -38,7 +39,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -129,7 +130,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -162,7 +163,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -199,7 +200,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -228,7 +229,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -257,7 +258,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -296,7 +297,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -346,7 +347,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -377,7 +378,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -426,7 +427,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -474,7 +475,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -510,7 +511,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -546,7 +547,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -627,7 +628,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -656,7 +657,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
 
@@ -709,7 +710,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -737,7 +738,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -946,7 +947,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1064,7 +1065,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1090,7 +1091,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1127,7 +1128,7 @@ namespace ZalvoLio.BLL
                 // This method never returns false. A non-operator causes a BusinessException,
                 // which the CrmCustomException handler rethrows unchanged.
                 return this.DAL.hasOperater(employeeId) ? true :
-                    throw new BusinessException(ZalvoLio.Resources.UILang.EmployeeManage.EMPLOYEE_SETTING_EMPLOYEEISNOTOPERATOR, null, -1);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.EmployeeManage.EMPLOYEE_SETTING_EMPLOYEEISNOTOPERATOR, null, -1);
             }
             catch (CrmCustomException)
             {
@@ -1135,7 +1136,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1157,7 +1158,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1176,7 +1177,7 @@ namespace ZalvoLio.BLL
                 // The duplicate-name check runs before the employee id is validated, so an
                 // existing name is reported even if the id is empty.
                 if (dal.IsExist(GroupName))
-                    throw new BusinessException(ZalvoLio.Resources.UILang.SystemManage.USERGROUP_ISEXIST, null, -1);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.SystemManage.USERGROUP_ISEXIST, null, -1);
 
                 //判断Id是否有效
                 if (string.IsNullOrEmpty(EmployeeTypeId))
@@ -1190,7 +1191,7 @@ namespace ZalvoLio.BLL
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1217,7 +1218,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
 
@@ -1250,7 +1251,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1276,7 +1277,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1323,7 +1324,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1346,7 +1347,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1381,7 +1382,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1415,7 +1416,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -1515,7 +1516,7 @@ namespace ZalvoLio.BLL
             }
             catch (System.Data.Common.DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             

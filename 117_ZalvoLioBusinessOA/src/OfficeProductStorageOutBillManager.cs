@@ -7,7 +7,6 @@ using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Comment;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;

@@ -7,10 +7,11 @@ using System.Data.Common;
 using ZalvoLio.DAL;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Model;
-using UILang = ZalvoLio.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.CheckAndSign
 {

@@ -6,8 +6,9 @@ using System.Data.Common;
 
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using UILang = ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using UILang = ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 
 namespace ZalvoLio.CheckAndSign

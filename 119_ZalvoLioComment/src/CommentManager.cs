@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.Comment
@@ -55,14 +56,14 @@ namespace ZalvoLio.Comment
                 // missing type.
                 return new CommentManagerDAL().Insert(o);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -81,14 +82,14 @@ namespace ZalvoLio.Comment
             {
                 new CommentManagerDAL().Delete(idList);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -121,14 +122,14 @@ namespace ZalvoLio.Comment
             {
                 new CommentManagerDAL().Delete(type, typeids);
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -173,14 +174,14 @@ namespace ZalvoLio.Comment
 
                 return ret;
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }        
     }

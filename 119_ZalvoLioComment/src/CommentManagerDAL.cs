@@ -4,7 +4,8 @@ using System.Linq;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Comment
 {
@@ -63,7 +64,7 @@ namespace ZalvoLio.Comment
                     return Convert.ToInt64(ret);
                 }
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 // Custom exceptions pass up unchanged. Any other exception is logged, then wrapped
                 // in a ProgramException with code -1.
@@ -72,7 +73,7 @@ namespace ZalvoLio.Comment
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
         #endregion
@@ -91,14 +92,14 @@ namespace ZalvoLio.Comment
                     DbInstance.ExecuteNonQuery(cmd);
                 }
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -141,14 +142,14 @@ namespace ZalvoLio.Comment
                 }
 
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
         #endregion
@@ -178,14 +179,14 @@ namespace ZalvoLio.Comment
                     return dt;
                 }
             }
-            catch (ZalvoLio.Util.CrmCustomException ex)
+            catch (ZalvoLio.Common.Exception.CrmCustomException ex)
             {
                 throw ex;
             }
             catch (Exception ex)
             {
                 Logger.Write(ex);
-                throw new ZalvoLio.Util.ProgramException(ex.Message, null, -1);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
         #endregion

@@ -6,8 +6,9 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using System.Web;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 

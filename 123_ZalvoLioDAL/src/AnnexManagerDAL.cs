@@ -5,8 +5,9 @@ using System.Data;
 using System.Data.Common;
 using System.Text;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 #endregion
 

@@ -2,8 +2,9 @@ using System.Data;
 using System.Data.Common;
 using System.Text;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using UILang = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using UILang = ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.Db;
 using System;
 

@@ -5,9 +5,10 @@ using System.Data.Common;
 using System.Linq;
 using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
-using UILang = ZalvoLio.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {

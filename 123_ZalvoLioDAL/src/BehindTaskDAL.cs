@@ -8,8 +8,9 @@ using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 
 namespace ZalvoLio.DAL

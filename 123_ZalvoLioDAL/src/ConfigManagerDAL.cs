@@ -5,8 +5,9 @@ using System.Data;
 using System.Data.Common;
 using System.Text;
 
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using System.Linq;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.BehindTask;

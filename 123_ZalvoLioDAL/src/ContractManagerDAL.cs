@@ -4,9 +4,9 @@ using System.Text;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Base;
-using UILang = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.IO;
 using System.Web;
 using System.Security.Cryptography;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using System.Linq;
 using System.Data;
@@ -39,7 +40,7 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 // Only the message is carried forward and the inner exception is null, so the
                 // stack trace survives only in the log entry written above.
@@ -48,7 +49,7 @@ namespace ZalvoLio.DAL
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -86,14 +87,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -134,14 +135,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -168,14 +169,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -200,14 +201,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -234,14 +235,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -276,14 +277,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -307,14 +308,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }
@@ -340,14 +341,14 @@ namespace ZalvoLio.DAL
             catch (DbException ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
 
                 throw new ProgramException(ex.Message, null);
             }
             catch (Exception ex)
             {
                 Logger.Write(
-                    String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                    String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message, null);
             }
         }

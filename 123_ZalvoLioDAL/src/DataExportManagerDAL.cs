@@ -1,7 +1,8 @@
 using System;
 using System.Data;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Collections.Generic;
 
 namespace ZalvoLio.DAL

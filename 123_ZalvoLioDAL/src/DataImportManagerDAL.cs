@@ -6,9 +6,11 @@ using System.Data;
 using System.Data.OleDb;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data.Common;
 using System.Collections;
+using Resources = ZalvoLio.Common.Resources;
 
 
 namespace ZalvoLio.DAL

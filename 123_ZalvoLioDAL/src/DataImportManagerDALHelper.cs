@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {

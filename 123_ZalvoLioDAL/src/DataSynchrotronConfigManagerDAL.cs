@@ -1,6 +1,7 @@
 using System;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DBProvider;
 using System.Data;
 using System.Data.Common;
@@ -34,12 +35,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -71,12 +72,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -102,12 +103,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -139,12 +140,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -172,12 +173,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -206,12 +207,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -248,12 +249,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -280,12 +281,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -313,12 +314,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }

@@ -3,8 +3,9 @@ using System.Data;
 using System.Data.Common;
 using System.Text;
 using System.Collections.Generic;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 
 

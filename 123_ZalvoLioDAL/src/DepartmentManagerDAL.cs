@@ -2,8 +2,9 @@ using System;
 using System.Data;
 using System.Data.Common;
 
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Model;

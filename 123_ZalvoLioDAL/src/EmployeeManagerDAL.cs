@@ -8,8 +8,9 @@ using System.Text;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.DAL

@@ -2,7 +2,8 @@ using System;
 using System.Data;
 using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Db;
@@ -47,14 +48,14 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 // Only the message goes into ProgramException; the stack trace and inner details
                 // are kept only in the log entry written above.
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }
@@ -84,12 +85,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }
@@ -128,12 +129,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }
@@ -166,12 +167,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }
@@ -201,12 +202,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }
@@ -243,12 +244,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }
@@ -276,12 +277,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }
@@ -316,12 +317,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException exception)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, exception));
                 throw new ProgramException(exception.Message);
             }
             catch (Exception exception2)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
+                this.Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, exception2));
                 throw new ProgramException(exception2.Message);
             }
         }

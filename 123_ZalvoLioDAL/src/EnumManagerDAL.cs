@@ -9,8 +9,9 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using ZalvoLio.Frame;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {

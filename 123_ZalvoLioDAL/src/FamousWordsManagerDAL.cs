@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using System.Data.Common;
 using ZalvoLio.Model;
 using System.Data;

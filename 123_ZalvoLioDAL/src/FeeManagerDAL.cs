@@ -2,8 +2,9 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using System.Data.Common;
 

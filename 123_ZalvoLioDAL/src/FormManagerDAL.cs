@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Common;
 using System.Data;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.DAL

@@ -5,8 +5,9 @@ using System.Data.Common;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Frame.Log;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 
 namespace ZalvoLio.DAL

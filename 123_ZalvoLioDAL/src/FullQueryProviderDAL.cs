@@ -4,11 +4,12 @@ using System.Data.Common;
 using System.Linq;
 using System.Text;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Db;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Resources.UILang;
-using Lang = ZalvoLio.Resources.UILang.Base;
+using static ZalvoLio.Common.Resources.UILang;
+using Lang = ZalvoLio.Common.Resources.UILang.Base;
 
 namespace ZalvoLio.DAL
 {

@@ -3,14 +3,15 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Db;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Config;
-using Lang = ZalvoLio.Resources.UILang.Base;
+using Lang = ZalvoLio.Common.Resources.UILang.Base;
 
 namespace ZalvoLio.DAL
 {

@@ -3,13 +3,14 @@ using System.Linq;
 using ZalvoLio.Model;
 using System.Data;
 using System.Data.Common;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

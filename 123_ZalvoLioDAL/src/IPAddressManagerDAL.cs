@@ -4,8 +4,9 @@ using System.Data;
 using System.Text;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.BehindTask;
 
 namespace ZalvoLio.DAL

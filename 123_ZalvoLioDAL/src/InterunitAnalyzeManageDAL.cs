@@ -6,8 +6,9 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {
@@ -325,12 +326,12 @@ namespace ZalvoLio.DAL
                         if (item.Condition.ToLower() == "in")
                         {
                             var inCondition = item.Value.Split(',');
-                            List<string> arrStr = inCondition.Select(str => "'" + ZalvoLio.Util.StringExt.ReplaceSqlInjectChar(str) + "'").ToList();
+                            List<string> arrStr = inCondition.Select(str => "'" + ZalvoLio.Common.Util.StringExt.ReplaceSqlInjectChar(str) + "'").ToList();
                             errCodeCondition = string.Format("IN ({0})", string.Join(",", arrStr));
                         }
                         else
                         {
-                            errCodeCondition = string.Format("{0} '{1}' ", CheckOperator(item.Condition), ZalvoLio.Util.StringExt.ReplaceSqlInjectChar(item.Value));
+                            errCodeCondition = string.Format("{0} '{1}' ", CheckOperator(item.Condition), ZalvoLio.Common.Util.StringExt.ReplaceSqlInjectChar(item.Value));
                         }
 
                         switch (item.FieldName)
@@ -368,7 +369,7 @@ namespace ZalvoLio.DAL
 
                 using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_InterunitListForReport"))
                 {
-                    DbInstance.AddInParameter(cmd, "@chvKeywords", DbType.String, ZalvoLio.Util.StringExt.ReplaceSqlInjectChar(filter.Keywords));
+                    DbInstance.AddInParameter(cmd, "@chvKeywords", DbType.String, ZalvoLio.Common.Util.StringExt.ReplaceSqlInjectChar(filter.Keywords));
                     DbInstance.AddInParameter(cmd, "@chvStyle", DbType.String, filter.StyleTypeId);
                     DbInstance.AddInParameter(cmd, "@dtmDateLowerLimit", DbType.DateTime, filter.StartCreateDate);
                     DbInstance.AddInParameter(cmd, "@dtmDateUpperLimit", DbType.DateTime, filter.EndCreateDate);
@@ -383,7 +384,7 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(cmd, "@intIsSigned", DbType.Int32, -1);
 
                     DbInstance.AddInParameter(cmd, "@chvDepartment", DbType.String, filter.Department);
-                    DbInstance.AddInParameter(cmd, "@chvCreatorName", DbType.String, ZalvoLio.Util.StringExt.ReplaceSqlInjectChar(filter.CreatorName));
+                    DbInstance.AddInParameter(cmd, "@chvCreatorName", DbType.String, ZalvoLio.Common.Util.StringExt.ReplaceSqlInjectChar(filter.CreatorName));
                     DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
                     DbInstance.AddInParameter(cmd, "@chvSortField", DbType.String, sortStr);
                     DbInstance.AddInParameter(cmd, "@chvDelFlag", DbType.String, Convert.ToInt32(filter.IsDeleted).ToString());

@@ -1,6 +1,7 @@
 using System;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DBProvider;
 using System.Data;
 using System.Text;
@@ -100,12 +101,12 @@ namespace ZalvoLio.DAL
             {
                 // The full exception goes to the log, but only the message is carried into
                 // ProgramException.
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -160,12 +161,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -218,12 +219,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -252,12 +253,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -286,12 +287,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException sqlEx)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, sqlEx));
                 throw new ProgramException(sqlEx.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }

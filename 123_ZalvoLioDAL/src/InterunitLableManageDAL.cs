@@ -1,8 +1,9 @@
 using System;
 using System.Linq;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 using System.Data;
 
 namespace ZalvoLio.DAL
@@ -69,12 +70,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -104,12 +105,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -138,12 +139,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -169,12 +170,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -200,12 +201,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -247,12 +248,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -279,12 +280,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -340,12 +341,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -382,12 +383,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -430,12 +431,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }

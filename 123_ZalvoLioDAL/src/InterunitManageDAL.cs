@@ -6,10 +6,11 @@ using System.IO;
 using System.Linq;
 using System.Text;
 
-using ZalvoLio.Resources;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Resources;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {

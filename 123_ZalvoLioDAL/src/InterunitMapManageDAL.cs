@@ -1,8 +1,9 @@
 using System;
 using System.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {
@@ -45,12 +46,12 @@ namespace ZalvoLio.DAL
             {
                 // The log keeps the full exception text, while the rethrown ProgramException
                 // carries only the message.
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -83,12 +84,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -117,12 +118,12 @@ namespace ZalvoLio.DAL
             }
             catch (System.Data.Common.DbException dbex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, dbex));
                 throw new ProgramException(dbex.Message);
             }
             catch (Exception ex)
             {
-                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                this.Logger.Write(string.Format("{0}\r\n{1}", global::ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }

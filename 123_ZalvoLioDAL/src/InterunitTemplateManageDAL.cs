@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.DAL

@@ -5,14 +5,16 @@ using ZalvoLio.Frame.Configuration;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Frame.Db;
 using System.Data.Common;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.Config;
 using System.Data.SqlClient;
 using System.Data;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
+using Resources = ZalvoLio.Common.Resources;
 #endregion
 namespace ZalvoLio.DAL
 {

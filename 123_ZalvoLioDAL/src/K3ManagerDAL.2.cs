@@ -4,10 +4,11 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Resources;
-using ZalvoLio.Base;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using Resources = ZalvoLio.Common.Resources;
 
 #endregion
 

@@ -3,8 +3,9 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Db;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 

@@ -3,10 +3,11 @@ using System.Data;
 using System.Data.Common;
 using ZalvoLio.Frame.Config;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Db;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.DAL

@@ -1,13 +1,14 @@
 namespace ZalvoLio.DAL
 {
     using ZalvoLio.Model;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using System;
     using System.Collections.Generic;
     using System.Data;
     using System.Data.Common;
     using System.Runtime.CompilerServices;
-    using ZalvoLio.Resources.UILang;
+    using static ZalvoLio.Common.Resources.UILang;
 
     public class KeySecuryManagerDAL : CrmDalBase
     {

@@ -3,7 +3,8 @@ using System.Data;
 using System.Data.Common;
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Linq;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -53,12 +54,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -104,12 +105,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -272,12 +273,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -322,12 +323,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -411,12 +412,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -496,12 +497,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -541,12 +542,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -584,12 +585,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -613,12 +614,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -647,12 +648,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -677,12 +678,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -713,12 +714,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -747,12 +748,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -775,12 +776,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -843,12 +844,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -907,12 +908,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -940,12 +941,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex.ToString()));
                 throw new ProgramException(ex.Message);
             }
         }

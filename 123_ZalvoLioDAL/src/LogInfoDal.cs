@@ -2,8 +2,9 @@ using System;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {
@@ -53,7 +54,7 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
@@ -104,7 +105,7 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
@@ -138,7 +139,7 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
@@ -184,7 +185,7 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {

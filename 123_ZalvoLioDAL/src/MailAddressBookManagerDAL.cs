@@ -2,8 +2,9 @@ using System;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {

@@ -5,8 +5,9 @@ using System.Data.Common;
 
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Db;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

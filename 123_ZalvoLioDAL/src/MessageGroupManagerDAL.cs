@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data.SqlClient;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {
@@ -49,12 +50,12 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -114,12 +115,12 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -173,12 +174,12 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -205,12 +206,12 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -258,12 +259,12 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -350,12 +351,12 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
 
@@ -386,12 +387,12 @@ namespace ZalvoLio.DAL
             catch (DbException e)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, e));
-                throw new ZalvoLio.Util.ProgramException(e.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(e.Message);
             }
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
-                throw new ZalvoLio.Util.ProgramException(ex.Message);
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message);
             }
         }
     }

@@ -7,8 +7,9 @@ using System.Data.SqlClient;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Db;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {

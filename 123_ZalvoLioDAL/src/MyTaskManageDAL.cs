@@ -6,8 +6,9 @@ using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Text;
 
 namespace ZalvoLio.DAL

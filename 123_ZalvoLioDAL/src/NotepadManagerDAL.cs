@@ -3,10 +3,11 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Web;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Model;
-using UILang = ZalvoLio.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 
 namespace ZalvoLio.DAL

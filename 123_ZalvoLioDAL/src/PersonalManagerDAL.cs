@@ -5,7 +5,8 @@ using System.Linq;
 using System.Text;
 using System.Collections.Generic;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 namespace ZalvoLio.DAL
 {
@@ -76,12 +77,12 @@ namespace ZalvoLio.DAL
             {
                 // The full exception, including the stack, goes to the log. Only its message is
                 // carried into the ProgramException.
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -174,12 +175,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -223,12 +224,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -263,12 +264,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -299,13 +300,13 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
 
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -358,12 +359,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -396,12 +397,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -431,12 +432,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -483,12 +484,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -523,12 +524,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -558,12 +559,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -600,12 +601,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -639,12 +640,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -679,12 +680,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -716,12 +717,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -755,12 +756,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -801,12 +802,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -843,12 +844,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -880,12 +881,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -947,12 +948,12 @@ namespace ZalvoLio.DAL
             }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }

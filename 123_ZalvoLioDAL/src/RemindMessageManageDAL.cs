@@ -6,8 +6,9 @@ using ZalvoLio.Frame.Db;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.Purview;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 
 namespace ZalvoLio.DAL

@@ -1,12 +1,13 @@
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

@@ -5,11 +5,12 @@ using System.Data.Common;
 using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using System.IO;
 using System.Globalization;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

@@ -1,8 +1,9 @@
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Linq;
 using System.Data;
-using UILang = ZalvoLio.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Model;
 using System.Data.Common;

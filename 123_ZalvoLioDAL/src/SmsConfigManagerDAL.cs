@@ -1,11 +1,10 @@
 using System.Web;
-using ZalvoLio.Base;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Frame.BehindTask;
-using ZalvoLio.Resources;
-using ZalvoLio.Util.Json;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Db;

@@ -5,9 +5,10 @@ using System.Text;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Db;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data.Common;
-using UILang = ZalvoLio.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {

@@ -2,8 +2,10 @@ using System;
 using System.Linq;
 using System.Data;
 using System.Data.Common;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.DAL;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

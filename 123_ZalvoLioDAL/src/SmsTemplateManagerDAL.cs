@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.DAL;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

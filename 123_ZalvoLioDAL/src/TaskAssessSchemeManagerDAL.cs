@@ -5,10 +5,11 @@ using System.Data.Common;
 using System.Linq;
 using ZalvoLio.Model;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using System.Data.SqlClient;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

@@ -8,8 +8,9 @@ using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {

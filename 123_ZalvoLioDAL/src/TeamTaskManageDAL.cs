@@ -2,7 +2,8 @@ using System;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Linq;
 
 namespace ZalvoLio.DAL
@@ -56,12 +57,12 @@ namespace ZalvoLio.DAL
             catch (CrmCustomException) { throw; }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
@@ -95,12 +96,12 @@ namespace ZalvoLio.DAL
             catch (CrmCustomException) { throw; }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
@@ -129,12 +130,12 @@ namespace ZalvoLio.DAL
             catch (CrmCustomException) { throw; }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
@@ -173,12 +174,12 @@ namespace ZalvoLio.DAL
             catch (CrmCustomException) { throw; }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
@@ -225,12 +226,12 @@ namespace ZalvoLio.DAL
             catch (CrmCustomException) { throw; }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
@@ -261,12 +262,12 @@ namespace ZalvoLio.DAL
             catch (CrmCustomException) { throw; }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
@@ -313,12 +314,12 @@ namespace ZalvoLio.DAL
             catch (CrmCustomException) { throw; }
             catch (DbException ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(string.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message, null, -1);
             }
         }

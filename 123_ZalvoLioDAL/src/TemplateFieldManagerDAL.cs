@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using System.Data.Common;
 using System.Linq;
 

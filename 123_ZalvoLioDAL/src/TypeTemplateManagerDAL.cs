@@ -4,11 +4,12 @@ using System.Data.Common;
 using System.Collections.Generic;
 using System.Text;
 
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {

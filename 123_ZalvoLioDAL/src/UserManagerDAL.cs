@@ -4,9 +4,10 @@ using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources.UILang;
-using UILang = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using static ZalvoLio.Common.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {

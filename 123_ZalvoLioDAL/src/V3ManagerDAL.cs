@@ -8,8 +8,9 @@ using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {
@@ -38,7 +39,7 @@ namespace ZalvoLio.DAL
                         // -1.
                         if (string.IsNullOrEmpty(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr))
                         {
-                            throw new Exception(ZalvoLio.Resources.UILang.SystemManage.ERP_NOT_CONFIG_DB);
+                            throw new Exception(ZalvoLio.Common.Resources.UILang.SystemManage.ERP_NOT_CONFIG_DB);
                         }
                         // The handle is stored only after creation succeeds. A failed attempt
                         // leaves the field null, so the next access tries again.

@@ -4,8 +4,9 @@ using System.Data.Common;
 using System.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
-using LangRes = ZalvoLio.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using LangRes = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.DAL
 {

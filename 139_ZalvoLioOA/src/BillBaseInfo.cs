@@ -1,6 +1,7 @@
 using ZalvoLio.BLL;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Collections;
 using System.Data;

@@ -5,7 +5,9 @@ using System.Transactions;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.OA
 {

@@ -7,8 +7,9 @@ using System.Data.Common;
 using ZalvoLio.Model;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using ZalvoLio.Comment;
 
@@ -40,7 +41,7 @@ namespace ZalvoLio.OA
         /// </summary>
         /// <param name="model">对象</param>
         /// <exception cref="System.ArgumentNullException">model为null</exception>
-        /// <exception cref="ZalvoLio.Util.BusinessException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.BusinessException"></exception>
         private void ValidateModel(CarMaintainBill model, bool ischeck)
         {
             // Null is rejected before anything else, so the car lookup and the date checks never
@@ -140,7 +141,7 @@ namespace ZalvoLio.OA
         /// <param name="billid">单据ID</param>
         /// <param name="checkors">审批人列表,如果审批人是部门审批,为“Department\ ID”,如果审批人是角色审批,为“Role\ID”</param>
         /// <param name="signPersons">签收人列表,如果签收人是角色签收,为“Role\ID”</param>
-        /// <exception cref="ZalvoLio.Util.BusinessException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.BusinessException"></exception>
         public void SaveCoObject(int billid, List<string> checkors, List<string> signPersons)
         {
             try
@@ -176,9 +177,9 @@ namespace ZalvoLio.OA
         /// <param name="operatorTypeID">操作员资源类型ID</param>
         /// <returns>返回申请单ID</returns>
         /// <exception cref="System.ArgumentNullException">model为null</exception>
-        /// <exception cref="ZalvoLio.Util.CrmDBIntegrityException"></exception>
-        /// <exception cref="ZalvoLio.Util.BusinessException"></exception>
-        /// <exception cref="ZalvoLio.Util.ProgramException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.CrmDBIntegrityException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.BusinessException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.ProgramException"></exception>
         public int Add(CarMaintainBill model, List<string> checkors, List<string> signPersons, string operatorName, string operatorTypeID)
         {
             try
@@ -225,9 +226,9 @@ namespace ZalvoLio.OA
         /// <param name="operatorName">操作员姓名</param>
         /// <param name="operatorTypeID">操作员资源类型ID</param>
         /// <exception cref="System.ArgumentNullException">model为null</exception>
-        /// <exception cref="ZalvoLio.Util.CrmDBIntegrityException"></exception>
-        /// <exception cref="ZalvoLio.Util.BusinessException"></exception>
-        /// <exception cref="ZalvoLio.Util.ProgramException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.CrmDBIntegrityException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.BusinessException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.ProgramException"></exception>
         public void Edit(CarMaintainBill model, List<string> checkors, List<string> signPersons, string operatorName, string operatorTypeID)
         {
             // The order is save, then relations, then messages. SendCheckAndSignMsg reloads the
@@ -260,8 +261,8 @@ namespace ZalvoLio.OA
         /// </summary>
         /// <param name="billids">申请单ID集合</param>
         /// <exception cref="System.ArgumentNullException">billids为null或集合中没有含有任何元素的情况。</exception>
-        /// <exception cref="ZalvoLio.Util.CrmDBIntegrityException"></exception>
-        /// <exception cref="ZalvoLio.Util.ProgramException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.CrmDBIntegrityException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.ProgramException"></exception>
         public void Remove(IEnumerable<int> billids)
         {
             try
@@ -315,7 +316,7 @@ namespace ZalvoLio.OA
         /// <param name="filter">车辆年检/维修申请单过滤器</param>
         /// <returns>申请单信息列表及总记录数</returns>
         /// <exception cref="System.ArgumentNullException">range为null的情况。</exception>
-        /// <exception cref="ZalvoLio.Util.ProgramException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.ProgramException"></exception>
         public ListAndTotalCount<CarMaintainBill> GetBillList(ListDataRange range, CarMaintainBillFilter_ForSign filter, string operatorTypeID)
         {
             try
@@ -351,8 +352,8 @@ namespace ZalvoLio.OA
         /// 获取车辆年检/维修申请单信息
         /// </summary>
         /// <param name="billid">车辆年检/维修申请单ID</param>
-        /// <exception cref="ZalvoLio.Util.BusinessException"></exception>
-        /// <exception cref="ZalvoLio.Util.ProgramException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.BusinessException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.ProgramException"></exception>
         /// <returns></returns>
         public CarMaintainBill GetBillInfo(int billid)
         {
@@ -382,8 +383,8 @@ namespace ZalvoLio.OA
         /// 年检/维修设置完成
         /// </summary>
         /// <param name="billid">申请单ID</param>
-        /// <exception cref="ZalvoLio.Util.BusinessException"></exception>
-        /// <exception cref="ZalvoLio.Util.ProgramException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.BusinessException"></exception>
+        /// <exception cref="ZalvoLio.Common.Exception.ProgramException"></exception>
         public void SetComplete(int billid, DateTime completeDate)
         {
             try

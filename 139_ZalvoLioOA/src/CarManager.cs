@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 

@@ -5,8 +5,9 @@ using System.Data.Common;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.OA
 {

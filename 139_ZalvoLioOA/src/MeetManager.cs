@@ -4,10 +4,11 @@ using System.Linq;
 using System.Text;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Configuration;
 using System.Data;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.OA
 {

@@ -1,5 +1,5 @@
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System;
 using System.Collections.Generic;
 using System.Data;

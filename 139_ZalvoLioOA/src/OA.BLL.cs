@@ -1,8 +1,9 @@
 using System;
 
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 namespace ZalvoLio.OA
 {

@@ -2,7 +2,8 @@ using System;
 using System.Data;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.OA
 {

@@ -1,7 +1,8 @@
 using System;
 using System.Data;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.OA
 {

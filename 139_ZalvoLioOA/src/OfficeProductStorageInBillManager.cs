@@ -11,8 +11,9 @@ using ZalvoLio.DAL;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Model;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.OA
 {

@@ -6,7 +6,9 @@ using System.Data.SqlClient;
 using System.Linq;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.OA
 {

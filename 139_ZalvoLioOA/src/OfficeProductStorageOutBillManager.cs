@@ -10,8 +10,9 @@ using ZalvoLio.Model;
 using ZalvoLio.Comment;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.OA

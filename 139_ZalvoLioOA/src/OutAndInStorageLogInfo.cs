@@ -3,7 +3,9 @@ using System.Collections;
 using System.Data;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.OA
 {

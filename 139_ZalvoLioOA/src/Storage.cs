@@ -1,5 +1,6 @@
 using System.Data;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
 

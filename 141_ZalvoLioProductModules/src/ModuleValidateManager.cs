@@ -6,8 +6,9 @@ using ZalvoLio.BLL;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.ProductModules
 {

@@ -3,7 +3,8 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using ZalvoLio.DAL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.ProductModules
 {
@@ -56,12 +57,12 @@ namespace ZalvoLio.ProductModules
             }
             catch (DbException ex)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -94,12 +95,12 @@ namespace ZalvoLio.ProductModules
             }
             catch (DbException ex)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }
@@ -133,12 +134,12 @@ namespace ZalvoLio.ProductModules
             }
             catch (DbException ex)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.DATA_ACCESS_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
             catch (Exception ex)
             {
-                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Resources.UILang.Base.UNKNOWN_ERROR, ex));
+                Logger.Write(String.Format("{0}\r\n{1}", ZalvoLio.Common.Resources.UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
         }

@@ -5,7 +5,8 @@ using System.Linq;
 using System.Text;
 using ZalvoLio.Model;
 using System.Reflection;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web
 {

@@ -1,7 +1,8 @@
 using System;
 using System.Web.Mvc;
 using Newtonsoft.Json;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web
 {

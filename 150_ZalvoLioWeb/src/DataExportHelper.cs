@@ -7,8 +7,9 @@ using System.Text.RegularExpressions;
 using System.Web;
 using DoddleReport;
 using DoddleReport.OpenXml;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web
 {

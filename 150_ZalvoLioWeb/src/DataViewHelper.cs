@@ -1,7 +1,8 @@
 namespace ZalvoLio.Web
 {
     using ZalvoLio.Model;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using System;
     using System.Collections.Generic;
     using System.Text;

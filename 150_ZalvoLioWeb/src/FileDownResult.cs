@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Text;
 using System.IO;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web
 {

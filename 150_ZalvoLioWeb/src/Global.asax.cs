@@ -5,7 +5,8 @@ using System.Web.Routing;
 using System.Web.Security;
 using System.Web.SessionState;
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using Newtonsoft.Json;
 

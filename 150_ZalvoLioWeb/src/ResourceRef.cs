@@ -8,7 +8,8 @@ using System.Collections;
 using System.Xml;
 using System.IO;
 using System.Text;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web
 {

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Text.RegularExpressions;
 using System.Web.UI;
 using System.Collections;
 using System.Web;
 using System.Web.UI.WebControls;
 using ZalvoLio.BLL;
-using ZalvoLio.Base;
 using System.IO;
 using System.Web.Mvc;
 using ZalvoLio.CheckAndSign;
@@ -24,7 +24,7 @@ using ZalvoLio.Comment;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Web.Models;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web
 {

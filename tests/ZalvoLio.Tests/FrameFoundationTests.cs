@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Common;
@@ -106,7 +107,7 @@ namespace ZalvoLio.Tests
             Assert.Equal(26, (int)BehindTaskType.BangWoBaMaster);
             Assert.Equal(0, (int)BehindTaskStateType.Waiting);
             Assert.Equal(0, (int)BehindTaskStateType.FREE);
-            Assert.Equal(Enum.GetNames(typeof(BehindTaskType)).Length, Enum.GetValues(typeof(BehindTaskType)).Length);
+            Assert.Equal(Enum.GetNames(typeof(BehindTaskType)).Length, Enum.GetValues(typeof(BehindTaskType)).Cast<int>().Distinct().Count());
         }
     }
 }

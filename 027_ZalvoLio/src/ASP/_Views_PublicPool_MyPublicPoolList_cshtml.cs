@@ -9,7 +9,6 @@ namespace ASP
     using ZalvoLio.Common.UIControls;
     using ZalvoLio.Common.Utils;
     using ZalvoLio.Common.Web;
-    using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;
     using System;
     using System.Collections.Generic;

@@ -25,7 +25,6 @@ namespace ASP
     using ZalvoLio.Frame.IPlugin;
     using ZalvoLio.Frame.Plugin;
     using ZalvoLio.Frame.WeixinQYH;
-    using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;
     using ZalvoLio.OutSidePlugInterface;
     using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;

@@ -25,7 +25,6 @@ namespace ASP
     using ZalvoLio.Frame.Http;
     using ZalvoLio.Frame.IPlugin;
     using ZalvoLio.Frame.Plugin;
-    using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;
     using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;
     using ZalvoLio.Plugin.QYHInterunitCircleCommunity;

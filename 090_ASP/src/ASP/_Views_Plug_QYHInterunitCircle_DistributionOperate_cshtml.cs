@@ -31,7 +31,6 @@ namespace ASP
     using ZalvoLio.Frame.Plugin;
     using ZalvoLio.Frame.PluginData;
     using ZalvoLio.Frame.WeixinQYH;
-    using ZalvoLio.LoginUserInfo;
     using ZalvoLio.Model;
     using ZalvoLio.OutSidePlugInterface.Address;
     using ZalvoLio.OutSidePlugInterface.Common;

@@ -2,8 +2,9 @@ using System.Data;
 using System.Web;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Web.Security;
 
 namespace ZalvoLio.BLL

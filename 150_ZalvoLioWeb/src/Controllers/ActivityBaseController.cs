@@ -3,16 +3,15 @@ using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Frame;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Frame.Logger;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Remind;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Web.Common;
 using Lornedor;
 using Lornedor.Const;
 using ZalvoLio.CustomizedCode;
-using ZalvoLio.Util.CommonHelpers;
 using ZalvoLio.ProductModules.DownloadWizard;
 using System.Web.Routing;
 using Resources;
@@ -44,7 +43,7 @@ namespace ZalvoLio.Web.Controllers
             // BusinessException before any base setup takes place.
             if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.活动, CurrentUserInfo.TypeID))
             {
-                throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledActivityModule);
+                throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledActivityModule);
             }
 
             base.Initialize(requestContext);

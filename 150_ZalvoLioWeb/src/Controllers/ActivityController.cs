@@ -6,9 +6,10 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.DAL;
 using ZalvoLio.ProductModules;
 

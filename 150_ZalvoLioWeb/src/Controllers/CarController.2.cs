@@ -1,5 +1,6 @@
 using System.Web;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using System.Web.Mvc;
 using System;

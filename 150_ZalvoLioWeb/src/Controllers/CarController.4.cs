@@ -7,7 +7,6 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.OA;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util.CommonExtension;
 using ZalvoLio.Frame.Const;
 
 namespace ZalvoLio.Web.Controllers

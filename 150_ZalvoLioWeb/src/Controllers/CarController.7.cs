@@ -1,7 +1,8 @@
 using System;
 using System.IO;
 using System.Web.Mvc;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
 

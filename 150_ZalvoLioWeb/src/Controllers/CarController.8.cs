@@ -4,9 +4,10 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.OA;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -5,7 +5,8 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.DAL;
     using ZalvoLio.Model;
     using ZalvoLio.OA;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -1,15 +1,13 @@
 using System;
 using System.Collections.Generic;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Web.Mvc;
-using ZalvoLio.Util.Session;
 using DoddleReport;
 using ZalvoLio.DataPermission;
-using ZalvoLio.Util.IMAP;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
 using ZalvoLio.Service;
-using ZalvoLio.Util.CRMException;
 using ZalvoLio.Frame.BizParameter;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.BLL.WorkFlow;

@@ -1,9 +1,9 @@
 using System;
 using System.Web.Mvc;
-using ZalvoLio.Base;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model.Report;
 using ZalvoLio.BLL.Report;
 using ZalvoLio.DAL;

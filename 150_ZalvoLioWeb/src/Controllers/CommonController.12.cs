@@ -6,7 +6,8 @@ using System.Web.Mvc;
 using ZalvoLio.V4.Models.Common;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.OA;
 using System.Text;
 

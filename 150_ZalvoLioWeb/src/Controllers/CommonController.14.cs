@@ -15,8 +15,9 @@ using ZalvoLio.DAL;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
 
 #endregion

@@ -7,7 +7,8 @@ using System.Data;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
 using ZalvoLio.OA;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {

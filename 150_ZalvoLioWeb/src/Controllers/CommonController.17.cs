@@ -11,7 +11,8 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.Model;
     using ZalvoLio.OA;
     using ZalvoLio.ProductModules;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using ZalvoLio.Web;
     using Microsoft.Practices.EnterpriseLibrary.Logging;
     using Newtonsoft.Json;
@@ -35,7 +36,7 @@ namespace ZalvoLio.Web.Controllers
                 // raises BusinessException, and the catch below turns it into the error page.
                 if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.InterunitModule, CurrentUserInfo.TypeID))
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledInterunitModule);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledInterunitModule);
                 }
 
                 // An empty string is passed as the second argument, so the right looked up is the
@@ -110,7 +111,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.InterunitModule, CurrentUserInfo.TypeID))
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledInterunitModule);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledInterunitModule);
                 }
 
                 ViewBag.IsSingle = IsSingle;
@@ -207,7 +208,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.SalesTaskModule, CurrentUserInfo.TypeID))
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledSalesTaskModule);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledSalesTaskModule);
                 }
 
                 OperationRightType rightType = new RightManager().GetOperationRight(RightModuleOpType.SalesTask, string.Empty);
@@ -299,7 +300,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.MyTaskModule, CurrentUserInfo.TypeID))
                 {
-                    throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledMyTaskModule);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledMyTaskModule);
                 }
                 OperationRightType rightType = new RightManager().GetOperationRight(RightModuleOpType.MyTask, string.Empty);
 

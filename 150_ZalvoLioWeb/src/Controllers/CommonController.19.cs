@@ -8,9 +8,10 @@ using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
-using BusinessException = ZalvoLio.Util.BusinessException;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using BusinessException = ZalvoLio.Common.Exception.BusinessException;
 #endregion
 
 namespace ZalvoLio.Web.Controllers

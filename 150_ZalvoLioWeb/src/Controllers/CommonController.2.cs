@@ -2,7 +2,8 @@ namespace ZalvoLio.Web.Controllers
 {
     using ZalvoLio.BLL;
     using ZalvoLio.Model;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using System;
     using System.Web;
     using System.Web.Mvc;

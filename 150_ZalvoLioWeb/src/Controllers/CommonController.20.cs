@@ -4,10 +4,11 @@ using System.Linq;
 using System.Web.Mvc;
 using ZalvoLio.Comment;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
 

@@ -7,7 +7,8 @@ using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 #endregion
 

@@ -6,17 +6,14 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Filters;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
-using ZalvoLio.Util.StructuredData;
-using ZalvoLio.Util.UserLogManagement;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Web;
-using ZalvoLio.Util.AccessPermissions;
 using System.Web.Mvc;
 using DoddleReport;
 using DoddleReport.OpenXml;
-using ZalvoLio.Util.Web;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -2,8 +2,9 @@
 
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Web.Mvc;
 using ZalvoLio.Frame.BehindTask;

@@ -4,7 +4,8 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -1,4 +1,5 @@
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
@@ -12,7 +13,7 @@ using ZalvoLio.Model.EntityExtend;
 using System.IO;
 using ProductModules.Forums.Controllers;
 using System.Web.UI;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using InformationSecurity.Controllers;
 using ZalvoLio.Web.Models;
 using ZalvoLio.DAL;

@@ -6,7 +6,8 @@ using System.Web.Mvc;
 using ZalvoLio.Frame.Const;
 
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.OA;

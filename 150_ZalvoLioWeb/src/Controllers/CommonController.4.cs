@@ -1,7 +1,8 @@
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Web.Util;
 using System;
 using System.Collections.Generic;
@@ -10,7 +11,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Web.Mvc;
 using System.Transactions;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model.Etm;
 
 namespace ZalvoLio.Web.Controllers

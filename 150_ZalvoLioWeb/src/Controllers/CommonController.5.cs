@@ -6,7 +6,8 @@ using System.Data;
 
 using ZalvoLio.BLL;
 using ZalvoLio.Frame;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using ZalvoLio.OA;

@@ -10,8 +10,9 @@ using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.Model.Productex;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
 
 namespace ZalvoLio.Web.Controllers

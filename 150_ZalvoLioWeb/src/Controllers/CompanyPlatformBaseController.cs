@@ -3,8 +3,9 @@ using System.Web.Routing;
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers {
     /// <summary>

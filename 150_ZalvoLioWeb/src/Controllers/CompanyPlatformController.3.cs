@@ -9,9 +9,10 @@ using ZalvoLio.BLL;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Configuration;
 using System.Collections;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.WebFramework;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Web.Class;
 
 namespace ZalvoLio.Web.Controllers

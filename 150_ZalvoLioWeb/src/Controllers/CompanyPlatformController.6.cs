@@ -12,13 +12,14 @@ using System.Web.Mvc;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Web.Filter;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 using ZalvoLio.DAL;
 using ZalvoLio.Frame.Const;
 
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -5,9 +5,10 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.IO;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Data.Common;
 using System.Transactions;
 using System.Data;
@@ -15,7 +16,6 @@ using ZalvoLio.Frame.ExceptionHandling.Mvc;
 
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Json;
-using ZalvoLio.Util.FileHelper;
 
 namespace ZalvoLio.Web.Controllers
 {

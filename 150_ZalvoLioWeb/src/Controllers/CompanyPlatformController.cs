@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Data;
 
 namespace ZalvoLio.Web.Controllers

@@ -2,8 +2,9 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {

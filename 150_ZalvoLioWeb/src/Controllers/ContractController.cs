@@ -1,6 +1,7 @@
 using ZalvoLio.OA;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +11,7 @@ using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.BehindTask.Runtime;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Configuration;
 using System.Web.Mvc;
@@ -858,7 +859,7 @@ namespace ZalvoLio.Web.Controllers
                     ContractSearchFilter searchFilter = (ContractSearchFilter)serializer.Deserialize(new JsonTextReader(new StringReader(JSONFilter)), typeof(ContractSearchFilter));
                     report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ContractManager().GetAllExportData(columnName, searchFilter, pageIndex, pageSize)));
                 }
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Resources.UILang.FlowManage.CONTRACT_DATA_CSVNAME), DataExportHelper.BuildReportFile(report, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.FlowManage.CONTRACT_DATA_CSVNAME), DataExportHelper.BuildReportFile(report, exportType)));
             }
             catch (Exception ex)
             {

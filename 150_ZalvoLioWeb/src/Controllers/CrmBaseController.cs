@@ -3,8 +3,9 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.Model.Query;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Web;
 using ZalvoLio.Web.Mvc;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
@@ -14,7 +15,6 @@ using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web.Mvc;
-using ZalvoLio.Base;
 using System.Collections.Generic;
 
 namespace ZalvoLio.Web.Controllers
@@ -525,7 +525,7 @@ namespace ZalvoLio.Web.Controllers
                             {
                                 errorCode = 0,
                                 message = UILang.Base.CURRENTUSER_NOTLOGIN,
-                                errorType = ZalvoLio.Util.CustomExceptionType.Business
+                                errorType = ZalvoLio.Common.Exception.CustomExceptionType.Business
                             };//加载
                             re.value = null;
                             response.Write(re.ToJsonString());

@@ -10,9 +10,9 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.OA.HumanRes;
     using ZalvoLio.OA.Personal;
     using ZalvoLio.ProductModules;
-    using ZalvoLio.Resources;
-    using ZalvoLio.Util;
-    using ZalvoLio.Util.Common;
+    using ZalvoLio.Common.Resources;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using ZalvoLio.Web;
     using ZalvoLio.Web.Models;
     using System;

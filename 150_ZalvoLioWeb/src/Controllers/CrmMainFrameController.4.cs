@@ -9,8 +9,9 @@ using ZalvoLio.BLL;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model.SysInitExtend;
 
 namespace ZalvoLio.Web.Controllers

@@ -1,7 +1,8 @@
 using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Web.Common;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using ZalvoLio.ProductModules;

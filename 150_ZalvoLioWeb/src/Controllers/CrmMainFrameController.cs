@@ -4,9 +4,10 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Web.Models;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.IO;
 using ZalvoLio.Frame.Configuration;
 

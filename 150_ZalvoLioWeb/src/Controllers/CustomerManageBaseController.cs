@@ -2,11 +2,12 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 using ComConst = ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers
 {

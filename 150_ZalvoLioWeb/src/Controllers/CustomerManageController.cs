@@ -9,9 +9,10 @@ using System.Web.Mvc;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Resources;
-using CRMRes = ZalvoLio.Resources.UILang.CustomerManage;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using CRMRes = ZalvoLio.Common.Resources.UILang.CustomerManage;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.ProductModules;
 
 namespace ZalvoLio.Web.Controllers

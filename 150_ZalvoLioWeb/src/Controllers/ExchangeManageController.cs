@@ -13,11 +13,12 @@ using DoddleReport;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.Web.Controllers
 {
     /// <summary>
@@ -264,7 +265,7 @@ namespace ZalvoLio.Web.Controllers
                         // 登记销售活动的权限
                         if ((new RightManager().GetOperationRight(RightModuleOpType.SaleActivity, string.Empty) & OperationRightType.Add) == 0)
                         {
-                            throw new Exception(ZalvoLio.Resources.UILang.SalesLogManage.ISSALETASKTOREGISTER);
+                            throw new Exception(ZalvoLio.Common.Resources.UILang.SalesLogManage.ISSALETASKTOREGISTER);
                         }
                         string list = new ProductManager().GetProductList(coObjectID, CrmBizObjectType.SalesTask).ToJsonString();
                         ViewBag.priceProduct = string.IsNullOrWhiteSpace(list) ? "[]" : list;
@@ -384,7 +385,7 @@ namespace ZalvoLio.Web.Controllers
                     var filter = serializer.Deserialize<ExchangeLogListFilter>(new JsonTextReader(new StringReader(JSONFilter)));
                     reportDoc = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new SalesRegisterManager().GetAllExportData(filter, loginfo, linkmaninfo, pageIndex, pageSize)));
                 }
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Resources.UILang.SalesLogManage.SALESLOG_DATA.Replace("。", "")), DataExportHelper.BuildReportFile(reportDoc, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.SalesLogManage.SALESLOG_DATA.Replace("。", "")), DataExportHelper.BuildReportFile(reportDoc, exportType)));
             }
             catch (Exception ex)
             {

@@ -1,7 +1,9 @@
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Web.Routing;
+using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers  {
 

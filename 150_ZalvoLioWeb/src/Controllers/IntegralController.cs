@@ -7,8 +7,9 @@ using System.Web.Mvc;
 using ZalvoLio.Model;
 using System.Web.UI.DataVisualization.Charting;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers
 {

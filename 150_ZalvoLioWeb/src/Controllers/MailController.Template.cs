@@ -1,8 +1,8 @@
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.CheckAndSign;
-using ZalvoLio.Base;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;

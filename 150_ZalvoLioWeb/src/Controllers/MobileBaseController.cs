@@ -1,8 +1,9 @@
 using System.Web.Routing;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {

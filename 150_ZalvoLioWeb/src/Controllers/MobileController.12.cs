@@ -4,13 +4,14 @@ using System.Linq.Expressions;
 using ZalvoLio.Model;
 using System.Collections.Generic;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame;
 using System.Linq;
 using System.Web;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers
 {

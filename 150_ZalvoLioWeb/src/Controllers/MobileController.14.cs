@@ -5,11 +5,11 @@ using System.Web.Mvc;
 using ZalvoLio.Web.Models;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.DAL;
 using System.Web.Security;
-using ZalvoLio.Util.Security;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -6,7 +6,8 @@ using ZalvoLio.Model;
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Web.Models;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {

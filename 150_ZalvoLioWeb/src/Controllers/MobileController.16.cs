@@ -8,12 +8,12 @@ using ZalvoLio.Web.Models;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.BLL;
 using ZalvoLio.BLL.CRM;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model.CustomerPortal;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Util.Helper;
 using ZalvoLio.ProductModules;
 
 namespace ZalvoLio.Web.Controllers

@@ -5,18 +5,16 @@ using System.Web.Mvc;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.BehindTask.Scheduler;
 using ZalvoLio.DAL;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Util.DateTimeHelper;
-using ZalvoLio.Util.Report;
 using ZalvoLio.Frame.BehindTask.Core;
 using ZalvoLio.Web.Models;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util.DataAccess;
 using ZalvoLio.CheckAndSign.Sign;
 
 namespace ZalvoLio.Web.Controllers

@@ -6,11 +6,12 @@ using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Data;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Web.Models;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
 
 namespace ZalvoLio.Web.Controllers

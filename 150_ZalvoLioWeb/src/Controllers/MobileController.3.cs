@@ -11,9 +11,9 @@ using ZalvoLio.Model.ProductInventory;
 using ZalvoLio.Model.ProductSaleContract;
 using ZalvoLio.Model.ProductSaleOrder;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
-using ZalvoLio.Base;
 using ZalvoLio.OA;
 
 namespace ZalvoLio.Web.Controllers

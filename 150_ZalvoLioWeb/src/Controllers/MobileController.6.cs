@@ -3,8 +3,9 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.BLL;
     using ZalvoLio.DAL;
     using ZalvoLio.Model;
-    using ZalvoLio.Resources;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Resources;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using ZalvoLio.Web.Models;
     using System;
     using System.Collections.Specialized;
@@ -19,7 +20,7 @@ namespace ZalvoLio.Web.Controllers
             pageIndex = pageIndex == null ? 1 : pageIndex;
 
             if (string.IsNullOrWhiteSpace(id)) {
-                return RedirectToErrorPage(ZalvoLio.Resources.UILang.CompanyPlatform.ARTICLE_NOTFIND);
+                return RedirectToErrorPage(ZalvoLio.Common.Resources.UILang.CompanyPlatform.ARTICLE_NOTFIND);
             }
 
             ViewBag.LockedPassword = lockedPassword;

@@ -12,7 +12,7 @@ using ZalvoLio.Model;
 using System.Net.Mail;
 using ZalvoLio.BLL;
 
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Web.Models;
 using Newtonsoft.Json;
 

@@ -9,7 +9,8 @@ using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Comment;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Reflection;
 using System.Net.Mail;
 

@@ -1,7 +1,8 @@
 using ZalvoLio.BLL;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Web.Models;
 using System.Collections.Generic;
 using System.Web;

@@ -1,8 +1,8 @@
-using ZalvoLio.Base;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Web;
 using ZalvoLio.Web.Mvc;
 using ZalvoLio.Web.Utility;

@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.Const;
 

@@ -1,7 +1,8 @@
 using System.Web.Mvc;
 using System.Web.Routing;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.Const;
 namespace ZalvoLio.Web.Controllers

@@ -5,7 +5,8 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Model;
     using ZalvoLio.ProductModules;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;

@@ -2,7 +2,8 @@ using System;
 using System.Web.Mvc;
 using ZalvoLio.Frame;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {

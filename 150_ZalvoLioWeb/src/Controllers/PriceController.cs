@@ -13,8 +13,9 @@ using ZalvoLio.DAL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources.UILang;
-using ZalvoLio.Util;
+using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -2,8 +2,9 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Data.SqlClient;
 
 namespace ZalvoLio.Web.Controllers

@@ -8,7 +8,7 @@ namespace ZalvoLio.Web.Controllers {
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Model;
     using ZalvoLio.ProductModules;
-    using ZalvoLio.Resources;
+    using ZalvoLio.Common.Resources;
 
     public partial class SaleManageController : SaleManageBaseController
     {

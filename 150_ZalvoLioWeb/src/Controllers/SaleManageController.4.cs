@@ -3,7 +3,8 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.BLL;
     using ZalvoLio.DAL;
     using ZalvoLio.Model;
-    using ZalvoLio.Util;
+    using ZalvoLio.Common.Util;
+    using ZalvoLio.Common.Exception;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;

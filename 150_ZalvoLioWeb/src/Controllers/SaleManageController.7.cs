@@ -4,14 +4,15 @@ using System.Web.Mvc;
 using ZalvoLio.Model;
 using System.Data;
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Linq;
 using ZalvoLio.DAL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Comment;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using Newtonsoft.Json;
 using System.IO;
 

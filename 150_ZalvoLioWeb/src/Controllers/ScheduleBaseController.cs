@@ -1,10 +1,11 @@
 using System.Web;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers
 {

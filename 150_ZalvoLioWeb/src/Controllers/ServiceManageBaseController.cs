@@ -1,6 +1,7 @@
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Web.Mvc;
 using System.Web.Routing;
 using ZalvoLio.Frame.Const;
@@ -20,7 +21,7 @@ namespace ZalvoLio.Web.Controllers
             // BusinessException stops the request before base setup.
             if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CustomerService, this.CurrentUserInfo.TypeID))
             {
-                throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledServiceModule);
+                throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledServiceModule);
             }
             base.Initialize(requestContext);
         }

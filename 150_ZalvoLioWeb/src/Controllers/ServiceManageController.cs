@@ -6,7 +6,8 @@ using System.Web.Mvc;
 using System.Web.Routing;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System.Data;
 using System.IO;
 using ZalvoLio.DAL;
@@ -15,6 +16,7 @@ using ZalvoLio.ProductModules;
 using Newtonsoft.Json;
 using DoddleReport;
 using DoddleReport.OpenXml;
+using Resources = ZalvoLio.Common.Resources;
 namespace ZalvoLio.Web.Controllers
 {
     public class ServiceManageController : ServiceManageBaseController

@@ -4,8 +4,9 @@ using ZalvoLio.DAL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Web.Filters;
 using Newtonsoft.Json;
 using System;
@@ -173,7 +174,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Add = ((int)RightValue & (int)OperationRightType.Add) == (int)OperationRightType.Add;
                 ViewBag.Export = ((int)RightValue & (int)OperationRightType.Export) == (int)OperationRightType.Export;
                 ViewBag.ViewDisMission = ((int)RightValue & (int)OperationRightType.ViewMine) == (int)OperationRightType.ViewMine || ((int)RightValue & (int)OperationRightType.ViewFellow) == (int)OperationRightType.ViewFellow;
-                ViewBag.SMSSend = ZalvoLio.Util.RightHelper.SmsEnable();
+                ViewBag.SMSSend = ZalvoLio.Web.RightHelper.SmsEnable();
                 ViewBag.IsModuleableVersion = ModuleValidateManager.Instance.IsModuleableVersion;
                 DataTable dtDep = new DepartmentManager().GetDepartments(true);
                 ViewBag.First = ConvertDataTableToJsonTreeData(dtDep, new CrmBaseController.DataTableToJsonTreeOption

@@ -6,7 +6,8 @@ using System.Linq;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Const;
 using DoddleReport;
@@ -14,7 +15,7 @@ using DoddleReport.Writers;
 using System.Web.Routing;
 using ZalvoLio.DAL;
 using ZalvoLio.OA;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Data.SqlClient;
 namespace ZalvoLio.Web.Controllers
 {

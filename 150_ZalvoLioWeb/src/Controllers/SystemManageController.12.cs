@@ -6,7 +6,8 @@ using System.Web.Mvc;
 using DoddleReport;
 using Newtonsoft.Json;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
@@ -393,7 +394,7 @@ namespace ZalvoLio.Web.Controllers
                     EmployeeSearchFilter filter = j.Deserialize<EmployeeSearchFilter>(new JsonTextReader(new StringReader(JSONFilter)));
                     report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new EmployeeManager().GetAllExportData(columnName, filter, pageIndex, pageSize)));
                 }
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Resources.UILang.EmployeeManage.EMPLOYEE_DATA), DataExportHelper.BuildReportFile(report, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.EmployeeManage.EMPLOYEE_DATA), DataExportHelper.BuildReportFile(report, exportType)));
             }
             catch (Exception e)
             {

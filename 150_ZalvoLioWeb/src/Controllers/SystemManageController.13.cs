@@ -7,7 +7,8 @@ using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -225,7 +226,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // The error travels back through CrmJson(ex) like every other failure here, so
                     // the client gets a JSON error instead of "ok" and no page redirect.
-                    throw new ZalvoLio.Util.BusinessException("所选操作员数已超过限制，当前模块还能增加用户数：" + (moduleInfo.MaxUserCount - moduleInfo.UserCount) + "。");
+                    throw new ZalvoLio.Common.Exception.BusinessException("所选操作员数已超过限制，当前模块还能增加用户数：" + (moduleInfo.MaxUserCount - moduleInfo.UserCount) + "。");
                 }
                 return CrmJson("ok");
             }

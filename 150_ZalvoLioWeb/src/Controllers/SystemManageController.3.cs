@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Web.Mvc;
-using ZalvoLio.Base.Prn;
 using ZalvoLio.Model;
 using System.Web.Security;
-using ZalvoLio.Resources;
-using ZalvoLio.Util;
-using ZalvoLio.Base.Exceptions;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.BehindTask.Implementation;

@@ -6,9 +6,10 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Web;
 using System.Web.UI;
 

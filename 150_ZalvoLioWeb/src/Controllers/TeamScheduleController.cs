@@ -6,7 +6,8 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.Const;
 using System.Web.Mvc;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 
 namespace ZalvoLio.Web.Controllers

@@ -14,17 +14,15 @@ using ZalvoLio.Web.ViewModels;
 using ZalvoLio.Utility;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Web.Dispatcher;
-using ZalvoLio.Util.Document;
 using System.Web.Mvc;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Role;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Validation;
-using ZalvoLio.Util.DataAccess;
 using ZalvoLio.Behaviors;
 using ZalvoLio.DAL.DataAccess;
 using ZalvoLio.Employee;
-using ZalvoLio.Util.Barcode;
 using ZalvoLio.Customer;
 using ZalvoLio.Contract;
 using ZalvoLio.Sales;
@@ -749,7 +747,7 @@ namespace ZalvoLio.Web.Controllers
                     // A key must also have an entry in the localized WorkCollectSetting_Items
                     // table to be shown. Keys the map does not list pass the module checks and are
                     // kept only if that table has them.
-                    if (ZalvoLio.Resources.UILang.ActionManage.WorkCollectSetting_Items.ContainsKey(key))
+                    if (ZalvoLio.Common.Resources.UILang.ActionManage.WorkCollectSetting_Items.ContainsKey(key))
                     {
                         // Add throws on a duplicate key, but the keys come from a Dictionary, so
                         // each appears once.
@@ -969,12 +967,12 @@ namespace ZalvoLio.Web.Controllers
                         // An item is listed only when the localized table has its DataType. The
                         // chn field takes its display name from that table, and check and sort
                         // come from the stored IsShow and SortOrder columns.
-                        if (ZalvoLio.Resources.UILang.ActionManage.WorkCollectSetting_Items.ContainsKey(DataType))
+                        if (ZalvoLio.Common.Resources.UILang.ActionManage.WorkCollectSetting_Items.ContainsKey(DataType))
                         {
                             var tem = new
                             {
                                 key = DataType,
-                                chn = ZalvoLio.Resources.UILang.ActionManage.WorkCollectSetting_Items[DataType],//中文名称
+                                chn = ZalvoLio.Common.Resources.UILang.ActionManage.WorkCollectSetting_Items[DataType],//中文名称
                                 @check = item["IsShow"],
                                 sort = item["SortOrder"]
                             };

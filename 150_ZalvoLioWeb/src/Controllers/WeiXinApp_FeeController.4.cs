@@ -17,7 +17,6 @@ using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.WeiXinWeb;
 
 namespace ZalvoLio.Web.Controllers

@@ -19,7 +19,6 @@ using ZalvoLio.SystemInterfaces.InterunitManage;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.Business.InterunitService;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.WeiXinWeb.InterunitSendMsg;
 using ZalvoLio.Business.Gather;
 using ZalvoLio.PubBusiness.ProductModules;

@@ -24,7 +24,6 @@ using System.Data;
 using ZalvoLio.Frame.Authorization;
 using ZalvoLio.PubBusiness.UserFavorite;
 using ZalvoLio.Business.UserHome.SearchCollocation;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.PubBusiness.WeChat;
 using MWeixin;
 

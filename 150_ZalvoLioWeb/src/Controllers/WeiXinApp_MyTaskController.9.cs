@@ -3,7 +3,6 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Fingerprint;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.ProductModules;

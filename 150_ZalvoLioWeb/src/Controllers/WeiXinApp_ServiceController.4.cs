@@ -1,6 +1,5 @@
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.Common;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using ZalvoLio.SystemInterfaces;
 using ZalvoLio.WeiXinWeb;

@@ -1,6 +1,7 @@
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
 
@@ -18,7 +19,7 @@ namespace ZalvoLio.Web.Controllers
             // setup for the request happens.
             if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, this.CurrentUserInfo.TypeID))
             {
-                throw new BusinessException(ZalvoLio.Resources.UILang.Base.CRMVersion_DisabledWorkFlowModule);
+                throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledWorkFlowModule);
             }
             base.Initialize(requestContext);
         }

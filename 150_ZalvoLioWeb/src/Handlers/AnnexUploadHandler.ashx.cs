@@ -1,6 +1,7 @@
 using System;
 using System.Web;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using System.Data.SqlClient;
 using ZalvoLio.Model;

@@ -1,7 +1,8 @@
 using System;
 using System.Web;
 
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Handlers
 {

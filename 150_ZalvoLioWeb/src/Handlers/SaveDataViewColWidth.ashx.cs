@@ -1,5 +1,6 @@
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using System;
 using System.Web;
 using System.Web.Script.Serialization;

@@ -6,7 +6,7 @@ using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
 using System.Collections;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using System.Web.SessionState;
 
 namespace ZalvoLio.Web.Handlers

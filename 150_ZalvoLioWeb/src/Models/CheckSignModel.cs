@@ -2,7 +2,8 @@ using System;
 using DoddleReport;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.Model;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Web.Models
 {

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Models
 {

@@ -1,5 +1,5 @@
 using ZalvoLio.Model;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 using System;
 using System.ComponentModel.DataAnnotations;
 

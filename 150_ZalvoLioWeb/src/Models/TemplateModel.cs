@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 using System.ComponentModel.DataAnnotations;
-using ZalvoLio.Resources.UILang;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.Web.Models {
     /// <summary>

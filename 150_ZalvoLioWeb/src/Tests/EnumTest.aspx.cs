@@ -3,7 +3,8 @@ using ZalvoLio.Frame.Const;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.ProductModules;
 using System.Reflection;
 

@@ -3,9 +3,10 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using ZalvoLio.Resources;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.BLL;
-using ZalvoLio.Util;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.Web.Tests

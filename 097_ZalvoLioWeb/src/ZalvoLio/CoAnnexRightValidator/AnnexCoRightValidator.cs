@@ -4,7 +4,6 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.Business.Flow;
-using ZalvoLio.Frame.Logger;
 using ZalvoLio.Business.OA;
 using ZalvoLio.Common.Interface;
 using ZalvoLio.Web;

@@ -18,7 +18,6 @@ using ZalvoLio.WeiXinAppManager;
 using System.Data.Common;
 using ZalvoLio.Frame.Http;
 using ZalvoLio.Frame.WeixinQYH.Client;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.PubBusiness.Common;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.Plugin.LorleVik;

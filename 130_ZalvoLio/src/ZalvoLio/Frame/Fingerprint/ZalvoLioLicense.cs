@@ -24,7 +24,9 @@ namespace ZalvoLio.Frame.Fingerprint
 
     public bool Verify()
     {
-      return true;
+      // No licence verifies here: the signature check (and its key) is not in the files, and a
+      // licence check stays in force, so the answer is "refused".
+      return false;
     }
 
     public static string SaveLicenseFile(string FileName, T info, string PrivateKey)

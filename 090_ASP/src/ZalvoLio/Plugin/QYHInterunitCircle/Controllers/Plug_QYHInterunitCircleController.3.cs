@@ -1,7 +1,6 @@
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Http;
 using ZalvoLio.Frame.IPlugin;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunity;

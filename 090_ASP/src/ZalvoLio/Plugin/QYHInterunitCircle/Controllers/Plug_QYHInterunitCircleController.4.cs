@@ -12,7 +12,6 @@ using ZalvoLio.Frame.Exceptions;
 using ZalvoLio.Frame.Http;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Frame.WeixinQYH.Model;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunity;

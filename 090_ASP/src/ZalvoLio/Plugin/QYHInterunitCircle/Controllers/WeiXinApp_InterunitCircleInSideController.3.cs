@@ -8,7 +8,6 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.IPlugin;
 using ZalvoLio.Frame.WeixinQYH.Entity;
-using ZalvoLio.LoginUserInfo;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.CoObject;

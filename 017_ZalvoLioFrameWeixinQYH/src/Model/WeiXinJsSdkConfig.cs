@@ -1,0 +1,18 @@
+namespace ZalvoLio.Frame.WeixinQYH.Model
+{
+    /// <summary>
+    /// 页面注册JS-SDK（wx.config）所需的参数；AddrSign 为共享收货地址的签名
+    /// </summary>
+    public class WeiXinJsSdkConfig
+    {
+        public string AppId { get; set; }
+
+        public string Noncestr { get; set; }
+
+        public string Timestamp { get; set; }
+
+        public string Signature { get; set; }
+
+        public string AddrSign { get; set; }
+    }
+}
