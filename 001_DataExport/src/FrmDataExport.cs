@@ -525,7 +525,7 @@ namespace DataExport
              get
             {
                 // Every access builds a new Database instance from Constr.
-                return DbFactory.CreateDatabaseInstance(ZalvoLio.Frame.Const.SupportDBType.MSSQLSERVER, Constr);
+                return DbFactory.CreateDatabaseInstance(ZalvoLio.Frame.Const.SupportDBType.MSSql, Constr);
             }
         }
 

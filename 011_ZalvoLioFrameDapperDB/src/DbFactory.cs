@@ -14,7 +14,7 @@ namespace ZalvoLio.Frame.DapperDB
         {
           switch(dbtype)
           {
-              case SupportDBType.MSSQL:
+              case SupportDBType.MSSql:
                   return new MSSqlDapperDB(constr);
               default:
               // Message means "unsupported database type".

@@ -17,5 +17,9 @@ namespace ZalvoLio.Frame.Const
         /// FireBird
         /// </summary>
         FireBird = 2,
+        /// <summary>
+        /// 未设置（不支持的数据库）
+        /// </summary>
+        NoSupportDB = -1,
     }
 }

@@ -18,7 +18,7 @@ namespace ZalvoLio.IMServer
             {
                 if (_db == null)
                 {
-                    _db = DbFactory.CreateDatabaseInstance(ZalvoLio.Frame.Const.SupportDBType.MSSQL, Utility.DbConnString);
+                    _db = DbFactory.CreateDatabaseInstance(ZalvoLio.Frame.Const.SupportDBType.MSSql, Utility.DbConnString);
                 }
                 return _db;
             }

@@ -128,7 +128,7 @@ namespace DataExport
             // Only the customer case re-enables these two.
             cbCode.Enabled = false;
             cbName.Enabled = false;
-            Database database = DbFactory.CreateDatabaseInstance(SupportDBType.MSSQLDB, Constr);
+            Database database = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Constr);
             // DataSource must be cleared before Items.Clear, since Windows Forms does not allow
             // editing Items while a DataSource is set.
             cbInterunitStyle.DataSource = null;
@@ -260,7 +260,7 @@ namespace DataExport
             // The index is -1 while the DataSource is cleared or reset.
             if (cbInterunitStyle.SelectedIndex == -1)
                 return;
-            Database database = DbFactory.CreateDatabaseInstance(SupportDBType.MSSQLDB, Constr);
+            Database database = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Constr);
 
             DbCommand custCommand = database.GetSqlStringCommand("select TagObjectValue,isShowInAdd from CRM_ConstDefineCusSetting where  TagObjectName=@TagObjectName and CoTempletID=(select UsetempletID from CRM_InterunitStyle where typeid=@TypeID)");
             database.AddInParameter(custCommand, "TagObjectName", DbType.String, "TAG_INTERUNIT_CLASSIFICATION1");

@@ -154,7 +154,7 @@ namespace DataExport
            bool b_result = false;
            // One Database instance serves all three branches. Each branch builds its own commands,
            // connection and transaction from it.
-           Database objDatabase = DbFactory.CreateDatabaseInstance(SupportDBType.MSSQL, Constr);
+           Database objDatabase = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Constr);
 
            switch (ProductBelong)
            {

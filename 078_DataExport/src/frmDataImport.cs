@@ -17,10 +17,6 @@ using OfficeOpenXml;
 using OfficeOpenXml.Style;
 namespace DataExport {
     public partial class FrmDataImport : Form {
-        // 数据库连接字符串
-        public string DataBase { get; set; }
-
-        public string Constr { get; set; }
         private const string strTemplate = "Provider=Microsoft.Jet.OleDb.4.0; Data Source={0}; Extended Properties=Excel 8.0;";
         private string strInterunitCreatCloName = "";
         private string strCommodityCreatCloName = "";
@@ -126,7 +122,7 @@ namespace DataExport {
         public bool CheckCrmVer(string strCon, out string strErr) {
             strErr = string.Empty;
             decimal iPatch = 0;
-            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSQL, strCon);
+            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, strCon);
             DbCommand cmd = dbInstance.GetSqlStringCommand("select [Value] from CRM_SystemParameter where Parameter=@Parameter");
             dbInstance.AddInParameter(cmd, "Parameter", DbType.String, "DBVersion");
             object obj = dbInstance.ExecuteScalar(cmd);
@@ -193,7 +189,7 @@ namespace DataExport {
         private bool CheckProcExists(string strCon, out string strErr) {
             strErr = string.Empty;
             string strSQL = string.Empty;
-            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSQL, Constr);
+            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Constr);
             bool result = false;
             // Each check runs only while every procedure checked so far exists. result turns true
             // at the first missing procedure, and the install script then runs once to create the
@@ -237,7 +233,7 @@ namespace DataExport {
         /// 加载部门下拉表
         /// </summary>
         private void FillBasic() {
-            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSQL, Constr);
+            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Constr);
             DataSet dsDepartment = null;
             try {
                 // TypeID is hierarchical in steps of three characters, so each level past the
@@ -489,7 +485,7 @@ namespace DataExport {
         /// 
         /// <returns>创建者TypeID值</returns>
         private string GetReturnCreatTypeID(string strCreatName) {
-            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSQL, Constr);
+            Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Constr);
             DataSet ds;
             DbCommand cmd = dbInstance.GetSqlStringCommand("select top 1 TypeID  from CRM_Employee where  Name=@Name");
             dbInstance.AddInParameter(cmd, "Name", DbType.String, strCreatName ?? string.Empty);

@@ -149,7 +149,7 @@ namespace ZalvoLio.Frame.DBInstall
 				//生成connStr文件
 				Setting setting = new Setting();
 				setting.DBConfigInfo = new DbConfig();
-				setting.DBConfigInfo.CurrDbType = ZalvoLio.Frame.Const.SupportDBType.SqlServer;
+				setting.DBConfigInfo.CurrDbType = ZalvoLio.Frame.Const.SupportDBType.MSSql;
 				String connStr = DbConfig.GetConnStr(m_Server, m_DBName, m_User, m_Password);
 				string dbNullConnStr = DbConfig.GetDbNullConnStr(m_Server, m_User, m_Password);
 				if (connStr != String.Empty) { setting.DBConfigInfo.ConStr = DbConfig.Encrypt(connStr); }

@@ -16,9 +16,9 @@ namespace ZalvoLio.Frame.Db
         {
             switch (dbtype)
             {
-                case SupportDBType.Sql2000:
+                case SupportDBType.MSSql:
                     return new SqlDatabase(constr);
-                case SupportDBType.Oracle11G:
+                case SupportDBType.Oracle:
                     return new OracleDatabase(constr);
                 default:
                     // The message is user-facing Chinese text; callers catching this must match on

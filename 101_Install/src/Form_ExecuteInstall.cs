@@ -205,7 +205,7 @@ namespace Install
 
                 var cfg = new ZalvoLio.Frame.Config.Setting();
                 cfg.DBConfigInfo = new DbConfig ();
-                cfg.DBConfigInfo.CurrDbType = ZalvoLio.Frame.Const.SupportDBType.MsSql;
+                cfg.DBConfigInfo.CurrDbType = ZalvoLio.Frame.Const.SupportDBType.MSSql;
                 var conStr = DbConfig.GetConnStr(InstallInfo.DbConnection.Server, InstallInfo.DbConnection.DatabaseName,InstallInfo.DbConnection.UserName, InstallInfo.DbConnection.pwd);
                 var conNullStr = DbConfig.GetDbNullConnStr(InstallInfo.DbConnection.Server, InstallInfo.DbConnection.UserName,InstallInfo.DbConnection.pwd);
                 

@@ -34,7 +34,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     }
 
                     Database dbins = DbFactory.CreateDatabaseInstance(
-                        SupportDBType.SQLServer,
+                        SupportDBType.MSSql,
                         ZalvoLio.Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
 
                     System.Threading.Interlocked.Exchange(ref _DbInstance, dbins);

@@ -37,7 +37,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                         throw new Exception(UILang.SystemManage.ERP_NOT_CONFIG_DB);
                     }
                   
-                    var dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.SqlServer, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
+                    var dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
 
                     // The field is published only after the database object is fully created, so a
                     // thread on the fast path never sees a half-built instance.

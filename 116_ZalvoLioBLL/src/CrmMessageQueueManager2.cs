@@ -3,7 +3,6 @@ using System.Messaging;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
-using ZalvoLio.SessionMap;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using System.IO;

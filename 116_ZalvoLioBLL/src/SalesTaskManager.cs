@@ -10,7 +10,6 @@ using static ZalvoLio.Common.Resources.UILang;
 using System.Configuration;
 using ZalvoLio.DAL;
 using System.Collections;
-using ZalvoLio.ExceptionHandler;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.Const;
 using System.Web;

@@ -6,8 +6,6 @@ using ZalvoLio.DAL;
 using ZalvoLio.Utility;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Messages;
-using ZalvoLio.SessionMap;
 using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.BLL

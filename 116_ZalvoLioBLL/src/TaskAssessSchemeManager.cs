@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Messages;
-using ZalvoLio.SessionMap;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;

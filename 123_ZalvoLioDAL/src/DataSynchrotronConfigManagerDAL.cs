@@ -2,7 +2,6 @@ using System;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.DBProvider;
 using System.Data;
 using System.Data.Common;
 

@@ -5,14 +5,12 @@ using System.Data.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Model.ConstDefine;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Frame.Config;
-using ZalvoLio.Model.Behind;
 
 namespace ZalvoLio.DAL
 {

@@ -4,7 +4,6 @@ using System.Data.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
-using ZalvoLio.Frame.DAL;
 using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL

@@ -11,7 +11,7 @@ using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.DAL
 {
-    public  class MailsettingManagerDAL : ZalvoLio.Frame.BehindTask.CrmDalBase
+    public  class MailsettingManagerDAL : CrmDalBase
     {
         /// <summary>
         /// 创建邮箱账户

@@ -4,7 +4,6 @@ using System.Data.Common;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.Db;
 using ZalvoLio.Frame.Log;
-using ZalvoLio.Frame.Purview;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;

@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Linq;
 using ZalvoLio.Frame.Db;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Model.EntityClass;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
@@ -37,7 +36,7 @@ namespace ZalvoLio.DAL
                         {
                             throw new Exception(UILang.SystemManage.ERP_NOT_CONFIG_DB);
                         }
-                        _DbInstance = DbFactory.CreateDatabaseInstance(Frame.Const.SupportDBType.MSSQL, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                        _DbInstance = DbFactory.CreateDatabaseInstance(Frame.Const.SupportDBType.MSSql, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
                     }
                     catch (CrmCustomException)
                     {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Frame.DAL;
 using Resources = ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL

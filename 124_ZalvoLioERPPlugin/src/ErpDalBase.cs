@@ -32,7 +32,7 @@ namespace ZalvoLio.ERP.Plugin
                     {
                         throw new Exception(SystemManage.ERP_NOT_CONFIG_DB);
                     }
-                    Database db = DbFactory.CreateDatabaseInstance(SupportDBType.Sqlserver, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
+                    Database db = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                     // Each thread that waited on the lock builds and publishes its own instance,
                     // so the last one wins.
                     Interlocked.Exchange(ref _DbInstance, db);

@@ -1,9 +1,9 @@
 namespace ZalvoLio.Frame.Mail.Net {
 	/// <summary>
-	/// Empty is zero, so a default value reads as Empty.
+	/// Undefined is zero, so a default value reads as Undefined.
 	/// </summary>
 	internal enum ImapIdType {
-		Empty,
+		Undefined,
 		SequenceNumber,
 		UniqueID,
 	}

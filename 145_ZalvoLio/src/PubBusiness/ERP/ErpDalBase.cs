@@ -33,7 +33,7 @@ namespace ZalvoLio.PubBusiness.ERP
                         throw new Exception(SystemManage.ERP_NOT_CONFIG_DB);
                     }
 
-                    var db = DbFactory.CreateDatabaseInstance(SupportDBType.SQLSomeVersion, ZalvoLio.Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
+                    var db = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, ZalvoLio.Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                     // Publishes the instance atomically so a reader past the unlocked check never
                     // sees a half-set field.
                     Interlocked.Exchange(ref _DbInstance, db);
