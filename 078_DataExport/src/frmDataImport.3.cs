@@ -9,6 +9,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using ZalvoLio.Frame.SqlHandle;
 using ZalvoLio.Frame.Const;
+using ZalvoLio.Model;
 using ZalvoLio.Frame.Db;
 
 namespace DataExport

@@ -11,6 +11,7 @@ using ZalvoLio.Frame.Db;
 using ZalvoLio.Frame.SqlHandle;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Frame.Const;
+using ZalvoLio.Model;
 using System.Data.Common;
 using System.Data.SqlClient;
 using OfficeOpenXml;

@@ -91,43 +91,43 @@ namespace OnlineRegister
                         {
                             switch ((ZalvoLio.Frame.Const.SoftWareMoudle)item.MoudleNumber)
                             {
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.BJGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.BJ_Moudle:
                                     moduleStr += "报价管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.OA:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.CLHYSBGYP_Moudle:
                                     moduleStr += "OA：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.WXGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.FW_Moudle:
                                     moduleStr += "服务管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.FYGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.FY_Moudle:
                                     moduleStr += "费用管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.GSPT:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.GSPT_Moudle:
                                     moduleStr += "公司平台：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.GZL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.GZL_Moudle:
                                     moduleStr += "工作流：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.HDGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.HD_Moudle:
                                     moduleStr += "活动管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.HTGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.HT_Moudle:
                                     moduleStr += "合同管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.KHGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.KH_Moudle:
                                     moduleStr += "客户管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.MBGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.MB_Moudle:
                                     moduleStr += "目标管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.RCGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.RC_Moudle:
                                     moduleStr += "日程管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.XSGL:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.XS_Moudle:
                                     moduleStr += "销售管理：";
                                     break;
-                                case ZalvoLio.Frame.Const.SoftWareMoudle.ZDYBB:
+                                case ZalvoLio.Frame.Const.SoftWareMoudle.ZDYBB_Moudle:
                                     moduleStr += "自定义报表：";
                                     break;
                                 default:

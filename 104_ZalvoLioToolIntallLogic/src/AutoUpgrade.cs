@@ -250,7 +250,7 @@ namespace ZalvoLio.Tool.IntallLogic
             //拷贝新文件
             CrmLogger.Write(string.Format("安装目录{0}拷贝文件", m_installdir));
             ZipFile zipfile = new ZipFile(InstallInfo.PackZipFile);
-            int n = zipfile.Count;
+            int n = (int)zipfile.Count;
             zipfile.Close();
 
             string dbbackfile = Path.Combine(InstallInfo.Target.InstallPath, "DataBase", "zalvolio.bak").ToLower();

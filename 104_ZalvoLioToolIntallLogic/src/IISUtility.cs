@@ -59,7 +59,7 @@ namespace ZalvoLio.Tool.IntallLogic
                 Name = csi.WebSiteName,
                 RootPath = physicalPath,
                 AppPoolName = apppool,
-                DotNetVersion = DotNetVersion.V40,
+                DotNetVersion = DotNetVersion.V4,
                 IsAutoCreateAppPool = true
             };
             //虚拟目录的映射类型(没有研究)

@@ -6,6 +6,7 @@ using ZalvoLio.DAL;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Frame.BehindTask;
 
 namespace ZalvoLio.BLL
 {

@@ -5,6 +5,8 @@ using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ListItem = ZalvoLio.Common.Model.ListItem;
+using DataExport;
 
 namespace ZalvoLio.BLL
 {

@@ -9,6 +9,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Configuration;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 
 namespace ZalvoLio.BLL
 {

@@ -6,6 +6,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 
 namespace ZalvoLio.BLL
 {

@@ -9,6 +9,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using UILang = ZalvoLio.Common.Resources.UILang;
 using System.Net;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 
 namespace ZalvoLio.BLL
 {

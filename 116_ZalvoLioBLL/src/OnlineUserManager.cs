@@ -8,6 +8,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using System.Data;
+using OnlineUserInfo = ZalvoLio.Common.Model.OnlineUserInfo;
 
 namespace ZalvoLio.BLL
 {

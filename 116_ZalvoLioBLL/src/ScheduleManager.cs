@@ -813,14 +813,14 @@ namespace ZalvoLio.BLL
         /// Content goes in Text and Result goes in Value. null means no row was found; it is not an
         /// error.
         /// </summary>
-        public ZalvoLio.Model.ListItem GetContentAndResult(string typeid)
+        public ZalvoLio.Common.Model.ListItem GetContentAndResult(string typeid)
         {
             try
             {
                 DataRow row = DAL.SelectContentAndResult(typeid);
                 if (row != null)
                 {
-                    return new ZalvoLio.Model.ListItem
+                    return new ZalvoLio.Common.Model.ListItem
                     {
                         Text = row["Content"].ToString(),
                         Value = row["Result"].ToString()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using ZalvoLio.Model;
 using System.Data;
 using ZalvoLio.DAL;
+using SerialNumberInfo = ZalvoLio.ERP.Model.SerialNumberInfo;
 
 namespace ZalvoLio.BLL
 {
@@ -12,14 +13,14 @@ namespace ZalvoLio.BLL
     /// </summary>
     public class SerialNumberQuery : CrmBllBase, IERPDataManager
     {
-        public ListAndTotalCount<ZalvoLio.Model.SerialNumberInfo> GetSerialNumberList(SerialNumberFilter filter, GraspProductType type)
+        public ListAndTotalCount<ZalvoLio.ERP.Model.SerialNumberInfo> GetSerialNumberList(SerialNumberFilter filter, GraspProductType type)
         {
             // A null filter returns null rather than throwing, so callers must check for null.
             if (filter == null)
             {
                 return null;
             }
-            ListAndTotalCount<ZalvoLio.Model.SerialNumberInfo> returnValue = new ListAndTotalCount<SerialNumberInfo>();
+            ListAndTotalCount<ZalvoLio.ERP.Model.SerialNumberInfo> returnValue = new ListAndTotalCount<SerialNumberInfo>();
             DataTable tempDt = new DataTable();
             try
             {

@@ -8,7 +8,6 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.DAL;
-using ZalvoLio.ProductModules.TaskModule;
 using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.BLL

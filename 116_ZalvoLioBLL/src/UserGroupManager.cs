@@ -6,6 +6,7 @@ using ZalvoLio.DAL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using resx = ZalvoLio.Common.Resources.UILang;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 
 namespace ZalvoLio.BLL
 {

@@ -6,7 +6,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.ProductModules.Organization.WorkFlow;
 
 
 namespace ZalvoLio.BLL

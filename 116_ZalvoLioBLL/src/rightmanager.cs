@@ -9,6 +9,7 @@ using System.Data;
 using System.Web.UI;
 using ZalvoLio.DAL;
 using ZalvoLio.Common.Resources;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 
 namespace ZalvoLio.BLL
 {

@@ -11,6 +11,7 @@ using ZalvoLio.Common.Exception;
 using System.Data.Common;
 using System.Collections;
 using Resources = ZalvoLio.Common.Resources;
+using DataExport;
 
 
 namespace ZalvoLio.DAL

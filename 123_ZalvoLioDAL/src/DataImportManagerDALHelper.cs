@@ -6,6 +6,7 @@ using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using DataExport;
 
 namespace ZalvoLio.DAL
 {

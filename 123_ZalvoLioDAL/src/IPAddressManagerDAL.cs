@@ -8,6 +8,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.BehindTask;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 
 namespace ZalvoLio.DAL
 {

@@ -10,6 +10,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
+using ZalvoLio.Frame.BehindTask;
 
 namespace ZalvoLio.DAL
 {

@@ -49,12 +49,45 @@ namespace WizardBase
                 e.Graphics.DrawImage(BindingImage, 0, 0, BindingImage.Width, Height);
             }
         }
+
+        /// <summary>Draws the title (bold) and the subtitle at the top of the step.</summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            int left = TitleLeft;
+            if (!string.IsNullOrEmpty(Title))
+            {
+                using (Font bold = new Font(Font.FontFamily, Font.Size + 3, FontStyle.Bold))
+                {
+                    e.Graphics.DrawString(Title, bold, SystemBrushes.WindowText, left, 12);
+                }
+            }
+            if (!string.IsNullOrEmpty(Subtitle))
+            {
+                e.Graphics.DrawString(Subtitle, Font, SystemBrushes.WindowText, left + 8, 36);
+            }
+        }
+
+        /// <summary>Left edge of the title: beside the binding image.</summary>
+        protected virtual int TitleLeft
+        {
+            get { return (BindingImage != null ? BindingImage.Width : 0) + 12; }
+        }
     }
 
     /// <summary>First step, with an icon beside its title.</summary>
     public class StartStep : WizardStep
     {
         public Image Icon { get; set; }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            if (Icon != null)
+            {
+                e.Graphics.DrawImage(Icon, Width - Icon.Width - 12, 8, Icon.Width, Icon.Height);
+            }
+        }
     }
 
     /// <summary>A step between the first and the last one.</summary>

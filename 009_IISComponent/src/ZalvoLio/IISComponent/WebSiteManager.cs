@@ -470,7 +470,7 @@ namespace ZalvoLio.IISComponent
 			}
 
 			//assign asp.net version
-			if (dir.DotNetVersion == DotNetVersion.V11)
+			if (dir.DotNetVersion == DotNetVersion.V1)
 			{
 				d.Properties["ScriptMaps"].Value = ConstDef.NET_11_SCRIPTMAPS;
 			}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 实体信息（BbsCategoryInfo）
+    /// </summary>
+    [Serializable]
+    public class BbsCategoryInfo
+    {
+        public BbsCategoryInfo()
+        {
+        }
+
+        public BbsCategoryInfo(DataRow dr)
+        {
+            if (dr != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+
+                this.ChannelID = reader.ReadInt("ChannelID");
+                this.ColumnMaster = reader.ReadString("ColumnMaster");
+                this.ColumnStyleID = reader.ReadInt("ColumnStyleID");
+                this.Description = reader.ReadString("Description");
+                this.FontColor = reader.ReadString("FontColor");
+                this.FormId = reader.ReadInt("FormId");
+                this.ImageFileName = reader.ReadString("ImageFileName");
+                this.IsAutoAddNews = reader.ReadBool("IsAutoAddNews") ?? false;
+                this.IsAutoOrder = reader.ReadBool("IsAutoOrder") ?? false;
+                this.IsAutoReplayNews = reader.ReadBool("IsAutoReplayNews") ?? false;
+                this.IsCascade = reader.ReadInt("IsCascade");
+                this.IsDisableEdit = reader.ReadInt("IsDisableEdit");
+                this.IsExpand = reader.ReadInt("IsExpand");
+                this.IsMove = reader.ReadBool("IsMove");
+                this.IsNewArticle = reader.ReadInt("IsNewArticle");
+                this.IsNoCopy = reader.ReadInt("IsNoCopy");
+                this.Name = reader.ReadString("Name");
+                this.OptionFinish = reader.ReadBool("OptionFinish") ?? false;
+                this.ParentTypeID = reader.ReadString("ParentTypeID");
+                this.TypeID = reader.ReadString("TypeID");
+                this.isIntegral = reader.ReadBool("isIntegral") ?? false;
+            }
+        }
+
+        public int? ChannelID { get; set; }
+
+        public string ColumnMaster { get; set; }
+
+        public int? ColumnStyleID { get; set; }
+
+        public string Description { get; set; }
+
+        public string FontColor { get; set; }
+
+        public int? FormId { get; set; }
+
+        public string ImageFileName { get; set; }
+
+        public bool IsAutoAddNews { get; set; }
+
+        public bool IsAutoOrder { get; set; }
+
+        public bool IsAutoReplayNews { get; set; }
+
+        public int? IsCascade { get; set; }
+
+        public int? IsDisableEdit { get; set; }
+
+        public int? IsExpand { get; set; }
+
+        public bool? IsMove { get; set; }
+
+        public int? IsNewArticle { get; set; }
+
+        public int? IsNoCopy { get; set; }
+
+        public string Name { get; set; }
+
+        public bool OptionFinish { get; set; }
+
+        public string ParentTypeID { get; set; }
+
+        public string TypeID { get; set; }
+
+        public bool isIntegral { get; set; }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 实体信息（InspectInfo）
+    /// </summary>
+    [Serializable]
+    public class InspectInfo
+    {
+        public InspectInfo()
+        {
+        }
+
+        public InspectInfo(DataRow dr)
+        {
+            if (dr != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+
+                this.ID = reader.ReadInt("ID");
+                this.IsView = reader.ReadString("IsView");
+                this.TaskType = reader.ReadString("TaskType");
+                this.TaskTypeID = reader.ReadString("TaskTypeID");
+                this.ViewPeople = reader.ReadString("ViewPeople");
+                this.ViewResult = reader.ReadInt("ViewResult");
+                this.ViewTime = reader.ReadString("ViewTime");
+                this.Views = reader.ReadString("Views");
+            }
+        }
+
+        public int? ID { get; set; }
+
+        public string IsView { get; set; }
+
+        public List<InspectRevertInfo> Reverts { get; set; }
+
+        public string TaskType { get; set; }
+
+        public string TaskTypeID { get; set; }
+
+        public string ViewPeople { get; set; }
+
+        public int? ViewResult { get; set; }
+
+        public string ViewTime { get; set; }
+
+        public string Views { get; set; }
+    }
+}

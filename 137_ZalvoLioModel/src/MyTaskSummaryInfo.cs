@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 实体信息（MyTaskSummaryInfo）
+    /// </summary>
+    [Serializable]
+    public class MyTaskSummaryInfo
+    {
+        public MyTaskSummaryInfo()
+        {
+        }
+
+        public MyTaskSummaryInfo(DataRow dr)
+        {
+            if (dr != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+
+                this.Content = reader.ReadString("Content");
+                this.Flag = reader.ReadInt("Flag");
+                this.TaskTypeID = reader.ReadString("TaskTypeID");
+            }
+        }
+
+        public string Content { get; set; }
+
+        public int? Flag { get; set; }
+
+        public string TaskTypeID { get; set; }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 列表查询条件（SaleTaskAnalyseFilter）
+    /// </summary>
+    [Serializable]
+    public class SaleTaskAnalyseFilter : FilterBaseWithPager
+    {
+        public string CreatorName { get; set; }
+
+        public string Department { get; set; }
+
+        public string EmployeeTypeID { get; set; }
+
+        public DateTime EndDate { get; set; }
+
+        public int Month { get; set; }
+
+        public int Quarter { get; set; }
+
+        public DateTime StartDate { get; set; }
+
+        public string TaskStyle { get; set; }
+
+        public int Week { get; set; }
+
+        public int Year { get; set; }
+    }
+}

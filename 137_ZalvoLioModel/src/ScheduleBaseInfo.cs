@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 实体信息（ScheduleBaseInfo）
+    /// </summary>
+    [Serializable]
+    public class ScheduleBaseInfo
+    {
+        public ScheduleBaseInfo()
+        {
+        }
+
+        public ScheduleBaseInfo(DataRow dr)
+        {
+            if (dr != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+
+                this.CreatorName = reader.ReadString("CreatorName");
+                this.CreatorTypeID = reader.ReadString("CreatorTypeID");
+                this.Subject = reader.ReadString("Subject");
+                this.TypeID = reader.ReadString("TypeID");
+            }
+        }
+
+        public string CreatorName { get; set; }
+
+        public string CreatorTypeID { get; set; }
+
+        public string Subject { get; set; }
+
+        public string TypeID { get; set; }
+    }
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 实体信息（ScheduleDetailInfo）
+    /// </summary>
+    [Serializable]
+    public class ScheduleDetailInfo
+    {
+        public ScheduleDetailInfo()
+        {
+        }
+
+        public ScheduleDetailInfo(DataRow dr)
+        {
+            if (dr != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+
+                this.ActualEndTime = reader.ReadDateTime("ActualEndTime");
+                this.BeginDate = reader.ReadDateTime("BeginDate");
+                this.BeginRemindDate = reader.ReadDateTime("BeginRemindDate") ?? DateTime.MinValue;
+                this.Content = reader.ReadString("Content");
+                this.CruciformStatus = reader.ReadString("CruciformStatus");
+                this.CycleDay = reader.ReadInt("CycleDay");
+                this.CycleTime = reader.ReadDateTime("CycleTime");
+                this.DBCycle = reader.ReadString("DBCycle");
+                this.DBHaveSendRemind = reader.ReadString("DBHaveSendRemind");
+                this.DBIsRemind = reader.ReadString("DBIsRemind");
+                this.DBIsRemindToMobile = reader.ReadString("DBIsRemindToMobile");
+                this.EndDate = reader.ReadDateTime("EndDate");
+                this.EndRemindDate = reader.ReadDateTime("EndRemindDate");
+                this.ExecutorTypeID = reader.ReadString("ExecutorTypeID");
+                this.HaveSendAlert = reader.ReadBool("HaveSendAlert");
+                this.IsCycleRemind = reader.ReadBool("IsCycleRemind");
+                this.IsOpen = reader.ReadBool("IsOpen");
+                this.IsRemind = reader.ReadBool("IsRemind");
+                this.IsRemindToMobile = reader.ReadBool("IsRemindToMobile");
+                this.PlanEndTime = reader.ReadDateTime("PlanEndTime");
+                this.Result = reader.ReadString("Result");
+                this.Subject = reader.ReadString("Subject");
+                this.TypeID = reader.ReadString("TypeID");
+            }
+        }
+
+        public DateTime? ActualEndTime { get; set; }
+
+        public DateTime? BeginDate { get; set; }
+
+        public DateTime BeginRemindDate { get; set; }
+
+        public string Content { get; set; }
+
+        public string CruciformStatus { get; set; }
+
+        public int? CycleDay { get; set; }
+
+        public DateTime? CycleTime { get; set; }
+
+        public string DBCycle { get; set; }
+
+        public string DBHaveSendRemind { get; set; }
+
+        public string DBIsRemind { get; set; }
+
+        public string DBIsRemindToMobile { get; set; }
+
+        public DateTime? EndDate { get; set; }
+
+        public DateTime? EndRemindDate { get; set; }
+
+        public string ExecutorTypeID { get; set; }
+
+        public bool? HaveSendAlert { get; set; }
+
+        public bool? IsCycleRemind { get; set; }
+
+        public bool? IsOpen { get; set; }
+
+        public bool? IsRemind { get; set; }
+
+        public bool? IsRemindToMobile { get; set; }
+
+        public DateTime? PlanEndTime { get; set; }
+
+        public string Result { get; set; }
+
+        public TaskCompleteStateType? Status { get; set; }
+
+        public string Subject { get; set; }
+
+        public ScheduleType Type { get; set; }
+
+        public string TypeID { get; set; }
+    }
+}

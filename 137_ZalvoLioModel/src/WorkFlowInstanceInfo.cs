@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using ZalvoLio.Common.DataReader;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 实体信息（WorkFlowInstanceInfo）
+    /// </summary>
+    [Serializable]
+    public class WorkFlowInstanceInfo
+    {
+        public WorkFlowInstanceInfo()
+        {
+        }
+
+        public WorkFlowInstanceInfo(DataRow dr)
+        {
+            if (dr != null)
+            {
+                ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+
+                this.CoInteruint = reader.ReadString("CoInteruint");
+                this.CreateDate = reader.ReadString("CreateDate");
+                this.CreatorName = reader.ReadString("CreatorName");
+                this.CreatorTypeID = reader.ReadString("CreatorTypeID");
+                this.Department = reader.ReadString("Department");
+                this.FlowID = reader.ReadInt("FlowID");
+                this.IsDelete = reader.ReadInt("IsDelete") ?? 0;
+                this.IsEdit = reader.ReadInt("IsEdit") ?? 0;
+                this.IsEnd = reader.ReadString("IsEnd");
+                this.IsSign = reader.ReadInt("IsSign") ?? 0;
+                this.IsWrite = reader.ReadInt("IsWrite") ?? 0;
+                this.NodeID = reader.ReadInt("NodeID");
+                this.SerialNumber = reader.ReadString("SerialNumber");
+                this.Subject = reader.ReadString("Subject");
+                this.TypeID = reader.ReadString("TypeID");
+            }
+        }
+
+        public string CoInteruint { get; set; }
+
+        public string CreateDate { get; set; }
+
+        public string CreatorName { get; set; }
+
+        public string CreatorTypeID { get; set; }
+
+        public string Department { get; set; }
+
+        public int? FlowID { get; set; }
+
+        public int IsDelete { get; set; }
+
+        public int IsEdit { get; set; }
+
+        public string IsEnd { get; set; }
+
+        public int IsSign { get; set; }
+
+        public int IsWrite { get; set; }
+
+        public int? NodeID { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public string Subject { get; set; }
+
+        public string TypeID { get; set; }
+    }
+}
