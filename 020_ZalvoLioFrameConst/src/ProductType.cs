@@ -26,6 +26,15 @@ namespace ZalvoLio.Frame.Const
         CloudECTE,
         CloudOA,
         CloudECTUniversal,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        CRMCooperation = 17,
+        CRMFront = 18,
+        CRMModules = 19,
+        CRMTraining = 20,
+        CRM_Grasp_Mass = 21,
+        CRM_Grasp_Standard = 22,
+        OA_Collaboration = 23,
+        CRM_Grasp_Mass_Advanced = 24,
     }
 
     public enum SoftWareMoudle
@@ -47,5 +56,30 @@ namespace ZalvoLio.Frame.Const
         ZDYBB_Moudle = 11, //自定义报表权限
         GSPT_Moudle = 12, //公式平台权限
         CLHYSBGYP_Moudle = 13,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Promotion = 14,
+        客户管理 = 15,
+        日程管理 = 16,
+        项目管理 = 17,
+        市场活动 = 18,
+        报价管理 = 19,
+        回款管理 = 20,
+        销售合同 = 21,
+        分析报表 = 22,
+        提醒备忘 = 23,
+        服务管理 = 24,
+        论坛管理 = 25,
+        IM = 26,
+        BasicData = 27,
+        PriceMgr = 28,
+        ContractMgr = 29,
+        FeeMgr = 30,
+        ServiceMgr = 31,
+        ActivityMgr = 32,
+        ScheduleMgr = 33,
+        TaskMgr = 34,
+        AllCanReport = 35,
+        SalesTaskMgr = 36,
+        PubliccHaiManagement = 37,
     }
 }

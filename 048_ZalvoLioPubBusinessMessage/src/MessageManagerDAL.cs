@@ -12,7 +12,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Business.WorkAttendanceModel;
 
 namespace ZalvoLio.PubBusiness.Message
 {

@@ -9,10 +9,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using System.Collections.Generic;
-using ZalvoLio.Model.Common.Com;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Model.Mail;
-using ZalvoLio.Model.Crm;
 
 namespace ZalvoLio.PubBusiness.Message
 {

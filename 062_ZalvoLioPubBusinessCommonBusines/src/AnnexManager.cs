@@ -1,15 +1,11 @@
 using ZalvoLio.BaseClass;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.File;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.WebUtility;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Frame.FileFormatTransfer;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Configuration;
-using ZalvoLio.PubBusiness.OpenXml;
 using ZalvoLio.PubBusiness.TreeManage;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Logging;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ZalvoLio.Common;
-using ZalvoLio.Common.ConstantHelper;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;

@@ -6,6 +6,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common;
 using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.PubBusiness.Configuration;
+using DataExport;
 
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

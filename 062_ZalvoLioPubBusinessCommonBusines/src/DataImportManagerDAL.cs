@@ -10,11 +10,11 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
-using ZalvoLio.Utility;
 using ZalvoLio.BaseClass;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.Dict;
 using ZalvoLio.Common.Util;
+using DataExport;
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {
     /// <summary>

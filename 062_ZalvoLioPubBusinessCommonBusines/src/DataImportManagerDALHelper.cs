@@ -6,6 +6,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common;
 using System.Data;
 using ZalvoLio.Common.Exception;
+using DataExport;
 
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

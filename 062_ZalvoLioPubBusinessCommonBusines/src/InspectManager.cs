@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Common.Comparer;
 using ZalvoLio.Common.Util;
 using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.Common.WebUtility;
 
 
 namespace ZalvoLio.PubBusiness.CommonBusiness

@@ -4,10 +4,8 @@ using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Model;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 using ZalvoLio.PubBusiness.LogManage;
-using ZalvoLio.OutSidePlugInterfaceManager;
-using ZalvoLio.OutSidePlugInterface;
  
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

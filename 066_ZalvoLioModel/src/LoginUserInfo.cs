@@ -23,8 +23,8 @@ namespace ZalvoLio.Model
             // connection exists.
             LatestConnectTime = DateTime.Now;
             isLoginOut = false;
-            this.LoginStyle = LoginStyle.覇K界面;
-            this.EmployeeObjectStyle = EmployeeObjectStyle.内部员工;
+            this.LoginStyle = LoginStyle.PCWeb;
+            this.EmployeeObjectStyle = EmployeeObjectStyle.Employee;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace ZalvoLio.Model
             if (Enum.TryParse(reader.ReadString("EmployeeObjectStyle"), out objectstyle))
                 this.EmployeeObjectStyle = objectstyle;
             else
-                this.EmployeeObjectStyle = EmployeeObjectStyle.内部员工;
+                this.EmployeeObjectStyle = EmployeeObjectStyle.Employee;
 
             this.EmployeeObjectStyleTypeID = reader.ReadString("EmployeeObjectStyleTypeID");
 
@@ -285,7 +285,7 @@ namespace ZalvoLio.Model
         {
             // Derived from EmployeeObjectStyle on each read; changing the category changes this
             // with no separate update.
-            get { return this.EmployeeObjectStyle == EmployeeObjectStyle.内部员工; }
+            get { return this.EmployeeObjectStyle == EmployeeObjectStyle.Employee; }
         }
         
         #endregion

@@ -6,7 +6,6 @@ using ZalvoLio.Model;
 using System.Data.Common;
 using System.Data;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Data;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 namespace ZalvoLio.PubBusiness.Template

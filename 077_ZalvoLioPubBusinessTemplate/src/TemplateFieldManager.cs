@@ -1,6 +1,5 @@
 using System;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Const;
 using ZalvoLio.Model;
 using System.Data;
 using ZalvoLio.Common.Exception;

@@ -4,7 +4,6 @@ using System.Text;
 using System.Windows.Forms;
 using ZalvoLio.Frame.SqlHandle;
 using System.Configuration;
-using ZalvoLio.Frame.Common.OperateLog;
 using ZalvoLio.Frame;
 using System.IO;
 using System.Security.AccessControl;
@@ -121,12 +120,20 @@ namespace ZalvoLio.Frame.DBInstall
 			}
 
 			//添加iis 进程用户对该目录的完全控制权限
-			DirectorySecurity dirSecurity = dInfo.GetAccessControl();
-			//此处选择民工帐户更灵活，不用指定具体到某个几算机账户和管理员账户
-			FileSystemAccessRule acessEveryOne = new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
-			dirSecurity.AddAccessRule(acessEveryOne);
+			try
+			{
+				DirectorySecurity dirSecurity = dInfo.GetAccessControl();
+				//此处选择民工帐户更灵活，不用指定具体到某个几算机账户和管理员账户
+				FileSystemAccessRule acessEveryOne = new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
+				dirSecurity.AddAccessRule(acessEveryOne);
 
-			dInfo.SetAccessControl(dirSecurity); //向某个目录应用安全策略
+				dInfo.SetAccessControl(dirSecurity); //向某个目录应用安全策略
+			}
+			catch (PlatformNotSupportedException)
+			{
+				// Windows access control lists do not exist on this platform (Mono on Linux): the
+				// folder keeps the permissions it has.
+			}
 			InitializeComponent();
 		}
 

@@ -348,7 +348,7 @@ namespace ZalvoLio.BLL
             {
                 BasicObjectManagerDAL boDal = new BasicObjectManagerDAL();
 
-                model.CheckStatus = CheckStateType.NotExam;
+                model.CheckStatus = CheckStateType.CheckBefore;
                 model.Classification3 = 0;
 
                 if (null == model.Description) model.Description = String.Empty;
@@ -369,11 +369,11 @@ namespace ZalvoLio.BLL
                     {
                         throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.ACTIVITY_SIGNING_NOT_EDIT, null, -1);
                     }
-                    if (oldInfo.CheckStatus == CheckStateType.Checked)
+                    if (oldInfo.CheckStatus == CheckStateType.CheckPass)
                     {
                         throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.ACTIVITY_SIGNED_NOT_EDIT, null, -1);
                     }
-                    if (oldInfo.CheckStatus == CheckStateType.Vetoed)
+                    if (oldInfo.CheckStatus == CheckStateType.CheckFailure)
                     {
                         throw new BusinessException(ZalvoLio.Common.Resources.UILang.FlowManage.ACTIVITY_VETO_NOT_EDIT, null, -1);
                     }
@@ -382,7 +382,7 @@ namespace ZalvoLio.BLL
                     dal.Update(model);
 
                     //记录日志
-                    LogInfoManager.Singleton.AddLog(LogAction.编辑, CrmBizObjectType.Activity, this.GetLogDescriptionBy(model.TypeID));
+                    LogInfoManager.Singleton.AddLog(LogAction.Edit, CrmBizObjectType.Activity, this.GetLogDescriptionBy(model.TypeID));
 
                     MessageManager msgManager = new MessageManager();
                     msgManager.Remove( MessageSourceType.Activity, model.TypeID );
@@ -425,7 +425,7 @@ namespace ZalvoLio.BLL
                     }
 
                     //记录日志
-                    LogInfoManager.Singleton.AddLog(LogAction.添加, CrmBizObjectType.Activity, this.GetLogDescriptionBy(model.TypeID));
+                    LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.Activity, this.GetLogDescriptionBy(model.TypeID));
 
                     FlowCoEmployeeManager coEmpMgr = new FlowCoEmployeeManager(CrmBizObjectType.Activity);
                     coEmpMgr.RelationObject(relation, model.TypeID);
@@ -506,7 +506,7 @@ namespace ZalvoLio.BLL
                 if (configModel.ActivityMsgSignOP && relation != null && !String.IsNullOrWhiteSpace(relation.Auditor))
                 {
                     lisTypeID.Clear();
-                    if (model.CheckType == CheckMethodType.会签)
+                    if (model.CheckType == CheckMethodType.Simultaneity)
                     {
                         foreach (string id in relation.Auditor.Split(','))
                         {
@@ -559,7 +559,7 @@ namespace ZalvoLio.BLL
                 foreach (string typeId in ids)
                 {
                     //记录日志
-                    LogInfoManager.Singleton.AddLog(LogAction.删除, CrmBizObjectType.Activity, this.GetLogDescriptionBy(typeId));
+                    LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Activity, this.GetLogDescriptionBy(typeId));
                     dal.Delete(typeId, mode);
 
                     if (mode.ToLower().Trim() == "delete")
@@ -634,12 +634,12 @@ namespace ZalvoLio.BLL
                     Newtonsoft.Json.JsonSerializer jsonS = new Newtonsoft.Json.JsonSerializer();
                     switch (filter.FlowType)
                     {
-                        case FlowType.Mine:
+                        case FlowType.Myself:
                             ActivitySearchMyFilter searchMine = jsonS.Deserialize<ActivitySearchMyFilter>(new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(filter.JSONFilter)));
                             searchMine.CreatorTypeID = base.CurrentUserInfo.TypeID;
                             liResult = this.GetListMine(searchMine, pageIndex, pageSize, 1).List;
                             break;
-                        case FlowType.NeedCheck:
+                        case FlowType.Check:
                             ActivityCheckFilter searchNeedCheck = jsonS.Deserialize<ActivityCheckFilter>(new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(filter.JSONFilter)));
                             liResult = GetListCheck(searchNeedCheck, pageIndex, pageSize, 1).List;
                             break;
@@ -694,7 +694,7 @@ namespace ZalvoLio.BLL
                     }
                     resultDT.Rows.Add(drTemp);
                 }
-                LogInfoManager.Singleton.AddLog(LogAction.导出, CrmBizObjectType.Activity, "批量导出数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Activity, "批量导出数据");
                 return resultDT;
             }
             catch (CrmCustomException)
@@ -749,7 +749,7 @@ namespace ZalvoLio.BLL
                     }
                 }
                 resultDT.Rows.Add(dr);
-                LogInfoManager.Singleton.AddLog(LogAction.导出, CrmBizObjectType.Activity, "导出一条数据:" + article.Subject);
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Activity, "导出一条数据:" + article.Subject);
                 return resultDT;
             }
             catch (CrmCustomException)
@@ -792,7 +792,7 @@ namespace ZalvoLio.BLL
                 CobjectType = CrmBizObjectType.Activity,
                 FieldType = FieldTemplateFieldType.TextBox,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.列表
+                TemplateUsedType = FieldTemplateUsedType.ListUiUsed
             },
              null, null, null);
             string key;
@@ -1004,7 +1004,7 @@ namespace ZalvoLio.BLL
                 CobjectType = CrmBizObjectType.Activity,
                 FieldType = FieldTemplateFieldType.TextBox,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.列表
+                TemplateUsedType = FieldTemplateUsedType.ListUiUsed
             },
              null, null, null);
 

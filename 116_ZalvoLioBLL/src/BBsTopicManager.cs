@@ -116,7 +116,7 @@ namespace ZalvoLio.BLL
 
                 return new ListAndTotalCount<BbsTopicInfo>()
                 {
-                    TotalCount = recordCount,
+                    TotalCount = (int)recordCount,
                     List = list
                 };
             }
@@ -207,7 +207,7 @@ namespace ZalvoLio.BLL
             {
                 // The log entry is written before the delete because GetLogDescriptionBy reloads
                 // the topic, and that load would fail once the row is gone.
-                LogInfoManager.Singleton.AddLog(LogAction.Delete, CrmBizObjectType.Bulletion, this.GetLogDescriptionBy(typeId));
+                LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Bulletion, this.GetLogDescriptionBy(typeId));
 
                 // The summary calls this moving to the recycle bin. Whether rows are kept is
                 // decided in the data layer.
@@ -374,7 +374,7 @@ namespace ZalvoLio.BLL
                             throw new BusinessException(UILang.CompanyPlatform.ARTICLE_POSTEFAIL, null, -1);
                     }
                 }
-                LogInfoManager.Singleton.AddLog(LogAction.Insert, CrmBizObjectType.Bulletion, this.GetLogDescription(newInfo));
+                LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.Bulletion, this.GetLogDescription(newInfo));
                 // A topic bound to a form must carry at least one form value. The detail rows are
                 // stored against the ID returned by SetValue, so the two calls must stay in this
                 // order.
@@ -693,7 +693,7 @@ namespace ZalvoLio.BLL
                 }
 
                 this.DAL.Update(newInfo);
-                LogInfoManager.Singleton.AddLog(LogAction.Update, CrmBizObjectType.Bulletion, this.GetLogDescription(newInfo));
+                LogInfoManager.Singleton.AddLog(LogAction.Edit, CrmBizObjectType.Bulletion, this.GetLogDescription(newInfo));
 
                 if (newInfo.FormId != null && newInfo.FormId != 0)
                 {
@@ -1257,7 +1257,7 @@ namespace ZalvoLio.BLL
                     filter.KeyWords = StringExt.ReplaceSqlInjectChar(filter.KeyWords);
                 }
                 DataTable table = new BBsTopicManagerDAL().SelectBBSFastSeachResult(employeeTypeID,filter, out recordCount);
-                var result = new ListAndTotalCount<BbsTopicInfo>() { TotalCount = (long)recordCount, List = new List<BbsTopicInfo>() };
+                var result = new ListAndTotalCount<BbsTopicInfo>() { TotalCount = (int)recordCount, List = new List<BbsTopicInfo>() };
                 foreach (DataRow row in table.Rows)
                 {
                     result.List.Add(new BbsTopicInfo(row));

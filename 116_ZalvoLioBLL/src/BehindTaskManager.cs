@@ -7,6 +7,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.BehindTask;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

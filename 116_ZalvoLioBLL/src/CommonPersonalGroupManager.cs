@@ -36,7 +36,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
     }

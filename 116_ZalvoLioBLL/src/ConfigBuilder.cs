@@ -53,67 +53,67 @@ namespace ZalvoLio.BLL
             System.Collections.Concurrent.ConcurrentDictionary<string, ConfigItemInfo> dictionary = null;
             if (type == typeof(EmployeeConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(EmployeeConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new EmployeeConfigInfo().GetParameterNames());
             }
             else if (type == typeof(KeySecuryConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(KeySecuryConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new KeySecuryConfigInfo().GetParameterNames());
             }
             else if (type == typeof(SmsConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(SmsConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new SmsConfigInfo().GetParameterNames());
             }
             else if (type == typeof(BbsConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(BbsConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new BbsConfigInfo().GetParameterNames());
             }
             else if (type == typeof(ActivityConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(ActivityConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new ActivityConfigInfo().GetParameterNames());
             }
             else if (type == typeof(FeeConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(FeeConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new FeeConfigInfo().GetParameterNames());
             }
             else if (type == typeof(SystemConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(SystemConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new SystemConfigInfo().GetParameterNames());
             }
             else if (type == typeof(ServiceConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(ServiceConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new ServiceConfigInfo().GetParameterNames());
             }
             else if (type == typeof(ActionConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(ActionConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new ActionConfigInfo().GetParameterNames());
             }
             else if (type == typeof(SalesConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(SalesConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new SalesConfigInfo().GetParameterNames());
             }
             else if (type == typeof(CustomerConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(CustomerConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new CustomerConfigInfo().GetParameterNames());
             }
             else if (type == typeof(AnnexConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(AnnexConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new AnnexConfigInfo().GetParameterNames());
             }
             else if (type == typeof(CrmImConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(CrmImConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new CrmImConfigInfo().GetParameterNames());
             }
             else if (type == typeof(ContractConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(ContractConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new ContractConfigInfo().GetParameterNames());
             }
             else if (type==typeof(PriceConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(PriceConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new PriceConfigInfo().GetParameterNames());
             }
             else if (type == typeof(TaskAssessScoreConfigInfo))
             {
-                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(TaskAssessScoreConfigInfo.GetParameterNames());
+                dictionary = new ConfigManagerDAL().SelectConfigItemCollections(new TaskAssessScoreConfigInfo().GetParameterNames());
             }
 
             // A null dictionary means T has no branch above; nothing is cached then, and

@@ -456,7 +456,7 @@ namespace ZalvoLio.BLL
                         new MessageManager().SendWithoutException(
                          new CrmImMessageInfo()
                          {
-                             MsgType = MessageType.SYSTEM,
+                             MsgType = MessageType.System,
                              Content = "合同【 " + contractInfo.Subject
                              + " 】有了新的批注：" + commentInfo.Content 
                              + "『[RESLINK:查看详情|"
@@ -602,7 +602,7 @@ namespace ZalvoLio.BLL
                     MessageManager messageManager = new MessageManager();
                     var msgInfo = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.SYSTEM,
+                        MsgType = MessageType.System,
                         Content = CurrentUserInfo.Name + "抄送了合同执行情况【" + record.Content + "】给你" +
                                                 "『[RESLINK:查看详情|" + contractInfo.TypeID + "|" + (int)CrmBizObjectType.Contract + "]』",
                         SenderName = "管理员",
@@ -760,7 +760,7 @@ namespace ZalvoLio.BLL
 
                     // The contract is always linked to its customer (CoInterunit_TypeID) on
                     // insert, even when no other relation object is given.
-                    boDal.InsertCoObjectRelation(CoObjectDirection.BtoA,
+                    boDal.InsertCoObjectRelation(CoObjectDirection.BToA,
                        CrmBizObjectType.Account, model.CoInterunit_TypeID,
                        CrmBizObjectType.Contract, returnTypeId, 0, "", "");
 
@@ -768,7 +768,7 @@ namespace ZalvoLio.BLL
                     if (crmObjectA != null &&
                             !string.IsNullOrEmpty(strObjectATypeId) && crmObjectA.Value != CrmBizObjectType.Account)
                     {
-                        boDal.InsertCoObjectRelation(CoObjectDirection.BtoA,
+                        boDal.InsertCoObjectRelation(CoObjectDirection.BToA,
                           crmObjectA.Value, strObjectATypeId,
                           CrmBizObjectType.Contract, returnTypeId, 0, "", coObjectOP);
 
@@ -859,7 +859,7 @@ namespace ZalvoLio.BLL
                             BeginRemindDate = startTime,
                             EndRemindDate = model.NullityDate,
 
-                            Status = TaskCompleteStateType.NotComplete,
+                            Status = TaskCompleteStateType.NotCompleted,
                             CycleDay = 1,
                             CycleTime = DateTime.Now,
 
@@ -912,7 +912,7 @@ namespace ZalvoLio.BLL
                         // link would not be removed.
                         string updateOldInterunitID = DAL.getContractInterunit(model.TypeID);
                         DAL.UpdateContract(model);
-                        LogInfoManager.Singleton.AddLog(LogAction.Modify, CrmBizObjectType.Contract, GetLogDescriptionBy(model.TypeID));
+                        LogInfoManager.Singleton.AddLog(LogAction.Edit, CrmBizObjectType.Contract, GetLogDescriptionBy(model.TypeID));
 
                         coEmployeeMgr.RelationObject(relationInfo, model.TypeID);
 
@@ -940,8 +940,8 @@ namespace ZalvoLio.BLL
                         {
                             BasicObjectManagerDAL boDal = new BasicObjectManagerDAL();
                             boDal.DeleteSingleCoObjectRelation(CrmBizObjectType.Contract, model.TypeID
-                                                                  , CrmBizObjectType.Account, updateOldInterunitID, CoObjectDirection.BtoA);
-                            boDal.InsertCoObjectRelation(CoObjectDirection.BtoA,
+                                                                  , CrmBizObjectType.Account, updateOldInterunitID, CoObjectDirection.BToA);
+                            boDal.InsertCoObjectRelation(CoObjectDirection.BToA,
                                                         CrmBizObjectType.Contract, model.TypeID,
                                                         CrmBizObjectType.Account, model.CoInterunit_TypeID, 0, "", "");
                         }
@@ -1061,13 +1061,13 @@ namespace ZalvoLio.BLL
                         // The log entry is written before DeleteContract because its description
                         // is built by reading the contract's details. After the delete that lookup
                         // would find no row and throw.
-                        LogInfoManager.Singleton.AddLog(LogAction.Delete, CrmBizObjectType.Contract, GetLogDescriptionBy(typeId));
+                        LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Contract, GetLogDescriptionBy(typeId));
                         // These deletes run one after another with no transaction. If one step
                         // fails partway through the list, the contracts already processed stay
                         // removed.
                         DAL.DeleteContract(typeId);
                         boDal.DeleteConcern(CrmBizObjectType.Contract, typeId);
-                        boDal.DeleteBatchCoObjectRelation(CoObjectDirection.BtoA, CrmBizObjectType.Contract, typeId);
+                        boDal.DeleteBatchCoObjectRelation(CoObjectDirection.BToA, CrmBizObjectType.Contract, typeId);
                         annemanger.DelAll(CrmBizObjectType.Contract, typeId);
                         providerDAL.DeleteProduct(typeId, CrmBizObjectType.Contract);
                     }
@@ -1094,7 +1094,7 @@ namespace ZalvoLio.BLL
                 // rows but still writes the export log.
                 switch (filter.FlowType)
                 {
-                    case FlowType.My:
+                    case FlowType.Myself:
                         contracts = GetMyContractList(filter, pageIndex, pageSize, 1).List;
                         break;
                     case FlowType.Check:
@@ -1112,7 +1112,7 @@ namespace ZalvoLio.BLL
                                                                   CobjectType = CrmBizObjectType.Contract,
                                                                   FieldType = FieldTemplateFieldType.View,
                                                                   TemplateId = 1,
-                                                                  TemplateUsedType = FieldTemplateUsedType.List
+                                                                  TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                                                               }, null, null, null);
                 var dt = new DataTable();
                 foreach (var item in ColumnNames)
@@ -1186,7 +1186,7 @@ namespace ZalvoLio.BLL
                     }
                     dt.Rows.Add(row);
                 }
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Contract, "批量导出数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Contract, "批量导出数据");
                 return dt;
             }
             catch (CrmCustomException)
@@ -1214,7 +1214,7 @@ namespace ZalvoLio.BLL
                                                                  CobjectType = CrmBizObjectType.Contract,
                                                                  FieldType = FieldTemplateFieldType.View,
                                                                  TemplateId = 1,
-                                                                 TemplateUsedType = FieldTemplateUsedType.List
+                                                                 TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                                                              }, null, null, null);
 
                 foreach (var item in ColumnName)
@@ -1280,7 +1280,7 @@ namespace ZalvoLio.BLL
                 }
                 dt.Rows.Add(row);
                 // The log records the subject of the single exported contract.
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Contract, "导出一条数据:" + contract.Subject);
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Contract, "导出一条数据:" + contract.Subject);
                 return dt;
             }
             catch (CrmCustomException)
@@ -1317,7 +1317,7 @@ namespace ZalvoLio.BLL
                                                                   CobjectType = CrmBizObjectType.Contract,
                                                                   FieldType = FieldTemplateFieldType.View,
                                                                   TemplateId = 1,
-                                                                  TemplateUsedType = FieldTemplateUsedType.List
+                                                                  TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                                                               }, null, null, null))
             {
                 // The first template field wins when CoTableField repeats, because Hashtable.Add
@@ -1342,7 +1342,7 @@ namespace ZalvoLio.BLL
                                                               CobjectType = CrmBizObjectType.Contract,
                                                               FieldType = FieldTemplateFieldType.View,
                                                               TemplateId = 1,
-                                                              TemplateUsedType = FieldTemplateUsedType.List
+                                                              TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                                                           }, null, null, null);
 
             StringBuilder sb = new StringBuilder();

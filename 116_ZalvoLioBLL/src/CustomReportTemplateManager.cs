@@ -4,6 +4,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

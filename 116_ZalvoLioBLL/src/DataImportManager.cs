@@ -78,7 +78,7 @@ namespace ZalvoLio.BLL
                 // reported as successful even when no log entry was written.
                 try
                 {
-                    LogInfoManager.Singleton.AddLog(LogAction.BatchImport, CrmBizObjectType.Customer, "批量导入客户与联系人数据");//记录日志
+                    LogInfoManager.Singleton.AddLog(LogAction.DataImport, CrmBizObjectType.Customer, "批量导入客户与联系人数据");//记录日志
                 }
                 catch
                 { }
@@ -120,7 +120,7 @@ namespace ZalvoLio.BLL
                 {
                     // As with customers, a logging failure must not turn a completed import into
                     // an error.
-                    LogInfoManager.Singleton.AddLog(LogAction.BatchImport, CrmBizObjectType.Commodity, "批量导入产品数据");//记录日志
+                    LogInfoManager.Singleton.AddLog(LogAction.DataImport, CrmBizObjectType.Commodity, "批量导入产品数据");//记录日志
                 }
                 catch
                 { }
@@ -159,7 +159,7 @@ namespace ZalvoLio.BLL
                 {
                     // Logging is best effort here too, and the insert result is returned
                     // regardless.
-                    LogInfoManager.Singleton.AddLog(LogAction.BatchImport, CrmBizObjectType.Employee, "批量导入职员数据");//记录日志
+                    LogInfoManager.Singleton.AddLog(LogAction.DataImport, CrmBizObjectType.Employee, "批量导入职员数据");//记录日志
                 }
                 catch
                 { }

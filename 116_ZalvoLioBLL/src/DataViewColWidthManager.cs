@@ -6,6 +6,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
 using System.Data;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

@@ -46,7 +46,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
 
@@ -68,7 +68,7 @@ namespace ZalvoLio.BLL
                     }
                     else
                     {
-                        throw new Util.BusinessException(UILang.DepartmentManage.EXISTS_NAME);
+                        throw new BusinessException(UILang.DepartmentManage.EXISTS_NAME);
                     }
                 }
             }
@@ -76,7 +76,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
 
@@ -96,14 +96,14 @@ namespace ZalvoLio.BLL
                 }
                 else
                 {
-                    throw new Util.BusinessException(UILang.DepartmentManage.EXISTS_NAME);
+                    throw new BusinessException(UILang.DepartmentManage.EXISTS_NAME);
                 }
             }
             catch (BusinessException) { throw; }
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
 
@@ -127,7 +127,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
 
@@ -143,7 +143,7 @@ namespace ZalvoLio.BLL
                 // Only a department with no child departments can be removed.
                 if (dmDAL.HasChidren(typeId))
                 {
-                    throw new Util.BusinessException("此部门存在下级，请先删除下级部门！");
+                    throw new BusinessException("此部门存在下级，请先删除下级部门！");
                 }
                 else
                 {
@@ -158,7 +158,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
 
@@ -177,7 +177,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
     }

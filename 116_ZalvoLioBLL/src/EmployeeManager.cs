@@ -680,7 +680,7 @@ namespace ZalvoLio.BLL
                 // The table always holds exactly one row, for the requested employee.
                 dt.Rows.Add(dr);
                 // The export is logged with the employee's name after the row is built.
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.HR_EE_Employee, "导出一条数据:" + model.Name);
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.HR_EE_Employee, "导出一条数据:" + model.Name);
                 return dt;
             }
             catch (CrmCustomException)
@@ -792,7 +792,7 @@ namespace ZalvoLio.BLL
             }
             // One audit entry covers the whole batch, and it is written even when no rows were
             // exported.
-            LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.HR_EE_Employee, "批量导出数据");
+            LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.HR_EE_Employee, "批量导出数据");
             return dt;
         }
 

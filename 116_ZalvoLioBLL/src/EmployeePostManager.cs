@@ -34,7 +34,7 @@ namespace ZalvoLio.BLL
                 //逻辑验证
                 if (this.DAL.IsExist(post.Name, ""))
                 {
-                    throw new BusinessException(this.UILang.EmployeeManage.POST_ISEXIST);
+                    throw new BusinessException(UILang.EmployeeManage.POST_ISEXIST);
                 }
 
                 //持久化模型
@@ -69,7 +69,7 @@ namespace ZalvoLio.BLL
                 //逻辑验证
                 if (this.DAL.IsExist(post.Name, post.ID))
                 {
-                    throw new BusinessException(this.UILang.EmployeeManage.POST_ISEXIST);
+                    throw new BusinessException(UILang.EmployeeManage.POST_ISEXIST);
                 }
 
                 //持久化模型
@@ -143,7 +143,7 @@ namespace ZalvoLio.BLL
                 DataRow dr = this.DAL.SelectPost(typeid);
                 if (dr == null)
                 {
-                    throw new BusinessException(this.UILang.EmployeeManage.POST_NOTFIND);
+                    throw new BusinessException(UILang.EmployeeManage.POST_NOTFIND);
                 }
                 return new EmployeePostInfo(dr);
             }

@@ -5,6 +5,7 @@ using System.Data;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
+using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.BLL
 {

@@ -12,6 +12,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using System.Data.SqlClient;
 using ZalvoLio.Frame.Configuration;
 using System.Reflection;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {
@@ -252,7 +253,7 @@ namespace ZalvoLio.BLL
                     {
                         new MessageManager().SendWithoutException(new CrmImMessageInfo
                         {
-                            MsgType = MessageType.系统消息,
+                            MsgType = MessageType.System,
                             Content = "费用【 " + feeDetail.Subject + " 】有了新的批注：" + commentInfo.Content + "『[RESLINK:查看详情|" + feeDetail.TypeID + "|" + (int)CrmBizObjectType.费用 + "]』",
                             SenderName = "管理员",
                             SenderTypeID = "0000000000",
@@ -340,7 +341,7 @@ namespace ZalvoLio.BLL
                 BasicObjectManagerDAL basicDAL = new BasicObjectManagerDAL();
                 foreach (string id in ids)
                 {
-                    LogInfoManager.Singleton.AddLog(LogAction.删除, CrmBizObjectType.费用, GetLogDescriptionBy(id));
+                    LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.费用, GetLogDescriptionBy(id));
                     dal.DeleteFee(id);
                     basicDAL.DeleteBatchCoObjectRelation(CoObjectDirection.当前作为从对象参数, CrmBizObjectType.费用, id);
                     basicDAL.DeleteConcern(CrmBizObjectType.费用, id);
@@ -389,12 +390,12 @@ namespace ZalvoLio.BLL
                 }
                 if (opaction == "add")
                 {
-                    feeInfo.CheckStatus = CheckStateType.未批核;
+                    feeInfo.CheckStatus = CheckStateType.CheckBefore;
                     returnValue = feeDAL.InsertFee(ref feeInfo);
                     if (returnValue == "0")
                     {
 
-                        LogInfoManager.Singleton.AddLog(LogAction.新建, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
+                        LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
                         if (crmObjectA != null && !string.IsNullOrEmpty(strObjectATypeId) && crmObjectA.Value != CrmBizObjectType.单团体)
                             basicDAL.InsertCoObjectRelation(CoObjectDirection.当前作为从对象参数, CrmBizObjectType.费用, feeInfo.TypeID, crmObjectA.Value, strObjectATypeId, 0, "", coObjectOP);
                         flowCoEmployeeManager.RelationObject(relationInfo, feeInfo.TypeID);
@@ -422,7 +423,7 @@ namespace ZalvoLio.BLL
                         returnValue = new ZalvoLio.DAL.FeeManagerDAL().UpdateFee(feeInfo);
                         if (returnValue == "0")
                         {
-                            LogInfoManager.Singleton.AddLog(LogAction.修改, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
+                            LogInfoManager.Singleton.AddLog(LogAction.Edit, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
                             flowCoEmployeeManager.RelationObject(relationInfo, feeInfo.TypeID);
                             basicDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.费用, feeInfo.TypeID, CrmBizObjectType.单团体, CoObjectDirection.当前作为从对象参数);
                             if (!string.IsNullOrWhiteSpace(relationInfo.Interunit))
@@ -576,12 +577,12 @@ namespace ZalvoLio.BLL
                 }
                 if (string.IsNullOrWhiteSpace(feeInfo.TypeID))
                 {
-                    feeInfo.CheckStatus = CheckStateType.未批核;
+                    feeInfo.CheckStatus = CheckStateType.CheckBefore;
                     returnValue = dal.InsertFee2(feeInfo, itemsSb.ToString());
                     if (returnValue == "0")
                     {
 
-                        LogInfoManager.Singleton.AddLog(LogAction.新建, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
+                        LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
                         if (crmObjectA != null && !string.IsNullOrEmpty(strObjectATypeId) && crmObjectA.Value != CrmBizObjectType.单团体)
                             new ZalvoLio.DAL.BasicObjectManagerDAL().InsertCoObjectRelation(CoObjectDirection.当前作为从对象参数, CrmBizObjectType.费用, feeInfo.TypeID, crmObjectA.Value, strObjectATypeId, 0, "", coObjectOP);
                         flowCoEmployeeManager.RelationObject(relationInfo, feeInfo.TypeID);
@@ -614,7 +615,7 @@ namespace ZalvoLio.BLL
                     returnValue = dal.UpdateFee2(feeInfo, itemsSb.ToString());
                     if (returnValue == "0")
                     {
-                        LogInfoManager.Singleton.AddLog(LogAction.修改, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
+                        LogInfoManager.Singleton.AddLog(LogAction.Edit, CrmBizObjectType.费用, GetLogDescriptionBy(feeInfo.TypeID));
                         flowCoEmployeeManager.RelationObject(relationInfo, feeInfo.TypeID);
                         basicDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.费用, feeInfo.TypeID, CrmBizObjectType.单团体, CoObjectDirection.当前作为从对象参数);
                         if (!string.IsNullOrWhiteSpace(relationInfo.Interunit))
@@ -1092,7 +1093,7 @@ namespace ZalvoLio.BLL
             {
                 feelist.Add(new FeeInfo(row));
             }
-            LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.导出, ZalvoLio.Model.CrmBizObjectType.费用, "批量导出数据");
+            LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.DataExport, ZalvoLio.Model.CrmBizObjectType.费用, "批量导出数据");
             return BulidExportTable(ColumnName, feelist);
         }
 
@@ -1108,7 +1109,7 @@ namespace ZalvoLio.BLL
                 }
                 if (feelist.Count > 0)
                 {
-                    LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.导出, ZalvoLio.Model.CrmBizObjectType.费用, "导出一条数据:" + feelist[0].Subject);
+                    LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.DataExport, ZalvoLio.Model.CrmBizObjectType.费用, "导出一条数据:" + feelist[0].Subject);
                 }
                 return BulidExportTable(ColumnName, feelist);
             }
@@ -1176,7 +1177,7 @@ namespace ZalvoLio.BLL
                 CobjectType = CrmBizObjectType.费用,
                 FieldType = FieldTemplateFieldType.自定义的,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.编辑
+                TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
 
             };
 

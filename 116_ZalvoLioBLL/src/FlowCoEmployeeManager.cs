@@ -5,6 +5,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
 using System.Data;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

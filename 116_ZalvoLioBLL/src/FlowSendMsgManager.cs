@@ -351,7 +351,7 @@ namespace ZalvoLio.BLL
                     objMsgBll.SendWithoutException(model, nlst, false);
                     // Checked means the whole approval chain is finished. Only then are approvers,
                     // the creator and signers told, and only then can signing start.
-                    if (cd.CheckStatus == CheckStateType.Checked)
+                    if (cd.CheckStatus == CheckStateType.CheckPass)
                     {
                         //发送给所以批准 人
                         List<FlowCoEmployeeInfo> lstsp = new FlowCoEmployeeManager(CrmBizObjectType.Contract).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
@@ -606,7 +606,7 @@ namespace ZalvoLio.BLL
                      }
                     // These steps run only once every approver has approved. Each group of
                     // recipients is added under its own switch.
-                    if (ad.CheckStatus == CheckStateType.Checked)
+                    if (ad.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lst = new FlowCoEmployeeManager(CrmBizObjectType.Activity)
                             .GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
@@ -897,7 +897,7 @@ namespace ZalvoLio.BLL
                         + pd.Subject + "【提交人】" + pd.CreatorName + "【创建日期】" + pd.CreateDate +"『[RESLINK:查看详情|" + pd.TypeID + "|"+(int)CrmBizObjectType.Price+"]』";
                     objMsgBll.SendWithoutException(model, nlst,false);
                     // These steps run only once all approvals are done.
-                    if (pd.CheckStatus == CheckStateType.Checked)
+                    if (pd.CheckStatus == CheckStateType.CheckPass)
                     {
                         //发送给所以批准 人
                         List<FlowCoEmployeeInfo> lstsp = new FlowCoEmployeeManager(CrmBizObjectType.Price).GetList(fe.CoObjectID);
@@ -1106,7 +1106,7 @@ namespace ZalvoLio.BLL
                         objMsgBll.SendWithoutException(model, nlst, false);
                      }
                     // These steps run only after the final approval.
-                    if (fd.CheckStatus == CheckStateType.Checked)
+                    if (fd.CheckStatus == CheckStateType.CheckPass)
                     {
                         //发送给所以批准 人
                         List<FlowCoEmployeeInfo> lstsp = new FlowCoEmployeeManager(CrmBizObjectType.FeeManage).GetList(fe.CoObjectID,FlowCoEmployeeType.Check);

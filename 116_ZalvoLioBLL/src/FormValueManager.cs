@@ -1,3 +1,4 @@
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     using ZalvoLio.DAL;

@@ -50,7 +50,7 @@ namespace ZalvoLio.BLL
                 // Batch removal uses a different gate: it runs only once the first full index
                 // build has succeeded, with the config read with the false argument.
                 SystemConfigInfo info = ConfigBuilder.Create<SystemConfigInfo>(false);
-                if (info.FirstBuildFullIndexState == FirstBuildFullIndexState.Success)
+                if (info.FirstBuildFullIndexState == FirstBuildFullIndexState.BuildCompleted)
                 {
                     new FullIndexManagerDAL()
                         .Delete(cobjectType, cobjectIds);

@@ -53,7 +53,7 @@ namespace ZalvoLio.BLL
                 {
                     // The total comes from the DAL and counts every match, including rows skipped
                     // below for an empty type. So it can differ from List.Count.
-                    info.TotalCount = totalCount;
+                    info.TotalCount = (int)totalCount;
                     var right = new RightManager();
                     BBsTopicManager _topicManager = new BBsTopicManager();
                     foreach (DataRow row in result.Rows)

@@ -359,5 +359,37 @@ namespace ZalvoLio.BLL
         }
 
         #endregion
+
+        /// <summary>
+        /// This accounting system offers no commodity list to the CRM.
+        /// </summary>
+        public DataTable SelectListByCommodity(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no department list to the CRM.
+        /// </summary>
+        public DataTable SelectListByDepartment(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no employee list to the CRM.
+        /// </summary>
+        public DataTable SelectListByEmployee(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no verification statement to the CRM.
+        /// </summary>
+        public DataTable SelectErpVerificationOfAccount(string btypeId, DateTime startDate, DateTime endDate, out decimal yingShouTotal)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -6,6 +6,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.DAL;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {
@@ -585,13 +586,13 @@ namespace ZalvoLio.BLL
                     GraspEmployee employee = SelectEmployeeBy(incomeInfo.EtypeId);
                     // For each of the four names, the full name is used only when the short name
                     // is empty.
-                    if (string.IsNullOrEmpty(employee.Ename))
+                    if (string.IsNullOrEmpty(employee.EName))
                     {
-                        incomeInfo.Ename = employee.EfullName;
+                        incomeInfo.Ename = employee.EFullName;
                     }
                     else
                     {
-                        incomeInfo.Ename = employee.Ename;
+                        incomeInfo.Ename = employee.EName;
                     }
                 }
                 #endregion
@@ -600,13 +601,13 @@ namespace ZalvoLio.BLL
                 if (!string.IsNullOrEmpty(incomeInfo.DtypeId))
                 {
                     GraspDepartment department = SelectDepartmentBy(incomeInfo.DtypeId);
-                    if (string.IsNullOrEmpty(department.Dname))
+                    if (string.IsNullOrEmpty(department.DName))
                     {
-                        incomeInfo.Dname = department.DfullName;
+                        incomeInfo.Dname = department.DFullName;
                     }
                     else
                     {
-                        incomeInfo.Dname = department.Dname;
+                        incomeInfo.Dname = department.DName;
                     }
                 }
                 #endregion
@@ -615,14 +616,14 @@ namespace ZalvoLio.BLL
                 if (!string.IsNullOrEmpty(incomeInfo.BtypeId))
                 {
                     GraspBtype btype = SelectBtypeBy(incomeInfo.BtypeId);
-                    if (string.IsNullOrEmpty(btype.Bname))
+                    if (string.IsNullOrEmpty(btype.BName))
                     {
-                        incomeInfo.Bname = btype.BfullName;
+                        incomeInfo.Bname = btype.BFullName;
                     }
                     else
                     {
 
-                        incomeInfo.Bname = btype.Bname;
+                        incomeInfo.Bname = btype.BName;
                     }
                 }
                 #endregion
@@ -631,13 +632,13 @@ namespace ZalvoLio.BLL
                 if (!string.IsNullOrEmpty(incomeInfo.KtypeId))
                 {
                     GraspKtype ktype = SelectKtypeBy(incomeInfo.KtypeId);
-                    if (string.IsNullOrEmpty(ktype.Kname))
+                    if (string.IsNullOrEmpty(ktype.KName))
                     {
-                        incomeInfo.Kname = ktype.KfullName;
+                        incomeInfo.Kname = ktype.KFullName;
                     }
                     else
                     {
-                        incomeInfo.Kname = ktype.Kname;
+                        incomeInfo.Kname = ktype.KName;
                     }
                 }
                 #endregion
@@ -700,6 +701,30 @@ namespace ZalvoLio.BLL
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
                 throw new ProgramException(ex.Message);
             }
+        }
+
+        /// <summary>
+        /// This accounting system offers no commodity list to the CRM.
+        /// </summary>
+        public DataTable SelectListByCommodity(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no department list to the CRM.
+        /// </summary>
+        public DataTable SelectListByDepartment(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no employee list to the CRM.
+        /// </summary>
+        public DataTable SelectListByEmployee(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
         }
     }
 }

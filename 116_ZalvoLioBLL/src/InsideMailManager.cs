@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {
@@ -415,7 +416,7 @@ namespace ZalvoLio.BLL
                 //收件人员TypeIDname
                 v.EmployeeList = GetReceiverEmployees(id);
                 //收件人
-                if (v.MailType != MailType.Sender)
+                if (v.MailType != MailType.Send)
                 {
                     v.ReciverName = string.Join(",", v.EmployeeList.Select(emp => emp.Name));
                 }

@@ -111,7 +111,7 @@ namespace ZalvoLio.BLL
                                 throw new BusinessException(Res.CustomerManage.CUSTOMER_CREATEFAIL);
                         }
                     }
-                    LogInfoManager.Singleton.AddLog(LogAction.Create, CrmBizObjectType.Interunit, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
+                    LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.Interunit, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
 
                     FormValueManager formValueManager = new FormValueManager();
                     formValueManager.SetValue(FormFieldType.Interunit, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.Grid, newInfo.DynamicPropertys);
@@ -989,7 +989,7 @@ namespace ZalvoLio.BLL
             {
                 DataRow dr = DAL.SelectInterunitInfo(typeId);
                 string styletypeid = dr["style"].ToString();
-                LogInfoManager.Singleton.AddLog(LogAction.Delete, CrmBizObjectType.Interunit, GetLogDescriptionByDel(typeId, styletypeid));
+                LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Interunit, GetLogDescriptionByDel(typeId, styletypeid));
                 DAL.Delete(InterunitDelFlagType.Removed, new List<string>() { typeId });
                 new FullIndexManager().Remove(CrmBizObjectType.Interunit, typeId);
             }
@@ -1370,7 +1370,7 @@ namespace ZalvoLio.BLL
                         }
                     }
                 }
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Interunit, "导出一条数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Interunit, "导出一条数据");
                 return Res;
             }
             catch (CrmCustomException)
@@ -1547,7 +1547,7 @@ namespace ZalvoLio.BLL
                         Res.Rows.Add(dr);
                     }
                 }
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Interunit, "批量导出数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Interunit, "批量导出数据");
                 return Res;
             }
             catch (CrmCustomException)

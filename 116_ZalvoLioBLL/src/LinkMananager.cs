@@ -269,9 +269,9 @@ namespace ZalvoLio.BLL
 
                 newInfo.isSL = newInfo.isSL == null ? 1 : 0;
 
-                // A missing sex defaults to SexType.Man. The other blank text fields are stored as
+                // A missing sex defaults to SexType.Male. The other blank text fields are stored as
                 // empty strings rather than null, and the caller's object is changed in place.
-                newInfo.Sex = !string.IsNullOrWhiteSpace(newInfo.Sex) ? newInfo.Sex : SexType.Man.ToString();
+                newInfo.Sex = !string.IsNullOrWhiteSpace(newInfo.Sex) ? newInfo.Sex : SexType.Male.ToString();
                 newInfo.BirthDay = newInfo.BirthDay == null ? null : newInfo.BirthDay;
                 newInfo.Job = string.IsNullOrWhiteSpace(newInfo.Job) ? string.Empty : newInfo.Job;
                 newInfo.Department = string.IsNullOrWhiteSpace(newInfo.Department) ? string.Empty : newInfo.Department;
@@ -334,7 +334,7 @@ namespace ZalvoLio.BLL
                     int result = DAL.InsertLinkMan(ref newInfo);//增加日志记录
                     if (result == 0)
                     {
-                        LogInfoManager.Singleton.AddLog(LogAction.Added, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId((newInfo.TypeID)));
+                        LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.Linkman, GetLogDescriptionByTypeId((newInfo.TypeID)));
                     }
                     // The phone registration and the SMS background task only happen when the
                     // insert succeeded and the mobile field passes the mobile or phone format
@@ -367,7 +367,7 @@ namespace ZalvoLio.BLL
                     {
                         InterunitPhoneNoAdd(newInfo.MobilePhone, newInfo.InterunitTypeID, newInfo.TypeID, 0);
                     }
-                    LogInfoManager.Singleton.AddLog(LogAction.Updated, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId((newInfo.TypeID)));//更新日志
+                    LogInfoManager.Singleton.AddLog(LogAction.Edit, CrmBizObjectType.Linkman, GetLogDescriptionByTypeId((newInfo.TypeID)));//更新日志
                     //post后台任务
                     new BehindTaskManager().Add(new BehindTaskInfo
                     {
@@ -406,7 +406,7 @@ namespace ZalvoLio.BLL
                         {
                             ObjectType = RemindMessageType.LinkMan,
                             ObjectTypeID = newInfo.TypeID, //联系人ID
-                            RemindType = RemindType.DoOnce,
+                            RemindType = RemindType.OnlyOne,
                             BeginRemindDate = remindTime, //提醒日期
                             EndRemindDate = remindTime.AddDays(1),
                             RemindYear = 1,
@@ -497,13 +497,13 @@ namespace ZalvoLio.BLL
                             {
                                 // The log comes before DeleteLinkMan for the same reason: the
                                 // description is read from the row while it still exists.
-                                LogInfoManager.Singleton.AddLog(LogAction.Deleted, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(linkManId));
+                                LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Linkman, GetLogDescriptionByTypeId(linkManId));
                                 DAL.DeleteLinkMan(linkManId);
                                 linkManIds.Add(linkManId);
                             }
                         }
                         //删除联系人对应索引
-                        new FullIndexManager().Remove(CrmBizObjectType.LinkMan, linkManIds);
+                        new FullIndexManager().Remove(CrmBizObjectType.Linkman, linkManIds);
                     }
                 }
                 else
@@ -511,10 +511,10 @@ namespace ZalvoLio.BLL
                     // The log entry is written before the delete because GetLogDescriptionByTypeId
                     // loads the stored contact. Once the row is gone, GetLinkManInfo would throw
                     // LINKMAN_NOTINFO instead.
-                    LogInfoManager.Singleton.AddLog(LogAction.Deleted, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(linkManTypeId));
+                    LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Linkman, GetLogDescriptionByTypeId(linkManTypeId));
                     DAL.DeleteLinkMan(linkManTypeId);
                     //删除联系人对应索引
-                    new FullIndexManager().Remove(CrmBizObjectType.LinkMan, linkManTypeId);
+                    new FullIndexManager().Remove(CrmBizObjectType.Linkman, linkManTypeId);
                 }
                 
               
@@ -658,10 +658,10 @@ namespace ZalvoLio.BLL
             {
                 List<ConstDefineCustomSettingInfo> infoList = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                 {
-                    CobjectType = CrmBizObjectType.LinkMan,
+                    CobjectType = CrmBizObjectType.Linkman,
                     FieldType = FieldTemplateFieldType.BaseField,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.Manage
+                    TemplateUsedType = FieldTemplateUsedType.ManageUiUsed
                 });
                 // Passing returnAll as 1 asks the DAL for every matching row. pageIndex and
                 // pageSize are still forwarded.
@@ -765,7 +765,7 @@ namespace ZalvoLio.BLL
                     dt.Rows.Add(dr);
                 }
 
-                LogInfoManager.Singleton.AddLog(LogAction.Exported, CrmBizObjectType.LinkMan, "批量导出数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Linkman, "批量导出数据");
 
                 return dt;
 
@@ -787,10 +787,10 @@ namespace ZalvoLio.BLL
             {
                 List<ConstDefineCustomSettingInfo> infoList = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                 {
-                    CobjectType = CrmBizObjectType.LinkMan,
+                    CobjectType = CrmBizObjectType.Linkman,
                     FieldType = FieldTemplateFieldType.BaseField,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.Manage
+                    TemplateUsedType = FieldTemplateUsedType.ManageUiUsed
                 });
 
                 DataTable dt = new DataTable();
@@ -882,7 +882,7 @@ namespace ZalvoLio.BLL
                     dt.Rows.Add(dr);
                 }
 
-                LogInfoManager.Singleton.AddLog(LogAction.Exported, CrmBizObjectType.LinkMan, "导出一条数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Linkman, "导出一条数据");
 
                 return dt;
 
@@ -999,10 +999,10 @@ namespace ZalvoLio.BLL
         {
             List<ConstDefineCustomSettingInfo> infoList = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
             {
-                CobjectType = CrmBizObjectType.LinkMan,
+                CobjectType = CrmBizObjectType.Linkman,
                 FieldType = FieldTemplateFieldType.BaseField,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.Manage
+                TemplateUsedType = FieldTemplateUsedType.ManageUiUsed
             });
 
             StringBuilder sb = new StringBuilder();
@@ -1102,10 +1102,10 @@ namespace ZalvoLio.BLL
             //获取动态模板
             List<ConstDefineCustomSettingInfo> infoList = templateFieldManager.GetFieldList(new FieldTemplateListQueryFilter
             {
-                CobjectType = CrmBizObjectType.LinkMan,
+                CobjectType = CrmBizObjectType.Linkman,
                 FieldType = FieldTemplateFieldType.BaseField,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.Details
+                TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
             });
 
             infoList.ForEach(action =>

@@ -100,7 +100,7 @@ namespace ZalvoLio.BLL
             // indexing an empty table.
             if (table.Rows.Count == 0)
             {
-                throw new Util.BusinessException(UILang.Mail.AddressBook_NotFound);
+                throw new BusinessException(UILang.Mail.AddressBook_NotFound);
             }
 
             // Business exceptions from building the item pass through; any other failure is logged
@@ -113,7 +113,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
         }
 
@@ -141,7 +141,7 @@ namespace ZalvoLio.BLL
             catch (Exception e)
             {
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
-                throw new Util.ProgramException(e.Message);
+                throw new ProgramException(e.Message);
             }
             return tempList;
         }

@@ -263,7 +263,7 @@ namespace ZalvoLio.BLL
 
                                     ReceiverID =msg.ReceiverTypeID,   
 
-                                    RecevierType = SMSRecevierType.EMPLOYEE,  
+                                    RecevierType = SMSRecevierType.Employee,  
 
                                     SenderName = msg.SenderName ,  
 
@@ -459,7 +459,7 @@ namespace ZalvoLio.BLL
 
 
 
-                return new ListAndTotalCount<CrmImMessageInfo>() { TotalCount = (long)filter.TotalCount.Value, List = list };
+                return new ListAndTotalCount<CrmImMessageInfo>() { TotalCount = (int)filter.TotalCount.Value, List = list };
 
             }
 

@@ -78,7 +78,7 @@ namespace ZalvoLio.BLL
 
                 var logInfo = GetLogDescription(task);
 
-                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.许可操作, CrmBizObjectType.Mytask, logInfo);
+                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.许可操作, CrmBizObjectType.MyTask, logInfo);
 
                 //保存自定义值
                 int allocFormValueId;
@@ -121,7 +121,7 @@ namespace ZalvoLio.BLL
                     //添加协同人
                     this.SetMyTaskCoEmployee(task.TypeID, ActionCoEmployeeType.指派人, exectors);
 
-                    message.Content = "新增目标通知：" + base.CurrentUserInfo.Name + "于" + DateTime.Now + "新增了一个目标：【 " + task.Subject + " 】指定给你『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』";
+                    message.Content = "新增目标通知：" + base.CurrentUserInfo.Name + "于" + DateTime.Now + "新增了一个目标：【 " + task.Subject + " 】指定给你『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』";
                     new MessageManager().SendWithoutException(message, exectors);
                 }
                 if (receivers.Count > 0)
@@ -129,7 +129,7 @@ namespace ZalvoLio.BLL
                     //添加协同人
                     this.SetMyTaskCoEmployee(task.TypeID, ActionCoEmployeeType.抄送人, receivers);
 
-                    message.Content = "新增目标通知：" + base.CurrentUserInfo.Name + "于" + DateTime.Now + "新增了一个目标：【 " + task.Subject + " 】抄送给你『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』";
+                    message.Content = "新增目标通知：" + base.CurrentUserInfo.Name + "于" + DateTime.Now + "新增了一个目标：【 " + task.Subject + " 】抄送给你『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』";
                     new MessageManager().SendWithoutException(message, receivers);
                 }
                 // Linked objects are saved only when the list is non-empty. On create, an empty or
@@ -137,15 +137,15 @@ namespace ZalvoLio.BLL
                 var coobjDal = new BasicObjectManagerDAL();
                 if (interunits != null && interunits.Count > 0)
                 {
-                    coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.InterUnit, interunits);
+                    coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.Interunit, interunits);
                 }
                 if (fees != null && fees.Count > 0)
                 {
-                    coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.Fee, fees);
+                    coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.Fee, fees);
                 }
                 if (salestasks != null && salestasks.Count > 0)
                 {
-                    coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.SalesTask, salestasks);
+                    coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.SalesTask, salestasks);
                 }
             }
             catch (CrmCustomException)
@@ -181,7 +181,7 @@ namespace ZalvoLio.BLL
 
                 // Event goals force their flag and use the current time as TargetDate. No period
                 // normalization applies to them.
-                task.Flag = TaskType.事件目标;
+                task.Flag = TaskType.Event;
                 task.TargetDate = DateTime.Now;
 
                 InitMyTaskInfo(task);
@@ -212,7 +212,7 @@ namespace ZalvoLio.BLL
                     content.Append(base.CurrentUserInfo.Name);
                     content.Append("于" + DateTime.Now + "新增了一个目标：");
                     content.Append("【 " + task.Subject + " 】指定给你：");
-                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』");
+                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』");
                     message.Content = content.ToString();
 
                     new MessageManager().SendWithoutException(message, exectors);
@@ -227,7 +227,7 @@ namespace ZalvoLio.BLL
                     content.Append(base.CurrentUserInfo.Name);
                     content.Append("于" + DateTime.Now + "新增了一个目标：");
                     content.Append("【 " + task.Subject + " 】抄送给你：");
-                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』");
+                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』");
                     message.Content = content.ToString();
 
                     new MessageManager().SendWithoutException(message, receivers);
@@ -237,23 +237,23 @@ namespace ZalvoLio.BLL
                 // this method must be non-null.
                 if (interunits.Count > 0)
                 {
-                    coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.InterUnit, interunits);
+                    coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.Interunit, interunits);
                 }
                 if (fees.Count > 0)
                 {
-                    coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.Fee, fees);
+                    coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.Fee, fees);
                 }
                 if (cotasks.Count > 0)
                 {
-                    coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.Mytask, cotasks);
+                    coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.MyTask, cotasks);
                 }
                 //若是当日事件目标且计划到期时间不为空（或只能查看人不为空则保存询问表）
-                if (task.Flag == TaskType.事件目标 && task.Viewpeople != string.Empty)
+                if (task.Flag == TaskType.Event && task.Viewpeople != string.Empty)
                 {
                     if (task.ViewTime.HasValue)
                     {
                         new InspectManager().IUDInspectInfo(new InspectInfo { 
-                            TaskType = CrmBizObjectType.Mytask,
+                            TaskType = CrmBizObjectType.MyTask,
                             TaskTypeID = task.TypeID,
                             ViewPeople = task.Viewpeople,
                             ViewTime = task.ViewTime 
@@ -267,8 +267,8 @@ namespace ZalvoLio.BLL
                     new BasicObjectManagerDAL().InsertCoObjectRelation(
                         CoObjectDirection.Mytask为主, objectA.Value, 
                         objectATypeId, 
-                        CrmBizObjectType.Mytask, task.TypeID,
-                        objectActionTypeID: 0, objectActionContent: "", objectActionPlan: ""
+                        CrmBizObjectType.MyTask, task.TypeID,
+                        0, "", ""
                         );
 
                 }
@@ -299,7 +299,7 @@ namespace ZalvoLio.BLL
                 {
                     foreach (string typeid in typeids)
                     {
-                        LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.删除, CrmBizObjectType.Mytask, GetLogDescriptionBy(typeid));
+                        LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.DelData, CrmBizObjectType.MyTask, GetLogDescriptionBy(typeid));
                     }
                     DAL.DeleteMyTask(typeids);
                 }
@@ -339,7 +339,7 @@ namespace ZalvoLio.BLL
 
                 DAL.UpdateMyTask(task);
                 var logInfo = GetLogDescription(task);
-                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.修改, CrmBizObjectType.Mytask, logInfo);
+                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.Edit, CrmBizObjectType.MyTask, logInfo);
                 var coobjDal = new BasicObjectManagerDAL();
                 // On edit, a null list is treated as empty and still saved, so linked objects the
                 // user removed are cleared. This differs from create, which skips empty lists.
@@ -359,15 +359,15 @@ namespace ZalvoLio.BLL
                 {
                     cotasks = new List<string>();
                 }
-                coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.InterUnit, interunits);
-                coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.Fee, fees);
-                coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.SalesTask, salestasks);
+                coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.Interunit, interunits);
+                coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.Fee, fees);
+                coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.SalesTask, salestasks);
 
                 // Links to other goals are kept only for event goals. For other goal types the
                 // cotasks list is ignored.
-                if (task.Flag == TaskType.事件目标)
+                if (task.Flag == TaskType.Event)
                 {
-                    coobjDal.BatchSaveCoObject(CrmBizObjectType.Mytask, task.TypeID, CrmBizObjectType.Mytask, cotasks);
+                    coobjDal.BatchSaveCoObject(CrmBizObjectType.MyTask, task.TypeID, CrmBizObjectType.MyTask, cotasks);
                 }
                 //更新协同人员，先删除后新增
                 DelMyTaskCoEmployee(task.TypeID, ActionCoEmployeeType.指派人);
@@ -391,11 +391,11 @@ namespace ZalvoLio.BLL
                 // On edit, the inspection record is written for every event goal, even when
                 // ViewTime or the view people are empty. Create writes it only when both are
                 // present.
-                if (task.Flag == TaskType.事件目标)
+                if (task.Flag == TaskType.Event)
                 {
                        new InspectManager().IUDInspectInfo(new InspectInfo
                             {
-                                TaskType = CrmBizObjectType.Mytask,
+                                TaskType = CrmBizObjectType.MyTask,
                                 TaskTypeID = task.TypeID,
                                 ViewPeople = task.Viewpeople,
                                 ViewTime = task.ViewTime
@@ -427,7 +427,7 @@ namespace ZalvoLio.BLL
                     content.Append(base.CurrentUserInfo.Name);
                     content.Append("于" + DateTime.Now + "新增了一个目标：");
                     content.Append("【 " + task.Subject + " 】指定给你：");
-                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』");
+                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』");
                     message.Content = content.ToString();
 
                     msgMgr.SendWithoutException(message, exectors);
@@ -439,7 +439,7 @@ namespace ZalvoLio.BLL
                     content.Append(base.CurrentUserInfo.Name);
                     content.Append("于" + DateTime.Now + "新增了一个目标：");
                     content.Append("【 " + task.Subject + " 】抄送给你：");
-                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』");
+                    content.Append("『[RESLINK:查看详情|" + task.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』");
                     message.Content = content.ToString();
 
                     msgMgr.SendWithoutException(message, receivers);
@@ -566,19 +566,19 @@ namespace ZalvoLio.BLL
             var now = targetDate;
             switch (taskType)
             {
-                case TaskType.年目标:
+                case TaskType.Year:
                     targetDate = new DateTime(now.Year, 1, 1);
                     break;
-                case TaskType.季度目标:
+                case TaskType.Quarter:
                     // The quarter start month is (quarter - 1) * 3 + 1, so quarters 1 to 4 give
                     // months 1, 4, 7 and 10. For an August date, CurrentQuarter() is 3, so the
                     // month is (3 - 1) * 3 + 1 = 7.
                     targetDate = new DateTime(now.Year, (now.CurrentQuarter() - 1) * 3 + 1, 1);
                     break;
-                case TaskType.月目标:
+                case TaskType.Month:
                     targetDate = new DateTime(now.Year, now.Month, 1);
                     break;
-                case TaskType.周目标:
+                case TaskType.Week:
                     // A weekly goal is keyed by the date SundayDate() returns. Comment lookups
                     // then treat the week as that date plus 6 days, so SundayDate() must return
                     // the first day of the week for the two to agree.
@@ -605,24 +605,24 @@ namespace ZalvoLio.BLL
                 targetDate = TaskDateTranslate(taskType, targetDate);
                 switch (taskType)
                 {
-                    case TaskType.年目标:
+                    case TaskType.Year:
                         dr = DAL.SelectYearTask(creatorTypeid, targetDate);
                         break;
-                    case TaskType.月目标:
+                    case TaskType.Month:
                         dr = DAL.SelectMonthTask(creatorTypeid, targetDate);
                         break;
-                    case TaskType.季度目标:
+                    case TaskType.Quarter:
                         dr = DAL.SelectQuarterTask(creatorTypeid, targetDate);
                         break;
-                    case TaskType.周目标:
+                    case TaskType.Week:
                         dr = DAL.SelectWeekTask(creatorTypeid, targetDate);
                         break;
-                    case TaskType.日目标:
+                    case TaskType.Day:
                         dr = DAL.SelectDayTask(creatorTypeid, targetDate);
                         break;
                     // Event goals have no single goal per period, so a lookup by period is
                     // refused. Unknown types return null.
-                    case TaskType.事件目标:
+                    case TaskType.Event:
                         throw new BusinessException("无法取事件目标");
                     default:
                         return null;
@@ -733,9 +733,9 @@ namespace ZalvoLio.BLL
             }
             // For every non-event goal, this overrides whatever status was set or defaulted above.
             // Only event goals keep a caller-supplied or default status.
-            if (task.Flag != TaskType.事件目标) 
+            if (task.Flag != TaskType.Event) 
             {
-                task.Status = TaskCompleteStateType.完成;
+                task.Status = TaskCompleteStateType.Completed;
             }
         }
 
@@ -861,7 +861,7 @@ namespace ZalvoLio.BLL
             {
                 var interunits = new List<InterunitInfo>();
 
-                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.Mytask, myTaskTypeId, CrmBizObjectType.InterUnit);
+                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.MyTask, myTaskTypeId, CrmBizObjectType.Interunit);
                 foreach (DataRow row in dt.Rows)
                 {
                     interunits.Add(new InterunitInfo(row, null));
@@ -883,7 +883,7 @@ namespace ZalvoLio.BLL
             try
             {
                 var list = new List<SalesTaskInfo>();
-                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.Mytask, myTaskTypeId, CrmBizObjectType.SalesTask);
+                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.MyTask, myTaskTypeId, CrmBizObjectType.SalesTask);
                 foreach (DataRow row in dt.Rows)
                 {
                     list.Add(new SalesTaskInfo(row));
@@ -905,7 +905,7 @@ namespace ZalvoLio.BLL
             try
             {
                 var list = new List<FeeInfo>();
-                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.Mytask, myTaskTypeId, CrmBizObjectType.Fee);
+                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.MyTask, myTaskTypeId, CrmBizObjectType.Fee);
                 foreach (DataRow row in dt.Rows)
                 {
                     list.Add(new FeeInfo(row));
@@ -927,7 +927,7 @@ namespace ZalvoLio.BLL
             try
             {
                 var list = new List<MyTaskBaseInfo>();
-                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.Mytask, taskTypeId, CrmBizObjectType.Mytask);
+                DataTable dt = coobjectDal.SelectCoObjectListByObject(CrmBizObjectType.MyTask, taskTypeId, CrmBizObjectType.MyTask);
                 foreach (DataRow row in dt.Rows)
                 {
                     list.Add(new MyTaskBaseInfo(row));
@@ -978,7 +978,7 @@ namespace ZalvoLio.BLL
             new MessageManager().SendWithoutException(new CrmImMessageInfo
             {
                 MsgType = MessageType.System,
-                Content = "由【" + mytask.CreatorName + "】创建的目标：【 " + mytask.Subject + " 】协同人" + base.CurrentUserInfo.Name + "设置了完成,批注如下："+content+"『[RESLINK:查看详情|" + mytask.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』",
+                Content = "由【" + mytask.CreatorName + "】创建的目标：【 " + mytask.Subject + " 】协同人" + base.CurrentUserInfo.Name + "设置了完成,批注如下："+content+"『[RESLINK:查看详情|" + mytask.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』",
                 SenderName = "管理员",
                 SenderTypeID = "0000000000",
                 BeginSendTime = DateTime.Now,
@@ -1031,7 +1031,7 @@ namespace ZalvoLio.BLL
                     new MessageManager().SendWithoutException(new CrmImMessageInfo
                     {
                         MsgType = MessageType.System,
-                        Content = "由 【" + mytask.CreatorName + "】创建的目标：【 " + mytask.Subject + " 】有了新的批注：" + postil.Content+"『[RESLINK:查看详情|"+mytask.TypeID+"|"+(int)CrmBizObjectType.Mytask+"]』",
+                        Content = "由 【" + mytask.CreatorName + "】创建的目标：【 " + mytask.Subject + " 】有了新的批注：" + postil.Content+"『[RESLINK:查看详情|"+mytask.TypeID+"|"+(int)CrmBizObjectType.MyTask+"]』",
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
@@ -1118,7 +1118,7 @@ namespace ZalvoLio.BLL
                     new MessageManager().SendWithoutException(new CrmImMessageInfo
                     {
                         MsgType = MessageType.System,
-                        Content = "由：" + mytask.CreatorName + "创建的目标：【 " + mytask.Subject + " 】有了新的总结批注：" + postil.Content + "『[RESLINK:查看详情|" + mytask.TypeID + "|" + (int)CrmBizObjectType.Mytask + "]』",
+                        Content = "由：" + mytask.CreatorName + "创建的目标：【 " + mytask.Subject + " 】有了新的总结批注：" + postil.Content + "『[RESLINK:查看详情|" + mytask.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』",
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
@@ -1177,11 +1177,11 @@ namespace ZalvoLio.BLL
                 // date, so only daily and weekly goals get a real range here. A weekly range
                 // covers 7 days, e.g. a start of 2024-08-11 gives an end of 2024-08-17.
                 DateTime endateTime = tartgetDate;
-                if (taskType == TaskType.日目标)
+                if (taskType == TaskType.Day)
                 {
                     endateTime = tartgetDate;
                 }
-                else if (taskType == TaskType.周目标)
+                else if (taskType == TaskType.Week)
                 {
                     endateTime = tartgetDate.AddDays(6);
                 }
@@ -1222,11 +1222,11 @@ namespace ZalvoLio.BLL
                 // This follows the same range rule as GetMyTaskCommentList. Weekly goals span
                 // start + 6 days, and every other type passes a single date.
                 DateTime endateTime = tartgetDate;
-                if (taskType == TaskType.日目标)
+                if (taskType == TaskType.Day)
                 {
                     endateTime = tartgetDate;
                 }
-                else if (taskType == TaskType.周目标)
+                else if (taskType == TaskType.Week)
                 {
                     endateTime = tartgetDate.AddDays(6);
                 }

@@ -98,7 +98,7 @@ namespace ZalvoLio.BLL
             try
             {
                 DataTable oDataTable = DAL.SelectObjectReadInfo(EmployeeTypeID, Cobject, CoObjectTypeID);
-                if (CrmBllBase.ChkDataTableHasRow(oDataTable))
+                if (ChkDataTableHasRow(oDataTable))
                 {
                     // Only the first row is used, even if the DAL returns more than one. It
                     // returns null when there is no row.
@@ -132,7 +132,7 @@ namespace ZalvoLio.BLL
                 List < ObjectReadInfo > list = null;
                 // Returns null rather than an empty list when nothing matches, so callers must
                 // check for null before iterating.
-                if (CrmBllBase.ChkDataTableHasRow(oDataTable))
+                if (ChkDataTableHasRow(oDataTable))
                 {
                     list = new List<ObjectReadInfo>();
                     foreach (DataRow oDataRow in oDataTable.Rows)

@@ -64,7 +64,7 @@ namespace ZalvoLio.BLL
                 {
                     OutsideMailInfo info = new OutsideMailInfo(dr, insidemailmanager.GetAnnexFromDataRows(ds.Tables[1], dr["ID"].ToString()));
                     // Mail outside the inbox is always shown as read, whatever is stored.
-                    if (filter.MailType != MailType.Inbox.GC())
+                    if (filter.MailType != MailType.Reveive)
                     {
                         info.IsRead = true;
                     }
@@ -124,9 +124,9 @@ namespace ZalvoLio.BLL
 
             // Drafts get no background task and keep task id 0; every other mail type is queued
             // for the send task before the mail row exists.
-            if (item.MailType != MailType.Draft.GC())
+            if (item.MailType != MailType.Draft)
             {
-                taskid = new BehindTaskDAL().InsertTask(new Model.BehindTaskInfo
+                taskid = new BehindTaskDAL().InsertTask(new BehindTaskInfo
                 {
                     CreatorName = this.CurrentUserInfo.Name,
                     CreatorTypeID = this.CurrentUserInfo.TypeID,
@@ -214,7 +214,7 @@ namespace ZalvoLio.BLL
 
             // Task id 0 keeps a draft unsent; any other type gets a new send task that the
             // background job picks up through the updated row.
-            int taskID = item.MailType == MailType.Draft.GC() ? 0 : new BehindTaskDAL().InsertTask(new Model.BehindTaskInfo
+            int taskID = item.MailType == MailType.Draft ? 0 : new BehindTaskDAL().InsertTask(new BehindTaskInfo
             {
                 CreatorName = this.CurrentUserInfo.Name,
                 CreatorTypeID = this.CurrentUserInfo.TypeID,
@@ -474,7 +474,7 @@ namespace ZalvoLio.BLL
                         // One copy is written per contact, and the same attachment list is
                         // re-pointed at each new copy id and inserted again, so every copy gets
                         // its own attachment rows.
-                        coMailiID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, listMan.TypeID, listMan.Email, CrmBizObjectType.LinkMan);
+                        coMailiID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, listMan.TypeID, listMan.Email, CrmBizObjectType.Linkman);
                         if (annexs != null && annexs.Count > 0)
                         {
                             foreach (AnnexInfo annex in annexs)
@@ -493,7 +493,7 @@ namespace ZalvoLio.BLL
                     {
                         // Companies get copies the same way as contacts; a receiver in both lists
                         // ends up with two copies.
-                        coMailiID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, interunit.TypeID, interunit.Email, CrmBizObjectType.Inter_Unit);
+                        coMailiID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, interunit.TypeID, interunit.Email, CrmBizObjectType.Interunit);
                         if (annexs != null && annexs.Count > 0)
                         {
                             foreach (AnnexInfo annex in annexs)

@@ -137,7 +137,7 @@ namespace ZalvoLio.BLL
             try
             {
                 Dictionary<string, ConfigItemInfo> paramDict = new PersonalManagerDAL().GetUserConfig(UserConfigInfo.GetParameterNames(), EmployeeTypeID);
-                UserConfigInfo user = new UserConfigInfo(EmployeeTypeID, paramDict);
+                UserConfigInfo user = new UserConfigInfo(EmployeeTypeID, new System.Collections.Concurrent.ConcurrentDictionary<string, ConfigItemInfo>(paramDict));
 
                 #region 互动设置
                 var dal = new BasicObjectManagerDAL();
@@ -465,13 +465,13 @@ namespace ZalvoLio.BLL
             var name = "";
             switch (ttype)
             {
-                case TreeType.CustomerClass:
+                case TreeType.InterunitStyle:
                     name = "CustomerClassExpand";
                     break;
-                case TreeType.SaleTaskStyle:
+                case TreeType.SaleTaskCategory:
                     name = "SaleTaskStyleExpand";
                     break;
-                case TreeType.ServiceStyle:
+                case TreeType.ServiceCategory:
                     name = "ServiceStyleExpand";
                     break;
             }
@@ -555,7 +555,7 @@ namespace ZalvoLio.BLL
         /// <returns></returns>
         public Boolean CheckMonthTask(string creatorTypeID, DateTime tartgetDate)
         {
-            return CheckTaskExists(creatorTypeID, TaskType.MonthTask, tartgetDate);
+            return CheckTaskExists(creatorTypeID, TaskType.Month, tartgetDate);
         }
 
         /// <summary>
@@ -566,7 +566,7 @@ namespace ZalvoLio.BLL
         /// <returns></returns>
         public Boolean CheckWeekTask(string creatorTypeID, DateTime tartgetDate)
         {
-            return CheckTaskExists(creatorTypeID, TaskType.WeekTask, tartgetDate);
+            return CheckTaskExists(creatorTypeID, TaskType.Week, tartgetDate);
         }
 
         /// <summary>
@@ -577,7 +577,7 @@ namespace ZalvoLio.BLL
         /// <returns></returns>
         public Boolean CheckDayTask(string creatorTypeID, DateTime tartgetDate)
         {
-            return CheckTaskExists(creatorTypeID, TaskType.DayTask, tartgetDate);
+            return CheckTaskExists(creatorTypeID, TaskType.Day, tartgetDate);
         }
 
         /// <summary>
@@ -723,7 +723,7 @@ namespace ZalvoLio.BLL
                 return new MyTaskManager().GetMyTaskList(new MyTaskFilter()
                     {
                         ReportType = 1,
-                        Status = TaskCompleteStateType.Incomplete,
+                        Status = TaskCompleteStateType.NotCompleted,
                         ClassID = -1, TaskStyle = 0,
                         CreatorTypeIds = creatorTypeID
                     }, pageIndex, pageSize, " a.CreateDate DESC ");

@@ -9,6 +9,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Configuration;
 using System.Collections;
+using ZalvoLio.Common.Resources;
 
 
 namespace ZalvoLio.BLL
@@ -535,7 +536,7 @@ namespace ZalvoLio.BLL
                     model.CreatorTypeID = this.CurrentUserInfo.TypeID;
                     model.TypeID = dal.Insert(model);//新增
                     // Logged after the insert so the detail reload can find the new row.
-                    LogInfoManager.Singleton.AddLog(LogAction.Create, CrmBizObjectType.Price, GetLogDescriptionBy(model.TypeID));
+                    LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.Price, GetLogDescriptionBy(model.TypeID));
 
                     if (productSelInfo != null && productSelInfo.Count > 0)
                     {
@@ -707,7 +708,7 @@ namespace ZalvoLio.BLL
                     {
                         // The log entry must be written before the delete: building it reloads the
                         // detail, which would throw once the row is gone.
-                        LogInfoManager.Singleton.AddLog(LogAction.Delete, CrmBizObjectType.Price, GetLogDescriptionBy(typeId));
+                        LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Price, GetLogDescriptionBy(typeId));
                         dal.Delete(typeId);//删除报价
                         basicDal.DeleteConcern(CrmBizObjectType.Price, typeId);
                         basicDal.DeleteBatchCoObjectRelation(CoObjectDirection.SelfWatch, CrmBizObjectType.Price, typeId);
@@ -742,7 +743,7 @@ namespace ZalvoLio.BLL
                     Newtonsoft.Json.JsonSerializer jsSer = new Newtonsoft.Json.JsonSerializer();
                     switch (filter.FlowType)
                     {
-                        case FlowType.Mine:
+                        case FlowType.Myself:
                             infoLists = GetListMine(jsSer.Deserialize<PriceMineFilter>(new Newtonsoft.Json.JsonTextReader(new System.IO.StringReader(filter.JSONFilter))), pageIndex, pageSize, 1).List;
                             break;
                         case FlowType.Check:
@@ -830,7 +831,7 @@ namespace ZalvoLio.BLL
                     }
                     dtbl.Rows.Add(dr);
                 }
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Price, "批量导出数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Price, "批量导出数据");
                 return dtbl;
             }
             catch (CrmCustomException)
@@ -917,7 +918,7 @@ namespace ZalvoLio.BLL
                 }
 
                 dtbl.Rows.Add(dr);
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Price, "导出一条数据:" + info.Subject);
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Price, "导出一条数据:" + info.Subject);
                 return dtbl;
             }
             catch (CrmCustomException)
@@ -1103,7 +1104,7 @@ namespace ZalvoLio.BLL
                 CobjectType = CrmBizObjectType.Price,
                 FieldType = FieldTemplateFieldType.Field,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.Detail
+                TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
             };
 
             var fieldList = new TemplateFieldManager().GetFieldList(filter, null, null, null);

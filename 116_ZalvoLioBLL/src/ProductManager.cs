@@ -249,7 +249,7 @@ namespace ZalvoLio.BLL
                 // Column headers come from the display names of list template 1. A field name that
                 // is not in that template makes Find return null, and the export fails.
                 List<ConstDefineCustomSettingInfo> listInfo = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter 
-                { CobjectType = CrmBizObjectType.Product, FieldType = FieldTemplateFieldType.Common, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ListShow });
+                { CobjectType = CrmBizObjectType.Product, FieldType = FieldTemplateFieldType.Common, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ListUiUsed });
 
                 string strColumnName;
                 DataTable dtData = new DataTable();
@@ -289,7 +289,7 @@ namespace ZalvoLio.BLL
                     dtData.Rows.Add(dr);
                 }
 
-                LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Product, "导出一条数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Product, "导出一条数据");
 
                 return dtData;
             }
@@ -315,7 +315,7 @@ namespace ZalvoLio.BLL
             // through unchanged.
             List<ProductInfo> listAllDatas = GetProductList(filter, pageIndex, pageSize, 1).List;
 
-            List<ConstDefineCustomSettingInfo> listInfo = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Product, FieldType = FieldTemplateFieldType.Common, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ListShow });
+            List<ConstDefineCustomSettingInfo> listInfo = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Product, FieldType = FieldTemplateFieldType.Common, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ListUiUsed });
 
             string strColumnName;
             DataTable dtData = new DataTable();
@@ -343,7 +343,7 @@ namespace ZalvoLio.BLL
                 dtData.Rows.Add(dr);
             }
 
-            LogInfoManager.Singleton.AddLog(LogAction.Export, CrmBizObjectType.Product, "批量导出数据");
+            LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Product, "批量导出数据");
 
             return dtData;
         }
@@ -356,7 +356,7 @@ namespace ZalvoLio.BLL
         public string GetColumnCHNName(string htKey)
         {
             Hashtable ht = new Hashtable();
-            List<ConstDefineCustomSettingInfo> listInfo = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Product, FieldType = FieldTemplateFieldType.Common, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ListShow });
+            List<ConstDefineCustomSettingInfo> listInfo = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Product, FieldType = FieldTemplateFieldType.Common, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ListUiUsed });
             foreach (ConstDefineCustomSettingInfo info in listInfo)
             {
                 // Hashtable.Add throws on a duplicate field name, so the template must not list

@@ -7,6 +7,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {
@@ -184,19 +185,19 @@ namespace ZalvoLio.BLL
                         // came with.
                         if (string.IsNullOrEmpty(model.Kfullname) && !string.IsNullOrEmpty(model.KtypeId))//仓库名称为空,且有仓库ID
                         {
-                            var ktype = ktypeList.FirstOrDefault(p => p.KtypeId == model.KtypeId);
+                            var ktype = ktypeList.FirstOrDefault(p => p.KTypeId == model.KtypeId);
                             if (ktype != null)
                             {
-                                model.Kfullname = ktype.KfullName;
-                                model.Kusercode = ktype.KuserCode;
+                                model.Kfullname = ktype.KFullName;
+                                model.Kusercode = ktype.KUserCode;
                             }
                             // The goods lookup depends on the warehouse test above; when the id is
                             // missing here, the fields stay as they were read.
-                            var ptype = ptyleList.FirstOrDefault(p => p.PtypeId == model.PtypeId);
+                            var ptype = ptyleList.FirstOrDefault(p => p.PTypeId == model.PtypeId);
                             if (ptype != null)
                             {
-                                model.Pfullname = ptype.PfullName;
-                                model.Pusercode = ptype.PuserCode;
+                                model.Pfullname = ptype.PFullName;
+                                model.Pusercode = ptype.PUserCode;
                             }
                         }
                         list.Add(model);
@@ -492,5 +493,37 @@ namespace ZalvoLio.BLL
             }
         }
 
+
+        /// <summary>
+        /// This accounting system offers no commodity list to the CRM.
+        /// </summary>
+        public DataTable SelectListByCommodity(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no department list to the CRM.
+        /// </summary>
+        public DataTable SelectListByDepartment(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no employee list to the CRM.
+        /// </summary>
+        public DataTable SelectListByEmployee(TreeTypeInfo typeInfo)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// This accounting system offers no verification statement to the CRM.
+        /// </summary>
+        public DataTable SelectErpVerificationOfAccount(string btypeId, DateTime startDate, DateTime endDate, out decimal yingShouTotal)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -4,6 +4,7 @@ using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

@@ -12,6 +12,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Configuration;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {
@@ -1467,7 +1468,7 @@ namespace ZalvoLio.BLL
 
                 #region 联系人导出列
                 List<ConstDefineCustomSettingInfo> linkmanList = new TemplateFieldManager().GetFieldList(
-                    new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.LinkMan, FieldType = FieldTemplateFieldType.System, TemplateUsedType = FieldTemplateUsedType.Default, TemplateId = 1 });
+                    new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Linkman, FieldType = FieldTemplateFieldType.System, TemplateUsedType = FieldTemplateUsedType.Default, TemplateId = 1 });
 
                 foreach (string key in linkmanColumnNames)
                 {
@@ -1552,7 +1553,7 @@ namespace ZalvoLio.BLL
                     result.Rows.Add(infoRow);
                 }
 
-                LogInfoManager.Singleton.AddLog(LogAction.Output, CrmBizObjectType.SalesRegister, "导出一条数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.SalesRegister, "导出一条数据");
                 return result;
             }
             catch (CrmCustomException ex)
@@ -1633,7 +1634,7 @@ namespace ZalvoLio.BLL
 
             #region 联系人导出列
             List<ConstDefineCustomSettingInfo> linkmanList = new TemplateFieldManager().GetFieldList(
-                new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.LinkMan, FieldType = FieldTemplateFieldType.System, TemplateUsedType = FieldTemplateUsedType.Default, TemplateId = 1 });
+                new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Linkman, FieldType = FieldTemplateFieldType.System, TemplateUsedType = FieldTemplateUsedType.Default, TemplateId = 1 });
             if (linkmanColumnNames != null)
             {
                 foreach (string key in linkmanColumnNames)
@@ -1716,7 +1717,7 @@ namespace ZalvoLio.BLL
                 result.Rows.Add(infoRow);
             }
 
-            LogInfoManager.Singleton.AddLog(LogAction.Output, CrmBizObjectType.SalesRegister, "批量导出数据");
+            LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.SalesRegister, "批量导出数据");
             return result;
         }
 

@@ -225,10 +225,10 @@ namespace ZalvoLio.BLL
                     #region 增加跟单对象关联
                     BasicObjectManagerDAL bomDAL = new BasicObjectManagerDAL();
                     // The customer link is always written, even when InterunitTypeID is empty.
-                    bomDAL.InsertCoObjectRelation(CoObjectDirection.ClueSale, CrmBizObjectType.InterUnit, salesTask.InterunitTypeID, CrmBizObjectType.SalesTask, typeId, 0, "", "");
+                    bomDAL.InsertCoObjectRelation(CoObjectDirection.ClueSale, CrmBizObjectType.Interunit, salesTask.InterunitTypeID, CrmBizObjectType.SalesTask, typeId, 0, "", "");
                     // A second link is written only for a source object that is not itself a
                     // customer. A customer source would duplicate the link just inserted above.
-                    if (crmObjectA != null && !string.IsNullOrEmpty(strObjectATypeId) && crmObjectA.Value != CrmBizObjectType.InterUnit)
+                    if (crmObjectA != null && !string.IsNullOrEmpty(strObjectATypeId) && crmObjectA.Value != CrmBizObjectType.Interunit)
                     {
                         bomDAL.InsertCoObjectRelation(CoObjectDirection.ClueSale, crmObjectA.Value, strObjectATypeId, CrmBizObjectType.SalesTask, typeId, 0, "", coObjectOP);
                     }
@@ -287,8 +287,8 @@ namespace ZalvoLio.BLL
                     if (salesTaskInterunitTypeId != salesTask.InterunitTypeID)
                     {
                         BasicObjectManagerDAL bomDAL = new BasicObjectManagerDAL();
-                        bomDAL.DeleteSingleCoObjectRelation(CrmBizObjectType.SalesTask, salesTask.TypeID, CrmBizObjectType.InterUnit, salesTaskInterunitTypeId, CoObjectDirection.ClueSale);
-                        bomDAL.InsertCoObjectRelation(CoObjectDirection.ClueSale, CrmBizObjectType.InterUnit, salesTask.InterunitTypeID, CrmBizObjectType.SalesTask, salesTask.TypeID, 0, "", "");
+                        bomDAL.DeleteSingleCoObjectRelation(CrmBizObjectType.SalesTask, salesTask.TypeID, CrmBizObjectType.Interunit, salesTaskInterunitTypeId, CoObjectDirection.ClueSale);
+                        bomDAL.InsertCoObjectRelation(CoObjectDirection.ClueSale, CrmBizObjectType.Interunit, salesTask.InterunitTypeID, CrmBizObjectType.SalesTask, salesTask.TypeID, 0, "", "");
                     }
                     #endregion
 
@@ -573,7 +573,7 @@ namespace ZalvoLio.BLL
                 foreach (string typeId in typeIds)
                 {
                     #region 日志记录
-                    LogInfoManager.Singleton.AddLog(LogAction.Delete, CrmBizObjectType.SalesTask, GetLogDescriptionBy(typeId));
+                    LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.SalesTask, GetLogDescriptionBy(typeId));
                     #endregion
                     DAL.DeleteSalesTask(typeId);
                     bomDAL.DeleteConcern(CrmBizObjectType.SalesTask, typeId);
@@ -1452,7 +1452,7 @@ namespace ZalvoLio.BLL
                         dt.Rows.Add(row);
                     }
                 }
-                LogInfoManager.Singleton.AddLog(LogAction.OutPort, CrmBizObjectType.SalesTask, "批量导出数据");
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.SalesTask, "批量导出数据");
                 return dt;
             }
             catch (CrmCustomException)
@@ -1481,7 +1481,7 @@ namespace ZalvoLio.BLL
                 CobjectType = CrmBizObjectType.SalesTask,
                 FieldType = FieldTemplateFieldType.Normal,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.List
+                TemplateUsedType = FieldTemplateUsedType.ListUiUsed
             });
             foreach (ConstDefineCustomSettingInfo info in list)
             {
@@ -2200,7 +2200,7 @@ namespace ZalvoLio.BLL
                     CobjectType = CrmBizObjectType.SalesTask,
                     FieldType = FieldTemplateFieldType.Normal,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.List
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 });
                 SalesTaskInfo si = GetSalesTaskDetail(typeId);
                 DataTable dt = new DataTable();
@@ -2250,7 +2250,7 @@ namespace ZalvoLio.BLL
                     }
                 }
                 dt.Rows.Add(dr);
-                LogInfoManager.Singleton.AddLog(LogAction.OutPort, CrmBizObjectType.SalesTask, "导出一条数据:" + si.Subject);
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.SalesTask, "导出一条数据:" + si.Subject);
                 return dt;
             }
             catch (CrmCustomException)
@@ -2299,7 +2299,7 @@ namespace ZalvoLio.BLL
                 CobjectType = CrmBizObjectType.SalesTask,
                 FieldType = FieldTemplateFieldType.Normal,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.List
+                TemplateUsedType = FieldTemplateUsedType.ListUiUsed
             });
             StringBuilder description = new StringBuilder();
             description.Append("TypeID:" + newInfo.TypeID + LogInfoManager.Singleton.Seg);

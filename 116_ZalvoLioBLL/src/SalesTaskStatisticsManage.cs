@@ -8,6 +8,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

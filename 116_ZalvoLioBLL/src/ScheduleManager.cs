@@ -81,7 +81,7 @@ namespace ZalvoLio.BLL
                 // This is a bitwise flag test. Other rights bits in the mask do not matter; only
                 // the CreateSchedule bit decides whether the appointment is tied to a daily
                 // target.
-                if ((right & ZalvoLio.Model.OperationRightType.CreateSchedule) == ZalvoLio.Model.OperationRightType.CreateSchedule)
+                if ((right & ZalvoLio.Model.OperationRightType.Add) == ZalvoLio.Model.OperationRightType.Add)
                 {
                     // BeginDate keeps its time of day here. The lookup and the new target both use
                     // this full value.
@@ -107,13 +107,13 @@ namespace ZalvoLio.BLL
                     }
                     // The direction is appointment to target. The reverse lookup from a target
                     // relies on this Positive direction.
-                    new ZalvoLio.DAL.BasicObjectManagerDAL().InsertCoObjectRelation(ZalvoLio.Model.CoObjectDirection.Positive, ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.Mytask, myTask.TypeID, 0, "", "");
+                    new ZalvoLio.DAL.BasicObjectManagerDAL().InsertCoObjectRelation(ZalvoLio.Model.CoObjectDirection.Positive, ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.MyTask, myTask.TypeID, 0, "", "");
                 }
-                SetScheduleCoEmployee(newInfo.TypeID, ZalvoLio.Model.ActionCoEmployeeType.RECEIVER, receiverLst); //插入抄送人信息
+                SetScheduleCoEmployee(newInfo.TypeID, ZalvoLio.Model.ActionCoEmployeeType.Receiver, receiverLst); //插入抄送人信息
 
                 AssociatedObjectManager objectMag = new AssociatedObjectManager();
                 objectMag.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.Interunit, interunitLst);  //插入相关客户信息
-                objectMag.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.Mytask, eventTaskLst);     //插入相关事件信息
+                objectMag.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.MyTask, eventTaskLst);     //插入相关事件信息
                 objectMag.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.SalesTask, salesTaskLst); //插入相关销售任务信息
 
                 #region send message
@@ -202,14 +202,14 @@ namespace ZalvoLio.BLL
 
                 // Receivers are replaced, not merged. The old set is deleted first, so an empty
                 // list leaves the appointment with no copied colleagues.
-                DelScheduleCoEmployee(newInfo.TypeID, ZalvoLio.Model.ActionCoEmployeeType.RECEIVER);
-                SetScheduleCoEmployee(newInfo.TypeID, ZalvoLio.Model.ActionCoEmployeeType.RECEIVER, receiverLst);
+                DelScheduleCoEmployee(newInfo.TypeID, ZalvoLio.Model.ActionCoEmployeeType.Receiver);
+                SetScheduleCoEmployee(newInfo.TypeID, ZalvoLio.Model.ActionCoEmployeeType.Receiver, receiverLst);
 
                 //相关的对象经营
                 ZalvoLio.DAL.BasicObjectManagerDAL coobjectDal = new ZalvoLio.DAL.BasicObjectManagerDAL();//相关对象操作类
 
                 coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.Interunit, interunitLst);
-                coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.Mytask, eventTaskLst);
+                coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.MyTask, eventTaskLst);
                 coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.SalesTask, salesTaskLst);
 
                 #region send message
@@ -286,13 +286,13 @@ namespace ZalvoLio.BLL
             {
                 // This follows the same replace order as EditSchedule, but only the links are
                 // changed. No notice or reminder is touched.
-                DelScheduleCoEmployee(typeid, ZalvoLio.Model.ActionCoEmployeeType.RECEIVER);
-                SetScheduleCoEmployee(typeid, ZalvoLio.Model.ActionCoEmployeeType.RECEIVER, receiverLst);
+                DelScheduleCoEmployee(typeid, ZalvoLio.Model.ActionCoEmployeeType.Receiver);
+                SetScheduleCoEmployee(typeid, ZalvoLio.Model.ActionCoEmployeeType.Receiver, receiverLst);
 
                 //相关的对象经营
                 ZalvoLio.DAL.BasicObjectManagerDAL coobjectDal = new ZalvoLio.DAL.BasicObjectManagerDAL();//相关对象操作类
                 coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, typeid, ZalvoLio.Model.CrmBizObjectType.Interunit, interunitLst);
-                coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, typeid, ZalvoLio.Model.CrmBizObjectType.Mytask, eventTaskLst);
+                coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, typeid, ZalvoLio.Model.CrmBizObjectType.MyTask, eventTaskLst);
                 coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, typeid, ZalvoLio.Model.CrmBizObjectType.SalesTask, salesTaskLst);
             }
             catch (ZalvoLio.Common.Exception.CrmCustomException)
@@ -791,7 +791,7 @@ namespace ZalvoLio.BLL
             {
                 List<ZalvoLio.Model.MyTaskBaseInfo> list = new List<ZalvoLio.Model.MyTaskBaseInfo>();
                 DataTable table = coobjectDal.SelectCoObjectListByObject(ZalvoLio.Model.CrmBizObjectType.Schedule,
-                    scheduleTypeId, ZalvoLio.Model.CrmBizObjectType.Mytask, 0);
+                    scheduleTypeId, ZalvoLio.Model.CrmBizObjectType.MyTask, 0);
                 foreach (DataRow row in table.Rows)
                 {
                     list.Add(new ZalvoLio.Model.MyTaskBaseInfo(row));
@@ -869,7 +869,7 @@ namespace ZalvoLio.BLL
                 {
                     receiverLst.Add(info.CreatorTypeID);
                 }
-                List<ZalvoLio.Model.EmployeeInfo> people = man.GetScheduleCoEmployeeList(info.TypeID, ZalvoLio.Model.ActionCoEmployeeType.RECEIVER);
+                List<ZalvoLio.Model.EmployeeInfo> people = man.GetScheduleCoEmployeeList(info.TypeID, ZalvoLio.Model.ActionCoEmployeeType.Receiver);
                 foreach (ZalvoLio.Model.EmployeeInfo user in people)
                 {
                     if (user.TypeID != CurrentUserInfo.TypeID)

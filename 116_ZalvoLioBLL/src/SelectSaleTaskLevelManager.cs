@@ -6,6 +6,7 @@ using ZalvoLio.Common.Exception;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

@@ -17,6 +17,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
 using System.Data;
+using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 
 namespace ZalvoLio.BLL
 {
@@ -558,12 +559,12 @@ namespace ZalvoLio.BLL
                     // Every new service is always linked to its customer. The extra relation below
                     // is skipped when the source object is a customer, which avoids linking the
                     // same customer twice.
-                    new BasicObjectManagerDAL().InsertCoObjectRelation(CoObjectDirection.BtoA, CrmBizObjectType.Customer
+                    new BasicObjectManagerDAL().InsertCoObjectRelation(CoObjectDirection.BToA, CrmBizObjectType.Customer
                         , service.InterunitTypeID, CrmBizObjectType.Services, service.TypeID, 0, string.Empty, string.Empty);//默认添加
 
                     if (crmObjectA.HasValue && !string.IsNullOrEmpty(strObjectATypeId) && crmObjectA != CrmBizObjectType.Customer)
                     {
-                        new BasicObjectManagerDAL().InsertCoObjectRelation(CoObjectDirection.BtoA, crmObjectA.Value
+                        new BasicObjectManagerDAL().InsertCoObjectRelation(CoObjectDirection.BToA, crmObjectA.Value
                             , strObjectATypeId, CrmBizObjectType.Services, service.TypeID, 0, string.Empty, coObjectOP);
                     }
 
@@ -621,8 +622,8 @@ namespace ZalvoLio.BLL
                     {
                         BasicObjectManagerDAL basicObjectManagerDAL = new BasicObjectManagerDAL();
                         basicObjectManagerDAL.DeleteSingleCoObjectRelation(CrmBizObjectType.Services, service.TypeID
-                            , CrmBizObjectType.Customer, oldInterunitTypeId, CoObjectDirection.BtoA);
-                        basicObjectManagerDAL.InsertCoObjectRelation(CoObjectDirection.BtoA, CrmBizObjectType.Services
+                            , CrmBizObjectType.Customer, oldInterunitTypeId, CoObjectDirection.BToA);
+                        basicObjectManagerDAL.InsertCoObjectRelation(CoObjectDirection.BToA, CrmBizObjectType.Services
                             , service.TypeID, CrmBizObjectType.Customer, service.InterunitTypeID, 0, string.Empty, string.Empty);
                     }
 
@@ -855,11 +856,11 @@ namespace ZalvoLio.BLL
                     // The log entry is written before the delete because GetLogDescriptionBy
                     // reloads the service through GetServiceDetails. Once the row is gone, that
                     // lookup throws SERVICE_ISNOTEXIST.
-                    LogInfoManager.Singleton.AddLog(LogAction.Delete, CrmBizObjectType.Services, GetLogDescriptionBy(item));
+                    LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.Services, GetLogDescriptionBy(item));
                     
                     serviceManagerDAL.DeleteService(item);
                     basicObjectManagerDAL.DeleteConcern(CrmBizObjectType.Services, item);
-                    basicObjectManagerDAL.DeleteBatchCoObjectRelation(CoObjectDirection.BtoA, CrmBizObjectType.Services, item);
+                    basicObjectManagerDAL.DeleteBatchCoObjectRelation(CoObjectDirection.BToA, CrmBizObjectType.Services, item);
                     annexManager.DelAll(CrmBizObjectType.Services, item);
                     productManagerDAL.DeleteProduct(item, CrmBizObjectType.Services);
                 }
@@ -1177,7 +1178,7 @@ namespace ZalvoLio.BLL
                     dt.Rows.Add(ndrow);
                 }
             }
-            LogInfoManager.Singleton.AddLog(LogAction.BatchExport, CrmBizObjectType.Services, "批量导出数据");
+            LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Services, "批量导出数据");
             return dt;
         }
 
@@ -1233,7 +1234,7 @@ namespace ZalvoLio.BLL
                     }
                 }
                 dt.Rows.Add(drow);
-                LogInfoManager.Singleton.AddLog(LogAction.BatchExport, CrmBizObjectType.Services, "导出一条数据:" + service.Subject);
+                LogInfoManager.Singleton.AddLog(LogAction.DataExport, CrmBizObjectType.Services, "导出一条数据:" + service.Subject);
                 //返回
                 return dt;
             }

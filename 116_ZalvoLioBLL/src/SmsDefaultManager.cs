@@ -9,6 +9,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Frame.SMSService;
 using ZalvoLio.Frame.Configuration;
 using Ninject;
+using ListItem = ZalvoLio.Common.Model.ListItem;
 
 namespace ZalvoLio.BLL
 {
@@ -263,6 +264,68 @@ namespace ZalvoLio.BLL
             }
         }
 
+        /// <summary>
+        /// 发送短信. The list must not be empty and may not exceed the sender's remaining count for
+        /// today; the SMS service must be enabled with an account set. Messages whose text holds a
+        /// placeholder are filled in first. Each message goes out on its own; the ones sent are
+        /// written to the send record, and the ones that failed come back as (mobile, reason).
+        /// </summary>
+        public List<ListItem> Send(List<SmsInfo> sms)
+        {
+            try
+            {
+                if (sms == null || sms.Count == 0)
+                {
+                    throw new BusinessException(SMS.SENDSMS_MobileNum_Empty);
+                }
+                SmsManagerDAL dal = new SmsManagerDAL();
+                int balance = dal.SelectResidueSmsCountToday(this.CurrentUserInfo.TypeID);
+                if (sms.Count > balance)
+                {
+                    throw new BusinessException(string.Format(SMS.SENDSMS_CountLimit, balance));
+                }
+                SmsConfigInfo config = ConfigBuilder.Create<SmsConfigInfo>(true);
+                if (!config.SmsEnabled)
+                {
+                    throw new BusinessException(SMS.SMSServiceIsDisabled);
+                }
+                if (string.IsNullOrWhiteSpace(config.MobileUserName))
+                {
+                    throw new BusinessException(SMS.SMSACCOUNT_ISEMPTY);
+                }
+
+                ConvertToSmsFormat(sms);
+                ISMSService provider = GetSmsServiceProvider();
+                List<SmsInfo> sent = new List<SmsInfo>();
+                List<ListItem> failed = new List<ListItem>();
+                foreach (SmsInfo o in sms)
+                {
+                    string retMsg;
+                    if (provider.SendSMS(config.MobileUserName, config.MobileUserPassword, o.ReceiverMobile, o.Content, out retMsg))
+                    {
+                        sent.Add(o);
+                    }
+                    else
+                    {
+                        failed.Add(new ListItem(string.IsNullOrWhiteSpace(o.ReceiverMobile) ? "(空号码)" : o.ReceiverMobile, retMsg));
+                    }
+                }
+                if (sent.Count > 0)
+                {
+                    dal.InsertSms(sent);
+                }
+                return failed;
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (Exception E)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, E));
+                throw new ProgramException(E.Message);
+            }
+        }
         #endregion
 
         #region 远程服务器相关

@@ -8,6 +8,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Utility;
 using System.Data;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.BLL
 {

@@ -58,7 +58,7 @@ namespace ZalvoLio.BLL
                 #endregion
             }
             //如果此对象拥有查看保密角色，且当前操作员无权限查看，则进行过滤
-            if (rightModuleOp != null && (new RightManager().GetOperationRight(rightModuleOp.Value) & (int)OperationRight.ManagerReadRight) == 0)
+            if (rightModuleOp != null && (new RightManager().GetOperationRight(rightModuleOp.Value) & OperationRightType.SeeSecrecy) == 0)
             {
                 // This changes the caller's list in place. Only rows whose IsSecrecy is exactly 1
                 // are dropped.
@@ -271,7 +271,7 @@ namespace ZalvoLio.BLL
                     return FieldAbstractDataType.PlainText;
                 case FormFieldShowType.Content2:
                     return FieldAbstractDataType.PlainText;
-                case FormFieldShowType.CheckBox:
+                case FormFieldShowType.Checkbox:
                     return FieldAbstractDataType.Bit;
                 case FormFieldShowType.File:
                     return FieldAbstractDataType.File;
@@ -340,7 +340,7 @@ namespace ZalvoLio.BLL
                 var dict = new Dictionary<string, bool>();
                 var secrecyRight = new RightManager().GetOperationRight(RightModuleOpType.LinkManQuerySecret);
                 //联系人的特殊处理，如果有查看权限，则不返回保密字段
-                var hasSecrecyRight = (secrecyRight & (int)OperationRight.ManagerReadRight) != 0;
+                var hasSecrecyRight = (secrecyRight & OperationRightType.SeeSecrecy) != 0;
                 while (reader.Read())
                 {
                     if (!hasSecrecyRight)

@@ -16,7 +16,7 @@ namespace ZalvoLio.BLL
     {
         private TreeCommonManagerDAL DAL;
 
-        private TreeType _type = TreeType.部门;
+        private TreeType _type = TreeType.Department;
 
         /// <summary>
         /// 构造函数
@@ -40,10 +40,10 @@ namespace ZalvoLio.BLL
                 {
                     throw new BusinessException(CrmCommon.NAME_CONNOT_EMPTY);
                 }
-                if (node.Type == TreeType.客户主分类
-                    || node.Type == TreeType.跟单分类
-                    || node.Type == TreeType.服务分类
-                    ||node.Type==TreeType.产品分类)
+                if (node.Type == TreeType.InterunitStyle
+                    || node.Type == TreeType.SaleTaskCategory
+                    || node.Type == TreeType.ServiceCategory
+                    ||node.Type==TreeType.CommodityStyle)
                 {
                     // Depth check for the 5-character-per-level trees: a parent ID of 30 or more
                     // characters gives 30 / 5 = 6, so a parent already at level 6 (counting the
@@ -54,10 +54,10 @@ namespace ZalvoLio.BLL
                         throw new BusinessException(CrmCommon.NAME_LIMIT_5LEVEL);
                     }
                 }
-                if (node.Type == TreeType.部门
+                if (node.Type == TreeType.Department
                     || node.Type == TreeType.联系人扩展资料1
                     || node.Type == TreeType.联系人扩展资料2
-                    || node.Type == TreeType.流程分类)
+                    || node.Type == TreeType.WorkFlowType)
                 {
                     // These trees use 3-character segments. A parent ID of 30 characters gives 30
                     // / 3 = 10, which is rejected, and a 27-character parent gives 9 and passes.
@@ -71,9 +71,9 @@ namespace ZalvoLio.BLL
                 // trees. These use 5-character segments and a limit of 10, so a 50-character
                 // parent is rejected and a 45-character parent passes. This list must stay in step
                 // with the two lists above, or a type gets two limits or none.
-                if (node.Type != TreeType.产品分类 && node.Type != TreeType.流程分类
-                    && node.Type != TreeType.联系人扩展资料1 && node.Type != TreeType.联系人扩展资料2 && node.Type != TreeType.部门
-                    && node.Type != TreeType.客户主分类 && node.Type != TreeType.跟单分类 && node.Type != TreeType.服务分类)
+                if (node.Type != TreeType.CommodityStyle && node.Type != TreeType.WorkFlowType
+                    && node.Type != TreeType.联系人扩展资料1 && node.Type != TreeType.联系人扩展资料2 && node.Type != TreeType.Department
+                    && node.Type != TreeType.InterunitStyle && node.Type != TreeType.SaleTaskCategory && node.Type != TreeType.ServiceCategory)
                 {
                     // node.ParentID is read without a null check here and in the two checks above.
                     // A null parent ID throws and is reported as a ProgramException, not as a
@@ -93,7 +93,7 @@ namespace ZalvoLio.BLL
                     throw new BusinessException(CrmCommon.NAME_ISEXIST);
                 }
                 //新增加部门时，如果有指定负责人，更新对应员工上下级关系
-                if (node.Type == TreeType.部门 && !string.IsNullOrWhiteSpace(node.LeaderTypeID))
+                if (node.Type == TreeType.Department && !string.IsNullOrWhiteSpace(node.LeaderTypeID))
                 {
                     DAL.UpdateLeader(nodeId, node.LeaderTypeID);
                 }
@@ -128,7 +128,7 @@ namespace ZalvoLio.BLL
                 throw new BusinessException(CrmCommon.NAME_ISEXIST);
             }
             //更新部门时，如果有指定负责人，更新对应员工上下级关系
-            if (node.Type == TreeType.部门)
+            if (node.Type == TreeType.Department)
             {
                 // For departments the leader is always rewritten, even when none was given. A null
                 // leader becomes an empty string, so the DAL gets a value and the existing leader
@@ -469,7 +469,7 @@ namespace ZalvoLio.BLL
                         SqlWhere = string.Empty
                     };
                     break;
-                case TreeType.产品分类:
+                case TreeType.CommodityStyle:
                     treeTypeInfo = new TreeTypeInfo
                     {
                         TableName = "CRM_CommodityStyle",
@@ -480,7 +480,7 @@ namespace ZalvoLio.BLL
                         OperationAction = "TreeDefaultOperation"
                     };
                     break;
-                case TreeType.部门:
+                case TreeType.Department:
                     // The department tree is limited to the subtree under the root that
                     // SelectRootId returns, using a TypeId prefix match.
                     string rootId = dalTreeCommon.SelectRootId(tType, RightModuleViewType.公共部门);
@@ -505,7 +505,7 @@ namespace ZalvoLio.BLL
                         OperationAction = "TreeDepartmentOperation"
                     };
                     break;
-                case TreeType.服务分类:
+                case TreeType.ServiceCategory:
                     treeTypeInfo = new TreeTypeInfo
                     {
                         TableName = "CRM_ServiceManageStyle",
@@ -516,7 +516,7 @@ namespace ZalvoLio.BLL
                         OperationAction = "TreeDefaultOperation"
                     };
                     break;
-                case TreeType.跟单分类:
+                case TreeType.SaleTaskCategory:
                     treeTypeInfo = new TreeTypeInfo
                     {
                         TableName = "CRM_SalesTaskStyle",
@@ -641,7 +641,7 @@ namespace ZalvoLio.BLL
                 // This is the only type here with no SqlWhere set, so SqlWhere keeps whatever
                 // default TreeTypeInfo gives it. It also carries the template column and an extra
                 // IsAudit column.
-                case TreeType.客户主分类:
+                case TreeType.InterunitStyle:
                     treeTypeInfo = new TreeTypeInfo
                     {
                         TableName = "CRM_InterunitStyle",
@@ -652,7 +652,7 @@ namespace ZalvoLio.BLL
                         DisplayName = "客户主分类"
                     };
                     break;
-                case TreeType.流程分类:
+                case TreeType.WorkFlowType:
 
                     //配置对象
                     treeTypeInfo = new TreeTypeInfo

@@ -89,15 +89,15 @@ namespace ZalvoLio.BLL
 
                     {
 
-                        case UserAuthenticationErrorType.AccountNotExists:
+                        case UserAuthenticationErrorType.NotFindOperator:
 
                             throw new BusinessException(ZalvoLio.Common.Resources.UILang.Login.NOT_FIND_OPERATOR);
 
-                        case UserAuthenticationErrorType.InvalidAccountOrPassword:
+                        case UserAuthenticationErrorType.AccountOrPWDError:
 
                             throw new BusinessException(ZalvoLio.Common.Resources.UILang.Login.ACCOUNTORPASSWRD_ERROR);
 
-                        case UserAuthenticationErrorType.FrozonAccount:
+                        case UserAuthenticationErrorType.IsLockLogin:
 
                             throw new BusinessException(ZalvoLio.Common.Resources.UILang.Login.ISLOCKLOGIN_ERROR);
 

@@ -56,15 +56,15 @@ namespace ZalvoLio.BLL
                                     new EnumItemInfo()
                                     {
                                         Name = EnumNameConvert.GetNamedEnumItemDisplayName(
-                                            SexType.Female),
-                                        ID = SexType.Female.ToString()
+                                            SexType.FeMale),
+                                        ID = SexType.FeMale.ToString()
                                     });
                                 break;
                             case "TAG_LINKMAN_CLASSIFICATION1":
                                 // Replaces the list object entirely, so anything added earlier
                                 // would be lost. This works only because each case starts from the
                                 // empty list.
-                                list = new EnumManager(EnumType.LinkmanClassification1).GetList().List;
+                                list = new EnumManager(EnumType.LinkManClassification1).GetList().List;
                                 break;
                             default:
                                 DynamicOptionManager dat = new DynamicOptionManager(CrmBizObjectType.Linkman, 0, 0, fieldName);
@@ -93,17 +93,17 @@ namespace ZalvoLio.BLL
                             case "TAG_INTERUNIT_EXPANFIELD3":
                                 // Starts on classification 1, which the inner switch below leaves
                                 // unchanged for that field name.
-                                TreeType treeType = TreeType.CustomerClassification1;
+                                TreeType treeType = TreeType.Interunit_Classification1Name;
                                 switch (fieldName)
                                 {
                                     case "TAG_INTERUNIT_CLASSIFICATION2":
-                                        treeType = TreeType.CustomerClassification2;
+                                        treeType = TreeType.Interunit_Classification2Name;
                                         break;
                                     case "TAG_INTERUNIT_CLASSIFICATION3":
-                                        treeType = TreeType.CustomerClassification3;
+                                        treeType = TreeType.Interunit_Classification3Name;
                                         break;
                                     case "TAG_INTERUNIT_CLASSIFICATION4":
-                                        treeType = TreeType.CustomerClassification4;
+                                        treeType = TreeType.Interunit_Classification4Name;
                                         break;
                                     case "TAG_INTERUNIT_EXPANFIELD1":
                                         treeType = TreeType.CustomerExpanField1;
@@ -146,10 +146,10 @@ namespace ZalvoLio.BLL
                         switch(fieldName)
                         {
                             case "TAG_SALESTASK_STATUS":
-                                list = new EnumManager(EnumType.TaskRunningStatu).GetList().List;
+                                list = new EnumManager(EnumType.SaleTaskState).GetList().List;
                                 break;
                             case "TAG_SALESTASK_STYLE":
-                                list = new EnumManager(EnumType.TaskStyle).GetList().List;
+                                list = new EnumManager(EnumType.SalesTaskStyle).GetList().List;
                                 break;
                         }
                         break;

@@ -1218,7 +1218,7 @@ namespace ZalvoLio.BLL
                 if (string.IsNullOrWhiteSpace(model.TypeID))
                 {
                     wfDal.InsertWorkFlowIndex(model);
-                    LogInfoManager.Singleton.AddLog(LogAction.Create, CrmBizObjectType.WF_WorkFlowInstance, "主题：" + model.Subject + LogInfoManager.Singleton.Seg +
+                    LogInfoManager.Singleton.AddLog(LogAction.Add, CrmBizObjectType.WF_WorkFlowInstance, "主题：" + model.Subject + LogInfoManager.Singleton.Seg +
                         "创建时间：" + DateTime.Now.ToString());
                     // The relation to objectA is created only on first insert and only when both
                     // the object type and its TypeID are given; later saves of the same instance
@@ -1244,7 +1244,7 @@ namespace ZalvoLio.BLL
                 }
 
                 //3.保存关联单位
-                if (model.IsEnd == FlowStatusType.IsUnderway)
+                if (model.IsEnd == FlowStatusType.Handling)
                 {
                     objDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.Interunit, CoObjectDirection.BothBetween);
                     objDal.BatchSaveCoObject(CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.Interunit, interunits);
@@ -1298,7 +1298,7 @@ namespace ZalvoLio.BLL
         /// <param name="auditAction"></param>
         /// <param name="curNodeId"></param>
         /// <param name="remark"></param>
-        public int WorkFlowProcessNode(int flowId, string typeId, int signId, int auditAction, int curNodeId, string remark, int disMissNodeId, int isWap, string nextOutTime = "", WorkFlowTimeoutType nextOutType = WorkFlowTimeoutType.ByNextNodes)
+        public int WorkFlowProcessNode(int flowId, string typeId, int signId, int auditAction, int curNodeId, string remark, int disMissNodeId, int isWap, string nextOutTime = "", WorkFlowTimeoutType nextOutType = WorkFlowTimeoutType.TimeoutToNext)
         {
             try
             {
@@ -1558,7 +1558,7 @@ namespace ZalvoLio.BLL
             {
                 // The subject is read before the delete, because the instance cannot be looked up
                 // afterward. An unknown TypeID therefore throws here and nothing is deleted.
-                LogInfoManager.Singleton.AddLog(LogAction.Delete, CrmBizObjectType.WF_WorkFlowInstance, "主题：" + this.GetWorkFlowInstanceByTypeId(TypeID).Subject + LogInfoManager.Singleton.Seg +
+                LogInfoManager.Singleton.AddLog(LogAction.DelData, CrmBizObjectType.WF_WorkFlowInstance, "主题：" + this.GetWorkFlowInstanceByTypeId(TypeID).Subject + LogInfoManager.Singleton.Seg +
                      "创建时间：" + DateTime.Now.ToString());
                 new WorkFlowManageDAL().DeleteInstanceByTypeId(FlowID, TypeID);
                 // With "Delete" all workflow messages for this instance are withdrawn. Node and

@@ -221,7 +221,7 @@ namespace ZalvoLio.BLL
                 }
                 else
                 {
-                    return ViewRightType.View_All;
+                    return ViewRightType.All;
                 }
             }
             catch (CrmCustomException)
@@ -250,7 +250,7 @@ namespace ZalvoLio.BLL
                 }
                 else
                 {
-                    return SpecialRightType.Special;
+                    return SpecialRightType.HasRight;
                 }
             }
             catch (CrmCustomException)
@@ -325,12 +325,12 @@ namespace ZalvoLio.BLL
                     string biztypename = EnumNameConvert.GetNamedEnumItemDisplayName(objectType);
                     throw new CrmRightException(string.Format("对不起，对指定的{0}数据您没有查看权限。", biztypename), null, -1);
                 }
-                else if (base.CurrentUserInfo.TypeID != CreatorTypeID || (OpRight & (int)OperationRightType.Updata_Selfs) != (int)OperationRightType.Updata_Selfs)
+                else if (base.CurrentUserInfo.TypeID != CreatorTypeID || (OpRight & (int)OperationRightType.EditSelf) != (int)OperationRightType.EditSelf)
                 {
-                    if ((OpRight & (int)OperationRightType.Updata_All) != (int)OperationRightType.Updata_All)
+                    if ((OpRight & (int)OperationRightType.EditAll) != (int)OperationRightType.EditAll)
                     {
                         //客户、联系人负责人有修改权限
-                        if (!(base.CurrentUserInfo.TypeID == ManagerTypeID && (OpRight & (int)OperationRightType.Updata_Selfs) == (int)OperationRightType.Updata_Selfs && (objectType == CrmBizObjectType.CRM_INTERUNIT || objectType == CrmBizObjectType.CRM_LINKMAN || objectType == CrmBizObjectType.CRM_CHANCE || objectType == CrmBizObjectType.CRM_TASK)))
+                        if (!(base.CurrentUserInfo.TypeID == ManagerTypeID && (OpRight & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && (objectType == CrmBizObjectType.CRM_INTERUNIT || objectType == CrmBizObjectType.CRM_LINKMAN || objectType == CrmBizObjectType.CRM_CHANCE || objectType == CrmBizObjectType.CRM_TASK)))
                         {
                             string biztypename = EnumNameConvert.GetNamedEnumItemDisplayName(objectType);
                             throw new CrmRightException(string.Format("对不起，对指定的{0}数据您没有修改权限。", biztypename), null, -1);
@@ -406,11 +406,11 @@ namespace ZalvoLio.BLL
                 {
                     return false;
                 }
-                else if (base.CurrentUserInfo.TypeID != CreatorTypeID || (OpRight & (int)OperationRightType.Remove_Selfs) != (int)OperationRightType.Remove_Selfs)
+                else if (base.CurrentUserInfo.TypeID != CreatorTypeID || (OpRight & (int)OperationRightType.DelSelf) != (int)OperationRightType.DelSelf)
                 {
-                    if ((OpRight & (int)OperationRightType.Remove_All) != (int)OperationRightType.Remove_All)
+                    if ((OpRight & (int)OperationRightType.DelAll) != (int)OperationRightType.DelAll)
                     {
-                        if (!(base.CurrentUserInfo.TypeID == ManagerTypeID && (OpRight & (int)OperationRightType.Remove_Selfs) == (int)OperationRightType.Remove_Selfs && (objectType == CrmBizObjectType.CRM_INTERUNIT || objectType == CrmBizObjectType.CRM_LINKMAN || objectType == CrmBizObjectType.CRM_CHANCE || objectType == CrmBizObjectType.CRM_TASK)))
+                        if (!(base.CurrentUserInfo.TypeID == ManagerTypeID && (OpRight & (int)OperationRightType.DelSelf) == (int)OperationRightType.DelSelf && (objectType == CrmBizObjectType.CRM_INTERUNIT || objectType == CrmBizObjectType.CRM_LINKMAN || objectType == CrmBizObjectType.CRM_CHANCE || objectType == CrmBizObjectType.CRM_TASK)))
                         {
                             return false;
                         }
@@ -453,12 +453,12 @@ namespace ZalvoLio.BLL
                 {
                     return false;
                 }
-                else if (base.CurrentUserInfo.TypeID != CreatorTypeID || (OpRight & (int)OperationRightType.Updata_Selfs) != (int)OperationRightType.Updata_Selfs)
+                else if (base.CurrentUserInfo.TypeID != CreatorTypeID || (OpRight & (int)OperationRightType.EditSelf) != (int)OperationRightType.EditSelf)
                 {
-                    if ((OpRight & (int)OperationRightType.Updata_All) != (int)OperationRightType.Updata_All)
+                    if ((OpRight & (int)OperationRightType.EditAll) != (int)OperationRightType.EditAll)
                     {
                         //客户、联系人负责人有修改权限
-                        if (!(base.CurrentUserInfo.TypeID == ManagerTypeID && (OpRight & (int)OperationRightType.Updata_Selfs) == (int)OperationRightType.Updata_Selfs && (objectType == CrmBizObjectType.CRM_INTERUNIT || objectType == CrmBizObjectType.CRM_LINKMAN || objectType == CrmBizObjectType.CRM_CHANCE || objectType == CrmBizObjectType.CRM_TASK)))
+                        if (!(base.CurrentUserInfo.TypeID == ManagerTypeID && (OpRight & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && (objectType == CrmBizObjectType.CRM_INTERUNIT || objectType == CrmBizObjectType.CRM_LINKMAN || objectType == CrmBizObjectType.CRM_CHANCE || objectType == CrmBizObjectType.CRM_TASK)))
                         {
                             return false;
                         }
@@ -727,7 +727,7 @@ namespace ZalvoLio.BLL
             {
                 SpecialRightType specialRight = this.GetSpecialRight(module);
                 // Only the exact Special value counts. Other nonzero values return false.
-                return specialRight == SpecialRightType.Special;
+                return specialRight == SpecialRightType.HasRight;
             }
             catch (CrmRightException)
             {
@@ -908,7 +908,7 @@ namespace ZalvoLio.BLL
                         // current user created the row. There is no manager exception here, so
                         // this rule is narrower than the single-record rule in
                         // CheckSingleRecordDelRight.
-                        if ((right & OperationRightType.Remove_All) == OperationRightType.Remove_All || ((right & OperationRightType.Remove_Selfs) == OperationRightType.Remove_Selfs &&
+                        if ((right & OperationRightType.DelAll) == OperationRightType.DelAll || ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf &&
                             CreatorTypeID == base.CurrentUserInfo.TypeID))
                         {
                             // Only ids of rows returned by the batch query are considered. An id
@@ -1037,7 +1037,7 @@ namespace ZalvoLio.BLL
                         // This is the batch edit rule. Updata_All passes on its own, while
                         // Updata_Selfs passes only for rows the current user created. The manager
                         // exception from CheckSingleRecordEditRight does not apply here.
-                        if ((right & OperationRightType.Updata_All) == OperationRightType.Updata_All || ((right & OperationRightType.Updata_Selfs) == OperationRightType.Updata_Selfs &&
+                        if ((right & OperationRightType.EditAll) == OperationRightType.EditAll || ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf &&
                             CreatorTypeID == base.CurrentUserInfo.TypeID))
                         {
                             HaveRightIds.Add(dr["TypeID"].ToString());
@@ -1467,18 +1467,18 @@ namespace ZalvoLio.BLL
                         return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) &&
                             (hasBBSRightByLimitString(BbsRightIndex.UPDATE, bbsLimitStr) ||
                             hasBBSRightByLimitString(BbsRightIndex.manager_right, bbsLimitStr) ||
-                            hasBBSRightByLimitString(BbsRightIndex.READ, bbsLimitStr) && curUser.TypeID == creatorTypeId);
+                            hasBBSRightByLimitString(BbsRightIndex.Read, bbsLimitStr) && curUser.TypeID == creatorTypeId);
                     case BbsRightIndex.ADDREPLY:    //发表评论
                         return (hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) && hasBBSRightByLimitString(BbsRightIndex.ADDREPLY, bbsLimitStr));
-                    case BbsRightIndex.READ:   //查看栏目内容
-                        return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) && hasBBSRightByLimitString(BbsRightIndex.READ, bbsLimitStr);
+                    case BbsRightIndex.Read:   //查看栏目内容
+                        return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) && hasBBSRightByLimitString(BbsRightIndex.Read, bbsLimitStr);
                     case BbsRightIndex.manager_right:   //管理他人内容
                         // Creators may act on their own content whenever HAS_RIGHT is set, even
                         // without the manager_right flag. DEL and ADDATTACH below follow the same
                         // creator rule.
                         return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) && (hasBBSRightByLimitString(BbsRightIndex.manager_right, bbsLimitStr) || curUser.TypeID == creatorTypeId);
-                    case BbsRightIndex.DEL: //删除
-                        return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) && (hasBBSRightByLimitString(BbsRightIndex.DEL, bbsLimitStr) || curUser.TypeID == creatorTypeId);
+                    case BbsRightIndex.Del: //删除
+                        return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) && (hasBBSRightByLimitString(BbsRightIndex.Del, bbsLimitStr) || curUser.TypeID == creatorTypeId);
                     case BbsRightIndex.HAS_RIGHT:
                         return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr);
                     case BbsRightIndex.is_ontop:
@@ -1490,7 +1490,7 @@ namespace ZalvoLio.BLL
                         return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) &&
                             (hasBBSRightByLimitString(BbsRightIndex.essenced, bbsLimitStr) ||
                             hasBBSRightByLimitString(BbsRightIndex.UPDATE, bbsLimitStr) ||
-                            hasBBSRightByLimitString(BbsRightIndex.READ, bbsLimitStr) && curUser.TypeID == creatorTypeId ||
+                            hasBBSRightByLimitString(BbsRightIndex.Read, bbsLimitStr) && curUser.TypeID == creatorTypeId ||
                             hasBBSRightByLimitString(BbsRightIndex.manager_right, bbsLimitStr));
                     case BbsRightIndex.scoring:
                         return hasBBSRightByLimitString(BbsRightIndex.HAS_RIGHT, bbsLimitStr) && hasBBSRightByLimitString(BbsRightIndex.scoring, bbsLimitStr);

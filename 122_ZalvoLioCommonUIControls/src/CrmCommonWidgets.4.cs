@@ -6,7 +6,6 @@ using System.Text;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Dict;
-using ZalvoLio.Business.OA;
 using ZalvoLio.PubBusiness.ProductModules;
 using System.Web.Mvc;
 using ZalvoLio.Frame.Const;

@@ -6,10 +6,8 @@ using System.IO;
 
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Business;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Model;
-using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.PubBusiness.Dict;

@@ -10,8 +10,6 @@ using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Common.Model;
 using ZalvoLio.PubBusiness.ProductModules;
-using ZalvoLio.Business.OA;
-using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.TreeManage;
 using System.Text.RegularExpressions;
 namespace ZalvoLio.Common.UIControls

@@ -1,13 +1,7 @@
-using ZalvoLio.Common.GenericsEnumManager.Attribs;
 using ZalvoLio.Common.UIControls;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Model;
-using ZalvoLio.SelectListManage;
-using ZalvoLio.SelectListManage.ListHelpers;
-using ZalvoLio.SelectListManage.PageList;
-using ZalvoLio.UIControlsUtility;
-using Task = ZalvoLio.Model.Task;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -33,7 +33,7 @@ namespace ZalvoLio.DAL
                     var keyWords = EscapeSqlLiteral(StringExt.ReplaceSqlInjectChar(filter.KeyWords)).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var item in keyWords)
                     {
-                        if ((filter.SearchRange & BbsSearchRange.TopicTitle) != 0)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Title) != 0)
                         {
                             if (string.IsNullOrWhiteSpace(condition.ToString()))
                             {
@@ -44,7 +44,7 @@ namespace ZalvoLio.DAL
                                 condition.AppendFormat("OR a.Subject LIKE '%{0}%' ", item);
                             }
                         }
-                        if ((filter.SearchRange & BbsSearchRange.TopicOwner) != 0)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Author) != 0)
                         {
                             if (string.IsNullOrWhiteSpace(condition.ToString()))
                             {
@@ -55,7 +55,7 @@ namespace ZalvoLio.DAL
                                 condition.AppendFormat("OR b.Name LIKE '%{0}%' ", item);
                             }
                         }
-                        if ((filter.SearchRange & BbsSearchRange.TopicContent) != 0)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Content) != 0)
                         {
                             if (string.IsNullOrWhiteSpace(condition.ToString()))
                             {
@@ -76,7 +76,7 @@ namespace ZalvoLio.DAL
                 #endregion
                 #region 时间范围
                 if (filter.SearchTimeRange.HasValue
-                    && filter.SearchTimeRange != BbsTopicSearchTimeRange.AllTime)
+                    && filter.SearchTimeRange != BbsTopicSearchTimeRange.All)
                 {
                     if (condition.Length > 0)
                     {
@@ -124,7 +124,7 @@ namespace ZalvoLio.DAL
 
                 }
                 #region 日期
-                if (filter.ScheduledDate <= BbsTopicScheduledDate.Today)
+                if (filter.ScheduledDate <= BbsSearchDateType.Today)
                 {
                     if (condition.Length > 0)
                     {
@@ -328,7 +328,7 @@ namespace ZalvoLio.DAL
 
             try
             {
-                string sql = @"SELECT * FROM CRM_BbsSubscribe WHERE [CreatorTypeID] = @CreatorTypeID AND [Object] = '" + CrmBizObjectType.BBS.ToDBString() + @"' AND [ObjectTypeID] = @ObjectTypeID";
+                string sql = @"SELECT * FROM CRM_BbsSubscribe WHERE [CreatorTypeID] = @CreatorTypeID AND [Object] = '" + CrmBizObjectType.Bbs.ToDBString() + @"' AND [ObjectTypeID] = @ObjectTypeID";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "@CreatorTypeID", DbType.String, CurrentUserInfo.TypeID);
@@ -361,7 +361,7 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                string sql = @"SELECT COUNT(0) FROM CRM_BbsSubscribe WHERE [Object] = '" + CrmBizObjectType.BBS.ToDBString() + @"' AND [ObjectTypeID] = @ObjectTypeID";
+                string sql = @"SELECT COUNT(0) FROM CRM_BbsSubscribe WHERE [Object] = '" + CrmBizObjectType.Bbs.ToDBString() + @"' AND [ObjectTypeID] = @ObjectTypeID";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "@CreatorTypeID", DbType.String, CurrentUserInfo.TypeID);
@@ -478,7 +478,7 @@ namespace ZalvoLio.DAL
                     INSERT INTO CRM_BbsSubscribe 
 	                    ([CreatorTypeID], [Object], [ObjectTypeID], [ExpiringDate], [CreateDate])
                     VALUES
-	                    (@CreatorTypeID, '" + CrmBizObjectType.BBS.ToDBString() + @"', @ArticleTypeID, DATEADD(Month,6,GETDATE()), GETDATE())
+	                    (@CreatorTypeID, '" + CrmBizObjectType.Bbs.ToDBString() + @"', @ArticleTypeID, DATEADD(Month,6,GETDATE()), GETDATE())
                     ";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
@@ -512,7 +512,7 @@ namespace ZalvoLio.DAL
 
             try
             {
-                string sql = @"DELETE FROM CRM_BbsSubscribe WHERE [ObjectTypeID] = @ArticleTypeId AND [CreatorTypeID] = @CreatorTypeID AND [Object] = '" + CrmBizObjectType.BBS.ToDBString() + @"'";
+                string sql = @"DELETE FROM CRM_BbsSubscribe WHERE [ObjectTypeID] = @ArticleTypeId AND [CreatorTypeID] = @CreatorTypeID AND [Object] = '" + CrmBizObjectType.Bbs.ToDBString() + @"'";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "@CreatorTypeID", DbType.String, CurrentUserInfo.TypeID);
@@ -1340,7 +1340,7 @@ namespace ZalvoLio.DAL
                     var keyWords = EscapeSqlLiteral(StringExt.ReplaceSqlInjectChar(filter.KeyWords)).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (var item in keyWords)
                     {
-                        if ((filter.SearchRange & BbsSearchRange.TopicTitle) != 0)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Title) != 0)
                         {
                             if (string.IsNullOrWhiteSpace(condition.ToString()))
                             {
@@ -1351,7 +1351,7 @@ namespace ZalvoLio.DAL
                                 condition.AppendFormat("OR a.Subject LIKE '%{0}%' ", item);
                             }
                         }
-                        if ((filter.SearchRange & BbsSearchRange.TopicOwner) != 0)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Author) != 0)
                         {
                             if (string.IsNullOrWhiteSpace(condition.ToString()))
                             {
@@ -1362,7 +1362,7 @@ namespace ZalvoLio.DAL
                                 condition.AppendFormat("OR b.Name LIKE '%{0}%' ", item);
                             }
                         }
-                        if ((filter.SearchRange & BbsSearchRange.TopicContent) != 0)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Content) != 0)
                         {
                             if (string.IsNullOrWhiteSpace(condition.ToString()))
                             {
@@ -1383,7 +1383,7 @@ namespace ZalvoLio.DAL
                 #endregion
                 #region 时间范围
                 if (filter.SearchTimeRange.HasValue
-                    && filter.SearchTimeRange != BbsTopicSearchTimeRange.AllTime)
+                    && filter.SearchTimeRange != BbsTopicSearchTimeRange.All)
                 {
                     if (condition.Length > 0)
                     {
@@ -1431,7 +1431,7 @@ namespace ZalvoLio.DAL
 
                 }
                 #region 日期
-                if (filter.ScheduledDate <= BbsTopicScheduledDate.Today)
+                if (filter.ScheduledDate <= BbsSearchDateType.Today)
                 {
                     if (condition.Length > 0)
                     {

@@ -4,6 +4,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using System.Collections.Generic;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

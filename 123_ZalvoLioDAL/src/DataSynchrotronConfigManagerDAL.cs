@@ -4,6 +4,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using System.Data;
 using System.Data.Common;
+using ZalvoLio.Frame.BehindTask;
 
 namespace ZalvoLio.DAL
 {
@@ -228,7 +229,7 @@ namespace ZalvoLio.DAL
                 {
                     // A mapping change always queues a full synchronization, recorded under the
                     // current user.
-                    DbInstance.AddInParameter(dbCommand, "@ExecuteAction", DbType.Int32, (int)ExecuteAction.FullSynchronize);
+                    DbInstance.AddInParameter(dbCommand, "@ExecuteAction", DbType.Int32, (int)BehindTaskType.DataSync);
                     DbInstance.AddInParameter(dbCommand, "@EmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
                     DbInstance.AddInParameter(dbCommand, "@crmTypeid", DbType.String, styleTypeId);
                     DbInstance.AddInParameter(dbCommand, "@erptypeid", DbType.String, nodeTypeId);

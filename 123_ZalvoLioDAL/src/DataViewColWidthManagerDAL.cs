@@ -7,6 +7,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Resources;
 
 
 

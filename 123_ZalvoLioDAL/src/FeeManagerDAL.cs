@@ -1408,7 +1408,7 @@ namespace ZalvoLio.DAL
                 {
                     DbInstance.AddInParameter(cmd, "@CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(szCoObject));
                     DbInstance.AddInParameter(cmd, "@TypeID", DbType.String, szTypeID);
-                    DbInstance.AddInParameter(cmd, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.Approved));
+                    DbInstance.AddInParameter(cmd, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.CheckPass));
 
                     // "top 1 1" returns the value 1 when a match exists. ExecuteScalar gives null
                     // when there is no row, which yields false.

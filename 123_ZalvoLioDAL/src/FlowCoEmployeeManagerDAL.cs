@@ -8,6 +8,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

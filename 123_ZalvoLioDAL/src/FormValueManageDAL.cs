@@ -6,6 +6,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

@@ -156,7 +156,7 @@ namespace ZalvoLio.DAL
                     // the given user; only the ten most recent follows are used.
                     DbInstance.AddInParameter(dbCommand,
                         "CoObject",
-                        DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.BBS));
+                        DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Bbs));
                     DbInstance.AddInParameter(dbCommand, "CurrentUserID", DbType.String, userTypeId);
                     return DbInstance.ExecuteDataSet(dbCommand);
                 }

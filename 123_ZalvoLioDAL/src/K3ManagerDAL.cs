@@ -12,7 +12,7 @@ using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.DAL
 {
-    public class K3ManagerDAL : CrmDalBase
+    public partial class K3ManagerDAL : CrmDalBase
     {
 
         private Database _DbInstance;

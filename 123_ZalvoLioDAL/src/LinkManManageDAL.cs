@@ -39,7 +39,7 @@ namespace ZalvoLio.DAL
                 {
                     DbInstance.AddInParameter(dbCommand, "@chvObjectA", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Interunit));
                     DbInstance.AddInParameter(dbCommand, "@chvObjectATypeID", DbType.String, interunitTypeID);
-                    DbInstance.AddInParameter(dbCommand, "@chvObjectB", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.LinkMan));
+                    DbInstance.AddInParameter(dbCommand, "@chvObjectB", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Linkman));
                     DbInstance.AddInParameter(dbCommand, "@intMaxRecorderCount", DbType.Int32, maxCount);
 
                     DbInstance.AddInParameter(dbCommand, "@chvEmployeeTypeID", DbType.String, this.CurrentUserInfo.TypeID);
@@ -568,7 +568,7 @@ namespace ZalvoLio.DAL
                 {
                     DbInstance.AddInParameter(dbCommand, "@chvObjectA", DbType.String, CrmBizObjectTypeDBMap.ToDBString(mainObjectType));
                     DbInstance.AddInParameter(dbCommand, "@chvObjectATypeID", DbType.String, mainObjectId);
-                    DbInstance.AddInParameter(dbCommand, "@chvObjectB", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.LinkMan));
+                    DbInstance.AddInParameter(dbCommand, "@chvObjectB", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Linkman));
                     DbInstance.AddInParameter(dbCommand, "@intMaxRecorderCount", DbType.Int32, 0);
                     DbInstance.AddInParameter(dbCommand, "@chvEmployeeTypeID", DbType.String, this.CurrentUserInfo.TypeID);
 

@@ -40,11 +40,11 @@ namespace ZalvoLio.DAL
 			// Received mail is owned through ReciveTypeID, while drafts and sent mail are owned
 			// through SendMan; the same EmployeeTypeID is matched against whichever column fits
 			// the mail type.
-			if (filter.MailType == MailType.Received)
-				strWhere.Append(" and [MailType] =" + (int)MailType.Received
+			if (filter.MailType == MailType.Reveive)
+				strWhere.Append(" and [MailType] =" + (int)MailType.Reveive
 					+ " and mailsettingID=" + filter.ID + " and ReciveTypeID='" + EscapeSqlText(filter.EmployeeTypeID) + "'");
-			if (filter.MailType == MailType.Drafts)
-				strWhere.Append(" and [MailType] =" + (int)MailType.Drafts
+			if (filter.MailType == MailType.Draft)
+				strWhere.Append(" and [MailType] =" + (int)MailType.Draft
 					+ " and mailsettingID=" + filter.ID + " and SendMan='" + EscapeSqlText(filter.EmployeeTypeID) + "'");
 			if (filter.MailType == MailType.Send)
 				strWhere.Append(" and [MailType] =" + (int)MailType.Send
@@ -447,7 +447,7 @@ namespace ZalvoLio.DAL
 		/// <summary>
 		/// 删除邮件，收件箱，已发邮件，草稿箱用
 		/// </summary>
-		/// <param name="mailType">MailType.Receive,MailType.Drafts,MailType.Send,其他的不支持删除</param>
+		/// <param name="mailType">MailType.Receive,MailType.Draft,MailType.Send,其他的不支持删除</param>
 		public void DeleteOutMail(MailType mailType, string EmployeeTypeID, int mailSettingID)
 		{
 			StringBuilder strsql = new StringBuilder();

@@ -10,6 +10,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

@@ -1230,7 +1230,7 @@ namespace ZalvoLio.DAL
                     case CrmBizObjectType.MyTask:
                         strCommand = string.Format(@"SELECT TypeID,Subject AS Name,CreatorTypeID,{0} as [Right] FROM dbo.CRM_MyTask", (int)right);
                         break;
-                    case CrmBizObjectType.LinkMan:
+                    case CrmBizObjectType.Linkman:
                         strCommand = string.Format(@"SELECT TypeID,Name,CreatorTypeID,{0} as [Right] FROM dbo.CRM_LinkMan", (int)right);
                         break;
                     case CrmBizObjectType.SaleTask:

@@ -11,6 +11,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.DAL
 {

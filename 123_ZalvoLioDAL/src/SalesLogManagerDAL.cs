@@ -21,7 +21,7 @@ namespace ZalvoLio.DAL
         /// Pages through the register list with the stored procedure. calColTotal is passed through
         /// to it, and only the first result table is returned.
         /// </summary>
-        public DataTable GetList(ExchangeLogListFilter search, int pageIndex, int pageSize, bool calColTotal)
+        public DataTable GetList(ExchangeLogListFilter search, int pageIndex, int pageSize, bool calColTotal = false)
         {
             try
             {
@@ -475,7 +475,7 @@ namespace ZalvoLio.DAL
             }
         }
 
-        public DataTable SelectCustomerSaleStatisticsList(CustomerSaleStatisticsFilter filter, bool isTotal)
+        public DataTable SelectCustomerSaleStatisticsList(CustomerSaleStatisticsFilter filter, bool isTotal = false)
         {
             try
             {
@@ -522,7 +522,7 @@ namespace ZalvoLio.DAL
             }
         }
 
-        public DataTable SelectCustomerActiveStatisticsList(CustomerActiveStatisticsFilter filter, bool isTotal)
+        public DataTable SelectCustomerActiveStatisticsList(CustomerActiveStatisticsFilter filter, bool isTotal = false)
         {
             try
             {
@@ -587,7 +587,7 @@ namespace ZalvoLio.DAL
             }
         }
 
-        public DataTable SelectProductExchangeStatisticsList(ProductExchangeStatisticsFilter filter, bool isTotal)
+        public DataTable SelectProductExchangeStatisticsList(ProductExchangeStatisticsFilter filter, bool isTotal = false)
         {
             try
             {

@@ -256,7 +256,7 @@ namespace ZalvoLio.DAL
                                     ORDER BY SendDatetime DESC";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
-                    DbInstance.AddInParameter(dbCommand, "@coTypeID", DbType.String, Util.StringExt.ReplaceSqlInjectChar(coTypeID));
+                    DbInstance.AddInParameter(dbCommand, "@coTypeID", DbType.String, StringExt.ReplaceSqlInjectChar(coTypeID));
                     var ds = DbInstance.ExecuteDataSet(dbCommand);
                     return ds.Tables[0];
                 }

@@ -49,7 +49,7 @@ namespace ZalvoLio.DAL
                 // and visible, excludes Flag 2, and skips detail rows. Form only skips detail
                 // rows. Print and Export skip detail rows and need shown-in-add. Any other usage
                 // type adds no filter here.
-                if (filter.TemplateUsedType == FieldTemplateUsedType.Datail)
+                if (filter.TemplateUsedType == FieldTemplateUsedType.DetailsUiUsed)
                 {
                     sbSql.Append(" AND isShowInAdd=1 AND IsShow=1 AND Flag<>2 AND isDetail=0");
                 }
@@ -300,7 +300,7 @@ namespace ZalvoLio.DAL
                 {
                     sbSql.Append(" AND b.isShowInAdd=1 AND b.isDetail=0 ");
                 }
-                else if (filter.TemplateUsedType == FieldTemplateUsedType.Datail)
+                else if (filter.TemplateUsedType == FieldTemplateUsedType.DetailsUiUsed)
                 {
                     sbSql.Append(" AND b.isShowInAdd=1 AND b.IsShow=1 AND  b.isDetail=0 ");
                 }

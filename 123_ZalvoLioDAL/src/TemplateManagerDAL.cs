@@ -7,6 +7,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.DAL
 {
     /// <summary>

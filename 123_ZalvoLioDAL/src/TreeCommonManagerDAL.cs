@@ -69,16 +69,16 @@ namespace ZalvoLio.DAL
                 // These three tree types come from per-user stored procedures keyed by the user's
                 // TypeID. Neither TableName nor SqlWhere applies to them, and an empty result does
                 // not throw.
-                if (typeInfo.Type == TreeType.InterUnitStyle)
+                if (typeInfo.Type == TreeType.InterunitStyle)
                 {
                     return DbInstance.ExecuteDataSet("spCRM_GetUserInterunitStyleFormenu", curUserInfo.TypeID).Tables[0];
                 }
 
-                if (typeInfo.Type == TreeType.SalesTaskStyle)
+                if (typeInfo.Type == TreeType.SaleTaskCategory)
                 {
                     return DbInstance.ExecuteDataSet("spCRM_GetUserSalesTaskStyleFormenu", curUserInfo.TypeID).Tables[0];
                 }
-                if (typeInfo.Type == TreeType.ServiceManageStyle)
+                if (typeInfo.Type == TreeType.ServiceCategory)
                 {
                     return DbInstance.ExecuteDataSet("spCRM_GetUserServiceManageStyleFormenu", curUserInfo.TypeID).Tables[0];
                 }
@@ -371,10 +371,10 @@ namespace ZalvoLio.DAL
                     }
                     switch (type)
                     {
-                        case TreeType.EmployeeDepart:
+                        case TreeType.Department:
                             sql = string.Format("SELECT 1 FROM CRM_Employee WHERE Department IN ({0})", string.Join(",", paramNames));
                             break;
-                        case TreeType.SalesTaskStyle:
+                        case TreeType.SaleTaskCategory:
                             foreach (string id in paramNames)
                             {
                                 // Each id appears twice: "typeId <> @idN" leaves out the node
@@ -389,7 +389,7 @@ namespace ZalvoLio.DAL
                             sql = string.Format("SELECT 1 FROM CRM_SalesTask WHERE Style IN ({0})", whereVal.TrimEnd(','));
                             sql = sqlPath + sql;
                             break;
-                        case TreeType.ServiceManageStyle:
+                        case TreeType.ServiceCategory:
                             foreach (string id in paramNames)
                             {
                                 sqlPath = sqlPath + "Select 1 From CRM_ServiceManageStyle where typeId <>" + id + " and typeId like " + id + "+'%' union all ";
@@ -398,7 +398,7 @@ namespace ZalvoLio.DAL
                             sql = string.Format("SELECT 1 FROM CRM_ServiceManage WHERE Style IN ({0})", whereVal.TrimEnd(','));
                             sql = sqlPath + sql;
                             break;
-                        case TreeType.MerchandiseStyle:
+                        case TreeType.CommodityStyle:
                             foreach (string id in paramNames)
                             {
                                 sqlPath = sqlPath + "Select 1 From CRM_CommodityStyle where typeId <>" + id + " and typeId like " + id + "+'%' union all ";
@@ -407,7 +407,7 @@ namespace ZalvoLio.DAL
                             sql = string.Format("SELECT 1 FROM CRM_Commodity WHERE Style IN ({0})", whereVal.TrimEnd(','));
                             sql = sqlPath + sql;
                             break;
-                        case TreeType.InterUnitStyle:
+                        case TreeType.InterunitStyle:
                             foreach (string id in paramNames)
                             {
                                 sqlPath = sqlPath + "Select 1 From CRM_InterunitStyle where typeId <>" + id + " and typeId like " + id + "+'%' union all ";
@@ -438,7 +438,7 @@ namespace ZalvoLio.DAL
                             // Only EmployeeDepart ids are unquoted. For the style trees the raw
                             // split piece is bound, quotes included, and it is used both as a
                             // prefix for the LIKE test and as an IN value.
-                            DbInstance.AddInParameter(cmd, "@id" + i, DbType.String, type == TreeType.EmployeeDepart ? UnquoteId(ids[i]) : ids[i]);
+                            DbInstance.AddInParameter(cmd, "@id" + i, DbType.String, type == TreeType.Department ? UnquoteId(ids[i]) : ids[i]);
                         }
                         // ExecuteScalar returns null only when no branch of the union yields a
                         // row, so any descendant or any record makes this true.

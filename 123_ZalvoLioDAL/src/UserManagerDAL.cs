@@ -115,7 +115,7 @@ namespace ZalvoLio.DAL
                     // A locked account still gets its user object alongside the LockState error.
                     // The batch has already raised LogonNumber and LatestLogonTime by this point.
                     if (user.IsLockLogin)
-                        authInfo.Error = UserAuthenticationErrorType.LockState;
+                        authInfo.Error = UserAuthenticationErrorType.IsLockLogin;
                     else
                         authInfo.Error = null;
 

@@ -2141,7 +2141,7 @@ WHERE a.NodeID=@nodeId and a.flag=1) a";
             try
             {
                 string strSql = "";
-                if (nodeType == WorkFlowNodeType.CreateNode)
+                if (nodeType == WorkFlowNodeType.BeginNode)
                 {
                     strSql = "select b.Name as EmployeeName,a.ModifyDate from WF_Instance a left join CRM_Employee b on a.CreatorTypeID=b.TypeID where a.TypeID=@typeId";
                 }
@@ -2292,7 +2292,7 @@ WHERE a.NodeID=@nodeId and a.flag=1) a";
         /// <summary>
         /// 处理流程审批操作
         /// </summary> 
-        public int ExecuteProcessNode(int flowId, string typeId, int signId, int auditAction, int curNodeId, string remark, int disMissNodeId,int isWap, out int notifySign, out int notifyEnd, out int notifyWritor, out int NodeId, out string errorMsg,string nextOutTime="",WorkFlowTimeoutType nextOutType=WorkFlowTimeoutType.None)
+        public int ExecuteProcessNode(int flowId, string typeId, int signId, int auditAction, int curNodeId, string remark, int disMissNodeId,int isWap, out int notifySign, out int notifyEnd, out int notifyWritor, out int NodeId, out string errorMsg,string nextOutTime="",WorkFlowTimeoutType nextOutType=WorkFlowTimeoutType.NoTimeout)
         {
             string strSpName = "spCRM_WFAPP_ProcessNode";
             try

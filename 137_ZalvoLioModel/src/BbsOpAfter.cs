@@ -15,7 +15,7 @@ namespace ZalvoLio.Model
 
         public string ColumnTypeID { get; set; }
 
-        public bool? DataType { get; set; }
+        public int? DataType { get; set; }
 
         public string DescriptionLeft { get; set; }
 

@@ -11,6 +11,15 @@ namespace ZalvoLio.Model
     public class BbsSearchFilter : FilterBaseWithPager
     {
         /// <summary>
+        /// 关键字: the name the data layer uses for Keywords (the same value).
+        /// </summary>
+        public string KeyWords
+        {
+            get { return Keywords; }
+            set { Keywords = value; }
+        }
+
+        /// <summary>
         /// 栏目标识
         /// </summary>
         public string ColumnTypeID

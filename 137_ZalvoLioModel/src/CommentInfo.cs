@@ -95,6 +95,20 @@ namespace ZalvoLio.Model
 
         public string ReplyParentTypeID { get; set; }
 
+        /// <summary>
+        /// 批注对象编号: the name the business layer uses for CoObjectTypeId (the same value).
+        /// </summary>
+        public string TypeID
+        {
+            get { return CoObjectTypeId; }
+            set { CoObjectTypeId = value; }
+        }
+
+        /// <summary>
+        /// 批注所属表单编号（任务批注）
+        /// </summary>
+        public int? FormID { get; set; }
+
 
         public CommentInfo()
         {

@@ -14,6 +14,9 @@ namespace ZalvoLio.Model
         ReturnedSell = 45,
         Purchase = 34,
         ReturnedPurchase = 6,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        SaleBill = 67,
+        SaleBackBill = 68,
     }
 
     /// <summary>
@@ -24,6 +27,11 @@ namespace ZalvoLio.Model
         Exector = 1,
         Receiver = 2,
         Creator = 4,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        MainCreator = 5,
+        CoWorker = 6,
+        指派人 = 7,
+        抄送人 = 8,
     }
 
     public enum AnnexAction
@@ -72,6 +80,8 @@ namespace ZalvoLio.Model
         None = 0,
         WeiXin = 1,
         MobileApp = 2,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        CRM = 3,
     }
 
     public enum ApplicationModuleType
@@ -118,6 +128,15 @@ namespace ZalvoLio.Model
         Locked = 3,
         NotCopy = 4,
         Order = 5,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Manage = 6,
+        Master = 7,
+        Permission = 8,
+        LockTopic = 9,
+        NoCopyTag = 10,
+        Option0 = 11,
+        Option1 = 12,
+        Option5 = 13,
     }
 
     public enum BbsArticleType
@@ -150,6 +169,20 @@ namespace ZalvoLio.Model
         Lock = 12,
         SetRecognition = 13,
         Del = 14,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        owner_right = 15,
+        UPDATE = 16,
+        HAS_RIGHT = 17,
+        manager_right = 18,
+        ADDREPLY = 19,
+        is_ontop = 20,
+        essenced = 21,
+        scoring = 22,
+        staticing = 23,
+        ADDATTACH = 24,
+        DOWNLOADATTACH = 25,
+        ADDTOPIC = 26,
+        SELFOP = 27,
     }
 
     /// <summary>
@@ -176,6 +209,12 @@ namespace ZalvoLio.Model
         ProhibitEditAndRemove = 8192,
         DisplayAuthor = 16384,
         Master = 32768,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        TopTopic = 65536,
+        Deleted = 131072,
+        Add = 262144,
+        ImportantTopic = 524288,
+        AllBbsRight = 1048576,
     }
 
     /// <summary>
@@ -201,6 +240,15 @@ namespace ZalvoLio.Model
         Concern = 7,
         Subscription = 8,
         Finish = 9,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        IsCouncern = 10,
+        Subscribe = 11,
+        Essence = 12,
+        Setting = 13,
+        Recommend = 14,
+        FinishSetting = 15,
+        LockSetting = 16,
+        TopicFinishSetting = 17,
     }
 
     /// <summary>
@@ -271,6 +319,10 @@ namespace ZalvoLio.Model
     {
         Simultaneity = 0,
         Sequence = 1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Both = 3,
+        全部通过 = 4,
+        WhereverPass = 5,
     }
 
     public enum CheckStateType
@@ -281,6 +333,9 @@ namespace ZalvoLio.Model
         CheckFailure = 3,
         CheckFailureHistrory = 4,
         WithoutCheck = 5,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Termination = 9,
+        Add = 11,
     }
 
     public enum CircleStatusType
@@ -302,6 +357,24 @@ namespace ZalvoLio.Model
         AToB = 1,
         BToA = 2,
         Both = 3,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Const_B = 4,
+        BothBetween = 5,
+        A = 6,
+        Ab = 7,
+        Ba = 8,
+        Default = 9,
+        当前作为从对象参数 = 10,
+        Object1ToObject2 = 11,
+        Mytask为主 = 12,
+        Double = 13,
+        Positive = 14,
+        SelfWatch = 15,
+        ClueSale = 16,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        ATOB = AToB,
+        BTOA = BToA,
+        Bidirection = Both,
     }
 
     /// <summary>
@@ -375,6 +448,8 @@ namespace ZalvoLio.Model
         WorkOutSign = 38,
         WorkErrandCheck = 39,
         WorkErrandSign = 40,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        BelongEmployee = 41,
     }
 
     public enum ContentTemplateType
@@ -519,6 +594,84 @@ namespace ZalvoLio.Model
         /// Custom object types use 10000.
         /// </summary>
         Custorm = 10000,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        FeeWriteOff = 95,
+        CoFlow = 96,
+        CustomerPicture = 97,
+        ClPicture = 98,
+        Promotion = 99,
+        Customer = 100,
+        Sales = 101,
+        Partner = 102,
+        BbsPost = 103,
+        WF_WorkFlowInstance = 104,
+        BbsTopic = 105,
+        Bulletion = 106,
+        CommodityClass = 107,
+        任务评估 = 108,
+        Company = 109,
+        ContractExecuteRecord = 110,
+        Cases = 111,
+        Leads = 112,
+        Opportunity = 113,
+        TABLE_DEFINE = 114,
+        DOC_TEMPLET = 115,
+        Topic = 116,
+        HR_EE_Employee = 117,
+        FeeManage = 118,
+        SGL_InsideMail = 119,
+        Account = 120,
+        费用 = 121,
+        FormInfo = 122,
+        ActivityTask = 123,
+        OpptyTask = 124,
+        ContactMethod = 125,
+        Notepad = 126,
+        EmployeePhoto = 127,
+        OutSideMail = 128,
+        Product = 129,
+        单团体 = 130,
+        Order = 131,
+        CRM_INTERUNIT = 132,
+        CRM_LINKMAN = 133,
+        CRM_CHANCE = 134,
+        CRM_TASK = 135,
+        CoOutsideMail = 136,
+        Services = 137,
+        BusinessCommunication = 138,
+        Custom = 139,
+        Task = 140,
+        Action = 141,
+        CRM_CONTRACT = 142,
+        CRM_INVOICE = 143,
+        CRM_COLLECTION = 144,
+        CRM_PROCEEDS = 145,
+        CRM_COMPANY = 146,
+        CRM_SALECHANCE = 147,
+        CRM_SALETASK = 148,
+        CRM_CONTRACTORDER = 149,
+        CRM_CUSTOMER = 150,
+        CRM_CONTACTS = 151,
+        CRM_CUSTOMERSERVICE = 152,
+        CRM_CUSTOMERACTIVITYDAY = 153,
+        商机产品 = 154,
+        合同产品 = 155,
+        CrmEmployee = 156,
+        Products = 157,
+        SaleTask = 158,
+        SaleRegister = 159,
+        TailorServiceManage = 160,
+        ProvidePrice = 161,
+        ContractManage = 162,
+        EmployeeManage = 163,
+        MailCo = 164,
+        CrmSalesRegister = 165,
+        SalesForecast = 166,
+        Presales = 167,
+        CustomerOrder = 168,
+        DeliverNotice = 169,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        语音 = 10001,
     }
 
     public enum CrmMsgReceiveMethod
@@ -605,6 +758,16 @@ namespace ZalvoLio.Model
     {
         AutoIncreaseID = 0,
         StringTypeID = 1,
+
+        // Other names the callers use for the same two kinds of ID column.
+        Int = AutoIncreaseID,
+        Int32 = AutoIncreaseID,
+        Int32_IDENTITY = AutoIncreaseID,
+        NUMBER_TYPE = AutoIncreaseID,
+        Non_Int32_IDENTITY = StringTypeID,
+        String = StringTypeID,
+        STRING_TYPE = StringTypeID,
+        Varchar5 = StringTypeID,
     }
 
     public enum EmployeeObjectStyle
@@ -623,6 +786,9 @@ namespace ZalvoLio.Model
     {
         Format1 = 0,
         Format2 = 1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        带单位 = 2,
+        不带单位 = 3,
     }
 
     public enum ExchangeStateType
@@ -647,12 +813,21 @@ namespace ZalvoLio.Model
         Employee = 2,
         Linkman = 3,
         Bbs = 4,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Bulletion = 5,
+        Custom = 6,
+        Colead = 7,
+        Lead = 8,
+        Task = 9,
+        Project = 10,
     }
 
     public enum FeeInputFormat
     {
         SingleLine = 0,
         MultiLine = 1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        规范 = 2,
     }
 
     public enum FeeTargetType
@@ -672,6 +847,10 @@ namespace ZalvoLio.Model
         Spring = 0,
         DragonBoat = 1,
         MiddleAutumn = 2,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        SpringFestival = 3,
+        QingMing = 4,
+        MidAutumn = 5,
     }
 
     public enum FieldAbstractDataType
@@ -681,6 +860,18 @@ namespace ZalvoLio.Model
         DateTime = 2,
         EnumableSingle = 3,
         EnumableMulti = 4,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Type = 5,
+        Int = 6,
+        Date = 7,
+        File = 8,
+        PlainText = 9,
+        Bit = 10,
+        Decimal = 11,
+        DateOrDateTime = 12,
+        Enum = 13,
+        DateAndTime = 14,
+        Status = 15,
     }
 
     /// <summary>
@@ -692,12 +883,29 @@ namespace ZalvoLio.Model
         SystemField = 1,
         ExtendField = 2,
         All = 3,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        SysField = 4,
+        ExpandField = 8,
+        TextBox = 16,
+        ExportFiled = 32,
+        View = 64,
+        Common = 128,
+        BaseField = 256,
+        DynamicField = 512,
+        自定义的 = 1024,
+        Standard = 2048,
+        Field = 4096,
+        System = 8192,
+        List = 16384,
+        Normal = 32768,
     }
 
     public enum FieldTemplateKeyType
     {
         TagObjectName = 0,
         CoTableField = 1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        EditField = 2,
     }
 
     public enum FieldTemplateUsedType
@@ -708,6 +916,16 @@ namespace ZalvoLio.Model
         NewOrEditUiUsed = 3,
         Print = 4,
         ManageUiUsedWithDetails = 5,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Form = 7,
+        Export = 8,
+        RelateExtractive = 9,
+        ExportedTemplate = 11,
+        SummaryQuery = 15,
+        ColumnDisplay = 16,
+        FormFields = 17,
+        Default = 21,
+        MainData = 22,
     }
 
     public enum FieldValueFlag
@@ -733,6 +951,8 @@ namespace ZalvoLio.Model
         /// Value 3 is skipped, so these can be read as bits, with CC being 4.
         /// </summary>
         CC = 4,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Read = 5,
     }
 
     /// <summary>
@@ -766,6 +986,11 @@ namespace ZalvoLio.Model
         Sign = 2,
         Myall = 3,
         Deleted = 4,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        NeedReceive = 7,
+        All = 8,
+        Other = 9,
+        Receive = 11,
     }
 
     public enum FlowUseType
@@ -795,6 +1020,13 @@ namespace ZalvoLio.Model
         ScheduleContent = 16,
         SalesTaskRecord = 17,
         LinkMan = 18,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        LumpSumData = 19,
+        Bulletion = 20,
+        Grid = 21,
+        Task = 22,
+        我的目标 = 23,
+        目标批注 = 24,
     }
 
     [Flags]
@@ -803,6 +1035,9 @@ namespace ZalvoLio.Model
         Normal = 0,
         CantModifyEnable = 1,
         CantShowInList = 2,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        RequiredField = 4,
+        DynamicField = 8,
     }
 
     public enum FormFieldShowType
@@ -857,6 +1092,16 @@ namespace ZalvoLio.Model
         FieldType_LinkField = 103,
         FieldType_ChineseField = 104,
         FieldType_InfoDisplayArea = 105,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Span = 106,
+        Content = 107,
+        Content2 = 108,
+        File = 109,
+        Input = 110,
+        DateInput = 111,
+        Select2 = 112,
+        Upload = 113,
+        Text = 114,
     }
 
     public enum FormFieldType
@@ -886,6 +1131,12 @@ namespace ZalvoLio.Model
         ScheduleField = 28,
         SalaryBillField = 29,
         LinkManField = 30,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        PartnerField = 31,
+        CustomField = 32,
+        Interunit = 33,
+        CustomerForm = 34,
+        CustomerFormInOpprrtunity = 35,
     }
 
     public enum FormType
@@ -906,6 +1157,9 @@ namespace ZalvoLio.Model
         ReturnedSell = 45,
         Purchase = 34,
         ReturnedPurchase = 6,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        收款单 = 67,
+        付款单 = 68,
     }
 
     public enum GatherType

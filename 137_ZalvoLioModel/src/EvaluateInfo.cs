@@ -53,21 +53,6 @@ namespace ZalvoLio.Model
     }
 
     /// <summary>
-    /// 评价类型
-    /// </summary>
-    public enum EvaluateType
-    {
-        /// <summary>
-        /// 好评
-        /// </summary>
-        Praise,
-        /// <summary>
-        /// 差评
-        /// </summary>
-        Poor
-    }
-
-    /// <summary>
     /// Maps EvaluateType to and from its stored text, which is the enum member name.
     /// </summary>
     public static class EvaluateTypeDBMap

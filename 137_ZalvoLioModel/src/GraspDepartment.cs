@@ -20,6 +20,11 @@ namespace ZalvoLio.Model
         public string DTypeId { get; set; }
 
         /// <summary>
+        /// 部门简称
+        /// </summary>
+        public string DName { get; set; }
+
+        /// <summary>
         /// 默认构造函数
         /// </summary>
         public GraspDepartment()
@@ -40,6 +45,7 @@ namespace ZalvoLio.Model
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
                 this.DFullName = reader.ReadString("DFullName");
                 this.DTypeId = reader.ReadString("DTypeId");
+                this.DName = reader.ReadString("DName");
             }
         }
     }

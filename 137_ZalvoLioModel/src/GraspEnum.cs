@@ -27,7 +27,18 @@ namespace ZalvoLio.Model
         GM = 5,
         K3 = 6,
         QP = 7,
-        U6 = 8
+        U6 = 8,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        ECTA8 = 9,
+        ECTV3 = 10,
+        ECTCMSQ = 11,
+        ECTHH = 12,
+        ECTGM = 13,
+        ECTK3 = 14,
+        ECMTBase = 15,
+        Glorious = 16,
+        SalesPower = 17,
+        Supply = 18,
     }
 
     /// <summary>
@@ -64,7 +75,9 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 颜色图片
         /// </summary>
-        ColorAndImage = 3
+        ColorAndImage = 3,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        Default = 0,
     }
     /// <summary>
     /// 消息类型
@@ -79,7 +92,21 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 普通消息
         /// </summary>
-        Normal = 1
+        Normal = 1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Internal = 2,
+        SystemMgr = 3,
+        MSG_WORKFLOW = 4,
+        UniqueToAll = 5,
+        Text = 6,
+        Remind = 7,
+        只发送 = 8,
+        PERSONAL = 9,
+        业务消息 = 12,
+        Automatic = 13,
+        Info = 14,
+        Guide = 15,
+        Auto = 16,
     }
 
     /// <summary>
@@ -106,7 +133,12 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 提醒消息
         /// </summary>
-        Remind = 0
+        Remind = 0,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        ContractDate = 1,
+        LinkMan = 2,
+        Schedule = 3,
+        ServiceRemind = 4,
     }
 
     /// <summary>
@@ -329,7 +361,25 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 工资单管理
         /// </summary>
-        SalaryBillOper = 25
+        SalaryBillOper = 25,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        SALECHANCE = 26,
+        CrmSchedule = 27,
+        CustomerQuerySecrct = 28,
+        LinkManQuerySecret = 29,
+        TaskQuerySecrct = 30,
+        ActionQuerySecrct = 31,
+        SALETASK = 32,
+        LINKMAN = 33,
+        CUSTOMERLIAISON = 34,
+        CONTACTS = 35,
+        ORDER = 36,
+        INVOICE = 37,
+        COLLECTION = 38,
+        PROCEEDS = 39,
+        CONTRACT = 40,
+        CUSTOMER = 41,
+        COMPANY = 42,
     }
 
     /// <summary>
@@ -470,7 +520,23 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 工资单管理
         /// </summary>
-        SalaryBillView = 31
+        SalaryBillView = 31,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        List = 32,
+        Detail = 33,
+        CONTRACT = 34,
+        INVOICE = 35,
+        COLLECTION = 36,
+        PROCEEDS = 37,
+        COMPANY = 38,
+        SALECHANCE = 39,
+        SALETASK = 40,
+        ORDER = 41,
+        CUSTOMER = 42,
+        CONTACTS = 43,
+        LINKMAN = 44,
+        CUSTOMERLIAISON = 45,
+        公共部门 = 46,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -716,8 +782,10 @@ namespace ZalvoLio.Model
 
         SalaryBillTemplateSetting=79,
 
-        SalaryBillListPasswordSetting=80
-
+        SalaryBillListPasswordSetting=80,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        SendGroupMail = 81,
+        IM掉线短信发送权限 = 82,
     }
 
     /// <summary>
@@ -965,12 +1033,48 @@ namespace ZalvoLio.Model
         /// touching this line.
         /// </summary>
         WorkTraceSign = 64,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        ActivityComment = 65,
+        WorkFlow = 66,
+        Bulletion = 67,
+        Msg = 68,
+        ContractComment = 69,
+        ContractFlowContract = 70,
+        cases = 71,
+        customer = 72,
+        leads = 73,
+        opportunity = 74,
+        Price = 75,
+        客户提醒 = 76,
+        FeeManage = 77,
+        批注 = 78,
+        事件目标 = 79,
+        ScheduleAlarmRemind = 80,
+        ScheduleAlarmNotice = 81,
+        TaskAlarm = 82,
+        TaskOverRemind = 83,
+        TaskCompleted = 84,
+        TaskOver = 85,
+        费用 = 86,
+        SalesLeadExcutorInSalesTask = 87,
+        Services = 88,
+        工作总结目标意见 = 89,
+        ScheduleComment = 90,
+        PriceComment = 91,
+        工作总结意见 = 92,
+        SalesTaskPostillInSalesTask = 93,
+        Service = 94,
+        ServicesComment = 95,
+        SaleTaskMove = 96,
+        CoSaleTask = 97,
     }
 
     public enum ScheduleType
     {
         Event=1,
-        NewEvent=2
+        NewEvent=2,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Customize = 3,
     }
 
     public enum SaleCoObjectType
@@ -1062,7 +1166,15 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 退仓单
         /// </summary>
-        ReturnedPurchase =6
+        ReturnedPurchase =6,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Exchequer = 67,
+        BUYORDER = 68,
+        PAYMENTORDER = 69,
+        XIAOSHOUDANHAO = 70,
+        SALEORDER = 71,
+        JINHUODANHAO = 72,
+        PURCHASEORDER = 73,
     }
 
     /// <summary>
@@ -1259,8 +1371,7 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 接收
         /// </summary>
-        Receive = 8388608
-
+        Receive = 8388608,
     }
 
     /// <summary>
@@ -1270,7 +1381,7 @@ namespace ZalvoLio.Model
     {
         None = 0,
 
-        HasRight = 1
+        HasRight = 1,
     }
 
     /// <summary>
@@ -1340,7 +1451,13 @@ namespace ZalvoLio.Model
         /// Implicit values continue from the previous line, so new actions belong at the end to
         /// keep the codes already in use unchanged.
         /// </summary>
-        AddSalaryBillTempleate,EditSalaryBillTempleate,DelSalaryBillTempleate
+        AddSalaryBillTempleate,EditSalaryBillTempleate,DelSalaryBillTempleate,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Set = 229,
+        Disable = 230,
+        许可操作 = 233,
+        MarkDelete = 234,
+        编辑个人权限设置 = 241,
     }
 
     /// <summary>
@@ -1365,7 +1482,18 @@ namespace ZalvoLio.Model
         /// </summary>
         PCClient = 8,
         Iphone = 16,
-        WeiXinApp = 32
+        WeiXinApp = 32,
+        // 以下名称供 036/048 的在线用户与消息使用：前三个是上面渠道的别名，其后按未用的二次幂编号
+        BrowserWeb = PCWeb,
+        Windows = PCClient,
+        WeiXinWap = WeiXinApp,
+        APP = 64,
+        PublicInWindows = 128,
+        PhoneInWindows = 256,
+        /// <summary>
+        /// 任意终端（查询时不按终端过滤）
+        /// </summary>
+        ALL = -1
     }
 
     public enum MailType
@@ -1378,7 +1506,9 @@ namespace ZalvoLio.Model
         Send = 0,
         Reveive = 1,
         Draft = 2,
-        SendFailed = -2
+        SendFailed = -2,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        ReadyToSend = 15,
     }
 
     public enum MetroShowType
@@ -1517,7 +1647,10 @@ namespace ZalvoLio.Model
         BBS_ThreeToThreeDotFiveStar = 5,
         BBS_ThreeDotFiveToFourStar = 6,
         BBS_FourToFourDotFiveStar = 7,
-        BBS_FourDotFiveToFiveStar = 8
+        BBS_FourDotFiveToFiveStar = 8,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        SetEssens = 9,
+        SetScoreLevel = 10,
     }
 
     public enum InterunitDelFlagType
@@ -1525,7 +1658,11 @@ namespace ZalvoLio.Model
         DelMarkAll = 0,
         DelMark = 1,
         DeleteAll = 2,
-        Delete = 3
+        Delete = 3,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        MarkDel = 4,
+        Removed = 5,
+        ClerRecover = 6,
     }
 
     public enum InterunitDetailObjectType
@@ -1633,7 +1770,9 @@ namespace ZalvoLio.Model
     public enum MessageDirectionType
     {
         Send = 0,
-        Receive = 1
+        Receive = 1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        FromCrm = 2,
     }
 
     public enum MobileType
@@ -1647,7 +1786,10 @@ namespace ZalvoLio.Model
     {
         Employee = 0,
         Contact = 1,
-        Interunit = 2
+        Interunit = 2,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        OnlineEmployees = 3,
+        OnlineLinkMan = 4,
     }
 
     public enum NodeStatusType
@@ -1712,7 +1854,9 @@ namespace ZalvoLio.Model
         Day = 1,
         Week = 2,
         Month = 3,
-        Year = 4
+        Year = 4,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Custom = 5,
     }
 
     public enum SMSProviderType
@@ -1734,7 +1878,9 @@ namespace ZalvoLio.Model
         ServiceExcutor = 4,
         ServiceWarning = 5,
         InterunitCircleMember = 6,
-        ManualInput = 10
+        ManualInput = 10,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        LinkMan = 11,
     }
 
     public enum SalaryBillPwdType
@@ -1770,7 +1916,9 @@ namespace ZalvoLio.Model
         all = 0,
         self = 1,
         tome = 2,
-        noend = 3
+        noend = 3,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Day = 4,
     }
 
     public enum SendStatusType
@@ -1806,7 +1954,7 @@ namespace ZalvoLio.Model
         /// </summary>
         Null = 0,
         Male = 1,
-        FeMale = 2
+        FeMale = 2,
     }
 
     public enum SignActionType
@@ -1829,7 +1977,13 @@ namespace ZalvoLio.Model
     public enum SignMethodType
     {
         BeforeSign = 0,
-        AfterSigned = 1
+        AfterSigned = 1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Normal = 2,
+        OfflineForm = 3,
+        Sequence = 4,
+        无须签收 = 5,
+        None = 6,
     }
 
     public enum SignStateType
@@ -1864,7 +2018,9 @@ namespace ZalvoLio.Model
         SignNull = 20,
         SignCancel = 21,
         FlowWritorCommand = 22,
-        SequenceCheckNotice = 23
+        SequenceCheckNotice = 23,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        SMS_OTHER = 24,
     }
 
     public enum Statisfied

@@ -82,6 +82,11 @@ namespace ZalvoLio.Model
         /// </summary>
         public decimal Taxtotal { get; set; }
 
+        /// <summary>
+        /// 产品编号; not read from the row, the caller sets it.
+        /// </summary>
+        public string puserCode { get; set; }
+
         public HHBillReturnedSell() { }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace ZalvoLio.Model
 
         public string Creator { get; set; }
 
-        public string ExcelFormat { get; set; }
+        public ExcelFormatType ExcelFormat { get; set; }
 
         public string Style { get; set; }
 

@@ -23,11 +23,11 @@ namespace ZalvoLio.Model
 
                 this.ID = reader.ReadInt("ID");
                 this.IsView = reader.ReadString("IsView");
-                this.TaskType = reader.ReadString("TaskType");
+                this.TaskType = CrmBizObjectTypeDBMap.FromDBString(reader.ReadString("TaskType"));
                 this.TaskTypeID = reader.ReadString("TaskTypeID");
                 this.ViewPeople = reader.ReadString("ViewPeople");
                 this.ViewResult = reader.ReadInt("ViewResult");
-                this.ViewTime = reader.ReadString("ViewTime");
+                this.ViewTime = reader.ReadDateTime("ViewTime");
                 this.Views = reader.ReadString("Views");
             }
         }
@@ -38,7 +38,7 @@ namespace ZalvoLio.Model
 
         public List<InspectRevertInfo> Reverts { get; set; }
 
-        public string TaskType { get; set; }
+        public CrmBizObjectType TaskType { get; set; }
 
         public string TaskTypeID { get; set; }
 
@@ -46,7 +46,7 @@ namespace ZalvoLio.Model
 
         public int? ViewResult { get; set; }
 
-        public string ViewTime { get; set; }
+        public DateTime? ViewTime { get; set; }
 
         public string Views { get; set; }
     }

@@ -195,7 +195,7 @@ namespace ZalvoLio.Model
                     // gives Male, and any text other than "male" (in any case) gives Female.
                     LinkMan1 = new InterunitBacthInputLinkManInfo
                                    {
-                                       Sex = HasCell(row, "LinkSex") ? row["LinkSex"].ToString().ToLower() == "male" ? SexType.Male : SexType.Female : SexType.Male,
+                                       Sex = HasCell(row, "LinkSex") ? row["LinkSex"].ToString().ToLower() == "male" ? SexType.Male : SexType.FeMale : SexType.Male,
                                        PersonEMail = HasCell(row, "LinkMailAddress") ? row["LinkMailAddress"].ToString() : string.Empty,
                                        OfficePhone = HasCell(row, "LinkOfficePhone") ? row["LinkOfficePhone"].ToString() : string.Empty,
                                        Mobilephone = HasCell(row, "LinkMobilePhone") ? row["LinkMobilePhone"].ToString() : string.Empty,
@@ -208,7 +208,7 @@ namespace ZalvoLio.Model
                 {
                     LinkMan2 = new InterunitBacthInputLinkManInfo
                     {
-                        Sex = HasCell(row, "LinkSex2") ? row["LinkSex2"].ToString().ToLower() == "male" ? SexType.Male : SexType.Female : SexType.Male,
+                        Sex = HasCell(row, "LinkSex2") ? row["LinkSex2"].ToString().ToLower() == "male" ? SexType.Male : SexType.FeMale : SexType.Male,
                         PersonEMail = HasCell(row, "LinkMailAddress2") ? row["LinkMailAddress2"].ToString() : string.Empty,
                         OfficePhone = HasCell(row, "LinkOfficePhone2") ? row["LinkOfficePhone2"].ToString() : string.Empty,
                         Mobilephone = HasCell(row, "LinkMobilePhone2") ? row["LinkMobilePhone2"].ToString() : string.Empty,

@@ -19,6 +19,26 @@ namespace ZalvoLio.Model
         
         public string SourceName { get; set; }
 
+        /// <summary>
+        /// 按客户电话相同查重
+        /// </summary>
+        public bool InterunitTelEqual { get; set; }
+
+        /// <summary>
+        /// 按联系人电话相同查重
+        /// </summary>
+        public bool LinkManTelEqual { get; set; }
+
+        /// <summary>
+        /// 按客户邮箱相同查重
+        /// </summary>
+        public bool InterunitMailEqual { get; set; }
+
+        /// <summary>
+        /// 按联系人邮箱相同查重
+        /// </summary>
+        public bool LinkManMailEqual { get; set; }
+
         public InterunitMergeFilter()
             : base()
         {

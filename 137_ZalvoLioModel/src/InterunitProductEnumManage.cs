@@ -18,11 +18,11 @@ namespace ZalvoLio.Model
             {
                 case (int)InterunitProductSourceType.Service:
                     return "服务";
-                case (int)InterunitProductSourceType.SalesRegister:
+                case (int)InterunitProductSourceType.Sales:
                     return "交易";
                 case (int)InterunitProductSourceType.Creator:
                     return "手工创建";
-                case (int)InterunitProductSourceType.Charfee:
+                case (int)InterunitProductSourceType.Fee:
                     return "收费单";
                 case (int)InterunitProductSourceType.Contract:
                     return "合同";

@@ -35,7 +35,7 @@ namespace ZalvoLio.Model
 
         public DateTime? StartCreateDate { get; set; }
 
-        public int? Status { get; set; }
+        public TaskCompleteStateType? Status { get; set; }
 
         public int? TaskStyle { get; set; }
 

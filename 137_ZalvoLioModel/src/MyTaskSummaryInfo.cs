@@ -22,14 +22,14 @@ namespace ZalvoLio.Model
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
 
                 this.Content = reader.ReadString("Content");
-                this.Flag = reader.ReadInt("Flag");
+                this.Flag = (TaskType?)reader.ReadInt("Flag");
                 this.TaskTypeID = reader.ReadString("TaskTypeID");
             }
         }
 
         public string Content { get; set; }
 
-        public int? Flag { get; set; }
+        public TaskType? Flag { get; set; }
 
         public string TaskTypeID { get; set; }
     }

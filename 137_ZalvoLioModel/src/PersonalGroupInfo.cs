@@ -23,7 +23,6 @@ namespace ZalvoLio.Model
 
                 this.GroupMember = reader.ReadString("GroupMember");
                 this.GroupName = reader.ReadString("GroupName");
-                this.GroupType = reader.ReadString("GroupType");
                 this.ID = reader.ReadInt("ID");
                 this.OwnerTypeID = reader.ReadString("OwnerTypeID");
                 this.ReceiverTypeID = reader.ReadString("ReceiverTypeID");
@@ -34,7 +33,7 @@ namespace ZalvoLio.Model
 
         public string GroupName { get; set; }
 
-        public string GroupType { get; set; }
+        public CommonPersonalGroupType GroupType { get; set; }
 
         public int? ID { get; set; }
 

@@ -21,7 +21,7 @@ namespace ZalvoLio.Model
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
 
-                this.CheckStatus = reader.ReadString("CheckStatus");
+                this.CheckStatus = (CheckStateType?)reader.ReadInt("CheckStatus");
                 this.CoContact_Name = reader.ReadString("CoContact_Name");
                 this.CoContact_TypeID = reader.ReadString("CoContact_TypeID");
                 this.CoInterunit_Email = reader.ReadString("CoInterunit_Email");
@@ -53,15 +53,15 @@ namespace ZalvoLio.Model
                 this.PriceStatusName = reader.ReadString("PriceStatusName");
                 this.Remark = reader.ReadString("Remark");
                 this.SerialNumber = reader.ReadString("SerialNumber");
-                this.SignType = reader.ReadString("SignType");
+                this.SignType = (SignMethodType?)reader.ReadInt("SignType");
                 this.Subject = reader.ReadString("Subject");
                 this.TypeID = reader.ReadString("TypeID");
             }
         }
 
-        public string CheckStatus { get; set; }
+        public CheckStateType? CheckStatus { get; set; }
 
-        public CheckMethodType CheckType { get; set; }
+        public CheckMethodType? CheckType { get; set; }
 
         public string CoContact_Name { get; set; }
 
@@ -125,7 +125,7 @@ namespace ZalvoLio.Model
 
         public string SerialNumber { get; set; }
 
-        public string SignType { get; set; }
+        public SignMethodType? SignType { get; set; }
 
         public string Subject { get; set; }
 

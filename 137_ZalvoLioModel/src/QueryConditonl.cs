@@ -51,6 +51,19 @@ namespace ZalvoLio.Model
         public QueryConditonl() { }
 
         /// <summary>
+        /// 根据查询得到的sql和字段的值集合转换成条件对象: the given values replace the ones the row's
+        /// DefaultValueArray gives; a null list keeps those.
+        /// </summary>
+        public QueryConditonl(DataRow row, List<FieldValueInfo> fieldValue)
+            : this(row)
+        {
+            if (fieldValue != null)
+            {
+                FieldValue = fieldValue;
+            }
+        }
+
+        /// <summary>
         /// 根据查询得到的sql,转换成条件对象
         /// </summary>
         /// <param name="row"></param>

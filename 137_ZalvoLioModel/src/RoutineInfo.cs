@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
-using SearchFilter;
 namespace ZalvoLio.Model
 {
     /// <summary>

@@ -6,7 +6,7 @@ using ZalvoLio.Common.DataReader;
 namespace ZalvoLio.Model
 {
     /// <summary>
-    /// 实体信息（ScheduleBaseInfo）
+    /// 日程基本信息
     /// </summary>
     [Serializable]
     public class ScheduleBaseInfo

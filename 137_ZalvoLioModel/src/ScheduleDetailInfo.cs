@@ -6,16 +6,17 @@ using ZalvoLio.Common.DataReader;
 namespace ZalvoLio.Model
 {
     /// <summary>
-    /// 实体信息（ScheduleDetailInfo）
+    /// 日程详细信息（在基本信息之上）
     /// </summary>
     [Serializable]
-    public class ScheduleDetailInfo
+    public class ScheduleDetailInfo : ScheduleBaseInfo
     {
         public ScheduleDetailInfo()
         {
         }
 
         public ScheduleDetailInfo(DataRow dr)
+            : base(dr)
         {
             if (dr != null)
             {
@@ -42,8 +43,6 @@ namespace ZalvoLio.Model
                 this.IsRemindToMobile = reader.ReadBool("IsRemindToMobile");
                 this.PlanEndTime = reader.ReadDateTime("PlanEndTime");
                 this.Result = reader.ReadString("Result");
-                this.Subject = reader.ReadString("Subject");
-                this.TypeID = reader.ReadString("TypeID");
             }
         }
 
@@ -91,10 +90,6 @@ namespace ZalvoLio.Model
 
         public TaskCompleteStateType? Status { get; set; }
 
-        public string Subject { get; set; }
-
         public ScheduleType Type { get; set; }
-
-        public string TypeID { get; set; }
     }
 }

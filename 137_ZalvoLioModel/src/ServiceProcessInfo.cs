@@ -94,6 +94,16 @@ namespace ZalvoLio.Model
         /// </summary>
         public bool ToSchedule { get; set; }
 
+        /// <summary>
+        /// 服务价格
+        /// </summary>
+        public decimal? ServicePrice { get; set; }
+
+        /// <summary>
+        /// 服务分类1
+        /// </summary>
+        public int? Classification1 { get; set; }
+
         //经度
         public double Longitude { get; set; }
         //纬度

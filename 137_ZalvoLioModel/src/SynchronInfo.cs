@@ -22,7 +22,10 @@ namespace ZalvoLio.Model
         Sell=11,//销售
         ReturnedSell=45,//退货销售
         Purchase=34,//购买
-        ReturnedPurchase=6//退货购买
+        ReturnedPurchase=6,//退货购买
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        SK = 67,
+        SR = 68,
     }
     public enum SynchronType
     {

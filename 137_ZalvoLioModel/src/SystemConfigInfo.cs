@@ -481,7 +481,7 @@ namespace ZalvoLio.Model {
 				// A missing or blank value gives 0; a value that is not a number makes
 				// Convert.ToInt32 throw.
 				GraspProductType = config.ContainsKey("LinkGraspJXC") && !string.IsNullOrWhiteSpace(config["LinkGraspJXC"].Value) ? (GraspProductType)Convert.ToInt32(config["LinkGraspJXC"].Value) : 0;
-				FirstBuildFullIndexState = config.ContainsKey("FirstBuildFullIndexState") && !string.IsNullOrWhiteSpace(config["FirstBuildFullIndexState"].Value) ? (FirstBuildFullIndexState)Convert.ToInt32(config["FirstBuildFullIndexState"].Value) : FirstBuildFullIndexState.NotYet;
+				FirstBuildFullIndexState = config.ContainsKey("FirstBuildFullIndexState") && !string.IsNullOrWhiteSpace(config["FirstBuildFullIndexState"].Value) ? (FirstBuildFullIndexState)Convert.ToInt32(config["FirstBuildFullIndexState"].Value) : FirstBuildFullIndexState.NotBuild;
 
 				// Defaults to 100 when the key is missing; an empty value makes Convert.ToInt32
 				// throw here, because there is no blank check.

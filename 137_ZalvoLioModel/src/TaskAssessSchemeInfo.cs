@@ -57,6 +57,49 @@ namespace ZalvoLio.Model
        public int? ScoreInDays { get; set; }
 
        public bool? IsDelete { get; set; }
+
+       /// <summary>
+       /// 评分人列表: the name the data layer uses for Assess (the same value).
+       /// </summary>
+       public string AssessPersonal
+       {
+           get { return Assess; }
+           set { Assess = value; }
+       }
+
+       /// <summary>
+       /// 被考核人列表: the name the data layer uses for Examine (the same value).
+       /// </summary>
+       public string Examinee
+       {
+           get { return Examine; }
+           set { Examine = value; }
+       }
+
+       /// <summary>
+       /// 日总结表单编号
+       /// </summary>
+       public string DaySummaryTemplateId { get; set; }
+
+       /// <summary>
+       /// 周计划表单编号
+       /// </summary>
+       public string WeekPlanTemplateId { get; set; }
+
+       /// <summary>
+       /// 周总结表单编号
+       /// </summary>
+       public string WeekSummaryTemplateId { get; set; }
+
+       /// <summary>
+       /// 评分人
+       /// </summary>
+       public List<EmployeeInfo> List_AssessPersonal { get; set; }
+
+       /// <summary>
+       /// 被考核人
+       /// </summary>
+       public List<EmployeeInfo> List_Examinee { get; set; }
         #endregion
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Data.SqlClient;
 using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
-using SearchFilter;
 namespace ZalvoLio.Model
 {
     public class TaskAssessScoreConfigInfo : ConfigBaseInfo

@@ -53,5 +53,14 @@ namespace ZalvoLio.Model
         /// 周
         /// </summary>
         Week = 3,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        出勤 = 4,
+        任务 = 5,
+        WeekKPIType = 6,
+        DayKPIType = 7,
+        日 = 8,
+        周 = 9,
+        DayAssess = 10,
+        WeekAssess = 11,
     }
 }

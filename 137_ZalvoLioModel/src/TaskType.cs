@@ -12,5 +12,14 @@ namespace ZalvoLio.Model
         Month = 3,
         Week = 4,
         Day = 5,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Schedule = 9,
+        Normal = 11,
+        Sales = 12,
+        AnnualSummary = 18,
+        QuarterSummary = 19,
+        MonthPlan = 20,
+        WeekPlan = 21,
+        DailyAffair = 22,
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
-using SearchFilter;
 namespace ZalvoLio.Model
 {
     public class TeamDayTaskInfo:MyTaskBaseInfo

@@ -166,6 +166,16 @@ namespace ZalvoLio.Model
         /// </summary>
         public String UserTypeID { get; set; }
 
+        /// <summary>
+        /// 用户可用的客户关联对象
+        /// </summary>
+        public List<CoObjectConfigItemInfo> InterunitCoObjectItems { get; set; }
+
+        /// <summary>
+        /// 用户可用的跟单关联对象
+        /// </summary>
+        public List<CoObjectConfigItemInfo> SalesTaskCoObjectItems { get; set; }
+
         #region 更新资讯库设置
 
         /// <summary>

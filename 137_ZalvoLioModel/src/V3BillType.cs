@@ -11,6 +11,9 @@ namespace ZalvoLio.Model
         Sell = 11,
         ReturnedSell = 45,
         Purchase = 34,
-        ReturnedPurchase = 06
+        ReturnedPurchase = 06,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        Sale = 67,
+        SaleBack = 68,
     }
 }

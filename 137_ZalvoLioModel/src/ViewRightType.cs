@@ -26,6 +26,6 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 所有
         /// </summary>
-        All = 4
+        All = 4,
     }
 }

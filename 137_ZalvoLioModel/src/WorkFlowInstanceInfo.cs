@@ -29,7 +29,7 @@ namespace ZalvoLio.Model
                 this.FlowID = reader.ReadInt("FlowID");
                 this.IsDelete = reader.ReadInt("IsDelete") ?? 0;
                 this.IsEdit = reader.ReadInt("IsEdit") ?? 0;
-                this.IsEnd = reader.ReadString("IsEnd");
+                this.IsEnd = (FlowStatusType?)reader.ReadInt("IsEnd");
                 this.IsSign = reader.ReadInt("IsSign") ?? 0;
                 this.IsWrite = reader.ReadInt("IsWrite") ?? 0;
                 this.NodeID = reader.ReadInt("NodeID");
@@ -55,7 +55,7 @@ namespace ZalvoLio.Model
 
         public int IsEdit { get; set; }
 
-        public string IsEnd { get; set; }
+        public FlowStatusType? IsEnd { get; set; }
 
         public int IsSign { get; set; }
 

@@ -16,6 +16,8 @@ namespace ZalvoLio.Model
         /// <summary>
         ///结束节点
         /// </summary>
-        EndNode = -1
+        EndNode = -1,
+        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
+        WriteFormNode = 3,
     }
 }

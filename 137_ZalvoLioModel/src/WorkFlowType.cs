@@ -37,5 +37,10 @@ namespace ZalvoLio.Model
         public int? SonNumber { get; set; }
 
         public int? SonCounter { get; set; }
+
+        /// <summary>
+        /// 流程类别参数 @FlowType 中表示工作流的值
+        /// </summary>
+        public const int WF = 1;
     }
 }

@@ -9,6 +9,8 @@ using ZalvoLio.Model;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.ProductModules
 {

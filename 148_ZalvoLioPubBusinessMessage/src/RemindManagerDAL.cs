@@ -8,8 +8,6 @@ using ZalvoLio.Common.Util;
 using UILang = ZalvoLio.Common.Resources.UILang.Base;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Common.Lib;
-using ZalvoLio.Common.Base;
 
 
 namespace ZalvoLio.PubBusiness.Message

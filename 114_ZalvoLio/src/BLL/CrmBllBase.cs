@@ -46,7 +46,7 @@ namespace ZalvoLio.BLL
            // Maps null to an empty string; empty input is returned unchanged as empty.
            return string.IsNullOrEmpty(obj) ? string.Empty : obj;
         }
-        protected static bool ChkDataTableHasRow(DataTable dt)
+        protected bool ChkDataTableHasRow(DataTable dt)
         {
             return dt != null && dt.Rows.Count > 0;
         }

@@ -1525,6 +1525,9 @@ namespace ZalvoLio.Common.Resources
 			public static string CUSTOMER_DENYCREATEINLEAFSTYLE {get{return "不能在非叶子结点主分类中创建客户。";}}
 			public static string CUSTOMER_DENYCREATEINLEAFDEPT {get{return "不能在非叶子结点部门中创建客户。";}}
             public static string CUSTOMER_NOMANAGERTYPEID { get { return "客户经理不能为空。"; } }
+            public static string CUSTOMERTEMPLATE_NOTFIND { get { return "没有找到指定的客户模版，它可能已被删除。"; } }
+            public static string CUSTOMERTEMPLATE_NAME_CONNOTEMPTY { get { return "客户模版名称不能为空。"; } }
+            public static string CUSTOMERTEMPLATE_ISEXIST { get { return "已经存在相同名称的客户模版。"; } }
         }
 		#endregion
 

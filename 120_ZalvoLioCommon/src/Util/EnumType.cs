@@ -292,5 +292,15 @@ namespace ZalvoLio.Common.Util
         /// every existing value stays unchanged.
         /// </summary>
         InterunitProductCombox2 = 57,
+
+        /// <summary>
+        /// 联系人分类1 (CRM_LinkManClassification1)
+        /// </summary>
+        LinkManClassification1 = 58,
+
+        /// <summary>
+        /// 跟单主分类 (CRM_SalesTaskStyle)
+        /// </summary>
+        SalesTaskStyle = 59,
     }
 }

@@ -144,5 +144,27 @@ namespace ZalvoLio.Common.Util
                 return sb.ToString();
             }
         }
+
+        /// <summary>
+        /// XML转义: &amp; &lt; &gt; &quot; &apos; for use inside XML text or attribute values; null
+        /// stays null.
+        /// </summary>
+        public static string XmlEncode(this string str)
+        {
+            return System.Security.SecurityElement.Escape(str);
+        }
+
+        /// <summary>
+        /// XML反转义: the reverse of XmlEncode (the five predefined entities); null stays null.
+        /// </summary>
+        public static string XmlDecode(this string str)
+        {
+            if (str == null)
+            {
+                return null;
+            }
+            return str.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
+        }
+
     }
 }

@@ -1,4 +1,5 @@
 using ZalvoLio.Common.Model;
+using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using System.Web;
 using System.Web.SessionState;

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// Search conditions shared by the activity lists (to check, received).
+    /// </summary>
+    [Serializable]
+    public class ActivityBaseFilter
+    {
+        public string ChvKeywords { get; set; }
+
+        public string ChvStyle { get; set; }
+
+        public string DtmDateLowerLimit { get; set; }
+
+        public string DtmDateUpperLimit { get; set; }
+
+        public int? IntClassification1 { get; set; }
+
+        public int? IntClassification2 { get; set; }
+
+        public string ChvDepartment { get; set; }
+
+        public string ChvInterunitTypeID { get; set; }
+
+        public CheckStateType? ChvStatus { get; set; }
+
+        public SignStateType? ChvSignState { get; set; }
+
+        public string ChvDelFlag { get; set; }
+
+        public string ChvSortField { get; set; }
+
+        public string CreatorName { get; set; }
+
+        public List<AdvancedQueryConditionInfo> AdvancedConditionList { get; set; }
+
+        public ActivityBaseFilter()
+        {
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace ZalvoLio.Model
+{
+    /// <summary>
+    /// 控件的一项数据：显示文本和值（如选人控件的默认人员）
+    /// </summary>
+    [Serializable]
+    public class ControlDataInfo
+    {
+        /// <summary>
+        /// 显示文本
+        /// </summary>
+        public string Text { get; set; }
+
+        /// <summary>
+        /// 值
+        /// </summary>
+        public string Value { get; set; }
+    }
+}
