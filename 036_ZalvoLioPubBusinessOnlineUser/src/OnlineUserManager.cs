@@ -14,6 +14,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
 
 using ZalvoLio.PubBusiness.Configuration;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 
 namespace ZalvoLio.PubBusiness.OnlineUser

@@ -10,6 +10,7 @@ using System.Runtime.Caching;
 using System.Timers;
 using ZalvoLio.Common.Util;
 using ZalvoLio.PubBusiness.Configuration;
+using UILang = ZalvoLio.Common.Resources.UILang;
 namespace ZalvoLio.PubBusiness.OnlineUser
 {
     public class OnlineUserManagerDAL : CrmDalBase

@@ -8,6 +8,7 @@ using ZalvoLio.Model;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.TreeManage;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

@@ -6,6 +6,7 @@ using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

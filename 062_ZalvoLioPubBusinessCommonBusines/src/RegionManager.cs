@@ -6,6 +6,7 @@ using ZalvoLio.Model;
 using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using static ZalvoLio.Common.Resources.UILang;
+using UILang = ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

@@ -13,7 +13,9 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
         TransferWaiting = 0,
         TransferProcessing = 1,
         TransferOK = 2,
-        TransferErr = -1
+        TransferErr = -1,
+        // 以下名称供 PubBusiness（036/048）使用：上面成员的别名
+        待转码 = TransferWaiting,
     }
     public sealed class AudioFormatTransferService
     {

@@ -20,12 +20,86 @@ namespace ZalvoLio.Model
         {
         }
 
+        private bool _eventTaskEnable;
+        /// <summary>
+        /// 启用事件任务（stored like TaskDUsed/TaskWUsed: "1" on, anything else off）
+        /// </summary>
+        public bool EventTaskEnable
+        {
+            get { return _eventTaskEnable; }
+            set { _eventTaskEnable = value; UpdateConfigDicts("TaskEUsed", value ? "1" : "0"); }
+        }
+
+        private bool _monthTaskEnable;
+        /// <summary>
+        /// 启用月任务
+        /// </summary>
+        public bool MonthTaskEnable
+        {
+            get { return _monthTaskEnable; }
+            set { _monthTaskEnable = value; UpdateConfigDicts("TaskMUsed", value ? "1" : "0"); }
+        }
+
+        private bool _quarterTaskEnable;
+        /// <summary>
+        /// 启用季度任务
+        /// </summary>
+        public bool QuarterTaskEnable
+        {
+            get { return _quarterTaskEnable; }
+            set { _quarterTaskEnable = value; UpdateConfigDicts("TaskQUsed", value ? "1" : "0"); }
+        }
+
+        private bool _yearTaskEnable;
+        /// <summary>
+        /// 启用年任务
+        /// </summary>
+        public bool YearTaskEnable
+        {
+            get { return _yearTaskEnable; }
+            set { _yearTaskEnable = value; UpdateConfigDicts("TaskYUsed", value ? "1" : "0"); }
+        }
+
+        private bool _taskSignSMS;
+        /// <summary>
+        /// 任务签收触发短信（"Yes"/"No", like the other *SignSMS settings）
+        /// </summary>
+        public bool TaskSignSMS
+        {
+            get { return _taskSignSMS; }
+            set { _taskSignSMS = value; UpdateConfigDicts("TaskSignSMS", value ? "Yes" : "No"); }
+        }
+
+        private bool _taskRecSMS;
+        /// <summary>
+        /// 任务回单触发短信
+        /// </summary>
+        public bool TaskRecSMS
+        {
+            get { return _taskRecSMS; }
+            set { _taskRecSMS = value; UpdateConfigDicts("TaskRecSMS", value ? "Yes" : "No"); }
+        }
+
         /// <summary>
         /// The config keys of this class.
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "TaskDUsed", "TaskWUsed" };
+            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS" };
+        }
+
+        public override void Init(ConcurrentDictionary<string, ConfigItemInfo> config)
+        {
+            base.Init(config);
+            if (config != null)
+            {
+                EventTaskEnable = config.ContainsKey("TaskEUsed") && config["TaskEUsed"].Value == "1";
+                MonthTaskEnable = config.ContainsKey("TaskMUsed") && config["TaskMUsed"].Value == "1";
+                QuarterTaskEnable = config.ContainsKey("TaskQUsed") && config["TaskQUsed"].Value == "1";
+                YearTaskEnable = config.ContainsKey("TaskYUsed") && config["TaskYUsed"].Value == "1";
+                TaskSignSMS = config.ContainsKey("TaskSignSMS") && (config["TaskSignSMS"].Value ?? "").ToLower() == "yes";
+                TaskRecSMS = config.ContainsKey("TaskRecSMS") && (config["TaskRecSMS"].Value ?? "").ToLower() == "yes";
+            }
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace ZalvoLio.Model
 {
     /// <summary>
-    /// Search conditions shared by the activity lists (to check, received).
+    /// Search conditions shared by the activity lists (mine, all, to check, received).
     /// </summary>
     [Serializable]
     public class ActivityBaseFilter
@@ -13,9 +13,9 @@ namespace ZalvoLio.Model
 
         public string ChvStyle { get; set; }
 
-        public string DtmDateLowerLimit { get; set; }
+        public DateTime? DtmDateLowerLimit { get; set; }
 
-        public string DtmDateUpperLimit { get; set; }
+        public DateTime? DtmDateUpperLimit { get; set; }
 
         public int? IntClassification1 { get; set; }
 

@@ -7,32 +7,9 @@ namespace ZalvoLio.Model
     /// 列表查询条件（ActivitySearchMyFilter）
     /// </summary>
     [Serializable]
-    public class ActivitySearchMyFilter
+    public class ActivitySearchMyFilter : ActivityBaseFilter
     {
-        public string ChvDelFlag { get; set; }
-
-        public string ChvDepartment { get; set; }
-
-        public string ChvInterunitTypeID { get; set; }
-
-        public string ChvKeywords { get; set; }
-
-        public SignStateType? ChvSignState { get; set; }
-
-        public string ChvSortField { get; set; }
-
-        public CheckStateType? ChvStatus { get; set; }
-
-        public string ChvStyle { get; set; }
-
         public string CreatorTypeID { get; set; }
-
-        public DateTime? DtmDateLowerLimit { get; set; }
-
-        public DateTime? DtmDateUpperLimit { get; set; }
-
-        public int? IntClassification1 { get; set; }
-
-        public int? IntClassification2 { get; set; }
     }
 }
+

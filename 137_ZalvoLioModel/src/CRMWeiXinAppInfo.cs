@@ -58,9 +58,9 @@ namespace ZalvoLio.Model
                 // with no matching case.
                 switch (base.WeiXinAppType)
                 {
-                    case AppType.WeiXin:
+                    case ZalvoLio.Frame.WeixinQYH.Model.AppType.MessageApp:
                         return "消息型应用";
-                    case AppType.WeiXinH5:
+                    case ZalvoLio.Frame.WeixinQYH.Model.AppType.HtmlApp:
                         return "主页型应用";
                     default:
                         return "消息型应用";
@@ -149,7 +149,7 @@ namespace ZalvoLio.Model
             // This trim runs after the choice between AppSecret and CorpSecret, so whichever
             // column was picked is trimmed.
             this.WeiXinAppSecret = this.WeiXinAppSecret.Trim();
-            this.WeiXinAppType = (AppType)Convert.ToInt32(item["AppType"].ToString());
+            this.WeiXinAppType = (ZalvoLio.Frame.WeixinQYH.Model.AppType)Convert.ToInt32(item["AppType"].ToString());
             this.WeiXinAppDefaultCallBackAction = item["DefaultCallBackAction"].ToString();
             this.InstallStatus = string.Empty;
             this.ReleaseMenu = Convert.ToBoolean(item["ReleaseMenu"].ToString());

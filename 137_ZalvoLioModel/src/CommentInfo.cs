@@ -109,6 +109,11 @@ namespace ZalvoLio.Model
         /// </summary>
         public int? FormID { get; set; }
 
+        /// <summary>
+        /// True for a comment on a summary (day/week summary), false for one on a task.
+        /// </summary>
+        public bool IsSmmaryComment { get; set; }
+
 
         public CommentInfo()
         {

@@ -23,11 +23,17 @@ namespace ZalvoLio.Model
 
                 this.CreatorTypeID = reader.ReadString("CreatorTypeID");
                 this.ReceiverTypeID = reader.ReadString("ReceiverTypeID");
+                this.IsGroup = reader.ReadBool("IsGroup");
             }
         }
 
         public string CreatorTypeID { get; set; }
 
         public string ReceiverTypeID { get; set; }
+
+        /// <summary>
+        /// 接收者是否为群组
+        /// </summary>
+        public bool? IsGroup { get; set; }
     }
 }

@@ -76,6 +76,15 @@ namespace ZalvoLio.Model
         }
 
         /// <summary>
+        /// The same as the two-argument form: the dictionary keeps the text form; the typed value
+        /// is the one the calling property already holds.
+        /// </summary>
+        protected void UpdateConfigDicts(string key, string val, object value)
+        {
+            UpdateConfigDicts(key, val);
+        }
+
+        /// <summary>
         /// A fresh list with the item objects themselves, so changes to an item show in this
         /// instance. Order follows the dictionary, not GetParameterNames.
         /// </summary>

@@ -137,7 +137,7 @@ namespace ZalvoLio.Model
             SendStyle = 1;
             ChatType = ChatType.single;
             CreateTime = DateTime.Now;
-            IMMessageType = ZalvoLio.Frame.WeixinQYH.IMMessage.IMMessageType.Standard;
+            IMMessageType = ZalvoLio.Frame.WeixinQYH.IMMessage.IMMessageType.TxtMessage;
             SendStyle = 1;
         }
         /// <summary>
@@ -210,8 +210,8 @@ namespace ZalvoLio.Model
                 // This runs after IsOldMessage and Content are set, because the rewrite depends on
                 // both.
                 MapOldMsgContent();
-                // A null IMMessageType column falls back to Standard.
-                IMMessageType = reader.ReadInt("IMMessageType") != null ? (IMMessageType)(reader.ReadInt("IMMessageType").Value) : ZalvoLio.Frame.WeixinQYH.IMMessage.IMMessageType.Standard;
+                // A null IMMessageType column falls back to a plain text message.
+                IMMessageType = reader.ReadInt("IMMessageType") != null ? (IMMessageType)(reader.ReadInt("IMMessageType").Value) : ZalvoLio.Frame.WeixinQYH.IMMessage.IMMessageType.TxtMessage;
                 GroupId = reader.ReadString("GroupId");
                 if (string.IsNullOrEmpty(GroupId))
                 {

@@ -380,6 +380,23 @@ namespace ZalvoLio.Model
         CONTRACT = 40,
         CUSTOMER = 41,
         COMPANY = 42,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        LinkmanMode = 43,
+        CustomerMode = 44,
+        ChanceMode = 45,
+        ContractMode = 46,
+        Employee = 47,
+        Interunit = 48,
+        Product = 49,
+        Supplier = 50,
+        Contacter = 51,
+        ContacterTemporary = 52,
+        Service = 53,
+        ProductService = 54,
+        Competitor = 55,
+        Note = 56,
+        GatherContract = 57,
+        PaymentContract = 58,
     }
 
     /// <summary>
@@ -537,6 +554,25 @@ namespace ZalvoLio.Model
         LINKMAN = 44,
         CUSTOMERLIAISON = 45,
         公共部门 = 46,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        集合模式 = 47,
+        Employee = 48,
+        InterUnit = 49,
+        Product = 50,
+        Supplier = 51,
+        Contacter = 52,
+        ContacterTemporary = 53,
+        Service = 54,
+        ProductService = 55,
+        Competitor = 56,
+        Note = 57,
+        GatherContract = 58,
+        PaymentContract = 59,
+        Article = 60,
+        Attendance = 61,
+        SalesTask = 62,
+        WorkTrace = 63,
+        XchangeApply = 64,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -786,6 +822,10 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         SendGroupMail = 81,
         IM掉线短信发送权限 = 82,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        IM_Sendable = 83,
+        IM_SmsAutoSend = 84,
+        群发短信权限 = 85,
     }
 
     /// <summary>
@@ -1067,6 +1107,14 @@ namespace ZalvoLio.Model
         ServicesComment = 95,
         SaleTaskMove = 96,
         CoSaleTask = 97,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        ScheduleNotice = 98,
+        ScheduleSentNotice = 99,
+        TaskArrivalNotice = 100,
+        TaskPostNotice = 101,
+        TaskResultNotice = 102,
+        TaskResultFeedBackNotice = 103,
+        IphonePush = 104,
     }
 
     public enum ScheduleType
@@ -1382,6 +1430,10 @@ namespace ZalvoLio.Model
         None = 0,
 
         HasRight = 1,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        Guranted = 2,
+        NoAccess = 3,
+        NoLimit = 4,
     }
 
     /// <summary>
@@ -1458,6 +1510,142 @@ namespace ZalvoLio.Model
         许可操作 = 233,
         MarkDelete = 234,
         编辑个人权限设置 = 241,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        RemoveCustomReport = 242,
+        AddCustomReport = 243,
+        EditCustomReport = 244,
+        客户主分类搬移 = 245,
+        跟单主分类搬移 = 246,
+        跟单主分类删除 = 247,
+        服务主分类搬移 = 248,
+        服务主分类删除 = 249,
+        客户主分类删除删除 = 250,
+        客户主分类_添加 = 251,
+        跟单主分类_添加 = 252,
+        服务主分类_添加 = 253,
+        部门_添加 = 254,
+        客户主分类_修改 = 255,
+        跟单主分类_修改 = 256,
+        服务主分类_修改 = 257,
+        部门_修改 = 258,
+        客户主分类_删除 = 259,
+        跟单主分类_删除 = 260,
+        服务主分类_删除 = 261,
+        客户主分类_修改排序 = 262,
+        跟单主分类_修改排序 = 263,
+        服务主分类_修改排序 = 264,
+        部门_修改排序 = 265,
+        RemoveForm = 266,
+        CreateForm = 267,
+        ModifyForm = 268,
+        FormCopy = 269,
+        SetLinkmanModeFields = 270,
+        SetActiveModeFields = 271,
+        Check = 272,
+        Update = 273,
+        CreateOpportunityStage = 274,
+        EditOpportunityStage = 275,
+        WinOpportunityStage = 276,
+        LoseOpportunityStage = 277,
+        CreateProduct = 278,
+        DeleteProduct = 279,
+        UpdateProduct = 280,
+        CreateContract = 281,
+        EditContract = 282,
+        DeleteContract = 283,
+        Location = 284,
+        CreateInterUnitCustomerLead = 285,
+        EditInterUnitCustomerLead = 286,
+        UpgradeInterUnitCustomerLead = 287,
+        CreateInterUnitCustomer = 288,
+        EditInterUnitCustomer = 289,
+        DeleteInterUnitCustomer = 290,
+        CreateInterUnitContact = 291,
+        EditInterUnitContact = 292,
+        DeleteInterUnitContact = 293,
+        OpenTheFrontSupportCase = 294,
+        ShutTheFrontSupportCase = 295,
+        CreateSupportEngineerTitle = 296,
+        EditSupportEngineerTitle = 297,
+        DeleteSupportEngineerTitle = 298,
+        EditOutSourceNo = 299,
+        CreateCustomerPlan = 300,
+        EditCustomerPlan = 301,
+        AuditCustomerPlan = 302,
+        CancelCustomerPlan = 303,
+        FinishCustomerPlan = 304,
+        DeleteCustomerPlan = 305,
+        CreateDaySummary = 306,
+        EditDaySummary = 307,
+        DelDaySummary = 308,
+        AssessmentTypeCodeDay = 309,
+        CreateProductLot = 310,
+        EditProductLot = 311,
+        DeleteProductLot = 312,
+        CreateInvoice = 313,
+        EditInvoice = 314,
+        DeleteInvoice = 315,
+        RejectInvoice = 316,
+        ReceiveInvoice = 317,
+        CreateFavorite = 318,
+        EditFavorite = 319,
+        DelFavorite = 320,
+        FavoriteDocumentDownload = 321,
+        FavoriteDocumentView = 322,
+        DocumentActOptionConnDoc = 323,
+        DocumentActOptionConnWorkFlow = 324,
+        DocumentActOptionConnActivity = 325,
+        DocumentActOptionConnOpportunity = 326,
+        DocumentActOptionConnCustomer = 327,
+        DocumentActOptionConnSupportCases = 328,
+        OuterDocumentDownload = 329,
+        OuterDocumentView = 330,
+        CreateQueryPlan = 331,
+        EditQueryPlan = 332,
+        PublishQueryPlan = 333,
+        CreateConfidentialityLevel = 334,
+        EditConfidentialityLevel = 335,
+        DelConfidentialityLevel = 336,
+        CreatePickList = 337,
+        EditPickList = 338,
+        DelPickList = 339,
+        CreateUserActAction = 340,
+        EditUserActAction = 341,
+        DelUserActAction = 342,
+        ToolCreateRemindAction = 343,
+        ToolEditRemindAction = 344,
+        ToolDelRemindAction = 345,
+        CreateRebutActionType = 346,
+        EditRebutActionType = 347,
+        DelRebutActionType = 348,
+        EditRebutActionConfig = 349,
+        CreateRejectReason = 350,
+        EditRejectReason = 351,
+        DelRejectReason = 352,
+        CreateContentTemplate = 353,
+        EditContentTemplate = 354,
+        DelContentTemplate = 355,
+        CreateSysSmsTemplate = 356,
+        EditSysSmsTemplate = 357,
+        DelSysSmsTemplate = 358,
+        CreateEventTask = 359,
+        EditEventTask = 360,
+        CreateEventTaskTempl = 361,
+        EditEventTaskTempl = 362,
+        CreateMonthTask = 363,
+        EditMonthTask = 364,
+        CreateMonthTaskTempl = 365,
+        EditMonthTaskTempl = 366,
+        CreateQuarterTask = 367,
+        EditQuarterTask = 368,
+        CreateQuarterTaskTempl = 369,
+        EditQuarterTaskTempl = 370,
+        CreateYearTask = 371,
+        EditYearTask = 372,
+        CreateYearTaskTempl = 373,
+        EditYearTaskTempl = 374,
+        ConvertConference = 375,
+        NotifyConference = 376,
     }
 
     /// <summary>
@@ -1493,7 +1681,9 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 任意终端（查询时不按终端过滤）
         /// </summary>
-        ALL = -1
+        ALL = -1,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        CS = PCClient,
     }
 
     public enum MailType
@@ -1790,6 +1980,9 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         OnlineEmployees = 3,
         OnlineLinkMan = 4,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        CustomerManager = 5,
+        UserManager = 6,
     }
 
     public enum NodeStatusType
@@ -1857,13 +2050,19 @@ namespace ZalvoLio.Model
         Year = 4,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Custom = 5,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        年 = 6,
     }
 
     public enum SMSProviderType
     {
         CustormSMS = 0,
         DefaultSMS = 1,
-        TenentSMS = 2
+        TenentSMS = 2,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        Aliyun = 3,
+        Tencent = 4,
+        明道SMS = 5,
     }
 
     public enum SMSRecevierType
@@ -1881,6 +2080,12 @@ namespace ZalvoLio.Model
         ManualInput = 10,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         LinkMan = 11,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        InterunitCircleMembers = 12,
+        ServiceProcessor = 13,
+        ServiceRating = 14,
+        ServiceFeeWarning = 15,
+        Linkman = 16,
     }
 
     public enum SalaryBillPwdType
@@ -2021,6 +2226,9 @@ namespace ZalvoLio.Model
         SequenceCheckNotice = 23,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         SMS_OTHER = 24,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        SMS_TITLE = 25,
+        SMS_API = 26,
     }
 
     public enum Statisfied

@@ -27,7 +27,7 @@ namespace ZalvoLio.Model
 
         public string Keywords { get; set; }
 
-        public string ObjectA { get; set; }
+        public CrmBizObjectType ObjectA { get; set; }
 
         public string ObjectATypeId { get; set; }
 

@@ -43,5 +43,30 @@ namespace ZalvoLio.Model
         public string SenderName { get; set; }
 
         public string SenderTypeId { get; set; }
+
+        /// <summary>
+        /// 接收人为客户圈成员时的成员信息（替换短信变量用）
+        /// </summary>
+        public InterunitCircleMemberInfo InterunitCircleMember { get; set; }
+
+        /// <summary>
+        /// 接收人为服务处理人时的服务信息（替换短信变量用）
+        /// </summary>
+        public ServiceInfo ServiceInfo { get; set; }
+
+        /// <summary>
+        /// 服务费用提醒的费用信息（替换短信变量用）
+        /// </summary>
+        public ServiceFeeWarningInfo ServiceFeeWarningInfo { get; set; }
+
+        /// <summary>
+        /// 发送短信所在的业务（决定“联系人性别”取联系人还是职员）
+        /// </summary>
+        public BusinessType crmBiz { get; set; }
+
+        /// <summary>
+        /// 是否腾讯营销短信
+        /// </summary>
+        public bool? IsTenentMarketSms { get; set; }
     }
 }

@@ -24,6 +24,15 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 周模版
         /// </summary>
-        WeekTemplet=4
+        WeekTemplet=4,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        EventTask = 5,
+        MonthTask = 6,
+        QuarterTask = 7,
+        YearTask = 8,
+        month = 9,
+        quarter = 10,
+        year = 11,
+        day = 12,
     }
 }

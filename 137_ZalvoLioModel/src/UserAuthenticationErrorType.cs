@@ -19,7 +19,13 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 被锁定
         /// </summary>
-        IsLockLogin=3
+        IsLockLogin=3,
+        // 以下名称供 PubBusiness（036/048）使用：上面成员的别名
+        NoEmployee = NotFindOperator,
+        PasswordError = AccountOrPWDError,
+        PwdWrong = AccountOrPWDError,
+        Lock = IsLockLogin,
+        UserInvalid = IsLockLogin,
 
     }
 }

@@ -23,6 +23,47 @@ namespace ZalvoLio.Model
             this.CanViewServiceStyles = new List<string>();
             this.WorkFlowRightSetting = new List<WorkFlowRightInfo>();
             this.CanUseCustomReports = new List<string>();
+            this.CanViewSalesTaskOfMoreDepartments = new List<string>();
+            this.CanViewSalesRegisterOfMoreDepartments = new List<string>();
+            this.CanViewServiceOfMoreDepartments = new List<string>();
+            this.CanViewServiceFeeOfMoreDepartments = new List<string>();
+            this.CanViewServiceRequestOfMoreDepartments = new List<string>();
+            this.CanViewActivityOfMoreDepartments = new List<string>();
+            this.CanViewFeeOfMoreDepartments = new List<string>();
+            this.CanViewBudgetOfMoreDepartments = new List<string>();
+            this.CanViewPriceOfMoreDepartments = new List<string>();
+            this.CanViewContractOfMoreDepartments = new List<string>();
+            this.CanViewGatherContractOfMoreDepartments = new List<string>();
+            this.CanViewScheduleOfMoreDepartments = new List<string>();
+            this.CanViewMyTaskOfMoreDepartments = new List<string>();
+            this.CanViewWorkTraceOfMoreDepartments = new List<string>();
+            this.CanViewCarUseApplyOfMoreDepartments = new List<string>();
+            this.CanViewCarMaintainOfMoreDepartments = new List<string>();
+            this.CanViewStorageInOfMoreDepartments = new List<string>();
+            this.CanViewStorageOutOfMoreDepartments = new List<string>();
+            this.CanViewAttendanceOfMoreDepartments = new List<string>();
+            this.CanViewEmployeeOfMoreDepartments = new List<string>();
+            this.CanViewCommodityOfMoreDepartments = new List<string>();
+            this.CanViewEmployeeSelectOfMoreDepartments = new List<string>();
+            this.CanViewCommoditySelectOfMoreDepartments = new List<string>();
+            this.CanViewGatherOfMoreDepartments = new List<string>();
+            this.InterunitStyleAdvancedViewRightSetting = new Dictionary<string, long>();
+            this.InterunitStyleAdvancedMoreDepSetting = new Dictionary<string, List<string>>();
+            this.WorkFlowMoreDepSetting = new Dictionary<string, List<string>>();
+        }
+
+        /// <summary>
+        /// Builds the settings from the group query's result sets, as the one-argument constructor
+        /// does; with mustExist true the group row must be there (a setting being modified), and a
+        /// missing one is an error.
+        /// </summary>
+        public UserGroupRightConfigInfo(DataSet ds, bool mustExist)
+            : this(ds)
+        {
+            if (mustExist && (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0))
+            {
+                throw new ZalvoLio.Common.Exception.BusinessException("权限设置不存在。");
+            }
         }
 
         /// <summary>
@@ -155,5 +196,140 @@ namespace ZalvoLio.Model
         /// 可使用的自定义报表
         /// </summary>
         public List<string> CanUseCustomReports { get; set; }
+
+        /// <summary>
+        /// 可查看跟单的更多部门
+        /// </summary>
+        public List<string> CanViewSalesTaskOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看销售登记的更多部门
+        /// </summary>
+        public List<string> CanViewSalesRegisterOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看服务的更多部门
+        /// </summary>
+        public List<string> CanViewServiceOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看服务费用的更多部门
+        /// </summary>
+        public List<string> CanViewServiceFeeOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看服务请求的更多部门
+        /// </summary>
+        public List<string> CanViewServiceRequestOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看活动的更多部门
+        /// </summary>
+        public List<string> CanViewActivityOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看费用的更多部门
+        /// </summary>
+        public List<string> CanViewFeeOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看预算的更多部门
+        /// </summary>
+        public List<string> CanViewBudgetOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看报价的更多部门
+        /// </summary>
+        public List<string> CanViewPriceOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看合同的更多部门
+        /// </summary>
+        public List<string> CanViewContractOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看收款合同的更多部门
+        /// </summary>
+        public List<string> CanViewGatherContractOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看日程的更多部门
+        /// </summary>
+        public List<string> CanViewScheduleOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看任务的更多部门
+        /// </summary>
+        public List<string> CanViewMyTaskOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看工作跟踪的更多部门
+        /// </summary>
+        public List<string> CanViewWorkTraceOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看用车申请的更多部门
+        /// </summary>
+        public List<string> CanViewCarUseApplyOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看车辆维护的更多部门
+        /// </summary>
+        public List<string> CanViewCarMaintainOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看入库的更多部门
+        /// </summary>
+        public List<string> CanViewStorageInOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看出库的更多部门
+        /// </summary>
+        public List<string> CanViewStorageOutOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看考勤的更多部门
+        /// </summary>
+        public List<string> CanViewAttendanceOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看职员的更多部门
+        /// </summary>
+        public List<string> CanViewEmployeeOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看产品的更多部门
+        /// </summary>
+        public List<string> CanViewCommodityOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看职员选择的更多部门
+        /// </summary>
+        public List<string> CanViewEmployeeSelectOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看产品选择的更多部门
+        /// </summary>
+        public List<string> CanViewCommoditySelectOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 可查看收款的更多部门
+        /// </summary>
+        public List<string> CanViewGatherOfMoreDepartments { get; set; }
+
+        /// <summary>
+        /// 客户主分类高级查看权限（主分类编码，权限位）
+        /// </summary>
+        public Dictionary<string, long> InterunitStyleAdvancedViewRightSetting { get; set; }
+
+        /// <summary>
+        /// 客户主分类高级权限的更多部门（主分类编码，部门）
+        /// </summary>
+        public Dictionary<string, List<string>> InterunitStyleAdvancedMoreDepSetting { get; set; }
+
+        /// <summary>
+        /// 工作流分类的更多部门（分类编码，部门）
+        /// </summary>
+        public Dictionary<string, List<string>> WorkFlowMoreDepSetting { get; set; }
     }
 }

@@ -1,0 +1,382 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.SessionState;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using Xunit;
+using ZalvoLio.BLL;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.DAL;
+using ZalvoLio.Model;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// Rules of the business layer (116) that run before or after its database call, through the
+    /// business classes, their data-access classes (123) and the session user of 114. SQL Server
+    /// cannot run here, so the data-access class's Database is a stand-in that records each command
+    /// and answers it as the test scripts; everything above it is the program's own code.
+    /// </summary>
+    [Collection("HttpContext")]
+    public class DalBllTests : IDisposable
+    {
+        private readonly FakeDatabase _db = new FakeDatabase();
+
+        public DalBllTests()
+        {
+            SignIn(new LoginUserInfo("00001", "tester", false) { DepartmentTypeId = "001" });
+        }
+
+        public void Dispose()
+        {
+            HttpContext.Current = null;
+        }
+
+        // ---- login: the error the database reports becomes the message the user sees ----
+
+        [Fact]
+        public void Login_reports_an_unknown_account()
+        {
+            _db.OnExecute = cmd => { cmd.Parameters["@Error"].Value = 1; return new DataSet(); };
+
+            var e = Assert.Throws<BusinessException>(() => Login("nobody", "x"));
+            Assert.Equal(UILang.Login.NOT_FIND_OPERATOR, e.Message);
+        }
+
+        [Fact]
+        public void Login_reports_a_wrong_password()
+        {
+            _db.OnExecute = cmd => { cmd.Parameters["@Error"].Value = 2; return new DataSet(); };
+
+            var e = Assert.Throws<BusinessException>(() => Login("tester", "wrong"));
+            Assert.Equal(UILang.Login.ACCOUNTORPASSWRD_ERROR, e.Message);
+        }
+
+        [Fact]
+        public void Login_refuses_a_locked_operator()
+        {
+            _db.OnExecute = cmd => { cmd.Parameters["@Error"].Value = 0; return UserRow(isLocked: true); };
+
+            var e = Assert.Throws<BusinessException>(() => Login("tester", "right"));
+            Assert.Equal(UILang.Login.ISLOCKLOGIN_ERROR, e.Message);
+        }
+
+        // ---- tree nodes: validated before the insert, the insert's answer checked after ----
+
+        [Fact]
+        public void AppendNode_rejects_a_blank_name_before_the_database()
+        {
+            var e = Assert.Throws<BusinessException>(() => AppendNode(TreeType.Department, "001", " "));
+            Assert.Equal(UILang.CrmCommon.NAME_CONNOT_EMPTY, e.Message);
+            Assert.Empty(_db.Executed);
+        }
+
+        [Fact]
+        public void AppendNode_allows_five_levels_in_a_category_tree()
+        {
+            // Category codes take five characters a level; a parent at level six is refused.
+            var e = Assert.Throws<BusinessException>(() => AppendNode(TreeType.InterunitStyle, new string('1', 30), "A"));
+            Assert.Equal(UILang.CrmCommon.NAME_LIMIT_5LEVEL, e.Message);
+            Assert.Empty(_db.Executed);
+        }
+
+        [Fact]
+        public void AppendNode_allows_nine_levels_in_the_department_tree()
+        {
+            // Department codes take three characters a level; a parent at level ten is refused.
+            var e = Assert.Throws<BusinessException>(() => AppendNode(TreeType.Department, new string('1', 30), "A"));
+            Assert.Equal(UILang.CrmCommon.NAME_LIMIT_9LEVEL, e.Message);
+            Assert.Empty(_db.Executed);
+        }
+
+        [Fact]
+        public void AppendNode_reports_a_name_the_database_already_holds()
+        {
+            _db.OnExecute = cmd => { cmd.Parameters["@TypeID"].Value = ""; cmd.Parameters["@ReturnValue"].Value = 1; return null; };
+
+            var e = Assert.Throws<BusinessException>(() => AppendNode(TreeType.Department, "001", "Sales"));
+            Assert.Equal(UILang.CrmCommon.NAME_ISEXIST, e.Message);
+            Assert.Equal("spCRM_ExpanTreeAddForMain", _db.Executed[0].CommandText);
+            Assert.Equal("001", _db.Executed[0].Parameters["@DepartmentTypeID"].Value);
+        }
+
+        // ---- rights ----
+
+        [Fact]
+        public void An_administrator_has_the_full_operation_mask_without_the_database()
+        {
+            SignIn(new LoginUserInfo("00000", "admin", true));
+
+            OperationRightType right = Rights().GetOperationRight(RightModuleOpType.CUSTOMER);
+
+            Assert.Equal((OperationRightType)0x7FFF1F, right);
+            Assert.Empty(_db.Executed);
+        }
+
+        [Fact]
+        public void A_special_right_is_granted_only_when_the_database_answers_HasRight()
+        {
+            _db.OnExecute = cmd => { cmd.Parameters["@RightID"].Value = (int)SpecialRightType.HasRight; return null; };
+            Assert.True(Rights().HasOperationRight(RightModuleSpecialType.SendGroupMail));
+
+            _db.OnExecute = cmd => { cmd.Parameters["@RightID"].Value = (int)SpecialRightType.None; return null; };
+            Assert.False(Rights().HasOperationRight(RightModuleSpecialType.SendGroupMail));
+
+            Assert.Equal("00001", _db.Executed[0].Parameters["@chvEmployeeTypeId"].Value);
+            Assert.Equal(3, _db.Executed[0].Parameters["@Flag"].Value);
+        }
+
+        // ---- list filters and paging ----
+
+        [Fact]
+        public void The_price_list_fills_its_filter_from_the_current_user_before_the_query()
+        {
+            _db.OnExecute = cmd => Table("RecordCount");
+            var search = new PriceMineFilter { ChvKeywords = "  pump  " };
+
+            Prices().GetListMine(search, 2, 20, 0);
+
+            // spCRM_ProvidePriceListMine takes keywords first, the creator tenth, the page
+            // eleventh, the signed flag fourteenth and the page size fifteenth.
+            DbParameterCollection p = _db.Executed[0].Parameters;
+            Assert.Equal("pump", p["@p0"].Value);
+            Assert.Equal("a.CreateDate DESC", p["@p8"].Value);
+            Assert.Equal("00001", p["@p9"].Value);
+            Assert.Equal(2, p["@p10"].Value);
+            Assert.Equal(-1, p["@p13"].Value);
+            Assert.Equal(20, p["@p14"].Value);
+        }
+
+        [Fact]
+        public void The_price_list_takes_its_total_from_the_RecordCount_column()
+        {
+            _db.OnExecute = cmd => Table("RecordCount", 57, 57);
+
+            var list = Prices().GetListMine(new PriceMineFilter(), 1, 30, 0);
+
+            Assert.Equal(2, list.List.Count);
+            Assert.Equal(57, list.TotalCount);
+        }
+
+        // ---- helpers ----
+
+        private LoginUserInfo Login(string account, string password)
+        {
+            var manager = new UserManager();
+            SetField(manager, "DAL", new TestUserManagerDAL(_db));
+            return manager.Login(account, password);
+        }
+
+        private string AppendNode(TreeType type, string parentId, string name)
+        {
+            var manager = new TreeCommonManager(type);
+            SetField(manager, "DAL", new TestTreeCommonManagerDAL(_db));
+            return manager.AppendNode(new TreeNodeInfo { Type = type, ParentID = parentId, Name = name });
+        }
+
+        private RightManager Rights()
+        {
+            var manager = new RightManager();
+            SetField(manager, "DAL", new TestRightManageDAL(_db));
+            return manager;
+        }
+
+        private PriceManager Prices()
+        {
+            _db.ProcedureParameterCounts["spCRM_ProvidePriceListMine"] = 17;
+            var manager = new PriceManager();
+            SetField(manager, "dal", new TestPriceManagerDAL(_db));
+            return manager;
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            FieldInfo field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+            field.SetValue(target, value);
+        }
+
+        /// <summary>A request whose session holds the given user, as the login page leaves it.</summary>
+        private static void SignIn(LoginUserInfo user)
+        {
+            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
+            var items = new SessionStateItemCollection();
+            if (user != null)
+            {
+                items["CRM_USERINFO"] = user;
+            }
+            var session = new HttpSessionStateContainer("test", items, new HttpStaticObjectsCollection(),
+                20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            HttpContext.Current = context;
+        }
+
+        private static DataSet UserRow(bool isLocked)
+        {
+            var t = new DataTable();
+            foreach (var c in new[] { "LoginName", "TypeID", "SerialNumber", "Name", "IP", "Department", "DepartmentName", "LockNum" })
+                t.Columns.Add(c, typeof(string));
+            t.Columns.Add("IsAdmin", typeof(bool));
+            t.Columns.Add("IsLockLogin", typeof(bool));
+            t.Columns.Add("OpenLock", typeof(bool));
+            t.Columns.Add("ID", typeof(int));
+            t.Columns.Add("UserRank", typeof(int));
+            t.Columns.Add("LastEditPassWordTime", typeof(DateTime));
+            DataRow r = t.NewRow();
+            r["LoginName"] = "tester"; r["TypeID"] = "00001"; r["IsAdmin"] = false; r["IsLockLogin"] = isLocked;
+            r["OpenLock"] = false; r["ID"] = 7; r["UserRank"] = 0; r["LastEditPassWordTime"] = DateTime.Today;
+            t.Rows.Add(r);
+            var ds = new DataSet();
+            ds.Tables.Add(t);
+            return ds;
+        }
+
+        private static DataSet Table(string column, params object[] values)
+        {
+            var t = new DataTable();
+            t.Columns.Add(column, typeof(int));
+            foreach (object v in values) t.Rows.Add(v);
+            var ds = new DataSet();
+            ds.Tables.Add(t);
+            return ds;
+        }
+
+        private class TestUserManagerDAL : UserManagerDAL
+        {
+            private readonly Database _db;
+            public TestUserManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestTreeCommonManagerDAL : TreeCommonManagerDAL
+        {
+            private readonly Database _db;
+            public TestTreeCommonManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestRightManageDAL : RightManageDAL
+        {
+            private readonly Database _db;
+            public TestRightManageDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestPriceManagerDAL : PriceManagerDAL
+        {
+            private readonly Database _db;
+            public TestPriceManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        /// <summary>
+        /// The Enterprise Library Database over an in-memory provider: every command is recorded,
+        /// and OnExecute sets its output values and gives the result sets (null for none).
+        /// </summary>
+        private class FakeDatabase : Database
+        {
+            public readonly List<DbCommand> Executed = new List<DbCommand>();
+            public Func<DbCommand, DataSet> OnExecute = cmd => new DataSet();
+
+            public FakeDatabase() : this(new FakeFactory()) { }
+
+            private FakeDatabase(FakeFactory factory) : base("Server=127.0.0.1;Database=test", factory)
+            {
+                factory.Owner = this;
+            }
+
+            protected override string BuildParameterName(string name)
+            {
+                return string.IsNullOrEmpty(name) || name[0] == '@' ? name : "@" + name;
+            }
+
+            /// <summary>How many parameters each stored procedure called with a value list takes.</summary>
+            public readonly Dictionary<string, int> ProcedureParameterCounts = new Dictionary<string, int>();
+
+            protected override void DeriveParameters(DbCommand discoveryCommand)
+            {
+                int count;
+                ProcedureParameterCounts.TryGetValue(discoveryCommand.CommandText, out count);
+                for (int i = 0; i < count; i++)
+                {
+                    discoveryCommand.Parameters.Add(new SqlParameter("@p" + i, null));
+                }
+            }
+
+            public DataSet Run(DbCommand command)
+            {
+                Executed.Add(command);
+                return OnExecute(command) ?? new DataSet();
+            }
+        }
+
+        private class FakeFactory : DbProviderFactory
+        {
+            public FakeDatabase Owner;
+            public override DbConnection CreateConnection() { return new FakeConnection(); }
+            public override DbCommand CreateCommand() { return new FakeCommand(this); }
+            public override DbParameter CreateParameter() { return new SqlParameter(); }
+            public override DbDataAdapter CreateDataAdapter() { return new FakeAdapter(); }
+        }
+
+        private class FakeAdapter : DbDataAdapter { }
+
+        private class FakeCommand : DbCommand
+        {
+            private readonly FakeFactory _factory;
+            private readonly SqlCommand _parameters = new SqlCommand();
+            public FakeCommand(FakeFactory factory) { _factory = factory; }
+            public override string CommandText { get; set; }
+            public override int CommandTimeout { get; set; }
+            public override CommandType CommandType { get; set; }
+            public override bool DesignTimeVisible { get; set; }
+            public override UpdateRowSource UpdatedRowSource { get; set; }
+            protected override DbConnection DbConnection { get; set; }
+            protected override DbParameterCollection DbParameterCollection { get { return _parameters.Parameters; } }
+            protected override DbTransaction DbTransaction { get; set; }
+            public override void Cancel() { }
+            public override void Prepare() { }
+            protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
+
+            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+            {
+                DataSet ds = _factory.Owner.Run(this);
+                var tables = new DataTable[ds.Tables.Count];
+                ds.Tables.CopyTo(tables, 0);
+                return tables.Length == 0 ? new DataTableReader(new DataTable()) : new DataTableReader(tables);
+            }
+
+            public override int ExecuteNonQuery()
+            {
+                _factory.Owner.Run(this);
+                return 1;
+            }
+
+            public override object ExecuteScalar()
+            {
+                DataSet ds = _factory.Owner.Run(this);
+                return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0][0] : null;
+            }
+        }
+
+        private class FakeConnection : DbConnection
+        {
+            private ConnectionState _state = ConnectionState.Closed;
+            public override string ConnectionString { get; set; }
+            public override string Database { get { return "test"; } }
+            public override string DataSource { get { return "test"; } }
+            public override string ServerVersion { get { return "0"; } }
+            public override ConnectionState State { get { return _state; } }
+            public override void ChangeDatabase(string databaseName) { }
+            public override void Close() { _state = ConnectionState.Closed; }
+            public override void Open() { _state = ConnectionState.Open; }
+            protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) { throw new NotSupportedException(); }
+            protected override DbCommand CreateDbCommand() { throw new NotSupportedException(); }
+        }
+    }
+}

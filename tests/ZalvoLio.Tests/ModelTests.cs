@@ -1,0 +1,77 @@
+using System;
+using System.Data;
+using Xunit;
+using ZalvoLio.Model;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// The model classes that carry a rule of their own: the reminder's stored text forms, the
+    /// sign-off DBMaps and the second spellings some callers use.
+    /// </summary>
+    public class ModelTests
+    {
+        [Fact]
+        public void Reminder_ReadsTheColumnsItsProcedureWrites()
+        {
+            var table = new DataTable();
+            foreach (string column in new[] { "ObjectType", "ObjectTypeID", "NoticeType", "NoticeDay", "NoticeWeekSpace", "NoticeMobile", "NoticeMail", "isOverAlert", "BeginNoticeDate" })
+            {
+                table.Columns.Add(column, column == "NoticeType" || column == "NoticeDay" ? typeof(int) : column == "isOverAlert" ? typeof(bool) : column == "BeginNoticeDate" ? typeof(DateTime) : typeof(string));
+            }
+            RemindMessageType objectType = (RemindMessageType)Enum.GetValues(typeof(RemindMessageType)).GetValue(0);
+            RemindType remindType = (RemindType)Enum.GetValues(typeof(RemindType)).GetValue(0);
+            table.Rows.Add(objectType.ToString(), "T001", (int)remindType, 12, "3", "1", "a@b.c", true, new DateTime(2020, 5, 6));
+
+            var info = new RemindMessageInfo(table.Rows[0]);
+
+            Assert.Equal(objectType, info.ObjectType);
+            Assert.Equal("T001", info.ObjectTypeID);
+            Assert.Equal(remindType, info.RemindType);
+            Assert.Equal(12, info.RemindDay);
+            Assert.Equal(3, info.RemindWeek);
+            Assert.True(info.IsRemindToMobile);
+            Assert.Equal("a@b.c", info.RemindMail);
+            Assert.True(info.IsOverRemind);
+            Assert.Equal(new DateTime(2020, 5, 6), info.BeginRemindDate);
+            // The text forms written back are the ones read.
+            Assert.Equal("3", info.DBRemindWeek);
+            Assert.Equal("1", info.DBRemindMobile);
+        }
+
+        [Fact]
+        public void Reminder_WithoutMobileSendsZero()
+        {
+            var info = new RemindMessageInfo { RemindWeek = 5, IsRemindToMobile = false };
+
+            Assert.Equal("5", info.DBRemindWeek);
+            Assert.Equal("0", info.DBRemindMobile);
+        }
+
+        [Fact]
+        public void SignOffDBMaps_StoreTheNameAndReadItBack()
+        {
+            Assert.Equal("Sequence", CheckMethodTypeDBMap.ToDBString(CheckMethodType.Sequence));
+            Assert.Equal(CheckMethodType.Sequence, CheckMethodTypeDBMap.FromDBString2("sequence"));
+            Assert.Equal(SignMethodType.AfterSigned, SignMethodTypeDBMap.FromDBString2(SignMethodTypeDBMap.ToDBString(SignMethodType.AfterSigned)));
+            Assert.Null(CheckMethodTypeDBMap.FromDBString2(null));
+            Assert.Null(SignMethodTypeDBMap.FromDBString2("no such way"));
+            Assert.Null(SignMethodTypeDBMap.FromDBString2("99"));
+        }
+
+        [Fact]
+        public void SecondSpellings_AreTheSameValue()
+        {
+            var annex = new AnnexInfo { ID = 7 };
+            Assert.Equal(7, annex.Id);
+
+            var field = new ConstDefineCustomSettingInfo { IsShowInAdd = 1, isAllowNull = 0, Id = 4 };
+            Assert.Equal(1, field.isShowInAdd);
+            Assert.Equal(0, field.IsAllowNull);
+            Assert.Equal(4, field.ID);
+
+            Assert.Equal(DynamicEnumIDFieldDataType.AutoIncreaseID, DynamicEnumIDFieldDataType.Int32_IDENTITY);
+            Assert.Equal(DynamicEnumIDFieldDataType.StringTypeID, DynamicEnumIDFieldDataType.Varchar5);
+        }
+    }
+}
