@@ -7,7 +7,6 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.DAO;
 using ZalvoLio.Common.DAO.Client;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Log;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.DAO.Intermediate;
 using ZalvoLio.Model;

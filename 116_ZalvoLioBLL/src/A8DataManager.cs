@@ -1,3 +1,4 @@
+using ZalvoLio.ERP.Model;
 using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;

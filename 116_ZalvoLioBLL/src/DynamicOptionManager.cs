@@ -5,7 +5,6 @@ using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Utility;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Resources;
 

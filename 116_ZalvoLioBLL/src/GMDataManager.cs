@@ -1,3 +1,4 @@
+using ZalvoLio.ERP.Model;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;

@@ -1,3 +1,4 @@
+using ZalvoLio.ERP.Model;
 using System;
 using System.Data;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using ZalvoLio.Model;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Utility;
 using System.Data;
 using ZalvoLio.Common.Resources;
 

@@ -5,7 +5,6 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.JSON;
 using ZalvoLio.Common.Util;
-using ZalvoLio.DBUtility;
 using ZalvoLio.Model.Business.Search.WFSearch;
 using ZalvoLio.Model.Business.Search.WFSearch.Conditions;
 using ZalvoLio.Model.Permission;

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using ZalvoLio.Common.ParseShowField;
 using System.Xml.Serialization;
 using ZalvoLio.Common.DataReader;
 

@@ -2,7 +2,6 @@ namespace ZalvoLio.Model
 {
     using System.Data;
     using ZalvoLio.Common.DataReader;
-    using ZalvoLio.Common.Text.Json;
 
     /// <summary>
     /// One row of a topic's view detail. A null row leaves every property null.

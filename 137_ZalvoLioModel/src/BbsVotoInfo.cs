@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Utility;
 using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Model

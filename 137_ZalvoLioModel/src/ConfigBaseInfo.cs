@@ -1,6 +1,5 @@
 namespace ZalvoLio.Model
 {
-    using ZalvoLio.Common.Text.Json;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Common.DataReader;
-using ZalvoLio.Common.DataReader.Sql;
 
 namespace ZalvoLio.Model
 {

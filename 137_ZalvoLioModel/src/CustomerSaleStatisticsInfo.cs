@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using ZalvoLio.Common.CRMStatus;
 using ZalvoLio.Model;
 using ZalvoLio.Common.DataReader;
 using System.Linq.Expressions;

@@ -3,7 +3,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Util;
 using System.Data;
-using ZalvoLio.Common.CRMStatus;
 
 namespace ZalvoLio.Model
 {

@@ -5,7 +5,6 @@ using ZalvoLio.Common;
 using System.Web;
 using System.Web.Hosting;
 using System.Data.Common;
-using ZalvoLio.Common.Database;
 
 namespace ZalvoLio.Model
 {

@@ -1,7 +1,6 @@
 using ZalvoLio.Common;
 using System.Web;
 using System.Web.Hosting;
-using ZalvoLio.Common.Database;
 using System.Web.Caching;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Common.Model;

@@ -1,7 +1,6 @@
 namespace ZalvoLio.Model
 {
     using ZalvoLio.Common.DataReader;
-    using ZalvoLio.Common.Text.Json;
     using System;
     using System.Data;
 

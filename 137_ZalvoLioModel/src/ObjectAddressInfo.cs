@@ -1,5 +1,4 @@
 using System;
-using ZalvoLio.Common.GPSConvertor;
 using ZalvoLio.Common.DataReader;
 using System.Data;
 

@@ -1,5 +1,4 @@
 using ZalvoLio.Common.DataReader;
-using ZalvoLio.Common.StaticEnum;
 using ZalvoLio.Common.Util;
 using System;
 using System.Data;

@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using ZalvoLio.Common.ValidatorUtils;
-using ZalvoLio.Common.DataAccess.Filter;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.DataReader;

@@ -26,7 +26,17 @@ namespace ZalvoLio.Model
                 this.ID = reader.ReadInt("ID");
                 this.OwnerTypeID = reader.ReadString("OwnerTypeID");
                 this.ReceiverTypeID = reader.ReadString("ReceiverTypeID");
+                this.IsDefault = reader.ReadBool("IsDefault") ?? false;
             }
+        }
+
+        /// <summary>
+        /// 由分组行和引用该分组的类型列表（"a,b,c,"）构造
+        /// </summary>
+        public PersonalGroupInfo(DataRow dr, string groupTypeLstName)
+            : this(dr)
+        {
+            this.GroupTypeLstName = groupTypeLstName;
         }
 
         public string GroupMember { get; set; }
@@ -40,5 +50,15 @@ namespace ZalvoLio.Model
         public string OwnerTypeID { get; set; }
 
         public string ReceiverTypeID { get; set; }
+
+        /// <summary>
+        /// 是否为该类型的默认分组
+        /// </summary>
+        public bool IsDefault { get; set; }
+
+        /// <summary>
+        /// 引用该分组的类型列表
+        /// </summary>
+        public string GroupTypeLstName { get; set; }
     }
 }

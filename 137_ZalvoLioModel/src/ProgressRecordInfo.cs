@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZalvoLio.Common.DataReader;
-using ZalvoLio.DBUtility;
 using System.Data.Common;
 
 namespace ZalvoLio.Model

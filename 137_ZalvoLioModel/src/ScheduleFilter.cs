@@ -1,4 +1,3 @@
-using ZalvoLio.Common.DataFilter;
 using System;
 using System.Linq.Expressions;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Common.DataReader;
 
@@ -32,6 +33,8 @@ namespace ZalvoLio.Model
                 this.LeaderTypeID = reader.ReadString("LeaderTypeID");
                 this.IsAudit = reader.ReadBool("IsAudit");
                 this.UseTemplateID = reader.ReadInt("UseTemplateID");
+                this.Description = reader.ReadString("Description");
+                this.IsExternal = reader.ReadBool("IsExternal");
             }
         }
 
@@ -74,5 +77,20 @@ namespace ZalvoLio.Model
         /// 使用的模板编号
         /// </summary>
         public int? UseTemplateID { get; set; }
+
+        /// <summary>
+        /// 描述（客户主分类）
+        /// </summary>
+        public string Description { get; set; }
+
+        /// <summary>
+        /// 是否外部分类
+        /// </summary>
+        public bool? IsExternal { get; set; }
+
+        /// <summary>
+        /// 分类的审核人范围
+        /// </summary>
+        public List<TreeRangeInfo> ExamineList { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq.Expressions;
-using ZalvoLio.Common.DataFilter;
 
 namespace ZalvoLio.Model
 {

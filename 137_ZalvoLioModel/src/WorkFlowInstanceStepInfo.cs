@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using ZalvoLio.Common.DataReader;
-using ZalvoLio.Common.DataFilter;
 namespace ZalvoLio.Model
 {
     /// <summary>

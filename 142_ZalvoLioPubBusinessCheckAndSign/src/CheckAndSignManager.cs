@@ -12,7 +12,6 @@ using ZalvoLio.Common.Util;
 
 
 using ZalvoLio.Model;
-using ZalvoLio.Common.Log;
 namespace ZalvoLio.PubBusiness.CheckAndSign
 {
     /// <summary>

@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.Data;
 using ZalvoLio.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
-using ZalvoLio.Common.DataAccess;
 using System.Data.SqlClient;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.DataWriter;

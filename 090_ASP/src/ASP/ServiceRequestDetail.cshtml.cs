@@ -20,7 +20,6 @@ namespace ASP
     using ZalvoLio.Common;
     using ZalvoLio.Common.Web;
     using ZalvoLio.Common.Util;
-    using ZalvoLio.Common.Log;
     using ZalvoLio.Common.Extend;
     using ZalvoLio.Common.WebControls;
     using ZalvoLio.Web;

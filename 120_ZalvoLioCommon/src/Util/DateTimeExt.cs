@@ -133,7 +133,7 @@ namespace ZalvoLio.Common.Util
         /// <param name="month">月</param>
         /// <param name="week">周</param>
         /// <returns>日期;例如:2011/01/01-2011/01/07 </returns>
-        public static string WeekDayRange(int year, int month, int week)
+        public static string WeekDayRange(this int year, int month, int week)
         {
             DateTime dt = new DateTime(year, month, 1);
             int weekCount = WeekCount(dt);

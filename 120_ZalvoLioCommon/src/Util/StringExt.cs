@@ -166,5 +166,69 @@ namespace ZalvoLio.Common.Util
             return str.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'").Replace("&amp;", "&");
         }
 
+        /// <summary>
+        /// 数字转中文数字，如 1 转为“一”、10 转为“十”、21 转为“二十一”、105 转为“一百零五”。
+        /// Negative numbers get a leading “负”.
+        /// </summary>
+        public static string NumberToChineseNumber(this int number)
+        {
+            const string digits = "零一二三四五六七八九";
+            string[] units = { "", "十", "百", "千" };
+            string[] sections = { "", "万", "亿" };
+            if (number == 0)
+            {
+                return "零";
+            }
+            long n = number;
+            string sign = n < 0 ? "负" : "";
+            n = Math.Abs(n);
+            StringBuilder sb = new StringBuilder();
+            int sectionIndex = 0;
+            // True when the part already written (the lower sections) needs a 零 before it, i.e.
+            // it starts below the thousands place: 一万零五, 一亿零五.
+            bool lowerNeedsZero = false;
+            while (n > 0)
+            {
+                int section = (int)(n % 10000);
+                n /= 10000;
+                if (section > 0)
+                {
+                    StringBuilder sec = new StringBuilder();
+                    bool zero = false;
+                    for (int i = 0, v = section; i < 4 && v > 0; i++, v /= 10)
+                    {
+                        int d = v % 10;
+                        if (d == 0)
+                        {
+                            if (sec.Length > 0) zero = true;
+                        }
+                        else
+                        {
+                            if (zero) { sec.Insert(0, '零'); zero = false; }
+                            sec.Insert(0, digits[d] + units[i]);
+                        }
+                    }
+                    sec.Append(sections[sectionIndex]);
+                    if (sb.Length > 0 && lowerNeedsZero)
+                    {
+                        sec.Append('零');
+                    }
+                    sb.Insert(0, sec.ToString());
+                    lowerNeedsZero = section < 1000;
+                }
+                else if (sb.Length > 0)
+                {
+                    lowerNeedsZero = true;
+                }
+                sectionIndex++;
+            }
+            string result = sb.ToString();
+            // 10-19 read 十, 十一 … rather than 一十, 一十一.
+            if (result.StartsWith("一十"))
+            {
+                result = result.Substring(1);
+            }
+            return sign + result;
+        }
     }
 }

@@ -10,7 +10,6 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Common.Util;
 using Newtonsoft.Json;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Log;
 
 namespace ZalvoLio.Common.Web
 {

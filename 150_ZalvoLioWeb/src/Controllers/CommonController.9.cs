@@ -8,7 +8,6 @@ using ZalvoLio.BLL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using DoddleReport;
-using ZalvoLio.Utility;
 using System.Web.UI.WebControls;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.Comment;

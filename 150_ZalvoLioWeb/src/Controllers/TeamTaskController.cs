@@ -11,7 +11,6 @@ using ZalvoLio.DAL;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
 using ZalvoLio.Web.ViewModels;
-using ZalvoLio.Utility;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Web.Dispatcher;
 using System.Web.Mvc;

@@ -4,7 +4,6 @@ using ZalvoLio.Model.Orgnization;
 using ZalvoLio.Web;
 using ZalvoLio.Common;
 using System.Data;
-using ZalvoLio.Common.Utility;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.Plugin.WorkAttendance;
 using ZalvoLio.PubBusiness.CommonBusiness;
