@@ -4,6 +4,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Frame.Configuration;
+using ZalvoLio.Frame.FileFormatTransfer;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.TreeManage;

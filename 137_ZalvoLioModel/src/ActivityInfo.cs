@@ -5,9 +5,6 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.JSON;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Model.Business.Search.WFSearch;
-using ZalvoLio.Model.Business.Search.WFSearch.Conditions;
-using ZalvoLio.Model.Permission;
 using Newtonsoft.Json;
 
 namespace ZalvoLio.Model

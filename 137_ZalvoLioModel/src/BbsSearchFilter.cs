@@ -1,6 +1,5 @@
 using System;
 using ZalvoLio.Common.DataReader;
-using ZalvoLio.Model.Interface;
 
 namespace ZalvoLio.Model
 {

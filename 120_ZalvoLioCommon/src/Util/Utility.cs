@@ -1,5 +1,6 @@
 using System.IO;
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 
 namespace ZalvoLio.Common.Util
 {
@@ -25,6 +26,25 @@ namespace ZalvoLio.Common.Util
                 serializer.WriteObject(stream, obj);
                 stream.Position = 0;
                 return serializer.ReadObject(stream);
+            }
+        }
+
+        /// <summary>
+        /// 对象序列化为XML字符串: an XmlSerializer of T (public read-write members) written to a
+        /// string, so the declaration says utf-16, which SQL Server reads from an nvarchar
+        /// parameter; null gives null.
+        /// </summary>
+        public static string Object2Xml<T>(T obj)
+        {
+            if (obj == null)
+            {
+                return null;
+            }
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (StringWriter writer = new StringWriter())
+            {
+                serializer.Serialize(writer, obj);
+                return writer.ToString();
             }
         }
     }
