@@ -7,7 +7,7 @@ using System.Web.Mvc;
 using ZalvoLio.Model;
 using ZalvoLio.Common.UIControls;
 using ZalvoLio.Common.GenericsEnumManager;
-using ListItem = ZalvoLio.Common.Model.ListItem;
+using ZalvoLio.Common.Model;
 using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.SystemPluginContext

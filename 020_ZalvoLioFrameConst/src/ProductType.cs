@@ -35,6 +35,10 @@ namespace ZalvoLio.Frame.Const
         CRM_Grasp_Standard = 22,
         OA_Collaboration = 23,
         CRM_Grasp_Mass_Advanced = 24,
+        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
+        CRM = 25,
+        PopularCRM = 26,
+        Base = 27,
     }
 
     public enum SoftWareMoudle

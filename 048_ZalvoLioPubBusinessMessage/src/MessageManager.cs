@@ -8,7 +8,7 @@ using System.Collections.Concurrent;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Common.Util;
-using ListItem = ZalvoLio.Common.Model.ListItem;
+using ZalvoLio.Common.Model;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Plugin.WorkAttendance;

@@ -4,7 +4,6 @@ using ZalvoLio.Model;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Exception;
 using System.Data;
-using RemindMessageManageDAL = ZalvoLio.DAL.RemindMessageManageDAL;
 
 namespace ZalvoLio.PubBusiness.Message
 {

@@ -4,7 +4,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
-using ListItem = ZalvoLio.Common.Model.ListItem;
+using ZalvoLio.Common.Model;
 using ZalvoLio.PubBusiness.LogManage;
  
 namespace ZalvoLio.PubBusiness.CommonBusiness

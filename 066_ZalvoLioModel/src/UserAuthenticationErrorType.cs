@@ -21,12 +21,6 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 禁止登录
         /// </summary>
-        IsLockLogin = 3,
-        // 以下名称供 PubBusiness（036/048）使用：上面成员的别名
-        NoEmployee = NotFindOperator,
-        PasswordError = AccountOrPWDError,
-        PwdWrong = AccountOrPWDError,
-        Lock = IsLockLogin,
-        UserInvalid = IsLockLogin,
+        IsLockLogin = 3
     }
 }

@@ -8,7 +8,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
-using ListItem = ZalvoLio.Common.Model.ListItem;
+using ZalvoLio.Common.Model;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.OnlineUser;
 

@@ -8,9 +8,6 @@ using System.Linq;
 using ZalvoLio.Common.Model;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Common;
-using ZalvoLio.Frame.Common.Helper;
-using ZalvoLio.Frame.Entity;
-using ZalvoLio.Frame.Config.Helper;
 using ZalvoLio.Frame.IErpDataChange;
 
 namespace SalesRegisterDataExport

@@ -898,8 +898,8 @@ namespace ZalvoLio.Model
     {
         Queue = 0,
         Signal = 1,
-        // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
-        HubRouter = 2,
+        // 以下名称供 PubBusiness（048）使用：SignalR 集线器推送，即上面的 Signal
+        HubRouter = Signal,
     }
 
     public enum CustomReportFieldType

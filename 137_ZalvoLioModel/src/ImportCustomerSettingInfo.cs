@@ -36,5 +36,26 @@ namespace ZalvoLio.Model
         public string Style { get; set; }
 
         public string XlsFilePath { get; set; }
+
+        // 以下为桌面数据导入（078）用到的设置
+        /// <summary>
+        /// 客户编号重复时继续导入
+        /// </summary>
+        public bool Code { get; set; }
+
+        /// <summary>
+        /// 客户名称重复时继续导入
+        /// </summary>
+        public bool Name { get; set; }
+
+        /// <summary>
+        /// 导入的CRM数据库名
+        /// </summary>
+        public string Dbname { get; set; }
+
+        /// <summary>
+        /// 联系人分类不存在时自动新增
+        /// </summary>
+        public bool LinkManClass { get; set; }
     }
 }

@@ -185,6 +185,22 @@ namespace ZalvoLio.Common.Util
         }
 
         /// <summary>
+        /// 可空时间转为当天最早时间；null 仍为 null
+        /// </summary>
+        public static DateTime? ToMorning(this DateTime? dt)
+        {
+            return dt.HasValue ? dt.Value.ToMorning() : (DateTime?)null;
+        }
+
+        /// <summary>
+        /// 可空时间转为当天最晚时间；null 仍为 null
+        /// </summary>
+        public static DateTime? ToLateNight(this DateTime? dt)
+        {
+            return dt.HasValue ? dt.Value.ToLateNight() : (DateTime?)null;
+        }
+
+        /// <summary>
         /// 转换为通用格式：yyyy-MM-dd HH:mm:ss
         /// </summary>
         /// <param name="dt"></param>

@@ -1,0 +1,135 @@
+using System;
+using System.Data;
+using Xunit;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Frame.FileFormatTransfer;
+using ZalvoLio.Model;
+using ZalvoLio.PubBusiness.CommonBusiness;
+using ZalvoLio.PubBusiness.Message;
+using ZalvoLio.PubBusiness.Template;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// Rules of the public business parts that jobs rest on: live IM delivery (048), the
+    /// nearby-object distance (062), field data types and SMS templates (077/048), annex preview
+    /// formats, and the week labels the widgets show.
+    /// </summary>
+    public class PubBusinessTests
+    {
+        private static LoginUserInfo WebUser(string typeId, bool imWindowOpen, CrmMsgReceiveMethod method, string connectionId = null)
+        {
+            var user = new LoginUserInfo
+            {
+                TypeID = typeId,
+                LoginStyle = LoginStyle.BrowserWeb,
+                MsgReceiveMethod = method,
+                ConnectionID = connectionId
+            };
+            user.IsOpendImWind = imWindowOpen;
+            return user;
+        }
+
+        [Fact]
+        public void Messages_for_a_browser_user_with_the_IM_window_open_are_queued_and_read_in_order()
+        {
+            string typeId = "queue-" + Guid.NewGuid();
+            var user = WebUser(typeId, true, CrmMsgReceiveMethod.Queue);
+
+            MessageManager.Instance.WriteMessage(user, new CrmImMessageInfo { Content = "first" });
+            MessageManager.Instance.WriteMessage(user, new CrmImMessageInfo { Content = "second" });
+
+            Assert.Equal("first", MessageManager.Instance.ReadMessage(typeId).Content);
+            Assert.Equal("second", MessageManager.Instance.ReadMessage(typeId).Content);
+        }
+
+        [Fact]
+        public void No_message_is_queued_for_a_closed_IM_window_or_a_hub_routed_user()
+        {
+            string closed = "closed-" + Guid.NewGuid();
+            string hub = "hub-" + Guid.NewGuid();
+
+            MessageManager.Instance.WriteMessage(WebUser(closed, false, CrmMsgReceiveMethod.Queue), new CrmImMessageInfo { Content = "x" });
+            // A hub-routed user is pushed through the SignalR hub (no live connection here), not queued.
+            MessageManager.Instance.WriteMessage(WebUser(hub, true, CrmMsgReceiveMethod.HubRouter, "conn-1"), new CrmImMessageInfo { Content = "y" });
+
+            Assert.Null(MessageManager.Instance.ReadMessage(closed));
+            Assert.Null(MessageManager.Instance.ReadMessage(hub));
+        }
+
+        [Fact]
+        public void Hub_routing_is_the_signal_receive_method_of_the_settings()
+        {
+            Assert.Equal(CrmMsgReceiveMethod.Signal, CrmMsgReceiveMethod.HubRouter);
+        }
+
+        [Fact]
+        public void Nearby_distance_is_in_whole_metres_on_the_equatorial_sphere()
+        {
+            Assert.Equal(0, LBSManager.GetDistance(116.4, 39.9, 116.4, 39.9));
+            Assert.InRange(LBSManager.GetDistance(0, 0, 1, 0), 111318, 111320);
+        }
+
+        [Theory]
+        [InlineData(FormFieldShowType.TextComboDataDictionary, FieldAbstractDataType.Integer)]
+        [InlineData(FormFieldShowType.TextNumeric, FieldAbstractDataType.Integer)]
+        [InlineData(FormFieldShowType.TextPercentage, FieldAbstractDataType.Float)]
+        [InlineData(FormFieldShowType.TextDate, FieldAbstractDataType.DateTime)]
+        [InlineData(FormFieldShowType.TextNumericMoney, FieldAbstractDataType.AllType)]
+        [InlineData(FormFieldShowType.TextText, FieldAbstractDataType.AllType)]
+        public void Template_field_show_types_map_to_their_data_types(FormFieldShowType showType, FieldAbstractDataType expected)
+        {
+            Assert.Equal(expected, TemplateFieldManager.GetDataTypeByFormFieldType(showType));
+        }
+
+        [Fact]
+        public void An_sms_template_row_is_read_from_the_template_table_columns()
+        {
+            var table = new DataTable();
+            table.Columns.Add("ID", typeof(int));
+            table.Columns.Add("EmployeeTypeID", typeof(string));
+            table.Columns.Add("TempName", typeof(string));
+            table.Columns.Add("TempContent", typeof(string));
+            table.Columns.Add("TempCoObject", typeof(string));
+            table.Columns.Add("TenentTempId", typeof(int));
+            table.Columns.Add("TenentTempContent", typeof(string));
+            table.Columns.Add("IsTenentMarketSms", typeof(bool));
+            table.Rows.Add(7, "E1", "Greeting", "Hello $联系人名称$", "SMS_OTHER", 1234, "Hello {1}", DBNull.Value);
+
+            var info = new SmsTemplateInfo(table.Rows[0]);
+
+            Assert.Equal(7, info.ID);
+            Assert.Equal("Greeting", info.Name);
+            Assert.Equal("Hello $联系人名称$", info.Content);
+            Assert.Equal(SmsTemplateCoObject.SMS_OTHER, info.TemplateCoObject);
+            Assert.Equal(1234, info.TenentTempId);
+            Assert.Null(info.IsTenentMarketSms);
+        }
+
+        [Theory]
+        [InlineData(".docx", true)]
+        [InlineData(".XLS", true)]
+        [InlineData(".pdf", true)]
+        [InlineData(".amr", false)]
+        [InlineData(".jpg", false)]
+        [InlineData("", false)]
+        public void Annex_preview_takes_office_documents_and_text(string extension, bool legal)
+        {
+            Assert.Equal(legal, FileFormatTransferUtility.isLegalFile(extension));
+        }
+
+        [Theory]
+        [InlineData(1, "一")]
+        [InlineData(5, "五")]
+        [InlineData(10, "十")]
+        [InlineData(21, "二十一")]
+        [InlineData(105, "一百零五")]
+        [InlineData(1010, "一千零一十")]
+        [InlineData(10005, "一万零五")]
+        [InlineData(0, "零")]
+        public void Week_numbers_are_written_in_chinese(int number, string expected)
+        {
+            Assert.Equal(expected, number.NumberToChineseNumber());
+        }
+    }
+}
