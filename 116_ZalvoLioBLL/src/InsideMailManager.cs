@@ -25,7 +25,7 @@ namespace ZalvoLio.BLL
         public List<InsideMailInfo> GetList(MailFilter filter)
         {
             List<InsideMailInfo> result = new List<InsideMailInfo>();
-            DataSet dt = new MailInsideManagerDAL().SelectInsideMail(filter);
+            DataSet dt = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().SelectInsideMail(filter);
             try
             {
                 foreach (DataRow dr in dt.Tables[0].Rows)
@@ -59,7 +59,7 @@ namespace ZalvoLio.BLL
 
         public void RemoveMail(int exPanMailID)
         {
-            new MailInsideManagerDAL().DeleteMailByOutMailID(exPanMailID);
+            new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().DeleteMailByOutMailID(exPanMailID);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace ZalvoLio.BLL
             {
                 List<string> receiverMailIDLst;
                 List<string> receiverLst;
-                List<string> lstMailID = new MailInsideManagerDAL().InsertInsideMail(item, out receiverMailIDLst, out receiverLst);
+                List<string> lstMailID = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().InsertInsideMail(item, out receiverMailIDLst, out receiverLst);
                 if (lstAnnex != null)
                 {
                     if (lstAnnex.Count > 0)
@@ -205,7 +205,7 @@ namespace ZalvoLio.BLL
 
             List<string> receiverMailIDLst;
             List<string> receiverLst;
-            List<string> lstMailID = new MailInsideManagerDAL().InsertInsideMail(item, out receiverMailIDLst, out receiverLst);
+            List<string> lstMailID = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().InsertInsideMail(item, out receiverMailIDLst, out receiverLst);
 
             try
             {
@@ -278,7 +278,7 @@ namespace ZalvoLio.BLL
         /// <param name="ids">邮件ＩＤ集合</param>
         public void Remove(List<int> ids)
         {
-            new ZalvoLio.DAL.MailInsideManagerDAL().DeleteInSideMail(ids);
+            new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().DeleteInSideMail(ids);
         }
         /// <summary>
         /// 编辑站内邮件
@@ -303,7 +303,7 @@ namespace ZalvoLio.BLL
                 CobjectTypeID = item.ID.Value.ToString()
             });
 
-            List<string> lstMailID = new MailInsideManagerDAL().UpdateInSideMail(item);
+            List<string> lstMailID = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().UpdateInSideMail(item);
 
             if (!string.IsNullOrWhiteSpace(jsonAnnex))
             {
@@ -365,7 +365,7 @@ namespace ZalvoLio.BLL
         /// <param name="mailType">邮件类型</param>
         public void RemoveAll(string senderTypeID, MailType mailType)
         {
-            new MailInsideManagerDAL().DeleteALL(senderTypeID, mailType);
+            new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().DeleteALL(senderTypeID, mailType);
         }
 
 
@@ -375,7 +375,7 @@ namespace ZalvoLio.BLL
         /// <param name="idLst"></param>
         public void SendMailFormDraft(List<int> idLst)
         {
-            new MailInsideManagerDAL().UpdateDrafts(idLst);
+            new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().UpdateDrafts(idLst);
         }
         /// <summary>
         /// 根据站内邮件ID获取站内邮件详细信息
@@ -386,7 +386,7 @@ namespace ZalvoLio.BLL
         {
             int preid = 0;
             int nextid = 0;
-            DataTable item = new ZalvoLio.DAL.MailInsideManagerDAL().SelectInsideMailInfo(id, out preid, out nextid);
+            DataTable item = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().SelectInsideMailInfo(base.CurrentUserInfo.TypeID, id, out preid, out nextid);
             if (item.Rows.Count == 0)
             {
                 throw new BusinessException(UILang.Mail.Mail_NotFound);
@@ -442,7 +442,7 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                return new MailInsideManagerDAL().SelectInsideMailIDByOutMailID(OutMailid);
+                return new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().SelectInsideMailIDByOutMailID(OutMailid);
             }
             catch (CrmCustomException ex)
             {
@@ -463,7 +463,7 @@ namespace ZalvoLio.BLL
         /// <returns>返回未读的收件</returns>
         public int GetNotReadNum(string employeeTypeID)
         {
-            return new ZalvoLio.DAL.MailInsideManagerDAL().SelectNotRead(employeeTypeID);
+            return new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().SelectNotRead(employeeTypeID);
         }
         /// <summary>
         /// 将指定的邮件标记为已读
@@ -471,7 +471,7 @@ namespace ZalvoLio.BLL
         /// <param name="id">邮件的ID</param>
         public void EditIsRead(int id)
         {
-            new ZalvoLio.DAL.MailInsideManagerDAL().UpdateIsRead(id);
+            new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().UpdateIsRead(id);
         }
 
         /// <summary>
@@ -484,7 +484,7 @@ namespace ZalvoLio.BLL
             try
             {
                 List<MailReceiverListItem> lst = new List<MailReceiverListItem>();
-                DataTable dt = new ZalvoLio.DAL.MailInsideManagerDAL().GetReceiveEmployees(id);
+                DataTable dt = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().GetReceiveEmployees(id);
                 foreach (DataRow dr in dt.Rows)
                 {
                     lst.Add(new MailReceiverListItem()
@@ -515,7 +515,7 @@ namespace ZalvoLio.BLL
             try
             {
                 List<MailReceiverListItem> lst = new List<MailReceiverListItem>();
-                DataTable dt = new ZalvoLio.DAL.MailInsideManagerDAL().GetReceiveEmployeesByOutMailID(id);
+                DataTable dt = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().GetReceiveEmployeesByOutMailID(id);
                 foreach (DataRow dr in dt.Rows)
                 {
                     lst.Add(new MailReceiverListItem()
@@ -545,7 +545,7 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                new ZalvoLio.DAL.MailInsideManagerDAL().UpdateInsideMailIsRead(id);
+                new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().UpdateInsideMailIsRead(id);
             }
             catch (CrmCustomException)
             {

@@ -30,6 +30,15 @@ namespace ZalvoLio.BLL
         }
 
 
+        /// <summary>
+        /// 取数据字典（110 的 CRMGetEnum）中某类枚举的选项，转成高级查询用的 EnumItemInfo
+        /// </summary>
+        private static List<EnumItemInfo> GetDictEnumItems(EnumType type, LoginUserInfo curUser)
+        {
+            return new ZalvoLio.PubBusiness.Dict.CRMGetEnum().GetList(curUser, type).List
+                .Select(o => new EnumItemInfo { ID = o.ID, Name = o.Name, Type = o.Type, OrderIndex = o.OrderIndex, Params = o.Params }).ToList();
+        }
+
         #region 获取可供高级查询方案条件设置的可枚举字段选项集
         /// <summary>
         /// 获取可供高级查询方案条件设置的可枚举字段选项集
@@ -64,7 +73,7 @@ namespace ZalvoLio.BLL
                                 // Replaces the list object entirely, so anything added earlier
                                 // would be lost. This works only because each case starts from the
                                 // empty list.
-                                list = new EnumManager(EnumType.LinkManClassification1).GetList().List;
+                                list = GetDictEnumItems(EnumType.LinkManClassification1, curUser);
                                 break;
                             default:
                                 DynamicOptionManager dat = new DynamicOptionManager(CrmBizObjectType.Linkman, 0, 0, fieldName);
@@ -146,10 +155,10 @@ namespace ZalvoLio.BLL
                         switch(fieldName)
                         {
                             case "TAG_SALESTASK_STATUS":
-                                list = new EnumManager(EnumType.SaleTaskState).GetList().List;
+                                list = GetDictEnumItems(EnumType.SaleTaskState, curUser);
                                 break;
                             case "TAG_SALESTASK_STYLE":
-                                list = new EnumManager(EnumType.SalesTaskStyle).GetList().List;
+                                list = GetDictEnumItems(EnumType.SalesTaskStyle, curUser);
                                 break;
                         }
                         break;

@@ -25,7 +25,7 @@ namespace ZalvoLio.PubBusiness.Email
             // single quotes are doubled to keep the literal closed.
             string employeeTypeID = (filter.EmployeeTypeID ?? string.Empty).Replace("'", "''");
             //收邮件
-            if (filter.MailType == MailType.Receive)
+            if (filter.MailType == MailType.Reveive)
             {
                 b.Append(string.Format(" MailType={0} And ReceiverTypeID='" + employeeTypeID + "'", (int)filter.MailType));
                 // When the flag is set, the inbox is limited to rows whose IsRead column is 0.
@@ -147,7 +147,7 @@ namespace ZalvoLio.PubBusiness.Email
             // names for the same indexes.
             for (int i = 0; i < length; i++)
             {
-                if (item.MailType != MailType.Draftss)
+                if (item.MailType != MailType.Draft)
                 {
                     Receiver.Add(ReceiverList[i]);
                     // The inbox copy is built from CRM_Employee, so a row is inserted only when an
@@ -178,11 +178,11 @@ namespace ZalvoLio.PubBusiness.Email
                     DbInstance.AddInParameter(dbCommand, "Title", DbType.String, item.Subject);
                     DbInstance.AddInParameter(dbCommand, "Content", DbType.String, item.Content);
                     DbInstance.AddInParameter(dbCommand, "ExPanMailID", DbType.Int32, item.ExPanMailID);
-                    DbInstance.AddInParameter(dbCommand, "CobjectType", DbType.String, ZalvoLio.Model.CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Conversion));
+                    DbInstance.AddInParameter(dbCommand, "CobjectType", DbType.String, "Conversion");//CrmBizObjectType 中没有 Conversion 成员，按 ToDBString 的默认规则存其名称
                     DbInstance.AddInParameter(dbCommand, "ContentLen", DbType.Int64, item.ContentLen);
-                    if (item.MailType == MailType.Draftss)
+                    if (item.MailType == MailType.Draft)
                     {
-                        DbInstance.AddInParameter(dbCommand, "SendMailType", DbType.Int32, MailType.Draftss);
+                        DbInstance.AddInParameter(dbCommand, "SendMailType", DbType.Int32, MailType.Draft);
                         DbInstance.AddInParameter(dbCommand, "Drafts", DbType.Int32, 1);
                     }
                     else
@@ -191,13 +191,13 @@ namespace ZalvoLio.PubBusiness.Email
                         DbInstance.AddInParameter(dbCommand, "Drafts", DbType.Int32, 0);
                         // ReciveMailType is added only for non-drafts, since only the inbox insert
                         // uses it.
-                        DbInstance.AddInParameter(dbCommand, "ReciveMailType", DbType.Int32, MailType.Receive);
+                        DbInstance.AddInParameter(dbCommand, "ReciveMailType", DbType.Int32, MailType.Reveive);
                     }
                     DbInstance.AddOutParameter(dbCommand, "@sid", DbType.Int32, 0);
                     for (int i = 0; i < length; i++)
                     {
                         DbInstance.AddInParameter(dbCommand, "ReceiverTypeID" + i.ToString(), DbType.String, ReceiverList[i].ToString());
-                        if (item.MailType != MailType.Draftss)//保证草稿邮件发送成功
+                        if (item.MailType != MailType.Draft)//保证草稿邮件发送成功
                         {
                             // Drafts declare no @rid outputs because their SQL never references
                             // them.
@@ -212,7 +212,7 @@ namespace ZalvoLio.PubBusiness.Email
                     // ReceiveMailID is assigned only after the command runs, so when the insert
                     // throws the caller gets an exception and no list.
                     ReceiveMailID = new List<string>();
-                    if (item.MailType != MailType.Draftss)
+                    if (item.MailType != MailType.Draft)
                     {
                         for (int i = 0; i < length; i++)
                         {
@@ -313,7 +313,7 @@ namespace ZalvoLio.PubBusiness.Email
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(@"SELECT c.TypeID,c.Name FROM dbo.CRM_EmailReceiver a INNER JOIN dbo.CRM_Email b ON a.MailID=b.ID INNER JOIN dbo.CRM_Employee c ON a.CoObjectTypeID=c.TypeID WHERE B.ExPanMailID=@ExPanMailID and a.CobjectType=@CobjectType"))
                 {
                     DbInstance.AddInParameter(cmd, "ExPanMailID", DbType.Int32, mailid);
-                    DbInstance.AddInParameter(cmd, "CobjectType", DbType.String, ZalvoLio.Model.CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Conversion));
+                    DbInstance.AddInParameter(cmd, "CobjectType", DbType.String, "Conversion");//CrmBizObjectType 中没有 Conversion 成员，按 ToDBString 的默认规则存其名称
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
@@ -542,7 +542,7 @@ namespace ZalvoLio.PubBusiness.Email
             {
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
-                    DbInstance.AddInParameter(dbCommand, "MailType", DbType.Int32, MailType.Receive);
+                    DbInstance.AddInParameter(dbCommand, "MailType", DbType.Int32, MailType.Reveive);
                     DbInstance.AddInParameter(dbCommand, "ReceiverTypeID", DbType.String, employeeTypeID);
                     return Convert.ToInt32(DbInstance.ExecuteScalar(dbCommand));
                 }
