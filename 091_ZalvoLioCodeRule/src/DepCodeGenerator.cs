@@ -1,6 +1,5 @@
 using ZalvoLio.Frame.CodeRule;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Extend;
 using ZalvoLio.Frame.CodeRule.ExtentionMethods;
 using System.Text.RegularExpressions;
 

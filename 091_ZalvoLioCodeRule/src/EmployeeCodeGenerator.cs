@@ -2,7 +2,6 @@ using System;
 using ZalvoLio.Frame.CodeRule;
 using ZalvoLio.Common;
 using System.Reflection;
-using ZalvoLio.Common.Extend;
 using ZalvoLio.Frame.CodeRule.ExtentionMethods;
 using System.Text.RegularExpressions;
 

@@ -93,6 +93,28 @@ namespace ZalvoLio.CodeRule
             #endregion
         }
 
+        /// <summary>
+        /// 是否设置了流水号规则(有规则才能生成流水号)
+        /// </summary>
+        public bool HasSeriaNumberRules(CrmBizObjectType coobject, int flag)
+        {
+            try
+            {
+                return DAL.SelectRules(coobject, flag).Rows.Count > 0;
+            }
+            #region 异常处理
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message, null, -1);
+            }
+            #endregion
+        }
+
         public void BuildRuleString(CrmBizObjectType coobject, int flag, out List<string> buff, out int seedindex, out string seedkey)
         {
             try
