@@ -6,7 +6,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.RemindManage;
+using ZalvoLio.PubBusiness.Message;
 
 namespace ZalvoLio.Business.InterunitManage
 {

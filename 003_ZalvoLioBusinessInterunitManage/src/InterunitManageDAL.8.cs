@@ -2,17 +2,11 @@ using System;
 using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Common.SecretProtect;
 using ZalvoLio.Model;
 using System.Data.Common;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Model.FulltextQueryVo;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.SqlText;
-using ZalvoLio.Common.CustomAttribute;
 using ZalvoLio.PubBusiness.FullSearch;
-using ZalvoLio.Model.Vo;
-using ZalvoLio.Common.ConfigValue;
 
 namespace ZalvoLio.Business.InterunitManage
 {

@@ -6,6 +6,7 @@ using System.Text;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.LogManage;
@@ -19,20 +20,16 @@ using ZalvoLio.Common.Util;
 using System.Collections;
 using System.Reflection;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Frame.Exception;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.PubBusiness.FullSearch;
-using ZalvoLio.Frame.CommonDAO;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.RightManage;
-using ZalvoLio.WeiXinAppManager;
 using ZalvoLio.Business.WeiXinManage;
 
 namespace ZalvoLio.Business.InterunitManage
 {
     public partial class InterunitManager : CrmBllBase, IComment
     {
-        private InterunitManageDAL DAL;
 
         #region 创建新的往来单位信息
 

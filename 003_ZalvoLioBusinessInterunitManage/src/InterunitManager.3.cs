@@ -4,10 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using ZalvoLio.BaseClass;
-using ZalvoLio.BaseClass.BusinessManage;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Common.CommonConstants;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.Template;
@@ -19,11 +17,8 @@ using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.ProductModules;
-using ZalvoLio.Model.ValidateRequirement;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.RemindManage;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.BaseClass.DataAccess;
 using ZalvoLio.Frame.Const;
 
 namespace ZalvoLio.Business.InterunitManage

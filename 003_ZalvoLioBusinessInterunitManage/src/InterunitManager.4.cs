@@ -8,12 +8,13 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.PubBusiness.FullSearch;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.Business.SystemManage;
-using ZalvoLio.RemindManage.ScheduleManage;
+using ZalvoLio.PubBusiness.Message;
 
 namespace ZalvoLio.Business.InterunitManage
 {

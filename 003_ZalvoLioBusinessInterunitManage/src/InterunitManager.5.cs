@@ -14,7 +14,6 @@ using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.BaseClass;
 using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Frame.OperationData;
 using ZalvoLio.Common.Exception;
 using System.Reflection;
 using ZalvoLio.Frame.BehindTask;

@@ -20,7 +20,6 @@ using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Common;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.LogManage;
-using ZalvoLio.RemindManage;
 using ZalvoLio.PubBusiness.FullSearch;
 using ZalvoLio.PubBusiness.CoObject;
 

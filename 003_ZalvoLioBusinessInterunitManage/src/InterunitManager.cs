@@ -9,8 +9,8 @@ using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Frame.DataAccessBase;
 
 namespace ZalvoLio.Business.InterunitManage
 {
@@ -19,8 +19,6 @@ namespace ZalvoLio.Business.InterunitManage
     /// </summary>
     public partial class InterunitManager : CrmBllBase, IComment
     {
-        InterunitManageDAL DAL;
-
         /// <summary>
         /// 构造函数
         /// </summary>

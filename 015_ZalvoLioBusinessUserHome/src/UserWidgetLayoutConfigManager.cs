@@ -4,6 +4,7 @@ using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.ProductModules;

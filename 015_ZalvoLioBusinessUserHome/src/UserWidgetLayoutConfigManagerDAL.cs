@@ -5,6 +5,7 @@ using System.Text;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using System.Collections.Generic;
 using System.Data;

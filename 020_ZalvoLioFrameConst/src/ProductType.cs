@@ -126,5 +126,18 @@ namespace ZalvoLio.Frame.Const
         Sale = 75,
         Storage = 76,
         RepositoryManagement = 77,
+        // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
+        ManageFee = 78,
+        ManagePrice = 79,
+        ManageContract = 80,
+        ActivityRegister = 81,
+        ManageLinkman = 82,
+        ManageService = 83,
+        SalesTask = 84,
+        MyTask = 85,
+        Schedule = 86,
+        Report = 87,
+        MobileRes = 88,
+        OfficeAdmin = 89,
     }
 }

@@ -5,6 +5,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common;
 using System.Data.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.Flow

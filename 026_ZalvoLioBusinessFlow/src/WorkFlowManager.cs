@@ -18,9 +18,6 @@ using ZalvoLio.PubBusiness.RightManage;
 using System.Threading;
 using System.Security;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.OutSidePlugInterfaceManager;
-using ZalvoLio.OutSidePlugInterface;
-using ZalvoLio.WeiXinAppManager;
 using ZalvoLio.Business.WeiXinManage;
 
 

@@ -23,7 +23,20 @@ namespace ZalvoLio.Frame.DataSync
         ECTGM,
         ECTK3,
         ECTQP3S,
-        U6
+        U6,
+        // names the schedule service (135) and the data-sync job (087) parse from the task's SyncType
+        ECT2V3 = ECTV3,
+        ECT2A8 = ECTA8,
+        ECT2HH = ECTHH,
+        ECT2QP3S = ECTQP3S,
+        ECTU6 = U6,
+        V3 = ECTV3,
+        A8 = ECTA8,
+        HH = ECTHH,
+        GM = ECTGM,
+        K3 = ECTK3,
+        QP = ECTQP3S,
+        RENMETRA = 9
 
     }
 

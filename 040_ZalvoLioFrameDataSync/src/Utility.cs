@@ -228,5 +228,14 @@ namespace ZalvoLio.Frame.DataSync
         }
 
         #endregion
+
+        /// <summary>
+        /// 新的GUID: a new GUID as 32 hex digits without dashes, used as the user code of a
+        /// department the sync creates in the ERP (the CRM has no code for departments).
+        /// </summary>
+        public static string GetGuid()
+        {
+            return Guid.NewGuid().ToString("N");
+        }
     }
 }

@@ -5,7 +5,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using System.Data;
 using System.Data.Common;
-using Utility = ZalvoLio.Frame.Common.Utility;
+using Utility = ZalvoLio.Frame.DataSync.Utility;
 using ZalvoLio.Frame.Common;
 
 namespace ZalvoLio.Frame.DataSync

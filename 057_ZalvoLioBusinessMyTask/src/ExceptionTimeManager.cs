@@ -6,7 +6,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Configuration;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.CommonBusiness;

@@ -5,7 +5,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Configuration;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 

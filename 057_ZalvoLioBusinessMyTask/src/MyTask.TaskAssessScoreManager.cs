@@ -5,10 +5,10 @@ using System.Data;
 
 using ZalvoLio.Common;
 using ZalvoLio.Model;
-using ZalvoLio.Common.ApplicationFramework;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.PubBusiness.Configuration;
+using KPIScoreLogInfo = ZalvoLio.Mobile.Model.KPIScoreLogInfo;
 
 
 namespace ZalvoLio.Business.MyTask

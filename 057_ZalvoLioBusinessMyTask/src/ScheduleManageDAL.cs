@@ -11,7 +11,6 @@ using ZalvoLio.Common.Util;
 using UILang = ZalvoLio.Common.Resources.UILang;
 using System.Linq;
 using ZalvoLio.PubBusiness.Template;
-using ZalvoLio.Common.Generic;
 
 namespace ZalvoLio.Business.MyTask
 {

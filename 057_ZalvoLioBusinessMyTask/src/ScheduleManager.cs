@@ -15,7 +15,7 @@ namespace ZalvoLio.Business.MyTask
     using ZalvoLio.PubBusiness.Message;
     using ZalvoLio.PubBusiness.RightManage;
     using ZalvoLio.PubBusiness.UserFavorite;
-    using ZalvoLio.WeiXinAppManager;
+    using ZalvoLio.Business.WeiXinManage;
     using System;
     using System.Collections.Generic;
     using System.Data;

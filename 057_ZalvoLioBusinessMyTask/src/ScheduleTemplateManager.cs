@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.MyTask

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.Business.MyTask

@@ -6,6 +6,7 @@ using System.Data.Common;
 using System.Data;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 

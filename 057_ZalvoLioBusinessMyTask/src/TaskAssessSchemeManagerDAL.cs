@@ -10,7 +10,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Common.ORM.SqlBuilder;
 
 namespace ZalvoLio.Business.MyTask
 {

@@ -5,7 +5,6 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
-using ZalvoLio.Common.LogManage;
 using ZalvoLio.PubBusiness.LogManage;
 
 namespace ZalvoLio.Business.MyTask

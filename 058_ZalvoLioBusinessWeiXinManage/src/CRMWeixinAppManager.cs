@@ -4,7 +4,6 @@ using System.Linq;
 using ZalvoLio.BaseClass;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Model;
-using ZalvoLio.BaseClass.Model;
 using System.Data;
 using ZalvoLio.Common.Util;
 using System.Collections.Concurrent;

@@ -7,7 +7,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Common.WebUtility;
 using ZalvoLio.Common.Web;
 
 namespace ZalvoLio.Business.WeiXinManage

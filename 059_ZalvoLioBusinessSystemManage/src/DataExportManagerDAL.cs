@@ -63,7 +63,7 @@ namespace ZalvoLio.Business.SystemManage
                 {
                     // employeeIds is a comma-separated string that the procedure splits itself, so
                     // it is cleaned here rather than bound as a list.
-                    DbInstance.AddInParameter(cmd, "@EmployeeIds", DbType.String, Util.StringExt.ReplaceSqlInjectChar(employeeIds));
+                    DbInstance.AddInParameter(cmd, "@EmployeeIds", DbType.String, Common.Util.StringExt.ReplaceSqlInjectChar(employeeIds));
 
                     // An empty column list is sent as an empty string, not as "<root></root>".
                     DbInstance.AddInParameter(cmd, "@ExportCols", DbType.String, ColToXML(exportCols));
@@ -106,7 +106,7 @@ namespace ZalvoLio.Business.SystemManage
             {
                 using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_SelectInterunitExportData"))
                 {
-                    DbInstance.AddInParameter(cmd, "@InterunitIds", DbType.String, Util.StringExt.ReplaceSqlInjectChar(interunitIds));
+                    DbInstance.AddInParameter(cmd, "@InterunitIds", DbType.String, Common.Util.StringExt.ReplaceSqlInjectChar(interunitIds));
                     DbInstance.AddInParameter(cmd, "@ExportCols", DbType.String, ColToXML(exportCols));
                     // An empty contactCols list becomes an empty string, which is how the overload
                     // below asks for no contact columns.

@@ -6,7 +6,6 @@ using System.Linq;
 using ZalvoLio.BaseClass;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.Logging;
 using ZalvoLio.Common.Model;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Configuration;

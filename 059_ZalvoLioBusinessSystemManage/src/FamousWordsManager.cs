@@ -7,6 +7,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Model;
 using ZalvoLio.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.SystemManage

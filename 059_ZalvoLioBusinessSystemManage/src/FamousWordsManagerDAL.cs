@@ -6,6 +6,7 @@ using System.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.SystemManage

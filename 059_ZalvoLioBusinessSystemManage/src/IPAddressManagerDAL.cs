@@ -7,6 +7,7 @@ using System.Text;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Model;
 using ZalvoLio.Model;
 

@@ -5,6 +5,7 @@ using ZalvoLio.Common.Model;
 using System.Data;
 using ZalvoLio.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.Business.SystemManage

@@ -32,7 +32,7 @@ namespace ZalvoLio.Business.SystemManage
             // procedure must accept null for no filter.
             if (!string.IsNullOrEmpty(key))
             {
-                key = Util.StringExt.ReplaceSqlInjectChar(key);
+                key = Common.Util.StringExt.ReplaceSqlInjectChar(key);
             }
             try
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Model;

@@ -80,7 +80,7 @@ namespace ZalvoLio.Business.SystemManage
                     // The year is sent as a string and compared with the int that YEAR() returns,
                     // so the database converts it implicitly. A year string that does not convert
                     // makes the delete fail with a DbException.
-                    DbInstance.AddInParameter(cmd, "@CurrentYear", DbType.String, Util.StringExt.ReplaceSqlInjectChar(currentYear));
+                    DbInstance.AddInParameter(cmd, "@CurrentYear", DbType.String, Common.Util.StringExt.ReplaceSqlInjectChar(currentYear));
                     DbInstance.AddInParameter(cmd, "@AttendanceID", DbType.String, kpiTypeID);
                     DbInstance.ExecuteNonQuery(cmd);
                 }

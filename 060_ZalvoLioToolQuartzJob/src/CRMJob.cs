@@ -50,6 +50,9 @@ namespace ZalvoLio.Tool.QuartzJob
 
         public abstract void Execute(IJobExecutionContext context);
 
+        // Quartz 3: IJob.Execute returns a Task; the jobs run synchronously
+        System.Threading.Tasks.Task IJob.Execute(IJobExecutionContext context) { Execute(context); return System.Threading.Tasks.Task.CompletedTask; }
+
         #endregion
 
         #region 方法

@@ -11,8 +11,6 @@ using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.Business.SystemManage;
-using Newtonsoft.Json.Linq;
-using Newtonsoft.Json;
 using System.IO;
 using ZalvoLio.Business.Flow;
 

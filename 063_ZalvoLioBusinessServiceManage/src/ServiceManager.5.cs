@@ -11,31 +11,18 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.PubBusiness.CoObject;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
-using ZalvoLio.Model.SalesChanceManage;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.Common.Validation;
-using ZalvoLio.Model.SendEmailManage;
-using ZalvoLio.Common.WebEmail.Send;
-using ZalvoLio.Model.Marketing;
 using ZalvoLio.Business.Flow;
-using ZalvoLio.Model.ContractManage;
 using ZalvoLio.Business.InterunitManage;
-using ZalvoLio.Model.InterunitManage;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.Template;
-using ZalvoLio.RemindManage;
-using ZalvoLio.WeiXinAppManager;
+using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Model.Flow;
-using ZalvoLio.Model.Attachment;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.Message;
-using ZalvoLio.Model.MessageManage;
 using ZalvoLio.Business.BBS;
-using ZalvoLio.BaseClass.File;
-using ZalvoLio.Frame.Validation;
 
 
 namespace ZalvoLio.Business.ServiceManage

@@ -20,7 +20,7 @@ namespace ZalvoLio.Business.ServiceManage
     /// rethrow CrmCustomException unchanged. Any other exception is logged and rethrown as
     /// ProgramException with code -1.
     /// </summary>
-    public class ServiceManager : CrmBllBase, IComment
+    public partial class ServiceManager : CrmBllBase, IComment
     {
         private ServiceManagerDAL DAL;
 

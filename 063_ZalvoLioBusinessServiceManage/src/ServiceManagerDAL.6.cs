@@ -5,7 +5,6 @@ using ZalvoLio.Common.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Cache;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Resources;
 using System.Data.Common;

@@ -5,6 +5,7 @@ using ZalvoLio.BaseClass;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
@@ -16,7 +17,7 @@ namespace ZalvoLio.Business.ServiceManage
     /// exception is logged with its full text and rethrown as a ProgramException that carries only
     /// the message.
     /// </summary>
-    public class ServiceManagerDAL  : CrmDalBase
+    public partial class ServiceManagerDAL  : CrmDalBase
     {
         #region Public Method
         /// <summary>

@@ -3,7 +3,7 @@ using Quartz;
 using ZalvoLio.Frame.Log;
 using System.IO;
 using System.Reflection;
-using ZalvoLio.Frame.ISMSService;
+using ZalvoLio.Frame.SMSService;
 
 namespace ZalvoLio.Tool.QuartzJob
 {
@@ -14,6 +14,9 @@ namespace ZalvoLio.Tool.QuartzJob
     /// </summary>
     public class AutoUpgradeJob: IJob
     {
+        // Quartz 3: IJob.Execute returns a Task; the job runs synchronously
+        System.Threading.Tasks.Task IJob.Execute(IJobExecutionContext context) { Execute(context); return System.Threading.Tasks.Task.CompletedTask; }
+
         public void Execute(IJobExecutionContext context)
         {
             string _currentJobInfo = string.Format("任务{0}", context.JobDetail.Key);

@@ -5,7 +5,6 @@ using ZalvoLio.Tool.IntallLogic;
 using System.IO;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
-using ZalvoLio.Business.WeiXinManage;
 
 
 namespace ZalvoLio.Tool.QuartzJob

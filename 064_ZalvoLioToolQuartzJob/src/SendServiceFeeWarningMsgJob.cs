@@ -1,4 +1,3 @@
-using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Frame.Log;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;

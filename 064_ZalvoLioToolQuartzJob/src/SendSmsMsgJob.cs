@@ -1,7 +1,6 @@
 using System;
 using Quartz;
 using ZalvoLio.Frame.Log;
-using ZalvoLio.Business.WeiXinManage;
 
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Quartz;
-using ZalvoLio.Tool.QuartzJobContext;
+using ZalvoLio.Tool.QuartzJob;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using System.Data;
 using System.Data.Common;

@@ -83,7 +83,7 @@ namespace ZalvoLio.PubBusiness.Template
         /// <summary>
         /// 获取默认布局
         /// </summary>
-        public virtual CRMSystemTemplateInfo GetDefaultTemplate(CrmBizObjectType CobjectType, string SubType)
+        public virtual CRMSystemTemplateInfo GetDefaultTemplate(CrmBizObjectType CobjectType, string SubType = "")
         {
             try
             {

@@ -25,7 +25,7 @@ namespace ZalvoLio.PubBusiness.Template
         /// <summary>
         /// Unlike the base class, a missing default returns null instead of throwing.
         /// </summary>
-        public override CRMSystemTemplateInfo GetDefaultTemplate(CrmBizObjectType CobjectType, string SubType)
+        public override CRMSystemTemplateInfo GetDefaultTemplate(CrmBizObjectType CobjectType, string SubType = "")
         {
             try
             {

@@ -6,11 +6,8 @@ using System.Data.Common;
 using System.Data.SqlClient;
 
 using ZalvoLio.Common;
-using ZalvoLio.Common.Caching;
-using ZalvoLio.Common.Auxiliary;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Common.Auxiliary.Query;
 
 using ZalvoLio.Model;
 

@@ -4,11 +4,8 @@ using System.Collections.Specialized;
 using System.Data;
 
 using ZalvoLio.Common;
-using ZalvoLio.Common.Caching;
-using ZalvoLio.Common.Auxiliary;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Common.Auxiliary.Query;
 
 using ZalvoLio.Model;
 

@@ -6,9 +6,7 @@ using System.Text;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using UILang = ZalvoLio.Common.Resources.UILang;
-using ZalvoLio.Common.Sql;
 using ZalvoLio.Model;
-using ZalvoLio.Model.Doc;
 
 namespace ZalvoLio.PubBusiness.FullSearch
 {

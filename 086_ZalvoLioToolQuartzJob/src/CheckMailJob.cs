@@ -15,12 +15,12 @@ using System.Data.Common;
 using System.Text.RegularExpressions;
 using LumiSoft.Net.MIME;
 using LumiSoft.Net.SMTP.Client;
-using ZalvoLio.Tool.OAService;
-using ZalvoLio.Tool.QuartzJobContext;
+using ZalvoLio.Frame.Service;
+using ZalvoLio.Tool.QuartzJob;
 
 namespace ZalvoLio.Tool.QuartzJob
 {
-    public class CheckMailJob : ZalvoLio.Tool.QuartzJobContext.CRMJob
+    public class CheckMailJob : ZalvoLio.Tool.QuartzJob.CRMJob
     {
         /// <summary>
         /// 匹配html中的标签

@@ -4,6 +4,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using System.Data.Common;
 using System.Data;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 
 namespace ZalvoLio.CodeRule

@@ -7,11 +7,10 @@ using System.Data.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Resources.ServerLang;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Const;
 
 namespace ZalvoLio.Business.SalesManage
 {

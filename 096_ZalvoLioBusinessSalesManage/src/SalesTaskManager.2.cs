@@ -15,7 +15,7 @@ using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.Business.SystemManage;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Business.Gather;
+using ZalvoLio.Business.GatherManager;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Common.Resources;

@@ -1,15 +1,12 @@
 namespace ZalvoLio.Business.SalesManage
 {
-    using ZalvoLio.Business.Gather;
+    using ZalvoLio.Business.GatherManager;
     using ZalvoLio.Business.InterunitManage;
     using ZalvoLio.Business.SystemManage;
     using ZalvoLio.Common;
     using ZalvoLio.Common.Exception;
     using ZalvoLio.Common.Resources;
-    using ZalvoLio.Common.RuleUtil;
     using ZalvoLio.Common.Util;
-    using ZalvoLio.Frame.AppFileCacheUtility;
-    using ZalvoLio.Frame.CrmGlobalDataManager.CrmPorperty;
     using ZalvoLio.Model;
     using ZalvoLio.PubBusiness.CommonBusiness;
     using ZalvoLio.PubBusiness.Configuration;
@@ -18,18 +15,13 @@ namespace ZalvoLio.Business.SalesManage
     using ZalvoLio.PubBusiness.LogManage;
     using ZalvoLio.PubBusiness.ProductModules;
     using ZalvoLio.PubBusiness.Template;
-    using ZalvoLio.RemindManage;
-    using ZalvoLio.Utility.Export;
-    using ZalvoLio.WeiXinAppManager;
-    using ZalvoLio.WeiXinAppManager.MessageStructure;
+    using ZalvoLio.Business.WeiXinManage;
     using System;
     using System.Collections.Generic;
     using System.Data;
     using System.Linq;
     using System.Reflection;
     using System.Transactions;
-    using Newtonsoft.Json;
-    using ZalvoLio.PubBusiness.WorkFlow;
     using ZalvoLio.Frame.Configuration;
     using ZalvoLio.PubBusiness.Message;
 

@@ -22,10 +22,6 @@ namespace ZalvoLio.Business.SalesManage
     /// </summary>
     public partial class SalesTaskManager : CrmBllBase, IComment
     {
-        /// <summary>
-        /// 数据访问
-        /// </summary>
-        private SalesTaskManagerDAL DAL;
 
         #region 销售任务直属需求计划
         /// <summary>

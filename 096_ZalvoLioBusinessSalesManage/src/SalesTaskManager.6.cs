@@ -11,7 +11,6 @@ using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.Message;
-using Newtonsoft.Json.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace ZalvoLio.Business.SalesManage

@@ -9,9 +9,7 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Validate;
-using ZalvoLio.CoObject;
-using ZalvoLio.Code;
+using ZalvoLio.PubBusiness.CoObject;
 
 namespace ZalvoLio.Business.SalesManage
 {

@@ -10,7 +10,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.LogManage;
-using ZalvoLio.PubBusiness.OnlineUserManager;
+using ZalvoLio.PubBusiness.OnlineUser;
 
 namespace ZalvoLio.PubBusiness.RightManage
 {

@@ -8,6 +8,33 @@ namespace ZalvoLio.Mobile.Model {
     /// none, and CreateDate is carried as a string even though it is mapped as DateTime.
     /// </summary>
     public class KPIScoreLogInfo :AnnexBase {
+        public KPIScoreLogInfo()
+        {
+        }
+
+        /// <summary>
+        /// Fills the entry from a spCRM_SelectScoreLog row (the business layer's score log); the
+        /// dates are kept as their string form, like the mobile mapping above.
+        /// </summary>
+        public KPIScoreLogInfo(System.Data.DataRow row)
+        {
+            if (row != null)
+            {
+                ZalvoLio.Common.DataReader.ISqlDbFieldReader reader = ZalvoLio.Common.DataReader.DbFieldReaderFactory.CreateReader(row);
+                this.Id = reader.ReadString("Id");
+                this.KpiTypeId = reader.ReadString("KPITypeID");
+                this.ItemTypeId = reader.ReadString("ItemTypeId");
+                this.ItemName = reader.ReadString("ItemName");
+                this.ScoreMan = reader.ReadString("ScoreMan");
+                this.ScoreManName = reader.ReadString("ScoreManName");
+                this.Score = reader.ReadDecimal("Score") ?? 0m;
+                this.CreateDate = reader.ReadString("CreateDate");
+                this.TaskTypeID = reader.ReadString("TaskTypeID");
+                this.TargetDate = reader.ReadString("TargetDate");
+                this.Remark = reader.ReadString("Remark");
+            }
+        }
+
         /// <summary>
         /// ID
         /// </summary>

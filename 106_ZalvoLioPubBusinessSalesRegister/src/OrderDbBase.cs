@@ -32,12 +32,12 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 {
                     // This is checked on every first build, so a missing ERP connection string
                     // fails on first use rather than at startup.
-                    if (string.IsNullOrEmpty(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr))
+                    if (string.IsNullOrEmpty(ZalvoLio.Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr))
                     {
                         throw new Exception(UILang.SystemManage.ERP_NOT_CONFIG_DB);
                     }
                   
-                    var dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
+                    var dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, ZalvoLio.Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
 
                     // The field is published only after the database object is fully created, so a
                     // thread on the fast path never sees a half-built instance.

@@ -6,7 +6,6 @@ using System.Text;
 using ZalvoLio.ERP.Plugin;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Model;
-using ZalvoLio.Model.Utility;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace ZalvoLio.PubBusiness.SalesRegisterDataExport

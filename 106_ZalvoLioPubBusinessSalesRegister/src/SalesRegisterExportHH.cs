@@ -1,6 +1,4 @@
-using Depository;
 using ZalvoLio.Common;
-using ZalvoLio.Frame.PubDataSource;
 using ZalvoLio.Model;
 using System;
 using System.Collections.Generic;
@@ -10,7 +8,7 @@ using System.Linq;
 
 namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
 {
-    public class SalesRegisterExportHH : OrderDbBase, ERP.Plugin.IExportData
+    public class SalesRegisterExportHH : OrderDbBase, ZalvoLio.ERP.Plugin.IExportData
     {
         string tmpSplitChar = "ǎǒǜ";
        

@@ -1,3 +1,4 @@
+using System;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -26,6 +27,35 @@ namespace ZalvoLio.Frame.Common
                 }
                 return sb.ToString();
             }
+        }
+
+        /// <summary>
+        /// 按字节截取: the value's text cut so that it takes at most <paramref name="length"/> bytes
+        /// in GB2312/GBK (the ERP databases' varchar columns, where a Chinese character takes 2
+        /// bytes), never splitting a character. Null and DBNull give empty text; text that fits is
+        /// returned as it is.
+        /// </summary>
+        public static string GetByteString(object value, int length)
+        {
+            string text = (value == null || value == DBNull.Value) ? string.Empty : value.ToString();
+            Encoding gbk = Encoding.GetEncoding("GB2312");
+            if (gbk.GetByteCount(text) <= length)
+            {
+                return text;
+            }
+            StringBuilder sb = new StringBuilder();
+            int count = 0;
+            foreach (char c in text)
+            {
+                int size = gbk.GetByteCount(c.ToString());
+                if (count + size > length)
+                {
+                    break;
+                }
+                sb.Append(c);
+                count += size;
+            }
+            return sb.ToString();
         }
     }
 }

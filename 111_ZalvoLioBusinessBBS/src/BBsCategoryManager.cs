@@ -6,6 +6,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Business.BBS
 {

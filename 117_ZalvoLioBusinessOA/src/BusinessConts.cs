@@ -70,5 +70,8 @@ namespace ZalvoLio.Business.OA
         YearDetection = 4, //年检
         Uselessness = 5, //报废
         Maintain=6,//维修中
+        // 以下名称供车辆维修单使用：正常即可用，停用即报废
+        Normal = CanUse,
+        OutOfUse = Uselessness,
     }
 }

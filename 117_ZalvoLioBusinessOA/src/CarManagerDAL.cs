@@ -5,9 +5,9 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
-using ZalvoLio.LogManage.Logging;
 using ZalvoLio.Common;
 
 namespace ZalvoLio.Business.OA

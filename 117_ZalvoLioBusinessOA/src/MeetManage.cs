@@ -13,7 +13,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.Message;
-using ZalvoLio.WeiXinAppManager;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 

@@ -10,8 +10,6 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.DataWriter;
-using ZalvoLio.Model.CustomerObject;
 
 
 namespace ZalvoLio.Business.OA

@@ -7,8 +7,8 @@ using System.Linq;
 using ZalvoLio.Common;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Common.ExceptionMgr;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
 namespace ZalvoLio.Business.OA
@@ -87,7 +87,7 @@ namespace ZalvoLio.Business.OA
 
                 nullint = sqlReader.ReadInt("BillType");
                 if (nullint.HasValue)
-                    this.BillType = (ZalvoLio.Model.OfficeProductBillType)nullint.Value;
+                    this.BillType = (OfficeProductBillType)nullint.Value;
             }           
         }
 
@@ -96,7 +96,7 @@ namespace ZalvoLio.Business.OA
         public string BillSubject { get; set; }
         public string OperatorTypeID { get; set; }
         public string OperatorName { get; set; }
-        public ZalvoLio.Model.OfficeProductBillType BillType { get; set; }
+        public OfficeProductBillType BillType { get; set; }
         /// <summary>
         /// The name table is looked up by enum name; every instance reads it from the shared
         /// dictionary.

@@ -6,6 +6,7 @@ using ZalvoLio.Common.Exception;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using System.Data.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common;
 using System.Data;
 
@@ -149,11 +150,11 @@ namespace ZalvoLio.Business.OA
                         // column.
                         if (col.CoTableField == "AVGPrice" || col.CoTableField == "Balance")
                         {
-                            objValue = Util.CRMBusinessUtil.FormatCurrency(objValue);
+                            objValue = Common.Util.CRMBusinessUtil.FormatCurrency(objValue);
                         }
                         else if (col.CoTableField == "Amount")
                         {
-                            objValue = Util.CRMBusinessUtil.ToCrmNumberic(objValue);
+                            objValue = Common.Util.CRMBusinessUtil.ToCrmNumberic(objValue);
                         }
                         row[col.TagObjectValue] = objValue;
                     }

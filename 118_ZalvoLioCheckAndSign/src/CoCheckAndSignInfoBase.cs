@@ -1,6 +1,8 @@
 using System;
 
 using ZalvoLio.Model;
+using ZalvoLio.Common.DataReader;
+using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.CheckAndSign
 {

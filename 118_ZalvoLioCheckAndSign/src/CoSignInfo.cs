@@ -2,6 +2,8 @@ namespace ZalvoLio.CheckAndSign
 {
     using System;
     using ZalvoLio.Model;
+    using ZalvoLio.Common.DataReader;
+    using ZalvoLio.Common.Util;
     using System.Data;
 
     [Serializable]

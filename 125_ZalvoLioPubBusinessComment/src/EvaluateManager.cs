@@ -1,6 +1,5 @@
 using ZalvoLio.BaseClass;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Constant;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;

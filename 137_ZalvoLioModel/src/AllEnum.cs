@@ -127,6 +127,8 @@ namespace ZalvoLio.Model
 		/// This is the only member. Its value 0 is also what default(UserExperienceFunType)
 		/// returns.
 		/// </summary>
-		UserExperience_MoudleMenu = 0  //客户管理（5月）
+		UserExperience_MoudleMenu = 0,  //客户管理（5月）
+		// 以下名称供 056 使用（按成员名存库）
+		菜单 = 1,
 	}
 }

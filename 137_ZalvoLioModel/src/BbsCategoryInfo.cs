@@ -86,5 +86,15 @@ namespace ZalvoLio.Model
         public string TypeID { get; set; }
 
         public bool isIntegral { get; set; }
+
+        /// <summary>
+        /// 栏目执行人列表(人员或岗位)
+        /// </summary>
+        public System.Collections.Generic.List<BbsRangeInfo> ExcutorList { get; set; }
+
+        /// <summary>
+        /// 栏目接收人列表(人员或岗位)
+        /// </summary>
+        public System.Collections.Generic.List<BbsRangeInfo> ReceiverList { get; set; }
     }
 }

@@ -17,5 +17,10 @@ namespace ZalvoLio.Model
         /// 值
         /// </summary>
         public string Value { get; set; }
+
+        /// <summary>
+        /// 是否选中（复选框、单选框的默认选中项）
+        /// </summary>
+        public bool Selected { get; set; }
     }
 }

@@ -36,6 +36,11 @@ namespace ZalvoLio.Model
         public string Style { get; set; }
 
         /// <summary>
+        /// 只显示内部职员(为空时按是处理)
+        /// </summary>
+        public bool? OnlyShowInnerEmpoyee { get; set; }
+
+        /// <summary>
         /// Cleans the text conditions before the query: null strings become empty, the others are
         /// trimmed and passed through ReplaceSqlInjectChar; other properties are left as they are.
         /// </summary>

@@ -13,6 +13,8 @@ namespace ZalvoLio.Model
 
         public int? CommonPersonalGroupID { get; set; }
 
+        public CommonPersonalGroupType? CommonPersonalGroupType { get; set; }
+
         public string CurrentUserID { get; set; }
 
         public string DepartmentID { get; set; }
@@ -31,6 +33,18 @@ namespace ZalvoLio.Model
 
         public bool? OnlyOperator { get; set; }
 
+        public bool? OnlyActive { get; set; }
+
         public string SortField { get; set; }
+
+        /// <summary>
+        /// 姓名拼音(首字母)条件
+        /// </summary>
+        public string Pinyin { get; set; }
+
+        /// <summary>
+        /// 只显示内部职员(为空时按是处理)
+        /// </summary>
+        public bool? OnlyShowInnerEmployee { get; set; }
     }
 }

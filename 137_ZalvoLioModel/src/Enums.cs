@@ -17,6 +17,13 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         SaleBill = 67,
         SaleBackBill = 68,
+        // 以下名称供 145 的 A8ManagerDAL 使用（新成员在上面的成员之后编号）
+        收款单 = Income,
+        付款单 = Payment,
+        销售发货单 = Sell,
+        采购入库单 = Purchase,
+        销售订单 = 69,
+        采购订单 = 70,
     }
 
     /// <summary>
@@ -60,6 +67,10 @@ namespace ZalvoLio.Model
         PreviewFileType_Image = 0,
         PreviewFileType_HTML = 1,
         PreviewFileType_MP3 = 2,
+        // 以下名称供 067/075（附件预览、语音转换任务）使用
+        Flash = 3,
+        Img = PreviewFileType_Image,
+        AnnexAudio = PreviewFileType_MP3,
     }
 
     public enum AnnexPreviewStatus
@@ -141,6 +152,14 @@ namespace ZalvoLio.Model
         Option0 = 11,
         Option1 = 12,
         Option5 = 13,
+        // 以下名称供 111 的论坛栏目使用（在上面的成员之后编号）
+        SetStyle = 14,
+        SetColumnMaster = 15,
+        UserRight = 16,
+        LockArticle = 17,
+        ForbidCopy = 18,
+        Today = 19,
+        search = 20,
     }
 
     public enum BbsArticleType
@@ -283,6 +302,10 @@ namespace ZalvoLio.Model
         FinishSetting = 15,
         LockSetting = 16,
         TopicFinishSetting = 17,
+        // 以下名称供 111 的论坛文章操作使用（在上面的成员之后编号）
+        Flag = 18,
+        Fixed = 19,
+        Locked = 20,
     }
 
     /// <summary>
@@ -294,6 +317,10 @@ namespace ZalvoLio.Model
         Title = 1,
         Author = 2,
         Content = 4,
+        // 以下名称供 111 的论坛搜索使用（按位组合）：主题即标题，发帖人即作者，描述即内容
+        Subject = Title,
+        Sender = Author,
+        Description = Content,
     }
 
     /// <summary>
@@ -324,6 +351,15 @@ namespace ZalvoLio.Model
         ReturnedSell = 45,
         Purchase = 34,
         ReturnedPurchase = 6,
+        // 以下名称供 145 的 RENMETRA 使用（新成员在上面的成员之后编号）
+        IncomeBill = Income,
+        PaymentBill = Payment,
+        收款单 = Income,
+        销售退货单 = ReturnedSell,
+        清醇货收货单 = 67,
+        销售订单 = 68,
+        清醇货退货单 = 69,
+        收退款 = 70,
     }
 
     public enum ChartDateRange
@@ -339,6 +375,7 @@ namespace ZalvoLio.Model
     {
         single = 1,
         group = 2,
+        Single = single,
     }
 
     public enum CheckActionType
@@ -370,6 +407,31 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Termination = 9,
         Add = 11,
+        // 以下名称供 118/142 的审核人状态使用：未处理/继续即审核前，通过，否决
+        Pass = CheckPass,
+        Passed = CheckPass,
+        Reject = CheckFailure,
+        UnPass = CheckFailure,
+        WaitForChecking = CheckBefore,
+        UnHandle = CheckBefore,
+        Continue = CheckBefore,
+        // 以下名称供 117 的车辆单据使用（按整数存库）：草稿/待审/未审即审核前，审批通过/已审即审核通过
+        Draft = CheckBefore,
+        UnCheck = CheckBefore,
+        NotCheckState = CheckBefore,
+        Approval = CheckPass,
+        Checked = CheckPass,
+        // 以下名称供 139（OA 旧版）的单据使用：新建/保存时即审核前
+        NoCheck = CheckBefore,
+        DoNone = CheckBefore,
+        Did = CheckBefore,
+        OK = CheckPass,
+        NotCheck = CheckBefore,
+        WaitCheck = CheckBefore,
+        Ready = CheckBefore,
+        None = CheckBefore,
+        NormalPassed = CheckPass,
+        NoPassed = CheckFailure,
     }
 
     public enum CircleStatusType
@@ -892,6 +954,73 @@ namespace ZalvoLio.Model
         Schedules = 10088,
         LinkMan = 10089,
         SalesChance = 10090,
+        // 以下名称供 091 的流水号规则使用（在上面的成员之后编号）
+        SysAllGiftDmd = 10091,
+        // 以下名称供 PubBusiness（081/143/144）使用（在上面的成员之后编号）
+        ActivityProgress = 10092,
+        ServiceRecord = 10093,
+        ContractRecord = 10094,
+        SalesSchedule = 10095,
+        SalesTaskTrack = 10096,
+        MySales_MyTaskProgress = 10097,
+        MySales_MyTaskSummary = 10098,
+        WorkFlowNode = 10099,
+        BBSModuleType = 10100,
+        CoMail = 10101,
+        OutMail = 10102,
+        OutCoMail = 10103,
+        WorkFlowInstance = WF_WorkFlowInstance,
+        WF_Node = WorkFlowNode,
+        CRMFee = Fee,
+        // 以下名称供 015/056/059/098/107/111/117 使用（按成员名存库，在上面的成员之后编号）
+        BBSCategory = 10104,
+        CoOpportunity = 10105,
+        MailMoudle = 10106,
+        MktSaleClue = 10107,
+        PubSetting = 10108,
+        Editor = 10109,
+        Log_Authority = 10110,
+        Weblead = 10111,
+        BID = 10112,
+        DELIVERY = 10113,
+        INVOICE = 10114,
+        ORDER = 10115,
+        SERVICE = 10116,
+        CrmConstantObj = 10117,
+        后台个性化设置 = 10118,
+        CUSTOM_REPORT_AUTHORIZATION = 10119,
+        BUDGET = 10120,
+        BUDGETADJUST = 10121,
+        PAYBACK = 10122,
+        PluginErrand = 10123,
+        PluginOverWork = 10124,
+        PluginWorkLeave = 10125,
+        ProjectPrice = 10126,
+        RETURNVISIT = 10127,
+        SALETARGET = 10128,
+        SALETARGETADJUST = 10129,
+        AccountsReceivableForm = 10130,
+        PaymentExpensesForm = 10131,
+        WorkPlanApply = 10132,
+        Campaign = 10133,
+        CoSetting = 10134,
+        Quote = 10135,
+        // 以下名称供 004/072（全文索引）使用，按成员名存入全文索引表（不用别名，以免改变上面成员的名称）
+        SaleTast = 10136,
+        TodoList = 10137,
+        Cost = 10138,
+        Cquote = 10139,
+        CarUse = 10140,
+        UsingCarApplication = 10141,
+        OfficeIn = 10142,
+        OfficeStorageIn = 10143,
+        OfficeOut = 10144,
+        OfficeStorageOut = 10145,
+        CrmGather = Gather,
+        GatherMoney = Gather,
+        LINKMAN = LinkMan,
+        INTERUNIT = Interunit,
+        WorkflowInstance = WF_WorkFlowInstance,
     }
 
     public enum CrmMsgReceiveMethod
@@ -996,6 +1125,8 @@ namespace ZalvoLio.Model
     {
         Employee = 0,
         Linkman = 1,
+        // 以下名称供 059 的用户管理使用（按成员名传入）
+        GeneralEmployee = 2,
     }
 
     public enum EvaluateType
@@ -1026,6 +1157,10 @@ namespace ZalvoLio.Model
         Signer = 2,
         ToSchedule = 3,
         Exector = 4,
+        // 以下名称供 056 的用户体验设置使用（在上面的成员之后编号）
+        Remark = 5,
+        WORKFLOW = 6,
+        MailMoudle_ShowMode = 7,
     }
 
     public enum FavoriteType
@@ -1181,6 +1316,8 @@ namespace ZalvoLio.Model
         NotBuild = 0,
         Building = 1,
         BuildCompleted = 2,
+        // 以下名称供 PubBusiness.FullSearch（081）使用
+        Success = BuildCompleted,
     }
 
     public enum FlowCoEmployeeType
@@ -1194,6 +1331,11 @@ namespace ZalvoLio.Model
         CC = 4,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Read = 5,
+        // 以下名称供 107 的流程协同人使用：审核人即审核，签收人即签收
+        Auditor = Check,
+        Signed = Sign,
+        Checker = Check,
+        Copyer = CC,
     }
 
     /// <summary>
@@ -1232,12 +1374,22 @@ namespace ZalvoLio.Model
         All = 8,
         Other = 9,
         Receive = 11,
+        MY = Myself,
+        CHECK = Check,
+        SIGN = Sign,
+        ALL = All,
+        MyFlow = Myself,
+        MyCheckFlow = Check,
+        MyReceiveFlow = Receive,
+        AllFlow = All,
     }
 
     public enum FlowUseType
     {
         Signatary = 1,
         Receiver = 2,
+        // 111 的论坛栏目执行人(CRM_BbsColumnCoEmployee.Style 存成员名)
+        Excutor = 3,
     }
 
     public enum FormDataType
@@ -1437,6 +1589,15 @@ namespace ZalvoLio.Model
         CoPrice = 196,
         CoService = 197,
         CoWorkFlow = 198,
+        // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
+        InterunitEmployee = 199,
+        Measurement = 200,
+        DocumentCategory = 201,
+        // 以下名称供 106/146 使用
+        Date = TextDate,
+        Number = TextNumeric,
+        htmleditor = HTML,
+        image = ImageInput,
     }
 
     public enum FormFieldType
@@ -1506,6 +1667,8 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         OtherView = 3,
         History = 4,
+        // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
+        InstallmentDate = 5,
     }
 
     /// <summary>
@@ -1522,6 +1685,13 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         收款单 = 67,
         付款单 = 68,
+        // 以下名称供 145 的 GMManagerDAL 使用
+        BillSale = Sell,
+        BillSaleBack = ReturnedSell,
+        BillBuy = Purchase,
+        BillBuyBack = ReturnedPurchase,
+        BillGathering = Income,
+        BillPayMent = Payment,
     }
 
     public enum GatherType

@@ -14,5 +14,10 @@ namespace ZalvoLio.Model
         public List<string> KeyWords { get; set; }
 
         public BbsTopicSearchTimeRange? SearchTimeRange { get; set; }
+
+        /// <summary>
+        /// 分类（类型）ID，全文检索存储过程的 @StyleTypeID 条件
+        /// </summary>
+        public string StyleTypeID { get; set; }
     }
 }

@@ -38,6 +38,12 @@ namespace ZalvoLio.Model
         Glorious = 16,
         SalesPower = 17,
         Supply = 18,
+        // 以下名称供 106/145 使用（在上面的成员之后编号）
+        AST = 19,
+        KIS = 20,
+        Generic = 21,
+        CH9 = 22,
+        CMIT = 23,
     }
 
     /// <summary>
@@ -106,6 +112,11 @@ namespace ZalvoLio.Model
         Info = 14,
         Guide = 15,
         Auto = 16,
+        // 以下名称供 PubBusiness.Email（144）使用：内部邮件通知，即 Normal（116 同处用 Normal）
+        Notify = Normal,
+        // 以下名称供 117 的会议/会议室消息使用（在上面的成员之后编号）
+        Tip = 17,
+        CommonMsg = 18,
     }
 
     /// <summary>
@@ -138,6 +149,9 @@ namespace ZalvoLio.Model
         LinkMan = 2,
         Schedule = 3,
         ServiceRemind = 4,
+        // 以下名称供 117 的会议/车辆提醒使用（在上面的成员之后编号）
+        Business = 5,
+        CoObject = 6,
     }
 
     /// <summary>
@@ -825,6 +839,8 @@ namespace ZalvoLio.Model
         IM_Sendable = 83,
         IM_SmsAutoSend = 84,
         群发短信权限 = 85,
+        // 以下名称供 PubBusiness.Email（144）使用（在上面的成员之后编号）
+        PublicEmail = 86,
     }
 
     /// <summary>
@@ -1114,6 +1130,26 @@ namespace ZalvoLio.Model
         TaskResultNotice = 102,
         TaskResultFeedBackNotice = 103,
         IphonePush = 104,
+        // 以下名称供 PubBusiness.Email（144）使用：内部邮件，即 Email（116 同处用 Email）
+        InsideMail = Email,
+        // 以下名称供 107/117 使用（消息来源按成员名存库，在上面的成员之后编号）
+        FLOWCAMPAIGNEXAMINE = 105,
+        FLOWORDEREXAMINE = 106,
+        FLOWQUOTEEXAMINE = 107,
+        FLOWCONTRACTEXAMINE = 108,
+        CarDriver = 109,
+        CRM_MEETROOM_SOURCE_TYPE = 110,
+        GatherResult = Gather,
+        FeeMessage = Fee,
+        ContractMessage = Contract,
+        PriceMessage = ProPrice,
+        ActivityMessage = Activity,
+        SalesTask = SaleTask,
+        MyTaskMessage = MyTask,
+        BudgetMessage = BudgetAudit,
+        BudgetAdjustMessage = BudgetAdjustAudit,
+        WorkFlowMessage = WorkFlow,
+        WorkFlowMsg = WorkFlow,
     }
 
     public enum ScheduleType
@@ -1222,6 +1258,13 @@ namespace ZalvoLio.Model
         SALEORDER = 71,
         JINHUODANHAO = 72,
         PURCHASEORDER = 73,
+        // 以下名称供 145 的 HHManagerDAL 使用（新成员在上面的成员之后编号）
+        销售出库 = Sell,
+        采购入库 = Purchase,
+        送货单 = 74,
+        收货单 = 75,
+        bt_加工发料 = 76,
+        sr_其他出库 = 77,
     }
 
     /// <summary>
@@ -1645,6 +1688,37 @@ namespace ZalvoLio.Model
         EditYearTaskTempl = 374,
         ConvertConference = 375,
         NotifyConference = 376,
+        // 以下名称供 059/098/111/117 使用（日志按成员名存库，在上面的成员之后编号）
+        CRM_CUSTOM_REPORT_AUTHORIZATION = 377,
+        CategoryMoveAndMerge = 378,
+        CreateBBSCategory = 379,
+        CreateSystemTemplateSalaryBill = 380,
+        DeleteBBSCategory = 381,
+        ModifyOrderSetting = 382,
+        STOP = 383,
+        Save = 384,
+        Setting = 385,
+        UPDATE = 386,
+        UpdateBBSCategory = 387,
+        删除编辑器模版 = 388,
+        添加编辑器模版 = 389,
+        编辑编辑器模版 = 390,
+        Export = DataExport,
+        Delete = DelData,
+        DELETE = DelData,
+        Modify = Edit,
+        MODIFY = Edit,
+        UpDate = Edit,
+        ADD = Add,
+        Create = Add,
+        Insert = Add,
+        New = Add,
+        Remove = DelData,
+        MarkRemove = MakeDelFlag,
+        ExportData = DataExport,
+        Exported = DataExport,
+        BatchExport = DataExport,
+        BATCHEXPORT = DataExport,
     }
 
     /// <summary>
@@ -1683,6 +1757,8 @@ namespace ZalvoLio.Model
         ALL = -1,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         CS = PCClient,
+        // 059 的登录硬件绑定：未绑定硬件、只凭用户名登录（无终端标志）
+        用户名 = NULL,
     }
 
     public enum MailType
@@ -1698,6 +1774,15 @@ namespace ZalvoLio.Model
         SendFailed = -2,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         ReadyToSend = 15,
+        // 以下名称供 PubBusiness.Email（144）使用（新成员在上面的成员之后编号）
+        SendMail = Send,
+        Box = Send,
+        ReceivedMail = Reveive,
+        Receive = Reveive,
+        Drafts = Draft,
+        FailSendMail = SendFailed,
+        SendWaitMail = ReadyToSend,
+        SecrecySendMail = 16,
     }
 
     public enum MetroShowType
@@ -2051,6 +2136,9 @@ namespace ZalvoLio.Model
         Custom = 5,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         年 = 6,
+        // 以下名称供 117 的会议/车辆提醒使用：准时提醒一次即只提醒一次，每年一次即按年
+        OnTime = OnlyOne,
+        OncePerYear = Year,
     }
 
     public enum SMSProviderType
@@ -2123,6 +2211,7 @@ namespace ZalvoLio.Model
         noend = 3,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Day = 4,
+        Self = self,
     }
 
     public enum SendStatusType
@@ -2168,7 +2257,17 @@ namespace ZalvoLio.Model
         /// </summary>
         NotSigned = 0,
         Signed = 1,
-        Cancel = 2
+        Cancel = 2,
+        // 以下名称供 118/142 的签收人状态使用：未处理/继续即未签收，签收
+        OK = Signed,
+        Sign = Signed,
+        UnSign = NotSigned,
+        UnHandle = NotSigned,
+        Continue = NotSigned,
+        // 以下名称供 117 的单据使用：未签收
+        NotActionState = NotSigned,
+        // 以下名称供 139（OA 旧版）的单据使用：未签收
+        NotSign = NotSigned,
     }
 
     public enum SignInRageType
@@ -2194,7 +2293,9 @@ namespace ZalvoLio.Model
     {
         SignBefore = 0,
         Signing = 1,
-        SignPass = 2
+        SignPass = 2,
+        NotSign = SignBefore,
+        Unsigned = SignBefore,
     }
 
     public enum SmsTemplateCoObject

@@ -32,6 +32,12 @@ namespace ZalvoLio.Model
                 this.SMTPServer = reader.ReadString("SMTPServer");
                 this.UserName = reader.ReadString("UserName");
                 this.UserPwd = reader.ReadString("UserPwd");
+                this.EnabledPOP3SL = reader.ReadBool("EnabledPOP3SL") ?? false;
+                this.EnabledSMPTSL = reader.ReadBool("EnabledSMPTSL") ?? false;
+                this.Authenticate = reader.ReadBool("Authenticate") ?? false;
+                this.AuthUuserName = reader.ReadString("AuthUuserName");
+                this.AuthPwd = reader.ReadString("AuthPwd");
+                this.IsHelo = reader.ReadBool("IsHelo") ?? false;
             }
         }
 
@@ -56,5 +62,35 @@ namespace ZalvoLio.Model
         public string UserName { get; set; }
 
         public string UserPwd { get; set; }
+
+        /// <summary>
+        /// POP3 是否使用 SSL
+        /// </summary>
+        public bool EnabledPOP3SL { get; set; }
+
+        /// <summary>
+        /// SMTP 是否使用 SSL
+        /// </summary>
+        public bool EnabledSMPTSL { get; set; }
+
+        /// <summary>
+        /// 发信是否需要身份验证（为 false 时验证用户名和密码保存为空）
+        /// </summary>
+        public bool Authenticate { get; set; }
+
+        /// <summary>
+        /// 身份验证用户名（为空时取登录用户名）
+        /// </summary>
+        public string AuthUuserName { get; set; }
+
+        /// <summary>
+        /// 身份验证密码
+        /// </summary>
+        public string AuthPwd { get; set; }
+
+        /// <summary>
+        /// 发信时是否用 HELO 问候
+        /// </summary>
+        public bool IsHelo { get; set; }
     }
 }

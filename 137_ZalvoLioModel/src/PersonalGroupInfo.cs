@@ -60,5 +60,10 @@ namespace ZalvoLio.Model
         /// 引用该分组的类型列表
         /// </summary>
         public string GroupTypeLstName { get; set; }
+
+        /// <summary>
+        /// 引用该分组的类型列表(逗号分隔的类型值，保存时去掉末尾逗号)
+        /// </summary>
+        public string GroupTypeLst { get; set; }
     }
 }

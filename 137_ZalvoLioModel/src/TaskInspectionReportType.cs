@@ -62,5 +62,8 @@ namespace ZalvoLio.Model
         周 = 9,
         DayAssess = 10,
         WeekAssess = 11,
+        WEEK = Week,
+        DAY = Day,
+        MONTH = Month,
     }
 }

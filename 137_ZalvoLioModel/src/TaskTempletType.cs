@@ -34,5 +34,10 @@ namespace ZalvoLio.Model
         quarter = 10,
         year = 11,
         day = 12,
+        // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
+        Common = 13,
+        Gather = 14,
+        SalesRegister = 15,
+        SalesTask = 16,
     }
 }

@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Data;
 using ZalvoLio.Model;
+using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.OA
 {

@@ -1,6 +1,8 @@
 using ZalvoLio.Model;
 using System;
 using System.Data;
+using ZalvoLio.Common.DataReader;
+using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.OA
 {

@@ -7,7 +7,7 @@ namespace ZalvoLio.OA
     /// <summary>
     /// Filter for the vehicle list; paging comes from the base filter.
     /// </summary>
-    public class CarFilter : ZalvoLio.BLL.FilterBaseWithPager
+    public class CarFilter : ZalvoLio.Model.FilterBaseWithPager
     {
         public String  State { get; set; }
     }

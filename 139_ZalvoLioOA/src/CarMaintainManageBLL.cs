@@ -8,6 +8,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using Resources = ZalvoLio.Common.Resources;
+using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.OA
 {
@@ -275,7 +276,7 @@ namespace ZalvoLio.OA
 
                 // The subject labels any MaintainType other than Maintain as annual inspection.
                 this.Subject = string.Format("{0} 于 {1} 创建的{2}单"
-                                            , this.CreatorName, this.CreateTime.ToCRMDateTime(false), this.MaintainType==CarMaintainType.Maintain?"维修":"年检"
+                                            , this.CreatorName, CRMBusinessUtil.ToCRMDateTime(this.CreateTime, false), this.MaintainType==CarMaintainType.Maintain?"维修":"年检"
                                             );
 
                 // The execution state is decided in this order: cancelled, then not passed check,

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System;
 using System.Data;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Model;
+using ZalvoLio.Common.DataReader;
+using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.OA
 {
@@ -122,7 +125,7 @@ namespace ZalvoLio.OA
             // enum's default value, not Unknow.
             if(row !=null)
             {
-                var reader = Model.DbFieldReaderFactory.CreateReader(row);
+                var reader = DbFieldReaderFactory.CreateReader(row);
                 this.Id = reader.ReadInt("Id");
                  Subject = reader.ReadString("Subject");
                   MeetRoomId = reader.ReadInt("MeetRoomId");
@@ -169,7 +172,7 @@ namespace ZalvoLio.OA
 
                   // The display name follows the computed state, so it must be set after the
                   // branches above.
-                  MeetExecuteStateName = MeetExecuteState.GetNamedEnumItemDisplayName();
+                  MeetExecuteStateName = EnumNameConvert.GetNamedEnumItemDisplayName(MeetExecuteState);
 
                   RemindEnable = reader.ReadBool("RemindEnable") ?? false;
                   OfflineSendSms = reader.ReadBool("OfflineSendSms") ?? false;
@@ -182,7 +185,7 @@ namespace ZalvoLio.OA
     /// <summary>
     /// 会议过滤条件
     /// </summary>
-    public class MeetFilter : BLL.FilterBaseWithPager
+    public class MeetFilter : Model.FilterBaseWithPager
     {
         public DateTime? StartTime { get; set; }
         public DateTime? EndTime { get; set; }

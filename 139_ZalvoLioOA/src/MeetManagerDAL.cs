@@ -9,6 +9,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Model;
 using ZalvoLio.DAL;
 using ZalvoLio.BLL;
 

@@ -3,6 +3,8 @@ using ZalvoLio.Common.Resources;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using ZalvoLio.Common.DataReader;
+using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.OA
 {

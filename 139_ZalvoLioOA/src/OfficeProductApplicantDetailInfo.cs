@@ -4,6 +4,7 @@ using ZalvoLio.BLL;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.OA
 {

@@ -8,6 +8,7 @@ using ZalvoLio.Model;
 using ZalvoLio.DAL;
 
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.OA
 {

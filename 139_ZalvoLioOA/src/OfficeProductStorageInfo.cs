@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlTypes;
 using ZalvoLio.Model;
+using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.OA
 {

@@ -6,6 +6,7 @@ using System.Data.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 
 namespace ZalvoLio.OA

@@ -6,6 +6,7 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using Resources = ZalvoLio.Common.Resources;
+using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.OA
 {

@@ -3,6 +3,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
+using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.OA
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using System.Data;

@@ -7,8 +7,6 @@ using ZalvoLio.Common;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.SqlClient;
 using ZalvoLio.Common.DataReader;
-using ZalvoLio.Common.DataWriter;
-using ZalvoLio.Common.Paging;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;

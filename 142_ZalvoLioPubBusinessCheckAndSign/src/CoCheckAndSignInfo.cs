@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ZalvoLio.Common;
-using ZalvoLio.Common.BaseClass;
 using System.Data;
 using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Util;

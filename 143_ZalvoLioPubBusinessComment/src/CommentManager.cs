@@ -2,6 +2,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
+using ZalvoLio.Comment;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,7 @@
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
+using ZalvoLio.Comment;
 using System;
 using System.Collections.Generic;
 using System.Data;

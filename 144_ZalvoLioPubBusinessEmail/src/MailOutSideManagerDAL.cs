@@ -12,6 +12,7 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
+using ZalvoLio.Frame.BehindTask;
 namespace ZalvoLio.PubBusiness.Email
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Data;
 using System.Data.Common;
-using ZalvoLio.Common.DataHelper;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common;

@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.Common;
 using ZalvoLio.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Model;

@@ -1,5 +1,5 @@
 using System;
-using ZalvoLio.Common.Exceptions;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.FullIndex

@@ -17,5 +17,15 @@ namespace ZalvoLio.Common.DataReader
         {
             return new SqlDbFieldReader(row).ReadDouble(fieldName);
         }
+
+        public static int? ReadInt(this DataRow row, string fieldName)
+        {
+            return new SqlDbFieldReader(row).ReadInt(fieldName);
+        }
+
+        public static System.DateTime? ReadDateTime(this DataRow row, string fieldName)
+        {
+            return new SqlDbFieldReader(row).ReadDateTime(fieldName);
+        }
     }
 }

@@ -354,5 +354,21 @@ namespace ZalvoLio.Common.Util
         GeneralContactParam2 = 108,
         Tag = 109,
         AssignOwnerByMySubordinate = 110,
+        // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
+        Color = 111,
+        MailBizAdminDefaultFolder = 112,
+        ProArchitecture = 113,
+        ProColleagueDivision = 114,
+        ProColleagueType = 115,
+        ProCreateOrgScale = 116,
+        ProCustomerNature = 117,
+        SolutionTypeStyle = 118,
+        TaskType = 119,
+        CustomerType = 120,
+        ActionType = 121,
+        ExpenseType = 122,
+        Region = 123,
+        // 员工类型：110 的EnumManager与122 的控件用此名，CRMGetEnum用EmployStyle，同是表CRM_EmployeeStyle
+        EmployeeStyle = EmployStyle,
     }
 }

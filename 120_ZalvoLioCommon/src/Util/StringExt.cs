@@ -50,6 +50,26 @@ namespace ZalvoLio.Common.Util
         }
 
         /// <summary>
+        /// 是否含有指定的HTML标签(不分大小写)，如 new[] { "table" } 时含"&lt;table"即为true；
+        /// null或空文本为false.
+        /// </summary>
+        public static bool IncludeSpecifyHtml(this string str, string[] tagNames)
+        {
+            if (string.IsNullOrEmpty(str) || tagNames == null)
+            {
+                return false;
+            }
+            foreach (string tag in tagNames)
+            {
+                if (!string.IsNullOrWhiteSpace(tag) && Regex.IsMatch(str, @"<\s*" + Regex.Escape(tag.Trim()) + @"\b", RegexOptions.IgnoreCase))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// 去除换行: CR and LF are removed. Null or empty text is returned as is.
         /// </summary>
         public static string ClearLine(this string str)

@@ -7,18 +7,14 @@ using System.Data.SqlClient;
 using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
-using ZalvoLio.BaseClass.Logging;
-using ZalvoLio.BaseClass.Config;
 
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Utils;
 
 using ZalvoLio.ERP.Plugin;
 
 using ZalvoLio.Model;
-using ZalvoLio.Model.GlobalVar;
 
 namespace ZalvoLio.PubBusiness.ERP
 {

@@ -10,7 +10,7 @@ namespace ZalvoLio.PubBusiness.ERP
     /// <summary>
     /// K3销售系统专用的数据层
     /// </summary>
-    public class K3ManagerDAL : ErpDalBase
+    public partial class K3ManagerDAL : ErpDalBase
     {
         #region 用友通相关方法
         /// <summary>

@@ -910,7 +910,7 @@ namespace ZalvoLio.PubBusiness.ERP
                 {
                     foreach (DataRow row in table.Rows)
                     {
-                        array.Add(new RENMETRABillJie(row, billtype));
+                        array.Add(new RENMETRABillJie(row, (RENMETRABillType)billtype));
                     }
                 }
 

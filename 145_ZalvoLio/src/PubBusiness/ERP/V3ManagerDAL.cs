@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Data.Common;
-using ZalvoLio.Common.ExceptionMonitor;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.ERP.Plugin;

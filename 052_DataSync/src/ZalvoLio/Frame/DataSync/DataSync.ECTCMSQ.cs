@@ -4,7 +4,6 @@ using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using ZalvoLio.Frame.DataSync;
-using ZalvoLio.Frame.Common.SecurityHelper;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 
 namespace ZalvoLio.Frame.DataSync
@@ -25,7 +24,9 @@ namespace ZalvoLio.Frame.DataSync
         GJPCW1401001,
         GJPCW1451001,
         GJPCW1481001,
-        GJPCW1581001
+        GJPCW1581001,
+        GMT3_55, //GM-T3 5.5 版 (022's CrmErpDataSync)
+        GM_68 //GM 6.8 版 (022's CrmErpDataSync)
     };
 }
 
