@@ -12,6 +12,7 @@ using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.Business.SystemManage;
 using System.IO;
+using Newtonsoft.Json;
 using ZalvoLio.Business.Flow;
 
 

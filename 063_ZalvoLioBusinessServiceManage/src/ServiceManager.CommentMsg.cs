@@ -5,6 +5,7 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.CommonBusiness;
+using ZalvoLio.PubBusiness.CoObject;
 
 namespace ZalvoLio.Business.ServiceManage
 {

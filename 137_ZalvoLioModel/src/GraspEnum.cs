@@ -1150,6 +1150,8 @@ namespace ZalvoLio.Model
         BudgetAdjustMessage = BudgetAdjustAudit,
         WorkFlowMessage = WorkFlow,
         WorkFlowMsg = WorkFlow,
+        ServiceFee = ServiceFeeAudit,
+        CustomerNotification = 客户提醒,
     }
 
     public enum ScheduleType

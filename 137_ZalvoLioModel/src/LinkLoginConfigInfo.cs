@@ -20,7 +20,7 @@ namespace ZalvoLio.Model
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
 
-                this.Id = reader.ReadInt("ID") ?? 0;
+                this.Id = reader.ReadInt("ID");
                 this.LinkerTypeID = reader.ReadString("LinkerTypeID");
                 this.LinkerName = reader.ReadString("LinkerName");
                 this.InterunitTypeID = reader.ReadString("InterunitTypeID");
@@ -37,7 +37,7 @@ namespace ZalvoLio.Model
             }
         }
 
-        public int Id { get; set; }
+        public int? Id { get; set; }
 
         /// <summary>联系人</summary>
         public string LinkerTypeID { get; set; }
