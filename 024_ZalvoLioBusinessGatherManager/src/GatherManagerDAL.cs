@@ -249,7 +249,7 @@ namespace ZalvoLio.Business.GatherManager
         /// <param name="pageSize">每页多少行</param>
         /// <param name="returnAll">是否返回全部条目</param>
         /// <returns>收款列表</returns>
-        public DataTable GetAllMyGatherList(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll, bool isTotal)
+        public DataTable GetAllMyGatherList(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll, bool isTotal = false)
         {
             try
             {
@@ -308,7 +308,7 @@ namespace ZalvoLio.Business.GatherManager
         /// <param name="pageSize">每页多少行</param>
         /// <param name="returnAll">是否返回全部条目</param>
         /// <returns>收款列表</returns>
-        public DataTable GetGatherListMineCheck(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll, bool isTotal)
+        public DataTable GetGatherListMineCheck(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll, bool isTotal = false)
         {
             try
             {
@@ -359,7 +359,7 @@ namespace ZalvoLio.Business.GatherManager
         /// <param name="pageSize">每页多少行</param>
         /// <param name="returnAll">是否返回全部条目</param>
         /// <returns>收款列表</returns>
-        public DataTable GetGatherListMineSign(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll,bool isTotal)
+        public DataTable GetGatherListMineSign(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll,bool isTotal = false)
         {
             try
             {
@@ -405,7 +405,7 @@ namespace ZalvoLio.Business.GatherManager
         /// <summary>
         /// 获得我的收款列表
         /// </summary>
-        public DataTable SelectMyList(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll, bool isTotal)
+        public DataTable SelectMyList(GatherBaseFilter search, int pageIndex, int pageSize, int returnAll, bool isTotal = false)
         {
             // Unlike the other lists, no creator filter is sent here.
             try

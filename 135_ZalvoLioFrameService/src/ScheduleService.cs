@@ -67,9 +67,10 @@ namespace ZalvoLio.Frame.Service
             // Quartz cron fields are seconds, minutes, hours, day of month, month, day of week;
             // "0/30 * * * * ?" fires at seconds 0 and 30 of every minute.
             ITrigger trigger = TriggerBuilder.Create().StartNow().WithCronSchedule("0/30 * * * * ?").ForJob(job).Build();
-            s.ScheduleJob(job, trigger);
+            s.ScheduleJob(job, trigger).GetAwaiter().GetResult();
 
 
+#if DATASYNC_JOB // the ERP data-sync job (087) comes with the DataSync parts; define DATASYNC_JOB when they are in the library
             //CRM和ERP数据同步处理作业，每分钟执行一次
 
             IJobDetail jobDataSync = JobBuilder.Create<DataSyncJobNew>()
@@ -79,7 +80,8 @@ namespace ZalvoLio.Frame.Service
 
             // 触发器。
             ITrigger triggeruDataSync = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/1 * * * ?").ForJob(jobDataSync).Build();
-            s.ScheduleJob(jobDataSync, triggeruDataSync);
+            s.ScheduleJob(jobDataSync, triggeruDataSync).GetAwaiter().GetResult();
+#endif
 
 
             //全文索引任务，每两分钟执行一次
@@ -90,7 +92,7 @@ namespace ZalvoLio.Frame.Service
 
             // 触发器。
             ITrigger triggerFullIndex = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/2 * * * ?").ForJob(jobFullIndex).Build();
-            s.ScheduleJob(jobFullIndex, triggerFullIndex);
+            s.ScheduleJob(jobFullIndex, triggerFullIndex).GetAwaiter().GetResult();
 
             //收取邮件的任务，每隔两分钟执行一次
             IJobDetail jobCheckMail = JobBuilder.Create<CheckMailJob>()
@@ -98,7 +100,7 @@ namespace ZalvoLio.Frame.Service
                 .UsingJobData("zalvolio_ConfigFile", ConfigFile).UsingJobData("zalvolio_DisableSMS", false)
                 .Build();
             ITrigger triggerCheckMail = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/2 * * * ?").ForJob(jobCheckMail).Build();
-            s.ScheduleJob(jobCheckMail, triggerCheckMail);
+            s.ScheduleJob(jobCheckMail, triggerCheckMail).GetAwaiter().GetResult();
 
             //发送离线消息，每隔30秒执行一次
             IJobDetail jobSendOfflineMsg = JobBuilder.Create<SendSmsMsgJob>()
@@ -106,14 +108,16 @@ namespace ZalvoLio.Frame.Service
                 .UsingJobData("zalvolio_ConfigFile", ConfigFile).UsingJobData("zalvolio_DisableSMS", true)
                 .Build();
             ITrigger triggerSsendOfflineMsg = TriggerBuilder.Create().StartNow().WithCronSchedule("0/30 * * * * ?").ForJob(jobSendOfflineMsg).Build();
-            s.ScheduleJob(jobSendOfflineMsg, triggerSsendOfflineMsg);
+            s.ScheduleJob(jobSendOfflineMsg, triggerSsendOfflineMsg).GetAwaiter().GetResult();
 
+#if WEIXIN_REMIND_JOB // its sender WeiXinSendOfflineMsg is in no file; define WEIXIN_REMIND_JOB when it is in the library
             IJobDetail jobSendRemindMsg = JobBuilder.Create<SendRemindWeiXinMsgJob>()
                   .WithIdentity(string.Format("{0}--{1}", "发送提醒(Remind)微信消息", jobname), "[发送提醒(Remind)微信消息]")
                 .UsingJobData("zalvolio_ConfigFile", ConfigFile).UsingJobData("zalvolio_DisableSMS", false)
                 .Build();
             ITrigger triggerSendRemindMsg = TriggerBuilder.Create().StartNow().WithCronSchedule("0/30 * * * * ?").ForJob(jobSendRemindMsg).Build();
-            s.ScheduleJob(jobSendRemindMsg, triggerSendRemindMsg);
+            s.ScheduleJob(jobSendRemindMsg, triggerSendRemindMsg).GetAwaiter().GetResult();
+#endif
 
             //版本自动更新检查，每分钟执行一次
             IJobDetail jobCheckNewVersion = JobBuilder.Create<CheckNewVersionJob>()
@@ -121,7 +125,7 @@ namespace ZalvoLio.Frame.Service
                 .UsingJobData("zalvolio_ConfigFile", ConfigFile).UsingJobData("zalvolio_DisableSMS", false)
                 .Build();
             ITrigger triggerCheckNewVersion = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/1 * * * ?").ForJob(jobCheckNewVersion).Build();
-            s.ScheduleJob(jobCheckNewVersion, triggerCheckNewVersion);
+            s.ScheduleJob(jobCheckNewVersion, triggerCheckNewVersion).GetAwaiter().GetResult();
 
             //生成微信提醒消息，每天凌晨1点执行一次
             IJobDetail jobMakeSystemWeiXinMessage = JobBuilder.Create<MakeSystemWeiXinMessageJob>()
@@ -131,7 +135,7 @@ namespace ZalvoLio.Frame.Service
             // "0 0 1 * * ?" fires once a day at 01:00:00; StartNow only sets the earliest start,
             // it does not cause an immediate run.
             ITrigger triggerMakeSystemWeiXinMessage = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0 1 * * ?").ForJob(jobMakeSystemWeiXinMessage).Build();
-            s.ScheduleJob(jobMakeSystemWeiXinMessage, triggerMakeSystemWeiXinMessage);
+            s.ScheduleJob(jobMakeSystemWeiXinMessage, triggerMakeSystemWeiXinMessage).GetAwaiter().GetResult();
 
             //生成服务收费预警消息，每天中午12点执行一次
             IJobDetail jobSendMaintainWarningMessageJob = JobBuilder.Create<SendServiceFeeWarningMsgJob>()
@@ -139,7 +143,7 @@ namespace ZalvoLio.Frame.Service
                 .UsingJobData("zalvolio_ConfigFile", ConfigFile).UsingJobData("zalvolio_DisableSMS", true)
                 .Build();
             ITrigger triggerSendMaintainWarningMessageJob = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0 12 * * ?").ForJob(jobSendMaintainWarningMessageJob).Build();
-            s.ScheduleJob(jobSendMaintainWarningMessageJob, triggerSendMaintainWarningMessageJob);
+            s.ScheduleJob(jobSendMaintainWarningMessageJob, triggerSendMaintainWarningMessageJob).GetAwaiter().GetResult();
 
 
             //帮我吧方面的作业，每10分钟执行一次
@@ -149,7 +153,7 @@ namespace ZalvoLio.Frame.Service
                   .Build();
             // "0 0/10 * * * ?" fires at minutes 0, 10, 20 … 50 of every hour.
             ITrigger triggerBangWoBa = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/10 * * * ?").ForJob(jobBangWoBa).Build();
-            s.ScheduleJob(jobBangWoBa, triggerBangWoBa);
+            s.ScheduleJob(jobBangWoBa, triggerBangWoBa).GetAwaiter().GetResult();
 
 
 
@@ -226,7 +230,7 @@ namespace ZalvoLio.Frame.Service
             // is never created and the start fails.
             GetConfig();
             ISchedulerFactory sf = new StdSchedulerFactory();
-            Scheduler = sf.GetScheduler();
+            Scheduler = sf.GetScheduler().GetAwaiter().GetResult();
             // With crmjobs.xml present, one job suite and one set of workers is built per listed
             // item; with only setup.config, a single suite runs on that file.
             if (!isDefault)
@@ -268,11 +272,11 @@ namespace ZalvoLio.Frame.Service
            .UsingJobData("zalvolio_JobFile", jobfile).UsingJobData("zalvolio_JobFileDefault", isDefault)
                .Build();
             ITrigger triggerAutoUpgrade = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/1 * * * ?").ForJob(jobAutoUpgrade).Build();
-            Scheduler.ScheduleJob(jobAutoUpgrade, triggerAutoUpgrade);
+            Scheduler.ScheduleJob(jobAutoUpgrade, triggerAutoUpgrade).GetAwaiter().GetResult();
 
             // Jobs are all registered before Start; the workers start only after the scheduler is
             // running.
-            Scheduler.Start();
+            Scheduler.Start().GetAwaiter().GetResult();
             StartAllAnnexPreview();
             StartAllAudioTransfer();
             StartAllAudioTransferPreview();
@@ -285,7 +289,7 @@ namespace ZalvoLio.Frame.Service
             // Shutdown(true) waits for running jobs to finish before returning, so a stop can take
             // as long as the slowest job in progress.
             if (Scheduler != null)
-                Scheduler.Shutdown(true);
+                Scheduler.Shutdown(true).GetAwaiter().GetResult();
             // All fields are reset to null so StartService can rebuild everything from scratch on
             // restart, continue or custom command.
             Scheduler = null;
@@ -442,7 +446,7 @@ namespace ZalvoLio.Frame.Service
         }
         private static void serviceUninstall()
         {
-            ZalvoLio.Frame.Service.Installation.DirectServiceInstaller installer = new ZalvoLio.Frame.Service.Installation.DirectServiceInstaller();
+            ZalvoLio.IMServer.Installation.DirectServiceInstaller installer = new ZalvoLio.IMServer.Installation.DirectServiceInstaller();
             try
             {
                 if (installer.UnInstallService(ServiceConst.ServiceInfo.ScheduleTaskServiceName))
@@ -462,7 +466,7 @@ namespace ZalvoLio.Frame.Service
         }
         private static void serviceInstall()
         {
-            ZalvoLio.Frame.Service.Installation.DirectServiceInstaller installer = new ZalvoLio.Frame.Service.Installation.DirectServiceInstaller();
+            ZalvoLio.IMServer.Installation.DirectServiceInstaller installer = new ZalvoLio.IMServer.Installation.DirectServiceInstaller();
             // The " /s" suffix makes the registered service command line enter runService when the
             // service is started.
             string servAssemblyFile = Assembly.GetExecutingAssembly().Location + " /s";
