@@ -16,6 +16,7 @@ using ZalvoLio.Common;
 using System.IO;
 using ZalvoLio.Frame.WeixinQYH.Model;
 using ZalvoLio.Frame.Http;
+using CrmLogger = ZalvoLio.Frame.Log.CrmLogger;
 
 namespace ZalvoLio.Business.WeiXinManage
 {
@@ -573,13 +574,13 @@ namespace ZalvoLio.Business.WeiXinManage
                 // Message types other than Txt, Img and File are skipped and still report success.
                 switch (msg.IMMessageType)
                 {
-                    case IMMessageType.Txt:
+                    case IMMessageType.TxtMessage:
                         SendMessageToWX_TxtMessage(msg);
                         break;
-                    case IMMessageType.Img:
+                    case IMMessageType.ImageMessage:
                         SendMessageToWX_ImgMessage(msg);
                         break;
-                    case IMMessageType.File:
+                    case IMMessageType.FileMessage:
                         SendMessageToWX_FileMessage(msg);
                         break;
                     default:
@@ -644,7 +645,7 @@ namespace ZalvoLio.Business.WeiXinManage
             // Content holds XML for a CrmImFileMsgInfo that carries the media id of a file already
             // uploaded. If the XML does not match that type, the cast yields null and the next
             // access throws.
-            CrmImFileMsgInfo crmImFileMsgInfo = XmlUtil.Deserialize(typeof(CrmImFileMsgInfo), msg.Content) as CrmImFileMsgInfo;
+            CrmImFileMsgInfo crmImFileMsgInfo = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Get(msg.Content);
             weiXinIMSendMessageFile.file = new WeiXinIMSendMessageFileItem()
             {
                 media_id = crmImFileMsgInfo.MediaId
@@ -671,7 +672,7 @@ namespace ZalvoLio.Business.WeiXinManage
             };
             Utility.SetValueByRef(weiXinIMSendMessageImage, "msgtype", "image");
             weiXinIMSendMessageImage.sender = msg.SenderTypeID;
-            CrmImFileMsgInfo crmImFileMsgInfo = XmlUtil.Deserialize(typeof(CrmImFileMsgInfo), msg.Content) as CrmImFileMsgInfo;
+            CrmImFileMsgInfo crmImFileMsgInfo = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Get(msg.Content);
             weiXinIMSendMessageImage.image = new WeiXinIMSendMessageImageItem()
             {
                 media_id = crmImFileMsgInfo.MediaId
@@ -805,7 +806,7 @@ namespace ZalvoLio.Business.WeiXinManage
             }
 
             //2.检查退群员是否存在企业
-            WeiXinErrResult oop_user = WeiXinUserManager.getSingleUser(IMApp.AccessToken.Access_Token, msg.op_user);
+            WeiXinUserResult oop_user = WeiXinUserManager.getSingleUser(IMApp.AccessToken.Access_Token, msg.op_user);
             // An unknown quitting user is also ignored without any error.
             if (oop_user.errcode != 0)
             {
@@ -890,7 +891,7 @@ namespace ZalvoLio.Business.WeiXinManage
             // uploaded as a generic file.
             if (picExts.Contains(fileExt.ToLower()))
             {
-                mateType = WeiXinMaterialType.imgage;
+                mateType = WeiXinMaterialType.image;
             }
             else
             {

@@ -256,7 +256,7 @@ namespace ZalvoLio.Business.WeiXinManage
                     {
                         //相同的微信应用去掉
                         //处理发起会话一个应用的情况
-                        if (existsApp.IndexOf(item.WeiXinAppKey) == -1 || item.WeiXinAppType == AppType.AppMessage)
+                        if (existsApp.IndexOf(item.WeiXinAppKey) == -1 || item.WeiXinAppType == AppType.HtmlApp)
                         {
                             // The counter rises once per emitted block, so every DECLARE in the
                             // single batch gets its own name, such as @id3 and @appid3. T-SQL
@@ -276,7 +276,7 @@ namespace ZalvoLio.Business.WeiXinManage
                             // A Message app is marked as handled (1); every other type gets 0.
                             // AppHome is filled only for AppMessage apps, which use the callback
                             // action.
-                            sql.AppendLine(string.Format(@"INSERT INTO CRM_WeiXinApp(AppID,AppName,AppDesscription,AppLogic,AppToken,AppEncodingAESKey,AppKey,CorpID,AppType,DefaultCallBackAction,ReleaseMenu,AppSecret,isWeiXinMessageHandled,AppHome,Controller)VALUES(0,'{0}','','{1}','','','{2}','',{3},'{4}',1,null,{5},'{6}','{7}')", item.WeiXinAppName, item.WeiXinAppLogic, item.WeiXinAppKey, (int)item.WeiXinAppType, item.WeiXinAppCallBackAction, item.WeiXinAppType == AppType.Message ? 1 : 0, item.WeiXinAppType == AppType.AppMessage ? item.WeiXinAppCallBackAction : string.Empty, item.WeiXinAppController));
+                            sql.AppendLine(string.Format(@"INSERT INTO CRM_WeiXinApp(AppID,AppName,AppDesscription,AppLogic,AppToken,AppEncodingAESKey,AppKey,CorpID,AppType,DefaultCallBackAction,ReleaseMenu,AppSecret,isWeiXinMessageHandled,AppHome,Controller)VALUES(0,'{0}','','{1}','','','{2}','',{3},'{4}',1,null,{5},'{6}','{7}')", item.WeiXinAppName, item.WeiXinAppLogic, item.WeiXinAppKey, (int)item.WeiXinAppType, item.WeiXinAppCallBackAction, item.WeiXinAppType == AppType.MessageApp ? 1 : 0, item.WeiXinAppType == AppType.HtmlApp ? item.WeiXinAppCallBackAction : string.Empty, item.WeiXinAppController));
                             // The new row's identity is captured here so the menu inserts below
                             // can point at it.
                             sql.AppendLine(string.Format("SET {0}=SCOPE_IDENTITY()", temp));

@@ -47,5 +47,25 @@ namespace ZalvoLio.Common.Util
                 return writer.ToString();
             }
         }
+
+        /// <summary>
+        /// 按属性名给对象赋值，属性的 set 可以是非公开的（如消息类只在构造时设定的 msgtype）；
+        /// 值按属性类型转换（枚举按名称解析）。没有该属性时抛出 ArgumentException。
+        /// </summary>
+        public static void SetValueByRef(object obj, string propertyName, object value)
+        {
+            var property = obj.GetType().GetProperty(propertyName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (property == null)
+            {
+                throw new System.ArgumentException(propertyName);
+            }
+            object converted = value;
+            if (value != null && !property.PropertyType.IsInstanceOfType(value))
+            {
+                System.Type target = System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                converted = target.IsEnum ? System.Enum.Parse(target, value.ToString(), true) : System.Convert.ChangeType(value, target);
+            }
+            property.SetValue(obj, converted, null);
+        }
     }
 }
