@@ -130,7 +130,7 @@ namespace ZalvoLio.Tool.QuartzJob
                                 }
                                 break;
                             case ZalvoLio.Frame.DataSync.DataSyncType.RENMETRA:
-                                sync = new ZalvoLio.Frame.DataSync.RENMETRA(crm.DbConnectionStr, crm.ErpDbConnectionStr);
+                                sync = new global::CrmErpDataSync2(crm.DbConnectionStr, crm.ErpDbConnectionStr);
                                 if (sync.ProductVerIsOK(out errmsg))
                                 {
                                     sync.Synchronization(Direction, CRMType, NodeType, Object, Dep, out errmsg, out ErrCode, 0);
@@ -141,7 +141,7 @@ namespace ZalvoLio.Tool.QuartzJob
                                 }
                                 break;
                             case ZalvoLio.Frame.DataSync.DataSyncType.GM:
-                                sync = new ZalvoLio.Frame.DataSync.GM(crm.DbConnectionStr, crm.ErpDbConnectionStr);
+                                sync = new global::CrmErpDataSync(crm.DbConnectionStr, crm.ErpDbConnectionStr);
                                 if (sync.ProductVerIsOK(out errmsg))
                                 {
                                     sync.Synchronization(Direction, CRMType, NodeType, Object, Dep, out errmsg, out ErrCode, 0);

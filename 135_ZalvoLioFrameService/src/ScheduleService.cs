@@ -70,7 +70,6 @@ namespace ZalvoLio.Frame.Service
             s.ScheduleJob(job, trigger).GetAwaiter().GetResult();
 
 
-#if DATASYNC_JOB // the ERP data-sync job (087) comes with the DataSync parts; define DATASYNC_JOB when they are in the library
             //CRM和ERP数据同步处理作业，每分钟执行一次
 
             IJobDetail jobDataSync = JobBuilder.Create<DataSyncJobNew>()
@@ -81,7 +80,6 @@ namespace ZalvoLio.Frame.Service
             // 触发器。
             ITrigger triggeruDataSync = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/1 * * * ?").ForJob(jobDataSync).Build();
             s.ScheduleJob(jobDataSync, triggeruDataSync).GetAwaiter().GetResult();
-#endif
 
 
             //全文索引任务，每两分钟执行一次

@@ -394,6 +394,7 @@ namespace ZalvoLio.Model
         Both = 3,
         全部通过 = 4,
         WhereverPass = 5,
+        OrderCheck = Sequence,
     }
 
     public enum CheckStateType
@@ -1021,6 +1022,10 @@ namespace ZalvoLio.Model
         LINKMAN = LinkMan,
         INTERUNIT = Interunit,
         WorkflowInstance = WF_WorkFlowInstance,
+        SalesTaskRecord = SaleTaskRecord,
+        SALES_TASK = SalesTask,
+        CLIENT = Client,
+        Flow = WorkFlow,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1244,6 +1249,17 @@ namespace ZalvoLio.Model
         Integer = 16,
         AllType = 17,
         Float = 18,
+        STRING = String,
+        StringType = String,
+        LongText = PlainText,
+        Bool = Bit,
+        MultiSelect = EnumableMulti,
+        Selection = EnumableSingle,
+        ENUM = Enum,
+        NumericType = Number,
+        Numeric = Number,
+        DateTimeType = DateTime,
+        DATE = Date,
     }
 
     /// <summary>
@@ -1425,6 +1441,9 @@ namespace ZalvoLio.Model
         UpdateCoObjectActivity = 26,
         UpdateCoObjectFee = 27,
         UpdateCoObjectApproval = 28,
+        TaskTemplate = TaskTemplete,
+        INTERUNIT = Interunit,
+        SaleTaskRecord = SalesTaskRecord,
     }
 
     [Flags]
