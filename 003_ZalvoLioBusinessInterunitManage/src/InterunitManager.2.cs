@@ -132,7 +132,7 @@ namespace ZalvoLio.Business.InterunitManage
                     // the else branch.
                     if (i == 0)
                     {
-                        LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Add, CrmBizObjectType.CLIENT, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
+                        LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Add, CrmBizObjectType.Client, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
 
                         //添加自定义属性值
                         new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.INTERUNIT, newInfo.DynamicPropertys);
@@ -171,7 +171,7 @@ namespace ZalvoLio.Business.InterunitManage
                             // The relation is created only when both the object type and its id
                             // are given. A type with an empty id is skipped.
                             pubDAL.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.Association, coObjectA.Value,
-                                coObjectATypeId, CrmBizObjectType.CLIENT, newInfo.TypeID, 0, "", coObjectOP);
+                                coObjectATypeId, CrmBizObjectType.Client, newInfo.TypeID, 0, "", coObjectOP);
                         }
 
                         //提交审核的客户XML格式审核信息
@@ -203,7 +203,7 @@ namespace ZalvoLio.Business.InterunitManage
                                 builder.Append(string.Format("{0}于{1}在{2}主分类下新增客户【{3}】,请你审批", this.CurrentUserInfo.Name, DateTime.Now, tempInterunit.StyleName, newInfo.Name));
                                 // The link markup carries a label, the customer TypeID and the
                                 // numeric object type, separated by "|".
-                                builder.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.CLIENT + "]』");
+                                builder.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Client + "]』");
                                 message.Content = builder.ToString();
 
                                 CrmMsgSendResult crmresult = MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, message, null, list, false, false);
@@ -455,7 +455,7 @@ namespace ZalvoLio.Business.InterunitManage
 
                         //添加自定义属性值
                         new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.INTERUNIT, newInfo.DynamicPropertys);
-                        LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Edit, CrmBizObjectType.CLIENT, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
+                        LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Edit, CrmBizObjectType.Client, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
 
                         //提交审核的客户XML格式审核信息
                         InterunitInfo tempInterunit = this.GetInterunitInfo(newInfo.TypeID, false);
@@ -482,7 +482,7 @@ namespace ZalvoLio.Business.InterunitManage
                                 }
                                 StringBuilder builder = new StringBuilder();
                                 builder.Append(string.Format("{0}于{1}修改了{2}主分类下的客户【{3}】,请你审批", this.CurrentUserInfo.Name, DateTime.Now, tempInterunit.StyleName, newInfo.Name));
-                                builder.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.CLIENT + "]』");
+                                builder.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Client + "]』");
                                 message.Content = builder.ToString();
 
                                 CrmMsgSendResult crmresult = MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, message, null, list, false, false);
@@ -675,7 +675,7 @@ namespace ZalvoLio.Business.InterunitManage
                 FullIndexManager manFullIndex = new FullIndexManager(this.CurrentUserInfo);
                 // The customer named by the merge result is removed from the full-text index on
                 // its own.
-                manFullIndex.Remove(CrmBizObjectType.CLIENT, mayDelObjectID);
+                manFullIndex.Remove(CrmBizObjectType.Client, mayDelObjectID);
             }
 
             //创建后台拼音抽取及分类纳入任务
@@ -721,7 +721,7 @@ namespace ZalvoLio.Business.InterunitManage
                 // The list is narrowed to the customers the user may edit, and the rest are
                 // reported by name in cantEditNames. The update still runs when nothing is left,
                 // and the caller's list object is not modified.
-                interunitTypeIDLst = rightMan.GetHasEditRightObjects(CrmBizObjectType.CLIENT, interunitTypeIDLst, out cantEditNames);
+                interunitTypeIDLst = rightMan.GetHasEditRightObjects(CrmBizObjectType.Client, interunitTypeIDLst, out cantEditNames);
 
                 //开始执行更改操作
                 this.DAL.UPdateInterunitStyle(newStyle, this.CurrentUserInfo.Name, interunitTypeIDLst);

@@ -259,12 +259,12 @@ namespace ZalvoLio.Business.InterunitManage
                     // then the search index. Nothing here wraps them in a transaction. A failure
                     // partway leaves earlier ids fully removed and the current id partly removed.
                     LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Delete,
-                              CrmBizObjectType.INTERUNIT,
+                              CrmBizObjectType.Interunit,
                               GetLogDescriptionByDel(typeIdArray[i], name));
                     //删除单位附件
                     AnnexManager annexMgr = new AnnexManager(this.CurrentUserInfo);
                     // 删除单位对应的全部附件
-                    annexMgr.DelAll(CrmBizObjectType.INTERUNIT, typeIdArray[i]);
+                    annexMgr.DelAll(CrmBizObjectType.Interunit, typeIdArray[i]);
 
                     //执行删除
                     this.DAL.Delete(InterunitDelFlagType.Delete_ABS, new List<string>() { typeIdArray[i] }, "");
@@ -272,7 +272,7 @@ namespace ZalvoLio.Business.InterunitManage
                     // The index entry is removed after the row is deleted. If index removal fails,
                     // the record is gone but can still turn up in full-text search.
                     FullIndexManager FullIndexManager = new FullIndexManager(base.CurrentUserInfo);
-                    FullIndexManager.Remove(CrmBizObjectType.INTERUNIT, typeIdArray[i]);
+                    FullIndexManager.Remove(CrmBizObjectType.Interunit, typeIdArray[i]);
                 }
             }
         }
@@ -293,7 +293,7 @@ namespace ZalvoLio.Business.InterunitManage
             {
                 // 删除全文搜索索引
                 FullIndexManager FullIndexManager = new FullIndexManager(base.CurrentUserInfo);
-                FullIndexManager.Remove(CrmBizObjectType.INTERUNIT, removeIds);
+                FullIndexManager.Remove(CrmBizObjectType.Interunit, removeIds);
             }
         }
         #endregion

@@ -315,7 +315,7 @@ namespace ZalvoLio.Business.InterunitManage
                     //日志记录
                     if (result == 0)
                     {
-                        LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.CREATENEW, CrmBizObjectType.LINKMAN, GetLogDescriptionByTypeId(newInfo.TypeID));
+                        LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.CREATENEW, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(newInfo.TypeID));
                         //后台任务
                         BehindTaskManager behindTaskManager = new BehindTaskManager(CurrentUserInfo);
                         behindTaskManager.Add(new BehindTaskInfo()
@@ -355,7 +355,7 @@ namespace ZalvoLio.Business.InterunitManage
                         InterunitPhoneNoAdd(newInfo.OfficePhone, newInfo.InterunitTypeID, newInfo.TypeID, 0);//记录联系人电话号码  然后再增加
                     }
                     //日志记录
-                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.MODIFY, CrmBizObjectType.LINKMAN, GetLogDescriptionByTypeId(newInfo.TypeID));
+                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.MODIFY, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(newInfo.TypeID));
                     //后台任务
                     BehindTaskManager behindTaskManager = new BehindTaskManager(CurrentUserInfo);
                     behindTaskManager.Add(new BehindTaskInfo()
@@ -371,7 +371,7 @@ namespace ZalvoLio.Business.InterunitManage
                 // Any existing reminder for this contact is removed on every save, so at most one
                 // birthday reminder exists per contact. Turning Notify off, or clearing the
                 // birthday, leaves none.
-                RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.LINKMAN, newInfo.TypeID);
+                RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.LinkMan, newInfo.TypeID);
                 //创建生日提醒任务
                 if (newInfo.Notify == 1 && newInfo.BirthDay != null)
                 {
@@ -405,7 +405,7 @@ namespace ZalvoLio.Business.InterunitManage
                     objRemind.IsOverRemind = true;
                     objRemind.RemindMail = string.Empty;
                     objRemind.IsRemindToMobile = false;
-                    objRemind.MainCoObject = CrmBizObjectType.LINKMAN;
+                    objRemind.MainCoObject = CrmBizObjectType.LinkMan;
                     objRemind.MainCoObjectTypeID = newInfo.TypeID;
                     objRemind.ObjectType = RemindMessageType.REMIND;
                     // The receiver is the user doing the save, not the contact's owner. Whoever
@@ -446,7 +446,7 @@ namespace ZalvoLio.Business.InterunitManage
                     LinkManInfo linkManInfo = new LinkManInfo(dt.Rows[0]);
                     // Notify is not read from the contact row. It is derived: 1 when a reminder
                     // exists for this contact, otherwise 0.
-                    linkManInfo.Notify = new RemindMessageManager(CurrentUserInfo).GetRemindMessage(CrmBizObjectType.LINKMAN, linkManInfo.TypeID, true) == null ? 0 : 1;
+                    linkManInfo.Notify = new RemindMessageManager(CurrentUserInfo).GetRemindMessage(CrmBizObjectType.LinkMan, linkManInfo.TypeID, true) == null ? 0 : 1;
 
                     return linkManInfo;
                 }
@@ -551,13 +551,13 @@ namespace ZalvoLio.Business.InterunitManage
                             if (!string.IsNullOrWhiteSpace(linkManId))
                             {
                                 //日志
-                                LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.DELETE, CrmBizObjectType.LINKMAN, GetLogDescriptionByTypeId(linkManId));
+                                LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.DELETE, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(linkManId));
                                 //删除全部附件
-                                new AnnexManager(CurrentUserInfo).DelAll(CrmBizObjectType.LINKMAN, linkManId);
+                                new AnnexManager(CurrentUserInfo).DelAll(CrmBizObjectType.LinkMan, linkManId);
                                 //删除联系人
                                 DAL.DeleteLinkMan(linkManId);
                                 //移除待办事项
-                                RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.LINKMAN, linkManId);
+                                RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.LinkMan, linkManId);
 
                                 objectTypeIdList.Add(linkManId);
                             }
@@ -566,21 +566,21 @@ namespace ZalvoLio.Business.InterunitManage
                         // The search index is updated once for the whole batch after the loop. An
                         // exception part way through leaves the index entries in place for
                         // contacts that were already deleted.
-                        new FullIndexManager(CurrentUserInfo).Remove(CrmBizObjectType.LINKMAN, objectTypeIdList);
+                        new FullIndexManager(CurrentUserInfo).Remove(CrmBizObjectType.LinkMan, objectTypeIdList);
                     }
                 }
                 else
                 {
                     //日志
-                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.DELETE, CrmBizObjectType.LINKMAN, GetLogDescriptionByTypeId(linkManTypeId));
+                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.DELETE, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(linkManTypeId));
                     //删除全部附件
-                    new AnnexManager(CurrentUserInfo).DelAll(CrmBizObjectType.LINKMAN, linkManTypeId);
+                    new AnnexManager(CurrentUserInfo).DelAll(CrmBizObjectType.LinkMan, linkManTypeId);
                     //删除联系人
                     DAL.DeleteLinkMan(linkManTypeId);
                     //移除待办事项
-                    RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.LINKMAN, linkManTypeId);
+                    RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.LinkMan, linkManTypeId);
 
-                    new FullIndexManager(CurrentUserInfo).Remove(CrmBizObjectType.LINKMAN, linkManTypeId);
+                    new FullIndexManager(CurrentUserInfo).Remove(CrmBizObjectType.LinkMan, linkManTypeId);
                 }
             }
             catch (CrmCustomException)
@@ -726,7 +726,7 @@ namespace ZalvoLio.Business.InterunitManage
                 TemplateFieldManager templateFieldManager = new TemplateFieldManager(base.CurrentUserInfo);
 
                 FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
-                fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LINKMAN;
+                fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
                 fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
                 fieldTemplateFilterInfo.TemplateId = 1;
                 fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.VIEW;
@@ -807,7 +807,7 @@ namespace ZalvoLio.Business.InterunitManage
                     }
                     dt.Rows.Add(row);
                 }
-                LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.BATCHEXPORT, CrmBizObjectType.LINKMAN, "批量导出数据");
+                LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.BATCHEXPORT, CrmBizObjectType.LinkMan, "批量导出数据");
                 return dt;
             }
             catch (CrmCustomException)
@@ -832,7 +832,7 @@ namespace ZalvoLio.Business.InterunitManage
                 TemplateFieldManager templateFieldManager = new TemplateFieldManager(base.CurrentUserInfo);
 
                 FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
-                fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LINKMAN;
+                fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
                 fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
                 fieldTemplateFilterInfo.TemplateId = 1;
                 fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.VIEW;
@@ -900,7 +900,7 @@ namespace ZalvoLio.Business.InterunitManage
                     dt.Rows.Add(row);
                 }
                 // The log entry is written once per call, whatever the number of exported rows.
-                LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.BATCHEXPORT, CrmBizObjectType.LINKMAN, "导出一条数据");
+                LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.BATCHEXPORT, CrmBizObjectType.LinkMan, "导出一条数据");
                 return dt;
             }
             catch (CrmCustomException)
@@ -1033,7 +1033,7 @@ namespace ZalvoLio.Business.InterunitManage
             ///获取模板
             TemplateFieldManager templateFieldManager = new TemplateFieldManager(user);
             FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
-            fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LINKMAN;
+            fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
             fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
             fieldTemplateFilterInfo.TemplateId = 1;
             fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.VIEW;
@@ -1096,7 +1096,7 @@ namespace ZalvoLio.Business.InterunitManage
 
             TemplateFieldManager templateFieldManager = new TemplateFieldManager(base.CurrentUserInfo);
             FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
-            fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LINKMAN;
+            fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
             fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
             fieldTemplateFilterInfo.TemplateId = 1;
             fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.EDIT;

@@ -252,7 +252,7 @@ namespace ZalvoLio.Business.GatherManager
                         lstResent.Clear();
                         lstResent.Add(info.CreatorTypeID);
 
-                        MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("{0}已同意收款【{1}】", CurrentUserInfo.Name, info.Subject);
@@ -281,7 +281,7 @@ namespace ZalvoLio.Business.GatherManager
                             // Only Checker-type co-employees are fetched. Those who are already
                             // the creator or handler are skipped, so each of those two gets a
                             // single final notice.
-                            foreach (FlowCoEmployeeInfo item in new FlowCoEmployeeManager(CrmBizObjectType.CrmGather, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Checker))
+                            foreach (FlowCoEmployeeInfo item in new FlowCoEmployeeManager(CrmBizObjectType.Gather, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Checker))
                             {
                                 if (item.EmployeeTypeID != info.CreatorTypeID && item.EmployeeTypeID != info.HandlerTypeID)
                                 {
@@ -294,7 +294,7 @@ namespace ZalvoLio.Business.GatherManager
                             // case.
                             imMessageInfo.SenderName = "管理员";
                             imMessageInfo.SenderTypeID = "0000000000";
-                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, true, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, true, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("收款【{0}】已全部审批通过", info.Subject);
@@ -317,7 +317,7 @@ namespace ZalvoLio.Business.GatherManager
                         {
                             lstResent.Add(info.HandlerTypeID);
                         }
-                        MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("{0}已否决收款【{1}】", CurrentUserInfo.Name, info.Subject);
@@ -331,12 +331,12 @@ namespace ZalvoLio.Business.GatherManager
                         // Co-employees other than the current user, filtered out a second time
                         // after GetAllCoEmployeeExSelf. They get their own notice after the
                         // creator and handler, and only when the list is non-empty.
-                        lstResent.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.CrmGather, CurrentUserInfo).GetAllCoEmployeeExSelf(Convert.ToString(info.ID)).Where(s => CurrentUserInfo.TypeID != s));
+                        lstResent.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.Gather, CurrentUserInfo).GetAllCoEmployeeExSelf(Convert.ToString(info.ID)).Where(s => CurrentUserInfo.TypeID != s));
                         //如果审批过信息
                         if (lstResent.Count > 0)
                         {
                             //发送否决消息
-                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("{0}已否决收款【{1}】", CurrentUserInfo.Name, info.Subject);
@@ -358,13 +358,13 @@ namespace ZalvoLio.Business.GatherManager
                         if (!string.IsNullOrWhiteSpace(fe.Remark))
                         {
                             lstResent.Clear();
-                            lstResent.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.CrmGather, CurrentUserInfo).GetAllCoEmployeeExSelf(Convert.ToString(info.ID)).Where(s => CurrentUserInfo.TypeID != s));
+                            lstResent.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.Gather, CurrentUserInfo).GetAllCoEmployeeExSelf(Convert.ToString(info.ID)).Where(s => CurrentUserInfo.TypeID != s));
                             lstResent.Add(info.CreatorTypeID);
                             if (info.CreatorTypeID != info.HandlerTypeID)
                             {
                                 lstResent.Add(info.HandlerTypeID);
                             }
-                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("{0}为收款【{1}】写了以下审批批注：{2}", CurrentUserInfo.Name, info.Subject, fe.Remark);
@@ -386,7 +386,7 @@ namespace ZalvoLio.Business.GatherManager
                         {
                             lstResent.Add(info.HandlerTypeID);
                         }
-                        MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                         if (wxmessageinfo != null)
                         {
                             // The trailing label is added only when the remark is non-blank.
@@ -412,7 +412,7 @@ namespace ZalvoLio.Business.GatherManager
                             // The opinion passed is the literal "yes", not fe.Opinion ("Cancel"),
                             // so this final notice is sent as an approval result. Unlike the Yes
                             // case, checkers are not added to its recipients.
-                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, "yes", true, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, "yes", true, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("收款【{0}】已全部审批通过", info.Subject);
@@ -468,7 +468,7 @@ namespace ZalvoLio.Business.GatherManager
                         {
                             lstResent.Add(info.HandlerTypeID);
                         }
-                        MessageManager.Instance.SendSignResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendSignResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("{0}已签收收款【{1}】", CurrentUserInfo.Name, info.Subject);
@@ -490,7 +490,7 @@ namespace ZalvoLio.Business.GatherManager
                             {
                                 lstResent.Add(info.HandlerTypeID);
                             }
-                            MessageManager.Instance.SendSignResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                            MessageManager.Instance.SendSignResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("{0}为收款【{1}】写了以下签收批注：{2}", CurrentUserInfo.Name, info.Subject, fe.Remark);
@@ -509,7 +509,7 @@ namespace ZalvoLio.Business.GatherManager
                         {
                             lstResent.Add(info.HandlerTypeID);
                         }
-                        MessageManager.Instance.SendSignResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.CrmGather, info.Subject, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendSignResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, false, fe.Remark);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("{0}为收款【{1}】的签收意见是【忽略】{2}", CurrentUserInfo.Name, info.Subject, (!string.IsNullOrWhiteSpace(fe.Remark) ? "批注如下：" : ""));
@@ -551,7 +551,7 @@ namespace ZalvoLio.Business.GatherManager
             {
                 //业务逻辑层发送审批请求消息
 
-                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(CurrentUserInfo, imMessageRequest, lst, CrmBizObjectType.CrmGather, info.Subject).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(CurrentUserInfo, imMessageRequest, lst, CrmBizObjectType.Gather, info.Subject).Errors);
                 if (wxmessageinfo != null)
                 {
                     wxmessageinfo.messagecontent = string.Format("{0}请您审批收款【{1}】", CurrentUserInfo.Name, info.Subject);
@@ -590,7 +590,7 @@ namespace ZalvoLio.Business.GatherManager
             if (info != null && lst != null && lst.Count > 0)
             {
                 //发送消息
-                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(CurrentUserInfo, imMessageInfo, lst, CrmBizObjectType.CrmGather, info.Subject).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(CurrentUserInfo, imMessageInfo, lst, CrmBizObjectType.Gather, info.Subject).Errors);
                 // WeChat is sent only after the in-app request, and both error sets are added to
                 // msgResult.
                 if (wxmessageinfo != null)
@@ -715,7 +715,7 @@ namespace ZalvoLio.Business.GatherManager
                     {
                         lstMsgSend.Add(info.HandlerTypeID);
                     }
-                    List<FlowCoEmployeeInfo> list = new FlowCoEmployeeManager(CrmBizObjectType.CrmGather, CurrentUserInfo).GetList(info.ID.ToString());
+                    List<FlowCoEmployeeInfo> list = new FlowCoEmployeeManager(CrmBizObjectType.Gather, CurrentUserInfo).GetList(info.ID.ToString());
                     if (list != null && list.Count > 0)
                     {
                         foreach (FlowCoEmployeeInfo fe in list)
@@ -736,7 +736,7 @@ namespace ZalvoLio.Business.GatherManager
                         MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, new CrmImMessageInfo()
                         {
                             MsgType = default(MessageType),
-                            Content = this.CurrentUserInfo.Name + " 对收款【 " + info.Subject + " 】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + ((int)CrmBizObjectType.CrmGather) + "]』",
+                            Content = this.CurrentUserInfo.Name + " 对收款【 " + info.Subject + " 】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + ((int)CrmBizObjectType.Gather) + "]』",
                             SenderName = "管理员",
                             SenderTypeID = "0000000000",
                             BeginSendTime = DateTime.Now,

@@ -869,7 +869,7 @@ namespace ZalvoLio.Business.Flow
 
                         // Workflow instance and form links are dropped on every successful update.
                         // Source-bill links are then added from the current items.
-                        bomDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.Fee, feeInfo.TypeID, CrmBizObjectType.WorkflowInstance, CoObjectDirection.Both);
+                        bomDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.Fee, feeInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, CoObjectDirection.Both);
                         bomDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.Fee, feeInfo.TypeID, CrmBizObjectType.OrganizationalForm, CoObjectDirection.Both);
                         //费用项目关联对象
                         foreach (var item in feeInfo.Items.Where(item => item.SourceBillType.HasValue && !string.IsNullOrWhiteSpace(item.SourceBillTypeID)))

@@ -1170,7 +1170,7 @@ namespace ZalvoLio.Business.Flow
         /// <param name="szTypeID">操作对象Id</param>
         /// <param name="szCoObject">操作对象</param>
         /// <returns></returns>
-        public bool HasHistory(string szTypeID, CrmBizObjectType szCoObject = CrmBizObjectType.CRMFee)
+        public bool HasHistory(string szTypeID, CrmBizObjectType szCoObject = CrmBizObjectType.Fee)
         {
             try
             {

@@ -562,7 +562,7 @@ namespace ZalvoLio.Business.Flow
                     #region 同意之后
                     // With sequential approval, only the first row returned by SelectNextCheck
                     // gets the request. That row is taken as the next approver in line.
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new ContractManagerDAL().SelectNextCheck(fe.CoObjectID);
                         // No row means nobody is left to approve in order, so no request is sent
@@ -653,7 +653,7 @@ namespace ZalvoLio.Business.Flow
                         // For ordered signing, the sign request goes to the list built for the
                         // final notice with every copyer appended again. This append does not skip
                         // the current user.
-                        if (info.SignType == SignMethodType.OrderSign)
+                        if (info.SignType == SignMethodType.Sequence)
                         {
                             foreach (FlowCoEmployeeInfo temp in lstCopy)
                             {
@@ -762,7 +762,7 @@ namespace ZalvoLio.Business.Flow
                 // approval, the final notice is sent as a pass.
                 case "Cancel"://忽略
                     #region 忽略
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new ContractManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dt != null && dt.Rows.Count > 0)
@@ -839,7 +839,7 @@ namespace ZalvoLio.Business.Flow
                                 msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                             }
                         }
-                        if (info.SignType == SignMethodType.OrderSign)
+                        if (info.SignType == SignMethodType.Sequence)
                         {
                             foreach (FlowCoEmployeeInfo temp in lstCopy)
                             {
@@ -977,7 +977,7 @@ namespace ZalvoLio.Business.Flow
             {
                 case "Yes"://同意
                     #region 同意之后
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new ActivityManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dt != null && dt.Rows.Count > 0)//存在后续处理人
@@ -1074,7 +1074,7 @@ namespace ZalvoLio.Business.Flow
                         if (config.ActivityMsgRecOP)
                         {
                             lstCanNoCheck.Clear();
-                            if (info.SignType == SignMethodType.OrderSign)
+                            if (info.SignType == SignMethodType.Sequence)
                             {
                                 if (lstCopy != null && lstCopy.Count > 0)
                                 {
@@ -1180,7 +1180,7 @@ namespace ZalvoLio.Business.Flow
                     break;
                 case "Cancel"://忽略
                     #region 忽略
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new ActivityManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dt != null && dt.Rows.Count > 0)
@@ -1273,7 +1273,7 @@ namespace ZalvoLio.Business.Flow
                         if (config.ActivityMsgRecOP)
                         {
                             lstCanNoCheck.Clear();
-                            if (info.SignType == SignMethodType.OrderSign)
+                            if (info.SignType == SignMethodType.Sequence)
                             {
                                 if (lstCopy != null && lstCopy.Count > 0)
                                 {
@@ -1472,7 +1472,7 @@ namespace ZalvoLio.Business.Flow
             {
                 case "Yes"://同意
                     #region 同意之后
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new PriceManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dt != null && dt.Rows.Count > 0)//存在后续处理人
@@ -1539,7 +1539,7 @@ namespace ZalvoLio.Business.Flow
                             wxmessageinfo.toUser = lstCanNoCheck;
                             msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                         }
-                        if (info.SignType == SignMethodType.OrderSign)
+                        if (info.SignType == SignMethodType.Sequence)
                         {
                             // lstCheck is then replaced by the copyers. lstCanNoCheck still holds
                             // the final notice recipients, so the sign request goes to them plus
@@ -1643,7 +1643,7 @@ namespace ZalvoLio.Business.Flow
                     break;
                 case "Cancel"://忽略
                     #region 忽略
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new PriceManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dt != null && dt.Rows.Count > 0)
@@ -1707,7 +1707,7 @@ namespace ZalvoLio.Business.Flow
                             wxmessageinfo.toUser = lstCanNoCheck;
                             msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                         }
-                        if (info.SignType == SignMethodType.OrderSign)
+                        if (info.SignType == SignMethodType.Sequence)
                         {
                             lstCheck.Clear();
                             lstCheck = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
@@ -1848,7 +1848,7 @@ namespace ZalvoLio.Business.Flow
             {
                 case "Yes"://同意
                     #region 同意之后
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new FeeManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dt != null && dt.Rows.Count > 0)//存在后续处理人
@@ -1952,7 +1952,7 @@ namespace ZalvoLio.Business.Flow
                         if (config.FeeMsgRecOP)
                         {
                             lstCanNoCheck.Clear();
-                            if (info.SignType == SignMethodType.OrderSign)
+                            if (info.SignType == SignMethodType.Sequence)
                             {
                                 // Reuse the copyers already loaded for the final notice, so they
                                 // are queried at most once.
@@ -2068,7 +2068,7 @@ namespace ZalvoLio.Business.Flow
                 case "Cancel":
                     #region 忽略
 
-                    if (info.CheckType == CheckMethodType.OrderCheck)
+                    if (info.CheckType == CheckMethodType.Sequence)
                     {
                         DataTable dt = new FeeManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dt != null && dt.Rows.Count > 0)//存在后续处理人
@@ -2164,7 +2164,7 @@ namespace ZalvoLio.Business.Flow
                         if (config.FeeMsgRecOP)
                         {
                             lstCanNoCheck.Clear();
-                            if (info.SignType == SignMethodType.OrderSign)
+                            if (info.SignType == SignMethodType.Sequence)
                             {
                                 if (lstCopy == null)
                                 {
@@ -3205,7 +3205,7 @@ namespace ZalvoLio.Business.Flow
             if (info != null && lst != null && lst.Count > 0)
             {
                 msgResult.Errors.AddRange(MessageManager.Instance.SendModifyMsg(this.CurrentUserInfo, im,
-                    lst, CrmBizObjectType.WorkFlowInstance, info.Subject).Errors);
+                    lst, CrmBizObjectType.WF_WorkFlowInstance, info.Subject).Errors);
                 if (wxmessageinfo != null)
                 {
                     wxmessageinfo.messagecontent = string.Format("{0}修改了工作流【{1}】", this.CurrentUserInfo.Name, info.Subject);

@@ -447,7 +447,7 @@ namespace ZalvoLio.Business.Flow
         /// </summary>
         /// <param name="nodeId">节点id</param>
         /// <returns>字段权限</returns>
-        public DataTable SelectFieldLimitByNode(int nodeId, int formId = 0, CrmBizObjectType objType = CrmBizObjectType.WF_Node, string sysObjTempId = "")
+        public DataTable SelectFieldLimitByNode(int nodeId, int formId = 0, CrmBizObjectType objType = CrmBizObjectType.WorkFlowNode, string sysObjTempId = "")
         {
             try
             {

@@ -384,7 +384,7 @@ namespace ZalvoLio.Business.Flow
                     // This overwrites typeID on the caller's object with the flow ID.
                     item.typeID = Id.ToString(); //重新赋值,方便WorkFlowMainUpdate方法使用
                     this.Dal.UpdateWorkFlowMain(item, CurrentUserInfo.TypeID);
-                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流修改, CrmBizObjectType.Flow, "工作流修改");//日志记录
+                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流修改, CrmBizObjectType.WorkFlow, "工作流修改");//日志记录
                 }
             }
             catch (Common.Exception.CrmCustomException) { throw; }
@@ -1069,7 +1069,7 @@ namespace ZalvoLio.Business.Flow
             {
                 List<InterunitInfo> list = new List<InterunitInfo>();
                 BasicObjectManagerDAL boDal = new BasicObjectManagerDAL();
-                DataTable dt = boDal.SelectCoObjectListByObject(CurrentUserInfo.TypeID, CrmBizObjectType.WorkFlowInstance, typeId, CrmBizObjectType.Contacter);
+                DataTable dt = boDal.SelectCoObjectListByObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, typeId, CrmBizObjectType.Contacter);
 
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -1096,7 +1096,7 @@ namespace ZalvoLio.Business.Flow
             {
                 List<SalesTaskInfo> list = new List<SalesTaskInfo>();
                 BasicObjectManagerDAL boDal = new BasicObjectManagerDAL();
-                DataTable dt = boDal.SelectCoObjectListByObject(CurrentUserInfo.TypeID, CrmBizObjectType.WorkFlowInstance, typeId, CrmBizObjectType.SalesTask);
+                DataTable dt = boDal.SelectCoObjectListByObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, typeId, CrmBizObjectType.SalesTask);
                 foreach (DataRow dr in dt.Rows)
                 {
                     list.Add(new SalesTaskInfo(dr));
@@ -1121,7 +1121,7 @@ namespace ZalvoLio.Business.Flow
             {
                 List<WorkFlowInstanceInfo> list = new List<WorkFlowInstanceInfo>();
                 BasicObjectManagerDAL boDal = new BasicObjectManagerDAL();
-                DataTable dt = boDal.SelectCoObjectListByObject(CurrentUserInfo.TypeID, CrmBizObjectType.WorkFlowInstance, typeId, CrmBizObjectType.WorkFlowInstance);
+                DataTable dt = boDal.SelectCoObjectListByObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, typeId, CrmBizObjectType.WF_WorkFlowInstance);
 
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -1250,7 +1250,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     model.CreatorTypeID = CurrentUserInfo.TypeID;
                     Dal.InsertWorkFlowIndex(CurrentUserInfo.TypeID, model);
-                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.新建, CrmBizObjectType.Flow, "主题：" + model.Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());
+                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.新建, CrmBizObjectType.WorkFlow, "主题：" + model.Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());
                 }
                 else if (model.IsEnd == FlowStatusType.NotEnd)
                 {
@@ -1263,17 +1263,17 @@ namespace ZalvoLio.Business.Flow
                 // lists replace the current links rather than add to them.
                 if (model.IsEnd == FlowStatusType.NotEnd)
                 {
-                boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkFlowInstance,
+                boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WF_WorkFlowInstance,
                     model.TypeID, CrmBizObjectType.Contacter, CoObjectDirection.FromCoObject);
-                boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WorkFlowInstance, model.TypeID, CrmBizObjectType.Contacter, interunits);
+                boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.Contacter, interunits);
 
-                boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkFlowInstance,
-                    model.TypeID, CrmBizObjectType.WorkFlowInstance, CoObjectDirection.FromCoObject);
-                boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WorkFlowInstance, model.TypeID, CrmBizObjectType.WorkFlowInstance, wfInstances);
+                boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WF_WorkFlowInstance,
+                    model.TypeID, CrmBizObjectType.WF_WorkFlowInstance, CoObjectDirection.FromCoObject);
+                boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.WF_WorkFlowInstance, wfInstances);
 
-                boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkFlowInstance,
+                boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WF_WorkFlowInstance,
                     model.TypeID, CrmBizObjectType.SalesTask, CoObjectDirection.FromCoObject);
-                boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WorkFlowInstance, model.TypeID, CrmBizObjectType.SalesTask, sales);
+                boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.SalesTask, sales);
                 }
 
                 //保存表单
@@ -1290,7 +1290,7 @@ namespace ZalvoLio.Business.Flow
                 //关联关系
                 if (!string.IsNullOrWhiteSpace(model.TypeID) && objectA != null && !string.IsNullOrWhiteSpace(objectATypeId))
                 {
-                    boDal.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.FromCoObject, objectA.Value, objectATypeId, CrmBizObjectType.WorkFlowInstance, model.TypeID, 0, "", OP);
+                    boDal.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.FromCoObject, objectA.Value, objectATypeId, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, 0, "", OP);
                 }
 
                 // model.NodeID must be set. A null NodeID throws here and surfaces as a
@@ -1326,7 +1326,7 @@ namespace ZalvoLio.Business.Flow
                         
                         //执行流转，提交流程
                         AppMessageInit(model.TypeID, ref wxmessageinfo);
-                        MsgResult = GotoNext(model, CrmBizObjectType.WorkFlowInstance, WorkFlowNodeStylesType.Writor._Value, wxmessageinfo);
+                        MsgResult = GotoNext(model, CrmBizObjectType.WF_WorkFlowInstance, WorkFlowNodeStylesType.Writor._Value, wxmessageinfo);
                     }
                 }
                 //自动撰写任务挂起机制为任务添加执行记录
@@ -1365,7 +1365,7 @@ namespace ZalvoLio.Business.Flow
                 remark = StringExt.LineToBR(remark);
                 // Only plain workflow instances get their mobile message object prepared here. For
                 // other business objects, wxmessageinfo goes on exactly as the caller passed it.
-                if (coSysObject == CrmBizObjectType.WorkFlowInstance)
+                if (coSysObject == CrmBizObjectType.WF_WorkFlowInstance)
                 {
                     AppMessageInit(typeId, ref wxmessageinfo);
                 }
@@ -1525,7 +1525,7 @@ namespace ZalvoLio.Business.Flow
             // CreateDate must be set on the instance. The date is written as "yyyy年MM月dd日".
             msgContent = string.Format("{0}于{1}发起的流程【{2}】已被审核人{3}撤销到您处理的{4}，请您尽快处理。"
                 , info.CreatorName, info.CreateDate.Value.ToString("yyyy年MM月dd日"), info.Subject, CurrentUserInfo.Name, hasHandledNodeName);
-            crmMessage.Content = msgContent + " 『[RESLINK:查看详情|" + typeId + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";//到向下流转的实例上去接收通知
+            crmMessage.Content = msgContent + " 『[RESLINK:查看详情|" + typeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";//到向下流转的实例上去接收通知
 
             msg.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, crmMessage, msgContent, userTypeIds).Errors);
 
@@ -1682,7 +1682,7 @@ namespace ZalvoLio.Business.Flow
                 model.NodeID = curNodeId;
                 // CoSysObject is only replaced for non-workflow objects. Plain instances keep
                 // their stored value.
-                if (coSysObject != CrmBizObjectType.WorkFlowInstance)
+                if (coSysObject != CrmBizObjectType.WF_WorkFlowInstance)
                 {
                     model.CoSysObject = coSysObject;
                 }
@@ -1866,13 +1866,13 @@ namespace ZalvoLio.Business.Flow
                 // Logging comes first because the log reads the subject. That lookup throws for an
                 // unknown TypeID, so in that case nothing is deleted. Attachments go before the
                 // instance, and the instance's messages go last.
-                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.删除, CrmBizObjectType.Flow, "主题：" + this.GetWorkFlowInstanceByTypeId(TypeID).Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());//日志记录
+                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.删除, CrmBizObjectType.WorkFlow, "主题：" + this.GetWorkFlowInstanceByTypeId(TypeID).Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());//日志记录
                 //删除附件
                 AnnexManager annexManager = new AnnexManager(CurrentUserInfo);
-                annexManager.DelAll(CrmBizObjectType.WorkFlowInstance, TypeID);
+                annexManager.DelAll(CrmBizObjectType.WF_WorkFlowInstance, TypeID);
 
                 Dal.DeleteInstanceByTypeId(FlowID, TypeID);
-                workFlowSendMsg(false, 0, "AMD", "Delete", 0, TypeID, "", "", 0, CrmBizObjectType.WorkFlowInstance);
+                workFlowSendMsg(false, 0, "AMD", "Delete", 0, TypeID, "", "", 0, CrmBizObjectType.WF_WorkFlowInstance);
             }
             catch (Common.Exception.CrmCustomException) { throw; }
             catch (Exception ex)
@@ -1893,10 +1893,10 @@ namespace ZalvoLio.Business.Flow
                 // The status changes first; the log and the creator notice follow.
                 Dal.UpdateIsEnd(instanceTypeId, (int)FlowStatusType.Stoped);
 
-                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流终止, CrmBizObjectType.Flow, "工作流终止");//日志记录
+                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流终止, CrmBizObjectType.WorkFlow, "工作流终止");//日志记录
 
                 //记录到消息
-                workFlowSendMsg(false, 0, "AMD", "Stop", 0, instanceTypeId, "", "", 0, CrmBizObjectType.WorkFlowInstance);
+                workFlowSendMsg(false, 0, "AMD", "Stop", 0, instanceTypeId, "", "", 0, CrmBizObjectType.WF_WorkFlowInstance);
             }
             catch (Common.Exception.CrmCustomException) { throw; }
             catch (Exception ex)
@@ -1915,7 +1915,7 @@ namespace ZalvoLio.Business.Flow
             {
                 Dal.DeleteWorkFlow(CurrentUserInfo.TypeID, FlowID);
 
-                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.工作流删除, CrmBizObjectType.Flow, "工作流删除");//日志记录
+                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.工作流删除, CrmBizObjectType.WorkFlow, "工作流删除");//日志记录
             }
             catch (Common.Exception.CrmCustomException) { throw; }
             catch (Exception ex)
@@ -1966,11 +1966,11 @@ namespace ZalvoLio.Business.Flow
             if (style == WorkFlowNodeStylesType.Writor._Value)
             {
                 action = "填写";
-                sendsms = messageMgr.IsSMSSendOfflineForReceiver(CrmBizObjectType.WorkFlowInstance);
+                sendsms = messageMgr.IsSMSSendOfflineForReceiver(CrmBizObjectType.WF_WorkFlowInstance);
             }
             else
             {
-                sendsms = messageMgr.IsSMSSendOfflineForAuditor(CrmBizObjectType.WorkFlowInstance);
+                sendsms = messageMgr.IsSMSSendOfflineForAuditor(CrmBizObjectType.WF_WorkFlowInstance);
             }
 
             return String.Format("请{0}{1}申报：【主题】{2}【申报人】{3}【申报日期】{4}", action, msgTitleName, subject, creatorName, createDate);
@@ -2046,7 +2046,7 @@ namespace ZalvoLio.Business.Flow
                     bool sendsms = false;
                     msgContent = getMsgRequest(style, bizObjType, info.Subject
                         , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
-                    instance.Content = msgContent + String.Format("『[RESLINK:查看详情|{0}|{1}]』", CoTypeID, (int)CrmBizObjectType.WorkFlowInstance);
+                    instance.Content = msgContent + String.Format("『[RESLINK:查看详情|{0}|{1}]』", CoTypeID, (int)CrmBizObjectType.WF_WorkFlowInstance);
 
                     msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds, sendsms,false).Errors);
 
@@ -2068,7 +2068,7 @@ namespace ZalvoLio.Business.Flow
                 //发送工作流审批结果消息
                 msgContent = getMsgHandled(style, Sign, bizObjType, strRemark, info.Subject
                     , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"));
-                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 // The recipient list and the message object are reused. Both are reset before each
                 // send, so the creator gets the result with no leftover recipients.
                 userTypeIds.Clear();
@@ -2088,7 +2088,7 @@ namespace ZalvoLio.Business.Flow
                     string CurNodeName = this.getNodeName(CurNodeID);
                     msgContent = this.getMsgRequest(
                         info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "已审批通过");
-                    instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                    instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                     userTypeIds.Clear();
                     userTypeIds.Add(info.CreatorTypeID);
                     msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
@@ -2139,7 +2139,7 @@ namespace ZalvoLio.Business.Flow
                         , string.IsNullOrWhiteSpace(strRemark) ? "" : "，批注如下：" + strRemark);
                 }
 
-                instance.Content = msgContent + " 『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + " 『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
 
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
 
@@ -2156,7 +2156,7 @@ namespace ZalvoLio.Business.Flow
                     string CurNodeName = this.getNodeName(CurNodeID);
                     msgContent = this.getMsgRequest(
                         info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "被撤销");
-                    instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                    instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                     userTypeIds.Clear();
                     userTypeIds.Add(info.CreatorTypeID);
                     msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
@@ -2236,7 +2236,7 @@ namespace ZalvoLio.Business.Flow
                 sendsms = false;
                 msgContent = getMsgRequest(style, bizObjType, info.Subject
                     , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
-                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds, sendsms, false).Errors);
 
                 if (wxmessageinfo != null)
@@ -2253,7 +2253,7 @@ namespace ZalvoLio.Business.Flow
                     string CurNodeName = this.getNodeName(CurNodeID);
                     msgContent = this.getMsgRequest(
                         info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "已审批通过");
-                    instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                    instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                     userTypeIds.Clear();
                     userTypeIds.Add(info.CreatorTypeID);
                     msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
@@ -2273,7 +2273,7 @@ namespace ZalvoLio.Business.Flow
                 msgContent = CurrentUserInfo.Name + "已终止" + bizObjType + "申报－－该申报的基本信息如下－－【主题】"
                     + info.Subject + "【申报人】" + info.CreatorName + "【申报日期】"
                     + info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss");
-                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
 
                 // Stop notices go to the creator only.
                 userTypeIds.Add(info.CreatorTypeID);
@@ -2325,7 +2325,7 @@ namespace ZalvoLio.Business.Flow
             {//否决
                 msgContent = getMsgHandled(style, opionion, bizObjType, strRemark, info.Subject
                     , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"));
-                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 userTypeIds.Add(info.CreatorTypeID);
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
 
@@ -2341,7 +2341,7 @@ namespace ZalvoLio.Business.Flow
             {//批准
                 msgContent = getMsgHandled(style, opionion, bizObjType, strRemark, info.Subject
                     , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"));
-                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 userTypeIds.Add(info.CreatorTypeID);
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
 
@@ -2407,7 +2407,7 @@ namespace ZalvoLio.Business.Flow
                 bool sendsms = false;
                 msgContent = getMsgRequest(style, bizObjType, info.Subject
                     , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
-                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds, sendsms, false).Errors);
 
                 if (wxmessageinfo != null)
@@ -2424,7 +2424,7 @@ namespace ZalvoLio.Business.Flow
                 string CurNodeName = this.getNodeName(CurNodeID);
                 msgContent = this.getMsgRequest(
                     info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "已处理完成");
-                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』";
+                instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 userTypeIds.Clear();
                 userTypeIds.Add(info.CreatorTypeID);
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
@@ -2443,7 +2443,7 @@ namespace ZalvoLio.Business.Flow
         /// 流程消息生成
         /// </summary>
         public CrmMsgSendResult workFlowSendMsg(bool NotityMaker, int CurNodeID, string strType, string opionion, int NodeId, string CoTypeID
-           , string strRemark, string style, int employeeId, CrmBizObjectType coSysObject = CrmBizObjectType.WorkFlowInstance, List<string> handUsers = null, CRMWeiXinNewsInfo wxmessageinfo = null)
+           , string strRemark, string style, int employeeId, CrmBizObjectType coSysObject = CrmBizObjectType.WF_WorkFlowInstance, List<string> handUsers = null, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
             CrmMsgSendResult result = new CrmMsgSendResult();
             // strType is compared with the WorkFlowOpType values, and an unmatched type sends
@@ -2527,7 +2527,7 @@ namespace ZalvoLio.Business.Flow
         /// <summary>
         /// 获取节点中不可见字段、不可编辑字段、可编辑字段
         /// </summary>
-        public void GetLimitFieldsByNodeForm(int? nodeId, int? formId, out List<string> hideFields, out List<string> readonlyFields, out List<string> inputFields,CrmBizObjectType objType = CrmBizObjectType.WorkFlowInstance, int sysObjTempId = 0)
+        public void GetLimitFieldsByNodeForm(int? nodeId, int? formId, out List<string> hideFields, out List<string> readonlyFields, out List<string> inputFields,CrmBizObjectType objType = CrmBizObjectType.WF_WorkFlowInstance, int sysObjTempId = 0)
         {
             try
             {
@@ -2741,7 +2741,7 @@ namespace ZalvoLio.Business.Flow
                         MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo
                         {
                             MsgType = MessageType.Announce,
-                            Content = CurrentUserInfo.Name + " 对工作流【" + wfInfo.Subject + "】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』",
+                            Content = CurrentUserInfo.Name + " 对工作流【" + wfInfo.Subject + "】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』",
                             SenderName = "管理员",
                             SenderTypeID = "0000000000",
                             BeginSendTime = DateTime.Now,
@@ -2789,11 +2789,11 @@ namespace ZalvoLio.Business.Flow
                 // Only 0 is logged as disabling; any other value is logged as enabling.
                 if (isEnabled == 0)
                 {
-                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流停用, CrmBizObjectType.Flow, "工作流停用");//日志记录
+                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流停用, CrmBizObjectType.WorkFlow, "工作流停用");//日志记录
                 }
                 else
                 {
-                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流启用, CrmBizObjectType.Flow, "工作流启用");//日志记录
+                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流启用, CrmBizObjectType.WorkFlow, "工作流启用");//日志记录
                 }
             }
             catch (Common.Exception.CrmCustomException) { throw; }
@@ -2813,7 +2813,7 @@ namespace ZalvoLio.Business.Flow
             // count and errMsg come straight from the DAL and the log is written after every call,
             // so callers judge success from those two values.
             int count = Dal.InsertWFDesign(flowId, mainName, mainType, isDraft, mainDescrip, flowType, detailXml, coSysObject, coSysObjectTemp, this.CurrentUserInfo.TypeID, creatorDismiss, out errMsg);
-            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流添加, CrmBizObjectType.Flow, "工作流添加");//日志记录
+            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流添加, CrmBizObjectType.WorkFlow, "工作流添加");//日志记录
             return count;
         }
 
@@ -2824,7 +2824,7 @@ namespace ZalvoLio.Business.Flow
             string deleteNodeids, string detailXml, int creatorDismiss, out string errMsg)
         {
             int count = Dal.UpadateWFDesign(flowId, mainName, mainType, isDraft, mainDescrip, deleteNodeids, detailXml, this.CurrentUserInfo.TypeID, creatorDismiss, out errMsg);
-            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流修改, CrmBizObjectType.Flow, "工作流修改");//日志记录
+            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流修改, CrmBizObjectType.WorkFlow, "工作流修改");//日志记录
             return count;
         }
 
@@ -2839,7 +2839,7 @@ namespace ZalvoLio.Business.Flow
                 // nothing failed.
                 errMsg = "";
 
-                if (coSysObject != CrmBizObjectType.WorkFlowInstance)
+                if (coSysObject != CrmBizObjectType.WF_WorkFlowInstance)
                 {
                     // Only linked business objects can trigger an event, and only orders do so
                     // here: the node must be flagged for it and the ordering plugin must be
@@ -2933,7 +2933,7 @@ namespace ZalvoLio.Business.Flow
                     MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo
                     {
                         MsgType = MessageType.Announce,
-                        Content = CurrentUserInfo.Name + " 转发了一条工作流【" + subject + "】给您，批注如下：" + remark + "『[RESLINK:查看详情|" + instanceTypeId + "|" + (int)CrmBizObjectType.WorkFlowInstance + "]』",
+                        Content = CurrentUserInfo.Name + " 转发了一条工作流【" + subject + "】给您，批注如下：" + remark + "『[RESLINK:查看详情|" + instanceTypeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』",
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,

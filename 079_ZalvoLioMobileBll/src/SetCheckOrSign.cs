@@ -72,7 +72,7 @@ namespace ZalvoLio.Mobile.Bll
                         case CrmBizObjectType.WorkOut:
                         case CrmBizObjectType.WorkErrand:
                         case CrmBizObjectType.MyTask:  //任务
-                        case CrmBizObjectType.SalesTaskRecord:  //销售任务记录单
+                        case CrmBizObjectType.SaleTaskRecord:  //销售任务记录单
                             #region
                             if (cobjectType == CrmBizObjectType.Fee&& check.CheckOrSingActionType==0)
                             {
@@ -167,7 +167,7 @@ namespace ZalvoLio.Mobile.Bll
                                     FlowSendMsgManager tDal = new FlowSendMsgManager(CurrentUser);
                                     tDal.MyTaskCheckSend(iInfo, ref result, null);
                                     break;
-                                case CrmBizObjectType.SalesTaskRecord:  //销售任务记录单
+                                case CrmBizObjectType.SaleTaskRecord:  //销售任务记录单
                                                                         //调用审核动态改变任务状态的通用方法
                                     SalesTaskManager salesTaskManager = new SalesTaskManager(this.CurrentUser);
                                     SalesTaskRecordInfo salesTaskRecordInfo = salesTaskManager.GetSalesTaskRecordInfo(Convert.ToInt32(iInfo.CoObjectID));
@@ -347,7 +347,7 @@ namespace ZalvoLio.Mobile.Bll
                         case CrmBizObjectType.WorkOut:
                         case CrmBizObjectType.WorkErrand:
                         case CrmBizObjectType.MyTask:  //任务
-                        case CrmBizObjectType.SalesTaskRecord:  //销售任务记录单
+                        case CrmBizObjectType.SaleTaskRecord:  //销售任务记录单
                             #region
                             FlowCoEmployeeInfo iInfo = new FlowCoEmployeeInfo();
                             iInfo.CoObjectID = check.CoObjectID;
@@ -403,7 +403,7 @@ namespace ZalvoLio.Mobile.Bll
                                     FlowSendMsgManager tDal = new FlowSendMsgManager(CurrentUser);
                                     tDal.MyTaskSignSend(iInfo, ref result, null);
                                     break;
-                                case CrmBizObjectType.SalesTaskRecord:  //销售任务记录单
+                                case CrmBizObjectType.SaleTaskRecord:  //销售任务记录单
                                     new SalesTaskManager(this.CurrentUser).SignSalesTaskRecord(iInfo, null);
                                     break;
                             }

@@ -1330,7 +1330,7 @@ namespace ZalvoLio.Business.SalesManage
         {
             this.dal.DeleteGatherMoney(id);
 
-            LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.Delete, CrmBizObjectType.GatherMoney, "删除回款");
+            LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.Delete, CrmBizObjectType.Gather, "删除回款");
         }
         /// <summary>
         /// 新增回款记录

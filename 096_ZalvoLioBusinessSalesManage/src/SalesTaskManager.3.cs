@@ -408,11 +408,11 @@ namespace ZalvoLio.Business.SalesManage
 
                     // The default sales-task template supplies both the column definitions and the
                     // custom form values used below.
-                    var cTemplateId = (new CRMSystemTemplateManager(CurrentUserInfo)).GetDefaultTemplate(CrmBizObjectType.SALES_TASK).TempletID;
+                    var cTemplateId = (new CRMSystemTemplateManager(CurrentUserInfo)).GetDefaultTemplate(CrmBizObjectType.SalesTask).TempletID;
 
                     var fieldQueryFilter = new FieldTemplateListQueryFilter
                     {
-                        CobjectType = CrmBizObjectType.SALES_TASK,
+                        CobjectType = CrmBizObjectType.SalesTask,
                         FieldType = FieldTemplateFieldType.Cobject,
                         TemplateId = cTemplateId,
                         TemplateUsedType = FieldTemplateUsedType.List
@@ -453,7 +453,7 @@ namespace ZalvoLio.Business.SalesManage
                         // ColumnName.
                         if (field.Equals("ProductAll"))
                         {
-                            detailFiledsCoTemp = templateManager.GetDetailFiled(CrmBizObjectType.SALES_TASK, cTemplateId, (int)FormType.AddForm);
+                            detailFiledsCoTemp = templateManager.GetDetailFiled(CrmBizObjectType.SalesTask, cTemplateId, (int)FormType.AddForm);
                             detailFiledsCoTemp = SetProductFiledNames(detailFiledsCoTemp);
                             // Sort runs before the null check below, so a null detail list from
                             // the template throws here.
@@ -479,7 +479,7 @@ namespace ZalvoLio.Business.SalesManage
                             }
                             // All product rows for the exported tasks are fetched in one call from
                             // a comma-joined list of IDs, then grouped per task in the row loop.
-                            detailDict = productAllManger.GetProductMoreList(string.Join(",", stkTypeID), CrmBizObjectType.SALES_TASK);
+                            detailDict = productAllManger.GetProductMoreList(string.Join(",", stkTypeID), CrmBizObjectType.SalesTask);
                         }
                     }
 
@@ -583,7 +583,7 @@ namespace ZalvoLio.Business.SalesManage
                 }
                 // A log entry is written only when no exception occurs, including when no filter
                 // was given.
-                LogInfoManager.Singleton.AddLog( CurrentUserInfo, LogAction.ExportData, CrmBizObjectType.SALES_TASK, "批量导出数据");
+                LogInfoManager.Singleton.AddLog( CurrentUserInfo, LogAction.ExportData, CrmBizObjectType.SalesTask, "批量导出数据");
                 return dataTable;
             }
             catch (CrmCustomException)

@@ -228,7 +228,7 @@ namespace ZalvoLio.Business.SalesManage
                         lstsendto.Clear();
                         lstsendto.Add(sinfo.CreatorTypeID);
 
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                         // Each chat send reuses and overwrites the same wxmessageinfo object, so
                         // its content, title and recipients always reflect the most recent send.
                         if (wxmessageinfo != null)
@@ -252,7 +252,7 @@ namespace ZalvoLio.Business.SalesManage
                             // This changes the shared im object, so any send made after this point
                             // would also carry the administrator as sender.
                             im.SenderName = "管理员"; im.SenderTypeID = "0000000000";
-                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, true, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, true, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("进展记录{0}已全部审批通过", msgcontent);
@@ -268,7 +268,7 @@ namespace ZalvoLio.Business.SalesManage
                         lstsendto.Clear();
                         lstsendto.Add(sinfo.CreatorTypeID);
 
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("{0}已否决进展记录{1}", this.CurrentUserInfo.Name, msgcontent);
@@ -281,13 +281,13 @@ namespace ZalvoLio.Business.SalesManage
                         // Collects the other approvers of this record and drops the current user
                         // again, so the person who vetoed is not told of their own veto. The
                         // creator was already told in the step above and is not added here.
-                        lstsendto.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.SalesTaskRecord, this.CurrentUserInfo).GetAllCoEmployeeExSelf(fe.CoObjectID).Where(s => this.CurrentUserInfo.TypeID != s));
+                        lstsendto.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.SaleTaskRecord, this.CurrentUserInfo).GetAllCoEmployeeExSelf(fe.CoObjectID).Where(s => this.CurrentUserInfo.TypeID != s));
 
                         // When no other approver is left, the second notice is skipped rather than
                         // sent to an empty list.
                         if (lstsendto.Count > 0)
                         {
-                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("{0}已否决进展记录{1}", this.CurrentUserInfo.Name, msgcontent);
@@ -304,12 +304,12 @@ namespace ZalvoLio.Business.SalesManage
                         if (!string.IsNullOrWhiteSpace(fe.Remark))
                         {
                             lstsendto.Clear();
-                            lstsendto.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.SalesTaskRecord, this.CurrentUserInfo).GetAllCoEmployeeExSelf(fe.CoObjectID).Where(s => this.CurrentUserInfo.TypeID != s));
+                            lstsendto.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.SaleTaskRecord, this.CurrentUserInfo).GetAllCoEmployeeExSelf(fe.CoObjectID).Where(s => this.CurrentUserInfo.TypeID != s));
                             // The creator is added after the approvers. If the creator is also one
                             // of the approvers, their ID appears twice in the list.
                             lstsendto.Add(sinfo.CreatorTypeID);
 
-                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("{0}为进展记录{1}写了以下审批批注：{2}", this.CurrentUserInfo.Name, msgcontent, fe.Remark);
@@ -325,7 +325,7 @@ namespace ZalvoLio.Business.SalesManage
                         lstsendto.Clear();
                         lstsendto.Add(sinfo.CreatorTypeID);
 
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                         if (wxmessageinfo != null)
                         {
                             // In the workplace chat a "Cancel" is worded as an opinion of 【忽略】.
@@ -344,7 +344,7 @@ namespace ZalvoLio.Business.SalesManage
                             im.SenderName = "管理员"; im.SenderTypeID = "0000000000";
                             // The opinion passed here is the lowercase "yes", not fe.Opinion, so
                             // the final notice after a "Cancel" is reported as a pass.
-                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, "yes", true, fe.Remark);
+                            MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, "yes", true, fe.Remark);
                             if (wxmessageinfo != null)
                             {
                                 wxmessageinfo.messagecontent = string.Format("进展记录{0}已全部审批通过", msgcontent);
@@ -386,7 +386,7 @@ namespace ZalvoLio.Business.SalesManage
                 case "Yes"://已签收
                     {
                         lstsendto.Add(sinfo.CreatorTypeID);
-                        MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                         
                         if (wxmessageinfo != null)
                         {
@@ -403,7 +403,7 @@ namespace ZalvoLio.Business.SalesManage
                         if (!string.IsNullOrWhiteSpace(fe.Remark))
                         {
                             lstsendto.Add(sinfo.CreatorTypeID);
-                            MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                            MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                             
                             if (wxmessageinfo != null)
                             {
@@ -419,7 +419,7 @@ namespace ZalvoLio.Business.SalesManage
                     {
                         lstsendto.Add(sinfo.CreatorTypeID);
 
-                        MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SalesTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
+                        MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, false, fe.Remark);
                         
                         if (wxmessageinfo != null)
                         {
@@ -460,7 +460,7 @@ namespace ZalvoLio.Business.SalesManage
                 {
                     // Only the internal-message errors are gathered in msgResult. Errors from the
                     // chat send are not added to it.
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, im, lst, CrmBizObjectType.SalesTaskRecord, msgcontent).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, im, lst, CrmBizObjectType.SaleTaskRecord, msgcontent).Errors);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = string.Format("{0}请您审批进展记录【{1}】", this.CurrentUserInfo.Name, msgcontent);
@@ -495,7 +495,7 @@ namespace ZalvoLio.Business.SalesManage
             {
                 if (lst != null && lst.Count > 0)
                 {
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, im, lst, CrmBizObjectType.SalesTaskRecord, msgcontent).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, im, lst, CrmBizObjectType.SaleTaskRecord, msgcontent).Errors);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = string.Format("{0}请您签收进展记录【{1}】", this.CurrentUserInfo.Name, msgcontent);

@@ -965,7 +965,7 @@ namespace ZalvoLio.Web
                                             {
                                                 if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
                                                 {
-                                                    if (flowRight || coObjectType != CrmBizObjectType.WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
+                                                    if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
                                                     {
                                                         if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
                                                         {
@@ -1039,7 +1039,7 @@ namespace ZalvoLio.Web
                           || coObjectType == CrmBizObjectType.ServiceInfoDetail
                           || coObjectType == CrmBizObjectType.ServiceInfoVisit
                           || coObjectType == CrmBizObjectType.Contract
-                          || coObjectType == CrmBizObjectType.WorkFlowInstance
+                          || coObjectType == CrmBizObjectType.WF_WorkFlowInstance
                           || coObjectType == CrmBizObjectType.Meet
                           || coObjectType == CrmBizObjectType.MeetRoom
                           || coObjectType == CrmBizObjectType.OfficeProductsEntity
@@ -1066,7 +1066,7 @@ namespace ZalvoLio.Web
                                         {
                                             if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
                                             {
-                                                if (flowRight || coObjectType != CrmBizObjectType.WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
+                                                if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
                                                 {
                                                     if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
                                                     {
@@ -1188,7 +1188,7 @@ namespace ZalvoLio.Web
                           || coObjectType == CrmBizObjectType.ServiceInfoVisit
                           || coObjectType == CrmBizObjectType.ServiceInfoDetail
                           || coObjectType == CrmBizObjectType.Contract
-                          || coObjectType == CrmBizObjectType.WorkFlowInstance
+                          || coObjectType == CrmBizObjectType.WF_WorkFlowInstance
                           || coObjectType == CrmBizObjectType.Meet
                           || coObjectType == CrmBizObjectType.MeetRoom
                           || coObjectType == CrmBizObjectType.OfficeProductsEntity
@@ -1217,7 +1217,7 @@ namespace ZalvoLio.Web
                                             {
                                                 if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
                                                 {
-                                                    if (flowRight || coObjectType != CrmBizObjectType.WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
+                                                    if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
                                                     {
                                                         if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
                                                         {
@@ -1299,7 +1299,7 @@ namespace ZalvoLio.Web
                           || coObjectType == CrmBizObjectType.ServiceInfoDetail
                           || coObjectType == CrmBizObjectType.ServiceInfoVisit
                           || coObjectType == CrmBizObjectType.Contract
-                          || coObjectType == CrmBizObjectType.WorkFlowInstance
+                          || coObjectType == CrmBizObjectType.WF_WorkFlowInstance
                           || coObjectType == CrmBizObjectType.Meet
                           || coObjectType == CrmBizObjectType.MeetRoom
                           || coObjectType == CrmBizObjectType.OfficeProductsEntity
@@ -1328,7 +1328,7 @@ namespace ZalvoLio.Web
                                             {
                                                 if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
                                                 {
-                                                    if (flowRight || coObjectType != CrmBizObjectType.WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
+                                                    if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
                                                     {
                                                         if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
                                                         {
@@ -1782,7 +1782,7 @@ namespace ZalvoLio.Web
                 case CrmBizObjectType.ServiceInfo://服务
                     url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持服务功能");
                     break;
-                case CrmBizObjectType.WorkFlowInstance://工作流审批
+                case CrmBizObjectType.WF_WorkFlowInstance://工作流审批
                     url = ResourceRef.Url("~/m/WorkFlow/WorkFlowDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
                     break;
                 case CrmBizObjectType.SalesLog://跟单记录

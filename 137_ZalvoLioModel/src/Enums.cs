@@ -394,7 +394,6 @@ namespace ZalvoLio.Model
         Both = 3,
         全部通过 = 4,
         WhereverPass = 5,
-        OrderCheck = Sequence,
     }
 
     public enum CheckStateType
@@ -970,9 +969,6 @@ namespace ZalvoLio.Model
         CoMail = 10101,
         OutMail = 10102,
         OutCoMail = 10103,
-        WorkFlowInstance = WF_WorkFlowInstance,
-        WF_Node = WorkFlowNode,
-        CRMFee = Fee,
         // 以下名称供 015/056/059/098/107/111/117 使用（按成员名存库，在上面的成员之后编号）
         BBSCategory = 10104,
         CoOpportunity = 10105,
@@ -1017,15 +1013,6 @@ namespace ZalvoLio.Model
         OfficeStorageIn = 10143,
         OfficeOut = 10144,
         OfficeStorageOut = 10145,
-        CrmGather = Gather,
-        GatherMoney = Gather,
-        LINKMAN = LinkMan,
-        INTERUNIT = Interunit,
-        WorkflowInstance = WF_WorkFlowInstance,
-        SalesTaskRecord = SaleTaskRecord,
-        SALES_TASK = SalesTask,
-        CLIENT = Client,
-        Flow = WorkFlow,
     }
 
     public enum CrmMsgReceiveMethod

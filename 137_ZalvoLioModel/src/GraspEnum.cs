@@ -2289,7 +2289,6 @@ namespace ZalvoLio.Model
         Sequence = 4,
         无须签收 = 5,
         None = 6,
-        OrderSign = Sequence,
     }
 
     public enum SignStateType

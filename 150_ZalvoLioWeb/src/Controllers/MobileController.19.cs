@@ -55,7 +55,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 this.ViewBag.linkmanfields = new TemplateFieldManager().GetFieldsRange(new FieldTemplateListQueryFilter()
                 {
-                    CobjectType = CrmBizObjectType.LINKMAN,
+                    CobjectType = CrmBizObjectType.LinkMan,
                     TemplateId = 1
                 },
                     new List<string> {"TAG_LINKMAN_NAME", 
@@ -104,7 +104,7 @@ namespace ZalvoLio.Web.Controllers
 
                 int comopper;
                 string comowner;
-                rightManager.GetSingleRecordRight(CrmBizObjectType.INTERUNIT, RightModuleOpType.SEE,
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.SEE,
                     RightModuleViewType.DETAIL, typeId, out comopper, out comowner);
                 OperationRightType interunitOperation = (OperationRightType)comopper;
                 ViewBag.SeeSecret = ((interunitOperation & Model.OperationRightType.SEE_SECRET) == Model.OperationRightType.SEE_SECRET)
@@ -118,7 +118,7 @@ namespace ZalvoLio.Web.Controllers
                 TemplateFieldManager ftmanager = new TemplateFieldManager();
                 List<ConstDefineCustomSettingInfo> Tstmplates = ftmanager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
-                    CobjectType = CrmBizObjectType.INTERUNIT,
+                    CobjectType = CrmBizObjectType.Interunit,
                     FieldType = FieldTemplateFieldType.FORM,
                     TemplateId = customerUseTemplateId,
                     TemplateUsedType = FieldTemplateUsedType.DETAIL,
@@ -322,7 +322,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         interunitInfo.IsAudit = false;
                     }
-                    interunitInfo.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.INTERUNIT, CurrentUserInfo.TypeID);
+                    interunitInfo.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.Interunit, CurrentUserInfo.TypeID);
                     interunitInfo.UsetempletID = usetempletID;
                     interunitInfo.Style = style;
                     interunitInfo.StyleName = styleName;
@@ -333,7 +333,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         List<ConstDefineCustomSettingInfo> customItemList = manager.GetFieldList(new FieldTemplateListQueryFilter()
                         {
-                            CobjectType = CrmBizObjectType.INTERUNIT,
+                            CobjectType = CrmBizObjectType.Interunit,
                             FieldType = FieldTemplateFieldType.FORM,
                             TemplateId = interunitInfo.UsetempletID.Value,
                             TemplateUsedType = FieldTemplateUsedType.CREATE,

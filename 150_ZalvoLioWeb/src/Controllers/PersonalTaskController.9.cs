@@ -26,7 +26,7 @@ namespace ZalvoLio.Web.Controllers
                 myTaskMng.SetMyTaskCoEmployee(taskTypeId, ActionCoEmployeeType.Receivers, string.IsNullOrWhiteSpace(receiverLst) ? new List<string>() : receiverLst.Split(',').ToList());
 
                 AssociatedObjectManager assoism = new AssociatedObjectManager();
-                assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.Flow,string.IsNullOrWhiteSpace(feeLst) ? new List<string>() : feeLst.Split(',').ToList());
+                assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.WorkFlow,string.IsNullOrWhiteSpace(feeLst) ? new List<string>() : feeLst.Split(',').ToList());
                 assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.InterUnit, string.IsNullOrWhiteSpace(interunitLst) ? new List<string>() : interunitLst.Split(',').ToList());
                 assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.Task, string.IsNullOrWhiteSpace(taskLst) ? new List<string>() : taskLst.Split(',').ToList());
                 assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.Opportunity, string.IsNullOrWhiteSpace(salestaskLst) ? new List<string>() : salestaskLst.Split(',').ToList());
