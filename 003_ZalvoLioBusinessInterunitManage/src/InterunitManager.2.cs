@@ -135,7 +135,7 @@ namespace ZalvoLio.Business.InterunitManage
                         LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Add, CrmBizObjectType.Client, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
 
                         //添加自定义属性值
-                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.INTERUNIT, newInfo.DynamicPropertys);
+                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.Interunit, newInfo.DynamicPropertys);
 
                         //生成电话号码
                         if (!string.IsNullOrWhiteSpace(newInfo.Telephone))
@@ -191,7 +191,7 @@ namespace ZalvoLio.Business.InterunitManage
                                 message.SenderTypeID = this.CurrentUserInfo.TypeID;
                                 message.BeginSendTime = DateTime.Now;
                                 message.IsRead = false;
-                                message.SourceType = MessageSourceType.CustomerNotification;
+                                message.SourceType = MessageSourceType.客户提醒;
                                 message.SourceTypeID = newInfo.TypeID;
                                 message.Subject = newInfo.Name;
                                 List<string> list = new List<string>();
@@ -454,7 +454,7 @@ namespace ZalvoLio.Business.InterunitManage
                         }
 
                         //添加自定义属性值
-                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.INTERUNIT, newInfo.DynamicPropertys);
+                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.Interunit, newInfo.DynamicPropertys);
                         LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Edit, CrmBizObjectType.Client, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
 
                         //提交审核的客户XML格式审核信息
@@ -472,7 +472,7 @@ namespace ZalvoLio.Business.InterunitManage
                                 message.SenderTypeID = this.CurrentUserInfo.TypeID;
                                 message.BeginSendTime = DateTime.Now;
                                 message.IsRead = false;
-                                message.SourceType = MessageSourceType.CustomerNotification;
+                                message.SourceType = MessageSourceType.客户提醒;
                                 message.SourceTypeID = newInfo.TypeID;
                                 message.Subject = newInfo.Name;
                                 List<string> list = new List<string>();

@@ -42,7 +42,7 @@ namespace ZalvoLio.Business.InterunitManage
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.CustomerNotification,
+                        SourceType = MessageSourceType.客户提醒,
                         SourceTypeID = model.CoObjectTypeId,
                         Subject = info.Name
                     }, null, lstMsgSend, false, false);

@@ -322,7 +322,7 @@ namespace ZalvoLio.Business.InterunitManage
                         {
                             CreatorTypeID = this.CurrentUserInfo.TypeID,
                             TaskType = BehindTaskType.LINKMAN_IMPORTNEW,
-                            TaskState = BehindTaskStateType.FREE,
+                            TaskState = BehindTaskStateType.Wait,
                             CobjectTypeId = newInfo.TypeID,
                             ErrorCount = 0
                         });
@@ -362,7 +362,7 @@ namespace ZalvoLio.Business.InterunitManage
                     {
                         CreatorTypeID = this.CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.LINKMAN_IMPORTNEW,
-                        TaskState = BehindTaskStateType.FREE,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = newInfo.TypeID,
                         ErrorCount = 0
                     });
@@ -613,64 +613,64 @@ namespace ZalvoLio.Business.InterunitManage
                     switch (dr["TagObjectName"].ToString())
                     {
                         case "TAG_LINKMAN_NAME":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_SEX":
-                            afqi.DataType = FieldAbstractDataType.ENUM;
+                            afqi.DataType = FieldAbstractDataType.Enum;
                             break;
                         case "TAG_LINKMAN_BIRTHDAY":
-                            afqi.DataType = FieldAbstractDataType.DATE;
+                            afqi.DataType = FieldAbstractDataType.Date;
                             break;
                         case "TAG_LINKMAN_DEPARTMENT":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_JOB":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_OFFICEPHONE":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_FAX":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_MOBILEPHONE":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_CALL":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_HOMEPHONE":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_MIMIPHONE":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_OFFICEEMAIL": //邮箱是个字符串，需要模糊查询，不然无法确切定位
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_PERSONEMAIL":  //邮箱是个字符串，需要模糊查询，不然无法确切定位
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_MAILADDRESS":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_POSTALCODE":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_ADDRESS":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_DESCRIPTION":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_QQ":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_INTEREST":
-                            afqi.DataType = FieldAbstractDataType.STRING;
+                            afqi.DataType = FieldAbstractDataType.String;
                             break;
                         case "TAG_LINKMAN_CLASSIFICATION1":
-                            afqi.DataType = FieldAbstractDataType.ENUM;
+                            afqi.DataType = FieldAbstractDataType.Enum;
                             break;
                         default:
                             // ShowType must be an integer column here; Convert.ToInt32 throws on

@@ -332,7 +332,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
                     //-3._1:全部审批通过时发送消息
-                    if (wInfo.CheckStatus == CheckStateType.Passed)
+                    if (wInfo.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Chk);
                         List<FlowCoEmployeeInfo> singFeAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
@@ -505,7 +505,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     }
 
                     //-3：忽略，判断是否全部审核通过
-                    if (wInfo.CheckStatus == CheckStateType.Passed)
+                    if (wInfo.CheckStatus == CheckStateType.CheckPass)
                     {
 
                         List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Chk);

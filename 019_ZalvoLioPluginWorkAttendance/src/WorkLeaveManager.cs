@@ -72,7 +72,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         }).ToList();
                         return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = Signs };
 
-                    case FlowType.AllFlow://全部的
+                    case FlowType.All://全部的
                         List<WorkLeaveInfo> appoints = DAL.GetListAll(CurrentUserInfo.TypeID, filter).Rows.Cast<DataRow>().Select(row =>
                         {
                             return new WorkLeaveInfo(row);

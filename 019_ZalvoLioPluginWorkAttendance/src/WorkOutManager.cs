@@ -52,7 +52,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
             }
             switch (filter.FlowType)
             {
-                case FlowType.MyFlow:
+                case FlowType.Myself:
                     {
                         var lst = DAL.GetListMine(filter).Rows.Cast<DataRow>().Select(row => new WorkOutInfo(row)).ToList();
                         // TotalCount is read from the filter after the DAL query has run, so each
@@ -70,7 +70,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         var lst = DAL.GetListSign(filter).Rows.Cast<DataRow>().Select(row => new WorkOutInfo(row)).ToList();
                         return new ListAndTotalCount<WorkOutInfo> { TotalCount = filter.TotalCount, List = lst };
                     }
-                case FlowType.AllFlow:
+                case FlowType.All:
                     {
                         // Only the "all" view passes the current user's TypeID to the DAL. The
                         // other three views rely on whatever the filter carries.
@@ -260,7 +260,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
 
                     // The final "all approved" notice is sent only when the record loaded above is
                     // already in the Checked state. The record is read before any messages go out.
-                    if (workInfo.CheckStatus == CheckStateType.Checked)//审批完成
+                    if (workInfo.CheckStatus == CheckStateType.CheckPass)//审批完成
                     {
                         //所有协作的人员
                         List<FlowCoEmployeeInfo> listAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.WorkOut);
@@ -418,7 +418,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));//微信发送                     
                     }
 
-                    if (workInfo.CheckStatus == CheckStateType.Checked)//审批完成
+                    if (workInfo.CheckStatus == CheckStateType.CheckPass)//审批完成
                     {
                         //所有协作的人员
                         List<FlowCoEmployeeInfo> listAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.WorkOut);

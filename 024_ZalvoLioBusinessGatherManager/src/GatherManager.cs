@@ -234,7 +234,7 @@ namespace ZalvoLio.Business.GatherManager
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.GatherResult,
+                SourceType = MessageSourceType.Gather,
                 SourceTypeID = fe.CoObjectID,
             };
 
@@ -266,7 +266,7 @@ namespace ZalvoLio.Business.GatherManager
 
                         }
                         //是否需发送收款通过提示消息
-                        if (info.CheckState == CheckStateType.OK)
+                        if (info.CheckState == CheckStateType.CheckPass)
                         {
                             //消息模型重置
                             lstResent.Clear();
@@ -281,7 +281,7 @@ namespace ZalvoLio.Business.GatherManager
                             // Only Checker-type co-employees are fetched. Those who are already
                             // the creator or handler are skipped, so each of those two gets a
                             // single final notice.
-                            foreach (FlowCoEmployeeInfo item in new FlowCoEmployeeManager(CrmBizObjectType.Gather, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Checker))
+                            foreach (FlowCoEmployeeInfo item in new FlowCoEmployeeManager(CrmBizObjectType.Gather, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check))
                             {
                                 if (item.EmployeeTypeID != info.CreatorTypeID && item.EmployeeTypeID != info.HandlerTypeID)
                                 {
@@ -398,7 +398,7 @@ namespace ZalvoLio.Business.GatherManager
 
                         }
                         //是否需发送收款通过提示消息
-                        if (info.CheckState == CheckStateType.OK)
+                        if (info.CheckState == CheckStateType.CheckPass)
                         {
                             //消息模型重置
                             lstResent.Clear();
@@ -451,7 +451,7 @@ namespace ZalvoLio.Business.GatherManager
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.GatherResult,
+                SourceType = MessageSourceType.Gather,
                 SourceTypeID = fe.CoObjectID,
             };
 
@@ -541,7 +541,7 @@ namespace ZalvoLio.Business.GatherManager
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.GatherResult,
+                SourceType = MessageSourceType.Gather,
                 SourceTypeID = info != null ? info.ID.ToString() : null,
             };
 
@@ -584,7 +584,7 @@ namespace ZalvoLio.Business.GatherManager
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.GatherResult,
+                SourceType = MessageSourceType.Gather,
                 SourceTypeID = info != null ? info.ID.ToString() : null,
             };
             if (info != null && lst != null && lst.Count > 0)
@@ -741,7 +741,7 @@ namespace ZalvoLio.Business.GatherManager
                             SenderTypeID = "0000000000",
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.GatherResult,
+                            SourceType = MessageSourceType.Gather,
                             SourceTypeID = model.CoObjectTypeId,
                             Subject = info.Subject
                         }, null, lstMsgSend, false, false);

@@ -43,9 +43,9 @@ namespace ZalvoLio.Business.GatherManager
                     DbInstance.AddInParameter(dbCommand, "@CheckType", DbType.String, CheckMethodTypeDBMap.ToDBString(model.CheckType.Value));
                     DbInstance.AddInParameter(dbCommand, "@SignType", DbType.String, SignMethodTypeDBMap.ToDBString(model.SignType.Value));
                     // A new receipt always starts unsigned, whatever the model holds.
-                    DbInstance.AddInParameter(dbCommand, "@SignState", DbType.String, SignStateTypeDBMap.ToDBString(SignStateType.Unsigned));
+                    DbInstance.AddInParameter(dbCommand, "@SignState", DbType.String, SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
                     // When the model gives no check state, Ready is stored.
-                    DbInstance.AddInParameter(dbCommand, "@CheckState", DbType.String, model.CheckState.HasValue ? CheckStateTypeDBMap.ToDBString(model.CheckState.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.Ready));
+                    DbInstance.AddInParameter(dbCommand, "@CheckState", DbType.String, model.CheckState.HasValue ? CheckStateTypeDBMap.ToDBString(model.CheckState.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore));
                     DbInstance.AddInParameter(dbCommand, "@DealDate", DbType.DateTime, model.DealDate);
                     // A NULL flag is stored as false. UpdateSaleRegisterMoney credits a sale only
                     // for receipts whose flag is not 1.
@@ -107,8 +107,8 @@ namespace ZalvoLio.Business.GatherManager
                     DbInstance.AddInParameter(dbCommand, "@DepartmentTypeID", DbType.String, model.DepartmentTypeID);
                     DbInstance.AddInParameter(dbCommand, "@CheckType", DbType.String, CheckMethodTypeDBMap.ToDBString(model.CheckType.Value));
                     DbInstance.AddInParameter(dbCommand, "@SignType", DbType.String, SignMethodTypeDBMap.ToDBString(model.SignType.Value));
-                    DbInstance.AddInParameter(dbCommand, "@SignState", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.Ready));
-                    DbInstance.AddInParameter(dbCommand, "@CheckState", DbType.String, SignStateTypeDBMap.ToDBString(SignStateType.Unsigned));
+                    DbInstance.AddInParameter(dbCommand, "@SignState", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore));
+                    DbInstance.AddInParameter(dbCommand, "@CheckState", DbType.String, SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
                     DbInstance.AddInParameter(dbCommand, "@DealDate", DbType.DateTime, model.DealDate);
                     // The receipt to edit is chosen by ID. An ID that matches no row is left to
                     // the procedure to handle.

@@ -968,13 +968,13 @@ namespace ZalvoLio.Business.Flow
                                         if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
                                             || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
                                         {
-                                            item.DataType = FieldAbstractDataType.StringType;
+                                            item.DataType = FieldAbstractDataType.String;
                                             isfiltter = false;
                                             break;
                                         }
                                         else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
                                         {
-                                            item.DataType = FieldAbstractDataType.MultiSelect;
+                                            item.DataType = FieldAbstractDataType.EnumableMulti;
                                             isfiltter = false;
                                             break;
                                         }
@@ -992,13 +992,13 @@ namespace ZalvoLio.Business.Flow
                                             if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
                                                 || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
                                             {
-                                                item.DataType = FieldAbstractDataType.StringType;
+                                                item.DataType = FieldAbstractDataType.String;
                                                 isfiltter = false;
                                                 break;
                                             }
                                             else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
                                             {
-                                                item.DataType = FieldAbstractDataType.MultiSelect;
+                                                item.DataType = FieldAbstractDataType.EnumableMulti;
                                                 isfiltter = false;
                                                 break;
                                             }
@@ -1009,7 +1009,7 @@ namespace ZalvoLio.Business.Flow
                                 // wanted value is matched as a substring and the matches are
                                 // joined with OR. For example, Value "x,y" on Field1 gives " (
                                 // a.Field1 like '%x%' or a.Field1 like '%y%' ) ".
-                                if (item.DataType == FieldAbstractDataType.MultiSelect)
+                                if (item.DataType == FieldAbstractDataType.EnumableMulti)
                                 {
                                     List<string> lsStr = item.Value.Split(',').Select((str) => { return str ?? ""; }).ToList();
                                     List<string> results = new List<string>();
@@ -1045,13 +1045,13 @@ namespace ZalvoLio.Business.Flow
                                         if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
                                             || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
                                         {
-                                            item.DataType = FieldAbstractDataType.StringType;
+                                            item.DataType = FieldAbstractDataType.String;
                                             isfiltter = false;
                                             break;
                                         }
                                         else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
                                         {
-                                            item.DataType = FieldAbstractDataType.MultiSelect;
+                                            item.DataType = FieldAbstractDataType.EnumableMulti;
                                             isfiltter = false;
                                             break;
                                         }
@@ -1066,13 +1066,13 @@ namespace ZalvoLio.Business.Flow
                                             if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
                                             || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
                                             {
-                                                item.DataType = FieldAbstractDataType.StringType;
+                                                item.DataType = FieldAbstractDataType.String;
                                                 isfiltter = false;
                                                 break;
                                             }
                                             else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
                                             {
-                                                item.DataType = FieldAbstractDataType.MultiSelect;
+                                                item.DataType = FieldAbstractDataType.EnumableMulti;
                                                 isfiltter = false;
                                                 break;
                                             }
@@ -1081,7 +1081,7 @@ namespace ZalvoLio.Business.Flow
                                 }
                                 // Each value becomes a "not like" test on its own, and the tests
                                 // are joined with OR like the "in" branch.
-                                if (item.DataType == FieldAbstractDataType.MultiSelect)
+                                if (item.DataType == FieldAbstractDataType.EnumableMulti)
                                 {
                                     List<string> lsStr = item.Value.Split(',').Select((str) => { return str ?? ""; }).ToList();
                                     List<string> results = new List<string>();
@@ -1110,7 +1110,7 @@ namespace ZalvoLio.Business.Flow
                             }
                             else if (item.Condition.ToLower() == "between")
                             {
-                                if (item.DataType == FieldAbstractDataType.NumericType)
+                                if (item.DataType == FieldAbstractDataType.Number)
                                 {
                                     if (!string.IsNullOrWhiteSpace(item.Value) && !string.IsNullOrWhiteSpace(item.MaxValue))
                                     {
@@ -1134,7 +1134,7 @@ namespace ZalvoLio.Business.Flow
                                         value = string.Format("  <= {0}", Convert.ToDouble(item.MaxValue).ToString(CultureInfo.InvariantCulture));
                                     }
                                 }
-                                else if (item.DataType == FieldAbstractDataType.DateTimeType)
+                                else if (item.DataType == FieldAbstractDataType.DateTime)
                                 {
                                     // Dates are rewritten in place on the item. Calling this twice
                                     // with the same filter would shift the lower bound back again.

@@ -85,8 +85,8 @@ namespace ZalvoLio.Business.Flow
                 // the caller sent.
                 if (string.IsNullOrWhiteSpace(budgetInfo.TypeID))
                 {
-                    budgetInfo.CheckState = CheckStateType.None;
-                    budgetInfo.SignState = SignStateType.NotSign;
+                    budgetInfo.CheckState = CheckStateType.CheckBefore;
+                    budgetInfo.SignState = SignStateType.SignBefore;
                     budgetInfo.CreatorTypeID = CurrentUserInfo.TypeID;
                     budgetInfo.Department = this.CurrentUserInfo.DepartmentTypeId;
                     // Co-workers are linked only when the insert returns 0. The link uses
@@ -388,8 +388,8 @@ namespace ZalvoLio.Business.Flow
                 // creator and department taken from the logged-in user.
                 if (string.IsNullOrWhiteSpace(budgetAdjustInfo.TypeID))
                 {
-                    budgetAdjustInfo.CheckState = CheckStateType.None;
-                    budgetAdjustInfo.SignState = SignStateType.NotSign;
+                    budgetAdjustInfo.CheckState = CheckStateType.CheckBefore;
+                    budgetAdjustInfo.SignState = SignStateType.SignBefore;
                     budgetAdjustInfo.CreatorTypeID = this.CurrentUserInfo.TypeID;
                     budgetAdjustInfo.Department = this.CurrentUserInfo.DepartmentTypeId;
                     // As with budgets, co-workers are linked only when the insert returns 0, and

@@ -1216,7 +1216,7 @@ namespace ZalvoLio.Business.Flow
                  {
                      CreatorTypeID = CurrentUserInfo.TypeID,
                      TaskType =  BehindTaskType.ReCreateRemindForContractInvalid,
-                     TaskState = BehindTaskStateType.WaitExecute,
+                     TaskState = BehindTaskStateType.Wait,
                      CobjectTypeId = model.TypeID,
                      ErrorCount = 0
                  });
@@ -1614,17 +1614,17 @@ namespace ZalvoLio.Business.Flow
 
                     // The lists are requested with returnAll = 1. An unrecognised FlowType leaves
                     // the list empty, and the result then has columns but no rows.
-                    case FlowType.MyFlow:
+                    case FlowType.Myself:
                         list = this.GetMyContractList(filter, pageIndex, pageSize, 1).List;
                         break;
-                    case FlowType.MyCheckFlow:
+                    case FlowType.Check:
                         list = this.GetCheckContractList(filter, pageIndex, pageSize, 1).List;
                         break;
-                    case FlowType.MyReceiveFlow:
+                    case FlowType.Receive:
 
                         list = this.GetReceiveContractList(filter, pageIndex, pageSize, 1).List;
                         break;
-                    case FlowType.AllFlow:
+                    case FlowType.All:
                         list = this.GetAllContractList(filter, pageIndex, pageSize, 1).List;
                         break;
                     default:
@@ -2453,7 +2453,7 @@ namespace ZalvoLio.Business.Flow
                             case 3:
                             case 4:
                             case 5:
-                                item.DataType = ZalvoLio.Model.FieldAbstractDataType.Numeric;
+                                item.DataType = ZalvoLio.Model.FieldAbstractDataType.Number;
                                 break;
                             case 6:
                             case 7:

@@ -1112,13 +1112,13 @@ namespace ZalvoLio.Business.Flow
 
                                         if (int.Parse(dr["showType"].ToString()) == 3 || int.Parse(dr["showType"].ToString()) == 4)
                                         {
-                                            info.DataType = FieldAbstractDataType.Bool;
+                                            info.DataType = FieldAbstractDataType.Bit;
                                             find = false;
                                             break;
                                         }
                                         else if (int.Parse(dr["showType"].ToString()) == 5)
                                         {
-                                            info.DataType = FieldAbstractDataType.LongText;
+                                            info.DataType = FieldAbstractDataType.PlainText;
                                             find = false;
                                             break;
                                         }
@@ -1133,13 +1133,13 @@ namespace ZalvoLio.Business.Flow
 
                                             if (int.Parse(dr["showType"].ToString()) == 3 || int.Parse(dr["showType"].ToString()) == 4)
                                             {
-                                                info.DataType = FieldAbstractDataType.Bool;
+                                                info.DataType = FieldAbstractDataType.Bit;
                                                 find = false;
                                                 break;
                                             }
                                             else if (int.Parse(dr["showType"].ToString()) == 5)
                                             {
-                                                info.DataType = FieldAbstractDataType.LongText;
+                                                info.DataType = FieldAbstractDataType.PlainText;
                                                 find = false;
                                                 break;
                                             }
@@ -1155,20 +1155,20 @@ namespace ZalvoLio.Business.Flow
 
                                             if (int.Parse(dr["showType"].ToString()) == 3 || int.Parse(dr["showType"].ToString()) == 4)
                                             {
-                                                info.DataType = FieldAbstractDataType.Bool;
+                                                info.DataType = FieldAbstractDataType.Bit;
                                                 find = false;
                                                 break;
                                             }
                                             else if (int.Parse(dr["showType"].ToString()) == 5)
                                             {
-                                                info.DataType = FieldAbstractDataType.LongText;
+                                                info.DataType = FieldAbstractDataType.PlainText;
                                                 find = false;
                                                 break;
                                             }
                                         }
                                     }
                                 }
-                                if (info.DataType == FieldAbstractDataType.LongText)
+                                if (info.DataType == FieldAbstractDataType.PlainText)
                                 {
                                     List<string> valueList = info.Value.Split(',').Select(str => str ?? "").ToList();
                                     List<string> sqlCondition = new List<string>();
@@ -1196,13 +1196,13 @@ namespace ZalvoLio.Business.Flow
 
                                         if (int.Parse(dr["showType"].ToString()) == 3 || int.Parse(dr["showType"].ToString()) == 4)
                                         {
-                                            info.DataType = FieldAbstractDataType.Bool;
+                                            info.DataType = FieldAbstractDataType.Bit;
                                             find = false;
                                             break;
                                         }
                                         else if (int.Parse(dr["showType"].ToString()) == 5)
                                         {
-                                            info.DataType = FieldAbstractDataType.LongText;
+                                            info.DataType = FieldAbstractDataType.PlainText;
                                             find = false;
                                             break;
                                         }
@@ -1217,13 +1217,13 @@ namespace ZalvoLio.Business.Flow
 
                                             if (int.Parse(dr["showType"].ToString()) == 3 || int.Parse(dr["showType"].ToString()) == 4)
                                             {
-                                                info.DataType = FieldAbstractDataType.Bool;
+                                                info.DataType = FieldAbstractDataType.Bit;
                                                 find = false;
                                                 break;
                                             }
                                             else if (int.Parse(dr["showType"].ToString()) == 5)
                                             {
-                                                info.DataType = FieldAbstractDataType.LongText;
+                                                info.DataType = FieldAbstractDataType.PlainText;
                                                 find = false;
                                                 break;
                                             }
@@ -1239,20 +1239,20 @@ namespace ZalvoLio.Business.Flow
 
                                             if (int.Parse(dr["showType"].ToString()) == 3 || int.Parse(dr["showType"].ToString()) == 4)
                                             {
-                                                info.DataType = FieldAbstractDataType.Bool;
+                                                info.DataType = FieldAbstractDataType.Bit;
                                                 find = false;
                                                 break;
                                             }
                                             else if (int.Parse(dr["showType"].ToString()) == 5)
                                             {
-                                                info.DataType = FieldAbstractDataType.LongText;
+                                                info.DataType = FieldAbstractDataType.PlainText;
                                                 find = false;
                                                 break;
                                             }
                                         }
                                     }
                                 }
-                                if (info.DataType == FieldAbstractDataType.LongText)
+                                if (info.DataType == FieldAbstractDataType.PlainText)
                                 {
                                     List<string> valueList = info.Value.Split(',').Select(str => str ?? "").ToList();
                                     List<string> sqlCondition = new List<string>();
@@ -1431,7 +1431,7 @@ namespace ZalvoLio.Business.Flow
                                         custormConditionStrBulder.WriteLine(string.Format(@" AND a.TypeID IN (SELECT CoSalesTypeID FROM CRM_SalesCoCommodity  Where CoType=4 And [Text5] {0}) ", sqlWhere));
                                         break;
                                     default:
-                                        if (info.DataType == FieldAbstractDataType.LongText)
+                                        if (info.DataType == FieldAbstractDataType.PlainText)
                                         {
                                             custormConditionStrBulder.WriteLine(string.Format(@" AND {0}", sqlWhere));
                                         }
@@ -1445,7 +1445,7 @@ namespace ZalvoLio.Business.Flow
                             }
                             else
                             {
-                                if (info.DataType == FieldAbstractDataType.LongText)
+                                if (info.DataType == FieldAbstractDataType.PlainText)
                                 {
                                     dyConditionStrBulder.WriteLine(string.Format(@" AND {0}", sqlWhere));
                                 }

@@ -758,7 +758,7 @@ namespace ZalvoLio.Business.Flow
                     // A new claim starts as WaitCheck. The steps below use feeInfo.TypeID as the
                     // new claim's id once InsertFee2 returns.
                     isInsertFee = true;
-                    feeInfo.CheckStatus = CheckStateType.WaitCheck;
+                    feeInfo.CheckStatus = CheckStateType.CheckBefore;
                     result = Dal.InsertFee2(feeInfo, strXML.ToString(), orignalTypeID);
                     if (result == (int)FeeReturnCode.Success)
                     {
@@ -823,7 +823,7 @@ namespace ZalvoLio.Business.Flow
                         // claim has no workflow instance and was rejected, or it has an instance
                         // whose WFStatus is 2.
                         if (string.IsNullOrEmpty(feeInfo.WFInstanceTypeId)
-                            && feeInfo.CheckStatus.HasValue && feeInfo.CheckStatus.Value == CheckStateType.NoPassed)//重新提交
+                            && feeInfo.CheckStatus.HasValue && feeInfo.CheckStatus.Value == CheckStateType.CheckFailure)//重新提交
                         {
                             IsUpdateFlow = true;
                         }
@@ -840,7 +840,7 @@ namespace ZalvoLio.Business.Flow
                         // use the stored state, not the value sent in feeInfo.
                         CheckStateType? checkState = this.GetFeeDetails(feeInfo.TypeID).CheckStatus;
                         // Co-employees are related again unless the stored state is NoPassed.
-                        if (checkState == null || checkState.Value != CheckStateType.NoPassed)
+                        if (checkState == null || checkState.Value != CheckStateType.CheckFailure)
                         {
                             //相关人
                             fcerMan.RelationObject(relationInfo, feeInfo.TypeID);
@@ -851,7 +851,7 @@ namespace ZalvoLio.Business.Flow
                             // Interunit links are replaced wholesale, delete then insert. This
                             // happens only without a workflow instance, and only while the claim
                             // waits for checking or has no state.
-                            if (checkState == null || checkState.Value == CheckStateType.WaitCheck)
+                            if (checkState == null || checkState.Value == CheckStateType.CheckBefore)
                             {
                                 bomDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.Fee, feeInfo.TypeID, CrmBizObjectType.Interunit, CoObjectDirection.Both);
                                 if (!string.IsNullOrWhiteSpace(relationInfo.Interunit))

@@ -49,7 +49,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ContractMessage,
+                SourceType = MessageSourceType.Contract,
                 SourceTypeID =info.TypeID,
             };
 
@@ -93,7 +93,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ContractMessage,
+                SourceType = MessageSourceType.Contract,
                 SourceTypeID = info.TypeID,
             };
 
@@ -131,7 +131,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ActivityMessage,
+                SourceType = MessageSourceType.Activity,
                 SourceTypeID =info.TypeID,
             };
 
@@ -167,7 +167,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ActivityMessage,
+                SourceType = MessageSourceType.Activity,
                 SourceTypeID = info.TypeID,
             };
 
@@ -202,7 +202,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.PriceMessage,
+                SourceType = MessageSourceType.ProPrice,
                 SourceTypeID = info.TypeID,
             };
 
@@ -238,7 +238,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.PriceMessage,
+                SourceType = MessageSourceType.ProPrice,
                 SourceTypeID = info.TypeID,
             };
 
@@ -281,7 +281,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FeeMessage,
+                SourceType = MessageSourceType.Fee,
                 SourceTypeID = info.TypeID,
             };
 
@@ -321,7 +321,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FeeMessage,
+                SourceType = MessageSourceType.Fee,
                 SourceTypeID = info.TypeID,
             };
 
@@ -427,7 +427,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetMessage,
+                SourceType = MessageSourceType.BudgetAudit,
                 SourceTypeID = info.TypeID,
             };
 
@@ -453,7 +453,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetMessage,
+                SourceType = MessageSourceType.BudgetAudit,
                 SourceTypeID = info.TypeID,
             };
 
@@ -481,7 +481,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetAdjustMessage,
+                SourceType = MessageSourceType.BudgetAdjustAudit,
                 SourceTypeID = info.TypeID,
             };
 
@@ -507,7 +507,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetAdjustMessage,
+                SourceType = MessageSourceType.BudgetAdjustAudit,
                 SourceTypeID = info.TypeID,
             };
 
@@ -549,7 +549,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ContractMessage,
+                SourceType = MessageSourceType.Contract,
                 SourceTypeID = fe.CoObjectID
             };
             // One list is reused for every recipient set in this method. Each step clears it or
@@ -602,14 +602,14 @@ namespace ZalvoLio.Business.Flow
                     // info was loaded at the start of this method, so CheckStatus is whatever the
                     // store held at that moment. The "all approved" notice and the sign request
                     // are sent only when it reads Checked.
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.Contract,
                             this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
                         List<FlowCoEmployeeInfo> lstCopy =
                             new FlowCoEmployeeManager(CrmBizObjectType.Contract,
-                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                         lstCanNoCheck.Clear();
                         // Approvers, then the creator, then copyers (excluding the current user)
                         // make up the recipients of the final pass notice. The creator is added
@@ -797,14 +797,14 @@ namespace ZalvoLio.Business.Flow
                         wxmessageinfo.toUser = lstCanNoCheck;
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.Contract,
                             this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
                         List<FlowCoEmployeeInfo> lstCopy =
                             new FlowCoEmployeeManager(CrmBizObjectType.Contract,
-                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                         lstCanNoCheck.Clear();
                         foreach (FlowCoEmployeeInfo temp in lstCheck)
                         {
@@ -885,7 +885,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ContractMessage,
+                SourceType = MessageSourceType.Contract,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -969,7 +969,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ActivityMessage,
+                SourceType = MessageSourceType.Activity,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -1017,7 +1017,7 @@ namespace ZalvoLio.Business.Flow
                         }
                     }
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.Activity,
@@ -1025,7 +1025,7 @@ namespace ZalvoLio.Business.Flow
 
                         List<FlowCoEmployeeInfo> lstCopy =
                             new FlowCoEmployeeManager(CrmBizObjectType.Activity,
-                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                         lstCanNoCheck.Clear();
                         //发送审批通知
                         if (config.ActivityMsgSignOKSignOP && lstCheck != null && lstCheck.Count > 0)
@@ -1218,7 +1218,7 @@ namespace ZalvoLio.Business.Flow
                         }
                     }
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.Activity,
@@ -1226,7 +1226,7 @@ namespace ZalvoLio.Business.Flow
 
                         List<FlowCoEmployeeInfo> lstCopy =
                             new FlowCoEmployeeManager(CrmBizObjectType.Activity,
-                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                            this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                         lstCanNoCheck.Clear();
                         //发送审批通知
                         if (config.ActivityMsgSignOKSignOP && lstCheck != null && lstCheck.Count > 0)
@@ -1326,7 +1326,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ActivityMessage,
+                SourceType = MessageSourceType.Activity,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -1464,7 +1464,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.PriceMessage,
+                SourceType = MessageSourceType.ProPrice,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -1506,7 +1506,7 @@ namespace ZalvoLio.Business.Flow
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         // GetList is called here without a type argument, unlike the activity and
                         // fee versions, so the final notice goes to whatever that call returns by
@@ -1545,7 +1545,7 @@ namespace ZalvoLio.Business.Flow
                             // the final notice recipients, so the sign request goes to them plus
                             // all copyers.
                             lstCheck.Clear();
-                            lstCheck = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                            lstCheck = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                             foreach (FlowCoEmployeeInfo temp in lstCheck)
                             {
                                 lstCanNoCheck.Add(temp.EmployeeTypeID);
@@ -1677,7 +1677,7 @@ namespace ZalvoLio.Business.Flow
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.Price,
@@ -1710,7 +1710,7 @@ namespace ZalvoLio.Business.Flow
                         if (info.SignType == SignMethodType.Sequence)
                         {
                             lstCheck.Clear();
-                            lstCheck = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                            lstCheck = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                             foreach (FlowCoEmployeeInfo temp in lstCheck)
                             {
                                 lstCanNoCheck.Add(temp.EmployeeTypeID);
@@ -1753,7 +1753,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.PriceMessage,
+                SourceType = MessageSourceType.ProPrice,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -1840,7 +1840,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FeeMessage,
+                SourceType = MessageSourceType.Fee,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -1885,7 +1885,7 @@ namespace ZalvoLio.Business.Flow
                         }
                     }
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.Fee,
@@ -1918,7 +1918,7 @@ namespace ZalvoLio.Business.Flow
                         if (config.FeeMsgRecOKSignOP)
                         {
                             lstCopy = new FlowCoEmployeeManager(CrmBizObjectType.Fee,
-                             this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                             this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
 
                             if (lstCopy != null && lstCopy.Count > 0)
                             {
@@ -1959,7 +1959,7 @@ namespace ZalvoLio.Business.Flow
                                 if (lstCopy == null)
                                 {
                                     lstCopy = new FlowCoEmployeeManager(CrmBizObjectType.Fee,
-                                     this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                                     this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                                 }
                                 if (lstCopy != null && lstCopy.Count > 0)
                                 {
@@ -2106,7 +2106,7 @@ namespace ZalvoLio.Business.Flow
                         }
                     }
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.Fee,
@@ -2132,7 +2132,7 @@ namespace ZalvoLio.Business.Flow
                         if (config.FeeMsgRecOKSignOP)
                         {
                             lstCopy = new FlowCoEmployeeManager(CrmBizObjectType.Fee,
-                             this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                             this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                             if (lstCopy != null && lstCopy.Count > 0)
                             {
                                 foreach (FlowCoEmployeeInfo temp in lstCopy)
@@ -2169,7 +2169,7 @@ namespace ZalvoLio.Business.Flow
                                 if (lstCopy == null)
                                 {
                                     lstCopy = new FlowCoEmployeeManager(CrmBizObjectType.Fee,
-                                     this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Copyer);
+                                     this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                                 }
                                 if (lstCopy != null && lstCopy.Count > 0)
                                 {
@@ -2225,7 +2225,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FeeMessage,
+                SourceType = MessageSourceType.Fee,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -2383,7 +2383,7 @@ namespace ZalvoLio.Business.Flow
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.MyTask,
@@ -2514,7 +2514,7 @@ namespace ZalvoLio.Business.Flow
                     }
 
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckStatus == CheckStateType.Checked)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
                             new FlowCoEmployeeManager(CrmBizObjectType.MyTask,
@@ -2660,7 +2660,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetMessage,
+                SourceType = MessageSourceType.BudgetAudit,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -2676,7 +2676,7 @@ namespace ZalvoLio.Business.Flow
                         info.Subject, fe.Opinion, false, fe.Remark);
 
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckState == CheckStateType.Checked)
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
@@ -2742,7 +2742,7 @@ namespace ZalvoLio.Business.Flow
                         lstCanNoCheck, CrmBizObjectType.Budget,
                         info.Subject, fe.Opinion, false, fe.Remark);
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckState == CheckStateType.Checked)
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
@@ -2776,7 +2776,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetMessage,
+                SourceType = MessageSourceType.BudgetAudit,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -2835,7 +2835,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetAdjustMessage,
+                SourceType = MessageSourceType.BudgetAdjustAudit,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -2851,7 +2851,7 @@ namespace ZalvoLio.Business.Flow
                         info.Subject, fe.Opinion, false, fe.Remark);
 
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckState == CheckStateType.Checked)
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
@@ -2915,7 +2915,7 @@ namespace ZalvoLio.Business.Flow
                         lstCanNoCheck, CrmBizObjectType.BudgetAdjust,
                         info.Subject, fe.Opinion, false, fe.Remark);
                     //检查签收类型 是否是最后一个需要审批的员工
-                    if (info.CheckState == CheckStateType.Checked)
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
@@ -2949,7 +2949,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BudgetAdjustMessage,
+                SourceType = MessageSourceType.BudgetAdjustAudit,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lstCanNoCheck = new List<string>();
@@ -3014,7 +3014,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkFlowMessage,
+                SourceType = MessageSourceType.WorkFlow,
                 SourceTypeID = CoTypeID,
                 Subject = workFlowInstance.Subject
             };
@@ -3047,7 +3047,7 @@ namespace ZalvoLio.Business.Flow
                         // For non-writer styles, pending WorkFlowMessage items for this instance
                         // are removed before the new approval request goes out. Moving this after
                         // the send would also remove the request just sent.
-                        MessageManager.Instance.Remove(MessageSourceType.WorkFlowMessage, CoTypeID, 0);
+                        MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID, 0);
                         sMsg = string.Format("请批示报表申报:【报表主题】{0}【申报人】{1}【申报日期】{2}",
                             workFlowInstance.Subject, workFlowInstance.CreatorName, workFlowInstance.CreateDate);
                     }
@@ -3073,7 +3073,7 @@ namespace ZalvoLio.Business.Flow
                     // also clears that request.
                     if (Sign == "8")
                     {
-                        MessageManager.Instance.Remove(MessageSourceType.WorkFlowMessage, CoTypeID, 0);
+                        MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID, 0);
                     }
                 }
 
@@ -3129,7 +3129,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.ActivityMessage,
+                SourceType = MessageSourceType.Activity,
                 SourceTypeID =info.TypeID,
             };
 
@@ -3163,7 +3163,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FeeMessage,
+                SourceType = MessageSourceType.Fee,
                 SourceTypeID =info.TypeID,
             };
 
@@ -3198,7 +3198,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkFlowMessage,
+                SourceType = MessageSourceType.WorkFlow,
                 SourceTypeID = info.TypeID,
             };
 
@@ -3233,7 +3233,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.MyTaskMessage,
+                SourceType = MessageSourceType.MyTask,
                 SourceTypeID =info.TypeID,
             };
 

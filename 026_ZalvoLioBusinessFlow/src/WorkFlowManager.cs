@@ -1335,7 +1335,7 @@ namespace ZalvoLio.Business.Flow
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.AutoWorkFlowWrite,
-                        TaskState = BehindTaskStateType.WaitHandle,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = model.TypeID,
                         ErrorCount = 0
                     }
@@ -1356,7 +1356,7 @@ namespace ZalvoLio.Business.Flow
         /// </summary>
         /// <param name="signId">处理人</param>
         public int WorkFlowProcessNode(int flowId, string typeId, int signId, int auditAction, int curNodeId, string remark, int disMissNodeId, int isWap, CrmBizObjectType coSysObject,
-            ref CrmMsgSendResult msgResult, string nextOutTime="", WorkFlowTimeoutType nextOutType=WorkFlowTimeoutType.NoItem, List<string> handUsers = null, CRMWeiXinNewsInfo wxmessageinfo = null)
+            ref CrmMsgSendResult msgResult, string nextOutTime="", WorkFlowTimeoutType nextOutType=WorkFlowTimeoutType.NoTimeout, List<string> handUsers = null, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
             try
             {
@@ -1498,7 +1498,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkFlowMsg,
+                SourceType = MessageSourceType.WorkFlow,
                 SourceTypeID = typeId,//到向下流转的实例上去接收通知
                 Subject = info.Subject
             };
@@ -2023,7 +2023,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkFlowMsg,
+                SourceType = MessageSourceType.WorkFlow,
                 SourceTypeID = CoTypeID,
                 Subject = info.Subject
             };
@@ -2062,7 +2062,7 @@ namespace ZalvoLio.Business.Flow
                 if (style != WorkFlowNodeStylesType.Writor._Value && Sign == "8")//直接批准
                 {
                     //清楚审批人消息
-                    MessageManager.Instance.Remove(MessageSourceType.WorkFlowMsg, CoTypeID, 0);
+                    MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID, 0);
                 }
 
                 //发送工作流审批结果消息
@@ -2190,7 +2190,7 @@ namespace ZalvoLio.Business.Flow
             if (opionion == "Delete")
             {
                 //删除当前表单相关人员的消息
-                MessageManager.Instance.Remove(MessageSourceType.WorkFlowMsg, CoTypeID);
+                MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID);
                 return;
             }
             string bizObjType = CrmBizObjectTypeDBMap.ToDisplayName(coSysObject);
@@ -2205,7 +2205,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkFlowMsg,
+                SourceType = MessageSourceType.WorkFlow,
                 SourceTypeID = CoTypeID,
                 Subject = info.Subject
             };
@@ -2315,7 +2315,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkFlowMsg,
+                SourceType = MessageSourceType.WorkFlow,
                 SourceTypeID = CoTypeID,
                 Subject = info.Subject
             };
@@ -2380,7 +2380,7 @@ namespace ZalvoLio.Business.Flow
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkFlowMsg,
+                SourceType = MessageSourceType.WorkFlow,
                 SourceTypeID = CoTypeID,
                 Subject = info.Subject
             };

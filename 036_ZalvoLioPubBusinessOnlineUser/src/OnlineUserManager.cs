@@ -608,7 +608,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
         public string[] GetAllPcLoginedUserTypeID()
         {
             return (from cacheitem in _onlineusercache.AsQueryable()
-                    where !cacheitem.Key.EndsWith(conDependKey) && ((((LoginUserInfo)cacheitem.Value).LoginStyle & LoginStyle.Windows) == LoginStyle.Windows)
+                    where !cacheitem.Key.EndsWith(conDependKey) && ((((LoginUserInfo)cacheitem.Value).LoginStyle & LoginStyle.PCClient) == LoginStyle.PCClient)
                     select ((LoginUserInfo)cacheitem.Value).TypeID).ToArray();
         }
 
@@ -667,8 +667,8 @@ namespace ZalvoLio.PubBusiness.OnlineUser
             {
                 bool st;
                 user = Login(typeid, out st);
-                user.LoginStyle = LoginStyle.WeiXinWap;
-                if (!Add(user, LoginStyle.WeiXinWap, out userKey))
+                user.LoginStyle = LoginStyle.WeiXinApp;
+                if (!Add(user, LoginStyle.WeiXinApp, out userKey))
                 {
                     throw new Exception("无法缓存身份验证信息");
                 }

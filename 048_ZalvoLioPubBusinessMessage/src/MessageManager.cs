@@ -72,11 +72,11 @@ namespace ZalvoLio.PubBusiness.Message
             #region 消息队列管理
             // Live delivery only happens for browser users whose IM window is open. Anyone else
             // gets nothing here and has to read the stored message later.
-            if (touser.IsOpendImWind && touser.LoginStyle == LoginStyle.BrowserWeb)
+            if (touser.IsOpendImWind && touser.LoginStyle == LoginStyle.PCWeb)
             {
                 // HubRouter users are pushed straight to their SignalR connection. Other browser
                 // users are queued and collect messages through ReadMessage.
-                if (touser.MsgReceiveMethod == CrmMsgReceiveMethod.HubRouter)
+                if (touser.MsgReceiveMethod == CrmMsgReceiveMethod.Signal)
                 {
                     // With no connection ID, the message is neither pushed nor queued.
                     if (!string.IsNullOrEmpty(touser.ConnectionID))
@@ -275,7 +275,7 @@ namespace ZalvoLio.PubBusiness.Message
                         {
                             // Only a browser login counts as online here. A receiver logged in any
                             // other way goes down the SMS branch.
-                            _LoginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.BrowserWeb);
+                            _LoginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.PCWeb);
                             // Each receiver gets its own copy so that ID and receiver fields are
                             // not shared between receivers.
                             CrmImMessageInfo imMsg = new CrmImMessageInfo(msg);
@@ -1378,7 +1378,7 @@ namespace ZalvoLio.PubBusiness.Message
                     {
                         if (tmp[i].ReceiveMsg)
                         {
-                            _LoginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.BrowserWeb);
+                            _LoginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.PCWeb);
                             CrmImMessageInfo imMsg = new CrmImMessageInfo(msg);
                             imMsg.ID = int.Parse(msgIDs[i]);
                             imMsg.ReceiverName = tmp[i].Name;

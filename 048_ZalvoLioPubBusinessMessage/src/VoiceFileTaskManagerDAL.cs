@@ -51,7 +51,7 @@ namespace ZalvoLio.PubBusiness.Message
                     DbInstance.AddInParameter(cmd, "CrmImMessageXmlInfo", DbType.String, crmImMessageInfo);
                     // Every new task starts in the 待转码 state; the conversion side picks tasks up
                     // by this state.
-                    DbInstance.AddInParameter(cmd, "TranferState", DbType.Int32, AudioFormatTransferStatus.待转码);
+                    DbInstance.AddInParameter(cmd, "TranferState", DbType.Int32, AudioFormatTransferStatus.TransferWaiting);
                     // The enum is stored by its name from ToString(), not by its numeric value.
                     DbInstance.AddInParameter(cmd, "CoObject", DbType.String, CoObject.ToString());
                     DbInstance.AddInParameter(cmd, "CoObjectTypeID", DbType.String, CoObjectTypeID);

@@ -219,7 +219,7 @@ namespace AutoUpLogic
             // entry.
             Guid appID = Guid.NewGuid();
             WebAppConfigEntry webConfig = Metabase.GetWebAppEntry(appID);
-            webConfig.AppType = ApplicationType.Web;
+            webConfig.AppType = ApplicationType.ASPNET_Application;
             webConfig.DefaultDocument = "index.html";
             webConfig.PhysicalDirectory = physicalPath;
             webConfig.ApplicationName =m.WebSiteName;
@@ -229,7 +229,7 @@ namespace AutoUpLogic
             webConfig.BypassAppServerForStaticContent = true;
 
 
-            Metabase.RegisterApplication(RuntimeVersion.V4, true, true, ProcessIdentity.Local, webConfig);
+            Metabase.RegisterApplication(RuntimeVersion.NET_4, true, true, ProcessIdentity.Local, webConfig);
 
             // Only the first listen address is used. A wildcard host "*" becomes "localhost", and
             // the application name is appended with no separator added here.

@@ -108,11 +108,11 @@ namespace ZalvoLio.Business.MyTask
                 // stored range starts at the translated date.
                 targetDate = MyTaskManager.TaskDateTranslate(tasktype, targetDate);
                 DateTime endDate = targetDate;
-                if (tasktype == TaskType.DAY)
+                if (tasktype == TaskType.Day)
                 {
                     endDate = targetDate;
                 }
-                else if (tasktype == TaskType.WEEK)
+                else if (tasktype == TaskType.Week)
                 {
                     // A week score covers seven days inclusive: start plus 6. Day scores, and any
                     // other type, use a single-day range.
@@ -137,21 +137,21 @@ namespace ZalvoLio.Business.MyTask
             // reach the caller unwrapped.
             targetDate = MyTaskManager.TaskDateTranslate(taskType, targetDate);
             DateTime endDate = targetDate;
-            TaskAssessType taskAssessType = TaskAssessType.DAY;
+            TaskAssessType taskAssessType = TaskAssessType.Day;
 
-            if (taskType == TaskType.DAY)
+            if (taskType == TaskType.Day)
             {
-                taskAssessType = TaskAssessType.DAY;
+                taskAssessType = TaskAssessType.Day;
                 endDate = targetDate;
             }
-            else if (taskType == TaskType.WEEK)
+            else if (taskType == TaskType.Week)
             {
-                taskAssessType = TaskAssessType.WEEK;
+                taskAssessType = TaskAssessType.Week;
                 endDate = targetDate.AddDays(6);
             }
-            else if (taskType == TaskType.MONTH)
+            else if (taskType == TaskType.Month)
             {
-                taskAssessType = TaskAssessType.MONTH;
+                taskAssessType = TaskAssessType.Month;
                 // A month range ends on the day before the same date next month. Starting on the
                 // 1st of a 31-day month, it ends on the 31st.
                 endDate = targetDate.AddMonths(1).AddDays(-1);
@@ -379,16 +379,16 @@ namespace ZalvoLio.Business.MyTask
                             {
                                 // Each average is guarded so that a zero divisor yields 0 instead
                                 // of dividing by zero.
-                                info.ScoreOfDay = (idaysCount >0)?(GetEmployeeTotalScore(item, TaskType.DAY, filter.StartTime.Value, filter.EndTime.Value) /idaysCount):0;
-                                double dblWeekScore = info.ScoreOfWeek = weekCount > 0 ? (GetEmployeeTotalScore(item, TaskType.WEEK, monthStartDate, monthEndDate) / weekCount) : 0;
+                                info.ScoreOfDay = (idaysCount >0)?(GetEmployeeTotalScore(item, TaskType.Day, filter.StartTime.Value, filter.EndTime.Value) /idaysCount):0;
+                                double dblWeekScore = info.ScoreOfWeek = weekCount > 0 ? (GetEmployeeTotalScore(item, TaskType.Week, monthStartDate, monthEndDate) / weekCount) : 0;
                                 double dblMonthScore=0;
-                                info.ScoreOfMonth = (monthCount >0)?(GetEmployeeTotalScore(item, TaskType.MONTH, filter.StartTime.Value, filter.EndTime.Value) / monthCount):0;
+                                info.ScoreOfMonth = (monthCount >0)?(GetEmployeeTotalScore(item, TaskType.Month, filter.StartTime.Value, filter.EndTime.Value) / monthCount):0;
                                 dblMonthScore = info.ScoreOfMonth;
                                 // The total is a weighted sum, and each percentage is looked up
                                 // per period for the examinee's scheme. With a day score of 80 at
                                 // 50, a week score of 60 at 30 and a month score of 90 at 20, the
                                 // total is 40 + 18 + 18 = 76.
-                                info.TotalScore = info.ScoreOfDay * DAL.SelectPercentage(TaskAssessType.DAY, schem.TypeID) / 100 + dblWeekScore * DAL.SelectPercentage(TaskAssessType.WEEK, schem.TypeID) / 100 + dblMonthScore * DAL.SelectPercentage(TaskAssessType.MONTH, schem.TypeID) / 100;
+                                info.TotalScore = info.ScoreOfDay * DAL.SelectPercentage(TaskAssessType.Day, schem.TypeID) / 100 + dblWeekScore * DAL.SelectPercentage(TaskAssessType.Week, schem.TypeID) / 100 + dblMonthScore * DAL.SelectPercentage(TaskAssessType.Month, schem.TypeID) / 100;
 
 
                             }

@@ -618,7 +618,7 @@ namespace ZalvoLio.Business.MyTask
         /// <returns>符合条件的工作日程列表</returns>
         public DataTable SelectTaskScheduleList(string usertypeid, string employeeTypeID
             , DateTime startTime, DateTime endTime, string taskTypeID = "", bool shoAll = true
-            , bool showContent = true, ScheduleViewRangeType range = ScheduleViewRangeType.Self)
+            , bool showContent = true, ScheduleViewRangeType range = ScheduleViewRangeType.self)
         {
             try
             {

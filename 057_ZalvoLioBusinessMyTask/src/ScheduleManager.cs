@@ -363,7 +363,7 @@ namespace ZalvoLio.Business.MyTask
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Create, CrmBizObjectType.Schedule, this.GetLogDescriptionBy(newInfo.TypeID));
                 // A SchedualClean background task is queued in the Ready state with zero errors
                 // for every create and edit.
-                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Ready, CobjectTypeId = newInfo.TypeID, ErrorCount = 0 });
+                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Wait, CobjectTypeId = newInfo.TypeID, ErrorCount = 0 });
             }
             catch (CrmCustomException)
             {
@@ -459,7 +459,7 @@ namespace ZalvoLio.Business.MyTask
                 }
 
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Modify, CrmBizObjectType.Schedule, this.GetLogDescriptionBy(newInfo.TypeID));
-                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Ready, CobjectTypeId = newInfo.TypeID, ErrorCount = 0 });
+                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Wait, CobjectTypeId = newInfo.TypeID, ErrorCount = 0 });
             }
             catch (CrmCustomException)
             {
@@ -578,7 +578,7 @@ namespace ZalvoLio.Business.MyTask
                 }
 
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Modify, CrmBizObjectType.Schedule, this.GetLogDescriptionBy(newInfo.TypeID));
-                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Ready, CobjectTypeId = newInfo.TypeID, ErrorCount = 0 });
+                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Wait, CobjectTypeId = newInfo.TypeID, ErrorCount = 0 });
             }
             catch (CrmCustomException)
             {
@@ -640,7 +640,7 @@ namespace ZalvoLio.Business.MyTask
                 }
 
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Modify, CrmBizObjectType.Schedule, this.GetLogDescriptionBy(typeid));
-                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Ready, CobjectTypeId = typeid, ErrorCount = 0 });
+                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Wait, CobjectTypeId = typeid, ErrorCount = 0 });
             }
             catch (CrmCustomException)
             {

@@ -441,7 +441,7 @@ namespace ZalvoLio.Business.MyTask
         /// <param name="startDate">开始时间</param>
         /// <param name="endDate">结束时间</param>
         /// <returns>某时间范围内被分数人员的总分数</returns>
-        public double SelectExamineeTotalScore(string examineeeID, DateTime startDate, DateTime endDate, TaskType taskType = TaskType.WeekTask)
+        public double SelectExamineeTotalScore(string examineeeID, DateTime startDate, DateTime endDate, TaskType taskType = TaskType.Week)
         {
             try
             {

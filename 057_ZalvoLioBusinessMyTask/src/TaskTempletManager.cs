@@ -172,7 +172,7 @@ namespace ZalvoLio.Business.MyTask
 
                     ZalvoLio.PubBusiness.Template.FormValueManager fvManager = new PubBusiness.Template.FormValueManager(CurrentUserInfo);
                     //保存扩展字段值
-                    fvManager.SetValue(formFieldType, templeteID, info.ID.ToString(), FormDataType.TaskTemplate, info.DynamicPropertys);
+                    fvManager.SetValue(formFieldType, templeteID, info.ID.ToString(), FormDataType.TaskTemplete, info.DynamicPropertys);
                 }
 
                 //保存表单数据
@@ -190,7 +190,7 @@ namespace ZalvoLio.Business.MyTask
                     ZalvoLio.PubBusiness.Template.FormValueManager formValManager = new PubBusiness.Template.FormValueManager(CurrentUserInfo);
 
                     // The returned content ID links the sub-table rows to this form record.
-                    int contentID = formValManager.SetValue(info.FormID.Value, info.ID.Value.ToString(), FormDataType.TaskTemplate, contentForm);
+                    int contentID = formValManager.SetValue(info.FormID.Value, info.ID.Value.ToString(), FormDataType.TaskTemplete, contentForm);
 
                     //保存表单子表数据
                     if (subtbs != null && subtbs.Count > 0)
@@ -198,7 +198,7 @@ namespace ZalvoLio.Business.MyTask
                         // Sub-table rows are saved only when at least one is supplied; a null or
                         // empty list leaves them untouched.
                         formValManager.SetDetailValues(info.FormID.Value, contentID, info.ID.Value.ToString()
-                            , FormDataType.TaskTemplate, subtbs.ToArray());
+                            , FormDataType.TaskTemplete, subtbs.ToArray());
                     }
                 }
                 
@@ -257,7 +257,7 @@ namespace ZalvoLio.Business.MyTask
 
                     ZalvoLio.PubBusiness.Template.FormValueManager fvManager = new PubBusiness.Template.FormValueManager(CurrentUserInfo);
                     //保存扩展字段值
-                    fvManager.SetValue(formFieldType, templeteID, info.ID.ToString(), FormDataType.TaskTemplate, info.DynamicPropertys);
+                    fvManager.SetValue(formFieldType, templeteID, info.ID.ToString(), FormDataType.TaskTemplete, info.DynamicPropertys);
                 }
 
                 //保存表单数据
@@ -275,13 +275,13 @@ namespace ZalvoLio.Business.MyTask
 
                     // The same ID scheme as Add is used, so the form record for this template is
                     // written again under the same key.
-                    int contentID = formValManager.SetValue(info.FormID.Value, info.ID.Value.ToString(), FormDataType.TaskTemplate, contentForm);
+                    int contentID = formValManager.SetValue(info.FormID.Value, info.ID.Value.ToString(), FormDataType.TaskTemplete, contentForm);
 
                     //保存表单子表数据
                     if (subtbs != null && subtbs.Count > 0)
                     {
                         formValManager.SetDetailValues(info.FormID.Value, contentID, info.ID.Value.ToString()
-                            , FormDataType.TaskTemplate, subtbs.ToArray());
+                            , FormDataType.TaskTemplete, subtbs.ToArray());
                     }
                 }
 

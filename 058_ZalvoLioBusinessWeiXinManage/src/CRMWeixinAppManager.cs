@@ -605,7 +605,7 @@ namespace ZalvoLio.Business.WeiXinManage
 
             // A single chat is addressed by the receiver id; any other chat type goes to the group
             // id. The chat type name is sent as the receiver type.
-            string receiverId = msg.ChatType == ChatType.Single ? msg.ReceiverTypeID : msg.GroupId;
+            string receiverId = msg.ChatType == ChatType.single ? msg.ReceiverTypeID : msg.GroupId;
 
             weiXinIMSendMessageText.receiver = new WeiXinIMSendMessageChatReceiver()
             {
@@ -633,7 +633,7 @@ namespace ZalvoLio.Business.WeiXinManage
         {
             WeiXinIMSendMessageFile weiXinIMSendMessageFile = new WeiXinIMSendMessageFile();
 
-            string receiverId = msg.ChatType == ChatType.Single ? msg.ReceiverTypeID : msg.GroupId;
+            string receiverId = msg.ChatType == ChatType.single ? msg.ReceiverTypeID : msg.GroupId;
 
             weiXinIMSendMessageFile.receiver = new WeiXinIMSendMessageChatReceiver()
             {
@@ -664,7 +664,7 @@ namespace ZalvoLio.Business.WeiXinManage
         public void SendMessageToWX_ImgMessage(CrmImMessageInfo msg)
         {
             WeiXinIMSendMessageImage weiXinIMSendMessageImage = new WeiXinIMSendMessageImage();
-            string receiverId = msg.ChatType == ChatType.Single ? msg.ReceiverTypeID : msg.GroupId;
+            string receiverId = msg.ChatType == ChatType.single ? msg.ReceiverTypeID : msg.GroupId;
             weiXinIMSendMessageImage.receiver = new WeiXinIMSendMessageChatReceiver()
             {
                 id = receiverId,

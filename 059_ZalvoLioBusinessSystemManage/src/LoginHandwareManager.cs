@@ -57,7 +57,7 @@ namespace ZalvoLio.Business.SystemManage
                 return new LoginHandwareInfo()
                 {
                    UserTypeId=userTypeId,
-                   HardwareType=LoginStyle.用户名,
+                   HardwareType=LoginStyle.NULL,
                    HardwareId=string.Empty
                 };
             }

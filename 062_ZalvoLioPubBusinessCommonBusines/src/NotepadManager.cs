@@ -164,7 +164,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                     { 
                         //添加业务对象间的关联            
                         new BasicObjectManagerDAL().InsertCoObjectRelation(CurrentUserInfo.TypeID
-                            , CoObjectDirection.BiDirection, o.Object.Value, o.ObjectTypeID
+                            , CoObjectDirection.Both, o.Object.Value, o.ObjectTypeID
                             , CrmBizObjectType.CrmMemo, id.ToString(),0,"","");
                     }
                 }              

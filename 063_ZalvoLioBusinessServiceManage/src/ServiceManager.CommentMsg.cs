@@ -52,7 +52,7 @@ namespace ZalvoLio.Business.ServiceManage
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.ServiceFee,
+                        SourceType = MessageSourceType.ServiceFeeAudit,
                         SourceTypeID = model.CoObjectTypeId,
                         Subject = info.Subject
                     }, null, lstMsgSend, false, false);

@@ -125,21 +125,21 @@ namespace ZalvoLio.Business.ServiceManage
                 filter.CurrentUserTypeId = CurrentUserInfo.TypeID;
                 // If ServiceFeeRange matches none of these values, dt stays an empty table and an
                 // empty list is returned.
-                if (filter.ServiceFeeRange == FlowType.MY)//发起申请的服务费
+                if (filter.ServiceFeeRange == FlowType.Myself)//发起申请的服务费
                 {
                     // The MY range only lists fees created by the current user.
                     filter.CreatorTypeId = CurrentUserInfo.TypeID;
                     dt = DAL.SelectMyServiceFeeList(filter);
                 }
-                else if (filter.ServiceFeeRange == FlowType.CHECK)//审批服务费
+                else if (filter.ServiceFeeRange == FlowType.Check)//审批服务费
                 {
                     dt = DAL.SelectCheckServiceFeeList(filter);
                 }
-                else if (filter.ServiceFeeRange == FlowType.SIGN)//签收服务费
+                else if (filter.ServiceFeeRange == FlowType.Sign)//签收服务费
                 {
                     dt = DAL.SelectSignServiceFeeList(filter);
                 }
-                else if (filter.ServiceFeeRange == FlowType.ALL)//所有服务费
+                else if (filter.ServiceFeeRange == FlowType.All)//所有服务费
                 {
                     dt = DAL.SelectAllServiceFeeList(filter);
                 }
@@ -271,7 +271,7 @@ namespace ZalvoLio.Business.ServiceManage
                     //修改关联的出差申请，协同人员信息
                     CoEmployeeManager.RelationObject(relationInfo, info.Id.Value.ToString());
                     //删除msg表中已读未读信息
-                    MessageManager.Instance.Remove(MessageSourceType.ServiceFee, info.Id.Value.ToString());
+                    MessageManager.Instance.Remove(MessageSourceType.ServiceFeeAudit, info.Id.Value.ToString());
 
                 }
                 else //添加
@@ -279,8 +279,8 @@ namespace ZalvoLio.Business.ServiceManage
                     // A new record always starts as not checked and not signed, with the current
                     // user as its creator.
                     info.CreatorTypeId = CurrentUserInfo.TypeID;
-                    info.CheckStatus = CheckStateType.NotCheck;
-                    info.SignStatus = SignStateType.NotSign;
+                    info.CheckStatus = CheckStateType.CheckBefore;
+                    info.SignStatus = SignStateType.SignBefore;
                     // InsertServiceFee must set info.Id. Every step below reads info.Id.Value,
                     // which throws if Id is still null; the outer catch turns that into a
                     // ProgramException.

@@ -201,7 +201,7 @@ namespace ZalvoLio.Tool.QuartzJob
                 }
                 else
                 {
-                    db.SetParameterValue(cmd, "FileType", AnnexPreviewFileType.Img);
+                    db.SetParameterValue(cmd, "FileType", AnnexPreviewFileType.PreviewFileType_Image);
                 }
                 // One preview row is inserted for each output file, with its path stored relative
                 // to the CRM root.

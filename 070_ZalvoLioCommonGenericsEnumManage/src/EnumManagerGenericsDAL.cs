@@ -74,7 +74,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
                     // The ID parameter type follows the key column type; a non-numeric ID on an
                     // integer key makes Convert.ToInt32 throw, which the general catch turns into
                     // a ProgramException.
-                    if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32_IDENTITY)
+                    if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
                     {
                         DbInstance.AddInParameter(cmd, "ID", DbType.Int32, Convert.ToInt32(enumId));
                     } else {
@@ -195,7 +195,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
                         {
                             for (int i = 0; i < enumIds.Count; i++)
                             {
-                                if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32_IDENTITY)
+                                if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
                                 {
                                     DbInstance.AddInParameter(cmd, "ID" + i, DbType.Int32, Convert.ToInt32(enumIds[i]));
                                 } else {
@@ -218,7 +218,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
                                     // only digits reach the formatted SQL; string keys go through
                                     // ReplaceSqlInjectChar because relation actions are format
                                     // strings with the ID substituted at {0}, not parameterized.
-                                    var safeId = dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32_IDENTITY
+                                    var safeId = dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID
                                         ? Convert.ToInt32(id).ToString() : id.ReplaceSqlInjectChar();
                                     var relationSql = string.Format(act, safeId);
                                     // Runs each relation action once per ID, so N actions over M
@@ -304,7 +304,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
             {
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
-                    if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32_IDENTITY)
+                    if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
                     {
                         DbInstance.AddInParameter(cmd, "ID", DbType.Int32, Convert.ToInt32(o.ID));
                     }
@@ -381,7 +381,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
                 , dbInfo.NameField, sqlkey.ToString(), sqlvalue.ToString());
             // Extra SQL from TypeIDSql is appended only for non-identity keys, run in the same
             // batch after the insert, e.g. to assign the key value.
-            if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Non_Int32_IDENTITY && !string.IsNullOrWhiteSpace(dbInfo.TypeIDSql))
+            if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.StringTypeID && !string.IsNullOrWhiteSpace(dbInfo.TypeIDSql))
             {
                 sql += dbInfo.TypeIDSql;
             }
@@ -451,7 +451,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
                     for (int i = 0; i < pairs.Count; i++)
                     {
                         DbInstance.AddInParameter(cmd, "Sort" + i, DbType.Int32, Convert.ToInt32(pairs[i][1]));
-                        if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32_IDENTITY)
+                        if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
                         {
                             DbInstance.AddInParameter(cmd, "ID" + i, DbType.Int32, Convert.ToInt32(pairs[i][0]));
                         }

@@ -236,7 +236,7 @@ namespace ZalvoLio.Tool.QuartzJob
                 db.AddInParameter(dbc, "FilePath", DbType.String);
                 db.AddInParameter(dbc, "FileType", DbType.Int32);
                 // The file type is a fixed audio preview value; only the path changes per result.
-                db.SetParameterValue(dbc, "FileType", ZalvoLio.Model.AnnexPreviewFileType.AnnexAudio);
+                db.SetParameterValue(dbc, "FileType", ZalvoLio.Model.AnnexPreviewFileType.PreviewFileType_MP3);
                 // The stored path is relative to the CRM root when the output lies under it,
                 // otherwise it is the full path.
                 string mp3path = GetFileRelativPath(curDir, data.DestFileName);

@@ -214,7 +214,7 @@ namespace ZalvoLio.PubBusiness.Template
                     // Example: a row with IsShowInAdd=0 and IsAllowNull=0 first gets
                     // IsShow=IsDefault=0 and IsAllowNull forced to 1. It then skips the
                     // IsAllowNull==0 rule and keeps IsShowInAdd=0.
-                    if(info.Flag == FormFieldFlagType.Required)
+                    if(info.Flag == FormFieldFlagType.RequiredField)
                     {
                         info.IsShowInAdd = info.IsDefault = 1;                    
                     }

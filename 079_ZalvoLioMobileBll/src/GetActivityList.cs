@@ -118,7 +118,7 @@ namespace ZalvoLio.Mobile.Bll
                     {
                         foreach (FlowCoEmployeeInfo coItem in new FlowCoEmployeeManager(CrmBizObjectType.Activity, CurrentUser).GetCoCheckAndSignInfoForEmployee(item.TypeID, CurrentUser.TypeID, out depBit, out finishbit))
                         {
-                            if (coItem.FlowCoEmployeeType == FlowCoEmployeeType.Checker)
+                            if (coItem.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                             {
                                 item.AuditorList.Add(new EnumInfo() { Id = coItem.EmployeeTypeID, Name = coItem.EmployeeName });
                             }

@@ -146,7 +146,7 @@ namespace ZalvoLio.Mobile.Bll
                     // checkState are definitely assigned before the mask is read.
                     default:
                         rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarUseApplyEdit, RightModuleViewType.CarUseApplyDetailView, typeID, out rights, out strRights);
-                        checkState = CheckStateType.None;
+                        checkState = CheckStateType.CheckBefore;
                     break;
                 }
                 // The right mask from GetSingleRecordRight is widened to long before the enum
@@ -155,7 +155,7 @@ namespace ZalvoLio.Mobile.Bll
                 #region
                 //审核
                 if (checkState != CheckStateType.WaitSigned && new CheckAndSignManager(objectType, typeID, CurrentUser)
-                    .GetEmployeeList().CoCheckList.Find(item => item.EmplyeeTypeID == CurrentUser.TypeID && (item.CheckState == null || item.CheckState == CheckStateType.None)) != null
+                    .GetEmployeeList().CoCheckList.Find(item => item.EmplyeeTypeID == CurrentUser.TypeID && (item.CheckState == null || item.CheckState == CheckStateType.CheckBefore)) != null
                     && (operationRight & OperationRightType.CheckOperate) == OperationRightType.CheckOperate)
                 {
                     info.Right = info.Right | 1;
@@ -289,8 +289,8 @@ namespace ZalvoLio.Mobile.Bll
                             // A null CheckStatus counts as Passed. pass is true only for None or
                             // NonPassed, so only unsubmitted or rejected records get the extra
                             // delete-related bit below.
-                            var contractcheckstate = contractDetail.CheckStatus ?? CheckStateType.Passed;//审核状态
-                            pass = contractcheckstate == CheckStateType.None || contractcheckstate == CheckStateType.NonPassed;
+                            var contractcheckstate = contractDetail.CheckStatus ?? CheckStateType.CheckPass;//审核状态
+                            pass = contractcheckstate == CheckStateType.CheckBefore || contractcheckstate == CheckStateType.NonPassed;
                             break;
                         #endregion 合同
                         #region 价格表
@@ -299,8 +299,8 @@ namespace ZalvoLio.Mobile.Bll
                             info.ModifyDate = priceDetail.ModifyDate.HasValue ? priceDetail.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             
                             rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.EditBefore, RightModuleViewType.PriceDetailView, typeID, out rights, out strRights);
-                            var pricecheckstate = priceDetail.CheckStatus ?? CheckStateType.Passed;//审核状态
-                            pass = pricecheckstate == CheckStateType.None || pricecheckstate == CheckStateType.NonPassed;
+                            var pricecheckstate = priceDetail.CheckStatus ?? CheckStateType.CheckPass;//审核状态
+                            pass = pricecheckstate == CheckStateType.CheckBefore || pricecheckstate == CheckStateType.NonPassed;
                             break;
                         #endregion 价格表
                         #region 任务跟进
@@ -310,8 +310,8 @@ namespace ZalvoLio.Mobile.Bll
                             info.TaskType = myTask.Flag.HasValue ? (int)myTask.Flag.Value : -1;
                             info.ModifyDate = myTask.ModifyDate.HasValue ? myTask.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.EditAfter, RightModuleViewType.MyTaskEditAfterView, typeID, out rights, out strRights);
-                            var taskcheckstate = myTask.CheckStatus ?? CheckStateType.Passed;//审核状态
-                            pass = taskcheckstate == CheckStateType.None || taskcheckstate == CheckStateType.NonPassed;
+                            var taskcheckstate = myTask.CheckStatus ?? CheckStateType.CheckPass;//审核状态
+                            pass = taskcheckstate == CheckStateType.CheckBefore || taskcheckstate == CheckStateType.NonPassed;
                             break;
                         #endregion 任务跟进
                         // Unreachable given the branch condition. It only ensures rights is
@@ -378,8 +378,8 @@ namespace ZalvoLio.Mobile.Bll
                     rightManager.GetSingleRecordRight(typeGather, RightModuleOpType.GatherEditManage, RightModuleViewType.GatherEditManagePublicView, typeID, out rights, out strRights);
 
                     // A null CheckState is treated as Passed, the same as the other record types.
-                    var gatherCheckState = gatherInfo.CheckState ?? CheckStateType.Passed;//审核状态
-                    pass = gatherCheckState == CheckStateType.None || gatherCheckState == CheckStateType.NonPassed;
+                    var gatherCheckState = gatherInfo.CheckState ?? CheckStateType.CheckPass;//审核状态
+                    pass = gatherCheckState == CheckStateType.CheckBefore || gatherCheckState == CheckStateType.NonPassed;
                     OperationRightType operationRight = (OperationRightType)(long)rights;
 
                     if ((operationRight & OperationRightType.EditOperate) == OperationRightType.EditOperate)
@@ -442,8 +442,8 @@ namespace ZalvoLio.Mobile.Bll
                             opType = RightModuleOpType.FeeEditManager;
                             viewType = RightModuleViewType.FeeDetailManager;
                             creatorTypeId = fee.CreatorTypeID;
-                            var feestate = fee.CheckStatus ?? CheckStateType.Passed;//审核状态
-                            pass = feestate == CheckStateType.None || feestate == CheckStateType.NonPassed;
+                            var feestate = fee.CheckStatus ?? CheckStateType.CheckPass;//审核状态
+                            pass = feestate == CheckStateType.CheckBefore || feestate == CheckStateType.NonPassed;
                             //报销单报销前发票、发票金额、审核信息、支持附件、支持附件新增是否显示校验
                                 System.Data.DataSet dsCheck = new FeeManager(CurrentUser).GetFeeCheckBeforeValidation(typeID);
                                 if (dsCheck != null)
@@ -473,14 +473,14 @@ namespace ZalvoLio.Mobile.Bll
                             opType = RightModuleOpType.ActivityEdit;
                             viewType = RightModuleViewType.ActivityDetailView;
                             creatorTypeId = activity.CreatorTypeID;
-                            var activitystate = activity.CheckStatus ?? CheckStateType.Passed;//审核状态
-                            pass = activitystate == CheckStateType.None || activitystate == CheckStateType.NonPassed;
+                            var activitystate = activity.CheckStatus ?? CheckStateType.CheckPass;//审核状态
+                            pass = activitystate == CheckStateType.CheckBefore || activitystate == CheckStateType.NonPassed;
                             //当审批单创建员工编辑已通过的审批单,会让流程中已审批的节点作废，并重新触发工作流；
                             //仅支持工作流模式的审批单编辑。
                             if (!pass
                                 && ZalvoLio.PubBusiness.Configuration.SystemConfigManager.Create<ActivityConfigInfo>(true).ActivityAfterApproval                              
                                 && CurrentUser.TypeID == creatorTypeId
-                                && activitystate == CheckStateType.Passed)
+                                && activitystate == CheckStateType.CheckPass)
                             {
                                 pass = true;
                             }
@@ -683,12 +683,12 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     var topic = new ZalvoLio.Business.BBS.BBsTopicManager(CurrentUser).GetTopicInfo(typeID);
                     info.ModifyDate = topic.ModifyDate.HasValue ? topic.ModifyDate.Value.ToCommonFormat() : string.Empty;
-                    var approveState = topic.CheckStatus ?? CheckStateType.Passed;
-                    pass = approveState == CheckStateType.None || approveState == CheckStateType.NonPassed;
+                    var approveState = topic.CheckStatus ?? CheckStateType.CheckPass;
+                    pass = approveState == CheckStateType.CheckBefore || approveState == CheckStateType.NonPassed;
                     // Topics get edit or delete bits only while they need audit and are not yet
                     // Passed. Topics outside audit, or already passed, get no bits at all, because
                     // Topic is also excluded from bit 128 at the start.
-                    if (topic.NeedAudit && topic.CheckStatus != CheckStateType.Passed)
+                    if (topic.NeedAudit && topic.CheckStatus != CheckStateType.CheckPass)
                     {
                         rightManager.GetSingleRecordRight(CrmBizObjectType.Topic, RightModuleOpType.SignatureChangeOperate, RightModuleViewType.Default, typeID, out rights, out strRights);
                         var modifiedright = (OperationRightType)(long)rights;
@@ -793,7 +793,7 @@ namespace ZalvoLio.Mobile.Bll
                     info.ModifyDate = detail.ModifyDate.HasValue ? detail.ModifyDate.Value.ToCommonFormat() : string.Empty;
                     // The reply bit needs the linked sales record's approval state to be either
                     // absent or Passed.
-                    bool enableReply = !detail.RecordCheckStatus.HasValue || detail.RecordCheckStatus.Value == CheckStateType.Passed;//销售记录审批状态为空，或者已经审批后，答复/新建联系任务按钮可见。
+                    bool enableReply = !detail.RecordCheckStatus.HasValue || detail.RecordCheckStatus.Value == CheckStateType.CheckPass;//销售记录审批状态为空，或者已经审批后，答复/新建联系任务按钮可见。
                     //答复/新建联系任务按钮铺设置项“答复销售任务时不需要9点钟结束联系任务”控制                
                     if (detail.StatusID == 12)
                     {

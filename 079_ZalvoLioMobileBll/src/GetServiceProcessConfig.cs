@@ -145,7 +145,7 @@ namespace ZalvoLio.Mobile.Bll
                         IsDefault = item.IsDefault,
                         IfStartUse = item.IfStartUse ?? false,
                         RowPosition = item.RowPosition,
-                        ShowType = item.TagObjectName == "TAG_Service_ServicePrice" ? FormFieldShowType.Number : item.ShowType,
+                        ShowType = item.TagObjectName == "TAG_Service_ServicePrice" ? FormFieldShowType.TextNumeric : item.ShowType,
                         DefaultValueArray = item.DefaultValueArray,
                         IsDetail = item.IsDetail,
                         Digital = item.Digital,

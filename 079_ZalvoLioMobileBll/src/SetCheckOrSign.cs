@@ -435,7 +435,7 @@ namespace ZalvoLio.Mobile.Bll
                                         resourceSign.SignAfterSendMsg(check.CoObjectID, signActionType, check.Remark, CurrentUser.TypeID, CurrentUser.Name, null);
                                     }
                                 }
-                                else if (signActionType == SignActionType.Continue)
+                                else if (signActionType == SignActionType.NotSigned)
                                 {
                                     signManager.SignContinue(CurrentUser.TypeID, check.Remark);
                                     resourceSign.SignAfterSendMsg(check.CoObjectID, signActionType, check.Remark, CurrentUser.TypeID, CurrentUser.Name, null);

@@ -70,7 +70,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
                 // The batch overload gates on the first full build having succeeded rather than on
                 // FullIndexEnable, so the two Remove overloads can disagree about whether to
                 // delete.
-                if (config.FirstBuildFullIndexState == FirstBuildFullIndexState.Success)
+                if (config.FirstBuildFullIndexState == FirstBuildFullIndexState.BuildCompleted)
                 {
                     var dal = new FullIndexManagerDAL();
                     dal.Delete(cobjectType, cobjectIds);

@@ -15,7 +15,6 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
         TransferOK = 2,
         TransferErr = -1,
         // 以下名称供 PubBusiness（036/048）使用：上面成员的别名
-        待转码 = TransferWaiting,
     }
     public sealed class AudioFormatTransferService
     {

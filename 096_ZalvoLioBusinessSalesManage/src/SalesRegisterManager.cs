@@ -797,7 +797,7 @@ namespace ZalvoLio.Business.SalesManage
                 {
                     CreatorTypeID = this.CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.SalesRegisterUpdate,
-                    TaskState = BehindTaskStateType.NotDeal,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = model.TypeID,
                     ErrorCount = 0
                 });

@@ -197,7 +197,7 @@ namespace ZalvoLio.Business.SalesManage
 
                     typeId = salesTask.TypeID;
                     // Drops earlier messages for this follow-up before the new notices are sent.
-                    MessageManager.Instance.Remove(MessageSourceType.SalesTask, typeId);//修改此跟单产生的消息删除
+                    MessageManager.Instance.Remove(MessageSourceType.SaleTask, typeId);//修改此跟单产生的消息删除
                 }
 
                 // True only when the stage changed (or on add) and the new stage is the alert
@@ -227,7 +227,7 @@ namespace ZalvoLio.Business.SalesManage
                     message.SenderTypeID = "0000000000";
                     message.BeginSendTime = DateTime.Now;
                     message.IsRead = false;
-                    message.SourceType = MessageSourceType.SalesTask;
+                    message.SourceType = MessageSourceType.SaleTask;
                     message.SourceTypeID = typeId;
                     message.Subject = salesTask.Subject;//信息内容增加跟单主题
                 }
@@ -306,7 +306,7 @@ namespace ZalvoLio.Business.SalesManage
                 {
                     CreatorTypeID = CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.WeeklyCheck,
-                    TaskState = BehindTaskStateType.MarkUnExecuted,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = typeId,
                     ErrorCount = 0,
                 });

@@ -284,7 +284,7 @@ namespace ZalvoLio.Business.SalesManage
 
                         case "TAG_SALESTASK_STYLE":
                         case "TAG_SALESTASK_STATUS":
-                            info.DataType = FieldAbstractDataType.Selection;
+                            info.DataType = FieldAbstractDataType.EnumableSingle;
                             break;
 
                         case "TAG_SALESTASK_PLANENDTIME":
@@ -591,7 +591,7 @@ namespace ZalvoLio.Business.SalesManage
                     int rowId = formValueManager.SetValue(
                         processNoteInfo.FormID.Value,
                         processNoteInfo.ID.Value.ToString(),
-                        FormDataType.SaleTaskRecord,
+                        FormDataType.SalesTaskRecord,
                         mainForm
                     );
                     if (subForm != null && subForm.Count > 0)
@@ -600,7 +600,7 @@ namespace ZalvoLio.Business.SalesManage
                             processNoteInfo.FormID.Value,
                             rowId,
                             processNoteInfo.ID.Value.ToString(),
-                            FormDataType.SaleTaskRecord,
+                            FormDataType.SalesTaskRecord,
                             subForm.ToArray()
                         );
                     }

@@ -242,7 +242,7 @@ namespace ZalvoLio.Business.SalesManage
                             CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
                         }
                         //是否审核通过，即所有审批者都通过
-                        if ((sinfo.CheckStatus == CheckStateType.NormalPassed))
+                        if ((sinfo.CheckStatus == CheckStateType.CheckPass))
                         {
                             lstsendto.Clear();
                             lstsendto.Add(sinfo.CreatorTypeID);
@@ -336,7 +336,7 @@ namespace ZalvoLio.Business.SalesManage
                             CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
                         }
                         //是否审核通过，即所有审批者都通过
-                        if ((sinfo.CheckStatus == CheckStateType.NormalPassed))
+                        if ((sinfo.CheckStatus == CheckStateType.CheckPass))
                         {
                             lstsendto.Clear();
                             lstsendto.Add(sinfo.CreatorTypeID);

@@ -273,9 +273,9 @@ namespace ZalvoLio.Business.SalesManage
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "@TypeID", DbType.String, typeId.ReplaceSqlInjectChar());
-                    // @source is the enum name of MessageSourceType.SalesTask. It must match how
+                    // @source is the enum name of MessageSourceType.SaleTask. It must match how
                     // messages for sales tasks are stored.
-                    DbInstance.AddInParameter(dbCommand, "@source", DbType.String, MessageSourceType.SalesTask.ToString());
+                    DbInstance.AddInParameter(dbCommand, "@source", DbType.String, MessageSourceType.SaleTask.ToString());
                     DbInstance.ExecuteNonQuery(dbCommand);
                 }
             }

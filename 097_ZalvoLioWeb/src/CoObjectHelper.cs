@@ -37,7 +37,7 @@ namespace ZalvoLio.Web
                     // The fee record is loaded only to read its approval state.
                     FeeDetail feeDet = new FeeManager(loginUser).GetFeeDetails(mainObjectTypeId);
                     //已开始审批或结束无法修改
-                    if ((feeDet.CheckStatus.HasValue && feeDet.CheckStatus != CheckStateType.None)
+                    if ((feeDet.CheckStatus.HasValue && feeDet.CheckStatus != CheckStateType.CheckBefore)
                     || !string.IsNullOrEmpty(feeDet.WFInstanceTypeId))
                     {
                         return false;
@@ -53,7 +53,7 @@ namespace ZalvoLio.Web
                 case CrmBizObjectType.Activity:
                     ActivityDetail act = new ActivityManager(loginUser).GetActivityDetail(mainObjectTypeId);
                     //审批中或已完成的不允许修改
-                    if ((act.CheckStatus.HasValue && act.CheckStatus != CheckStateType.None)
+                    if ((act.CheckStatus.HasValue && act.CheckStatus != CheckStateType.CheckBefore)
                     || !string.IsNullOrEmpty(act.WFInstanceTypeId))
                     {
                         return false;

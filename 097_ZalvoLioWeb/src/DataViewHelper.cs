@@ -44,7 +44,7 @@ namespace ZalvoLio.Web
                 case FormFieldShowType.MultiLineTextBox:
                     columnWidth = LongTextWidth;
                     break;
-                case FormFieldShowType.Number:
+                case FormFieldShowType.TextNumeric:
                     columnWidth = NumberWidth;
                     break;
                 case FormFieldShowType.SingleTextBox:
@@ -138,7 +138,7 @@ namespace ZalvoLio.Web
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' {3} }}),\r\n",
                         caption, fieldnsme, DateTimeWidth, editcfg);
                 }
-                else if (item.ShowType == FormFieldShowType.Number)
+                else if (item.ShowType == FormFieldShowType.TextNumeric)
                 {
                     sb.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
@@ -1425,7 +1425,7 @@ namespace ZalvoLio.Web
                     field.TagObjectValue ?? field.OldTagObjectName));
             }
             //.全数字[目前暂时将number类型也要求为数字]
-            if (field.ShowType == FormFieldShowType.Number)
+            if (field.ShowType == FormFieldShowType.TextNumeric)
             {
                 validates.Add(string.Format("format:'decimal',formatErrMsg:'{0}必须是一个数字'",
                     field.TagObjectValue ?? field.OldTagObjectName));

@@ -159,15 +159,15 @@ namespace ZalvoLio.Web
             StringBuilder annexinfo = new StringBuilder(256);//默认容量256            
             if (o.CheckState == null)
             {
-                o.CheckState = CheckStateType.NotCheck;
+                o.CheckState = CheckStateType.CheckBefore;
             }
             if (reqType == AppType.BrowserHtml)
             {
-                if (o.CheckState == CheckStateType.NotCheck)
+                if (o.CheckState == CheckStateType.CheckBefore)
                 {
                     annexinfo.AppendFormat("<p>【审批状态】{0}</p>", "待审");
                 }
-                else if (o.CheckState == CheckStateType.NoCheck)
+                else if (o.CheckState == CheckStateType.CheckBefore)
                 {
                     annexinfo.AppendFormat("<p>【审批状态】<span color=\"red\">{0}</span></p>", "否决");
                 }
@@ -193,7 +193,7 @@ namespace ZalvoLio.Web
                     color = "color:#55b460;";
                     iconfont = "icon-tongyi";
                 }
-                else if (o.CheckState == CheckStateType.NoCheck)
+                else if (o.CheckState == CheckStateType.CheckBefore)
                 {
                     color = "color:#dc4444;";
                     iconfont = "icon-jujue";
@@ -204,7 +204,7 @@ namespace ZalvoLio.Web
                     iconfont = "icon-dengdai";
                 }
                 annexinfo.Append("<div style=\"float:right;width:130px;\">");
-                if (o.CheckState == CheckStateType.NotCheck || o.CheckState == CheckStateType.NoCheck || o.CheckState == CheckStateType.YesCheck)
+                if (o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.YesCheck)
                 {
                     if (o.OperateTime.HasValue)
                     {
@@ -340,12 +340,12 @@ namespace ZalvoLio.Web
             StringBuilder annexinfo = new StringBuilder(256);
             if (o.SignState == null)
             {
-                o.SignState = SignActionType.NotSign;
+                o.SignState = SignActionType.NotSigned;
             }
             if (reqType == AppType.BrowserHtml)
             {
                 annexinfo.AppendFormat("<p>【签收状态】{0}</p>",
-                      o.SignState == SignActionType.NotSign ? "待签" : "已签");
+                      o.SignState == SignActionType.NotSigned ? "待签" : "已签");
                 if (o.SignState == SignActionType.YesSign)
                 {
                     if (o.OperateTime.HasValue)
@@ -490,7 +490,7 @@ namespace ZalvoLio.Web
             {
                 return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
             }
-            else if (state.Value == CheckStateType.NoCheck)
+            else if (state.Value == CheckStateType.CheckBefore)
             {
                 return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
             }
@@ -2292,12 +2292,12 @@ namespace ZalvoLio.Web
                 string licenseInfo = ZalvoLioLicense<PlugLicenseInfo>.GetLicenseInfo(snFile);
                 string fingerPrint = HardInfoUtility.GetFingerPrint() + "\r\n" + HostingEnvironment.ApplicationID;
                 PluginValidateResult result = pluginfo.PluginValidate.Validate(fingerPrint, pluginfo.ProductTag, licenseInfo);
-                if (result.PluginInvalidateType != PluginInvalidateType.None)
+                if (result.PluginInvalidateType != PluginInvalidateType.Passed)
                 {
                     CrmLogger.Write("插件授权未验证通过：" + snFile);
                     return false;
                 }
-                return result.PluginInvalidateType == PluginInvalidateType.None;
+                return result.PluginInvalidateType == PluginInvalidateType.Passed;
             }
             catch (Exception)
             {

@@ -1435,7 +1435,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                     // An admin gets a fixed union of flags built in code rather than read from the
                     // database. A flag added to BbsRightType reaches admins only if it is also
                     // added here.
-                    return BbsRightType.AllMe | BbsRightType.Browse | BbsRightType.Print | BbsRightType.Export | BbsRightType.Share | BbsRightType.Reply | BbsRightType.Edit | BbsRightType.EditEssence | BbsRightType.EditStick | BbsRightType.EditTopScope | BbsRightType.Delete | BbsRightType.DeleteReply | BbsRightType.Elect | BbsRightType.ViewFile | BbsRightType.OpenReport | BbsRightType.SingleRecordShareOp;
+                    return BbsRightType.AllMe | BbsRightType.Read | BbsRightType.Print | BbsRightType.Export | BbsRightType.Share | BbsRightType.WriteBack | BbsRightType.Edit | BbsRightType.SetBest | BbsRightType.Top | BbsRightType.EditTopScope | BbsRightType.Remove | BbsRightType.DeleteReply | BbsRightType.Elect | BbsRightType.ViewFile | BbsRightType.OpenReport | BbsRightType.SingleRecordShareOp;
                 }
                 else
                 {
@@ -1518,10 +1518,10 @@ namespace ZalvoLio.PubBusiness.RightManage
                 DataTable dt = DAL.UpdateBBSRightSetting(settingXML, employeeXML);
                 foreach (DataRow dr in dt.Rows)
                 {
-                    // The lookup uses LoginStyle.CS because, as the note at the end of the line
+                    // The lookup uses LoginStyle.PCClient because, as the note at the end of the line
                     // says, a Web lookup does not find users logged in from the CS client. Users
                     // not found keep their BBS cache.
-                    LoginUserInfo onlineUser = OnlineUserManager.Instance.GetUserByTypeID(dr["UserTypeID"].ToString(), LoginStyle.CS);// LoginStyle.Web取不到CS端登录的用户
+                    LoginUserInfo onlineUser = OnlineUserManager.Instance.GetUserByTypeID(dr["UserTypeID"].ToString(), LoginStyle.PCClient);// LoginStyle.Web取不到CS端登录的用户
                     if (onlineUser != null)
                         onlineUser.Config.BbSRight.Clear();
                 }

@@ -42,7 +42,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         {
              return new List<ErpFieldInfo>
             {
-                new ErpFieldInfo { Text = "交货日期", Value = "Date", IsMain = true, FieldType = FormFieldShowType.Date },
+                new ErpFieldInfo { Text = "交货日期", Value = "Date", IsMain = true, FieldType = FormFieldShowType.TextDate },
                 new ErpFieldInfo { Text = "摘要", Value = "Summary", IsMain = true, FieldType = FormFieldShowType.Text },
                 new ErpFieldInfo { Text = "附加说明", Value = "comment", IsMain = true, FieldType = FormFieldShowType.Text }
             };
@@ -51,7 +51,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         public List<ErpFieldInfo> GetHHFields()
         {
             return new List<ErpFieldInfo> { 
-                new ErpFieldInfo { Text = "交货日期", Value = "Date", IsMain = true, FieldType = FormFieldShowType.Date },
+                new ErpFieldInfo { Text = "交货日期", Value = "Date", IsMain = true, FieldType = FormFieldShowType.TextDate },
                 new ErpFieldInfo { Text = "摘要", Value = "Summary", IsMain = true, FieldType = FormFieldShowType.Text },
                 new ErpFieldInfo { Text = "附加说明", Value = "comment", IsMain = true, FieldType = FormFieldShowType.Text }};
         }
@@ -63,9 +63,9 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         public List<ErpFieldInfo> GetA8Fields()
         {
             return new List<ErpFieldInfo> { 
-                new ErpFieldInfo { IsMain = true,Text = "交货时间", Value = "ReachDate", FieldType = FormFieldShowType.Date },
+                new ErpFieldInfo { IsMain = true,Text = "交货时间", Value = "ReachDate", FieldType = FormFieldShowType.TextDate },
                 new ErpFieldInfo { IsMain = true,Text = "承运单位", Value = "Tel" ,FieldType =FormFieldShowType.Text},
-                new ErpFieldInfo { IsMain = true ,Text = "物件数量", Value = "GoodsNumber",FieldType=FormFieldShowType.Number},
+                new ErpFieldInfo { IsMain = true ,Text = "物件数量", Value = "GoodsNumber",FieldType=FormFieldShowType.TextNumeric},
                 new ErpFieldInfo { IsMain = true ,Text = "包装方式", Value = "PackWay" ,FieldType=FormFieldShowType.Text},
                 new ErpFieldInfo { IsMain = true ,Text = "运单号", Value = "WayBillcode" ,FieldType =FormFieldShowType.Text},
                 new ErpFieldInfo { IsMain = true ,Text = "说明", Value = "Explain",FieldType = FormFieldShowType.Text},
@@ -81,12 +81,12 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         {
             return new List<ErpFieldInfo> { 
                 new ErpFieldInfo { IsMain = true,Text = "承运单位", Value = "Tel" ,FieldType =FormFieldShowType.Text},
-                new ErpFieldInfo { IsMain = true ,Text = "物件数量", Value = "GoodsNumber",FieldType=FormFieldShowType.Number},
+                new ErpFieldInfo { IsMain = true ,Text = "物件数量", Value = "GoodsNumber",FieldType=FormFieldShowType.TextNumeric},
                 new ErpFieldInfo { IsMain = true ,Text = "包装方式", Value = "PackWay" ,FieldType=FormFieldShowType.Text},
                 new ErpFieldInfo { IsMain = true ,Text = "运单号", Value = "WayBillcode" ,FieldType =FormFieldShowType.Text},
                 new ErpFieldInfo { IsMain = true ,Text = "说明", Value = "Explain",FieldType = FormFieldShowType.Text},
                 new ErpFieldInfo { IsMain = true,Text = "摘要", Value = "Comment" ,FieldType =FormFieldShowType.Text},
-                new ErpFieldInfo { IsMain = true,Text = "交货时间", Value = "ReachDate", FieldType = FormFieldShowType.Date }
+                new ErpFieldInfo { IsMain = true,Text = "交货时间", Value = "ReachDate", FieldType = FormFieldShowType.TextDate }
             };
         }
 

@@ -54,7 +54,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                    Text = "交货日期",
                                    Value = "Date",
                                    IsMain = true,
-                                   FieldType = FormFieldShowType.Date
+                                   FieldType = FormFieldShowType.TextDate
                                },
                            new ErpFieldInfo()
                                {
@@ -88,7 +88,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                    Text = "交货日期",
                                    Value = "Date",
                                    IsMain = true,
-                                   FieldType = FormFieldShowType.Date
+                                   FieldType = FormFieldShowType.TextDate
                                },
                            new ErpFieldInfo()
                                {
@@ -122,7 +122,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                    IsMain = true,
                                    Text = "交货时间",
                                    Value = "ReachDate",
-                                   FieldType = FormFieldShowType.Date,
+                                   FieldType = FormFieldShowType.TextDate,
                                },
                            new ErpFieldInfo()
                                {
@@ -136,7 +136,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                    IsMain = true,
                                    Text = "物件数量",
                                    Value = "GoodsNumber",
-                                   FieldType = FormFieldShowType.Number,
+                                   FieldType = FormFieldShowType.TextNumeric,
                                },
                            new ErpFieldInfo()
                                {
@@ -191,7 +191,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                    IsMain = true,
                                    Text = "物件数量",
                                    Value = "GoodsNumber",
-                                   FieldType = FormFieldShowType.Number,
+                                   FieldType = FormFieldShowType.TextNumeric,
                                },
                            new ErpFieldInfo()
                                {
@@ -226,7 +226,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                    IsMain = true,
                                    Text = "交货时间",
                                    Value = "ReachDate",
-                                   FieldType = FormFieldShowType.Date,
+                                   FieldType = FormFieldShowType.TextDate,
                                },
                        };
         }

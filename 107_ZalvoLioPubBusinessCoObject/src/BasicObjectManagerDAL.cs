@@ -275,7 +275,7 @@ namespace ZalvoLio.PubBusiness.CoObject
         /// <summary>
         /// 删除单条相关记录
         /// </summary>
-        public void DeleteSingleCoObjectRelation(CrmBizObjectType objectA, string objectATypeId, CrmBizObjectType objectB, string objectBTypeId, CoObjectDirection nDirection = CoObjectDirection.Bidirection)
+        public void DeleteSingleCoObjectRelation(CrmBizObjectType objectA, string objectATypeId, CrmBizObjectType objectB, string objectBTypeId, CoObjectDirection nDirection = CoObjectDirection.Both)
         {
             try
             {
@@ -285,7 +285,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                 string sqlB = @"delete from CRM_CoObject where (ObjectB=@ObjectB and ObjectA=@ObjectA and ObjectBTypeID=@ObjectBTypeID and ObjectATypeID=@ObjectATypeID)";
                 switch (nDirection)
                 {
-                    case CoObjectDirection.ATOB:
+                    case CoObjectDirection.AToB:
                         using (DbCommand command = DbInstance.GetSqlStringCommand(sqlA))
                         {
                             DbInstance.AddInParameter(command, "ObjectA", DbType.String, CrmBizObjectTypeDBMap.ToDBString(objectA));
@@ -298,7 +298,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                         break;
                     // B-to-A swaps the arguments, so this removes the row stored with objectB as
                     // ObjectA and objectA as ObjectB.
-                    case CoObjectDirection.BTOA:
+                    case CoObjectDirection.BToA:
                         using (DbCommand command = DbInstance.GetSqlStringCommand(sqlB))
                         {
                             DbInstance.AddInParameter(command, "ObjectA", DbType.String, CrmBizObjectTypeDBMap.ToDBString(objectB));
@@ -311,7 +311,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                         break;
                     // Both orientations are deleted as two separate commands; if the second one
                     // fails, the first delete has already taken effect.
-                    case CoObjectDirection.Bidirection:
+                    case CoObjectDirection.Both:
                         using (DbCommand command = DbInstance.GetSqlStringCommand(sqlA))
                         {
                             DbInstance.AddInParameter(command, "ObjectA", DbType.String, CrmBizObjectTypeDBMap.ToDBString(objectA));
@@ -356,7 +356,7 @@ namespace ZalvoLio.PubBusiness.CoObject
         /// </summary>
         /// <param name="objectA">记录主体</param>
         /// <param name="objectB">记录实体</param>
-        public void DeleteBatchCoObjectRelation(CrmBizObjectType objectA, string objectATypeId, CrmBizObjectType objectB, CoObjectDirection nDirection = CoObjectDirection.Bidirection)
+        public void DeleteBatchCoObjectRelation(CrmBizObjectType objectA, string objectATypeId, CrmBizObjectType objectB, CoObjectDirection nDirection = CoObjectDirection.Both)
         {
             try
             {
@@ -368,7 +368,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                 string sqlB = @"delete  from CRM_CoObject where (ObjectB=@ObjectB and ObjectA=@ObjectA and ObjectBTypeID=@ObjectBTypeID)";
                 switch (nDirection)
                 {
-                    case CoObjectDirection.ATOB:
+                    case CoObjectDirection.AToB:
                         using (DbCommand command = DbInstance.GetSqlStringCommand(sqlA))
                         {
                             DbInstance.AddInParameter(command, "ObjectA", DbType.String, CrmBizObjectTypeDBMap.ToDBString(objectA));
@@ -377,7 +377,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                             DbInstance.ExecuteNonQuery(command);
                         }
                         break;
-                    case CoObjectDirection.BTOA:
+                    case CoObjectDirection.BToA:
                         using (DbCommand command = DbInstance.GetSqlStringCommand(sqlB))
                         {
                             DbInstance.AddInParameter(command, "ObjectA", DbType.String, CrmBizObjectTypeDBMap.ToDBString(objectB));
@@ -389,7 +389,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                             DbInstance.ExecuteNonQuery(command);
                         }
                         break;
-                    case CoObjectDirection.Bidirection:
+                    case CoObjectDirection.Both:
                         // Both statements run as separate commands with no shared transaction.
                         using (DbCommand command = DbInstance.GetSqlStringCommand(sqlA))
                         {

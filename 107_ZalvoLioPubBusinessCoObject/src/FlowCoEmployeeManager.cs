@@ -77,11 +77,11 @@ namespace ZalvoLio.PubBusiness.CoObject
                 if (fi.EmployeeTypeID == employeeId)
                 {
                     // Both ids can be set at once when the employee is both reviewer and signer.
-                    if (fi.FlowCoEmployeeType == FlowCoEmployeeType.Auditor)
+                    if (fi.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                     {
                         checkId = fi.ID.Value;
                     }
-                    else if (fi.FlowCoEmployeeType == FlowCoEmployeeType.Signed)
+                    else if (fi.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                     {
                         signId = fi.ID.Value;
                     }
@@ -104,11 +104,11 @@ namespace ZalvoLio.PubBusiness.CoObject
             {
                 // A failed result for a type that is neither Auditor nor Signed falls through
                 // without an exception.
-                if (co.FlowCoEmployeeType == FlowCoEmployeeType.Auditor)
+                if (co.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
                     throw new BusinessException(UILang.FlowManage.FLOWCOEMPLOYEEINFO_CHECKFALSE);
                 }
-                else if (co.FlowCoEmployeeType == FlowCoEmployeeType.Signed)
+                else if (co.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
                     throw new BusinessException(UILang.FlowManage.FLOWCOEMPLOYEEINFO_SIGNFALSE);
                 }
@@ -197,8 +197,8 @@ namespace ZalvoLio.PubBusiness.CoObject
             FlowCoEmployeeManagerDAL dal = new FlowCoEmployeeManagerDAL();
             // Both the reviewer and the signer are written even when one of them is blank, unlike
             // RelationAddObject, which skips a blank value.
-            dal.InsertOrUpdate(_t.Value, typeId, FlowCoEmployeeType.Auditor, relationInfo.Auditor,null);
-            dal.InsertOrUpdate(_t.Value, typeId, FlowCoEmployeeType.Signed, relationInfo.Signed,null);
+            dal.InsertOrUpdate(_t.Value, typeId, FlowCoEmployeeType.Check, relationInfo.Auditor,null);
+            dal.InsertOrUpdate(_t.Value, typeId, FlowCoEmployeeType.Sign, relationInfo.Signed,null);
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                 return;
             FlowCoEmployeeManagerDAL dal = new FlowCoEmployeeManagerDAL();
             // Only the role passed in is added; any other FlowCoEmployeeType value does nothing.
-            if (feType == FlowCoEmployeeType.Auditor)
+            if (feType == FlowCoEmployeeType.Check)
             {
                 if (!string.IsNullOrWhiteSpace(relationInfo.Auditor))
                 {
@@ -221,7 +221,7 @@ namespace ZalvoLio.PubBusiness.CoObject
                     dal.AddCheckOrSignCoEmployee(_t.Value, typeId, feType, relationInfo.Auditor);
                 }
             }
-            else if (feType == FlowCoEmployeeType.Signed)
+            else if (feType == FlowCoEmployeeType.Sign)
             {
                 if (!string.IsNullOrWhiteSpace(relationInfo.Signed))
                 {

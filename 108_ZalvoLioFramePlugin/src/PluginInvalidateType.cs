@@ -21,6 +21,5 @@ namespace ZalvoLio.Frame.Plugin
         //wants None/Passed)
         NoLimit,
         //验证通过 (the name the web's plug-in check compares with; the same value as Passed)
-        None = Passed
     }
 }

@@ -38,7 +38,7 @@ namespace ZalvoLio.PubBusiness.Dict
                     IDField = "ID",
                     NameField = "Name",
                     OrderIndexField = "SortOrder",
-                    IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                    IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                     TableName = "CRM_ActivityClassification1",
                     OrderByString = "Order By SortOrder Asc,ID Desc"
                 };
@@ -51,7 +51,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ActivityClassification2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -66,7 +66,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TypeID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.STRING_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                         TableName = "CRM_ActivityStyle",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         TypeIDSql = 
@@ -81,7 +81,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ActivityCombox1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -94,7 +94,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ActivityCombox2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -116,7 +116,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_MyTaskResualt",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         UserParamFieldNames = ParamNameArrs
@@ -130,7 +130,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ScheduleStyle",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -143,7 +143,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_KpiTemplete",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -158,7 +158,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_LinkManClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -178,7 +178,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Subject",
                             OrderIndexField = "ID",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_Template",
                             AnnexQueryFilter = "TemplateType=" + ((int)CurrentEnumType),
                             OrderByString = "Order By ID Desc"
@@ -194,7 +194,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ScheduleType",
                             AnnexQueryFilter = "CreatorTypeID=" + CurrentUserInfo.TypeID,
                             OrderByString = "Order By SortOrder ASC"
@@ -210,7 +210,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ContractClassfication2",
                             OrderByString = "Order By SortOrder Asc,ID Desc"
                         };
@@ -225,7 +225,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ContractClassfication1",
                             OrderByString = "Order By SortOrder Asc,ID Desc"
                         };
@@ -240,7 +240,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "TempletID",
                             NameField = "TempletName",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_SystemTemplet",
                             AnnexQueryFilter = " CobjectType='" + CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Message) + "'",
                             OrderByString = "Order By SortOrder Asc,TempletID Desc"
@@ -272,7 +272,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_EmployeeStyle",
                             OrderByString = "Order By SortOrder Asc,ID Desc",
                             AnnexQueryFilter = filter,
@@ -290,7 +290,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TypeID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.STRING_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                         TableName = "CRM_DutyTable",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         TypeIDSql =
@@ -307,7 +307,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_MyTaskStyle",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -321,7 +321,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_FeeClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -334,7 +334,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "TypeID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.STRING_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                             TableName = "CRM_FeeStyle",
                             OrderByString = "Order By SortOrder Asc",
                             TypeIDSql = 
@@ -349,7 +349,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ProvidePriceClassfication",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -362,7 +362,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_CommodityClassification2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -375,7 +375,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_CommodityClassification3",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -388,7 +388,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_CommodityClassification1",
                             OrderByString = "Order By SortOrder Asc,ID Desc"
                         };
@@ -403,7 +403,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "TypeID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.STRING_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                             TableName = "CRM_SalesTaskStyle",
                             OrderByString = "Order By SortOrder Asc",
                             AnnexQueryFilter = CurrentUserInfo.IsAdmin ? string.Empty : string.Format("TypeID IN(SELECT A.TYPEID FROM CRM_SalesTaskStyle A INNER JOIN dbo.fn_getUserStyleRight('{0}','sale',0) B ON LEFT(A.TYPEID,LEN(B.StyleTypeID))=B.StyleTypeID)", CurrentUserInfo.TypeID)
@@ -419,7 +419,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "TempletID",
                             NameField = "TempletName",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_SystemTemplet",
                             AnnexQueryFilter = " CobjectType='" + CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Commodity) + "'",
                             OrderByString = "Order By SortOrder Asc,TempletID Desc"
@@ -435,7 +435,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "TempletID",
                             NameField = "TempletName",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_SystemTemplet",
                             AnnexQueryFilter = " CobjectType='" + CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Contract) + "'",
                             OrderByString = "Order By SortOrder Asc,TempletID Desc"
@@ -452,7 +452,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_SalesTaskClassification1",
                             OrderByString = "Order By SortOrder Asc,ID Desc"
                         };
@@ -467,7 +467,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ServiceProcessClass1",
                             OrderByString = "Order By SortOrder Asc,ID Desc"
                         };
@@ -487,7 +487,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ServiceManageClass1",
                             OrderByString = "Order By SortOrder Asc,ID Desc",
                             UserParamFieldNames = ParamNameArrs
@@ -505,7 +505,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ServiceNoticeType",
                             OrderByString = "Order By SortOrder Asc"
                         };
@@ -520,7 +520,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ServiceNoticeClass2",
                             OrderByString = "Order By SortOrder Asc"
                         };
@@ -537,7 +537,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_LinkManClassification1",
                             OrderByString = "Order By SortOrder Asc"
                         };
@@ -552,7 +552,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_CustomHtml",
                             OrderByString = "Order by SortOrder Asc, ID ASC",
                             AnnexQueryFilter = "Flag=1 and Coobject='Form'"
@@ -570,7 +570,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "GroupName",
                             OrderIndexField = "ID",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_MessageGroupMain",
                             OrderByString = "Order by ID ASC",
                             AnnexQueryFilter = "CreatorTyepID='" + CurrentUserInfo.TypeID + "'"
@@ -586,7 +586,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ServiceManageQuality",
                             OrderByString = "Order by SortOrder ASC"
                         };
@@ -602,7 +602,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ServiceManageCombox1",
                             OrderByString = "Order by SortOrder ASC"
                         };
@@ -617,7 +617,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ServiceManageCombox2",
                             OrderByString = "Order by SortOrder ASC"
                         };
@@ -632,7 +632,7 @@ namespace ZalvoLio.PubBusiness.Dict
                              IDField = "ID",
                              NameField = "Name",
                              OrderIndexField = "SortOrder",
-                             IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                             IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                              TableName = "CRM_ServiceType",
                              OrderByString = "Order by SortOrder ASC"
                          };
@@ -647,7 +647,7 @@ namespace ZalvoLio.PubBusiness.Dict
                              IDField = "ID",
                              NameField = "Name",
                              OrderIndexField = "SortOrder",
-                             IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                             IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                              TableName = "CRM_ServiceUrgent",
                              OrderByString = "Order by SortOrder ASC"
                          };
@@ -662,7 +662,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ProvidePriceCombox1",
                             OrderByString = "Order by SortOrder ASC"
                         };
@@ -677,7 +677,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ProvidePriceCombox2",
                             OrderByString = "Order by SortOrder ASC"
                         };
@@ -693,7 +693,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ContractManageCombox1",
                             OrderByString = "Order by SortOrder ASC"
                         };
@@ -708,7 +708,7 @@ namespace ZalvoLio.PubBusiness.Dict
                             IDField = "ID",
                             NameField = "Name",
                             OrderIndexField = "SortOrder",
-                            IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                            IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                             TableName = "CRM_ContractManageCombox2",
                             OrderByString = "Order by SortOrder ASC"
                         };
@@ -729,7 +729,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_MeetRoomFacility",
                         OrderByString = "Order by SortOrder ASC",
                         RemoveRelationAction = removeRelationAction
@@ -752,7 +752,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ScheduleLevel",
                         OrderByString = "Order by SortOrder ASC",
                         UserParamFieldNames=paramNameArrs
@@ -771,7 +771,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "T_ZalvoLioPliugin_WorkAttendanceLeaveType",
                         OrderByString = "Order by SortOrder ASC"
                     };
@@ -787,7 +787,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_InterunitProductComBox1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -800,7 +800,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.NUMBER_TYPE,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_InterunitProductComBox2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };

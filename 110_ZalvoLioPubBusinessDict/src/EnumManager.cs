@@ -210,7 +210,7 @@ namespace ZalvoLio.PubBusiness.Dict
         {
             switch (type)
             {
-                case EnumType.EmployeeStyle:
+                case EnumType.EmployStyle:
                 case EnumType.DutyTable:
                 case EnumType.MyTaskResualt:
                 case EnumType.ServiceProcessClass1:
@@ -281,7 +281,7 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ContractManageCombox1:
                 case EnumType.ContractManageCombox2:
                     return CrmBizObjectType.Contract;
-                case EnumType.EmployeeStyle:
+                case EnumType.EmployStyle:
                 case EnumType.DutyTable:
                     return CrmBizObjectType.Setting_System;
                 default:
@@ -374,7 +374,7 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.DutyTable:
                     return LogAction.Insert_Setting_DutyTable;
 
-                case EnumType.EmployeeStyle:
+                case EnumType.EmployStyle:
                     // EmployeeStyle is logged under the ViewScope actions, in all four maps.
                     return LogAction.Insert_Setting_ViewScope;
                 default:
@@ -466,7 +466,7 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.DutyTable:
                     return LogAction.Update_Setting_DutyTable;
 
-                case EnumType.EmployeeStyle:
+                case EnumType.EmployStyle:
                     return LogAction.Update_Setting_ViewScope;
                 default:
                     throw new Exception("未知对象。");
@@ -555,7 +555,7 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.DutyTable:
                     return LogAction.Delete_Setting_DutyTable;
 
-                case EnumType.EmployeeStyle:
+                case EnumType.EmployStyle:
                     return LogAction.Delete_Setting_ViewScope;
                 default:
                     throw new Exception("未知对象。");
@@ -644,7 +644,7 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.DutyTable:
                     return LogAction.Sort_Setting_DutyTable;
 
-                case EnumType.EmployeeStyle:
+                case EnumType.EmployStyle:
                     return LogAction.Sort_Setting_ViewScope;
                 default:
                     throw new Exception("未知对象。");
@@ -677,7 +677,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ActivityClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -688,7 +688,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ActivityClassification2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -699,7 +699,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TypeID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Varchar5,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                         TableName = "CRM_ActivityStyle",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         TypeIDSql = "declare @aoutID int;select @aoutID=@@Identity;" +
@@ -712,7 +712,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ActivityCombox1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -723,7 +723,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ActivityCombox2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -734,7 +734,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_MyTaskResualt",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         UserParamFieldNames = new List<string> { "IsOutPut", "Color" }
@@ -746,7 +746,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_KpiTemplete",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -757,7 +757,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ScheduleStyle",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -768,7 +768,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_LinkManClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -785,7 +785,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Subject",
                         OrderIndexField = "ID",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_Template",
                         AnnexQueryFilter = "TemplateType=" + ((int)CurrentEnumType),
                         OrderByString = "Order By ID Desc"
@@ -797,7 +797,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ScheduleType",
                         AnnexQueryFilter = "CreatorTypeID=" + CurrentTypeID,
                         OrderByString = "Order By SortOrder ASC",
@@ -809,7 +809,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ContractClassfication2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -820,7 +820,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ContractClassfication1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -831,13 +831,13 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TempletID",
                         NameField = "TempletName",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_SystemTemplet",
                         AnnexQueryFilter = string.Format(" CobjectType='{0}'", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.LinkMan)),
                         OrderByString = "Order By SortOrder Asc,TempletID Desc"
                     };
                     break;
-                case EnumType.EmployeeStyle:
+                case EnumType.EmployStyle:
                     List<string> removerelationaction = new List<string>();
                     // {0} is filled with a removed style's id; employees that had that style are
                     // set back to 0 instead of pointing at a deleted row.
@@ -847,7 +847,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_EmployeeStyle",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         AnnexQueryFilter = IsAdmin ? "" : string.Format(" ID IN(SELECT ID FROM dbo.FunCRM_GetEmployeeViewStyle('{0}'))", EscapeSqlValue(CurrentTypeID)),
@@ -860,7 +860,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TypeID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Varchar5,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                         TableName = "CRM_DutyTable",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         TypeIDSql = "declare @autoID int;select @autoID=@@Identity;" +
@@ -873,7 +873,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_MyTaskStyle",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -884,7 +884,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_FeeClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -895,7 +895,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TypeID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Varchar5,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                         TableName = "CRM_FeeStyle",
                         OrderByString = "Order By SortOrder Asc",
                         TypeIDSql = "declare @autoID int;select @autoID=@@Identity;" +
@@ -908,7 +908,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ProvidePriceClassfication",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -919,7 +919,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_CommodityClassification2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -930,7 +930,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_CommodityClassification3",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -941,7 +941,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_CommodityClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -952,7 +952,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TypeID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Varchar5,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.StringTypeID,
                         TableName = "CRM_SalesTaskStyle",
                         OrderByString = "Order By SortOrder Asc",
                         AnnexQueryFilter = IsAdmin ? string.Empty : string.Format(
@@ -965,7 +965,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TempletID",
                         NameField = "TempletName",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_SystemTemplet",
                         AnnexQueryFilter = string.Format(" CobjectType='{0}'", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Service_Manage)),
                         OrderByString = "Order By SortOrder Asc,TempletID Desc"
@@ -977,7 +977,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "TempletID",
                         NameField = "TempletName",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_SystemTemplet",
                         AnnexQueryFilter = string.Format(" CobjectType='{0}'", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Employee)),
                         OrderByString = "Order By SortOrder Asc,TempletID Desc"
@@ -989,7 +989,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_SalesTaskClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -1000,7 +1000,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceProcessClass1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -1011,7 +1011,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceManageClass1",
                         OrderByString = "Order By SortOrder Asc,ID Desc",
                         UserParamFieldNames = new List<string> { "Color", "IsAutoFinish" }
@@ -1023,7 +1023,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceNoticeType",
                         OrderByString = "Order By SortOrder Asc",
                     };
@@ -1034,7 +1034,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceNoticeClass2",
                         OrderByString = "Order By SortOrder Asc",
                     };
@@ -1045,7 +1045,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_LinkManClassification1",
                         OrderByString = "Order By SortOrder Asc",
                     };
@@ -1056,7 +1056,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_CustomHtml",
                         OrderByString = "Order by SortOrder Asc, ID ASC",
                         AnnexQueryFilter = "Flag=1 and Coobject='Form'"
@@ -1068,7 +1068,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "GroupName",
                         OrderIndexField = "ID",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_MessageGroupMain",
                         OrderByString = "Order by ID ASC",
                         AnnexQueryFilter = "CreatorTyepID='" + EscapeSqlValue(CurrentTypeID) + "'"
@@ -1080,7 +1080,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceManageQuality",
                         OrderByString = "Order by SortOrder ASC",
                     };
@@ -1091,7 +1091,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceManageCombox1",
                         OrderByString = "Order by SortOrder ASC",
                     };
@@ -1102,7 +1102,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceManageCombox2",
                         OrderByString = "Order by SortOrder ASC",
                     };
@@ -1113,7 +1113,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceType",
                         OrderByString = "Order by SortOrder ASC",
                     };
@@ -1124,7 +1124,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ServiceUrgent",
                         OrderByString = "Order by SortOrder ASC"
                     };
@@ -1135,7 +1135,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ProvidePriceCombox1",
                         OrderByString = "Order by SortOrder ASC"
                     };
@@ -1146,7 +1146,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ProvidePriceCombox2",
                         OrderByString = "Order by SortOrder ASC"
                     };
@@ -1157,7 +1157,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ContractManageCombox1",
                         OrderByString = "Order by SortOrder ASC"
                     };
@@ -1168,7 +1168,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ContractManageCombox2",
                         OrderByString = "Order by SortOrder ASC"
                     };
@@ -1179,7 +1179,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_MeetRoomFacility",
                         OrderByString = "Order by SortOrder ASC",
                         RemoveRelationAction = new List<string> { "delete CRM_MeetRoomCoFacility where FacilityID={0}" }
@@ -1191,7 +1191,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_ScheduleLevel",
                         OrderByString = "Order by SortOrder ASC",
                         UserParamFieldNames = new List<string> { "Color" }
@@ -1210,7 +1210,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "T_ZalvoLioPliugin_WorkAttendanceLeaveType",
                         OrderByString = "Order by SortOrder ASC"
                     };
@@ -1221,7 +1221,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_InterunitProductComBox1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
@@ -1232,7 +1232,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         IDField = "ID",
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
-                        IDFieldDataType = DynamicEnumIDFieldDataType.Int,
+                        IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_InterunitProductComBox2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };

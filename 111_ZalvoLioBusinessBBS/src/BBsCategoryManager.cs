@@ -243,8 +243,8 @@ namespace ZalvoLio.Business.BBS
                     // type. Both users and roles are kept in each list.
                     List<BbsRangeInfo> allExcutorOrReceiverList = GetExcutorOrReceiverList(columnTypeId);
                     //添加栏目执行人列表和栏目接受人列表
-                    entity.ExcutorList = allExcutorOrReceiverList.FindAll(p => (p.RangeType == UserRangeType.User && p.UseType == FlowUseType.Excutor) || (p.RangeType == UserRangeType.Role && p.UseType == FlowUseType.Excutor));
-                    entity.ReceiverList = allExcutorOrReceiverList.FindAll(p => (p.RangeType == UserRangeType.Role && p.UseType == FlowUseType.Receiver) || (p.RangeType == UserRangeType.User && p.UseType == FlowUseType.Receiver));
+                    entity.ExcutorList = allExcutorOrReceiverList.FindAll(p => (p.RangeType == UserRangeType.Employee && p.UseType == FlowUseType.Excutor) || (p.RangeType == UserRangeType.Duty && p.UseType == FlowUseType.Excutor));
+                    entity.ReceiverList = allExcutorOrReceiverList.FindAll(p => (p.RangeType == UserRangeType.Duty && p.UseType == FlowUseType.Receiver) || (p.RangeType == UserRangeType.Employee && p.UseType == FlowUseType.Receiver));
                     
                     return entity;
                 }

@@ -296,7 +296,7 @@ namespace ZalvoLio.Business.BBS
                     {
                         CreatorTypeID = base.CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.BBS,
-                        TaskState = BehindTaskStateType.NEW,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = parentTypeId,
                         ErrorCount = 0
                     });
@@ -734,7 +734,7 @@ namespace ZalvoLio.Business.BBS
                 {
                     CreatorTypeID = CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.BBS,
-                    TaskState = BehindTaskStateType.NEW,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = newInfo.TypeID,
                     ErrorCount = 0
                 });
@@ -935,7 +935,7 @@ namespace ZalvoLio.Business.BBS
                 {
                     CreatorTypeID = CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.BBS,
-                    TaskState = BehindTaskStateType.NEW,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = newInfo.TypeID,
                     ErrorCount = 0
                 });
@@ -1872,7 +1872,7 @@ namespace ZalvoLio.Business.BBS
                     }
                     // When this approval completes the whole check, the creator gets a second,
                     // final message from the system sender.
-                    if (bbsInfo.CheckStatus == CheckStateType.Checked)
+                    if (bbsInfo.CheckStatus == CheckStateType.CheckPass)
                     {
                         lst.Clear();
                         lst.Add(bbsInfo.CreatorTypeID);
@@ -1970,7 +1970,7 @@ namespace ZalvoLio.Business.BBS
                         wxmessageinfo.toUser = lst;
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
-                    if (bbsInfo.CheckStatus == CheckStateType.Checked)
+                    if (bbsInfo.CheckStatus == CheckStateType.CheckPass)
                     {
                         lst.Clear();
                         lst.Add(bbsInfo.CreatorTypeID);

@@ -58,15 +58,15 @@ namespace ZalvoLio.Business.BBS
                     var keywords = filter.Keywords.ReplaceSqlInjectChar().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(k => k.Replace("'", "''"));
                     foreach (var key in keywords)
                     {
-                        if ((filter.SearchRange & BbsTopicSearchRange.Subject) == BbsTopicSearchRange.Subject)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Title) == BbsTopicSearchRange.Title)
                         {
                             sbr.AppendFormat(string.IsNullOrWhiteSpace(sbr.ToString()) ? "a.Subject LIKE '%{0}%' " : "OR a.Subject LIKE '%{0}%' ", key);
                         }
-                        if ((filter.SearchRange & BbsTopicSearchRange.Sender) == BbsTopicSearchRange.Sender)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Author) == BbsTopicSearchRange.Author)
                         {
                             sbr.AppendFormat(string.IsNullOrWhiteSpace(sbr.ToString()) ? "b.Name LIKE '%{0}%' " : "OR b.Name LIKE '%{0}%' ", key);
                         }
-                        if ((filter.SearchRange & BbsTopicSearchRange.Description) == BbsTopicSearchRange.Description)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Content) == BbsTopicSearchRange.Content)
                         {
                             sbr.AppendFormat(string.IsNullOrWhiteSpace(sbr.ToString()) ? "a.Description LIKE '%{0}%' " : "OR a.Description LIKE '%{0}%' ", key);
                         }
@@ -1427,7 +1427,7 @@ namespace ZalvoLio.Business.BBS
                     var keywords = filter.Keywords.ReplaceSqlInjectChar().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(k => k.Replace("'", "''"));
                     foreach (var key in keywords)
                     {
-                        if ((filter.SearchRange & BbsTopicSearchRange.Subject) == BbsTopicSearchRange.Subject)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Title) == BbsTopicSearchRange.Title)
                         {
                             if (string.IsNullOrWhiteSpace(sbr.ToString()))
                             {
@@ -1438,7 +1438,7 @@ namespace ZalvoLio.Business.BBS
                                 sbr.AppendFormat("OR a.Subject LIKE '%{0}%' ", key);
                             }
                         }
-                        if ((filter.SearchRange & BbsTopicSearchRange.Sender) == BbsTopicSearchRange.Sender)
+                        if ((filter.SearchRange & BbsTopicSearchRange.Author) == BbsTopicSearchRange.Author)
                         {
                             if (string.IsNullOrWhiteSpace(sbr.ToString()))
                             {

@@ -222,7 +222,7 @@ namespace ZalvoLio.BLL
                     {
                         CreatorTypeID = this.CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.IndexCompany,
-                        TaskState = BehindTaskStateType.WaiteForDeal,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = parentTypeId,
                         ErrorCount = 0
                     };
@@ -614,7 +614,7 @@ namespace ZalvoLio.BLL
                 {
                     CreatorTypeID = this.CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.IndexCompany,
-                    TaskState = BehindTaskStateType.WaiteForDeal,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = newInfo.TypeID,
                     ErrorCount = 0
                 };
@@ -791,7 +791,7 @@ namespace ZalvoLio.BLL
                 {
                     CreatorTypeID = this.CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.IndexCompany,
-                    TaskState = BehindTaskStateType.WaiteForDeal,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = newInfo.TypeID,
                     ErrorCount = 0
                 };

@@ -147,7 +147,7 @@ namespace ZalvoLio.BLL
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.CreateSearchIndex,
-                        TaskState = BehindTaskStateType.Waiting,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = newInfo.TypeID,
                         ErrorCount = 0
                     });
@@ -240,7 +240,7 @@ namespace ZalvoLio.BLL
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.CreateSearchIndex,
-                        TaskState = BehindTaskStateType.Waiting,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = "",
                         ErrorCount = 0
                     }, normal);
@@ -252,7 +252,7 @@ namespace ZalvoLio.BLL
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.UncompleteBatchInterunit,
-                        TaskState = BehindTaskStateType.Waiting,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = "",
                         ErrorCount = 0
                     }, uncomplete);
@@ -339,7 +339,7 @@ namespace ZalvoLio.BLL
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.CreateSearchIndex,
-                        TaskState = BehindTaskStateType.Waiting,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = newInfo.TypeID,
                         ErrorCount = 0
                     });
@@ -376,7 +376,7 @@ namespace ZalvoLio.BLL
                 {
                     CreatorTypeID = CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.CreateSearchIndex,
-                    TaskState = BehindTaskStateType.Waiting,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = margedTypeId,
                     ErrorCount = 0
                 });

@@ -347,7 +347,7 @@ namespace ZalvoLio.BLL
                         {
                             CreatorTypeID = CurrentUserInfo.TypeID,
                             TaskType = BehindTaskType.SMS_Service,
-                            TaskState = BehindTaskStateType.NotExcuted,
+                            TaskState = BehindTaskStateType.Wait,
                             CobjectTypeId = newInfo.TypeID,
                             ErrorCount = 0
                         });
@@ -373,7 +373,7 @@ namespace ZalvoLio.BLL
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.SMS_Service,
-                        TaskState = BehindTaskStateType.NotExcuted,
+                        TaskState = BehindTaskStateType.Wait,
                         CobjectTypeId = newInfo.TypeID,
                         ErrorCount = 0
                     });

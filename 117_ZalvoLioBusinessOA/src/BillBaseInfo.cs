@@ -155,8 +155,8 @@ namespace ZalvoLio.Business.OA
             CreatorName = string.Empty;
             // The defaults stay in place for any column the row-based constructor reads as null.
             CreateTime = DateTime.Now;
-            CheckState = CheckStateType.NotCheckState;
-            SignState = SignActionType.NotActionState;
+            CheckState = CheckStateType.CheckBefore;
+            SignState = SignActionType.NotSigned;
         }
 
         /// <summary>

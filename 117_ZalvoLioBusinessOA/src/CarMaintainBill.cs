@@ -166,7 +166,7 @@ namespace ZalvoLio.Business.OA
                 {
                     ExecuteStateType = CarMaintainBillExecuteStateType.Cancel;
                 }
-                else if (this.CheckState != CheckStateType.Approval)
+                else if (this.CheckState != CheckStateType.CheckPass)
                 {
                     ExecuteStateType = CarMaintainBillExecuteStateType.NotStart;
                 }

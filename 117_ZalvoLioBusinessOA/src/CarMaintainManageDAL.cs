@@ -30,9 +30,9 @@ namespace ZalvoLio.Business.OA
                 {
                     DbInstance.AddInParameter(cmd, "ID", DbType.Int32, model.ID);
                     DbInstance.AddInParameter(cmd, "CarID", DbType.Int32, model.CarID);
-                    // Every save passes CheckStateType.Draft, so updating an existing bill also
+                    // Every save passes CheckStateType.CheckBefore, so updating an existing bill also
                     // puts it back into the draft check state.
-                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.Draft);
+                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.CheckBefore);
                     DbInstance.AddInParameter(cmd, "MaintainType", DbType.Int32, model.MaintainType);
                     DbInstance.AddInParameter(cmd, "MaintainStartDate", DbType.DateTime, model.MaintainStartDate);
                     DbInstance.AddInParameter(cmd, "MaintainEndDate", DbType.DateTime, model.MaintainEndDate);

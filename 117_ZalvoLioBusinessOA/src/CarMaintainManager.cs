@@ -852,7 +852,7 @@ namespace ZalvoLio.Business.OA
 
                     // For actions other than Sign with no comment, msgContent stays empty and the
                     // enterprise-chat notice goes out with empty content.
-                    if (state == SignActionType.Sign)
+                    if (state == SignActionType.Signed)
                     {
                         msgContent = string.Format("{0}已签收了车辆【{1}】的年检/维修申请", currentUserName, bill.CarPlateNumber);
                     }

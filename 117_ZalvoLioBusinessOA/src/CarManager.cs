@@ -58,7 +58,7 @@ namespace ZalvoLio.Business.OA
                     UseRemindType = 2,
                     CreatDate = DateTime.Now,
                     CreatorTypeID = CurrentUserInfo.TypeID,
-                    RemindType = RemindType.OncePerYear,
+                    RemindType = RemindType.Year,
                     LastRemindDate = remindTime,
                     BeginRemindDate = remindTime,
                     EndRemindDate = remindTime,

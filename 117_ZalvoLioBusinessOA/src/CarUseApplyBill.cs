@@ -209,7 +209,7 @@ namespace ZalvoLio.Business.OA
                 // NotStart, then a recorded return wins over the dates. Only approved, open
                 // requests reach the time-window checks.
                 if (this.IsCancel==true) this.ExecuteStateType = CarUseApplyBillExecuteStateType.Cancel;
-                else if (this.CheckState != CheckStateType.Checked) this.ExecuteStateType = CarUseApplyBillExecuteStateType.NotStart;
+                else if (this.CheckState != CheckStateType.CheckPass) this.ExecuteStateType = CarUseApplyBillExecuteStateType.NotStart;
                 else if (this.ActualReturnDate.HasValue) this.ExecuteStateType = CarUseApplyBillExecuteStateType.ReturnBack;
                 else if (this.StartUseDate.HasValue && this.PredictReturnDate.HasValue)
                 {

@@ -98,7 +98,7 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(cmd, "CarID", DbType.Int32, model.CarID);
                     // Every save, whether create or edit, sends UnCheck. So editing a request
                     // always hands it back for approval, whatever state the model holds.
-                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.UnCheck);
+                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.CheckBefore);
                     DbInstance.AddInParameter(cmd, "StartUseDate", DbType.DateTime, model.StartUseDate);
                     DbInstance.AddInParameter(cmd, "PredictReturnDate", DbType.DateTime, model.PredictReturnDate);
                     DbInstance.AddInParameter(cmd, "EmployeeTypeID", DbType.String, model.ApplicantTypeID);

@@ -173,7 +173,7 @@ namespace ZalvoLio.Business.OA
                 msgResult= SendCheckAndSignMsg(model.ID.Value, checkors, signPersons, operatorTypeID, operatorName, wxmessageinfo);
                 //插入审批超时检测记录
                 BehindTaskManager taskMgr = new BehindTaskManager(this.CurrentUserInfo);
-                taskMgr.Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.UseCarApply, TaskState = BehindTaskStateType.Ready, CobjectTypeId = model.ID.Value.ToString(), ErrorCount = 0 });
+                taskMgr.Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.UseCarApply, TaskState = BehindTaskStateType.Wait, CobjectTypeId = model.ID.Value.ToString(), ErrorCount = 0 });
             
             
             }
@@ -816,7 +816,7 @@ namespace ZalvoLio.Business.OA
                     };
                     string resSubject = "";//消息主题
                     //签收
-                    if (state == SignActionType.Sign)
+                    if (state == SignActionType.Signed)
                     {
                         resSubject = string.Format("{0}已签收了主题为【{1}】的车辆申请", currentUserName, bill.Subject);
                     }

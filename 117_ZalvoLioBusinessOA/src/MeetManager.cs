@@ -111,7 +111,7 @@ namespace ZalvoLio.Business.OA
                     UseRemindType = 2,//1：普通类型；2：显示提醒次数；3：永久提醒
                     CreatDate = DateTime.Now,
                     CreatorTypeID = CurrentUserInfo.TypeID,
-                    RemindType = RemindType.OnTime,
+                    RemindType = RemindType.OnlyOne,
                     LastRemindDate = remindDate,
                     BeginRemindDate = remindDate,
                     EndRemindDate = (DateTime)meet.StartTime,
@@ -245,7 +245,7 @@ namespace ZalvoLio.Business.OA
                 {
                     CreatorTypeID = CurrentUserInfo.TypeID,
                     TaskType = BehindTask.BehindTaskType.MeetWaitEdit,
-                    TaskState = BehindTask.BehindTaskStateType.Waiting,
+                    TaskState = BehindTask.BehindTaskStateType.Wait,
                     CobjectTypeId = meet.Id.Value.ToString(),
                     ErrorCount = 0
                 });

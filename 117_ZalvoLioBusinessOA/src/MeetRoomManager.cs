@@ -137,7 +137,7 @@ namespace ZalvoLio.Business.OA
                 #endregion
                 //加入索引队列
                 new BehindTaskManager(CurrentUserInfo).Add(
-                    new BehindTaskInfo() { CreatorTypeID = CurrentUserInfo.TypeID, TaskType = BehindTaskType.LuceneIndex, TaskState = BehindTaskStateType.Initial, CobjectTypeId = meetRoomId.ToString(), ErrorCount = 0 });
+                    new BehindTaskInfo() { CreatorTypeID = CurrentUserInfo.TypeID, TaskType = BehindTaskType.LuceneIndex, TaskState = BehindTaskStateType.Wait, CobjectTypeId = meetRoomId.ToString(), ErrorCount = 0 });
 
                 // The indexing task is queued only after a successful insert; a failure before
                 // this point leaves nothing queued.
@@ -239,7 +239,7 @@ namespace ZalvoLio.Business.OA
                 #endregion
                 //加入索引队列
                 new BehindTaskManager(CurrentUserInfo).Add(
-                    new BehindTaskInfo() { CreatorTypeID = CurrentUserInfo.TypeID, TaskType = BehindTaskType.LuceneIndex, TaskState = BehindTaskStateType.Initial, CobjectTypeId = meetRoomId.ToString(), ErrorCount = 0 });
+                    new BehindTaskInfo() { CreatorTypeID = CurrentUserInfo.TypeID, TaskType = BehindTaskType.LuceneIndex, TaskState = BehindTaskStateType.Wait, CobjectTypeId = meetRoomId.ToString(), ErrorCount = 0 });
 
                 return meetRoomId;
             }

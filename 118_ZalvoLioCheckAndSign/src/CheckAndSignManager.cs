@@ -341,7 +341,7 @@ namespace ZalvoLio.CheckAndSign
                     this._cobjectType,
                     this._cobjectTypeID,
                     employeeTypeID,
-                    CheckStateType.Pass,
+                    CheckStateType.CheckPass,
                     remark
                     );
             }
@@ -372,7 +372,7 @@ namespace ZalvoLio.CheckAndSign
                     this._cobjectType,
                     this._cobjectTypeID,
                     employeeTypeID,
-                    CheckStateType.Reject,
+                    CheckStateType.CheckFailure,
                     remark
                     );
             }
@@ -401,7 +401,7 @@ namespace ZalvoLio.CheckAndSign
                     this._cobjectType,
                     this._cobjectTypeID,
                     employeeTypeID,
-                    CheckStateType.Continue,
+                    CheckStateType.CheckBefore,
                     remark
                     );
             }
@@ -433,7 +433,7 @@ namespace ZalvoLio.CheckAndSign
                     this._cobjectType,
                     this._cobjectTypeID,
                     employeeTypeID,
-                    SignActionType.OK,
+                    SignActionType.Signed,
                     remark
                     );
             }
@@ -462,7 +462,7 @@ namespace ZalvoLio.CheckAndSign
                     this._cobjectType,
                     this._cobjectTypeID,
                     employeeTypeID,
-                    SignActionType.Continue,
+                    SignActionType.NotSigned,
                     remark
                     );
             }

@@ -106,7 +106,7 @@ namespace ZalvoLio.CheckAndSign
                 {
                     this.DbInstance.AddInParameter(cmd, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(_cobjectType));
                     this.DbInstance.AddInParameter(cmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
-                    this.DbInstance.AddInParameter(cmd, "State", DbType.Int32, (Int32)(CheckStateType.Pass));
+                    this.DbInstance.AddInParameter(cmd, "State", DbType.Int32, (Int32)(CheckStateType.CheckPass));
 
                     // count always yields one row, so the scalar is never null.
                     return (Convert.ToInt32(this.DbInstance.ExecuteScalar(cmd)));
@@ -160,7 +160,7 @@ namespace ZalvoLio.CheckAndSign
                 {
                     this.DbInstance.AddInParameter(cmd, "CoObjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(_cobjectType));
                     this.DbInstance.AddInParameter(cmd, "CoObjectTypeID", DbType.String, _cobjectTypeID);
-                    this.DbInstance.AddInParameter(cmd, "State", DbType.Int32, (Int32)(SignActionType.OK));
+                    this.DbInstance.AddInParameter(cmd, "State", DbType.Int32, (Int32)(SignActionType.Signed));
 
                     return (Convert.ToInt32(this.DbInstance.ExecuteScalar(cmd)));
                 }
@@ -226,8 +226,8 @@ namespace ZalvoLio.CheckAndSign
                 {
                     this.DbInstance.AddInParameter(cmd, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(_cobjectType));
                     this.DbInstance.AddInParameter(cmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
-                    this.DbInstance.AddInParameter(cmd, "State1", DbType.Int32, (Int32)CheckStateType.WaitForChecking);
-                    this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)SignActionType.UnSign);
+                    this.DbInstance.AddInParameter(cmd, "State1", DbType.Int32, (Int32)CheckStateType.CheckBefore);
+                    this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)SignActionType.NotSigned);
 
                     DataSet dstemp= this.DbInstance.ExecuteDataSet(cmd);
                     // Example: one checker in Pass and all signers in UnSign give 1 + 0 = 1,
@@ -313,7 +313,7 @@ namespace ZalvoLio.CheckAndSign
                     // State and State2 are separate parameters because the new state may differ
                     // from Pass, the state being counted against.
                     this.DbInstance.AddInParameter(cmd, "State", DbType.Int32, (Int32)checkStateType);
-                    this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)(CheckStateType.Pass));
+                    this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)(CheckStateType.CheckPass));
 
                     // The Remark parameter is added only when the SQL text references it; adding
                     // it otherwise is not needed.
@@ -401,7 +401,7 @@ namespace ZalvoLio.CheckAndSign
                     this.DbInstance.AddInParameter(cmd, "CobjectTypeID", DbType.String,_cobjectTypeID);
                     this.DbInstance.AddInParameter(cmd, "EmplyeeTypeID", DbType.String, employeeTypeID);
                     this.DbInstance.AddInParameter(cmd, "State", DbType.Int32, (Int32)signActionType);
-                    this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)(SignActionType.OK));
+                    this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)(SignActionType.Signed));
 
                     if (remark != null)
                     {
@@ -457,8 +457,8 @@ namespace ZalvoLio.CheckAndSign
                     this.DbInstance.AddInParameter(cmd, "CoCheckEmployeeLst_remove", DbType.String, coCheckLst_remove);
                     this.DbInstance.AddInParameter(cmd, "CoSignEmployeeLst_add", DbType.String, coSignLst_add);
                     this.DbInstance.AddInParameter(cmd, "CoSignEmployeeLst_remove", DbType.String, coSignLst_remove);
-                    this.DbInstance.AddInParameter(cmd, "CheckStateInitValue", DbType.Int32, (Int32)CheckStateType.WaitForChecking);
-                    this.DbInstance.AddInParameter(cmd, "SignStateInitValue", DbType.Int32, (Int32)SignActionType.UnSign);
+                    this.DbInstance.AddInParameter(cmd, "CheckStateInitValue", DbType.Int32, (Int32)CheckStateType.CheckBefore);
+                    this.DbInstance.AddInParameter(cmd, "SignStateInitValue", DbType.Int32, (Int32)SignActionType.NotSigned);
 
                     this.DbInstance.ExecuteNonQuery(cmd);
                     

@@ -35,7 +35,7 @@ namespace ZalvoLio.Common.UIControls
         {
             StringBuilder html = new StringBuilder(string.Format("<input type=\"text\" id=\"{0}\" name=\"{0}\"   />", id));
 
-            var data_list = new EnumManager(EnumType.EmployeeStyle, WebCurrentUserInfo.CurrentUserInfo).GetListByAdmin(isOutEmployeeStyle);
+            var data_list = new EnumManager(EnumType.EmployStyle, WebCurrentUserInfo.CurrentUserInfo).GetListByAdmin(isOutEmployeeStyle);
 
             StringBuilder items = new StringBuilder();
             items.Append("{text:'全部',value:'0'}");
@@ -564,7 +564,7 @@ window['{0}']=new crm.widgets.DropDownListBox({{selectData: true", controlId);
                     {
                         managerOnClickFn = "crm.Action.showAssessTemplateDlg()";
                     }
-                    else if (enumVal == EnumType.EmployeeStyle && isOutEmployeeStyle.HasValue && isOutEmployeeStyle.Value)
+                    else if (enumVal == EnumType.EmployStyle && isOutEmployeeStyle.HasValue && isOutEmployeeStyle.Value)
                     {
                         managerOnClickFn = string.Format("crm.Enum.openManagerDlg('{0}管理', {1},{2}_cb,'{3}')", "客户类型", (int)enumVal, controlId, true.ToString().ToLower());
                     }

@@ -78,7 +78,7 @@ namespace ZalvoLio.DAL
         {
           // The parameter type follows the configured ID column type. For Int32 tables a
           // non-numeric enumId fails in Convert.ToInt32 and ends up as a ProgramException.
-          if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32)
+          if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
           {
             DbInstance.AddInParameter(dbCommand, "ID", DbType.Int32, Convert.ToInt32(enumId));
           }
@@ -213,7 +213,7 @@ namespace ZalvoLio.DAL
             DbCommand deleteCommand = DbInstance.GetSqlStringCommand(sql);
             for (int i = 0; i < enumIds.Count; i++)
             {
-              if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32)
+              if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
               {
                 DbInstance.AddInParameter(deleteCommand, "ID" + i, DbType.Int32, Convert.ToInt32(enumIds[i]));
               }
@@ -231,7 +231,7 @@ namespace ZalvoLio.DAL
                 foreach (string id in enumIds)
                 {
                   object relationId;
-                  if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32)
+                  if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
                   {
                     relationId = Convert.ToInt32(id);
                   }
@@ -322,7 +322,7 @@ namespace ZalvoLio.DAL
       {
         using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
         {
-          if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32)
+          if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
           {
             DbInstance.AddInParameter(dbCommand, "ID", DbType.Int32, Convert.ToInt32(o.ID));
           }
@@ -395,7 +395,7 @@ namespace ZalvoLio.DAL
 
 
       //如果是枚举类型的ID，则ID由数据库自动生成
-      if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.String)
+      if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.StringTypeID)
       {
         // For String ID tables, TypeIDSql runs in the same batch right after the insert. It is
         // skipped when blank.
@@ -461,7 +461,7 @@ namespace ZalvoLio.DAL
             row = batch[i].Split(',');
             // row[1] is the order and row[0] is the id; this order of the pair is fixed.
             DbInstance.AddInParameter(dbCommand, "Order" + i, DbType.Int32, Convert.ToInt32(row[1]));
-            if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int32)
+            if (dbInfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
             {
               DbInstance.AddInParameter(dbCommand, "ID" + i, DbType.Int32, Convert.ToInt32(row[0]));
             }

@@ -447,7 +447,7 @@ namespace ZalvoLio.DAL
 		/// <summary>
 		/// 删除邮件，收件箱，已发邮件，草稿箱用
 		/// </summary>
-		/// <param name="mailType">MailType.Receive,MailType.Draft,MailType.Send,其他的不支持删除</param>
+		/// <param name="mailType">MailType.Reveive,MailType.Draft,MailType.Send,其他的不支持删除</param>
 		public void DeleteOutMail(MailType mailType, string EmployeeTypeID, int mailSettingID)
 		{
 			StringBuilder strsql = new StringBuilder();

@@ -247,8 +247,8 @@ namespace ZalvoLio.Frame.Service
                             // duplicate and stop the start.
                             CreateCRMJobSuite(Scheduler, cji.ConfigFile, cji.JobName);
                             CreateAnnexPreview(cji.ConfigFile, FileFormat.AdobePDF);
-                            CreateAudioTransfer(cji.ConfigFile, AudioFormat.PCM);
-                            CreateAudioTransferPreview(cji.ConfigFile, AudioFormat.PCM);
+                            CreateAudioTransfer(cji.ConfigFile, AudioFormat.AUDIO_MP3);
+                            CreateAudioTransferPreview(cji.ConfigFile, AudioFormat.AUDIO_MP3);
                         }
 
                     }
@@ -260,8 +260,8 @@ namespace ZalvoLio.Frame.Service
                 FileInfo def_fi = new FileInfo(jobfile);
                 CreateCRMJobSuite(Scheduler, def_fi.FullName, "CRM系统默认配置");
                 CreateAnnexPreview(def_fi.FullName, FileFormat.AdobePDF);
-                CreateAudioTransfer(def_fi.FullName, AudioFormat.PCM);
-                CreateAudioTransferPreview(def_fi.FullName, AudioFormat.PCM);
+                CreateAudioTransfer(def_fi.FullName, AudioFormat.AUDIO_MP3);
+                CreateAudioTransferPreview(def_fi.FullName, AudioFormat.AUDIO_MP3);
             }
 
             //版本自动更新作业，每分钟执行一次，版本由服务管理

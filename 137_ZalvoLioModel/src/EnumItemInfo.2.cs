@@ -49,7 +49,7 @@ namespace ZalvoLio.Model
             if (dr != null)
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
-                if (dbinfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int)
+                if (dbinfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
                 {
                     // A null integer ID gives an empty string here, because ToString on an empty
                     // int? returns "".

@@ -70,7 +70,7 @@ namespace ZalvoLio.Model
             if (dr != null)
             {
                 ISqlDbFieldReader DbReader = DbFieldReaderFactory.CreateReader(dr);
-                 if (dbinfo.IDFieldDataType == DynamicEnumIDFieldDataType.Int)
+                 if (dbinfo.IDFieldDataType == DynamicEnumIDFieldDataType.AutoIncreaseID)
                     {
                         // Integer IDs are stored as text; a null int gives an empty string, not
                         // null.

@@ -69,8 +69,6 @@ namespace ZalvoLio.Model
         PreviewFileType_MP3 = 2,
         // 以下名称供 067/075（附件预览、语音转换任务）使用
         Flash = 3,
-        Img = PreviewFileType_Image,
-        AnnexAudio = PreviewFileType_MP3,
     }
 
     public enum AnnexPreviewStatus
@@ -255,18 +253,13 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         Export = 2097152,
         Share = 4194304,
-        Reply = WriteBack,
-        EditEssence = SetBest,
-        EditStick = Top,
         EditTopScope = 8388608,
-        Delete = Remove,
         DeleteReply = 16777216,
         Elect = 33554432,
         ViewFile = 67108864,
         OpenReport = 134217728,
         SingleRecordShareOp = 268435456,
         AllMe = 536870912,
-        Browse = Read,
         Print = 1073741824,
     }
 
@@ -318,9 +311,6 @@ namespace ZalvoLio.Model
         Author = 2,
         Content = 4,
         // 以下名称供 111 的论坛搜索使用（按位组合）：主题即标题，发帖人即作者，描述即内容
-        Subject = Title,
-        Sender = Author,
-        Description = Content,
     }
 
     /// <summary>
@@ -352,10 +342,6 @@ namespace ZalvoLio.Model
         Purchase = 34,
         ReturnedPurchase = 6,
         // 以下名称供 145 的 RENMETRA 使用（新成员在上面的成员之后编号）
-        IncomeBill = Income,
-        PaymentBill = Payment,
-        收款单 = Income,
-        销售退货单 = ReturnedSell,
         清醇货收货单 = 67,
         销售订单 = 68,
         清醇货退货单 = 69,
@@ -375,7 +361,6 @@ namespace ZalvoLio.Model
     {
         single = 1,
         group = 2,
-        Single = single,
     }
 
     public enum CheckActionType
@@ -408,30 +393,8 @@ namespace ZalvoLio.Model
         Termination = 9,
         Add = 11,
         // 以下名称供 118/142 的审核人状态使用：未处理/继续即审核前，通过，否决
-        Pass = CheckPass,
-        Passed = CheckPass,
-        Reject = CheckFailure,
-        UnPass = CheckFailure,
-        WaitForChecking = CheckBefore,
-        UnHandle = CheckBefore,
-        Continue = CheckBefore,
         // 以下名称供 117 的车辆单据使用（按整数存库）：草稿/待审/未审即审核前，审批通过/已审即审核通过
-        Draft = CheckBefore,
-        UnCheck = CheckBefore,
-        NotCheckState = CheckBefore,
-        Approval = CheckPass,
-        Checked = CheckPass,
         // 以下名称供 139（OA 旧版）的单据使用：新建/保存时即审核前
-        NoCheck = CheckBefore,
-        DoNone = CheckBefore,
-        Did = CheckBefore,
-        OK = CheckPass,
-        NotCheck = CheckBefore,
-        WaitCheck = CheckBefore,
-        Ready = CheckBefore,
-        None = CheckBefore,
-        NormalPassed = CheckPass,
-        NoPassed = CheckFailure,
     }
 
     public enum CircleStatusType
@@ -468,11 +431,7 @@ namespace ZalvoLio.Model
         SelfWatch = 15,
         ClueSale = 16,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
-        ATOB = AToB,
-        BTOA = BToA,
-        Bidirection = Both,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
-        BiDirection = Both,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         Reverse = 17,
     }
@@ -1020,7 +979,6 @@ namespace ZalvoLio.Model
         Queue = 0,
         Signal = 1,
         // 以下名称供 PubBusiness（048）使用：SignalR 集线器推送，即上面的 Signal
-        HubRouter = Signal,
     }
 
     public enum CustomReportFieldType
@@ -1103,14 +1061,6 @@ namespace ZalvoLio.Model
         StringTypeID = 1,
 
         // Other names the callers use for the same two kinds of ID column.
-        Int = AutoIncreaseID,
-        Int32 = AutoIncreaseID,
-        Int32_IDENTITY = AutoIncreaseID,
-        NUMBER_TYPE = AutoIncreaseID,
-        Non_Int32_IDENTITY = StringTypeID,
-        String = StringTypeID,
-        STRING_TYPE = StringTypeID,
-        Varchar5 = StringTypeID,
     }
 
     public enum EmployeeObjectStyle
@@ -1236,17 +1186,6 @@ namespace ZalvoLio.Model
         Integer = 16,
         AllType = 17,
         Float = 18,
-        STRING = String,
-        StringType = String,
-        LongText = PlainText,
-        Bool = Bit,
-        MultiSelect = EnumableMulti,
-        Selection = EnumableSingle,
-        ENUM = Enum,
-        NumericType = Number,
-        Numeric = Number,
-        DateTimeType = DateTime,
-        DATE = Date,
     }
 
     /// <summary>
@@ -1320,7 +1259,6 @@ namespace ZalvoLio.Model
         Building = 1,
         BuildCompleted = 2,
         // 以下名称供 PubBusiness.FullSearch（081）使用
-        Success = BuildCompleted,
     }
 
     public enum FlowCoEmployeeType
@@ -1335,10 +1273,6 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Read = 5,
         // 以下名称供 107 的流程协同人使用：审核人即审核，签收人即签收
-        Auditor = Check,
-        Signed = Sign,
-        Checker = Check,
-        Copyer = CC,
     }
 
     /// <summary>
@@ -1377,14 +1311,6 @@ namespace ZalvoLio.Model
         All = 8,
         Other = 9,
         Receive = 11,
-        MY = Myself,
-        CHECK = Check,
-        SIGN = Sign,
-        ALL = All,
-        MyFlow = Myself,
-        MyCheckFlow = Check,
-        MyReceiveFlow = Receive,
-        AllFlow = All,
     }
 
     public enum FlowUseType
@@ -1428,9 +1354,6 @@ namespace ZalvoLio.Model
         UpdateCoObjectActivity = 26,
         UpdateCoObjectFee = 27,
         UpdateCoObjectApproval = 28,
-        TaskTemplate = TaskTemplete,
-        INTERUNIT = Interunit,
-        SaleTaskRecord = SalesTaskRecord,
     }
 
     [Flags]
@@ -1443,7 +1366,6 @@ namespace ZalvoLio.Model
         RequiredField = 4,
         DynamicField = 8,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
-        Required = RequiredField,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         System = 16,
     }
@@ -1600,10 +1522,6 @@ namespace ZalvoLio.Model
         Measurement = 200,
         DocumentCategory = 201,
         // 以下名称供 106/146 使用
-        Date = TextDate,
-        Number = TextNumeric,
-        htmleditor = HTML,
-        image = ImageInput,
     }
 
     public enum FormFieldType

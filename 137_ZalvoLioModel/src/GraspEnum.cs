@@ -113,7 +113,6 @@ namespace ZalvoLio.Model
         Guide = 15,
         Auto = 16,
         // 以下名称供 PubBusiness.Email（144）使用：内部邮件通知，即 Normal（116 同处用 Normal）
-        Notify = Normal,
         // 以下名称供 117 的会议/会议室消息使用（在上面的成员之后编号）
         Tip = 17,
         CommonMsg = 18,
@@ -1131,7 +1130,6 @@ namespace ZalvoLio.Model
         TaskResultFeedBackNotice = 103,
         IphonePush = 104,
         // 以下名称供 PubBusiness.Email（144）使用：内部邮件，即 Email（116 同处用 Email）
-        InsideMail = Email,
         // 以下名称供 107/117 使用（消息来源按成员名存库，在上面的成员之后编号）
         FLOWCAMPAIGNEXAMINE = 105,
         FLOWORDEREXAMINE = 106,
@@ -1139,19 +1137,6 @@ namespace ZalvoLio.Model
         FLOWCONTRACTEXAMINE = 108,
         CarDriver = 109,
         CRM_MEETROOM_SOURCE_TYPE = 110,
-        GatherResult = Gather,
-        FeeMessage = Fee,
-        ContractMessage = Contract,
-        PriceMessage = ProPrice,
-        ActivityMessage = Activity,
-        SalesTask = SaleTask,
-        MyTaskMessage = MyTask,
-        BudgetMessage = BudgetAudit,
-        BudgetAdjustMessage = BudgetAdjustAudit,
-        WorkFlowMessage = WorkFlow,
-        WorkFlowMsg = WorkFlow,
-        ServiceFee = ServiceFeeAudit,
-        CustomerNotification = 客户提醒,
     }
 
     public enum ScheduleType
@@ -1747,9 +1732,6 @@ namespace ZalvoLio.Model
         Iphone = 16,
         WeiXinApp = 32,
         // 以下名称供 036/048 的在线用户与消息使用：前三个是上面渠道的别名，其后按未用的二次幂编号
-        BrowserWeb = PCWeb,
-        Windows = PCClient,
-        WeiXinWap = WeiXinApp,
         APP = 64,
         PublicInWindows = 128,
         PhoneInWindows = 256,
@@ -1758,9 +1740,7 @@ namespace ZalvoLio.Model
         /// </summary>
         ALL = -1,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
-        CS = PCClient,
         // 059 的登录硬件绑定：未绑定硬件、只凭用户名登录（无终端标志）
-        用户名 = NULL,
     }
 
     public enum MailType
@@ -1777,13 +1757,6 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         ReadyToSend = 15,
         // 以下名称供 PubBusiness.Email（144）使用（新成员在上面的成员之后编号）
-        SendMail = Send,
-        Box = Send,
-        ReceivedMail = Reveive,
-        Receive = Reveive,
-        Drafts = Draft,
-        FailSendMail = SendFailed,
-        SendWaitMail = ReadyToSend,
         SecrecySendMail = 16,
     }
 
@@ -2139,8 +2112,6 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         年 = 6,
         // 以下名称供 117 的会议/车辆提醒使用：准时提醒一次即只提醒一次，每年一次即按年
-        OnTime = OnlyOne,
-        OncePerYear = Year,
     }
 
     public enum SMSProviderType
@@ -2213,7 +2184,6 @@ namespace ZalvoLio.Model
         noend = 3,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Day = 4,
-        Self = self,
     }
 
     public enum SendStatusType
@@ -2261,15 +2231,8 @@ namespace ZalvoLio.Model
         Signed = 1,
         Cancel = 2,
         // 以下名称供 118/142 的签收人状态使用：未处理/继续即未签收，签收
-        OK = Signed,
-        Sign = Signed,
-        UnSign = NotSigned,
-        UnHandle = NotSigned,
-        Continue = NotSigned,
         // 以下名称供 117 的单据使用：未签收
-        NotActionState = NotSigned,
         // 以下名称供 139（OA 旧版）的单据使用：未签收
-        NotSign = NotSigned,
     }
 
     public enum SignInRageType
@@ -2296,8 +2259,6 @@ namespace ZalvoLio.Model
         SignBefore = 0,
         Signing = 1,
         SignPass = 2,
-        NotSign = SignBefore,
-        Unsigned = SignBefore,
     }
 
     public enum SmsTemplateCoObject

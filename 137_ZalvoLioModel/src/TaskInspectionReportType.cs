@@ -62,8 +62,5 @@ namespace ZalvoLio.Model
         周 = 9,
         DayAssess = 10,
         WeekAssess = 11,
-        WEEK = Week,
-        DAY = Day,
-        MONTH = Month,
     }
 }

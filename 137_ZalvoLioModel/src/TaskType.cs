@@ -21,9 +21,5 @@ namespace ZalvoLio.Model
         MonthPlan = 20,
         WeekPlan = 21,
         DailyAffair = 22,
-        WeekTask = Week,
-        WEEK = Week,
-        DAY = Day,
-        MONTH = Month,
     }
 }

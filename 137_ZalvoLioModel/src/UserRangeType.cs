@@ -27,8 +27,6 @@ namespace ZalvoLio.Model
 		UserGroup = 3,
 
 		// 111 的论坛栏目执行人/接收人:0 人员、1 岗位
-		User = Employee,
 
-		Role = Duty,
 	}
 }

@@ -22,6 +22,5 @@ namespace ZalvoLio.Model
         /// </summary>
         TimeoutToEnd = 3,
         // 未选择超时处理（与数据层的默认值 0 相同）
-        NoItem = NoTimeout
     }
 }

@@ -116,8 +116,8 @@ namespace ZalvoLio.OA
             this.CreatorTypeID = string.Empty;
             this.CreatorName = string.Empty;
             this.CreateTime = DateTime.Now;
-            this.CheckState = CheckStateType.NoCheck;
-            this.SignState = SignActionType.NotSign;
+            this.CheckState = CheckStateType.CheckBefore;
+            this.SignState = SignActionType.NotSigned;
         }
 
         /// <summary>

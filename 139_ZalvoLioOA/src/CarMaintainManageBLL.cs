@@ -287,7 +287,7 @@ namespace ZalvoLio.OA
                 {
                     this.ExecuteStateType = CarMaintainBillExecuteStateType.Cancel;
                 }
-                else if (this.CheckState != CheckStateType.Pass)
+                else if (this.CheckState != CheckStateType.CheckPass)
                 {
                     this.ExecuteStateType = CarMaintainBillExecuteStateType.NotStart;
                 }

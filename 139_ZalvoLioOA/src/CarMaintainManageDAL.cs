@@ -33,7 +33,7 @@ namespace ZalvoLio.OA
                     base.DbInstance.AddInParameter(cmd, "CarID", DbType.Int32, model.CarID);
                     // Every save sends CheckState as DoNone, whatever the model holds, so a saved
                     // bill returns to the not-yet-checked state.
-                    base.DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.DoNone);
+                    base.DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.CheckBefore);
                     base.DbInstance.AddInParameter(cmd, "MaintainType", DbType.Int32, model.MaintainType);
                     base.DbInstance.AddInParameter(cmd, "MaintainStartDate", DbType.DateTime, model.MaintainStartDate);
                     base.DbInstance.AddInParameter(cmd, "MaintainEndDate", DbType.DateTime, model.MaintainEndDate);

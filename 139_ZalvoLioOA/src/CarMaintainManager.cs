@@ -729,7 +729,7 @@ namespace ZalvoLio.OA
                         // Only a pass revalidates the bill, with ischeck true, so an approval
                         // fails when the car is no longer free for the range. Other states are
                         // written without any checks.
-                        if (state == CheckStateType.Passed)
+                        if (state == CheckStateType.CheckPass)
                         {
                             CarMaintainBill model = GetBillInfo(id);
                             ValidateModel(model, true);

@@ -71,10 +71,10 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(command, "ID", DbType.Int32, model.ID);
                     DbInstance.AddInParameter(command, "Subject", DbType.String, model.Subject);
                     DbInstance.AddInParameter(command, "CarID", DbType.Int32, model.CarID);
-                    // CheckState is always sent as CheckStateType.Did, whatever state the model
+                    // CheckState is always sent as CheckStateType.CheckBefore, whatever state the model
                     // carries, so saving a request through this method resets its approval state
                     // to that value on both insert and edit.
-                    DbInstance.AddInParameter(command, "CheckState", DbType.Int32, CheckStateType.Did);
+                    DbInstance.AddInParameter(command, "CheckState", DbType.Int32, CheckStateType.CheckBefore);
                     DbInstance.AddInParameter(command, "StartUseDate", DbType.DateTime, model.StartUseDate);
                     DbInstance.AddInParameter(command, "PredictReturnDate", DbType.DateTime, model.PredictReturnDate);
                     DbInstance.AddInParameter(command, "EmployeeTypeID", DbType.String, model.ApplicantTypeID);

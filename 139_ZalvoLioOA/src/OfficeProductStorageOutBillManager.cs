@@ -651,7 +651,7 @@ namespace ZalvoLio.OA
                     };
                     StringBuilder content = new StringBuilder();
                     content.Append(currentUserName);
-                    if (state == SignActionType.Sign)
+                    if (state == SignActionType.Signed)
                     {
                         content.AppendFormat("已签收了主题为【{0}】的办公用品领用{1}。", bill.Subject
                             , String.IsNullOrWhiteSpace(comment) ? "" : String.Format("，并添加批注【{0}】", comment));

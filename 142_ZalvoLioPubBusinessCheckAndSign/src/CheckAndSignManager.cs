@@ -310,7 +310,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
             {
                 // Returns true when, after this approval, no reviewer of the record is left
                 // unpassed.
-                return _dal.UpdateItemCheckState(_cobjectType, _cobjectTypeID, employeeTypeID, CheckStateType.Passed, remark);
+                return _dal.UpdateItemCheckState(_cobjectType, _cobjectTypeID, employeeTypeID, CheckStateType.CheckPass, remark);
             }
             catch (CrmCustomException ce)
             {
@@ -331,7 +331,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
             {
                 // The DAL's completion result is discarded, since a rejection can never complete
                 // the review.
-                _dal.UpdateItemCheckState(_cobjectType, _cobjectTypeID, employeeTypeID, CheckStateType.UnPass, remark);
+                _dal.UpdateItemCheckState(_cobjectType, _cobjectTypeID, employeeTypeID, CheckStateType.CheckFailure, remark);
             }
             catch (CrmCustomException ce)
             {
@@ -352,7 +352,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
             {
                 // Resets this reviewer to UnHandle, the same value a newly added reviewer starts
                 // with.
-                _dal.UpdateItemCheckState(_cobjectType, _cobjectTypeID, employeeTypeID, CheckStateType.UnHandle, remark);
+                _dal.UpdateItemCheckState(_cobjectType, _cobjectTypeID, employeeTypeID, CheckStateType.CheckBefore, remark);
             }
             catch (CrmCustomException ce)
             {
@@ -378,7 +378,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
             try
             {
                 // Returns true when, after this signature, every signer of the record has signed.
-                return _dal.UpdateItemSignState(_cobjectType, _cobjectTypeID, employeeTypeID, SignActionType.Sign, remark);
+                return _dal.UpdateItemSignState(_cobjectType, _cobjectTypeID, employeeTypeID, SignActionType.Signed, remark);
             }
             catch (CrmCustomException ce)
             {
@@ -399,7 +399,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
             try
             {
                 // Puts this signer back to UnHandle, the initial state written by Save.
-                _dal.UpdateItemSignState(_cobjectType, _cobjectTypeID, employeeTypeID, SignActionType.UnHandle, remark);
+                _dal.UpdateItemSignState(_cobjectType, _cobjectTypeID, employeeTypeID, SignActionType.NotSigned, remark);
             }
             catch (CrmCustomException ce)
             {

@@ -96,7 +96,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
                     DbInstance.AddInParameter(dbCmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
                     // Counts reviewer rows whose State is anything other than Passed, so both
                     // UnPass and UnHandle count as outstanding.
-                    DbInstance.AddInParameter(dbCmd, "State", DbType.Int32, (int)CheckStateType.Passed);
+                    DbInstance.AddInParameter(dbCmd, "State", DbType.Int32, (int)CheckStateType.CheckPass);
 
                     return Convert.ToInt32(DbInstance.ExecuteScalar(dbCmd));
                 }
@@ -141,9 +141,9 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
                 {
                     DbInstance.AddInParameter(dbCmd, "CoObjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(_cobjectType));
                     DbInstance.AddInParameter(dbCmd, "CoObjectTypeID", DbType.String, _cobjectTypeID);
-                    // The sign state column is compared against the SignActionType.Sign value; the
+                    // The sign state column is compared against the SignActionType.Signed value; the
                     // same State column holds CheckStateType values for reviewer rows.
-                    DbInstance.AddInParameter(dbCmd, "State", DbType.Int32, (int)SignActionType.Sign);
+                    DbInstance.AddInParameter(dbCmd, "State", DbType.Int32, (int)SignActionType.Signed);
 
                     return Convert.ToInt32(DbInstance.ExecuteScalar(dbCmd));
                 }
@@ -202,8 +202,8 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
                 {
                     DbInstance.AddInParameter(dbCmd, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(_cobjectType));
                     DbInstance.AddInParameter(dbCmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
-                    DbInstance.AddInParameter(dbCmd, "State1", DbType.Int32, (int)CheckStateType.UnHandle);
-                    DbInstance.AddInParameter(dbCmd, "State2", DbType.Int32, (int)SignActionType.UnHandle);
+                    DbInstance.AddInParameter(dbCmd, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
+                    DbInstance.AddInParameter(dbCmd, "State2", DbType.Int32, (int)SignActionType.NotSigned);
                     DataSet ds = DbInstance.ExecuteDataSet(dbCmd);
                     // Each batch produces its own result table; tables 0 and 1 are summed, e.g. 1
                     // changed reviewer plus 0 changed signers gives 1.
@@ -278,7 +278,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
                     DbInstance.AddInParameter(dbCmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
                     DbInstance.AddInParameter(dbCmd, "EmplyeeTypeID", DbType.String, employeeTypeID);
                     DbInstance.AddInParameter(dbCmd, "State", DbType.Int32, (int)checkStateType);
-                    DbInstance.AddInParameter(dbCmd, "State2", DbType.Int32, (int)CheckStateType.Passed);
+                    DbInstance.AddInParameter(dbCmd, "State2", DbType.Int32, (int)CheckStateType.CheckPass);
 
                     // @Remark is added only when the SQL references it, keeping parameters and
                     // placeholders in step.
@@ -356,7 +356,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
                     DbInstance.AddInParameter(dbCmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
                     DbInstance.AddInParameter(dbCmd, "EmplyeeTypeID", DbType.String, employeeTypeID);
                     DbInstance.AddInParameter(dbCmd, "State", DbType.Int32, (int)signActionType);
-                    DbInstance.AddInParameter(dbCmd, "State2", DbType.Int32, (int)SignActionType.Sign);
+                    DbInstance.AddInParameter(dbCmd, "State2", DbType.Int32, (int)SignActionType.Signed);
 
                     if (remark != null)
                     {
@@ -406,8 +406,8 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
                     DbInstance.AddInParameter(dbCmd, "CoCheckEmployeeLst_remove", DbType.String, coCheckLst_remove);
                     DbInstance.AddInParameter(dbCmd, "CoSignEmployeeLst_add", DbType.String, coSignLst_add);
                     DbInstance.AddInParameter(dbCmd, "CoSignEmployeeLst_remove", DbType.String, coSignLst_remove);
-                    DbInstance.AddInParameter(dbCmd, "CheckStateInitValue", DbType.Int32, (int)CheckStateType.UnHandle);
-                    DbInstance.AddInParameter(dbCmd, "SignStateInitValue", DbType.Int32, (int)SignActionType.UnHandle);
+                    DbInstance.AddInParameter(dbCmd, "CheckStateInitValue", DbType.Int32, (int)CheckStateType.CheckBefore);
+                    DbInstance.AddInParameter(dbCmd, "SignStateInitValue", DbType.Int32, (int)SignActionType.NotSigned);
 
                     DbInstance.ExecuteNonQuery(dbCmd);
 

@@ -157,7 +157,7 @@ namespace ZalvoLio.PubBusiness.Email
                         }
                     }
                 }
-                if (item.MailType != MailType.Drafts)
+                if (item.MailType != MailType.Draft)
                 {
                     SendMailMsg(EmployeeIDLst, ReceiveMailIDLst, item.Subject);
                 }
@@ -227,7 +227,7 @@ namespace ZalvoLio.PubBusiness.Email
                         }
                     }
                 }
-                if (item.MailType != MailType.Drafts)
+                if (item.MailType != MailType.Draft)
                 {
                     SendMailMsg(EmployeeIDLst, ReceiveMailIDLst, item.Subject);
                 }
@@ -259,12 +259,12 @@ namespace ZalvoLio.PubBusiness.Email
                 messageInfo.Content = "邮件通知：" + CurrentUserInfo.Name + "于" + DateTime.Now + "给你发送了邮件,邮件名称：" + EmailSubject +
                                       "『[RESLINK:查看详情" +
                                       "|" + ReceiveMailID[i] + "|" + (int)CrmBizObjectType.Email + "|false" + "]』";
-                messageInfo.MsgType = MessageType.Notify;
+                messageInfo.MsgType = MessageType.Normal;
                 messageInfo.SenderName = "管理员";
                 messageInfo.SenderTypeID = "0000000000";
                 messageInfo.BeginSendTime = DateTime.Now;
                 messageInfo.IsRead = false;
-                messageInfo.SourceType = MessageSourceType.InsideMail;
+                messageInfo.SourceType = MessageSourceType.Email;
 
                 messageInfo.SourceTypeID = ReceiveMailID[i];
                 messageInfo.Subject = EmailSubject;
@@ -387,7 +387,7 @@ namespace ZalvoLio.PubBusiness.Email
                 info.MailPreID = OutMailPreID;
                 info.MailNextID = OutMailNextID;
                 info.EmployeeList = GetReceiverEmployees(id);
-                if (info.MailType != MailType.Box)
+                if (info.MailType != MailType.Send)
                 {
                     info.ReciverName = string.Join(",", info.EmployeeList.Select(emp => emp.Name));
                 }

@@ -46,13 +46,13 @@ namespace ZalvoLio.PubBusiness.Email
                 builder.Append(" and [Subject] like '%" + keyWords + "%'");
             }
             //获取该用户对应发件箱的所有邮件信息
-            if (filter.MailType == MailType.ReceivedMail)
-                builder.Append(@" and [MailType] =" + (int)MailType.ReceivedMail + " and mailsettingID="
+            if (filter.MailType == MailType.Reveive)
+                builder.Append(@" and [MailType] =" + (int)MailType.Reveive + " and mailsettingID="
                     + filter.ID + " and ReciveTypeID='" + EscapeSqlLiteral(filter.EmployeeTypeID) + "'");
             // The sent view also lists mails whose sending failed, so both types appear under one
             // list.
-            if (filter.MailType == MailType.SendMail)
-                builder.Append(" and ([MailType]=" + (int)MailType.SendMail + " or [MailType]=" + (int)MailType.FailSendMail + ")" + " and mailsettingID=" + filter.ID + " and SendMan='" + EscapeSqlLiteral(filter.EmployeeTypeID) + "'");
+            if (filter.MailType == MailType.Send)
+                builder.Append(" and ([MailType]=" + (int)MailType.Send + " or [MailType]=" + (int)MailType.SendFailed + ")" + " and mailsettingID=" + filter.ID + " and SendMan='" + EscapeSqlLiteral(filter.EmployeeTypeID) + "'");
 
             // Confidential sent mail is listed apart from normal sent mail and is matched by
             // sender, as for SendMail.
@@ -624,7 +624,7 @@ namespace ZalvoLio.PubBusiness.Email
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     // Every listed draft gets the same MailType, bound once for the whole batch.
-                    DbInstance.AddInParameter(dbCommand, "MailType", DbType.Int32, MailType.SendWaitMail);
+                    DbInstance.AddInParameter(dbCommand, "MailType", DbType.Int32, MailType.ReadyToSend);
                     DbInstance.ExecuteNonQuery(dbCommand);
                 }
             }

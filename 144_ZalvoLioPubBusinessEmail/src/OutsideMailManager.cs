@@ -73,7 +73,7 @@ namespace ZalvoLio.PubBusiness.Email
 
                     // Every list type except Receive is marked as read, so only received mail can
                     // show as unread.
-                    if(filter.MailType != MailType.Receive)
+                    if(filter.MailType != MailType.Reveive)
                         item.IsRead = true;
 
                     lstRet.Add(item);

@@ -105,11 +105,11 @@ namespace ZalvoLio.PubBusiness.OpenXml
                             // Html editor and image fields keep their type so the report can
                             // render them as rich content or pictures; every other show type is
                             // written as plain text.
-                            if (itemfiled.ShowType == FormFieldShowType.htmleditor)
+                            if (itemfiled.ShowType == FormFieldShowType.HTML)
                             {
                                 outputDataType = ReportFiledDataType.Html;
                             }
-                            else if (itemfiled.ShowType == FormFieldShowType.image)
+                            else if (itemfiled.ShowType == FormFieldShowType.ImageInput)
                             {
                                 outputDataType = ReportFiledDataType.Image;
                             }
@@ -210,11 +210,11 @@ namespace ZalvoLio.PubBusiness.OpenXml
                         foreach (var itemfiled in htmlorimage_filed)
                         {
                             ReportFiledDataType outputDataType = ReportFiledDataType.String;
-                            if (itemfiled.ShowType == FormFieldShowType.htmleditor)
+                            if (itemfiled.ShowType == FormFieldShowType.HTML)
                             {
                                 outputDataType = ReportFiledDataType.Html;
                             }
-                            else if (itemfiled.ShowType == FormFieldShowType.image)
+                            else if (itemfiled.ShowType == FormFieldShowType.ImageInput)
                             {
                                 outputDataType = ReportFiledDataType.Image;
                             }

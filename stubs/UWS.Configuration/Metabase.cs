@@ -13,14 +13,11 @@ namespace UWS.Configuration
     {
         NET_2 = 2,
         NET_4 = 4,
-        V2 = NET_2,
-        V4 = NET_4
     }
 
     public enum ApplicationType
     {
         ASPNET_Application = 0,
-        Web = ASPNET_Application,
         StaticContent = 1
     }
 

@@ -61,9 +61,9 @@ namespace ZalvoLio.Tests
             var receiver = new BbsRangeInfo(table.Rows[1]);
 
             Assert.Equal(FlowUseType.Excutor, executor.UseType);
-            Assert.Equal(UserRangeType.User, executor.RangeType);
+            Assert.Equal(UserRangeType.Employee, executor.RangeType);
             Assert.Equal(FlowUseType.Receiver, receiver.UseType);
-            Assert.Equal(UserRangeType.Role, receiver.RangeType);
+            Assert.Equal(UserRangeType.Duty, receiver.RangeType);
             Assert.Equal("D01", receiver.TypeID);
         }
 

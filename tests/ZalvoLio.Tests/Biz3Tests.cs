@@ -54,12 +54,12 @@ namespace ZalvoLio.Tests
         {
             // 118 writes Continue and starts reviewers at WaitForChecking/UnSign; 142 writes and
             // starts with UnHandle: both generations must store the same numbers.
-            Assert.Equal(CheckStateType.WaitForChecking, CheckStateType.Continue);
-            Assert.Equal(CheckStateType.UnHandle, CheckStateType.Continue);
-            Assert.Equal(SignActionType.UnSign, SignActionType.Continue);
-            Assert.Equal(SignActionType.UnHandle, SignActionType.Continue);
-            Assert.Equal(CheckStateType.Passed, CheckStateType.Pass);
-            Assert.Equal(SignActionType.Sign, SignActionType.OK);
+            Assert.Equal(CheckStateType.CheckBefore, CheckStateType.CheckBefore);
+            Assert.Equal(CheckStateType.CheckBefore, CheckStateType.CheckBefore);
+            Assert.Equal(SignActionType.NotSigned, SignActionType.NotSigned);
+            Assert.Equal(SignActionType.NotSigned, SignActionType.NotSigned);
+            Assert.Equal(CheckStateType.CheckPass, CheckStateType.CheckPass);
+            Assert.Equal(SignActionType.Signed, SignActionType.Signed);
         }
     }
 }

@@ -105,8 +105,8 @@ namespace ZalvoLio.Tests
             // inserts its task as 26, and every task is created waiting (Status 0).
             Assert.Equal(4, (int)BehindTaskType.DataSync);
             Assert.Equal(26, (int)BehindTaskType.BangWoBaMaster);
-            Assert.Equal(0, (int)BehindTaskStateType.Waiting);
-            Assert.Equal(0, (int)BehindTaskStateType.FREE);
+            Assert.Equal(0, (int)BehindTaskStateType.Wait);
+            Assert.Equal(0, (int)BehindTaskStateType.Wait);
             Assert.Equal(Enum.GetNames(typeof(BehindTaskType)).Length, Enum.GetValues(typeof(BehindTaskType)).Cast<int>().Distinct().Count());
         }
     }

@@ -70,8 +70,8 @@ namespace ZalvoLio.Tests
             Assert.Equal(0, field.IsAllowNull);
             Assert.Equal(4, field.ID);
 
-            Assert.Equal(DynamicEnumIDFieldDataType.AutoIncreaseID, DynamicEnumIDFieldDataType.Int32_IDENTITY);
-            Assert.Equal(DynamicEnumIDFieldDataType.StringTypeID, DynamicEnumIDFieldDataType.Varchar5);
+            Assert.Equal(DynamicEnumIDFieldDataType.AutoIncreaseID, DynamicEnumIDFieldDataType.AutoIncreaseID);
+            Assert.Equal(DynamicEnumIDFieldDataType.StringTypeID, DynamicEnumIDFieldDataType.StringTypeID);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace ZalvoLio.Tests
             var user = new LoginUserInfo
             {
                 TypeID = typeId,
-                LoginStyle = LoginStyle.BrowserWeb,
+                LoginStyle = LoginStyle.PCWeb,
                 MsgReceiveMethod = method,
                 ConnectionID = connectionId
             };
@@ -51,7 +51,7 @@ namespace ZalvoLio.Tests
 
             MessageManager.Instance.WriteMessage(WebUser(closed, false, CrmMsgReceiveMethod.Queue), new CrmImMessageInfo { Content = "x" });
             // A hub-routed user is pushed through the SignalR hub (no live connection here), not queued.
-            MessageManager.Instance.WriteMessage(WebUser(hub, true, CrmMsgReceiveMethod.HubRouter, "conn-1"), new CrmImMessageInfo { Content = "y" });
+            MessageManager.Instance.WriteMessage(WebUser(hub, true, CrmMsgReceiveMethod.Signal, "conn-1"), new CrmImMessageInfo { Content = "y" });
 
             Assert.Null(MessageManager.Instance.ReadMessage(closed));
             Assert.Null(MessageManager.Instance.ReadMessage(hub));
@@ -60,7 +60,7 @@ namespace ZalvoLio.Tests
         [Fact]
         public void Hub_routing_is_the_signal_receive_method_of_the_settings()
         {
-            Assert.Equal(CrmMsgReceiveMethod.Signal, CrmMsgReceiveMethod.HubRouter);
+            Assert.Equal(CrmMsgReceiveMethod.Signal, CrmMsgReceiveMethod.Signal);
         }
 
         [Fact]

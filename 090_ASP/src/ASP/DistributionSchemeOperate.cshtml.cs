@@ -210,7 +210,7 @@ WriteLiteral(" href=\"javascript:void(0)\"");
 WriteLiteral(" range=\"user\"");
 
 WriteAttribute("object", Tuple.Create(" object=\"", 3454), Tuple.Create("\"", 3486)
-            , Tuple.Create(Tuple.Create("", 3463), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.UserRangeType.User
+            , Tuple.Create(Tuple.Create("", 3463), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.UserRangeType.Employee
             , 3463), false)
 );
 
@@ -225,7 +225,7 @@ WriteLiteral(" href=\"javascript:void(0)\"");
 WriteLiteral(" range=\"user\"");
 
 WriteAttribute("object", Tuple.Create(" object=\"", 3611), Tuple.Create("\"", 3643)
-            , Tuple.Create(Tuple.Create("", 3620), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.UserRangeType.User
+            , Tuple.Create(Tuple.Create("", 3620), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.UserRangeType.Employee
             , 3620), false)
 );
 
@@ -240,7 +240,7 @@ WriteLiteral(" href=\"javascript:void(0)\"");
 WriteLiteral(" range=\"user\"");
 
 WriteAttribute("object", Tuple.Create(" object=\"", 3771), Tuple.Create("\"", 3803)
-            , Tuple.Create(Tuple.Create("", 3780), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.UserRangeType.User
+            , Tuple.Create(Tuple.Create("", 3780), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.UserRangeType.Employee
             , 3780), false)
 );
 
@@ -267,7 +267,7 @@ WriteLiteral(">\r\n");
             #line 216 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                                             if (Model.DistributionSchemeEmployeeList != null)
                                             {
-                                                foreach (var item in Model.DistributionSchemeEmployeeList.FindAll(item => item.RangeType == UserRangeType.User))
+                                                foreach (var item in Model.DistributionSchemeEmployeeList.FindAll(item => item.RangeType == UserRangeType.Employee))
                                                 {
 
             
@@ -1639,7 +1639,7 @@ WriteLiteral(@"', scheme, function (res) {
 
             
             #line 843 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-                                                          Write(ZalvoLio.Model.UserRangeType.User);
+                                                          Write(ZalvoLio.Model.UserRangeType.Employee);
 
             
             #line default
@@ -1682,7 +1682,7 @@ WriteLiteral(@"' });
 
             
             #line 855 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-                                    Write(ZalvoLio.Model.UserRangeType.User);
+                                    Write(ZalvoLio.Model.UserRangeType.Employee);
 
             
             #line default
@@ -1730,7 +1730,7 @@ WriteLiteral(@"') {
 
             
             #line 870 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-             Write(ZalvoLio.Model.UserRangeType.User);
+             Write(ZalvoLio.Model.UserRangeType.Employee);
 
             
             #line default

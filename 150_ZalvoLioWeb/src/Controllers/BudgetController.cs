@@ -319,7 +319,7 @@ namespace ZalvoLio.Web.Controllers
                 // user's own budgets.
                 switch (filter.FlowType)
                 {
-                    case FlowType.AllFlow:
+                    case FlowType.All:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetListAll(filter));
                     case FlowType.CheckFlow:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetListCheck(filter));
@@ -997,7 +997,7 @@ namespace ZalvoLio.Web.Controllers
                 // Any other FlowType falls back to the current user's own adjustments.
                 switch (filter.FlowType)
                 {
-                    case FlowType.AllFlow:
+                    case FlowType.All:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetAdjustListAll(filter));
                     case FlowType.CheckFlow:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetAdjustListCheck(filter));

@@ -193,7 +193,7 @@ namespace ZalvoLio.Web.Controllers
                             // Unapproved bookings are labelled 【未审】. Their delete and return
                             // fragments are built here, but whether they are appended is decided
                             // further down.
-                            if (model.CheckState != CheckStateType.Checked)
+                            if (model.CheckState != CheckStateType.CheckPass)
                             {
                                 if (string.IsNullOrWhiteSpace(dateshow))
                                 {
@@ -252,7 +252,7 @@ namespace ZalvoLio.Web.Controllers
 
                             // The rules for which actions to show start here. Bookings that have
                             // already been returned can only be deleted, and only by an admin.
-                            if (model.CheckState == CheckStateType.Checked)
+                            if (model.CheckState == CheckStateType.CheckPass)
                             {
                                 if (model.ActualReturnDate != null)
                                 {
@@ -417,7 +417,7 @@ namespace ZalvoLio.Web.Controllers
                             addstr = string.Empty;
                             removestr = string.Empty;
                             returnstr = string.Empty;
-                            if (model.CheckState != CheckStateType.Checked)
+                            if (model.CheckState != CheckStateType.CheckPass)
                             {
                                 if (string.IsNullOrWhiteSpace(dateshow))
                                 {
@@ -471,7 +471,7 @@ namespace ZalvoLio.Web.Controllers
                                     returnstr = " &nbsp;&nbsp;<img alt=\"结束年检/维修\" title=\"结束年检/维修\" src=\"" + ResourceRef.ImageUrl("imgs/s.gif") + "\" class=\"icon_ok\" onclick=\"javascript:overCarMaintain('" + model.ID + "','reloadpage')\"></p>";
                                 }
                             }
-                            if (model.CheckState == CheckStateType.Checked)
+                            if (model.CheckState == CheckStateType.CheckPass)
                             {
                                 if (model.ActualCompleteDate != null)
                                 {

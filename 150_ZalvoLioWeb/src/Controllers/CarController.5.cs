@@ -48,10 +48,10 @@ namespace ZalvoLio.Web.Controllers
                 // Before the flow starts anyone may delete; afterwards only an administrator, and
                 // only for an unapproved, returned or cancelled bill.
                 ViewBag.AllowDelete = !ViewBag.FlowIsStart
-                    || (ViewBag.FlowIsStart && bill.CheckState != CheckStateType.Pass && CurrentUserInfo.IsAdmin)
-                    || (bill.CheckState == CheckStateType.Pass && bill.ActualReturnDate.HasValue && CurrentUserInfo.IsAdmin)
+                    || (ViewBag.FlowIsStart && bill.CheckState != CheckStateType.CheckPass && CurrentUserInfo.IsAdmin)
+                    || (bill.CheckState == CheckStateType.CheckPass && bill.ActualReturnDate.HasValue && CurrentUserInfo.IsAdmin)
                     || (CurrentUserInfo.IsAdmin && bill.IsCancel);
-                ViewBag.AllowCancel = bill.CheckState == CheckStateType.Pass && !bill.ActualReturnDate.HasValue && !bill.IsCancel;
+                ViewBag.AllowCancel = bill.CheckState == CheckStateType.CheckPass && !bill.ActualReturnDate.HasValue && !bill.IsCancel;
                 // Return can be recorded only by the creator or applicant while the trip is
                 // leaving or started.
                 ViewBag.AllowReturn = isCreateor && bill.ExecuteStateType != CarUseApplyBillExecuteStateType.Refuse && (bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Leaveing || bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Started);

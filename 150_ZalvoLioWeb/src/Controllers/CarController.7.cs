@@ -37,8 +37,8 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Delete = ((right & OperationRightType.Delete) == OperationRightType.Delete && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
                 // Review and sign need all three conditions: the bill is not in WaitCheck, the
                 // user holds that role, and the record right includes the matching bit.
-                ViewBag.isCheck = !(maintenBill.CheckState == CheckStateType.WaitCheck) && ViewBag.IsCheckor && ((right & OperationRightType.RecordCheck) == OperationRightType.RecordCheck);
-                ViewBag.isSign = !(maintenBill.CheckState == CheckStateType.WaitCheck) && ViewBag.IsSignPerson && ((right & OperationRightType.SignAudit) == OperationRightType.SignAudit);
+                ViewBag.isCheck = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsCheckor && ((right & OperationRightType.RecordCheck) == OperationRightType.RecordCheck);
+                ViewBag.isSign = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsSignPerson && ((right & OperationRightType.SignAudit) == OperationRightType.SignAudit);
                 ViewBag.CacnelRight = rightManager.HasOperationRight(RightModuleSpecialType.CarMaintainBillCancel) || CurrentUserInfo.IsAdmin;
                 // isEnd is true while the bill is neither End nor Invalid, so it gates edit and
                 // return to bills that are still open.
@@ -48,10 +48,10 @@ namespace ZalvoLio.Web.Controllers
                 // before approval, after approval with a completion date, or once the bill is
                 // cancelled.
                 ViewBag.AllowDelete = !ViewBag.FlowIsStart
-                                      || (ViewBag.FlowIsStart && !(maintenBill.CheckState == CheckStateType.Pass) && CurrentUserInfo.IsAdmin)
-                                      || (maintenBill.CheckState == CheckStateType.Pass && maintenBill.ActualCompleteDate.HasValue && CurrentUserInfo.IsAdmin)
+                                      || (ViewBag.FlowIsStart && !(maintenBill.CheckState == CheckStateType.CheckPass) && CurrentUserInfo.IsAdmin)
+                                      || (maintenBill.CheckState == CheckStateType.CheckPass && maintenBill.ActualCompleteDate.HasValue && CurrentUserInfo.IsAdmin)
                                       || (CurrentUserInfo.IsAdmin && maintenBill.IsCancel);
-                ViewBag.AllowCancel = maintenBill.CheckState == CheckStateType.Pass
+                ViewBag.AllowCancel = maintenBill.CheckState == CheckStateType.CheckPass
                                       && !maintenBill.ActualCompleteDate.HasValue && !maintenBill.IsCancel;
                 ViewBag.AllowReturn = (isCreatorOrHandPerson && isEnd) && (maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Payment || maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Create);
                 // Payment follows completion: the bill needs an actual completion date and no
@@ -60,7 +60,7 @@ namespace ZalvoLio.Web.Controllers
                                          && !maintenBill.IsCancel
                                          && maintenBill.ActualCompleteDate.HasValue && !maintenBill.ActuaCost.HasValue;
                 ViewBag.AllowComplete = isCreatorOrHandPerson
-                                       && maintenBill.CheckState == CheckStateType.Pass
+                                       && maintenBill.CheckState == CheckStateType.CheckPass
                                        && !maintenBill.ActualCompleteDate.HasValue && !maintenBill.IsCancel;
                 return View(maintenBill);
             }

@@ -338,7 +338,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 CheckAndSign.CheckAndSignManager m = new CheckAndSign.CheckAndSignManager(CobjectType, CobjectTypeId);
                 CheckAndSign.IResourceSign signResource = this.GetResourceSignInterface(CobjectType);
-                if (signActionType == SignActionType.Sign)
+                if (signActionType == SignActionType.Signed)
                 {
                     //签收
                     if (m.SignPass(CurrentUserInfo.TypeID, remark))

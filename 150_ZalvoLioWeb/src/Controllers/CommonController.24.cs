@@ -83,7 +83,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.AddIniFullIndexTableRecord,
-                        TaskState = BehindTaskStateType.Waiting,
+                        TaskState = BehindTaskStateType.Wait,
                         ErrorCount = 0,
                         CobjectTypeId = string.Empty,//写入一个空字符串，如果用 null, 实际上数据库存储的是字符串 "NULL"
                     });

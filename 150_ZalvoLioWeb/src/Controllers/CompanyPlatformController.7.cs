@@ -166,7 +166,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         CreatorTypeID = CurrentUserInfo.TypeID,
                         TaskType = BehindTaskType.ProcessFullIndexAboutFreeTextIndex,
-                        TaskState = BehindTaskStateType.NotSchedule,
+                        TaskState = BehindTaskStateType.Wait,
                         ErrorCount = 0,
                         CobjectTypeId = string.Empty
                     };

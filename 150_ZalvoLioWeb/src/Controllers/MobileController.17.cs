@@ -198,7 +198,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 model.Opinion = checkActionType.ToDBString();
                 model.EmployeeTypeID = CurrentUserInfo.TypeID;
-                model.FlowCoEmployeeType = FlowCoEmployeeType.Checker;
+                model.FlowCoEmployeeType = FlowCoEmployeeType.Check;
                 new FlowCoEmployeeManager(model.CoObjectType).Save(model);
 
                 //审批模式下办理人办理工作消息通知

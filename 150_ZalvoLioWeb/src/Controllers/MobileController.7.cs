@@ -99,7 +99,7 @@ namespace ZalvoLio.Web.Controllers
                     SortField = " CreateDate DESC ",
                     PageIndex = pageIndex,
                     PageSize = pageSize,
-                    SearchRange = BbsTopicSearchRange.Subject,
+                    SearchRange = BbsTopicSearchRange.Title,
                     KeyWords = "",
                     OnlyEliteTopic = false,
                     OnlyRecognitionTopic = false,

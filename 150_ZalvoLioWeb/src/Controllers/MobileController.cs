@@ -47,7 +47,7 @@ namespace ZalvoLio.Web.Controllers
                         // The current user still has to approve only if a matching TypeID entry
                         // has no check state yet or is NoCheck. Any entry already checked leaves
                         // IsCheckor false.
-                        ViewBag.IsCheckor = list.CoCheckList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.CheckState == null) || (item.CheckState == CheckStateType.NoCheck))) != null;
+                        ViewBag.IsCheckor = list.CoCheckList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.CheckState == null) || (item.CheckState == CheckStateType.CheckBefore))) != null;
                     }
 
                     if (list.CoSignList != null && list.CoSignList.Count > 0)
@@ -58,7 +58,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                         // Same rule for signing: only a matching entry that is unsigned (null or
                         // NotSign) makes IsSignPerson true.
-                        ViewBag.IsSignPerson = list.CoSignList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.SignState == null) || (item.SignState == SignActionType.NotSign))) != null;
+                        ViewBag.IsSignPerson = list.CoSignList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.SignState == null) || (item.SignState == SignActionType.NotSigned))) != null;
                     }
                 }
             }

@@ -33,7 +33,7 @@ namespace ZalvoLio.Web.Controllers
                         ViewBag.Title = "日目标";
                         break;
 
-                    case TaskType.WeekTask:
+                    case TaskType.Week:
                         ViewBag.Title = "周目标";
                         break;
 

@@ -36,7 +36,7 @@ namespace ZalvoLio.Web.Controllers
 					ViewBag.NexttargetDate = targetDate.AddMonths(1);
 					ViewBag.LasttargetDate = targetDate.AddMonths(-1);
 					break;
-				case TaskType.WeekTask:
+				case TaskType.Week:
 					ViewBag.TaskTypeName = "周";
 					ViewBag.NexttargetDate = targetDate.AddDays(7);
 					ViewBag.LasttargetDate = targetDate.AddDays(-7);

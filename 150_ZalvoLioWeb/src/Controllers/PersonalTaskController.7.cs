@@ -184,24 +184,24 @@ namespace ZalvoLio.Web.Controllers
 				if (taskType == TaskType.RM || taskType == TaskType.ZM)
 				{
 					TaskAssessSchemeManager taskAssessSchemeManager = new TaskAssessSchemeManager();
-					TaskAssessType taskAssessType = TaskAssessType.WEEK;
+					TaskAssessType taskAssessType = TaskAssessType.Week;
 					if (taskType == TaskType.ZM)
 					{
-						taskAssessType = TaskAssessType.WEEK;
+						taskAssessType = TaskAssessType.Week;
 					}
 					else if (taskType == TaskType.RM)
 					{
-						taskAssessType = TaskAssessType.DAY;
+						taskAssessType = TaskAssessType.Day;
 					}
 					TaskAssessSchemeInfo kPIScheme = taskAssessSchemeManager.GetKPIScheme(taskAssessType, creatortypeid);
 					if (kPIScheme != null)
 					{
 						base.ViewBag.KPIScheme = kPIScheme;
-						if (taskAssessType == TaskAssessType.WEEK)
+						if (taskAssessType == TaskAssessType.Week)
 						{
 							base.ViewBag.KPISchemeItems = kPIScheme.DayKPIList;
 						}
-						else if (taskAssessType == TaskAssessType.DAY)
+						else if (taskAssessType == TaskAssessType.Day)
 						{
 							base.ViewBag.KPISchemeItems = kPIScheme.WeekKPIList;
 						}

@@ -219,7 +219,7 @@ namespace ZalvoLio.Web.Controllers
                         {
                             lstCheck.Add(new { employeeID = item.EmployeeTypeId, employeeName = item.EmployeeName });
                         }
-                        if (item.EmployeeType == FlowCoEmployeeType.Signed)
+                        if (item.EmployeeType == FlowCoEmployeeType.Sign)
                         {
                             lstSign.Add(new { employeeID = item.EmployeeTypeId, employeeName = item.EmployeeName });
                         }
@@ -264,7 +264,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     lstCheck.Add(new { employeeID = item.EmployeeTypeID, employeeName = ViewHelper.GetCoEmployeeNameString(item.EmployeeName, item.Opinion), annex = ViewHelper.GetCheckAnndxInfo(item, AppType.None, CrmBizObjectType.UnspecifiedType, "", "", "", "") });
                 }
-                if (item.FlowCoEmployeeType == FlowCoEmployeeType.Signed)
+                if (item.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
                     lstSign.Add(new { employeeID = item.EmployeeTypeID, employeeName = ViewHelper.GetCoEmployeeNameString(item.EmployeeName, item.Opinion), annex = ViewHelper.GetSignAnnexInfo(item, AppType.None, CrmBizObjectType.UnspecifiedType, "", "", "", "") });
                 }
@@ -455,7 +455,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 model.Opinion = SignActionTypeDBMap.ToDBString(signActionType);
                 model.EmployeeTypeID = CurrentUserInfo.TypeID;
-                model.FlowCoEmployeeType = FlowCoEmployeeType.Signed;
+                model.FlowCoEmployeeType = FlowCoEmployeeType.Sign;
                 model.CoObjectType = CrmBizObjectType.CrmServiceFee;
                 new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo).Save(model);
                 AppMessageInit(model.CoObjectID, ref wxmessageinfo);
@@ -488,7 +488,7 @@ namespace ZalvoLio.Web.Controllers
                 var manager = new ServiceManager(CurrentUserInfo);
                 var service = manager.GetServiceFeeDetails(Convert.ToInt32(serviceFeeId));
                 List<FlowCoEmployeeInfo> oldChecks = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Audit);
-                List<FlowCoEmployeeInfo> oldSigneds = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Signed);
+                List<FlowCoEmployeeInfo> oldSigneds = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Sign);
                 fManager.RelationObject(relation, serviceFeeId);
                 List<string> empTypeIds = new List<string>();
                 CrmMsgSendResult result = new CrmMsgSendResult();
@@ -533,7 +533,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 var fManager = new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo);
                 List<FlowCoEmployeeInfo> oldChecks = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Audit);
-                List<FlowCoEmployeeInfo> oldSigneds = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Signed);
+                List<FlowCoEmployeeInfo> oldSigneds = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Sign);
                 var empMag = new EmployeeManager(CurrentUserInfo);
                 string EmployeeNames = string.Empty;
                 List<string> comIds = (string.IsNullOrEmpty(relation.Auditor) ? relation.Signed : relation.Auditor).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();

@@ -107,7 +107,7 @@ namespace ZalvoLio.Web.Controllers
                     // one record can allow Edit, Check and Sign together.
                     OperationRightType rightType = (OperationRightType)iRightValue;
 
-                    if (detail.CheckStatus == CheckStateType.Checked)
+                    if (detail.CheckStatus == CheckStateType.CheckPass)
                     {
                         hasAutoCal = GetHasModifyFields(detail);
                     }
@@ -139,7 +139,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.ExistsFormFieldLog = false;
                 // Field change logs are looked up only for a custom form whose record is finished:
                 // checked when there is no flow, or with WFStatus 2 when there is one.
-                if (!ViewBag.EnabledDesc && ((string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.CheckStatus == CheckStateType.Checked) || (!string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.WFStatus == 2)))
+                if (!ViewBag.EnabledDesc && ((string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.CheckStatus == CheckStateType.CheckPass) || (!string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.WFStatus == 2)))
                 {
                     ViewBag.ExistsFormFieldLog = new FieldDataLogManager(CurrentUserInfo).IsExistsFormFieldLog(FormDataType.Fee, detail.TypeID, detail.FormID.Value);
                 }

@@ -194,7 +194,7 @@ namespace ZalvoLio.Web.Controllers
 
 					// The viewer counts as a pending approver only if listed with a null or
 					// NoCheck state; an entry that has already been acted on gives false.
-					ViewBag.IsCheckor = signObj.CoCheckList.Find(item => item.EmplyeeTypeID == this.CurrentUserInfo.TypeID && (item.CheckState == null || item.CheckState == CheckStateType.NoCheck)) != null;
+					ViewBag.IsCheckor = signObj.CoCheckList.Find(item => item.EmplyeeTypeID == this.CurrentUserInfo.TypeID && (item.CheckState == null || item.CheckState == CheckStateType.CheckBefore)) != null;
 				}
 				#endregion
 

@@ -107,17 +107,5 @@ namespace ZalvoLio.Frame.BehindTask
     public enum BehindTaskStateType
     {
         Wait = 0,
-        Waiting = Wait,
-        WaitExecute = Wait,
-        WaitHandle = Wait,
-        WaiteForDeal = Wait,
-        NEW = Wait,
-        FREE = Wait,
-        Initial = Wait,
-        Ready = Wait,
-        NotExcuted = Wait,
-        NotDeal = Wait,
-        NotSchedule = Wait,
-        MarkUnExecuted = Wait,
     }
 }

@@ -758,12 +758,12 @@ namespace ZalvoLio.PubBusiness.ERP
                         // Payment and income bills keep every line with a non-blank usedType,
                         // whatever its value. Any other bill type returns an empty list.
                         if (!string.IsNullOrWhiteSpace(row["usedType"].ToString())
-                            && billType == CMBillType.PaymentBill)
+                            && billType == CMBillType.Payment)
                         {
                             array.Add(new RENMETRAPaymentBill(row));
                         }
                         else if (!string.IsNullOrWhiteSpace(row["usedType"].ToString())
-                            && billType == CMBillType.IncomeBill)
+                            && billType == CMBillType.Income)
                         {
                             array.Add(new RENMETRAPaymentBill(row));
                         }
@@ -894,7 +894,7 @@ namespace ZalvoLio.PubBusiness.ERP
 
                 // Income bills use a separate query and every other type shares SelectBillGridJie.
                 // billtype is also passed to each row model.
-                if (billtype == CMBillType.IncomeBill)
+                if (billtype == CMBillType.Income)
                 {
                     table = DAL.SelectBillGridJieIncome(billNumber);
                 }

@@ -796,10 +796,10 @@ namespace ZalvoLio.PubBusiness.ERP
                 case CMBillType.清醇货退货单:
                     ProcName = "P_Bill_LoadBillBuyBackDly";
                     break;
-                case CMBillType.销售退货单:
+                case CMBillType.ReturnedSell:
                     ProcName = "P_Bill_LoadBillSaleBackDly";
                     break;
-                case CMBillType.收款单:
+                case CMBillType.Income:
                 case CMBillType.收退款:
                     ProcName = "P_Bill_LoadBillGatheringDly";
                     break;
