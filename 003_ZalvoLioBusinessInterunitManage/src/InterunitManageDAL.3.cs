@@ -61,7 +61,7 @@ namespace ZalvoLio.Business.InterunitManage
                 interunitsXml.AppendFormat("<CoObject Type=\"{0}\" ContentLen=\"{1}\" CheckState=\"{2}\">", 
                     CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.InterunitBack),
                     (bacthInfo.CoObjectContent == null ? 0 : bacthInfo.CoObjectContent.Length),
-                    CheckStateTypeDBMap.ToDBString(CheckStateType.NoNeedCheck) );
+                    CheckStateTypeDBMap.ToDBString(CheckStateType.WithoutCheck) );
                 //CoObject.Subject
                 interunitsXml.AppendFormat("<Subject><![CDATA[{0}]]></Subject>", CDataText(bacthInfo.CoObjectSubject));
                 //CoObject.Content

@@ -225,7 +225,7 @@ namespace ZalvoLio.Business.InterunitManage
 				}
 				// With NO, no InterListColConfig row is written. The delete above has already
 				// removed the old one, so the setting ends up absent.
-				if (listObjectFlag!=InterunitListCoObjectType.NO)
+				if (listObjectFlag!=InterunitListCoObjectType.None)
 				{
 					sb.Append(
 						@"INSERT INTO dbo.CRM_UserConfig

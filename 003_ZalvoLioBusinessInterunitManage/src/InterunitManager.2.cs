@@ -110,7 +110,7 @@ namespace ZalvoLio.Business.InterunitManage
                         //联系人备注/说明
                         Description = newInfo.Description,
                         //是默认联系人
-                        DefaultLinkMan = (int)YesOrNo.Yes
+                        DefaultLinkMan = 1
                     };
                 }
                 // The contact's mobile number is copied onto the customer before validation, so
@@ -135,7 +135,7 @@ namespace ZalvoLio.Business.InterunitManage
                         LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Add, CrmBizObjectType.Client, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
 
                         //添加自定义属性值
-                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.Interunit, newInfo.DynamicPropertys);
+                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Interunit, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.Interunit, newInfo.DynamicPropertys);
 
                         //生成电话号码
                         if (!string.IsNullOrWhiteSpace(newInfo.Telephone))
@@ -178,7 +178,7 @@ namespace ZalvoLio.Business.InterunitManage
                         InterunitInfo tempInterunit = this.GetInterunitInfo(newInfo.TypeID, false);
                         // The audit status and style name come from the stored record rather than
                         // from newInfo.
-                        if (tempInterunit != null && tempInterunit.AuditStatus.HasValue && tempInterunit.AuditStatus.Value == CustomerAuditStatus.WaitAudit)
+                        if (tempInterunit != null && tempInterunit.AuditStatus.HasValue && tempInterunit.AuditStatus.Value == CustomerAuditStatus.WaitingAudit)
                         {
                             // Approvers are chosen by the customer's category. With no approvers
                             // found, neither the in-app nor the WeChat message is sent.
@@ -454,14 +454,14 @@ namespace ZalvoLio.Business.InterunitManage
                         }
 
                         //添加自定义属性值
-                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Default, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.Interunit, newInfo.DynamicPropertys);
+                        new FormValueManager(this.CurrentUserInfo).SetValue(FormFieldType.Interunit, newInfo.UsetempletID.Value, newInfo.TypeID, FormDataType.Interunit, newInfo.DynamicPropertys);
                         LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Edit, CrmBizObjectType.Client, GetLogDescriptionByDel(newInfo.TypeID, newInfo.Style));
 
                         //提交审核的客户XML格式审核信息
                         InterunitInfo tempInterunit = this.GetInterunitInfo(newInfo.TypeID, false);
                         // As on create, approvers are notified only when the stored record is
                         // waiting for audit after the update.
-                        if (tempInterunit != null && tempInterunit.AuditStatus.HasValue && tempInterunit.AuditStatus.Value == CustomerAuditStatus.WaitAudit)
+                        if (tempInterunit != null && tempInterunit.AuditStatus.HasValue && tempInterunit.AuditStatus.Value == CustomerAuditStatus.WaitingAudit)
                         {
                             List<EmployeeInfo> listee = this.GetInterunitAuditUser(newInfo.Style);
                             if (listee != null && listee.Count > 0)

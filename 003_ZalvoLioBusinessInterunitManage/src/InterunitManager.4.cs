@@ -423,7 +423,7 @@ namespace ZalvoLio.Business.InterunitManage
         /// <param name="onlyValidate">false表示只进行唯一性验证，true表示只进行对应字段的验证</param>
         /// <param name="validateField">字段名，当onlyValidate为true时，字段名不能为null或为""</param>
         /// <returns></returns>
-        private InterunitValidateResult GetValidateInfo(InterunitInfo model, bool onlyValidate, string validateField)
+        private InterunitValidateResult GetValidateInfo(InterunitInfo model, bool onlyValidate, string validateField = null)
         {
             try
             {

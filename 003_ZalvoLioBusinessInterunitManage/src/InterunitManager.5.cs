@@ -42,16 +42,16 @@ namespace ZalvoLio.Business.InterunitManage
                 bool isExportCustom = false;
                 TemplateFieldManager fieldManager = new TemplateFieldManager(CurrentUserInfo);
                 FieldTemplateListQueryFilter queryFilter = new FieldTemplateListQueryFilter();
-                queryFilter.CobjectType = CrmBizObjectType.InterunitInfo;
-                queryFilter.FieldType = FieldTemplateFieldType.CustomField;
+                queryFilter.CobjectType = CrmBizObjectType.Interunit;
+                queryFilter.FieldType = FieldTemplateFieldType.自定义的;
                 queryFilter.TemplateId = templateId;
-                queryFilter.TemplateUsedType = FieldTemplateUsedType.Normal;
+                queryFilter.TemplateUsedType = FieldTemplateUsedType.Default;
                 List<ConstDefineCustomSettingInfo> InterunitColumnsNameList = fieldManager.GetFieldList(queryFilter, null, null);
 
                 TemplateFieldManager secFieldManager = new TemplateFieldManager(CurrentUserInfo);
                 FieldTemplateListQueryFilter secFilter = new FieldTemplateListQueryFilter();
-                secFilter.CobjectType = CrmBizObjectType.InterunitInfo;
-                secFilter.FieldType = FieldTemplateFieldType.CustomField;
+                secFilter.CobjectType = CrmBizObjectType.Interunit;
+                secFilter.FieldType = FieldTemplateFieldType.自定义的;
                 secFilter.TemplateId = templateId;
                 secFilter.TemplateUsedType = FieldTemplateUsedType.Member;
                 List<ConstDefineCustomSettingInfo> secFieldList = secFieldManager.GetFieldList(secFilter, null, null);
@@ -101,10 +101,10 @@ namespace ZalvoLio.Business.InterunitManage
                 {
                     TemplateFieldManager fieldManager1 = new TemplateFieldManager(CurrentUserInfo);
                     FieldTemplateListQueryFilter queryFilter1 = new FieldTemplateListQueryFilter();
-                    queryFilter1.CobjectType = CrmBizObjectType.LinkmanInfo;
-                    queryFilter1.FieldType = FieldTemplateFieldType.CustomField;
+                    queryFilter1.CobjectType = CrmBizObjectType.LinkMan;
+                    queryFilter1.FieldType = FieldTemplateFieldType.自定义的;
                     queryFilter1.TemplateId = 1;
-                    queryFilter1.TemplateUsedType = FieldTemplateUsedType.Normal;
+                    queryFilter1.TemplateUsedType = FieldTemplateUsedType.Default;
                     LinkManColumnsNameList = fieldManager1.GetFieldList(queryFilter1, null, null);
 
                     foreach (var columnName in ContactColumnName)
@@ -131,7 +131,7 @@ namespace ZalvoLio.Business.InterunitManage
                 {
                     // Values are fetched in one call for the whole comma-separated id string
                     // rather than per record, and are keyed by the record's TypeID.
-                    allcustmize = formValueManager.GetDictValueByTypeIdArrStr(FormFieldType.Interunit, templateId, typeId);
+                    allcustmize = formValueManager.GetDictValueByTypeIdArrStr(FormFieldType.Interunit, templateId, typeId, FormDataType.Interunit);
                 }
                 foreach (var Id in strIds)
                 {
@@ -346,7 +346,7 @@ namespace ZalvoLio.Business.InterunitManage
                 }
                 // One log entry is written per export call, however many records or rows were
                 // produced.
-                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, ZalvoLio.Model.LogAction.Export, ZalvoLio.Model.CrmBizObjectType.InterunitInfo, "导出一条数据");
+                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, ZalvoLio.Model.LogAction.Export, ZalvoLio.Model.CrmBizObjectType.Interunit, "导出一条数据");
                 return dt;
             }
             catch (CrmCustomException)

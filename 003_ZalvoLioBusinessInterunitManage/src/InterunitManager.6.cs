@@ -80,17 +80,17 @@ namespace ZalvoLio.Business.InterunitManage
                 TemplateFieldManager tfm1 = new TemplateFieldManager(CurrentUserInfo);
                 FieldTemplateListQueryFilter filter1 = new FieldTemplateListQueryFilter();
                 filter1.CobjectType = CrmBizObjectType.Interunit;
-                filter1.FieldType = FieldTemplateFieldType.ListField;
+                filter1.FieldType = FieldTemplateFieldType.List;
                 filter1.TemplateId = filter.TempletId;
-                filter1.TemplateUsedType = FieldTemplateUsedType.Modify;
+                filter1.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
                 List<ConstDefineCustomSettingInfo> list1 = tfm1.GetFieldList(filter1, null, null);
 
                 TemplateFieldManager tfm1b = new TemplateFieldManager(CurrentUserInfo);
                 FieldTemplateListQueryFilter filter1b = new FieldTemplateListQueryFilter();
                 filter1b.CobjectType = CrmBizObjectType.Interunit;
-                filter1b.FieldType = FieldTemplateFieldType.ListField;
+                filter1b.FieldType = FieldTemplateFieldType.List;
                 filter1b.TemplateId = filter.TempletId;
-                filter1b.TemplateUsedType = FieldTemplateUsedType.Detail;
+                filter1b.TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed;
                 List<ConstDefineCustomSettingInfo> list1b = tfm1b.GetFieldList(filter1b, null, null);
                 if (list1b != null)
                 {
@@ -98,7 +98,7 @@ namespace ZalvoLio.Business.InterunitManage
                     // are kept. Every non-dynamic field is dropped. The kept fields have no
                     // property on the customer object, and their values are read later from the
                     // form value dictionary.
-                    list1b.RemoveAll(item => (item.IsDynamic && (item.ShowType.Value == FormFieldShowType.Label || item.ShowType.Value == FormFieldShowType.Text)) || !item.IsDynamic);
+                    list1b.RemoveAll(item => (item.IsDynamic && (item.ShowType.Value == FormFieldShowType.FieldType_LabelField || item.ShowType.Value == FormFieldShowType.Text)) || !item.IsDynamic);
                     if (list1b.Count > 0)
                     {
                         list1.AddRange(list1b);
@@ -127,11 +127,11 @@ namespace ZalvoLio.Business.InterunitManage
                     TemplateFieldManager tfm2 = new TemplateFieldManager(CurrentUserInfo);
                     FieldTemplateListQueryFilter filter2 = new FieldTemplateListQueryFilter();
                     filter2.CobjectType = CrmBizObjectType.LinkMan;
-                    filter2.FieldType = FieldTemplateFieldType.ListField;
+                    filter2.FieldType = FieldTemplateFieldType.List;
                     // Contact columns always come from contact template 1, whatever customer
                     // template the filter names.
                     filter2.TemplateId = 1;
-                    filter2.TemplateUsedType = FieldTemplateUsedType.Modify;
+                    filter2.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
                     list2 = tfm2.GetFieldList(filter2, null, null);
                     foreach (string columnName in ContactColumnName)
                     {
@@ -173,7 +173,7 @@ namespace ZalvoLio.Business.InterunitManage
                     {
                         // With no template on the filter, form values are read for template 1. The
                         // ids are sent as one comma-joined string.
-                        dict = fvm.GetDictValueByTypeIdArrStr(FormFieldType.Interunit, (filter.TempletId.HasValue ? filter.TempletId.Value : 1), string.Join(",", idlist), FormDataType.DetailView);
+                        dict = fvm.GetDictValueByTypeIdArrStr(FormFieldType.Interunit, (filter.TempletId.HasValue ? filter.TempletId.Value : 1), string.Join(",", idlist), FormDataType.Interunit);
                     }
                 }
                 //**************************

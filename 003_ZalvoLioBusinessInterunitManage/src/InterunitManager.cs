@@ -715,7 +715,7 @@ namespace ZalvoLio.Business.InterunitManage
                     // UsetempletID.Value throws if the customer has no template id; that error is
                     // then logged and wrapped as a ProgramException.
                     info.DynamicPropertys = new PubBusiness.Template.FormValueManager(this.CurrentUserInfo)
-                        .GetValue(FormFieldType.Interunit, info.UsetempletID.Value, typeId, FormDataType.BizInfo);
+                        .GetValue(FormFieldType.Interunit, info.UsetempletID.Value, typeId, FormDataType.Interunit);
                 }
                 return info;
             }

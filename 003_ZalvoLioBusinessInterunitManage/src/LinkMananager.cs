@@ -253,7 +253,7 @@ namespace ZalvoLio.Business.InterunitManage
                 // values.
                 newInfo.CreatorTypeID = CurrentUserInfo.TypeID;
                 newInfo.isSL = newInfo.isSL ?? 1;
-                newInfo.Sex = string.IsNullOrWhiteSpace(newInfo.Sex) ? SexType.男.ToString() : newInfo.Sex;
+                newInfo.Sex = string.IsNullOrWhiteSpace(newInfo.Sex) ? "男" : newInfo.Sex;
                 newInfo.BirthDay = newInfo.BirthDay ?? (DateTime?)null;
                 newInfo.Job = string.IsNullOrWhiteSpace(newInfo.Job) ? string.Empty : newInfo.Job;
                 newInfo.Department = string.IsNullOrWhiteSpace(newInfo.Department) ? string.Empty : newInfo.Department;
@@ -315,7 +315,7 @@ namespace ZalvoLio.Business.InterunitManage
                     //日志记录
                     if (result == 0)
                     {
-                        LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.CREATENEW, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(newInfo.TypeID));
+                        LogInfoManager.Singleton.AddLog(CurrentUserInfo, ZalvoLio.Model.LogAction.Add, CrmBizObjectType.LinkMan, GetLogDescriptionByTypeId(newInfo.TypeID));
                         //后台任务
                         BehindTaskManager behindTaskManager = new BehindTaskManager(CurrentUserInfo);
                         behindTaskManager.Add(new BehindTaskInfo()
@@ -395,11 +395,11 @@ namespace ZalvoLio.Business.InterunitManage
 
                     // RemindYear is ONE and every other interval is ZERO, so the reminder is set
                     // up as a yearly repeat rather than a one-off.
-                    objRemind.RemindYear = NumNoSign.ONE;
-                    objRemind.RemindMonth = NumNoSign.ZERO;
-                    objRemind.RemindWeek = NumNoSign.ZERO;
-                    objRemind.RemindWeekSpace = NumNoSign.ZERO;
-                    objRemind.RemindDay = NumNoSign.ZERO;
+                    objRemind.RemindYear = 1;
+                    objRemind.RemindMonth = 0;
+                    objRemind.RemindWeek = 0;
+                    objRemind.RemindWeekSpace = 0;
+                    objRemind.RemindDay = 0;
 
                     objRemind.IsFinished = false;
                     objRemind.IsOverRemind = true;
@@ -407,7 +407,7 @@ namespace ZalvoLio.Business.InterunitManage
                     objRemind.IsRemindToMobile = false;
                     objRemind.MainCoObject = CrmBizObjectType.LinkMan;
                     objRemind.MainCoObjectTypeID = newInfo.TypeID;
-                    objRemind.ObjectType = RemindMessageType.REMIND;
+                    objRemind.ObjectType = RemindMessageType.Remind;
                     // The receiver is the user doing the save, not the contact's owner. Whoever
                     // edits the contact last receives the reminder.
                     objRemind.RemindReceiverLst = CurrentUserInfo.TypeID;
@@ -727,9 +727,9 @@ namespace ZalvoLio.Business.InterunitManage
 
                 FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
                 fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
-                fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
+                fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.自定义的;
                 fieldTemplateFilterInfo.TemplateId = 1;
-                fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.VIEW;
+                fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed;
 
                 // The column titles come from the view template (TemplateId 1). Each requested
                 // column must exist in this list under its CoTableField, because Find would return
@@ -833,9 +833,9 @@ namespace ZalvoLio.Business.InterunitManage
 
                 FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
                 fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
-                fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
+                fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.自定义的;
                 fieldTemplateFilterInfo.TemplateId = 1;
-                fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.VIEW;
+                fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed;
 
                 List<ConstDefineCustomSettingInfo> fieldsNameInfoList = templateFieldManager.GetFieldList(fieldTemplateFilterInfo, null, null);
                 System.Data.DataTable dt = new System.Data.DataTable();
@@ -1034,9 +1034,9 @@ namespace ZalvoLio.Business.InterunitManage
             TemplateFieldManager templateFieldManager = new TemplateFieldManager(user);
             FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
             fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
-            fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
+            fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.自定义的;
             fieldTemplateFilterInfo.TemplateId = 1;
-            fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.VIEW;
+            fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed;
             List<ConstDefineCustomSettingInfo> fieldsNameInfoList = templateFieldManager.GetFieldList(fieldTemplateFilterInfo, null, null);
             ///按模板拼日志
             StringBuilder result = new StringBuilder();
@@ -1097,9 +1097,9 @@ namespace ZalvoLio.Business.InterunitManage
             TemplateFieldManager templateFieldManager = new TemplateFieldManager(base.CurrentUserInfo);
             FieldTemplateListQueryFilter fieldTemplateFilterInfo = new FieldTemplateListQueryFilter();
             fieldTemplateFilterInfo.CobjectType = CrmBizObjectType.LinkMan;
-            fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.CUSTOMIZE;
+            fieldTemplateFilterInfo.FieldType = FieldTemplateFieldType.自定义的;
             fieldTemplateFilterInfo.TemplateId = 1;
-            fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.EDIT;
+            fieldTemplateFilterInfo.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
             List<ConstDefineCustomSettingInfo> listField = templateFieldManager.GetFieldList(fieldTemplateFilterInfo, null, null);
             // Renames the template field names to the LinkManInfo property names so the generic
             // property lookup below can read them. For example, Sex becomes SexCnName.
@@ -1162,7 +1162,7 @@ namespace ZalvoLio.Business.InterunitManage
                         result.Append(linkMan.QQNum);
                 }
                 else
-                    result.Append(ZalvoLio.PubBusiness.CommonBusiness.UtilityManager.GetModelPropertyValue(linkMan, listField[i].CoTableField));
+                    result.Append(ZalvoLio.BLL.UtilityManager.GetModelPropertyValue(linkMan, listField[i].CoTableField));
 
                 result.Append(LogInfoManager.Singleton.Seg);
             }

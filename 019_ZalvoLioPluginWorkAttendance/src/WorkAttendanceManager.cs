@@ -5,7 +5,7 @@ using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Business.WorkAttendanceModel;
+// (namespace ZalvoLio.Business.WorkAttendanceModel is not held by any file; its models are in ZalvoLio.Plugin.WorkAttendance)
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Common.Model;
@@ -92,9 +92,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 // current user. If no scheme row comes back, info is null and the property reads
                 // below end up as a ProgramException through the general catch.
                 AttendanceSchemeInfo info = GetUserAttendanceSchemeInfo(o.EmployeeTypeID);
-                if (o.SignType == WorkSignType.SignInTime)
+                if (o.SignType == WorkSignType.WorkOn)
                 {
-                    if (o.SignInDeviceType == LoginStyle.MOB_BROWSER && info.isWorkOnUseAddress)
+                    if (o.SignInDeviceType == LoginStyle.MobileWeb && info.isWorkOnUseAddress)
                     {
                         // The address flag may be set without coordinates being stored; this is
                         // reported as a business error instead of failing later on a null Value.
@@ -114,12 +114,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         }
                     }
                 }
-                else if (o.SignType == WorkSignType.SignIn1Time)
+                else if (o.SignType == WorkSignType.WorkOn1)
                 {
                     // The second work period uses its own device type, address flag, coordinates
                     // and range (the "1" fields). It is never validated against the first period's
                     // location.
-                    if (o.SignInDeviceType1 == LoginStyle.MOB_BROWSER && info.isWorkOnUseAddress1)
+                    if (o.SignInDeviceType1 == LoginStyle.MobileWeb && info.isWorkOnUseAddress1)
                     {
                         if (!info.AttendanceLatitude1.HasValue || !info.AttendanceLongitude1.HasValue)
                         {
@@ -132,11 +132,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         }
                     }
                 }
-                else if (o.SignType == WorkSignType.SignOutTime)
+                else if (o.SignType == WorkSignType.WorkOff)
                 {
                     // Sign-out compares the end coordinates (SignEnd*) with the same attendance
                     // point and range that the first sign-in uses.
-                    if (o.SignOutDeviceType == LoginStyle.MOB_BROWSER && info.isWorkOffUseAddress)
+                    if (o.SignOutDeviceType == LoginStyle.MobileWeb && info.isWorkOffUseAddress)
                     {
                         if (!info.AttendanceLatitude.HasValue || !info.AttendanceLongitude.HasValue)
                         {
@@ -148,11 +148,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         }
                     }
                 }
-                else if (o.SignType == WorkSignType.SignOut1Time)
+                else if (o.SignType == WorkSignType.WorkOff1)
                 {
                     // The second sign-out reuses the second period's attendance point and
                     // AttendanceRange1, but checks the SignEnd*1 coordinates.
-                    if (o.SignOutDeviceType1 == LoginStyle.MOB_BROWSER && info.isWorkOffUseAddress1)
+                    if (o.SignOutDeviceType1 == LoginStyle.MobileWeb && info.isWorkOffUseAddress1)
                     {
                         if (!info.AttendanceLatitude1.HasValue || !info.AttendanceLongitude1.HasValue)
                         {
@@ -322,11 +322,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 // and WorkStartTime1 empty, the list holds SignInTime only.
                 if (attendconfig.IsWorkStartTime)
                 {
-                    signintypelist.Add(WorkSignType.SignInTime);
+                    signintypelist.Add(WorkSignType.WorkOn);
                 }
                 if (!string.IsNullOrEmpty(info.WorkStartTime1) && attendconfig.IsWorkStartTime)
                 {
-                    signintypelist.Add(WorkSignType.SignIn1Time);
+                    signintypelist.Add(WorkSignType.WorkOn1);
                 }
                 return signintypelist;
             }
@@ -357,11 +357,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 // Mirrors GetSignInType, using the end-time switch and WorkEndTime1.
                 if (attendconfig.IsWorkEndTime)
                 {
-                    signouttypelist.Add(WorkSignType.SignOutTime);
+                    signouttypelist.Add(WorkSignType.WorkOff);
                 }
                 if (!string.IsNullOrEmpty(info.WorkEndTime1) && attendconfig.IsWorkEndTime)
                 {
-                    signouttypelist.Add(WorkSignType.SignOut1Time);
+                    signouttypelist.Add(WorkSignType.WorkOff1);
                 }
                 return signouttypelist;
             }

@@ -133,19 +133,19 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 // type field read for each case matches the period and direction being signed, so
                 // the first-period clock-out reads SignOutDeviceType, not SignInDeviceType.
                 int deviceType = 1;//默认手机端 电脑端，其他
-                if (o.SignType == WorkSignType.SignInBegin)
+                if (o.SignType == WorkSignType.WorkOn)
                 {
                     deviceType = (int)o.SignInDeviceType;
                 }
-                else if (o.SignType == WorkSignType.SignInEnd)
+                else if (o.SignType == WorkSignType.WorkOff)
                 {
                     deviceType = (int)o.SignOutDeviceType;
                 }
-                else if (o.SignType == WorkSignType.SignInBegin1)
+                else if (o.SignType == WorkSignType.WorkOn1)
                 {
                     deviceType = (int)o.SignInDeviceType1;
                 }
-                else if (o.SignType == WorkSignType.SignInEnd1)
+                else if (o.SignType == WorkSignType.WorkOff1)
                 {
                     deviceType = (int)o.SignOutDeviceType1;
                 }
@@ -977,19 +977,19 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 // be a record's ID, such as the ID returned by SignIn. Any other sign type leaves
                 // the command text empty, the execution fails, and the caller receives a
                 // ProgramException.
-                if (signType == WorkSignType.SignInBegin)
+                if (signType == WorkSignType.WorkOn)
                 {
                     strSql = "update T_ZalvoLioPliugin_WorkAttendanceSignDetail set SignStartNote=@Note where ID=@ID";
                 }
-                else if (signType == WorkSignType.SignInEnd)
+                else if (signType == WorkSignType.WorkOff)
                 {
                     strSql = "update T_ZalvoLioPliugin_WorkAttendanceSignDetail set SignEndNote=@Note where ID=@ID";
                 }
-                else if (signType == WorkSignType.SignInBegin1)
+                else if (signType == WorkSignType.WorkOn1)
                 {
                     strSql = "update T_ZalvoLioPliugin_WorkAttendanceSignDetail set SignStartNote1=@Note where ID=@ID";
                 }
-                else if (signType == WorkSignType.SignInEnd1)
+                else if (signType == WorkSignType.WorkOff1)
                 {
                     strSql = "update T_ZalvoLioPliugin_WorkAttendanceSignDetail set SignEndNote1=@Note where ID=@ID";
                 }

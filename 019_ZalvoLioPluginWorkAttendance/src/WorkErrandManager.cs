@@ -12,7 +12,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Message;
-using ZalvoLio.Business.WorkAttendanceModel;
+// (namespace ZalvoLio.Business.WorkAttendanceModel is not held by any file; its models are in ZalvoLio.Plugin.WorkAttendance)
 using ZalvoLio.Business.WeiXinManage;
 
 namespace ZalvoLio.Plugin.WorkAttendance
@@ -47,7 +47,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
             {
                 switch (filter.FlowType.GetValueOrDefault())
                 {
-                    case FlowType.Mine:
+                    case FlowType.Myself:
                         {
                             List<WorkErrandInfo> infos1 = DAL.GetListMine(filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList();
                             // TotalCount is read back from the filter after the query, so the list
@@ -86,7 +86,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
         {
             try
             {
-                FlowCoEmployeeManager FCobo = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo);
+                FlowCoEmployeeManager FCobo = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo);
                 BasicObjectManagerDAL DALB = new BasicObjectManagerDAL();
                 // Every saved errand is stamped with LeaveType 20000 whatever the caller sent, so
                 // a value set on workInfo before the call is overwritten.
@@ -136,8 +136,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 {
                     // A new errand always starts with both approval and sign-off waiting; on
                     // update these statuses are left as the caller set them.
-                    workInfo.CheckStatus = CheckStateType.Wait;
-                    workInfo.SignStatus = SignStateType.Wait;
+                    workInfo.CheckStatus = CheckStateType.CheckBefore;
+                    workInfo.SignStatus = SignStateType.SignBefore;
                     workInfo.CreateTypeId = this.CurrentUserInfo.TypeID;
 
                     // Relations are only written when the insert returns "0"; any other result
@@ -153,7 +153,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             {
                                 // Each fellow traveller is linked left-to-right from the errand to
                                 // its id, with the leg's RowIndex kept as the last argument.
-                                DALB.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.L2R, CrmBizObjectType.Bo, workInfo.TypeId, CrmBizObjectType.Boitem, itemids[i], 0, "", rowids[i]);
+                                DALB.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, itemids[i], 0, "", rowids[i]);
                             }
                         }
                     }
@@ -169,17 +169,17 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         FCobo.RelationObject(relationInfo, workInfo.TypeId);
 
                         //出差时调整，重新保存出差行的协办人信息
-                        DALB.DeleteBatchCoObjectRelation(CrmBizObjectType.Bo, workInfo.TypeId, CrmBizObjectType.Boitem, CoObjectDirection.L2R);
+                        DALB.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, CoObjectDirection.AToB);
                         if (itemids.Count > 0)
                         {
                             for (int i = 0; i < itemids.Count; i++)
                             {
-                                DALB.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.L2R, CrmBizObjectType.Bo, workInfo.TypeId, CrmBizObjectType.Boitem, itemids[i], 0, "", rowids[i]);
+                                DALB.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, itemids[i], 0, "", rowids[i]);
                             }
                         }
                     }
                     //需要保存时，清除之前的消息提醒，否则，在消息提醒界面，会出现直接提交成功的
-                    MessageManager.Instance.Remove(MessageSourceType.WorkErrand, workInfo.TypeId);
+                    MessageManager.Instance.Remove(MessageSourceType.WorkErrandAudit, workInfo.TypeId);
                 }
             }
             catch (CrmCustomException)
@@ -282,7 +282,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkErrand,
+                SourceType = MessageSourceType.WorkErrandAudit,
                 SourceTypeID = fe.CoObjectID,
             };
             List<string> list = new List<string>();
@@ -296,14 +296,14 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     list.Clear();
                     // In step approval only the first row of the next-approver query is notified,
                     // so that query decides whose turn it is.
-                    if (wInfo.CheckType==Model.CheckMethodType.Step)
+                    if (wInfo.CheckType==Model.CheckMethodType.Sequence)
                     {
                         DataTable nextCheckList = DAL.SelectNextCheck(fe.CoObjectID);
                         if (nextCheckList != null && nextCheckList.Rows.Count > 0)
                         {
                             list.Add(nextCheckList.Rows[0]["EmployeeTypeID"].ToString());
                             //-3.1:审批人是顺序审批且还有下一节点审批人，发送消息
-                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, null).Errors);
+                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, null).Errors);
                             //信息推送
                             if (wxmessageinfo != null)
                             {
@@ -322,7 +322,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     //-2._1:给创建人发送消息
                     list.Clear();
                     list.Add(wInfo.CreateTypeId);
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
                     //信息推送
                     if (wxmessageinfo != null)
                     {
@@ -334,8 +334,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     //-3._1:全部审批通过时发送消息
                     if (wInfo.CheckStatus == CheckStateType.CheckPass)
                     {
-                        List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Chk);
-                        List<FlowCoEmployeeInfo> singFeAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
+                        List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
+                        List<FlowCoEmployeeInfo> singFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
                         //-3.1: 审批人审批通过，所有审批人通过，发送消息给创建人和审批人，审批人（除了自己）
                         list.Clear();
                         list.Add(wInfo.CreateTypeId);
@@ -367,7 +367,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             // sender id instead of the approving user; item keeps this sender for
                             // later sends in this call.
                             item.SenderTypeID = "0000000000";
-                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, true, fe.Remark, null).Errors);
+                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, true, fe.Remark, null).Errors);
 
                             //信息推送
                             if (wxmessageinfo != null)
@@ -380,7 +380,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         }
 
                         //-4._1:审批通过，需要签收，给所有签收人发消息
-                        if (wInfo.SignType == Model.SignMethodType.Step)
+                        if (wInfo.SignType == Model.SignMethodType.Sequence)
                         {
                             list.Clear();
                             // singFeAll is iterated without a null check here, so a null sign-off
@@ -391,7 +391,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             }
                             if (list != null && list.Count > 0)
                             {
-                                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, null).Errors);
+                                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, null).Errors);
 
                                 //信息推送
                                 if (wxmessageinfo != null)
@@ -411,7 +411,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     //-1._1:不同意时，给创建人发消息，给其他操作人发消息（除了自己）
                     list.Clear();
                     list.Add(wInfo.CreateTypeId);
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
 
                     //信息推送
                     if (wxmessageinfo != null)
@@ -423,7 +423,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     }
 
                     list.Clear();
-                    List<string> empAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetAllCoEmployeeExSelf(wInfo.TypeId);
+                    List<string> empAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetAllCoEmployeeExSelf(wInfo.TypeId);
                     // The list of co-employees is already "except self" by its name but the
                     // current user is filtered out again here.
                     list.AddRange(empAll.Where(s => { return CurrentUserInfo.TypeID != s; }));
@@ -431,7 +431,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     {
                         // This second notice passes the literal "No", which equals fe.Opinion in
                         // this branch.
-                        msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, "No", false, fe.Remark, null).Errors);
+                        msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, "No", false, fe.Remark, null).Errors);
                         //信息推送
                         if (wxmessageinfo != null)
                         {
@@ -450,12 +450,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         list.Clear();
                         // empAll is the variable declared in the "No" case; C# switch sections
                         // share one scope, so it is assigned, not redeclared, here.
-                        empAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetAllCoEmployeeExSelf(wInfo.TypeId);
+                        empAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetAllCoEmployeeExSelf(wInfo.TypeId);
                         list.AddRange(empAll.Where(s => { return CurrentUserInfo.TypeID != s; }));
                         // The creator is added after the co-employees, so the creator can appear
                         // twice if also a co-employee.
                         list.Add(wInfo.CreateTypeId);
-                        msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
+                        msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
                         //信息推送
                         if (wxmessageinfo != null)
                         {
@@ -471,14 +471,14 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 case "Cancel":
                     list.Clear();
                     //-1._2:取消时，顺序审批后面还有人，要通知下一个人
-                    if (wInfo.CheckType == Model.CheckMethodType.Step)
+                    if (wInfo.CheckType == Model.CheckMethodType.Sequence)
                     {
                         DataTable nextCheckList = DAL.SelectNextCheck(fe.CoObjectID);
                         if (nextCheckList != null && nextCheckList.Rows.Count > 0)
                         {
                             list.Add(nextCheckList.Rows[0]["EmployeeTypeID"].ToString());
                             //-3.1:审批人是顺序审批且还有下一节点审批人，发送消息
-                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, null).Errors);
+                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, null).Errors);
                             //信息推送
                             if (wxmessageinfo != null)
                             {
@@ -492,7 +492,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     //-2._2:忽略给创建人发消息，发送消息给创建人
                     list.Clear();
                     list.Add(wInfo.CreateTypeId);
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
                     //信息推送
                     if (wxmessageinfo != null)
                     {
@@ -508,8 +508,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     if (wInfo.CheckStatus == CheckStateType.CheckPass)
                     {
 
-                        List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Chk);
-                        List<FlowCoEmployeeInfo> singFeAll = new FlowCoEmployeeManager(CrmBizObjectType.Bo, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
+                        List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
+                        List<FlowCoEmployeeInfo> singFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
 
                         //-3.1: 审批人审批通过，所有审批人通过，发送消息给创建人和审批人（除了自己外）
                         list.Clear();
@@ -540,7 +540,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             item.SenderTypeID = "0000000000";
                             // The all-passed message passes lower-case "yes", unlike the "Yes"
                             // used in the same notice of the Yes branch.
-                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, "yes", true, fe.Remark, null).Errors);
+                            msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, "yes", true, fe.Remark, null).Errors);
                             //信息推送
                             if (wxmessageinfo != null)
                             {
@@ -553,7 +553,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
 
                         list.Clear();
                         //-4._2:忽略，需要签收，给所有签收人发消息
-                        if (wInfo.SignType == Model.SignMethodType.Step)
+                        if (wInfo.SignType == Model.SignMethodType.Sequence)
                         {
                             if (singFeAll != null && singFeAll.Count > 0)
                             {
@@ -564,7 +564,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             }
                             if (list != null && list.Count > 0)
                             {
-                                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, null).Errors);
+                                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, null).Errors);
                                 //信息推送
                                 if (wxmessageinfo != null)
                                 {
@@ -597,7 +597,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkErrand,
+                SourceType = MessageSourceType.WorkErrandAudit,
                 SourceTypeID = fe.CoObjectID,
             };
             List<string> list = new List<string>();
@@ -607,7 +607,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 case "Yes":
                     //-1._1:签收时，给发起人发送消息
                     list.Add(wInfo.CreateTypeId);
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
                     //信息推送
                     if (wxmessageinfo != null)
                     {
@@ -622,7 +622,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     if (!string.IsNullOrWhiteSpace(fe.Remark))
                     {
                         list.Add(wInfo.CreateTypeId);
-                        msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
+                        msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
                         //信息推送
                         if (wxmessageinfo != null)
                         {
@@ -638,7 +638,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 case "Cancel":
                     //-1._2:忽略时，签收时，给发起人发送消息
                     list.Add(wInfo.CreateTypeId);
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.Bo, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, false, fe.Remark, null).Errors);
                     //信息推送
                     if (wxmessageinfo != null)
                     {
@@ -668,13 +668,13 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkErrand,
+                SourceType = MessageSourceType.WorkErrandAudit,
                 SourceTypeID = info == null ? null : info.TypeId
             };
             // item is built before the check so SourceTypeID must tolerate a null info.
             if (info != null && lst != null && lst.Count > 0)
             {
-                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, item, lst, CrmBizObjectType.Bo, info.Subject, null).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, item, lst, CrmBizObjectType.WorkErrand, info.Subject, null).Errors);
                 //信息推送
                 if (wxmessageinfo != null)
                 {
@@ -701,12 +701,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkErrand,
+                SourceType = MessageSourceType.WorkErrandAudit,
                 SourceTypeID = info == null ? null : info.TypeId
             };
             if (info != null && lst != null && lst.Count > 0)
             {
-                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, item, lst, CrmBizObjectType.Bo, info.Subject, null).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, item, lst, CrmBizObjectType.WorkErrand, info.Subject, null).Errors);
                 //信息推送
                 if (wxmessageinfo != null)
                 {
@@ -736,10 +736,10 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 DAL.DeleteWorkErrandInfo(typeId);
 
                 //删除附件
-                annexManager.DelAll(CrmBizObjectType.Bo, typeId);
+                annexManager.DelAll(CrmBizObjectType.WorkErrand, typeId);
 
                 //关联信息删除
-                objManagerDAL.DeleteBatchCoObjectRelation(CoObjectDirection.L2R, CrmBizObjectType.Bo, typeId);
+                objManagerDAL.DeleteBatchCoObjectRelation(CoObjectDirection.AToB, CrmBizObjectType.WorkErrand, typeId);
 
             }
             catch (CrmCustomException)

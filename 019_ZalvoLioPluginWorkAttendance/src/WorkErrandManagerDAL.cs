@@ -10,7 +10,7 @@ using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
-using ZalvoLio.PubBusiness.Models;
+// (namespace ZalvoLio.PubBusiness.Models is not held by any file)
 
 namespace ZalvoLio.Plugin.WorkAttendance
 {
@@ -245,10 +245,10 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     DbInstance.AddInParameter(cmd, "@LeaveType", DbType.Int32, workInfo.LeaveType);
                     // When the entity has no states or methods, new trips are stored as Marked for
                     // check and sign and as Whole for both methods.
-                    DbInstance.AddInParameter(cmd, "@CheckStatus", DbType.String, workInfo.CheckStatus.HasValue ? CheckStateTypeDBMap.ToDBString(workInfo.CheckStatus.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.Marked));
-                    DbInstance.AddInParameter(cmd, "@SignStatus", DbType.String, workInfo.SignStatus.HasValue ? SignStateTypeDBMap.ToDBString(workInfo.SignStatus.Value) : SignStateTypeDBMap.ToDBString(SignStateType.Marked));
-                    DbInstance.AddInParameter(cmd, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.Whole));
-                    DbInstance.AddInParameter(cmd, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.Whole));
+                    DbInstance.AddInParameter(cmd, "@CheckStatus", DbType.String, workInfo.CheckStatus.HasValue ? CheckStateTypeDBMap.ToDBString(workInfo.CheckStatus.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore));
+                    DbInstance.AddInParameter(cmd, "@SignStatus", DbType.String, workInfo.SignStatus.HasValue ? SignStateTypeDBMap.ToDBString(workInfo.SignStatus.Value) : SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
+                    DbInstance.AddInParameter(cmd, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.Simultaneity));
+                    DbInstance.AddInParameter(cmd, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.Normal));
                     DbInstance.AddInParameter(cmd, "@CreateTypeId", DbType.String, workInfo.CreateTypeId);
                     DbInstance.AddInParameter(cmd, "@ItemsXML", DbType.String, itemXml);
                     DbInstance.AddInParameter(cmd, "@ItemsCoInterunitXML", DbType.String, itemCoInterunitXml);
@@ -310,8 +310,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     DbInstance.AddInParameter(cmd, "@LeaveType", DbType.Int32, workInfo.LeaveType);
                     // Edits apply the same Whole defaults for the methods, but they never send
                     // check or sign status, so an edit leaves those to the procedure.
-                    DbInstance.AddInParameter(cmd, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.Whole));
-                    DbInstance.AddInParameter(cmd, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.Whole));
+                    DbInstance.AddInParameter(cmd, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.Simultaneity));
+                    DbInstance.AddInParameter(cmd, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.Normal));
                     DbInstance.AddInParameter(cmd, "@ItemsXML", DbType.String, itemXml);
                     DbInstance.AddInParameter(cmd, "@ItemsCoInterunitXML", DbType.String, itemCoInterunitXml);
                     DbInstance.AddInParameter(cmd, "@EditorTypeId", DbType.String, workInfo.EditorTypeId);

@@ -51,14 +51,14 @@ namespace ZalvoLio.Plugin.WorkAttendance
             {
                 switch (filter.FlowType)
                 {
-                    case FlowType.Mine://我申请的   
+                    case FlowType.Myself://我申请的   
                         List<WorkLeaveInfo> mines = DAL.GetListMine(filter).Rows.Cast<DataRow>().Select(row =>
                         {
                             return new WorkLeaveInfo(row);
                         }).ToList();
                         return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = mines };
 
-                    case FlowType.Sponsor://我审批的  
+                    case FlowType.Check://我审批的  
                         List<WorkLeaveInfo> Censors = DAL.GetListCheck(filter).Rows.Cast<DataRow>().Select(row =>
                         {
                             return new WorkLeaveInfo(row);
@@ -104,8 +104,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 if (string.IsNullOrWhiteSpace(workInfo.TypeId))
                 {
                     //新增
-                    workInfo.CheckStatus = CheckStateType.Create;
-                    workInfo.SignStatus = SignStateType.Create;
+                    workInfo.CheckStatus = CheckStateType.CheckBefore;
+                    workInfo.SignStatus = SignStateType.SignBefore;
                     workInfo.CreateTypeId = this.CurrentUserInfo.TypeID;
                     string no = DAL.InsertWorkLeaveInfo(workInfo, builder.ToString());
 
@@ -125,7 +125,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         coObjMgr.RelationObject(relationInfo, workInfo.TypeId);
                     }
 
-                    MessageManager.Instance.Remove(MessageSourceType.worklead, workInfo.TypeId);
+                    MessageManager.Instance.Remove(MessageSourceType.WorkLeaveAudit, workInfo.TypeId);
 
                 }
             }
@@ -198,12 +198,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
             //需要发送的消息
             CrmImMessageInfo msgInfo = new CrmImMessageInfo()
             {
-                MsgType = MessageType.SystemMsg,
+                MsgType = MessageType.System,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.worklead,
+                SourceType = MessageSourceType.WorkLeaveAudit,
                 SourceTypeID = fe.CoObjectID,
             };
             List<string> emps = new List<string>();
@@ -223,7 +223,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
 
-                    if (info.CheckStatus == CheckStateType.Yes)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         emps.Clear();
                         emps.Add(info.CreateTypeId);
@@ -294,7 +294,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         wxmessageinfo.toUser = emps;
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
-                    if (info.CheckStatus == CheckStateType.Yes)
+                    if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         emps.Clear();
                         emps.Add(info.CreateTypeId);
@@ -330,12 +330,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
             //需要发送的消息
             CrmImMessageInfo msgInfo = new CrmImMessageInfo()
             {
-                MsgType = MessageType.SystemMsg,
+                MsgType = MessageType.System,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.worklead,
+                SourceType = MessageSourceType.WorkLeaveAudit,
                 SourceTypeID = fe.CoObjectID,
             };
             List<String> emps = new List<string>();
@@ -399,12 +399,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
             //需要发送的消息
             CrmImMessageInfo msgInfo = new CrmImMessageInfo()
             {
-                MsgType = MessageType.SystemMsg,
+                MsgType = MessageType.System,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.worklead,
+                SourceType = MessageSourceType.WorkLeaveAudit,
                 SourceTypeID = info.TypeId,
             };
 
@@ -431,12 +431,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
             //需要发送的消息
             CrmImMessageInfo msgInfo = new CrmImMessageInfo()
             {
-                MsgType = MessageType.SystemMsg,
+                MsgType = MessageType.System,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.worklead,
+                SourceType = MessageSourceType.WorkLeaveAudit,
                 SourceTypeID = info.TypeId,
             };
             if (info != null && lst != null && lst.Count > 0)

@@ -248,8 +248,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     DbInstance.AddInParameter(command, "@SickLeaveDate", DbType.DateTime, workInfo.SickLeaveDate);
                     // A request with no check status is stored as NotAudited instead of null. The
                     // sign status below defaults to NoConfirm in the same way.
-                    DbInstance.AddInParameter(command, "@CheckStatus", DbType.String, workInfo.CheckStatus != null ? CheckStateTypeDBMap.ToDBString(workInfo.CheckStatus.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.NotAudited));
-                    DbInstance.AddInParameter(command, "@SignStatus", DbType.String, workInfo.SignStatus != null ? SignStateTypeDBMap.ToDBString(workInfo.SignStatus.Value) : SignStateTypeDBMap.ToDBString(SignStateType.NoConfirm));
+                    DbInstance.AddInParameter(command, "@CheckStatus", DbType.String, workInfo.CheckStatus != null ? CheckStateTypeDBMap.ToDBString(workInfo.CheckStatus.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore));
+                    DbInstance.AddInParameter(command, "@SignStatus", DbType.String, workInfo.SignStatus != null ? SignStateTypeDBMap.ToDBString(workInfo.SignStatus.Value) : SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
                     DbInstance.AddInParameter(command, "@WFInstanceTypeId", DbType.String, workInfo.WFInstanceTypeId);
                     DbInstance.AddInParameter(command, "@WFStatus", DbType.Int32, workInfo.WFStatus);
 

@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using ZalvoLio.Common;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.CoObject;
@@ -60,12 +61,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         // Reading it before the query would return a stale value.
                         return new ListAndTotalCount<WorkOutInfo> { TotalCount = filter.TotalCount, List = lst };
                     }
-                case FlowType.ManageFlow:
+                case FlowType.Check:
                     {
                         var lst = DAL.GetListCheck(filter).Rows.Cast<DataRow>().Select(row => new WorkOutInfo(row)).ToList();
                         return new ListAndTotalCount<WorkOutInfo> { TotalCount = filter.TotalCount, List = lst };
                     }
-                case FlowType.SignFlow:
+                case FlowType.Sign:
                     {
                         var lst = DAL.GetListSign(filter).Rows.Cast<DataRow>().Select(row => new WorkOutInfo(row)).ToList();
                         return new ListAndTotalCount<WorkOutInfo> { TotalCount = filter.TotalCount, List = lst };
@@ -122,7 +123,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             String[] interunit = relationInfo.Interunit.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//参与人合集
                             foreach (string typeid in interunit)//循环插入
                             {
-                                coMng.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.ObjA, CrmBizObjectType.WorkOut, workInfo.TypeId,
+                                coMng.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkOut, workInfo.TypeId,
                                      CrmBizObjectType.Employee, typeid.Trim(), 0, "", "");
                             }
                         }
@@ -137,20 +138,20 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         // The edit replaces the participant set. Old employee relations in the
                         // ObjA direction are deleted before the new ones are inserted. If
                         // Interunit is blank, all participants end up removed.
-                        coMng.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkOut, workInfo.TypeId, CrmBizObjectType.Employee, CoObjectDirection.ObjA);//先删除原有数据
+                        coMng.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkOut, workInfo.TypeId, CrmBizObjectType.Employee, CoObjectDirection.AToB);//先删除原有数据
                         //插入关系信息（参与人员）
                         if (!string.IsNullOrWhiteSpace(relationInfo.Interunit))
                         {
                             String[] interunit = relationInfo.Interunit.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//参与人合集
                             foreach (string typeid in interunit)//循环插入
                             {
-                                coMng.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.ObjA, CrmBizObjectType.WorkOut, workInfo.TypeId,
+                                coMng.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkOut, workInfo.TypeId,
                                     CrmBizObjectType.Employee, typeid.Trim(), 0, "", "");
                             }
                         }
                     }
                     //操作完成删除消息
-                    MessageManager.Instance.Remove(MessageSourceType.WorkOut, workInfo.TypeId);
+                    MessageManager.Instance.Remove(MessageSourceType.WorkOutAudit, workInfo.TypeId);
                 }
             }
             catch (CrmCustomException)
@@ -211,12 +212,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
 
             CrmImMessageInfo messageInfo = new CrmImMessageInfo
             {
-                MsgType = MessageType.ServiceMessage,
+                MsgType = MessageType.业务消息,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkOut,
+                SourceType = MessageSourceType.WorkOutAudit,
                 SourceTypeID = fe.CoObjectID
             };
             var typeIds = new List<string>();
@@ -229,7 +230,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     // With ordered approval, only the first row returned for the next approver is
                     // notified. The applicant is then told the result no matter what the check
                     // type is.
-                    if (workInfo.CheckType == CheckMethodType.ByOrder)//按顺序审核
+                    if (workInfo.CheckType == CheckMethodType.Sequence)//按顺序审核
                     {
                         DataTable dt = DAL.SelectNextCheck(fe.CoObjectID);//查询下级审批的人员
                         if (dt != null && dt.Rows.Count > 0)
@@ -263,9 +264,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     if (workInfo.CheckStatus == CheckStateType.CheckPass)//审批完成
                     {
                         //所有协作的人员
-                        List<FlowCoEmployeeInfo> listAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.WorkOut);
+                        List<FlowCoEmployeeInfo> listAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Principal);
                         //审批人员全部
-                        List<FlowCoEmployeeInfo> listCheck = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.WorkOutApprover);
+                        List<FlowCoEmployeeInfo> listCheck = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
                         //清除数据
                         typeIds.Clear();
                         // The applicant is added first, and then every participant and approver
@@ -305,7 +306,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         }
 
                         //发送签收对象
-                        if (workInfo.SignType == SignMethodType.ByOrder)//按顺序签收
+                        if (workInfo.SignType == SignMethodType.Sequence)//按顺序签收
                         {
                             //清除数据
                             typeIds.Clear();
@@ -385,7 +386,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 case "Cancel"://忽略
                     //排除忽略的消息
                     //按顺序审核
-                    if (workInfo.CheckType == CheckMethodType.ByOrder)
+                    if (workInfo.CheckType == CheckMethodType.Sequence)
                     {
                         // Ignoring an approval still passes the request on to the next approver
                         // when approval is ordered, the same as "Yes" does.
@@ -421,9 +422,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     if (workInfo.CheckStatus == CheckStateType.CheckPass)//审批完成
                     {
                         //所有协作的人员
-                        List<FlowCoEmployeeInfo> listAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.WorkOut);
+                        List<FlowCoEmployeeInfo> listAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Principal);
                         //审批人员全部
-                        List<FlowCoEmployeeInfo> listCheck = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.WorkOutApprover);
+                        List<FlowCoEmployeeInfo> listCheck = new FlowCoEmployeeManager(CrmBizObjectType.WorkOut, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
                         //清除数据
                         typeIds.Clear();
                         typeIds.Add(workInfo.CreateTypeId);//申请人
@@ -468,7 +469,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         }
                         //发送签收对象
                         typeIds.Clear();
-                        if (workInfo.SignType == SignMethodType.ByOrder)//按顺序签收
+                        if (workInfo.SignType == SignMethodType.Sequence)//按顺序签收
                         {
                             // Unlike the "Yes" branch, this branch guards against a null approver
                             // list before building the sign request recipients.
@@ -512,12 +513,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
 
             CrmImMessageInfo messageInfo = new CrmImMessageInfo
             {
-                MsgType = MessageType.ServiceMessage,
+                MsgType = MessageType.业务消息,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkOut,
+                SourceType = MessageSourceType.WorkOutAudit,
                 SourceTypeID = fe.CoObjectID
             };
 
@@ -583,12 +584,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
             // sent anyway, because of the check below.
             CrmImMessageInfo messageInfo = new CrmImMessageInfo
             {
-                MsgType = MessageType.ServiceMessage,
+                MsgType = MessageType.业务消息,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkOut,
+                SourceType = MessageSourceType.WorkOutAudit,
                 SourceTypeID = info != null ? info.TypeId : null
             };
             if (info != null)
@@ -621,12 +622,12 @@ namespace ZalvoLio.Plugin.WorkAttendance
             // an empty recipient list sends nothing.
             CrmImMessageInfo messageInfo = new CrmImMessageInfo
             {
-                MsgType = MessageType.ServiceMessage,
+                MsgType = MessageType.业务消息,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.WorkOut,
+                SourceType = MessageSourceType.WorkOutAudit,
                 SourceTypeID = info != null ? info.TypeId : null
             };
             if (info != null)
@@ -660,7 +661,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 // deletions already made.
                 DAL.DeleteWorkOutInfo(typeId);  //删除表格
                 annexMng.DelAll(CrmBizObjectType.WorkOut, typeId);//删除附件
-                coObjMng.DeleteBatchCoObjectRelation(CoObjectDirection.ObjA, CrmBizObjectType.WorkOut, typeId);//删除关系人
+                coObjMng.DeleteBatchCoObjectRelation(CoObjectDirection.AToB, CrmBizObjectType.WorkOut, typeId);//删除关系人
             }
             catch (CrmCustomException)
             {

@@ -222,10 +222,10 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     // A state left unset on the entity is stored with the defaults: awaiting
                     // approval, not acknowledged, simultaneous approval and manual
                     // acknowledgement.
-                    DbInstance.AddInParameter(dbcommand, "@CheckStatus", DbType.String, workInfo.CheckStatus.HasValue ? CheckStateTypeDBMap.ToDBString(workInfo.CheckStatus.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.待签批));
-                    DbInstance.AddInParameter(dbcommand, "@SignStatus", DbType.String, workInfo.SignStatus.HasValue ? SignStateTypeDBMap.ToDBString(workInfo.SignStatus.Value) : SignStateTypeDBMap.ToDBString(SignStateType.未签收));
-                    DbInstance.AddInParameter(dbcommand, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.同时签批));
-                    DbInstance.AddInParameter(dbcommand, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.人工签收));
+                    DbInstance.AddInParameter(dbcommand, "@CheckStatus", DbType.String, workInfo.CheckStatus.HasValue ? CheckStateTypeDBMap.ToDBString(workInfo.CheckStatus.Value) : CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore));
+                    DbInstance.AddInParameter(dbcommand, "@SignStatus", DbType.String, workInfo.SignStatus.HasValue ? SignStateTypeDBMap.ToDBString(workInfo.SignStatus.Value) : SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
+                    DbInstance.AddInParameter(dbcommand, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.Simultaneity));
+                    DbInstance.AddInParameter(dbcommand, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.Normal));
                     DbInstance.AddInParameter(dbcommand, "@CreateTypeId", DbType.String, workInfo.CreateTypeId);
                     // The output parameter must be large enough to hold the generated key, which
                     // is why its size is set to 30.
@@ -292,8 +292,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     // The same defaults as on insert are applied to unset approval order and
                     // acknowledgement method. Check and sign states are not sent, so an edit
                     // leaves them as they are.
-                    DbInstance.AddInParameter(dbcommand, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.同时签批));
-                    DbInstance.AddInParameter(dbcommand, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.人工签收));
+                    DbInstance.AddInParameter(dbcommand, "@OrderOfSign", DbType.String, workInfo.CheckType.HasValue ? CheckMethodTypeDBMap.ToDBString(workInfo.CheckType.Value) : CheckMethodTypeDBMap.ToDBString(CheckMethodType.Simultaneity));
+                    DbInstance.AddInParameter(dbcommand, "@WayOfSendMessage", DbType.String, workInfo.SignType.HasValue ? SignMethodTypeDBMap.ToDBString(workInfo.SignType.Value) : SignMethodTypeDBMap.ToDBString(SignMethodType.Normal));
                     DbInstance.AddInParameter(dbcommand, "@EditorTypeId", DbType.String, workInfo.EditorTypeId);
 
                     DbInstance.AddParameter(dbcommand, "@return", DbType.String, ParameterDirection.ReturnValue, "", System.Data.DataRowVersion.Current, null);

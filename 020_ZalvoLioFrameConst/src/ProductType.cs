@@ -139,5 +139,17 @@ namespace ZalvoLio.Frame.Const
         Report = 87,
         MobileRes = 88,
         OfficeAdmin = 89,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        MenuKnowledgeQa = 90,
+        MenuType2Community = 91,
+        MenuSchedule = 92,
+        MenuContract = 93,
+        MenuOperationOrder = 94,
+        MenuConnYou = 95,
+        LinkCallCenter = 96,
+        MenuPosition = 97,
+        MenuTogether = 98,
+        MenuProject = 99,
+        MenuExpense = 100,
     }
 }

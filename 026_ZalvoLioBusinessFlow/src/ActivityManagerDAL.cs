@@ -732,7 +732,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     DbInstance.AddInParameter(dbCommand, "@CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(szCoObject));
                     DbInstance.AddInParameter(dbCommand, "@TypeID", DbType.String, szTypeID);
-                    DbInstance.AddInParameter(dbCommand, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.Alreadysubmit));//已发送
+                    DbInstance.AddInParameter(dbCommand, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.Checking));//已发送
                     return DbInstance.ExecuteScalar(dbCommand) != null;
                 }
             }
@@ -965,14 +965,14 @@ namespace ZalvoLio.Business.Flow
                                 {
                                     if (dr["CoTableField"].ToString() == item.FieldName)
                                     {
-                                        if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
-                                            || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
+                                        if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.LongTextbox
+                                            || int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.RemarkTextbox)
                                         {
                                             item.DataType = FieldAbstractDataType.String;
                                             isfiltter = false;
                                             break;
                                         }
-                                        else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
+                                        else if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.DropDownList)
                                         {
                                             item.DataType = FieldAbstractDataType.EnumableMulti;
                                             isfiltter = false;
@@ -989,14 +989,14 @@ namespace ZalvoLio.Business.Flow
                                     {
                                         if (dr["CoTableField"].ToString() == item.FieldName)
                                         {
-                                            if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
-                                                || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
+                                            if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.LongTextbox
+                                                || int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.RemarkTextbox)
                                             {
                                                 item.DataType = FieldAbstractDataType.String;
                                                 isfiltter = false;
                                                 break;
                                             }
-                                            else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
+                                            else if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.DropDownList)
                                             {
                                                 item.DataType = FieldAbstractDataType.EnumableMulti;
                                                 isfiltter = false;
@@ -1042,14 +1042,14 @@ namespace ZalvoLio.Business.Flow
                                 {
                                     if (dr["CoTableField"].ToString() == item.FieldName)
                                     {
-                                        if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
-                                            || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
+                                        if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.LongTextbox
+                                            || int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.RemarkTextbox)
                                         {
                                             item.DataType = FieldAbstractDataType.String;
                                             isfiltter = false;
                                             break;
                                         }
-                                        else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
+                                        else if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.DropDownList)
                                         {
                                             item.DataType = FieldAbstractDataType.EnumableMulti;
                                             isfiltter = false;
@@ -1063,14 +1063,14 @@ namespace ZalvoLio.Business.Flow
                                     {
                                         if (dr["CoTableField"].ToString() == item.FieldName)
                                         {
-                                            if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.多行文本
-                                            || int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.备注)
+                                            if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.LongTextbox
+                                            || int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.RemarkTextbox)
                                             {
                                                 item.DataType = FieldAbstractDataType.String;
                                                 isfiltter = false;
                                                 break;
                                             }
-                                            else if (int.Parse(dr["showType"].ToString()) == (int)UIAddControlType.下拉选项)
+                                            else if (int.Parse(dr["showType"].ToString()) == (int)FormFieldShowType.DropDownList)
                                             {
                                                 item.DataType = FieldAbstractDataType.EnumableMulti;
                                                 isfiltter = false;

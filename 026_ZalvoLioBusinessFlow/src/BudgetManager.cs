@@ -108,7 +108,7 @@ namespace ZalvoLio.Business.Flow
                     }
                     // Pending messages for this budget are removed after every update, even when
                     // the update does not return 0 and no co-workers are relinked.
-                    MessageManager.Instance.Remove(MessageSourceType.Budget, budgetInfo.TypeID);
+                    MessageManager.Instance.Remove(MessageSourceType.BudgetAudit, budgetInfo.TypeID);
                 }
             }
             catch (CrmCustomException)
@@ -410,7 +410,7 @@ namespace ZalvoLio.Business.Flow
                     }
                     // Adjustment messages are cleared after every update, whatever the update
                     // returned.
-                    MessageManager.Instance.Remove(MessageSourceType.BudgetAdjust, budgetAdjustInfo.TypeID);
+                    MessageManager.Instance.Remove(MessageSourceType.BudgetAdjustAudit, budgetAdjustInfo.TypeID);
                 }
             }
             catch (CrmCustomException)

@@ -885,7 +885,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     DbInstance.AddInParameter(cmd, "@CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(szCoObject));
                     DbInstance.AddInParameter(cmd, "@TypeID", DbType.String, szTypeID);
-                    DbInstance.AddInParameter(cmd, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.Complete));
+                    DbInstance.AddInParameter(cmd, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.CheckPass));
                     return DbInstance.ExecuteScalar(cmd) != null ? true : false;
                 }
             }
@@ -924,7 +924,7 @@ namespace ZalvoLio.Business.Flow
         /// </summary>
         public DataTable getFormID()
         {
-            string SQLString = string.Format(@"SELECT TOP 1 ID FROM [CRM_CustomHtml] WHERE [FieldType]={0} and CoTemplateID={1}", (int)ObjectType.contractObject, 1);
+            string SQLString = string.Format(@"SELECT TOP 1 ID FROM [CRM_CustomHtml] WHERE [FieldType]={0} and CoTemplateID={1}", (int)FormFieldType.ContractField, 1);
             try
             {
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(SQLString))

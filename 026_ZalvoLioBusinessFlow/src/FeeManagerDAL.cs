@@ -1183,7 +1183,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     this.DbInstance.AddInParameter(dbCommand, "@CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(szCoObject));
                     this.DbInstance.AddInParameter(dbCommand, "@TypeID", DbType.String, szTypeID);
-                    this.DbInstance.AddInParameter(dbCommand, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.OnSign));
+                    this.DbInstance.AddInParameter(dbCommand, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.Checking));
                     return (this.DbInstance.ExecuteScalar(dbCommand) == null ? 0 : 1) != 0;
                 }
             }

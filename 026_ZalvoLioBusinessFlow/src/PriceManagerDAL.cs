@@ -197,7 +197,7 @@ namespace ZalvoLio.Business.Flow
                     DbInstance.AddInParameter(dbCommand, "@typeId", DbType.String, typeId);
                     // cotype is the numeric value of SystemModuleType.ProvidePrice and must match
                     // what was stored when the lines were saved.
-                    DbInstance.AddInParameter(dbCommand, "@cotype", DbType.Int32, (int)SystemModuleType.ProvidePrice);
+                    DbInstance.AddInParameter(dbCommand, "@cotype", DbType.Int32, (int)ApplicationModuleType.PriceManage);
                     DbInstance.ExecuteNonQuery(dbCommand);
                 }
             }

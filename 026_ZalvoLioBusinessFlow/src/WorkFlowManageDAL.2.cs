@@ -470,7 +470,7 @@ namespace ZalvoLio.Business.Flow
                             ) a 
                             order by a.FieldName";
                 }
-                else if (objType == CrmBizObjectType.SO || objType == CrmBizObjectType.SalesOpportunity)
+                else if (objType == CrmBizObjectType.Order || objType == CrmBizObjectType.Opportunity)
                 {
                     // Sales orders and sales opportunities only read system fields for the object
                     // and template. Custom-field limits on the node are not returned.
@@ -657,7 +657,7 @@ namespace ZalvoLio.Business.Flow
             {
                 string findsql = "";
                 int intSysObjTempId = String.IsNullOrEmpty(sysObjTempId) ? 0 : Convert.ToInt32(sysObjTempId);
-                if (objType == CrmBizObjectType.Customer || objType == CrmBizObjectType.Activity || objType == CrmBizObjectType.SalesOpportunity)
+                if (objType == CrmBizObjectType.Customer || objType == CrmBizObjectType.Activity || objType == CrmBizObjectType.Opportunity)
                 {
                     // Limits are only returned to a user who handled a step of the instance or
                     // created it. Anyone else gets the empty branch. The creator's limits come

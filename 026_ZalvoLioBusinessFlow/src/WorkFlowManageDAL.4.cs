@@ -12,6 +12,7 @@ using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.PubBusiness.CommonBusiness;
+using TypeTemplateManagerDAL = ZalvoLio.DAL.TypeTemplateManagerDAL;
 
 namespace ZalvoLio.Business.Flow
 {

@@ -366,11 +366,11 @@ namespace ZalvoLio.Business.Flow
                 string strSql = "";
                 // Only Begin and End node types are accepted; any other type raises an exception,
                 // which the general catch below logs and rethrows as a ProgramException.
-                if (nodeType == WorkFlowNodeType.Begin)
+                if (nodeType == WorkFlowNodeType.BeginNode)
                 {
                     strSql = "select b.Name as EmployeeName,a.ModifyDate from WF_Instance a left join CRM_Employee b on a.CreatorTypeID=b.TypeID where a.TypeID=@typeId";
                 }
-                else if (nodeType == WorkFlowNodeType.End)
+                else if (nodeType == WorkFlowNodeType.EndNode)
                 {
                     // The End branch prefers history rows for the given step that have a modify
                     // date. Only when there are none does it take the latest dated 'Writor' row

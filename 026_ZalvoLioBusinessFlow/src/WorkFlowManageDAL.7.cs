@@ -789,7 +789,7 @@ namespace ZalvoLio.Business.Flow
                 string sysObj = "";
                 // NotDefined is sent to the procedure as an empty string instead of a mapped
                 // value.
-                if (coSysObj!= CrmBizObjectType.NotDefined)
+                if (coSysObj!= CrmBizObjectType.None)
                 {
                     sysObj = CrmBizObjectTypeDBMap.ToDBString(coSysObj);
                 }

@@ -19,6 +19,7 @@ using System.Threading;
 using System.Security;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Business.WeiXinManage;
+using ZalvoLio.OutSidePlugInterface;
 
 
 namespace ZalvoLio.Business.Flow

@@ -6,6 +6,7 @@ using Dapper;
 using ZalvoLio.BaseClass;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.DapperDB;
 using ZalvoLio.Plugin.LorleVik;
 

@@ -310,7 +310,7 @@ namespace ZalvoLio.Business.MyTask
                     case FestivalType.Labour:
                         strHolidayDate = "2009-5-5";
                         break;
-                    case FestivalType.ZhongQiu:
+                    case FestivalType.MiddleAutumn:
                         strHolidayDate = "2009-8-15";    
                         break;
                 }

@@ -106,7 +106,7 @@ namespace ZalvoLio.Business.MyTask
             {
                 // The date is normalised for the task type before the end date is derived, so the
                 // stored range starts at the translated date.
-                targetDate = MyTaskManager.TaskDateTranslate(tasktype, targetDate);
+                targetDate = ZalvoLio.BLL.MyTaskManager.TaskDateTranslate(tasktype, targetDate);
                 DateTime endDate = targetDate;
                 if (tasktype == TaskType.Day)
                 {
@@ -135,7 +135,7 @@ namespace ZalvoLio.Business.MyTask
         {
             // Unlike the other query methods, this one has no try/catch, so data-layer exceptions
             // reach the caller unwrapped.
-            targetDate = MyTaskManager.TaskDateTranslate(taskType, targetDate);
+            targetDate = ZalvoLio.BLL.MyTaskManager.TaskDateTranslate(taskType, targetDate);
             DateTime endDate = targetDate;
             TaskAssessType taskAssessType = TaskAssessType.Day;
 

@@ -243,7 +243,7 @@ namespace ZalvoLio.Business.MyTask
                             }
                             if (!string.IsNullOrWhiteSpace(item.Receiver))
                             {
-                                this.InsertMyTaskItemCo(MyTaskItemCoType.Employee, item.ID, item.Receiver.Split(','));
+                                this.InsertMyTaskItemCo(MyTaskItemCoType.Receiver, item.ID, item.Receiver.Split(','));
                             }
                         }  
                     }
@@ -302,7 +302,7 @@ namespace ZalvoLio.Business.MyTask
                             }
                             if (!string.IsNullOrWhiteSpace(item.Receiver))
                             {
-                                this.InsertMyTaskItemCo(MyTaskItemCoType.Employee, myTaskItemID, item.Receiver.Split(','));
+                                this.InsertMyTaskItemCo(MyTaskItemCoType.Receiver, myTaskItemID, item.Receiver.Split(','));
                             }
                         }
                     }

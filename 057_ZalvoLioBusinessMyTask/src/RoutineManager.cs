@@ -78,7 +78,7 @@ namespace ZalvoLio.Business.MyTask
             }
             new RoutineManagerDAL().Insert(info);
 
-            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.添加, CrmBizObjectType.RoutineWork,
+            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.AddRoutine, CrmBizObjectType.RoutineWork,
                   "例行工作主题：" + info.Subject);
         }
         /// <summary>
@@ -106,7 +106,7 @@ namespace ZalvoLio.Business.MyTask
            // The current user's TypeID is passed as the editor, unlike Add, which passes only the
            // info.
            new RoutineManagerDAL().Update(CurrentUserInfo.TypeID,info);
-            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.修改, CrmBizObjectType.RoutineWork,
+            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.EditRoutine, CrmBizObjectType.RoutineWork,
                   "例行工作主题：" + info.Subject);
         }
         /// <summary>
@@ -119,7 +119,7 @@ namespace ZalvoLio.Business.MyTask
             if (ids.Count > 0)
             {
                 new RoutineManagerDAL().Delete(ids);
-                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.删除, CrmBizObjectType.RoutineWork,
+                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.DelRoutine, CrmBizObjectType.RoutineWork,
                     "删除例行工作");
             }
         }

@@ -84,14 +84,14 @@ namespace ZalvoLio.Business.MyTask
                     }
                     else if (datatype == "ProPrice" || datatype == "Price")
                     {
-                        if (!modules.Contains(SoftWareMoudle.Price))
+                        if (!modules.Contains(SoftWareMoudle.ManagePrice))
                         {
                             continue;
                         }
                     }
                     else if (datatype == "Fee")
                     {
-                        if (!modules.Contains(SoftWareMoudle.Fee))
+                        if (!modules.Contains(SoftWareMoudle.ManageFee))
                         {
                             continue;
                         }
@@ -126,7 +126,7 @@ namespace ZalvoLio.Business.MyTask
                     }
                     else if (datatype == "bbs")
                     {
-                        if (!modules.Contains(SoftWareMoudle.BBS))
+                        if (!modules.Contains(SoftWareMoudle.论坛管理))
                         {
                             continue;
                         }

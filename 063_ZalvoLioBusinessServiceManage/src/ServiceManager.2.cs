@@ -12,9 +12,7 @@ using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.Message;
 
-using ZalvoLio.Business.Flow;
 using ZalvoLio.Business.SystemManage;
-using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.PubBusiness.CommonBusiness;
 
 using ZalvoLio.Model;
@@ -43,7 +41,7 @@ namespace ZalvoLio.Business.ServiceManage
             {
                 CrmImMessageInfo crmImMessageInfo = new CrmImMessageInfo
                 {
-                    MsgType = MessageType.CRMInform,
+                    MsgType = MessageType.System,
                     SenderName = this.CurrentUserInfo.Name,
                     SenderTypeID = this.CurrentUserInfo.TypeID,
                     BeginSendTime = new DateTime?(DateTime.Now),

@@ -276,7 +276,7 @@ namespace ZalvoLio.Business.ServiceManage
                 // template id.
                 list.Add(new AdvancedFieldQueryInfo
                 {
-                    DataType = TemplateFieldManager.GetDataTypeByFormFieldType(FormFieldShowType.DateTime),
+                    DataType = TemplateFieldManager.GetDataTypeByFormFieldType(FormFieldShowType.DatetimeTextbox),
                     DisplayName = "最后处理时间",
                     TagObjectName = "TagLastExecTime",
                     FieldName = "LastExecTime",

@@ -12,8 +12,6 @@ using ZalvoLio.PubBusiness.CoObject;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using System.Data.Common;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.Business.Flow;
-using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Business.WeiXinManage;

@@ -546,9 +546,9 @@ namespace ZalvoLio.Business.ServiceManage
                     // current user also get the result. The sender is switched to the fixed
                     // administrator name and id, and the flag passed as true marks it as the final
                     // result.
-                    if (info.CheckStatus == CheckStateType.AllowCheck)//审批已通过
+                    if (info.CheckStatus == CheckStateType.CheckPass)//审批已通过
                     {
-                        List<FlowCoEmployeeInfo> employeelist = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.AuditInformNoticer);//知会
+                        List<FlowCoEmployeeInfo> employeelist = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);//知会
 
                         lst.Clear();
 
@@ -667,9 +667,9 @@ false, fe.Remark, null).Errors);
 
                     // An ignore opinion can also be the step that completes approval, so the
                     // noticers are informed here as in the "Yes" branch.
-                    if (info.CheckStatus == CheckStateType.AllowCheck)//审批已通过
+                    if (info.CheckStatus == CheckStateType.CheckPass)//审批已通过
                     {
-                        List<FlowCoEmployeeInfo> employeelist = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.AuditInformNoticer);//知会
+                        List<FlowCoEmployeeInfo> employeelist = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);//知会
 
                         lst.Clear();
 

@@ -6,7 +6,6 @@ using System.Data.Common;
 using System.Data;
 
 using ZalvoLio.Model;
-using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Business.SystemManage;

@@ -16,6 +16,13 @@ namespace ZalvoLio.Model
         public string CreatorTypeID { get; set; }
 
         public string EmployeeTypeID { get; set; }
+
+        /// <summary>
+        /// 关联对象B的类型与编号
+        /// </summary>
+        public CrmBizObjectType? ObjectB { get; set; }
+
+        public string ObjectBTypeID { get; set; }
     }
 }
 

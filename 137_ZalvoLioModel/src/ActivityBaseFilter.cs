@@ -11,6 +11,16 @@ namespace ZalvoLio.Model
     {
         public string ChvKeywords { get; set; }
 
+        /// <summary>
+        /// 签收人（026 的活动列表按此筛选）
+        /// </summary>
+        public string signer { get; set; }
+
+        /// <summary>
+        /// 审核人
+        /// </summary>
+        public string checker { get; set; }
+
         public string ChvStyle { get; set; }
 
         public DateTime? DtmDateLowerLimit { get; set; }

@@ -28,5 +28,7 @@ namespace ZalvoLio.Model
         public int? IntStatus { get; set; }
 
         public int? IsHasCoInter { get; set; }
+
+        public string ProductStyle { get; set; }
     }
 }

@@ -379,6 +379,8 @@ namespace ZalvoLio.Model
         Both = 3,
         全部通过 = 4,
         WhereverPass = 5,
+        // 以下名称供 026 的合同使用：未设审核方式
+        None = 6,
     }
 
     public enum CheckStateType
@@ -434,6 +436,8 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         Reverse = 17,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Association = 18,
     }
 
     /// <summary>
@@ -972,6 +976,21 @@ namespace ZalvoLio.Model
         OfficeStorageIn = 10143,
         OfficeOut = 10144,
         OfficeStorageOut = 10145,
+        // 以下名称供 057（我的任务）使用，按成员名存入数据库
+        RoutineWork = 10146,
+        TaskAssess = 10147,
+        TaskScheme = 10148,
+        MyAppraisalGroup = 10149,
+        // 以下名称供 096（跟单阶段设置）使用，按成员名存入日志
+        CoSalesTaskLevel = 10150,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号），按成员名存库
+        System = 10151,
+        ActionLog = 10152,
+        InterunitBack = 10153,
+        InterSaleRecord = 10154,
+        Count = 10155,
+        // 以下名称供 026 的工作流使用（自定义的新对象表单）
+        NewObject = 10156,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1161,6 +1180,8 @@ namespace ZalvoLio.Model
         SpringFestival = 3,
         QingMing = 4,
         MidAutumn = 5,
+        // 以下名称供 057 的例外时间（劳动节）使用
+        Labour = 6,
     }
 
     public enum FieldAbstractDataType
@@ -1244,6 +1265,8 @@ namespace ZalvoLio.Model
         UpdatePropertyCustomSetting = 23,
         Layout = 24,
         DataFilter = 25,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Member = 26,
     }
 
     public enum FieldValueFlag
@@ -1522,6 +1545,10 @@ namespace ZalvoLio.Model
         Measurement = 200,
         DocumentCategory = 201,
         // 以下名称供 106/146 使用
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Separator = 202,
+        FullInfoForm = 203,
+        FullInfoFormAndRegisterForm = 204,
     }
 
     public enum FormFieldType

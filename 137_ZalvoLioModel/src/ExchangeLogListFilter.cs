@@ -55,6 +55,29 @@ namespace ZalvoLio.Model
 
         public decimal? UpperSum { get; set; }
 
+        // 以下供 096 的销售登记列表查询（SalesLogManagerDAL）使用
+        public CrmBizObjectType ObjectA { get; set; }
+
+        public string ObjectATypeID { get; set; }
+
+        public CrmBizObjectType? ObjectB { get; set; }
+
+        public string ObjectBTypeID { get; set; }
+
+        public string ProductStyle { get; set; }
+
+        public string HandlerTypeId { get; set; }
+
+        public DateTime? GetMoneyDateLower { get; set; }
+
+        public DateTime? GetMoneyDateUpper { get; set; }
+
+        public CheckStateType? CheckState { get; set; }
+
+        public SignStateType? SignState { get; set; }
+
+        public bool IsAudit { get; set; }
+
         /// <summary>
         /// Cleans the text conditions before the query: null strings become empty, the others are
         /// trimmed and passed through ReplaceSqlInjectChar; other properties are left as they are.

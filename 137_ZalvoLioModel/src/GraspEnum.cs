@@ -116,6 +116,10 @@ namespace ZalvoLio.Model
         // 以下名称供 117 的会议/会议室消息使用（在上面的成员之后编号）
         Tip = 17,
         CommonMsg = 18,
+        // 以下名称供 063 的服务管理使用：同时发即时消息和内部短信
+        NoteAndIM = 19,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Notification = 20,
     }
 
     /// <summary>
@@ -225,7 +229,12 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 平均值模式
         /// </summary>
-        Average = 3
+        Average = 3,
+
+        /// <summary>
+        /// 战略模式（057 的考核评分：不显示评分人）
+        /// </summary>
+        STRATEGY = 4
     }
 
     /// <summary>
@@ -1137,6 +1146,11 @@ namespace ZalvoLio.Model
         FLOWCONTRACTEXAMINE = 108,
         CarDriver = 109,
         CRM_MEETROOM_SOURCE_TYPE = 110,
+        // 以下名称供 063 的服务管理使用（消息来源按成员名存库）：服务费用通知，服务处理
+        ServiceFeeManage = 111,
+        ServiceDoing = 112,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Intervenor = 113,
     }
 
     public enum ScheduleType
@@ -1706,6 +1720,12 @@ namespace ZalvoLio.Model
         Exported = DataExport,
         BatchExport = DataExport,
         BATCHEXPORT = DataExport,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Copy = 391,
+        排列接口客户标签 = 392,
+        删除接口客户标签 = 393,
+        创建信息接口客户标签 = 394,
+        修改接口客户标签 = 395,
     }
 
     /// <summary>
@@ -1912,6 +1932,10 @@ namespace ZalvoLio.Model
         MarkDel = 4,
         Removed = 5,
         ClerRecover = 6,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号），按成员名传给存储过程
+        ToDel = 7,
+        Delete_ABS = 8,
+        ClearRecover = 9,
     }
 
     public enum InterunitDetailObjectType
@@ -1951,7 +1975,25 @@ namespace ZalvoLio.Model
         SignIn = 33,
         Communicate = 34,
         InterunitProduct = 35,
-        ExpireFee = 36
+        ExpireFee = 36,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Knowledge = 37,
+        Community = 38,
+        OtherProject = 39,
+        Together_System = 40,
+        Together_Comm = 41,
+        Together_Project = 42,
+        OperationOrder = 43,
+        Task = 44,
+        Together = 45,
+        WebLink = 46,
+        Manage_WIP = 47,
+        App_WIP = 48,
+        WEB_Comm_ReceiveAndSend = 49,
+        WEB_Comm_Receive = 50,
+        CallCenter = 51,
+        CustomerGPSTrack = 52,
+        Expense = 53,
     }
 
     /// <summary>
@@ -1977,7 +2019,10 @@ namespace ZalvoLio.Model
         Sales = 1,
         Creator = 2,
         Fee = 3,
-        Contract = 4
+        Contract = 4,
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        Manual = 5,
+        New = 6,
     }
 
     /// <summary>
@@ -2112,6 +2157,8 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         年 = 6,
         // 以下名称供 117 的会议/车辆提醒使用：准时提醒一次即只提醒一次，每年一次即按年
+        // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
+        PERSON = 7,
     }
 
     public enum SMSProviderType
@@ -2259,6 +2306,8 @@ namespace ZalvoLio.Model
         SignBefore = 0,
         Signing = 1,
         SignPass = 2,
+        // 以下名称供 096 的销售目标使用（按成员名存库）：草稿，尚未提交签收
+        Draft = 3,
     }
 
     public enum SmsTemplateCoObject

@@ -60,5 +60,7 @@ namespace ZalvoLio.Model
         public int? TaskState { get; set; }
 
         public string TaskStyle { get; set; }
+
+        public string ProductStyle { get; set; }
     }
 }

@@ -62,5 +62,19 @@ namespace ZalvoLio.Model
         public bool IsHandOverUploadfile { get; set; }
 
         public string TargetEmployeeTypeID { get; set; }
+
+        public bool IsHandOverGather { get; set; }
+
+        public string HandOverDepartment3 { get; set; }
+
+        public string TargetManagerTypeID { get; set; }
+
+        public string TargetUserTypeID1 { get; set; }
+
+        public string TargetUserTypeID2 { get; set; }
+
+        public string StartCreateDate { get; set; }
+
+        public string EndCreateDate { get; set; }
     }
 }

@@ -20,5 +20,7 @@ namespace ZalvoLio.Model
         public bool? LinkName { get; set; }
 
         public bool? LinkTel { get; set; }
+
+        public string User { get; set; }
     }
 }

@@ -24,6 +24,7 @@ namespace ZalvoLio.Model
                 this.ID = reader.ReadInt("ID") ?? 0;
                 this.InterunitStyle = reader.ReadString("InterunitStyle");
                 this.LabelName = reader.ReadString("LabelName");
+                this.Color = reader.ReadString("Color");
             }
         }
 
@@ -32,5 +33,7 @@ namespace ZalvoLio.Model
         public string InterunitStyle { get; set; }
 
         public string LabelName { get; set; }
+
+        public string Color { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace ZalvoLio.Model
     /// 列表查询条件（InterunitQuickQueryFilter）
     /// </summary>
     [Serializable]
-    public class InterunitQuickQueryFilter
+    public class InterunitQuickQueryFilter : FilterBaseWithPager
     {
         public DateTime? EndDate { get; set; }
 
@@ -20,5 +20,7 @@ namespace ZalvoLio.Model
         public DateTime? StartDate { get; set; }
 
         public string StyleTypeId { get; set; }
+
+        public int days { get; set; }
     }
 }

@@ -73,12 +73,30 @@ namespace ZalvoLio.Model
                 this.SexCnName = reader.ReadString("SexCnName");
                 this.TypeID = reader.ReadString("TypeID");
                 this.isSL = reader.ReadInt("isSL");
+                this.Holiday1 = reader.ReadDateTime("Holiday1");
+                this.Holiday2 = reader.ReadDateTime("Holiday2");
+                this.Holiday3 = reader.ReadDateTime("Holiday3");
+                this.Holiday4 = reader.ReadDateTime("Holiday4");
+                this.Holiday5 = reader.ReadDateTime("Holiday5");
+                this.WeiXiNumber = reader.ReadString("WeiXiNumber");
             }
         }
 
         public string Address { get; set; }
 
         public DateTime? BirthDay { get; set; }
+
+        public DateTime? Holiday1 { get; set; }
+
+        public DateTime? Holiday2 { get; set; }
+
+        public DateTime? Holiday3 { get; set; }
+
+        public DateTime? Holiday4 { get; set; }
+
+        public DateTime? Holiday5 { get; set; }
+
+        public string WeiXiNumber { get; set; }
 
         public string BirthDayMonth { get; set; }
 

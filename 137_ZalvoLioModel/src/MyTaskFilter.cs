@@ -40,5 +40,25 @@ namespace ZalvoLio.Model
         public int? TaskStyle { get; set; }
 
         public string excelueds { get; set; }
+
+        public CheckActionType? CheckOpinion { get; set; }
+
+        public SignActionType? SignOpinion { get; set; }
+
+        public string ExcutorTypeID { get; set; }
+
+        public bool IsEssenceCRM { get; set; }
+
+        public int PageIndex { get; set; }
+
+        public int PageSize { get; set; }
+
+        public int TotalCount { get; set; }
+
+        public bool? IsSpecial { get; set; }
+
+        public CrmBizObjectType? ObjectB { get; set; }
+
+        public string ObjectBTypeID { get; set; }
     }
 }

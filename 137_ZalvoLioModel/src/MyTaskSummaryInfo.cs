@@ -32,5 +32,15 @@ namespace ZalvoLio.Model
         public TaskType? Flag { get; set; }
 
         public string TaskTypeID { get; set; }
+
+        public int ID { get; set; }
+
+        public int SummaryForm { get; set; }
+
+        public string ClearHtmlAbstract { get; set; }
+
+        public string MobileDescription { get; set; }
+
+        public bool DataCleaningOk { get; set; }
     }
 }

@@ -101,6 +101,15 @@ namespace ZalvoLio.Model
 
         public string Description { get; set; }
 
+        /// <summary>
+        /// 去掉 HTML 的摘要、手机端描述、数据清洗完成（026 的报价数据访问层写入）
+        /// </summary>
+        public string ClearHtmlAbstract { get; set; }
+
+        public string MobileDescription { get; set; }
+
+        public bool? DataCleaningOk { get; set; }
+
         public string Field1 { get; set; }
 
         public string Field2 { get; set; }

@@ -34,5 +34,26 @@ namespace ZalvoLio.Model
         public int? TopNo { get; set; }
 
         public long? UpperSum { get; set; }
+
+        // 以下供 096 的产品销售统计（SalesLogManagerDAL）使用
+        public string CommodityTypeId { get; set; }
+
+        public string CreatorTypeId { get; set; }
+
+        public string Department { get; set; }
+
+        public string UStyle { get; set; }
+
+        public string UClassification1 { get; set; }
+
+        public string UClassification2 { get; set; }
+
+        public string UClassification3 { get; set; }
+
+        public string UClassification4 { get; set; }
+
+        public string InterunitTypeId { get; set; }
+
+        public string HandlerTypeID { get; set; }
     }
 }

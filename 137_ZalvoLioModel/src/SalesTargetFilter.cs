@@ -28,5 +28,18 @@ namespace ZalvoLio.Model
         public string WeekDate { get; set; }
 
         public int Year { get; set; }
+
+        // 以下供 096 的销售目标列表查询（SalesTaskManagerDAL）使用
+        public CheckStateType? CheckState { get; set; }
+
+        public SignStateType? SignState { get; set; }
+
+        public string t { get; set; }
+
+        public int PageIndex { get; set; }
+
+        public int PageSize { get; set; }
+
+        public int TotalCount { get; set; }
     }
 }

@@ -65,5 +65,10 @@ namespace ZalvoLio.Model
         public int Zhou { get; set; }
 
         public int? id { get; set; }
+
+        // 以下供 096 的销售目标保存（SalesTaskManagerDAL）使用
+        public DateTime? CreateDate { get; set; }
+
+        public string UseTypeID { get; set; }
     }
 }

@@ -70,5 +70,22 @@ namespace ZalvoLio.Model
         public string SzLinkManTypeID { get; set; }
 
         public string excelueds { get; set; }
+
+        // 以下供 096 的跟单列表查询（SalesTaskManagerDAL）使用
+        public CrmBizObjectType? ObjectB { get; set; }
+
+        public string ObjectBTypeID { get; set; }
+
+        public string ProductStyle { get; set; }
+
+        public int? SuccessSaleTask { get; set; }
+
+        public CheckStateType? CheckStateType { get; set; }
+
+        public int isMobile { get; set; }
+
+        public int isWeiXinMessageTo { get; set; }
+
+        public int isAttention { get; set; }
     }
 }

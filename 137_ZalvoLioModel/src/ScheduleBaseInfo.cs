@@ -35,5 +35,11 @@ namespace ZalvoLio.Model
         public string Subject { get; set; }
 
         public string TypeID { get; set; }
+
+        public string ClearHtmlAbstract { get; set; }
+
+        public string MobileDescription { get; set; }
+
+        public bool? DataCleaningOk { get; set; }
     }
 }

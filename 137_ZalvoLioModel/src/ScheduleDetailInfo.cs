@@ -91,5 +91,43 @@ namespace ZalvoLio.Model
         public TaskCompleteStateType? Status { get; set; }
 
         public ScheduleType Type { get; set; }
+
+        public bool? IsFromTask { get; set; }
+
+        public string CoObjectTypeID { get; set; }
+
+        public string CoObjectType { get; set; }
+
+        public string ParentTaskTypeID { get; set; }
+
+        public int? ScheduleLevel { get; set; }
+
+        public string SimpleContent { get; set; }
+
+        public bool? IsSimpleModel { get; set; }
+
+        public float? Longitude { get; set; }
+
+        public float? Latitude { get; set; }
+
+        public float? GpsLongitude { get; set; }
+
+        public float? GpsLatitude { get; set; }
+
+        public string AdressName { get; set; }
+
+        public int? ScheduleStyle { get; set; }
+
+        public int? FormID { get; set; }
+
+        public bool? MobileCanEdit { get; set; }
+
+        public int? TemplateID { get; set; }
+
+        public bool? IsShowContent { get; set; }
+
+        public bool? IsShowResult { get; set; }
+
+        public int? LenContent { get; set; }
     }
 }

@@ -23,5 +23,11 @@ namespace ZalvoLio.Model
 
             }
         }
+
+        public CrmBizObjectType ObjectType { get; set; }
+
+        public string TypeID { get; set; }
+
+        public string Content { get; set; }
     }
 }

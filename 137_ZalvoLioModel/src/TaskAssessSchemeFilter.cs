@@ -14,5 +14,9 @@ namespace ZalvoLio.Model
         public int? PageIndex { get; set; }
 
         public int? PageSize { get; set; }
+
+        public bool? IsPage { get; set; }
+
+        public int TotalCount { get; set; }
     }
 }

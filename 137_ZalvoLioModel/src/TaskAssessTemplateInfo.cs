@@ -26,6 +26,7 @@ namespace ZalvoLio.Model
                 this.Name = reader.ReadString("Name");
                 this.ScoreModeTypeName = reader.ReadString("ScoreModeTypeName");
                 this.WeekPercentage = reader.ReadFloat("WeekPercentage");
+                this.MonthPercentage = reader.ReadFloat("MonthPercentage");
             }
         }
 
@@ -42,5 +43,9 @@ namespace ZalvoLio.Model
         public List<TaskAssessKPIItemInfo> WeekKPIList { get; set; }
 
         public float? WeekPercentage { get; set; }
+
+        public List<TaskAssessKPIItemInfo> MonthKPIList { get; set; }
+
+        public float? MonthPercentage { get; set; }
     }
 }

@@ -62,5 +62,9 @@ namespace ZalvoLio.Model
         周 = 9,
         DayAssess = 10,
         WeekAssess = 11,
+        // 以下名称供 057 的考核评分数据访问层使用（考核项 001001/001002/001003）
+        NormalTask0 = 12,
+        AppraisalTask = 13,
+        WorkingTask = 14,
     }
 }

@@ -21,5 +21,7 @@ namespace ZalvoLio.Model
         MonthPlan = 20,
         WeekPlan = 21,
         DailyAffair = 22,
+        // 以下名称供 057 的考核评分使用（CRM_KpiScore.Flag）
+        KpiScore = 23,
     }
 }

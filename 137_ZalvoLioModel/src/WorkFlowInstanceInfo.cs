@@ -41,6 +41,21 @@ namespace ZalvoLio.Model
 
         public string CoInteruint { get; set; }
 
+        /// <summary>
+        /// 关联的业务对象类型（026 的工作流数据访问层按 CoSysObject 存取）
+        /// </summary>
+        public CrmBizObjectType? CoSysObject { get; set; }
+
+        /// <summary>
+        /// 关联的业务对象编号
+        /// </summary>
+        public string CoSysObjectTypeID { get; set; }
+
+        /// <summary>
+        /// 最后修改时间
+        /// </summary>
+        public DateTime? ModifyDate { get; set; }
+
         public string CreateDate { get; set; }
 
         public string CreatorName { get; set; }

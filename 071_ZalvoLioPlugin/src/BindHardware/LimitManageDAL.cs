@@ -4,6 +4,7 @@ using System.Data.Common;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Plugin.BindHardware
 {

@@ -5,6 +5,7 @@ using ZalvoLio.Common.DataReader;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using static ZalvoLio.Common.Resources.UILang;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Plugin.BindHardware
 {

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using Xunit;
+using ZalvoLio.Business.MyTask;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Model;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// Rules of the my-task part (057) that jobs rest on: what a routine work and a schedule
+    /// template setting must carry before they reach the database.
+    /// </summary>
+    public class MyTaskTests
+    {
+        private static LoginUserInfo User()
+        {
+            return new LoginUserInfo("00001", "tester", false);
+        }
+
+        [Fact]
+        public void A_routine_work_without_subject_is_refused_before_the_insert_and_the_update()
+        {
+            var mgr = new RoutineManager(User());
+
+            var onAdd = Assert.Throws<BusinessException>(() => mgr.Add(new RoutineInfo { Subject = "  " }));
+            var onEdit = Assert.Throws<BusinessException>(() => mgr.Edit(new RoutineInfo { ID = 1, Subject = "" }));
+
+            Assert.Equal("例行工作主题为空。", onAdd.Message);
+            Assert.Equal("例行工作主题为空。", onEdit.Message);
+        }
+
+        [Fact]
+        public void A_routine_work_subject_longer_than_50_characters_is_refused_with_the_limit_in_the_message()
+        {
+            var mgr = new RoutineManager(User());
+
+            var ex = Assert.Throws<BusinessException>(() => mgr.Add(new RoutineInfo { Subject = new string('x', 51) }));
+
+            Assert.Equal("例行工作主题长度不能超过50个字符。", ex.Message);
+        }
+
+        [Fact]
+        public void Removing_an_empty_list_of_routine_works_does_nothing()
+        {
+            new RoutineManager(User()).Remove(new List<int>());
+        }
+
+        [Fact]
+        public void A_schedule_template_setting_without_object_type_details_is_refused()
+        {
+            var mgr = new ScheduleTemplateManager(User());
+
+            var noIds = Assert.Throws<BusinessException>(() => mgr.SetTemplateSetting(1, "t", "d", "s", 0, " ", "1"));
+            var noFlags = Assert.Throws<BusinessException>(() => mgr.SetTemplateSetting(1, "t", "d", "s", 0, "1", null));
+
+            Assert.Equal("对象类型明细数据不正确。", noIds.Message);
+            Assert.Equal("对象类型明细数据不正确。", noFlags.Message);
+        }
+    }
+}
