@@ -171,7 +171,7 @@ namespace ZalvoLio.Business.SystemManage
                 dmDAL.Delete(typeId);
                 //添加日志
                 ZalvoLio.PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo,
-                               LogAction.Deleted, CrmBizObjectType.DepartmentInfo, "部门删除");
+                               LogAction.DelData, CrmBizObjectType.部门, "部门删除");
             }
             catch (CrmCustomException)
             {
