@@ -9,11 +9,11 @@ namespace ZalvoLio.PubBusiness.Message
 {
     public class RemindMessageManager : CrmBllBase
     {
-        private RemindMessageManageDAL DAL { get; set; }
+        private ZalvoLio.DAL.RemindMessageManageDAL DAL { get; set; }
         public RemindMessageManager(LoginUserInfo m_LoginUserInfo)
             : base(m_LoginUserInfo)
         {
-            DAL = new RemindMessageManageDAL();
+            DAL = new ZalvoLio.DAL.RemindMessageManageDAL();
         }
 
         #region 增
@@ -38,7 +38,8 @@ namespace ZalvoLio.PubBusiness.Message
 
                 // The writer is always the current user, and uniqueCheck is passed to the DAL
                 // unchanged.
-                DAL.WriteRemindMessage(base.CurrentUserInfo.TypeID, msg, uniqueCheck);
+                // 123's DAL writes the session user as the creator
+                DAL.WriteRemindMessage(msg, uniqueCheck);
             }
             catch (CrmCustomException ce)
             {
@@ -79,7 +80,8 @@ namespace ZalvoLio.PubBusiness.Message
             try
             {
 
-                DataRow dr = DAL.SelectRemindMessage(type, objectTypeId, isSystem);
+                // system-level definition: 148's RemindManagerDAL query; no file holds an object-level one
+                DataRow dr = isSystem ? new RemindManagerDAL().SelectRemindMessageBySystem(type, objectTypeId, null) : throw new NotSupportedException("object-level reminder lookup");
                 return dr == null ? null : new ObjectRemindMessageInfo(dr);
             }
             catch (CrmCustomException)

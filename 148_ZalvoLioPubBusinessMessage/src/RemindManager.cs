@@ -358,7 +358,7 @@ namespace ZalvoLio.PubBusiness.Message
         /// <param name="objectTypeId"></param>
         /// <param name="flag"></param>
         /// <returns></returns>
-        public ObjectRemindMessageInfo GetRemindMessageBySystem(CrmBizObjectType objectType, string objectTypeId, int? flag)
+        public ObjectRemindMessageInfo GetRemindMessageBySystem(CrmBizObjectType objectType, string objectTypeId, int? flag = null)
         {
             try
             {
@@ -393,7 +393,7 @@ namespace ZalvoLio.PubBusiness.Message
         /// <param name="type"></param>
         /// <param name="typeId"></param>
         /// <param name="flag"></param>
-        public void RemoveRemindMessageByObject(CrmBizObjectType type, string typeId, int? flag)
+        public void RemoveRemindMessageByObject(CrmBizObjectType type, string typeId, int? flag = null)
         {
             try
             {
