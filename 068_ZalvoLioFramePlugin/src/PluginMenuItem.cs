@@ -132,6 +132,10 @@ namespace ZalvoLio.Frame.Plugin
         /// 流程管理
         /// </summary>
         FlowManager,
+        /// <summary>
+        /// 系统设置
+        /// </summary>
+        Setting,
     }
 
     /// <summary>
@@ -146,7 +150,11 @@ namespace ZalvoLio.Frame.Plugin
         /// <summary>
         /// 状态栏按钮
         /// </summary>
-        StatusBarButton
+        StatusBarButton,
+        /// <summary>
+        /// 纯文字菜单项
+        /// </summary>
+        Item
     }
 
 

@@ -590,7 +590,7 @@ namespace ZalvoLio.Business.BBS
                                     ZalvoLio.PubBusiness.CommonBusiness.FavoriteManageDAL favDAL = new ZalvoLio.PubBusiness.CommonBusiness.FavoriteManageDAL();
                                     topicList.OrderBy(p => p.Id).ToList().ForEach(item =>
                                     {
-                                        coDAL.DeleteBatchCoObjectRelation(CoObjectDirection.BothDirection, CrmBizObjectType.BBSCategory, item.TypeID);
+                                        coDAL.DeleteBatchCoObjectRelation(CoObjectDirection.Both, CrmBizObjectType.BBSCategory, item.TypeID);
                                         favDAL.DeleteBatchFavoriteByObject(CrmBizObjectType.BBSCategory, item.TypeID);
                                     });
                                 }

@@ -304,7 +304,7 @@ namespace ZalvoLio.Business.BBS
                 else
                 {
                     new FullIndexManager(base.CurrentUserInfo).Remove(CrmBizObjectType.Bbs, typeId);
-                    MessageManager.Instance.Remove(MessageSourceType.BBS_TOPIC, typeId);
+                    MessageManager.Instance.Remove(MessageSourceType.BBS, typeId);
                 }
             }
             catch (CrmCustomException)
@@ -331,31 +331,31 @@ namespace ZalvoLio.Business.BBS
             {
                 // Each operation type has an on/off pair. Collect, Follow and Subscribe write
                 // their own tables. Every other type is a flag column handled by DAL.TopicSetting.
-                if (type == BbsTopicOperationType.IsCollect && isOp)
+                if (type == BbsTopicOperationType.Favorite && isOp)
                 {
                     FavoriteManageDAL dal = new FavoriteManageDAL();
                     dal.InsertFavorite(CurrentUserInfo.TypeID, FavoriteType.Bbs, typeId);
                 }
-                else if (type == BbsTopicOperationType.IsCollect && (!isOp))
+                else if (type == BbsTopicOperationType.Favorite && (!isOp))
                 {
                     FavoriteManageDAL dal = new FavoriteManageDAL();
                     dal.DeleteBatchFavoriteByObject(CrmBizObjectType.Bbs, typeId);
                 }
-                else if (type == BbsTopicOperationType.IsFollow && isOp)
+                else if (type == BbsTopicOperationType.Concern && isOp)
                 {
                     BasicObjectManagerDAL dal = new BasicObjectManagerDAL();
                     dal.InsertConcern(CurrentUserInfo.TypeID, CrmBizObjectType.Bbs, typeId);
                 }
-                else if (type == BbsTopicOperationType.IsFollow && (!isOp))
+                else if (type == BbsTopicOperationType.Concern && (!isOp))
                 {
                     BasicObjectManagerDAL dal = new BasicObjectManagerDAL();
                     dal.DeleteConcern(CurrentUserInfo.TypeID, CrmBizObjectType.Bbs, typeId);
                 }
-                else if (type == BbsTopicOperationType.IsSubscribe && isOp)
+                else if (type == BbsTopicOperationType.Subscription && isOp)
                 {
                     DAL.InsertSubscribe(CurrentUserInfo.TypeID, typeId);
                 }
-                else if (type == BbsTopicOperationType.IsSubscribe && (!isOp))
+                else if (type == BbsTopicOperationType.Subscription && (!isOp))
                 {
                     DAL.DeleteSubscribe(CurrentUserInfo.TypeID, typeId);
                 }
@@ -366,9 +366,9 @@ namespace ZalvoLio.Business.BBS
                     DAL.TopicSetting(typeId, isOp, type);
 
                     //文章最佳类型加积分处理
-                    if (type == BbsTopicOperationType.BestStatus)
+                    if (type == BbsTopicOperationType.Essence)
                     {
-                        IntegralAction integralAction = IntegralAction.Settings;
+                        IntegralAction integralAction = IntegralAction.BBS_SetTopicElite;
                         // Best-status points go to the topic's creator, not to the user who sets
                         // the flag, and only when the topic's column has isIntegral enabled.
                         // Clearing the flag takes the same points back.
@@ -425,7 +425,7 @@ namespace ZalvoLio.Business.BBS
                 this.InitTopicInfo(newInfo);
 
                 // Every new topic starts as CheckUnLocked, whatever status the caller supplied.
-                newInfo.Status = CheckStateTypeDBMap.ToDBString(CheckStateType.CheckUnLocked);
+                newInfo.Status = CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore);
                 //初始化送审状态
                 if (newInfo.SendType == null)
                     newInfo.SendType = SendStatusType.Nomal;
@@ -478,8 +478,8 @@ namespace ZalvoLio.Business.BBS
                     // rows through SetDetailValues.
                     subtbXML = subtbXML ?? new List<string>();
                     var formValueMgr = new FormValueManager(base.CurrentUserInfo);
-                    int formValueKey = formValueMgr.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.NormalForm, formValue);
-                    formValueMgr.SetDetailValues(newInfo.FormId.Value, formValueKey, newInfo.TypeID, FormDataType.NormalForm, subtbXML.ToArray());
+                    int formValueKey = formValueMgr.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.BBS, formValue);
+                    formValueMgr.SetDetailValues(newInfo.FormId.Value, formValueKey, newInfo.TypeID, FormDataType.BBS, subtbXML.ToArray());
                 }
                 List<string> lstReceiver = new List<string>();
                 //处理通知到用户的信息
@@ -606,7 +606,7 @@ namespace ZalvoLio.Business.BBS
                                 SenderTypeID = "0000000000",
                                 BeginSendTime = DateTime.Now,
                                 IsRead = false,
-                                SourceType = MessageSourceType.BBS_TOPIC,
+                                SourceType = MessageSourceType.BBS,
                                 SourceTypeID = newInfo.TypeID,
                                 Subject = newInfo.Subject
                             }, null, lstReceiverBbs, false, false);
@@ -721,7 +721,7 @@ namespace ZalvoLio.Business.BBS
                             SenderTypeID = "0000000000",
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.BBS_REPLY,
+                            SourceType = MessageSourceType.BBSReplay,
                             SourceTypeID = newInfo.TypeID,
                             Subject = newInfo.Subject
                         }, null, lstReceiverBbs, false, false);
@@ -800,7 +800,7 @@ namespace ZalvoLio.Business.BBS
             // OrderOfSign holds the numeric value of a CheckMethodType. Blank means
             // HqqyMinePrecedence. A non-numeric value throws FormatException, which callers see as
             // ProgramException.
-            newInfo.CheckType = string.IsNullOrWhiteSpace(newInfo.OrderOfSign) ? CheckMethodType.HqqyMinePrecedence : (CheckMethodType)(Convert.ToInt32(newInfo.OrderOfSign));
+            newInfo.CheckType = string.IsNullOrWhiteSpace(newInfo.OrderOfSign) ? CheckMethodType.Sequence : (CheckMethodType)(Convert.ToInt32(newInfo.OrderOfSign));
             // The derived texts are rebuilt from the final Description and marked cleaned, so
             // readers never re-derive them for new or edited topics.
             newInfo.ClearHtmlAbstract = StringExt.ClearHtml(newInfo.Description);
@@ -848,8 +848,8 @@ namespace ZalvoLio.Business.BBS
                         }
 
                         var formValueManager = new FormValueManager(base.CurrentUserInfo);
-                        int formValueKey = formValueManager.SetValue(newInfo.ReplyFormId.Value, newInfo.TypeID, FormDataType.NormalForm, formValue);
-                        formValueManager.SetDetailValues(newInfo.ReplyFormId.Value, formValueKey, newInfo.TypeID, FormDataType.NormalForm, sbtbXML.ToArray());
+                        int formValueKey = formValueManager.SetValue(newInfo.ReplyFormId.Value, newInfo.TypeID, FormDataType.BBS, formValue);
+                        formValueManager.SetDetailValues(newInfo.ReplyFormId.Value, formValueKey, newInfo.TypeID, FormDataType.BBS, sbtbXML.ToArray());
                     }
                 }
                 else //编辑文章
@@ -862,8 +862,8 @@ namespace ZalvoLio.Business.BBS
                         }
 
                         var formValueManager = new FormValueManager(base.CurrentUserInfo);
-                        int formValueKey = formValueManager.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.NormalForm, formValue);
-                        formValueManager.SetDetailValues(newInfo.FormId.Value, formValueKey, newInfo.TypeID, FormDataType.NormalForm, sbtbXML.ToArray());
+                        int formValueKey = formValueManager.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.BBS, formValue);
+                        formValueManager.SetDetailValues(newInfo.FormId.Value, formValueKey, newInfo.TypeID, FormDataType.BBS, sbtbXML.ToArray());
                     }
                 }
 
@@ -922,7 +922,7 @@ namespace ZalvoLio.Business.BBS
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.BBS_TOPIC,
+                        SourceType = MessageSourceType.BBS,
                         SourceTypeID = newInfo.TypeID,
                         Subject = newInfo.Subject
                     }, null, lstReceiver, false, false);
@@ -1368,23 +1368,23 @@ namespace ZalvoLio.Business.BBS
                     IntegralManager integralMgr = new IntegralManager(CurrentUserInfo);
                     string employeeId = newItem.CreatorTypeID;
 
-                    IntegralAction integralAction = IntegralAction.StarLevelFive;
+                    IntegralAction integralAction = IntegralAction.BBS_FourDotFiveToFiveStar;
 
                     if (starNum == 3 || starNum == 3.5f)
                     {
-                        integralAction = IntegralAction.StarLevelThree;
+                        integralAction = IntegralAction.BBS_ThreeToThreeDotFiveStar;
                     }
                     else if (starNum == 3.5f || starNum == 4)
                     {
-                        integralAction = IntegralAction.StarLevelFour;
+                        integralAction = IntegralAction.BBS_ThreeDotFiveToFourStar;
                     }
                     else if (starNum == 4 || starNum == 4.5f)
                     {
-                        integralAction = IntegralAction.StarLevelFour_Five;
+                        integralAction = IntegralAction.BBS_FourToFourDotFiveStar;
                     }
                     else if (starNum == 5)
                     {
-                        integralAction = IntegralAction.StarLevelFive;
+                        integralAction = IntegralAction.BBS_FourDotFiveToFiveStar;
                     }
                     else
                     {
@@ -1401,10 +1401,10 @@ namespace ZalvoLio.Business.BBS
                     // Every rating is stored under StarLevelFour whatever star count was given.
                     // GetRateAverage reads the same key, so both must use the same action for the
                     // average to include it.
-                    integralMgr.IntegralRecordAdd(base.CurrentUserInfo.TypeID, IntegralAction.StarLevelFour, CrmBizObjectType.Bbs, topicId, starNum);
+                    integralMgr.IntegralRecordAdd(base.CurrentUserInfo.TypeID, IntegralAction.BBS_ThreeDotFiveToFourStar, CrmBizObjectType.Bbs, topicId, starNum);
                     // The topic's stored star level is the average of all recorded ratings, not
                     // the latest one. Example: ratings 3 and 5 store 4.
-                    DAL.SetStarLevel(topicId, integralMgr.GetRateAverage(IntegralAction.StarLevelFour, CrmBizObjectType.Bbs, topicId));
+                    DAL.SetStarLevel(topicId, integralMgr.GetRateAverage(IntegralAction.BBS_ThreeDotFiveToFourStar, CrmBizObjectType.Bbs, topicId));
                 }
             }
             catch (CrmCustomException)
@@ -1825,12 +1825,12 @@ namespace ZalvoLio.Business.BBS
                 return;
             CrmImMessageInfo msgInfo = new CrmImMessageInfo()
             {
-                MsgType = MessageType.Commom,
+                MsgType = MessageType.Normal,
                 SenderName = base.CurrentUserInfo.Name,
                 SenderTypeID = base.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BBS_CHECK,
+                SourceType = MessageSourceType.BBSAudit,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lst = new List<string>(); 
@@ -1842,7 +1842,7 @@ namespace ZalvoLio.Business.BBS
                     lst.Clear();
                     // With sequential checking, approval passes the request on to the next checker
                     // returned by SelectNextCheck. Other check methods send no further request.
-                    if (bbsInfo.CheckType == CheckMethodType.HqqyMinePrecedence)
+                    if (bbsInfo.CheckType == CheckMethodType.Sequence)
                     {
                         var dept = new BBsTopicManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dept != null && dept.Rows.Count > 0)
@@ -1944,7 +1944,7 @@ namespace ZalvoLio.Business.BBS
                     lst.Clear();
                     // "Cancel" (ignore) still moves a sequential check on to the next checker, the
                     // same as approval.
-                    if (bbsInfo.CheckType == CheckMethodType.HqqyMinePrecedence)
+                    if (bbsInfo.CheckType == CheckMethodType.Sequence)
                     {
                         var dept = new BBsTopicManagerDAL().SelectNextCheck(fe.CoObjectID);
                         if (dept != null && dept.Rows.Count > 0)
@@ -2003,12 +2003,12 @@ namespace ZalvoLio.Business.BBS
                 return;
             CrmImMessageInfo msgInfo = new CrmImMessageInfo()
             { 
-                MsgType = MessageType.Commom,
+                MsgType = MessageType.Normal,
                 SenderName = base.CurrentUserInfo.Name,
                 SenderTypeID = base.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BBS_CHECK,
+                SourceType = MessageSourceType.BBSAudit,
                 SourceTypeID = fe.CoObjectID
             };
             List<string> lst = new List<string>(); 
@@ -2063,12 +2063,12 @@ namespace ZalvoLio.Business.BBS
         {
             CrmImMessageInfo imMessageInfo = new CrmImMessageInfo()
             {
-                MsgType = MessageType.Commom,
+                MsgType = MessageType.Normal,
                 SenderName = base.CurrentUserInfo.Name,
                 SenderTypeID = base.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BBS_CHECK,
+                SourceType = MessageSourceType.BBSAudit,
                 SourceTypeID = info != null ? info.TypeID : null
             };
             // Nothing is sent when info is null or the receiver list is null or empty. msgResult
@@ -2095,12 +2095,12 @@ namespace ZalvoLio.Business.BBS
         {
             CrmImMessageInfo imMessageInfo = new CrmImMessageInfo()
             {
-                MsgType = MessageType.Commom,
+                MsgType = MessageType.Normal,
                 SenderName = base.CurrentUserInfo.Name,
                 SenderTypeID = base.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.BBS_CHECK,
+                SourceType = MessageSourceType.BBSAudit,
                 SourceTypeID = info != null ? info.TypeID : null
             };
             if (info != null && lst != null && lst.Count > 0)
@@ -2243,7 +2243,7 @@ namespace ZalvoLio.Business.BBS
             {
                 DataTable dt = DAL.SelectReplyView(employeeTypeId, columnTypeId);
                 if (dt == null || dt.Rows.Count == 0)
-                    return ViewRightType.NoView;
+                    return ViewRightType.None;
                 // The first cell must hold an integer value of ViewRightType. No rows means
                 // NoView.
                 return (ViewRightType)dt.Rows[0][0];
@@ -2268,7 +2268,7 @@ namespace ZalvoLio.Business.BBS
         {
             AnnexManager annexMgr = new AnnexManager(user);
             AnnexFilter filter = new AnnexFilter();
-            filter.CobjectType = CrmBizObjectType.EmployeeHead;
+            filter.CobjectType = CrmBizObjectType.EmployeePhoto;
 
             Dictionary<string, string> dicEmpFilePath = new Dictionary<string, string>();//员工附件路径字典表
             foreach (var item in items)

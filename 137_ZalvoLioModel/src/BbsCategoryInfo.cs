@@ -42,6 +42,9 @@ namespace ZalvoLio.Model
                 this.ParentTypeID = reader.ReadString("ParentTypeID");
                 this.TypeID = reader.ReadString("TypeID");
                 this.isIntegral = reader.ReadBool("isIntegral") ?? false;
+                this.IsEssenceColumn = reader.ReadBool("IsEssenceColumn") ?? false;
+                this.NeedAudit = reader.ReadBool("NeedAudit") ?? false;
+                this.ReplyFormId = reader.ReadInt("ReplyFormId");
             }
         }
 
@@ -96,5 +99,20 @@ namespace ZalvoLio.Model
         /// 栏目接收人列表(人员或岗位)
         /// </summary>
         public System.Collections.Generic.List<BbsRangeInfo> ReceiverList { get; set; }
+
+        /// <summary>
+        /// 精华版栏目
+        /// </summary>
+        public bool IsEssenceColumn { get; set; }
+
+        /// <summary>
+        /// 栏目文章需要审核
+        /// </summary>
+        public bool NeedAudit { get; set; }
+
+        /// <summary>
+        /// 栏目回复表单
+        /// </summary>
+        public int? ReplyFormId { get; set; }
     }
 }

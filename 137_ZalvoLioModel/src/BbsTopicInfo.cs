@@ -51,6 +51,40 @@ namespace ZalvoLio.Model
                 this.Subscribe = reader.ReadBool("Subscribe") ?? false;
                 this.TypeID = reader.ReadString("TypeID");
                 this.WayOfSendMessage = reader.ReadString("WayOfSendMessage");
+                // 以下为 111 论坛与 080 小区圈的 SQL 返回的列
+                this.Id = reader.ReadInt("ID");
+                this.ModifyDate = reader.ReadDateTime("ModifyDate");
+                this.Important = reader.ReadBool("Important") ?? false;
+                this.NeedAudit = reader.ReadBool("NeedAudit") ?? false;
+                this.ColumnMaster = reader.ReadString("ColumnMaster");
+                this.Right = reader.ReadString("Right");
+                this.IsShowAuthor = reader.ReadInt("IsShowAuthor");
+                this.ReplyFormId = reader.ReadInt("ReplyFormId");
+                this.ClearHtmlAbstract = reader.ReadString("ClearHtmlAbstract");
+                this.MobileDescription = reader.ReadString("MobileDescription");
+                this.MobilePostData = reader.ReadInt("MobilePostData");
+                this.DataCleaningOk = reader.ReadInt("DataCleaningOk");
+                this.UseOfficeControl = reader.ReadBool("UseOfficeControl") ?? false;
+                this.SortOrder = reader.ReadInt("SortOrder");
+                this.Address = reader.ReadString("Address");
+                this.Longitude = reader.ReadDecimal("Longitude");
+                this.Latitude = reader.ReadDecimal("Latitude");
+                this.GpsLongitude = reader.ReadDecimal("GpsLongitude");
+                this.GpsLatitude = reader.ReadDecimal("GpsLatitude");
+                this.ReplyParentCreatorTypeID = reader.ReadString("ReplyParentCreatorTypeID");
+                this.DogNumber = reader.ReadString("DogNum");
+                this.IsElite = reader.ReadInt("Level");
+                this.TodayRelayCount = reader.ReadInt("TodayNumber");
+                this.AnnexCount = reader.ReadInt("AnnexNumber");
+                this.ReplayCount = reader.ReadInt("ReplyNumber");
+                this.PraiseCount = reader.ReadInt("PraiseNumber");
+                this.ClickCount = reader.ReadInt("ClickNumber");
+                int? sendType = reader.ReadInt("SendType");
+                if (sendType.HasValue) this.SendType = (SendStatusType)sendType.Value;
+                int? circleType = reader.ReadInt("CircleType");
+                if (circleType.HasValue) this.CircleType = (CircleStatusType)circleType.Value;
+                int? approveStatus = reader.ReadInt("ApproveStatus");
+                if (approveStatus.HasValue) this.ApproveStatus = (ApproveStatusType)approveStatus.Value;
             }
         }
 
@@ -113,5 +147,129 @@ namespace ZalvoLio.Model
         public string TypeID { get; set; }
 
         public string WayOfSendMessage { get; set; }
+
+        // 以下成员供 111 论坛（BBsTopicManager/BbsTopicManagerDAL）与 080 小区圈使用
+
+        /// <summary>
+        /// 创建人Id（111 的写法，同 CreatorTypeId）
+        /// </summary>
+        public string CreatorTypeID { get { return CreatorTypeId; } set { CreatorTypeId = value; } }
+
+        /// <summary>
+        /// 自增号（crm_bbs.ID，新增时由存储过程输出）
+        /// </summary>
+        public int? Id { get; set; }
+
+        public DateTime? ModifyDate { get; set; }
+
+        /// <summary>
+        /// 重要文章
+        /// </summary>
+        public bool Important { get; set; }
+
+        /// <summary>
+        /// 需要审核
+        /// </summary>
+        public bool NeedAudit { get; set; }
+
+        /// <summary>
+        /// 审核方式（OrderOfSign 列）
+        /// </summary>
+        public CheckMethodType? CheckType { get; set; }
+
+        /// <summary>
+        /// 审核状态（Status 列）
+        /// </summary>
+        public CheckStateType? CheckStatus { get; set; }
+
+        /// <summary>
+        /// 栏目版主
+        /// </summary>
+        public string ColumnMaster { get; set; }
+
+        /// <summary>
+        /// 栏目权限串（第12位为回复权限）
+        /// </summary>
+        public string Right { get; set; }
+
+        /// <summary>
+        /// 显示作者（1 显示）
+        /// </summary>
+        public int? IsShowAuthor { get; set; }
+
+        public bool ShowAuthor { get; set; }
+
+        public bool EnableReply { get; set; }
+
+        /// <summary>
+        /// 回复表单
+        /// </summary>
+        public int? ReplyFormId { get; set; }
+
+        public string ClearHtmlAbstract { get; set; }
+
+        public string MobileDescription { get; set; }
+
+        /// <summary>
+        /// 1 表示来自手机
+        /// </summary>
+        public int? MobilePostData { get; set; }
+
+        /// <summary>
+        /// 数据清洗完成（1 已完成）
+        /// </summary>
+        public int? DataCleaningOk { get; set; }
+
+        public bool UseOfficeControl { get; set; }
+
+        public int? SortOrder { get; set; }
+
+        public string Address { get; set; }
+
+        public decimal? Longitude { get; set; }
+
+        public decimal? Latitude { get; set; }
+
+        public decimal? GpsLongitude { get; set; }
+
+        public decimal? GpsLatitude { get; set; }
+
+        public string ReplyParentCreatorTypeID { get; set; }
+
+        /// <summary>
+        /// 加密狗号（DogNum 列）
+        /// </summary>
+        public string DogNumber { get; set; }
+
+        /// <summary>
+        /// 精华（Level 列）
+        /// </summary>
+        public int? IsElite { get; set; }
+
+        public int? TodayRelayCount { get; set; }
+
+        public int? AnnexCount { get; set; }
+
+        public int? ReplayCount { get; set; }
+
+        public int? PraiseCount { get; set; }
+
+        public int? ClickCount { get; set; }
+
+        /// <summary>
+        /// 作者头像路径
+        /// </summary>
+        public string HeadPicture { get; set; }
+
+        /// <summary>
+        /// 小区圈可见人员类型
+        /// </summary>
+        public List<string> CircleStyle { get; set; }
+
+        public SendStatusType? SendType { get; set; }
+
+        public CircleStatusType? CircleType { get; set; }
+
+        public ApproveStatusType? ApproveStatus { get; set; }
     }
 }

@@ -115,6 +115,8 @@ namespace ZalvoLio.Model
     {
         NotApprove = 0,
         PassApprove = 1,
+        // 以下名称供 111 的论坛文章使用：新文章的初始仅申请状态（已申请）
+        Appried = 2,
     }
 
     /// <summary>
@@ -404,6 +406,8 @@ namespace ZalvoLio.Model
         ALL = 0,
         SELF = 1,
         EmployType = 2,
+        // 以下名称供 111 的论坛文章使用：新文章的初始流转状态
+        Initialization = 3,
     }
 
     public enum ClassificationType

@@ -1920,6 +1920,8 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         SetEssens = 9,
         SetScoreLevel = 10,
+        // 以下名称供 111 的论坛评分使用：不加积分（不记入积分记录）
+        None = 11,
     }
 
     public enum InterunitDelFlagType
@@ -2236,7 +2238,10 @@ namespace ZalvoLio.Model
     public enum SendStatusType
     {
         INSIDE = 1,
-        OUTSIDE = 2
+        OUTSIDE = 2,
+        // 以下名称供 111 的论坛文章使用：送审状态，普通发文 / 申请送审（不走栏目审核）
+        Nomal = 3,
+        Appry = 4
     }
 
     /// <summary>

@@ -22,9 +22,9 @@ namespace ZalvoLio.Plugin.PublicPoolManage
              {
                   Caption   ="客户公共池",
                   Action=string.Empty,
-                MenuTopParent= Frame.Plugin.MenuTopObject.市场营销,
+                MenuTopParent= Frame.Plugin.MenuTopObject.ActivityManager,
                            Offset=0,
-                           Shape=MenuShape.纯文字菜单项,
+                           Shape=MenuShape.Item,
                   SubMenu=new List<PluginMenuItem>
                    {
                         new PluginMenuItem  {   Caption="公共池参数",Action="/ParameterSettingIndex/",

@@ -11,7 +11,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.PubBusiness.TreeManage;
-using ZalvoLio.Common.Constant;
 
 namespace ZalvoLio.Plugin.PublicPoolManage.AppCode.DAL
 {

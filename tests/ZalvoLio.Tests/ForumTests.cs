@@ -1,0 +1,79 @@
+using System;
+using System.Data;
+using Xunit;
+using ZalvoLio.Business.BBS;
+using ZalvoLio.Common.Web;
+using ZalvoLio.Model;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// Forum (111) rules that jobs rest on: the topic serial number, the reply list read from
+    /// SelectReplyEmployee, and a cleaned topic never going back to the database for its texts.
+    /// </summary>
+    public class ForumTests
+    {
+        private static LoginUserInfo User()
+        {
+            return new LoginUserInfo("E0000012345", "tester", false);
+        }
+
+        [Fact]
+        public void A_topic_serial_number_is_OA_the_last_five_of_the_user_id_and_today_cut_to_30()
+        {
+            string serial = new BBsTopicManager(User()).GetSerialNumber();
+
+            Assert.Equal(30, serial.Length);
+            Assert.StartsWith("OA-12345-" + DateTime.Now.ToString("yyyy-MM-dd"), serial);
+        }
+
+        [Fact]
+        public void The_reply_list_tells_who_replied_from_the_reply_flag_the_query_returns()
+        {
+            // SelectReplyEmployee returns employeeTypeId, reply (0 notified only, 1 replied) and
+            // employeeName.
+            var table = new DataTable();
+            table.Columns.Add("employeeTypeId", typeof(string));
+            table.Columns.Add("reply", typeof(int));
+            table.Columns.Add("employeeName", typeof(string));
+            table.Rows.Add("E01", 1, "张三");
+            table.Rows.Add("E02", 0, "李四");
+
+            var replied = new ReplyInfo(table.Rows[0]);
+            var notified = new ReplyInfo(table.Rows[1]);
+
+            Assert.Equal("E01", replied.EmployeeTypeID);
+            Assert.Equal("张三", replied.EmployeeName);
+            Assert.True(replied.Reply);
+            Assert.False(notified.Reply);
+        }
+
+        [Fact]
+        public void A_cleaned_topic_with_its_texts_keeps_them_without_reading_the_database()
+        {
+            var topic = new BbsTopicInfo
+            {
+                TypeID = "T01",
+                DataCleaningOk = 1,
+                Description = "<p>正文</p>",
+                ClearHtmlAbstract = "正文",
+                MobileDescription = "正文",
+            };
+
+            // No database is reachable here, so a read would throw.
+            new BBsTopicManager(User()).GetAbstractAndMobileDescption(topic);
+
+            Assert.Equal("<p>正文</p>", topic.Description);
+            Assert.Equal("正文", topic.ClearHtmlAbstract);
+            Assert.Equal("正文", topic.MobileDescription);
+        }
+
+        [Fact]
+        public void Text_without_an_emotion_code_is_shown_as_written()
+        {
+            Assert.Null(EmotionResource.Txt2EmotionImg(null));
+            Assert.Equal("", EmotionResource.Txt2EmotionImg(""));
+            Assert.Equal("你好 :)", EmotionResource.Txt2EmotionImg("你好 :)"));
+        }
+    }
+}
