@@ -610,7 +610,7 @@ namespace ZalvoLio.Business.Flow
                     // instead of returning null.
                     ContractDetail contractInfo = new ContractDetail(dataTable.Rows[0]);
                     int templeteID = new ContractTemplateManager(this.CurrentUserInfo).GetDefaultTemplate(CrmBizObjectType.Contract).TempletID;
-                    contractInfo.DynamicPropertys = new FormValueManager(CurrentUserInfo).GetValue(FormFieldType.Contract, templeteID, typeId, FormDataType.ContentText);
+                    contractInfo.DynamicPropertys = new FormValueManager(CurrentUserInfo).GetValue(FormFieldType.ContractField, templeteID, typeId, FormDataType.Contract);
 
                     List<ContractGatherDateInfo> list = new List<ContractGatherDateInfo>();
                     foreach (DataRow row in Dal.GetCoGatherDate(typeId).Rows)
@@ -716,7 +716,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.SystemMsg,
+                        MsgType = MessageType.System,
                         Content = CurrentUserInfo.Name + " 对合同【 " + info.Subject + " 】写了新的批注："+Content+"『[RESLINK:查看详情|"+CoObjectTypeId+"|"+(int)CrmBizObjectType.Contract+"]』",
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
@@ -755,7 +755,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     AfterAddContractComnentSendMsg(model.CoObjectTypeId, model.Content,wxmessageinfo);
                 }
-                else if (model.CoObjectType == CrmBizObjectType.ContractImplement)
+                else if (model.CoObjectType == CrmBizObjectType.ContractExec)
                 {
                     AfterAddContractExeComnentSendMsg(model.CoObjectTypeId, model.Content, wxmessageinfo);
                 }
@@ -787,13 +787,13 @@ namespace ZalvoLio.Business.Flow
                 toContactLst.Add(record.CreatorTypeID);
                 MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo()
                 {
-                    MsgType = MessageType.SystemMsg,
+                    MsgType = MessageType.System,
                     Content = "合同【 " + info.Subject + " 】的执行，有了新的批注：" + Content + "『[RESLINK:查看详情|" + info.TypeID + "|" + (int)CrmBizObjectType.Contract + "]』",
                     SenderName = "管理员",
                     SenderTypeID = "0000000000",
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.ContractExeComment,
+                    SourceType = MessageSourceType.ContractRecordPostil,
                     SourceTypeID = info.TypeID,
                     Subject = info.Subject
                 }, null, toContactLst);
@@ -985,7 +985,7 @@ namespace ZalvoLio.Business.Flow
                     // Custom form values are stored after the insert because they are keyed on the
                     // TypeID the insert just produced.
                     int templeteID = new ContractTemplateManager(this.CurrentUserInfo).GetDefaultTemplate(CrmBizObjectType.Contract).TempletID;
-                    new FormValueManager(CurrentUserInfo).SetValue(FormFieldType.Contract, templeteID, model.TypeID, FormDataType.ContentText, model.DynamicPropertys);
+                    new FormValueManager(CurrentUserInfo).SetValue(FormFieldType.ContractField, templeteID, model.TypeID, FormDataType.Contract, model.DynamicPropertys);
 
                     //新建成功日志记录
                     try
@@ -1005,7 +1005,7 @@ namespace ZalvoLio.Business.Flow
                     {
                         contractRelationBLL.InsertCoObjectRelation(
                             CurrentUserInfo.TypeID,
-                            CoObjectDirection.One,
+                            CoObjectDirection.BToA,
                             CrmBizObjectType.Customer,
                             model.CoInterunit_TypeID,
                             CrmBizObjectType.Contract,
@@ -1019,7 +1019,7 @@ namespace ZalvoLio.Business.Flow
                     // already created from CoInterunit_TypeID above.
                     if (crmObjectA.HasValue && !string.IsNullOrEmpty(strObjectATypeId) && crmObjectA.Value != CrmBizObjectType.Customer)
                     {
-                        contractRelationBLL.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.One,
+                        contractRelationBLL.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.BToA,
                         crmObjectA.Value, strObjectATypeId,
                         CrmBizObjectType.Contract, model.TypeID, 0, "", coObjectOP);
                     }
@@ -1101,7 +1101,7 @@ namespace ZalvoLio.Business.Flow
                     }
 
                     int templeteID = new ContractTemplateManager(this.CurrentUserInfo).GetDefaultTemplate(CrmBizObjectType.Contract).TempletID;
-                    new FormValueManager(CurrentUserInfo).SetValue(FormFieldType.Contract, templeteID, model.TypeID, FormDataType.ContentText, model.DynamicPropertys);
+                    new FormValueManager(CurrentUserInfo).SetValue(FormFieldType.ContractField, templeteID, model.TypeID, FormDataType.Contract, model.DynamicPropertys);
 
                     //编辑成功日志记录
                     LogInfoManager.Singleton.AddLog(
@@ -1138,13 +1138,13 @@ namespace ZalvoLio.Business.Flow
                             model.TypeID,
                             CrmBizObjectType.Customer,
                             originalInterunitID,
-                            CoObjectDirection.One);
+                            CoObjectDirection.BToA);
 
                         if (!string.IsNullOrEmpty(model.CoInterunit_TypeID))
                         {
                             bomBLL.InsertCoObjectRelation(
                                 CurrentUserInfo.TypeID,
-                                CoObjectDirection.One,
+                                CoObjectDirection.BToA,
                                 CrmBizObjectType.Contract,
                                 model.TypeID,
                                 CrmBizObjectType.Customer,
@@ -1198,7 +1198,7 @@ namespace ZalvoLio.Business.Flow
                             MainCoObjectTypeID = model.TypeID,
                             ObjectType = (RemindMessageType)RemindMessageType.OtherSysAutoRemind,
                             RemindReceiverLst = CurrentUserInfo.TypeID + (CurrentUserInfo.TypeID != model.SignEmployeeID ? "," + model.SignEmployeeID : string.Empty),
-                            RemindSubject = "收款提醒：【合同 " + model.Subject + "】设定于" + info.DateValue.ToShortDateString() + "交付第" + index + "次收款。",
+                            RemindSubject = "收款提醒：【合同 " + model.Subject + "】设定于" + info.DateValue.Value.ToShortDateString() + "交付第" + index + "次收款。",
                             RemindDescription = "收款提醒。",
                             RemindCreatorTypeID = CurrentUserInfo.TypeID,
                             RemindCreateDate = DateTime.Now,
@@ -1303,7 +1303,7 @@ namespace ZalvoLio.Business.Flow
 
                         //删除关注人
                         objectBasicDataBll.DeleteConcern(CurrentUserInfo.TypeID, CrmBizObjectType.Contract, typeId);
-                        objectBasicDataBll.DeleteBatchCoObjectRelation(CoObjectDirection.One, CrmBizObjectType.Contract, typeId);
+                        objectBasicDataBll.DeleteBatchCoObjectRelation(CoObjectDirection.BToA, CrmBizObjectType.Contract, typeId);
 
                         annexBLL.DelAll( CrmBizObjectType.Contract, typeId);
                         //批量删除商品
@@ -1716,7 +1716,7 @@ namespace ZalvoLio.Business.Flow
                     var subjectInfo = info.GetType();
                     DataRow row = dataTable.NewRow();
 
-                    var CustomerDictonary = FormValueManager.GetValue(FormFieldType.Contract, templeteID, info.TypeID, FormDataType.ContentText);
+                    var CustomerDictonary = FormValueManager.GetValue(FormFieldType.ContractField, templeteID, info.TypeID, FormDataType.Contract);
 
 
                     foreach (string coColumns in ColumnNames)
@@ -1934,7 +1934,7 @@ namespace ZalvoLio.Business.Flow
 
                 var subjectInfo = info.GetType();
                 FormValueManager FormValueManager = new FormValueManager(CurrentUserInfo);
-                var CustomerDictonary = FormValueManager.GetValue(FormFieldType.Contract, templeteID, info.TypeID, FormDataType.ContentText);
+                var CustomerDictonary = FormValueManager.GetValue(FormFieldType.ContractField, templeteID, info.TypeID, FormDataType.Contract);
 
                 foreach (string coColumns in ColumnName)
                 {
@@ -2395,7 +2395,7 @@ namespace ZalvoLio.Business.Flow
                 }
                 // Without bit 1024 in the user's contract operation rights, fields marked
                 // IsSecrecy == 1 are removed from the list.
-                if (((int)new RightManager(CurrentUserInfo).GetOperationRight(RightModuleOpType.Contract, "") & 1024) == 0)
+                if (((int)new RightManager(CurrentUserInfo).GetOperationRight(RightModuleOpType.ContractOper, "") & 1024) == 0)
                 {
                     list.RemoveAll(item => item.IsSecrecy == 1);
                 }

@@ -345,7 +345,7 @@ namespace ZalvoLio.Business.Flow
 
                     // In item mode the first item's fee type and its name become the claim's
                     // StyleID and StyleName, taken in the order SelectFeeItems returns.
-                    if (feeItem.EditMethod == FeeInputFormat.ItemMode && feeItem.Items.Count > 0)
+                    if (feeItem.EditMethod == FeeInputFormat.规范 && feeItem.Items.Count > 0)
                     {
                         feeItem.StyleID = feeItem.Items[0].FeeType;
                         feeItem.StyleName = feeItem.Items[0].FeeTypeName;
@@ -393,7 +393,7 @@ namespace ZalvoLio.Business.Flow
                         feeItem.Items.Add(new FeeItemInfo(itemRow));
                     }
 
-                    if (feeItem.EditMethod == FeeInputFormat.ItemMode && feeItem.Items.Count > 0)
+                    if (feeItem.EditMethod == FeeInputFormat.规范 && feeItem.Items.Count > 0)
                     {
                         feeItem.StyleID = feeItem.Items[0].FeeType;
                         feeItem.StyleName = feeItem.Items[0].FeeTypeName;
@@ -537,14 +537,14 @@ namespace ZalvoLio.Business.Flow
                         MessageManager.Instance
                             .SendWithoutException(this.CurrentUserInfo, new CrmImMessageInfo()
                             {
-                                MsgType = MessageType.Operation,
+                                MsgType = MessageType.System,
                                 Content = this.CurrentUserInfo.Name + " 对费用【 " + fee.Subject + " 】有了新的批注：" + model.Content +
-                                    "『[RESLINK:查看详情|" + fee.TypeID + "|" + ((int)LinkMessageType.Fee).ToString() + "]』",
+                                    "『[RESLINK:查看详情|" + fee.TypeID + "|" + ((int)CrmBizObjectType.Fee).ToString() + "]』",
                                 SenderName = "管理员",
                                 SenderTypeID = "0000000000",
                                 BeginSendTime = DateTime.Now,
                                 IsRead = false,
-                                SourceType = MessageSourceType.Comment,
+                                SourceType = MessageSourceType.批注,
                                 SourceTypeID = model.CoObjectTypeId,
                                 Subject = fee.Subject
                             }, null, toUser, false);
@@ -817,7 +817,7 @@ namespace ZalvoLio.Business.Flow
                 else //修改或者重新提交
                 {
                     feeInfo.ModifyDate = DateTime.Now;
-                    if (feeInfo.EditMethod == FeeInputFormat.ItemMode)
+                    if (feeInfo.EditMethod == FeeInputFormat.规范)
                     {
                         // In item mode a save restarts the flow (IsUpdateFlow) in two cases: the
                         // claim has no workflow instance and was rejected, or it has an instance
@@ -870,7 +870,7 @@ namespace ZalvoLio.Business.Flow
                         // Workflow instance and form links are dropped on every successful update.
                         // Source-bill links are then added from the current items.
                         bomDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.Fee, feeInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, CoObjectDirection.Both);
-                        bomDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.Fee, feeInfo.TypeID, CrmBizObjectType.OrganizationalForm, CoObjectDirection.Both);
+                        bomDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.Fee, feeInfo.TypeID, CrmBizObjectType.单团体, CoObjectDirection.Both);
                         //费用项目关联对象
                         foreach (var item in feeInfo.Items.Where(item => item.SourceBillType.HasValue && !string.IsNullOrWhiteSpace(item.SourceBillTypeID)))
                         {
@@ -1010,7 +1010,7 @@ namespace ZalvoLio.Business.Flow
                         bool isSendMsg = false;
                         // Signers are notified when signing is mandatory or when there is no
                         // auditor.
-                        if (feeInfo.SignType == SignMethodType.MustSign)
+                        if (feeInfo.SignType == SignMethodType.无须签收)
                         {
                             isSendMsg = true;
                         }
@@ -1038,7 +1038,7 @@ namespace ZalvoLio.Business.Flow
                             recerIds.Clear();
                             // With EverySign every auditor is notified; otherwise only the first
                             // auditor in the list is.
-                            if (feeInfo.CheckType == CheckMethodType.EverySign)
+                            if (feeInfo.CheckType == CheckMethodType.全部通过)
                             {
                                 recerIds.AddRange(relationInfo.Auditor.Split(new char[] { ',' }));
                             }
@@ -1656,13 +1656,13 @@ namespace ZalvoLio.Business.Flow
 
         private string GetLogDescription(FeeDetail newInfo)
         {
-            List<TemplateFieldInfo> fields = new TemplateFieldManager(this.CurrentUserInfo).GetFieldList(
+            List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager(this.CurrentUserInfo).GetFieldList(
                 new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Fee,
-                    FieldType = FieldTemplateFieldType.MasterTable,
+                    FieldType = FieldTemplateFieldType.自定义的,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.Detail
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
                 });
 
             StringBuilder desc = new StringBuilder();

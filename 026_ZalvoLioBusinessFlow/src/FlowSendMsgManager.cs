@@ -44,7 +44,7 @@ namespace ZalvoLio.Business.Flow
             // empty lst.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -88,7 +88,7 @@ namespace ZalvoLio.Business.Flow
             // below differs.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -126,7 +126,7 @@ namespace ZalvoLio.Business.Flow
             // contract version.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -162,7 +162,7 @@ namespace ZalvoLio.Business.Flow
             // guard.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -197,7 +197,7 @@ namespace ZalvoLio.Business.Flow
             // Quote approval request. SourceType PriceMessage links the message back to the quote.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -233,7 +233,7 @@ namespace ZalvoLio.Business.Flow
             // SendSignRequestMsg.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -276,7 +276,7 @@ namespace ZalvoLio.Business.Flow
             // does not cover a null info.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -316,7 +316,7 @@ namespace ZalvoLio.Business.Flow
 
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -352,7 +352,7 @@ namespace ZalvoLio.Business.Flow
             // itself is still dereferenced first.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -387,7 +387,7 @@ namespace ZalvoLio.Business.Flow
         {
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -422,7 +422,7 @@ namespace ZalvoLio.Business.Flow
             // Budget senders have no work-chat channel. Only in-app messages are sent.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -448,7 +448,7 @@ namespace ZalvoLio.Business.Flow
         {
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -476,7 +476,7 @@ namespace ZalvoLio.Business.Flow
             // apart from plain budgets.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -502,7 +502,7 @@ namespace ZalvoLio.Business.Flow
         {
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -533,7 +533,7 @@ namespace ZalvoLio.Business.Flow
         /// <param name="wxmessageinfo">待办消息内容实体</param>
         public void ContractCheckSend(FlowCoEmployeeInfo fe, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
-            ContractDetail info = new ContractManager(this.CurrentUserInfo).GetConractDetails(fe.CoObjectID);
+            ContractDetail info = new ZalvoLio.BLL.ContractManager().GetConractDetails(fe.CoObjectID);
             // fe.CoObjectID is read on the line above before fe is checked, so callers must pass a
             // non-null fe. The check still stops a contract that cannot be found.
             if (fe == null || info == null)
@@ -544,7 +544,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -873,14 +873,14 @@ namespace ZalvoLio.Business.Flow
         /// <param name="wxmessageinfo">待办消息内容实体</param>
         public void ContractSignSend(FlowCoEmployeeInfo fe, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
-            ContractDetail info = new ContractManager(this.CurrentUserInfo).GetConractDetails(fe.CoObjectID);
+            ContractDetail info = new ZalvoLio.BLL.ContractManager().GetConractDetails(fe.CoObjectID);
             if (fe == null || info == null)
             {
                 return;
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -956,7 +956,7 @@ namespace ZalvoLio.Business.Flow
         {
             // config is loaded before the null check and decides which notices go out below. Each
             // ActivityMsg flag turns on one recipient group.
-            ActivityDetail info = new ActivityManager(this.CurrentUserInfo).GetActivityDetail(fe.CoObjectID);
+            ActivityDetail info = new ZalvoLio.BLL.ActivityManager().GetActivityDetail(fe.CoObjectID);
             ActivityConfigInfo config = SystemConfigManager.Create<ActivityConfigInfo>(true);
             if (fe == null || info == null)
             {
@@ -964,7 +964,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -1313,7 +1313,7 @@ namespace ZalvoLio.Business.Flow
         public void ActivitySignSend(FlowCoEmployeeInfo fe, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
             // The manager is kept because IsSignedSend is called on it below.
-            ActivityManager manager = new ActivityManager(this.CurrentUserInfo);
+            ZalvoLio.BLL.ActivityManager manager = new ZalvoLio.BLL.ActivityManager();
             ActivityDetail info = manager.GetActivityDetail(fe.CoObjectID);
             if (fe == null || info == null)
             {
@@ -1321,7 +1321,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -1452,14 +1452,14 @@ namespace ZalvoLio.Business.Flow
         {
             // Quotes have no configuration flags. Every group is notified whenever its branch
             // runs.
-            PriceDetail info = new PriceManager(this.CurrentUserInfo).GetDetailsInfo(fe.CoObjectID);
+            PriceDetail info = new ZalvoLio.BLL.PriceManager().GetDetailsInfo(fe.CoObjectID);
             if (fe == null || info == null)
             {
                 return;
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -1741,14 +1741,14 @@ namespace ZalvoLio.Business.Flow
         /// <param name="wxmessageinfo">待办消息内容实体</param>
         public void PriceSignSend(FlowCoEmployeeInfo fe, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
-            PriceDetail info = new PriceManager(this.CurrentUserInfo).GetDetailsInfo(fe.CoObjectID);
+            PriceDetail info = new ZalvoLio.BLL.PriceManager().GetDetailsInfo(fe.CoObjectID);
             if (fe == null || info == null)
             {
                 return;
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -1835,7 +1835,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2220,7 +2220,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2255,7 +2255,7 @@ namespace ZalvoLio.Business.Flow
 
                         // Full signing of a fee is checked through ActivityManager.IsSignedSend,
                         // with the fee object type passed in.
-                        if (config.FeeMsgCtrRecOKOP && new ActivityManager(this.CurrentUserInfo).IsSignedSend(info.TypeID, CrmBizObjectType.Fee))
+                        if (config.FeeMsgCtrRecOKOP && new ZalvoLio.BLL.ActivityManager().IsSignedSend(info.TypeID, CrmBizObjectType.Fee))
                         {
                             lstCanNoCheck.Clear();
                             lstCanNoCheck.Add(info.CreatorTypeID);
@@ -2313,7 +2313,7 @@ namespace ZalvoLio.Business.Flow
 
                         // An ignore can also complete signing and trigger the "all signed" notice
                         // to the creator.
-                        if (config.FeeMsgCtrRecOKOP && new ActivityManager(this.CurrentUserInfo).IsSignedSend(info.TypeID, CrmBizObjectType.Fee))
+                        if (config.FeeMsgCtrRecOKOP && new ZalvoLio.BLL.ActivityManager().IsSignedSend(info.TypeID, CrmBizObjectType.Fee))
                         {
                             lstCanNoCheck.Clear();
                             lstCanNoCheck.Add(info.CreatorTypeID);
@@ -2348,14 +2348,14 @@ namespace ZalvoLio.Business.Flow
             // Tasks have no configuration flags or sequential approval step. Only the creator and
             // the approvers are involved.
             MyTaskDetailInfo info =
-            new MyTaskManager(this.CurrentUserInfo).GetMyTask(fe.CoObjectID);
+            new ZalvoLio.BLL.MyTaskManager().GetMyTask(fe.CoObjectID);
             if (fe == null || info == null)
             {
                 return;
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2562,7 +2562,7 @@ namespace ZalvoLio.Business.Flow
         /// <param name="wxmessageinfo">待办消息内容实体</param>
         public void MyTaskSignSend(FlowCoEmployeeInfo fe, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
-            MyTaskManager manager = new MyTaskManager(this.CurrentUserInfo);
+            ZalvoLio.BLL.MyTaskManager manager = new ZalvoLio.BLL.MyTaskManager();
             MyTaskDetailInfo info = manager.GetMyTask(fe.CoObjectID);
             if (fe == null || info == null)
             {
@@ -2570,7 +2570,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2655,7 +2655,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2771,7 +2771,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2830,7 +2830,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2944,7 +2944,7 @@ namespace ZalvoLio.Business.Flow
             }
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -3009,7 +3009,7 @@ namespace ZalvoLio.Business.Flow
             string sMsg = "";
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -3124,7 +3124,7 @@ namespace ZalvoLio.Business.Flow
             // info.TypeID is read before the guard, so a null info cannot reach the guard.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -3158,7 +3158,7 @@ namespace ZalvoLio.Business.Flow
         {
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -3193,7 +3193,7 @@ namespace ZalvoLio.Business.Flow
             // source.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -3228,7 +3228,7 @@ namespace ZalvoLio.Business.Flow
             // senders use MyTask.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
-                MsgType = MessageType.ApplyMessage,
+                MsgType = MessageType.Remind,
                 SenderName = this.CurrentUserInfo.Name,
                 SenderTypeID =this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,

@@ -385,7 +385,7 @@ namespace ZalvoLio.Business.Flow
                     // This overwrites typeID on the caller's object with the flow ID.
                     item.typeID = Id.ToString(); //重新赋值,方便WorkFlowMainUpdate方法使用
                     this.Dal.UpdateWorkFlowMain(item, CurrentUserInfo.TypeID);
-                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流修改, CrmBizObjectType.WorkFlow, "工作流修改");//日志记录
+                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Edit, CrmBizObjectType.WorkFlow, "工作流修改");//日志记录
                 }
             }
             catch (Common.Exception.CrmCustomException) { throw; }
@@ -1251,9 +1251,9 @@ namespace ZalvoLio.Business.Flow
                 {
                     model.CreatorTypeID = CurrentUserInfo.TypeID;
                     Dal.InsertWorkFlowIndex(CurrentUserInfo.TypeID, model);
-                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.新建, CrmBizObjectType.WorkFlow, "主题：" + model.Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());
+                    LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.Add, CrmBizObjectType.WorkFlow, "主题：" + model.Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());
                 }
-                else if (model.IsEnd == FlowStatusType.NotEnd)
+                else if (model.IsEnd == FlowStatusType.Handling)
                 {
                     Dal.InsertWorkFlowIndex(CurrentUserInfo.TypeID, model);
                 }
@@ -1262,18 +1262,18 @@ namespace ZalvoLio.Business.Flow
                 // Links of ended or stopped instances stay as they are. For a running instance,
                 // each link type is deleted and then saved again from the lists passed in, so the
                 // lists replace the current links rather than add to them.
-                if (model.IsEnd == FlowStatusType.NotEnd)
+                if (model.IsEnd == FlowStatusType.Handling)
                 {
                 boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WF_WorkFlowInstance,
-                    model.TypeID, CrmBizObjectType.Contacter, CoObjectDirection.FromCoObject);
+                    model.TypeID, CrmBizObjectType.Contacter, CoObjectDirection.BothBetween);
                 boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.Contacter, interunits);
 
                 boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WF_WorkFlowInstance,
-                    model.TypeID, CrmBizObjectType.WF_WorkFlowInstance, CoObjectDirection.FromCoObject);
+                    model.TypeID, CrmBizObjectType.WF_WorkFlowInstance, CoObjectDirection.BothBetween);
                 boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.WF_WorkFlowInstance, wfInstances);
 
                 boDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WF_WorkFlowInstance,
-                    model.TypeID, CrmBizObjectType.SalesTask, CoObjectDirection.FromCoObject);
+                    model.TypeID, CrmBizObjectType.SalesTask, CoObjectDirection.BothBetween);
                 boDal.BatchSaveCoObject(CurrentUserInfo.TypeID, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, CrmBizObjectType.SalesTask, sales);
                 }
 
@@ -1281,17 +1281,17 @@ namespace ZalvoLio.Business.Flow
                 FormValueManager fvManager = new FormValueManager(this.CurrentUserInfo);
                 // The main row is saved first because its result res is what the detail rows are
                 // saved against.
-                int res = fvManager.SetValue(formId, model.TypeID, FormDataType.ManagePage, formValue, true);
+                int res = fvManager.SetValue(formId, model.TypeID, FormDataType.LumpSumData, formValue, true);
 
                 if (subtbs != null && subtbs.Count > 0)
                 {
-                    fvManager.SetDetailValues(formId, res, model.TypeID, FormDataType.ManagePage, subtbs.ToArray());
+                    fvManager.SetDetailValues(formId, res, model.TypeID, FormDataType.LumpSumData, subtbs.ToArray());
                 }
 
                 //关联关系
                 if (!string.IsNullOrWhiteSpace(model.TypeID) && objectA != null && !string.IsNullOrWhiteSpace(objectATypeId))
                 {
-                    boDal.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.FromCoObject, objectA.Value, objectATypeId, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, 0, "", OP);
+                    boDal.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.BothBetween, objectA.Value, objectATypeId, CrmBizObjectType.WF_WorkFlowInstance, model.TypeID, 0, "", OP);
                 }
 
                 // model.NodeID must be set. A null NodeID throws here and surfaces as a
@@ -1387,7 +1387,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     // This is set before the throw because msgResult is passed by ref, so a caller
                     // that catches still sees the failed state.
-                    msgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.Failed_WorkFlowNotTransferedAndNoExceptionWhenExcuteOtherOpOnWfInstance;
+                    msgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.CantGotoNexErr;
                     throw new Common.Exception.BusinessException(retNextNodeFormIds);
                 }
 
@@ -1396,7 +1396,7 @@ namespace ZalvoLio.Business.Flow
                 // acting.
                 bool sendNotifyMsgToMaker = retNextNodeId != curNodeId;//true表示处理完成时需要给提交人发送通知。
 
-                msgResult.WorkFlowExecuteResult = (isEnd == 1 ? WorkFlowExecuteResult.Success_WorkFlowIsFinishedAndExcuteOtherOpOnWfInstance : WorkFlowExecuteResult.Success_WorkFlowIsTransferedAndExcuteOtherOpOnWfInstance);//表示流转成功，并且在流程实例上执行完毕其他操作
+                msgResult.WorkFlowExecuteResult = (isEnd == 1 ? WorkFlowExecuteResult.End : WorkFlowExecuteResult.Handling);//表示流转成功，并且在流程实例上执行完毕其他操作
 
                 // When the node is flagged as audited by its first user, the follow-up messages
                 // carry no remark and no signer. Receivers of the next node are always told
@@ -1460,7 +1460,7 @@ namespace ZalvoLio.Business.Flow
                 ExcuteOtherBusinessEvent(typeId, curNodeId, Dal, coSysObject, out errorMesg);
                 if (!string.IsNullOrEmpty(errorMesg))
                 {
-                    msgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.Success_WorkFlowNotTransferedAndExceptionWhenExcuteOtherOpOnWfInstance;
+                    msgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.ExcuteOtherBusinessEventErr;
                     throw new Common.Exception.BusinessException("流程流转成功，但执行指定业务操作时出错，请手动执行：" + errorMesg);
                 }
 
@@ -1525,7 +1525,7 @@ namespace ZalvoLio.Business.Flow
             }
             // CreateDate must be set on the instance. The date is written as "yyyy年MM月dd日".
             msgContent = string.Format("{0}于{1}发起的流程【{2}】已被审核人{3}撤销到您处理的{4}，请您尽快处理。"
-                , info.CreatorName, info.CreateDate.Value.ToString("yyyy年MM月dd日"), info.Subject, CurrentUserInfo.Name, hasHandledNodeName);
+                , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy年MM月dd日"), info.Subject, CurrentUserInfo.Name, hasHandledNodeName);
             crmMessage.Content = msgContent + " 『[RESLINK:查看详情|" + typeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";//到向下流转的实例上去接收通知
 
             msg.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, crmMessage, msgContent, userTypeIds).Errors);
@@ -1606,12 +1606,12 @@ namespace ZalvoLio.Business.Flow
                 else
                 {
                     MsgResult.Errors.Add(retNextNodeFormIds);
-                    MsgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.Failed_WorkFlowNotTransferedAndNoExceptionWhenExcuteOtherOpOnWfInstance;
+                    MsgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.CantGotoNexErr;
                     return MsgResult;
                 }
             }
 
-            MsgResult.WorkFlowExecuteResult = (isEnd == 1 ? WorkFlowExecuteResult.Success_WorkFlowIsFinishedAndExcuteOtherOpOnWfInstance : WorkFlowExecuteResult.Success_WorkFlowIsTransferedAndExcuteOtherOpOnWfInstance);//表示流转成功，并且在流程实例上执行完毕其他操作
+            MsgResult.WorkFlowExecuteResult = (isEnd == 1 ? WorkFlowExecuteResult.End : WorkFlowExecuteResult.Handling);//表示流转成功，并且在流程实例上执行完毕其他操作
 
             // Unlike WorkFlowProcessNode, this leaves the creator out when the creator is the one
             // submitting.
@@ -1654,7 +1654,7 @@ namespace ZalvoLio.Business.Flow
                     MsgResult.Errors.Add("流程流转成功，但执行指定业务操作时出错，请手动执行：" + errorMesg);
                     // The transfer stands. The result code and this message tell the caller that
                     // the business step still has to be run by hand.
-                    MsgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.Success_WorkFlowNotTransferedAndExceptionWhenExcuteOtherOpOnWfInstance;
+                    MsgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.ExcuteOtherBusinessEventErr;
                 }
             }
 
@@ -1867,7 +1867,7 @@ namespace ZalvoLio.Business.Flow
                 // Logging comes first because the log reads the subject. That lookup throws for an
                 // unknown TypeID, so in that case nothing is deleted. Attachments go before the
                 // instance, and the instance's messages go last.
-                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.删除, CrmBizObjectType.WorkFlow, "主题：" + this.GetWorkFlowInstanceByTypeId(TypeID).Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());//日志记录
+                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.DelData, CrmBizObjectType.WorkFlow, "主题：" + this.GetWorkFlowInstanceByTypeId(TypeID).Subject + LogInfoManager.Singleton.Seg + "创建时间：" + DateTime.Now.ToString());//日志记录
                 //删除附件
                 AnnexManager annexManager = new AnnexManager(CurrentUserInfo);
                 annexManager.DelAll(CrmBizObjectType.WF_WorkFlowInstance, TypeID);
@@ -1892,9 +1892,9 @@ namespace ZalvoLio.Business.Flow
             try
             {
                 // The status changes first; the log and the creator notice follow.
-                Dal.UpdateIsEnd(instanceTypeId, (int)FlowStatusType.Stoped);
+                Dal.UpdateIsEnd(instanceTypeId, (int)FlowStatusType.Stop);
 
-                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流终止, CrmBizObjectType.WorkFlow, "工作流终止");//日志记录
+                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.STOP, CrmBizObjectType.WorkFlow, "工作流终止");//日志记录
 
                 //记录到消息
                 workFlowSendMsg(false, 0, "AMD", "Stop", 0, instanceTypeId, "", "", 0, CrmBizObjectType.WF_WorkFlowInstance);
@@ -1916,7 +1916,7 @@ namespace ZalvoLio.Business.Flow
             {
                 Dal.DeleteWorkFlow(CurrentUserInfo.TypeID, FlowID);
 
-                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.工作流删除, CrmBizObjectType.WorkFlow, "工作流删除");//日志记录
+                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.DelData, CrmBizObjectType.WorkFlow, "工作流删除");//日志记录
             }
             catch (Common.Exception.CrmCustomException) { throw; }
             catch (Exception ex)
@@ -2046,7 +2046,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     bool sendsms = false;
                     msgContent = getMsgRequest(style, bizObjType, info.Subject
-                        , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
+                        , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
                     instance.Content = msgContent + String.Format("『[RESLINK:查看详情|{0}|{1}]』", CoTypeID, (int)CrmBizObjectType.WF_WorkFlowInstance);
 
                     msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds, sendsms,false).Errors);
@@ -2068,7 +2068,7 @@ namespace ZalvoLio.Business.Flow
 
                 //发送工作流审批结果消息
                 msgContent = getMsgHandled(style, Sign, bizObjType, strRemark, info.Subject
-                    , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"));
+                    , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"));
                 instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 // The recipient list and the message object are reused. Both are reset before each
                 // send, so the creator gets the result with no leftover recipients.
@@ -2088,7 +2088,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     string CurNodeName = this.getNodeName(CurNodeID);
                     msgContent = this.getMsgRequest(
-                        info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "已审批通过");
+                        info.Subject, CurNodeName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), "已审批通过");
                     instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                     userTypeIds.Clear();
                     userTypeIds.Add(info.CreatorTypeID);
@@ -2111,12 +2111,12 @@ namespace ZalvoLio.Business.Flow
                 // On revoke, only the creator is told while the instance is still running.
                 // Otherwise the handlers are told, taken from handUsers when given, or else from
                 // the node's handlers without the current user.
-                if (info.IsEnd == FlowStatusType.NotEnd)
+                if (info.IsEnd == FlowStatusType.Handling)
                 {
                     userTypeIds.Add(info.CreatorTypeID);
 
                     msgContent = string.Format("您于{0}发起的流程【{1}】已被审核人{2}撤销至{3}{4}"
-                        , info.CreateDate.ToCRMDateTime(), info.Subject, CurrentUserInfo.Name, nodeName
+                        , CRMBusinessUtil.ToCRMDateTime(info.CreateDate), info.Subject, CurrentUserInfo.Name, nodeName
                         , string.IsNullOrWhiteSpace(strRemark) ? "" : "，批注如下：" + strRemark);
                 }
                 else
@@ -2136,7 +2136,7 @@ namespace ZalvoLio.Business.Flow
                     }
 
                     msgContent = string.Format("{0}于{1}发起的流程【{2}】已被审核人{3}撤销至{4}{5}"
-                        , info.CreatorName, info.CreateDate.Value.ToString("yyyy年MM月dd日"), info.Subject, CurrentUserInfo.Name, nodeName
+                        , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy年MM月dd日"), info.Subject, CurrentUserInfo.Name, nodeName
                         , string.IsNullOrWhiteSpace(strRemark) ? "" : "，批注如下：" + strRemark);
                 }
 
@@ -2156,7 +2156,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     string CurNodeName = this.getNodeName(CurNodeID);
                     msgContent = this.getMsgRequest(
-                        info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "被撤销");
+                        info.Subject, CurNodeName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), "被撤销");
                     instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                     userTypeIds.Clear();
                     userTypeIds.Add(info.CreatorTypeID);
@@ -2201,7 +2201,7 @@ namespace ZalvoLio.Business.Flow
             string msgContent = "";
             CrmImMessageInfo instance = new CrmImMessageInfo
             {
-                MsgType = MessageType.Announce,
+                MsgType = MessageType.MSG_WORKFLOW,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2236,7 +2236,7 @@ namespace ZalvoLio.Business.Flow
                 // one for auditors otherwise.
                 sendsms = false;
                 msgContent = getMsgRequest(style, bizObjType, info.Subject
-                    , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
+                    , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
                 instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds, sendsms, false).Errors);
 
@@ -2253,7 +2253,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     string CurNodeName = this.getNodeName(CurNodeID);
                     msgContent = this.getMsgRequest(
-                        info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "已审批通过");
+                        info.Subject, CurNodeName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), "已审批通过");
                     instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                     userTypeIds.Clear();
                     userTypeIds.Add(info.CreatorTypeID);
@@ -2273,7 +2273,7 @@ namespace ZalvoLio.Business.Flow
                 //终止消息
                 msgContent = CurrentUserInfo.Name + "已终止" + bizObjType + "申报－－该申报的基本信息如下－－【主题】"
                     + info.Subject + "【申报人】" + info.CreatorName + "【申报日期】"
-                    + info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss");
+                    + Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss");
                 instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
 
                 // Stop notices go to the creator only.
@@ -2311,7 +2311,7 @@ namespace ZalvoLio.Business.Flow
             string msgContent = "";
             CrmImMessageInfo instance = new CrmImMessageInfo
             {
-                MsgType = MessageType.Announce,
+                MsgType = MessageType.MSG_WORKFLOW,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2325,7 +2325,7 @@ namespace ZalvoLio.Business.Flow
             if (opionion == "2")
             {//否决
                 msgContent = getMsgHandled(style, opionion, bizObjType, strRemark, info.Subject
-                    , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"));
+                    , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"));
                 instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 userTypeIds.Add(info.CreatorTypeID);
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
@@ -2341,7 +2341,7 @@ namespace ZalvoLio.Business.Flow
             else
             {//批准
                 msgContent = getMsgHandled(style, opionion, bizObjType, strRemark, info.Subject
-                    , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"));
+                    , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"));
                 instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 userTypeIds.Add(info.CreatorTypeID);
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds).Errors);
@@ -2376,7 +2376,7 @@ namespace ZalvoLio.Business.Flow
             string msgContent = "";
             CrmImMessageInfo instance = new CrmImMessageInfo
             {
-                MsgType = MessageType.Announce,
+                MsgType = MessageType.MSG_WORKFLOW,
                 SenderName = CurrentUserInfo.Name,
                 SenderTypeID = CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
@@ -2407,7 +2407,7 @@ namespace ZalvoLio.Business.Flow
             {
                 bool sendsms = false;
                 msgContent = getMsgRequest(style, bizObjType, info.Subject
-                    , info.CreatorName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
+                    , info.CreatorName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), MessageManager.Instance, out sendsms);
                 instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, instance, msgContent, userTypeIds, sendsms, false).Errors);
 
@@ -2424,7 +2424,7 @@ namespace ZalvoLio.Business.Flow
             {
                 string CurNodeName = this.getNodeName(CurNodeID);
                 msgContent = this.getMsgRequest(
-                    info.Subject, CurNodeName, info.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), "已处理完成");
+                    info.Subject, CurNodeName, Convert.ToDateTime(info.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), "已处理完成");
                 instance.Content = msgContent + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 userTypeIds.Clear();
                 userTypeIds.Add(info.CreatorTypeID);
@@ -2506,7 +2506,7 @@ namespace ZalvoLio.Business.Flow
                 FormValueManager fvm = new FormValueManager(this.CurrentUserInfo);
                 foreach (DataRow dr in dt.Rows)
                 {
-                    Dictionary<string, object> data = fvm.GetCustomerValue(Convert.ToInt32(dr["FormID"]), instanceId, FormDataType.ManagePage);
+                    Dictionary<string, object> data = fvm.GetCustomerValue(Convert.ToInt32(dr["FormID"]), instanceId, FormDataType.LumpSumData);
                     // Forms with no stored values are left out. FormID must be unique, since Add
                     // throws on a repeat.
                     if (data.Count > 0)
@@ -2741,7 +2741,7 @@ namespace ZalvoLio.Business.Flow
                         //给工作流相关人发消息
                         MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo
                         {
-                            MsgType = MessageType.Announce,
+                            MsgType = MessageType.MSG_WORKFLOW,
                             Content = CurrentUserInfo.Name + " 对工作流【" + wfInfo.Subject + "】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』",
                             SenderName = "管理员",
                             SenderTypeID = "0000000000",
@@ -2790,11 +2790,11 @@ namespace ZalvoLio.Business.Flow
                 // Only 0 is logged as disabling; any other value is logged as enabling.
                 if (isEnabled == 0)
                 {
-                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流停用, CrmBizObjectType.WorkFlow, "工作流停用");//日志记录
+                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Disable, CrmBizObjectType.WorkFlow, "工作流停用");//日志记录
                 }
                 else
                 {
-                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流启用, CrmBizObjectType.WorkFlow, "工作流启用");//日志记录
+                    LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Enable, CrmBizObjectType.WorkFlow, "工作流启用");//日志记录
                 }
             }
             catch (Common.Exception.CrmCustomException) { throw; }
@@ -2814,7 +2814,7 @@ namespace ZalvoLio.Business.Flow
             // count and errMsg come straight from the DAL and the log is written after every call,
             // so callers judge success from those two values.
             int count = Dal.InsertWFDesign(flowId, mainName, mainType, isDraft, mainDescrip, flowType, detailXml, coSysObject, coSysObjectTemp, this.CurrentUserInfo.TypeID, creatorDismiss, out errMsg);
-            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流添加, CrmBizObjectType.WorkFlow, "工作流添加");//日志记录
+            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Add, CrmBizObjectType.WorkFlow, "工作流添加");//日志记录
             return count;
         }
 
@@ -2825,7 +2825,7 @@ namespace ZalvoLio.Business.Flow
             string deleteNodeids, string detailXml, int creatorDismiss, out string errMsg)
         {
             int count = Dal.UpadateWFDesign(flowId, mainName, mainType, isDraft, mainDescrip, deleteNodeids, detailXml, this.CurrentUserInfo.TypeID, creatorDismiss, out errMsg);
-            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.工作流修改, CrmBizObjectType.WorkFlow, "工作流修改");//日志记录
+            LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Edit, CrmBizObjectType.WorkFlow, "工作流修改");//日志记录
             return count;
         }
 
@@ -2933,7 +2933,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo
                     {
-                        MsgType = MessageType.Announce,
+                        MsgType = MessageType.MSG_WORKFLOW,
                         Content = CurrentUserInfo.Name + " 转发了一条工作流【" + subject + "】给您，批注如下：" + remark + "『[RESLINK:查看详情|" + instanceTypeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』",
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",

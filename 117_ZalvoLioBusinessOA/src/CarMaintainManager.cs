@@ -144,7 +144,7 @@ namespace ZalvoLio.Business.OA
             try
             {
                 //保存协同办公
-                new ZalvoLio.PubBusiness.CheckAndSign.CheckAndSignManager(CrmBizObjectType.OACarMaintainBill, billid.ToString(), this.CurrentUserInfo).Save(checkors, signPersons);
+                new ZalvoLio.PubBusiness.CheckAndSign.CheckAndSignManager(CrmBizObjectType.CarMaintainBill, billid.ToString(), this.CurrentUserInfo).Save(checkors, signPersons);
             }
             catch (CrmCustomException ex)
             {
@@ -238,14 +238,14 @@ namespace ZalvoLio.Business.OA
                     AnnexManager am = new AnnexManager(this.CurrentUserInfo);
 
                     this.DAL.Delete(billids);
-                    new CheckAndSignManager(CrmBizObjectType.OACarMaintainBill, "", this.CurrentUserInfo).RemoveAll(billids.Select(id => id.ToString()));
+                    new CheckAndSignManager(CrmBizObjectType.CarMaintainBill, "", this.CurrentUserInfo).RemoveAll(billids.Select(id => id.ToString()));
 
                     foreach (var id in billids)
                     {
-                        am.DelAll(CrmBizObjectType.OACarMaintainBill, id.ToString());
+                        am.DelAll(CrmBizObjectType.CarMaintainBill, id.ToString());
 
-                        CommentManager.Instance.Remove(CrmBizObjectType.OACarMaintainBill, id.ToString());
-                        MessageManager.Instance.Remove(MessageSourceType.OACarMaintainBill, id.ToString());
+                        CommentManager.Instance.Remove(CrmBizObjectType.CarMaintainBill, id.ToString());
+                        MessageManager.Instance.Remove(MessageSourceType.CarMaintainBill, id.ToString());
                     }
                 }
                 else
@@ -388,7 +388,7 @@ namespace ZalvoLio.Business.OA
                 CarMaintainBill model = this.GetBillInfo(billid);
                 // Earlier messages for this bill are removed first, so after an edit the
                 // recipients see only the current request.
-                MessageManager.Instance.Remove(MessageSourceType.OACarMaintainBill, model.ID.ToString());
+                MessageManager.Instance.Remove(MessageSourceType.CarMaintainBill, model.ID.ToString());
 
                 // May set or replace wxmessageinfo. Every enterprise-chat send below is skipped
                 // while it is null.
@@ -398,12 +398,12 @@ namespace ZalvoLio.Business.OA
 
                 CrmImMessageInfo msgInfo = new CrmImMessageInfo()
                 {
-                    MsgType = MessageType.OASystem,
+                    MsgType = MessageType.System,
                     SenderName = operatorName,
                     SenderTypeID = operatorTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.OACarMaintainBill,
+                    SourceType = MessageSourceType.CarMaintainBill,
                     SourceTypeID = model.ID.ToString(),
                     Subject = model.CarPlateNumber
                 };
@@ -411,7 +411,7 @@ namespace ZalvoLio.Business.OA
                 // A null or empty list simply skips that group.
                 if (checkors != null && checkors.Count > 0)
                 {
-                    result.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(CurrentUserInfo, msgInfo, checkors, CrmBizObjectType.OACarMaintainBill, model.CarPlateNumber, "车辆年检/维修", null).Errors);
+                    result.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(CurrentUserInfo, msgInfo, checkors, CrmBizObjectType.CarMaintainBill, model.CarPlateNumber, "车辆年检/维修").Errors);
 
                     //企业号
                     if (wxmessageinfo != null)
@@ -427,7 +427,7 @@ namespace ZalvoLio.Business.OA
 
                 if (signPersons != null && signPersons.Count > 0)
                 {
-                    result.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msgInfo, signPersons, CrmBizObjectType.OACarMaintainBill, model.CarPlateNumber, "车辆年检/维修").Errors);
+                    result.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msgInfo, signPersons, CrmBizObjectType.CarMaintainBill, model.CarPlateNumber, "车辆年检/维修").Errors);
 
                     //企业号
                     if (wxmessageinfo != null)
@@ -447,7 +447,7 @@ namespace ZalvoLio.Business.OA
                     var recipients = new List<string> { model.HandPersonTypeID };
                     // Content is set on the shared msgInfo only here, after the approval and
                     // sign-off sends have already used it.
-                    msgInfo.Content = string.Format("{0}『[RESLINK:查看详情|{1}|{2}]』", content, model.ID, (int)CrmBizObjectType.OACarMaintainBill);
+                    msgInfo.Content = string.Format("{0}『[RESLINK:查看详情|{1}|{2}]』", content, model.ID, (int)CrmBizObjectType.CarMaintainBill);
                     result.Errors.AddRange(MessageManager.Instance.SendWithoutException(CurrentUserInfo, msgInfo, content, recipients, false).Errors);
 
                     if (wxmessageinfo != null)
@@ -502,14 +502,14 @@ namespace ZalvoLio.Business.OA
 
                     var msgInfo = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.Notice,
+                        MsgType = MessageType.Notification,
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OACarMaintainBill,
+                        SourceType = MessageSourceType.CarMaintainBill,
                         SourceTypeID = model.CoObjectTypeId,
-                        Content = string.Format("{0} 『[RESLINK:查看详情|{1}|{2}]』", fullMsg, bill.ID, (int)CrmBizObjectType.OACarMaintainBill),
+                        Content = string.Format("{0} 『[RESLINK:查看详情|{1}|{2}]』", fullMsg, bill.ID, (int)CrmBizObjectType.CarMaintainBill),
                         Subject = bill.Subject
                     };
 
@@ -523,7 +523,7 @@ namespace ZalvoLio.Business.OA
                         recipients.Add(bill.HandPersonTypeID);
                     }
 
-                    var coObject = new CheckAndSignManager(CrmBizObjectType.OACarMaintainBill, id.ToString(), this.CurrentUserInfo).GetEmployeeList();
+                    var coObject = new CheckAndSignManager(CrmBizObjectType.CarMaintainBill, id.ToString(), this.CurrentUserInfo).GetEmployeeList();
 
                     if (coObject != null)
                     {
@@ -623,12 +623,12 @@ namespace ZalvoLio.Business.OA
                         #region 发送消息
                         var msgInfo = new CrmImMessageInfo()
                         {
-                            MsgType = MessageType.OASystem,
+                            MsgType = MessageType.System,
                             SenderName = currentUserName,
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.OACarMaintainBill,
+                            SourceType = MessageSourceType.CarMaintainBill,
                             SourceTypeID = typeID
                         };
 
@@ -644,25 +644,25 @@ namespace ZalvoLio.Business.OA
                             recipients.Add(bill.HandPersonTypeID);
                         }
 
-                        if (state == CheckActionType.Check)
+                        if (state == CheckActionType.Agree)
                         {
                             msgContent = string.Format("{0}已同意车辆【{1}】的年检/维修申请", currentUserName, bill.CarPlateNumber);
                             isPassed = true;
                         }
                         else
                         {
-                            var coObject = new CheckAndSignManager(CrmBizObjectType.OACarMaintainBill, id.ToString(), this.CurrentUserInfo).GetEmployeeList();//协同办公人员名单
+                            var coObject = new CheckAndSignManager(CrmBizObjectType.CarMaintainBill, id.ToString(), this.CurrentUserInfo).GetEmployeeList();//协同办公人员名单
 
                             recipients.AddRange(coObject.CoCheckList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.HandPersonTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
                             recipients.AddRange(coObject.CoSignList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.HandPersonTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
 
 
-                            if (state == CheckActionType.Reject)
+                            if (state == CheckActionType.Refuse)
                             {
                                 msgContent = string.Format("{0}已否决车辆【{1}】的年检/维修申请", currentUserName, bill.CarPlateNumber);
                                 isPassed = false;
                             }
-                            else if (state == CheckActionType.Fallback)
+                            else if (state == CheckActionType.Checking)
                             {
                                 msgContent = string.Format("{0}为车辆【{1}】的年检/维修申请写了以下审批批注：", currentUserName, bill.CarPlateNumber);
                                 isPassed = null;
@@ -672,7 +672,7 @@ namespace ZalvoLio.Business.OA
                         // The result string is "Yes" for approve, "No" for reject and empty
                         // otherwise.
                         MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, msgInfo,
-                            recipients, CrmBizObjectType.OACarMaintainBill, bill.Subject,
+                            recipients, CrmBizObjectType.CarMaintainBill, bill.Subject,
                             isPassed == true ? "Yes" : isPassed == false ? "No" : "",
                             false, comment, null);
 
@@ -720,12 +720,12 @@ namespace ZalvoLio.Business.OA
                         #region 发送消息
                         var msgInfo = new CrmImMessageInfo()
                         {
-                            MsgType = MessageType.OASystem,
+                            MsgType = MessageType.System,
                             SenderName = currentUserName,
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.OACarMaintainBill,
+                            SourceType = MessageSourceType.CarMaintainBill,
                             SourceTypeID = typeID
                         };
 
@@ -736,7 +736,7 @@ namespace ZalvoLio.Business.OA
                         }
 
                         MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, msgInfo, recipients,
-                            CrmBizObjectType.OACarMaintainBill, bill.Subject,
+                            CrmBizObjectType.CarMaintainBill, bill.Subject,
                             "Yes", true, null, null);
 
                         if (wxmessageinfo != null)
@@ -780,10 +780,10 @@ namespace ZalvoLio.Business.OA
                     if (int.TryParse(typeID, out id))
                     {
 
-                        // Only a transition to NotPassed re-validates the bill's time slot. A
+                        // Only a transition to CheckPass (approval passed) re-validates the bill's time slot. A
                         // conflict throws before the DAL update, so the state is not written and
                         // the caller's transaction can roll back.
-                        if (state == CheckStateType.NotPassed)
+                        if (state == CheckStateType.CheckPass)
                         {
                             //验证是否可以审批通过
                             CarMaintainBill model = this.GetBillInfo(id);
@@ -839,12 +839,12 @@ namespace ZalvoLio.Business.OA
                     #region 发送消息
                     var msgInfo = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.OASystem,
+                        MsgType = MessageType.System,
                         SenderName = currentUserName,
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OACarMaintainBill,
+                        SourceType = MessageSourceType.CarMaintainBill,
                         SourceTypeID = typeID
                     };
 
@@ -870,7 +870,7 @@ namespace ZalvoLio.Business.OA
                     // The sign-off result goes only to the creator and handler, never to the other
                     // signers.
                     MessageManager.Instance.SendSignResultMsg(CurrentUserInfo, msgInfo, recipients,
-                           CrmBizObjectType.OACarMaintainBill, bill.Subject, SignActionTypeDBMap.ToDBString(state),
+                           CrmBizObjectType.CarMaintainBill, bill.Subject, SignActionTypeDBMap.ToDBString(state),
                            false, comment, null);
                     if (wxmessageinfo != null)
                     {
@@ -911,12 +911,12 @@ namespace ZalvoLio.Business.OA
                     #region 发送消息
                     var msgInfo = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.OASystem,
+                        MsgType = MessageType.System,
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OACarMaintainBill,
+                        SourceType = MessageSourceType.CarMaintainBill,
                         SourceTypeID = typeID
                     };
 
@@ -927,7 +927,7 @@ namespace ZalvoLio.Business.OA
                     }
 
                     MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msgInfo, recipients,
-                           CrmBizObjectType.OACarMaintainBill, bill.Subject, "Yes",
+                           CrmBizObjectType.CarMaintainBill, bill.Subject, "Yes",
                            true, null, null);
 
                     if (wxmessageinfo != null)

@@ -40,7 +40,7 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(dbCommand, "StateStr", DbType.String, filter.State);
                     // Only the audit-passed state is handed in as the state that counts. Records
                     // still awaiting audit are not treated as approved here.
-                    DbInstance.AddInParameter(dbCommand, "CheckPass", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "CheckPass", DbType.Int32, (int)CheckStateType.CheckPass);
                     // The size of 4 bytes matches a 32-bit integer. The procedure fills this
                     // output parameter with the total row count across all pages.
                     DbInstance.AddOutParameter(dbCommand, "TotalCount", DbType.Int32, 4);
@@ -92,7 +92,7 @@ namespace ZalvoLio.Business.OA
                 {
                     // The audit-passed state is passed as @State so that only approved records are
                     // weighed.
-                    DbInstance.AddInParameter(dbCommand, "State", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "State", DbType.Int32, (int)CheckStateType.CheckPass);
                     DbInstance.AddInParameter(dbCommand, "dt1", DbType.DateTime, dt1);
                     DbInstance.AddInParameter(dbCommand, "dt2", DbType.DateTime, dt2);
 
@@ -161,8 +161,8 @@ namespace ZalvoLio.Business.OA
                     // The object type and both state arguments go to
                     // fun_CarUseSignOrCheckStateCount. Both states are set to WaitAudit.
                     DbInstance.AddInParameter(dbCommand, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
-                    DbInstance.AddInParameter(dbCommand, "State1", DbType.Int32, (int)CrmOAStateEnum.WaitAudit);
-                    DbInstance.AddInParameter(dbCommand, "State2", DbType.Int32, (int)CrmOAStateEnum.WaitAudit);
+                    DbInstance.AddInParameter(dbCommand, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
+                    DbInstance.AddInParameter(dbCommand, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                 }
             }
@@ -220,8 +220,8 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(dbCommand, "useTimeStart", DbType.DateTime, currDate);
                     DbInstance.AddInParameter(dbCommand, "useTimeEnd", DbType.DateTime, currDate);
                     DbInstance.AddInParameter(dbCommand, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
-                    DbInstance.AddInParameter(dbCommand, "State1", DbType.Int32, (int)CrmOAStateEnum.WaitAudit);
-                    DbInstance.AddInParameter(dbCommand, "State2", DbType.Int32, (int)CrmOAStateEnum.WaitAudit);
+                    DbInstance.AddInParameter(dbCommand, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
+                    DbInstance.AddInParameter(dbCommand, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                 }
             }
@@ -277,7 +277,7 @@ namespace ZalvoLio.Business.OA
                     // are caught.
                     DbInstance.AddInParameter(dbCommand, "currDateStart", DbType.DateTime, currDateStart.ToMorning());
                     DbInstance.AddInParameter(dbCommand, "currDateEnd", DbType.DateTime, currDateEnd.ToLateNight());
-                    DbInstance.AddInParameter(dbCommand, "CheckState", DbType.Int32, (int)ZalvoLio.Model.CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "CheckState", DbType.Int32, (int)ZalvoLio.Model.CheckStateType.CheckPass);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                 }
             }
@@ -328,7 +328,7 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(dbCommand, "carId", DbType.Int32, carId);
                     DbInstance.AddInParameter(dbCommand, "currDateStart", DbType.DateTime, currDateStart.ToMorning());
                     DbInstance.AddInParameter(dbCommand, "currDateEnd", DbType.DateTime, currDateEnd.ToLateNight());
-                    DbInstance.AddInParameter(dbCommand, "CheckState", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "CheckState", DbType.Int32, (int)CheckStateType.CheckPass);
                     // The enum is stored in the database as its integer value.
                     DbInstance.AddInParameter(dbCommand, "MaintainType", DbType.Int32, (int)type);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
@@ -573,7 +573,7 @@ namespace ZalvoLio.Business.OA
                 {
                     DbInstance.AddInParameter(dbCommand, "Id", DbType.Int32, id);
                     // The audit-passed state is passed as the state the function weighs.
-                    DbInstance.AddInParameter(dbCommand, "CheckPass", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "CheckPass", DbType.Int32, (int)CheckStateType.CheckPass);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                 }
             }
@@ -643,7 +643,7 @@ namespace ZalvoLio.Business.OA
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "Id", DbType.Int32, id);
-                    DbInstance.AddInParameter(dbCommand, "CheckPass", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "CheckPass", DbType.Int32, (int)CheckStateType.CheckPass);
                     // ExecuteScalar returns null when no car has this id, and that case is
                     // reported as -1. A row whose computed state is a database NULL comes back as
                     // DBNull, not null. Convert.ToInt32 then turns it into 0.
@@ -684,7 +684,7 @@ namespace ZalvoLio.Business.OA
                 using (DbCommand dbCommand = DbInstance.GetStoredProcCommand("spCRM_CarIsAvailable"))
                 {
                     DbInstance.AddInParameter(dbCommand, "carid", DbType.Int32, id);
-                    DbInstance.AddInParameter(dbCommand, "carusestate", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "carusestate", DbType.Int32, (int)CheckStateType.CheckPass);
                     DbInstance.AddInParameter(dbCommand, "startdate", DbType.DateTime, time1.Value);
                     DbInstance.AddInParameter(dbCommand, "enddate", DbType.DateTime, time2.Value);
                     // The state is a 4-byte integer set by spCRM_CarIsAvailable and returned
@@ -726,7 +726,7 @@ namespace ZalvoLio.Business.OA
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "id", DbType.Int32, id);
-                    DbInstance.AddInParameter(dbCommand, "checkstate", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "checkstate", DbType.Int32, (int)CheckStateType.CheckPass);
                     DbInstance.AddInParameter(dbCommand, "startdate", DbType.DateTime, time1);
                     DbInstance.AddInParameter(dbCommand, "enddate", DbType.DateTime, time2);
                     DbInstance.AddInParameter(dbCommand, "Now", DbType.DateTime, DateTime.Now);
@@ -788,7 +788,7 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(dbCommand, "startTime", DbType.DateTime, filter.StartTime == null ? (DateTime?)null : filter.StartTime.Value.ToMorning());
                     DbInstance.AddInParameter(dbCommand, "endTime", DbType.DateTime, filter.EndTime == null ? (DateTime?)null : filter.EndTime.Value.ToLateNight());
                     // The audit-passed state is handed to the procedure as checkStateVal.
-                    DbInstance.AddInParameter(dbCommand, "checkStateVal", DbType.Int32, (int)CrmOAStateEnum.Auditpass);
+                    DbInstance.AddInParameter(dbCommand, "checkStateVal", DbType.Int32, (int)CheckStateType.CheckPass);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                 }
             }

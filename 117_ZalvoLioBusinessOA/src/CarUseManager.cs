@@ -12,7 +12,6 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.BehindTask;
-using ZalvoLio.Common.Serialise;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.LogManage;
 using ZalvoLio.PubBusiness.CheckAndSign;
@@ -122,19 +121,19 @@ namespace ZalvoLio.Business.OA
             try
             {
                 //处理审批人签收人
-                CheckAndSignManager cs = new CheckAndSignManager(CrmBizObjectType.UseCarApply, billid.ToString(), CurrentUserInfo);
+                CheckAndSignManager cs = new CheckAndSignManager(CrmBizObjectType.CarUseApplyBill, billid.ToString(), CurrentUserInfo);
                 cs.Save(checkors, signPersons);
 
                 //处理Co互联                                                 
                 BasicObjectManagerDAL dal = new BasicObjectManagerDAL();
                 // Existing department links are deleted before inserting, so the list passed in
                 // replaces the stored one. A null or empty list leaves the bill with no links.
-                dal.DeleteBatchCoObjectRelation(CrmBizObjectType.UseCarApply, billid.ToString(), CrmBizObjectType.Department, CoObjectDirection.To);
+                dal.DeleteBatchCoObjectRelation(CrmBizObjectType.CarUseApplyBill, billid.ToString(), CrmBizObjectType.部门, CoObjectDirection.AToB);
                 if (interunits != null && interunits.Count > 0)
                 {
                     foreach (string interunit in interunits)
                     {
-                        dal.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.To, CrmBizObjectType.UseCarApply, billid.ToString(), CrmBizObjectType.Department, interunit, 0, "", "");
+                        dal.InsertCoObjectRelation(CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.CarUseApplyBill, billid.ToString(), CrmBizObjectType.部门, interunit, 0, "", "");
                     }
                 }
             }
@@ -203,22 +202,22 @@ namespace ZalvoLio.Business.OA
                     DAL.Delete(billids);
 
                     //删除用车网点评论,该方法不需要删除附件的
-                    CommentManager.Instance.Remove(CrmBizObjectType.UseCarApply, billids);
+                    CommentManager.Instance.Remove(CrmBizObjectType.CarUseApplyBill, billids);
                     //删除附件
                     AnnexManager annexMgr = new AnnexManager(CurrentUserInfo);
                     BasicObjectManagerDAL objMgrDal = new BasicObjectManagerDAL();
                     foreach (int id in billids)
                     {
-                        annexMgr.DelAll(CrmBizObjectType.UseCarApply, id.ToString());
+                        annexMgr.DelAll(CrmBizObjectType.CarUseApplyBill, id.ToString());
 
-                        MessageManager.Instance.Remove(MessageSourceType.UseCarApply, id.ToString());
+                        MessageManager.Instance.Remove(MessageSourceType.CarUseApplyBill, id.ToString());
 
                         //删除和Co主体交叉表
-                        objMgrDal.DeleteBatchCoObjectRelation(CoObjectDirection.To, CrmBizObjectType.UseCarApply, id.ToString());
+                        objMgrDal.DeleteBatchCoObjectRelation(CoObjectDirection.AToB, CrmBizObjectType.CarUseApplyBill, id.ToString());
                     }
 
                     //删除审批和签收[对象审批]
-                    CheckAndSignManager cs = new CheckAndSignManager(CrmBizObjectType.UseCarApply, "", CurrentUserInfo);
+                    CheckAndSignManager cs = new CheckAndSignManager(CrmBizObjectType.CarUseApplyBill, "", CurrentUserInfo);
                     cs.RemoveAll(billids.Select(id => id.ToString()));
                 }
                 else
@@ -362,7 +361,7 @@ namespace ZalvoLio.Business.OA
                 //取出用车申请数据
                 CarUseApplyBill bill = GetBillInfo(billid);
                 //在发送前先删除已经发的消息
-                MessageManager.Instance.Remove(MessageSourceType.UseCarApply, bill.ID.ToString());
+                MessageManager.Instance.Remove(MessageSourceType.CarUseApplyBill, bill.ID.ToString());
 
                 // wxmessageinfo is passed by ref, so what follows uses whatever it holds
                 // afterwards. When it is null, only internal messages are sent.
@@ -376,7 +375,7 @@ namespace ZalvoLio.Business.OA
                     SenderTypeID = operatorTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.UseCarApply,
+                    SourceType = MessageSourceType.CarUseApplyBill,
                     SourceTypeID = bill.ID.ToString(),
                     Subject = bill.Subject,
                 };
@@ -384,7 +383,7 @@ namespace ZalvoLio.Business.OA
                 //发送审批
                 if (checkors != null && checkors.Count > 0)
                 {
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, msg, checkors, CrmBizObjectType.UseCarApply, bill.Subject).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, msg, checkors, CrmBizObjectType.CarUseApplyBill, bill.Subject).Errors);
                     //发送微信消息
                     if (wxmessageinfo != null)
                     {
@@ -401,7 +400,7 @@ namespace ZalvoLio.Business.OA
                 //发送签收
                 if (signPersons != null && signPersons.Count > 0)
                 {
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msg, signPersons, CrmBizObjectType.UseCarApply, bill.Subject).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msg, signPersons, CrmBizObjectType.CarUseApplyBill, bill.Subject).Errors);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = string.Format("{0}请您签收车辆使用申请单【{1}】", operatorName, bill.Subject);
@@ -418,7 +417,7 @@ namespace ZalvoLio.Business.OA
                 // it.
                 if (!string.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.CreatorTypeID != bill.ApplicantTypeID)
                 {
-                    msg.Content = string.Format("{0}『[RESLINK:查看详情|{1}|{2}]』", resSubject, bill.ID, (int)CrmResType.UseCarApply);
+                    msg.Content = string.Format("{0}『[RESLINK:查看详情|{1}|{2}]』", resSubject, bill.ID, (int)CrmBizObjectType.CarUseApplyBill);
                     List<string> recivers = new List<string>() { bill.ApplicantTypeID };
                     
                     msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, msg, resSubject, recivers, false, false).Errors);
@@ -472,9 +471,9 @@ namespace ZalvoLio.Business.OA
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.UseCarApply,
+                        SourceType = MessageSourceType.CarUseApplyBill,
                         SourceTypeID = model.CoObjectTypeId,
-                        Content = string.Format("{0}。『[RESLINK:查看详情|{1}|{2}]』", resSubject, bill.ID, (int)CrmResType.UseCarApply),
+                        Content = string.Format("{0}。『[RESLINK:查看详情|{1}|{2}]』", resSubject, bill.ID, (int)CrmBizObjectType.CarUseApplyBill),
                         Subject = bill.Subject,
                     };
                     List<string> recivers = new List<string>();
@@ -487,7 +486,7 @@ namespace ZalvoLio.Business.OA
                     }
 
                     //给所有的相关人发消息
-                    CoCheckAndSignList via = new CheckAndSignManager(CrmBizObjectType.UseCarApply, id.ToString(), this.CurrentUserInfo).GetEmployeeList();
+                    CoCheckAndSignList via = new CheckAndSignManager(CrmBizObjectType.CarUseApplyBill, id.ToString(), this.CurrentUserInfo).GetEmployeeList();
                     if (via != null)
                     {
                         //审批
@@ -579,7 +578,7 @@ namespace ZalvoLio.Business.OA
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.UseCarApply,
+                            SourceType = MessageSourceType.CarUseApplyBill,
                             SourceTypeID = typeID,
                         };
 
@@ -607,17 +606,17 @@ namespace ZalvoLio.Business.OA
                             // Only when the action is not Agree are the other approvers and
                             // signers told as well, minus the creator, the applicant and the
                             // acting user. An approval goes to the creator and applicant alone.
-                            CoCheckAndSignList via = new CheckAndSignManager(CrmBizObjectType.UseCarApply, dealBillID.ToString(), this.CurrentUserInfo).GetEmployeeList();
+                            CoCheckAndSignList via = new CheckAndSignManager(CrmBizObjectType.CarUseApplyBill, dealBillID.ToString(), this.CurrentUserInfo).GetEmployeeList();
                             Reviver.AddRange(via.CoCheckList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.ApplicantTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
                             Reviver.AddRange(via.CoSignList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.ApplicantTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
                             //不同意
-                            if (state == CheckActionType.Disagree)
+                            if (state == CheckActionType.Refuse)
                             {
                                 resSubject = string.Format("{0}已否决车辆使用申请【{1}】", currentUserName, bill.Subject);
                                 isSpecial = false;
                             }
                             //批注
-                            if (state == CheckActionType.Comment)
+                            if (state == CheckActionType.Checking)
                             {
                                 // For any action other than Agree, Disagree or Comment, resSubject
                                 // stays empty and so does the chat text.
@@ -625,7 +624,7 @@ namespace ZalvoLio.Business.OA
                             }
                         }
 
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.UseCarApply, bill.Subject, isSpecial.HasValue ? (isSpecial.Value ? "Yes" : "No") : "", false, comment);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.CarUseApplyBill, bill.Subject, isSpecial.HasValue ? (isSpecial.Value ? "Yes" : "No") : "", false, comment);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = resSubject;
@@ -675,7 +674,7 @@ namespace ZalvoLio.Business.OA
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.UseCarApply,
+                            SourceType = MessageSourceType.CarUseApplyBill,
                             SourceTypeID = typeID,
                         };
                         //发送消息的接收人
@@ -690,7 +689,7 @@ namespace ZalvoLio.Business.OA
 
                         // Only the creator and applicant are told that all approvals passed. The
                         // result is fixed at "Yes" with true.
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.UseCarApply, bill.Subject, "Yes", true, null);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.CarUseApplyBill, bill.Subject, "Yes", true, null);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("主题为【{0}】的车辆申请已全部审批通过。", bill.Subject);
@@ -744,7 +743,7 @@ namespace ZalvoLio.Business.OA
                         // the car is booked for that period. The car's existence is checked for
                         // every state. A null start or planned return makes .Value throw, which
                         // becomes ProgramException.
-                        if (state != CheckStateType.Aborted)
+                        if (state != CheckStateType.Termination)
                         {
                             //判断指定时间段内指定车辆是否已经被预订
                             if (!carmgr.TryUseTime(bill.CarID, bill.StartUseDate.Value, bill.PredictReturnDate.Value, out msg))
@@ -811,7 +810,7 @@ namespace ZalvoLio.Business.OA
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.UseCarApply,
+                        SourceType = MessageSourceType.CarUseApplyBill,
                         SourceTypeID = typeID,
                     };
                     string resSubject = "";//消息主题
@@ -841,7 +840,7 @@ namespace ZalvoLio.Business.OA
                     }
 
                     // The action is passed in its stored string form through SignActionTypeDBMap.
-                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.UseCarApply, bill.Subject, SignActionTypeDBMap.ToDBString(state), false, comment);
+                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.CarUseApplyBill, bill.Subject, SignActionTypeDBMap.ToDBString(state), false, comment);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = resSubject;
@@ -883,7 +882,7 @@ namespace ZalvoLio.Business.OA
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.UseCarApply,
+                        SourceType = MessageSourceType.CarUseApplyBill,
                         SourceTypeID = typeID,
                     };
 
@@ -899,7 +898,7 @@ namespace ZalvoLio.Business.OA
 
                     // Only the creator and applicant are told that all sign-offs passed. The
                     // result is fixed at "Yes" with true.
-                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, lsReceiver, CrmBizObjectType.UseCarApply, bill.Subject, "Yes", true, null);
+                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, lsReceiver, CrmBizObjectType.CarUseApplyBill, bill.Subject, "Yes", true, null);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = string.Format("主题为【{0}】的车辆申请已全部签收通过。", bill.Subject);

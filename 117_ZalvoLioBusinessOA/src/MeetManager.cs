@@ -11,6 +11,7 @@ using ZalvoLio.Frame;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Message;
+using ZalvoLio.Frame.BehindTask;
 
 namespace ZalvoLio.Business.OA
 {
@@ -99,7 +100,7 @@ namespace ZalvoLio.Business.OA
                 // of 10:00 with an interval of 15 gives 09:45. RemindInterval and MeetRoomId must
                 // have values whenever reminders are enabled, or .Value throws.
                 remindDate = remindDate.AddMinutes(-meet.RemindInterval.Value);
-                string createName = UtilityManager.GetEmployeeProperty<string>(meet.PrincipalTypeID, "Name");
+                string createName = new UtilityManagerDAL().SelectEmployeeAttr(meet.PrincipalTypeID, "Name") as string;
                 var meetRoomManager = new MeetRoomManager(CurrentUserInfo);
                 string meetRoomName = meetRoomManager.GetDetail(meet.MeetRoomId.Value).Name;
 
@@ -244,8 +245,8 @@ namespace ZalvoLio.Business.OA
                 taskBusiness.Add(new BehindTaskInfo
                 {
                     CreatorTypeID = CurrentUserInfo.TypeID,
-                    TaskType = BehindTask.BehindTaskType.MeetWaitEdit,
-                    TaskState = BehindTask.BehindTaskStateType.Wait,
+                    TaskType = BehindTaskType.MeetWaitEdit,
+                    TaskState = BehindTaskStateType.Wait,
                     CobjectTypeId = meet.Id.Value.ToString(),
                     ErrorCount = 0
                 });

@@ -11,12 +11,10 @@ using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.LogManage;
-using ZalvoLio.RemindManage;
 using System.Data.Common;
 using System.Data;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.Frame.BehindTask;
-using ZalvoLio.WeiXinAppManager;
 namespace ZalvoLio.Business.OA
 {
     /// <summary>
@@ -102,15 +100,15 @@ namespace ZalvoLio.Business.OA
                 BuildXML(products,productXML);
                 DAL.Update(this.CurrentUserInfo.TypeID, model, productXML.ToString());
 
-                new CheckAndSignManager(CrmBizObjectType.OA_OfficeProductStorageOutBill, model.ID.ToString(), this.CurrentUserInfo).Save(checkors, signPersons);
-                                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.OA_OfficeProductStorageOutBill_Update, CrmBizObjectType.OA_OfficeProductStorageOutBill, string.Format("修改主题为：『{0}』标识为：『{1}』的办公用品领用。", model.Subject, model.ID));
+                new CheckAndSignManager(CrmBizObjectType.OfficeProductStorageOutBill, model.ID.ToString(), this.CurrentUserInfo).Save(checkors, signPersons);
+                                LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Edit, CrmBizObjectType.OfficeProductStorageOutBill, string.Format("修改主题为：『{0}』标识为：『{1}』的办公用品领用。", model.Subject, model.ID));
                 // Messaging failures that are not custom exceptions come back in msgResult.Errors
                 // rather than being thrown, so the edit is already saved by the time they are
                 // reported.
                 msgResult = SendCheckAndSignMsg((int)model.ID, checkors, signPersons, currentUserTypeID, currentUserName,wxmessageinfo);
                 // Queues a pending posting task for this bill with an error count of zero. It is
                 // added on every edit, after the messages have been sent.
-                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.OA_OfficeProductStorageOutBill_Posting, TaskState = BehindTaskStateType.待处理, CobjectTypeId = model.ID.ToString(), ErrorCount = 0 });
+                new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.OA_OfficeProductStorageOutBill_Posting, TaskState = BehindTaskStateType.Wait, CobjectTypeId = model.ID.ToString(), ErrorCount = 0 });
             }
             catch (CrmCustomException)
             {
@@ -137,24 +135,24 @@ namespace ZalvoLio.Business.OA
                 OfficeProductStorageOutBillInfo bill = GetBillInfo(billid);
                 // Clears the existing messages for this bill before new ones are sent, so a resend
                 // after an edit does not leave the old to-do entries in place.
-                MessageManager.Instance.Remove(MessageSourceType.OA_OfficeProductStorageOutBill, bill.ID.ToString());
+                MessageManager.Instance.Remove(MessageSourceType.OfficeProductStorageOutBill, bill.ID.ToString());
                 // AppMessageInit may assign wxmessageinfo through ref. While it stays null, every
                 // WeChat step below is skipped.
                 base.AppMessageInit(billid.ToString(), ref wxmessageinfo);
                 CrmImMessageInfo message = new CrmImMessageInfo
                 {
-                    MsgType = MessageType.正常短信,
+                    MsgType = MessageType.Normal,
                     SenderName = currentUserName,
                     SenderTypeID = currentUserTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.OA_OfficeProductStorageOutBill,
+                    SourceType = MessageSourceType.OfficeProductStorageOutBill,
                     SourceTypeID = bill.ID.ToString(),
                     Subject = bill.Subject
                 };
                 if (checkors != null && checkors.Count > 0)
                 {
-                    result.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, message, checkors, CrmBizObjectType.OA_OfficeProductStorageOutBill, bill.Subject, "办公用品领用").Errors);
+                    result.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, message, checkors, CrmBizObjectType.OfficeProductStorageOutBill, bill.Subject, "办公用品领用").Errors);
                     if (wxmessageinfo != null)
                     {
                         // The same wxmessageinfo object is reused for every WeChat send and
@@ -168,7 +166,7 @@ namespace ZalvoLio.Business.OA
                 }
                 if (signPersons != null && signPersons.Count > 0)
                 {
-                    result.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, message, signPersons, CrmBizObjectType.OA_OfficeProductStorageOutBill, bill.Subject, "办公用品领用").Errors);
+                    result.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, message, signPersons, CrmBizObjectType.OfficeProductStorageOutBill, bill.Subject, "办公用品领用").Errors);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = string.Format("{0}请您签收办公用品领用【{1}】", currentUserName, bill.Subject);
@@ -181,7 +179,7 @@ namespace ZalvoLio.Business.OA
                 // The applicant is told only when one is set and differs from the creator.
                 if (!string.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.ApplicantTypeID != bill.CreatorTypeID)
                 {
-                    message.Content = string.Format("{0}『[RESLINK:查看详情|{1}|{2}]』", msgTemplate, bill.ID, (int)CrmBizObjectType.OA_OfficeProductStorageOutBill);
+                    message.Content = string.Format("{0}『[RESLINK:查看详情|{1}|{2}]』", msgTemplate, bill.ID, (int)CrmBizObjectType.OfficeProductStorageOutBill);
                     List<string> userIds = new List<string> { bill.ApplicantTypeID };
                     result.Errors.AddRange(MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, message, msgTemplate, userIds).Errors);
                     if (wxmessageinfo != null)
@@ -231,14 +229,14 @@ namespace ZalvoLio.Business.OA
                     AnnexManager annexManager = new AnnexManager(this.CurrentUserInfo);
                     foreach (int id in billids)
                     {
-                        annexManager.DelAll(CrmBizObjectType.OA_OfficeProductStorageOutBill, id.ToString());
-                        dal.DeleteBatchCoObjectRelation(CoObjectDirection.From2B, CrmBizObjectType.OA_OfficeProductStorageOutBill, id.ToString());
+                        annexManager.DelAll(CrmBizObjectType.OfficeProductStorageOutBill, id.ToString());
+                        dal.DeleteBatchCoObjectRelation(CoObjectDirection.AToB, CrmBizObjectType.OfficeProductStorageOutBill, id.ToString());
                         //删除办公用品领用相关的消息记录
-                        MessageManager.Instance.Remove(MessageSourceType.OA_OfficeProductStorageOutBill, id.ToString());
-                        CommentManager.Instance.Remove(CrmBizObjectType.OA_OfficeProductStorageOutBill, id.ToString());
+                        MessageManager.Instance.Remove(MessageSourceType.OfficeProductStorageOutBill, id.ToString());
+                        CommentManager.Instance.Remove(CrmBizObjectType.OfficeProductStorageOutBill, id.ToString());
                     }
                     // The object id is left empty because RemoveAll receives the ids explicitly.
-                    CheckAndSignManager checkAndSignManager = new CheckAndSignManager(CrmBizObjectType.OA_OfficeProductStorageOutBill, string.Empty, this.CurrentUserInfo);
+                    CheckAndSignManager checkAndSignManager = new CheckAndSignManager(CrmBizObjectType.OfficeProductStorageOutBill, string.Empty, this.CurrentUserInfo);
                     checkAndSignManager.RemoveAll(billids.Select(id =>id.ToString()));
                 }
                 else
@@ -397,7 +395,7 @@ namespace ZalvoLio.Business.OA
                 {
                     // Stock is checked only when the flow ends. A non-empty message aborts the
                     // call before the state update, so the bill keeps its previous check state.
-                    if (state == CheckStateType.流程结束)
+                    if (state == CheckStateType.CheckPass)
                     {
                         // CheckStorage is not given tran, so it runs outside the caller's
                         // transaction.
@@ -435,12 +433,12 @@ namespace ZalvoLio.Business.OA
                         OfficeProductStorageOutBillInfo bill = this.GetBillInfo(billId);
                         CrmImMessageInfo message = new CrmImMessageInfo
                         {
-                            MsgType = MessageType.正常短信,
+                            MsgType = MessageType.Normal,
                             SenderName = currentUserName,
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.OA_OfficeProductStorageOutBill,
+                            SourceType = MessageSourceType.OfficeProductStorageOutBill,
                             SourceTypeID = typeID
                         };
                         string appcontent = "";
@@ -455,21 +453,21 @@ namespace ZalvoLio.Business.OA
                         // An approval notifies only the creator and the applicant. Any other
                         // action also notifies the checkers and signers, excluding the creator,
                         // the applicant and the current user.
-                        if (state == CheckActionType.检查同意)//同意
+                        if (state == CheckActionType.Agree)//同意
                         {
                             checkPassed = true;
                             appcontent = string.Format("{0}已同意主题为【{1}】的办公用品领用", currentUserName, bill.Subject);
                         }
                         else
                         {
-                            CoCheckAndSignList listUsers = new CheckAndSignManager(CrmBizObjectType.OA_OfficeProductStorageOutBill, billId.ToString(), this.CurrentUserInfo).GetEmployeeList();
+                            CoCheckAndSignList listUsers = new CheckAndSignManager(CrmBizObjectType.OfficeProductStorageOutBill, billId.ToString(), this.CurrentUserInfo).GetEmployeeList();
                             // Checkers and signers are not de-duplicated against each other, so a
                             // person on both lists is added twice.
                             users.AddRange(listUsers.CoCheckList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.ApplicantTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
                             users.AddRange(listUsers.CoSignList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID &&item.EmplyeeTypeID != bill.ApplicantTypeID&& item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
                             // For actions other than approve and veto, checkPassed stays null and
                             // the WeChat text stays empty.
-                            if (state == CheckActionType.检查否决)
+                            if (state == CheckActionType.Refuse)
                             {
                                 checkPassed = false;
                                 appcontent = string.Format("{0}已否决主题为【{1}】的办公用品领用", currentUserName, bill.Subject);
@@ -477,7 +475,7 @@ namespace ZalvoLio.Business.OA
                         }
                         // checkPassed is mapped to the result string as follows: true becomes
                         // "Yes", false becomes "No", and null becomes an empty string.
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OA_OfficeProductStorageOutBill, bill.Subject, checkPassed.HasValue ? (checkPassed.Value ? "Yes" : "No") : "", false, comment);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OfficeProductStorageOutBill, bill.Subject, checkPassed.HasValue ? (checkPassed.Value ? "Yes" : "No") : "", false, comment);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent =appcontent;
@@ -520,12 +518,12 @@ namespace ZalvoLio.Business.OA
                         OfficeProductStorageOutBillInfo bill = this.GetBillInfo(billId);
                         CrmImMessageInfo message = new CrmImMessageInfo
                         {
-                            MsgType = MessageType.正常短信,
+                            MsgType = MessageType.Normal,
                             SenderName = currentUserName,
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.OA_OfficeProductStorageOutBill,
+                            SourceType = MessageSourceType.OfficeProductStorageOutBill,
                             SourceTypeID = typeID
                         };
                         List<string> users = new List<string>{ bill.CreatorTypeID };
@@ -534,7 +532,7 @@ namespace ZalvoLio.Business.OA
                             users.Add(bill.ApplicantTypeID);
                         }
                         // Unlike CheckAfterSendMsg, this passes true as the last flag.
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OA_OfficeProductStorageOutBill, bill.Subject, "Yes", true);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OfficeProductStorageOutBill, bill.Subject, "Yes", true, null);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("主题为【{0}】的办公用品领用已全部审批通过", bill.Subject);
@@ -589,16 +587,16 @@ namespace ZalvoLio.Business.OA
                     OfficeProductStorageOutBillInfo bill = GetBillInfo(billId);
                     CrmImMessageInfo message = new CrmImMessageInfo
                     {
-                        MsgType = MessageType.正常短信,
+                        MsgType = MessageType.Normal,
                         SenderName = currentUserName,
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OA_OfficeProductStorageOutBill,
+                        SourceType = MessageSourceType.OfficeProductStorageOutBill,
                         SourceTypeID = typeID
                     };
                     string appContent = "";
-                    if (state == SignActionType.同意)
+                    if (state == SignActionType.Signed)
                     {
                         appContent = string.Format("{0}已签收了主题为的办公用品领用【{1}】", currentUserName, bill.Subject);
                     }
@@ -617,7 +615,7 @@ namespace ZalvoLio.Business.OA
                         users.Add(bill.ApplicantTypeID);
                     }
                     // The sign action is passed as its database string form.
-                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OA_OfficeProductStorageOutBill, bill.Subject, SignActionTypeDBMap.ToDBString(state), false, comment);
+                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OfficeProductStorageOutBill, bill.Subject, SignActionTypeDBMap.ToDBString(state), false, comment);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = appContent;
@@ -653,12 +651,12 @@ namespace ZalvoLio.Business.OA
                     OfficeProductStorageOutBillInfo bill = this.GetBillInfo(billId);
                     CrmImMessageInfo message = new CrmImMessageInfo
                     {
-                        MsgType = MessageType.正常短信,
+                        MsgType = MessageType.Normal,
                         SenderName = currentUserName,
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OA_OfficeProductStorageOutBill,
+                        SourceType = MessageSourceType.OfficeProductStorageOutBill,
                         SourceTypeID = typeID
                     };
                     List<string> users = new List<string>{ bill.CreatorTypeID };
@@ -668,7 +666,7 @@ namespace ZalvoLio.Business.OA
                     }
                     // This sends "Yes" with the flag false, while the check equivalent passes
                     // true.
-                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OA_OfficeProductStorageOutBill, bill.Subject, "Yes", false);
+                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, message, users, CrmBizObjectType.OfficeProductStorageOutBill, bill.Subject, "Yes", false, null);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = string.Format("主题为【{0}】的办公用品领用已全部签收通过", bill.Subject);
@@ -707,14 +705,14 @@ namespace ZalvoLio.Business.OA
                     // sender, not from the commenting user.
                     CrmImMessageInfo message = new CrmImMessageInfo
                     {
-                        MsgType = MessageType.系统短信,
+                        MsgType = MessageType.System,
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OA_OfficeProductStorageOutBill,
+                        SourceType = MessageSourceType.OfficeProductStorageOutBill,
                         SourceTypeID = model.CoObjectTypeId,
-                        Content = string.Format("{0} 『[RESLINK:查看详情|{1}|{2}]』", msgTemplate, bill.ID, (int)CrmBizObjectType.OA_OfficeProductStorageOutBill),
+                        Content = string.Format("{0} 『[RESLINK:查看详情|{1}|{2}]』", msgTemplate, bill.ID, (int)CrmBizObjectType.OfficeProductStorageOutBill),
                         Subject = bill.Subject
                     };
                     List<string> users = new List<string> { bill.CreatorTypeID };
@@ -722,7 +720,7 @@ namespace ZalvoLio.Business.OA
                     {
                         users.Add(bill.ApplicantTypeID);
                     }
-                    CheckAndSignManager checkAndSignManager = new CheckAndSignManager(CrmBizObjectType.OA_OfficeProductStorageOutBill, billID.ToString(), this.CurrentUserInfo);
+                    CheckAndSignManager checkAndSignManager = new CheckAndSignManager(CrmBizObjectType.OfficeProductStorageOutBill, billID.ToString(), this.CurrentUserInfo);
                     CoCheckAndSignList listUsers = checkAndSignManager.GetEmployeeList();
                     // The list and each sub-list are null-checked before use. The filter excludes
                     // the creator, the current user and the applicant, so none of them is added

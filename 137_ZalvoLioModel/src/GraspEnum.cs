@@ -1151,6 +1151,8 @@ namespace ZalvoLio.Model
         ServiceDoing = 112,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Intervenor = 113,
+        // 以下名称供 026 的工作流使用：工作流批注
+        WorkFlowComment = 114,
     }
 
     public enum ScheduleType
@@ -1726,6 +1728,8 @@ namespace ZalvoLio.Model
         删除接口客户标签 = 393,
         创建信息接口客户标签 = 394,
         修改接口客户标签 = 395,
+        // 以下名称供 026 的工作流使用：启用（与 Disable 相对）
+        Enable = 396,
     }
 
     /// <summary>

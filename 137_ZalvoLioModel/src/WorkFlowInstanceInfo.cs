@@ -42,6 +42,13 @@ namespace ZalvoLio.Model
         public string CoInteruint { get; set; }
 
         /// <summary>
+        /// 执行人（026 的工作流列表按 "EmployeeTypeID,Name,Opinion|..." 填写）
+        /// </summary>
+        public string Exctor { get; set; }
+
+        public string employeeTypeID { get; set; }
+
+        /// <summary>
         /// 关联的业务对象类型（026 的工作流数据访问层按 CoSysObject 存取）
         /// </summary>
         public CrmBizObjectType? CoSysObject { get; set; }

@@ -20,9 +20,18 @@ namespace ZalvoLio.Model
             if (dr != null)
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+                this.NodeID = reader.ReadInt("NodeID");
+                this.StepsID = reader.ReadInt("StepsID");
+                this.NodeType = reader.ReadInt("NodeType");
 
             }
         }
+
+        public int? NodeID { get; set; }
+
+        public int? StepsID { get; set; }
+
+        public int? NodeType { get; set; }
 
         public List<WorkFlowNodeDetailInfo> NodeDetailSign { get; set; }
 

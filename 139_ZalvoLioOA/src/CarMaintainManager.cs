@@ -13,6 +13,7 @@ using ZalvoLio.Common.Resources;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using ZalvoLio.Comment;
 
+using IComment = ZalvoLio.Comment.IComment;
 namespace ZalvoLio.OA
 {
     /// <summary>
@@ -444,7 +445,7 @@ namespace ZalvoLio.OA
                 // between sends, so all other fields stay the same.
                 CrmImMessageInfo msg = new CrmImMessageInfo
                 {
-                    MsgType = MessageType.SystemPrompt,
+                    MsgType = MessageType.System,
                     SenderName = operatorName,
                     SenderTypeID = operatorTypeID,
                     BeginSendTime = DateTime.Now,
@@ -517,7 +518,7 @@ namespace ZalvoLio.OA
                     //发送消息到创建人、签收人和审批人
                     CrmImMessageInfo model = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.SystemPrompt,
+                        MsgType = MessageType.System,
                         SenderName = creatorName, //消息发送者姓名
                         SenderTypeID = creatorTypeID,//消息发送者资源类型ID
                         BeginSendTime = DateTime.Now,
@@ -613,7 +614,7 @@ namespace ZalvoLio.OA
                         //发送消息到创建人和经手人
                         CrmImMessageInfo model = new CrmImMessageInfo()
                         {
-                            MsgType = MessageType.SystemPrompt,
+                            MsgType = MessageType.System,
                             SenderName = currentUserName, //消息发送者姓名
                             SenderTypeID = currentUserTypeID,//消息发送者资源类型ID
                             BeginSendTime = DateTime.Now,
@@ -636,7 +637,7 @@ namespace ZalvoLio.OA
                         {
                             sb.AppendFormat("已否决车牌号为【{0}】的车辆年检/维修{1}。", bill.CarPlateNumber, string.IsNullOrWhiteSpace(comment) ? "" : string.Format("，并添加批注【{0}】", comment));
                         }
-                        else if (state == CheckActionType.AddComment && !string.IsNullOrWhiteSpace(comment))
+                        else if (state == CheckActionType.Checking && !string.IsNullOrWhiteSpace(comment))
                         {
                             sb.AppendFormat("为车牌号为【{0}】的车辆年检/维修添加了审批批注【{1}】。", bill.CarPlateNumber, comment);
                         }
@@ -683,7 +684,7 @@ namespace ZalvoLio.OA
                         //发送消息到创建人和经手人
                         CrmImMessageInfo model = new CrmImMessageInfo()
                         {
-                            MsgType = MessageType.SystemPrompt,
+                            MsgType = MessageType.System,
                             SenderName = currentUserName, //消息发送者姓名
                             SenderTypeID = currentUserTypeID,//消息发送者资源类型ID
                             BeginSendTime = DateTime.Now,
@@ -775,7 +776,7 @@ namespace ZalvoLio.OA
                     //发送消息到创建人和经手人
                     CrmImMessageInfo model = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.SystemPrompt,
+                        MsgType = MessageType.System,
                         SenderName = currentUserName, //消息发送者姓名
                         SenderTypeID = currentUserTypeID,//消息发送者资源类型ID
                         BeginSendTime = DateTime.Now,
@@ -787,7 +788,7 @@ namespace ZalvoLio.OA
                     sb.Append(currentUserName);
                     // For any action other than Agree, text is added only when a comment is given.
                     // Otherwise the message holds just the name and the link.
-                    if (state == SignActionType.Agree)
+                    if (state == SignActionType.Signed)
                     {
                         sb.AppendFormat("已签收了车牌号为【{0}】的车辆年检/维修{1}。", bill.CarPlateNumber, string.IsNullOrWhiteSpace(comment) ? "" : string.Format("，并添加批注【{0}】", comment));
                     }
@@ -834,7 +835,7 @@ namespace ZalvoLio.OA
                     //发送消息到创建人和经手人
                     CrmImMessageInfo model = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.SystemPrompt,
+                        MsgType = MessageType.System,
                         SenderName = currentUserName, //消息发送者姓名
                         SenderTypeID = currentUserTypeID,//消息发送者资源类型ID
                         BeginSendTime = DateTime.Now,

@@ -24,7 +24,7 @@ namespace ZalvoLio.OA
             var remindMessageMgr = new RemindMessageManager();
             // Old reminders for this car are removed first so repeated edits never leave more than
             // one pending inspection reminder.
-            remindMessageMgr.RemoveRemindMessage(RemindMessageType.Car, info.Id.Value.ToString());
+            remindMessageMgr.RemoveRemindMessage(RemindMessageType.CoObject, info.Id.Value.ToString());
             //提醒消息
             var remindMessageInfo = new RemindMessageInfo();
             // The reminder is anchored in the previous year; with RemindYear = 1 it recurs yearly,
@@ -44,9 +44,9 @@ namespace ZalvoLio.OA
             // driver is the recipient.
             if (info.RemindEnable && !string.IsNullOrWhiteSpace(info.DriverTypeId))
             {
-                remindMessageInfo.ObjectType = RemindMessageType.Car;
+                remindMessageInfo.ObjectType = RemindMessageType.CoObject;
                 remindMessageInfo.ObjectTypeID = info.Id.ToString();
-                remindMessageInfo.RemindType = RemindType.OneShot;
+                remindMessageInfo.RemindType = RemindType.OnlyOne;
                 remindMessageInfo.LastRemindDate = t;
                 remindMessageInfo.BeginRemindDate = t;
                 remindMessageInfo.EndRemindDate = t;
@@ -71,21 +71,21 @@ namespace ZalvoLio.OA
             var messageMgr = new MessageManager();
             // The earlier driver notice is removed under SubordinateIndiiduality, while the new
             // one is sent with SourceType Car, so the two source types differ.
-            messageMgr.Remove(MessageSourceType.SubordinateIndiiduality, info.Id.ToString());
+            messageMgr.Remove(MessageSourceType.Car, info.Id.ToString());
             // No notice is sent when the creator is also the driver, because nobody else needs to
             // be told.
             if (!string.IsNullOrWhiteSpace(info.DriverTypeId) && info.CreatorTypeId != info.DriverTypeId)
             {
                 var message = new CrmImMessageInfo()
                 {
-                    MsgType = MessageType.RemindMsg,
+                    MsgType = MessageType.Remind,
                     SenderName = operatorname,
                     SenderTypeID = operatortypeid,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.Car,
                     SourceTypeID = info.Id.ToString(),
-                    Content = string.Format("“{0}”将您指定为车辆“{1}”的司机。『[RESLINK:查看详情|{2}|{3}]』", operatorname, info.PlateNumber, info.Id, (int)ResourceType.Car)
+                    Content = string.Format("“{0}”将您指定为车辆“{1}”的司机。『[RESLINK:查看详情|{2}|{3}]』", operatorname, info.PlateNumber, info.Id, (int)CrmBizObjectType.Car)
                 };
                 // Sending does not throw on failure, so a notice that cannot be delivered never
                 // rolls back the car save.

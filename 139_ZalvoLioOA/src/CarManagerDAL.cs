@@ -136,12 +136,12 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "useTimeEnd", DbType.DateTime, currDate);
                     // fun_CarUseSignOrCheckStateCount takes the business object type as a database
                     // string, produced through CrmBizObjectTypeDBMap.
-                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.BO_CarUse));
+                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
                     //审核或签字前的状态：主要用于签字函数：fun_CarUseSignOrCheckStateCount
-                    DbInstance.AddInParameter(cmd, "State1", DbType.Int32, CarUseStateType.State_0);
+                    DbInstance.AddInParameter(cmd, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
                     // Both state arguments carry State_0, so the signing function counts a single
                     // state.
-                    DbInstance.AddInParameter(cmd, "State2", DbType.Int32, CarUseStateType.State_0);
+                    DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
@@ -197,10 +197,10 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "useTimeEnd", DbType.DateTime, currDate);
                     // The object type passed here is the car-use type, even though the rows come
                     // from CRM_CarMaintain.
-                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.BO_CarUse));
+                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
                     //审核或签字前的状态：主要用于签字函数：fun_CarUseSignOrCheckStateCount
-                    DbInstance.AddInParameter(cmd, "State1", DbType.Int32, CarUseStateType.State_0);
-                    DbInstance.AddInParameter(cmd, "State2", DbType.Int32, CarUseStateType.State_0);
+                    DbInstance.AddInParameter(cmd, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
+                    DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
@@ -769,7 +769,7 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "endTime", DbType.DateTime, filter.EndTime.HasValue?filter.EndTime.Value.ToLateNight():filter.EndTime);
                     // Only fees whose overall check state is State_2 are counted as checked by the
                     // procedure.
-                    DbInstance.AddInParameter(cmd, "checkStateVal", DbType.Int32, (int)OverallCheckStateType.State_2);
+                    DbInstance.AddInParameter(cmd, "checkStateVal", DbType.Int32, (int)CheckStateType.CheckPass);
                     
 
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];

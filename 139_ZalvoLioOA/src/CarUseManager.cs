@@ -13,6 +13,7 @@ using ZalvoLio.DAL;
 using ZalvoLio.Comment;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.BLL;
+using IComment = ZalvoLio.Comment.IComment;
 namespace ZalvoLio.OA
 {
     /// <summary>
@@ -44,12 +45,12 @@ namespace ZalvoLio.OA
                 ZalvoLio.DAL.BasicObjectManagerDAL bmDAL = new ZalvoLio.DAL.BasicObjectManagerDAL();
                 // Inter-unit links are replaced, not merged: all existing destination links of
                 // this bill are deleted first, so a null or empty list clears them.
-                bmDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.CarUseApplyBill, billid.ToString(), CrmBizObjectType.InterUnit, CoObjectDirection.Destination);
+                bmDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.CarUseApplyBill, billid.ToString(), CrmBizObjectType.InterUnit, CoObjectDirection.AToB);
                 if (interunits != null && interunits.Count > 0)
                 {
                     foreach (var interunit in interunits)
                     {
-                        bmDAL.InsertCoObjectRelation(CoObjectDirection.Destination, CrmBizObjectType.CarUseApplyBill, billid.ToString(), CrmBizObjectType.InterUnit, interunit, 0, "", "");
+                        bmDAL.InsertCoObjectRelation(CoObjectDirection.AToB, CrmBizObjectType.CarUseApplyBill, billid.ToString(), CrmBizObjectType.InterUnit, interunit, 0, "", "");
                     }
                 }
             }
@@ -157,8 +158,8 @@ namespace ZalvoLio.OA
                     // single source ID.
                     foreach (var id in billids)
                     {
-                        msgMgr.Remove(MessageSourceType.CarUseBill, id.ToString());
-                        basicMgr.DeleteBatchCoObjectRelation(CoObjectDirection.Destination,CrmBizObjectType.CarUseApplyBill, id.ToString());
+                        msgMgr.Remove(MessageSourceType.CarUseApplyBill, id.ToString());
+                        basicMgr.DeleteBatchCoObjectRelation(CoObjectDirection.AToB,CrmBizObjectType.CarUseApplyBill, id.ToString());
                     }
                     //删除会签信息
                     CheckAndSignManager casMgr = new CheckAndSignManager(CrmBizObjectType.CarUseApplyBill, "");
@@ -313,7 +314,7 @@ namespace ZalvoLio.OA
                 CarUseApplyBill bill = this.GetBillInfo(billid);
                 MessageManager msgMgr = new MessageManager();
                 //删除原有提醒消息
-                msgMgr.Remove(MessageSourceType.CarUseBill, bill.ID.ToString());
+                msgMgr.Remove(MessageSourceType.CarUseApplyBill, bill.ID.ToString());
 
                 StringBuilder sendMsg = new StringBuilder();
                 // One message object is reused for all three sends; only Content changes between
@@ -325,7 +326,7 @@ namespace ZalvoLio.OA
                     SenderTypeID = operatorTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.CarUseBill,
+                    SourceType = MessageSourceType.CarUseApplyBill,
                     SourceTypeID = bill.ID.ToString()
                 };
                 //审批消息提醒
@@ -395,7 +396,7 @@ namespace ZalvoLio.OA
                         SenderTypeID = creatorTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.CarUseBill,
+                        SourceType = MessageSourceType.CarUseApplyBill,
                         SourceTypeID = cobjectId,
                         Content = string.Format("{0}为主题为【{1}】的办车辆申请添加了新的批注【{2}】。『[RESLINK:查看详情|{3}|{4}]』",
                             creatorName.Replace(@"\r\n", "<br/>"), bill.Subject, commentContent, bill.ID, (int)CrmBizObjectType.CarUseApplyBill)
@@ -486,7 +487,7 @@ namespace ZalvoLio.OA
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.CarUseBill,
+                            SourceType = MessageSourceType.CarUseApplyBill,
                             SourceTypeID = typeID
                         };
                         StringBuilder msg = new StringBuilder(512);
@@ -494,19 +495,19 @@ namespace ZalvoLio.OA
                         // empty comment only the name and the link remain.
                         msg.Append(currentUserName);
                         //触发动作类型为同意审批、否决审批、添加批注
-                        if (state == CheckActionType.Pass)
+                        if (state == CheckActionType.Agree)
                         {
                             msg.AppendFormat("已同意主题为【{0}】的车辆申请{1}。",
                                 bill.Subject,
                                 string.IsNullOrWhiteSpace(comment) ? "" : string.Format("，并添加批注【{0}】", comment));
                         }
-                        else if (state == CheckActionType.UnPass)
+                        else if (state == CheckActionType.Refuse)
                         {
                             msg.AppendFormat("已否决主题为【{0}】的车辆申请{1}。",
                         bill.Subject,
                         string.IsNullOrWhiteSpace(comment) ? "" : string.Format("，并添加批注【{0}】", comment));
                         }
-                        else if (state == CheckActionType.WriteComment)
+                        else if (state == CheckActionType.Checking)
                         {
                             if (string.IsNullOrWhiteSpace(comment) == false)
                             {
@@ -569,7 +570,7 @@ namespace ZalvoLio.OA
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.CarUseBill,
+                            SourceType = MessageSourceType.CarUseApplyBill,
                             SourceTypeID = typeID,
                             Content = string.Format("主题为【{0}】的车辆申请已全部审批通过。『[RESLINK:查看详情|{1}|{2}]』",
                             bill.Subject, bill.ID, (int)CrmBizObjectType.CarUseApplyBill)
@@ -690,13 +691,13 @@ namespace ZalvoLio.OA
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.CarUseBill,
+                        SourceType = MessageSourceType.CarUseApplyBill,
                         SourceTypeID = typeID
                     };
                     StringBuilder msg = new StringBuilder();
                     msg.Append(currentUserName);
                     //触发动作类型为同意签收、添加批注
-                    if (state == SignActionType.SigedIn)
+                    if (state == SignActionType.Signed)
                     {
                         msg.AppendFormat("已签收了主题为【{0}】的车辆申请{1}。",
                             bill.Subject,
@@ -756,7 +757,7 @@ namespace ZalvoLio.OA
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.CarUseBill,
+                        SourceType = MessageSourceType.CarUseApplyBill,
                         SourceTypeID = typeID,
                         Content = string.Format("主题为【{0}】的车辆申请已全部签收通过。『[RESLINK:查看详情|{1}|{2}]』",
                         bill.Subject, bill.ID, (int)CrmBizObjectType.CarUseApplyBill)

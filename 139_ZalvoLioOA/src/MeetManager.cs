@@ -9,6 +9,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Configuration;
 using System.Data;
 using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Model;
 
 namespace ZalvoLio.OA
 {
@@ -71,7 +72,7 @@ namespace ZalvoLio.OA
             // Existing reminders for this meeting are cleared first, so calling this again after
             // an edit leaves only the newly scheduled set. If reminders are now disabled or there
             // are no members, the meeting ends up with no reminders.
-            remindManager.RemoveRemindMessage(RemindMessageType.OA_Meet, meet.Id.Value.ToString());
+            remindManager.RemoveRemindMessage(RemindMessageType.Business, meet.Id.Value.ToString());
             // Computed before the RemindEnable check, so it runs even when reminders are off;
             // StartTime and RemindInterval must both have values here or this throws. Example: a
             // start of 10:00 with RemindInterval 15 gives 09:45.
@@ -82,9 +83,9 @@ namespace ZalvoLio.OA
                 string employeeName = new EmployeeManager().GetEmployeeInfoByTypeId(meet.PrincipalTypeID).Name;
                 RemindMessageInfo remindMsg = new RemindMessageInfo()
                 {
-                    ObjectType = RemindMessageType.OA_Meet,
+                    ObjectType = RemindMessageType.Business,
                     ObjectTypeID = meet.Id.ToString(),
-                    RemindType = RemindType.SpecifyTime,
+                    RemindType = RemindType.OnlyOne,
                     LastRemindDate = lastRemindTime,
                     BeginRemindDate = lastRemindTime,
                     EndRemindDate = meet.StartTime.Value,
@@ -154,7 +155,7 @@ namespace ZalvoLio.OA
                                         SenderTypeID = "0000000000",
                                         BeginSendTime = DateTime.Now,
                                         IsRead = false,
-                                        SourceType = MessageSourceType.OA_Meet,
+                                        SourceType = MessageSourceType.Meet,
 
                                         SourceTypeID = meetId.ToString()
                                     };
@@ -230,7 +231,7 @@ namespace ZalvoLio.OA
                
                 #region 站内消息
                 var msgBll = new ZalvoLio.BLL.MessageManager();
-                msgBll.Remove(MessageSourceType.OA_Meet, state.ToString());
+                msgBll.Remove(MessageSourceType.Meet, state.ToString());
                 var imChatMsg = new CrmImMessageInfo
                 {
                     MsgType = MessageType.Text,
@@ -238,7 +239,7 @@ namespace ZalvoLio.OA
                     SenderTypeID = "0000000000",
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.OA_Meet,
+                    SourceType = MessageSourceType.Meet,
                     SourceTypeID = state.ToString()
                 };
                 if (!string.IsNullOrEmpty(meet.PrincipalTypeID)
@@ -451,7 +452,7 @@ namespace ZalvoLio.OA
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OA_Meet,
+                        SourceType = MessageSourceType.Meet,
                         SourceTypeID = meetId.ToString()
                     };
                     var meet = GetDetail(meetId);
@@ -529,7 +530,7 @@ namespace ZalvoLio.OA
                         SenderTypeID = creatorTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.OA_Meet,
+                        SourceType = MessageSourceType.Meet,
                         SourceTypeID = cobjectId,
                         Content = string.Format("{0}为主题为【{1}】的会议添加了新的批注【{2}】。『[RESLINK:查看详情|{3}|{4}]』", 
                             creatorName.Replace("\\r\\n", "<br/>"), bill.Subject, commentContent,bill.Id,43)

@@ -68,7 +68,7 @@ namespace ZalvoLio.OA
                     SenderTypeID = "0000000000",
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.MeetRoomInfo,
+                    SourceType = MessageSourceType.MeetRoom,
                     SourceTypeID = tempReturnValue.ToString()
                 };
                 StringBuilder tempMessageContent;
@@ -81,7 +81,7 @@ namespace ZalvoLio.OA
                     tempMessageContent.Append("系统消息：系统中新建了一个会议室 ：");
                     tempMessageContent.Append(meetRoom.Name);
                     tempMessageContent.Append("指定你为会议室负责人。");
-                    tempMessageContent.Append("『[RESLINK:查看详情|" + tempReturnValue.ToString() + "|" + (int)ZalvoLio.Model.LinkType.MeetRoomInfo + "]』");
+                    tempMessageContent.Append("『[RESLINK:查看详情|" + tempReturnValue.ToString() + "|" + (int)ZalvoLio.Model.CrmBizObjectType.MeetRoom + "]』");
                     message.Content = tempMessageContent.ToString();
                     // SendWithoutException is used so that a failed notice does not undo or fail
                     // an Add that has already been stored.
@@ -132,7 +132,7 @@ namespace ZalvoLio.OA
                 ZalvoLio.BLL.MessageManager cmm = new ZalvoLio.BLL.MessageManager();
                 // Earlier messages tied to this room are removed first, so the principal is left
                 // with only the notice for the current data.
-                cmm.Remove(ZalvoLio.Model.MessageSourceType.MeetRoomInfo, tempReturnValue.ToString());
+                cmm.Remove(ZalvoLio.Model.MessageSourceType.MeetRoom, tempReturnValue.ToString());
                 ZalvoLio.Model.CrmImMessageInfo message = new ZalvoLio.Model.CrmImMessageInfo
                 {
                     MsgType = MessageType.System,
@@ -140,7 +140,7 @@ namespace ZalvoLio.OA
                     SenderTypeID = "0000000000",
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
-                    SourceType = MessageSourceType.MeetRoomInfo,
+                    SourceType = MessageSourceType.MeetRoom,
                     SourceTypeID = tempReturnValue.ToString()
                 };
                 StringBuilder tempMessageContent;
@@ -154,7 +154,7 @@ namespace ZalvoLio.OA
                     tempMessageContent.Append("系统消息：系统中新建了一个会议室 ：");
                     tempMessageContent.Append(meetRoom.Name);
                     tempMessageContent.Append("指定你为会议室负责人。");
-                    tempMessageContent.Append("『[RESLINK:查看详情|" + tempReturnValue.ToString() + "|" + (int)ZalvoLio.Model.LinkType.MeetRoomInfo + "]』");
+                    tempMessageContent.Append("『[RESLINK:查看详情|" + tempReturnValue.ToString() + "|" + (int)ZalvoLio.Model.CrmBizObjectType.MeetRoom + "]』");
                     message.Content = tempMessageContent.ToString();
                     cmm.SendWithoutException(message, new List<string>() { meetRoom.PrincipalTypeID }, false, false);
                 }

@@ -171,8 +171,8 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(command, "@Id", System.Data.DbType.Int32, id);
                     // @objectType is bound but never referenced by the SQL text above. Removing it
                     // does not change the result.
-                    DbInstance.AddInParameter(command, "@objectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.MeetingRoom));
-                    DbInstance.AddInParameter(command, "@source", DbType.String, MessageSourceType.RemindBillType);
+                    DbInstance.AddInParameter(command, "@objectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.MeetRoom));
+                    DbInstance.AddInParameter(command, "@source", DbType.String, MessageSourceType.MeetRoom);
                     // When the guard passes, the value is the total of rows touched by all three
                     // deletes. For example, two messages, one unread entry and the room give 4,
                     // not 1.

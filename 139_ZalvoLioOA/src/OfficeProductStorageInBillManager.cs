@@ -15,6 +15,7 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 
+using IComment = ZalvoLio.Comment.IComment;
 namespace ZalvoLio.OA
 {
     /// <summary>
@@ -141,10 +142,10 @@ namespace ZalvoLio.OA
                 {
                     // A supplier link is written only when an ID is given. Blank or whitespace IDs
                     // create no link.
-                    basicObjectManagerDAL.InsertCoObjectRelation(CoObjectDirection.Drct,
+                    basicObjectManagerDAL.InsertCoObjectRelation(CoObjectDirection.AToB,
                         CrmBizObjectType.OfficeProductStorageInBill,
                         model.ID.ToString(),
-                        CrmBizObjectType.Organization,
+                        CrmBizObjectType.Supplier,
                         model.SupplierTypeID);
                 }
                 //费用关联
@@ -154,10 +155,10 @@ namespace ZalvoLio.OA
                     // again as they come.
                     foreach (string item in cofees)
                     {
-                        basicObjectManagerDAL.InsertCoObjectRelation(CoObjectDirection.Drct,
+                        basicObjectManagerDAL.InsertCoObjectRelation(CoObjectDirection.AToB,
                             CrmBizObjectType.OfficeProductStorageInBill,
                             model.ID.ToString(),
-                            CrmBizObjectType.Cofee, item);
+                            CrmBizObjectType.Fee, item);
                     }
                 }
                 //审批人
@@ -227,27 +228,27 @@ namespace ZalvoLio.OA
                     //如果不一样，需要先删除原来的
                     basicObjectManagerDAL.DeleteSingleCoObjectRelation(CrmBizObjectType.OfficeProductStorageInBill,
                         model.ID.ToString(),
-                        CrmBizObjectType.Organization,
+                        CrmBizObjectType.Supplier,
                         act42Info.SupplierTypeID,
-                        CoObjectDirection.Drct);
+                        CoObjectDirection.AToB);
 
                     // When the supplier is cleared, the old link is deleted and no new one is
                     // added.
                     if (!string.IsNullOrWhiteSpace(model.SupplierTypeID))
                     {
                         basicObjectManagerDAL.InsertCoObjectRelation(
-                            CoObjectDirection.Drct,
+                            CoObjectDirection.AToB,
                             CrmBizObjectType.OfficeProductStorageInBill,
                             model.ID.ToString(),
-                            CrmBizObjectType.Organization,
+                            CrmBizObjectType.Supplier,
                             model.SupplierTypeID);
                     }
                 }
                 //费用关联
                 basicObjectManagerDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.OfficeProductStorageInBill,
                             model.ID.ToString(),
-                            CrmBizObjectType.Cofee,
-                            CoObjectDirection.Drct);
+                            CrmBizObjectType.Fee,
+                            CoObjectDirection.AToB);
                 // Cost links are always rebuilt: all existing ones were deleted just above, so a
                 // null or empty list leaves the bill with no cost links.
                 if (cofees != null && cofees.Count > 0)
@@ -255,10 +256,10 @@ namespace ZalvoLio.OA
                     foreach (string item in cofees)
                     {
                         basicObjectManagerDAL.InsertCoObjectRelation(
-                            CoObjectDirection.Drct,
+                            CoObjectDirection.AToB,
                             CrmBizObjectType.OfficeProductStorageInBill,
                             model.ID.ToString(),
-                            CrmBizObjectType.Cofee,
+                            CrmBizObjectType.Fee,
                             item);
                     }
                 }
@@ -385,7 +386,7 @@ namespace ZalvoLio.OA
                     foreach (var item in billids)
                     {
                         //删除所有的
-                        basicObjectManagerDAL.DeleteBatchCoObjectRelation(CoObjectDirection.Drct, CrmBizObjectType.OfficeProductStorageInBill, item.ToString());
+                        basicObjectManagerDAL.DeleteBatchCoObjectRelation(CoObjectDirection.AToB, CrmBizObjectType.OfficeProductStorageInBill, item.ToString());
                         //清除提示
                         manager.Remove(MessageSourceType.OfficeProductStorageInBill, item.ToString());
                         //清除批注
@@ -613,15 +614,15 @@ namespace ZalvoLio.OA
                         // The text starts with the acting user's name, and the sentence appended
                         // after it reads on from that name.
                         sb.Append(currentUserName);
-                        if (state == CheckActionType.Pass)
+                        if (state == CheckActionType.Agree)
                         {
                             sb.AppendFormat("已同意主题为【{0}】的办公用品入库{1}。", info.Subject, string.IsNullOrWhiteSpace(comment) ? "" : string.Format("，并添加批注【{0}】", comment));
                         }
-                        else if (state == CheckActionType.UnPass)
+                        else if (state == CheckActionType.Refuse)
                         {
                             sb.AppendFormat("已否决主题为【{0}】的办公用品入库{1}。", info.Subject, string.IsNullOrWhiteSpace(comment) ? "" : string.Format("，并添加批注【{0}】", comment));
                         }
-                        else if (state == CheckActionType.Comment && !string.IsNullOrWhiteSpace(comment))
+                        else if (state == CheckActionType.Checking && !string.IsNullOrWhiteSpace(comment))
                         {
                             sb.AppendFormat("为主题为【{0}】的办公用品入库添加了审批批注【{1}】。", info.Subject, comment);
                         }
@@ -739,7 +740,7 @@ namespace ZalvoLio.OA
                     StringBuilder sb = new StringBuilder();
 
                     sb.Append(currentUserName);
-                    if (state == SignActionType.Single)
+                    if (state == SignActionType.Signed)
                     {
                         sb.AppendFormat("已签收了主题为【{0}】的办公用品入库{1}。", info.Subject, string.IsNullOrWhiteSpace(comment) ? "" : string.Format("，并添加批注【{0}】", comment));
                     }

@@ -15,6 +15,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Configuration;
 
+using IComment = ZalvoLio.Comment.IComment;
 namespace ZalvoLio.OA
 {
     /// <summary> 
@@ -196,7 +197,7 @@ namespace ZalvoLio.OA
                 // changes between sends.
                 CrmImMessageInfo msg = new CrmImMessageInfo()
                 {
-                    MsgType = MessageType.Individual,
+                    MsgType = MessageType.PERSONAL,
                     SenderName = currentUserName,
                     SenderTypeID = currentUserTypeID,
                     BeginSendTime = System.DateTime.Now,
@@ -272,7 +273,7 @@ namespace ZalvoLio.OA
                     CommentManager cManager = new CommentManager();
                     foreach (int id in billids)
                     {
-                        resdal.DeleteBatchCoObjectRelation(CoObjectDirection.Self, CrmBizObjectType.OfficeProductStorageOutBill, id.ToString());
+                        resdal.DeleteBatchCoObjectRelation(CoObjectDirection.AToB, CrmBizObjectType.OfficeProductStorageOutBill, id.ToString());
                         mManager.Remove(MessageSourceType.OfficeProductStorageOutBill, id.ToString());
                         cManager.Remove(CrmBizObjectType.OfficeProductStorageOutBill, id.ToString());
                     }
@@ -446,7 +447,7 @@ namespace ZalvoLio.OA
                 {
                     // Stock is checked only on final approval; any returned text is a shortage
                     // message and blocks the state change.
-                    if (state == CheckStateType.Approvaled)
+                    if (state == CheckStateType.CheckPass)
                     {
                         //检查库存
                         var msg = new OfficeProductStorageManageDAL().CheckStorage(id);
@@ -488,7 +489,7 @@ namespace ZalvoLio.OA
 
                         CrmImMessageInfo msg = new CrmImMessageInfo()
                         {
-                            MsgType = MessageType.Individual,
+                            MsgType = MessageType.PERSONAL,
                             SenderName = currentUserName,
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = System.DateTime.Now,
@@ -500,17 +501,17 @@ namespace ZalvoLio.OA
                         content.Append(currentUserName);
                         // The third branch repeats the Approve test, so it is never reached; other
                         // actions get only the name and the link.
-                        if (state == CheckActionType.Approve)
+                        if (state == CheckActionType.Agree)
                         {
                             content.AppendFormat("已同意主题为【{0}】的办公用品领用{1}。", bill.Subject
                                 , String.IsNullOrWhiteSpace(comment) ? "" : String.Format("，并添加批注【{0}】", comment));
                         }
-                        else if (state == CheckActionType.Against)
+                        else if (state == CheckActionType.Refuse)
                         {
                             content.AppendFormat("已否决主题为【{0}】的办公用品领用{1}。", bill.Subject
                                 , String.IsNullOrWhiteSpace(comment) ? "" : String.Format("，并添加批注【{0}】", comment));
                         }
-                        else if (state == CheckActionType.Approve && !String.IsNullOrWhiteSpace(comment))
+                        else if (state == CheckActionType.Agree && !String.IsNullOrWhiteSpace(comment))
                         {
                             content.AppendFormat("为主题为【{0}】的办公用品领用添加了审批批注【{1}】。", bill.Subject, comment);
                         }
@@ -566,7 +567,7 @@ namespace ZalvoLio.OA
 
                         CrmImMessageInfo msg = new CrmImMessageInfo()
                         {
-                            MsgType = MessageType.Individual,
+                            MsgType = MessageType.PERSONAL,
                             SenderName = currentUserName,
                             SenderTypeID = currentUserTypeID,
                             BeginSendTime = System.DateTime.Now,
@@ -641,7 +642,7 @@ namespace ZalvoLio.OA
 
                     CrmImMessageInfo msg = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.Individual,
+                        MsgType = MessageType.PERSONAL,
                         SenderName = currentUserName,
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = System.DateTime.Now,
@@ -701,7 +702,7 @@ namespace ZalvoLio.OA
 
                     CrmImMessageInfo msg = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.Individual,
+                        MsgType = MessageType.PERSONAL,
                         SenderName = currentUserName,
                         SenderTypeID = currentUserTypeID,
                         BeginSendTime = System.DateTime.Now,
@@ -753,7 +754,7 @@ namespace ZalvoLio.OA
                     var bill = GetBillInfo(id);
                     CrmImMessageInfo msg = new CrmImMessageInfo()
                     {
-                        MsgType = MessageType.Individual,
+                        MsgType = MessageType.PERSONAL,
                         SenderName = creatorName,
                         SenderTypeID = creatorTypeID,
                         BeginSendTime = System.DateTime.Now,
