@@ -363,20 +363,5 @@ namespace ZalvoLio.Tests
                 return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0][0] : null;
             }
         }
-
-        private class FakeConnection : DbConnection
-        {
-            private ConnectionState _state = ConnectionState.Closed;
-            public override string ConnectionString { get; set; }
-            public override string Database { get { return "test"; } }
-            public override string DataSource { get { return "test"; } }
-            public override string ServerVersion { get { return "0"; } }
-            public override ConnectionState State { get { return _state; } }
-            public override void ChangeDatabase(string databaseName) { }
-            public override void Close() { _state = ConnectionState.Closed; }
-            public override void Open() { _state = ConnectionState.Open; }
-            protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) { throw new NotSupportedException(); }
-            protected override DbCommand CreateDbCommand() { throw new NotSupportedException(); }
-        }
     }
 }

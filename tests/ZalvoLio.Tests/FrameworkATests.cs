@@ -158,23 +158,8 @@ namespace ZalvoLio.Tests
             public override DbConnection CreateOpenConnection()
             {
                 Interlocked.Increment(ref Opened);
-                return new OpenConnection();
+                return new FakeConnection(ConnectionState.Open);
             }
-        }
-
-        private class OpenConnection : DbConnection
-        {
-            private ConnectionState _state = ConnectionState.Open;
-            public override string ConnectionString { get; set; }
-            public override string Database { get { return "test"; } }
-            public override string DataSource { get { return "test"; } }
-            public override string ServerVersion { get { return "0"; } }
-            public override ConnectionState State { get { return _state; } }
-            public override void ChangeDatabase(string databaseName) { }
-            public override void Close() { _state = ConnectionState.Closed; }
-            public override void Open() { _state = ConnectionState.Open; }
-            protected override DbTransaction BeginDbTransaction(System.Data.IsolationLevel isolationLevel) { throw new NotSupportedException(); }
-            protected override DbCommand CreateDbCommand() { throw new NotSupportedException(); }
         }
 
         private class TestPlugin : IPlugin
