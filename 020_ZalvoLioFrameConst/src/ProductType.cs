@@ -151,5 +151,13 @@ namespace ZalvoLio.Frame.Const
         MenuTogether = 98,
         MenuProject = 99,
         MenuExpense = 100,
+        CustomerPortal,
+        WebSiteManage,
+        SMS,
+        EbName,
+        FAQ,
+        BBS,
+        CRMSystem,
+        Oa,
     }
 }

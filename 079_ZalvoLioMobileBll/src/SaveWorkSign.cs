@@ -44,14 +44,14 @@ namespace ZalvoLio.Mobile.Bll
                 string preSignInId1 = "";
                 string preSignOutId1 = "";
                 var time = DateTime.Now.ToString("HH:mm");
-                LoginStyle loginStyle = LoginStyle.Mobile;
+                LoginStyle loginStyle = LoginStyle.MobileWeb;
                 {
                     //过滤出可用的类型
-                    if (CurrentUser.LoginStyle != LoginStyle.WeChat && CurrentUser.LoginStyle != LoginStyle.Mobile)
+                    if (CurrentUser.LoginStyle != LoginStyle.WeChat && CurrentUser.LoginStyle != LoginStyle.MobileWeb)
                     {
-                        if (((int)CurrentUser.LoginStyle & (int)LoginStyle.Mobile) == (int)LoginStyle.Mobile)
+                        if (((int)CurrentUser.LoginStyle & (int)LoginStyle.MobileWeb) == (int)LoginStyle.MobileWeb)
                         {
-                            loginStyle = LoginStyle.Mobile;
+                            loginStyle = LoginStyle.MobileWeb;
                         }
                         else if (((int)CurrentUser.LoginStyle & (int)LoginStyle.WeChat) == (int)LoginStyle.WeChat)
                         {

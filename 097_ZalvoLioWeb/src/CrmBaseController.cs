@@ -48,7 +48,7 @@ namespace ZalvoLio.Web
         {
             get
             {
-                return ZalvoLio.Model.AppType.WebCRM;
+                return ZalvoLio.Model.AppType.CRM;
             }
         }
 
@@ -209,7 +209,7 @@ namespace ZalvoLio.Web
             get
             {
                 if (WebCurrentUserInfo.CurrentUserInfo.Config == null)
-                    ZalvoLio.PubBusiness.Configuration.UserConfigManager.LoadConfig(WebCurrentUserInfo.CurrentUserInfo, reloadConfig: false);
+                    ZalvoLio.PubBusiness.Configuration.UserConfigManager.LoadConfig(WebCurrentUserInfo.CurrentUserInfo, Reload: false);
 
                 return WebCurrentUserInfo.CurrentUserInfo.Config;
             }

@@ -995,6 +995,31 @@ namespace ZalvoLio.Model
         Count = 10155,
         // 以下名称供 026 的工作流使用（自定义的新对象表单）
         NewObject = 10156,
+        EmailInbox,
+        Lead,
+        SvrAsset,
+        SvrPlan,
+        Enterprise,
+        Standard,
+        CRManage,
+        RMManage,
+        PartnerCustomer,
+        SalesOrder,
+        Quotation,
+        Login,
+        CompanyNews,
+        Exchange,
+        OA_Meeting,
+        OA_MeetRoom,
+        CarLicenseCheck,
+        CarAMRecord,
+        CarReserve,
+        Document,
+        CoAttachment,
+        ExchangeLog,
+        CustomerCare,
+        SaleOpp,
+        DealUpdateLog,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1092,6 +1117,7 @@ namespace ZalvoLio.Model
         Linkman = 1,
         // 以下名称供 059 的用户管理使用（按成员名传入）
         GeneralEmployee = 2,
+        Pub,
     }
 
     public enum EvaluateType
@@ -1553,6 +1579,8 @@ namespace ZalvoLio.Model
         Separator = 202,
         FullInfoForm = 203,
         FullInfoFormAndRegisterForm = 204,
+        PageBreak,
+        SalesManDepartment,
     }
 
     public enum FormFieldType

@@ -594,6 +594,7 @@ namespace ZalvoLio.Model
         SalesTask = 62,
         WorkTrace = 63,
         XchangeApply = 64,
+        CustomerManager,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -849,6 +850,7 @@ namespace ZalvoLio.Model
         群发短信权限 = 85,
         // 以下名称供 PubBusiness.Email（144）使用（在上面的成员之后编号）
         PublicEmail = 86,
+        SMS,
     }
 
     /// <summary>
@@ -1479,6 +1481,7 @@ namespace ZalvoLio.Model
         Guranted = 2,
         NoAccess = 3,
         NoLimit = 4,
+        Allow,
     }
 
     /// <summary>
@@ -1765,6 +1768,8 @@ namespace ZalvoLio.Model
         ALL = -1,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         // 059 的登录硬件绑定：未绑定硬件、只凭用户名登录（无终端标志）
+
+        EnrolmentCenter = 512,
     }
 
     public enum MailType

@@ -23,5 +23,7 @@ namespace ZalvoLio.Model
         DailyAffair = 22,
         // 以下名称供 057 的考核评分使用（CRM_KpiScore.Flag）
         KpiScore = 23,
+        PersonalTask,
+        WeeklyTask,
     }
 }

@@ -29,5 +29,6 @@ namespace ZalvoLio.Model
         All = 4,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         BelongToMe = 8,
+        NewPositionAndEmpCustomer = 16,
     }
 }

@@ -1235,7 +1235,7 @@ string.Format(@"$('#btnmorecondition').click(function(){{
 
         private static string GetTreeControlStr(string controlId, TreeType type, int tabindex, int width, int coTempletId, string defaultTypeId, string defaultText, string onchange = "", bool disabledTemplateifferentNode = false, bool allowEmpty = true, string disabledNodes = "", string errorMsg = "", bool disabled = false)
         {
-            var treetypeInfo = TreeCommonManager.GetTreeTypeInfo(UserHelper.CurrentUserLoginInfo, type, coTempletId);
+            var treetypeInfo = TreeCommonManager.GetTreeTypeInfo(UserHelper.CurrentUser, type, coTempletId);
             if (!string.IsNullOrWhiteSpace(defaultTypeId) && string.IsNullOrWhiteSpace(defaultText))
             {
                 defaultText = new TreeCommonManagerDAL().SelectNodeName(treetypeInfo, defaultTypeId);
@@ -1369,7 +1369,7 @@ string.Format(@"$('#btnmorecondition').click(function(){{
             //弹窗回调Js
             string onManageClickCallback = "";
             string manageLink = "";
-            if (enumType == EnumType.FrequencyType || isShowManageButton && UserHelper.CurrentUserLoginInfo.IsAdmin)
+            if (enumType == EnumType.FrequencyType || isShowManageButton && UserHelper.CurrentUser.IsAdmin)
             {
                 manageLink = string.Format("<a class=\"enum_m\" id=\"{0}_enum_m\" href=\"javascript:void(0)\">管理选项</a>", controlId);
                 if (enumType == EnumType.OptionalSoftWare || enumType == EnumType.LoginSoftware || enumType == EnumType.ReportSoftware || enumType == EnumType.OnlineSoftware ||

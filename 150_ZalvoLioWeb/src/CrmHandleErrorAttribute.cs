@@ -1,3 +1,4 @@
+using ZalvoLio.Common.Web;
 using System;
 using System.Web;
 using System.Web.Mvc;

@@ -3,6 +3,7 @@ using System.Web.Mvc;
 using Newtonsoft.Json;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Web;
 
 namespace ZalvoLio.Web
 {

@@ -1,3 +1,4 @@
+using ZalvoLio.Common.Web;
 using System;
 using System.Web;
 using System.Web.Mvc;
@@ -7,6 +8,7 @@ using System.Web.SessionState;
 
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Web;
 using ZalvoLio.BLL;
 using Newtonsoft.Json;
 
@@ -201,7 +203,7 @@ namespace ZalvoLio.Web {
             try {
                 // Session_End has no HTTP context, so reading the current user may throw. Errors
                 // are swallowed so that session cleanup never fails.
-                PersonalManager.RemoveUserConfig( UserHelper.CurrentUserLoginInfo.TypeID );
+                PersonalManager.RemoveUserConfig( UserHelper.CurrentUser.TypeID );
             }
             catch {
             } 

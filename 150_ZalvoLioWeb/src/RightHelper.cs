@@ -219,7 +219,7 @@ namespace ZalvoLio.Web
             // When SMS is switched off globally, it stays off even for administrators.
             if (!BLL.ConfigBuilder.Create<SmsConfigInfo>(true).SmsEnabled)
                 return false;
-            if (UserHelper.CurrentUserLoginInfo.IsAdmin)
+            if (UserHelper.CurrentUser.IsAdmin)
                 return true;
             return new BLL.RightManager().GetSpecialRight(RightModuleSpecialType.SMS_Send) == SpecialRightType.AllRight;
         }
@@ -230,7 +230,7 @@ namespace ZalvoLio.Web
         {
             // Administrators pass before flags are looked at; this overload alone has the check,
             // the one below does not.
-            if (UserHelper.CurrentUserLoginInfo.IsAdmin)
+            if (UserHelper.CurrentUser.IsAdmin)
                 return true;
             // Own-record delete needs an exact string match of the two type ids, so two nulls also
             // count as a match.

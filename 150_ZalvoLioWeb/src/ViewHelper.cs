@@ -116,17 +116,17 @@ namespace ZalvoLio.Web
             StringBuilder buf = new StringBuilder(256);
             if (o.CheckState == null)
             {
-                o.CheckState = CheckStateType.WantCheck;
+                o.CheckState = CheckStateType.CheckBefore;
             }
-            if (o.CheckState == CheckStateType.WantCheck)
+            if (o.CheckState == CheckStateType.CheckBefore)
             {
                 buf.AppendFormat("<p>【审批状态】{0}</p>", "待审");
             }
-            else if (o.CheckState == CheckStateType.Fail)
+            else if (o.CheckState == CheckStateType.CheckFailure)
             {
                 buf.AppendFormat("<p>【审批状态】<span color=\"red\">{0}</span></p>", "否决");
             }
-            else if (o.CheckState == CheckStateType.Agree)
+            else if (o.CheckState == CheckStateType.CheckPass)
             {
                 buf.AppendFormat("<p>【审批状态】{0}</p>", "同意");
             }
@@ -203,10 +203,10 @@ namespace ZalvoLio.Web
             StringBuilder buf = new StringBuilder(256);
             if (o.SignState == null)
             {
-                o.SignState = SignActionType.WantSign;
+                o.SignState = SignActionType.NotSigned;
             }
-            buf.AppendFormat("<p>【签收状态】{0}</p>", o.SignState == SignActionType.WantSign ? "待签" : "已签");
-            if (o.SignState == SignActionType.HaveSigned)
+            buf.AppendFormat("<p>【签收状态】{0}</p>", o.SignState == SignActionType.NotSigned ? "待签" : "已签");
+            if (o.SignState == SignActionType.Signed)
             {
                 if (o.OperateTime != null)
                 {
@@ -289,11 +289,11 @@ namespace ZalvoLio.Web
             {
                 return name;
             }
-            if (state == CheckStateType.Agree)
+            if (state == CheckStateType.CheckPass)
             {
                 return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
             }
-            else if (state == CheckStateType.Fail)
+            else if (state == CheckStateType.CheckFailure)
             {
                 return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
             }
@@ -317,7 +317,7 @@ namespace ZalvoLio.Web
             {
                 return name;
             }
-            if (state == SignActionType.HaveSigned)
+            if (state == SignActionType.Signed)
             {
                 return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
             }
@@ -361,7 +361,7 @@ namespace ZalvoLio.Web
         {
             StringBuilder buf = new StringBuilder(256);
             buf.Append(GetMyTaskReceiverAnnexInfo(o));
-            if (UserHelper.CurrentUserLoginInfoForView.TypeID == o.EmployeeTypeID)//如果是自己
+            if (UserHelper.CurrentUser.TypeID == o.EmployeeTypeID)//如果是自己
             {
                 buf.Append("<p>【完成状态】");
                 buf.AppendFormat(o.Status == TaskCompleteStateType.Completed ?
@@ -493,7 +493,7 @@ namespace ZalvoLio.Web
             if (rightDict.ContainsKey(module.ToString()))
             {
                 ViewRightType value = (ViewRightType)((int)rightDict[module.ToString()]); //选择的权限数值
-                if (value != ViewRightType.NoRight && right == ViewRightType.NoRight) return string.Empty; //只有不设权限之后就只有“不设权限”这个选项了
+                if (value != ViewRightType.None && right == ViewRightType.None) return string.Empty; //只有不设权限之后就只有“不设权限”这个选项了
                 return (value & right) == right ? "checked=\"checked\"" : string.Empty;
             }
             return string.Empty;
@@ -651,7 +651,7 @@ namespace ZalvoLio.Web
         {
             StringBuilder buf = new StringBuilder(512);
             Hashtable MultiLangnameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-            HashSet<SoftWareMoudle> leftmodules = ModuleValidateManager.Instance.ModulesOfHasRight(UserHelper.CurrentUserLoginInfo.TypeID);
+            HashSet<SoftWareMoudle> leftmodules = ModuleValidateManager.Instance.ModulesOfHasRight(UserHelper.CurrentUser.TypeID);
             bool customerContactsAccess = leftmodules.Contains(SoftWareMoudle.Customer);
             bool bppmAccess = leftmodules.Contains(SoftWareMoudle.CustomerPortal);
             bool portalAccess = leftmodules.Contains(SoftWareMoudle.WebSiteManage);
@@ -754,7 +754,7 @@ namespace ZalvoLio.Web
 
             StringBuilder buf = new StringBuilder(512);
             Hashtable MultiLangnameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-            HashSet<SoftWareMoudle> leftmodules = ModuleValidateManager.Instance.ModulesOfHasRight(UserHelper.CurrentUserLoginInfo.TypeID);
+            HashSet<SoftWareMoudle> leftmodules = ModuleValidateManager.Instance.ModulesOfHasRight(UserHelper.CurrentUser.TypeID);
             bool customerContactsAccess = leftmodules.Contains(SoftWareMoudle.Customer);
             bool bppmAccess = leftmodules.Contains(SoftWareMoudle.CustomerPortal);
             bool portalAccess = leftmodules.Contains(SoftWareMoudle.WebSiteManage);
@@ -1027,8 +1027,8 @@ namespace ZalvoLio.Web
             try
             {
                 DataViewColWidthManager mng = null;
-                if (string.IsNullOrWhiteSpace(templateId)) mng = new DataViewColWidthManager(UserHelper.CurrentUserLoginInfo.TypeID);
-                else mng = new DataViewColWidthManager(UserHelper.CurrentUserLoginInfo.TypeID, templateId);
+                if (string.IsNullOrWhiteSpace(templateId)) mng = new DataViewColWidthManager(UserHelper.CurrentUser.TypeID);
+                else mng = new DataViewColWidthManager(UserHelper.CurrentUser.TypeID, templateId);
                 var retDict = mng.GetWidthCollections(pageName, gvID);
                 if (retDict.Count > 0)
                 {
@@ -1050,7 +1050,7 @@ namespace ZalvoLio.Web
         {
             try
             {
-                ViewportSizeConfigManager mng = new ViewportSizeConfigManager(UserHelper.CurrentUserLoginInfo.TypeID, pageName);
+                ViewportSizeConfigManager mng = new ViewportSizeConfigManager(UserHelper.CurrentUser.TypeID, pageName);
                 var retDict = mng.GetConfigInfo();
                 if (retDict.Count > 0)
                 {

@@ -69,6 +69,28 @@ namespace ZalvoLio.OutSidePlugInterfaceManager
         }
 
         /// <summary>
+        /// 插件是否已加载且授权验证通过：按插件目录下的 {ProductTag}.sn 授权文件与本机指纹验证
+        /// </summary>
+        public bool CheckPlugIsValidate(IPlugin plugin)
+        {
+            if (plugin == null || plugin.PluginValidate == null)
+                return false;
+            try
+            {
+                string snFile = ZalvoLio.Common.WebUtility.RootPhysicalDir + "Plugins\\" + plugin.ProductTag + ".sn";
+                if (!System.IO.File.Exists(snFile))
+                    return false;
+                string licenseInfo = ZalvoLio.Frame.Fingerprint.ZalvoLioLicense<ZalvoLio.Frame.Fingerprint.PlugLicenseInfo>.GetLicenseInfo(snFile);
+                string fingerPrint = ZalvoLio.Frame.Fingerprint.HardInfoUtility.GetFingerPrint() + "\r\n" + System.Web.Hosting.HostingEnvironment.ApplicationID;
+                return plugin.PluginValidate.Validate(fingerPrint, plugin.ProductTag, licenseInfo).PluginInvalidateType == PluginInvalidateType.Passed;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
         /// 订货插件，无则 null
         /// </summary>
         public Iplugin_Ordering OrderingPlug

@@ -30,6 +30,11 @@ namespace ZalvoLio.Common.Exception
         /// <summary>
         /// 未知错误
         /// </summary>
-        Unkonw = 0x64
+        Unkonw = 0x64,
+        Business,
+        OtherExceptoin,
+        ServiceError,
+        WebAPPError,
+        SystemException
     }
 }

@@ -145,6 +145,22 @@ namespace ZalvoLio.Common.Util
         }
 
         /// <summary>
+        /// Base64解码(UTF-8): the reverse of Base64Encode.
+        /// </summary>
+        public static string Base64Decode(this string str)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(str));
+        }
+
+        /// <summary>
+        /// 对象序列化为JSON字符串 (Newtonsoft.Json).
+        /// </summary>
+        public static string ToJsonString(this object obj)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(obj);
+        }
+
+        /// <summary>
         /// MD5哈希: 32 lowercase hex digits of the UTF-8 bytes; blank text is returned as is.
         /// </summary>
         public static string GetMd5HashCode(this string str)

@@ -1,13 +1,12 @@
+using ZalvoLio.Common.Web;
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
-using ZalvoLio.Model.Query;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Web;
-using ZalvoLio.Web.Mvc;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 using Newtonsoft.Json;
 using System;
@@ -28,7 +27,7 @@ namespace ZalvoLio.Web.Controllers
         {
             get
             {
-                return ZalvoLio.Web.UserHelper.CurrentUserLoginInfo;
+                return ZalvoLio.Web.UserHelper.CurrentUser;
             }
         }
 

@@ -89,7 +89,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 BitVector32 power = new BitVector32((int)new RightManager().GetBBSRight(columnTypeID));
-                bool canAdmin = (UserHelper.CurrentUserLoginInfoForView != null) && UserHelper.CurrentUserLoginInfoForView.IsAdmin;
+                bool canAdmin = (UserHelper.CurrentUser != null) && UserHelper.CurrentUser.IsAdmin;
                 bool canCancel = canAdmin || power[1 << 15] || power[1 << 1];
                 return CrmJson(canCancel);
             }

@@ -1,3 +1,4 @@
+using ZalvoLio.Common.Web;
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -7,6 +8,7 @@ using ZalvoLio.BLL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Web.Models;
+using ZalvoLio.PubBusiness.UserLoginProcess;
 using ZalvoLio.Common.Resources;
 using System.IO;
 using ZalvoLio.Frame.Configuration;
@@ -19,7 +21,7 @@ namespace ZalvoLio.Web.Controllers
 	/// <summary>
 	/// 主框架控制器类
 	/// </summary>
-    public class CrmMainFrameController : CrmBaseController
+    public partial class CrmMainFrameController : CrmBaseController
     {
 
         /// <summary>
@@ -406,7 +408,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                LogInfoManager.Singleton.AddLog(LogAction.Logout, CrmBizObjectType.Login, "注销");
+                LogInfoManager.Singleton.AddLog(LogAction.LoginOut, CrmBizObjectType.Login, "注销");
 
                 string userTypeID = CurrentUserInfo.TypeID;
                 new TopicPwdContainer(userTypeID).Destroy();

@@ -106,7 +106,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Scheduling has no add right of its own. Any view right other than NoRight allows
                 // adding.
-                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.Schedule) != ViewRightType.NoRight;
+                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.Schedule) != ViewRightType.None;
 
                 opRight = right.GetOperationRight(RightModuleOpType.AddSalesQuotation, "");
                 ViewBag.SalesTaskAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;

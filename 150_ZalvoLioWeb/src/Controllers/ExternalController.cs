@@ -24,7 +24,7 @@ namespace ZalvoLio.Web.Controllers
                 loginInfo.AccountName = Server.UrlDecode(loginInfo.AccountName);
                 loginInfo.Password = Server.UrlDecode(loginInfo.Password);
                 //type     
-                LoginUserInfo entity = UserLoginProcess.UserLogin(loginInfo, LoginStyle.System, clientIP);
+                LoginUserInfo entity = UserLoginProcess.UserLogin(loginInfo, LoginStyle.PCWeb, clientIP);
                 Session["CRM_USERINFO"] = entity.CacheKey;
                 return new RedirectResult(ResourceRef.Url("~/CrmMainFrame/Home"));
             }
@@ -52,7 +52,7 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 //type                 
-                LoginUserInfo entity = UserLoginProcess.UserLogin(loginInfo, LoginStyle.System, clientIP);
+                LoginUserInfo entity = UserLoginProcess.UserLogin(loginInfo, LoginStyle.PCWeb, clientIP);
                 Session["CRM_USERINFO"] = entity.CacheKey;
                 return new RedirectResult(ResourceRef.Url("~/CrmMainFrame/Home"));
             }

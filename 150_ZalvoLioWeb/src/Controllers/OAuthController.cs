@@ -126,7 +126,7 @@ namespace ZalvoLio.Web.Controllers
 
             string clientIP = UserHelper.GetClientIP();
 
-            LoginUserInfo loginInfo = UserLoginProcess.WeiXinUserLogin(new LoginModel() { AccountName = user.user_info.userid }, LoginStyle.System, clientIP);
+            LoginUserInfo loginInfo = UserLoginProcess.WeiXinUserLogin(new LoginModel() { AccountName = user.user_info.userid }, LoginStyle.PCWeb, clientIP);
 
             Session["CRM_USERINFO"] = loginInfo.CacheKey;
 

@@ -39,7 +39,7 @@ namespace ZalvoLio.Web.Handlers
                 if (string.IsNullOrWhiteSpace(width)) { throw new Exception("列宽度值为空，无法保存。"); }
 
                 //保存到数据库
-                new DataViewColWidthManager(UserHelper.CurrentUserLoginInfo.TypeID, templateId)
+                new DataViewColWidthManager(UserHelper.CurrentUser.TypeID, templateId)
                     .Save(pageName, dataviewId, colBindName, Convert.ToInt32(width));
 
                 context.Response.Write(new AjaxRequestResult()

@@ -13,7 +13,6 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Resources;
 using System.Web.Mvc;
 using ZalvoLio.Common.Web;
-using ZalvoLio.Common.Util.SecurityUtil;
 namespace ZalvoLio.Web.Handlers
 {
     public class UserLoginValidate : IHttpHandler, IRequiresSessionState
@@ -120,7 +119,7 @@ namespace ZalvoLio.Web.Handlers
 
                 if (!isContinue)
                 {
-                    LoginStyle style = isMobile ? LoginStyle.Mobile : LoginStyle.System;
+                    LoginStyle style = isMobile ? LoginStyle.MobileWeb : LoginStyle.PCWeb;
                     string clientIP = UserHelper.GetClientIP();
                     LoginUserInfo loginInfo = UserLoginProcess.UserLogin(loginModel, style, isMobile, clientIP, strLockNum, isIE, nUserRank, out errorMsg);
 
