@@ -1421,6 +1421,7 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         System = 16,
+        Hidden = 32,
     }
 
     public enum FormFieldShowType
@@ -1581,6 +1582,7 @@ namespace ZalvoLio.Model
         FullInfoFormAndRegisterForm = 204,
         PageBreak,
         SalesManDepartment,
+        TextArea,
     }
 
     public enum FormFieldType
