@@ -44,7 +44,7 @@ namespace ZalvoLio.DAL
                         // The stored connection string is encrypted and is decrypted only here,
                         // just before the instance is created. The ERP database is always treated
                         // as SQL Server.
-                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                     }
                     catch (CrmCustomException)
                     {

@@ -41,7 +41,7 @@ namespace ZalvoLio.DAL
                         // The stored ERP connection string is kept encrypted and must be decrypted
                         // before use; the ERP database is always opened as SQL Server regardless
                         // of the CRM's own database type.
-                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                     }
                     catch (CrmCustomException ce)
                     {

@@ -45,7 +45,7 @@ namespace ZalvoLio.DAL
                         if (string.IsNullOrEmpty(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr))
                             throw new Exception(UILang.SystemManage.ERP_NOT_CONFIG_DB);
 
-                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                     }
                     catch (CrmCustomException)
                     {

@@ -36,7 +36,7 @@ namespace ZalvoLio.DAL
                         // The stored connection string is kept encrypted and must be decrypted
                         // before a SQL Server instance can be created.
                         _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql,
-                            DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                            Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                     }
                     return _DbInstance;
                 }

@@ -45,7 +45,7 @@ namespace ZalvoLio.DAL
                         // The configured string is stored encrypted and must be decrypted before
                         // the factory sees it. This always targets SQL Server, whatever database
                         // the CRM itself uses.
-                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                        _DbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                         
                     }
                     catch (CrmCustomException)

@@ -36,7 +36,7 @@ namespace ZalvoLio.DAL
                         {
                             throw new Exception(UILang.SystemManage.ERP_NOT_CONFIG_DB);
                         }
-                        _DbInstance = DbFactory.CreateDatabaseInstance(Frame.Const.SupportDBType.MSSql, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                        _DbInstance = DbFactory.CreateDatabaseInstance(Frame.Const.SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                     }
                     catch (CrmCustomException)
                     {

@@ -43,7 +43,7 @@ namespace ZalvoLio.DAL
                         }
                         // The handle is stored only after creation succeeds. A failed attempt
                         // leaves the field null, so the next access tries again.
-                        Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, ZalvoLio.Frame.Config.DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr));
+                        Database dbInstance = DbFactory.CreateDatabaseInstance(SupportDBType.MSSql, Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr);
                         _DbInstance = dbInstance;
                         return _DbInstance;
                     }

@@ -53,9 +53,9 @@ namespace ZalvoLio.DAL
             {
                 if (_DbInstance == null)
                 {
-                    // Built once per instance from the configured database type and the decrypted
-                    // connection string, then reused.
-                    _DbInstance = DbFactory.CreateDatabaseInstance(Configuration.Instance.Setting.DBConfigInfo.CurrDbType, DbConfig.Decrypt(Configuration.Instance.Setting.DBConfigInfo.ConStr));
+                    // Built once per instance from the configured database type and the connection
+                    // string (Configuration decrypts it when it reads setup.config), then reused.
+                    _DbInstance = DbFactory.CreateDatabaseInstance(Configuration.Instance.Setting.DBConfigInfo.CurrDbType, Configuration.Instance.Setting.DBConfigInfo.ConStr);
                 }
                 return _DbInstance;
             }

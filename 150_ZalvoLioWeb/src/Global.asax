@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="ZalvoLio.Web.MvcApplication" Language="C#" %>
