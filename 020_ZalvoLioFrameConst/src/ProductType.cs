@@ -151,5 +151,7 @@ namespace ZalvoLio.Frame.Const
         MenuTogether = 98,
         MenuProject = 99,
         MenuExpense = 100,
+        // 以下名称供 107 的关联对象使用：服务组合模块（在上面的成员之后编号）
+        SERVICEPORTFOLIO = 101,
     }
 }

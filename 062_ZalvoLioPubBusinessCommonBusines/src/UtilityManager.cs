@@ -61,7 +61,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         {
                             case "TAG_LINKMAN_SEX":
                                 result.Add(new EnumItemInfo<EnumType>() { Name = ZalvoLio.Common.Util.EnumNameConvert.GetNamedEnumItemDisplayName(SexType.Male), ID = SexType.Male.ToString() });
-                                result.Add(new EnumItemInfo<EnumType>() { Name = ZalvoLio.Common.Util.EnumNameConvert.GetNamedEnumItemDisplayName(SexType.Female), ID = SexType.Female.ToString() });
+                                result.Add(new EnumItemInfo<EnumType>() { Name = ZalvoLio.Common.Util.EnumNameConvert.GetNamedEnumItemDisplayName(SexType.FeMale), ID = SexType.FeMale.ToString() });
                                 break;
                             case "TAG_LINKMAN_INACTIVE":
                                 // Fixed yes/no pair. The IDs "1" and "0" are the values matched
@@ -95,7 +95,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         {
                             case "TAG_INTERUNIT_SEX":
                                 result.Add(new EnumItemInfo<EnumType>() { Name = ZalvoLio.Common.Util.EnumNameConvert.GetNamedEnumItemDisplayName(SexType.Male), ID = SexType.Male.ToString() });
-                                result.Add(new EnumItemInfo<EnumType>() { Name = ZalvoLio.Common.Util.EnumNameConvert.GetNamedEnumItemDisplayName(SexType.Female), ID = SexType.Female.ToString() });
+                                result.Add(new EnumItemInfo<EnumType>() { Name = ZalvoLio.Common.Util.EnumNameConvert.GetNamedEnumItemDisplayName(SexType.FeMale), ID = SexType.FeMale.ToString() });
                                 break;
                             case "TAG_INTERUNIT_CLASSIFICATION1":
                                 List<TreeNodeInfo> lstI1 = new TreeCommonManager(TreeType.Chnl_Interunit_Classification1, CurrentUserInfo).GetList(template);

@@ -119,6 +119,16 @@ namespace ZalvoLio.Model
         ChartRoleTemplet = 118,
         ProductType = 119,
         WfType = 120,
+        // 以下名称供 062 的 UtilityManager（高级查询的分类选项）使用（在上面的成员之后编号）
+        Chnl_Interunit_Classification1 = 121,
+        Chnl_Interunit_Classification2 = 122,
+        Chnl_Interunit_Classification3 = 123,
+        Chnl_Interunit_Classification4 = 124,
+        Chnl_Interunit_ExpanField1 = 125,
+        Chnl_Interunit_ExpanField2 = 126,
+        Chnl_Interunit_ExpanField3 = 127,
+        BasicInfo_UserDefined20 = 128,
+        BasicInfo_UserDefined21 = 129,
     }
 
 	public enum UserExperienceFunType

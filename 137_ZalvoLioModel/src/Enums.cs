@@ -383,6 +383,9 @@ namespace ZalvoLio.Model
         WhereverPass = 5,
         // 以下名称供 026 的合同使用：未设审核方式
         None = 6,
+        // 以下名称供 062 的 UtilityManager 使用（审核方式选项：快速签章、基于CA的电子签章）
+        Ksqz = 7,
+        DzqzBasedCa = 8,
     }
 
     public enum CheckStateType
@@ -995,6 +998,38 @@ namespace ZalvoLio.Model
         Count = 10155,
         // 以下名称供 026 的工作流使用（自定义的新对象表单）
         NewObject = 10156,
+        // 以下名称供 094 的登录流程使用（登录日志的对象）
+        Login = 10157,
+        // 以下名称供 110 的字典管理与 062 的 UtilityManager 使用（按成员名存库，在上面的成员之后编号）
+        Setting_Schedule = 10158,
+        Service_Manage = 10159,
+        Provide_Price = 10160,
+        Setting_System = 10161,
+        Tender = 10162,
+        // 以下名称供 107 的关联对象（AssociatedObjectManager：创建菜单、精简版与企业圈隐藏的对象）使用（按成员名存库，在上面的成员之后编号）
+        ServicePorfolio = 10163,
+        dictionary_object_quotationdetail = 10164,
+        dictionary_object_productcategorylog = 10165,
+        dictionary_object_productcategorychangeorder = 10166,
+        dictionary_object_productcategoryaddlogs = 10167,
+        dictionary_object_productcategoryeditlogs = 10168,
+        dictionary_object_productcategorydeletelogs = 10169,
+        dictionary_object_productcategory = 10170,
+        dictionary_object_productcategoryprice = 10171,
+        dictionary_object_agentbuyproduct = 10172,
+        dictionary_object_agentbuyproductdetail = 10173,
+        dictionary_object_customerbuyproduct = 10174,
+        dictionary_object_customerbuyproductdetail = 10175,
+        dictionary_object_quotation = 10176,
+        dictionary_object_agent = 10177,
+        dictionary_object_agentlinkman = 10178,
+        dictionary_object_customer = 10179,
+        dictionary_object_product = 10180,
+        dictionary_object_campaign = 10181,
+        dictionary_object_linkman = 10182,
+        dictionary_object_serviceportfolio = 10183,
+        dictionary_object_interactioncomsultation = 10184,
+        dictionary_object_companyrevenue = 10185,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1092,6 +1127,8 @@ namespace ZalvoLio.Model
         Linkman = 1,
         // 以下名称供 059 的用户管理使用（按成员名传入）
         GeneralEmployee = 2,
+        // 以下名称供 094 的登录流程使用：只能从报名中心（LoginStyle.EnrolmentCenter）登录的公共账户
+        Pub = 3,
     }
 
     public enum EvaluateType
