@@ -1,5 +1,4 @@
 using System;
-using ZalvoLio.Mobile.Util;
 using ZalvoLio.Mobile.Model;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Mobile.Model.Domain;

@@ -6,7 +6,6 @@ using ZalvoLio.Mobile.Model;
 using ZalvoLio.Common.Util;
 using System.Runtime.Serialization;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Mobile.Model.App;
 using ZalvoLio.Mobile.Model.Domain;
 
 namespace ZalvoLio.Mobile.Map

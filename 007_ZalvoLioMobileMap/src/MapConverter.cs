@@ -35,7 +35,7 @@ namespace ZalvoLio.Mobile.Map
                 foreach (DataRow dr in dataTable.Rows)
                 {
                     EntityBase entity = Activator.CreateInstance(type) as EntityBase;
-                    entity.RowState = RowState.UnChanged;
+                    entity.RowState = RowState.Unchanged;
                     foreach (FieldInfo p in propertyList)
                     {
                         if (dataTable.Columns.IndexOf(p.Field) != -1 && p.Property.CanWrite&&!(DBNull.Value.Equals(dr[p.Field])))
@@ -44,7 +44,7 @@ namespace ZalvoLio.Mobile.Map
                             {
                                 p.Property.SetValue(entity, dr[p.Field].ToString(),null);
                             }
-                            else if(p.Type==DataType.Datetime.ToString())
+                            else if(p.Type==DataType.DateTime.ToString())
                             {
                                 p.Property.SetValue(entity, ((DateTime)(dr[p.Field])).ToCommonFormat(), null);
                             }
@@ -94,10 +94,10 @@ namespace ZalvoLio.Mobile.Map
                 RowState state=(RowState)Enum.Parse(typeof(RowState),dr.RowError);
                 switch (state)
                 {
-                    case RowState.New:
+                    case RowState.Added:
                         dr.SetAdded();
                         break;
-                    case RowState.Changed:
+                    case RowState.Modified:
                         dr.SetModified();
                         break;
                     case RowState.Deleted:
@@ -136,14 +136,14 @@ namespace ZalvoLio.Mobile.Map
             foreach (object item in list)
             {
                 EntityBase eb = item as EntityBase;
-                if (!hasIdentity || (hasIdentity&& (eb.RowState == RowState.Changed || eb.RowState == RowState.Deleted)))
+                if (!hasIdentity || (hasIdentity&& (eb.RowState == RowState.Modified || eb.RowState == RowState.Deleted)))
                 {
                     if (string.IsNullOrEmpty(eb.Id))
                     {
                         throw new Exception("出错：对象的主键属性值为null");
                     }
                 }
-                if (eb.RowState!=RowState.UnChanged)
+                if (eb.RowState!=RowState.Unchanged)
                 {
                     DataRow dr = dataTable.NewRow();
                     dr.RowError = eb.RowState.ToString();

@@ -37,7 +37,7 @@ namespace ZalvoLio.Mobile.Map
                         Type = c.DBType, 
                         Name = c.MapProperty, 
                         Table = c.DBTable,
-                        IsKey = Tool.GetFlag(c.DataFlag,DataFlag.Key),
+                        IsKey = Tool.GetFlag(c.DataFlag,DataFlag.IsDBPK),
                         IsIdentity = false, 
                         IsUpdate = true };
 

@@ -6,8 +6,6 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Common.Util;
-using M = ZalvoLio.Frame.Const.Modules;
-using OnlineUsers = ZalvoLio.PubBusiness.OnlineUserManager.OnlineUsers;
 
 namespace ZalvoLio.Mobile.Map
 {

@@ -147,6 +147,14 @@ namespace ZalvoLio.Frame.WeixinQYH
         public string MediaId { get; set; }
     }
 
+    /// <summary>
+    /// 地理位置消息 (MsgType location); its handlers read only what the base carries (AgentID).
+    /// </summary>
+    [System.Xml.Serialization.XmlRoot("xml")]
+    public class WeiXinReceivedLocationMessage : WeiXinReceivedMessage
+    {
+    }
+
     [System.Xml.Serialization.XmlRoot("xml")]
     public class WeiXinReceivedVoiceMessage : WeiXinReceivedMessage
     {

@@ -10,6 +10,7 @@ using System.Web.Mvc;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Frame.WeixinQYH.Model;
+using AppType = ZalvoLio.Model.AppType;
 
 namespace ZalvoLio.WeiXinWeb
 {

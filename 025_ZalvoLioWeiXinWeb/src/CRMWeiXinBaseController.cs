@@ -14,6 +14,8 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Common;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.WeixinQYH.Model;
+using AppType = ZalvoLio.Model.AppType;
+using WeiXinOAuthManager = ZalvoLio.Frame.WeixinFWH.WeiXinOAuthManager;
 using static ZalvoLio.Common.Resources.UILang;
 
 namespace ZalvoLio.WeiXinWeb

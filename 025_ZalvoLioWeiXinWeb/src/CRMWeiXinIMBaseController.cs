@@ -7,6 +7,7 @@ using ZalvoLio.Frame.WeixinQYH.Model;
 using ZalvoLio.Business.WeiXinManage;
 using System.IO;
 using ZalvoLio.Frame.WeixinQYH.IMMessage;
+using AppType = ZalvoLio.Model.AppType;
 
 namespace ZalvoLio.WeiXinWeb
 {

@@ -63,55 +63,55 @@ namespace ZalvoLio.WeiXinWeb
                     {
                         switch (item.MessageType)
                         {
-                            case IMMessageType.系统消息:
+                            case IMMessageType.Event:
                                 switch (item.EventName)
                                 {
                                     //创建会话
-                                    case IMEventType.创建会话:
+                                    case IMEventType.CreatechatEvent:
                                         WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageEventItem_create_chat);
                                         break;
                                     //修改会话
-                                    case IMEventType.修改会话:
+                                    case IMEventType.UpdatechatEvent:
                                         WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageEventItem_update_chat);
                                         break;
                                     //退出会话
-                                    case IMEventType.退出会话:
+                                    case IMEventType.QuitchatEvent:
                                         WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageEventItem_quit_chat);
                                         break;
 
                                     //接受新消息
-                                    case IMEventType.即将接收新消息:
+                                    case IMEventType.SubscribeEvent:
 
                                         break;
                                     //清除会话未读状态
-                                    case IMEventType.清除会话未读状态:
+                                    case IMEventType.UnsubscribeEvent:
 
                                         break;
 
                                 }
                                 break;
                             //文件消息
-                            case IMMessageType.文件消息:
+                            case IMMessageType.FileMessage:
                                 WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageItem_voicefile);
                                 break;
                             //图片消息
-                            case IMMessageType.图片消息:
+                            case IMMessageType.ImageMessage:
                                 WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageItem_image);
                                 break;
                             //连接消息
-                            case IMMessageType.图文消息:
+                            case IMMessageType.LinkMessage:
                                 WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageItem_link);
                                 break;
                             //位置消息
-                            case IMMessageType.位置消息:
+                            case IMMessageType.LocationMessage:
                                 WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageItem_location);
                                 break;
                             //文本消息
-                            case IMMessageType.文本消息:
+                            case IMMessageType.TxtMessage:
                                 WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageItem_text);
                                 break;
                             //语音消息
-                            case IMMessageType.语音消息:
+                            case IMMessageType.VoiceMessage:
                                 WeiXinIMReceivedMessageHandler.Instance.MessageHandle(item.Message as WeiXinIMReceivedMessageItem_voicefile);
                                 break;
 

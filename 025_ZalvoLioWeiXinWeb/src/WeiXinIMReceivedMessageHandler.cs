@@ -8,7 +8,6 @@ using ZalvoLio.Model;
 using System.Data;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.PubBusiness.Message.common;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Common;
 using System.IO;

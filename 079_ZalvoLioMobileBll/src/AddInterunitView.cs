@@ -9,7 +9,6 @@ using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.PubBusiness.Tree;
 using ZalvoLio.Business.OA;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Mobile.Map;

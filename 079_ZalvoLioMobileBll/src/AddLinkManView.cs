@@ -8,6 +8,7 @@ using ZalvoLio.PubBusiness.Template;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using LinkManInfo = ZalvoLio.Mobile.Model.LinkManInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {

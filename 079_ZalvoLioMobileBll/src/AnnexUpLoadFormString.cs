@@ -2,7 +2,6 @@ using System;
 using ZalvoLio.Common;
 using ZalvoLio.Frame;
 using ZalvoLio.Model;
-using ZalvoLio.PubBusiness.Tree;
 using ZalvoLio.Model.Mobile;
 using ZalvoLio.Mobile.Map;
 using Newtonsoft.Json;

@@ -11,9 +11,9 @@ using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.Mobile.Model;
 using ZalvoLio.Mobile.Map;
-using LorneDor.BllMobile;
 using Newtonsoft.Json;
 using ZalvoLio.PubBusiness;
+using BbsCategoryInfo = ZalvoLio.Mobile.Model.BbsCategoryInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {

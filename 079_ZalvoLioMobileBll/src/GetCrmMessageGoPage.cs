@@ -4,6 +4,7 @@ using ZalvoLio.Model;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using CrmImMessageInfo = ZalvoLio.Mobile.Model.CrmImMessageInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {

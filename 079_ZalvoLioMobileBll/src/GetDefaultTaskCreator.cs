@@ -19,7 +19,7 @@ namespace ZalvoLio.Mobile.Bll
                 CmdWrapper cmd=CmdHelper.CommandText<LightEmployeeInfo>();
                 cmd.Parameters=new List<DbParam>()
                 {
-                    CmdHelper.CreateParam("@EmployeeTypeID",this.CurrentUser.TypeID,DataType.EmployeeTypeID,ParamDirection.In,1)
+                    CmdHelper.CreateParam("@EmployeeTypeID",this.CurrentUser.TypeID,DataType.String,ParamDirection.Input,1)
                 };
                 // The inner join with IsActive=1 hides saved creators whose employee is inactive
                 // or missing.

@@ -3,6 +3,7 @@ using ZalvoLio.Mobile.Model;
 using ZalvoLio.Model;
 using Newtonsoft.Json;
 using System;
+using EmployeeSearchFilter = ZalvoLio.Mobile.Model.EmployeeSearchFilter;
 
 namespace ZalvoLio.Mobile.Bll
 {

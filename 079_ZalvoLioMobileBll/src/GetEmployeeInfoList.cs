@@ -1,13 +1,13 @@
 using System;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
-using ZalvoLio.PubBusiness.Tree;
 using ZalvoLio.Model.Mobile;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model;
 using ZalvoLio.Mobile.Model.Query;
 using Newtonsoft.Json;
 using ZalvoLio.PubBusiness.CommonBusiness;
+using EmployeeSearchFilter = ZalvoLio.Mobile.Model.EmployeeSearchFilter;
 
 namespace ZalvoLio.Mobile.Bll
 

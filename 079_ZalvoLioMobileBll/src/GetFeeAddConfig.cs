@@ -1,5 +1,4 @@
 using ZalvoLio.Common.Util;
-using ZalvoLio.Common.Util.Extensions;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Model;
 using ZalvoLio.Model.Mobile;

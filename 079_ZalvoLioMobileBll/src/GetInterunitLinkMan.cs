@@ -7,6 +7,7 @@ using ZalvoLio.Mobile.Model;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Template;
+using LinkManInfo = ZalvoLio.Mobile.Model.LinkManInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {
@@ -37,14 +38,14 @@ namespace ZalvoLio.Mobile.Bll
                 // in one call.
                 cmd1.Parameters = new List<DbParam>
                 {
-                    CmdHelper.CreateParam("@chvObjectA",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.InterunitFile),DataType.VarChar,ParamDirection.Input),
-                    CmdHelper.CreateParam("@chvObjectATypeID",typeId,DataType.VarChar,ParamDirection.Input),
-                    CmdHelper.CreateParam("@chvObjectB",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Contact),DataType.VarChar,ParamDirection.Input),
-                    CmdHelper.CreateParam("@chvEmployeeTypeID",CurrentUser.TypeID,DataType.VarChar,ParamDirection.Input),
-                    CmdHelper.CreateParam("@intMaxRecorderCount",0,DataType.Int,ParamDirection.Input),
-                    CmdHelper.CreateParam("@pageIndex",1,DataType.Int,ParamDirection.Input),
-                    CmdHelper.CreateParam("@pageSize",1000000,DataType.Int,ParamDirection.Input),
-                    CmdHelper.CreateParam("@isCheckRight",true,DataType.Bit,ParamDirection.Input)
+                    CmdHelper.CreateParam("@chvObjectA",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.InterunitFile),DataType.String,ParamDirection.Input),
+                    CmdHelper.CreateParam("@chvObjectATypeID",typeId,DataType.String,ParamDirection.Input),
+                    CmdHelper.CreateParam("@chvObjectB",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Contact),DataType.String,ParamDirection.Input),
+                    CmdHelper.CreateParam("@chvEmployeeTypeID",CurrentUser.TypeID,DataType.String,ParamDirection.Input),
+                    CmdHelper.CreateParam("@intMaxRecorderCount",0,DataType.Int32,ParamDirection.Input),
+                    CmdHelper.CreateParam("@pageIndex",1,DataType.Int32,ParamDirection.Input),
+                    CmdHelper.CreateParam("@pageSize",1000000,DataType.Int32,ParamDirection.Input),
+                    CmdHelper.CreateParam("@isCheckRight",true,DataType.Boolean,ParamDirection.Input)
             	};
                 // The field settings below are loaded only when at least one contact exists.
                 FetchResult fetchResult = DbContext.Execute(cmd1);

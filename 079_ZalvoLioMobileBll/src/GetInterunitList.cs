@@ -85,11 +85,11 @@ namespace ZalvoLio.Mobile.Bll
             cmd.Parameters = new List<DbParam>
             {
                 //总体检索
-                CmdHelper.CreateParam("@chvKeywords",keyWords.ReplaceSqlInjectChar(),DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvKeywords",keyWords.ReplaceSqlInjectChar(),DataType.String,ParamDirection.Input),
                 //查询方式 为，0000、00001(按编辑权限查询) 或 00010(生成报表)
-                CmdHelper.CreateParam("@chvStyle","00001",DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvStyle","00001",DataType.String,ParamDirection.Input),
                 //templet
-                CmdHelper.CreateParam("@chvTemplet",String.Empty,DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvTemplet",String.Empty,DataType.String,ParamDirection.Input),
                 //创建时间的上下限
         		CmdHelper.CreateParam("@dtmDateLowerLimit",null,DataType.DateTime,ParamDirection.Input),
                 CmdHelper.CreateParam("@dtmDateUpperLimit",null,DataType.DateTime,ParamDirection.Input),
@@ -100,50 +100,50 @@ namespace ZalvoLio.Mobile.Bll
                 CmdHelper.CreateParam("@dtmStartMoveDate",null,DataType.DateTime,ParamDirection.Input),
                 CmdHelper.CreateParam("@dtmEndMoveDate",null,DataType.DateTime,ParamDirection.Input),
                 //Classification
-                CmdHelper.CreateParam("@intClassification1",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@intClassification2",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@intClassification3",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@intClassification4",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@intClass",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@intIsSigned",-1,DataType.Int,ParamDirection.Input),
+                CmdHelper.CreateParam("@intClassification1",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@intClassification2",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@intClassification3",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@intClassification4",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@intClass",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@intIsSigned",-1,DataType.Int32,ParamDirection.Input),
                 //部门,创建人,员工类别
-                CmdHelper.CreateParam("@chvDepartment",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@chvCreatorName",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@chvEmployeeTypeID",CurrentUser.TypeID,DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvDepartment",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvCreatorName",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvEmployeeTypeID",CurrentUser.TypeID,DataType.String,ParamDirection.Input),
                 //排序字段
-                CmdHelper.CreateParam("@sortColumn",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@sortOrder",String.Empty,DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@sortColumn",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@sortOrder",String.Empty,DataType.String,ParamDirection.Input),
                 //是否为垃圾数据
-                CmdHelper.CreateParam("@chvDelFlag","0",DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvDelFlag","0",DataType.String,ParamDirection.Input),
                 //客户来源、客户状态、销售阶段
-                CmdHelper.CreateParam("@strClassification6",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@strClassification7",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@strClassification8",String.Empty,DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@strClassification6",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@strClassification7",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@strClassification8",String.Empty,DataType.String,ParamDirection.Input),
                 //区域
-                CmdHelper.CreateParam("@Region1",null,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@Region2",null,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@Region3",null,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@Region4",null,DataType.Int,ParamDirection.Input),
+                CmdHelper.CreateParam("@Region1",null,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@Region2",null,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@Region3",null,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@Region4",null,DataType.Int32,ParamDirection.Input),
 
-                CmdHelper.CreateParam("@ManagerTypeID",String.Empty,DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@ManagerTypeID",String.Empty,DataType.String,ParamDirection.Input),
                 //自定义检索
-                CmdHelper.CreateParam("@chvCustormCondition",String.Empty,DataType.VarChar,ParamDirection.Input),
+                CmdHelper.CreateParam("@chvCustormCondition",String.Empty,DataType.String,ParamDirection.Input),
                 //动态字段
-                CmdHelper.CreateParam("@DynamicFields",String.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@nocontact",null,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@contact",null,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@nochange",null,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@change",null,DataType.Int,ParamDirection.Input),
+                CmdHelper.CreateParam("@DynamicFields",String.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@nocontact",null,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@contact",null,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@nochange",null,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@change",null,DataType.Int32,ParamDirection.Input),
 
-                CmdHelper.CreateParam("@IsAudit",1,DataType.Int,ParamDirection.Input),//是否审批中数据
+                CmdHelper.CreateParam("@IsAudit",1,DataType.Int32,ParamDirection.Input),//是否审批中数据
 
-                CmdHelper.CreateParam("@intPageNo",pageIndex,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@intCount",pageSize,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@style",Style,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@returnAll",0,DataType.Int,ParamDirection.Input),
-                CmdHelper.CreateParam("@OnlyModifyData",false,DataType.Bit,ParamDirection.Input),//对修改过的数据导出
-                CmdHelper.CreateParam("@DataPage",string.Empty,DataType.VarChar,ParamDirection.Input),
-                CmdHelper.CreateParam("@TotalCount",0,DataType.Int,ParamDirection.Output)
+                CmdHelper.CreateParam("@intPageNo",pageIndex,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@intCount",pageSize,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@style",Style,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@returnAll",0,DataType.Int32,ParamDirection.Input),
+                CmdHelper.CreateParam("@OnlyModifyData",false,DataType.Boolean,ParamDirection.Input),//对修改过的数据导出
+                CmdHelper.CreateParam("@DataPage",string.Empty,DataType.String,ParamDirection.Input),
+                CmdHelper.CreateParam("@TotalCount",0,DataType.Int32,ParamDirection.Output)
             };
             // Blanking runs per row, after paging, so it only touches the page being returned.
             FetchResult fetchResult = DbContext.Execute(cmd);

@@ -8,6 +8,7 @@ using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.PubBusiness.Template;
 using Newtonsoft.Json;
+using LinkManInfo = ZalvoLio.Mobile.Model.LinkManInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {

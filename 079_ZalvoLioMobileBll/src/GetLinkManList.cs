@@ -8,6 +8,7 @@ using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Common.Util;
 using Newtonsoft.Json;
+using LinkManInfo = ZalvoLio.Mobile.Model.LinkManInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {
@@ -129,28 +130,28 @@ namespace ZalvoLio.Mobile.Bll
             cmd.Text = "spCRM_Interunit_LinkManListAll_2";
             cmd.Parameters = new List<DbParam>()
             {
-                CmdHelper.CreateParam("@chvKeywords", keyWords.ReplaceSqlInjectChar(), DataType.VarChar),
-                CmdHelper.CreateParam("@chvInterunitStyle", "00001", DataType.VarChar),
-                CmdHelper.CreateParam("@chvSex", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@intClassification1", null, DataType.Int),
-                CmdHelper.CreateParam("@chvInterunitTypeID", interunitTypeID, DataType.VarChar),
-                CmdHelper.CreateParam("@intInterunitClassification1", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@intInterunitClassification2", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@intInterunitClassification3", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@intInterunitClassification4", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@Inactive", null, DataType.Int),
-                CmdHelper.CreateParam("@chvCreatorTypeID", string.Empty, DataType.VarChar),
+                CmdHelper.CreateParam("@chvKeywords", keyWords.ReplaceSqlInjectChar(), DataType.String),
+                CmdHelper.CreateParam("@chvInterunitStyle", "00001", DataType.String),
+                CmdHelper.CreateParam("@chvSex", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@intClassification1", null, DataType.Int32),
+                CmdHelper.CreateParam("@chvInterunitTypeID", interunitTypeID, DataType.String),
+                CmdHelper.CreateParam("@intInterunitClassification1", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@intInterunitClassification2", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@intInterunitClassification3", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@intInterunitClassification4", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@Inactive", null, DataType.Int32),
+                CmdHelper.CreateParam("@chvCreatorTypeID", string.Empty, DataType.String),
                 CmdHelper.CreateParam("@dtmDateLowerLimit", null, DataType.DateTime),
                 CmdHelper.CreateParam("@dtmDateUpperLimit", null, DataType.DateTime),
-                CmdHelper.CreateParam("@chvDepartment", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@chvEmployeeTypeID", loginUser.TypeID, DataType.VarChar),
-                CmdHelper.CreateParam("@exceludes", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@chvCustormCondition", string.Empty, DataType.VarChar),
-                CmdHelper.CreateParam("@chvDelFlag", "0", DataType.VarChar),
-                CmdHelper.CreateParam("@nPageSize", pageSize, DataType.Int),
-                CmdHelper.CreateParam("@chvPageNo", pageIndex, DataType.Int),
-                CmdHelper.CreateParam("@ISSLYear",new ChinaDateTime(DateTime.Now).Year , DataType.Int),     //判断是否有SSL元，为了实现框上显示SSL及客户/联系人在公海中不能浏览
-                CmdHelper.CreateParam("@returnAll", 0, DataType.Int)
+                CmdHelper.CreateParam("@chvDepartment", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@chvEmployeeTypeID", loginUser.TypeID, DataType.String),
+                CmdHelper.CreateParam("@exceludes", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@chvCustormCondition", string.Empty, DataType.String),
+                CmdHelper.CreateParam("@chvDelFlag", "0", DataType.String),
+                CmdHelper.CreateParam("@nPageSize", pageSize, DataType.Int32),
+                CmdHelper.CreateParam("@chvPageNo", pageIndex, DataType.Int32),
+                CmdHelper.CreateParam("@ISSLYear",new ChinaDateTime(DateTime.Now).Year , DataType.Int32),     //判断是否有SSL元，为了实现框上显示SSL及客户/联系人在公海中不能浏览
+                CmdHelper.CreateParam("@returnAll", 0, DataType.Int32)
             };
             return cmd;
         }

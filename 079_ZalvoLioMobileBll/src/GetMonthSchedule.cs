@@ -42,14 +42,14 @@ namespace ZalvoLio.Mobile.Bll
                     CmdHelper.CreateParam("@dtmCreateEndDate",null, Model.DataType.DateTime, ParamDirection.Input),//创建日期到
                     CmdHelper.CreateParam("@chvInterunitName",string.Empty, Model.DataType.String, ParamDirection.Input),//往来单位
                     CmdHelper.CreateParam("@chvCreatorName",userName , Model.DataType.String, ParamDirection.Input),//创建人姓名
-                    CmdHelper.CreateParam("@chvGroupID",null, Model.DataType.Int, ParamDirection.Input),//创建人部门
+                    CmdHelper.CreateParam("@chvGroupID",null, Model.DataType.Int32, ParamDirection.Input),//创建人部门
                     CmdHelper.CreateParam("@chvStatus",string.Empty, Model.DataType.String, ParamDirection.Input),
                     CmdHelper.CreateParam("@chvEmployeeTypeID",CurrentUser.TypeID, Model.DataType.String, ParamDirection.Input),
                     CmdHelper.CreateParam("@chvSort","2", Model.DataType.String, ParamDirection.Input),
-                    CmdHelper.CreateParam("@intPageNo",-1, Model.DataType.Int, ParamDirection.Input),
-                    CmdHelper.CreateParam("@pageSize", 1000000, Model.DataType.Int, ParamDirection.Input),
-                    CmdHelper.CreateParam("@scheduleLevel",null, Model.DataType.Int, ParamDirection.Input),//重要程度
-                    CmdHelper.CreateParam("@IncludeReceive",true, Model.DataType.Bit, ParamDirection.Input),
+                    CmdHelper.CreateParam("@intPageNo",-1, Model.DataType.Int32, ParamDirection.Input),
+                    CmdHelper.CreateParam("@pageSize", 1000000, Model.DataType.Int32, ParamDirection.Input),
+                    CmdHelper.CreateParam("@scheduleLevel",null, Model.DataType.Int32, ParamDirection.Input),//重要程度
+                    CmdHelper.CreateParam("@IncludeReceive",true, Model.DataType.Boolean, ParamDirection.Input),
                 }; 
                 return DbContext.Execute(cmdWrapper);
             }

@@ -59,16 +59,16 @@ namespace ZalvoLio.Mobile.Bll
                     CmdHelper.CreateParam("@dtmCreateEndDate",null, Model.DataType.DateTime, ParamDirection.Input),//创建日期到
                     CmdHelper.CreateParam("@chvInterunitName",string.Empty, Model.DataType.String, ParamDirection.Input),//往来单位
                     CmdHelper.CreateParam("@chvCreatorName",userName , Model.DataType.String, ParamDirection.Input),//创建人姓名
-                    CmdHelper.CreateParam("@chvGroupID",null, Model.DataType.Int, ParamDirection.Input),//创建人部门
+                    CmdHelper.CreateParam("@chvGroupID",null, Model.DataType.Int32, ParamDirection.Input),//创建人部门
                     CmdHelper.CreateParam("@chvStatus",string.Empty, Model.DataType.String, ParamDirection.Input),
                     CmdHelper.CreateParam("@chvEmployeeTypeID",CurrentUser.TypeID, Model.DataType.String, ParamDirection.Input),
                     CmdHelper.CreateParam("@sortColumn",string.Empty, Model.DataType.String, ParamDirection.Input),
                     CmdHelper.CreateParam("@chvSort","2", Model.DataType.String, ParamDirection.Input),
-                    CmdHelper.CreateParam("@intPageNo",pageIndexStr, Model.DataType.Int, ParamDirection.Input),
-                    CmdHelper.CreateParam("@pageSize", pageSizeStr, Model.DataType.Int, ParamDirection.Input),
-                    CmdHelper.CreateParam("@scheduleLevel",null, Model.DataType.Int, ParamDirection.Input),//重要程度
-                    CmdHelper.CreateParam("@IncludeReceive",true, Model.DataType.Bit, ParamDirection.Input),
-                    CmdHelper.CreateParam("@scheduleType",null, Model.DataType.Int, ParamDirection.Input),//日程类型
+                    CmdHelper.CreateParam("@intPageNo",pageIndexStr, Model.DataType.Int32, ParamDirection.Input),
+                    CmdHelper.CreateParam("@pageSize", pageSizeStr, Model.DataType.Int32, ParamDirection.Input),
+                    CmdHelper.CreateParam("@scheduleLevel",null, Model.DataType.Int32, ParamDirection.Input),//重要程度
+                    CmdHelper.CreateParam("@IncludeReceive",true, Model.DataType.Boolean, ParamDirection.Input),
+                    CmdHelper.CreateParam("@scheduleType",null, Model.DataType.Int32, ParamDirection.Input),//日程类型
                 }; 
                 FetchResult result = DbContext.Execute(cmdWrapper);
                 result.OutParams.Add(new OutParam() { Name = "@TotalCount", value = result.Entities==null||result.Entities.Count==0?0: (result.Entities[0] as LightScheduleBaseTdInfo).RecordCount });

@@ -26,11 +26,11 @@ namespace ZalvoLio.Mobile.Bll
                 cmd.Text = "spCRM_SelectScoreLog";
                 cmd.Parameters = new List<DbParam>()
                  {
-                   CmdHelper.CreateParam("@TaskCreatorTypeID",taskCreatorTypeID,DataType.EmployeeTypeID,ParamDirection.In,1),
-                    CmdHelper.CreateParam("@TaskType",Convert.ToInt32(taskType),DataType.Numeric,ParamDirection.In,1),
-                    CmdHelper.CreateParam("@KPITypeID",kpiTypeId,DataType.EmployeeTypeID,ParamDirection.In,1),
-                    CmdHelper.CreateParam("@TargetDate",Convert.ToDateTime(targetDate),DataType.Date,ParamDirection.In,1),
-                     CmdHelper.CreateParam("@CurrentUser",CurrentUser.TypeID,DataType.EmployeeTypeID,ParamDirection.In,1)
+                   CmdHelper.CreateParam("@TaskCreatorTypeID",taskCreatorTypeID,DataType.String,ParamDirection.Input,1),
+                    CmdHelper.CreateParam("@TaskType",Convert.ToInt32(taskType),DataType.Decimal,ParamDirection.Input,1),
+                    CmdHelper.CreateParam("@KPITypeID",kpiTypeId,DataType.String,ParamDirection.Input,1),
+                    CmdHelper.CreateParam("@TargetDate",Convert.ToDateTime(targetDate),DataType.DateTime,ParamDirection.Input,1),
+                     CmdHelper.CreateParam("@CurrentUser",CurrentUser.TypeID,DataType.String,ParamDirection.Input,1)
                  };
                 // The stored procedure's result is returned as is, typed as KPIScoreLogInfo rows.
                 return DbContext.Execute(cmd);

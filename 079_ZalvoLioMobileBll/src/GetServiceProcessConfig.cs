@@ -12,7 +12,6 @@ using ZalvoLio.Model.Mobile;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.Integral;
 using ZalvoLio.Business.BBS;
-using ZalvoLio.Business.Gather;
 using ZalvoLio.Business.SalesManage;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.Frame.Const;

@@ -8,7 +8,6 @@ using ZalvoLio.PubBusiness.ProductModules;
 
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.Business.BBS;
-using ZalvoLio.Business.Gather;
 using ZalvoLio.Business.SalesManage;
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.Business.MyTask;

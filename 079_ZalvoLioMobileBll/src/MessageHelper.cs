@@ -172,9 +172,9 @@ namespace ZalvoLio.Mobile.Bll
                     Map.CmdHelper.CreateParam("@ParentID", parentId,Model.DataType.String),
                     Map.CmdHelper.CreateParam("@CurrentUser", CurrentUser.TypeID,Model.DataType.String),
                     Map.CmdHelper.CreateParam("@MessageSource", messageSource,Model.DataType.String),
-                    Map.CmdHelper.CreateParam("@PageSize", pageSize,Model.DataType.Int),
-                    Map.CmdHelper.CreateParam("@PageIndex", pageIndex,Model.DataType.Int),
-                    Map.CmdHelper.CreateParam("@TotalCount", 0,Model.DataType.Int, Map.ParamDirection.OutPut)
+                    Map.CmdHelper.CreateParam("@PageSize", pageSize,Model.DataType.Int32),
+                    Map.CmdHelper.CreateParam("@PageIndex", pageIndex,Model.DataType.Int32),
+                    Map.CmdHelper.CreateParam("@TotalCount", 0,Model.DataType.Int32, Map.ParamDirection.Output)
                 };
 
                 var fetchResult = Map.DbContext.Execute(fetchCmd);

@@ -11,7 +11,6 @@ using System.Collections.Specialized;
 using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.PubBusiness.Integral;
 using ZalvoLio.Business.BBS;
-using ZalvoLio.Business.Gather;
 using ZalvoLio.Business.SalesManage;
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.Business.MyTask;

@@ -13,7 +13,7 @@ namespace ZalvoLio.Mobile.Bll
     /// <summary>
     /// Has no members of its own.
     /// </summary>
-    public class GetCoSalesTaskList : BllBase
+    public abstract class GetCoSalesTaskList : BllBase
     {     
        
     }

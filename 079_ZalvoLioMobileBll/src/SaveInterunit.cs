@@ -5,7 +5,6 @@ using ZalvoLio.Model;
 using Newtonsoft.Json;
 using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.PubBusiness.RightManage;
-using ZalvoLio.Model.Query;
 using ZalvoLio.Model.Mobile;
 using ZalvoLio.Common.Util;
 using ZalvoLio.PubBusiness.CommonBusiness;

@@ -4,25 +4,19 @@ using ZalvoLio.Business.GatherManager;
 using ZalvoLio.Business.OA;
 using ZalvoLio.Business.SalesManage;
 using ZalvoLio.Common;
-using ZalvoLio.Common._Messages;
 using ZalvoLio.Model;
-using ZalvoLio.Model.DataBaseMap;
-using ZalvoLio.Plugin.Comment;
 using ZalvoLio.PubBusiness.Comment;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.PubBusiness.Configuration;
-using ZalvoLio.WeiXinAppManager;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model;
-using LorneDor.Model;
 using Newtonsoft.Json;
 using System;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
 using ZalvoLio.Plugin.WorkAttendance;
-using ZalvoLio.Model.Common;
 
 namespace ZalvoLio.Mobile.Bll
 {

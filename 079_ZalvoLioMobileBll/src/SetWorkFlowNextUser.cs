@@ -4,8 +4,6 @@ using System.Web;
 using ZalvoLio.Common;
 using ZalvoLio.Frame;
 using ZalvoLio.Model;
-using ZalvoLio.PubBusiness.Flow;
-using ZalvoLio.PubBusiness.Tree;
 using ZalvoLio.Model.Mobile;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model;

@@ -1,8 +1,6 @@
 using ZalvoLio.Business.MyTask;
 using ZalvoLio.Business.UserHome;
 using ZalvoLio.Common;
-using ZalvoLio.CommonBusiness;
-using ZalvoLio.Dictionary;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model;

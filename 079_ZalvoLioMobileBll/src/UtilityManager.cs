@@ -12,6 +12,9 @@ namespace ZalvoLio.Mobile.Bll
     using ZalvoLio.PubBusiness.CommonBusiness;
     using ZalvoLio.PubBusiness.Configuration;
     using ZalvoLio.PubBusiness.Integral;
+    using ScheduleBaseInfo = ZalvoLio.Mobile.Model.ScheduleBaseInfo;
+    using LinkManInfo = ZalvoLio.Mobile.Model.LinkManInfo;
+    using EmployeeSearchFilter = ZalvoLio.Mobile.Model.EmployeeSearchFilter;
 
     /// <summary>
     /// 工具类
@@ -38,25 +41,25 @@ namespace ZalvoLio.Mobile.Bll
                 command.Text = "spCRM_EmployeeList_ForCommonSelect";
                 command.Parameters = new List<DbParam>
                 {
-                    CmdHelper.CreateParam("@Keywords", filter.Keywords, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@DepartmentID", filter.DepartmentID, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@CurrentUserTypeId", filter.CurrentUserID, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@EmployeeClassID", filter.EmployeeClassID, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@CommonPersonalGroupType", filter.CommonPersonalGroupType, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@CommonPersonalGroupID", filter.CommonPersonalGroupID, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@OnlyHasCheckRight", filter.OnlyHasCheckRight, ZalvoLio.Mobile.Model.DataType.Bit, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@CheckRightTypeStr", filter.CheckRightTypeStr, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@OnlyOperator", filter.OnlyOperator, ZalvoLio.Mobile.Model.DataType.Bit, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@OnlyActive", filter.OnlyActive, ZalvoLio.Mobile.Model.DataType.Bit, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@ExcludeIds", filter.ExcludeIds, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@MyTaskExaminee", false, ZalvoLio.Mobile.Model.DataType.Bit, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@SortField", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@PageIndex", filter.PageIndex, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@PageSize", filter.PageSize, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@isManagePage", false, ZalvoLio.Mobile.Model.DataType.Bit, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@Pinyin", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@ISSLYear", chinaDate.Year, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@TotalCount", 0, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.OUT, 1)
+                    CmdHelper.CreateParam("@Keywords", filter.Keywords, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@DepartmentID", filter.DepartmentID, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@CurrentUserTypeId", filter.CurrentUserID, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@EmployeeClassID", filter.EmployeeClassID, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@CommonPersonalGroupType", filter.CommonPersonalGroupType, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@CommonPersonalGroupID", filter.CommonPersonalGroupID, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@OnlyHasCheckRight", filter.OnlyHasCheckRight, ZalvoLio.Mobile.Model.DataType.Boolean, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@CheckRightTypeStr", filter.CheckRightTypeStr, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@OnlyOperator", filter.OnlyOperator, ZalvoLio.Mobile.Model.DataType.Boolean, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@OnlyActive", filter.OnlyActive, ZalvoLio.Mobile.Model.DataType.Boolean, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@ExcludeIds", filter.ExcludeIds, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@MyTaskExaminee", false, ZalvoLio.Mobile.Model.DataType.Boolean, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@SortField", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@PageIndex", filter.PageIndex, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@PageSize", filter.PageSize, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@isManagePage", false, ZalvoLio.Mobile.Model.DataType.Boolean, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@Pinyin", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@ISSLYear", chinaDate.Year, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@TotalCount", 0, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Output, 1)
                 };
                 return DbContext.Execute(command);
             }
@@ -84,28 +87,28 @@ namespace ZalvoLio.Mobile.Bll
                 command.Text = "spCRM_Interunit_LinkManListAll_2";
                 command.Parameters = new List<DbParam>
                 {
-                    CmdHelper.CreateParam("@chvKeywords", keyWords.ReplaceSqlInjectChar(), ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvInterunitStyle", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvSex", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@intClassification1", null, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvInterunitTypeID", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@intInterunitClassification1", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@intInterunitClassification2", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@intInterunitClassification3", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@intInterunitClassification4", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@Inactive", null, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvCreatorTypeID", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@dtmDateLowerLimit", null, ZalvoLio.Mobile.Model.DataType.DateTime, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@dtmDateUpperLimit", null, ZalvoLio.Mobile.Model.DataType.DateTime, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvDepartment", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvEmployeeTypeID", currentUserInfo.TypeID, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@exceludes", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvCustormCondition", string.Empty, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvDelFlag", "0", ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@nPageSize", pageSize, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@chvPageNo", pageIndex, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@ISSLYear", new ChinaDateTime(DateTime.Now).Year, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@returnAll", 0, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1)
+                    CmdHelper.CreateParam("@chvKeywords", keyWords.ReplaceSqlInjectChar(), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvInterunitStyle", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvSex", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@intClassification1", null, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvInterunitTypeID", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@intInterunitClassification1", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@intInterunitClassification2", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@intInterunitClassification3", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@intInterunitClassification4", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@Inactive", null, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvCreatorTypeID", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@dtmDateLowerLimit", null, ZalvoLio.Mobile.Model.DataType.DateTime, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@dtmDateUpperLimit", null, ZalvoLio.Mobile.Model.DataType.DateTime, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvDepartment", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvEmployeeTypeID", currentUserInfo.TypeID, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@exceludes", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvCustormCondition", string.Empty, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvDelFlag", "0", ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@nPageSize", pageSize, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@chvPageNo", pageIndex, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@ISSLYear", new ChinaDateTime(DateTime.Now).Year, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@returnAll", 0, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1)
                 };
                 FetchResult fetchResult = DbContext.Execute(command);
                 // This procedure has no total-count output. Every row carries the full
@@ -137,21 +140,21 @@ namespace ZalvoLio.Mobile.Bll
                 command.Text = "spCRM_CoCommodityAddList";
                 command.Parameters = new List<DbParam>
                 {
-                    CmdHelper.CreateParam("@StyleTypeId", filter.StyleTypeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@ObjectA", filter.CoObjectA, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@ObjectATypeID", filter.CoObjectATypeID, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@Keywords", filter.Keywords, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@MinPrice", filter.MinPrice, ZalvoLio.Mobile.Model.DataType.Decimal, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@MaxPrice", filter.MaxPrice, ZalvoLio.Mobile.Model.DataType.Decimal, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@Classification1", filter.Classification1, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@Classification2", filter.Classification2, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@Classification3", filter.Classification3, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@EmployeeTypeID", currentUserInfo.TypeID, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@exceludes", filter.ExceludeTypeIds, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@PageIndex", pageIndex, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@PageSize", pageSize, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                    CmdHelper.CreateParam("@RowCount", null, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.OUT, 1),
-                    CmdHelper.CreateParam("@SortField", filter.SortFields, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
+                    CmdHelper.CreateParam("@StyleTypeId", filter.StyleTypeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@ObjectA", filter.CoObjectA, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@ObjectATypeID", filter.CoObjectATypeID, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@Keywords", filter.Keywords, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@MinPrice", filter.MinPrice, ZalvoLio.Mobile.Model.DataType.Decimal, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@MaxPrice", filter.MaxPrice, ZalvoLio.Mobile.Model.DataType.Decimal, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@Classification1", filter.Classification1, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@Classification2", filter.Classification2, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@Classification3", filter.Classification3, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@EmployeeTypeID", currentUserInfo.TypeID, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@exceludes", filter.ExceludeTypeIds, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@PageIndex", pageIndex, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@PageSize", pageSize, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                    CmdHelper.CreateParam("@RowCount", null, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Output, 1),
+                    CmdHelper.CreateParam("@SortField", filter.SortFields, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
                 };
                 FetchResult fetchResult = DbContext.Execute(command);
 
@@ -187,7 +190,7 @@ namespace ZalvoLio.Mobile.Bll
                 CmdWrapper command = CmdHelper.CommandText<ScheduleBaseInfo>();
                 command.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1)
+                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1)
                     };
                 command.Text = "SELECT IsSimpleModel,Content,SimpleContent FROM dbo.CRM_Schedule WHERE TypeID = @typeId";
                 FetchResult f = DbContext.Execute(command);
@@ -225,7 +228,7 @@ namespace ZalvoLio.Mobile.Bll
                 CmdWrapper command = CmdHelper.CommandText<ResultOrCommentInfo>();
                 command.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1)
+                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1)
                     };
                 // The second SELECT adds the result stored on the schedule row itself, with id 0
                 // and EnableEdit false, so it can be told apart from editable rows in
@@ -267,7 +270,7 @@ namespace ZalvoLio.Mobile.Bll
                 CmdWrapper command = CmdHelper.CommandText<ResultOrCommentInfo>();
                 command.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1)
+                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1)
                     };
                 // Postils are returned newest first. The inner join drops postils whose schedule
                 // no longer exists.
@@ -301,7 +304,7 @@ namespace ZalvoLio.Mobile.Bll
                 CmdWrapper command = CmdHelper.CommandText<LightEmployeeInfo>();
                 command.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1)
+                        CmdHelper.CreateParam("@typeId", typeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1)
                     };
                 // Only participants with Style 'Receiver' are listed, in insertion order by ID.
                 command.Text = "SELECT  a.ID,a.ScheduleTypeID AS typeid,b.Name\r\n                                FROM    [CRM_ScheduleCoEmployee] AS a\r\n                                        INNER JOIN [CRM_Employee] AS b ON a.[EmployeeTypeID] = b.[TypeID]\r\n                                WHERE  a.ScheduleTypeID = @typeId AND a.[Style] = 'Receiver' \r\n                                ORDER BY a.[ID]";
@@ -338,14 +341,14 @@ namespace ZalvoLio.Mobile.Bll
                 // one call. @isCheckRight limits the rows to those the current user may see.
                 command.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@chvObjectA", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Schedule), ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@chvObjectATypeID",typeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@chvObjectB", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.InterunitInfo), ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@chvEmployeeTypeID",currUserTypeId , ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@intMaxRecorderCount", 0, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@pageIndex", 1, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@pageSize", 1000000, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@isCheckRight", true, ZalvoLio.Mobile.Model.DataType.Bit, ParamDirection.IN, 1)
+                        CmdHelper.CreateParam("@chvObjectA", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Schedule), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@chvObjectATypeID",typeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@chvObjectB", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.InterunitInfo), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@chvEmployeeTypeID",currUserTypeId , ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@intMaxRecorderCount", 0, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@pageIndex", 1, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@pageSize", 1000000, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@isCheckRight", true, ZalvoLio.Mobile.Model.DataType.Boolean, ParamDirection.Input, 1)
                     };
                 FetchResult f = DbContext.Execute(command);
                 List<LightInterunitInfo> list = new List<LightInterunitInfo>();
@@ -380,14 +383,14 @@ namespace ZalvoLio.Mobile.Bll
                 // LinkMan. All linked contacts come back on one page.
                 command.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@chvObjectA", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Schedule), ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@chvObjectATypeID",typeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@chvObjectB", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.LinkMan), ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@chvEmployeeTypeID",currUserTypeId, ZalvoLio.Mobile.Model.DataType.VarChar, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@intMaxRecorderCount", 0, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@pageIndex", 1, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@pageSize", 1000000, ZalvoLio.Mobile.Model.DataType.Int, ParamDirection.IN, 1),
-                        CmdHelper.CreateParam("@isCheckRight", true, ZalvoLio.Mobile.Model.DataType.Bit, ParamDirection.IN, 1)
+                        CmdHelper.CreateParam("@chvObjectA", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Schedule), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@chvObjectATypeID",typeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@chvObjectB", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.LinkMan), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@chvEmployeeTypeID",currUserTypeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@intMaxRecorderCount", 0, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@pageIndex", 1, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@pageSize", 1000000, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@isCheckRight", true, ZalvoLio.Mobile.Model.DataType.Boolean, ParamDirection.Input, 1)
                     };
                 FetchResult f = DbContext.Execute(command);
                 List<LinkManBase> list = new List<LinkManBase>();

@@ -62,6 +62,11 @@ namespace ZalvoLio.Mobile.Model
         /// <summary>
         /// 文本
         /// </summary>
-        String = 16
+        String = 16,
+
+        /// <summary>
+        /// 货币
+        /// </summary>
+        Currency = 4
     }
 }

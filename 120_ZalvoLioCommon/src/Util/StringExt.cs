@@ -250,5 +250,13 @@ namespace ZalvoLio.Common.Util
             }
             return sign + result;
         }
+
+        /// <summary>
+        /// 字符串转枚举 (by member name, case ignored).
+        /// </summary>
+        public static T ToEnum<T>(this string str) where T : struct
+        {
+            return (T)System.Enum.Parse(typeof(T), str, true);
+        }
     }
 }

@@ -67,5 +67,18 @@ namespace ZalvoLio.Common.Util
             }
             property.SetValue(obj, converted, null);
         }
+
+        /// <summary>
+        /// 列表转换: each item cast to TOut (the mobile map's entity lists).
+        /// </summary>
+        public static System.Collections.Generic.List<TOut> ToList<TIn, TOut>(System.Collections.Generic.IEnumerable<TIn> list)
+        {
+            var result = new System.Collections.Generic.List<TOut>();
+            foreach (TIn item in list)
+            {
+                result.Add((TOut)(object)item);
+            }
+            return result;
+        }
     }
 }
