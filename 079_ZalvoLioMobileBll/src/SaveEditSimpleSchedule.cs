@@ -22,7 +22,7 @@ namespace ZalvoLio.Mobile.Bll
 				try
 				{
                     CmdWrapper cmd = CmdHelper.CommandText<LightScheduleBaseInfo>();
-					cmd.FetchType = FetchType.NonQuery;
+					cmd.FetchType = FetchType.Excute;
 					cmd.Parameters = new System.Collections.Generic.List<DbParam>() { 
                         CmdHelper.CreateParam("@TypeId", entity.TypeId),
 					    CmdHelper.CreateParam("@Content", entity.Content),

@@ -21,7 +21,7 @@ namespace ZalvoLio.Mobile.Bll
                 }
 
                 CmdWrapper cmd = CmdHelper.CommandText<LightScheduleBaseInfo>();
-                cmd.FetchType = FetchType.NonQuery;
+                cmd.FetchType = FetchType.Excute;
                 cmd.Parameters = new System.Collections.Generic.List<DbParam>() { 
 					CmdHelper.CreateParam("@TypeId", entity.TypeId),
 					CmdHelper.CreateParam("@result", entity.Content)
