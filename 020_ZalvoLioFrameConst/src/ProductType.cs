@@ -151,7 +151,7 @@ namespace ZalvoLio.Frame.Const
         MenuTogether = 98,
         MenuProject = 99,
         MenuExpense = 100,
-        CustomerPortal,
+        CustomerPortal = 109,
         WebSiteManage,
         SMS,
         EbName,
