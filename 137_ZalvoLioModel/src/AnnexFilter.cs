@@ -14,5 +14,9 @@ namespace ZalvoLio.Model
         public string CobjectTypeID { get; set; }
 
         public string Keywords { get; set; }
+
+        public int PageIndex { get; set; }
+
+        public int PageSize { get; set; }
     }
 }

@@ -114,5 +114,10 @@ namespace ZalvoLio.Model
         /// 栏目回复表单
         /// </summary>
         public int? ReplyFormId { get; set; }
+
+        /// <summary>
+        /// 上级栏目名称
+        /// </summary>
+        public string ParentName { get; set; }
     }
 }

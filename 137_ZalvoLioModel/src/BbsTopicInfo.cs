@@ -79,6 +79,9 @@ namespace ZalvoLio.Model
                 this.ReplayCount = reader.ReadInt("ReplyNumber");
                 this.PraiseCount = reader.ReadInt("PraiseNumber");
                 this.ClickCount = reader.ReadInt("ClickNumber");
+                this.CreatorName = reader.ReadString("CreatorName");
+                this.CreateDate = reader.ReadDateTime("CreateDate");
+                this.Rate = reader.ReadDecimal("Rate");
                 int? sendType = reader.ReadInt("SendType");
                 if (sendType.HasValue) this.SendType = (SendStatusType)sendType.Value;
                 int? circleType = reader.ReadInt("CircleType");
@@ -271,5 +274,27 @@ namespace ZalvoLio.Model
         public CircleStatusType? CircleType { get; set; }
 
         public ApproveStatusType? ApproveStatus { get; set; }
+
+        // 以下成员供 150 公司平台（CompanyPlatformController）使用
+
+        /// <summary>
+        /// 发帖人
+        /// </summary>
+        public string CreatorName { get; set; }
+
+        /// <summary>
+        /// 发帖时间
+        /// </summary>
+        public DateTime? CreateDate { get; set; }
+
+        /// <summary>
+        /// 文章评分
+        /// </summary>
+        public decimal? Rate { get; set; }
+
+        /// <summary>
+        /// 是否回复帖（显示时按回复呈现）
+        /// </summary>
+        public bool IsReplayTopic { get; set; }
     }
 }

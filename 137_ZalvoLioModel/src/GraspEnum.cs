@@ -418,6 +418,7 @@ namespace ZalvoLio.Model
         Note = 56,
         GatherContract = 57,
         PaymentContract = 58,
+        CarFeeManageList,
     }
 
     /// <summary>
@@ -851,6 +852,7 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness.Email（144）使用（在上面的成员之后编号）
         PublicEmail = 86,
         SMS,
+        OABudget,
     }
 
     /// <summary>
@@ -1467,6 +1469,8 @@ namespace ZalvoLio.Model
         /// 接收
         /// </summary>
         Receive = 8388608,
+        SignPerson = 16777216,
+        OperationAllow = 33554432,
     }
 
     /// <summary>
@@ -1482,6 +1486,7 @@ namespace ZalvoLio.Model
         NoAccess = 3,
         NoLimit = 4,
         Allow,
+        Personal,
     }
 
     /// <summary>
@@ -2098,6 +2103,8 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         CustomerManager = 5,
         UserManager = 6,
+        CRM,
+        General,
     }
 
     public enum NodeStatusType

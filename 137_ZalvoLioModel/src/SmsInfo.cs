@@ -27,6 +27,7 @@ namespace ZalvoLio.Model
                 this.ReceiverName = reader.ReadString("ReceiverName");
                 this.SenderName = reader.ReadString("SenderName");
                 this.SenderTypeId = reader.ReadString("SenderTypeId");
+                this.SendTime = reader.ReadDateTime("SendTime");
             }
         }
 
@@ -68,5 +69,10 @@ namespace ZalvoLio.Model
         /// 是否腾讯营销短信
         /// </summary>
         public bool? IsTenentMarketSms { get; set; }
+
+        /// <summary>
+        /// 发送时间
+        /// </summary>
+        public DateTime? SendTime { get; set; }
     }
 }

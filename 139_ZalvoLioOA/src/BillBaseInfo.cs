@@ -52,6 +52,14 @@ namespace ZalvoLio.OA
             set;
         }
 
+        /// <summary>
+        /// 审核状态的数值（CheckStateType 的值）
+        /// </summary>
+        public int CheckStateCode
+        {
+            get { return (int)this.CheckState; }
+        }
+
         public string CheckStateName
         {
             get

@@ -65,7 +65,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rManager = new RightManager();
-                ViewBag.CarManage = rManager.GetSpecialRight(RightModuleSpecialType.CarManage) == SpecialRightType.UseRight;
+                ViewBag.CarManage = rManager.GetSpecialRight(RightModuleSpecialType.CarManage) == SpecialRightType.HasRight;
 
                 return View();
             }
@@ -85,12 +85,12 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rManager = new RightManager();
-                ViewBag.CarManage = rManager.GetSpecialRight(RightModuleSpecialType.CarManage) == SpecialRightType.UseRight;
+                ViewBag.CarManage = rManager.GetSpecialRight(RightModuleSpecialType.CarManage) == SpecialRightType.HasRight;
 
-                OperationRightType cstype = rManager.GetOperationRight(RightModuleOpType.CarApplyAdd, "");
+                OperationRightType cstype = rManager.GetOperationRight(RightModuleOpType.CarApplyOper, "");
                 // Adding a car application is allowed only when the right includes the Delete
                 // flag.
-                ViewBag.CarApplyAdd = ((cstype & OperationRightType.Delete) == OperationRightType.Delete);
+                ViewBag.CarApplyAdd = ((cstype & OperationRightType.DelAll) == OperationRightType.DelAll);
 
                 DateTime selectDt;
                 // All three of year, month and week must be given; if any is missing the current

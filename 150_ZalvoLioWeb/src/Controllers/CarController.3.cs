@@ -7,9 +7,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.ViewModel;
-using ZalvoLio.Frame.Messaging;
-using ZalvoLio.Frame.Memo;
 using ZalvoLio.OA;
 using System.Text;
 
@@ -26,8 +23,8 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rightManager = new RightManager();
-                OperationRightType rightInfo = rightManager.GetOperationRight(RightModuleOpType.OA_CarUseAnalysis, "");
-                bool modifyRight = ((rightInfo & OperationRightType.Modify) == OperationRightType.Modify) ? true : false;
+                OperationRightType rightInfo = rightManager.GetOperationRight(RightModuleOpType.CarApplyOper, "");
+                bool modifyRight = ((rightInfo & OperationRightType.EditAll) == OperationRightType.EditAll) ? true : false;
                 bool addRight = ((rightInfo & OperationRightType.Add) == OperationRightType.Add) ? true : false;
                 DateTime tempdate;
                 if ((year.HasValue) && (month.HasValue) && (week.HasValue))
@@ -230,12 +227,12 @@ namespace ZalvoLio.Web.Controllers
                                     // returned. Any other state gets no suffix.
                                     switch (model.ExecuteStateType)
                                     {
-                                        case CarUseApplyBillExecuteStateType.NO_RETURN:
+                                        case CarUseApplyBillExecuteStateType.Runing:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarUseApply.details(" + model.ID + ",'用车申请详情','reLoadPage',false)\">"
                                             + v_date + "~" + dateshow + "【用车】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "<span style='color:Green'>(执行中)</span></a>";
                                             break;
-                                        case CarUseApplyBillExecuteStateType.OVERTIME_NO_RETURN:
+                                        case CarUseApplyBillExecuteStateType.NoReturnBack:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarUseApply.details(" + model.ID + ",'用车申请详情','reLoadPage',false)\">"
                                             + v_date + "~" + dateshow + "【用车】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "<span style='color:Red'>(超期未还)</span></a>";
@@ -273,8 +270,8 @@ namespace ZalvoLio.Web.Controllers
                                     // entry is written exactly once.
                                     if (model.CreatorTypeID == CurrentUserInfo.TypeID || model.ApplicantTypeID == CurrentUserInfo.TypeID)
                                     {
-                                        if (model.ExecuteStateType == CarUseApplyBillExecuteStateType.OVERTIME_NO_RETURN
-                                            || model.ExecuteStateType == CarUseApplyBillExecuteStateType.NO_RETURN)
+                                        if (model.ExecuteStateType == CarUseApplyBillExecuteStateType.NoReturnBack
+                                            || model.ExecuteStateType == CarUseApplyBillExecuteStateType.Runing)
                                         {
                                             sbInfo.Append(addstr + returnstr);
                                             continue;
@@ -429,7 +426,7 @@ namespace ZalvoLio.Web.Controllers
                                 {
                                     addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【"+((CarMaintainType)model.MaintainType== CarMaintainType.Check?"年检":"维修")+"】【未审】" + HttpUtility.HtmlEncode(model.Subject) + "</a>";
+                                            + v_date + "~" + dateshow + " 【"+((CarMaintainType)model.MaintainType== CarMaintainType.YearDetection?"年检":"维修")+"】【未审】" + HttpUtility.HtmlEncode(model.Subject) + "</a>";
                                     removestr = "&nbsp;&nbsp;<img alt=\"删除\" title=\"删除\" onclick=\"removeCarMaintain('" + model.ID + "')\" src=\"" + ResourceRef.ImageUrl("imgs/s.gif") + "\" class=\"icon_remove\"/></p>";
                                     // For maintenance, returnstr is the finish button, which ends
                                     // an inspection or repair, rather than a car return.
@@ -448,22 +445,22 @@ namespace ZalvoLio.Web.Controllers
                                 {
                                     switch (model.ExecuteStateType)
                                     {
-                                        case CarMaintainBillExecuteStateType.NO_OVER:
+                                        case CarMaintainBillExecuteStateType.Runing:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.Check ? "年检" : "维修") + "】"
+                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "<span style='color:Green'>(执行中)</span></a>";
                                             break;
-                                        case CarMaintainBillExecuteStateType.OVERTIME_NO_OVER:
+                                        case CarMaintainBillExecuteStateType.NoReturnBack:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.Check ? "年检" : "维修") + "】"
+                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "<span style='color:Red'>(超期未还)</span></a>";
                                             break;
                                         default:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.Check ? "年检" : "维修") + "】"
+                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "</a>";
                                             break;
                                     }
@@ -490,8 +487,8 @@ namespace ZalvoLio.Web.Controllers
                                     // and only while it is running or overdue.
                                     if (model.CreatorTypeID == CurrentUserInfo.TypeID || model.HandPersonTypeID == CurrentUserInfo.TypeID)
                                     {
-                                        if (model.ExecuteStateType == CarMaintainBillExecuteStateType.OVERTIME_NO_OVER
-                                            || model.ExecuteStateType == CarMaintainBillExecuteStateType.NO_OVER)
+                                        if (model.ExecuteStateType == CarMaintainBillExecuteStateType.NoReturnBack
+                                            || model.ExecuteStateType == CarMaintainBillExecuteStateType.Runing)
                                         {
                                             sbInfo.Append(addstr + returnstr);
                                             continue;
@@ -536,7 +533,7 @@ namespace ZalvoLio.Web.Controllers
                     // Stopped cars get no booking button on any day. The state is fetched again on
                     // each of the seven iterations.
                     CarStateType state=new CarManager().GetState(carId);
-                    if (state != CarStateType.StopUse)
+                    if (state != CarStateType.Uselessness)
                     {
                         // The button appears on today and on later days. The explicit date match
                         // keeps today included even after tempdate's time has passed.

@@ -34,10 +34,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                OperationRightType right = new RightManager().GetOperationRight(RightModuleOpType.CarUseManage, "");
+                OperationRightType right = new RightManager().GetOperationRight(RightModuleOpType.CarApplyOper, "");
 
-                ViewBag.Add = ((right & OperationRightType.AddNew) == OperationRightType.AddNew);
-                ViewBag.Range = ListDataRange.MyObject;
+                ViewBag.Add = ((right & OperationRightType.Add) == OperationRightType.Add);
+                ViewBag.Range = ListDataRange.MyCreate;
                 return View();
             }
             catch (Exception ex)
@@ -49,14 +49,14 @@ namespace ZalvoLio.Web.Controllers
         [HttpGet]
         public ActionResult CheckUseApplyIndex()
         {
-            ViewBag.Range = ListDataRange.ForApproval;
+            ViewBag.Range = ListDataRange.Check;
             return View();
         }
 
         [HttpGet]
         public ActionResult SignUseApplyIndex()
         {
-            ViewBag.Range = ListDataRange.ForConfirm;
+            ViewBag.Range = ListDataRange.Sign;
             return View();
         }
 
@@ -78,7 +78,7 @@ namespace ZalvoLio.Web.Controllers
 
                 if (typeId.HasValue && typeId.Value > 0)
                 {
-                    rm.HasSingleRecordEditRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarUseManage, RightModuleViewType.CarUseApplyBill, typeId.Value.ToString());
+                    rm.HasSingleRecordEditRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, typeId.Value.ToString());
                     model = new CarUseManager().GetBillInfo(typeId.Value);
                     ViewBag.CarName = string.Empty;
 
@@ -93,7 +93,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rm.HasOperationRight(RightModuleOpType.CarUseManage, OperationRightType.AddNew);
+                    rm.HasOperationRight(RightModuleOpType.CarApplyOper, OperationRightType.Add);
 
                     model = new CarUseApplyBill();
                     model.ID = null;
@@ -142,7 +142,7 @@ namespace ZalvoLio.Web.Controllers
                     model.ApplicantPhone = new EmployeeManager().GetEmployeeMobilePhone(CurrentUserInfo.TypeID);
                 }
 
-                ViewBag.EnabledKH = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CarManager, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CLHYSBGYP_Moudle, CurrentUserInfo.TypeID);
 
                 BuildCoObjects(CrmBizObjectType.CarUseApplyBill, typeId);
 

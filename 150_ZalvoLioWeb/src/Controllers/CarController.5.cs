@@ -19,32 +19,32 @@ namespace ZalvoLio.Web.Controllers
                 var bill = new CarUseManager().GetBillInfo(typeId);
                 bool isCreateor = CurrentUserInfo.TypeID == bill.CreatorTypeID || CurrentUserInfo.TypeID == bill.ApplicantTypeID;
                 var activeModules = (ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID));
-                ViewBag.EnabledKH = activeModules.Contains(SoftWareMoudle.CustomerManagement);
+                ViewBag.EnabledKH = activeModules.Contains(SoftWareMoudle.KH_Moudle);
                 bool enabledSign = (activeModules.Contains(SoftWareMoudle.ElectronicSignature));
-                BuildCoObjects(CrmBizObjectType.OA_CarUseApplyBill, typeId);
+                BuildCoObjects(CrmBizObjectType.CarUseApplyBill, typeId);
 
                 RightManager right = new RightManager();
                 int rightCodeOut = 0;
                 string rightCodeName = "";
-                right.GetSingleRecordRight(CrmBizObjectType.OA_CarUseApplyBill, RightModuleOpType.Administrator, RightModuleViewType.LIST1, typeId.ToString(), out rightCodeOut, out rightCodeName);
+                right.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.List, typeId.ToString(), out rightCodeOut, out rightCodeName);
                 // The right code is a set of bit flags, so each right is tested by masking its
                 // bit.
                 OperationRightType rightCode = (OperationRightType)(int)rightCodeOut;
 
                 // && binds tighter than ||, so an administrator gets Edit even without the Edit
                 // bit or creator status.
-                ViewBag.Edit = (rightCode & OperationRightType.Edit) == OperationRightType.Edit && isCreateor || CurrentUserInfo.IsAdmin;
-                ViewBag.Delete = (rightCode & OperationRightType.Delete) == OperationRightType.Delete && isCreateor || CurrentUserInfo.IsAdmin;
+                ViewBag.Edit = (rightCode & OperationRightType.EditAll) == OperationRightType.EditAll && isCreateor || CurrentUserInfo.IsAdmin;
+                ViewBag.Delete = (rightCode & OperationRightType.DelAll) == OperationRightType.DelAll && isCreateor || CurrentUserInfo.IsAdmin;
                 // IsCheckor, IsSignPerson and FlowIsStart are read back from ViewBag here, so they
                 // must already be set when this runs; a missing one fails at runtime and ends in
                 // the catch below.
-                ViewBag.isCheck = !(bill.CheckState == CheckStateType.NoPass) && ViewBag.IsCheckor && (rightCode & OperationRightType.StartFlowAdmin) == OperationRightType.StartFlowAdmin;
-                ViewBag.isSign = !(bill.CheckState == CheckStateType.NoPass) && ViewBag.IsSignPerson && (rightCode & OperationRightType.SignPerson) == OperationRightType.SignPerson;
-                ViewBag.CacnelRight = right.HasOperationRight(RightModuleSpecialType.CancelFlowAdmin) || CurrentUserInfo.IsAdmin;
-                var rightCodec = right.GetOperationRight(RightModuleOpType.Create, "");
+                ViewBag.isCheck = !(bill.CheckState == CheckStateType.CheckFailure) && ViewBag.IsCheckor && (rightCode & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = !(bill.CheckState == CheckStateType.CheckFailure) && ViewBag.IsSignPerson && (rightCode & OperationRightType.SignPerson) == OperationRightType.SignPerson;
+                ViewBag.CacnelRight = right.HasOperationRight(RightModuleSpecialType.CarApplyCancel) || CurrentUserInfo.IsAdmin;
+                var rightCodec = right.GetOperationRight(RightModuleOpType.CarApplyOper, "");
                 // Payment recording needs both the signature module and the Create permission.
                 enabledSign = enabledSign && ((rightCodec & OperationRightType.OperationAllow) == OperationRightType.OperationAllow);
-                ViewBag.AllowEdit = bill.ExecuteStateType != CarUseApplyBillExecuteStateType.Refuse && bill.ExecuteStateType != CarUseApplyBillExecuteStateType.Completed && !ViewBag.FlowIsStart && (isCreateor || CurrentUserInfo.IsAdmin);
+                ViewBag.AllowEdit = bill.ExecuteStateType != CarUseApplyBillExecuteStateType.CanNotExcute && bill.ExecuteStateType != CarUseApplyBillExecuteStateType.ReturnBack && !ViewBag.FlowIsStart && (isCreateor || CurrentUserInfo.IsAdmin);
                 // Before the flow starts anyone may delete; afterwards only an administrator, and
                 // only for an unapproved, returned or cancelled bill.
                 ViewBag.AllowDelete = !ViewBag.FlowIsStart
@@ -54,7 +54,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.AllowCancel = bill.CheckState == CheckStateType.CheckPass && !bill.ActualReturnDate.HasValue && !bill.IsCancel;
                 // Return can be recorded only by the creator or applicant while the trip is
                 // leaving or started.
-                ViewBag.AllowReturn = isCreateor && bill.ExecuteStateType != CarUseApplyBillExecuteStateType.Refuse && (bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Leaveing || bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Started);
+                ViewBag.AllowReturn = isCreateor && bill.ExecuteStateType != CarUseApplyBillExecuteStateType.CanNotExcute && (bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Runing || bill.ExecuteStateType == CarUseApplyBillExecuteStateType.Runing);
                 ViewBag.AllowPayment = enabledSign && isCreateor && !bill.IsCancel && bill.ActualReturnDate != null && !bill.ActuaCost.HasValue;
                 return View(bill);
             }

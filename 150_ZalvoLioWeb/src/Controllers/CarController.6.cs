@@ -131,9 +131,9 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                OperationRightType opType = new RightManager().GetOperationRight(RightModuleOpType.CarMaintainBill, "");
+                OperationRightType opType = new RightManager().GetOperationRight(RightModuleOpType.CarMaintainOper, "");
                 ViewBag.Add = ((opType & OperationRightType.Add) == OperationRightType.Add);
-                ViewBag.Range = ListDataRange.Mine;
+                ViewBag.Range = ListDataRange.MyCreate;
                 return View();
             }
             catch (Exception ex)
@@ -149,7 +149,7 @@ namespace ZalvoLio.Web.Controllers
         [HttpGet]
         public ActionResult CheckMaintainIndex()
         {
-            ViewBag.Range = ListDataRange.ForCheck;
+            ViewBag.Range = ListDataRange.Check;
             return View();
         }
 
@@ -160,7 +160,7 @@ namespace ZalvoLio.Web.Controllers
         [HttpGet]
         public ActionResult SignMaintainIndex()
         {
-            ViewBag.Range = ListDataRange.ForSign;
+            ViewBag.Range = ListDataRange.Sign;
             return View();
         }
 
@@ -189,7 +189,7 @@ namespace ZalvoLio.Web.Controllers
                 CarMaintainBill model;
                 if (typeId.HasValue && typeId.Value > 0)
                 {
-                    rightMgr.HasSingleRecordEditRight(CrmBizObjectType.CarMaintain, RightModuleOpType.CarMaintainBill, RightModuleViewType.CarMaintainBill, typeId.Value.ToString());
+                    rightMgr.HasSingleRecordEditRight(CrmBizObjectType.CarMaintain, RightModuleOpType.CarMaintainOper, RightModuleViewType.CarMaintainView, typeId.Value.ToString());
                     CarMaintainManager manager = new CarMaintainManager();
                     model = manager.GetBillInfo(typeId.Value);
                     ViewBag.CarName = string.Empty;
@@ -204,10 +204,10 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rightMgr.HasOperationRight(RightModuleOpType.CarMaintainBill, OperationRightType.Add);
+                    rightMgr.HasOperationRight(RightModuleOpType.CarMaintainOper, OperationRightType.Add);
                     model = new CarMaintainBill();
                     model.ID = null;
-                    model.MaintainType = carMaintainType == null ? CarMaintainType.InnerMaintain : CarMaintainType.OuterMaintain;
+                    model.MaintainType = carMaintainType == null ? CarMaintainType.Maintain : CarMaintainType.YearDetection;
                     ViewBag.CarName = string.Empty;
                     if (carId != null)
                     {

@@ -28,21 +28,21 @@ namespace ZalvoLio.Web.Controllers
                 RightManager rightManager = new RightManager();
                 int singleRecordRight = 0;
                 string tips = "";
-                rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintainBill, RightModuleOpType.Payment, RightModuleViewType.Detail, typeId.ToString(), out singleRecordRight, out tips);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintainBill, RightModuleOpType.CarMaintainOper, RightModuleViewType.Detail, typeId.ToString(), out singleRecordRight, out tips);
                 // The out value is a flag set, and each right below is tested by masking with its
                 // own bit.
                 OperationRightType right = (OperationRightType)singleRecordRight;
                 //页面查看权限判断
-                ViewBag.Edit = ((right & OperationRightType.Update) == OperationRightType.Update && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
-                ViewBag.Delete = ((right & OperationRightType.Delete) == OperationRightType.Delete && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
+                ViewBag.Edit = ((right & OperationRightType.EditAll) == OperationRightType.EditAll && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
+                ViewBag.Delete = ((right & OperationRightType.DelAll) == OperationRightType.DelAll && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
                 // Review and sign need all three conditions: the bill is not in WaitCheck, the
                 // user holds that role, and the record right includes the matching bit.
-                ViewBag.isCheck = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsCheckor && ((right & OperationRightType.RecordCheck) == OperationRightType.RecordCheck);
-                ViewBag.isSign = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsSignPerson && ((right & OperationRightType.SignAudit) == OperationRightType.SignAudit);
-                ViewBag.CacnelRight = rightManager.HasOperationRight(RightModuleSpecialType.CarMaintainBillCancel) || CurrentUserInfo.IsAdmin;
+                ViewBag.isCheck = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsCheckor && ((right & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsSignPerson && ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);
+                ViewBag.CacnelRight = rightManager.HasOperationRight(RightModuleSpecialType.CarMaintainCancel) || CurrentUserInfo.IsAdmin;
                 // isEnd is true while the bill is neither End nor Invalid, so it gates edit and
                 // return to bills that are still open.
-                bool isEnd = !(maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.End || maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Invalid);
+                bool isEnd = !(maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Completed || maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Cancel);
                 ViewBag.AllowEdit = isEnd && !ViewBag.FlowIsStart && (isCreatorOrHandPerson || CurrentUserInfo.IsAdmin);
                 // Delete is open to anyone while no flow has started. After that it is admin-only:
                 // before approval, after approval with a completion date, or once the bill is
@@ -53,7 +53,7 @@ namespace ZalvoLio.Web.Controllers
                                       || (CurrentUserInfo.IsAdmin && maintenBill.IsCancel);
                 ViewBag.AllowCancel = maintenBill.CheckState == CheckStateType.CheckPass
                                       && !maintenBill.ActualCompleteDate.HasValue && !maintenBill.IsCancel;
-                ViewBag.AllowReturn = (isCreatorOrHandPerson && isEnd) && (maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Payment || maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Create);
+                ViewBag.AllowReturn = (isCreatorOrHandPerson && isEnd) && (maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Runing || maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.NotStart);
                 // Payment follows completion: the bill needs an actual completion date and no
                 // actual cost yet, and must not be cancelled.
                 ViewBag.AllowPayment = isCreatorOrHandPerson

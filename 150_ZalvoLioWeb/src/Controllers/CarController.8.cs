@@ -41,10 +41,10 @@ namespace ZalvoLio.Web.Controllers
                 OperationRightType budgetRight = bll.GetOperationRight(RightModuleOpType.CarFeeManageList, string.Empty);
                 // Checks only the Approval flag in the combined right flags, so other rights
                 // granted alongside it do not matter.
-                bool approveRight = (budgetRight & OperationRightType.Approval) == OperationRightType.Approval;
+                bool approveRight = (budgetRight & OperationRightType.Audit) == OperationRightType.Audit;
 
                 //View需要的ViewBag
-                ViewBag.FeeEnabled = approveRight && ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CarFeeManage, CurrentUserInfo.TypeID);
+                ViewBag.FeeEnabled = approveRight && ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FY_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.UserId = CurrentUserInfo.TypeID;
                 ViewBag.UserName = CurrentUserInfo.Name;
                 return View();

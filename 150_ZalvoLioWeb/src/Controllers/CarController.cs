@@ -25,7 +25,7 @@ namespace ZalvoLio.Web.Controllers
             base.ViewBag.IsSignPerson = false;
             if (billid.HasValue && (billid > 0))
             {
-                DataTable coInterunitTable = new BasicObjectManagerDAL().SelectCoObjectListByObject(billtype, billid.ToString(), CrmBizObjectType.CarUseInterunit, 0);
+                DataTable coInterunitTable = new BasicObjectManagerDAL().SelectCoObjectListByObject(billtype, billid.ToString(), CrmBizObjectType.Interunit, 0);
                 base.ViewBag.CoInterunits = ((coInterunitTable != null) && (coInterunitTable.Rows.Count > 0)) ? (from row in coInterunitTable.Rows.Cast<DataRow>() select new { AttributeName = row["TypeID"], Name = row["Name"] }).ToList<dynamic>().ToJsonString() : "[]";
                 CheckAndSignManager manager = new CheckAndSignManager(billtype, billid.Value.ToString());
                 base.ViewBag.FlowIsStart = manager.FlowIsStart();
@@ -35,12 +35,12 @@ namespace ZalvoLio.Web.Controllers
                     if ((cocsList.CoCheckList != null) && (cocsList.CoCheckList.Count > 0))
                     {
                         base.ViewBag.Checkors = (from item in cocsList.CoCheckList select new { EmplyeeTypeId = item.EmplyeeTypeID, EmplyeeName = ViewHelper.GetCoEmployeeNameString(item.EmplyeeName, item.CheckState), annexInfo = ViewHelper.GetCheckAnndxInfo(item) }).ToList<dynamic>().ToJsonString();
-                        base.ViewBag.IsCheckor = cocsList.CoCheckList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.CheckState == null) || (item.CheckState == CheckStateType.Inaction))) != null;
+                        base.ViewBag.IsCheckor = cocsList.CoCheckList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.CheckState == null) || (item.CheckState == CheckStateType.CheckBefore))) != null;
                     }
                     if ((cocsList.CoSignList != null) && (cocsList.CoSignList.Count > 0))
                     {
                         base.ViewBag.SignPersons = (from item in cocsList.CoSignList select new { EmplyeeTypeId = item.EmplyeeTypeID, EmplyeeName = ViewHelper.GetCoEmployeeNameString(item.EmplyeeName, item.SignState), annexInfo = ViewHelper.GetSignAnnexInfo(item) }).ToList<dynamic>().ToJsonString();
-                        base.ViewBag.IsSignPerson = cocsList.CoSignList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.SignState == null) || (item.SignState == SignActionType.Inaction))) != null;
+                        base.ViewBag.IsSignPerson = cocsList.CoSignList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.SignState == null) || (item.SignState == SignActionType.NotSigned))) != null;
                     }
                 }
             }
@@ -120,7 +120,7 @@ namespace ZalvoLio.Web.Controllers
                 Car model = new Car();
                 if (id.HasValue)
                 {
-                    base.ViewBag.carList = new AnnexManager().GetList(new AnnexFilter { CobjectType = CrmBizObjectType.CarMarkAnnex, CobjectTypeID = id.Value.ToString() });
+                    base.ViewBag.carList = new AnnexManager().GetList(new AnnexFilter { CobjectType = CrmBizObjectType.Car, CobjectTypeID = id.Value.ToString() });
                     model = new CarManager().GetDetail(id.Value);
                 }
                 return base.View(model);
@@ -141,11 +141,11 @@ namespace ZalvoLio.Web.Controllers
                     int carId = car.Id.HasValue ? new CarManager().Edit(car, CurrentUserInfo.TypeID, CurrentUserInfo.Name) : new CarManager().Add(car, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                     if (!string.IsNullOrEmpty(addAnnexLst))
                     {
-                        this.UploadAnnex(addAnnexLst, carId.ToString(), CrmBizObjectType.CarMarkAnnex);
+                        this.UploadAnnex(addAnnexLst, carId.ToString(), CrmBizObjectType.Car);
                     }
                     if (!string.IsNullOrEmpty(deletedAnnexLst))
                     {
-                        this.DeleteAnnex(deletedAnnexLst, CrmBizObjectType.CarMarkAnnex);
+                        this.DeleteAnnex(deletedAnnexLst, CrmBizObjectType.Car);
                     }
                 }
                 return base.CrmJson("OK");
@@ -190,14 +190,14 @@ namespace ZalvoLio.Web.Controllers
                 {
                     interunitTypeIdLst = interunitstr.Split(new char[] { ',' }).ToList<string>();
                 }
-                if (billtype == CrmBizObjectType.CarUseAudit)
+                if (billtype == CrmBizObjectType.CarUseApplyBill)
                 {
                     CarUseManager manager = new CarUseManager();
                     manager.SaveCoObject(billid, checkorTypeIdLst, signPersonTypeIdLst, interunitTypeIdLst);
                     manager.SendCheckAndSignMsg(billid, checkorTypeIdLst, signPersonTypeIdLst, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                     return base.CrmJson(true);
                 }
-                if (billtype == CrmBizObjectType.CarMaintenance)
+                if (billtype == CrmBizObjectType.CarMaintainBill)
                 {
                     CarMaintainManager manager2 = new CarMaintainManager();
                     manager2.SaveCoObject(billid, checkorTypeIdLst, signPersonTypeIdLst);

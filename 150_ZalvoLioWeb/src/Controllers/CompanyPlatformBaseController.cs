@@ -23,7 +23,7 @@ namespace ZalvoLio.Web.Controllers {
         protected override void Initialize(RequestContext requestContext) {
 
             //检查当前产品是否支持CRM公海模块
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Platform, CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GSPT_Moudle, CurrentUserInfo.TypeID))
                 throw new BusinessException(Base.CRMVersion_DisabledCompanyPlatformModule);
                 
             base.Initialize(requestContext);

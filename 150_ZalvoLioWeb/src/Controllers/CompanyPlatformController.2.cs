@@ -24,8 +24,8 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.VoteOptionCount = ConfigBuilder.Create<BbsConfigInfo>(true).MaxVoteChooseSize;
                 ViewBag.BbsRight = rightManager.GetBBSRight(columnTypeID);
                 //投票权限
-                var specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.BBSProcess);
-                ViewBag.CanVote = specialRight == SpecialRightType.Disallow ? false : true;
+                var specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.BBSVote);
+                ViewBag.CanVote = specialRight == SpecialRightType.NoAccess ? false : true;
                 if (!string.IsNullOrEmpty(TypeID))
                 {
                     ViewBag.IsEditMode = true;

@@ -11,9 +11,7 @@ using ZalvoLio.Frame.Configuration;
 using System.Collections;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Frame.WebFramework;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Web.Class;
 
 namespace ZalvoLio.Web.Controllers
 {

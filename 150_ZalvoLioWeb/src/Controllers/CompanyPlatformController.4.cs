@@ -40,7 +40,7 @@ namespace ZalvoLio.Web.Controllers
 
             try
             {
-                ViewBag.EnableKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CustomerRelationship, CurrentUserInfo.TypeID);
+                ViewBag.EnableKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
 
                 BBsTopicManager manager = new BBsTopicManager();
 
@@ -104,7 +104,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.ColumnInfo = new BBsCategoryManager().GetCategoryInfo(columnTypeId);
                 Session["ColumnInfo_" + id] = ViewBag.ColumnInfo;
                 ViewBag.BBSRate = obj.Rate;
-                ViewBag.IsFavorite = new FavoriteManager().CheckFavoriteExists(FavoriteType.BBSTopic, id);
+                ViewBag.IsFavorite = new FavoriteManager().CheckFavoriteExists(FavoriteType.Bbs, id);
                 ViewBag.IsAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.BBSTopic, id);
 
                 ViewBag.IsSubscribe = manager.IsSubscribe(id);
@@ -112,7 +112,7 @@ namespace ZalvoLio.Web.Controllers
                 if (obj.IsVote)
                 {
                     bool isHasRight = false;
-                    ViewBag.IsCanVote = manager.IsExistVoteRecordAndHasVoteRight(obj.TypeID, CurrentUserInfo.TypeID, out isHasRight);
+                    ViewBag.IsCanVote = manager.IsExistVoteRecordAndHasVoteRight(obj.TypeID, CurrentUserInfo.TypeID, ref isHasRight);
                     ViewBag.VotoInfo = manager.GetTopicVotoInfo(obj.TypeID);
                     if (ViewBag.VotoInfo.AllowViewVoteResultForOtherMan)
                     {

@@ -249,7 +249,7 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.ArticleCount = new BBsTopicManager().GetTopicList(new BbsSearchFilter()
                     {
                         ColumnTypeID = parentTypeId,
-                        SearchTimeRange = BbsTopicSearchTimeRange.AllTime
+                        SearchTimeRange = BbsTopicSearchTimeRange.All
                     }).TotalCount;
 
                     model.ParentTypeID = parentTypeId;
@@ -323,7 +323,7 @@ namespace ZalvoLio.Web.Controllers
                 BBsCategoryManager cgMgr = new BBsCategoryManager();
                 // The manager's string result goes back to the client as it is, so the client
                 // reads that string for the outcome of the move or merge.
-                string result = cgMgr.CategoryMoveAndMerge(targetTypeId, sourceTypeId, op);
+                string result = cgMgr.CategoryMoveAndMerge(targetTypeId, sourceTypeId, op).ToString();
                 return CrmJson(result);
             }
             catch(Exception ex)

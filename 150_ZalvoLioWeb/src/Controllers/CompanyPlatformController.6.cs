@@ -2,16 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using ZalvoLio.Web.CrmContent;
 using System.IO;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Web.CheckAndSign;
 using ZalvoLio.Web;
 using System.Web.Mvc;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Web.Filter;
 using ZalvoLio.Common.Resources;
 
 using ZalvoLio.DAL;
@@ -95,7 +92,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 BasicObjectManagerDAL BasicObjectManagerDAL = new BasicObjectManagerDAL();
-                BasicObjectManagerDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.CompanyPlatformTopic, typeID, CrmBizObjectType.Task, CoObjectDirection.Both);
+                BasicObjectManagerDAL.DeleteBatchCoObjectRelation(CrmBizObjectType.BbsTopic, typeID, CrmBizObjectType.Task, CoObjectDirection.Both);
 
                 return CrmJson("OK");
             }
@@ -136,7 +133,7 @@ namespace ZalvoLio.Web.Controllers
 
                 //获取附件列表
                 ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter()
-                { CobjectType = CrmBizObjectType.CompanyPlatformTopic, CobjectTypeID = typeId });
+                { CobjectType = CrmBizObjectType.BbsTopic, CobjectTypeID = typeId });
 
                 return View(new BBsTopicManager().GetTopicInfo(typeId));
 
@@ -172,11 +169,11 @@ namespace ZalvoLio.Web.Controllers
                 //附件
                 if (!string.IsNullOrWhiteSpace(addAnnexLst))
                 {
-                    UploadAnnex(addAnnexLst, articleId, CrmBizObjectType.CompanyPlatformTopic);
+                    UploadAnnex(addAnnexLst, articleId, CrmBizObjectType.BbsTopic);
                 }
                 if (!string.IsNullOrWhiteSpace(delAnnexIds))
                 {
-                    DeleteAnnex(delAnnexIds, CrmBizObjectType.CompanyPlatformTopic);
+                    DeleteAnnex(delAnnexIds, CrmBizObjectType.BbsTopic);
                 }
 
 
@@ -249,7 +246,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.First = ConvertDataTableToJsonTreeData(new DepartmentManager().GetDepartments(false),
                     new DataTableToJsonTreeOption()
                     {
-                        RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo).RootID,
+                        RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Department).RootID,
                         ParentFieldName = "ParentID",
                         ValueFieldName = "TypeID",
                         TextFieldName = "Summary",
@@ -286,7 +283,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!includeSubDep.HasValue)
                     includeSubDep = true;
-                List<ObjectReadInfo> list = new ObjectReadManager().SelectDepObjectReadInfo(Department, CrmBizObjectType.CompanyPlatformTopic, BBSTypeID, includeSubDep.Value, true);
+                List<ObjectReadInfo> list = new ObjectReadManager().SelectDepObjectReadInfo(Department, CrmBizObjectType.BbsTopic, BBSTypeID, includeSubDep.Value, true);
                 if (list != null && list.Count > 0)
                 {
                     return CrmJson(list);
@@ -380,7 +377,7 @@ namespace ZalvoLio.Web.Controllers
                 //是否存在( 如果已经存在，不添加积分)
                 if (CurrentUserInfo.TypeID != topicCreatorTypeID)
                 {
-                    isExist = integralManager.IsExistRecord(CurrentUserInfo.TypeID, IntegralAction.ReplayTopic, CrmBizObjectType.CompanyPlatformTopic, parentTypeID);
+                    isExist = integralManager.IsExistRecord(CurrentUserInfo.TypeID, IntegralAction.BBS_ReplyTopic_Replyer, CrmBizObjectType.BbsTopic, parentTypeID);
                     if (!isExist)
                     {
                         float PostIntegral = float.Parse(integralConf.ReplayTopicIntegral["PostIntegral"].ToString());//被回复积分
@@ -388,11 +385,11 @@ namespace ZalvoLio.Web.Controllers
                         //被回复的贴子积分加分 
                         integralManager.Add(topicCreatorTypeID, PostIntegral);
                         //插入一条自己回复 被回复的贴子待附值flota积分记录
-                        integralManager.IntegralRecordAdd(CurrentUserInfo.TypeID, IntegralAction.ReplayTopic, CrmBizObjectType.CompanyPlatformTopic, parentTypeID, 0, PostIntegral);//主贴
+                        integralManager.IntegralRecordAdd(CurrentUserInfo.TypeID, IntegralAction.BBS_ReplyTopic_Replyer, CrmBizObjectType.BbsTopic, parentTypeID, 0, PostIntegral);//主贴
                         //自己回复积分加分
                         integralManager.Add(CurrentUserInfo.TypeID, ReplayIntegral);
                         //插入一条自己回复的贴子待附值flota积分记录
-                        integralManager.IntegralRecordAdd(CurrentUserInfo.TypeID, IntegralAction.ReplayTopic, CrmBizObjectType.CompanyPlatformTopic, typeID, 0, ReplayIntegral);//回复
+                        integralManager.IntegralRecordAdd(CurrentUserInfo.TypeID, IntegralAction.BBS_ReplyTopic_Replyer, CrmBizObjectType.BbsTopic, typeID, 0, ReplayIntegral);//回复
                     }
                 }
             }
@@ -401,7 +398,7 @@ namespace ZalvoLio.Web.Controllers
                 //自己发贴积分加分
                 integralManager.Add(CurrentUserInfo.TypeID, integralConf.AddTopicIntegral);
                 //插入一条自己发贴积分记录
-                integralManager.IntegralRecordAdd(CurrentUserInfo.TypeID, IntegralAction.AddTopic, CrmBizObjectType.CompanyPlatformTopic, typeID, 0, integralConf.AddTopicIntegral);
+                integralManager.IntegralRecordAdd(CurrentUserInfo.TypeID, IntegralAction.BBS_AddTopic, CrmBizObjectType.BbsTopic, typeID, 0, integralConf.AddTopicIntegral);
             }
 
         }

@@ -1,4 +1,3 @@
-using ZalvoLio.Frame.Security.Mvc;
 using System;
 using System.Linq;
 using System.Web;
@@ -12,10 +11,8 @@ using ZalvoLio.Common.Resources;
 using System.Data.Common;
 using System.Transactions;
 using System.Data;
-using ZalvoLio.Frame.ExceptionHandling.Mvc;
 
 using ZalvoLio.Frame.BehindTask;
-using ZalvoLio.Frame.Json;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -32,7 +29,7 @@ namespace ZalvoLio.Web.Controllers
             ViewBag.IsExists = false;
             ViewBag.IsOwner = false;
             IntegralManager manager = new IntegralManager();
-            DataTable ds = manager.GetIntegralRecord(IntegralAction.AddStar, CrmBizObjectType.BbsTopic, topicID);//relationid
+            DataTable ds = manager.GetIntegralRecord(IntegralAction.SetScoreLevel, CrmBizObjectType.BbsTopic, topicID);//relationid
             if (ds != null && ds.Rows.Count > 0 && ds.Select("EmployeeId = '" + (CurrentUserInfo.TypeID ?? string.Empty).Replace("'", "''") + "'").Length > 0)
             {
                 ViewBag.IsReadOnly = true;
@@ -149,7 +146,7 @@ namespace ZalvoLio.Web.Controllers
 
                 SystemConfigInfo cfg = ConfigBuilder.Create<SystemConfigInfo>(false);
                 var oldState = cfg.FirstBuildFullIndexState;
-                if (oldState == FirstBuildFullIndexState.NotBuilded)
+                if (oldState == FirstBuildFullIndexState.NotBuild)
                 {//初始状态：开始建立索引。
                     cfg.FirstBuildFullIndexState = FirstBuildFullIndexState.Building;
                 }
@@ -158,7 +155,7 @@ namespace ZalvoLio.Web.Controllers
                 cfg.FullIndexEnable = true;
                 ConfigUpdater.SaveToDatabase<SystemConfigInfo>(cfg);
 
-                if (oldState == FirstBuildFullIndexState.NotBuilded)
+                if (oldState == FirstBuildFullIndexState.NotBuild)
                 {//初始状态：开始建立索引。
                     //开通全文索引成功后，开始处理索引（推送消息建立索引）
                     BehindTaskManager behHindTaskManager = new BehindTaskManager();

@@ -149,7 +149,7 @@ namespace ZalvoLio.Web.Controllers
                     );
                 // The total is just the length of the returned list, so this endpoint does not
                 // page; the count is whatever the filter produced.
-                result.TotalCount = (long)result.List.Count;
+                result.TotalCount = (int)result.List.Count;
 
                 return CrmJson(result);
             }
@@ -187,13 +187,13 @@ namespace ZalvoLio.Web.Controllers
 
                 // Holding TopicAdmin or Create implies every per-topic right here, so removing
                 // those terms would hide actions from category managers.
-                ViewBag.IsDisplayAuthor = isAdmin || (((bbsRight & BbsRightType.TopicAdmin) == BbsRightType.TopicAdmin) || ((bbsRight & BbsRightType.Create) == BbsRightType.Create) || ((bbsRight & BbsRightType.DisplayAuthor) == BbsRightType.DisplayAuthor));
+                ViewBag.IsDisplayAuthor = isAdmin || (((bbsRight & BbsRightType.Manage) == BbsRightType.Manage) || ((bbsRight & BbsRightType.CreateArticle) == BbsRightType.CreateArticle) || ((bbsRight & BbsRightType.DisplayAuthor) == BbsRightType.DisplayAuthor));
                 //是否能阅读话题'
-                ViewBag.ReadRight = isAdmin || (((bbsRight & BbsRightType.TopicAdmin) == BbsRightType.TopicAdmin) || ((bbsRight & BbsRightType.Create) == BbsRightType.Create) || ((bbsRight & BbsRightType.Read) == BbsRightType.Read));
+                ViewBag.ReadRight = isAdmin || (((bbsRight & BbsRightType.Manage) == BbsRightType.Manage) || ((bbsRight & BbsRightType.CreateArticle) == BbsRightType.CreateArticle) || ((bbsRight & BbsRightType.Read) == BbsRightType.Read));
                 //是否能删除话题
-                ViewBag.RemoveRight = isAdmin || (((bbsRight & BbsRightType.TopicAdmin) == BbsRightType.TopicAdmin) || ((bbsRight & BbsRightType.Create) == BbsRightType.Create) || ((bbsRight & BbsRightType.Remove) == BbsRightType.Remove));
+                ViewBag.RemoveRight = isAdmin || (((bbsRight & BbsRightType.Manage) == BbsRightType.Manage) || ((bbsRight & BbsRightType.CreateArticle) == BbsRightType.CreateArticle) || ((bbsRight & BbsRightType.Remove) == BbsRightType.Remove));
                 //是否能编辑话题
-                ViewBag.EditRight = isAdmin || (((bbsRight & BbsRightType.TopicAdmin) == BbsRightType.TopicAdmin) || ((bbsRight & BbsRightType.Create) == BbsRightType.Create) || ((bbsRight & BbsRightType.Edit) == BbsRightType.Edit));
+                ViewBag.EditRight = isAdmin || (((bbsRight & BbsRightType.Manage) == BbsRightType.Manage) || ((bbsRight & BbsRightType.CreateArticle) == BbsRightType.CreateArticle) || ((bbsRight & BbsRightType.Edit) == BbsRightType.Edit));
 
                 #endregion
 

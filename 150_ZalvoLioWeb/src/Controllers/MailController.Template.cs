@@ -12,7 +12,6 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Frame.BehindTask;
 using DoddleReport;
 using DoddleReport.OpenXml;
-using System.Web.UI.DataVisualization.Charting;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Comment;
 

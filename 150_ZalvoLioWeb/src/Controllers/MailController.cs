@@ -17,7 +17,6 @@ using System.Text;
 using DoddleReport;
 using DoddleReport.OpenXml;
 using System.IO;
-using System.Web.UI.DataVisualization.Charting;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Comment;
 
@@ -37,7 +36,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 //outside mail button
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.EnabledCustomerWarn, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
 
                 //关联邮箱配置   
                 StringBuilder str = new StringBuilder();
@@ -153,7 +152,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 ViewBag.AnnexConfig = ConfigBuilder.Create<AnnexConfigInfo>(true);//附件配置
-                ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.MailAttachment, CobjectTypeID = id.HasValue ? id.ToString() : string.Empty });
+                ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.Email, CobjectTypeID = id.HasValue ? id.ToString() : string.Empty });
 
                 InsideMailInfo mail = new InsideMailInfo();
                 if (id.HasValue)
@@ -218,7 +217,7 @@ namespace ZalvoLio.Web.Controllers
 
                 if (paction == "edit")//编辑草稿
                 {
-                    DeleteAnnex(deletedAnnexLst, CrmBizObjectType.MailAttachment);//清除附件库历史数据
+                    DeleteAnnex(deletedAnnexLst, CrmBizObjectType.Email);//清除附件库历史数据
                     new InsideMailManager().Edit(mail, jsonAnnex);
                 }
                 else
@@ -395,7 +394,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.EnabledCustomerWarn, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
 
                 ViewBag.AnnexConfig = ConfigBuilder.Create<AnnexConfigInfo>(true);//附件配置
                 ViewBag.AnnexList = new List<AnnexInfo>();
@@ -404,7 +403,7 @@ namespace ZalvoLio.Web.Controllers
                 var boz = new OutsideMailManager();
                 if (id.HasValue)
                 {
-                    if (mailobjtype.HasValue && mailobjtype == CrmBizObjectType.CoOutMail)
+                    if (mailobjtype.HasValue && mailobjtype == CrmBizObjectType.CoOutEmail)
                     {
                         CoOutMailInfo model = boz.GetCoOutMailInfo(id.Value);
                         mail.Subject = model.Subject;
@@ -532,7 +531,7 @@ namespace ZalvoLio.Web.Controllers
                     if (mailId.HasValue)
                     {
                         int id = insideMailManager.GetItemIDByOutMailID(mail.ID.Value);
-                        new AnnexManager().DelAll(CrmBizObjectType.MailAttachment, id.ToString());
+                        new AnnexManager().DelAll(CrmBizObjectType.Email, id.ToString());
                         insideMailManager.RemoveMail(mail.ID.Value);
                     }
                     boz.Edit(mail, annexList);
@@ -649,7 +648,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 //权限控制
-                SpecialRightType type = new RightManager().GetSpecialRight(RightModuleSpecialType.EmailModule);
+                SpecialRightType type = new RightManager().GetSpecialRight(RightModuleSpecialType.PublicEmail);
                 bool flag = type == SpecialRightType.Personal ? true : false;
                 if (!flag)
                 {
@@ -660,7 +659,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     var mailManager = new OutsideMailManager();
                     var mailInfo = mailManager.GetItemInfo(id);
-                    if (mailInfo.MailType == MailType.ReceiverMail)
+                    if (mailInfo.MailType == MailType.Reveive)
                     {
                         mailManager.SetMailIsRead(id);
                     }
@@ -670,7 +669,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     var insideManager = new InsideMailManager();
                     var insideInfo = insideManager.GetItemInfo(id, true);
-                    if (insideInfo.MailType == MailType.ReceiverMail)
+                    if (insideInfo.MailType == MailType.Reveive)
                     {
                         insideManager.SetInsideMailIsRead(id);
                     }
@@ -713,7 +712,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     var mailManager = new OutsideMailManager();
                     ViewBag.MailInfo = mailManager.GetItemInfo(id);
-                    if (mailType == MailType.ReceiverMail)
+                    if (mailType == MailType.Reveive)
                     {
                         new OutsideMailManager().SetMailIsRead(id);
                     }
@@ -722,7 +721,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     var mailManager = new InsideMailManager();
                     ViewBag.MailInfo = mailManager.GetItemInfo(id, false);
-                    if (mailType == MailType.ReceiverMail)
+                    if (mailType == MailType.Reveive)
                     {
                         new InsideMailManager().SetInsideMailIsRead(id);
                     }

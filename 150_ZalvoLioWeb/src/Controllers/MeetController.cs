@@ -1,6 +1,7 @@
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Model;
 using ZalvoLio.OA;
 using ZalvoLio.Web.Models;
 using System;
@@ -76,7 +77,7 @@ namespace ZalvoLio.Web.Controllers
 
                     ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter
                     {
-                        CobjectType = CrmBizObjectType.TODOMeet,
+                        CobjectType = CrmBizObjectType.Meet,
                         CobjectTypeID = id.Value.ToString()
                     });
                 }
@@ -125,12 +126,12 @@ namespace ZalvoLio.Web.Controllers
 
                 if (!string.IsNullOrEmpty(addAnnexLst))
                 {
-                   UploadAnnex(addAnnexLst, meet.Id.ToString(), CrmBizObjectType.TODOMeet);
+                   UploadAnnex(addAnnexLst, meet.Id.ToString(), CrmBizObjectType.Meet);
                 }
 
                 if (!string.IsNullOrEmpty(deletedAnnexLst))
                 {
-                    DeleteAnnex(deletedAnnexLst, CrmBizObjectType.TODOMeet);
+                    DeleteAnnex(deletedAnnexLst, CrmBizObjectType.Meet);
                 }
 
                 return this.CrmJson(meet.Id);
@@ -203,7 +204,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                new AnnexManager().DelAll(CrmBizObjectType.TODOMeet, meetId.ToString());
+                new AnnexManager().DelAll(CrmBizObjectType.Meet, meetId.ToString());
                 new MeetManager().Remove(meetId);
 
                 return CrmJson("OK");

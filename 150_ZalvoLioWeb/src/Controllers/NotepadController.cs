@@ -18,7 +18,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 // The view receives a flag that is true only when the licensed edition includes
                 // the scheduling module.
-                ViewBag.EnableSchedule = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.经理任务与市场活动, this.CurrentUserInfo.TypeID);
+                ViewBag.EnableSchedule = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.RC_Moudle, this.CurrentUserInfo.TypeID);
                 return View();
             }
             catch (Exception ex)

@@ -23,7 +23,7 @@ namespace ZalvoLio.Web.Controllers
             // module never reaches the shared setup.
             if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.OA, CurrentUserInfo.TypeID))
             {
-                throw new Util.BusinessException(UILang.Base.CRMVersion_DisabledOAModule, null, -1);
+                throw new BusinessException(UILang.Base.CRMVersion_DisabledOAModule, null, -1);
             }
             base.Initialize(requestContext);
         }

@@ -42,7 +42,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     #region 会签费用
 
-                    System.Data.DataTable cofeeTable = new BasicObjectManagerDAL().SelectCoObjectListByObject(billtype, billid.ToString(), CrmBizObjectType.Undefine, 0);
+                    System.Data.DataTable cofeeTable = new BasicObjectManagerDAL().SelectCoObjectListByObject(billtype, billid.ToString(), CrmBizObjectType.None, 0);
                     ViewBag.CoFees = cofeeTable != null && cofeeTable.Rows.Count > 0 ? cofeeTable.Rows.Cast<System.Data.DataRow>().Select(row => new
                             {
                                 TypeID = row["TypeID"],
@@ -177,10 +177,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                OperationRightType aRight = new RightManager().GetOperationRight(RightModuleOpType.StorageInBill, "");
+                OperationRightType aRight = new RightManager().GetOperationRight(RightModuleOpType.OfficeProductBillOper, "");
                 ViewBag.Add = ((OperationRightType)(aRight) & OperationRightType.Add) == OperationRightType.Add;
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.OAProductCRM, CurrentUserInfo.TypeID);
-                ViewBag.Range = ListDataRange.PersonalAll;
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
+                ViewBag.Range = ListDataRange.MyCreate;
                 return View();
             }
             catch (Exception ex)
@@ -197,8 +197,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.OAProductCRM, CurrentUserInfo.TypeID);
-                ViewBag.Range = ListDataRange.SubordinateAll;
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
+                ViewBag.Range = ListDataRange.Check;
                 return View();
             }
             catch (Exception ex)
@@ -215,8 +215,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.OAProductCRM, CurrentUserInfo.TypeID);
-                ViewBag.Range = ListDataRange.CoSatrt;
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
+                ViewBag.Range = ListDataRange.Sign;
                 return View();
             }
             catch (Exception ex)
@@ -232,8 +232,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.OAProductCRM, CurrentUserInfo.TypeID);
-                ViewBag.Range = ListDataRange.RoleAll;
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
+                ViewBag.Range = ListDataRange.All;
                 return View();
             }
             catch (Exception ex)
@@ -252,19 +252,19 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var hasRightModuleList = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                ViewBag.EnabledKH = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.OAProductCRM);
-                ViewBag.EnabledFY = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.OAOfficeCRM);
+                ViewBag.EnabledKH = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.KH_Moudle);
+                ViewBag.EnabledFY = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.FY_Moudle);
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
-                    CobjectType = CrmBizObjectType.OfficeProductCategory,
-                    FieldTemplateKeyType = FieldTemplateKeyType.NameField,
+                    CobjectType = CrmBizObjectType.Commodity,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = (int)DefaultTemplateType.Default
                 }, new System.Collections.Generic.List<string>() { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE", "TAG_COMMODITY_FIELD1", "TAG_COMMODITY_CLASSIFICATION1", "TAG_COMMODITY_UNIT" });
                 ViewBag.Products = "[]";
                 RightManager rightManager = new RightManager();
                 if (typeid.HasValue)
                 {
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.StorageInBill, RightModuleViewType.StorageInBillRegister, typeid.Value.ToString());
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeid.Value.ToString());
                     OfficeProductStorageInBillManager aManager = new OfficeProductStorageInBillManager();
                     OfficeProductStorageInBillInfo info = aManager.GetBillInfo(typeid.Value);
                     ViewBag.Products = aManager.GetProductList(typeid.Value).ToJsonString();
@@ -274,7 +274,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.StorageInBill, OperationRightType.Add);
+                    rightManager.HasOperationRight(RightModuleOpType.OfficeProductBillOper, OperationRightType.Add);
                     OfficeProductStorageInBillInfo info = new OfficeProductStorageInBillInfo();
                     info.RegisterTime = DateTime.Now;
                     info.HandPersonDepartmentTypeID = CurrentUserInfo.DepartmentTypeId;
@@ -353,13 +353,13 @@ namespace ZalvoLio.Web.Controllers
                 {
                     new OfficeProductStorageInBillManager().SendCheckAndSignMsg(billid, checkorList, signPersonList, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                     BasicObjectManagerDAL dal = new BasicObjectManagerDAL();
-                    dal.DeleteBatchCoObjectRelation(billtype, billid.ToString(), CrmBizObjectType.Undefine, CoObjectDirection.OtherTocobject);
+                    dal.DeleteBatchCoObjectRelation(billtype, billid.ToString(), CrmBizObjectType.None, CoObjectDirection.BToA);
                     if (cofeeList.Count > 0)
                     {
 
                         foreach (string item in cofeeList)
                         {
-                            dal.InsertCoObjectRelation(CoObjectDirection.OtherTocobject, CrmBizObjectType.OfficeProductStorageInBill, billid.ToString(), CrmBizObjectType.Undefine, item, 0, "", "");
+                            dal.InsertCoObjectRelation(CoObjectDirection.BToA, CrmBizObjectType.OfficeProductStorageInBill, billid.ToString(), CrmBizObjectType.None, item, 0, "", "");
                         }
                     }
                 }
@@ -385,7 +385,7 @@ namespace ZalvoLio.Web.Controllers
                 OfficeProductStorageInBillInfo info = aManager.GetBillInfo(typeid);
                 BuildCoObjects(CrmBizObjectType.OfficeProductStorageInBill, typeid);
 
-                System.Data.DataTable cofeeTable = new BasicObjectManagerDAL().SelectCoObjectListByObject(CrmBizObjectType.OfficeProductStorageInBill, typeid.ToString(), CrmBizObjectType.Undefine, 0);
+                System.Data.DataTable cofeeTable = new BasicObjectManagerDAL().SelectCoObjectListByObject(CrmBizObjectType.OfficeProductStorageInBill, typeid.ToString(), CrmBizObjectType.None, 0);
 
                 var cofeeList = cofeeTable != null && cofeeTable.Rows.Count > 0 ? cofeeTable.Rows.Cast<System.Data.DataRow>().Select(row => new
                     {
@@ -397,22 +397,22 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.CofeeList = cofeeList.ToJsonString();
 
                 var hasRightModuleList = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                ViewBag.EnabledKH = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.OAProductCRM);
-                ViewBag.EnabledFY = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.OAOfficeCRM);
+                ViewBag.EnabledKH = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.KH_Moudle);
+                ViewBag.EnabledFY = hasRightModuleList.Contains(Frame.Const.SoftWareMoudle.FY_Moudle);
 
                 RightManager rightManager = new RightManager();
                 int right = 0;
                 string sub = "";
-                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.StorageInBill, RightModuleViewType.StorageInBillRegister, typeid.ToString(), out right, out sub);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeid.ToString(), out right, out sub);
                 OperationRightType aRight = (OperationRightType)right;
-                ViewBag.Edit = ((OperationRightType)(aRight) & OperationRightType.Edit) == OperationRightType.Edit && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.Delete = ((OperationRightType)(aRight) & OperationRightType.Delete) == OperationRightType.Delete && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.isCheck = info.CheckStateCode!=3 && ViewBag.IsCheckor && ((OperationRightType)(aRight) & OperationRightType.NoLimitCheck) == OperationRightType.NoLimitCheck;
-                ViewBag.isSign = info.CheckStateCode != 3 && ViewBag.IsSignPerson && ((OperationRightType)(aRight) & OperationRightType.NoLimitSign) == OperationRightType.NoLimitSign;
+                ViewBag.Edit = ((OperationRightType)(aRight) & OperationRightType.EditAll) == OperationRightType.EditAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.Delete = ((OperationRightType)(aRight) & OperationRightType.DelAll) == OperationRightType.DelAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.isCheck = info.CheckStateCode!=3 && ViewBag.IsCheckor && ((OperationRightType)(aRight) & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = info.CheckStateCode != 3 && ViewBag.IsSignPerson && ((OperationRightType)(aRight) & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
-                    CobjectType = CrmBizObjectType.OfficeProductCategory,
-                    FieldTemplateKeyType = FieldTemplateKeyType.NameField,
+                    CobjectType = CrmBizObjectType.Commodity,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = (int)DefaultTemplateType.Default
                 }, new System.Collections.Generic.List<string>() { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE", "TAG_COMMODITY_UNIT" });
                 ViewBag.priceProductList = aManager.GetProductList(typeid);
@@ -458,9 +458,9 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                OperationRightType aRight = new RightManager().GetOperationRight(RightModuleOpType.StorageOutBill, "");
+                OperationRightType aRight = new RightManager().GetOperationRight(RightModuleOpType.OfficeProductOutBillOper, "");
                 ViewBag.Add = ((OperationRightType)(aRight) & OperationRightType.Add) == OperationRightType.Add;
-                ViewBag.Range = ListDataRange.PersonalAll;
+                ViewBag.Range = ListDataRange.MyCreate;
                 return View();
             }
             catch (Exception ex)
@@ -476,7 +476,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.Range = ListDataRange.SubordinateAll;
+                ViewBag.Range = ListDataRange.Check;
                 return View();
             }
             catch (Exception ex)
@@ -492,7 +492,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.Range = ListDataRange.CoSatrt;
+                ViewBag.Range = ListDataRange.Sign;
                 return View();
             }
             catch (Exception ex)
@@ -509,7 +509,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
 
-                ViewBag.Range = ListDataRange.RoleAll;
+                ViewBag.Range = ListDataRange.All;
                 return View();
             }
             catch (Exception ex)
@@ -527,15 +527,15 @@ namespace ZalvoLio.Web.Controllers
             {
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
-                    CobjectType = CrmBizObjectType.OfficeProductCategory,
-                    FieldTemplateKeyType = FieldTemplateKeyType.NameField,
+                    CobjectType = CrmBizObjectType.Commodity,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = (int)DefaultTemplateType.Default
                 }, new System.Collections.Generic.List<string>() { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_UNIT" });
                 ViewBag.Products = "[]";
                 RightManager rightManager = new RightManager();
                 if (typeid.HasValue)
                 {
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.StorageOutBill, RightModuleViewType.StorageOutBillApplicant, typeid.Value.ToString());
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductOutBillOper, RightModuleViewType.OfficeProductOutBillView, typeid.Value.ToString());
                     OfficeProductStorageOutBillManager aManager = new OfficeProductStorageOutBillManager();
                     OfficeProductStorageOutBillInfo info = aManager.GetBillInfo(typeid.Value);
                     ViewBag.Products = aManager.GetProductList(typeid.Value).ToJsonString();
@@ -544,7 +544,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.StorageOutBill, OperationRightType.Add);
+                    rightManager.HasOperationRight(RightModuleOpType.OfficeProductOutBillOper, OperationRightType.Add);
                     OfficeProductStorageOutBillInfo info = new OfficeProductStorageOutBillInfo();
                     info.ApplicantTime = DateTime.Now;
                     info.ApplicantDepartmentTypeID = CurrentUserInfo.DepartmentTypeId;
@@ -617,16 +617,16 @@ namespace ZalvoLio.Web.Controllers
                 RightManager rightManager = new RightManager();
                 int right = 0;
                 string sub = "";
-                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.StorageOutBill, RightModuleViewType.StorageOutBillApplicant, typeid.ToString(), out right, out sub);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductOutBillOper, RightModuleViewType.OfficeProductOutBillView, typeid.ToString(), out right, out sub);
                 OperationRightType aRight = (OperationRightType)right;
-                ViewBag.Edit = ((OperationRightType)(aRight) & OperationRightType.Edit) == OperationRightType.Edit && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.Delete = ((OperationRightType)(aRight) & OperationRightType.Delete) == OperationRightType.Delete && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.isCheck = info.CheckStateCode != 3 && ViewBag.IsCheckor && ((OperationRightType)(aRight) & OperationRightType.NoLimitCheck) == OperationRightType.NoLimitCheck;
-                ViewBag.isSign = info.CheckStateCode != 3 && ViewBag.IsSignPerson && ((OperationRightType)(aRight) & OperationRightType.NoLimitSign) == OperationRightType.NoLimitSign;
+                ViewBag.Edit = ((OperationRightType)(aRight) & OperationRightType.EditAll) == OperationRightType.EditAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.Delete = ((OperationRightType)(aRight) & OperationRightType.DelAll) == OperationRightType.DelAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.isCheck = info.CheckStateCode != 3 && ViewBag.IsCheckor && ((OperationRightType)(aRight) & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = info.CheckStateCode != 3 && ViewBag.IsSignPerson && ((OperationRightType)(aRight) & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
-                    CobjectType = CrmBizObjectType.OfficeProductCategory,
-                    FieldTemplateKeyType = FieldTemplateKeyType.NameField,
+                    CobjectType = CrmBizObjectType.Commodity,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = (int)DefaultTemplateType.Default
                 }, new System.Collections.Generic.List<string>() { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_UNIT" });
                 ViewBag.ProductList = aManager.GetProductList(typeid);
@@ -674,8 +674,8 @@ namespace ZalvoLio.Web.Controllers
             {
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
-                    CobjectType = CrmBizObjectType.OfficeProductCategory,
-                    FieldTemplateKeyType = FieldTemplateKeyType.NameField,
+                    CobjectType = CrmBizObjectType.Commodity,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = (int)DefaultTemplateType.Default
                 }, new System.Collections.Generic.List<string>() { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_UNIT" });
                 return View();

@@ -167,7 +167,7 @@ namespace ZalvoLio.Web.Controllers
                     sms.Content = content;
                     sms.SenderTypeId = CurrentUserInfo.TypeID;
                     sms.SendTime = DateTime.Now;
-                    sms.RecevierType = SMSRecevierType.Self;
+                    sms.RecevierType = SMSRecevierType.Employee;
                     sms.ReceiverMobile = item;
                     smsList.Add(sms);
                 }
