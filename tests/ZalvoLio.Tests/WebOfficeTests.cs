@@ -1,0 +1,46 @@
+using System.Reflection;
+using System.Web.Mvc;
+using Xunit;
+using ZalvoLio.Model;
+using ZalvoLio.OA;
+using ZalvoLio.Web;
+using ZalvoLio.Web.Controllers;
+
+namespace ZalvoLio.Tests
+{
+    public class WebOfficeTests
+    {
+        static string JsonError(ActionResult r)
+        {
+            var json = Assert.IsType<CrmJsonResult>(r);
+            Assert.True((bool)typeof(CrmJsonResult).GetField("_iserror", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json));
+            object info = typeof(CrmJsonResult).GetField("_errorInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json);
+            return (string)info.GetType().GetProperty("message").GetValue(info);
+        }
+
+        [Fact]
+        public void Notepad_list_runs_to_the_database_and_answers_its_failure_as_json()
+        {
+            string message = JsonError(new NotepadController().DataList("plan"));
+            Assert.Contains("connection", message);
+        }
+
+        [Fact]
+        public void Notepad_page_without_a_user_goes_to_the_error_view()
+        {
+            var view = Assert.IsType<ViewResult>(new NotepadController().Index());
+            Assert.Equal("Error", view.ViewName);
+            Assert.IsType<string>(view.Model);
+        }
+
+        [Fact]
+        public void Office_product_bill_may_be_checked_or_signed_unless_its_check_failed()
+        {
+            // OfficeProductsController shows the check and sign buttons only when CheckStateCode != 3
+            var bill = new OfficeProductStorageInBillInfo { CheckState = CheckStateType.CheckFailure };
+            Assert.Equal(3, bill.CheckStateCode);
+            bill.CheckState = CheckStateType.CheckPass;
+            Assert.NotEqual(3, bill.CheckStateCode);
+        }
+    }
+}
