@@ -1,12 +1,13 @@
 #!/usr/bin/env bash
 # Starts or stops the web application (part 150, web root 150_ZalvoLioWeb/src) on 127.0.0.1:
-# Debian's fastcgi-mono-server4 on 127.0.0.1:9000 behind nginx on 127.0.0.1:${WEB_PORT:-8080}.
+# Debian's fastcgi-mono-server4 on 127.0.0.1:${WEB_FASTCGI_PORT:-9000} behind nginx on 127.0.0.1:${WEB_PORT:-8080}.
 # Build first (./build.sh or dotnet build ZalvoLio.slnx). Usage: ./web.sh start|stop
 set -euo pipefail
 cd "$(dirname "$0")"
 ROOT="$PWD/150_ZalvoLioWeb/src"
 RUN="${WEB_RUN_DIR:-/tmp/zalvolio-web}"
 PORT="${WEB_PORT:-8080}"
+FCGI="${WEB_FASTCGI_PORT:-9000}"
 case "${1:-}" in
 start)
     mkdir -p "$RUN"
@@ -27,7 +28,7 @@ http {
         server_name 127.0.0.1;
         root $ROOT;
         location / {
-            fastcgi_pass 127.0.0.1:9000;
+            fastcgi_pass 127.0.0.1:$FCGI;
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
@@ -35,7 +36,7 @@ http {
     }
 }
 CONF
-    MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:9000 \
+    MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:$FCGI \
         > "$RUN/fastcgi.log" 2>&1 &
     echo $! > "$RUN/fastcgi.pid"
     nginx -c "$RUN/nginx.conf"

@@ -1,13 +1,24 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
 using System.Reflection;
+using System.Text;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using Xunit;
+using ZalvoLio.PubBusiness.UserLoginProcess;
+using ZalvoLio.Web;
+using ZalvoLio.Web.Controllers;
 
 namespace ZalvoLio.Tests
 {
+    /// <summary>
+    /// The web application's start (Global.asax's routes), the login POST's checks in the code's
+    /// order up to the database, the error handling's JSON answer, and the whole host: web.sh
+    /// starts fastcgi-mono-server4 behind nginx on 127.0.0.1 and the pages answer as the code computes.
+    /// </summary>
     public class WebStartTests
     {
         private class FakeRequest : HttpRequestBase
@@ -16,22 +27,143 @@ namespace ZalvoLio.Tests
             public FakeRequest(string path) { _path = path; }
             public override string AppRelativeCurrentExecutionFilePath { get { return "~" + _path; } }
             public override string PathInfo { get { return ""; } }
+            public override string HttpMethod { get { return "POST"; } }
+        }
+
+        private class FakeResponse : HttpResponseBase
+        {
+            public readonly StringWriter Body = new StringWriter();
+            public override TextWriter Output { get { return Body; } }
+            public override string ContentType { get; set; }
+            public override Encoding ContentEncoding { get; set; }
+            public override void ClearContent() { Body.GetStringBuilder().Clear(); }
+            public override void Write(string s) { Body.Write(s); }
         }
 
         private class FakeContext : HttpContextBase
         {
             private readonly HttpRequestBase _request;
+            public readonly FakeResponse FakeResponse = new FakeResponse();
             public FakeContext(string path) { _request = new FakeRequest(path); }
             public override HttpRequestBase Request { get { return _request; } }
+            public override HttpResponseBase Response { get { return FakeResponse; } }
+        }
+
+        private static string Execute(ActionResult result)
+        {
+            var http = new FakeContext("/login");
+            result.ExecuteResult(new ControllerContext(http, new RouteData(), new CrmMainFrameController()));
+            return http.FakeResponse.Body.ToString();
         }
 
         [Fact]
-        public void ApplicationStartRegistersTheRoutes()
+        public void ApplicationStartRegistersEachRouteFamily()
         {
-            var app = new ZalvoLio.Web.MvcApplication();
-            typeof(ZalvoLio.Web.MvcApplication).GetMethod("Application_Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(app, null);
-            RouteData login = RouteTable.Routes.GetRouteData(new FakeContext("/login"));
-            Assert.Equal("CrmMainFrame", login.Values["controller"]);
+            typeof(MvcApplication).GetMethod("Application_Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new MvcApplication(), null);
+            Func<string, string> target = path =>
+            {
+                RouteData data = RouteTable.Routes.GetRouteData(new FakeContext(path));
+                return data.RouteHandler is StopRoutingHandler ? "ignored" : data.Values["controller"] + "/" + data.Values["action"];
+            };
+            Assert.Equal("CrmMainFrame/Login", target("/login"));
+            Assert.Equal("CrmMainFrame/LogOut", target("/logout"));
+            Assert.Equal("CrmMainFrame/MainPage", target("/main"));
+            Assert.Equal("CrmMainFrame/Index", target("/"));
+            Assert.Equal("Mobile/List", target("/m/Activity/List/5"));
+            Assert.Equal("Mobile/Index", target("/m/Index/"));
+            Assert.Equal("PersonalTask/Year", target("/ActionManage/Personal/Year/2026"));
+            Assert.Equal("TeamTask/Month", target("/ActionManage/Team/Month/1"));
+            Assert.Equal("TaskAssess/ParameterSetting", target("/ActionManage/Assess/ParameterSetting/"));
+            Assert.Equal("CustomerManage/Index", target("/CustomerManage/Index"));
+            Assert.Equal("ignored", target("/Handlers/IdentifyingCode.ashx"));
+            Assert.Equal("ignored", target("/Resources/default/a.css"));
+        }
+
+        [Fact]
+        public void LoginChecksTheFormBeforeAnythingElseThenStopsAtTheDatabase()
+        {
+            var controller = new CrmMainFrameController();
+            controller.ModelState.AddModelError("nUserRank", "nUserRank is required");
+            string formError = Execute(controller.Login(new LoginModel { AccountName = "admin" }, null, 0));
+            Assert.Contains("\"message\":\"nUserRank is required\"", formError);
+
+            // A valid form goes on to the security settings, read from the database, which no
+            // connection reaches here: the answer is that failure, as JSON, never a success.
+            string dbError = Execute(new CrmMainFrameController().Login(new LoginModel { AccountName = "admin", Password = "x" }, null, 0));
+            Assert.StartsWith("{\"error\":{", dbError);
+            Assert.DoesNotContain("nUserRank", dbError);
+        }
+
+        [Fact]
+        public void HandleErrorAnswersTheExceptionAsJson()
+        {
+            var http = new FakeContext("/CrmMainFrame/Login");
+            var context = new ExceptionContext(new ControllerContext(http, new RouteData(), new CrmMainFrameController()), new InvalidOperationException(" broken "));
+            new CrmHandleErrorAttribute().OnException(context);
+            Assert.True(context.ExceptionHandled);
+            Assert.Contains("\"message\":\"broken\"", http.FakeResponse.Body.ToString());
+        }
+
+        private static string Get(string url, string body = null, bool ajax = false)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Timeout = 120000;
+            if (ajax) request.Headers["X-Requested-With"] = "XMLHttpRequest";
+            if (body != null)
+            {
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                byte[] bytes = Encoding.UTF8.GetBytes(body);
+                using (Stream s = request.GetRequestStream()) s.Write(bytes, 0, bytes.Length);
+            }
+            try
+            {
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream())) return reader.ReadToEnd();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                using (var reader = new StreamReader(e.Response.GetResponseStream())) return reader.ReadToEnd();
+            }
+        }
+
+        private static void WebSh(string verb, string root)
+        {
+            var psi = new ProcessStartInfo("bash", Path.Combine(root, "web.sh") + " " + verb) { UseShellExecute = false };
+            psi.EnvironmentVariables["WEB_PORT"] = "18085";
+            psi.EnvironmentVariables["WEB_FASTCGI_PORT"] = "19005";
+            psi.EnvironmentVariables["WEB_RUN_DIR"] = "/tmp/zalvolio-web-test";
+            using (Process p = Process.Start(psi)) p.WaitForExit();
+        }
+
+        [Fact]
+        public void TheHostedApplicationAnswersLoginAsTheCodeComputes()
+        {
+            string root = Path.GetFullPath(Path.Combine(WebViewTests.WebRoot(), "..", ".."));
+            WebSh("start", root);
+            try
+            {
+                string page = null;
+                for (int i = 0; i < 60 && (page == null || page.Contains("502 Bad Gateway")); i++)
+                {
+                    System.Threading.Thread.Sleep(1000);
+                    try { page = Get("http://127.0.0.1:18085/login"); } catch (WebException) { }
+                }
+                // The login page first checks the database version: with no SQL Server on
+                // 127.0.0.1 the code's own error view answers with that failure.
+                Assert.Contains("<p>", page);
+                Assert.DoesNotContain("Server Error", page);
+
+                string login = Get("http://127.0.0.1:18085/login", "AccountName=admin&Password=x&nUserRank=0");
+                Assert.StartsWith("{\"error\":{", login);
+
+                string ajax = Get("http://127.0.0.1:18085/NoSuchController/Index", null, true);
+                Assert.Contains("\"errorType\":" + (int)ZalvoLio.Common.Exception.CustomExceptionType.WebAPPError, ajax);
+            }
+            finally
+            {
+                WebSh("stop", root);
+            }
         }
     }
 }
