@@ -161,5 +161,6 @@ namespace ZalvoLio.Frame.Const
         Oa,
         // 以下名称供 107 的关联对象使用：服务组合模块（在上面的成员之后编号）
         SERVICEPORTFOLIO = 101,
+        CompanyPlatform = 110,
     }
 }

@@ -37,19 +37,19 @@ namespace ZalvoLio.Web.Controllers
                     }
                     break;
                 case "Fee":
-                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Fee, CurrentUserInfo.TypeID))
+                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FeeMgr, CurrentUserInfo.TypeID))
                     {
                         throw new BusinessException(UILang.Base.CRMVersion_DisabledFeeModule);
                     }
                     break;
                 case "Price":
-                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Price, CurrentUserInfo.TypeID))
+                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.PriceMgr, CurrentUserInfo.TypeID))
                     {
                         throw new BusinessException(UILang.Base.CRMVersion_DisabledPriceModule);
                     }
                     break;
                 case "WorkFlow":
-                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID))
+                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.工作流, CurrentUserInfo.TypeID))
                     {
                         throw new BusinessException(UILang.Base.CRMVersion_DisabledWorkFlowModule);
                     }
@@ -62,7 +62,7 @@ namespace ZalvoLio.Web.Controllers
                     break;
                 // "Task" reports the MyTask message rather than one named after Task.
                 case "Task":
-                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Task, CurrentUserInfo.TypeID))
+                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.TaskMgr, CurrentUserInfo.TypeID))
                     {
                         throw new BusinessException(UILang.Base.CRMVersion_DisabledMyTaskModule);
                     }
@@ -71,7 +71,7 @@ namespace ZalvoLio.Web.Controllers
                 // the Interunit message, so the route name, enum member and message key do not
                 // share one spelling.
                 case "Customer":
-                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CUSTOMER, CurrentUserInfo.TypeID))
+                    if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Customer, CurrentUserInfo.TypeID))
                     {
                         throw new BusinessException(UILang.Base.CRMVersion_DisabledInterunitModule);
                     }

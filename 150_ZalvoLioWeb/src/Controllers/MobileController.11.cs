@@ -7,7 +7,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using DoddleReport;
-using DoddleReport.Web;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
@@ -19,7 +18,7 @@ using ZalvoLio.Frame.Configuration;
 
 namespace ZalvoLio.Web.Controllers
 {
-    public class MobileController : MobileBaseController
+    public partial class MobileController : MobileBaseController
     {
         public ActionResult ViewDailyTarget(int? days, DateTime? taskDate, string employeeTypeID = "", bool isDialog = false,string taskTypeID="")
         {

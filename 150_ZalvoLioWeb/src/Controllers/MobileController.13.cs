@@ -1,11 +1,6 @@
 using ZalvoLio.BLL;
-using ZalvoLio.BLL.Helpers;
-using ZalvoLio.Controls;
-using ZalvoLio.Frame.BehindClass;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Helpers;
 using ZalvoLio.Model;
-using ZalvoLio.Web.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Frame.Const.VSFlowState;
 
 
 

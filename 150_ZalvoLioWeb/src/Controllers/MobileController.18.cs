@@ -8,14 +8,11 @@ using ZalvoLio.BLL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Frame.BehindTask.Scheduler;
 using ZalvoLio.DAL;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Frame.BehindTask.Core;
 using ZalvoLio.Web.Models;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
-using ZalvoLio.CheckAndSign.Sign;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -6,8 +6,6 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Web.Models;
-using ZalvoLio.Web.Mvc;
-using ZalvoLio.Web.ViewModels;
 using DoddleReport;
 using Newtonsoft.Json;
 using System;
@@ -101,7 +99,7 @@ namespace ZalvoLio.Web.Controllers
         /// <param name="range">操作的范围</param>
         /// <param name="employeeTypeID">操作人员ID</param>
         /// <returns></returns>
-        public List<ScheduleBaseInfo> GetTaskScheduleList(TaskType taskType, DateTime startDate, DateTime endDate, ScheduleViewRangeType range = ScheduleViewRangeType.ByDay, string employeeTypeID = "")
+        public List<ScheduleBaseInfo> GetTaskScheduleList(TaskType taskType, DateTime startDate, DateTime endDate, ScheduleViewRangeType range = ScheduleViewRangeType.Day, string employeeTypeID = "")
         {
             try
             {

@@ -1,14 +1,6 @@
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Frame.Framework;
-using ZalvoLio.Frame.Filter;
-using ZalvoLio.Frame.Framework.EntLibUtil;
-using ZalvoLio.Frame.Framework.MetaData;
-using ZalvoLio.Frame.Framework.MetaData.Rule;
-using ZalvoLio.Frame.Json;
 using ZalvoLio.Model;
-using NativeX.Kernel.MetaData.Components;
-using NativeX.Kernel.Security;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -19,10 +11,8 @@ using System.Web;
 using System.Web.Mvc;
 using System.Reflection;
 using ZalvoLio.Web.Models;
-using NativeX.Kernel.Json;
 using System.Web.UI;
 using ZalvoLio.Web.Controllers;
-using ZalvoLio.CheckAndSign.Provider;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -2,7 +2,6 @@ using System.Web;
 using System.Web.Mvc;
 using System.Net.Mail;
 using ZalvoLio.BLL;
-using ZalvoLio.BLL.Audit;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
@@ -14,11 +13,6 @@ using ZalvoLio.Frame.Configuration;
 using ZalvoLio.OA;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Comment;
-using ZalvoLio.Model.Base;
-using ZalvoLio.Model.AfterSale;
-using ZalvoLio.Model.AfterSale.Aggregations;
-using ZalvoLio.BLL.Call;
-using ZalvoLio.Web.MvcExtension.Models;
 
 
 

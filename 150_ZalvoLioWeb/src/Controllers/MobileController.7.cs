@@ -6,7 +6,6 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.UI;
 using ZalvoLio.Common;
-using ZalvoLio.IBLL;
 using ZalvoLio.Model;
 using System.Net.Mail;
 using ZalvoLio.BLL;

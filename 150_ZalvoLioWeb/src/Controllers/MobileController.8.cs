@@ -8,18 +8,10 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using System.Data;
-using ZalvoLio.ProductModules.OA.Leave;
-using ZalvoLio.ProductModules.OA.OutOffice;
-using ZalvoLio.ProductModules.OA.Fee;
-using ZalvoLio.ProductModules.Meeting;
-using ZalvoLio.ProductModules.Meeting.Books;
-using ZalvoLio.ProductModules.OA.Shopping;
 using System.Web.Routing;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.ProductModules.SalerReport.Reports;
 using ZalvoLio.CheckAndSign;
 using ZalvoLio.Web.Models;
-using ZalvoLio.ProductModules.OA.Reimbursement;
 
 
 namespace ZalvoLio.Web.Controllers

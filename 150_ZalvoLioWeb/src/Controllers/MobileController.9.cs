@@ -16,8 +16,6 @@ using System.Net.Mail;
 
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 
-using ZalvoLio.Frame.ExceptionHandling;
-using ZalvoLio.Web.Helpers;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.BehindTask;
 
@@ -27,7 +25,6 @@ using ZalvoLio.Frame.Configuration;
 using ZalvoLio.CheckAndSign;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using ZalvoLio.Frame.CustomAttributes;
 
 #endregion
 

@@ -6,7 +6,6 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using System.Web.UI;
 using ZalvoLio.Business.UserHome;
-using ZalvoLio.Common.Const;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -17,7 +16,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                FileDownResult fdr = new FileDownResult();
+                ZalvoLio.Common.Web.FileDownResult fdr = new ZalvoLio.Common.Web.FileDownResult();
                 string path = Server.MapPath("~/Download/CrmClient.apk");
                 FileInfo file = new FileInfo(path);
                 fdr.FileDisplayName = file.Name;

@@ -1,6 +1,5 @@
 namespace ZalvoLio.Web.Controllers
 {
-    using ZalvoLio.BusinessCommon;
     using ZalvoLio.Common;
     using ZalvoLio.Common.Web;
     using ZalvoLio.Model;
@@ -8,8 +7,6 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.PubBusiness.ERP;
     using ZalvoLio.PubBusiness.Template;
     using ZalvoLio.SystemInterfaces;
-    using ZalvoLio.Web.ControllerHelper;
-    using ZalvoLio.Web.ErpDataChange;
     using Newtonsoft.Json;
     using System;
     using System.Collections.Generic;
@@ -18,7 +15,6 @@ namespace ZalvoLio.Web.Controllers
     using System.Web.Mvc;
     using System.Web.Script.Serialization;
     using ZalvoLio.Business.Flow;
-    using ZalvoLio.Common.Validation;
     using ZalvoLio.Frame.Const;
     using ZalvoLio.PubBusiness.Dict;
     using ZalvoLio.PubBusiness.IErpDataChange;
@@ -28,7 +24,6 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.PubBusiness.RightManage;
     using ZalvoLio.PubBusiness.TreeManage;
     using ZalvoLio.WeiXinWeb;
-    using LorneDor.Model;
     using ZalvoLio.PubBusiness.OpenXml;
     using ZalvoLio.SystemAlertManage;
     

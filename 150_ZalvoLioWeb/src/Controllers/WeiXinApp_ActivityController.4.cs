@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 
 using ZalvoLio.Common;
 using ZalvoLio.Common.Web;
-using ZalvoLio.Common.Web.Mvc;
 
 
 namespace ZalvoLio.Web.Controllers

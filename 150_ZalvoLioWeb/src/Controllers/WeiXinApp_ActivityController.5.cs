@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web.Mvc;
 using System.Collections.Generic;
 using ZalvoLio.Model;
-using ZalvoLio.Model.Common.Message;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;

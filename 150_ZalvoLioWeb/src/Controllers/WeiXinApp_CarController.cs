@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.Utilities;
 using ZalvoLio.WeiXinWeb;
 using ZalvoLio.Business.OA;
 using ZalvoLio.Model;
@@ -13,20 +12,13 @@ using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.Web.Models;
 using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.PubBusiness.RightManage;
-using ZalvoLio.Business.Gather;
-using ZalvoLio.Model.Dynamic;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Business.MyTask;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Model.WeiXin;
 using ZalvoLio.PubBusiness.ERP;
-using LorneDor.Map;
-using LorneDor.Map.Interface;
-using LorneDor.Map.Enum;
-using LorneDor.Map.Model;
 using System.Linq.Expressions;
-using ZalvoLio.Model.WebTreeModel;
 using Newtonsoft.Json.Linq;
 
 

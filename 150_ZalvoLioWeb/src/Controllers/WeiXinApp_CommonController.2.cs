@@ -18,7 +18,6 @@ using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.Dict;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.TreeManage;
-using ZalvoLio.Business.Gather;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -1,17 +1,13 @@
 using ZalvoLio.Business.BBS;
 using ZalvoLio.Business.Flow;
-using ZalvoLio.Business.WorkAttendanceManage;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Common;
-using ZalvoLio.Frame.IPlugin;
-using ZalvoLio.IO;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.PubBusiness.TreeManage;
-using ZalvoLio.Web.Common;
 using ZalvoLio.Web.Models;
 using ZalvoLio.WeiXinWeb;
 using Newtonsoft.Json;

@@ -18,7 +18,6 @@ using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.UserFavorite;
 using ZalvoLio.WeiXinWeb;
-using ZalvoLio.WeiXinWeb.Helpers;
 using ZalvoLio.Web.Models;
 
 namespace ZalvoLio.Web.Controllers

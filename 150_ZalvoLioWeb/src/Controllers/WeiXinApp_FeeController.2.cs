@@ -21,7 +21,6 @@ using ZalvoLio.SystemAlertManage;
 using ZalvoLio.Common.Web;
 using ZalvoLio.PubBusiness.Dict;
 using ZalvoLio.PubBusiness.Integral;
-using ZalvoLio.WebCommon;
 using Newtonsoft.Json;
 
 namespace ZalvoLio.Web.Controllers

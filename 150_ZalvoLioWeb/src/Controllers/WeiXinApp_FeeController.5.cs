@@ -12,8 +12,6 @@ using ZalvoLio.Business.SystemManage;
 using ZalvoLio.Business.MyTask;
 using ZalvoLio.WeiXinWeb;
 using ZalvoLio.Common.Web;
-using ZalvoLio.Frame.IBusinessReImp;
-using ZalvoLio.WebCommon;
 using ZalvoLio.Frame.Fingerprint;
 using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Model;

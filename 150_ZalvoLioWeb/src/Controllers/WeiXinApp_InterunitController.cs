@@ -6,7 +6,6 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Frame.Common;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.WeixinQYH;
-using ZalvoLio.Frame.WeixinQYH.HttpApi;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.CommonBusiness;

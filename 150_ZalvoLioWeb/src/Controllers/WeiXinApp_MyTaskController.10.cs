@@ -7,7 +7,6 @@ using ZalvoLio.Frame.Const;
 using ZalvoLio.Business.MyTask;
 using ZalvoLio.Model;
 using ZalvoLio.Common;
-using ZalvoLio.Web.Helper;
 using ZalvoLio.WeiXinWeb;
 namespace ZalvoLio.Web.Controllers
 {

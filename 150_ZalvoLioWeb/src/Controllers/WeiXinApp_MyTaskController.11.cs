@@ -9,23 +9,15 @@ using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.UserLoginProcess;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.Web.Models;
-using ZalvoLio.Common.IFramework;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.PubBusiness.RightManage;
-using ZalvoLio.Business.SystemManage.ConstDefineSetting;
-using ZalvoLio.PubBusiness.UpGradeVersion.SQLAnalyze;
-using ZalvoLio.Model.Sort;
 using ZalvoLio.Common.Web;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.WeiXinWeb;
 using System.Data;
-using ZalvoLio.Frame.Authorization;
 using ZalvoLio.PubBusiness.UserFavorite;
-using ZalvoLio.Business.UserHome.SearchCollocation;
-using ZalvoLio.PubBusiness.WeChat;
-using MWeixin;
 
 
 namespace ZalvoLio.Web.Controllers

@@ -2,14 +2,11 @@ using System.Web;
 using System.Web.Mvc;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using ZalvoLio.Web.Support;
-using ZalvoLio.Frame.Common.Web;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Web;
 using ZalvoLio.WeiXinWeb;
 
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Common.ConfigManage;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.ERP;
@@ -20,17 +17,13 @@ using ZalvoLio.PubBusiness.OpenXml;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.UserFavorite;
 using ZalvoLio.PubBusiness.Email;
-using ZalvoLio.PubBusiness.CodeCRuleEngine;
 using ZalvoLio.SystemAlertManage;
-using ZalvoLio.Business.Gather;
 using ZalvoLio.Business.WeiXinManage;
-using ZalvoLio.PluginInfo;
 using ZalvoLio.Business.Flow;
 using ZalvoLio.Business.MyTask;
 using ZalvoLio.Web.Models;
 using ZalvoLio.Frame.Common;   //系统业务数据辅助
 using ZalvoLio.PubBusiness.Dict;
-using LumiSoft.Net.IMAP.Server;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Web.Mvc;
 using ZalvoLio.Model;
-using ZalvoLio.PubBusiness.Configuration.DataSrcCustomize;
 using ZalvoLio.PubBusiness.Configuration;
-using ZalvoLio.PubBusiness.Currency;
-using ZalvoLio.Common.Const;
 using ZalvoLio.Business.SalesManage;
 using System.Collections.Generic;
 using ZalvoLio.Common.Model;

@@ -8,7 +8,7 @@ using ZalvoLio.Business.MyTask;
 using System.Configuration;
 namespace ZalvoLio.Web.Controllers
 {
-    public class WeiXinApp_MyTaskController : ZalvoLio.WeiXinWeb.CRMWeiXinAppBaseController
+    public partial class WeiXinApp_MyTaskController : ZalvoLio.WeiXinWeb.CRMWeiXinAppBaseController
     {
         public ActionResult KpiScore(KPIScoreDetail scoreDetail)
         {

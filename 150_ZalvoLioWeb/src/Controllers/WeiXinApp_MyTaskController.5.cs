@@ -5,17 +5,13 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Security;
 using System.Web.UI;
-using ZalvoLio.OperationLog;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Common;
-using Grasp.Common.Web;
 using ZalvoLio.WeiXinWeb;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using Grasp.Common.Extension;
-using ZalvoLio.ModelHelper;
 using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.Web.Controllers

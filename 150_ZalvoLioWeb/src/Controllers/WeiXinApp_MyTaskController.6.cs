@@ -21,7 +21,7 @@ namespace ZalvoLio.Web.Controllers
     /// <summary>
     /// 工作总结与工作计划的新增编辑查看控制器
     /// </summary>
-    public class WeiXinApp_MyTaskController : CRMWeiXinAppBaseController
+    public partial class WeiXinApp_MyTaskController : CRMWeiXinAppBaseController
     {
         [HttpGet]
         public ActionResult TaskOperation(TaskType taskType, DateTime? targetDate, string typeid)

@@ -18,7 +18,7 @@ namespace ZalvoLio.Web.Controllers
     /// <summary>
     /// 微信个人任务
     /// </summary>
-    public class WeiXinApp_MyTaskController : CRMWeiXinAppBaseController
+    public partial class WeiXinApp_MyTaskController : CRMWeiXinAppBaseController
     {
         #region 任务
         /// <summary>

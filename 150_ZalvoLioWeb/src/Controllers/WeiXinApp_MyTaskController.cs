@@ -3,7 +3,6 @@ using System.Web.Mvc;
 
 namespace ZalvoLio.Web.Controllers
 {
-    using ZalvoLio.Common.Entity;
     using ZalvoLio.Frame.Common;
     using ZalvoLio.Frame.Const;
     using ZalvoLio.PubBusiness.ProductModules;
@@ -12,7 +11,6 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.Common;
     using ZalvoLio.PubBusiness.Template;
     using ZalvoLio.PubBusiness.CommonBusiness;
-    using ZalvoLio.Common.Logging;
     using ZalvoLio.Common.Exception;
 
     using ZalvoLio.Common.Resources;

@@ -15,7 +15,6 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.PubBusiness.ProductModules;
     using ZalvoLio.PubBusiness.RightManage;
     using ZalvoLio.PubBusiness.Template;
-    using ZalvoLio.Web.AppCode;
     using ZalvoLio.Web.Models;
     using ZalvoLio.WeiXinWeb;
 

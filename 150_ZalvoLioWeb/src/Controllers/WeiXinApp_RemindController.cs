@@ -4,7 +4,6 @@ using ZalvoLio.Common;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.WeiXinWeb;
-using ZalvoLio.Business.WorkAttendanceModel;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -7,7 +7,6 @@ using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Util;
-using ZalvoLio.Frame.DataBase;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.ProductModules;

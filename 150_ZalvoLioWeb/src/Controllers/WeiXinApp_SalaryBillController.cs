@@ -6,7 +6,6 @@ using System.Web.Mvc;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Model;
 using ZalvoLio.Frame.Common;
-using ZalvoLio.Frame.IPlugin;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Business.OA;

@@ -12,19 +12,10 @@ using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Dict;
-using ZalvoLio.WeiXinWeb.HelperClass;
-using ZalvoLio.WeiXinWeb.Validate;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.WorkAttendanceModel;
-using ZalvoLio.Business.WorkAttendanceManage;
-using ZalvoLio.WebCommon;
 using ZalvoLio.CodeRule;
-using ZalvoLio.PubBusiness.Print;
-using LorneDor.Model;
-using ZalvoLio.PubBusiness.IDataChange;
 using ZalvoLio.PubBusiness.ERP;
-using ZalvoLio.BusinessReImp;
 using System.Web.Mvc.Async;
 
 namespace ZalvoLio.Web.Controllers

@@ -6,8 +6,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Business.SalesManage;
 using ZalvoLio.Common;
 using ZalvoLio.Frame.Common;
-using ZalvoLio.WebCommon;
-using ZalvoLio.Business.WorkAttendanceModel;
 using ZalvoLio.WeiXinWeb;
 
 namespace ZalvoLio.Web.Controllers

@@ -9,7 +9,6 @@ using ZalvoLio.Common;
 using ZalvoLio.CodeRule;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Dict;
-using ZalvoLio.Business.Gather;
 using ZalvoLio.WeiXinWeb;
 using ZalvoLio.Business.WeiXinManage;
 

@@ -2,21 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.BusinessInterFace;
 using ZalvoLio.Business.SalesManage;
-using ZalvoLio.Model.SalesManage;
 using ZalvoLio.Common;
-using ZalvoLio.PubBusiness.CodePowerFilter;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.Common.Extensions;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Common;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Model.Common;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.WeiXinWeb;
 using ZalvoLio.Business.MyTask;
-using ZalvoLio.Model.MyTask;
 
 namespace ZalvoLio.Web.Controllers
 {

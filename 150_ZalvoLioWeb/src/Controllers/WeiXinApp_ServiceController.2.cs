@@ -5,22 +5,15 @@ using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.WeiXinWeb;
-using LorneDor.Common.Util;
-using LorneDor.Map.Common.Exceptions;
-using LorneDor.Map.Common.Result;
 using System;
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.Web.WebCommon;
 using ZalvoLio.Business.UserHome;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.WeixinFWH;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.ERP;
-using ZalvoLio.Business.WorkAttendanceModel;
-using ZalvoLio.Business.WorkAttendanceManage;
-using ZalvoLio.Frame.CustormReport;
 
 
 namespace ZalvoLio.Web.Controllers

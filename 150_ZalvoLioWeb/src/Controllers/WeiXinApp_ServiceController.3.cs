@@ -9,7 +9,6 @@ using ZalvoLio.WeiXinWeb;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.CodeRule;
 using ZalvoLio.Model;
-using ZalvoLio.WebCommon;
 using ZalvoLio.PubBusiness.TreeManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.RightManage;

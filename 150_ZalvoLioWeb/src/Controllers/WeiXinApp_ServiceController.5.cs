@@ -7,12 +7,10 @@ using System.Web.Mvc;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.Common.User;
 using ZalvoLio.Model;
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Business.Flow;
-using ZalvoLio.Common.Interfaces;
 using ZalvoLio.Business.InterunitService;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Business.SystemManage;
@@ -23,7 +21,7 @@ namespace ZalvoLio.Web.Controllers
     /// Detail page for one service record, reached from the messaging app; every section of the
     /// record is handed to the view through ViewBag.
     /// </summary>
-    public class WeiXinApp_ServiceController : CRMWeiXinAppBaseController
+    public partial class WeiXinApp_ServiceController : CRMWeiXinAppBaseController
     {
         [HttpGet]
         public ActionResult ServiceDetail(string typeId)

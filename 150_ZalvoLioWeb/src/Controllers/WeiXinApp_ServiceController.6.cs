@@ -7,7 +7,6 @@ using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.PubBusiness.UserFavorite;
 using ZalvoLio.PubBusiness.RightManage;
-using ZalvoLio.Web.Commons;
 using ZalvoLio.Web.Models;
 using ZalvoLio.WeiXinWeb;
 using System;

@@ -2,17 +2,12 @@ using System;
 using System.Collections.Generic;
 using ZalvoLio.WeiXinWeb;
 using System.Web.Mvc;
-using ZalvoLio.Model.BusinessModel;
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.PubBusiness.CoObject;
-using LorneDor.Model;
 using ZalvoLio.Common;
-using ZalvoLio.Model.BusinessModel.UserHome;
 using ZalvoLio.Business.OA;
 using ZalvoLio.Business.MyTask;
 using static ZalvoLio.Common.Resources.UILang;
-using ZalvoLio.Common.Web.IOHelper;
-using ZalvoLio.Common.Logging;
 
 namespace ZalvoLio.Web.Controllers
 {

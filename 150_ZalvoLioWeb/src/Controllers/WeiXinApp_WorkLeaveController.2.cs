@@ -10,7 +10,7 @@ using ZalvoLio.Plugin.WorkAttendance;
 
 namespace ZalvoLio.Web.Controllers
 {
-    public class WeiXinApp_WorkLeaveController : CRMWeiXinAppBaseController
+    public partial class WeiXinApp_WorkLeaveController : CRMWeiXinAppBaseController
     {
         [System.Web.Mvc.HttpGet]
         public ActionResult AddWorkLeave()

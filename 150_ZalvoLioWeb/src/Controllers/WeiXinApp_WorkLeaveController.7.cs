@@ -7,48 +7,19 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.HRManage;
 using ZalvoLio.Web.Models;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness;
-using ZalvoLio.SystemManage;
 using Newtonsoft.Json;
-using ZalvoLio.Department;
 using ZalvoLio.PubBusiness.Template;
-using ZalvoLio.Flow;
-using LDataReportDb;
-using ZalvoLio.UserLoginProcess;
-using ZalvoLio.BBS;
-using Template.Business;
-using LFlowBusiness;
-using ZalvoLio.Common.LSearch;
-using WeiXinQYH.Common;
 using ZalvoLio.PubBusiness.Dict;
-using ZalvoLio.Model.Common;
-using WebCommonReImp;
 using ZalvoLio.Business.WeiXinManage;
-using WeiXinFWH.Util;
-using LorneDor.Common;
-using LorneDor.Common.Log;
-using LFlowBusiness.Common;
-using LorneDor.Plugin.WeixinQYH;
-using LorneDor.Plugin.WeixinFWH;
 using System.Runtime.Serialization.Json;
-using LorneDor.Plugin.WeixinQYH.model;
-using LorneDor.Plugin.WeixinFWH.model;
 using Newtonsoft.Json.Linq;
-using ZalvoLio.Model.OA;
 using ZalvoLio.WeiXinWeb;
-using ZalvoLio.WorkAttendance;
-using ZalvoLio.Model.Const;
-using LFlowBusiness.FlowExec;
-using UserLoginInfo;
 
-using ZalvoLio.Business.WorkAttendanceManage;
-using ZalvoLio.Business.WorkAttendanceModel;
 
 using ZalvoLio.Plugin.WorkAttendance;
-using InterUnitService;
 namespace ZalvoLio.Web.Controllers
 {
     public partial class WeiXinApp_WorkLeaveController : CRMWeiXinAppBaseController

@@ -1,13 +1,10 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.Business.WorkAttendanceManage;
-using ZalvoLio.Business.WorkAttendanceModel;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.WorkAttendance;
 using ZalvoLio.Business.SystemManage;
 using  ZalvoLio.Common;
-using ZalvoLio.Common.Web.ControllerOpb;
 
 namespace ZalvoLio.Web.Controllers
 {
