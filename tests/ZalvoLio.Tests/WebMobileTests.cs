@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using System.Web;
+using System.Web.Mvc;
+using Xunit;
+using ZalvoLio.Web.Controllers;
+using ZalvoLio.Web.Handlers;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// The mobile and WeChat web pages: the WeChat callback handler (WeiXinHandler.ashx) and a
+    /// mobile action.
+    /// </summary>
+    public class WebMobileTests
+    {
+        // The handler answers as WeiXinEngine computes it; the platform's token comes from the
+        // WeiXinToken setting, which the test host does not set (null sorts first and adds nothing).
+        private static string CallHandler(string query)
+        {
+            var writer = new StringWriter();
+            var context = new HttpContext(new HttpRequest("", "http://localhost/Handlers/WeiXinHandler.ashx", query), new HttpResponse(writer));
+            try { new WeiXinHandler().ProcessRequest(context); }
+            catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+            catch (HttpException) { }
+            return writer.ToString();
+        }
+
+        private static string Sign(params string[] parts)
+        {
+            var list = new List<string>(parts);
+            list.Sort();
+            using (var sha = SHA1.Create())
+            {
+                var sb = new StringBuilder();
+                foreach (var b in sha.ComputeHash(Encoding.UTF8.GetBytes(string.Concat(list)))) sb.Append(b.ToString("x2"));
+                return sb.ToString();
+            }
+        }
+
+        [Fact]
+        public void WeiXinHandler_AnswersTheUrlCheckWithEchostrWhenSigned()
+        {
+            var sig = Sign(null, "1436000000", "nonce42");
+            Assert.Equal("hello-wx", CallHandler("signature=" + sig + "&timestamp=1436000000&nonce=nonce42&echostr=hello-wx"));
+        }
+
+        [Fact]
+        public void WeiXinHandler_RefusesAWrongSignature()
+        {
+            Assert.Equal("error", CallHandler("signature=0000&timestamp=1436000000&nonce=nonce42&echostr=hello-wx"));
+        }
+
+        [Fact]
+        public void MobileReturnCar_HandsTheQueryToItsView()
+        {
+            var result = (ViewResult)new MobileController().ReturnCar(3, "/m/Home", "", "check");
+            Assert.Equal(3, (int)result.ViewBag.TypeID);
+            Assert.Equal("/m/Home", (string)result.ViewBag.ReturnUrl);
+            Assert.Equal("check", (string)result.ViewBag.ToDoType);
+            Assert.Equal("", (string)result.ViewBag.ReadMessage);
+        }
+    }
+}
