@@ -152,7 +152,7 @@ namespace ZalvoLio.Frame.Const
         MenuProject = 99,
         MenuExpense = 100,
         CustomerPortal = 109,
-        WebSiteManage,
+        WebSiteManage = 118,
         SMS,
         EbName,
         FAQ,
@@ -162,5 +162,6 @@ namespace ZalvoLio.Frame.Const
         ElectronicSignature,
         // 以下名称供 107 的关联对象使用：服务组合模块（在上面的成员之后编号）
         SERVICEPORTFOLIO = 101,
+        CompanyPlatform = 110,
     }
 }
