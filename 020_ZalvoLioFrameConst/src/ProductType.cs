@@ -159,5 +159,16 @@ namespace ZalvoLio.Frame.Const
         BBS,
         CRMSystem,
         Oa,
+        Chance,
+        Case,
+        Account,
+        PersonalManage,
+        PerformanceManage,
+        ArchivesManagement,
+        WorkflowDesigner,
+        EnterpriseWeibo,
+        Template,
+        WorkLog,
+        Exhibition,
     }
 }

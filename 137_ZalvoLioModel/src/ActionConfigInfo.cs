@@ -80,12 +80,22 @@ namespace ZalvoLio.Model
             set { _taskRecSMS = value; UpdateConfigDicts("TaskRecSMS", value ? "Yes" : "No"); }
         }
 
+        private bool _showSheduleDeleteIcon;
+        /// <summary>
+        /// 日程列表显示删除图标
+        /// </summary>
+        public bool ShowSheduleDeleteIcon
+        {
+            get { return _showSheduleDeleteIcon; }
+            set { _showSheduleDeleteIcon = value; UpdateConfigDicts("ShowSheduleDeleteIcon", value ? "1" : "0"); }
+        }
+
         /// <summary>
         /// The config keys of this class.
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS" };
+            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS", "ShowSheduleDeleteIcon" };
         }
 
         public override void Init(ConcurrentDictionary<string, ConfigItemInfo> config)
@@ -99,6 +109,7 @@ namespace ZalvoLio.Model
                 YearTaskEnable = config.ContainsKey("TaskYUsed") && config["TaskYUsed"].Value == "1";
                 TaskSignSMS = config.ContainsKey("TaskSignSMS") && (config["TaskSignSMS"].Value ?? "").ToLower() == "yes";
                 TaskRecSMS = config.ContainsKey("TaskRecSMS") && (config["TaskRecSMS"].Value ?? "").ToLower() == "yes";
+                ShowSheduleDeleteIcon = config.ContainsKey("ShowSheduleDeleteIcon") && config["ShowSheduleDeleteIcon"].Value == "1";
             }
         }
     }

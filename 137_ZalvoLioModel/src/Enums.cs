@@ -39,6 +39,7 @@ namespace ZalvoLio.Model
         CoWorker = 6,
         指派人 = 7,
         抄送人 = 8,
+        Normal,
     }
 
     public enum AnnexAction
@@ -1583,6 +1584,8 @@ namespace ZalvoLio.Model
         PageBreak,
         SalesManDepartment,
         TextArea,
+        PopupTextBox,
+        IconDropdownList,
     }
 
     public enum FormFieldType
@@ -1654,6 +1657,7 @@ namespace ZalvoLio.Model
         History = 4,
         // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
         InstallmentDate = 5,
+        Business,
     }
 
     /// <summary>

@@ -208,7 +208,10 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 月报
         /// </summary>
-        Month = 3
+        Month = 3,
+        Task,
+        Appointment,
+        Event,
     }
 
     /// <summary>
@@ -418,6 +421,7 @@ namespace ZalvoLio.Model
         Note = 56,
         GatherContract = 57,
         PaymentContract = 58,
+        ScheduleAndMemoAddInterunit,
     }
 
     /// <summary>
@@ -595,6 +599,8 @@ namespace ZalvoLio.Model
         WorkTrace = 63,
         XchangeApply = 64,
         CustomerManager,
+        MyTaskMemberView,
+        目标考核方案设置,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -851,6 +857,9 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness.Email（144）使用（在上面的成员之后编号）
         PublicEmail = 86,
         SMS,
+        RoutineOperation,
+        TaskInviteMember,
+        目标考核模版设置,
     }
 
     /// <summary>
@@ -863,7 +872,10 @@ namespace ZalvoLio.Model
         DayTask = 2,
         WeekTask = 3,
         QuarterTask = 4,
-        YearTask = 5
+        YearTask = 5,
+        PersonalScheme,
+        Event,
+        Schedule,
     }
 
     /// <summary>
@@ -1155,6 +1167,7 @@ namespace ZalvoLio.Model
         Intervenor = 113,
         // 以下名称供 026 的工作流使用：工作流批注
         WorkFlowComment = 114,
+        TaskEvent,
     }
 
     public enum ScheduleType
@@ -1163,6 +1176,7 @@ namespace ZalvoLio.Model
         NewEvent=2,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Customize = 3,
+        Self,
     }
 
     public enum SaleCoObjectType
@@ -1467,6 +1481,8 @@ namespace ZalvoLio.Model
         /// 接收
         /// </summary>
         Receive = 8388608,
+        None = 0,
+        FunctionRight = 16777216,
     }
 
     /// <summary>
@@ -2170,6 +2186,7 @@ namespace ZalvoLio.Model
         // 以下名称供 117 的会议/车辆提醒使用：准时提醒一次即只提醒一次，每年一次即按年
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         PERSON = 7,
+        NoRemind,
     }
 
     public enum SMSProviderType
@@ -2242,6 +2259,7 @@ namespace ZalvoLio.Model
         noend = 3,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Day = 4,
+        ByWeek,
     }
 
     public enum SendStatusType

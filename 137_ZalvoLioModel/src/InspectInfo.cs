@@ -22,7 +22,7 @@ namespace ZalvoLio.Model
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
 
                 this.ID = reader.ReadInt("ID");
-                this.IsView = reader.ReadString("IsView");
+                this.IsView = reader.ReadBool("IsView");
                 this.TaskType = CrmBizObjectTypeDBMap.FromDBString(reader.ReadString("TaskType"));
                 this.TaskTypeID = reader.ReadString("TaskTypeID");
                 this.ViewPeople = reader.ReadString("ViewPeople");
@@ -34,7 +34,7 @@ namespace ZalvoLio.Model
 
         public int? ID { get; set; }
 
-        public string IsView { get; set; }
+        public bool? IsView { get; set; }
 
         public List<InspectRevertInfo> Reverts { get; set; }
 

@@ -24,10 +24,16 @@ namespace ZalvoLio.Model
                 this.Content = reader.ReadString("Content");
                 this.Flag = (TaskType?)reader.ReadInt("Flag");
                 this.TaskTypeID = reader.ReadString("TaskTypeID");
+                this.CrmCreateDate = reader.ReadDateTime("CrmCreateDate");
+                this.CrmModifyDate = reader.ReadDateTime("CrmModifyDate");
             }
         }
 
         public string Content { get; set; }
+
+        public DateTime? CrmCreateDate { get; set; }
+
+        public DateTime? CrmModifyDate { get; set; }
 
         public TaskType? Flag { get; set; }
 

@@ -41,5 +41,13 @@ namespace ZalvoLio.Model
         public string MobileDescription { get; set; }
 
         public bool? DataCleaningOk { get; set; }
+
+        public bool IsRoutineWork { get; set; }
+
+        public DateTime? BeginDate { get; set; }
+
+        public DateTime? EndDate { get; set; }
+
+        public TaskCompleteStateType Status { get; set; }
     }
 }

@@ -32,6 +32,7 @@ namespace ZalvoLio.Model
         /// 员工行
         /// </summary>
         EmployeeRow = 1,
+        ReportAndActivity,
     }
 
     /// <summary>

@@ -25,5 +25,18 @@ namespace ZalvoLio.Model
         KpiScore = 23,
         PersonalTask,
         WeeklyTask,
+        DayPlan,
+        LastWeekPlan,
+        NextWeekPlan,
+        TomorrowWorkPlan,
+        OtherTask,
+        None,
+        Issue,
+        TeamWeek,
+        TeamMonth,
+        TeamQuarter,
+        TeamDay,
+        TeamEvent,
+        TeamYear,
     }
 }

@@ -369,5 +369,6 @@ namespace ZalvoLio.Common.Util
         ExpenseType = 122,
         Region = 123,
         // 员工类型：110 的EnumManager与122 的控件用此名，CRMGetEnum用EmployStyle，同是表CRM_EmployeeStyle
+        目标考评结果,
     }
 }

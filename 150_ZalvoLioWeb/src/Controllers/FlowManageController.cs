@@ -36,7 +36,7 @@ namespace ZalvoLio.Web.Controllers
         {
             if (t.HasValue)
             {
-                if (t == TypeTemplate.ActivityType) { ViewBag.Title = "活动类型模版"; }
+                if (t == TypeTemplate.Activity) { ViewBag.Title = "活动类型模版"; }
                 else { ViewBag.Title = "费用类型模版"; }
 
                 return View();
@@ -88,10 +88,10 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 ViewBag.CheckerList = info.Checker != null && info.Checker.Count > 0
-                                   ? info.Checker.Select(o => new ju<string, string>(o.TypeID, o.Name)).ToList().ToJsonString()
+                                   ? info.Checker.Select(o => new CP.Key.KeyValuePair<string, string>(o.TypeID, o.Name)).ToList().ToJsonString()
                                    : "[]";
                 ViewBag.SignerList = info.Signer != null && info.Signer.Count > 0
-                                   ? info.Signer.Select(o => new ju<string, string>(o.TypeID, o.Name)).ToList().ToJsonString()
+                                   ? info.Signer.Select(o => new CP.Key.KeyValuePair<string, string>(o.TypeID, o.Name)).ToList().ToJsonString()
                                    : "[]";
 
                 return View(info);
@@ -182,7 +182,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     DataRow firstRow = dt.Rows[0];
 
-                    List<FlowCoEmployeeInfo> employeeList = bll.GetList(firstRow["TypeID"].ToString(), FlowCoEmployeeType.Signer);
+                    List<FlowCoEmployeeInfo> employeeList = bll.GetList(firstRow["TypeID"].ToString(), FlowCoEmployeeType.Sign);
 
                     allEmployeeList.Add(firstRow["TypeID"].ToString(), employeeList);
 
@@ -196,8 +196,8 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.AllEmployeeList = allEmployeeList;
                 switch (objectType)
                 {
-                    case CrmBizObjectType.CrmActivity: ViewBag.DetailUrl = "~/Activity/GetActivityDetailsUI/?"; break;
-                    case CrmBizObjectType.CrmFee: ViewBag.DetailUrl = "~/Fee/GetFeeDetailsUI/?"; break;
+                    case CrmBizObjectType.Activity: ViewBag.DetailUrl = "~/Activity/GetActivityDetailsUI/?"; break;
+                    case CrmBizObjectType.Fee: ViewBag.DetailUrl = "~/Fee/GetFeeDetailsUI/?"; break;
                     default: throw new BusinessException("业务对象错误。");
                 }
                 return View();

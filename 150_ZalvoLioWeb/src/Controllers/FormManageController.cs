@@ -40,7 +40,7 @@ namespace ZalvoLio.Web.Controllers
                         switch (item.FieldType)
                         {
                             case FormFieldType.Client:
-                                if (!s.Contains(SoftWareMoudle.Client))
+                                if (!s.Contains(SoftWareMoudle.KH_Moudle))
                                 {
                                     formInfos.List.Remove(item);
                                 }
@@ -51,7 +51,7 @@ namespace ZalvoLio.Web.Controllers
                                     formInfos.List.Remove(item);
                                 }
                                 break;
-                            case FormFieldType.Contract:
+                            case FormFieldType.ContractField:
                                 if (!s.Contains(SoftWareMoudle.Contract))
                                 {
                                     formInfos.List.Remove(item);
@@ -230,7 +230,7 @@ namespace ZalvoLio.Web.Controllers
                             StyleClass = string.Empty,
                             GetValueFlag = 0,
                             ClickFunction = (ShowType == FormFieldShowType.PopupTextBox ||
-                               ShowType == FormFieldShowType.DropdownList ||
+                               ShowType == FormFieldShowType.DropDownList ||
                                ShowType == FormFieldShowType.IconDropdownList ||
                                ShowType == FormFieldShowType.Radio ||
                                ShowType == FormFieldShowType.Checkbox) ? "SelectOne" : string.Empty,    // 目前只支持一选项
@@ -270,7 +270,7 @@ namespace ZalvoLio.Web.Controllers
                             StyleClass = string.Empty,
                             GetValueFlag = 0,
                             ClickFunction = (ShowType == FormFieldShowType.PopupTextBox ||
-                               ShowType == FormFieldShowType.DropdownList ||
+                               ShowType == FormFieldShowType.DropDownList ||
                                ShowType == FormFieldShowType.IconDropdownList ||
                                ShowType == FormFieldShowType.Radio ||
                                ShowType == FormFieldShowType.Checkbox) ? "SelectOne" : string.Empty,     // 目前只支持一选项

@@ -4,8 +4,6 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Web;
-using ZalvoLio.Web.Mvc;
-using ZalvoLio.Web.Utility;
 using System.Web.Routing;
 
 namespace ZalvoLio.Web.Controllers
@@ -18,13 +16,13 @@ namespace ZalvoLio.Web.Controllers
         public bool EnabledSchedule
         {
             get{
-                return ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FuncOA,
+                return ModuleValidateManager.Instance.IsValid(SoftWareMoudle.OA,
                     base.CurrentUserInfo.TypeID);
             }
         }
         protected override void Initialize( RequestContext requestContext )
         {
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FuncMyTask, base.CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.MyTask, base.CurrentUserInfo.TypeID))
             {
                 throw new BusinessException(UILang.Base.CRMVersion_DisabledMyTaskModule);
             }

@@ -30,7 +30,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnableMB = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Ralnotix_BasicModule_ScheduleManage, this.CurrentUserInfo.TypeID);
+                ViewBag.EnableMB = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.RC_Moudle, this.CurrentUserInfo.TypeID);
                 if (year.HasValue && month.HasValue && day.HasValue)
                 {
                     var crtDate = new DateTime(year.Value, month.Value, 1);
@@ -98,9 +98,9 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var modules = ModuleValidateManager.Instance.ModulesOfHasRight(this.CurrentUserInfo.TypeID);
-                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.Ralnotix_BasicModule_Client);
-                ViewBag.EnabledMB = modules.Contains(SoftWareMoudle.Ralnotix_BasicModule_ScheduleManage);
-                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.Ralnotix_BasicModule_SalesTask);
+                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.KH_Moudle);
+                ViewBag.EnabledMB = modules.Contains(SoftWareMoudle.RC_Moudle);
+                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.SalesTask);
 
                 var rightManager = new RightManager();
                 var hasRight = rightManager.GetOperationRight(RightModuleOpType.ScheduleAndMemoAddInterunit, "");
@@ -125,11 +125,11 @@ namespace ZalvoLio.Web.Controllers
                     DateTime now = new DateTime(targetDate.Value.Year, targetDate.Value.Month, targetDate.Value.Day, DateTime.Now.Hour, DateTime.Now.Minute, 0);
                     model.BeginDate = now;
                     model.EndDate = now.AddMinutes(30);
-                    model.Status = TaskCompleteStateType.UnComplete;
+                    model.Status = TaskCompleteStateType.NotCompleted;
                     model.IsOpen = true;
                     model.IsRemind = false;
                     model.IsRemindToMobile = false;
-                    model.BeginRemindDate = model.BeginDate;
+                    model.BeginRemindDate = model.BeginDate.Value;
                     model.EndRemindDate = model.EndDate;
                     model.Subject = this.Request["Subject"];
                     if (coObjectType == CrmBizObjectType.Notepad && !string.IsNullOrWhiteSpace(coObjectID))
@@ -198,7 +198,7 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter()
                 {
-                    CobjectType = CrmBizObjectType.PersonalSchedule,
+                    CobjectType = CrmBizObjectType.Schedule,
                     CobjectTypeID = scheduleTypeId
                 });
 
@@ -241,8 +241,8 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var scheduleManager = new ScheduleManager();
-                model.Content = this.ViewHelper.LocalImageEncode(this.Server.UrlDecode(model.Content));
-                model.Result = this.ViewHelper.LocalImageEncode(this.Server.UrlDecode(model.Result));
+                model.Content = ViewHelper.LocalImageEncode(this.Server.UrlDecode(model.Content));
+                model.Result = ViewHelper.LocalImageEncode(this.Server.UrlDecode(model.Result));
                 model.Subject = this.Server.UrlDecode(model.Subject);
                 //提醒人
                 var receiverList = string.IsNullOrWhiteSpace(receiverLst) ? new List<string>() : receiverLst.Split(',').ToList();
@@ -263,8 +263,8 @@ namespace ZalvoLio.Web.Controllers
                 else
                     scheduleManager.EditSchedule(model, receiverList, interunitList, salesTaskList, eventTaskList, remindMessage);
 
-                this.UploadAnnex(addAnnexLst, model.TypeID, CrmBizObjectType.PersonalSchedule);
-                this.DeleteAnnex(deletedAnnexLst, CrmBizObjectType.PersonalSchedule);
+                this.UploadAnnex(addAnnexLst, model.TypeID, CrmBizObjectType.Schedule);
+                this.DeleteAnnex(deletedAnnexLst, CrmBizObjectType.Schedule);
                 return this.CrmJson(model.TypeID);
             }
             catch (Exception ex)
@@ -347,15 +347,15 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var modules = ModuleValidateManager.Instance.ModulesOfHasRight(this.CurrentUserInfo.TypeID);
-                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.Ralnotix_BasicModule_Client);
-                ViewBag.EnabledMB = modules.Contains(SoftWareMoudle.Ralnotix_BasicModule_ScheduleManage);
-                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.Ralnotix_BasicModule_SalesTask);
+                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.KH_Moudle);
+                ViewBag.EnabledMB = modules.Contains(SoftWareMoudle.RC_Moudle);
+                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.SalesTask);
 
                 this.ViewBag.ReceiverLst = "[]";
                 this.ViewBag.InterunitLst = "[]";
                 this.ViewBag.SalesTaskLst = "[]";
                 this.ViewBag.EventTaskLst = "[]";
-                ViewBag.Attention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.PersonalSchedule, typeId);
+                ViewBag.Attention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Schedule, typeId);
                 ScheduleManager scheduleManager = new ScheduleManager();
                 var coEmployeeList = scheduleManager.GetScheduleCoEmployeeList(typeId, ActionCoEmployeeType.Normal);
                 List<InterunitInfo> coInterunitList = ViewBag.EnabledKH ? scheduleManager.GetScheduleCoInterunitList(typeId) : null;
@@ -399,14 +399,14 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.CurrentUserInfo = CurrentUserInfo;
                 int operationRightType = 0; string crmCreatorID = "";
-                new RightManager().GetSingleRecordRight(CrmBizObjectType.PersonalSchedule, RightModuleOpType.ScheduleManagement, RightModuleViewType.AllSchedule, typeId, out operationRightType, out crmCreatorID);
+                new RightManager().GetSingleRecordRight(CrmBizObjectType.Schedule, RightModuleOpType.ScheduleOper, RightModuleViewType.ScheduleView, typeId, out operationRightType, out crmCreatorID);
                 OperationRightType orType = (OperationRightType)(int)((long)operationRightType);
                 ViewBag.Print = ((orType & OperationRightType.Print) == OperationRightType.Print);
                 ViewBag.AllowEdit = (CurrentUserInfo.TypeID == crmCreatorID && ((orType & OperationRightType.EditSelf) != 0) || (orType & OperationRightType.EditAll) != 0);
-                ViewBag.AllowDel = (CurrentUserInfo.TypeID == crmCreatorID && ((orType & OperationRightType.DeleteSelf) != 0) || (orType & OperationRightType.DeleteAll) != 0);
+                ViewBag.AllowDel = (CurrentUserInfo.TypeID == crmCreatorID && ((orType & OperationRightType.DelSelf) != 0) || (orType & OperationRightType.DelAll) != 0);
                 ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter()
                 {
-                    CobjectType = CrmBizObjectType.PersonalSchedule,
+                    CobjectType = CrmBizObjectType.Schedule,
                     CobjectTypeID = typeId
                 });
                 ViewBag.ViewUser = CurrentUserInfo.TypeID;
@@ -478,7 +478,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Ralnotix_BasicModule_Client, this.CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, this.CurrentUserInfo.TypeID);
                 return this.View();
             }
             catch (System.Exception ex)
@@ -533,7 +533,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                new ScheduleManager().ModifyResult(typeid, this.ViewHelper.LocalImageEncode(content));
+                new ScheduleManager().ModifyResult(typeid, ViewHelper.LocalImageEncode(content));
                 return this.CrmJson(true);
             }
             catch (Exception ex)
@@ -553,8 +553,8 @@ namespace ZalvoLio.Web.Controllers
             {
                 var scheduleManager = new ScheduleManager();
                 var result = scheduleManager.GetContentAndResult(typeId);
-                result.Text = this.ViewHelper.LocalImageDecode(result.Text);
-                result.Value = result.Value == null ? null : (this.ViewHelper.LocalImageDecode(result.Value.ToString()));
+                result.Text = ViewHelper.LocalImageDecode(result.Text);
+                result.Value = result.Value == null ? null : (ViewHelper.LocalImageDecode(result.Value.ToString()));
                 if (!getComment)
                     return this.CrmJson(result);
                 else
@@ -650,17 +650,17 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.UserID = CurrentUserInfo.TypeID;
                 ViewBag.Config = ConfigBuilder.Create<ActionConfigInfo>();
                 var rightManager = new RightManager();
-                OperationRightType orType = rightManager.GetOperationRight(RightModuleOpType.ScheduleManagement, "");
+                OperationRightType orType = rightManager.GetOperationRight(RightModuleOpType.ScheduleOper, "");
 
                 ViewBag.AllowEditSelf = !((orType & OperationRightType.EditSelf) == 0);
                 ViewBag.AllowEditAll = !((orType & OperationRightType.EditAll) == 0);
 
-                ViewBag.AllowDelSelf = !((orType & OperationRightType.DeleteSelf) == 0);
-                ViewBag.AllowDelAll = !((orType & OperationRightType.DeleteAll) == 0);
+                ViewBag.AllowDelSelf = !((orType & OperationRightType.DelSelf) == 0);
+                ViewBag.AllowDelAll = !((orType & OperationRightType.DelAll) == 0);
 
                 switch (taskType)
                 {
-                    case TaskType.MoonPlan:
+                    case TaskType.MonthPlan:
                         var monthBegin = new DateTime(TargetDate.Year, TargetDate.Month, TargetDate.Day, 0, 0, 0, 0);
                         var monthEnd = monthBegin.AddMonths(1).AddDays(-1).ToLateNight();
                         dt = new ScheduleManageDAL().SelectTaskScheduleList(createorid,
@@ -723,7 +723,7 @@ namespace ZalvoLio.Web.Controllers
 
                 switch (taskType)
                 {
-                    case TaskType.MoonPlan:
+                    case TaskType.MonthPlan:
                         var monthBegin = new DateTime(TargetDate.Year, TargetDate.Month, TargetDate.Day, 0, 0, 0, 0);
                         var monthEnd = monthBegin.AddMonths(1).AddDays(-1).ToLateNight();
                         dt = new ScheduleManageDAL().SelectTaskScheduleList(createorid,
@@ -788,14 +788,14 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Ralnotix_BasicModule_Client, this.CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, this.CurrentUserInfo.TypeID);
                 if (string.IsNullOrWhiteSpace(range))
                 {
                     range = "my";
                 }
                 if (method == TaskType.LastWeekPlan || method == TaskType.NextWeekPlan)
                 {
-                    method = TaskType.MoonPlan;
+                    method = TaskType.MonthPlan;
                 }
                 else if (method == TaskType.TomorrowWorkPlan || method == TaskType.DayPlan)
                 {
@@ -803,7 +803,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 if (!filter.GroupID.HasValue)
                 {
-                    filter.GroupID = new PersonalGroupManager().GetDefalutGroup(CommonPersonalGroupType.ScheduleManageGroup);
+                    filter.GroupID = new PersonalGroupManager().GetDefalutGroup(CommonPersonalGroupType.Schedule);
                 }
 
                 DateTime stdDate = targetdate, enDate = targetdate;

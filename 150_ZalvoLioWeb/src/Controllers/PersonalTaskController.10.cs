@@ -23,13 +23,13 @@ namespace ZalvoLio.Web.Controllers
                 MyTaskDetailInfo model = myTaskManArgs.GetMyTask(taskTypeId);
                 //多媒体按钮权限
                 ViewBag.EnabledSchedule = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Schedule);
-                ViewBag.EnabledBJ = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Marking);
+                ViewBag.EnabledBJ = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Marketing);
                 ViewBag.EnabledHT = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Contract);
-                ViewBag.EnabledFY = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Task);
+                ViewBag.EnabledFY = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.TaskMgr);
                 ViewBag.EnabledFW = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Case);
                 ViewBag.EnabledHD = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Activity);
                 ViewBag.EnabledKH = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Account);
-                ViewBag.EnabledGZL = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Workflow);
+                ViewBag.EnabledGZL = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.GZL_Moudle);
                 ViewBag.EnabledXS = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Customer);
                 // A task whose Flag is anything but 0 is shown by the separate viewer page, so
                 // none of the rights or lists below are computed for it; the redirect carries the
@@ -41,29 +41,29 @@ namespace ZalvoLio.Web.Controllers
                 RightManager bllRight = new RightManager();
                 string ownerUser;
                 int rightOwner = 0;
-                bllRight.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskModule, RightModuleViewType.SelfOwner, taskTypeId, out rightOwner, out ownerUser);
+                bllRight.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, taskTypeId, out rightOwner, out ownerUser);
                 // The record right comes back as an int bit mask and is cast to the flags enum so
                 // single rights can be tested with a bitwise AND.
                 OperationRightType op = (OperationRightType)(long)rightOwner;
                 ViewBag.IsSelf = ownerUser == CurrentUserInfo.TypeID;
                 // Adding needs both the AllowAddSelf bit and ownership of the task; an AllowAddAll
                 // bit is not checked here.
-                ViewBag.CanAdd = (op & (OperationRightType.AllowAddSelf)) == OperationRightType.AllowAddSelf && ViewBag.IsSelf;
+                ViewBag.CanAdd = (op & (OperationRightType.Add)) == OperationRightType.Add && ViewBag.IsSelf;
                 // && binds tighter than ||, so this reads (EditSelf and owner) or EditAll; EditAll
                 // alone grants editing a task owned by someone else. Delete follows the same rule.
-                ViewBag.Edit = (op & OperationRightType.AllowEditSelf) == OperationRightType.AllowEditSelf && ViewBag.IsSelf || (op & OperationRightType.AllowEditAll) == OperationRightType.AllowEditAll;
-                ViewBag.Delete = (op & OperationRightType.AllowDelSelf) == OperationRightType.AllowDelSelf && ViewBag.IsSelf || (op & OperationRightType.AllowDelAll) == OperationRightType.AllowDelAll;
+                ViewBag.Edit = (op & OperationRightType.EditSelf) == OperationRightType.EditSelf && ViewBag.IsSelf || (op & OperationRightType.EditAll) == OperationRightType.EditAll;
+                ViewBag.Delete = (op & OperationRightType.DelSelf) == OperationRightType.DelSelf && ViewBag.IsSelf || (op & OperationRightType.DelAll) == OperationRightType.DelAll;
                 //需要单独控制的权限
-                ViewBag.Invite = bllRight.GetViewRight(RightModuleViewType.MyTaskMemberView) != ViewRightType.None && bllRight.GetSpecialRight(RightModuleSpecialType.TaskInviteMember) == SpecialRightType.Checked;
+                ViewBag.Invite = bllRight.GetViewRight(RightModuleViewType.MyTaskMemberView) != ViewRightType.None && bllRight.GetSpecialRight(RightModuleSpecialType.TaskInviteMember) == SpecialRightType.HasRight;
                 //市场活动转任务需要配置管理员权限
-                OperationRightType taskBuiness = bllRight.GetOperationRight(RightModuleOpType.TaskBussinessModule, "");
+                OperationRightType taskBuiness = bllRight.GetOperationRight(RightModuleOpType.MyTaskOper, "");
                 // These four use != None, so any single matching bit is enough; this differs from
                 // the full-mask equality tests above, which only matter when a right spans several
                 // bits.
-                ViewBag.SC_AllowEditSelf = (taskBuiness & OperationRightType.AllowEditSelf) != OperationRightType.None;
-                ViewBag.SC_AllowEditAll = (taskBuiness & OperationRightType.AllowEditAll) != OperationRightType.None;
-                ViewBag.SC_AllowDelSelf = (taskBuiness & OperationRightType.AllowDelSelf) != OperationRightType.None;
-                ViewBag.SC_AllowDelAll = (taskBuiness & OperationRightType.AllowDelAll) != OperationRightType.None;
+                ViewBag.SC_AllowEditSelf = (taskBuiness & OperationRightType.EditSelf) != OperationRightType.None;
+                ViewBag.SC_AllowEditAll = (taskBuiness & OperationRightType.EditAll) != OperationRightType.None;
+                ViewBag.SC_AllowDelSelf = (taskBuiness & OperationRightType.DelSelf) != OperationRightType.None;
+                ViewBag.SC_AllowDelAll = (taskBuiness & OperationRightType.DelAll) != OperationRightType.None;
                 // The checker is the user named in Viewpeople, which need not be the task owner.
                 ViewBag.isChecker = model.Viewpeople == CurrentUserInfo.TypeID;
                 ViewBag.isChecked = false;
@@ -97,7 +97,7 @@ namespace ZalvoLio.Web.Controllers
                     // either is null, and the catch then sends the user to the error page instead
                     // of the detail view.
                     if (summary.ID != null)
-                        ViewBag.TaskSummaryPostilList = myTaskManage.GetMyTaskSummaryCommentList(summary.ID.Value, "", 0, model.CreatorTypeID, model.TargetDate.Value, model.Flag.Value);
+                        ViewBag.TaskSummaryPostilList = myTaskManage.GetMyTaskSummaryCommentList(summary.ID, "", 0, model.CreatorTypeID, model.TargetDate.Value, model.Flag.Value);
                 }
                 ViewBag.CurrentUserInfo = CurrentUserInfo;
                 ViewBag.AnnexConfigInfo = ConfigBuilder.Create<AnnexConfigInfo>(true);

@@ -15,10 +15,10 @@ namespace ZalvoLio.Web.Controllers
         {
 
             RightManager rManger = new RightManager();
-            OperationRightType rightRransto = rManger.GetOperationRight(RightModuleOpType.MyTask, "");
+            OperationRightType rightRransto = rManger.GetOperationRight(RightModuleOpType.MyTaskOper, "");
             // Add is true only when every bit of Creation is present in the combined operation
             // right flags.
-            ViewBag.Add = (rightRransto & OperationRightType.Creation) == OperationRightType.Creation; //创建分派权限
+            ViewBag.Add = (rightRransto & OperationRightType.Add) == OperationRightType.Add; //创建分派权限
             if (!taskType.HasValue)
             {
                 ViewBag.Title = "全部目标";
@@ -29,7 +29,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 switch (taskType.Value)
                 {
-                    case TaskType.DayTask:
+                    case TaskType.Day:
                         ViewBag.Title = "日目标";
                         break;
 
@@ -37,11 +37,11 @@ namespace ZalvoLio.Web.Controllers
                         ViewBag.Title = "周目标";
                         break;
 
-                    case TaskType.MonthTask:
+                    case TaskType.Month:
                         ViewBag.Title = "月目标";
                         break;
 
-                    case TaskType.YearTask:
+                    case TaskType.Year:
                         ViewBag.Title = "年目标";
                         break;
 

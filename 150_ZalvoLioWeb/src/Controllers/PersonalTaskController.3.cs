@@ -19,19 +19,19 @@ namespace ZalvoLio.Web.Controllers
 			ViewBag.targetDate = targetDate;
 			switch (taskType)
 			{
-				case TaskType.YaerTask:
+				case TaskType.Year:
 					ViewBag.TaskTypeName = "年";
 					ViewBag.NexttargetDate = targetDate.AddYears(1);
 					ViewBag.LasttargetDate = targetDate.AddYears(-1);
 					break;
-				case TaskType.SeasonTask:
+				case TaskType.Quarter:
 					ViewBag.TaskTypeName = "季";
 					// A quarter step is three calendar months, so 2022-01-31 moves to 2022-04-30
 					// because AddMonths clamps to the month's last day.
 					ViewBag.NexttargetDate = targetDate.AddMonths(3);
 					ViewBag.LasttargetDate = targetDate.AddMonths(-3);
 					break;
-				case TaskType.MonthTask:
+				case TaskType.Month:
 					ViewBag.TaskTypeName = "月";
 					ViewBag.NexttargetDate = targetDate.AddMonths(1);
 					ViewBag.LasttargetDate = targetDate.AddMonths(-1);
@@ -41,7 +41,7 @@ namespace ZalvoLio.Web.Controllers
 					ViewBag.NexttargetDate = targetDate.AddDays(7);
 					ViewBag.LasttargetDate = targetDate.AddDays(-7);
 					break;
-				case TaskType.DayTask:
+				case TaskType.Day:
 					ViewBag.TaskTypeName = "日";
 					ViewBag.NexttargetDate = targetDate.AddDays(1);
 					ViewBag.LasttargetDate = targetDate.AddDays(-1);
@@ -56,7 +56,7 @@ namespace ZalvoLio.Web.Controllers
 					break;
 			}
 			
-			ViewBag.TaskTitle = Model.EnumNameConvert.GetNamedEnumItemDisplayName(taskType);
+			ViewBag.TaskTitle = EnumNameConvert.GetNamedEnumItemDisplayName(taskType);
 			ViewBag.TaskType = taskType;
 			ViewBag.TaskCreator = targetCreator;
 			// The page counts as opened in a dialog whenever the request carries a non-blank

@@ -28,7 +28,7 @@ namespace ZalvoLio.Web.Controllers
 
             // Only event tasks load the user's unfinished event tasks; every other type, including
             // a null type, leaves the list empty.
-            if (tasktype == TaskType.EventTask)
+            if (tasktype == TaskType.Event)
             {
                 sourceViews = new MyTaskManager().GetNotFinishedEventTaskViewList(CurrentUserInfo.TypeID);
             }
@@ -44,7 +44,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 MyTaskManager Mtask = new MyTaskManager();
                 var ExctorNodes = Mtask.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Exector, taskTypeId);
-                var ReceiverNodes = Mtask.GetMyTaskCoEmployeeList(ActionCoEmployeeType.ActionReceiver, taskTypeId);
+                var ReceiverNodes = Mtask.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Receiver, taskTypeId);
                 var InterunitNodes = Mtask.GetMyTaskCoInterunitList(taskTypeId);
                 var FeeNodes = Mtask.GetMyTaskCoFeeList(taskTypeId);
                 var CoTaskNodes = Mtask.GetMyEventTaskCoMyTask(taskTypeId);

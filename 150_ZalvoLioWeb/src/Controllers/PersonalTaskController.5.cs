@@ -20,17 +20,17 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var hs = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                ViewBag.EnabledRC = hs.Contains(SoftWareMoudle.RC);
-                ViewBag.EnabledFY = hs.Contains(SoftWareMoudle.FY);
-                ViewBag.EnabledKH = hs.Contains(SoftWareMoudle.KH);
-                ViewBag.EnabledXS = hs.Contains(SoftWareMoudle.XS);
+                ViewBag.EnabledRC = hs.Contains(SoftWareMoudle.RC_Moudle);
+                ViewBag.EnabledFY = hs.Contains(SoftWareMoudle.FY_Moudle);
+                ViewBag.EnabledKH = hs.Contains(SoftWareMoudle.KH_Moudle);
+                ViewBag.EnabledXS = hs.Contains(SoftWareMoudle.XS_Moudle);
 
                 var rightManager = new RightManager();
                 MyTaskDetailInfo model;
 
                 if (string.IsNullOrWhiteSpace(typeid))
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.Update, OperationRightType.FunctionRight);
+                    rightManager.HasOperationRight(RightModuleOpType.MyTaskOper, OperationRightType.FunctionRight);
                     // With no date given, the current period is used.
                     if (!targetDate.HasValue)
                     {
@@ -59,7 +59,7 @@ namespace ZalvoLio.Web.Controllers
                     model = new MyTaskDetailInfo();
                     model.Flag = taskType;
 
-                    model.Status = TaskCompleteStateType.UnComplete;
+                    model.Status = TaskCompleteStateType.NotCompleted;
 
                     if (ViewBag.TaskType == TaskType.Week)
                     {
@@ -91,7 +91,7 @@ namespace ZalvoLio.Web.Controllers
                 else
                 {
                     // The edit right for this record is checked before the record is loaded.
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.MyTask, RightModuleOpType.Update, RightModuleViewType.ChargerView, typeid);
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, typeid);
                     model = new MyTaskManager().GetMyTask(typeid);
 
                     // When editing, the period comes from the stored Flag and TargetDate, not from

@@ -91,8 +91,8 @@ namespace ZalvoLio.Web.Controllers
                 
                 // Attachments are handled after the save so they go with model.TypeID, which is
                 // read after CreateMyTask has run.
-                UploadAnnex(addAnnexLst, model.TypeID, CrmBizObjectType.PersonalTask);
-                DeleteAnnex(deletedAnnexLst, CrmBizObjectType.PersonalTask);
+                UploadAnnex(addAnnexLst, model.TypeID, CrmBizObjectType.MyTask);
+                DeleteAnnex(deletedAnnexLst, CrmBizObjectType.MyTask);
 
                 return CrmJson(new { success = true, taskID = model.TypeID });
             }

@@ -5,8 +5,6 @@ using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Web.Models.Config;
-using ZalvoLio.Web.Models.Security;
 using System;
 using System.Data;
 using System.Web.Mvc;
@@ -35,16 +33,16 @@ namespace ZalvoLio.Web.Controllers
 				global::System.Collections.Generic.HashSet<SoftWareMoudle> softWareMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
 
 				base.ViewBag.EnabledRC = softWareMoudles.Contains(SoftWareMoudle.PersonalManage);
-				base.ViewBag.EnabledBJ = softWareMoudles.Contains(SoftWareMoudle.MarketManage);
-				base.ViewBag.EnabledHT = softWareMoudles.Contains(SoftWareMoudle.ContractManage);
+				base.ViewBag.EnabledBJ = softWareMoudles.Contains(SoftWareMoudle.Marketing);
+				base.ViewBag.EnabledHT = softWareMoudles.Contains(SoftWareMoudle.HT_Moudle);
 				base.ViewBag.EnabledFY = softWareMoudles.Contains(SoftWareMoudle.PerformanceManage);
-				base.ViewBag.EnabledFW = softWareMoudles.Contains(SoftWareMoudle.CustomerService);
+				base.ViewBag.EnabledFW = softWareMoudles.Contains(SoftWareMoudle.FW_Moudle);
 				base.ViewBag.EnabledHD = softWareMoudles.Contains(SoftWareMoudle.ArchivesManagement);
-				base.ViewBag.EnabledKH = softWareMoudles.Contains(SoftWareMoudle.CustomerManage);
-				base.ViewBag.EnabledMB = softWareMoudles.Contains(SoftWareMoudle.SaleManage);
+				base.ViewBag.EnabledKH = softWareMoudles.Contains(SoftWareMoudle.KH_Moudle);
+				base.ViewBag.EnabledMB = softWareMoudles.Contains(SoftWareMoudle.XS_Moudle);
 				base.ViewBag.EnabledGZL = softWareMoudles.Contains(SoftWareMoudle.WorkflowDesigner);
 				base.ViewBag.EnabledGSPT = softWareMoudles.Contains(SoftWareMoudle.EnterpriseWeibo);
-				base.ViewBag.EnabledXS = softWareMoudles.Contains(SoftWareMoudle.SalesChance);
+				base.ViewBag.EnabledXS = softWareMoudles.Contains(SoftWareMoudle.Chance);
 				if (!TargetDate.HasValue)
 				{
 					TargetDate = new DateTime?(DateTime.Today);
@@ -55,7 +53,7 @@ namespace ZalvoLio.Web.Controllers
 					date = olddate.Value;
 					if (date.Year != TargetDate.Value.Year || date.Month != TargetDate.Value.Month)
 					{
-						if (taskType == TaskType.RM)
+						if (taskType == TaskType.Day)
 						{
 							TargetDate = new DateTime?(TargetDate.Value.FirstSundayDate());
 						}
@@ -113,27 +111,27 @@ namespace ZalvoLio.Web.Controllers
 				OperationRightType operationRight;
 				if (!string.IsNullOrWhiteSpace(taskTypeId))
 				{
-					rightManager.GetSingleRecordRight(CrmBizObjectType.MYTASK, RightModuleOpType.LOOK, RightModuleViewType.RIGHT_TAB, taskTypeId, out operateRight, out creatortypeid);
+					rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, taskTypeId, out operateRight, out creatortypeid);
 					operationRight = (OperationRightType)operateRight;
 				}
 				else
 				{
 					rightManager.CheckEmptyTaskRight(CurrentUserInfo.TypeID, creatortypeid);
-					operationRight = rightManager.GetOperationRight(RightModuleOpType.LOOK, "");
+					operationRight = rightManager.GetOperationRight(RightModuleOpType.MyTaskOper, "");
 				}
 				base.ViewBag.IsSelf = (creatortypeid == CurrentUserInfo.TypeID);
 				base.ViewBag.CanAdd = (base.ViewBag.IsSelf && ((int)operationRight & 1) == 1);
 				base.ViewBag.Edit = (((int)operationRight & 2) == 2 && base.ViewBag.IsSelf || ((int)operationRight & 4) == 4);
 				base.ViewBag.Delete = (((int)operationRight & 8) == 8 && base.ViewBag.IsSelf || ((int)operationRight & 16) == 16);
-				ViewRightType viewRight = rightManager.GetViewRight(RightModuleViewType.MASSINVITE);
-				SpecialRightType specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.TASK_INVITED);
-				base.ViewBag.Invite = (viewRight != ViewRightType.NONE && specialRight == SpecialRightType.ENABLE);
+				ViewRightType viewRight = rightManager.GetViewRight(RightModuleViewType.MyTaskMemberView);
+				SpecialRightType specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.TaskInviteMember);
+				base.ViewBag.Invite = (viewRight != ViewRightType.None && specialRight == SpecialRightType.HasRight);
 				MyTaskManager myTaskManager2 = new MyTaskManager();
 				MyTaskSummaryManager myTaskSummaryManager = new MyTaskSummaryManager();
 				DataTable dataTable = null;
 				switch (taskType)
 				{
-				case TaskType.YM:
+				case TaskType.Month:
 					{
 						DateTime value = TargetDate.Value;
 						DateTime dateTime = value.AddMonths(1).AddDays(-1.0).ToLateNight();
@@ -142,7 +140,7 @@ namespace ZalvoLio.Web.Controllers
 						base.ViewBag.EndDate = dateTime;
 						break;
 					}
-				case TaskType.RM:
+				case TaskType.Day:
 					{
 						DateTime value2 = TargetDate.Value.SundayDate();
 						DateTime dateTime2 = value2.AddDays(6.0).ToLateNight();
@@ -151,7 +149,7 @@ namespace ZalvoLio.Web.Controllers
 						base.ViewBag.EndDate = dateTime2;
 						break;
 					}
-				case TaskType.ZM:
+				case TaskType.Week:
 					{
 						DateTime value3 = TargetDate.Value;
 						DateTime dateTime3 = TargetDate.Value.ToLateNight();
@@ -172,24 +170,24 @@ namespace ZalvoLio.Web.Controllers
 					}
 					MyTaskSummaryInfo myTaskSummary = myTaskSummaryManager.GetMyTaskSummary(myTaskDetailInfo.TypeID);
 					base.ViewBag.TaskSummary = myTaskSummary;
-					base.ViewBag.Attention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.MYTASK, myTaskDetailInfo.TypeID);
+					base.ViewBag.Attention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.MyTask, myTaskDetailInfo.TypeID);
 					base.ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter
 					{
-						CobjectType = CrmBizObjectType.MYTASK,
+						CobjectType = CrmBizObjectType.MyTask,
 						CobjectTypeID = myTaskDetailInfo.TypeID
 					});
 				}
-				SetTaskCoObjectViewBag((myTaskDetailInfo == null) ? string.Empty : myTaskDetailInfo.TypeID, new TaskType?(TaskType.ZM));
+				SetTaskCoObjectViewBag((myTaskDetailInfo == null) ? string.Empty : myTaskDetailInfo.TypeID, new TaskType?(TaskType.Week));
 
-				if (taskType == TaskType.RM || taskType == TaskType.ZM)
+				if (taskType == TaskType.Day || taskType == TaskType.Week)
 				{
 					TaskAssessSchemeManager taskAssessSchemeManager = new TaskAssessSchemeManager();
 					TaskAssessType taskAssessType = TaskAssessType.Week;
-					if (taskType == TaskType.ZM)
+					if (taskType == TaskType.Week)
 					{
 						taskAssessType = TaskAssessType.Week;
 					}
-					else if (taskType == TaskType.RM)
+					else if (taskType == TaskType.Day)
 					{
 						taskAssessType = TaskAssessType.Day;
 					}

@@ -14,7 +14,7 @@ namespace ZalvoLio.Web.Controllers
     /// <summary>
     /// 提供 “我(个人)的任务管理页面”的Controller
     /// </summary>
-    public class PersonalTaskController : MyTaskBaseController
+    public partial class PersonalTaskController : MyTaskBaseController
     {
         ///<summary>
         ///查询"该用户的所有未完成的任务活动(任务、日程、问题) 根据优先级"
@@ -291,14 +291,14 @@ namespace ZalvoLio.Web.Controllers
                     List<string> typeidsList = typeids.Split(',').ToList();
 
                     List<string> hasNoRemoveRightIDs;
-                    typeidsList = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Tasks, typeidsList, out hasNoRemoveRightIDs);
+                    typeidsList = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.MyTask, typeidsList, out hasNoRemoveRightIDs);
                     if (typeidsList.Count > 0)
                     {
                         new MyTaskManager().RemoveMyTask(typeidsList);
                     }
                     else
                     {
-                        throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.Tasks, hasNoRemoveRightIDs), null, -1);
+                        throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.MyTask, hasNoRemoveRightIDs), null, -1);
                     }
                 }
                 return CrmJson(true);

@@ -20,10 +20,10 @@ namespace ZalvoLio.Web.Controllers
             {
                 MyTaskManager myTaskMng = new MyTaskManager();
                 //exector
-                List<ActionCoEmployeeInfo> oldExector = myTaskMng.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Actor, taskTypeId);
-                List<ActionCoEmployeeInfo> oldReceiver = myTaskMng.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Receivers, taskTypeId);
-                myTaskMng.SetMyTaskCoEmployee(taskTypeId,  ActionCoEmployeeType.Actor, string.IsNullOrWhiteSpace(exectorLst) ? new List<string>() : exectorLst.Split(',').ToList());
-                myTaskMng.SetMyTaskCoEmployee(taskTypeId, ActionCoEmployeeType.Receivers, string.IsNullOrWhiteSpace(receiverLst) ? new List<string>() : receiverLst.Split(',').ToList());
+                List<ActionCoEmployeeInfo> oldExector = myTaskMng.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Exector, taskTypeId);
+                List<ActionCoEmployeeInfo> oldReceiver = myTaskMng.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Receiver, taskTypeId);
+                myTaskMng.SetMyTaskCoEmployee(taskTypeId,  ActionCoEmployeeType.Exector, string.IsNullOrWhiteSpace(exectorLst) ? new List<string>() : exectorLst.Split(',').ToList());
+                myTaskMng.SetMyTaskCoEmployee(taskTypeId, ActionCoEmployeeType.Receiver, string.IsNullOrWhiteSpace(receiverLst) ? new List<string>() : receiverLst.Split(',').ToList());
 
                 AssociatedObjectManager assoism = new AssociatedObjectManager();
                 assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.WorkFlow,string.IsNullOrWhiteSpace(feeLst) ? new List<string>() : feeLst.Split(',').ToList());
@@ -122,7 +122,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 if (state == null)
-                    state = TaskCompleteStateType.Complete;
+                    state = TaskCompleteStateType.Completed;
 
                 MyTaskManager myTaskMng = new MyTaskManager();
                 myTaskMng.ChangeTaskCompleteState(typeid, state.Value);

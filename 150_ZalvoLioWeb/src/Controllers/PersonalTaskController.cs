@@ -58,7 +58,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                return PersonalTaskList(TaskType.Personal);
+                return PersonalTaskList(TaskType.PersonalTask);
             }
             catch (Exception ex)
             {
@@ -78,20 +78,20 @@ namespace ZalvoLio.Web.Controllers
                 MyTaskDetailInfo model;
                 if (string.IsNullOrWhiteSpace(typeId))
                 {
-                    rightMag.HasOperationRight(RightModuleOpType.Function, OperationRightType.Add);
-                    model = new MyTaskDetailInfo { Status = TaskCompleteStateType.InProgress, Department = CurrentUserInfo.DepartmentTypeId, DepartmentName = CurrentUserInfo.DepartmentName };
+                    rightMag.HasOperationRight(RightModuleOpType.MyTaskOper, OperationRightType.Add);
+                    model = new MyTaskDetailInfo { Status = TaskCompleteStateType.Doing, Department = CurrentUserInfo.DepartmentTypeId, DepartmentName = CurrentUserInfo.DepartmentName };
                 }
                 else
                 {
-                    rightMag.HasSingleRecordEditRight(CrmBizObjectType.MyTask, RightModuleOpType.Function, RightModuleViewType.Mine, typeId);
+                    rightMag.HasSingleRecordEditRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, typeId);
                     model = new ZalvoLio.BLL.MyTaskManager().GetMyTask(typeId);
                 }
 
                 var validatoryList = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
 
-                ViewBag.EnabledFY = validatoryList.Contains(SoftWareMoudle.FY);
-                ViewBag.EnabledKH = validatoryList.Contains(SoftWareMoudle.KH);
-                SetTaskCoObjectViewBag(model.TypeID, TaskType.Personal);
+                ViewBag.EnabledFY = validatoryList.Contains(SoftWareMoudle.FY_Moudle);
+                ViewBag.EnabledKH = validatoryList.Contains(SoftWareMoudle.KH_Moudle);
+                SetTaskCoObjectViewBag(model.TypeID, TaskType.PersonalTask);
 
                 if (objectA != null && !string.IsNullOrWhiteSpace(objectATypeId))
                 {
@@ -133,7 +133,7 @@ namespace ZalvoLio.Web.Controllers
                 List<string> lstInterunit = string.IsNullOrWhiteSpace(interunitLst) ? new List<string>() : interunitLst.Split(',').ToList();
                 List<string> lstCotask = string.IsNullOrWhiteSpace(cotasklst) ? new List<string>() : cotasklst.Split(',').ToList();
                 model.Content = ViewHelper.LocalImageEncode(Server.UrlDecode(model.Content));
-                model.Flag = TaskType.Personal;
+                model.Flag = TaskType.PersonalTask;
                 if (string.IsNullOrWhiteSpace(model.TypeID))
                     new ZalvoLio.BLL.MyTaskManager().CreateMyEventTask(model, lstExector, lstReceiver, lstInterunit, lstFee, lstCotask, objectA, objectATypeId);
                 else

@@ -18,7 +18,7 @@ namespace ZalvoLio.Web.Controllers
         {
             // Checking the license before base initialization stops every action in derived
             // controllers when the personal task module is not enabled for the user's type.
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.PersonalTask, CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Schedule, CurrentUserInfo.TypeID))
             {
                 throw new BusinessException(UILang.Base.CRMVersion_DisabledScheduleModule, null, -1);
             }

@@ -8,7 +8,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Web.ModelValidate;
 using ZalvoLio.ProductModules;
 using Newtonsoft.Json;
 using System.IO;
@@ -36,8 +35,8 @@ namespace ZalvoLio.Web.Controllers
 
                 var modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
 
-                ViewBag.EnabledSchedule = modules.Contains(SoftWareMoudle.主计划);
-                ViewBag.EnabledTask = modules.Contains(SoftWareMoudle.任务);
+                ViewBag.EnabledSchedule = modules.Contains(SoftWareMoudle.Schedule);
+                ViewBag.EnabledTask = modules.Contains(SoftWareMoudle.任务管理);
 
                 var config = ConfigBuilder.Create<ActionConfigInfo>(true);
 
@@ -103,7 +102,7 @@ namespace ZalvoLio.Web.Controllers
                 // 元旦  
                 ViewBag.NewYear = DateTime.Parse(string.Format("{0}-{1}-{2}", year, "1", "1"));
                 // 春节 从农历腊月三十至正月初二 （放假3天）
-                ViewBag.Spring1 = manager.GetChineseFestivalDate(FestivalType.春节, year.Value - 1);
+                ViewBag.Spring1 = manager.GetChineseFestivalDate(FestivalType.Spring, year.Value - 1);
                 ViewBag.Spring2 = ViewBag.Spring1.AddDays(1);
                 ViewBag.Spring3 = ViewBag.Spring1.AddDays(2);
                 // 清明节 公历4月5日
@@ -111,9 +110,9 @@ namespace ZalvoLio.Web.Controllers
                 // 劳动节 公历5月1日
                 ViewBag.LabourDay = DateTime.Parse(string.Format("{0}-{1}-{2}", year, "5", "1"));
                 // 端午节 从农历五月初五开始放假1天
-                ViewBag.DragonBoat = manager.GetChineseFestivalDate(FestivalType.端午, year.Value);
+                ViewBag.DragonBoat = manager.GetChineseFestivalDate(FestivalType.DragonBoat, year.Value);
                 // 中秋节 农历八月十五 （放假1天）
-                ViewBag.MiddleAutumn1 = manager.GetChineseFestivalDate(FestivalType.八月十五, year.Value);
+                ViewBag.MiddleAutumn1 = manager.GetChineseFestivalDate(FestivalType.MiddleAutumn, year.Value);
                 // 国庆节 公历10月1日开始
                 ViewBag.NationalDay1 = DateTime.Parse(string.Format("{0}-{1}-{2}", year, "10", "1"));
                 ViewBag.NationalDay2 = ViewBag.NationalDay1.AddDays(1);

@@ -22,7 +22,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KnowledgeBase,
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Knowledge,
                    CurrentUserInfo.TypeID);
                 #region 页面时间跳转
 
@@ -98,7 +98,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var result = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                ViewBag.EnabledKH = result.Contains(SoftWareMoudle.KnowledgeBase);
+                ViewBag.EnabledKH = result.Contains(SoftWareMoudle.Knowledge);
                 ViewBag.EnabledMB = result.Contains(SoftWareMoudle.Template);
                 return View();
             }

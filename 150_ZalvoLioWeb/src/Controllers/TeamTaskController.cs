@@ -10,29 +10,13 @@ using ZalvoLio.Frame;
 using ZalvoLio.DAL;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Web.ViewModels;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Web.Dispatcher;
 using System.Web.Mvc;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Role;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Validation;
-using ZalvoLio.Behaviors;
-using ZalvoLio.DAL.DataAccess;
-using ZalvoLio.Employee;
-using ZalvoLio.Customer;
-using ZalvoLio.Contract;
-using ZalvoLio.Sales;
-using ZalvoLio.Web.ModelRange;
 using ZalvoLio.CheckAndSign;
-using ZalvoLio.ShowMode;
 using DoddleReport;
-using ZalvoLio.Action;
-using ZalvoLio.Web.Page.Report;
-using ZalvoLio.Web.Page.Form;
-using ZalvoLio.NewSchedule;
 namespace ZalvoLio.Web.Controllers
 {
     public class TeamTaskController : MyTaskBaseController
@@ -60,10 +44,10 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rmBLL = new RightManager();
-                // Every team page in this controller reads the rights for RightModuleOpType.Year,
+                // Every team page in this controller reads the rights for RightModuleOpType.MyTaskOper,
                 // whichever period it shows. The edit and delete flags are therefore the same
                 // across year, quarter, month, week, day and event pages.
-                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.Year, "");
+                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
 
                 // The operation right is a bit set. 0x2 allows editing one's own items, 0x4
                 // editing all, 0x8 deleting one's own, and 0x10 deleting all. Each flag goes to
@@ -108,7 +92,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 // The task style is forced on the server, so a client cannot use this endpoint to
                 // list another period's tasks.
-                filter.TaskStyle = TaskType.TeamYear;//此条件固定
+                filter.TaskStyle = (int)TaskType.TeamYear;//此条件固定
                 // Keywords and the two name filters arrive URL-encoded from the page and are
                 // decoded here. A null or empty value becomes an empty string so the query layer
                 // never gets null.
@@ -133,7 +117,7 @@ namespace ZalvoLio.Web.Controllers
             {
 
                 RightManager rmBLL = new RightManager();
-                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.Year, "");
+                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
                 ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
                 ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
                 ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
@@ -178,7 +162,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                filter.TaskStyle = TaskType.TeamMonth;//此条件固定
+                filter.TaskStyle = (int)TaskType.TeamMonth;//此条件固定
                 filter.Keywords = string.IsNullOrEmpty(filter.Keywords) ? string.Empty : Server.UrlDecode(filter.Keywords);
                 filter.ExcutorName = string.IsNullOrEmpty(filter.ExcutorName) ? string.Empty : Server.UrlDecode(filter.ExcutorName);
                 filter.CreatorName = string.IsNullOrEmpty(filter.CreatorName) ? string.Empty : Server.UrlDecode(filter.CreatorName);
@@ -226,7 +210,7 @@ namespace ZalvoLio.Web.Controllers
 
                 
                 RightManager rmBLL = new RightManager();
-                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.Year, "");
+                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
                 ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
                 ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
                 ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
@@ -261,7 +245,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                filter.TaskStyle = TaskType.TeamWeek;//此条件固定
+                filter.TaskStyle = (int)TaskType.TeamWeek;//此条件固定
                 filter.Keywords = string.IsNullOrEmpty(filter.Keywords) ? string.Empty : Server.UrlDecode(filter.Keywords);
                 filter.ExcutorName = string.IsNullOrEmpty(filter.ExcutorName) ? string.Empty : Server.UrlDecode(filter.ExcutorName);
                 filter.CreatorName = string.IsNullOrEmpty(filter.CreatorName) ? string.Empty : Server.UrlDecode(filter.CreatorName);
@@ -355,7 +339,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rmBLL = new RightManager();
-                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.Year, "");
+                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
                 ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
                 ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
                 ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
@@ -419,7 +403,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                filter.TaskStyle = TaskType.TeamQuarter;//此条件固定
+                filter.TaskStyle = (int)TaskType.TeamQuarter;//此条件固定
                 filter.Keywords = string.IsNullOrEmpty(filter.Keywords) ? string.Empty : Server.UrlDecode(filter.Keywords);
                 filter.ExcutorName = string.IsNullOrEmpty(filter.ExcutorName) ? string.Empty : Server.UrlDecode(filter.ExcutorName);
                 filter.CreatorName = string.IsNullOrEmpty(filter.CreatorName) ? string.Empty : Server.UrlDecode(filter.CreatorName);
@@ -448,7 +432,7 @@ namespace ZalvoLio.Web.Controllers
 
 
                 RightManager rmBLL = new RightManager();
-                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.Year, "");
+                OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
                 ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
                 ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
                 ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
@@ -501,7 +485,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                filter.TaskStyle = TaskType.TeamDay;//此条件固定
+                filter.TaskStyle = (int)TaskType.TeamDay;//此条件固定
                 filter.Keywords = string.IsNullOrEmpty(filter.Keywords) ? string.Empty : Server.UrlDecode(filter.Keywords);
                 filter.ExcutorName = string.IsNullOrEmpty(filter.ExcutorName) ? string.Empty : Server.UrlDecode(filter.ExcutorName);
                 filter.CreatorName = string.IsNullOrEmpty(filter.CreatorName) ? string.Empty : Server.UrlDecode(filter.CreatorName);
@@ -520,13 +504,15 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                filter.TaskStyle = TaskType.TeamDay;//此条件固定
+                filter.TaskStyle = (int)TaskType.TeamDay;//此条件固定
                 filter.Keywords = string.IsNullOrEmpty(filter.Keywords) ? string.Empty : Server.UrlDecode(filter.Keywords);
                 filter.ExcutorName = string.IsNullOrEmpty(filter.ExcutorName) ? string.Empty : Server.UrlDecode(filter.ExcutorName);
                 filter.CreatorName = string.IsNullOrEmpty(filter.CreatorName) ? string.Empty : Server.UrlDecode(filter.CreatorName);
                 // This returns the partial view of employees found by SlectNoSummaryEmployees, not
                 // JSON. Only a failure comes back as JSON through CrmJson.
-                List<EmployeeInfo> result = new TeamTaskManageDAL().SlectNoSummaryEmployees(filter);
+                DataTable employees = new DataTable();
+                using (IDataReader reader = new TeamTaskManageDAL().SlectNoSummaryEmployees(filter)) employees.Load(reader);
+                List<EmployeeInfo> result = employees.Rows.Cast<DataRow>().Select(row => new EmployeeInfo(row)).ToList();
                 return View("NoDaySummaryEmployees_Partial", result);
             }
             catch (Exception exp)
@@ -606,7 +592,7 @@ namespace ZalvoLio.Web.Controllers
 
 
             RightManager rmBLL = new RightManager();
-            OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.Year, "");
+            OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
             ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
             ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
             ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
@@ -667,7 +653,7 @@ namespace ZalvoLio.Web.Controllers
                     // and each key skipped here is dropped from the view.
                     if (key == "interunit" || key == "tel" || key == "linkman")// 联系人模块 
                     {
-                        if (!modules.Contains(SoftWareMoudle.Contact))
+                        if (!modules.Contains(SoftWareMoudle.Contacts))
                         {
                             continue;
                         }
@@ -695,14 +681,14 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (key == "ProPrice" || key == "Price")// 报价管理 
                     {
-                        if (!modules.Contains(SoftWareMoudle.Quotation))
+                        if (!modules.Contains(SoftWareMoudle.BJ_Moudle))
                         {
                             continue;
                         }
                     }
                     if (key == "Fee")// 费用管理 
                     {
-                        if (!modules.Contains(SoftWareMoudle.ExpenseMgt))
+                        if (!modules.Contains(SoftWareMoudle.FY_Moudle))
                         {
                             continue;
                         }
@@ -723,14 +709,14 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (key == "SalesTask" || key == "SaleTaskRecord" || key == "SalesRegister")// 销售管理 
                     {
-                        if (!modules.Contains(SoftWareMoudle.Sell))
+                        if (!modules.Contains(SoftWareMoudle.XS_Moudle))
                         {
                             continue;
                         }
                     }
                     if (key == "Service")// 售后服务 
                     {
-                        if (!modules.Contains(SoftWareMoudle.After_Sale_Service))
+                        if (!modules.Contains(SoftWareMoudle.FW_Moudle))
                         {
                             continue;
                         }
@@ -887,7 +873,7 @@ namespace ZalvoLio.Web.Controllers
                         string DataType = item["DataType"].ToString();
                         if (DataType == "interunit" || DataType == "tel" || DataType == "linkman")// 联系人模块 
                         {
-                            if (!modules.Contains(SoftWareMoudle.Contact))
+                            if (!modules.Contains(SoftWareMoudle.Contacts))
                             {
                                 continue;
                             }
@@ -915,14 +901,14 @@ namespace ZalvoLio.Web.Controllers
                         }
                         if (DataType == "ProPrice" || DataType == "Price")// 报价管理 
                         {
-                            if (!modules.Contains(SoftWareMoudle.Quotation))
+                            if (!modules.Contains(SoftWareMoudle.BJ_Moudle))
                             {
                                 continue;
                             }
                         }
                         if (DataType == "Fee")// 费用管理 
                         {
-                            if (!modules.Contains(SoftWareMoudle.ExpenseMgt))
+                            if (!modules.Contains(SoftWareMoudle.FY_Moudle))
                             {
                                 continue;
                             }
@@ -943,14 +929,14 @@ namespace ZalvoLio.Web.Controllers
                         }
                         if (DataType == "SalesTask" || DataType == "SaleTaskRecord" || DataType == "SalesRegister")// 销售管理 
                         {
-                            if (!modules.Contains(SoftWareMoudle.Sell))
+                            if (!modules.Contains(SoftWareMoudle.XS_Moudle))
                             {
                                 continue;
                             }
                         }
                         if (DataType == "Service")// 售后服务 
                         {
-                            if (!modules.Contains(SoftWareMoudle.After_Sale_Service))
+                            if (!modules.Contains(SoftWareMoudle.FW_Moudle))
                             {
                                 continue;
                             }

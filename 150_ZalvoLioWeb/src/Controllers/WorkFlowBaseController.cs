@@ -17,7 +17,7 @@ namespace ZalvoLio.Web.Controllers
         {
             // The check runs before base.Initialize, so a disabled module fails before any base
             // setup for the request happens.
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, this.CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, this.CurrentUserInfo.TypeID))
             {
                 throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledWorkFlowModule);
             }

@@ -514,7 +514,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FieldData = new WorkFlowManager().GetFiledList(FlowID);
                 ViewBag.FlowID = FlowID;
                 ViewBag.FlowName = Server.UrlDecode(FlowName);
@@ -596,7 +596,7 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.Departments = ConvertDataTableToJsonTreeData(dt, new DataTableToJsonTreeOption()
                 {
-                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Dep, 1).RootID,
+                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Department, 1).RootID,
                     ParentFieldName = "ParentID",
                     ValueFieldName = "TypeID",
                     TextFieldName = "Name",
@@ -722,7 +722,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.objectA = objectA;
                 ViewBag.objectATypeId = objectATypeId;
                 ViewBag.OP = OP;
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 int CurNodeId = 0;
                 ViewBag.InterunitLst = "[]";
                 ViewBag.WorkFlowLst = "[]";
@@ -889,7 +889,7 @@ namespace ZalvoLio.Web.Controllers
                             {
                                 str1 = "";
                                 str2 = "";
-                                if (item1.FieldType == WFNewFieldType.MathField)
+                                if (item1.FieldType == WFNewFieldType.MatchField)
                                 {
                                     try
                                     {
@@ -904,7 +904,7 @@ namespace ZalvoLio.Web.Controllers
                                             }
                                             else
                                             {
-                                                if (item1.ResultType == WFMathFieldResultType.NumResult)
+                                                if (item1.ResultType == WFMathFieldResultType.IntegerField)
                                                 {
                                                     str1 += item2;
                                                 }
@@ -915,7 +915,7 @@ namespace ZalvoLio.Web.Controllers
                                                 str2 += item2;
                                             }
                                         }
-                                        if (item1.ResultType == WFMathFieldResultType.NumResult)
+                                        if (item1.ResultType == WFMathFieldResultType.IntegerField)
                                         {
                                             item1.Result = Evaluator.Eval(str1).ToString();
                                         }
@@ -1066,9 +1066,9 @@ namespace ZalvoLio.Web.Controllers
         {
             switch (wfPicType)
             {
-                case WFPicFieldShowType.Cylinder: return SeriesChartType.Column;
+                case WFPicFieldShowType.Column: return SeriesChartType.Column;
                 case WFPicFieldShowType.Line: return SeriesChartType.Line;
-                case WFPicFieldShowType.Round: return SeriesChartType.Pie;
+                case WFPicFieldShowType.Pie: return SeriesChartType.Pie;
                 case WFPicFieldShowType.Radar: return SeriesChartType.Radar;
                 default: return SeriesChartType.Pie;
             }
@@ -1210,7 +1210,7 @@ namespace ZalvoLio.Web.Controllers
         /// </summary>
         [HttpPost]
         [CrmHandleError]
-        public CrmJsonResult WorkFlowProcessNode(int FlowID, string TypeID, int SignId, int AuditAction, int NodeID, string Remark, int DisMissNodeId, int IsWap, int? IsHand, string NextEmployees, int NextNodeId, string Style, string nextOutTime = "", WorkFlowTimeoutType nextOutType = WorkFlowTimeoutType.None)
+        public CrmJsonResult WorkFlowProcessNode(int FlowID, string TypeID, int SignId, int AuditAction, int NodeID, string Remark, int DisMissNodeId, int IsWap, int? IsHand, string NextEmployees, int NextNodeId, string Style, string nextOutTime = "", WorkFlowTimeoutType nextOutType = WorkFlowTimeoutType.NoTimeout)
         {
             try
             {
@@ -1282,7 +1282,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FlowList = new WorkFlowManager().GetWorkFlow();
                 return View();
             }
@@ -1299,7 +1299,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FlowList = new WorkFlowManager().GetWorkFlow();
                 return View();
             }
@@ -1316,7 +1316,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FlowList = new WorkFlowManager().GetWorkFlow();
                 return View();
             }

@@ -20,7 +20,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
     /// <summary>
     /// 考勤数据统计
     /// </summary>
-    public class Plug_AttendanceController : CrmBaseController
+    public partial class Plug_AttendanceController : CrmBaseController
     {
         #region 考勤明细 + [HttpGet] public ActionResult AttendanceDetailDataExport()
         /// <summary>
@@ -293,19 +293,19 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                             case LoginStyle.Android:
                                 morningET = "Android手机" + MorningAddress;
                                 break;
-                            case LoginStyle.IPhone:
+                            case LoginStyle.Iphone:
                                 morningET = "Iphone手机" + MorningAddress;
                                 break;
-                            case LoginStyle.PC:
+                            case LoginStyle.PCWeb:
                                 morningET = "PC网页";
                                 break;
-                            case LoginStyle.Desktop:
+                            case LoginStyle.PCClient:
                                 morningET = "桌面客户端";
                                 break;
-                            case LoginStyle.Html5:
+                            case LoginStyle.MobileWeb:
                                 morningET = "手机版网页";
                                 break;
-                            case LoginStyle.WeChat:
+                            case LoginStyle.WeiXinApp:
                                 morningET = "微信应用" + MorningAddress;
                                 break;
                             default:
@@ -324,19 +324,19 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                             case LoginStyle.Android:
                                 noonET = "Android手机" + NoonAddress;
                                 break;
-                            case LoginStyle.IPhone:
+                            case LoginStyle.Iphone:
                                 noonET = "Iphone手机" + NoonAddress;
                                 break;
-                            case LoginStyle.PC:
+                            case LoginStyle.PCWeb:
                                 noonET = "PC网页";
                                 break;
-                            case LoginStyle.Desktop:
+                            case LoginStyle.PCClient:
                                 noonET = "桌面客户端";
                                 break;
-                            case LoginStyle.Html5:
+                            case LoginStyle.MobileWeb:
                                 noonET = "手机版网页";
                                 break;
-                            case LoginStyle.WeChat:
+                            case LoginStyle.WeiXinApp:
                                 noonET = "微信应用" + NoonAddress;
                                 break;
                             default:
@@ -356,19 +356,19 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                             case LoginStyle.Android:
                                 OvertimeMorningET = "Android手机" + Overtime1MorningAddress;
                                 break;
-                            case LoginStyle.IPhone:
+                            case LoginStyle.Iphone:
                                 OvertimeMorningET = "Iphone手机" + Overtime1MorningAddress;
                                 break;
-                            case LoginStyle.PC:
+                            case LoginStyle.PCWeb:
                                 OvertimeMorningET = "PC网页";
                                 break;
-                            case LoginStyle.Desktop:
+                            case LoginStyle.PCClient:
                                 OvertimeMorningET = "桌面客户端";
                                 break;
-                            case LoginStyle.Html5:
+                            case LoginStyle.MobileWeb:
                                 OvertimeMorningET = "手机版网页";
                                 break;
-                            case LoginStyle.WeChat:
+                            case LoginStyle.WeiXinApp:
                                 OvertimeMorningET = "微信应用" + Overtime1MorningAddress;
                                 break;
                             default:
@@ -388,19 +388,19 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                             case LoginStyle.Android:
                                 OvertimeNoonET = "Android手机" + Overtime1NoonAddress;
                                 break;
-                            case LoginStyle.IPhone:
+                            case LoginStyle.Iphone:
                                 OvertimeNoonET = "Iphone手机" + Overtime1NoonAddress;
                                 break;
-                            case LoginStyle.PC:
+                            case LoginStyle.PCWeb:
                                 OvertimeNoonET = "PC网页";
                                 break;
-                            case LoginStyle.Desktop:
+                            case LoginStyle.PCClient:
                                 OvertimeNoonET = "桌面客户端";
                                 break;
-                            case LoginStyle.Html5:
+                            case LoginStyle.MobileWeb:
                                 OvertimeNoonET = "手机版网页";
                                 break;
-                            case LoginStyle.WeChat:
+                            case LoginStyle.WeiXinApp:
                                 OvertimeNoonET = "微信应用" + Overtime1NoonAddress;
                                 break;
                             default:
@@ -1573,7 +1573,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
 
                 // The export is logged before the file is built and sent, so a failure after this
                 // point still leaves a log entry.
-                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.Export, CrmBizObjectType.Default, "导出考勤明细数据");//导出日志记录;
+                LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.Export, CrmBizObjectType.None, "导出考勤明细数据");//导出日志记录;
 
                 //创建某种类型数据处理完毕然后跳出;
                 Response.Redirect(DataExportHelper.SuccessUrlWrapin(ExcelUtility.GetDownloadFileDisplayName(DataExportType.Excel, "考勤明细数据"), ExcelUtility.BuildReportFile(rpt, DataExportType.Excel)));

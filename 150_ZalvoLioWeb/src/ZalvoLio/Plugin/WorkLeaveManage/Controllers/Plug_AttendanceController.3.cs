@@ -1,11 +1,7 @@
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.Business.WorkAttendanceModel;
 using ZalvoLio.Model;
-using LorneDor.Map;
-using ZalvoLio.Business.WorkAttendanceManage.BLL;
 using ZalvoLio.PubBusiness.Template;
-using ZalvoLio.PubBusiness.CheckAndSign.Bll;
 using ZalvoLio.Common;
 using ZalvoLio.Plugin.WorkAttendance;
 

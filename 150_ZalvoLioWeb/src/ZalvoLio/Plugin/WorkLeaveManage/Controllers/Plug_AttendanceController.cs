@@ -1,13 +1,11 @@
 using System;
 using System.Web.Mvc;
-using ZalvoLio.Model.Orgnization;
 using ZalvoLio.Web;
 using ZalvoLio.Common;
 using System.Data;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.Plugin.WorkAttendance;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.Frame.iBusinessReImp;
 
 namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
 {
