@@ -26,6 +26,7 @@ namespace ZalvoLio.Model
                 this.CreatorName = reader.ReadString("CreatorName");
                 this.CreatorTypeID = reader.ReadString("CreatorTypeID");
                 this.Department = reader.ReadString("Department");
+                this.DepartmentName = reader.ReadString("DepartmentName");
                 this.FlowID = reader.ReadInt("FlowID");
                 this.IsDelete = reader.ReadInt("IsDelete") ?? 0;
                 this.IsEdit = reader.ReadInt("IsEdit") ?? 0;
@@ -70,6 +71,8 @@ namespace ZalvoLio.Model
         public string CreatorTypeID { get; set; }
 
         public string Department { get; set; }
+
+        public string DepartmentName { get; set; }
 
         public int? FlowID { get; set; }
 

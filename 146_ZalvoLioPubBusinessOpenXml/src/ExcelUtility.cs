@@ -14,6 +14,7 @@ using ZalvoLio.Common.Resources;
 using System.Text.RegularExpressions;
 using System.Net;
 using DoddleReport.ReportSources;
+using ZalvoLio.Web;
 namespace ZalvoLio.PubBusiness.OpenXml
 {
     /// <summary>

@@ -788,14 +788,14 @@ namespace ZalvoLio.Web.Controllers
                     bll.GetFormIdByCurFlow(flow.TypeID, flow.FlowID.Value, out CurFormId, out CurNodeId, out CurNodeName, out CurNodeType);
                     bll.GetStatusOfInstance(flow.TypeID, flow.FlowID.Value, out IsNodeHandled, out CurNodeStatus, out IsEnd);
                     List<WorkFlowInstanceSteps> l = bll.GetWorkFlowProcessNode(flow.FlowID.Value, flow.TypeID, CurNodeId, 0);
-                    nodeList = l.FindAll(p => p.NodeType != WFNodeType.StartNode);
+                    nodeList = l.FindAll(p => p.NodeType != WorkFlowNodeType.BeginNode);
                 }
                 else
                 {
                     IsEnd = 1;
                     bll.GetWorkFlowProcessInfo(flow.TypeID, CurNodeId, out CanAudit1, out CanReceive1, out Action1, out SignId1, out ReceiveId1);
                     List<WorkFlowInstanceSteps> l = bll.GetWorkFlowProcessNode(flow.FlowID.Value, flow.TypeID, CurNodeId, 1);
-                    nodeList = l.FindAll(p => p.NodeType != WFNodeType.StartNode);
+                    nodeList = l.FindAll(p => p.NodeType != WorkFlowNodeType.BeginNode);
                 }
                 //第三步：找出需要显示的节点 从第二步的Node中已有的表单数据判断有哪些需要显示的节点
                 int[] Relation = new int[nodeList.Count];

@@ -76,7 +76,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                 Int32 recordCount = 0;
                 // recordCount is passed by ref to be filled in by the query and is not read
                 // afterwards. pageIndex and pageSize are passed through unchanged.
-                DataSet ds = new WorkAttendanceManager(CurrentUserInfo).GetAttendanceDetail(period, employee, department, employeeStyle, pageIndex, pageSize, ref recordCount);
+                DataSet ds = new WorkAttendanceManager(CurrentUserInfo).GetAttendanceDetail(period, employee, department, employeeStyle, pageIndex, pageSize, out recordCount);
                 // Lines are collected as comma-joined text first and split back into cells later.
                 // Every cell value must therefore be free of ASCII commas and line breaks.
                 StringWriter writer = new StringWriter();
@@ -1576,7 +1576,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                 LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.Export, CrmBizObjectType.None, "导出考勤明细数据");//导出日志记录;
 
                 //创建某种类型数据处理完毕然后跳出;
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(ExcelUtility.GetDownloadFileDisplayName(DataExportType.Excel, "考勤明细数据"), ExcelUtility.BuildReportFile(rpt, DataExportType.Excel)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(ExcelUtility.GetDownloadFileDisplayName(ZalvoLio.PubBusiness.OpenXml.DataExportType.Excel, "考勤明细数据"), ExcelUtility.BuildReportFile(rpt, ZalvoLio.PubBusiness.OpenXml.DataExportType.Excel)));
 
                 // Reached only if the redirect above does not end the response. The download
                 // itself is delivered through the redirect.
