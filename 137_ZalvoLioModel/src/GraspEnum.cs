@@ -422,6 +422,7 @@ namespace ZalvoLio.Model
         GatherContract = 57,
         PaymentContract = 58,
         ScheduleAndMemoAddInterunit,
+        CarFeeManageList,
     }
 
     /// <summary>
@@ -860,6 +861,7 @@ namespace ZalvoLio.Model
         RoutineOperation,
         TaskInviteMember,
         目标考核模版设置,
+        OABudget,
     }
 
     /// <summary>
@@ -1483,6 +1485,8 @@ namespace ZalvoLio.Model
         Receive = 8388608,
         None = 0,
         FunctionRight = 16777216,
+        SignPerson = 16777216,
+        OperationAllow = 33554432,
     }
 
     /// <summary>
@@ -1498,6 +1502,7 @@ namespace ZalvoLio.Model
         NoAccess = 3,
         NoLimit = 4,
         Allow,
+        Personal,
     }
 
     /// <summary>
@@ -1749,6 +1754,111 @@ namespace ZalvoLio.Model
         修改接口客户标签 = 395,
         // 以下名称供 026 的工作流使用：启用（与 Disable 相对）
         Enable = 396,
+        // 以下名称供 110 的字典管理（EnumManager）使用（日志按成员名存库，在上面的成员之后编号）
+        Insert_Setting_ScheduleStyle = 397,
+        Insert_Setting_ScheduleLevel = 398,
+        Insert_Setting_MyTaskResualt = 399,
+        Insert_Setting_SalesTaskClassification1 = 400,
+        Insert_ServiceManage_ServiceType = 401,
+        Insert_ServiceManage_Type = 402,
+        Insert_ServiceManage_Quality = 403,
+        Insert_ServiceManage_Class1 = 404,
+        Insert_Setting_ServiceProcess1 = 405,
+        Insert_ServiceManage_Urgent = 406,
+        Insert_ServiceManage_Combox1 = 407,
+        Insert_ServiceManage_Combox2 = 408,
+        Insert_Setting_ActionStyle = 409,
+        Insert_Activity_Classification1 = 410,
+        Insert_Activity_Classification2 = 411,
+        Insert_Setting_FeeStyle = 412,
+        Insert_FeeClassfication = 413,
+        Insert_ProvidePrice_Classification = 414,
+        Insert_ProvidePrice_Combox = 415,
+        Insert_ProvidePrice_Combox2 = 416,
+        Insert_Setting_ContractClassfication1 = 417,
+        Insert_Setting_ContractClassfication2 = 418,
+        Insert_Contract_Combox = 419,
+        Insert_Contract_Combox2 = 420,
+        Insert_Setting_DutyTable = 421,
+        Insert_Setting_ViewScope = 422,
+        Update_Setting_ScheduleStyle = 423,
+        Update_Setting_ScheduleLevel = 424,
+        Update_Setting_MyTaskResualt = 425,
+        Update_Setting_SalesTaskClassification1 = 426,
+        Update_ServiceManage_ServiceType = 427,
+        Update_ServiceManage_Type = 428,
+        Update_ServiceManage_Quality = 429,
+        Update_ServiceManage_Class1 = 430,
+        Update_Setting_ServiceProcess1 = 431,
+        Update_ServiceManage_Urgent = 432,
+        Update_ServiceManage_Combox1 = 433,
+        Update_ServiceManage_Combox2 = 434,
+        Update_Setting_ActionStyle = 435,
+        Update_Activity_Classification1 = 436,
+        Update_Activity_Classification2 = 437,
+        Update_Setting_FeeStyle = 438,
+        Update_FeeClassfication = 439,
+        Update_ProvidePrice_Classification = 440,
+        Update_ProvidePrice_Combox = 441,
+        Update_ProvidePrice_Combox2 = 442,
+        Update_Setting_ContractClassfication1 = 443,
+        Update_Setting_ContractClassfication2 = 444,
+        Update_Contract_Combox = 445,
+        Update_Contract_Combox2 = 446,
+        Update_Setting_DutyTable = 447,
+        Update_Setting_ViewScope = 448,
+        Delete_Setting_ScheduleStyle = 449,
+        Delete_Setting_ScheduleLevel = 450,
+        Delete_Setting_MyTaskResualt = 451,
+        Delete_Setting_SalesTaskClassification1 = 452,
+        Delete_ServiceManage_ServiceType = 453,
+        Delete_ServiceManage_Type = 454,
+        Delete_ServiceManage_Quality = 455,
+        Delete_ServiceManage_Class1 = 456,
+        Delete_Setting_ServiceProcess1 = 457,
+        Delete_ServiceManage_Urgent = 458,
+        Delete_ServiceManage_Combox1 = 459,
+        Delete_ServiceManage_Combox2 = 460,
+        Delete_Setting_ActionStyle = 461,
+        Delete_Activity_Classification1 = 462,
+        Delete_Activity_Classification2 = 463,
+        Delete_Setting_FeeStyle = 464,
+        Delete_FeeClassfication = 465,
+        Delete_ProvidePrice_Classification = 466,
+        Delete_ProvidePrice_Combox = 467,
+        Delete_ProvidePrice_Combox2 = 468,
+        Delete_Setting_ContractClassfication1 = 469,
+        Delete_Setting_ContractClassfication2 = 470,
+        Delete_Contract_Combox = 471,
+        Delete_Contract_Combox2 = 472,
+        Delete_Setting_DutyTable = 473,
+        Delete_Setting_ViewScope = 474,
+        Sort_Setting_ScheduleStyle = 475,
+        Sort_Setting_ScheduleLevel = 476,
+        Sort_Setting_MyTaskResualt = 477,
+        Sort_Setting_SalesTaskClassification1 = 478,
+        Sort_ServiceManage_ServiceType = 479,
+        Sort_ServiceManage_Type = 480,
+        Sort_ServiceManage_Quality = 481,
+        Sort_ServiceManage_Class1 = 482,
+        Sort_Setting_ServiceProcess1 = 483,
+        Sort_ServiceManage_Urgent = 484,
+        Sort_ServiceManage_Combox1 = 485,
+        Sort_ServiceManage_Combox2 = 486,
+        Sort_Setting_ActionStyle = 487,
+        Sort_Activity_Classification1 = 488,
+        Sort_Activity_Classification2 = 489,
+        Sort_Setting_FeeStyle = 490,
+        Sort_FeeClassfication = 491,
+        Sort_ProvidePrice_Classification = 492,
+        Sort_ProvidePrice_Combox = 493,
+        Sort_ProvidePrice_Combox2 = 494,
+        Sort_Setting_ContractClassfication1 = 495,
+        Sort_Setting_ContractClassfication2 = 496,
+        Sort_Contract_Combox = 497,
+        Sort_Contract_Combox2 = 498,
+        Sort_Setting_DutyTable = 499,
+        Sort_Setting_ViewScope = 500,
     }
 
     /// <summary>
@@ -1785,6 +1895,7 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         // 059 的登录硬件绑定：未绑定硬件、只凭用户名登录（无终端标志）
 
+        // 以下名称供 094 的登录流程使用：报名中心（下一个未用的二次幂）
         EnrolmentCenter = 512,
     }
 
@@ -2114,6 +2225,8 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         CustomerManager = 5,
         UserManager = 6,
+        CRM,
+        General,
     }
 
     public enum NodeStatusType

@@ -9,6 +9,7 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.ProductModules;
+using ZalvoLio.PubBusiness.Dict;
 using Newtonsoft.Json;
 using System.IO;
 using System.Data;
@@ -148,7 +149,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     ViewBag.Action = "edit";
                     ViewBag.ID = val.Value;
-                    return View(new EnumManager(EnumType.目标考评结果).GetItem(val.Value.ToString()));
+                    return View(new EnumManager(EnumType.目标考评结果, CurrentUserInfo).GetItem(val.Value.ToString()));
                 }
             }
             catch (Exception ex)
@@ -162,7 +163,7 @@ namespace ZalvoLio.Web.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpPost, CrmHandleError]
-        public ActionResult AssessResultOperation(EnumItemInfo item)
+        public ActionResult AssessResultOperation(EnumItemInfo<EnumType> item)
         {
             try
             {
@@ -172,11 +173,11 @@ namespace ZalvoLio.Web.Controllers
 
                 if (string.IsNullOrWhiteSpace(item.ID))
                 {
-                    new EnumManager(EnumType.目标考评结果).Add(item);
+                    new EnumManager(EnumType.目标考评结果, CurrentUserInfo).Add(item);
                 }
                 else
                 {
-                    new EnumManager(EnumType.目标考评结果).Edit(item);
+                    new EnumManager(EnumType.目标考评结果, CurrentUserInfo).Edit(item);
                 }
 
                 return CrmJson("OK");
