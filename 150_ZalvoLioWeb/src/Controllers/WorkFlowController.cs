@@ -514,7 +514,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FieldData = new WorkFlowManager().GetFiledList(FlowID);
                 ViewBag.FlowID = FlowID;
                 ViewBag.FlowName = Server.UrlDecode(FlowName);
@@ -596,7 +596,7 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.Departments = ConvertDataTableToJsonTreeData(dt, new DataTableToJsonTreeOption()
                 {
-                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Dep, 1).RootID,
+                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Department, 1).RootID,
                     ParentFieldName = "ParentID",
                     ValueFieldName = "TypeID",
                     TextFieldName = "Name",
@@ -722,7 +722,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.objectA = objectA;
                 ViewBag.objectATypeId = objectATypeId;
                 ViewBag.OP = OP;
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 int CurNodeId = 0;
                 ViewBag.InterunitLst = "[]";
                 ViewBag.WorkFlowLst = "[]";
@@ -788,14 +788,14 @@ namespace ZalvoLio.Web.Controllers
                     bll.GetFormIdByCurFlow(flow.TypeID, flow.FlowID.Value, out CurFormId, out CurNodeId, out CurNodeName, out CurNodeType);
                     bll.GetStatusOfInstance(flow.TypeID, flow.FlowID.Value, out IsNodeHandled, out CurNodeStatus, out IsEnd);
                     List<WorkFlowInstanceSteps> l = bll.GetWorkFlowProcessNode(flow.FlowID.Value, flow.TypeID, CurNodeId, 0);
-                    nodeList = l.FindAll(p => p.NodeType != WFNodeType.StartNode);
+                    nodeList = l.FindAll(p => p.NodeType != WorkFlowNodeType.BeginNode);
                 }
                 else
                 {
                     IsEnd = 1;
                     bll.GetWorkFlowProcessInfo(flow.TypeID, CurNodeId, out CanAudit1, out CanReceive1, out Action1, out SignId1, out ReceiveId1);
                     List<WorkFlowInstanceSteps> l = bll.GetWorkFlowProcessNode(flow.FlowID.Value, flow.TypeID, CurNodeId, 1);
-                    nodeList = l.FindAll(p => p.NodeType != WFNodeType.StartNode);
+                    nodeList = l.FindAll(p => p.NodeType != WorkFlowNodeType.BeginNode);
                 }
                 //第三步：找出需要显示的节点 从第二步的Node中已有的表单数据判断有哪些需要显示的节点
                 int[] Relation = new int[nodeList.Count];
@@ -889,7 +889,7 @@ namespace ZalvoLio.Web.Controllers
                             {
                                 str1 = "";
                                 str2 = "";
-                                if (item1.FieldType == WFNewFieldType.MathField)
+                                if (item1.FieldType == WFNewFieldType.MatchField)
                                 {
                                     try
                                     {
@@ -904,7 +904,7 @@ namespace ZalvoLio.Web.Controllers
                                             }
                                             else
                                             {
-                                                if (item1.ResultType == WFMathFieldResultType.NumResult)
+                                                if (item1.ResultType == WFMathFieldResultType.IntegerField)
                                                 {
                                                     str1 += item2;
                                                 }
@@ -915,7 +915,7 @@ namespace ZalvoLio.Web.Controllers
                                                 str2 += item2;
                                             }
                                         }
-                                        if (item1.ResultType == WFMathFieldResultType.NumResult)
+                                        if (item1.ResultType == WFMathFieldResultType.IntegerField)
                                         {
                                             item1.Result = Evaluator.Eval(str1).ToString();
                                         }
@@ -1066,9 +1066,9 @@ namespace ZalvoLio.Web.Controllers
         {
             switch (wfPicType)
             {
-                case WFPicFieldShowType.Cylinder: return SeriesChartType.Column;
+                case WFPicFieldShowType.Column: return SeriesChartType.Column;
                 case WFPicFieldShowType.Line: return SeriesChartType.Line;
-                case WFPicFieldShowType.Round: return SeriesChartType.Pie;
+                case WFPicFieldShowType.Pie: return SeriesChartType.Pie;
                 case WFPicFieldShowType.Radar: return SeriesChartType.Radar;
                 default: return SeriesChartType.Pie;
             }
@@ -1210,7 +1210,7 @@ namespace ZalvoLio.Web.Controllers
         /// </summary>
         [HttpPost]
         [CrmHandleError]
-        public CrmJsonResult WorkFlowProcessNode(int FlowID, string TypeID, int SignId, int AuditAction, int NodeID, string Remark, int DisMissNodeId, int IsWap, int? IsHand, string NextEmployees, int NextNodeId, string Style, string nextOutTime = "", WorkFlowTimeoutType nextOutType = WorkFlowTimeoutType.None)
+        public CrmJsonResult WorkFlowProcessNode(int FlowID, string TypeID, int SignId, int AuditAction, int NodeID, string Remark, int DisMissNodeId, int IsWap, int? IsHand, string NextEmployees, int NextNodeId, string Style, string nextOutTime = "", WorkFlowTimeoutType nextOutType = WorkFlowTimeoutType.NoTimeout)
         {
             try
             {
@@ -1282,7 +1282,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FlowList = new WorkFlowManager().GetWorkFlow();
                 return View();
             }
@@ -1299,7 +1299,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FlowList = new WorkFlowManager().GetWorkFlow();
                 return View();
             }
@@ -1316,7 +1316,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.GZL_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.FlowList = new WorkFlowManager().GetWorkFlow();
                 return View();
             }
