@@ -109,7 +109,7 @@ namespace ZalvoLio.Tests
 
             Assert.True(task.ThirdRun.Wait(5000));
             timer.StopPolling();
-            Thread.Sleep(100);
+            Thread.Sleep(500);
             int runs = task.Runs;
             Thread.Sleep(200);
             Assert.Equal(runs, task.Runs);

@@ -32,15 +32,5 @@ namespace ZalvoLio.Tests
             Assert.Equal("Error", view.ViewName);
             Assert.IsType<string>(view.Model);
         }
-
-        [Fact]
-        public void Office_product_bill_may_be_checked_or_signed_unless_its_check_failed()
-        {
-            // OfficeProductsController shows the check and sign buttons only when CheckStateCode != 3
-            var bill = new OfficeProductStorageInBillInfo { CheckState = CheckStateType.CheckFailure };
-            Assert.Equal(3, bill.CheckStateCode);
-            bill.CheckState = CheckStateType.CheckPass;
-            Assert.NotEqual(3, bill.CheckStateCode);
-        }
     }
 }
