@@ -80,12 +80,22 @@ namespace ZalvoLio.Model
             set { _taskRecSMS = value; UpdateConfigDicts("TaskRecSMS", value ? "Yes" : "No"); }
         }
 
+        private bool _taskAssessEnable;
+        /// <summary>
+        /// 启用目标考评（stored like the other Task*Used settings: "1" on, anything else off）
+        /// </summary>
+        public bool TaskAssessEnable
+        {
+            get { return _taskAssessEnable; }
+            set { _taskAssessEnable = value; UpdateConfigDicts("TaskAssessUsed", value ? "1" : "0"); }
+        }
+
         /// <summary>
         /// The config keys of this class.
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS" };
+            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS", "TaskAssessUsed" };
         }
 
         public override void Init(ConcurrentDictionary<string, ConfigItemInfo> config)
@@ -99,6 +109,7 @@ namespace ZalvoLio.Model
                 YearTaskEnable = config.ContainsKey("TaskYUsed") && config["TaskYUsed"].Value == "1";
                 TaskSignSMS = config.ContainsKey("TaskSignSMS") && (config["TaskSignSMS"].Value ?? "").ToLower() == "yes";
                 TaskRecSMS = config.ContainsKey("TaskRecSMS") && (config["TaskRecSMS"].Value ?? "").ToLower() == "yes";
+                TaskAssessEnable = config.ContainsKey("TaskAssessUsed") && config["TaskAssessUsed"].Value == "1";
             }
         }
     }

@@ -119,6 +119,10 @@ namespace ZalvoLio.Model
         ChartRoleTemplet = 118,
         ProductType = 119,
         WfType = 120,
+        Employee,
+        Product,
+        External,
+        ProductPrice,
     }
 
 	public enum UserExperienceFunType

@@ -301,6 +301,8 @@ namespace ZalvoLio.Model
         Flag = 18,
         Fixed = 19,
         Locked = 20,
+        Cancel_Subscription,
+        SetImportant,
     }
 
     /// <summary>
@@ -623,6 +625,11 @@ namespace ZalvoLio.Model
         KnowledgeDocument = 15,
         Other = 16,
         Quote = 17,
+        AppointmentSMS,
+        Fax,
+        SendEmail,
+        TaskSMS,
+        SMS,
     }
 
     public enum CrmBizEmployeeType
@@ -1020,6 +1027,17 @@ namespace ZalvoLio.Model
         CustomerCare,
         SaleOpp,
         DealUpdateLog,
+        Integral,
+        FlowLaunch,
+        ActBudget,
+        Task_Visit_Schedule,
+        Task_Self,
+        ActQuote,
+        Act,
+        ServiceSchedule,
+        SalesPlan,
+        ICLink,
+        SalesOpportunity,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1297,6 +1315,12 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        TelephonyList,
+        Biz,
+        Product,
+        Custom,
+        UsedList,
+        Configurable,
     }
 
     public enum FieldValueFlag

@@ -44,6 +44,9 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        GraspRENMETRA,
+        Jxc,
+        JxcErp,
     }
 
     /// <summary>
@@ -418,6 +421,8 @@ namespace ZalvoLio.Model
         Note = 56,
         GatherContract = 57,
         PaymentContract = 58,
+        Select,
+        View,
     }
 
     /// <summary>
@@ -595,6 +600,24 @@ namespace ZalvoLio.Model
         WorkTrace = 63,
         XchangeApply = 64,
         CustomerManager,
+        TaskAssessProgramView,
+        Sale,
+        Exchange,
+        Activity,
+        TeamTask,
+        Expense,
+        Price,
+        Contract,
+        WorkSummary,
+        CarUse,
+        CarMaintain,
+        OfficeInStrogeBill,
+        OfficeOutStrogeBill,
+        Organiza,
+        Task,
+        Schedule,
+        EmployeeDetail,
+        Commodity,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -851,6 +874,13 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness.Email（144）使用（在上面的成员之后编号）
         PublicEmail = 86,
         SMS,
+        TaskAssessTemplate,
+        RoutineForSchedule,
+        SetTaskAssessPrarmeter,
+        MySaleTarget,
+        AuditResource,
+        EmployeeUseReport,
+        DepartmentCanModify,
     }
 
     /// <summary>
@@ -1467,6 +1497,9 @@ namespace ZalvoLio.Model
         /// 接收
         /// </summary>
         Receive = 8388608,
+        ChangeStyle = 16777216,
+        ViewMine = 33554432,
+        ViewFellow = 67108864,
     }
 
     /// <summary>

@@ -327,6 +327,65 @@ namespace ZalvoLio.Model
             }
         }
 
+
+        // 首页部件的显示状态（WidgetShow）与排序（WidgetOrder），键名即属性名
+        /// <summary>
+        /// 今日日程部件：显示状态 / 排序
+        /// </summary>
+        public String ScheduleWidgetShow { get { return GetWidgetShow("ScheduleWidgetShow"); } set { UpdateConfigDicts("ScheduleWidgetShow", value); } }
+        public Int32 ScheduleWidgetOrder { get { return GetWidgetOrder("ScheduleWidgetOrder"); } set { UpdateConfigDicts("ScheduleWidgetOrder", value.ToString()); } }
+        /// <summary>
+        /// 未完成目标部件：显示状态 / 排序
+        /// </summary>
+        public String TaskWidgetShow { get { return GetWidgetShow("TaskWidgetShow"); } set { UpdateConfigDicts("TaskWidgetShow", value); } }
+        public Int32 TaskWidgetOrder { get { return GetWidgetOrder("TaskWidgetOrder"); } set { UpdateConfigDicts("TaskWidgetOrder", value.ToString()); } }
+        /// <summary>
+        /// 我的检视部件：显示状态 / 排序
+        /// </summary>
+        public String InspectWidgetShow { get { return GetWidgetShow("InspectWidgetShow"); } set { UpdateConfigDicts("InspectWidgetShow", value); } }
+        public Int32 InspectWidgetOrder { get { return GetWidgetOrder("InspectWidgetOrder"); } set { UpdateConfigDicts("InspectWidgetOrder", value.ToString()); } }
+        /// <summary>
+        /// 我的待检视部件：显示状态 / 排序
+        /// </summary>
+        public String InspectedWidgetShow { get { return GetWidgetShow("InspectedWidgetShow"); } set { UpdateConfigDicts("InspectedWidgetShow", value); } }
+        public Int32 InspectedWidgetOrder { get { return GetWidgetOrder("InspectedWidgetOrder"); } set { UpdateConfigDicts("InspectedWidgetOrder", value.ToString()); } }
+        /// <summary>
+        /// 我的关注部件：显示状态 / 排序
+        /// </summary>
+        public String ConcernWidgetShow { get { return GetWidgetShow("ConcernWidgetShow"); } set { UpdateConfigDicts("ConcernWidgetShow", value); } }
+        public Int32 ConcernWidgetOrder { get { return GetWidgetOrder("ConcernWidgetOrder"); } set { UpdateConfigDicts("ConcernWidgetOrder", value.ToString()); } }
+        /// <summary>
+        /// 相关批注部件：显示状态 / 排序
+        /// </summary>
+        public String PostileWidgetShow { get { return GetWidgetShow("PostileWidgetShow"); } set { UpdateConfigDicts("PostileWidgetShow", value); } }
+        public Int32 PostileWidgetOrder { get { return GetWidgetOrder("PostileWidgetOrder"); } set { UpdateConfigDicts("PostileWidgetOrder", value.ToString()); } }
+        /// <summary>
+        /// 生日提醒部件：显示状态 / 排序
+        /// </summary>
+        public String BirthdayWidgetShow { get { return GetWidgetShow("BirthdayWidgetShow"); } set { UpdateConfigDicts("BirthdayWidgetShow", value); } }
+        public Int32 BirthdayWidgetOrder { get { return GetWidgetOrder("BirthdayWidgetOrder"); } set { UpdateConfigDicts("BirthdayWidgetOrder", value.ToString()); } }
+        /// <summary>
+        /// 待办工作部件：显示状态 / 排序
+        /// </summary>
+        public String ToDoWidgetShow { get { return GetWidgetShow("ToDoWidgetShow"); } set { UpdateConfigDicts("ToDoWidgetShow", value); } }
+        public Int32 ToDoWidgetOrder { get { return GetWidgetOrder("ToDoWidgetOrder"); } set { UpdateConfigDicts("ToDoWidgetOrder", value.ToString()); } }
+
+        private String GetWidgetShow(String key)
+        {
+            // A missing key reads as "", like the other string settings.
+            return _config.ContainsKey(key) ? _config[key].Value : "";
+        }
+
+        private Int32 GetWidgetOrder(String key)
+        {
+            Int32 order = 0;
+            // An empty or non-numeric value falls back to 0, the same as a missing key (as TopicMode).
+            if (_config.ContainsKey(key) && Int32.TryParse(_config[key].Value, out order))
+            {
+                return order;
+            }
+            return 0;
+        }
         #endregion
 
         #region 其他设置

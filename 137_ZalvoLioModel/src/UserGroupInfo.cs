@@ -26,6 +26,8 @@ namespace ZalvoLio.Model
                 this.IsDefault = reader.ReadBool("IsDefault") ?? false;
                 this.IsTemplet = reader.ReadBool("IsTemplet") ?? false;
                 this.Name = reader.ReadString("Name");
+                // IsBind comes only from the per-user group query (1 when the group is bound to the user).
+                this.IsBind = reader.ReadBool("IsBind") ?? false;
             }
         }
 
@@ -38,6 +40,8 @@ namespace ZalvoLio.Model
         public bool IsDefault { get; set; }
 
         public bool IsTemplet { get; set; }
+
+        public bool IsBind { get; set; }
 
         public string Name { get; set; }
     }

@@ -51,7 +51,7 @@ namespace ZalvoLio.Web.Controllers
                 Hashtable htModuleSpecialRight = rightMgr.GetAllSpecialRights();//全部模块特殊权限
 
                 //邮件发送权限
-                ViewBag.SendEmail = rightMgr.GetSpecialRight(RightModuleSpecialType.ElecMessageView) == SpecialRightType.YES;
+                ViewBag.SendEmail = rightMgr.GetSpecialRight(RightModuleSpecialType.MailSend) == SpecialRightType.HasRight;
                 //短信发送权限
                 ViewBag.SMS = RightHelper.SmsEnable();
 
@@ -65,8 +65,8 @@ namespace ZalvoLio.Web.Controllers
                     && (bool)htModuleViewRight[RightModuleViewType.ScheduleView.ToString()];
                 ViewBag.TaskAdd = teamtask || isAdmin;
 
-                bool customer = htModuleViewRight.ContainsKey(RightModuleViewType.Interunit.ToString())
-                    && (bool)htModuleViewRight[RightModuleViewType.Interunit.ToString()];
+                bool customer = htModuleViewRight.ContainsKey(RightModuleViewType.InterUnit.ToString())
+                    && (bool)htModuleViewRight[RightModuleViewType.InterUnit.ToString()];
                 ViewBag.CustomerAdd = customer || isAdmin;
 
                 bool worksum = htModuleViewRight.ContainsKey(RightModuleViewType.WorkSummary.ToString()) && (bool)htModuleViewRight[RightModuleViewType.WorkSummary.ToString()];
@@ -153,7 +153,7 @@ namespace ZalvoLio.Web.Controllers
                             .Append("{ text: '个人目标行动', items: [");
                         if (taskcfg.YearTaskEnable)
                         {
-                            sbJSArray.Append("{ text: '年目标', tabText:'个人年目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)ActionTaskType.Year + "'}");
+                            sbJSArray.Append("{ text: '年目标', tabText:'个人年目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)TaskType.Year + "'}");
                         }
                         if (taskcfg.QuarterTaskEnable)
                         {
@@ -161,7 +161,7 @@ namespace ZalvoLio.Web.Controllers
                             {
                                 sbJSArray.Append(",");
                             }
-                            sbJSArray.Append("{ text: '季目标', tabText:'个人季目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)ActionTaskType.Quarter + "'}");
+                            sbJSArray.Append("{ text: '季目标', tabText:'个人季目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)TaskType.Quarter + "'}");
                         }
                         if (taskcfg.MonthTaskEnable)
                         {
@@ -169,15 +169,15 @@ namespace ZalvoLio.Web.Controllers
                             {
                                 sbJSArray.Append(",");
                             }
-                            sbJSArray.Append("{ text: '月目标', tabText:'个人月目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)ActionTaskType.Month + "'}");
+                            sbJSArray.Append("{ text: '月目标', tabText:'个人月目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)TaskType.Month + "'}");
                         }
                         if (taskcfg.YearTaskEnable || taskcfg.QuarterTaskEnable || taskcfg.MonthTaskEnable)
                         {
                             sbJSArray.Append(",");
                         }
                         sbJSArray.Append(@"
-                        { text: '周目标', tabText:'个人周目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)ActionTaskType.Week + @"'},
-                        { text: '日目标', tabText:'个人日目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)ActionTaskType.Day + @"'}
+                        { text: '周目标', tabText:'个人周目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)TaskType.Week + @"'},
+                        { text: '日目标', tabText:'个人日目标', url: '~/ActionManage/Personal/TaskViewer/?taskType=" + (int)TaskType.Day + @"'}
                         ");
                         if (taskcfg.EventTaskEnable)
                         {
@@ -325,7 +325,7 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 //****************客户管理*********************************************************************
-                bool customerLinkManView = htModuleViewRight.ContainsKey(RightModuleViewType.LinkMan.ToString()) && (bool)htModuleViewRight[RightModuleViewType.LinkMan.ToString()];
+                bool customerLinkManView = htModuleViewRight.ContainsKey(RightModuleViewType.LINKMAN.ToString()) && (bool)htModuleViewRight[RightModuleViewType.LINKMAN.ToString()];
                 OperationRightType opRightType = rightMgr.GetOperationRight(RightModuleOpType.Interunit, "");
                 NameValueCollection parms = new NameValueCollection();
                 BitVector32 opRights = new BitVector32((int)opRightType);
@@ -357,30 +357,30 @@ namespace ZalvoLio.Web.Controllers
 
                             #region 获取页面上的客户功能菜单（包括批量操作和其他操作）
                             parms.Clear();
-                            if (opRights[(int)OperationRightType.Modify] || opRights[(int)OperationRightType.ChangeStyle])
+                            if (opRights[(int)OperationRightType.EditAll] || opRights[(int)OperationRightType.ChangeStyle])
                             {
                                 parms.Add("更改主分类", "~/CustomerManage/BatchChangeStyleIndex/");
                             }
 
-                            if (opRights[(int)OperationRightType.Check])
+                            if (opRights[(int)OperationRightType.Audit])
                             {
                                 parms.Add("客户审批", "~/CustomerManage/CustomerCheckingList/");
                             }
-                            if (opRights[(int)OperationRightType.Transfer])
+                            if (opRights[(int)OperationRightType.ChangeOwner])
                             {
                                 parms.Add("客户移交", "~/CustomerManage/CustomerTransferList/");
                             }
-                            if (opRights[(int)OperationRightType.Insert])
+                            if (opRights[(int)OperationRightType.Add])
                             {
                                 parms.Add("批量录入", "~/CustomerManage/BatchAdd/");
                             }
-                            if (opRights[(int)OperationRightType.Merge])
+                            if (opRights[(int)OperationRightType.InterunitMerge])
                             {
                                 parms.Add("客户合并", "~/CustomerManage/InterunitMargeIndex/");
                             }
                             if (opRights[(int)OperationRightType.Import])
                             {
-                                parms.Add("客户导入", "~/SystemManage/OnlineImportIndex/?type=" + (int)TableType.Customer);
+                                parms.Add("客户导入", "~/SystemManage/OnlineImportIndex/?type=" + (int)CrmBizObjectType.Customer);
                             }
                             if (opRights[(int)OperationRightType.Export])
                             {
@@ -391,7 +391,7 @@ namespace ZalvoLio.Web.Controllers
                                 parms.Add("客户共享", "~/CustomerManage/InterunitShareIndex/");
                             }
                             bool smsActionEnabled = isAdmin
-                                                 || (htModuleSpecialRight.ContainsKey(RightModuleSpecialType.ElecMessageView.ToString()) && (bool)htModuleSpecialRight[RightModuleSpecialType.ElecMessageView.ToString()]);
+                                                 || (htModuleSpecialRight.ContainsKey(RightModuleSpecialType.MailSend.ToString()) && (bool)htModuleSpecialRight[RightModuleSpecialType.MailSend.ToString()]);
                             if (parms.Count > 0 || smsActionEnabled)
                             {
                                 sbJSArray.Append(@"{text:'客户操作',items:[");
@@ -507,7 +507,7 @@ namespace ZalvoLio.Web.Controllers
                                 }
                             }
                             if (isAdmin ||
-                                (htModuleSpecialRight.ContainsKey(RightModuleSpecialType.ElecMessageView.ToString()) && (bool)htModuleSpecialRight[RightModuleSpecialType.ElecMessageView.ToString()]))
+                                (htModuleSpecialRight.ContainsKey(RightModuleSpecialType.MailSend.ToString()) && (bool)htModuleSpecialRight[RightModuleSpecialType.MailSend.ToString()]))
                             {
                                 sbJSArray.Append(",{text:'邮件群发',url:'~/CustomerManage/LinkManList/?viewType=GroupEmail',tabText:'联系人邮件群发'}");
                             }
@@ -520,7 +520,7 @@ namespace ZalvoLio.Web.Controllers
                 //****************销售管理*********************************************************************
                 bool saleTaskView = htModuleViewRight.ContainsKey(RightModuleViewType.Sale.ToString()) && (bool)htModuleViewRight[RightModuleViewType.Sale.ToString()];
                 bool saleLogView = htModuleViewRight.ContainsKey(RightModuleViewType.Exchange.ToString()) && (bool)htModuleViewRight[RightModuleViewType.Exchange.ToString()];
-                opRightType = rightMgr.GetOperationRight(RightModuleOpType.SaleTask, "");
+                opRightType = rightMgr.GetOperationRight(RightModuleOpType.SALETASK, "");
                 opRights = new BitVector32((int)opRightType);
                 if (sales)//销售管理
                 {
@@ -540,7 +540,7 @@ namespace ZalvoLio.Web.Controllers
                             sbJSArray.Append(@"
                         { text: '销售跟单', url: '~/SaleManage/SalesTaskList/' },
                         { text: '超期跟单', url: '~/SaleManage/SalesTaskExceedList/' }");
-                            if (opRights[(int)OperationRightType.Transfer])
+                            if (opRights[(int)OperationRightType.ChangeOwner])
                             {
                                 sbJSArray.Append(@",
                         { text: '跟单移交', url: '~/SaleManage/SalesTaskTransferList/' }");
@@ -757,11 +757,11 @@ namespace ZalvoLio.Web.Controllers
                     bool rightOfAudit = rightMgr.HasOperationRight(RightModuleSpecialType.AuditResource);
                     bool carUse = htModuleViewRight.ContainsKey(RightModuleViewType.CarUse.ToString()) && (bool)htModuleViewRight[RightModuleViewType.CarUse.ToString()];
                     bool carMaintain = htModuleViewRight.ContainsKey(RightModuleViewType.CarMaintain.ToString()) && (bool)htModuleViewRight[RightModuleViewType.CarMaintain.ToString()];
-                    bool carFee = rightMgr.GetSpecialRight(RightModuleSpecialType.CarFeeReport) == SpecialRightType.YES;
+                    bool carFee = rightMgr.GetSpecialRight(RightModuleSpecialType.CarFeeView) == SpecialRightType.HasRight;
                     bool officeInStrogeBill = htModuleViewRight.ContainsKey(RightModuleViewType.OfficeInStrogeBill.ToString()) && (bool)htModuleViewRight[RightModuleViewType.OfficeInStrogeBill.ToString()];
                     bool officeOutStrogeBill = htModuleViewRight.ContainsKey(RightModuleViewType.OfficeOutStrogeBill.ToString()) && (bool)htModuleViewRight[RightModuleViewType.OfficeOutStrogeBill.ToString()];
-                    bool officeProdectReport = rightMgr.GetSpecialRight(RightModuleSpecialType.OfficeProductReport) == SpecialRightType.YES;
-                    bool employProdectReport = rightMgr.GetSpecialRight(RightModuleSpecialType.EmployeeUseReport) == SpecialRightType.YES;
+                    bool officeProdectReport = rightMgr.GetSpecialRight(RightModuleSpecialType.OfficeProductReport) == SpecialRightType.HasRight;
+                    bool employProdectReport = rightMgr.GetSpecialRight(RightModuleSpecialType.EmployeeUseReport) == SpecialRightType.HasRight;
                     menuItems.Add("资源管理");
                     if (sbJSArray.Length > 0)
                     {

@@ -5,10 +5,6 @@ namespace ZalvoLio.Web.Controllers
     using ZalvoLio.Frame.Configuration;
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Model;
-    using ZalvoLio.Model.BaseInfo;
-    using ZalvoLio.OA.Bbs;
-    using ZalvoLio.OA.HumanRes;
-    using ZalvoLio.OA.Personal;
     using ZalvoLio.ProductModules;
     using ZalvoLio.Common.Resources;
     using ZalvoLio.Common.Util;

@@ -1,4 +1,3 @@
-using ZalvoLio.Model.Query;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Specialized;
@@ -12,7 +11,6 @@ using ZalvoLio.Model;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Model.SysInitExtend;
 
 namespace ZalvoLio.Web.Controllers
 {

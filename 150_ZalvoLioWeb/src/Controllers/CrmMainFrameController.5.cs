@@ -1,13 +1,11 @@
 using System.Web.Mvc;
 using ZalvoLio.BLL;
-using ZalvoLio.Web.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
 using ZalvoLio.ProductModules;
 using System.Web;
-using ZalvoLio.ProductModules.DownloadWizard;
 
 namespace ZalvoLio.Web.Controllers
 {

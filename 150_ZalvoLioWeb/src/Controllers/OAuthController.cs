@@ -65,7 +65,7 @@ namespace ZalvoLio.Web.Controllers
 
                 string clientIP = UserHelper.GetClientIP();
 
-                LoginUserInfo loginInfo = UserLoginProcess.WeiXinUserLogin(new LoginModel() { AccountName = result.UserId }, LoginStyle.WeiXin, clientIP);
+                LoginUserInfo loginInfo = UserLoginProcess.WeiXinUserLogin(new LoginModel() { AccountName = result.UserId }, LoginStyle.WeiXinApp, clientIP);
 
                 Session["CRM_USERINFO"] = loginInfo.CacheKey;
 

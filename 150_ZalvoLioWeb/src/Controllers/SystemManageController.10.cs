@@ -7,7 +7,6 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Web.Filters;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -30,7 +29,7 @@ namespace ZalvoLio.Web.Controllers
                     return View("ObjectTemplateSetting", new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                     {
                         CobjectType = CrmBizObjectType.Product,
-                        FieldType = FieldTemplateFieldType.ListPage,
+                        FieldType = FieldTemplateFieldType.List,
                         TemplateId = 1,
                         TemplateUsedType = FieldTemplateUsedType.Product
                     }));
@@ -51,7 +50,7 @@ namespace ZalvoLio.Web.Controllers
                 int _favident = 0;
                 if (favalue == 0)
                 {
-                        _favident = new BasicObjectManagerDAL().InsertFavorite( FavoriteType.Product, productTypeId);
+                        _favident = new BasicObjectManagerDAL().InsertFavorite( FavoriteType.product, productTypeId);
                 }
                 else
                 {
@@ -89,7 +88,7 @@ namespace ZalvoLio.Web.Controllers
                    new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                    {
                        CobjectType = CrmBizObjectType.Product,
-                       FieldType = FieldTemplateFieldType.ListPage,
+                       FieldType = FieldTemplateFieldType.List,
                        TemplateId = 1,
                        TemplateUsedType = FieldTemplateUsedType.Product
                    });
@@ -154,7 +153,7 @@ namespace ZalvoLio.Web.Controllers
             var fieldListFilter = new FieldTemplateListQueryFilter
             {
                 CobjectType = CrmBizObjectType.Employee,
-                FieldType = FieldTemplateFieldType.ListPage,
+                FieldType = FieldTemplateFieldType.List,
                 TemplateId = 1,
                 TemplateUsedType = UsedType
             };
@@ -170,7 +169,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var rightManager = new RightManager();
-                OperationRightType RightValue = rightManager.GetOperationRight(RightModuleOpType.EmployeeOp, "");
+                OperationRightType RightValue = rightManager.GetOperationRight(RightModuleOpType.EmployeeOper, "");
                 ViewBag.Add = ((int)RightValue & (int)OperationRightType.Add) == (int)OperationRightType.Add;
                 ViewBag.Export = ((int)RightValue & (int)OperationRightType.Export) == (int)OperationRightType.Export;
                 ViewBag.ViewDisMission = ((int)RightValue & (int)OperationRightType.ViewMine) == (int)OperationRightType.ViewMine || ((int)RightValue & (int)OperationRightType.ViewFellow) == (int)OperationRightType.ViewFellow;
@@ -179,7 +178,7 @@ namespace ZalvoLio.Web.Controllers
                 DataTable dtDep = new DepartmentManager().GetDepartments(true);
                 ViewBag.First = ConvertDataTableToJsonTreeData(dtDep, new CrmBaseController.DataTableToJsonTreeOption
                 {
-                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.DepartmentTree, 1).RootID,
+                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Department, 1).RootID,
                     ParentFieldName = "ParentID",
                     ValueFieldName = "TypeID",
                     TextFieldName = "Summary",
@@ -189,7 +188,7 @@ namespace ZalvoLio.Web.Controllers
                 var fieldListFilter = new FieldTemplateListQueryFilter
                  {
                      CobjectType = CrmBizObjectType.Employee,
-                     FieldType = FieldTemplateFieldType.ListPage,
+                     FieldType = FieldTemplateFieldType.List,
                      TemplateId = 1,
                      TemplateUsedType = FieldTemplateUsedType.Biz
                  };

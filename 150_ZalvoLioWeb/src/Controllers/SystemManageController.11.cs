@@ -11,7 +11,6 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.Const;
 using DoddleReport;
-using DoddleReport.Writers;
 using System.Web.Routing;
 using ZalvoLio.DAL;
 using ZalvoLio.OA;
@@ -34,16 +33,16 @@ namespace ZalvoLio.Web.Controllers
                 var message = "";
                 bll.GetSingleRecordRight(CrmBizObjectType.Employee, RightModuleOpType.Select, RightModuleViewType.EmployeeDetail,  typeId, out typeId1, out message);
                 var individualCustomerRight = (OperationRightType)typeId1;
-                ViewBag.Edit = (individualCustomerRight & OperationRightType.ManageEdit) == OperationRightType.ManageEdit || ((individualCustomerRight & OperationRightType.Edit) == OperationRightType.Edit && typeId == CurrentUserInfo.TypeID);
-                ViewBag.Inactive = (individualCustomerRight & OperationRightType.ManageEdit) == OperationRightType.ManageEdit && typeId != CurrentUserInfo.TypeID;
-                ViewBag.Delete = (individualCustomerRight & OperationRightType.ManageDelete) == OperationRightType.ManageDelete && typeId != CurrentUserInfo.TypeID;
+                ViewBag.Edit = (individualCustomerRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((individualCustomerRight & OperationRightType.EditAll) == OperationRightType.EditAll && typeId == CurrentUserInfo.TypeID);
+                ViewBag.Inactive = (individualCustomerRight & OperationRightType.EditAll) == OperationRightType.EditAll && typeId != CurrentUserInfo.TypeID;
+                ViewBag.Delete = (individualCustomerRight & OperationRightType.DelAll) == OperationRightType.DelAll && typeId != CurrentUserInfo.TypeID;
                 ViewBag.Export = (individualCustomerRight & OperationRightType.Export) == OperationRightType.Export;
                 ViewBag.Print = (individualCustomerRight & OperationRightType.Print) == OperationRightType.Print;
                 typeId = typeId.ReplaceSqlInjectChar();
                 ViewBag.EmployeePhoto = new AnnexManager().GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.EmployeePhoto, CobjectTypeID = typeId });
                 EmployeeManager employeemanager = new EmployeeManager();
                 EmployeeInfo employeeInfo = employeemanager.GetEmployeeInfoByTypeId(typeId);
-                SetColumnsViewBag(FieldTemplateUsedType.Detail);
+                SetColumnsViewBag(FieldTemplateUsedType.DetailsUiUsed);
                 ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Employee, typeId);
                 ViewBag.IsFavorite = new FavoriteManager().CheckFavoriteExists(FavoriteType.Employee, typeId);
                 return View(employeeInfo);
@@ -73,9 +72,9 @@ namespace ZalvoLio.Web.Controllers
                 FieldTemplateListQueryFilter ft = new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Employee,   
-                    FieldType = FieldTemplateFieldType.Custom,
+                    FieldType = FieldTemplateFieldType.自定义的,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.Detail
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
                 };
                 var defineList = bll.GetFieldList(ft,new List<string>() { "TAG_EMPLOYEE_CREATEDATE", "TAG_EMPLOYEE_MODIFYDATE" });
 
@@ -115,9 +114,9 @@ namespace ZalvoLio.Web.Controllers
                 FieldTemplateListQueryFilter ft = new FieldTemplateListQueryFilter()
                                                       {
                                                           CobjectType = CrmBizObjectType.Employee,
-                                                          FieldType = FieldTemplateFieldType.Custom,
+                                                          FieldType = FieldTemplateFieldType.自定义的,
                                                           TemplateId = 1,
-                                                          TemplateUsedType = FieldTemplateUsedType.List
+                                                          TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                                                       };
                 return View(temname,ccf.GetFieldList(ft, new List<string>() { "阴历", "归属部门","申请入职日期" }));
             }

@@ -75,11 +75,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             { 
-                model.WorkExperience = base.ViewHelper.LocalImageEncode(model.WorkExperience);
-                model.EduExperience = base.ViewHelper.LocalImageEncode(model.EduExperience);
-                model.TranExperience = base.ViewHelper.LocalImageEncode(model.TranExperience);
-                model.FimalExperience = base.ViewHelper.LocalImageEncode(model.FimalExperience);
-                model.InRecordExperience = base.ViewHelper.LocalImageEncode(model.InRecordExperience);
+                model.WorkExperience = ViewHelper.LocalImageEncode(model.WorkExperience);
+                model.EduExperience = ViewHelper.LocalImageEncode(model.EduExperience);
+                model.TranExperience = ViewHelper.LocalImageEncode(model.TranExperience);
+                model.FimalExperience = ViewHelper.LocalImageEncode(model.FimalExperience);
+                model.InRecordExperience = ViewHelper.LocalImageEncode(model.InRecordExperience);
 
                 EmployeeManager employeeManager = new EmployeeManager();
                 employeeManager.Save(model);
@@ -140,7 +140,7 @@ namespace ZalvoLio.Web.Controllers
                 List<ConstDefineCustomSettingInfo> listField = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Employee,
-                    TemplateUsedType = FieldTemplateUsedType.List,
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed,
                 });
 
                 return View(listField);
@@ -361,7 +361,7 @@ namespace ZalvoLio.Web.Controllers
                 List<ConstDefineCustomSettingInfo> columnList = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Employee,
-                    FieldType = FieldTemplateFieldType.CUSTOM,
+                    FieldType = FieldTemplateFieldType.自定义的,
                     TemplateId = 1,
                     TemplateUsedType = FieldTemplateUsedType.Export
                 });

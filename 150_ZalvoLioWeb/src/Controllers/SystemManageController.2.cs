@@ -11,6 +11,7 @@ using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using System.IO;
 using ZalvoLio.ProductModules;
+using ZalvoLio.Common.Model;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -196,16 +197,16 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.TemplateId = (int)FieldTemplateUsedType.AddPage;
+                ViewBag.TemplateId = (int)FieldTemplateUsedType.NewOrEditUiUsed;
                 ViewBag.CoObject = CrmBizObjectType.SalesOpportunity;
                 ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Inventory, CurrentUserInfo.TypeID);
                 var filter = new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.SalesOpportunity,
                     
-                    FieldType = FieldTemplateFieldType.Define,
-                    TemplateId = (int)FieldTemplateUsedType.AddPage,
-                    TemplateUsedType = FieldTemplateUsedType.AddPage
+                    FieldType = FieldTemplateFieldType.自定义的,
+                    TemplateId = (int)FieldTemplateUsedType.NewOrEditUiUsed,
+                    TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                 };
                 var model = new TemplateFieldManager().GetFieldList(filter, null, null, null);
                 return View("ObjectTemplateSetting", model);

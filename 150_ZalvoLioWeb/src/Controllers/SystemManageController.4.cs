@@ -9,7 +9,6 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Web.Filters;
 using ZalvoLio.Web.Models;
 
 namespace ZalvoLio.Web.Controllers

@@ -29,7 +29,7 @@ namespace ZalvoLio.Web.Controllers
                 // Each object type fills the left tree from the CRM's own categories and the right
                 // tree from the attached product. The view reads ObjectType, ObjectTypeName,
                 // Title, LeftTreeData and RightTreeData.
-                if (objectType == SynchronType.External)
+                if (objectType == SynchronType.Interunit)
                 {
                     ViewBag.ObjectTypeName = "客户";
                     ViewBag.Title = "客户与" + productLabel + "同步";
@@ -55,48 +55,48 @@ namespace ZalvoLio.Web.Controllers
                     // Each branch pairs a product-specific tree type with the data manager for
                     // that same product. Changing one without the other would query the wrong
                     // product's tables.
-                    if (productType == Model.GraspProductType.Graspy6)
+                    if (productType == Model.GraspProductType.V3)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType._6YearInterunit, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.V3, 1);
                         IERPDataManager erpDataManager = new V3DataManager();
                         GetTreeDataByInterunit(rightTreeInfo, erpDataManager);
                     }
-                    else if (productType == Model.GraspProductType.GraspA8)
+                    else if (productType == Model.GraspProductType.A8)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.A8Interunit, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.A8, 1);
                         IERPDataManager erpDataManager = new A8DataManager();
                         GetTreeDataByInterunit(rightTreeInfo, erpDataManager);
                     }
                     else if (productType == Model.GraspProductType.GraspRENMETRA)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.RenmetraInterunit, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.RENMETRA, 1);
                         IERPDataManager erpDataManager = new RENMETRADataManager();
                         GetTreeDataByInterunit(rightTreeInfo, erpDataManager);
 
                     }
-                    else if (productType == Model.GraspProductType.Grasp3Nsoft)
+                    else if (productType == Model.GraspProductType.GM)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType._3NsoftInterunit, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.GM, 1);
                         IERPDataManager erpDataManager = new GMDataManager();
                         GetTreeDataByInterunit(rightTreeInfo, erpDataManager);
 
                     }
-                    else if (productType == Model.GraspProductType.GraspK3)
+                    else if (productType == Model.GraspProductType.K3)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.K3Interunit, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.K3, 1);
                         IERPDataManager erpDataManager = new K3DataManager();
                         GetTreeDataByInterunit(rightTreeInfo, erpDataManager);
 
                     }
-                    else if (productType == Model.GraspProductType.CN3)
+                    else if (productType == Model.GraspProductType.HH)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.CN3Interunit, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.HH, 1);
                         IERPDataManager erpDataManager = new HHDataManager();
                         GetTreeDataByInterunit(rightTreeInfo, erpDataManager);
 
                     }
                 }
-                else if (objectType == SynchronType.Product)
+                else if (objectType == SynchronType.Commodity)
                 {
                     ViewBag.ObjectTypeName = "商品";
                     ViewBag.Title = "商品与" + productLabel + "同步";
@@ -118,20 +118,20 @@ namespace ZalvoLio.Web.Controllers
                         }
                    );
                     // Only the Graspy6 and GraspA8 products have a commodity tree here.
-                    if (productType == Model.GraspProductType.Graspy6)
+                    if (productType == Model.GraspProductType.V3)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType._6YearCommodity, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.V3CommodityStyle, 1);
                         IERPDataManager erpDataManager = new V3DataManager();
                         GetTreeDataByCommodity(rightTreeInfo, erpDataManager);
                     }
-                    else if (productType == Model.GraspProductType.GraspA8)
+                    else if (productType == Model.GraspProductType.A8)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.A8Commodity, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.A8CommodityStyle, 1);
                         IERPDataManager erpDataManager = new A8DataManager();
                         GetTreeDataByCommodity(rightTreeInfo, erpDataManager);
                     }
                 }
-                else if (objectType == SynchronType.StaffPosition)
+                else if (objectType == SynchronType.Employee)
                 {
                     ViewBag.ObjectTypeName = "职员";
                     ViewBag.Title = "职员与" + productLabel + "同步";
@@ -139,20 +139,20 @@ namespace ZalvoLio.Web.Controllers
                     // the view valid tree data to render.
                     ViewBag.LeftTreeData = "[]";
                     // Only Graspy6 supplies an employee tree here.
-                    if (productType == Model.GraspProductType.Graspy6)
+                    if (productType == Model.GraspProductType.V3)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType._6YearEmployee, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.V3Employee, 1);
                         IERPDataManager erpDataManager = new V3DataManager();
                         GetTreeDataByEmployee(rightTreeInfo, erpDataManager);
                     }
                 }
-                else if (objectType == SynchronType.Organization)
+                else if (objectType == SynchronType.Department)
                 {
                     ViewBag.ObjectTypeName = "部门";
                     ViewBag.Title = "部门与" + productLabel + "同步";
                     // Departments use the same shared category table as customers, keyed by
-                    // TreeType.Organization.
-                    var leftTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Organization, 1);
+                    // TreeType.Department.
+                    var leftTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Department, 1);
                     var erpMg = new TreeCommonManagerDAL();
                     ViewBag.LeftTreeData = ConvertDataTableToJsonTreeData(erpMg.SelectList(leftTreeInfo, CurrentUserInfo),
                             new DataTableToJsonTreeOption
@@ -169,13 +169,13 @@ namespace ZalvoLio.Web.Controllers
                             }
                     );
                     // Only Graspy6 and GraspA8 supply a department tree here.
-                    if (productType == Model.GraspProductType.Graspy6)
+                    if (productType == Model.GraspProductType.V3)
                     {
-                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType._6YearDepartment, 1);
+                        var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.V3Department, 1);
                         IERPDataManager erpDataManager = new V3DataManager();
                         GetTreeDataByDepartment(rightTreeInfo, erpDataManager);
                     }
-                    else if (productType == Model.GraspProductType.GraspA8)
+                    else if (productType == Model.GraspProductType.A8)
                     {
                         var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.A8Department, 1);
                         IERPDataManager erpDataManager = new A8DataManager();
@@ -198,7 +198,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 // The configuration to remove is named by the enum name in lower case. For
-                // example, SynchronType.Product becomes "product".
+                // example, SynchronType.Commodity becomes "product".
                 new DataSynchrotronConfigManager().Remove(obj.ToString().ToLower());
                 return CrmJson("OK");
             }
@@ -233,11 +233,11 @@ namespace ZalvoLio.Web.Controllers
             {
                 // Only customers and products can queue a single job. Any other object type does
                 // nothing and still answers "OK".
-                if (objectType == SynchronType.External)
+                if (objectType == SynchronType.Interunit)
                 {
                     new DataSynchrotronConfigManager().AddSingleInterunit(typeId);
                 }
-                else if (objectType == SynchronType.Product)
+                else if (objectType == SynchronType.Commodity)
                 {
                     new DataSynchrotronConfigManager().AddSingleProduct(typeId);
                 }

@@ -1,22 +1,17 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.Models;
 using ZalvoLio.Model;
 using ZalvoLio.Frame;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.BLL;
-using ZalvoLio.Frame.Authentication;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Web.Models;
-using ZalvoLio.BLL.Log;
-using ZalvoLio.Web.Utility;
 using System.Resources;
 
 using DoddleReport;
-using DoddleReport.Web;
 using ZalvoLio.Common.Resources;
 using System.Web.Configuration;
 using DoddleReport.OpenXml;
@@ -25,7 +20,6 @@ using System.Data.SqlClient;
 using System.Transactions;
 using ZalvoLio.ProductModules;
 using System.Security.Cryptography;
-using ZalvoLio.BLL.OA;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -56,32 +50,32 @@ namespace ZalvoLio.Web.Controllers
         private string GetProductName(GraspProductType obj)
         {
 
-            if (obj == GraspProductType.GJPA8)
+            if (obj == GraspProductType.A8)
             {
                 return "管家婆分销A8";
             }
             else
-                if (obj == GraspProductType.GJPV3)
+                if (obj == GraspProductType.V3)
                 {
                     return "管家婆分销V3";
                 }
                 else
-                    if (obj == GraspProductType.GJPCM)
+                    if (obj == GraspProductType.CM)
                     {
                         return "财贸双全";
                     }
                     else
-                        if (obj == GraspProductType.GJPHH)
+                        if (obj == GraspProductType.HH)
                         {
                             return "辉煌版";
                         }
                         else
-                            if (obj == GraspProductType.GJPGM)
+                            if (obj == GraspProductType.GM)
                             {
                                 return "工贸版";
                             }
                             else
-                                if (obj == GraspProductType.GJPK3)
+                                if (obj == GraspProductType.K3)
                                 {
                                     return "金蝶K3";
                                 }

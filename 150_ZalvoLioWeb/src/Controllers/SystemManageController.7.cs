@@ -8,15 +8,12 @@ using System.IO;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.BLL;
-using ZalvoLio.BLL.Data.Sync.Sugar.Interunit;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
 using Newtonsoft.Json;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.DAL;
-using ZalvoLio.BLL.Data.Sync.Sugar;
-using ZalvoLio.Frame.Logging;
 using Newtonsoft.Json.Linq;
 
 

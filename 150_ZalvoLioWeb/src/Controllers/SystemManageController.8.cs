@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
+using ZalvoLio.Common.Model;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -336,11 +337,11 @@ namespace ZalvoLio.Web.Controllers
                 ipmodel.EndIP = vwmodel.EndIP;
                 // The integer forms of the start and end IP are copied from the posted model as
                 // they are, not computed from the address strings here.
-                ipmodel.EndIPINT = vwmodel.EndIPINT;
+                ipmodel.EndIPINT = (uint)vwmodel.EndIPINT.GetValueOrDefault();
                 ipmodel.ID = vwmodel.ID;
                 ipmodel.Local = vwmodel.Local;
                 ipmodel.StartIP = vwmodel.StartIP;
-                ipmodel.StartIPINT = vwmodel.StartIPINT;
+                ipmodel.StartIPINT = (uint)vwmodel.StartIPINT.GetValueOrDefault();
                 ipm.Save(ipmodel);
                 return CrmJson("OK");
             }
@@ -512,7 +513,7 @@ namespace ZalvoLio.Web.Controllers
                 var ftm = new TemplateFieldManager();
                 // Field names and list columns both come from template 1 for product objects. The
                 // columns are limited to plain fields used in the list view.
-                ViewBag.FiledNameDicts = ftm.GetFieldNameDicts(new FieldTemplateListQueryFilter
+                ViewBag.FiledNameDicts = ftm.GetFieldNameDicts(new FieldTemplateFilterBase
                 {
                     CobjectType = CrmBizObjectType.Product,
                     TemplateId = 1

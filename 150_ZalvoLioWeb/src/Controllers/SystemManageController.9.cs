@@ -18,7 +18,7 @@ namespace ZalvoLio.Web.Controllers
     ///<summary>
     ///  系统管理
     ///</summary>
-    public class SystemManageController : CrmBaseController
+    public partial class SystemManageController : CrmBaseController
     {
         #region 产品管理
 
@@ -42,19 +42,19 @@ namespace ZalvoLio.Web.Controllers
                 // && binds tighter than ||, so a full IsSingleRecordEdit bit grants edit on its
                 // own, while the EditSelf bit grants it only when the record's right object equals
                 // the current user's TypeID.
-                this.ViewBag.Edit = (OperationRightType.IsSingleRecordEdit & rightValue) == OperationRightType.IsSingleRecordEdit || (OperationRightType.IsSingleRecordEditSelf & rightValue) == OperationRightType.IsSingleRecordEditSelf && strRightObjects == CurrentUserInfo.TypeID;
+                this.ViewBag.Edit = (OperationRightType.EditAll & rightValue) == OperationRightType.EditAll || (OperationRightType.EditSelf & rightValue) == OperationRightType.EditSelf && strRightObjects == CurrentUserInfo.TypeID;
                 // Same rule as edit: the full delete bit alone grants delete; DeleteSelf needs
                 // strRightObjects to match the current user's TypeID.
-                this.ViewBag.Delete = (OperationRightType.IsSingleRecordDelete & rightValue) == OperationRightType.IsSingleRecordDelete || (OperationRightType.IsSingleRecordDeleteSelf & rightValue) == OperationRightType.IsSingleRecordDeleteSelf && strRightObjects == CurrentUserInfo.TypeID;
-                this.ViewBag.Export = (OperationRightType.IsExport & rightValue) == OperationRightType.IsExport;
-                this.ViewBag.Print = (OperationRightType.IsPrint & rightValue) == OperationRightType.IsPrint;
+                this.ViewBag.Delete = (OperationRightType.DelAll & rightValue) == OperationRightType.DelAll || (OperationRightType.DelSelf & rightValue) == OperationRightType.DelSelf && strRightObjects == CurrentUserInfo.TypeID;
+                this.ViewBag.Export = (OperationRightType.Export & rightValue) == OperationRightType.Export;
+                this.ViewBag.Print = (OperationRightType.Print & rightValue) == OperationRightType.Print;
                 this.ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Commodity, TypeId);
                 this.ViewBag.ProdcutField = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Commodity,
                     TemplateId = 1,
-                    FieldType = FieldTemplateFieldType.Custom,
-                    TemplateUsedType = FieldTemplateUsedType.Detailed
+                    FieldType = FieldTemplateFieldType.自定义的,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
                 });
                 this.ViewBag.ProductInfo = new ProductManager().GetProductInfo(TypeId);
                 this.ViewBag.IsFavorite = new FavoriteManager().CheckFavoriteExists(FavoriteType.Commodity, TypeId);
@@ -63,7 +63,7 @@ namespace ZalvoLio.Web.Controllers
                 SystemConfigInfo SysConfig = ConfigBuilder.Create<SystemConfigInfo>();
                 // Jxc is true only when the user holds the XSCPackageEdit bit and the configured
                 // GraspProductType is Jxc or JxcErp; either condition alone leaves it false.
-                this.ViewBag.Jxc = ((OperationRightType.XSCPackageEdit & rightValue) == OperationRightType.XSCPackageEdit && (SysConfig.GraspProductType == GraspProductType.Jxc || SysConfig.GraspProductType == GraspProductType.JxcErp));
+                this.ViewBag.Jxc = ((OperationRightType.Jxc & rightValue) == OperationRightType.Jxc && (SysConfig.GraspProductType == GraspProductType.Jxc || SysConfig.GraspProductType == GraspProductType.JxcErp));
                 return View("ProductDetailUI");
             }
             catch (Exception ex)
@@ -84,7 +84,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 this.ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Commodity, TypeId);
-                this.ViewBag.ProdcutField = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Commodity, TemplateId = 1, FieldType = FieldTemplateFieldType.Custom, TemplateUsedType = FieldTemplateUsedType.Detailed });
+                this.ViewBag.ProdcutField = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Commodity, TemplateId = 1, FieldType = FieldTemplateFieldType.自定义的, TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed });
                 this.ViewBag.ProductInfo = new ProductManager().GetProductInfo(TypeId);
                 // The print view reads favourite state through the DAL instead of FavoriteManager.
                 this.ViewBag.FavoriteIsExists = new BasicObjectManagerDAL().SelectFavoriteIsExists(FavoriteType.Commodity, TypeId);
@@ -109,7 +109,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 // The creation and modification date fields are passed in the list with the
                 // configurable field template.
-                var fieldValues = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Commodity, FieldType = FieldTemplateFieldType.Custom, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Configurable }, new List<string> { "TAG_COMMODITY_CREATEDATE", "TAG_COMMODITY_MODIFYDATE" });
+                var fieldValues = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Commodity, FieldType = FieldTemplateFieldType.自定义的, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Configurable }, new List<string> { "TAG_COMMODITY_CREATEDATE", "TAG_COMMODITY_MODIFYDATE" });
                 this.ViewBag.BaseColumns = fieldValues;
 
                 this.ViewBag.AnnexConfig = ConfigBuilder.Create<AnnexConfigInfo>();
@@ -129,7 +129,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // A blank typeId means a new product, which needs the add right instead of
                     // edit right on a record.
-                    rm.HasOperationRight(RightModuleOpType.View, OperationRightType.IsAdd);
+                    rm.HasOperationRight(RightModuleOpType.View, OperationRightType.Add);
                     // A new product starts with a generated serial number, a fixed Style and the
                     // current user's department.
                     model = new ProductInfo
@@ -169,7 +169,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rm.HasOperationRight(RightModuleOpType.View, OperationRightType.IsAdd);
+                    rm.HasOperationRight(RightModuleOpType.View, OperationRightType.Add);
                     new ProductManager().ProductAdd(model);
                 }
                 // Photos are attached only after the add or edit, because a new product has no
