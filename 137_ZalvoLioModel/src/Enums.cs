@@ -1016,7 +1016,6 @@ namespace ZalvoLio.Model
         PartnerCustomer,
         SalesOrder,
         Quotation,
-        Login,
         CompanyNews,
         Exchange,
         OA_Meeting,
@@ -1170,7 +1169,6 @@ namespace ZalvoLio.Model
         Linkman = 1,
         // 以下名称供 059 的用户管理使用（按成员名传入）
         GeneralEmployee = 2,
-        Pub,
         // 以下名称供 094 的登录流程使用：只能从报名中心（LoginStyle.EnrolmentCenter）登录的公共账户
         Pub = 3,
     }
