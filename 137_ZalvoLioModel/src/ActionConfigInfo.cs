@@ -90,12 +90,22 @@ namespace ZalvoLio.Model
             set { _taskAssessEnable = value; UpdateConfigDicts("TaskAssessUsed", value ? "1" : "0"); }
         }
 
+        private bool _scheduleShowAnnex;
+        /// <summary>
+        /// 日程显示附件（"Yes"/"No", like BbsConfigInfo.BBSShowAnnex）
+        /// </summary>
+        public bool ScheduleShowAnnex
+        {
+            get { return _scheduleShowAnnex; }
+            set { _scheduleShowAnnex = value; UpdateConfigDicts("ScheduleShowAnnex", value ? "Yes" : "No"); }
+        }
+
         /// <summary>
         /// The config keys of this class.
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS", "TaskAssessUsed" };
+            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS", "TaskAssessUsed", "ScheduleShowAnnex" };
         }
 
         public override void Init(ConcurrentDictionary<string, ConfigItemInfo> config)
@@ -110,6 +120,7 @@ namespace ZalvoLio.Model
                 TaskSignSMS = config.ContainsKey("TaskSignSMS") && (config["TaskSignSMS"].Value ?? "").ToLower() == "yes";
                 TaskRecSMS = config.ContainsKey("TaskRecSMS") && (config["TaskRecSMS"].Value ?? "").ToLower() == "yes";
                 TaskAssessEnable = config.ContainsKey("TaskAssessUsed") && config["TaskAssessUsed"].Value == "1";
+                ScheduleShowAnnex = config.ContainsKey("ScheduleShowAnnex") && (config["ScheduleShowAnnex"].Value ?? "").ToLower() == "yes";
             }
         }
     }

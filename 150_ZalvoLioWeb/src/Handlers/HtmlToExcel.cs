@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Web;
 using System.Web.SessionState;
-using ZalvoLio.WebCommon.BasePage;
 
 namespace ZalvoLio.Web.Handlers
 {

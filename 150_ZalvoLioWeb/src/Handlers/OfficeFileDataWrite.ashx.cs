@@ -1,4 +1,3 @@
-using ZalvoLio.IO;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Template;
 using System;

@@ -1,6 +1,7 @@
 using ZalvoLio.BLL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Web;
 using System;
 using System.Web;
 using System.Web.Script.Serialization;

@@ -1,6 +1,5 @@
 using ZalvoLio.Business.MyTask;
 using ZalvoLio.Common.Web;
-using ZalvoLio.Frame.IBusinessReImp;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.OnlineUser;
 using ZalvoLio.Web.Controllers;

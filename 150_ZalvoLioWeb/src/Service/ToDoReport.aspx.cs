@@ -5,7 +5,6 @@ using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Common;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
-using ZalvoLio.IO;
 namespace ZalvoLio.Web.Service
 {
     public partial class ToDoReport : System.Web.UI.Page
