@@ -423,6 +423,7 @@ namespace ZalvoLio.Model
         PaymentContract = 58,
         Select,
         View,
+        CarFeeManageList,
     }
 
     /// <summary>
@@ -881,6 +882,7 @@ namespace ZalvoLio.Model
         AuditResource,
         EmployeeUseReport,
         DepartmentCanModify,
+        OABudget,
     }
 
     /// <summary>
@@ -1500,6 +1502,8 @@ namespace ZalvoLio.Model
         ChangeStyle = 16777216,
         ViewMine = 33554432,
         ViewFellow = 67108864,
+        SignPerson = 16777216,
+        OperationAllow = 33554432,
     }
 
     /// <summary>
@@ -1515,6 +1519,7 @@ namespace ZalvoLio.Model
         NoAccess = 3,
         NoLimit = 4,
         Allow,
+        Personal,
     }
 
     /// <summary>
@@ -2237,6 +2242,8 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         CustomerManager = 5,
         UserManager = 6,
+        CRM,
+        General,
     }
 
     public enum NodeStatusType
