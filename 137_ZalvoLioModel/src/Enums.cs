@@ -302,6 +302,8 @@ namespace ZalvoLio.Model
         Flag = 18,
         Fixed = 19,
         Locked = 20,
+        Cancel_Subscription,
+        SetImportant,
     }
 
     /// <summary>
@@ -627,6 +629,11 @@ namespace ZalvoLio.Model
         KnowledgeDocument = 15,
         Other = 16,
         Quote = 17,
+        AppointmentSMS,
+        Fax,
+        SendEmail,
+        TaskSMS,
+        SMS,
     }
 
     public enum CrmBizEmployeeType
@@ -1055,6 +1062,17 @@ namespace ZalvoLio.Model
         dictionary_object_serviceportfolio = 10183,
         dictionary_object_interactioncomsultation = 10184,
         dictionary_object_companyrevenue = 10185,
+        Integral = 10210,
+        FlowLaunch = 10211,
+        ActBudget = 10212,
+        Task_Visit_Schedule = 10213,
+        Task_Self = 10214,
+        ActQuote = 10215,
+        Act = 10216,
+        ServiceSchedule = 10217,
+        SalesPlan = 10218,
+        ICLink = 10219,
+        SalesOpportunity = 10220,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1333,6 +1351,12 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        TelephonyList,
+        Biz,
+        Product,
+        Custom,
+        UsedList,
+        Configurable,
     }
 
     public enum FieldValueFlag

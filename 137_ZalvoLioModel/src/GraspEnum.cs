@@ -44,6 +44,9 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        GraspRENMETRA,
+        Jxc,
+        JxcErp,
     }
 
     /// <summary>
@@ -422,6 +425,8 @@ namespace ZalvoLio.Model
         GatherContract = 57,
         PaymentContract = 58,
         ScheduleAndMemoAddInterunit,
+        Select,
+        View,
         CarFeeManageList,
     }
 
@@ -602,6 +607,24 @@ namespace ZalvoLio.Model
         CustomerManager,
         MyTaskMemberView,
         目标考核方案设置,
+        TaskAssessProgramView,
+        Sale,
+        Exchange,
+        Activity,
+        TeamTask,
+        Expense,
+        Price,
+        Contract,
+        WorkSummary,
+        CarUse,
+        CarMaintain,
+        OfficeInStrogeBill,
+        OfficeOutStrogeBill,
+        Organiza,
+        Task,
+        Schedule,
+        EmployeeDetail,
+        Commodity,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -861,6 +884,13 @@ namespace ZalvoLio.Model
         RoutineOperation,
         TaskInviteMember,
         目标考核模版设置,
+        TaskAssessTemplate,
+        RoutineForSchedule,
+        SetTaskAssessPrarmeter,
+        MySaleTarget,
+        AuditResource,
+        EmployeeUseReport,
+        DepartmentCanModify,
         OABudget,
     }
 
@@ -1485,6 +1515,9 @@ namespace ZalvoLio.Model
         Receive = 8388608,
         None = 0,
         FunctionRight = 16777216,
+        ChangeStyle = 16777216,
+        ViewMine = 33554432,
+        ViewFellow = 67108864,
         SignPerson = 16777216,
         OperationAllow = 33554432,
     }
