@@ -22,7 +22,7 @@ namespace ZalvoLio.Plugin.HelpMeManage.Controllers
         {
             #region CASE 收费类型下拉列表数据
 
-            EnumManager enumManager = new EnumManager(EnumType.ServiceFee, CurrentUserInfo);
+            EnumManager enumManager = new EnumManager(EnumType.ServiceFeeType, CurrentUserInfo);
             var enumList = enumManager.GetList();
 
             ViewBag.ServiceFeeTypeList = enumList.List;
@@ -145,7 +145,7 @@ namespace ZalvoLio.Plugin.HelpMeManage.Controllers
         {
             #region CASE 收费类型下拉列表数据
 
-            EnumManager enumManager = new EnumManager(EnumType.ServiceFee, CurrentUserInfo);
+            EnumManager enumManager = new EnumManager(EnumType.ServiceFeeType, CurrentUserInfo);
             var enumList = enumManager.GetList();
 
             ViewBag.ServiceFeeTypeList = enumList.List;

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Web.Mvc;
 using ZalvoLio.Web;
 using ZalvoLio.Common.Web;
+using CrmJsonResult = ZalvoLio.Common.Web.CrmJsonResult;
+using CrmHandleErrorAttribute = ZalvoLio.Common.Web.CrmHandleErrorAttribute;
 using ZalvoLio.Common.Model;
 using ZalvoLio.Plugin.PublicPoolManage.AppCode.BLL;
 using ZalvoLio.Plugin.PublicPoolManage.AppCode.Model;
@@ -52,7 +54,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
             {
                 PublicPoolManger bll = new PublicPoolManger(this.CurrentUserInfo);
                 //样式列表
-                TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.CustomerStyle);
+                TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.InterunitStyle);
                 ViewBag.DefaultStyle = (String.IsNullOrWhiteSpace(styleId)) ? tree.RootID : styleId;
                 // A style with no template of its own falls back to template 1. The search bar
                 // labels below depend on this value, so it must be set first.
@@ -257,7 +259,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
         private void BuildCustomerStyleNavTree(string styleId, InterunitStyleUse styleUse)
         {
             PublicPoolManger bll = new PublicPoolManger(this.CurrentUserInfo);
-            TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.CustomerStyle);
+            TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.InterunitStyle);
             DataTable sourceStyleList = bll.GetInterunitStyle(tree, styleUse);
 
             ViewBag.StyleList = base.ConvertDataTableToJsonTreeData(sourceStyleList, new ZalvoLio.Common.Web.CrmBaseController.DataTableToJsonTreeOption()
@@ -272,7 +274,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
                 IsExpendThirdLevel = true,
                 IsExpendFourthLevel = true,
                 IsExpendFifthLevel = true,
-                ExpandNodes = new ZalvoLio.Business.UserHome.PersonalManager(this.CurrentUserInfo).GetExpandStyles(TreeType.CustomerStyle)
+                ExpandNodes = new ZalvoLio.BLL.PersonalManager().GetExpandStyles(TreeType.InterunitStyle)
             }, false);
 
             // A blank styleId means the tree root is preselected.
@@ -338,7 +340,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
             {
                 PublicPoolManger bll = new PublicPoolManger(this.CurrentUserInfo);
                 //样式列表
-                TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.CustomerStyle);
+                TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.InterunitStyle);
                 ViewBag.DefaultStyle = (String.IsNullOrWhiteSpace(styleId)) ? tree.RootID : styleId;
                 ViewBag.Template = new InterunitManager(this.CurrentUserInfo).GetUseTemplate(styleId) ?? 1;
                 SetCustomerListSearchBarFieldShowName(ViewBag.Template);
@@ -658,7 +660,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
             try
             {
                 //样式列表
-                TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.CustomerStyle);
+                TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.InterunitStyle);
                 ViewBag.DefaultStyle = (String.IsNullOrWhiteSpace(styleId)) ? tree.RootID: styleId;
                 ViewBag.Template = new InterunitManager(this.CurrentUserInfo).GetUseTemplate(styleId) ?? 1;
                 SetCustomerListSearchBarFieldShowName(ViewBag.Template);
