@@ -106,6 +106,15 @@ namespace ZalvoLio.Tests
                     RouteData route = RouteTable.Routes.GetRouteData(new FakeContext("/" + plugin.EntryControllerName + "/Index"));
                     Assert.Equal(plugin.EntryControllerName, route.Values["controller"]);
                     Assert.Single(controllerTypes, t => t.Name == plugin.EntryControllerName + "Controller");
+                    // Each menu page: its route reaches the controller's action, whose view stands where
+                    // MVC's Razor engine looks (~/Views/{controller}/{action}.cshtml).
+                    foreach (var item in (plugin.Menu ?? new System.Collections.Generic.List<PluginMenuItem>()).Where(m => m.SubMenu != null).SelectMany(m => m.SubMenu).Where(m => !string.IsNullOrEmpty(m.Action)))
+                    {
+                        RouteData page = RouteTable.Routes.GetRouteData(new FakeContext("/" + plugin.EntryControllerName + item.Action));
+                        string action = (string)page.Values["action"];
+                        Assert.Equal(item.Action.Trim('/'), action);
+                        Assert.True(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", plugin.EntryControllerName, action + ".cshtml")), item.Action);
+                    }
                 }
                 finally
                 {
