@@ -159,5 +159,6 @@ namespace ZalvoLio.Frame.Const
         BBS,
         CRMSystem,
         Oa,
+        SERVICEPORTFOLIO,
     }
 }

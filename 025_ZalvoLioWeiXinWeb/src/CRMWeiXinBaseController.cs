@@ -15,6 +15,8 @@ using ZalvoLio.Common;
 using ZalvoLio.Frame.Log;
 using ZalvoLio.Frame.WeixinQYH.Model;
 using static ZalvoLio.Common.Resources.UILang;
+using AppType = ZalvoLio.Model.AppType;
+using WeiXinOAuthManager = ZalvoLio.Frame.WeixinFWH.WeiXinOAuthManager;
 
 namespace ZalvoLio.WeiXinWeb
 {

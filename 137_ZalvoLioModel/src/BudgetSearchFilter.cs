@@ -31,5 +31,8 @@ namespace ZalvoLio.Model
         public string ZtDepartmentTypeID { get; set; }
 
         public string ZtEmployeeTypeID { get; set; }
+
+        /// <summary>列表范围：我的、待我审批、待我签收、全部</summary>
+        public FlowType FlowType { get; set; }
     }
 }

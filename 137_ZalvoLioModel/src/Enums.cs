@@ -1020,6 +1020,29 @@ namespace ZalvoLio.Model
         CustomerCare,
         SaleOpp,
         DealUpdateLog,
+        ServicePorfolio,
+        dictionary_object_quotationdetail,
+        dictionary_object_productcategorylog,
+        dictionary_object_productcategorychangeorder,
+        dictionary_object_productcategoryaddlogs,
+        dictionary_object_productcategoryeditlogs,
+        dictionary_object_productcategorydeletelogs,
+        dictionary_object_productcategory,
+        dictionary_object_productcategoryprice,
+        dictionary_object_agentbuyproduct,
+        dictionary_object_agentbuyproductdetail,
+        dictionary_object_customerbuyproduct,
+        dictionary_object_customerbuyproductdetail,
+        dictionary_object_quotation,
+        dictionary_object_agent,
+        dictionary_object_agentlinkman,
+        dictionary_object_customer,
+        dictionary_object_product,
+        dictionary_object_campaign,
+        dictionary_object_linkman,
+        dictionary_object_serviceportfolio,
+        dictionary_object_interactioncomsultation,
+        dictionary_object_companyrevenue,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1583,6 +1606,7 @@ namespace ZalvoLio.Model
         PageBreak,
         SalesManDepartment,
         TextArea,
+        ListField,
     }
 
     public enum FormFieldType

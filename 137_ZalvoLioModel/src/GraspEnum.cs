@@ -44,6 +44,8 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        Crm_Jxc_Net,
+        Crm_Standard,
     }
 
     /// <summary>
@@ -1467,6 +1469,9 @@ namespace ZalvoLio.Model
         /// 接收
         /// </summary>
         Receive = 8388608,
+        Sign = 16777216,
+        Book = 33554432,
+        Attention = 67108864,
     }
 
     /// <summary>

@@ -51,9 +51,9 @@ namespace ZalvoLio.Web.Controllers
                 // form.
                 HashSet<SoftWareMoudle> scope = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
     
-                ViewBag.EnabledHT = scope.Contains(SoftWareMoudle.HT);
-                ViewBag.EnabledXS = scope.Contains(SoftWareMoudle.XS);
-                ViewBag.FeeTypes = new EnumManager(EnumType.BudgetTime, CurrentUserInfo).GetList().List;
+                ViewBag.EnabledHT = scope.Contains(SoftWareMoudle.HT_Moudle);
+                ViewBag.EnabledXS = scope.Contains(SoftWareMoudle.XS_Moudle);
+                ViewBag.FeeTypes = new EnumManager(EnumType.FeeType, CurrentUserInfo).GetList().List;
   
                 BudgetInfo budget;
                 // An empty or whitespace typeId means a new budget. Any other value loads the
@@ -65,7 +65,7 @@ namespace ZalvoLio.Web.Controllers
                     // GetBudgetRelationCheckSign fills when editing.
                     budget = new BudgetInfo();
                     budget.Nian = DateTime.Now.Year;
-                    budget.Flag = FeeTargetType.Month;
+                    budget.Flag = FeeTargetType.MonthTarget;
                     budget.Gdjg=true;
                     ViewBag.signList = "[]";
                     ViewBag.checkList = "[]";
@@ -110,8 +110,8 @@ namespace ZalvoLio.Web.Controllers
                 // The subject is rebuilt on every save from the owner, year and period type. For
                 // example, a department budget for the sales department in 2024 by quarter gives
                 // "部门：【sales】2024的按季预算编制". Any subject sent by the client is overwritten.
-                info.Subject =  (info.Yszt == FeeYszt.DepartmentBased ? "部门：【" + info.ZtDepartmentName + "】" : "职员：【" + info.ZtEmployeeName + "】") 
-                              + info.Nian.ToString() + "的按" + (info.Flag == FeeTargetType.Month ? "月" : "季") + "预算编制";
+                info.Subject =  (info.Yszt == FeeYszt.DepartmentTarget ? "部门：【" + info.ZtDepartmentName + "】" : "职员：【" + info.ZtEmployeeName + "】") 
+                              + info.Nian.ToString() + "的按" + (info.Flag == FeeTargetType.MonthTarget ? "月" : "季") + "预算编制";
 
 
                 // The budget is saved before any messages are built, so a failed save throws and
@@ -195,7 +195,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.Desktop, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
                     });
                 }
                 if (info.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
@@ -204,7 +204,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.Desktop, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
                     });
                 }
                 // "Null" is the stored text for no action yet. Once any participant has recorded
@@ -257,7 +257,7 @@ namespace ZalvoLio.Web.Controllers
                 RightManager rManager = new RightManager(CurrentUserInfo);
                 // Rights are read for the Filing module with an empty second argument. Only the
                 // Add bit is used, and it controls the new-budget button.
-                OperationRightType localOpRightAddNew = rManager.GetOperationRight(RightModuleOpType.Filing,"");
+                OperationRightType localOpRightAddNew = rManager.GetOperationRight(RightModuleOpType.BudgetOper,"");
 
                 // This is a bitwise test, so the result is true only when the Add flag is set
                 // within the combined rights value.
@@ -321,9 +321,9 @@ namespace ZalvoLio.Web.Controllers
                 {
                     case FlowType.All:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetListAll(filter));
-                    case FlowType.CheckFlow:
+                    case FlowType.Check:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetListCheck(filter));
-                    case FlowType.SignFlow:
+                    case FlowType.Sign:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetListSign(filter));
                     default:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetListMine(filter));
@@ -352,17 +352,17 @@ namespace ZalvoLio.Web.Controllers
             string whoHasRight;
             // Per-record rights: checkRight is a bit set of OperationRightType, and whoHasRight is
             // the id compared with the current user for the "own" rights.
-            rLogic.GetSingleRecordRight(CrmBizObjectType.Budget, RightModuleOpType.Filing, RightModuleViewType.PersonViewRight, typeId, out checkRight, out whoHasRight);
+            rLogic.GetSingleRecordRight(CrmBizObjectType.Budget, RightModuleOpType.BudgetOper, RightModuleViewType.BudgetView, typeId, out checkRight, out whoHasRight);
             OperationRightType opRight = (OperationRightType)checkRight;
 
-            ViewBag.isCheck = (opRight & OperationRightType.Check) == OperationRightType.Check;
+            ViewBag.isCheck = (opRight & OperationRightType.Audit) == OperationRightType.Audit;
             ViewBag.isSign = (opRight & OperationRightType.Sign) == OperationRightType.Sign;
             // Edit is allowed with the general Edit right, or with EditOwn when whoHasRight is the
             // current user.
-            ViewBag.Edit = (opRight & OperationRightType.Edit) == OperationRightType.Edit || ((opRight & OperationRightType.EditOwn) == OperationRightType.EditOwn && whoHasRight == CurrentUserInfo.TypeID);
+            ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && whoHasRight == CurrentUserInfo.TypeID);
             // Delete follows the same pattern as Edit, with one addition: an administrator may
             // always delete, whatever the bits are.
-            ViewBag.Delete = (opRight & OperationRightType.Delete) == OperationRightType.Delete || ((opRight & OperationRightType.DeleteOwn) == OperationRightType.DeleteOwn && whoHasRight == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
+            ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && whoHasRight == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
 
             // This action has no try/catch, so an invalid typeId surfaces through the framework's
             // error handling and not through RedirectToErrorPage.
@@ -912,7 +912,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.Desktop, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
                     });
                 }
                 if (info.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
@@ -921,7 +921,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.Desktop, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
                     });
                 }
                 // "Null" means no action yet. Any other opinion marks the flow as started.
@@ -999,9 +999,9 @@ namespace ZalvoLio.Web.Controllers
                 {
                     case FlowType.All:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetAdjustListAll(filter));
-                    case FlowType.CheckFlow:
+                    case FlowType.Check:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetAdjustListCheck(filter));
-                    case FlowType.SignFlow:
+                    case FlowType.Sign:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetAdjustListSign(filter));
                     default:
                         return CrmJson(new BudgetManager(CurrentUserInfo).GetBudgetAdjustListMine(filter));
@@ -1026,14 +1026,14 @@ namespace ZalvoLio.Web.Controllers
             string whoHasRight;
             // Same rights logic as the budget detail page, checked against the BudgetAdjust object
             // type.
-            rLogic.GetSingleRecordRight(CrmBizObjectType.BudgetAdjust, RightModuleOpType.Filing, RightModuleViewType.PersonViewRight, typeId, out checkRight, out whoHasRight);
+            rLogic.GetSingleRecordRight(CrmBizObjectType.BudgetAdjust, RightModuleOpType.BudgetOper, RightModuleViewType.BudgetView, typeId, out checkRight, out whoHasRight);
             OperationRightType opRight = (OperationRightType)checkRight;
 
-            ViewBag.isCheck = (opRight & OperationRightType.Check) == OperationRightType.Check;
+            ViewBag.isCheck = (opRight & OperationRightType.Audit) == OperationRightType.Audit;
             ViewBag.isSign = (opRight & OperationRightType.Sign) == OperationRightType.Sign;
-            ViewBag.Edit = (opRight & OperationRightType.Edit) == OperationRightType.Edit || ((opRight & OperationRightType.EditOwn) == OperationRightType.EditOwn && whoHasRight == CurrentUserInfo.TypeID);
+            ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && whoHasRight == CurrentUserInfo.TypeID);
             // Administrators may always delete, whatever the right bits are.
-            ViewBag.Delete = (opRight & OperationRightType.Delete) == OperationRightType.Delete || ((opRight & OperationRightType.DeleteOwn) == OperationRightType.DeleteOwn && whoHasRight == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
+            ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && whoHasRight == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
 
             GetBudgetAdjustRelationCheckSign(typeId);
             return View(new BudgetManager(CurrentUserInfo).GetBudgetAdjustDetail(typeId));

@@ -31,6 +31,14 @@ namespace ZalvoLio.Web.Controllers
             }
         }
 
+        protected ZalvoLio.Model.AppType AppName
+        {
+            get
+            {
+                return ZalvoLio.Model.AppType.CRM;
+            }
+        }
+
 
         /// <summary>
         /// 重定向到错误提示页

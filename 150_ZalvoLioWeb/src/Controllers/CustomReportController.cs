@@ -32,11 +32,11 @@ namespace ZalvoLio.Web.Controllers
 
             //动态赋值：
             this.ViewBag.BBSEnabled = hsRights.Contains(SoftWareMoudle.BBS);                        //论坛管理
-            this.ViewBag.TaskEnabled = hsRights.Contains(SoftWareMoudle.Task);                      //任务管理
-            this.ViewBag.InterunitEnabled = hsRights.Contains(SoftWareMoudle.Interunit);            //往来单位管理
+            this.ViewBag.TaskEnabled = hsRights.Contains(SoftWareMoudle.任务管理);                      //任务管理
+            this.ViewBag.InterunitEnabled = hsRights.Contains(SoftWareMoudle.客户管理);            //往来单位管理
             this.ViewBag.ActivityEnabled = hsRights.Contains(SoftWareMoudle.Activity);              //联系活动
-            this.ViewBag.FeeEnabled = hsRights.Contains(SoftWareMoudle.Fee);                        //费用发票管理
-            this.ViewBag.WorkFlowEnabled = hsRights.Contains(SoftWareMoudle.WorkFlow);              //流程管理
+            this.ViewBag.FeeEnabled = hsRights.Contains(SoftWareMoudle.FeeMgr);                        //费用发票管理
+            this.ViewBag.WorkFlowEnabled = hsRights.Contains(SoftWareMoudle.工作流);              //流程管理
 
         }
         /// <summary>
@@ -78,9 +78,9 @@ namespace ZalvoLio.Web.Controllers
                 {
                     info = mana.GetItemInfo(id.Value);
                
-                    ViewBag.confield = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.Value, id.Value);
+                    ViewBag.confield = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.SelectedField, id.Value);
 
-                    ViewBag.concanfield = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.Condition, id.Value);
+                    ViewBag.concanfield = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.FormCandidateField, id.Value);
                     ViewBag.Id = id.Value;
                 }
                 return View(info);
@@ -99,7 +99,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {               
-                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0,CustomReportFieldType.Column, id.Value);
+                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0,CustomReportFieldType.ColdistributionField, id.Value);
                 return CrmJson(info);
             }
             catch (Exception ex)
@@ -114,7 +114,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.Row, id.Value);
+                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.RowField, id.Value);
                 return CrmJson(info);
             }
             catch (Exception ex)
@@ -130,7 +130,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {             
-                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.Stat, id.Value);
+                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.ColStatsField, id.Value);
                 return CrmJson(info);
             }
             catch (Exception ex)
@@ -145,7 +145,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {             
-                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.Template, id.Value);
+                List<CustomReportFieldInfo> info = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.ReportCandidateField, id.Value);
                 return CrmJson(info);
             }
             catch (Exception ex)
@@ -193,7 +193,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 report.ValueID = workFlow;
                 if (report.CoObject == "TaskSummery" || report.CoObject == "TaskContent")
-                    report.MoudleName = CrmBizObjectType.Task;
+                    report.MoudleName = CrmBizObjectType.Task.ToString();
                 JsonSerializer serializer = new JsonSerializer();
 
                 JsonTextReader reader = new JsonTextReader(new System.IO.StringReader(Server.UrlDecode(conditionfield)));
@@ -270,7 +270,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.Condition, 0));
+                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.FormCandidateField, 0));
 
             }
             catch (Exception ex)
@@ -286,7 +286,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.Template, 0));
+                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.ReportCandidateField, 0));
 
             }
             catch (Exception ex)
@@ -301,7 +301,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.Row, 0));
+                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.RowField, 0));
 
             }
             catch (Exception ex)
@@ -316,7 +316,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.Stat, 0));
+                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.ColStatsField, 0));
 
             }
             catch (Exception ex)
@@ -330,7 +330,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.Column, 0));
+                return CrmJson(new CustomReportConditonlManager().GetFieldList(FormID, CustomReportFieldType.ColdistributionField, 0));
 
             }
             catch (Exception ex)

@@ -33,7 +33,7 @@ namespace ZalvoLio.Web.Controllers
         private void SetCustomerListSearchBarFieldShowName(int templateId)
         {
             TemplateFieldManager templateFieldManager = new TemplateFieldManager();
-            var fieldfilter = new FieldTemplateListQueryFilter()
+            var fieldfilter = new FieldTemplateFilterBase()
             {
                 CobjectType = CrmBizObjectType.Interunit,
                 TemplateId = templateId
@@ -59,7 +59,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var opRightBLL = new RightManager();
-                OperationRightType opRight = opRightBLL.GetOperationRight(RightModuleOpType.SaleActivity, string.Empty);
+                OperationRightType opRight = opRightBLL.GetOperationRight(RightModuleOpType.SalesRegisterOper, string.Empty);
                 ViewBag.Add = (opRight & OperationRightType.Add) == OperationRightType.Add;
                 ViewBag.Export = (opRight & OperationRightType.Export) == OperationRightType.Export;
                 if (string.IsNullOrWhiteSpace(interunitStyle))
@@ -130,20 +130,20 @@ namespace ZalvoLio.Web.Controllers
                 var opRightBLL = new RightManager();
                 int fieldRight;
                 string ownerId;
-                opRightBLL.GetSingleRecordRight(CrmBizObjectType.SaleActivity, RightModuleOpType.SaleActivity, RightModuleViewType.SalesLogList, typeId, out fieldRight, out ownerId);
+                opRightBLL.GetSingleRecordRight(CrmBizObjectType.Exchange, RightModuleOpType.SalesRegisterOper, RightModuleViewType.XchangeApply, typeId, out fieldRight, out ownerId);
                 OperationRightType opRight = (OperationRightType)fieldRight;
-                ViewBag.Edit = (opRight & OperationRightType.Edit) == OperationRightType.Edit
-                    || ((opRight & OperationRightType.OwnerEdit) == OperationRightType.OwnerEdit && ownerId == base.CurrentUserInfo.TypeID);
-                ViewBag.Delete = (opRight & OperationRightType.Remove) == OperationRightType.Remove
-                    || ((opRight & OperationRightType.OwnerRemove) == OperationRightType.OwnerRemove && ownerId == base.CurrentUserInfo.TypeID);
+                ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll
+                    || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == base.CurrentUserInfo.TypeID);
+                ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll
+                    || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == base.CurrentUserInfo.TypeID);
                 ViewBag.Export = (opRight & OperationRightType.Export) == OperationRightType.Export;
                 ViewBag.Print = (opRight & OperationRightType.Print) == OperationRightType.Print;
                 SystemConfigInfo configInfo = ConfigBuilder.Create<SystemConfigInfo>(true);
                 ViewBag.Jxc = (opRight & OperationRightType.Jxc) == OperationRightType.Jxc && (configInfo.GraspProductType == GraspProductType.Crm_Jxc_Net || configInfo.GraspProductType == GraspProductType.Crm_Standard);
-                ViewBag.ConcernMode = DALFactory.BasicObjectManagerFactory.Create().IsConcern(CrmBizObjectType.SaleActivity, typeId);
+                ViewBag.ConcernMode = new ZalvoLio.DAL.BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Exchange, typeId);
 
                 //获取详细页面每个字段的中文名称
-                ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, FieldTemplateKeyType = FieldTemplateKeyType.Details, TemplateId = 1 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE",
+                ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName, TemplateId = 1 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE",
                     "TAG_COMMODITY_FIELD1", "TAG_COMMODITY_CLASSIFICATION1", "TAG_COMMODITY_UNIT"});
 
                 //获取基本信息面板字段
@@ -152,7 +152,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.salsesLogInfo = exchangeLogInfo;
 
                 //获取产品列表面板字段
-                List<ProductSelectInfo> productList = new ProductManager().GetProductList(typeId, CrmBizObjectType.SaleActivity);
+                List<ProductSelectInfo> productList = new ProductManager().GetProductList(typeId, CrmBizObjectType.Exchange);
                 ViewBag.priceProductList = productList;
 
                 return View("SalesLogDetail");
@@ -178,12 +178,12 @@ namespace ZalvoLio.Web.Controllers
                 var opRightBLL = new RightManager();
                 int fieldRight;
                 string ownerId;
-                opRightBLL.GetSingleRecordRight(CrmBizObjectType.SaleActivity, RightModuleOpType.SaleActivity, RightModuleViewType.SalesLogList, typeId, out fieldRight, out ownerId);
+                opRightBLL.GetSingleRecordRight(CrmBizObjectType.Exchange, RightModuleOpType.SalesRegisterOper, RightModuleViewType.XchangeApply, typeId, out fieldRight, out ownerId);
                 OperationRightType opRight = (OperationRightType)fieldRight;
-                ViewBag.Edit = (opRight & OperationRightType.Edit) == OperationRightType.Edit
-                    || ((opRight & OperationRightType.OwnerEdit) == OperationRightType.OwnerEdit && ownerId == base.CurrentUserInfo.TypeID);
-                ViewBag.Delete = (opRight & OperationRightType.Remove) == OperationRightType.Remove
-                    || ((opRight & OperationRightType.OwnerRemove) == OperationRightType.OwnerRemove && ownerId == base.CurrentUserInfo.TypeID);
+                ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll
+                    || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == base.CurrentUserInfo.TypeID);
+                ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll
+                    || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == base.CurrentUserInfo.TypeID);
                 ViewBag.Export = (opRight & OperationRightType.Export) == OperationRightType.Export;
                 ViewBag.Print = (opRight & OperationRightType.Print) == OperationRightType.Print;
                 SystemConfigInfo configInfo = ConfigBuilder.Create<SystemConfigInfo>(true);
@@ -197,11 +197,11 @@ namespace ZalvoLio.Web.Controllers
                 ExchangeLogInfo exchangeLogInfo = bll.GetDetailBy(typeId);
                 ViewBag.salsesLogInfo = exchangeLogInfo;
 
-                ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, FieldTemplateKeyType = FieldTemplateKeyType.Details, TemplateId = 1 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE",
+                ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName, TemplateId = 1 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE",
                     "TAG_COMMODITY_FIELD1", "TAG_COMMODITY_CLASSIFICATION1", "TAG_COMMODITY_UNIT"});
 
                 //获取产品列表面板字段
-                ViewBag.priceProductList = new ProductManager().GetProductList(typeId, CrmBizObjectType.SaleActivity);
+                ViewBag.priceProductList = new ProductManager().GetProductList(typeId, CrmBizObjectType.Exchange);
                 return View();
             }
             catch (Exception exception)
@@ -230,13 +230,13 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.priceProduct = "[]";                //价格产品列表
                 ViewBag.CanEditPayMoney = true;
 
-                ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, FieldTemplateKeyType = FieldTemplateKeyType.Details, TemplateId = 1 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE",
+                ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName, TemplateId = 1 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE",
                     "TAG_COMMODITY_FIELD1", "TAG_COMMODITY_CLASSIFICATION1", "TAG_COMMODITY_UNIT"});
                 var rightbll = new RightManager();
                 if (string.IsNullOrEmpty(typeId))
                 {
                     //验证新建权限
-                    rightbll.HasOperationRight(RightModuleOpType.SaleActivity, OperationRightType.Add);
+                    rightbll.HasOperationRight(RightModuleOpType.SalesRegisterOper, OperationRightType.Add);
 
                     ExchangeLogInfo exchangeLogInfo = new ExchangeLogInfo();
                     exchangeLogInfo.Sum = 0;            //默认总金额为0
@@ -263,7 +263,7 @@ namespace ZalvoLio.Web.Controllers
                     if (IsToSalesLog == true)
                     {
                         // 登记销售活动的权限
-                        if ((new RightManager().GetOperationRight(RightModuleOpType.SaleActivity, string.Empty) & OperationRightType.Add) == 0)
+                        if ((new RightManager().GetOperationRight(RightModuleOpType.SalesRegisterOper, string.Empty) & OperationRightType.Add) == 0)
                         {
                             throw new Exception(ZalvoLio.Common.Resources.UILang.SalesLogManage.ISSALETASKTOREGISTER);
                         }
@@ -291,7 +291,7 @@ namespace ZalvoLio.Web.Controllers
                 else
                 {
                     //验证编辑权限
-                    rightbll.HasSingleRecordEditRight(CrmBizObjectType.SaleActivity, RightModuleOpType.SaleActivity, RightModuleViewType.SalesLogList, typeId);
+                    rightbll.HasSingleRecordEditRight(CrmBizObjectType.Exchange, RightModuleOpType.SalesRegisterOper, RightModuleViewType.XchangeApply, typeId);
                     SalesRegisterManager bll = new SalesRegisterManager();
                     ViewBag.CanEditPayMoney = bll.CanEditPayMoney(typeId);
                     ExchangeLogInfo exchangeLogInfo = bll.GetDetailBy(typeId);
@@ -299,7 +299,7 @@ namespace ZalvoLio.Web.Controllers
                     StringWriter sw = new StringWriter();
                     JsonSerializer json = new JsonSerializer();
 
-                    json.Serialize(sw, (new ProductManager().GetProductList(typeId, CrmBizObjectType.SaleActivity)));
+                    json.Serialize(sw, (new ProductManager().GetProductList(typeId, CrmBizObjectType.Exchange)));
 
                     ViewBag.priceProduct = (string.IsNullOrEmpty(sw.ToString())) ? "[]" : sw.ToString();
                 }
@@ -334,10 +334,10 @@ namespace ZalvoLio.Web.Controllers
                 var rbll = new RightManager();
                 int fieldRight;
                 string ownerId;
-                rbll.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.InterunitManage, RightModuleViewType.InterunitAllPublic, model.BuyerTypeID, out fieldRight, out ownerId);
+                rbll.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.InterUnitOper, RightModuleViewType.InterUnitView, model.BuyerTypeID, out fieldRight, out ownerId);
                 OperationRightType opRight = (OperationRightType)fieldRight;
-                bool hasRight = (opRight & OperationRightType.Edit) == OperationRightType.Edit
-                    || ((opRight & OperationRightType.OwnerEdit) == OperationRightType.OwnerEdit && ownerId == base.CurrentUserInfo.TypeID);
+                bool hasRight = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll
+                    || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == base.CurrentUserInfo.TypeID);
                 return this.CrmJson(new { TypeID = model.BuyerTypeID, HasRight = hasRight });
             }
             catch (Exception ex)
@@ -357,7 +357,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 ViewBag.InterunitEnabled = ZalvoLio.ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Customer, CurrentUserInfo.TypeID);
-                var templateinfolist = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.SaleActivity, FieldType = FieldTemplateFieldType.Normal, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.List });
+                var templateinfolist = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Exchange, FieldType = FieldTemplateFieldType.Normal, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ListUiUsed });
                 ViewBag.typeId = typeId;
                 ViewBag.AllowExportMaxPageCount = ConfigBuilder.Create<SystemConfigInfo>(true).AllowExportMaxPageCount;
                 return View(templateinfolist);
@@ -405,14 +405,14 @@ namespace ZalvoLio.Web.Controllers
             {
                 List<string> lackRightObjs = new List<string>();
                 List<string> intb = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
-                intb = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.SaleActivity, intb, out lackRightObjs);
+                intb = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Exchange, intb, out lackRightObjs);
                 if (intb != null && intb.Count > 0)
                 {
                     new SalesRegisterManager().RemoveById(intb);
                 }
                 if (lackRightObjs != null && lackRightObjs.Count > 0)
                 {
-                    throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.SaleActivity, lackRightObjs));
+                    throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.Exchange, lackRightObjs));
                 }
                 return this.CrmJson("OK");
             }
@@ -720,7 +720,7 @@ namespace ZalvoLio.Web.Controllers
                         double y = 0;
                         if (filter.Dimension == 1)
                         {
-                            y = item.ProductCount;
+                            y = (double)item.ProductCount;
                         }
                         else if (filter.Dimension == 2)
                         {
@@ -1047,7 +1047,7 @@ namespace ZalvoLio.Web.Controllers
 
             try
             {
-                List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Product, TemplateUsedType = FieldTemplateUsedType.ProductExchangeStatistics });
+                List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Product, TemplateUsedType = FieldTemplateUsedType.SummaryQuery });
                 fields = fields.FindAll(item => item.CoTableField.Contains("Field") && Convert.ToInt32(item.CoTableField.Replace("Field", "")) <= 5);
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append("产品编号、名称、描述");
@@ -1077,7 +1077,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Product, TemplateUsedType = FieldTemplateUsedType.ProductExchangeStatistics });
+                List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Product, TemplateUsedType = FieldTemplateUsedType.SummaryQuery });
                 fields = fields.FindAll(item => item.CoTableField.Contains("Field") && Convert.ToInt32(item.CoTableField.Replace("Field", "")) <= 5);
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append("产品编号、名称、描述");

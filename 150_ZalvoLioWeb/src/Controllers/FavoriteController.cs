@@ -119,7 +119,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 FavoriteManager manager = new FavoriteManager();
-                Favorites model = manager.AddFavorite(favoriteType, objectTypeID);
+                var model = manager.AddFavorite(favoriteType, objectTypeID);
                 return CrmJson(model);
             }
             catch (Exception exp)

@@ -13,7 +13,7 @@ namespace ZalvoLio.Web.Controllers  {
 
             // Runs before base initialization, so a user whose edition lacks the fee module is
             // rejected before any fee action runs.
-            if(!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Fee,CurrentUserInfo.TypeID)) {
+            if(!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FeeMgr,CurrentUserInfo.TypeID)) {
                 // Stops the request with a business error carrying the localized disabled-module
                 // message.
                 throw new BusinessException(Resources.UILang.Base.CRMVersion_DisabledFeeModule,null,-1);

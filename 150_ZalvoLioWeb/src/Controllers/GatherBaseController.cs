@@ -7,17 +7,10 @@ using ZalvoLio.WeiXinWeb;
 using ZalvoLio.Business.SalesManage;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Template;
-using ZalvoLio.PubBusiness.DictManage;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.PubBusiness.Excel;
 using System.Web.UI;
-using ZalvoLio.Common.Web.Control;
-using ZalvoLio.Frame.IBusinessReImp;
 using ZalvoLio.PubBusiness.RightManage;
-using ZalvoLio.Model.Common;
-using ZalvoLio.Common.Web.Control.ComboTreeBox;
 using ZalvoLio.Business.SystemManage;
-using ZalvoLio.Business.Gather;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.ProductModules;
 
@@ -30,8 +23,8 @@ namespace ZalvoLio.Web.Controllers
             base.Initialize(requestContext);
             // Access is allowed if the company's licence type includes either the CRM or the ERP
             // module; one match is enough.
-            if (ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CRM, base.CurrentUserInfo.TypeID)
-                || ModuleValidateManager.Instance.IsValid(SoftWareMoudle.ERP, base.CurrentUserInfo.TypeID))
+            if (ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CRMSystem, base.CurrentUserInfo.TypeID)
+                || ModuleValidateManager.Instance.IsValid(SoftWareMoudle.进销存, base.CurrentUserInfo.TypeID))
             {
                 return;
             }

@@ -16,7 +16,7 @@ namespace ZalvoLio.Web.Controllers
         {
             // Runs before base.Initialize, so a disallowed request throws before any base
             // controller setup happens.
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.SALESPRICING, CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.报价管理, CurrentUserInfo.TypeID))
             {
                 throw new BusinessException(UILang.Base.CRMVersion_DisabledPriceModule);
             }

@@ -35,24 +35,24 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var rm = new RightManager();
-                var right = rm.GetOperationRight(RightModuleOpType.FlowCommon, string.Empty);
+                var right = rm.GetOperationRight(RightModuleOpType.PriceOper, string.Empty);
 
-                ViewBag.Add = (right & OperationRightType.Msg_Add) == OperationRightType.Msg_Add;
-                ViewBag.Export = ((right & OperationRightType.Msg_Export) == OperationRightType.Msg_Export);
+                ViewBag.Add = (right & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
 
                 var templeteManager = new TemplateFieldManager();//获取可显示字段列表
                 ViewBag.FiledNameDicts = templeteManager.GetFieldNameDicts(
                     new FieldTemplateFilterBase()
                     {
                         CobjectType = CrmBizObjectType.Price,
-                        TemplateId = (int)FieldTemplateUsedType.ListGrid,
+                        TemplateId = (int)FieldTemplateUsedType.ListUiUsed,
                     }
                 );
 
                 return View(templeteManager.GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.ListGrid
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -71,17 +71,17 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var rm = new RightManager();
-                var right = rm.GetOperationRight(RightModuleOpType.FlowCommon, string.Empty);
+                var right = rm.GetOperationRight(RightModuleOpType.PriceOper, string.Empty);
 
-                ViewBag.Add = (right & OperationRightType.Msg_Add) == OperationRightType.Msg_Add;
-                ViewBag.Export = ((right & OperationRightType.Msg_Export) == OperationRightType.Msg_Export);
+                ViewBag.Add = (right & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
 
                 var templeteManager = new TemplateFieldManager();//获取可显示字段列表
                 ViewBag.FiledNameDicts = templeteManager.GetFieldNameDicts(
                     new FieldTemplateFilterBase()
                     {
                         CobjectType = CrmBizObjectType.Price,
-                        TemplateId = (int)FieldTemplateUsedType.ListGrid,
+                        TemplateId = (int)FieldTemplateUsedType.ListUiUsed,
                     }
                 );
 
@@ -90,7 +90,7 @@ namespace ZalvoLio.Web.Controllers
                 return View(templeteManager.GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.ListGrid
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -111,24 +111,24 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var rm = new RightManager();
-                var right = rm.GetOperationRight(RightModuleOpType.FlowCommon, string.Empty);
+                var right = rm.GetOperationRight(RightModuleOpType.PriceOper, string.Empty);
 
-                ViewBag.Add = (right & OperationRightType.Msg_Add) == OperationRightType.Msg_Add;
-                ViewBag.Export = ((right & OperationRightType.Msg_Export) == OperationRightType.Msg_Export);
+                ViewBag.Add = (right & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
 
                 var templeteManager = new TemplateFieldManager();//获取可显示字段列表
                 ViewBag.FiledNameDicts = templeteManager.GetFieldNameDicts(
                     new FieldTemplateFilterBase()
                     {
                         CobjectType = CrmBizObjectType.Price,
-                        TemplateId = (int)FieldTemplateUsedType.ListGrid,
+                        TemplateId = (int)FieldTemplateUsedType.ListUiUsed,
                     }
                 );
 
                 return View(templeteManager.GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.ListGrid
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -150,24 +150,24 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var rm = new RightManager();
-                var right = rm.GetOperationRight(RightModuleOpType.FlowCommon, string.Empty);
+                var right = rm.GetOperationRight(RightModuleOpType.PriceOper, string.Empty);
 
-                ViewBag.Add = (right & OperationRightType.Msg_Add) == OperationRightType.Msg_Add;
-                ViewBag.Export = ((right & OperationRightType.Msg_Export) == OperationRightType.Msg_Export);
+                ViewBag.Add = (right & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
 
                 var templeteManager = new TemplateFieldManager();//获取可显示字段列表
                 ViewBag.FiledNameDicts = templeteManager.GetFieldNameDicts(
                     new FieldTemplateFilterBase()
                     {
                         CobjectType = CrmBizObjectType.Price,
-                        TemplateId = (int)FieldTemplateUsedType.ListGrid,
+                        TemplateId = (int)FieldTemplateUsedType.ListUiUsed,
                     }
                 );
 
                 return View(templeteManager.GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.ListGrid
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -411,29 +411,29 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.DetailConstDefineColumn = fieldMgr.GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.Modify
+                    TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                 },
                 new List<string>() { "TAG_Price_CreatorName", "TAG_Price_CreateDate" });
 
                 ViewBag.DetailFields = fieldMgr.GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.Product,
-                    FieldTemplateKeyType = FieldTemplateKeyType.ProductOption,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = 1
                 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE", "TAG_COMMODITY_FIELD1", "TAG_COMMODITY_CLASSIFICATION1", "TAG_COMMODITY_UNIT" });
                 #endregion
                 if (!string.IsNullOrWhiteSpace(typeId))
                 {
-                    var right = new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Price, RightModuleOpType.FlowCommon,
-                        RightModuleViewType.Msg_Edit, typeId);
+                    new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper,
+                        RightModuleViewType.PriceView, typeId);
                     GetPriceRelationCheckSign(typeId);
                     ViewBag.priceProduct = new ProductManager().GetProductList(typeId, CrmBizObjectType.Price).ToJsonString();
                     return View(priceManager.GetDetailsInfo(typeId));
                 }
                 else
                 {
-                    new RightManager().HasOperationRight(RightModuleOpType.FlowCommon, OperationRightType.Msg_Add);
-                    var value = new EnumManager(EnumType.TASKSTATUS).GetList();
+                    new RightManager().HasOperationRight(RightModuleOpType.PriceOper, OperationRightType.Add);
+                    var value = new EnumManager(EnumType.PriceState).GetList();
                     var item = value.TotalCount > 0 ? value.List[0] : null;
                     var detail = new PriceDetail
                     {
@@ -441,7 +441,7 @@ namespace ZalvoLio.Web.Controllers
                         PriceDate = DateTime.Now,
                         PriceStatus = (item == null) ? (int?)null : Convert.ToInt32(item.ID),
                         PriceStatusName = item == null ? string.Empty : item.Name,
-                        CheckType = CheckMethodType.OrderInitiative,
+                        CheckType = CheckMethodType.Sequence,
                         Department = CurrentUserInfo.DepartmentTypeId,
                         DepartmentName = CurrentUserInfo.DepartmentName
                     };
@@ -579,8 +579,8 @@ namespace ZalvoLio.Web.Controllers
 
                 if (typeId != null && !string.IsNullOrWhiteSpace(typeId))
                 {
-                    new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Price, RightModuleOpType.FlowCommon,
-                        RightModuleViewType.Msg_Edit, typeId);
+                    new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper,
+                        RightModuleViewType.PriceView, typeId);
                     var attachmentManager = new AnnexManager();
                     ViewBag.AnnexList = attachmentManager.GetList(new AnnexFilter
                     {
@@ -590,7 +590,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    new RightManager().HasOperationRight(RightModuleOpType.FlowCommon, OperationRightType.Msg_Add);
+                    new RightManager().HasOperationRight(RightModuleOpType.PriceOper, OperationRightType.Add);
                 }
                 return View();
             }
@@ -616,19 +616,19 @@ namespace ZalvoLio.Web.Controllers
                 var rm = new RightManager();
                 int rType;
                 string creatorTypeId;
-                rm.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.FlowCommon, RightModuleViewType.Msg_Edit, typeId, out rType, out creatorTypeId);
+                rm.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeId, out rType, out creatorTypeId);
                 var right = (OperationRightType)rType;
 
-                ViewBag.Edit = ((right & OperationRightType.Msg_Edit) == OperationRightType.Msg_Edit || ((right & OperationRightType.Msg_Edit_Self) == OperationRightType.Msg_Edit_Self && creatorTypeId == CurrentUserInfo.TypeID));
-                ViewBag.Delete = ((right & OperationRightType.Msg_Delete) == OperationRightType.Msg_Delete || ((right & OperationRightType.Msg_Delete_Self) == OperationRightType.Msg_Delete_Self && creatorTypeId == CurrentUserInfo.TypeID));
-                ViewBag.Export = ((right & OperationRightType.Msg_Export) == OperationRightType.Msg_Export);
-                ViewBag.Print = ((right & OperationRightType.Msg_Print) == OperationRightType.Msg_Print);
-                ViewBag.isCheck = ((right & OperationRightType.Msg_CheckSign) == OperationRightType.Msg_CheckSign);
-                ViewBag.isSign = ((right & OperationRightType.Flow_SignOnLine) == OperationRightType.Flow_SignOnLine);
-                ViewBag.SeeSecret = ((right & OperationRightType.CustomerInfo_SeeSecret) == OperationRightType.CustomerInfo_SeeSecret || creatorTypeId == CurrentUserInfo.TypeID);
-                right = rm.GetOperationRight(RightModuleOpType.ContractCommon, string.Empty);
-                ViewBag.bContractAdd = ((right & OperationRightType.Msg_Add) == OperationRightType.Msg_Add);
-                ViewBag.EnabledHT = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.ProductModule, CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((right & OperationRightType.EditAll) == OperationRightType.EditAll || ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf && creatorTypeId == CurrentUserInfo.TypeID));
+                ViewBag.Delete = ((right & OperationRightType.DelAll) == OperationRightType.DelAll || ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf && creatorTypeId == CurrentUserInfo.TypeID));
+                ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
+                ViewBag.Print = ((right & OperationRightType.Print) == OperationRightType.Print);
+                ViewBag.isCheck = ((right & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((right & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.SeeSecret = ((right & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || creatorTypeId == CurrentUserInfo.TypeID);
+                right = rm.GetOperationRight(RightModuleOpType.ContractOper, string.Empty);
+                ViewBag.bContractAdd = ((right & OperationRightType.Add) == OperationRightType.Add);
+                ViewBag.EnabledHT = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Product, CurrentUserInfo.TypeID);
 
                 GetPriceRelationCheckSign(typeId);
                 var priceManager = new PriceManager();
@@ -754,29 +754,29 @@ namespace ZalvoLio.Web.Controllers
                     });
                 }
 
-                ViewBag.EnabledHT = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.ProductModule, CurrentUserInfo.TypeID);
+                ViewBag.EnabledHT = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Product, CurrentUserInfo.TypeID);
 
                 var rm = new RightManager();
                 #region 按（实体/用户权利）获取操作权限
                 int rType;
                 string creatorTypeId;
-                rm.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.FlowCommon, RightModuleViewType.Msg_Edit, typeId, out rType, out creatorTypeId);
+                rm.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeId, out rType, out creatorTypeId);
                 var right = (OperationRightType)rType;
 
-                ViewBag.Edit = ((right & OperationRightType.Msg_Edit) == OperationRightType.Msg_Edit || ((right & OperationRightType.Msg_Edit_Self) == OperationRightType.Msg_Edit_Self && creatorTypeId == CurrentUserInfo.TypeID));
-                ViewBag.Delete = ((right & OperationRightType.Msg_Delete) == OperationRightType.Msg_Delete || ((right & OperationRightType.Msg_Delete_Self) == OperationRightType.Msg_Delete_Self && creatorTypeId == CurrentUserInfo.TypeID));
-                ViewBag.Export = ((right & OperationRightType.Msg_Export) == OperationRightType.Msg_Export);
-                ViewBag.Print = ((right & OperationRightType.Msg_Print) == OperationRightType.Msg_Print);
-                ViewBag.isCheck = ((right & OperationRightType.Msg_CheckSign) == OperationRightType.Msg_CheckSign);
-                ViewBag.isSign = ((right & OperationRightType.Flow_SignOnLine) == OperationRightType.Flow_SignOnLine);
-                ViewBag.SeeSecret = ((right & OperationRightType.CustomerInfo_SeeSecret) == OperationRightType.CustomerInfo_SeeSecret || creatorTypeId == CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((right & OperationRightType.EditAll) == OperationRightType.EditAll || ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf && creatorTypeId == CurrentUserInfo.TypeID));
+                ViewBag.Delete = ((right & OperationRightType.DelAll) == OperationRightType.DelAll || ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf && creatorTypeId == CurrentUserInfo.TypeID));
+                ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
+                ViewBag.Print = ((right & OperationRightType.Print) == OperationRightType.Print);
+                ViewBag.isCheck = ((right & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((right & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.SeeSecret = ((right & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || creatorTypeId == CurrentUserInfo.TypeID);
 
                 #endregion
 
                 #region 获取按用户权利的操作权限
-                right = rm.GetOperationRight(RightModuleOpType.ContractCommon, string.Empty);
+                right = rm.GetOperationRight(RightModuleOpType.ContractOper, string.Empty);
 
-                ViewBag.bContractAdd = ((right & OperationRightType.Msg_Add) == OperationRightType.Msg_Add);
+                ViewBag.bContractAdd = ((right & OperationRightType.Add) == OperationRightType.Add);
                 #endregion
                 //获取会签，校验
                 GetPriceRelationCheckSign(typeId);
@@ -786,7 +786,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Templates = fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.IncCheck
+                    TemplateUsedType = FieldTemplateUsedType.ManageUiUsed
                 }, new List<string> { "TAG_Price_Excutor", "TAG_Price_Receiver", "TAG_Price_CreateDate" }).Select(vt =>
                 {
                     if (vt.TagObjectName == "备注")
@@ -823,7 +823,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.DetailFields = fieldManager.GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.Product,
-                    FieldTemplateKeyType = FieldTemplateKeyType.ProductOption,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = 1
                 }, new List<string> { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE", "TAG_COMMODITY_FIELD1", "TAG_COMMODITY_CLASSIFICATION1", "TAG_COMMODITY_UNIT" });
                 ViewBag.priceProductList = new ProductManager().GetProductList(typeId, CrmBizObjectType.Price);
@@ -1009,13 +1009,13 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.InterunitEnabled = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.ClientModule, CurrentUserInfo.TypeID);
+                ViewBag.InterunitEnabled = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.客户管理, CurrentUserInfo.TypeID);
                 ViewBag.typeId = typeId;
                 //所有表头信息
                 var configColumns = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.IncCheck
+                    TemplateUsedType = FieldTemplateUsedType.ManageUiUsed
                 });
                 ViewBag.cols = configColumns;
                 var configInfo = ConfigBuilder.Create<SystemConfigInfo>();
@@ -1112,27 +1112,27 @@ namespace ZalvoLio.Web.Controllers
                 var rm = new RightManager();
                 int rType;
                 string creatorTypeId;
-                rm.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.FlowCommon, RightModuleViewType.Msg_Edit, typeId, out rType, out creatorTypeId);
+                rm.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeId, out rType, out creatorTypeId);
                 var right = (OperationRightType)rType;
 
-                ViewBag.Edit = ((right & OperationRightType.Msg_Edit) == OperationRightType.Msg_Edit || ((right & OperationRightType.Msg_Edit_Self) == OperationRightType.Msg_Edit_Self && creatorTypeId == CurrentUserInfo.TypeID));
-                ViewBag.Delete = ((right & OperationRightType.Msg_Delete) == OperationRightType.Msg_Delete || ((right & OperationRightType.Msg_Delete_Self) == OperationRightType.Msg_Delete_Self && creatorTypeId == CurrentUserInfo.TypeID));
-                ViewBag.Export = ((right & OperationRightType.Msg_Export) == OperationRightType.Msg_Export);
-                ViewBag.Print = ((right & OperationRightType.Msg_Print) == OperationRightType.Msg_Print);
-                ViewBag.isCheck = ((right & OperationRightType.Msg_CheckSign) == OperationRightType.Msg_CheckSign);
-                ViewBag.isSign = ((right & OperationRightType.Flow_SignOnLine) == OperationRightType.Flow_SignOnLine);
-                ViewBag.SeeSecret = ((right & OperationRightType.CustomerInfo_SeeSecret) == OperationRightType.CustomerInfo_SeeSecret || creatorTypeId == CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((right & OperationRightType.EditAll) == OperationRightType.EditAll || ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf && creatorTypeId == CurrentUserInfo.TypeID));
+                ViewBag.Delete = ((right & OperationRightType.DelAll) == OperationRightType.DelAll || ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf && creatorTypeId == CurrentUserInfo.TypeID));
+                ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
+                ViewBag.Print = ((right & OperationRightType.Print) == OperationRightType.Print);
+                ViewBag.isCheck = ((right & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((right & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.SeeSecret = ((right & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || creatorTypeId == CurrentUserInfo.TypeID);
                 #endregion
 
                 #region 获取按用户权利的操作权限
-                right = rm.GetOperationRight(RightModuleOpType.ContractCommon, string.Empty);
-                ViewBag.bContractAdd = ((right & OperationRightType.Msg_Add) == OperationRightType.Msg_Add);
+                right = rm.GetOperationRight(RightModuleOpType.ContractOper, string.Empty);
+                ViewBag.bContractAdd = ((right & OperationRightType.Add) == OperationRightType.Add);
                 #endregion
 
                 var filter = new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.IncCheck,
+                    TemplateUsedType = FieldTemplateUsedType.ManageUiUsed,
                 };
                 var templeteManager = new TemplateFieldManager();
                 ViewBag.Templates = templeteManager.GetFieldList(filter, new List<string> { "TAG_Price_Excutor", "TAG_Price_Receiver", "TAG_Price_CreateDate" })

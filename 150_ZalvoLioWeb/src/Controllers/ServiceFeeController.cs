@@ -1,20 +1,15 @@
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.Business.SystemManage;
-using ZalvoLio.Common.Config;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Model;
-using ZalvoLio.PubBusiness.Attention;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Comment;
 using ZalvoLio.PubBusiness.Integral;
 using ZalvoLio.PubBusiness.RightManage;
-using ZalvoLio.PubBusiness.ServiceManage;
-using ZalvoLio.PubBusiness.SystemConfig;
 using ZalvoLio.Web.Models;
-using ZalvoLio.Business.ProductManage;
 using ZalvoLio.OutSidePlugInterface;
 using ZalvoLio.OutSidePlugInterfaceManager;
 using Newtonsoft.Json;
@@ -98,10 +93,10 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 ViewBag.ServiceFeeRange = filter.ServiceFeeRange;
-                if (filter.ServiceFeeRange == FlowType.FlowNone)
+                if (filter.ServiceFeeRange == FlowType.Myself)
                 {
                     RightManager rightManager = new RightManager(CurrentUserInfo);
-                    var view = rightManager.GetOperationRight((int)RightModuleOpType.ViewList, "");
+                    var view = rightManager.GetOperationRight(RightModuleOpType.ServiceFeeOper, "");
                     ViewBag.Add = (((int)view & (int)OperationRightType.Add) == (int)OperationRightType.Add) ? true : false;
                 }
                 else
@@ -110,9 +105,9 @@ namespace ZalvoLio.Web.Controllers
                 }
                 var associaBizManager = new AssociatedObjectManager(CurrentUserInfo);
                 //基础客户信息对象
-                ViewBag.SysCoObjects = associaBizManager.GetCoObjectItems(CrmBizObjectType.CrmServiceFee, false);
+                ViewBag.SysCoObjects = associaBizManager.GetCoObjectItems(CrmBizObjectType.ServiceFee, false);
                 //单位客户信息对象
-                ViewBag.UserCoObjects = associaBizManager.GetCoObjectItems(CrmBizObjectType.CrmServiceFee, true);
+                ViewBag.UserCoObjects = associaBizManager.GetCoObjectItems(CrmBizObjectType.ServiceFee, true);
                 return View();
             }
             catch (Exception ex)
@@ -176,7 +171,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.CanReadOnlyDetailOtherField = false;
                 if (!serviceFeeId.HasValue || serviceFeeId.HasValue && serviceFeeId.Value <= 0)
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.ViewList, OperationRightType.Add);
+                    rightManager.HasOperationRight(RightModuleOpType.ServiceFeeOper, OperationRightType.Add);
                     serviceFeeInfo.CoObject = coObjectA;
                     serviceFeeInfo.CoObjectTypeId = coObjectATypeId;
                     serviceFeeInfo.ChargeEmployeeTypeId = curUserInfo.TypeID;
@@ -184,7 +179,7 @@ namespace ZalvoLio.Web.Controllers
                     serviceFeeInfo.DepartmentTypeId = curUserInfo.DepartmentTypeId;
                     serviceFeeInfo.DepartmentName = curUserInfo.DepartmentName;
                     serviceFeeInfo.ChargeDate = DateTime.Now;
-                    if (coObjectA == CrmBizObjectType.CrmInterunitProduct && !string.IsNullOrWhiteSpace(coObjectATypeId))
+                    if (coObjectA == CrmBizObjectType.InterunitProduct && !string.IsNullOrWhiteSpace(coObjectATypeId))
                     {
                         InterunitProductInfo i = new ZalvoLio.Business.InterunitManage.InterunitManager(CurrentUserInfo).GetInterunitProductDetailById(int.Parse(coObjectATypeId));
                         serviceFeeInfo.InterunitTypeId = i.InterunitTypeId;
@@ -215,7 +210,7 @@ namespace ZalvoLio.Web.Controllers
                     List<object> lstSign = new List<object>();
                     foreach (var item in lstEmployeeInfo)
                     {
-                        if (item.EmployeeType == FlowCoEmployeeType.Audit)
+                        if (item.EmployeeType == FlowCoEmployeeType.Check)
                         {
                             lstCheck.Add(new { employeeID = item.EmployeeTypeId, employeeName = item.EmployeeName });
                         }
@@ -230,12 +225,12 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.CrmServiceFee, RightModuleOpType.ViewList, RightModuleViewType.CrmDefaultView, serviceFeeId.Value.ToString());
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.ServiceFee, RightModuleOpType.ServiceFeeOper, RightModuleViewType.ServiceFeeView, serviceFeeId.Value.ToString());
                     serviceFeeInfo = new ServiceManager(curUserInfo).GetServiceFeeDetails(serviceFeeId.Value);
                     GetServiceFeeRelationCheckSign(serviceFeeId.Value);
                     if (serviceFeeInfo.CoObject.HasValue && !string.IsNullOrWhiteSpace(serviceFeeInfo.CoObjectTypeId)) //关联了单位
                     {
-                        if (serviceFeeInfo.CoObject != CrmBizObjectType.CrmInterunitProduct)
+                        if (serviceFeeInfo.CoObject != CrmBizObjectType.InterunitProduct)
                         {
                             ViewBag.CanReadOnly = true;
                         }
@@ -252,7 +247,7 @@ namespace ZalvoLio.Web.Controllers
         {
             int checkId = 0;
             int signId = 0;
-            var empList = new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo).GetCoCheckAndSignInfoForEmployee(serviceFeeId.ToString(), CurrentUserInfo.TypeID, out checkId, out signId);
+            var empList = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).GetCoCheckAndSignInfoForEmployee(serviceFeeId.ToString(), CurrentUserInfo.TypeID, out checkId, out signId);
             ViewBag.checkId = checkId;
             ViewBag.signId = signId;
             List<object> lstCheck = new List<object>();
@@ -260,13 +255,13 @@ namespace ZalvoLio.Web.Controllers
             bool flowIsStart = false;
             foreach (var item in empList)
             {
-                if (item.FlowCoEmployeeType == FlowCoEmployeeType.Audit)
+                if (item.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
-                    lstCheck.Add(new { employeeID = item.EmployeeTypeID, employeeName = ViewHelper.GetCoEmployeeNameString(item.EmployeeName, item.Opinion), annex = ViewHelper.GetCheckAnndxInfo(item, AppType.None, CrmBizObjectType.UnspecifiedType, "", "", "", "") });
+                    lstCheck.Add(new { employeeID = item.EmployeeTypeID, employeeName = ViewHelper.GetCoEmployeeNameString(item.EmployeeName, item.Opinion), annex = ViewHelper.GetCheckAnndxInfo(item, AppType.None, CrmBizObjectType.None, "", "", "", "") });
                 }
                 if (item.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
-                    lstSign.Add(new { employeeID = item.EmployeeTypeID, employeeName = ViewHelper.GetCoEmployeeNameString(item.EmployeeName, item.Opinion), annex = ViewHelper.GetSignAnnexInfo(item, AppType.None, CrmBizObjectType.UnspecifiedType, "", "", "", "") });
+                    lstSign.Add(new { employeeID = item.EmployeeTypeID, employeeName = ViewHelper.GetCoEmployeeNameString(item.EmployeeName, item.Opinion), annex = ViewHelper.GetSignAnnexInfo(item, AppType.None, CrmBizObjectType.None, "", "", "", "") });
                 }
                 if (item.Opinion != "Null")
                 {
@@ -330,12 +325,12 @@ namespace ZalvoLio.Web.Controllers
                 var objIsNull = details == null ? false : !details.CoObject.HasValue;
                 RightManager m = new RightManager(CurrentUserInfo);
                 int rightInt = 0; string ownerEmployeeId = "";
-                m.GetSingleRecordRight(CrmBizObjectType.CrmServiceFee, RightModuleOpType.ViewList, RightModuleViewType.CrmDefaultView, serviceFeeId.ToString(), out rightInt, out ownerEmployeeId);
+                m.GetSingleRecordRight(CrmBizObjectType.ServiceFee, RightModuleOpType.ServiceFeeOper, RightModuleViewType.ServiceFeeView, serviceFeeId.ToString(), out rightInt, out ownerEmployeeId);
                 var rightValue = (OperationRightType)rightInt;
                 ViewBag.isCheck = (rightValue & OperationRightType.Book) == OperationRightType.Book;
                 ViewBag.isSign = (rightValue & OperationRightType.Attention) == OperationRightType.Attention;
-                ViewBag.Edit = ((rightValue & OperationRightType.Edit) == OperationRightType.Edit) || (((rightValue & OperationRightType.Share) == OperationRightType.Share) && (ownerEmployeeId == CurrentUserInfo.TypeID));
-                ViewBag.Delete = (objIsNull && ((rightValue & OperationRightType.Delete) == OperationRightType.Delete || ((rightValue & OperationRightType.Transfer) == OperationRightType.Transfer && ownerEmployeeId == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin));
+                ViewBag.Edit = ((rightValue & OperationRightType.EditAll) == OperationRightType.EditAll) || (((rightValue & OperationRightType.Share) == OperationRightType.Share) && (ownerEmployeeId == CurrentUserInfo.TypeID));
+                ViewBag.Delete = (objIsNull && ((rightValue & OperationRightType.DelAll) == OperationRightType.DelAll || ((rightValue & OperationRightType.ChangeOwner) == OperationRightType.ChangeOwner && ownerEmployeeId == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin));
                 GetServiceFeeRelationCheckSign(serviceFeeId);
                 return View(details);
             }
@@ -367,7 +362,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 ViewBag.lastModifyDate = lastModifyDate;
                 AppViewBagSet();
-                return View(new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo).GetDetails(id));
+                return View(new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).GetDetails(id));
             }
             catch (Exception ex)
             {
@@ -383,9 +378,9 @@ namespace ZalvoLio.Web.Controllers
             {
                 model.Opinion = CheckActionTypeDBMap.ToDBString(checkActionType);
                 model.EmployeeTypeID = CurrentUserInfo.TypeID;
-                model.FlowCoEmployeeType = FlowCoEmployeeType.Audit;
-                model.CoObjectType = CrmBizObjectType.CrmServiceFee;
-                new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo).Save(model);
+                model.FlowCoEmployeeType = FlowCoEmployeeType.Check;
+                model.CoObjectType = CrmBizObjectType.ServiceFee;
+                new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).Save(model);
                 AppMessageInit(model.CoObjectID, ref wxmessageinfo);
                 if (wxmessageinfo != null)
                 {
@@ -399,7 +394,7 @@ namespace ZalvoLio.Web.Controllers
                     var detail=manager.GetServiceFeeDetails(Convert.ToInt32(model.CoObjectID));
                     if (detail != null)
                     {
-                        if (detail.CheckStatus.Value == CheckStateType.Approved)
+                        if (detail.CheckStatus.Value == CheckStateType.CheckPass)
                         {
                             ZalvoLio.OutSidePlugInterfaceManager.Manager.Instance.BangWoBa.SyncModifyBangWoBaInterunit(Convert.ToInt32(model.CoObjectID), this.CurrentUserInfo);
                         }
@@ -437,9 +432,9 @@ namespace ZalvoLio.Web.Controllers
             {
                 ViewBag.lastModifyDate = lastModifyDate;
                 AppViewBagSet();
-                var detail = new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo).GetDetails(id);
+                var detail = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).GetDetails(id);
                 var service = new ServiceManager(CurrentUserInfo).GetServiceFeeDetails(Convert.ToInt32(detail.CoObjectID));
-                ViewBag.CheckState = service.CheckStatus.HasValue ? service.CheckStatus.Value : CheckStateType.Approved;
+                ViewBag.CheckState = service.CheckStatus.HasValue ? service.CheckStatus.Value : CheckStateType.CheckPass;
                 return View(detail);
             }
             catch (Exception ex)
@@ -456,8 +451,8 @@ namespace ZalvoLio.Web.Controllers
                 model.Opinion = SignActionTypeDBMap.ToDBString(signActionType);
                 model.EmployeeTypeID = CurrentUserInfo.TypeID;
                 model.FlowCoEmployeeType = FlowCoEmployeeType.Sign;
-                model.CoObjectType = CrmBizObjectType.CrmServiceFee;
-                new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo).Save(model);
+                model.CoObjectType = CrmBizObjectType.ServiceFee;
+                new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo).Save(model);
                 AppMessageInit(model.CoObjectID, ref wxmessageinfo);
                 if (wxmessageinfo != null)
                 {
@@ -484,10 +479,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                var fManager = new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo);
+                var fManager = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo);
                 var manager = new ServiceManager(CurrentUserInfo);
                 var service = manager.GetServiceFeeDetails(Convert.ToInt32(serviceFeeId));
-                List<FlowCoEmployeeInfo> oldChecks = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Audit);
+                List<FlowCoEmployeeInfo> oldChecks = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Check);
                 List<FlowCoEmployeeInfo> oldSigneds = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Sign);
                 fManager.RelationObject(relation, serviceFeeId);
                 List<string> empTypeIds = new List<string>();
@@ -531,8 +526,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                var fManager = new FlowCoEmployeeManager(CrmBizObjectType.CrmServiceFee, CurrentUserInfo);
-                List<FlowCoEmployeeInfo> oldChecks = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Audit);
+                var fManager = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo);
+                List<FlowCoEmployeeInfo> oldChecks = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Check);
                 List<FlowCoEmployeeInfo> oldSigneds = fManager.GetList(serviceFeeId, FlowCoEmployeeType.Sign);
                 var empMag = new EmployeeManager(CurrentUserInfo);
                 string EmployeeNames = string.Empty;
@@ -576,11 +571,11 @@ namespace ZalvoLio.Web.Controllers
                     }
                 }
                 fManager.RelationAddObject(flowType, relation, serviceFeeId);
-                string title = CurrentUserInfo.Name + (flowSubType == "101" ? "更换自己为" : "邀请") + EmployeeNames + (flowType == FlowCoEmployeeType.Audit ? "审批" : "签收") + "：\n";
+                string title = CurrentUserInfo.Name + (flowSubType == "101" ? "更换自己为" : "邀请") + EmployeeNames + (flowType == FlowCoEmployeeType.Check ? "审批" : "签收") + "：\n";
 
                 CommentManager.Instance.Add(new CommentInfo()
                 {
-                    CoObjectType = CrmBizObjectType.CrmServiceFee,
+                    CoObjectType = CrmBizObjectType.ServiceFee,
                     CoObjectTypeId = serviceFeeId,
                     Content = title + Server.UrlDecode(comment),
                     CreatorTypeID = CurrentUserInfo.TypeID

@@ -140,7 +140,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rightmanager = new RightManager(this.CurrentUserInfo);
-                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.Service) == SpecialRightType.Have ? true : false;
+                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.ServiceRequest) == SpecialRightType.HasRight ? true : false;
                 OperationRightType operationresult = rightmanager.GetOperationRight(RightModuleOpType.Service, "");
                 ViewBag.ServiceAdd = (operationresult & OperationRightType.Add) == OperationRightType.Add ? true : false;
 
@@ -393,7 +393,7 @@ namespace ZalvoLio.Web.Controllers
             if (model.OperType == (int)TypeOPerType.AddOper)//添加操作时处理
             {
                 RightManager rightmanager = new RightManager(this.CurrentUserInfo);
-                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.Service) == SpecialRightType.Have ? true : false;
+                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.ServiceRequest) == SpecialRightType.HasRight ? true : false;
                 OperationRightType operationresult = rightmanager.GetOperationRight(RightModuleOpType.Service, "");
                 ViewBag.ServiceAdd = (operationresult & OperationRightType.Add) == OperationRightType.Add ? true : false;
             }
