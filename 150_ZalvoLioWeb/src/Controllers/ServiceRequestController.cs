@@ -183,7 +183,7 @@ namespace ZalvoLio.Web.Controllers
             if (!string.IsNullOrWhiteSpace(typeId))
             {
                 //在售后服务中点击服务请求“回访”
-                subject = new ServiceManager(this.CurrentUserInfo).GetServiceDetails(typeId).Subject;
+                subject = new ZalvoLio.BLL.ServiceManager().GetServiceDetails(typeId).Subject;
             }
             else if (requestID != null && requestID > 0)
             {

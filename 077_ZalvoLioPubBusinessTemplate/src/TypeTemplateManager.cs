@@ -1,0 +1,44 @@
+using System;
+using ZalvoLio.Common;
+using ZalvoLio.Model;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
+
+namespace ZalvoLio.PubBusiness.Template
+{
+    /// <summary>
+    /// 业务对象的Word文档（CRM_OfficeFileData）
+    /// </summary>
+    public class TypeTemplateManager : CrmBllBase
+    {
+        private TypeTemplateManagerDAL dal;
+
+        public TypeTemplateManager(LoginUserInfo m_LoginUserInfo)
+            : base(m_LoginUserInfo)
+        {
+            dal = new TypeTemplateManagerDAL();
+        }
+
+        /// <summary>
+        /// 取得业务对象Word文档转换后的HTML文件名；没有文档时为空字符串
+        /// </summary>
+        /// <param name="coObject">业务对象类型</param>
+        /// <param name="coObjectTypeId">业务对象编号</param>
+        public string GetWordStreamInfo(CrmBizObjectType coObject, string coObjectTypeId)
+        {
+            try
+            {
+                return dal.SelectHtmlFilePhyPath(coObject, coObjectTypeId);
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message, null, -1);
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using ZalvoLio.Common;
+using ZalvoLio.Model;
+using ZalvoLio.Common.Resources;
+using ZalvoLio.Common.Exception;
+
+namespace ZalvoLio.PubBusiness.Template
+{
+    /// <summary>
+    /// 业务对象Word文档数据访问层
+    /// </summary>
+    public class TypeTemplateManagerDAL : CrmDalBase
+    {
+        /// <summary>
+        /// 查询业务对象Word文档的HTML文件名
+        /// </summary>
+        public string SelectHtmlFilePhyPath(CrmBizObjectType coObject, string coObjectTypeId)
+        {
+            try
+            {
+                string strSql = "SELECT TOP 1 HtmlFilePhyPath FROM CRM_OfficeFileData WHERE CobjectType=@CobjectType AND CobjectTypeID=@CobjectTypeID";
+                using (DbCommand sc = DbInstance.GetSqlStringCommand(strSql))
+                {
+                    DbInstance.AddInParameter(sc, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(coObject));
+                    DbInstance.AddInParameter(sc, "CobjectTypeID", DbType.String, coObjectTypeId);
+                    return Convert.ToString(DbInstance.ExecuteScalar(sc));
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException se)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, se));
+                throw new ProgramException(se.Message);
+            }
+            catch (Exception e)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
+                throw new ProgramException(e.Message);
+            }
+        }
+    }
+}
