@@ -356,7 +356,7 @@ namespace ZalvoLio.Web.Controllers
             OperationRightType opRight = (OperationRightType)checkRight;
 
             ViewBag.isCheck = (opRight & OperationRightType.Audit) == OperationRightType.Audit;
-            ViewBag.isSign = (opRight & OperationRightType.Sign) == OperationRightType.Sign;
+            ViewBag.isSign = (opRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
             // Edit is allowed with the general Edit right, or with EditOwn when whoHasRight is the
             // current user.
             ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && whoHasRight == CurrentUserInfo.TypeID);
@@ -1030,7 +1030,7 @@ namespace ZalvoLio.Web.Controllers
             OperationRightType opRight = (OperationRightType)checkRight;
 
             ViewBag.isCheck = (opRight & OperationRightType.Audit) == OperationRightType.Audit;
-            ViewBag.isSign = (opRight & OperationRightType.Sign) == OperationRightType.Sign;
+            ViewBag.isSign = (opRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
             ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && whoHasRight == CurrentUserInfo.TypeID);
             // Administrators may always delete, whatever the right bits are.
             ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && whoHasRight == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;

@@ -16,6 +16,7 @@ using ZalvoLio.ProductModules;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.PubBusiness.Dict;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -433,7 +434,7 @@ namespace ZalvoLio.Web.Controllers
                 else
                 {
                     new RightManager().HasOperationRight(RightModuleOpType.PriceOper, OperationRightType.Add);
-                    var value = new EnumManager(EnumType.PriceState).GetList();
+                    var value = new EnumManager(EnumType.PriceState, CurrentUserInfo).GetList();
                     var item = value.TotalCount > 0 ? value.List[0] : null;
                     var detail = new PriceDetail
                     {
@@ -624,7 +625,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
                 ViewBag.Print = ((right & OperationRightType.Print) == OperationRightType.Print);
                 ViewBag.isCheck = ((right & OperationRightType.Audit) == OperationRightType.Audit);
-                ViewBag.isSign = ((right & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.isSign = ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 ViewBag.SeeSecret = ((right & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || creatorTypeId == CurrentUserInfo.TypeID);
                 right = rm.GetOperationRight(RightModuleOpType.ContractOper, string.Empty);
                 ViewBag.bContractAdd = ((right & OperationRightType.Add) == OperationRightType.Add);
@@ -768,7 +769,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
                 ViewBag.Print = ((right & OperationRightType.Print) == OperationRightType.Print);
                 ViewBag.isCheck = ((right & OperationRightType.Audit) == OperationRightType.Audit);
-                ViewBag.isSign = ((right & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.isSign = ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 ViewBag.SeeSecret = ((right & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || creatorTypeId == CurrentUserInfo.TypeID);
 
                 #endregion
@@ -1120,7 +1121,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Export = ((right & OperationRightType.Export) == OperationRightType.Export);
                 ViewBag.Print = ((right & OperationRightType.Print) == OperationRightType.Print);
                 ViewBag.isCheck = ((right & OperationRightType.Audit) == OperationRightType.Audit);
-                ViewBag.isSign = ((right & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.isSign = ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 ViewBag.SeeSecret = ((right & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || creatorTypeId == CurrentUserInfo.TypeID);
                 #endregion
 
