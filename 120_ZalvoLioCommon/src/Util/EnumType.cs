@@ -432,5 +432,6 @@ namespace ZalvoLio.Common.Util
         Activity_Commbox2 = 183,
         Product_Combox1 = 184,
         Product_Combox2 = 185,
+        目标考评结果 = 186,
     }
 }
