@@ -1643,6 +1643,7 @@ namespace ZalvoLio.Model
         PageBreak,
         SalesManDepartment,
         TextArea,
+        ListField,
         PopupTextBox,
         IconDropdownList,
     }

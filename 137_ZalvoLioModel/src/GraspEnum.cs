@@ -47,6 +47,8 @@ namespace ZalvoLio.Model
         GraspRENMETRA,
         Jxc,
         JxcErp,
+        Crm_Jxc_Net,
+        Crm_Standard,
     }
 
     /// <summary>
@@ -1520,6 +1522,8 @@ namespace ZalvoLio.Model
         ViewFellow = 67108864,
         SignPerson = 16777216,
         OperationAllow = 33554432,
+        Book = 67108864,
+        Attention = 134217728,
     }
 
     /// <summary>
