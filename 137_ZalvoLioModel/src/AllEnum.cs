@@ -129,6 +129,12 @@ namespace ZalvoLio.Model
         Chnl_Interunit_ExpanField3 = 127,
         BasicInfo_UserDefined20 = 128,
         BasicInfo_UserDefined21 = 129,
+        InterunitClassfication1,
+        InterunitClassfication2,
+        InterunitClassfication3,
+        InterunitClassfication4,
+        InterunitUseTemplet,
+        ServiceType,
     }
 
 	public enum UserExperienceFunType

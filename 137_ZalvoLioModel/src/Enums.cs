@@ -39,6 +39,8 @@ namespace ZalvoLio.Model
         CoWorker = 6,
         指派人 = 7,
         抄送人 = 8,
+        NewRecord = 16,
+        SelectedRecord = 32,
     }
 
     public enum AnnexAction
@@ -323,6 +325,7 @@ namespace ZalvoLio.Model
         All = 0,
         LastWeek = 7,
         LastMonth = 30,
+        Day,
     }
 
     public enum BehindTaskSortOrderFields
@@ -357,6 +360,10 @@ namespace ZalvoLio.Model
         Month = 2,
         Quarter = 3,
         Year = 4,
+        CurrentMonth,
+        CurrentQuarter,
+        CurrentWeek,
+        Today,
     }
 
     public enum ChatType
@@ -386,6 +393,8 @@ namespace ZalvoLio.Model
         // 以下名称供 062 的 UtilityManager 使用（审核方式选项：快速签章、基于CA的电子签章）
         Ksqz = 7,
         DzqzBasedCa = 8,
+        Arithmetic,
+        InAll,
     }
 
     public enum CheckStateType
@@ -601,6 +610,9 @@ namespace ZalvoLio.Model
         marketingactivity = 119,
         announcements = 120,
         schedule = 121,
+        DayTaskOfTeam,
+        LetterGroup,
+        小组周日程安排,
     }
 
     public enum ContentTemplateType
@@ -1054,6 +1066,40 @@ namespace ZalvoLio.Model
         dictionary_object_serviceportfolio = 10183,
         dictionary_object_interactioncomsultation = 10184,
         dictionary_object_companyrevenue = 10185,
+        Approve = 10220,
+        CarBooking = 10221,
+        CommodityStock = 10222,
+        ContractInfo = 10223,
+        ContractProgressRecord = 10224,
+        CrmSchedule = 10225,
+        DM_Holidays = 10226,
+        EmployeeFee = 10227,
+        FeeItem = 10228,
+        FlowSchedule = 10229,
+        GatherPlan = 10230,
+        GatherRecord = 10231,
+        InterunitCircle = 10232,
+        Leave = 10233,
+        MyFee = 10234,
+        News = 10235,
+        NewsAndArticle = 10236,
+        OAMeet = 10237,
+        OA_OfficeProducStorageOutBill = 10238,
+        OA_OfficeProductStorageInBill = 10239,
+        ObjectRemind = 10240,
+        OfficeProductStorageBill = 10241,
+        RelCompany = 10242,
+        SaleVisit = 10243,
+        SalesRegisterInfo,
+        ScheduleTask,
+        ServiceFlow,
+        ServiceInfo,
+        ServiceLaborCost,
+        ServiceReplier,
+        VisitApprove,
+        论坛,
+        费用管理,
+        首页,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1083,6 +1129,8 @@ namespace ZalvoLio.Model
         WaitingAudit = 0,
         Audit = 1,
         Veto = 2,
+        No,
+        Yes,
     }
 
     public enum CustomerCoObjectType
@@ -1214,6 +1262,7 @@ namespace ZalvoLio.Model
         product = 18,
         supplierProduct = 19,
         RepositoryInfo = 20,
+        CompanyBulletinsite,
     }
 
     public enum FeeInputFormat
@@ -1222,6 +1271,11 @@ namespace ZalvoLio.Model
         MultiLine = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         规范 = 2,
+        Detail,
+        Form,
+        Hand,
+        费用明细,
+        通过模板填写,
     }
 
     public enum FeeTargetType
@@ -1298,6 +1352,8 @@ namespace ZalvoLio.Model
         System = 8192,
         List = 16384,
         Normal = 32768,
+        FORM = 65536,
+        FormFields = 131072,
     }
 
     public enum FieldTemplateKeyType
@@ -1306,6 +1362,9 @@ namespace ZalvoLio.Model
         CoTableField = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         EditField = 2,
+        BillDetail,
+        CommodityDetail,
+        MobileTemplate,
     }
 
     public enum FieldTemplateUsedType
@@ -1332,6 +1391,10 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        AppForm,
+        FormTemplate,
+        Mobile,
+        WorkLeave,
     }
 
     public enum FieldValueFlag
@@ -1339,6 +1402,10 @@ namespace ZalvoLio.Model
         Value0 = 0,
         Value1 = 1,
         Value2 = 2,
+        GetValueNow,
+        None,
+        Null,
+        数据字段值,
     }
 
     public enum FirstBuildFullIndexState
@@ -1361,6 +1428,18 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Read = 5,
         // 以下名称供 107 的流程协同人使用：审核人即审核，签收人即签收
+        APPROVE,
+        AUDIT,
+        Agree,
+        Allow,
+        Approve,
+        Audit,
+        CO,
+        Checking,
+        CoEmployee,
+        CoSignList,
+        CooperativList,
+        Signning,
     }
 
     /// <summary>
@@ -1385,6 +1464,18 @@ namespace ZalvoLio.Model
         Veto = -1,
         TimeOutStop = -2,
         Stop = -3,
+        Draft = 10,
+        EnforceEnd = 11,
+        FLOW_DENNY = 12,
+        FLOW_DISMISS = 13,
+        FLOW_NOTSTART = 14,
+        IsFail,
+        None,
+        NotStart,
+        Recall,
+        Reject,
+        Success,
+        Unaudit,
     }
 
     public enum FlowType
@@ -1399,6 +1490,10 @@ namespace ZalvoLio.Model
         All = 8,
         Other = 9,
         Receive = 11,
+        MyTask,
+        Normal,
+        WorkFlow,
+        费用单,
     }
 
     public enum FlowUseType
@@ -1442,6 +1537,15 @@ namespace ZalvoLio.Model
         UpdateCoObjectActivity = 26,
         UpdateCoObjectFee = 27,
         UpdateCoObjectApproval = 28,
+        ActyInfo,
+        DetailData,
+        DetailPage,
+        Master,
+        OAFeeUsedAndOAFeeChanged,
+        Summary,
+        TYPE_DAILY,
+        Target,
+        WorkFlow,
     }
 
     [Flags]
@@ -1457,6 +1561,10 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         System = 16,
         Hidden = 32,
+        IsMainField = 64,
+        Mobile = 128,
+        TempType = 256,
+        系统默认描述 = 512,
     }
 
     public enum FormFieldShowType
@@ -1618,6 +1726,27 @@ namespace ZalvoLio.Model
         PageBreak,
         SalesManDepartment,
         TextArea,
+        AutoInsert,
+        Currency,
+        DateTime,
+        Decimal,
+        Edit,
+        FormLabel,
+        General,
+        PickDate,
+        SelectDept,
+        SelectText,
+        SysDataTime,
+        SysDeptChildLayer,
+        SysMultiUserWithIcon,
+        Tree,
+        文本编辑框,
+        短日期编辑框,
+        系统人员选择,
+        系统部门选择,
+        自动填入,
+        货币编辑框,
+        默认输入方式,
     }
 
     public enum FormFieldType
@@ -1677,6 +1806,8 @@ namespace ZalvoLio.Model
         导出表单 = 56,
         报销表单 = 57,
         TextComboBox = 58,
+        Contract,
+        Price,
     }
 
     public enum FormType
@@ -1722,6 +1853,8 @@ namespace ZalvoLio.Model
         None = -1,
         Contract = 0,
         SalesRecord = 1,
+        Invoice,
+        Order,
     }
 
     public enum GatheringDataSrcType

@@ -44,6 +44,13 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        BF_A8,
+        BF_V3,
+        CM_ByRENMETRA,
+        GM_V5,
+        HH_V2012,
+        K3_V12,
+        QP3S,
     }
 
     /// <summary>
@@ -170,7 +177,8 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 倒序
         /// </summary>
-        Desc = 1
+        Desc = 1,
+        Descending,
     }
 
     /// <summary>
@@ -419,6 +427,36 @@ namespace ZalvoLio.Model
         GatherContract = 57,
         PaymentContract = 58,
         CarFeeManageList,
+        ADD,
+        Access,
+        AddNew,
+        AuditCheck,
+        AuditEmployee,
+        CarMaintain,
+        CarUseApply,
+        CheckAndCofirm,
+        Create,
+        Delete,
+        Detail,
+        Edit,
+        Fee_Create,
+        InvoiceView,
+        LogicDelete,
+        Modify,
+        ModuleActivityList,
+        NORMAL,
+        OA_WorkLeaveList,
+        OfficeProductStorageInBillDetail,
+        OfficeProductStorageOutBillDetail,
+        Query,
+        Reimbursement,
+        SEE,
+        Search,
+        Task_MyTask,
+        View,
+        WORK_OA_APPROVAL,
+        WorkLeave,
+        Workflow,
     }
 
     /// <summary>
@@ -596,6 +634,42 @@ namespace ZalvoLio.Model
         WorkTrace = 63,
         XchangeApply = 64,
         CustomerManager,
+        ACTIVITY_SIDE,
+        AllService,
+        ApproveModelViewRight,
+        AuditModelViewRight,
+        BBSModelViewRight,
+        BillStorageDetailView,
+        COView,
+        CalendarModelViewRight,
+        CarMaintainDetail,
+        CarUseApplyDetail,
+        ClueModelViewRight,
+        CustomerModelViewRight,
+        DaySchedule,
+        FlowHistoryModelViewRight,
+        HasRightObject,
+        LeftMine,
+        Main,
+        ModuleView,
+        MyWeeklyTarget,
+        New,
+        OATab7,
+        OfficeProductStorageInBillDetailDefView,
+        OfficeProductStorageOutBillDetailDefView,
+        PC,
+        Personal,
+        PersonalPrice,
+        PowerView,
+        QuickModuleView,
+        ScheduleTarget,
+        TaskModelViewRight,
+        ViewType_Detail,
+        WeiXinAppGatherDetail,
+        WeiXinAppInvoiceGatherDetail,
+        WorkErrand,
+        WorkLeave,
+        WorkLeaveDetail,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -853,6 +927,10 @@ namespace ZalvoLio.Model
         PublicEmail = 86,
         SMS,
         OABudget,
+        FeeTypeBy,
+        ServiceProcessManger,
+        ViewAttendanceDetail,
+        ViewSalesTaskAnalyze,
     }
 
     /// <summary>
@@ -865,7 +943,8 @@ namespace ZalvoLio.Model
         DayTask = 2,
         WeekTask = 3,
         QuarterTask = 4,
-        YearTask = 5
+        YearTask = 5,
+        OutSide,
     }
 
     /// <summary>
@@ -1165,6 +1244,7 @@ namespace ZalvoLio.Model
         NewEvent=2,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Customize = 3,
+        CommonSchedule,
     }
 
     public enum SaleCoObjectType
@@ -1471,6 +1551,14 @@ namespace ZalvoLio.Model
         Receive = 8388608,
         SignPerson = 16777216,
         OperationAllow = 33554432,
+        View = 32,
+        LockView = 64,
+        ViewFormImage = 128,
+        SignFormImage = 67108864,
+        Submit = 134217728,
+        WriteTo = 268435456,
+        Opinion = 536870912,
+        RightCheckAndSign = 1073741824,
     }
 
     /// <summary>
@@ -1487,6 +1575,8 @@ namespace ZalvoLio.Model
         NoLimit = 4,
         Allow,
         Personal,
+        AdminRight,
+        Enable,
     }
 
     /// <summary>
@@ -1951,7 +2041,8 @@ namespace ZalvoLio.Model
         DealMoney = 6,
         FeeStyle = 7,
         FeeEmployee = 8,
-        AttendanceDetail = 9
+        AttendanceDetail = 9,
+        NewUserAdd,
     }
 
     public enum PurviewType
@@ -2042,6 +2133,8 @@ namespace ZalvoLio.Model
         SetScoreLevel = 10,
         // 以下名称供 111 的论坛评分使用：不加积分（不记入积分记录）
         None = 11,
+        发布记录型活动,
+        回帖支持,
     }
 
     public enum InterunitDelFlagType
@@ -2322,7 +2415,8 @@ namespace ZalvoLio.Model
     public enum SalaryBillPwdType
     {
         MyPwd = 1,
-        DtListPwd = 2
+        DtListPwd = 2,
+        SalaryBillPwd,
     }
 
     public enum SaleDataSrcType
@@ -2355,6 +2449,8 @@ namespace ZalvoLio.Model
         noend = 3,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Day = 4,
+        DueDate,
+        Weekly,
     }
 
     public enum SendStatusType
@@ -2426,6 +2522,8 @@ namespace ZalvoLio.Model
         Sequence = 4,
         无须签收 = 5,
         None = 6,
+        AllSigned,
+        InnerMessage,
     }
 
     public enum SignStateType

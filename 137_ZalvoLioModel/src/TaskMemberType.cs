@@ -10,5 +10,7 @@ namespace ZalvoLio.Model
         /// </summary>
         Summary = 0,
         Content = 1,
+        Executor,
+        Leader,
     }
 }

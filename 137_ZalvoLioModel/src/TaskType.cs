@@ -25,5 +25,16 @@ namespace ZalvoLio.Model
         KpiScore = 23,
         PersonalTask,
         WeeklyTask,
+        CommonTask,
+        DailyTarget,
+        FlowTask,
+        Handle,
+        None,
+        OutSideAlert,
+        WeekTarget,
+        Weekly,
+        WeeklySummary,
+        Work_Plan,
+        我的周日程安排,
     }
 }

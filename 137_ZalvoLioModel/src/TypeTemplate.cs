@@ -26,5 +26,10 @@ namespace ZalvoLio.Model
 		/// 服务
 		/// </summary>
 		Service =3,
+		ActivityCopyTempleate,
+		Comment,
+		ExpenseTypeOnEdit,
+		FeeApply,
+		Form,
 	}
 }

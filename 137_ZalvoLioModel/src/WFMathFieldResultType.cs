@@ -14,5 +14,6 @@ namespace ZalvoLio.Model
         /// 字符串
         /// </summary>
         StringField = 1,
+        Number,
     }
 }

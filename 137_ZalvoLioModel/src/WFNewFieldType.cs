@@ -7,5 +7,6 @@ namespace ZalvoLio.Model
     {
         MatchField = 0,
         PicField = 1,
+        MathField,
     }
 }

@@ -432,5 +432,12 @@ namespace ZalvoLio.Common.Util
         Activity_Commbox2 = 183,
         Product_Combox1 = 184,
         Product_Combox2 = 185,
+        CostBookFeeType,
+        ETServiceStyle,
+        EnumServiceProcessRealStatus,
+        FeeSubjectList,
+        Fee_FeeProcess_Style,
+        MySaleType,
+        PinyinLetter,
     }
 }

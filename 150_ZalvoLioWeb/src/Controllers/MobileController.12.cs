@@ -59,7 +59,7 @@ namespace ZalvoLio.Web.Controllers
                     else if (taskType == TaskType.PersonalTask) //可能是日常工作补交，因为写作外出任务的时候，由于没有结束时间，总结表单无法确定。
                     {
                         //设置日常任务的表单为日常工作考核表。
-                        summaryForm = new TaskAssessSchemeManager().GetFormId(KPISchemeSourceType.DayToDay, TaskMemberType.Executor);
+                        summaryForm = new TaskAssessSchemeManager().GetFormId(KPISchemeSourceType.DayTask, TaskMemberType.Executor);
                     }
 
                 }
@@ -124,7 +124,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 targetDate = MyTaskManager.TaskDateTranslate(taskType, targetDate.Value);
                 myTask.Flag = taskType;
-                myTask.Status = TaskCompleteStateType.Incomplete;
+                myTask.Status = TaskCompleteStateType.NotCompleted;
                 if (taskType == TaskType.OutSideAlert)  //这里是外出存档，就增加了getform方法
                 {
                     myTask.ContentForm = new TaskAssessSchemeManager().GetFormId(KPISchemeSourceType.OutSide, TaskMemberType.Leader);

@@ -140,7 +140,7 @@ namespace ZalvoLio.Web.Controllers
 
                 int scheduleAddRight = 0;
 
-                ViewBag.ScheduleAdd = !(rbll.GetViewRight(RightModuleViewType.DaySchedule) == ViewRightType.NoneRight);
+                ViewBag.ScheduleAdd = !(rbll.GetViewRight(RightModuleViewType.DaySchedule) == ViewRightType.None);
 
                 if (!string.IsNullOrWhiteSpace(taskTypeID))
                 {

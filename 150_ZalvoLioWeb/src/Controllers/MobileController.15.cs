@@ -103,7 +103,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 // The logout is logged before the session is cleared, while the current user is
                 // still known.
-                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.退出登录, ZalvoLio.Model.CrmBizObjectType.首页, "注销");
+                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.LoginOut, ZalvoLio.Model.CrmBizObjectType.首页, "注销");
                 // Cleanup is keyed by the user's TypeID; any failure is swallowed so logout always
                 // redirects to the login page.
                 string TypeID = CurrentUserInfo.TypeID;

@@ -102,7 +102,7 @@ namespace ZalvoLio.Web.Controllers
                 // later login for the same TypeID is then refused until this entry is gone.
                 onlineUserMgr.Add(userInfo);
 
-                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.Login, CrmBizObjectType.User, "登录");
+                LogInfoManager.Singleton.AddLog(ZalvoLio.Model.LogAction.Login, CrmBizObjectType.USER, "登录");
                 return CrmJson(expiryTip);
             }
             catch (System.Exception ex)
@@ -213,7 +213,7 @@ namespace ZalvoLio.Web.Controllers
                 // request asked for.
                 if (filter.IsOnlyIncludeNotReadMessage)
                 {
-                    filter.MessageDirectionType = MessageDirectionType.ReceiveMessage;
+                    filter.MessageDirectionType = MessageDirectionType.Receive;
                 }
                 filter.SelfTypeID = this.CurrentUserInfo.TypeID;
                 filter.SortOrder = SortOrderType.Descending;

@@ -105,14 +105,14 @@ namespace ZalvoLio.Web.Controllers
                 int comopper;
                 string comowner;
                 rightManager.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.SEE,
-                    RightModuleViewType.DETAIL, typeId, out comopper, out comowner);
+                    RightModuleViewType.Detail, typeId, out comopper, out comowner);
                 OperationRightType interunitOperation = (OperationRightType)comopper;
-                ViewBag.SeeSecret = ((interunitOperation & Model.OperationRightType.SEE_SECRET) == Model.OperationRightType.SEE_SECRET)
+                ViewBag.SeeSecret = ((interunitOperation & Model.OperationRightType.SeeSecrecy) == Model.OperationRightType.SeeSecrecy)
                 || (comowner == CurrentUserInfo.TypeID);
 
                 HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
                 bool selfcontactModulesHasRight = modules.Contains(SoftWareMoudle.SELF_CONTACT);
-                var contactRightType = rightManager.GetViewRight(RightModuleViewType.Schedule);
+                var contactRightType = rightManager.GetViewRight(RightModuleViewType.ScheduleView);
                 bool contactRightTypeHasRight = !(contactRightType == ViewRightType.None);
                 ViewBag.ScheduleAdd = selfcontactModulesHasRight && contactRightTypeHasRight;
                 TemplateFieldManager ftmanager = new TemplateFieldManager();
@@ -121,7 +121,7 @@ namespace ZalvoLio.Web.Controllers
                     CobjectType = CrmBizObjectType.Interunit,
                     FieldType = FieldTemplateFieldType.FORM,
                     TemplateId = customerUseTemplateId,
-                    TemplateUsedType = FieldTemplateUsedType.DETAIL,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
                 }, new List<string> {
                                                                                                     "TAG_INTERUNIT_CREATEDATE",
                                                                                                     "TAG_INTERUNIT_MODIFYDATE",
@@ -218,7 +218,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
                 bool selfcontactModulesHasRight = modules.Contains(SoftWareMoudle.SELF_CONTACT);
-                var contactRightType = new RightManager().GetViewRight(RightModuleViewType.Schedule);
+                var contactRightType = new RightManager().GetViewRight(RightModuleViewType.ScheduleView);
                 bool contactRightTypeHasRight = !(contactRightType == ViewRightType.None);
                 this.ViewBag.ScheduleAdd = selfcontactModulesHasRight && contactRightTypeHasRight;
                 int pageSize = 10;//设置显示多少条
@@ -305,12 +305,12 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (!string.IsNullOrWhiteSpace(style))
                     {
-                        rightManager.HasOperationRight(OperationRightType.ADD, style);
+                        rightManager.HasOperationRight(OperationRightType.Add, style);
 
                         //返回'是'需要审核
                         if (iManager.hasAudit(style))
                         {
-                            interunitInfo.IsAudit = (rightManager.GetOperationRight(RightModuleOpType.NORMAL, style) & OperationRightType.DIRECT_CHANGE) == OperationRightType.DIRECT_CHANGE;
+                            interunitInfo.IsAudit = (rightManager.GetOperationRight(RightModuleOpType.NORMAL, style) & OperationRightType.EditAll) == OperationRightType.EditAll;
                         }
                         else
                         {
@@ -336,7 +336,7 @@ namespace ZalvoLio.Web.Controllers
                             CobjectType = CrmBizObjectType.Interunit,
                             FieldType = FieldTemplateFieldType.FORM,
                             TemplateId = interunitInfo.UsetempletID.Value,
-                            TemplateUsedType = FieldTemplateUsedType.CREATE,
+                            TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed,
                         }, new List<string>{  "TAG_INTERUNIT_STYLE",
                                             "TAG_INTERUNIT_CREATEDATE",
                                             "TAG_INTERUNIT_MODIFYDATE",

@@ -78,9 +78,9 @@ namespace ZalvoLio.Web.Controllers
                 OperationRightType orType = (OperationRightType)ret;
                 // The right value is a bit set; each right counts as granted only when all of its
                 // bits are present in ret.
-                ViewBag.isCheck = ((orType & OperationRightType.RightModuleAuditCheck) == OperationRightType.RightModuleAuditCheck);
+                ViewBag.isCheck = ((orType & OperationRightType.Audit) == OperationRightType.Audit);
                 // Sign-off needs flow-audit rights and a bill that is not cancelled.
-                ViewBag.isSign = ((orType & OperationRightType.FlowAudit) == OperationRightType.FlowAudit) && !billInfo.IsCancel;
+                ViewBag.isSign = ((orType & OperationRightType.Audit) == OperationRightType.Audit) && !billInfo.IsCancel;
                 // Only the applicant may withdraw, and only while the bill is not cancelled.
                 ViewBag.AllowReturn = (billInfo.ApplicantTypeID == CurrentUserInfo.TypeID) && !billInfo.IsCancel;
                 ViewBag.CommentList = GetOACommentList(CrmBizObjectType.CarUseApplyBill, typeId.ToString());

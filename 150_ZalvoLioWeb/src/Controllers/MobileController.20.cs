@@ -161,7 +161,7 @@ namespace ZalvoLio.Web.Controllers
             RightManager rightBLL = new RightManager();
             // Adding entries is allowed whenever the MyTask view right is anything other than
             // None.
-            bool ScheduleAdd = rightBLL.GetViewRight(RightModuleViewType.MyTask) != ViewRightType.None;
+            bool ScheduleAdd = rightBLL.GetViewRight(RightModuleViewType.MyTaskView) != ViewRightType.None;
             ViewBag.ScheduleAdd = ScheduleAdd;
 
             // A missing page index means the first page; the paging links below are built from
@@ -274,7 +274,7 @@ namespace ZalvoLio.Web.Controllers
                     RemindMessageInfo remindMessageinfo = new RemindMessageInfo();
                     // A one-off reminder; the day, month, year and week fields are set to 1 as
                     // filler values.
-                    remindMessageinfo.RemindType = RemindType.NoRepeatRemind;
+                    remindMessageinfo.RemindType = RemindType.OnlyOne;
                     remindMessageinfo.IsOverRemind = false;
                     remindMessageinfo.RemindDay = 1;
                     remindMessageinfo.RemindYear = 1;

@@ -28,7 +28,7 @@ namespace ZalvoLio.Web.Controllers
 
                 ScheduleManager scheduleMgr = new ScheduleManager();
                 #region 加载协作人员
-                List<EmployeeInfo> lst_Employee = scheduleMgr.GetScheduleCoEmployeeList(sid, ActionCoEmployeeType.Cooperator);
+                List<EmployeeInfo> lst_Employee = scheduleMgr.GetScheduleCoEmployeeList(sid, ActionCoEmployeeType.CoWorker);
                 ViewBag.Receiverlst = lst_Employee;
                 #endregion
                 if (canProEquipment)

@@ -36,17 +36,17 @@ namespace ZalvoLio.Web.Controllers
                 int intRight = 0;
                 string ownerTypeId = "";
 
-                rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.View, RightModuleViewType.Price, typeID, out intRight, out ownerTypeId);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.View, RightModuleViewType.PriceView, typeID, out intRight, out ownerTypeId);
 
                 // The right value is a bit set, so each permission is tested separately with a
                 // mask.
                 OperationRightType printRight = (OperationRightType)intRight;
-                ViewBag.isCheck = ((printRight & OperationRightType.Check) == OperationRightType.Check);
-                ViewBag.isSign = ((printRight & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.isCheck = ((printRight & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((printRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
 
                 // The owner of the quote can always see secret fields, even without the ViewSecret
                 // right.
-                ViewBag.SeeSecret = ((printRight & OperationRightType.ViewSecret) == OperationRightType.ViewSecret) || ownerTypeId == CurrentUserInfo.TypeID;
+                ViewBag.SeeSecret = ((printRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy) || ownerTypeId == CurrentUserInfo.TypeID;
                 //审批
                 GetPriceRelationCheckSign(typeID);
                 //自定义字段
@@ -212,7 +212,7 @@ namespace ZalvoLio.Web.Controllers
             // separately.
             foreach (var info in infos)
             {
-                if (info.FlowCoEmployeeType == FlowCoEmployeeType.CheckType)
+                if (info.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
                     checkModels.Add(new CheckSignModel
                     {
@@ -222,7 +222,7 @@ namespace ZalvoLio.Web.Controllers
                     });
                 }
 
-                if (info.FlowCoEmployeeType == FlowCoEmployeeType.SignType)
+                if (info.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
                     signModels.Add(new CheckSignModel
                     {

@@ -73,7 +73,7 @@ namespace ZalvoLio.Web.Controllers
                 CheckAndSignManager bll = new CheckAndSignManager(CrmBizObjectType.CarMaintain, typeId.ToString());
                 ViewBag.FlowIsStart = bll.FlowIsStart();
                 ViewBag.isCheck = (((right & OperationRightType.RightCheckAndSign) == OperationRightType.RightCheckAndSign));
-                ViewBag.isSign = (((right & OperationRightType.RightSign) == OperationRightType.RightSign));
+                ViewBag.isSign = (((right & OperationRightType.SignPerson) == OperationRightType.SignPerson));
                 BuildCoObjects(CrmBizObjectType.CarMaintain, typeId);
 
                 CarMaintainBill module = new CarMaintainManager().GetBillInfo(typeId);

@@ -48,7 +48,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // The user keeps approval only when the record right includes the FlowCheck
                     // bit.
-                    ViewBag.isCheck = ViewBag.isCheck && ((opRight & OperationRightType.FlowCheck) == OperationRightType.FlowCheck);
+                    ViewBag.isCheck = ViewBag.isCheck && ((opRight & OperationRightType.Audit) == OperationRightType.Audit);
                 }
                 //如果库单上是当前用户，那也有签收权限
                 ViewBag.isSign = true;
@@ -56,7 +56,7 @@ namespace ZalvoLio.Web.Controllers
                 // and a missing value leaves signing allowed.
                 if (ViewBag.IsSignPerson == false)
                 {
-                    ViewBag.isSign = ViewBag.isSign && ((opRight & OperationRightType.FlowCheck) == OperationRightType.FlowCheck);
+                    ViewBag.isSign = ViewBag.isSign && ((opRight & OperationRightType.Audit) == OperationRightType.Audit);
                 }
                 #endregion
 

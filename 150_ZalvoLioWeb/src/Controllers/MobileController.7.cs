@@ -83,7 +83,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.BbsRight = right;
                 // Authors are shown to admins or to holders of any of the MngTopic, Moderator or
                 // DisplayAuthor flags; the flags are tested bitwise, so one set flag is enough.
-                ViewBag.IsDisplayAuthor = admin || (right & BbsRightType.MngTopic) > 0 || (right & BbsRightType.Moderator) > 0 || (right & BbsRightType.DisplayAuthor) > 0;
+                ViewBag.IsDisplayAuthor = admin || (right & BbsRightType.Manage) > 0 || (right & BbsRightType.Master) > 0 || (right & BbsRightType.DisplayAuthor) > 0;
 
                 var pageSize = 10;
                 pageIndex = pageIndex == null ? 1 : pageIndex;
@@ -229,7 +229,7 @@ namespace ZalvoLio.Web.Controllers
                 BbsRightType right = new RightManager().GetBBSRight(columnTypeID);
                 // Posting needs admin or any of MngTopic, Moderator or Add; others are sent to the
                 // error page before the form is built.
-                bool canAdd = admin || (right & BbsRightType.MngTopic) > 0 || (right & BbsRightType.Moderator) > 0 || (right & BbsRightType.Add) > 0;
+                bool canAdd = admin || (right & BbsRightType.Manage) > 0 || (right & BbsRightType.Master) > 0 || (right & BbsRightType.Add) > 0;
                 if (!canAdd)
                 {
                     return RedirectToErrorPage("您没有此栏目发表文章的权限。");

@@ -38,8 +38,8 @@ namespace ZalvoLio.Web.Controllers
                 string recname;
                 rightManager.GetSingleRecordRight(CrmBizObjectType.Leave, RightModuleOpType.Reimbursement, RightModuleViewType.Main, typeID, out rechright, out recname);
                 OperationRightType rightType = (OperationRightType)(long)rechright;
-                ViewBag.isCheck = ((rightType & OperationRightType.Check) == OperationRightType.Check);
-                ViewBag.isSign = ((rightType & OperationRightType.Sign) == OperationRightType.Sign);
+                ViewBag.isCheck = ((rightType & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((rightType & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 #endregion
 
                 FeeManager manager = new FeeManager();

@@ -55,9 +55,9 @@ namespace ZalvoLio.Web.Controllers
                 string oOID = "";
                 rightMgr.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.View, RightModuleViewType.LeftMine, typeID, out maxRightType, out oOID);
                 OperationRightType currOpRightType = (OperationRightType)(int)maxRightType;
-                ViewBag.SeeSecret = (currOpRightType & OperationRightType.CanSeeSecret) == OperationRightType.CanSeeSecret || oOID == CurrentUserInfo.TypeID;
-                ViewBag.isCheck = (currOpRightType & OperationRightType.CanCheck) == OperationRightType.CanCheck;
-                ViewBag.isSign = (currOpRightType & OperationRightType.CanSign) == OperationRightType.CanSign;
+                ViewBag.SeeSecret = (currOpRightType & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || oOID == CurrentUserInfo.TypeID;
+                ViewBag.isCheck = (currOpRightType & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = (currOpRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson;
 
                 //获取合同关联会审配置
                 GetContractRelationCheckSign(typeID);
@@ -108,7 +108,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.ContractRecord = contractM.GetProgressRecordList(typeID);
                 foreach (ContractProgressRecordInfo item in ViewBag.ContractRecord)
                 {
-                    item.AnnexList = annexmgr.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.Contract_Record, CobjectTypeID = item.ID.ToString() });
+                    item.AnnexList = annexmgr.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.ContractRecord, CobjectTypeID = item.ID.ToString() });
 
                     item.ccList = contractM.GetProgressRecord_CCList(typeID, item.ID.Value);
                 }

@@ -62,12 +62,12 @@ namespace ZalvoLio.Web.Controllers
                 if (!string.IsNullOrWhiteSpace(Style))
                 {
                     //检查类型模板权限
-                    rm.HasOperationRight(OperationRightType.InterunitTypeTemplateCreate, Style);
+                    rm.HasOperationRight(OperationRightType.Add, Style);
                     // Auditing is decided per style: if the style has an audit rule, IsAudit is
                     // true only when the user's create rights include InterunitCreateVerify; if it
                     // has no rule, IsAudit is always true.
                     if (bll.hasAudit(Style))
-                        newInfo.IsAudit = ((rm.GetOperationRight(RightModuleOpType.Create, Style) & OperationRightType.InterunitCreateVerify) == OperationRightType.InterunitCreateVerify);
+                        newInfo.IsAudit = ((rm.GetOperationRight(RightModuleOpType.Create, Style) & OperationRightType.Audit) == OperationRightType.Audit);
                     else
                         newInfo.IsAudit = true;
                 }
@@ -84,7 +84,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 newInfo.UsetempletID = useTemplateID;
                 //检查创建客户间往来权限
-                rm.HasOperationRight(OperationRightType.InterunitCreate, newInfo.Style);
+                rm.HasOperationRight(OperationRightType.Add, newInfo.Style);
 
                 // No linkman is built in this action, so a null link is always passed to
                 // CreateInterunit.
@@ -113,19 +113,19 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager bll = new RightManager();
                 int rightValue = 0; string rightModifyValue = "";
-                bll.GetSingleRecordRight(CrmBizObjectType.ACTIVITY, RightModuleOpType.View, RightModuleViewType.ACTIVITY_SIDE, typeID, out rightValue, out rightModifyValue);
+                bll.GetSingleRecordRight(CrmBizObjectType.Activity, RightModuleOpType.View, RightModuleViewType.ACTIVITY_SIDE, typeID, out rightValue, out rightModifyValue);
                 OperationRightType thisRight = (OperationRightType)rightValue;
                 // The record's right value is a flag set. Check and sign are each granted only
                 // when all of their bits are present.
-                ViewBag.isCheck = (thisRight & OperationRightType.ActivityCheck) == OperationRightType.ActivityCheck;
-                ViewBag.isSign = (thisRight & OperationRightType.ActivitySign) == OperationRightType.ActivitySign;
+                ViewBag.isCheck = (thisRight & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = (thisRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 ActivityManager bllActivity = new ActivityManager();
 
                 ActivityDetail info = bllActivity.GetActivityDetail(typeID);
                 TemplateFieldManager bllField = new TemplateFieldManager();
                 FieldTemplateListQueryFilter detailFilter = new FieldTemplateListQueryFilter();
-                detailFilter.CobjectType = CrmBizObjectType.ACTIVITY;
-                detailFilter.TemplateUsedType = FieldTemplateUsedType.Details;
+                detailFilter.CobjectType = CrmBizObjectType.Activity;
+                detailFilter.TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed;
                 // The create and modify date fields are passed in a separate list from the filter.
                 var DetailConstDefine = bllField.GetFieldList(detailFilter, new List<string> { "TAG_ACTIVITY_CREATEDATE", "TAG_ACTIVITY_MODIFYDATE" }, null, null);
                 ViewBag.DetailConstDefineColumn = DetailConstDefine;
@@ -143,7 +143,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     DetailConstDefine.Remove(ViewBag.DescriptionColumn);
                 }
-                TypeTemplateInfo Entity = new TypeTemplateManager().GetTypeTemplateDetails(info.StyleID, TypeTemplate.ACTIVITY);
+                TypeTemplateInfo Entity = new TypeTemplateManager().GetTypeTemplateDetails(info.StyleID, TypeTemplate.Activity);
                 // With no type template found, the description is shown by default.
                 ViewBag.EnabledDesc = Entity == null ? true : Entity.UseDes;
                 // This assumes the activity's detail table has at least one row. An empty table
@@ -154,7 +154,7 @@ namespace ZalvoLio.Web.Controllers
                 //表单
                 List<MobileFormInfo> forms = new List<MobileFormInfo>();
                 DataTable childForm = new DataTable();
-                GetFormData(info.FormID, info.TypeID, FormDataType.ACTIVITY,out forms,out childForm);
+                GetFormData(info.FormID, info.TypeID, FormDataType.Activity,out forms,out childForm);
                 ViewBag.ChildForm = childForm;
                 ViewBag.ParentForm = forms;
                 //进度记录

@@ -198,7 +198,7 @@ namespace ZalvoLio.Web.Controllers
 
             // Loads the add-template fields except the create and modify dates, which are left out
             // of the form.
-            List<ConstDefineCustomSettingInfo> activityFields = new TemplateFieldManager(CurrentUserInfo).GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Activity, TemplateUsedType = FieldTemplateUsedType.Add }, new List<string>() { "TAG_ACTIVITY_CREATEDATE", "TAG_ACTIVITY_MODIFYDATE" });
+            List<ConstDefineCustomSettingInfo> activityFields = new TemplateFieldManager(CurrentUserInfo).GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Activity, TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed }, new List<string>() { "TAG_ACTIVITY_CREATEDATE", "TAG_ACTIVITY_MODIFYDATE" });
             bool isLimitEdit = false;
             bool showGrid = false;
             foreach (var item in activityFields)
@@ -246,7 +246,7 @@ namespace ZalvoLio.Web.Controllers
                 Flag = FormFieldFlagType.TempType,
                 IsDefault = 1,
                 RowPosition = null,
-                ShowType = FormFieldShowType.Select,
+                ShowType = FormFieldShowType.DropDownList,
                 DefaultValueArray = string.Empty,
                 IsDetail = 0,
                 Digital = -1,
@@ -278,7 +278,7 @@ namespace ZalvoLio.Web.Controllers
                 Flag = FormFieldFlagType.TempType,
                 IsDefault = 1,
                 RowPosition = null,
-                ShowType = FormFieldShowType.Select,
+                ShowType = FormFieldShowType.DropDownList,
                 DefaultValueArray = string.Empty,
                 IsDetail = 0,
                 Digital = -1,

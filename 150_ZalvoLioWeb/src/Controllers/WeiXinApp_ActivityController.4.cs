@@ -52,7 +52,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     ZalvoLio.Business.Flow.WorkFlowManager wfManager = new ZalvoLio.Business.Flow.WorkFlowManager(lg);
                     WorkFlowInstanceInfo wfInstance = wfManager.GetWorkFlowInstanceByTypeId(moduleModel.WFInstanceTypeId);
-                    if (wfInstance.IsEnd == FlowStatusType.FLOW_COMPLATE || wfInstance.IsEnd == FlowStatusType.FLOW_DENNY || wfInstance.IsEnd == FlowStatusType.FLOW_DISMISS)
+                    if (wfInstance.IsEnd == FlowStatusType.End || wfInstance.IsEnd == FlowStatusType.FLOW_DENNY || wfInstance.IsEnd == FlowStatusType.FLOW_DISMISS)
                     {
                         isFlowEnd = true;
                         hasModifyFields = this.GetHasModifyFields(moduleModel);
@@ -112,18 +112,18 @@ namespace ZalvoLio.Web.Controllers
 
                     // CheckStatus is read through Value, so a record with no check status throws
                     // here and the catch sends the user to the error page.
-                    if (moduleModel.CheckStatus.Value == CheckStateType.SUBMITED)
+                    if (moduleModel.CheckStatus.Value == CheckStateType.Checking)
                     {
                         hasModifyFields = this.GetHasModifyFields(moduleModel);
                     }
 
                     // Modify allows editing any record, while WriteTo allows it only when the
                     // current user owns this record.
-                    ViewBag.Edit = ((optRightCrm & OperationRightType.Modify) == OperationRightType.Modify
+                    ViewBag.Edit = ((optRightCrm & OperationRightType.EditAll) == OperationRightType.EditAll
                        || ((optRightCrm & OperationRightType.WriteTo) == OperationRightType.WriteTo && ownerId == base.CurrentUserInfo.TypeID));
 
-                    @ViewBag.isCheck = ((optRightCrm & OperationRightType.SYS_CHECK) == OperationRightType.SYS_CHECK);
-                    @ViewBag.isSign = ((optRightCrm & OperationRightType.SIGN) == OperationRightType.SIGN);
+                    @ViewBag.isCheck = ((optRightCrm & OperationRightType.Audit) == OperationRightType.Audit);
+                    @ViewBag.isSign = ((optRightCrm & OperationRightType.SignPerson) == OperationRightType.SignPerson);
 
                     @ViewBag.HasFlow = false;
                     @ViewBag.Audit = false;
@@ -144,7 +144,7 @@ namespace ZalvoLio.Web.Controllers
                     new ZalvoLio.PubBusiness.Template.TemplateFieldManager(lg).GetFieldList(new FieldTemplateListQueryFilter()
                     {
                         CobjectType = CrmBizObjectType.Activity,
-                        TemplateUsedType = FieldTemplateUsedType.Edit
+                        TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                     }, new List<string>() { "TAG_ACTIVITY_CREATEDATE", "TAG_ACTIVITY_MODIFYDATE" }, null);
 
                 // The description field is pulled out of the custom field list so the page shows
@@ -181,7 +181,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.ExistsFormFieldLog = false;
                 // The change-log check runs only for non-form records: for a plain record once
                 // submitted, or for a flow record whose WFStatus is 2.
-                if (ViewBag.EnabledDesc && ((string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.CheckStatus == CheckStateType.SUBMITED)
+                if (ViewBag.EnabledDesc && ((string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.CheckStatus == CheckStateType.Checking)
                     || (!string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.WFStatus == 2)))
                 {
                     // FormID.Value is reached only when EnabledDesc is true, which requires FormID

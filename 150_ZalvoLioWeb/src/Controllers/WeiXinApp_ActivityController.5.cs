@@ -228,7 +228,7 @@ namespace ZalvoLio.Web.Controllers
                 //权限控制相关
                 wfm.GetFieldLimitBySysObject(CrmBizObjectType.Activity, workFlowInstanceInfo.TypeID, "1",
                     out cantViewFields, out readonlyFields, out normalFields);
-                if (workFlowInstanceInfo.IsEnd == FlowStatusType.Running)
+                if (workFlowInstanceInfo.IsEnd == FlowStatusType.Handling)
                 {
                     // While the instance is still running, the field limits just read from the
                     // workflow are replaced by the template-based read-only list, so only fields
@@ -245,7 +245,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Without a workflow, fields lock only after approval. CheckStatus must have a
                 // value here, otherwise .Value throws.
-                if (model.CheckStatus.Value == CheckStateType.Approved)
+                if (model.CheckStatus.Value == CheckStateType.CheckPass)
                 {
                     readonlyFields = getReadonlyFields(model, templateId.ToString());
                 }
@@ -266,7 +266,7 @@ namespace ZalvoLio.Web.Controllers
                 CobjectType = CrmBizObjectType.Activity,
                 FieldType = FieldTemplateFieldType.All,
                 TemplateId = 1,
-                TemplateUsedType = FieldTemplateUsedType.Formal_Add
+                TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
             });
             List<string> allowModifyFields = new PubBusiness.CommonBusiness.AllowModifyFieldManager(CurrentUserInfo).GetFieldList(0, TaskType.None, CrmBizObjectType.Activity, templateId).Select(f => f.FieldName).ToList();
             foreach (ConstDefineCustomSettingInfo f in lst)

@@ -271,7 +271,7 @@ namespace ZalvoLio.Web.Controllers
                 // The result is not read here, so the right is enforced only if HasOperationRight
                 // throws when it is missing; the catch below then shows the error page.
                 new RightManager(loginUserInfo).HasOperationRight(
-                    RightModuleOpType.ModuleActivityList, OperationRightType.New);
+                    RightModuleOpType.ModuleActivityList, OperationRightType.Add);
 
                 ActivityDetail activityInfo = new ActivityDetail();
                 // The number is built before the style and department are filled in, so it cannot

@@ -79,8 +79,8 @@ namespace ZalvoLio.Web.Controllers
                 // 无需审批, the current user is on the pending list that BuildCoObjects produced, and
                 // the record right has that operation bit set. Being listed without the right bit
                 // gives false.
-                ViewBag.isCheck = !billInfo.CheckState.Equals(CheckStateType.无需审批) && base.ViewBag.IsCheckor && ((operationRightType & OperationRightType.AllowChecked) == OperationRightType.AllowChecked);
-                ViewBag.isSign = !billInfo.CheckState.Equals(CheckStateType.无需审批) && base.ViewBag.IsSignPerson && ((operationRightType & OperationRightType.AllowSigned) == OperationRightType.AllowSigned);
+                ViewBag.isCheck = !billInfo.CheckState.Equals(CheckStateType.WithoutCheck) && base.ViewBag.IsCheckor && ((operationRightType & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = !billInfo.CheckState.Equals(CheckStateType.WithoutCheck) && base.ViewBag.IsSignPerson && ((operationRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 //更新消息状态为已读
                 this.UpdateMessageReadState(CrmBizObjectType.CarUseApply, typeId.ToString());
                 return View(billInfo);
@@ -110,8 +110,8 @@ namespace ZalvoLio.Web.Controllers
                 rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintain
                     , RightModuleOpType.CarMaintain, RightModuleViewType.CarMaintainDetail, typeId.ToString(), out moduleFlag, out rightString);
                 OperationRightType operationRightType = (OperationRightType)moduleFlag;
-                ViewBag.isCheck = !billInfo.CheckState.Equals(CheckStateType.无需审批) && base.ViewBag.IsCheckor && ((operationRightType & OperationRightType.AllowChecked) == OperationRightType.AllowChecked);
-                ViewBag.isSign = !billInfo.CheckState.Equals(CheckStateType.无需审批) && base.ViewBag.IsSignPerson && ((operationRightType & OperationRightType.AllowSigned) == OperationRightType.AllowSigned);
+                ViewBag.isCheck = !billInfo.CheckState.Equals(CheckStateType.WithoutCheck) && base.ViewBag.IsCheckor && ((operationRightType & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = !billInfo.CheckState.Equals(CheckStateType.WithoutCheck) && base.ViewBag.IsSignPerson && ((operationRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 //更新消息状态为已读
                 this.UpdateMessageReadState(CrmBizObjectType.CarMaintain, typeId.ToString());
                 return View(billInfo);

@@ -134,7 +134,7 @@ namespace ZalvoLio.Web.Controllers
             // list rather than null, which the view can iterate safely.
             foreach (var checkUser in rs)
             { 
-                 if (checkUser.FlowCoEmployeeType == FlowCoEmployeeType.CheckUser)
+                 if (checkUser.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
                     // The model holds just the employee type IDs, in the order the manager
                     // returned them; duplicates are kept as returned.
@@ -224,7 +224,7 @@ namespace ZalvoLio.Web.Controllers
                 // Same query as GetObjCheckUserModel but filtered to SignUser rows, so assigned
                 // approvers and cosigners for one record come from a single source and differ only
                 // by this type check.
-                if (checkUser.FlowCoEmployeeType == FlowCoEmployeeType.SignUser)
+                if (checkUser.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
                     objSignUserModel.Add(checkUser.EmployeeTypeID);
                 }

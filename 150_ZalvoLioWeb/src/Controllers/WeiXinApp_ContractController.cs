@@ -76,9 +76,9 @@ namespace ZalvoLio.Web.Controllers
 
                 // Secret fields are visible with the SecrecyLook right or when the current user is
                 // the principal returned for this record.
-                ViewBag.SeeSecret = (((operationRight & OperationRightType.SecrecyLook) == OperationRightType.SecrecyLook) || principalID == CurrentUserInfo.TypeID);
-                ViewBag.isCheck = (operationRight & OperationRightType.MyTodoCheck) == OperationRightType.MyTodoCheck;
-                ViewBag.isSign = (operationRight & OperationRightType.MyTodoSign) == OperationRightType.MyTodoSign;
+                ViewBag.SeeSecret = (((operationRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy) || principalID == CurrentUserInfo.TypeID);
+                ViewBag.isCheck = (operationRight & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = (operationRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
 
                 // This must run after the model is loaded; it reads CreateDate.Value from the
                 // model, so a contract with no creation date throws here and goes to the error
@@ -115,7 +115,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Main fields exclude disabled fields and the tagged sections that are rendered
                 // separately or not at all on this page.
-                List<ConstDefineCustomSettingInfo> allFields = baseFields.FindAll(item => item.Flag != FormFieldFlagType.Flag_Disabled
+                List<ConstDefineCustomSettingInfo> allFields = baseFields.FindAll(item => item.Flag != FormFieldFlagType.CantModifyEnable
                     && item.TagObjectName != "合同产品"
                     && item.TagObjectName != "合同条款"
                     && item.TagObjectName != "TAG_Contract_Append1"

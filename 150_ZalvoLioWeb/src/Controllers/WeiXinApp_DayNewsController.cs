@@ -178,29 +178,29 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.HasCheckSingOver = true;
                 
 
-                bool showToolBar = CurrentUserInfo.IsInSide ? (model.NeedAudit && !model.Status.Equals(CheckStateTypeDBMap.ToDBString(CheckStateType.Through))) : false;
+                bool showToolBar = CurrentUserInfo.IsInSide ? (model.NeedAudit && !model.Status.Equals(CheckStateTypeDBMap.ToDBString(CheckStateType.CheckPass))) : false;
                 if (showToolBar)
                 {
                     ViewBag.HasCheckSingOver = false;
                     GetBbsRelationCheckSign(model.TypeID, model);
                     int rightValue = 0;
                     string descript = "";
-                    rightBll.GetSingleRecordRight(CrmBizObjectType.BBs, RightModuleOpType.AuditEmployee,
+                    rightBll.GetSingleRecordRight(CrmBizObjectType.BBS, RightModuleOpType.AuditEmployee,
                         RightModuleViewType.COView, typeId, out rightValue, out descript);
                     OperationRightType rowRight = (OperationRightType)(long)rightValue;
-                    ViewBag.isCheck = ((rowRight & OperationRightType.Check) == OperationRightType.Check);
-                    ViewBag.isSign = ((rowRight & OperationRightType.HasBeenSigned) == OperationRightType.HasBeenSigned);
+                    ViewBag.isCheck = ((rowRight & OperationRightType.Audit) == OperationRightType.Audit);
+                    ViewBag.isSign = ((rowRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 }
 
                 BbsRightType right = rightBll.GetBBSRight(model.ColumnTypeID);
                 if (showToolBar)
                 {
                     if (!CurrentUserInfo.IsAdmin && model.CreatorTypeID != CurrentUserInfo.TypeID
-                       && !model.IsVisit && !rightBll.ObjectIsShare(CrmBizObjectType.BBs, typeId, CurrentUserInfo.TypeID)
+                       && !model.IsVisit && !rightBll.ObjectIsShare(CrmBizObjectType.BBS, typeId, CurrentUserInfo.TypeID)
                        && !ViewBag.IncludeCuruser)
                     {
                         BitVector32 bit = new BitVector32((int)right);
-                        if (!(bit[Convert.ToInt32(BbsOpType.EditTopic)] || bit[Convert.ToInt32(BbsRightType.Supervise)] || (bit[Convert.ToInt32(BbsOpType.WriteNew)] && bit[Convert.ToInt32(BbsOpType.HandleWrite)])))
+                        if (!(bit[Convert.ToInt32(BbsOpType.EditTopic)] || bit[Convert.ToInt32(BbsRightType.Manage)] || (bit[Convert.ToInt32(BbsOpType.WriteNew)] && bit[Convert.ToInt32(BbsOpType.HandleWrite)])))
                         {
                             return RedirectToErrorPage("您无权限查看此文章。");
                         }
@@ -211,11 +211,11 @@ namespace ZalvoLio.Web.Controllers
                     if (CurrentUserInfo.IsInSide)
                     {
                         if (!CurrentUserInfo.IsAdmin && model.CreatorTypeID != CurrentUserInfo.TypeID
-                            && !model.IsVisit && !rightBll.ObjectIsShare(CrmBizObjectType.BBs, typeId, CurrentUserInfo.TypeID)
+                            && !model.IsVisit && !rightBll.ObjectIsShare(CrmBizObjectType.BBS, typeId, CurrentUserInfo.TypeID)
                             && !(model.NeedAudit && bll.GetCurrentUserIsCheckOrSignUser(typeId)))
                         {
                             BitVector32 bit = new BitVector32((int)right);
-                            if (!(bit[Convert.ToInt32(BbsOpType.EditTopic)] || bit[Convert.ToInt32(BbsRightType.Supervise)] || (bit[Convert.ToInt32(BbsOpType.WriteNew)] && bit[Convert.ToInt32(BbsOpType.HandleWrite)])))
+                            if (!(bit[Convert.ToInt32(BbsOpType.EditTopic)] || bit[Convert.ToInt32(BbsRightType.Manage)] || (bit[Convert.ToInt32(BbsOpType.WriteNew)] && bit[Convert.ToInt32(BbsOpType.HandleWrite)])))
                             {
                                 return RedirectToErrorPage("您无权限查看此文章。");
                             }
@@ -258,20 +258,20 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.CoCustomerList = bll.GetTopicCoInterunitList(model.TypeID);
                 if (!showToolBar)
                 {
-                    new ObjectReadManager(CurrentUserInfo).UpdateObjectRead(CurrentUserInfo.TypeID, CrmBizObjectType.BBs, model.TypeID);
+                    new ObjectReadManager(CurrentUserInfo).UpdateObjectRead(CurrentUserInfo.TypeID, CrmBizObjectType.BBS, model.TypeID);
                     bll.UpdateClickCount(typeId);
                 }
                 if (model.UseOfficeControl)
                 {
 
                     TypeTemplateManager ttm = new TypeTemplateManager(CurrentUserInfo);
-                    string tmp = ttm.GetWordStreamInfo(CrmBizObjectType.BBs, model.TypeID);
+                    string tmp = ttm.GetWordStreamInfo(CrmBizObjectType.BBS, model.TypeID);
                     DocxHtmlToPage dhtp = new DocxHtmlToPage(string.IsNullOrWhiteSpace(tmp) ? "tmpHtml" : tmp);
                     if (!dhtp.HtmlFileExists())
                     {
                         IDataReader reader = null;
                         byte[] fileData = null;
-                        reader = ttm.GetWordStream(CrmBizObjectType.BBs, model.TypeID);
+                        reader = ttm.GetWordStream(CrmBizObjectType.BBS, model.TypeID);
                         if (reader.Read())
                         {
 
@@ -281,7 +281,7 @@ namespace ZalvoLio.Web.Controllers
                         dhtp.StreamSaveToFile(fileData);
                     }
                 }
-                UpdateMessageReadState(CrmBizObjectType.BBs, typeId);
+                UpdateMessageReadState(CrmBizObjectType.BBS, typeId);
                 return View();
             }
             catch (Exception ex)
@@ -294,7 +294,7 @@ namespace ZalvoLio.Web.Controllers
         {
             int checkId = 0;
             int signId = 0;
-            List<FlowCoEmployeeInfo> beFlows = new FlowCoEmployeeManager(CrmBizObjectType.BBs, CurrentUserInfo).GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out checkId, out signId);
+            List<FlowCoEmployeeInfo> beFlows = new FlowCoEmployeeManager(CrmBizObjectType.BBS, CurrentUserInfo).GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out checkId, out signId);
             ViewBag.IncludeCuruser = beFlows.FindIndex(p => p.EmployeeTypeID == this.CurrentUserInfo.TypeID) > -1;
             ViewBag.checkId = checkId;
             ViewBag.signId = signId;
@@ -302,12 +302,12 @@ namespace ZalvoLio.Web.Controllers
             List<CheckSignModel> signList = new List<CheckSignModel>();
             foreach (var beFlow in beFlows)
             {
-                if (beFlow.FlowCoEmployeeType == FlowCoEmployeeType.SIGN)
+                if (beFlow.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
                     checkList.Add(new CheckSignModel()
                     {
                         TypeID = beFlow.EmployeeTypeID,
-                        AnnexInfo = ViewHelper.GetCheckAnndxInfo(beFlow, this.AppName, CrmBizObjectType.BBs, model.TypeID, model.CreatorName, model.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
+                        AnnexInfo = ViewHelper.GetCheckAnndxInfo(beFlow, this.AppName, CrmBizObjectType.BBS, model.TypeID, model.CreatorName, model.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
                     });
                 }
                 if (beFlow.FlowCoEmployeeType == FlowCoEmployeeType.AUDIT)
@@ -315,7 +315,7 @@ namespace ZalvoLio.Web.Controllers
                     signList.Add(new CheckSignModel()
                     {
                         TypeID = beFlow.EmployeeTypeID,
-                        AnnexInfo = ViewHelper.GetSignAnnexInfo(beFlow, this.AppName, CrmBizObjectType.BBs, model.TypeID, model.CreatorName, model.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
+                        AnnexInfo = ViewHelper.GetSignAnnexInfo(beFlow, this.AppName, CrmBizObjectType.BBS, model.TypeID, model.CreatorName, model.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
                     });
                 }
 

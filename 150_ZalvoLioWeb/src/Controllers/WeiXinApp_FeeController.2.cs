@@ -156,7 +156,7 @@ namespace ZalvoLio.Web.Controllers
                     bool canModify = rm.HasSingleRecordEditRight(CrmBizObjectType.Fee, RightModuleOpType.LogicDelete, RightModuleViewType.ModuleView, model.TypeID);
                     // Only an approved claim outside a workflow has its fields made read-only.
                     // canModify is computed but does not affect the result here.
-                    if (model.CheckStatus.Value == CheckStateType.Approved)
+                    if (model.CheckStatus.Value == CheckStateType.CheckPass)
                     {
                         FullReadOnlyFiled(SaveButtonHideFields, model);
                     }

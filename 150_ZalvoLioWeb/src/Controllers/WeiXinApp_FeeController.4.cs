@@ -99,7 +99,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     int iRightValue = 0;
                     string ownerTypeID = "";
-                    new RightManager(loginUser).GetSingleRecordRight(CrmBizObjectType.None, RightModuleOpType.View, RightModuleViewType.Fee, typeId, out iRightValue, out	ownerTypeID);
+                    new RightManager(loginUser).GetSingleRecordRight(CrmBizObjectType.None, RightModuleOpType.View, RightModuleViewType.FeeManageView, typeId, out iRightValue, out	ownerTypeID);
 
                     // The right value is a bit set; each action below is tested with a mask, so
                     // one record can allow Edit, Check and Sign together.
@@ -111,9 +111,9 @@ namespace ZalvoLio.Web.Controllers
                     }
                     // Without Edit, a user holding Submit may still edit, but only a record they
                     // own.
-                    ViewBag.Edit = (((rightType & OperationRightType.Edit) == OperationRightType.Edit) || ((rightType & OperationRightType.Submit) == OperationRightType.Submit && ownerTypeID == CurrentUserInfo.TypeID));
-                    ViewBag.isCheck = ((rightType & OperationRightType.Check) == OperationRightType.Check);
-                    ViewBag.isSign = ((rightType & OperationRightType.Sign) == OperationRightType.Sign);
+                    ViewBag.Edit = (((rightType & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rightType & OperationRightType.Submit) == OperationRightType.Submit && ownerTypeID == CurrentUserInfo.TypeID));
+                    ViewBag.isCheck = ((rightType & OperationRightType.Audit) == OperationRightType.Audit);
+                    ViewBag.isSign = ((rightType & OperationRightType.SignPerson) == OperationRightType.SignPerson);
 
                     // Flow-related values are still set when there is no flow so the view can read
                     // every ViewBag entry without a missing-key case.

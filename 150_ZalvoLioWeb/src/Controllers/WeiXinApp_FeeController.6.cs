@@ -229,7 +229,7 @@ namespace ZalvoLio.Web.Controllers
                 // the transacting branch reads node states that are discarded here.
                 wfMgr.GetStatusOfInstance(instance.TypeID, instance.FlowID.Value, out isTransactInvalid, out isModifyFlow, out evokerModifyFlowInstance);
             }
-            else if (instance.IsEnd == FlowStatusType.Transacting)
+            else if (instance.IsEnd == FlowStatusType.Handling)
             {
                 //获取流程下节点的状态 
                 wfMgr.GetWorkFlowProcessInfo(instance.TypeID, nodeId, out isInformTransactor, out isTransactToInvalid, out isTransactToValid, out isInformConsignor, out isTransactInvalid);
@@ -239,7 +239,7 @@ namespace ZalvoLio.Web.Controllers
             wfMgr.GetFieldLimitBySysObject(CrmBizObjectType.EmployeeFee, instance.TypeID, templateId.ToString(), out cantViewFields, out readonlyFields, out normalFields);
 
             //如果流程 已经结束则全部只读
-            if (instance.IsEnd == FlowStatusType.Completed)
+            if (instance.IsEnd == FlowStatusType.End)
             {
                 // Once the flow has completed, fields outside the allow-modify list are appended
                 // to the read-only list returned by GetFieldLimitBySysObject just above, so this
@@ -261,7 +261,7 @@ namespace ZalvoLio.Web.Controllers
                 CobjectType = CrmBizObjectType.EmployeeFee,
                 FieldType = FieldTemplateFieldType.Normal,
                 TemplateId = tempInfo.TempletID,
-                TemplateUsedType = FieldTemplateUsedType.Edit
+                TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
             }, null, null);
             //获取允许修改的字段
             TypeTemplateManager tmpMgr = new TypeTemplateManager(CurrentUserInfo);

@@ -60,13 +60,13 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else if (model.GatherType.HasValue && model.GatherType.Value == GatherType.Invoice)
                 {
-                    rightBll.GetSingleRecordRight(CrmBizObjectType.Invoice, RightModuleOpType.InvoiceView, RightModuleViewType.WeiXinAppInvoiceGatherDetail, typeId.ToString(), out right, out msg);
+                    rightBll.GetSingleRecordRight(CrmBizObjectType.INVOICE, RightModuleOpType.InvoiceView, RightModuleViewType.WeiXinAppInvoiceGatherDetail, typeId.ToString(), out right, out msg);
                     h = (OperationRightType)right;
                 }
                 else
                     throw new Exception("类型错误。");
-                ViewBag.isCheck = (( (int)h & (int)OperationRightType.Check) == (int)OperationRightType.Check);
-                ViewBag.isSign = (((int)h & (int)OperationRightType.Sign) == (int)OperationRightType.Sign);
+                ViewBag.isCheck = (( (int)h & (int)OperationRightType.Audit) == (int)OperationRightType.Audit);
+                ViewBag.isSign = (((int)h & (int)OperationRightType.SignPerson) == (int)OperationRightType.SignPerson);
 
                 // 获取合并审核签名相关的对象
                 GetGatherRelationCheckSign(typeId.ToString(), model);

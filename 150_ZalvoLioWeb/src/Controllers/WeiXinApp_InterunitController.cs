@@ -104,7 +104,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager right = new RightManager(CurrentUserInfo);
-                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.Schedule) != 0;
+                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.ScheduleView) != 0;
 
                 // The list never shows deleted customers, whatever the client sends in the filter.
                 filter.IsDeleted = false;
@@ -306,7 +306,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // This check is expected to throw when the user may not edit this record; its
                     // return value is not used.
-                    right.HasSingleRecordEditRight(CrmBizObjectType.Interunit, RightModuleOpType.Interunit, RightModuleViewType.Interunit, typeId);
+                    right.HasSingleRecordEditRight(CrmBizObjectType.Interunit, RightModuleOpType.Interunit, RightModuleViewType.InterUnit, typeId);
 
                     interunit = interunitManager.GetInterunitInfo(typeId, true);
                     //修改风格
@@ -332,9 +332,9 @@ namespace ZalvoLio.Web.Controllers
                     }
                     ViewBag.RequestAudit = interunitManager.HasAudit(style);
 
-                    ViewBag.NoAuditRight = (right.GetOperationRight(RightModuleOpType.Interunit, style) & OperationRightType.NoAuditRight) == OperationRightType.NoAuditRight;
+                    ViewBag.NoAuditRight = (right.GetOperationRight(RightModuleOpType.Interunit, style) & OperationRightType.AddNoAudit) == OperationRightType.AddNoAudit;
 
-                    right.HasOperationRight(OperationRightType.AddInterunit, style);
+                    right.HasOperationRight(OperationRightType.Add, style);
                     // New records start as unaudited only when the style requires audit, the
                     // edition is not Essence, and the user lacks the no-audit right. In every
                     // other case they start as approved.
@@ -391,7 +391,7 @@ namespace ZalvoLio.Web.Controllers
                 // the same audit flags as new ones.
                 ViewBag.RequestAudit = interunitManager.HasAudit(interunit.Style);
 
-                ViewBag.NoAuditRight = (right.GetOperationRight(RightModuleOpType.Interunit, interunit.Style) & OperationRightType.NoAuditRight) == OperationRightType.NoAuditRight;
+                ViewBag.NoAuditRight = (right.GetOperationRight(RightModuleOpType.Interunit, interunit.Style) & OperationRightType.AddNoAudit) == OperationRightType.AddNoAudit;
 
                 ViewBag.MapKey = ConfigurationManager.AppSettings["BaiDuMapKey"].ToString();
 
@@ -415,7 +415,7 @@ namespace ZalvoLio.Web.Controllers
                         CobjectType = CrmBizObjectType.Interunit,
                         FieldType = FieldTemplateFieldType.FormFields,
                         TemplateId = interunit.UsetempletID.Value,
-                        TemplateUsedType = FieldTemplateUsedType.AddPage
+                        TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                     }, new List<string>() { "TAG_INTERUNIT_STYLE", "TAG_INTERUNIT_CREATEDATE", "TAG_INTERUNIT_MODIFYDATE", "TAG_INTERUNIT_LINKPERSONTEL", "TAG_INTERUNIT_LINKPERSONMOBILE" });
 
                     fieldList.ForEach(item =>
@@ -550,13 +550,13 @@ namespace ZalvoLio.Web.Controllers
                 int right_exception = 0;
                 //可操作性：需要对客户的修改或删除权限，或者申请条件下 ↓↓↓
                 string Manager = "";
-                right.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Interunit, RightModuleViewType.Interunit, typeId, true, out right_exception, out Manager);
+                right.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Interunit, RightModuleViewType.InterUnit, typeId, true, out right_exception, out Manager);
                 OperationRightType operate = (OperationRightType)right_exception;
                 // Editing is allowed with the general edit right, or with the own-record edit
                 // right when the current user is the record's manager.
-                ViewBag.Edit = ((operate & OperationRightType.EditInterunit) == OperationRightType.EditInterunit || ((operate & OperationRightType.EditOwnInterunit) == OperationRightType.EditOwnInterunit && Manager == CurrentUserInfo.TypeID));//是否有编辑权限
+                ViewBag.Edit = ((operate & OperationRightType.EditAll) == OperationRightType.EditAll || ((operate & OperationRightType.EditSelf) == OperationRightType.EditSelf && Manager == CurrentUserInfo.TypeID));//是否有编辑权限
                 //是否有查看保密权限（仅联系人，客户，商机有保密权限）
-                ViewBag.SeeSecret = ((operate & OperationRightType.SeeSecret) == OperationRightType.SeeSecret || Manager == CurrentUserInfo.TypeID);
+                ViewBag.SeeSecret = ((operate & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || Manager == CurrentUserInfo.TypeID);
 
                 ViewBag.Audit = interunitManager.GetInterunitStyleAudit(dr["Style"].ToString());
                 if (isTimeOut)
@@ -564,7 +564,7 @@ namespace ZalvoLio.Web.Controllers
                     // After the protection period, editing also requires EditProtectData on top of
                     // the normal edit right. This step can only take away edit access, never grant
                     // it.
-                    ViewBag.Edit = ViewBag.Edit && (operate & OperationRightType.EditProtectData) != 0;//客户超过保护期需要编辑保护数据权限
+                    ViewBag.Edit = ViewBag.Edit && (operate & OperationRightType.ProtectTime) != 0;//客户超过保护期需要编辑保护数据权限
                 }
                 //↑↑↑可操作性：需要对客户的修改或删除权限，或者申请条件下
 
@@ -618,7 +618,7 @@ namespace ZalvoLio.Web.Controllers
                             CobjectType = CrmBizObjectType.Interunit,
                             FieldType = FieldTemplateFieldType.FormFields,
                             TemplateId = templateId,
-                            TemplateUsedType = FieldTemplateUsedType.DetailPage,
+                            TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
 
                         }, new List<string> { "TAG_INTERUNIT_CREATEDATE", "TAG_INTERUNIT_MODIFYDATE" });
 
@@ -763,7 +763,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager right = new RightManager(CurrentUserInfo);
-                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.Schedule) != 0;
+                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.ScheduleView) != 0;
 
                 if (!string.IsNullOrWhiteSpace(filter.Keywords))
                 {
@@ -799,11 +799,11 @@ namespace ZalvoLio.Web.Controllers
                 int right_exception = 0;
                 string Manager = "";
                 // Unlike the customer detail page, this overload takes no extra flag.
-                right.GetSingleRecordRight(CrmBizObjectType.LinkMan, RightModuleOpType.LinkMan, RightModuleViewType.LinkMan, typeId, out right_exception, out Manager);
+                right.GetSingleRecordRight(CrmBizObjectType.LinkMan, RightModuleOpType.LINKMAN, RightModuleViewType.LINKMAN, typeId, out right_exception, out Manager);
                 OperationRightType operate = (OperationRightType)right_exception;
 
                 //是否有查看保密权限（仅联系人，客户，商机有保密权限）
-                ViewBag.SeeSecret = ((operate & OperationRightType.SeeSecret) == OperationRightType.SeeSecret || Manager == CurrentUserInfo.TypeID);
+                ViewBag.SeeSecret = ((operate & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || Manager == CurrentUserInfo.TypeID);
 
                 LinkManInfo linkManInfo = new LinkMananager(CurrentUserInfo).GetLinkManInfo(typeId);
 
@@ -814,7 +814,7 @@ namespace ZalvoLio.Web.Controllers
                     CobjectType = CrmBizObjectType.LinkMan,
                     FieldType = FieldTemplateFieldType.FormFields,
                     TemplateId = 1,//默认1
-                    TemplateUsedType = FieldTemplateUsedType.DetailPage,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
                 });
 
                 fieldList.ForEach(action =>
@@ -916,7 +916,7 @@ namespace ZalvoLio.Web.Controllers
                 LoginUserInfo userInfo = CurrentUserInfo;
                 RightManager right = new RightManager(userInfo);
                 // This is expected to throw when the user may not add contacts.
-                right.HasOperationRight(RightModuleOpType.LinkMan, OperationRightType.Add);
+                right.HasOperationRight(RightModuleOpType.LINKMAN, OperationRightType.Add);
 
                 TemplateFieldManager templateFieldManager = new TemplateFieldManager(userInfo);
                 List<ConstDefineCustomSettingInfo> fieldList = templateFieldManager.GetFieldList(new FieldTemplateListQueryFilter()
@@ -924,7 +924,7 @@ namespace ZalvoLio.Web.Controllers
                     CobjectType = CrmBizObjectType.LinkMan,
                     FieldType = FieldTemplateFieldType.FormFields,
                     TemplateId = 1,//默认1
-                    TemplateUsedType = FieldTemplateUsedType.AddPage
+                    TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                 });
 
                 fieldList.ForEach(item =>
@@ -949,7 +949,7 @@ namespace ZalvoLio.Web.Controllers
                     TagObjectValue = "客户名称",
                     CoTableField = "InterunitTypeID",
                     TagObjectName = "TAG_LINKMAN_INTERUNIT_NAME",
-                    ShowType = FormFieldShowType.Select,
+                    ShowType = FormFieldShowType.DropDownList,
                     IsAllowNull = 0
                 });
 
@@ -1050,7 +1050,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.ScheduleAdd = new RightManager(CurrentUserInfo).GetViewRight(RightModuleViewType.Schedule) != 0;
+                ViewBag.ScheduleAdd = new RightManager(CurrentUserInfo).GetViewRight(RightModuleViewType.ScheduleView) != 0;
 
                 ViewBag.PageIndex = 1;
                 // One very large page stands in for "all rows"; the view receives matching paging

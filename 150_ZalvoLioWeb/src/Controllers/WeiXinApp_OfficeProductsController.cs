@@ -72,9 +72,9 @@ namespace ZalvoLio.Web.Controllers
 			
 
 				//是否查看为经办人，查看大图
-				ViewBag.isCheck = model.CheckState != CheckStateType.Agree && ViewBag.IsCheckor && (moduleOpRight & OperationRightType.ViewFormImage) == OperationRightType.ViewFormImage;
+				ViewBag.isCheck = model.CheckState != CheckStateType.CheckPass && ViewBag.IsCheckor && (moduleOpRight & OperationRightType.ViewFormImage) == OperationRightType.ViewFormImage;
 				//是否经办人签字、查看大图
-				ViewBag.isSign = model.CheckState != CheckStateType.Agree && ViewBag.IsSignPerson && (moduleOpRight & OperationRightType.SignFormImage) == OperationRightType.SignFormImage;
+				ViewBag.isSign = model.CheckState != CheckStateType.CheckPass && ViewBag.IsSignPerson && (moduleOpRight & OperationRightType.SignFormImage) == OperationRightType.SignFormImage;
 				// TemplateId 1 is a fixed marker for the list-field set, not a real template; the
 				// tags pick the columns shown for each product line.
 				ViewBag.DetailFields = new TemplateFieldManager(this.CurrentUserInfo).GetFieldNameDicts(
@@ -131,9 +131,9 @@ namespace ZalvoLio.Web.Controllers
 
 
                 //是否查看为经办人，查看大图
-                ViewBag.isCheck = model.CheckState != CheckStateType.Agree && ViewBag.IsCheckor && (moduleOpRight & OperationRightType.ViewFormImage) == OperationRightType.ViewFormImage;
+                ViewBag.isCheck = model.CheckState != CheckStateType.CheckPass && ViewBag.IsCheckor && (moduleOpRight & OperationRightType.ViewFormImage) == OperationRightType.ViewFormImage;
                 //是否经办人签字、查看大图
-                ViewBag.isSign = model.CheckState != CheckStateType.Agree && ViewBag.IsSignPerson && (moduleOpRight & OperationRightType.SignFormImage) == OperationRightType.SignFormImage;
+                ViewBag.isSign = model.CheckState != CheckStateType.CheckPass && ViewBag.IsSignPerson && (moduleOpRight & OperationRightType.SignFormImage) == OperationRightType.SignFormImage;
                 // Unlike the stock-in page, no price column is requested here, and the lines go to
                 // ProductList rather than priceProductList.
                 ViewBag.DetailFields = new TemplateFieldManager(this.CurrentUserInfo).GetFieldNameDicts(
@@ -214,7 +214,7 @@ namespace ZalvoLio.Web.Controllers
 
 					// The viewer counts as a pending signer only if listed with a null or
 					// SignState NoSign; having signed already gives false.
-					ViewBag.IsSignPerson = signObj.CoSignList.Find(item => item.EmplyeeTypeID == this.CurrentUserInfo.TypeID && (item.SignState == null || item.SignState == SignActionType.NoSign)) != null;
+					ViewBag.IsSignPerson = signObj.CoSignList.Find(item => item.EmplyeeTypeID == this.CurrentUserInfo.TypeID && (item.SignState == null || item.SignState == SignActionType.NotSigned)) != null;
 				}
 				#endregion
 			}

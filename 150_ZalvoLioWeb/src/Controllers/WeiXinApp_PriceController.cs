@@ -54,7 +54,7 @@ namespace ZalvoLio.Web.Controllers
                 // Each flag tests a single bit of the combined right mask, so the flags can be
                 // true in any combination.
                 ViewBag.isCheck = (operationRightType & OperationRightType.Opinion) == OperationRightType.Opinion;
-                ViewBag.isSign = (operationRightType & OperationRightType.CounterSign) == OperationRightType.CounterSign;
+                ViewBag.isSign = (operationRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 // Locked fields are visible with the LockView right, and also to the user recorded
                 // as the checker of this record.
                 ViewBag.SeeSecret = (operationRightType & OperationRightType.LockView) == OperationRightType.LockView || checkerTypeID == this.CurrentUserInfo.TypeID;
@@ -67,7 +67,7 @@ namespace ZalvoLio.Web.Controllers
                 List<ConstDefineCustomSettingInfo> list = templateFiledMgr.GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.Price,
-                    TemplateUsedType = FieldTemplateUsedType.DetailTemplate,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
                     TemplateId = value
                 }, new List<string>
                 {
@@ -196,7 +196,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 // Only the two logged-on-user types are kept. The checks are independent ifs, and
                 // any other flow employee type is ignored.
-                if (flowCoEmployeeInfo.FlowCoEmployeeType == FlowCoEmployeeType.LongonUser_Check)
+                if (flowCoEmployeeInfo.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
                     list2.Add(new CheckSignModel
                     {
@@ -204,7 +204,7 @@ namespace ZalvoLio.Web.Controllers
                         AnnexInfo = ViewHelper.GetCheckAnndxInfo(flowCoEmployeeInfo, AppName, CrmBizObjectType.Price, model.TypeID, model.CreatorName, model.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
                     });
                 }
-                if (flowCoEmployeeInfo.FlowCoEmployeeType == FlowCoEmployeeType.LongonUser_Sign)
+                if (flowCoEmployeeInfo.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
                     list3.Add(new CheckSignModel
                     {

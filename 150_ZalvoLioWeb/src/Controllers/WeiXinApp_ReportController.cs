@@ -95,7 +95,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     dataResult = new ScheduleManager(this.CurrentUserInfo).GetTeamScheduleReport(filter);
                 }
-                else if (filter.ReportType == OperateReportType.NewUserAddForIntunits)
+                else if (filter.ReportType == OperateReportType.InterunitAdd)
                 {
                     // Customer-manager summaries always use the current month and current quarter,
                     // whatever DateRange was posted.
@@ -121,7 +121,7 @@ namespace ZalvoLio.Web.Controllers
                     filter.EndDate = monthEnd;
                     dataResult = new InterunitManager(this.CurrentUserInfo).GetInterunitAddReport(filter);
                 }
-                else if (filter.ReportType == OperateReportType.NewSalesTaskAdd)
+                else if (filter.ReportType == OperateReportType.SalesTaskAdd)
                 {
                     DateTime monthStart, monthEnd;
                     this.GetMonthRange(DateTime.Today, out monthStart, out monthEnd);
@@ -130,11 +130,11 @@ namespace ZalvoLio.Web.Controllers
                     dataResult = new SalesTaskManager(this.CurrentUserInfo).GetSalesTaskAddReport(filter);
                 }
                 else if (filter.ReportType == OperateReportType.SalesTaskStatus ||
-                    filter.ReportType == OperateReportType.ExpectMoneyAnalyze ||
-                    filter.ReportType == OperateReportType.DealMoneyStatistic ||
-                    filter.ReportType == OperateReportType.FeeEmployeeAnalyze ||
-                    filter.ReportType == OperateReportType.FeeTypeByAnalyze ||
-                    filter.ReportType == OperateReportType.ViewAttendanceDetail)
+                    filter.ReportType == OperateReportType.ExpectMoney ||
+                    filter.ReportType == OperateReportType.DealMoney ||
+                    filter.ReportType == OperateReportType.FeeEmployee ||
+                    filter.ReportType == OperateReportType.FeeStyle ||
+                    filter.ReportType == OperateReportType.AttendanceDetail)
                 {
                     DateTime dtStart, dtEnd, dtPreStart, dtPreEnd;
                     // Every range starts as today at midnight. A DateRange value not matched below
@@ -185,23 +185,23 @@ namespace ZalvoLio.Web.Controllers
                     {
                         dataResult = new SalesTaskManager(this.CurrentUserInfo).GetSalesTaskStatusReport(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.ExpectMoneyAnalyze)
+                    else if (filter.ReportType == OperateReportType.ExpectMoney)
                     {
                         dataResult = new SalesTaskManager(this.CurrentUserInfo).GetExpectMoneyReport(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.DealMoneyStatistic)
+                    else if (filter.ReportType == OperateReportType.DealMoney)
                     {
                         dataResult = new SalesTaskManager(this.CurrentUserInfo).GetDealMoneyReport(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.FeeEmployeeAnalyze)
+                    else if (filter.ReportType == OperateReportType.FeeEmployee)
                     {
                         dataResult = new ZalvoLio.Business.Flow.FeeManager(this.CurrentUserInfo).GetFeeEmployeeReport(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.FeeTypeByAnalyze)
+                    else if (filter.ReportType == OperateReportType.FeeStyle)
                     {
                         dataResult = new ZalvoLio.Business.Flow.FeeManager(this.CurrentUserInfo).GetFeeStyleReport(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.ViewAttendanceDetail)
+                    else if (filter.ReportType == OperateReportType.AttendanceDetail)
                     {
                         dataResult = new WorkAttendanceManager(this.CurrentUserInfo).GetAttendanceDetailReport(filter);
                     }
@@ -293,7 +293,7 @@ namespace ZalvoLio.Web.Controllers
                     filter.EndDate = filter.StartDate.Value.AddDays(6).ToLateNight();
                     dataResult = new InterunitManager(this.CurrentUserInfo).GetInterunitAddChart(filter);
                 }
-                else if (filter.ReportType == OperateReportType.NewSalesTaskAdd)
+                else if (filter.ReportType == OperateReportType.SalesTaskAdd)
                 {
                     data.name = "新增跟单统计";
                     // This uses the same Sunday-to-Saturday week rule as the new-customer chart.
@@ -303,12 +303,12 @@ namespace ZalvoLio.Web.Controllers
                     dataResult = new SalesTaskManager(this.CurrentUserInfo).GetSalesTaskAddChart(filter);
                 }
                 else if (filter.ReportType == OperateReportType.SalesTaskStatus ||
-                    filter.ReportType == OperateReportType.ExpectMoneyAnalyze ||
-                    filter.ReportType == OperateReportType.DealMoneyStatistic ||
-                    filter.ReportType == OperateReportType.FeeEmployeeAnalyze ||
-                    filter.ReportType == OperateReportType.FeeTypeByAnalyze ||
-                    filter.ReportType == OperateReportType.ViewAttendanceDetail ||
-                    filter.ReportType == OperateReportType.NewUserAddForIntunits)
+                    filter.ReportType == OperateReportType.ExpectMoney ||
+                    filter.ReportType == OperateReportType.DealMoney ||
+                    filter.ReportType == OperateReportType.FeeEmployee ||
+                    filter.ReportType == OperateReportType.FeeStyle ||
+                    filter.ReportType == OperateReportType.AttendanceDetail ||
+                    filter.ReportType == OperateReportType.InterunitAdd)
                 {
                     DateTime dtStart, dtEnd;
                     // If DateRange matches none of the branches below, the start and end both stay
@@ -342,32 +342,32 @@ namespace ZalvoLio.Web.Controllers
                         data.name = "跟单阶段统计分析";
                         dataResult = new SalesTaskManager(this.CurrentUserInfo).GetSalesTaskStatusChart(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.ExpectMoneyAnalyze)
+                    else if (filter.ReportType == OperateReportType.ExpectMoney)
                     {
                         data.name = "跟单预计成交金额统计分析";
                         dataResult = new SalesTaskManager(this.CurrentUserInfo).GetExpectMoneyChart(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.DealMoneyStatistic)
+                    else if (filter.ReportType == OperateReportType.DealMoney)
                     {
                         data.name = "成交金额排行榜";
                         dataResult = new SalesTaskManager(this.CurrentUserInfo).GetDealMoneyChart(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.FeeEmployeeAnalyze)
+                    else if (filter.ReportType == OperateReportType.FeeEmployee)
                     {
                         data.name = "费用申报职员分析";
                         dataResult = new ZalvoLio.Business.Flow.FeeManager(this.CurrentUserInfo).GetFeeEmployeeChart(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.FeeTypeByAnalyze)
+                    else if (filter.ReportType == OperateReportType.FeeStyle)
                     {
                         data.name = "费用申报科目分析";
                         dataResult = new ZalvoLio.Business.Flow.FeeManager(this.CurrentUserInfo).GetFeeStyleChart(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.NewUserAddForIntunits)
+                    else if (filter.ReportType == OperateReportType.InterunitAdd)
                     {
                         data.name = "客户经理新增客户统计";
                         dataResult = new InterunitManager(this.CurrentUserInfo).GetInterunitManagerChart(filter);
                     }
-                    else if (filter.ReportType == OperateReportType.ViewAttendanceDetail)
+                    else if (filter.ReportType == OperateReportType.AttendanceDetail)
                     {
                         data.name = "考勤明细统计分析";
                         dataResult = new WorkAttendanceManager(this.CurrentUserInfo).GetAttendanceDetailChart(filter);
@@ -379,7 +379,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Attendance is drawn as a pie chart, so each point is a [name, value] pair. Every
                 // other report sends one series with a plain list of numbers.
-                if (filter.ReportType == OperateReportType.ViewAttendanceDetail)
+                if (filter.ReportType == OperateReportType.AttendanceDetail)
                 {
                     #region 考勤统计图表
                     //饼状图
@@ -426,7 +426,7 @@ namespace ZalvoLio.Web.Controllers
                         foreach (DataRow DR in dataResult.Rows)
                         {
                             propName = DR["Name"].ToString();
-                            if (filter.ReportType == OperateReportType.NewUserAdd || filter.ReportType == OperateReportType.NewSalesTaskAdd)
+                            if (filter.ReportType == OperateReportType.NewUserAdd || filter.ReportType == OperateReportType.SalesTaskAdd)
                             {
                                 // For the two weekly add charts, Name holds a date string that is
                                 // reformatted to month-day, so "2024-03-05" becomes "03-05". A

@@ -35,7 +35,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!UserExists()) { return null; }
                 RightManager rightManager = new RightManager(this.CurrentUserInfo);
-                if (rightManager.GetViewRight(RightModuleViewType.SalaryBill) == ViewRightType.NoneRight)
+                if (rightManager.GetViewRight(RightModuleViewType.SalaryBillView) == ViewRightType.None)
                 {
                     throw new BusinessException(Base.NOTGOADMINPAGE, null, -1);
                 }

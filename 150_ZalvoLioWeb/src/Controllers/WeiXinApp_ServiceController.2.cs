@@ -141,7 +141,7 @@ namespace ZalvoLio.Web.Controllers
                 LoginUserInfo currentUserInfo = CurrentUserInfo;
                 // The return value is not used, so this line blocks the request only if the check
                 // throws. The catch below then sends that message to the error page.
-                new RightManager(currentUserInfo).HasOperationRight(RightModuleOpType.Service, OperationRightType.Edit);
+                new RightManager(currentUserInfo).HasOperationRight(RightModuleOpType.Service, OperationRightType.EditAll);
                 ServiceInfo service = new ServiceInfo();
                 service.Style = style;
                 service.Department = currentUserInfo.DepartmentTypeId;

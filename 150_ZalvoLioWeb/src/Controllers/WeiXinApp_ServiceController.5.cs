@@ -76,7 +76,7 @@ namespace ZalvoLio.Web.Controllers
 
                     // The -2 and -1 status values are counted as finished together with IsEnd, and
                     // the view receives that as IsEnd.
-                    if (workflow.IsEnd == FlowStatusType.IsEnd || (int)workflow.IsEnd == -2 || (int)workflow.IsEnd == -1)
+                    if (workflow.IsEnd == FlowStatusType.End || (int)workflow.IsEnd == -2 || (int)workflow.IsEnd == -1)
                         isEnd = true;
 
                     int canEdit = 0, canDelete = 0, canBack = 0;
@@ -124,7 +124,7 @@ namespace ZalvoLio.Web.Controllers
                     var maskEnum = (OperationRightType)mask;
                     // && binds tighter than ||, so Modify alone grants Edit, while Delete grants
                     // it only when the current user is the returned owner.
-                    ViewBag.Edit = ((maskEnum & OperationRightType.Modify) == OperationRightType.Modify) || ((maskEnum & OperationRightType.Delete) == OperationRightType.Delete) && (userID == CurrentUserInfo.TypeID);
+                    ViewBag.Edit = ((maskEnum & OperationRightType.EditAll) == OperationRightType.EditAll) || ((maskEnum & OperationRightType.DelAll) == OperationRightType.DelAll) && (userID == CurrentUserInfo.TypeID);
 
                     ViewBag.HasFlow = false;
                     ViewBag.Audit = false;
@@ -136,7 +136,7 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.WFTypeID = "";
                     // Defaults keep every ViewBag key set, so the view can read them whether or
                     // not a workflow exists.
-                    ViewBag.FlowStatus = FlowStatusType.Runing;
+                    ViewBag.FlowStatus = FlowStatusType.Handling;
 
                 }
                 ViewBag.IsEnd = isEnd;
@@ -145,7 +145,7 @@ namespace ZalvoLio.Web.Controllers
                 List<ConstDefineCustomSettingInfo> lstMasterFileds = tempManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Service,
-                    TemplateUsedType = FieldTemplateUsedType.Detail,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
                     TemplateId = templateId
                 });
 

@@ -84,7 +84,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                     }
                     ViewBag.ReceiverLst = receiverLst;
-                    string tmpvar = uem.GetUserFavoriteSingleData(CrmBizObjectType.Schedule, "", FavoriteDataType.TransformToSchedule);
+                    string tmpvar = uem.GetUserFavoriteSingleData(CrmBizObjectType.Schedule, "", FavoriteDataType.ToSchedule);
                     // When no favorite is stored, the form defaults to "0" for turning the step
                     // into a schedule.
                     ViewBag.ToSchedule = tmpvar == null ? "0" : tmpvar;
@@ -125,8 +125,8 @@ namespace ZalvoLio.Web.Controllers
                 // Treats the integer right as bit flags. Approval is granted only when the APPROVE
                 // bits are all set, so a right holding SIGN alone gives isCheck false and isSign
                 // true.
-                ViewBag.isCheck = ((objOpRight & OperationRightType.APPROVE) == OperationRightType.APPROVE);
-                ViewBag.isSign = ((objOpRight & OperationRightType.SIGN) == OperationRightType.SIGN);
+                ViewBag.isCheck = ((objOpRight & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((objOpRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 this.GetServiceFeeRelationCheckSign(Convert.ToInt32(typeId), serviceFeeInfo);
                 
                 return View(serviceFeeInfo);

@@ -81,7 +81,7 @@ namespace ZalvoLio.Web.Controllers
             foreach (var checkSign in noteList)
             {
                 //审核
-                if (checkSign.FlowCoEmployeeType == FlowCoEmployeeType.CheckEmployee)
+                if (checkSign.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
                     checkList.Add(new CheckSignModel()
                     {
@@ -91,7 +91,7 @@ namespace ZalvoLio.Web.Controllers
                     });
                 }
                 //会签
-                if (checkSign.FlowCoEmployeeType == FlowCoEmployeeType.SignEmployee)
+                if (checkSign.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
                     signList.Add(new CheckSignModel()
                     {

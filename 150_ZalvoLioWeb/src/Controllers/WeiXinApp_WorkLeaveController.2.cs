@@ -41,7 +41,7 @@ namespace ZalvoLio.Web.Controllers
                 List<ConstDefineCustomSettingInfo> list = new TemplateFieldManager(base.CurrentUserInfo).GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.WorkLeave,
-                    TemplateUsedType = FieldTemplateUsedType.Edit,
+                    TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed,
                     TemplateId = new int?(TempletIDDetail)
                 }, null, null);
                 base.ViewBag.EnabledFlow = false;

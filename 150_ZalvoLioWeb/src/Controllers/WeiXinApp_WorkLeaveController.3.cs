@@ -43,7 +43,7 @@ namespace ZalvoLio.Web.Controllers
                     // Finished, force-ended and draft instances let the whole form be edited;
                     // every other state leaves EditAll false, which reaches the view as
                     // ViewBag.IsEnd.
-                    if (wflowInstance.IsEnd == FlowStatusType.Finish || wflowInstance.IsEnd == FlowStatusType.EnforceEnd || wflowInstance.IsEnd == FlowStatusType.Draft)
+                    if (wflowInstance.IsEnd == FlowStatusType.End || wflowInstance.IsEnd == FlowStatusType.EnforceEnd || wflowInstance.IsEnd == FlowStatusType.Draft)
                     {
                         //审核通过|强制终止|暂时保存 时可编辑全部内容
                         EditAll = true;
@@ -94,10 +94,10 @@ namespace ZalvoLio.Web.Controllers
                     // The rights value is a bit set. OtherEdit allows editing any record, while
                     // plain Edit only allows it when the record's owner is the current user.
                     // Delete below follows the same rule.
-                    ViewBag.Edit = ((rihgt & OperationRightType.OtherEdit) == OperationRightType.OtherEdit) || ((rihgt & OperationRightType.Edit) == OperationRightType.Edit && ownerTypeId == CurrentUserInfo.TypeID);
-                    ViewBag.Delete = ((rihgt & OperationRightType.OtherDelete) == OperationRightType.OtherDelete) || ((rihgt & OperationRightType.Delete) == OperationRightType.Delete && ownerTypeId == CurrentUserInfo.TypeID);
-                    ViewBag.isCheck = ((rihgt & OperationRightType.Check) == OperationRightType.Check);
-                    ViewBag.isSign = ((rihgt & OperationRightType.Sign) == OperationRightType.Sign);   
+                    ViewBag.Edit = ((rihgt & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rihgt & OperationRightType.EditAll) == OperationRightType.EditAll && ownerTypeId == CurrentUserInfo.TypeID);
+                    ViewBag.Delete = ((rihgt & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rihgt & OperationRightType.DelAll) == OperationRightType.DelAll && ownerTypeId == CurrentUserInfo.TypeID);
+                    ViewBag.isCheck = ((rihgt & OperationRightType.Audit) == OperationRightType.Audit);
+                    ViewBag.isSign = ((rihgt & OperationRightType.SignPerson) == OperationRightType.SignPerson);   
                     // Every flow key is set to a neutral value so the view can read the same
                     // ViewBag entries whether or not a flow exists.
                     ViewBag.HasFlow = false;

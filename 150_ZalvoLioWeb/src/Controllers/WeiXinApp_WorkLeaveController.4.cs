@@ -231,13 +231,13 @@ namespace ZalvoLio.Web.Controllers
 
                 // Edit is allowed with the edit-others right, or with the edit-own right when the
                 // current user owns the record.
-                ViewBag.Edit = ((rightType & OperationRightType.EditOtherRecord) == OperationRightType.EditOtherRecord || ((rightType & OperationRightType.EditSelfRecord) == OperationRightType.EditSelfRecord && rightResourceOwner == this.CurrentUserInfo.TypeID));
+                ViewBag.Edit = ((rightType & OperationRightType.EditAll) == OperationRightType.EditAll || ((rightType & OperationRightType.EditSelf) == OperationRightType.EditSelf && rightResourceOwner == this.CurrentUserInfo.TypeID));
                 // Delete follows the same rule as edit, using the delete-others and delete-own
                 // rights.
-                ViewBag.Delete = ((rightType & OperationRightType.DeleteOtherRecord) == OperationRightType.DeleteOtherRecord || ((rightType & OperationRightType.DeleteSelfRecord) == OperationRightType.DeleteSelfRecord && rightResourceOwner == this.CurrentUserInfo.TypeID));
+                ViewBag.Delete = ((rightType & OperationRightType.DelAll) == OperationRightType.DelAll || ((rightType & OperationRightType.DelSelf) == OperationRightType.DelSelf && rightResourceOwner == this.CurrentUserInfo.TypeID));
                 // Review and sign rights depend only on the flags, not on who owns the record.
-                ViewBag.isCheck = ((rightType & OperationRightType.HandCheck) == OperationRightType.HandCheck);
-                ViewBag.isSign = ((rightType & OperationRightType.HandingSign) == OperationRightType.HandingSign);
+                ViewBag.isCheck = ((rightType & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((rightType & OperationRightType.SignPerson) == OperationRightType.SignPerson);
 
                 GetWorkOutRelationCheckSign(typeId, Info);
 

@@ -61,10 +61,10 @@ namespace ZalvoLio.Web.Controllers
                 string createUserId = "";
                 new RightManager(CurrentUserInfo).GetSingleRecordRight(CrmBizObjectType.DM_Holidays, RightModuleOpType.WORK_OA_APPROVAL, RightModuleViewType.WorkErrand, typeId, out rightNum, out createUserId);
                 OperationRightType currentRightType = (OperationRightType)rightNum;
-                ViewBag.Edit = ((currentRightType & OperationRightType.ModifyInstances) == OperationRightType.ModifyInstances || ((currentRightType & OperationRightType.ModifyOwnInstances) == OperationRightType.ModifyOwnInstances && createUserId == base.CurrentUserInfo.TypeID));
-                ViewBag.Delete = ((currentRightType & OperationRightType.DeleteInstances) == OperationRightType.DeleteInstances || ((currentRightType & OperationRightType.DeleteOwnInstances) == OperationRightType.DeleteOwnInstances && createUserId == base.CurrentUserInfo.TypeID));
-                ViewBag.isCheck = (currentRightType & OperationRightType.Check) == OperationRightType.Check;
-                ViewBag.isSign = (currentRightType & OperationRightType.Sign) == OperationRightType.Sign;
+                ViewBag.Edit = ((currentRightType & OperationRightType.EditAll) == OperationRightType.EditAll || ((currentRightType & OperationRightType.EditSelf) == OperationRightType.EditSelf && createUserId == base.CurrentUserInfo.TypeID));
+                ViewBag.Delete = ((currentRightType & OperationRightType.DelAll) == OperationRightType.DelAll || ((currentRightType & OperationRightType.DelSelf) == OperationRightType.DelSelf && createUserId == base.CurrentUserInfo.TypeID));
+                ViewBag.isCheck = (currentRightType & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = (currentRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson;
 
                 GetWorkErrandRelationCheckSign(typeId, model);//会审和会签
                 ViewBag.MasterFields = GetWorkErrandFileds();
