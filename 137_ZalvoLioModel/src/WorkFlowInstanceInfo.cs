@@ -36,6 +36,7 @@ namespace ZalvoLio.Model
                 this.SerialNumber = reader.ReadString("SerialNumber");
                 this.Subject = reader.ReadString("Subject");
                 this.TypeID = reader.ReadString("TypeID");
+                this.CreatorDismiss = reader.ReadInt("CreatorDismiss");
             }
         }
 
@@ -72,6 +73,11 @@ namespace ZalvoLio.Model
         public string Department { get; set; }
 
         public int? FlowID { get; set; }
+
+        /// <summary>
+        /// 流程是否允许创建人撤回(1:允许)
+        /// </summary>
+        public int? CreatorDismiss { get; set; }
 
         public int IsDelete { get; set; }
 

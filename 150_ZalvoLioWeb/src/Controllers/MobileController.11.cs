@@ -114,7 +114,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                         else
                         {
-                            ViewBag.CommentList = manager.GetMyTaskSummaryCommentList(sumInfo.ID.Value
+                            ViewBag.CommentList = manager.GetMyTaskSummaryCommentList(sumInfo.ID
                                 , "", 0, employeeTypeID, taskDate.Value, TaskType.Work_Plan);
                         }
                         ViewBag.TaskSummary = sumInfo;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Util;
 using ZalvoLio.BLL;
 
 

@@ -1,6 +1,7 @@
 using ZalvoLio.BLL;
 using ZalvoLio.Comment;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Util;
 using ZalvoLio.OA;
 using System;
 using System.Web;

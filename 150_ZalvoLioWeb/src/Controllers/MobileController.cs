@@ -105,6 +105,15 @@ namespace ZalvoLio.Web.Controllers
             return View();
         }
 
+        /// <summary>
+        /// 办公单据（用车、会议、车辆维护、办公用品出入库）的批注列表
+        /// </summary>
+        private List<CommentInfo> GetOACommentList(CrmBizObjectType objectType, string objectTypeId)
+        {
+            var filter = new ZalvoLio.Comment.CommentQueryFilter { ObjectType = objectType, ObjectTypeID = objectTypeId, PageIndex = 1, PageSize = int.MaxValue };
+            return new ZalvoLio.Comment.CommentManager().GetList(filter).List;
+        }
+
         #endregion
 
 
