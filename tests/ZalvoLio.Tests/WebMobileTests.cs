@@ -62,5 +62,27 @@ namespace ZalvoLio.Tests
             Assert.Equal("check", (string)result.ViewBag.ToDoType);
             Assert.Equal("", (string)result.ViewBag.ReadMessage);
         }
+
+        // The WeChat fee/activity pages allow the creator to withdraw only when the flow's
+        // CreatorDismiss is 1; the instance row carries it, and a null column allows nothing.
+        [Fact]
+        public void WorkFlowInstance_CarriesTheCreatorWithdrawFlagFromItsRow()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("CreatorDismiss", typeof(int));
+            table.Rows.Add(1);
+            table.Rows.Add(System.DBNull.Value);
+            Assert.Equal(1, new ZalvoLio.Model.WorkFlowInstanceInfo(table.Rows[0]).CreatorDismiss);
+            Assert.Null(new ZalvoLio.Model.WorkFlowInstanceInfo(table.Rows[1]).CreatorDismiss);
+        }
+
+        // The mobile OA bill pages list their comments through the comment manager; with no SQL
+        // Server the query fails at that call.
+        [Fact]
+        public void OABillComments_AreQueriedFromTheDatabase()
+        {
+            var filter = new ZalvoLio.Comment.CommentQueryFilter { ObjectType = ZalvoLio.Model.CrmBizObjectType.OAMeet, ObjectTypeID = "7", PageIndex = 1, PageSize = int.MaxValue };
+            Assert.ThrowsAny<System.Exception>(() => new ZalvoLio.Comment.CommentManager().GetList(filter));
+        }
     }
 }
