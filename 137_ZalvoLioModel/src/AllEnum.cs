@@ -133,6 +133,12 @@ namespace ZalvoLio.Model
         Chnl_Interunit_ExpanField3 = 127,
         BasicInfo_UserDefined20 = 128,
         BasicInfo_UserDefined21 = 129,
+        InterunitClassfication1 = 136,
+        InterunitClassfication2 = 137,
+        InterunitClassfication3 = 138,
+        InterunitClassfication4 = 139,
+        InterunitUseTemplet,
+        ServiceType,
     }
 
 	public enum UserExperienceFunType

@@ -40,6 +40,8 @@ namespace ZalvoLio.Model
         指派人 = 7,
         抄送人 = 8,
         Normal,
+        NewRecord = 16,
+        SelectedRecord = 32,
     }
 
     public enum AnnexAction
@@ -326,6 +328,7 @@ namespace ZalvoLio.Model
         All = 0,
         LastWeek = 7,
         LastMonth = 30,
+        Day,
     }
 
     public enum BehindTaskSortOrderFields
@@ -360,6 +363,10 @@ namespace ZalvoLio.Model
         Month = 2,
         Quarter = 3,
         Year = 4,
+        CurrentMonth,
+        CurrentQuarter,
+        CurrentWeek,
+        Today,
     }
 
     public enum ChatType
@@ -389,6 +396,8 @@ namespace ZalvoLio.Model
         // 以下名称供 062 的 UtilityManager 使用（审核方式选项：快速签章、基于CA的电子签章）
         Ksqz = 7,
         DzqzBasedCa = 8,
+        Arithmetic,
+        InAll,
     }
 
     public enum CheckStateType
@@ -604,6 +613,9 @@ namespace ZalvoLio.Model
         marketingactivity = 119,
         announcements = 120,
         schedule = 121,
+        DayTaskOfTeam,
+        LetterGroup,
+        小组周日程安排,
     }
 
     public enum ContentTemplateType
@@ -1073,6 +1085,40 @@ namespace ZalvoLio.Model
         SalesPlan = 10218,
         ICLink = 10219,
         SalesOpportunity = 10220,
+        Approve = 10244,
+        CarBooking = 10221,
+        CommodityStock = 10222,
+        ContractInfo = 10223,
+        ContractProgressRecord = 10224,
+        CrmSchedule = 10225,
+        DM_Holidays = 10226,
+        EmployeeFee = 10227,
+        FeeItem = 10228,
+        FlowSchedule = 10229,
+        GatherPlan = 10230,
+        GatherRecord = 10231,
+        InterunitCircle = 10232,
+        Leave = 10233,
+        MyFee = 10234,
+        News = 10235,
+        NewsAndArticle = 10236,
+        OAMeet = 10237,
+        OA_OfficeProducStorageOutBill = 10238,
+        OA_OfficeProductStorageInBill = 10239,
+        ObjectRemind = 10240,
+        OfficeProductStorageBill = 10241,
+        RelCompany = 10242,
+        SaleVisit = 10243,
+        SalesRegisterInfo = 10254,
+        ScheduleTask,
+        ServiceFlow,
+        ServiceInfo,
+        ServiceLaborCost,
+        ServiceReplier,
+        VisitApprove,
+        论坛,
+        费用管理,
+        首页,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1102,6 +1148,8 @@ namespace ZalvoLio.Model
         WaitingAudit = 0,
         Audit = 1,
         Veto = 2,
+        No,
+        Yes,
     }
 
     public enum CustomerCoObjectType
@@ -1233,6 +1281,7 @@ namespace ZalvoLio.Model
         product = 18,
         supplierProduct = 19,
         RepositoryInfo = 20,
+        CompanyBulletinsite,
     }
 
     public enum FeeInputFormat
@@ -1241,6 +1290,11 @@ namespace ZalvoLio.Model
         MultiLine = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         规范 = 2,
+        Detail,
+        Form,
+        Hand,
+        费用明细,
+        通过模板填写,
     }
 
     public enum FeeTargetType
@@ -1317,6 +1371,8 @@ namespace ZalvoLio.Model
         System = 8192,
         List = 16384,
         Normal = 32768,
+        FORM = 65536,
+        FormFields = 131072,
     }
 
     public enum FieldTemplateKeyType
@@ -1325,6 +1381,9 @@ namespace ZalvoLio.Model
         CoTableField = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         EditField = 2,
+        BillDetail,
+        CommodityDetail,
+        MobileTemplate,
     }
 
     public enum FieldTemplateUsedType
@@ -1357,6 +1416,10 @@ namespace ZalvoLio.Model
         Custom,
         UsedList,
         Configurable,
+        AppForm,
+        FormTemplate,
+        Mobile,
+        WorkLeave,
     }
 
     public enum FieldValueFlag
@@ -1364,6 +1427,10 @@ namespace ZalvoLio.Model
         Value0 = 0,
         Value1 = 1,
         Value2 = 2,
+        GetValueNow,
+        None,
+        Null,
+        数据字段值,
     }
 
     public enum FirstBuildFullIndexState
@@ -1386,6 +1453,18 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Read = 5,
         // 以下名称供 107 的流程协同人使用：审核人即审核，签收人即签收
+        APPROVE,
+        AUDIT,
+        Agree,
+        Allow,
+        Approve,
+        Audit,
+        CO,
+        Checking,
+        CoEmployee,
+        CoSignList,
+        CooperativList,
+        Signning,
     }
 
     /// <summary>
@@ -1410,6 +1489,18 @@ namespace ZalvoLio.Model
         Veto = -1,
         TimeOutStop = -2,
         Stop = -3,
+        Draft = 10,
+        EnforceEnd = 11,
+        FLOW_DENNY = 12,
+        FLOW_DISMISS = 13,
+        FLOW_NOTSTART = 14,
+        IsFail,
+        None,
+        NotStart,
+        Recall,
+        Reject,
+        Success,
+        Unaudit,
     }
 
     public enum FlowType
@@ -1424,6 +1515,10 @@ namespace ZalvoLio.Model
         All = 8,
         Other = 9,
         Receive = 11,
+        MyTask,
+        Normal,
+        WorkFlow,
+        费用单,
     }
 
     public enum FlowUseType
@@ -1467,6 +1562,15 @@ namespace ZalvoLio.Model
         UpdateCoObjectActivity = 26,
         UpdateCoObjectFee = 27,
         UpdateCoObjectApproval = 28,
+        ActyInfo,
+        DetailData,
+        DetailPage,
+        Master,
+        OAFeeUsedAndOAFeeChanged,
+        Summary,
+        TYPE_DAILY,
+        Target,
+        WorkFlow,
     }
 
     [Flags]
@@ -1482,6 +1586,10 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         System = 16,
         Hidden = 32,
+        IsMainField = 64,
+        Mobile = 128,
+        TempType = 256,
+        系统默认描述 = 512,
     }
 
     public enum FormFieldShowType
@@ -1646,6 +1754,27 @@ namespace ZalvoLio.Model
         ListField,
         PopupTextBox,
         IconDropdownList,
+        AutoInsert,
+        Currency,
+        DateTime,
+        Decimal,
+        Edit,
+        FormLabel,
+        General,
+        PickDate,
+        SelectDept,
+        SelectText,
+        SysDataTime,
+        SysDeptChildLayer,
+        SysMultiUserWithIcon,
+        Tree,
+        文本编辑框,
+        短日期编辑框,
+        系统人员选择,
+        系统部门选择,
+        自动填入,
+        货币编辑框,
+        默认输入方式,
     }
 
     public enum FormFieldType
@@ -1705,6 +1834,8 @@ namespace ZalvoLio.Model
         导出表单 = 56,
         报销表单 = 57,
         TextComboBox = 58,
+        Contract,
+        Price,
     }
 
     public enum FormType
@@ -1751,6 +1882,8 @@ namespace ZalvoLio.Model
         None = -1,
         Contract = 0,
         SalesRecord = 1,
+        Invoice,
+        Order,
     }
 
     public enum GatheringDataSrcType

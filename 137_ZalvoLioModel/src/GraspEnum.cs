@@ -49,6 +49,13 @@ namespace ZalvoLio.Model
         JxcErp,
         Crm_Jxc_Net,
         Crm_Standard,
+        BF_A8,
+        BF_V3,
+        CM_ByRENMETRA,
+        GM_V5,
+        HH_V2012,
+        K3_V12,
+        QP3S,
     }
 
     /// <summary>
@@ -175,7 +182,8 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 倒序
         /// </summary>
-        Desc = 1
+        Desc = 1,
+        Descending,
     }
 
     /// <summary>
@@ -430,6 +438,35 @@ namespace ZalvoLio.Model
         Select,
         View,
         CarFeeManageList,
+        ADD,
+        Access,
+        AddNew,
+        AuditCheck,
+        AuditEmployee,
+        CarMaintain,
+        CarUseApply,
+        CheckAndCofirm,
+        Create,
+        Delete,
+        Detail,
+        Edit,
+        Fee_Create,
+        InvoiceView,
+        LogicDelete,
+        Modify,
+        ModuleActivityList,
+        NORMAL,
+        OA_WorkLeaveList,
+        OfficeProductStorageInBillDetail,
+        OfficeProductStorageOutBillDetail,
+        Query,
+        Reimbursement,
+        SEE,
+        Search,
+        Task_MyTask,
+        WORK_OA_APPROVAL,
+        WorkLeave,
+        Workflow,
     }
 
     /// <summary>
@@ -627,6 +664,42 @@ namespace ZalvoLio.Model
         Schedule,
         EmployeeDetail,
         Commodity,
+        ACTIVITY_SIDE,
+        AllService,
+        ApproveModelViewRight,
+        AuditModelViewRight,
+        BBSModelViewRight,
+        BillStorageDetailView,
+        COView,
+        CalendarModelViewRight,
+        CarMaintainDetail,
+        CarUseApplyDetail,
+        ClueModelViewRight,
+        CustomerModelViewRight,
+        DaySchedule,
+        FlowHistoryModelViewRight,
+        HasRightObject,
+        LeftMine,
+        Main,
+        ModuleView,
+        MyWeeklyTarget,
+        New,
+        OATab7,
+        OfficeProductStorageInBillDetailDefView,
+        OfficeProductStorageOutBillDetailDefView,
+        PC,
+        Personal,
+        PersonalPrice,
+        PowerView,
+        QuickModuleView,
+        ScheduleTarget,
+        TaskModelViewRight,
+        ViewType_Detail,
+        WeiXinAppGatherDetail,
+        WeiXinAppInvoiceGatherDetail,
+        WorkErrand,
+        WorkLeave,
+        WorkLeaveDetail,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -894,6 +967,10 @@ namespace ZalvoLio.Model
         EmployeeUseReport,
         DepartmentCanModify,
         OABudget,
+        FeeTypeBy,
+        ServiceProcessManger,
+        ViewAttendanceDetail,
+        ViewSalesTaskAnalyze,
     }
 
     /// <summary>
@@ -910,6 +987,7 @@ namespace ZalvoLio.Model
         PersonalScheme,
         Event,
         Schedule,
+        OutSide,
     }
 
     /// <summary>
@@ -1211,6 +1289,7 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Customize = 3,
         Self,
+        CommonSchedule,
     }
 
     public enum SaleCoObjectType
@@ -1517,13 +1596,16 @@ namespace ZalvoLio.Model
         Receive = 8388608,
         None = 0,
         FunctionRight = 16777216,
-        ChangeStyle = 16777216,
-        ViewMine = 33554432,
-        ViewFellow = 67108864,
-        SignPerson = 16777216,
-        OperationAllow = 33554432,
-        Book = 67108864,
-        Attention = 134217728,
+        ChangeStyle = 33554432,
+        ViewMine = 67108864,
+        ViewFellow = 134217728,
+        SignPerson = 268435456,
+        OperationAllow = 536870912,
+        Book = 1073741824,
+        View = 32,
+        LockView = 64,
+        Attention = 128,
+        Submit = -2147483648,
     }
 
     /// <summary>
@@ -1540,6 +1622,8 @@ namespace ZalvoLio.Model
         NoLimit = 4,
         Allow,
         Personal,
+        AdminRight,
+        Enable,
     }
 
     /// <summary>
@@ -2004,7 +2088,8 @@ namespace ZalvoLio.Model
         DealMoney = 6,
         FeeStyle = 7,
         FeeEmployee = 8,
-        AttendanceDetail = 9
+        AttendanceDetail = 9,
+        NewUserAdd,
     }
 
     public enum PurviewType
@@ -2095,6 +2180,8 @@ namespace ZalvoLio.Model
         SetScoreLevel = 10,
         // 以下名称供 111 的论坛评分使用：不加积分（不记入积分记录）
         None = 11,
+        发布记录型活动,
+        回帖支持,
     }
 
     public enum InterunitDelFlagType
@@ -2376,7 +2463,8 @@ namespace ZalvoLio.Model
     public enum SalaryBillPwdType
     {
         MyPwd = 1,
-        DtListPwd = 2
+        DtListPwd = 2,
+        SalaryBillPwd,
     }
 
     public enum SaleDataSrcType
@@ -2410,6 +2498,8 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Day = 4,
         ByWeek,
+        DueDate,
+        Weekly,
     }
 
     public enum SendStatusType
@@ -2481,6 +2571,8 @@ namespace ZalvoLio.Model
         Sequence = 4,
         无须签收 = 5,
         None = 6,
+        AllSigned,
+        InnerMessage,
     }
 
     public enum SignStateType

@@ -38,5 +38,15 @@ namespace ZalvoLio.Model
         TeamDay,
         TeamEvent,
         TeamYear,
+        CommonTask,
+        DailyTarget,
+        FlowTask,
+        Handle,
+        OutSideAlert,
+        WeekTarget,
+        Weekly,
+        WeeklySummary,
+        Work_Plan,
+        我的周日程安排,
     }
 }
