@@ -343,6 +343,14 @@ namespace ZalvoLio.BLL
 
 
         /// <summary>
+        /// The tree of a list page's quick filter (ListViewFast): the tree of template 1.
+        /// </summary>
+        public static TreeTypeInfo GetTreeTypeInfo(LoginUserInfo currentUserInfo, TreeType tType, TreeManageType manageType)
+        {
+            return GetTreeTypeInfo(currentUserInfo, tType, 1);
+        }
+
+        /// <summary>
         /// 根据TreeType得到相应的实体
         /// </summary>
         /// <param name="currentUserInfo">用户信息</param>

@@ -131,4 +131,11 @@ namespace ZalvoLio.Model
 		// 以下名称供 056 使用（按成员名存库）
 		菜单 = 1,
 	}
+    /// <summary>
+    /// 树的使用场合：ListViewFast 是列表页的快速筛选树（模板1，非管理页）
+    /// </summary>
+    public enum TreeManageType
+    {
+        ListViewFast,
+    }
 }

@@ -25,5 +25,23 @@ namespace ZalvoLio.Model
         public CustomerDistributionInActivity_StatisticsFilter()
         { }
     }
+    /// <summary>
+    /// Holds no criteria of its own beyond the base filter.
+    /// </summary>
+    [Serializable]
+    public class CustomerDistributionInActivityState_StatisticsFilter : FilterBase
+    {
+        public CustomerDistributionInActivityState_StatisticsFilter()
+        { }
+    }
+    /// <summary>
+    /// Adds nothing of its own; only the paging settings apply.
+    /// </summary>
+    [Serializable]
+    public class CustomerActivityTypeFilter : FilterBaseWithPager
+    {
+        public CustomerActivityTypeFilter()
+        { }
+    }
     #endregion
 }

@@ -24,5 +24,23 @@ namespace ZalvoLio.Model
         public CustomerDistributionInActivity_StatisticsInfo()
         { }
     }
+    /// <summary>
+    /// A marketing activity as the activity pages post and list it.
+    /// </summary>
+    [Serializable]
+    public class CustomerActivityInfo
+    {
+        public CustomerActivityInfo()
+        { }
+    }
+    /// <summary>
+    /// A marketing activity type as the activity-type pages post and list it.
+    /// </summary>
+    [Serializable]
+    public class CustomerActivityTypeInfo
+    {
+        public CustomerActivityTypeInfo()
+        { }
+    }
     #endregion
 }

@@ -1020,6 +1020,11 @@ namespace ZalvoLio.Model
         CustomerCare,
         SaleOpp,
         DealUpdateLog,
+        SupplierScore,
+        ProgressRecord,
+        TargetPlanValue,
+        CRM_SALETASK_PROCESSNOTE,
+        ContractHandBack,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1271,6 +1276,9 @@ namespace ZalvoLio.Model
         CoTableField = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         EditField = 2,
+        NameZh,
+        Logic,
+        Key1Fields,
     }
 
     public enum FieldTemplateUsedType
@@ -1297,6 +1305,11 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        TypeTemplate,
+        ForMipShow,
+        System,
+        Template,
+        Basic,
     }
 
     public enum FieldValueFlag

@@ -44,6 +44,12 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        GraspV8,
+        GraspV71,
+        GraspⅡLite,
+        GraspC,
+        GraspⅡStandard,
+        GraspⅡ,
     }
 
     /// <summary>
@@ -1467,6 +1473,10 @@ namespace ZalvoLio.Model
         /// 接收
         /// </summary>
         Receive = 8388608,
+        /// <summary>
+        /// 签阅
+        /// </summary>
+        Sign = 16777216,
     }
 
     /// <summary>
@@ -2005,6 +2015,13 @@ namespace ZalvoLio.Model
         CallCenter = 51,
         CustomerGPSTrack = 52,
         Expense = 53,
+        Log,
+        Opinion,
+        Plan,
+        Finance,
+        Summary,
+        Outline,
+        Bulletin,
     }
 
     /// <summary>

@@ -38,6 +38,7 @@ namespace ZalvoLio.Model
                 this.AuthUuserName = reader.ReadString("AuthUuserName");
                 this.AuthPwd = reader.ReadString("AuthPwd");
                 this.IsHelo = reader.ReadBool("IsHelo") ?? false;
+                this.IsDefaultMail = reader.ReadBool("IsDefaultMail") ?? false;
             }
         }
 
@@ -92,5 +93,10 @@ namespace ZalvoLio.Model
         /// 发信时是否用 HELO 问候
         /// </summary>
         public bool IsHelo { get; set; }
+
+        /// <summary>
+        /// 是否默认邮箱（CRM_ExMailSetting.IsDefaultMail）
+        /// </summary>
+        public bool IsDefaultMail { get; set; }
     }
 }

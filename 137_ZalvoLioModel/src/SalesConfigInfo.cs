@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ZalvoLio.Model
 {
@@ -13,6 +14,16 @@ namespace ZalvoLio.Model
         private bool _salesRegisterIsAudit;
 
         private List<CoObjectConfigItemInfo> _coObjectList;
+
+        private bool _ifCanEditSaleTaskAt9;
+
+        private bool _ifCanDelSaleTaskAt9;
+
+        private bool _ifCanReplySaleTaskAt9;
+
+        private int[] _salesTaskCoOjectOrderSelect;
+
+        private int[] _salesTaskCoOjectOrder;
 
         public SalesConfigInfo()
         {
@@ -40,6 +51,74 @@ namespace ZalvoLio.Model
         }
 
         /// <summary>
+        /// 失败状态（StatusID 12）的跟单是否仍可修改
+        /// </summary>
+        public bool IfCanEditSaleTaskAt9
+        {
+            get { return _ifCanEditSaleTaskAt9; }
+            set
+            {
+                _ifCanEditSaleTaskAt9 = value;
+                UpdateConfigDicts("IfCanEditSaleTaskAt9", value ? "1" : "0");
+            }
+        }
+
+        /// <summary>
+        /// 失败状态（StatusID 12）的跟单是否仍可删除、添加进展记录
+        /// </summary>
+        public bool IfCanDelSaleTaskAt9
+        {
+            get { return _ifCanDelSaleTaskAt9; }
+            set
+            {
+                _ifCanDelSaleTaskAt9 = value;
+                UpdateConfigDicts("IfCanDelSaleTaskAt9", value ? "1" : "0");
+            }
+        }
+
+        /// <summary>
+        /// 失败状态（StatusID 12）的跟单是否仍可回复
+        /// </summary>
+        public bool IfCanReplySaleTaskAt9
+        {
+            get { return _ifCanReplySaleTaskAt9; }
+            set
+            {
+                _ifCanReplySaleTaskAt9 = value;
+                UpdateConfigDicts("IfCanReplySaleTaskAt9", value ? "1" : "0");
+            }
+        }
+
+        /// <summary>
+        /// 选用的跟单关联对象（关联对象ID，按选择顺序）; stored as "3,1,2". Item 1 is always
+        /// used.
+        /// </summary>
+        public int[] SalesTaskCoOjectOrderSelect
+        {
+            get { return _salesTaskCoOjectOrderSelect; }
+            set
+            {
+                _salesTaskCoOjectOrderSelect = value;
+                UpdateConfigDicts("SalesTaskCoOjectOrderSelect", value == null ? string.Empty : string.Join(",", value));
+                ApplyCoObjectOrder();
+            }
+        }
+
+        /// <summary>
+        /// 跟单关联对象切换收缩按钮的顺序（关联对象ID）; stored as "3,1,2".
+        /// </summary>
+        public int[] SalesTaskCoOjectOrder
+        {
+            get { return _salesTaskCoOjectOrder; }
+            set
+            {
+                _salesTaskCoOjectOrder = value;
+                UpdateConfigDicts("SalesTaskCoOjectOrder", value == null ? string.Empty : string.Join(",", value));
+                ApplyCoObjectOrder();
+            }
+        }
+
+        /// <summary>
         /// 跟单关联对象. Item 1 is the sales task itself; callers leave it out.
         /// </summary>
         public List<CoObjectConfigItemInfo> CoObjectList
@@ -52,7 +131,58 @@ namespace ZalvoLio.Model
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "SalesRegisterIsAudit" };
+            return new[] { "SalesRegisterIsAudit", "IfCanEditSaleTaskAt9", "IfCanDelSaleTaskAt9", "IfCanReplySaleTaskAt9", "SalesTaskCoOjectOrderSelect", "SalesTaskCoOjectOrder" };
+        }
+
+        /// <summary>
+        /// The linked-object types, item 1 (the sales task itself) left out; with isChecked only
+        /// the checked ones.
+        /// </summary>
+        public CrmBizObjectType[] GetCoObjectTypes(bool isChecked)
+        {
+            if (_coObjectList == null)
+            {
+                return new CrmBizObjectType[] { };
+            }
+            return _coObjectList.Where(item => item.ID != 1 && (!isChecked || item.Checked)).Select(item => item.Type).ToArray();
+        }
+
+        /// <summary>
+        /// A selection list, when set, checks the listed items only (the required ones stay
+        /// checked); an order list numbers the listed items by their place in it.
+        /// </summary>
+        private void ApplyCoObjectOrder()
+        {
+            if (_coObjectList == null)
+            {
+                return;
+            }
+            foreach (var item in _coObjectList)
+            {
+                if (_salesTaskCoOjectOrderSelect != null && _salesTaskCoOjectOrderSelect.Length > 0)
+                {
+                    item.Checked = item.Required || _salesTaskCoOjectOrderSelect.Contains(item.ID);
+                }
+                if (_salesTaskCoOjectOrder != null && Array.IndexOf(_salesTaskCoOjectOrder, item.ID) >= 0)
+                {
+                    item.Order = Array.IndexOf(_salesTaskCoOjectOrder, item.ID) + 1;
+                }
+            }
+        }
+
+        private static int[] ToIdArray(string value)
+        {
+            return string.IsNullOrWhiteSpace(value) ? new int[] { } : value.Split(',').Select(id => Convert.ToInt32(id)).ToArray();
+        }
+
+        private static bool IsYes(ConcurrentDictionary<string, ConfigItemInfo> config, string key)
+        {
+            if (config == null || !config.ContainsKey(key) || config[key].Value == null)
+            {
+                return false;
+            }
+            string value = config[key].Value.Trim().ToLower();
+            return value == "1" || value == "yes";
         }
 
         /// <summary>
@@ -79,6 +209,12 @@ namespace ZalvoLio.Model
                 string value = config["SalesRegisterIsAudit"].Value.Trim().ToLower();
                 _salesRegisterIsAudit = value == "1" || value == "yes";
             }
+            _ifCanEditSaleTaskAt9 = IsYes(config, "IfCanEditSaleTaskAt9");
+            _ifCanDelSaleTaskAt9 = IsYes(config, "IfCanDelSaleTaskAt9");
+            _ifCanReplySaleTaskAt9 = IsYes(config, "IfCanReplySaleTaskAt9");
+            _salesTaskCoOjectOrderSelect = config != null && config.ContainsKey("SalesTaskCoOjectOrderSelect") ? ToIdArray(config["SalesTaskCoOjectOrderSelect"].Value) : new int[] { };
+            _salesTaskCoOjectOrder = config != null && config.ContainsKey("SalesTaskCoOjectOrder") ? ToIdArray(config["SalesTaskCoOjectOrder"].Value) : new int[] { };
+            ApplyCoObjectOrder();
         }
     }
 }

@@ -39,6 +39,8 @@ namespace ZalvoLio.Model
                 // the other here.
                 this.Sum = reader.ReadDecimal("Sum");
                 this.StatusBonus = reader.ReadDecimal("StatusBonus");
+                this.RelatedPriceReviewItemId = reader.ReadString("RelatedPriceReviewItemId");
+                this.RelatedServiceOrderId = reader.ReadString("RelatedServiceOrderId");
             }
         }
 
@@ -118,6 +120,16 @@ namespace ZalvoLio.Model
         /// 状态下的预估金额
         /// </summary>
         public decimal? StatusBonus { get; set; }
+
+        /// <summary>
+        /// 提成记录关联的报价评审条目编号
+        /// </summary>
+        public string RelatedPriceReviewItemId { get; set; }
+
+        /// <summary>
+        /// 提成记录关联的服务单编号
+        /// </summary>
+        public string RelatedServiceOrderId { get; set; }
         #endregion
 
         #endregion

@@ -43,6 +43,7 @@ namespace ZalvoLio.Model
                 this.IsRemindToMobile = reader.ReadBool("IsRemindToMobile");
                 this.PlanEndTime = reader.ReadDateTime("PlanEndTime");
                 this.Result = reader.ReadString("Result");
+                this.CreateDate = reader.ReadDateTime("CreateDate");
             }
         }
 
@@ -50,7 +51,7 @@ namespace ZalvoLio.Model
 
         public DateTime? BeginDate { get; set; }
 
-        public DateTime BeginRemindDate { get; set; }
+        public DateTime? BeginRemindDate { get; set; }
 
         public string Content { get; set; }
 
@@ -87,6 +88,8 @@ namespace ZalvoLio.Model
         public DateTime? PlanEndTime { get; set; }
 
         public string Result { get; set; }
+
+        public DateTime? CreateDate { get; set; }
 
         public TaskCompleteStateType? Status { get; set; }
 

@@ -11,5 +11,6 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         未醒目 = 5,
         Doing = 7,
+        UnStart,
     }
 }

@@ -5,28 +5,15 @@ using ZalvoLio.Frame;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
-using ZalvoLio.Remind;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Web.Common;
-using Lornedor;
-using Lornedor.Const;
-using ZalvoLio.CustomizedCode;
-using ZalvoLio.ProductModules.DownloadWizard;
 using System.Web.Routing;
-using Resources;
 using ZalvoLio.Comment;
 using CheckAndSign = ZalvoLio.CheckAndSign;
 using System.Runtime.CompilerServices;
 using Microsoft.CSharp.RuntimeBinder;
 using System.Security.Cryptography;
 using System.Web;
-using ZalvoLio.Frame.IC;
-using ZalvoLio.Model.CustomizedCode;
-using ZalvoLio.Model.CommonCommand;
-using ZalvoLio.BLL.SaleReports;
-using ZalvoLio.Remind.Events;
-using System.Web.UI.DataVisualization.Charting;
 using ZalvoLio.Web.Models;
 
 namespace ZalvoLio.Web.Controllers
@@ -41,7 +28,7 @@ namespace ZalvoLio.Web.Controllers
         {
             // The check runs before base.Initialize, so a disallowed edition throws
             // BusinessException before any base setup takes place.
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.活动, CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.HD_Moudle, CurrentUserInfo.TypeID))
             {
                 throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledActivityModule);
             }

@@ -12,6 +12,7 @@ using ZalvoLio.Frame.Const;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.DAL;
 using ZalvoLio.ProductModules;
+using ListItem = System.Web.UI.WebControls.ListItem;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -26,11 +27,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 RightManager rightManager = new RightManager();
-                var operationRight = rightManager.GetOperationRight(RightModuleOpType.Activity, "");
-                ViewBag.Add = ((int)operationRight & (int)OperationRightType.AddRight) == (int)OperationRightType.AddRight;
-                ViewBag.Export = ((int)operationRight & (int)OperationRightType.ExportRight) == (int)OperationRightType.ExportRight;
+                var operationRight = rightManager.GetOperationRight(RightModuleOpType.ActivityOper, "");
+                ViewBag.Add = ((int)operationRight & (int)OperationRightType.Add) == (int)OperationRightType.Add;
+                ViewBag.Export = ((int)operationRight & (int)OperationRightType.Export) == (int)OperationRightType.Export;
 
                 TemplateFieldManager fieldManager = new TemplateFieldManager();
                 ViewBag.FiledNameDicts = fieldManager.GetFieldNameDicts(new FieldTemplateFilterBase()
@@ -42,7 +43,7 @@ namespace ZalvoLio.Web.Controllers
                 return View(fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.List
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -61,11 +62,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 RightManager rightManager = new RightManager();
-                var operationRight = rightManager.GetOperationRight(RightModuleOpType.Activity, "");
-                ViewBag.Add = ((int)operationRight & (int)OperationRightType.AddRight) == (int)OperationRightType.AddRight;
-                ViewBag.Export = ((int)operationRight & (int)OperationRightType.ExportRight) == (int)OperationRightType.ExportRight;
+                var operationRight = rightManager.GetOperationRight(RightModuleOpType.ActivityOper, "");
+                ViewBag.Add = ((int)operationRight & (int)OperationRightType.Add) == (int)OperationRightType.Add;
+                ViewBag.Export = ((int)operationRight & (int)OperationRightType.Export) == (int)OperationRightType.Export;
 
                 TemplateFieldManager fieldManager = new TemplateFieldManager();
                 ViewBag.FiledNameDicts = fieldManager.GetFieldNameDicts(new FieldTemplateFilterBase()
@@ -77,7 +78,7 @@ namespace ZalvoLio.Web.Controllers
                 return View(fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.List
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -94,11 +95,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 RightManager rightManager = new RightManager();
-                var operationRight = rightManager.GetOperationRight(RightModuleOpType.Activity, "");
-                ViewBag.Add = ((int)operationRight & (int)OperationRightType.AddRight) == (int)OperationRightType.AddRight;
-                ViewBag.Export = ((int)operationRight & (int)OperationRightType.ExportRight) == (int)OperationRightType.ExportRight;
+                var operationRight = rightManager.GetOperationRight(RightModuleOpType.ActivityOper, "");
+                ViewBag.Add = ((int)operationRight & (int)OperationRightType.Add) == (int)OperationRightType.Add;
+                ViewBag.Export = ((int)operationRight & (int)OperationRightType.Export) == (int)OperationRightType.Export;
 
                 TemplateFieldManager fieldManager = new TemplateFieldManager();
                 ViewBag.FiledNameDicts = fieldManager.GetFieldNameDicts(new FieldTemplateFilterBase()
@@ -110,7 +111,7 @@ namespace ZalvoLio.Web.Controllers
                 return View(fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.List
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -127,13 +128,13 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
 
                 RightManager rightManager = new RightManager();
-                var operationRight = rightManager.GetOperationRight(RightModuleOpType.Activity, "");
-                ViewBag.Add = ((int)operationRight & (int)OperationRightType.AddRight) == (int)OperationRightType.AddRight;
-                ViewBag.Export = ((int)operationRight & (int)OperationRightType.ExportRight) == (int)OperationRightType.ExportRight;
-                ViewBag.Print = ((int)operationRight & (int)OperationRightType.PrintRight) == (int)OperationRightType.PrintRight;
+                var operationRight = rightManager.GetOperationRight(RightModuleOpType.ActivityOper, "");
+                ViewBag.Add = ((int)operationRight & (int)OperationRightType.Add) == (int)OperationRightType.Add;
+                ViewBag.Export = ((int)operationRight & (int)OperationRightType.Export) == (int)OperationRightType.Export;
+                ViewBag.Print = ((int)operationRight & (int)OperationRightType.Print) == (int)OperationRightType.Print;
 
                 TemplateFieldManager fieldManager = new TemplateFieldManager();
                 ViewBag.FiledNameDicts = fieldManager.GetFieldNameDicts(new FieldTemplateFilterBase()
@@ -145,7 +146,7 @@ namespace ZalvoLio.Web.Controllers
                 return View(fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.List
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -171,7 +172,7 @@ namespace ZalvoLio.Web.Controllers
                 return View(fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.List
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 }));
             }
             catch (Exception ex)
@@ -196,7 +197,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 SetDefaultPageIndex_Size(ref pageIndex, ref pageSize);
                 search.CreatorTypeID = CurrentUserInfo.TypeID;
-                return CrmJson(new ActivityManager().GetListMine(search, pageIndex.Value, pageSize.Value));
+                return CrmJson(new ActivityManager().GetListMine(search, pageIndex.Value, pageSize.Value, 0));
             }
             catch (Exception ex)
             {
@@ -215,7 +216,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 SetDefaultPageIndex_Size(ref pageIndex, ref pageSize);
                 search.CheckorTypeID = CurrentUserInfo.TypeID;
-                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListCheck(search, pageIndex.Value, pageSize.Value);
+                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListCheck(search, pageIndex.Value, pageSize.Value, 0);
 
                 return CrmJson(result);
             }
@@ -236,7 +237,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 SetDefaultPageIndex_Size(ref pageIndex, ref pageSize);
                 search.ReceiveTypeID = CurrentUserInfo.TypeID;
-                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListReceive(search, pageIndex.Value, pageSize.Value);
+                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListReceive(search, pageIndex.Value, pageSize.Value, 0);
                 return CrmJson(result);
             }
             catch (Exception ex)
@@ -255,7 +256,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 SetDefaultPageIndex_Size(ref pageIndex, ref pageSize);
                 search.EmployeeTypeID = CurrentUserInfo.TypeID;
-                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListAll(search, pageIndex.Value, pageSize.Value);
+                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListAll(search, pageIndex.Value, pageSize.Value, 0);
                 return CrmJson(result);
             }
             catch (Exception ex)
@@ -277,13 +278,13 @@ namespace ZalvoLio.Web.Controllers
             {
                 SetDefaultPageIndex_Size(ref pageIndex, ref pageSize);
                 search.EmployeeTypeID = CurrentUserInfo.TypeID;
-                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListAll(search, pageIndex.Value, pageSize.Value);
+                ListAndTotalCount<ActivityInfo> result = new ActivityManager().GetListAll(search, pageIndex.Value, pageSize.Value, 0);
                 ViewBag.DataList = result.List;
                 TemplateFieldManager fieldManager = new TemplateFieldManager();
                 ViewBag.FieldList = fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.List
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                 });
                 return View();
             }
@@ -299,21 +300,21 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
 
                 LoginUserInfo currentUserInfo = CurrentUserInfo;
                 RightManager rightManager = new RightManager();
                 int operationRight = 0;
                 string recordOwner = "";
-                rightManager.GetSingleRecordRight(CrmBizObjectType.Activity, RightModuleOpType.Activity, RightModuleViewType.Default, typeId, out operationRight, out recordOwner);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Activity, RightModuleOpType.ActivityOper, RightModuleViewType.ActivityView, typeId, out operationRight, out recordOwner);
                 var operationRightType = (OperationRightType)(long)operationRight;
-                ViewBag.Edit = ((int)operationRightType & (int)OperationRightType.EditRight) == (int)OperationRightType.EditRight
-                    || (((int)operationRightType & (int)OperationRightType.EditSelfRight) == (int)OperationRightType.EditSelfRight && recordOwner == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((int)operationRightType & (int)OperationRightType.RemoveRight) == (int)OperationRightType.RemoveRight
-                    || (((int)operationRightType & (int)OperationRightType.RemoveSelfRight) == (int)OperationRightType.RemoveSelfRight && recordOwner == CurrentUserInfo.TypeID);
-                ViewBag.Export = ((int)operationRightType & (int)OperationRightType.ExportRight) == (int)OperationRightType.ExportRight;
-                ViewBag.Print = ((int)operationRightType & (int)OperationRightType.PrintRight) == (int)OperationRightType.PrintRight;
-                ViewBag.isCheck = ((int)operationRightType & (int)OperationRightType.Check) == (int)OperationRightType.Check;
+                ViewBag.Edit = ((int)operationRightType & (int)OperationRightType.EditAll) == (int)OperationRightType.EditAll
+                    || (((int)operationRightType & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && recordOwner == CurrentUserInfo.TypeID);
+                ViewBag.Delete = ((int)operationRightType & (int)OperationRightType.DelAll) == (int)OperationRightType.DelAll
+                    || (((int)operationRightType & (int)OperationRightType.DelSelf) == (int)OperationRightType.DelSelf && recordOwner == CurrentUserInfo.TypeID);
+                ViewBag.Export = ((int)operationRightType & (int)OperationRightType.Export) == (int)OperationRightType.Export;
+                ViewBag.Print = ((int)operationRightType & (int)OperationRightType.Print) == (int)OperationRightType.Print;
+                ViewBag.isCheck = ((int)operationRightType & (int)OperationRightType.Audit) == (int)OperationRightType.Audit;
                 ViewBag.isSign = ((int)operationRightType & (int)OperationRightType.Sign) == (int)OperationRightType.Sign;
 
                 GetActivityRelationCheckSign(typeId, false);
@@ -328,7 +329,7 @@ namespace ZalvoLio.Web.Controllers
                 FieldTemplateListQueryFilter queryFilter = new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.Detail,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
 
                 };
                 List<ConstDefineCustomSettingInfo> fieldNameDictsForDetail =
@@ -360,7 +361,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     progressRecordInfo.AnnexInfoList = annexManager.GetList(new AnnexFilter
                     {
-                        CobjectType = CrmBizObjectType.Progress,
+                        CobjectType = CrmBizObjectType.ActivityRecord,
                         CobjectTypeID = progressRecordInfo.ID.ToString(),
                     });
                 }
@@ -402,14 +403,14 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.EnabledDesc = true;//描述启用
                 ViewBag.EnabledTemplate = false;//隐藏区域
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
 
                 ActivityDetail model = new ActivityDetail();
                 ActivityManager activityManager = new ActivityManager();
                 RightManager rightManager = new RightManager();
                 if (oPaction.ToLower() == "edit" && (!string.IsNullOrEmpty(typeId)))
                 {
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.Activity, RightModuleOpType.Activity, RightModuleViewType.Default, typeId);
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.Activity, RightModuleOpType.ActivityOper, RightModuleViewType.ActivityView, typeId);
                     GetActivityRelationCheckSign(typeId, false);
                     model = activityManager.GetActivityDetail(typeId);
                     TypeTemplateInfo typeTemplateInfo = new ZalvoLio.BLL.TypeTemplateManager().GetTypeTemplateDetails(model.StyleID, TypeTemplate.Activity);
@@ -424,7 +425,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.Activity, OperationRightType.AddRight);
+                    rightManager.HasOperationRight(RightModuleOpType.ActivityOper, OperationRightType.Add);
                     if (string.IsNullOrWhiteSpace(orignalTypeID))
                     {
                         ViewBag.flowIsStart = false;
@@ -447,8 +448,8 @@ namespace ZalvoLio.Web.Controllers
                         }
                         else
                         {
-                            model.CheckType = CheckMethodType.Serial;
-                            model.SignType = SignMethodType.Serial;
+                            model.CheckType = CheckMethodType.Sequence;
+                            model.SignType = SignMethodType.Sequence;
                         }
 
                         model.Department = this.CurrentUserInfo.DepartmentTypeId;
@@ -507,7 +508,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.DetailConstDefineColumn = fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.Edit
+                    TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                 }, new List<string>() { "TAG_ACTIVITY_DESCRIPTION", "TAG_ACTIVITY_CREATEDATE", "TAG_ACTIVITY_MODIFYDATE" });
                 return View(model);
             }
@@ -658,7 +659,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 model.Description = ViewHelper.LocalImageEncode(model.Description);
                 new ActivityManager().SaveProgressNote(model);
-                UploadAnnex(jsonAnnex, model.ID.ToString(), CrmBizObjectType.Progress);
+                UploadAnnex(jsonAnnex, model.ID.ToString(), CrmBizObjectType.ActivityRecord);
                 return CrmJson("OK");
             }
             catch (Exception ex)
@@ -813,7 +814,7 @@ namespace ZalvoLio.Web.Controllers
                     new FlowCoEmployeeManager(CrmBizObjectType.Activity).RelationObject(relation, typeId);
                     //更新协办单位
                     var manager = new BasicObjectManagerDAL();
-                    manager.DeleteBatchCoObjectRelation(CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, CoObjectDirection.Direction6);
+                    manager.DeleteBatchCoObjectRelation(CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, CoObjectDirection.A);
                     if (!string.IsNullOrEmpty(relation.Interunit))
                     {
                         var intreunitIds = relation.Interunit.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -821,7 +822,7 @@ namespace ZalvoLio.Web.Controllers
                         {
                             foreach (var intreunitId in intreunitIds)
                             {
-                                manager.InsertCoObjectRelation(CoObjectDirection.Direction6, CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, intreunitId.Trim(), 0, "", "");
+                                manager.InsertCoObjectRelation(CoObjectDirection.A, CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, intreunitId.Trim(), 0, "", "");
                             }
                         }
                     }
@@ -862,11 +863,11 @@ namespace ZalvoLio.Web.Controllers
                 DoddleReport.Report infodReport;
                 if (!string.IsNullOrEmpty(typeId))
                 {
-                    infodReport = DataExportHelper.CreateReportFromDataTable(new ActivityManager().GetExportData(typeId, columnName).RemoveHtmlFromDt());
+                    infodReport = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ActivityManager().GetExportData(typeId, columnName)));
                 }
                 else
                 {
-                    infodReport = DataExportHelper.CreateReportFromDataTable(new ActivityManager().GetAllExportData(filter, columnName, pageIndex, pageSize).RemoveHtmlFromDt());
+                    infodReport = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ActivityManager().GetAllExportData(filter, columnName, pageIndex, pageSize)));
                 }
 
                 Response.Redirect(DataExportHelper.SuccessUrlWrapin(
@@ -893,7 +894,7 @@ namespace ZalvoLio.Web.Controllers
                     CobjectType = CrmBizObjectType.Activity,
                     TemplateId = 1
                 });
-                return View(new ActivityManager().GetListAll(filter, 1, 1000).List);
+                return View(new ActivityManager().GetListAll(filter, 1, 1000, 0).List);
             }
             catch (Exception ex)
             {
@@ -912,13 +913,13 @@ namespace ZalvoLio.Web.Controllers
             {
                 ViewBag.TemplateId = 1;
                 ViewBag.CoObject = CrmBizObjectType.Activity;
-                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
 
                 return View("ObjectTemplateSetting",
                     new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter()
                     {
                         CobjectType = CrmBizObjectType.Activity,
-                        FieldType = FieldTemplateFieldType.SelfDefined,
+                        FieldType = FieldTemplateFieldType.自定义的,
                         TemplateId = 1,
                         TemplateUsedType = FieldTemplateUsedType.TypeTemplate
                     }));
@@ -978,7 +979,7 @@ namespace ZalvoLio.Web.Controllers
                 FieldTemplateListQueryFilter queryFilter = new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Activity,
-                    TemplateUsedType = FieldTemplateUsedType.Detail,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
 
                 };
                 List<ConstDefineCustomSettingInfo> fieldNameDictsForDetail =
@@ -1013,7 +1014,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     progressRecordInfo.AnnexInfoList = annexManager.GetList(new AnnexFilter
                     {
-                        CobjectType = CrmBizObjectType.Progress,
+                        CobjectType = CrmBizObjectType.ActivityRecord,
                         CobjectTypeID = progressRecordInfo.ID.ToString(),
                     });
                 }

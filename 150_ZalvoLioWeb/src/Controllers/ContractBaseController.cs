@@ -17,7 +17,7 @@ namespace ZalvoLio.Web.Controllers
         protected override void Initialize(System.Web.Routing.RequestContext requestContext)
         {
             // 受产品版本模块控制，没有权限访问，则弹异常
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.合同模块, this.CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.HT_Moudle, this.CurrentUserInfo.TypeID))
             {
                 // The -1 passed here is given without explanation; keep it as it stands unless
                 // BusinessException's handling of it is known.

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Web;
 using System.Data;
 using ZalvoLio.Frame.BehindTask;
-using ZalvoLio.Frame.BehindTask.Runtime;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Common.Resources;
@@ -29,7 +28,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rightManager = new RightManager();
-                var rights = rightManager.GetOperationRight(RightModuleOpType.Contract, "");
+                var rights = rightManager.GetOperationRight(RightModuleOpType.ContractOper, "");
                 ViewBag.Add = ((rights & OperationRightType.Add) == OperationRightType.Add);
                 ViewBag.Export = ((rights & OperationRightType.Export) == OperationRightType.Export);
                 #region 字段菜单
@@ -38,7 +37,7 @@ namespace ZalvoLio.Web.Controllers
                 var listField = new List<ConstDefineCustomSettingInfo>();
                 var condition = new FieldTemplateListQueryFilter();
                 condition.CobjectType =CrmBizObjectType.Contract;
-                condition.TemplateUsedType = FieldTemplateUsedType.FormDisplayField;
+                condition.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
                 listField = templateFieldManager.GetFieldList(condition);
                 ViewBag.template = listField;
                 ViewBag.FiledNameDicts = templateFieldManager.GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Contract, TemplateId = 1 });
@@ -58,7 +57,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rightManager = new RightManager();
-                var rights = rightManager.GetOperationRight(RightModuleOpType.Contract, "");
+                var rights = rightManager.GetOperationRight(RightModuleOpType.ContractOper, "");
                 ViewBag.Add = ((rights & OperationRightType.Add) == OperationRightType.Add);
                 ViewBag.Export = ((rights & OperationRightType.Export) == OperationRightType.Export);
                 #region 字段菜单
@@ -67,7 +66,7 @@ namespace ZalvoLio.Web.Controllers
                 var listField = new List<ConstDefineCustomSettingInfo>();
                 var condition = new FieldTemplateListQueryFilter();
                 condition.CobjectType = CrmBizObjectType.Contract;
-                condition.TemplateUsedType = FieldTemplateUsedType.FormDisplayField;
+                condition.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
                 listField = templateFieldManager.GetFieldList(condition);
                 ViewBag.template = listField;
                 ViewBag.FiledNameDicts = templateFieldManager.GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Contract, TemplateId = 1 });
@@ -88,7 +87,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rightManager = new RightManager();
-                var rights = rightManager.GetOperationRight(RightModuleOpType.Contract, "");
+                var rights = rightManager.GetOperationRight(RightModuleOpType.ContractOper, "");
                 ViewBag.Add = ((rights & OperationRightType.Add) == OperationRightType.Add);
                 ViewBag.Export = ((rights & OperationRightType.Export) == OperationRightType.Export);
                 #region 字段菜单
@@ -97,7 +96,7 @@ namespace ZalvoLio.Web.Controllers
                 var listField = new List<ConstDefineCustomSettingInfo>();
                 var condition = new FieldTemplateListQueryFilter();
                 condition.CobjectType =CrmBizObjectType.Contract;
-                condition.TemplateUsedType = FieldTemplateUsedType.FormDisplayField;
+                condition.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
                 listField = templateFieldManager.GetFieldList(condition);
                 ViewBag.template = listField;
                 ViewBag.FiledNameDicts = templateFieldManager.GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Contract, TemplateId = 1 });
@@ -117,7 +116,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rightManager = new RightManager();
-                var rights = rightManager.GetOperationRight(RightModuleOpType.Contract, "");
+                var rights = rightManager.GetOperationRight(RightModuleOpType.ContractOper, "");
                 ViewBag.Add = ((rights & OperationRightType.Add) == OperationRightType.Add);
                 ViewBag.Export = ((rights & OperationRightType.Export) == OperationRightType.Export);
                 #region 字段菜单
@@ -126,7 +125,7 @@ namespace ZalvoLio.Web.Controllers
                 var listField = new List<ConstDefineCustomSettingInfo>();
                 var condition = new FieldTemplateListQueryFilter();
                 condition.CobjectType = CrmBizObjectType.Contract;
-                condition.TemplateUsedType = FieldTemplateUsedType.FormDisplayField;
+                condition.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
                 listField = templateFieldManager.GetFieldList(condition);
                 ViewBag.template = listField;
                 ViewBag.FiledNameDicts = templateFieldManager.GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Contract, TemplateId = 1 });
@@ -221,15 +220,15 @@ namespace ZalvoLio.Web.Controllers
                 var hasRight = new RightManager();
                 int addRightType = 0;
                 string ownerId = "";
-                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.Contract, RightModuleViewType.AllContract, typeId, out addRightType, out ownerId);
+                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out addRightType, out ownerId);
                 OperationRightType rights = (OperationRightType)Enum.ToObject(typeof(OperationRightType), addRightType);
 
-                ViewBag.Edit = ((rights & OperationRightType.Edit) == OperationRightType.Edit) || ((rights & OperationRightType.EditIncludeMyRelative) == OperationRightType.EditIncludeMyRelative && ownerId == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((rights & OperationRightType.Delete) == OperationRightType.Delete) || ((rights & OperationRightType.DeleteIncludeMyRelative) == OperationRightType.DeleteIncludeMyRelative && ownerId == CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((rights & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rights & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == CurrentUserInfo.TypeID);
+                ViewBag.Delete = ((rights & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rights & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == CurrentUserInfo.TypeID);
                 ViewBag.Export = ((rights & OperationRightType.Export) == OperationRightType.Export);
                 ViewBag.Print = ((rights & OperationRightType.Print) == OperationRightType.Print);
-                ViewBag.SeeSecret = ((rights & OperationRightType.SeeSecret) == OperationRightType.SeeSecret || ownerId == CurrentUserInfo.TypeID);
-                ViewBag.isCheck = ((rights & OperationRightType.Check) == OperationRightType.Check);
+                ViewBag.SeeSecret = ((rights & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || ownerId == CurrentUserInfo.TypeID);
+                ViewBag.isCheck = ((rights & OperationRightType.Audit) == OperationRightType.Audit);
                 ViewBag.isSign = ((rights & OperationRightType.Sign) == OperationRightType.Sign);
                 #region 审核签收信息
                 GetContractRelationCheckSign(typeId);
@@ -240,7 +239,7 @@ namespace ZalvoLio.Web.Controllers
                 var fields = managerTplField.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Contract,
-                    TemplateUsedType = FieldTemplateUsedType.DetailDisplayField
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
                 });
                 ViewBag.DetailFields = managerTplField.GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
@@ -251,7 +250,7 @@ namespace ZalvoLio.Web.Controllers
 
                 #region 基本信息
 
-                var baseFields = fields.FindAll(item => item.Flag != FormFieldFlagType.SystemControla && item.TagObjectName != "合同产品" && item.TagObjectName != "合同条款" && item.TagObjectName != "TAG_Contract_Append1" && item.TagObjectName != "TAG_Contract_Append2" && item.TagObjectName != "TAG_Contract_Excutor" && item.TagObjectName != "TAG_Contract_Receiver" && item.TagObjectName != "TAG_Contract_CreateDate" && item.TagObjectName != "TAG_Contract_CreatorName");
+                var baseFields = fields.FindAll(item => item.Flag != FormFieldFlagType.System && item.TagObjectName != "合同产品" && item.TagObjectName != "合同条款" && item.TagObjectName != "TAG_Contract_Append1" && item.TagObjectName != "TAG_Contract_Append2" && item.TagObjectName != "TAG_Contract_Excutor" && item.TagObjectName != "TAG_Contract_Receiver" && item.TagObjectName != "TAG_Contract_CreateDate" && item.TagObjectName != "TAG_Contract_CreatorName");
 
                 baseFields.ForEach(item =>
                 {
@@ -379,15 +378,15 @@ namespace ZalvoLio.Web.Controllers
                 var hasRight = new RightManager();
                 int addRightType = 0;
                 string ownerId = "";
-                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.Contract, RightModuleViewType.AllContract, typeId, out addRightType, out ownerId);
+                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out addRightType, out ownerId);
                 OperationRightType rights = (OperationRightType)Enum.ToObject(typeof(OperationRightType), addRightType);
 
-                ViewBag.Edit = ((rights & OperationRightType.Edit) == OperationRightType.Edit) || ((rights & OperationRightType.EditIncludeMyRelative) == OperationRightType.EditIncludeMyRelative && ownerId == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((rights & OperationRightType.Delete) == OperationRightType.Delete) || ((rights & OperationRightType.DeleteIncludeMyRelative) == OperationRightType.DeleteIncludeMyRelative && ownerId == CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((rights & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rights & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == CurrentUserInfo.TypeID);
+                ViewBag.Delete = ((rights & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rights & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == CurrentUserInfo.TypeID);
                 ViewBag.Export = ((rights & OperationRightType.Export) == OperationRightType.Export);
                 ViewBag.Print = ((rights & OperationRightType.Print) == OperationRightType.Print);
-                ViewBag.SeeSecret = ((rights & OperationRightType.SeeSecret) == OperationRightType.SeeSecret || ownerId == CurrentUserInfo.TypeID);
-                ViewBag.isCheck = ((rights & OperationRightType.Check) == OperationRightType.Check);
+                ViewBag.SeeSecret = ((rights & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || ownerId == CurrentUserInfo.TypeID);
+                ViewBag.isCheck = ((rights & OperationRightType.Audit) == OperationRightType.Audit);
                 ViewBag.isSign = ((rights & OperationRightType.Sign) == OperationRightType.Sign);
                 var managerContract = new ContractManager();
 
@@ -450,9 +449,9 @@ namespace ZalvoLio.Web.Controllers
                 var fields = objTemplateField.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Contract,
-                    TemplateUsedType = FieldTemplateUsedType.AddOrEditField
+                    TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                 });
-                ViewBag.baseFields = fields.FindAll(item => item.Flag != FormFieldFlagType.SystemControla && item.TagObjectName != "合同产品" && item.TagObjectName != "合同条款" && item.TagObjectName != "TAG_Contract_Append1" && item.TagObjectName != "TAG_Contract_Append2" && item.TagObjectName != "TAG_Contract_CreateDate" && item.TagObjectName != "TAG_Contract_Excutor" && item.TagObjectName != "TAG_Contract_Receiver" && item.TagObjectName != "TAG_Contract_CreatorName");
+                ViewBag.baseFields = fields.FindAll(item => item.Flag != FormFieldFlagType.System && item.TagObjectName != "合同产品" && item.TagObjectName != "合同条款" && item.TagObjectName != "TAG_Contract_Append1" && item.TagObjectName != "TAG_Contract_Append2" && item.TagObjectName != "TAG_Contract_CreateDate" && item.TagObjectName != "TAG_Contract_Excutor" && item.TagObjectName != "TAG_Contract_Receiver" && item.TagObjectName != "TAG_Contract_CreatorName");
 
                 var otherFields = fields.FindAll(item => item.TagObjectName == "合同条款" || item.TagObjectName == "合同产品"
                     || item.TagObjectName == "TAG_Contract_Append1" || item.TagObjectName == "TAG_Contract_Append2");
@@ -481,7 +480,7 @@ namespace ZalvoLio.Web.Controllers
                 #region 业务逻辑
                 if (!string.IsNullOrWhiteSpace(typeId))
                 {
-                    new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Contract, RightModuleOpType.Contract, RightModuleViewType.AllContract, typeId);
+                    new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId);
                     #region 数据载入
 
                     ViewBag.ContractProduct = new ProductManager().GetProductList(typeId, CrmBizObjectType.Contract).ToJsonString();
@@ -494,7 +493,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    new RightManager().HasOperationRight(RightModuleOpType.Contract, OperationRightType.Add);
+                    new RightManager().HasOperationRight(RightModuleOpType.ContractOper, OperationRightType.Add);
                     #region 数据载入
 
                     ViewBag.ContractProduct = new ProductManager().GetProductList(coObjectID, CrmBizObjectType.Price).ToJsonString();
@@ -590,7 +589,7 @@ namespace ZalvoLio.Web.Controllers
 
                 if (!string.IsNullOrWhiteSpace(typeId))
                 {
-                    new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Contract, RightModuleOpType.Contract, RightModuleViewType.AllContract, typeId);
+                    new RightManager().HasSingleRecordEditRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId);
                     var managerAnnex = new AnnexManager();
                     ViewBag.AnnexList = managerAnnex.GetList(new AnnexFilter()
                     {
@@ -600,7 +599,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    new RightManager().HasOperationRight(RightModuleOpType.Contract, OperationRightType.Add);
+                    new RightManager().HasOperationRight(RightModuleOpType.ContractOper, OperationRightType.Add);
                 }
                 return View();
             }
@@ -819,14 +818,14 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.InterunitEnabled = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Merchandising, CurrentUserInfo.TypeID);
+                ViewBag.InterunitEnabled = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.template = new TemplateFieldManager().GetFieldList(
                     new FieldTemplateListQueryFilter
                     {
                         CobjectType = CrmBizObjectType.Contract,
                         FieldType = FieldTemplateFieldType.System,
                         TemplateId = 1,
-                        TemplateUsedType = FieldTemplateUsedType.ExportField
+                        TemplateUsedType = FieldTemplateUsedType.Export
                     });
 
                 ViewBag.contractTypeId = typeId;
@@ -936,13 +935,13 @@ namespace ZalvoLio.Web.Controllers
             {
                 ViewBag.TemplateId = 1;
                 ViewBag.CoObject = CrmBizObjectType.Contract;
-                ViewBag.EnabledKH = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Merchandising, CurrentUserInfo.TypeID);
+                ViewBag.EnabledKH = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 return View("ObjectTemplateSetting", new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Contract,
                     FieldType = FieldTemplateFieldType.System,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.ExportField
+                    TemplateUsedType = FieldTemplateUsedType.Export
                 }));
             }
             catch (Exception ex)
@@ -974,7 +973,7 @@ namespace ZalvoLio.Web.Controllers
         /// <returns></returns>
         [HttpPost]
         [CrmHandleError]
-        public ZalvoLio.Frame.BehindTask.Runtime.CrmJsonResult ContractParameterSetting(ContractConfigInfo cfg)
+        public CrmJsonResult ContractParameterSetting(ContractConfigInfo cfg)
         {
             try
             {
@@ -1001,15 +1000,15 @@ namespace ZalvoLio.Web.Controllers
                 var hasRight = new RightManager();
                 int addRightType = 0;
                 string ownerId = "";
-                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.Contract, RightModuleViewType.AllContract, typeId, out addRightType, out ownerId);
+                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out addRightType, out ownerId);
                 OperationRightType rights = (OperationRightType)Enum.ToObject(typeof(OperationRightType), addRightType);
 
-                ViewBag.Edit = ((rights & OperationRightType.Edit) == OperationRightType.Edit) || ((rights & OperationRightType.EditIncludeMyRelative) == OperationRightType.EditIncludeMyRelative && ownerId == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((rights & OperationRightType.Delete) == OperationRightType.Delete) || ((rights & OperationRightType.DeleteIncludeMyRelative) == OperationRightType.DeleteIncludeMyRelative && ownerId == CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((rights & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rights & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == CurrentUserInfo.TypeID);
+                ViewBag.Delete = ((rights & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rights & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == CurrentUserInfo.TypeID);
                 ViewBag.Export = ((rights & OperationRightType.Export) == OperationRightType.Export);
                 ViewBag.Print = ((rights & OperationRightType.Print) == OperationRightType.Print);
-                ViewBag.SeeSecret = ((rights & OperationRightType.SeeSecret) == OperationRightType.SeeSecret || ownerId == CurrentUserInfo.TypeID);
-                ViewBag.isCheck = ((rights & OperationRightType.Check) == OperationRightType.Check);
+                ViewBag.SeeSecret = ((rights & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || ownerId == CurrentUserInfo.TypeID);
+                ViewBag.isCheck = ((rights & OperationRightType.Audit) == OperationRightType.Audit);
                 ViewBag.isSign = ((rights & OperationRightType.Sign) == OperationRightType.Sign);
                 #region 自定义详细页面信息
 
@@ -1017,12 +1016,12 @@ namespace ZalvoLio.Web.Controllers
                 var fields = managerTplField.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Contract,
-                    TemplateUsedType = FieldTemplateUsedType.DetailDisplayField
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
                 });
 
                 #region 基本信息
 
-                var  baseFields = fields.FindAll(item => item.Flag != FormFieldFlagType.SystemControla && item.TagObjectName != "合同产品" && item.TagObjectName != "合同条款" && item.TagObjectName != "TAG_Contract_Append1" && item.TagObjectName != "TAG_Contract_Append2" && item.TagObjectName != "TAG_Contract_Excutor" && item.TagObjectName != "TAG_Contract_Receiver" && item.TagObjectName != "TAG_Contract_CreateDate" && item.TagObjectName != "TAG_Contract_CreatorName");
+                var  baseFields = fields.FindAll(item => item.Flag != FormFieldFlagType.System && item.TagObjectName != "合同产品" && item.TagObjectName != "合同条款" && item.TagObjectName != "TAG_Contract_Append1" && item.TagObjectName != "TAG_Contract_Append2" && item.TagObjectName != "TAG_Contract_Excutor" && item.TagObjectName != "TAG_Contract_Receiver" && item.TagObjectName != "TAG_Contract_CreateDate" && item.TagObjectName != "TAG_Contract_CreatorName");
 
                 var otherFields = fields.FindAll(item => item.TagObjectName == "合同条款" || item.TagObjectName == "合同产品"
                     || item.TagObjectName == "TAG_Contract_Append1" || item.TagObjectName == "TAG_Contract_Append2");

@@ -20,7 +20,7 @@ namespace ZalvoLio.Web.Controllers
         {
             // The check runs before base initialization, so a disallowed edition fails before any
             // controller setup happens.
-            if (!ModuleValidateManager.Instance.IsValid(ComConst.SoftWareMoudle.Interunit, CurrentUserInfo.TypeID)) {
+            if (!ModuleValidateManager.Instance.IsValid(ComConst.SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID)) {
                 throw new BusinessException(UILang.Base.CRMVersion_DisabledInterunitModule);
             }
 

@@ -19,7 +19,7 @@ using ZalvoLio.Web.Models;
 
 namespace ZalvoLio.Web.Controllers
 {
-    public class CustomerManageController : CustomerManageBaseController
+    public partial class CustomerManageController : CustomerManageBaseController
     {
         [HttpGet]
         public ActionResult GetCustomerDetail(string typeId, bool showFunButtons = true, bool showLabel = true,bool showCangeLog=false,DateTime? startChangeDate=null,DateTime? endChangeDate=null)
@@ -42,11 +42,11 @@ namespace ZalvoLio.Web.Controllers
                 /*相关对象显示判断*/
                 List<CoObjectConfigItemInfo> items = UserHelper.CurrentUserConfigInfo.InterunitCoObjectItems.FindAll(item => item.EnName != "BasicInfo");
                 ViewBag.CoActivity = items.Find(p => p.Type == CrmBizObjectType.Activity) != null;
-                ViewBag.CoFee = items.Find(p => p.Type == CrmBizObjectType.Besiness) != null;
-                ViewBag.CoService = items.Find(p => p.Type == CrmBizObjectType.Qos) != null;
+                ViewBag.CoFee = items.Find(p => p.Type == CrmBizObjectType.Fee) != null;
+                ViewBag.CoService = items.Find(p => p.Type == CrmBizObjectType.Service) != null;
                 ViewBag.CoContract = items.Find(p => p.Type == CrmBizObjectType.Contract) != null;
-                ViewBag.CoSchedule = items.Find(p => p.Type == CrmBizObjectType.MySchedule) != null;
-                ViewBag.CoSalesTask = items.Find(p => p.Type == CrmBizObjectType.SalesQuotation) != null;
+                ViewBag.CoSchedule = items.Find(p => p.Type == CrmBizObjectType.Schedule) != null;
+                ViewBag.CoSalesTask = items.Find(p => p.Type == CrmBizObjectType.SalesTask) != null;
                 ViewBag.CoSalesRegister = items.Find(p => p.Type == CrmBizObjectType.SalesOrder) != null;
                 ViewBag.CoPrice = items.Find(p => p.Type == CrmBizObjectType.Quotation) != null;
 
@@ -54,7 +54,7 @@ namespace ZalvoLio.Web.Controllers
                 var right = new RightManager();
                 int ownerId = 0;
                 string ownerType = "";
-                right.GetSingleRecordRight(CrmBizObjectType.InterUnit, RightModuleOpType.Edit, RightModuleViewType.Details, typeId, out ownerId, out ownerType);
+                right.GetSingleRecordRight(CrmBizObjectType.InterUnit, RightModuleOpType.InterUnitOper, RightModuleViewType.InterUnitView, typeId, out ownerId, out ownerType);
                 // The value returned in ownerId is read as an OperationRightType flag set, and
                 // ownerType is compared with the current user's TypeID to decide the "Self"
                 // rights.
@@ -64,58 +64,58 @@ namespace ZalvoLio.Web.Controllers
                 // returned above is the current user.
                 ViewBag.Edit = ((opRight & OperationRightType.EditAll) == OperationRightType.EditAll) ||
                     (((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf) && ownerType == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((opRight & OperationRightType.DeleteAll) == OperationRightType.DeleteAll) ||
-                    (((opRight & OperationRightType.DeleteSelf) == OperationRightType.DeleteSelf) && ownerType == CurrentUserInfo.TypeID);
+                ViewBag.Delete = ((opRight & OperationRightType.DelAll) == OperationRightType.DelAll) ||
+                    (((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf) && ownerType == CurrentUserInfo.TypeID);
 
                 // Secret fields are visible with the InterunitFuMin right or to the owner, whether
                 // or not the protection period has ended.
-                ViewBag.SeeSecret = (opRight & OperationRightType.InterunitFuMin) == OperationRightType.InterunitFuMin || ownerType == CurrentUserInfo.TypeID;
+                ViewBag.SeeSecret = (opRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || ownerType == CurrentUserInfo.TypeID;
 
                 // After protection ends, edit and delete also need the InterunitProtectOver flag.
                 // This runs after Edit and Delete are first set, so it can only narrow them.
                 if (isEnd)
                 {
-                    ViewBag.Edit = ViewBag.Edit && ((opRight & OperationRightType.InterunitProtectOver) != 0);
-                    ViewBag.Delete = ViewBag.Delete && ((opRight & OperationRightType.InterunitProtectOver) != 0);
+                    ViewBag.Edit = ViewBag.Edit && ((opRight & OperationRightType.ProtectTime) != 0);
+                    ViewBag.Delete = ViewBag.Delete && ((opRight & OperationRightType.ProtectTime) != 0);
                 }
 
                 // These rights come from the record-level flag set and ignore ownership and
                 // protection.
-                ViewBag.ChangeOwner = (opRight & OperationRightType.AssignTo) == OperationRightType.AssignTo;
+                ViewBag.ChangeOwner = (opRight & OperationRightType.ChangeOwner) == OperationRightType.ChangeOwner;
                 ViewBag.Share = (opRight & OperationRightType.Share) == OperationRightType.Share;
-                ViewBag.Export = (opRight & OperationRightType.ExportToFile) == OperationRightType.ExportToFile;
+                ViewBag.Export = (opRight & OperationRightType.Export) == OperationRightType.Export;
                 ViewBag.Print = (opRight & OperationRightType.Print) == OperationRightType.Print;
 
-                ViewBag.Erp = (opRight & OperationRightType.Erp) == OperationRightType.Erp;
+                ViewBag.Erp = (opRight & OperationRightType.ViewErp) == OperationRightType.ViewErp;
 
-                ViewBag.SeeTab = (opRight & OperationRightType.InterunitDetail) == OperationRightType.InterunitDetail;
+                ViewBag.SeeTab = (opRight & OperationRightType.SeeTab) == OperationRightType.SeeTab;
 
 
                 //客户明细过程
-                opRight = right.GetOperationRight(RightModuleOpType.AddActivity, "");
-                ViewBag.ActivityAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;
+                opRight = right.GetOperationRight(RightModuleOpType.ActivityOper, "");
+                ViewBag.ActivityAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
-                opRight = right.GetOperationRight(RightModuleOpType.AddBesiness, "");
-                ViewBag.FeeAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;
+                opRight = right.GetOperationRight(RightModuleOpType.FeeManageOper, "");
+                ViewBag.FeeAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
-                opRight = right.GetOperationRight(RightModuleOpType.AddQos, "");
-                ViewBag.ServiceAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;
+                opRight = right.GetOperationRight(RightModuleOpType.ServiceManageOper, "");
+                ViewBag.ServiceAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
-                opRight = right.GetOperationRight(RightModuleOpType.AddContract, "");
-                ViewBag.ContractAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;
+                opRight = right.GetOperationRight(RightModuleOpType.ContractOper, "");
+                ViewBag.ContractAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
                 // Scheduling has no add right of its own. Any view right other than NoRight allows
                 // adding.
-                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.Schedule) != ViewRightType.None;
+                ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.ScheduleView) != ViewRightType.None;
 
-                opRight = right.GetOperationRight(RightModuleOpType.AddSalesQuotation, "");
-                ViewBag.SalesTaskAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;
+                opRight = right.GetOperationRight(RightModuleOpType.SalesTaskOper, "");
+                ViewBag.SalesTaskAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
-                opRight = right.GetOperationRight(RightModuleOpType.AddSalesOrder, "");
-                ViewBag.SalesRegisterAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;
+                opRight = right.GetOperationRight(RightModuleOpType.SalesRegisterOper, "");
+                ViewBag.SalesRegisterAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
-                opRight = right.GetOperationRight(RightModuleOpType.AddQuotation, "");
-                ViewBag.PriceAdd = (opRight & OperationRightType.AddAll) == OperationRightType.AddAll;
+                opRight = right.GetOperationRight(RightModuleOpType.PriceOper, "");
+                ViewBag.PriceAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
                 // This tests the flags from the last call, the quotation add right, not the
                 // record-level right.
@@ -137,10 +137,10 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 /*详细信息*/
-                ViewBag.class1FullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.CoType, templateID), !string.IsNullOrEmpty(data["Classification1"].ToString()) ? Convert.ToInt32(data["Classification1"].ToString()) : 0);
-                ViewBag.class2fullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.CoField, templateID), !string.IsNullOrEmpty(data["Classification2"].ToString()) ? Convert.ToInt32(data["Classification2"].ToString()) : 0);
-                ViewBag.class3fullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.CoLevel, templateID), !string.IsNullOrEmpty(data["Classification3"].ToString()) ? Convert.ToInt32(data["Classification3"].ToString()) : 0);
-                ViewBag.class4fullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.CoAttention, templateID), !string.IsNullOrEmpty(data["Classification4"].ToString()) ? Convert.ToInt32(data["Classification4"].ToString()) : 0);
+                ViewBag.class1FullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Interunit_Classification1Name, templateID), !string.IsNullOrEmpty(data["Classification1"].ToString()) ? Convert.ToInt32(data["Classification1"].ToString()) : 0);
+                ViewBag.class2fullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Interunit_Classification2Name, templateID), !string.IsNullOrEmpty(data["Classification2"].ToString()) ? Convert.ToInt32(data["Classification2"].ToString()) : 0);
+                ViewBag.class3fullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Interunit_Classification3Name, templateID), !string.IsNullOrEmpty(data["Classification3"].ToString()) ? Convert.ToInt32(data["Classification3"].ToString()) : 0);
+                ViewBag.class4fullName = interunitManager.GetTreePath(TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Interunit_Classification4Name, templateID), !string.IsNullOrEmpty(data["Classification4"].ToString()) ? Convert.ToInt32(data["Classification4"].ToString()) : 0);
                 ViewBag.typeId = typeId;
 
                 ViewBag.SowFunButtons = showFunButtons;
@@ -149,7 +149,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.templateId = templateID;
 
                 ViewBag.HasTransfer = new InterunitTransferManager().HasTransfer(typeId);
-                ViewBag.IsFavorite = new FavoriteManager().CheckFavoriteExists(FavoriteType.InterunitInfo, typeId);
+                ViewBag.IsFavorite = new FavoriteManager().CheckFavoriteExists(FavoriteType.Interunit, typeId);
 
                 ViewBag.EnabledForm = new InterunitTemplateManager().GetTemplate(templateID).EnabledForm;
 
@@ -158,7 +158,7 @@ namespace ZalvoLio.Web.Controllers
                 // well.
                 if (ViewBag.EnabledForm == true)
                 {
-                    var formInfo = new FormManage().GetForm(FormFieldType.InterunitInfo, templateID);
+                    var formInfo = new FormManage().GetForm(FormFieldType.InterunitField, templateID);
                     if (formInfo == null)
                     {
                         throw new BusinessException(UILang.CustomerManage.CUSTOMETEMPLATE_FORM_NOTFIND);
@@ -170,7 +170,7 @@ namespace ZalvoLio.Web.Controllers
                     FieldTemplateListQueryFilter filter = new FieldTemplateListQueryFilter()
                     {
                         CobjectType = CrmBizObjectType.InterUnit,
-                        FieldType = FieldTemplateFieldType.DefaultField,
+                        FieldType = FieldTemplateFieldType.All,
                         TemplateId = templateID,
                         TemplateUsedType = FieldTemplateUsedType.ForMipShow
                     };

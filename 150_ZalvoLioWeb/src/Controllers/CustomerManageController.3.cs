@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
-using System.Web.UI.DataVisualization.Charting;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -45,34 +44,34 @@ namespace ZalvoLio.Web.Controllers
                     // A type with no case here leaves the model null and the view gets no data.
                     switch (type)
                     {
-                        case InterunitDetailObjectType.Change: //数据变更
+                        case InterunitDetailObjectType.ChangeItems: //数据变更
                             // The Change panel shows or hides links to each module, so the module
                             // rights held by the current user are passed to the view as flags.
                             var rightList = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                            ViewBag.EnabledRC = rightList.Contains(SoftWareMoudle.CallRecord); //录音
-                            ViewBag.EnabledBJ = rightList.Contains(SoftWareMoudle.Price);
-                            ViewBag.EnabledHT = rightList.Contains(SoftWareMoudle.Agreement); //合同
-                            ViewBag.EnabledFY = rightList.Contains(SoftWareMoudle.Fee);       //费用
+                            ViewBag.EnabledRC = rightList.Contains(SoftWareMoudle.RC_Moudle); //录音
+                            ViewBag.EnabledBJ = rightList.Contains(SoftWareMoudle.BJ_Moudle);
+                            ViewBag.EnabledHT = rightList.Contains(SoftWareMoudle.HT_Moudle); //合同
+                            ViewBag.EnabledFY = rightList.Contains(SoftWareMoudle.FY_Moudle);       //费用
                             ViewBag.EnabledFW = rightList.Contains(SoftWareMoudle.Service);   //服务
                             ViewBag.EnabledHD = rightList.Contains(SoftWareMoudle.Activity);
                             ViewBag.EnabledKH = rightList.Contains(SoftWareMoudle.Customer);
-                            ViewBag.EnabledMB = rightList.Contains(SoftWareMoudle.Query);
+                            ViewBag.EnabledMB = rightList.Contains(SoftWareMoudle.MB_Moudle);
                             ViewBag.EnabledGZL = rightList.Contains(SoftWareMoudle.MyTask);
-                            ViewBag.EnabledGSPT = rightList.Contains(SoftWareMoudle.Announce);
+                            ViewBag.EnabledGSPT = rightList.Contains(SoftWareMoudle.GSPT_Moudle);
                             ViewBag.EnabledXS = rightList.Contains(SoftWareMoudle.Sales);
                             // Only the first page of 30 recent changes is loaded.
                             model = dal.SelectNewChangeList(typeid, 1, 30);
                             break;
-                        case InterunitDetailObjectType.Call:
+                        case InterunitDetailObjectType.CallLog:
                             InterunitAnalyzeManageDAL analyzeDal = new InterunitAnalyzeManageDAL();
                             // The call list covers the ten years up to now, with empty receiver
                             // and phone filters.
                             model = analyzeDal.SelectCoCallerList(typeid, new InterunitCallerFilter { Receiver = string.Empty, Telphone = string.Empty, CallMaxTime = DateTime.Now, CallMinTime = DateTime.Now.AddYears(-10) });
                             break;
-                        case InterunitDetailObjectType.LinkMan:
+                        case InterunitDetailObjectType.Linkman:
                             // Contact columns come from field template 1, limited to the listed
                             // tags.
-                            ViewBag.linkmanfields = new TemplateFieldManager().GetFieldsRange(new FieldTemplateListQueryFilter()
+                            ViewBag.linkmanfields = new TemplateFieldManager().GetFieldsRange(new FieldTemplateFilterBase()
                             {
                                 CobjectType = CrmBizObjectType.LinkMan,
                                 TemplateId = 1,
@@ -117,7 +116,7 @@ namespace ZalvoLio.Web.Controllers
                             var serviceDal = new ServiceManagerDAL();
                             model = serviceDal.SelectCoService(CrmBizObjectType.Customer, typeid, 10, -1, 30);
                             break;
-                        case InterunitDetailObjectType.Price:
+                        case InterunitDetailObjectType.ProPrice:
                             var priceDal = new PriceManagerDAL();
                             model = priceDal.SelectCoPriceList(CrmBizObjectType.Customer, typeid, 10, -1, 30);
                             break;

@@ -45,46 +45,46 @@ namespace ZalvoLio.Web.Controllers
                 #region 权限控制
                 HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
 
-                ViewBag.EnabledHD = modules.Contains(SoftWareMoudle.HD); ;
-                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.FY);
-                ViewBag.EnabledBJ = modules.Contains(SoftWareMoudle.BJ); ;
-                ViewBag.EnabledHT = modules.Contains(SoftWareMoudle.HT); ;
-                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.XS);
-                ViewBag.EnabledFW = modules.Contains(SoftWareMoudle.FW);
-                ViewBag.EnabledMB = modules.Contains(SoftWareMoudle.MB);
-                ViewBag.EnabledRC = modules.Contains(SoftWareMoudle.RC);
+                ViewBag.EnabledHD = modules.Contains(SoftWareMoudle.HD_Moudle); ;
+                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.FY_Moudle);
+                ViewBag.EnabledBJ = modules.Contains(SoftWareMoudle.BJ_Moudle); ;
+                ViewBag.EnabledHT = modules.Contains(SoftWareMoudle.HT_Moudle); ;
+                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.XS_Moudle);
+                ViewBag.EnabledFW = modules.Contains(SoftWareMoudle.FW_Moudle);
+                ViewBag.EnabledMB = modules.Contains(SoftWareMoudle.MB_Moudle);
+                ViewBag.EnabledRC = modules.Contains(SoftWareMoudle.RC_Moudle);
                 // The form runs inside a dialog whenever a dialog identifier is passed.
                 ViewBag.inDiag = !string.IsNullOrWhiteSpace(dlgUID);
                 RightManager rm = new RightManager();
 
-                OperationRightType right = rm.GetOperationRight(RightModuleOpType.ClientSaleProductNew);
+                OperationRightType right = rm.GetOperationRight(RightModuleOpType.SalesTaskOper);
                 // Each action flag below is true only when the Add bit is set in the user's
                 // operation right for that module.
                 ViewBag.SalesTaskAdd = (right & OperationRightType.Add) == OperationRightType.Add; //销售任务登记
 
-                right = rm.GetOperationRight(RightModuleOpType.ClientSaleRecordNew);
+                right = rm.GetOperationRight(RightModuleOpType.SalesRegisterOper);
                 ViewBag.SalesRegisterAdd = (right & OperationRightType.Add) == OperationRightType.Add;//销售记录新增权限
 
-                right = rm.GetOperationRight(RightModuleOpType.ClientTrustFeeNew);
+                right = rm.GetOperationRight(RightModuleOpType.FeeManageOper);
                 ViewBag.FeeAdd = (right & OperationRightType.Add) == OperationRightType.Add;//费用登记
 
-                right = rm.GetOperationRight(RightModuleOpType.ClientActivityregNew);
+                right = rm.GetOperationRight(RightModuleOpType.ActivityOper);
                 ViewBag.ActivityAdd = (right & OperationRightType.Add) == OperationRightType.Add;//活动登记新增权限
 
                 // Schedules are gated by view right on the user's own schedule, not by an Add
                 // right.
-                ViewBag.ScheduleAdd = (rm.GetViewRight(RightModuleViewType.ScheduleSelfView) > RightModuleViewType.None); //日程安排
+                ViewBag.ScheduleAdd = (rm.GetViewRight(RightModuleViewType.ScheduleView) > ViewRightType.None); //日程安排
 
-                right = rm.GetOperationRight(RightModuleOpType.ClientServiceNew);
+                right = rm.GetOperationRight(RightModuleOpType.ServiceManageOper);
                 ViewBag.ServiceAdd = (right & OperationRightType.Add) == OperationRightType.Add;//服务记录
 
-                right = rm.GetOperationRight(RightModuleOpType.ClientContactNew);
+                right = rm.GetOperationRight(RightModuleOpType.ContractOper);
                 ViewBag.ContractAdd = (right & OperationRightType.Add) == OperationRightType.Add; //合同登记
 
-                right = rm.GetOperationRight(RightModuleOpType.ClientPriceNew);
+                right = rm.GetOperationRight(RightModuleOpType.PriceOper);
                 ViewBag.PriceAdd = (right & OperationRightType.Add) == OperationRightType.Add;//现价查询
 
-                right = rm.GetOperationRight(RightModuleOpType.ClientMyTaskNew);
+                right = rm.GetOperationRight(RightModuleOpType.MyTaskOper);
                 ViewBag.MyTaskAdd = (right & OperationRightType.Add) == OperationRightType.Add;//email任务
                 #endregion
 
@@ -118,7 +118,7 @@ namespace ZalvoLio.Web.Controllers
                         // style without approval is treated as approved.
                         if (manager.hasAudit(style))
                         {
-                            info.IsAudit = (rm.GetOperationRight(RightModuleOpType.ClientInteractionNew, style) & OperationRightType.InterunitAudit) == OperationRightType.InterunitAudit;
+                            info.IsAudit = (rm.GetOperationRight(RightModuleOpType.InterUnitOper, style) & OperationRightType.Audit) == OperationRightType.Audit;
                         }
                         else
                         {
@@ -131,7 +131,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     // A serial number is taken for every new form opened, even if the record is
                     // never saved.
-                    info.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.CobjectInterunit, CurrentUserInfo.TypeID);
+                    info.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.Interunit, CurrentUserInfo.TypeID);
                     info.UsetempletID = _usetempletID;
                     info.Style = style;
                     info.Department = CurrentUserInfo.DepartmentTypeId;
@@ -149,7 +149,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // Editing checks the right on this single record before loading it, so an edit
                     // without rights is stopped before any data is read.
-                    rm.HasSingleRecordEditRight(CrmBizObjectType.CobjectInterunit, RightModuleOpType.ClientInteractionNew, RightModuleViewType.FullView, typeId); //需求：互动的修改权限要根据权限判断，负责人权限不全
+                    rm.HasSingleRecordEditRight(CrmBizObjectType.Interunit, RightModuleOpType.InterUnitOper, RightModuleViewType.InterUnitView, typeId); //需求：互动的修改权限要根据权限判断，负责人权限不全
                     info = manager.GetInterunitInfo(typeId);
                 }
 
@@ -160,7 +160,7 @@ namespace ZalvoLio.Web.Controllers
                 
                 // The contact person can be created inline only for a new record that has a style,
                 // and only with Add right on contact persons.
-                ViewBag.HasLinkManCreateRight = (rm.GetOperationRight(RightModuleOpType.ClientLinkmanNew) & OperationRightType.Add) != 0
+                ViewBag.HasLinkManCreateRight = (rm.GetOperationRight(RightModuleOpType.LinkManOper) & OperationRightType.Add) != 0
                                          && string.IsNullOrWhiteSpace(info.TypeID) && !string.IsNullOrWhiteSpace(info.Style);
 
                 ViewBag.AnnexConfig = ConfigBuilder.Create<AnnexConfigInfo>(true);
@@ -177,7 +177,7 @@ namespace ZalvoLio.Web.Controllers
                     // fails instead of showing a form without one.
                     if (ViewBag.EnabledForm == true)
                     {
-                        FormInfo form = (new FormManage()).GetForm(FormFieldType.CobjectInterUnitUseTemplet, info.UsetempletID.Value);
+                        FormInfo form = (new FormManage()).GetForm(FormFieldType.InterunitField, info.UsetempletID.Value);
                         if (form == null)
                         {
                             throw new BusinessException(CRMRes.CUSTOMETEMPLATE_FORM_NOTFIND);
@@ -187,10 +187,10 @@ namespace ZalvoLio.Web.Controllers
                     // contact person fields listed here, which the form handles by itself.
                     List<ConstDefineCustomSettingInfo> fields = tm.GetFieldList(new FieldTemplateListQueryFilter()
                     {
-                        CobjectType = CrmBizObjectType.CobjectInterunit,
+                        CobjectType = CrmBizObjectType.Interunit,
                         FieldType = FieldTemplateFieldType.All,
                         TemplateId = info.UsetempletID.Value,
-                        TemplateUsedType = FieldTemplateUsedType.Add
+                        TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                     }, new List<string>() { "TAG_INTERUNIT_STYLE", 
                                             "TAG_INTERUNIT_CREATEDATE", "TAG_INTERUNIT_MODIFYDATE", 
                                             "TAG_INTERUNIT_LINKPERSON", "TAG_INTERUNIT_LINKPERSONTEL", "TAG_INTERUNIT_LINKPERSONMOBILE" }, null);
@@ -210,10 +210,10 @@ namespace ZalvoLio.Web.Controllers
                 // is in use, without the description field.
                 List<ConstDefineCustomSettingInfo> linkMan_fields = tm.GetFieldList(new FieldTemplateListQueryFilter()
                 {
-                    CobjectType = CrmBizObjectType.CobjectLinkman,
-                    FieldType = FieldTemplateFieldType.Default,
+                    CobjectType = CrmBizObjectType.Linkman,
+                    FieldType = FieldTemplateFieldType.All,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.Add
+                    TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
                 }, new List<string>() { "TAG_LINKMAN_DESCRIPTION" }, null);
                 ViewBag.LinkManBaseFields = linkMan_fields.FindAll(item => item.IsDefault == 1);
                 ViewBag.LinkManUnFrequentlyFields = linkMan_fields.FindAll(item => item.IsDefault == 0);

@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Common.Resources;
 using System.Data.SqlClient;
+using AjaxRequestResult = ZalvoLio.Common.Web.AjaxRequestResult;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -71,7 +72,7 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 var manger = new BLL.SalesTaskManager();
-                return CrmJson(manger.GetSalesTaskList(filter, pageIndex.Value, pageSize.Value));
+                return CrmJson(manger.GetSalesTaskList(filter, pageIndex.Value, pageSize.Value, 0));
             }
             catch (Exception ex) { return CrmJson(ex); }
         }
@@ -126,10 +127,10 @@ namespace ZalvoLio.Web.Controllers
                     var w8list = new string[8];
                     // Records linked through a price review item win; service records are
                     // consulted only when no price review record matches this id.
-                    var tempList = list.Where(p => (p.Type == "价格提成" || p.Type == "新增利润提成") && p.RelatedPriceReviewItemId == typeid).ToList();
+                    var tempList = list.Where(p => (Convert.ToString(p.Type) == "价格提成" || Convert.ToString(p.Type) == "新增利润提成") && p.RelatedPriceReviewItemId == typeid).ToList();
                     if (tempList.Count == 0)
                     {
-                        tempList = list.Where(p => p.Type == "服务提成" && p.RelatedServiceOrderId == typeid).ToList();
+                        tempList = list.Where(p => Convert.ToString(p.Type) == "服务提成" && p.RelatedServiceOrderId == typeid).ToList();
                     }
                     if (tempList.Count == 0)
                     {
@@ -152,10 +153,10 @@ namespace ZalvoLio.Web.Controllers
                         // days before weekEnd, and i = 0 starts 49 days before it. The start is
                         // inclusive and the end exclusive, so each record falls in exactly one
                         // week.
-                        tempList = list.Where(p => (p.Type == "价格提成" || p.Type == "新增利润提成" || p.Type == "利润提成") && p.CreateDate >= weekEnd.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekEnd.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedPriceReviewItemId == typeid).ToList();
+                        tempList = list.Where(p => (Convert.ToString(p.Type) == "价格提成" || Convert.ToString(p.Type) == "新增利润提成" || Convert.ToString(p.Type) == "利润提成") && p.CreateDate >= weekEnd.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekEnd.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedPriceReviewItemId == typeid).ToList();
                         if (tempList.Count == 0)
                         {
-                            tempList = list.Where(p => p.Type == "服务提成" && p.CreateDate >= weekEnd.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekEnd.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedServiceOrderId == typeid).ToList();
+                            tempList = list.Where(p => Convert.ToString(p.Type) == "服务提成" && p.CreateDate >= weekEnd.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekEnd.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedServiceOrderId == typeid).ToList();
                         }
                         if (tempList.Count == 0)
                         {
@@ -310,9 +311,9 @@ namespace ZalvoLio.Web.Controllers
             {
                 // Export is a flag within the combined business rights, so it is masked out and
                 // compared on its own.
-                ViewBag.Export = (new BLL.RightManager().GetOperationRight(Model.RightModuleOpType.Business, "") & Model.OperationRightType.Export) == Model.OperationRightType.Export;
+                ViewBag.Export = (new BLL.RightManager().GetOperationRight(Model.RightModuleOpType.SalesTaskOper, "") & Model.OperationRightType.Export) == Model.OperationRightType.Export;
                 ViewBag.PageSize = new BLL.SalesTaskManager().GetPageSize();
-                var template = new BLL.TemplateFieldManager().GetFieldList(new Model.FieldTemplateListQueryFilter { CobjectType = Model.CrmBizObjectType.SalesTask, TemplateId = 1, FieldType = Model.FieldTemplateFieldType.ColumnField, TemplateUsedType = Model.FieldTemplateUsedType.SearchDataList });
+                var template = new BLL.TemplateFieldManager().GetFieldList(new Model.FieldTemplateListQueryFilter { CobjectType = Model.CrmBizObjectType.SalesTask, TemplateId = 1, FieldType = Model.FieldTemplateFieldType.List, TemplateUsedType = Model.FieldTemplateUsedType.ListUiUsed });
                 ViewBag.template = DataViewHelper.GetSalesTaskColumnBindString(template);
                 ViewBag.StyleID = StyleID;
                 var userSetting = UserHelper.CurrentUserConfigInfo;

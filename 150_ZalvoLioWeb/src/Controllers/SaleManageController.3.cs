@@ -9,6 +9,7 @@ namespace ZalvoLio.Web.Controllers {
     using ZalvoLio.Model;
     using ZalvoLio.ProductModules;
     using ZalvoLio.Common.Resources;
+    using AjaxRequestResult = ZalvoLio.Common.Web.AjaxRequestResult;
 
     public partial class SaleManageController : SaleManageBaseController
     {
@@ -19,7 +20,7 @@ namespace ZalvoLio.Web.Controllers {
             try
             {
                 var rightBiz = new RightManager();
-                rightBiz.HasOperationRight(RightModuleOpType.SalesTaskManage, OperationRightType.SalesTaskTransfer);
+                rightBiz.HasOperationRight(RightModuleOpType.SalesTaskOper, OperationRightType.ChangeOwner);
 
                 UserConfigInfo userConfig = UserHelper.CurrentUserConfigInfo;
                 SalesConfigInfo salesConfig = ConfigBuilder.Create<SalesConfigInfo>(true);
@@ -93,13 +94,13 @@ namespace ZalvoLio.Web.Controllers {
         {
             try
             {
-                ViewBag.InterunitEnabled = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.InterUnitCRM, CurrentUserInfo.TypeID);
+                ViewBag.InterunitEnabled = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.typeId = typeId;
                 var columnMap =
                      new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                      {
                          CobjectType = CrmBizObjectType.SalesTask,
-                         FieldType = FieldTemplateFieldType.GridField,
+                         FieldType = FieldTemplateFieldType.List,
                          TemplateId = 1,
                          TemplateUsedType = FieldTemplateUsedType.Export
                      }, null, null, null);

@@ -32,9 +32,9 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.templates = templateFieldManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.SalesTask,
-                    FieldType = FieldTemplateFieldType.Attribute,
+                    FieldType = FieldTemplateFieldType.All,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.List,
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed,
                 }, null, null, null);
 
 
@@ -67,7 +67,7 @@ namespace ZalvoLio.Web.Controllers
                 //修改销售跟单
                 if (opaction == "edit" && !string.IsNullOrEmpty(typeId))
                 {
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.SalesTask, RightModuleOpType.SalesTask, RightModuleViewType.DetailView, typeId);
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.SalesTask, RightModuleOpType.SalesTaskOper, RightModuleViewType.SalesTaskView, typeId);
                     SalesTaskInfo info = new SalesTaskManager().GetSalesTaskDetail(typeId);
                     ViewBag.typeId = typeId;
                     ViewBag.data = new SelectSaleTaskLevelManager().GetSaleTaskLevelList(info.Style, false).ToJsonString();
@@ -84,7 +84,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.SalesTask, OperationRightType.Create);
+                    rightManager.HasOperationRight(RightModuleOpType.SalesTaskOper, OperationRightType.Add);
                     SalesTaskInfo info = new SalesTaskInfo();
                     info.Department = this.CurrentUserInfo.DepartmentTypeId;
                     ViewBag.ProductData = "[]";
@@ -150,7 +150,7 @@ namespace ZalvoLio.Web.Controllers
                         List<string> addUserTypeIds = new List<string>();
                         List<string> delUserTypeIds = new List<string>();
                         ScheduleDetailInfo schedule = new ScheduleDetailInfo();
-                        schedule.Type = ScheduleType.Other;
+                        schedule.Type = ScheduleType.Customize;
                         schedule.CreateDate = DateTime.Now;
                         schedule.Subject = "新增销售跟单【" + salesTask.Subject + "】下次联系";
                         schedule.Content = "新增销售跟单下次联系";

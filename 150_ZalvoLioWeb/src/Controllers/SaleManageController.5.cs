@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.Common.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
-using ZalvoLio.Frame.Core;
-using Grasp.JqGrid;
 using System.Web.UI;
 using System.Drawing.Imaging;
 using ZalvoLio.Common;
@@ -28,7 +25,7 @@ namespace ZalvoLio.Web.Controllers
         {
             // Loads the list-query fields of system template 1 for target plan values; the three
             // trailing nulls leave the extra lookup arguments unset.
-            List<ZalvoLio.Model.ConstDefineCustomSettingInfo> filterColumn = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.TargetPlanValue, TemplateId = 1, FieldType = FieldTemplateFieldType.ListQueryField, TemplateUsedType = FieldTemplateUsedType.System }, null, null, null);
+            List<ZalvoLio.Model.ConstDefineCustomSettingInfo> filterColumn = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.TargetPlanValue, TemplateId = 1, FieldType = FieldTemplateFieldType.List, TemplateUsedType = FieldTemplateUsedType.System }, null, null, null);
             ViewBag.template = DataViewHelper.GetSalesTaskColumnBindString(filterColumn);
             // The style arrives unchecked from the query string and is handed to the view as is.
             ViewBag.StyleID = SalesTaskStyle;

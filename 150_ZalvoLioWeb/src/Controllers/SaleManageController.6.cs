@@ -45,16 +45,16 @@ namespace ZalvoLio.Web.Controllers
                 // changes.
                 HashSet<SoftWareMoudle> hashset = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
                
-                ViewBag.EnabledRC = hashset.Contains(SoftWareMoudle.RelevantConnection);
-                ViewBag.EnabledBJ = hashset.Contains(SoftWareMoudle.Price);
+                ViewBag.EnabledRC = hashset.Contains(SoftWareMoudle.RC_Moudle);
+                ViewBag.EnabledBJ = hashset.Contains(SoftWareMoudle.BJ_Moudle);
                 ViewBag.EnabledHT = hashset.Contains(SoftWareMoudle.Contract);
-                ViewBag.EnabledFY = hashset.Contains(SoftWareMoudle.Fee);
+                ViewBag.EnabledFY = hashset.Contains(SoftWareMoudle.FY_Moudle);
                 ViewBag.EnabledFW = hashset.Contains(SoftWareMoudle.Service);
                 ViewBag.EnabledHD = hashset.Contains(SoftWareMoudle.Activity);
                 ViewBag.EnabledKH = hashset.Contains(SoftWareMoudle.Customer);
-                ViewBag.EnabledMB = hashset.Contains(SoftWareMoudle.BasicObject);
-                ViewBag.EnabledGZL = hashset.Contains(SoftWareMoudle.WorkFlow);
-                ViewBag.EnabledGSPT = hashset.Contains(SoftWareMoudle.GSpace);
+                ViewBag.EnabledMB = hashset.Contains(SoftWareMoudle.MB_Moudle);
+                ViewBag.EnabledGZL = hashset.Contains(SoftWareMoudle.GZL_Moudle);
+                ViewBag.EnabledGSPT = hashset.Contains(SoftWareMoudle.GSPT_Moudle);
                 ViewBag.EnabledXS= hashset.Contains(SoftWareMoudle.Schedule);
                 // BasicInfo is left out so that only real linked object types feed the Co flags
                 // below; each flag is true when that type appears in the user's configured list.
@@ -73,46 +73,46 @@ namespace ZalvoLio.Web.Controllers
                 string strMemo = "";
                 // The right comes back as a bit set in right, and strMemo holds the user ID that
                 // the PersonalWrite and PersonalDelete checks compare against.
-                rihgtManager.GetSingleRecordRight(CrmBizObjectType.SalesTask, RightModuleOpType.Write, RightModuleViewType.Operation, typeId, out right, out strMemo);
+                rihgtManager.GetSingleRecordRight(CrmBizObjectType.SalesTask, RightModuleOpType.SalesTaskOper, RightModuleViewType.SalesTaskView, typeId, out right, out strMemo);
 
                 OperationRightType R = (OperationRightType)right;
                 // Edit is granted by the full Write bit, or by PersonalWrite only when the memo
                 // returned with the right equals the current user's TypeID, so a personal right
                 // never unlocks another user's record.
-                ViewBag.Edit = (R & OperationRightType.Write) == OperationRightType.Write || ((R & OperationRightType.PersonalWrite) == OperationRightType.PersonalWrite && strMemo == CurrentUserInfo.TypeID);
+                ViewBag.Edit = (R & OperationRightType.EditAll) == OperationRightType.EditAll || ((R & OperationRightType.EditSelf) == OperationRightType.EditSelf && strMemo == CurrentUserInfo.TypeID);
                 // Delete follows the same rule as Edit: the full Delete bit, or PersonalDelete
                 // with a memo matching the current user's TypeID.
-                ViewBag.Delete = (R & OperationRightType.Delete) == OperationRightType.Delete || ((R & OperationRightType.PersonalDelete) == OperationRightType.PersonalDelete && strMemo == CurrentUserInfo.TypeID);
+                ViewBag.Delete = (R & OperationRightType.DelAll) == OperationRightType.DelAll || ((R & OperationRightType.DelSelf) == OperationRightType.DelSelf && strMemo == CurrentUserInfo.TypeID);
                 ViewBag.Export = (R & OperationRightType.Export) == OperationRightType.Export;
                 ViewBag.Print = (R & OperationRightType.Print) == OperationRightType.Print;
-                ViewBag.ChangeOwner = (R & OperationRightType.SalesTransfer) == OperationRightType.SalesTransfer;
+                ViewBag.ChangeOwner = (R & OperationRightType.ChangeOwner) == OperationRightType.ChangeOwner;
                 // Replying is allowed by default and is only taken away below when the task has
                 // failed.
                 ViewBag.WriteLog = true;
 
                 //价目表权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.Price, "");
+                R = rihgtManager.GetOperationRight(RightModuleOpType.PriceOper, "");
                 // Each module's Add flag tests only the Add bit of its operation right; the empty
                 // string asks for the module-wide right rather than a single record's.
                 ViewBag.PriceAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
 
                 //合同权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.Contract, "");
+                R = rihgtManager.GetOperationRight(RightModuleOpType.ContractOper, "");
                 ViewBag.ContractAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
 
                 //登记表权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.Schedule, "");
+                R = rihgtManager.GetOperationRight(RightModuleOpType.SalesRegisterOper, "");
                 ViewBag.SalesRegisterAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
 
                 //客户交互权限
-                ViewBag.ScheduleAdd = rihgtManager.GetViewRight(RightModuleViewType.Schedule) > OperationRightType.None;
+                ViewBag.ScheduleAdd = rihgtManager.GetViewRight(RightModuleViewType.ScheduleView) > ViewRightType.None;
 
                 //费用权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.Fee, "");
+                R = rihgtManager.GetOperationRight(RightModuleOpType.FeeManageOper, "");
                 ViewBag.FeeAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
 
                 //活动权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.Activity, "");
+                R = rihgtManager.GetOperationRight(RightModuleOpType.ActivityOper, "");
                 ViewBag.ActivityAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
 
 
@@ -141,9 +141,9 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.template = templateManager.GetFieldList(new FieldTemplateListQueryFilter
                 {
                     CobjectType = CrmBizObjectType.SalesTask,
-                    FieldType = FieldTemplateFieldType.Additional,
+                    FieldType = FieldTemplateFieldType.ExtendField,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.DetailList,
+                    TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
                 }, null, null, null);
                 StringWriter sw = new StringWriter();
                 JsonSerializer serializer = new JsonSerializer();

@@ -39,27 +39,27 @@ namespace ZalvoLio.Web.Controllers
             // a query still enumerates it would throw.
             List<DataRow> hideRows = new List<DataRow>();
 
-            if (!modulesOfHasRight.Contains(SoftWareMoudle.FeeManager))
+            if (!modulesOfHasRight.Contains(SoftWareMoudle.FY_Moudle))
             {
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "fee"));
             }
 
-            if (!modulesOfHasRight.Contains(SoftWareMoudle.ServiceManager))
+            if (!modulesOfHasRight.Contains(SoftWareMoudle.FW_Moudle))
             {
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "service"));
             }
 
-            if (!modulesOfHasRight.Contains(SoftWareMoudle.ContractManager))
+            if (!modulesOfHasRight.Contains(SoftWareMoudle.HT_Moudle))
             {
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "contract"));
             }
 
-            if (!modulesOfHasRight.Contains(SoftWareMoudle.MarketPrice))
+            if (!modulesOfHasRight.Contains(SoftWareMoudle.BJ_Moudle))
             {
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "price"));
             }
 
-            if (!modulesOfHasRight.Contains(SoftWareMoudle.Business))
+            if (!modulesOfHasRight.Contains(SoftWareMoudle.KH_Moudle))
             {
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "mytask"));
             }
@@ -74,12 +74,12 @@ namespace ZalvoLio.Web.Controllers
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "allcanreport"));
             }
 
-            if (!modulesOfHasRight.Contains(SoftWareMoudle.Comment))
+            if (!modulesOfHasRight.Contains(SoftWareMoudle.HD_Moudle))
             {
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "activity"));
             }
 
-            if (!modulesOfHasRight.Contains(SoftWareMoudle.Calendar))
+            if (!modulesOfHasRight.Contains(SoftWareMoudle.RC_Moudle))
             {
                 hideRows.AddRange(list.Rows.Cast<DataRow>().Where(row => row["objectb"].ToString().ToLower().Trim() == "schedule"));
             }
@@ -103,7 +103,7 @@ namespace ZalvoLio.Web.Controllers
                 SalesTaskInfo info = contractManager.GetSalesTaskDetail(typeId);
                 // Printing uses the detail fields of template 1, the same ones SalesOrderTemplate
                 // edits.
-                this.ViewBag.template = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.CoTask, FieldType = FieldTemplateFieldType.Detail, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Template });
+                this.ViewBag.template = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.MyTask, FieldType = FieldTemplateFieldType.All, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Template });
                 return View(info);
             }
             catch (Exception ex)
@@ -129,12 +129,12 @@ namespace ZalvoLio.Web.Controllers
                 var typeIdList = typeId.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 // Splits the ids into those the user may delete and those listed in
                 // noRightTypeIds.
-                typeIdList = new RightManager().GetHasRemoveRightObjects(ZalvoLio.Model.CrmBizObjectType.CoTask, typeIdList, out noRightTypeIds);
+                typeIdList = new RightManager().GetHasRemoveRightObjects(ZalvoLio.Model.CrmBizObjectType.MyTask, typeIdList, out noRightTypeIds);
                 // Permitted tasks are deleted before the rights error below is raised. A mixed
                 // request therefore removes some tasks and still returns an error naming the rest.
                 if (typeIdList != null && typeIdList.Count > 0) new SalesTaskManager().SalesTaskRemove(typeIdList);
                 if (noRightTypeIds != null && noRightTypeIds.Count > 0)
-                    throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.CoTask, noRightTypeIds));
+                    throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.MyTask, noRightTypeIds));
                 return CrmJson("OK");
             }
             catch (Exception ex)
@@ -170,10 +170,10 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 this.ViewBag.TemplateId = 1;
-                this.ViewBag.CoObject = CrmBizObjectType.CoTask;
+                this.ViewBag.CoObject = CrmBizObjectType.MyTask;
                 // Tells the template view whether the Business module is licensed for this tenant.
-                this.ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Business, this.CurrentUserInfo.TypeID);
-                return View("ObjectTemplateSetting", new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.CoTask, FieldType = FieldTemplateFieldType.Detail, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Template }));
+                this.ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, this.CurrentUserInfo.TypeID);
+                return View("ObjectTemplateSetting", new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.MyTask, FieldType = FieldTemplateFieldType.All, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Template }));
 
             }
             catch (Exception ex)
@@ -205,33 +205,33 @@ namespace ZalvoLio.Web.Controllers
                             if (!moduleRights.Contains(SoftWareMoudle.AllCanReport))
                                 unUsedTypes.Add(item);
                             break;
-                        case CrmBizObjectType.CoFee:
-                            if (!moduleRights.Contains(SoftWareMoudle.FeeManager))
+                        case CrmBizObjectType.Fee:
+                            if (!moduleRights.Contains(SoftWareMoudle.FY_Moudle))
                                 unUsedTypes.Add(item);
                             break;
                         case CrmBizObjectType.Schedule:
-                            if (!moduleRights.Contains(SoftWareMoudle.Calendar))
+                            if (!moduleRights.Contains(SoftWareMoudle.RC_Moudle))
                                 unUsedTypes.Add(item);
                             break;
-                        case CrmBizObjectType.CoContract:
-                            if (!moduleRights.Contains(SoftWareMoudle.ContractManager))
+                        case CrmBizObjectType.Contract:
+                            if (!moduleRights.Contains(SoftWareMoudle.HT_Moudle))
                                 unUsedTypes.Add(item);
                             break;
-                        case CrmBizObjectType.CoMarketPrice:
-                            if (!moduleRights.Contains(SoftWareMoudle.MarketPrice))
+                        case CrmBizObjectType.Price:
+                            if (!moduleRights.Contains(SoftWareMoudle.BJ_Moudle))
                                 unUsedTypes.Add(item);
                             break;
-                        case CrmBizObjectType.CoCustomerService:
-                            if (!moduleRights.Contains(SoftWareMoudle.ServiceManager))
+                        case CrmBizObjectType.Service:
+                            if (!moduleRights.Contains(SoftWareMoudle.FW_Moudle))
                                 unUsedTypes.Add(item);
                             break;
                         case CrmBizObjectType.Activity:
-                            if (!moduleRights.Contains(SoftWareMoudle.Comment))
+                            if (!moduleRights.Contains(SoftWareMoudle.HD_Moudle))
                                 unUsedTypes.Add(item);
                             break;
                         // BBS, CoTask and unlisted types are always kept, whatever the licence.
                         case CrmBizObjectType.BBS:
-                        case CrmBizObjectType.CoTask:
+                        case CrmBizObjectType.MyTask:
                         default:
                             break;
                     }
@@ -363,7 +363,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                this.ViewBag.EnableSchedule = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Calendar, this.CurrentUserInfo.TypeID);
+                this.ViewBag.EnableSchedule = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.RC_Moudle, this.CurrentUserInfo.TypeID);
                 var saleTaskInfo = new SalesTaskManager().GetSalesTaskDetail(id);
                 var config = ConfigBuilder.Create<SalesConfigInfo>(true);
                 // Status 12 blocks opening the progress-note page unless IfCanDelSaleTaskAt9 is

@@ -1,13 +1,10 @@
 using ZalvoLio.BLL;
-using ZalvoLio.BLL.Exceptions;
 using ZalvoLio.DAL;
 using ZalvoLio.Frame.Configuration;
 using ZalvoLio.Model;
-using ZalvoLio.Model.Statistics;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Web.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -51,7 +48,7 @@ namespace ZalvoLio.Web.Controllers
                         IsCycleRemind = true,
                         CycleDay = 0,
                         CycleTime = Convert.ToDateTime("2002-01-01 00:00:01"),
-                        Status = TaskCompleteStateType.NotComplete,
+                        Status = TaskCompleteStateType.NotCompleted,
                         ExecutorTypeID = this.CurrentUserInfo.TypeID,
                         CruciformStatus = "00",
                         IsRemindToMobile=false,
@@ -105,7 +102,7 @@ namespace ZalvoLio.Web.Controllers
                         BeginRemindDate = processNoteInfo.SaleTaskLevelModifDate,
                         Subject = "销售跟单【" + detailInfo.Subject + "】进展记录",
                         Result = "进展记录：" + processNoteInfo.Description,
-                        Status = TaskCompleteStateType.Complete,
+                        Status = TaskCompleteStateType.Completed,
                         IsOpen = true,
                         IsRemind = false,
                         IsRemindToMobile = false,

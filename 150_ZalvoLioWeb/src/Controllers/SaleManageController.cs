@@ -25,7 +25,7 @@ namespace ZalvoLio.Web.Controllers
                 sm.GetServiceStyleList();
 
                 TreeTypeInfo tti_bu = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo,
-                                                                                  TreeType.SalesTask,
+                                                                                  TreeType.SaleTaskCategory,
                                                                                   TreeManageType.ListViewFast);
                 TreeCommonManagerDAL tcmd = new TreeCommonManagerDAL();
                 DataTable dt = tcmd.SelectList(tti_bu, CurrentUserInfo);
@@ -70,7 +70,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rm = new RightManager();
-                OperationRightType opright = rm.GetOperationRight(RightModuleOpType.SalesTaskManage, "");
+                OperationRightType opright = rm.GetOperationRight(RightModuleOpType.SalesTaskOper, "");
 
                 // Rights are bit flags: bit value 1 grants add, 512 grants export. For example,
                 // opright 513 enables both.
@@ -79,7 +79,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.StyleID = StyleID;
 
                 TreeTypeInfo tti = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo,
-                                                                                  TreeType.SalesTask,
+                                                                                  TreeType.SaleTaskCategory,
                                                                                   TreeManageType.ListViewFast);
                 TreeCommonManagerDAL tcmd = new TreeCommonManagerDAL();
                 DataTable dt = tcmd.SelectList(tti, CurrentUserInfo);
@@ -98,7 +98,7 @@ namespace ZalvoLio.Web.Controllers
                     IsExpendThirdLevel = true,
                     IsExpendFourthLevel = true,
                     IsExpendFifthLevel = true,
-                    ExpandNodes = new PersonalManager().GetExpandStyles(TreeType.SalesTask)
+                    ExpandNodes = new PersonalManager().GetExpandStyles(TreeType.SaleTaskCategory)
                 });
                 return View();
             }
@@ -117,7 +117,7 @@ namespace ZalvoLio.Web.Controllers
                 List<ConstDefineCustomSettingInfo> custom = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.SalesTask,
-                    FieldType = FieldTemplateFieldType.ListView,
+                    FieldType = FieldTemplateFieldType.List,
                     TemplateId = 1,
                     TemplateUsedType = FieldTemplateUsedType.Basic
                 }, null, null, null);

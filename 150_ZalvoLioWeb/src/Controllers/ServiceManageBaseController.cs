@@ -19,7 +19,7 @@ namespace ZalvoLio.Web.Controllers
         {
             // Edition check comes before base.Initialize; without the licensed module a
             // BusinessException stops the request before base setup.
-            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CustomerService, this.CurrentUserInfo.TypeID))
+            if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.FW_Moudle, this.CurrentUserInfo.TypeID))
             {
                 throw new BusinessException(ZalvoLio.Common.Resources.UILang.Base.CRMVersion_DisabledServiceModule);
             }

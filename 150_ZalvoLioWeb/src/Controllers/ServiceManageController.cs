@@ -17,6 +17,7 @@ using Newtonsoft.Json;
 using DoddleReport;
 using DoddleReport.OpenXml;
 using Resources = ZalvoLio.Common.Resources;
+using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 namespace ZalvoLio.Web.Controllers
 {
     public class ServiceManageController : ServiceManageBaseController
@@ -32,7 +33,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var serviceTypes = new ServiceManager().GetServiceStyleList();
-                var treeTypeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Service, 1);
+                var treeTypeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.ServiceCategory, 1);
                 var dt = new TreeCommonManagerDAL().SelectList(treeTypeInfo, CurrentUserInfo);
                 dt.Columns.Add("Url", typeof(string));
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -74,15 +75,15 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 new RightManager();
-                var rightType = new RightManager().GetOperationRight(RightModuleOpType.ServiceAfter, "");
+                var rightType = new RightManager().GetOperationRight(RightModuleOpType.ServiceManageOper, "");
 
                 ViewBag.Add = ((int)rightType & (int)OperationRightType.Add) == (int)OperationRightType.Add;
                 ViewBag.Export = ((int)rightType & (int)OperationRightType.Export) == (int)OperationRightType.Export;
                 ViewBag.style = string.IsNullOrWhiteSpace(styleID) ? "00001" : styleID;
                 //附件列名
-                List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.ServiceBizObject, TemplateUsedType = FieldTemplateUsedType.List });
+                List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Service, TemplateUsedType = FieldTemplateUsedType.ListUiUsed });
                 ViewBag.ColumnTemplate = DataViewHelper.GetServiceColumnBindString(fields);
-                var treeTypeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Service, 1);
+                var treeTypeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.ServiceCategory, 1);
                 var dt = new TreeCommonManagerDAL().SelectList(treeTypeInfo, CurrentUserInfo);
                 ViewBag.StyleList = ConvertDataTableToJsonTreeData(dt, new CrmBaseController.DataTableToJsonTreeOption()
                 {
@@ -97,7 +98,7 @@ namespace ZalvoLio.Web.Controllers
                     IsExpendThirdLevel = true,
                     IsExpendFourthLevel = true,
                     IsExpendFifthLevel = true,
-                    ExpandNodes = new PersonalManager().GetExpandStyles(TreeType.Service)
+                    ExpandNodes = new PersonalManager().GetExpandStyles(TreeType.ServiceCategory)
                 });
                 return View();
             }
@@ -149,14 +150,14 @@ namespace ZalvoLio.Web.Controllers
                 RightManager rightBLL = new RightManager();
                 int intRightValue = 0;
                 string createeEmployeeID = "";
-                rightBLL.GetSingleRecordRight(CrmBizObjectType.ServiceBizObject, RightModuleOpType.ServiceAfter,
-                    RightModuleViewType.MyView, typeId, out intRightValue, out createeEmployeeID);
+                rightBLL.GetSingleRecordRight(CrmBizObjectType.Service, RightModuleOpType.ServiceManageOper,
+                    RightModuleViewType.ServiceManageView, typeId, out intRightValue, out createeEmployeeID);
                 OperationRightType opType = (OperationRightType)intRightValue;
                 ViewBag.Add = ((int)opType & (int)OperationRightType.Add) == (int)OperationRightType.Add;
-                ViewBag.Edit = ((int)opType & (int)OperationRightType.Edit) == (int)OperationRightType.Edit ||
-                    (((int)opType & (int)OperationRightType.DepartmentEdit) == (int)OperationRightType.DepartmentEdit && createeEmployeeID == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((int)opType & (int)OperationRightType.Delete) == (int)OperationRightType.Delete ||
-                    (((int)opType & (int)OperationRightType.DepartmentDelete) == (int)OperationRightType.DepartmentDelete && createeEmployeeID == CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((int)opType & (int)OperationRightType.EditAll) == (int)OperationRightType.EditAll ||
+                    (((int)opType & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && createeEmployeeID == CurrentUserInfo.TypeID);
+                ViewBag.Delete = ((int)opType & (int)OperationRightType.DelAll) == (int)OperationRightType.DelAll ||
+                    (((int)opType & (int)OperationRightType.DelSelf) == (int)OperationRightType.DelSelf && createeEmployeeID == CurrentUserInfo.TypeID);
                 ViewBag.Export = ((int)opType & (int)OperationRightType.Export) == (int)OperationRightType.Export;
                 ViewBag.Print = ((int)opType & (int)OperationRightType.Print) == (int)OperationRightType.Print;
                 ViewBag.hasMobile = RightHelper.SmsEnable();
@@ -166,16 +167,16 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.AssistorData = bll.GetServiceAssistor(typeId).ToJsonString();
                 //动态标签
                 var tfBll = new TemplateFieldManager();
-                var labels = tfBll.GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.ServiceBizObject, TemplateUsedType = FieldTemplateUsedType.AllDetail });
+                var labels = tfBll.GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Service, TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed });
                 ViewBag.FormFieldList = labels;
                 //是否关注
-                ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.ServiceBizObject, typeId);
+                ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Service, typeId);
                 var pfield = labels.Find(item => item.CoTableField == "ProductAll");
                 ViewBag.ProductField = pfield;
                 ViewBag.DetailFields = tfBll.GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.ContractHandBack,
-                    FieldTemplateKeyType = FieldTemplateKeyType.TagName,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = 1
                 }, new List<string>
                 {
@@ -187,7 +188,7 @@ namespace ZalvoLio.Web.Controllers
                     "TAG_COMMODITY_UNIT"
                 });
                 if (ViewBag.ProductField != null)
-                    ViewBag.ServiceProductList = new ProductManager().GetProductList(typeId, CrmBizObjectType.ServiceBizObject);
+                    ViewBag.ServiceProductList = new ProductManager().GetProductList(typeId, CrmBizObjectType.Service);
 
                 ViewBag.ServiceProcess = bll.GetServiceProcessList(typeId);
 
@@ -207,17 +208,17 @@ namespace ZalvoLio.Web.Controllers
                 RightManager rightBLL = new RightManager();
                 int intRightValue = 0;
                 string createeEmployeeID = "";
-                rightBLL.GetSingleRecordRight(CrmBizObjectType.ServiceBizObject, RightModuleOpType.ServiceAfter,
-                    RightModuleViewType.MyView, typeId, out intRightValue, out createeEmployeeID);
+                rightBLL.GetSingleRecordRight(CrmBizObjectType.Service, RightModuleOpType.ServiceManageOper,
+                    RightModuleViewType.ServiceManageView, typeId, out intRightValue, out createeEmployeeID);
                 OperationRightType opType = (OperationRightType)intRightValue;
                 ViewBag.Add = ((int)opType & (int)OperationRightType.Add) == (int)OperationRightType.Add;
-                ViewBag.Edit = ((int)opType & (int)OperationRightType.Edit) == (int)OperationRightType.Edit ||
-                    (((int)opType & (int)OperationRightType.DepartmentEdit) == (int)OperationRightType.DepartmentEdit && createeEmployeeID == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((int)opType & (int)OperationRightType.Delete) == (int)OperationRightType.Delete ||
-                    (((int)opType & (int)OperationRightType.DepartmentDelete) == (int)OperationRightType.DepartmentDelete && createeEmployeeID == CurrentUserInfo.TypeID);
+                ViewBag.Edit = ((int)opType & (int)OperationRightType.EditAll) == (int)OperationRightType.EditAll ||
+                    (((int)opType & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && createeEmployeeID == CurrentUserInfo.TypeID);
+                ViewBag.Delete = ((int)opType & (int)OperationRightType.DelAll) == (int)OperationRightType.DelAll ||
+                    (((int)opType & (int)OperationRightType.DelSelf) == (int)OperationRightType.DelSelf && createeEmployeeID == CurrentUserInfo.TypeID);
                 ViewBag.Export = ((int)opType & (int)OperationRightType.Export) == (int)OperationRightType.Export;
                 ViewBag.Print = ((int)opType & (int)OperationRightType.Print) == (int)OperationRightType.Print;
-                ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.ServiceBizObject, typeId);
+                ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Service, typeId);
                 ViewBag.CurrentUserInfo = CurrentUserInfo;
                 //服务流程
                 var bll = new ServiceManager();
@@ -228,7 +229,7 @@ namespace ZalvoLio.Web.Controllers
                 ignoreFields.Add("TAG_Service_ExcutorTypeID");
                 ignoreFields.Add("TAG_Service_ResponseDate");
                 var fieldTemplateManager = new TemplateFieldManager();
-                var fieldLst = fieldTemplateManager.GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.ServiceBizObject, TemplateUsedType = FieldTemplateUsedType.AllDetail});
+                var fieldLst = fieldTemplateManager.GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Service, TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed});
                 foreach (var field in fieldLst)
                 {
                     if (field.TagObjectName == "TAG_Service_FeeType")
@@ -273,7 +274,7 @@ namespace ZalvoLio.Web.Controllers
 
                 }
 
-                var filter = new FieldTemplateFilterBase { CobjectType = CrmBizObjectType.ServiceBizObject, TemplateId = 1 };
+                var filter = new FieldTemplateFilterBase { CobjectType = CrmBizObjectType.Service, TemplateId = 1 };
                 ViewBag.ServiceProcessFields = new TemplateFieldManager().GetFieldNameDicts(filter,ignoreFields);
 
 
@@ -303,12 +304,12 @@ namespace ZalvoLio.Web.Controllers
                     List<string> noRemoveRightObjNameLst;
                     var objIdLst = typeId.Split(",".ToArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
 
-                    objIdLst = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.ServiceBizObject, objIdLst, out noRemoveRightObjNameLst);
+                    objIdLst = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Service, objIdLst, out noRemoveRightObjNameLst);
                     if (objIdLst != null && objIdLst.Count > 0)
                         new ServiceManager().ServiceRemove(objIdLst);
 
                     if (noRemoveRightObjNameLst != null && noRemoveRightObjNameLst.Count > 0)
-                        throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.ServiceBizObject, noRemoveRightObjNameLst));
+                        throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.Service, noRemoveRightObjNameLst));
                    
 
 
@@ -383,14 +384,14 @@ namespace ZalvoLio.Web.Controllers
 
                 var templateManager = new TemplateFieldManager();
                 ViewBag.LinkmanSecrecyFields = templateManager.GetLinkmanSecrecyFields();
-                var list = templateManager.GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.ServiceBizObject, TemplateUsedType = FieldTemplateUsedType.AllAdd });
+                var list = templateManager.GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Service, TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed });
 
                 ViewBag.FormFieldList = list;
                 ViewBag.ProductField = list.Find(item => item.CoTableField == "ProductAll");
                 ViewBag.DetailFields = templateManager.GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.ContractHandBack,
-                    FieldTemplateKeyType = FieldTemplateKeyType.TagName,
+                    FieldTemplateKeyType = FieldTemplateKeyType.TagObjectName,
                     TemplateId = 1
                 }, new List<string>
                 {
@@ -408,11 +409,11 @@ namespace ZalvoLio.Web.Controllers
                 //编辑时
                 if (opaction == "edit" && !string.IsNullOrEmpty(typeId))
                 {
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.ServiceBizObject, RightModuleOpType.ServiceAfter,
-               RightModuleViewType.MyView, typeId);
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.Service, RightModuleOpType.ServiceManageOper,
+               RightModuleViewType.ServiceManageView, typeId);
                     ViewBag.opaction = "edit";
                     if (ViewBag.ProductField != null)
-                        ViewBag.ProductData = new ProductManager().GetProductList(typeId, CrmBizObjectType.ServiceBizObject).ToJsonString();
+                        ViewBag.ProductData = new ProductManager().GetProductList(typeId, CrmBizObjectType.Service).ToJsonString();
                     else
                         ViewBag.ProductData = "[]";
                     var bll = new ServiceManager();
@@ -424,13 +425,13 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter
                     {
                         CobjectType =
-                            CrmBizObjectType.ServiceBizObject,
+                            CrmBizObjectType.Service,
                         CobjectTypeID = typeId
                     });
                     return View(bll.GetServiceDetails(typeId));
                 }
                 //新增
-                rightManager.HasOperationRight(RightModuleOpType.ServiceAfter, OperationRightType.Add);
+                rightManager.HasOperationRight(RightModuleOpType.ServiceManageOper, OperationRightType.Add);
                 //默认当前用户为服务人
                 var serviceInfo = new ServiceInfo();
                 serviceInfo.Department = CurrentUserInfo.DepartmentTypeId;
@@ -449,7 +450,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     switch (mainCobjectType.Value)
                     {
-                        case CrmBizObjectType.InterunitBizObject:
+                        case CrmBizObjectType.Interunit:
 
                             var interunit = new InterunitManager().GetInterunitInfo(mainObjectId);
                             serviceInfo.InterunitTypeID = interunit.TypeID;
@@ -460,7 +461,7 @@ namespace ZalvoLio.Web.Controllers
                             serviceInfo.LinkManMobilePhone = interunit.MobilePhone;
                             serviceInfo.LinkManPhone = interunit.LinkManOfficePhone;
                             break;
-                        case CrmBizObjectType.BizChanceObject:
+                        case CrmBizObjectType.SalesTask:
                             var bizChance = new SalesTaskManager().GetSalesTaskDetail(mainObjectId);
                             serviceInfo.InterunitTypeID = bizChance.InterunitTypeID;
                             serviceInfo.InterunitName = bizChance.InterunitName;
@@ -474,7 +475,7 @@ namespace ZalvoLio.Web.Controllers
                                 serviceInfo.LinkManDepartment = linkMan.Department;
 
                             }
-                            ViewBag.ProductData = new ProductManager().GetProductList(typeId, CrmBizObjectType.BizChanceObject).ToJsonString();
+                            ViewBag.ProductData = new ProductManager().GetProductList(typeId, CrmBizObjectType.SalesTask).ToJsonString();
                             break;
                     }
 
@@ -501,20 +502,20 @@ namespace ZalvoLio.Web.Controllers
                 //编辑时
                 if (!string.IsNullOrWhiteSpace(typeid))
                 {
-                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.ServiceBizObject, RightModuleOpType.ServiceAfter,
-               RightModuleViewType.MyView, typeid);
+                    rightManager.HasSingleRecordEditRight(CrmBizObjectType.Service, RightModuleOpType.ServiceManageOper,
+               RightModuleViewType.ServiceManageView, typeid);
                     //附件
                     ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter
                     {
                         CobjectType =
-                            CrmBizObjectType.ServiceBizObject,
+                            CrmBizObjectType.Service,
                         CobjectTypeID = typeid
                     });
                 }
                 //新增
                 else
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.ServiceAfter, OperationRightType.Add);
+                    rightManager.HasOperationRight(RightModuleOpType.ServiceManageOper, OperationRightType.Add);
                 }
 
                 return View();
@@ -548,9 +549,9 @@ namespace ZalvoLio.Web.Controllers
 
                 new ServiceManager().ServiceOperation(opaction, service, products, mainCobjectType, mainObjectId, coObjectOP,relationInfo, string.IsNullOrWhiteSpace( remindMsg.RemindSubject)?null : remindMsg, string.IsNullOrWhiteSpace(receiverLst) ? null : receiverLst.Split(','));
 
-                UploadAnnex(addAnnexLst, service.TypeID, CrmBizObjectType.ServiceBizObject);
+                UploadAnnex(addAnnexLst, service.TypeID, CrmBizObjectType.Service);
 
-                DeleteAnnex(deletedAnnexLst, CrmBizObjectType.ServiceBizObject);
+                DeleteAnnex(deletedAnnexLst, CrmBizObjectType.Service);
                 return CrmJson(service.TypeID);
             }
             catch (Exception exp)
@@ -571,8 +572,8 @@ namespace ZalvoLio.Web.Controllers
 
                     var fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter()
                     {
-                        CobjectType = CrmBizObjectType.ServiceBizObject,
-                        TemplateUsedType = FieldTemplateUsedType.AllDetail
+                        CobjectType = CrmBizObjectType.Service,
+                        TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
                     });
                     ViewBag.processField = fields;
 
@@ -606,12 +607,12 @@ namespace ZalvoLio.Web.Controllers
 
                 if (!string.IsNullOrEmpty(AddAnnexLst))
                 {
-                    UploadAnnex(AddAnnexLst, newTypeId, CrmBizObjectType.ServiceFlow);
+                    UploadAnnex(AddAnnexLst, newTypeId, CrmBizObjectType.Service);
                 }
 
                 if (!string.IsNullOrEmpty(DeletedAnnexLst))
                 {
-                    DeleteAnnex(DeletedAnnexLst, CrmBizObjectType.ServiceFlow);
+                    DeleteAnnex(DeletedAnnexLst, CrmBizObjectType.Service);
                 }
                 return CrmJson("OK");
             }
@@ -644,7 +645,7 @@ namespace ZalvoLio.Web.Controllers
                     info = new ServiceRemindMessageInfo();
                     info.ServiceTypeID = typeId;
                     info.BeginRemindDate = DateTime.Now;
-                    info.RemindType = RemindType.EveryDay;
+                    info.RemindType = RemindType.Day;
                     info.RemindDay = 1;
                     info.RemindMonth = 1;
                     info.RemindWeek = 1;
@@ -767,15 +768,15 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ViewBag.InterunitEnabled = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Interunit, CurrentUserInfo.TypeID);
+                ViewBag.InterunitEnabled = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.typeId = typeId;
 
                 var columns = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                 {
                     TemplateId = 1,
-                    CobjectType = CrmBizObjectType.ServiceBizObject,
-                    TemplateUsedType = FieldTemplateUsedType.AllList,
-                    FieldType = FieldTemplateFieldType.Detail
+                    CobjectType = CrmBizObjectType.Service,
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed,
+                    FieldType = FieldTemplateFieldType.All
                 });
                 ViewBag.AllowExportMaxPageCount = ConfigBuilder.Create<SystemConfigInfo>(true).AllowExportMaxPageCount;
                 return View(columns);
@@ -988,15 +989,15 @@ namespace ZalvoLio.Web.Controllers
             {
               
                 ViewBag.TemplateId = templateid;
-                ViewBag.CoObject = CrmBizObjectType.ServiceBizObject;
-                ViewBag.EnabledKH = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH, CurrentUserInfo.TypeID);
+                ViewBag.CoObject = CrmBizObjectType.Service;
+                ViewBag.EnabledKH = ProductModules.ModuleValidateManager.Instance.IsValid(SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 var tmManager = new TemplateFieldManager();
                 var models = tmManager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
-                    CobjectType = CrmBizObjectType.ServiceBizObject,
-                    FieldType = FieldTemplateFieldType.Detail,
+                    CobjectType = CrmBizObjectType.Service,
+                    FieldType = FieldTemplateFieldType.All,
                     TemplateId = 1,
-                    TemplateUsedType = FieldTemplateUsedType.AllList
+                    TemplateUsedType = FieldTemplateUsedType.ListUiUsed
                     
                 }
                 );
@@ -1044,13 +1045,13 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!string.IsNullOrEmpty(typeId))
                 {
-                    ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter { CobjectType = CrmBizObjectType.ServiceFlow, CobjectTypeID = typeId });
+                    ViewBag.AnnexList = new AnnexManager().GetList(new AnnexFilter { CobjectType = CrmBizObjectType.Service, CobjectTypeID = typeId });
                     ViewBag.ServiceProcess = new ServiceManager().GetServiceProcess(typeId);
 
                     var fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter()
                     {
-                        CobjectType = CrmBizObjectType.ServiceBizObject,
-                        TemplateUsedType = FieldTemplateUsedType.AllDetail
+                        CobjectType = CrmBizObjectType.Service,
+                        TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed
                     });
 
                     ViewBag.processField = fields;
@@ -1101,7 +1102,7 @@ namespace ZalvoLio.Web.Controllers
         public ActionResult SerialNumberIndex()
         {
             var _system = ConfigBuilder.Create<SystemConfigInfo>(true);
-            if (_system.GraspProductType == GraspProductType.Unknown)
+            if (_system.GraspProductType == GraspProductType.None)
             {
                 return RedirectToErrorPage("1、请到【系统向导】->【系统参数】->【数据同步】下设置同步连接参数后再操作；<br />2、请在闪电图标里配置财务数据库连接地址；<br/>3、序列号查询只支持辉煌Ⅱ V10.11及以上的版本。");
             }
