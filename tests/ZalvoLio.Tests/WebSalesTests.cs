@@ -25,6 +25,7 @@ namespace ZalvoLio.Tests
     /// own); then the rules they hold: the marketing-activity endpoints, the sales settings, the
     /// grid column and export file mapping.
     /// </summary>
+    [Collection("WebSalesTests")]
     public class WebSalesTests : IDisposable
     {
         /// <summary>The signed-in request ends with the test.</summary>
@@ -182,5 +183,15 @@ namespace ZalvoLio.Tests
             Assert.Equal("Contracts(" + day + ").xlsx", DataExportHelper.GetDownloadFileDisplayName(DataExportType.Excel, "Contracts"));
             Assert.Equal("Contracts(" + day + ").pdf", DataExportHelper.GetDownloadFileDisplayName(DataExportType.Pdf, "Contracts"));
         }
+    }
+
+    /// <summary>
+    /// On Mono a configuration read under a request (these pages' database calls) goes through the
+    /// web configuration host and fails; run alone, after the others, so no other test's reads
+    /// meet it.
+    /// </summary>
+    [CollectionDefinition("WebSalesTests", DisableParallelization = true)]
+    public class WebSalesTestsCollection
+    {
     }
 }
