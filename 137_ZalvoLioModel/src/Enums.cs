@@ -1119,6 +1119,11 @@ namespace ZalvoLio.Model
         论坛,
         费用管理,
         首页,
+        SupplierScore,
+        ProgressRecord,
+        TargetPlanValue,
+        CRM_SALETASK_PROCESSNOTE,
+        ContractHandBack,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1384,6 +1389,9 @@ namespace ZalvoLio.Model
         BillDetail,
         CommodityDetail,
         MobileTemplate,
+        NameZh,
+        Logic,
+        Key1Fields,
     }
 
     public enum FieldTemplateUsedType
@@ -1420,6 +1428,11 @@ namespace ZalvoLio.Model
         FormTemplate,
         Mobile,
         WorkLeave,
+        TypeTemplate,
+        ForMipShow,
+        System,
+        Template,
+        Basic,
     }
 
     public enum FieldValueFlag

@@ -56,6 +56,12 @@ namespace ZalvoLio.Model
         HH_V2012,
         K3_V12,
         QP3S,
+        GraspV8,
+        GraspV71,
+        GraspⅡLite,
+        GraspC,
+        GraspⅡStandard,
+        GraspⅡ,
     }
 
     /// <summary>
@@ -1606,6 +1612,9 @@ namespace ZalvoLio.Model
         LockView = 64,
         Attention = 128,
         Submit = -2147483648,
+        /// <summary>
+        /// 签阅
+        /// </summary>
     }
 
     /// <summary>
@@ -2256,6 +2265,13 @@ namespace ZalvoLio.Model
         CallCenter = 51,
         CustomerGPSTrack = 52,
         Expense = 53,
+        Log,
+        Opinion,
+        Plan,
+        Finance,
+        Summary,
+        Outline,
+        Bulletin,
     }
 
     /// <summary>

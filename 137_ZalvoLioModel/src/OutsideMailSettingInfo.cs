@@ -95,7 +95,7 @@ namespace ZalvoLio.Model
         public bool IsHelo { get; set; }
 
         /// <summary>
-        /// 是否默认邮箱
+        /// 是否默认邮箱（CRM_ExMailSetting.IsDefaultMail）
         /// </summary>
         public bool IsDefaultMail { get; set; }
     }

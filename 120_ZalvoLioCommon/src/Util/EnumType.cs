@@ -440,5 +440,6 @@ namespace ZalvoLio.Common.Util
         Fee_FeeProcess_Style,
         MySaleType,
         PinyinLetter,
+        ServiceFlowState,
     }
 }
