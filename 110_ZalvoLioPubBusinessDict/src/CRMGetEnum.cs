@@ -15,6 +15,40 @@ namespace ZalvoLio.PubBusiness.Dict
     /// </summary>
     public class CRMGetEnum : GetEnumGenerics<EnumType>
     {
+        #region GetList(scoped)
+        /// <summary>
+        /// 按外部员工样式与模板范围取枚举列表
+        /// </summary>
+        /// <param name="isOutEmployeeStyle">员工类型：true 只取外部员工样式，false 只取内部员工样式，null 全部</param>
+        /// <param name="coTemplateId">模板ID：大于0时只取该模板的项</param>
+        public ListAndTotalCount<EnumItemInfo<EnumType>> GetList(LoginUserInfo CurrentUserInfo, EnumType CurrentEnumType, bool? isOutEmployeeStyle, int? coTemplateId)
+        {
+            var dbinfo = SelectEnumDatabaseInfo(CurrentUserInfo, CurrentEnumType);
+            AppendScopeFilter(dbinfo, CurrentEnumType, isOutEmployeeStyle, coTemplateId);
+            List<EnumItemInfo<EnumType>> ret = new List<EnumItemInfo<EnumType>>();
+            foreach (System.Data.DataRow dr in new EnumManagerGenericsDAL<EnumType>().SelectList(dbinfo).Rows)
+            {
+                ret.Add(new EnumItemInfo<EnumType>(dr, dbinfo) { Type = CurrentEnumType });
+            }
+            return new ListAndTotalCount<EnumItemInfo<EnumType>>() { TotalCount = ret.Count, List = ret };
+        }
+
+        /// <summary>
+        /// 员工类型按是否外部员工样式(IsOutEmployeeStyle)筛选；有模板ID时按模板(CoTemplateID)筛选
+        /// </summary>
+        internal static void AppendScopeFilter(DynamicEnumDatabaseInfo dbinfo, EnumType enumType, bool? isOutEmployeeStyle, int? coTemplateId)
+        {
+            List<string> filters = new List<string>();
+            if (!string.IsNullOrEmpty(dbinfo.AnnexQueryFilter))
+                filters.Add("(" + dbinfo.AnnexQueryFilter + ")");
+            if (enumType == EnumType.EmployStyle && isOutEmployeeStyle.HasValue)
+                filters.Add("ISNULL(IsOutEmployeeStyle,0)=" + (isOutEmployeeStyle.Value ? 1 : 0));
+            if (coTemplateId.HasValue && coTemplateId.Value > 0)
+                filters.Add("CoTemplateID=" + coTemplateId.Value);
+            dbinfo.AnnexQueryFilter = string.Join(" and ", filters);
+        }
+        #endregion
+
         #region SelectEnumDatabaseInfo
         /// <summary>
         /// 查找枚举变量的相关信息

@@ -28,6 +28,30 @@ namespace ZalvoLio.PubBusiness.Dict
         }
 
         /// <summary>
+        /// 字典管理(当前网页登录用户)
+        /// </summary>
+        /// <param name="enumType">枚举类型</param>
+        public EnumManager(EnumType enumType)
+            : this(enumType, ZalvoLio.Common.Web.WebCurrentUserInfo.CurrentUserInfo)
+        {
+        }
+
+        /// <summary>
+        /// 管理员查询：员工类型按是否外部员工样式筛选(null 全部)
+        /// </summary>
+        public ListAndTotalCount<EnumItemInfo<EnumType>> GetListByAdmin(bool? isOutEmployeeStyle)
+        {
+            DynamicEnumDatabaseInfo dbinfo = SelectEnumDatabaseInfo(CurrentUserInfo.TypeID, true);
+            CRMGetEnum.AppendScopeFilter(dbinfo, _enumType, isOutEmployeeStyle, null);
+            List<EnumItemInfo<EnumType>> ret = new List<EnumItemInfo<EnumType>>();
+            foreach (DataRow dr in _dal.SelectList(dbinfo).Rows)
+            {
+                ret.Add(new EnumItemInfo<EnumType>(dr, dbinfo) { Type = _enumType });
+            }
+            return new ListAndTotalCount<EnumItemInfo<EnumType>>() { TotalCount = ret.Count, List = ret };
+        }
+
+        /// <summary>
         /// 转换枚举类型
         /// </summary>
         /// <param name="enumType"></param>
@@ -45,7 +69,7 @@ namespace ZalvoLio.PubBusiness.Dict
                 // A name that is not an EnumType member is kept as a custom type: the enum falls
                 // back to CustomType_0 and the raw text is stored so SelectEnumDatabaseInfo can
                 // still resolve its table.
-                _enumType = EnumType.CustomType_0;
+                _enumType = EnumType.CustomType;
                 _enumType_str = enumType;
             }
         }
@@ -78,7 +102,7 @@ namespace ZalvoLio.PubBusiness.Dict
             switch (o.Type)
             {
                 case EnumType.FeeStyle:
-                case EnumType.ActivityStyle:
+                case EnumType.FeelingStyle:
                     if (o.Params == null)
                         o.Params = new Dictionary<string, string>();
                     // Params.Add throws if the caller already set "ParentID", so callers must not
@@ -211,31 +235,31 @@ namespace ZalvoLio.PubBusiness.Dict
             switch (type)
             {
                 case EnumType.EmployStyle:
-                case EnumType.DutyTable:
-                case EnumType.MyTaskResualt:
-                case EnumType.ServiceProcessClass1:
-                case EnumType.ActivityStyle:
-                case EnumType.ContractClassfication1:
+                case EnumType.DutyType:
+                case EnumType.LinkManDemandResult:
+                case EnumType.ServiceProcessClass:
+                case EnumType.FeelingStyle:
+                case EnumType.TypeID1:
                 case EnumType.FeeStyle:
                 case EnumType.FeeClassification1:
-                case EnumType.ActivityClassification1:
-                case EnumType.ActivityClassification2:
-                case EnumType.ServiceManageClass1:
+                case EnumType.GeneralContactStyle2:
+                case EnumType.GeneralContactStyle1:
+                case EnumType.ActivityProcessClass:
                 case EnumType.SalesTaskClassification1:
-                case EnumType.ContractClassfication2:
-                case EnumType.ProvidePriceClassfication:
-                case EnumType.ServiceNoticeType:
-                case EnumType.ServiceManageQuality:
-                case EnumType.ServiceManageCombox1:
-                case EnumType.ServiceManageCombox2:
-                case EnumType.ProvidePriceCombox1:
-                case EnumType.ProvidePriceCombox2:
-                case EnumType.ContractManageCombox1:
-                case EnumType.ContractManageCombox2:
+                case EnumType.TypeID2:
+                case EnumType.ServiceProvideMoneyClassification:
+                case EnumType.ServiceNoticeStyle:
+                case EnumType.ServiceState:
+                case EnumType.ServiceAdvise:
+                case EnumType.ServiceRESU:
+                case EnumType.ServiceProvideMoneyClassify_STAT1:
+                case EnumType.ServiceProvideMoneyClassify_STAT2:
+                case EnumType.ContractManageClassification1:
+                case EnumType.ContractManageClassification2:
                 case EnumType.ScheduleLevel:
                 case EnumType.ServiceType:
                 case EnumType.ServiceUrgent:
-                case EnumType.ScheduleStyle:
+                case EnumType.DateStyle:
                     return true;
                 default:
                     return false;
@@ -250,39 +274,39 @@ namespace ZalvoLio.PubBusiness.Dict
             switch (type)
             {
                 case EnumType.ScheduleLevel:
-                case EnumType.ScheduleStyle:
+                case EnumType.DateStyle:
                     return CrmBizObjectType.Setting_Schedule;
-                case EnumType.MyTaskResualt:
+                case EnumType.LinkManDemandResult:
                     return CrmBizObjectType.MyTask;
                 case EnumType.SalesTaskClassification1:
                     return CrmBizObjectType.Employee;
-                case EnumType.ServiceProcessClass1:
-                case EnumType.ServiceManageClass1:
-                case EnumType.ServiceNoticeType:
-                case EnumType.ServiceManageQuality:
-                case EnumType.ServiceManageCombox1:
-                case EnumType.ServiceManageCombox2:
+                case EnumType.ServiceProcessClass:
+                case EnumType.ActivityProcessClass:
+                case EnumType.ServiceNoticeStyle:
+                case EnumType.ServiceState:
+                case EnumType.ServiceAdvise:
+                case EnumType.ServiceRESU:
                 case EnumType.ServiceType:
                 case EnumType.ServiceUrgent:
-                    return CrmBizObjectType.Service_Manage;
-                case EnumType.ActivityStyle:
-                case EnumType.ActivityClassification1:
-                case EnumType.ActivityClassification2:
+                    return CrmBizObjectType.ServiceManage;
+                case EnumType.FeelingStyle:
+                case EnumType.GeneralContactStyle2:
+                case EnumType.GeneralContactStyle1:
                     return CrmBizObjectType.Activity;
                 case EnumType.FeeStyle:
                 case EnumType.FeeClassification1:
                     return CrmBizObjectType.FeeManage;
-                case EnumType.ProvidePriceClassfication:
-                case EnumType.ProvidePriceCombox1:
-                case EnumType.ProvidePriceCombox2:
-                    return CrmBizObjectType.Provide_Price;
-                case EnumType.ContractClassfication1:
-                case EnumType.ContractClassfication2:
-                case EnumType.ContractManageCombox1:
-                case EnumType.ContractManageCombox2:
+                case EnumType.ServiceProvideMoneyClassification:
+                case EnumType.ServiceProvideMoneyClassify_STAT1:
+                case EnumType.ServiceProvideMoneyClassify_STAT2:
+                    return CrmBizObjectType.ProvidePrice;
+                case EnumType.TypeID1:
+                case EnumType.TypeID2:
+                case EnumType.ContractManageClassification1:
+                case EnumType.ContractManageClassification2:
                     return CrmBizObjectType.Contract;
                 case EnumType.EmployStyle:
-                case EnumType.DutyTable:
+                case EnumType.DutyType:
                     return CrmBizObjectType.Setting_System;
                 default:
                     // Reached for any type not listed, so adding a type to WriteLog without adding
@@ -299,13 +323,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.ScheduleStyle:
+                case EnumType.DateStyle:
                     return LogAction.Insert_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Insert_Setting_ScheduleLevel;
 
-                case EnumType.MyTaskResualt:
+                case EnumType.LinkManDemandResult:
                     return LogAction.Insert_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -314,34 +338,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Insert_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeType:
+                case EnumType.ServiceNoticeStyle:
                     return LogAction.Insert_ServiceManage_Type;
 
-                case EnumType.ServiceManageQuality:
+                case EnumType.ServiceState:
                     return LogAction.Insert_ServiceManage_Quality;
 
-                case EnumType.ServiceManageClass1:
+                case EnumType.ActivityProcessClass:
                     return LogAction.Insert_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass1:
+                case EnumType.ServiceProcessClass:
                     return LogAction.Insert_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Insert_ServiceManage_Urgent;
 
-                case EnumType.ServiceManageCombox1:
+                case EnumType.ServiceAdvise:
                     return LogAction.Insert_ServiceManage_Combox1;
 
-                case EnumType.ServiceManageCombox2:
+                case EnumType.ServiceRESU:
                     return LogAction.Insert_ServiceManage_Combox2;
 
-                case EnumType.ActivityStyle:
+                case EnumType.FeelingStyle:
                     return LogAction.Insert_Setting_ActionStyle;
 
-                case EnumType.ActivityClassification1:
+                case EnumType.GeneralContactStyle2:
                     return LogAction.Insert_Activity_Classification1;
 
-                case EnumType.ActivityClassification2:
+                case EnumType.GeneralContactStyle1:
                     return LogAction.Insert_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -350,28 +374,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Insert_FeeClassfication;
 
-                case EnumType.ProvidePriceClassfication:
+                case EnumType.ServiceProvideMoneyClassification:
                     return LogAction.Insert_ProvidePrice_Classification;
 
-                case EnumType.ProvidePriceCombox1:
+                case EnumType.ServiceProvideMoneyClassify_STAT1:
                     return LogAction.Insert_ProvidePrice_Combox;
 
-                case EnumType.ProvidePriceCombox2:
+                case EnumType.ServiceProvideMoneyClassify_STAT2:
                     return LogAction.Insert_ProvidePrice_Combox2;
 
-                case EnumType.ContractClassfication1:
+                case EnumType.TypeID1:
                     return LogAction.Insert_Setting_ContractClassfication1;
 
-                case EnumType.ContractClassfication2:
+                case EnumType.TypeID2:
                     return LogAction.Insert_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageCombox1:
+                case EnumType.ContractManageClassification1:
                     return LogAction.Insert_Contract_Combox;
 
-                case EnumType.ContractManageCombox2:
+                case EnumType.ContractManageClassification2:
                     return LogAction.Insert_Contract_Combox2;
 
-                case EnumType.DutyTable:
+                case EnumType.DutyType:
                     return LogAction.Insert_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -391,13 +415,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.ScheduleStyle:
+                case EnumType.DateStyle:
                     return LogAction.Update_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Update_Setting_ScheduleLevel;
 
-                case EnumType.MyTaskResualt:
+                case EnumType.LinkManDemandResult:
                     return LogAction.Update_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -406,34 +430,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Update_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeType:
+                case EnumType.ServiceNoticeStyle:
                     return LogAction.Update_ServiceManage_Type;
 
-                case EnumType.ServiceManageQuality:
+                case EnumType.ServiceState:
                     return LogAction.Update_ServiceManage_Quality;
 
-                case EnumType.ServiceManageClass1:
+                case EnumType.ActivityProcessClass:
                     return LogAction.Update_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass1:
+                case EnumType.ServiceProcessClass:
                     return LogAction.Update_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Update_ServiceManage_Urgent;
 
-                case EnumType.ServiceManageCombox1:
+                case EnumType.ServiceAdvise:
                     return LogAction.Update_ServiceManage_Combox1;
 
-                case EnumType.ServiceManageCombox2:
+                case EnumType.ServiceRESU:
                     return LogAction.Update_ServiceManage_Combox2;
 
-                case EnumType.ActivityStyle:
+                case EnumType.FeelingStyle:
                     return LogAction.Update_Setting_ActionStyle;
 
-                case EnumType.ActivityClassification1:
+                case EnumType.GeneralContactStyle2:
                     return LogAction.Update_Activity_Classification1;
 
-                case EnumType.ActivityClassification2:
+                case EnumType.GeneralContactStyle1:
                     return LogAction.Update_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -442,28 +466,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Update_FeeClassfication;
 
-                case EnumType.ProvidePriceClassfication:
+                case EnumType.ServiceProvideMoneyClassification:
                     return LogAction.Update_ProvidePrice_Classification;
 
-                case EnumType.ProvidePriceCombox1:
+                case EnumType.ServiceProvideMoneyClassify_STAT1:
                     return LogAction.Update_ProvidePrice_Combox;
 
-                case EnumType.ProvidePriceCombox2:
+                case EnumType.ServiceProvideMoneyClassify_STAT2:
                     return LogAction.Update_ProvidePrice_Combox2;
 
-                case EnumType.ContractClassfication1:
+                case EnumType.TypeID1:
                     return LogAction.Update_Setting_ContractClassfication1;
 
-                case EnumType.ContractClassfication2:
+                case EnumType.TypeID2:
                     return LogAction.Update_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageCombox1:
+                case EnumType.ContractManageClassification1:
                     return LogAction.Update_Contract_Combox;
 
-                case EnumType.ContractManageCombox2:
+                case EnumType.ContractManageClassification2:
                     return LogAction.Update_Contract_Combox2;
 
-                case EnumType.DutyTable:
+                case EnumType.DutyType:
                     return LogAction.Update_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -480,13 +504,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.ScheduleStyle:
+                case EnumType.DateStyle:
                     return LogAction.Delete_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Delete_Setting_ScheduleLevel;
 
-                case EnumType.MyTaskResualt:
+                case EnumType.LinkManDemandResult:
                     return LogAction.Delete_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -495,34 +519,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Delete_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeType:
+                case EnumType.ServiceNoticeStyle:
                     return LogAction.Delete_ServiceManage_Type;
 
-                case EnumType.ServiceManageQuality:
+                case EnumType.ServiceState:
                     return LogAction.Delete_ServiceManage_Quality;
 
-                case EnumType.ServiceManageClass1:
+                case EnumType.ActivityProcessClass:
                     return LogAction.Delete_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass1:
+                case EnumType.ServiceProcessClass:
                     return LogAction.Delete_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Delete_ServiceManage_Urgent;
 
-                case EnumType.ServiceManageCombox1:
+                case EnumType.ServiceAdvise:
                     return LogAction.Delete_ServiceManage_Combox1;
 
-                case EnumType.ServiceManageCombox2:
+                case EnumType.ServiceRESU:
                     return LogAction.Delete_ServiceManage_Combox2;
 
-                case EnumType.ActivityStyle:
+                case EnumType.FeelingStyle:
                     return LogAction.Delete_Setting_ActionStyle;
 
-                case EnumType.ActivityClassification1:
+                case EnumType.GeneralContactStyle2:
                     return LogAction.Delete_Activity_Classification1;
 
-                case EnumType.ActivityClassification2:
+                case EnumType.GeneralContactStyle1:
                     return LogAction.Delete_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -531,28 +555,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Delete_FeeClassfication;
 
-                case EnumType.ProvidePriceClassfication:
+                case EnumType.ServiceProvideMoneyClassification:
                     return LogAction.Delete_ProvidePrice_Classification;
 
-                case EnumType.ProvidePriceCombox1:
+                case EnumType.ServiceProvideMoneyClassify_STAT1:
                     return LogAction.Delete_ProvidePrice_Combox;
 
-                case EnumType.ProvidePriceCombox2:
+                case EnumType.ServiceProvideMoneyClassify_STAT2:
                     return LogAction.Delete_ProvidePrice_Combox2;
 
-                case EnumType.ContractClassfication1:
+                case EnumType.TypeID1:
                     return LogAction.Delete_Setting_ContractClassfication1;
 
-                case EnumType.ContractClassfication2:
+                case EnumType.TypeID2:
                     return LogAction.Delete_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageCombox1:
+                case EnumType.ContractManageClassification1:
                     return LogAction.Delete_Contract_Combox;
 
-                case EnumType.ContractManageCombox2:
+                case EnumType.ContractManageClassification2:
                     return LogAction.Delete_Contract_Combox2;
 
-                case EnumType.DutyTable:
+                case EnumType.DutyType:
                     return LogAction.Delete_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -569,13 +593,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.ScheduleStyle:
+                case EnumType.DateStyle:
                     return LogAction.Sort_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Sort_Setting_ScheduleLevel;
 
-                case EnumType.MyTaskResualt:
+                case EnumType.LinkManDemandResult:
                     return LogAction.Sort_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -584,34 +608,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Sort_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeType:
+                case EnumType.ServiceNoticeStyle:
                     return LogAction.Sort_ServiceManage_Type;
 
-                case EnumType.ServiceManageQuality:
+                case EnumType.ServiceState:
                     return LogAction.Sort_ServiceManage_Quality;
 
-                case EnumType.ServiceManageClass1:
+                case EnumType.ActivityProcessClass:
                     return LogAction.Sort_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass1:
+                case EnumType.ServiceProcessClass:
                     return LogAction.Sort_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Sort_ServiceManage_Urgent;
 
-                case EnumType.ServiceManageCombox1:
+                case EnumType.ServiceAdvise:
                     return LogAction.Sort_ServiceManage_Combox1;
 
-                case EnumType.ServiceManageCombox2:
+                case EnumType.ServiceRESU:
                     return LogAction.Sort_ServiceManage_Combox2;
 
-                case EnumType.ActivityStyle:
+                case EnumType.FeelingStyle:
                     return LogAction.Sort_Setting_ActionStyle;
 
-                case EnumType.ActivityClassification1:
+                case EnumType.GeneralContactStyle2:
                     return LogAction.Sort_Activity_Classification1;
 
-                case EnumType.ActivityClassification2:
+                case EnumType.GeneralContactStyle1:
                     return LogAction.Sort_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -620,28 +644,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Sort_FeeClassfication;
 
-                case EnumType.ProvidePriceClassfication:
+                case EnumType.ServiceProvideMoneyClassification:
                     return LogAction.Sort_ProvidePrice_Classification;
 
-                case EnumType.ProvidePriceCombox1:
+                case EnumType.ServiceProvideMoneyClassify_STAT1:
                     return LogAction.Sort_ProvidePrice_Combox;
 
-                case EnumType.ProvidePriceCombox2:
+                case EnumType.ServiceProvideMoneyClassify_STAT2:
                     return LogAction.Sort_ProvidePrice_Combox2;
 
-                case EnumType.ContractClassfication1:
+                case EnumType.TypeID1:
                     return LogAction.Sort_Setting_ContractClassfication1;
 
-                case EnumType.ContractClassfication2:
+                case EnumType.TypeID2:
                     return LogAction.Sort_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageCombox1:
+                case EnumType.ContractManageClassification1:
                     return LogAction.Sort_Contract_Combox;
 
-                case EnumType.ContractManageCombox2:
+                case EnumType.ContractManageClassification2:
                     return LogAction.Sort_Contract_Combox2;
 
-                case EnumType.DutyTable:
+                case EnumType.DutyType:
                     return LogAction.Sort_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -669,9 +693,9 @@ namespace ZalvoLio.PubBusiness.Dict
             {
                 // NotSet gets its own message so a manager never given a type is told apart from
                 // an unknown type.
-                case EnumType.NotSet:
+                case EnumType.None:
                     throw new BusinessException(UILang.Base.ENUMTYPE_NOTSET);
-                 case EnumType.ActivityClassification2:
+                 case EnumType.GeneralContactStyle1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -682,7 +706,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ActivityClassification1:
+                case EnumType.GeneralContactStyle2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -693,7 +717,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ActivityStyle:
+                case EnumType.FeelingStyle:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "TypeID",
@@ -728,7 +752,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.MyTaskResualt:
+                case EnumType.LinkManDemandResult:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -740,7 +764,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         UserParamFieldNames = new List<string> { "IsOutPut", "Color" }
                     };
                     break;
-                case EnumType.KpiTemplete:
+                case EnumType.KPIModelStyle:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -751,7 +775,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ScheduleStyle:
+                case EnumType.DateStyle:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -762,7 +786,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.LinkManClassification2:
+                case EnumType.LinkManStyle:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -773,11 +797,11 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.Email:
-                case EnumType.Short_Message:
+                case EnumType.TemplateType_Email:
+                case EnumType.TemplateType_SMS:
                 case EnumType.Fax:
                 case EnumType.FormLetter:
-                case EnumType.Letter:
+                case EnumType.TemplateType_Letter:
                 case EnumType.Signet:
                 case EnumType.Other:
                     info = new DynamicEnumDatabaseInfo
@@ -803,7 +827,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder ASC",
                     };
                     break;
-                case EnumType.ContractClassfication2:
+                case EnumType.TypeID2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -814,7 +838,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ContractClassfication1:
+                case EnumType.TypeID1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -854,7 +878,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         RemoveRelationAction = removerelationaction
                     };
                     break;
-                case EnumType.DutyTable:
+                case EnumType.DutyType:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "TypeID",
@@ -902,7 +926,7 @@ namespace ZalvoLio.PubBusiness.Dict
                                     "update CRM_FeeStyle set TypeID='00001'+dbo.PadLeft(@autoID,'0',5) where ID=@autoID;",
                     };
                     break;
-                case EnumType.ProvidePriceClassfication:
+                case EnumType.ServiceProvideMoneyClassification:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -913,7 +937,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.CommodityClassification2:
+                case EnumType.Classification2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -924,7 +948,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.CommodityClassification3:
+                case EnumType.Classification3:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -935,7 +959,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.CommodityClassification1:
+                case EnumType.Classification1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -967,7 +991,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderIndexField = "SortOrder",
                         IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_SystemTemplet",
-                        AnnexQueryFilter = string.Format(" CobjectType='{0}'", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Service_Manage)),
+                        AnnexQueryFilter = string.Format(" CobjectType='{0}'", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.ServiceManage)),
                         OrderByString = "Order By SortOrder Asc,TempletID Desc"
                     };
                     break;
@@ -994,7 +1018,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ServiceProcessClass1:
+                case EnumType.ServiceProcessClass:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1005,7 +1029,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ServiceManageClass1:
+                case EnumType.ActivityProcessClass:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1017,7 +1041,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         UserParamFieldNames = new List<string> { "Color", "IsAutoFinish" }
                     };
                     break;
-                case EnumType.ServiceNoticeType:
+                case EnumType.ServiceNoticeStyle:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1050,7 +1074,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc",
                     };
                     break;
-                case EnumType.CustomHtml:
+                case EnumType.FormDesignClassify:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1062,7 +1086,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         AnnexQueryFilter = "Flag=1 and Coobject='Form'"
                     };
                     break;
-                case EnumType.Pub_MessageGroupMain:
+                case EnumType.MessageGroup:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1074,7 +1098,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         AnnexQueryFilter = "CreatorTyepID='" + EscapeSqlValue(CurrentTypeID) + "'"
                     };
                     break;
-                case EnumType.ServiceManageQuality:
+                case EnumType.ServiceState:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1085,7 +1109,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC",
                     };
                     break;
-                case EnumType.ServiceManageCombox1:
+                case EnumType.ServiceAdvise:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1096,7 +1120,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC",
                     };
                     break;
-                case EnumType.ServiceManageCombox2:
+                case EnumType.ServiceRESU:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1129,7 +1153,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ProvidePriceCombox1:
+                case EnumType.ServiceProvideMoneyClassify_STAT1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1140,7 +1164,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ProvidePriceCombox2:
+                case EnumType.ServiceProvideMoneyClassify_STAT2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1151,7 +1175,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ContractManageCombox1:
+                case EnumType.ContractManageClassification1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1162,7 +1186,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ContractManageCombox2:
+                case EnumType.ContractManageClassification2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1197,14 +1221,14 @@ namespace ZalvoLio.PubBusiness.Dict
                         UserParamFieldNames = new List<string> { "Color" }
                     };
                     break;
-                case EnumType.CustomType_0:
+                case EnumType.CustomType:
                     // Types given by a string that does not parse into EnumType land here; the raw
                     // string saved by ChangeEnumType picks the table through
                     // onCustomTypeDbInfoHandler, and a null from that handler ends in
                     // ENUMTYPE_UNKNOW below.
                     info = onCustomTypeDbInfoHandler(_enumType_str);
                     break;
-                case EnumType.WorkAttendanceLeaveType:
+                case EnumType.AttendLeaveType:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1215,7 +1239,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.InterunitProduct1:
+                case EnumType.InterunitProductComBox1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1226,7 +1250,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.InterunitProduct2:
+                case EnumType.InterunitProductComBox2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",

@@ -1020,6 +1020,9 @@ namespace ZalvoLio.Model
         CustomerCare,
         SaleOpp,
         DealUpdateLog,
+        Setting_Schedule,
+        Setting_System,
+        BaseProductKnowledge,
     }
 
     public enum CrmMsgReceiveMethod

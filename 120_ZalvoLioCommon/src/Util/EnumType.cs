@@ -369,5 +369,13 @@ namespace ZalvoLio.Common.Util
         ExpenseType = 122,
         Region = 123,
         // 员工类型：110 的EnumManager与122 的控件用此名，CRMGetEnum用EmployStyle，同是表CRM_EmployeeStyle
+        // 以下名称供 110 的EnumManager使用（模板类型与系统模板）
+        Fax,
+        FormLetter,
+        Signet,
+        Other,
+        SystemTemplet_Customer,
+        SystemTemplet_Contract,
+        SystemTemplet_Employee,
     }
 }
