@@ -84,7 +84,7 @@ namespace ZalvoLio.Web
                     operateType = RightModuleOpType.IssueCreate;
                     viewType = RightModuleViewType.IssueView;
                     break;
-                case CrmBizObjectType.CONTRACT:
+                case CrmBizObjectType.Contract:
                     operateType = RightModuleOpType.ContractCreate;
                     viewType = RightModuleViewType.ContractView;
                     break;

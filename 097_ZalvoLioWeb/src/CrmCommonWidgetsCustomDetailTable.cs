@@ -38,7 +38,7 @@ namespace ZalvoLio.Web
                     // and delete column is only added when canEdit is true. The click handler
                     // matches on a class name suffixed with the table variable, so several tables
                     // on one page do not act on each other's rows.
-                    CrmCommonWidgets.AppendScriptToCache(page, string.Format(@"
+                    ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(page, string.Format(@"
                 <script type=""text/javascript"">
                     var {0} = new crm.widgets.DataView({{
                         tableKeyName: 'ID', asyncLoad: true, usePager: false,
@@ -102,7 +102,7 @@ namespace ZalvoLio.Web
             }
             // This emits a single global function. It returns OK false with no data when any table
             // fails validation, and otherwise returns every table's edit XML.
-            CrmCommonWidgets.AppendScriptToCache(page, string.Format(@"
+            ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(page, string.Format(@"
                 <script type=""text/javascript"">
                     function GetAllDetailTableEditXmlData(){{
                         if({0})
@@ -138,7 +138,7 @@ namespace ZalvoLio.Web
                         continue;
                     }
 
-                    CrmCommonWidgets.AppendScriptToCache(page, string.Format(@"
+                    ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(page, string.Format(@"
                 <script type=""text/javascript"">
                     var {0} = new crm.widgets.DataView({{
                         tableKeyName: 'ID', asyncLoad: true, usePager: false,showSelectColumn: false,selectMode:'s', showFooter: false,tablePrefix:{7},

@@ -29,7 +29,7 @@ namespace ZalvoLio.Web
 
             // The handler is queued on the page's script cache rather than inlined, so it runs
             // wherever the page emits that cache.
-            CrmCommonWidgets.AppendScriptToCache(page, script);
+            ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(page, script);
 
             return strCreator;
         }

@@ -27,7 +27,7 @@ namespace ZalvoLio.Web
 		    // script identifier. Functions such as updateGVFooter, GridAlgorithm and
 		    // GetProductList are global, so two grids on one page would overwrite each other's
 		    // functions.
-		    CrmCommonWidgets.AppendScriptToCache(page,
+		    ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(page,
 			       string.Format(@"
                 <script type=""text/javascript"">
                     var editableMode = crm.widgets.DataView.EditableMode;
@@ -237,7 +237,7 @@ namespace ZalvoLio.Web
                 // Each object type has its own tag-name prefix, and only tags with that prefix
                 // produce columns. The per-field column definitions are otherwise alike across
                 // types.
-                if (obj == CrmBizObjectType.SALESTASK)
+                if (obj == CrmBizObjectType.SalesTask)
                 {
                     foreach (ConstDefineCustomSettingInfo item in lst)
                     {
@@ -358,7 +358,7 @@ namespace ZalvoLio.Web
                         }
                     }//foreach
                 }
-                else if (obj == CrmBizObjectType.PRICE)
+                else if (obj == CrmBizObjectType.Price)
                 {
                     foreach (ConstDefineCustomSettingInfo item in lst)
                     {
@@ -585,7 +585,7 @@ namespace ZalvoLio.Web
                         }
                     }//foreach
                 }
-                else if (obj == CrmBizObjectType.CONTRACT)
+                else if (obj == CrmBizObjectType.Contract)
                 {
                     // Same as the service branch, but matched on the Contract tag prefix.
                     foreach (ConstDefineCustomSettingInfo item in lst)
@@ -697,7 +697,7 @@ namespace ZalvoLio.Web
                         }
                     }//foreach
                 }
-                else if (obj == CrmBizObjectType.SALESREGISTER)
+                else if (obj == CrmBizObjectType.SalesRegister)
                 {
                     // This type differs from the others in one way: DiscountTotal is editable here
                     // and triggers the backwards discount-rate calculation in GridAlgorithm.

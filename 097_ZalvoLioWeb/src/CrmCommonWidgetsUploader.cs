@@ -5,7 +5,6 @@ using ZalvoLio.Common.UIControls;
 using ZalvoLio.Model;
 using System.Collections.Generic;
 using System.Web.Mvc;
-using ZalvoLio.PubBusiness.Configuration.SystemConfig;
 using ZalvoLio.Common.Web;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.Common.Util;
@@ -27,7 +26,7 @@ namespace ZalvoLio.Web
         public static string RenderAnnexListAndButton(WebViewPage page, List<AnnexInfo> lst,
             string uploadDlgTitle = "", bool allowEditList = true, bool isCopyAnnex = false)
         {
-            CrmCommonWidgets.AppendStyleToCache(
+            ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendStyleToCache(
                 page,
                 @"
                 #annex-table{ width:100%; border-collapse:collapse; table-layout:fixed; }
@@ -39,7 +38,7 @@ namespace ZalvoLio.Web
                 
             ");
             AnnexConfigInfo sysInfo = SystemConfigManager.Create<AnnexConfigInfo>();
-            CrmCommonWidgets.AppendScriptToCache(
+            ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(
                page,
                @"
                 $(document.body).click(function(e){
@@ -139,7 +138,7 @@ namespace ZalvoLio.Web
         /// <returns></returns>
         public static string RenderAnnexListAndButton(WebViewPage page, string id, List<AnnexInfo> lst, string uploadDlgTitle = "", bool allowEditList = true, bool isCopyAnnex = false, string annexClass = "")
         {
-            CrmCommonWidgets.AppendStyleToCache(
+            ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendStyleToCache(
                page,
                 @"
                 .annex-title
@@ -161,7 +160,7 @@ namespace ZalvoLio.Web
             ");
             AnnexConfigInfo sysInfo = SystemConfigManager.Create<AnnexConfigInfo>();
 
-            CrmCommonWidgets.AppendScriptToCache(
+            ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(
                 page,
            string.Format(@"
                 <script type=""text/javascript"">

@@ -119,6 +119,22 @@ namespace ZalvoLio.Model
         ChartRoleTemplet = 118,
         ProductType = 119,
         WfType = 120,
+        CommonTree,
+        CoInterunitClassTree,
+        InterunitClass,
+        TaskCategory,
+        AgentCategory,
+        ProductCategory,
+        Area,
+        Industry,
+        CustomerCategory,
+        CustomerPoolCategory,
+        ContactsCategory,
+        LeadsCategory,
+        OpportunityCategory,
+        ContractCategory,
+        InvoiceCategory,
+        客户,
     }
 
 	public enum UserExperienceFunType

@@ -371,6 +371,7 @@ namespace ZalvoLio.Model
         Refuse = 1,
         Checking = 2,
         Cancel = 3,
+        CheckContinue,
     }
 
     public enum CheckMethodType
@@ -598,6 +599,34 @@ namespace ZalvoLio.Model
         marketingactivity = 119,
         announcements = 120,
         schedule = 121,
+        Product,
+        ProductPublic,
+        Competitor,
+        CompetitorPublic,
+        Contact,
+        ContactPublic,
+        Customer,
+        CustomerPublic,
+        Record,
+        Marketing,
+        CaseGroup,
+        CasePublicGroup,
+        CrmReport,
+        SaleReport,
+        产品组,
+        自定义产品组,
+        插入往来单位条件,
+        营销组,
+        自定义活动组,
+        活动组,
+        插入联系人条件,
+        联系人组,
+        往来单位组,
+        插入产品条件,
+        跟单组,
+        插入职员条件,
+        插入服务条件,
+        任务组,
     }
 
     public enum ContentTemplateType
@@ -1023,6 +1052,69 @@ namespace ZalvoLio.Model
         Setting_Schedule,
         Setting_System,
         BaseProductKnowledge,
+        Odocument,
+        Odsenddispatch,
+        OdAgreeInfo,
+        OdReceiveDispatch,
+        OdReceiveRegister,
+        PurchaseOrder,
+        WmInStockOrder,
+        WmOutStockOrder,
+        WmMoveStockOrder,
+        WmsStock,
+        WmOutCheapseOrder,
+        CustomerTrace,
+        Solution,
+        Issue,
+        OrderContract,
+        OfferCorrival,
+        OfferDemand,
+        SalesTaskSWOTAnalyze,
+        SalesTaskDemand,
+        User,
+        EnumType,
+        办公用品入库单,
+        办公用品出库单,
+        用车单,
+        车辆维修记录,
+        CoInterunit,
+        CoProduct,
+        Fimexpense,
+        ContractSale,
+        CustomerSchedule,
+        流程实例操作,
+        文档,
+        项目,
+        客户,
+        订单,
+        线索,
+        采购单,
+        供应商,
+        联系人,
+        支出单,
+        合同,
+        机会,
+        发票,
+        BusinessFollowUp,
+        SysReservation,
+        Customer_Record,
+        InterunitNotices,
+        Bulletins,
+        WorkLog,
+        Commodity32,
+        JobRequest,
+        Receivables,
+        ServiceTask,
+        Expert,
+        EmailBox,
+        AboutUs,
+        AchievementAssignment,
+        EntityConf,
+        History,
+        CoLinkMan,
+        Approval,
+        INTERUNITEMPLOYEE,
+        ContactInfo,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1182,6 +1274,7 @@ namespace ZalvoLio.Model
         product = 18,
         supplierProduct = 19,
         RepositoryInfo = 20,
+        EmailTemplate,
     }
 
     public enum FeeInputFormat
@@ -1274,6 +1367,7 @@ namespace ZalvoLio.Model
         CoTableField = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         EditField = 2,
+        Reservation,
     }
 
     public enum FieldTemplateUsedType
@@ -1300,6 +1394,8 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        List,
+        GridView,
     }
 
     public enum FieldValueFlag
@@ -1329,6 +1425,11 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Read = 5,
         // 以下名称供 107 的流程协同人使用：审核人即审核，签收人即签收
+        Co,
+        会签,
+        签报,
+        Signatary,
+        Assistor,
     }
 
     /// <summary>
@@ -1353,6 +1454,7 @@ namespace ZalvoLio.Model
         Veto = -1,
         TimeOutStop = -2,
         Stop = -3,
+        Uncompleted,
     }
 
     public enum FlowType
@@ -1410,6 +1512,22 @@ namespace ZalvoLio.Model
         UpdateCoObjectActivity = 26,
         UpdateCoObjectFee = 27,
         UpdateCoObjectApproval = 28,
+        UserForm,
+        AccountForm,
+        LeadForm,
+        ActionForm,
+        ContactForm,
+        OpportunityForm,
+        Flow,
+        Object,
+        NormalData,
+        Recontact,
+        CoInterunit,
+        Header,
+        Page,
+        Leave,
+        CoFlow,
+        TopicReply,
     }
 
     [Flags]
@@ -1586,6 +1704,37 @@ namespace ZalvoLio.Model
         PageBreak,
         SalesManDepartment,
         TextArea,
+        TEXT,
+        TEXT_EX,
+        TEXT_INFO,
+        INPUT,
+        RADIOBOX,
+        SELECT,
+        CHECKBOX,
+        NUMBER,
+        MONEY,
+        IMAGE,
+        DATETIME,
+        OBJECT_CUSTOMER,
+        OBJECT,
+        OBJECT_SUPPLIER,
+        OBJECT_LINKMAN,
+        OBJECT_PROJECT,
+        OBJECT_SALEOPPORTUNITY,
+        OBJECT_BID,
+        OBJECT_MEETING,
+        OBJECT_BILLING,
+        OBJECT_CONTRACT,
+        OBJECT_COMPETITOR,
+        OBJECT_BALANCE,
+        OBJECT_BIDMESSAGE,
+        OBJECT_BIDOPENRESULT,
+        OBJECT_COMPETFORMATION,
+        CommonForm,
+        不可见,
+        员工,
+        树_复选,
+        树_单选,
     }
 
     public enum FormFieldType
@@ -1645,6 +1794,26 @@ namespace ZalvoLio.Model
         导出表单 = 56,
         报销表单 = 57,
         TextComboBox = 58,
+        Price,
+        InterUnit,
+        Form,
+        Contract,
+        报价,
+        客户信息,
+        其他,
+        服务,
+        合同,
+        PriceDetail,
+        InterunitDetail,
+        UserDefined,
+        Call,
+        ServiceDetail,
+        ContractDetail,
+        Reservation,
+        Product,
+        Case,
+        Customer,
+        Contact,
     }
 
     public enum FormType
@@ -1657,6 +1826,7 @@ namespace ZalvoLio.Model
         History = 4,
         // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
         InstallmentDate = 5,
+        FieldArrayByRows,
     }
 
     /// <summary>

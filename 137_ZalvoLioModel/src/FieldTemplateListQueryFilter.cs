@@ -16,5 +16,10 @@ namespace ZalvoLio.Model
         public int? TemplateId { get; set; }
 
         public FieldTemplateUsedType TemplateUsedType { get; set; }
+
+        /// <summary>
+        /// 字段键类型
+        /// </summary>
+        public FieldTemplateKeyType FieldTemplateKeyType { get; set; }
     }
 }

@@ -44,6 +44,15 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        UFida_U8V3,
+        UFida_A8,
+        UFida_MESV60,
+        KIS_GM8,
+        K3V11,
+        JDEv812,
+        MScale,
+        RENMETRA,
+        NS,
     }
 
     /// <summary>
@@ -418,6 +427,69 @@ namespace ZalvoLio.Model
         Note = 56,
         GatherContract = 57,
         PaymentContract = 58,
+        QuoteCreateManage,
+        OrderCreateManage,
+        InterunitCreate,
+        Odocument,
+        OdsendDispatch,
+        OdAgreeInfo,
+        OdReceiveDispatch,
+        WmStockOrderCreate,
+        WmsStockCreate,
+        WmOutCheapseOrderCreate,
+        FeeCeateOpType,
+        ProductDistributeCreate,
+        ActivityCreate,
+        CustomerTransaction,
+        SolutionCreate,
+        ServiceCreate,
+        IssueCreate,
+        ContractCreate,
+        OrderContractCreate,
+        SalesInstanceCreate,
+        SalesRegister,
+        CarAnnualReview,
+        Car,
+        List,
+        InterunitOperation,
+        ProductOperation,
+        SalesTask,
+        MyTask,
+        InterunitManage,
+        SaleActivity,
+        SaleService,
+        IndustryExpert,
+        SaleFee,
+        Contract,
+        打印,
+        操作文档关联,
+        操作项目关联,
+        操作客户关联,
+        操作订单关联,
+        操作线索关联,
+        操作采购单关联,
+        操作供应商关联,
+        操作联系人关联,
+        操作支出单关联,
+        操作产品关联,
+        操作合同关联,
+        操作机会关联,
+        编辑流程实例关联,
+        PriceLookInfo,
+        AddRecord,
+        LookInfo,
+        Read,
+        Create,
+        InterunitNotices,
+        CoProduct,
+        Receivables,
+        CoSchedule,
+        CoActivity,
+        Task,
+        Price,
+        Log,
+        View,
+        Edit,
     }
 
     /// <summary>
@@ -595,6 +667,54 @@ namespace ZalvoLio.Model
         WorkTrace = 63,
         XchangeApply = 64,
         CustomerManager,
+        QuoteCreateDetail,
+        OrderCreateDetail,
+        InterunitView,
+        Odocument,
+        OdsendDispatch,
+        OdAgreeInfo,
+        OdReceiveDispatch,
+        WmStockOrder,
+        WmsStock,
+        WmOutCheapseOrder,
+        FeeDetail,
+        ProductDistributeInfo,
+        CustomerTransactionView,
+        SolutionView,
+        ServiceDetail,
+        IssueView,
+        OrderContractView,
+        SalesInstanceView,
+        CoInterunitManageView,
+        ScheduleList,
+        查看文档关联,
+        查看项目关联,
+        查看客户关联,
+        查看订单关联,
+        查看线索关联,
+        查看采购单关联,
+        查看供应商关联,
+        查看联系人关联,
+        查看支出单关联,
+        查看产品关联,
+        查看合同关联,
+        查看机会关联,
+        查看流程实例关联,
+        PriceFront,
+        AddRecord,
+        Front,
+        Personal,
+        Private,
+        CrmCoProductView,
+        ReceivablesView,
+        CrmCoScheduleView,
+        CrmCoActivityView,
+        Task,
+        Price,
+        Log,
+        Interunit,
+        Contract,
+        MyPart,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -851,6 +971,13 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness.Email（144）使用（在上面的成员之后编号）
         PublicEmail = 86,
         SMS,
+        MeetRoomManager,
+        PurchaseManager,
+        CarManager,
+        BIZOBJ_PRINT,
+        OaBulletins,
+        OaWorkLog,
+        Mail,
     }
 
     /// <summary>
@@ -1270,6 +1397,7 @@ namespace ZalvoLio.Model
         收货单 = 75,
         bt_加工发料 = 76,
         sr_其他出库 = 77,
+        HH45,
     }
 
     /// <summary>
@@ -1467,6 +1595,11 @@ namespace ZalvoLio.Model
         /// 接收
         /// </summary>
         Receive = 8388608,
+        Write = 16777216,
+        Delete = 33554432,
+        AddCoContract = 67108864,
+        Read = 134217728,
+        View = 268435456,
     }
 
     /// <summary>
@@ -1482,6 +1615,9 @@ namespace ZalvoLio.Model
         NoAccess = 3,
         NoLimit = 4,
         Allow,
+        AllowSpecialRight,
+        Yes,
+        Enable,
     }
 
     /// <summary>
@@ -2398,6 +2534,7 @@ namespace ZalvoLio.Model
         // 以下名称供 118/142 的签收人状态使用：未处理/继续即未签收，签收
         // 以下名称供 117 的单据使用：未签收
         // 以下名称供 139（OA 旧版）的单据使用：未签收
+        SignContinue,
     }
 
     public enum SignInRageType

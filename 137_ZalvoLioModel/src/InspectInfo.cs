@@ -49,5 +49,10 @@ namespace ZalvoLio.Model
         public DateTime? ViewTime { get; set; }
 
         public string Views { get; set; }
+
+        /// <summary>
+        /// 批阅内容长度
+        /// </summary>
+        public int ViewLen { get; set; }
     }
 }

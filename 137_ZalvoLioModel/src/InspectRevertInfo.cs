@@ -23,5 +23,20 @@ namespace ZalvoLio.Model
 
             }
         }
+
+        /// <summary>
+        /// 回复ID
+        /// </summary>
+        public int? ID { get; set; }
+
+        /// <summary>
+        /// 所回复的批阅ID
+        /// </summary>
+        public int? ParentID { get; set; }
+
+        /// <summary>
+        /// 回复内容
+        /// </summary>
+        public string Description { get; set; }
     }
 }

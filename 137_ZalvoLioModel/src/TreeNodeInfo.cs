@@ -92,5 +92,10 @@ namespace ZalvoLio.Model
         /// 分类的审核人范围
         /// </summary>
         public List<TreeRangeInfo> ExamineList { get; set; }
+
+        /// <summary>
+        /// 负责人姓名
+        /// </summary>
+        public string LeaderName { get; set; }
     }
 }

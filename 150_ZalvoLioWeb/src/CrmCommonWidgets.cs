@@ -5,6 +5,7 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Model;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +14,7 @@ using System.Text;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.UI;
+using EnumManager = ZalvoLio.PubBusiness.Dict.EnumManager;
 namespace ZalvoLio.Web
 {
     public static class CrmCommonWidgets
@@ -1322,7 +1324,7 @@ string.Format(@"$('#btnmorecondition').click(function(){{
             }
 
             //枚举数据
-            ListAndTotalCount<EnumItemInfo> enumData = null;
+            ListAndTotalCount<EnumItemInfo<EnumType>> enumData = null;
             try
             {
                 enumData = new EnumManager(enumType).GetList();

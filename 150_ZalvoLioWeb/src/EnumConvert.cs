@@ -5,6 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Web;
+using EnumManager = ZalvoLio.PubBusiness.Dict.EnumManager;
+using ZalvoLio.Common.Model;
+using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.Web
 {
@@ -83,13 +86,13 @@ namespace ZalvoLio.Web
             var items = new string[values.Length];
 
             //获取命名的枚举的显示名称字典
-            var namedEnumDisplayNameDict = Model.EnumNameConvert.GetNamedEnumNameDict(enumType);
+            var namedEnumDisplayNameDict = EnumNameConvert.GetNamedEnumNameDict(enumType);
 
             for (var i = 0; i < values.Length; i++)
             {
                 // Each display name is looked up by parsing the member name back into an enum
                 // value, using the dictionary fetched once before the loop.
-                var dispName = Model.EnumNameConvert.GetNamedEnumItemDisplayName((Enum)Enum.Parse(enumType, names[i]), namedEnumDisplayNameDict);
+                var dispName = EnumNameConvert.GetNamedEnumItemDisplayName((Enum)Enum.Parse(enumType, names[i]), namedEnumDisplayNameDict);
 
                 // The option only picks the key, either the member name or its numeric value, e.g.
                 // "Open":"…" or "1":"…". The value is always the display name.
@@ -155,7 +158,7 @@ namespace ZalvoLio.Web
         {
             List<ListItem> result = new List<ListItem>();
             //获取命名的枚举的显示名称字典
-            var namedEnumDisplayNameDict = Model.EnumNameConvert.GetNamedEnumNameDict(enumType);
+            var namedEnumDisplayNameDict = EnumNameConvert.GetNamedEnumNameDict(enumType);
 
             // Without a display-name dictionary the enum yields an empty list rather than bare
             // member names.
@@ -165,7 +168,7 @@ namespace ZalvoLio.Web
                 var names = Enum.GetNames(enumType);
                 for (var i = 0; i < names.Length; i++)
                 {
-                    var dispName = Model.EnumNameConvert.GetNamedEnumItemDisplayName((Enum)Enum.Parse(enumType, names[i]), namedEnumDisplayNameDict);
+                    var dispName = EnumNameConvert.GetNamedEnumItemDisplayName((Enum)Enum.Parse(enumType, names[i]), namedEnumDisplayNameDict);
                     result.Add(new ListItem()
                         {
                             Text = dispName,

@@ -4,15 +4,9 @@ using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using System.Web.Mvc;
 using DoddleReport;
-using ZalvoLio.DataPermission;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
-using ZalvoLio.Service;
-using ZalvoLio.Frame.BizParameter;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.BLL.WorkFlow;
-using ZalvoLio.Frame.PersonalSetting;
-using ZalvoLio.BLL.OrgStructure;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -4,10 +4,7 @@ using ZalvoLio.BLL;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Model.Report;
-using ZalvoLio.BLL.Report;
 using ZalvoLio.DAL;
-using ZalvoLio.Model.Report.VO;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -264,7 +261,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!string.IsNullOrWhiteSpace(coObjectTypeIds))
                 {
-                    new BasicObjectManagerDAL().InsertCoObjectRelations(CoObjectDirection.BothWay, mainCobjectType, mainObjectId, coObjectType, coObjectTypeIds.Split(','), 0, "");
+                    new BasicObjectManagerDAL().InsertCoObjectRelations(CoObjectDirection.Both, mainCobjectType, mainObjectId, coObjectType, coObjectTypeIds.Split(','), 0, "");
                 }
                 return CrmJson(true);
             }
@@ -285,7 +282,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                new AssociatedObjectManager().DeleteBatchCoObjectRelationById(id, CoObjectDirection.BothWay);
+                new AssociatedObjectManager().DeleteBatchCoObjectRelationById(id, CoObjectDirection.Both);
                 return CrmJson(true);
             }
             catch (Exception e)
@@ -392,7 +389,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                DeleteAnnex(annexIds);
+                DeleteAnnex(annexIds, null);
                 return CrmJson(true);
             }
             catch (Exception e)

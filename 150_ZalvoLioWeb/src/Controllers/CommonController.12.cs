@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using ZalvoLio.V4.Models.Common;
 using ZalvoLio.Model;
 using ZalvoLio.BLL;
 using ZalvoLio.Common.Util;
@@ -76,7 +75,7 @@ namespace ZalvoLio.Web.Controllers
                     frmInfo = frmManage.GetCoFormInfo(coid);
                 }
 
-                ViewBag.FieldType = frmManage.GetForm(frmInfo.FormID).FieldType;
+                ViewBag.FieldType = frmManage.GetForm(frmInfo.FormID.Value).FieldType;
                 ViewBag.FormDataType = FormDataType.UserForm;
                 // Product and any unlisted object type keep FormDataType.UserForm.
                 switch (frmInfo.CoObject)
@@ -177,9 +176,9 @@ namespace ZalvoLio.Web.Controllers
                             // When coinfo.ID is not 0, the values are written as an update of the
                             // existing FormValueID. SetValue's result replaces FormValueID before
                             // the detail rows and the CoForm record use it, so this order matters.
-                            coinfo.FormValueID = frmValueMgr.SetValue(coinfo.FormID, coinfo.CoObjTypeId, fdType,
+                            coinfo.FormValueID = frmValueMgr.SetValue(coinfo.FormID.Value, coinfo.CoObjTypeId, fdType,
                                 fieldObdict, coinfo.ID != 0, coinfo.FormValueID);
-                            frmValueMgr.SetDetailValues(coinfo.FormID, coinfo.FormValueID, coinfo.CoObjTypeId, fdType, detailValueXML);
+                            frmValueMgr.SetDetailValues(coinfo.FormID.Value, coinfo.FormValueID.Value, coinfo.CoObjTypeId, fdType, detailValueXML);
                             frmValueMgr.SaveCoForm(coinfo);
                         }
                 }
@@ -235,7 +234,7 @@ namespace ZalvoLio.Web.Controllers
             StringBuilder sbMettail = new StringBuilder();
             // No chart calls are emitted for a room in the Reparing state, so MeetDetail stays an
             // empty string.
-            if (roomInfo.State != MeetRoomStateType.Reparing)
+            if (roomInfo.State != MeetRoomStateType.NotUse)
             {
                 DateTime now = DateTime.Now;
                 DateTime startTime;

@@ -78,7 +78,7 @@ namespace ZalvoLio.Web.Controllers
 
             CarMaintainBillFilter_ForSign filter = new CarMaintainBillFilter_ForSign();
             filter.CarID = Convert.ToInt32(mainObjectId);
-            filter.MaintainType = CarMaintainType.Audit;
+            filter.MaintainType = CarMaintainType.YearDetection;
             filter.PageIndex = 1;
             filter.PageSize = 10000000;
             try
@@ -115,7 +115,7 @@ namespace ZalvoLio.Web.Controllers
 
             CarMaintainBillFilter_ForSign filter = new CarMaintainBillFilter_ForSign();
             filter.CarID = Convert.ToInt32(mainObjectId);
-            filter.MaintainType = CarMaintainType.Repair;
+            filter.MaintainType = CarMaintainType.Maintain;
             filter.PageIndex = 1;
             filter.PageSize = 10000000;
             try

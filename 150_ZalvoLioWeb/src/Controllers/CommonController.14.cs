@@ -19,6 +19,7 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
+using EnumManager = ZalvoLio.PubBusiness.Dict.EnumManager;
 
 #endregion
 
@@ -40,7 +41,7 @@ namespace ZalvoLio.Web.Controllers
 				if (!string.IsNullOrWhiteSpace(id))
 				{
 					ViewBag.ID = id;
-					var list = new SelectSaleTaskLevelManager().GetSaleTaskLevelList(id);
+					var list = new SelectSaleTaskLevelManager().GetSaleTaskLevelList(id, null);
 					return View(list);
 				}
 				return View();
@@ -248,7 +249,7 @@ namespace ZalvoLio.Web.Controllers
 		/// <returns></returns>
 		[HttpPost]
 		[CrmHandleError]
-		public ActionResult EnumOperation([Bind(Include = "ID,Name,Type")] EnumItemInfo info)
+		public ActionResult EnumOperation([Bind(Include = "ID,Name,Type")] EnumItemInfo<EnumType> info)
 		{
 			try
 			{
@@ -320,7 +321,7 @@ namespace ZalvoLio.Web.Controllers
 					ItemIDList.Add(value);
 				}
 				var enumm = new EnumManager(enumType);
-				enumm.Remove(ItemIDList);
+				enumm.Remove(ItemIDList, null);
 				return CrmJson("OK");
 			}
 			catch (Exception e)

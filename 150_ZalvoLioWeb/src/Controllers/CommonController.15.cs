@@ -37,10 +37,10 @@ namespace ZalvoLio.Web.Controllers
                         setting.ID = Convert.ToInt32(_id);
                         
                         _postformvalue = Request.Form["Flag_" + _id];
-                        // A missing Flag falls back to FormFieldFlagType.NULL, while CanEdit falls
+                        // A missing Flag falls back to FormFieldFlagType.Normal, while CanEdit falls
                         // back to 1 and the show and secrecy switches fall back to 0.
                         setting.Flag = !string.IsNullOrWhiteSpace(_postformvalue) ? 
-                            (FormFieldFlagType)Convert.ToInt32(_postformvalue) : FormFieldFlagType.NULL;
+                            (FormFieldFlagType)Convert.ToInt32(_postformvalue) : FormFieldFlagType.Normal;
 
                         _postformvalue = Request.Form["CanEdit_" + _id];
                         setting.CanEdit = !string.IsNullOrWhiteSpace(_postformvalue) ?
@@ -215,7 +215,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 CheckAndSign.CheckAndSignManager m = new CheckAndSign.CheckAndSignManager(CobjectType, CobjectTypeId);
-                if (checkActionType == CheckActionType.CheckPass)
+                if (checkActionType == CheckActionType.Agree)
                 {
                     //审核通过
                     if (m.CheckPass(CurrentUserInfo.TypeID, remark))
@@ -235,7 +235,7 @@ namespace ZalvoLio.Web.Controllers
                                 conn.Open();
                                 tran = conn.BeginTransaction();
 
-                                checkResource.UpdateCheckState(tran, CobjectTypeId, CheckStateType.已完成);
+                                checkResource.UpdateCheckState(tran, CobjectTypeId, CheckStateType.CheckPass);
                                 checkResource.AllCheckPassedAfter(tran, CobjectTypeId, CurrentUserInfo.TypeID);
 
                                 tran.Commit();
@@ -286,19 +286,19 @@ namespace ZalvoLio.Web.Controllers
                         {
                             // A null transaction is passed here, so this state update runs on its
                             // own and is not tied to the CheckPass that came before it.
-                            checkResource.UpdateCheckState(null, CobjectTypeId, CheckStateType.审批中);
+                            checkResource.UpdateCheckState(null, CobjectTypeId, CheckStateType.Checking);
                             checkResource.CheckAfterSendMsg(CobjectTypeId, checkActionType, remark, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                         }
                     }
                 }
-                else if (checkActionType == CheckActionType.CheckReject)
+                else if (checkActionType == CheckActionType.Refuse)
                 {
                     //审核不通过
                     m.CheckReject(CurrentUserInfo.TypeID, remark);
                     CheckAndSign.IResourceCheck checkResource = this.GetResourceCheckInterface(CobjectType);
                     if (checkResource != null)
                     {
-                        checkResource.UpdateCheckState(null, CobjectTypeId, CheckStateType.已拒绝);
+                        checkResource.UpdateCheckState(null, CobjectTypeId, CheckStateType.CheckFailure);
                         checkResource.CheckAfterSendMsg(CobjectTypeId, checkActionType, remark, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                     }
                 }
@@ -309,7 +309,7 @@ namespace ZalvoLio.Web.Controllers
                     CheckAndSign.IResourceCheck checkResource = this.GetResourceCheckInterface(CobjectType);
                     if (checkResource != null)
                     {
-                        checkResource.UpdateCheckState(null, CobjectTypeId, CheckStateType.审批中);
+                        checkResource.UpdateCheckState(null, CobjectTypeId, CheckStateType.Checking);
                         checkResource.CheckAfterSendMsg(CobjectTypeId, checkActionType, remark, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                     }
                 }
@@ -398,7 +398,7 @@ namespace ZalvoLio.Web.Controllers
                 CrmBaseController.DataTableToJsonTreeOption option = new CrmBaseController.DataTableToJsonTreeOption();
                 // The tree is rooted at the current user's department root, so departments whose
                 // parent is not under that root will not show.
-                option.RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.CommonTree, (int)TreeRootType.DepartmentRoot).RootID;
+                option.RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.CommonTree).RootID;
                 option.ParentFieldName = "ParentID";
                 option.ValueFieldName = "TypeID";
                 option.TextFieldName = "Name";

@@ -76,7 +76,7 @@ namespace ZalvoLio.Web.Controllers
                     // searches on it.
                     filter.Keywords = Server.UrlDecode(filter.Keywords);
                 }
-                PageList<DataTable> result = new ProductManager().GetCoProductList(filter, PageIndex, PageSize, SortStr);
+                var result = new ProductManager().GetCoProductList(filter, PageIndex, PageSize, SortStr);
                 return CrmJson(result);
             }
             catch (Exception ex)
@@ -95,7 +95,7 @@ namespace ZalvoLio.Web.Controllers
                 // on the error page.
                 bool isValid = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.CoInterunit, CurrentUserInfo.TypeID);
                 if (!isValid)
-                    throw new Util.BusinessException(UILang.Base.CRMVersion_DisabledInterunitModule);
+                    throw new BusinessException(UILang.Base.CRMVersion_DisabledInterunitModule);
 
                 var rightManager = new RightManager();
 
@@ -184,7 +184,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     filter.Keywords = Server.UrlDecode(filter.Keywords);
                 }
-                PageList<DataTable> result = new InterunitManager().GetCoInterunitList(filter, PageIndex, PageSize, SortStr);
+                var result = new InterunitManager().GetCoInterunitList(filter, PageIndex, PageSize, SortStr);
                 return CrmJson(result);
             }
             catch (Exception ex)

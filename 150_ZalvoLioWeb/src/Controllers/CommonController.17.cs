@@ -145,7 +145,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // The tree is read with view rights, so the categories shown depend on what the
                 // current user may see.
-                TreeTypeInfo treeTypeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.InterunitClass, (int)LinkViewFieldType.查看);
+                TreeTypeInfo treeTypeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.InterunitClass);
                 DataTable dt = new TreeCommonManagerDAL().SelectList(treeTypeInfo, CurrentUserInfo);
                 // Rows whose ParentID equals the tree's RootID become top-level nodes, and the
                 // first two levels start expanded.

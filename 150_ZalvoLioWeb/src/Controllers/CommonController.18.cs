@@ -76,7 +76,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Rights are bit flags, so only the New bit is tested. For example, New|Edit still
                 // gives true, while Edit alone gives false.
-                ViewBag.AddFee = (right & OperationRightType.New) == OperationRightType.New;//添加货款 权限
+                ViewBag.AddFee = (right & OperationRightType.Add) == OperationRightType.Add;//添加货款 权限
                 ViewBag.CoObjectType = (int)objectA;
                 // Null or blank ids become string.Empty, so the view always gets a string and
                 // never null.
@@ -161,7 +161,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Shows the add-activity entry only when the New bit is present in the activity
                 // right.
-                ViewBag.AddActivity = (rightActivity & OperationRightType.New) == OperationRightType.New;//添加活动权限
+                ViewBag.AddActivity = (rightActivity & OperationRightType.Add) == OperationRightType.Add;//添加活动权限
                 ViewBag.CoObjectType = (int)objectA;
                 ViewBag.CoObjectTypeId = string.IsNullOrWhiteSpace(objectATypeId) ? string.Empty : objectATypeId;
                 ViewBag.IsSingle = isSingle;
@@ -229,7 +229,7 @@ namespace ZalvoLio.Web.Controllers
 
                 OperationRightType right = rightManager.GetOperationRight(RightModuleOpType.SaleService, "");
 
-                ViewBag.AddService = (right & OperationRightType.New) == OperationRightType.New;//添加服务权限
+                ViewBag.AddService = (right & OperationRightType.Add) == OperationRightType.Add;//添加服务权限
                 ViewBag.CoObjectType = (int)objectA;
                 ViewBag.CoObjectTypeId = string.IsNullOrWhiteSpace(objectATypeId) ? string.Empty : objectATypeId;
                 ViewBag.IsSingle = isSingle;
@@ -260,7 +260,7 @@ namespace ZalvoLio.Web.Controllers
                     filter.Key = Server.UrlDecode(filter.Key);
                 }
 
-                ListAndTotalCount<ServiceInfo> result = new ServiceManager().GetCoService(filter, PageIndex, PageSize);
+                ListAndTotalCount<ZalvoLio.Model.ServiceInfo> result = new ServiceManager().GetCoService(filter, PageIndex, PageSize);
 
                 return CrmJson(result);
             }
@@ -299,7 +299,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Same New-bit test as the other pickers. Other bits in the price right do not
                 // affect this flag.
-                ViewBag.AddPrice = (right & OperationRightType.New) == OperationRightType.New;//添加价目表 权限
+                ViewBag.AddPrice = (right & OperationRightType.Add) == OperationRightType.Add;//添加价目表 权限
                 ViewBag.CoObjectType = (int)objectA;
                 ViewBag.CoObjectTypeId = string.IsNullOrWhiteSpace(objectATypeId) ? string.Empty : objectATypeId;
                 ViewBag.IsSingle = isSingle;

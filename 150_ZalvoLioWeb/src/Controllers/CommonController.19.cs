@@ -269,7 +269,7 @@ namespace ZalvoLio.Web.Controllers
                     case CrmBizObjectType.Quote:
                         new PriceManager().CommentAdd(comment);
                         break;
-                    case CrmBizObjectType.Salestask:
+                    case CrmBizObjectType.SalesTask:
                         new SalesTaskManager().SalesTaskCommentAdd(comment);
                         break;
                     case CrmBizObjectType.Task:
@@ -344,7 +344,7 @@ namespace ZalvoLio.Web.Controllers
                     case CrmBizObjectType.CustomerSchedule://活动安排/活动批注
                         list = new ScheduleManager().GetScheduleCommentList(typeID);
                         break;
-                    case CrmBizObjectType.Salestask://销售任务-批注
+                    case CrmBizObjectType.SalesTask://销售任务-批注
                         list = new SalesTaskManager().GetSalesTaskPostileList(typeID);
                         break;
                     case CrmBizObjectType.Task:
@@ -412,7 +412,7 @@ namespace ZalvoLio.Web.Controllers
                     case CrmBizObjectType.CustomerSchedule://活动安排/活动批注
                         new ScheduleManager().RemoveScheduleComment(Int32.Parse(typeID));
                         break;
-                    case CrmBizObjectType.Salestask://销售任务-批注
+                    case CrmBizObjectType.SalesTask://销售任务-批注
                         new SalesTaskManager().SalesTaskPostilRemove(Int32.Parse(typeID));
                         break;
                     case CrmBizObjectType.Task:

@@ -20,8 +20,8 @@ namespace ZalvoLio.Web.Controllers
                 {
                     info.Views = ViewHelper.LocalImageEncode(base.Server.UrlDecode(info.Views));
                 }
-                info.IsView = true;
-                new InspectManager().ExecInspect(InspectOperationType.操作评论, info);
+                info.IsView = true.ToString();
+                new InspectManager().ExecInspect(InspectOperationType.Inspect, info);
                 return base.CrmJson(true);
             }
             catch (Exception exception)
@@ -52,14 +52,14 @@ namespace ZalvoLio.Web.Controllers
                 if (revertid.HasValue)
                 {
                     info = new InspectManager().GetRevert(revertid.Value);
-                    base.ViewBag.OperationType = InspectOperationType.修改回复;
+                    base.ViewBag.OperationType = InspectOperationType.ChangeRevert;
                 }
                 else
                 {
                     info = new InspectRevertInfo {
                         ParentID = inspectid
                     };
-                    base.ViewBag.OperationType = InspectOperationType.添加回复;
+                    base.ViewBag.OperationType = InspectOperationType.AppendRevert;
                 }
                 return base.View(info);
             }
@@ -75,7 +75,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 InspectInfo info = new InspectInfo {
-                    ID = (optype == InspectOperationType.添加回复) ? model.ParentID : model.ID,
+                    ID = (optype == InspectOperationType.AppendRevert) ? model.ParentID : model.ID,
                     Views = ViewHelper.LocalImageEncode(base.Server.UrlDecode(model.Description)),
                     ViewLen = 0
                 };
@@ -133,7 +133,7 @@ namespace ZalvoLio.Web.Controllers
             else
             {
                 RightManager rm = new RightManager();
-                base.ViewBag.hasAddCoRelation = rm.GetViewRight(coObjectViewType) != ViewRightType.无查看权;
+                base.ViewBag.hasAddCoRelation = rm.GetViewRight(coObjectViewType) != ViewRightType.None;
                 if (coObjectOpType == RightModuleOpType.打印)
                 {
                     base.ViewBag.hasAddCoObject = base.ViewBag.hasAddCoRelation;

@@ -9,6 +9,7 @@ using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Model;
 
 #endregion
 
@@ -206,7 +207,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                List<ListItem> groupList = new PersonalGroupManager().GetPersonalGroupList(groupType, CurrentUserInfo.TypeID);
+                var groupList = new PersonalGroupManager().GetPersonalGroupList(groupType, CurrentUserInfo.TypeID);
                 return CrmJson(groupList);
             }
             catch (Exception ex)

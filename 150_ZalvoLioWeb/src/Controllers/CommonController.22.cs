@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Frame.Filters;
 using ZalvoLio.Model;
 using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Util;
@@ -60,7 +59,7 @@ namespace ZalvoLio.Web.Controllers
                 // Title is always searched; author and content are added as flags, e.g. both
                 // checked gives Title | Poster | Content.
                 if (searchAuthor != null && (bool)searchAuthor)
-                    ViewBag.SearchRange |= BbsTopicSearchRange.Poster;
+                    ViewBag.SearchRange |= BbsTopicSearchRange.Author;
                 if (searchContent != null && (bool)searchContent)
                     ViewBag.SearchRange |= BbsTopicSearchRange.Content;
 

@@ -24,7 +24,7 @@ namespace ZalvoLio.Web.Controllers
                 // A missing time range means no time limit.
                 if (filter.SearchTimeRange == null)
                 {
-                    filter.SearchTimeRange = BbsTopicSearchTimeRange.不限制;
+                    filter.SearchTimeRange = BbsTopicSearchTimeRange.All;
                 }
                 ViewBag.SearchTimeRange = filter.SearchTimeRange;
 

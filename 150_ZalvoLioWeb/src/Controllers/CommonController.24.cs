@@ -14,7 +14,7 @@ using ZalvoLio.Frame.Const;
 
 namespace ZalvoLio.Web.Controllers
 {
-    public class CommonController : CrmBaseController
+    public partial class CommonController : CrmBaseController
     {
         /// <summary>
         /// 全文检索管理
@@ -70,7 +70,7 @@ namespace ZalvoLio.Web.Controllers
                 // below is queued only on the first enable; a build already in process or finished
                 // keeps its state and queues nothing.
                 if (firstBuildFullIndexState == FirstBuildFullIndexState.NotBuild)
-                    cfgInfo.FirstBuildFullIndexState = FirstBuildFullIndexState.BuildInProcess;
+                    cfgInfo.FirstBuildFullIndexState = FirstBuildFullIndexState.Building;
                 cfgInfo.FullIndexEnable = true;
                 ConfigUpdater.SaveToDatabase(cfgInfo);
 

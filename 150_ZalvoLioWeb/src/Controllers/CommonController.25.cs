@@ -1,9 +1,7 @@
 using System;
 using System.Web.Mvc;
 using ZalvoLio.BLL;
-using ZalvoLio.BLL.DataDic;
 using ZalvoLio.Model;
-using ZalvoLio.Model.Extension;
 using System.IO;
 
 namespace ZalvoLio.Web.Controllers

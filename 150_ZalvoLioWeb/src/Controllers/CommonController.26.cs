@@ -95,7 +95,7 @@ namespace ZalvoLio.Web.Controllers
                         rightMgr.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.LookInfo, RightModuleViewType.Front, objecttypeid, out right, out CreatedByID);
                         OperationRightType operationRightType = (OperationRightType)right;
 
-                        if ((operationRightType & OperationRightType.SecrecyInf) != OperationRightType.SecrecyInf && CreatedByID != CurrentUserInfo.TypeID)
+                        if ((operationRightType & OperationRightType.SeeSecrecy) != OperationRightType.SeeSecrecy && CreatedByID != CurrentUserInfo.TypeID)
                         {
                             secrefields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.Contract, 1);
                         }
@@ -127,7 +127,7 @@ namespace ZalvoLio.Web.Controllers
                         obj = pdetail;
                         rightMgr.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceLookInfo, RightModuleViewType.PriceFront, objecttypeid, out rightpd, out CreatedByIDpd);
                         OperationRightType operationRightTypepd = (OperationRightType)rightpd;
-                        if ((operationRightTypepd & OperationRightType.SecrecyInf) != OperationRightType.SecrecyInf && CreatedByIDpd != CurrentUserInfo.TypeID)
+                        if ((operationRightTypepd & OperationRightType.SeeSecrecy) != OperationRightType.SeeSecrecy && CreatedByIDpd != CurrentUserInfo.TypeID)
                         {
                             secrefields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.Price, 1);
                         }
@@ -159,7 +159,7 @@ namespace ZalvoLio.Web.Controllers
                         rightMgr.GetSingleRecordRight(CrmBizObjectType.InterUnit, RightModuleOpType.AddRecord, RightModuleViewType.AddRecord, objecttypeid, out iright, out iCreatedByID);
                         OperationRightType ioperationRightType = (OperationRightType)iright;
 
-                        if ((ioperationRightType & OperationRightType.SecrecyInf) != OperationRightType.SecrecyInf && iCreatedByID != CurrentUserInfo.TypeID)
+                        if ((ioperationRightType & OperationRightType.SeeSecrecy) != OperationRightType.SeeSecrecy && iCreatedByID != CurrentUserInfo.TypeID)
                         {
                             secrefields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.InterUnit, (int)interunit.UsetempletID.Value);
                         }

@@ -6,6 +6,7 @@ using ZalvoLio.Model;
 using ZalvoLio.BLL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using EnumManager = ZalvoLio.PubBusiness.Dict.EnumManager;
 
 namespace ZalvoLio.Web.Controllers
 {

@@ -5,22 +5,17 @@ using System.Collections.Generic;
 using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Frame.BaseClass;
 using ZalvoLio.Frame.BehindTask;
-using ProductModules.ManufactureRes.Controllers;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Model.EntityExtend;
 using System.IO;
-using ProductModules.Forums.Controllers;
 using System.Web.UI;
 using ZalvoLio.Common.Resources;
-using InformationSecurity.Controllers;
 using ZalvoLio.Web.Models;
 using ZalvoLio.DAL;
 
 namespace ZalvoLio.Web.Controllers
 {
-    public class CommonController : CrmBaseController
+    public partial class CommonController : CrmBaseController
     {
         /// <summary>
         /// 单据详情打印

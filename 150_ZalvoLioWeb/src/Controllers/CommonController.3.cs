@@ -15,7 +15,6 @@ using System.Data;
 using System.IO.Compression;
 using System.IO;
 using ZalvoLio.Frame.Configuration;
-using ZalvoLio.Web.Tag.Base;
 using ZalvoLio.ProductModules;
 
 
@@ -200,7 +199,7 @@ namespace ZalvoLio.Web.Controllers
                 if (mainObjectType == CrmBizObjectType.InterunitNotices)
                 {
                     var opRight = rightManager.GetOperationRight(RightModuleOpType.InterunitNotices, "");
-                    ViewBag.hasDel = ((opRight & OperationRightType.Del) == OperationRightType.Del);
+                    ViewBag.hasDel = ((opRight & OperationRightType.Delete) == OperationRightType.Delete);
                     ViewBag.hasView = ((opRight & OperationRightType.View) == OperationRightType.View);
                 }
 
@@ -225,7 +224,7 @@ namespace ZalvoLio.Web.Controllers
                 GetCoObjectRight(RightModuleOpType.CoProduct, RightModuleViewType.CrmCoProductView, mainObjectType, mainObjectId);
                 ParameterCheck(mainObjectId);
                 ViewBag.ColumnDict = new TemplateFieldManager().GetFieldNameDicts(
-                    new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Commodity32, TemplateId = 1 },
+                    new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Commodity32, TemplateId = 1 },
                     new List<string>()
                     {
                         "TAG_COMMODITY_NAME",

@@ -3,7 +3,6 @@ using ZalvoLio.DAL;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
-using ZalvoLio.Web.Util;
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -12,7 +11,6 @@ using System.Data.SqlClient;
 using System.Web.Mvc;
 using System.Transactions;
 using ZalvoLio.Common.Resources;
-using ZalvoLio.Model.Etm;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -149,7 +147,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Only these three fields of quotation template 1 are looked up for the column
                 // header dictionary; the keys must match the template's field names exactly.
-                ViewBag.ColumnDict = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateListQueryFilter()
+                ViewBag.ColumnDict = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.Quotation,
                     TemplateId = 1
@@ -201,7 +199,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // Header names for the three partner-unit columns the view shows, taken from
                 // template 1.
-                ViewBag.ColumnDict = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateListQueryFilter()
+                ViewBag.ColumnDict = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.CoInterunit,
                     TemplateId = 1
@@ -243,7 +241,7 @@ namespace ZalvoLio.Web.Controllers
                 // it back from there; moving the assignment after the call would pass null.
                 ViewBag.SalesTaskStyleID = stBLL.GetSalesTaskDetail(mainObjectId).Style;
 
-                return View(GetSalesTaskRecord(stBLL, mainObjectId, ViewBag.SalesTaskStyleID));
+                return View(stBLL.GetSalesTaskRecord(mainObjectId, (string)ViewBag.SalesTaskStyleID));
             }
 
             catch (Exception ex)

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.UI.DataVisualization.Charting;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
 
@@ -117,15 +116,15 @@ namespace ZalvoLio.Web.Controllers
                     {
                         // Each lookup is a linear scan, so the cost is rows × list size. A missing
                         // match leaves the name field unset rather than failing the row.
-                        var departmentPair = ddai.FirstOrDefault(p => p.DtypeId == item.DtypeId);
+                        var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DTypeId);
                         if (departmentPair != null) item.DName = departmentPair.DfullName;
                         var vchTypePair = tvai.FirstOrDefault(p => p.Vchtype == item.BillType);
                         if (vchTypePair != null) item.BillName = vchTypePair.Vname;
 
-                        var btypePair = tbtypeall.FirstOrDefault(p => p.BtypeId == item.Btype);
+                        var btypePair = tbtypeall.FirstOrDefault(p => p.BTypeId == item.Btype);
                         if (btypePair != null) item.BName = btypePair.BfullName;
 
-                        var employeePair = temai.FirstOrDefault(p => p.EtypeId == item.Etype);
+                        var employeePair = temai.FirstOrDefault(p => p.ETypeId == item.Etype);
                         if (employeePair != null) item.Ename = employeePair.EfullName;
                     }
 
@@ -161,18 +160,18 @@ namespace ZalvoLio.Web.Controllers
 
                     foreach (V3DayBook item in dataList)
                     {
-                        var departmentPair = ddai.FirstOrDefault(p => p.DtypeId == item.DtypeId);
+                        var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DTypeId);
                         if (departmentPair != null) item.DName = departmentPair.DfullName;
                         var vchTypePair = tvai.FirstOrDefault(p => p.Vchtype == item.BillType);
                         if (vchTypePair != null) item.BillName = vchTypePair.Vname;
 
-                        var btypePair = tbtypeall.FirstOrDefault(p => p.BtypeId == item.Btype);
+                        var btypePair = tbtypeall.FirstOrDefault(p => p.BTypeId == item.Btype);
                         if (btypePair != null) item.BName = btypePair.BfullName;
 
-                        var employeePair = temai.FirstOrDefault(p => p.EtypeId == item.Etype);
+                        var employeePair = temai.FirstOrDefault(p => p.ETypeId == item.Etype);
                         if (employeePair != null) item.Ename = employeePair.EfullName;
 
-                        var atypePair = aai.FirstOrDefault(p => p.AtypeId == item.Atype);
+                        var atypePair = aai.FirstOrDefault(p => p.ATypeId == item.Atype);
                         if (atypePair != null) item.AtypeName = atypePair.Afullname;
                     }
 
@@ -229,14 +228,14 @@ namespace ZalvoLio.Web.Controllers
 
                         foreach (HHDayBook item in dataList)
                         {
-                            var departmentPair = ddai.FirstOrDefault(p => p.DtypeId == item.DtypeId);
+                            var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DTypeId);
                             if (departmentPair != null) item.DName = departmentPair.DfullName;
                             // HH rows match on Vchtype and EtypeId and fill VName, whereas the A8
                             // and V3 branches use BillType, Etype and BillName.
                             var vchTypePair = tvai.FirstOrDefault(p => p.Vchtype == item.Vchtype);
                             if (vchTypePair != null) item.VName = vchTypePair.Vname;
 
-                            var employeePair = temai.FirstOrDefault(p => p.EtypeId == item.EtypeId);
+                            var employeePair = temai.FirstOrDefault(p => p.ETypeId == item.ETypeId);
                             if (employeePair != null) item.Ename = employeePair.Ename;
                         }
                     }

@@ -203,10 +203,10 @@ namespace ZalvoLio.Web.Controllers
                             {
                                 verOfAccount.VchName = vchType.Vname;
                             }
-                            ZalvoLio.Model.GraspAtype atype = atypeList.FirstOrDefault(p => p.AtypeId == verOfAccount.AtypeId);
+                            ZalvoLio.Model.GraspAtype atype = atypeList.FirstOrDefault(p => p.ATypeId == verOfAccount.AtypeId);
                             if (atype != null)
                             {
-                                verOfAccount.AfullName = atype.Afullname;
+                                verOfAccount.AfullName = atype.AFullName;
                             }
                         }
                     }
@@ -328,11 +328,11 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // Rows with no matching account keep empty AfullName and Ausercode instead of
                     // failing.
-                    ZalvoLio.Model.GraspAtype atype = atypeList.FirstOrDefault(p => p.AtypeId == dgu.AtypeId);
+                    ZalvoLio.Model.GraspAtype atype = atypeList.FirstOrDefault(p => p.ATypeId == dgu.AtypeId);
                     if (atype != null)
                     {
-                        dgu.AfullName = atype.Afullname;
-                        dgu.Ausercode = atype.Ausercode;
+                        dgu.AfullName = atype.AFullName;
+                        dgu.Ausercode = atype.AUserCode;
                     }
                 }
                 ViewBag.DataGridUp = dataGridUp;
@@ -358,14 +358,14 @@ namespace ZalvoLio.Web.Controllers
             {
                 HHDataManager dataMg = new HHDataManager();
                 ViewBag.Info = dataMg.SelectBillInfo(vchcode, Convert.ToInt32(vchtype));
-                List<HHBillReturnedSell> dataGrid = dataMg.SelectBillGridReturnedSell(vchcode, HHBillType.RetSell);
+                List<HHBillReturnedSell> dataGrid = dataMg.SelectBillGridReturnedSell(vchcode, HHBillType.ReturnedSell);
                 List<ZalvoLio.Model.GraspPtype> ptypeList = dataMg.SelectListPtype();
                 foreach (HHBillReturnedSell dg in dataGrid)
                 {
-                    ZalvoLio.Model.GraspPtype ptypeInfo = ptypeList.FirstOrDefault(p => p.PtypeId == dg.PtypeId);
+                    ZalvoLio.Model.GraspPtype ptypeInfo = ptypeList.FirstOrDefault(p => p.PTypeId == dg.PtypeId);
                     if (ptypeInfo != null)
                     {
-                        dg.Pfullname = ptypeInfo.PfullName;
+                        dg.Pfullname = ptypeInfo.PFullName;
                     }
 
                     // Both the numeric flag "1" and an already translated "赠品" are shown as a

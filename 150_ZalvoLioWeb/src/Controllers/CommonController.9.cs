@@ -43,12 +43,12 @@ namespace ZalvoLio.Web.Controllers
                 // Each name stays as SelectBillInfo returned it when no matching id is found in
                 // the lookup list. A missing or deleted warehouse, employee or partner therefore
                 // still renders instead of throwing.
-                var kname = l.FirstOrDefault(p => p.KtypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KfullName; }
-                var ename = l1.FirstOrDefault(p => p.EtypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EfullName; }
-                var bname = l2.FirstOrDefault(p => p.BtypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BfullName; }
+                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
+                if (kname != null) { k.KName = kname.KFullName; }
+                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
+                if (ename != null) { k.EName = ename.EFullName; }
+                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
+                if (bname != null) { k.BName = bname.BFullName; }
 
                 // DName is taken from the query string as is and is not checked against any lookup
                 // list, so the view shows whatever the caller passed, including null.
@@ -80,10 +80,10 @@ namespace ZalvoLio.Web.Controllers
                 var k = gm.SelectBillInfo(billNumberId);
                 var l1 = gm.SelectListEtype();
                 var l2 = gm.SelectListBtype();
-                var ename = l1.FirstOrDefault(p => p.EtypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EfullName; }
-                var bname = l2.FirstOrDefault(p => p.BtypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BfullName; }
+                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
+                if (ename != null) { k.EName = ename.EFullName; }
+                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
+                if (bname != null) { k.BName = bname.BFullName; }
 
                 k.DName = dname;
                 ViewBag.Info = k;
@@ -118,12 +118,12 @@ namespace ZalvoLio.Web.Controllers
                 var l = gm.SelectListKtype();
                 var l1 = gm.SelectListEtype();
                 var l2 = gm.SelectListBtype();
-                var kname = l.FirstOrDefault(p => p.KtypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KfullName; }
-                var ename = l1.FirstOrDefault(p => p.EtypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EfullName; }
-                var bname = l2.FirstOrDefault(p => p.BtypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BfullName; }
+                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
+                if (kname != null) { k.KName = kname.KFullName; }
+                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
+                if (ename != null) { k.EName = ename.EFullName; }
+                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
+                if (bname != null) { k.BName = bname.BFullName; }
 
                 k.DName = dname;
                 ViewBag.Info = k; 
@@ -154,12 +154,12 @@ namespace ZalvoLio.Web.Controllers
                 var l = cm.SelectListKtype();
                 var l1 = cm.SelectListEtype();
                 var l2 = cm.SelectListBtype();
-                var kname = l.FirstOrDefault(p => p.KtypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KfullName; }
-                var ename = l1.FirstOrDefault(p => p.EtypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EfullName; }
-                var bname = l2.FirstOrDefault(p => p.BtypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BfullName; }
+                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
+                if (kname != null) { k.KName = kname.KFullName; }
+                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
+                if (ename != null) { k.EName = ename.EFullName; }
+                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
+                if (bname != null) { k.BName = bname.BFullName; }
 
                 k.DName = dname;
                 ViewBag.Info = k; 
@@ -187,10 +187,10 @@ namespace ZalvoLio.Web.Controllers
                 var l1 = cm.SelectListEtype();
                 var l2 = cm.SelectListBtype();
 
-                var ename = l1.FirstOrDefault(p => p.EtypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EfullName; }
-                var bname = l2.FirstOrDefault(p => p.BtypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BfullName; }
+                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
+                if (ename != null) { k.EName = ename.EFullName; }
+                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
+                if (bname != null) { k.BName = bname.BFullName; }
 
                 k.DName = dname;
                 ViewBag.Info = k;
@@ -221,12 +221,12 @@ namespace ZalvoLio.Web.Controllers
                 var l = cm.SelectListKtype();
                 var l1 = cm.SelectListEtype();
                 var l2 = cm.SelectListBtype();
-                var kname = l.FirstOrDefault(p => p.KtypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KfullName; }
-                var ename = l1.FirstOrDefault(p => p.EtypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EfullName; }
-                var bname = l2.FirstOrDefault(p => p.BtypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BfullName; }
+                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
+                if (kname != null) { k.KName = kname.KFullName; }
+                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
+                if (ename != null) { k.EName = ename.EFullName; }
+                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
+                if (bname != null) { k.BName = bname.BFullName; }
 
                 k.DName = dname;
                 ViewBag.Info = k; 

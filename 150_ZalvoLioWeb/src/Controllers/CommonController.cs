@@ -9,11 +9,11 @@ using System.Text;
 using ZalvoLio.BLL;
 using ZalvoLio.DAL;
 using ZalvoLio.Model;
-using ZalvoLio.Model.Productex;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using Newtonsoft.Json;
+using EnumManager = ZalvoLio.PubBusiness.Dict.EnumManager;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -290,7 +290,7 @@ namespace ZalvoLio.Web.Controllers
                 // required for every resource type.
                 if (ColumnName == null)
                 {
-                    throw new BusinessException(CrmCommonWidgets.NO_SELECT_EXPORTCOLUMN);
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.CrmCommonWidgets.NO_SELECT_EXPORTCOLUMN);
                 }
                 DataExportManagerDAL dal = new DataExportManagerDAL();
                 DataTable dt = null;
@@ -298,7 +298,7 @@ namespace ZalvoLio.Web.Controllers
                 switch (resourceType)
                 {
                     case CrmBizObjectType.INTERUNITEMPLOYEE://单位外联人
-                        queFileDisplayName= CrmCommonWidgets.INTERUNITEMPLOYEE_EXPORT_FILENAME;
+                        queFileDisplayName= ZalvoLio.Common.Resources.UILang.CrmCommonWidgets.INTERUNITEMPLOYEE_EXPORT_FILENAME;
                         // With no contact columns chosen, the overload without contact columns is
                         // used, so the export holds only unit contact fields.
                         if (ContactColumnName == null)
@@ -313,7 +313,7 @@ namespace ZalvoLio.Web.Controllers
                     // Any type other than INTERUNITEMPLOYEE falls through to the employee export.
                     case CrmBizObjectType.EMPLOYEE://员工
                     default:
-                        queFileDisplayName = CrmCommonWidgets.EMPLOYEE_EXPORT_FILENAME;
+                        queFileDisplayName = ZalvoLio.Common.Resources.UILang.CrmCommonWidgets.EMPLOYEE_EXPORT_FILENAME;
                         dt = dal.SelectEmployeeExportData(onlyTargetIds, ColumnName);
                         break;
                 }
@@ -480,7 +480,7 @@ namespace ZalvoLio.Web.Controllers
                 var fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter
                 {
                     TemplateUsedType = FieldTemplateUsedType.GridView,
-                    FieldType = FieldTemplateFieldType.ExtentedAttribute,
+                    FieldType = FieldTemplateFieldType.ExtendField,
                     CobjectType = resourceType,
                     TemplateId = templateId
                 });
