@@ -69,7 +69,7 @@ namespace ZalvoLio.PubBusiness.Dict
                 // A name that is not an EnumType member is kept as a custom type: the enum falls
                 // back to CustomType_0 and the raw text is stored so SelectEnumDatabaseInfo can
                 // still resolve its table.
-                _enumType = EnumType.CustomType;
+                _enumType = EnumType.CustomType_0;
                 _enumType_str = enumType;
             }
         }
@@ -102,7 +102,7 @@ namespace ZalvoLio.PubBusiness.Dict
             switch (o.Type)
             {
                 case EnumType.FeeStyle:
-                case EnumType.FeelingStyle:
+                case EnumType.ActivityStyle:
                     if (o.Params == null)
                         o.Params = new Dictionary<string, string>();
                     // Params.Add throws if the caller already set "ParentID", so callers must not
@@ -235,31 +235,31 @@ namespace ZalvoLio.PubBusiness.Dict
             switch (type)
             {
                 case EnumType.EmployStyle:
-                case EnumType.DutyType:
-                case EnumType.LinkManDemandResult:
-                case EnumType.ServiceProcessClass:
-                case EnumType.FeelingStyle:
-                case EnumType.TypeID1:
+                case EnumType.DutyTable:
+                case EnumType.MyTaskResualt:
+                case EnumType.ServiceProcessClass1:
+                case EnumType.ActivityStyle:
+                case EnumType.ContractClassfication1:
                 case EnumType.FeeStyle:
                 case EnumType.FeeClassification1:
-                case EnumType.GeneralContactStyle2:
-                case EnumType.GeneralContactStyle1:
-                case EnumType.ActivityProcessClass:
+                case EnumType.ActivityClassification1:
+                case EnumType.ActivityClassification2:
+                case EnumType.ServiceManageClass1:
                 case EnumType.SalesTaskClassification1:
-                case EnumType.TypeID2:
-                case EnumType.ServiceProvideMoneyClassification:
-                case EnumType.ServiceNoticeStyle:
-                case EnumType.ServiceState:
-                case EnumType.ServiceAdvise:
-                case EnumType.ServiceRESU:
-                case EnumType.ServiceProvideMoneyClassify_STAT1:
-                case EnumType.ServiceProvideMoneyClassify_STAT2:
-                case EnumType.ContractManageClassification1:
-                case EnumType.ContractManageClassification2:
+                case EnumType.ContractClassfication2:
+                case EnumType.ProvidePriceClassfication:
+                case EnumType.ServiceNoticeType:
+                case EnumType.ServiceManageQuality:
+                case EnumType.ServiceManageCombox1:
+                case EnumType.ServiceManageCombox2:
+                case EnumType.ProvidePriceCombox1:
+                case EnumType.ProvidePriceCombox2:
+                case EnumType.ContractManageCombox1:
+                case EnumType.ContractManageCombox2:
                 case EnumType.ScheduleLevel:
                 case EnumType.ServiceType:
                 case EnumType.ServiceUrgent:
-                case EnumType.DateStyle:
+                case EnumType.ScheduleStyle:
                     return true;
                 default:
                     return false;
@@ -274,39 +274,39 @@ namespace ZalvoLio.PubBusiness.Dict
             switch (type)
             {
                 case EnumType.ScheduleLevel:
-                case EnumType.DateStyle:
+                case EnumType.ScheduleStyle:
                     return CrmBizObjectType.Setting_Schedule;
-                case EnumType.LinkManDemandResult:
+                case EnumType.MyTaskResualt:
                     return CrmBizObjectType.MyTask;
                 case EnumType.SalesTaskClassification1:
                     return CrmBizObjectType.Employee;
-                case EnumType.ServiceProcessClass:
-                case EnumType.ActivityProcessClass:
-                case EnumType.ServiceNoticeStyle:
-                case EnumType.ServiceState:
-                case EnumType.ServiceAdvise:
-                case EnumType.ServiceRESU:
+                case EnumType.ServiceProcessClass1:
+                case EnumType.ServiceManageClass1:
+                case EnumType.ServiceNoticeType:
+                case EnumType.ServiceManageQuality:
+                case EnumType.ServiceManageCombox1:
+                case EnumType.ServiceManageCombox2:
                 case EnumType.ServiceType:
                 case EnumType.ServiceUrgent:
-                    return CrmBizObjectType.ServiceManage;
-                case EnumType.FeelingStyle:
-                case EnumType.GeneralContactStyle2:
-                case EnumType.GeneralContactStyle1:
+                    return CrmBizObjectType.Service_Manage;
+                case EnumType.ActivityStyle:
+                case EnumType.ActivityClassification1:
+                case EnumType.ActivityClassification2:
                     return CrmBizObjectType.Activity;
                 case EnumType.FeeStyle:
                 case EnumType.FeeClassification1:
                     return CrmBizObjectType.FeeManage;
-                case EnumType.ServiceProvideMoneyClassification:
-                case EnumType.ServiceProvideMoneyClassify_STAT1:
-                case EnumType.ServiceProvideMoneyClassify_STAT2:
-                    return CrmBizObjectType.ProvidePrice;
-                case EnumType.TypeID1:
-                case EnumType.TypeID2:
-                case EnumType.ContractManageClassification1:
-                case EnumType.ContractManageClassification2:
+                case EnumType.ProvidePriceClassfication:
+                case EnumType.ProvidePriceCombox1:
+                case EnumType.ProvidePriceCombox2:
+                    return CrmBizObjectType.Provide_Price;
+                case EnumType.ContractClassfication1:
+                case EnumType.ContractClassfication2:
+                case EnumType.ContractManageCombox1:
+                case EnumType.ContractManageCombox2:
                     return CrmBizObjectType.Contract;
                 case EnumType.EmployStyle:
-                case EnumType.DutyType:
+                case EnumType.DutyTable:
                     return CrmBizObjectType.Setting_System;
                 default:
                     // Reached for any type not listed, so adding a type to WriteLog without adding
@@ -323,13 +323,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.DateStyle:
+                case EnumType.ScheduleStyle:
                     return LogAction.Insert_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Insert_Setting_ScheduleLevel;
 
-                case EnumType.LinkManDemandResult:
+                case EnumType.MyTaskResualt:
                     return LogAction.Insert_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -338,34 +338,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Insert_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeStyle:
+                case EnumType.ServiceNoticeType:
                     return LogAction.Insert_ServiceManage_Type;
 
-                case EnumType.ServiceState:
+                case EnumType.ServiceManageQuality:
                     return LogAction.Insert_ServiceManage_Quality;
 
-                case EnumType.ActivityProcessClass:
+                case EnumType.ServiceManageClass1:
                     return LogAction.Insert_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass:
+                case EnumType.ServiceProcessClass1:
                     return LogAction.Insert_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Insert_ServiceManage_Urgent;
 
-                case EnumType.ServiceAdvise:
+                case EnumType.ServiceManageCombox1:
                     return LogAction.Insert_ServiceManage_Combox1;
 
-                case EnumType.ServiceRESU:
+                case EnumType.ServiceManageCombox2:
                     return LogAction.Insert_ServiceManage_Combox2;
 
-                case EnumType.FeelingStyle:
+                case EnumType.ActivityStyle:
                     return LogAction.Insert_Setting_ActionStyle;
 
-                case EnumType.GeneralContactStyle2:
+                case EnumType.ActivityClassification1:
                     return LogAction.Insert_Activity_Classification1;
 
-                case EnumType.GeneralContactStyle1:
+                case EnumType.ActivityClassification2:
                     return LogAction.Insert_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -374,28 +374,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Insert_FeeClassfication;
 
-                case EnumType.ServiceProvideMoneyClassification:
+                case EnumType.ProvidePriceClassfication:
                     return LogAction.Insert_ProvidePrice_Classification;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT1:
+                case EnumType.ProvidePriceCombox1:
                     return LogAction.Insert_ProvidePrice_Combox;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT2:
+                case EnumType.ProvidePriceCombox2:
                     return LogAction.Insert_ProvidePrice_Combox2;
 
-                case EnumType.TypeID1:
+                case EnumType.ContractClassfication1:
                     return LogAction.Insert_Setting_ContractClassfication1;
 
-                case EnumType.TypeID2:
+                case EnumType.ContractClassfication2:
                     return LogAction.Insert_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageClassification1:
+                case EnumType.ContractManageCombox1:
                     return LogAction.Insert_Contract_Combox;
 
-                case EnumType.ContractManageClassification2:
+                case EnumType.ContractManageCombox2:
                     return LogAction.Insert_Contract_Combox2;
 
-                case EnumType.DutyType:
+                case EnumType.DutyTable:
                     return LogAction.Insert_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -415,13 +415,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.DateStyle:
+                case EnumType.ScheduleStyle:
                     return LogAction.Update_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Update_Setting_ScheduleLevel;
 
-                case EnumType.LinkManDemandResult:
+                case EnumType.MyTaskResualt:
                     return LogAction.Update_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -430,34 +430,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Update_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeStyle:
+                case EnumType.ServiceNoticeType:
                     return LogAction.Update_ServiceManage_Type;
 
-                case EnumType.ServiceState:
+                case EnumType.ServiceManageQuality:
                     return LogAction.Update_ServiceManage_Quality;
 
-                case EnumType.ActivityProcessClass:
+                case EnumType.ServiceManageClass1:
                     return LogAction.Update_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass:
+                case EnumType.ServiceProcessClass1:
                     return LogAction.Update_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Update_ServiceManage_Urgent;
 
-                case EnumType.ServiceAdvise:
+                case EnumType.ServiceManageCombox1:
                     return LogAction.Update_ServiceManage_Combox1;
 
-                case EnumType.ServiceRESU:
+                case EnumType.ServiceManageCombox2:
                     return LogAction.Update_ServiceManage_Combox2;
 
-                case EnumType.FeelingStyle:
+                case EnumType.ActivityStyle:
                     return LogAction.Update_Setting_ActionStyle;
 
-                case EnumType.GeneralContactStyle2:
+                case EnumType.ActivityClassification1:
                     return LogAction.Update_Activity_Classification1;
 
-                case EnumType.GeneralContactStyle1:
+                case EnumType.ActivityClassification2:
                     return LogAction.Update_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -466,28 +466,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Update_FeeClassfication;
 
-                case EnumType.ServiceProvideMoneyClassification:
+                case EnumType.ProvidePriceClassfication:
                     return LogAction.Update_ProvidePrice_Classification;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT1:
+                case EnumType.ProvidePriceCombox1:
                     return LogAction.Update_ProvidePrice_Combox;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT2:
+                case EnumType.ProvidePriceCombox2:
                     return LogAction.Update_ProvidePrice_Combox2;
 
-                case EnumType.TypeID1:
+                case EnumType.ContractClassfication1:
                     return LogAction.Update_Setting_ContractClassfication1;
 
-                case EnumType.TypeID2:
+                case EnumType.ContractClassfication2:
                     return LogAction.Update_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageClassification1:
+                case EnumType.ContractManageCombox1:
                     return LogAction.Update_Contract_Combox;
 
-                case EnumType.ContractManageClassification2:
+                case EnumType.ContractManageCombox2:
                     return LogAction.Update_Contract_Combox2;
 
-                case EnumType.DutyType:
+                case EnumType.DutyTable:
                     return LogAction.Update_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -504,13 +504,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.DateStyle:
+                case EnumType.ScheduleStyle:
                     return LogAction.Delete_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Delete_Setting_ScheduleLevel;
 
-                case EnumType.LinkManDemandResult:
+                case EnumType.MyTaskResualt:
                     return LogAction.Delete_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -519,34 +519,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Delete_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeStyle:
+                case EnumType.ServiceNoticeType:
                     return LogAction.Delete_ServiceManage_Type;
 
-                case EnumType.ServiceState:
+                case EnumType.ServiceManageQuality:
                     return LogAction.Delete_ServiceManage_Quality;
 
-                case EnumType.ActivityProcessClass:
+                case EnumType.ServiceManageClass1:
                     return LogAction.Delete_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass:
+                case EnumType.ServiceProcessClass1:
                     return LogAction.Delete_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Delete_ServiceManage_Urgent;
 
-                case EnumType.ServiceAdvise:
+                case EnumType.ServiceManageCombox1:
                     return LogAction.Delete_ServiceManage_Combox1;
 
-                case EnumType.ServiceRESU:
+                case EnumType.ServiceManageCombox2:
                     return LogAction.Delete_ServiceManage_Combox2;
 
-                case EnumType.FeelingStyle:
+                case EnumType.ActivityStyle:
                     return LogAction.Delete_Setting_ActionStyle;
 
-                case EnumType.GeneralContactStyle2:
+                case EnumType.ActivityClassification1:
                     return LogAction.Delete_Activity_Classification1;
 
-                case EnumType.GeneralContactStyle1:
+                case EnumType.ActivityClassification2:
                     return LogAction.Delete_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -555,28 +555,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Delete_FeeClassfication;
 
-                case EnumType.ServiceProvideMoneyClassification:
+                case EnumType.ProvidePriceClassfication:
                     return LogAction.Delete_ProvidePrice_Classification;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT1:
+                case EnumType.ProvidePriceCombox1:
                     return LogAction.Delete_ProvidePrice_Combox;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT2:
+                case EnumType.ProvidePriceCombox2:
                     return LogAction.Delete_ProvidePrice_Combox2;
 
-                case EnumType.TypeID1:
+                case EnumType.ContractClassfication1:
                     return LogAction.Delete_Setting_ContractClassfication1;
 
-                case EnumType.TypeID2:
+                case EnumType.ContractClassfication2:
                     return LogAction.Delete_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageClassification1:
+                case EnumType.ContractManageCombox1:
                     return LogAction.Delete_Contract_Combox;
 
-                case EnumType.ContractManageClassification2:
+                case EnumType.ContractManageCombox2:
                     return LogAction.Delete_Contract_Combox2;
 
-                case EnumType.DutyType:
+                case EnumType.DutyTable:
                     return LogAction.Delete_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -593,13 +593,13 @@ namespace ZalvoLio.PubBusiness.Dict
 
             switch (type)
             {
-                case EnumType.DateStyle:
+                case EnumType.ScheduleStyle:
                     return LogAction.Sort_Setting_ScheduleStyle;
 
                 case EnumType.ScheduleLevel:
                     return LogAction.Sort_Setting_ScheduleLevel;
 
-                case EnumType.LinkManDemandResult:
+                case EnumType.MyTaskResualt:
                     return LogAction.Sort_Setting_MyTaskResualt;
 
                 case EnumType.SalesTaskClassification1:
@@ -608,34 +608,34 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.ServiceType:
                     return LogAction.Sort_ServiceManage_ServiceType;
 
-                case EnumType.ServiceNoticeStyle:
+                case EnumType.ServiceNoticeType:
                     return LogAction.Sort_ServiceManage_Type;
 
-                case EnumType.ServiceState:
+                case EnumType.ServiceManageQuality:
                     return LogAction.Sort_ServiceManage_Quality;
 
-                case EnumType.ActivityProcessClass:
+                case EnumType.ServiceManageClass1:
                     return LogAction.Sort_ServiceManage_Class1;
 
-                case EnumType.ServiceProcessClass:
+                case EnumType.ServiceProcessClass1:
                     return LogAction.Sort_Setting_ServiceProcess1;
 
                 case EnumType.ServiceUrgent:
                     return LogAction.Sort_ServiceManage_Urgent;
 
-                case EnumType.ServiceAdvise:
+                case EnumType.ServiceManageCombox1:
                     return LogAction.Sort_ServiceManage_Combox1;
 
-                case EnumType.ServiceRESU:
+                case EnumType.ServiceManageCombox2:
                     return LogAction.Sort_ServiceManage_Combox2;
 
-                case EnumType.FeelingStyle:
+                case EnumType.ActivityStyle:
                     return LogAction.Sort_Setting_ActionStyle;
 
-                case EnumType.GeneralContactStyle2:
+                case EnumType.ActivityClassification1:
                     return LogAction.Sort_Activity_Classification1;
 
-                case EnumType.GeneralContactStyle1:
+                case EnumType.ActivityClassification2:
                     return LogAction.Sort_Activity_Classification2;
 
                 case EnumType.FeeStyle:
@@ -644,28 +644,28 @@ namespace ZalvoLio.PubBusiness.Dict
                 case EnumType.FeeClassification1:
                     return LogAction.Sort_FeeClassfication;
 
-                case EnumType.ServiceProvideMoneyClassification:
+                case EnumType.ProvidePriceClassfication:
                     return LogAction.Sort_ProvidePrice_Classification;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT1:
+                case EnumType.ProvidePriceCombox1:
                     return LogAction.Sort_ProvidePrice_Combox;
 
-                case EnumType.ServiceProvideMoneyClassify_STAT2:
+                case EnumType.ProvidePriceCombox2:
                     return LogAction.Sort_ProvidePrice_Combox2;
 
-                case EnumType.TypeID1:
+                case EnumType.ContractClassfication1:
                     return LogAction.Sort_Setting_ContractClassfication1;
 
-                case EnumType.TypeID2:
+                case EnumType.ContractClassfication2:
                     return LogAction.Sort_Setting_ContractClassfication2;
 
-                case EnumType.ContractManageClassification1:
+                case EnumType.ContractManageCombox1:
                     return LogAction.Sort_Contract_Combox;
 
-                case EnumType.ContractManageClassification2:
+                case EnumType.ContractManageCombox2:
                     return LogAction.Sort_Contract_Combox2;
 
-                case EnumType.DutyType:
+                case EnumType.DutyTable:
                     return LogAction.Sort_Setting_DutyTable;
 
                 case EnumType.EmployStyle:
@@ -693,9 +693,9 @@ namespace ZalvoLio.PubBusiness.Dict
             {
                 // NotSet gets its own message so a manager never given a type is told apart from
                 // an unknown type.
-                case EnumType.None:
+                case EnumType.NotSet:
                     throw new BusinessException(UILang.Base.ENUMTYPE_NOTSET);
-                 case EnumType.GeneralContactStyle1:
+                 case EnumType.ActivityClassification2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -706,7 +706,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.GeneralContactStyle2:
+                case EnumType.ActivityClassification1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -717,7 +717,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.FeelingStyle:
+                case EnumType.ActivityStyle:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "TypeID",
@@ -752,7 +752,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.LinkManDemandResult:
+                case EnumType.MyTaskResualt:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -764,7 +764,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         UserParamFieldNames = new List<string> { "IsOutPut", "Color" }
                     };
                     break;
-                case EnumType.KPIModelStyle:
+                case EnumType.KpiTemplete:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -775,7 +775,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.DateStyle:
+                case EnumType.ScheduleStyle:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -786,7 +786,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.LinkManStyle:
+                case EnumType.LinkManClassification2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -797,11 +797,11 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.TemplateType_Email:
-                case EnumType.TemplateType_SMS:
+                case EnumType.Email:
+                case EnumType.Short_Message:
                 case EnumType.Fax:
                 case EnumType.FormLetter:
-                case EnumType.TemplateType_Letter:
+                case EnumType.Letter:
                 case EnumType.Signet:
                 case EnumType.Other:
                     info = new DynamicEnumDatabaseInfo
@@ -827,7 +827,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder ASC",
                     };
                     break;
-                case EnumType.TypeID2:
+                case EnumType.ContractClassfication2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -838,7 +838,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.TypeID1:
+                case EnumType.ContractClassfication1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -878,7 +878,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         RemoveRelationAction = removerelationaction
                     };
                     break;
-                case EnumType.DutyType:
+                case EnumType.DutyTable:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "TypeID",
@@ -926,7 +926,7 @@ namespace ZalvoLio.PubBusiness.Dict
                                     "update CRM_FeeStyle set TypeID='00001'+dbo.PadLeft(@autoID,'0',5) where ID=@autoID;",
                     };
                     break;
-                case EnumType.ServiceProvideMoneyClassification:
+                case EnumType.ProvidePriceClassfication:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -937,7 +937,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.Classification2:
+                case EnumType.CommodityClassification2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -948,7 +948,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.Classification3:
+                case EnumType.CommodityClassification3:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -959,7 +959,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.Classification1:
+                case EnumType.CommodityClassification1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -991,7 +991,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderIndexField = "SortOrder",
                         IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
                         TableName = "CRM_SystemTemplet",
-                        AnnexQueryFilter = string.Format(" CobjectType='{0}'", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.ServiceManage)),
+                        AnnexQueryFilter = string.Format(" CobjectType='{0}'", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Service_Manage)),
                         OrderByString = "Order By SortOrder Asc,TempletID Desc"
                     };
                     break;
@@ -1018,7 +1018,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ServiceProcessClass:
+                case EnumType.ServiceProcessClass1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1029,7 +1029,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.ActivityProcessClass:
+                case EnumType.ServiceManageClass1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1041,7 +1041,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         UserParamFieldNames = new List<string> { "Color", "IsAutoFinish" }
                     };
                     break;
-                case EnumType.ServiceNoticeStyle:
+                case EnumType.ServiceNoticeType:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1074,7 +1074,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc",
                     };
                     break;
-                case EnumType.FormDesignClassify:
+                case EnumType.CustomHtml:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1086,7 +1086,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         AnnexQueryFilter = "Flag=1 and Coobject='Form'"
                     };
                     break;
-                case EnumType.MessageGroup:
+                case EnumType.Pub_MessageGroupMain:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1098,7 +1098,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         AnnexQueryFilter = "CreatorTyepID='" + EscapeSqlValue(CurrentTypeID) + "'"
                     };
                     break;
-                case EnumType.ServiceState:
+                case EnumType.ServiceManageQuality:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1109,7 +1109,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC",
                     };
                     break;
-                case EnumType.ServiceAdvise:
+                case EnumType.ServiceManageCombox1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1120,7 +1120,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC",
                     };
                     break;
-                case EnumType.ServiceRESU:
+                case EnumType.ServiceManageCombox2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1153,7 +1153,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ServiceProvideMoneyClassify_STAT1:
+                case EnumType.ProvidePriceCombox1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1164,7 +1164,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ServiceProvideMoneyClassify_STAT2:
+                case EnumType.ProvidePriceCombox2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1175,7 +1175,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ContractManageClassification1:
+                case EnumType.ContractManageCombox1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1186,7 +1186,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.ContractManageClassification2:
+                case EnumType.ContractManageCombox2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1221,14 +1221,14 @@ namespace ZalvoLio.PubBusiness.Dict
                         UserParamFieldNames = new List<string> { "Color" }
                     };
                     break;
-                case EnumType.CustomType:
+                case EnumType.CustomType_0:
                     // Types given by a string that does not parse into EnumType land here; the raw
                     // string saved by ChangeEnumType picks the table through
                     // onCustomTypeDbInfoHandler, and a null from that handler ends in
                     // ENUMTYPE_UNKNOW below.
                     info = onCustomTypeDbInfoHandler(_enumType_str);
                     break;
-                case EnumType.AttendLeaveType:
+                case EnumType.WorkAttendanceLeaveType:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1239,7 +1239,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order by SortOrder ASC"
                     };
                     break;
-                case EnumType.InterunitProductComBox1:
+                case EnumType.InterunitProduct1:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
@@ -1250,7 +1250,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
-                case EnumType.InterunitProductComBox2:
+                case EnumType.InterunitProduct2:
                     info = new DynamicEnumDatabaseInfo
                     {
                         IDField = "ID",
