@@ -36,7 +36,7 @@ namespace ZalvoLio.PubBusiness.Dict
         /// <summary>
         /// 员工类型按是否外部员工样式(IsOutEmployeeStyle)筛选；有模板ID时按模板(CoTemplateID)筛选
         /// </summary>
-        internal static void AppendScopeFilter(DynamicEnumDatabaseInfo dbinfo, EnumType enumType, bool? isOutEmployeeStyle, int? coTemplateId)
+        public static void AppendScopeFilter(DynamicEnumDatabaseInfo dbinfo, EnumType enumType, bool? isOutEmployeeStyle, int? coTemplateId)
         {
             List<string> filters = new List<string>();
             if (!string.IsNullOrEmpty(dbinfo.AnnexQueryFilter))

@@ -1,0 +1,205 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using System.Web.SessionState;
+using Xunit;
+using ZalvoLio.Common.Util;
+using ZalvoLio.Model;
+using ZalvoLio.PubBusiness.Dict;
+using ZalvoLio.PubBusiness.OnlineUser;
+using ZalvoLio.Web;
+using ZalvoLio.Web.Controllers;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// The Common controller's jobs up to their database call (no SQL Server here), then the rules
+    /// of the dictionary lists and the widgets' helpers.
+    /// </summary>
+    [Collection("HttpContext")]
+    public class WebCommonTests : IDisposable
+    {
+        private readonly CommonController _c = new CommonController();
+        private readonly FieldInfo _config;
+        private readonly object _previousConfig;
+
+        public WebCommonTests()
+        {
+            // the web root's settings (database at 127.0.0.1), as the host reads them
+            _config = typeof(ZalvoLio.Frame.Configuration.Configuration).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static);
+            _previousConfig = _config.GetValue(null);
+            _config.SetValue(null, new ZalvoLio.Frame.Configuration.Configuration(Path.Combine(WebViewTests.WebRoot(), "setup.config")));
+            // A signed-in user. The Common controller reads the user two ways: 097's UserHelper asks the
+            // online-user cache by the session's CRM_USERINFO value (as text), the older BLL/DAL cast
+            // that value to LoginUserInfo. The session holds the user and the cache holds it under its text.
+            var user = new LoginUserInfo("E0000012345", "tester", true);
+            user.CacheKey = user.ToString();
+            object cache = typeof(OnlineUserManager).GetProperty("_onlineusercache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OnlineUserManager.Instance);
+            cache.GetType().GetMethod("Set", new[] { typeof(string), typeof(object), typeof(DateTimeOffset), typeof(string) })
+                .Invoke(cache, new object[] { user.CacheKey, user, DateTimeOffset.Now.AddMinutes(5), null });
+            SignIn("", user);
+        }
+
+        public void Dispose()
+        {
+            _config.SetValue(null, _previousConfig);
+            HttpContext.Current = null;
+        }
+
+        private void SignIn(string query, LoginUserInfo user)
+        {
+            var context = new HttpContext(new HttpRequest("", "http://localhost/Common/" + query, query.TrimStart('?')), new HttpResponse(new StringWriter()));
+            var items = new SessionStateItemCollection();
+            items["CRM_USERINFO"] = user;
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", items, new HttpStaticObjectsCollection(),
+                20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current = context;
+            _c.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), _c);
+        }
+
+        private static string JsonError(ActionResult r)
+        {
+            var json = Assert.IsType<CrmJsonResult>(r);
+            Assert.True((bool)typeof(CrmJsonResult).GetField("_iserror", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json));
+            object info = typeof(CrmJsonResult).GetField("_errorInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json);
+            return (string)info.GetType().GetProperty("message").GetValue(info);
+        }
+
+        /// <summary>The SQL client's failure to reach 127.0.0.1 (its wording differs between runtimes).</summary>
+        private static void AtTheDatabase(string message)
+        {
+            Assert.Matches("(?i)connection|Snix_Connect", message);
+        }
+
+        private static string ErrorPage(ActionResult r)
+        {
+            var view = Assert.IsType<ViewResult>(r);
+            Assert.Equal("Error", view.ViewName);
+            return (string)view.Model;
+        }
+
+        // ---- one job each, up to the database ----
+
+        [Fact]
+        public void Dictionary_list_reads_the_database()
+        {
+            AtTheDatabase(JsonError(_c.EnumDataList(EnumType.ScheduleStyle)));
+        }
+
+        [Fact]
+        public void Dictionary_manager_page_names_its_list()
+        {
+            var view = Assert.IsType<ViewResult>(_c.EnumList(EnumType.EmployStyle));
+            Assert.Equal((int)EnumType.EmployStyle, (int)view.ViewBag.enumType);
+            Assert.Equal(EnumNameConvert.GetDynamicEnumTypeDisplayName(EnumType.EmployStyle), (string)view.ViewBag.TypeName);
+        }
+
+        [Fact]
+        public void Following_an_object_writes_to_the_database()
+        {
+            AtTheDatabase(JsonError(_c.AttentionAdd(CrmBizObjectType.Interunit, "0000100001")));
+        }
+
+        [Fact]
+        public void Personal_groups_are_read_from_the_database()
+        {
+            AtTheDatabase(JsonError(_c.PersonalGroupDataList(CommonPersonalGroupType.Email)));
+        }
+
+        [Fact]
+        public void Related_fees_page_stops_at_the_database_on_the_error_page()
+        {
+            AtTheDatabase(ErrorPage(_c.CoFee(CrmBizObjectType.Interunit, "0000100001")));
+        }
+
+        [Fact]
+        public void Inspect_detail_stops_at_the_database_on_the_error_page()
+        {
+            AtTheDatabase(ErrorPage(_c.InspectDetail(CrmBizObjectType.MyTask, "0000100001")));
+        }
+
+        [Fact]
+        public void Dictionary_sort_page_stops_at_the_database_on_the_error_page()
+        {
+            AtTheDatabase(ErrorPage(_c.EnumSort(EnumType.ScheduleStyle)));
+        }
+
+        [Fact]
+        public void Tree_children_are_read_from_the_database()
+        {
+            AtTheDatabase(JsonError(_c.GetChildren(TreeType.Department, "0")));
+        }
+
+        [Fact]
+        public void Removing_a_service_comment_goes_to_the_database()
+        {
+            AtTheDatabase(JsonError(_c.RemoveComment(CrmBizObjectType.Service, "12")));
+        }
+
+        // ---- rules ----
+
+        [Fact]
+        public void Export_download_refuses_a_file_name_outside_the_temp_folder()
+        {
+            SignIn("?" + "displayFileName=a.csv&tempFileName=../web.config".Base64Encode(), (LoginUserInfo)HttpContext.Current.Session["CRM_USERINFO"]);
+            Assert.Equal("Invalid file name.", ErrorPage(_c.DataExportFileDownload()));
+        }
+
+        [Fact]
+        public void Employee_styles_are_filtered_by_outside_style_and_keep_the_view_filter()
+        {
+            var info = new DynamicEnumDatabaseInfo { AnnexQueryFilter = "ID IN(1,2)" };
+            CRMGetEnum.AppendScopeFilter(info, EnumType.EmployStyle, true, null);
+            Assert.Equal("(ID IN(1,2)) and ISNULL(IsOutEmployeeStyle,0)=1", info.AnnexQueryFilter);
+
+            info = new DynamicEnumDatabaseInfo();
+            CRMGetEnum.AppendScopeFilter(info, EnumType.EmployStyle, false, null);
+            Assert.Equal("ISNULL(IsOutEmployeeStyle,0)=0", info.AnnexQueryFilter);
+        }
+
+        [Fact]
+        public void Without_a_style_choice_or_for_other_lists_no_style_filter_is_added()
+        {
+            var info = new DynamicEnumDatabaseInfo();
+            CRMGetEnum.AppendScopeFilter(info, EnumType.EmployStyle, null, null);
+            Assert.Equal("", info.AnnexQueryFilter);
+            CRMGetEnum.AppendScopeFilter(info, EnumType.DateStyle, true, null);
+            Assert.Equal("", info.AnnexQueryFilter);
+        }
+
+        [Fact]
+        public void A_template_scopes_the_list_only_when_it_is_given()
+        {
+            var info = new DynamicEnumDatabaseInfo();
+            CRMGetEnum.AppendScopeFilter(info, EnumType.Region, false, 3);
+            Assert.Equal("CoTemplateID=3", info.AnnexQueryFilter);
+            info = new DynamicEnumDatabaseInfo();
+            CRMGetEnum.AppendScopeFilter(info, EnumType.Region, false, 0);
+            Assert.Equal("", info.AnnexQueryFilter);
+        }
+
+        [Fact]
+        public void Admin_employee_style_list_goes_to_the_database_with_the_user_of_the_request()
+        {
+            var e = Assert.ThrowsAny<Exception>(() => new EnumManager(EnumType.EmployStyle).GetListByAdmin(true));
+            AtTheDatabase(e.Message);
+        }
+
+        [Fact]
+        public void Csv_export_quotes_values_holding_commas_quotes_or_line_breaks()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("Name");
+            dt.Columns.Add("Note");
+            dt.Rows.Add("a,b", "say \"hi\"");
+            dt.Rows.Add("plain", "x\ny");
+            var w = new StringWriter();
+            FileHelper.DataTableToCSV(dt, w);
+            Assert.Equal("Name,Note\n\"a,b\",\"say \"\"hi\"\"\"\nplain,\"x\ny\"\n", w.ToString().Replace("\r\n", "\n"));
+        }
+    }
+}
