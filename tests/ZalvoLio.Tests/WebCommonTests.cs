@@ -24,15 +24,13 @@ namespace ZalvoLio.Tests
     public class WebCommonTests : IDisposable
     {
         private readonly CommonController _c = new CommonController();
-        private readonly FieldInfo _config;
-        private readonly object _previousConfig;
 
         public WebCommonTests()
         {
-            // the web root's settings (database at 127.0.0.1), as the host reads them
-            _config = typeof(ZalvoLio.Frame.Configuration.Configuration).GetField("m_Instance", BindingFlags.NonPublic | BindingFlags.Static);
-            _previousConfig = _config.GetValue(null);
-            _config.SetValue(null, new ZalvoLio.Frame.Configuration.Configuration(Path.Combine(WebViewTests.WebRoot(), "setup.config")));
+            // The settings are read once, before any request (as at the host's start): on Mono,
+            // appSettings read during a request go through the web configuration, which a test host lacks.
+            HttpContext.Current = null;
+            Assert.NotNull(ZalvoLio.Frame.Configuration.Configuration.Instance);
             // A signed-in user. The Common controller reads the user two ways: 097's UserHelper asks the
             // online-user cache by the session's CRM_USERINFO value (as text), the older BLL/DAL cast
             // that value to LoginUserInfo. The session holds the user and the cache holds it under its text.
@@ -46,7 +44,6 @@ namespace ZalvoLio.Tests
 
         public void Dispose()
         {
-            _config.SetValue(null, _previousConfig);
             HttpContext.Current = null;
         }
 
@@ -69,10 +66,11 @@ namespace ZalvoLio.Tests
             return (string)info.GetType().GetProperty("message").GetValue(info);
         }
 
-        /// <summary>The SQL client's failure to reach 127.0.0.1 (its wording differs between runtimes).</summary>
+        /// <summary>The data layer asking for its database: the test host has no connection settings
+        /// (the older DAL base reports the empty connection string, the newer one CONNSTRING_ISEMPTY).</summary>
         private static void AtTheDatabase(string message)
         {
-            Assert.Matches("(?i)connection|Snix_Connect", message);
+            Assert.True(message.Contains("connection") || message == ZalvoLio.Common.Resources.UILang.Base.CONNSTRING_ISEMPTY, message);
         }
 
         private static string ErrorPage(ActionResult r)
