@@ -188,6 +188,15 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void Calendar_widget_writes_the_date_with_time_only_when_time_is_chosen()
+        {
+            var date = new DateTime(2020, 1, 2, 3, 4, 0);
+            Assert.Equal("<input type=\"text\" id=\"d1\" name=\"d1\"   maxlength=\"14\" value=\"2020-01-02 03:04\" />", CrmCommonWidgets.PopupCalendar("d1", true, date));
+            Assert.Contains("value=\"2020-01-02\"", CrmCommonWidgets.PopupCalendar("d2", false, date));
+            Assert.Contains("window['d1']=new crm.widgets.DropDownListBox({selectData: true,selectTime:true,id:'d1'", CrmCommonWidgetsScriptCache.OutputScript(false));
+        }
+
+        [Fact]
         public void Csv_export_quotes_values_holding_commas_quotes_or_line_breaks()
         {
             var dt = new DataTable();
