@@ -80,12 +80,43 @@ namespace ZalvoLio.Model
             set { _taskRecSMS = value; UpdateConfigDicts("TaskRecSMS", value ? "Yes" : "No"); }
         }
 
+        private bool _showSheduleDeleteIcon;
+        /// <summary>
+        /// 日程列表显示删除图标
+        /// </summary>
+        public bool ShowSheduleDeleteIcon
+        {
+            get { return _showSheduleDeleteIcon; }
+            set { _showSheduleDeleteIcon = value; UpdateConfigDicts("ShowSheduleDeleteIcon", value ? "1" : "0"); }
+        }
+
+        private bool _taskAssessEnable;
+        /// <summary>
+        /// 启用目标考评（stored like the other Task*Used settings: "1" on, anything else off）
+        /// </summary>
+        public bool TaskAssessEnable
+        {
+            get { return _taskAssessEnable; }
+            set { _taskAssessEnable = value; UpdateConfigDicts("TaskAssessUsed", value ? "1" : "0"); }
+        }
+
+        private bool _scheduleShowAnnex;
+        /// <summary>
+        /// 日程显示附件（"Yes"/"No", like BbsConfigInfo.BBSShowAnnex）
+        /// </summary>
+        public bool ScheduleShowAnnex
+        {
+            get { return _scheduleShowAnnex; }
+            set { _scheduleShowAnnex = value; UpdateConfigDicts("ScheduleShowAnnex", value ? "Yes" : "No"); }
+        }
+
         /// <summary>
         /// The config keys of this class.
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS" };
+            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS", "ShowSheduleDeleteIcon" };
+            return new[] { "TaskDUsed", "TaskWUsed", "TaskEUsed", "TaskMUsed", "TaskQUsed", "TaskYUsed", "TaskSignSMS", "TaskRecSMS", "TaskAssessUsed", "ScheduleShowAnnex" };
         }
 
         public override void Init(ConcurrentDictionary<string, ConfigItemInfo> config)
@@ -99,6 +130,9 @@ namespace ZalvoLio.Model
                 YearTaskEnable = config.ContainsKey("TaskYUsed") && config["TaskYUsed"].Value == "1";
                 TaskSignSMS = config.ContainsKey("TaskSignSMS") && (config["TaskSignSMS"].Value ?? "").ToLower() == "yes";
                 TaskRecSMS = config.ContainsKey("TaskRecSMS") && (config["TaskRecSMS"].Value ?? "").ToLower() == "yes";
+                ShowSheduleDeleteIcon = config.ContainsKey("ShowSheduleDeleteIcon") && config["ShowSheduleDeleteIcon"].Value == "1";
+                TaskAssessEnable = config.ContainsKey("TaskAssessUsed") && config["TaskAssessUsed"].Value == "1";
+                ScheduleShowAnnex = config.ContainsKey("ScheduleShowAnnex") && (config["ScheduleShowAnnex"].Value ?? "").ToLower() == "yes";
             }
         }
     }

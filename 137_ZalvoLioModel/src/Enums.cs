@@ -39,6 +39,7 @@ namespace ZalvoLio.Model
         CoWorker = 6,
         指派人 = 7,
         抄送人 = 8,
+        Normal,
     }
 
     public enum AnnexAction
@@ -301,6 +302,8 @@ namespace ZalvoLio.Model
         Flag = 18,
         Fixed = 19,
         Locked = 20,
+        Cancel_Subscription,
+        SetImportant,
     }
 
     /// <summary>
@@ -655,6 +658,11 @@ namespace ZalvoLio.Model
         KnowledgeDocument = 15,
         Other = 16,
         Quote = 17,
+        AppointmentSMS,
+        Fax,
+        SendEmail,
+        TaskSMS,
+        SMS,
     }
 
     public enum CrmBizEmployeeType
@@ -1129,6 +1137,17 @@ namespace ZalvoLio.Model
         CoLinkMan,
         INTERUNITEMPLOYEE,
         ContactInfo,
+        Integral = 10210,
+        FlowLaunch = 10211,
+        ActBudget = 10212,
+        Task_Visit_Schedule = 10213,
+        Task_Self = 10214,
+        ActQuote = 10215,
+        Act = 10216,
+        ServiceSchedule = 10217,
+        SalesPlan = 10218,
+        ICLink = 10219,
+        SalesOpportunity = 10220,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1411,6 +1430,12 @@ namespace ZalvoLio.Model
         Member = 26,
         List,
         GridView,
+        TelephonyList,
+        Biz,
+        Product,
+        Custom,
+        UsedList,
+        Configurable,
     }
 
     public enum FieldValueFlag
@@ -1745,6 +1770,8 @@ namespace ZalvoLio.Model
         员工,
         树_复选,
         树_单选,
+        PopupTextBox,
+        IconDropdownList,
     }
 
     public enum FormFieldType
@@ -1837,6 +1864,7 @@ namespace ZalvoLio.Model
         // 以下名称供 122 的控件（CrmCommonWidgets/BootsrapClientControlHelper）使用（在上面的成员之后编号）
         InstallmentDate = 5,
         FieldArrayByRows,
+        Business,
     }
 
     /// <summary>

@@ -44,6 +44,9 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        GraspRENMETRA,
+        Jxc,
+        JxcErp,
     }
 
     /// <summary>
@@ -208,7 +211,10 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 月报
         /// </summary>
-        Month = 3
+        Month = 3,
+        Task,
+        Appointment,
+        Event,
     }
 
     /// <summary>
@@ -418,6 +424,9 @@ namespace ZalvoLio.Model
         Note = 56,
         GatherContract = 57,
         PaymentContract = 58,
+        ScheduleAndMemoAddInterunit,
+        Select,
+        View,
         CarFeeManageList,
         SalesRegister,
         CarAnnualReview,
@@ -460,7 +469,6 @@ namespace ZalvoLio.Model
         Task,
         Price,
         Log,
-        View,
         Edit,
     }
 
@@ -668,6 +676,23 @@ namespace ZalvoLio.Model
         Log,
         Interunit,
         Contract,
+        MyTaskMemberView,
+        目标考核方案设置,
+        TaskAssessProgramView,
+        Sale,
+        Exchange,
+        Activity,
+        TeamTask,
+        Expense,
+        WorkSummary,
+        CarUse,
+        CarMaintain,
+        OfficeInStrogeBill,
+        OfficeOutStrogeBill,
+        Organiza,
+        Schedule,
+        EmployeeDetail,
+        Commodity,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -924,6 +949,16 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness.Email（144）使用（在上面的成员之后编号）
         PublicEmail = 86,
         SMS,
+        RoutineOperation,
+        TaskInviteMember,
+        目标考核模版设置,
+        TaskAssessTemplate,
+        RoutineForSchedule,
+        SetTaskAssessPrarmeter,
+        MySaleTarget,
+        AuditResource,
+        EmployeeUseReport,
+        DepartmentCanModify,
         OABudget,
         MeetRoomManager,
         BIZOBJ_PRINT,
@@ -942,7 +977,10 @@ namespace ZalvoLio.Model
         DayTask = 2,
         WeekTask = 3,
         QuarterTask = 4,
-        YearTask = 5
+        YearTask = 5,
+        PersonalScheme,
+        Event,
+        Schedule,
     }
 
     /// <summary>
@@ -1234,6 +1272,7 @@ namespace ZalvoLio.Model
         Intervenor = 113,
         // 以下名称供 026 的工作流使用：工作流批注
         WorkFlowComment = 114,
+        TaskEvent,
     }
 
     public enum ScheduleType
@@ -1242,6 +1281,7 @@ namespace ZalvoLio.Model
         NewEvent=2,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Customize = 3,
+        Self,
     }
 
     public enum SaleCoObjectType
@@ -1547,6 +1587,11 @@ namespace ZalvoLio.Model
         /// 接收
         /// </summary>
         Receive = 8388608,
+        None = 0,
+        FunctionRight = 16777216,
+        ChangeStyle = 16777216,
+        ViewMine = 33554432,
+        ViewFellow = 67108864,
         SignPerson = 16777216,
         OperationAllow = 33554432,
         Write = 67108864,
@@ -2369,6 +2414,7 @@ namespace ZalvoLio.Model
         // 以下名称供 117 的会议/车辆提醒使用：准时提醒一次即只提醒一次，每年一次即按年
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         PERSON = 7,
+        NoRemind,
     }
 
     public enum SMSProviderType
@@ -2441,6 +2487,7 @@ namespace ZalvoLio.Model
         noend = 3,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Day = 4,
+        ByWeek,
     }
 
     public enum SendStatusType

@@ -1,13 +1,13 @@
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Model;
+using ZalvoLio.Common.Util;
+using ZalvoLio.PubBusiness.Dict;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Web;
-using EnumManager = ZalvoLio.PubBusiness.Dict.EnumManager;
-using ZalvoLio.Common.Model;
-using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.Web
 {
@@ -191,7 +191,7 @@ namespace ZalvoLio.Web
 
             // These items come from configured enum data, not a CLR enum, and keep the order the
             // manager returns.
-            var items = new EnumManager(enumType).GetList().List;
+            var items = new EnumManager(enumType, UserHelper.CurrentUser).GetList().List;
             foreach (var item in items)
             {
                 result.Add(new ListItem()

@@ -432,6 +432,7 @@ namespace ZalvoLio.Common.Util
         Activity_Commbox2 = 183,
         Product_Combox1 = 184,
         Product_Combox2 = 185,
+        目标考评结果 = 186,
         合同状态,
         合同类型,
         合同对应用户,

@@ -20,7 +20,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     info.Views = ViewHelper.LocalImageEncode(base.Server.UrlDecode(info.Views));
                 }
-                info.IsView = true.ToString();
+                info.IsView = true;
                 new InspectManager().ExecInspect(InspectOperationType.Inspect, info);
                 return base.CrmJson(true);
             }
