@@ -1770,6 +1770,7 @@ namespace ZalvoLio.Model
         员工,
         树_复选,
         树_单选,
+        ListField,
         PopupTextBox,
         IconDropdownList,
     }

@@ -47,6 +47,8 @@ namespace ZalvoLio.Model
         GraspRENMETRA,
         Jxc,
         JxcErp,
+        Crm_Jxc_Net,
+        Crm_Standard,
     }
 
     /// <summary>
@@ -1599,6 +1601,8 @@ namespace ZalvoLio.Model
         AddCoContract = 268435456,
         Read = 536870912,
         View = 1073741824,
+        Book = 67108864,
+        Attention = 134217728,
     }
 
     /// <summary>
