@@ -28,6 +28,30 @@ namespace ZalvoLio.PubBusiness.Dict
         }
 
         /// <summary>
+        /// 字典管理(当前网页登录用户)
+        /// </summary>
+        /// <param name="enumType">枚举类型</param>
+        public EnumManager(EnumType enumType)
+            : this(enumType, ZalvoLio.Common.Web.WebCurrentUserInfo.CurrentUserInfo)
+        {
+        }
+
+        /// <summary>
+        /// 管理员查询：员工类型按是否外部员工样式筛选(null 全部)
+        /// </summary>
+        public ListAndTotalCount<EnumItemInfo<EnumType>> GetListByAdmin(bool? isOutEmployeeStyle)
+        {
+            DynamicEnumDatabaseInfo dbinfo = SelectEnumDatabaseInfo(CurrentUserInfo.TypeID, true);
+            CRMGetEnum.AppendScopeFilter(dbinfo, _enumType, isOutEmployeeStyle, null);
+            List<EnumItemInfo<EnumType>> ret = new List<EnumItemInfo<EnumType>>();
+            foreach (DataRow dr in _dal.SelectList(dbinfo).Rows)
+            {
+                ret.Add(new EnumItemInfo<EnumType>(dr, dbinfo) { Type = _enumType });
+            }
+            return new ListAndTotalCount<EnumItemInfo<EnumType>>() { TotalCount = ret.Count, List = ret };
+        }
+
+        /// <summary>
         /// 转换枚举类型
         /// </summary>
         /// <param name="enumType"></param>

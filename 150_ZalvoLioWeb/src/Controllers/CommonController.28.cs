@@ -5,22 +5,17 @@ using System.Collections.Generic;
 using System.Web.Mvc;
 using ZalvoLio.BLL;
 using ZalvoLio.Model;
-using ZalvoLio.Frame.BaseClass;
 using ZalvoLio.Frame.BehindTask;
-using ProductModules.ManufactureRes.Controllers;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Model.EntityExtend;
 using System.IO;
-using ProductModules.Forums.Controllers;
 using System.Web.UI;
 using ZalvoLio.Common.Resources;
-using InformationSecurity.Controllers;
 using ZalvoLio.Web.Models;
 using ZalvoLio.DAL;
 
 namespace ZalvoLio.Web.Controllers
 {
-    public class CommonController : CrmBaseController
+    public partial class CommonController : CrmBaseController
     {
         /// <summary>
         /// 单据详情打印
@@ -78,7 +73,7 @@ namespace ZalvoLio.Web.Controllers
                             //单据权限信息
                             OperationRightType _rightLimit = (OperationRightType)_rightNum;
                             //根据权限信息判断当前用户是否为合同所有人且是否有业务对象级别可读以上权限
-                            if ((_rightLimit & OperationRightType.Read) != OperationRightType.Read && _creator != CurrentUserInfo.TypeID)
+                            if ((_rightLimit & OperationRightType.View) != OperationRightType.View && _creator != CurrentUserInfo.TypeID)
                             {
                                 //获取需要进行加密的字段
                                 ViewBag.cantViewFields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.Contract, 1).ToJsonString();
@@ -127,7 +122,7 @@ namespace ZalvoLio.Web.Controllers
                             //单据权限信息
                             OperationRightType _rightLimit_price = (OperationRightType)_rightNum_price;
                             //根据权限信息判断当前用户是否为报价所有人且是否有业务对象级别可读以上权限
-                            if ((_rightLimit_price & OperationRightType.Read) != OperationRightType.Read && _creator_price != CurrentUserInfo.TypeID)
+                            if ((_rightLimit_price & OperationRightType.View) != OperationRightType.View && _creator_price != CurrentUserInfo.TypeID)
                             {
                                 //获取需要进行加密的字段
                                 ViewBag.cantViewFields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.Price, 1).ToJsonString();
@@ -174,7 +169,7 @@ namespace ZalvoLio.Web.Controllers
                             //单据权限信息
                             OperationRightType _rightLimitInterunit = (OperationRightType)_rightNumInterunit;
                             //根据权限信息判断当前用户是否为所有人且是否有业务对象级别可读以上权限
-                            if ((_rightLimitInterunit & OperationRightType.Read) != OperationRightType.Read && _creatorInterunit != CurrentUserInfo.TypeID)
+                            if ((_rightLimitInterunit & OperationRightType.View) != OperationRightType.View && _creatorInterunit != CurrentUserInfo.TypeID)
                             {
                                 //获取需要进行加密的字段
                                 ViewBag.cantViewFields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.Interunit, _interunitInfo.UsetempletID.Value).ToJsonString();

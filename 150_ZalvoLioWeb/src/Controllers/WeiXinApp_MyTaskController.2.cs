@@ -62,7 +62,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.ExistsExector = false;
                 ViewBag.ExistsReceiver = false;
                 //可删除
-                ViewBag.Delete = ((rightType & OperationRightType.Delete) == OperationRightType.Delete && ViewBag.IsSelf) || (rightType & OperationRightType.ALLDelete) == OperationRightType.ALLDelete;
+                ViewBag.Delete = ((rightType & OperationRightType.DelAll) == OperationRightType.DelAll && ViewBag.IsSelf) || (rightType & OperationRightType.ALLDelete) == OperationRightType.ALLDelete;
                 ViewRightType viewRight = rightManager.GetViewRight(RightModuleViewType.MyTask);
                 SpecialRightType specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.Track);
                 // Inviting needs both some MyTask view right and the Track special right.
@@ -75,7 +75,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.SC_AllowEditSelf = (opRightType & OperationRightType.Edit) > 0;
                 ViewBag.SC_AllowEditAll = (opRightType & OperationRightType.ALLEdit) > 0;
                 //可删除
-                ViewBag.SC_AllowDelSelf = (opRightType & OperationRightType.Delete) > 0;
+                ViewBag.SC_AllowDelSelf = (opRightType & OperationRightType.DelAll) > 0;
                 ViewBag.SC_AllowDelAll = (opRightType & OperationRightType.ALLDelete) > 0;
                 //审核人
                 ViewBag.isChecker = detailInfo.Viewpeople == CurrentUserInfo.TypeID;
