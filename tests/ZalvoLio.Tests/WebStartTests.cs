@@ -127,12 +127,15 @@ namespace ZalvoLio.Tests
             }
         }
 
+        // Ports and run folder of this test run's own, so that runs side by side don't meet.
+        private static readonly int Slot = 20000 + Process.GetCurrentProcess().Id % 20000;
+
         private static void WebSh(string verb, string root)
         {
             var psi = new ProcessStartInfo("bash", Path.Combine(root, "web.sh") + " " + verb) { UseShellExecute = false };
-            psi.EnvironmentVariables["WEB_PORT"] = "18085";
-            psi.EnvironmentVariables["WEB_FASTCGI_PORT"] = "19005";
-            psi.EnvironmentVariables["WEB_RUN_DIR"] = "/tmp/zalvolio-web-test";
+            psi.EnvironmentVariables["WEB_PORT"] = Slot.ToString();
+            psi.EnvironmentVariables["WEB_FASTCGI_PORT"] = (Slot + 20000).ToString();
+            psi.EnvironmentVariables["WEB_RUN_DIR"] = "/tmp/zalvolio-web-test-" + Slot;
             using (Process p = Process.Start(psi)) p.WaitForExit();
         }
 
@@ -147,17 +150,17 @@ namespace ZalvoLio.Tests
                 for (int i = 0; i < 60 && (page == null || page.Contains("502 Bad Gateway")); i++)
                 {
                     System.Threading.Thread.Sleep(1000);
-                    try { page = Get("http://127.0.0.1:18085/login"); } catch (WebException) { }
+                    try { page = Get("http://127.0.0.1:" + Slot + "/login"); } catch (WebException) { }
                 }
                 // The login page first checks the database version: with no SQL Server on
                 // 127.0.0.1 the code's own error view answers with that failure.
                 Assert.Contains("<p>", page);
                 Assert.DoesNotContain("Server Error", page);
 
-                string login = Get("http://127.0.0.1:18085/login", "AccountName=admin&Password=x&nUserRank=0");
+                string login = Get("http://127.0.0.1:" + Slot + "/login", "AccountName=admin&Password=x&nUserRank=0");
                 Assert.StartsWith("{\"error\":{", login);
 
-                string ajax = Get("http://127.0.0.1:18085/NoSuchController/Index", null, true);
+                string ajax = Get("http://127.0.0.1:" + Slot + "/NoSuchController/Index", null, true);
                 Assert.Contains("\"errorType\":" + (int)ZalvoLio.Common.Exception.CustomExceptionType.WebAPPError, ajax);
             }
             finally
