@@ -354,7 +354,7 @@ namespace ZalvoLio.Business.WeiXinManage
             {
                 switch (task.WeiXinAsyncTaskType)
                 {
-                    case WeiXinAsyncTaskType.SyncOrg://更改通讯录
+                    case WeiXinAsyncTaskType.BatchDep://更改通讯录
                         var dmr = WeiXinAsyncTaskQueryManager<WeiXinAsyncDepErrResult>.QueryAsyncTaskResult(acesstoken,
                                                                                                             message.
                                                                                                                 BatchJob.
@@ -405,7 +405,7 @@ namespace ZalvoLio.Business.WeiXinManage
                             msgContent.AppendLine("微信企业号查询任务失败：" + dmr.errmsg);
                         }
                         break;
-                    case WeiXinAsyncTaskType.InviteFollow://通知关注
+                    case WeiXinAsyncTaskType.BatchCallAttention://通知关注
                         var rmr = WeiXinAsyncTaskQueryManager<WeiXinInviteuserErrResult>.QueryAsyncTaskResult(acesstoken,
                                                                                                               message.
                                                                                                                   BatchJob
@@ -430,7 +430,7 @@ namespace ZalvoLio.Business.WeiXinManage
                             msgContent.AppendLine("微信企业号查询任务失败：" + rmr.errmsg);
                         }
                         break;
-                    case WeiXinAsyncTaskType.SyncUser://批量职员
+                    case WeiXinAsyncTaskType.BatchUser://批量职员
                         var umr = WeiXinAsyncTaskQueryManager<WeiXinAsyncUserErrResult>.QueryAsyncTaskResult(acesstoken,
                                                                                                             message.
                                                                                                                 BatchJob.
@@ -490,7 +490,7 @@ namespace ZalvoLio.Business.WeiXinManage
                                         ReceiverName = task.TaskCreatorName,
                                         IsRead = false,
                                         MsgType = MessageType.Normal,
-                                        SourceType = MessageSourceType.WeiXinAsyncTask,
+                                        SourceType = MessageSourceType.WeiXinAsyncTaskFinishedNotify,
                                         SourceTypeID = message.BatchJob.JobId
                                     };
                     msgManagerDal.InsertMessage(model, new List<string> {task.TaskCreator});
