@@ -49,10 +49,10 @@ namespace ZalvoLio.WeiXinWeb
                 List<string> ReceiverIds = new List<string>();
                 CrmImMessageInfo crmImMessageInfo = WeiXinIMReceivedMessageItemToCrmImMessageInfo(message, ReceiverIds);
                 crmImMessageInfo.Content = message.Content;
-                crmImMessageInfo.IMMessageType = IMMessageType.WindowMessage;
+                crmImMessageInfo.IMMessageType = IMMessageType.TxtMessage;
                 crmImMessageInfo.IsDownLoad = true;
 
-                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.IM);
+                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.PCClient);
                 // The emoticon text is converted before sending, so desktop users get the CRM form
                 // of the emoticons.
                 crmImMessageInfo.Content = EmotionResource.EmotionWeixin2Txt(crmImMessageInfo.Content);
@@ -86,7 +86,7 @@ namespace ZalvoLio.WeiXinWeb
             {
                 List<string> ReceiverIds = new List<string>();
                 CrmImMessageInfo crmImMessageInfo = WeiXinIMReceivedMessageItemToCrmImMessageInfo(message, ReceiverIds);
-                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.IM);
+                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.PCClient);
 
                 CrmImFileMsgInfo crmImFileMsgInfo = new CrmImFileMsgInfo();
                 var mediaId = message.MediaId;
@@ -95,11 +95,11 @@ namespace ZalvoLio.WeiXinWeb
                 crmImFileMsgInfo.FileName = "";
                 // This first content points at the messaging server's picture URL. It is replaced
                 // after the download with the local path.
-                string content = XmlUtil.Serializer(typeof(CrmImFileMsgInfo), crmImFileMsgInfo);
+                string content = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Save(crmImFileMsgInfo);
                 crmImMessageInfo.Content = content;
                 crmImMessageInfo.SourceType = MessageSourceType.FileMsg;
                 crmImMessageInfo.SourceTypeID = null;
-                crmImMessageInfo.IMMessageType = IMMessageType.Picture;
+                crmImMessageInfo.IMMessageType = IMMessageType.ImageMessage;
                 crmImMessageInfo.IsDownLoad = false;
                 // The message is sent first, with only the server's URL and IsDownLoad false, so
                 // receivers are not held up by the download. The rows are completed by the loop
@@ -127,7 +127,7 @@ namespace ZalvoLio.WeiXinWeb
                         CoObjectTypeID = null,
                         CreatorTypeID = message.FromUserName,
                         UploadTime = DateTime.Now,
-                        PreviewStatus = AnnexPreviewStatus.NotPreviewed
+                        PreviewStatus = AnnexPreviewStatus.UploadFilePreview_Not
                     } });
                 CrmImFileMsgInfo crmImFileMsgInfo2 = new CrmImFileMsgInfo();
                 
@@ -136,7 +136,7 @@ namespace ZalvoLio.WeiXinWeb
                 crmImFileMsgInfo2.FileAddressUrl = path;
                 crmImFileMsgInfo2.FileName = filename;
 
-                string content2 = XmlUtil.Serializer(typeof(CrmImFileMsgInfo), crmImFileMsgInfo2);
+                string content2 = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Save(crmImFileMsgInfo2);
                 foreach (var item in newMsgIDs)
                 {
                     // int.Parse throws if an ID is not numeric. annexs[0] throws when the
@@ -145,10 +145,10 @@ namespace ZalvoLio.WeiXinWeb
                     CrmImMessageInfo tempmsg = MessageManager.Instance.UpdateMessageDownLoadState(int.Parse(item), content2, annexs[0].ToString(), false);
                     // Only file and voice rows are pushed again to a receiver logged in on the
                     // portal. Picture rows are updated in storage but not pushed here.
-                    if (tempmsg != null && (tempmsg.IMMessageType == IMMessageType.File||tempmsg.IMMessageType==IMMessageType.Voice))
+                    if (tempmsg != null && (tempmsg.IMMessageType == IMMessageType.FileMessage||tempmsg.IMMessageType==IMMessageType.VoiceMessage))
                     {
                         //转发新消息用
-                        Model.LoginUserInfo LoginUserInfoReceiver = OnlineUserManager.Instance.GetUserByTypeID(tempmsg.ReceiverTypeID, LoginStyle.Portal);
+                        Model.LoginUserInfo LoginUserInfoReceiver = OnlineUserManager.Instance.GetUserByTypeID(tempmsg.ReceiverTypeID, LoginStyle.PCWeb);
                         if (LoginUserInfoReceiver != null)
                         {
                             MessageManager.Instance.WriteMessage(LoginUserInfoReceiver, tempmsg);
@@ -179,7 +179,7 @@ namespace ZalvoLio.WeiXinWeb
             {
                 List<string> ReceiverIds = new List<string>();
                 CrmImMessageInfo crmImMessageInfo = WeiXinIMReceivedMessageItemToCrmImMessageInfo(message, ReceiverIds);
-                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.IM);
+                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.PCClient);
                 string filename;
                 var mediaId = message.MediaId;
                 #region 组织数据写入DB
@@ -198,7 +198,7 @@ namespace ZalvoLio.WeiXinWeb
                         CoObjectTypeID = null,
                         CreatorTypeID = message.FromUserName,
                         UploadTime = DateTime.Now,
-                        PreviewStatus = AnnexPreviewStatus.NotPreviewed
+                        PreviewStatus = AnnexPreviewStatus.UploadFilePreview_Not
                     } });
 
 
@@ -206,13 +206,13 @@ namespace ZalvoLio.WeiXinWeb
                 crmImFileMsgInfo.MediaId = mediaId;
                 crmImFileMsgInfo.FileAddressUrl = path;
                 crmImFileMsgInfo.FileName = filename;
-                string content = XmlUtil.Serializer(typeof(CrmImFileMsgInfo), crmImFileMsgInfo);
+                string content = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Save(crmImFileMsgInfo);
                 crmImMessageInfo.Content = content;
                 crmImMessageInfo.SourceType = MessageSourceType.FileMsg;
                 // SourceTypeID carries the new attachment ID, so the message row refers to the
                 // stored file.
                 crmImMessageInfo.SourceTypeID = annexs[0].ToString();
-                crmImMessageInfo.IMMessageType = IMMessageType.Picture;
+                crmImMessageInfo.IMMessageType = IMMessageType.ImageMessage;
                 crmImMessageInfo.IsDownLoad = true;
 
                 CrmMsgSendResult sendMsgResult = MessageManager.Instance.ReceiveWxMessageSendPC(loginUserInfo, crmImMessageInfo, ReceiverIds);
@@ -248,7 +248,7 @@ namespace ZalvoLio.WeiXinWeb
                 List<string> ReceiverIds = new List<string>();
                 // 转换 消息
                 CrmImMessageInfo crmImMessageInfo = WeiXinIMReceivedMessageItemToCrmImMessageInfo(message, ReceiverIds);
-                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.IM);
+                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.PCClient);
                 // 从微信服务器下载文件
                 string filename;
                 var mediaId = message.MediaId;
@@ -261,20 +261,20 @@ namespace ZalvoLio.WeiXinWeb
                 crmImFileMsgInfo.MediaId = mediaId;
                 crmImFileMsgInfo.FileAddressUrl = path;
                 crmImFileMsgInfo.FileName = filename;
-                string content = XmlUtil.Serializer(typeof(CrmImFileMsgInfo), crmImFileMsgInfo);
+                string content = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Save(crmImFileMsgInfo);
                 // Files go on to attachment storage and immediate sending. Any other media type
                 // handled here is queued as a voice task and returned at once, without calling the
                 // send step.
                 if ((message as WeiXinIMReceivedMessageItem).MsgType == "file")//如果是文件格式
                 {
-                    crmImMessageInfo.IMMessageType = IMMessageType.File;
+                    crmImMessageInfo.IMMessageType = IMMessageType.FileMessage;
                 }
                 else
                 {
                     // The message is serialized with XmlUtil, although the variable is named
                     // msgJson. The queued task gets the message, the receivers and the file info
                     // so it can send later.
-                    string msgJson = XmlUtil.Serializer(typeof(CrmImMessageInfo), crmImMessageInfo);
+                    string msgJson = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImMessageInfo>.Save(crmImMessageInfo);
                     VoiceFileTaskManager.Instance.InsertVoiceFileBTInfo(crmImFileMsgInfo, msgJson, ReceiverIds, CrmBizObjectType.UserImAccessory, string.Empty);
                     return crmImMessageInfo;
                 }
@@ -290,7 +290,7 @@ namespace ZalvoLio.WeiXinWeb
                         CoObjectTypeID = null,
                         CreatorTypeID = message.FromUserName,
                         UploadTime = DateTime.Now,
-                        PreviewStatus = AnnexPreviewStatus.NotPreviewed
+                        PreviewStatus = AnnexPreviewStatus.UploadFilePreview_Not
                     } });
 
 
@@ -331,18 +331,18 @@ namespace ZalvoLio.WeiXinWeb
             {
                 List<string> ReceiverIds = new List<string>();
                 CrmImMessageInfo crmImMessageInfo = WeiXinIMReceivedMessageItemToCrmImMessageInfo(message, ReceiverIds);
-                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.IM);
+                Model.LoginUserInfo loginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.PCClient);
 
                 CrmImLinkMsgInfo crmImLinkMsgInfo = new CrmImLinkMsgInfo();
                 crmImLinkMsgInfo.Description = message.Description;
                 crmImLinkMsgInfo.PicUrl = message.PicUrl;
                 crmImLinkMsgInfo.Title = message.Title;
                 crmImLinkMsgInfo.Url = message.Url;
-                string content = XmlUtil.Serializer(typeof(CrmImLinkMsgInfo), crmImLinkMsgInfo);
+                string content = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImLinkMsgInfo>.Save(crmImLinkMsgInfo);
                 crmImMessageInfo.Content = content;
                 crmImMessageInfo.SourceType = MessageSourceType.LinkMsg;
                 crmImMessageInfo.SourceTypeID = null;
-                crmImMessageInfo.IMMessageType = IMMessageType.Web;
+                crmImMessageInfo.IMMessageType = IMMessageType.LinkMessage;
                 crmImMessageInfo.IsDownLoad = true;
 
                 CrmMsgSendResult sendMsgResult = MessageManager.Instance.ReceiveWxMessageSendPC(loginUserInfo, crmImMessageInfo, ReceiverIds);
@@ -377,20 +377,20 @@ namespace ZalvoLio.WeiXinWeb
             {
                 List<string> ReceiverIds = new List<string>();
                 CrmImMessageInfo crmImMessageInfo = WeiXinIMReceivedMessageItemToCrmImMessageInfo(message, ReceiverIds);
-                Model.LoginUserInfo loginUserInfo =OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.IM);
+                Model.LoginUserInfo loginUserInfo =OnlineUserManager.Instance.GetUserByTypeID(crmImMessageInfo.SenderTypeID, LoginStyle.PCClient);
 
                 CrmImLocationMsgInfo crmImLocationMsgInfo = new CrmImLocationMsgInfo();
                 crmImLocationMsgInfo.Location_X = message.Location_X;
                 crmImLocationMsgInfo.Location_Y = message.Location_Y;
                 crmImLocationMsgInfo.Label = message.Label;
                 crmImLocationMsgInfo.Scale = message.Scale;
-                string content = XmlUtil.Serializer(typeof(CrmImLocationMsgInfo), crmImLocationMsgInfo);
+                string content = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImLocationMsgInfo>.Save(crmImLocationMsgInfo);
                 crmImMessageInfo.Content = content;
                 // The location message is sent with the link source type and its own location
                 // content.
                 crmImMessageInfo.SourceType = MessageSourceType.LinkMsg;
                 crmImMessageInfo.SourceTypeID = null;
-                crmImMessageInfo.IMMessageType = IMMessageType.Location;
+                crmImMessageInfo.IMMessageType = IMMessageType.LocationMessage;
                 crmImMessageInfo.IsDownLoad = true;
 
                 CrmMsgSendResult sendMsgResult = MessageManager.Instance.ReceiveWxMessageSendPC(loginUserInfo, crmImMessageInfo, ReceiverIds);
@@ -603,7 +603,7 @@ namespace ZalvoLio.WeiXinWeb
             crmImMessageInfo.CreateTime = this.formatTime(message.CreateTime.ToString());
             crmImMessageInfo.IsOldMessage = false;
             crmImMessageInfo.IsRead = false;
-            crmImMessageInfo.MsgType = MessageType.Message;
+            crmImMessageInfo.MsgType = MessageType.Normal;
             crmImMessageInfo.ReceiverTypeID = message.Receiver.Id;
             // GetEmployeeInfoByTypeId must return an employee for both the receiver and the
             // sender. Reading .Name on an unknown ID fails, and the handler returns null.
@@ -646,7 +646,7 @@ namespace ZalvoLio.WeiXinWeb
             crmImMessageInfo.CreateTime = this.formatTime(message.CreateTime.ToString());
             crmImMessageInfo.IsOldMessage = false;
             crmImMessageInfo.IsRead = false;
-            crmImMessageInfo.MsgType = MessageType.Message;
+            crmImMessageInfo.MsgType = MessageType.Normal;
             crmImMessageInfo.ReceiverTypeID = null;
             crmImMessageInfo.ReceiverName = null;
             crmImMessageInfo.SenderTypeID = message.FromUserName;

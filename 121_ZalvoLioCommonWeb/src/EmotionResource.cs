@@ -36,5 +36,25 @@ namespace ZalvoLio.Common.Web
             }
             return text;
         }
+
+        /// <summary>
+        /// 把正文中的微信表情代码换成表情文本代码; 空文本原样返回.
+        /// </summary>
+        public static string EmotionWeixin2Txt(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return text;
+            }
+            foreach (KeyValuePair<string, Func<EmotionConvertObject>> item in emotionMap)
+            {
+                string weixin = item.Value().EmotionWeixin;
+                if (text.Contains(weixin))
+                {
+                    text = text.Replace(weixin, item.Key);
+                }
+            }
+            return text;
+        }
     }
 }

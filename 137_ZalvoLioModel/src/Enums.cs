@@ -1055,6 +1055,7 @@ namespace ZalvoLio.Model
         dictionary_object_serviceportfolio = 10183,
         dictionary_object_interactioncomsultation = 10184,
         dictionary_object_companyrevenue = 10185,
+        UserImAccessory = 10210,
     }
 
     public enum CrmMsgReceiveMethod

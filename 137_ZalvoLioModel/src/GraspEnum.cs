@@ -1170,6 +1170,8 @@ namespace ZalvoLio.Model
         // 以下名称供 026 的工作流使用：工作流批注
         WorkFlowComment = 114,
         TaskEvent,
+        FileMsg,
+        LinkMsg,
     }
 
     public enum ScheduleType
