@@ -41,7 +41,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 // unless the customer config allows it. These checks run before the mapping check
                 // and before the file is read, so a refused placement never touches the
                 // spreadsheet.
-                if (!config.AllowCreateInLeafStyle && new TreeCommonManager(TreeType.CustomerStyle, CurrentUserInfo).HasChildren(model.Style, 1))
+                if (!config.AllowCreateInLeafStyle && new TreeCommonManager(TreeType.InterunitStyle, CurrentUserInfo).HasChildren(model.Style, 1))
                 {
                     throw new Common.Exception.BusinessException(Common.Resources.UILang.CustomerManage.CUSTOMER_DENYCREATEINLEAFSTYLE);
                 }
@@ -66,7 +66,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                     // The log write is wrapped in its own empty catch, so a failed log entry never
                     // turns a finished import into an error. The rows are already inserted when
                     // this runs.
-                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.LogInfo, CrmBizObjectType.Customer, "批量导入客户与联系人数据");
+                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.DataImport, CrmBizObjectType.Customer, "批量导入客户与联系人数据");
                 }
                 catch { }
                 return i;
@@ -110,7 +110,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 //记录日志
                 try
                 {
-                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.LogInfo, CrmBizObjectType.Commodity, "批量导入产品数据");
+                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.DataImport, CrmBizObjectType.Commodity, "批量导入产品数据");
                 }
                 catch { }
                 return i;
@@ -148,7 +148,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 //记录日志
                 try
                 {
-                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.LogInfo, CrmBizObjectType.CustomerProduct, "批量导入客户产品数据");
+                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.DataImport, CrmBizObjectType.InterunitProduct, "批量导入客户产品数据");
                 }
                 catch { }
                 return i;
@@ -185,7 +185,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 //记录日志
                 try
                 {
-                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.LogInfo, CrmBizObjectType.Employee, "批量导入职员数据");
+                    PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.DataImport, CrmBizObjectType.Employee, "批量导入职员数据");
                 }
                 catch { }
                 return i;

@@ -261,11 +261,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 // 0 is the MustBeUnique format. 1 is PreventDuplicate. Any other format value
                 // leaves 0.
                 int tepType = 0;
-                if (setting.ExcelFormat == ExcelFormatType.MustBeUnique)
+                if (setting.ExcelFormat == ExcelFormatType.Format1)
                 {
                     tepType = 0;
                 }
-                if (setting.ExcelFormat == ExcelFormatType.PreventDuplicate)
+                if (setting.ExcelFormat == ExcelFormatType.Format2)
                 {
                     tepType = 1;
                 }
@@ -485,14 +485,14 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                 tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tagName, row);
 
                                 //自动添加到下拉项功能
-                                FormFieldShowType t = FormFieldShowType.单行文本框;
+                                FormFieldShowType t = FormFieldShowType.ShortTextbox;
                                 if (item.FieldType != null)
                                 {
                                     t = (FormFieldShowType)item.FieldType;
                                 }
                                 // For drop-down and button-group fields, a new cell value is added
                                 // to the field's option list before the row is stored.
-                                if (t == FormFieldShowType.下拉单选_可编辑 || t == FormFieldShowType.单选按钮组 || t == FormFieldShowType.多选按钮组)
+                                if (t == FormFieldShowType.DropDownList || t == FormFieldShowType.Radiobox || t == FormFieldShowType.Checkbox)
                                 {
                                     if (!DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
                                     {
@@ -1530,12 +1530,12 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                 tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tagName, row);
 
                                 //自动添加到下拉项功能
-                                FormFieldShowType t = FormFieldShowType.单行文本框;
+                                FormFieldShowType t = FormFieldShowType.ShortTextbox;
                                 if (item.FieldType != null)
                                 {
                                     t = (FormFieldShowType)item.FieldType;
                                 }
-                                if (t == FormFieldShowType.下拉单选_可编辑 || t == FormFieldShowType.单选按钮组 || t == FormFieldShowType.多选按钮组)
+                                if (t == FormFieldShowType.DropDownList || t == FormFieldShowType.Radiobox || t == FormFieldShowType.Checkbox)
                                 {
                                     if (!DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
                                     {

@@ -9,5 +9,9 @@ namespace ZalvoLio.Model
     [Serializable]
     public class CustomerMapInfo : DataMapInfo
     {
+        // 以下为 062 的客户导入用到的字段设置：显示类型（FormFieldShowType）和模板ID
+        public int? FieldType { get; set; }
+
+        public int? TempleteID { get; set; }
     }
 }

@@ -419,6 +419,10 @@ namespace ZalvoLio.Model
         Classification1 = 0,
         Classification2 = 1,
         Classification3 = 2,
+        // 062 的产品导入：产品分类1-3（按名称传给存储过程）
+        CommodityType1 = 3,
+        CommodityType2 = 4,
+        CommodityType3 = 5,
     }
 
     public enum CoObjectDirection
@@ -1300,6 +1304,8 @@ namespace ZalvoLio.Model
         System = 8192,
         List = 16384,
         Normal = 32768,
+        // 117 的工资单导入：金额字段
+        Money = 65536,
     }
 
     public enum FieldTemplateKeyType
@@ -1334,6 +1340,8 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        // 117 的工资单导入：明细编辑
+        DetailEdit = 27,
     }
 
     public enum FieldValueFlag

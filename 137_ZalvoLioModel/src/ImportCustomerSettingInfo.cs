@@ -57,5 +57,20 @@ namespace ZalvoLio.Model
         /// 联系人分类不存在时自动新增
         /// </summary>
         public bool LinkManClass { get; set; }
+
+        // 以下为 062 的客户导入用到的设置：所属部门1-4、负责人、使用人1-2
+        public string Department1 { get; set; }
+
+        public string Department2 { get; set; }
+
+        public string Department3 { get; set; }
+
+        public string Department4 { get; set; }
+
+        public string ManagerTypeID { get; set; }
+
+        public string UserTypeID1 { get; set; }
+
+        public string UserTypeID2 { get; set; }
     }
 }
