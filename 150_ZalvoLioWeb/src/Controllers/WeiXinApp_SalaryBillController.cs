@@ -35,12 +35,12 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!UserExists()) { return null; }
                 RightManager rightManager = new RightManager(this.CurrentUserInfo);
-                if (rightManager.GetViewRight(RightModuleViewType.SalaryBill) == ViewRightType.NoneRight)
+                if (rightManager.GetViewRight(RightModuleViewType.SalaryBillView) == ViewRightType.None)
                 {
                     throw new BusinessException(Base.NOTGOADMINPAGE, null, -1);
                 }
                 SalaryBillPwdManage manage = new SalaryBillPwdManage(CurrentUserInfo);
-                if (!manage.CheckPwdInit(SalaryBillPwdType.SalaryBillPwd))
+                if (!manage.CheckPwdInit(SalaryBillPwdType.MyPwd))
                 {
                     return RedirectToAction("InitSalaryBillPwd");
                 }
