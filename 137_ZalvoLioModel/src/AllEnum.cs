@@ -119,6 +119,10 @@ namespace ZalvoLio.Model
         ChartRoleTemplet = 118,
         ProductType = 119,
         WfType = 120,
+        Employee = 130,
+        Product = 131,
+        External = 132,
+        ProductPrice = 133,
         // 以下名称供 062 的 UtilityManager（高级查询的分类选项）使用（在上面的成员之后编号）
         Chnl_Interunit_Classification1 = 121,
         Chnl_Interunit_Classification2 = 122,
@@ -129,6 +133,12 @@ namespace ZalvoLio.Model
         Chnl_Interunit_ExpanField3 = 127,
         BasicInfo_UserDefined20 = 128,
         BasicInfo_UserDefined21 = 129,
+        InterunitClassfication1 = 136,
+        InterunitClassfication2 = 137,
+        InterunitClassfication3 = 138,
+        InterunitClassfication4 = 139,
+        InterunitUseTemplet,
+        ServiceType,
     }
 
 	public enum UserExperienceFunType

@@ -40,6 +40,8 @@ namespace ZalvoLio.Model
         指派人 = 7,
         抄送人 = 8,
         Normal,
+        NewRecord = 16,
+        SelectedRecord = 32,
     }
 
     public enum AnnexAction
@@ -302,6 +304,8 @@ namespace ZalvoLio.Model
         Flag = 18,
         Fixed = 19,
         Locked = 20,
+        Cancel_Subscription,
+        SetImportant,
     }
 
     /// <summary>
@@ -324,6 +328,7 @@ namespace ZalvoLio.Model
         All = 0,
         LastWeek = 7,
         LastMonth = 30,
+        Day,
     }
 
     public enum BehindTaskSortOrderFields
@@ -358,6 +363,10 @@ namespace ZalvoLio.Model
         Month = 2,
         Quarter = 3,
         Year = 4,
+        CurrentMonth,
+        CurrentQuarter,
+        CurrentWeek,
+        Today,
     }
 
     public enum ChatType
@@ -387,6 +396,8 @@ namespace ZalvoLio.Model
         // 以下名称供 062 的 UtilityManager 使用（审核方式选项：快速签章、基于CA的电子签章）
         Ksqz = 7,
         DzqzBasedCa = 8,
+        Arithmetic,
+        InAll,
     }
 
     public enum CheckStateType
@@ -606,6 +617,9 @@ namespace ZalvoLio.Model
         marketingactivity = 119,
         announcements = 120,
         schedule = 121,
+        DayTaskOfTeam,
+        LetterGroup,
+        小组周日程安排,
     }
 
     public enum ContentTemplateType
@@ -631,6 +645,11 @@ namespace ZalvoLio.Model
         KnowledgeDocument = 15,
         Other = 16,
         Quote = 17,
+        AppointmentSMS,
+        Fax,
+        SendEmail,
+        TaskSMS,
+        SMS,
     }
 
     public enum CrmBizEmployeeType
@@ -1060,6 +1079,51 @@ namespace ZalvoLio.Model
         dictionary_object_interactioncomsultation = 10184,
         dictionary_object_companyrevenue = 10185,
         UserImAccessory = 10210,
+        Integral = 10210,
+        FlowLaunch = 10211,
+        ActBudget = 10212,
+        Task_Visit_Schedule = 10213,
+        Task_Self = 10214,
+        ActQuote = 10215,
+        Act = 10216,
+        ServiceSchedule = 10217,
+        SalesPlan = 10218,
+        ICLink = 10219,
+        SalesOpportunity = 10220,
+        Approve = 10244,
+        CarBooking = 10221,
+        CommodityStock = 10222,
+        ContractInfo = 10223,
+        ContractProgressRecord = 10224,
+        CrmSchedule = 10225,
+        DM_Holidays = 10226,
+        EmployeeFee = 10227,
+        FeeItem = 10228,
+        FlowSchedule = 10229,
+        GatherPlan = 10230,
+        GatherRecord = 10231,
+        InterunitCircle = 10232,
+        Leave = 10233,
+        MyFee = 10234,
+        News = 10235,
+        NewsAndArticle = 10236,
+        OAMeet = 10237,
+        OA_OfficeProducStorageOutBill = 10238,
+        OA_OfficeProductStorageInBill = 10239,
+        ObjectRemind = 10240,
+        OfficeProductStorageBill = 10241,
+        RelCompany = 10242,
+        SaleVisit = 10243,
+        SalesRegisterInfo = 10254,
+        ScheduleTask,
+        ServiceFlow,
+        ServiceInfo,
+        ServiceLaborCost,
+        ServiceReplier,
+        VisitApprove,
+        论坛,
+        费用管理,
+        首页,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1089,6 +1153,8 @@ namespace ZalvoLio.Model
         WaitingAudit = 0,
         Audit = 1,
         Veto = 2,
+        No,
+        Yes,
     }
 
     public enum CustomerCoObjectType
@@ -1220,6 +1286,7 @@ namespace ZalvoLio.Model
         product = 18,
         supplierProduct = 19,
         RepositoryInfo = 20,
+        CompanyBulletinsite,
     }
 
     public enum FeeInputFormat
@@ -1228,6 +1295,11 @@ namespace ZalvoLio.Model
         MultiLine = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         规范 = 2,
+        Detail,
+        Form,
+        Hand,
+        费用明细,
+        通过模板填写,
     }
 
     public enum FeeTargetType
@@ -1304,8 +1376,10 @@ namespace ZalvoLio.Model
         System = 8192,
         List = 16384,
         Normal = 32768,
+        FORM = 65536,
+        FormFields = 131072,
         // 117 的工资单导入：金额字段
-        Money = 65536,
+        Money = 262144,
     }
 
     public enum FieldTemplateKeyType
@@ -1314,6 +1388,9 @@ namespace ZalvoLio.Model
         CoTableField = 1,
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         EditField = 2,
+        BillDetail,
+        CommodityDetail,
+        MobileTemplate,
     }
 
     public enum FieldTemplateUsedType
@@ -1342,6 +1419,16 @@ namespace ZalvoLio.Model
         Member = 26,
         // 117 的工资单导入：明细编辑
         DetailEdit = 27,
+        TelephonyList,
+        Biz,
+        Product,
+        Custom,
+        UsedList,
+        Configurable,
+        AppForm,
+        FormTemplate,
+        Mobile,
+        WorkLeave,
     }
 
     public enum FieldValueFlag
@@ -1349,6 +1436,10 @@ namespace ZalvoLio.Model
         Value0 = 0,
         Value1 = 1,
         Value2 = 2,
+        GetValueNow,
+        None,
+        Null,
+        数据字段值,
     }
 
     public enum FirstBuildFullIndexState
@@ -1371,6 +1462,18 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Read = 5,
         // 以下名称供 107 的流程协同人使用：审核人即审核，签收人即签收
+        APPROVE,
+        AUDIT,
+        Agree,
+        Allow,
+        Approve,
+        Audit,
+        CO,
+        Checking,
+        CoEmployee,
+        CoSignList,
+        CooperativList,
+        Signning,
     }
 
     /// <summary>
@@ -1395,6 +1498,18 @@ namespace ZalvoLio.Model
         Veto = -1,
         TimeOutStop = -2,
         Stop = -3,
+        Draft = 10,
+        EnforceEnd = 11,
+        FLOW_DENNY = 12,
+        FLOW_DISMISS = 13,
+        FLOW_NOTSTART = 14,
+        IsFail,
+        None,
+        NotStart,
+        Recall,
+        Reject,
+        Success,
+        Unaudit,
     }
 
     public enum FlowType
@@ -1409,6 +1524,10 @@ namespace ZalvoLio.Model
         All = 8,
         Other = 9,
         Receive = 11,
+        MyTask,
+        Normal,
+        WorkFlow,
+        费用单,
     }
 
     public enum FlowUseType
@@ -1452,6 +1571,15 @@ namespace ZalvoLio.Model
         UpdateCoObjectActivity = 26,
         UpdateCoObjectFee = 27,
         UpdateCoObjectApproval = 28,
+        ActyInfo,
+        DetailData,
+        DetailPage,
+        Master,
+        OAFeeUsedAndOAFeeChanged,
+        Summary,
+        TYPE_DAILY,
+        Target,
+        WorkFlow,
     }
 
     [Flags]
@@ -1467,6 +1595,10 @@ namespace ZalvoLio.Model
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         System = 16,
         Hidden = 32,
+        IsMainField = 64,
+        Mobile = 128,
+        TempType = 256,
+        系统默认描述 = 512,
     }
 
     public enum FormFieldShowType
@@ -1628,8 +1760,30 @@ namespace ZalvoLio.Model
         PageBreak,
         SalesManDepartment,
         TextArea,
+        ListField,
         PopupTextBox,
         IconDropdownList,
+        AutoInsert,
+        Currency,
+        DateTime,
+        Decimal,
+        Edit,
+        FormLabel,
+        General,
+        PickDate,
+        SelectDept,
+        SelectText,
+        SysDataTime,
+        SysDeptChildLayer,
+        SysMultiUserWithIcon,
+        Tree,
+        文本编辑框,
+        短日期编辑框,
+        系统人员选择,
+        系统部门选择,
+        自动填入,
+        货币编辑框,
+        默认输入方式,
     }
 
     public enum FormFieldType
@@ -1689,6 +1843,8 @@ namespace ZalvoLio.Model
         导出表单 = 56,
         报销表单 = 57,
         TextComboBox = 58,
+        Contract,
+        Price,
     }
 
     public enum FormType
@@ -1735,6 +1891,8 @@ namespace ZalvoLio.Model
         None = -1,
         Contract = 0,
         SalesRecord = 1,
+        Invoice,
+        Order,
     }
 
     public enum GatheringDataSrcType

@@ -44,6 +44,18 @@ namespace ZalvoLio.Model
         Generic = 21,
         CH9 = 22,
         CMIT = 23,
+        GraspRENMETRA,
+        Jxc,
+        JxcErp,
+        Crm_Jxc_Net,
+        Crm_Standard,
+        BF_A8,
+        BF_V3,
+        CM_ByRENMETRA,
+        GM_V5,
+        HH_V2012,
+        K3_V12,
+        QP3S,
     }
 
     /// <summary>
@@ -170,7 +182,8 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 倒序
         /// </summary>
-        Desc = 1
+        Desc = 1,
+        Descending,
     }
 
     /// <summary>
@@ -422,7 +435,38 @@ namespace ZalvoLio.Model
         GatherContract = 57,
         PaymentContract = 58,
         ScheduleAndMemoAddInterunit,
+        Select,
+        View,
         CarFeeManageList,
+        ADD,
+        Access,
+        AddNew,
+        AuditCheck,
+        AuditEmployee,
+        CarMaintain,
+        CarUseApply,
+        CheckAndCofirm,
+        Create,
+        Delete,
+        Detail,
+        Edit,
+        Fee_Create,
+        InvoiceView,
+        LogicDelete,
+        Modify,
+        ModuleActivityList,
+        NORMAL,
+        OA_WorkLeaveList,
+        OfficeProductStorageInBillDetail,
+        OfficeProductStorageOutBillDetail,
+        Query,
+        Reimbursement,
+        SEE,
+        Search,
+        Task_MyTask,
+        WORK_OA_APPROVAL,
+        WorkLeave,
+        Workflow,
     }
 
     /// <summary>
@@ -602,6 +646,60 @@ namespace ZalvoLio.Model
         CustomerManager,
         MyTaskMemberView,
         目标考核方案设置,
+        TaskAssessProgramView,
+        Sale,
+        Exchange,
+        Activity,
+        TeamTask,
+        Expense,
+        Price,
+        Contract,
+        WorkSummary,
+        CarUse,
+        CarMaintain,
+        OfficeInStrogeBill,
+        OfficeOutStrogeBill,
+        Organiza,
+        Task,
+        Schedule,
+        EmployeeDetail,
+        Commodity,
+        ACTIVITY_SIDE,
+        AllService,
+        ApproveModelViewRight,
+        AuditModelViewRight,
+        BBSModelViewRight,
+        BillStorageDetailView,
+        COView,
+        CalendarModelViewRight,
+        CarMaintainDetail,
+        CarUseApplyDetail,
+        ClueModelViewRight,
+        CustomerModelViewRight,
+        DaySchedule,
+        FlowHistoryModelViewRight,
+        HasRightObject,
+        LeftMine,
+        Main,
+        ModuleView,
+        MyWeeklyTarget,
+        New,
+        OATab7,
+        OfficeProductStorageInBillDetailDefView,
+        OfficeProductStorageOutBillDetailDefView,
+        PC,
+        Personal,
+        PersonalPrice,
+        PowerView,
+        QuickModuleView,
+        ScheduleTarget,
+        TaskModelViewRight,
+        ViewType_Detail,
+        WeiXinAppGatherDetail,
+        WeiXinAppInvoiceGatherDetail,
+        WorkErrand,
+        WorkLeave,
+        WorkLeaveDetail,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -861,7 +959,18 @@ namespace ZalvoLio.Model
         RoutineOperation,
         TaskInviteMember,
         目标考核模版设置,
+        TaskAssessTemplate,
+        RoutineForSchedule,
+        SetTaskAssessPrarmeter,
+        MySaleTarget,
+        AuditResource,
+        EmployeeUseReport,
+        DepartmentCanModify,
         OABudget,
+        FeeTypeBy,
+        ServiceProcessManger,
+        ViewAttendanceDetail,
+        ViewSalesTaskAnalyze,
     }
 
     /// <summary>
@@ -878,6 +987,7 @@ namespace ZalvoLio.Model
         PersonalScheme,
         Event,
         Schedule,
+        OutSide,
     }
 
     /// <summary>
@@ -1181,6 +1291,7 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Customize = 3,
         Self,
+        CommonSchedule,
     }
 
     public enum SaleCoObjectType
@@ -1487,8 +1598,16 @@ namespace ZalvoLio.Model
         Receive = 8388608,
         None = 0,
         FunctionRight = 16777216,
-        SignPerson = 16777216,
-        OperationAllow = 33554432,
+        ChangeStyle = 33554432,
+        ViewMine = 67108864,
+        ViewFellow = 134217728,
+        SignPerson = 268435456,
+        OperationAllow = 536870912,
+        Book = 1073741824,
+        View = 32,
+        LockView = 64,
+        Attention = 128,
+        Submit = -2147483648,
     }
 
     /// <summary>
@@ -1505,6 +1624,8 @@ namespace ZalvoLio.Model
         NoLimit = 4,
         Allow,
         Personal,
+        AdminRight,
+        Enable,
     }
 
     /// <summary>
@@ -1969,7 +2090,8 @@ namespace ZalvoLio.Model
         DealMoney = 6,
         FeeStyle = 7,
         FeeEmployee = 8,
-        AttendanceDetail = 9
+        AttendanceDetail = 9,
+        NewUserAdd,
     }
 
     public enum PurviewType
@@ -2060,6 +2182,8 @@ namespace ZalvoLio.Model
         SetScoreLevel = 10,
         // 以下名称供 111 的论坛评分使用：不加积分（不记入积分记录）
         None = 11,
+        发布记录型活动,
+        回帖支持,
     }
 
     public enum InterunitDelFlagType
@@ -2341,7 +2465,8 @@ namespace ZalvoLio.Model
     public enum SalaryBillPwdType
     {
         MyPwd = 1,
-        DtListPwd = 2
+        DtListPwd = 2,
+        SalaryBillPwd,
     }
 
     public enum SaleDataSrcType
@@ -2375,6 +2500,8 @@ namespace ZalvoLio.Model
         // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
         Day = 4,
         ByWeek,
+        DueDate,
+        Weekly,
     }
 
     public enum SendStatusType
@@ -2446,6 +2573,8 @@ namespace ZalvoLio.Model
         Sequence = 4,
         无须签收 = 5,
         None = 6,
+        AllSigned,
+        InnerMessage,
     }
 
     public enum SignStateType

@@ -12,5 +12,7 @@ namespace ZalvoLio.Model
         Content = 1,
         Employee,
         MasterEmployees,
+        Executor,
+        Leader,
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for System.Web.DataVisualization (the ASP.NET chart control), which Mono does not ship
 // (its System.Windows.Forms.DataVisualization throws NotImplementedException). Written from the
-// project's callers (150's WorkFlowController.GetImgChart): only the members they call. SaveImage
-// draws the chart's first series (pie, column, line or radar) and its legend with System.Drawing.
+// project's callers (150's WorkFlowController.GetImgChart, ExchangeManageController's and
+// IntegralController's rank pictures): only the members they call. SaveImage draws the chart's
+// first series (pie, column, bar, line or radar) and its legend with System.Drawing.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -15,13 +16,30 @@ namespace System.Web.UI.DataVisualization.Charting
 {
     public enum RenderType { ImageTag }
     public enum ChartColorPalette { None, BrightPastel }
-    public enum AxisEnabled { Auto, False }
-    public enum SeriesChartType { Column, Line, Pie, Radar }
+    public enum AxisEnabled { Auto, False, True }
+    public enum SeriesChartType { Column, Line, Pie, Radar, Bar }
     public enum ChartValueType { Auto, Double }
     public enum Docking { Top, Bottom }
     public enum ChartImageFormat { Png }
 
-    public class Axis { public AxisEnabled Enabled { get; set; } }
+    public class Grid { public bool Enabled { get; set; } }
+
+    public class Axis
+    {
+        public Axis() { MajorGrid = new Grid { Enabled = true }; }
+        public AxisEnabled Enabled { get; set; }
+        public bool IsReversed { get; set; }
+        public Grid MajorGrid { get; private set; }
+    }
+
+    /// <summary>The area's place in the chart, in percent of the chart's size.</summary>
+    public class ElementPosition
+    {
+        public float X { get; set; }
+        public float Y { get; set; }
+        public float Width { get; set; }
+        public float Height { get; set; }
+    }
     public class ChartArea3DStyle { public bool Enable3D { get; set; } }
 
     public class ChartArea
@@ -30,9 +48,11 @@ namespace System.Web.UI.DataVisualization.Charting
         {
             Area3DStyle = new ChartArea3DStyle();
             AxisX = new Axis(); AxisY = new Axis(); AxisX2 = new Axis(); AxisY2 = new Axis();
+            Position = new ElementPosition();
         }
         public string Name { get; set; }
-        public ChartArea3DStyle Area3DStyle { get; private set; }
+        public ChartArea3DStyle Area3DStyle { get; set; }
+        public ElementPosition Position { get; private set; }
         public Axis AxisX { get; private set; }
         public Axis AxisY { get; private set; }
         public Axis AxisX2 { get; private set; }
@@ -43,6 +63,7 @@ namespace System.Web.UI.DataVisualization.Charting
     {
         public string Label { get; set; }
         public string LegendText { get; set; }
+        public Color LabelBackColor { get; set; }
         public double[] YValues { get; set; }
     }
 
@@ -103,7 +124,14 @@ namespace System.Web.UI.DataVisualization.Charting
                 int legendHeight = legend != null && points.Count > 0 ? (int)(font.GetHeight(g) + 6) * points.Count : 0;
                 var area = new RectangleF(10, 10, Math.Max(Width - 20, 1), Math.Max(Height - 20 - legendHeight, 1));
                 if (Series.Count > 0)
-                    Draw(g, font, Series[0], area);
+                {
+                    var chartArea = ChartAreas.FirstOrDefault(a => a.Name == Series[0].ChartArea) ?? ChartAreas.FirstOrDefault();
+                    // a set position (percent of the chart) narrows the plot area
+                    if (chartArea != null && chartArea.Position.Width > 0 && chartArea.Position.Height > 0)
+                        area = new RectangleF(area.X + area.Width * chartArea.Position.X / 100, area.Y + area.Height * chartArea.Position.Y / 100,
+                            area.Width * chartArea.Position.Width / 100, area.Height * chartArea.Position.Height / 100);
+                    Draw(g, font, Series[0], area, chartArea != null && chartArea.AxisX.IsReversed);
+                }
                 if (legendHeight > 0)
                 {
                     float y = area.Bottom + 6, step = font.GetHeight(g) + 6;
@@ -131,7 +159,7 @@ namespace System.Web.UI.DataVisualization.Charting
                 (total == 0 ? 0 : ValueOf(p) / total).ToString(m.Groups[2].Success ? m.Groups[2].Value : "P", CultureInfo.CurrentCulture));
         }
 
-        void Draw(Graphics g, Font font, Series series, RectangleF area)
+        void Draw(Graphics g, Font font, Series series, RectangleF area, bool reversed)
         {
             var pts = series.Points;
             if (pts.Count == 0) return;
@@ -150,6 +178,24 @@ namespace System.Web.UI.DataVisualization.Charting
                     g.DrawString(LabelOf(pts[i], total), font, Brushes.Black,
                         (float)(box.X + d / 2 + Math.Cos(mid) * d / 3), (float)(box.Y + d / 2 + Math.Sin(mid) * d / 3));
                     start += sweep;
+                }
+            }
+            else if (series.ChartType == SeriesChartType.Bar)
+            {
+                // horizontal bars; the first point is drawn at the bottom unless the X axis is reversed
+                float step = area.Height / pts.Count;
+                for (int i = 0; i < pts.Count; i++)
+                {
+                    float w = max == 0 ? 0 : (float)(ValueOf(pts[i]) / max * area.Width);
+                    float y = reversed ? area.Y + i * step : area.Bottom - (i + 1) * step;
+                    using (var brush = new SolidBrush(ColorOf(i)))
+                        g.FillRectangle(brush, area.X, y + step / 4, w, step / 2);
+                    string label = LabelOf(pts[i], total);
+                    var size = g.MeasureString(label, font);
+                    if (pts[i].LabelBackColor != Color.Empty)
+                        using (var back = new SolidBrush(pts[i].LabelBackColor))
+                            g.FillRectangle(back, area.X + 2, y + (step - size.Height) / 2, size.Width, size.Height);
+                    g.DrawString(label, font, Brushes.Black, area.X + 2, y + (step - size.Height) / 2);
                 }
             }
             else if (series.ChartType == SeriesChartType.Radar)

@@ -433,5 +433,12 @@ namespace ZalvoLio.Common.Util
         Product_Combox1 = 184,
         Product_Combox2 = 185,
         目标考评结果 = 186,
+        CostBookFeeType,
+        ETServiceStyle,
+        EnumServiceProcessRealStatus,
+        FeeSubjectList,
+        Fee_FeeProcess_Style,
+        MySaleType,
+        PinyinLetter,
     }
 }

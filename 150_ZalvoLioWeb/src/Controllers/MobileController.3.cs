@@ -72,8 +72,8 @@ namespace ZalvoLio.Web.Controllers
                 OperationRightType right = (OperationRightType)(long)operationRight;
                 CheckAndSignManager bll = new CheckAndSignManager(CrmBizObjectType.CarMaintain, typeId.ToString());
                 ViewBag.FlowIsStart = bll.FlowIsStart();
-                ViewBag.isCheck = (((right & OperationRightType.RightCheckAndSign) == OperationRightType.RightCheckAndSign));
-                ViewBag.isSign = (((right & OperationRightType.RightSign) == OperationRightType.RightSign));
+                ViewBag.isCheck = (((right & OperationRightType.Audit) == OperationRightType.Audit));
+                ViewBag.isSign = (((right & OperationRightType.SignPerson) == OperationRightType.SignPerson));
                 BuildCoObjects(CrmBizObjectType.CarMaintain, typeId);
 
                 CarMaintainBill module = new CarMaintainManager().GetBillInfo(typeId);
