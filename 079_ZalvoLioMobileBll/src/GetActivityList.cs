@@ -134,7 +134,7 @@ namespace ZalvoLio.Mobile.Bll
                         right = (OperationRightType)readbit;
 
                         item.AllowCheck = (right & OperationRightType.Check) == OperationRightType.Check;//审批权限
-                        item.AllowSign = (right & OperationRightType.Sign) == OperationRightType.Sign;//签收权限
+                        item.AllowSign = (right & OperationRightType.SignPerson) == OperationRightType.SignPerson;//签收权限
                     }
                     else
                     {

@@ -1124,6 +1124,11 @@ namespace ZalvoLio.Model
         论坛,
         费用管理,
         首页,
+        SupplierScore,
+        ProgressRecord,
+        TargetPlanValue,
+        CRM_SALETASK_PROCESSNOTE,
+        ContractHandBack,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1391,6 +1396,9 @@ namespace ZalvoLio.Model
         BillDetail,
         CommodityDetail,
         MobileTemplate,
+        NameZh,
+        Logic,
+        Key1Fields,
     }
 
     public enum FieldTemplateUsedType
@@ -1429,6 +1437,11 @@ namespace ZalvoLio.Model
         FormTemplate,
         Mobile,
         WorkLeave,
+        TypeTemplate,
+        ForMipShow,
+        System,
+        Template,
+        Basic,
     }
 
     public enum FieldValueFlag

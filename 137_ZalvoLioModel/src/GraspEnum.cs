@@ -56,6 +56,12 @@ namespace ZalvoLio.Model
         HH_V2012,
         K3_V12,
         QP3S,
+        GraspV8,
+        GraspV71,
+        GraspⅡLite,
+        GraspC,
+        GraspⅡStandard,
+        GraspⅡ,
     }
 
     /// <summary>
@@ -1608,6 +1614,9 @@ namespace ZalvoLio.Model
         LockView = 64,
         Attention = 128,
         Submit = -2147483648,
+        /// <summary>
+        /// 签阅
+        /// </summary>
     }
 
     /// <summary>
@@ -2258,6 +2267,13 @@ namespace ZalvoLio.Model
         CallCenter = 51,
         CustomerGPSTrack = 52,
         Expense = 53,
+        Log,
+        Opinion,
+        Plan,
+        Finance,
+        Summary,
+        Outline,
+        Bulletin,
     }
 
     /// <summary>
