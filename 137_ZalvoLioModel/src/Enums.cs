@@ -1078,7 +1078,6 @@ namespace ZalvoLio.Model
         dictionary_object_serviceportfolio = 10183,
         dictionary_object_interactioncomsultation = 10184,
         dictionary_object_companyrevenue = 10185,
-        UserImAccessory = 10210,
         Integral = 10210,
         FlowLaunch = 10211,
         ActBudget = 10212,
@@ -1129,6 +1128,7 @@ namespace ZalvoLio.Model
         TargetPlanValue,
         CRM_SALETASK_PROCESSNOTE,
         ContractHandBack,
+        UserImAccessory,
     }
 
     public enum CrmMsgReceiveMethod
