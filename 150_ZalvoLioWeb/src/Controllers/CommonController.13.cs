@@ -31,8 +31,8 @@ namespace ZalvoLio.Web.Controllers
             {
                 RightManager rightManager = new RightManager();
                 OperationRightType optRight = rightManager.GetOperationRight(RightModuleOpType.Car, "");
-                ViewBag.Add = (optRight & OperationRightType.Write) == OperationRightType.Write;
-                ViewBag.Delete = (optRight & OperationRightType.Delete) == OperationRightType.Delete;
+                ViewBag.Add = (optRight & OperationRightType.EditAll) == OperationRightType.EditAll;
+                ViewBag.Delete = (optRight & OperationRightType.DelAll) == OperationRightType.DelAll;
 
                 if (string.IsNullOrWhiteSpace(mainObjectId)) throw new BusinessException("缺少主对象标标参数“mainObjectId”。");
 
@@ -71,14 +71,14 @@ namespace ZalvoLio.Web.Controllers
         {
             RightManager rightManager = new RightManager();
             OperationRightType optRight = rightManager.GetOperationRight(RightModuleOpType.CarAnnualReview, "");
-            ViewBag.Add = (optRight & OperationRightType.Write) == OperationRightType.Write;
-            ViewBag.Delete = (optRight & OperationRightType.Delete) == OperationRightType.Delete;
+            ViewBag.Add = (optRight & OperationRightType.EditAll) == OperationRightType.EditAll;
+            ViewBag.Delete = (optRight & OperationRightType.DelAll) == OperationRightType.DelAll;
 
             if (string.IsNullOrWhiteSpace(mainObjectId)) throw new BusinessException("缺少主对象标标参数“mainObjectId”。");
 
             CarMaintainBillFilter_ForSign filter = new CarMaintainBillFilter_ForSign();
             filter.CarID = Convert.ToInt32(mainObjectId);
-            filter.MaintainType = CarMaintainType.Audit;
+            filter.MaintainType = CarMaintainType.YearDetection;
             filter.PageIndex = 1;
             filter.PageSize = 10000000;
             try
@@ -108,14 +108,14 @@ namespace ZalvoLio.Web.Controllers
         {
             RightManager rightManager = new RightManager();
             OperationRightType optRight = rightManager.GetOperationRight(RightModuleOpType.CarAnnualReview, "");
-            ViewBag.Add = (optRight & OperationRightType.Write) == OperationRightType.Write;
-            ViewBag.Delete = (optRight & OperationRightType.Delete) == OperationRightType.Delete;
+            ViewBag.Add = (optRight & OperationRightType.EditAll) == OperationRightType.EditAll;
+            ViewBag.Delete = (optRight & OperationRightType.DelAll) == OperationRightType.DelAll;
 
             if (string.IsNullOrWhiteSpace(mainObjectId)) throw new BusinessException("缺少主对象标标参数“mainObjectId”。");
 
             CarMaintainBillFilter_ForSign filter = new CarMaintainBillFilter_ForSign();
             filter.CarID = Convert.ToInt32(mainObjectId);
-            filter.MaintainType = CarMaintainType.Repair;
+            filter.MaintainType = CarMaintainType.Maintain;
             filter.PageIndex = 1;
             filter.PageSize = 10000000;
             try
