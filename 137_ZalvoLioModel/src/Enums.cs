@@ -431,6 +431,10 @@ namespace ZalvoLio.Model
         Classification1 = 0,
         Classification2 = 1,
         Classification3 = 2,
+        // 062 的产品导入：产品分类1-3（按名称传给存储过程）
+        CommodityType1 = 3,
+        CommodityType2 = 4,
+        CommodityType3 = 5,
     }
 
     public enum CoObjectDirection
@@ -1199,6 +1203,7 @@ namespace ZalvoLio.Model
         TargetPlanValue,
         CRM_SALETASK_PROCESSNOTE,
         ContractHandBack,
+        UserImAccessory = 10315,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1454,6 +1459,8 @@ namespace ZalvoLio.Model
         Normal = 32768,
         FORM = 65536,
         FormFields = 131072,
+        // 117 的工资单导入：金额字段
+        Money = 262144,
     }
 
     public enum FieldTemplateKeyType
@@ -1495,6 +1502,8 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        // 117 的工资单导入：明细编辑
+        DetailEdit = 27,
         List,
         GridView,
         TelephonyList,
