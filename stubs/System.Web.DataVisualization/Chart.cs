@@ -67,15 +67,17 @@ namespace System.Web.UI.DataVisualization.Charting
         public double[] YValues { get; set; }
     }
 
+    public class DataPointCollection : List<DataPoint> { }
+
     public class Series
     {
-        public Series() { Points = new List<DataPoint>(); }
+        public Series() { Points = new DataPointCollection(); }
         public string Name { get; set; }
         public SeriesChartType ChartType { get; set; }
         public string ChartArea { get; set; }
         public int YValuesPerPoint { get; set; }
         public ChartValueType YValueType { get; set; }
-        public List<DataPoint> Points { get; private set; }
+        public DataPointCollection Points { get; private set; }
     }
 
     public class Legend

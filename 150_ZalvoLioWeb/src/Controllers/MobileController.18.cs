@@ -176,9 +176,9 @@ namespace ZalvoLio.Web.Controllers
                     FieldNameCodeDefine.TAG_INTERUNIT_EMAIL,
                     FieldNameCodeDefine.TAG_INTERUNIT_DESCRIPTION
                 };
-            FieldTemplateListQueryFilter tempFilter = new FieldTemplateListQueryFilter()
+            FieldTemplateFilterBase tempFilter = new FieldTemplateFilterBase()
             {
-                CobjectType = CrmLinkObjectType.Customer,
+                CobjectType = CrmBizObjectType.Interunit,
                 TemplateId = templateId
             };
             // Every code in the list is read back by indexer below, so any code missing from the

@@ -585,16 +585,16 @@ namespace ZalvoLio.Web.Controllers
 
                 // An empty classification value is passed as 0. Non-numeric text would make
                 // Convert.ToInt32 throw, and the error page would be shown.
-                ViewBag.class1FullName = interunitManager.GetTreePath(
+                ViewBag.class1FullName = new ZalvoLio.BLL.InterunitManager().GetTreePath(
                     TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.InterunitClassfication1, templateId, false),
                     !string.IsNullOrEmpty(dr["Classification1"].ToString()) ? Convert.ToInt32(dr["Classification1"].ToString()) : 0);
-                ViewBag.class2fullName = interunitManager.GetTreePath(
+                ViewBag.class2fullName = new ZalvoLio.BLL.InterunitManager().GetTreePath(
                     TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.InterunitClassfication2, templateId, false),
                     !string.IsNullOrEmpty(dr["Classification2"].ToString()) ? Convert.ToInt32(dr["Classification2"].ToString()) : 0);
-                ViewBag.class3fullName = interunitManager.GetTreePath(
+                ViewBag.class3fullName = new ZalvoLio.BLL.InterunitManager().GetTreePath(
                     TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.InterunitClassfication3, templateId, false),
                     !string.IsNullOrEmpty(dr["Classification3"].ToString()) ? Convert.ToInt32(dr["Classification3"].ToString()) : 0);
-                ViewBag.class4fullName = interunitManager.GetTreePath(
+                ViewBag.class4fullName = new ZalvoLio.BLL.InterunitManager().GetTreePath(
                     TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.InterunitClassfication4, templateId, false),
                     !string.IsNullOrEmpty(dr["Classification4"].ToString()) ? Convert.ToInt32(dr["Classification4"].ToString()) : 0);
 
@@ -771,7 +771,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 ViewBag.PageIndex = pageIndex;
                 ViewBag.PageSize = pageSize;
-                return View(new LinkMananager(CurrentUserInfo).GetLinkManList(filter, pageIndex, pageSize));
+                return View(new LinkMananager(CurrentUserInfo).GetLinkManList(filter, pageIndex, pageSize, 0));
             }
             catch (Exception ex)
             {
