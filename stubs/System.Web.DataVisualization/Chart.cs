@@ -1,7 +1,7 @@
 // Stand-in for System.Web.DataVisualization (the ASP.NET chart control), which Mono does not ship
 // (its System.Windows.Forms.DataVisualization throws NotImplementedException). Written from the
 // project's callers (150's WorkFlowController.GetImgChart, ExchangeManageController's and
-// IntegralController's rank pictures): only the members they call. SaveImage draws the chart's
+// IntegralController's rank pictures, TestController.ChartImage): only the members they call. SaveImage draws the chart's
 // first series (pie, column, bar, line or radar) and its legend with System.Drawing.
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -83,6 +84,24 @@ namespace ZalvoLio.Tests
         {
             var filter = new ZalvoLio.Comment.CommentQueryFilter { ObjectType = ZalvoLio.Model.CrmBizObjectType.OAMeet, ObjectTypeID = "7", PageIndex = 1, PageSize = int.MaxValue };
             Assert.ThrowsAny<System.Exception>(() => new ZalvoLio.Comment.CommentManager().GetList(filter));
+        }
+
+        // The test controller's bar chart (six provinces) comes back as a PNG image.
+        [Fact]
+        public void TestChartImage_IsAPngPicture()
+        {
+            var result = (FileContentResult)new TestController().ChartImage();
+            Assert.Equal("image/png", result.ContentType);
+            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, result.FileContents.Take(4).ToArray());
+        }
+
+        // Whether the user audits a customer style is read from the style's approvers; with no SQL
+        // Server the query fails at that call.
+        [Fact]
+        public void InterunitStyleAudit_IsReadFromTheStyleApprovers()
+        {
+            var manager = new ZalvoLio.Business.InterunitManage.InterunitManager(new ZalvoLio.Model.LoginUserInfo("00001", "tester", false));
+            Assert.ThrowsAny<System.Exception>(() => manager.GetInterunitStyleAudit("001"));
         }
     }
 }
