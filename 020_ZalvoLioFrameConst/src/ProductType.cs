@@ -201,7 +201,7 @@ namespace ZalvoLio.Frame.Const
         PersonalManage,
         PerformanceManage,
         ArchivesManagement = 252,
-        WorkflowDesigner,
+        WorkflowDesigner = 293,
         EnterpriseWeibo = 259,
         Template = 254,
         WorkLog = 255,
@@ -285,5 +285,11 @@ namespace ZalvoLio.Frame.Const
         WorkAttendanceSchedule,
         XS,
         费用报销授权,
+        ScheduleManage = 294,
+        PriceManage = 295,
+        ServiceManage = 296,
+        ActionManage = 297,
+        Flow = 298,
+        ExchangeManage = 299,
     }
 }
