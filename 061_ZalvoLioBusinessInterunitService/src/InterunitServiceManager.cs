@@ -126,7 +126,7 @@ namespace ZalvoLio.Business.InterunitService
         {
             // This lookup has no try block, so errors reach the caller without being logged or
             // wrapped in ProgramException.
-            DataTable dt = new ServiceManagerDAL().SelectlinkerLoginConfig(linkertypeId);
+            DataTable dt = new ServiceManagerDAL().SelectLinkmanByTypeId(linkertypeId, null);
             if (dt != null && dt.Rows.Count > 0)
             {
                 // Only the first matching row is used; no match returns null, so callers must
