@@ -82,5 +82,44 @@ namespace ZalvoLio.Tests
         {
             Assert.False(IsError(new AttentionController().Remove("1,2")));
         }
+
+        /// <summary>Runs the action with a signed-in user as the login leaves it (its key in the session, the user in the online-user cache).</summary>
+        static ActionResult SignedIn(System.Func<ActionResult> action)
+        {
+            var user = new LoginUserInfo("00001", "tester", false) { CacheKey = "w097-" + System.Guid.NewGuid().ToString("N") };
+            var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
+            cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));
+            var ctx = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/", ""), new System.Web.HttpResponse(new System.IO.StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(ctx, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(),
+                new System.Web.HttpStaticObjectsCollection(), 10, true, System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            ctx.Session["CRM_USERINFO"] = user.CacheKey;
+            System.Web.HttpContext.Current = ctx;
+            try { return action(); }
+            finally { System.Web.HttpContext.Current = null; }
+        }
+
+        /// <summary>The DAL stops at the database: no connection configured here, or none reachable.</summary>
+        static void AtDatabase(string message)
+        {
+            Assert.True(message == ZalvoLio.Common.Resources.UILang.Base.CONNSTRING_ISEMPTY || message.Contains("connection"), message);
+        }
+
+        [Fact]
+        public void Budget_removal_runs_to_the_database()
+        {
+            AtDatabase(JsonError(SignedIn(() => new BudgetController().BudgetRemove("1"))));
+        }
+
+        [Fact]
+        public void Service_fee_removal_runs_to_the_database()
+        {
+            AtDatabase(JsonError(SignedIn(() => new ServiceFeeController().RemoveServiceFee(1))));
+        }
+
+        [Fact]
+        public void Service_request_removal_runs_to_the_database()
+        {
+            AtDatabase(JsonError(SignedIn(() => new ServiceRequestController().Remove(1))));
+        }
     }
 }
