@@ -1206,7 +1206,7 @@ namespace ZalvoLio.Model
         TargetPlanValue,
         CRM_SALETASK_PROCESSNOTE,
         ContractHandBack,
-        UserImAccessory = 10315,
+        UserImAccessory = 10330,
         ServiceInfoVisit = 10315,
         ServiceInfoDetail = 10316,
         LinkManOpportunityChance = 10317,
