@@ -201,7 +201,7 @@ namespace ZalvoLio.Frame.Const
         PersonalManage,
         PerformanceManage,
         ArchivesManagement = 252,
-        WorkflowDesigner,
+        WorkflowDesigner = 293,
         EnterpriseWeibo = 259,
         Template = 254,
         WorkLog = 255,
@@ -285,5 +285,10 @@ namespace ZalvoLio.Frame.Const
         WorkAttendanceSchedule,
         XS,
         费用报销授权,
+        InterunitManage = 294,
+        MemberPersonalCenter = 295,
+        ContractAuthManage = 296,
+        IAmHelping = 297,
+        PriceBook = 298,
     }
 }

@@ -106,7 +106,7 @@ namespace ZalvoLio.Business.SalesManage
                         processNote.SaleTaskID = salesTask.TypeID;
                         processNote.SaleTaskLevel = salesTask.StatusID.Value;
                         processNote.SaleTaskLevelModifDate = DateTime.Today;
-                        processNote.CheckStatus = CheckStateType.NoSubmit;
+                        processNote.CheckStatus = CheckStateType.CheckBefore;
                         processNote.FormID = level.FormID;
                         processNote.LastMoney = 0;
                         SalesTaskProcessNoteAdd(processNote, salesTask.StatusID.Value, null, true);
@@ -222,7 +222,7 @@ namespace ZalvoLio.Business.SalesManage
                 {
                     to = new List<string>();
                     message = new CrmImMessageInfo();
-                    message.MsgType = MessageType.Notice;
+                    message.MsgType = MessageType.Notification;
                     message.SenderName = "管理员";
                     message.SenderTypeID = "0000000000";
                     message.BeginSendTime = DateTime.Now;
@@ -541,7 +541,7 @@ namespace ZalvoLio.Business.SalesManage
                     // Send errors are not collected here, unlike in SalesTaskOperation.
                     MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, new CrmImMessageInfo
                     {
-                        MsgType = MessageType.Notice,
+                        MsgType = MessageType.Notification,
                         Content = this.CurrentUserInfo.Name + " 对跟单【 " + salestask.Subject + " 】有了新的批注：" + model.Content
                         + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + ((int)CrmBizObjectType.SalesTask).ToString() + "]』",
                         SenderName = "管理员",

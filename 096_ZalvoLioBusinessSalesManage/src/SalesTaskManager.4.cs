@@ -16,6 +16,7 @@ namespace ZalvoLio.Business.SalesManage
     using ZalvoLio.PubBusiness.ProductModules;
     using ZalvoLio.PubBusiness.Template;
     using ZalvoLio.Business.WeiXinManage;
+    using ZalvoLio.Frame.Const;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -126,7 +127,7 @@ namespace ZalvoLio.Business.SalesManage
                 FormValueManager formValueManager = new FormValueManager(this.CurrentUserInfo);
                 // Extension field values are keyed by field name. Only keys that are also
                 // requested columns are copied into the row.
-                Dictionary<string, object> dicMainFormData = formValueManager.GetValue(FormFieldType.SalesTask, TemplateId, salesTaskInfo.TypeID, FormDataType.SalesTask);
+                Dictionary<string, object> dicMainFormData = formValueManager.GetValue(FormFieldType.SalesTaskField, TemplateId, salesTaskInfo.TypeID, FormDataType.SalesTask);
                 
                 foreach (String field in ColumnName)
                 {
@@ -576,7 +577,7 @@ namespace ZalvoLio.Business.SalesManage
                     // new (no id or id 0). An existing note keeps its status.
                     if (processNoteInfo.ID == null || processNoteInfo.ID == 0)// 是插入
                     {
-                        processNoteInfo.CheckStatus = CheckStateType.UnApply;
+                        processNoteInfo.CheckStatus = CheckStateType.CheckBefore;
                     }
                 }
 

@@ -41,7 +41,7 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtyFiveStockManager,
+                SourceType = MessageSourceType.SalesTarget,
                 SourceTypeID = fe.CoObjectID
             };
 
@@ -54,12 +54,12 @@ namespace ZalvoLio.Business.SalesManage
                     receipients.Clear();
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                   CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                   CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
                     // Once the approval flow reports the target as finished, the creator gets a
                     // second notice. It carries a fixed sender name and id instead of the current
                     // user, and passes true as the flag argument that the first notice passes as
                     // false.
-                    if (info.CheckState == CheckStateType.Finish)
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         receipients.Clear();
                         receipients.Add(info.CreatorTypeID);
@@ -67,23 +67,23 @@ namespace ZalvoLio.Business.SalesManage
                         // sent after this point carries the fixed sender, not the current user.
                         msg.SenderName = "管理员";
                         msg.SenderTypeID = "0000000000";
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, true, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, true, fe.Remark);
                     }
                     break;
                 case "No":
                     receipients.Clear();
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
                     receipients.Clear();
                     // A rejection also goes to the other people in the flow for this target,
                     // leaving out the current user. If that filter leaves nobody, the second send
                     // is skipped.
-                    var lists = new FlowCoEmployeeManager(CrmBizObjectType.FourtyFiveStockManager, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s);
+                    var lists = new FlowCoEmployeeManager(CrmBizObjectType.SalesTarget, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s);
                     receipients.AddRange(lists);
                     if (receipients.Count > 0)
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                            CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                            CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Null":
                     // A "Null" opinion is a comment without a decision. An empty or
@@ -96,27 +96,27 @@ namespace ZalvoLio.Business.SalesManage
                     // A comment goes to the other people in the flow and to the creator in one
                     // message. If the creator is also in the flow list, the creator id appears
                     // twice, because nothing removes duplicates.
-                    receipients.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.FourtyFiveStockManager, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s));
+                    receipients.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.SalesTarget, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s));
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Cancel":
                     receipients.Clear();
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
 
                     // A cancel on a finished target also sends the second, fixed-sender notice. It
                     // passes the literal "yes" as the opinion instead of fe.Opinion, so this
                     // notice does not carry the word "Cancel".
-                    if (info.CheckState == CheckStateType.Finish)
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         receipients.Clear();
                         receipients.Add(info.CreatorTypeID);
                         msg.SenderName = "管理员";
                         msg.SenderTypeID = "0000000000";
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.FourtyFiveStockManager, info.Subject, "yes", true, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.SalesTarget, info.Subject, "yes", true, fe.Remark);
                     }
 
                     break;
@@ -140,7 +140,7 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtyFiveStockManager,
+                SourceType = MessageSourceType.SalesTarget,
                 SourceTypeID = fe.CoObjectID
             };
 
@@ -150,7 +150,7 @@ namespace ZalvoLio.Business.SalesManage
                 case "Yes":
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, receipients,
-                    CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                    CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Null":
                     // For sign-off, an empty comment sends nothing. Only the creator is notified,
@@ -161,12 +161,12 @@ namespace ZalvoLio.Business.SalesManage
                     }
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Cancel":
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtyFiveStockManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTarget, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
             }
         }
@@ -186,7 +186,7 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtyFiveStockManager,
+                SourceType = MessageSourceType.SalesTarget,
                 SourceTypeID = info.TypeID,
             };
 
@@ -194,7 +194,7 @@ namespace ZalvoLio.Business.SalesManage
             // from the send are appended to the caller's result, not thrown. Note that info.TypeID
             // is already read above, so info must not be null when this method is entered.
             if (info != null && lst != null && lst.Count > 0)
-                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.FourtyFiveStockManager, info.Subject).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.SalesTarget, info.Subject).Errors);
         }
         /// <summary>
         /// 添加目标申请签收
@@ -208,14 +208,14 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtyFiveStockManager,
+                SourceType = MessageSourceType.SalesTarget,
                 SourceTypeID = info.TypeID,
             };
 
             // Same contract as the audit request: nothing is sent for an empty list, and send
             // errors are collected into msgResult.
             if (info != null && lst != null && lst.Count > 0)
-                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.FourtyFiveStockManager, info.Subject).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.SalesTarget, info.Subject).Errors);
         }
         #endregion
 
@@ -237,7 +237,7 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtySixStockAdjustManager,
+                SourceType = MessageSourceType.SalesTargetAdjust,
                 SourceTypeID = fe.CoObjectID
             };
 
@@ -250,32 +250,32 @@ namespace ZalvoLio.Business.SalesManage
                     receipients.Clear();
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                      CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
+                      CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
                     // Same rule as for targets: once the adjustment's flow is finished, the
                     // creator gets a second notice from the fixed sender, with the flag set to
                     // true.
-                    if (info.CheckState == CheckStateType.Finish)
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         receipients.Clear();
                         receipients.Add(info.CreatorTypeID);
                         msg.SenderName = "管理员";
                         msg.SenderTypeID = "0000000000";
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, true, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, true, fe.Remark);
                     }
                     break;
                 case "No":
                     receipients.Clear();
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
                     receipients.Clear();
                     // Rejected adjustments also notify the remaining flow members other than the
                     // current user, if there are any.
-                    var lists = new FlowCoEmployeeManager(CrmBizObjectType.FourtySixStockAdjustManager, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s);
+                    var lists = new FlowCoEmployeeManager(CrmBizObjectType.SalesTargetAdjust, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s);
                     receipients.AddRange(lists);
                     if (receipients.Count > 0)
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                            CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
+                            CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Null":
                     if (string.IsNullOrWhiteSpace(fe.Remark))
@@ -285,17 +285,17 @@ namespace ZalvoLio.Business.SalesManage
                     receipients.Clear();
                     // A commented adjustment notifies the flow members and the creator together,
                     // so a creator who is also in the flow may be listed twice.
-                    receipients.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.FourtySixStockAdjustManager, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s));
+                    receipients.AddRange(new FlowCoEmployeeManager(CrmBizObjectType.SalesTargetAdjust, CurrentUserInfo).GetAllCoEmployeeExSelf(info.TypeID).Where(s => CurrentUserInfo.TypeID != s));
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Cancel":
                     receipients.Clear();
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
-                    if (info.CheckState == CheckStateType.Finish)
+                        CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
+                    if (info.CheckState == CheckStateType.CheckPass)
                     {
                         receipients.Clear();
                         receipients.Add(info.CreatorTypeID);
@@ -303,7 +303,7 @@ namespace ZalvoLio.Business.SalesManage
                         msg.SenderTypeID = "0000000000";
                         // As in the target cancel path, the literal "yes" is sent here as the
                         // opinion, not fe.Opinion.
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, "yes", true, fe.Remark);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receipients, CrmBizObjectType.SalesTargetAdjust, info.Subject, "yes", true, fe.Remark);
                     }
                     break;
             }
@@ -325,7 +325,7 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtySixStockAdjustManager,
+                SourceType = MessageSourceType.SalesTargetAdjust,
                 SourceTypeID = fe.CoObjectID
             };
 
@@ -337,7 +337,7 @@ namespace ZalvoLio.Business.SalesManage
                 case "Yes":
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, receipients,
-                    CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
+                    CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Null":
                     if (string.IsNullOrWhiteSpace(fe.Remark))
@@ -346,12 +346,12 @@ namespace ZalvoLio.Business.SalesManage
                     }
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
                 case "Cancel":
                     receipients.Add(info.CreatorTypeID);
                     MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, receipients,
-                        CrmBizObjectType.FourtySixStockAdjustManager, info.Subject, fe.Opinion, false, fe.Remark);
+                        CrmBizObjectType.SalesTargetAdjust, info.Subject, fe.Opinion, false, fe.Remark);
                     break;
             }
         }
@@ -367,14 +367,14 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtySixStockAdjustManager,
+                SourceType = MessageSourceType.SalesTargetAdjust,
                 SourceTypeID = info.TypeID
             };
 
             // Nothing is sent for a null info or an empty list, and send errors go into the
             // caller's msgResult.
             if (info != null && lst != null && lst.Count > 0)
-                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.FourtySixStockAdjustManager, info.Subject).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.SalesTargetAdjust, info.Subject).Errors);
         }
         /// <summary>
         /// 添加销售目标调整申请签收
@@ -388,14 +388,14 @@ namespace ZalvoLio.Business.SalesManage
                 SenderTypeID = this.CurrentUserInfo.TypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
-                SourceType = MessageSourceType.FourtySixStockAdjustManager,
+                SourceType = MessageSourceType.SalesTargetAdjust,
                 SourceTypeID = info.TypeID,
             };
 
             // Same rule for adjustment sign requests: nothing is sent for an empty list, and
             // errors are appended to msgResult.
             if (info != null && lst != null && lst.Count > 0)
-                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.FourtySixStockAdjustManager, info.Subject).Errors);
+                msgResult.Errors.AddRange(MessageManager.Instance.SendSignRequestMsg(this.CurrentUserInfo, msg, lst, CrmBizObjectType.SalesTargetAdjust, info.Subject).Errors);
         }
         #endregion
         /// <summary>

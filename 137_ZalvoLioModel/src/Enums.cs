@@ -458,6 +458,7 @@ namespace ZalvoLio.Model
         Reverse = 17,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Association = 18,
+        Me,
     }
 
     /// <summary>
@@ -1454,6 +1455,9 @@ namespace ZalvoLio.Model
         Normal = 32768,
         FORM = 65536,
         FormFields = 131072,
+        Cobject = 262144,
+        Main = 524288,
+        DataBaseField = 1048576,
     }
 
     public enum FieldTemplateKeyType
@@ -1469,6 +1473,7 @@ namespace ZalvoLio.Model
         Logic,
         Key1Fields,
         Reservation,
+        NAME,
     }
 
     public enum FieldTemplateUsedType
@@ -1512,6 +1517,8 @@ namespace ZalvoLio.Model
         System,
         Template,
         Basic,
+        ModulePage,
+        Detail,
     }
 
     public enum FieldValueFlag
@@ -1915,6 +1922,10 @@ namespace ZalvoLio.Model
         自动填入,
         货币编辑框,
         默认输入方式,
+        DetailForm,
+        EditForm,
+        Pictures,
+        MultiSelect,
     }
 
     public enum FormFieldType
@@ -1994,6 +2005,8 @@ namespace ZalvoLio.Model
         Case,
         Customer,
         Contact,
+        FlyForm,
+        EditForm,
     }
 
     public enum FormType
@@ -2008,6 +2021,7 @@ namespace ZalvoLio.Model
         InstallmentDate = 5,
         FieldArrayByRows,
         Business,
+        AddForm,
     }
 
     /// <summary>

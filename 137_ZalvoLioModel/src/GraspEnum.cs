@@ -138,6 +138,8 @@ namespace ZalvoLio.Model
         NoteAndIM = 19,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Notification = 20,
+        Signle,
+        SysNotice,
     }
 
     /// <summary>
@@ -1356,6 +1358,10 @@ namespace ZalvoLio.Model
         // 以下名称供 026 的工作流使用：工作流批注
         WorkFlowComment = 114,
         TaskEvent,
+        SalesTaskComment,
+        SalesTaskMuserNotice,
+        CRMSalesTaskCheckMsg,
+        CRMSalesTaskCheckSign,
     }
 
     public enum ScheduleType

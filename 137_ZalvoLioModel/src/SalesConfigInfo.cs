@@ -17,6 +17,8 @@ namespace ZalvoLio.Model
 
         private bool _ifCanEditSaleTaskAt9;
 
+        private bool _salesTaskCancel;
+
         private bool _ifCanDelSaleTaskAt9;
 
         private bool _ifCanReplySaleTaskAt9;
@@ -53,6 +55,16 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 失败状态（StatusID 12）的跟单是否仍可修改
         /// </summary>
+        public bool SalesTaskCancel
+        {
+            get { return _salesTaskCancel; }
+            set
+            {
+                _salesTaskCancel = value;
+                UpdateConfigDicts("SalesTaskCancel", value ? "1" : "0");
+            }
+        }
+
         public bool IfCanEditSaleTaskAt9
         {
             get { return _ifCanEditSaleTaskAt9; }
@@ -131,7 +143,7 @@ namespace ZalvoLio.Model
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "SalesRegisterIsAudit", "IfCanEditSaleTaskAt9", "IfCanDelSaleTaskAt9", "IfCanReplySaleTaskAt9", "SalesTaskCoOjectOrderSelect", "SalesTaskCoOjectOrder" };
+            return new[] { "SalesRegisterIsAudit", "IfCanEditSaleTaskAt9", "IfCanDelSaleTaskAt9", "IfCanReplySaleTaskAt9", "SalesTaskCoOjectOrderSelect", "SalesTaskCoOjectOrder", "SalesTaskCancel" };
         }
 
         /// <summary>
@@ -210,6 +222,7 @@ namespace ZalvoLio.Model
                 _salesRegisterIsAudit = value == "1" || value == "yes";
             }
             _ifCanEditSaleTaskAt9 = IsYes(config, "IfCanEditSaleTaskAt9");
+            _salesTaskCancel = IsYes(config, "SalesTaskCancel");
             _ifCanDelSaleTaskAt9 = IsYes(config, "IfCanDelSaleTaskAt9");
             _ifCanReplySaleTaskAt9 = IsYes(config, "IfCanReplySaleTaskAt9");
             _salesTaskCoOjectOrderSelect = config != null && config.ContainsKey("SalesTaskCoOjectOrderSelect") ? ToIdArray(config["SalesTaskCoOjectOrderSelect"].Value) : new int[] { };

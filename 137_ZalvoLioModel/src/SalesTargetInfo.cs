@@ -35,6 +35,8 @@ namespace ZalvoLio.Model
                 this.Yue = reader.ReadInt("Yue");
                 this.Zhou = reader.ReadInt("Zhou") ?? 0;
                 this.id = reader.ReadInt("id");
+                this.TypeID = reader.ReadString("TypeID");
+                this.CheckState = CheckStateTypeDBMap.FromDBString2(reader.ReadString("CheckState") ?? string.Empty) ?? CheckStateType.CheckBefore;
             }
         }
 
@@ -70,5 +72,9 @@ namespace ZalvoLio.Model
         public DateTime? CreateDate { get; set; }
 
         public string UseTypeID { get; set; }
+
+        public string TypeID { get; set; }
+
+        public CheckStateType CheckState { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace ZalvoLio.Model
     /// and dates, with the custom form values in DynamicPropertys.
     /// </summary>
     [Serializable]
-    public class SalesTaskInfo
+    public class SalesTaskInfo : EntityBase
     {
         public string AddAnnexLst { get; set; }
 
@@ -45,8 +45,6 @@ namespace ZalvoLio.Model
         public int? DepartmentRange { get; set; }
 
         public string Description { get; set; }
-
-        public Dictionary<string, object> DynamicPropertys { get; set; }
 
         public string ExcutorName { get; set; }
 
