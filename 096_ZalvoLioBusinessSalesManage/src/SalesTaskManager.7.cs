@@ -23,6 +23,27 @@ namespace ZalvoLio.Business.SalesManage
         }
 
         /// <summary>
+        /// 一条跟单进展记录；不存在时为 null
+        /// </summary>
+        public SalesTaskRecordInfo GetSalesTaskRecord(int id)
+        {
+            return GetSalesTaskRecordInfo(id);
+        }
+
+        /// <summary>
+        /// 跟单在某类型下的进展记录
+        /// </summary>
+        public List<SalesTaskRecordInfo> GetSalesTaskRecord(string salesTaskTypeId, string styleTypeId)
+        {
+            List<SalesTaskRecordInfo> list = new List<SalesTaskRecordInfo>();
+            foreach (DataRow dr in DAL.SelectSalesTaskRecordList(salesTaskTypeId, styleTypeId).Rows)
+            {
+                list.Add(new SalesTaskRecordInfo(dr));
+            }
+            return list;
+        }
+
+        /// <summary>
         /// 目标（父行在前，其后各期子行）
         /// </summary>
         public List<SalesTargetInfo> GetSalesTargetDetail(string typeId)

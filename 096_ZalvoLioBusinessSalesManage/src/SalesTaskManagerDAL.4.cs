@@ -1047,6 +1047,50 @@ namespace ZalvoLio.Business.SalesManage
             }
         }
 
+        /// <summary>
+        /// 获取列表
+        /// </summary>
+        /// <param name="salesTaskTypeId">销售机会ID</param>
+        /// <param name="styleTypeId">销售风格</param>
+        public DataTable SelectSalesTaskRecordList(string salesTaskTypeId, string styleTypeId)
+        {
+            try
+            {
+                string sqlStr = @"SELECT a.*,b.[NAME] AS CreatorName,c.[Bonus],c.[Description] AS [StatusDescription],d.[StatusID] FROM CRM_SaleTaskRecord  AS a
+				                LEFT JOIN CRM_Employee AS b ON a.[CreatorTypeID] = b.[TypeID]
+				                LEFT JOIN CRM_SalesTask AS d ON a.[CoSaleTaskTypeID] = d.[TypeID]
+				                LEFT JOIN CRM_SalesStatus AS c ON a.CoSaleTaskStatusID = c.ID AND c.[CoSalesTaskStyleTypeID]=d.[Style]
+				                WHERE  a.CoSaleTaskTypeID = @TypeID AND c.[CoSalesTaskStyleTypeID] = @StyleTypeID Order By A.ID DESC";
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sqlStr))
+                {
+                    DbInstance.AddInParameter(dbCommand, "@TypeID", DbType.String, salesTaskTypeId);
+                    DbInstance.AddInParameter(dbCommand, "@StyleTypeID", DbType.String, styleTypeId);
+
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException e)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, e));
+                throw new ProgramException(e.Message);
+            }
+            catch (Exception e)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, e));
+                throw new ProgramException(e.Message);
+            }
+        }
+
+        /// <summary>
+        /// 查询销售任务进展列表
+        /// </summary>
+        /// <param name="salesTaskTypeId"></param>
+        /// <returns></returns>
+
         #region 跟单与目标的其余数据访问
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     int checkId, signId;
                     //检查与签字
-                    FlowCoEmployeeManager empManager = new FlowCoEmployeeManager(CrmBizObjectType.SALESTASK, CurrentUserInfo);
+                    FlowCoEmployeeManager empManager = new FlowCoEmployeeManager(CrmBizObjectType.SalesTask, CurrentUserInfo);
                    
                     foreach (SalesTaskInfo item in obj.List)
                     {
@@ -74,12 +74,12 @@ namespace ZalvoLio.Web.Controllers
                             // The user may approve only when their own check entry exists and its
                             // opinion is still ToCheck. A processed entry or no entry leaves
                             // AllowCheck false.
-                            item.AllowCheck =  (emp != null && CheckActionTypeDBMap.FromDBString(emp.Opinion) == CheckActionType.ToCheck ? true : false);
+                            item.AllowCheck =  (emp != null && CheckActionTypeDBMap.FromDBString(emp.Opinion) == CheckActionType.Checking ? true : false);
                             //判断是否具有签收权限
                             FlowCoEmployeeInfo esign = empList.Find(s => s.ID == signId);
                             // Signing follows the same rule: the user's sign entry must still be
                             // in the ToSign state.
-                            item.AllowSign = (esign != null && SignActionTypeDBMap.FromDBString(esign.Opinion) == SignActionType.ToSign ? true : false);
+                            item.AllowSign = (esign != null && SignActionTypeDBMap.FromDBString(esign.Opinion) == SignActionType.NotSigned ? true : false);
                         }
                     }                     
                 }

@@ -24,7 +24,7 @@ namespace ZalvoLio.Web.Controllers
                 // Ends with a null result when no user is signed in.
                 if (!UserExists())
                     return null;
-                UserLoginInfo userInfo = this.CurrentUserInfo;
+                LoginUserInfo userInfo = this.CurrentUserInfo;
 
                 SalesTaskManager salesTaskManager = new SalesTaskManager(this.CurrentUserInfo);
                 SalesTaskInfo salesTaskInfo = salesTaskManager.GetSalesTaskDetail(typeId);

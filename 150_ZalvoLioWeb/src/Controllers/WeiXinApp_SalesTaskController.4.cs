@@ -46,7 +46,7 @@ namespace ZalvoLio.Web.Controllers
                 SalesTaskInfo salesTaskInfo = salesTaskManager.GetSalesTaskDetail(typeId);
                 // Progress can be logged when the record has no check status yet or its check was
                 // rejected; any other check state blocks it.
-                ViewBag.WriteLog = !salesTaskInfo.RecordCheckStatus.HasValue || salesTaskInfo.RecordCheckStatus.Value == CheckStateType.Rejected;
+                ViewBag.WriteLog = !salesTaskInfo.RecordCheckStatus.HasValue || salesTaskInfo.RecordCheckStatus.Value == CheckStateType.CheckFailure;
 
                 if (salesTaskInfo.StatusID != null && salesTaskInfo.StatusID == 12)
                 {
@@ -87,7 +87,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.MasterFields = fields;
 
                 // 自定义模板值
-                ViewBag.DynamicPropertys = new FormValueManager(userInfo).GetValue(FormFieldType.SalesTask, defTempId, typeId, FormDataType.Detail);
+                ViewBag.DynamicPropertys = new FormValueManager(userInfo).GetValue(FormFieldType.SalesTaskField, defTempId, typeId, FormDataType.Detail);
 
                 //产品明细
                 bool ProductField = fields.Find(p => { return p.CoTableField == "ProductAll"; }) != null;

@@ -105,11 +105,11 @@ namespace ZalvoLio.Web.Controllers
                             var flowInfo = sm.GetCoCheckAndSignInfoForEmployee(id.Value.ToString(), base.CurrentUserInfo.TypeID, out coid, out flowcoid);
                             foreach (var item in flowInfo)
                             {
-                                if (item.FlowCoEmployeeType == FlowCoEmployeeType.SignUpEmployee)
+                                if (item.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                                 {
                                     signList.Add(new ControlDataInfo() { Value = item.EmployeeTypeID, Text = item.EmployeeName });
                                 }
-                                else if (item.FlowCoEmployeeType == FlowCoEmployeeType.CheckEmployee)
+                                else if (item.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                                 {
                                     checkList.Add(new ControlDataInfo() { Value = item.EmployeeTypeID, Text = item.EmployeeName });
                                 }

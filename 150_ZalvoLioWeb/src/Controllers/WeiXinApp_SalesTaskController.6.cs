@@ -42,7 +42,7 @@ namespace ZalvoLio.Web.Controllers
                     List<CheckSignModel> checkList = new List<CheckSignModel>();
                     List<CheckSignModel> signList = new List<CheckSignModel>();
 
-                    FlowCoEmployeeManager cobll = new FlowCoEmployeeManager(CrmBizObjectType.SalesTaskReport, currentUser);
+                    FlowCoEmployeeManager cobll = new FlowCoEmployeeManager(CrmBizObjectType.SaleTaskRecord, currentUser);
                     List<FlowCoEmployeeInfo> checkAndSignInfo = cobll.GetCoCheckAndSignInfoForEmployee(typeId.ToString(), CurrentUserInfo.TypeID, out bCheckId, out bSignId);
 
                     ViewBag.checkId = bCheckId;
@@ -61,10 +61,10 @@ namespace ZalvoLio.Web.Controllers
                     foreach (var item in checkAndSignInfo)
                     {
                         if (item.FlowCoEmployeeType == FlowCoEmployeeType.Check)
-                            checkList.Add(new CheckSignModel() { TypeID = item.EmployeeTypeID, AnnexInfo = ViewHelper.GetCheckAnndxInfo(item, AppName, CrmBizObjectType.SalesTaskReport, typeId.ToString(), "", "", model.SalesTaskSubject) });
+                            checkList.Add(new CheckSignModel() { TypeID = item.EmployeeTypeID, AnnexInfo = ViewHelper.GetCheckAnndxInfo(item, AppName, CrmBizObjectType.SaleTaskRecord, typeId.ToString(), "", "", model.SalesTaskSubject) });
 
                         if (item.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
-                            signList.Add(new CheckSignModel() { TypeID = item.EmployeeTypeID, AnnexInfo = ViewHelper.GetSignAnnexInfo(item, AppName, CrmBizObjectType.SalesTaskReport, typeId.ToString(), "", "", model.SalesTaskSubject) });
+                            signList.Add(new CheckSignModel() { TypeID = item.EmployeeTypeID, AnnexInfo = ViewHelper.GetSignAnnexInfo(item, AppName, CrmBizObjectType.SaleTaskRecord, typeId.ToString(), "", "", model.SalesTaskSubject) });
                     }
 
 

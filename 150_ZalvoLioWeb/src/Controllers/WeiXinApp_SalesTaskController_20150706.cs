@@ -87,7 +87,7 @@ namespace ZalvoLio.Web.Controllers
                     myright.HasOperationRight(RightModuleOpType.Edit, OperationRightType.Edit);
                     // A new record has no saved style name, so it is looked up from the style tree
                     // of this template.
-                    model.StyleName = new TreeCommonManagerDAL().SelectNodeName(TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.SalesTaskStyle, templateId, false), model.Style);
+                    model.StyleName = new TreeCommonManagerDAL().SelectNodeName(TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.SalesTaskType, templateId, false), model.Style);
                 }
                 else
                 {
