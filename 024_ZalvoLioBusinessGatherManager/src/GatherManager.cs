@@ -16,7 +16,7 @@ namespace ZalvoLio.Business.GatherManager
     /// Receipt business logic bound to one logged-in user. CurrentUserInfo scopes every list query
     /// and is the default sender of every notice built here.
     /// </summary>
-    public class GatherManager : CrmBllBase, IComment
+    public partial class GatherManager : CrmBllBase, IComment
     {
         GatherManagerDAL dal;
         /// <summary>

@@ -628,7 +628,7 @@ namespace ZalvoLio.Business.SalesManage
                                 CreatorTypeID = model.CreatorTypeID,
                                 Description = "新增交易记录时同时回款",
                                 nGetMoney = model.PayMoney,
-                                GatherType = GatherType.ByOrder,
+                                GatherType = GatherType.SalesRecord,
                                 InterunitTypeID = model.BuyerTypeID,
                                 LinkerTypeID = model.LinkManTypeID,
                                 Subject = model.Subject,
@@ -637,7 +637,7 @@ namespace ZalvoLio.Business.SalesManage
                                 CheckType = CheckMethodType.Personal,
                                 SignState = SignStateType.Payover,//已签收=1，未签收=0，已回款=2，未回款=3，已审核=4，未审核=5
                                 CheckState = CheckStateType.Payover,
-                                SignType = SignMethodType.NotRelevance,
+                                SignType = SignMethodType.None,
                                 CreateDate = DateTime.Now,
                                 DealDate = DateTime.Now,
                                 flag = true,
@@ -653,7 +653,7 @@ namespace ZalvoLio.Business.SalesManage
                             if (interunitProductSetting.InterunitProductAllowFromSalesRegister)
                             {
                                 List<BillDetailProductInfo> productListInfo = new ProductManager(this.CurrentUserInfo).GetProductList(model.TypeID, CrmBizObjectType.SalesRegister);
-                                new InterunitManager(CurrentUserInfo).AddInterunitProductBySalesAndService(model.BuyerTypeID, model.SellingDate, InterunitProductSourceType.SaleRegister, model.TypeID, productListInfo, false);
+                                new InterunitManager(CurrentUserInfo).AddInterunitProductBySalesAndService(model.BuyerTypeID, model.SellingDate, InterunitProductSourceType.Sales, model.TypeID, productListInfo, false);
                             }
                         }
                         #endregion
@@ -693,7 +693,7 @@ namespace ZalvoLio.Business.SalesManage
                     if (interunitProductSetting.InterunitProductAllowFromSalesRegister)
                     {
                         List<BillDetailProductInfo> productList = new ProductManager(this.CurrentUserInfo).GetProductList(model.TypeID, CrmBizObjectType.SalesRegister);
-                        new InterunitManager(CurrentUserInfo).AddInterunitProductBySalesAndService(model.BuyerTypeID, model.SellingDate, InterunitProductSourceType.SaleRegister, model.TypeID, productList, true);
+                        new InterunitManager(CurrentUserInfo).AddInterunitProductBySalesAndService(model.BuyerTypeID, model.SellingDate, InterunitProductSourceType.Sales, model.TypeID, productList, true);
                     }
                     if (oldBuyerTypeId != model.BuyerTypeID)
                     {
@@ -720,7 +720,7 @@ namespace ZalvoLio.Business.SalesManage
                         objectReminderInfo.UseRemindType = 2;
                         objectReminderInfo.CreatDate = DateTime.Now;
                         objectReminderInfo.CreatorTypeID = this.CurrentUserInfo.TypeID;
-                        objectReminderInfo.RemindType = RemindType.OneTime;
+                        objectReminderInfo.RemindType = RemindType.OnlyOne;
                         objectReminderInfo.BeginRemindDate = Convert.ToDateTime(d);
                         objectReminderInfo.EndRemindDate = Convert.ToDateTime(d);
                         objectReminderInfo.RemindYear = 0;
@@ -758,7 +758,7 @@ namespace ZalvoLio.Business.SalesManage
                         objectReminderInfo.UseRemindType = 2;
                         objectReminderInfo.CreatDate = DateTime.Now;
                         objectReminderInfo.CreatorTypeID = this.CurrentUserInfo.TypeID;
-                        objectReminderInfo.RemindType = RemindType.OneTime;
+                        objectReminderInfo.RemindType = RemindType.OnlyOne;
                         objectReminderInfo.BeginRemindDate = Convert.ToDateTime(g);
                         objectReminderInfo.EndRemindDate = Convert.ToDateTime(g);
                         objectReminderInfo.RemindYear = 0;
@@ -846,8 +846,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -897,8 +897,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -1009,8 +1009,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -1057,8 +1057,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -1147,8 +1147,8 @@ namespace ZalvoLio.Business.SalesManage
             {
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.Classification1 = filter.Classification1 != null && filter.Classification1 != 1 ? filter.Classification1 : 0;
                 filter.Classification2 = filter.Classification2 != null && filter.Classification2 != 1 ? filter.Classification2 : 0;
@@ -1204,8 +1204,8 @@ namespace ZalvoLio.Business.SalesManage
             {
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.Classification1 = filter.Classification1 != null && filter.Classification1 != 1 ? filter.Classification1 : 0;
                 filter.Classification2 = filter.Classification2 != null && filter.Classification2 != 1 ? filter.Classification2 : 0;

@@ -399,6 +399,7 @@ namespace ZalvoLio.Model
         DzqzBasedCa = 8,
         Arithmetic,
         InAll,
+        Personal,
     }
 
     public enum CheckStateType
@@ -415,6 +416,7 @@ namespace ZalvoLio.Model
         // 以下名称供 118/142 的审核人状态使用：未处理/继续即审核前，通过，否决
         // 以下名称供 117 的车辆单据使用（按整数存库）：草稿/待审/未审即审核前，审批通过/已审即审核通过
         // 以下名称供 139（OA 旧版）的单据使用：新建/保存时即审核前
+        Payover,
     }
 
     public enum CircleStatusType
@@ -1455,6 +1457,7 @@ namespace ZalvoLio.Model
         Normal = 32768,
         FORM = 65536,
         FormFields = 131072,
+        FirstClassField = 262144,
         Cobject = 262144,
         Main = 524288,
         DataBaseField = 1048576,
@@ -1474,6 +1477,7 @@ namespace ZalvoLio.Model
         Key1Fields,
         Reservation,
         NAME,
+        DetailField,
     }
 
     public enum FieldTemplateUsedType
@@ -1519,6 +1523,7 @@ namespace ZalvoLio.Model
         Basic,
         ModulePage,
         Detail,
+        Sale,
     }
 
     public enum FieldValueFlag
@@ -2065,5 +2070,6 @@ namespace ZalvoLio.Model
         Erp = 2,
         Contract = 3,
         TradeContract = 4,
+        ContractBalance,
     }
 }

@@ -175,6 +175,7 @@ namespace ZalvoLio.Model
         // 以下名称供 117 的会议/车辆提醒使用（在上面的成员之后编号）
         Business = 5,
         CoObject = 6,
+        SysDefalut,
     }
 
     /// <summary>
@@ -2678,6 +2679,7 @@ namespace ZalvoLio.Model
         SignPass = 2,
         // 以下名称供 096 的销售目标使用（按成员名存库）：草稿，尚未提交签收
         Draft = 3,
+        Payover,
     }
 
     public enum SmsTemplateCoObject

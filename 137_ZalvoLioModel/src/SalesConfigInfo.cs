@@ -19,6 +19,8 @@ namespace ZalvoLio.Model
 
         private bool _salesTaskCancel;
 
+        private GatheringDataSrcType _gatheringDataSrc = GatheringDataSrcType.Trade;
+
         private bool _ifCanDelSaleTaskAt9;
 
         private bool _ifCanReplySaleTaskAt9;
@@ -55,6 +57,16 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 失败状态（StatusID 12）的跟单是否仍可修改
         /// </summary>
+        public GatheringDataSrcType GatheringDataSrc
+        {
+            get { return _gatheringDataSrc; }
+            set
+            {
+                _gatheringDataSrc = value;
+                UpdateConfigDicts("GatheringDataSrc", ((int)value).ToString());
+            }
+        }
+
         public bool SalesTaskCancel
         {
             get { return _salesTaskCancel; }
@@ -143,7 +155,7 @@ namespace ZalvoLio.Model
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "SalesRegisterIsAudit", "IfCanEditSaleTaskAt9", "IfCanDelSaleTaskAt9", "IfCanReplySaleTaskAt9", "SalesTaskCoOjectOrderSelect", "SalesTaskCoOjectOrder", "SalesTaskCancel" };
+            return new[] { "SalesRegisterIsAudit", "IfCanEditSaleTaskAt9", "IfCanDelSaleTaskAt9", "IfCanReplySaleTaskAt9", "SalesTaskCoOjectOrderSelect", "SalesTaskCoOjectOrder", "SalesTaskCancel", "GatheringDataSrc" };
         }
 
         /// <summary>
@@ -223,6 +235,10 @@ namespace ZalvoLio.Model
             }
             _ifCanEditSaleTaskAt9 = IsYes(config, "IfCanEditSaleTaskAt9");
             _salesTaskCancel = IsYes(config, "SalesTaskCancel");
+            if (config != null && config.ContainsKey("GatheringDataSrc") && Enum.IsDefined(typeof(GatheringDataSrcType), ConvertToInt32(config["GatheringDataSrc"].Value)))
+            {
+                _gatheringDataSrc = (GatheringDataSrcType)ConvertToInt32(config["GatheringDataSrc"].Value);
+            }
             _ifCanDelSaleTaskAt9 = IsYes(config, "IfCanDelSaleTaskAt9");
             _ifCanReplySaleTaskAt9 = IsYes(config, "IfCanReplySaleTaskAt9");
             _salesTaskCoOjectOrderSelect = config != null && config.ContainsKey("SalesTaskCoOjectOrderSelect") ? ToIdArray(config["SalesTaskCoOjectOrderSelect"].Value) : new int[] { };
