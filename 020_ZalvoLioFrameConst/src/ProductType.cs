@@ -290,5 +290,11 @@ namespace ZalvoLio.Frame.Const
         ContractAuthManage = 296,
         IAmHelping = 297,
         PriceBook = 298,
+        ScheduleManage = 294,
+        PriceManage = 295,
+        ServiceManage = 296,
+        ActionManage = 297,
+        Flow = 298,
+        ExchangeManage = 299,
     }
 }

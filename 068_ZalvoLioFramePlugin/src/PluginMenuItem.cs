@@ -136,6 +136,7 @@ namespace ZalvoLio.Frame.Plugin
         /// 系统设置
         /// </summary>
         Setting,
+        MainMenu,
     }
 
     /// <summary>

@@ -1,17 +1,14 @@
-using ZalvoLio.Business.Register;
-using ZalvoLio.Common.Language;
 using ZalvoLio.Common.UIControls;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Frame.Log;
+using CrmLogger = ZalvoLio.Frame.Log.CrmLogger;
 using ZalvoLio.Frame.Plugin;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.PubBusiness.Comment;
-using ZalvoLio.PubBusiness.FullSearch.Common;
 using ZalvoLio.PubBusiness.ProductModules;
-using ZalvoLio.Web.Common;
 using ZalvoLio.Web.Models;
 using ICSharpCode.SharpZipLib.Zip;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
@@ -30,17 +27,14 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Mvc;
 using ZalvoLio.PubBusiness.FullSearch;
-using ZalvoLio.Business.Fee;
 using ZalvoLio.PubBusiness.Template;
 using ZalvoLio.Business.OA;
-using ZalvoLio.PubBusiness.Web;
-using Grasp.Common;
 using ZalvoLio.OutSidePlugInterfaceManager;
 using ZalvoLio.Frame.Fingerprint;
 
 namespace ZalvoLio.Web
 {
-    public static class ViewHelper
+    public static partial class ViewHelper
     {
         /// <summary>
         /// 构建对象属性的Html字符串，属性名小写
@@ -91,7 +85,7 @@ namespace ZalvoLio.Web
                 {
                     if (o.ModifyDate.HasValue)
                     {
-                        annexinfo.AppendFormat("<p>【审批时间】{0}</p>", o.ModifyDate.ToCRMDateTime());
+                        annexinfo.AppendFormat("<p>【审批时间】{0}</p>", CRMBusinessUtil.ToCRMDateTime(o.ModifyDate));
                     }
                 }
                 annexinfo.AppendFormat("<p>【审批意见】{0}</p>", o.Remark.LineToBR());
@@ -125,7 +119,7 @@ namespace ZalvoLio.Web
                 {
                     if (o.ModifyDate.HasValue)
                     {
-                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + o.ModifyDate.ToCRMDateTime() + "</div>");
+                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + CRMBusinessUtil.ToCRMDateTime(o.ModifyDate) + "</div>");
                     }
                 }
                 annexinfo.Append("</div>");
@@ -171,13 +165,13 @@ namespace ZalvoLio.Web
                 {
                     annexinfo.AppendFormat("<p>【审批状态】<span color=\"red\">{0}</span></p>", "否决");
                 }
-                else if (o.CheckState == CheckStateType.YesCheck)
+                else if (o.CheckState == CheckStateType.CheckPass)
                 {
                     annexinfo.AppendFormat("<p>【审批状态】{0}</p>", "同意");
                 }
                 if (o.OperateTime.HasValue)
                 {
-                    annexinfo.AppendFormat("<p>【审批时间】{0}</p>", o.OperateTime.ToCRMDateTime());
+                    annexinfo.AppendFormat("<p>【审批时间】{0}</p>", CRMBusinessUtil.ToCRMDateTime(o.OperateTime));
                 }
                 if (!string.IsNullOrWhiteSpace(o.Remark))
                 {
@@ -188,7 +182,7 @@ namespace ZalvoLio.Web
             {
                 string color = "";
                 string iconfont = "";
-                if (o.CheckState == CheckStateType.YesCheck)
+                if (o.CheckState == CheckStateType.CheckPass)
                 {
                     color = "color:#55b460;";
                     iconfont = "icon-tongyi";
@@ -204,11 +198,11 @@ namespace ZalvoLio.Web
                     iconfont = "icon-dengdai";
                 }
                 annexinfo.Append("<div style=\"float:right;width:130px;\">");
-                if (o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.YesCheck)
+                if (o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.CheckPass)
                 {
                     if (o.OperateTime.HasValue)
                     {
-                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + o.OperateTime.ToCRMDateTime() + "</div>");
+                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + CRMBusinessUtil.ToCRMDateTime(o.OperateTime) + "</div>");
                     }
                 }
                 annexinfo.Append("</div>");
@@ -232,30 +226,6 @@ namespace ZalvoLio.Web
             return annexinfo.ToString();
         }
 
-        /// <summary>
-        /// 根据制定的celInfo集合，构造审批意见的展示HTML----应用于JSP页面
-        /// </summary>
-        /// <param name="o">审批集合</param>
-        /// <returns></returns>
-        public static string GetCheckAnndxInfoFullTime(FlowCoEmployeeInfo o)
-        {
-            StringBuilder annexinfo = new StringBuilder(256);//默认容量256            
-            if (string.IsNullOrWhiteSpace(o.Opinion))
-            {
-                o.Opinion = "Null";
-            }
-            annexinfo.AppendFormat("<p>【审批状态】{0}</p>",
-                o.Opinion == "Null" ? "待审" : (o.Opinion == "Yes" ? "同意" : (o.Opinion == "Cancel" ? "忽略" : "<span class=\"red\">否决</span>")));
-            if (o.Opinion == "Yes" || o.Opinion == "No" || o.Opinion == "Cancel")
-            {
-                if (o.ModifyDate.HasValue)
-                {
-                    annexinfo.AppendFormat("<p>【审批时间】{0}</p>", o.ModifyDate.Value.ToString("yyyy-MM-dd HH:mm"));
-                }
-            }
-            annexinfo.AppendFormat("<p>【审批意见】{0}</p>", o.Remark.LineToBR());
-            return annexinfo.ToString();
-        }
 
         /// <summary>
         /// 根据制定的CheckAndSign集合，构造审批意见的展示HTML----应用于JSP页面
@@ -277,7 +247,7 @@ namespace ZalvoLio.Web
                 {
                     if (o.ModifyDate.HasValue)
                     {
-                        annexinfo.AppendFormat("<p>【签收时间】{0}</p>", o.ModifyDate.ToCRMDateTime());
+                        annexinfo.AppendFormat("<p>【签收时间】{0}</p>", CRMBusinessUtil.ToCRMDateTime(o.ModifyDate));
                     }
                 }
                 annexinfo.AppendFormat("<p>【签收意见】{0}</p>", o.Remark.LineToBR());
@@ -306,7 +276,7 @@ namespace ZalvoLio.Web
                 {
                     if (o.ModifyDate.HasValue)
                     {
-                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + o.ModifyDate.ToCRMDateTime() + "</div>");
+                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + CRMBusinessUtil.ToCRMDateTime(o.ModifyDate) + "</div>");
                     }
                 }
                 annexinfo.Append("</div>");
@@ -346,11 +316,11 @@ namespace ZalvoLio.Web
             {
                 annexinfo.AppendFormat("<p>【签收状态】{0}</p>",
                       o.SignState == SignActionType.NotSigned ? "待签" : "已签");
-                if (o.SignState == SignActionType.YesSign)
+                if (o.SignState == SignActionType.Signed)
                 {
                     if (o.OperateTime.HasValue)
                     {
-                        annexinfo.AppendFormat("<p>【签收时间】{0}</p>", o.OperateTime.ToCRMDateTime());
+                        annexinfo.AppendFormat("<p>【签收时间】{0}</p>", CRMBusinessUtil.ToCRMDateTime(o.OperateTime));
                     }
                 }
                 if (!string.IsNullOrWhiteSpace(o.Remark))
@@ -362,7 +332,7 @@ namespace ZalvoLio.Web
             {
                 string color = "";
                 string iconfont = "";
-                if (o.SignState == SignActionType.YesSign)
+                if (o.SignState == SignActionType.Signed)
                 {
                     color = "color:#55b460;";
                     iconfont = "icon-tongyi";
@@ -373,11 +343,11 @@ namespace ZalvoLio.Web
                     iconfont = "icon-dengdai";
                 }
                 annexinfo.Append("<div style=\"float:right;width:130px;\">");
-                if (o.SignState == SignActionType.YesSign)
+                if (o.SignState == SignActionType.Signed)
                 {
                     if (o.OperateTime.HasValue)
                     {
-                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + o.OperateTime.ToCRMDateTime() + "</div>");
+                        annexinfo.Append("<div style=\"text-align:right;margin-right:10px;\">" + CRMBusinessUtil.ToCRMDateTime(o.OperateTime) + "</div>");
                     }
                 }
                 annexinfo.Append("</div>");
@@ -401,57 +371,7 @@ namespace ZalvoLio.Web
             return annexinfo.ToString();
         }
 
-        /// <summary>
-        /// 根据制定的celInfo集合，构造签收意见的展示HTML----应用于JSP页面
-        /// </summary>
-        /// <param name="o">审批集合</param>
-        /// <returns></returns>
-        public static string GetSignAnnexInfoFullTime(FlowCoEmployeeInfo o)
-        {
-            StringBuilder annexinfo = new StringBuilder(256);
-            if (string.IsNullOrWhiteSpace(o.Opinion))
-            {
-                o.Opinion = "Null";
-            }
-            annexinfo.AppendFormat("<p>【签收状态】{0}</p>",
-                o.Opinion == "Null" ? "待签" : (o.Opinion == "Cancel" ? "忽略" : "已签"));
-            if (o.Opinion == "Yes" || o.Opinion == "Cancel")
-            {
-                if (o.ModifyDate.HasValue)
-                {
-                    annexinfo.AppendFormat("<p>【签收时间】{0}</p>", o.ModifyDate.Value.ToString("yyyy-MM-dd HH:mm"));
-                }
-            }
-            annexinfo.AppendFormat("<p>【签收意见】{0}</p>", o.Remark.LineToBR());
-            return annexinfo.ToString();
-        }
 
-        /// <summary>
-        /// 构造审批意见签收人名称HTML
-        /// </summary>
-        /// <param name="name">检查姓名</param>
-        /// <param name="opinion">审批意见</param>
-        /// <returns>根据审批意见，输出签收人名称HTML：同意为蓝色，不同意为红色，其它颜色为黑色</returns>
-        public static string GetCoEmployeeNameString(string name, string opinion)
-        {
-            if (string.IsNullOrWhiteSpace(opinion))
-            {
-                return name;
-            }
-            if (opinion.ToLower() == "yes")
-            {
-                return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
-            }
-            else if (opinion.ToLower() == "no")
-            {
-                return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
-            }
-            else if (opinion.ToLower() == "cancel")
-            {
-                return "<span class=\"checkOrSignCancel\">" + name + "</span> ";
-            }
-            return name;
-        }
         /// <summary>
         /// 构造审批意见签收人名称HTML
         /// </summary>
@@ -471,72 +391,6 @@ namespace ZalvoLio.Web
             else if (status.Value == false)
             {
                 return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
-            }
-            return name;
-        }
-        /// <summary>
-        /// 构造审批意见签收人名称HTML
-        /// </summary>
-        /// <param name="name">检查姓名</param>
-        /// <param name="state">审批状态</param>
-        /// <returns>根据审批状态，输出签收人名称HTML：同意为蓝色，不同意为红色，其它颜色为黑色</returns>
-        public static string GetCoEmployeeNameString(string name, CheckStateType? state)
-        {
-            if (state == null)
-            {
-                return name;
-            }
-            if (state.Value == CheckStateType.YesCheck)
-            {
-                return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
-            }
-            else if (state.Value == CheckStateType.CheckBefore)
-            {
-                return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
-            }
-            return name;
-        }
-        /// <summary>
-        /// 构造签收意见签收人名称HTML
-        /// </summary>
-        /// <param name="name">检查姓名</param>
-        /// <param name="state">签收状态</param>
-        /// <returns>根据签收状态，输出签收人名称HTML：已签为蓝色，未签为红色</returns>
-        public static string GetCoEmployeeNameString(string name, SignActionType? state)
-        {
-            if (state == null)
-            {
-                return name;
-            }
-            if (state.Value == SignActionType.YesSign)
-            {
-                return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
-            }
-            return name;
-        }
-        /// <summary>
-        /// 构造审批意见签收人名称HTML
-        /// </summary>
-        /// <param name="name">检查姓名</param>
-        /// <param name="opinion">审批意见</param>
-        /// <returns>根据审批意见，输出签收人名称HTML：同意为蓝色，不同意为红色，其它颜色为黑色</returns>
-        public static string GetCoEmployeeNameStringByPic(string name, string opinion)
-        {
-            if (string.IsNullOrWhiteSpace(opinion))
-            {
-                return name;
-            }
-            if (opinion.ToLower() == "yes")
-            {
-                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhechenggong.gif") + "\" /><span>" + name + "</span> ";
-            }
-            else if (opinion.ToLower() == "no")
-            {
-                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhejujue.gif") + "\" /><span>" + name + "</span> ";
-            }
-            else if (opinion.ToLower() == "cancel")
-            {
-                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhecancel.png") + "\" /><span>" + name + "</span> ";
             }
             return name;
         }
@@ -562,14 +416,14 @@ namespace ZalvoLio.Web
             if (isAgainSubmit)
             {
                 o.FinishDate = null;
-                o.Status = TaskCompleteStateType.NotComplete;
+                o.Status = TaskCompleteStateType.NotCompleted;
             }
             StringBuilder annexinfo = new StringBuilder(256);//默认容量256      
             annexinfo.Append(GetMyTaskReceiverAnnexInfo(o, false));
             if (WebCurrentUserInfo.CurrentUserInfo.TypeID == o.EmployeeTypeID)
             {
                 annexinfo.Append("<p>【完成状态】");
-                annexinfo.AppendFormat((o.Status == TaskCompleteStateType.IsComplete) ?
+                annexinfo.AppendFormat((o.Status == TaskCompleteStateType.Completed) ?
                     "<a href=\"javascript:void(0)\" onclick=\"crm.Action.SetComplete('{0}','0')\" title=\"单击设为未完成\">已完成</a>" :
                     "<a href=\"javascript:void(0)\" onclick=\"crm.Action.SetComplete('{0}','1')\" class=\"red\" title=\"单击设为已完成\">未完成</a>",
                     o.MyTaskTypeID);
@@ -578,10 +432,10 @@ namespace ZalvoLio.Web
             else
             {
                 annexinfo.AppendFormat("<p>【完成状态】{0}</p>",
-                    (o.Status == TaskCompleteStateType.IsComplete) ?
+                    (o.Status == TaskCompleteStateType.Completed) ?
                     "已完成" : "<span class=\"red\">未完成</span>");
             }
-            if (o.Status == TaskCompleteStateType.IsComplete)
+            if (o.Status == TaskCompleteStateType.Completed)
             {
                 if (o.FinishDate != null)
                 {
@@ -610,7 +464,7 @@ namespace ZalvoLio.Web
             {
                 if (o.ReadDate != null)
                 {
-                    annexinfo.AppendFormat("<p>【查阅时间】{0}</p>", o.ReadDate.ToCRMDateTime());
+                    annexinfo.AppendFormat("<p>【查阅时间】{0}</p>", CRMBusinessUtil.ToCRMDateTime(o.ReadDate));
                 }
             }
             return annexinfo.ToString();
@@ -618,188 +472,12 @@ namespace ZalvoLio.Web
 
         #endregion
         #region 公共控件
-        /// <summary>
-        /// 根据验证配置控件验证文本框
-        /// </summary>
-        /// <param name="targetId">文本框Id</param>
-        /// <param name="targetName">文本框标签名称，为空时，会生成<b>值控制提示</b>，否则：<b>标签名称不能为空</b></param>
-        /// <param name="allowEmpty">为false时，要求必填</param>
-        /// <param name="maxLength">为0时，不作长度限制，否则限制长度，超出提示：<b>标签名称长度不能超过...</b></param>
-        /// <returns>JavaScript字符串</returns>
-        public static string CheckLengthEmpty(string targetId, string targetName, bool allowEmpty, int maxLength)
-        {
-            StringBuilder strbuilder = new StringBuilder();
-            strbuilder.Append("crm.widgets.Validate.addValidate({");
-            strbuilder.Append("target: '" + targetId + "', allowEmpty: " + allowEmpty.ToString().ToLower() + ", emptyErrMsg: '" + targetName.Replace("'", "\\'") + "不能为空。',");
-            strbuilder.Append("maxLength: " + maxLength + ", " +
-                "lengthErrMsg: '" + targetName.Replace("'", "\\'") + "长度不能超过" + maxLength + "个字符。'");
-            strbuilder.Append("});\r\n");
-            return strbuilder.ToString();
-        }
         #endregion
         #region 日程管理
-        /// <summary>
-        /// 根据选定的年、月输出日期的HTML标签查看视图
-        /// </summary>
-        /// <param name="creatortypeid">员工typeid</param>
-        /// <param name="year">年</param>
-        /// <param name="month">月</param>
-        /// <param name="day">日</param>
-        /// <returns>当前月份所有日期的交互HTML</returns>
-        public static string OutputDayByMonth(string creatortypeid, int year, int month, int? day)
-        {
-            int daycount = DateTime.DaysInMonth(year, month);//某月份有多少天
-            StringBuilder strdayinfo = new StringBuilder();
-            for (int index = 1; index <= daycount; index++)
-            {
-                if (day != null && day.Value == index)
-                {
-                    strdayinfo.AppendFormat("<span class=\"bold\">{0}</span>&nbsp;&nbsp;", index);
-                }
-                else
-                {
-                    strdayinfo.AppendFormat("<a href=\"{0}?taskType={1}&year={2}&month={3}&day={4}&creatortypeid={5}\" title=\"{4}号\">{4}</a>&nbsp;&nbsp;",
-                        ResourceRef.Url("~/ActionManage/Personal/TaskViewer/"), TaskType.Daily, year, month, index, creatortypeid);
-                }
-            }
-            return strdayinfo.ToString();
-        }
-        /// <summary>
-        /// 输出给定月份下的所有周数
-        /// </summary>
-        /// <param name="creatortypeid">员工typeid</param>
-        /// <param name="dt">日期对象</param>
-        /// <returns>该日期所在月份下的所有周数输出HTML</returns>
-        public static string OutPutWeekByMonth(string creatortypeid, DateTime dt)
-        {
-            int weekcount = dt.WeekCount();
-            StringBuilder strdayinfo = new StringBuilder();
-            for (int index = 1; index <= weekcount; index++)
-            {
-                strdayinfo.AppendFormat("<a href=\"{4}?taskType={0}&year={1}&month={2}&week={3}&creatortypeid={5}\">第{6}周</a> ", TaskType.Weekly, dt.Year, dt.Month, index, ResourceRef.Url("~/ActionManage/Personal/TaskViewer/"), creatortypeid, index.NumberToChineseNumber());
-            }
-            return strdayinfo.ToString();
-        }
         #endregion
         #region 日常提醒
-        /// <summary>
-        /// 输出日常提醒的脚本变量，未定义->undefined,定义数据->[定义对象数据]
-        /// </summary>
-        /// <param name="scriptbuf">日志脚本缓存</param>
-        /// <param name="lst">RoutineDetailInfo集合</param>
-        /// <param name="t">日程类型</param>
-        public static void OutPutRoutineScriptData(StringBuilder scriptbuf, List<RoutineDetailInfo> lst, RoutineType t)
-        {
-            if (lst == null)
-            {
-                scriptbuf.Append("var " + t.ToString().ToLower() + "LstCount=undefined;\r\n");
-                scriptbuf.Append("var " + t.ToString().ToLower() + "Lst=undefined;\r\n");
-                return;
-            }
-            scriptbuf.Append("var " + t.ToString().ToLower() + "LstCount=" + lst.Count + ";\r\n");
-            scriptbuf.Append("var " + t.ToString().ToLower() + "Lst=[\r\n");
-            RoutineDetailInfo item = null;
-            for (int i = 0, count = lst.Count; i < count; i++)
-            {
-                item = lst[i];
-                scriptbuf.AppendFormat("\t{{Data:{0},BeginTimeH:{1},BeginTimeM:{2},EndTimeH:{3},EndTimeM:{4},Subject:'{5}'}}",
-                    item.Data, item.StartTime.Value.Hour, item.StartTime.Value.Minute, item.EndTime.Value.Hour, item.EndTime.Value.Minute, item.Subject.Replace("'", "\\'"));
-                if (i < count - 1)
-                {
-                    scriptbuf.Append(",\r\n");
-                }
-                else
-                {
-                    scriptbuf.Append("\r\n");
-                }
-            }
-            scriptbuf.Append("];\r\n");
-        }
         #endregion
         #region 构造权限设置按钮
-        /// <summary>
-        /// 获取指定的权限是否被选中
-        /// </summary>
-        /// <param name="module">权限模块</param>
-        /// <param name="right">权限值</param>
-        /// <param name="rightDict">权限字典</param>
-        /// <returns>具有该权限则返回checked="checked"</returns>
-        public static string GetRightButtonCheckState(RightModuleViewType module, ViewRightType right, Dictionary<string, long> rightDict)
-        {
-            if (rightDict.ContainsKey(module.ToString()))
-            {
-                ViewRightType righttype = (ViewRightType)(int)rightDict[module.ToString()];
-                if (righttype != ViewRightType.None) //拥有任何权限的情况下，点击‘无权限’，其他权限值灰置
-                {
-                    if (right == ViewRightType.None)
-                    {
-                        return string.Empty;
-                    }
-                }
-                if ((righttype & right) == right)
-                {
-                    return "checked=\"checked\"";
-                }
-                else
-                {
-                    return string.Empty;
-                }
-            }
-            else
-            {
-                return string.Empty;
-            }
-        }
-        /// <summary>
-        /// 获取指定的权限是否被选中
-        /// </summary>
-        /// <param name="module">权限模块</param>
-        /// <param name="right">权限值</param>
-        /// <param name="rightDict">权限字典</param>
-        /// <returns>具有该权限则返回checked="checked"</returns>
-        public static string GetRightButtonCheckState(RightModuleOpType module, OperationRightType right, Dictionary<string, long> rightDict)
-        {
-            if (rightDict.ContainsKey(module.ToString()))
-            {
-                if (((int)rightDict[module.ToString()] & (int)right) == (int)right)
-                {
-                    return "checked=\"checked\"";
-                }
-                else
-                {
-                    return string.Empty;
-                }
-            }
-            else
-            {
-                return string.Empty;
-            }
-        }
-        /// <summary>
-        /// 获取指定的权限是否被选中
-        /// </summary>
-        /// <param name="module">权限模块</param>
-        /// <param name="right">权限值</param>
-        /// <param name="rightDict">权限字典</param>
-        /// <returns>具有该权限则返回checked="checked"</returns>
-        public static string GetRightButtonCheckState(RightModuleSpecialType module, SpecialRightType right, Dictionary<string, long> rightDict)
-        {
-            if (rightDict.ContainsKey(module.ToString()))
-            {
-                if (((int)rightDict[module.ToString()] & (int)right) == (int)right)
-                {
-                    return "checked=\"checked\"";
-                }
-                else
-                {
-                    return string.Empty;
-                }
-            }
-            else
-            {
-                return string.Empty;
-            }
-        }
         /// <summary>
         /// 构造权限设置栏位按钮组html
         /// </summary>
@@ -818,7 +496,7 @@ namespace ZalvoLio.Web
                 if (pair.Key == ViewRightType.Department && module != RightModuleViewType.WorkFlow)//查看更多部门
                 {
                     //标准版,部门设置了“查看更多部门”则按模块显示查询到的更多部门,其他模块正常显示更多部门
-                    if (!isEssenceCRM || module == RightModuleViewType.RightModule_Customer)
+                    if (!isEssenceCRM || module == RightModuleViewType.InterUnitView)
                     {
                         buf.AppendFormat("<a href=\"javascript:void(0)\" id=\"" + module.ToString() + "_moreDepartment\" {0} >查看更多部门</a>",
                             GetCustomerMoreDepartmentState(module, pair.Key, model.RightSetting));
@@ -827,49 +505,6 @@ namespace ZalvoLio.Web
                 index++;
             }
 
-            return buf.ToString();
-        }
-        /// <summary>
-        /// 获取查看更多部门有无勾选的状态
-        /// </summary>
-        /// <param name="module"></param>
-        /// <param name="right"></param>
-        /// <param name="rightDict"></param>
-        private static string GetCustomerMoreDepartmentState(RightModuleViewType module, ViewRightType right, Dictionary<string, long> rightDict)
-        {
-            if (rightDict.ContainsKey(module.ToString()))
-            {
-                if (((int)rightDict[module.ToString()] & (int)right) == (int)right)
-                {
-                    return "";
-                }
-                else
-                {
-                    return "style=\"display:none\"";
-                }
-            }
-            else
-            {
-                return "style=\"display:none\"";
-            }
-        }
-        /// <summary>
-        /// 构造特殊权限设置栏位按钮组html
-        /// </summary>
-        /// <param name="module">权限模块</param>
-        /// <param name="btnMap">按钮设置</param>        
-        /// <param name="model">权限设置模型</param>
-        /// <returns>特殊权限设置栏位按钮组html</returns>
-        public static string BuildSpeRightSetButton(RightModuleSpecialType module, Dictionary<SpecialRightType, string> btnMap, UserGroupRightConfigInfo model)
-        {
-            StringBuilder buf = new StringBuilder(512);
-            int index = 1;
-            foreach (KeyValuePair<SpecialRightType, string> pair in btnMap)
-            {
-                buf.AppendFormat("<input type=\"radio\" id=\"{0}{1}\" name=\"{0}\"  value=\"{2}\" class=\"input\" {3}/><label for=\"{0}{1}\" class=\"inputlabel\">{4}</label>",
-                    module, index, Convert.ToInt64(pair.Key), GetRightButtonCheckState(module, pair.Key, model.RightSetting), pair.Value);
-                index++;
-            }
             return buf.ToString();
         }
         /// <summary>
@@ -896,24 +531,6 @@ namespace ZalvoLio.Web
 
 
         #region 通用方法
-        /// <summary>
-        /// 获取文件大小的描述字符串
-        /// </summary>
-        /// <param name="size">文件大小</param>
-        /// <returns>文件大小如Fun(40831)返回39.87KB</returns>
-        public static string GetFileSizeString(long size)
-        {
-            return ZalvoLio.PubBusiness.CommonBusiness.AnnexManager.GetFileSizeString(size);
-        }
-        /// <summary>
-        /// 获取文件大小的描述字符串
-        /// </summary>
-        /// <param name="size">文件大小</param>
-        /// <returns>文件大小如Fun(40831)返回39.87KB</returns>
-        public static string GetFileSizeString(long? size)
-        {
-            return size.HasValue == false ? "" : GetFileSizeString(size.Value);
-        }
 
         /// <summary>
         /// 构造CRM对象关系页签，不允许关联自己的对象类型
@@ -969,113 +586,13 @@ namespace ZalvoLio.Web
                                                     {
                                                         if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
                                                         {
-                                                            if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SalesLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
+                                                            if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SaleLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
                                                             {
                                                                 if (oaRight || (coObjectType != CrmBizObjectType.Meet && coObjectType != CrmBizObjectType.MeetRoom && coObjectType != CrmBizObjectType.OfficeProductsEntity))//办公模块没有权限，将会议、办公用品不加载
                                                                 {
                                                                     string key = coObjectType.ToString();
                                                                     buf.AppendFormat(",{{closeable: false,tabText: '关联{0}', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: ''}},coObject:'{1}',Url:'{2}',isCheckRight:{3}}}", nameDict.ContainsKey(key) ? nameDict[key] : key, key, string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(), key), (exceptionRightList == null || !exceptionRightList.Exists(item => item == coObjectType)).ToString().ToLower());
                                                                 }
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-
-            }
-            return buf.ToString();
-        }
-        /// <summary>
-        /// 构造CRM对象关系页签，不判断是否有权限，允许关联自己的对象类型
-        /// 注：此方法适用的情况如：客户管理，在客户管理下，点击客户过关人的关系，是需要跳转至“客户关联的客户”类型页签，
-        ///     也即：客户管理对应的页签所输出的模块内容，应是需要按客户上下文对象，显示不同的类型对象关系
-        /// </summary>
-        /// <param name="coObjectTypes"></param>
-        /// <returns></returns>
-        public static string BuildCoObjectTABItems(params CrmBizObjectType[] coObjectTypes)
-        {
-            if (coObjectTypes == null || coObjectTypes.Length == 0)
-            {
-                return string.Empty;
-            }
-            StringBuilder buf = new StringBuilder(512);
-            Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-
-            //为页签统一添加模块权限判断
-            HashSet<SoftWareMoudle> hasRightSoftWareMoudleList = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.ModulesOfHasRight(WebCurrentUserInfo.CurrentUserInfo.TypeID);//当前用户有权限使用的软件模块列表
-            bool scheduleRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ScheduleManage); // 日程模块
-            bool priceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.PriceManage); // 价格模块
-            bool contractRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ContractManage); // 合同模块
-            bool feeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.FeeManage); // 费用支出模块
-            bool serviceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ServiceManage); // 服务管理模块
-            bool activityRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActivityManage); // 活动模块
-            bool customerRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.CustomerManage); // 客户管理模块
-            bool actionRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActionManage); // 事务管理模块
-            bool flowRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.Flow); // 流程审批模块
-            bool bbsRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.BBS); // 论坛模块
-            bool exchangeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ExchangeManage); // 销售管理模块
-            bool oaRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.OA); // 办公模块
-
-            bool IsECTSaaS = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.IsECTSaas;
-
-            foreach (CrmBizObjectType coObjectType in coObjectTypes)
-            {
-                if (IsECTSaaS)
-                {
-                    if (coObjectType == CrmBizObjectType.SalesLog
-                          || coObjectType == CrmBizObjectType.OpportunityNew
-                          || coObjectType == CrmBizObjectType.GatheringObject
-                          || coObjectType == CrmBizObjectType.FinanceRecord
-                          || coObjectType == CrmBizObjectType.SalesTargetAssignment
-                          || coObjectType == CrmBizObjectType.SalesTargetAssignmentAdjust
-                          || coObjectType == CrmBizObjectType.ServiceInfo
-                          || coObjectType == CrmBizObjectType.ServiceInfoDetail
-                          || coObjectType == CrmBizObjectType.ServiceInfoVisit
-                          || coObjectType == CrmBizObjectType.Contract
-                          || coObjectType == CrmBizObjectType.WF_WorkFlowInstance
-                          || coObjectType == CrmBizObjectType.Meet
-                          || coObjectType == CrmBizObjectType.MeetRoom
-                          || coObjectType == CrmBizObjectType.OfficeProductsEntity
-                          || coObjectType == CrmBizObjectType.StorageInBill
-                          || coObjectType == CrmBizObjectType.StorageOutBill
-                          || coObjectType == CrmBizObjectType.Price
-                          || coObjectType == CrmBizObjectType.PriceDetail
-                          || coObjectType == CrmBizObjectType.BudgetAdjustRecord
-                          ) continue;
-                }
-                if (scheduleRight || coObjectType != CrmBizObjectType.Schedule) // 如果日程模块没有权限，将日程页签不加载
-                {
-                    if (priceRight || coObjectType != CrmBizObjectType.Price) // 如果价格模块没有权限，将价格页签不加载
-                    {
-                        if (contractRight || coObjectType != CrmBizObjectType.Contract) // 如果合同模块没有权限，将合同页签不加载
-                        {
-                            if (feeRight || coObjectType != CrmBizObjectType.Fee) // 如果费用模块没有权限，将费用支出页签不加载
-                            {
-                                if (serviceRight || coObjectType != CrmBizObjectType.ServiceInfo && coObjectType != CrmBizObjectType.ServiceInfoVisit && coObjectType != CrmBizObjectType.ServiceInfoDetail) // 如果服务模块没有权限，将服务页签不加载
-                                {
-                                    if (activityRight || coObjectType != CrmBizObjectType.Activity) // 如果活动模块没有权限，将活动页签不加载
-                                    {
-                                        if (customerRight || coObjectType != CrmBizObjectType.Customer && coObjectType != CrmBizObjectType.LinkMan && coObjectType != CrmBizObjectType.LinkManOpportunityChance) // 如果客户模块没有权限，将客户页签不加载
-                                        {
-                                            if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
-                                            {
-                                                if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
-                                                {
-                                                    if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
-                                                    {
-                                                        if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SalesLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
-                                                        {
-                                                            if (oaRight || (coObjectType != CrmBizObjectType.Meet && coObjectType != CrmBizObjectType.MeetRoom && coObjectType != CrmBizObjectType.OfficeProductsEntity))//办公模块没有权限，将会议、办公用品不加载
-                                                            {
-                                                                string key = coObjectType.ToString();
-                                                                buf.AppendFormat(",{{closeable: false,tabText: '关联{0}', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: ''}},coObject:'{1}',Url:'{2}'}}", nameDict.ContainsKey(key) ? nameDict[key] : key, key, string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(), key));
                                                             }
                                                         }
                                                     }
@@ -1117,30 +634,6 @@ namespace ZalvoLio.Web
             }
         }
         /// <summary>
-        /// 构造CRM对象关系页签(含左侧主对象详情页)
-        /// </summary>
-        /// <param name="mainObject">主对象类型</param>
-        /// <param name="coObjectTypes"></param>
-        /// <returns></returns>
-        public static string BuildCoObjectTABItems(CrmBizObjectType mainObject, params CrmBizObjectType[] coObjectTypes)
-        {
-            if (ObjectDetailUrlDICT.ContainsKey(mainObject))
-            {
-                StringBuilder buf = new StringBuilder(512);
-                Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-                string objectDicplayStr = nameDict.ContainsKey(mainObject.ToString()) ? nameDict[mainObject.ToString()].ToString() : mainObject.ToString();
-                string noSelectedTip = string.Format("<div class=\"details-notselected\">请先从列表中选择一个{0}。</div>", objectDicplayStr);
-                buf.AppendFormat("{{closeable: false,tabText: '{0}详情', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: '{1}'}},NoSelectedTip:'{1}',coObject:'Detail',Url:'{2}'}}",
-                    objectDicplayStr, noSelectedTip, string.Format("{0}{1}", ResourceRef.GetVirualPath(), ObjectDetailUrlDICT[mainObject]));
-                buf.Append(BuildCoObjectTABItems(coObjectTypes));
-                return buf.ToString();
-            }
-            else
-            {
-                return BuildCoObjectTABItems(coObjectTypes).TrimStart(new char[] { ',' });
-            }
-        }
-        /// <summary>
         /// 构造CRM对象关系页签Select，，不允许关联自己的对象类型
         /// </summary>
         /// <param name="exceptionRightList"></param>
@@ -1178,7 +671,7 @@ namespace ZalvoLio.Web
             {
                 if (IsECTSaaS)
                 {
-                    if (coObjectType == CrmBizObjectType.SalesLog
+                    if (coObjectType == CrmBizObjectType.SaleLog
                           || coObjectType == CrmBizObjectType.OpportunityNew
                           || coObjectType == CrmBizObjectType.GatheringObject
                           || coObjectType == CrmBizObjectType.FinanceRecord
@@ -1221,7 +714,7 @@ namespace ZalvoLio.Web
                                                     {
                                                         if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
                                                         {
-                                                            if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SalesLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
+                                                            if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SaleLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
                                                             {
                                                                 if (oaRight || (coObjectType != CrmBizObjectType.Meet && coObjectType != CrmBizObjectType.MeetRoom && coObjectType != CrmBizObjectType.OfficeProductsEntity))//办公模块没有权限，将会议、办公用品不加载
                                                                 {
@@ -1249,158 +742,6 @@ namespace ZalvoLio.Web
             }
             buf.Append("</tr></table>");
             return buf.ToString();
-        }
-        /// <summary>
-        /// 构造CRM对象关系页签Select，不判断是否有权限，允许关联自己的对象类型
-        /// 注：此方法适用的情况如：客户管理，在客户管理下，点击客户过关人的关系，是需要跳转至“客户关联的客户”类型页签，
-        ///     也即：客户管理对应的页签所输出的模块内容，应是需要按客户上下文对象，显示不同的类型对象关系
-        /// </summary>
-        /// <param name="coObjectTypes"></param>
-        /// <returns></returns>
-        public static string BuildCoObjectTABSelectHTML(bool showConfigButton, params CrmBizObjectType[] coObjectTypes)
-        {
-            if (coObjectTypes == null || coObjectTypes.Length == 0)
-            {
-                return string.Empty;
-            }
-            StringBuilder buf = new StringBuilder(512);
-            Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-
-            //为页签统一添加模块权限判断
-            HashSet<SoftWareMoudle> hasRightSoftWareMoudleList = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.ModulesOfHasRight(WebCurrentUserInfo.CurrentUserInfo.TypeID);//当前用户有权限使用的软件模块列表
-            bool scheduleRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ScheduleManage); // 日程模块
-            bool priceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.PriceManage); // 价格模块
-            bool contractRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ContractManage); // 合同模块
-            bool feeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.FeeManage); // 费用支出模块
-            bool serviceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ServiceManage); // 服务管理模块
-            bool activityRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActivityManage); // 活动模块
-            bool customerRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.CustomerManage); // 客户管理模块
-            bool actionRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActionManage); // 事务管理模块
-            bool flowRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.Flow); // 流程审批模块
-            bool bbsRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.BBS); // 论坛模块
-            bool exchangeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ExchangeManage); // 销售管理模块
-            bool oaRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.OA); // 办公模块
-            bool IsECTSaaS = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.IsECTSaas;
-
-            buf.Append("<table border=\"0\" cellpadding=\"0\" cellspacing=\"0\" style=\"margin:4px 4px 0 0;float:right;\"><tr><td>");
-            buf.Append("<select id=\"sel_coobjecttabes\" name=\"sel_coobjecttabes\" style=\"width:110px;\">");
-            buf.Append("<option value=\"\">----查看关联----</option>");
-            foreach (CrmBizObjectType coObjectType in coObjectTypes)
-            {
-                if (IsECTSaaS)
-                {
-                    if (coObjectType == CrmBizObjectType.SalesLog
-                          || coObjectType == CrmBizObjectType.OpportunityNew
-                          || coObjectType == CrmBizObjectType.GatheringObject
-                          || coObjectType == CrmBizObjectType.FinanceRecord
-                          || coObjectType == CrmBizObjectType.SalesTargetAssignment
-                          || coObjectType == CrmBizObjectType.SalesTargetAssignmentAdjust
-                          || coObjectType == CrmBizObjectType.ServiceInfo
-                          || coObjectType == CrmBizObjectType.ServiceInfoDetail
-                          || coObjectType == CrmBizObjectType.ServiceInfoVisit
-                          || coObjectType == CrmBizObjectType.Contract
-                          || coObjectType == CrmBizObjectType.WF_WorkFlowInstance
-                          || coObjectType == CrmBizObjectType.Meet
-                          || coObjectType == CrmBizObjectType.MeetRoom
-                          || coObjectType == CrmBizObjectType.OfficeProductsEntity
-                          || coObjectType == CrmBizObjectType.StorageInBill
-                          || coObjectType == CrmBizObjectType.StorageOutBill
-                          || coObjectType == CrmBizObjectType.Price
-                          || coObjectType == CrmBizObjectType.PriceDetail
-                          || coObjectType == CrmBizObjectType.BudgetAdjustRecord
-                          ) continue;
-                }
-                if (scheduleRight || coObjectType != CrmBizObjectType.Schedule) // 如果日程模块没有权限，将日程页签不加载
-                {
-                    if (scheduleRight || coObjectType != CrmBizObjectType.Schedule)
-                    {
-                        if (priceRight || coObjectType != CrmBizObjectType.Price) // 如果价格模块没有权限，将价格页签不加载
-                        {
-                            if (contractRight || coObjectType != CrmBizObjectType.Contract) // 如果合同模块没有权限，将合同页签不加载
-                            {
-                                if (feeRight || coObjectType != CrmBizObjectType.Fee) // 如果费用模块没有权限，将费用支出页签不加载
-                                {
-                                    if (serviceRight || coObjectType != CrmBizObjectType.ServiceInfo && coObjectType != CrmBizObjectType.ServiceInfoVisit && coObjectType != CrmBizObjectType.ServiceInfoDetail) // 如果服务模块没有权限，将服务页签不加载
-                                    {
-                                        if (activityRight || coObjectType != CrmBizObjectType.Activity) // 如果活动模块没有权限，将活动页签不加载
-                                        {
-                                            if (customerRight || coObjectType != CrmBizObjectType.Customer && coObjectType != CrmBizObjectType.LinkMan && coObjectType != CrmBizObjectType.LinkManOpportunityChance) // 如果客户模块没有权限，将客户页签不加载
-                                            {
-                                                if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
-                                                {
-                                                    if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
-                                                    {
-                                                        if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
-                                                        {
-                                                            if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SalesLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
-                                                            {
-                                                                if (oaRight || (coObjectType != CrmBizObjectType.Meet && coObjectType != CrmBizObjectType.MeetRoom && coObjectType != CrmBizObjectType.OfficeProductsEntity))//办公模块没有权限，将会议、办公用品不加载
-                                                                {
-                                                                    if (coObjectType == CrmBizObjectType.ServiceInfoVisit)
-                                                                    {
-                                                                        if (nameDict.ContainsKey(coObjectType.ToString()))
-                                                                        {
-                                                                            nameDict[coObjectType.ToString()] = CrmBizObjectTypeDBMap.ToDisplayName(coObjectType);
-                                                                        }
-                                                                    }
-                                                                    string key = coObjectType.ToString();
-                                                                    buf.AppendFormat("<option value=\"{0}|{1}\">关联{2}</option>", key,
-                                                                        string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(), key),
-                                                                        nameDict.ContainsKey(key) ? nameDict[key] : key);
-                                                                }
-                                                            }
-                                                        }
-                                                    }
-                                                }
-                                            }
-                                        }
-                                    }
-                                }
-                            }
-                        }
-                    }
-                }
-
-            }
-            buf.Append("</select></td>");
-            if (showConfigButton)
-            {
-                buf.Append("<td><a style=\"text-decoration:none;\" href=\"javascript:void(0)\" class=\"iconfont icon_zidingyiguanlian iconfont-color coobjectcfg\" id=\"coobjectconfigbtn\" title=\"自定义常用关联项\"></a></td>");
-            }
-            buf.Append("</tr></table>");
-            return buf.ToString();
-        }
-        /// <summary>
-        /// 构造不可删除对象名称提示
-        /// </summary>
-        /// <param name="objectType">对象类型</param>
-        /// <param name="cantRemoveNames">不可删除名称列表字符串，以逗号分隔</param>
-        /// <returns>不可删除对象名称提示框对象HTML</returns>
-        public static string GetNoRemoveRightObjNameTip(CrmBizObjectType objectType, List<string> cantRemoveNames)
-        {
-            StringBuilder strBuilder = new StringBuilder();
-            strBuilder.AppendFormat("对不起，你没有权限删除“{0}”：", EnumNameConvert.GetNamedEnumItemDisplayName(objectType));
-            foreach (string name in cantRemoveNames)
-            {
-                strBuilder.AppendFormat("<p>{0}</p>", name);
-            }
-            return strBuilder.ToString();
-        }
-        /// <summary>
-        /// 构造不可修改对象名称提示
-        /// </summary>
-        /// <param name="objectType">对象类型</param>
-        /// <param name="cantEditNames">不可修改名称列表字符串，以逗号分隔</param>
-        /// <returns>不可修改对象名称提示框对象HTML</returns>
-        public static string GetNoEditRightObjNameTip(CrmBizObjectType objectType, List<string> cantEditNames)
-        {
-            StringBuilder strBuilder = new StringBuilder();
-            strBuilder.AppendFormat("对不起，你没有权限修改以下“{0}”：", EnumNameConvert.GetNamedEnumItemDisplayName(objectType));
-            foreach (string name in cantEditNames)
-            {
-                strBuilder.AppendFormat("<p>{0}</p>", name);
-            }
-            return strBuilder.ToString();
         }
         /// <summary>
         /// 构造评级控件生成脚本，注意：写在body里面，需要时手动添加调用的地方
@@ -1518,33 +859,6 @@ namespace ZalvoLio.Web
                 scriptText, praise);
         }
         /// <summary>
-        /// 构造显示方式下拉
-        /// </summary>
-        /// <param name="shields"></param>
-        /// <returns></returns>
-        public static string FormFieldShowTypeDICT(List<Enum> shields = null)
-        {
-            List<string> items = new List<string>();
-            Type enumtype = typeof(FormFieldShowType);
-            Hashtable namedict = EnumNameConvert.GetNamedEnumNameDict(typeof(FormFieldShowType));
-            if (shields == null)
-            {
-                shields = new List<Enum>();
-            }
-            if (namedict != null)
-            {
-                string[] names = Enum.GetNames(enumtype);
-                for (int i = 0; i < names.Length; i++)
-                {
-                    FormFieldShowType en = (FormFieldShowType)Enum.Parse(enumtype, names[i]);
-                    if (en == FormFieldShowType.TitleBar || en == FormFieldShowType.ImageType || en == FormFieldShowType.File || en == FormFieldShowType.InputFile) continue;
-                    if (shields != null && shields.Contains(en)) continue;
-                    items.Add(string.Format("{{EnumVal:{0},CnName:'{1}'}}", (int)en, namedict[names[i]]));
-                }
-            }
-            return string.Join(",", items);
-        }
-        /// <summary>
         /// 标题自动截取
         /// </summary>
         /// <param name="s"></param>
@@ -1559,394 +873,8 @@ namespace ZalvoLio.Web
             s = StringExt.ClearHtml(s);
             return s.Length > length ? s.Substring(0, length) + "..." : s;
         }
-        /// <summary>
-        /// 全文检索，高亮文本
-        /// </summary>
-        /// <param name="s"></param>
-        /// <param name="keywords"></param>
-        /// <returns></returns>
-        public static string FullIndexKeywords(string s, List<string> keywords)
-        {
-            string tmp = FullIndexTools.FullIndexKeywords(s, keywords);
-            foreach (string key in keywords)
-            {
-                tmp = tmp.Replace(key, "<span class=\"keywords\">" + key + "</span>");
-            }
-            return tmp;
-        }
-        /// <summary>
-        /// 将字符串转换为*文本
-        /// </summary>
-        /// <param name="s"></param>
-        /// <returns></returns>
-        public static string StringToStarChar(string s)
-        {
-            if (string.IsNullOrWhiteSpace(s))
-            {
-                return s;
-            }
-            return "*".PadLeft(s.Length, '*');
-        }
 
-        /// <summary>
-        /// 字符串为null或者为空的处理
-        /// </summary>
-        /// <param name="s1"></param>
-        /// <param name="s2"></param>
-        /// <returns></returns>
-        public static string IsNull(string s1, string s2)
-        {
-            if (string.IsNullOrWhiteSpace(s1))
-            {
-                return s2;
-            }
-            return s1;
-        }
-        /// <summary>
-        /// 为本地图片进行编码以使其可以作为内嵌图片访问
-        /// </summary>
-        /// <param name="htmlContent"></param>
-        /// <returns></returns>
-        public static string LocalImageEncode(string htmlContent)
-        {
-            return ZalvoLio.Common.UIControls.Helper.LocalImageEncode(htmlContent);
-        }
-        /// <summary>
-        /// 编码图片可作为内嵌图片访问
-        /// </summary>
-        /// <param name="htmlContent"></param>
-        /// <returns></returns>
-        public static string LocalImageDecode(string htmlContent)
-        {
-            return ZalvoLio.Common.UIControls.Helper.LocalImageDecode(htmlContent);
-        }
-        /// <summary>
-        /// 设置表格列宽信息，注意：如果用户没有有关该列表编号的设置过列宽，则返回null，必须保证该视图已定义gvID函数
-        /// </summary>
-        /// <param name="pageName">列表应用模块名称</param>
-        /// <param name="templateId">模板ID</param>
-        /// <returns></returns>
-        public static string GetDataViewColumnWidthConfig(string pageName, string gvID, string templateId = null)
-        {
-            try
-            {
-                DataViewColWidthManager manager = null;
-                if (string.IsNullOrWhiteSpace(templateId))
-                {
-                    manager = new DataViewColWidthManager(WebCurrentUserInfo.CurrentUserInfo);
-                }
-                else
-                {
-                    manager = new DataViewColWidthManager(WebCurrentUserInfo.CurrentUserInfo, templateId);
-                }
-                Dictionary<string, int> list = manager.GetWidthCollections(pageName, gvID);
-                if (list.Count > 0)
-                {
-                    return list.ToJsonString();
-                }
-                else
-                {
-                    return "undefined";
-                }
-            }
-            catch
-            {
-                return "undefined";
-            }
-        }
-        /// <summary>
-        /// 获取Viewport首次加载时的配置，注意：如果用户没有有关该列表编号的设置过列宽，则返回null，必须保证该视图已定义gvID函数
-        /// </summary>
-        /// <param name="pageName">列表应用模块名称</param>
-        /// <returns></returns>
-        public static string GetViewportSizeConfig(string pageName)
-        {
-            try
-            {
-                Dictionary<string, object> rst = new ViewportSizeConfigManager(WebCurrentUserInfo.CurrentUserInfo, pageName).GetConfigInfo();
-                if (rst.Count > 0)
-                {
-                    return rst.ToJsonString();
-                }
-                return "undefined";
-            }
-            catch
-            {
-                return "undefined";
-            }
-        }
-        /// <summary>
-        /// 将web请求上下文错误信息写入到文件
-        /// </summary>
-        /// <param name="req"></param>
-        /// <param name="ex"></param>
-        public static void WriteWebErrorToLogFile(HttpRequest req, Exception ex)
-        {
-            try
-            {
-                StringBuilder sb = new StringBuilder(512);
-                sb.AppendLine(req.Path);
-                sb.AppendLine(ex.Message);
-                sb.AppendLine(ex.StackTrace);
-                Logger.Write(sb.ToString());
-            }
-            catch
-            {
-            }
-        }
-        /// <summary>
-        /// 将字符串转化为图片，图片大小信息可以通过参数控制，返回图片的流格式，多用于不可复制文本，如验证码图片
-        /// </summary>
-        /// <param name="str"></param>
-        /// <returns></returns>
-        public static System.IO.MemoryStream GetBitmap(string str, int width, int height, ImageFormat imageFormat)
-        {
-            System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(width, height);//创建Bitmap对象     
-            System.IO.MemoryStream objMemoryStream = new System.IO.MemoryStream();
-            Graphics g = Graphics.FromImage(bmp);//生成画布
-            try
-            {
-                g.Clear(System.Drawing.Color.White);//生成背景色
-                System.Drawing.Font oFont = new System.Drawing.Font("宋体", 12, GraphicsUnit.Pixel);//创建字体，GraphicsUnit为字体大小的单位，Pixel为像素
-                System.Drawing.SolidBrush oBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);//画刷
-                g.DrawString(str, oFont, oBrush, new System.Drawing.PointF(5, 5));//绘制文字
-                //为控制输出，所以将生成的图片保存为byte[],并输出
 
-                bmp.Save(objMemoryStream, imageFormat);
-            }
-            catch (Exception ex)
-            {
-                throw ex;
-            }
-            finally
-            {
-                g.Dispose();
-                bmp.Dispose();
-            }
-            return objMemoryStream;
-        }
-
-        public static int WidgetSort(WidgetModel widget1, WidgetModel widget2)
-        {
-            if (widget1.SortOrder < widget2.SortOrder)
-            {
-                return -1;
-            }
-            if (widget1.SortOrder > widget2.SortOrder)
-            {
-                return 1;
-            }
-            return 0;
-        }
-        /// <summary>
-        /// 获取详细信息的URL
-        /// </summary>
-        /// <param name="objectType">当前对象类型</param>
-        /// <param name="typeID">与当前对象关联的对象编号</param>
-        /// <returns></returns>
-        public static string GetDetailURL(ZalvoLio.Model.CrmBizObjectType objectType, string typeID, string returnUrl = "", string returnPage = "", string toDoType = "", string IsOnlyIncludeNotReadMessage = "")
-        {
-            string url = "";
-            switch (objectType)
-            {
-                case CrmBizObjectType.Activity://活动
-                    url = ResourceRef.Url("~/m/Activity/ActivityDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.BBS://论坛
-                    url = ResourceRef.Url("~/m/CompanyPlatform/ViewNewsDetail/" + typeID);
-                    break;
-                case CrmBizObjectType.ProductInfo://产品
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持产品功能");
-                    break;
-                case CrmBizObjectType.Contract://合同
-                    url = ResourceRef.Url("~/m/Contract/ContractDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.Fee://费用支出
-                    url = ResourceRef.Url("~/m/Fee/FeeDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.Customer://客户
-                    url = ResourceRef.Url("~/m/Customer/ViewCustomersDetail/?typeID=" + typeID);
-                    break;
-                case CrmBizObjectType.MyTask://事务
-                    url = ResourceRef.Url("~/m/Task/PersonalTask/?taskTypeID=" + typeID);
-                    break;
-                case CrmBizObjectType.Price://价格
-                    url = ResourceRef.Url("~/m/Price/PriceDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.SaleDetails://销售跟单
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持销售跟单功能");
-                    break;
-                case CrmBizObjectType.Schedule://日程
-                    url = ResourceRef.Url("~/m/Schedule/ViewScheduleDetail/?sid=" + typeID);
-                    break;
-                case CrmBizObjectType.ServiceInfo://服务
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持服务功能");
-                    break;
-                case CrmBizObjectType.WF_WorkFlowInstance://工作流审批
-                    url = ResourceRef.Url("~/m/WorkFlow/WorkFlowDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.SalesLog://跟单记录
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持交易记录功能");
-                    break;
-                case CrmBizObjectType.Meet:
-                    url = ResourceRef.Url("~/m/OA/MeetDetail/?typeId=" + typeID);
-                    break;
-                case CrmBizObjectType.MeetRoom:
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持会议室功能");
-                    break;
-                case CrmBizObjectType.StorageInBill:
-                    url = ResourceRef.Url("~/m/OA/StorageInBillDetail/?typeid=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.StorageOutBill:
-                    url = ResourceRef.Url("~/m/OA/StorageOutBillDetail/?typeid=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.Car:
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆功能");
-                    break;
-                case CrmBizObjectType.CarUseApplyBill:
-                    url = ResourceRef.Url("~/m/OA/CarUseApplyDetail/?typeId=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.CarMaintainBill:
-                    url = ResourceRef.Url("~/m/OA/CarMaintainDetail/?typeId=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.CarCheckRecord:
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆年检记录功能");
-                    break;
-                case CrmBizObjectType.CarRepairRecord:
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆维修记录功能");
-                    break;
-                case CrmBizObjectType.CarUsageRecord:
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆使用记录功能");
-                    break;
-                case CrmBizObjectType.CarContinuedRentalApplyBill:
-                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆预定记录功能");
-                    break;
-                case CrmBizObjectType.BaseEmployee:
-                    break;
-                case CrmBizObjectType.BaseDepartment:
-                    break;
-                case CrmBizObjectType.ProductCategory:
-                    break;
-                case CrmBizObjectType.Employee:
-                    break;
-                case CrmBizObjectType.PriceDetail:
-                    break;
-                case CrmBizObjectType.LinkMan:
-                    break;
-                case CrmBizObjectType.TaskRemark:
-                    break;
-                case CrmBizObjectType.OfficeProductsEntity:
-                    break;
-            }
-            return url;
-        }
-        /// <summary>
-        /// 格式化消息内容
-        /// </summary>
-        /// <param name="message">消息内容</param>
-        /// <returns></returns>
-        public static string FormatMessage(string message, string messageID = "", string readMessage = "", string returnPage = "")
-        {
-            //附件内容的正则                                       
-            string resLinkPattern = @"\[RESLINK\:(.+)?\|(\d+)?\|(\d+)?(\|(.+)?)*\]";
-            string resDownloadPattern = @"\[RESDOWNLOAD\:(.+)?\|(.+)?\]";
-            string aPattern = @"(\[A\:\s*href=(?:\""){1}(\S+)(?:\""){1}\s*text=(?:\""){1}(\S+)(?:\""){1}\s*\/\]){1}";
-            string jsPattern = @"\S+\:\S+\({1}(\S+),\'(\S+)\'\){1}";
-            List<CrmBizObjectType> exceptIncludeTypes = new List<CrmBizObjectType>();
-            exceptIncludeTypes.Add(CrmBizObjectType.SaleDetails);
-            exceptIncludeTypes.Add(CrmBizObjectType.ServiceInfo);
-            if (!string.IsNullOrWhiteSpace(message))
-            {
-                message = message.Replace("\r\n", "<br />");
-                if (message.IndexOf("[RESLINK:") != -1)
-                {
-                    Regex regAttach = new Regex(resLinkPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
-                    foreach (Match m in regAttach.Matches(message))
-                    {
-                        GroupCollection vls = m.Groups;
-                        if (vls.Count >= 4)
-                        {
-                            message = message.Replace(vls[0].Value, "<a rel=\"external\" onclick=\"readMessage('" + messageID + "')\" href=\"" +
-                                GetDetailURL((CrmBizObjectType)int.Parse(vls[3].Value), vls[2].Value, "message", returnPage, "", readMessage) + "\">" + vls[1].Value + "</a>");
-                        }
-                    }
-                }
-                else if (message.IndexOf("[A:") != -1)
-                {
-                    Regex regA = new Regex(aPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
-                    Regex regJS = new Regex(jsPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
-                    foreach (Match m in regA.Matches(message))
-                    {
-                        GroupCollection vls = m.Groups;
-                        if (vls.Count >= 4)
-                        {
-                            Match jsm = regJS.Match(vls[2].Value);
-                            if (jsm.Success)
-                            {
-                                GroupCollection jsvls = jsm.Groups;
-                                message = message.Replace(vls[0].Value, "<a rel=\"external\" onclick=\"readMessage('" + messageID + "')\" href=\"" +
-                                        GetDetailURL((CrmBizObjectType)int.Parse(jsvls[1].Value), jsvls[2].Value, "message", returnPage, "", readMessage) + "\">" + vls[3].Value + "</a>");
-                            }
-                        }
-                    }
-                }
-                else if (message.IndexOf("[RESDOWNLOAD:") != -1)
-                {
-                    Regex regAttach = new Regex(resDownloadPattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
-                    foreach (Match m in regAttach.Matches(message))
-                    {
-                        GroupCollection vls = m.Groups;
-                        if (vls.Count >= 3)
-                        {
-                            message = message.Replace(vls[0].Value, "<a target=\"_black\" onclick=\"readMessage('" + messageID + "')\" href=\"" +
-                                ResourceRef.Url("~" + vls[2].Value) + "\">" + vls[1].Value + "</a>");
-                        }
-                    }
-                }
-            }
-            return message;
-        }
-        /// <summary>
-        /// 格式化输出FullCalendar视图HTML
-        /// </summary>
-        /// <param name="html"></param>
-        /// <returns></returns>
-        public static string OutputHTML(string html, CrmBizObjectType? objectType)
-        {
-            if (!string.IsNullOrWhiteSpace(html))
-            {
-                string javascript = @"javascript\:openBBsTopic2\(\'(.*)\',\'.*\'\)";
-                string pattern = "<(h\\d{1}).*>.*</(h\\d{1})>";
-                if (objectType == CrmBizObjectType.BBS)
-                {
-                    html = html.Replace("<p", "<div").Replace("<P", "<div")
-                            .Replace("</p>", "</div>").Replace("</P>", "</div>");
-                }
-                else
-                {
-                    //bbs发的新帖不需要转换
-                    html = html.Replace("\r\n", "<br />").Replace("<p", "<div").Replace("<P", "<div")
-                                            .Replace("</p>", "</div>").Replace("</P>", "</div>");
-                }
-                Regex regJavascript = new Regex(javascript, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
-                foreach (Match m in regJavascript.Matches(html))
-                {
-                    GroupCollection vls = m.Groups;
-                    html = html.Replace(vls[0].Value, ResourceRef.Url("~/m/CompanyPlatform/ViewNewsDetail/") + vls[1].Value);
-                }
-                Regex regA = new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
-                foreach (Match m in regA.Matches(html))
-                {
-                    GroupCollection vls = m.Groups;
-                    for (int i = 1; i < vls.Count; i++)
-                    {
-                        html = html.Replace(vls[i].Value, "div");
-                    }
-                }
-                html = LocalImageDecode(html);
-            }
-            return html;
-        }
         /// <summary>
         /// 构造绑定评价信息到模型的参数
         /// </summary>
@@ -2142,7 +1070,7 @@ namespace ZalvoLio.Web
             {
                 if (w.ModifyDate.HasValue)
                 {
-                    sb.Append("<div class=\"\" style=\"-moz-box-flex:1;-webkit-box-flex:1;-ms-flex:1;text-align:right;margin-right:10px;margin-top:8px;\">" + w.ModifyDate.ToCRMDateTime() + "</div>");
+                    sb.Append("<div class=\"\" style=\"-moz-box-flex:1;-webkit-box-flex:1;-ms-flex:1;text-align:right;margin-right:10px;margin-top:8px;\">" + CRMBusinessUtil.ToCRMDateTime(w.ModifyDate) + "</div>");
                 }
             }
             sb.Append("</div>");
@@ -2306,39 +1234,6 @@ namespace ZalvoLio.Web
             }
         }
         /// <summary>
-        /// 对象详情页面Url
-        /// </summary>
-        public static Dictionary<CrmBizObjectType, string> ObjectDetailUrlDICT = new Dictionary<CrmBizObjectType, string>{
-            {CrmBizObjectType.Employee,"SystemManage/GetEmployeeDetail/"},
-            {CrmBizObjectType.ProductInfo,"SystemManage/GetProductDetailUI/"}, 
-            {CrmBizObjectType.Activity,"Activity/GetActivityDetailsUI/"},
-            {CrmBizObjectType.Fee,"Fee/GetFeeDetailsUI/"},
-            {CrmBizObjectType.Price,"Price/GetPriceDetailsUI/"},
-            {CrmBizObjectType.Contract,"Contract/GetContractDetailsUI/"},
-            {CrmBizObjectType.ServiceInfo,"ServiceManage/GetServiceDetail/"},
-            {CrmBizObjectType.SaleDetails,"SaleManage/GetSalesTaskDetail/"},
-            {CrmBizObjectType.SalesLog,"ExchangeManage/GetSalesLogDetail/"},
-            {CrmBizObjectType.Customer,"CustomerManage/GetCustomerDetail/"},
-            {CrmBizObjectType.LinkMan,"CustomerManage/GetLinkManDetail/"},
-            {CrmBizObjectType.MyTask,"ActionManage/Personal/GetTaskDetailsUI/"},
-            {CrmBizObjectType.MyTaskTemplate,"ActionManage/Personal/GetTaskDetailsUI/"},
-            {CrmBizObjectType.Schedule,"PersonalSchedule/ScheduleDetail/"},
-            {CrmBizObjectType.Meet,"Meet/Details/"},
-            {CrmBizObjectType.MeetRoom,"MeetRoom/Details/"},
-            {CrmBizObjectType.StorageInBill,"OfficeProducts/StorageInBillDetail/"},
-            {CrmBizObjectType.StorageOutBill,"OfficeProducts/StorageOutBillDetail/"},
-            {CrmBizObjectType.Car,"Car/Details/"},
-            {CrmBizObjectType.CarUseApplyBill,"Car/CarUseApplyBillDetail/"},
-            {CrmBizObjectType.CarMaintainBill,"Car/CarMaintainBillDetail/"},        
-            {CrmBizObjectType.SalesTargetAssignment,"SaleManage/GetSalesTargetDetails/"},
-            {CrmBizObjectType.FinanceRecord,"Gather/Details/"},
-            {CrmBizObjectType.GatheringObject,"Gather/Details/"},
-            {CrmBizObjectType.SalesTargetAssignmentAdjust,"SaleManage/GetSalesTargetAdjustDetails/"},
-            {CrmBizObjectType.Budget,"Budget/BudgetDetailsUI/"},  
-            {CrmBizObjectType.BudgetAdjust,"Budget/BudgetAdjustDetailsUI/" },
-            {CrmBizObjectType.ServiceInfoVisit,"ServiceFee/ServiceFeeDetail/" }
-        };
-        /// <summary>
         /// 将菜单转换为CRM菜单配置项
         /// </summary>
         /// <param name="plugmenuitem"></param>
@@ -2428,7 +1323,7 @@ namespace ZalvoLio.Web
                 {
                     foreach (PluginMenuItem menu in p.Menu)
                     {
-                        if (menu.Shape == MenuShape.menu)
+                        if (menu.Shape == MenuShape.Item)
                         {
                             PlugMenuInfo submenu = MakePlugMenu(p, menu, 0, null);
                             if (submenu != null)
@@ -2480,7 +1375,7 @@ namespace ZalvoLio.Web
             {
                 foreach (PluginMenuItem menu in plugin.Menu)
                 {
-                    if (menu.Shape == MenuShape.menu)
+                    if (menu.Shape == MenuShape.Item)
                     {
                         PlugMenuInfo submenu = MakePlugMenu(plugin, menu, 0, null);
                         if (submenu != null)

@@ -98,6 +98,9 @@ namespace ZalvoLio.Model
         MobileApp = 2,
         // 以下名称供 PubBusiness（036/048/062/077/107/122）使用（在上面的成员之后编号）
         CRM = 3,
+        BrowserHtml,
+        WebApp,
+        MoblieWebPage,
     }
 
     public enum ApplicationModuleType
@@ -1202,6 +1205,21 @@ namespace ZalvoLio.Model
         TargetPlanValue,
         CRM_SALETASK_PROCESSNOTE,
         ContractHandBack,
+        ServiceInfoVisit = 10315,
+        ServiceInfoDetail = 10316,
+        LinkManOpportunityChance = 10317,
+        SaleDetails = 10318,
+        SaleTaskExt = 10319,
+        SalesLogExt = 10320,
+        TasksFrom = 10321,
+        OfficeProductsEntity = 10322,
+        OpportunityNew = 10323,
+        GatheringObject = 10324,
+        FinanceRecord = 10325,
+        SalesTargetAssignment = 10326,
+        SalesTargetAssignmentAdjust = 10327,
+        PriceDetail = 10328,
+        BudgetAdjustRecord = 10329,
     }
 
     public enum CrmMsgReceiveMethod

@@ -774,6 +774,7 @@ namespace ZalvoLio.Model
         WorkErrand,
         WorkLeave,
         WorkLeaveDetail,
+        WorkFlow,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing

@@ -31,7 +31,7 @@ namespace ZalvoLio.Web
     /// <summary>
     /// Html辅助帮助类
     /// </summary>
-    public static class ViewHelper
+    public static partial class ViewHelper
     {
         /// <summary>
         /// 对象类型和对象关联的对象类型页签配置
