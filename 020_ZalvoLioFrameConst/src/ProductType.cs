@@ -296,5 +296,7 @@ namespace ZalvoLio.Frame.Const
         ActionManage = 297,
         Flow = 298,
         ExchangeManage = 299,
+        KHGC,
+        SalesTaskSchedule,
     }
 }

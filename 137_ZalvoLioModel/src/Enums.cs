@@ -1220,6 +1220,8 @@ namespace ZalvoLio.Model
         SalesTargetAssignmentAdjust = 10327,
         PriceDetail = 10328,
         BudgetAdjustRecord = 10329,
+        COINTERUNITCONTACT,
+        DbModule,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1355,6 +1357,8 @@ namespace ZalvoLio.Model
         Remark = 5,
         WORKFLOW = 6,
         MailMoudle_ShowMode = 7,
+        Normal,
+        Last,
     }
 
     public enum FavoriteType
@@ -1476,6 +1480,8 @@ namespace ZalvoLio.Model
         FORM = 65536,
         FormFields = 131072,
         FirstClassField = 262144,
+        MasterField = 524288,
+        Detail = 1048576,
         Cobject = 262144,
         Main = 524288,
         DataBaseField = 1048576,
@@ -1542,6 +1548,8 @@ namespace ZalvoLio.Model
         ModulePage,
         Detail,
         Sale,
+        Bill,
+        AddEdit,
     }
 
     public enum FieldValueFlag
@@ -1553,6 +1561,7 @@ namespace ZalvoLio.Model
         None,
         Null,
         数据字段值,
+        IsSchedule,
     }
 
     public enum FirstBuildFullIndexState
@@ -1710,6 +1719,7 @@ namespace ZalvoLio.Model
         Recontact,
         CoInterunit,
         Header,
+        Detail,
     }
 
     [Flags]
@@ -1949,6 +1959,7 @@ namespace ZalvoLio.Model
         EditForm,
         Pictures,
         MultiSelect,
+        RequestTime,
     }
 
     public enum FormFieldType

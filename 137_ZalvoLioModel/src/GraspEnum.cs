@@ -516,6 +516,7 @@ namespace ZalvoLio.Model
         Task,
         Price,
         Log,
+        CommentView,
     }
 
     /// <summary>
@@ -775,6 +776,7 @@ namespace ZalvoLio.Model
         WorkLeave,
         WorkLeaveDetail,
         WorkFlow,
+        All,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing

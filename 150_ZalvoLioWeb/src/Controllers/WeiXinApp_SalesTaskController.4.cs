@@ -40,7 +40,7 @@ namespace ZalvoLio.Web.Controllers
                 OperationRightType viewRight = (OperationRightType)(long)iRight;
                 // Edit is allowed with the All right, or with the Owner right only when the
                 // record's operator is the current user.
-                ViewBag.Edit = (viewRight & OperationRightType.All) == OperationRightType.All || ((viewRight & OperationRightType.Owner) == OperationRightType.Owner && operatorID == base.CurrentUserInfo.TypeID);
+                ViewBag.Edit = (viewRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((viewRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && operatorID == base.CurrentUserInfo.TypeID);
 
                 SalesTaskManager salesTaskManager = new SalesTaskManager(userInfo);
                 SalesTaskInfo salesTaskInfo = salesTaskManager.GetSalesTaskDetail(typeId);

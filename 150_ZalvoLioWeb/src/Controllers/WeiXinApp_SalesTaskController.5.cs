@@ -99,7 +99,7 @@ namespace ZalvoLio.Web.Controllers
                         {
                             int coid = 0;
                             int flowcoid = 0;
-                            FlowCoEmployeeManager sm = new FlowCoEmployeeManager(CrmBizObjectType.SalesProcess, base.CurrentUserInfo);
+                            FlowCoEmployeeManager sm = new FlowCoEmployeeManager(CrmBizObjectType.SALETASKRECORD, base.CurrentUserInfo);
                             // coid and flowcoid are required out arguments and are not used
                             // afterwards.
                             var flowInfo = sm.GetCoCheckAndSignInfoForEmployee(id.Value.ToString(), base.CurrentUserInfo.TypeID, out coid, out flowcoid);
@@ -126,11 +126,11 @@ namespace ZalvoLio.Web.Controllers
                                     // use type are dropped.
                                     var styleType = (ZalvoLio.Model.FlowUseType)Convert.ToInt32(dr["Style"]);
 
-                                    if (styleType == ZalvoLio.Model.FlowUseType.CheckForm)
+                                    if (styleType == ZalvoLio.Model.FlowUseType.Signatary)
                                     {
                                         checkList.Add(new ControlDataInfo() { Value = dr["TypeID"].ToString(), Text = dr["Name"].ToString() });
                                     }
-                                    else if (styleType == ZalvoLio.Model.FlowUseType.SignForm)
+                                    else if (styleType == ZalvoLio.Model.FlowUseType.Receiver)
                                     {
                                         signList.Add(new ControlDataInfo() { Value = dr["TypeID"].ToString(), Text = dr["Name"].ToString() });
                                     }
@@ -166,7 +166,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 ViewBag.ReceiverLst = receiverLst;
 
-                var ss = uManager.GetUserFavoriteSingleData(CrmBizObjectType.SalesProcess, "", FavoriteDataType.Last);
+                var ss = uManager.GetUserFavoriteSingleData(CrmBizObjectType.SALETASKRECORD, "", FavoriteDataType.Last);
                 // With no stored last choice, "0" is passed to the view as the schedule default.
                 base.ViewBag.ToSchedule = ss == null ? "0" : ss;
 

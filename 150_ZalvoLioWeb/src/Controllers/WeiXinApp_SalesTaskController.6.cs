@@ -49,12 +49,12 @@ namespace ZalvoLio.Web.Controllers
 
                     FlowCoEmployeeInfo infoChk = checkAndSignInfo.Find(c => c.ID == bCheckId);
 
-                    ViewBag.AllowCheck = infoChk != null && CheckActionTypeDBMap.FromDBString(infoChk.Opinion) == CheckActionType.CheckWait;
+                    ViewBag.AllowCheck = infoChk != null && CheckActionTypeDBMap.FromDBString(infoChk.Opinion) == CheckActionType.Checking;
 
 
                     ViewBag.signId = bSignId;
                     FlowCoEmployeeInfo infoSign = checkAndSignInfo.Find(s => s.ID == bSignId);
-                    ViewBag.AllowSign = infoSign != null && SignActionTypeDBMap.FromDBString(infoSign.Opinion) == SignActionType.SignWait;
+                    ViewBag.AllowSign = infoSign != null && SignActionTypeDBMap.FromDBString(infoSign.Opinion) == SignActionType.NotSigned;
 
 
 

@@ -84,7 +84,7 @@ namespace ZalvoLio.Web.Controllers
                 if (insertFlag)
                 {
                     //如果TypeID为空，说明是新建销售任务
-                    myright.HasOperationRight(RightModuleOpType.Edit, OperationRightType.Edit);
+                    myright.HasOperationRight(RightModuleOpType.Edit, OperationRightType.EditSelf);
                     // A new record has no saved style name, so it is looked up from the style tree
                     // of this template.
                     model.StyleName = new TreeCommonManagerDAL().SelectNodeName(TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.SalesTaskType, templateId, false), model.Style);
