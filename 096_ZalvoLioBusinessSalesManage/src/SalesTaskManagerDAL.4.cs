@@ -1168,8 +1168,8 @@ namespace ZalvoLio.Business.SalesManage
         /// </summary>
         public DataTable GetSalesTask(string[] typeIds)
         {
-            DbCommand cmd = DbInstance.GetSqlStringCommand("SELECT * FROM CRM_SalesTask");
-            cmd.CommandText += " WHERE TypeID IN (" + AddListParameters(cmd, "TypeID", typeIds) + ")";
+            DbCommand cmd = DbInstance.GetSqlStringCommand("SELECT * FROM CRM_SalesTask WHERE TypeID IN ({0})");
+            cmd.CommandText = string.Format(cmd.CommandText, AddListParameters(cmd, "TypeID", typeIds));
             return QueryTable(cmd);
         }
 
@@ -1188,11 +1188,11 @@ namespace ZalvoLio.Business.SalesManage
         /// </summary>
         public DataTable SelectSalesTaskForInterunit(string userTypeId, string interunitTypeIds, int top, bool includeAll)
         {
-            DbCommand cmd = DbInstance.GetSqlStringCommand(string.Empty);
-            cmd.CommandText = @"SELECT * FROM (SELECT a.*, ROW_NUMBER() OVER (PARTITION BY a.InterunitTypeID ORDER BY a.CreateDate DESC) AS RowNo
-                                FROM CRM_SalesTask a WHERE a.InterunitTypeID IN (" + AddListParameters(cmd, "Interunit", interunitTypeIds.Split(',')) + @")
+            DbCommand cmd = DbInstance.GetSqlStringCommand(@"SELECT * FROM (SELECT a.*, ROW_NUMBER() OVER (PARTITION BY a.InterunitTypeID ORDER BY a.CreateDate DESC) AS RowNo
+                                FROM CRM_SalesTask a WHERE a.InterunitTypeID IN ({0})
                                 AND (@IncludeAll = 1 OR a.ExcutorTypeID = @EmployeeTypeID OR a.CreatorTypeID = @EmployeeTypeID)) t
-                              WHERE t.RowNo <= @Top";
+                              WHERE t.RowNo <= @Top");
+            cmd.CommandText = string.Format(cmd.CommandText, AddListParameters(cmd, "Interunit", interunitTypeIds.Split(',')));
             DbInstance.AddInParameter(cmd, "@IncludeAll", DbType.Boolean, includeAll);
             DbInstance.AddInParameter(cmd, "@EmployeeTypeID", DbType.String, userTypeId);
             DbInstance.AddInParameter(cmd, "@Top", DbType.Int32, top);
@@ -1229,14 +1229,17 @@ namespace ZalvoLio.Business.SalesManage
             {
                 return;
             }
-            DbCommand cmd = DbInstance.GetSqlStringCommand(string.Empty);
             StringBuilder sql = new StringBuilder();
             for (int i = 0; i < adjustList.Count; i++)
             {
-                SalesTargetInfo info = adjustList[i];
                 sql.AppendFormat(@"UPDATE CRM_SalesTarget SET Lowtarget = @Lowtarget{0}, Target = @Target{0}, HighTarget = @HighTarget{0}
                                    WHERE TargetTypeID = @TargetTypeID AND IsLog = 0 AND Flag = @Flag{0} AND Nian = @Nian{0}
                                    AND ISNULL(Ji, 0) = @Ji{0} AND ISNULL(Yue, 0) = @Yue{0} AND ISNULL(Zhou, 0) = @Zhou{0} AND ISNULL(UserTypeID, '') = @UserTypeID{0};", i);
+            }
+            DbCommand cmd = DbInstance.GetSqlStringCommand(sql.ToString());
+            for (int i = 0; i < adjustList.Count; i++)
+            {
+                SalesTargetInfo info = adjustList[i];
                 DbInstance.AddInParameter(cmd, "@Lowtarget" + i, DbType.Decimal, info.Lowtarget);
                 DbInstance.AddInParameter(cmd, "@Target" + i, DbType.Decimal, info.Target);
                 DbInstance.AddInParameter(cmd, "@HighTarget" + i, DbType.Decimal, info.HighTarget);
@@ -1248,7 +1251,6 @@ namespace ZalvoLio.Business.SalesManage
                 DbInstance.AddInParameter(cmd, "@UserTypeID" + i, DbType.String, info.UseTypeID ?? string.Empty);
             }
             DbInstance.AddInParameter(cmd, "@TargetTypeID", DbType.String, targetTypeId);
-            cmd.CommandText = sql.ToString();
             Execute(cmd);
         }
 
@@ -1345,9 +1347,8 @@ namespace ZalvoLio.Business.SalesManage
         /// </summary>
         public DataTable SelectSalesTarget(string employeeLst, int targetType, int nian, int ji)
         {
-            DbCommand cmd = DbInstance.GetSqlStringCommand(string.Empty);
-            cmd.CommandText = "SELECT * FROM CRM_SalesTarget WHERE UserTypeID IN (" + AddListParameters(cmd, "Employee", (employeeLst ?? string.Empty).Split(','))
-                + ") AND IsLog = 0 AND Flag = @Flag AND Nian = @Nian AND (@Ji <= 0 OR Ji = @Ji) ORDER BY UserTypeID, id";
+            DbCommand cmd = DbInstance.GetSqlStringCommand("SELECT * FROM CRM_SalesTarget WHERE UserTypeID IN ({0}) AND IsLog = 0 AND Flag = @Flag AND Nian = @Nian AND (@Ji <= 0 OR Ji = @Ji) ORDER BY UserTypeID, id");
+            cmd.CommandText = string.Format(cmd.CommandText, AddListParameters(cmd, "Employee", (employeeLst ?? string.Empty).Split(',')));
             DbInstance.AddInParameter(cmd, "@Flag", DbType.Int32, targetType);
             DbInstance.AddInParameter(cmd, "@Nian", DbType.Int32, nian);
             DbInstance.AddInParameter(cmd, "@Ji", DbType.Int32, ji);

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.Reflection;
+using Microsoft.Practices.EnterpriseLibrary.Data;
+using Xunit;
+using ZalvoLio.Business.SalesManage;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Model;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// The sales-task job of 096 (SalesTaskManager over SalesTaskManagerDAL): the job runs up to its
+    /// database call, and the rules of the data access written for it are checked over a Database
+    /// stand-in that records each command and answers as the test scripts.
+    /// </summary>
+    public class SalesTaskTests
+    {
+        private static LoginUserInfo User()
+        {
+            return new LoginUserInfo("00001", "tester", false);
+        }
+
+        [Fact]
+        public void Reading_sales_tasks_by_ids_goes_as_far_as_the_database()
+        {
+            // No database is reachable here: the data-access base refuses at the connection.
+            Assert.ThrowsAny<CrmCustomException>(() => new SalesTaskManager(User()).GetSalesTaskList("T1,T2"));
+        }
+
+        [Fact]
+        public void A_subordinate_list_becomes_one_parameter_per_employee_and_empty_entries_are_dropped()
+        {
+            var db = new FakeDatabase();
+            new TestDal(db).SelectSalesTarget("E1,,E2", 1, 2024, 0);
+
+            DbCommand cmd = db.Executed[0];
+            Assert.Contains("UserTypeID IN (@Employee0,@Employee1)", cmd.CommandText);
+            Assert.Equal("E1", cmd.Parameters["@Employee0"].Value);
+            Assert.Equal("E2", cmd.Parameters["@Employee1"].Value);
+            Assert.Equal(1, cmd.Parameters["@Flag"].Value);
+        }
+
+        [Fact]
+        public void Deleting_records_reports_minus_one_when_a_task_would_be_left_without_any()
+        {
+            // The batch answers -1 (and deletes nothing) when a task would lose all its records;
+            // SalesTaskRecordRemove then tells the user to delete the whole task.
+            var db = new FakeDatabase { OnExecute = cmd => Table(-1) };
+            int result;
+            new TestDal(db).DeleteSaleTaskRecord(new List<int> { 3, 5 }, out result);
+
+            Assert.Equal(-1, result);
+            Assert.Contains("ID IN (3,5)", db.Executed[0].CommandText);
+        }
+
+        [Fact]
+        public void Only_the_checker_named_on_a_target_adjustment_may_audit_it()
+        {
+            var db = new FakeDatabase { OnExecute = cmd => Table("row") };
+            var mgr = new SalesTaskManager(User());
+            typeof(SalesTaskManager).GetField("DAL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mgr, new TestDal(db));
+
+            Assert.True(mgr.IsCanOP("T9", true, true));
+            DbCommand cmd = db.Executed[0];
+            Assert.Contains("CRM_SaleTargetAdjustCoEmployee", cmd.CommandText);
+            Assert.Equal("00001", cmd.Parameters["@EmployeeTypeID"].Value);
+            Assert.Equal("Signatary", cmd.Parameters["@Style"].Value);
+
+            db.OnExecute = cmd2 => Table();
+            Assert.False(mgr.IsCanOP("T9", false, false));
+            Assert.Contains("CRM_SaleTargetCoEmployee", db.Executed[1].CommandText);
+            Assert.Equal("Receiver", db.Executed[1].Parameters["@Style"].Value);
+        }
+
+        private static DataSet Table(params object[] values)
+        {
+            var t = new DataTable();
+            t.Columns.Add("c", typeof(object));
+            foreach (object v in values) t.Rows.Add(v);
+            var ds = new DataSet();
+            ds.Tables.Add(t);
+            return ds;
+        }
+
+        private class TestDal : SalesTaskManagerDAL
+        {
+            private readonly Database _db;
+            public TestDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        /// <summary>The Enterprise Library Database over an in-memory provider that records each command.</summary>
+        private class FakeDatabase : Database
+        {
+            public readonly List<DbCommand> Executed = new List<DbCommand>();
+            public Func<DbCommand, DataSet> OnExecute = cmd => Table();
+
+            public FakeDatabase() : this(new FakeFactory()) { }
+
+            private FakeDatabase(FakeFactory factory) : base("Server=127.0.0.1;Database=test", factory)
+            {
+                factory.Owner = this;
+            }
+
+            protected override string BuildParameterName(string name)
+            {
+                return string.IsNullOrEmpty(name) || name[0] == '@' ? name : "@" + name;
+            }
+
+            protected override void DeriveParameters(DbCommand discoveryCommand) { }
+
+            public DataSet Run(DbCommand command)
+            {
+                Executed.Add(command);
+                return OnExecute(command) ?? new DataSet();
+            }
+        }
+
+        private class FakeFactory : DbProviderFactory
+        {
+            public FakeDatabase Owner;
+            public override DbConnection CreateConnection() { return new FakeConnection(); }
+            public override DbCommand CreateCommand() { return new FakeCommand(this); }
+            public override DbParameter CreateParameter() { return new SqlParameter(); }
+            public override DbDataAdapter CreateDataAdapter() { return new FakeAdapter(); }
+        }
+
+        private class FakeAdapter : DbDataAdapter { }
+
+        private class FakeCommand : DbCommand
+        {
+            private readonly FakeFactory _factory;
+            private readonly SqlCommand _parameters = new SqlCommand();
+            public FakeCommand(FakeFactory factory) { _factory = factory; }
+            public override string CommandText { get; set; }
+            public override int CommandTimeout { get; set; }
+            public override CommandType CommandType { get; set; }
+            public override bool DesignTimeVisible { get; set; }
+            public override UpdateRowSource UpdatedRowSource { get; set; }
+            protected override DbConnection DbConnection { get; set; }
+            protected override DbParameterCollection DbParameterCollection { get { return _parameters.Parameters; } }
+            protected override DbTransaction DbTransaction { get; set; }
+            public override void Cancel() { }
+            public override void Prepare() { }
+            protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
+
+            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+            {
+                DataSet ds = _factory.Owner.Run(this);
+                var tables = new DataTable[ds.Tables.Count];
+                ds.Tables.CopyTo(tables, 0);
+                return tables.Length == 0 ? new DataTableReader(new DataTable()) : new DataTableReader(tables);
+            }
+
+            public override int ExecuteNonQuery()
+            {
+                _factory.Owner.Run(this);
+                return 1;
+            }
+
+            public override object ExecuteScalar()
+            {
+                DataSet ds = _factory.Owner.Run(this);
+                return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0][0] : null;
+            }
+        }
+    }
+}
