@@ -335,9 +335,9 @@ namespace ZalvoLio.Business.SalesManage
                     if (checkAndSign)
                     {
                         // 需审批的进展记下其审批状态
-                        using (DbCommand stateCommand = DbInstance.GetSqlStringCommand("UPDATE CRM_SaleTaskRecord SET CheckState = @CheckState WHERE ID = @ID"))
+                        using (DbCommand stateCommand = DbInstance.GetSqlStringCommand("UPDATE CRM_SaleTaskRecord SET CheckStatus = @CheckStatus WHERE ID = @ID"))
                         {
-                            DbInstance.AddInParameter(stateCommand, "@CheckState", DbType.String, CheckStateTypeDBMap.ToDBString(processNoteInfo.CheckStatus ?? CheckStateType.CheckBefore));
+                            DbInstance.AddInParameter(stateCommand, "@CheckStatus", DbType.String, CheckStateTypeDBMap.ToDBString(processNoteInfo.CheckStatus ?? CheckStateType.CheckBefore));
                             DbInstance.AddInParameter(stateCommand, "@ID", DbType.Int32, nid);
                             DbInstance.ExecuteNonQuery(stateCommand);
                         }
@@ -1154,11 +1154,11 @@ namespace ZalvoLio.Business.SalesManage
         }
 
         /// <summary>
-        /// 刷新跟单当前阶段的最近调整时间
+        /// 刷新跟单的最近调整（修改）时间，当前阶段的存续时间由此起算
         /// </summary>
         public void UpdateLatestAdjustDate(string salesTaskTypeId)
         {
-            DbCommand cmd = DbInstance.GetSqlStringCommand("UPDATE CRM_SalesTask SET LatestAdjustDate = GETDATE() WHERE TypeID = @TypeID");
+            DbCommand cmd = DbInstance.GetSqlStringCommand("UPDATE CRM_SalesTask SET ModifyDate = GETDATE() WHERE TypeID = @TypeID");
             DbInstance.AddInParameter(cmd, "@TypeID", DbType.String, salesTaskTypeId);
             Execute(cmd);
         }
