@@ -402,6 +402,7 @@ namespace ZalvoLio.Model
         DzqzBasedCa = 8,
         Arithmetic,
         InAll,
+        Personal,
     }
 
     public enum CheckStateType
@@ -418,6 +419,7 @@ namespace ZalvoLio.Model
         // 以下名称供 118/142 的审核人状态使用：未处理/继续即审核前，通过，否决
         // 以下名称供 117 的车辆单据使用（按整数存库）：草稿/待审/未审即审核前，审批通过/已审即审核通过
         // 以下名称供 139（OA 旧版）的单据使用：新建/保存时即审核前
+        Payover,
     }
 
     public enum CircleStatusType
@@ -465,6 +467,7 @@ namespace ZalvoLio.Model
         Reverse = 17,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Association = 18,
+        Me,
     }
 
     /// <summary>
@@ -1222,6 +1225,8 @@ namespace ZalvoLio.Model
         SalesTargetAssignmentAdjust = 10327,
         PriceDetail = 10328,
         BudgetAdjustRecord = 10329,
+        COINTERUNITCONTACT = 10332,
+        DbModule,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1357,6 +1362,8 @@ namespace ZalvoLio.Model
         Remark = 5,
         WORKFLOW = 6,
         MailMoudle_ShowMode = 7,
+        Normal,
+        Last,
     }
 
     public enum FavoriteType
@@ -1479,6 +1486,12 @@ namespace ZalvoLio.Model
         FormFields = 131072,
         // 117 的工资单导入：金额字段
         Money = 262144,
+        FirstClassField  = 1048577,
+        MasterField = 524288,
+        Detail = 1048576,
+        Cobject  = 1048578,
+        Main  = 1048579,
+        DataBaseField  = 1048580,
     }
 
     public enum FieldTemplateKeyType
@@ -1494,6 +1507,8 @@ namespace ZalvoLio.Model
         Logic,
         Key1Fields,
         Reservation,
+        NAME,
+        DetailField,
     }
 
     public enum FieldTemplateUsedType
@@ -1539,6 +1554,11 @@ namespace ZalvoLio.Model
         System,
         Template,
         Basic,
+        ModulePage,
+        Detail,
+        Sale,
+        Bill,
+        AddEdit,
     }
 
     public enum FieldValueFlag
@@ -1550,6 +1570,7 @@ namespace ZalvoLio.Model
         None,
         Null,
         数据字段值,
+        IsSchedule,
     }
 
     public enum FirstBuildFullIndexState
@@ -1707,6 +1728,7 @@ namespace ZalvoLio.Model
         Recontact,
         CoInterunit,
         Header,
+        Detail,
     }
 
     [Flags]
@@ -1942,6 +1964,11 @@ namespace ZalvoLio.Model
         自动填入,
         货币编辑框,
         默认输入方式,
+        DetailForm,
+        EditForm,
+        Pictures,
+        MultiSelect,
+        RequestTime,
     }
 
     public enum FormFieldType
@@ -2021,6 +2048,8 @@ namespace ZalvoLio.Model
         Case,
         Customer,
         Contact,
+        FlyForm,
+        EditForm,
     }
 
     public enum FormType
@@ -2035,6 +2064,7 @@ namespace ZalvoLio.Model
         InstallmentDate = 5,
         FieldArrayByRows,
         Business,
+        AddForm,
     }
 
     /// <summary>
@@ -2078,5 +2108,6 @@ namespace ZalvoLio.Model
         Erp = 2,
         Contract = 3,
         TradeContract = 4,
+        ContractBalance,
     }
 }

@@ -138,6 +138,8 @@ namespace ZalvoLio.Model
         NoteAndIM = 19,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Notification = 20,
+        Signle,
+        SysNotice,
     }
 
     /// <summary>
@@ -173,6 +175,7 @@ namespace ZalvoLio.Model
         // 以下名称供 117 的会议/车辆提醒使用（在上面的成员之后编号）
         Business = 5,
         CoObject = 6,
+        SysDefalut,
     }
 
     /// <summary>
@@ -513,6 +516,7 @@ namespace ZalvoLio.Model
         Task,
         Price,
         Log,
+        CommentView,
     }
 
     /// <summary>
@@ -772,6 +776,7 @@ namespace ZalvoLio.Model
         WorkLeave,
         WorkLeaveDetail,
         WorkFlow,
+        All,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -1359,6 +1364,10 @@ namespace ZalvoLio.Model
         TaskEvent,
         FileMsg,
         LinkMsg,
+        SalesTaskComment,
+        SalesTaskMuserNotice,
+        CRMSalesTaskCheckMsg,
+        CRMSalesTaskCheckSign,
     }
 
     public enum ScheduleType
@@ -2675,6 +2684,7 @@ namespace ZalvoLio.Model
         SignPass = 2,
         // 以下名称供 096 的销售目标使用（按成员名存库）：草稿，尚未提交签收
         Draft = 3,
+        Payover,
     }
 
     public enum SmsTemplateCoObject
