@@ -595,9 +595,9 @@ namespace ZalvoLio.Business.UserHome
                 var filter = new MyTaskFilter
                 {
                     ReportType = 1,
-                    Status = TaskCompleteStateType.UnComplete,
+                    Status = TaskCompleteStateType.NotCompleted,
                     ClassID = -1,
-                    TaskStyle = TaskType.All,
+                    TaskStyle = (int)TaskType.All,
                     CreatorTypeIds = CurrentUserInfo.TypeID
                 };
                 // The sort text is handed on as a raw ORDER BY fragment and is the only sort

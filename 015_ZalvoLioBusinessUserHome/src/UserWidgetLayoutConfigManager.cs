@@ -156,7 +156,7 @@ namespace ZalvoLio.Business.UserHome
                     dontNoBusine = bHaveBook || bHaveBase || bHaveEschedule || bHaveCrmScheduling || bHaveQCheck || bHaveEC_Bulletin || bHaveBBS || bHaveMT_Project || bHaveKnowledge;
                     // The contract right is checked by view level rather than by the rights table.
                     // Any level above None counts.
-                    bHaveContract = bHaveContract && rm.GetViewRight(RightModuleViewType.ContractModule) != ViewRight.None;
+                    bHaveContract = bHaveContract && rm.GetViewRight(RightModuleViewType.Contract) != ViewRightType.None;
                     // For non-admins this set differs from the admin one: it includes
                     // CrmScheduling and leaves out Knowledge and MT_Project.
                     showTodoItem = bHaveContract || bHaveBBS || bHaveEC_Bulletin || bHaveCrmScheduling || bHaveEC_Bulletin || bHaveEC_Survey || bHaveQCheck;

@@ -201,7 +201,7 @@ namespace ZalvoLio.Frame.Const
         PersonalManage,
         PerformanceManage,
         ArchivesManagement = 252,
-        WorkflowDesigner,
+        WorkflowDesigner = 293,
         EnterpriseWeibo = 259,
         Template = 254,
         WorkLog = 255,
@@ -285,5 +285,14 @@ namespace ZalvoLio.Frame.Const
         WorkAttendanceSchedule,
         XS,
         费用报销授权,
+        AddressBook = 294,
+        Custom = 295,
+        EScheduling = 296,
+        CRMScheduling = 297,
+        QCCheck = 298,
+        EC_Questionnaire = 299,
+        EC_Survey = 300,
+        MT_Project = 301,
+        EC_Bulletin,
     }
 }

@@ -108,7 +108,7 @@ namespace ZalvoLio.Business.MyTask
             // Lazy clean-up for rows not yet cleaned. If the model carries no content, the stored
             // content is loaded. The flag is set to 1 even when the content is empty, so an empty
             // row is not re-checked on every read.
-            if (model.DataCleaningOk == null || model.DataCleaningOk == 0)
+            if (model.DataCleaningOk == null || model.DataCleaningOk == false)
             {
                 string content = model.Content;
                 if (string.IsNullOrEmpty(content))
@@ -131,7 +131,7 @@ namespace ZalvoLio.Business.MyTask
                     model.Content = content;
                 }
 
-                model.DataCleaningOk = 1;
+                model.DataCleaningOk = true;
                 this.DAL.UpdateAbstractAndMobileDescption(model);
             }
             else if (model.ClearHtmlAbstract == null)
@@ -158,7 +158,7 @@ namespace ZalvoLio.Business.MyTask
             // Content is always read from the database here. A separate ScheduleDetailInfo is sent
             // to the update, so it carries only TypeID and the derived fields. Only the flag and
             // the abstract are copied back to the model.
-            if (model.DataCleaningOk == null || model.DataCleaningOk == 0)
+            if (model.DataCleaningOk == null || model.DataCleaningOk == false)
             {
                 DataRow dr = this.DAL.SelectSchedule(model.TypeID);
                 if (dr == null)
@@ -176,9 +176,9 @@ namespace ZalvoLio.Business.MyTask
                     updateMode.Content = content;
                 }
 
-                updateMode.DataCleaningOk = 1;
+                updateMode.DataCleaningOk = true;
                 this.DAL.UpdateAbstractAndMobileDescption(updateMode);
-                model.DataCleaningOk = 1;
+                model.DataCleaningOk = true;
                 model.ClearHtmlAbstract = updateMode.ClearHtmlAbstract;
             }
         }
@@ -246,13 +246,13 @@ namespace ZalvoLio.Business.MyTask
                 MyTaskDetailInfo myTask = null;
                 // A daily target task is needed only when the user holds the MyTask Add right.
                 // Without that right, no target task is looked up or created.
-                if ((new RightManager(this.CurrentUserInfo).GetOperationRight(RightModuleOpType.MyTask, "") & RightModuleOpType.Add) == RightModuleOpType.Add)
+                if ((new RightManager(this.CurrentUserInfo).GetOperationRight(RightModuleOpType.MyTask, "") & OperationRightType.Add) == OperationRightType.Add)
                 {
                     // BeginDate is non-null here because InitSchedule has already defaulted it.
                     DateTime targetDate = newInfo.BeginDate.Value;
                     MyTaskManager myTaskMgr = new MyTaskManager(this.CurrentUserInfo);
                     bool isNew;
-                    myTask = myTaskMgr.GetMyTask(this.CurrentUserInfo.TypeID, TaskType.Target, targetDate, out isNew);
+                    myTask = myTaskMgr.GetMyTask(this.CurrentUserInfo.TypeID, TaskType.Day, targetDate, out isNew);
                     if (myTask == null)
                     {
                         // The subject is built from year, month and day with no zero padding,
@@ -262,7 +262,7 @@ namespace ZalvoLio.Business.MyTask
                         {
                             Subject = subject,
                             Content = subject,
-                            Flag = TaskType.Target,
+                            Flag = TaskType.Day,
                             TargetDate = targetDate
                         };
 
@@ -271,7 +271,7 @@ namespace ZalvoLio.Business.MyTask
                 }
 
                 // Copied employees are set before any notice goes out.
-                this.SetScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Call, receiverLst);
+                this.SetScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Receiver, receiverLst);
 
                 AssociatedObjectManager assMgr = new AssociatedObjectManager(this.CurrentUserInfo);
                 // Contacts also pull in their units, so the unit links include the units of the
@@ -295,7 +295,7 @@ namespace ZalvoLio.Business.MyTask
                 // the remembered carbon-copy favourite is removed.
                 if (receiverLst != null && receiverLst.Count > 0)
                 {
-                    new UserExperienceManager(this.CurrentUserInfo).UpdateUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.CarbonCopy, receiverLst);
+                    new UserExperienceManager(this.CurrentUserInfo).UpdateUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.Receiver, receiverLst);
 
                     MessageManager.Instance.SendWithoutException(
                                 this.CurrentUserInfo,
@@ -307,7 +307,7 @@ namespace ZalvoLio.Business.MyTask
                                     SenderTypeID = "0000000000",
                                     BeginSendTime = DateTime.Now,
                                     IsRead = false,
-                                    SourceType = MessageSourceType.BaseRemind,
+                                    SourceType = MessageSourceType.Schedule,
                                     SourceTypeID = newInfo.TypeID,
                                     Subject = newInfo.Subject
                                 },
@@ -325,7 +325,7 @@ namespace ZalvoLio.Business.MyTask
                 }
                 else
                 {
-                    new UserExperienceManager(this.CurrentUserInfo).RemoveUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.CarbonCopy);
+                    new UserExperienceManager(this.CurrentUserInfo).RemoveUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.Receiver);
                 }
 
                 // The link runs from the given co-object to the new schedule, and coObjectOP is
@@ -333,7 +333,7 @@ namespace ZalvoLio.Business.MyTask
                 if (!string.IsNullOrWhiteSpace(coObjectTypeID))
                 {
                     BasicObjectManagerDAL coObjDal = new BasicObjectManagerDAL();
-                    coObjDal.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.DirectXToY, coObjectType, coObjectTypeID, CrmBizObjectType.Schedule, newInfo.TypeID, 0, "", coObjectOP);
+                    coObjDal.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, coObjectType, coObjectTypeID, CrmBizObjectType.Schedule, newInfo.TypeID, 0, "", coObjectOP);
                 }
 
                 //如果是安排提醒日程，更新“提醒业务事件”位置，以及对象信息
@@ -355,7 +355,7 @@ namespace ZalvoLio.Business.MyTask
                     // RemindTypeID is read only after AppendRemindMessage has run, and the
                     // schedule is then linked to that reminder.
                     BasicObjectManagerDAL coObjDal = new BasicObjectManagerDAL();
-                    coObjDal.InsertCoObjectRelations(this.CurrentUserInfo.TypeID, CoObjectDirection.DirectXToY, CrmBizObjectType.Schedule, newInfo.TypeID, CrmBizObjectType.ObjectRemindMessage, new string[] { remindMessage.RemindTypeID });
+                    coObjDal.InsertCoObjectRelations(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.Schedule, newInfo.TypeID, CrmBizObjectType.ObjectRemindMessage, new string[] { remindMessage.RemindTypeID });
                 }
 
                 // The log description re-reads the saved schedule, so it records stored values
@@ -426,15 +426,15 @@ namespace ZalvoLio.Business.MyTask
 
                 // Carbon-copy employees are always cleared first. An empty or null receiver list
                 // therefore leaves the schedule with no copied employees.
-                this.DelScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Call);
+                this.DelScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Receiver);
                 if (receiverLst != null && receiverLst.Count > 0)
                 {
-                    this.SetScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Call, receiverLst);
+                    this.SetScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Receiver, receiverLst);
                 }
 
                 // Earlier BaseRemind messages for this schedule are withdrawn even when no new
                 // message is sent.
-                MessageManager.Instance.Remove(MessageSourceType.BaseRemind, newInfo.TypeID);
+                MessageManager.Instance.Remove(MessageSourceType.Schedule, newInfo.TypeID);
                 if (receiverLst != null && receiverLst.Count > 0)
                 {
                     CrmImMessageInfo imMessage = new CrmImMessageInfo
@@ -444,7 +444,7 @@ namespace ZalvoLio.Business.MyTask
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.BaseRemind,
+                        SourceType = MessageSourceType.Schedule,
                         SourceTypeID = newInfo.TypeID,
                         Subject = newInfo.Subject
                     };
@@ -488,8 +488,8 @@ namespace ZalvoLio.Business.MyTask
                 this.DAL.UpdateSchedule(this.CurrentUserInfo.TypeID, newInfo);
 
                 // Carbon-copy employees are replaced, not merged.
-                this.DelScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Call);
-                this.SetScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Call, receiverLst);
+                this.DelScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Receiver);
+                this.SetScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Receiver, receiverLst);
 
                 //选择了联系人后，一并关联联系对象单位
                 GetInterunitByLinkman(interunitLst, linkmanLst);
@@ -503,7 +503,7 @@ namespace ZalvoLio.Business.MyTask
 
                 // Old in-app notices for this schedule are removed before the new edit notice is
                 // sent, so receivers keep only the latest one.
-                MessageManager.Instance.Remove(MessageSourceType.BaseRemind, newInfo.TypeID);
+                MessageManager.Instance.Remove(MessageSourceType.Schedule, newInfo.TypeID);
 
                 base.AppMessageInit(newInfo.TypeID, ref wxmessageinfo);
 
@@ -514,7 +514,7 @@ namespace ZalvoLio.Business.MyTask
 
                 if (receiverLst != null && receiverLst.Count > 0)
                 {
-                    new UserExperienceManager(this.CurrentUserInfo).UpdateUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.CarbonCopy, receiverLst);
+                    new UserExperienceManager(this.CurrentUserInfo).UpdateUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.Receiver, receiverLst);
 
                     CrmImMessageInfo imMessage = new CrmImMessageInfo
                     {
@@ -523,7 +523,7 @@ namespace ZalvoLio.Business.MyTask
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
-                        SourceType = MessageSourceType.BaseRemind,
+                        SourceType = MessageSourceType.Schedule,
                         SourceTypeID = newInfo.TypeID,
                         Subject = newInfo.Subject
                     };
@@ -551,7 +551,7 @@ namespace ZalvoLio.Business.MyTask
                 }
                 else
                 {
-                    new UserExperienceManager(this.CurrentUserInfo).RemoveUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.CarbonCopy);
+                    new UserExperienceManager(this.CurrentUserInfo).RemoveUserFavoriteData(CrmBizObjectType.Schedule, "", FavoriteDataType.Receiver);
                 }
 
                 // Existing reminders for this schedule are removed before the optional new one is
@@ -574,7 +574,7 @@ namespace ZalvoLio.Business.MyTask
                     RemindManager.Instance.AppendRemindMessage(this.CurrentUserInfo, remindMessage);
 
                     BasicObjectManagerDAL coObjDal2 = new BasicObjectManagerDAL();
-                    coObjDal2.InsertCoObjectRelations(this.CurrentUserInfo.TypeID, CoObjectDirection.DirectXToY, CrmBizObjectType.Schedule, newInfo.TypeID, CrmBizObjectType.ObjectRemindMessage, new string[] { remindMessage.RemindTypeID });
+                    coObjDal2.InsertCoObjectRelations(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.Schedule, newInfo.TypeID, CrmBizObjectType.ObjectRemindMessage, new string[] { remindMessage.RemindTypeID });
                 }
 
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Modify, CrmBizObjectType.Schedule, this.GetLogDescriptionBy(newInfo.TypeID));
@@ -611,11 +611,11 @@ namespace ZalvoLio.Business.MyTask
                     ClearHtmlAbstract = content.ClearHtml(),
                     MobileDescription = content.HtmlDataClearingForMobile()
                 });
-                ZalvoLio.PubBusiness.Message.MessageManager.Instance.Remove(MessageSourceType.BaseRemind, typeid);
+                ZalvoLio.PubBusiness.Message.MessageManager.Instance.Remove(MessageSourceType.Schedule, typeid);
 
                 // Only employees already copied on the schedule are notified. The schedule is
                 // re-read to take its current subject.
-                List<EmployeeInfo> scheduleEmployeeList = this.GetScheduleCoEmployeeList(typeid, ActionCoEmployeeType.Call);
+                List<EmployeeInfo> scheduleEmployeeList = this.GetScheduleCoEmployeeList(typeid, ActionCoEmployeeType.Receiver);
                 if (scheduleEmployeeList.Count > 0)
                 {
                     List<string> receiverLst = scheduleEmployeeList.Select(item => item.TypeID).ToList();
@@ -629,7 +629,7 @@ namespace ZalvoLio.Business.MyTask
                             SenderTypeID = "0000000000",
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.BaseRemind,
+                            SourceType = MessageSourceType.Schedule,
                             SourceTypeID = schedule.TypeID,
                             Subject = schedule.Subject,
                             Content = this.CurrentUserInfo.Name + "于" + DateTime.Now + "修改了日程：" + "【 " + schedule.Subject + " 】抄送给你" + "『[RESLINK:查看详情|" + schedule.TypeID + "|" + (int)CrmBizObjectType.Schedule + "]』"
@@ -666,8 +666,8 @@ namespace ZalvoLio.Business.MyTask
         {
             try
             {
-                this.DelScheduleCoEmployee(typeid, ActionCoEmployeeType.Call);
-                this.SetScheduleCoEmployee(typeid, ActionCoEmployeeType.Call, receiverLst);
+                this.DelScheduleCoEmployee(typeid, ActionCoEmployeeType.Receiver);
+                this.SetScheduleCoEmployee(typeid, ActionCoEmployeeType.Receiver, receiverLst);
                 BasicObjectManagerDAL coObjDal = new BasicObjectManagerDAL();
 
                 // interunitLst is extended in place with the units of the chosen contacts.
@@ -923,7 +923,7 @@ namespace ZalvoLio.Business.MyTask
 
             if (newInfo.Status == null)
             {
-                newInfo.Status = TaskCompleteStateType.NoComplete;
+                newInfo.Status = TaskCompleteStateType.NotCompleted;
             }
 
             // PlanEndTime and ActualEndTime copy EndDate, so they depend on the EndDate default
@@ -1006,7 +1006,7 @@ namespace ZalvoLio.Business.MyTask
             newInfo.MobileDescription = newInfo.Content.HtmlDataClearingForMobile();
             // The flag is set here so that GetAbstractAndMobileDescption does not re-derive these
             // fields on the next read.
-            newInfo.DataCleaningOk = 1;
+            newInfo.DataCleaningOk = true;
 
             //非模板新建的日程都要显示日程内容和日程结果
             if (newInfo.TemplateID == null || newInfo.TemplateID.Value <= 0)
@@ -1344,7 +1344,7 @@ namespace ZalvoLio.Business.MyTask
                 }
                 // The creator and the copied employees are notified, never the commenter. The list
                 // is not de-duplicated, so a creator who is also copied appears twice.
-                foreach (var employ in GetScheduleCoEmployeeList(schedule.TypeID, ActionCoEmployeeType.Call))
+                foreach (var employ in GetScheduleCoEmployeeList(schedule.TypeID, ActionCoEmployeeType.Receiver))
                 {
                     if (employ.TypeID != CurrentUserInfo.TypeID)
                     {
@@ -1364,7 +1364,7 @@ namespace ZalvoLio.Business.MyTask
                             SenderTypeID = "0000000000",
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.ScheduleComnent,
+                            SourceType = MessageSourceType.ScheduleComment,
                             SourceTypeID = model.CoObjectTypeId,
                             Subject = schedule.Subject
                         },
@@ -1506,7 +1506,7 @@ namespace ZalvoLio.Business.MyTask
 
                 // Only copied employees are notified, not the creator. GetSchedule throws if the
                 // schedule is missing, which happens after the result has already been saved.
-                List<EmployeeInfo> scheduleEmployeeList = this.GetScheduleCoEmployeeList(obj.TypeID, ActionCoEmployeeType.Call);
+                List<EmployeeInfo> scheduleEmployeeList = this.GetScheduleCoEmployeeList(obj.TypeID, ActionCoEmployeeType.Receiver);
                 if (scheduleEmployeeList.Count > 0)
                 {
                     List<string> receiverLst = scheduleEmployeeList.Select(item => item.TypeID).ToList();
@@ -1520,7 +1520,7 @@ namespace ZalvoLio.Business.MyTask
                             SenderTypeID = "0000000000",
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
-                            SourceType = MessageSourceType.BaseRemind,
+                            SourceType = MessageSourceType.Schedule,
                             SourceTypeID = schedule.TypeID,
                             Subject = schedule.Subject,
                             Content = this.CurrentUserInfo.Name + "于" + DateTime.Now + sendtype + "了日程【 " + schedule.Subject + " 】的结果" + "『[RESLINK:查看详情|" + schedule.TypeID + "|" + (int)CrmBizObjectType.Schedule + "]』"

@@ -155,6 +155,9 @@ namespace ZalvoLio.Model
         InterunitClassfication4 = 139,
         InterunitUseTemplet,
         ServiceType,
+        CustomerClass = 158,
+        Sales = 159,
+        Service = 160,
     }
 
 	public enum UserExperienceFunType

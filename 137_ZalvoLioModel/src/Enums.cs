@@ -1199,6 +1199,9 @@ namespace ZalvoLio.Model
         TargetPlanValue,
         CRM_SALETASK_PROCESSNOTE,
         ContractHandBack,
+        SysUser = 10315,
+        ObjectRemindMessage = 10316,
+        生产任务 = 10317,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1469,6 +1472,7 @@ namespace ZalvoLio.Model
         Logic,
         Key1Fields,
         Reservation,
+        ListColumn,
     }
 
     public enum FieldTemplateUsedType
@@ -1994,6 +1998,10 @@ namespace ZalvoLio.Model
         Case,
         Customer,
         Contact,
+        Task_NormalTask,
+        Task_MinTask,
+        Task_SpurtTask,
+        Task_FormTask,
     }
 
     public enum FormType

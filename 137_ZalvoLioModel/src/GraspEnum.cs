@@ -138,6 +138,7 @@ namespace ZalvoLio.Model
         NoteAndIM = 19,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Notification = 20,
+        CRMSendMessage,
     }
 
     /// <summary>
@@ -173,6 +174,7 @@ namespace ZalvoLio.Model
         // 以下名称供 117 的会议/车辆提醒使用（在上面的成员之后编号）
         Business = 5,
         CoObject = 6,
+        SystemRemind,
     }
 
     /// <summary>
@@ -771,6 +773,15 @@ namespace ZalvoLio.Model
         WorkErrand,
         WorkLeave,
         WorkLeaveDetail,
+        AddressBook,
+        CustomData,
+        ESchedule,
+        PublicSchedule,
+        CRMSchedule,
+        QCCheck,
+        MyMessage,
+        MTProject,
+        Knowledge,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing

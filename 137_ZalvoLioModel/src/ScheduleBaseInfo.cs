@@ -44,6 +44,8 @@ namespace ZalvoLio.Model
 
         public bool IsRoutineWork { get; set; }
 
+        public DateTime? BeginRemindDate { get; set; }
+
         public DateTime? BeginDate { get; set; }
 
         public DateTime? EndDate { get; set; }

@@ -20,6 +20,7 @@ namespace ZalvoLio.Model
             if (dr != null)
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+                if (dr.Table.Columns.Contains("CreatorTypeID")) CreatorTypeID = dr["CreatorTypeID"].ToString();
 
             }
         }
@@ -29,5 +30,9 @@ namespace ZalvoLio.Model
         public string TypeID { get; set; }
 
         public string Content { get; set; }
+
+        public string CreatorTypeID { get; set; }
+
+        public string HeadPicture { get; set; }
     }
 }

@@ -39,5 +39,10 @@ namespace ZalvoLio.Model
         Gather = 14,
         SalesRegister = 15,
         SalesTask = 16,
+        FormTask,
+        MinTask,
+        NormalTask,
+        SpurtTask,
+        QuickTask,
     }
 }

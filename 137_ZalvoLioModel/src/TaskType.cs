@@ -48,5 +48,10 @@ namespace ZalvoLio.Model
         WeeklySummary,
         Work_Plan,
         我的周日程安排,
+        All,
+        NormalTask,
+        FormTask,
+        MinTask,
+        SpurtTask,
     }
 }

@@ -80,6 +80,22 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 常用工具
         /// </summary>
-        CommTool = 18
+        CommTool = 18,
+        Bulletin,
+        UserInfo,
+        Remind,
+        SmtpNotify,
+        LastestSend,
+        BookMarkScheduling,
+        BookMarkCustomer,
+        BookMarkContact,
+        Phone,
+        Opportunity,
+        Contract,
+        Knowledge,
+        BBS,
+        OwnerNotice,
+        Questionnaire,
+        PhoneLog,
     }
 }
