@@ -294,5 +294,8 @@ namespace ZalvoLio.Frame.Const
         EC_Survey = 300,
         MT_Project = 301,
         EC_Bulletin,
+        BX,
+        CustomerOne,
+        WorkTrace,
     }
 }

@@ -110,6 +110,16 @@ namespace ZalvoLio.Model
             set { _scheduleShowAnnex = value; UpdateConfigDicts("ScheduleShowAnnex", value ? "Yes" : "No"); }
         }
 
+        // 任务审阅与日程补录的系统默认设置(与报告方案 TaskSetSchemeInfo 的同名字段对应)
+        public bool YearTaskIsAuditing { get; set; }
+        public bool QuarterTaskIsAuditing { get; set; }
+        public bool MonthTaskIsAuditing { get; set; }
+        public bool WeekTaskIsAuditing { get; set; }
+        public bool ScheduleIsUpAdd { get; set; }
+        public int? ScheduleUpAddDay { get; set; }
+        public bool ScheduleIsDownAdd { get; set; }
+        public int? ScheduleDownAddDay { get; set; }
+
         /// <summary>
         /// The config keys of this class.
         /// </summary>
@@ -133,6 +143,15 @@ namespace ZalvoLio.Model
                 ShowSheduleDeleteIcon = config.ContainsKey("ShowSheduleDeleteIcon") && config["ShowSheduleDeleteIcon"].Value == "1";
                 TaskAssessEnable = config.ContainsKey("TaskAssessUsed") && config["TaskAssessUsed"].Value == "1";
                 ScheduleShowAnnex = config.ContainsKey("ScheduleShowAnnex") && (config["ScheduleShowAnnex"].Value ?? "").ToLower() == "yes";
+                YearTaskIsAuditing = config.ContainsKey("YearTaskIsAuditing") && config["YearTaskIsAuditing"].Value == "1";
+                QuarterTaskIsAuditing = config.ContainsKey("QuarterTaskIsAuditing") && config["QuarterTaskIsAuditing"].Value == "1";
+                MonthTaskIsAuditing = config.ContainsKey("MonthTaskIsAuditing") && config["MonthTaskIsAuditing"].Value == "1";
+                WeekTaskIsAuditing = config.ContainsKey("WeekTaskIsAuditing") && config["WeekTaskIsAuditing"].Value == "1";
+                ScheduleIsUpAdd = config.ContainsKey("ScheduleIsUpAdd") && config["ScheduleIsUpAdd"].Value == "1";
+                ScheduleIsDownAdd = config.ContainsKey("ScheduleIsDownAdd") && config["ScheduleIsDownAdd"].Value == "1";
+                int days;
+                ScheduleUpAddDay = config.ContainsKey("ScheduleUpAddDay") && int.TryParse(config["ScheduleUpAddDay"].Value, out days) ? days : (int?)null;
+                ScheduleDownAddDay = config.ContainsKey("ScheduleDownAddDay") && int.TryParse(config["ScheduleDownAddDay"].Value, out days) ? days : (int?)null;
             }
         }
     }

@@ -1202,6 +1202,8 @@ namespace ZalvoLio.Model
         SysUser = 10315,
         ObjectRemindMessage = 10316,
         生产任务 = 10317,
+        ResouInterunit,
+        ResouLinkman,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1337,6 +1339,9 @@ namespace ZalvoLio.Model
         Remark = 5,
         WORKFLOW = 6,
         MailMoudle_ShowMode = 7,
+        SchedulCooperation,
+        All,
+        ScheduleManage,
     }
 
     public enum FavoriteType
@@ -1457,6 +1462,8 @@ namespace ZalvoLio.Model
         Normal = 32768,
         FORM = 65536,
         FormFields = 131072,
+        FieldTemplateField = 262144,
+        WorkTitleInfo = 524288,
     }
 
     public enum FieldTemplateKeyType
@@ -1516,6 +1523,8 @@ namespace ZalvoLio.Model
         System,
         Template,
         Basic,
+        Schedule,
+        Use,
     }
 
     public enum FieldValueFlag
@@ -1684,6 +1693,7 @@ namespace ZalvoLio.Model
         Recontact,
         CoInterunit,
         Header,
+        DisplayDetail,
     }
 
     [Flags]
@@ -2002,6 +2012,10 @@ namespace ZalvoLio.Model
         Task_MinTask,
         Task_SpurtTask,
         Task_FormTask,
+        WorkEveryDay,
+        WorkMonth,
+        WorkWeek,
+        WorkYear,
     }
 
     public enum FormType

@@ -515,6 +515,7 @@ namespace ZalvoLio.Model
         Task,
         Price,
         Log,
+        GetRecords,
     }
 
     /// <summary>
@@ -782,6 +783,9 @@ namespace ZalvoLio.Model
         MyMessage,
         MTProject,
         Knowledge,
+        SchedulePlanType,
+        WorkTrajectory,
+        CallCenterModule,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -2600,6 +2604,7 @@ namespace ZalvoLio.Model
         ByWeek,
         DueDate,
         Weekly,
+        PublicAndToMe,
     }
 
     public enum SendStatusType

@@ -46,6 +46,12 @@ namespace ZalvoLio.Model
 
         public DateTime? BeginRemindDate { get; set; }
 
+        public string HeadPicture { get; set; }
+
+        public List<AnnexInfo> Annexs { get; set; }
+
+        public int ReadCount { get; set; }
+
         public DateTime? BeginDate { get; set; }
 
         public DateTime? EndDate { get; set; }

@@ -48,7 +48,7 @@ namespace ZalvoLio.Web.Controllers
 
                 #endregion
 
-                ScheduleInfo scheduleInfo = new ScheduleManager().GetSchedule(sid);
+                ScheduleDetailInfo scheduleInfo = new ScheduleManager().GetSchedule(sid);
                 return View(scheduleInfo);
             }
             catch (Exception ex)

@@ -69,7 +69,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.ShowCheckTitle = true;  // 控制view是否显示title
 
                 PersonalManager manager = new PersonalManager(CurrentUserInfo);
-                var tasks = manager.GetTODOList(CurrentUserInfo.TypeID, toDoType, pageIndex, pageSize,true,true);
+                var tasks = manager.GetTODOList(CurrentUserInfo.TypeID, toDoType, pageIndex, pageSize,true,true, null);
 
                 // An explicit path is used because the view lives under WeiXinApp_Common, not this
                 // controller's folder.

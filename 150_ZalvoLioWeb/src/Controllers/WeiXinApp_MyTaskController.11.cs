@@ -95,11 +95,11 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.IsEssenceCRM = moduleValidateManager.IsEssenceCRM;
 
                 RightManager rtm = new RightManager(CurrentUserInfo);
-                OperationRightType rightType = rtm.GetOperationRight(RightModuleOpType.Schedule);
+                OperationRightType rightType = rtm.GetOperationRight(RightModuleOpType.ScheduleOper);
                 // The operation right is a bit set, so the add-customer bit is tested by masking
                 // rather than by equality.
-                ViewBag.AddInterunit = (rightType & OperationRightType.AddInterunitOperation)
-                    == OperationRightType.AddInterunitOperation;
+                ViewBag.AddInterunit = (rtm.GetOperationRight(RightModuleOpType.ScheduleAndMemoAddInterunit) & OperationRightType.Add)
+                    == OperationRightType.Add;
                 ViewBag.hasMobile = RightHelper.SmsEnable();
                 #endregion 取得权限
 
@@ -119,7 +119,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     throw new CrmRightException("对不起，您没有权限。");
                 }
-                info.Status = TaskCompleteStateType.Wzx;
+                info.Status = TaskCompleteStateType.UnStart;
                 info.IsOpen = true;
                 info.IsRemind = false;
                 info.IsRemindToMobile = false;
@@ -144,7 +144,7 @@ namespace ZalvoLio.Web.Controllers
                         IntervalMinute = null,
                         BeginRemindDate = DateTime.Now,
                         EndRemindDate = DateTime.Now.AddMinutes(30),
-                        RemindType = RemindType.None,
+                        RemindType = RemindType.NoRemind,
                         IsOverRemind = false,
                         RemindDay = 1,
                         RemindYear = 1,

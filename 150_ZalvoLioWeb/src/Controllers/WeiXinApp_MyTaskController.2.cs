@@ -34,15 +34,15 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.EventTaskDetail = GetWeiXinUrl("EventTaskDetail");
 
                 HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                ViewBag.EnabledSchedule = modules.Contains(SoftWareMoudle.SM_SCHEDULE);
-                ViewBag.EnabledBJ = modules.Contains(SoftWareMoudle.SM_CLIENTND);
-                ViewBag.EnabledHT = modules.Contains(SoftWareMoudle.SM_CONTRACTMA);
-                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.SM_PRODUCT);
-                ViewBag.EnabledFW = modules.Contains(SoftWareMoudle.SM_PROJECT);
-                ViewBag.EnabledHD = modules.Contains(SoftWareMoudle.SM_ACTIVITIE);
-                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.SM_CUSTOMER);
-                ViewBag.EnabledGZL = modules.Contains(SoftWareMoudle.SM_BUGSMANAGE);
-                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.SM_SALELOGS);
+                ViewBag.EnabledSchedule = modules.Contains(SoftWareMoudle.RC_Moudle);
+                ViewBag.EnabledBJ = modules.Contains(SoftWareMoudle.BJ_Moudle);
+                ViewBag.EnabledHT = modules.Contains(SoftWareMoudle.HT_Moudle);
+                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.FY_Moudle);
+                ViewBag.EnabledFW = modules.Contains(SoftWareMoudle.FW_Moudle);
+                ViewBag.EnabledHD = modules.Contains(SoftWareMoudle.HD_Moudle);
+                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.KH_Moudle);
+                ViewBag.EnabledGZL = modules.Contains(SoftWareMoudle.GZL_Moudle);
+                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.XS_Moudle);
 
                 //权限
                 RightManager rightManager = new RightManager(CurrentUserInfo);
@@ -51,32 +51,32 @@ namespace ZalvoLio.Web.Controllers
                 // Only the record owner returned here counts as "self". The plain Add, Edit and
                 // Delete bits apply only to that owner, while the ALL variants apply to any
                 // record.
-                rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.Modify, RightModuleViewType.MyTaskManage, typeId, out rightValue, out tmpOwner);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.Modify, RightModuleViewType.MyTaskView, typeId, out rightValue, out tmpOwner);
                 OperationRightType rightType = (OperationRightType)rightValue;
                 ViewBag.IsSelf = (tmpOwner == CurrentUserInfo.TypeID);
                 ViewBag.CanAdd = (rightType & OperationRightType.Add) == OperationRightType.Add && ViewBag.IsSelf;
                 //可编辑
-                ViewBag.Edit = ((rightType & OperationRightType.Edit) == OperationRightType.Edit && ViewBag.IsSelf) || (rightType & OperationRightType.ALLEdit) == OperationRightType.ALLEdit;
+                ViewBag.Edit = ((rightType & OperationRightType.EditSelf) == OperationRightType.EditSelf && ViewBag.IsSelf) || (rightType & OperationRightType.EditAll) == OperationRightType.EditAll;
                 // These stay false unless edit is denied. The view can then offer executor or
                 // receiver actions only to users who cannot already edit.
                 ViewBag.ExistsExector = false;
                 ViewBag.ExistsReceiver = false;
                 //可删除
-                ViewBag.Delete = ((rightType & OperationRightType.DelAll) == OperationRightType.DelAll && ViewBag.IsSelf) || (rightType & OperationRightType.ALLDelete) == OperationRightType.ALLDelete;
-                ViewRightType viewRight = rightManager.GetViewRight(RightModuleViewType.MyTask);
-                SpecialRightType specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.Track);
+                ViewBag.Delete = ((rightType & OperationRightType.DelAll) == OperationRightType.DelAll && ViewBag.IsSelf) || (rightType & OperationRightType.DelAll) == OperationRightType.DelAll;
+                ViewRightType viewRight = rightManager.GetViewRight(RightModuleViewType.MyTaskView);
+                SpecialRightType specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.TaskInviteMember);
                 // Inviting needs both some MyTask view right and the Track special right.
                 ViewBag.Invite = (viewRight != ViewRightType.None) && (specialRight == SpecialRightType.Yes);
 
                 // These flags come from the Audit operation right, not from the record right
                 // above, so they can differ from Edit and Delete.
-                OperationRightType opRightType = rightManager.GetOperationRight(RightModuleOpType.Audit, "");
+                OperationRightType opRightType = rightManager.GetOperationRight(RightModuleOpType.AuditCheck, "");
                 //可编辑
-                ViewBag.SC_AllowEditSelf = (opRightType & OperationRightType.Edit) > 0;
-                ViewBag.SC_AllowEditAll = (opRightType & OperationRightType.ALLEdit) > 0;
+                ViewBag.SC_AllowEditSelf = (opRightType & OperationRightType.EditSelf) > 0;
+                ViewBag.SC_AllowEditAll = (opRightType & OperationRightType.EditAll) > 0;
                 //可删除
                 ViewBag.SC_AllowDelSelf = (opRightType & OperationRightType.DelAll) > 0;
-                ViewBag.SC_AllowDelAll = (opRightType & OperationRightType.ALLDelete) > 0;
+                ViewBag.SC_AllowDelAll = (opRightType & OperationRightType.DelAll) > 0;
                 //审核人
                 ViewBag.isChecker = detailInfo.Viewpeople == CurrentUserInfo.TypeID;
                 ViewBag.isChecked = false;

@@ -10,7 +10,7 @@ namespace ZalvoLio.Web.Controllers
 {
     public partial class WeiXinApp_MyTaskController : ZalvoLio.WeiXinWeb.CRMWeiXinAppBaseController
     {
-        public ActionResult KpiScore(KPIScoreDetail scoreDetail)
+        public ActionResult KpiScore(KPIScoreDetailInfo scoreDetail)
         {
             try
             {

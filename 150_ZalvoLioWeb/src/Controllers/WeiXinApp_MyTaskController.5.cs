@@ -112,7 +112,7 @@ namespace ZalvoLio.Web.Controllers
                     // Editing is allowed when the user is the creator and holds CanEdit, or when
                     // CanOpenEdit is granted to anyone with the right; the flags are tested
                     // bitwise since one right value can carry several.
-                    ViewBag.AllowEdit = (CurrentUserInfo.TypeID == detailInfo.CreatorTypeID && ((operationRight & OperationRightType.CanEdit)) != 0) || ((operationRight & OperationRightType.CanOpenEdit) != 0);
+                    ViewBag.AllowEdit = (CurrentUserInfo.TypeID == detailInfo.CreatorTypeID && ((operationRight & OperationRightType.EditSelf)) != 0) || ((operationRight & OperationRightType.EditAll) != 0);
                 }
 
                 // The receiver lookup still runs when typeId is empty, and IsReceiver is true only
@@ -157,7 +157,7 @@ namespace ZalvoLio.Web.Controllers
             }
 
             var rightManager = new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUserInfo);
-            if (rightManager.GetViewRight(RightModuleViewType.WorkTrajectory) == OperationRightType.None)
+            if (rightManager.GetViewRight(RightModuleViewType.WorkTrajectory) == ViewRightType.None)
             {
                 return RedirectToErrorPage("您没有权限查看工作轨迹。");
             }

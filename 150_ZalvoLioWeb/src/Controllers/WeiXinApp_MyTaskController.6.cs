@@ -33,7 +33,7 @@ namespace ZalvoLio.Web.Controllers
                 var manager = ModuleValidateManager.Instance;
                 var modules = manager.ModulesOfHasRight(this.CurrentUserInfo.TypeID);
                 ViewBag.EnabledRC = modules.Contains(SoftWareMoudle.客户管理);
-                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.费用管理);
+                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.FY_Moudle);
                 ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.客户服务);
                 ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.销售管理);
                 ViewBag.IsEssenceCRM = manager.IsEssenceCRM;
@@ -66,7 +66,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.TaskTitle = EnumNameConvert.GetNamedEnumItemDisplayName(taskType);     //页面标题
                 if (string.IsNullOrWhiteSpace(typeid))
                 {
-                    rightManager.HasOperationRight(RightModuleOpType.Schedule, OperationRightType.Add);
+                    rightManager.HasOperationRight(RightModuleOpType.ScheduleOper, OperationRightType.Add);
 
                     if (!targetDate.HasValue)
                     {
@@ -83,19 +83,19 @@ namespace ZalvoLio.Web.Controllers
 
                     switch (taskType)
                     {
-                        case TaskType.年度总结:
+                        case TaskType.Year:
                             ViewData["Subject"] = (targetDate.Value.Year).ToString() + ViewBag.TaskTitle;
                             break;
-                        case TaskType.季度总结:
+                        case TaskType.Quarter:
                             ViewData["Subject"] = string.Format("{0}年第{1}{2}", targetDate.Value.Year, targetDate.Value.CurrentQuarter(), ViewBag.TaskTitle);
                             break;
-                        case TaskType.月度总结:
+                        case TaskType.Month:
                             ViewData["Subject"] = string.Format("{0}年第{1}{2}", targetDate.Value.Year, targetDate.Value.Month, ViewBag.TaskTitle);
                             break;
-                        case TaskType.周总结:
+                        case TaskType.Week:
                             ViewData["Subject"] = string.Format("{0}年{1}月第{2}周目标", targetDate.Value.Year, targetDate.Value.Month, targetDate.Value.CurrentWeek());
                             break;
-                        case TaskType.日总结:
+                        case TaskType.Day:
                             ViewData["Subject"] = string.Format("{0}年{1}月{2}日目标", targetDate.Value.Year, targetDate.Value.Month, targetDate.Value.Day);
                             break;
                         default:
@@ -172,22 +172,22 @@ namespace ZalvoLio.Web.Controllers
                     //这里判断是否可以审阅
                     switch (taskType)
                     {
-                        case TaskType.年度总结:
+                        case TaskType.Year:
                             ViewBag.IsCheck = !taskSchemeInfo.TaskDefaultSetting.HasValue ||
                                             (taskSchemeInfo.TaskDefaultSetting.HasValue &&
                                             !taskSchemeInfo.TaskDefaultSetting.Value) ? taskSchemeInfo.YearTaskIsAuditing == null ? false : taskSchemeInfo.YearTaskIsAuditing.Value : action.YearTaskIsAuditing;
                             break;
-                        case TaskType.季度总结:
+                        case TaskType.Quarter:
                             ViewBag.IsCheck = !taskSchemeInfo.TaskDefaultSetting.HasValue ||
                                             (taskSchemeInfo.TaskDefaultSetting.HasValue &&
                                             !taskSchemeInfo.TaskDefaultSetting.Value) ? taskSchemeInfo.QuarterTaskIsAuditing == null ? false : taskSchemeInfo.QuarterTaskIsAuditing.Value : action.QuarterTaskIsAuditing;
                             break;
-                        case TaskType.月度总结:
+                        case TaskType.Month:
                             ViewBag.IsCheck = !taskSchemeInfo.TaskDefaultSetting.HasValue ||
                                             (taskSchemeInfo.TaskDefaultSetting.HasValue &&
                                             !taskSchemeInfo.TaskDefaultSetting.Value) ? taskSchemeInfo.MonthTaskIsAuditing == null ? false : taskSchemeInfo.MonthTaskIsAuditing.Value : action.MonthTaskIsAuditing;
                             break;
-                        case TaskType.周总结:
+                        case TaskType.Week:
                             ViewBag.IsCheck = !taskSchemeInfo.TaskDefaultSetting.HasValue ||
                                             (taskSchemeInfo.TaskDefaultSetting.HasValue &&
                                             !taskSchemeInfo.TaskDefaultSetting.Value) ? taskSchemeInfo.WeekTaskIsAuditing == null ? false : taskSchemeInfo.WeekTaskIsAuditing.Value : action.WeekTaskIsAuditing;
@@ -200,16 +200,16 @@ namespace ZalvoLio.Web.Controllers
                     taskSetSchemeID = null;
                     switch (taskType)
                     {
-                        case TaskType.年度总结:
+                        case TaskType.Year:
                             ViewBag.IsCheck = action.YearTaskIsAuditing;
                             break;
-                        case TaskType.季度总结:
+                        case TaskType.Quarter:
                             ViewBag.IsCheck = action.QuarterTaskIsAuditing;
                             break;
-                        case TaskType.月度总结:
+                        case TaskType.Month:
                             ViewBag.IsCheck = action.MonthTaskIsAuditing;
                             break;
-                        case TaskType.周总结:
+                        case TaskType.Week:
                             ViewBag.IsCheck = action.WeekTaskIsAuditing;
                             break;
                     }
@@ -229,16 +229,16 @@ namespace ZalvoLio.Web.Controllers
                 FormFieldType fieldType = FormFieldType.WorkEveryDay;
                 switch (taskType)
                 {
-                    case TaskType.年度总结:
+                    case TaskType.Year:
                         fieldType = FormFieldType.WorkEveryDay;
                         break;
-                    case TaskType.季度总结:
+                    case TaskType.Quarter:
                         fieldType = FormFieldType.WorkMonth;
                         break;
-                    case TaskType.月度总结:
+                    case TaskType.Month:
                         fieldType = FormFieldType.WorkWeek;
                         break;
-                    case TaskType.周总结:
+                    case TaskType.Week:
                         fieldType = FormFieldType.WorkYear;
                         break;
                 }
@@ -290,11 +290,11 @@ namespace ZalvoLio.Web.Controllers
                 #region 返回地址设置
 
                 var backPath = "TaskDayOwn";
-                if (taskType == TaskType.日总结)
+                if (taskType == TaskType.Day)
                     backPath = "TaskDayOwn";
-                else if (taskType == TaskType.周总结)
+                else if (taskType == TaskType.Week)
                     backPath = "TaskWeekOwn";
-                else if (taskType == TaskType.月度总结)
+                else if (taskType == TaskType.Month)
                     backPath = "TaskMonthOwn";
 
                 var queryParams = new List<KeyValuePair<string, string>>()

@@ -64,14 +64,14 @@ namespace ZalvoLio.Web.Controllers
                 {
                     ViewBag.ID = taskSummary.ID;
                     ViewBag.Content = taskSummary.Content;
-                    summaryType = taskSummary.SummaryForm ?? 0;
+                    summaryType = taskSummary.SummaryForm;
                 }
-                taskSetSchemeID = task.TaskSetSchemeID;//方案ID
+                taskSetSchemeID = string.IsNullOrEmpty(task.TaskSetSchemeID) ? (int?)null : int.Parse(task.TaskSetSchemeID);//方案ID
             }
             else if (taskType == TaskType.Day)   //从待办日程带出来
             {
                 UserExperienceManager experiencemananger = new UserExperienceManager(this.CurrentUserInfo);
-                var userFavoriteData = experiencemananger.GetUserFavoriteData(CrmBizObjectType.ScheduleManage, taskType.ToString(), FavoriteDataType.ScheduleManage);//读取保持的常用人
+                var userFavoriteData = experiencemananger.GetUserFavoriteData(CrmBizObjectType.Schedule, taskType.ToString(), FavoriteDataType.ScheduleManage);//读取保持的常用人
                 if (userFavoriteData != null && userFavoriteData.Count > 0)
                 {
                     List<ControlDataInfo> controldata = new List<ControlDataInfo>();
@@ -86,7 +86,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     ViewBag.ExectorLst = controldata;
                 }
-                userFavoriteData = experiencemananger.GetUserFavoriteData(CrmBizObjectType.ScheduleManage, taskType.ToString(), FavoriteDataType.All);//读取保持的常用人
+                userFavoriteData = experiencemananger.GetUserFavoriteData(CrmBizObjectType.Schedule, taskType.ToString(), FavoriteDataType.All);//读取保持的常用人
                 if (userFavoriteData != null && userFavoriteData.Count > 0)
                 {
                     List<ControlDataInfo> controldata = new List<ControlDataInfo>();
@@ -103,7 +103,7 @@ namespace ZalvoLio.Web.Controllers
                 }
             }
             RightManager right = new RightManager(this.CurrentUserInfo);
-            ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.View_ScheduleManage) != 0;
+            ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.ScheduleView) != 0;
             //计划与任务绑定
             bool bind = false;
             if (taskType == TaskType.Day && ViewBag.ScheduleAdd)

@@ -336,7 +336,7 @@ namespace ZalvoLio.Web.Controllers
                 // OnlyMe limits ScheduleList to the user's own schedules. A null scheduleDate is
                 // passed on as null.
                 List<KeyValuePair<string, object>> urlParameterList = new List<KeyValuePair<string, object>> {
-                    new KeyValuePair<string, object>("rangeType",  ScheduleViewRangeType.OnlyMe),
+                    new KeyValuePair<string, object>("rangeType",  ScheduleViewRangeType.self),
                     new KeyValuePair<string, object>("scheduleDate", scheduleDate)
                 };
 

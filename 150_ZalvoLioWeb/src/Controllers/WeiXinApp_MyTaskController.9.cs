@@ -120,7 +120,7 @@ namespace ZalvoLio.Web.Controllers
                 AnnexManager annexManager = new AnnexManager(CurrentUserInfo);
                 // Both filters are built once and reused, with CobjectTypeID overwritten before
                 // every GetList call, so they must be set just before each lookup.
-                AnnexFilter userFilter = new AnnexFilter { CobjectType = CrmBizObjectType.HrmResource };
+                AnnexFilter userFilter = new AnnexFilter { CobjectType = CrmBizObjectType.SysUser };
                 AnnexFilter scheduleFilter = new AnnexFilter { CobjectType = CrmBizObjectType.Schedule };
 
                 Dictionary<string, string> dictUserFile = new Dictionary<string, string>();
