@@ -274,7 +274,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
                 IsExpendThirdLevel = true,
                 IsExpendFourthLevel = true,
                 IsExpendFifthLevel = true,
-                ExpandNodes = new ZalvoLio.BLL.PersonalManager().GetExpandStyles(TreeType.InterunitStyle)
+                ExpandNodes = new ZalvoLio.Business.UserHome.PersonalManager(this.CurrentUserInfo).GetExpandStyles(TreeType.InterunitStyle)
             }, false);
 
             // A blank styleId means the tree root is preselected.
