@@ -431,6 +431,10 @@ namespace ZalvoLio.Model
         Classification1 = 0,
         Classification2 = 1,
         Classification3 = 2,
+        // 062 的产品导入：产品分类1-3（按名称传给存储过程）
+        CommodityType1 = 3,
+        CommodityType2 = 4,
+        CommodityType3 = 5,
     }
 
     public enum CoObjectDirection
@@ -1204,6 +1208,7 @@ namespace ZalvoLio.Model
         生产任务 = 10317,
         ResouInterunit,
         ResouLinkman,
+        UserImAccessory = 10315,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1464,6 +1469,8 @@ namespace ZalvoLio.Model
         FormFields = 131072,
         FieldTemplateField = 262144,
         WorkTitleInfo = 524288,
+        // 117 的工资单导入：金额字段
+        Money = 262144,
     }
 
     public enum FieldTemplateKeyType
@@ -1506,6 +1513,8 @@ namespace ZalvoLio.Model
         DataFilter = 25,
         // 以下名称供 003 的客户管理使用（在上面的成员之后编号）
         Member = 26,
+        // 117 的工资单导入：明细编辑
+        DetailEdit = 27,
         List,
         GridView,
         TelephonyList,

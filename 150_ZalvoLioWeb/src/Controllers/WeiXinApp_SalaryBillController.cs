@@ -40,7 +40,7 @@ namespace ZalvoLio.Web.Controllers
                     throw new BusinessException(Base.NOTGOADMINPAGE, null, -1);
                 }
                 SalaryBillPwdManage manage = new SalaryBillPwdManage(CurrentUserInfo);
-                if (!manage.CheckPwdInit(SalaryBillPwdType.SalaryBillPwd))
+                if (!manage.CheckPwdInit(SalaryBillPwdType.MyPwd))
                 {
                     return RedirectToAction("InitSalaryBillPwd");
                 }
