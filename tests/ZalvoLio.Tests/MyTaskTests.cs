@@ -56,5 +56,42 @@ namespace ZalvoLio.Tests
             Assert.Equal("对象类型明细数据不正确。", noIds.Message);
             Assert.Equal("对象类型明细数据不正确。", noFlags.Message);
         }
+
+        [Fact]
+        public void The_schedule_sign_in_and_period_task_lookups_go_as_far_as_the_database()
+        {
+            var user = User();
+            bool isNew;
+
+            // With no database connection set up, each job stops at its first database call.
+            var onSchedule = Assert.Throws<BusinessException>(() => new ScheduleManager(user).GetScheduleResultList("S0001"));
+            var onSignIn = Assert.Throws<BusinessException>(() => new SignInManager(user).GetSignIn(1));
+            var onTask = Assert.Throws<BusinessException>(() => new MyTaskManager(user).GetMyTask("00001", TaskType.Day, new System.DateTime(2024, 8, 17), out isNew));
+
+            Assert.Contains("数据库连接", onSchedule.Message);
+            Assert.Contains("数据库连接", onSignIn.Message);
+            Assert.Contains("数据库连接", onTask.Message);
+        }
+
+        [Fact]
+        public void An_event_task_cannot_be_looked_up_by_period()
+        {
+            bool isNew;
+
+            var ex = Assert.Throws<BusinessException>(() => new MyTaskManager(User()).GetMyTask("00001", TaskType.Event, System.DateTime.Today, out isNew));
+
+            Assert.Equal("无法取事件目标", ex.Message);
+        }
+
+        [Fact]
+        public void A_task_date_is_moved_to_the_start_of_its_period()
+        {
+            var day = new System.DateTime(2024, 8, 17, 15, 30, 0);
+
+            Assert.Equal(new System.DateTime(2024, 1, 1), MyTaskManager.TaskDateTranslate(TaskType.Year, day));
+            Assert.Equal(new System.DateTime(2024, 7, 1), MyTaskManager.TaskDateTranslate(TaskType.Quarter, day));
+            Assert.Equal(new System.DateTime(2024, 8, 1), MyTaskManager.TaskDateTranslate(TaskType.Month, day));
+            Assert.Equal(day, MyTaskManager.TaskDateTranslate(TaskType.Day, day));
+        }
     }
 }
