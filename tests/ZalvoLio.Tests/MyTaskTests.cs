@@ -93,5 +93,15 @@ namespace ZalvoLio.Tests
             Assert.Equal(new System.DateTime(2024, 8, 1), MyTaskManager.TaskDateTranslate(TaskType.Month, day));
             Assert.Equal(day, MyTaskManager.TaskDateTranslate(TaskType.Day, day));
         }
+
+        [Fact]
+        public void The_wechat_date_picker_opens_on_the_sunday_before_the_month_and_ends_on_the_saturday_after()
+        {
+            var result = (System.Web.Mvc.ViewResult)new ZalvoLio.Web.Controllers.WeiXinApp_MyTaskController()
+                .SelectDateView(new System.DateTime(2024, 8, 17), TaskType.Day);
+
+            Assert.Equal(new System.DateTime(2024, 7, 28), (System.DateTime)result.ViewBag.StartDate);
+            Assert.Equal(new System.DateTime(2024, 8, 31), (System.DateTime)result.ViewBag.EndDate);
+        }
     }
 }
