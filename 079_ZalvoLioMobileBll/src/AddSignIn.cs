@@ -35,7 +35,7 @@ namespace ZalvoLio.Mobile.Bll
             if (entity.Annexs != null && entity.Annexs.Count > 0)
             {
                 AnnexManager mgr = new AnnexManager(base.CurrentUser);
-                entity.Annexs.ForEach(item => { item.CreatorTypeID = base.CurrentUser.TypeID; item.CoObjectTypeID = model.ID.ToString(); item.CoObject = CrmBizObjectType.签到; item.UploadTime = DateTime.Now; });
+                entity.Annexs.ForEach(item => { item.CreatorTypeID = base.CurrentUser.TypeID; item.CoObjectTypeID = model.ID.ToString(); item.CoObject = CrmBizObjectType.SignIn; item.UploadTime = DateTime.Now; });
                 mgr.Add(entity.Annexs);
             }
 

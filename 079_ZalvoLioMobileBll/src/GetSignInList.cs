@@ -34,7 +34,7 @@ namespace ZalvoLio.Mobile.Bll
 
             var filter = new SignInFilter { Creator = creator, BeginDate = begindate, EndDate = enddate, Department = department };
             filter.Keywords = keywords;
-            filter.SignInRange = signInRange==null ? SignInRageType.全部 : (SignInRageType)Convert.ToInt32(signInRange);
+            filter.SignInRange = signInRange==null ? SignInRageType.All : (SignInRageType)Convert.ToInt32(signInRange);
             filter.UserGroup = usergroup;
             filter.SortOrder = order.ToString();
 
