@@ -156,6 +156,9 @@ namespace ZalvoLio.Model
         InterunitUseTemplet,
         ServiceType,
         SalesTaskType = 158,
+        CustomerClass  = 161,
+        Sales = 159,
+        Service = 160,
     }
 
 	public enum UserExperienceFunType

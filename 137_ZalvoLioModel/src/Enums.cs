@@ -1227,6 +1227,11 @@ namespace ZalvoLio.Model
         BudgetAdjustRecord = 10329,
         COINTERUNITCONTACT = 10332,
         DbModule,
+        SysUser  = 10336,
+        ObjectRemindMessage  = 10337,
+        生产任务  = 10338,
+        ResouInterunit = 10334,
+        ResouLinkman = 10335,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1364,6 +1369,9 @@ namespace ZalvoLio.Model
         MailMoudle_ShowMode = 7,
         Normal,
         Last,
+        SchedulCooperation,
+        All,
+        ScheduleManage,
     }
 
     public enum FavoriteType
@@ -1484,10 +1492,12 @@ namespace ZalvoLio.Model
         Normal = 32768,
         FORM = 65536,
         FormFields = 131072,
+        FieldTemplateField = 262144,
+        WorkTitleInfo = 524288,
         // 117 的工资单导入：金额字段
-        Money = 262144,
+        Money  = 1048581,
         FirstClassField  = 1048577,
-        MasterField = 524288,
+        MasterField  = 1048582,
         Detail = 1048576,
         Cobject  = 1048578,
         Main  = 1048579,
@@ -1509,6 +1519,7 @@ namespace ZalvoLio.Model
         Reservation,
         NAME,
         DetailField,
+        ListColumn,
     }
 
     public enum FieldTemplateUsedType
@@ -1559,6 +1570,8 @@ namespace ZalvoLio.Model
         Sale,
         Bill,
         AddEdit,
+        Schedule,
+        Use,
     }
 
     public enum FieldValueFlag
@@ -1729,6 +1742,7 @@ namespace ZalvoLio.Model
         CoInterunit,
         Header,
         Detail,
+        DisplayDetail,
     }
 
     [Flags]
@@ -2050,6 +2064,14 @@ namespace ZalvoLio.Model
         Contact,
         FlyForm,
         EditForm,
+        Task_NormalTask,
+        Task_MinTask,
+        Task_SpurtTask,
+        Task_FormTask,
+        WorkEveryDay,
+        WorkMonth,
+        WorkWeek,
+        WorkYear,
     }
 
     public enum FormType

@@ -140,6 +140,7 @@ namespace ZalvoLio.Model
         Notification = 20,
         Signle,
         SysNotice,
+        CRMSendMessage,
     }
 
     /// <summary>
@@ -176,6 +177,7 @@ namespace ZalvoLio.Model
         Business = 5,
         CoObject = 6,
         SysDefalut,
+        SystemRemind,
     }
 
     /// <summary>
@@ -517,6 +519,7 @@ namespace ZalvoLio.Model
         Price,
         Log,
         CommentView,
+        GetRecords,
     }
 
     /// <summary>
@@ -777,6 +780,18 @@ namespace ZalvoLio.Model
         WorkLeaveDetail,
         WorkFlow,
         All,
+        AddressBook,
+        CustomData,
+        ESchedule,
+        PublicSchedule,
+        CRMSchedule,
+        QCCheck,
+        MyMessage,
+        MTProject,
+        Knowledge,
+        SchedulePlanType,
+        WorkTrajectory,
+        CallCenterModule,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -2601,6 +2616,7 @@ namespace ZalvoLio.Model
         ByWeek,
         DueDate,
         Weekly,
+        PublicAndToMe,
     }
 
     public enum SendStatusType

@@ -44,6 +44,14 @@ namespace ZalvoLio.Model
 
         public bool IsRoutineWork { get; set; }
 
+        public DateTime? BeginRemindDate { get; set; }
+
+        public string HeadPicture { get; set; }
+
+        public List<AnnexInfo> Annexs { get; set; }
+
+        public int ReadCount { get; set; }
+
         public DateTime? BeginDate { get; set; }
 
         public DateTime? EndDate { get; set; }
