@@ -36,6 +36,7 @@ namespace ZalvoLio.Plugin.LorleVik
         /// 终止
         /// </summary>
         [Description("终止")]
-        Cancel = 5
+        Cancel = 5,
+        待提交,
     }
 }

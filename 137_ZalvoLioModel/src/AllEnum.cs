@@ -155,6 +155,7 @@ namespace ZalvoLio.Model
         InterunitClassfication4 = 139,
         InterunitUseTemplet,
         ServiceType,
+        OrgMan = 158,
     }
 
 	public enum UserExperienceFunType

@@ -1204,6 +1204,7 @@ namespace ZalvoLio.Model
         CRM_SALETASK_PROCESSNOTE,
         ContractHandBack,
         UserImAccessory = 10315,
+        InterunitTopic,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1305,6 +1306,9 @@ namespace ZalvoLio.Model
         GeneralEmployee = 2,
         // 以下名称供 094 的登录流程使用：只能从报名中心（LoginStyle.EnrolmentCenter）登录的公共账户
         Pub = 3,
+        OutEmployee,
+        Cominterunit,
+        InterunitEmployee,
     }
 
     public enum EvaluateType

@@ -513,6 +513,7 @@ namespace ZalvoLio.Model
         Task,
         Price,
         Log,
+        ql_operation_SaleOrderAdd,
     }
 
     /// <summary>
@@ -2549,6 +2550,7 @@ namespace ZalvoLio.Model
         ServiceRating = 14,
         ServiceFeeWarning = 15,
         Linkman = 16,
+        Customer,
     }
 
     public enum SalaryBillPwdType

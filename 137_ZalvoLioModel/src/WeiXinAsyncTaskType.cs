@@ -16,6 +16,8 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 更新关注状态
         /// </summary>
-        BatchCallAttention = 2
+        BatchCallAttention = 2,
+        CreateEmplys,
+        External,
     }
 }

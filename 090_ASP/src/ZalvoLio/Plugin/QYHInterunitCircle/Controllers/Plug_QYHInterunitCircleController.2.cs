@@ -1,11 +1,9 @@
 using ZalvoLio.Business.MyTask;
-using ZalvoLio.Declare;
 using ZalvoLio.Frame;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.Web;
-using ZalvoLio.WebCommon;
 using ZalvoLio.Plugin.LorleVik;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,6 +1,8 @@
 using ZalvoLio.Common.Web;
+using CrmBaseController = ZalvoLio.Web.CrmBaseController;
+using CrmHandleErrorAttribute = ZalvoLio.Common.Web.CrmHandleErrorAttribute;
+using CrmJsonResult = ZalvoLio.Common.Web.CrmJsonResult;
 using ZalvoLio.Frame.Http;
-using ZalvoLio.Frame.IPlugin;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunity;
@@ -9,7 +11,6 @@ using ZalvoLio.Plugin.TaldaTro;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Web;
-using ZalvoLio.WebCommon;
 using System;
 using System.Web;
 using System.Web.Mvc;
@@ -96,9 +97,9 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     throw new Exception("该注册信息审批状态已改变，请刷新后再操作。");
                 }
 
-                cmanager.UpdateOutEmployee(employeeTypeId, interunitId, linkManId, CheckedStatusType.已审核, registerId, styleId);
+                cmanager.UpdateOutEmployee(employeeTypeId, interunitId, linkManId, CheckedStatusType.PassApproved, registerId, styleId);
                 //发送消息给后台用户
-                SendCommMsg(registerId, cmanager, CheckedStatusType.已审核);
+                SendCommMsg(registerId, cmanager, CheckedStatusType.PassApproved);
                 return this.CrmJson("OK");
             }
             catch (Exception ex)

@@ -1,14 +1,14 @@
-using Grasp.PluginInterface;
 using ZalvoLio.Business;
 using ZalvoLio.Business.BBS;
 using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.Business.SystemManage;
 using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Common;
-using ZalvoLio.Common.Const;
 using ZalvoLio.Common.Web;
+using CrmBaseController = ZalvoLio.Web.CrmBaseController;
+using CrmHandleErrorAttribute = ZalvoLio.Common.Web.CrmHandleErrorAttribute;
+using CrmJsonResult = ZalvoLio.Common.Web.CrmJsonResult;
 using ZalvoLio.Frame.Const;
-using ZalvoLio.Frame.Exceptions;
 using ZalvoLio.Frame.Http;
 using ZalvoLio.Frame.WeixinQYH;
 using ZalvoLio.Frame.WeixinQYH.Model;
@@ -28,6 +28,8 @@ using System.Data;
 using System.IO;
 using System.Web;
 using System.Web.Mvc;
+using ZalvoLio.PubBusiness.RightManage;
+using ZalvoLio.PubBusiness.CommonBusiness;
 
 namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 {
@@ -78,7 +80,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             try
             {
                 LinkMananager lmManager = new LinkMananager(CurrentUserInfo);
-                string outDepartmentId = new TreeCommonManager(TreeType.Dept, null).GetOutDepartment();
+                string outDepartmentId = new TreeCommonManager(TreeType.Department, null).GetOutDepartment();
                 if (string.IsNullOrWhiteSpace(outDepartmentId))
                 {
                     throw new Exception("未找到外部部门,请联系管理员。");
@@ -133,10 +135,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     LinkManJob = lkInfo.Job,
                     InterunitName = lkInfo.InterunitName,
                     InterunitPhone = lkInfo.OfficePhone,
-                    Checked = CheckedStatusType.Accecpt
+                    Checked = CheckedStatusType.PassApproved
                 };
                 int registerId = comManager.InsertCommunityInterunitRegister(registerInfo);
-                comManager.UpdateCommunityInterunitRegisterCoLinkManAndEmp(lkInfo.InterunitTypeID,lkInfo.TypeID, newEmpId, CheckedStatusType.Accecpt,registerId);
+                comManager.UpdateCommunityInterunitRegisterCoLinkManAndEmp(lkInfo.InterunitTypeID,lkInfo.TypeID, newEmpId, CheckedStatusType.PassApproved,registerId);
 
                 SyncEmployeeSingle(newEmpId);
                 return CrmJson(true);
@@ -179,7 +181,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     string currentFilePath = this.CreateFile(csvFileName);
                     if (SaveEmpToCSVFile(employeeInfo, currentFilePath))
                     {
-                        var material = WeiXinMaterialManager.UploadTemporaryFile(CRMWeixinAppManager.Instance.GetAddressBookMenuAccessToken.Access_Token, WeiXinMaterialType.File, new HttpUploadingFile(currentFilePath, Path.GetFileName(currentFilePath)));
+                        var material = WeiXinMaterialManager.UploadTemporaryFile(CRMWeixinAppManager.Instance.GetAddressBookMenuAccessToken.Access_Token, WeiXinMaterialType.file, new HttpUploadingFile(currentFilePath, Path.GetFileName(currentFilePath)));
                         CRMWeiXinAppInfo indexWeiXinAppInfo = weixin.GetCRMWeiXinAppInfo("WeiXinApp_Message", "Index");
                         Common.Web.ResourceRef.GetWebAbsPath();
                         string url = CRMWeixinAppManager.Instance.WeiXinCallBackBaseUrl + indexWeiXinAppInfo.WeiXinCallBackUrl;
@@ -280,9 +282,9 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 {
                     throw new Exception(Common.Resources.UILang.Base.NOTGOADMINPAGE);
                 }
-                ViewBag.Departments = ConvertDataTableToJsonTreeData(new DepartmentManager(CurrentUserInfo).GetDepartments(), new DataTableToJsonTreeOption()
+                ViewBag.Departments = ConvertDataTableToJsonTreeData(new DepartmentManager(CurrentUserInfo).GetDepartments(true), new DataTableToJsonTreeOption()
                 {
-                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Dept, 1, false).RootID,
+                    RootNodeParentValue = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.Department, 1, false).RootID,
                     ParentFieldName = "ParentID",
                     ValueFieldName = "TypeID",
                     TextFieldName = "Name",

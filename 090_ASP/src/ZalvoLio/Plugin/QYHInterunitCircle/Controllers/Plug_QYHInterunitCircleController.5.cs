@@ -189,13 +189,13 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     {
                         if (serviceRequest.Status == ServiceRequestStatusType.待提交)
                         {
-                            manager.ModifyServiceRequestDistribution(serviceRequest.Id.ToString(), ServiceRequestStatusType.待分配, string.Empty, this.CurrentUserInfo.TypeID, "", "");
-                            serviceRequest.Status = ServiceRequestStatusType.待分配;
+                            manager.ModifyServiceRequestDistribution(serviceRequest.Id.ToString(), ServiceRequestStatusType.Untreated, string.Empty, this.CurrentUserInfo.TypeID, "", "");
+                            serviceRequest.Status = ServiceRequestStatusType.Untreated;
                             //进度
                             AddProgress(serviceRequest);
                         }
                         //附件
-                        serviceRequest.AnnexList = annexManager.GetList(new AnnexFilter { CobjectTypeID = serviceRequest.Id.ToString(), CobjectType = CrmBizObjectType.InterUnit_ServiceRequest });
+                        serviceRequest.AnnexList = annexManager.GetList(new AnnexFilter { CobjectTypeID = serviceRequest.Id.ToString(), CobjectType = CrmBizObjectType.ServiceRequest });
                     }
                 }
                 ViewBag.ServiceRequestId = "0";//是否单个(大于零为当前服务请求申请，小于等于零为多个)
@@ -244,7 +244,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     foreach (var serviceRequest in serviceRequests)
                     {
                         AnnexManager annexManager = new AnnexManager(this.CurrentUserInfo);
-                        serviceRequest.AnnexList = annexManager.GetList(new AnnexFilter { CobjectTypeID = serviceRequest.Id.ToString(), CobjectType = CrmBizObjectType.InterUnit_ServiceRequest });
+                        serviceRequest.AnnexList = annexManager.GetList(new AnnexFilter { CobjectTypeID = serviceRequest.Id.ToString(), CobjectType = CrmBizObjectType.ServiceRequest });
                     }
                 }
 
@@ -319,7 +319,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                         serviceRequestInfo.ExcutorName = serviceExcutorName;
                     }
 
-                    if (serviceRequestInfo.Status != ServiceRequestStatusType.已分配)
+                    if (serviceRequestInfo.Status != ServiceRequestStatusType.Dispatching)
                     {
                         DistributionResultInfo distributionResultInfo = DistriBatch(serviceDepartment, serviceExcutor, serviceStyleTypeId, serviceRequestInfo, flowVersionId, workFlowId, 
                             serviceRequestArray.Length > 1);

@@ -5,6 +5,9 @@ using System.Web.Mvc;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Web;
+using CrmBaseController = ZalvoLio.Web.CrmBaseController;
+using CrmHandleErrorAttribute = ZalvoLio.Common.Web.CrmHandleErrorAttribute;
+using CrmJsonResult = ZalvoLio.Common.Web.CrmJsonResult;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.TaldaTro;
@@ -13,11 +16,11 @@ using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Web;
 using ZalvoLio.Business.SystemManage;
 using ZalvoLio.PubBusiness.CoObject;
-using ZalvoLio.Plugin.QYHInterunitCircle.AppCode;
 using ZalvoLio.Business.InterunitManage;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.PubBusiness.Comment;
 using ZalvoLio.Common.Web;
+using CommentQueryFilter = ZalvoLio.Comment.CommentQueryFilter;
 
 namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 {
@@ -35,17 +38,17 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 ServiceRequestManager manager = new ServiceRequestManager(this.CurrentUserInfo);
                 // Every step saved through this action is marked as coming from the Coreseller
                 // side, whatever the posted value says.
-                progress.SourceType = ServiceRequestProgressSourceType.Coreseller;
+                progress.SourceType = ServiceRequestProgressSourceType.ServiceProcess;
                 int progressId = manager.AddServiceRequestProgress(progress);
                 // Completing a step only moves the request back to Distributed; closing it happens
                 // when the customer's rating is saved.
                 if (IsCompleted)
                 {
-                    manager.ModifyServiceRequestDistribution(progress.ServiceRequestId.ToString(), ServiceRequestStatusType.Distributed);
+                    manager.ModifyServiceRequestDistribution(progress.ServiceRequestId.ToString(), ServiceRequestStatusType.Dispatching);
                     // The request is loaded again after the status change so that AddProgress
                     // records the updated request, not the posted step.
                     ServiceRequestInfo serviceRequestInfo = manager.GetServiceRequestInfo(progress.ServiceRequestId, "");
-                    base.AddProgress(serviceRequestInfo);
+                    this.AddProgress(serviceRequestInfo);
                 }
                 // Attachments are keyed to the new step's id, so they can only be stored after
                 // AddServiceRequestProgress has returned it.
@@ -166,7 +169,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 List<CommentInfo> list = commentManager.GetList(filter).List;
                 // Comment text is turned into emotion images and line breaks before it reaches the
                 // view, so the view gets markup, not raw text.
-                list.ForEach(item => { item.Content = item.Content.Txt2EmotionImg().LineToBR(); });
+                list.ForEach(item => { item.Content = EmotionResource.Txt2EmotionImg(item.Content).LineToBR(); });
                 return View(list);
             }
             catch (Exception ex)
@@ -207,7 +210,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 }
                 ViewBag.ProgressList = progressList;
                 ViewBag.CurrentUser = this.CurrentUserInfo.TypeID;
-                ServiceRequestRightInfo serviceRequestRight = mgr.GetServiceRequestRightInfo(this.CurrentUserInfo.TypeID);
+                ServiceRequestRightInfo serviceRequestRight = mgr.GetServiceRequestRightInfo(this.CurrentUserInfo.TypeID, InterunitCircleRightObjectType.User);
                 // A user with no rights record gets an empty ServiceRequestRightInfo, so the view
                 // never receives null.
                 if (serviceRequestRight == null)
@@ -263,9 +266,9 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 manager.ModifyServiceRequestEvaluate(model);
                 // The status is also set on the loaded model so that AddProgress and the message
                 // record Closed instead of the old status.
-                model.Status = ServiceRequestStatusType.Closed;
-                manager.ModifyServiceRequestDistribution(serviceRequestId.ToString(), ServiceRequestStatusType.Closed);
-                base.AddProgress(model);
+                model.Status = ServiceRequestStatusType.AlreadyEvaluated;
+                manager.ModifyServiceRequestDistribution(serviceRequestId.ToString(), ServiceRequestStatusType.AlreadyEvaluated);
+                this.AddProgress(model);
                 QYHInterunitCircleHelper.SendServiceRequestMessage(model, this.CurrentUserInfo);
                 return CrmJson(true);
             }
@@ -289,7 +292,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 manager.ModifyServiceRequestDistribution(serviceRequestId.ToString(), status);
                 // AddProgress receives a bare model holding only Id and Status; no other request
                 // fields are loaded.
-                base.AddProgress(new ServiceRequestInfo() { Id = serviceRequestId, Status = status });
+                this.AddProgress(new ServiceRequestInfo() { Id = serviceRequestId, Status = status });
                 return CrmJson(true);
             }
             catch (Exception ex)
@@ -373,7 +376,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                         InterunitTypeId = model.InterunitTypeId,
                         ProductTypeId = model.ExtendProductTypeId,
                         ProductCount = productCount,
-                        SourceType = InterunitProductSourceType.InputMake
+                        SourceType = InterunitProductSourceType.Manual
                     });
                 }
                 // Creation time and creator are set only for new requests, so an edit does not
@@ -451,7 +454,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                         InterunitTypeId = model.InterunitTypeId,
                         ProductTypeId = extendProductTypeId,
                         ProductCount = productCount,
-                        SourceType = InterunitProductSourceType.InputMake
+                        SourceType = InterunitProductSourceType.Manual
                     });
                 }
                 // The free-text product name is cleared, so the details page shows the linked

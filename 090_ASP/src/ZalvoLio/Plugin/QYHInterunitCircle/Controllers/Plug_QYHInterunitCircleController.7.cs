@@ -109,7 +109,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             // Default remark built from the status enum's description, used for every status
             // except WaitProcess.
             progressInfo.Remark = "服务请求" + CommunityEntityTool.GetEnumDescription(model.Status) + "。";
-            if (model.Status == ServiceRequestStatusType.WaitProcess)
+            if (model.Status == ServiceRequestStatusType.Dispatching)
             {
                 var excurotInfo = new EmployeeManager(CurrentUserInfo).GetEmployeeInfoByTypeId(model.ExcutorTypeID);
                 // Replaces the generic status remark; both links carry the engineer's type id and

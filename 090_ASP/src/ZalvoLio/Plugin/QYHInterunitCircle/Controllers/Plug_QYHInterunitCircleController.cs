@@ -36,7 +36,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         #region 消息发送 
         private List<SmsTemplateInfo> GetSmsTemplateList(SMSProviderType smsProviderType, SmsTemplateCoObject? smsTempType = null)
         {
-            smsTempType = smsTempType == null ? SmsTemplateCoObject.New : smsTempType;
+            smsTempType = smsTempType == null ? SmsTemplateCoObject.Private : smsTempType;
 
             List<SmsTemplateInfo> list = new SmsTemplateManager(CurrentUserInfo).GetList2(smsTempType.Value);
             if (smsProviderType == SMSProviderType.TenentSMS)
@@ -57,7 +57,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 SmsConfigInfo smsConfig = SystemConfigManager.Create<SmsConfigInfo>(true);
 
                 ViewBag.MessageType = messageType;
-                ViewBag.Template = GetSmsTemplateList(smsConfig.SMSProviderType, SmsTemplateCoObject.OrgInfo);
+                ViewBag.Template = GetSmsTemplateList(smsConfig.SMSProviderType, SmsTemplateCoObject.InterunitCircleMember);
 
                 ViewBag.SMSProviderType = smsConfig.SMSProviderType;
                 return View();
@@ -149,8 +149,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 
                 SmsTemplateManager mgr = new SmsTemplateManager(CurrentUserInfo);
 
-                ViewBag.ValidateCodeTempleate = mgr.GetList("0000000000", SmsTemplateCoObject.CoOperationFriends);
-                ViewBag.FailApprovedTempleate = mgr.GetList("0000000000", SmsTemplateCoObject.TransferBIDZF);
+                ViewBag.ValidateCodeTempleate = mgr.GetList("0000000000", SmsTemplateCoObject.InterunitCircleValidateCode);
+                ViewBag.FailApprovedTempleate = mgr.GetList("0000000000", SmsTemplateCoObject.InterunitCircleFailApproved);
 
 
                 SmsConfigInfo smsConfig = SystemConfigManager.Create<SmsConfigInfo>(true);

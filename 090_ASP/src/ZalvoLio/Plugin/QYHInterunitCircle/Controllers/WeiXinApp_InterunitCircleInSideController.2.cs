@@ -19,7 +19,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 
                 //获得当前用户在[服务请求管理]插件中的操作类型
                 var serviceRequestManger = new ServiceRequestManager(CurrentUserInfo);
-                var serviceRequestRight = serviceRequestManger.GetServiceRequestRightInfo(CurrentUserInfo.TypeID);
+                var serviceRequestRight = serviceRequestManger.GetServiceRequestRightInfo(CurrentUserInfo.TypeID, InterunitCircleRightObjectType.User);
                 if (serviceRequestRight == null) serviceRequestRight = new ServiceRequestRightInfo() { };
                 ViewBag.ServiceRequestRight = serviceRequestRight;
 
@@ -30,8 +30,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 if (string.IsNullOrWhiteSpace(serviceRequestInfo.ProductName)) { serviceRequestInfo.ProductName = serviceRequestInfo.ExtendProductName; }//处理轻服务转服务请求产品问题
                 //编辑:待分配状态，指派者具有编辑权限，或有[服务请求管理]的编辑修改权限
                 //编辑:已分配状态，指派者具有编辑权限，处理者具有编辑权限，或有[服务请求管理]的编辑修改权限
-                if (serviceRequestInfo.Status == ServiceRequestStatusType.NotDistribute ||
-                    (serviceRequestInfo.Status == ServiceRequestStatusType.Distributed &&
+                if (serviceRequestInfo.Status == ServiceRequestStatusType.Untreated ||
+                    (serviceRequestInfo.Status == ServiceRequestStatusType.Dispatching &&
                     serviceRequestInfo.DistributionEmployeeTypeId == CurrentUserInfo.TypeID))
                 {
                     var edit = (serviceRequestRight.OperationRight & 16) == 16 &&

@@ -2,7 +2,6 @@ using System.Web.Mvc;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunity;
 using ZalvoLio.WeiXinWeb;
-using ZalvoLio.WebCommon;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.Business.Flow;

@@ -58,15 +58,15 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             {
                 throw new BusinessException(UILang.Base.CRMCircle_NoRegisterApproved);
             }
-            if (registerInfo.Checked.Value == CheckedStatusType.Failed)
+            if (registerInfo.Checked.Value == CheckedStatusType.FailApproved)
             {
                 throw new BusinessException(UILang.Base.CRMCircle_FailApproved);
             }
-            if (registerInfo.Checked.Value == CheckedStatusType.ReJoin)
+            if (registerInfo.Checked.Value == CheckedStatusType.PostApproved)
             {
                 throw new BusinessException(UILang.Base.CRMCircle_PostApproved);
             }
-            if (registerInfo.Checked.Value == CheckedStatusType.New || registerInfo.Checked.Value == CheckedStatusType.Waiting)
+            if (registerInfo.Checked.Value == CheckedStatusType.NotApproved || registerInfo.Checked.Value == CheckedStatusType.StartApproved)
             {
                 throw new BusinessException(UILang.Base.CRMCircle_NotApproved);
             }
@@ -147,12 +147,12 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 SmsConfigInfo config = SystemConfigManager.Create<SmsConfigInfo>(true);
                 string sendContent;
                 var loginUserInfo = new LoginUserInfo() { TypeID = "0000000000", Config = new UserConfigInfo() };
-                sendContent = new SmsTemplateManager(loginUserInfo).GetList("0000000000", SmsTemplateCoObject.Validate)[0].TenentTempContent;
+                sendContent = new SmsTemplateManager(loginUserInfo).GetList("0000000000", SmsTemplateCoObject.InterunitCircleValidateCode)[0].TenentTempContent;
                 sendContent = "{0}" + sendContent;
                 sendContent = string.Format(sendContent, "", num, 2);
                 switch (config.SMSProviderType)
                 {
-                    case SMSProviderType.TengXun:
+                    case SMSProviderType.Tencent:
                         if (config.TengXunSmsSignState == 0 && !string.IsNullOrEmpty(config.TengXunSmsSign))
                         {
                             sendContent = "【" + config.TengXunSmsSign + "】" + sendContent;
@@ -235,13 +235,13 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     //审批状态
                     switch (registerInfo.Checked)
                     {
-                        case CheckedStatusType.Failed:
+                        case CheckedStatusType.FailApproved:
                             return RedirectToErrorPage(String.Format("手机号:{0}已经注册，审批被拒绝{1}。", tel, String.IsNullOrWhiteSpace(registerInfo.CheckMessage) ? "" : "：" + registerInfo.CheckMessage));
-                        case CheckedStatusType.Waiting:
-                        case CheckedStatusType.ReJoin:
+                        case CheckedStatusType.StartApproved:
+                        case CheckedStatusType.PostApproved:
                             info = registerInfo;
                             break;
-                        case CheckedStatusType.Passed:
+                        case CheckedStatusType.PassApproved:
                             return RedirectToAction("RegisterConfirm", new { pass = true });
                         default: break;
                     }
@@ -288,7 +288,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 }
 
                 model.WXH = Server.UrlDecode(model.WXH);
-                model.Checked = CheckedStatusType.Waiting;
+                model.Checked = CheckedStatusType.StartApproved;
                 model.CreateDate = DateTime.Now;
 
                 var comManager = new CommunityManager(null);
@@ -310,7 +310,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 else
                 {
                     outSideRegisterId = (int)model.ID;
-                    comManager.UpdateCommunityInterunitRegisterCheckStatus(CheckedStatusType.Waiting, model.ID.Value, "");
+                    comManager.UpdateCommunityInterunitRegisterCheckStatus(CheckedStatusType.StartApproved, model.ID.Value, "");
                     comManager.UpdateCommunityInterunitRegister(model);
 
                     if (!String.IsNullOrWhiteSpace(model.OutSideEmployeeTypeID))
@@ -339,7 +339,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 string outSideEmpId = empManager.InsertEmployee(employee);
 
                 comManager.UpdateCommunityInterunitRegisterCoLinkManAndEmp(model.InterunitTypeId, model.LinkManTypeId,
-                    outSideEmpId, CheckedStatusType.Waiting, outSideRegisterId);
+                    outSideEmpId, CheckedStatusType.StartApproved, outSideRegisterId);
                 this.SaveOperator(outSideEmpId, model.InterunitName + "_" + model.LinkManName);
 
                 this.SyncWeiXinSingleEmployee(outSideEmpId);
@@ -760,7 +760,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 filter.QuestionStyleTypeName = Server.UrlDecode(filter.QuestionStyleTypeName);
 
                 ServiceRequestRightInfo right = new ServiceRequestManager(CurrentUserInfo)
-                    .GetServiceRequestRightInfo(CurrentUserInfo.TypeID);
+                    .GetServiceRequestRightInfo(CurrentUserInfo.TypeID, InterunitCircleRightObjectType.User);
                 if (right == null)
                 {
                     right = new ServiceRequestRightInfo();
@@ -856,7 +856,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 
                 var user = CurrentUserInfo;
                 var opManager = new ServiceRequestManager(user);
-                ServiceRequestRightInfo right = opManager.GetServiceRequestRightInfo(CurrentUserInfo.TypeID);
+                ServiceRequestRightInfo right = opManager.GetServiceRequestRightInfo(CurrentUserInfo.TypeID, InterunitCircleRightObjectType.User);
                 if (right == null)
                 {
                     right = new ServiceRequestRightInfo();
@@ -871,8 +871,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     model.ProductName = model.ExtendProductName;
                 }
 
-                if (model.Status == ServiceRequestStatusType.New
-                    || (model.Status == ServiceRequestStatusType.Assignment &&
+                if (model.Status == ServiceRequestStatusType.Untreated
+                    || (model.Status == ServiceRequestStatusType.Dispatching &&
                     model.DistributionEmployeeTypeId == CurrentUserInfo.TypeID))
                 {
                     if ((right.OperationRight & 16) == 16
@@ -951,13 +951,13 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 }
                 switch (registerInfo.Checked)
                 {
-                    case CheckedStatusType.Failed:
+                    case CheckedStatusType.FailApproved:
                         throw new BusinessException(string.Format("手机号:{0}注册审批未通过。", registerInfo.LinkManMobilePhone));
-                    case CheckedStatusType.ReJoin:
+                    case CheckedStatusType.PostApproved:
                         throw new BusinessException(string.Format("手机号:{0}注册需要重新提交。", registerInfo.LinkManMobilePhone));
-                    case CheckedStatusType.Waiting:
+                    case CheckedStatusType.StartApproved:
                         throw new BusinessException(string.Format("手机号:{0}注册还未通过审批，请耐心等待。", registerInfo.LinkManMobilePhone));
-                    case CheckedStatusType.Passed: //审批通过
+                    case CheckedStatusType.PassApproved: //审批通过
                         return RedirectToAction("UserInfoModify", new
                         {
                             phone = registerInfo.LinkManMobilePhone,
