@@ -29,6 +29,9 @@ namespace ZalvoLio.Common.Web
         Highcharts = 21,
         PicturePlayer = 22,
         OfficeControl = 23,
-        SingleFieldEditor = 24
+        SingleFieldEditor = 24,
+        _Common,
+        UIEditor,
+        defaultCss,
     }
 }

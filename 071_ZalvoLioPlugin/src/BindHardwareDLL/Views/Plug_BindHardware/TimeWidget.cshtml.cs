@@ -27,12 +27,9 @@ namespace ZalvoLio.Plugin.BindHardwareDLL.Views.Plug_BindHardware
     #line hidden
     
     #line 2 "..\..\Views\Plug_BindHardware\TimeWidget.cshtml"
-    using ZalvoLio.Plugin.BindHardwareDLL.Common;
     
     #line default
     #line hidden
-    using WebMatrix.Data;
-    using WebMatrix.WebData;
     
     #line 4 "..\..\Views\Plug_BindHardware\TimeWidget.cshtml"
     using ZalvoLio.Common.Web;
@@ -68,7 +65,6 @@ namespace ZalvoLio.Plugin.BindHardwareDLL.Views.Plug_BindHardware
     using System.Web.Mvc.Html;
     using System.Web.Security;
     using System.Web.UI;
-    using WebMatrix.Data;
     using System.Web.WebPages;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]

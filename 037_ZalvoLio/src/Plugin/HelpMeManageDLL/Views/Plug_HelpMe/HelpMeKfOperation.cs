@@ -67,13 +67,11 @@ namespace ZalvoLio.Plugin.HelpMeManageDLL.Views.Plug_HelpMe
     #line hidden
     
     #line 12 "Views\Plug_HelpMe\HelpMeKfOperation.cshtml"
-    using ZalvoLio.Common.Security;
     
     #line default
     #line hidden
     
     #line 13 "Views\Plug_HelpMe\HelpMeKfOperation.cshtml"
-    using ZalvoLio.Common.ActionPolicy;
     
     #line default
     #line hidden
