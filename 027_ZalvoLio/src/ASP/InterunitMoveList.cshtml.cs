@@ -26,7 +26,7 @@ ViewBag.Title = "非公共池列表";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
     ZalvoLio.Common.Web.ResourceRef.IncludeUIModule(this,
         ZalvoLio.Common.Web.UIModuleType.CoreBase,
-        ZalvoLio.Common.Web.UIModuleType.DialogWindow,
+        ZalvoLio.Common.Web.UIModuleType.DialogAndMessagebox,
         ZalvoLio.Common.Web.UIModuleType.Validate,
         ZalvoLio.Common.Web.UIModuleType.DataView,
         ZalvoLio.Common.Web.UIModuleType.Toolbar,
@@ -158,7 +158,7 @@ WriteLiteral("                    ");
 
             
             #line 104 "..\..\Views\PublicPool\InterunitMoveList.cshtml"
-               Write(Html.Raw(ZalvoLio.Common.UIControls.CrmCommonWidgets.PopupTree(this, "Classification1", ZalvoLio.Model.TreeType.Classification1, 4, 101, ViewBag.Template)));
+               Write(Html.Raw(ZalvoLio.Common.UIControls.CrmCommonWidgets.PopupTree(this, "Classification1", ZalvoLio.Model.TreeType.Interunit_Classification1Name, 4, 101, ViewBag.Template)));
 
             
             #line default
@@ -213,7 +213,7 @@ WriteLiteral("                    ");
 
             
             #line 114 "..\..\Views\PublicPool\InterunitMoveList.cshtml"
-               Write(Html.Raw(ZalvoLio.Common.UIControls.CrmCommonWidgets.PopupTree(this, "Classification2", ZalvoLio.Model.TreeType.Classification2, 5, 101,ViewBag.Template)));
+               Write(Html.Raw(ZalvoLio.Common.UIControls.CrmCommonWidgets.PopupTree(this, "Classification2", ZalvoLio.Model.TreeType.Interunit_Classification2Name, 5, 101,ViewBag.Template)));
 
             
             #line default
@@ -243,7 +243,7 @@ WriteLiteral("                    ");
 
             
             #line 118 "..\..\Views\PublicPool\InterunitMoveList.cshtml"
-               Write(Html.Raw(ZalvoLio.Common.UIControls.CrmCommonWidgets.PopupTree(this, "Classification3", ZalvoLio.Model.TreeType.Classification3, 6, 110, ViewBag.Template)));
+               Write(Html.Raw(ZalvoLio.Common.UIControls.CrmCommonWidgets.PopupTree(this, "Classification3", ZalvoLio.Model.TreeType.Interunit_Classification3Name, 6, 110, ViewBag.Template)));
 
             
             #line default

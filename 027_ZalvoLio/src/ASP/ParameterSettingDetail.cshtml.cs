@@ -83,19 +83,16 @@ using System.Web.Mvc.Html;
     #line hidden
     
     #line 14 "..\..\Views\PublicPool\ParameterSettingDetail.cshtml"
-    using ZalvoLio.PubBusiness.ProductModules.AppCode.Model;
     
     #line default
     #line hidden
     
     #line 15 "..\..\Views\PublicPool\ParameterSettingDetail.cshtml"
-    using ZalvoLio.Frame.Data;
     
     #line default
     #line hidden
     
     #line 16 "..\..\Views\PublicPool\ParameterSettingDetail.cshtml"
-    using ZalvoLio.PubBusiness.Template.AppCode.Model;
     
     #line default
     #line hidden
@@ -124,13 +121,11 @@ using System.Web.Mvc.Html;
     #line hidden
     
     #line 21 "..\..\Views\PublicPool\ParameterSettingDetail.cshtml"
-    using ZalvoLio.PubBusiness.Configuration.Interface;
     
     #line default
     #line hidden
     
     #line 22 "..\..\Views\PublicPool\ParameterSettingDetail.cshtml"
-    using ZalvoLio.PubBusiness.Configuration.AppCode.Model;
 
     #line default
     #line hidden
@@ -152,7 +147,7 @@ using System.Web.Mvc.Html;
   
     ViewBag.Title = "参数设置";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Dialog, UIModuleType.Datepicker, UIModuleType.Validate, UIModuleType.ListBox, UIModuleType.Core, UIModuleType.Layout);
+    ResourceRef.IncludeUIModule(this, UIModuleType.DialogAndMessagebox, UIModuleType.Calendar, UIModuleType.Validate, UIModuleType.ListBox, UIModuleType.Core, UIModuleType.Layout);
 
 #line default
 #line hidden

@@ -13,7 +13,6 @@ namespace ASP
     using System.Web.Mvc;
     using System.Web.Mvc.Ajax;
     using System.Web.Mvc.Html;
-    using System.Web.Optimization;
     using System.Web.Routing;
     using System.Web.Security;
     using System.Web.UI;
@@ -36,7 +35,6 @@ namespace ASP
     using ZalvoLio.PubBusiness.ProductModules;
     
     #line 3 "..\..\..\GraspCRM_WebApp\Source\Plugin\ZalvoLio.PubBusiness.PublicPoolManageDLL\Views\PublicPool\InterunitSelectIndex.cshtml"
-    using ZalvoLio.PubBusiness.PublicPoolManageDLL.Helper;
     
     #line default
     #line hidden
@@ -68,7 +66,7 @@ WriteLiteral("\r\n");
             #line 7 "..\..\..\GraspCRM_WebApp\Source\Plugin\ZalvoLio.PubBusiness.PublicPoolManageDLL\Views\PublicPool\InterunitSelectIndex.cshtml"
   
     Layout = "~/Views/Shared/LayoutBase.cshtml"; 
-    ResourceRef.IncludeUIModule(this, UIModuleType.Core, UIModuleType.Widgets_LayoutBase, UIModuleType.Widgets_Tree, UIModuleType.Resource_ClientLog, UIModuleType.Widgets_Panel);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Core, UIModuleType.Layout, UIModuleType.Tree, UIModuleType.Resource_ClientLog, UIModuleType.Widgets_Panel);
 
             
             #line default

@@ -207,7 +207,7 @@ WriteLiteral("                    ");
 
             
             #line 102 "..\..\Views\PublicPool\MyPublicPoolList.cshtml"
-               Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Classification1", TreeType.InterunitClassification1, 4, 101, ViewBag.Template)));
+               Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Classification1", TreeType.Interunit_Classification1Name, 4, 101, ViewBag.Template)));
 
             
             #line default
@@ -256,7 +256,7 @@ WriteLiteral("                    ");
 
             
             #line 110 "..\..\Views\PublicPool\MyPublicPoolList.cshtml"
-               Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Classification2", TreeType.InterunitClassification2, 5, 101, ViewBag.Template)));
+               Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Classification2", TreeType.Interunit_Classification2Name, 5, 101, ViewBag.Template)));
 
             
             #line default
@@ -284,7 +284,7 @@ WriteLiteral("                    ");
 
             
             #line 114 "..\..\Views\PublicPool\MyPublicPoolList.cshtml"
-               Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Classification3", TreeType.InterunitClassification3, 6, 110, ViewBag.Template)));
+               Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Classification3", TreeType.Interunit_Classification3Name, 6, 110, ViewBag.Template)));
 
             
             #line default

@@ -5,7 +5,6 @@ namespace ASP
     using System.Web.WebPages;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using StandardJS = ZalvoLio.Common.Web.ClientScript.Json;
     using System.Xml.XPath;
 
 #line 1 "..\..\Views\PublicPool\PublicPoolIndex.cshtml"

@@ -33,5 +33,17 @@ namespace ZalvoLio.Common.Web
         _Common,
         UIEditor,
         defaultCss,
+        Base,
+        InterunitStyleTree,
+        DataView,
+        Toolbar,
+        FormEdit,
+        CoreBase,
+        Resource_ClientLog,
+        Widgets_Panel,
+        Core,
+        Pinyin4jJs,
+        UILinqExt,
+        UIWidgets2,
     }
 }
