@@ -35,6 +35,34 @@ namespace ZalvoLio.Tests
             public override HttpRequestBase Request { get { return _request; } }
         }
 
+        /// <summary>A request as MVC's view engines read it when they pick a display mode (a desktop browser).</summary>
+        private class ViewRequest : HttpRequestBase
+        {
+            private readonly HttpCookieCollection _cookies = new HttpCookieCollection();
+            public override HttpCookieCollection Cookies { get { return _cookies; } }
+            public override string UserAgent { get { return "test"; } }
+            public override HttpBrowserCapabilitiesBase Browser
+            {
+                get { return new HttpBrowserCapabilitiesWrapper(new HttpBrowserCapabilities { Capabilities = new System.Collections.Hashtable { { "isMobileDevice", "false" } } }); }
+            }
+        }
+
+        private class ViewResponse : HttpResponseBase
+        {
+            private readonly HttpCookieCollection _cookies = new HttpCookieCollection();
+            public override HttpCookieCollection Cookies { get { return _cookies; } }
+        }
+
+        private class ViewContext : HttpContextBase
+        {
+            private readonly HttpRequestBase _request = new ViewRequest();
+            private readonly HttpResponseBase _response = new ViewResponse();
+            public override HttpResponseBase Response { get { return _response; } }
+            private readonly System.Collections.IDictionary _items = new System.Collections.Hashtable();
+            public override HttpRequestBase Request { get { return _request; } }
+            public override System.Collections.IDictionary Items { get { return _items; } }
+        }
+
         /// <summary>The web application's start (its routes), run once, before any request of these tests.</summary>
         private static void Start()
         {
@@ -53,7 +81,7 @@ namespace ZalvoLio.Tests
             if (config.Setting == null || config.Setting.DBConfigInfo == null || string.IsNullOrWhiteSpace(config.Setting.DBConfigInfo.ConStr))
                 typeof(ZalvoLio.Frame.Configuration.Configuration).GetField("m_Instance", BindingFlags.Static | BindingFlags.NonPublic)
                     .SetValue(null, new ZalvoLio.Frame.Configuration.Configuration(Path.Combine(WebViewTests.WebRoot(), "setup.config")));
-            var user = new LoginUserInfo { TypeID = "00001", LoginName = "tester", CacheKey = "webplugin-test" };
+            var user = new LoginUserInfo { TypeID = "00001", LoginName = "tester", CacheKey = "webplugin-test-" + Guid.NewGuid().ToString("N") };
             typeof(OnlineUserManager).GetMethod("AddUserToCache", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(OnlineUserManager.Instance, new object[] { user });
             var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
@@ -80,6 +108,50 @@ namespace ZalvoLio.Tests
             finally
             {
                 HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
+        public void InterunitCircleRequestRatingReachesTheDatabase()
+        {
+            SignIn();
+            try
+            {
+                var result = new ZalvoLio.Plugin.QYHInterunitCircle.Controllers.Plug_QYHInterunitCircleController().SaveServiceRequestEvaluate(1, 1, "good");
+                // No SQL Server here: loading the request fails and the controller hands the error back.
+                var error = typeof(ZalvoLio.Common.Web.CrmJsonResult).GetField("_errorInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(result);
+                Assert.NotNull(error);
+                Assert.Contains("Connect", (string)error.GetType().GetProperty("message").GetValue(error));
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
+        public void PluginBootstrapperServesAPluginsPrecompiledView()
+        {
+            Start();
+            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.CallCenter.dll");
+            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
+            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
+            PluginManager.Current.AllModules.Add(plugin, assembly);
+            try
+            {
+                PluginBootstrapper.Initialize();
+                var routeData = new RouteData();
+                routeData.Values["controller"] = "Plug_HelpMe";
+                var context = new ControllerContext(new ViewContext(), routeData, new ZalvoLio.Plugin.HelpMeManage.Controllers.Plug_HelpMeController());
+                // Its page has no .cshtml file under the web root: the view comes from the plug-in library.
+                Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", "Plug_HelpMe", "HelpMeKFList.cshtml")));
+                ViewEngineResult found = ViewEngines.Engines.FindView(context, "HelpMeKFList", null);
+                Assert.NotNull(found.View);
+                Assert.Equal("~/Views/Plug_HelpMe/HelpMeKFList.cshtml", ((RazorView)found.View).ViewPath);
+            }
+            finally
+            {
+                PluginManager.Current.AllModules.Remove(plugin);
             }
         }
 
@@ -113,7 +185,11 @@ namespace ZalvoLio.Tests
                         RouteData page = RouteTable.Routes.GetRouteData(new FakeContext("/" + plugin.EntryControllerName + item.Action));
                         string action = (string)page.Values["action"];
                         Assert.Equal(item.Action.Trim('/'), action);
-                        Assert.True(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", plugin.EntryControllerName, action + ".cshtml")), item.Action);
+                        // The view is a .cshtml file there or a precompiled view of the plug-in library for that path.
+                        string path = "~/Views/" + plugin.EntryControllerName + "/" + action + ".cshtml";
+                        Assert.True(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", plugin.EntryControllerName, action + ".cshtml"))
+                            || assembly.GetTypes().Any(t => t.GetCustomAttributes(typeof(System.Web.WebPages.PageVirtualPathAttribute), false)
+                                .Cast<System.Web.WebPages.PageVirtualPathAttribute>().Any(a => a.VirtualPath == path)), item.Action);
                     }
                 }
                 finally
