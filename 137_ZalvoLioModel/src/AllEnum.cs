@@ -159,6 +159,7 @@ namespace ZalvoLio.Model
         CustomerClass  = 161,
         Sales = 159,
         Service = 160,
+        OrgMan  = 162,
     }
 
 	public enum UserExperienceFunType

@@ -1232,6 +1232,7 @@ namespace ZalvoLio.Model
         生产任务  = 10338,
         ResouInterunit = 10334,
         ResouLinkman = 10335,
+        InterunitTopic = 10331,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1333,6 +1334,9 @@ namespace ZalvoLio.Model
         GeneralEmployee = 2,
         // 以下名称供 094 的登录流程使用：只能从报名中心（LoginStyle.EnrolmentCenter）登录的公共账户
         Pub = 3,
+        OutEmployee,
+        Cominterunit,
+        InterunitEmployee,
     }
 
     public enum EvaluateType

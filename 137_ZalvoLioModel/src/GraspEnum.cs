@@ -520,6 +520,7 @@ namespace ZalvoLio.Model
         Log,
         CommentView,
         GetRecords,
+        ql_operation_SaleOrderAdd,
     }
 
     /// <summary>
@@ -2574,6 +2575,7 @@ namespace ZalvoLio.Model
         ServiceRating = 14,
         ServiceFeeWarning = 15,
         Linkman = 16,
+        Customer,
     }
 
     public enum SalaryBillPwdType

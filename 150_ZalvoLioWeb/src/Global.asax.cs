@@ -29,6 +29,8 @@ namespace ZalvoLio.Web {
             // files are listed in the ignore rules below.
             RouteTable.Routes.RouteExistingFiles = true;//2011-6-27 mvc路由优化处理，请参阅不是http://首页\Views\home\index.aspx/htmls/login.aspx，而是http://首页\htmls\login.aspx了
             AreaRegistration.RegisterAllAreas();
+            // The plug-ins that PreApplicationInit loaded register their precompiled views.
+            ZalvoLio.Frame.Plugin.PluginBootstrapper.Initialize();
 
             GlobalFilters.Filters.Add(new HandleErrorAttribute());
 

@@ -29,6 +29,21 @@ namespace ZalvoLio.Common.Web
         Highcharts = 21,
         PicturePlayer = 22,
         OfficeControl = 23,
-        SingleFieldEditor = 24
+        SingleFieldEditor = 24,
+        _Common,
+        UIEditor,
+        defaultCss,
+        Base,
+        InterunitStyleTree,
+        DataView,
+        Toolbar,
+        FormEdit,
+        CoreBase,
+        Resource_ClientLog,
+        Widgets_Panel,
+        Core,
+        Pinyin4jJs,
+        UILinqExt,
+        UIWidgets2,
     }
 }
