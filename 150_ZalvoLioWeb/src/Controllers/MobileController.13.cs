@@ -1,6 +1,7 @@
 using ZalvoLio.BLL;
 using ZalvoLio.Frame.Const;
 using ZalvoLio.Model;
+using ZalvoLio.Common.Util;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -122,7 +123,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                         else
                         {
-                            ViewBag.SummaryCommentList = mtbll.GetMyTaskSummaryCommentList(taskSummeryModel.ID.Value, "", 0, employeeTypeID, targetDate.Value, TaskType.WeeklySummary);
+                            ViewBag.SummaryCommentList = mtbll.GetMyTaskSummaryCommentList(taskSummeryModel.ID, "", 0, employeeTypeID, targetDate.Value, TaskType.WeeklySummary);
                         }
 
                         ViewBag.TaskSummary = taskSummeryModel;

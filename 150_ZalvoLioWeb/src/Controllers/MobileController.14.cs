@@ -31,7 +31,7 @@ namespace ZalvoLio.Web.Controllers
                 List<TeamDayTaskModel> list = new List<TeamDayTaskModel>();
 
                 int pageSize = 10;
-                filter.TaskStyle = TaskType.Schedule;
+                filter.TaskStyle = (int)TaskType.Schedule;
                 // Start and end are the same date, so only tasks created on that single day match.
                 filter.StartCreateDate = taskDate;
                 filter.EndCreateDate = taskDate;

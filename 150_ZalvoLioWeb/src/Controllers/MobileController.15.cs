@@ -50,7 +50,7 @@ namespace ZalvoLio.Web.Controllers
 
                 int pageSize = 10;
 
-                filter.TaskStyle = TaskType.我的周日程安排;
+                filter.TaskStyle = (int)TaskType.我的周日程安排;
                 filter.StartCreateDate = StartDate;
                 filter.EndCreateDate = EndDate;
                 // Filter texts arrive URL-encoded; null or empty becomes an empty string before

@@ -34,7 +34,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 int pageSize = 10;
-                var linkmanList = new LinkMananager().GetLinkManList(filter, pageIndex, pageSize);
+                var linkmanList = new LinkMananager().GetLinkManList(filter, pageIndex, pageSize, 0);
                 return this.CrmJson(linkmanList);
             }
             catch (Exception ex)
@@ -53,7 +53,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                this.ViewBag.linkmanfields = new TemplateFieldManager().GetFieldsRange(new FieldTemplateListQueryFilter()
+                this.ViewBag.linkmanfields = new TemplateFieldManager().GetFieldsRange(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.LinkMan,
                     TemplateId = 1
@@ -229,7 +229,7 @@ namespace ZalvoLio.Web.Controllers
 
                 if (stype == "search")
                 {
-                    InterunitSearchFilter filter = new InterunitSearchFilter() { Keywords = keyWords, StyleTypeId = "00001", IsDeleted = false,IsAudit=true };
+                    InterunitSearchFilter filter = new InterunitSearchFilter() { Keywords = keyWords, StyleTypeId = "00001", IsDeleted = false,IsAudit=CustomerAuditStatus.Audit };
                     list = iManager.GetInterunitList(filter, pageIndex, pageSize, string.Empty);
                 }
                 else if (stype == "threeday")
@@ -240,7 +240,7 @@ namespace ZalvoLio.Web.Controllers
                         EndDate = Convert.ToDateTime(System.DateTime.Now.ToString("yyyy-MM-dd")).AddDays(2),
                         StartDate = Convert.ToDateTime(System.DateTime.Now.ToString("yyyy-MM-dd")),
                         QueryType = "selfcontact",
-                        IsAudit=true
+                        IsAudit=(int)CustomerAuditStatus.Audit
                     };
                     list = iManager.GetInterunitList(f, pageIndex, pageSize, string.Empty);
                 }
@@ -251,7 +251,7 @@ namespace ZalvoLio.Web.Controllers
                         EndDate = Convert.ToDateTime(System.DateTime.Now.ToString("yyyy-MM-dd")).AddDays(0),
                         StartDate = Convert.ToDateTime(System.DateTime.Now.ToString("yyyy-MM-dd")).AddDays(0),
                         QueryType = "concern",
-                        IsAudit=true
+                        IsAudit=(int)CustomerAuditStatus.Audit
                     };
                     list = iManager.GetInterunitList(f, pageIndex, pageSize, string.Empty);
                 }

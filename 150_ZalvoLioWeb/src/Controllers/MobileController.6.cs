@@ -155,7 +155,7 @@ namespace ZalvoLio.Web.Controllers
                 newInfo.CreatorIP = UserHelper.GetClientIP();
 
                 BBsTopicManager bll = new BBsTopicManager();
-                newInfo = bll.Add(newInfo, null);
+                newInfo = bll.Add(newInfo, null, null);
                 bll.UpdateReplayCount(newInfo.ColumnTypeID, newInfo.ParentTypeID);
 
                 // 回复成功，员工论坛积分统计

@@ -96,7 +96,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     ColumnTypeID = columnTypeID,
                     SortField = " CreateDate DESC ",
-                    PageIndex = pageIndex,
+                    PageIndex = pageIndex.Value,
                     PageSize = pageSize,
                     SearchRange = BbsTopicSearchRange.Title,
                     KeyWords = "",
