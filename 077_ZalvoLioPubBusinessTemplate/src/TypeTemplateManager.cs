@@ -40,5 +40,15 @@ namespace ZalvoLio.PubBusiness.Template
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
+
+        /// <summary>
+        /// 取得类型模板详情（模板表由ZalvoLio.BLL.TypeTemplateManager读取）；没有时为null
+        /// </summary>
+        /// <param name="templateTypeID">类型ID</param>
+        /// <param name="typeTemplate">类型模板</param>
+        public TypeTemplateInfo GetTypeTemplateDetails(string templateTypeID, TypeTemplate typeTemplate)
+        {
+            return new ZalvoLio.BLL.TypeTemplateManager().GetTypeTemplateDetails(templateTypeID, typeTemplate);
+        }
     }
 }

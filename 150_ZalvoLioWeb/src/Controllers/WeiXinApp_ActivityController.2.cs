@@ -106,7 +106,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                         else
                         {
-                            ActivityDetail activityDetail =new ActivityManager(CurrentUserInfo).GetActivityDetailOfMyLast(CurrentUserInfo.TypeID);
+                            ActivityDetail activityDetail =new ZalvoLio.BLL.ActivityManager().GetActivityDetailOfMyLast(CurrentUserInfo.TypeID);
                             if (activityDetail != null)
                             {
                                 model.CheckType = activityDetail.CheckType ?? CheckMethodType.InAll;

@@ -32,7 +32,7 @@ namespace ZalvoLio.Web.Controllers
                     // With no user, MVC treats the null result as an empty response.
                     return null;
                 }
-                ActivityManager activityManager = new ActivityManager(base.CurrentUserInfo);
+                ZalvoLio.BLL.ActivityManager activityManager = new ZalvoLio.BLL.ActivityManager();
                 ActivityDetail activityDetail = activityManager.GetActivityDetail(typeId);
 
                 // Set before the check so the view always receives a value, even when no style is

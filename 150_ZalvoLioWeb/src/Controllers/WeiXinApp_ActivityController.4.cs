@@ -34,7 +34,7 @@ namespace ZalvoLio.Web.Controllers
                 // Reports whether the custom-form module is enabled for this account.
                 ViewBag.EnabledKH = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.MOUDLE_REPORT_CUSTFORM, lg.TypeID);
 
-                ZalvoLio.Business.Flow.ActivityManager actManager = new ZalvoLio.Business.Flow.ActivityManager(lg);
+                ZalvoLio.BLL.ActivityManager actManager = new ZalvoLio.BLL.ActivityManager();
 
                 ZalvoLio.PubBusiness.RightManage.RightManager rm = new ZalvoLio.PubBusiness.RightManage.RightManager(lg);
 

@@ -109,7 +109,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 ViewBag.PageIndex = pageIndex;
                 ViewBag.PageSize = pageSize;
-                var activityListInfo = new ActivityManager(CurrentUserInfo).GetListMine(filter, pageIndex, pageSize, 0, true);
+                var activityListInfo = new ZalvoLio.BLL.ActivityManager().GetListMine(filter, pageIndex, pageSize, 0);
                 return View(activityListInfo);
             }
             catch (Exception ex)

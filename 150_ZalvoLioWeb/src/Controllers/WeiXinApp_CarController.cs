@@ -146,7 +146,7 @@ namespace ZalvoLio.Web.Controllers
                         checkList.Add(new CheckSignModel()
                         {
                             TypeID = item.EmplyeeTypeID,
-                            AnnexInfo = ZalvoLio.Web.Controllers.ViewHelper.GetCheckAnndxInfo(item, AppName, billtype,
+                            AnnexInfo = ZalvoLio.Web.ViewHelper.GetCheckAnndxInfo(item, AppName, billtype,
                             billid.ToString(), creatorName, createDate, subject)
                         });
                     }
@@ -163,7 +163,7 @@ namespace ZalvoLio.Web.Controllers
                         signList.Add(new CheckSignModel()
                         {
                             TypeID = item.EmplyeeTypeID,
-                            AnnexInfo = ZalvoLio.Web.Controllers.ViewHelper.GetSignAnnexInfo(item, AppName, billtype, billid.ToString(), creatorName, createDate, subject)
+                            AnnexInfo = ZalvoLio.Web.ViewHelper.GetSignAnnexInfo(item, AppName, billtype, billid.ToString(), creatorName, createDate, subject)
                         });
                     }
                     // This follows the same rule as checking, applied to sign state. A null or 0

@@ -153,7 +153,7 @@ namespace ZalvoLio.Web.Controllers
                 else
                 {
                     RightManager rm = new RightManager(this.CurrentUserInfo);
-                    bool canModify = rm.HasSingleRecordEditRight(CrmBizObjectType.Fee, RightModuleOpType.LogicDelete, RightModuleViewType.ModuleView, model.TypeID);
+                    bool canModify = rm.CheckSingleRecordEditRight(CrmBizObjectType.Fee, RightModuleOpType.LogicDelete, RightModuleViewType.ModuleView, model.TypeID);
                     // Only an approved claim outside a workflow has its fields made read-only.
                     // canModify is computed but does not affect the result here.
                     if (model.CheckStatus.Value == CheckStateType.CheckPass)

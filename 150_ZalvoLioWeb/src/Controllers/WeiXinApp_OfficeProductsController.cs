@@ -46,9 +46,9 @@ namespace ZalvoLio.Web.Controllers
 				if (!this.UserExists())
 					return null;
 
-				OfficeProductStorageInBillManager mgr = new OfficeProductStorageInBillManager(this.CurrentUserInfo);
+				ZalvoLio.OA.OfficeProductStorageInBillManager mgr = new ZalvoLio.OA.OfficeProductStorageInBillManager();
 
-				OfficeProductStorageInBillInfo model = mgr.GetBillInfo(typeId);
+				ZalvoLio.OA.OfficeProductStorageInBillInfo model = mgr.GetBillInfo(typeId);
 
 				// BuildCoObjects must run before the right checks below, because it sets
 				// ViewBag.IsCheckor and ViewBag.IsSignPerson, which isCheck and isSign read;

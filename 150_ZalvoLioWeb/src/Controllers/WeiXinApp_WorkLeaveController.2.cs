@@ -27,7 +27,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 WorkLeaveManager workLeaveMgt = new WorkLeaveManager(base.CurrentUserInfo);
                 RightManager rightMgr = new RightManager(base.CurrentUserInfo);
-                if (!rightMgr.HasOperationRight(RightModuleOpType.OA_WorkLeaveList, OperationRightType.Add))
+                if (!base.CurrentUserInfo.IsAdmin && (rightMgr.GetOperationRight(RightModuleOpType.OA_WorkLeaveList) & OperationRightType.Add) != OperationRightType.Add)
                 {
                     ViewResult result3 = null;
                     return result3;

@@ -143,7 +143,7 @@ namespace ZalvoLio.Web.Controllers
 
                 
 
-                List<WorkOutInfo> list = new WorkOutManager(CurrentUserInfo).GetListData(filter);
+                List<WorkOutInfo> list = new WorkOutManager(CurrentUserInfo).GetListData(filter).List;
 
                
 
