@@ -24,6 +24,7 @@ namespace ZalvoLio.Model
                 this.Subject = reader.ReadString("Subject");
                 this.CoSaleRegisterTypeID = reader.ReadString("CoSaleRegisterTypeID");
                 this.CreatorTypeID = reader.ReadString("CreatorTypeID");
+                this.CreatorName = reader.ReadString("CreatorName");
                 this.HandlerTypeID = reader.ReadString("HandlerTypeID");
                 this.DepartmentTypeID = reader.ReadString("DepartmentTypeID");
                 this.InterunitTypeID = reader.ReadString("InterunitTypeID");
@@ -51,6 +52,8 @@ namespace ZalvoLio.Model
         public string CoSaleRegisterTypeID { get; set; }
 
         public string CreatorTypeID { get; set; }
+
+        public string CreatorName { get; set; }
 
         /// <summary>经手人</summary>
         public string HandlerTypeID { get; set; }

@@ -53,12 +53,12 @@ namespace ZalvoLio.Web.Controllers
                 int right = 0;
                 OperationRightType h;
                 string msg = "";
-                if (model.GatherType.HasValue && model.GatherType.Value==GatherType.Order)
+                if (model.GatherType==GatherType.Order)
                 {
                     rightBll.GetSingleRecordRight(CrmBizObjectType.Order, RightModuleOpType.View, RightModuleViewType.WeiXinAppGatherDetail, typeId.ToString(), out right, out msg);
                     h = (OperationRightType)right;
                 }
-                else if (model.GatherType.HasValue && model.GatherType.Value == GatherType.Invoice)
+                else if (model.GatherType == GatherType.Invoice)
                 {
                     rightBll.GetSingleRecordRight(CrmBizObjectType.INVOICE, RightModuleOpType.InvoiceView, RightModuleViewType.WeiXinAppInvoiceGatherDetail, typeId.ToString(), out right, out msg);
                     h = (OperationRightType)right;

@@ -58,7 +58,7 @@ namespace ZalvoLio.Web.Controllers
                 // Locked fields are visible with the LockView right, and also to the user recorded
                 // as the checker of this record.
                 ViewBag.SeeSecret = (operationRightType & OperationRightType.LockView) == OperationRightType.LockView || checkerTypeID == this.CurrentUserInfo.TypeID;
-                PriceManager priceMgr = new PriceManager(this.CurrentUserInfo);
+                ZalvoLio.BLL.PriceManager priceMgr = new ZalvoLio.BLL.PriceManager();
                 PriceDetail detailModel = priceMgr.GetDetailsInfo(typeId);
                 // This fills the approver and co-signer lists in ViewBag and must run before the
                 // view is returned.
@@ -201,7 +201,7 @@ namespace ZalvoLio.Web.Controllers
                     list2.Add(new CheckSignModel
                     {
                         TypeID = flowCoEmployeeInfo.EmployeeTypeID,
-                        AnnexInfo = ViewHelper.GetCheckAnndxInfo(flowCoEmployeeInfo, AppName, CrmBizObjectType.Price, model.TypeID, model.CreatorName, model.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
+                        AnnexInfo = ViewHelper.GetCheckAnndxInfo(flowCoEmployeeInfo, AppName, CrmBizObjectType.Price, model.TypeID, model.CreatorName, Convert.ToDateTime(model.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
                     });
                 }
                 if (flowCoEmployeeInfo.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
@@ -209,7 +209,7 @@ namespace ZalvoLio.Web.Controllers
                     list3.Add(new CheckSignModel
                     {
                         TypeID = flowCoEmployeeInfo.EmployeeTypeID,
-                        AnnexInfo = ViewHelper.GetSignAnnexInfo(flowCoEmployeeInfo, AppName, CrmBizObjectType.Price, model.TypeID, model.CreatorName, model.CreateDate.Value.ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
+                        AnnexInfo = ViewHelper.GetSignAnnexInfo(flowCoEmployeeInfo, AppName, CrmBizObjectType.Price, model.TypeID, model.CreatorName, Convert.ToDateTime(model.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
                     });
                 }
             }
