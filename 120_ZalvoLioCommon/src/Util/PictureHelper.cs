@@ -34,5 +34,29 @@ namespace ZalvoLio.Common.Util
                 return result;
             }
         }
+
+        /// <summary>
+        /// 生成水印: writes the text onto the picture in the file, at its lower right corner, and
+        /// saves the result to saveFileName, or over the file itself when saveFileName is null.
+        /// </summary>
+        public static void BuildWatermark(string fileName, string saveFileName, string text)
+        {
+            Bitmap result;
+            using (Image source = Image.FromFile(fileName))
+            {
+                result = new Bitmap(source);
+            }
+            using (result)
+            {
+                using (Graphics g = Graphics.FromImage(result))
+                using (Font font = new Font(FontFamily.GenericSansSerif, Math.Max(8f, result.Width / 40f), GraphicsUnit.Pixel))
+                using (Brush brush = new SolidBrush(Color.FromArgb(160, Color.White)))
+                {
+                    SizeF size = g.MeasureString(text, font);
+                    g.DrawString(text, font, brush, Math.Max(0f, result.Width - size.Width - 10f), Math.Max(0f, result.Height - size.Height - 10f));
+                }
+                result.Save(saveFileName ?? fileName);
+            }
+        }
     }
 }

@@ -80,7 +80,7 @@ namespace ZalvoLio.Web.Controllers
         /// <returns></returns>
         [HttpPost]
         [CrmHandleError]
-        public CrmJsonResult ExamineeSave(string employees)
+        public ZalvoLio.Common.Web.CrmJsonResult ExamineeSave(string employees)
         {
             try
             {
@@ -111,7 +111,7 @@ namespace ZalvoLio.Web.Controllers
         /// <param name="log">经度</param>
         /// <param name="lat">纬度</param>
         /// <returns></returns>
-        public CrmJsonResult GetLocation(string log, string lat)
+        public ZalvoLio.Common.Web.CrmJsonResult GetLocation(string log, string lat)
         {
             //百度坐标系
             var req1 =
@@ -512,7 +512,7 @@ namespace ZalvoLio.Web.Controllers
                 DataTable dtTreeData = new ZalvoLio.PubBusiness.TreeManage.TreeCommonManager(type, CurrentUserInfo).GetTreeListTable(type, ref needInitSelectItemIDs, ref disabledNodesArr, ref rootNode, coTempletId, defaultSelectItems, disabledNodes, isManagePage, isShowOutDepartment);
                 // RootNodeParentValue comes from the root found by the tree query, so nodes whose
                 // ParentID matches it become top-level; the first five levels start expanded.
-                string jsonText = ConvertDataTableToJsonTreeData(dtTreeData, new CrmBaseController.DataTableToJsonTreeOption
+                string jsonText = ConvertDataTableToJsonTreeData(dtTreeData, new DataTableToJsonTreeOption
                 {
                     RootNodeParentValue = rootNode.RootID,
                     ParentFieldName = "ParentID",
@@ -557,7 +557,7 @@ namespace ZalvoLio.Web.Controllers
             // groups.
             if (groupType == CommonPersonalGroupType.LetterGroup)
             {
-                var letters = CrmCommonWidgets.GetEnumItemList(EnumType.PinyinLetter);
+                var letters = ZalvoLio.Common.UIControls.CrmCommonWidgets.GetEnumItemList(EnumType.PinyinLetter);
                 return View(letters);
             }
 
