@@ -173,7 +173,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
 
 
             //添加缓存依赖
-            _onlineusercache.Add(new CacheItem(dependkey, user.CacheKey, conCacheOnlineUserDependReginName), new CacheItemPolicy { Priority = CacheItemPriority.NotRemovable });
+            _onlineusercache.Add(new CacheItem(dependkey, user.CacheKey), new CacheItemPolicy { Priority = CacheItemPriority.NotRemovable });
 
 
             CacheEntryChangeMonitor monitor = _onlineusercache.CreateCacheEntryChangeMonitor(new string[] { dependkey });
@@ -194,7 +194,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
                 itempolicy.AbsoluteExpiration = DateTime.Now.AddDays(5);
             }
             itempolicy.RemovedCallback = new CacheEntryRemovedCallback(CacheEntryRemovedCallback);
-            _onlineusercache.Add(new CacheItem(user.CacheKey, user, conCacheOnlineUserReginName), itempolicy);
+            _onlineusercache.Add(new CacheItem(user.CacheKey, user), itempolicy);
             onCacheUserAdd(user);
 
         }
