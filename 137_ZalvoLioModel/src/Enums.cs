@@ -1506,6 +1506,7 @@ namespace ZalvoLio.Model
         Cobject  = 1048578,
         Main  = 1048579,
         DataBaseField  = 1048580,
+        FormMgrField = 2097152,
     }
 
     public enum FieldTemplateKeyType
@@ -1576,6 +1577,7 @@ namespace ZalvoLio.Model
         AddEdit,
         Schedule,
         Use,
+        Master,
     }
 
     public enum FieldValueFlag
@@ -1987,6 +1989,8 @@ namespace ZalvoLio.Model
         Pictures,
         MultiSelect,
         RequestTime,
+        WorkFlowSign,
+        BigText,
     }
 
     public enum FormFieldType

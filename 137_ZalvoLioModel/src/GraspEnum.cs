@@ -178,6 +178,7 @@ namespace ZalvoLio.Model
         CoObject = 6,
         SysDefalut,
         SystemRemind,
+        OtherSysAutoRemind,
     }
 
     /// <summary>
