@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Exception;
@@ -29,6 +30,28 @@ namespace ZalvoLio.PubBusiness.Template
             try
             {
                 return dal.SelectHtmlFilePhyPath(coObject, coObjectTypeId);
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message, null, -1);
+            }
+        }
+
+        /// <summary>
+        /// 读取业务对象保存的Word文档（列 OfficeFileData）；读取器由调用方读取
+        /// </summary>
+        /// <param name="coObject">业务对象类型</param>
+        /// <param name="coObjectTypeId">业务对象编号</param>
+        public IDataReader GetWordStream(CrmBizObjectType coObject, string coObjectTypeId)
+        {
+            try
+            {
+                return dal.SelectOfficeFileData(coObject, coObjectTypeId);
             }
             catch (CrmCustomException)
             {

@@ -43,5 +43,31 @@ namespace ZalvoLio.PubBusiness.Template
                 throw new ProgramException(e.Message);
             }
         }
+
+        /// <summary>
+        /// 查询业务对象的Word文档数据（读取器保持打开，由调用方读取）
+        /// </summary>
+        public IDataReader SelectOfficeFileData(CrmBizObjectType coObject, string coObjectTypeId)
+        {
+            try
+            {
+                string strSql = "SELECT TOP 1 OfficeFileData FROM CRM_OfficeFileData WHERE CobjectType=@CobjectType AND CobjectTypeID=@CobjectTypeID";
+                using (DbCommand sc = DbInstance.GetSqlStringCommand(strSql))
+                {
+                    DbInstance.AddInParameter(sc, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(coObject));
+                    DbInstance.AddInParameter(sc, "CobjectTypeID", DbType.String, coObjectTypeId);
+                    return DbInstance.ExecuteReader(sc);
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException se)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, se));
+                throw new ProgramException(se.Message);
+            }
+        }
     }
 }

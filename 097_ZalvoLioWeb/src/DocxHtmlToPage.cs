@@ -41,7 +41,7 @@ public class DocxHtmlToPage
     /// </summary>
     /// <param name="filename">Html文件名</param>
     /// <param name="htmlPath">Html文件目录</param>
-    public DocxHtmlToPage(string filename, string htmlPath)
+    public DocxHtmlToPage(string filename, string htmlPath = null)
     {
         _fileName = filename;
         if (!string.IsNullOrWhiteSpace(htmlPath))

@@ -1165,5 +1165,102 @@ namespace ZalvoLio.BLL
         }
 
         #endregion
+
+        #region 列自定义设置
+
+        /// <summary>
+        /// 报价产品明细列的固定顺序（字段名去掉 TAG_Price_Commodity_ 前缀），SortOrder 依次为 1、2……
+        /// </summary>
+        private static readonly string[] ProductFieldOrder = { "SerialNumber", "Name", "Qty", "Price", "Sum", "Discount", "DiscountPrice", "DiscountSum",
+            "TaxRate", "TaxPrice", "TaxSum", "Tax", "Field1", "Classification1", "Unit", "Note", "Num1", "Num2", "Num3", "Date1", "Date2",
+            "Text1", "Text2", "Text3", "Text4", "Text5" };
+
+        /// <summary>
+        /// 取全局产品模板列名的报价产品明细列
+        /// </summary>
+        private static readonly Dictionary<string, string> ProductFieldNameKeys = new Dictionary<string, string> {
+            { "SerialNumber", "TAG_COMMODITY_SERIALNUMBER" }, { "Name", "TAG_COMMODITY_NAME" }, { "Price", "TAG_COMMODITY_PRICE" },
+            { "Field1", "TAG_COMMODITY_FIELD1" }, { "Classification1", "TAG_COMMODITY_CLASSIFICATION1" }, { "Unit", "TAG_COMMODITY_UNIT" } };
+
+        /// <summary>
+        /// 将产品的列名用全局的替换，并给产品列固定的排序
+        /// </summary>
+        public List<ConstDefineCustomSettingInfo> SetProductFiledNames(List<ConstDefineCustomSettingInfo> detailFileds)
+        {
+            if (detailFileds != null && detailFileds.Count > 0)
+            {
+                Dictionary<string, string> prodcutDetailDictonary = new ZalvoLio.PubBusiness.Template.TemplateFieldManager(CurrentUserInfo).GetFieldNameDicts(
+                    new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, TemplateId = 1, FieldTemplateKeyType = FieldTemplateKeyType.CoTableField },
+                    new List<string>(ProductFieldNameKeys.Values));
+                if (prodcutDetailDictonary != null && prodcutDetailDictonary.Count > 0)
+                {
+                    foreach (var item in detailFileds)
+                    {
+                        const string prefix = "TAG_Price_Commodity_";
+                        if (item.TagObjectName == null || !item.TagObjectName.StartsWith(prefix))
+                        {
+                            continue;
+                        }
+                        string key = item.TagObjectName.Substring(prefix.Length);
+                        int index = Array.IndexOf(ProductFieldOrder, key);
+                        if (index < 0)
+                        {
+                            continue;
+                        }
+                        string nameKey;
+                        if (ProductFieldNameKeys.TryGetValue(key, out nameKey))
+                        {
+                            item.TagObjectValue = prodcutDetailDictonary[nameKey];
+                        }
+                        item.SortOrder = index + 1;
+                    }
+                }
+            }
+            return detailFileds;
+        }
+
+        /// <summary>
+        /// 重新定义动态字段的排序规则：没有排序号的按 0
+        /// </summary>
+        public int SortCoTempleate(ConstDefineCustomSettingInfo a, ConstDefineCustomSettingInfo b)
+        {
+            if (!a.SortOrder.HasValue)
+            {
+                a.SortOrder = 0;
+            }
+            if (!b.SortOrder.HasValue)
+            {
+                b.SortOrder = 0;
+            }
+            return a.SortOrder.Value.CompareTo(b.SortOrder.Value);
+        }
+
+        /// <summary>
+        /// 得到报价单的动态扩展字段列表
+        /// </summary>
+        public List<ConstDefineCustomSettingInfo> GetExtFiledsList(int? templateID)
+        {
+            try
+            {
+                DataTable dt = new ZalvoLio.Business.Flow.PriceManagerDAL().SelectExtFiledsList(templateID);
+                List<ConstDefineCustomSettingInfo> list = new List<ConstDefineCustomSettingInfo>();
+                foreach (DataRow row in dt.Rows)
+                {
+                    list.Add(new ConstDefineCustomSettingInfo(row));
+                }
+                return list;
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+        #endregion
     }
 }

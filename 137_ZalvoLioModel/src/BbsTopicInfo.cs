@@ -296,5 +296,10 @@ namespace ZalvoLio.Model
         /// 是否回复帖（显示时按回复呈现）
         /// </summary>
         public bool IsReplayTopic { get; set; }
+
+        /// <summary>
+        /// 所在社区栏目是否只读（取自栏目的 ReadOnly 列）
+        /// </summary>
+        public bool ReadOnly { get; set; }
     }
 }
