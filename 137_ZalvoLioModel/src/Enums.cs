@@ -1499,13 +1499,13 @@ namespace ZalvoLio.Model
         FieldTemplateField = 262144,
         WorkTitleInfo = 524288,
         // 117 的工资单导入：金额字段
-        Money  = 1048581,
-        FirstClassField  = 1048577,
-        MasterField  = 1048582,
+        Money  = 4194304,
+        FirstClassField  = 8388608,
+        MasterField  = 16777216,
         Detail = 1048576,
-        Cobject  = 1048578,
-        Main  = 1048579,
-        DataBaseField  = 1048580,
+        Cobject  = 33554432,
+        Main  = 67108864,
+        DataBaseField  = 134217728,
         FormMgrField = 2097152,
     }
 
