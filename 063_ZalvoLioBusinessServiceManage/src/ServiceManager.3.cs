@@ -62,7 +62,7 @@ namespace ZalvoLio.Business.ServiceManage
                     List<ConstDefineCustomSettingInfo> customFieldInfo = templateFieldBll.GetFieldList(new FieldTemplateListQueryFilter()
                     { CobjectType = CrmBizObjectType.Service, FieldType = FieldTemplateFieldType.Info, TemplateId = templateId, TemplateUsedType = FieldTemplateUsedType.Query }, null, null);  //所有字段
                     //获取扩展字段
-                    List<ConstDefineCustomSettingInfo> extFieldList = GetExtFiledsList(templateId);
+                    List<ConstDefineCustomSettingInfo> extFieldList = GetExtFiledsList(templateId, true);
                     if (extFieldList != null)
                     {
                         // Text-area and attachment extended fields are removed, so they never
@@ -294,7 +294,7 @@ namespace ZalvoLio.Business.ServiceManage
                 customFieldInfo.Add(new ConstDefineCustomSettingInfo() { TagObjectName = "TagLastExecTime", CoTableField = "LastExecTime", TagObjectValue = "最后处理时间" });
 
                 //获取扩展字段
-                List<ConstDefineCustomSettingInfo> extFieldList = GetExtFiledsList(templateId);
+                List<ConstDefineCustomSettingInfo> extFieldList = GetExtFiledsList(templateId, true);
                 if (extFieldList != null)
                 {
                     extFieldList.RemoveAll(item1 => item1.ShowType == FormFieldShowType.TextArea || item1.ShowType == FormFieldShowType.Attachment);

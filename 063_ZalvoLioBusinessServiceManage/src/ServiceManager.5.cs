@@ -476,7 +476,7 @@ namespace ZalvoLio.Business.ServiceManage
                             // A column configured with the picture show type is wrapped in an img
                             // tag whose source is the stored value, so the caller receives HTML
                             // rather than plain text for it.
-                            if (Convert.ToInt32(dr["ShowType"].ToString()) == (int)ShowTypeInDBEnum.Picture)
+                            if (Convert.ToInt32(dr["ShowType"].ToString()) == (int)FormFieldShowType.PictureSelectBox)
                             {
                                 items.Add(new ListItem()
                                     {

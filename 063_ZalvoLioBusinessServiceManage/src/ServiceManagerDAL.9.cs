@@ -224,7 +224,7 @@ namespace ZalvoLio.Business.ServiceManage
         {
             // TOP 1 has no ORDER BY, so any one matching row may come back when several exist. The
             // table is empty when none match.
-            string sql = string.Format("SELECT TOP 1 ID FROM [CRM_CustomHtml] WHERE [FieldType]={0} and CoTemplateID={1}", (int)FieldTypeEnum.ItSupperForm,(int)CoTemplateEnum.Service);
+            string sql = string.Format("SELECT TOP 1 ID FROM [CRM_CustomHtml] WHERE [FieldType]={0} and CoTemplateID={1}", (int)ZalvoLio.Model.FormFieldType.ServiceField,(int)ZalvoLio.Model.TypeTemplate.Service);
             try
             {
                 using (DbCommand dbCmd = DbInstance.GetSqlStringCommand(sql))

@@ -1506,6 +1506,7 @@ namespace ZalvoLio.Model
         Cobject  = 1048578,
         Main  = 1048579,
         DataBaseField  = 1048580,
+        Info = 2097152,
     }
 
     public enum FieldTemplateKeyType
@@ -1576,6 +1577,8 @@ namespace ZalvoLio.Model
         AddEdit,
         Schedule,
         Use,
+        Query,
+        MainTemplate,
     }
 
     public enum FieldValueFlag
@@ -1747,6 +1750,7 @@ namespace ZalvoLio.Model
         Header,
         Detail,
         DisplayDetail,
+        Query,
     }
 
     [Flags]
@@ -1987,6 +1991,7 @@ namespace ZalvoLio.Model
         Pictures,
         MultiSelect,
         RequestTime,
+        Attachment,
     }
 
     public enum FormFieldType
