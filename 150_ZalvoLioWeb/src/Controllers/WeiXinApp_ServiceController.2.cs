@@ -12,6 +12,7 @@ using ZalvoLio.Business.UserHome;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Frame.WeixinFWH;
 using ZalvoLio.Frame.Const;
+using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.ERP;
 
@@ -110,7 +111,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 // The choices come from the ETServiceStyle enum list.
-                ListAndTotalCount<EnumItemInfo<EnumType>> enumItems = CrmCommonWidgets.GetEnumItemList(EnumType.ETServiceStyle);
+                ListAndTotalCount<EnumItemInfo<EnumType>> enumItems = ZalvoLio.Common.UIControls.CrmCommonWidgets.GetEnumItemList(EnumType.ETServiceStyle);
                 return View(enumItems);
             }
             catch (Exception exc)

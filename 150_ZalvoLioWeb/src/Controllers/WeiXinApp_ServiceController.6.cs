@@ -1,5 +1,6 @@
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.Frame.Const;
+using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.PubBusiness.CommonBusiness;
@@ -67,7 +68,7 @@ namespace ZalvoLio.Web.Controllers
                     ZalvoLio.PubBusiness.UserFavorite.UserExperienceManager uem = new UserExperienceManager(CurrentUserInfo);
                     // Yields the user's preferred service repliers, which are offered as recipient
                     // choices. When it returns null, the recipient list stays empty.
-                    var replyObjLst = uem.GetUserFavoriteData(CrmBizObjectType.ServiceReplier, "");
+                    var replyObjLst = uem.GetUserFavoriteData(CrmBizObjectType.ServiceReplier, "", FavoriteDataType.Receiver);
                     if (replyObjLst != null)
                     {
                         foreach (dynamic replyObj in replyObjLst)
