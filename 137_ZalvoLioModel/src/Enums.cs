@@ -1507,6 +1507,7 @@ namespace ZalvoLio.Model
         Main  = 67108864,
         DataBaseField  = 134217728,
         FormMgrField = 2097152,
+        Info = 268435456,
     }
 
     public enum FieldTemplateKeyType
@@ -1578,6 +1579,8 @@ namespace ZalvoLio.Model
         Schedule,
         Use,
         Master,
+        Query,
+        MainTemplate,
     }
 
     public enum FieldValueFlag
@@ -1749,6 +1752,7 @@ namespace ZalvoLio.Model
         Header,
         Detail,
         DisplayDetail,
+        Query,
     }
 
     [Flags]
@@ -1991,6 +1995,7 @@ namespace ZalvoLio.Model
         RequestTime,
         WorkFlowSign,
         BigText,
+        Attachment,
     }
 
     public enum FormFieldType
