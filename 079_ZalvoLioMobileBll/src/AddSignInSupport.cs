@@ -27,7 +27,7 @@ namespace ZalvoLio.Mobile.Bll
             {
                 CoObject = (CrmBizObjectType)entity.CoObject,
                 CoObjectTypeID = entity.CoObjectTypeID,
-                EvaluateType = EvaluateType.点赞,
+                EvaluateType = EvaluateType.Praise,
                 CreateTypeID = base.CurrentUser.TypeID,
                 CreateDate = DateTime.Now,
                 PraiseEvaluateCount = 0,

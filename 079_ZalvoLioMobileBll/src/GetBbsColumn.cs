@@ -114,7 +114,7 @@ namespace ZalvoLio.Mobile.Bll
                         // changes Name for every caller of this result.
                         if (entity.NeedAudit) entity.Name = entity.Name + "[审]";
 
-                        if ((CurrentUser.IsAdmin || rightBits1[(int)(BbsRightType.Manage)] || rightBits1[(int)(BbsRightType.Publish)] || rightBits1[(int)(BbsRightType.Administrator)]))
+                        if ((CurrentUser.IsAdmin || rightBits1[(int)(BbsRightType.Manage)] || rightBits1[(int)(BbsRightType.CreateArticle)] || rightBits1[(int)(BbsRightType.Master)]))
                         {
                             entity.HasAdd = true;
                         }

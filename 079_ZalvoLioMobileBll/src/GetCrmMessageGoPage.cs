@@ -33,7 +33,7 @@ namespace ZalvoLio.Mobile.Bll
                 result.FlowObj = Tool.GetFlowObj(CurrentUser,objectType,typeId);
                 // The GoalObj fallback applies only to 跟進记录 messages with no flow object. A
                 // non-numeric objectType throws here only when FlowObj is null.
-                if (result.FlowObj == null && Convert.ToInt32(objectType) == (int)CrmBizObjectType.跟进记录)
+                if (result.FlowObj == null && Convert.ToInt32(objectType) == (int)CrmBizObjectType.BusinessFollowUp)
                 {
                     result.GoalObj = Tool.GetGoalObj(CurrentUser, "", "", "", "0", "", typeId);
                 }                

@@ -95,7 +95,7 @@ namespace ZalvoLio.Mobile.Bll
                                 WorkFlowManager flowManager = new WorkFlowManager(CurrentUser);
                                 // The result is used without a null check, so a node with no next
                                 // step throws and the whole request fails through the catch.
-                                ZalvoLio.Model.WorkFlowNodeDetailInfo currentNodeInfo = flowManager.GetNextNode(nodeInfo.NodeID.Value,
+                                ZalvoLio.Model.WorkFlowNodeDetailInfo currentNodeInfo = flowManager.GetNextNode(nodeInfo.NodeID,
                                     typeId, Convert.ToInt32(opinion));
                                 WorkFlowNodeDetailInfo it = new WorkFlowNodeDetailInfo()
                                 {

@@ -27,11 +27,11 @@ namespace ZalvoLio.Mobile.Bll
                 var loginStyle = default(LoginStyle);
                 if (deviceType == "1")
                 {
-                    loginStyle = LoginStyle.Ios;
+                    loginStyle = LoginStyle.Iphone;
                 }
                 else if (deviceType=="3")
                 {
-                    loginStyle = LoginStyle.WeiXinBro;
+                    loginStyle = LoginStyle.WeiXinApp;
                 }
 
                 if (string.IsNullOrEmpty(typeId))

@@ -19,7 +19,9 @@ namespace ZalvoLio.Mobile.Model
         /// <summary>
         /// 其他
         /// </summary>
-        Other = 3
+        Other = 3,
+        Customer,
+        Employee,
     }
 
     /// <summary>

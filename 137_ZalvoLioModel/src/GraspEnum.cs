@@ -1384,6 +1384,7 @@ namespace ZalvoLio.Model
         SalesTaskMuserNotice,
         CRMSalesTaskCheckMsg,
         CRMSalesTaskCheckSign,
+        SendChatMessage,
     }
 
     public enum ScheduleType
