@@ -730,5 +730,12 @@ namespace ZalvoLio.Business.InterunitManage
             }
         }
 
+        /// <summary>
+        /// 更新往来单位的位置信息（地址、经纬度）
+        /// </summary>
+        public void UpdateInterunitAddress(InterunitBaseInfo info)
+        {
+            DAL.UpdateInterunitAddress(info);
+        }
     }
 }

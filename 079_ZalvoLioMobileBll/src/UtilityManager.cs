@@ -343,7 +343,7 @@ namespace ZalvoLio.Mobile.Bll
                     {
                         CmdHelper.CreateParam("@chvObjectA", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Schedule), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
                         CmdHelper.CreateParam("@chvObjectATypeID",typeId, ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
-                        CmdHelper.CreateParam("@chvObjectB", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.InterunitInfo), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
+                        CmdHelper.CreateParam("@chvObjectB", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Interunit), ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
                         CmdHelper.CreateParam("@chvEmployeeTypeID",currUserTypeId , ZalvoLio.Mobile.Model.DataType.String, ParamDirection.Input, 1),
                         CmdHelper.CreateParam("@intMaxRecorderCount", 0, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
                         CmdHelper.CreateParam("@pageIndex", 1, ZalvoLio.Mobile.Model.DataType.Int32, ParamDirection.Input, 1),
@@ -426,7 +426,7 @@ namespace ZalvoLio.Mobile.Bll
             {
                 // If the category is not set up for points, nothing is recorded for posts or
                 // replies in it.
-                CategoryInfo cateInfo = new ZalvoLio.Business.BBS.BBsCategoryManager(currentUserInfo).GetCategoryInfo(ColumnTypeID);
+                ZalvoLio.Model.BbsCategoryInfo cateInfo = new ZalvoLio.Business.BBS.BBsCategoryManager(currentUserInfo).GetCategoryInfo(ColumnTypeID);
                 if (!cateInfo.isIntegral)
                 {
                     return;
@@ -439,28 +439,28 @@ namespace ZalvoLio.Mobile.Bll
                     if (currentUserInfo.TypeID != topicCreatorTypeID)
                     {
                         //防止刷屏统计
-                        if (!integralManager.IsExistRecord(currentUserInfo.TypeID, IntegralAction.MyTopicBeReplyed, CrmBizObjectType.BBsTopic, parentTypeID))
+                        if (!integralManager.IsExistRecord(currentUserInfo.TypeID, IntegralAction.BBS_ReplyTopic_Author, CrmBizObjectType.BbsTopic, parentTypeID))
                         {
                             //我的帖子被回复积分处理
-                            integralManager.Increase(topicCreatorTypeID, IntegralAction.MyTopicBeReplyed);
+                            integralManager.Increase(topicCreatorTypeID, IntegralAction.BBS_ReplyTopic_Author);
                             // The record is stored under the replier, not the topic creator, even
                             // though the creator received the points. The check above looks for it
                             // under that same key, so the two calls must keep the same arguments.
-                            integralManager.IntegralRecordAdd(currentUserInfo.TypeID, IntegralAction.MyTopicBeReplyed, CrmBizObjectType.BBsTopic, parentTypeID, 0);
+                            integralManager.IntegralRecordAdd(currentUserInfo.TypeID, IntegralAction.BBS_ReplyTopic_Author, CrmBizObjectType.BbsTopic, parentTypeID, 0);
                             //回复帖子积分处理
-                            integralManager.Increase(currentUserInfo.TypeID, IntegralAction.TopicReply);
+                            integralManager.Increase(currentUserInfo.TypeID, IntegralAction.BBS_ReplyTopic_Replyer);
                             // The reply points record is keyed to the reply's own typeID, while
                             // the guard record above uses parentTypeID.
-                            integralManager.IntegralRecordAdd(currentUserInfo.TypeID, IntegralAction.TopicReply, CrmBizObjectType.BBsTopic, typeID, 0);
+                            integralManager.IntegralRecordAdd(currentUserInfo.TypeID, IntegralAction.BBS_ReplyTopic_Replyer, CrmBizObjectType.BbsTopic, typeID, 0);
                         }
                     }
                 }
                 else
                 {
                     //发帖子积分处理
-                    integralManager.Increase(currentUserInfo.TypeID, IntegralAction.PostTopic);
+                    integralManager.Increase(currentUserInfo.TypeID, IntegralAction.BBS_AddTopic);
                     // New topics have no repeat guard, so every call adds points and a record.
-                    integralManager.IntegralRecordAdd(currentUserInfo.TypeID, IntegralAction.PostTopic, CrmBizObjectType.BBsTopic, typeID, 0);
+                    integralManager.IntegralRecordAdd(currentUserInfo.TypeID, IntegralAction.BBS_AddTopic, CrmBizObjectType.BbsTopic, typeID, 0);
                 }
             }
             catch (Exception ex)

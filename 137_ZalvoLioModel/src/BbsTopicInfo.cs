@@ -253,6 +253,11 @@ namespace ZalvoLio.Model
 
         public int? AnnexCount { get; set; }
 
+        /// <summary>
+        /// 附件列表（移动端帖子回复列表带出）
+        /// </summary>
+        public List<AnnexInfo> Annexs { get; set; }
+
         public int? ReplayCount { get; set; }
 
         public int? PraiseCount { get; set; }

@@ -1226,13 +1226,15 @@ namespace ZalvoLio.Model
         PriceDetail = 10328,
         BudgetAdjustRecord = 10329,
         COINTERUNITCONTACT = 10332,
-        DbModule,
+        DbModule = 10339,
         SysUser  = 10336,
         ObjectRemindMessage  = 10337,
         生产任务  = 10338,
         ResouInterunit = 10334,
         ResouLinkman = 10335,
         InterunitTopic = 10331,
+        Calendar = 10340,
+        vcal = 10341,
     }
 
     public enum CrmMsgReceiveMethod
