@@ -130,7 +130,7 @@ namespace LorneDor.Web.Service
             {
                 return Configuration.Instance.ProductName;
             }
-            return UtilityManager.GetProductVer();
+            return ZalvoLio.PubBusiness.CommonBusiness.UtilityManager.GetProductVer();
         }
 
     }
