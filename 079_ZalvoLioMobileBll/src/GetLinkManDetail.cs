@@ -79,7 +79,7 @@ namespace ZalvoLio.Mobile.Bll
                         moreLinkManInfo.UserList.Add(linkManInfo);
                     }
                     var templateFieldManager = new TemplateFieldManager(CurrentUser);
-                    var filter = new FieldTemplateListQueryFilter()
+                    var filter = new FieldTemplateFilterBase()
                     {
                         CobjectType = CrmBizObjectType.LinkMan,
                         TemplateId = 1,

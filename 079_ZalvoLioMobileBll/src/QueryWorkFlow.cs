@@ -36,7 +36,7 @@ namespace ZalvoLio.Mobile.Bll
                     number = item.SerialNumber,
                     subject = item.Subject,
                     creator = item.CreatorName,
-                    createDate = item.CreateDate.Value.ToCommonFormat()
+                    createDate = System.Convert.ToDateTime(item.CreateDate).ToCommonFormat()
                 });
             });
             return re;

@@ -1578,6 +1578,7 @@ namespace ZalvoLio.Model
         AddEdit,
         Schedule,
         Use,
+        Aimed,
     }
 
     public enum FieldValueFlag

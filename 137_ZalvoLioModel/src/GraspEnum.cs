@@ -793,6 +793,7 @@ namespace ZalvoLio.Model
         SchedulePlanType,
         WorkTrajectory,
         CallCenterModule,
+        Core,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
