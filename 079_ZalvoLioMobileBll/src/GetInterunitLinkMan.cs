@@ -38,7 +38,7 @@ namespace ZalvoLio.Mobile.Bll
                 // in one call.
                 cmd1.Parameters = new List<DbParam>
                 {
-                    CmdHelper.CreateParam("@chvObjectA",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.InterunitFile),DataType.String,ParamDirection.Input),
+                    CmdHelper.CreateParam("@chvObjectA",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Interunit),DataType.String,ParamDirection.Input),
                     CmdHelper.CreateParam("@chvObjectATypeID",typeId,DataType.String,ParamDirection.Input),
                     CmdHelper.CreateParam("@chvObjectB",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Contact),DataType.String,ParamDirection.Input),
                     CmdHelper.CreateParam("@chvEmployeeTypeID",CurrentUser.TypeID,DataType.String,ParamDirection.Input),
@@ -54,7 +54,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     mi.UserList = new List<LinkManInfo>();
                     TemplateFieldManager tfm = new TemplateFieldManager(this.CurrentUser);
-                    FieldTemplateListQueryFilter query = new FieldTemplateListQueryFilter();
+                    FieldTemplateFilterBase query = new FieldTemplateFilterBase();
                     query.CobjectType = CrmBizObjectType.Contact;
                     // Contact field settings always come from template 1, whatever template the
                     // partner uses.
@@ -108,7 +108,7 @@ namespace ZalvoLio.Mobile.Bll
                             indexItem => indexItem.TagObjectName == "TAG_LINKMAN_MOBILEPHONE");
                     foreach (LinkManInfo li in fetchResult.Entities)
                     {
-                        rm.GetSingleRecordRight(CrmBizObjectType.Contact, RightModuleOpType.Browse, RightModuleViewType.All, li.TypeId, out rightInt, out creatorTypeID);
+                        rm.GetSingleRecordRight(CrmBizObjectType.Contact, RightModuleOpType.View, RightModuleViewType.All, li.TypeId, out rightInt, out creatorTypeID);
                         // Without bit 1024, and when the user is not the creator, the mobile
                         // number is hidden if it is confidential or not configured in the
                         // template.

@@ -32,7 +32,7 @@ namespace ZalvoLio.Mobile.Bll
                 bool showCompletedWork = false;
                 if (cmd.Parameters.ContainsKey("showCompletedWork") && !string.IsNullOrWhiteSpace(cmd.Parameters["showCompletedWork"].ToString()))
                     showCompletedWork = Convert.ToBoolean(cmd.Parameters["showCompletedWork"]);
-                ScheduleViewRangeType range = ScheduleViewRangeType.Week;
+                ScheduleViewRangeType range = ScheduleViewRangeType.ByWeek;
                 if (cmd.Parameters.ContainsKey("range") && !string.IsNullOrWhiteSpace(cmd.Parameters["range"].ToString()))
                     range = (ScheduleViewRangeType)Convert.ToInt32(cmd.Parameters["range"]);
 
@@ -49,7 +49,7 @@ namespace ZalvoLio.Mobile.Bll
                         delegate(ZalvoLio.Model.UserWidgetLayoutConfig item)
                         {
                             // Only the first SchedulePanel entry in the creator's layout is used.
-                            return item.Widget == Widget.SchedulePanel;
+                            return item.Widget == Widget.ScheduleWidget;
                         });
 
                 // These override the request's includeObjectType, showCompletedWork and range, so
@@ -59,7 +59,7 @@ namespace ZalvoLio.Mobile.Bll
                 showCompletedWork = widget.ShowCompletedWork;
                 // Falls back to Week when the panel has no saved range, the same default used for
                 // the request value.
-                range = widget.ScheduleRange.HasValue ? widget.ScheduleRange.Value : ScheduleViewRangeType.Week;
+                range = widget.ScheduleRange.HasValue ? widget.ScheduleRange.Value : ScheduleViewRangeType.ByWeek;
 
                 if (!targetDate.HasValue)
                     targetDate = DateTime.Today;

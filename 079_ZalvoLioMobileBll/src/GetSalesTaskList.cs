@@ -67,9 +67,9 @@ namespace ZalvoLio.Mobile.Bll
                             // Approval is allowed only while the user's own approval entry still
                             // has opinion No, meaning no action has been taken yet. Signing
                             // follows the same rule.
-                            info.AllowCheck = checkInfo != null && CheckActionTypeDBMap.FromDBString(checkInfo.Opinion) == CheckActionType.No; //是否允许审核
+                            info.AllowCheck = checkInfo != null && CheckActionTypeDBMap.FromDBString(checkInfo.Opinion) == CheckActionType.Checking; //是否允许审核
                             FlowCoEmployeeInfo signInfo = infos.Find(s => s.ID == signId);
-                            info.AllowSign = signInfo != null && SignActionTypeDBMap.FromDBString(signInfo.Opinion) == SignActionType.No; //是否允许签收
+                            info.AllowSign = signInfo != null && SignActionTypeDBMap.FromDBString(signInfo.Opinion) == SignActionType.NotSigned; //是否允许签收
                         }
                     }
                 }

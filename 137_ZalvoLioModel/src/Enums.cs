@@ -1235,6 +1235,9 @@ namespace ZalvoLio.Model
         InterunitTopic = 10331,
         Calendar = 10340,
         vcal = 10341,
+        SalesTaskProcessNote,
+        FeeBasyBusiness,
+        ApprovalAdmin,
     }
 
     public enum CrmMsgReceiveMethod
