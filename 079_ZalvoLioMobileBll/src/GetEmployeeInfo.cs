@@ -69,17 +69,17 @@ namespace ZalvoLio.Mobile.Bll
                 // check right string. Other object types keep OnlyHasCheckRight false.
                 if (employeeType == EmployeeType.Operator)
                 {
-                    if (objectType == CrmBizObjectType.FeiYongDan)
+                    if (objectType == CrmBizObjectType.Fee)
                     {
                         search.OnlyHasCheckRight = true;
                         search.CheckRightTypeStr = "FeeManageOper";
                     }
-                    else if (objectType == CrmBizObjectType.HeTongDan)
+                    else if (objectType == CrmBizObjectType.Contract)
                     {
                         search.OnlyHasCheckRight = true;
                         search.CheckRightTypeStr = "ContractOper";
                     }
-                    else if (objectType == CrmBizObjectType.BaoJiaDan)
+                    else if (objectType == CrmBizObjectType.Price)
                     {
                         search.OnlyHasCheckRight = true;
                         search.CheckRightTypeStr = "PriceOper";

@@ -22,6 +22,8 @@ namespace ZalvoLio.Mobile.Model
         Other = 3,
         Customer,
         Employee,
+        ConcernPerson,
+        Operator,
     }
 
     /// <summary>
