@@ -133,7 +133,7 @@ namespace ZalvoLio.Mobile.Bll
                           out readbit, out strid);
                         right = (OperationRightType)readbit;
 
-                        item.AllowCheck = (right & OperationRightType.Check) == OperationRightType.Check;//审批权限
+                        item.AllowCheck = (right & OperationRightType.Audit) == OperationRightType.Audit;//审批权限
                         item.AllowSign = (right & OperationRightType.SignPerson) == OperationRightType.SignPerson;//签收权限
                     }
                     else
@@ -168,10 +168,10 @@ namespace ZalvoLio.Mobile.Bll
                         item.AllowWriter = writebit == 1;
                         // Returning needs the depBit flag, the current user as creator and an
                         // instance still in the Edit state.
-                        item.AllowReturn = depBit == 1 && item.CreatorTypeID == CurrentUser.TypeID && WFIInfo.IsEnd == FlowStatusType.Edit;
+                        item.AllowReturn = depBit == 1 && item.CreatorTypeID == CurrentUser.TypeID && WFIInfo.IsEnd == FlowStatusType.Draft;
                         // Re-editing is write permission restricted to instances in the Edit
                         // state.
-                        item.AllowAgainWriter = item.AllowWriter && WFIInfo.IsEnd == FlowStatusType.Edit;
+                        item.AllowAgainWriter = item.AllowWriter && WFIInfo.IsEnd == FlowStatusType.Draft;
                     }
                 }
             }

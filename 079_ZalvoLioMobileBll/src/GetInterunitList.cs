@@ -159,14 +159,14 @@ namespace ZalvoLio.Mobile.Bll
                     // When the user lacks bit 1024 and did not create the record, the row's
                     // telephone and address fields are blanked. Example: rightInt 1025 keeps them
                     // visible, and 1023 blanks them unless the user is the creator.
-                    rm.GetSingleRecordRight(CrmBizObjectType.InterunitFile, RightModuleOpType.Query, RightModuleViewType.SelfIncharge, wi.TypeId, false, out rightInt, out creatorTypeID);
+                    rm.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Query, RightModuleViewType.SelfIncharge, wi.TypeId, false, out rightInt, out creatorTypeID);
                     if ((rightInt & 1024) != 1024 && creatorTypeID != CurrentUser.TypeID)
                     {
                         // The template is read per row, because each partner can use a different
                         // UsetempletID.
                         TemplateFieldManager tfm = new TemplateFieldManager(this.CurrentUser);
                         FieldTemplateListQueryFilter query = new FieldTemplateListQueryFilter();
-                        query.CobjectType = CrmBizObjectType.InterunitFile;
+                        query.CobjectType = CrmBizObjectType.Interunit;
                         query.FieldType = FieldTemplateFieldType.SearchResult;
                         query.TemplateId = wi.UsetempletID;
                         query.TemplateUsedType = FieldTemplateUsedType.DetailRecordPreview;

@@ -1511,6 +1511,7 @@ namespace ZalvoLio.Model
         Cobject  = 1048578,
         Main  = 1048579,
         DataBaseField  = 1048580,
+        SearchResult = 2097152,
     }
 
     public enum FieldTemplateKeyType
@@ -1582,6 +1583,7 @@ namespace ZalvoLio.Model
         Schedule,
         Use,
         Aimed,
+        DetailRecordPreview,
     }
 
     public enum FieldValueFlag

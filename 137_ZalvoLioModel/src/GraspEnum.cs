@@ -794,6 +794,8 @@ namespace ZalvoLio.Model
         WorkTrajectory,
         CallCenterModule,
         Core,
+        SelfIncharge,
+        CourseSheet,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
