@@ -55,7 +55,7 @@ namespace ZalvoLio.Mobile.Bll
                         item.CoObjectTypeID = obj.MasterData.TypeID;
                         // Pictures are filed under LinkmanPics, while attachments below use
                         // Linkman.
-                        item.CoObject = CrmBizObjectType.LinkmanPics;
+                        item.CoObject = CrmBizObjectType.ContactPicture;
                         item.UploadTime = DateTime.Now;
                     });
                     // This save does not undo the contact if it fails; the contact stays saved and

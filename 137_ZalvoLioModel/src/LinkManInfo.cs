@@ -196,6 +196,16 @@ namespace ZalvoLio.Model
 
         public string TypeID { get; set; }
 
+        /// <summary>
+        /// 照片（移动端保存联系人时提交）
+        /// </summary>
+        public List<AnnexInfo> HeadPicInfo { get; set; }
+
+        /// <summary>
+        /// 附件（移动端保存联系人时提交）
+        /// </summary>
+        public List<AnnexInfo> Annexs { get; set; }
+
         public int? isSL { get; set; }
     }
 }
