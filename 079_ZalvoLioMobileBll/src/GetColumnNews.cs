@@ -66,11 +66,11 @@ namespace ZalvoLio.Mobile.Bll
                 var rm1 = new RightManager(CurrentUser).GetBBSRight(typeId);
                 // hyper combines admin, Manage or Publish, and it grants both author display and
                 // reply rights on its own.
-                bool hyper = iShit || (rm1 & BbsRightType.Manage) != 0 || (rm1 & BbsRightType.Publish) != 0;
+                bool hyper = iShit || (rm1 & BbsRightType.Manage) != 0 || (rm1 & BbsRightType.CreateArticle) != 0;
 
                 bool isDisplayAuthor = hyper || (rm1 & BbsRightType.DisplayAuthor) != 0;
 
-                bool repay = hyper || (rm1 & BbsRightType.RePay) != 0;
+                bool repay = hyper || (rm1 & BbsRightType.WriteBack) != 0;
                 #endregion
                 listAndCount.List.ForEach(item =>
                 {
