@@ -697,6 +697,8 @@ namespace ZalvoLio.Model
         Executor = 5,
         ServiceAssist = 6,
         NotifyPerson = 7,
+        NextAuditor,
+        ApprovalPerson,
     }
 
     public enum CrmBizObjectType
@@ -1238,6 +1240,7 @@ namespace ZalvoLio.Model
         SalesTaskProcessNote,
         FeeBasyBusiness,
         ApprovalAdmin,
+        Unknown,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1423,6 +1426,7 @@ namespace ZalvoLio.Model
         Hand,
         费用明细,
         通过模板填写,
+        SingleItem,
     }
 
     public enum FeeTargetType

@@ -186,5 +186,13 @@ namespace ZalvoLio.Tests
             Assert.Equal(string.Empty, ZalvoLio.Mobile.Bll.GzipHelper.Compress(null));
             Assert.Equal(string.Empty, ZalvoLio.Mobile.Bll.GzipHelper.Decompress(""));
         }
+        [Fact]
+        public void IsNotNullOrEmpty_IsFalseForNullAndEmpty_TrueWithAnItem()
+        {
+            // 079's AddFee looks for the auditors it was handed with this check
+            Assert.False(ZalvoLio.Common.Util.CollectionExt.IsNotNullOrEmpty((List<int>)null));
+            Assert.False(ZalvoLio.Common.Util.CollectionExt.IsNotNullOrEmpty(new List<int>()));
+            Assert.True(ZalvoLio.Common.Util.CollectionExt.IsNotNullOrEmpty(System.Linq.Enumerable.Where(new[] { 1, 2 }, x => x == 2)));
+        }
     }
 }
