@@ -186,6 +186,7 @@ namespace ZalvoLio.Tests
             Assert.Equal(string.Empty, ZalvoLio.Mobile.Bll.GzipHelper.Compress(null));
             Assert.Equal(string.Empty, ZalvoLio.Mobile.Bll.GzipHelper.Decompress(""));
         }
+
         [Fact]
         public void IsNotNullOrEmpty_IsFalseForNullAndEmpty_TrueWithAnItem()
         {
