@@ -34,12 +34,12 @@ namespace ZalvoLio.Mobile.Bll
                 var signList = new List<string>();
                 if (entity.CrmBizEmployee != null)
                 {
-                    var approve = entity.CrmBizEmployee.Where(item => item.Key == CrmBizEmployeeType.Approve);
+                    var approve = entity.CrmBizEmployee.Where(item => item.Key == CrmBizEmployeeType.Auditor);
                     if (approve.IsNotNullOrEmpty())
                     {
                         auditList = approve.First().Value.Select(item => item.Key).ToList();
                     }
-                    var sign = entity.CrmBizEmployee.Where(item => item.Key == CrmBizEmployeeType.Sign);
+                    var sign = entity.CrmBizEmployee.Where(item => item.Key == CrmBizEmployeeType.Signer);
                     if (sign.IsNotNullOrEmpty())
                     {
                         signList = sign.First().Value.Select(item => item.Key).ToList();

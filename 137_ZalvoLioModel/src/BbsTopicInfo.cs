@@ -258,6 +258,11 @@ namespace ZalvoLio.Model
         /// </summary>
         public List<AnnexInfo> Annexs { get; set; }
 
+        /// <summary>
+        /// 审核人、签收人（移动端发帖时提交）
+        /// </summary>
+        public Dictionary<CrmBizEmployeeType, List<KeyValuePair<string, string>>> CrmBizEmployee { get; set; }
+
         public int? ReplayCount { get; set; }
 
         public int? PraiseCount { get; set; }
