@@ -383,7 +383,7 @@ namespace ZalvoLio.Mobile.Bll
 
                         // The score log is visible with any view right other than 无权, or to
                         // administrators.
-                        kpiInfo.KpiSocreLogView = new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUser).GetViewRight(ZalvoLio.Model.RightModuleViewType.目标考评日志视图) != ZalvoLio.Model.ViewRightType.无权 || CurrentUser.IsAdmin;
+                        kpiInfo.KpiSocreLogView = new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUser).GetViewRight(ZalvoLio.Model.RightModuleViewType.KpiSocreLogView) != ZalvoLio.Model.ViewRightType.None || CurrentUser.IsAdmin;
 
                         re.Entities = new List<object>();
                         re.IsSuccess = true;
@@ -511,7 +511,7 @@ namespace ZalvoLio.Mobile.Bll
                 filter.PageSize = cmd.PageSize;
                 // Only approved customers are listed; unreviewed or rejected ones are filtered
                 // out.
-                filter.IsAudit = ZalvoLio.Model.CustomerAuditStatus.通过;  //过滤未审核客户
+                filter.IsAudit = ZalvoLio.Model.CustomerAuditStatus.Audit;  //过滤未审核客户
 
                 var entityModel = interunitMgr.GetInterunitList(filter);
 
