@@ -19,7 +19,11 @@ namespace ZalvoLio.Mobile.Model
         /// <summary>
         /// 其他
         /// </summary>
-        Other = 3
+        Other = 3,
+        Customer,
+        Employee,
+        ConcernPerson,
+        Operator,
     }
 
     /// <summary>

@@ -253,6 +253,16 @@ namespace ZalvoLio.Model
 
         public int? AnnexCount { get; set; }
 
+        /// <summary>
+        /// 附件列表（移动端帖子回复列表带出）
+        /// </summary>
+        public List<AnnexInfo> Annexs { get; set; }
+
+        /// <summary>
+        /// 审核人、签收人（移动端发帖时提交）
+        /// </summary>
+        public Dictionary<CrmBizEmployeeType, List<KeyValuePair<string, string>>> CrmBizEmployee { get; set; }
+
         public int? ReplayCount { get; set; }
 
         public int? PraiseCount { get; set; }

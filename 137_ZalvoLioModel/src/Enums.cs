@@ -697,6 +697,8 @@ namespace ZalvoLio.Model
         Executor = 5,
         ServiceAssist = 6,
         NotifyPerson = 7,
+        NextAuditor,
+        ApprovalPerson,
     }
 
     public enum CrmBizObjectType
@@ -1226,13 +1228,19 @@ namespace ZalvoLio.Model
         PriceDetail = 10328,
         BudgetAdjustRecord = 10329,
         COINTERUNITCONTACT = 10332,
-        DbModule,
+        DbModule = 10339,
         SysUser  = 10336,
         ObjectRemindMessage  = 10337,
         生产任务  = 10338,
         ResouInterunit = 10334,
         ResouLinkman = 10335,
         InterunitTopic = 10331,
+        Calendar = 10340,
+        vcal = 10341,
+        SalesTaskProcessNote,
+        FeeBasyBusiness,
+        ApprovalAdmin,
+        Unknown,
     }
 
     public enum CrmMsgReceiveMethod
@@ -1418,6 +1426,7 @@ namespace ZalvoLio.Model
         Hand,
         费用明细,
         通过模板填写,
+        SingleItem,
     }
 
     public enum FeeTargetType
@@ -1508,6 +1517,10 @@ namespace ZalvoLio.Model
         DataBaseField  = 134217728,
         FormMgrField = 2097152,
         Info = 268435456,
+        Cobject  = 1048578,
+        Main  = 1048579,
+        DataBaseField  = 1048580,
+        SearchResult = 2097152,
     }
 
     public enum FieldTemplateKeyType
@@ -1581,6 +1594,8 @@ namespace ZalvoLio.Model
         Master,
         Query,
         MainTemplate,
+        Aimed,
+        DetailRecordPreview,
     }
 
     public enum FieldValueFlag

@@ -794,6 +794,9 @@ namespace ZalvoLio.Model
         SchedulePlanType,
         WorkTrajectory,
         CallCenterModule,
+        Core,
+        SelfIncharge,
+        CourseSheet,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -1385,6 +1388,7 @@ namespace ZalvoLio.Model
         SalesTaskMuserNotice,
         CRMSalesTaskCheckMsg,
         CRMSalesTaskCheckSign,
+        SendChatMessage,
     }
 
     public enum ScheduleType
