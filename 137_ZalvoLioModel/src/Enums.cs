@@ -1517,10 +1517,7 @@ namespace ZalvoLio.Model
         DataBaseField  = 134217728,
         FormMgrField = 2097152,
         Info = 268435456,
-        Cobject  = 1048578,
-        Main  = 1048579,
-        DataBaseField  = 1048580,
-        SearchResult = 2097152,
+        SearchResult = 536870912,
     }
 
     public enum FieldTemplateKeyType
