@@ -42,6 +42,7 @@ namespace ZalvoLio.Web.Models
         /// <summary>
         /// 全部
         /// </summary>
-        All
+        All,
+        TasAssessScore,
     }
 }

@@ -96,7 +96,7 @@ namespace ZalvoLio.Web.Controllers
                     mytaskFilter.ObjectA = CrmBizObjectType.Task;
                     mytaskFilter.ObjectB = ObjectB;
                     mytaskFilter.ObjectBTypeID = ObjectBTypeID;
-                    MyTaskManager mytaskManager = new MyTaskManager(CurrentUserInfo);
+                    ZalvoLio.BLL.MyTaskManager mytaskManager = new ZalvoLio.BLL.MyTaskManager();
                     return View(mytaskManager.GetCoMyTaskList(mytaskFilter, filter.PageIndex, filter.PageSize));
                 #endregion
 
@@ -168,7 +168,7 @@ namespace ZalvoLio.Web.Controllers
                         ObjectB=ObjectB,
                         ObjectBTypeID=ObjectBTypeID
                     };
-                    return View(new ActivityManager(CurrentUserInfo).GetCoActivityList(allfilter, filter.PageIndex, filter.PageSize));
+                    return View(new ZalvoLio.BLL.ActivityManager().GetCoActivityList(allfilter, filter.PageIndex, filter.PageSize));
                 #endregion
 
                 #region 费用支出
@@ -186,7 +186,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         ChvKeywords =filter.Keywords
                     };
-                    return View(new PriceManager(CurrentUserInfo).GetCoPriceList(Pricefilter, filter.PageIndex, filter.PageSize));
+                    return View(new ZalvoLio.BLL.PriceManager().GetCoPriceList(Pricefilter, filter.PageIndex, filter.PageSize));
                 #endregion
 
                 #region 合同

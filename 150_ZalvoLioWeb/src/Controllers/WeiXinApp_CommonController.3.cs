@@ -46,7 +46,7 @@ namespace ZalvoLio.Web.Controllers
             ViewBag.RowID = rowId;
             ViewBag.CoObject = objectType;
             List<ConstDefineCustomSettingInfo> temp = new List<ConstDefineCustomSettingInfo>();
-            ServiceCommonFileds(objectType, style, ref temp);
+            ServiceCommonFileds(objectType, style, out temp);
             ViewBag.checkProductList = new ProductManager(CurrentUserInfo).GetProductList(typeId, objectType);
             // Reuses the add-product view for editing; ViewBag.RowID tells the view which existing
             // row the form fills, and temp holds the custom fields that ServiceCommonFileds fills
@@ -99,7 +99,7 @@ namespace ZalvoLio.Web.Controllers
             #region 解析用户Html
             // The employee is read through UserHelper.CurrentUser rather than CurrentUserInfo, and
             // the employee record becomes the view model.
-            EmployeeInfo eInfo = new EmployeeManager(ZalvoLio.Frame.Common.UserHelper.CurrentUser).GetEmployeeInfoByTypeId(employeeTypeId);
+            EmployeeInfo eInfo = new EmployeeManager(ZalvoLio.Web.UserHelper.CurrentUser).GetEmployeeInfoByTypeId(employeeTypeId);
            
           
             #endregion
