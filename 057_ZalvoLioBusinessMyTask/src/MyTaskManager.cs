@@ -33,6 +33,22 @@ namespace ZalvoLio.Business.MyTask
         }
 
         /// <summary>
+        /// 按任务类型取该期的最后一天(年、季、月、周之末)；其余类型即当天
+        /// </summary>
+        public static DateTime TaskEndDateTranslate(TaskType taskType, DateTime targetDate)
+        {
+            DateTime begin = TaskDateTranslate(taskType, targetDate).Date;
+            switch (taskType)
+            {
+                case TaskType.Year: return begin.AddYears(1).AddDays(-1);
+                case TaskType.Quarter: return begin.AddMonths(3).AddDays(-1);
+                case TaskType.Month: return begin.AddMonths(1).AddDays(-1);
+                case TaskType.Week: return begin.AddDays(6);
+                default: return begin;
+            }
+        }
+
+        /// <summary>
         /// 获取单条任务，找不到时报业务错误
         /// </summary>
         public MyTaskDetailInfo GetMyTask(string mytaskTypeId)
@@ -217,6 +233,22 @@ namespace ZalvoLio.Business.MyTask
         public void SetRead(string mytasktypeid)
         {
             DAL.UpdateReadState(mytasktypeid, CurrentUserInfo.TypeID);
+        }
+        /// <summary>
+        /// 取员工在期间内各类工作的条数（目标反馈用）
+        /// </summary>
+        public DataTable SelectEmployeeWorkDeatilComment(string creatorTypeId, DateTime startDate, DateTime endDate)
+        {
+            try
+            {
+                return DAL.SelectEmployeeWorkDeatilComment(creatorTypeId, startDate, endDate);
+            }
+            catch (CrmCustomException) { throw; }
+            catch (Exception ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message, null, -1);
+            }
         }
     }
 }

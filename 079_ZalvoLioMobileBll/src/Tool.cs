@@ -7,6 +7,7 @@ using ZalvoLio.Mobile.Model;
 using ZalvoLio.Mobile.Model.Domain;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Comment;
+using CommentQueryFilter = ZalvoLio.Comment.CommentQueryFilter;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Integral;
 using ZalvoLio.PubBusiness.ProductModules;
@@ -123,7 +124,7 @@ namespace ZalvoLio.Mobile.Bll
                             {
                                 for (int j = 0; j < userList.Count; j++)
                                 {
-                                    if (userList[j].FlowCoEmployeeType == FlowCoEmployeeType.CheckEmployee)
+                                    if (userList[j].FlowCoEmployeeType == FlowCoEmployeeType.Check)
                                     {
                                         resultObj.EmployeeList.Add(new LightEmployeeInfo()
                                         {
@@ -132,7 +133,7 @@ namespace ZalvoLio.Mobile.Bll
                                         });
 
                                     }
-                                    else if (userList[j].FlowCoEmployeeType == FlowCoEmployeeType.SignEmployee)
+                                    else if (userList[j].FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                                     {
                                         resultObj.SignerList.Add(new LightEmployeeInfo()
                                         {
@@ -201,12 +202,12 @@ namespace ZalvoLio.Mobile.Bll
             }
             else
             {
-                if (((int)TaskType.DailyTask).ToString().Equals(taskType))
+                if (((int)TaskType.Day).ToString().Equals(taskType))
                 {
                     var result = CmdHelper.CommandText<GoalContentInfo>();
                     result.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@Flag",TaskType.DailyTask),
+                        CmdHelper.CreateParam("@Flag",TaskType.Day),
                         CmdHelper.CreateParam("@Year",dtDateBegin),
                         CmdHelper.CreateParam("@CreatorTypeID",userTypeId)
                     };
@@ -294,12 +295,12 @@ namespace ZalvoLio.Mobile.Bll
 								order by a.CreateDate desc";
                     data = DbContext.Execute(result);
                 }
-                else if (((int)TaskType.MonthlyTask).ToString().Equals(taskType))
+                else if (((int)TaskType.Month).ToString().Equals(taskType))
                 {
                     var result = CmdHelper.CommandText<GoalContentInfo>();
                     result.Parameters = new List<DbParam>
                     {
-                        CmdHelper.CreateParam("@Flag",TaskType.MonthlyTask),
+                        CmdHelper.CreateParam("@Flag",TaskType.Month),
                         CmdHelper.CreateParam("@Year",dtDateBegin),
                         CmdHelper.CreateParam("@CreatorTypeID",userTypeId)
                     };
@@ -349,14 +350,14 @@ namespace ZalvoLio.Mobile.Bll
             {
                 string typeObject = "";
                 bool isShowCompletedWork = true;
-                ScheduleViewRangeType scheduleType = ScheduleViewRangeType.All;
+                ScheduleViewRangeType scheduleType = ScheduleViewRangeType.all;
                 if (currentUserInfo.TypeID == userTypeId)
                 {
-                    ZalvoLio.Model.UserWidgetLayoutConfig config = new UserWidgetLayoutConfigManager(currentUserInfo).GetList(userTypeId).Find(witem => witem.Widget == Widget.MyWork);
+                    ZalvoLio.Model.UserWidgetLayoutConfig config = new UserWidgetLayoutConfigManager(currentUserInfo).GetList(userTypeId).Find(witem => witem.Widget == Widget.MyWorkWidget);
                     typeObject = config.IncludeObjectType;
                     isShowCompletedWork = config.ShowCompletedWork;
-                    scheduleType = config.ScheduleRange ?? ScheduleViewRangeType.MySelf;
-                    if (config.IncludeObjectType.Split(new char[] { ',' }).Count(item => item == CrmBizObjectType.Case.ToString()) > 0)
+                    scheduleType = config.ScheduleRange ?? ScheduleViewRangeType.self;
+                    if (config.IncludeObjectType.Split(new char[] { ',' }).Count(item => item == CrmBizObjectType.Cases.ToString()) > 0)
                     {
                         enableEventTaskTitle = true;
                     }
@@ -378,7 +379,7 @@ namespace ZalvoLio.Mobile.Bll
                     if (hashSoftWareResult.Contains(SoftWareMoudle.Case) && !moduleValidateManager.IsEssenceCRM)
                     {
                         enableEventTaskTitle = true;
-                        listObjType.Add(CrmBizObjectType.Case.ToString());
+                        listObjType.Add(CrmBizObjectType.Cases.ToString());
                     }
 
                     if (hashSoftWareResult.Contains(SoftWareMoudle.Product))
@@ -394,7 +395,7 @@ namespace ZalvoLio.Mobile.Bll
 
                     if (!moduleValidateManager.IsEssenceCRM && hashSoftWareResult.Contains(SoftWareMoudle.BBS))
                     {
-                        listObjType.Add(CrmBizObjectType.BBSPost.ToString());
+                        listObjType.Add(CrmBizObjectType.BbsPost.ToString());
                     }
 
                     if (!moduleValidateManager.IsEssenceCRM && hashSoftWareResult.Contains(SoftWareMoudle.IM))
@@ -410,7 +411,7 @@ namespace ZalvoLio.Mobile.Bll
 
                     typeObject = string.Join(",", listObjType);
                     isShowCompletedWork = true;
-                    scheduleType = ScheduleViewRangeType.All;
+                    scheduleType = ScheduleViewRangeType.all;
                 }
 
                 DateTime? value = !string.IsNullOrWhiteSpace(beginDate) ? Convert.ToDateTime(beginDate) : DateTime.Today;
@@ -428,21 +429,21 @@ namespace ZalvoLio.Mobile.Bll
                     tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.WeeklyTask, value.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddDays(6).ToLateNight();
                 }
-                else if (viewType == TaskType.MonthlyTask)
+                else if (viewType == TaskType.Month)
                 {
                     //当频率为月,时间切换到对应月份并以这个为开始时间
-                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.MonthlyTask, value.Value).ToMorning();
+                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Month, value.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddMonths(1).AddDays(-1).ToLateNight();
                 }
-                else if (viewType == TaskType.QuarterTask)
+                else if (viewType == TaskType.Quarter)
                 {
                     //当频率为季度,时间切换到对应月份并以这个为开始时间
-                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.QuarterTask, value.Value).ToMorning();
+                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Quarter, value.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddMonths(3).AddDays(-1).ToLateNight();
                 }
-                else if (viewType == TaskType.YearTask)
+                else if (viewType == TaskType.Year)
                 {
-                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.YearTask, value.Value).ToMorning();
+                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Year, value.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddYears(1).AddDays(-1).ToLateNight();
                 }
 
@@ -456,8 +457,8 @@ namespace ZalvoLio.Mobile.Bll
                     PageIndex = -1,
                     PageSize = 0,
                     ViewType = viewType,
-                    MonthBeginDate = MyTaskManager.TaskDateTranslate(TaskType.MonthlyTask, tempBeginReqDate).ToMorning(),
-                    MonthEndDate = MyTaskManager.TaskDateTranslate(TaskType.MonthlyTask, tempBeginReqDate).AddMonths(1).AddDays(-1).ToLateNight(),
+                    MonthBeginDate = MyTaskManager.TaskDateTranslate(TaskType.Month, tempBeginReqDate).ToMorning(),
+                    MonthEndDate = MyTaskManager.TaskDateTranslate(TaskType.Month, tempBeginReqDate).AddMonths(1).AddDays(-1).ToLateNight(),
                     WeekBeginDate = MyTaskManager.TaskDateTranslate(TaskType.WeeklyTask, tempBeginReqDate).ToMorning(),
                     WeekEndDate = MyTaskManager.TaskDateTranslate(TaskType.WeeklyTask, tempBeginReqDate).AddDays(6).ToLateNight(),
                     EmployeeTypeID = userTypeId,
@@ -502,7 +503,7 @@ namespace ZalvoLio.Mobile.Bll
                     ReportType = 1,
                     Status = TaskCompleteStateType.Doing,
                     ClassID = -1,
-                    TaskStyle = TaskType.Normal,
+                    TaskStyle = (int)TaskType.Normal,
                     CreatorTypeIds = userTypeId,
                     IsSpecial = true
                 }, 1, 10000000, " a.CreateDate DESC ");
@@ -543,7 +544,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     switch (resultObj.Flag)
                     {
-                        case (int)TaskType.DailyTask:
+                        case (int)TaskType.Day:
                             dtDateBegin = Convert.ToDateTime(resultObj.TargetDate).ToMorning();
                             dtDateEnd = dtDateBegin.ToLateNight();
                             break;
@@ -551,15 +552,15 @@ namespace ZalvoLio.Mobile.Bll
                             dtDateBegin = Convert.ToDateTime(resultObj.TargetDate).ToMorning();
                             dtDateEnd = dtDateBegin.AddDays(6).ToLateNight();
                             break;
-                        case (int)TaskType.MonthlyTask:
+                        case (int)TaskType.Month:
                             dtDateBegin = Convert.ToDateTime(resultObj.TargetDate).ToMorning();
                             dtDateEnd = dtDateBegin.AddMonths(1).AddDays(-1).ToLateNight();
                             break;
-                        case (int)TaskType.QuarterTask:
+                        case (int)TaskType.Quarter:
                             dtDateBegin = Convert.ToDateTime(resultObj.TargetDate).ToMorning();
                             dtDateEnd = dtDateBegin.AddMonths(3).AddDays(-1).ToLateNight();
                             break;
-                        case (int)TaskType.YearTask:
+                        case (int)TaskType.Year:
                             dtDateBegin = Convert.ToDateTime(resultObj.TargetDate).ToMorning();
                             dtDateEnd = dtDateBegin.AddYears(1).AddDays(-1).ToLateNight();
                             break;
@@ -689,7 +690,7 @@ namespace ZalvoLio.Mobile.Bll
             }
 
             resultObj.EnableSaleTask = enableSaleTask &&
-                (currentUserInfo.IsAdmin || (moduleViewRights.ContainsKey(RightModuleViewType.SalesTaskList.ToString()) && (bool)moduleViewRights[RightModuleViewType.SalesTaskList.ToString()]));
+                (currentUserInfo.IsAdmin || (moduleViewRights.ContainsKey(RightModuleViewType.SalesTaskView.ToString()) && (bool)moduleViewRights[RightModuleViewType.SalesTaskView.ToString()]));
 
             return resultObj;
         }

@@ -1241,6 +1241,15 @@ namespace ZalvoLio.Model
         FeeBasyBusiness,
         ApprovalAdmin,
         Unknown,
+        TaskPlan,
+        Group,
+        HiddenDanger,
+        ContractOrder,
+        Sku,
+        SP,
+        OfficalDocument,
+        Oadaybook,
+        MyTaskSummary,
     }
 
     public enum CrmMsgReceiveMethod

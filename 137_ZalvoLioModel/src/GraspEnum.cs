@@ -262,7 +262,8 @@ namespace ZalvoLio.Model
         /// <summary>
         /// 战略模式（057 的考核评分：不显示评分人）
         /// </summary>
-        STRATEGY = 4
+        STRATEGY = 4,
+        Direct,
     }
 
     /// <summary>
@@ -522,6 +523,7 @@ namespace ZalvoLio.Model
         CommentView,
         GetRecords,
         ql_operation_SaleOrderAdd,
+        Receive,
     }
 
     /// <summary>
@@ -797,6 +799,7 @@ namespace ZalvoLio.Model
         Core,
         SelfIncharge,
         CourseSheet,
+        MyFollowerTask,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing

@@ -27,6 +27,10 @@ namespace ZalvoLio.Model
 
         public string ExcutorTypeID { get; set; }
 
+        public string ExcutorName { get; set; }
+
+        public TaskDelegationType? DelegationType { get; set; }
+
         public TaskType? Flag { get; set; }
 
         public decimal? KPIScore { get; set; }
@@ -71,6 +75,8 @@ namespace ZalvoLio.Model
                 this.Department = reader.ReadString("Department");
                 this.DepartmentName = reader.ReadString("DepartmentName");
                 this.ExcutorTypeID = reader.ReadString("ExcutorTypeID");
+                this.ExcutorName = reader.ReadString("ExcutorName");
+                this.DelegationType = (TaskDelegationType?)reader.ReadInt("DelegationType");
                 this.KPIScore = reader.ReadDecimal("KPIScore");
                 this.ModifyDate = reader.ReadDateTime("ModifyDate");
                 this.Style = reader.ReadInt("Style");
