@@ -25,6 +25,9 @@ namespace ZalvoLio.Model
                 this.CreatorTypeID = reader.ReadString("CreatorTypeID");
                 this.Subject = reader.ReadString("Subject");
                 this.TypeID = reader.ReadString("TypeID");
+                this.BeginDate = reader.ReadDateTime("BeginDate");
+                this.EndDate = reader.ReadDateTime("EndDate");
+                this.CreateDate = reader.ReadDateTime("CreateDate");
             }
         }
 
@@ -55,6 +58,8 @@ namespace ZalvoLio.Model
         public DateTime? BeginDate { get; set; }
 
         public DateTime? EndDate { get; set; }
+
+        public DateTime? CreateDate { get; set; }
 
         public TaskCompleteStateType Status { get; set; }
     }

@@ -274,5 +274,34 @@ namespace ZalvoLio.Common.Util
         {
             return (T)System.Enum.Parse(typeof(T), str, true);
         }
+
+        /// <summary>
+        /// 截取摘要：宽度（ASCII 记 1，其他字符记 2）不超过 maxWidth 的字符串原样返回；
+        /// 否则取至多 length 个字符、宽度不超过 width 的前段并接 "..."。
+        /// </summary>
+        public static string GetString(int length, string str, int width, int maxWidth)
+        {
+            if (string.IsNullOrEmpty(str))
+            {
+                return str;
+            }
+            int total = 0;
+            foreach (char c in str)
+            {
+                total += c < 128 ? 1 : 2;
+            }
+            if (total <= maxWidth)
+            {
+                return str;
+            }
+            int used = 0;
+            int count = 0;
+            while (count < str.Length && count < length && used + (str[count] < 128 ? 1 : 2) <= width)
+            {
+                used += str[count] < 128 ? 1 : 2;
+                count++;
+            }
+            return str.Substring(0, count) + "...";
+        }
     }
 }
