@@ -235,6 +235,30 @@ namespace ZalvoLio.Business.MyTask
             DAL.UpdateReadState(mytasktypeid, CurrentUserInfo.TypeID);
         }
         /// <summary>
+        /// 当前用户可见的、关联到某业务对象的任务（分页）
+        /// </summary>
+        public ListAndTotalCount<MyTaskBaseInfo> GetCoMyTaskList(MyTaskFilter filter, int pageIndex, int pageSize)
+        {
+            try
+            {
+                int totalCount;
+                DataTable dt = DAL.SelectCoMyTaskList(CurrentUserInfo.TypeID, filter, pageIndex, pageSize, out totalCount);
+                var result = new ListAndTotalCount<MyTaskBaseInfo> { List = new List<MyTaskBaseInfo>(), TotalCount = totalCount };
+                foreach (DataRow row in dt.Rows)
+                {
+                    result.List.Add(new MyTaskBaseInfo(row));
+                }
+                return result;
+            }
+            catch (CrmCustomException) { throw; }
+            catch (Exception ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message, null, -1);
+            }
+        }
+
+        /// <summary>
         /// 取员工在期间内各类工作的条数（目标反馈用）
         /// </summary>
         public DataTable SelectEmployeeWorkDeatilComment(string creatorTypeId, DateTime startDate, DateTime endDate)
