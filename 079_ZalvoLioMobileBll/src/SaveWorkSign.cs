@@ -47,15 +47,15 @@ namespace ZalvoLio.Mobile.Bll
                 LoginStyle loginStyle = LoginStyle.MobileWeb;
                 {
                     //过滤出可用的类型
-                    if (CurrentUser.LoginStyle != LoginStyle.WeChat && CurrentUser.LoginStyle != LoginStyle.MobileWeb)
+                    if (CurrentUser.LoginStyle != LoginStyle.WeiXinApp && CurrentUser.LoginStyle != LoginStyle.MobileWeb)
                     {
                         if (((int)CurrentUser.LoginStyle & (int)LoginStyle.MobileWeb) == (int)LoginStyle.MobileWeb)
                         {
                             loginStyle = LoginStyle.MobileWeb;
                         }
-                        else if (((int)CurrentUser.LoginStyle & (int)LoginStyle.WeChat) == (int)LoginStyle.WeChat)
+                        else if (((int)CurrentUser.LoginStyle & (int)LoginStyle.WeiXinApp) == (int)LoginStyle.WeiXinApp)
                         {
-                            loginStyle = LoginStyle.WeChat;
+                            loginStyle = LoginStyle.WeiXinApp;
                         }
                     }
                 }
@@ -66,7 +66,7 @@ namespace ZalvoLio.Mobile.Bll
                         var output = new WorkSignInfo()
                         {
                             SignTime = DateTime.Now,
-                            SignType = WorkSignType.SignOut,
+                            SignType = WorkSignType.WorkOff,
                             EmployeeTypeID = CurrentUser.TypeID,
                             IPAddress = string.Empty,
                             SignStartLongitude = 0,
@@ -102,7 +102,7 @@ namespace ZalvoLio.Mobile.Bll
                         var output = new WorkSignInfo()
                         {
                             SignTime = DateTime.Now,
-                            SignType = WorkSignType.SignIn,
+                            SignType = WorkSignType.WorkOn,
                             EmployeeTypeID = CurrentUser.TypeID,
                             IPAddress = string.Empty,
 
@@ -140,7 +140,7 @@ namespace ZalvoLio.Mobile.Bll
                         var output = new WorkSignInfo()
                         {
                             SignTime = DateTime.Now,
-                            SignType = WorkSignType.SignOut1,
+                            SignType = WorkSignType.WorkOff1,
                             EmployeeTypeID = CurrentUser.TypeID,
                             IPAddress = string.Empty,
 
@@ -177,7 +177,7 @@ namespace ZalvoLio.Mobile.Bll
                         var output = new WorkSignInfo()
                         {
                             SignTime = DateTime.Now,
-                            SignType = WorkSignType.SignIn1,
+                            SignType = WorkSignType.WorkOn1,
                             EmployeeTypeID = CurrentUser.TypeID,
                             IPAddress = string.Empty,
 
