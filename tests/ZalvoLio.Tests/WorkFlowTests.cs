@@ -15,7 +15,7 @@ namespace ZalvoLio.Tests
     /// loaded plug-ins, the plug-in class itself or another class of its library, and answers
     /// "none" when no loaded plug-in offers the service.
     /// </summary>
-    [Collection("OutSidePlugins")]
+    [Collection("Test collection for ZalvoLio.Tests.WebStartTests")]
     public class WorkFlowTests
     {
         [Fact]
