@@ -278,7 +278,7 @@ namespace ZalvoLio.Tests
         /// The Enterprise Library Database over an in-memory provider: every command is recorded,
         /// and OnExecute sets its output values and gives the result sets (null for none).
         /// </summary>
-        private class FakeDatabase : Database
+        internal class FakeDatabase : Database
         {
             public readonly List<DbCommand> Executed = new List<DbCommand>();
             public Func<DbCommand, DataSet> OnExecute = cmd => new DataSet();
@@ -315,7 +315,7 @@ namespace ZalvoLio.Tests
             }
         }
 
-        private class FakeFactory : DbProviderFactory
+        internal class FakeFactory : DbProviderFactory
         {
             public FakeDatabase Owner;
             public override DbConnection CreateConnection() { return new FakeConnection(); }
@@ -324,9 +324,9 @@ namespace ZalvoLio.Tests
             public override DbDataAdapter CreateDataAdapter() { return new FakeAdapter(); }
         }
 
-        private class FakeAdapter : DbDataAdapter { }
+        internal class FakeAdapter : DbDataAdapter { }
 
-        private class FakeCommand : DbCommand
+        internal class FakeCommand : DbCommand
         {
             private readonly FakeFactory _factory;
             private readonly SqlCommand _parameters = new SqlCommand();

@@ -34,7 +34,7 @@ namespace ZalvoLio.Tests
         [Fact]
         public void A_subordinate_list_becomes_one_parameter_per_employee_and_empty_entries_are_dropped()
         {
-            var db = new FakeDatabase();
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => Table() };
             new TestDal(db).SelectSalesTarget("E1,,E2", 1, 2024, 0);
 
             DbCommand cmd = db.Executed[0];
@@ -49,7 +49,7 @@ namespace ZalvoLio.Tests
         {
             // The batch answers -1 (and deletes nothing) when a task would lose all its records;
             // SalesTaskRecordRemove then tells the user to delete the whole task.
-            var db = new FakeDatabase { OnExecute = cmd => Table(-1) };
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => Table(-1) };
             int result;
             new TestDal(db).DeleteSaleTaskRecord(new List<int> { 3, 5 }, out result);
 
@@ -60,7 +60,7 @@ namespace ZalvoLio.Tests
         [Fact]
         public void Only_the_checker_named_on_a_target_adjustment_may_audit_it()
         {
-            var db = new FakeDatabase { OnExecute = cmd => Table("row") };
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => Table("row") };
             var mgr = new SalesTaskManager(User());
             typeof(SalesTaskManager).GetField("DAL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mgr, new TestDal(db));
 
@@ -91,82 +91,6 @@ namespace ZalvoLio.Tests
             private readonly Database _db;
             public TestDal(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
-        }
-
-        /// <summary>The Enterprise Library Database over an in-memory provider that records each command.</summary>
-        private class FakeDatabase : Database
-        {
-            public readonly List<DbCommand> Executed = new List<DbCommand>();
-            public Func<DbCommand, DataSet> OnExecute = cmd => Table();
-
-            public FakeDatabase() : this(new FakeFactory()) { }
-
-            private FakeDatabase(FakeFactory factory) : base("Server=127.0.0.1;Database=test", factory)
-            {
-                factory.Owner = this;
-            }
-
-            protected override string BuildParameterName(string name)
-            {
-                return string.IsNullOrEmpty(name) || name[0] == '@' ? name : "@" + name;
-            }
-
-            protected override void DeriveParameters(DbCommand discoveryCommand) { }
-
-            public DataSet Run(DbCommand command)
-            {
-                Executed.Add(command);
-                return OnExecute(command) ?? new DataSet();
-            }
-        }
-
-        private class FakeFactory : DbProviderFactory
-        {
-            public FakeDatabase Owner;
-            public override DbConnection CreateConnection() { return new FakeConnection(); }
-            public override DbCommand CreateCommand() { return new FakeCommand(this); }
-            public override DbParameter CreateParameter() { return new SqlParameter(); }
-            public override DbDataAdapter CreateDataAdapter() { return new FakeAdapter(); }
-        }
-
-        private class FakeAdapter : DbDataAdapter { }
-
-        private class FakeCommand : DbCommand
-        {
-            private readonly FakeFactory _factory;
-            private readonly SqlCommand _parameters = new SqlCommand();
-            public FakeCommand(FakeFactory factory) { _factory = factory; }
-            public override string CommandText { get; set; }
-            public override int CommandTimeout { get; set; }
-            public override CommandType CommandType { get; set; }
-            public override bool DesignTimeVisible { get; set; }
-            public override UpdateRowSource UpdatedRowSource { get; set; }
-            protected override DbConnection DbConnection { get; set; }
-            protected override DbParameterCollection DbParameterCollection { get { return _parameters.Parameters; } }
-            protected override DbTransaction DbTransaction { get; set; }
-            public override void Cancel() { }
-            public override void Prepare() { }
-            protected override DbParameter CreateDbParameter() { return new SqlParameter(); }
-
-            protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
-            {
-                DataSet ds = _factory.Owner.Run(this);
-                var tables = new DataTable[ds.Tables.Count];
-                ds.Tables.CopyTo(tables, 0);
-                return tables.Length == 0 ? new DataTableReader(new DataTable()) : new DataTableReader(tables);
-            }
-
-            public override int ExecuteNonQuery()
-            {
-                _factory.Owner.Run(this);
-                return 1;
-            }
-
-            public override object ExecuteScalar()
-            {
-                DataSet ds = _factory.Owner.Run(this);
-                return ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0 ? ds.Tables[0].Rows[0][0] : null;
-            }
         }
     }
 }

@@ -58,14 +58,6 @@ namespace ZalvoLio.Tests
             _c.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), _c);
         }
 
-        private static string JsonError(ActionResult r)
-        {
-            var json = Assert.IsType<CrmJsonResult>(r);
-            Assert.True((bool)typeof(CrmJsonResult).GetField("_iserror", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json));
-            object info = typeof(CrmJsonResult).GetField("_errorInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json);
-            return (string)info.GetType().GetProperty("message").GetValue(info);
-        }
-
         /// <summary>The data layer asking for its database: the test host has no connection settings
         /// (the older DAL base reports the empty connection string, the newer one CONNSTRING_ISEMPTY).</summary>
         private static void AtTheDatabase(string message)
@@ -85,7 +77,7 @@ namespace ZalvoLio.Tests
         [Fact]
         public void Dictionary_list_reads_the_database()
         {
-            AtTheDatabase(JsonError(_c.EnumDataList(EnumType.ScheduleStyle)));
+            AtTheDatabase(WebOfficeTests.JsonError(_c.EnumDataList(EnumType.ScheduleStyle)));
         }
 
         [Fact]
@@ -99,13 +91,13 @@ namespace ZalvoLio.Tests
         [Fact]
         public void Following_an_object_writes_to_the_database()
         {
-            AtTheDatabase(JsonError(_c.AttentionAdd(CrmBizObjectType.Interunit, "0000100001")));
+            AtTheDatabase(WebOfficeTests.JsonError(_c.AttentionAdd(CrmBizObjectType.Interunit, "0000100001")));
         }
 
         [Fact]
         public void Personal_groups_are_read_from_the_database()
         {
-            AtTheDatabase(JsonError(_c.PersonalGroupDataList(CommonPersonalGroupType.Email)));
+            AtTheDatabase(WebOfficeTests.JsonError(_c.PersonalGroupDataList(CommonPersonalGroupType.Email)));
         }
 
         [Fact]
@@ -129,13 +121,13 @@ namespace ZalvoLio.Tests
         [Fact]
         public void Tree_children_are_read_from_the_database()
         {
-            AtTheDatabase(JsonError(_c.GetChildren(TreeType.Department, "0")));
+            AtTheDatabase(WebOfficeTests.JsonError(_c.GetChildren(TreeType.Department, "0")));
         }
 
         [Fact]
         public void Removing_a_service_comment_goes_to_the_database()
         {
-            AtTheDatabase(JsonError(_c.RemoveComment(CrmBizObjectType.Service, "12")));
+            AtTheDatabase(WebOfficeTests.JsonError(_c.RemoveComment(CrmBizObjectType.Service, "12")));
         }
 
         // ---- rules ----

@@ -10,7 +10,8 @@ namespace ZalvoLio.Tests
 {
     public class WebOfficeTests
     {
-        static string JsonError(ActionResult r)
+        /// <summary>The message of the error a CrmJsonResult carries (it must carry one).</summary>
+        internal static string JsonError(ActionResult r)
         {
             var json = Assert.IsType<CrmJsonResult>(r);
             Assert.True((bool)typeof(CrmJsonResult).GetField("_iserror", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json));

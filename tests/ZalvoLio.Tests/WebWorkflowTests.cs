@@ -31,18 +31,10 @@ namespace ZalvoLio.Tests
             public override HttpRequestBase Request { get { return _request; } }
         }
 
-        static string JsonError(ActionResult r)
-        {
-            var json = Assert.IsType<CrmJsonResult>(r);
-            Assert.True((bool)typeof(CrmJsonResult).GetField("_iserror", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json));
-            object info = typeof(CrmJsonResult).GetField("_errorInfo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(json);
-            return (string)info.GetType().GetProperty("message").GetValue(info);
-        }
-
         [Fact]
         public void Workflow_next_node_runs_to_the_database_and_answers_its_failure_as_json()
         {
-            string message = JsonError(new WorkFlowController().GetNextNode(3, "WF0001", 1));
+            string message = WebOfficeTests.JsonError(new WorkFlowController().GetNextNode(3, "WF0001", 1));
             Assert.Contains("connection", message);
         }
 
