@@ -29,7 +29,7 @@ namespace ZalvoLio.Tests
             return writer.ToString();
         }
 
-        private static string Sign(params string[] parts)
+        internal static string Sign(params string[] parts)
         {
             var list = new List<string>(parts);
             list.Sort();

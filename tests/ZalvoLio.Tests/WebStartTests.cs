@@ -162,6 +162,13 @@ namespace ZalvoLio.Tests
 
                 string ajax = Get("http://127.0.0.1:" + Slot + "/NoSuchController/Index", null, true);
                 Assert.Contains("\"errorType\":" + (int)ZalvoLio.Common.Exception.CustomExceptionType.WebAPPError, ajax);
+
+                // A signed WeChat text message (the WeiXinToken setting is empty) is read and handed
+                // to the code's handler factory, which with no WeChat plug-in answers an empty reply.
+                string wx = "/Handlers/WeiXinHandler.ashx?timestamp=1436000000&nonce=n1&signature=";
+                string text = "<xml><FromUserName><![CDATA[o_user]]></FromUserName><MsgType><![CDATA[text]]></MsgType><Content><![CDATA[hello]]></Content></xml>";
+                Assert.Equal("", Get("http://127.0.0.1:" + Slot + wx + WebMobileTests.Sign("", "1436000000", "n1"), text));
+                Assert.Equal("error", Get("http://127.0.0.1:" + Slot + wx + "0000", text));
             }
             finally
             {
