@@ -310,5 +310,6 @@ namespace ZalvoLio.Frame.Const
         BX = 310,
         CustomerOne = 311,
         WorkTrace = 312,
+        USER_GROUP_MANAGE = 319,
     }
 }

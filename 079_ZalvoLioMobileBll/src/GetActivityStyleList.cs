@@ -17,7 +17,7 @@ namespace ZalvoLio.Mobile.Bll
     {
         public override FetchResult Excute(string cmdJson)
         {
-            var enuBiz = new EnumManager(EnumType.CrmActivityRecordOut_BaseDictionary, CurrentUser);
+            var enuBiz = new EnumManager(EnumType.ActivityStyle, CurrentUser);
             var myData = enuBiz.GetList().List;
 
             List<Object> rlist = new List<Object>();
@@ -33,7 +33,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     // The lookup runs once per item; a null template makes the FormID access
                     // throw.
-                    tmpinfo = typeTemplateBiz.GetTypeTemplateDetails(item.ID, TypeTemplate.Normal);
+                    tmpinfo = typeTemplateBiz.GetTypeTemplateDetails(item.ID, TypeTemplate.Activity);
 
                     // A FormID above 0 means a form is bound, so the style is skipped; a null or 0
                     // FormID keeps it.

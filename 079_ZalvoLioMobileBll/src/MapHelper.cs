@@ -22,40 +22,40 @@ namespace ZalvoLio.Mobile.Bll
             IDictionary<string, TreeType> dict = new Dictionary<string, TreeType>();
             // The numbered classification tags map one to one onto the lettered tree kinds: 1 goes
             // to A, 2 to B, 3 to C and 4 to D.
-            dict.Add("TAG_INTERUNIT_CLASSIFICATION1", TreeType.INTERUNIT_CLASSIFICATIONA);
-            dict.Add("TAG_INTERUNIT_CLASSIFICATION2", TreeType.INTERUNIT_CLASSIFICATIONB);
-            dict.Add("TAG_INTERUNIT_CLASSIFICATION3", TreeType.INTERUNIT_CLASSIFICATIONC);
-            dict.Add("TAG_INTERUNIT_CLASSIFICATION4", TreeType.INTERUNIT_CLASSIFICATIOND);
+            dict.Add("TAG_INTERUNIT_CLASSIFICATION1", TreeType.联系人分类1);
+            dict.Add("TAG_INTERUNIT_CLASSIFICATION2", TreeType.联系人分类2);
+            dict.Add("TAG_INTERUNIT_CLASSIFICATION3", TreeType.联系人分类3);
+            dict.Add("TAG_INTERUNIT_CLASSIFICATION4", TreeType.联系人分类4);
             // All five department tags, with or without a digit, share one tree kind. The digit
             // tells record fields apart, not trees. In getCustomerField, TAG_INTERUNIT_DEPARTMENT2
             // goes to Department2/Department2Name, but it still uses the same department tree.
-            dict.Add("TAG_INTERUNIT_DEPARTMENT",      TreeType.INTERUNIT_DEPARTMENTTYPE);
-            dict.Add("TAG_INTERUNIT_DEPARTMENT1",     TreeType.INTERUNIT_DEPARTMENTTYPE);
-            dict.Add("TAG_INTERUNIT_DEPARTMENT2",     TreeType.INTERUNIT_DEPARTMENTTYPE);
-            dict.Add("TAG_INTERUNIT_DEPARTMENT3",     TreeType.INTERUNIT_DEPARTMENTTYPE);
-            dict.Add("TAG_INTERUNIT_DEPARTMENT4",     TreeType.INTERUNIT_DEPARTMENTTYPE);
-            dict.Add("TAG_INTERUNIT_EXPANFIELD1", TreeType.INTERUNIT_EXPANFIELD1);
-            dict.Add("TAG_INTERUNIT_EXPANFIELD2", TreeType.INTERUNIT_EXPANFIELD2);
-            dict.Add("TAG_INTERUNIT_EXPANFIELD3", TreeType.INTERUNIT_EXPANFIELD3);
+            dict.Add("TAG_INTERUNIT_DEPARTMENT",      TreeType.部门分类);
+            dict.Add("TAG_INTERUNIT_DEPARTMENT1",     TreeType.部门分类);
+            dict.Add("TAG_INTERUNIT_DEPARTMENT2",     TreeType.部门分类);
+            dict.Add("TAG_INTERUNIT_DEPARTMENT3",     TreeType.部门分类);
+            dict.Add("TAG_INTERUNIT_DEPARTMENT4",     TreeType.部门分类);
+            dict.Add("TAG_INTERUNIT_EXPANFIELD1", TreeType.扩展属性1);
+            dict.Add("TAG_INTERUNIT_EXPANFIELD2", TreeType.扩展属性2);
+            dict.Add("TAG_INTERUNIT_EXPANFIELD3", TreeType.扩展属性3);
             // These Chinese-named keys are shared with other tables in this class, where they map
             // to different fields. Here 扩展资料20 means tree kind INTERUNIT_EXPANFIELD4. In
             // getCustomerField the same key means Field26, so always look a key up in the table
             // for the module at hand.
-            dict.Add("扩展资料20", TreeType.INTERUNIT_EXPANFIELD4);
-            dict.Add("扩展资料21", TreeType.INTERUNIT_EXPANFIELD5);
+            dict.Add("扩展资料20", TreeType.扩展信息1);
+            dict.Add("扩展资料21", TreeType.扩展信息2);
 
             // 机会处理状态
-            dict.Add("TAG_SALESTASK_STYLE", TreeType.SALESTASK_STYLE);
+            dict.Add("TAG_SALESTASK_STYLE", TreeType.跟单分类);
             // Sales opportunity, schedule and fee department tags all use TAG_DEPARTMENTTYPE
             // rather than the customer department kind. Keys are matched with case sensitivity, so
             // the mixed-case TAG_Activity_Department must be looked up exactly as written.
-            dict.Add("TAG_SALESTASK_DEPARTMENTNAME", TreeType.TAG_DEPARTMENTTYPE);
+            dict.Add("TAG_SALESTASK_DEPARTMENTNAME", TreeType.部门分类);
 
             // 日程
-            dict.Add("TAG_Activity_Department", TreeType.TAG_DEPARTMENTTYPE);
+            dict.Add("TAG_Activity_Department", TreeType.部门分类);
 
             // 费用
-            dict.Add("TAG_Fee_Department", TreeType.TAG_DEPARTMENTTYPE);
+            dict.Add("TAG_Fee_Department", TreeType.部门分类);
             // Dictionary.Add throws ArgumentException on a repeated key, so a tag added twice
             // breaks every call to this method at run time. The same applies to every table below.
             return dict;

@@ -655,6 +655,17 @@ namespace ZalvoLio.Model
         插入职员条件,
         插入服务条件,
         任务组,
+        LogOfCustomer,
+        LogOfActivity,
+        LogOfOpportunity,
+        LogOfContact,
+        LogOfClue,
+        LogOfClaim,
+        WorkFlowApprovalConfig,
+        UserGroup,
+        ProdOfCouponType,
+        ProdOfVolume,
+        LogOfPricingRequest,
     }
 
     public enum ContentTemplateType
@@ -685,6 +696,8 @@ namespace ZalvoLio.Model
         SendEmail,
         TaskSMS,
         SMS,
+        EMailMarketing,
+        InstanceClaim,
     }
 
     public enum CrmBizEmployeeType
@@ -1422,6 +1435,7 @@ namespace ZalvoLio.Model
         RepositoryInfo = 20,
         CompanyBulletinsite,
         EmailTemplate,
+        WebSite,
     }
 
     public enum FeeInputFormat
@@ -2017,6 +2031,9 @@ namespace ZalvoLio.Model
         WorkFlowSign,
         BigText,
         Attachment,
+        RelatedInfo,
+        BusinessLog,
+        ExpandSpaceLine,
     }
 
     public enum FormFieldType
@@ -2121,6 +2138,7 @@ namespace ZalvoLio.Model
         FieldArrayByRows,
         Business,
         AddForm,
+        Mobile,
     }
 
     /// <summary>

@@ -154,47 +154,47 @@ namespace LorneDor.Bll
                             // A log entry and its matching group entry share one module check, so
                             // they are shown or hidden together.
                             case CommonPersonalGroupType.LogOfCustomer:
-                            case CommonPersonalGroupType.GroupOfCustomer:
-                                if (!modules.Contains(SoftWareMoudle.CUSTOMER_MANAGE))
+                            case CommonPersonalGroupType.Customer:
+                                if (!modules.Contains(SoftWareMoudle.KH_Moudle))
                                 {
                                     exList.Add(cp);
                                 }
                                 break;
                             case CommonPersonalGroupType.LogOfActivity:
-                            case CommonPersonalGroupType.GroupOfActivity:
-                                if (isESCRM || !modules.Contains(SoftWareMoudle.ACTIVITY_MANAGE))
+                            case CommonPersonalGroupType.活动组:
+                                if (isESCRM || !modules.Contains(SoftWareMoudle.HD_Moudle))
                                 {
                                     exList.Add(cp);
                                 }
                                 break;
                             case CommonPersonalGroupType.LogOfOpportunity:
-                            case CommonPersonalGroupType.GroupOfOpportunity:
-                                if (!modules.Contains(SoftWareMoudle.BUSINESS_OPPORTUNITY_MANAGE))
+                            case CommonPersonalGroupType.跟单组:
+                                if (!modules.Contains(SoftWareMoudle.XS_Moudle))
                                 {
                                     exList.Add(cp);
                                 }
                                 break;
                             case CommonPersonalGroupType.LogOfContact:
-                            case CommonPersonalGroupType.GroupOfContact:
-                                if (isESCRM || !modules.Contains(SoftWareMoudle.CONTACT_MANAGE))
+                            case CommonPersonalGroupType.Contact:
+                                if (isESCRM || !modules.Contains(SoftWareMoudle.Contacts))
                                 {
                                     exList.Add(cp);
                                 }
                                 break;
                             case CommonPersonalGroupType.LogOfClue:
-                                if (!modules.Contains(SoftWareMoudle.CLUE_MANAGE))
+                                if (!modules.Contains(SoftWareMoudle.Clue))
                                 {
                                     exList.Add(cp);
                                 }
                                 break;
                             case CommonPersonalGroupType.LogOfClaim:
-                                if (!modules.Contains(SoftWareMoudle.AFTERSALES_CLAIM_MANAGE))
+                                if (!modules.Contains(SoftWareMoudle.FW_Moudle))
                                 {
                                     exList.Add(cp);
                                 }
                                 break;
                             case CommonPersonalGroupType.WorkFlowApprovalConfig:
-                                if (isESCRM || !modules.Contains(SoftWareMoudle.ENGINE_MANAGE))
+                                if (isESCRM || !modules.Contains(SoftWareMoudle.GZL_Moudle))
                                 {
                                     exList.Add(cp);
                                 }
@@ -208,7 +208,7 @@ namespace LorneDor.Bll
                                 break;
                             case CommonPersonalGroupType.ProdOfCouponType:
                             case CommonPersonalGroupType.ProdOfVolume:
-                                if (isESCRM || !modules.Contains(SoftWareMoudle.INTEGRAL_MANAGE))
+                                if (isESCRM || !modules.Contains(SoftWareMoudle.Intergral))
                                 {
                                     exList.Add(cp);
                                 }
@@ -226,15 +226,15 @@ namespace LorneDor.Bll
                         switch (ft)
                         {
                             // Knowledge and Product both depend on the same knowledge module.
-                            case FavoriteType.Knowledge:
-                            case FavoriteType.Product:
-                                if (!modules.Contains(SoftWareMoudle.KNOWLEDGE_MANAGE))
+                            case FavoriteType.KnowledgeCenter:
+                            case FavoriteType.product:
+                                if (!modules.Contains(SoftWareMoudle.Knowledge))
                                 {
                                     exList.Add(ft);
                                 }
                                 break;
                             case FavoriteType.WebSite:
-                                if (!modules.Contains(SoftWareMoudle.PUBLIC_COMMUNICATION))
+                                if (!modules.Contains(SoftWareMoudle.GSPT_Moudle))
                                 {
                                     exList.Add(ft);
                                 }
@@ -250,25 +250,25 @@ namespace LorneDor.Bll
                         switch (ctt)
                         {
                             case ContentTemplateType.Mail:
-                                if (!modules.Contains(SoftWareMoudle.CUSTOMER_MANAGE))
+                                if (!modules.Contains(SoftWareMoudle.KH_Moudle))
                                 {
                                     exList.Add(ctt);
                                 }
                                 break;
                             case ContentTemplateType.SMS:
-                                if (!modules.Contains(SoftWareMoudle.BUSINESS_OPPORTUNITY_MANAGE))
+                                if (!modules.Contains(SoftWareMoudle.XS_Moudle))
                                 {
                                     exList.Add(ctt);
                                 }
                                 break;
-                            case ContentTemplateType.BBSReply:
-                                if (!modules.Contains(SoftWareMoudle.PUBLIC_COMMUNICATION))
+                            case ContentTemplateType.BBS:
+                                if (!modules.Contains(SoftWareMoudle.GSPT_Moudle))
                                 {
                                     exList.Add(ctt);
                                 }
                                 break;
                             case ContentTemplateType.EMailMarketing:
-                                if (isESCRM || !modules.Contains(SoftWareMoudle.AFTERSALES_CLAIM_MANAGE))
+                                if (isESCRM || !modules.Contains(SoftWareMoudle.FW_Moudle))
                                 {
                                     exList.Add(ctt);
                                 }
@@ -322,7 +322,7 @@ namespace LorneDor.Bll
             // One filter object is reused; only CobjectTypeID changes per lookup.
             AnnexFilter annexFilter = new AnnexFilter()
             {
-                CobjectType = ZalvoLio.Model.CrmBizObjectType.Administrator
+                CobjectType = ZalvoLio.Model.CrmBizObjectType.EmployeePhoto
             };
             // Caches the picture per creator, so the attachment query runs once for each distinct
             // CreatorTypeID. For example, 20 schedules from 3 creators need 3 queries. A null
@@ -358,7 +358,7 @@ namespace LorneDor.Bll
             AnnexManager annexManager = new AnnexManager(user);
             AnnexFilter annexFilter = new AnnexFilter()
             {
-                CobjectType = ZalvoLio.Model.CrmBizObjectType.Administrator
+                CobjectType = ZalvoLio.Model.CrmBizObjectType.EmployeePhoto
             };
             // Caches the picture per creator so each distinct CreatorTypeID is queried once.
             Dictionary<string, string> dicfilepath = new Dictionary<string, string>();
