@@ -13,6 +13,7 @@ using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.BaseClass;
 using ZalvoLio.Common.Model;
 using ZalvoLio.PubBusiness.ERP;
+using ZalvoLio.ERP.Plugin;
 
 namespace ZalvoLio.Business.SalesManage
 {
@@ -360,8 +361,8 @@ namespace ZalvoLio.Business.SalesManage
                 GraspProductType productType = systemconfig.GraspProductType;
                 if ((config.SaleDataSrc == SaleDataSrcType.Erp || config.GatheringDataSrc == GatheringDataSrcType.Erp))
                 {
-                    IErpDataFinancial erpDataFinancial;
-                    if (productType == GraspProductType.U8)
+                    IERPDataQuery erpDataFinancial;
+                    if (productType == GraspProductType.A8)
                     {
                         erpDataFinancial = new A8DataManager();
                     }
@@ -369,7 +370,7 @@ namespace ZalvoLio.Business.SalesManage
                     {
                         erpDataFinancial = new V3DataManager(CurrentUserInfo);
                     }
-                    else if (productType == GraspProductType.CMCRM)
+                    else if (productType == GraspProductType.CM)
                     {
                         erpDataFinancial = new RENMETRADataManager(CurrentUserInfo);
                     }
@@ -377,7 +378,7 @@ namespace ZalvoLio.Business.SalesManage
                     {
                         erpDataFinancial = new HHDataManager(CurrentUserInfo);
                     }
-                    else if (productType == GraspProductType.Chanjet)
+                    else if (productType == GraspProductType.GM)
                     {
                         erpDataFinancial = new GMDataManager(CurrentUserInfo);
                     }

@@ -28,5 +28,15 @@ namespace ZalvoLio.Model
         public int Week { get; set; }
 
         public int Year { get; set; }
+
+        /// <summary>
+        /// 取第三方（ERP）数据的职员，每项“职员名|销售目标金额”，以逗号分隔
+        /// </summary>
+        public string names { get; set; }
+
+        /// <summary>
+        /// 回款数据来源（GatheringDataSrcType 的值，以文本传给存储过程的 @gatherType）；为空时不传
+        /// </summary>
+        public int? gatherSrc { get; set; }
     }
 }

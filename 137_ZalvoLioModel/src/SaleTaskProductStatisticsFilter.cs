@@ -28,5 +28,10 @@ namespace ZalvoLio.Model
         public string SortField { get; set; }
 
         public string Style { get; set; }
+
+        /// <summary>
+        /// 产品类型
+        /// </summary>
+        public string ProductStyle { get; set; }
     }
 }

@@ -38,5 +38,10 @@ namespace ZalvoLio.Model
         public string Style { get; set; }
 
         public decimal? UpperSum { get; set; }
+
+        /// <summary>
+        /// 产品类型
+        /// </summary>
+        public string ProductStyle { get; set; }
     }
 }

@@ -36,5 +36,10 @@ namespace ZalvoLio.Model
         public DateTime? StartDate { get; set; }
 
         public string Style { get; set; }
+
+        /// <summary>
+        /// 产品类型
+        /// </summary>
+        public string ProductStyle { get; set; }
     }
 }

@@ -21,6 +21,8 @@ namespace ZalvoLio.Model
 
         private GatheringDataSrcType _gatheringDataSrc = GatheringDataSrcType.Trade;
 
+        private SaleDataSrcType _saleDataSrc = SaleDataSrcType.Finish;
+
         private bool _ifCanDelSaleTaskAt9;
 
         private bool _ifCanReplySaleTaskAt9;
@@ -64,6 +66,19 @@ namespace ZalvoLio.Model
             {
                 _gatheringDataSrc = value;
                 UpdateConfigDicts("GatheringDataSrc", ((int)value).ToString());
+            }
+        }
+
+        /// <summary>
+        /// 销售额数据来源（Erp 时销售额取自账务系统）
+        /// </summary>
+        public SaleDataSrcType SaleDataSrc
+        {
+            get { return _saleDataSrc; }
+            set
+            {
+                _saleDataSrc = value;
+                UpdateConfigDicts("SaleDataSrc", ((int)value).ToString());
             }
         }
 
@@ -155,7 +170,7 @@ namespace ZalvoLio.Model
         /// </summary>
         public override string[] GetParameterNames()
         {
-            return new[] { "SalesRegisterIsAudit", "IfCanEditSaleTaskAt9", "IfCanDelSaleTaskAt9", "IfCanReplySaleTaskAt9", "SalesTaskCoOjectOrderSelect", "SalesTaskCoOjectOrder", "SalesTaskCancel", "GatheringDataSrc" };
+            return new[] { "SalesRegisterIsAudit", "IfCanEditSaleTaskAt9", "IfCanDelSaleTaskAt9", "IfCanReplySaleTaskAt9", "SalesTaskCoOjectOrderSelect", "SalesTaskCoOjectOrder", "SalesTaskCancel", "GatheringDataSrc", "SaleDataSrc" };
         }
 
         /// <summary>
@@ -238,6 +253,10 @@ namespace ZalvoLio.Model
             if (config != null && config.ContainsKey("GatheringDataSrc") && Enum.IsDefined(typeof(GatheringDataSrcType), ConvertToInt32(config["GatheringDataSrc"].Value)))
             {
                 _gatheringDataSrc = (GatheringDataSrcType)ConvertToInt32(config["GatheringDataSrc"].Value);
+            }
+            if (config != null && config.ContainsKey("SaleDataSrc") && Enum.IsDefined(typeof(SaleDataSrcType), ConvertToInt32(config["SaleDataSrc"].Value)))
+            {
+                _saleDataSrc = (SaleDataSrcType)ConvertToInt32(config["SaleDataSrc"].Value);
             }
             _ifCanDelSaleTaskAt9 = IsYes(config, "IfCanDelSaleTaskAt9");
             _ifCanReplySaleTaskAt9 = IsYes(config, "IfCanReplySaleTaskAt9");

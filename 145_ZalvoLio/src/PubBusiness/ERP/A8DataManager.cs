@@ -973,5 +973,19 @@ namespace ZalvoLio.PubBusiness.ERP
         }
 
         #endregion
+
+        #region IERPDataQuery 成员（本账务系统不提供）
+
+        public DataTable GetErpDayBook(string btypeId, DateTime startDate, DateTime endDate, int page, int pageSize, out int totalCount)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ListAndTotalCount<SerialNumberInfo> GetSerialNumberList(SerialNumberFilter filter, GraspProductType type)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
     }
 }

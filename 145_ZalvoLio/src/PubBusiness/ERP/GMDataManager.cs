@@ -869,11 +869,11 @@ namespace ZalvoLio.PubBusiness.ERP
                         // A row is kept only when usedType is not blank and the type is
                         // receiptBill or incomeBill. For any other bill type the list is always
                         // empty.
-                        if (!string.IsNullOrWhiteSpace(row["usedType"].ToString()) && billType == GMBillType.receiptBill)
+                        if (!string.IsNullOrWhiteSpace(row["usedType"].ToString()) && billType == GMBillType.Payment)
                         {
                             m.Add(new GmPaymentBill(row));
                         }
-                        else if (!string.IsNullOrWhiteSpace(row["usedType"].ToString()) && billType == GMBillType.incomeBill)
+                        else if (!string.IsNullOrWhiteSpace(row["usedType"].ToString()) && billType == GMBillType.Income)
                         {
                             m.Add(new GmPaymentBill(row));
                         }
@@ -900,7 +900,7 @@ namespace ZalvoLio.PubBusiness.ERP
             DataTable dt = new DataTable();
             // Only incomeBill uses the income query; every other type, including values that are
             // not payment bills, goes to the payment query.
-            if (billtype == GMBillType.incomeBill)
+            if (billtype == GMBillType.Income)
             {
                 dt = DAL.SelectBillGridJieInCome(billNumber);//收款单
             }
@@ -955,6 +955,23 @@ namespace ZalvoLio.PubBusiness.ERP
             return result;
         }
 
+        #region IERPDataQuery 成员（本账务系统不提供）
 
+        public DataTable GetErpDayBook(string btypeId, DateTime startDate, DateTime endDate)
+        {
+            throw new NotSupportedException();
+        }
+
+        public DataTable GetErpDayBook(string btypeId, DateTime startDate, DateTime endDate, string FzjgID, int pageIndex)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ListAndTotalCount<SerialNumberInfo> GetSerialNumberList(SerialNumberFilter filter, GraspProductType type)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
     }
 }

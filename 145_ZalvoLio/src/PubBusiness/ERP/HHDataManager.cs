@@ -662,7 +662,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.HandlerName = GetEmployeeInfo(bill.HandlerTypeID).EFullName;
                     bill.DName = GetDepartmentInfo(bill.DTypeId).DFullName;
                     bill.KName = GetStockInfo(bill.KTypeId).KFullName;
-                    bill.BillTypeName = billType == (int)HHBillType.SellGoods ? "销售出库单" : "销售退货单";                   
+                    bill.BillTypeName = billType == (int)HHBillType.Sell ? "销售出库单" : "销售退货单";                   
 
                     DataTable items = DAL.SelectBillGrid((HHBillType)billType, billNumber);
                     if (items.Rows.Count > 0)
@@ -759,7 +759,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.HandlerName = GetEmployeeInfo(bill.HandlerTypeID).EFullName;
                     bill.DName = GetDepartmentInfo(bill.DTypeId).DFullName;
                     bill.KName = GetStockInfo(bill.KTypeId).KFullName;
-                    bill.BillTypeName = billType == (int)HHBillType.Buy ? "进货单" : "进货退货单";
+                    bill.BillTypeName = billType == (int)HHBillType.Purchase ? "进货单" : "进货退货单";
 
                     DataTable items = DAL.SelectBillGrid((HHBillType)billType, billNumber);
                     if (items.Rows.Count > 0)
@@ -1257,5 +1257,24 @@ namespace ZalvoLio.PubBusiness.ERP
             }
             return listitem;
         }
+
+        #region IERPDataQuery 成员（本账务系统不提供）
+
+        public DataTable GetErpDayBook(string btypeId, DateTime startDate, DateTime endDate, string FzjgID, int pageIndex)
+        {
+            throw new NotSupportedException();
+        }
+
+        public DataTable GetErpDayBook(string btypeId, DateTime startDate, DateTime endDate, int page, int pageSize, out int totalCount)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ListAndTotalCount<SerialNumberInfo> GetSerialNumberList(SerialNumberFilter filter, GraspProductType type)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.ERP.Model;
 using ZalvoLio.Model;
@@ -1019,5 +1020,23 @@ namespace ZalvoLio.PubBusiness.ERP
 
         #endregion
 
+        #region IERPDataQuery 成员（本账务系统不提供）
+
+        public DataTable GetErpDayBook(string btypeId, DateTime startDate, DateTime endDate)
+        {
+            throw new NotSupportedException();
+        }
+
+        public DataTable GetErpDayBook(string btypeId, DateTime startDate, DateTime endDate, int page, int pageSize, out int totalCount)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ListAndTotalCount<SerialNumberInfo> GetSerialNumberList(SerialNumberFilter filter, GraspProductType type)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
     }
 }
