@@ -103,5 +103,48 @@ namespace ZalvoLio.Tests
             var manager = new ZalvoLio.Business.InterunitManage.InterunitManager(new ZalvoLio.Model.LoginUserInfo("00001", "tester", false));
             Assert.ThrowsAny<System.Exception>(() => manager.GetInterunitStyleAudit("001"));
         }
+
+        // The host's URL decoding (Mono's HttpServerUtility needs a worker request).
+        private class DecodingServer : HttpServerUtilityBase
+        {
+            public override string UrlDecode(string s) { return HttpUtility.UrlDecode(s); }
+        }
+
+        private class ServerContext : HttpContextBase
+        {
+            public override HttpServerUtilityBase Server { get { return new DecodingServer(); } }
+        }
+
+        // The WeChat sales-target page reads the user's yearly target analysis (month view of the
+        // given date) through 096's statistics manager; with no SQL Server that query fails and
+        // the page shows the failure on the WeChat error view.
+        [Fact]
+        public void WeiXinSalesTarget_GoesAsFarAsTheTargetAnalysisQuery()
+        {
+            var user = new ZalvoLio.Model.LoginUserInfo("00001", "tester", false) { CacheKey = "w7-" + System.Guid.NewGuid().ToString("N") };
+            var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
+            cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));
+            var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(ctx, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            ctx.Session["CRM_USERINFO"] = user.CacheKey;
+            HttpContext.Current = ctx;
+            try
+            {
+                var filter = new ZalvoLio.Model.SaleTaskAnalyseFilter { StartDate = new System.DateTime(2024, 8, 1), EndDate = new System.DateTime(2024, 8, 31), EmployeeTypeID = "00001", CreatorName = "tester", Department = "" };
+                int count;
+                var expected = Record.Exception(() => new ZalvoLio.Business.SalesManage.SalesTaskStatisticsManageDAL().SelectSaleTaskAnalyseList(filter, out count));
+                var controller = new WeiXinApp_MyTaskController();
+                controller.ControllerContext = new ControllerContext(new ServerContext(), new System.Web.Routing.RouteData(), controller);
+
+                var view = Assert.IsType<ViewResult>(controller.SalesTargetView(new System.DateTime(2024, 8, 17), "tester"));
+                Assert.Equal("ErrorForWeiXin", view.ViewName);
+                Assert.Equal(expected.Message, (string)view.Model);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
     }
 }
