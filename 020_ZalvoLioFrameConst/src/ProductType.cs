@@ -310,5 +310,15 @@ namespace ZalvoLio.Frame.Const
         BX = 310,
         CustomerOne = 311,
         WorkTrace = 312,
+        Crm = 323,
+        Rma = 324,
+        Srm = 325,
+        Erp = 326,
+        BI = 327,
+        Contacter = 328,
+        Bulletin,
+        WorkAttendance,
+        Chat,
+        Evaluate,
     }
 }

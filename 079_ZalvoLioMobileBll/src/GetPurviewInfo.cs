@@ -65,7 +65,7 @@ namespace ZalvoLio.Mobile.Bll
                 RightManager rightManager = new RightManager(this.CurrentUser);
 
                 #region type
-                if (objType == CrmBizObjectType.BbsItem)
+                if (objType == CrmBizObjectType.Bbs)
                 {
                     BBsCategoryManager cateManager = new BBsCategoryManager(this.CurrentUser);
                     var cate = cateManager.GetCategoryInfo(bbsCategoryConn);
@@ -74,20 +74,20 @@ namespace ZalvoLio.Mobile.Bll
                     // BitVector32 mask, not as a bit index.
                     BitVector32 flag = new BitVector32((int)grantType);
                     // Admins may always add; otherwise any one of the three grant bits is enough.
-                    hasRightAddBbs = (this.CurrentUser.IsAdmin || flag[(int)BbsRightType.CanEdit] || flag[(int)BbsRightType.ExistPublish] || flag[(int)BbsRightType.ExistPostItem]);
+                    hasRightAddBbs = (this.CurrentUser.IsAdmin || flag[(int)BbsRightType.Edit] || flag[(int)BbsRightType.CreateArticle] || flag[(int)BbsRightType.Add]);
                 }
                 else if (objType == CrmBizObjectType.MyTask)
                 {
                     // The result of this check is not used; the add flag also requires that the
                     // requested creator is the current user.
                     rightManager.CheckEmptyTaskRight(this.CurrentUser.TypeID, createTypeId);
-                    hasRightAddMyTask = ((rightManager.GetOperationRight(RightModuleOpType.MyTaskManage, "") & OperationRightType.Add) == OperationRightType.Add) && (createTypeId == this.CurrentUser.TypeID);
+                    hasRightAddMyTask = ((rightManager.GetOperationRight(RightModuleOpType.MyTaskOper, "") & OperationRightType.Add) == OperationRightType.Add) && (createTypeId == this.CurrentUser.TypeID);
                 }
                 else if (objType == CrmBizObjectType.Schedule)
                 {
                     // Adding a schedule needs both the licensed schedule module and any view right
                     // on schedules.
-                    hasRightAddSchedule = (PubBusiness.ProductModules.ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUser.TypeID).Contains(ZalvoLio.Frame.Const.SoftWareMoudle.ScheduleManage) && rightManager.GetViewRight(RightModuleViewType.Schedule) != OperationRightType.None);
+                    hasRightAddSchedule = (PubBusiness.ProductModules.ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUser.TypeID).Contains(ZalvoLio.Frame.Const.SoftWareMoudle.ScheduleManage) && rightManager.GetViewRight(RightModuleViewType.Schedule) != ViewRightType.None);
 
                     // Edit checks only run when a record id is supplied; otherwise both edit flags
                     // stay false.
@@ -98,13 +98,13 @@ namespace ZalvoLio.Mobile.Bll
                         {
                             int rightValue = 0;
                             string recordCreatorTypeId = "";
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.Schedule, RightModuleOpType.ScheduleManage, RightModuleViewType.Schedule, taskId, out rightValue, out recordCreatorTypeId);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Schedule, RightModuleOpType.ScheduleOper, RightModuleViewType.Schedule, taskId, out rightValue, out recordCreatorTypeId);
                             var taskTypeRight = (OperationRightType)rightValue;
                             // Modify applies only to records the user created; ModifyAll applies
                             // to any record.
-                            hasRightEditSchedule = ((CurrentUser.TypeID == recordCreatorTypeId) && (taskTypeRight & (OperationRightType.Modify)) != 0)
-                                || (taskTypeRight & (OperationRightType.ModifyAll)) != 0;
-                            var right = rightManager.GetSpecialRight(RightModuleSpecialType.ScheduleProgressModify) == SpecialRightType.Can; //区分日程和项目任务权限
+                            hasRightEditSchedule = ((CurrentUser.TypeID == recordCreatorTypeId) && (taskTypeRight & (OperationRightType.EditSelf)) != 0)
+                                || (taskTypeRight & (OperationRightType.EditAll)) != 0;
+                            var right = rightManager.GetSpecialRight(RightModuleSpecialType.ScheduleProgressModify) == SpecialRightType.NoLimit; //区分日程和项目任务权限
                             // The special progress-modify right is required on top of the record
                             // right.
                             hasRightEditSchedule = hasRightEditSchedule && right;
@@ -154,31 +154,31 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     // Unlike the other add checks, this one passes the style parameter as the
                     // operation-right key.
-                    hasRightAddInterunit = (rightManager.GetOperationRight(RightModuleOpType.AddInterunit, bbsCategoryConn) &
+                    hasRightAddInterunit = (rightManager.GetOperationRight(RightModuleOpType.InterUnitOper, bbsCategoryConn) &
                           OperationRightType.Add) == OperationRightType.Add;
                 }
                 else if (objType == CrmBizObjectType.Linkman)
                 {
-                    hasRightAddLinkMan = (rightManager.GetOperationRight(RightModuleOpType.AddLinkman, "") & OperationRightType.Add) == OperationRightType.Add;
+                    hasRightAddLinkMan = (rightManager.GetOperationRight(RightModuleOpType.LinkManOper, "") & OperationRightType.Add) == OperationRightType.Add;
                 }
                 else if (objType == CrmBizObjectType.Activity)
                 {
-                    hasRightAddActivity = (rightManager.GetOperationRight(RightModuleOpType.AddActivity, "") & OperationRightType.Add) == OperationRightType.Add;
+                    hasRightAddActivity = (rightManager.GetOperationRight(RightModuleOpType.ActivityOper, "") & OperationRightType.Add) == OperationRightType.Add;
                 }
                 else if (objType == CrmBizObjectType.Fee)
                 {
-                    hasRightAddFee = (rightManager.GetOperationRight(RightModuleOpType.AddFee, "") & OperationRightType.Add) == OperationRightType.Add;
+                    hasRightAddFee = (rightManager.GetOperationRight(RightModuleOpType.FeeManageOper, "") & OperationRightType.Add) == OperationRightType.Add;
                 }
-                else if (objType == CrmBizObjectType.Opptunity)
+                else if (objType == CrmBizObjectType.Opportunity)
                 {
-                    hasRightAddSalesTask = (rightManager.GetOperationRight(RightModuleOpType.AddOpportunity, "") & OperationRightType.Add) == OperationRightType.Add;
+                    hasRightAddSalesTask = (rightManager.GetOperationRight(RightModuleOpType.SalesTaskOper, "") & OperationRightType.Add) == OperationRightType.Add;
                 }
                 else if (objType == CrmBizObjectType.ServiceProcess)
                 {
                     // The operation-right result is not used; only the special related-contact
                     // right sets the flag.
-                    rightManager.GetOperationRight(RightModuleOpType.AddServiceProcess, "");
-                    hasRightAddServiceProcess = rightManager.GetSpecialRight(RightModuleSpecialType.AddServiceProcessForRelatedContact) == SpecialRightType.Can;
+                    rightManager.GetOperationRight(RightModuleOpType.ServiceManageOper, "");
+                    hasRightAddServiceProcess = rightManager.GetSpecialRight(RightModuleSpecialType.ServiceProcessManger) == SpecialRightType.NoLimit;
                 }
                 #endregion
 

@@ -69,14 +69,14 @@ namespace ZalvoLio.Mobile.Bll
                 
                 }
                 //检查是否允许多设备登录
-                LoginStyle ls = LoginStyle.None;
+                LoginStyle ls = LoginStyle.NULL;
                 if (deviceType == "1")
                 {
-                    ls = LoginStyle.AppAdr;
+                    ls = LoginStyle.Android;
                 }
                 else if (deviceType == "3")
                 {
-                    ls = LoginStyle.AppPad;
+                    ls = LoginStyle.APP;
                 }
                 string outmsg;
                 var user = UserLoginProcess.AppUserLogin(new LoginModel { AccountName = cmd.Token.Id, Password = cmd.Token.Password }, ls, deviceId, out outmsg);
@@ -226,7 +226,7 @@ namespace ZalvoLio.Mobile.Bll
                             //判断是否有销售任务解析权限
                             modules.Add(SoftWareMoudle.WorkAttendance.ToString());
                             //销售任务分析
-                            if (user.IsAdmin || (specialRight.ContainsKey(RightModuleSpecialType.TaskAnalyze.ToString()) && (bool)specialRight[RightModuleSpecialType.TaskAnalyze.ToString()])) {
+                            if (user.IsAdmin || (specialRight.ContainsKey(RightModuleSpecialType.ViewSalesTaskAnalyze.ToString()) && (bool)specialRight[RightModuleSpecialType.ViewSalesTaskAnalyze.ToString()])) {
                                 modules.Add("SalesTaskAnalyze");
                             }
                         }

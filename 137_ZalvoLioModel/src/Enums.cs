@@ -42,6 +42,7 @@ namespace ZalvoLio.Model
         Normal,
         NewRecord = 16,
         SelectedRecord = 32,
+        ScheduleProgress,
     }
 
     public enum AnnexAction

@@ -800,6 +800,19 @@ namespace ZalvoLio.Model
         SelfIncharge,
         CourseSheet,
         MyFollowerTask,
+        Btn_Crm,
+        Btn_MyTask,
+        Btn_Rma,
+        Btn_Srm,
+        Btn_Product,
+        Btn_Erp,
+        Btn_BI,
+        Btn_Customer,
+        Btn_Contacter,
+        Btn_Contact,
+        Btn_Notice,
+        Btn_Schedule,
+        Btn_WorkAttendance,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing
@@ -1076,6 +1089,8 @@ namespace ZalvoLio.Model
         OaBulletins,
         OaWorkLog,
         Mail,
+        ScheduleProgressModify,
+        SetPrice,
     }
 
     /// <summary>
