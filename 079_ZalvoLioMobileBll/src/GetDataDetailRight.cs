@@ -19,6 +19,11 @@ using ZalvoLio.Business.Flow;
 using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.PubBusiness.CoObject;
 using System.Data;
+using OfficeProductStorageInBillManager = ZalvoLio.OA.OfficeProductStorageInBillManager;
+using OfficeProductStorageInBillInfo = ZalvoLio.OA.OfficeProductStorageInBillInfo;
+using PriceManager = ZalvoLio.BLL.PriceManager;
+using ActivityManager = ZalvoLio.BLL.ActivityManager;
+using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {
@@ -118,34 +123,34 @@ namespace ZalvoLio.Mobile.Bll
                     case CrmBizObjectType.OfficeProductStorageOutBill:
                         OfficeProductStorageOutBillInfo outbill = new OfficeProductStorageOutBillManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = outbill.LastModifyTime.HasValue ? outbill.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductStorageOutBillEdit, RightModuleViewType.ManageOutBillDetailView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductOutBillOper, RightModuleViewType.OfficeProductOutBillView, typeID, out rights, out strRights);
                         checkState = outbill.CheckState;
                         break;
                     //用品进库
                     case CrmBizObjectType.OfficeProductStorageInBill:
-                        OfficeProductStorageInBillInfo inbill = new OfficeProductStorageInBillManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
+                        OfficeProductStorageInBillInfo inbill = new OfficeProductStorageInBillManager().GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = inbill.LastModifyTime.HasValue ? inbill.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductStorageInBillEdit, RightModuleViewType.ManageStoreHouseInBillView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeID, out rights, out strRights);
                         checkState = inbill.CheckState;
                         break;
                     //车辆维护
                     case CrmBizObjectType.CarMaintain:
                         CarMaintainBill caraintain = new CarMaintainManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = caraintain.LastModifyTime.HasValue ? caraintain.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintain, RightModuleOpType.CarMaintainEdit, RightModuleViewType.CarMaintainDetailView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintain, RightModuleOpType.CarMaintainOper, RightModuleViewType.CarMaintainView, typeID, out rights, out strRights);
                         checkState = caraintain.CheckState;
                         break;
                     //车辆申请
                     case CrmBizObjectType.CarUseApplyBill:
                         CarUseApplyBill caruse = new CarUseManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = caruse.LastModifyTime.HasValue ? caruse.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarUseApplyEdit, RightModuleViewType.CarUseApplyDetailView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, typeID, out rights, out strRights);
                         checkState = caruse.CheckState;
                         break;
                     // Unreachable given the outer condition. It exists only so that rights and
                     // checkState are definitely assigned before the mask is read.
                     default:
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarUseApplyEdit, RightModuleViewType.CarUseApplyDetailView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, typeID, out rights, out strRights);
                         checkState = CheckStateType.CheckBefore;
                     break;
                 }
@@ -156,14 +161,14 @@ namespace ZalvoLio.Mobile.Bll
                 //审核
                 if (checkState != CheckStateType.WaitSigned && new CheckAndSignManager(objectType, typeID, CurrentUser)
                     .GetEmployeeList().CoCheckList.Find(item => item.EmplyeeTypeID == CurrentUser.TypeID && (item.CheckState == null || item.CheckState == CheckStateType.CheckBefore)) != null
-                    && (operationRight & OperationRightType.CheckOperate) == OperationRightType.CheckOperate)
+                    && (operationRight & OperationRightType.Audit) == OperationRightType.Audit)
                 {
                     info.Right = info.Right | 1;
                 }
                 //签收
                 if (checkState != CheckStateType.WaitSigned && new CheckAndSignManager(objectType, typeID, CurrentUser)
-                    .GetEmployeeList().CoSignList.Find(item => item.EmplyeeTypeID == CurrentUser.TypeID && (item.SignState == null || item.SignState == SignActionType.WaitToSign)) != null
-                    && (operationRight & OperationRightType.SignOperate) == OperationRightType.SignOperate)
+                    .GetEmployeeList().CoSignList.Find(item => item.EmplyeeTypeID == CurrentUser.TypeID && (item.SignState == null || item.SignState == SignActionType.NotSigned)) != null
+                    && (operationRight & OperationRightType.SignPerson) == OperationRightType.SignPerson)
                 {
                     info.Right = info.Right | 2;
                 }
@@ -224,7 +229,7 @@ namespace ZalvoLio.Mobile.Bll
                         flow.GetStatusOfInstance(workflow.TypeID, workflow.FlowID.Value, out executable, out modifiable, out createFlow);
                         // currentactionID goes in as 0 and comes back as the current action. The
                         // audit lookup below depends on that out value.
-                        lightInfoList = flow.GetWorkFlowProcessNode(workflow.FlowID.Value, workflow.TypeID, currentactionID, 0, out currentactionID).FindAll(p => p.NodeType != RuleNodeType.End);//非结束节点
+                        lightInfoList = flow.GetWorkFlowProcessNode(workflow.FlowID.Value, workflow.TypeID, currentactionID, 0, out currentactionID).FindAll(p => p.NodeType != WorkFlowNodeType.EndNode);//非结束节点
                     }
                     else
                     {
@@ -232,7 +237,7 @@ namespace ZalvoLio.Mobile.Bll
                         // so the tests below compare against flow status values.
                         createFlow = (int)workflow.IsEnd;
                         flow.GetWorkFlowProcessInfo(workflow.TypeID, workflow.NodeID.Value, out childObjectCreatable, out processCreateFlow, out processExecutable, out signId, out processState);
-                        lightInfoList = flow.GetWorkFlowProcessNode(workflow.FlowID.Value, workflow.TypeID, currentactionID, 1, out currentactionID).FindAll(p => p.NodeType != RuleNodeType.End);//非结束节点
+                        lightInfoList = flow.GetWorkFlowProcessNode(workflow.FlowID.Value, workflow.TypeID, currentactionID, 1, out currentactionID).FindAll(p => p.NodeType != WorkFlowNodeType.EndNode);//非结束节点
                     }
                     // When modifiable is 0, createFlow must be 0 or 1 for bit 64 to be set. Any
                     // other IsEnd value leaves it unset.
@@ -285,22 +290,22 @@ namespace ZalvoLio.Mobile.Bll
                             ContractDetail contractDetail = new ContractManager(CurrentUser).GetConractDetails(typeID);
                             info.ModifyDate = contractDetail.ModifyDate.HasValue ? contractDetail.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.EditNoLimitationManager, RightModuleViewType.ContractEditLimitationManagerView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeID, out rights, out strRights);
                             // A null CheckStatus counts as Passed. pass is true only for None or
                             // NonPassed, so only unsubmitted or rejected records get the extra
                             // delete-related bit below.
                             var contractcheckstate = contractDetail.CheckStatus ?? CheckStateType.CheckPass;//审核状态
-                            pass = contractcheckstate == CheckStateType.CheckBefore || contractcheckstate == CheckStateType.NonPassed;
+                            pass = contractcheckstate == CheckStateType.CheckBefore || contractcheckstate == CheckStateType.CheckFailure;
                             break;
                         #endregion 合同
                         #region 价格表
                         case CrmBizObjectType.Price:
-                            PriceDetail priceDetail = new PriceManager(CurrentUser).GetDetailsInfo(typeID);
+                            PriceDetail priceDetail = new PriceManager().GetDetailsInfo(typeID);
                             info.ModifyDate = priceDetail.ModifyDate.HasValue ? priceDetail.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.EditBefore, RightModuleViewType.PriceDetailView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeID, out rights, out strRights);
                             var pricecheckstate = priceDetail.CheckStatus ?? CheckStateType.CheckPass;//审核状态
-                            pass = pricecheckstate == CheckStateType.CheckBefore || pricecheckstate == CheckStateType.NonPassed;
+                            pass = pricecheckstate == CheckStateType.CheckBefore || pricecheckstate == CheckStateType.CheckFailure;
                             break;
                         #endregion 价格表
                         #region 任务跟进
@@ -309,21 +314,21 @@ namespace ZalvoLio.Mobile.Bll
                             // A null Flag is reported as -1, the same as the initial TaskType.
                             info.TaskType = myTask.Flag.HasValue ? (int)myTask.Flag.Value : -1;
                             info.ModifyDate = myTask.ModifyDate.HasValue ? myTask.ModifyDate.Value.ToCommonFormat() : string.Empty;
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.EditAfter, RightModuleViewType.MyTaskEditAfterView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, typeID, out rights, out strRights);
                             var taskcheckstate = myTask.CheckStatus ?? CheckStateType.CheckPass;//审核状态
-                            pass = taskcheckstate == CheckStateType.CheckBefore || taskcheckstate == CheckStateType.NonPassed;
+                            pass = taskcheckstate == CheckStateType.CheckBefore || taskcheckstate == CheckStateType.CheckFailure;
                             break;
                         #endregion 任务跟进
                         // Unreachable given the branch condition. It only ensures rights is
                         // assigned.
                         default:
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.EditBefore, RightModuleViewType.PriceDetailView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeID, out rights, out strRights);
                             break;
 
                     }
                    
                     OperationRightType operationRight = (OperationRightType)(long)rights;
-                    if ((operationRight & OperationRightType.EditOperate) == OperationRightType.EditOperate)
+                    if ((operationRight & OperationRightType.EditAll) == OperationRightType.EditAll)
                     {
                         info.Right = info.Right | 512;
                         info.Right = info.Right | 2048;
@@ -331,7 +336,7 @@ namespace ZalvoLio.Mobile.Bll
                         info.Right = info.Right | 1024;
 
                     }
-                    if ((operationRight & OperationRightType.DeleteOperate) == OperationRightType.DeleteOperate)
+                    if ((operationRight & OperationRightType.DelAll) == OperationRightType.DelAll)
                     {
                         info.Right = info.Right | 2;
                         info.Right = info.Right | 1024;
@@ -375,21 +380,21 @@ namespace ZalvoLio.Mobile.Bll
                     // right check uses Gather or PayMent, chosen by the record's GatherType rather
                     // than the requested type, so PaymentClaim is checked as one of those two.
                     ZalvoLio.Model.CrmBizObjectType typeGather = (gatherInfo.GatherType == GatherType.Receive) ? ZalvoLio.Model.CrmBizObjectType.Gather : ZalvoLio.Model.CrmBizObjectType.PayMent;
-                    rightManager.GetSingleRecordRight(typeGather, RightModuleOpType.GatherEditManage, RightModuleViewType.GatherEditManagePublicView, typeID, out rights, out strRights);
+                    rightManager.GetSingleRecordRight(typeGather, RightModuleOpType.GatherOper, RightModuleViewType.GatherView, typeID, out rights, out strRights);
 
                     // A null CheckState is treated as Passed, the same as the other record types.
                     var gatherCheckState = gatherInfo.CheckState ?? CheckStateType.CheckPass;//审核状态
-                    pass = gatherCheckState == CheckStateType.CheckBefore || gatherCheckState == CheckStateType.NonPassed;
+                    pass = gatherCheckState == CheckStateType.CheckBefore || gatherCheckState == CheckStateType.CheckFailure;
                     OperationRightType operationRight = (OperationRightType)(long)rights;
 
-                    if ((operationRight & OperationRightType.EditOperate) == OperationRightType.EditOperate)
+                    if ((operationRight & OperationRightType.EditAll) == OperationRightType.EditAll)
                     {
                         info.Right = info.Right | 1;
                         info.Right = info.Right | 2048;
                         info.Right = info.Right | 512;
                         info.Right = info.Right | 1024;
                     }
-                    if ((operationRight & OperationRightType.DeleteOperate) == OperationRightType.DeleteOperate)
+                    if ((operationRight & OperationRightType.DelAll) == OperationRightType.DelAll)
                     {
                         info.Right = info.Right | 2;
                         info.Right = info.Right | 1024;
@@ -439,11 +444,11 @@ namespace ZalvoLio.Mobile.Bll
                             // rights come from the role mask; otherwise they come from the current
                             // workflow node.
                             insId = fee.WFInstanceTypeId; 
-                            opType = RightModuleOpType.FeeEditManager;
-                            viewType = RightModuleViewType.FeeDetailManager;
+                            opType = RightModuleOpType.FeeManageOper;
+                            viewType = RightModuleViewType.FeeManageView;
                             creatorTypeId = fee.CreatorTypeID;
                             var feestate = fee.CheckStatus ?? CheckStateType.CheckPass;//审核状态
-                            pass = feestate == CheckStateType.CheckBefore || feestate == CheckStateType.NonPassed;
+                            pass = feestate == CheckStateType.CheckBefore || feestate == CheckStateType.CheckFailure;
                             //报销单报销前发票、发票金额、审核信息、支持附件、支持附件新增是否显示校验
                                 System.Data.DataSet dsCheck = new FeeManager(CurrentUser).GetFeeCheckBeforeValidation(typeID);
                                 if (dsCheck != null)
@@ -467,14 +472,14 @@ namespace ZalvoLio.Mobile.Bll
                             
                             break;
                         case ZalvoLio.Model.CrmBizObjectType.Activity:
-                            ActivityDetail activity = new ActivityManager(CurrentUser).GetActivityDetail(typeID);
+                            ActivityDetail activity = new ActivityManager().GetActivityDetail(typeID);
                             info.ModifyDate = activity.ModifyDate.HasValue ? activity.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             insId = activity.WFInstanceTypeId;
-                            opType = RightModuleOpType.ActivityEdit;
-                            viewType = RightModuleViewType.ActivityDetailView;
+                            opType = RightModuleOpType.ActivityOper;
+                            viewType = RightModuleViewType.ActivityView;
                             creatorTypeId = activity.CreatorTypeID;
                             var activitystate = activity.CheckStatus ?? CheckStateType.CheckPass;//审核状态
-                            pass = activitystate == CheckStateType.CheckBefore || activitystate == CheckStateType.NonPassed;
+                            pass = activitystate == CheckStateType.CheckBefore || activitystate == CheckStateType.CheckFailure;
                             //当审批单创建员工编辑已通过的审批单,会让流程中已审批的节点作废，并重新触发工作流；
                             //仅支持工作流模式的审批单编辑。
                             if (!pass
@@ -488,8 +493,8 @@ namespace ZalvoLio.Mobile.Bll
                         // Unreachable given the branch condition. It only assigns the locals so
                         // the code after the switch compiles.
                         default:
-                            opType = RightModuleOpType.ActivityEdit;
-                            viewType = RightModuleViewType.ActivityDetailView;
+                            opType = RightModuleOpType.ActivityOper;
+                            viewType = RightModuleViewType.ActivityView;
                             insId = "";
                             creatorTypeId = "";
                             break;
@@ -500,14 +505,14 @@ namespace ZalvoLio.Mobile.Bll
                     {
                         rightManager.GetSingleRecordRight(objectType, opType, viewType, typeID, out rights, out strRights);
                         OperationRightType operationRight = (OperationRightType)(long)rights;
-                        if ((operationRight & OperationRightType.EditOperate) == OperationRightType.EditOperate)
+                        if ((operationRight & OperationRightType.EditAll) == OperationRightType.EditAll)
                         {
                             info.Right = info.Right | 1;
                             info.Right = info.Right | 2048;
                             info.Right = info.Right | 512;
                             info.Right = info.Right | 1024;
                         }
-                        if ((operationRight & OperationRightType.DeleteOperate) == OperationRightType.DeleteOperate)
+                        if ((operationRight & OperationRightType.DelAll) == OperationRightType.DelAll)
                         {
                             info.Right = info.Right | 2;
                             info.Right = info.Right | 1024;
@@ -576,13 +581,13 @@ namespace ZalvoLio.Mobile.Bll
                         }
                         // Bit 16 needs all three conditions: the node is executable, the current
                         // user created the record, and the flow is still in process.
-                        if (executable == 1 && creatorTypeId == CurrentUser.TypeID && workflow.IsEnd == FlowStatusType.InProcess)
+                        if (executable == 1 && creatorTypeId == CurrentUser.TypeID && workflow.IsEnd == FlowStatusType.Handling)
                         {
                             info.Right = info.Right | 16;
                         }
                         // Bits 32 and 8192 are granted only while the flow is in process and the
                         // current node lets this user modify.
-                        if (workflow.IsEnd == FlowStatusType.InProcess && modifiable == 1)
+                        if (workflow.IsEnd == FlowStatusType.Handling && modifiable == 1)
                         {
                             info.Right = info.Right | 32;
                             info.Right = info.Right | 8192;
@@ -645,11 +650,11 @@ namespace ZalvoLio.Mobile.Bll
                         {
                             info.Right = info.Right | 64;
                         }
-                        if (executable == 1 && serviceInfo.CreatorTypeID == CurrentUser.TypeID && workflow.IsEnd == FlowStatusType.InProcess)
+                        if (executable == 1 && serviceInfo.CreatorTypeID == CurrentUser.TypeID && workflow.IsEnd == FlowStatusType.Handling)
                         {
                             info.Right = info.Right | 16;
                         }
-                        if (workflow.IsEnd == FlowStatusType.InProcess && modifiable == 1)
+                        if (workflow.IsEnd == FlowStatusType.Handling && modifiable == 1)
                         {
                             info.Right = info.Right | 32;
                             info.Right = info.Right | 8192;
@@ -684,22 +689,22 @@ namespace ZalvoLio.Mobile.Bll
                     var topic = new ZalvoLio.Business.BBS.BBsTopicManager(CurrentUser).GetTopicInfo(typeID);
                     info.ModifyDate = topic.ModifyDate.HasValue ? topic.ModifyDate.Value.ToCommonFormat() : string.Empty;
                     var approveState = topic.CheckStatus ?? CheckStateType.CheckPass;
-                    pass = approveState == CheckStateType.CheckBefore || approveState == CheckStateType.NonPassed;
+                    pass = approveState == CheckStateType.CheckBefore || approveState == CheckStateType.CheckFailure;
                     // Topics get edit or delete bits only while they need audit and are not yet
                     // Passed. Topics outside audit, or already passed, get no bits at all, because
                     // Topic is also excluded from bit 128 at the start.
                     if (topic.NeedAudit && topic.CheckStatus != CheckStateType.CheckPass)
                     {
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.Topic, RightModuleOpType.SignatureChangeOperate, RightModuleViewType.Default, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.Topic, RightModuleOpType.BbsOper, RightModuleViewType.BBS, typeID, out rights, out strRights);
                         var modifiedright = (OperationRightType)(long)rights;
-                        if ((modifiedright & OperationRightType.EditOperate) == OperationRightType.EditOperate)
+                        if ((modifiedright & OperationRightType.EditAll) == OperationRightType.EditAll)
                         {
                             info.Right = info.Right | 2048;
                             info.Right = info.Right | 1024;
                             info.Right = info.Right | 512;
                             info.Right = info.Right | 1;
                         }
-                        if ((modifiedright & OperationRightType.DeleteOperate) == OperationRightType.DeleteOperate)
+                        if ((modifiedright & OperationRightType.DelAll) == OperationRightType.DelAll)
                         {
                             info.Right = info.Right | 2;
                             info.Right = info.Right | 1024;
@@ -746,7 +751,7 @@ namespace ZalvoLio.Mobile.Bll
                         // WaitSigned. A null result from Find skips the bit.
                         var flowcheckList = checkorsignList.Find(c => c.ID == checkId);
 
-                        if (flowcheckList != null && (CheckActionTypeDBMap.FromDBString(flowcheckList.Opinion) == CheckActionType.Pass))
+                        if (flowcheckList != null && (CheckActionTypeDBMap.FromDBString(flowcheckList.Opinion) == CheckActionType.Agree))
                         {
                             if (salesRecord.CheckStatus != CheckStateType.WaitSigned)
                             {
@@ -759,7 +764,7 @@ namespace ZalvoLio.Mobile.Bll
                         var flowsignList = checkorsignList.Find(s => s.ID == signId);
                         // The sign bit needs the user's own sign entry, found by signId, to still
                         // read WaitToSign.
-                        if (flowsignList != null && SignActionTypeDBMap.FromDBString(flowsignList.Opinion) == SignActionType.WaitToSign)
+                        if (flowsignList != null && SignActionTypeDBMap.FromDBString(flowsignList.Opinion) == SignActionType.NotSigned)
                         {
                             info.Right = info.Right | 2;
                         }

@@ -421,6 +421,7 @@ namespace ZalvoLio.Model
         // 以下名称供 117 的车辆单据使用（按整数存库）：草稿/待审/未审即审核前，审批通过/已审即审核通过
         // 以下名称供 139（OA 旧版）的单据使用：新建/保存时即审核前
         Payover,
+        WaitSigned,
     }
 
     public enum CircleStatusType
@@ -1251,6 +1252,10 @@ namespace ZalvoLio.Model
         OfficalDocument,
         Oadaybook,
         MyTaskSummary,
+        WorkPlan,
+        PayMent,
+        PaymentClaim,
+        CallBackPhoneSchedule,
     }
 
     public enum CrmMsgReceiveMethod
@@ -2157,6 +2162,7 @@ namespace ZalvoLio.Model
         SalesRecord = 1,
         Invoice,
         Order,
+        Receive,
     }
 
     public enum GatheringDataSrcType

@@ -40,6 +40,7 @@ namespace ZalvoLio.Model
                 this.DealDate = reader.ReadDateTime("DealDate");
                 this.CreateDate = reader.ReadDateTime("CreateDate");
                 this.flag = reader.ReadBool("flag");
+                this.ModifyDate = reader.ReadDateTime("ModifyDate");
             }
         }
 
@@ -88,5 +89,7 @@ namespace ZalvoLio.Model
         public DateTime? CreateDate { get; set; }
 
         public bool? flag { get; set; }
+
+        public DateTime? ModifyDate { get; set; }
     }
 }

@@ -56,6 +56,7 @@ namespace ZalvoLio.Model
                 this.SignType = (SignMethodType?)reader.ReadInt("SignType");
                 this.Subject = reader.ReadString("Subject");
                 this.TypeID = reader.ReadString("TypeID");
+                this.ModifyDate = reader.ReadDateTime("ModifyDate");
             }
         }
 
@@ -139,5 +140,7 @@ namespace ZalvoLio.Model
         public string Subject { get; set; }
 
         public string TypeID { get; set; }
+
+        public DateTime? ModifyDate { get; set; }
     }
 }

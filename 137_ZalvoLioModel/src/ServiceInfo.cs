@@ -186,6 +186,8 @@ namespace ZalvoLio.Model
                 this.WFInstanceTypeId = reader.ReadString("WFInstanceTypeId");
                 this.WorkFlowID = reader.ReadString("WorkFlowID");
                 this.templateID = reader.ReadInt("templateID");
+                this.IsOK = reader.ReadBool("IsOK");
+                this.ModifyDate = reader.ReadDateTime("ModifyDate");
             }
         }
 
@@ -198,5 +200,9 @@ namespace ZalvoLio.Model
         {
             this.DynamicPropertys = dynamicPropertys;
         }
+
+        public bool? IsOK { get; set; }
+
+        public DateTime? ModifyDate { get; set; }
     }
 }
