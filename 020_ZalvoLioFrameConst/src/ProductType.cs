@@ -311,5 +311,15 @@ namespace ZalvoLio.Frame.Const
         CustomerOne = 311,
         WorkTrace = 312,
         USER_GROUP_MANAGE = 319,
+        Crm = 323,
+        Rma = 324,
+        Srm = 325,
+        Erp = 326,
+        BI = 327,
+        Contacter = 328,
+        Bulletin,
+        WorkAttendance,
+        Chat,
+        Evaluate,
     }
 }
