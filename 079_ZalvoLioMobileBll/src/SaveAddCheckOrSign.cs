@@ -57,7 +57,7 @@ namespace ZalvoLio.Mobile.Bll
                     case CrmBizObjectType.BBSTopic:
                     case CrmBizObjectType.MyTask:
                     case CrmBizObjectType.WorkLeave:
-                    case CrmBizObjectType.WorkOT:
+                    case CrmBizObjectType.WorkOut:
                     case CrmBizObjectType.WorkErrand:
                     case CrmBizObjectType.Timesheet:
                         // Only one of Auditor or Signed is ever filled in here, so the notify
@@ -215,7 +215,7 @@ namespace ZalvoLio.Mobile.Bll
                                         // messaged. The record's next approver is messaged as well
                                         // if that person is among the new ids. If ids[0] is that
                                         // next approver, the same person is messaged twice.
-                                        if (actInfo.CheckType == CheckMethodType.SerialCheckFinishOne)
+                                        if (actInfo.CheckType == CheckMethodType.Sequence)
                                         {
                                             flowSendMsgMgr.AddActivitySendChk(new List<string>() { ids[0] }, actInfo, ref resultSend);
                                             string lastCheckTypeId = actMagr.GetNextCheck(addInfo.TypeID);
@@ -228,7 +228,7 @@ namespace ZalvoLio.Mobile.Bll
                                                 }
                                             }
                                         }
-                                        else if (actInfo.CheckType == CheckMethodType.ParallelCheck)
+                                        else if (actInfo.CheckType == CheckMethodType.Simultaneity)
                                         {
                                             // In parallel approval, every new approver is messaged
                                             // at once. Other check types send nothing.
@@ -250,7 +250,7 @@ namespace ZalvoLio.Mobile.Bll
                                     // serial-finish-all, or when it is parallel and approval has
                                     // already finished. In any other state they are added without
                                     // a message.
-                                    if (actInfo.SignType == SignMethodType.SerialSignFinishAll || (actInfo.SignType == SignMethodType.ParallelSign && actInfo.CheckStatus == CheckStateType.Finished))
+                                    if (actInfo.SignType == SignMethodType.Sequence || (actInfo.SignType == SignMethodType.Normal && actInfo.CheckStatus == CheckStateType.CheckPass))
                                     {
                                         if (ids.Count > 0) flowSendMsgMgr.AddActivitySendSign(ids, actInfo, ref resultSend);
                                     }
@@ -277,7 +277,7 @@ namespace ZalvoLio.Mobile.Bll
 
                                     if (ids.Count > 0)
                                     {
-                                        if (feeInfo.CheckType == CheckMethodType.SerialCheckFinishOne)
+                                        if (feeInfo.CheckType == CheckMethodType.Sequence)
                                         {
                                             flowSendMsgMgr.AddFeeSendChk(new List<string>() { ids[0] }, feeInfo, ref resultSend);
                                             string lastCheckTypeId = feeMagr.GetNextCheck(addInfo.TypeID);
@@ -290,7 +290,7 @@ namespace ZalvoLio.Mobile.Bll
                                                 }
                                             }
                                         }
-                                        else if (feeInfo.CheckType == CheckMethodType.ParallelCheck)
+                                        else if (feeInfo.CheckType == CheckMethodType.Simultaneity)
                                         {
                                             flowSendMsgMgr.AddFeeSendChk(ids, feeInfo, ref resultSend);
                                         }
@@ -306,7 +306,7 @@ namespace ZalvoLio.Mobile.Bll
                                         ids = collids.ToList().Where(str => oldSigneds.Find(emp => emp.EmployeeTypeID == str) == null).ToList();
                                     }
 
-                                    if (feeInfo.SignType == SignMethodType.SerialSignFinishAll || (feeInfo.SignType == SignMethodType.ParallelSign && feeInfo.CheckStatus == CheckStateType.Finished))
+                                    if (feeInfo.SignType == SignMethodType.Sequence || (feeInfo.SignType == SignMethodType.Normal && feeInfo.CheckStatus == CheckStateType.CheckPass))
                                     {
                                         if (ids.Count > 0) flowSendMsgMgr.AddFeeSendSign(ids, feeInfo, ref resultSend);
                                     }
@@ -334,7 +334,7 @@ namespace ZalvoLio.Mobile.Bll
                                         // and fee. They message only the next approver, and only
                                         // if that person is newly added. The first new id is not
                                         // messaged on its own.
-                                        if (priceInfo.CheckType == CheckMethodType.SerialCheckFinishOne)
+                                        if (priceInfo.CheckType == CheckMethodType.Sequence)
                                         {
                                             string lastCheckTypeId = priceMagr.GetNextCheck(addInfo.TypeID);
                                             if (!string.IsNullOrWhiteSpace(lastCheckTypeId))
@@ -346,7 +346,7 @@ namespace ZalvoLio.Mobile.Bll
                                                 }
                                             }
                                         }
-                                        else if (priceInfo.CheckType == CheckMethodType.ParallelCheck)
+                                        else if (priceInfo.CheckType == CheckMethodType.Simultaneity)
                                         {
                                             flowSendMsgMgr.AddPriceSendChk(ids, priceInfo, ref resultSend);
                                         }
@@ -388,7 +388,7 @@ namespace ZalvoLio.Mobile.Bll
 
                                     if (ids.Count > 0)
                                     {
-                                        if (conInfo.CheckType == CheckMethodType.SerialCheckFinishOne)
+                                        if (conInfo.CheckType == CheckMethodType.Sequence)
                                         {
                                             // Here a second ContractManager is created just for
                                             // GetNextCheck, while contractMgr supplies the
@@ -403,7 +403,7 @@ namespace ZalvoLio.Mobile.Bll
                                                 }
                                             }
                                         }
-                                        else if (conInfo.CheckType == CheckMethodType.ParallelCheck)
+                                        else if (conInfo.CheckType == CheckMethodType.Simultaneity)
                                         {
                                             flowSendMsgMgr.AddCotractSendCheck(ids, conInfo, ref resultSend);
                                         }
@@ -464,7 +464,7 @@ namespace ZalvoLio.Mobile.Bll
                                 if (!resultSend.IsOk) throw new Exception(string.Join("\n", resultSend.Errors));
                                 #endregion
                                 break;
-                            case CrmBizObjectType.WorkOT:
+                            case CrmBizObjectType.WorkOut:
                                 #region 加班
                                 var otMgr = new ZalvoLio.Plugin.WorkAttendance.WorkOutManager(CurrentUser);
                                 var otInfo = otMgr.GetWorkOutDetail(addInfo.TypeID);

@@ -138,7 +138,7 @@ namespace ZalvoLio.Mobile.Bll
                                     // The receivable amount is changed only when this approval has
                                     // taken the contract to fully passed. A contract with no
                                     // amount is treated as zero.
-                                    if (detail.CheckStatus.HasValue&& detail.CheckStatus.Value == CheckStateType.CheckPassed)
+                                    if (detail.CheckStatus.HasValue&& detail.CheckStatus.Value == CheckStateType.CheckPass)
                                     { 
                                         cDal.EditArMoney(detail.TypeID, detail.ContractMoney ?? decimal.Zero);
                                     }
@@ -167,7 +167,7 @@ namespace ZalvoLio.Mobile.Bll
                                     SalesTaskRecordInfo salesTaskRecordInfo = salesTaskManager.GetSalesTaskRecordInfo(Convert.ToInt32(iInfo.CoObjectID));
                                     // CoSaleTaskTypeID is cast with (int), so a record without a
                                     // task type throws here and the whole action returns failure.
-                                    SalesTaskInfo salesTaskInfo = salesTaskManager.GetSalesTaskDetail((int)salesTaskRecordInfo.CoSaleTaskTypeID);
+                                    SalesTaskInfo salesTaskInfo = salesTaskManager.GetSalesTaskDetail(salesTaskRecordInfo.CoSaleTaskTypeID);
 
                                     SaleTaskLevelManageDAL salesTaskLevelManageDAL = new SaleTaskLevelManageDAL();
                                     salesTaskLevelManageDAL.SelectSaleTaskLevelOfAlert(salesTaskInfo.Style);
@@ -178,7 +178,7 @@ namespace ZalvoLio.Mobile.Bll
                                     // its status differs from the task's current status. An
                                     // unchanged status gets no new history row, but the task value
                                     // is still updated below.
-                                    if (salesTaskRecordInfo.CheckStatus == CheckStateType.CheckPassed)
+                                    if (salesTaskRecordInfo.CheckStatus == CheckStateType.CheckPass)
                                     {
                                         if (salesTaskRecordInfo.CoSaleTaskStatusID != salesTaskInfo.StatusID)
                                         {
@@ -186,7 +186,7 @@ namespace ZalvoLio.Mobile.Bll
                                             salesTaskManagerDAL.InsertSalesTaskDetail(detailModel);
                                         }
                                     }
-                                    if (salesTaskRecordInfo.CheckStatus == CheckStateType.CheckPassed)
+                                    if (salesTaskRecordInfo.CheckStatus == CheckStateType.CheckPass)
                                     {
                                         // CoSaleTaskStatusID.Value throws if a passed record has
                                         // no status.
@@ -198,9 +198,9 @@ namespace ZalvoLio.Mobile.Bll
                             }
                             #endregion
                             break;
-                        case CrmBizObjectType.OfficeProInput:  //办公用品入库单
-                        case CrmBizObjectType.OfficeProOut:  //办公用品出库单
-                        case CrmBizObjectType.CarUsage:  //车辆用途申请单
+                        case CrmBizObjectType.OfficeProductStorageInBill:  //办公用品入库单
+                        case CrmBizObjectType.OfficeProductStorageOutBill:  //办公用品出库单
+                        case CrmBizObjectType.CarUseApplyBill:  //车辆用途申请单
                         case CrmBizObjectType.CarMaintain:  //车辆维护单
                             #region
                             // These resource types do not go through the FlowCoEmployeeManager
@@ -214,7 +214,7 @@ namespace ZalvoLio.Mobile.Bll
                             // still reports success.
                             if (resourceCheck != null && resourceCheck.CanCheck(check.CoObjectID, lastModifyDate))
                             {
-                                if (checkActionType == CheckActionType.Pass)
+                                if (checkActionType == CheckActionType.Agree)
                                 {
                                     // CheckPass returns true only when this pass completes the
                                     // whole chain. Otherwise the document stays in Checking and
@@ -231,7 +231,7 @@ namespace ZalvoLio.Mobile.Bll
                                             // Setting the state and running the after-pass work
                                             // share one transaction, so a failure in the follow-up
                                             // work also undoes the CheckPassed state.
-                                            resourceCheck.UpdateCheckState(tran, check.CoObjectID, CheckStateType.CheckPassed);
+                                            resourceCheck.UpdateCheckState(tran, check.CoObjectID, CheckStateType.CheckPass);
                                             resourceCheck.AllCheckPassedAfter(tran, check.CoObjectID, CurrentUser.TypeID);
                                             tran.Commit();
                                         }
@@ -274,13 +274,13 @@ namespace ZalvoLio.Mobile.Bll
                                         resourceCheck.CheckAfterSendMsg(check.CoObjectID, checkActionType, check.Remark, CurrentUser.TypeID, CurrentUser.Name, null);
                                     }
                                 }
-                                else if (checkActionType == CheckActionType.Reject)
+                                else if (checkActionType == CheckActionType.Refuse)
                                 {
                                     checkManager.CheckReject(CurrentUser.TypeID, check.Remark);
-                                    resourceCheck.UpdateCheckState(null, check.CoObjectID, CheckStateType.CheckRejected);
+                                    resourceCheck.UpdateCheckState(null, check.CoObjectID, CheckStateType.CheckFailure);
                                     resourceCheck.CheckAfterSendMsg(check.CoObjectID, checkActionType, check.Remark, CurrentUser.TypeID, CurrentUser.Name, null);
                                 }
-                                else if (checkActionType == CheckActionType.Continue)
+                                else if (checkActionType == CheckActionType.CheckContinue)
                                 {
                                     checkManager.CheckContinue(CurrentUser.TypeID, check.Remark);
                                     resourceCheck.UpdateCheckState(null, check.CoObjectID, CheckStateType.Checking);
@@ -317,11 +317,11 @@ namespace ZalvoLio.Mobile.Bll
                             // includes this approval. The first read, taken before the save, would
                             // still show the old state.
                             detail2 = gatherManager.GetDetails(int.Parse(check.CoObjectID));
-                            if (detail2.CheckState == CheckStateType.CheckPassed)
+                            if (detail2.CheckState == CheckStateType.CheckPass)
                             {
                                 // Registered money is adjusted only once the record is fully
                                 // passed. A missing amount counts as zero, and a null ID throws.
-                                gatherManager.EditSaleLogMoney(detail2.GatherType ?? GatherType.GetMoney, detail2.ID.Value, detail2.CoSaleRegisterTypeID, detail2.nGetMoney ?? decimal.Zero);
+                                gatherManager.EditSaleLogMoney(detail2.GatherType, detail2.ID, detail2.CoSaleRegisterTypeID, detail2.nGetMoney ?? decimal.Zero);
                             }
                             gatherManager.CheckSend(iInfo, ref result, null);
                             #endregion
@@ -403,9 +403,9 @@ namespace ZalvoLio.Mobile.Bll
                             }
                             #endregion
                             break;
-                        case CrmBizObjectType.OfficeProInput:  //办公用品入库单
-                        case CrmBizObjectType.OfficeProOut:  //办公用品出库单
-                        case CrmBizObjectType.CarUsage:  //车辆用途申请单
+                        case CrmBizObjectType.OfficeProductStorageInBill:  //办公用品入库单
+                        case CrmBizObjectType.OfficeProductStorageOutBill:  //办公用品出库单
+                        case CrmBizObjectType.CarUseApplyBill:  //车辆用途申请单
                         case CrmBizObjectType.CarMaintain:  //车辆维护单
                             #region
                             CheckAndSignManager signManager = new CheckAndSignManager(cobjectType, check.CoObjectID, CurrentUser);
@@ -415,7 +415,7 @@ namespace ZalvoLio.Mobile.Bll
                             // ignored silently once CanSign succeeds.
                             if (resourceSign != null && resourceSign.CanSign(check.CoObjectID, lastModifyDate))
                             {
-                                if (signActionType == SignActionType.Pass)
+                                if (signActionType == SignActionType.Signed)
                                 {
                                     // SignPass returns true when the last signer has signed; only
                                     // then is the notice that everyone has signed sent as well.
@@ -489,15 +489,15 @@ namespace ZalvoLio.Mobile.Bll
             switch (CobjectType)
             {
                 //办公用品入库单
-                case CrmBizObjectType.OfficeProInput:
+                case CrmBizObjectType.OfficeProductStorageInBill:
                     res = new OfficeProductStorageInBillManager(currentUserInfo);
                     break;
                 //办公用品出库单
-                case CrmBizObjectType.OfficeProOut:
+                case CrmBizObjectType.OfficeProductStorageOutBill:
                     res = new OfficeProductStorageOutBillManager(currentUserInfo);
                     break;
                 //车辆用途申请单
-                case CrmBizObjectType.CarUsage:
+                case CrmBizObjectType.CarUseApplyBill:
                     res = new CarUseManager(currentUserInfo);
                     break;
                 case CrmBizObjectType.CarMaintain:
@@ -524,15 +524,15 @@ namespace ZalvoLio.Mobile.Bll
             switch (CobjectType)
             {
                 //办公用品入库单
-                case CrmBizObjectType.OfficeProInput:
+                case CrmBizObjectType.OfficeProductStorageInBill:
                     res =new OfficeProductStorageInBillManager(currentUserInfo);
                     break;
                 //办公用品出库单
-                case CrmBizObjectType.OfficeProOut:
+                case CrmBizObjectType.OfficeProductStorageOutBill:
                     res =new OfficeProductStorageOutBillManager(currentUserInfo);
                     break;
                 //车辆用途申请单
-                case CrmBizObjectType.CarUsage:
+                case CrmBizObjectType.CarUseApplyBill:
                     res = new CarUseManager(currentUserInfo);
                     break;
                 //车辆维护单

@@ -1250,6 +1250,9 @@ namespace ZalvoLio.Model
         OfficalDocument,
         Oadaybook,
         MyTaskSummary,
+        Timesheet,
+        GetMoney,
+        PayMoney,
     }
 
     public enum CrmMsgReceiveMethod
@@ -2156,6 +2159,7 @@ namespace ZalvoLio.Model
         SalesRecord = 1,
         Invoice,
         Order,
+        GetMoney,
     }
 
     public enum GatheringDataSrcType
