@@ -19,10 +19,6 @@ using ZalvoLio.Business.Flow;
 using ZalvoLio.PubBusiness.CheckAndSign;
 using ZalvoLio.PubBusiness.CoObject;
 using System.Data;
-using OfficeProductStorageInBillManager = ZalvoLio.OA.OfficeProductStorageInBillManager;
-using OfficeProductStorageInBillInfo = ZalvoLio.OA.OfficeProductStorageInBillInfo;
-using PriceManager = ZalvoLio.BLL.PriceManager;
-using ActivityManager = ZalvoLio.BLL.ActivityManager;
 using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 
 namespace ZalvoLio.Mobile.Bll
@@ -128,7 +124,7 @@ namespace ZalvoLio.Mobile.Bll
                         break;
                     //用品进库
                     case CrmBizObjectType.OfficeProductStorageInBill:
-                        OfficeProductStorageInBillInfo inbill = new OfficeProductStorageInBillManager().GetBillInfo(Convert.ToInt32(typeID));
+                        OfficeProductStorageInBillInfo inbill = new OfficeProductStorageInBillManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = inbill.LastModifyTime.HasValue ? inbill.LastModifyTime.Value.ToCommonFormat() : string.Empty;
                         rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeID, out rights, out strRights);
                         checkState = inbill.CheckState;
@@ -300,7 +296,7 @@ namespace ZalvoLio.Mobile.Bll
                         #endregion 合同
                         #region 价格表
                         case CrmBizObjectType.Price:
-                            PriceDetail priceDetail = new PriceManager().GetDetailsInfo(typeID);
+                            PriceDetail priceDetail = new PriceManager(CurrentUser).GetDetailsInfo(typeID);
                             info.ModifyDate = priceDetail.ModifyDate.HasValue ? priceDetail.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             
                             rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeID, out rights, out strRights);
@@ -371,7 +367,7 @@ namespace ZalvoLio.Mobile.Bll
                     }
                 }
                 //--------------------------------------------收付款--------------------------------------------
-                else if (objectType == ZalvoLio.Model.CrmBizObjectType.Gather || objectType == ZalvoLio.Model.CrmBizObjectType.PayMent || objectType == CrmBizObjectType.PaymentClaim)
+                else if (objectType == ZalvoLio.Model.CrmBizObjectType.Gather || objectType == ZalvoLio.Model.CrmBizObjectType.PayMoney || objectType == CrmBizObjectType.PaymentClaim)
                 {
                     pass = false;
                     GatherInfo gatherInfo = new GatherManager(CurrentUser).GetDetails(Convert.ToInt32(typeID));
@@ -379,7 +375,7 @@ namespace ZalvoLio.Mobile.Bll
                     // All three types (Gather, PayMent, PaymentClaim) load from GatherManager. The
                     // right check uses Gather or PayMent, chosen by the record's GatherType rather
                     // than the requested type, so PaymentClaim is checked as one of those two.
-                    ZalvoLio.Model.CrmBizObjectType typeGather = (gatherInfo.GatherType == GatherType.Receive) ? ZalvoLio.Model.CrmBizObjectType.Gather : ZalvoLio.Model.CrmBizObjectType.PayMent;
+                    ZalvoLio.Model.CrmBizObjectType typeGather = (gatherInfo.GatherType == GatherType.GetMoney) ? ZalvoLio.Model.CrmBizObjectType.Gather : ZalvoLio.Model.CrmBizObjectType.PayMoney;
                     rightManager.GetSingleRecordRight(typeGather, RightModuleOpType.GatherOper, RightModuleViewType.GatherView, typeID, out rights, out strRights);
 
                     // A null CheckState is treated as Passed, the same as the other record types.
@@ -472,7 +468,7 @@ namespace ZalvoLio.Mobile.Bll
                             
                             break;
                         case ZalvoLio.Model.CrmBizObjectType.Activity:
-                            ActivityDetail activity = new ActivityManager().GetActivityDetail(typeID);
+                            ActivityDetail activity = new ActivityManager(CurrentUser).GetActivityDetail(typeID);
                             info.ModifyDate = activity.ModifyDate.HasValue ? activity.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             insId = activity.WFInstanceTypeId;
                             opType = RightModuleOpType.ActivityOper;

@@ -1266,9 +1266,11 @@ namespace ZalvoLio.Model
         Oadaybook,
         MyTaskSummary,
         WorkPlan,
-        PayMent,
         PaymentClaim,
         CallBackPhoneSchedule,
+        Timesheet,
+        GetMoney,
+        PayMoney,
     }
 
     public enum CrmMsgReceiveMethod
@@ -2180,7 +2182,7 @@ namespace ZalvoLio.Model
         SalesRecord = 1,
         Invoice,
         Order,
-        Receive,
+        GetMoney,
     }
 
     public enum GatheringDataSrcType
