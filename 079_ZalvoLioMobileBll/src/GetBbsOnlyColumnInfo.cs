@@ -61,14 +61,14 @@ namespace ZalvoLio.Mobile.Bll
                     IsAutoAddNews = info.IsAutoAddNews,
                     IsAutoOrder = info.IsAutoOrder,
                     IsAutoReplayNews = info.IsAutoReplayNews,
-                    IsDisableEdit = info.IsDisableEdit,
+                    IsDisableEdit = Convert.ToBoolean(info.IsDisableEdit),
                     isIntegral = info.isIntegral ? 1 : 0,
                     IsEssenceColumn = info.IsEssenceColumn,
-                    IsCascade = info.IsCascade,
-                    IsExpand = info.IsExpand ? 1 : 0,
-                    IsNewArticle = info.IsNewArticle,
+                    IsCascade = Convert.ToBoolean(info.IsCascade),
+                    IsExpand = Convert.ToBoolean(info.IsExpand) ? 1 : 0,
+                    IsNewArticle = Convert.ToBoolean(info.IsNewArticle),
                     FormId = info.FormId,
-                    IsNoCopy = info.IsNoCopy,
+                    IsNoCopy = Convert.ToBoolean(info.IsNoCopy),
                     IsSystem = info.IsSystem,
                     NeedAudit = info.NeedAudit,
                     OptionFinish = info.OptionFinish ? 1 : 0,
@@ -88,7 +88,7 @@ namespace ZalvoLio.Mobile.Bll
                 };
                 // Admins and users holding Manage, Publish or Administrator may add topics. This
                 // matches the rule used in GetBbsColumn, so the two should change together.
-                if ((CurrentUser.IsAdmin || rightBits[(int)(BbsRightType.Manage)] || rightBits[(int)(BbsRightType.Publish)] || rightBits[(int)(BbsRightType.Administrator)]))
+                if ((CurrentUser.IsAdmin || rightBits[(int)(BbsRightType.Manage)] || rightBits[(int)(BbsRightType.CreateArticle)] || rightBits[(int)(BbsRightType.Master)]))
                 {
                     bbscInfo.HasAdd = true;
                 }

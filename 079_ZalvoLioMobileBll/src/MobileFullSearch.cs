@@ -74,11 +74,11 @@ namespace ZalvoLio.Mobile.Bll
 
                         AnnexManager annexManager = new AnnexManager(this.CurrentUser);
                         AnnexFilter annexFilter = new AnnexFilter();
-                        annexFilter.CobjectType = CrmBizObjectType.WeiXinUser;
+                        annexFilter.CobjectType = CrmBizObjectType.SysUser;
 
                         foreach (MobileFullSearchResultInfo m in queryResult.Item1)
                         {
-                            m.Content = m.Content.FullIndexKeywords(jsonCmd.Filter.KeyWords);
+                            m.Content = FullIndexTools.FullIndexKeywords(m.Content, jsonCmd.Filter.KeyWords);
 
 
                             if (dictHeadPic.ContainsKey(m.CreatorTypeID))//填写微信用户头像地址

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ZalvoLio.Mobile.Map;
 using Newtonsoft.Json;
-using LorneDor.Bll;
 using ZalvoLio.PubBusiness.RightManage;
 using ZalvoLio.Model;
 using ZalvoLio.Business.SystemManage;
@@ -45,18 +44,18 @@ namespace ZalvoLio.Mobile.Bll
                     && !rightmgr.ObjectIsShare(CrmBizObjectType.BbsTopic, topic.TypeID, CurrentUser.TypeID))
                 {
                     BitVector32 rightHere = new BitVector32((int)rightInt);
-                    bool hasRight = rightHere[(int)BbsRightType.IsPublic] || rightHere[(int)BbsRightType.IsManagerAll];
+                    bool hasRight = rightHere[(int)BbsRightType.Master] || rightHere[(int)BbsRightType.Manage];
                     if (!hasRight)
                     {
-                        if (!rightHere[(int)BbsRightType.IsVisit] || !rightHere[(int)BbsRightType.IsCreateTopic])
+                        if (!rightHere[(int)BbsRightType.ColumnVisible] || !rightHere[(int)BbsRightType.Read])
                             return new FetchResult() { IsSuccess = false, Msg = "您无权限查看此文章。" };
                     }
                 }
 
-                bool hasManageRight = CurrentUser.IsAdmin || (rightInt & BbsRightType.IsManagerAll) != 0 || (rightInt & BbsRightType.IsPublic) != 0;
-                var isManager = hasManageRight || (rightInt & BbsRightType.IsManagerHalf) != 0 || topic.CreatorTypeID == CurrentUser.TypeID;
+                bool hasManageRight = CurrentUser.IsAdmin || (rightInt & BbsRightType.Manage) != 0 || (rightInt & BbsRightType.Master) != 0;
+                var isManager = hasManageRight || (rightInt & BbsRightType.DisplayAuthor) != 0 || topic.CreatorTypeID == CurrentUser.TypeID;
 
-                var EnableReply = isManager && (!topic.NeedAudit || topic.Status.Equals(CheckStateType.Approve.ToDBString()));
+                var EnableReply = isManager && (!topic.NeedAudit || topic.Status.Equals(CheckStateType.CheckPass.ToDBString()));
 
                 BBsCategoryManager bmg = new BBsCategoryManager(CurrentUser);
                 BbsCategoryInfo col = bmg.GetCategoryInfo(topic.ColumnTypeID);

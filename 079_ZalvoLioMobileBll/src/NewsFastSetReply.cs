@@ -32,7 +32,7 @@ namespace ZalvoLio.Mobile.Bll
                 topic.DataType = 20;
 
                 BBsTopicManager mgr = new BBsTopicManager(CurrentUser);
-                topic = mgr.Add(topic);
+                topic = mgr.Add(topic, null, null, null);
                 mgr.UpdateReplayCount(topic.ColumnTypeID, topic.ParentTypeID); //更新回复数
 
                 UtilityManager.EmployeeIntegral(CurrentUser,

@@ -135,7 +135,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
                                     #endregion
                                     break;
 
-                                case CrmBizObjectType.ScheduleCalendar:
+                                case CrmBizObjectType.Schedule:
                                     #region 日程
                                     DataRow drSchedule = DAL.SelectSchedule(row["CobjectId"].ToString());
                                     if (drSchedule == null) { break; }
@@ -152,7 +152,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
                                     #region 其他 normal
                                     // Meetings use MeetManager and need a numeric CobjectId; a
                                     // non-numeric id throws and fails the whole query.
-                                    if (tempCType == CrmBizObjectType.Meeting)
+                                    if (tempCType == CrmBizObjectType.Meet)
                                     {
                                         rst.List.Add(
                                             new FullSearchResultInfo(row, m_MeetMgr.HasRightNoThrow(CurrentUserInfo.TypeID, Convert.ToInt32(row["CobjectId"].ToString())), true, true)
@@ -267,7 +267,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
                                     break;
                                 #endregion
                                 #region 会议
-                                case CrmBizObjectType.Meeting:
+                                case CrmBizObjectType.Meet:
                                     result.Add(new MobileFullSearchResultInfo(
                                         row, _meetMgr.HasRightNoThrow(
                                         CurrentUserInfo.TypeID,

@@ -45,6 +45,7 @@ namespace ZalvoLio.Model
                 this.IsEssenceColumn = reader.ReadBool("IsEssenceColumn") ?? false;
                 this.NeedAudit = reader.ReadBool("NeedAudit") ?? false;
                 this.ReplyFormId = reader.ReadInt("ReplyFormId");
+                this.ReadMobileFields(reader);
             }
         }
 
@@ -119,5 +120,43 @@ namespace ZalvoLio.Model
         /// 上级栏目名称
         /// </summary>
         public string ParentName { get; set; }
+
+        /// <summary>
+        /// 读取移动端栏目信息所用的字段（查询未带的列为空）
+        /// </summary>
+        private void ReadMobileFields(ISqlDbFieldReader reader)
+        {
+            this.ID = reader.ReadInt("ID");
+            this.ColumnMasterName = reader.ReadString("ColumnMasterName");
+            this.ParentName = reader.ReadString("ParentName");
+            this.IsSystem = reader.ReadBool("IsSystem") ?? false;
+            this.Right = reader.ReadString("Right");
+            this.SonCounter = reader.ReadInt("SonCounter");
+            this.SonNumber = reader.ReadInt("SonNumber");
+            this.SortOrder = reader.ReadInt("SortOrder");
+            this.SortTypeID = reader.ReadString("SortTypeID");
+        }
+
+        public int? ID { get; set; }
+
+        /// <summary>
+        /// 栏目主管名称
+        /// </summary>
+        public string ColumnMasterName { get; set; }
+
+        public bool IsSystem { get; set; }
+
+        /// <summary>
+        /// 当前用户在栏目上的权限位串
+        /// </summary>
+        public string Right { get; set; }
+
+        public int? SonCounter { get; set; }
+
+        public int? SonNumber { get; set; }
+
+        public int? SortOrder { get; set; }
+
+        public string SortTypeID { get; set; }
     }
 }

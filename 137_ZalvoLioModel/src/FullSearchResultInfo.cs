@@ -44,5 +44,26 @@ namespace ZalvoLio.Model
         /// 当前用户是否允许访问该搜索项
         /// </summary>
         public bool CanIndex { get; set; }
+
+        /// <summary>
+        /// Builds the item as FullSearchResultInfo(dr, canIndex) does, and also keeps whether the
+        /// user may browse the topic and whether the managing user may open the item.
+        /// </summary>
+        public FullSearchResultInfo(DataRow dr, bool canIndex, bool topicSee, bool adminIndex)
+            : this(dr, canIndex)
+        {
+            this.TopicSee = topicSee;
+            this.AdminIndex = adminIndex;
+        }
+
+        /// <summary>
+        /// 是否允许浏览帖子
+        /// </summary>
+        public bool TopicSee { get; set; }
+
+        /// <summary>
+        /// 管理用户是否允许访问该搜索项
+        /// </summary>
+        public bool AdminIndex { get; set; }
     }
 }

@@ -1076,6 +1076,8 @@ namespace ZalvoLio.Model
         OaBulletins,
         OaWorkLog,
         Mail,
+        BBSManager,
+        ScheduleManager,
     }
 
     /// <summary>

@@ -21,7 +21,28 @@ namespace ZalvoLio.Model
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
 
+                this.TypeID = reader.ReadString("TypeID");
+                this.SerialNumber = reader.ReadString("SerialNumber");
+                this.Subject = reader.ReadString("Subject");
+                this.CreatorName = reader.ReadString("CreatorName");
+                this.CreateDate = reader.ReadDateTime("CreateDate");
+                this.InterunitName = reader.ReadString("InterunitName");
             }
         }
+
+        public string TypeID { get; set; }
+
+        public string SerialNumber { get; set; }
+
+        public string Subject { get; set; }
+
+        public string CreatorName { get; set; }
+
+        public DateTime? CreateDate { get; set; }
+
+        /// <summary>
+        /// 往来单位名称
+        /// </summary>
+        public string InterunitName { get; set; }
     }
 }
