@@ -1091,6 +1091,8 @@ namespace ZalvoLio.Model
         Mail,
         ScheduleProgressModify,
         SetPrice,
+        BBSManager,
+        ScheduleManager,
     }
 
     /// <summary>
