@@ -11,6 +11,7 @@ using ZalvoLio.PubBusiness.CommonBusiness;
 using Newtonsoft.Json.Serialization;
 using ZalvoLio.PubBusiness.Configuration;
 using ZalvoLio.Business.MyTask;
+using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {
@@ -74,16 +75,16 @@ namespace ZalvoLio.Mobile.Bll
                     EndDate =endDate,
                     Subject=postData.MasterData.Subject,
                     Result = "处理结果：" + postData.MasterData.ServiceResult,
-                    Status = TaskCompleteStateType.Progress,
+                    Status = TaskCompleteStateType.Doing,
                     IsOpen = true,
                     IsRemind = false,
                     IsRemindToMobile = false,
-                    Type = ScheduleType.Schedule,
+                    Type = ScheduleType.Event,
                     IsCycleRemind = false,
 
                     ScheduleStyle = postData.MasterData.ScheudleType,
-                    Longitude = postData.MasterData.Longitude,
-                    Latitude = postData.MasterData.Latitude,
+                    Longitude = (float?)postData.MasterData.Longitude,
+                    Latitude = (float?)postData.MasterData.Latitude,
                     AdressName = postData.MasterData.AdressName,
                 };
 
@@ -96,7 +97,7 @@ namespace ZalvoLio.Mobile.Bll
                           new List<string>(),
                           new List<string>(),
                           null,
-                          postData.MasterData.ServiceTypeID, CrmBizObjectType.CMBase_Service);
+                          postData.MasterData.ServiceTypeID, CrmBizObjectType.Service, string.Empty);
             }
 
             if (postData.MasterData.Annexs != null && postData.MasterData.Annexs.Count > 0)
@@ -108,7 +109,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     item.CreatorTypeID = this.CurrentUser.TypeID;
                     item.CoObjectTypeID = processID;
-                    item.CoObject = CrmBizObjectType.CMBase_ServiceProcess;
+                    item.CoObject = CrmBizObjectType.ServiceProcess;
                     item.UploadTime = DateTime.Now;
                 });
                 annexManager.Add(postData.MasterData.Annexs);
@@ -121,7 +122,7 @@ namespace ZalvoLio.Mobile.Bll
                     postData.MasterData.Annexs.ForEach(item =>
                     {
                         item.CoObjectTypeID = scheduleInfo.TypeID;
-                        item.CoObject = CrmBizObjectType.OA_Schedule;
+                        item.CoObject = CrmBizObjectType.Schedule;
                     });
                     annexManager.Add(postData.MasterData.Annexs);
                 }

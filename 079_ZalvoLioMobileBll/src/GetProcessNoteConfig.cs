@@ -58,7 +58,7 @@ namespace ZalvoLio.Mobile.Bll
             ConstDefineCustomSettingInfoMobile statusField = new ConstDefineCustomSettingInfoMobile
             {
                 CanEdit = 1,
-                ShowType = FormFieldShowType.Combox,
+                ShowType = FormFieldShowType.DropDownList,
                 IsDynamic = false,
                 TagObjectName = "SaleTaskLevel",
                 EntityPropertyName = "SaleTaskLevel",
@@ -86,10 +86,10 @@ namespace ZalvoLio.Mobile.Bll
                             // keeps whatever Auditor and Signer it already had.
                             switch (flowType)
                             {
-                                case FlowUseType.CheckSign:
+                                case FlowUseType.Signatary:
                                     lstAuditor.Add(new KeyValuePair<string, string>(rw["TypeID"].ToString(), rw["Name"].ToString()));
                                     break;
-                                case FlowUseType.Sign:
+                                case FlowUseType.Receiver:
                                     lstSiginer.Add(new KeyValuePair<string, string>(rw["TypeID"].ToString(), rw["Name"].ToString()));
                                     break;
                             }
@@ -108,7 +108,7 @@ namespace ZalvoLio.Mobile.Bll
             var statesField = new ConstDefineCustomSettingInfoMobile
             {
                 CanEdit = 1,
-                ShowType = FormFieldShowType.Combox,
+                ShowType = FormFieldShowType.DropDownList,
                 IsDynamic = false,
                 TagObjectName = "SaleTaskState",
                 EntityPropertyName = "SaleTaskState",
@@ -120,13 +120,13 @@ namespace ZalvoLio.Mobile.Bll
             var scheduletypeField = new ConstDefineCustomSettingInfoMobile
             {
                 CanEdit = 1,
-                ShowType = FormFieldShowType.Combox,
+                ShowType = FormFieldShowType.DropDownList,
                 IsDynamic = false,
                 TagObjectName = "ScheduleType",
                 EntityPropertyName = "ScheduleType",
                 EntityDisplayPropertyName = "ScheduleType"
             };
-            scheduletypeField.ValueRangeWithKeyValue = LorneDor.Bll.Utility.GetEnumListWithKeyValue(EnumType.ActivityTypeStyle, this.CurrentUser);
+            scheduletypeField.ValueRangeWithKeyValue = LorneDor.Bll.Utility.GetEnumListWithKeyValue(EnumType.FeelingStyle, this.CurrentUser);
             cfields.Add(scheduletypeField);
             result.MasterFields.FieldInfo = cfields;
 

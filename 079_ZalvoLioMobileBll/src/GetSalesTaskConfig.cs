@@ -40,7 +40,7 @@ namespace ZalvoLio.Mobile.Bll
             // "styleTypeId" becomes both the new entity's type and the type used to look up
             // stages.
             string styleTypeId = ((IDictionary<string, object>)JsonConvert.DeserializeObject<CmdLight>(cmdJson).Parameters)["styleTypeId"] as string;
-            CRMSystemTemplateInfo sysTemplate = new CRMSystemTemplateManager(this.CurrentUser).GetDefaultTemplate(CrmBizObjectType.SellOpport, null);
+            CRMSystemTemplateInfo sysTemplate = new CRMSystemTemplateManager(this.CurrentUser).GetDefaultTemplate(CrmBizObjectType.SalesTask, null);
            
             SalesTaskManager salesTaskBll = new SalesTaskManager(this.CurrentUser);
 
@@ -65,10 +65,10 @@ namespace ZalvoLio.Mobile.Bll
             TemplateFieldManager cdcMgr = new TemplateFieldManager(this.CurrentUser);
             List<ConstDefineCustomSettingInfo> fields = cdcMgr.GetFieldList(new FieldTemplateListQueryFilter
             {
-                CobjectType = CrmBizObjectType.SellOpport,
-                FieldType = FieldTemplateFieldType.OnlyMasterOrPublic,
+                CobjectType = CrmBizObjectType.SalesTask,
+                FieldType = FieldTemplateFieldType.MasterField,
                 TemplateId = sysTemplate.TempletID,
-                TemplateUsedType = FieldTemplateUsedType.Standard
+                TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed
             });
 
             //类型
@@ -97,7 +97,7 @@ namespace ZalvoLio.Mobile.Bll
             {
                 CanEdit = 1,
                 CoObject = "SalesTask",
-                ShowType = FormFieldShowType.Datetime,
+                ShowType = FormFieldShowType.DatetimeTextbox,
                 IsDynamic = false,
                 IsAllowNull = 1,
                 IsShowInAdd = 1,
@@ -153,7 +153,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     // The plan end time keeps the tomorrow value set on the entity, not a template
                     // default.
-                    im.GetValueFlag = FieldValueFlag.NoDefault;
+                    im.GetValueFlag = FieldValueFlag.None;
                 }
                 else
                 {
@@ -161,7 +161,7 @@ namespace ZalvoLio.Mobile.Bll
                     {
                         // Dynamic editable-tree fields that have no entry in the map are treated
                         // as department trees.
-                        if (im.ShowType == FormFieldShowType.TreeComboBoxWithEdit)
+                        if (im.ShowType == FormFieldShowType.TreeSelectBox)
                         {
                             im.TreeType = TreeType.Department;
                         }
@@ -178,7 +178,7 @@ namespace ZalvoLio.Mobile.Bll
             if (productFiled != null)
             {
                 SalesTaskManager offerBll = new SalesTaskManager(this.CurrentUser);
-                t_detailsfield = cdcMgr.GetDetailFiled(CrmBizObjectType.SellOpport, sysTemplate.TempletID, 1);
+                t_detailsfield = cdcMgr.GetDetailFiled(CrmBizObjectType.SalesTask, sysTemplate.TempletID, 1);
                 t_detailsfield = offerBll.SetProductFiledNames(t_detailsfield);
                 t_detailsfield.Sort(offerBll.SortCoTempleate);
             }

@@ -48,7 +48,7 @@ namespace ZalvoLio.Mobile.Bll
                 IntervalMinute = null,
                 BeginRemindDate = DateTime.Now,
                 EndRemindDate = DateTime.Now.AddMinutes(30),
-                RemindType = RemindType.EveryDay,
+                RemindType = RemindType.Day,
                 IsOverRemind = false,
                 RemindDay = 1,
                 RemindYear = 1,
@@ -59,8 +59,8 @@ namespace ZalvoLio.Mobile.Bll
 
             List<ZalvoLio.Model.ConstDefineCustomSettingInfo> fieldList = fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
             {
-                CobjectType = CrmBizObjectType.CMBase_Service,
-                TemplateUsedType = FieldTemplateUsedType.PC,
+                CobjectType = CrmBizObjectType.Service,
+                TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed,
                 TemplateId = templateID
             });
 
@@ -76,7 +76,7 @@ namespace ZalvoLio.Mobile.Bll
             List<ZalvoLio.Model.ConstDefineCustomSettingInfo> productDetailFieldList = null;
             if (cdcsiProduct != null)
             {
-                productDetailFieldList = fieldManager.GetDetailFiled(CrmBizObjectType.CMBase_Service, templateID, (int)TableDisplayer.Mobile);
+                productDetailFieldList = fieldManager.GetDetailFiled(CrmBizObjectType.Service, templateID, (int)PageType.AddWeiXinApp);
 
                 if (productDetailFieldList != null && productDetailFieldList.Count > 0)
                 {
@@ -109,7 +109,7 @@ namespace ZalvoLio.Mobile.Bll
                 ExcutorName = string.Format("{0},{1}", CurrentUser.TypeID, CurrentUser.Name),
                 RequestDate = Convert.ToDateTime(DateTime.Now.ToCommonFormat()),
                 ResponseDate = Convert.ToDateTime(DateTime.Now.ToCommonFormat()),
-                SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.CMBase_Service, CurrentUser.TypeID),
+                SerialNumber = ZalvoLio.PubBusiness.CommonBusiness.UtilityManager.GetSerialNumber(CrmBizObjectType.Service, CurrentUser.TypeID),
                 DynamicPropertys = new Dictionary<string, object>()
             };
 
@@ -132,7 +132,7 @@ namespace ZalvoLio.Mobile.Bll
                 fm.GetFormIdByCurFlow("", tempInfo.FlowID, out i, out formId, out fn, out i);
                 // These lists are filled only when the template runs a workflow. Without one they
                 // stay empty, so every field comes out editable and readable.
-                fm.GetLimitFieldsByNodeForm(formId, 0, out noReadList, out noWriteList, out noSecrecyList, CrmBizObjectType.CMBase_Service, templateID);
+                fm.GetLimitFieldsByNodeForm(formId, 0, out noReadList, out noWriteList, out noSecrecyList, CrmBizObjectType.Service, templateID);
             }
 
             ServiceConfig serviceConfig = new ServiceConfig();
@@ -233,12 +233,12 @@ namespace ZalvoLio.Mobile.Bll
             
             //枚举值
             Dictionary<string, List<EnumInfo>> enumList = new Dictionary<string, List<EnumInfo>>();
-            enumList.Add("ServiceState", Utility.GetDynamicEnumList(EnumType.ServiceRequestState, CurrentUser));
+            enumList.Add("ServiceState", Utility.GetDynamicEnumList(EnumType.ServiceState, CurrentUser));
 
             enumList.Add("FeeName", Utility.GetDynamicEnumList(EnumType.ServiceFeeType, CurrentUser));
             enumList.Add("QualityName", Utility.GetDynamicEnumList(EnumType.Service_Quality, CurrentUser));
-            enumList.Add("Combox1Name", Utility.GetDynamicEnumList(EnumType.ServiceRequestFeedBackWays, CurrentUser));
-            enumList.Add("Combox2Name", Utility.GetDynamicEnumList(EnumType.ServiceRequestProcessSatisfaction, CurrentUser));
+            enumList.Add("Combox1Name", Utility.GetDynamicEnumList(EnumType.ServiceAdvise, CurrentUser));
+            enumList.Add("Combox2Name", Utility.GetDynamicEnumList(EnumType.ServiceRESU, CurrentUser));
             enumList.Add("UName", Utility.GetDynamicEnumList(EnumType.ServiceUrgent, CurrentUser));
             enumList.Add("TName", Utility.GetDynamicEnumList(EnumType.ServiceType, CurrentUser));
             serviceConfig.EnumDic = enumList;

@@ -16,6 +16,8 @@ using ZalvoLio.Business.SalesManage;
 using ZalvoLio.PubBusiness.ProductModules;
 using ZalvoLio.Frame.Const;
 using LorneDor.Bll;
+using Utility = LorneDor.Bll.Utility;
+using ServiceInfo = ZalvoLio.Model.ServiceInfo;
 
 namespace ZalvoLio.Mobile.Bll
 {
@@ -70,7 +72,7 @@ namespace ZalvoLio.Mobile.Bll
                 IsSysData = 1,
                 IsShowInAdd = 1,
                 IsAllowNull = 0,
-                Flag = FormFieldFlagType.Master,
+                Flag = FormFieldFlagType.IsMainField,
                 IsDefault = 1,
                 IfStartUse = true,
                 RowPosition = null,
@@ -79,7 +81,7 @@ namespace ZalvoLio.Mobile.Bll
                 IsDetail = 0,
                 Digital = -1,
                 StyleClass = string.Empty,
-                GetValueFlag = FieldValueFlag.Empty,
+                GetValueFlag = FieldValueFlag.Null,
                 ClickFunction = string.Empty,
                 ValueChangeFunc = string.Empty,
                 FormID = 0,
@@ -101,7 +103,7 @@ namespace ZalvoLio.Mobile.Bll
                 IsSysData = 2,
                 IsShowInAdd = 1,
                 IsAllowNull = 0,
-                Flag = FormFieldFlagType.Master,
+                Flag = FormFieldFlagType.IsMainField,
                 IsDefault = 1,
                 IfStartUse = true,
                 RowPosition = null,
@@ -173,16 +175,16 @@ namespace ZalvoLio.Mobile.Bll
                 IsSysData = 2,
                 IsShowInAdd = 1,
                 IsAllowNull = 1,
-                Flag = FormFieldFlagType.Master,
+                Flag = FormFieldFlagType.IsMainField,
                 IsDefault = 1,
                 IfStartUse = true,
                 RowPosition = null,
-                ShowType = FormFieldShowType.MultiLineText,
+                ShowType = FormFieldShowType.LongTextbox,
                 DefaultValueArray = string.Empty,
                 IsDetail = 0,
                 Digital = -1,
                 StyleClass = string.Empty,
-                GetValueFlag = FieldValueFlag.Empty,
+                GetValueFlag = FieldValueFlag.Null,
                 ClickFunction = string.Empty,
                 ValueChangeFunc = string.Empty,
                 FormID = 0,
@@ -220,7 +222,7 @@ namespace ZalvoLio.Mobile.Bll
                 }
                 else if (newItem.TagObjectName == "TAG_Service_FeeType")
                 {
-                    newItem.ValueRangeWithKeyValue = Utility.GetDynamicFieldValueRange(EnumType.ChargeingType, CurrentUser);
+                    newItem.ValueRangeWithKeyValue = Utility.GetDynamicFieldValueRange(EnumType.ServiceFeeType, CurrentUser);
                 }
                 else if (newItem.TagObjectName == "TAG_Service_Quality")
                 {

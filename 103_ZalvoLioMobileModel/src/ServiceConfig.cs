@@ -12,7 +12,7 @@ namespace ZalvoLio.Mobile.Model
         /// <summary>
         /// 服务单的配置信息
         /// </summary>
-        public ServiceInfo ServiceInfo { get; set; }
+        public ZalvoLio.Model.ServiceInfo ServiceInfo { get; set; }
 
         /// <summary>
         /// 'DetailField

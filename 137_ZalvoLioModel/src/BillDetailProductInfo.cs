@@ -9,7 +9,7 @@ namespace ZalvoLio.Model
     /// plus the line's extra fields.
     /// </summary>
     [Serializable]
-    public class BillDetailProductInfo
+    public class BillDetailProductInfo : EntityBase
     {
         public DateTime? Date1 { get; set; }
 

@@ -168,5 +168,13 @@ namespace ZalvoLio.Model
             get { return this.IsDetail; }
             set { this.IsDetail = value; }
         }
+
+        /// <summary>
+        /// 把本字段设置的同名属性复制到一个新的 T2 对象（如移动端的字段设置）
+        /// </summary>
+        public T2 CopySameObjectProperty2Other<T1, T2>() where T2 : new()
+        {
+            return ZalvoLio.Common.Util.ObjectUtil.CopySameObjectProperty2Other<T1, T2>((T1)(object)this);
+        }
     }
 }

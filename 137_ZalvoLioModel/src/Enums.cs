@@ -1616,6 +1616,7 @@ namespace ZalvoLio.Model
         MainTemplate,
         Aimed,
         DetailRecordPreview,
+        Process,
     }
 
     public enum FieldValueFlag
@@ -1628,6 +1629,8 @@ namespace ZalvoLio.Model
         Null,
         数据字段值,
         IsSchedule,
+        Default,
+        Calcute,
     }
 
     public enum FirstBuildFullIndexState
@@ -2034,6 +2037,7 @@ namespace ZalvoLio.Model
         RelatedInfo,
         BusinessLog,
         ExpandSpaceLine,
+        Dynamic,
     }
 
     public enum FormFieldType
