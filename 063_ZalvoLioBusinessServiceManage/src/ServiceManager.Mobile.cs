@@ -32,10 +32,6 @@ namespace ZalvoLio.Business.ServiceManage
             TaskID = 0;
             try
             {
-                if (ZalvoLio.Frame.Configuration.Configuration.Instance.isTrialVer
-                    && DAL.SelectServiceManageTotal() >= 100)
-                    throw new BusinessException(string.Format(UILang.Base.TrialVer_MAXData_INFO, "服务", 100));
-
                 if (string.IsNullOrEmpty(service.Subject))
                     throw new BusinessException("服务主题不能为空。");
                 if (string.IsNullOrWhiteSpace(service.InterunitTypeID))
@@ -44,6 +40,10 @@ namespace ZalvoLio.Business.ServiceManage
                     throw new BusinessException("服务处理人员不能为空。");
                 if (string.IsNullOrWhiteSpace(service.Department))
                     throw new BusinessException("服务归属部门不能为空。");
+                // 试用版最多 100 条服务（新增和修改都拒绝）
+                if (ZalvoLio.Frame.Configuration.Configuration.Instance.isTrialVer
+                    && DAL.SelectServiceManageTotal() >= 100)
+                    throw new BusinessException(string.Format(UILang.Base.TrialVer_MAXData_INFO, "服务", 100));
                 service.WorkFlowID = service.WorkFlowID ?? string.Empty;
                 service.LinkManDepartment = service.LinkManDepartment ?? string.Empty;
                 if (!service.FeeType.HasValue) service.FeeType = -1;
