@@ -1624,6 +1624,7 @@ namespace ZalvoLio.Model
         MainTemplate,
         Aimed,
         DetailRecordPreview,
+        Process,
     }
 
     public enum FieldValueFlag
@@ -1636,6 +1637,8 @@ namespace ZalvoLio.Model
         Null,
         数据字段值,
         IsSchedule,
+        Default,
+        Calcute,
     }
 
     public enum FirstBuildFullIndexState
@@ -2042,6 +2045,7 @@ namespace ZalvoLio.Model
         RelatedInfo,
         BusinessLog,
         ExpandSpaceLine,
+        Dynamic,
     }
 
     public enum FormFieldType
