@@ -78,7 +78,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     try
                     {
-                        rightManager.HasOperationRight(OperationRightType.Create, styleTypeId);
+                        rightManager.HasOperationRight(OperationRightType.Add, styleTypeId);
                     }
                     catch (Exception ex)
                     {
@@ -87,16 +87,16 @@ namespace ZalvoLio.Mobile.Bll
                     //存在是否绑定审批模板
                     if (interunitManager.HasAudit(styleTypeId))
                     {
-                        info.AuditStatus = (((int)rightManager.GetOperationRight(RightModuleOpType.SimCreate, styleTypeId) & 2097152) == 2097152) ? CustomerAuditStatus.Pass : CustomerAuditStatus.NoPass;
+                        info.AuditStatus = (((int)rightManager.GetOperationRight(RightModuleOpType.InterUnitOper, styleTypeId) & 2097152) == 2097152) ? CustomerAuditStatus.Audit : CustomerAuditStatus.WaitingAudit;
                     }
                     else //不存在绑定审批模板
                     {
-                        info.AuditStatus = CustomerAuditStatus.Pass;
+                        info.AuditStatus = CustomerAuditStatus.Audit;
                     }
                 }
                 else//模板不存在
                 {
-                    info.AuditStatus = CustomerAuditStatus.NoPass;  //不存在绑定审批,审核状态为不通过
+                    info.AuditStatus = CustomerAuditStatus.WaitingAudit;  //不存在绑定审批,审核状态为不通过
 
                 }
 
@@ -128,7 +128,7 @@ namespace ZalvoLio.Mobile.Bll
                     //个人客户模板
                     info.PersonCustomer = info1.Flag == 1;
 
-                    var fieldList = templetManager.GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Interunit, FieldType = FieldTemplateFieldType.PropertyDefinition, TemplateId = info.UsetempletID.Value, TemplateUsedType = FieldTemplateUsedType.Detail },
+                    var fieldList = templetManager.GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Interunit, FieldType = FieldTemplateFieldType.All, TemplateId = info.UsetempletID.Value, TemplateUsedType = FieldTemplateUsedType.Detail },
                         new List<string>() { "TAG_INTERUNIT_STYLE", "TAG_INTERUNIT_CREATEDATE", "TAG_INTERUNIT_MODIFYDATE", "TAG_INTERUNIT_LINKPERSON", "TAG_INTERUNIT_LINKPERSONTEL", "TAG_INTERUNIT_LINKPERSONMOBILE" });
 
                     //主要是针对树形控件需要赋值
@@ -155,7 +155,7 @@ namespace ZalvoLio.Mobile.Bll
                                }
 
                                if (mitem.TagObjectName == "TAG_INTERUNIT_SEX") {//如果是性别比较特殊的处理   
-                                   mitem.ShowType = FormFieldShowType.DropDownList_NoEmpty_WithKeyValueMap;
+                                   mitem.ShowType = FormFieldShowType.DropDownList;
                                    mitem.ValueRangeWithKeyValue = new List<KeyValuePair<string, string>>() { 
                                                         new KeyValuePair<string,string>("Male","男"),
                                                         new KeyValuePair<string,string>("FeMale","女"),
@@ -163,7 +163,7 @@ namespace ZalvoLio.Mobile.Bll
                                
                                }
 
-                               if (mitem.IsDynamic && mitem.ShowType == FormFieldShowType.FolderTree) {//附加属性的树形控件
+                               if (mitem.IsDynamic && mitem.ShowType == FormFieldShowType.TreeSelectBox) {//附加属性的树形控件
                                     mitem.TreeType = TreeType.InterunitDynamic;
                                }
 

@@ -28,7 +28,7 @@ namespace ZalvoLio.Mobile.Bll
             {
                 PubBusiness.RightManage.RightManager rightManager =new PubBusiness.RightManage.RightManager(CurrentUser);
                 // The result is not used; whether this call throws on missing right is not shown.
-                rightManager.HasOperationRight(ZalvoLio.Model.RightModuleOpType.AddLinkman, ZalvoLio.Model.OperationRightType.Add);
+                rightManager.HasOperationRight(ZalvoLio.Model.RightModuleOpType.LinkManOper, ZalvoLio.Model.OperationRightType.Add);
 
                 TemplateFieldManager templateFieldManager=new TemplateFieldManager(this.CurrentUser);
                 CrmBizObjectConfigInfo<LinkManInfo> configInfo =new CrmBizObjectConfigInfo<LinkManInfo>();
@@ -42,9 +42,9 @@ namespace ZalvoLio.Mobile.Bll
 
                 ZalvoLio.Model.FieldTemplateListQueryFilter filter =new ZalvoLio.Model.FieldTemplateListQueryFilter();
                 filter.CobjectType = ZalvoLio.Model.CrmBizObjectType.Linkman;
-                filter.FieldType = ZalvoLio.Model.FieldTemplateFieldType.Input;
+                filter.FieldType = ZalvoLio.Model.FieldTemplateFieldType.All;
                 filter.TemplateId = 1;
-                filter.TemplateUsedType = ZalvoLio.Model.FieldTemplateUsedType.View;
+                filter.TemplateUsedType = ZalvoLio.Model.FieldTemplateUsedType.NewOrEditUiUsed;
                 var fieldlist= templateFieldManager.GetFieldList(filter);
 
 
@@ -69,7 +69,7 @@ namespace ZalvoLio.Mobile.Bll
                 fieldlist.ForEach(item => {
                     // Each template field is copied into its mobile form, then extended by its
                     // tag.
-                    var sitem = ObjectUtil.CopySameObjectProperty2Other<ZalvoLio.Model.ConstDefineCustomSettingInfo, ZalvoLio.Model.Mobile.ConstDefineCustomSettingInfoMobile>(item);
+                    var sitem = item.CopySameObjectProperty2Other<ZalvoLio.Model.ConstDefineCustomSettingInfo, ZalvoLio.Model.Mobile.ConstDefineCustomSettingInfoMobile>();
                     // Tags missing from either map keep their default property binding and tree
                     // type.
                     if (map.ContainsKey(sitem.TagObjectName))
@@ -133,7 +133,7 @@ namespace ZalvoLio.Mobile.Bll
                     { 
                         // Dictionary fields are read from the entity property instead of their
                         // default source.
-                        if (sitem.ShowType==ZalvoLio.Model.FormFieldShowType.Dictionary)
+                        if (sitem.ShowType==ZalvoLio.Model.FormFieldShowType.TextComboDataDictionary)
                         {
                             sitem.GetValueFlag = ZalvoLio.Model.FieldValueFlag.ObjectProperty;
                         }

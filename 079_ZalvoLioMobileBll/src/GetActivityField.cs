@@ -8,6 +8,7 @@ using ZalvoLio.PubBusiness.Template;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using ActivityManager = ZalvoLio.BLL.ActivityManager;
 
 namespace ZalvoLio.Mobile.Bll
 {
@@ -26,7 +27,7 @@ namespace ZalvoLio.Mobile.Bll
             // template.
             CmdLight param = Newtonsoft.Json.JsonConvert.DeserializeObject<CmdLight>(cmdJson);
             string styleTypeId = (param.Parameters as IDictionary<string, object>)["styleTypeId"] as string;
-            ActivityManager activityManager = new ActivityManager(CurrentUser);
+            ActivityManager activityManager = new ActivityManager();
             TypeTemplateInfo activityType = new TypeTemplateManager(CurrentUser).GetTypeTemplateDetails(styleTypeId, TypeTemplate.Activity);
             CrmBizObjectConfigInfo<ActivityDetail> result = new CrmBizObjectConfigInfo<ActivityDetail>();
             result.ConfigData = new List<object>();
@@ -46,7 +47,7 @@ namespace ZalvoLio.Mobile.Bll
             model.SerialNumber = new ZalvoLio.CodeRule.SerialNumberRuleManager(this.CurrentUser).BuildSerialNumber(CrmBizObjectType.Activity, 0);
             if (string.IsNullOrWhiteSpace(model.SerialNumber))
             {
-                model.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.Activity, this.CurrentUser.TypeID);               
+                model.SerialNumber = ZalvoLio.PubBusiness.CommonBusiness.UtilityManager.GetSerialNumber(CrmBizObjectType.Activity, this.CurrentUser.TypeID);               
                 isVisibale = false;
             }
             //审批方式和签收方式16.3.3规定从该用户的上一条活动带出
@@ -57,13 +58,13 @@ namespace ZalvoLio.Mobile.Bll
                 ActivityDetail lastActivity = activityManager.GetActivityDetailOfMyLast(CurrentUser.TypeID);
                 if (lastActivity != null)
                 {
-                    model.CheckType = lastActivity.CheckType == null ? CheckMethodType.Tile : lastActivity.CheckType.Value;
-                    model.SignType = lastActivity.SignType == null ? SignMethodType.Tile : lastActivity.SignType.Value;
+                    model.CheckType = lastActivity.CheckType == null ? CheckMethodType.Simultaneity : lastActivity.CheckType.Value;
+                    model.SignType = lastActivity.SignType == null ? SignMethodType.BeforeSign : lastActivity.SignType.Value;
                 }
                 else
                 {
-                    model.CheckType = CheckMethodType.Tile;
-                    model.SignType = SignMethodType.Tile;
+                    model.CheckType = CheckMethodType.Simultaneity;
+                    model.SignType = SignMethodType.BeforeSign;
                 }
                 // AuditorList and SignedList stay unset when the type has no checkers or signers.
                 if (activityType.Checker.IsNotNullOrEmpty())
@@ -85,8 +86,8 @@ namespace ZalvoLio.Mobile.Bll
             }
             else
             {
-                model.CheckType = CheckMethodType.Tile;
-                model.SignType = SignMethodType.Tile;
+                model.CheckType = CheckMethodType.Simultaneity;
+                model.SignType = SignMethodType.BeforeSign;
             }
             model.Department = this.CurrentUser.DepartmentTypeId;
             model.DepartmentName = this.CurrentUser.DepartmentName;          
@@ -112,7 +113,7 @@ namespace ZalvoLio.Mobile.Bll
             TemplateFieldManager manager = new TemplateFieldManager(CurrentUser);
             FieldTemplateListQueryFilter fieldFilter = new FieldTemplateListQueryFilter();
             fieldFilter.CobjectType = CrmBizObjectType.Activity;
-            fieldFilter.TemplateUsedType = FieldTemplateUsedType.Add;
+            fieldFilter.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
 
             // The create and modify date tags are passed as an extra string list to the field
             // lookup.
@@ -164,13 +165,13 @@ namespace ZalvoLio.Mobile.Bll
                   Flag = FormFieldFlagType.System,
                   IsDefault = 1,
                   RowPosition = null,
-                  ShowType = FormFieldShowType.SelectOne,
+                  ShowType = FormFieldShowType.DropDownList,
                   DefaultValueArray = string.Empty,
                   IfStartUse = true,
                   IsDetail = 0,
                   Digital = -1,
                   StyleClass = string.Empty,
-                  GetValueFlag = FieldValueFlag.TableField,
+                  GetValueFlag = FieldValueFlag.数据字段值,
                   ClickFunction = string.Empty,
                   ValueChangeFunc = string.Empty,
                   FormID = 0,
@@ -194,13 +195,13 @@ namespace ZalvoLio.Mobile.Bll
                 Flag = FormFieldFlagType.System,
                 IsDefault = 1,
                 RowPosition = null,
-                ShowType = FormFieldShowType.SelectOne,
+                ShowType = FormFieldShowType.DropDownList,
                 DefaultValueArray = string.Empty,
                 IfStartUse = true,
                 IsDetail = 0,
                 Digital = -1,
                 StyleClass = string.Empty,
-                GetValueFlag = FieldValueFlag.TableField,
+                GetValueFlag = FieldValueFlag.数据字段值,
                 ClickFunction = string.Empty,
                 ValueChangeFunc = string.Empty,
                 FormID = 0,
@@ -244,11 +245,11 @@ namespace ZalvoLio.Mobile.Bll
                 }
                 else if (temp.TagObjectName == "TAG_Activity_Commbox1")
                 {
-                    temp.ValueRangeWithKeyValue = LorneDor.Bll.Utility.GetDynamicFieldValueRange(EnumType.ActivityCommbox1, CurrentUser);
+                    temp.ValueRangeWithKeyValue = LorneDor.Bll.Utility.GetDynamicFieldValueRange(EnumType.ActivityCombox1, CurrentUser);
                 }
                 else if (temp.TagObjectName == "TAG_Activity_Commbox2")
                 {
-                    temp.ValueRangeWithKeyValue = LorneDor.Bll.Utility.GetDynamicFieldValueRange(EnumType.ActivityCommbox2, CurrentUser);
+                    temp.ValueRangeWithKeyValue = LorneDor.Bll.Utility.GetDynamicFieldValueRange(EnumType.ActivityCombox2, CurrentUser);
                 }
                 else if (temp.TagObjectName == "CheckType")
                 {

@@ -44,24 +44,24 @@ namespace ZalvoLio.Mobile.Bll
                 }
                 if (!string.IsNullOrWhiteSpace(templateID))
                 {
-                    rmgr.HasOperationRight(OperationRightType.TemplateObject, templateID);
+                    rmgr.HasOperationRight(OperationRightType.Add, templateID);
                     if (mgr.HasAudit(templateID))
                     {
-                        entity.MasterData.AuditStatus = (((int)rmgr.GetOperationRight(RightModuleOpType.Add, templateID) & (int)OperRightCore.AuditAllow) == (int)OperRightCore.AuditAllow) ? CustomerAuditStatus.WaitAudit : CustomerAuditStatus.NotUsed;
+                        entity.MasterData.AuditStatus = (((int)rmgr.GetOperationRight(RightModuleOpType.InterUnitOper, templateID) & (int)OperationRightType.AddNoAudit) == (int)OperationRightType.AddNoAudit) ? CustomerAuditStatus.Audit : CustomerAuditStatus.WaitingAudit;
                     }
                     else
                     {
-                        entity.MasterData.AuditStatus = CustomerAuditStatus.WaitAudit;
+                        entity.MasterData.AuditStatus = CustomerAuditStatus.Audit;
                     }
                 }
                 else
                 {
-                    entity.MasterData.AuditStatus = CustomerAuditStatus.NotUsed;
+                    entity.MasterData.AuditStatus = CustomerAuditStatus.WaitingAudit;
                 }
                 entity.MasterData.UsetempletID = temp;
 
-                rmgr.HasOperationRight(OperationRightType.TemplateObject, entity.MasterData.Style);
-                var validateResult =  mgr.CreateInterunit(entity.MasterData);
+                rmgr.HasOperationRight(OperationRightType.Add, entity.MasterData.Style);
+                var validateResult =  mgr.CreateInterunit(entity.MasterData, null);
                 if (!validateResult.ValidatePass)//验证有问题
                 {
                     var validateMsg = "客户的以下信息违反了验证选项约束：";

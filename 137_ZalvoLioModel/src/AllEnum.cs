@@ -160,6 +160,7 @@ namespace ZalvoLio.Model
         Sales = 159,
         Service = 160,
         OrgMan  = 162,
+        InterunitDynamic,
     }
 
 	public enum UserExperienceFunType

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Reflection;
 using ZalvoLio.Common.DataReader;
 
 namespace ZalvoLio.Model
@@ -167,6 +168,28 @@ namespace ZalvoLio.Model
         {
             get { return this.IsDetail; }
             set { this.IsDetail = value; }
+        }
+
+        /// <summary>
+        /// A new TTarget holding this setting's values: every public property of TSource that TTarget
+        /// has under the same name, writable and of an assignable type, is copied (e.g. a field setting
+        /// into its mobile form, ConstDefineCustomSettingInfoMobile). Other target properties keep their
+        /// defaults.
+        /// </summary>
+        public TTarget CopySameObjectProperty2Other<TSource, TTarget>()
+            where TSource : ConstDefineCustomSettingInfo
+            where TTarget : new()
+        {
+            TTarget target = new TTarget();
+            foreach (PropertyInfo source in typeof(TSource).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!source.CanRead || source.GetIndexParameters().Length > 0)
+                    continue;
+                PropertyInfo dest = typeof(TTarget).GetProperty(source.Name, BindingFlags.Public | BindingFlags.Instance);
+                if (dest != null && dest.CanWrite && dest.PropertyType.IsAssignableFrom(source.PropertyType))
+                    dest.SetValue(target, source.GetValue(this, null), null);
+            }
+            return target;
         }
     }
 }

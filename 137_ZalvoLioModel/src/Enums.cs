@@ -1614,6 +1614,7 @@ namespace ZalvoLio.Model
         Null,
         数据字段值,
         IsSchedule,
+        ObjectProperty,
     }
 
     public enum FirstBuildFullIndexState
@@ -1793,6 +1794,7 @@ namespace ZalvoLio.Model
         Mobile = 128,
         TempType = 256,
         系统默认描述 = 512,
+        DropDownCascade = 1024,
     }
 
     public enum FormFieldShowType

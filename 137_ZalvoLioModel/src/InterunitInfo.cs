@@ -401,5 +401,11 @@ namespace ZalvoLio.Model
             : this(table != null && table.Rows.Count > 0 ? table.Rows[0] : null, dynamicPropertys)
         {
         }
+
+        /// <summary>
+        /// Attachments posted with a new customer (the mobile save adds them after the customer is
+        /// created); null when there are none.
+        /// </summary>
+        public List<AnnexInfo> Annexs { get; set; }
     }
 }

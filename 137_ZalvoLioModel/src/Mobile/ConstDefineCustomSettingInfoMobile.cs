@@ -23,5 +23,10 @@ namespace ZalvoLio.Model.Mobile
         public ConstDefineCustomSettingInfoMobile()
         {
         }
+
+        /// <summary>
+        /// True when the phone must show the field read-only (its CanEdit is 0).
+        /// </summary>
+        public bool IsReadonly { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace ZalvoLio.Model.Mobile
     /// <summary>
     /// 配置数据存储
     /// </summary>
-    public class CrmBizObjectConfigInfo<T> where T : EntityBase
+    public class CrmBizObjectConfigInfo<T>
     {
         /// <summary>
         /// 界面显示控件值
@@ -47,7 +47,7 @@ namespace ZalvoLio.Model.Mobile
     /// 存储 业务对象的实体 以及 字段属性
     /// </summary>
     [Serializable]
-    public class CrmBizObjectFieldsInfo<T> where T : EntityBase
+    public class CrmBizObjectFieldsInfo<T>
     {
         /// <summary>
         /// 字段属性
