@@ -1639,6 +1639,7 @@ namespace ZalvoLio.Model
         IsSchedule,
         Default,
         Calcute,
+        ObjectProperty,
     }
 
     public enum FirstBuildFullIndexState
@@ -1818,6 +1819,7 @@ namespace ZalvoLio.Model
         Mobile = 128,
         TempType = 256,
         系统默认描述 = 512,
+        DropDownCascade = 1024,
     }
 
     public enum FormFieldShowType

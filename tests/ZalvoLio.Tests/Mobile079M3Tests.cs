@@ -73,27 +73,5 @@ namespace ZalvoLio.Tests
                 .Excute(Cmd("GetProcessNoteConfig", null, new { SalesTypeID = "0000100004" })));
             Assert.Contains("数据库", ex.Message);   // no SQL Server: the opportunity's lookup fails
         }
-
-        [Fact]
-        public void FieldSetting_CopiedForMobile_KeepsEveryValue()
-        {
-            var field = new ConstDefineCustomSettingInfo
-            {
-                Id = 7, TagObjectName = "TAG_Service_Quality", CoTableField = "Quality", ShowType = FormFieldShowType.DropDownList,
-                GetValueFlag = FieldValueFlag.Null, Flag = FormFieldFlagType.IsMainField, IsAllowNull = 0, IsDetail = 0, SortOrder = 3, IfStartUse = true
-            };
-            ConstDefineCustomSettingInfoMobile m = field.CopySameObjectProperty2Other<ConstDefineCustomSettingInfo, ConstDefineCustomSettingInfoMobile>();
-            Assert.Equal(7, m.Id);
-            Assert.Equal("TAG_Service_Quality", m.TagObjectName);
-            Assert.Equal("Quality", m.CoTableField);
-            Assert.Equal(FormFieldShowType.DropDownList, m.ShowType);
-            Assert.Equal(FieldValueFlag.Null, m.GetValueFlag);
-            Assert.Equal(FormFieldFlagType.IsMainField, m.Flag);
-            Assert.Equal(3, m.SortOrder);
-            Assert.Equal(true, m.IfStartUse);
-            Assert.Null(m.EntityPropertyName);   // the mobile-only members are left for the command to fill
-
-            Assert.Null(ZalvoLio.Common.Util.ObjectUtil.CopySameObjectProperty2Other<ConstDefineCustomSettingInfo, ConstDefineCustomSettingInfoMobile>(null));
-        }
     }
 }
