@@ -86,7 +86,7 @@ namespace ZalvoLio.Mobile.Bll
                     SortTypeID = info.SortTypeID
 
                 };
-                // Admins and users holding Manage, Publish or Administrator may add topics. This
+                // Admins and users holding Manage, CreateArticle or Master may add topics. This
                 // matches the rule used in GetBbsColumn, so the two should change together.
                 if ((CurrentUser.IsAdmin || rightBits[(int)(BbsRightType.Manage)] || rightBits[(int)(BbsRightType.CreateArticle)] || rightBits[(int)(BbsRightType.Master)]))
                 {

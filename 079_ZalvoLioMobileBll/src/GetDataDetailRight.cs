@@ -288,7 +288,7 @@ namespace ZalvoLio.Mobile.Bll
                             
                             rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeID, out rights, out strRights);
                             // A null CheckStatus counts as Passed. pass is true only for None or
-                            // NonPassed, so only unsubmitted or rejected records get the extra
+                            // CheckFailure, so only unsubmitted or rejected records get the extra
                             // delete-related bit below.
                             var contractcheckstate = contractDetail.CheckStatus ?? CheckStateType.CheckPass;//审核状态
                             pass = contractcheckstate == CheckStateType.CheckBefore || contractcheckstate == CheckStateType.CheckFailure;
@@ -372,8 +372,8 @@ namespace ZalvoLio.Mobile.Bll
                     pass = false;
                     GatherInfo gatherInfo = new GatherManager(CurrentUser).GetDetails(Convert.ToInt32(typeID));
                     info.ModifyDate = gatherInfo.ModifyDate.HasValue ? gatherInfo.ModifyDate.Value.ToCommonFormat() : string.Empty;
-                    // All three types (Gather, PayMent, PaymentClaim) load from GatherManager. The
-                    // right check uses Gather or PayMent, chosen by the record's GatherType rather
+                    // All three types (Gather, PayMoney, PaymentClaim) load from GatherManager. The
+                    // right check uses Gather or PayMoney, chosen by the record's GatherType rather
                     // than the requested type, so PaymentClaim is checked as one of those two.
                     ZalvoLio.Model.CrmBizObjectType typeGather = (gatherInfo.GatherType == GatherType.GetMoney) ? ZalvoLio.Model.CrmBizObjectType.Gather : ZalvoLio.Model.CrmBizObjectType.PayMoney;
                     rightManager.GetSingleRecordRight(typeGather, RightModuleOpType.GatherOper, RightModuleViewType.GatherView, typeID, out rights, out strRights);

@@ -165,8 +165,8 @@ namespace ZalvoLio.Mobile.Bll
                                                                         //调用审核动态改变任务状态的通用方法
                                     SalesTaskManager salesTaskManager = new SalesTaskManager(this.CurrentUser);
                                     SalesTaskRecordInfo salesTaskRecordInfo = salesTaskManager.GetSalesTaskRecordInfo(Convert.ToInt32(iInfo.CoObjectID));
-                                    // CoSaleTaskTypeID is cast with (int), so a record without a
-                                    // task type throws here and the whole action returns failure.
+                                    // The task is read by the record's task type; a failure here
+                                    // makes the whole action return failure.
                                     SalesTaskInfo salesTaskInfo = salesTaskManager.GetSalesTaskDetail(salesTaskRecordInfo.CoSaleTaskTypeID);
 
                                     SaleTaskLevelManageDAL salesTaskLevelManageDAL = new SaleTaskLevelManageDAL();
@@ -296,8 +296,7 @@ namespace ZalvoLio.Mobile.Bll
                             GatherManager gatherManager = new GatherManager(CurrentUser);
                             GatherInfo detail2 = gatherManager.GetDetails(int.Parse(check.CoObjectID));
                             // A Gather record is stored under GetMoney or PayMoney according to
-                            // its GatherType. A null GatherType becomes PayMoney here, while the
-                            // amount update below treats null as GetMoney.
+                            // its GatherType: GetMoney, or PayMoney for any other type.
                             CrmBizObjectType objtype = (detail2.GatherType == GatherType.GetMoney) ? CrmBizObjectType.GetMoney : CrmBizObjectType.PayMoney;
 
                             iInfo = new FlowCoEmployeeInfo();
@@ -320,7 +319,7 @@ namespace ZalvoLio.Mobile.Bll
                             if (detail2.CheckState == CheckStateType.CheckPass)
                             {
                                 // Registered money is adjusted only once the record is fully
-                                // passed. A missing amount counts as zero, and a null ID throws.
+                                // passed. A missing amount counts as zero.
                                 gatherManager.EditSaleLogMoney(detail2.GatherType, detail2.ID, detail2.CoSaleRegisterTypeID, detail2.nGetMoney ?? decimal.Zero);
                             }
                             gatherManager.CheckSend(iInfo, ref result, null);
@@ -443,8 +442,8 @@ namespace ZalvoLio.Mobile.Bll
                             #region
                             GatherManager gatherManager = new GatherManager(CurrentUser);
                             GatherInfo detail2 = gatherManager.GetDetails(int.Parse(check.CoObjectID));
-                            // The same GatherType mapping as on the check path: a null GatherType
-                            // is recorded as PayMoney. Sign-off changes no amounts.
+                            // The same GatherType mapping as on the check path. Sign-off changes
+                            // no amounts.
                             CrmBizObjectType objtype = (detail2.GatherType == GatherType.GetMoney) ? CrmBizObjectType.GetMoney : CrmBizObjectType.PayMoney;
 
                             iInfo = new FlowCoEmployeeInfo();
