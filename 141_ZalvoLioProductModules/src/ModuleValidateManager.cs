@@ -88,7 +88,7 @@ namespace ZalvoLio.ProductModules
                     {
                         ModuleType = key,
                         MaxUserCount = Configuration.Instance.MoudleUser(key),
-                        ModuleName = nameDict[itemName].ToString(),
+                        ModuleName = EnumNameConvert.GetNamedEnumItemDisplayName(key, nameDict),
                     };
 
                     _availableModules.Add(module);

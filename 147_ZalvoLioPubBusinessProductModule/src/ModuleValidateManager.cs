@@ -119,7 +119,7 @@ namespace ZalvoLio.PubBusiness.ProductModules
                 {
                     _availableModules.Add(new ModuleInfo { ModuleType = module
                         , MaxUserCount = ZalvoLio.Frame.Configuration.Configuration.Instance.MoudleUser(module)
-                        , ModuleName = nametypesDict[name].ToString()
+                        , ModuleName = ZalvoLio.Common.Util.EnumNameConvert.GetNamedEnumItemDisplayName(module, nametypesDict)
                     });
                 }
             }

@@ -62,58 +62,58 @@ namespace ZalvoLio.Web {
             routes.MapRoute(
                  "MobileActivityController",
                  "m/Activity/{action}/{id}",
-                  new { controller = "Mobile", action = "Activity", id = "Index", area = "" }
+                  new { controller = "Mobile", action = "Activity", id = "Index", area = "", module = "Activity" }
             );
             routes.MapRoute(
                  "MobileContractController",
                  "m/Contract/{action}/{id}",
-                  new { controller = "Mobile", action = "Contract", id = "Index", area = "" }
+                  new { controller = "Mobile", action = "Contract", id = "Index", area = "", module = "Contract" }
             );
             routes.MapRoute(
                 "MobileFeeController",
                 "m/Fee/{action}/{id}",
-                 new { controller = "Mobile", action = "Fee", id = "Index", area = "" }
+                 new { controller = "Mobile", action = "Fee", id = "Index", area = "", module = "Fee" }
            );
             routes.MapRoute(
                 "MobilePriceController",
                 "m/Price/{action}/{id}",
-                 new { controller = "Mobile", action = "Price", id = "Index", area = "" }
+                 new { controller = "Mobile", action = "Price", id = "Index", area = "", module = "Price" }
            );
 
             routes.MapRoute(
                 "MobileWorkFlowController",
                 "m/WorkFlow/{action}/{id}",
-                 new { controller = "Mobile", action = "WorkFlow", id = "Index", area = "" }
+                 new { controller = "Mobile", action = "WorkFlow", id = "Index", area = "", module = "WorkFlow" }
            );
             routes.MapRoute(
                  "MobileCompanyPlatformController",
                  "m/CompanyPlatform/{action}/{id}",
-                  new { controller = "Mobile", action = "CompanyPlatform", id = "Index", area = "" }
+                  new { controller = "Mobile", action = "CompanyPlatform", id = "Index", area = "", module = "CompanyPlatform" }
             );
 
 
             routes.MapRoute(
                  "MobileTaskController",
                  "m/Task/{action}/{id}",
-                  new { controller = "Mobile", action = "Task", id = "Index", area = "" }
+                  new { controller = "Mobile", action = "Task", id = "Index", area = "", module = "Task" }
             );
 
             routes.MapRoute(
                  "MobileCustomerController",
                  "m/Customer/{action}/{id}",
-                  new { controller = "Mobile", action = "Customer", id = "Index", area = "" }
+                  new { controller = "Mobile", action = "Customer", id = "Index", area = "", module = "Customer" }
             );
 
             routes.MapRoute(
                  "MobileOAController",
                  "m/OA/{action}/{id}",
-                  new { controller = "Mobile", action = "OA", id = "Index", area = "" }
+                  new { controller = "Mobile", action = "OA", id = "Index", area = "", module = "OA" }
             );
 
             routes.MapRoute(
                  "MobileScheduleController",
                  "m/Schedule/{action}/{id}",
-                  new { controller = "Mobile", action = "Schedule", id = "Index", area = "" }
+                  new { controller = "Mobile", action = "Schedule", id = "Index", area = "", module = "Schedule" }
             );
 
             // This catch-all m/{action}/{id} route must stay after the named m/ routes, or it
@@ -121,7 +121,7 @@ namespace ZalvoLio.Web {
             routes.MapRoute(
                   "MobilePublicController",
                   "m/{action}/{id}",
-                   new { controller = "Mobile", action = "Public", id = "Index", area = "" }
+                   new { controller = "Mobile", action = "Public", id = "Index", area = "", module = "Public" }
           );
 
             // "m/login" is already matched by MobilePublicController above, with action "login",
@@ -129,7 +129,7 @@ namespace ZalvoLio.Web {
             routes.MapRoute(
                 "MobileLogin",
                 "m/login",
-                 new { controller = "Mobile", action = "Public", login = "Login" }
+                 new { controller = "Mobile", action = "Public", login = "Login", module = "Public" }
             );
 
 

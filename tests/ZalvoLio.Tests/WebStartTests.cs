@@ -139,6 +139,23 @@ namespace ZalvoLio.Tests
             using (Process p = Process.Start(psi)) p.WaitForExit();
         }
 
+        // The base controllers ask both module managers (141's and 147's) whether a module is
+        // licensed: each licensed module carries a name, "{member}" where the dictionary has none.
+        [Fact]
+        public void EveryLicensedModuleHasAName()
+        {
+            var oa = ZalvoLio.Frame.Const.SoftWareMoudle.OA;
+            Assert.True(ZalvoLio.ProductModules.ModuleValidateManager.Instance.IsValid(oa, "0000000000"));
+            Assert.True(ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.IsValid(oa, "0000000000"));
+            foreach (object manager in new object[] { ZalvoLio.ProductModules.ModuleValidateManager.Instance, ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance })
+            {
+                var modules = (System.Collections.IList)manager.GetType().GetField("_availableModules", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+                Assert.NotEmpty(modules);
+                foreach (object module in modules)
+                    Assert.False(string.IsNullOrEmpty((string)module.GetType().GetProperty("ModuleName").GetValue(module)));
+            }
+        }
+
         [Fact]
         public void TheHostedApplicationAnswersLoginAsTheCodeComputes()
         {
@@ -159,6 +176,14 @@ namespace ZalvoLio.Tests
 
                 string login = Get("http://127.0.0.1:" + Slot + "/login", "AccountName=admin&Password=x&nUserRank=0");
                 Assert.StartsWith("{\"error\":{", login);
+
+                // A mobile page passes its base controller's module check and stops at the database.
+                string mobile = Get("http://127.0.0.1:" + Slot + "/m/login");
+                Assert.Contains("SNI", mobile);
+                Assert.DoesNotContain("Object reference", mobile);
+
+                // A WeChat sign-in failure shows on the WeChat error view with its message.
+                Assert.Contains("CRMWeixinAppManager", Get("http://127.0.0.1:" + Slot + "/OAuth/WeiXinOAuthLogin?code=c&state=s"));
 
                 string ajax = Get("http://127.0.0.1:" + Slot + "/NoSuchController/Index", null, true);
                 Assert.Contains("\"errorType\":" + (int)ZalvoLio.Common.Exception.CustomExceptionType.WebAPPError, ajax);
