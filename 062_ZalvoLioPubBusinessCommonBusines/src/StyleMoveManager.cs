@@ -6,8 +6,8 @@ using ZalvoLio.Common.Resources;
 using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Model;
 using ZalvoLio.PubBusiness.LogManage;
-using ZalvoLio.OutSidePlugInterface;
 using ZalvoLio.OutSidePlugInterfaceManager;
+using ZalvoLio.OutSidePlugInterface;
  
 namespace ZalvoLio.PubBusiness.CommonBusiness
 {

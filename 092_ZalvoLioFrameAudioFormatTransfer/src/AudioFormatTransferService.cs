@@ -13,8 +13,7 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
         TransferWaiting = 0,
         TransferProcessing = 1,
         TransferOK = 2,
-        TransferErr = -1,
-        // 以下名称供 PubBusiness（036/048）使用：上面成员的别名
+        TransferErr = -1
     }
     public sealed class AudioFormatTransferService
     {

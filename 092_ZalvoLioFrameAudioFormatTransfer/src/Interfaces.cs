@@ -6,8 +6,7 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
     public enum AudioFormat
     { 
         AUDIO_MP3 = 0,
-        AUDIO_AMR = 1,
-        // 定时服务（135）传入的目标格式名：录音转为可播放的音频，预览逻辑（075）按 mp3 保存结果
+        AUDIO_AMR = 1
     }
     /// <summary>
     /// Supplier of pending files and receiver of all progress, error and result notifications;

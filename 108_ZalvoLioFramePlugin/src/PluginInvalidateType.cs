@@ -20,6 +20,5 @@ namespace ZalvoLio.Frame.Plugin
         //不限授权 (what a module without licence limits answers; not a pass for a check that
         //wants None/Passed)
         NoLimit,
-        //验证通过 (the name the web's plug-in check compares with; the same value as Passed)
     }
 }

@@ -25,8 +25,5 @@ namespace ZalvoLio.Model
 		/// 使用指定用户组
 		/// </summary>
 		UserGroup = 3,
-
-		// 111 的论坛栏目执行人/接收人:0 人员、1 岗位
-
 	}
 }

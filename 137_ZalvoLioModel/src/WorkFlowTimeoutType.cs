@@ -20,7 +20,6 @@ namespace ZalvoLio.Model
         /// <summary>
         ///超时则流程终止
         /// </summary>
-        TimeoutToEnd = 3,
-        // 未选择超时处理（与数据层的默认值 0 相同）
+        TimeoutToEnd = 3
     }
 }
