@@ -161,7 +161,7 @@ namespace ZalvoLio.Web
                 {
                     annexinfo.AppendFormat("<p>【审批状态】{0}</p>", "待审");
                 }
-                else if (o.CheckState == CheckStateType.CheckBefore)
+                else if (o.CheckState == CheckStateType.CheckFailure)
                 {
                     annexinfo.AppendFormat("<p>【审批状态】<span color=\"red\">{0}</span></p>", "否决");
                 }
@@ -187,7 +187,7 @@ namespace ZalvoLio.Web
                     color = "color:#55b460;";
                     iconfont = "icon-tongyi";
                 }
-                else if (o.CheckState == CheckStateType.CheckBefore)
+                else if (o.CheckState == CheckStateType.CheckFailure)
                 {
                     color = "color:#dc4444;";
                     iconfont = "icon-jujue";
@@ -198,7 +198,7 @@ namespace ZalvoLio.Web
                     iconfont = "icon-dengdai";
                 }
                 annexinfo.Append("<div style=\"float:right;width:130px;\">");
-                if (o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.CheckPass)
+                if (o.CheckState == CheckStateType.CheckBefore || o.CheckState == CheckStateType.CheckFailure || o.CheckState == CheckStateType.CheckPass)
                 {
                     if (o.OperateTime.HasValue)
                     {
@@ -226,6 +226,30 @@ namespace ZalvoLio.Web
             return annexinfo.ToString();
         }
 
+        /// <summary>
+        /// 根据制定的celInfo集合，构造审批意见的展示HTML----应用于JSP页面
+        /// </summary>
+        /// <param name="o">审批集合</param>
+        /// <returns></returns>
+        public static string GetCheckAnndxInfoFullTime(FlowCoEmployeeInfo o)
+        {
+            StringBuilder annexinfo = new StringBuilder(256);//默认容量256            
+            if (string.IsNullOrWhiteSpace(o.Opinion))
+            {
+                o.Opinion = "Null";
+            }
+            annexinfo.AppendFormat("<p>【审批状态】{0}</p>",
+                o.Opinion == "Null" ? "待审" : (o.Opinion == "Yes" ? "同意" : (o.Opinion == "Cancel" ? "忽略" : "<span class=\"red\">否决</span>")));
+            if (o.Opinion == "Yes" || o.Opinion == "No" || o.Opinion == "Cancel")
+            {
+                if (o.ModifyDate.HasValue)
+                {
+                    annexinfo.AppendFormat("<p>【审批时间】{0}</p>", o.ModifyDate.Value.ToString("yyyy-MM-dd HH:mm"));
+                }
+            }
+            annexinfo.AppendFormat("<p>【审批意见】{0}</p>", o.Remark.LineToBR());
+            return annexinfo.ToString();
+        }
 
         /// <summary>
         /// 根据制定的CheckAndSign集合，构造审批意见的展示HTML----应用于JSP页面
@@ -371,7 +395,57 @@ namespace ZalvoLio.Web
             return annexinfo.ToString();
         }
 
+        /// <summary>
+        /// 根据制定的celInfo集合，构造签收意见的展示HTML----应用于JSP页面
+        /// </summary>
+        /// <param name="o">审批集合</param>
+        /// <returns></returns>
+        public static string GetSignAnnexInfoFullTime(FlowCoEmployeeInfo o)
+        {
+            StringBuilder annexinfo = new StringBuilder(256);
+            if (string.IsNullOrWhiteSpace(o.Opinion))
+            {
+                o.Opinion = "Null";
+            }
+            annexinfo.AppendFormat("<p>【签收状态】{0}</p>",
+                o.Opinion == "Null" ? "待签" : (o.Opinion == "Cancel" ? "忽略" : "已签"));
+            if (o.Opinion == "Yes" || o.Opinion == "Cancel")
+            {
+                if (o.ModifyDate.HasValue)
+                {
+                    annexinfo.AppendFormat("<p>【签收时间】{0}</p>", o.ModifyDate.Value.ToString("yyyy-MM-dd HH:mm"));
+                }
+            }
+            annexinfo.AppendFormat("<p>【签收意见】{0}</p>", o.Remark.LineToBR());
+            return annexinfo.ToString();
+        }
 
+        /// <summary>
+        /// 构造审批意见签收人名称HTML
+        /// </summary>
+        /// <param name="name">检查姓名</param>
+        /// <param name="opinion">审批意见</param>
+        /// <returns>根据审批意见，输出签收人名称HTML：同意为蓝色，不同意为红色，其它颜色为黑色</returns>
+        public static string GetCoEmployeeNameString(string name, string opinion)
+        {
+            if (string.IsNullOrWhiteSpace(opinion))
+            {
+                return name;
+            }
+            if (opinion.ToLower() == "yes")
+            {
+                return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
+            }
+            else if (opinion.ToLower() == "no")
+            {
+                return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
+            }
+            else if (opinion.ToLower() == "cancel")
+            {
+                return "<span class=\"checkOrSignCancel\">" + name + "</span> ";
+            }
+            return name;
+        }
         /// <summary>
         /// 构造审批意见签收人名称HTML
         /// </summary>
@@ -391,6 +465,32 @@ namespace ZalvoLio.Web
             else if (status.Value == false)
             {
                 return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
+            }
+            return name;
+        }
+        /// <summary>
+        /// 构造审批意见签收人名称HTML
+        /// </summary>
+        /// <param name="name">检查姓名</param>
+        /// <param name="opinion">审批意见</param>
+        /// <returns>根据审批意见，输出签收人名称HTML：同意为蓝色，不同意为红色，其它颜色为黑色</returns>
+        public static string GetCoEmployeeNameStringByPic(string name, string opinion)
+        {
+            if (string.IsNullOrWhiteSpace(opinion))
+            {
+                return name;
+            }
+            if (opinion.ToLower() == "yes")
+            {
+                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhechenggong.gif") + "\" /><span>" + name + "</span> ";
+            }
+            else if (opinion.ToLower() == "no")
+            {
+                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhejujue.gif") + "\" /><span>" + name + "</span> ";
+            }
+            else if (opinion.ToLower() == "cancel")
+            {
+                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhecancel.png") + "\" /><span>" + name + "</span> ";
             }
             return name;
         }
@@ -610,6 +710,106 @@ namespace ZalvoLio.Web
             return buf.ToString();
         }
         /// <summary>
+        /// 构造CRM对象关系页签，不判断是否有权限，允许关联自己的对象类型
+        /// 注：此方法适用的情况如：客户管理，在客户管理下，点击客户过关人的关系，是需要跳转至“客户关联的客户”类型页签，
+        ///     也即：客户管理对应的页签所输出的模块内容，应是需要按客户上下文对象，显示不同的类型对象关系
+        /// </summary>
+        /// <param name="coObjectTypes"></param>
+        /// <returns></returns>
+        public static string BuildCoObjectTABItems(params CrmBizObjectType[] coObjectTypes)
+        {
+            if (coObjectTypes == null || coObjectTypes.Length == 0)
+            {
+                return string.Empty;
+            }
+            StringBuilder buf = new StringBuilder(512);
+            Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
+
+            //为页签统一添加模块权限判断
+            HashSet<SoftWareMoudle> hasRightSoftWareMoudleList = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.ModulesOfHasRight(WebCurrentUserInfo.CurrentUserInfo.TypeID);//当前用户有权限使用的软件模块列表
+            bool scheduleRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ScheduleManage); // 日程模块
+            bool priceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.PriceManage); // 价格模块
+            bool contractRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ContractManage); // 合同模块
+            bool feeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.FeeManage); // 费用支出模块
+            bool serviceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ServiceManage); // 服务管理模块
+            bool activityRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActivityManage); // 活动模块
+            bool customerRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.CustomerManage); // 客户管理模块
+            bool actionRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActionManage); // 事务管理模块
+            bool flowRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.Flow); // 流程审批模块
+            bool bbsRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.BBS); // 论坛模块
+            bool exchangeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ExchangeManage); // 销售管理模块
+            bool oaRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.OA); // 办公模块
+
+            bool IsECTSaaS = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.IsECTSaas;
+
+            foreach (CrmBizObjectType coObjectType in coObjectTypes)
+            {
+                if (IsECTSaaS)
+                {
+                    if (coObjectType == CrmBizObjectType.SaleLog
+                          || coObjectType == CrmBizObjectType.OpportunityNew
+                          || coObjectType == CrmBizObjectType.GatheringObject
+                          || coObjectType == CrmBizObjectType.FinanceRecord
+                          || coObjectType == CrmBizObjectType.SalesTargetAssignment
+                          || coObjectType == CrmBizObjectType.SalesTargetAssignmentAdjust
+                          || coObjectType == CrmBizObjectType.ServiceInfo
+                          || coObjectType == CrmBizObjectType.ServiceInfoDetail
+                          || coObjectType == CrmBizObjectType.ServiceInfoVisit
+                          || coObjectType == CrmBizObjectType.Contract
+                          || coObjectType == CrmBizObjectType.WF_WorkFlowInstance
+                          || coObjectType == CrmBizObjectType.Meet
+                          || coObjectType == CrmBizObjectType.MeetRoom
+                          || coObjectType == CrmBizObjectType.OfficeProductsEntity
+                          || coObjectType == CrmBizObjectType.StorageInBill
+                          || coObjectType == CrmBizObjectType.StorageOutBill
+                          || coObjectType == CrmBizObjectType.Price
+                          || coObjectType == CrmBizObjectType.PriceDetail
+                          || coObjectType == CrmBizObjectType.BudgetAdjustRecord
+                          ) continue;
+                }
+                if (scheduleRight || coObjectType != CrmBizObjectType.Schedule) // 如果日程模块没有权限，将日程页签不加载
+                {
+                    if (priceRight || coObjectType != CrmBizObjectType.Price) // 如果价格模块没有权限，将价格页签不加载
+                    {
+                        if (contractRight || coObjectType != CrmBizObjectType.Contract) // 如果合同模块没有权限，将合同页签不加载
+                        {
+                            if (feeRight || coObjectType != CrmBizObjectType.Fee) // 如果费用模块没有权限，将费用支出页签不加载
+                            {
+                                if (serviceRight || coObjectType != CrmBizObjectType.ServiceInfo && coObjectType != CrmBizObjectType.ServiceInfoVisit && coObjectType != CrmBizObjectType.ServiceInfoDetail) // 如果服务模块没有权限，将服务页签不加载
+                                {
+                                    if (activityRight || coObjectType != CrmBizObjectType.Activity) // 如果活动模块没有权限，将活动页签不加载
+                                    {
+                                        if (customerRight || coObjectType != CrmBizObjectType.Customer && coObjectType != CrmBizObjectType.LinkMan && coObjectType != CrmBizObjectType.LinkManOpportunityChance) // 如果客户模块没有权限，将客户页签不加载
+                                        {
+                                            if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
+                                            {
+                                                if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
+                                                {
+                                                    if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
+                                                    {
+                                                        if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SaleLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
+                                                        {
+                                                            if (oaRight || (coObjectType != CrmBizObjectType.Meet && coObjectType != CrmBizObjectType.MeetRoom && coObjectType != CrmBizObjectType.OfficeProductsEntity))//办公模块没有权限，将会议、办公用品不加载
+                                                            {
+                                                                string key = coObjectType.ToString();
+                                                                buf.AppendFormat(",{{closeable: false,tabText: '关联{0}', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: ''}},coObject:'{1}',Url:'{2}'}}", nameDict.ContainsKey(key) ? nameDict[key] : key, key, string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(), key));
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+            }
+            return buf.ToString();
+        }
+        /// <summary>
         /// 构造CRM对象关系页签(含左侧主对象详情页)
         /// </summary>
         /// <param name="mainObject">主对象类型</param>
@@ -631,6 +831,30 @@ namespace ZalvoLio.Web
             else
             {
                 return BuildCoObjectTABItems(exceptionRightList, coObjectTypes).TrimStart(new char[] { ',' });
+            }
+        }
+        /// <summary>
+        /// 构造CRM对象关系页签(含左侧主对象详情页)
+        /// </summary>
+        /// <param name="mainObject">主对象类型</param>
+        /// <param name="coObjectTypes"></param>
+        /// <returns></returns>
+        public static string BuildCoObjectTABItems(CrmBizObjectType mainObject, params CrmBizObjectType[] coObjectTypes)
+        {
+            if (ObjectDetailUrlDICT.ContainsKey(mainObject))
+            {
+                StringBuilder buf = new StringBuilder(512);
+                Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
+                string objectDicplayStr = nameDict.ContainsKey(mainObject.ToString()) ? nameDict[mainObject.ToString()].ToString() : mainObject.ToString();
+                string noSelectedTip = string.Format("<div class=\"details-notselected\">请先从列表中选择一个{0}。</div>", objectDicplayStr);
+                buf.AppendFormat("{{closeable: false,tabText: '{0}详情', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: '{1}'}},NoSelectedTip:'{1}',coObject:'Detail',Url:'{2}'}}",
+                    objectDicplayStr, noSelectedTip, string.Format("{0}{1}", ResourceRef.GetVirualPath(), ObjectDetailUrlDICT[mainObject]));
+                buf.Append(BuildCoObjectTABItems(coObjectTypes));
+                return buf.ToString();
+            }
+            else
+            {
+                return BuildCoObjectTABItems(coObjectTypes).TrimStart(new char[] { ',' });
             }
         }
         /// <summary>
@@ -720,6 +944,126 @@ namespace ZalvoLio.Web
                                                                 {
                                                                     string key = coObjectType.ToString();
                                                                     buf.AppendFormat("<option value=\"{0}|{1}|{3}\">关联{2}</option>", key, string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(), key), nameDict.ContainsKey(key) ? nameDict[key] : key, (exceptionRightList == null || !exceptionRightList.Exists(item => item == coObjectType)).ToString().ToLower());
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+            }
+            buf.Append("</select></td>");
+            if (showConfigButton)
+            {
+                buf.Append("<td><a style=\"text-decoration:none;\" href=\"javascript:void(0)\" class=\"iconfont icon_zidingyiguanlian iconfont-color coobjectcfg\" id=\"coobjectconfigbtn\" title=\"自定义常用关联项\"></a></td>");
+            }
+            buf.Append("</tr></table>");
+            return buf.ToString();
+        }
+        /// <summary>
+        /// 构造CRM对象关系页签Select，不判断是否有权限，允许关联自己的对象类型
+        /// 注：此方法适用的情况如：客户管理，在客户管理下，点击客户过关人的关系，是需要跳转至“客户关联的客户”类型页签，
+        ///     也即：客户管理对应的页签所输出的模块内容，应是需要按客户上下文对象，显示不同的类型对象关系
+        /// </summary>
+        /// <param name="coObjectTypes"></param>
+        /// <returns></returns>
+        public static string BuildCoObjectTABSelectHTML(bool showConfigButton, params CrmBizObjectType[] coObjectTypes)
+        {
+            if (coObjectTypes == null || coObjectTypes.Length == 0)
+            {
+                return string.Empty;
+            }
+            StringBuilder buf = new StringBuilder(512);
+            Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
+
+            //为页签统一添加模块权限判断
+            HashSet<SoftWareMoudle> hasRightSoftWareMoudleList = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.ModulesOfHasRight(WebCurrentUserInfo.CurrentUserInfo.TypeID);//当前用户有权限使用的软件模块列表
+            bool scheduleRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ScheduleManage); // 日程模块
+            bool priceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.PriceManage); // 价格模块
+            bool contractRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ContractManage); // 合同模块
+            bool feeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.FeeManage); // 费用支出模块
+            bool serviceRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ServiceManage); // 服务管理模块
+            bool activityRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActivityManage); // 活动模块
+            bool customerRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.CustomerManage); // 客户管理模块
+            bool actionRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ActionManage); // 事务管理模块
+            bool flowRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.Flow); // 流程审批模块
+            bool bbsRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.BBS); // 论坛模块
+            bool exchangeRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.ExchangeManage); // 销售管理模块
+            bool oaRight = hasRightSoftWareMoudleList.Contains(SoftWareMoudle.OA); // 办公模块
+            bool IsECTSaaS = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance.IsECTSaas;
+
+            buf.Append("<table border=\"0\" cellpadding=\"0\" cellspacing=\"0\" style=\"margin:4px 4px 0 0;float:right;\"><tr><td>");
+            buf.Append("<select id=\"sel_coobjecttabes\" name=\"sel_coobjecttabes\" style=\"width:110px;\">");
+            buf.Append("<option value=\"\">----查看关联----</option>");
+            foreach (CrmBizObjectType coObjectType in coObjectTypes)
+            {
+                if (IsECTSaaS)
+                {
+                    if (coObjectType == CrmBizObjectType.SaleLog
+                          || coObjectType == CrmBizObjectType.OpportunityNew
+                          || coObjectType == CrmBizObjectType.GatheringObject
+                          || coObjectType == CrmBizObjectType.FinanceRecord
+                          || coObjectType == CrmBizObjectType.SalesTargetAssignment
+                          || coObjectType == CrmBizObjectType.SalesTargetAssignmentAdjust
+                          || coObjectType == CrmBizObjectType.ServiceInfo
+                          || coObjectType == CrmBizObjectType.ServiceInfoDetail
+                          || coObjectType == CrmBizObjectType.ServiceInfoVisit
+                          || coObjectType == CrmBizObjectType.Contract
+                          || coObjectType == CrmBizObjectType.WF_WorkFlowInstance
+                          || coObjectType == CrmBizObjectType.Meet
+                          || coObjectType == CrmBizObjectType.MeetRoom
+                          || coObjectType == CrmBizObjectType.OfficeProductsEntity
+                          || coObjectType == CrmBizObjectType.StorageInBill
+                          || coObjectType == CrmBizObjectType.StorageOutBill
+                          || coObjectType == CrmBizObjectType.Price
+                          || coObjectType == CrmBizObjectType.PriceDetail
+                          || coObjectType == CrmBizObjectType.BudgetAdjustRecord
+                          ) continue;
+                }
+                if (scheduleRight || coObjectType != CrmBizObjectType.Schedule) // 如果日程模块没有权限，将日程页签不加载
+                {
+                    if (scheduleRight || coObjectType != CrmBizObjectType.Schedule)
+                    {
+                        if (priceRight || coObjectType != CrmBizObjectType.Price) // 如果价格模块没有权限，将价格页签不加载
+                        {
+                            if (contractRight || coObjectType != CrmBizObjectType.Contract) // 如果合同模块没有权限，将合同页签不加载
+                            {
+                                if (feeRight || coObjectType != CrmBizObjectType.Fee) // 如果费用模块没有权限，将费用支出页签不加载
+                                {
+                                    if (serviceRight || coObjectType != CrmBizObjectType.ServiceInfo && coObjectType != CrmBizObjectType.ServiceInfoVisit && coObjectType != CrmBizObjectType.ServiceInfoDetail) // 如果服务模块没有权限，将服务页签不加载
+                                    {
+                                        if (activityRight || coObjectType != CrmBizObjectType.Activity) // 如果活动模块没有权限，将活动页签不加载
+                                        {
+                                            if (customerRight || coObjectType != CrmBizObjectType.Customer && coObjectType != CrmBizObjectType.LinkMan && coObjectType != CrmBizObjectType.LinkManOpportunityChance) // 如果客户模块没有权限，将客户页签不加载
+                                            {
+                                                if (actionRight || coObjectType != CrmBizObjectType.MyTask) // 如果事务模块没有权限，将事务不加载
+                                                {
+                                                    if (flowRight || coObjectType != CrmBizObjectType.WF_WorkFlowInstance) // 如果流程审批模块没有权限，将流程审批不加载
+                                                    {
+                                                        if (bbsRight || coObjectType != CrmBizObjectType.BBS) // 如果论坛模块没有权限，将论坛不加载
+                                                        {
+                                                            if (exchangeRight || (coObjectType != CrmBizObjectType.SaleDetails && coObjectType != CrmBizObjectType.SaleTaskExt && coObjectType != CrmBizObjectType.SaleLog && coObjectType != CrmBizObjectType.SalesLogExt && coObjectType != CrmBizObjectType.TasksFrom))  // 如果销售管理模块没有权限，将销售相关页签不加载
+                                                            {
+                                                                if (oaRight || (coObjectType != CrmBizObjectType.Meet && coObjectType != CrmBizObjectType.MeetRoom && coObjectType != CrmBizObjectType.OfficeProductsEntity))//办公模块没有权限，将会议、办公用品不加载
+                                                                {
+                                                                    if (coObjectType == CrmBizObjectType.ServiceInfoVisit)
+                                                                    {
+                                                                        if (nameDict.ContainsKey(coObjectType.ToString()))
+                                                                        {
+                                                                            nameDict[coObjectType.ToString()] = CrmBizObjectTypeDBMap.ToDisplayName(coObjectType);
+                                                                        }
+                                                                    }
+                                                                    string key = coObjectType.ToString();
+                                                                    buf.AppendFormat("<option value=\"{0}|{1}\">关联{2}</option>", key,
+                                                                        string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(), key),
+                                                                        nameDict.ContainsKey(key) ? nameDict[key] : key);
                                                                 }
                                                             }
                                                         }
@@ -872,6 +1216,133 @@ namespace ZalvoLio.Web
             }
             s = StringExt.ClearHtml(s);
             return s.Length > length ? s.Substring(0, length) + "..." : s;
+        }
+        /// <summary>
+        /// 全文检索，高亮文本
+        /// </summary>
+        /// <param name="s"></param>
+        /// <param name="keywords"></param>
+        /// <returns></returns>
+        public static string FullIndexKeywords(string s, List<string> keywords)
+        {
+            string tmp = FullIndexTools.FullIndexKeywords(s, keywords);
+            foreach (string key in keywords)
+            {
+                tmp = tmp.Replace(key, "<span class=\"keywords\">" + key + "</span>");
+            }
+            return tmp;
+        }
+        /// <summary>
+        /// 为本地图片进行编码以使其可以作为内嵌图片访问
+        /// </summary>
+        /// <param name="htmlContent"></param>
+        /// <returns></returns>
+        public static string LocalImageEncode(string htmlContent)
+        {
+            return ZalvoLio.Common.UIControls.Helper.LocalImageEncode(htmlContent);
+        }
+        /// <summary>
+        /// 编码图片可作为内嵌图片访问
+        /// </summary>
+        /// <param name="htmlContent"></param>
+        /// <returns></returns>
+        public static string LocalImageDecode(string htmlContent)
+        {
+            return ZalvoLio.Common.UIControls.Helper.LocalImageDecode(htmlContent);
+        }
+        /// <summary>
+        /// 获取详细信息的URL
+        /// </summary>
+        /// <param name="objectType">当前对象类型</param>
+        /// <param name="typeID">与当前对象关联的对象编号</param>
+        /// <returns></returns>
+        public static string GetDetailURL(ZalvoLio.Model.CrmBizObjectType objectType, string typeID, string returnUrl = "", string returnPage = "", string toDoType = "", string IsOnlyIncludeNotReadMessage = "")
+        {
+            string url = "";
+            switch (objectType)
+            {
+                case CrmBizObjectType.Activity://活动
+                    url = ResourceRef.Url("~/m/Activity/ActivityDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.BBS://论坛
+                    url = ResourceRef.Url("~/m/CompanyPlatform/ViewNewsDetail/" + typeID);
+                    break;
+                case CrmBizObjectType.Product://产品
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持产品功能");
+                    break;
+                case CrmBizObjectType.Contract://合同
+                    url = ResourceRef.Url("~/m/Contract/ContractDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.Fee://费用支出
+                    url = ResourceRef.Url("~/m/Fee/FeeDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.Customer://客户
+                    url = ResourceRef.Url("~/m/Customer/ViewCustomersDetail/?typeID=" + typeID);
+                    break;
+                case CrmBizObjectType.MyTask://事务
+                    url = ResourceRef.Url("~/m/Task/PersonalTask/?taskTypeID=" + typeID);
+                    break;
+                case CrmBizObjectType.Price://价格
+                    url = ResourceRef.Url("~/m/Price/PriceDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.SaleDetails://销售跟单
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持销售跟单功能");
+                    break;
+                case CrmBizObjectType.Schedule://日程
+                    url = ResourceRef.Url("~/m/Schedule/ViewScheduleDetail/?sid=" + typeID);
+                    break;
+                case CrmBizObjectType.ServiceInfo://服务
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持服务功能");
+                    break;
+                case CrmBizObjectType.WF_WorkFlowInstance://工作流审批
+                    url = ResourceRef.Url("~/m/WorkFlow/WorkFlowDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType+"&IsOnlyIncludeNotReadMessage="+IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.SaleLog://跟单记录
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持交易记录功能");
+                    break;
+                case CrmBizObjectType.Meet:
+                    url = ResourceRef.Url("~/m/OA/MeetDetail/?typeId=" + typeID);
+                    break;
+                case CrmBizObjectType.MeetRoom:
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持会议室功能");
+                    break;
+                case CrmBizObjectType.StorageInBill:
+                    url = ResourceRef.Url("~/m/OA/StorageInBillDetail/?typeid=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.StorageOutBill:
+                    url = ResourceRef.Url("~/m/OA/StorageOutBillDetail/?typeid=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.Car:
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆功能");
+                    break;
+                case CrmBizObjectType.CarUseApplyBill:
+                    url = ResourceRef.Url("~/m/OA/CarUseApplyDetail/?typeId=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.CarMaintainBill:
+                    url = ResourceRef.Url("~/m/OA/CarMaintainDetail/?typeId=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
+                    break;
+                case CrmBizObjectType.CarYearDetectionRecord:
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆年检记录功能");
+                    break;
+                case CrmBizObjectType.CarMaintainRecord:
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆维修记录功能");
+                    break;
+                case CrmBizObjectType.CarUseRecord:
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆使用记录功能");
+                    break;
+                case CrmBizObjectType.CarReserveRecord:
+                    url = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆预定记录功能");
+                    break;
+                case CrmBizObjectType.Employee:
+                    break;
+                case CrmBizObjectType.PriceDetail:
+                    break;
+                case CrmBizObjectType.LinkMan:
+                    break;
+                case CrmBizObjectType.OfficeProductsEntity:
+                    break;
+            }
+            return url;
         }
 
 
@@ -1233,6 +1704,38 @@ namespace ZalvoLio.Web
                 return false;
             }
         }
+        /// <summary>
+        /// 对象详情页面Url
+        /// </summary>
+        public static Dictionary<CrmBizObjectType, string> ObjectDetailUrlDICT = new Dictionary<CrmBizObjectType, string>{
+            {CrmBizObjectType.Employee,"SystemManage/GetEmployeeDetail/"},
+            {CrmBizObjectType.Product,"SystemManage/GetProductDetailUI/"}, 
+            {CrmBizObjectType.Activity,"Activity/GetActivityDetailsUI/"},
+            {CrmBizObjectType.Fee,"Fee/GetFeeDetailsUI/"},
+            {CrmBizObjectType.Price,"Price/GetPriceDetailsUI/"},
+            {CrmBizObjectType.Contract,"Contract/GetContractDetailsUI/"},
+            {CrmBizObjectType.ServiceInfo,"ServiceManage/GetServiceDetail/"},
+            {CrmBizObjectType.SaleDetails,"SaleManage/GetSalesTaskDetail/"},
+            {CrmBizObjectType.SaleLog,"ExchangeManage/GetSalesLogDetail/"},
+            {CrmBizObjectType.Customer,"CustomerManage/GetCustomerDetail/"},
+            {CrmBizObjectType.LinkMan,"CustomerManage/GetLinkManDetail/"},
+            {CrmBizObjectType.MyTask,"ActionManage/Personal/GetTaskDetailsUI/"},
+            {CrmBizObjectType.Schedule,"PersonalSchedule/ScheduleDetail/"},
+            {CrmBizObjectType.Meet,"Meet/Details/"},
+            {CrmBizObjectType.MeetRoom,"MeetRoom/Details/"},
+            {CrmBizObjectType.StorageInBill,"OfficeProducts/StorageInBillDetail/"},
+            {CrmBizObjectType.StorageOutBill,"OfficeProducts/StorageOutBillDetail/"},
+            {CrmBizObjectType.Car,"Car/Details/"},
+            {CrmBizObjectType.CarUseApplyBill,"Car/CarUseApplyBillDetail/"},
+            {CrmBizObjectType.CarMaintainBill,"Car/CarMaintainBillDetail/"},        
+            {CrmBizObjectType.SalesTargetAssignment,"SaleManage/GetSalesTargetDetails/"},
+            {CrmBizObjectType.FinanceRecord,"Gather/Details/"},
+            {CrmBizObjectType.GatheringObject,"Gather/Details/"},
+            {CrmBizObjectType.SalesTargetAssignmentAdjust,"SaleManage/GetSalesTargetAdjustDetails/"},
+            {CrmBizObjectType.Budget,"Budget/BudgetDetailsUI/"},  
+            {CrmBizObjectType.BudgetAdjust,"Budget/BudgetAdjustDetailsUI/" },
+            {CrmBizObjectType.ServiceInfoVisit,"ServiceFee/ServiceFeeDetail/" }
+        };
         /// <summary>
         /// 将菜单转换为CRM菜单配置项
         /// </summary>

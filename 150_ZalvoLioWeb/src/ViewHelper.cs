@@ -61,33 +61,6 @@ namespace ZalvoLio.Web
         };
 
         /// <summary>
-        /// 对象类型和对象详情页面Url的映射列表（相对根目录）
-        /// </summary>
-        private static Dictionary<CrmBizObjectType, string> ObjectDetailUrlDICT = new Dictionary<CrmBizObjectType, string>()
-        {
-           { CrmBizObjectType.Employee,"SystemManage/GetEmployeeDetail/"},
-           { CrmBizObjectType.Product,"SystemManage/GetProductDetailUI/"},
-           { CrmBizObjectType.Activity,"Activity/GetActivityDetailsUI/"},
-           { CrmBizObjectType.Fee,"Fee/GetFeeDetailsUI/"},
-           { CrmBizObjectType.Price,"Price/GetPriceDetailsUI/"},
-           { CrmBizObjectType.Contract,"Contract/GetContractDetailsUI/"},
-           { CrmBizObjectType.Service,"ServiceManage/GetServiceDetail/"},
-           { CrmBizObjectType.SaleTask,"SaleManage/GetSalesTaskDetail/"},
-           { CrmBizObjectType.Exchange,"ExchangeManage/GetSalesLogDetail/"},
-           { CrmBizObjectType.Customer,"CustomerManage/GetCustomerDetail/"},
-           { CrmBizObjectType.LinkMan,"CustomerManage/GetLinkManDetail/"},
-           { CrmBizObjectType.Task,"ActionManage/Personal/GetTaskDetailsUI/"},
-           { CrmBizObjectType.Schedule,"PersonalSchedule/ScheduleDetail/"},
-           { CrmBizObjectType.OA_Meeting,"Meet/Details/"},
-           { CrmBizObjectType.OA_MeetRoom,"MeetRoom/Details/"},
-           { CrmBizObjectType.StorageInBill,"OfficeProducts/StorageInBillDetail/"},
-           { CrmBizObjectType.StorageOutBill,"OfficeProducts/StorageOutBillDetail/"},
-           { CrmBizObjectType.Car,"Car/Details/"},
-           { CrmBizObjectType.CarUseApply,"Car/CarUseApplyBillDetail/"},
-           { CrmBizObjectType.CarMaintain,"Car/CarMaintainBillDetail/"},
-        };
-
-        /// <summary>
         /// 获取审核附件的信息
         /// </summary>
         /// <param name="o"></param>
@@ -139,31 +112,6 @@ namespace ZalvoLio.Web
             {
                 buf.AppendFormat("<p>【审批意见】{0}</p>", StringExt.ReplaceJsonEscapeChar(LongTextEncode(o.Remark)));
             }
-            return buf.ToString();
-        }
-
-        /// <summary>
-        /// 获取审核附件的信息
-        /// 时间格式yyyy-MM-dd hh:mm
-        /// </summary>
-        /// <param name="o"></param>
-        /// <returns></returns>
-        public static string GetCheckAnndxInfoFullTime(FlowCoEmployeeInfo o)
-        {
-            StringBuilder buf = new StringBuilder(256);
-            if (string.IsNullOrWhiteSpace(o.Opinion))
-            {
-                o.Opinion = "Null";
-            }
-            buf.AppendFormat("<p>【审批状态】{0}</p>", o.Opinion == "Null" ? "待审" : (o.Opinion == "Yes" ? "同意" : "<span class=\"red\">否决</span>"));
-            if (o.Opinion == "Yes" || o.Opinion == "No")
-            {
-                if (o.ModifyDate != null)
-                {
-                    buf.AppendFormat("<p>【审批时间】{0}</p>", o.ModifyDate.Value.ToString("yyyy-MM-dd hh:mm"));
-                }
-            }
-            buf.AppendFormat("<p>【审批意见】{0}</p>", LongTextEncode(o.Remark).Replace("\"", "\\\""));
             return buf.ToString();
         }
 
@@ -222,60 +170,6 @@ namespace ZalvoLio.Web
         }
 
         /// <summary>
-        /// 获取签收附件的信息
-        /// 时间格式yyyy-MM-dd hh:mm
-        /// </summary>
-        /// <param name="o">附件对象</param>
-        /// <returns></returns>
-        public static string GetSignAnnexInfoFullTime(FlowCoEmployeeInfo o)
-        {
-            StringBuilder buf = new StringBuilder(256);
-            if (string.IsNullOrWhiteSpace(o.Opinion))
-            {
-                o.Opinion = "Null";
-            }
-            buf.AppendFormat("<p>【签收状态】{0}</p>", o.Opinion == "Null" ? "待签" : "已签");
-            if (o.Opinion == "Yes")
-            {
-                if (o.ModifyDate != null)
-                {
-                    buf.AppendFormat("<p>【签收时间】{0}</p>", o.ModifyDate.Value.ToString("yyyy-MM-dd hh:mm"));
-                }
-            }
-            buf.AppendFormat("<p>【签收意见】{0}</p>", LongTextEncode(o.Remark).Replace("\"", "\\\""));
-
-            return buf.ToString();
-        }
-
-        /// <summary>
-        /// 根据审核/签收状态返回员工姓名
-        /// 审核/签收同意的返回测试为红色
-        /// </summary>
-        /// <param name="name"></param>
-        /// <param name="opinion"></param>
-        /// <returns></returns>
-        public static string GetCoEmployeeNameString(string name, string opinion)
-        {
-            name = HttpUtility.HtmlEncode(name);
-            if (string.IsNullOrWhiteSpace(opinion))
-            {
-                return name;
-            }
-            if (opinion.ToLower() == "yes")
-            {
-                return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
-            }
-            else if (opinion.ToLower() == "no")
-            {
-                return "<span class=\"checkOrSignFailed\">" + name + "</span> ";
-            }
-            else
-            {
-                return name;
-            }
-        }
-
-        /// <summary>
         /// 根据审核状态返回员工姓名
         /// 审核同意的返回测试为红色
         /// </summary>
@@ -320,36 +214,6 @@ namespace ZalvoLio.Web
             if (state == SignActionType.Signed)
             {
                 return "<span class=\"checkOrSignSuccess\">" + name + "</span> ";
-            }
-            else
-            {
-                return name;
-            }
-        }
-
-        /// <summary>
-        /// 根据审核/签收状态返回员工姓名
-        /// 审核/签收同意的返回测试+图片
-        /// </summary>
-        /// <param name="name"></param>
-        /// <param name="opinion"></param>
-        /// <returns></returns>
-        public static string GetCoEmployeeNameStringByPic(string name, string opinion)
-        {
-            name = HttpUtility.HtmlEncode(name);
-            if (string.IsNullOrWhiteSpace(opinion))
-            {
-                return name;
-            }
-            if (opinion.ToLower() == "yes")
-            {
-                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhechenggong.gif") + "\" />" +
-                        "<span>" + name + "</span> ";
-            }
-            else if (opinion.ToLower() == "no")
-            {
-                return "<img src=\"" + ResourceRef.ImageUrl("imgs/{theme}/toolbaricon/shenhejujue.gif") + "\" />" +
-                        "<span>" + name + "</span> ";
             }
             else
             {
@@ -643,88 +507,6 @@ namespace ZalvoLio.Web
         }
 
         /// <summary>
-        /// 动态创建对象TABItem集合
-        /// </summary>
-        /// <param name="coObjectTypes"></param>
-        /// <returns></returns>
-        public static string BuildCoObjectTABItems(params CrmBizObjectType[] coObjectTypes)
-        {
-            StringBuilder buf = new StringBuilder(512);
-            Hashtable MultiLangnameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-            HashSet<SoftWareMoudle> leftmodules = ModuleValidateManager.Instance.ModulesOfHasRight(UserHelper.CurrentUser.TypeID);
-            bool customerContactsAccess = leftmodules.Contains(SoftWareMoudle.Customer);
-            bool bppmAccess = leftmodules.Contains(SoftWareMoudle.CustomerPortal);
-            bool portalAccess = leftmodules.Contains(SoftWareMoudle.WebSiteManage);
-            bool csmAccess = leftmodules.Contains(SoftWareMoudle.SMS);
-            bool ebbsAccess = leftmodules.Contains(SoftWareMoudle.EbName);
-            bool faqAccess = leftmodules.Contains(SoftWareMoudle.FAQ);
-            bool bbsAccess = leftmodules.Contains(SoftWareMoudle.BBS);
-            bool SystemMngAccess = leftmodules.Contains(SoftWareMoudle.CRMSystem);
-            bool SaleMngAccess = leftmodules.Contains(SoftWareMoudle.Sale);
-            bool serviceAccess = leftmodules.Contains(SoftWareMoudle.Service);
-            bool productAccess = leftmodules.Contains(SoftWareMoudle.Product);
-            bool oaAccess = leftmodules.Contains(SoftWareMoudle.Oa);
-            foreach (CrmBizObjectType co in coObjectTypes)
-            {
-                if (!customerContactsAccess && co == CrmBizObjectType.Schedule) continue; //日程安排权限
-                if (!bppmAccess && co == CrmBizObjectType.Price) continue; //报价单权限
-                if (!portalAccess && co == CrmBizObjectType.Contract) continue; //合同权限
-                if (!csmAccess && co == CrmBizObjectType.Fee) continue; //费用支出权限
-                if (!ebbsAccess && co == CrmBizObjectType.Service) continue; //服务权限
-                if (!faqAccess && co == CrmBizObjectType.Activity) continue; //促销活动权限
-                if (!bbsAccess)
-                {
-                    if (co == CrmBizObjectType.Customer) continue; //客户权限
-                    if (co == CrmBizObjectType.LinkMan) continue; //联系人权限
-                    if (co == CrmBizObjectType.CustomerCare) continue;
-                }
-                if (!SystemMngAccess && co == CrmBizObjectType.Task) continue; //任务权限
-                if (!SaleMngAccess && co == CrmBizObjectType.WorkFlow) continue; //流程审批权限
-                if (!serviceAccess && co == CrmBizObjectType.CompanyNews) continue; //信息发布权限
-                if (!productAccess)
-                {
-                    if (co == CrmBizObjectType.SaleTask) continue; //销售跟单权限
-                    if (co == CrmBizObjectType.SaleOpp) continue;
-                    if (co == CrmBizObjectType.Exchange) continue;
-                    if (co == CrmBizObjectType.ExchangeLog) continue; //交流记录权限
-                    if (co == CrmBizObjectType.DealUpdateLog) continue;
-                }
-                if (!oaAccess)
-                {
-                    if (co == CrmBizObjectType.OA_Meeting) continue; //会议权限
-                    if (co == CrmBizObjectType.OA_MeetRoom) continue; //会议室权限
-                    if (co == CrmBizObjectType.MeetRoom) continue; //会议室权限
-                }
-                string coName = co.ToString();
-                buf.AppendFormat(",{{closeable: false,tabText: '关联{0}', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: ''}},coObject:'{1}',Url:'{2}'}}",
-                    MultiLangnameDict.ContainsKey(coName) ? MultiLangnameDict[coName] : coName, coName, string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(),coName));
-            }
-            return buf.ToString();
-        }
-
-        /// <summary>
-        /// 动态创建对象TABItem集合，根据传入的对象详情类型，生成可供切换的关联对象页签
-        /// </summary>
-        /// <param name="mainObject">对象详情类型</param>
-        /// <param name="coObjectTypes"></param>
-        /// <returns></returns>
-        public static string BuildCoObjectTABItems(CrmBizObjectType mainObject, params CrmBizObjectType[] coObjectTypes)
-        {
-            if (ObjectDetailUrlDICT.ContainsKey(mainObject))
-            {
-                StringBuilder buf = new StringBuilder(512);
-                Hashtable MultiLangnameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-                string TabName = MultiLangnameDict.ContainsKey(mainObject.ToString()) ? MultiLangnameDict[mainObject.ToString()].ToString() : mainObject.ToString();
-                string tip = string.Format("<div class=\"details-notselected\">请先从列表中选择一个{0}。</div>", TabName);
-                buf.AppendFormat("{{closeable: false,tabText: '{0}详情', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: '{1}'}},NoSelectedTip:'{1}',coObject:'Detail',Url:'{2}'}}",
-                    TabName, tip, string.Format("{0}{1}", ResourceRef.GetVirualPath(), ObjectDetailUrlDICT[mainObject]));
-                buf.Append(BuildCoObjectTABItems(coObjectTypes));
-                return buf.ToString();
-            }
-            return BuildCoObjectTABItems(coObjectTypes).TrimStart(',');
-        }
-
-        /// <summary>
         /// 根据传入的对象详情类型，返回制定编辑类型的关联对象TabItem集合，可指定获取关联对象时不不包含的对象类型
         /// </summary>
         /// <param name="mainObjectType">对象详情类型</param>
@@ -740,82 +522,6 @@ namespace ZalvoLio.Web
                 coLst.RemoveAll(item => excludes.Contains(item));
             }
             return BuildCoObjectTABItems(mainObjectType, coLst.ToArray());
-        }
-
-        /// <summary>
-        /// 获取关联对象页签切换选择列表
-        /// </summary>
-        /// <param name="showConfigButton">是否显示自定义按钮</param>
-        /// <param name="coObjectTypes">关联对象类型</param>
-        /// <returns></returns>
-        public static string BuildCoObjectTABSelectHTML(bool showConfigButton, params CrmBizObjectType[] coObjectTypes)
-        {
-            if (coObjectTypes.Length == 0) return string.Empty;
-
-            StringBuilder buf = new StringBuilder(512);
-            Hashtable MultiLangnameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-            HashSet<SoftWareMoudle> leftmodules = ModuleValidateManager.Instance.ModulesOfHasRight(UserHelper.CurrentUser.TypeID);
-            bool customerContactsAccess = leftmodules.Contains(SoftWareMoudle.Customer);
-            bool bppmAccess = leftmodules.Contains(SoftWareMoudle.CustomerPortal);
-            bool portalAccess = leftmodules.Contains(SoftWareMoudle.WebSiteManage);
-            bool csmAccess = leftmodules.Contains(SoftWareMoudle.SMS);
-            bool ebbsAccess = leftmodules.Contains(SoftWareMoudle.EbName);
-            bool faqAccess = leftmodules.Contains(SoftWareMoudle.FAQ);
-            bool bbsAccess = leftmodules.Contains(SoftWareMoudle.BBS);
-            bool SystemMngAccess = leftmodules.Contains(SoftWareMoudle.CRMSystem);
-            bool SaleMngAccess = leftmodules.Contains(SoftWareMoudle.Sale);
-            bool serviceAccess = leftmodules.Contains(SoftWareMoudle.Service);
-            bool productAccess = leftmodules.Contains(SoftWareMoudle.Product);
-            bool oaAccess = leftmodules.Contains(SoftWareMoudle.Oa);
-
-            buf.Append("<table border=\"0\" cellpadding=\"0\" cellspacing=\"0\" style=\"margin:4px 4px 0 0;float:right;\"><tr><td>");
-            buf.Append("<select id=\"sel_coobjecttabes\" name=\"sel_coobjecttabes\" style=\"width:110px;\">");
-
-            buf.Append("<option value=\"\">----查看关联----</option>");
-
-            foreach (CrmBizObjectType co in coObjectTypes)
-            {
-                if (!customerContactsAccess && co == CrmBizObjectType.Schedule) continue; //日程安排权限
-                if (!bppmAccess && co == CrmBizObjectType.Price) continue; //报价单权限
-                if (!portalAccess && co == CrmBizObjectType.Contract) continue; //合同权限
-                if (!csmAccess && co == CrmBizObjectType.Fee) continue; //费用支出权限
-                if (!ebbsAccess && co == CrmBizObjectType.Service) continue; //服务权限
-                if (!faqAccess && co == CrmBizObjectType.Activity) continue; //促销活动权限
-                if (!bbsAccess)
-                {
-                    if (co == CrmBizObjectType.Customer) continue; //客户权限
-                    if (co == CrmBizObjectType.LinkMan) continue; //联系人权限
-                    if (co == CrmBizObjectType.CustomerCare) continue;
-                }
-                if (!SystemMngAccess && co == CrmBizObjectType.Task) continue; //任务权限
-                if (!SaleMngAccess && co == CrmBizObjectType.WorkFlow) continue; //流程审批权限
-                if (!serviceAccess && co == CrmBizObjectType.CompanyNews) continue; //信息发布权限
-                if (!productAccess)
-                {
-                    if (co == CrmBizObjectType.SaleTask) continue; //销售跟单权限
-                    if (co == CrmBizObjectType.SaleOpp) continue;
-                    if (co == CrmBizObjectType.Exchange) continue;
-                    if (co == CrmBizObjectType.ExchangeLog) continue; //交流记录权限
-                    if (co == CrmBizObjectType.DealUpdateLog) continue;
-                }
-                if (!oaAccess)
-                {
-                    if (co == CrmBizObjectType.OA_Meeting) continue; //会议权限
-                    if (co == CrmBizObjectType.OA_MeetRoom) continue; //会议室权限
-                    if (co == CrmBizObjectType.MeetRoom) continue; //会议室权限
-                }
-                string coName = co.ToString();
-                buf.AppendFormat("<option value=\"{0}|{1}\">关联{2}</option>", coName, string.Format("{0}Common/Co{1}/", ResourceRef.GetVirualPath(), coName),
-                    MultiLangnameDict.ContainsKey(coName) ? MultiLangnameDict[coName] : coName);
-            }
-            buf.Append("</select></td>");
-            if (showConfigButton)
-            {
-                buf.Append("<td><input type=\"button\" class=\"icon_setting coobjectcfg\" id=\"coobjectconfigbtn\" title=\"自定义常用关联项\"/></td>");
-            }
-            buf.Append("</tr></table>");
-            return buf.ToString();
-
         }
 
         /// <summary>
@@ -928,27 +634,6 @@ namespace ZalvoLio.Web
             return s.Length > 20 ? s.Substring(0, 20) + "..." : s;
         }
 
-        public static string FullIndexKeywords(string s, List<string> keywords)
-        {
-            if (string.IsNullOrWhiteSpace(s)) return "无内容";
-            if (keywords == null || keywords.Count <= 0) return HttpUtility.HtmlEncode(s);
-
-            s = s.ClearHtml().Replace("&nbsp;", "");
-            if (s.IndexOf('\u0001') != -1) //内容中包含“\u0001”分隔的标记时，截取内容部分
-            {
-                s = s.Split('\u0001')[2];
-                if (string.IsNullOrWhiteSpace(s)) return "无内容";
-            }
-            if (s.Length > 200) //截取长度设置了200字,方便查看关键词所在的整段文档信息
-                s = s.Substring(0, 200) + "...";
-            s = HttpUtility.HtmlEncode(s);
-            foreach (string key in keywords)
-            {
-                s = s.Replace(key, "<span class=\"keywords\">" + key + "</span>");
-            }
-            return s;
-        }
-
         public static string StringToStarChar(string s)
         {
             if (string.IsNullOrWhiteSpace(s)) return s;
@@ -973,23 +658,6 @@ namespace ZalvoLio.Web
             return Regex.Replace(s, @"(\r?\n)+", "<br/>", op); //最后做回车输出；
         }
 
-        /// <summary>
-        /// 替换本地图片路径
-        /// 说明：原则本地上传的所有的带图片展示的场合，如产品详情等
-        ///       都应该调用此方法进行savebefore一次进行域名处理，domain.com/伪装为~/
-        ///       domain/数据，进行UI呈现的场合都应该调用ImageDecode处理
-        /// </summary>
-        /// <param name="htmlContent"></param>
-        /// <returns></returns>
-        public static string LocalImageEncode(string htmlContent)
-        {
-            if (string.IsNullOrWhiteSpace(htmlContent)) return htmlContent;
-
-            RegexOptions op = RegexOptions.IgnoreCase | RegexOptions.Multiline;
-            htmlContent = Regex.Replace(htmlContent, @"<script[^>]*?>[\s\S]+?<\/script>", "", op); 
-            return Regex.Replace(htmlContent, @"src=[\"",']?((\.\.)?/)*([^\\,/,:,*,\?,"",\|,<,>]+/)+[^\\,/,:,*,\?,"",\|,<,>]+\.[a-z]{2,4}[\"",']?", new MatchEvaluator(ReplaceResourcePath), op);
-        }
-
         public static string ReplaceResourcePath(Match mc)
         {
             Match mct = Regex.Match(Regex.Replace(mc.Value, "(src='|src=\")", "", RegexOptions.IgnoreCase | RegexOptions.Multiline), @"((\.\.)?/)*([^\\,/,:,*,\?,"",\|,<,>]+/)+[^\\,/,:,*,\?,"",\|,<,>]+\.[a-z]{2,4}", RegexOptions.IgnoreCase | RegexOptions.Multiline);
@@ -1003,19 +671,6 @@ namespace ZalvoLio.Web
                 return mc.Value.Replace(mct.Value, "~/" + relativeUrl);
             }
             return mc.Value;
-        }
-
-        /// <summary>
-        /// 替换本部图片路径
-        /// </summary>
-        /// <param name="htmlContent"></param>
-        /// <returns></returns>
-        public static string LocalImageDecode(string htmlContent)
-        {
-            if (string.IsNullOrWhiteSpace(htmlContent)) return htmlContent;
-
-            htmlContent = LocalImageEncode(htmlContent);//能保证大部分的图片路径都是~/引用方式，再将~/替换为相对根目录的路径
-            return Regex.Replace(htmlContent, @"~/", ResourceRef.Url("~/"), RegexOptions.IgnoreCase | RegexOptions.Multiline);
         }
 
         /// <summary>
@@ -1139,93 +794,6 @@ namespace ZalvoLio.Web
         public static bool IsMobileDev()
         {
             return Regex.IsMatch(HttpContext.Current.Request.UserAgent, @"(ipad|iphone|android|windows\sphone)", RegexOptions.IgnoreCase);
-        }
-
-        /// <summary>
-        /// 获取详情地址
-        /// </summary>
-        /// <param name="objectType"></param>
-        /// <param name="typeID"></param>
-        /// <returns></returns>
-        public static string GetDetailURL(CrmBizObjectType objectType, string typeID, string returnUrl = "", string returnPage = "", string toDoType = "", string IsOnlyIncludeNotReadMessage = "")
-        {
-            string result = "";
-            switch (objectType)
-            {
-                case CrmBizObjectType.Activity:
-                    result = ResourceRef.Url("~/m/Activity/ActivityDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.CompanyNews:
-                    result = ResourceRef.Url("~/m/CompanyPlatform/ViewNewsDetail/" + typeID);
-                    break;
-                case CrmBizObjectType.Product:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持产品功能");
-                    break;
-                case CrmBizObjectType.Contract:
-                    result = ResourceRef.Url("~/m/Contract/ContractDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.Fee:
-                    result = ResourceRef.Url("~/m/Fee/FeeDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.Customer:
-                    result = ResourceRef.Url("~/m/Customer/ViewCustomersDetail/?typeID=" + typeID);
-                    break;
-                case CrmBizObjectType.Task:
-                    result = ResourceRef.Url("~/m/Task/PersonalTask/?taskTypeID=" + typeID);
-                    break;
-                case CrmBizObjectType.Price:
-                    result = ResourceRef.Url("~/m/Price/PriceDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.SaleTask:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持销售跟单功能");
-                    break;
-                case CrmBizObjectType.Schedule:
-                    result = ResourceRef.Url("~/m/Schedule/ViewScheduleDetail/?sid=" + typeID);
-                    break;
-                case CrmBizObjectType.Service:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持服务功能");
-                    break;
-                case CrmBizObjectType.WorkFlow:
-                    result = ResourceRef.Url("~/m/WorkFlow/WorkFlowDetail/?typeID=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.Exchange:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持交易记录功能");
-                    break;
-                case CrmBizObjectType.OA_Meeting://会议
-                    result = ResourceRef.Url("~/m/OA/MeetDetail/?typeId=" + typeID);
-                    break;
-                case CrmBizObjectType.OA_MeetRoom://会议室
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持会议室功能");
-                    break;
-                case CrmBizObjectType.StorageInBill:
-                    result = ResourceRef.Url("~/m/OA/StorageInBillDetail/?typeid=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.StorageOutBill://办公用品出库单
-                    result = ResourceRef.Url("~/m/OA/StorageOutBillDetail/?typeid=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.Car://车辆
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆功能");
-                    break;
-                case CrmBizObjectType.CarUseApply:
-                    result = ResourceRef.Url("~/m/OA/CarUseApplyDetail/?typeId=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.CarMaintain:
-                    result = ResourceRef.Url("~/m/OA/CarMaintainDetail/?typeId=" + typeID) + "&returnUrl=" + returnUrl + "&returnPage=" + returnPage + "&toDoType=" + toDoType + "&IsOnlyIncludeNotReadMessage=" + IsOnlyIncludeNotReadMessage;
-                    break;
-                case CrmBizObjectType.CarLicenseCheck:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆年检记录功能");
-                    break;
-                case CrmBizObjectType.CarAMRecord:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆维修记录功能");
-                    break;
-                case CrmBizObjectType.CarUseRecord:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆使用记录功能");
-                    break;
-                case CrmBizObjectType.CarReserve:
-                    result = ResourceRef.Url("~/m/Error/?error=") + HttpUtility.UrlEncode("手机版暂不支持车辆预定记录功能");
-                    break;
-            }
-            return result;
         }
 
         /// <summary>

@@ -1,0 +1,30 @@
+using Xunit;
+using ZalvoLio.Model;
+using ZalvoLio.PubBusiness.CheckAndSign;
+using ZalvoLio.Web;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>
+    /// 097's ViewHelper as the web application builds it: the detail pages its object tabs open,
+    /// and the check state shown under a co-check.
+    /// </summary>
+    public class WebViewHelperTests
+    {
+        [Fact]
+        public void DetailUrl_OfBudgetGatheringAndServiceVisit()
+        {
+            Assert.Equal("Budget/BudgetDetailsUI/", ViewHelper.ObjectDetailUrlDICT[CrmBizObjectType.Budget]);
+            Assert.Equal("Gather/Details/", ViewHelper.ObjectDetailUrlDICT[CrmBizObjectType.GatheringObject]);
+            Assert.Equal("ServiceFee/ServiceFeeDetail/", ViewHelper.ObjectDetailUrlDICT[CrmBizObjectType.ServiceInfoVisit]);
+        }
+
+        [Fact]
+        public void CheckAnnexInfo_RejectedStateShowsRejected()
+        {
+            var check = new CoCheckInfo(CrmBizObjectType.Fee, "1", "00001") { CheckState = CheckStateType.CheckFailure };
+            Assert.Equal("<p>【审批状态】<span color=\"red\">否决</span></p>", ViewHelper.GetCheckAnndxInfo(check));
+            Assert.Contains("icon-jujue", ViewHelper.GetCheckAnndxInfo(check, AppType.MoblieWebPage));
+        }
+    }
+}
