@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using ZalvoLio.Model;
 using ZalvoLio.DAL;
+using ZalvoLio.ERP.Model;
 using System.Data;
 
 namespace ZalvoLio.BLL

@@ -1800,6 +1800,8 @@ namespace ZalvoLio.Model
         Detail,
         DisplayDetail,
         Query,
+        // 以下名称供 150 的 CommonController.CoFormDetail 使用（其余表单类型的页面）
+        Page = 53,
     }
 
     [Flags]

@@ -813,6 +813,8 @@ namespace ZalvoLio.Model
         Btn_Notice,
         Btn_Schedule,
         Btn_WorkAttendance,
+        // 以下名称供 150 的 CommonController.CoMyTask 使用（按成员名存库）
+        MyPart = 178,
     }
     /// <summary>
     /// Every member carries its own explicit number, so members can be reordered without changing

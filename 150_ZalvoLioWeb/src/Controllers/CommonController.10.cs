@@ -226,7 +226,7 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.Model = model;
 
                     var annexManager = new AnnexManager();
-                    ViewBag.AnnexList = annexManager.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.OfferCorrival, CobjectTypeID = cid.ToString() });
+                    ViewBag.AnnexList = annexManager.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.Corrival, CobjectTypeID = cid.ToString() });
                 }
 
                 return View();
@@ -250,7 +250,7 @@ namespace ZalvoLio.Web.Controllers
                 SetViewBag(mainObjectType, mainObjectId);
 
                 var annexManager = new AnnexManager();
-                ViewBag.AnnexList = annexManager.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.OfferCorrival, CobjectTypeID = id.HasValue ? id.ToString() : "0" });
+                ViewBag.AnnexList = annexManager.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.Corrival, CobjectTypeID = id.HasValue ? id.ToString() : "0" });
 
                 var model = new SalesTaskCorrivalInfo();
 
@@ -290,10 +290,10 @@ namespace ZalvoLio.Web.Controllers
                 //完成文件上传
                 if (id > 0)
                 {
-                    UploadAnnex(addAnnexLst, id.ToString(), CrmBizObjectType.OfferCorrival);
+                    UploadAnnex(addAnnexLst, id.ToString(), CrmBizObjectType.Corrival);
                 }
                 //删除需要删除的文件
-                DeleteAnnex(deletedAnnexLst, CrmBizObjectType.OfferCorrival);
+                DeleteAnnex(deletedAnnexLst, CrmBizObjectType.Corrival);
 
                 return CrmJson(id);
             }
@@ -360,7 +360,7 @@ namespace ZalvoLio.Web.Controllers
                      ViewBag.Model = model;
 
                      var annexManager = new AnnexManager();
-                     ViewBag.AnnexList = annexManager.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.OfferDemand, CobjectTypeID = cid.ToString() });
+                     ViewBag.AnnexList = annexManager.GetList(new AnnexFilter { CobjectType = CrmBizObjectType.SalesTaskDemand, CobjectTypeID = cid.ToString() });
                  }
 
                 return View();

@@ -147,17 +147,17 @@ public partial class CommonController : CrmBaseController
 			ViewBag.FormDataType = FormDataType.Page;
 			switch (info.CoObject)
 			{
-				case CrmBizObjectType.Approval:
-					ViewBag.FormDataType = FormDataType.Leave;
+				case CrmBizObjectType.Approve:
+					ViewBag.FormDataType = FormDataType.WorkLeave;
 					break;
 				case CrmBizObjectType.Client:
 					ViewBag.FormDataType = FormDataType.Contract;
 					break;
 				case CrmBizObjectType.None:
-					ViewBag.FormDataType = FormDataType.CoFlow;
+					ViewBag.FormDataType = FormDataType.Flow;
 					break;
 				case CrmBizObjectType.BBS:
-					ViewBag.FormDataType = FormDataType.TopicReply;
+					ViewBag.FormDataType = FormDataType.BBS;
 					break;
 				case CrmBizObjectType.Task:
 					ViewBag.FormDataType = FormDataType.Task;
@@ -205,32 +205,32 @@ public partial class CommonController : CrmBaseController
 
             ZalvoLio.BLL.IERPDataManager _IERPDataManager;
 			//获得产品类型，显示一个界面
-			if (_GraspProductType == ZalvoLio.Model.GraspProductType.UFida_U8V3)
+			if (_GraspProductType == ZalvoLio.Model.GraspProductType.V3)
 			{
 				_IERPDataManager = new ZalvoLio.BLL.V3DataManager();
 				GetDataByInterunit(model.Name, _IERPDataManager);
 			}
-			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.UFida_A8)
+			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.A8)
 			{
 				_IERPDataManager = new ZalvoLio.BLL.A8DataManager();
 				GetDataByInterunit(model.Name, _IERPDataManager);
 			}
-			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.UFida_MESV60)
+			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.CM)
 			{
 				_IERPDataManager = new ZalvoLio.BLL.RENMETRADataManager();
 				GetDataByInterunit(model.Name, _IERPDataManager);
 			}
-			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.KIS_GM8)
+			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.GM)
 			{
 				_IERPDataManager = new ZalvoLio.BLL.GMDataManager(); 
 				GetDataByInterunit(model.Name, _IERPDataManager);
 			}
-			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.K3V11)
+			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.K3)
 			{
 				_IERPDataManager = new ZalvoLio.BLL.K3DataManager();
 				GetDataByInterunit(model.Name, _IERPDataManager);
 			}
-			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.JDEv812)
+			else if (_GraspProductType == ZalvoLio.Model.GraspProductType.HH)
 			{
 				_IERPDataManager = new ZalvoLio.BLL.HHDataManager(); 
 				GetDataByInterunit(model.Name, _IERPDataManager);

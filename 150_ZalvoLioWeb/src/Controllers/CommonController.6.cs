@@ -116,16 +116,16 @@ namespace ZalvoLio.Web.Controllers
                     {
                         // Each lookup is a linear scan, so the cost is rows × list size. A missing
                         // match leaves the name field unset rather than failing the row.
-                        var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DTypeId);
-                        if (departmentPair != null) item.DName = departmentPair.DfullName;
+                        var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DtypeId);
+                        if (departmentPair != null) item.DName = departmentPair.DFullName;
                         var vchTypePair = tvai.FirstOrDefault(p => p.Vchtype == item.BillType);
                         if (vchTypePair != null) item.BillName = vchTypePair.Vname;
 
                         var btypePair = tbtypeall.FirstOrDefault(p => p.BTypeId == item.Btype);
-                        if (btypePair != null) item.BName = btypePair.BfullName;
+                        if (btypePair != null) item.BName = btypePair.BFullName;
 
                         var employeePair = temai.FirstOrDefault(p => p.ETypeId == item.Etype);
-                        if (employeePair != null) item.Ename = employeePair.EfullName;
+                        if (employeePair != null) item.Ename = employeePair.EFullName;
                     }
 
                     return CrmJson(new ListAndTotalCount<A8DayBook>
@@ -135,7 +135,7 @@ namespace ZalvoLio.Web.Controllers
                     });
                 }
 
-                if (productType == GraspProductType.MScale)
+                if (productType == GraspProductType.V3)
                 {
                     IERPDataManager mgr = new V3DataManager();
                     List<V3DayBook> dataList = new List<V3DayBook>();
@@ -160,19 +160,19 @@ namespace ZalvoLio.Web.Controllers
 
                     foreach (V3DayBook item in dataList)
                     {
-                        var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DTypeId);
-                        if (departmentPair != null) item.DName = departmentPair.DfullName;
+                        var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DtypeId);
+                        if (departmentPair != null) item.DName = departmentPair.DFullName;
                         var vchTypePair = tvai.FirstOrDefault(p => p.Vchtype == item.BillType);
                         if (vchTypePair != null) item.BillName = vchTypePair.Vname;
 
                         var btypePair = tbtypeall.FirstOrDefault(p => p.BTypeId == item.Btype);
-                        if (btypePair != null) item.BName = btypePair.BfullName;
+                        if (btypePair != null) item.BName = btypePair.BFullName;
 
                         var employeePair = temai.FirstOrDefault(p => p.ETypeId == item.Etype);
-                        if (employeePair != null) item.Ename = employeePair.EfullName;
+                        if (employeePair != null) item.Ename = employeePair.EFullName;
 
                         var atypePair = aai.FirstOrDefault(p => p.ATypeId == item.Atype);
-                        if (atypePair != null) item.AtypeName = atypePair.Afullname;
+                        if (atypePair != null) item.AtypeName = atypePair.AFullName;
                     }
 
                     return CrmJson(new ListAndTotalCount<V3DayBook>
@@ -182,7 +182,7 @@ namespace ZalvoLio.Web.Controllers
                     });
                 }
 
-                if (productType == GraspProductType.RENMETRA)
+                if (productType == GraspProductType.CM)
                 {
                     IERPDataManager mgr = new RENMETRADataManager();
                     List<RENMETRADayBook> dataList = new List<RENMETRADayBook>();
@@ -228,15 +228,15 @@ namespace ZalvoLio.Web.Controllers
 
                         foreach (HHDayBook item in dataList)
                         {
-                            var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DTypeId);
-                            if (departmentPair != null) item.DName = departmentPair.DfullName;
+                            var departmentPair = ddai.FirstOrDefault(p => p.DTypeId == item.DtypeId);
+                            if (departmentPair != null) item.DName = departmentPair.DFullName;
                             // HH rows match on Vchtype and EtypeId and fill VName, whereas the A8
                             // and V3 branches use BillType, Etype and BillName.
                             var vchTypePair = tvai.FirstOrDefault(p => p.Vchtype == item.Vchtype);
                             if (vchTypePair != null) item.VName = vchTypePair.Vname;
 
-                            var employeePair = temai.FirstOrDefault(p => p.ETypeId == item.ETypeId);
-                            if (employeePair != null) item.Ename = employeePair.Ename;
+                            var employeePair = temai.FirstOrDefault(p => p.ETypeId == item.EtypeId);
+                            if (employeePair != null) item.Ename = employeePair.EName;
                         }
                     }
 
@@ -247,7 +247,7 @@ namespace ZalvoLio.Web.Controllers
                     });
                 }
 
-                if (productType == GraspProductType.NS)
+                if (productType == GraspProductType.GM)
                 {
                     IERPDataManager mgr = new GMDataManager();
                     List<GMDayBook> dataList = new List<GMDayBook>();

@@ -72,7 +72,7 @@ namespace ZalvoLio.Web.Controllers
                 // later query would have nothing to connect to.
                 if (string.IsNullOrEmpty(Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr))
                 {
-                    throw new Exception(UILang.SystemManage.ERP_NOT_CONFIG_DB);
+                    throw new Exception(SystemManage.ERP_NOT_CONFIG_DB);
                 }
 
                 return View();
@@ -213,7 +213,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 if (string.IsNullOrEmpty(Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr))
                 {
-                    throw new Exception(UILang.SystemManage.ERP_NOT_CONFIG_DB);
+                    throw new Exception(SystemManage.ERP_NOT_CONFIG_DB);
                 }
 
                 // The customer name arrives URL-encoded and is decoded before being handed to the

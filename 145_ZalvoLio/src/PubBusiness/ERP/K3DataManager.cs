@@ -598,6 +598,33 @@ namespace ZalvoLio.PubBusiness.ERP
                 throw new ProgramException(e.Message);
             }
         }
+
+        /// <summary>
+        /// 获取单据类型
+        /// </summary>
+        /// <returns></returns>
+        public List<GraspVchType> SelectListVchType()
+        {
+            try
+            {
+                List<GraspVchType> vchList = new List<GraspVchType>();
+                DataTable dt = new K3ManagerDAL().SelectListVchType();
+                foreach (DataRow dr in dt.Rows)
+                {
+                    vchList.Add(new GraspVchType(dr));
+                }
+                return vchList;
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (Exception e)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILangBase.UNKNOWN_ERROR, e));
+                throw new ProgramException(e.Message);
+            }
+        }
     }
 
 }

@@ -402,5 +402,319 @@ ORDER BY ICStockBillEntry.FEntryID";
 
         #endregion
 
+        /// <summary>
+        /// 获取某个外购入库单的明细
+        /// </summary>
+        /// <param name="billId">金蝶外购入库单内码</param>
+        /// <returns></returns>
+        public DataTable SelectListGridPurchase(string billId)
+        {
+            try
+            {
+                string stmt = "SELECT ICStockBillEntry.FInterID,ICStockBillEntry.FEntryID, ICStockBillEntry.FEntryID, ICStockBillEntry.FMapNumber, ICStockBillEntry.FMapName, ICStockBillEntry.FItemID, t004.FQtyDecimal, t004.FPriceDecimal, t004.FUnitGroupID, t004.FNumber as  FItemIDNumber, t004.FName as  FItemIDName, t004.Fname as FItemName, t004.Fmodel as FModel, ICStockBillEntry.FAuxPropID, t007.FNumber as  FAuxPropIDNumber, t007.FName as  FAuxPropIDName, t008.FName as FBaseUnit, ICStockBillEntry.FBatchNo, t004.Ftrack, ICStockBillEntry.FQtyMust, ICStockBillEntry.FQty, ICStockBillEntry.FUnitID, t012.FNumber as  FUnitIDNumber, t012.FName as  FUnitIDName, ICStockBillEntry.FAuxQtyMust, ICStockBillEntry.Fauxqty, t015.FName as FSecUnitID, ICStockBillEntry.FSecCoefficient, ICStockBillEntry.FSecQty, ICStockBillEntry.FAuxPlanPrice, ICStockBillEntry.FPlanAmount, ICStockBillEntry.Fauxprice, ICStockBillEntry.Famount, ICStockBillEntry.Fnote, ICStockBillEntry.FKFDate, ICStockBillEntry.FKFPeriod, ICStockBillEntry.FPeriodDate, ICStockBillEntry.FDCStockID, t028.FNumber as  FDCStockIDNumber, t028.FName as  FDCStockIDName, ICStockBillEntry.FDCSPID, t029.FNumber as  FDCSPIDNumber, t029.FName as  FDCSPIDName, ICStockBillEntry.FOrgBillEntryID, ICStockBillEntry.FSNListID, t004.FIsSNManage as FIsSNManage, ICStockBillEntry.FSourceBillNo, ICStockBillEntry.FSourceTranType, ICStockBillEntry.FSourceInterId, ICStockBillEntry.FSourceEntryID, ICStockBillEntry.FContractBillNo, ICStockBillEntry.FContractInterID, ICStockBillEntry.FContractEntryID, ICStockBillEntry.FOrderBillNo, ICStockBillEntry.FOrderInterID, ICStockBillEntry.FOrderEntryID, ICStockBillEntry.FAllHookQTY, ICStockBillEntry.FAllHookAmount, ICStockBillEntry.FCurrentHookQTY, ICStockBillEntry.FCurrentHookAmount, ICStockBillEntry.FAuxQtyInvoice, ICStockBillEntry.FSecInvoiceQty, ICStockBillEntry.FQtyInvoice, t004.FAuxClassID as FAuxPropCls, ICStockBillEntry.FPlanMode, t053.FID as  FPlanModeNumber, t053.FName as  FPlanModeName, ICStockBillEntry.FMTONo, ICStockBillEntry.FChkPassItem, t055.FID as  FChkPassItemNumber, t055.FName as  FChkPassItemName, ICStockBillEntry.FDeliveryNoticeFID, ICStockBillEntry.FDeliveryNoticeEntryID,ICStockBillEntry.FEntryID AS FInputOrderID, ICStockBillEntry.FEntryID AS FOldEntryID,  ICStockBillEntry.FBrNo FROM ICStockBillEntry join t_ICItem  t004 on t004.FItemID = ICStockBillEntry.FItemID AND t004.FItemID <>0  left join t_AuxItem  t007 on t007.FItemID = ICStockBillEntry.FAuxPropID AND t007.FItemID <>0  left join t_MeasureUnit t008 on  t008.FItemID=t004.FUnitID  AND t008.FItemID<>0  left join t_MeasureUnit  t012 on t012.FItemID = ICStockBillEntry.FUnitID AND t012.FItemID <>0  left join t_MeasureUnit t015 on  t015.FItemID=t004.FSecUnitID  AND t015.FItemID<>0  left join t_Stock  t028 on t028.FItemID = ICStockBillEntry.FDCStockID AND t028.FItemID <>0  left join t_StockPlace  t029 on t029.FSPID = ICStockBillEntry.FDCSPID AND t029.FSPID <>0  left join t_SubMessage  t053 on t053.FInterID = ICStockBillEntry.FPlanMode AND t053.FInterID <>0  left join t_SubMessage  t055 on t055.FInterID = ICStockBillEntry.FChkPassItem AND t055.FInterID <>0  WHERE ICStockBillEntry.FInterID IN (@billId)  ORDER BY ICStockBillEntry.FEntryID";
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(stmt))
+                {
+                    DbInstance.AddInParameter(dbCommand, "billId", DbType.String, billId);
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException dbex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, dbex));
+                throw new ProgramException(dbex.Message);
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 检测是否为K3数据库（有库存单据表ICStockBill）
+        /// </summary>
+        /// <param name="errMsg">检测报告</param>
+        /// <returns>True：检测通过</returns>
+        public bool IsRightDb(out string errMsg)
+        {
+            errMsg = "";
+            try
+            {
+                string sql = "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[ICStockBill]') and OBJECTPROPERTY(id, N'IsUserTable') = 1";
+                object obj = DbInstance.ExecuteScalar(CommandType.Text, sql);
+                if (obj == null)
+                {
+                    errMsg = "连接的数据库错误，请选择正确的K3数据库!";
+                    return false;
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                errMsg = "连接的数据库错误，请选择正确的K3数据库!";
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 获取单据类型
+        /// </summary>
+        /// <returns></returns>
+        public DataTable SelectListVchType()
+        {
+            try
+            {
+                string sql = "SELECT FID AS vchType, FName_CHS AS vname FROM ICClassType WHERE FID<>0";
+                return DbInstance.ExecuteDataSet(CommandType.Text, sql).Tables[0];
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException dbex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, dbex));
+                throw new ProgramException(dbex.Message);
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(String.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+        #region 往来单位的单据列表与单据表头
+
+        /// <summary>
+        /// 客户的收款单（表头与分录合计）
+        /// </summary>
+        /// <param name="number">客户代码（FNumber）</param>
+        /// <param name="startDate">开始日期</param>
+        /// <param name="endDate">结束日期</param>
+        public DataTable SelectListIncome(string number, DateTime startDate, DateTime endDate)
+        {
+            string sql = 
+                "SELECT t_RP_NewReceiveBill.FBillID AS FinterId, t_RP_NewReceiveBill.FDate AS Fdate, t_RP_NewReceiveBill.FFincDate AS FFincdate, ICClassType.FName_CHS AS FBilltype, t_RP_NewReceiveBill.FNumber, t_User.FName AS FsubBillType, t001.FName AS FAccountName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FContractNo AS FcontractNo, t_Department.FName AS FdeptName, t_Emp.FName AS FempName, t_rp_ARBillOfSH.FMustRPAmountFor, t_rp_ARBillOfSH.FRPAmountFor, t_rp_ARBillOfSH.FMustRPAmount, t_rp_ARBillOfSH.FRPAmount, t_rp_ARBillOfSH.FEndBalanceFor "
+                + "FROM t_RP_NewReceiveBill"
+                + " join t_Organization t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
+                + " left join (SELECT FBillID, SUM(FSettleAmountFor) AS FMustRPAmountFor, SUM(FReceiveAmountFor) AS FRPAmountFor, SUM(FSettleAmount) AS FMustRPAmount, SUM(FReceiveAmount) AS FRPAmount, SUM(FRemainAmountFor) AS FEndBalanceFor FROM t_rp_ARBillOfSH GROUP BY FBillID) t_rp_ARBillOfSH on t_rp_ARBillOfSH.FBillID=t_RP_NewReceiveBill.FBillID "
+                + " left join ICClassType on ABS(t_RP_NewReceiveBill.FClassTypeID)=ABS(ICClassType.FID) AND ICClassType.FID<>0 "
+                + " left join t_User on t_RP_NewReceiveBill.FChecker=t_User.FUserID AND t_User.FUserID<>0 "
+                + " left join t_Department on t_RP_NewReceiveBill.FDepartment=t_Department.FItemID AND t_Department.FItemID<>0 "
+                + " left join t_Emp on t_RP_NewReceiveBill.FEmployee=t_Emp.FItemID AND t_Emp.FItemID<>0 "
+                + "WHERE t001.FNumber=@number AND t_RP_NewReceiveBill.FDate BETWEEN @startDate AND @endDate "
+                + "ORDER BY t_RP_NewReceiveBill.FDate, t_RP_NewReceiveBill.FNumber";
+            return SelectBills(sql, number, startDate, endDate, null);
+        }
+
+        /// <summary>
+        /// 供应商的付款单（表头与分录合计）
+        /// </summary>
+        /// <param name="number">供应商代码（FNumber）</param>
+        /// <param name="startDate">开始日期</param>
+        /// <param name="endDate">结束日期</param>
+        public DataTable SelectListPayment(string number, DateTime startDate, DateTime endDate)
+        {
+            string sql = 
+                "SELECT t_RP_NewReceiveBill.FBillID AS FinterId, t_RP_NewReceiveBill.FDate AS Fdate, t_RP_NewReceiveBill.FFincDate AS FFincdate, ICClassType.FName_CHS AS FBilltype, t_RP_NewReceiveBill.FNumber, t_User.FName AS FsubBillType, t001.FName AS FAccountName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FContractNo AS FcontractNo, t_Department.FName AS FdeptName, t_Emp.FName AS FempName, t_rp_ARBillOfSH.FMustRPAmountFor, t_rp_ARBillOfSH.FRPAmountFor, t_rp_ARBillOfSH.FMustRPAmount, t_rp_ARBillOfSH.FRPAmount, t_rp_ARBillOfSH.FEndBalanceFor "
+                + "FROM t_RP_NewReceiveBill"
+                + " join t_Supplier t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
+                + " left join (SELECT FBillID, SUM(FSettleAmountFor) AS FMustRPAmountFor, SUM(FReceiveAmountFor) AS FRPAmountFor, SUM(FSettleAmount) AS FMustRPAmount, SUM(FReceiveAmount) AS FRPAmount, SUM(FRemainAmountFor) AS FEndBalanceFor FROM t_rp_ARBillOfSH GROUP BY FBillID) t_rp_ARBillOfSH on t_rp_ARBillOfSH.FBillID=t_RP_NewReceiveBill.FBillID "
+                + " left join ICClassType on ABS(t_RP_NewReceiveBill.FClassTypeID)=ABS(ICClassType.FID) AND ICClassType.FID<>0 "
+                + " left join t_User on t_RP_NewReceiveBill.FChecker=t_User.FUserID AND t_User.FUserID<>0 "
+                + " left join t_Department on t_RP_NewReceiveBill.FDepartment=t_Department.FItemID AND t_Department.FItemID<>0 "
+                + " left join t_Emp on t_RP_NewReceiveBill.FEmployee=t_Emp.FItemID AND t_Emp.FItemID<>0 "
+                + "WHERE t001.FNumber=@number AND t_RP_NewReceiveBill.FDate BETWEEN @startDate AND @endDate "
+                + "ORDER BY t_RP_NewReceiveBill.FDate, t_RP_NewReceiveBill.FNumber";
+            return SelectBills(sql, number, startDate, endDate, null);
+        }
+
+        /// <summary>
+        /// 客户的销售出库单明细
+        /// </summary>
+        /// <param name="number">客户代码（FNumber）</param>
+        /// <param name="startDate">开始日期</param>
+        /// <param name="endDate">结束日期</param>
+        public DataTable SelectListSell(string number, DateTime startDate, DateTime endDate)
+        {
+            string sql = 
+                "SELECT ICStockBill.FInterID, ICStockBill.Fdate, ICStockBill.FBillNo, t001.FNumber as FCustNumber, t001.FName as FCustName, t002.FNumber as Fnumber, t002.FName as Fname, t003.FName as FUnitName, t004.FName as FAuxUnitName, ICStockBillEntry.FQty as FOutQty, ICStockBillEntry.Fauxqty as FAuxOutQty, ICStockBillEntry.FConsignAmount as FOutAmount, t005.FName as FCUUnitName, ICStockBillEntry.FSecQty as FCUUnitOutQty, ICStockBill.FTranType "
+                + "FROM ICStockBill"
+                + " join ICStockBillEntry on ICStockBillEntry.FInterID= ICStockBill.FInterID "
+                + " join t_Organization t001 on ICStockBill.FSupplyID= t001.FItemID AND t001.FItemID<>0 "
+                + " join t_ICItem t002 on t002.FItemID= ICStockBillEntry.FItemID AND t002.FItemID<>0 "
+                + " left join t_MeasureUnit t003 on t003.FItemID=t002.FUnitID AND t003.FItemID<>0 "
+                + " left join t_MeasureUnit t004 on t004.FItemID= ICStockBillEntry.FUnitID AND t004.FItemID<>0 "
+                + " left join t_MeasureUnit t005 on t005.FItemID=t002.FSecUnitID AND t005.FItemID<>0 "
+                + "WHERE ICStockBill.FTranType=@tranType AND t001.FNumber=@number AND ICStockBill.Fdate BETWEEN @startDate AND @endDate "
+                + "ORDER BY ICStockBill.Fdate, ICStockBill.FBillNo, ICStockBillEntry.FEntryID";
+            return SelectBills(sql, number, startDate, endDate, 21);
+        }
+
+        /// <summary>
+        /// 供应商的外购入库单明细
+        /// </summary>
+        /// <param name="number">供应商代码（FNumber）</param>
+        /// <param name="startDate">开始日期</param>
+        /// <param name="endDate">结束日期</param>
+        public DataTable SelectListPurchase(string number, DateTime startDate, DateTime endDate)
+        {
+            string sql = 
+                "SELECT ICStockBill.FInterID, t001.FName as FBillType, ICStockBill.Fdate, ICStockBill.FSettleDate, ICStockBill.FStatus as FCheck, ICStockBill.FBillNo, ICStockBill.FPrintCount, t002.FName as FSupplyIDName, t003.FName as FDCStockIDName, t004.FName as FItemIDName, t004.Fname as FItemName, t005.FName as FUnitIDName, ICStockBillEntry.Fauxprice, ICStockBillEntry.FAuxQtyMust, ICStockBillEntry.Fauxqty, ICStockBillEntry.Famount, ICStockBillEntry.Fnote, t006.FName as FUserName, t007.FName as FSManagerIDName, t008.FName as FFManagerIDName, t009.FName as FCheckerName, ICStockBillEntry.FOrderBillNo, ICStockBillEntry.FSourceBillNo, ICStockBillEntry.FSourceTranType, ICStockBill.FCheckDate, t010.FName as FDeptIDName, t011.FName as FEmpIDName "
+                + "FROM ICStockBill"
+                + " join ICStockBillEntry on ICStockBillEntry.FInterID= ICStockBill.FInterID "
+                + " join t_Supplier t002 on ICStockBill.FSupplyID= t002.FItemID AND t002.FItemID<>0 "
+                + " join t_ICItem t004 on t004.FItemID= ICStockBillEntry.FItemID AND t004.FItemID<>0 "
+                + " left join v_ICTransType t001 on ICStockBill.FSelTranType= t001.FInterID AND t001.FInterID<>0 "
+                + " left join t_Stock t003 on ICStockBillEntry.FDCStockID= t003.FItemID AND t003.FItemID<>0 "
+                + " left join t_MeasureUnit t005 on t005.FItemID= ICStockBillEntry.FUnitID AND t005.FItemID<>0 "
+                + " left join t_User t006 on ICStockBill.FBillerID= t006.FUserID AND t006.FUserID<>0 "
+                + " left join t_Emp t007 on ICStockBill.FSManagerID= t007.FItemID AND t007.FItemID<>0 "
+                + " left join t_Emp t008 on ICStockBill.FFManagerID= t008.FItemID AND t008.FItemID<>0 "
+                + " left join t_User t009 on ICStockBill.FCheckerID= t009.FUserID AND t009.FUserID<>0 "
+                + " left join t_Department t010 on ICStockBill.FDeptID= t010.FItemID AND t010.FItemID<>0 "
+                + " left join t_Emp t011 on ICStockBill.FEmpID= t011.FItemID AND t011.FItemID<>0 "
+                + "WHERE ICStockBill.FTranType=@tranType AND t002.FNumber=@number AND ICStockBill.Fdate BETWEEN @startDate AND @endDate "
+                + "ORDER BY ICStockBill.Fdate, ICStockBill.FBillNo, ICStockBillEntry.FEntryID";
+            return SelectBills(sql, number, startDate, endDate, 1);
+        }
+
+        /// <summary>
+        /// 收款单表头
+        /// </summary>
+        /// <param name="billId">单据内码</param>
+        public DataTable SelectBillIncomeInfo(string billId)
+        {
+            string sql = 
+                "SELECT t_RP_NewReceiveBill.FBillID, t_RP_NewReceiveBill.FPrintCount, t_RP_NewReceiveBill.FNumber, t001.FName AS FCustomer_DspName, t_RP_NewReceiveBill.FDate AS Fdate, t002.FName AS Fsettle_dspName, t_RP_NewReceiveBill.FRPBank_Pay, t_RP_NewReceiveBill.FFincDate, t_RP_NewReceiveBill.FSettleNo, t_RP_NewReceiveBill.FBankAcct_Pay, t003.FName AS FaccountId_dspname, t_RP_NewReceiveBill.FExchangeRateType AS FexchangeRateType_dspName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FRPBank, t004.FName AS FcurrencyId_dspName, t_RP_NewReceiveBill.FAmountFor, t_RP_NewReceiveBill.FBankAcct, t_RP_NewReceiveBill.FAdjustExchangeRate, t_RP_NewReceiveBill.FAmount, ICClassType.FName_CHS AS FbillType_dspName, t_RP_NewReceiveBill.FContractNo, t005.FName AS FChecker_DSPName, t006.FName AS fPreparer_dspName, t007.FName AS Fdepartment_dspName, t008.FName AS femployee_dspName "
+                + "FROM t_RP_NewReceiveBill"
+                + " left join t_Item t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
+                + " left join t_Settle t002 on t_RP_NewReceiveBill.FSettle=t002.FItemID AND t002.FItemID<>0 "
+                + " left join t_Account t003 on t_RP_NewReceiveBill.FAccountID=t003.FAccountID AND t003.FAccountID<>0 "
+                + " left join t_Currency t004 on t_RP_NewReceiveBill.FCurrencyID=t004.FCurrencyID AND t004.FCurrencyID<>0 "
+                + " left join ICClassType on ABS(t_RP_NewReceiveBill.FClassTypeID)=ABS(ICClassType.FID) AND ICClassType.FID<>0 "
+                + " left join t_User t005 on t_RP_NewReceiveBill.FChecker=t005.FUserID AND t005.FUserID<>0 "
+                + " left join t_User t006 on t_RP_NewReceiveBill.FPreparer=t006.FUserID AND t006.FUserID<>0 "
+                + " left join t_Department t007 on t_RP_NewReceiveBill.FDepartment=t007.FItemID AND t007.FItemID<>0 "
+                + " left join t_Emp t008 on t_RP_NewReceiveBill.FEmployee=t008.FItemID AND t008.FItemID<>0 "
+                + "WHERE t_RP_NewReceiveBill.FBillID=@billId";
+            return SelectBillHead(sql, billId);
+        }
+
+        /// <summary>
+        /// 付款单表头（收付款单同表）
+        /// </summary>
+        /// <param name="billId">单据内码</param>
+        public DataTable SelectBillPaymentInfo(string billId)
+        {
+            string sql = 
+                "SELECT t_RP_NewReceiveBill.FBillID, t_RP_NewReceiveBill.FPrintCount, t_RP_NewReceiveBill.FNumber, t001.FName AS FCustomer_DspName, t_RP_NewReceiveBill.FDate AS Fdate, t002.FName AS Fsettle_dspName, t_RP_NewReceiveBill.FRPBank_Pay, t_RP_NewReceiveBill.FFincDate, t_RP_NewReceiveBill.FSettleNo, t_RP_NewReceiveBill.FBankAcct_Pay, t003.FName AS FaccountId_dspname, t_RP_NewReceiveBill.FExchangeRateType AS FexchangeRateType_dspName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FRPBank, t004.FName AS FcurrencyId_dspName, t_RP_NewReceiveBill.FAmountFor, t_RP_NewReceiveBill.FBankAcct, t_RP_NewReceiveBill.FAdjustExchangeRate, t_RP_NewReceiveBill.FAmount, ICClassType.FName_CHS AS FbillType_dspName, t_RP_NewReceiveBill.FContractNo, t005.FName AS FChecker_DSPName, t006.FName AS fPreparer_dspName, t007.FName AS Fdepartment_dspName, t008.FName AS femployee_dspName "
+                + "FROM t_RP_NewReceiveBill"
+                + " left join t_Item t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
+                + " left join t_Settle t002 on t_RP_NewReceiveBill.FSettle=t002.FItemID AND t002.FItemID<>0 "
+                + " left join t_Account t003 on t_RP_NewReceiveBill.FAccountID=t003.FAccountID AND t003.FAccountID<>0 "
+                + " left join t_Currency t004 on t_RP_NewReceiveBill.FCurrencyID=t004.FCurrencyID AND t004.FCurrencyID<>0 "
+                + " left join ICClassType on ABS(t_RP_NewReceiveBill.FClassTypeID)=ABS(ICClassType.FID) AND ICClassType.FID<>0 "
+                + " left join t_User t005 on t_RP_NewReceiveBill.FChecker=t005.FUserID AND t005.FUserID<>0 "
+                + " left join t_User t006 on t_RP_NewReceiveBill.FPreparer=t006.FUserID AND t006.FUserID<>0 "
+                + " left join t_Department t007 on t_RP_NewReceiveBill.FDepartment=t007.FItemID AND t007.FItemID<>0 "
+                + " left join t_Emp t008 on t_RP_NewReceiveBill.FEmployee=t008.FItemID AND t008.FItemID<>0 "
+                + "WHERE t_RP_NewReceiveBill.FBillID=@billId";
+            return SelectBillHead(sql, billId);
+        }
+
+        /// <summary>
+        /// 销售出库单表头
+        /// </summary>
+        /// <param name="billId">单据内码</param>
+        public DataTable SelectBillSellInfo(string billId)
+        {
+            string sql = 
+                "SELECT ICStockBill.FInterID, ICStockBill.FPrintCount, t001.FName as FMarketingStyleName, ICStockBill.Fdate, ICStockBill.FFetchAdd, t002.FName as FSupplyIDName, t003.FName as FSaleStyleName, ICStockBill.FExplanation, ICStockBill.FBillNo, t004.FName as FSelTranTypeName, t005.FName as FFManagerIDName, t006.FName as FDeptIDName, t007.FName as FManagerIDName, t008.FName as FEmpIDName, t009.FName as FBillerIDName, t010.FName as FCheckerIDName, ICStockBill.FCheckDate, t011.FName as FPosterIDName, t012.FName as FSManagerIDName "
+                + "FROM ICStockBill"
+                + " left join t_SubMessage t001 on ICStockBill.FMarketingStyle= t001.FInterID AND t001.FInterID<>0 "
+                + " left join t_Organization t002 on ICStockBill.FSupplyID= t002.FItemID AND t002.FItemID<>0 "
+                + " left join t_SubMessage t003 on ICStockBill.FSaleStyle= t003.FInterID AND t003.FInterID<>0 "
+                + " left join v_ICTransType t004 on ICStockBill.FSelTranType= t004.FInterID AND t004.FInterID<>0 "
+                + " left join t_Emp t005 on ICStockBill.FFManagerID= t005.FItemID AND t005.FItemID<>0 "
+                + " left join t_Department t006 on ICStockBill.FDeptID= t006.FItemID AND t006.FItemID<>0 "
+                + " left join t_Emp t007 on ICStockBill.FManagerID= t007.FItemID AND t007.FItemID<>0 "
+                + " left join t_Emp t008 on ICStockBill.FEmpID= t008.FItemID AND t008.FItemID<>0 "
+                + " left join t_User t009 on ICStockBill.FBillerID= t009.FUserID AND t009.FUserID<>0 "
+                + " left join t_User t010 on ICStockBill.FCheckerID= t010.FUserID AND t010.FUserID<>0 "
+                + " left join t_User t011 on ICStockBill.FPosterID= t011.FUserID AND t011.FUserID<>0 "
+                + " left join t_Emp t012 on ICStockBill.FSManagerID= t012.FItemID AND t012.FItemID<>0 "
+                + "WHERE ICStockBill.FInterID IN (@billId)";
+            return SelectBillHead(sql, billId);
+        }
+
+        /// <summary>
+        /// 按往来单位代码与日期区间查询单据；tranType 为库存单据的事务类型（21 销售出库，1 外购入库），收付款单为 null
+        /// </summary>
+        private DataTable SelectBills(string sql, string number, DateTime startDate, DateTime endDate, int? tranType)
+        {
+            try
+            {
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
+                {
+                    if (tranType.HasValue)
+                    {
+                        DbInstance.AddInParameter(dbCommand, "tranType", DbType.Int32, tranType.Value);
+                    }
+                    DbInstance.AddInParameter(dbCommand, "number", DbType.String, number);
+                    DbInstance.AddInParameter(dbCommand, "startDate", DbType.DateTime, startDate);
+                    DbInstance.AddInParameter(dbCommand, "endDate", DbType.DateTime, endDate);
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 按单据内码查询一张单据的表头
+        /// </summary>
+        private DataTable SelectBillHead(string sql, string billId)
+        {
+            try
+            {
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
+                {
+                    DbInstance.AddInParameter(dbCommand, "billId", DbType.String, billId);
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
+            }
+        }
+        #endregion
     }
 }
