@@ -441,7 +441,7 @@ namespace ZalvoLio.DAL
         /// <param name="endDate">结束日期</param>
         public DataTable SelectListIncome(string number, DateTime startDate, DateTime endDate)
         {
-            string sql = 
+            string sql =
                 "SELECT t_RP_NewReceiveBill.FBillID AS FinterId, t_RP_NewReceiveBill.FDate AS Fdate, t_RP_NewReceiveBill.FFincDate AS FFincdate, ICClassType.FName_CHS AS FBilltype, t_RP_NewReceiveBill.FNumber, t_User.FName AS FsubBillType, t001.FName AS FAccountName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FContractNo AS FcontractNo, t_Department.FName AS FdeptName, t_Emp.FName AS FempName, t_rp_ARBillOfSH.FMustRPAmountFor, t_rp_ARBillOfSH.FRPAmountFor, t_rp_ARBillOfSH.FMustRPAmount, t_rp_ARBillOfSH.FRPAmount, t_rp_ARBillOfSH.FEndBalanceFor "
                 + "FROM t_RP_NewReceiveBill"
                 + " join t_Organization t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
@@ -463,7 +463,7 @@ namespace ZalvoLio.DAL
         /// <param name="endDate">结束日期</param>
         public DataTable SelectListPayment(string number, DateTime startDate, DateTime endDate)
         {
-            string sql = 
+            string sql =
                 "SELECT t_RP_NewReceiveBill.FBillID AS FinterId, t_RP_NewReceiveBill.FDate AS Fdate, t_RP_NewReceiveBill.FFincDate AS FFincdate, ICClassType.FName_CHS AS FBilltype, t_RP_NewReceiveBill.FNumber, t_User.FName AS FsubBillType, t001.FName AS FAccountName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FContractNo AS FcontractNo, t_Department.FName AS FdeptName, t_Emp.FName AS FempName, t_rp_ARBillOfSH.FMustRPAmountFor, t_rp_ARBillOfSH.FRPAmountFor, t_rp_ARBillOfSH.FMustRPAmount, t_rp_ARBillOfSH.FRPAmount, t_rp_ARBillOfSH.FEndBalanceFor "
                 + "FROM t_RP_NewReceiveBill"
                 + " join t_Supplier t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
@@ -485,7 +485,7 @@ namespace ZalvoLio.DAL
         /// <param name="endDate">结束日期</param>
         public DataTable SelectListSell(string number, DateTime startDate, DateTime endDate)
         {
-            string sql = 
+            string sql =
                 "SELECT ICStockBill.FInterID, ICStockBill.Fdate, ICStockBill.FBillNo, t001.FNumber as FCustNumber, t001.FName as FCustName, t002.FNumber as Fnumber, t002.FName as Fname, t003.FName as FUnitName, t004.FName as FAuxUnitName, ICStockBillEntry.FQty as FOutQty, ICStockBillEntry.Fauxqty as FAuxOutQty, ICStockBillEntry.FConsignAmount as FOutAmount, t005.FName as FCUUnitName, ICStockBillEntry.FSecQty as FCUUnitOutQty, ICStockBill.FTranType "
                 + "FROM ICStockBill"
                 + " join ICStockBillEntry on ICStockBillEntry.FInterID= ICStockBill.FInterID "
@@ -507,7 +507,7 @@ namespace ZalvoLio.DAL
         /// <param name="endDate">结束日期</param>
         public DataTable SelectListPurchase(string number, DateTime startDate, DateTime endDate)
         {
-            string sql = 
+            string sql =
                 "SELECT ICStockBill.FInterID, t001.FName as FBillType, ICStockBill.Fdate, ICStockBill.FSettleDate, ICStockBill.FStatus as FCheck, ICStockBill.FBillNo, ICStockBill.FPrintCount, t002.FName as FSupplyIDName, t003.FName as FDCStockIDName, t004.FName as FItemIDName, t004.Fname as FItemName, t005.FName as FUnitIDName, ICStockBillEntry.Fauxprice, ICStockBillEntry.FAuxQtyMust, ICStockBillEntry.Fauxqty, ICStockBillEntry.Famount, ICStockBillEntry.Fnote, t006.FName as FUserName, t007.FName as FSManagerIDName, t008.FName as FFManagerIDName, t009.FName as FCheckerName, ICStockBillEntry.FOrderBillNo, ICStockBillEntry.FSourceBillNo, ICStockBillEntry.FSourceTranType, ICStockBill.FCheckDate, t010.FName as FDeptIDName, t011.FName as FEmpIDName "
                 + "FROM ICStockBill"
                 + " join ICStockBillEntry on ICStockBillEntry.FInterID= ICStockBill.FInterID "
@@ -533,7 +533,7 @@ namespace ZalvoLio.DAL
         /// <param name="billId">单据内码</param>
         public DataTable SelectBillIncomeInfo(string billId)
         {
-            string sql = 
+            string sql =
                 "SELECT t_RP_NewReceiveBill.FBillID, t_RP_NewReceiveBill.FPrintCount, t_RP_NewReceiveBill.FNumber, t001.FName AS FCustomer_DspName, t_RP_NewReceiveBill.FDate AS Fdate, t002.FName AS Fsettle_dspName, t_RP_NewReceiveBill.FRPBank_Pay, t_RP_NewReceiveBill.FFincDate, t_RP_NewReceiveBill.FSettleNo, t_RP_NewReceiveBill.FBankAcct_Pay, t003.FName AS FaccountId_dspname, t_RP_NewReceiveBill.FExchangeRateType AS FexchangeRateType_dspName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FRPBank, t004.FName AS FcurrencyId_dspName, t_RP_NewReceiveBill.FAmountFor, t_RP_NewReceiveBill.FBankAcct, t_RP_NewReceiveBill.FAdjustExchangeRate, t_RP_NewReceiveBill.FAmount, ICClassType.FName_CHS AS FbillType_dspName, t_RP_NewReceiveBill.FContractNo, t005.FName AS FChecker_DSPName, t006.FName AS fPreparer_dspName, t007.FName AS Fdepartment_dspName, t008.FName AS femployee_dspName "
                 + "FROM t_RP_NewReceiveBill"
                 + " left join t_Item t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
@@ -555,7 +555,7 @@ namespace ZalvoLio.DAL
         /// <param name="billId">单据内码</param>
         public DataTable SelectBillPaymentInfo(string billId)
         {
-            string sql = 
+            string sql =
                 "SELECT t_RP_NewReceiveBill.FBillID, t_RP_NewReceiveBill.FPrintCount, t_RP_NewReceiveBill.FNumber, t001.FName AS FCustomer_DspName, t_RP_NewReceiveBill.FDate AS Fdate, t002.FName AS Fsettle_dspName, t_RP_NewReceiveBill.FRPBank_Pay, t_RP_NewReceiveBill.FFincDate, t_RP_NewReceiveBill.FSettleNo, t_RP_NewReceiveBill.FBankAcct_Pay, t003.FName AS FaccountId_dspname, t_RP_NewReceiveBill.FExchangeRateType AS FexchangeRateType_dspName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FRPBank, t004.FName AS FcurrencyId_dspName, t_RP_NewReceiveBill.FAmountFor, t_RP_NewReceiveBill.FBankAcct, t_RP_NewReceiveBill.FAdjustExchangeRate, t_RP_NewReceiveBill.FAmount, ICClassType.FName_CHS AS FbillType_dspName, t_RP_NewReceiveBill.FContractNo, t005.FName AS FChecker_DSPName, t006.FName AS fPreparer_dspName, t007.FName AS Fdepartment_dspName, t008.FName AS femployee_dspName "
                 + "FROM t_RP_NewReceiveBill"
                 + " left join t_Item t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
@@ -577,7 +577,7 @@ namespace ZalvoLio.DAL
         /// <param name="billId">单据内码</param>
         public DataTable SelectBillSellInfo(string billId)
         {
-            string sql = 
+            string sql =
                 "SELECT ICStockBill.FInterID, ICStockBill.FPrintCount, t001.FName as FMarketingStyleName, ICStockBill.Fdate, ICStockBill.FFetchAdd, t002.FName as FSupplyIDName, t003.FName as FSaleStyleName, ICStockBill.FExplanation, ICStockBill.FBillNo, t004.FName as FSelTranTypeName, t005.FName as FFManagerIDName, t006.FName as FDeptIDName, t007.FName as FManagerIDName, t008.FName as FEmpIDName, t009.FName as FBillerIDName, t010.FName as FCheckerIDName, ICStockBill.FCheckDate, t011.FName as FPosterIDName, t012.FName as FSManagerIDName "
                 + "FROM ICStockBill"
                 + " left join t_SubMessage t001 on ICStockBill.FMarketingStyle= t001.FInterID AND t001.FInterID<>0 "
