@@ -396,6 +396,18 @@ namespace ZalvoLio.Web.Controllers
             }
         }
         /// <summary>
+        /// 对象的微信详情页地址（由GoDetail转到对象的详情页）
+        /// </summary>
+        /// <param name="objectType">对象类型</param>
+        /// <param name="typeId">对象唯一标识</param>
+        /// <param name="appname">应用类型</param>
+        /// <returns></returns>
+        public static string GoWeiXinDetail(CrmBizObjectType objectType, string typeId, AppType appname)
+        {
+            return ResourceRef.Url("~/mp/WeiXinApp_Common/GoDetail/" + appname + "/?typeId=" + System.Web.HttpUtility.UrlEncode(typeId) + "&objectType=" + objectType.ToString());
+        }
+
+        /// <summary>
         /// 附件列表页
         /// </summary>
         /// <param name="objectType">对象类型</param>

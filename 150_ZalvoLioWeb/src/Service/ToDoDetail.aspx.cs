@@ -31,7 +31,7 @@ namespace ZalvoLio.Web.Service
                 string isContent = Request["isContent"];
                 string targetDate = Request["targetDate"];
                 string createTypeId = Request["createTypeId"];
-                CrmBizObjectType objectTypeValue = CrmBizObjectType.打卡;
+                CrmBizObjectType objectTypeValue = CrmBizObjectType.SignIn;
 
                 if (string.IsNullOrWhiteSpace(uhash))
                 {
@@ -69,7 +69,7 @@ namespace ZalvoLio.Web.Service
 
                 switch (objectTypeValue)
                 {
-                    case CrmBizObjectType.工作计划:
+                    case CrmBizObjectType.WorkPlan:
                         // "0", "1" and "2" open the personal task page; "3" opens the event task
                         // detail.
                         if (isContent == "0" || isContent == "1" || isContent == "2")
@@ -81,14 +81,14 @@ namespace ZalvoLio.Web.Service
                             this.linkPage = ResourceRef.Url("~/m/Task/EventTaskDetail/?typeID=" + HttpUtility.UrlEncode(typeId)) + oneUrl;
                         }
                         break;
-                    case CrmBizObjectType.会议:
-                    case CrmBizObjectType.约会:
+                    case CrmBizObjectType.Meet:
+                    case CrmBizObjectType.Schedule:
                         this.linkPage = ResourceRef.Url("~/m/Task/EventTaskDetail/?typeID=" + HttpUtility.UrlEncode(typeId)) + oneUrl;
                         break;
                     default:
                         // All types other than plans, meetings and appointments go to the
                         // messaging-client detail view.
-                        this.linkPage = WeiXinApp_CommonController.GoWeiXinDetail(objectTypeValue, typeId, AppType.微信客户端);
+                        this.linkPage = WeiXinApp_CommonController.GoWeiXinDetail(objectTypeValue, typeId, AppType.WeiXin);
                         break;
                 }
             }

@@ -1,0 +1,7 @@
+<%@ Page Language="C#" Inherits="ZalvoLio.Web.Service.ToDoDetail" %>
+<!DOCTYPE html>
+<html>
+<body>
+    <a href="<%= linkPage %>"><%= linkPage %></a>
+</body>
+</html>
