@@ -108,14 +108,12 @@ namespace ZalvoLio.Frame.Service
             ITrigger triggerSsendOfflineMsg = TriggerBuilder.Create().StartNow().WithCronSchedule("0/30 * * * * ?").ForJob(jobSendOfflineMsg).Build();
             s.ScheduleJob(jobSendOfflineMsg, triggerSsendOfflineMsg).GetAwaiter().GetResult();
 
-#if WEIXIN_REMIND_JOB // its sender WeiXinSendOfflineMsg is in no file; define WEIXIN_REMIND_JOB when it is in the library
             IJobDetail jobSendRemindMsg = JobBuilder.Create<SendRemindWeiXinMsgJob>()
                   .WithIdentity(string.Format("{0}--{1}", "发送提醒(Remind)微信消息", jobname), "[发送提醒(Remind)微信消息]")
                 .UsingJobData("zalvolio_ConfigFile", ConfigFile).UsingJobData("zalvolio_DisableSMS", false)
                 .Build();
             ITrigger triggerSendRemindMsg = TriggerBuilder.Create().StartNow().WithCronSchedule("0/30 * * * * ?").ForJob(jobSendRemindMsg).Build();
             s.ScheduleJob(jobSendRemindMsg, triggerSendRemindMsg).GetAwaiter().GetResult();
-#endif
 
             //版本自动更新检查，每分钟执行一次
             IJobDetail jobCheckNewVersion = JobBuilder.Create<CheckNewVersionJob>()

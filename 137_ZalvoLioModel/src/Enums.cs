@@ -1271,6 +1271,8 @@ namespace ZalvoLio.Model
         Timesheet,
         GetMoney,
         PayMoney,
+        // 以下名称供 058 的微信离线消息发送使用（crm_WeiXinMessage 的 ObjectType，按成员名存库）
+        StandardWorkFlow,
     }
 
     public enum CrmMsgReceiveMethod
