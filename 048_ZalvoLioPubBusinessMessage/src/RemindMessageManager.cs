@@ -80,8 +80,7 @@ namespace ZalvoLio.PubBusiness.Message
             try
             {
 
-                // system-level definition: 148's RemindManagerDAL query; no file holds an object-level one
-                DataRow dr = isSystem ? new RemindManagerDAL().SelectRemindMessageBySystem(type, objectTypeId, null) : throw new NotSupportedException("object-level reminder lookup");
+                DataRow dr = DAL.SelectRemindMessage(type, objectTypeId, isSystem);
                 return dr == null ? null : new ObjectRemindMessageInfo(dr);
             }
             catch (CrmCustomException)

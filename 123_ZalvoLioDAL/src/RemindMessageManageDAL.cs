@@ -132,5 +132,49 @@ namespace ZalvoLio.DAL
                 throw new ProgramException(ex.Message, null, -1);
             }
         }
+
+        /// <summary>
+        /// Returns the reminder defined on a business object (CRM_RemindNotice with its schedule
+        /// in CRM_NewCoMessage), system-level (IsSystem=1) or object-level (IsSystem=0), or null
+        /// when there is none; the columns are those of 148's SelectRemindMessageBySystem.
+        /// </summary>
+        public DataRow SelectRemindMessage(CrmBizObjectType objectType, string objectTypeId, bool isSystem)
+        {
+            string sqlCommand = @"SELECT top 1 a.MainCoObject,a.MainCoObjectTypeID, a.RemindTypeID, a.RemindSubject, a.RemindDescription, a.RemindCreateDate, a.RemindCreatorTypeID
+		                                    , b.ObjectTypeID, b.ObjectType, b.NoticeType, b.BeginNoticeDate, b.EndNoticeDate, b.NoticeYear, b.NoticeMonth
+		                                    , b.NoticeDay, b.NoticeWeek, b.NoticeWeekSpace, b.CreatDate, b.ReciveTypeID, b.NoticeMail, b.NoticeMobile
+		                                    , b.isOverAlert, b.LastNoticeDate, b.isFinished, b.MsgContent, b.UseRemindType, b.RemindDate, b.AdvanceDay
+		                                    , b.AdvanceHours, b.AdvanceMinute, b.IsInterval, b.IntervalMinute
+                                            ,c.Name AS RemindCreatorName
+                                    FROM    dbo.CRM_RemindNotice AS a
+                                            LEFT JOIN dbo.CRM_NewCoMessage AS b ON a.RemindTypeID = b.ObjectTypeID
+                                            LEFT JOIN CRM_Employee AS c ON a.RemindCreatorTypeID = c.TypeID
+                                    WHERE   a.MainCoObject = @MainCoObject and a.MainCoObjectTypeID = @MainCoObjectTypeID and a.IsSystem = @IsSystem";
+            try
+            {
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sqlCommand))
+                {
+                    DbInstance.AddInParameter(dbCommand, "@MainCoObject", DbType.String, objectType.ToDBString());
+                    DbInstance.AddInParameter(dbCommand, "@MainCoObjectTypeID", DbType.String, objectTypeId);
+                    DbInstance.AddInParameter(dbCommand, "@IsSystem", DbType.Int32, isSystem ? 1 : 0);
+                    DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                    return dt.Rows.Count > 0 ? dt.Rows[0] : null;
+                }
+            }
+            catch (CrmCustomException)
+            {
+                throw;
+            }
+            catch (DbException ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ProgramException(ex.Message, null, -1);
+            }
+            catch (Exception ex)
+            {
+                Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message, null, -1);
+            }
+        }
     }
 }
