@@ -321,5 +321,6 @@ namespace ZalvoLio.Frame.Const
         WorkAttendance,
         Chat,
         Evaluate,
+        SalesProcess,
     }
 }

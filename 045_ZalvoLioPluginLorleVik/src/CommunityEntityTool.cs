@@ -6,14 +6,14 @@ using ZalvoLio.Model;
 
 namespace ZalvoLio.Plugin.LorleVik
 {
-	public class CommunityEntityTool
+	public static class CommunityEntityTool
 	{
 		/// <summary>
 		/// 获取自定义描述特性的描述
 		/// </summary>
 		/// <param name="enumValue"></param>
 		/// <returns></returns>
-		public static String GetEnumDescription(System.Enum enumValue)
+		public static String GetEnumDescription(this System.Enum enumValue)
 		{
 			// A null enum (for example an unset nullable enum passed as System.Enum) gives an
 			// empty string rather than an exception.

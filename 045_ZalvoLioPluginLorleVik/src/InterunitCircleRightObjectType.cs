@@ -12,6 +12,7 @@ namespace ZalvoLio.Plugin.LorleVik
         /// <summary>
         /// 组权限
         /// </summary>
-        Group = 2
+        Group = 2,
+        CommunityMember = 3,
     }
 }

@@ -9,6 +9,11 @@ namespace ZalvoLio.Plugin.LorleVik
     /// </summary>
     public class ServiceRequestInfo
     {
+        /// <summary>
+        /// 客户产品规格
+        /// </summary>
+        public string ProductStandard { get; set; }
+
         #region 用于呈现权限的属性
         /// <summary>
         /// Nullable so that an unset permission check stays distinct from an explicit false.

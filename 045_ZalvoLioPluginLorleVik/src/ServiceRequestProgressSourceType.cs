@@ -20,6 +20,7 @@ namespace ZalvoLio.Plugin.LorleVik
         /// <summary>
         /// 服务执行
         /// </summary>
-        ServiceProcess = 4
+        ServiceProcess = 4,
+        InterunitReport = 5,
     }
 }

@@ -21,7 +21,7 @@ namespace ZalvoLio.Common.Web
         /// <summary>
         /// 把正文中的表情文本代码换成表情图片; 空文本原样返回.
         /// </summary>
-        public static string Txt2EmotionImg(string text)
+        public static string Txt2EmotionImg(this string text)
         {
             if (string.IsNullOrEmpty(text))
             {

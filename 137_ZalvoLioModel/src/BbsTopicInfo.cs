@@ -65,6 +65,8 @@ namespace ZalvoLio.Model
                 this.MobilePostData = reader.ReadInt("MobilePostData");
                 this.DataCleaningOk = reader.ReadInt("DataCleaningOk");
                 this.UseOfficeControl = reader.ReadBool("UseOfficeControl") ?? false;
+                this.EditorName = reader.ReadString("EditorName");
+                this.HtmlFilePhyPath = reader.ReadString("HtmlFilePhyPath");
                 this.SortOrder = reader.ReadInt("SortOrder");
                 this.Address = reader.ReadString("Address");
                 this.Longitude = reader.ReadDecimal("Longitude");
@@ -278,6 +280,21 @@ namespace ZalvoLio.Model
         /// 小区圈可见人员类型
         /// </summary>
         public List<string> CircleStyle { get; set; }
+
+        /// <summary>
+        /// 小区圈可见人员类型名称（与 CircleStyle 一一对应）
+        /// </summary>
+        public List<string> CircleStyleName { get; set; }
+
+        /// <summary>
+        /// 最后修改人
+        /// </summary>
+        public string EditorName { get; set; }
+
+        /// <summary>
+        /// Office 正文转成的 html 文件路径（UploadFolder/Html 下）
+        /// </summary>
+        public string HtmlFilePhyPath { get; set; }
 
         public SendStatusType? SendType { get; set; }
 

@@ -102,6 +102,8 @@ namespace ZalvoLio.Model
         BrowserHtml,
         WebApp,
         MoblieWebPage,
+        InterunitCircleOutSide,
+        WeiXin2,
     }
 
     public enum ApplicationModuleType
@@ -2137,6 +2139,7 @@ namespace ZalvoLio.Model
         WorkMonth,
         WorkWeek,
         WorkYear,
+        Base,
     }
 
     public enum FormType

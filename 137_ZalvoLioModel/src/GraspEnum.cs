@@ -2577,6 +2577,7 @@ namespace ZalvoLio.Model
         Aliyun = 3,
         Tencent = 4,
         明道SMS = 5,
+        TemplateOnly = 6,
     }
 
     public enum SMSRecevierType

@@ -11,6 +11,9 @@ using ZalvoLio.Frame.Plugin;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.OnlineUser;
 using ZalvoLio.Plugin.PublicPoolManage.Controllers;
+using ZalvoLio.Business.BBS;
+using ZalvoLio.Plugin.LorleVik;
+using ZalvoLio.Plugin.QYHInterunitCircle.Controllers;
 
 namespace ZalvoLio.Tests
 {
@@ -129,11 +132,14 @@ namespace ZalvoLio.Tests
             }
         }
 
-        [Fact]
-        public void PluginBootstrapperServesAPluginsPrecompiledView()
+        [Theory]
+        [InlineData("ZalvoLio.Plugin.CallCenter.dll", "Plug_HelpMe", "HelpMeKFList")]
+        [InlineData("ZalvoLio.Plugin.QYHInterunitCircle.dll", "Plug_QYHInterunitCircle", "CircleTopicDetail")]
+        [InlineData("ZalvoLio.Plugin.QYHInterunitCircle.dll", "WeiXinApp_InterunitCircleOutSide", "UserInfoModify")]
+        public void PluginBootstrapperServesAPluginsPrecompiledView(string library, string controllerName, string viewName)
         {
             Start();
-            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.CallCenter.dll");
+            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", library);
             Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
             var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
             PluginManager.Current.AllModules.Add(plugin, assembly);
@@ -141,17 +147,88 @@ namespace ZalvoLio.Tests
             {
                 PluginBootstrapper.Initialize();
                 var routeData = new RouteData();
-                routeData.Values["controller"] = "Plug_HelpMe";
+                routeData.Values["controller"] = controllerName;
                 var context = new ControllerContext(new ViewContext(), routeData, new ZalvoLio.Plugin.HelpMeManage.Controllers.Plug_HelpMeController());
                 // Its page has no .cshtml file under the web root: the view comes from the plug-in library.
-                Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", "Plug_HelpMe", "HelpMeKFList.cshtml")));
-                ViewEngineResult found = ViewEngines.Engines.FindView(context, "HelpMeKFList", null);
+                Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", controllerName, viewName + ".cshtml")));
+                ViewEngineResult found = ViewEngines.Engines.FindView(context, viewName, null);
                 Assert.NotNull(found.View);
-                Assert.Equal("~/Views/Plug_HelpMe/HelpMeKFList.cshtml", ((RazorView)found.View).ViewPath);
+                Assert.Equal("~/Views/" + controllerName + "/" + viewName + ".cshtml", ((RazorView)found.View).ViewPath);
             }
             finally
             {
                 PluginManager.Current.AllModules.Remove(plugin);
+            }
+        }
+
+        private class TopicDal : BBsTopicManagerDAL
+        {
+            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
+            public TopicDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
+            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void CircleTopicDetailListsTheTopicsEmployeeStylesAndTheirNames()
+        {
+            SignIn();
+            try
+            {
+                var db = new DalBllTests.FakeDatabase
+                {
+                    OnExecute = cmd =>
+                    {
+                        var table = new System.Data.DataTable();
+                        table.Columns.Add("EmployeeStyle");
+                        table.Columns.Add("EmployeeStyleName");
+                        table.Rows.Add("3", "dealer");
+                        table.Rows.Add("5", "repairer");
+                        var ds = new System.Data.DataSet();
+                        ds.Tables.Add(table);
+                        return ds;
+                    }
+                };
+                var manager = new BBsTopicManager(new LoginUserInfo { TypeID = "00001" });
+                typeof(BBsTopicManager).GetField("DAL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, new TopicDal(db));
+                var topic = new BbsTopicInfo { TypeID = "T1" };
+                typeof(Plug_QYHInterunitCircleController).GetMethod("GetModel", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(new Plug_QYHInterunitCircleController(), new object[] { manager, topic });
+                Assert.Equal("T1", db.Executed.Single().Parameters["@BbsTypeID"].Value);
+                Assert.Equal(new[] { "3", "5" }, topic.CircleStyle);
+                Assert.Equal(new[] { "dealer", "repairer" }, topic.CircleStyleName);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
+        public void RequestDistributionNeedsADepartmentAnExecutorAndAServiceTypeBeforeTheDatabase()
+        {
+            SignIn();
+            try
+            {
+                var controller = new Plug_QYHInterunitCircleController();
+                MethodInfo distriBatch = typeof(Plug_QYHInterunitCircleController).GetMethod("DistriBatch", BindingFlags.Instance | BindingFlags.NonPublic);
+                Func<string, string, string, ServiceRequestInfo, bool, DistributionResultInfo> run = (dept, excutor, style, request, isBatch) =>
+                    (DistributionResultInfo)distriBatch.Invoke(controller, new object[] { dept, excutor, style, request, 0, 0, isBatch });
+
+                // In a batch a missing value is the request's result; the request's own executor counts when the page gives none.
+                DistributionResultInfo noDepartment = run("", "E1", "S1", new ServiceRequestInfo { Id = 7 }, true);
+                Assert.False(noDepartment.IsSuccess);
+                Assert.Equal("请选择服务部门。", noDepartment.ResultMessage);
+                Assert.Equal("请选择服务类型。", run("D1", "", "", new ServiceRequestInfo { Id = 7, ExcutorTypeID = "E2" }, true).ResultMessage);
+                // A single request is stopped with the message.
+                var single = Assert.Throws<TargetInvocationException>(() => run("D1", "", "S1", new ServiceRequestInfo { Id = 7 }, false));
+                Assert.Equal("请选择服务处理人。", single.InnerException.Message);
+                // With all three the distribution is written: no SQL Server here.
+                var written = Assert.Throws<TargetInvocationException>(() => run("D1", "E1", "S1", new ServiceRequestInfo { Id = 7 }, true));
+                Assert.Contains("Connect", written.InnerException.Message);
+            }
+            finally
+            {
+                HttpContext.Current = null;
             }
         }
 
@@ -160,7 +237,7 @@ namespace ZalvoLio.Tests
         {
             string folder = Path.Combine(WebViewTests.WebRoot(), "Plugins");
             var libraries = Directory.GetFiles(folder, "*.dll");
-            Assert.Equal(3, libraries.Length);
+            Assert.Equal(4, libraries.Length);
             Start();
             var controllerTypes = typeof(ZalvoLio.Web.MvcApplication).Assembly.GetTypes()
                 .Concat(typeof(PluginManager).Assembly.GetTypes())

@@ -24,9 +24,9 @@ WriteLiteral("\r\n");
    ZalvoLio.Common.Web.ResourceRef.IncludeUIModule(this, new ZalvoLio.Common.Web.UIModuleType[]
    {
        ZalvoLio.Common.Web.UIModuleType.Base,
-       ZalvoLio.Common.Web.UIModuleType.DropDownListBox,
+       ZalvoLio.Common.Web.UIModuleType.DropdownList,
        ZalvoLio.Common.Web.UIModuleType.Validate,
-       ZalvoLio.Common.Web.UIModuleType.MessageBox
+       ZalvoLio.Common.Web.UIModuleType.DialogAndMessagebox
    });
 
             

@@ -9,7 +9,6 @@ namespace ASP
     using System.Web.Mvc;
     using System.Web.Mvc.Ajax;
     using System.Web.Mvc.Html;
-    using System.Web.Optimization;
     using System.Web.Routing;
     using System.Web.Security;
     using System.Web.UI;
@@ -150,7 +149,7 @@ namespace ASP
 
                 WriteLiteral("', undefined, undefined, p);\r\n                },\r\n                columnWidthChange: function(col) {\r\n                    crm.widgets.DataViewHelper.saveColWidth('Plug_QYHInterunitCircle/CircleApprovalTopicList', this.id, col.bindName, col.width);\r\n                },\r\n                dataRowBinding: function(row, dvRow) {\r\n                    if (globalConfig.detailInListPage === true) {\r\n                        row.onclick = function(row, dvRow) {\r\n                            showDetailInfo(tabRelation.activeTabIndex, dvRow.TypeID);\r\n                        };\r\n                    }\r\n                    row.setText(\"Subject\", \"<a  href=\\\"javascript:Detail('\" + dvRow.TypeID + \"')\\\">\" + $('<div/>').text(dvRow.Subject == null ? '' : String(dvRow.Subject)).html() + \"</a>\");\r\n                },\r\n                renderCompleted: function(gv2) {\r\n                    if (globalConfig.detailInListPage === true && gv2.selectedIndex == -1) {\r\n                        showDetailInfo(tabRelation.activeTabIndex, undefined);\r\n                    }\r\n                }\r\n            });\r\n\r\n            function showDetailInfo(tabIndex, typeid, e) {\r\n                if (!$.isEmpty(typeid))\r\n                    tabRelation.userData = typeid;\r\n                else\r\n                    tabRelation.userData = '';\r\n\r\n                crm.CoObject.showDetailInfo(tabRelation, tabIndex, '");
 
-                Write((ZalvoLio.Model.CrmBizObjectType.PlugQYHInterunitCircle).ToString());
+                Write((ZalvoLio.Model.CrmBizObjectType.InterunitCircle).ToString());
 
                 WriteLiteral("', 'flowtype=");
 

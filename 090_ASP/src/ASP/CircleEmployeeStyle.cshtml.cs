@@ -16,7 +16,6 @@ namespace ASP {
     
     #line default
     #line hidden
-    using ZalvoLio.Model.InterunitManage.Enum;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]
     [System.Web.WebPages.PageVirtualPathAttribute("~/Views/Plug_QYHInterunitCircle/CircleEmployeeStyle.cshtml")]
@@ -46,7 +45,7 @@ WriteAttribute("src", Tuple.Create(" src='", 364), Tuple.Create("'", 472)
 , Tuple.Create(Tuple.Create("", 370), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Common.Web.ResourceRef.Url("~/Common/EnumList/?enumtype="), 370), false)
 , Tuple.Create(Tuple.Create("", 418), Tuple.Create<System.Object, System.Int32>(
 #line 4 "..\..\Views\Plug_QYHInterunitCircle\CircleEmployeeStyle.cshtml"
-                                                                                           (int)EnumListType.ServiceRequestStyle
+                                                                                           (int)ZalvoLio.Common.Util.EnumType.ServiceRequestStyle
 
 #line default
 #line hidden

@@ -17,43 +17,43 @@ namespace ASP
     using System.Web.WebPages.Html;
     
     #line 28 "..\..\Views\Plug_QYHInterunitCircle\CircleTopicDetail.cshtml"
-    using Acme.Business;
+    using ZalvoLio.Business;
     
     #line default
     #line hidden
     
     #line 34 "..\..\Views\Plug_QYHInterunitCircle\CircleTopicDetail.cshtml"
-    using Acme.Common.Util;
+    using ZalvoLio.Common.Util;
     
     #line default
     #line hidden
     
     #line 29 "..\..\Views\Plug_QYHInterunitCircle\CircleTopicDetail.cshtml"
-    using Acme.Common.Web;
+    using ZalvoLio.Common.Web;
     
     #line default
     #line hidden
     
     #line 30 "..\..\Views\Plug_QYHInterunitCircle\CircleTopicDetail.cshtml"
-    using Acme.LoginUser;
     
     #line default
     #line hidden
     
     #line 31 "..\..\Views\Plug_QYHInterunitCircle\CircleTopicDetail.cshtml"
-    using Acme.Model;
+    using ZalvoLio.Model;
     
     #line default
     #line hidden
     
     #line 35 "..\..\Views\Plug_QYHInterunitCircle\CircleTopicDetail.cshtml"
-    using Acme.Model.Const;
     
     #line default
     #line hidden
     
     #line 36 "..\..\Views\Plug_QYHInterunitCircle\CircleTopicDetail.cshtml"
-    using Acme.Web;
+    using ZalvoLio.Web;
+    using ResourceRef = ZalvoLio.Common.Web.ResourceRef;
+    using UIModuleType = ZalvoLio.Common.Web.UIModuleType;
     
     #line default
     #line hidden
@@ -76,7 +76,7 @@ WriteLiteral("\r\n");
     ViewBag.Title = "发文审批文章详情";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
 
-    ResourceRef.IncludeUIModule(this, default(UIModuleType), UIModuleType.HelperModule, UIModuleType.DatePicker, UIModuleType.YUI);
+    ResourceRef.IncludeUIModule(this, default(UIModuleType), UIModuleType.HelperModule, UIModuleType.Calendar, UIModuleType.YUI);
 
     var topicinfo = (BbsTopicInfo)ViewBag.TopicInfo;
     var columnInfo = (BbsCategoryInfo)ViewBag.ColumnInfo;
@@ -120,11 +120,11 @@ WriteLiteral("\r\n");
 WriteLiteral("\r\n    <div class=\"details\">\r\n        <div class=\"details-topfunc\">        \r\n            <ul class=\"details-topfunc-ul\">\r\n" +
 "                <li class=\"details-topfunc-li\">\r\n                    ");
 
-Write(Html.Raw(RightHelper.OutputDetailsButtonWithIcon("link_delete", "删除")));
+Write(Html.Raw(RightHelper.OutputDetailsButtonWithIcon("link_delete", "删除", "", true)));
 
 WriteLiteral("\r\n                </li>   \r\n                <li class=\"details-topfunc-li\">\r\n                    ");
 
-Write(Html.Raw(RightHelper.OutputDetailsButtonWithIcon("link_check", "审批", addClass: (topicinfo.ApproveStatus == ApproveStatusType.Approving))));
+Write(Html.Raw(RightHelper.OutputDetailsButtonWithIcon("link_check", "审批", "", enabled: (topicinfo.ApproveStatus == ApproveStatusType.Appried))));
 
 WriteLiteral("\r\n                </li>\r\n            </ul>\r\n        </div>\r\n        \r\n" +
 "        <div style=\"overflow:auto; margin-top: 5px;\">\r\n            <div class=\"content-list-item\">\r\n\r\n" +

@@ -15,7 +15,7 @@ namespace ASP {
   
     ViewBag.Title = Detection.DialogTitle("派单方案");
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Core, UIModuleType.Widget, UIModuleType.Dialog, UIModuleType.MessageBox);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Core, UIModuleType.Widgets, UIModuleType.DialogAndMessagebox, UIModuleType.DialogAndMessagebox);
 
             
             #line default

@@ -22,7 +22,6 @@ namespace ASP
     using ZalvoLio.Common.Web;
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Frame.Http;
-    using ZalvoLio.Frame.IPlugin;
     using ZalvoLio.Frame.Plugin;
     using ZalvoLio.Frame.WeixinQYH;
     using ZalvoLio.Model;
@@ -38,9 +37,6 @@ namespace ASP
     using ZalvoLio.PubBusiness.ProductModules;
     using ZalvoLio.PubBusiness.Template;
     using ZalvoLio.PubBusiness.Comment;
-    using ZalvoLio.WebCommon.Controllers;
-    using ZalvoLio.WeiXinAppManager;
-    using ZalvoLio.Common.WebControls;
     
     #line 1 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
     using ZalvoLio.Plugin.LorleVik;
@@ -67,7 +63,6 @@ namespace ASP
     #line hidden
     
     #line 5 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-    using ZalvoLio.WebCommon.Controllers;
     
     #line default
     #line hidden
@@ -91,7 +86,7 @@ WriteLiteral("\r\n");
   
     ViewBag.Title = Detection.DialogTitle("派单方案操作");
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Dialog, UIModuleType.Combobox, UIModuleType.ListBox, UIModuleType.Grid, UIModuleType.ContextMenu, UIModuleType.Tree, UIModuleType.Validate, UIModuleType.ViewPort, UIModuleType.ContextMenu);
+    ResourceRef.IncludeUIModule(this, UIModuleType.DialogAndMessagebox, UIModuleType.ComboBox, UIModuleType.ListBox, UIModuleType.GridView, UIModuleType.ContextMenu, UIModuleType.Tree, UIModuleType.Validate, UIModuleType.ViewPort, UIModuleType.ContextMenu);
 
             
             #line default
@@ -521,7 +516,7 @@ WriteLiteral("                                        </select>\r\n             
 WriteLiteral(" class=\"condition-table\"");
 
 WriteAttribute("condition-type", Tuple.Create(" condition-type=\"", 8669), Tuple.Create("\"", 8721)
-            , Tuple.Create(Tuple.Create("", 8686), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceType
+            , Tuple.Create(Tuple.Create("", 8686), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceQuestion
             , 8686), false)
 );
 
@@ -538,7 +533,7 @@ WriteLiteral(">\r\n                        <div");
 WriteAttribute("id", Tuple.Create(" id=\"", 8871), Tuple.Create("\"", 8938)
             
             #line 330 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-                        , Tuple.Create(Tuple.Create("", 8876), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceType)
+                        , Tuple.Create(Tuple.Create("", 8876), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceQuestion)
             
             #line default
             #line hidden
@@ -554,7 +549,7 @@ WriteLiteral(">\r\n");
             #line 331 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                             if (Model != null && Model.DistributionSchemeConditionList != null && Model.DistributionSchemeConditionList.Count > 0)
                             {
-                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceType))
+                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceQuestion))
                                 {
 
             
@@ -625,19 +620,19 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 10031), Tuple.Create("\"",
             
             #line 342 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                                 , Tuple.Create(Tuple.Create("", 10041), Tuple.Create("selectTreeType(\'", 10041), true)
-            , Tuple.Create(Tuple.Create("", 10057), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.TreeType.Kind
+            , Tuple.Create(Tuple.Create("", 10057), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.TreeType.ServiceQuestionClassification
             
             #line default
             #line hidden
 , 10057), false)
 , Tuple.Create(Tuple.Create("", 10098), Tuple.Create("\',\'选择服务问题类型\',\'", 10098), true)
-            , Tuple.Create(Tuple.Create("", 10112), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceType)
+            , Tuple.Create(Tuple.Create("", 10112), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceQuestion)
             
             #line default
             #line hidden
 , 10112), false)
 , Tuple.Create(Tuple.Create("", 10174), Tuple.Create("\',\'", 10174), true)
-            , Tuple.Create(Tuple.Create("", 10177), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceType
+            , Tuple.Create(Tuple.Create("", 10177), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceQuestion
             
             #line default
             #line hidden
@@ -646,7 +641,7 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 10031), Tuple.Create("\"",
 );
 
 WriteAttribute("condition-range", Tuple.Create(" condition-range=\"", 10215), Tuple.Create("\"", 10268)
-            , Tuple.Create(Tuple.Create("", 10233), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceType
+            , Tuple.Create(Tuple.Create("", 10233), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ServiceQuestion
             , 10233), false)
 );
 
@@ -667,7 +662,7 @@ WriteLiteral("></div>\r\n                    </td>\r\n                </tr>\r\n 
 WriteLiteral(" class=\"condition-table\"");
 
 WriteAttribute("condition-type", Tuple.Create(" condition-type=\"", 10533), Tuple.Create("\"", 10583)
-            , Tuple.Create(Tuple.Create("", 10550), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.UserType
+            , Tuple.Create(Tuple.Create("", 10550), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.EmployeeStyle
             , 10550), false)
 );
 
@@ -684,7 +679,7 @@ WriteLiteral(">\r\n                        <div");
 WriteAttribute("id", Tuple.Create(" id=\"", 10731), Tuple.Create("\"", 10796)
             
             #line 363 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-                        , Tuple.Create(Tuple.Create("", 10736), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.UserType)
+                        , Tuple.Create(Tuple.Create("", 10736), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.EmployeeStyle)
             
             #line default
             #line hidden
@@ -700,7 +695,7 @@ WriteLiteral(">\r\n");
             #line 364 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                             if (Model != null && Model.DistributionSchemeConditionList != null && Model.DistributionSchemeConditionList.Count > 0)
                             {
-                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.UserType))
+                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.EmployeeStyle))
                                 {
 
             
@@ -771,19 +766,19 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 11887), Tuple.Create("\"",
             
             #line 375 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                                 , Tuple.Create(Tuple.Create("", 11897), Tuple.Create("selectEnumType(\'", 11897), true)
-            , Tuple.Create(Tuple.Create("", 11913), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Common.Util.EnumType.Engineer
+            , Tuple.Create(Tuple.Create("", 11913), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Common.Util.EnumType.EmployStyle
             
             #line default
             #line hidden
 , 11913), false)
 , Tuple.Create(Tuple.Create("", 11938), Tuple.Create("\',\'选择职员类型\',\'", 11938), true)
-            , Tuple.Create(Tuple.Create("", 11950), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.UserType)
+            , Tuple.Create(Tuple.Create("", 11950), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.EmployeeStyle)
             
             #line default
             #line hidden
 , 11950), false)
 , Tuple.Create(Tuple.Create("", 12010), Tuple.Create("\',\'", 12010), true)
-            , Tuple.Create(Tuple.Create("", 12013), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.UserType
+            , Tuple.Create(Tuple.Create("", 12013), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.EmployeeStyle
             
             #line default
             #line hidden
@@ -792,7 +787,7 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 11887), Tuple.Create("\"",
 );
 
 WriteAttribute("condition-range", Tuple.Create(" condition-range=\"", 12049), Tuple.Create("\"", 12100)
-            , Tuple.Create(Tuple.Create("", 12067), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.UserType
+            , Tuple.Create(Tuple.Create("", 12067), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.EmployeeStyle
             , 12067), false)
 );
 
@@ -813,7 +808,7 @@ WriteLiteral("></div>\r\n                    </td>\r\n                </tr>\r\n 
 WriteLiteral(" class=\"condition-table\"");
 
 WriteAttribute("condition-type", Tuple.Create(" condition-type=\"", 12365), Tuple.Create("\"", 12414)
-            , Tuple.Create(Tuple.Create("", 12382), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductType
+            , Tuple.Create(Tuple.Create("", 12382), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductStyle
             , 12382), false)
 );
 
@@ -830,7 +825,7 @@ WriteLiteral(">\r\n                        <div");
 WriteAttribute("id", Tuple.Create(" id=\"", 12562), Tuple.Create("\"", 12626)
             
             #line 392 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-                        , Tuple.Create(Tuple.Create("", 12567), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductType)
+                        , Tuple.Create(Tuple.Create("", 12567), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductStyle)
             
             #line default
             #line hidden
@@ -846,7 +841,7 @@ WriteLiteral(">\r\n");
             #line 393 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                             if (Model != null && Model.DistributionSchemeConditionList != null && Model.DistributionSchemeConditionList.Count > 0)
                             {
-                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductType))
+                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductStyle))
                                 {
 
             
@@ -923,13 +918,13 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 13716), Tuple.Create("\"",
             #line hidden
 , 13742), false)
 , Tuple.Create(Tuple.Create("", 13768), Tuple.Create("\',\'选择产品类型\',\'", 13768), true)
-            , Tuple.Create(Tuple.Create("", 13780), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductType)
+            , Tuple.Create(Tuple.Create("", 13780), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductStyle)
             
             #line default
             #line hidden
 , 13780), false)
 , Tuple.Create(Tuple.Create("", 13839), Tuple.Create("\',\'", 13839), true)
-            , Tuple.Create(Tuple.Create("", 13842), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductType
+            , Tuple.Create(Tuple.Create("", 13842), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductStyle
             
             #line default
             #line hidden
@@ -938,7 +933,7 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 13716), Tuple.Create("\"",
 );
 
 WriteAttribute("condition-range", Tuple.Create(" condition-range=\"", 13877), Tuple.Create("\"", 13927)
-            , Tuple.Create(Tuple.Create("", 13895), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductType
+            , Tuple.Create(Tuple.Create("", 13895), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.ProductStyle
             , 13895), false)
 );
 
@@ -959,7 +954,7 @@ WriteLiteral("></div>\r\n                    </td>\r\n                </tr>\r\n 
 WriteLiteral(" class=\"condition-table\"");
 
 WriteAttribute("condition-type", Tuple.Create(" condition-type=\"", 14192), Tuple.Create("\"", 14242)
-            , Tuple.Create(Tuple.Create("", 14209), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.Interunit
+            , Tuple.Create(Tuple.Create("", 14209), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitArea
             , 14209), false)
 );
 
@@ -976,7 +971,7 @@ WriteLiteral(">\r\n                        <div");
 WriteAttribute("id", Tuple.Create(" id=\"", 14390), Tuple.Create("\"", 14455)
             
             #line 425 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-                        , Tuple.Create(Tuple.Create("", 14395), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.Interunit)
+                        , Tuple.Create(Tuple.Create("", 14395), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitArea)
             
             #line default
             #line hidden
@@ -992,7 +987,7 @@ WriteLiteral(">\r\n");
             #line 426 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                             if (Model != null && Model.DistributionSchemeConditionList != null && Model.DistributionSchemeConditionList.Count > 0)
                             {
-                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.Interunit))
+                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitArea))
                                 {
 
             
@@ -1064,13 +1059,13 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 15563), Tuple.Create("\"",
             
             #line 437 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                                 , Tuple.Create(Tuple.Create("", 15573), Tuple.Create("selectInterunitRegion(\'", 15573), true)
-            , Tuple.Create(Tuple.Create("", 15596), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.Interunit)
+            , Tuple.Create(Tuple.Create("", 15596), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitArea)
             
             #line default
             #line hidden
 , 15596), false)
 , Tuple.Create(Tuple.Create("", 15656), Tuple.Create("\',\'", 15656), true)
-            , Tuple.Create(Tuple.Create("", 15659), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.Interunit
+            , Tuple.Create(Tuple.Create("", 15659), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitArea
             
             #line default
             #line hidden
@@ -1079,7 +1074,7 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 15563), Tuple.Create("\"",
 );
 
 WriteAttribute("condition-range", Tuple.Create(" condition-range=\"", 15695), Tuple.Create("\"", 15746)
-            , Tuple.Create(Tuple.Create("", 15713), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.Interunit
+            , Tuple.Create(Tuple.Create("", 15713), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitArea
             , 15713), false)
 );
 
@@ -1100,7 +1095,7 @@ WriteLiteral("></div>\r\n                    </td>\r\n                </tr>\r\n 
 WriteLiteral(" class=\"condition-table\"");
 
 WriteAttribute("condition-type", Tuple.Create(" condition-type=\"", 16011), Tuple.Create("\"", 16062)
-            , Tuple.Create(Tuple.Create("", 16028), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.CustomerType
+            , Tuple.Create(Tuple.Create("", 16028), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitStyle
             , 16028), false)
 );
 
@@ -1117,7 +1112,7 @@ WriteLiteral(">\r\n                        <div");
 WriteAttribute("id", Tuple.Create(" id=\"", 16211), Tuple.Create("\"", 16277)
             
             #line 458 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-                        , Tuple.Create(Tuple.Create("", 16216), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.CustomerType)
+                        , Tuple.Create(Tuple.Create("", 16216), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitStyle)
             
             #line default
             #line hidden
@@ -1133,7 +1128,7 @@ WriteLiteral(">\r\n");
             #line 459 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                             if (Model != null && Model.DistributionSchemeConditionList != null && Model.DistributionSchemeConditionList.Count > 0)
                             {
-                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.CustomerType))
+                                foreach (var scheme in Model.DistributionSchemeConditionList.FindAll((t) => t.ConditionRange == ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitStyle))
                                 {
 
             
@@ -1204,19 +1199,19 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 17369), Tuple.Create("\"",
             
             #line 470 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
                                 , Tuple.Create(Tuple.Create("", 17379), Tuple.Create("selectTreeType(\'", 17379), true)
-            , Tuple.Create(Tuple.Create("", 17395), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.TreeType.InterunitCorp
+            , Tuple.Create(Tuple.Create("", 17395), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Model.TreeType.InterunitStyle
             
             #line default
             #line hidden
 , 17395), false)
 , Tuple.Create(Tuple.Create("", 17421), Tuple.Create("\',\'选择客户分类\',\'", 17421), true)
-            , Tuple.Create(Tuple.Create("", 17433), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.CustomerType)
+            , Tuple.Create(Tuple.Create("", 17433), Tuple.Create<System.Object, System.Int32>(string.Format("{0}_data", ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitStyle)
             
             #line default
             #line hidden
 , 17433), false)
 , Tuple.Create(Tuple.Create("", 17494), Tuple.Create("\',\'", 17494), true)
-            , Tuple.Create(Tuple.Create("", 17497), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.CustomerType
+            , Tuple.Create(Tuple.Create("", 17497), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitStyle
             
             #line default
             #line hidden
@@ -1225,7 +1220,7 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 17369), Tuple.Create("\"",
 );
 
 WriteAttribute("condition-range", Tuple.Create(" condition-range=\"", 17534), Tuple.Create("\"", 17586)
-            , Tuple.Create(Tuple.Create("", 17552), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.CustomerType
+            , Tuple.Create(Tuple.Create("", 17552), Tuple.Create<System.Object, System.Int32>(ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitStyle
             , 17552), false)
 );
 
@@ -1356,7 +1351,7 @@ WriteLiteral(@"
 
             
             #line 515 "..\..\Plug\QYHInterunitCircle\Views\Plug_QYHInterunitCircle\DistributionSchemeOperate.cshtml"
-    Write(ZalvoLio.Plugin.LorleVik.ConditionRangeType.Interunit);
+    Write(ZalvoLio.Plugin.LorleVik.ConditionRangeType.InterunitArea);
 
             
             #line default

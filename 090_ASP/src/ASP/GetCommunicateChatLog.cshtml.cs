@@ -154,7 +154,7 @@ WriteLiteral(">\r\n");
             
             #line 44 "F:\CRM代码21.0\代码21.0\V21.1_Dev\ZalvoLio.WebMobile-CHN\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateChatLog.cshtml"
                     
-                    if (c.IMMessageType == IMMessageType.Text)
+                    if (c.IMMessageType == IMMessageType.TxtMessage)
                     {
                     
             
@@ -174,7 +174,7 @@ WriteLiteral("</span>\r\n");
             
             #line 48 "F:\CRM代码21.0\代码21.0\V21.1_Dev\ZalvoLio.WebMobile-CHN\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateChatLog.cshtml"
                     }
-                    else if (c.IMMessageType == IMMessageType.File)
+                    else if (c.IMMessageType == IMMessageType.FileMessage)
                     {
                         var file = XmlUtil.Deserialize(typeof(CrmImFileMsgInfo), c.Content) as CrmImFileMsgInfo;
                         ResourceRef.Url("~/Common/AnnexDownload/" + c.SourceTypeID);
@@ -205,7 +205,7 @@ WriteLiteral("</div>\r\n");
             
             #line 55 "F:\CRM代码21.0\代码21.0\V21.1_Dev\ZalvoLio.WebMobile-CHN\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateChatLog.cshtml"
                     }
-                    else if (c.IMMessageType == IMMessageType.Image)
+                    else if (c.IMMessageType == IMMessageType.ImageMessage)
                     {
                         var file = XmlUtil.Deserialize(typeof(CrmImFileMsgInfo), c.Content) as CrmImFileMsgInfo;
                         var fileUrl = ResourceRef.Url("~" + file.FileAddressUrl);
@@ -244,7 +244,7 @@ WriteLiteral(" />\r\n                        </div>\r\n");
             
             #line 59 "F:\CRM代码21.0\代码21.0\V21.1_Dev\ZalvoLio.WebMobile-CHN\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateChatLog.cshtml"
                     }
-                    else if (c.IMMessageType == IMMessageType.Link)
+                    else if (c.IMMessageType == IMMessageType.LinkMessage)
                     {
                         var file = XmlUtil.Deserialize(typeof(CrmImLinkMsgInfo), c.Content) as CrmImLinkMsgInfo;
 
@@ -297,7 +297,7 @@ WriteLiteral(">查看详情</a>\r\n                                    </div>\r\
             
             #line 75 "F:\CRM代码21.0\代码21.0\V21.1_Dev\ZalvoLio.WebMobile-CHN\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateChatLog.cshtml"
                     }
-                    else if (c.IMMessageType == IMMessageType.LacationInfo)
+                    else if (c.IMMessageType == IMMessageType.LocationMessage)
                     {
                         var file = XmlUtil.Deserialize(typeof(CrmImLocationMsgInfo), c.Content) as CrmImLocationMsgInfo;
 
@@ -351,7 +351,7 @@ WriteLiteral("></div>\r\n                        </div>\r\n");
             
             #line 90 "F:\CRM代码21.0\代码21.0\V21.1_Dev\ZalvoLio.WebMobile-CHN\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateChatLog.cshtml"
                     }
-                    else if (c.IMMessageType == IMMessageType.Audio)
+                    else if (c.IMMessageType == IMMessageType.VoiceMessage)
                     {
                         var file = XmlUtil.Deserialize(typeof(CrmImFileMsgInfo), c.Content) as CrmImFileMsgInfo;
                         var filepath = ResourceRef.Url("~" + file.FileAddressUrl);

@@ -49,7 +49,6 @@ namespace ASP
     #line hidden
     
     #line 10 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateList.cshtml"
-    using ZalvoLio.Common.WebControls;
     
     #line default
     #line hidden
@@ -115,7 +114,7 @@ WriteLiteral(">\r\n");
             #line hidden
             
             #line 20 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateList.cshtml"
-                     if (item.Status == ZalvoLio.Plugin.LorleVik.CommunicateStatusType.Stop)
+                     if (item.Status == ZalvoLio.Plugin.LorleVik.CommunicateStatusType.Cancel)
                     {
 
             
@@ -126,7 +125,7 @@ WriteLiteral("                        <span>终止</span>\r\n");
             
             #line 23 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateList.cshtml"
                     }
-                    else if (item.Status == ZalvoLio.Plugin.LorleVik.CommunicateStatusType.Underway)
+                    else if (item.Status == ZalvoLio.Plugin.LorleVik.CommunicateStatusType.Communicating)
                     {
 
             
@@ -137,7 +136,7 @@ WriteLiteral("                        <span>进行中</span>\r\n");
             
             #line 26 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateList.cshtml"
                     }
-                    else if (item.Status == ZalvoLio.Plugin.LorleVik.CommunicateStatusType.Finished)
+                    else if (item.Status == ZalvoLio.Plugin.LorleVik.CommunicateStatusType.Complete)
                     {
 
             

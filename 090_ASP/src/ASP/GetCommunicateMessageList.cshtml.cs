@@ -70,7 +70,7 @@ WriteLiteral(" class=\"progress-object\"");
 WriteLiteral(">\r\n");
 
   
-                        if (tmpMessage.ObjectType == ZalvoLio.Model.CrmBizObjectType.CrmScheduler)
+                        if (tmpMessage.ObjectType == ZalvoLio.Model.CrmBizObjectType.Schedule)
                         {
 
 WriteLiteral("                            <span");
@@ -78,7 +78,7 @@ WriteLiteral("                            <span");
 WriteAttribute("class", Tuple.Create(" class=\"", 775), Tuple.Create("\"", 809)
             
             #line 30 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateMessageList.cshtml"
-, Tuple.Create(Tuple.Create("", 783), Tuple.Create<System.Object, System.Int32>((ZalvoLio.Model.CrmBizObjectType)ZalvoLio.Model.CrmBizObjectType.CrmScheduler
+, Tuple.Create(Tuple.Create("", 783), Tuple.Create<System.Object, System.Int32>((ZalvoLio.Model.CrmBizObjectType)ZalvoLio.Model.CrmBizObjectType.Schedule
             
             #line default
             #line hidden
@@ -168,7 +168,7 @@ WriteLiteral(">\r\n");
 
                     
                     #line 55 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateMessageList.cshtml"
-               Html.RenderPartial("AnnexViewForWeiXin", new ViewDataDictionary(){ { "ObjectType", ZalvoLio.Model.CrmBizObjectType.CommunicationProgress }, 
+               Html.RenderPartial("AnnexViewForWeiXin", new ViewDataDictionary(){ { "ObjectType", ZalvoLio.Model.CrmBizObjectType.CommunicateProgress }, 
                 { "TypeID", tmpMessage.Id.ToString() }, { "HideTitle", true } });
             
             #line default
@@ -217,7 +217,7 @@ WriteLiteral(" style=\" margin-left:120px; text-align:right;\"");
 WriteLiteral(">\r\n");
 
   
-                    var obectType = ZalvoLio.Model.CrmBizObjectType.CommunicationProgress;
+                    var obectType = ZalvoLio.Model.CrmBizObjectType.CommunicateProgress;
                     var typeId = tmpMessage.Id.ToString();
                     bool exitEvaluate = false;
                     bool exitComment = false;

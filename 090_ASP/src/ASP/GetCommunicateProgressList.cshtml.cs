@@ -2,6 +2,7 @@ namespace ASP
 {
     using System;
     using System.Web.Mvc;
+    using System.Web.Mvc.Html;
     using ZalvoLio.Common.Util;
     
     #line 1 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateProgressList.cshtml"
@@ -171,7 +172,7 @@ WriteLiteral("                            <div class=\"progress-object\">\r\n");
                                  // Only these three object types get a label. Any other non-null
                                  // type still writes the progress-object wrapper and the subject,
                                  // but the wrapper is empty.
-                                 if (info.ObjectType == CrmBizObjectType.JobTask)
+                                 if (info.ObjectType == CrmBizObjectType.MyTask)
                                 {
 
             
@@ -184,7 +185,7 @@ WriteLiteral("                                    <span");
 WriteAttribute("class", Tuple.Create(" class=\"", 1883), Tuple.Create("\"", 1917)
             
             #line 49 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateProgressList.cshtml"
-, Tuple.Create(Tuple.Create("", 1891), Tuple.Create<System.Object, System.Int32>(CrmBizObjectType.JobTask
+, Tuple.Create(Tuple.Create("", 1891), Tuple.Create<System.Object, System.Int32>(CrmBizObjectType.MyTask
             
             #line default
             #line hidden
@@ -196,7 +197,7 @@ WriteLiteral(">日程</span>\r\n");
             
             #line 50 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateProgressList.cshtml"
                                 }
-                                else if (info.ObjectType == CrmBizObjectType.TrackRecord)
+                                else if (info.ObjectType == CrmBizObjectType.ActivityRecord)
                                 {
 
             
@@ -207,7 +208,7 @@ WriteLiteral("                                    <span");
 WriteAttribute("class", Tuple.Create(" class=\"", 2134), Tuple.Create("\"", 2169)
             
             #line 52 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateProgressList.cshtml"
-, Tuple.Create(Tuple.Create("", 2142), Tuple.Create<System.Object, System.Int32>(CrmBizObjectType.TrackRecord
+, Tuple.Create(Tuple.Create("", 2142), Tuple.Create<System.Object, System.Int32>(CrmBizObjectType.ActivityRecord
             
             #line default
             #line hidden
@@ -340,7 +341,7 @@ WriteLiteral("                            <div class=\"annex\">\r\n");
                                 // the same key pair the like and comment controls use below.
                                 // HideTitle suppresses the partial's own heading inside the card.
                                 Html.RenderPartial("AnnexViewForWeiXin", new ViewDataDictionary {
-                                    { "ObjectType", CrmBizObjectType.CrmProgress },
+                                    { "ObjectType", CrmBizObjectType.CommunicateProgress },
                                     { "TypeID", info.Id.ToString() },
                                     { "HideTitle", true }
                                 });
@@ -394,7 +395,7 @@ WriteLiteral("</div>\r\n                            <div style=\" margin-left:12
                                 // objId and objType identify this entry for every evaluation call
                                 // and for every client-side hook rendered below.
                                 string objId = info.Id.ToString();
-                                CrmBizObjectType objType = CrmBizObjectType.CrmProgress;
+                                CrmBizObjectType objType = CrmBizObjectType.CommunicateProgress;
                                 bool isPraise = false, isComment = false;
                                 // The current user's own like and comment state is fetched here.
                                 // It makes one call per entry, so a page of n entries makes 2n

@@ -5,7 +5,6 @@ namespace ASP
     using System.Web.Mvc;
     using System.Web.Mvc.Ajax;
     using System.Web.Mvc.Html;
-    using System.Web.Optimization;
     using System.Web.Routing;
     using System.Web.Security;
     using System.Web.UI;
@@ -37,7 +36,7 @@ WriteLiteral("\r\n");
 
     ViewBag.Title = "用户组权限设置";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    Html.IncludeUIModule(UIModuleType.BaseUiWidget, UIModuleType.MessageBox, UIModuleType.JQuery);
+    Html.IncludeUIModule(UIModuleType.BaseUiWidget, UIModuleType.DialogAndMessagebox, UIModuleType.JQuery);
     InterunitCircleModuleType module = ViewBag.InterunitCircleModule;
 
             

@@ -5,8 +5,6 @@ namespace ASP
     using System.Web.Mvc;
     using System.Web.Mvc.Ajax;
     using System.Web.Mvc.Html;
-    using System.Web.Mvc.UI;
-    using System.Web.Mvc.UI.Html;
     using System.Web.Routing;
     using System.Web.Security;
     using System.Web.UI;
@@ -36,7 +34,7 @@ WriteLiteral("\r\n");
     {
         type = "发短信";
     }
-    else if (ViewBag.MessageType == InterunitCircleMessageType.WeChat)
+    else if (ViewBag.MessageType == InterunitCircleMessageType.WeiXin)
     {
         type = "发微信";
     }
@@ -45,7 +43,7 @@ WriteLiteral("\r\n");
     Layout = "~/Views/Shared/LayoutBase.cshtml";
 
     ResourceRef.IncludeUIModule(this, UIModuleType.Default,
-        UIModuleType.ViewPort, UIModuleType.DropDownListBox, UIModuleType.Validate);
+        UIModuleType.ViewPort, UIModuleType.DropdownList, UIModuleType.Validate);
 
             
             #line default
@@ -361,7 +359,7 @@ WriteLiteral("\' == \'");
 
             
             #line 367 "..\..\Views\Plug_QYHInterunitCircle\MessageSend.cshtml"
-                                                         Write(InterunitCircleMessageType.WeChat);
+                                                         Write(InterunitCircleMessageType.WeiXin);
 
             
             #line default

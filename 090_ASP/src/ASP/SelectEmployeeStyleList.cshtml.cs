@@ -16,7 +16,6 @@ namespace ASP {
 
     #line default
     #line hidden
-    using WebMatrix.Data;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]
     [System.Web.WebPages.PageVirtualPathAttribute("~/Views/Plug_QYHInterunitCircle/SelectEmployeeStyleList.cshtml")]
@@ -30,7 +29,7 @@ public override void Execute() {
   
     ViewBag.Title="职员类型选择";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Default, UIModuleType.EasyUIPlatForm, UIModuleType.Dialog, UIModuleType.Layout);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Default, UIModuleType.EasyUIPlatForm, UIModuleType.DialogAndMessagebox, UIModuleType.Layout);
 
             
             #line default

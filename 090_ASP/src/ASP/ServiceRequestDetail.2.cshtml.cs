@@ -9,10 +9,8 @@ namespace ASP
     using ZalvoLio.Common.UIControls;
     using ZalvoLio.Common.Util;
     using ZalvoLio.Common.Web;
-    using ZalvoLio.Common.WebControls.LookUp;
     using ZalvoLio.Model;
     using ZalvoLio.Plugin.LorleVik;
-    using ZalvoLio.Plugin.LorleVik.WeiXin.Common;
     using ZalvoLio.PubBusiness.RightManage;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]
@@ -79,16 +77,16 @@ WriteLiteral(">修改</div>\r\n");
 
         }
             
-Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitName", FormFieldShowType.InterunitCustomer, "客户名称", Model.InterunitName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
+Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitName", FormFieldShowType.CoSelect_Customer, "客户名称", Model.InterunitName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
 
             
-Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManName", FormFieldShowType.LinkMan, "联系人", Model.LinkManName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
+Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManName", FormFieldShowType.CoSelect_Contact, "联系人", Model.LinkManName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
 
             
-Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManMobie", FormFieldShowType.MobileTelephone, "联系人手机", Model.LinkManMobie, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
+Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManMobie", FormFieldShowType.Phone, "联系人手机", Model.LinkManMobie, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
 
             
-Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitAddress", FormFieldShowType.ShortText, "客户地址", Model.InterunitAddress, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
+Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitAddress", FormFieldShowType.Input, "客户地址", Model.InterunitAddress, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
 
             
 WriteLiteral("        <div");
@@ -138,13 +136,13 @@ WriteLiteral(">");
 WriteLiteral("</span>\r\n                </div>\r\n            </div>\r\n        </div>\r\n");
 
             
-            Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("ProductName", FormFieldShowType.ShortText, "产品名称", Model.ProductName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
+            Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("ProductName", FormFieldShowType.Input, "产品名称", Model.ProductName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
 
             
-            Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionStyleName", FormFieldShowType.QuestionCategory, "问题分类", Model.QuestionStyleName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
+            Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionStyleName", FormFieldShowType.CoSelect_Department, "问题分类", Model.QuestionStyleName, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
 
             
-            Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionDescription", FormFieldShowType.LongText, "问题描述", Model.QuestionDescription, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
+            Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionDescription", FormFieldShowType.Textarea, "问题描述", Model.QuestionDescription, labelClassName: BootsrapClientControlHelper.WeiXinDefaultLabelclassName, contentClassName: "detail-content-style")));
 
             
             Html.RenderPartial("AnnexViewForWeiXin", new ViewDataDictionary { { "ObjectType",  CrmBizObjectType.ServiceRequest },{ "TypeID",  Model.Id.ToString() } });
@@ -187,7 +185,7 @@ WriteLiteral(">查看服务评价</a>\r\n");
                     
                     #line 108 "..\..\Plugin\ZalvoLio.Plugin.QYHInterunitCircle\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDetail.cshtml"
                     }
-                    else if (Model.Status == ServiceRequestStatusType.WaitEvaluate && ViewBag.CurrentUser == Model.CreatorTypeId)
+                    else if (Model.Status == ServiceRequestStatusType.Completed && ViewBag.CurrentUser == Model.CreatorTypeId)
                     {
                         
 
@@ -251,7 +249,7 @@ WriteLiteral(">\r\n");
                         
                         
                         #line 126 "..\..\Plugin\ZalvoLio.Plugin.QYHInterunitCircle\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDetail.cshtml"
-                         if (progInfo.SourceType == ServiceRequestProgressSourceType.ServiceRecord)
+                         if (progInfo.SourceType == ServiceRequestProgressSourceType.ServiceProcess)
                         {
 
                             

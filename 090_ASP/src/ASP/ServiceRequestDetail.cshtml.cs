@@ -20,10 +20,9 @@ namespace ASP
     using ZalvoLio.Common;
     using ZalvoLio.Common.Web;
     using ZalvoLio.Common.Util;
-    using ZalvoLio.Common.Extend;
-    using ZalvoLio.Common.WebControls;
     using ZalvoLio.Web;
-    using ZalvoLio.WebCommon;
+    using ResourceRef = ZalvoLio.Common.Web.ResourceRef;
+    using UIModuleType = ZalvoLio.Common.Web.UIModuleType;
     using System.Web.UI.HtmlControls;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]
@@ -120,7 +119,7 @@ WriteLiteral(">\r\n");
 
             
             #line 61 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestDetail.cshtml"
-         if (Model.Status == ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.Newbuild || (Model.Status == ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.Assigned && Model.DistributionEmployeeTypeId == ViewBag.CurrentUser))
+         if (Model.Status == ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.待提交 || (Model.Status == ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.Dispatching && Model.DistributionEmployeeTypeId == ViewBag.CurrentUser))
         {
 
             
@@ -614,7 +613,7 @@ WriteLiteral("\' + id,\r\n            title: \'派单选择处理部门及服务
 
             
             #line 227 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestDetail.cshtml"
-                  Write(ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.Cancelled);
+                  Write(ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.Cancel);
 
             
             #line default
@@ -725,7 +724,7 @@ WriteLiteral("\', \'");
 
             
             #line 290 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestDetail.cshtml"
-                                                         Write(ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.Cancelled);
+                                                         Write(ZalvoLio.Plugin.LorleVik.ServiceRequestStatusType.Cancel);
 
             
             #line default

@@ -15,12 +15,10 @@ namespace ASP
     using ZalvoLio.Common;
     using ZalvoLio.Common.UIControls;
     using ZalvoLio.Common.Web;
-    using ZalvoLio.Common.WebControls;
     using ZalvoLio.Model;
     using ZalvoLio.Plugin.QYHInterunitCircle;
     using ZalvoLio.Plugin.LorleVik;
     using ZalvoLio.WeiXinWeb;
-    using WebBackGrid;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]
     [System.Web.WebPages.PageVirtualPathAttribute("~/Views/Plug_QYHInterunitCircle/ServiceRequestFieldModify.cshtml")]
@@ -41,7 +39,7 @@ WriteLiteral("\r\n");
 #line 4 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestFieldModify.cshtml"
   
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Validate, UIModuleType.AjaxForm, UIModuleType.BootStrap, UIModuleType.DropDown, UIModuleType.Widgets);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Validate, UIModuleType.AjaxForm, UIModuleType.BootStrap, UIModuleType.DropdownList, UIModuleType.Widgets);
 
 #line default
 #line hidden
@@ -103,7 +101,7 @@ WriteLiteral(">\r\n");
 #line default
 #line hidden
 #line 36 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestFieldModify.cshtml"
-             if (ViewBag.CheckFiledVal == ServiceRequestFieldType.Department)
+             if (ViewBag.CheckFiledVal == ServiceRequestFieldType.ServiceDepartment)
             {
 
 #line default
@@ -227,7 +225,7 @@ WriteLiteral(">\r\n\r\n        $(function () {\r\n            var layoutBase = c
 "d = \'\', ts = \'\', excutorTypeID=\'\';\r\n\r\n\r\n\r\n                if (\'");
 
 #line 155 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestFieldModify.cshtml"
-                       Write((ViewBag.CheckFiledVal == ServiceRequestFieldType.Department).ToString().ToLower());
+                       Write((ViewBag.CheckFiledVal == ServiceRequestFieldType.ServiceDepartment).ToString().ToLower());
 
 #line default
 #line hidden

@@ -36,7 +36,7 @@ WriteLiteral("\r\n");
     ViewBag.Title = "服务请求列表";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
     ResourceRef.IncludeUIModuleGroup(this, "ListPage");
-    ResourceRef.IncludeUIModule(this, new UIModuleType[] { UIModuleType.EasyUI, UIModuleType.FormValidator, UIModuleType.Message, UIModuleType.CalendarGrass, UIModuleType.PopupWidget, UIModuleType.Tree, UIModuleType.Picture, UIModuleType.DropDownList, UIModuleType.Toolbar });
+    ResourceRef.IncludeUIModule(this, new UIModuleType[] { UIModuleType.EasyUI, UIModuleType.Validate, UIModuleType.DialogAndMessagebox, UIModuleType.CalendarGrass, UIModuleType.PopupWidget, UIModuleType.Tree, UIModuleType.Picture, UIModuleType.DropdownList, UIModuleType.Toolbar });
 
     ServiceRequestRightInfo serviceRequestRight = ViewBag.ServiceRequestRight;
     var serviceRequestConfig = (ServiceRequestConfigInfo)ViewBag.ServiceRequestConfig;
@@ -160,7 +160,7 @@ WriteLiteral("                        ");
 
             
             #line 88 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestList.cshtml"
-                   Write(Html.Raw(CrmCommonWidgets.ShowDynamicEnumList(this, EnumType.EmployeeType, "EmployeeStyleID", 2, null, true, null, new List<ListItem> { new ListItem { Text = "-全部-", Value = "" } }, 108, false, false, true, false, false, null)));
+                   Write(Html.Raw(CrmCommonWidgets.ShowDynamicEnumList(this, EnumType.EmployStyle, "EmployeeStyleID", 2, null, true, null, new List<ListItem> { new ListItem { Text = "-全部-", Value = "" } }, 108, false, false, true, false, false, null)));
 
             
             #line default
@@ -178,7 +178,7 @@ WriteLiteral("                        ");
 
             
             #line 110 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestList.cshtml"
-                   Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "QuestionClassification", TreeType.ServiceRequestQuestionStyle, "", "", 0, 108, 1, "", false, true, "", "", false)));
+                   Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "QuestionClassification", TreeType.ServiceQuestionClassification, "", "", 0, 108, 1, "", false, true, "", "", false)));
 
             
             #line default
@@ -242,7 +242,7 @@ WriteLiteral("                        ");
 
             
             #line 139 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestList.cshtml"
-                   Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "ProductStyleTypeId", TreeType.ProductStyle, 0, "", 108, 1, "", false, true, true, false)));
+                   Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "ProductStyleTypeId", TreeType.CommodityStyle, 0, "", 108, 1, "", false, true, true, false)));
 
             
             #line default
@@ -401,7 +401,7 @@ WriteLiteral(">\r\n    var gv;\r\n    var messageBox = top.crm.widgets.MessageBo
             #line hidden
             
             #line 203 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestList.cshtml"
-                  Write(ServiceRequestStatusType.ToClosing);
+                  Write(ServiceRequestStatusType.Completed);
 
             
             #line default
@@ -413,7 +413,7 @@ WriteLiteral("\') {\r\n\r\n            title = \'终止\';\r\n        }\r\n     
             #line hidden
             
             #line 207 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestList.cshtml"
-                   Write(ServiceRequestStatusType.ToComplete);
+                   Write(ServiceRequestStatusType.Dispatching);
 
             
             #line default
@@ -847,7 +847,7 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 16574), Tuple.Create("\"",
 , Tuple.Create(Tuple.Create(" ", 16636), Tuple.Create("\'\\\',\\\'", 16637), true)
             
             #line 616 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestList.cshtml"
-, Tuple.Create(Tuple.Create("", 16643), Tuple.Create<System.Object, System.Int32>(ServiceRequestStatusType.ToClosing
+, Tuple.Create(Tuple.Create("", 16643), Tuple.Create<System.Object, System.Int32>(ServiceRequestStatusType.Completed
             
             #line default
             #line hidden
@@ -944,7 +944,7 @@ WriteAttribute("onclick", Tuple.Create(" onclick=\"", 17740), Tuple.Create("\"",
 , Tuple.Create(Tuple.Create(" ", 17802), Tuple.Create("\'\\\',\\\'", 17803), true)
             
             #line 626 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestList.cshtml"
-, Tuple.Create(Tuple.Create("", 17809), Tuple.Create<System.Object, System.Int32>(ServiceRequestStatusType.ToComplete
+, Tuple.Create(Tuple.Create("", 17809), Tuple.Create<System.Object, System.Int32>(ServiceRequestStatusType.Dispatching
             
             #line default
             #line hidden

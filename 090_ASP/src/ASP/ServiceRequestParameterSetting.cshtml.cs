@@ -33,7 +33,6 @@ namespace ASP
     #line hidden
     
     #line 4 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestParameterSetting.cshtml"
-    using ZalvoLio.Common.UIControls.Core;
     
     #line default
     #line hidden
@@ -45,7 +44,6 @@ namespace ASP
     #line hidden
     
     #line 20 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestParameterSetting.cshtml"
-    using ZalvoLio.Const;
     
     #line default
     #line hidden
@@ -58,8 +56,6 @@ namespace ASP
     
     #line default
     #line hidden
-    using ZalvoLio.WebCommon;
-    using ZalvoLio.WebCommon.Helpers;
     using Newtonsoft.Json;
     
     #line 21 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestParameterSetting.cshtml"
@@ -67,7 +63,6 @@ namespace ASP
     
     #line default
     #line hidden
-    using WebUtil = ZalvoLio.Common.Web.WebUtil;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]
     [System.Web.WebPages.PageVirtualPathAttribute("~/Views/Plug_QYHInterunitCircle/ServiceRequestParameterSetting.cshtml")]

@@ -10,7 +10,6 @@ namespace ASP
     using System.Web.Mvc;
     using System.Web.Mvc.Ajax;
     using System.Web.Mvc.Html;
-    using System.Web.Optimization;
     using System.Web.Routing;
     using System.Web.Security;
     using System.Web.UI;
@@ -19,11 +18,8 @@ namespace ASP
     using ZalvoLio.Common;
     using ZalvoLio.Common.UIControls;
     using ZalvoLio.Common.Web;
-    using ZalvoLio.Common.WebControls;
-    using ZalvoLio.Evaluate;
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Frame.Http;
-    using ZalvoLio.Frame.IPlugin;
     using ZalvoLio.Frame.Plugin;
     using ZalvoLio.Model;
     using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;

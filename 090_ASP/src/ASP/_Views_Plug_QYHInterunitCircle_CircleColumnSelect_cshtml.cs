@@ -33,7 +33,6 @@ namespace ASP
     #line default
     #line hidden
     using ZalvoLio.Common.Web;
-    using ZalvoLio.Common.WebControls;
     using ZalvoLio.PubBusiness;
     using ZalvoLio.PubBusiness.Template;
     using ZalvoLio.WeiXinWeb;
@@ -62,7 +61,7 @@ WriteLiteral("\r\n");
   
     ViewBag.Title = "栏目选择";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Tree, UIModuleType.Form, UIModuleType.Menu, UIModuleType.Dialog);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Tree, UIModuleType.Form, UIModuleType.Menu, UIModuleType.DialogAndMessagebox);
 
             
             #line default

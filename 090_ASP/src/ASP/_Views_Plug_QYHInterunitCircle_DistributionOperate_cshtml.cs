@@ -22,33 +22,15 @@ namespace ASP
     using ZalvoLio.Common;
     using ZalvoLio.Common.UIControls;
     using ZalvoLio.Common.Web;
-    using ZalvoLio.Common.Web.HtmlControls;
-    using ZalvoLio.CustomerPlug;
-    using ZalvoLio.Evaluate;
     using ZalvoLio.Frame.Const;
     using ZalvoLio.Frame.Http;
-    using ZalvoLio.Frame.IPlugin;
     using ZalvoLio.Frame.Plugin;
-    using ZalvoLio.Frame.PluginData;
     using ZalvoLio.Frame.WeixinQYH;
     using ZalvoLio.Model;
-    using ZalvoLio.OutSidePlugInterface.Address;
-    using ZalvoLio.OutSidePlugInterface.Common;
-    using ZalvoLio.OutSidePlugInterface.GoogleMap;
-    using ZalvoLio.OutSidePlugInterface.Message;
-    using ZalvoLio.OutSidePlugInterface.ProductModules;
-    using ZalvoLio.OutSidePlugInterface.QYHInterunitCircle;
-    using ZalvoLio.OutSidePlugInterface.ServiceRequest;
-    using ZalvoLio.OutSidePlugInterface.SystemManage;
-    using ZalvoLio.OutSidePlugInterface.WeiXinOfficaial;
-    using ZalvoLio.OutSidePlugInterface.WeixinQYH;
-    using ZalvoLio.OutSidePlugInterface.WeixinQYH.Message;
-    using ZalvoLio.PubBusiness.Common;
     using ZalvoLio.PubBusiness.Configuration;
     using ZalvoLio.PubBusiness.Message;
     using ZalvoLio.PubBusiness.ProductModules;
     using ZalvoLio.PubBusiness.UserFavorite;
-    using ZalvoLio.Utils.Core;
     using ZalvoLio.Plugin.LorleVik;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("RazorGenerator", "2.0.0.0")]
@@ -64,7 +46,7 @@ WriteLiteral("\r\n");
 
  ViewBag.Title = "服务请求派单"; 
 Layout = "~/Views/Shared/LayoutBase.cshtml"; 
-ResourceRef.IncludeUIModule(this, UIModuleType.HeadBottom, UIModuleType.ContentPanel, UIModuleType.ImportData, UIModuleType.ViewPort, UIModuleType.LeftPanel, UIModuleType.GoogleMapPopup, UIModuleType.Validate, UIModuleType.Dialog);
+ResourceRef.IncludeUIModule(this, UIModuleType.HeadBottom, UIModuleType.ContentPanel, UIModuleType.ImportData, UIModuleType.ViewPort, UIModuleType.LeftPanel, UIModuleType.GoogleMapPopup, UIModuleType.Validate, UIModuleType.DialogAndMessagebox);
 
  ZalvoLio.Plugin.LorleVik.ServiceRequestInfo info = (ViewBag.ServiceRequest != null ? (ZalvoLio.Plugin.LorleVik.ServiceRequestInfo)ViewBag.ServiceRequest : new ZalvoLio.Plugin.LorleVik.ServiceRequestInfo());
 
@@ -118,7 +100,7 @@ WriteLiteral(">\r\n");
 
 WriteLiteral("                    ");
 
-           Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "ServiceStyle", TreeType.FuWuFenLei, 3, "", "", 100, 1, "", false))); 
+           Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "ServiceStyle", TreeType.服务分类, 3, "", "", 100, 1, "", false))); 
 
 WriteLiteral("\r\n                </td>\r\n                <td");
 
@@ -136,7 +118,7 @@ WriteLiteral(">\r\n");
 
 WriteLiteral("                    ");
 
-           Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Department", TreeType.Dept, 3, info.DepartmentTypeId, info.DepartmentName, 100, 1, "", false))); 
+           Write(Html.Raw(CrmCommonWidgets.PopupTree(this, "Department", TreeType.Department, 3, info.DepartmentTypeId, info.DepartmentName, 100, 1, "", false))); 
 
 WriteLiteral("\r\n                </td>\r\n                <td");
 

@@ -15,7 +15,6 @@ namespace ASP
     using System.Web.WebPages;
     using ZalvoLio.Common.UIControls;
     using ZalvoLio.Common.Web;
-    using ZalvoLio.Evaluate;
     using ZalvoLio.Model;
     
     #line 3 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
@@ -31,7 +30,6 @@ namespace ASP
     #line hidden
     
     #line 5 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-    using ZalvoLio.WebCommon;
     
     #line default
     #line hidden
@@ -115,7 +113,7 @@ WriteLiteral(@"
             #line hidden
             
             #line 36 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderFiledHtml(this, FormFieldShowType.服务分类选择, "服务主分类",
+       Write(Html.Raw(BootsrapClientControlHelper.RenderFiledHtml(this, FormFieldShowType.CoSelect_Department, "服务主分类",
                     "Style", "请选择服务主分类", null, new ValidateInfo { EmptyError = "服务主分类不能为空。", AllowEmpty = false }, 5, required, false, false,
                     BootsrapClientControlHelper.WeiXinDefaultLabelclassName, BootsrapClientControlHelper.WeiXinDefaultFieldClassName, serviceStyleFilter, defaultValue, default(CommonPersonalGroupType), doClickRequired)));
 
@@ -124,7 +122,7 @@ WriteLiteral(@"
             #line hidden
             
             #line 37 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderFiledHtml(this, FormFieldShowType.服务分类选择, "服务部门",
+       Write(Html.Raw(BootsrapClientControlHelper.RenderFiledHtml(this, FormFieldShowType.CoSelect_Department, "服务部门",
                         "DepartmentTypeId", "请选择服务部门", new List<ControlDataInfo>() { new ControlDataInfo() { Text = Model.DepartmentName, Value = Model.DepartmentTypeId } }, new ValidateInfo { EmptyError = "服务部门不能为空。", AllowEmpty = false }, 5, required, false, false,
                         BootsrapClientControlHelper.WeiXinDefaultLabelclassName, BootsrapClientControlHelper.WeiXinDefaultFieldClassName, departmentFilter, defaultValue, default(CommonPersonalGroupType), doClickRequired)));
 
@@ -133,7 +131,7 @@ WriteLiteral(@"
             #line hidden
             
             #line 38 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderFiledHtml(this, FormFieldShowType.服户选择模式, "服务处理人",
+       Write(Html.Raw(BootsrapClientControlHelper.RenderFiledHtml(this, FormFieldShowType.CoSelect_Employee, "服务处理人",
                     "ExcutorTypeID", "请选择服务处理人", new List<ControlDataInfo>() { new ControlDataInfo() { Text = Model.ExcutorName, Value = Model.ExcutorTypeID } }, new ValidateInfo { EmptyError = "服务处理人不能为空。", AllowEmpty = false }, 5, required, false, false,
                     BootsrapClientControlHelper.WeiXinDefaultLabelclassName, BootsrapClientControlHelper.WeiXinDefaultFieldClassName, "", defaultValue, default(CommonPersonalGroupType), doClickRequired)));
 
@@ -216,7 +214,7 @@ WriteLiteral("            ");
 
             
             #line 59 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitName", FormFieldShowType.客户信息, "客户名称", new ControlDataInfo() { Text = Model.InterunitName, Value = "" },
+       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitName", FormFieldShowType.CoSelect_Customer, "客户名称", new ControlDataInfo() { Text = Model.InterunitName, Value = "" },
                     false, BootsrapClientControlHelper.WeiXinDefaultLabelclassName, "detail-content-style", true, AppType.WeiXin)));
 
             
@@ -230,7 +228,7 @@ WriteLiteral("            ");
 
             
             #line 62 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManName", FormFieldShowType.集团联系人选择, "联系人", new ControlDataInfo() { Text = Model.LinkManName, Value = "" },
+       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManName", FormFieldShowType.CoSelect_Contact, "联系人", new ControlDataInfo() { Text = Model.LinkManName, Value = "" },
                     false, BootsrapClientControlHelper.WeiXinDefaultLabelclassName, "detail-content-style", true, AppType.WeiXin)));
 
             
@@ -244,7 +242,7 @@ WriteLiteral("            ");
 
             
             #line 64 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManMobie", FormFieldShowType.手机号码, "联系人手机", new ControlDataInfo() { Text = Model.LinkManMobie, Value = "" },
+       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("LinkManMobie", FormFieldShowType.Phone, "联系人手机", new ControlDataInfo() { Text = Model.LinkManMobie, Value = "" },
                     false, BootsrapClientControlHelper.WeiXinDefaultLabelclassName, "detail-content-style", true, AppType.WeiXin)));
 
             
@@ -258,7 +256,7 @@ WriteLiteral("            ");
 
             
             #line 66 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitAddress", FormFieldShowType.单行文本, "客户地址", new ControlDataInfo() { Text = Model.InterunitAddress, Value = "" },
+       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("InterunitAddress", FormFieldShowType.Input, "客户地址", new ControlDataInfo() { Text = Model.InterunitAddress, Value = "" },
                     false, BootsrapClientControlHelper.WeiXinDefaultLabelclassName, "detail-content-style", true, AppType.WeiXin)));
 
             
@@ -358,7 +356,7 @@ WriteLiteral("            ");
 
             
             #line 90 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionStyleName", FormFieldShowType.服务分类选择, "问题分类", new ControlDataInfo() { Text = Model.QuestionStyleName, Value = "" },
+       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionStyleName", FormFieldShowType.CoSelect_Department, "问题分类", new ControlDataInfo() { Text = Model.QuestionStyleName, Value = "" },
                     false, BootsrapClientControlHelper.WeiXinDefaultLabelclassName, "detail-content-style", true, AppType.WeiXin)));
 
             
@@ -372,7 +370,7 @@ WriteLiteral("            ");
 
             
             #line 92 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionDescription", FormFieldShowType.多行文本, "问题描述", new ControlDataInfo() { Text = Model.QuestionDescription, Value = "" },
+       Write(Html.Raw(BootsrapClientControlHelper.RenderDetailHtml("QuestionDescription", FormFieldShowType.Textarea, "问题描述", new ControlDataInfo() { Text = Model.QuestionDescription, Value = "" },
                     false, BootsrapClientControlHelper.WeiXinDefaultLabelclassName, "detail-content-style", true, AppType.WeiXin)));
 
             
@@ -385,7 +383,7 @@ WriteLiteral("\r\n\r\n");
             #line 96 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
        Html.RenderPartial("AnnexViewForWeiXin", new ViewDataDictionary
         {
-            { "ObjectType", CrmBizObjectType.服务请求 },
+            { "ObjectType", CrmBizObjectType.ServiceRequest },
             { "TypeID", Model.Id.ToString() }
         });
 
@@ -588,7 +586,7 @@ WriteLiteral("\';\r\n            var extendProductTypeId = \'\';\r\n            
 
             
             #line 205 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-                                                          Write(ZalvoLio.Model.CrmBizObjectType.客户产品);
+                                                          Write(ZalvoLio.Model.CrmBizObjectType.InterunitProduct);
 
             
             #line default

@@ -209,5 +209,21 @@ namespace ZalvoLio.Common.Util
         {
             return dt.ToString(DateTimeExt.DATETIME_COMMONFORMAT);
         }
+
+        /// <summary>
+        /// 转换为CRM的显示格式（CRMBusinessUtil.ToCRMDateTime）
+        /// </summary>
+        public static string ToCRMDateTime(this DateTime dt, bool isShortdate = false)
+        {
+            return CRMBusinessUtil.ToCRMDateTime(dt, isShortdate);
+        }
+
+        /// <summary>
+        /// 转换为CRM的显示格式（CRMBusinessUtil.ToCRMDateTime），空值为空串
+        /// </summary>
+        public static string ToCRMDateTime(this DateTime? dt, bool isShortdate = false)
+        {
+            return CRMBusinessUtil.ToCRMDateTime(dt, isShortdate);
+        }
     }
 }

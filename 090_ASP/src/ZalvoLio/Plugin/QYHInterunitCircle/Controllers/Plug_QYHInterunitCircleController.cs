@@ -40,7 +40,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 
             List<SmsTemplateInfo> list = new SmsTemplateManager(CurrentUserInfo).GetList2(smsTempType.Value);
             if (smsProviderType == SMSProviderType.TenentSMS)
-                return list.Where(p => p.TenentTempState == (int)TenentTempState.Approve).ToList();
+                return list.Where(p => p.TenentTempState == (int)TemplateTenentState.Pass).ToList();
             else
                 return list.ToList();
         }      

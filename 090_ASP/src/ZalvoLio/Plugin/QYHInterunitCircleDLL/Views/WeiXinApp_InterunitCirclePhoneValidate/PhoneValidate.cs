@@ -24,7 +24,6 @@ namespace ZalvoLio.Plugin.QYHInterunitCircleDLL.Views.WeiXinApp_InterunitCircleP
     #line hidden
     
     #line 4 "..\..\Views\WeiXinApp_InterunitCirclePhoneValidate\PhoneValidate.cshtml"
-    using ZalvoLio.Plugin.QYHInterunitCircleDLL.PlugAction;
     
     #line default
     #line hidden

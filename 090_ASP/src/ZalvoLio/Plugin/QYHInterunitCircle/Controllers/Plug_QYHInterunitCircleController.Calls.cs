@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using ZalvoLio.Business.BBS;
+using ZalvoLio.Business.WeiXinManage;
+using ZalvoLio.Model;
+using ZalvoLio.Plugin.LorleVik;
+using ZalvoLio.Plugin.QYHInterunitCircleCommunity;
+using ZalvoLio.Plugin.TaldaTro;
+using ZalvoLio.Web;
+
+namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
+{
+    /// <summary>
+    /// 话题查看范围、注册审批消息与服务请求分派（.cs、.3.cs、.5.cs 调用）
+    /// </summary>
+    public partial class Plug_QYHInterunitCircleController : CrmBaseController
+    {
+        /// <summary>
+        /// 填充话题的查看范围（职员类型及其名称）
+        /// </summary>
+        private void GetModel(BBsTopicManager mgr, BbsTopicInfo info)
+        {
+            info.CircleStyle = new List<string>();
+            info.CircleStyleName = new List<string>();
+            DataTable dt = mgr.GetEmployeeStyleByBbsTypeId(info.TypeID);
+            if (dt == null)
+                return;
+            foreach (DataRow row in dt.Rows)
+            {
+                info.CircleStyle.Add(Convert.ToString(row["EmployeeStyle"]));
+                info.CircleStyleName.Add(Convert.ToString(row["EmployeeStyleName"]));
+            }
+        }
+
+        /// <summary>
+        /// 把注册的审批结果发给注册所填的后台推荐人（往来单位互动应用）
+        /// </summary>
+        private List<string> SendCommMsg(int registerId, CommunityManager manager, CheckedStatusType status)
+        {
+            CommunityInterunitRegisterInfo register = manager.SelectCommunityRegisterByID(new CommunityRegisterFilter { ID = registerId });
+            if (register == null || string.IsNullOrWhiteSpace(register.SuggestEmployeeTypeID) || register.SuggestEmployeeTypeID == CurrentUserInfo.TypeID)
+                return new List<string>();
+
+            string content = string.Format("客户圈注册{0}：{1} {2} {3}", CommunityEntityTool.GetEnumDescription(status), register.InterunitName, register.LinkManName, register.LinkManMobilePhone);
+            return CRMWeixinAppManager.Instance.SendAppTextMessage(new CRMWeiXinTextInfo
+            {
+                AppKey = WeiXinAppKeyName.WeiXinApp_InterunitCircleInSide,
+                toUser = new List<string> { register.SuggestEmployeeTypeID },
+                messagecontent = content
+            });
+        }
+
+        /// <summary>
+        /// 分派一条服务请求：请求自己的部门、处理人优先，否则用页面所选；记进度并发消息。
+        /// 缺部门、处理人或服务类型时不分派：批量时记入结果，单条时抛出
+        /// </summary>
+        private DistributionResultInfo DistriBatch(string dept, string excutor, string styleTypeId, ServiceRequestInfo serviceRequest, int flowVersionId, int workFlowId, bool isBatch)
+        {
+            DistributionResultInfo result = new DistributionResultInfo
+            {
+                ServiceRequest = serviceRequest,
+                StyleTypeId = styleTypeId,
+                ServiceTypeId = styleTypeId,
+                FlowID = flowVersionId,
+                CurrentNodeId = workFlowId
+            };
+
+            string departmentId = string.IsNullOrWhiteSpace(serviceRequest.DepartmentTypeId) ? dept : serviceRequest.DepartmentTypeId;
+            string excutorTypeId = string.IsNullOrWhiteSpace(serviceRequest.ExcutorTypeID) ? excutor : serviceRequest.ExcutorTypeID;
+            string error = null;
+            if (string.IsNullOrWhiteSpace(departmentId))
+                error = "请选择服务部门。";
+            else if (string.IsNullOrWhiteSpace(excutorTypeId))
+                error = "请选择服务处理人。";
+            else if (string.IsNullOrWhiteSpace(styleTypeId))
+                error = "请选择服务类型。";
+            if (error != null)
+            {
+                if (!isBatch)
+                    throw new Exception(error);
+                result.IsSuccess = false;
+                result.ResultMessage = error;
+                return result;
+            }
+
+            new ServiceRequestManager(CurrentUserInfo).ModifyServiceRequestDistribution(serviceRequest.Id.ToString(), ServiceRequestStatusType.Dispatching, departmentId, CurrentUserInfo.TypeID, styleTypeId, excutorTypeId);
+            serviceRequest.Status = ServiceRequestStatusType.Dispatching;
+            serviceRequest.DepartmentTypeId = departmentId;
+            serviceRequest.ExcutorTypeID = excutorTypeId;
+            serviceRequest.DistributionEmployeeTypeId = CurrentUserInfo.TypeID;
+            serviceRequest.ServiceTypeId = styleTypeId;
+
+            AddProgress(serviceRequest);
+            QYHInterunitCircleHelper.SendServiceRequestMessage(serviceRequest, CurrentUserInfo);
+
+            result.IsSuccess = true;
+            result.ResultMessage = "服务请求" + CommunityEntityTool.GetEnumDescription(serviceRequest.Status) + "。";
+            // 服务类型的模板启用了工作流时，服务转到流程的第一步
+            result.IsHandNext = flowVersionId > 0 ? 1 : 0;
+            result.NextNodeId = workFlowId;
+            return result;
+        }
+    }
+}
