@@ -132,14 +132,11 @@ namespace ZalvoLio.Tests
             }
         }
 
-        [Theory]
-        [InlineData("ZalvoLio.Plugin.CallCenter.dll", "Plug_HelpMe", "HelpMeKFList")]
-        [InlineData("ZalvoLio.Plugin.QYHInterunitCircle.dll", "Plug_QYHInterunitCircle", "CircleTopicDetail")]
-        [InlineData("ZalvoLio.Plugin.QYHInterunitCircle.dll", "WeiXinApp_InterunitCircleOutSide", "UserInfoModify")]
-        public void PluginBootstrapperServesAPluginsPrecompiledView(string library, string controllerName, string viewName)
+        [Fact]
+        public void PluginBootstrapperServesAPluginsPrecompiledView()
         {
             Start();
-            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", library);
+            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.CallCenter.dll");
             Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
             var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
             PluginManager.Current.AllModules.Add(plugin, assembly);
@@ -147,13 +144,45 @@ namespace ZalvoLio.Tests
             {
                 PluginBootstrapper.Initialize();
                 var routeData = new RouteData();
-                routeData.Values["controller"] = controllerName;
+                routeData.Values["controller"] = "Plug_HelpMe";
                 var context = new ControllerContext(new ViewContext(), routeData, new ZalvoLio.Plugin.HelpMeManage.Controllers.Plug_HelpMeController());
                 // Its page has no .cshtml file under the web root: the view comes from the plug-in library.
-                Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", controllerName, viewName + ".cshtml")));
-                ViewEngineResult found = ViewEngines.Engines.FindView(context, viewName, null);
+                Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", "Plug_HelpMe", "HelpMeKFList.cshtml")));
+                ViewEngineResult found = ViewEngines.Engines.FindView(context, "HelpMeKFList", null);
                 Assert.NotNull(found.View);
-                Assert.Equal("~/Views/" + controllerName + "/" + viewName + ".cshtml", ((RazorView)found.View).ViewPath);
+                Assert.Equal("~/Views/Plug_HelpMe/HelpMeKFList.cshtml", ((RazorView)found.View).ViewPath);
+            }
+            finally
+            {
+                PluginManager.Current.AllModules.Remove(plugin);
+            }
+        }
+
+        [Fact]
+        public void EachInterunitCirclePageFindsItsPrecompiledView()
+        {
+            Start();
+            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll");
+            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
+            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
+            PluginManager.Current.AllModules.Add(plugin, assembly);
+            try
+            {
+                PluginBootstrapper.Initialize();
+                var paths = assembly.GetTypes().SelectMany(t => t.GetCustomAttributes(typeof(System.Web.WebPages.PageVirtualPathAttribute), false))
+                    .Cast<System.Web.WebPages.PageVirtualPathAttribute>().Select(a => a.VirtualPath).ToList();
+                Assert.Equal(38, paths.Count);
+                foreach (string path in paths)
+                {
+                    string[] parts = path.Split('/');
+                    var routeData = new RouteData();
+                    routeData.Values["controller"] = parts[2];
+                    var context = new ControllerContext(new ViewContext(), routeData, new Plug_QYHInterunitCircleController());
+                    // One view a page: no .cshtml file beside the precompiled one.
+                    Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", parts[2], parts[3])), path);
+                    ViewEngineResult found = ViewEngines.Engines.FindView(context, Path.GetFileNameWithoutExtension(parts[3]), null);
+                    Assert.Equal(path, ((RazorView)found.View).ViewPath);
+                }
             }
             finally
             {
