@@ -233,7 +233,7 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
-        public void RequestDistributionNeedsADepartmentAnExecutorAndAServiceTypeBeforeTheDatabase()
+        public void RequestDistributionNeedsADepartmentAnExecutorAServiceTypeAndACustomerBeforeTheDatabase()
         {
             SignIn();
             try
@@ -251,8 +251,10 @@ namespace ZalvoLio.Tests
                 // A single request is stopped with the message.
                 var single = Assert.Throws<TargetInvocationException>(() => run("D1", "", "S1", new ServiceRequestInfo { Id = 7 }, false));
                 Assert.Equal("请选择服务处理人。", single.InnerException.Message);
-                // With all three the distribution is written: no SQL Server here.
-                var written = Assert.Throws<TargetInvocationException>(() => run("D1", "E1", "S1", new ServiceRequestInfo { Id = 7 }, true));
+                // The service is made for the request's customer.
+                Assert.Equal("服务客户不能为空。", run("D1", "E1", "S1", new ServiceRequestInfo { Id = 7 }, true).ResultMessage);
+                // With all four the service is made (its template first): no SQL Server here.
+                var written = Assert.Throws<TargetInvocationException>(() => run("D1", "E1", "S1", new ServiceRequestInfo { Id = 7, InterunitTypeId = "C1" }, true));
                 Assert.Contains("Connect", written.InnerException.Message);
             }
             finally

@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using ZalvoLio.Business.BBS;
+using ZalvoLio.Business.ServiceManage;
+using ZalvoLio.CodeRule;
 using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunity;
 using ZalvoLio.Plugin.TaldaTro;
+using ZalvoLio.PubBusiness.CommonBusiness;
 using ZalvoLio.Web;
 
 namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
@@ -53,8 +56,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         }
 
         /// <summary>
-        /// 分派一条服务请求：请求自己的部门、处理人优先，否则用页面所选；记进度并发消息。
-        /// 缺部门、处理人或服务类型时不分派：批量时记入结果，单条时抛出
+        /// 分派一条服务请求：请求自己的部门、处理人优先，否则用页面所选。按服务类型的模板新增服务（模板启用流程时发起流程），
+        /// 请求记下分派与所生成的服务，记进度并发消息。缺部门、处理人、服务类型或客户时不分派：批量时记入结果，单条时抛出
         /// </summary>
         private DistributionResultInfo DistriBatch(string dept, string excutor, string styleTypeId, ServiceRequestInfo serviceRequest, int flowVersionId, int workFlowId, bool isBatch)
         {
@@ -62,9 +65,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             {
                 ServiceRequest = serviceRequest,
                 StyleTypeId = styleTypeId,
-                ServiceTypeId = styleTypeId,
                 FlowID = flowVersionId,
-                CurrentNodeId = workFlowId
+                NextNodeId = workFlowId
             };
 
             string departmentId = string.IsNullOrWhiteSpace(serviceRequest.DepartmentTypeId) ? dept : serviceRequest.DepartmentTypeId;
@@ -76,6 +78,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 error = "请选择服务处理人。";
             else if (string.IsNullOrWhiteSpace(styleTypeId))
                 error = "请选择服务类型。";
+            else if (string.IsNullOrWhiteSpace(serviceRequest.InterunitTypeId))
+                error = "服务客户不能为空。";
             if (error != null)
             {
                 if (!isBatch)
@@ -85,21 +89,49 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 return result;
             }
 
-            new ServiceRequestManager(CurrentUserInfo).ModifyServiceRequestDistribution(serviceRequest.Id.ToString(), ServiceRequestStatusType.Dispatching, departmentId, CurrentUserInfo.TypeID, styleTypeId, excutorTypeId);
+            // 服务：模板、编号与流程同微信新增服务
+            ServiceManager serviceManager = new ServiceManager(CurrentUserInfo);
+            int templateID = serviceManager.GetServiceTemplateID(styleTypeId);
+            ServiceInfo service = new ServiceInfo
+            {
+                Style = styleTypeId,
+                templateID = templateID,
+                Subject = serviceRequest.QuestionDescription,
+                Description = serviceRequest.QuestionDescription,
+                InterunitTypeID = serviceRequest.InterunitTypeId,
+                LinkManTypeID = serviceRequest.LinkManTypeId,
+                Department = departmentId,
+                ExcutorTypeID = excutorTypeId,
+                RequestDate = DateTime.Now,
+                RequestID = serviceRequest.Id
+            };
+            service.SerialNumber = new SerialNumberRuleManager(CurrentUserInfo).BuildSerialNumber(CrmBizObjectType.Service, templateID);
+            if (string.IsNullOrWhiteSpace(service.SerialNumber))
+                service.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.Service, CurrentUserInfo.TypeID);
+            int operationState;
+            string wfInstanceId;
+            int taskId;
+            CrmMsgSendResult msgResult = new CrmMsgSendResult();
+            serviceManager.ServiceOperation("add", service, null, CrmBizObjectType.ServiceRequest, serviceRequest.Id.ToString(), string.Empty, new RelationInfo(),
+                out operationState, out wfInstanceId, out taskId, ref msgResult);
+
+            new ServiceRequestManager(CurrentUserInfo).ModifyServiceRequestDistribution(serviceRequest.Id.ToString(), ServiceRequestStatusType.Dispatching, departmentId, CurrentUserInfo.TypeID, service.TypeID, excutorTypeId);
             serviceRequest.Status = ServiceRequestStatusType.Dispatching;
             serviceRequest.DepartmentTypeId = departmentId;
             serviceRequest.ExcutorTypeID = excutorTypeId;
             serviceRequest.DistributionEmployeeTypeId = CurrentUserInfo.TypeID;
-            serviceRequest.ServiceTypeId = styleTypeId;
+            serviceRequest.ServiceTypeId = service.TypeID;
 
             AddProgress(serviceRequest);
             QYHInterunitCircleHelper.SendServiceRequestMessage(serviceRequest, CurrentUserInfo);
 
             result.IsSuccess = true;
             result.ResultMessage = "服务请求" + CommunityEntityTool.GetEnumDescription(serviceRequest.Status) + "。";
-            // 服务类型的模板启用了工作流时，服务转到流程的第一步
-            result.IsHandNext = flowVersionId > 0 ? 1 : 0;
-            result.NextNodeId = workFlowId;
+            result.ServiceTypeId = service.TypeID;
+            // 模板启用流程时服务已进入流程：流程实例与当前节点
+            result.IsHandNext = operationState;
+            result.WFInstanceId = wfInstanceId;
+            result.CurrentNodeId = taskId;
             return result;
         }
     }
