@@ -102,6 +102,8 @@ namespace ZalvoLio.Model
         BrowserHtml,
         WebApp,
         MoblieWebPage,
+        InterunitCircleOutSide,
+        WeiXin2,
     }
 
     public enum ApplicationModuleType
@@ -2141,6 +2143,7 @@ namespace ZalvoLio.Model
         WorkMonth,
         WorkWeek,
         WorkYear,
+        Base,
     }
 
     public enum FormType

@@ -11,6 +11,9 @@ using ZalvoLio.Frame.Plugin;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.OnlineUser;
 using ZalvoLio.Plugin.PublicPoolManage.Controllers;
+using ZalvoLio.Business.BBS;
+using ZalvoLio.Plugin.LorleVik;
+using ZalvoLio.Plugin.QYHInterunitCircle.Controllers;
 
 namespace ZalvoLio.Tests
 {
@@ -156,11 +159,116 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void EachInterunitCirclePageFindsItsPrecompiledView()
+        {
+            Start();
+            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll");
+            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
+            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
+            PluginManager.Current.AllModules.Add(plugin, assembly);
+            try
+            {
+                PluginBootstrapper.Initialize();
+                var paths = assembly.GetTypes().SelectMany(t => t.GetCustomAttributes(typeof(System.Web.WebPages.PageVirtualPathAttribute), false))
+                    .Cast<System.Web.WebPages.PageVirtualPathAttribute>().Select(a => a.VirtualPath).ToList();
+                Assert.Equal(38, paths.Count);
+                foreach (string path in paths)
+                {
+                    string[] parts = path.Split('/');
+                    var routeData = new RouteData();
+                    routeData.Values["controller"] = parts[2];
+                    var context = new ControllerContext(new ViewContext(), routeData, new Plug_QYHInterunitCircleController());
+                    // One view a page: no .cshtml file beside the precompiled one.
+                    Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", parts[2], parts[3])), path);
+                    ViewEngineResult found = ViewEngines.Engines.FindView(context, Path.GetFileNameWithoutExtension(parts[3]), null);
+                    Assert.Equal(path, ((RazorView)found.View).ViewPath);
+                }
+            }
+            finally
+            {
+                PluginManager.Current.AllModules.Remove(plugin);
+            }
+        }
+
+        private class TopicDal : BBsTopicManagerDAL
+        {
+            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
+            public TopicDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
+            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void CircleTopicDetailListsTheTopicsEmployeeStylesAndTheirNames()
+        {
+            SignIn();
+            try
+            {
+                var db = new DalBllTests.FakeDatabase
+                {
+                    OnExecute = cmd =>
+                    {
+                        var table = new System.Data.DataTable();
+                        table.Columns.Add("EmployeeStyle");
+                        table.Columns.Add("EmployeeStyleName");
+                        table.Rows.Add("3", "dealer");
+                        table.Rows.Add("5", "repairer");
+                        var ds = new System.Data.DataSet();
+                        ds.Tables.Add(table);
+                        return ds;
+                    }
+                };
+                var manager = new BBsTopicManager(new LoginUserInfo { TypeID = "00001" });
+                typeof(BBsTopicManager).GetField("DAL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, new TopicDal(db));
+                var topic = new BbsTopicInfo { TypeID = "T1" };
+                typeof(Plug_QYHInterunitCircleController).GetMethod("GetModel", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(new Plug_QYHInterunitCircleController(), new object[] { manager, topic });
+                Assert.Equal("T1", db.Executed.Single().Parameters["@BbsTypeID"].Value);
+                Assert.Equal(new[] { "3", "5" }, topic.CircleStyle);
+                Assert.Equal(new[] { "dealer", "repairer" }, topic.CircleStyleName);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
+        public void RequestDistributionNeedsADepartmentAnExecutorAServiceTypeAndACustomerBeforeTheDatabase()
+        {
+            SignIn();
+            try
+            {
+                var controller = new Plug_QYHInterunitCircleController();
+                MethodInfo distriBatch = typeof(Plug_QYHInterunitCircleController).GetMethod("DistriBatch", BindingFlags.Instance | BindingFlags.NonPublic);
+                Func<string, string, string, ServiceRequestInfo, bool, DistributionResultInfo> run = (dept, excutor, style, request, isBatch) =>
+                    (DistributionResultInfo)distriBatch.Invoke(controller, new object[] { dept, excutor, style, request, 0, 0, isBatch });
+
+                // In a batch a missing value is the request's result; the request's own executor counts when the page gives none.
+                DistributionResultInfo noDepartment = run("", "E1", "S1", new ServiceRequestInfo { Id = 7 }, true);
+                Assert.False(noDepartment.IsSuccess);
+                Assert.Equal("请选择服务部门。", noDepartment.ResultMessage);
+                Assert.Equal("请选择服务类型。", run("D1", "", "", new ServiceRequestInfo { Id = 7, ExcutorTypeID = "E2" }, true).ResultMessage);
+                // A single request is stopped with the message.
+                var single = Assert.Throws<TargetInvocationException>(() => run("D1", "", "S1", new ServiceRequestInfo { Id = 7 }, false));
+                Assert.Equal("请选择服务处理人。", single.InnerException.Message);
+                // The service is made for the request's customer.
+                Assert.Equal("服务客户不能为空。", run("D1", "E1", "S1", new ServiceRequestInfo { Id = 7 }, true).ResultMessage);
+                // With all four the service is made (its template first): no SQL Server here.
+                var written = Assert.Throws<TargetInvocationException>(() => run("D1", "E1", "S1", new ServiceRequestInfo { Id = 7, InterunitTypeId = "C1" }, true));
+                Assert.Contains("Connect", written.InnerException.Message);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
         public void EachPluginLibraryRegistersItsPluginAndItsRouteReachesItsController()
         {
             string folder = Path.Combine(WebViewTests.WebRoot(), "Plugins");
             var libraries = Directory.GetFiles(folder, "*.dll");
-            Assert.Equal(3, libraries.Length);
+            Assert.Equal(4, libraries.Length);
             Start();
             var controllerTypes = typeof(ZalvoLio.Web.MvcApplication).Assembly.GetTypes()
                 .Concat(typeof(PluginManager).Assembly.GetTypes())
