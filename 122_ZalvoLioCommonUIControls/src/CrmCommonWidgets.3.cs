@@ -145,6 +145,14 @@ namespace ZalvoLio.Common.UIControls
         }
 
         /// <summary>
+        /// 日期控件（按名称传参）：showTime 是否选择时间，compareEndTimeId 为不得早于其日期的开始日期控件
+        /// </summary>
+        public static string PopupCalendar(WebViewPage page, string controlId, bool showTime, string compareEndTimeId = "")
+        {
+            return PopupCalendar(page, controlId, showTime, false, true, compareEndTimeId ?? string.Empty, 132, "");
+        }
+
+        /// <summary>
         /// 创建带有日历弹出按钮的控件
         /// </summary>
         public static string PopupCalendar(WebViewPage page, string controlId, bool isSelectTime, bool allowInput, bool allowEmpty, string foreControl, DateTime? date, int width = 132, bool disabled = false, string onchange = "", bool allowClear = true, string foreControlError = "", string minDate = "", string maxDate = "")
@@ -240,6 +248,14 @@ window['{0}']=new crm.widgets.DropDownListBox({{selectData: true", controlId);
         #endregion 日期下拉框
 
         #region 通用查询按钮
+
+        /// <summary>
+        /// 带"更多条件齿轮"的查询按钮（按名称传参）：btName 为点击查询的js函数，callback 为展开/收起更多条件的js函数
+        /// </summary>
+        public static string SearchBtn(WebViewPage page, string id, string btName, string callback)
+        {
+            return SearchBtn(page, id, "查询", true, btName, callback);
+        }
 
         /// <summary>
         /// 搜索按钮

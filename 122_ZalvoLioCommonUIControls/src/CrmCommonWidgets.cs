@@ -61,6 +61,15 @@ namespace ZalvoLio.Common.UIControls
 
 
         /// <summary>
+        /// 職員選擇框（按名稱傳參）：editable、checkOptionsDto、width、maxDropWidth 依次是 isSingle、option、width、tabIndex 的位置
+        /// </summary>
+        public static string EmployeeCommBox2(WebViewPage page, string id, string diagTitle, bool editable,
+            EmployeeCommBox2Options checkOptionsDto, int width, int maxDropWidth)
+        {
+            return EmployeeCommBox2(page, id, diagTitle, editable, checkOptionsDto, width, maxDropWidth, null);
+        }
+
+        /// <summary>
         /// 職員選擇框
         /// </summary>
         /// <param name="page"></param>

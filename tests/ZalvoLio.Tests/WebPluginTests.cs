@@ -129,11 +129,14 @@ namespace ZalvoLio.Tests
             }
         }
 
-        [Fact]
-        public void PluginBootstrapperServesAPluginsPrecompiledView()
+        [Theory]
+        [InlineData("ZalvoLio.Plugin.CallCenter.dll", typeof(ZalvoLio.Plugin.HelpMeManage.Controllers.Plug_HelpMeController), "HelpMeKFList")]
+        [InlineData("ZalvoLio.Plugin.PublicPoolManage.dll", typeof(PublicPoolController), "MyPublicPoolList")]
+        public void PluginBootstrapperServesAPluginsPrecompiledView(string library, Type controllerType, string view)
         {
             Start();
-            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.CallCenter.dll");
+            string controller = controllerType.Name.Substring(0, controllerType.Name.Length - "Controller".Length);
+            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", library);
             Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
             var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
             PluginManager.Current.AllModules.Add(plugin, assembly);
@@ -141,13 +144,13 @@ namespace ZalvoLio.Tests
             {
                 PluginBootstrapper.Initialize();
                 var routeData = new RouteData();
-                routeData.Values["controller"] = "Plug_HelpMe";
-                var context = new ControllerContext(new ViewContext(), routeData, new ZalvoLio.Plugin.HelpMeManage.Controllers.Plug_HelpMeController());
+                routeData.Values["controller"] = controller;
+                var context = new ControllerContext(new ViewContext(), routeData, (ControllerBase)Activator.CreateInstance(controllerType));
                 // Its page has no .cshtml file under the web root: the view comes from the plug-in library.
-                Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", "Plug_HelpMe", "HelpMeKFList.cshtml")));
-                ViewEngineResult found = ViewEngines.Engines.FindView(context, "HelpMeKFList", null);
+                Assert.False(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", controller, view + ".cshtml")));
+                ViewEngineResult found = ViewEngines.Engines.FindView(context, view, null);
                 Assert.NotNull(found.View);
-                Assert.Equal("~/Views/Plug_HelpMe/HelpMeKFList.cshtml", ((RazorView)found.View).ViewPath);
+                Assert.Equal("~/Views/" + controller + "/" + view + ".cshtml", ((RazorView)found.View).ViewPath);
             }
             finally
             {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Web.Mvc.Razor;
 using System.Web.Razor;
+using System.Xml.Linq;
 using Microsoft.CSharp;
 using Xunit;
 
@@ -32,11 +33,14 @@ namespace ZalvoLio.Tests
             string root = WebRoot();
             var units = new List<System.CodeDom.CodeCompileUnit>();
             var generatorErrors = new List<string>();
+            // The namespaces Views/web.config gives every view.
+            var namespaces = XDocument.Load(Path.Combine(root, "Views", "web.config")).Descendants("namespaces").Elements("add")
+                .Select(e => (string)e.Attribute("namespace")).ToList();
             foreach (string file in Directory.GetFiles(Path.Combine(root, "Views"), "*.cshtml", SearchOption.AllDirectories))
             {
                 string virtualPath = "~" + file.Substring(root.Length).Replace('\\', '/');
                 var host = new MvcWebPageRazorHost(virtualPath, file);
-                foreach (string ns in new[] { "System.Web.Mvc", "System.Web.Mvc.Html", "System.Web.Routing", "ZalvoLio.Web" })
+                foreach (string ns in namespaces)
                     host.NamespaceImports.Add(ns);
                 GeneratorResults result;
                 using (var reader = new StreamReader(file))

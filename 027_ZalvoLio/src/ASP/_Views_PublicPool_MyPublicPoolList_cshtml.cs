@@ -2,12 +2,9 @@
 
 namespace ASP
 {
-    using ZalvoLio.Business.InterunitManage.IdNames;
-    using ZalvoLio.Business.SystemManage.IdNames;
-    using ZalvoLio.Business.UserHome.IdNames;
     using ZalvoLio.Common;
     using ZalvoLio.Common.UIControls;
-    using ZalvoLio.Common.Utils;
+    using ZalvoLio.Common.Util;
     using ZalvoLio.Common.Web;
     using ZalvoLio.Model;
     using System;
@@ -43,7 +40,6 @@ namespace ASP
     #line hidden
     
     #line 7 "..\..\Views\PublicPool\MyPublicPoolList.cshtml"
-    using PH = ZalvoLio.Common.ProHelper;
     
     #line default
     #line hidden
@@ -56,7 +52,6 @@ namespace ASP
     
     
     #line 4 "..\..\Views\PublicPool\MyPublicPoolList.cshtml"
-    using CommonConstant = ZalvoLio.Common.CommonConstant;
     
     #line default
     #line hidden
@@ -67,7 +62,6 @@ namespace ASP
     #line hidden
     
     #line 4 "..\..\Views\PublicPool\MyPublicPoolList.cshtml"
-    using UserModuleConstant = ZalvoLio.Common.UserModuleConstant;
     
     #line default
     #line hidden
@@ -77,7 +71,6 @@ namespace ASP
     
     #line default
     #line hidden
-    using WebControls = ZalvoLio.Common.WebControls;
     
     #line 6 "..\..\Views\PublicPool\MyPublicPoolList.cshtml"
     
