@@ -644,6 +644,14 @@ namespace ZalvoLio.Common.UIControls
         #region 控件
 
         /// <summary>
+        /// 渲染字段（按名称传参）：BeforeRenderHtmlCallBackClientFun、AfterRenderHtmlCallBackClientFun 即 beforeCallback、afterCallback
+        /// </summary>
+        public static string RenderFiledHtml(WebViewPage page, FormFieldShowType fieldType, string title, string fieldName, string placeholder, List<ControlDataInfo> defaultDataList, ValidateInfo validate, int? rows, bool? isReadonly, string BeforeRenderHtmlCallBackClientFun, string AfterRenderHtmlCallBackClientFun)
+        {
+            return RenderFiledHtml(page, fieldType, title, fieldName, placeholder, defaultDataList, validate, rows, isReadonly, afterCallback: AfterRenderHtmlCallBackClientFun, beforeCallback: BeforeRenderHtmlCallBackClientFun);
+        }
+
+        /// <summary>
         /// 渲染编辑控件,返回HTML
         /// </summary>
         /// <param name="page"></param>

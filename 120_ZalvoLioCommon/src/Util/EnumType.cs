@@ -465,5 +465,6 @@ namespace ZalvoLio.Common.Util
         OperationSystem,
         CustomerTempletEnum,
         AssessType,
+        Evaluate,
     }
 }

@@ -60,5 +60,14 @@ namespace ZalvoLio.Common.Web
         Dialog,
         MessageBox,
         RadioList,
+        UILayoutBase,
+        EnumSelect,
+        UITextareaMaxLimit,
+        UIMessageBox,
+        JQuery,
+        Grasp_Control_MessageBox,
+        DevExpress_92,
+        Grasp_SMS,
+        JQuery_Json,
     }
 }
