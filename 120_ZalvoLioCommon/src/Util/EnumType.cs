@@ -466,5 +466,6 @@ namespace ZalvoLio.Common.Util
         CustomerTempletEnum,
         AssessType,
         ServiceRequestStyle,
+        Evaluate,
     }
 }
