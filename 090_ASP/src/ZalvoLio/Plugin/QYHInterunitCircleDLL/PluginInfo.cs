@@ -31,6 +31,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircleDLL
                                      SubMenu=null},
                                      new PluginMenuItem  {   Caption="拒稿原因维护",Action="/RefuseReasonList/",
                                      SubMenu=null},
+                                     new PluginMenuItem  {   Caption="客户圈参数设置",Action="/CircleParameterSetting/",
+                                     SubMenu=null},
                                      new PluginMenuItem  {   Caption="服务请求参数设置",Action="/ServiceRequestParameterSetting/",
                                      SubMenu=null},
                                      new PluginMenuItem  {   Caption="分派方案",Action="/DistributionSchemeList/",
