@@ -660,6 +660,24 @@ namespace ZalvoLio.Common.UIControls
         }
 
         /// <summary>
+        /// 渲染字段（按名称传参）：filter 即 otherFilter，type 即 groupType；renderId 为字段外层的 id，labelErrorId 为标题中显示错误的元素 id（为空时不加）
+        /// </summary>
+        public static string RenderFiledHtml(WebViewPage page, FormFieldShowType fieldType, string title, string fieldName, string placeholder, List<ControlDataInfo> defaultDataList, ValidateInfo validate, int? rows, bool? isReadonly, bool? isDisabled, bool? isSecrecy, string labelclassName, string fieldClassName, string filter, CommonPersonalGroupType type, string labelErrorId, string renderId)
+        {
+            string html = RenderFiledHtml(page, fieldType, title, fieldName, placeholder, defaultDataList, validate, rows, isReadonly, isDisabled, isSecrecy, labelclassName, fieldClassName, filter, groupType: type);
+            if (!string.IsNullOrWhiteSpace(labelErrorId) && !string.IsNullOrWhiteSpace(title))
+            {
+                string label = string.Format("id=\"{0}-addon\" >{1}", fieldName, title);
+                html = html.Replace(label + "</div>", label + string.Format("<span id=\"{0}\"></span></div>", labelErrorId));
+            }
+            if (!string.IsNullOrWhiteSpace(renderId))
+            {
+                html = string.Format("<div id=\"{0}\"", renderId) + html.Substring("<div".Length);
+            }
+            return html;
+        }
+
+        /// <summary>
         /// 渲染编辑控件,返回HTML
         /// </summary>
         /// <param name="page"></param>
@@ -761,6 +779,7 @@ namespace ZalvoLio.Common.UIControls
                 case FormFieldShowType.CoSelect_ERPAccount:
                 case FormFieldShowType.CoSelect_Employee://默认类别
                 case FormFieldShowType.CoSelect_Customer:
+                case FormFieldShowType.Interunit:
                 case FormFieldShowType.CoSelect_Contact:
                 case FormFieldShowType.CoSelect_Opportunity:
                 case FormFieldShowType.CoSelect_Accompany:
@@ -785,6 +804,9 @@ namespace ZalvoLio.Common.UIControls
                                 break;
                             case FormFieldShowType.CoSelect_Customer:
                                 objecttype = CrmBizObjectType.Customer;
+                                break;
+                            case FormFieldShowType.Interunit:
+                                objecttype = CrmBizObjectType.Interunit;
                                 break;
                             case FormFieldShowType.CoSelect_ProductModules:
                                 objecttype = CrmBizObjectType.ProductModules;
@@ -879,6 +901,7 @@ namespace ZalvoLio.Common.UIControls
 
                     break;
                 case FormFieldShowType.Input:
+                case FormFieldShowType.Text:
                 case FormFieldShowType.Phone:
 
                     sbHtml.Append(string.Format("<input type=\"text\" class=\"form-control {0}\" id=\"{1}\" name=\"{1}\" {2} aria-describedby=\"{1}-addon\" {3}{4}{5} {6} />", fieldClass ?? string.Empty, fieldName, GetControlplaceholder(placeholder), GetControlValue(defaultDataList), GetControlReadonly(isReadonly), GetControlDisabled(isDisabled), GetControlValidate(validate)));
@@ -894,6 +917,7 @@ namespace ZalvoLio.Common.UIControls
 
                     }
                 case FormFieldShowType.Textarea:
+                case FormFieldShowType.TextArea:
                     sbHtml.Append(string.Format("<textarea style=\"resize:none;\" rows=\"{3}\" class=\"form-control {0}\" id=\"{1}\" name=\"{1}\" {2} aria-describedby=\"{1}-addon\" {5}{6} {7}>{4}</textarea>", fieldClass ?? string.Empty, fieldName, GetControlplaceholder(placeholder), rows ?? 5, HttpUtility.HtmlEncode(defaultvalue_name), GetControlReadonly(isReadonly), GetControlDisabled(isDisabled), GetControlValidate(validate)));
 
                     break;

@@ -504,6 +504,30 @@ $('#{0}_enum_m').click(function(){{ {1} }});
                 , onchange, disabledTemplateifferentNode, allowEmpty, disabledNodes, errorMsg, disabled);
         }
 
+        /// <summary>
+        /// [编辑时使用:通用类型树，可指定弹出窗口的尺寸和选择方式（系统模板1）]
+        /// </summary>
+        /// <param name="checkModel">OnlySelectLeaf：有下级的节点作为不可选节点（disabledNodes）交给树页</param>
+        public static string PopupTree(WebViewPage page, string controlId, TreeType type
+            , string defaultValue, string defaultText, int tabindex, int width, int modalWidth, int modalHeight, CheckModel checkModel, string onchange = ""
+            , bool disabledTemplateifferentNode = false, bool allowEmpty = true, string errorMsg = "", string disabledNodes = "", bool disabled = false)
+        {
+            if (checkModel == CheckModel.OnlySelectLeaf)
+            {
+                TreeTypeInfo typeInfo = TreeCommonManager.GetTreeTypeInfo(WebCurrentUserInfo.CurrentUserInfo, type, 1, false);
+                System.Data.DataTable dt = new TreeCommonManagerDAL().SelectList(typeInfo, WebCurrentUserInfo.CurrentUserInfo.TypeID);
+                List<string> parents = dt.Rows.Cast<System.Data.DataRow>().Select(r => r["ParentID"].ToString()).Distinct().ToList();
+                List<string> nodes = dt.Rows.Cast<System.Data.DataRow>().Select(r => r["TypeID"].ToString()).Where(parents.Contains).ToList();
+                if (!string.IsNullOrEmpty(disabledNodes))
+                {
+                    nodes.Insert(0, disabledNodes);
+                }
+                disabledNodes = string.Join(",", nodes);
+            }
+            return PopupTree(page, controlId, type, defaultValue, defaultText, tabindex, width, modalWidth, modalHeight, 1
+                , onchange, disabledTemplateifferentNode, allowEmpty, errorMsg, disabledNodes, disabled);
+        }
+
 
         /// <summary>
         /// [框架使用的类型树列表：产品类别，类别公共选择框，地区类别]

@@ -670,6 +670,8 @@ namespace ZalvoLio.Model
         ProdOfCouponType,
         ProdOfVolume,
         LogOfPricingRequest,
+        ALL,
+        Member,
     }
 
     public enum ContentTemplateType
@@ -1352,6 +1354,7 @@ namespace ZalvoLio.Model
         postcode = 4,
         email = 5,
         date = 6,
+        Phone = 7,
     }
 
     public enum DaySummaryCreateTimeCheckType
@@ -1385,6 +1388,7 @@ namespace ZalvoLio.Model
     {
         Praise = 1,
         Poor = 2,
+        InterunitCommunity = 3,
     }
 
     public enum ExcelFormatType

@@ -111,5 +111,13 @@ namespace ZalvoLio.Common.Web
         DevExpress_92,
         Grasp_SMS,
         JQuery_Json,
+        Widgets_Uploader,
+        Widgets_Validate,
+        Upload,
+        JQuery_Form,
+        CrmWidgetsCommonTree,
+        Serialize_Json,
+        TextboxEnum,
+        Ueditor,
     }
 }
