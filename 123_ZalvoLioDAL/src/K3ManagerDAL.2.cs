@@ -441,18 +441,7 @@ namespace ZalvoLio.DAL
         /// <param name="endDate">结束日期</param>
         public DataTable SelectListIncome(string number, DateTime startDate, DateTime endDate)
         {
-            string sql =
-                "SELECT t_RP_NewReceiveBill.FBillID AS FinterId, t_RP_NewReceiveBill.FDate AS Fdate, t_RP_NewReceiveBill.FFincDate AS FFincdate, ICClassType.FName_CHS AS FBilltype, t_RP_NewReceiveBill.FNumber, t_User.FName AS FsubBillType, t001.FName AS FAccountName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FContractNo AS FcontractNo, t_Department.FName AS FdeptName, t_Emp.FName AS FempName, t_rp_ARBillOfSH.FMustRPAmountFor, t_rp_ARBillOfSH.FRPAmountFor, t_rp_ARBillOfSH.FMustRPAmount, t_rp_ARBillOfSH.FRPAmount, t_rp_ARBillOfSH.FEndBalanceFor "
-                + "FROM t_RP_NewReceiveBill"
-                + " join t_Organization t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
-                + " left join (SELECT FBillID, SUM(FSettleAmountFor) AS FMustRPAmountFor, SUM(FReceiveAmountFor) AS FRPAmountFor, SUM(FSettleAmount) AS FMustRPAmount, SUM(FReceiveAmount) AS FRPAmount, SUM(FRemainAmountFor) AS FEndBalanceFor FROM t_rp_ARBillOfSH GROUP BY FBillID) t_rp_ARBillOfSH on t_rp_ARBillOfSH.FBillID=t_RP_NewReceiveBill.FBillID "
-                + " left join ICClassType on ABS(t_RP_NewReceiveBill.FClassTypeID)=ABS(ICClassType.FID) AND ICClassType.FID<>0 "
-                + " left join t_User on t_RP_NewReceiveBill.FChecker=t_User.FUserID AND t_User.FUserID<>0 "
-                + " left join t_Department on t_RP_NewReceiveBill.FDepartment=t_Department.FItemID AND t_Department.FItemID<>0 "
-                + " left join t_Emp on t_RP_NewReceiveBill.FEmployee=t_Emp.FItemID AND t_Emp.FItemID<>0 "
-                + "WHERE t001.FNumber=@number AND t_RP_NewReceiveBill.FDate BETWEEN @startDate AND @endDate "
-                + "ORDER BY t_RP_NewReceiveBill.FDate, t_RP_NewReceiveBill.FNumber";
-            return SelectBills(sql, number, startDate, endDate, null);
+            return SelectReceiveBills("t_Organization", number, startDate, endDate);
         }
 
         /// <summary>
@@ -463,10 +452,18 @@ namespace ZalvoLio.DAL
         /// <param name="endDate">结束日期</param>
         public DataTable SelectListPayment(string number, DateTime startDate, DateTime endDate)
         {
+            return SelectReceiveBills("t_Supplier", number, startDate, endDate);
+        }
+
+        /// <summary>
+        /// 往来单位的收付款单（收付款单同表）：unitTable 为往来单位表（客户 t_Organization，供应商 t_Supplier）
+        /// </summary>
+        private DataTable SelectReceiveBills(string unitTable, string number, DateTime startDate, DateTime endDate)
+        {
             string sql =
                 "SELECT t_RP_NewReceiveBill.FBillID AS FinterId, t_RP_NewReceiveBill.FDate AS Fdate, t_RP_NewReceiveBill.FFincDate AS FFincdate, ICClassType.FName_CHS AS FBilltype, t_RP_NewReceiveBill.FNumber, t_User.FName AS FsubBillType, t001.FName AS FAccountName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FContractNo AS FcontractNo, t_Department.FName AS FdeptName, t_Emp.FName AS FempName, t_rp_ARBillOfSH.FMustRPAmountFor, t_rp_ARBillOfSH.FRPAmountFor, t_rp_ARBillOfSH.FMustRPAmount, t_rp_ARBillOfSH.FRPAmount, t_rp_ARBillOfSH.FEndBalanceFor "
                 + "FROM t_RP_NewReceiveBill"
-                + " join t_Supplier t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
+                + " join " + unitTable + " t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
                 + " left join (SELECT FBillID, SUM(FSettleAmountFor) AS FMustRPAmountFor, SUM(FReceiveAmountFor) AS FRPAmountFor, SUM(FSettleAmount) AS FMustRPAmount, SUM(FReceiveAmount) AS FRPAmount, SUM(FRemainAmountFor) AS FEndBalanceFor FROM t_rp_ARBillOfSH GROUP BY FBillID) t_rp_ARBillOfSH on t_rp_ARBillOfSH.FBillID=t_RP_NewReceiveBill.FBillID "
                 + " left join ICClassType on ABS(t_RP_NewReceiveBill.FClassTypeID)=ABS(ICClassType.FID) AND ICClassType.FID<>0 "
                 + " left join t_User on t_RP_NewReceiveBill.FChecker=t_User.FUserID AND t_User.FUserID<>0 "
@@ -555,20 +552,7 @@ namespace ZalvoLio.DAL
         /// <param name="billId">单据内码</param>
         public DataTable SelectBillPaymentInfo(string billId)
         {
-            string sql =
-                "SELECT t_RP_NewReceiveBill.FBillID, t_RP_NewReceiveBill.FPrintCount, t_RP_NewReceiveBill.FNumber, t001.FName AS FCustomer_DspName, t_RP_NewReceiveBill.FDate AS Fdate, t002.FName AS Fsettle_dspName, t_RP_NewReceiveBill.FRPBank_Pay, t_RP_NewReceiveBill.FFincDate, t_RP_NewReceiveBill.FSettleNo, t_RP_NewReceiveBill.FBankAcct_Pay, t003.FName AS FaccountId_dspname, t_RP_NewReceiveBill.FExchangeRateType AS FexchangeRateType_dspName, t_RP_NewReceiveBill.FExplanation, t_RP_NewReceiveBill.FRPBank, t004.FName AS FcurrencyId_dspName, t_RP_NewReceiveBill.FAmountFor, t_RP_NewReceiveBill.FBankAcct, t_RP_NewReceiveBill.FAdjustExchangeRate, t_RP_NewReceiveBill.FAmount, ICClassType.FName_CHS AS FbillType_dspName, t_RP_NewReceiveBill.FContractNo, t005.FName AS FChecker_DSPName, t006.FName AS fPreparer_dspName, t007.FName AS Fdepartment_dspName, t008.FName AS femployee_dspName "
-                + "FROM t_RP_NewReceiveBill"
-                + " left join t_Item t001 on t_RP_NewReceiveBill.FCustomer=t001.FItemID AND t001.FItemID<>0 "
-                + " left join t_Settle t002 on t_RP_NewReceiveBill.FSettle=t002.FItemID AND t002.FItemID<>0 "
-                + " left join t_Account t003 on t_RP_NewReceiveBill.FAccountID=t003.FAccountID AND t003.FAccountID<>0 "
-                + " left join t_Currency t004 on t_RP_NewReceiveBill.FCurrencyID=t004.FCurrencyID AND t004.FCurrencyID<>0 "
-                + " left join ICClassType on ABS(t_RP_NewReceiveBill.FClassTypeID)=ABS(ICClassType.FID) AND ICClassType.FID<>0 "
-                + " left join t_User t005 on t_RP_NewReceiveBill.FChecker=t005.FUserID AND t005.FUserID<>0 "
-                + " left join t_User t006 on t_RP_NewReceiveBill.FPreparer=t006.FUserID AND t006.FUserID<>0 "
-                + " left join t_Department t007 on t_RP_NewReceiveBill.FDepartment=t007.FItemID AND t007.FItemID<>0 "
-                + " left join t_Emp t008 on t_RP_NewReceiveBill.FEmployee=t008.FItemID AND t008.FItemID<>0 "
-                + "WHERE t_RP_NewReceiveBill.FBillID=@billId";
-            return SelectBillHead(sql, billId);
+            return SelectBillIncomeInfo(billId);
         }
 
         /// <summary>
