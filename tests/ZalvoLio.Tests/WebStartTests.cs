@@ -127,14 +127,24 @@ namespace ZalvoLio.Tests
             }
         }
 
-        // Ports and run folder of this test run's own, so that runs side by side don't meet.
-        private static readonly int Slot = 20000 + Process.GetCurrentProcess().Id % 20000;
+        // Ports and run folder of this test run's own (ports the system finds free), so that runs
+        // side by side, or connections that hold a port, don't meet.
+        private static readonly int Slot = FreePort(), FastCgiPort = FreePort();
+
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
 
         private static void WebSh(string verb, string root)
         {
             var psi = new ProcessStartInfo("bash", Path.Combine(root, "web.sh") + " " + verb) { UseShellExecute = false };
             psi.EnvironmentVariables["WEB_PORT"] = Slot.ToString();
-            psi.EnvironmentVariables["WEB_FASTCGI_PORT"] = (Slot + 20000).ToString();
+            psi.EnvironmentVariables["WEB_FASTCGI_PORT"] = FastCgiPort.ToString();
             psi.EnvironmentVariables["WEB_RUN_DIR"] = "/tmp/zalvolio-web-test-" + Slot;
             using (Process p = Process.Start(psi)) p.WaitForExit();
         }
