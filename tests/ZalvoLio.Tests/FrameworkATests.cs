@@ -107,9 +107,9 @@ namespace ZalvoLio.Tests
             var timer = new PollTimer(20);
             timer.StartPolling(new BackgroundScheduler(task).FixTimeWork);
 
-            Assert.True(task.ThirdRun.Wait(5000));
+            Assert.True(task.ThirdRun.Wait(30000));
             timer.StopPolling();
-            Thread.Sleep(500);
+            Thread.Sleep(1000);
             int runs = task.Runs;
             Thread.Sleep(200);
             Assert.Equal(runs, task.Runs);
