@@ -72,7 +72,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle
             return Send(WeiXinAppKeyName.WeiXinApp_InterunitCircleOutSide, content, user, model.CreatorTypeId);
         }
 
-        private static List<string> Send(string appKey, string content, LoginUserInfo user, params string[] employeeTypeIds)
+        /// <summary>
+        /// 经微信应用把文本消息发给这些职员（空的与操作人自己除外）
+        /// </summary>
+        internal static List<string> Send(string appKey, string content, LoginUserInfo user, params string[] employeeTypeIds)
         {
             List<string> toUser = employeeTypeIds.Where(p => !string.IsNullOrWhiteSpace(p) && p != user.TypeID).Distinct().ToList();
             return CRMWeixinAppManager.Instance.SendAppTextMessage(new CRMWeiXinTextInfo { AppKey = appKey, toUser = toUser, messagecontent = content });

@@ -5,7 +5,6 @@ using System.Linq;
 using ZalvoLio.Business.BBS;
 using ZalvoLio.Business.ServiceManage;
 using ZalvoLio.CodeRule;
-using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunity;
@@ -43,16 +42,11 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         private List<string> SendCommMsg(int registerId, CommunityManager manager, CheckedStatusType status)
         {
             CommunityInterunitRegisterInfo register = manager.SelectCommunityRegisterByID(new CommunityRegisterFilter { ID = registerId });
-            if (register == null || string.IsNullOrWhiteSpace(register.SuggestEmployeeTypeID) || register.SuggestEmployeeTypeID == CurrentUserInfo.TypeID)
+            if (register == null)
                 return new List<string>();
 
             string content = string.Format("客户圈注册{0}：{1} {2} {3}", CommunityEntityTool.GetEnumDescription(status), register.InterunitName, register.LinkManName, register.LinkManMobilePhone);
-            return CRMWeixinAppManager.Instance.SendAppTextMessage(new CRMWeiXinTextInfo
-            {
-                AppKey = WeiXinAppKeyName.WeiXinApp_InterunitCircleInSide,
-                toUser = new List<string> { register.SuggestEmployeeTypeID },
-                messagecontent = content
-            });
+            return QYHInterunitCircleHelper.Send(WeiXinAppKeyName.WeiXinApp_InterunitCircleInSide, content, CurrentUserInfo, register.SuggestEmployeeTypeID);
         }
 
         /// <summary>
