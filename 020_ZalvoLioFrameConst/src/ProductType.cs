@@ -321,6 +321,5 @@ namespace ZalvoLio.Frame.Const
         WorkAttendance,
         Chat,
         Evaluate,
-        SalesProcess,
     }
 }

@@ -430,6 +430,14 @@ namespace ZalvoLio.Common.UIControls
             return html.IncludeSpecifyHtml(st);
         }
         /// <summary>
+        /// 文本值的详情行（同 ControlDataInfo 的 RenderDetailHtml）
+        /// </summary>
+        public static string RenderDetailHtml(string CoTableField, FormFieldShowType fieldType, string title, string displayValue, bool isSecrecy = false, string labelClassName = "", string contentClassName = "detail-content-style")
+        {
+            return RenderDetailHtml(CoTableField, fieldType, title, new ControlDataInfo() { Text = displayValue, Value = "" }, isSecrecy, labelClassName, contentClassName);
+        }
+
+        /// <summary>
         /// 渲染详情,返回HTML
         /// </summary>
         /// <param name="CoTableField"></param>
@@ -442,14 +450,6 @@ namespace ZalvoLio.Common.UIControls
         /// <param name="showBottomLine"></param>
         /// <param name="appname"></param>
         /// <returns></returns>
-        /// <summary>
-        /// 文本值的详情行（同 ControlDataInfo 的 RenderDetailHtml）
-        /// </summary>
-        public static string RenderDetailHtml(string CoTableField, FormFieldShowType fieldType, string title, string displayValue, bool isSecrecy = false, string labelClassName = "", string contentClassName = "detail-content-style")
-        {
-            return RenderDetailHtml(CoTableField, fieldType, title, new ControlDataInfo() { Text = displayValue, Value = "" }, isSecrecy, labelClassName, contentClassName);
-        }
-
         public static string RenderDetailHtml(string CoTableField, FormFieldShowType fieldType, string title, ControlDataInfo displayValue, bool isSecrecy = false, string labelclassName = "", string valueclassName = "detail-content-style", bool showBottomLine = true, AppType appname = AppType.CRM)
         {
 

@@ -1,4 +1,3 @@
-using ZalvoLio.Common.Web;
 using System;
 using System.Web;
 using System.Web.Mvc;

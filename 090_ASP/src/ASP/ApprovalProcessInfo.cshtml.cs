@@ -26,7 +26,7 @@ WriteLiteral("\r\n");
        ZalvoLio.Common.Web.UIModuleType.Base,
        ZalvoLio.Common.Web.UIModuleType.DropdownList,
        ZalvoLio.Common.Web.UIModuleType.Validate,
-       ZalvoLio.Common.Web.UIModuleType.DialogAndMessagebox
+       ZalvoLio.Common.Web.UIModuleType.MessageBox
    });
 
             

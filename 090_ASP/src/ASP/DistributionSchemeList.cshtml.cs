@@ -15,7 +15,7 @@ namespace ASP {
   
     ViewBag.Title = Detection.DialogTitle("派单方案");
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Core, UIModuleType.Widgets, UIModuleType.DialogAndMessagebox, UIModuleType.DialogAndMessagebox);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Core, UIModuleType.Widgets, UIModuleType.Dialog, UIModuleType.MessageBox);
 
             
             #line default

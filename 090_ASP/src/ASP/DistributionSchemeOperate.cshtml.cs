@@ -86,7 +86,7 @@ WriteLiteral("\r\n");
   
     ViewBag.Title = Detection.DialogTitle("派单方案操作");
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.DialogAndMessagebox, UIModuleType.ComboBox, UIModuleType.ListBox, UIModuleType.GridView, UIModuleType.ContextMenu, UIModuleType.Tree, UIModuleType.Validate, UIModuleType.ViewPort, UIModuleType.ContextMenu);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Dialog, UIModuleType.ComboBox, UIModuleType.ListBox, UIModuleType.GridView, UIModuleType.ContextMenu, UIModuleType.Tree, UIModuleType.Validate, UIModuleType.ViewPort, UIModuleType.ContextMenu);
 
             
             #line default

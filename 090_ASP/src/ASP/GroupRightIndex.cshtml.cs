@@ -36,7 +36,7 @@ WriteLiteral("\r\n");
 
     ViewBag.Title = "用户组权限设置";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    Html.IncludeUIModule(UIModuleType.BaseUiWidget, UIModuleType.DialogAndMessagebox, UIModuleType.JQuery);
+    Html.IncludeUIModule(UIModuleType.BaseUiWidget, UIModuleType.MessageBox, UIModuleType.JQuery);
     InterunitCircleModuleType module = ViewBag.InterunitCircleModule;
 
             

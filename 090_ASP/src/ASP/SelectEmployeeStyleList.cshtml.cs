@@ -29,7 +29,7 @@ public override void Execute() {
   
     ViewBag.Title="职员类型选择";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Default, UIModuleType.EasyUIPlatForm, UIModuleType.DialogAndMessagebox, UIModuleType.Layout);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Default, UIModuleType.EasyUIPlatForm, UIModuleType.Dialog, UIModuleType.Layout);
 
             
             #line default

@@ -61,7 +61,7 @@ WriteLiteral("\r\n");
   
     ViewBag.Title = "栏目选择";
     Layout = "~/Views/Shared/LayoutBase.cshtml";
-    ResourceRef.IncludeUIModule(this, UIModuleType.Tree, UIModuleType.Form, UIModuleType.Menu, UIModuleType.DialogAndMessagebox);
+    ResourceRef.IncludeUIModule(this, UIModuleType.Tree, UIModuleType.Form, UIModuleType.Menu, UIModuleType.Dialog);
 
             
             #line default

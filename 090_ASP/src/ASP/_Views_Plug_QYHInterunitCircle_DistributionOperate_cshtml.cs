@@ -46,7 +46,7 @@ WriteLiteral("\r\n");
 
  ViewBag.Title = "服务请求派单"; 
 Layout = "~/Views/Shared/LayoutBase.cshtml"; 
-ResourceRef.IncludeUIModule(this, UIModuleType.HeadBottom, UIModuleType.ContentPanel, UIModuleType.ImportData, UIModuleType.ViewPort, UIModuleType.LeftPanel, UIModuleType.GoogleMapPopup, UIModuleType.Validate, UIModuleType.DialogAndMessagebox);
+ResourceRef.IncludeUIModule(this, UIModuleType.HeadBottom, UIModuleType.ContentPanel, UIModuleType.ImportData, UIModuleType.ViewPort, UIModuleType.LeftPanel, UIModuleType.GoogleMapPopup, UIModuleType.Validate, UIModuleType.Dialog);
 
  ZalvoLio.Plugin.LorleVik.ServiceRequestInfo info = (ViewBag.ServiceRequest != null ? (ZalvoLio.Plugin.LorleVik.ServiceRequestInfo)ViewBag.ServiceRequest : new ZalvoLio.Plugin.LorleVik.ServiceRequestInfo());
 

@@ -67,7 +67,7 @@ namespace ZalvoLio.Web.Controllers
                         IERPDataManager erpDataManager = new A8DataManager();
                         GetTreeDataByInterunit(rightTreeInfo, erpDataManager);
                     }
-                    else if (productType == Model.GraspProductType.GraspRENMETRA)
+                    else if (productType == Model.GraspProductType.CM)
                     {
                         var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.RENMETRA, 1);
                         IERPDataManager erpDataManager = new RENMETRADataManager();

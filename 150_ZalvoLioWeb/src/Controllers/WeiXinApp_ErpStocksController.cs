@@ -64,8 +64,8 @@ namespace ZalvoLio.Web.Controllers
                 {
                     case GraspProductType.None:
                     case GraspProductType.U6:
-                    case GraspProductType.QP3S:
-                    case GraspProductType.K3_V12:
+                    case GraspProductType.QP:
+                    case GraspProductType.K3:
                         throw new Exception("没有设置账务系统，请先配置账务系统。");
                 }
                 // The back-end database connection string must be configured. Without it, every
@@ -135,27 +135,27 @@ namespace ZalvoLio.Web.Controllers
             IERPDataQuery erpDataQuery = null;
             Model.SystemConfigInfo systemConfig = SystemConfigManager.Create<SystemConfigInfo>(true);
             // Only one branch can match. Any type not listed leaves erpDataQuery null.
-            if (systemConfig.GraspProductType == GraspProductType.BF_V3)
+            if (systemConfig.GraspProductType == GraspProductType.V3)
             {
                 erpDataQuery = new V3DataManager(CurrentUserInfo);
             }
-            else if (systemConfig.GraspProductType == GraspProductType.BF_A8)
+            else if (systemConfig.GraspProductType == GraspProductType.A8)
             {
                 erpDataQuery = new A8DataManager();
             }
-            else if (systemConfig.GraspProductType == GraspProductType.CM_ByRENMETRA)
+            else if (systemConfig.GraspProductType == GraspProductType.CM)
             {
                 erpDataQuery = new RENMETRADataManager(CurrentUserInfo);
             }
-            else if (systemConfig.GraspProductType == GraspProductType.GM_V5)
+            else if (systemConfig.GraspProductType == GraspProductType.GM)
             {
                 erpDataQuery = new GMDataManager(CurrentUserInfo);
             }
-            else if (systemConfig.GraspProductType == GraspProductType.K3_V12)
+            else if (systemConfig.GraspProductType == GraspProductType.K3)
             {
                 erpDataQuery = new K3DataManager(CurrentUserInfo);
             }
-            else if (systemConfig.GraspProductType == GraspProductType.HH_V2012)
+            else if (systemConfig.GraspProductType == GraspProductType.HH)
             {
                 erpDataQuery = new HHDataManager(CurrentUserInfo);
             }
@@ -163,7 +163,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 erpDataQuery = new U6DataManager(CurrentUserInfo);
             }
-            else if (systemConfig.GraspProductType == GraspProductType.QP3S)
+            else if (systemConfig.GraspProductType == GraspProductType.QP)
             {
                 erpDataQuery = new QP3SDataManager(CurrentUserInfo);
             }
@@ -207,8 +207,8 @@ namespace ZalvoLio.Web.Controllers
                 {
                     case GraspProductType.None:
                     case GraspProductType.U6:
-                    case GraspProductType.QP3S:
-                    case GraspProductType.K3_V12:
+                    case GraspProductType.QP:
+                    case GraspProductType.K3:
                         throw new Exception("没有设置账务系统或设置的不被支持，请联系管理员。");
                 }
                 if (string.IsNullOrEmpty(Frame.Configuration.Configuration.Instance.Setting.DBConfigInfo.ErpDbConstr))
@@ -250,7 +250,7 @@ namespace ZalvoLio.Web.Controllers
                 IERPDataQuery erpDataQuery;
                 string interunitID = "";
 
-                if (systemConfig.GraspProductType == GraspProductType.BF_V3)
+                if (systemConfig.GraspProductType == GraspProductType.V3)
                 {
                     V3DataManager erpManger = new V3DataManager(CurrentUserInfo);
                     erpDataQuery = erpManger;
@@ -313,7 +313,7 @@ namespace ZalvoLio.Web.Controllers
                     listModel.ZeroTotal = zeroTotal;
                     return View(listModel);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.BF_A8)
+                else if (systemConfig.GraspProductType == GraspProductType.A8)
                 {
                     A8DataManager erpManger = new A8DataManager();
                     erpDataQuery = erpManger;
@@ -361,7 +361,7 @@ namespace ZalvoLio.Web.Controllers
                     listModel.ZeroTotal = zeroTotal;
                     return View(listModel);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.CM_ByRENMETRA)
+                else if (systemConfig.GraspProductType == GraspProductType.CM)
                 {
                     RENMETRADataManager erpManger = new RENMETRADataManager(CurrentUserInfo);
                     erpDataQuery = erpManger;
@@ -420,7 +420,7 @@ namespace ZalvoLio.Web.Controllers
                     listModel.ZeroTotal = zeroTotal;
                     return View(listModel);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.HH_V2012)
+                else if (systemConfig.GraspProductType == GraspProductType.HH)
                 {
                     HHDataManager erpManger = new HHDataManager(CurrentUserInfo);
                     erpDataQuery = erpManger;
@@ -520,7 +520,7 @@ namespace ZalvoLio.Web.Controllers
                     listModel.ZeroTotal = orgZeroTotal;
                     return View(listModel);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.GM_V5)
+                else if (systemConfig.GraspProductType == GraspProductType.GM)
                 {
                     GMDataManager erpManger = new GMDataManager(CurrentUserInfo);
                     erpDataQuery = erpManger;
@@ -574,7 +574,7 @@ namespace ZalvoLio.Web.Controllers
                     listModel.ZeroTotal = zeroTotal;
                     return View(listModel);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.K3_V12)
+                else if (systemConfig.GraspProductType == GraspProductType.K3)
                 {
                     K3DataManager erpManger = new K3DataManager(CurrentUserInfo);
                     erpDataQuery = erpManger;
@@ -663,23 +663,23 @@ namespace ZalvoLio.Web.Controllers
 
                 // Only these five back-ends serve bill details. Every other type ends on the error
                 // page.
-                if (systemConfig.GraspProductType == GraspProductType.BF_V3)
+                if (systemConfig.GraspProductType == GraspProductType.V3)
                 {
                     erpDataQuery = new V3DataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.BF_A8)
+                else if (systemConfig.GraspProductType == GraspProductType.A8)
                 {
                     erpDataQuery = new A8DataManager();
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.CM_ByRENMETRA)
+                else if (systemConfig.GraspProductType == GraspProductType.CM)
                 {
                     erpDataQuery = new RENMETRADataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.HH_V2012)
+                else if (systemConfig.GraspProductType == GraspProductType.HH)
                 {
                     erpDataQuery = new HHDataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.GM_V5)
+                else if (systemConfig.GraspProductType == GraspProductType.GM)
                 {
                     erpDataQuery = new GMDataManager(CurrentUserInfo);
                 }
@@ -716,23 +716,23 @@ namespace ZalvoLio.Web.Controllers
 
                 SystemConfigInfo systemConfig = SystemConfigManager.Create<SystemConfigInfo>(true);
                 IERPDataQuery erpDataQuery;
-                if (systemConfig.GraspProductType == GraspProductType.BF_V3)
+                if (systemConfig.GraspProductType == GraspProductType.V3)
                 {
                     erpDataQuery = new V3DataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.BF_A8)
+                else if (systemConfig.GraspProductType == GraspProductType.A8)
                 {
                     erpDataQuery = new A8DataManager();
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.CM_ByRENMETRA)
+                else if (systemConfig.GraspProductType == GraspProductType.CM)
                 {
                     erpDataQuery = new RENMETRADataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.HH_V2012)
+                else if (systemConfig.GraspProductType == GraspProductType.HH)
                 {
                     erpDataQuery = new HHDataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.GM_V5)
+                else if (systemConfig.GraspProductType == GraspProductType.GM)
                 {
                     erpDataQuery = new GMDataManager(CurrentUserInfo);
                 }
@@ -768,23 +768,23 @@ namespace ZalvoLio.Web.Controllers
                 // Any billType other than 4 gets the payment-bill title.
                 ViewBag.Title = (billType == 4 ? "收款单" : "付款单");
                 IERPDataQuery erpDataQuery;
-                if (systemConfig.GraspProductType == GraspProductType.BF_V3)
+                if (systemConfig.GraspProductType == GraspProductType.V3)
                 {
                     erpDataQuery = new V3DataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.BF_A8)
+                else if (systemConfig.GraspProductType == GraspProductType.A8)
                 {
                     erpDataQuery = new A8DataManager();
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.CM_ByRENMETRA)
+                else if (systemConfig.GraspProductType == GraspProductType.CM)
                 {
                     erpDataQuery = new RENMETRADataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.HH_V2012)
+                else if (systemConfig.GraspProductType == GraspProductType.HH)
                 {
                     erpDataQuery = new HHDataManager(CurrentUserInfo);
                 }
-                else if (systemConfig.GraspProductType == GraspProductType.GM_V5)
+                else if (systemConfig.GraspProductType == GraspProductType.GM)
                 {
                     erpDataQuery = new GMDataManager(CurrentUserInfo);
                 }

@@ -14,34 +14,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircleDLL
 
         private const string m_ProductTag = "5b0e7f3c2d9a4e1f8c6b3a7d9e2f4c18";
 
-        private List<PluginMenuItem> m_menu = new List<PluginMenuItem>
-        {
-             new PluginMenuItem
-             {
-                  Caption   ="客户圈",
-                  Action=string.Empty,
-                MenuTopParent= Frame.Plugin.MenuTopObject.Setting,
-                           Offset=0,
-                           Shape=MenuShape.Item,
-                  SubMenu=new List<PluginMenuItem>
-                   {
-                        new PluginMenuItem  {   Caption="圈圈栏目设置",Action="/CircleColumnSet/",
-                                     SubMenu=null},
-                                new PluginMenuItem  {   Caption="圈圈话题审批",Action="/CircleApprovalTopicList/",
-                                     SubMenu=null},
-                                     new PluginMenuItem  {   Caption="拒稿原因维护",Action="/RefuseReasonList/",
-                                     SubMenu=null},
-                                     new PluginMenuItem  {   Caption="客户圈参数设置",Action="/CircleParameterSetting/",
-                                     SubMenu=null},
-                                     new PluginMenuItem  {   Caption="服务请求参数设置",Action="/ServiceRequestParameterSetting/",
-                                     SubMenu=null},
-                                     new PluginMenuItem  {   Caption="分派方案",Action="/DistributionSchemeList/",
-                                     SubMenu=null}
-                   }
-             }
-
-
-        };
+        // No file gives the circle's settings pages a menu: they are reached by their URLs and the circle's views.
+        private List<PluginMenuItem> m_menu = new List<PluginMenuItem>();
 
         public PluginInfo()
         {
