@@ -25,7 +25,7 @@ namespace ZalvoLio.Common.Resources
         
         public const String LogoutPageUrl = "~/logout";
 
-        public const String MainPageUrl = "~/CrmMainFrame/Home";
+        public const String MainPageUrl = "~/main";
 
         public const String MobileIndexUrl = "~/m/Index/";
 

@@ -26,7 +26,7 @@ namespace ZalvoLio.Web.Controllers
                 //type     
                 LoginUserInfo entity = UserLoginProcess.UserLogin(loginInfo, LoginStyle.PCWeb, clientIP);
                 Session["CRM_USERINFO"] = entity.CacheKey;
-                return new RedirectResult(ResourceRef.Url("~/CrmMainFrame/Home"));
+                return new RedirectResult(ResourceRef.Url(ConstDefined.MainPageUrl));
             }
             catch (Exception ex)
             {
@@ -54,7 +54,7 @@ namespace ZalvoLio.Web.Controllers
                 //type                 
                 LoginUserInfo entity = UserLoginProcess.UserLogin(loginInfo, LoginStyle.PCWeb, clientIP);
                 Session["CRM_USERINFO"] = entity.CacheKey;
-                return new RedirectResult(ResourceRef.Url("~/CrmMainFrame/Home"));
+                return new RedirectResult(ResourceRef.Url(ConstDefined.MainPageUrl));
             }
             catch (Exception ex)
             {

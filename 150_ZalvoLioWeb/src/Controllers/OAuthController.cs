@@ -130,7 +130,7 @@ namespace ZalvoLio.Web.Controllers
 
             Session["CRM_USERINFO"] = loginInfo.CacheKey;
 
-            return new RedirectResult(ResourceRef.Url("~/CrmMainFrame/Home"));
+            return new RedirectResult(ResourceRef.Url(ConstDefined.MainPageUrl));
 
         }
 

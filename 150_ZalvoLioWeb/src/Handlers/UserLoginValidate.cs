@@ -104,7 +104,7 @@ namespace ZalvoLio.Web.Handlers
                                     {
                                         isContinue = true;
                                         errorMsg = result["error"].ToString();
-                                        response.Write(ProcessReturn(errorMsg, ResourceRef.Url(isMobile ? "~/m/Index/" : "~/CrmMainFrame/Home"), isMobile,true));
+                                        response.Write(ProcessReturn(errorMsg, ResourceRef.Url(isMobile ? "~/m/Index/" : ConstDefined.MainPageUrl), isMobile,true));
                                     }
                                 }                               
                                 else
@@ -127,11 +127,11 @@ namespace ZalvoLio.Web.Handlers
                     session["CRM_USERINFO"] = loginInfo.CacheKey;
                     if (string.IsNullOrWhiteSpace(errorMsg))
                     {
-                        response.Write(ProcessReturn(null, ResourceRef.Url(isMobile ? "~/m/Index/" : "~/CrmMainFrame/Home"), isMobile));
+                        response.Write(ProcessReturn(null, ResourceRef.Url(isMobile ? "~/m/Index/" : ConstDefined.MainPageUrl), isMobile));
                     }
                     else
                     {
-                        response.Write(ProcessReturn(errorMsg, ResourceRef.Url(isMobile ? "~/m/Index/" : "~/CrmMainFrame/Home"), isMobile));
+                        response.Write(ProcessReturn(errorMsg, ResourceRef.Url(isMobile ? "~/m/Index/" : ConstDefined.MainPageUrl), isMobile));
                     }
                 }
             }
