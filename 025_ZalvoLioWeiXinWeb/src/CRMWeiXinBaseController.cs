@@ -216,7 +216,7 @@ namespace ZalvoLio.WeiXinWeb
                                 // Sends the user to OAuth; the callback gets back the saved
                                 // current URL and AppKey, joined by a newline, to return to the
                                 // same page.
-                                string redirect_uri = HttpUtility.UrlEncode(AppUrl("~/OAuth/CallBack/"));
+                                string redirect_uri = HttpUtility.UrlEncode(AppUrl("~/OAuth/WeiXinOAuthLogin/"));
                                 string backpath = CRMWeixinAppManager.Instance.SavePath(Request.Url.ToString() + "\n" + AppKey);
                                 WriteLog("登录信息不存在，取微信身份code");
                                 Response.Clear();
