@@ -84,7 +84,7 @@ namespace ZalvoLio.Model
         部门分类 = 83,
         扩展信息1 = 84,
         扩展信息2 = 85,
-        客户类型 = 86,
+        客户类型 = InterunitStyle, // the same tree (CRM_InterunitStyle) under 065's name
         跟单分类 = 87,
         服务分类 = 88,
         流程分类 = 89,

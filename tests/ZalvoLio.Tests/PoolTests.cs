@@ -43,5 +43,14 @@ namespace ZalvoLio.Tests
             Assert.Equal("APIResult;00;{\"cid\":\"12\"}", BangWoBa.FormtModifyLinkanInfo(true, "", "12"));
             Assert.Equal("APIResult;01;创建联系人失败。", BangWoBa.FormtModifyLinkanInfo(false, "创建联系人失败。", null));
         }
+
+        // The public pool's pages ask 065's tree manager for the customer-type tree by the model's name.
+        [Fact]
+        public void ThePoolsStyleTreeIsTheCustomerTypeTable()
+        {
+            var tree = ZalvoLio.PubBusiness.TreeManage.TreeCommonManager.GetTreeTypeInfo(new ZalvoLio.Model.LoginUserInfo("00001", "tester", true), ZalvoLio.Model.TreeType.InterunitStyle);
+            Assert.Equal("CRM_InterunitStyle", tree.TableName);
+            Assert.Equal("00001", tree.RootID);
+        }
     }
 }
