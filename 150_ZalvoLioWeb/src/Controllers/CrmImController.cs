@@ -23,7 +23,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                List<SmsInfo> members = JsonConvert.DeserializeObject<List<SmsInfo>>(Server.UrlDecode(str));
+                List<SmsInfo> members = JsonConvert.DeserializeObject<List<SmsInfo>>(str);
                 List<string> errors = new List<string>();
                 foreach (var group in members.GroupBy(p => p.Content))
                 {
