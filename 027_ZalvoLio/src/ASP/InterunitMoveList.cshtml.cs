@@ -587,8 +587,8 @@ WriteLiteral("?pageIndex=\' + pageIndex + \'&pageSize=\' + gv2.pageSize+\'&range
 "    {\r\n                $(\'#moreconditions\').hide();\r\n                gv2.tabl" +
 "eCaption.height =35;\r\n            }\r\n            gv2.resize();\r\n        }\r\n      " +
 "  //\r\n        function interunitDetail(typeID){\r\n\r\n            top.crm.widget" +
-"s.Dialog.showModal({\r\n                url: convertUrl(\'~/CustomerManage/coCustom" +
-"erDetails/?typeId=\') + typeID,\r\n                title: \'客户详情\', width: 900, heigh" +
+"s.Dialog.showModal({\r\n                url: convertUrl(\'~/CustomerManage/GetCustomerDetail" +
+"/?typeId=\') + typeID,\r\n                title: \'客户详情\', width: 900, heigh" +
 "t: 600, isCenter: true, maximized: true, parent: window, args: null, titleClos" +
 "eBtCallback: false, callback:\'reload\'\r\n            });\r\n\r\n        }\r\n        //" +
 "\r\n    </script>\r\n");

@@ -551,7 +551,7 @@ WriteLiteral("?pageIndex=\' + pageIndex + \'&pageSize=\' + gv2.pageSize, null, n
 ".height =120;\r\n            }else\r\n            {\r\n                $(\'#moreconditions\').hide();\r\n    " +
 "            gv2.tableCaption.height =35;\r\n            }\r\n            gv2.resize();\r\n        }\r\n\r\n " +
 "       function interunitDetail(typeID,exceptionRight){\r\n            top.crm.widgets.Dialog.show" +
-"Modal({\r\n                url: convertUrl(\'~/CustomerManage/coCustomerDetails/?typeId=\') + typeID+" +
+"Modal({\r\n                url: convertUrl(\'~/CustomerManage/GetCustomerDetail/?typeId=\') + typeID+" +
 "\'&exceptionRight=\'+exceptionRight+\'&isCheckRight=false\',\r\n                title: \'客户详情\', width: 9" +
 "00, height: 600, isCenter: true, maximized: true, parent: window, args: null, titleCloseBtCallback" +
 ": false, callback:\'reload\'\r\n            });\r\n\r\n        }\r\n\r\n" +
