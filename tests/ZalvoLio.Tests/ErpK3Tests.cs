@@ -28,21 +28,26 @@ namespace ZalvoLio.Tests
 
         public ErpK3Tests()
         {
+            _c.ControllerContext = new ControllerContext(new HttpContextWrapper(SignIn("http://localhost/Common/")), new RouteData(), _c);
+        }
+
+        /// <summary>Signs a user in as the web application holds one: in the session and, under its text, in the online-user cache.</summary>
+        internal static HttpContext SignIn(string url)
+        {
             HttpContext.Current = null;
             Assert.NotNull(ZalvoLio.Frame.Configuration.Configuration.Instance);
-            // Signed in as WebCommonTests does: the session holds the user, the online-user cache holds it under its text.
             var user = new LoginUserInfo("E0000012345", "tester", true);
             user.CacheKey = user.ToString();
             object cache = typeof(OnlineUserManager).GetProperty("_onlineusercache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OnlineUserManager.Instance);
             cache.GetType().GetMethod("Set", new[] { typeof(string), typeof(object), typeof(DateTimeOffset), typeof(string) })
                 .Invoke(cache, new object[] { user.CacheKey, user, DateTimeOffset.Now.AddMinutes(5), null });
-            var context = new HttpContext(new HttpRequest("", "http://localhost/Common/", ""), new HttpResponse(new StringWriter()));
+            var context = new HttpContext(new HttpRequest("", url, ""), new HttpResponse(new StringWriter()));
             var items = new SessionStateItemCollection();
             items["CRM_USERINFO"] = user;
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", items, new HttpStaticObjectsCollection(),
                 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
-            _c.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), _c);
+            return context;
         }
 
         public void Dispose()

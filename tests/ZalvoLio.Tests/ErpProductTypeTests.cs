@@ -1,17 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Reflection;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
-using System.Web.SessionState;
 using Xunit;
 using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.Configuration;
-using ZalvoLio.PubBusiness.OnlineUser;
 using ZalvoLio.Web.Controllers;
 
 namespace ZalvoLio.Tests
@@ -27,18 +24,7 @@ namespace ZalvoLio.Tests
 
         public ErpProductTypeTests()
         {
-            Assert.NotNull(ZalvoLio.Frame.Configuration.Configuration.Instance);
-            var user = new LoginUserInfo("E0000012345", "tester", true);
-            user.CacheKey = user.ToString();
-            object cache = typeof(OnlineUserManager).GetProperty("_onlineusercache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OnlineUserManager.Instance);
-            cache.GetType().GetMethod("Set", new[] { typeof(string), typeof(object), typeof(DateTimeOffset), typeof(string) })
-                .Invoke(cache, new object[] { user.CacheKey, user, DateTimeOffset.Now.AddMinutes(5), null });
-            var context = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
-            var items = new SessionStateItemCollection();
-            items["CRM_USERINFO"] = user;
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", items, new HttpStaticObjectsCollection(),
-                20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            HttpContext.Current = context;
+            ErpK3Tests.SignIn("http://localhost/");
 
             // The setting as the configuration table stores it, read by SystemConfigInfo.Init.
             var config = new SystemConfigInfo();

@@ -34,21 +34,7 @@ namespace ZalvoLio.Tests
 
         public WidgetLayoutTests()
         {
-            HttpContext.Current = null;
-            Assert.NotNull(ZalvoLio.Frame.Configuration.Configuration.Instance);
-            // A signed-in user, as WebCommonTests holds it: in the session and in the online-user cache.
-            var user = new LoginUserInfo("E0000012345", "tester", true);
-            user.CacheKey = user.ToString();
-            object cache = typeof(OnlineUserManager).GetProperty("_onlineusercache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OnlineUserManager.Instance);
-            cache.GetType().GetMethod("Set", new[] { typeof(string), typeof(object), typeof(DateTimeOffset), typeof(string) })
-                .Invoke(cache, new object[] { user.CacheKey, user, DateTimeOffset.Now.AddMinutes(5), null });
-            var context = new HttpContext(new HttpRequest("", "http://localhost/Common/", ""), new HttpResponse(new StringWriter()));
-            var items = new SessionStateItemCollection();
-            items["CRM_USERINFO"] = user;
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", items, new HttpStaticObjectsCollection(),
-                20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            HttpContext.Current = context;
-            _c.ControllerContext = new ControllerContext(new HttpContextWrapper(context), new RouteData(), _c);
+            _c.ControllerContext = new ControllerContext(new HttpContextWrapper(ErpK3Tests.SignIn("http://localhost/Common/")), new RouteData(), _c);
         }
 
         public void Dispose()
