@@ -76,7 +76,7 @@ namespace ZalvoLio.Tests
         }
 
         /// <summary>A request whose session holds the token of a signed-in user, as the login leaves it.</summary>
-        private static void SignIn()
+        internal static void SignIn()
         {
             Start();
             // The web application's settings (setup.config, pointed at 127.0.0.1), as the site reads them.

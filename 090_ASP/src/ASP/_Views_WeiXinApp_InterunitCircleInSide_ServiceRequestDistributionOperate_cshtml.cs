@@ -491,12 +491,12 @@ WriteLiteral("\';\r\n\r\n                var url = \'");
 
             
             #line 144 "..\..\Views\WeiXinApp_InterunitCircleInSide\ServiceRequestDistributionOperate.cshtml"
-                      Write(ResourceRef.Url("~/WeiXinApp_InterunitCircleInSide/ServiceRequestDistributionResult/?"));
+                      Write(ResourceRef.Url("~/Plug_QYHInterunitCircle/DistributionResult/?"));
 
             
             #line default
             #line hidden
-WriteLiteral("\' + \'serviceRequestId=\' + serviceRequestId + \"&serviceDepartment=\" + deparmentTypeId" +
+WriteLiteral("\' + \'serviceRequestIds=\' + serviceRequestId + \"&serviceDepartment=\" + deparmentTypeId" +
 @" + ""&serviceDepartmentName="" + encodeURIComponent($(""#DepartmentTypeId_text"").val()) + '&serviceExcutor=' + excutorTypeID + '&serviceExcutorName=' + encodeURIComponent($(""#ExcutorTypeID_text"").val()) + '&serviceStyleTypeId=' + styleId;
 
                 location.href = url;

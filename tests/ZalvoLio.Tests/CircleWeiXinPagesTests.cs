@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using Xunit;
+using ZalvoLio.Common.Web;
+using ZalvoLio.Frame.Plugin;
+using ZalvoLio.Model;
+using ZalvoLio.Plugin.LorleVik;
+using ZalvoLio.Plugin.QYHInterunitCircle.Controllers;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>The interunit circle's WeChat pages (issue 27): each action as MVC runs it, up to its view or its data call.</summary>
+    [Collection("Test collection for ZalvoLio.Tests.WebStartTests")]
+    public class CircleWeiXinPagesTests
+    {
+        private class DecodingServer : HttpServerUtilityBase
+        {
+            public override string UrlDecode(string s) { return HttpUtility.UrlDecode(s); }
+        }
+
+        private class ServerContext : HttpContextBase
+        {
+            public override HttpServerUtilityBase Server { get { return new DecodingServer(); } }
+        }
+
+        /// <summary>The action, run by a signed-in user.</summary>
+        private static ActionResult Run(Func<WeiXinApp_InterunitCircleInSideController, ActionResult> action)
+        {
+            WebPluginTests.SignIn();
+            try
+            {
+                var controller = new WeiXinApp_InterunitCircleInSideController();
+                controller.ControllerContext = new ControllerContext(new ServerContext(), new RouteData(), controller);
+                return action(controller);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        /// <summary>No SQL Server here: the manager's data call fails and the page shows it on the WeChat error view.</summary>
+        private static ViewResultBase StopsAtTheDatabase(ActionResult result)
+        {
+            var view = Assert.IsAssignableFrom<ViewResultBase>(result);
+            Assert.Equal("ErrorForWeiXin", view.ViewName);
+            Assert.Contains("Connect", (string)view.Model);
+            return view;
+        }
+
+        /// <summary>
+        /// A WeChat page first reads the WeChat settings (the WeChat app manager reads them from the database),
+        /// so here it stops there, on the WeChat error view; its view stands at the path MVC looks for.
+        /// </summary>
+        private static void PageStopsAtTheWeChatSettings(ActionResult result, string view)
+        {
+            var error = Assert.IsAssignableFrom<ViewResultBase>(result);
+            Assert.Equal("ErrorForWeiXin", error.ViewName);
+            Assert.Contains("CRMWeixinAppManager", (string)error.Model);
+            ViewStands("WeiXinApp_InterunitCircleInSide", view);
+        }
+
+        /// <summary>The view is a .cshtml file under the web root's Views or a precompiled view of the circle's library.</summary>
+        private static void ViewStands(string controller, string view)
+        {
+            string path = "~/Views/" + controller + "/" + view + ".cshtml";
+            Assembly library = Assembly.Load(AssemblyName.GetAssemblyName(Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll")).FullName);
+            Assert.True(File.Exists(Path.Combine(WebViewTests.WebRoot(), "Views", controller, view + ".cshtml"))
+                || library.GetTypes().Any(t => t.GetCustomAttributes(typeof(System.Web.WebPages.PageVirtualPathAttribute), false)
+                    .Cast<System.Web.WebPages.PageVirtualPathAttribute>().Any(a => a.VirtualPath == path)), path);
+        }
+
+        [Fact]
+        public void ApprovalBindEmployeeShowsTheRegistrationAndReadsItsBoundLinkMan()
+        {
+            PageStopsAtTheWeChatSettings(Run(c => c.CircleApprovalBindEmployee(new CommunityInterunitRegisterInfo { ID = 5, Checked = CheckedStatusType.StartApproved }, "")), "CircleApprovalBindEmployee");
+        }
+
+        [Fact]
+        public void ApprovalUserListDataReadsTheRegistrations()
+        {
+            StopsAtTheDatabase(Run(c => c.CircleApprovalUserListData(new CommunityRegisterFilter { PageIndex = 1, PageSize = 10 })));
+        }
+
+        [Fact]
+        public void CommunicateListReadsTheCommunicates()
+        {
+            StopsAtTheDatabase(Run(c => c.GetCommunicateList(new CommunicateFilter { PageIndex = 1, PageSize = 10 })));
+        }
+
+        [Fact]
+        public void CommunicateMessageListReadsTheMessages()
+        {
+            StopsAtTheDatabase(Run(c => c.GetCommunicateMessageList(new CommunicateMessageFilter { CommunicateId = 3 })));
+        }
+
+        [Fact]
+        public void CommunicateProgressListReadsTheProgressOfTheDays()
+        {
+            var filter = new CommunicateProgressFilter { CommunicateId = 3, StartDate = DateTime.Today };
+            Assert.Same(filter, StopsAtTheDatabase(Run(c => c.GetCommunicateProgressList(filter))).ViewBag.Filter);
+        }
+
+        [Fact]
+        public void CommunicateChatLogReadsTheGroupsMessages()
+        {
+            var filter = new CrmImMessageFilter { OtherTypeID = "chat1" };
+            StopsAtTheDatabase(Run(c => c.GetCommunicateChatLog(filter)));
+            Assert.True(filter.IsGroup.Value);
+        }
+
+        [Fact]
+        public void ServiceRequestDataListReadsTheUsersRequests()
+        {
+            var filter = new ServiceRequestFilter { StartTime = DateTime.Today.AddMonths(-3), EndTime = DateTime.Today, PageIndex = 1, PageSize = 10 };
+            StopsAtTheDatabase(Run(c => c.ServiceRequestDataList(filter)));
+            Assert.Equal("00001", filter.CurrentTypeId);
+        }
+
+        [Fact]
+        public void ServiceRequestDistriFiledModifyIsAWeChatPage()
+        {
+            PageStopsAtTheWeChatSettings(Run(c => c.ServiceRequestDistriFiledModify(4)), "ServiceRequestDistriFiledModify");
+        }
+
+        [Fact]
+        public void ServiceRequestProgressOperateIsAWeChatPage()
+        {
+            PageStopsAtTheWeChatSettings(Run(c => c.ServiceRequestProgressOperate(4)), "ServiceRequestProgressOperate");
+        }
+
+        [Fact]
+        public void CommunicateProgressOperateIsAWeChatPage()
+        {
+            PageStopsAtTheWeChatSettings(Run(c => c.CommunicateProgressOperate(3)), "CommunicateProgressOperate");
+        }
+
+        [Fact]
+        public void CommunicateProgressSaveAddsTheProgressOfTheUser()
+        {
+            var progress = new CommunicateProgressInfo { CommunicateId = 3, Content = "done" };
+            var result = Assert.IsType<CrmJsonResult>(Run(c => c.CommunicateProgressOperate(progress, "[]")));
+            var error = typeof(CrmJsonResult).GetField("_errorInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(result);
+            Assert.Contains("Connect", (string)error.GetType().GetProperty("message").GetValue(error));
+            Assert.Equal("00001", progress.CreaterTypeId);
+        }
+
+        [Fact]
+        public void PhoneValidateFindsItsPrecompiledViewWithTheInviterAndTheFormerPhone()
+        {
+            var controller = new WeiXinApp_InterunitCirclePhoneValidateController();
+            var result = Assert.IsType<ViewResult>(controller.PhoneValidate("E1", "13800000000"));
+            Assert.Equal("E1", (string)result.ViewBag.EmployeeID);
+            Assert.Equal("13800000000", (string)result.ViewBag.BeforePhone);
+            // Its controller is this new one: MVC finds the view of the circle's library by the controller's name.
+            Assembly library = Assembly.Load(AssemblyName.GetAssemblyName(Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll")).FullName);
+            var plugin = (IPlugin)Activator.CreateInstance(library.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
+            PluginManager.Current.AllModules.Add(plugin, library);
+            try
+            {
+                PluginBootstrapper.Initialize();
+                var routeData = new RouteData();
+                routeData.Values["controller"] = "WeiXinApp_InterunitCirclePhoneValidate";
+                ViewEngineResult found = ViewEngines.Engines.FindView(new ControllerContext(new ViewFindingContext(), routeData, controller), "PhoneValidate", null);
+                Assert.Equal("~/Views/WeiXinApp_InterunitCirclePhoneValidate/PhoneValidate.cshtml", ((RazorView)found.View).ViewPath);
+            }
+            finally
+            {
+                PluginManager.Current.AllModules.Remove(plugin);
+            }
+        }
+
+        /// <summary>A request as MVC's view engines read it when they pick a display mode (a phone's browser).</summary>
+        private class ViewFindingRequest : HttpRequestBase
+        {
+            public override HttpCookieCollection Cookies { get { return new HttpCookieCollection(); } }
+            public override string UserAgent { get { return "test"; } }
+            public override HttpBrowserCapabilitiesBase Browser
+            {
+                get { return new HttpBrowserCapabilitiesWrapper(new HttpBrowserCapabilities { Capabilities = new System.Collections.Hashtable { { "isMobileDevice", "true" } } }); }
+            }
+        }
+
+        private class ViewFindingResponse : HttpResponseBase
+        {
+            public override HttpCookieCollection Cookies { get { return new HttpCookieCollection(); } }
+        }
+
+        private class ViewFindingContext : HttpContextBase
+        {
+            private readonly System.Collections.IDictionary _items = new System.Collections.Hashtable();
+            public override HttpRequestBase Request { get { return new ViewFindingRequest(); } }
+            public override HttpResponseBase Response { get { return new ViewFindingResponse(); } }
+            public override System.Collections.IDictionary Items { get { return _items; } }
+        }
+    }
+}
