@@ -1,3 +1,4 @@
+using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;
@@ -6,6 +7,8 @@ using ZalvoLio.Plugin.TaldaTro;
 using ZalvoLio.PubBusiness.Message;
 using ZalvoLio.WeiXinWeb;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Web.Mvc;
 
 namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
@@ -193,16 +196,26 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         }
 
         /// <summary>
-        /// 保存沟通进展（内部与外部人员的进展页都提交到这里）
+        /// 保存沟通进展（内部与外部人员的进展页都提交到这里）；页面带来微信应用与跳转页时，经该应用发微信消息给沟通的参与职员（操作人自己除外）
         /// </summary>
         [HttpPost]
-        public ActionResult CommunicateProgressOperate(CommunicateProgressInfo progress, string addAnnexLst)
+        public ActionResult CommunicateProgressOperate(CommunicateProgressInfo progress, string addAnnexLst, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
             try
             {
+                var manager = new CommunicateManager(CurrentUserInfo);
                 progress.CreaterTypeId = CurrentUserInfo.TypeID;
-                int progressId = new CommunicateManager(CurrentUserInfo).AddCommunicateProgress(progress);
+                int progressId = manager.AddCommunicateProgress(progress);
                 QYHInterunitCircleHelper.UploadAnnex(progressId.ToString(), CrmBizObjectType.CommunicateProgress, addAnnexLst, null, CurrentUserInfo);
+                if (wxmessageinfo != null && !string.IsNullOrWhiteSpace(wxmessageinfo.AppKey) && !string.IsNullOrWhiteSpace(wxmessageinfo.JumpPageUrl))
+                {
+                    wxmessageinfo.Parameter = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("communicateId", progress.CommunicateId.ToString()) };
+                    wxmessageinfo.Title = "新增沟通进展";
+                    wxmessageinfo.messagecontent = progress.Content;
+                    wxmessageinfo.toUser = manager.GetCommunicateEmployeeList(progress.CommunicateId, string.Empty)
+                        .Select(p => p.EmployeeTypeId).Where(p => !string.IsNullOrWhiteSpace(p) && p != CurrentUserInfo.TypeID).Distinct().ToList();
+                    CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
+                }
 
                 return this.CrmJson(progressId);
             }
