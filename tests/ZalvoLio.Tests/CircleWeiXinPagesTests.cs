@@ -7,7 +7,6 @@ using System.Web.Mvc;
 using System.Web.Routing;
 using Xunit;
 using ZalvoLio.Common.Web;
-using ZalvoLio.Frame.Plugin;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.QYHInterunitCircle.Controllers;
@@ -76,7 +75,7 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
-        public void ApprovalBindEmployeeShowsTheRegistrationAndReadsItsBoundLinkMan()
+        public void ApprovalBindEmployeeIsAWeChatPage()
         {
             PageStopsAtTheWeChatSettings(Run(c => c.CircleApprovalBindEmployee(new CommunityInterunitRegisterInfo { ID = 5, Checked = CheckedStatusType.StartApproved }, "")), "CircleApprovalBindEmployee");
         }
@@ -151,52 +150,13 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
-        public void PhoneValidateFindsItsPrecompiledViewWithTheInviterAndTheFormerPhone()
+        public void PhoneValidateHandsItsViewTheInviterAndTheFormerPhone()
         {
             var controller = new WeiXinApp_InterunitCirclePhoneValidateController();
             var result = Assert.IsType<ViewResult>(controller.PhoneValidate("E1", "13800000000"));
             Assert.Equal("E1", (string)result.ViewBag.EmployeeID);
             Assert.Equal("13800000000", (string)result.ViewBag.BeforePhone);
-            // Its controller is this new one: MVC finds the view of the circle's library by the controller's name.
-            Assembly library = Assembly.Load(AssemblyName.GetAssemblyName(Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll")).FullName);
-            var plugin = (IPlugin)Activator.CreateInstance(library.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
-            PluginManager.Current.AllModules.Add(plugin, library);
-            try
-            {
-                PluginBootstrapper.Initialize();
-                var routeData = new RouteData();
-                routeData.Values["controller"] = "WeiXinApp_InterunitCirclePhoneValidate";
-                ViewEngineResult found = ViewEngines.Engines.FindView(new ControllerContext(new ViewFindingContext(), routeData, controller), "PhoneValidate", null);
-                Assert.Equal("~/Views/WeiXinApp_InterunitCirclePhoneValidate/PhoneValidate.cshtml", ((RazorView)found.View).ViewPath);
-            }
-            finally
-            {
-                PluginManager.Current.AllModules.Remove(plugin);
-            }
-        }
-
-        /// <summary>A request as MVC's view engines read it when they pick a display mode (a phone's browser).</summary>
-        private class ViewFindingRequest : HttpRequestBase
-        {
-            public override HttpCookieCollection Cookies { get { return new HttpCookieCollection(); } }
-            public override string UserAgent { get { return "test"; } }
-            public override HttpBrowserCapabilitiesBase Browser
-            {
-                get { return new HttpBrowserCapabilitiesWrapper(new HttpBrowserCapabilities { Capabilities = new System.Collections.Hashtable { { "isMobileDevice", "true" } } }); }
-            }
-        }
-
-        private class ViewFindingResponse : HttpResponseBase
-        {
-            public override HttpCookieCollection Cookies { get { return new HttpCookieCollection(); } }
-        }
-
-        private class ViewFindingContext : HttpContextBase
-        {
-            private readonly System.Collections.IDictionary _items = new System.Collections.Hashtable();
-            public override HttpRequestBase Request { get { return new ViewFindingRequest(); } }
-            public override HttpResponseBase Response { get { return new ViewFindingResponse(); } }
-            public override System.Collections.IDictionary Items { get { return _items; } }
+            ViewStands("WeiXinApp_InterunitCirclePhoneValidate", "PhoneValidate");
         }
     }
 }
