@@ -164,6 +164,15 @@ namespace ZalvoLio.Web {
                 new { controller = "CrmMainFrame", action = "MainPage" }
             );
             #endregion
+            #region 微信路由
+            // The WeChat pages' addresses, "mp/<controller>/<action>/<appname>" (CRMWeiXinAppInfo, the
+            // pages' links); CRMWeiXinBaseController reads "appname". It has no default, so only a URL
+            // that carries one (the WeChat controllers' Redirect2Action) is built on this route.
+            routes.MapRoute(
+                "WeiXinApp",
+                "mp/{controller}/{action}/{appname}"
+            );
+            #endregion
             #region 添加任务管理页面路由
             routes.MapRoute(
                "ActionManagePage",

@@ -28,6 +28,7 @@ namespace ZalvoLio.Tests
             public override string AppRelativeCurrentExecutionFilePath { get { return "~" + _path; } }
             public override string PathInfo { get { return ""; } }
             public override string HttpMethod { get { return "POST"; } }
+            public override string ApplicationPath { get { return "/"; } }
         }
 
         private class FakeResponse : HttpResponseBase
@@ -38,6 +39,7 @@ namespace ZalvoLio.Tests
             public override Encoding ContentEncoding { get; set; }
             public override void ClearContent() { Body.GetStringBuilder().Clear(); }
             public override void Write(string s) { Body.Write(s); }
+            public override string ApplyAppPathModifier(string virtualPath) { return virtualPath; }
         }
 
         private class FakeContext : HttpContextBase
@@ -75,6 +77,12 @@ namespace ZalvoLio.Tests
             Assert.Equal("TeamTask/Month", target("/ActionManage/Team/Month/1"));
             Assert.Equal("TaskAssess/ParameterSetting", target("/ActionManage/Assess/ParameterSetting/"));
             Assert.Equal("CustomerManage/Index", target("/CustomerManage/Index"));
+            Assert.Equal("WeiXinApp_InterunitCirclePhoneValidate/PhoneValidate", target("/mp/WeiXinApp_InterunitCirclePhoneValidate/PhoneValidate/WeiXin/"));
+            Assert.Equal("WeiXin", RouteTable.Routes.GetRouteData(new FakeContext("/mp/WeiXinApp_Common/GoDetail/WeiXin/")).Values["appname"]);
+            // A link or redirect is built on the WeChat route only where it carries an appname.
+            Func<object, string> url = values => RouteTable.Routes.GetVirtualPath(new RequestContext(new FakeContext("/"), new RouteData()), new RouteValueDictionary(values)).VirtualPath.TrimStart('/');
+            Assert.Equal("mp/WeiXinApp_MyTask/TaskItemView/WeiXin", url(new { controller = "WeiXinApp_MyTask", action = "TaskItemView", appname = "WeiXin" }));
+            Assert.Equal("CustomerManage/List", url(new { controller = "CustomerManage", action = "List" }));
             Assert.Equal("ignored", target("/Handlers/IdentifyingCode.ashx"));
             Assert.Equal("ignored", target("/Resources/default/a.css"));
         }
