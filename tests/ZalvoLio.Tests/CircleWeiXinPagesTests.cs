@@ -28,7 +28,7 @@ namespace ZalvoLio.Tests
         }
 
         /// <summary>The action, run by a signed-in user.</summary>
-        private static ActionResult Run(Func<WeiXinApp_InterunitCircleInSideController, ActionResult> action)
+        internal static ActionResult Run(Func<WeiXinApp_InterunitCircleInSideController, ActionResult> action)
         {
             WebPluginTests.SignIn();
             try
@@ -56,7 +56,7 @@ namespace ZalvoLio.Tests
         /// A WeChat page first reads the WeChat settings (the WeChat app manager reads them from the database),
         /// so here it stops there, on the WeChat error view; its view stands at the path MVC looks for.
         /// </summary>
-        private static void PageStopsAtTheWeChatSettings(ActionResult result, string view)
+        internal static void PageStopsAtTheWeChatSettings(ActionResult result, string view)
         {
             var error = Assert.IsAssignableFrom<ViewResultBase>(result);
             Assert.Equal("ErrorForWeiXin", error.ViewName);

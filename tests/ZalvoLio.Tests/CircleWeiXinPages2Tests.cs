@@ -1,0 +1,23 @@
+using Xunit;
+
+namespace ZalvoLio.Tests
+{
+    /// <summary>The interunit circle's in-side WeChat service request pages (issue 27), as MVC runs them, up to the WeChat settings.</summary>
+    [Collection("Test collection for ZalvoLio.Tests.WebStartTests")]
+    public class CircleWeiXinPages2Tests
+    {
+        /// <summary>The dispatch page: its first-commit precompiled view.</summary>
+        [Fact]
+        public void ServiceRequestDistributionOperateIsAWeChatPage()
+        {
+            CircleWeiXinPagesTests.PageStopsAtTheWeChatSettings(CircleWeiXinPagesTests.Run(c => c.ServiceRequestDistributionOperate(4)), "ServiceRequestDistributionOperate");
+        }
+
+        /// <summary>ServiceRequestDetail's OperateServiceRequestUrl (GetWeiXinUrl("ServiceRequestOperate")) is served in the in-side controller.</summary>
+        [Fact]
+        public void ServiceRequestOperateIsAWeChatPage()
+        {
+            CircleWeiXinPagesTests.PageStopsAtTheWeChatSettings(CircleWeiXinPagesTests.Run(c => c.ServiceRequestOperate(4)), "ServiceRequestOperate");
+        }
+    }
+}
