@@ -6,18 +6,17 @@ namespace ZalvoLio.Tests
     [Collection("Test collection for ZalvoLio.Tests.WebStartTests")]
     public class CircleWeiXinPages2Tests
     {
-        /// <summary>The dispatch page: its first-commit precompiled view.</summary>
+        /// <summary>
+        /// The dispatch page (its first-commit precompiled view), ServiceRequestDetail's OperateServiceRequestUrl
+        /// (GetWeiXinUrl("ServiceRequestOperate")) and the list it returns to (GetWeiXinUrl("ServiceRequest")) are
+        /// served in the in-side controller.
+        /// </summary>
         [Fact]
-        public void ServiceRequestDistributionOperateIsAWeChatPage()
+        public void TheServiceRequestPagesAreWeChatPagesOfTheInSideController()
         {
             CircleWeiXinPagesTests.PageStopsAtTheWeChatSettings(CircleWeiXinPagesTests.Run(c => c.ServiceRequestDistributionOperate(4)), "ServiceRequestDistributionOperate");
-        }
-
-        /// <summary>ServiceRequestDetail's OperateServiceRequestUrl (GetWeiXinUrl("ServiceRequestOperate")) is served in the in-side controller.</summary>
-        [Fact]
-        public void ServiceRequestOperateIsAWeChatPage()
-        {
             CircleWeiXinPagesTests.PageStopsAtTheWeChatSettings(CircleWeiXinPagesTests.Run(c => c.ServiceRequestOperate(4)), "ServiceRequestOperate");
+            CircleWeiXinPagesTests.PageStopsAtTheWeChatSettings(CircleWeiXinPagesTests.Run(c => c.ServiceRequest(new ZalvoLio.Plugin.LorleVik.ServiceRequestFilter())), "ServiceRequest");
         }
     }
 }

@@ -15,6 +15,39 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
     public partial class WeiXinApp_InterunitCircleInSideController : CRMWeiXinAppBaseController
     {
         /// <summary>
+        /// 服务请求（ServiceRequestOperate 保存后回到的列表页；与 WeiXinApp_InterunitCircleOutSide/ServiceRequest 同一视图，列表由 ServiceRequestDataList 取）
+        /// </summary>
+        public ActionResult ServiceRequest(ServiceRequestFilter filter)
+        {
+            try
+            {
+                if (!UserExists())
+                {
+                    return null;
+                }
+
+                ViewBag.AppKey = AppKey;
+                ViewBag.OperateServiceRequestUrl = GetWeiXinUrl("ServiceRequestOperate");
+                ViewBag.ServiceRequestDetailUrl = GetWeiXinUrl("ServiceRequestDetail");
+
+                filter.StartTime = filter.StartTime == null ? DateTime.Now.AddMonths(-3) : filter.StartTime;
+                filter.EndTime = filter.EndTime == null ? DateTime.Now : filter.EndTime;
+                filter.LastPageIndex = filter.LastPageIndex == 0 ? 1 : filter.LastPageIndex;
+                filter.QuestionStyleTypeName = Server.UrlDecode(filter.QuestionStyleTypeName);
+
+                ViewBag.ServiceRequestRight = new ServiceRequestManager(CurrentUserInfo)
+                    .GetServiceRequestRightInfo(CurrentUserInfo.TypeID, InterunitCircleRightObjectType.User) ?? new ServiceRequestRightInfo();
+                ViewBag.CurrentUserIsInSide = CurrentUserInfo.IsInSide;
+
+                return View(filter);
+            }
+            catch (Exception ex)
+            {
+                return RedirectToErrorPage(ex.Message);
+            }
+        }
+
+        /// <summary>
         /// 服务请求信息（与 WeiXinApp_InterunitCircleOutSide/ServiceRequestOperate 同一视图；外部人员的控制器不让内部人员进入，保存在 Plug_QYHInterunitCircle/SaveServiceRequest）
         /// </summary>
         public ActionResult ServiceRequestOperate(int serviceRequestId = 0)
