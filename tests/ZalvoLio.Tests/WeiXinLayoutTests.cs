@@ -29,7 +29,7 @@ namespace ZalvoLio.Tests
             // found by its path, the partials by the plug-in's view engine, beside its precompiled views.
             string[] paths = new[] { "WeiXinLayoutBase", "EmotionViewForWeiXin", "AnnexOperationForWeiXin", "LocationForWeiXin", "ToScheduleViewForWeiXin" }
                 .Select(v => "~/Views/Shared/" + v + ".cshtml").ToArray();
-            var pages = (IVirtualPathFactory)Activator.CreateInstance(typeof(WidgetLayoutTests).GetNestedType("Pages", BindingFlags.NonPublic), new object[] { paths });
+            var pages = new WidgetLayoutTests.Pages(paths);
             VirtualPathFactoryManager.RegisterVirtualPathFactory(pages);
             object engine = typeof(BoC.Web.Mvc.PrecompiledViews.ApplicationPartRegistry).GetField("Engine", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             var views = (Dictionary<string, Type>)engine.GetType().GetField("Views", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(engine);
@@ -45,7 +45,7 @@ namespace ZalvoLio.Tests
                 AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ZalvoLio.Common.Web.ResourceRef)
                     .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
-                var http = new HttpContext((HttpWorkerRequest)Activator.CreateInstance(typeof(WidgetLayoutTests).GetNestedType("Worker", BindingFlags.NonPublic)));
+                var http = new HttpContext(new WidgetLayoutTests.Worker());
                 http.Request.Browser = new HttpBrowserCapabilities { Capabilities = new System.Collections.Hashtable { { "browser", "Chrome" }, { "majorversion", "60" }, { "isMobileDevice", "false" } } };
                 controller.ControllerContext = new ControllerContext(new HttpContextWrapper(http), routeData, controller);
                 // What the action and UserExists hand the view (the WeChat settings come from the database, not here).

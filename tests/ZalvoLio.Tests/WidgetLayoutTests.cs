@@ -76,7 +76,7 @@ namespace ZalvoLio.Tests
         // ---- the layouts ----
 
         /// <summary>Pages by virtual path, compiled as ASP.NET compiles a view (as WebViewTests does).</summary>
-        private class Pages : IVirtualPathFactory
+        internal class Pages : IVirtualPathFactory
         {
             private readonly Dictionary<string, Type> Types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
             public Pages(params string[] paths)
@@ -106,7 +106,7 @@ namespace ZalvoLio.Tests
         }
 
         /// <summary>A request as the host hands it: its paths map under the web root.</summary>
-        private class Worker : SimpleWorkerRequest
+        internal class Worker : SimpleWorkerRequest
         {
             public Worker() : base("/", WebViewTests.WebRoot(), "PublicPool/PublicPoolLogIndex", "", new StringWriter()) { }
             public override string MapPath(string path) { return Path.Combine(WebViewTests.WebRoot(), path.TrimStart('/')); }
