@@ -7,6 +7,7 @@ using System.Web.Mvc;
 using System.Web.Routing;
 using Xunit;
 using ZalvoLio.Common.Web;
+using ZalvoLio.Frame.Plugin;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.QYHInterunitCircle.Controllers;
@@ -25,6 +26,14 @@ namespace ZalvoLio.Tests
         private class ServerContext : HttpContextBase
         {
             public override HttpServerUtilityBase Server { get { return new DecodingServer(); } }
+        }
+
+        /// <summary>A request as the host hands it (WidgetLayoutTests' worker), its response written to a text.</summary>
+        private class PageContext : HttpContextWrapper
+        {
+            private readonly HttpResponseBase _response;
+            public PageContext(HttpContext http, TextWriter output) : base(http) { _response = new HttpResponseWrapper(new HttpResponse(output)); }
+            public override HttpResponseBase Response { get { return _response; } }
         }
 
         /// <summary>The action, run by a signed-in user.</summary>
@@ -149,14 +158,44 @@ namespace ZalvoLio.Tests
             Assert.Equal("00001", progress.CreaterTypeId);
         }
 
+        /// <summary>The page is a whole document of its own: MVC renders it alone, not inside _ViewStart's _Layout.</summary>
         [Fact]
-        public void PhoneValidateHandsItsViewTheInviterAndTheFormerPhone()
+        public void PhoneValidateIsAWholePageWithTheInviterAndTheFormerPhone()
         {
-            var controller = new WeiXinApp_InterunitCirclePhoneValidateController();
-            var result = Assert.IsType<ViewResult>(controller.PhoneValidate("E1", "13800000000"));
-            Assert.Equal("E1", (string)result.ViewBag.EmployeeID);
-            Assert.Equal("13800000000", (string)result.ViewBag.BeforePhone);
-            ViewStands("WeiXinApp_InterunitCirclePhoneValidate", "PhoneValidate");
+            WebPluginTests.Start();
+            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll");
+            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
+            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
+            PluginManager.Current.AllModules.Add(plugin, assembly);
+            try
+            {
+                PluginBootstrapper.Initialize();
+                var controller = new WeiXinApp_InterunitCirclePhoneValidateController();
+                var routeData = new RouteData();
+                routeData.Values["controller"] = "WeiXinApp_InterunitCirclePhoneValidate";
+                routeData.Values["action"] = "PhoneValidate";
+                var writer = new StringWriter();
+                // At the application path "/" that ResourceRef reads (as WeiXinLayoutTests hands it).
+                AppDomain.CurrentDomain.SetData(".appVPath", "/");
+                ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ResourceRef)
+                    .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
+                var http = new HttpContext(new WidgetLayoutTests.Worker());
+                controller.ControllerContext = new ControllerContext(new PageContext(http, writer), routeData, controller);
+                var result = Assert.IsType<PartialViewResult>(controller.PhoneValidate("E1", "13800000000"));
+                Assert.Equal("E1", (string)result.ViewBag.EmployeeID);
+                // Found first with no current request, as WebPluginTests finds views: the engines keep no location cache then.
+                Assert.NotNull(ViewEngines.Engines.FindPartialView(controller.ControllerContext, "PhoneValidate").View);
+                HttpContext.Current = http;
+                result.ExecuteResult(controller.ControllerContext);
+                string page = writer.ToString();
+                Assert.Equal(1, page.Split(new[] { "<html" }, StringSplitOptions.None).Length - 1);
+                Assert.Contains("13800000000", page);
+            }
+            finally
+            {
+                PluginManager.Current.AllModules.Remove(plugin);
+                HttpContext.Current = null;
+            }
         }
     }
 }

@@ -40,6 +40,13 @@ namespace ZalvoLio.Tests
             public override void ClearContent() { Body.GetStringBuilder().Clear(); }
             public override void Write(string s) { Body.Write(s); }
             public override string ApplyAppPathModifier(string virtualPath) { return virtualPath; }
+            public override string RedirectLocation { get; set; }
+            // A redirect ends the request there, as the host's Response.End does (the host aborts the thread; here an exception stands for it).
+            public override void Redirect(string url) { RedirectLocation = url; throw new ResponseEnded(); }
+        }
+
+        private class ResponseEnded : Exception
+        {
         }
 
         private class FakeContext : HttpContextBase
@@ -85,6 +92,29 @@ namespace ZalvoLio.Tests
             Assert.Equal("CustomerManage/List", url(new { controller = "CustomerManage", action = "List" }));
             Assert.Equal("ignored", target("/Handlers/IdentifyingCode.ashx"));
             Assert.Equal("ignored", target("/Resources/default/a.css"));
+        }
+
+        [Fact]
+        public void TheSiteRootSendsTheVisitorToTheLoginPage()
+        {
+            WebPluginTests.Start();
+            var http = new FakeContext("/");
+            var request = new RequestContext(http, RouteTable.Routes.GetRouteData(http));
+            // A visitor's new session; the request's application path and theme, as ResourceRef keeps them for the request.
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new System.Web.SessionState.HttpSessionStateContainer("root",
+                new System.Web.SessionState.SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            HttpContext.Current.Items["CRM_VirualPath"] = "/";
+            HttpContext.Current.Items["CRM_Theme"] = "default";
+            try
+            {
+                Assert.Throws<ResponseEnded>(() => ((IController)new CrmMainFrameController()).Execute(request));
+                Assert.Equal("/login", http.FakeResponse.RedirectLocation);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
         }
 
         [Fact]

@@ -490,7 +490,7 @@ namespace ZalvoLio.Web.Controllers
                 System.Web.HttpResponseBase response = requestContext.HttpContext.Response;
                 if (routeValuesOthers["controller"].ToString().ToLower() == "crmmainframe" && routeValuesOthers["action"].ToString().ToLower() == "index")
                 {
-                    Server.Transfer(ResourceRef.Url("~/login"), false);
+                    response.Redirect(ResourceRef.Url("~/login"));
                 }
                 else
                 {

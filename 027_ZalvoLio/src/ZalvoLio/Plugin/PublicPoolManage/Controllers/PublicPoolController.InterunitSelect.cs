@@ -30,19 +30,8 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
 
                 // The pool's customer styles, as its own style trees list them; the view reads each
                 // node's template to reload the list with that template's columns.
-                TreeTypeInfo tree = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, TreeType.InterunitStyle);
-                ViewBag.InterunitClass = ConvertDataTableToJsonTreeData(new PublicPoolManger(this.CurrentUserInfo).GetInterunitStyle(tree, InterunitStyleUse.PoolInterunit),
-                    new DataTableToJsonTreeOption
-                    {
-                        RootNodeParentValue = tree.RootID,
-                        ParentFieldName = "ParentID",
-                        ValueFieldName = "TypeID",
-                        TextFieldName = "Name",
-                        UsetempletFieldName = "UsetempletID",
-                        IsExpendFirstLevel = true,
-                        IsExpendSecondLevel = true
-                    }
-                );
+                BuildCustomerStyleNavTree(styleTypeId, InterunitStyleUse.PoolInterunit);
+                ViewBag.InterunitClass = ViewBag.StyleList;
                 return View();
             }
             catch (Exception ex)

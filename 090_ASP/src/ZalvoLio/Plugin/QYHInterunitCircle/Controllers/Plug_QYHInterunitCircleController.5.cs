@@ -248,7 +248,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     }
                 }
 
-                return View(serviceRequests);
+                return PartialView(serviceRequests);
             }
             catch (Exception ex)
             {

@@ -1,4 +1,5 @@
 using ZalvoLio.Business.WeiXinManage;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Model;
 using ZalvoLio.Plugin.LorleVik;
 using ZalvoLio.Plugin.QYHInterunitCircleCommunicate;
@@ -207,6 +208,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 progress.CreaterTypeId = CurrentUserInfo.TypeID;
                 int progressId = manager.AddCommunicateProgress(progress);
                 QYHInterunitCircleHelper.UploadAnnex(progressId.ToString(), CrmBizObjectType.CommunicateProgress, addAnnexLst, null, CurrentUserInfo);
+                CrmMsgSendResult result = new CrmMsgSendResult();
                 if (wxmessageinfo != null && !string.IsNullOrWhiteSpace(wxmessageinfo.AppKey) && !string.IsNullOrWhiteSpace(wxmessageinfo.JumpPageUrl))
                 {
                     wxmessageinfo.Parameter = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("communicateId", progress.CommunicateId.ToString()) };
@@ -214,7 +216,11 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     wxmessageinfo.messagecontent = progress.Content;
                     wxmessageinfo.toUser = manager.GetCommunicateEmployeeList(progress.CommunicateId, string.Empty)
                         .Select(p => p.EmployeeTypeId).Where(p => !string.IsNullOrWhiteSpace(p) && p != CurrentUserInfo.TypeID).Distinct().ToList();
-                    CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
+                    result.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
+                }
+                if (!result.IsOk)
+                {
+                    throw new BusinessException(string.Join("\n", result.Errors));
                 }
 
                 return this.CrmJson(progressId);

@@ -18,7 +18,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             ViewBag.EmployeeID = employeeId;
             ViewBag.BeforePhone = oldPhone;
 
-            return View();
+            return PartialView();
         }
     }
 }
