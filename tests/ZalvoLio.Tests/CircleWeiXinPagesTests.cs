@@ -162,11 +162,7 @@ namespace ZalvoLio.Tests
         [Fact]
         public void PhoneValidateIsAWholePageWithTheInviterAndTheFormerPhone()
         {
-            WebPluginTests.Start();
-            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll");
-            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
-            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
-            PluginManager.Current.AllModules.Add(plugin, assembly);
+            IPlugin plugin = WebPluginTests.LoadPlugin("ZalvoLio.Plugin.QYHInterunitCircle.dll");
             try
             {
                 PluginBootstrapper.Initialize();

@@ -75,6 +75,16 @@ namespace ZalvoLio.Tests
             typeof(ZalvoLio.Web.MvcApplication).GetMethod("Application_Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(app, null);
         }
 
+        /// <summary>The plug-in library of the web root's Plugins folder, added to the loaded modules as the plug-in loader adds it (the caller removes it).</summary>
+        internal static IPlugin LoadPlugin(string library)
+        {
+            Start();
+            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(Path.Combine(WebViewTests.WebRoot(), "Plugins", library)).FullName);
+            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
+            PluginManager.Current.AllModules.Add(plugin, assembly);
+            return plugin;
+        }
+
         /// <summary>A request whose session holds the token of a signed-in user, as the login leaves it.</summary>
         internal static void SignIn()
         {
@@ -137,12 +147,8 @@ namespace ZalvoLio.Tests
         [InlineData("ZalvoLio.Plugin.PublicPoolManage.dll", typeof(PublicPoolController), "MyPublicPoolList")]
         public void PluginBootstrapperServesAPluginsPrecompiledView(string library, Type controllerType, string view)
         {
-            Start();
             string controller = controllerType.Name.Substring(0, controllerType.Name.Length - "Controller".Length);
-            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", library);
-            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
-            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
-            PluginManager.Current.AllModules.Add(plugin, assembly);
+            IPlugin plugin = LoadPlugin(library);
             try
             {
                 PluginBootstrapper.Initialize();
@@ -164,11 +170,8 @@ namespace ZalvoLio.Tests
         [Fact]
         public void EachInterunitCirclePageFindsItsPrecompiledView()
         {
-            Start();
-            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll");
-            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
-            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
-            PluginManager.Current.AllModules.Add(plugin, assembly);
+            IPlugin plugin = LoadPlugin("ZalvoLio.Plugin.QYHInterunitCircle.dll");
+            Assembly assembly = plugin.GetType().Assembly;
             try
             {
                 PluginBootstrapper.Initialize();

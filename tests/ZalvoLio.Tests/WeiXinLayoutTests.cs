@@ -20,11 +20,7 @@ namespace ZalvoLio.Tests
         [Fact]
         public void CommunicateProgressPageRendersInTheWeChatLayoutWithItsPartials()
         {
-            WebPluginTests.Start();
-            string file = Path.Combine(WebViewTests.WebRoot(), "Plugins", "ZalvoLio.Plugin.QYHInterunitCircle.dll");
-            Assembly assembly = Assembly.Load(AssemblyName.GetAssemblyName(file).FullName);
-            var plugin = (IPlugin)Activator.CreateInstance(assembly.GetTypes().Single(t => t.GetInterface(typeof(IPlugin).Name) != null));
-            PluginManager.Current.AllModules.Add(plugin, assembly);
+            IPlugin plugin = WebPluginTests.LoadPlugin("ZalvoLio.Plugin.QYHInterunitCircle.dll");
             // The layout and the page's partials compiled as ASP.NET compiles them (WidgetLayoutTests' pages); the layout is
             // found by its path, the partials by the plug-in's view engine, beside its precompiled views.
             string[] paths = new[] { "WeiXinLayoutBase", "EmotionViewForWeiXin", "AnnexOperationForWeiXin", "LocationForWeiXin", "ToScheduleViewForWeiXin" }
