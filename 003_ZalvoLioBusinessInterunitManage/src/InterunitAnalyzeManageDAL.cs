@@ -662,7 +662,7 @@ namespace ZalvoLio.Business.InterunitManage
 									{
 										if (!string.IsNullOrWhiteSpace(item.Value))
 										{
-											item.Value = Convert.ToDateTime(item.Value).AddDays(-1).ToLateNight().ToCommonFormat();
+											item.Value = Convert.ToDateTime(item.Value).ToMorning().ToCommonFormat();
 										}
 										if (!string.IsNullOrWhiteSpace(item.MaxValue))
 										{
@@ -671,7 +671,7 @@ namespace ZalvoLio.Business.InterunitManage
 
 										if (!string.IsNullOrWhiteSpace(item.Value) && !string.IsNullOrWhiteSpace(item.MaxValue))
 										{
-											condition = string.Format(" BETWEEN '{0}' AND '{1}'", Convert.ToDateTime(item.Value).ToMorning().ToString("yyyy-MM-dd HH:mm:ss"), Convert.ToDateTime(item.MaxValue).ToMorning().ToCommonFormat());
+											condition = string.Format(" BETWEEN '{0}' AND '{1}'", Convert.ToDateTime(item.Value).ToMorning().ToString("yyyy-MM-dd HH:mm:ss"), item.MaxValue);
 										}
 										else if (!string.IsNullOrWhiteSpace(item.Value))
 										{
