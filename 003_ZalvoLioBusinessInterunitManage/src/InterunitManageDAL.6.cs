@@ -316,15 +316,15 @@ namespace ZalvoLio.Business.InterunitManage {
                 // Builds the share document from comma lists, dropping empty entries. For example,
                 // InterunitTypeID "A,B" and PersonalTypeID "P" give <Root><Interunit TypeID="A"
                 // /><Interunit TypeID="B" /><ShareObject TypeID="P" Type="person"/></Root>. Values
-                // are inserted without XML escaping, so ids and object names must not contain
-                // quotes, '<' or '&'. Every list property must be non-null, even if it is empty.
-                strBuilder.Append(string.Join("", shareInfo.InterunitTypeID.Split(new[]{','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<Interunit TypeID=\"{0}\" />", typeid))));
+                // are XML-escaped before they are inserted. Every list property must be non-null,
+                // even if it is empty.
+                strBuilder.Append(string.Join("", shareInfo.InterunitTypeID.Split(new[]{','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<Interunit TypeID=\"{0}\" />", XmlAttributeText(typeid)))));
                 // The Type values person, group and dep must match what the share queries below
                 // filter on in shareDestObject.
-                strBuilder.Append(string.Join("", shareInfo.PersonalTypeID.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<ShareObject TypeID=\"{0}\" Type=\"person\"/>", typeid))));
-                strBuilder.Append(string.Join("", shareInfo.GroupTypeID.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<ShareObject TypeID=\"{0}\" Type=\"group\"/>", typeid))));
-                strBuilder.Append(string.Join("", shareInfo.DepartmentTypeID.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<ShareObject TypeID=\"{0}\" Type=\"dep\"/>", typeid))));
-                strBuilder.Append(string.Join("", shareInfo.CoObject.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<CoObject Name=\"{0}\"/>", typeid))));
+                strBuilder.Append(string.Join("", shareInfo.PersonalTypeID.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<ShareObject TypeID=\"{0}\" Type=\"person\"/>", XmlAttributeText(typeid)))));
+                strBuilder.Append(string.Join("", shareInfo.GroupTypeID.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<ShareObject TypeID=\"{0}\" Type=\"group\"/>", XmlAttributeText(typeid)))));
+                strBuilder.Append(string.Join("", shareInfo.DepartmentTypeID.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<ShareObject TypeID=\"{0}\" Type=\"dep\"/>", XmlAttributeText(typeid)))));
+                strBuilder.Append(string.Join("", shareInfo.CoObject.Split(new[] { ','}, StringSplitOptions.RemoveEmptyEntries).Select(typeid => string.Format("<CoObject Name=\"{0}\"/>", XmlAttributeText(typeid)))));
                 strBuilder.Append("</Root>");
                 // Moves the end date to the end of its day so the share covers the whole last day.
                 // This changes the caller's shareInfo object as well. A null end date is passed
