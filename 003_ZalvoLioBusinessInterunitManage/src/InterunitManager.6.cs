@@ -405,6 +405,10 @@ namespace ZalvoLio.Business.InterunitManage
                                 {
                                     row[name] = type.GetProperty("DepartmentName").GetValue(item, null);
                                 }
+                                else if (columnName == "InterunitSex")
+                                {
+                                    row[name] = type.GetProperty("InterunitSexCnName").GetValue(item, null);
+                                }
                                 else if (columnName == "Department1")
                                 {
                                     row[name] = type.GetProperty("Department1Name").GetValue(item, null);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using ZalvoLio.Common.DataReader;
+using ZalvoLio.Common.Util;
 
 namespace ZalvoLio.Model
 {
@@ -174,6 +175,14 @@ namespace ZalvoLio.Model
         public string InterunitQQNum { get; set; }
 
         public SexType? InterunitSex { get; set; }
+
+        /// <summary>
+        /// 性别的显示名称；未设性别时为空串
+        /// </summary>
+        public string InterunitSexCnName
+        {
+            get { return InterunitSex.HasValue ? EnumNameConvert.GetNamedEnumItemDisplayName(InterunitSex.Value) : String.Empty; }
+        }
 
         public bool? IsAudit { get; set; }
 
