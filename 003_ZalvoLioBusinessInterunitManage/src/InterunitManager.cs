@@ -33,6 +33,15 @@ namespace ZalvoLio.Business.InterunitManage
             try
             {
                 List<InterunitProductInfo> list = new List<InterunitProductInfo>();
+                if (filter.BuyTimeEnd.HasValue)
+                    filter.BuyTimeEnd = filter.BuyTimeEnd.Value.ToLateNight();
+
+                if (filter.GuaranteeTimeEnd.HasValue)
+                    filter.GuaranteeTimeEnd = filter.GuaranteeTimeEnd.Value.ToLateNight();
+
+                if (filter.ConsumptionTimeEnd.HasValue)
+                    filter.ConsumptionTimeEnd = filter.ConsumptionTimeEnd.Value.ToLateNight();
+
                 // Queries are scoped to the current user's TypeID.
                 DataTable dt = this.DAL.SelectInterunitProductList(this.CurrentUserInfo.TypeID, filter);
                 if (dt != null && dt.Rows.Count > 0)
