@@ -377,7 +377,7 @@ namespace ZalvoLio.Business.InterunitManage
                 {
                     DbInstance.AddInParameter(cmd, "TypeID", DbType.String, typeid);
                     // Rows are read one at a time. Duplicate tags just set the same flag again.
-                    IDataReader reader = DbInstance.ExecuteReader(cmd);
+                    using (IDataReader reader = DbInstance.ExecuteReader(cmd))
                     while (reader.Read())
                     {
                         // Only the six listed tag names change a flag. Any other value falls
