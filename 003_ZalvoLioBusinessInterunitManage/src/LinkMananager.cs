@@ -269,10 +269,8 @@ namespace ZalvoLio.Business.InterunitManage
                 newInfo.PostalCode = string.IsNullOrWhiteSpace(newInfo.PostalCode) ? string.Empty : newInfo.PostalCode;
                 newInfo.Address = string.IsNullOrWhiteSpace(newInfo.Address) ? string.Empty : newInfo.Address;
                 newInfo.Description = string.IsNullOrWhiteSpace(newInfo.Description) ? string.Empty : newInfo.Description;
-                // Any non-null DefaultLinkMan becomes 1, not only 1 itself. A stored 0 therefore
-                // turns into 1 on every save, and only null keeps a contact from being the
-                // default.
-                newInfo.DefaultLinkMan = newInfo.DefaultLinkMan == null ? 0 : 1;
+                // A null DefaultLinkMan becomes 0; any other value is kept as given.
+                newInfo.DefaultLinkMan = newInfo.DefaultLinkMan ?? 0;
                 newInfo.DepartmentTypeID = string.IsNullOrWhiteSpace(newInfo.DepartmentTypeID) ? string.Empty : newInfo.DepartmentTypeID;
                 newInfo.Instrist = string.IsNullOrWhiteSpace(newInfo.Instrist) ? string.Empty : newInfo.Instrist;
                 newInfo.Inactive = newInfo.Inactive ?? 0;
@@ -331,10 +329,10 @@ namespace ZalvoLio.Business.InterunitManage
                     if (result == 0 && (DataFormatValidate.IsMobileNo(newInfo.MobilePhone) || DataFormatValidate.IsPhoneNo(newInfo.MobilePhone)))
                     {
                         InterunitPhoneNoAdd(newInfo.MobilePhone, newInfo.InterunitTypeID, newInfo.TypeID, 0);
-                        if (DataFormatValidate.IsPhoneNo(newInfo.OfficePhone) || DataFormatValidate.IsMobileNo(newInfo.OfficePhone))
-                        {
-                            InterunitPhoneNoAdd(newInfo.OfficePhone, newInfo.InterunitTypeID, newInfo.TypeID, 0);
-                        }
+                    }
+                    if (result == 0 && (DataFormatValidate.IsPhoneNo(newInfo.OfficePhone) || DataFormatValidate.IsMobileNo(newInfo.OfficePhone)))
+                    {
+                        InterunitPhoneNoAdd(newInfo.OfficePhone, newInfo.InterunitTypeID, newInfo.TypeID, 0);
                     }
                 }
                 //是修改
