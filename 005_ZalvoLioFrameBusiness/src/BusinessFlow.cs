@@ -622,7 +622,16 @@ namespace ZalvoLio.Frame.Business
                 {
                     // The link and its map deal logs are removed only after every subscriber has
                     // confirmed it.
-                    onBusinessMapMessage(new BusinessMapMessageEventArgs(Ob.Key,Ob.Value,PersistOperation.remove));
+                    try
+                    {
+                        onBusinessMapMessage(new BusinessMapMessageEventArgs(Ob.Key,Ob.Value,PersistOperation.remove));
+                    }
+                    catch(Exception e)
+                    {
+                        CrmLogger.Write(e);
+
+                        businessmap.Enqueue(Ob);
+                    }
                 }
             }
 
