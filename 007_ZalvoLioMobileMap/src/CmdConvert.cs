@@ -19,7 +19,8 @@ namespace ZalvoLio.Mobile.Map
     }
 
     /// <summary>
-    /// With no text, selects the rows of the entity's own table (CmdSelectSelf).
+    /// With no text, selects the entity's own record (CmdSelectSelf): the row of its table whose
+    /// key equals the value of the key's parameter (such as @Id) in parameters.
     /// </summary>
     public static DbCommand ToSelectSelfCommand(Database db, DbConnection conn, DbTransaction tran, string text, List<DbParam> parameters, Type type, DbTemplate template)
     {
@@ -40,6 +41,11 @@ namespace ZalvoLio.Mobile.Map
 	{
 	  foreach (DbParam p in parameters)
 	    {
+	      if (cmd.Parameters.Contains(p.Name))
+		{
+		  cmd.Parameters[p.Name].Value = p.Value ?? DBNull.Value;
+		  continue;
+		}
 	      DbParameter dp = cmd.CreateParameter();
 	      dp.ParameterName = p.Name;
 	      dp.DbType = (DbType)p.Type;

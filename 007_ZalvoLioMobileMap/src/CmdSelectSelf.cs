@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Microsoft.Practices.EnterpriseLibrary.Data;
+using System.Data;
 using System.Data.Common;
+using ZalvoLio.Common.Util;
 using System.Reflection;
 
 namespace ZalvoLio.Mobile.Map
@@ -31,7 +33,8 @@ namespace ZalvoLio.Mobile.Map
                 }
                 if (sbFields.Length > 0)
                 {
-                    result = db.GetSqlStringCommand(string.Format("SELECT * FROM {0} ", fkey.Table));
+                    result = db.GetSqlStringCommand(string.Format("SELECT * FROM {0} WHERE {1}=@{1}", fkey.Table, fkey.Field));
+                    db.AddInParameter(result, "@" + fkey.Field, fkey.Type.ToEnum<DbType>());
                 }
             }
             return result;

@@ -109,7 +109,10 @@ namespace ZalvoLio.Tests
             Assert.Equal(DbType.String, delete.Parameters["@Id"].DbType);
             Assert.Equal("Id", delete.Parameters["@Id"].SourceColumn);
 
-            Assert.Equal("SELECT * FROM CRM_Employee ", Build("CmdSelectSelf", typeof(User)).CommandText);
+            DbCommand select = Build("CmdSelectSelf", typeof(User));
+            Assert.Equal("SELECT * FROM CRM_Employee WHERE Id=@Id", select.CommandText);
+            Assert.Equal(1, select.Parameters.Count);
+            Assert.Equal(DbType.String, select.Parameters["@Id"].DbType);
         }
 
         [Fact]
