@@ -21,6 +21,15 @@ namespace ZalvoLio.Mobile.Map
             }
             return "参数不能为null!";
         }
+        private static TextBase CreateTextBase(string typeName)
+        {
+            Type type = Type.GetType(typeName);
+            if (type != null && !typeof(TextBase).IsAssignableFrom(type))
+            {
+                return null;
+            }
+            return Activator.CreateInstance(type) as TextBase;
+        }
         public FetchResult Excute(CmdWrapper cmd)
         {
             string result = Validate(cmd);
@@ -33,7 +42,7 @@ namespace ZalvoLio.Mobile.Map
                         //查询
                         if (!string.IsNullOrEmpty(cmd.SqlType))
                         {
-                            TextBase textBase = Activator.CreateInstance(Type.GetType(cmd.SqlType)) as TextBase;
+                            TextBase textBase = CreateTextBase(cmd.SqlType);
                             DbParam pSql = cmd.Parameters.FirstOrDefault(p => p.Name.ToLower() == "@sql");
                             if (pSql != null)
                             {
@@ -44,7 +53,7 @@ namespace ZalvoLio.Mobile.Map
                         DbParam pSqlCount = cmd.Parameters.FirstOrDefault(p => p.Name.ToLower() == "@countsql");
                         if (pSqlCount != null && !string.IsNullOrEmpty(cmd.SqlCountType))
                         {
-                            TextBase textBase = Activator.CreateInstance(Type.GetType(cmd.SqlCountType)) as TextBase;
+                            TextBase textBase = CreateTextBase(cmd.SqlCountType);
                             pSqlCount.Value = TextBuilder.Get(textBase, cmd.Tag);
                         }
                     }
@@ -52,7 +61,7 @@ namespace ZalvoLio.Mobile.Map
                     {
                         if (!string.IsNullOrEmpty(cmd.SqlType))
                         {
-                            TextBase textBase = Activator.CreateInstance(Type.GetType(cmd.SqlType)) as TextBase;
+                            TextBase textBase = CreateTextBase(cmd.SqlType);
                             cmd.Text = TextBuilder.Get(textBase, cmd.Tag);
                         }
                     }
