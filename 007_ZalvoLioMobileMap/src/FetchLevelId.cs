@@ -31,6 +31,7 @@ namespace ZalvoLio.Mobile.Map
         DbParameter paramResult = cmd.Parameters["@resultId"];
 
         result.Tag = paramResult.Value as string;
+        result.IsSuccess = true;
 
         conn.Close();
       }
