@@ -152,7 +152,7 @@ namespace ZalvoLio.Mobile.Map
                          object value = p.Property.GetValue(item, null);
                          if (value != null)
                          {
-                             dr[p.Field] = p.IsIdentity ? (int)value : value;
+                             dr[p.Field] = p.IsIdentity ? Convert.ToInt32(value) : value;
                          }
                          else
                          {
