@@ -191,11 +191,11 @@ namespace ZalvoLio.IISComponent
 				string val = string.Format("{0}:{1}:{2}", site.HostIp, site.HostPort, site.HostName).ToLower();
 				foreach (DirectoryEntry rs in serverRoot.Children)
 				{
-					// A binding is refused only when both the plain and the secure bindings match
+					// A binding is refused when either the plain or the secure binding matches
 					// the "ip:port:host" value.
 					if (rs.SchemaClassName == "IIsWebServer" &&
-						rs.Properties["ServerBindings"].Value.ToString().ToLower() == val &&
-						rs.Properties["SecureBindings"].Value.ToString().ToLower() == val
+						(isNUll(rs.Properties["ServerBindings"].Value, string.Empty).ToLower() == val ||
+						isNUll(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val)
 						)
 					{
 						return false;
@@ -219,8 +219,8 @@ namespace ZalvoLio.IISComponent
 				foreach (DirectoryEntry rs in serverRoot.Children)
 				{
 					if (rs.SchemaClassName == "IIsWebServer" &&
-						rs.Properties["ServerBindings"].Value.ToString().ToLower() == val &&
-						rs.Properties["SecureBindings"].Value.ToString().ToLower() == val &&
+						(isNUll(rs.Properties["ServerBindings"].Value, string.Empty).ToLower() == val ||
+						isNUll(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val) &&
 						rs.Name != excludeSiteID.ToString()
 						)
 					{
@@ -578,7 +578,7 @@ namespace ZalvoLio.IISComponent
 
 			// FilterLoadOrder is a comma list of filter names; the new filter goes last, for
 			// example "a.dll" then "a.dll,b.dll".
-			string flt = filtersNode.Properties["FilterLoadOrder"].Value.ToString();
+			string flt = isNUll(filtersNode.Properties["FilterLoadOrder"].Value, string.Empty);
 			if (string.IsNullOrEmpty(flt))
 			{
 				flt = fltName;
@@ -637,7 +637,7 @@ namespace ZalvoLio.IISComponent
 						if (loadFlt.EndsWith(",")) loadFlt = loadFlt.Substring(0, loadFlt.Length - 1);
 						// The name is removed by substring replacement, so it also matches inside
 						// longer names that contain it.
-						loadFlt = loadFlt.Replace(fltName, "").Replace(",,", "");
+						loadFlt = loadFlt.Replace(fltName, "").Replace(",,", ",").Trim(',');
 						filtersNode.Properties["FilterLoadOrder"].Value = loadFlt;
 					}
 					else
@@ -831,7 +831,7 @@ namespace ZalvoLio.IISComponent
 			foreach (DirectoryEntry rs in serverRoot.Children)
 			{
 				// The comparison ignores case on both sides.
-				if (rs.SchemaClassName == "IIsWebServer" && rs.Properties["SecureBindings"].Value.ToString().ToLower() == val.ToLower())
+				if (rs.SchemaClassName == "IIsWebServer" && isNUll(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val.ToLower())
 				{
 					return false;
 				}
