@@ -139,7 +139,7 @@ namespace ZalvoLio.Business.WeiXinManage
             if (checkinstalled)
             {
                 var sw = GetCompanyInfo();
-                if (sw.isQyWeiXin)
+                if (sw != null && sw.isQyWeiXin)
                 {
                     ltemp.ForEach(item =>
                                       {
