@@ -229,7 +229,12 @@ namespace ZalvoLio.Frame.DapperDB
             {
                 using (var conn = GetOpenConnecttion())
                 {
-                    return SqlMapper.ExecuteReader(conn.Connection, sql, Validate(param), tran, commandTimeout, commandType);
+                    using (var reader = SqlMapper.ExecuteReader(conn.Connection, sql, Validate(param), tran, commandTimeout, commandType))
+                    {
+                        var dt = new DataTable();
+                        dt.Load(reader);
+                        return dt.CreateDataReader();
+                    }
                 }
             }
             else
