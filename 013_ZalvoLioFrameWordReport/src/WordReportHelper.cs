@@ -768,7 +768,7 @@ namespace ZalvoLio.Frame.WordReport
                                     // The picture is inserted right after the separator before the
                                     // field parts are removed. The separator is still in place to
                                     // serve as the anchor.
-                                    paragraph.InsertAfter(new Run(drawing), sepratorchar);
+                                    sepratorchar.Parent.InsertAfterSelf(new Run(drawing));
 
                                     startchar.Remove();
                                     fieldName.Remove();
@@ -788,7 +788,7 @@ namespace ZalvoLio.Frame.WordReport
                                 var txt = (Run)cellValueRun.Clone();
                                 txt.RemoveAllChildren<Text>();
                                 CreateRunChild(txt, val);
-                                paragraph.InsertAfter(txt, sepratorchar);
+                                sepratorchar.Parent.InsertAfterSelf(txt);
 
                                 startchar.Remove();
                                 fieldName.Remove();
