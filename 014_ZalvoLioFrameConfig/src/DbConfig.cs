@@ -86,9 +86,11 @@ namespace ZalvoLio.Frame.Config
 		/// <returns>连接字符串</returns>
 		public static string GetConnStr(string sqlServer, string database, string userID, string password)
 		{
-				// Values are inserted as given, so a userID or password containing ';' changes
-				// which keys the string holds.
-				return string.Format("Persist Security Info=True;Data Source={0};Initial Catalog={1};User ID={2};Password={3};Connect Timeout=120;Max Pool Size=36727;Enlist=false" , sqlServer,database,userID,password);
+				// userID and password are set through the builder, which quotes them as needed.
+				SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(string.Format("Persist Security Info=True;Data Source={0};Initial Catalog={1};Connect Timeout=120;Max Pool Size=36727;Enlist=false" , sqlServer,database));
+				builder.UserID = userID ?? string.Empty;
+				builder.Password = password ?? string.Empty;
+				return builder.ConnectionString;
 		}
 
 		/// <summary>
@@ -102,8 +104,12 @@ namespace ZalvoLio.Frame.Config
 		{
 				// The doubled braces leave a literal "{0}" as the Initial Catalog, so callers must
 				// run string.Format on the result to name a database. For example, Format(result,
-				// "master") gives "Initial Catalog=master".
-				return string.Format("Persist Security Info=True;Data Source={0};Initial Catalog={{0}};User ID={1};Password={2};Connect Timeout=120;Max Pool Size=36727;Enlist=false" , sqlServer,userID,password);
+				// "master") gives "Initial Catalog=master". userID and password are set through the
+				// builder, which quotes them as needed.
+				SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(string.Format("Persist Security Info=True;Data Source={0};Initial Catalog={{0}};Connect Timeout=120;Max Pool Size=36727;Enlist=false" , sqlServer));
+				builder.UserID = userID ?? string.Empty;
+				builder.Password = password ?? string.Empty;
+				return builder.ConnectionString;
 		}
 
 		public static bool TestDBConnect(string connStr)
