@@ -196,8 +196,8 @@ namespace ZalvoLio.Business.UserHome
                         {
                             continue;
                         }
-                        // Knowledge depends on the contract flag, not on bHaveKnowledge.
-                        if (!bHaveContract && widget == Widget.Knowledge)
+                        // Knowledge depends on bHaveKnowledge.
+                        if (!bHaveKnowledge && widget == Widget.Knowledge)
                         {
                             continue;
                         }
