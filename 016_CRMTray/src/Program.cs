@@ -47,7 +47,16 @@ namespace CRMTray
         public static void RunWhenStart(bool Started, string name, string path)
         {
             RegistryKey loca = Registry.LocalMachine;
-            RegistryKey run = loca.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+            RegistryKey run;
+            try
+            {
+                run = loca.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             if (Started == true)
             {
                 try
