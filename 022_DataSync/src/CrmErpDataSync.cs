@@ -49,10 +49,10 @@ public class CrmErpDataSync : IDataSync
     /// </summary>
     SoftVer hhver;
     /// <summary>
-    /// Upper-cased version string as read from T_GBL_SysdataCW. It stays null until ProductVerIsOK
-    /// succeeds in reading it. The parameter blocks below compare it with == against whole version
-    /// strings, so a value with any suffix gets none of the version-specific parameters, even
-    /// though it passed the StartsWith check.
+    /// Upper-cased version string as read from T_GBL_SysdataCW; once a supported prefix matches,
+    /// it holds that prefix instead. It stays null until ProductVerIsOK succeeds in reading it.
+    /// The parameter blocks below compare it with == against whole version strings, so a value
+    /// with a suffix after a supported prefix gets the same parameters as that prefix.
     /// </summary>
     string vermsg;
     /// <summary>
@@ -1107,15 +1107,15 @@ public class CrmErpDataSync : IDataSync
                         break;
                     case 1:
                         #region 工贸版到CRM数据同步
-                        // Unlike the category path, this query has no deleted=0 condition, so
-                        // deleted leaf records under the node are read as well.
+                        // As in the category path, deleted leaf records under the node are not
+                        // read.
                         cmd1 = erpdb.GetSqlStringCommand(@"SELECT [typeId], [parid], [leveal], [soncount], [sonnum], [UserCode], [FullName], 
                         [Name], [Area], [TelAndAddress], [PostCode], [Person], [TaxNumber], [BankAndAcount], [Comment], [ARTotal], 
                         [APTotal], [ARTotal00], [APTotal00], [deleted], [Namepy], [Rec], [ParRec], [isclient], [arlimit], [aplimit], 
                         [AreaTypeID], [otherar], [otherap], [arsaletax], [apbuytax], [preprice], [fax], [otherar00], [otherap00], 
                         [arsaletax00], [apbuytax00], [SendGoods], [SendGoods00], [SendGoodsJ], [SendGoodsJ00], [OrderNo], [LastOperaterID], 
                         [LastOperatDay], [RDate], [BankAcount], [Email], [PreApTotal00], [PreARTotal00], [PreARTotal], [PreAPTotal]
-                        FROM [Btype] where parId like @Typeid and sonnum=0");
+                        FROM [Btype] where deleted=0 and parId like @Typeid and sonnum=0");
                         // The node id becomes a prefix pattern for the LIKE match above. For
                         // example, "00001" becomes "00001%".
                         erpTypeid += "%";
@@ -1394,18 +1394,17 @@ public class CrmErpDataSync : IDataSync
         {
             if (Direction == 0)
             {
-                ErrMsg = "从CRM到工贸版同步完成，下列{0}同步发生错误：" + errB.ToString();
+                ErrMsg = "从CRM到工贸版同步完成，下列{0}同步发生错误：" + errB.ToString().Replace("{", "{{").Replace("}", "}}");
             }
             else
             {
-                ErrMsg = "从工贸版到CRM同步完成，下列{0}同步发生错误：" + errB.ToString();
+                ErrMsg = "从工贸版到CRM同步完成，下列{0}同步发生错误：" + errB.ToString().Replace("{", "{{").Replace("}", "}}");
 
             }
             ErrCode = -1;
         }
-        // {0} becomes sbunitName. Because the whole message, including the collected error lines,
-        // goes through string.Format, a brace in a customer name or an exception message makes
-        // this call throw.
+        // {0} becomes sbunitName. Braces in the collected error lines are doubled above, so they
+        // come through as written.
         ErrMsg = string.Format(ErrMsg, sbunitName);
 
     }
@@ -1466,6 +1465,7 @@ public class CrmErpDataSync : IDataSync
                         hhver = SoftVer.GMT3_55;
                     if (ver.StartsWith("GJPCW68") || ver.StartsWith("GJPCW1001") || ver.StartsWith("GJPCW1111001") || ver.StartsWith("GJPCW1351001") || ver.StartsWith("GJPCW1481001")|| ver.StartsWith("GJPCW1581001"))
                         hhver = SoftVer.GM_68;
+                    vermsg = item;
                     return true;
                 }
             }
