@@ -452,11 +452,11 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     // The summary keeps a {0} placeholder so the final string.Format can fill in
                     // the entity name, such as 客户, for the whole message.
-                    errMsg = "从CRM到工贸同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    errMsg = "从CRM到工贸同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    errMsg = "从工贸到CRM同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    errMsg = "从工贸到CRM同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 // errCode becomes -1 whenever at least one customer failed, even though the other
                 // customers in the batch were still synced.
