@@ -76,11 +76,10 @@ namespace ZalvoLio.WeiXinWeb
         /// 文本
         /// </summary>
         /// <param name="message"></param>
-        public bool MessageHandle(ZalvoLio.Frame.WeixinQYH.WeiXinReceivedTextMessage message)
+        public virtual bool MessageHandle(ZalvoLio.Frame.WeixinQYH.WeiXinReceivedTextMessage message)
         {
-            // This overload is not virtual, so a derived class cannot override it. Calls through
-            // IWeiXinAppReceivedMessageHandler always run this body and return true, even if a
-            // subclass hides it with new.
+            // A derived class can override this overload. Calls through
+            // IWeiXinAppReceivedMessageHandler then run the override; by default this returns true.
             return true;
         }
 
