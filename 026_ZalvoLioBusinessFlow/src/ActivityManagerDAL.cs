@@ -206,7 +206,7 @@ namespace ZalvoLio.Business.Flow
                     using (var dbCommand = DbInstance.GetSqlStringCommand(
                         "UPDATE [CRM_Activity] SET [IsDeleted] = 1 WHERE [TypeID] = @typeId"))
                     {
-                        DbInstance.AddInParameter(dbCommand, "@typeId", DbType.Int32, typeId);
+                        DbInstance.AddInParameter(dbCommand, "@typeId", DbType.String, typeId);
                         DbInstance.ExecuteNonQuery(dbCommand);
                     }
                 }
@@ -215,7 +215,7 @@ namespace ZalvoLio.Business.Flow
                     using (var dbCommand = DbInstance.GetSqlStringCommand(
                         "UPDATE [CRM_Activity] SET [IsDeleted] = 0 WHERE [TypeID] = @typeId"))
                     {
-                        DbInstance.AddInParameter(dbCommand, "@typeId", DbType.Int32, typeId);
+                        DbInstance.AddInParameter(dbCommand, "@typeId", DbType.String, typeId);
                         DbInstance.ExecuteNonQuery(dbCommand);
                     }
                 }
@@ -1022,9 +1022,14 @@ namespace ZalvoLio.Business.Flow
                                     if (results.Count > 0)
                                     {
                                         // value already holds the full "a.Field like ..."
-                                        // expression here. The generic " AND a.{0} {1}" line below
-                                        // places the field name in front of it again.
+                                        // expression here, so it is written without the generic
+                                        // " AND a.{0} {1}" prefix below.
                                         value = " ( " + string.Join(" or ", results) + " ) ";
+                                        if (!item.IsDynamic)
+                                        {
+                                            tmpStringWriter.WriteLine(" AND" + value);
+                                        }
+                                        continue;
                                     }
                                 }
                                 else
@@ -1080,7 +1085,7 @@ namespace ZalvoLio.Business.Flow
                                     }
                                 }
                                 // Each value becomes a "not like" test on its own, and the tests
-                                // are joined with OR like the "in" branch.
+                                // are joined with AND, so a row must contain none of the values.
                                 if (item.DataType == FieldAbstractDataType.EnumableMulti)
                                 {
                                     List<string> lsStr = item.Value.Split(',').Select((str) => { return str ?? ""; }).ToList();
@@ -1091,7 +1096,12 @@ namespace ZalvoLio.Business.Flow
                                     }
                                     if (results.Count > 0)
                                     {
-                                        value = " ( " + string.Join(" or ", results) + " ) ";
+                                        value = " ( " + string.Join(" and ", results) + " ) ";
+                                        if (!item.IsDynamic)
+                                        {
+                                            tmpStringWriter.WriteLine(" AND" + value);
+                                        }
+                                        continue;
                                     }
                                 }
                                 else
