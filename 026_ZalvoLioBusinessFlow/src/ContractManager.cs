@@ -1792,7 +1792,7 @@ namespace ZalvoLio.Business.Flow
                     // shares the contract's row; each further product gets its own row holding
                     // only product columns. Example: a contract with three products yields three
                     // rows, and the contract fields appear only on the first.
-                    if (ColumnNames.IndexOf("Commodity") > 0)
+                    if (ColumnNames.IndexOf("Commodity") >= 0)
                     {
                         var coEmployeeDetailDataRowListTemp = from temp in DetailAllData.AsEnumerable()
                                                               where temp["CoSalesTypeID"].ToString().Equals(info.TypeID)
@@ -1996,7 +1996,7 @@ namespace ZalvoLio.Business.Flow
                         // from being added a second time at line 1902. Columns listed after
                         // "Commodity" are still written afterwards into the same attached row.
                         isEnterDeatilReplace = true;
-                        if (ColumnName.IndexOf("Commodity") > 0)
+                        if (ColumnName.IndexOf("Commodity") >= 0)
                         {
                             var coEmployeeDetailDataRowListTemp = from temp in DetailAllData.AsEnumerable()
                                                                   where temp["CoSalesTypeID"].ToString().Equals(info.TypeID)
