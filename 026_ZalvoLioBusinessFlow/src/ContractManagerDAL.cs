@@ -736,7 +736,7 @@ namespace ZalvoLio.Business.Flow
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sb.ToString()))
                 {
                     DbInstance.AddInParameter(cmd, "TypeID", DbType.String, contractTypeId);
-                    DbInstance.AddInParameter(cmd, "CoType", DbType.String,2);
+                    DbInstance.AddInParameter(cmd, "CoType", DbType.String,4);
                     DbInstance.AddInParameter(cmd, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Contract)); 
                     DbInstance.ExecuteNonQuery(cmd);
                 }
@@ -1262,7 +1262,7 @@ namespace ZalvoLio.Business.Flow
                                     }
                                     if (sqlCondition.Count > 0)
                                     {
-                                        sqlWhere = @" ( " + string.Join(" or ", sqlCondition) + " ) ";
+                                        sqlWhere = @" ( " + string.Join(" and ", sqlCondition) + " ) ";
                                     }
                                 }
                                 else
