@@ -692,7 +692,7 @@ namespace ZalvoLio.Business.Flow
                     this.DbInstance.AddInParameter(dbCommand, "@TypeID", DbType.String, wfInstanceTypeId);
                     this.DbInstance.AddInParameter(dbCommand, "@EmployeeTypeID", DbType.String, curUserTypeId);
                     this.DbInstance.AddInParameter(dbCommand, "@CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(objType));
-                    this.DbInstance.AddInParameter(dbCommand, "@CoTempletID", DbType.String, sysObjTempId);
+                    this.DbInstance.AddInParameter(dbCommand, "@CoTempletID", DbType.Int32, intSysObjTempId);
                     return this.DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                 }
             }
