@@ -1635,7 +1635,7 @@ namespace ZalvoLio.Business.Flow
                     , model.TypeID, "", WorkFlowNodeStylesType.Signatary._Value, 0, coSysObject, null, wxmessageinfo).Errors);
             }
 
-            MsgResult.Errors.AddRange(this.workFlowSendMsg(notityMaker, model.NodeID.Value, "AMD", "", retNextNodeId, model.TypeID, ""
+            MsgResult.Errors.AddRange(this.workFlowSendMsg(notityMaker, model.NodeID.Value, "AMD", "Add", retNextNodeId, model.TypeID, ""
                     , WorkFlowNodeStylesType.Receiver._Value, 0, coSysObject, null, wxmessageinfo).Errors);
 
             //添加向下流转流程
