@@ -117,7 +117,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
             info.AlarmDays = int.Parse(Request.Params["alarmDays"]);
             info.AutoRecoverPool = Request.Params["autoRecover"] == "true" ? "Y" : "N";
             info.AutoRecoverPoolDays = int.Parse(Request.Params["autoRecoverDays"]);
-            info.AutoReceiveCustom = Request.Params["autoReceive"] == "True" ? "Y" : "N";
+            info.AutoReceiveCustom = string.Equals(Request.Params["autoReceive"], "true", StringComparison.OrdinalIgnoreCase) ? "Y" : "N";
             info.AutoReceiveCustomDays = int.Parse(Request.Params["autoReceiveDays"]);
             info.AutoReceiveCount = int.Parse(Request.Params["autoReceiveCount"]);
             info.LastName = WebCurrentUserInfo.CurrentUserInfo.EmployeeLoginCode;
