@@ -533,6 +533,8 @@ namespace ZalvoLio.Frame.Service
         {
             lock (this)
             {
+                try
+                {
                 int taskid = Convert.ToInt32(state);
                 if (String.IsNullOrEmpty(m_erpconstr))
                 {
@@ -708,6 +710,11 @@ namespace ZalvoLio.Frame.Service
                 DbCommand deletecmd = db.GetSqlStringCommand(deletestr);
                 db.AddInParameter(deletecmd, "TaskID", DbType.Int32, taskid);
                 db.ExecuteNonQuery(deletecmd);
+                }
+                catch (Exception ex)
+                {
+                    Log.Error("执行任务[" + Convert.ToString(state) + "]时发生错误：" + ex.Message);
+                }
             }
         }
 
@@ -775,6 +782,8 @@ namespace ZalvoLio.Frame.Service
         /// <param name="state"></param>
         private void ExecuteDataSyncTask_M(Object state)
         {
+            try
+            {
             Log.Error("执行同步。");
             int taskid = Convert.ToInt32(state);
             if (String.IsNullOrEmpty(m_erpconstr))
@@ -885,6 +894,11 @@ namespace ZalvoLio.Frame.Service
                 db.AddOutParameter(cmd1, "MsgID", DbType.Int32, 4);
                 db.ExecuteNonQuery(cmd1);
             }
+            }
+            catch (Exception ex)
+            {
+                Log.Error("执行任务[" + Convert.ToString(state) + "]时发生错误：" + ex.Message);
+            }
         }
 
         /// <summary>
@@ -893,6 +907,8 @@ namespace ZalvoLio.Frame.Service
         /// <param name="state"></param>
         private void ExecuteEmailTask(Object state)
         {
+            try
+            {
             int taskid = Convert.ToInt32(state);
             DbCommand cmd = db.GetStoredProcCommand("spCRM_getTaskDetail");
             db.AddInParameter(cmd, "TaskID", DbType.Int32, taskid);
@@ -978,6 +994,11 @@ namespace ZalvoLio.Frame.Service
                 db.AddInParameter(cmd1, "ObjectID", DbType.Int32, 0);
                 db.AddInParameter(cmd1, "ErrMsg", DbType.String, "指定的任务明细不存在！");
                 db.ExecuteNonQuery(cmd1);
+            }
+            }
+            catch (Exception ex)
+            {
+                Log.Error("执行任务[" + Convert.ToString(state) + "]时发生错误：" + ex.Message);
             }
         }
 
@@ -1210,7 +1231,7 @@ namespace ZalvoLio.Frame.Service
                                 if (entity.ContentDisposition != null
                                     && entity.ContentDisposition.DispositionType == LumiSoft.Net.MIME.MIME_DispositionTypes.Attachment)
                                 {
-                                    entity.ContentDisposition.Param_FileName = entity.ContentDisposition.Param_FileName.Replace("\r", "").Replace("\n", "").Replace("FTN APAC FULL", "");
+                                    entity.ContentDisposition.Param_FileName = (entity.ContentDisposition.Param_FileName ?? "").Replace("\r", "").Replace("\n", "").Replace("FTN APAC FULL", "");
                                     attachName += Path.GetExtension(entity.ContentDisposition.Param_FileName);
                                     if (attachCount > 0)
                                     {
@@ -1421,7 +1442,7 @@ namespace ZalvoLio.Frame.Service
                             phyurl = Regex.Replace(phyurl, "~/", "", options);
                             text = Path.Combine(par.WebAppDir, phyurl.Replace("/", @"\"));
                             
-                            if (text != string.Empty && File.Exists(text))
+                            if (text != string.Empty && IsPathUnder(text, par.WebAppDir) && File.Exists(text))
                             {
                                 MIME_Entity entity = new MIME_Entity();
                                 entity.ContentDisposition = new MIME_h_ContentDisposition(MIME_DispositionTypes.Inline);
@@ -1444,7 +1465,7 @@ namespace ZalvoLio.Frame.Service
                 //添加带附件的邮件
                 if (!par.IsCoMail)
                 {
-                    IDataReader dr = db.ExecuteReader(CommandType.Text, "select FilePath,fileName from CRM_UploadFile where Coobject='OutEmail' and CoObjectTypeID='" + par.EmailID.ToString() + "'");
+                    using (IDataReader dr = db.ExecuteReader(CommandType.Text, "select FilePath,fileName from CRM_UploadFile where Coobject='OutEmail' and CoObjectTypeID='" + par.EmailID.ToString() + "'"))
                     while (dr.Read())
                     {
                         string attachFile = dr["FilePath"].ToString();
@@ -1487,18 +1508,22 @@ namespace ZalvoLio.Frame.Service
 
                 using (MemoryStream stream = new MemoryStream())
                 {
+                    msg.Bcc = null;
                     msg.ToStream(stream, new MIME_Encoding_EncodedWord(MIME_EncodedWordEncoding.Q, System.Text.Encoding.UTF8), System.Text.Encoding.UTF8);
                     stream.Position = 0L;
                     smtpclient.EhloHelo(par.SMTPServer);
-                    smtpclient.StartTLS();
+                    if (!par.EnabledSL && smtpclient.EsmtpFeatures != null && smtpclient.EsmtpFeatures.Any(f => f != null && f.Trim().Equals("STARTTLS", StringComparison.OrdinalIgnoreCase)))
+                    {
+                        smtpclient.StartTLS();
+                    }
                     if (par.Authenticate)
                     {
                         smtpclient.Auth(smtpclient.AuthGetStrongestMethod(par.AuthUuserName, par.AuthPwd));
                     }
                     smtpclient.MailFrom(msg.From[0].Address, stream.Length);
-                    foreach (Mail_t_Address address in msg.To)
+                    foreach (string address in toList.Concat(ccList).Concat(bcList).Distinct(StringComparer.OrdinalIgnoreCase))
                     {
-                        smtpclient.RcptTo((address as Mail_t_Mailbox).Address);
+                        smtpclient.RcptTo(address);
                     }
                     smtpclient.SendMessage(stream);
                 }
@@ -1511,6 +1536,19 @@ namespace ZalvoLio.Frame.Service
             finally
             {
                 smtpclient.Disconnect();
+            }
+        }
+
+        private static bool IsPathUnder(string path, string baseDir)
+        {
+            try
+            {
+                string root = Path.GetFullPath(baseDir.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                return Path.GetFullPath(path.Replace('\\', Path.DirectorySeparatorChar)).StartsWith(root, StringComparison.OrdinalIgnoreCase);
+            }
+            catch
+            {
+                return false;
             }
         }
 
