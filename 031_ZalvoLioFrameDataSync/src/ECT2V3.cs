@@ -84,11 +84,11 @@ namespace ZalvoLio.Frame.DataSync
             // filter expression.
             DataRow[] drs = ds.Tables[0].Select(string.Format("ParentID='{0}'", sourceParent));
             if (drs.Length == 0) return;
-            // The name lookup takes only the first match and ignores the parent, so a department
-            // with the same name elsewhere in the tree is treated as already present and its
-            // TypeID is used as the new parent.
-            DbCommand com = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname");
+            // The name lookup matches on both name and parent, so a name may repeat under
+            // different parents.
+            DbCommand com = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(com, "Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(com, "Parid", DbType.AnsiString, destParent);
             DbCommand ecomm = erpdb.GetStoredProcCommand("Gp_InsertDForCrm");
             // The commands are built once per level and reused for every sibling; only UserCode
             // and FullName change per row, while Parid stays fixed at destParent.
