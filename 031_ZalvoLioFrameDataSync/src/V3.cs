@@ -1708,12 +1708,14 @@ namespace ZalvoLio.Frame.DataSync
                                             db.SetParameterValue(cmdBTypeInfoFac1, "@chvDescription", Utility.ConvertToStr(dr["Comment"]));
                                             db.ExecuteNonQuery(cmdBTypeInfoFac1);
                                             nReturn = Convert.ToInt32(erpdb.GetParameterValue(cmdBTypeInfoFac1, "@RETURN_VALUE"));
-                                            // Only -101 is reported. Other non-zero returns from
-                                            // the CRM procedure leave no message.
+                                            // -101 is reported as a duplicate code. Any other
+                                            // non-zero return logs only the name.
                                             if (nReturn == -101)
                                             {
                                                 errs.AppendLine(string.Format("【{0}】编号重复", dr["FullName"].ToString()));
                                             }
+                                            else if (nReturn != 0)
+                                                errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
 
                                         }
                                         else
@@ -1979,9 +1981,9 @@ namespace ZalvoLio.Frame.DataSync
             if (errs.Length > 0)
             {
                 if (direction == 0)
-                    errMsg = "从CRM到V3同步完成，下列{0}同步发生错误：" + errs.ToString();
+                    errMsg = "从CRM到V3同步完成，下列{0}同步发生错误：" + errs.ToString().Replace("{", "{{").Replace("}", "}}");
                 else
-                    errMsg = "从V3到CRM同步完成，下列{0}同步发生错误：" + errs.ToString();
+                    errMsg = "从V3到CRM同步完成，下列{0}同步发生错误：" + errs.ToString().Replace("{", "{{").Replace("}", "}}");
                 errCode = -1;
             }
             // The format runs last, after every branch has settled errMsg, so the single {0}
