@@ -256,7 +256,7 @@ namespace ZalvoLio.Frame.DataSync
                                 // accounting fields: type id, full name, code, short name, pinyin,
                                 // Person, balances, warning limits, payment term, change day/rate,
                                 // price type and stop flag. Only address, phone, fax, post code,
-                                // bank, bank account, comment and email are taken from CRM.
+                                // bank, bank account, tax number, comment and email are taken from CRM.
                                 drtmp = erpds.Tables[0].Rows[0];
                                 // Person is taken from the ERP record here, replacing the CRM
                                 // default contact found above. The contact name is therefore never
@@ -277,7 +277,7 @@ namespace ZalvoLio.Frame.DataSync
                                 erpdb.SetParameterValue(UpdateCmd, "Person", person);
                                 erpdb.SetParameterValue(UpdateCmd, "Bank", FunCommon.GetByteString(dr["Field6"], 50));
                                 erpdb.SetParameterValue(UpdateCmd, "BankAccounts", FunCommon.GetByteString(dr["Field2"], 50));
-                                erpdb.SetParameterValue(UpdateCmd, "TaxNo", "");
+                                erpdb.SetParameterValue(UpdateCmd, "TaxNo", FunCommon.GetByteString(dr["Field3"], 50));
                                 erpdb.SetParameterValue(UpdateCmd, "Artotal00", drtmp["Artotal00"]);
                                 erpdb.SetParameterValue(UpdateCmd, "Aptotal00", drtmp["Aptotal00"]);
                                 erpdb.SetParameterValue(UpdateCmd, "YRTotal00", drtmp["YRTotal00"]);
@@ -365,9 +365,9 @@ namespace ZalvoLio.Frame.DataSync
                             // table for the style's template. A template with no entries in a
                             // table yields null for that value.
                             dptype5 = db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification1", manager));
-                            db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification2", manager));
-                            db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification3", manager));
-                            db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification4", manager));
+                            object class2 = db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification2", manager));
+                            object class3 = db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification3", manager));
+                            object class4 = db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification4", manager));
                             dptype120 = db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification6", manager));
                             dptype10 = db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification7", manager));
                             isaudit = db.ExecuteScalar(GetClassificationCmd("CRM_InterunitClassification8", manager));
@@ -397,9 +397,9 @@ namespace ZalvoLio.Frame.DataSync
                             // in department Dep, which defaults to "001" when empty.
                             db.AddInParameter(InsertCmd, "chvStyle", DbType.AnsiString, crmTypeid);
                             db.AddInParameter(InsertCmd, "intClassification1", DbType.Int32, dptype5);
-                            db.AddInParameter(InsertCmd, "intClassification2", DbType.Int32, dptype5);
-                            db.AddInParameter(InsertCmd, "intClassification3", DbType.Int32, dptype5);
-                            db.AddInParameter(InsertCmd, "intClassification4", DbType.Int32, dptype5);
+                            db.AddInParameter(InsertCmd, "intClassification2", DbType.Int32, class2);
+                            db.AddInParameter(InsertCmd, "intClassification3", DbType.Int32, class3);
+                            db.AddInParameter(InsertCmd, "intClassification4", DbType.Int32, class4);
                             db.AddInParameter(InsertCmd, "intClassification5", DbType.Int32, 0);
                             db.AddInParameter(InsertCmd, "numDbl1", DbType.Decimal, 0);
                             db.AddInParameter(InsertCmd, "numDbl2", DbType.Decimal, 0);
