@@ -673,6 +673,10 @@ namespace ZalvoLio.PubBusiness.OnlineUser
                     throw new Exception("无法缓存身份验证信息");
                 }
             }
+            else
+            {
+                userKey = user.CacheKey;
+            }
 
             return user;
         }
