@@ -118,11 +118,15 @@ namespace ZalvoLio.Frame.DataSync
         public static string GetPYChar(string c)
         {
             byte[] array = new byte[2];
-            // The bytes come from the machine's default ANSI code page, so the result depends on
-            // that system setting.
-            array = System.Text.Encoding.Default.GetBytes(c);
+            // The bytes come from the GB2312 code page, which the thresholds below are based on.
+            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+            // A character that encodes to fewer than two bytes has no GB2312 letter.
+            if (array.Length < 2)
+            {
+                return "*";
+            }
             // The first two bytes are combined big-endian, e.g. bytes 0xB0,0xA1 give 176*256+161 =
-            // 45217. A character that encodes to a single byte leaves no array[1] and throws.
+            // 45217.
             int i = array[0] * 256 + array[1];
             // The thresholds rise in order and the first one the code falls under wins. Reordering
             // them or inserting one out of sequence changes every letter after it.
