@@ -145,8 +145,9 @@ namespace ZalvoLio.Frame.DataSync
                 catch (Exception ex)
                 {
                     // An exception is reported for this row only. The loop goes on with the next
-                    // sibling and still recurses into this row's children.
+                    // sibling; this row's children are skipped.
                     errs.AppendLine(String.Format("从CRM到A8同步部门【{0}】发生try--catch错误：{1}！", row["Name"].ToString(), ex.Message));
+                    continue;
                 }
                 // The recursion runs only when this CRM row has children. A child's CRM ParentID
                 // equals its parent's CRM TypeID, while the A8 parent passed down is newTypeid.
@@ -243,6 +244,7 @@ namespace ZalvoLio.Frame.DataSync
                 catch (Exception ex)
                 {
                     errs.AppendLine(String.Format("从A8到CRM同步部门【{0}】发生try--catch错误：{1}！", row["FullName"].ToString(), ex.Message));
+                    continue;
                 }
 
                 // The A8 children of this row are the rows whose Parid equals its TypeId.
@@ -615,7 +617,7 @@ namespace ZalvoLio.Frame.DataSync
                                 erpdb.SetParameterValue(pcsErpModify, "Email", myRow["Email"]);
                                 erpdb.SetParameterValue(pcsErpModify, "Fax", myRow["Fax"]);
                                 erpdb.SetParameterValue(pcsErpModify, "Bank", myRow["Bank"]);
-                                erpdb.SetParameterValue(pcsErpModify, "BankName", myRow["BankName"]);
+                                erpdb.SetParameterValue(pcsErpModify, "BankName", FunCommon.GetByteString(crmRow["Field6"], 50));
                                 erpdb.SetParameterValue(pcsErpModify, "LinkSex1", myRow["LinkSex1"]);
                                 erpdb.SetParameterValue(pcsErpModify, "LinkBirthDay1", myRow["LinkBirthDay1"]);
                                 erpdb.SetParameterValue(pcsErpModify, "LinkJob1", myRow["LinkJob1"]);
@@ -1070,12 +1072,12 @@ namespace ZalvoLio.Frame.DataSync
                                 // The inner join drops commodities that have no PType_Price row,
                                 // so those are never synced.
                                 erpCms = erpdb.GetSqlStringCommand(@"SELECT p.*,r.preBuyPrice1
-                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0");
+                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0 and p.deleted=0");
                             }
                             else
                             {
                                 erpCms = erpdb.GetSqlStringCommand(@"SELECT p.*,r.preBuyPrice1
-                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0 and p.Typeid like @Typeid and sonnum=0"
+                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0 and p.deleted=0 and p.Typeid like @Typeid and sonnum=0"
                                                                      );
                                 // The % makes the node id a prefix match over its whole subtree.
                                 erpTypeid = erpTypeid + "%";
@@ -1489,9 +1491,9 @@ namespace ZalvoLio.Frame.DataSync
             if (err.Length > 0)
             {
                 if (direction == 0)
-                    errMsg = "从CRM到A8同步完成，下列{0}同步发生错误："+err.ToString();
+                    errMsg = "从CRM到A8同步完成，下列{0}同步发生错误："+err.ToString().Replace("{", "{{").Replace("}", "}}");
                 else
-                    errMsg = "从A8到CRM同步完成，下列{0}同步发生错误："+err.ToString();
+                    errMsg = "从A8到CRM同步完成，下列{0}同步发生错误："+err.ToString().Replace("{", "{{").Replace("}", "}}");
                 errCode = -1;
             }
             // This fills the {0} placeholder with the synced object type, for example 客户 or 商品.
