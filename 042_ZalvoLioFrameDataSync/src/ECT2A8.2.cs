@@ -133,10 +133,9 @@ namespace ZalvoLio.Frame.DataSync
                         erpdb.SetParameterValue(erpinsertcmd, "FullName", dr["Name"]);
                         // The pinyin code comes from the product name through GetPYString.
                         erpdb.SetParameterValue(erpinsertcmd, "Pycode", GetPYString(dr["Name"].ToString()));
-                        // Any affected-row count above zero is written to Errs as a failure and
-                        // ends the method, so at most one product is inserted per call. A count of
-                        // zero or less falls through to the next row.
-                        if (erpdb.ExecuteNonQuery(erpinsertcmd) > 0)
+                        // An affected-row count of zero is written to Errs as a failure and
+                        // ends the method. Any other count falls through to the next row.
+                        if (erpdb.ExecuteNonQuery(erpinsertcmd) == 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】--{1}",dr["name"],"未能添加"));
                             return;
