@@ -1234,11 +1234,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (Direction == 0)
                 {
-                    ErrMsg = "从CRM到A8同步完成，下列{0}同步发生错误：" + errMsgs.ToString();
+                    ErrMsg = "从CRM到A8同步完成，下列{0}同步发生错误：" + errMsgs.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    ErrMsg = "从A8到CRM同步完成，下列{0}同步发生错误：" + errMsgs.ToString();
+                    ErrMsg = "从A8到CRM同步完成，下列{0}同步发生错误：" + errMsgs.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 ErrCode = -1;
             }
