@@ -35,6 +35,10 @@ namespace ZalvoLio.Frame.WeixinFWH.Model
         /// 这篇图文消息素材的最后更新时间
         /// </summary>
         public long update_time { get; set; }
+        /// <summary>
+        /// 素材列表，每项包含media_id、content、update_time
+        /// </summary>
+        public List<WeiXinNewsMaterialListResult> item { get; set; }
     }
 
     /// <summary>
