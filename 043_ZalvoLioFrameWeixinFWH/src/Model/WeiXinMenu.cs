@@ -39,7 +39,7 @@ namespace ZalvoLio.Frame.WeixinFWH.Model
         /// <summary>
         /// 菜单具体信息
         /// </summary>
-        public RootWeiXinMenu button { get; set; }
+        public List<WeiXinMenu> button { get; set; }
         /// <summary>
         /// 菜单ID
         /// </summary>
@@ -59,6 +59,6 @@ namespace ZalvoLio.Frame.WeixinFWH.Model
         /// <summary>
         /// 除默认菜单外的根据规则显示的菜单
         /// </summary>
-        public ConditionalMenu conditionalmenu { get; set; }
+        public List<ConditionalMenu> conditionalmenu { get; set; }
     }
 }
