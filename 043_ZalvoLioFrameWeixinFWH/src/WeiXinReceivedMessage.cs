@@ -32,6 +32,7 @@ namespace ZalvoLio.Frame.WeixinFWH
     /// <summary>
     /// 消息回调-用户发链接消息
     /// </summary>
+    [XmlRoot("xml")]
     public class WeiXinReceivedLinkMessage : WeiXinReceivedMessage
     {
         /// <summary>
