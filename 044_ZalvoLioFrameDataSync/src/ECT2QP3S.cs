@@ -34,9 +34,8 @@ namespace ZalvoLio.Frame.DataSync
 
 
         /// <summary>
-        /// Holds the full version string read from sysdata. Synchronization compares it for exact
-        /// equality with supportVer entries, while ProductVerIsOK accepts any value that only
-        /// starts with one of them.
+        /// Holds the full version string read from sysdata. Synchronization and ProductVerIsOK
+        /// both accept any value that starts with one of the supportVer entries.
         /// </summary>
         private string Ver
         {
@@ -80,8 +79,8 @@ namespace ZalvoLio.Frame.DataSync
         /// <summary>
         /// Copies CRM department children of sourceParent into the distribution department table
         /// under destParent, then recurses depth-first. ds must hold CRM rows with TypeId, ParentID
-        /// and Name columns. Departments are matched by full name only, so two CRM departments with
-        /// the same name map to one distribution row.
+        /// and Name columns. Departments are matched by full name under the same parent, so equal
+        /// names under different parents stay distinct.
         /// </summary>
         private void recursiveECT2V3Depsync(DataSet ds, string sourceParent, string destParent, StringBuilder Errs)
         {
@@ -101,8 +100,9 @@ namespace ZalvoLio.Frame.DataSync
             // per-row parameter values change inside the loop.
             DbCommand cmdSelByFullName =
                 erpdb.GetSqlStringCommand(
-                    "SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname");
+                    "SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(cmdSelByFullName, "Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(cmdSelByFullName, "Parid", DbType.AnsiString, destParent);
 
             DbCommand cmdInsert = erpdb.GetStoredProcCommand("Gp_InsertDForCrm");
             erpdb.AddParameter(cmdInsert, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue,
@@ -179,9 +179,10 @@ namespace ZalvoLio.Frame.DataSync
                 }
                 catch (Exception ex)
                 {
-                    // An exception is logged and the loop goes on. newid can then still be empty,
-                    // and children would be inserted with an empty parent.
+                    // An exception is logged and the loop goes on with the next row; the children
+                    // of this row are skipped.
                     Errs.AppendLine(string.Format("从ECT到分销同步部门【{0}】发生错误：{1}！", dr["Name"].ToString(), ex.Message));
+                    continue;
                 }
 
                 // Recurses only when the CRM row has children, which avoids building commands for
@@ -253,6 +254,7 @@ namespace ZalvoLio.Frame.DataSync
                 catch (Exception e)
                 {
                     Errs.AppendLine(string.Format("从ECT到分销同步部门【{0}】发生错误：{1}！", dr["FullName"].ToString(), e.Message));
+                    continue;
                 }
 
                 // The ParID filter uses the distribution TypeId of the current row to find its
@@ -282,14 +284,14 @@ namespace ZalvoLio.Frame.DataSync
             }
 
             
-            // This is an exact string comparison, so a version like "3.4-2013.01.18 sp1" passes
-            // ProductVerIsOK but is skipped here.
-            if (Ver == supportVer[0])
+            // This is a prefix comparison, the same as in ProductVerIsOK, so a version with a
+            // suffix is routed like its base version.
+            if ((Ver ?? string.Empty).StartsWith(supportVer[0]))
             {
                 Synchronization_32(Direction, crmTypeid, erpTypeid, strObject, Dep, out ErrMsg, out ErrCode);
 
             }
-            else if (Ver == supportVer[1] || Ver==supportVer[2])
+            else if ((Ver ?? string.Empty).StartsWith(supportVer[1]) || (Ver ?? string.Empty).StartsWith(supportVer[2]))
             {
                 Synchronization_34(Direction, crmTypeid, erpTypeid, strObject, Dep, out ErrMsg, out ErrCode);
 
@@ -1508,10 +1510,14 @@ namespace ZalvoLio.Frame.DataSync
         {
 
             byte[] array = new byte[2];
-            array = System.Text.Encoding.Default.GetBytes(c);
+            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+            // A character that encodes to a single byte in GB2312 has no letter and gets "*".
+            if (array.Length < 2)
+            {
+                return "*";
+            }
             // The two bytes are combined as high*256 + low. Example: bytes 200 and 10 give 200*256
-            // + 10 = 51210. A single-byte result makes array[1] out of range and throws, which the
-            // caller's catch turns into "".
+            // + 10 = 51210.
             int i = array[0] * 256 + array[1];
             // The bounds must stay in ascending order. Each test assumes all the lower bounds have
             // already failed.
@@ -1790,7 +1796,7 @@ namespace ZalvoLio.Frame.DataSync
                         erpdb.AddInParameter(cmdFindByFullName, "LimitDate", DbType.DateTime, null);
                         // Only version 4.0 declares Papers. Adding it for 3.4 would give the
                         // procedure an unknown parameter.
-                        if (Ver == supportVer[2])
+                        if ((Ver ?? string.Empty).StartsWith(supportVer[2]))
                         {
                             erpdb.AddInParameter(cmdFindByFullName, "Papers", DbType.AnsiString, string.Empty);
                         }
@@ -1863,7 +1869,7 @@ namespace ZalvoLio.Frame.DataSync
                         erpdb.AddInParameter(cmdupdate, "consigneetel", DbType.AnsiString, String.Empty);
                         erpdb.AddInParameter(cmdupdate, "consigneeaddress", DbType.AnsiString, String.Empty);
                         erpdb.AddInParameter(cmdupdate, "LimitDate", DbType.DateTime, null);
-                        if (Ver == supportVer[2])
+                        if ((Ver ?? string.Empty).StartsWith(supportVer[2]))
                         {
                             erpdb.AddInParameter(cmdupdate, "Papers", DbType.AnsiString, string.Empty);
                         }
@@ -2794,7 +2800,7 @@ namespace ZalvoLio.Frame.DataSync
                     erpdb.AddInParameter(cmdFindByFullName, "consigneetel", DbType.AnsiString, String.Empty);
                     erpdb.AddInParameter(cmdFindByFullName, "consigneeaddress", DbType.AnsiString, String.Empty);
                     erpdb.AddInParameter(cmdFindByFullName, "LimitDate", DbType.DateTime, null);
-                    if (Ver == supportVer[2])
+                    if ((Ver ?? string.Empty).StartsWith(supportVer[2]))
                     {
                         erpdb.AddInParameter(cmdFindByFullName, "Papers", DbType.AnsiString, string.Empty);
                     }
@@ -2866,7 +2872,7 @@ namespace ZalvoLio.Frame.DataSync
                     erpdb.AddInParameter(cmdupdate, "consigneetel", DbType.AnsiString, String.Empty);
                     erpdb.AddInParameter(cmdupdate, "consigneeaddress", DbType.AnsiString, String.Empty);
                     erpdb.AddInParameter(cmdupdate, "LimitDate", DbType.DateTime, null);
-                    if (Ver == supportVer[2])
+                    if ((Ver ?? string.Empty).StartsWith(supportVer[2]))
                     {
                         erpdb.AddInParameter(cmdupdate, "Papers", DbType.AnsiString, string.Empty);
                     }
