@@ -38,8 +38,8 @@ namespace ZalvoLio.Frame.DataSync
         {
             errCode = 0;
             // errMsg keeps a {0} placeholder until the final string.Format fills it with the
-            // object label. Any message assigned later must either keep {0} or contain no braces
-            // at all.
+            // object label. Any message assigned later must either keep {0} or contain no
+            // unescaped braces at all.
             switch (direction)
             {
                 case 0:
@@ -806,16 +806,16 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (direction == 0)
                 {
-                    errMsg = "从CRM到汽配同步完成，下列{0}同步发生错误：" + sbErrors.ToString();
+                    errMsg = "从CRM到汽配同步完成，下列{0}同步发生错误：" + sbErrors.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    errMsg = "从汽配到CRM同步完成，下列{0}同步发生错误：" + sbErrors.ToString();
+                    errMsg = "从汽配到CRM同步完成，下列{0}同步发生错误：" + sbErrors.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 errCode = -1;
             }
-            // Whatever is appended from sbErrors goes through string.Format. A customer name or
-            // exception message that contains "{" or "}" makes this call throw.
+            // Whatever is appended from sbErrors goes through string.Format. Braces from a
+            // customer name or exception message are doubled above, so they come out as written.
             errMsg = string.Format(errMsg, strMsg);
         }
 
@@ -1049,15 +1049,15 @@ namespace ZalvoLio.Frame.DataSync
         }
 
         /// <summary>
-        /// The result depends on the system ANSI code page through Encoding.Default. A character
-        /// that encodes to a single byte makes array[1] throw, and GetPYString then returns "" for
-        /// the whole string. The two bytes are combined big-endian: bytes 0xB0 and 0xA1 give
-        /// 0xB0A1.
+        /// The bytes come from the GB2312 code page, which the thresholds below are based on. A
+        /// character that encodes to a single byte gets "*". The two bytes are combined
+        /// big-endian: bytes 0xB0 and 0xA1 give 0xB0A1.
         /// </summary>
         public string GetPYChar(String c)
         {
             byte[] array = new byte[2];
-            array = System.Text.Encoding.Default.GetBytes(c);
+            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+            if (array.Length < 2) return "*";
             int i = array[0] * 256 + array[1];
             // The thresholds are checked in ascending order, so each test assumes every earlier
             // one has failed. A value outside all the ranges gives "*". Letters such as i, u and v
