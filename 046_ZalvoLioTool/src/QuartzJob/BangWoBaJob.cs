@@ -46,7 +46,7 @@ namespace ZalvoLio.Tool.QuartzJob
         {
             try
             {
-                // These defaults apply only when the settings table is empty.
+                // These defaults apply when the settings table is empty; the template also when the style has none.
                 styleTypeId = "00001";
                 useTempleateId = SelectServiceDefaultTempleateId(db);
                 string StepSql = @" SELECT a.ServiceStyleTypeID,b.UsetempletID FROM T_ZalvoLioPlugin_HelpMe_ParameterSetting AS a 
@@ -59,8 +59,12 @@ namespace ZalvoLio.Tool.QuartzJob
                         styleTypeId = dtStyle.Rows[0]["ServiceStyleTypeID"].ToString();
                         // Only the first settings row is used. If the style has no matching
                         // CRM_ServiceManageStyle row, the left join yields an empty value, and
-                        // Convert.ToInt32 rejects it with a FormatException.
-                        useTempleateId = Convert.ToInt32(dtStyle.Rows[0]["UsetempletID"].ToString());
+                        // the default template id is kept.
+                        int styleTempleateId;
+                        if (int.TryParse(dtStyle.Rows[0]["UsetempletID"].ToString(), out styleTempleateId))
+                        {
+                            useTempleateId = styleTempleateId;
+                        }
                     }
                 }
             }
@@ -505,7 +509,7 @@ namespace ZalvoLio.Tool.QuartzJob
                         db.ExecuteNonQuery(Command);
                     }
                     //服务关联客户
-                    InsertCoObjectRelation(db, handelStyleTypeId, "Service", info.CrmTypeID, "Interunit", interunitTypeId, 0, "");
+                    InsertCoObjectRelation(db, executeTypeId, "Service", info.CrmTypeID, "Interunit", interunitTypeId, 0, "");
                     //添加服务收费
                     if(info.paystat == 1 && !string.IsNullOrWhiteSpace(info.cardname))
                     {
@@ -585,7 +589,9 @@ namespace ZalvoLio.Tool.QuartzJob
                     db.ExecuteNonQuery(Command);
                 }
                 //服务关联客户
-                InsertCoObjectRelation(db, handelStyleTypeId, "Service", typeId, "Interunit", interunitTypeId, 0, "");
+                string relationCreatorTypeId, relationDepartment;
+                SelectEmployeeTypeId(db, info.servicername, out relationCreatorTypeId, out relationDepartment);
+                InsertCoObjectRelation(db, relationCreatorTypeId, "Service", typeId, "Interunit", interunitTypeId, 0, "");
                 //服务收费更新
                 if(info.paystat == 1 && !string.IsNullOrWhiteSpace(info.cardname))
                 {
@@ -631,8 +637,8 @@ namespace ZalvoLio.Tool.QuartzJob
                     else
                     {
                         string executeTypeId, department;
-                        // The employee is resolved only here because an existing record keeps its
-                        // creator and executor; they are needed just for a newly created fee.
+                        // An existing record keeps its creator and executor; the employee is
+                        // needed here for a newly created fee.
                         SelectEmployeeTypeId(db, info.servicername, out executeTypeId, out department);
                         // AddServiceFee takes the owning service from info.CrmTypeID, so it must
                         // hold the existing TypeID before the call.
