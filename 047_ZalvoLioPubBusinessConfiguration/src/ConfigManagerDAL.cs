@@ -192,11 +192,11 @@ namespace ZalvoLio.PubBusiness.Configuration
                     for (int i = 0; i < lst.Count; i++)
                     {
                         // Parameter indices must match the indices used while building the batch
-                        // text above. The Parameter and Value strings pass through
+                        // text above. The Parameter string passes through
                         // ReplaceSqlInjectChar here, but the existence query above bound the raw
                         // names.
                         DbInstance.AddInParameter(cmd, string.Format("Parameter{0}", i), DbType.String, lst[i].ParameterName.ReplaceSqlInjectChar());
-                        DbInstance.AddInParameter(cmd, string.Format("Value{0}", i), DbType.String, lst[i].Value.ReplaceSqlInjectChar());
+                        DbInstance.AddInParameter(cmd, string.Format("Value{0}", i), DbType.String, lst[i].Value);
                     }
                     // All inserts and updates run as one command but without an explicit
                     // transaction, so a failure partway through can leave earlier statements
