@@ -29,6 +29,8 @@ namespace ZalvoLio.PubBusiness.Configuration
         {
             try
             {
+                lock (_menu)
+                {
                 // 读缓存
                 if (isEnabledConfigCache && _menu.ContainsKey(menu)) return _menu[menu];
 
@@ -55,6 +57,7 @@ namespace ZalvoLio.PubBusiness.Configuration
 
                 // An ID missing from the table gives an empty string, not an exception.
                 return "";
+                }
             }
             catch (CrmCustomException)
             {
