@@ -128,6 +128,7 @@ namespace ZalvoLio.PubBusiness.Configuration
                 //sql
                 StringBuilder sb = new StringBuilder(512);
                 // The whole set is wrapped in a named transaction.
+                sb.AppendLine("SET XACT_ABORT ON;");
                 sb.AppendLine("BEGIN TRANSACTION #Update_UCFG");
                 var configItemList = newConfig.GetConfigItemList();
                 for (int i = 0; i < configItemList.Count; i++)
@@ -138,8 +139,8 @@ namespace ZalvoLio.PubBusiness.Configuration
                                         INSERT INTO CRM_UserConfig (ParamName,EmployeeTypeID,Value) VALUES (@ParamName{0},@EmployeeTypeID,@Value{0});
                                ", i);
                 }
-                // @@ERROR reflects only the last statement before this check, so errors in earlier
-                // upserts do not trigger the rollback.
+                // @@ERROR reflects only the last statement before this check; XACT_ABORT rolls back
+                // the whole transaction when any earlier upsert fails.
                 sb.AppendLine(@"
                     IF @@ERROR<>0
 	                    ROLLBACK TRANSACTION #Update_UCFG;
