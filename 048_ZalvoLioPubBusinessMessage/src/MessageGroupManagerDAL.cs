@@ -328,12 +328,12 @@ namespace ZalvoLio.PubBusiness.Message
                     //解析出需要删除的人员
                     foreach (var drTmp in resultDS.Tables[0].Rows)
                     {
-                        // _operatorInfoCompare compares against this static field, so it must be
-                        // set before Exists is called on each row.
-                        _operatorTypeID = ((DataRow)drTmp)["EmployeeTypeID"].ToString();
-                        if (!group.OperatorList.Exists(_operatorInfoCompare))
+                        // Each row's type ID is held in a local, so concurrent calls do not
+                        // share it.
+                        string operatorTypeID = ((DataRow)drTmp)["EmployeeTypeID"].ToString();
+                        if (!group.OperatorList.Exists(p => operatorTypeID == p.TypeID))
                         {
-                            delTypeIDs.Add(_operatorTypeID);
+                            delTypeIDs.Add(operatorTypeID);
                         }
                     }
                     //解析出需要添加的人员
