@@ -29,9 +29,10 @@ namespace ZalvoLio.PubBusiness.Message
 
         public void Enqueue(K key, V value)
         {
-            lock (this[key])
+            var queue = this[key];
+            lock (queue)
             {
-                this[key].Enqueue(value);
+                queue.Enqueue(value);
             }
         }
 
@@ -55,7 +56,10 @@ namespace ZalvoLio.PubBusiness.Message
             // The removed queue is emptied, so a caller still holding it sees no items.
             if (_items.TryRemove(key, out queue))
             {
-                queue.Clear();
+                lock (queue)
+                {
+                    queue.Clear();
+                }
                 queue = null;
             }
         }
