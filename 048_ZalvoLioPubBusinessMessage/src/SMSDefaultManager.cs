@@ -659,7 +659,11 @@ namespace ZalvoLio.PubBusiness.Message
                     || sms[0].Content.LastIndexOf("$服务描述$") != -1
                     || sms[0].Content.LastIndexOf("$服务处理人$") != -1
                     || sms[0].Content.LastIndexOf("$服务处理人手机$") != -1
-                    || sms[0].Content.LastIndexOf("$响应时间$") != -1)
+                    || sms[0].Content.LastIndexOf("$响应时间$") != -1
+                    || sms[0].Content.LastIndexOf("$产品名称$") != -1
+                    || sms[0].Content.LastIndexOf("$费用类型$") != -1
+                    || sms[0].Content.LastIndexOf("$费用开始日期$") != -1
+                    || sms[0].Content.LastIndexOf("$费用到期日期$") != -1)
                 {
                     // The placeholders are replaced in place on the SmsInfo objects. The history
                     // rows written later store the expanded text.
