@@ -247,7 +247,7 @@ namespace ZalvoLio.PubBusiness.Message
             StringBuilder commandText = new StringBuilder();
             for (int i = 0; i < itemList.Count; i++)
             {
-                commandText.Append("INSERT INTO CRM_MobileMsgRecord1 (SenderTypeID,SendContent,ReceiveType,ReceiverTypeID,ReceiverMobile) "
+                commandText.Append("INSERT INTO CRM_MobileMsgRecord1 (SenderTypeID,SendContent,ReceiveType,ReceiverTypeID,ReceiverMobile,ReceiverExtendName) "
                                              + "Values (@EmployeeTypeID,@SMContent" + i.ToString() + ",@type" + i.ToString() + ",@RevTypeID" + i.ToString() + ",@RevMobile" + i.ToString() + ",@ReceiverExtendName" + i.ToString() + ") ;");
             }
             try
