@@ -47,7 +47,7 @@ namespace ZalvoLio.PubBusiness.Message
             {
                 using (var cmd = DbInstance.GetSqlStringCommand(cmdText))
                 {
-                    DbInstance.AddInParameter(cmd, "employeeTypeID", DbType.Int32, employeeTypeID);
+                    DbInstance.AddInParameter(cmd, "employeeTypeID", DbType.String, employeeTypeID);
                    DataTable tem=DbInstance.ExecuteDataSet(cmd).Tables[0];
                     if(tem!=null&&tem.Rows.Count>0)
                     {
