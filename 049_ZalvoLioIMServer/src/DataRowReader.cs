@@ -28,6 +28,20 @@ namespace ZalvoLio.IMServer
         }
 
         /// <summary>
+        /// A DateTime value is taken as is; any other value is parsed from its text.
+        /// </summary>
+        private static bool TryReadDateTime(object value, out DateTime dt)
+        {
+            if (value is DateTime)
+            {
+                dt = (DateTime)value;
+                return true;
+            }
+
+            return DateTime.TryParse(value.ToString(), out dt);
+        }
+
+        /// <summary>
         /// 读取Int类型值.
         /// </summary>
         /// <param name="dr">DataRow对象.</param>
@@ -266,10 +280,9 @@ namespace ZalvoLio.IMServer
             // callers cannot tell a missing date from "now".
             DateTime value = DateTime.Now;
             DateTime dt;
-            // The value goes through ToString and TryParse under the current culture, so a
-            // DateTime column loses sub-second precision and text columns depend on the machine's
-            // date format.
-            if (IsNull(dr, filedName) == false && DateTime.TryParse(dr[filedName].ToString(), out dt))
+            // A DateTime value is used as is; other values go through ToString and TryParse under
+            // the current culture, so text columns depend on the machine's date format.
+            if (IsNull(dr, filedName) == false && TryReadDateTime(dr[filedName], out dt))
             {
                 value = dt;
             }
@@ -288,7 +301,7 @@ namespace ZalvoLio.IMServer
             DateTime? value = null;
             DateTime dt;
             // Unlike ReadDateTime, an unparsable value gives null rather than the current time.
-            if (IsNull(dr, filedName) == false && DateTime.TryParse(dr[filedName].ToString(), out dt))
+            if (IsNull(dr, filedName) == false && TryReadDateTime(dr[filedName], out dt))
             {
                 value = dt;
             }
