@@ -82,6 +82,11 @@ namespace ZalvoLio.IMServer
         /// <param name="e"></param>
         public void _OffLineMessage(IChannel channel, OffLineMessage e)
         {
+            IChannel ownerChannel;
+            if (users.TryGetValue(e.SendUser, out ownerChannel) && ownerChannel != null && ownerChannel != channel)
+            {
+                return;
+            }
             //查这个客户是否在线
             if (users.ContainsKey(e.SendUser))
             {
@@ -226,6 +231,11 @@ namespace ZalvoLio.IMServer
             {
                 //发送消息用户的权限
                 var sendUser = GetIMServerUser(e.SendUser);
+                IChannel senderChannel;
+                if (sendUser != null && users.TryGetValue(sendUser, out senderChannel) && senderChannel != null && senderChannel != channel)
+                {
+                    throw new Exception("对不起，您没有发送消息的权限。");
+                }
                 if (sendUser.HaveImMsgRight == 0)
                 {
                     throw new Exception("对不起，您没有发送消息的权限。");
