@@ -7,6 +7,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using UWS.Configuration;
 using ZalvoLio.Frame.Log;
 using System.Security.AccessControl;
+using System.Security.Principal;
 using ZalvoLio.IISComponent;
 using ZalvoLio.Frame.Common;
 using ZalvoLio.Frame.SqlHandle;
@@ -350,7 +351,7 @@ namespace AutoUpLogic
                         {
                             DirectoryInfo di = Directory.CreateDirectory(f_path);
                             DirectorySecurity sec = di.GetAccessControl();
-                            sec.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));//没有该行代码，会报无法写文件的异常
+                            sec.AddAccessRule(new FileSystemAccessRule(WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));//没有该行代码，会报无法写文件的异常
                             di.SetAccessControl(sec);
                         }
                     }
