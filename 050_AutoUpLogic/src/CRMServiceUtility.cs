@@ -56,7 +56,13 @@ namespace AutoUpLogic
                     if (s.Status != ServiceControllerStatus.Running)
                     {
                         s.Start();
-                        s.WaitForStatus(ServiceControllerStatus.Running);
+                        try
+                        {
+                            s.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(60));
+                        }
+                        catch (System.ServiceProcess.TimeoutException)
+                        {
+                        }
                     }
                 }
             }
