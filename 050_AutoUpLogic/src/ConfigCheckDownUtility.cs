@@ -86,7 +86,7 @@ namespace AutoUpLogic
                         var deHome = new DirectoryEntry(String.Format("{0}/Root", de.Path));
                         var websiteName = de.Properties["ServerComment"].Value;
                         var physicalPath = deHome.Properties["Path"].Value;
-                        string port = de.Properties["ServerBindings"].Value.ToString().Split(':')[1];
+                        string port = ((de.Properties["ServerBindings"].Value as object[]) ?? new object[] { de.Properties["ServerBindings"].Value })[0].ToString().Split(':')[1];
                         if (isCrmDir(physicalPath.ToString()))
                         {
                             string pt;
@@ -396,16 +396,11 @@ namespace AutoUpLogic
         private void dbCon()
         {
             var connectionString = DbUtility.GetDbConnectionString(InstallInfo.Target.PhysicalPath);
-            var config = new Dictionary<string, string>();
-            foreach (var para in connectionString.Split(';'))
-            {
-                var pair = para.Split('=');
-                config.Add(pair[0], pair.Length > 1 ? pair[1] : string.Empty);
-            }
-            InstallInfo.DbConnection.Server = config["Data Source"];
-            InstallInfo.DbConnection.DatabaseName = config["Initial Catalog"];
-            InstallInfo.DbConnection.UserName = config["User ID"];
-            InstallInfo.DbConnection.pwd = config["Password"];
+            var config = new SqlConnectionStringBuilder(connectionString);
+            InstallInfo.DbConnection.Server = config.DataSource;
+            InstallInfo.DbConnection.DatabaseName = config.InitialCatalog;
+            InstallInfo.DbConnection.UserName = config.UserID;
+            InstallInfo.DbConnection.pwd = config.Password;
 
         }
         private static void GetOnlyApp(out string appVer)
@@ -428,15 +423,15 @@ namespace AutoUpLogic
                     {
                         arrData = txtData.Split(' ');
                         //数组0位数据
-                        if (arrData[0].IndexOf("=") != 1)
+                        if (arrData[0].IndexOf("=") != -1)
                         {
                             ver = arrData[0].Split('=')[1];
                             appVer = ver;
                         }
                         //数组1位数据
-                        if (arrData[1].IndexOf("=") != 1)
+                        if (arrData.Length > 1 && arrData[1].IndexOf("=") != -1)
                         {
-                            webName = arrData[1].Split('=')[1].ToLower();
+                            webName = arrData[1].Split('=')[1];
                         }
                         //最后一行数据不需要截取
                     }
@@ -476,10 +471,10 @@ namespace AutoUpLogic
                     if (InstallInfo.isUpgrade)
                     {
                         //本地存在的程序类型
-                        var arr = string.Join(",", InstallInfo.LocalSites.Select(c => c.ProductType)).ToLower().Split(',');
+                        var arr = string.Join(",", new[] { InstallInfo.Target }.Select(c => c.ProductType)).ToLower().Split(',');
                         //本地数据库程序表版本
-                        var localVers = InstallInfo.LocalSites.Select(c => c.Ver);
-                        var localPackVers = InstallInfo.LocalSites.Select(c => c.PackVer);
+                        var localVers = new[] { InstallInfo.Target }.Select(c => c.Ver);
+                        var localPackVers = new[] { InstallInfo.Target }.Select(c => c.PackVer);
                         if (arr.Contains(node.Name.ToLower()))
                         {
                             decimal packver;
