@@ -133,7 +133,7 @@ namespace AutoUpLogic
         {
             if (!File.Exists(FileName)) return false;
             IntPtr vHandle = _lopen(FileName, OF_READWRITE | OF_SHARE_DENY_NONE);
-            if (vHandle == HFILE_ERROR)
+            if (unchecked((int)vHandle.ToInt64()) == HFILE_ERROR.ToInt32())
             {
                 return true;
             }
