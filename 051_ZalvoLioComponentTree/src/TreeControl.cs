@@ -148,7 +148,7 @@ namespace ZalvoLio.Component.Tree
 			base.CreateChildControls();	
 			
 			//Ajax Call
-			if (m_AjaxCall != null)
+			if (!String.IsNullOrEmpty(m_AjaxCall))
 			{
 				StringBuilder ajaxDelScript = new StringBuilder();
 				ajaxDelScript.Append("<script type=\"text/javascript\">");
