@@ -390,7 +390,10 @@ public partial class CrmErpDataSync2 : IDataSync
                                                 erpdb.SetParameterValue(cCommandUpdate, "deleted", drSource["deleted"]);
                                                 erpdb.SetParameterValue(cCommandUpdate, "aplimit", drSource["aplimit"]);
                                                 erpdb.SetParameterValue(cCommandUpdate, "rdate", drSource["rdate"]);
-                                                erpdb.SetParameterValue(cCommandUpdate, "SettleId", FunCommon.GetByteString(drSource["SettleBtypeId"], 50));
+                                                if (hhver == SoftVer.GJPCW1401001 || hhver == SoftVer.GJPCW1451001 || hhver == SoftVer.GJPCW1481001 || hhver == SoftVer.GJPCW1581001)
+                                                {
+                                                    erpdb.SetParameterValue(cCommandUpdate, "SettleId", FunCommon.GetByteString(drSource["SettleBtypeId"], 50));
+                                                }
 
                                                 //执行修改
                                                 try
@@ -1333,9 +1336,15 @@ public partial class CrmErpDataSync2 : IDataSync
                                     try
                                     {
                                         int returnValue = erpdb.ExecuteNonQuery(cCommandAdd);
-                                        if (returnValue > 0)
+                                        if (returnValue == 0)
                                         {
                                             sbErr.AppendLine(string.Format("【{0}】", drSource4["name"].ToString()));
+                                        }
+                                        else
+                                        {
+                                            //设置更新时间
+                                            db.SetParameterValue(CommandSetUpdateTime, "TypeID", drSource4["TypeID"]);
+                                            db.ExecuteNonQuery(CommandSetUpdateTime);
                                         }
 
                                     }
@@ -1808,9 +1817,15 @@ public partial class CrmErpDataSync2 : IDataSync
                                     try
                                     {
                                         int returnValue = erpdb.ExecuteNonQuery(cCommandAdd);
-                                        if (returnValue > 0)
+                                        if (returnValue == 0)
                                         {
                                             sbErr.AppendLine(string.Format("【{0}】", drSource4["name"].ToString()));
+                                        }
+                                        else
+                                        {
+                                            //设置更新时间
+                                            db.SetParameterValue(CommandSetUpdateTime, "TypeID", drSource4["TypeID"]);
+                                            db.ExecuteNonQuery(CommandSetUpdateTime);
                                         }
 
                                     }
@@ -2029,11 +2044,11 @@ public partial class CrmErpDataSync2 : IDataSync
             // ERP, and anything else as ERP to CRM.
             if (Direction == 0)
             {
-                ErrMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + sbErr.ToString();
+                ErrMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + sbErr.ToString().Replace("{", "{{").Replace("}", "}}");
             }
             else
             {
-                ErrMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + sbErr.ToString();
+                ErrMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + sbErr.ToString().Replace("{", "{{").Replace("}", "}}");
             }
             ErrCode = -1;
         }
