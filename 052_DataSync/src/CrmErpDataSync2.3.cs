@@ -408,7 +408,7 @@ public partial class CrmErpDataSync2:IDataSync
                         [AreaTypeID], [otherar], [otherap], [arsaletax], [apbuytax], [preprice], [fax], [otherar00], [otherap00], 
                         [arsaletax00], [apbuytax00], [SendGoods], [SendGoods00], [SendGoodsJ], [SendGoodsJ00], [OrderNo], [LastOperaterID], 
                         [LastOperatDay], [RDate], [BankAcount], [Email], [PreApTotal00], [PreARTotal00], [PreARTotal], [PreAPTotal]
-                        FROM [Btype] where parId like @Typeid and sonnum=0");
+                        FROM [Btype] where deleted=0 and parId like @Typeid and sonnum=0");
                         // The prefix becomes a LIKE pattern, for example "00001" → "00001%". It
                         // matches every customer whose parId starts with it, so the whole subtree
                         // is included. sonnum=0 keeps leaf records only.
@@ -1179,9 +1179,14 @@ public partial class CrmErpDataSync2:IDataSync
                                 try
                                 {
                                     // This result is checked against affected rows, not a return
-                                    // code. New products are not stamped with updateTime here, so
-                                    // they stay selected on later runs.
-                                    if (erpdb.ExecuteNonQuery(cmd) > 0)
+                                    // code. Only a result of 0 counts as failed; otherwise the new
+                                    // product is stamped with updateTime.
+                                    if (erpdb.ExecuteNonQuery(cmd) != 0)
+                                    {
+                                        db.SetParameterValue(cmdCommodityUpdate, "TypeID", row["TypeID"]);
+                                        db.ExecuteNonQuery(cmdCommodityUpdate);
+                                    }
+                                    else
                                     {
                                         sb.AppendLine(string.Format("【{0}】", row["name"].ToString()));
                                     }
@@ -1389,11 +1394,11 @@ public partial class CrmErpDataSync2:IDataSync
         {
             if (Direction == 0)
             {
-                ErrMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + sb.ToString();
+                ErrMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
             }
             else
             {
-                ErrMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + sb.ToString();
+                ErrMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
             }
             ErrCode = -1;
         }
