@@ -657,9 +657,14 @@ namespace ZalvoLio.Frame.DataSync
 
                             try
                             {
-                                // The insert counts as failed when ExecuteNonQuery reports
-                                // affected rows, and this path never stamps the CRM row.
-                                if (erpdb.ExecuteNonQuery(sqlInsert) > 0)
+                                // The insert counts as failed only when ExecuteNonQuery reports
+                                // 0 affected rows; otherwise the CRM row is stamped.
+                                if (erpdb.ExecuteNonQuery(sqlInsert) != 0)
+                                {
+                                    db.SetParameterValue(sqlClientLink, "TypeID", row["TypeID"]);
+                                    db.ExecuteNonQuery(sqlClientLink);
+                                }
+                                else
                                 {
                                     rtnErrRecord.AppendLine(string.Format("【{0}】", row["name"].ToString()));
                                 }
@@ -995,11 +1000,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (direction == 0)
                 {
-                    errMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + rtnErrRecord.ToString();
+                    errMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + rtnErrRecord.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    errMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + rtnErrRecord.ToString();
+                    errMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + rtnErrRecord.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 errCode = -1;
             }
@@ -1090,7 +1095,7 @@ namespace ZalvoLio.Frame.DataSync
                     // The lookup is by Fullname with top 1, so when several ERP customers share a
                     // name, an arbitrary one of them is updated. The class variant at 994 also
                     // returns Comment1 to Comment8, which the update at 308-315 reads back.
-                    commandQuery = erpdb.GetSqlStringCommand(@"SELECT top 1 [typeId], [parid], [leveal], [soncount], [sonnum], [UserCode], [FullName], [Name], [Area], [TelAndAddress], [PostCode], [Person], [TaxNumber], [BankAndAcount], [Comment], [ARTotal], [APTotal], [ARTotal00], [APTotal00], [deleted], [Namepy], [Rec], [ParRec], [isclient], [arlimit], [aplimit], [AreaTypeID], [otherar], [otherap], [arsaletax], [apbuytax], [preprice], [fax], [otherar00], [otherap00], [arsaletax00], [apbuytax00], [SendGoods], [SendGoods00], [SendGoodsJ], [SendGoodsJ00], [OrderNo], [LastOperaterID], [LastOperatDay], [RDate], [BankAcount], [Email], [PreApTotal00], [PreARTotal00], [PreARTotal], [PreAPTotal] FROM [Btype] where Fullname=@Fullname");
+                    commandQuery = erpdb.GetSqlStringCommand(@"SELECT top 1 [typeId], [parid], [leveal], [soncount], [sonnum], [UserCode], [FullName], [Name], [Area], [TelAndAddress], [PostCode], [Person], [TaxNumber], [BankAndAcount], [Comment], [ARTotal], [APTotal], [ARTotal00], [APTotal00], [deleted], [Namepy], [Rec], [ParRec], [isclient], [arlimit], [aplimit], [AreaTypeID], [otherar], [otherap], [arsaletax], [apbuytax], [preprice], [fax], [otherar00], [otherap00], [arsaletax00], [apbuytax00], [SendGoods], [SendGoods00], [SendGoodsJ], [SendGoodsJ00], [OrderNo], [LastOperaterID], [LastOperatDay], [RDate], [BankAcount], [Email], [PreApTotal00], [PreARTotal00], [PreARTotal], [PreAPTotal],Comment1,Comment2,Comment3,Comment4,Comment5,Comment6,Comment7,Comment8 FROM [Btype] where Fullname=@Fullname");
                     erpdb.AddInParameter(commandQuery, "Fullname", DbType.AnsiString);
                 }
                 else
@@ -1223,7 +1228,7 @@ namespace ZalvoLio.Frame.DataSync
                             [AreaTypeID], [otherar], [otherap], [arsaletax], [apbuytax], [preprice], [fax], [otherar00], [otherap00], 
                             [arsaletax00], [apbuytax00], [SendGoods], [SendGoods00], [SendGoodsJ], [SendGoodsJ00], [OrderNo], [LastOperaterID], 
                             [LastOperatDay], [RDate], [BankAcount], [Email], [PreApTotal00], [PreARTotal00], [PreARTotal], [PreAPTotal]
-                            FROM [Btype] where parId like @Typeid and sonnum=0");
+                            FROM [Btype] where deleted=0 and parId like @Typeid and sonnum=0");
                 // The trailing percent sign turns the equality into a prefix match for LIKE. For
                 // example, "00001" becomes "00001%", which matches every node whose parId starts
                 // with that id, not only the direct children. Combined with sonnum=0, only leaf
@@ -1357,17 +1362,17 @@ namespace ZalvoLio.Frame.DataSync
         }
 
         /// <summary>
-        /// Maps one character to a lowercase initial from its two-byte encoding in the system code
+        /// Maps one character to a lowercase initial from its two-byte encoding in the GB2312 code
         /// page. It returns "*" when the value is below the first threshold, above the last, or the
         /// character encodes to a single byte.
         /// </summary>
         public string GetPYChar(string c)
         {
             byte[] array = new byte[2];
-            // Encoding.Default is the machine's ANSI code page, so the bytes, and therefore the
-            // letter chosen, depend on the locale of the host running the sync. Only the first two
-            // bytes are read. Any input that encodes to fewer than two bytes returns "*".
-            array = System.Text.Encoding.Default.GetBytes(c);
+            // The bytes come from the GB2312 code page, which the thresholds below are based on.
+            // Only the first two bytes are read. Any input that encodes to fewer than two bytes
+            // returns "*".
+            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             if (array.Length < 2) return "*";
             // The first two bytes form one number, high byte first. For example, bytes 0xB0 and
             // 0xA1 give 0xB0 * 256 + 0xA1 = 0xB0A1 (45217). The thresholds below are checked in
