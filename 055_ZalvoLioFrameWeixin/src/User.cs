@@ -67,7 +67,8 @@ namespace ZalvoLio.Frame.Weixin
 
             next_openid = UserList.next_openid;
 
-            openIDList.AddRange(UserList.data.openid);
+            if (UserList.data != null)
+                openIDList.AddRange(UserList.data.openid);
 
             // For example, total 25000 with pages of 10000 takes three requests: 10000, 20000,
             // then 25000.
