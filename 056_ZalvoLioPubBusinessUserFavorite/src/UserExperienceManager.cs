@@ -185,7 +185,7 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                }
 
                //如果该个人与个人模块的菜单次数统计小于top，由该模块下默认的排序补充top
-               if (topFun.Count < top)
+               if (topFun.Count < top && _systemDefaultMoudleMenu.ContainsKey(MoudleName))
                {
                    //默认的排序项(剔除没有权限的)
                    var adminConfig = FunKey.Intersect(_systemDefaultMoudleMenu[MoudleName]);
@@ -238,7 +238,7 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                 if (topFun.Count < top)
                 {
                     //默认的排序项(剔除没有权限的)
-                    var adminConfig = FunKey.Intersect(_systemDefaultAllMenu);
+                    var adminConfig = FunKey.Intersect(_systemDefaultAllMenu).Except(topFun);
                     //取positionconfig的前top-topFun.Count项
                     topFun.AddRange(adminConfig.Take(top - topFun.Count));
                 }
