@@ -71,6 +71,11 @@ namespace ZalvoLio.Business.MyTask
         {
             try
             {
+                foreach (string item in (exceptionTimes + "," + workdays).Split(','))
+                {
+                    if (!string.IsNullOrWhiteSpace(item)) DateTime.Parse(item);
+                }
+
                 if(!string.IsNullOrWhiteSpace(currentYear))
                 {
                     // The whole year's rows for this scheme are removed before the inserts, so the
@@ -89,9 +94,8 @@ namespace ZalvoLio.Business.MyTask
                     {
                         if (string.IsNullOrWhiteSpace(item)) continue;
 
-                        // DateTime.Parse follows the current culture. A malformed item throws
-                        // after the delete and any earlier inserts have run, and nothing here
-                        // undoes them.
+                        // DateTime.Parse follows the current culture. Every item was parsed
+                        // once before the delete, so a malformed one fails before any change.
                         DAL.InsertExceptionTimeSetting(DateTime.Parse(item), false, taskSetSchemeID);
                     }
                 }
