@@ -778,7 +778,7 @@ namespace ZalvoLio.Business.MyTask
                             dpt.Name AS DepartmentName,
                             ms.Name AS StyleName,
                             vp.Name AS ViewPeopleName,
-                            dbo.fnCRM_GetMyTaskDelegationType(a.TypeID,@creatorTypeID) as DelegationType,
+                            dbo.fnCRM_GetMyTaskDelegationType(a.TypeID,@chvEmployeeTypeID) as DelegationType,
                             re.name as ReplacementName
                             FROM CRM_MyTask AS a 
                             LEFT JOIN dbo.CRM_Department AS dpt ON a.Department=dpt.TypeID
@@ -1461,12 +1461,12 @@ namespace ZalvoLio.Business.MyTask
         /// <param name="taskTypeID">计划对象</param>
         public DataTable SelectNewTask(string taskTypeID)
         {
-            // DATEDIFF gives the days from today's date (time stripped) to ModifyDate, so every
-            // past record and any up to 3 days after today qualify. For example, a record modified
-            // 10 days ago gives -10 and is included.
+            // DATEDIFF gives the days from ModifyDate to today's date (time stripped), so records
+            // from the last 3 days, and any dated after today, qualify. For example, a record
+            // modified 10 days ago gives 10 and is excluded.
             string sql = @"Select ID From CRM_MyTaskModifyRecord
                             Where TaskTypeID=@TaskTypeID
-                            And DATEDIFF(d,convert(varchar(10),getdate(),101),[ModifyDate]) <= 3";
+                            And DATEDIFF(d,[ModifyDate],convert(varchar(10),getdate(),101)) <= 3";
             try
             {
                 using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
