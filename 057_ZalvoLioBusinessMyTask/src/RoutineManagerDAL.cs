@@ -335,15 +335,15 @@ namespace ZalvoLio.Business.MyTask
                         RoutineDetailInfo r = o.Details[k];
                         // Type and the start and end times are formatted into the SQL text as
                         // literals, while subject and data go in as indexed parameters. StartTime
-                        // and EndTime must have values, or .Value throws. The string form of a
-                        // time depends on the current culture, so the database must be able to
-                        // parse that form.
+                        // and EndTime must have values, or .Value throws. The times are written in
+                        // the ISO 8601 sortable form, which the database reads the same way under
+                        // any culture.
                         sql.Append(string.Format(@"
                             INSERT INTO [CRM_RoutineWorkDetail]
                                ([Type] ,[BeginTime] ,[EndTime] ,[Subject] ,[CreatorTypeID] ,[DataValue] ,[RoutineID])
                             VALUES
                                ({0} ,'{1}' ,'{2}' ,{3} ,@CreatorTypeID ,{4} ,@NEWID);
-                        ", (int)r.Type, r.StartTime.Value.ToString(), r.EndTime.Value.ToString(), string.Format("@SubjectDetail{0}", k), string.Format("@DataValue{0}", k)));
+                        ", (int)r.Type, r.StartTime.Value.ToString("s"), r.EndTime.Value.ToString("s"), string.Format("@SubjectDetail{0}", k), string.Format("@DataValue{0}", k)));
                     }
                 }
 
@@ -440,6 +440,8 @@ namespace ZalvoLio.Business.MyTask
             {
                 StringBuilder sql = new StringBuilder(512);
                 sql.Append(@"
+                    set xact_abort on;
+                    begin tran;
                     update CRM_RoutineWork set [Subject]=@Subject,EditorTypeID = @EditorTypeID,ModifyDate = getdate() where [ID]=@ID;
                     delete CRM_RoutineWorkDetail where [RoutineID]=@ID;--删除原有数据
                     delete CRM_RoutineWorkPerson where [CoID]=@ID;--删除原有数据
@@ -457,7 +459,7 @@ namespace ZalvoLio.Business.MyTask
                                ([Type] ,[BeginTime] ,[EndTime] ,[Subject] ,[CreatorTypeID] ,[DataValue] ,[RoutineID])
                             VALUES
                                ({0} ,'{1}' ,'{2}' ,{3} ,@CreatorTypeID ,{4} ,@ID);
-                        ", (int)r.Type, r.StartTime.Value.ToString(), r.EndTime.Value.ToString(), string.Format("@SubjectDetail{0}", k), string.Format("@DataValue{0}", k)));
+                        ", (int)r.Type, r.StartTime.Value.ToString("s"), r.EndTime.Value.ToString("s"), string.Format("@SubjectDetail{0}", k), string.Format("@DataValue{0}", k)));
 
 
 
@@ -483,6 +485,7 @@ namespace ZalvoLio.Business.MyTask
                         sql.Append(string.Format("INSERT INTO [CRM_RoutineCoEmployee] ([RoutineID] ,[Style],[EmployeeTypeID]) VALUES (@ID ,'{0}',{1});\r\n", (int)2, string.Format("@EmployeeTypeID{0}", i)));
                     }
                 }
+                sql.Append("commit tran;\r\n");
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql.ToString()))
                 {
                     // o.ID must have a value, or .Value throws. If the ID matches no plan, the
