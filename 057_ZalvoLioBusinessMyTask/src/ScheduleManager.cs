@@ -974,7 +974,7 @@ namespace ZalvoLio.Business.MyTask
                 //新建的日程且是自定义样式创建的，检查内容。
                 if (newInfo.IsSimpleModel != null)
                 {
-                    newInfo.MobileCanEdit = newInfo.IsSimpleModel.Value;
+                    newInfo.MobileCanEdit = true;
                     if (!newInfo.IsSimpleModel.Value)
                     {
                         //自定义的日程。
