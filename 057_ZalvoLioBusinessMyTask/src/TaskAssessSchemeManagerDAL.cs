@@ -458,13 +458,15 @@ namespace ZalvoLio.Business.MyTask
 		{
 			try
 			{
+				if (assessList.Count == 0)
+					return;
 				StringBuilder sBuilder = new StringBuilder();
 				for (int i = 0; i < assessList.Count; i++)
 				{
                     // This builds one INSERT statement per range entry, all in a single batch.
                     // Each entry gets its own numbered parameters, so two entries at i=0 and i=1
                     // use @assessTypeId0/@assessRangeType0 and @assessTypeId1/@assessRangeType1.
-                    // An empty list produces empty command text.
+                    // An empty list returns before any command is built.
                     sBuilder.Append("insert into CRM_KpiTableCoScoreMan(CoKpiTableID,CoScoreMan,RangeType)values(@kpiTypeID,"
                         + string.Format("@assessTypeId{0}", i) + ","
                         + string.Format("@assessRangeType{0}", i) + ");");
@@ -508,6 +510,8 @@ namespace ZalvoLio.Business.MyTask
 		{
 			try
 			{
+				if (examineList.Count == 0)
+					return;
 				StringBuilder sBuilder = new StringBuilder();
 				for (int i = 0; i < examineList.Count; i++)
 				{
