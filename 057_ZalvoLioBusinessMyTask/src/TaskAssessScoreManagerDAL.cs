@@ -703,7 +703,7 @@ namespace ZalvoLio.Business.MyTask
                               SelectedName ,
                               SelectType
                             )
-                    SELECT @usertypeid,TypeID,Name,0 FROM dbo.CRM_Employee WHERE TypeID IN(" + string.Join(",", lstReplaceMark) + ");";
+                    SELECT @usertypeid,TypeID,Name,0 FROM dbo.CRM_Employee WHERE TypeID IN(" + (lstReplaceMark.Count > 0 ? string.Join(",", lstReplaceMark) : "NULL") + ");";
                 using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(strSql))
                 {
                     this.DbInstance.AddInParameter(dbCommand, "@usertypeid", DbType.String, usertypeid);
@@ -961,7 +961,7 @@ namespace ZalvoLio.Business.MyTask
                 }
                 string strSql = @"SELECT TypeID,Name 
                                     FROM  CRM_Employee 
-                                WHERE TypeID IN (" + string.Join(",", lstReplaceMark) + ")";
+                                WHERE TypeID IN (" + (lstReplaceMark.Count > 0 ? string.Join(",", lstReplaceMark) : "NULL") + ")";
                 using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(strSql))
                 {
 
