@@ -219,9 +219,16 @@ namespace ZalvoLio.Business.MyTask
         {
             try
             {
-                // Items are loaded first, and that call throws BusinessException when the template
-                // has none, so a template with no items cannot be opened here either.
-                List<TaskAssessKPIItemInfo> list = GetTaskAssessKPIList(id);
+                // Items are loaded first; a template with no items opens with empty KPI lists.
+                List<TaskAssessKPIItemInfo> list = new List<TaskAssessKPIItemInfo>();
+                DataTable kpiTable = DAL.SelectTaskAssessKPIList(id);
+                if (kpiTable != null)
+                {
+                    foreach (DataRow item in kpiTable.Rows)
+                    {
+                        list.Add(new TaskAssessKPIItemInfo(item));
+                    }
+                }
                 DataTable dr = DAL.GetTaskAssessTemplateInfo(id);
                 if (dr == null || dr.Rows.Count <= 0)
                 {
