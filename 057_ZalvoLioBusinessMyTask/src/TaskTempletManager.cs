@@ -134,6 +134,13 @@ namespace ZalvoLio.Business.MyTask
         {
             try
             {
+                // A template with a non-zero FormID must come with form content; an empty
+                // dictionary is rejected here, before the template row is inserted.
+                if (info.FormID.HasValue && info.FormID != 0 && (contentForm == null || contentForm.Keys.Count <= 0))
+                {
+                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASK_FORMFIELD_ISEMPTY , "");
+                }
+
                 // Insert sets info.ID, and every form save below keys on that ID, so the insert
                 // must come first.
                 DAL.Insert(info);
@@ -178,13 +185,6 @@ namespace ZalvoLio.Business.MyTask
                 //保存表单数据
                 if (info.FormID.HasValue && info.FormID != 0)
                 {
-                    // A template with a non-zero FormID must come with form content; an empty
-                    // dictionary is rejected here, after the template row itself has already been
-                    // inserted.
-                    if (contentForm == null || contentForm.Keys.Count <= 0)
-                    {
-                        throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASK_FORMFIELD_ISEMPTY , "");
-                    }
 
                     //查找当前模板所对应的表单
                     ZalvoLio.PubBusiness.Template.FormValueManager formValManager = new PubBusiness.Template.FormValueManager(CurrentUserInfo);
