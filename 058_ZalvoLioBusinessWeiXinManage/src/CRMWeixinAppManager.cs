@@ -293,6 +293,14 @@ namespace ZalvoLio.Business.WeiXinManage
         {
             //初始化微信企业信息
             IniWeiXinCompanyInfo();
+            if (string.IsNullOrWhiteSpace(this._winxincompanyinfo.WeiXinCallBackBaseUrl))
+            {
+                this._winxincompanyinfo.WeiXinCallBackBaseUrl = ResourceRef.GetWebAbsPath();
+            }
+            if (!this._winxincompanyinfo.WeiXinCallBackBaseUrl.EndsWith("/"))
+            {
+                this._winxincompanyinfo.WeiXinCallBackBaseUrl += "/";
+            }
 
             // Each cached app is cleared under its own lock, so the getters rebuild it with the
             // company info just reloaded, not a half-read value.
@@ -360,6 +368,10 @@ namespace ZalvoLio.Business.WeiXinManage
             , string content_source_url
             , string picurl = null)
         {
+            if (this.DisabledWeiXin)
+            {
+                return;
+            }
             WeiXinApp app = this.GetApp(appkey);
             if (app == null)
             {
@@ -471,8 +483,11 @@ namespace ZalvoLio.Business.WeiXinManage
         public List<string> SendAppTextMessage(CRMWeiXinTextInfo info)
         {
             List<string> lrlt = new List<string>();
-            // Unlike the news sender, this does not check DisabledWeiXin, so text is sent even
-            // when the switch is off.
+            // Like the news sender, a disabled switch gives an empty list and nothing is sent.
+            if (this.DisabledWeiXin)
+            {
+                return lrlt;
+            }
             if (null == info || info.toUser == null || info.toUser.Count == 0)
             {
                 return lrlt;
@@ -718,6 +733,11 @@ namespace ZalvoLio.Business.WeiXinManage
                 return Errmsgs;
             }
             //3.重复userid补足成3个  
+            if (msg.userlist == null || msg.userlist.Count == 0)
+            {
+                Errmsgs.Add("群聊成员没有同步到微信企业号，不能创建微信企业号群聊会话");
+                return Errmsgs;
+            }
             if (msg.userlist.Count < 3)
             {
                 for (int i = 0, j = (3 - msg.userlist.Count); i < j; i++)
@@ -875,7 +895,7 @@ namespace ZalvoLio.Business.WeiXinManage
             AnnexConfigInfo annexconfig = SystemConfigManager.Create<AnnexConfigInfo>(true);
 
             //先做检查
-            if (!annexconfig.UploadFileExtType.ToLower().Contains(fileExt))
+            if (!System.Text.RegularExpressions.Regex.Split(annexconfig.UploadFileExtType.ToLower(), "[^a-z0-9]+").Contains(fileExt.ToLower()))
             {
                 return null;
             }
