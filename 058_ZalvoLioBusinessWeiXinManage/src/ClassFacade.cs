@@ -143,6 +143,24 @@ namespace ZalvoLio.Business.WeiXinManage
                 return XmlSerializerHelper<CRMWeiXinAllIniMenu>.Get(sr.ReadToEnd());
             }
         }
+
+        private CRMWeiXinAllIniMenu copyMenuResource()
+        {
+            return new CRMWeiXinAllIniMenu
+            {
+                CRMWeiXinAllAppMenu = menuresource.CRMWeiXinAllAppMenu == null ? null : menuresource.CRMWeiXinAllAppMenu.Select(app => app == null ? null : new CRMWeiXinAppMenu
+                {
+                    WeiXinAppName = app.WeiXinAppName,
+                    WeiXinAppLogic = app.WeiXinAppLogic,
+                    Moudle = app.Moudle,
+                    WeiXinAppKey = app.WeiXinAppKey,
+                    MenuItem = app.MenuItem == null ? null : new List<CRMWeiXinMenu>(app.MenuItem),
+                    WeiXinAppType = app.WeiXinAppType,
+                    WeiXinAppCallBackAction = app.WeiXinAppCallBackAction,
+                    WeiXinAppController = app.WeiXinAppController
+                }).ToList()
+            };
+        }
         #endregion
 
         #region 构造
@@ -164,7 +182,7 @@ namespace ZalvoLio.Business.WeiXinManage
         {
             WeiXinAppWhereSql = null;
             // A null menu or module list is rejected before any SQL is built.
-            if (menuresource == null)
+            if (this.menuresource == null)
             {
                 throw new Exception("微信菜单无效");
             }
@@ -177,6 +195,10 @@ namespace ZalvoLio.Business.WeiXinManage
             // Duplicate module numbers are dropped so the same app block is not generated twice
             // for one module.
             moudle = moudle.Distinct().ToList();
+
+            // Each call works on its own copy of the menu lists, so removals below do not touch
+            // the shared configuration.
+            var menuresource = copyMenuResource();
 
             //模块员工P分享模块与我的客户模块共用一个分享入口
             if (moudle.Exists(item => item == 2))
@@ -208,8 +230,8 @@ namespace ZalvoLio.Business.WeiXinManage
             {
                 if (!moudle.Contains(5))
                 {
-                    // This removes the item from the loaded singleton configuration, not from a
-                    // copy, so the removal stays in effect for later calls.
+                    // This removes the item from this call's copy of the configuration, so later
+                    // calls still see the full menu.
                     var items = menuresource.CRMWeiXinAllAppMenu.Find(item => item.WeiXinAppKey == "WeiXinApp_InterunitCircleInSide").MenuItem;
                     var index = items.FindIndex(p => p.MenuName == "服务请求");
                     if (index > -1)
