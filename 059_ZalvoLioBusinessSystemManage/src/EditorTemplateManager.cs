@@ -169,10 +169,13 @@ namespace ZalvoLio.Business.SystemManage
             try
             {
                 dal = new EditorTemplateManagerDAL();
-                // The save goes ahead only when no template with this name exists. If it does, the
+                // The save goes ahead only when no other template with this name exists; an update
+                // may keep its own name. If it does, the
                 // method returns without saving, logging or throwing, so the caller cannot tell
                 // that nothing was saved.
-                if (!dal.IsExists(model.Name))
+                DataTable current = model.ID > 0 ? dal.GetById(model.ID.Value) : null;
+                bool keepsOwnName = current != null && current.Rows.Count > 0 && new ContentTemplateDetail(current.Rows[0]).Name == model.Name;
+                if (!dal.IsExists(model.Name) || keepsOwnName)
                 {
                     // An ID greater than zero means an existing template; zero or a negative value
                     // is treated as new.
