@@ -406,6 +406,7 @@ namespace ZalvoLio.Business.SystemManage
             catch (Exception ex)
             {
                 Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
             }
         }
 
