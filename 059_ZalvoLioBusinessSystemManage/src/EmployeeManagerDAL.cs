@@ -679,7 +679,7 @@ namespace ZalvoLio.Business.SystemManage
                         model.InstancyLink,
                         model.InstancyLinkTel,
                         model.InstancyRelation,
-                        model.WorkDescription.Length,
+                        model.WorkExperience.Length,
                         model.WorkExperience,
                         model.EduExperience.Length,
                         model.EduExperience,
@@ -842,7 +842,10 @@ namespace ZalvoLio.Business.SystemManage
                     // @typeId is always added, even when the SQL text does not reference it.
                     DbInstance.AddInParameter(dbCommand, "@typeId", DbType.String, typeId);
                     DbInstance.AddInParameter(dbCommand, "@empName", DbType.String, employeeName);
-                    return DbInstance.ExecuteReader(dbCommand).Read();
+                    using (IDataReader reader = DbInstance.ExecuteReader(dbCommand))
+                    {
+                        return reader.Read();
+                    }
                 }
             }
             catch (CrmCustomException)
@@ -884,7 +887,10 @@ namespace ZalvoLio.Business.SystemManage
                     {
                         DbInstance.AddInParameter(dbCommand, "TypeID", DbType.String, typeID);
                     }
-                    return DbInstance.ExecuteReader(dbCommand).Read();
+                    using (IDataReader reader = DbInstance.ExecuteReader(dbCommand))
+                    {
+                        return reader.Read();
+                    }
                 }
             }
             catch (CrmCustomException)
