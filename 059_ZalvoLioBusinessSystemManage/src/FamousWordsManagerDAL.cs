@@ -58,14 +58,19 @@ namespace ZalvoLio.Business.SystemManage
             // Paging skips the first pageSize*(pageIndex-1) rows by descending ID, then takes
             // pageSize more; pageIndex is 1-based. Example: pageIndex 3, pageSize 10 skips the
             // newest 20 IDs and returns the next 10.
-            var strSql = string.Format("SELECT TOP {0} * FROM CRM_DayMotto WHERE ID NOT IN(SELECT TOP {1} ID FROM CRM_DayMotto ORDER BY ID DESC)ORDER BY ID DESC;select count(ID) FROM CRM_DayMotto"
-                , pageSize, pageSize * (pageIndex - 1));
+            var filter = string.IsNullOrEmpty(keywords) ? "1=1" : "Content LIKE @keywords";
+            var strSql = string.Format("SELECT TOP {0} * FROM CRM_DayMotto WHERE {2} AND ID NOT IN(SELECT TOP {1} ID FROM CRM_DayMotto WHERE {2} ORDER BY ID DESC)ORDER BY ID DESC;select count(ID) FROM CRM_DayMotto WHERE {2}"
+                , pageSize, pageSize * (pageIndex - 1), filter);
 
             try
             {
                 var dt = DbInstance.GetSqlStringCommand(strSql);
                 using (dt)
                 {
+                    if (!string.IsNullOrEmpty(keywords))
+                    {
+                        DbInstance.AddInParameter(dt, "@keywords", DbType.String, "%" + keywords + "%");
+                    }
                     return DbInstance.ExecuteDataSet(dt);
                 }
             }
