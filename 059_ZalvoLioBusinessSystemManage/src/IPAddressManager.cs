@@ -26,10 +26,10 @@ namespace ZalvoLio.Business.SystemManage
         {
             try
             {
-                model.StartIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0);
+                model.StartIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0));
                 // IPAddress.Parse throws on text that is not an address; that is logged and
                 // rethrown as a ProgramException.
-                model.EndIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0);
+                model.EndIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0));
                 dal.Add(model);
             }
             catch (CrmCustomException)
@@ -47,8 +47,8 @@ namespace ZalvoLio.Business.SystemManage
         {
             try
             {
-                model.StartIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0);
-                model.EndIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0);
+                model.StartIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0));
+                model.EndIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0));
                 dal.Update(model);
             }
             catch (CrmCustomException)
