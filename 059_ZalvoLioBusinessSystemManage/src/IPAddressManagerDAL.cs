@@ -126,18 +126,22 @@ namespace ZalvoLio.Business.SystemManage
             try
             {
                 var strWhere = string.Empty;
-                // Only items with a non-null Value add a clause; several such items chain clauses
-                // with no joining "or", so the SQL is valid only for at most one.
+                var keywordIndex = 0;
+                // Only items with a non-null Value add a clause; several such items are joined
+                // with "or".
                 foreach (var item in list)
                 {
                     if (item.Value != null)
                     {
-                        // The four clauses all test StartIP with the same keyword, matching it
-                        // anywhere in the text.
-                        strWhere += " [StartIP] LIKE '%'+@keyword+'%' or ";
-                        strWhere += " [StartIP] LIKE '%'+@keyword+'%' or ";
-                        strWhere += " [StartIP] LIKE '%'+@keyword+'%' or ";
-                        strWhere += " [StartIP] LIKE '%'+@keyword+'%' ";
+                        var keyword = "@keyword" + keywordIndex++;
+                        if (!string.IsNullOrEmpty(strWhere))
+                            strWhere += " or ";
+                        // The four clauses test each text column with the item's keyword, matching
+                        // it anywhere in the text.
+                        strWhere += " [Country] LIKE '%'+" + keyword + "+'%' or ";
+                        strWhere += " [Local] LIKE '%'+" + keyword + "+'%' or ";
+                        strWhere += " [StartIP] LIKE '%'+" + keyword + "+'%' or ";
+                        strWhere += " [EndIP] LIKE '%'+" + keyword + "+'%' ";
                     }
                 }
                 if (!string.IsNullOrEmpty(strWhere))
@@ -145,15 +149,15 @@ namespace ZalvoLio.Business.SystemManage
                     // No leading space is needed because each clause text begins with one.
                     strWhere = " where" + strWhere;
                 }
-                // Rows are ordered by the stored integer, which follows the byte-order conversion
-                // above, not address order.
+                // Rows are ordered by the stored integer, which follows address order.
                 var sql = "SELECT * FROM [CRM_IPInfo] " + strWhere + " ORDER BY [StartIPInt]";
                 var cmd = DbInstance.GetSqlStringCommand(sql);
+                keywordIndex = 0;
                 foreach (var item in list)
                 {
-                    // A parameter is added for every item, including null-valued ones, all under
-                    // the same name @keyword.
-                    DbInstance.AddInParameter(cmd, "@keyword", DbType.String, item.Value);
+                    // A parameter is added for each non-null item, numbered as in the clauses.
+                    if (item.Value != null)
+                        DbInstance.AddInParameter(cmd, "@keyword" + keywordIndex++, DbType.String, item.Value);
                 }
 
                 // pageIndex and pageSize are accepted but the whole matching set is returned.
