@@ -95,15 +95,16 @@ namespace ZalvoLio.Business.SystemManage
                 }
                 DataSet dsmem = null;
                 List<PersonalGroupInfo> perlst = new List<PersonalGroupInfo>();
-                // When no group in the list has a member type id, the result is an empty list even
-                // if groups exist. Groups are only returned through this branch.
-                if (typeidlist.Count > 0)
+                // Groups are returned even when none of them has a member type id; member names
+                // are only looked up when at least one id exists.
+                if (dt.Rows.Count > 0)
                 {
-                    dsmem = gourpDAL.SelectEmployeeName(typeidlist); //得到所有的名字
+                    dsmem = typeidlist.Count > 0 ? gourpDAL.SelectEmployeeName(typeidlist) : null; //得到所有的名字
                     // This column is added to the table before each row is handed to the
                     // PersonalGroupInfo constructor. The constructor may read it from the row.
                     dt.Columns.Add("GroupMember", typeof(string));
                     string refgroup = string.Empty;
+                    int k = 0;
                     for (int i = 0, j = dt.Rows.Count; i < j; i++)
                     {
                         refgroup = string.Empty;
@@ -118,12 +119,13 @@ namespace ZalvoLio.Business.SystemManage
                         // Trimming here and not on refgroup means PersonalGroupInfo receives the
                         // raw string with the trailing comma.
                         pergroup.GroupTypeLstName = pergroup.GroupTypeLstName.TrimEnd(',');
-                        // Relies on SelectEmployeeName returning one table per group, in the same
-                        // order as the rows of dt. It gets one type id per group only when that
-                        // group's ReceiverTypeID is set. If any group has an empty ReceiverTypeID,
-                        // the tables and rows no longer line up, and this index is shifted or out
-                        // of range.
-                        pergroup.GroupMember = GetEmployeeNameStringByDataTable(dsmem.Tables[i]);
+                        // Relies on SelectEmployeeName returning one table per type id, in the same
+                        // order as typeidlist. Only groups whose ReceiverTypeID is set have a table,
+                        // so a separate index advances for those groups alone.
+                        if (!string.IsNullOrWhiteSpace(dt.Rows[i]["ReceiverTypeID"].ToString()))
+                        {
+                            pergroup.GroupMember = GetEmployeeNameStringByDataTable(dsmem.Tables[k++]);
+                        }
                         perlst.Add(pergroup);
                     }
                 }
