@@ -486,7 +486,7 @@ namespace ZalvoLio.Business.SystemManage
             // Returns two tables. The first holds the owner's groups whose member list does not
             // contain the employee ID as a substring, and the second holds the groups whose list
             // does. The match is plain substring matching, not an exact match on one list item.
-            string strSql = @"select * from CRM_MsgReceiverGroup where receivertypeId not like '%'+@employeeTypeId+'%' and ownerTypeId=@userTypeId
+            string strSql = @"select * from CRM_MsgReceiverGroup where isnull(receivertypeId,'') not like '%'+@employeeTypeId+'%' and ownerTypeId=@userTypeId
                                select * from CRM_MsgReceiverGroup where receivertypeId like '%'+@employeeTypeId+'%' and ownerTypeId=@userTypeId ";
 
             try
@@ -565,6 +565,8 @@ namespace ZalvoLio.Business.SystemManage
                                     REPLACE(receiverTypeID,substring(receiverTypeID,charindex(@employeetypeId,receiverTypeID),11),'')
                                 when charindex(@employeetypeId,receiverTypeID)>10 then
                                     REPLACE(receiverTypeID,substring(receiverTypeID,charindex(@employeetypeId,receiverTypeID)-1,12),'')
+                                else
+                                    receiverTypeID
                                 end
                             )
                             where id in({0})", string.Join(",", deltypeLst));
