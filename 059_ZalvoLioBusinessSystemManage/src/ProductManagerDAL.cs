@@ -112,7 +112,7 @@ namespace ZalvoLio.Business.SystemManage
                     // back only after ExecuteDataSet has finished, because output values are
                     // available only once the result has been consumed.
                     DbInstance.AddOutParameter(dbCommand, "@RowCount", DbType.Int32, 4);
-                    DbInstance.AddInParameter(dbCommand, "@SortField", DbType.String, filter.CoObjectATypeID);
+                    DbInstance.AddInParameter(dbCommand, "@SortField", DbType.String, filter.SortFields);
 
                     DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                     // The output parameter is only read when the result set has rows. With no rows
