@@ -38,6 +38,14 @@ namespace ZalvoLio.Business.SystemManage
                 // The whole year is cleared first and then rewritten, so every save must pass the
                 // full set of exceptions for that year. A blank year skips the delete, and the
                 // inserts then add to whatever rows are already there.
+                // Every date is parsed once before the delete so that a bad date leaves the year untouched.
+                foreach (var pd in ((exceptionTimes ?? "") + "," + (workdays ?? "")).Split(new Char[] { ',' }))
+                {
+                    if (!string.IsNullOrWhiteSpace(pd))
+                    {
+                        DateTime.Parse(pd);
+                    }
+                }
                 if (!string.IsNullOrWhiteSpace(currentYear))
                 {
                     DAL.DeleteCurrentKpiDate(currentYear, AttendanceID);
