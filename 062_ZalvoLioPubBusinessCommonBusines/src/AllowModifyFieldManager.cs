@@ -138,7 +138,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 //得到表单非只读的字段
                 normalFields = new List<string>();
                 //得到所有的允许修改的字段
-                List<AllowModifyFieldInfo> fieldList = this.GetFieldList(schemeID, taskType, CrmBizObjectType.SCHEME, tempId);
+                List<AllowModifyFieldInfo> fieldList = this.GetFieldList(schemeID, taskType, bizObject, tempId);
                 //的到表单固有字段
                 List<FormField> formFields = formMgr.GetFormFields(formID, 0);
 
