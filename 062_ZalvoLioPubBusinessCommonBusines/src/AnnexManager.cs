@@ -59,7 +59,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             AnnexConfigInfo annexconfig = SystemConfigManager.Create<AnnexConfigInfo>(true);
 
             //是否允许上传此类型文件
-            if (!annexconfig.UploadFileExtType.ToLower().Contains(fileExtName.ToLower()))
+            if (!Regex.Split(annexconfig.UploadFileExtType.ToLower(), "[^a-z0-9]+").Contains(fileExtName.ToLower()))
             {
                 throw new Exception("不允许上传“*." + fileExtName + "”类型的文件");
             }
