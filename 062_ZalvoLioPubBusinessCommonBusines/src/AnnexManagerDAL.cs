@@ -342,10 +342,10 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
 
                 using (DbCommand Command = this.DbInstance.GetSqlStringCommand(SqlText))
                 {
-                    // Here the type is bound with the enum's ToString(), while the other methods
-                    // bind CrmBizObjectTypeDBMap.ToDBString. Rows are only removed where
+                    // The type is bound through CrmBizObjectTypeDBMap.ToDBString, as in the other
+                    // methods. Rows are only removed where
                     // CRM_UploadFile.CoObject holds that exact text.
-                    this.DbInstance.AddInParameter(Command, "@CoObjectType", DbType.String, crmBizObject.ToString());
+                    this.DbInstance.AddInParameter(Command, "@CoObjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(crmBizObject));
                     this.DbInstance.AddInParameter(Command, "@CoObjectTypeID", DbType.String, coObjectTypeID.ReplaceSqlInjectChar());
                     this.DbInstance.ExecuteNonQuery(Command);
                 }
