@@ -18,6 +18,10 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
     public class BehindTaskDAL : CrmDalBase
     {
         /// <summary>
+        /// 单条命令可包含的任务数（每个任务最多6个参数，数据库单条命令参数上限为2100）
+        /// </summary>
+        private const int MaxTasksPerCommand = 2000 / 6;
+        /// <summary>
         /// 添加后台任务
         /// </summary>
         /// <param name="item"></param>
@@ -81,9 +85,12 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
+                for (int start = 0; start < lst.Count; start += MaxTasksPerCommand)
+                {
+                int end = Math.Min(start + MaxTasksPerCommand, lst.Count);
                 StringBuilder temp = new StringBuilder(512);
 
-                for (int i = 0; i < lst.Count; i++)
+                for (int i = start; i < end; i++)
                 {
                     // 对特殊任务处理，对象类型ID相同，动作相同
                     if (lst[i].TaskType == BehindTaskType.Automation
@@ -132,7 +139,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 {
                     using (DbCommand dbCommand = (DbCommand)this.DbInstance.GetSqlStringCommand(temp.ToString()))
                     {
-                        for (int i = 0; i < lst.Count; i++)
+                        for (int i = start; i < end; i++)
                         {
                             if (lst[i].TaskType == BehindTaskType.Automation
                                 || lst[i].TaskType == BehindTaskType.AutomationSchedule
@@ -174,6 +181,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
 
                         this.DbInstance.ExecuteNonQuery(dbCommand);
                     }
+                }
                 }
             }
             catch (CrmCustomException)
