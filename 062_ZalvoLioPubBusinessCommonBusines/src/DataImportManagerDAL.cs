@@ -78,6 +78,19 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 throw new ProgramException(ex.Message);
             }
         }
+        private static bool IsAutoAddFor(ImportCustomerSettingInfo setting, string coType)
+        {
+            switch (coType)
+            {
+                case "intclassification2": return setting.Classification2;
+                case "intclassification3": return setting.Classification3;
+                case "intclassification4": return setting.Classification4;
+                case "intclassification6": return setting.Classification6;
+                case "intclassification7": return setting.Classification7;
+                case "intclassification8": return setting.Classification8;
+                default: return setting.Classification1;
+            }
+        }
         /// <summary>
         /// 获取参数ID
         /// </summary>
@@ -211,7 +224,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             else
             {
-                if (setting.Classification1)
+                if (IsAutoAddFor(setting, coType))
                 {
                     DataID = -1;
                 }
@@ -1386,7 +1399,6 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                                 throw new Exception(item.TagObjectValue + UILang.OnlineImport.NOT_EMPTY);
                                             }
                                         }
-                                        else
                                         {
                                             // An empty optional sex becomes "Male". "男" and "女"
                                             // are translated, and any other text is passed through
@@ -1665,14 +1677,6 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                             tempValue = string.Empty;
                                         }
                                         DbInstance.SetParameterValue(cmdLinkman, "chvMobilePhone", tempValue);
-                                        // The customer's MobilePhone is filled from the contact's
-                                        // mobile only when a contact name came earlier in the
-                                        // mapping order. The value stays on cmd for later rows
-                                        // that do not overwrite it.
-                                        if (isAddLinkMan == true)
-                                        {
-                                            DbInstance.SetParameterValue(cmd, "MobilePhone", tempValue);
-                                        }
                                         break;
                                     case "LTAG_LINKMAN_CALL":
                                         if (DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
@@ -2024,6 +2028,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                         break;
                                 }
                             }
+                            DbInstance.SetParameterValue(cmd, "MobilePhone", isAddLinkMan ? DbInstance.GetParameterValue(cmdLinkman, "chvMobilePhone") : string.Empty);
                             switch (tepType)
                             {
                                 case 0:
@@ -3143,7 +3148,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     {
                                         tempValue = "Male";
                                     }
-                                    else
+                                    else if (tempValue.ToString() == "女")
                                     {
                                         tempValue = "Female";
                                     }
