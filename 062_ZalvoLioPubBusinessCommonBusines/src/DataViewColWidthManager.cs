@@ -144,10 +144,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         {
                             result.Add(dataViewId, new Dictionary<string, int>());
                         }
-                        // Unlike the single-view overload, a repeated bind name within one view is
-                        // not skipped. Dictionary.Add then throws, and the caller gets a
-                        // ProgramException. This can happen when no template ID filters the rows.
-                        result[dataViewId].Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
+                        // As in the single-view overload, a repeated bind name within one view is
+                        // skipped and the first row returned wins. This can happen when no
+                        // template ID filters the rows.
+                        if (!result[dataViewId].ContainsKey(dr["BindName"].ToString()))
+                        {
+                            result[dataViewId].Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
+                        }
                     }
                 }
 
@@ -529,11 +532,10 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             try
             {
                 // This compares TemplateId with no blank check, unlike the selects. A null
-                // template ID makes "TemplateId=NULL", which in SQL matches no row, so nothing is
-                // deleted.
+                // template ID matches only rows saved with a null TemplateId.
                 string queryStr =
                 @"
-                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and TemplateId=@TemplateId and PageName=@PageName";
+                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName";
 
                 using (System.Data.Common.DbCommand command = DbInstance.GetSqlStringCommand(queryStr))
                 {
@@ -573,7 +575,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             {
                 string queryStr =
                 @"
-                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName";
+                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName";
 
                 using (System.Data.Common.DbCommand command = DbInstance.GetSqlStringCommand(queryStr))
                 {
@@ -616,7 +618,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 string queryStr =
                 @"
                     delete CRM_DataViewColumnWidth 
-                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName and BindName=@BindName";
+                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName and BindName=@BindName";
 
                 using (System.Data.Common.DbCommand command = DbInstance.GetSqlStringCommand(queryStr))
                 {
@@ -662,9 +664,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 // hint. Two concurrent saves of the same key could both insert.
                 string queryStr =
                 @"
-                    if exists(select 1 from CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName and BindName=@BindName) begin
+                    if exists(select 1 from CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName and BindName=@BindName) begin
 	                    update CRM_DataViewColumnWidth set Width=@Width 
-	                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName and BindName=@BindName
+	                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName and BindName=@BindName
                     end else begin
 	                    INSERT INTO [CRM_DataViewColumnWidth]
                             ([EmployeeId] ,[TemplateId] ,[PageName] ,[DataViewID] ,[BindName] ,[Width])
