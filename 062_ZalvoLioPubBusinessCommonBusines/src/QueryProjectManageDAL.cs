@@ -475,8 +475,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
 
                     if (string.IsNullOrEmpty(CoObjectTypeID))
                     {
-                        // This text is the same as in the branch without a user. The filter comes
-                        // only from the rights list.
+                        // Projects are limited to the given creator, and further to the rights
+                        // list when it is not empty.
                         string sql = string.Format(@"
                             SELECT  a.ID ,
                                     a.CoObject ,
@@ -489,9 +489,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                             FROM    dbo.CRM_ImportProject as a
                             INNER JOIN [dbo].[CRM_Employee] AS b ON a.[CreateTypeId] = b.[TypeID]
                             INNER JOIN [dbo].[crm_interunitstyle] AS style ON a.coobjecttypeid = style.[TypeID]
-                            {0}
+                            WHERE   a.CreateTypeId = @userid {0}
                             ORDER BY a.ID DESC
-                        ", rightLst.Count > 0 ? (" WHERE a.CoObjectTypeID in (" + string.Join(",", rightParamList) + ")") : "");
+                        ", rightLst.Count > 0 ? (" AND a.CoObjectTypeID in (" + string.Join(",", rightParamList) + ")") : "");
                         using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                         {
                             for (int i = 0; i < rightLst.Count; i++)
