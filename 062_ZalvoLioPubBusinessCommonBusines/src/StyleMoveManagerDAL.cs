@@ -193,7 +193,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 for (int i = 0; i < lst.Count; i++)
                 {
                     // The trailing line break keeps each Exec as its own statement in the batch.
-                    strSql1.AppendFormat("Exec spCRM_StyleMove @targetStyle,@typeId{0},@table0Name,@table1Name,@table2Name,@re output \r\n",
+                    strSql1.AppendFormat("Exec spCRM_StyleMove @targetStyle,@typeId{0},@table0Name,@table1Name,@table2Name,@re output \r\nif @re < 0 return \r\n",
                         i);
                 }
 
@@ -247,7 +247,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 StringBuilder strSql1 = new StringBuilder();
                 for (int i = 0; i < lst.Count; i++)
                 {
-                    strSql1.AppendFormat("Exec spCRM_InterunitStyleMove_2 @targetStyle,@typeId{0},@employeeTypeID,@re output,@ErrMsg output \r\n",
+                    strSql1.AppendFormat("Exec spCRM_InterunitStyleMove_2 @targetStyle,@typeId{0},@employeeTypeID,@re output,@ErrMsg output \r\nif @re <> 0 return \r\n",
                         i);
                 }
 
@@ -499,11 +499,12 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         strSql1.AppendFormat(" select TypeID from {0} where TypeID like ''+@typeID{1}+'%'",
                             tableName[0], i);
                     }
-                    // The text appended here is built from strSql1 itself and is added to the same
-                    // builder after the union query, so the batch holds the union followed by this
-                    // select.
+                    // The union query is taken out of strSql1 and used as the subquery here, so
+                    // the batch holds only this select.
+                    string strUnion = strSql1.ToString();
+                    strSql1.Length = 0;
                     strSql1.AppendFormat("select Name,TypeID from {0} where TypeID in({1})",
-                        tableName[0], string.Join(",",strSql1));
+                        tableName[0], strUnion);
 
                     using (DbCommand cmd = DbInstance.GetSqlStringCommand(strSql1.ToString()))
                     {
