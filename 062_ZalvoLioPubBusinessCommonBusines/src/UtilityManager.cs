@@ -359,8 +359,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                 else
                                 {
                                     // Non-dynamic contract fields look up options under
-                                    // CrmBizObjectType.Service, not Contract.
-                                    dynamicOption = new DynamicOptionManager(CrmBizObjectType.Service, template, 0, fieldName, CurrentUserInfo).GetList();
+                                    // CrmBizObjectType.Contract.
+                                    dynamicOption = new DynamicOptionManager(CrmBizObjectType.Contract, template, 0, fieldName, CurrentUserInfo).GetList();
                                 }
                                 if (dynamicOption != null)
                                 {
