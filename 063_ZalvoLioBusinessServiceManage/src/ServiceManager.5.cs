@@ -114,9 +114,9 @@ namespace ZalvoLio.Business.ServiceManage
                     {
                         sb.Append(fieldList.Find(item => item.CoTableField == "QualityName").TagObjectValue + ":" + newInfo.QualityName + LogInfoManager.Singleton.Seg);
                     }
-                    else
+                    else if (fieldList.Exists(item => item.CoTableField == "Quality"))
                     {
-                        sb.Append(fieldList.Find(item => item.CoTableField == "QualityName").TagObjectValue + ":" + newInfo.Quality + LogInfoManager.Singleton.Seg);
+                        sb.Append(fieldList.Find(item => item.CoTableField == "Quality").TagObjectValue + ":" + newInfo.Quality + LogInfoManager.Singleton.Seg);
                     }
                 }
                 if (fieldList.Exists(item => item.CoTableField == "Description"))
@@ -480,7 +480,7 @@ namespace ZalvoLio.Business.ServiceManage
                             {
                                 items.Add(new ListItem()
                                     {
-                                        Text = "<img src=\"" + tableService.Rows[0][dr["CoTableField"].ToString()].ToString() + "\"></img>",
+                                        Text = "<img src=\"" + System.Net.WebUtility.HtmlEncode(tableService.Rows[0][dr["CoTableField"].ToString()].ToString()) + "\"></img>",
                                         Value = dr["TagObjectValue"].ToString()
                                     });
                             }
