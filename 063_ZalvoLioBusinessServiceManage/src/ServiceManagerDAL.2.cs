@@ -380,12 +380,12 @@ namespace ZalvoLio.Business.ServiceManage
                     DbInstance.AddInParameter(dbCommand, "@ProductTypeID", DbType.String, filter.ProductTypeId);
                     DbInstance.AddInParameter(dbCommand, "@InterunitTypeID", DbType.String, filter.InterunitTypeId);
                     DbInstance.AddInParameter(dbCommand, "@ChargeEmployeeTypeId", DbType.String, filter.ChargeEmployeeTypeId);
-                    // Both start and end are passed through ToMorning, and a null date stays null
-                    // so the procedure receives a database null for that bound. The start and end
-                    // bounds are treated the same way here, so any change to how the end bound is
+                    // The start is passed through ToMorning and the end is moved to the last
+                    // moment of its day, and a null date stays null so the procedure receives a
+                    // database null for that bound. Any change to how the end bound is
                     // normalized must keep the procedure's comparison in mind.
                     DbInstance.AddInParameter(dbCommand, "@CreateDateStart", DbType.DateTime, filter.CreateDateStart == null ? null : (DateTime?)filter.CreateDateStart.Value.ToMorning());
-                    DbInstance.AddInParameter(dbCommand, "@CreateDateEnd", DbType.DateTime, filter.CreateDateEnd == null ? null : (DateTime?)filter.CreateDateEnd.Value.ToMorning());
+                    DbInstance.AddInParameter(dbCommand, "@CreateDateEnd", DbType.DateTime, filter.CreateDateEnd == null ? null : (DateTime?)filter.CreateDateEnd.Value.ToMorning().AddDays(1).AddMilliseconds(-3));
                     DbInstance.AddInParameter(dbCommand, "@DepartmentTypeId", DbType.String, filter.DepartmentTypeId);
                     DbInstance.AddInParameter(dbCommand, "@chvEmployeeTypeID", DbType.String, filter.CurrentUserTypeId);
                     // groupType 1 groups by service item type and 2 groups by customer, which
@@ -435,7 +435,7 @@ namespace ZalvoLio.Business.ServiceManage
                     // summary and its detail view filter on identical bounds and their figures
                     // agree.
                     DbInstance.AddInParameter(dbCommand, "@CreateDateStart", DbType.DateTime, filter.CreateDateStart == null ? null : (DateTime?)filter.CreateDateStart.Value.ToMorning());
-                    DbInstance.AddInParameter(dbCommand, "@CreateDateEnd", DbType.DateTime, filter.CreateDateEnd == null ? null : (DateTime?)filter.CreateDateEnd.Value.ToMorning());
+                    DbInstance.AddInParameter(dbCommand, "@CreateDateEnd", DbType.DateTime, filter.CreateDateEnd == null ? null : (DateTime?)filter.CreateDateEnd.Value.ToMorning().AddDays(1).AddMilliseconds(-3));
                     DbInstance.AddInParameter(dbCommand, "@DepartmentTypeId", DbType.String, filter.DepartmentTypeId);
                     DbInstance.AddInParameter(dbCommand, "@chvEmployeeTypeID", DbType.String, filter.CurrentUserTypeId);
                     DbInstance.AddInParameter(dbCommand, "@employeeTypeId", DbType.String, employeeTypeId);
