@@ -396,13 +396,13 @@ namespace ZalvoLio.Business.ServiceManage
             var isShows = strIsShow.Split(',');
             var orders = order.Split(',');
 
-            // Splitting an empty string gives one empty element, never zero. An empty list
-            // therefore reaches int.Parse and fails the whole save.
-            var subIDs = subStrID.Split(',');
+            // Splitting an empty string gives one empty element, never zero, so an empty ID
+            // list is taken as an empty array instead.
+            var subIDs = subStrID.Length > 0 ? subStrID.Split(',') : new string[0];
             var subIsShowInAdds = subStrIsShowInAdd.Split(',');
             var subIsShows = subStrIsShow.Split(',');
 
-            var detailIDs = strDetailId.Split(',');
+            var detailIDs = strDetailId.Length > 0 ? strDetailId.Split(',') : new string[0];
             var detailIsShowInAdds = strDetailIsShowInAdd.Split(',');
 
             using (var conn = DbInstance.CreateConnection())
@@ -465,8 +465,8 @@ namespace ZalvoLio.Business.ServiceManage
                         cmd1.ExecuteNonQuery();
 
                         StringBuilder code = new StringBuilder();
-                        // Because Split never returns an empty array, this branch always runs. The
-                        // extension settings of the service type are always rebuilt.
+                        // This branch is skipped when no extension fields are sent. Otherwise the
+                        // extension settings of the service type are rebuilt.
                         if (subIDs.Length > 0)
                         {
                             code.Append(string.Format("DELETE FROM dbo.CRM_ServiceExtendSetting WHERE ServiceTypeID={0};", mainID));
