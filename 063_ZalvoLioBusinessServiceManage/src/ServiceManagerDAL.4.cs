@@ -568,8 +568,8 @@ namespace ZalvoLio.Business.ServiceManage
                 // The existing knowledge owners are removed first so the insert that follows
                 // replaces the whole set instead of adding to it.
                 sb.Append("delete from CRM_ServiceCoEmployee where ServiceTypeID=@typeId and style='kowner' \r\n");
-                // When employeetypeIds is null or empty the delete is only built into the string
-                // and never executed, so an empty list leaves the current owners in place.
+                // When employeetypeIds is null or empty only the delete is executed, so an empty
+                // list removes all current owners.
                 if (!string.IsNullOrEmpty(employeetypeIds))
                 {
                     string[] employeeIds = employeetypeIds.Split(',');
@@ -596,6 +596,14 @@ namespace ZalvoLio.Business.ServiceManage
                         // All rows inserted in one call share a single creation time taken on the
                         // application server.
                         DbInstance.AddInParameter(cmd, "@createDate", DbType.DateTime, System.DateTime.Now);
+                        DbInstance.ExecuteNonQuery(cmd);
+                    }
+                }
+                else
+                {
+                    using (DbCommand cmd = DbInstance.GetSqlStringCommand(sb.ToString()))
+                    {
+                        DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                         DbInstance.ExecuteNonQuery(cmd);
                     }
                 }
