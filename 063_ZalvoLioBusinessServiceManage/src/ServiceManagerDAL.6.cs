@@ -557,7 +557,7 @@ namespace ZalvoLio.Business.ServiceManage
             try
             {
                 string sql =
-                    @"DELETE  FROM CRM_ServiceAssistor WHERE CoServiceTypeID = @ServiceTypeID AND EmployeeTypeID=@AssistorTypeID";
+                    @"DELETE  FROM CRM_ServiceAssistor WHERE CoServiceTypeID = @ServiceTypeID AND AssistorTypeID=@AssistorTypeID";
 
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(
                     sql))
