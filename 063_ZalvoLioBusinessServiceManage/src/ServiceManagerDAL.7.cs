@@ -176,7 +176,7 @@ namespace ZalvoLio.Business.ServiceManage
                                     custormCondition.WriteLine(string.Format(" AND a.TypeID IN (SELECT CoSalesTypeID FROM CRM_SalesCoCommodity AS A LEFT JOIN CRM_Commodity AS B ON A.CommodityTypeID=B.TypeID Where A.CoType=5 And B.[unit] {0}) ", condition));
                                     break;
                                 case "commodity_note":
-                                    custormCondition.WriteLine(string.Format(" AND a.TypeID IN (SELECT CoSalesTypeID FROM CRM_SalesCoCommodity  Where A.CoType=5 And A.[note] {0} )", condition));
+                                    custormCondition.WriteLine(string.Format(" AND a.TypeID IN (SELECT CoSalesTypeID FROM CRM_SalesCoCommodity AS A Where A.CoType=5 And A.[note] {0} )", condition));
                                     break;
                                 case "commodity_classification1":
                                     custormCondition.WriteLine(string.Format(" AND a.TypeID IN (SELECT CoSalesTypeID FROM CRM_SalesCoCommodity AS A LEFT JOIN CRM_Commodity AS B ON A.CommodityTypeID=B.TypeID inner join CRM_CommodityClassification1 c on c.id=b.Classification1  Where A.CoType=5 And c.[name] {0} )", condition));
