@@ -551,10 +551,15 @@ namespace ZalvoLio.Business.ServiceManage
 
             try
             {
-                // The insert runs before the existence check in the same batch. The check
-                // therefore already sees the row just added, including when that row itself has
+                // The existence check runs before the insert in the same batch. The check
+                // therefore does not see the row just added, including when that row itself has
                 // IsVisit=0.
-                string sql = @"INSERT INTO [CRM_ServiceOpinion]
+                string sql = @"--如果服务评价已经存在，回访时无法修改服务处理的最终的服务质量
+                            if not exists(select 1 from CRM_ServiceOpinion where ServiceTypeID=@ServiceTypeID and IsVisit=0)
+                                update CRM_ServiceManage set Quality =@QualityID ,Advise=@opinion,isOk=1 where typeID = @ServiceTypeID
+                            else
+                                update CRM_ServiceManage set Advise=@opinion,isOk=1 where typeID = @ServiceTypeID;
+                            INSERT INTO [CRM_ServiceOpinion]
                                                     (
                                                     [RequestID]
                                                     ,[satisfied]
@@ -571,11 +576,6 @@ namespace ZalvoLio.Business.ServiceManage
                                                      ,@CreatorTypeID
                                                      ,@IsVisit
                                                      ,@ServiceTypeID);
-                            --如果服务评价已经存在，回访时无法修改服务处理的最终的服务质量
-                            if not exists(select 1 from CRM_ServiceOpinion where ServiceTypeID=@ServiceTypeID and IsVisit=0)
-                                update CRM_ServiceManage set Quality =@QualityID ,Advise=@opinion,isOk=1 where typeID = @ServiceTypeID
-                            else
-                                update CRM_ServiceManage set Advise=@opinion,isOk=1 where typeID = @ServiceTypeID
                              ";
 
                 using (DbCommand dbCmd = DbInstance.GetSqlStringCommand(sql))
