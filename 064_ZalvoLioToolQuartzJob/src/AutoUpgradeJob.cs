@@ -51,6 +51,7 @@ namespace ZalvoLio.Tool.QuartzJob
                     if (System.Diagnostics.Process.GetProcessesByName("ZalvoLio.Tool.Upgrade").Length != 0)
                     {
                         CrmLogger.Write(string.Format("任务{0}自动升级正在运行中", _currentJobInfo));
+                        return;
                     }
 
                     // The folder of the executing assembly: for example, C:\Jobs\Lib.dll gives
