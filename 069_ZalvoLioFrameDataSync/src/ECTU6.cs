@@ -1021,8 +1021,8 @@ namespace ZalvoLio.Frame.DataSync
                                         // it must format as a numeric literal. A null price yields
                                         // an empty token and the statement fails, which lands in
                                         // the catch. ExecuteNonQuery returns the rows affected, so
-                                        // the name is logged whenever the insert touched at least
-                                        // one row.
+                                        // the CRM row is stamped whenever the insert touched at
+                                        // least one row.
                                         if (erpdb.ExecuteNonQuery(CommandType.Text, @" exec sp_executesql N'INSERT INTO Inventory(cInvCode,cInvAddCode,cInvName,cInvStd,cInvCCode,cVenCode,cReplaceItem,cPosition,bSale,bPurchase,
  bSelf,bComsume,bProducing,bService,bAccessary,iTaxRate,iInvWeight,iVolume,iInvRCost,iInvSPrice,iInvSCost,iInvLSCost,iInvNCost,iInvAdvance,
  iInvBatch,iSafeNum,iTopSum,iLowSum,iOverStock,cInvABC,bInvQuality,bInvBatch,bInvEntrust,bInvOverStock,dSDate,dEDate,bInvType,iInvMPCost,
@@ -1053,7 +1053,8 @@ namespace ZalvoLio.Frame.DataSync
   0,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL,0,NULL,NULL,0,NULL,1,NULL,1,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL,NULL,1,NULL,0
   ") > 0)
                                         {
-                                            ErrInfo.AppendLine(string.Format("【{0}】", dr["name"].ToString()));
+                                            db.SetParameterValue(cmdInventUpdate, "TypeID", dr["TypeID"]);
+                                            db.ExecuteNonQuery(cmdInventUpdate);
                                         }
                                     }
                                     catch (Exception eSelTable)
@@ -1207,11 +1208,11 @@ namespace ZalvoLio.Frame.DataSync
                 // and ErrCode turns -1.
                 if (Direction == 0)
                 {
-                    ErrMsg = "从" + CRM_NAME + "到" + SOFT_NAME + "同步完成，下列{0}同步发生错误：" + ErrInfo.ToString();
+                    ErrMsg = "从" + CRM_NAME + "到" + SOFT_NAME + "同步完成，下列{0}同步发生错误：" + ErrInfo.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    ErrMsg = "从" + SOFT_NAME + "到" + CRM_NAME + "同步完成，下列{0}同步发生错误：" + ErrInfo.ToString();
+                    ErrMsg = "从" + SOFT_NAME + "到" + CRM_NAME + "同步完成，下列{0}同步发生错误：" + ErrInfo.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 ErrCode = -1;
 
