@@ -47,10 +47,11 @@ namespace ZalvoLio.FullIndex
                 //异常信息
                 if (callback != null)
                 {
-                    // The error is reported through the callback. The fill below still runs after
+                    // The error is reported through the callback. The fill below is skipped after
                     // this.
                     callback(new DataHandResult() { isOk = false, ErrMsg = e.Message, TaskID = ID, callBack = serviceCallBack });
                 }
+                return;
             }
             //全文索引表数据填充
             FillData(ID, callback, serviceCallBack);
