@@ -257,10 +257,10 @@ namespace ZalvoLio.Frame.DataSync
                             #region
                             {
                                 string typeSql = " deleted =0 and  bTypeid like @Typeid";
-                                // The root node "00000" drops both the deleted filter and the
-                                // prefix filter, so deleted records are also pulled into the CRM.
+                                // The root node "00000" drops the prefix filter but keeps the
+                                // deleted filter.
                                 // The @Typeid parameter is then unused by the SQL.
-                                if (erpTypeid == "00000") typeSql = "1=1";
+                                if (erpTypeid == "00000") typeSql = " deleted =0";
 
                                 // bsonnum=0 restricts the query to leaf records, so category nodes
                                 // with children are not copied as companies.
