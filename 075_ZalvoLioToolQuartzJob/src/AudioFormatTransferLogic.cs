@@ -116,8 +116,8 @@ namespace ZalvoLio.Tool.QuartzJob
                 foreach (DataRow dr in t.Rows)
                 {
                     string orignalfile = Convert.ToString(dr["SouceFilepath"]);
-                    // A row with an empty path or a missing file is left out but keeps state 0, so
-                    // every poll selects it again and it takes up room in the batch.
+                    // A row with an empty path or a missing file is left out and marked failed, so
+                    // it does not take up room in later batches.
                     if (!string.IsNullOrWhiteSpace(orignalfile))
                     {
                         orignalfile = GetFileFullPath(curDir, orignalfile);
@@ -130,8 +130,11 @@ namespace ZalvoLio.Tool.QuartzJob
                                 DestFileType = destFormat,
                                 FileKey = dr["id"].ToString()
                             });
+                            continue;
                         }
                     }
+
+                    AudioTransferErr(dr["id"].ToString());
                 }
 
                 return lst;
