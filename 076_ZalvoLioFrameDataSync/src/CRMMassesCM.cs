@@ -376,12 +376,12 @@ namespace ZalvoLio.Frame.DataSync
                                     erpdb.SetParameterValue(erpccU, "area", FunCommon.GetByteString(item["fixephone"], 66));
                                     erpdb.SetParameterValue(erpccU, "Fax", string.Empty);
                                     erpdb.SetParameterValue(erpccU, "PostCode", string.Empty);
-                                    // On update these fields are sent empty, so any existing ERP
-                                    // values for them are overwritten with empty strings.
-                                    erpdb.SetParameterValue(erpccU, "Person", string.Empty);
-                                    erpdb.SetParameterValue(erpccU, "account", string.Empty);
-                                    erpdb.SetParameterValue(erpccU, "bankacount", string.Empty);
-                                    erpdb.SetParameterValue(erpccU, "TaxNumber", string.Empty);
+                                    // On update these fields are written back from the ERP row,
+                                    // so existing ERP values for them are kept.
+                                    erpdb.SetParameterValue(erpccU, "Person", oLinkManName);
+                                    erpdb.SetParameterValue(erpccU, "account", aitem["BankAndAcount"]);
+                                    erpdb.SetParameterValue(erpccU, "bankacount", aitem["BankAcount"]);
+                                    erpdb.SetParameterValue(erpccU, "TaxNumber", aitem["TaxNumber"]);
                                     erpdb.SetParameterValue(erpccU, "Artotal00", aitem["Artotal00"]);
                                     erpdb.SetParameterValue(erpccU, "Aptotal00", aitem["Aptotal00"]);
                                     erpdb.SetParameterValue(erpccU, "AreaTypeId", aitem["AreaTypeId"]);
