@@ -261,11 +261,10 @@ namespace ZalvoLio.PubBusiness.Template
 
                         #region 体结构
                         StringBuilder detailSB = new StringBuilder();
-                        for (int i = 0; i < detailId.Length; i++)
+                        for (int i = 0; strDetailId.Length > 0 && i < detailId.Length; i++)
                         {
-                            // Int32.Parse throws on any non-numeric entry, including the empty
-                            // element from an empty list. That exception rolls back the whole
-                            // save.
+                            // Int32.Parse throws on any non-numeric entry. That exception rolls
+                            // back the whole save. An empty list builds no statements.
                             detailSB.Append(string.Format(@"UPDATE dbo.CRM_ConstDefineCusSetting SET isShowInAdd={0},IsSecrecy={4} WHERE CoObject='{1}' AND CoTempletID={2} AND ID={3};"
                                 , Int32.Parse(detailIsShowAdd[i]), CrmBizObjectTypeDBMap.ToDBString(type), mainID, Int32.Parse(detailId[i]), Int32.Parse(detailIsSecrecy[i])));
                         }
