@@ -120,11 +120,11 @@ namespace ZalvoLio.PubBusiness.Template
                     CRMSystemTemplateManager ct = new CRMSystemTemplateManager(this.CurrentUserInfo);
                     mainID = ct.CreateTemplate(tmp);
                 }
-                // This throws NullReferenceException if there is no default Contact template,
+                // This throws NullReferenceException if there is no default template for this type,
                 // because the override returns null; it surfaces as ProgramException.
-                int defaultID =  GetDefaultTemplate(CrmBizObjectType.Contact, null).TempletID;
+                int defaultID =  GetDefaultTemplate(type, null).TempletID;
                 // A blank CoTypeID or the literal text "null" (any case) means no subtype.
-                CRMSystemTemplateInfo dtc = GetDefaultTemplate(CrmBizObjectType.Contact, string.IsNullOrWhiteSpace(CoTypeID) || CoTypeID.ToLower() == "null" ? null : CoTypeID);
+                CRMSystemTemplateInfo dtc = GetDefaultTemplate(type, string.IsNullOrWhiteSpace(CoTypeID) || CoTypeID.ToLower() == "null" ? null : CoTypeID);
                 // True only when the default found for this subtype is the general default with no
                 // subtype of its own.
                 bool added = string.IsNullOrWhiteSpace(dtc.SubType) && dtc.isDefault;
