@@ -606,14 +606,14 @@ namespace ZalvoLio.PubBusiness.Template
                                         switch (rd["typename"].ToString().ToLower())
                                         {
                                             case "datetime":
-                                                dbtype = DbType.DateTime;
+                                                dbtype = DbType.String;
                                                 // Datetime and numeric columns go through ISDATE or
                                                 // ISNUMERIC so text that does not convert is stored
                                                 // as NULL and does not fail the insert.
                                                 fieldsParameter.Add(string.Format("(CASE WHEN ISDATE(@{0})=1 THEN @{0} ELSE NULL END)",fieldName));
                                                 break;
                                             case "numeric":
-                                                dbtype = DbType.Decimal;
+                                                dbtype = DbType.String;
                                                 fieldsParameter.Add(string.Format("(CASE WHEN ISNUMERIC(@{0})=1 THEN @{0} ELSE NULL END)", fieldName));
                                                 break;
                                             default:
@@ -1012,9 +1012,13 @@ namespace ZalvoLio.PubBusiness.Template
                     DbInstance.AddOutParameter( cmd, "@firstData_ModifyDate", DbType.DateTime, 50 );
                     DbInstance.ExecuteNonQuery( cmd );
                     // If no row matches, the output parameters stay DBNull: the editor becomes an
-                    // empty string and Convert.ToDateTime on DBNull throws.
+                    // empty string and the time keeps its default of the current time.
                     creatorTypeId = DbInstance.GetParameterValue( cmd, "@firstData_Modifer" ).ToString();
-                    creatTime = Convert.ToDateTime( DbInstance.GetParameterValue( cmd, "@firstData_ModifyDate" ) );
+                    object modifyDate = DbInstance.GetParameterValue( cmd, "@firstData_ModifyDate" );
+                    if ( modifyDate != null && modifyDate != DBNull.Value )
+                    {
+                        creatTime = Convert.ToDateTime( modifyDate );
+                    }
                 }
             }
         }
