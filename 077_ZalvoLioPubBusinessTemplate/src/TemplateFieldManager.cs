@@ -126,7 +126,7 @@ namespace ZalvoLio.PubBusiness.Template
                 if(coobjecttype == CrmBizObjectType.Account)
                 {
                     dr = dal.SelectDynamicField(FormFieldType.TextComboBox, tagObjectName, templateid);
-                    return  new ConstDefineCustomSettingInfo(dr);
+                    return dr != null ? new ConstDefineCustomSettingInfo(dr) : null;
 
                 }
                 return null;
