@@ -1643,7 +1643,7 @@ namespace DataExport
                                                throw new Exception(sortDicTemp[key]["TagObjectValue"].ToString() + "不能为空，请检查Excel数据");
                                            }
                                        }
-                                       else if (objColvalue == DBNull.Value || Convert.ToString(objColvalue).Trim().Length == 0)
+                                       if (objColvalue == DBNull.Value || Convert.ToString(objColvalue).Trim().Length == 0)
                                        {
                                            objColvalue = string.Empty;
                                        }
@@ -1670,6 +1670,9 @@ namespace DataExport
                                            {
                                                throw new Exception(sortDicTemp[key]["TagObjectValue"].ToString() + "不能为空，请检查Excel数据");
                                            }
+                                           DateTime dtmRequiredBirthday;
+                                           DateTime.TryParse(objColvalue.ToString(), out dtmRequiredBirthday);
+                                           objDatabase.SetParameterValue(parameterCommand, "@InterunitBirthday", dtmRequiredBirthday);
                                        }
                                        else
                                        {
@@ -1689,58 +1692,63 @@ namespace DataExport
                                        }
                                        break;
                                    case "TAG_INTERUNIT_HOLIDAY1":
-                                       if (Convert.ToInt32(sortDicTemp[key]["isAllowNull"]) == 1)
+                                       if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
                                        {
-                                           if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
-                                           {
-                                               DateTime dtmHoliday1;
-                                               DateTime.TryParse(objColvalue.ToString(), out dtmHoliday1);
-                                               objDatabase.SetParameterValue(parameterCommand, "@Holiday1", dtmHoliday1);
-                                           }
+                                           DateTime dtmHoliday1;
+                                           DateTime.TryParse(objColvalue.ToString(), out dtmHoliday1);
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday1", dtmHoliday1);
+                                       }
+                                       else
+                                       {
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday1", null);
                                        }
                                        break;
                                    case "TAG_INTERUNIT_HOLIDAY2":
-                                       if (Convert.ToInt32(sortDicTemp[key]["isAllowNull"]) == 1)
+                                       if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
                                        {
-                                           if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
-                                           {
-                                               DateTime dtmHoliday2;
-                                               DateTime.TryParse(objColvalue.ToString(), out dtmHoliday2);
-                                               objDatabase.SetParameterValue(parameterCommand, "@Holiday2", dtmHoliday2);
-                                           }
+                                           DateTime dtmHoliday2;
+                                           DateTime.TryParse(objColvalue.ToString(), out dtmHoliday2);
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday2", dtmHoliday2);
+                                       }
+                                       else
+                                       {
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday2", null);
                                        }
                                        break;
                                    case "TAG_INTERUNIT_HOLIDAY3":
-                                       if (Convert.ToInt32(sortDicTemp[key]["isAllowNull"]) == 1)
+                                       if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
                                        {
-                                           if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
-                                           {
-                                               DateTime dtmHoliday3;
-                                               DateTime.TryParse(objColvalue.ToString(), out dtmHoliday3);
-                                               objDatabase.SetParameterValue(parameterCommand, "@Holiday3", dtmHoliday3);
-                                           }
+                                           DateTime dtmHoliday3;
+                                           DateTime.TryParse(objColvalue.ToString(), out dtmHoliday3);
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday3", dtmHoliday3);
+                                       }
+                                       else
+                                       {
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday3", null);
                                        }
                                        break;
                                    case "TAG_INTERUNIT_HOLIDAY4":
-                                       if (Convert.ToInt32(sortDicTemp[key]["isAllowNull"]) == 1)
+                                       if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
                                        {
-                                           if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
-                                           {
-                                               DateTime dtmHoliday4;
-                                               DateTime.TryParse(objColvalue.ToString(), out dtmHoliday4);
-                                               objDatabase.SetParameterValue(parameterCommand, "@Holiday4", dtmHoliday4);
-                                           }
+                                           DateTime dtmHoliday4;
+                                           DateTime.TryParse(objColvalue.ToString(), out dtmHoliday4);
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday4", dtmHoliday4);
+                                       }
+                                       else
+                                       {
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday4", null);
                                        }
                                        break;
                                    case "TAG_INTERUNIT_HOLIDAY5":
-                                       if (Convert.ToInt32(sortDicTemp[key]["isAllowNull"]) == 1)
+                                       if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
                                        {
-                                           if (objColvalue != DBNull.Value && Convert.ToString(objColvalue).Trim().Length > 0)
-                                           {
-                                               DateTime dtmHoliday5;
-                                               DateTime.TryParse(objColvalue.ToString(), out dtmHoliday5);
-                                               objDatabase.SetParameterValue(parameterCommand, "@Holiday5", dtmHoliday5);
-                                           }
+                                           DateTime dtmHoliday5;
+                                           DateTime.TryParse(objColvalue.ToString(), out dtmHoliday5);
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday5", dtmHoliday5);
+                                       }
+                                       else
+                                       {
+                                           objDatabase.SetParameterValue(parameterCommand, "@Holiday5", null);
                                        }
                                        break;
                                    case "LTAG_LINKMAN_NAME":
@@ -2148,6 +2156,8 @@ namespace DataExport
                                }//end switch
 
                            }//end foreach
+
+                           objDatabase.SetParameterValue(parameterCommand, "MobilePhone", bLinkmanOrNot ? objDatabase.GetParameterValue(parameterLinkManCommand, "chvMobilePhone") : string.Empty);
 
                            // Whether this row creates a customer depends on the sheet format. A
                            // row that creates none leaves typeid, result and strCreatorTypeID as
