@@ -245,6 +245,7 @@ namespace DataExport {
                 // A failing query is taken to mean the selected database lacks the CRM schema.
                 MessageBox.Show(this, "该数据库不是CRM的数据库,请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 this.Close();
+                return;
             }
             // The data sources are cleared before rebinding, so reloading against another database
             // does not leave stale department rows.
@@ -433,7 +434,7 @@ namespace DataExport {
                 db.AddInParameter(cmd_1, "name", DbType.String, tempValue);
             }
             obj = db.ExecuteScalar(cmd_1, tran);
-            if (obj != DBNull.Value) {
+            if (obj != null && obj != DBNull.Value) {
                 DataID = Convert.ToInt32(obj);
             } else {
                 // When nothing is found, the result depends only on the Classification1 switch,
@@ -698,7 +699,7 @@ namespace DataExport {
                         creatTagObjectValue = cbCreatorList2.SelectedValue.ToString();
                         DbInstance.SetParameterValue(cmdEmployee, "chvCreatorTypeID", creatTagObjectValue);
 
-                        DbInstance.ExecuteNonQuery(cmdEmployee);
+                        DbInstance.ExecuteNonQuery(cmdEmployee, tran);
                         string typeId = Convert.ToString(DbInstance.GetParameterValue(cmdEmployee, "chvTypeID"));
                         errorCode = Convert.ToInt32(DbInstance.GetParameterValue(cmdEmployee, "ErrorCode"));
                         // -101 means the serial number already exists and -102 means the name
