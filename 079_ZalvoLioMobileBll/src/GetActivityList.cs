@@ -64,7 +64,7 @@ namespace ZalvoLio.Mobile.Bll
             re.OutParams.Add(new OutParam() { Name = "@TotalCount", value = re.Entities == null || re.Entities.Count == 0 ? 0 : (re.Entities[0] as ActivityInfoForList).RecordCount });
 
             //补充按钮的权限
-            if(re != null && re.Entities.Count > 0)
+            if(re != null && re.Entities != null && re.Entities.Count > 0)
             {
                 RightManager manager = new RightManager(CurrentUser);
                 WorkFlowManager flowManager = new WorkFlowManager(CurrentUser);
