@@ -183,9 +183,10 @@ namespace ZalvoLio.Mobile.Bll
                             if (fieldPhone != null && fieldPhone.Count > 0 && (fieldPhone[0].IsSecrecy.HasValue && fieldPhone[0].IsSecrecy.Value == 1)
                                 || (fieldPhone == null || fieldPhone.Count == 0))
                             {
-                                // Only Telephone is cleared. InterunitMobilePhone is not touched
-                                // here and still reaches the Tel output.
+                                // Telephone and InterunitMobilePhone are both cleared, so the
+                                // projected Tel cannot reveal the hidden field.
                                 wi.Telephone = "";
+                                wi.InterunitMobilePhone = "";
                             }
                             List<ZalvoLio.Model.ConstDefineCustomSettingInfo> fieldAddr = lstSecrecyField.FindAll(indexItem => indexItem.TagObjectName == "TAG_INTERUNIT_FIELD1");
                             // The same rule applies to the address: confidential or unconfigured
