@@ -133,6 +133,23 @@ namespace ZalvoLio.Mobile.Bll
                         });
                     }
                     moreLinkManInfo.Cdcsi = cs;
+                    // Without the right, the fields marked confidential are blanked here, not
+                    // left for the client to hide.
+                    if (!isShow)
+                    {
+                        var map = MapHelper.getLinkmanField();
+                        foreach (var field in list)
+                        {
+                            if (field.IsSecrecy == 1 && map.ContainsKey(field.TagObjectName))
+                            {
+                                foreach (LinkManInfo linkManInfo in moreLinkManInfo.UserList)
+                                {
+                                    typeof(LinkManInfo).GetProperty(map[field.TagObjectName].Key).SetValue(linkManInfo, null, null);
+                                    typeof(LinkManInfo).GetProperty(map[field.TagObjectName].Value).SetValue(linkManInfo, null, null);
+                                }
+                            }
+                        }
+                    }
                 }
                 else
                 {
