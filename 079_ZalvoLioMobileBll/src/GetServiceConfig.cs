@@ -65,9 +65,10 @@ namespace ZalvoLio.Mobile.Bll
             });
 
             // Moves the style field ahead of every other field once the list is sorted. Find
-            // returns null when the template has no TAG_Service_Style field, so this line throws a
-            // NullReferenceException in that case.
-            fieldList.Find(item => item.TagObjectName == "TAG_Service_Style").SortOrder = -999999999;
+            // returns null when the template has no TAG_Service_Style field, and then no field is
+            // moved.
+            var styleField = fieldList.Find(item => item.TagObjectName == "TAG_Service_Style");
+            if (styleField != null) styleField.SortOrder = -999999999;
             fieldList.Sort(manager.SortCoTempleate);
 
             // The product detail columns are loaded only when the template carries the ProductAll
