@@ -93,18 +93,21 @@ namespace ZalvoLio.Mobile.Bll
                                 // Each node gets a new manager for the current user, mirroring the
                                 // one made before the switch.
                                 WorkFlowManager flowManager = new WorkFlowManager(CurrentUser);
-                                // The result is used without a null check, so a node with no next
-                                // step throws and the whole request fails through the catch.
+                                // A node with no next step is still listed, without the next-step
+                                // fields.
                                 ZalvoLio.Model.WorkFlowNodeDetailInfo currentNodeInfo = flowManager.GetNextNode(nodeInfo.NodeID,
                                     typeId, Convert.ToInt32(opinion));
                                 WorkFlowNodeDetailInfo it = new WorkFlowNodeDetailInfo()
                                 {
                                     NodeId = nodeInfo.NodeID,
                                     NodeName = nodeInfo.NodeName,
-                                    WritorMode = nodeInfo.WritorMode,
-                                    AuditOrWritor = currentNodeInfo.AuditOrWritor,
-                                    Opinion = currentNodeInfo.Opinion.HasValue ? currentNodeInfo.Opinion.Value : 0
+                                    WritorMode = nodeInfo.WritorMode
                                 };
+                                if (currentNodeInfo != null)
+                                {
+                                    it.AuditOrWritor = currentNodeInfo.AuditOrWritor;
+                                    it.Opinion = currentNodeInfo.Opinion.HasValue ? currentNodeInfo.Opinion.Value : 0;
+                                }
                                 nodeList.Add(it);
                             }
                             List<object> entities = new List<object>();
