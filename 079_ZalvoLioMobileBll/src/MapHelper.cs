@@ -150,7 +150,7 @@ namespace ZalvoLio.Mobile.Bll
             // appear in getTreeCode, which supplies the tree the ids come from.
             dict.Add("TAG_INTERUNIT_CLASSIFICATION1", new KeyValuePair<string, string>("C1TypeID", "Classification1Name"));
             dict.Add("TAG_INTERUNIT_CLASSIFICATION2", new KeyValuePair<string, string>("C2TypeID", "Classification2Name"));
-            dict.Add("TAG_INTERUNIT_CLASSIFICATION3", new KeyValuePair<string, string>("C3TypeID", "Classification1Name"));
+            dict.Add("TAG_INTERUNIT_CLASSIFICATION3", new KeyValuePair<string, string>("C3TypeID", "Classification3Name"));
             dict.Add("TAG_INTERUNIT_CLASSIFICATION4", new KeyValuePair<string, string>("C4TypeID", "Classification4Name"));
             // This tag reads the description text straight from Classification4Name_DESCRIPTION,
             // with no id lookup.
