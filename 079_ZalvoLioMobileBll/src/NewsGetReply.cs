@@ -35,7 +35,7 @@ namespace ZalvoLio.Mobile.Bll
                 FetchResult fetchResult = new FetchResult()
                 {
                     IsSuccess = true,
-                    RowCount = resultTopicData.List.Count,
+                    RowCount = resultTopicData.TotalCount,
                 };
                 fetchResult.Entities = new List<dynamic>();
                 resultTopicData.List.ForEach(item =>
