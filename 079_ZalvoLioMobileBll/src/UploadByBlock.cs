@@ -15,6 +15,7 @@ namespace ZalvoLio.Mobile.Bll
     public class UploadByBlock : BllBase
     {
         private const string key = "UploadFileCache";
+        private static readonly object syncRoot = new object();
         public override FetchResult Excute(string cmdJson)
         {
             try
@@ -23,38 +24,41 @@ namespace ZalvoLio.Mobile.Bll
                 if (cmd != null && cmd.Entities != null && cmd.Entities.Count > 0)
                 {
                     var block = cmd.Entities.First();
-                    var blocks = HttpContext.Current.Cache[key] as List<FileBlock>;
+                    lock (syncRoot)
+                    {
+                        var blocks = HttpContext.Current.Cache[key] as List<FileBlock>;
 
-                    if (blocks == null)
-                    {
-                        blocks = new List<FileBlock>() { block };
-                        HttpContext.Current.Cache[key] = blocks;
-                    }
-                    else
-                    {
-                        blocks.Add(block);
-                    }
-                    var first = blocks.FirstOrDefault(p => p.Id == block.Id && p.IsBegin);
-                    if (first != null)
-                    {
-                        if (block.IsEnd)
+                        if (blocks == null)
                         {
-                            List<byte> buffer = new List<byte>();
-                            foreach (var b in blocks.Where(p => p.Id == first.Id).ToList())
-                            {
-                                buffer.AddRange(Convert.FromBase64String(b.Content));
-                                blocks.Remove(b);
-                            }
-
-                            Dictionary<string, object> ps = new Dictionary<string, object>();
-                            ps.Add("fileName", block.FileName);
-                            ps.Add("fileContent", buffer.ToArray());
-                            ps.Add("isTemp", "1");
-                            return Save(ps);
+                            blocks = new List<FileBlock>() { block };
+                            HttpContext.Current.Cache[key] = blocks;
                         }
-                        return new FetchResult() { IsSuccess = true, Msg = "正在上传..." };
+                        else
+                        {
+                            blocks.Add(block);
+                        }
+                        var first = blocks.FirstOrDefault(p => p.Id == block.Id && p.IsBegin);
+                        if (first != null)
+                        {
+                            if (block.IsEnd)
+                            {
+                                List<byte> buffer = new List<byte>();
+                                foreach (var b in blocks.Where(p => p.Id == first.Id).ToList())
+                                {
+                                    buffer.AddRange(Convert.FromBase64String(b.Content));
+                                    blocks.Remove(b);
+                                }
+
+                                Dictionary<string, object> ps = new Dictionary<string, object>();
+                                ps.Add("fileName", block.FileName);
+                                ps.Add("fileContent", buffer.ToArray());
+                                ps.Add("isTemp", "1");
+                                return Save(ps);
+                            }
+                            return new FetchResult() { IsSuccess = true, Msg = "正在上传..." };
+                        }
+                        return new FetchResult() { IsSuccess = false, Msg = "文件缓存部分已丢失！" };
                     }
-                    return new FetchResult() { IsSuccess = false, Msg = "文件缓存部分已丢失！" };
                 }
                 return new FetchResult() { IsSuccess = false, Msg = "无效数据！" };
             }
