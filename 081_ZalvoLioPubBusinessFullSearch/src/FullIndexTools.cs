@@ -77,7 +77,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
                         // 4-character keyword at 50 and index 0, this gives "..." plus 44
                         // characters from 30 plus "...".
                         if ((subIndex - conFullSeachStrLen - index >= 0) && (sLength >= (subIndex + conFullSeachStrLen + itemLength)))
-                            temp = string.Concat("...", s.Substring(subIndex - conFullSeachStrLen - index, 40 + itemLength), "...");
+                            temp = string.Concat("...", s.Substring(subIndex - conFullSeachStrLen, 40 + itemLength), "...");
                         else if (subIndex - conFullSeachStrLen - index >= 0)
                             temp = string.Concat("...", s.Substring(subIndex - conFullSeachStrLen - index));
                         else if (sLength >= (subIndex + conFullSeachStrLen + itemLength))
@@ -88,7 +88,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
                                 temp = string.Concat(s.Substring(index), "...");
                         }
                         else
-                            temp = string.Format(s);
+                            temp = s;
 
                         // The snippet is appended only if it contains no keyword already recorded,
                         // which keeps the same keyword from repeating across snippets.
