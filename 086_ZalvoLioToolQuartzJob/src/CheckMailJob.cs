@@ -188,7 +188,7 @@ namespace ZalvoLio.Tool.QuartzJob
                                     strLocalFileName = Guid.NewGuid().ToString();
                                     if (ent.ContentDisposition != null && ent.ContentDisposition.DispositionType == MIME_DispositionTypes.Attachment)
                                     {
-                                        ent.ContentDisposition.Param_FileName = ent.ContentDisposition.Param_FileName.Replace("\r", "").Replace("\n", "").Replace("FTN APAC FULL", "");
+                                        ent.ContentDisposition.Param_FileName = (ent.ContentDisposition.Param_FileName ?? "").Replace("\r", "").Replace("\n", "").Replace("FTN APAC FULL", "");
                                         strLocalFileName += System.IO.Path.GetExtension(ent.ContentDisposition.Param_FileName);
                                         if (iAttachCount > 0)
                                         {
@@ -388,7 +388,7 @@ namespace ZalvoLio.Tool.QuartzJob
                             p = Regex.Replace(p, @"\b(..\/)+\b", "~/", options);
                             p = Regex.Replace(p, @"~/", "", options);
                             localImgPath = System.IO.Path.Combine(par.WebAppDir, p.Replace("/", "\\"));
-                            if (localImgPath != string.Empty && System.IO.File.Exists(localImgPath))
+                            if (localImgPath != string.Empty && System.IO.File.Exists(localImgPath) && System.IO.Path.GetFullPath(localImgPath.Replace('\\', System.IO.Path.DirectorySeparatorChar)).StartsWith(System.IO.Path.GetFullPath(par.WebAppDir.Replace('\\', System.IO.Path.DirectorySeparatorChar)).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                             {
                                 MIME_Entity entImg = new MIME_Entity();
                                 entImg.ContentDisposition = new MIME_h_ContentDisposition(MIME_DispositionTypes.Inline);
@@ -415,8 +415,8 @@ namespace ZalvoLio.Tool.QuartzJob
                     //添加邮件中所包含的附件
                     DbCommand fileCommand = db.GetSqlStringCommand("select FilePath,fileName from CRM_UploadFile where Coobject='OutEmail' and CoObjectTypeID=@CoObjectTypeID");
                     db.AddInParameter(fileCommand, "CoObjectTypeID", DbType.String, par.EmailID.ToString());
-                    IDataReader reader = db.ExecuteReader(fileCommand);
                     string path;
+                    using (IDataReader reader = db.ExecuteReader(fileCommand))
                     while (reader.Read())
                     {//遍历附件，并尝试添加进邮件中
                         path = reader["FilePath"].ToString();
@@ -458,10 +458,14 @@ namespace ZalvoLio.Tool.QuartzJob
                     }
                 }
                 MemoryStream ms = new MemoryStream();
+                mTest.Bcc = null;
                 mTest.ToStream(ms, new MIME_Encoding_EncodedWord(MIME_EncodedWordEncoding.Q, Encoding.UTF8), Encoding.UTF8);
                 ms.Position = 0;
                 mail.EhloHelo(par.SMTPServer);
-                mail.StartTLS();
+                if (!mail.IsSecureConnection && mail.EsmtpFeatures != null && mail.EsmtpFeatures.Any(f => string.Equals(f, "STARTTLS", StringComparison.OrdinalIgnoreCase)))
+                {
+                    mail.StartTLS();
+                }
 
                 if (par.Authenticate)
                 {
@@ -480,12 +484,9 @@ namespace ZalvoLio.Tool.QuartzJob
                         mail.RcptTo(((Mail_t_Mailbox)a).Address);
                     }
                 }
-                if (mTest.Bcc != null)
+                foreach (string m in BcList)
                 {
-                    foreach (Mail_t_Address a in mTest.Bcc)
-                    {
-                        mail.RcptTo(((Mail_t_Mailbox)a).Address);
-                    }
+                    mail.RcptTo(m);
                 }
                 mail.SendMessage(ms);
             }

@@ -152,6 +152,19 @@ namespace LumiSoft.Net.SMTP.Client
 
         public bool IsHelo { get; private set; }
 
+        public bool IsSecureConnection
+        {
+            get { return m_client.IsSecure; }
+        }
+
+        /// <summary>
+        /// The ESMTP extensions the server offered; of them only STARTTLS is told here.
+        /// </summary>
+        public string[] EsmtpFeatures
+        {
+            get { return (m_client.Capabilities & SmtpCapabilities.StartTLS) != 0 ? new[] { "STARTTLS" } : new string[0]; }
+        }
+
         /// <summary>
         /// ssl: TLS from the start; otherwise TLS is taken up with STARTTLS when the server offers it.
         /// </summary>
