@@ -378,7 +378,11 @@ WriteAttribute("type-id", Tuple.Create(" type-id=\"", 3738), Tuple.Create("\"", 
             , 3748), false)
 );
 
-WriteLiteral(">0</span>\r\n                </div>\r\n                <div");
+WriteLiteral(">");
+
+Write(obectCommentCount);
+
+WriteLiteral("</span>\r\n                </div>\r\n                <div");
 
 WriteLiteral(" style=\" clear:both;\"");
 
