@@ -567,7 +567,9 @@ WriteAttribute("type-id", Tuple.Create(" type-id=\"", 5662), Tuple.Create("\"", 
 , 5672), false)
 );
 
-WriteLiteral(">0</span>\r\n                            </div>\r\n                            <div styl" +
+WriteLiteral(">");
+Write(commentCount);
+WriteLiteral("</span>\r\n                            </div>\r\n                            <div styl" +
 "e=\" clear:both;\"></div>\r\n                        </div>\r\n                        <d" +
 "iv");
 
@@ -709,14 +711,14 @@ WriteLiteral("></div>\r\n                    </div>\r\n                    <div 
 WriteLiteral("    <div class=\"datalist-more load-more-progress\"");
 
 WriteAttribute("start-date", Tuple.Create(" start-date=\"", 6781), Tuple.Create("\"", 6841)
-, Tuple.Create(Tuple.Create("", 6794), Tuple.Create<System.Object, System.Int32>(filter.StartDate.Value.AddDays(-8).ToMorning()
+, Tuple.Create(Tuple.Create("", 6794), Tuple.Create<System.Object, System.Int32>(startDate.AddDays(-8).ToMorning()
             
             #line 103 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateProgressList.cshtml"
                                            , 6794), false)
 );
 
 WriteAttribute("end-date", Tuple.Create(" end-date=\"", 6842), Tuple.Create("\"", 6902)
-, Tuple.Create(Tuple.Create("", 6853), Tuple.Create<System.Object, System.Int32>(filter.StartDate.Value.AddDays(-1).ToLateNight()
+, Tuple.Create(Tuple.Create("", 6853), Tuple.Create<System.Object, System.Int32>(startDate.AddDays(-1).ToLateNight()
             
             #line 103 "..\..\Views\WeiXinApp_InterunitCircleInSide\GetCommunicateProgressList.cshtml"
                                                                                     , 6853), false)
