@@ -248,14 +248,15 @@ WriteLiteral("?messageType=");
 WriteLiteral("\',\r\n                title: \'选择外部成员\',\r\n                maximized: true,\r\n    " +
 "            width: 900,\r\n                height: 600,\r\n                args: receiver" +
 ",\r\n                callback: renderReceiver\r\n            });\r\n        }\r\n        //" +
+"\r\n        function htmlEncode(value) {\r\n            return String(value == null ? \'\' : value).replace(/&/g, \'&amp;\').replace(/</g, \'&lt;\').replace(/>/g, \'&gt;\').replace(/\"/g, \'&quot;\').replace(/\'/g, \'&#39;\');\r\n        }\r\n        //" +
 "\r\n        function renderReceiver(receiver) {\r\n\r\n            receiver = receiver || [];" +
 "\r\n            var container = $(\'#receiverContainer\');\r\n\r\n            if (receiver.length" +
 " > 0) {\r\n                var html = [];\r\n                for (var i = 0; i < receiver.len" +
-"gth; i++) {\r\n\r\n                    html.push(\'<span receiver-id=\"\', receiver[i].ReceiverID," +
-" \'\" receiver-mobile=\"\', receiver[i].ReceiverMobile, \'\" recevier-type=\"\', receiver[i].Recev" +
-"ierType, \'\" recevier-name=\"\', receiver[i].ReceiverName, \'\" linkman-sex=\"\', receiver[i].Link" +
-"ManSex, \'\" interunit-name=\"\', receiver[i].InterunitName, \'\" linkman-typeid=\"\', receiver[i]" +
-".LinkManTypeId, \'\" class=\"receiver\"><span>\', receiver[i].ReceiverName, \'</span><a class=\"" +
+"gth; i++) {\r\n\r\n                    html.push(\'<span receiver-id=\"\', htmlEncode(receiver[i].ReceiverID)," +
+" \'\" receiver-mobile=\"\', htmlEncode(receiver[i].ReceiverMobile), \'\" recevier-type=\"\', htmlEncode(receiver[i].Recev" +
+"ierType), \'\" recevier-name=\"\', htmlEncode(receiver[i].ReceiverName), \'\" linkman-sex=\"\', htmlEncode(receiver[i].Link" +
+"ManSex), \'\" interunit-name=\"\', htmlEncode(receiver[i].InterunitName), \'\" linkman-typeid=\"\', htmlEncode(receiver[i]" +
+".LinkManTypeId), \'\" class=\"receiver\"><span>\', htmlEncode(receiver[i].ReceiverName), \'</span><a class=\"" +
 "iconfont icon_guanbi icon_guanbicolor\" title=\"删除\" href=\"javascript:void(0)\" value=\"\"></a></" +
 "span>\');\r\n\r\n                }\r\n                container.append(html.join(\'\'));\r\n        " +
 "    }\r\n\r\n        }\r\n\r\n        function sendSms() {\r\n\r\n            var message = {}," +
