@@ -72,7 +72,7 @@ WriteLiteral(" name=\"lng\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1359), Tuple.Create("\"", 1382)
             
             #line 56 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1367), Tuple.Create<System.Object, System.Int32>(info.Longitude
+, Tuple.Create(Tuple.Create("", 1367), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.Longitude
             
             #line default
             #line hidden
@@ -90,7 +90,7 @@ WriteLiteral(" name=\"lat\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1432), Tuple.Create("\"", 1454)
             
             #line 57 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1440), Tuple.Create<System.Object, System.Int32>(info.Latitude
+, Tuple.Create(Tuple.Create("", 1440), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.Latitude
             
             #line default
             #line hidden
@@ -108,7 +108,7 @@ WriteLiteral(" name=\"Address\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1512), Tuple.Create("\"", 1533)
             
             #line 58 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1520), Tuple.Create<System.Object, System.Int32>(info.Address
+, Tuple.Create(Tuple.Create("", 1520), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.Address
             
             #line default
             #line hidden
@@ -126,7 +126,7 @@ WriteLiteral(" name=\"InterunitName\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1603), Tuple.Create("\"", 1630)
             
             #line 59 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1611), Tuple.Create<System.Object, System.Int32>(info.InterunitName
+, Tuple.Create(Tuple.Create("", 1611), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.InterunitName
             
             #line default
             #line hidden
@@ -144,7 +144,7 @@ WriteLiteral(" name=\"LinkManName\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1696), Tuple.Create("\"", 1721)
             
             #line 60 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1704), Tuple.Create<System.Object, System.Int32>(info.LinkManName
+, Tuple.Create(Tuple.Create("", 1704), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.LinkManName
             
             #line default
             #line hidden
@@ -162,7 +162,7 @@ WriteLiteral(" name=\"LinkManMobie\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1789), Tuple.Create("\"", 1815)
             
             #line 61 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1797), Tuple.Create<System.Object, System.Int32>(info.LinkManMobie
+, Tuple.Create(Tuple.Create("", 1797), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.LinkManMobie
             
             #line default
             #line hidden
@@ -180,7 +180,7 @@ WriteLiteral(" name=\"ServiceRequestId\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1891), Tuple.Create("\"", 1907)
             
             #line 62 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1899), Tuple.Create<System.Object, System.Int32>(info.Id
+, Tuple.Create(Tuple.Create("", 1899), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.Id
             
             #line default
             #line hidden
@@ -198,7 +198,7 @@ WriteLiteral(" name=\"QuestionStyleName\"");
 WriteAttribute("value", Tuple.Create(" value=\"", 1985), Tuple.Create("\"", 2016)
             
             #line 63 "..\..\Views\Plug_QYHInterunitCircle\ServiceRequestMap.cshtml"
-, Tuple.Create(Tuple.Create("", 1993), Tuple.Create<System.Object, System.Int32>(info.QuestionStyleName
+, Tuple.Create(Tuple.Create("", 1993), Tuple.Create<System.Object, System.Int32>(info == null ? (object)"" : info.QuestionStyleName
             
             #line default
             #line hidden
