@@ -908,7 +908,7 @@ WriteLiteral("\', \'IsFirstLoad\': isFirstLoad }, function (res) {\r\n\r\n      
 "ontainer_\'+objectType+\'_\' + typeId);\r\n\r\n            });\r\n\r\n\r\n            $(\'[comment-cont" +
 "ainer=\"true\"]\').each(function (item, index) {\r\n\r\n                var typeId = $(this" +
 ").attr(\'type-id\'),objectType=$(this).attr(\'progress-object\');\r\n                GetCommun" +
-"icateProgressCommentList(typeId,objectType);\r\n\r\n                $(\'div\').delegate(\'[cus" +
+"icateProgressCommentList(typeId,objectType);\r\n\r\n                $(\'div\').undelegate(\'[custom_replyparent=\"\' + objectType + \'_\' + typeId + \'_0\"]\', \'click\').delegate(\'[cus" +
 "tom_replyparent=\"\' + objectType + \'_\' + typeId + \'_0\"]\', \'click\', function (e) {\r\n        " +
 "            e.stopPropagation();\r\n                    var replyparentcreatortypeid = " +
 "$(this).attr(\'custom_replyparentcreatortypeid\');\r\n                    var thisid = $(t" +
