@@ -116,7 +116,7 @@ WriteLiteral("</label>\r\n                            </div>\r\n                
 "v style=\"clear: both\">\r\n                            </div>\r\n               " +
 "         </div>\r\n");
 
-                        if (i % 3 == 0)
+                        if (i % 3 == 0 || i == EmpTypeList.Count)
                         {
                             index = i;
                            
