@@ -487,6 +487,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
+                if (!CurrentUserInfo.IsAdmin)
+                {
+                    throw new Exception(Common.Resources.UILang.Base.NOTGOADMINPAGE);
+                }
                 SystemConfigManager.SaveToDatabase<ServiceRequestConfigInfo>(config);
                 return CrmJson(true);
             }
