@@ -310,6 +310,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 foreach (var serviceRequestId in serviceRequestArray)
                 {
                     ServiceRequestInfo serviceRequestInfo = serviceRequstManager.GetServiceRequestInfo(Convert.ToInt32(serviceRequestId), "");
+                    if (serviceRequestInfo == null)
+                    {
+                        continue;
+                    }
                     if (string.IsNullOrWhiteSpace(serviceRequestInfo.DepartmentName))
                     {
                         serviceRequestInfo.DepartmentName = serviceDepartmentName;
