@@ -35,9 +35,9 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     serviceRequestInfo.DistributionEmployeeTypeId == CurrentUserInfo.TypeID))
                 {
                     var edit = (serviceRequestRight.OperationRight & 16) == 16 &&
-                                (serviceRequestInfo.CreatorTypeId == ViewBag.CurrentUser ||
-                                serviceRequestInfo.CurrentUserIsAssigner ||
-                                serviceRequestInfo.DistributionEmployeeTypeId == ViewBag.CurrentUser) ||
+                                (serviceRequestInfo.CreatorTypeId == CurrentUserInfo.TypeID ||
+                                serviceRequestInfo.CurrentUserIsAssigner == true ||
+                                serviceRequestInfo.DistributionEmployeeTypeId == CurrentUserInfo.TypeID) ||
                                 (serviceRequestRight.OperationRight & 32) == 32;
 
                     if (edit)
