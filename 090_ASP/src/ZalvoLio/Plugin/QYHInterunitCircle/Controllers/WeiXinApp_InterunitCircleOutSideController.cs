@@ -420,7 +420,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             {
                 var manager = new CommunityManager(null);
                 var regmodel = manager.SelectCommunityRegisterByPhone(new CommunityRegisterFilter { LinkManMobilePhone = oldPhone });
-                if (regmodel != null)
+                if (regmodel != null && regmodel.OutSideEmployeeTypeID == CurrentUserInfo.TypeID)
                 {
                     regmodel.LinkManMobilePhone = tel;
                     manager.UpdateCommunityInterunitRegister(regmodel);
@@ -475,7 +475,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             {
                 var manager = new CommunityManager(null);
                 var model = manager.SelectCommunityRegisterByID(new CommunityRegisterFilter { ID = regesterId });
-                if (model != null)
+                if (model != null && model.OutSideEmployeeTypeID == CurrentUserInfo.TypeID)
                 {
                     model.WXH = Server.UrlDecode(wxh);
                     manager.UpdateCommunityInterunitRegister(model);
@@ -505,6 +505,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
+                if (employeeTypeId != CurrentUserInfo.TypeID)
+                {
+                    throw new Exception("职员信息不匹配，修改失败。");
+                }
                 var annexMgr = new AnnexManager(null);
                 var existAnnnexList = annexMgr.GetList(new AnnexFilter()
                 {
@@ -876,9 +880,9 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     model.DistributionEmployeeTypeId == CurrentUserInfo.TypeID))
                 {
                     if ((right.OperationRight & 16) == 16
-                        && (model.CreatorTypeId == ViewBag.CurrentUser
-                        || model.CurrentUserIsAssigner
-                        || model.DistributionEmployeeTypeId == ViewBag.CurrentUser
+                        && (model.CreatorTypeId == CurrentUserInfo.TypeID
+                        || model.CurrentUserIsAssigner == true
+                        || model.DistributionEmployeeTypeId == CurrentUserInfo.TypeID
                         || (right.OperationRight & 32) == 32))
                     {
                         ViewBag.Edit = true;
