@@ -244,7 +244,7 @@ namespace ZalvoLio.CodeRule
                     if (int.TryParse(seed1, out seedvalue))
                     {
                         seedvalue++;
-                        sn = snseed.Replace("%seed%", seedvalue.ToString());
+                        sn = snseed.Replace("%seed%", seedvalue.ToString().PadLeft(seed1.Length, '0'));
                         new DBSeedStore().UpdateSn(seedkey, seedvalue);
                     }
                 }
