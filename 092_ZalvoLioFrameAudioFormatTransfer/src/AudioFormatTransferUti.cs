@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Reflection;
+using System.Text;
 namespace ZalvoLio.Frame.AudioFormatTransfer
 {
     /// <summary>
@@ -76,11 +77,17 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.RedirectStandardError = true;
+                StringBuilder errOutput = new StringBuilder();
+                p.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errOutput) errOutput.AppendLine(e.Data); };
 
                 p.Start();
+                p.BeginErrorReadLine();
 
-                p.WaitForExit(30000);
-                ErrMsg = p.StandardError.ReadToEnd();
+                if (p.WaitForExit(30000))
+                {
+                    p.WaitForExit();
+                    lock (errOutput) ErrMsg = errOutput.ToString();
+                }
                 return p.ExitCode == 0;
             }
             catch (Exception ex)
