@@ -234,8 +234,8 @@ namespace ZalvoLio.Business.SalesManage
                     d.Field5 as BuyerPostCode, i.name as BuyerHy,f.name as BuyerDq,
                     a.DeliveryDate,a.GetMoneyDate,a.Description,a.Subject, a.[TypeID],SumMoney=a.[Sum],a.[PayMoney],a.[ArMoney],a.[SellingDate],a.[CreatorTypeID],a.CreateDate,isNull(c.[Name],'本公司') AS [Seller],d.[Name] AS [Buyer],e.[Name] AS [Creator]    
                     ,Linkman=o.Name,Job=a.Field3,OfficePhone=a.Field4,MobilePhone=a.Field5,a.LinkmanTypeId,isnull(p.name ,'') as DepartmentName,   ISNULL( k.VirtualProfit,0) as VirtualProfit,
-                    AuditPayMoney=(select sum(nGetMoney) from CRM_Gather where CoSaleRegisterTypeID=a.TypeID and GatherType=@GatherType and IsAudit=0),x.name as  HanlerName ,
-                    NotAuditPayMoney=(select sum(nGetMoney) from CRM_Gather where CoSaleRegisterTypeID=a.TypeID and GatherType=@GatherType and IsAudit=1)    
+                    AuditPayMoney=(select sum(nGetMoney) from CRM_Gather where CoSaleRegisterTypeID=a.TypeID and GatherType=@GatherType and IsAudit=1),x.name as  HanlerName ,
+                    NotAuditPayMoney=(select sum(nGetMoney) from CRM_Gather where CoSaleRegisterTypeID=a.TypeID and GatherType=@GatherType and IsAudit=0)    
                     FROM [CRM_SalesRegister] AS a    
                     LEFT JOIN [CRM_InterUnit] AS c ON a.[SellerTypeID] = c.[TypeID]    
                     LEFT JOIN [CRM_department] AS p ON a.[department] = p.[TypeID]    
@@ -1125,7 +1125,7 @@ namespace ZalvoLio.Business.SalesManage
                     // and iEnd is 59, so rows 40 through 59 are copied.
                     int iStart = pageSize * (pageIndex - 1);
                     int iEnd = pageSize * pageIndex - 1;
-                    if (iEnd < returnCount) iEnd = returnCount;
+                    if (iEnd > returnCount) iEnd = returnCount;
                     // Clone copies only the schema, which lets ImportRow keep the source columns
                     // and values without touching dsAll.
                     DataTable dsBak = dsAll.Clone();
