@@ -113,6 +113,13 @@ namespace ZalvoLio.Tests
             Assert.Equal("SELECT * FROM CRM_Employee WHERE Id=@Id", select.CommandText);
             Assert.Equal(1, select.Parameters.Count);
             Assert.Equal(DbType.String, select.Parameters["@Id"].DbType);
+
+            // A FetchSelf request without text: the client's key value fills the key parameter.
+            var db = new SqlDatabase("Server=127.0.0.1;Database=crm;User Id=sa;Password=x");
+            DbCommand own = CmdConvert.ToSelectSelfCommand(db, null, null, null, new List<DbParam> { CmdHelper.CreateParam("@Id", "12") }, typeof(User), null);
+            Assert.Equal("SELECT * FROM CRM_Employee WHERE Id=@Id", own.CommandText);
+            Assert.Equal(1, own.Parameters.Count);
+            Assert.Equal("12", own.Parameters["@Id"].Value);
         }
 
         [Fact]
