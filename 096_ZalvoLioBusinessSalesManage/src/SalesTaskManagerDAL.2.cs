@@ -83,7 +83,7 @@ namespace ZalvoLio.Business.SalesManage
                                         if (!string.IsNullOrWhiteSpace(conditionInfo.Value) && !string.IsNullOrWhiteSpace(conditionInfo.MaxValue))
                                         {
 
-                                            valueInSQL = string.Format(" BETWEEN '{0}' AND '{1}'", Convert.ToDateTime(conditionInfo.Value).ToMorning().ToString("yyy-MM-dd hh:mm:ss"), Convert.ToDateTime(conditionInfo.MaxValue).ToMorning().ToCommonFormat());
+                                            valueInSQL = string.Format(" BETWEEN '{0}' AND '{1}'", conditionInfo.Value, conditionInfo.MaxValue);
                                         }
                                         else if (!string.IsNullOrWhiteSpace(conditionInfo.Value) && string.IsNullOrWhiteSpace(conditionInfo.MaxValue))
                                         {
