@@ -1689,27 +1689,27 @@ namespace ZalvoLio.DAL
                 xmlBuilder.Append(
                     string.Join("", shareInfo.InterunitTypeID.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(typeid =>
                         {
-                            return string.Format("<Interunit TypeID=\"{0}\" />", typeid);
+                            return string.Format("<Interunit TypeID=\"{0}\" />", System.Security.SecurityElement.Escape(typeid));
                         }).ToArray()));
                 xmlBuilder.Append(
                     string.Join("", shareInfo.PersonalTypeID.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(typeid =>
                         {
-                            return string.Format("<ShareObject TypeID=\"{0}\" Type=\"person\"/>", typeid);
+                            return string.Format("<ShareObject TypeID=\"{0}\" Type=\"person\"/>", System.Security.SecurityElement.Escape(typeid));
                         }).ToArray()));
                 xmlBuilder.Append(
                     string.Join("", shareInfo.GroupTypeID.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(typeid =>
                         {
-                            return string.Format("<ShareObject TypeID=\"{0}\" Type=\"group\"/>", typeid);
+                            return string.Format("<ShareObject TypeID=\"{0}\" Type=\"group\"/>", System.Security.SecurityElement.Escape(typeid));
                         }).ToArray()));
                 xmlBuilder.Append(
                     string.Join("", shareInfo.DepartmentTypeID.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(typeid =>
                         {
-                            return string.Format("<ShareObject TypeID=\"{0}\" Type=\"dep\"/>", typeid);
+                            return string.Format("<ShareObject TypeID=\"{0}\" Type=\"dep\"/>", System.Security.SecurityElement.Escape(typeid));
                         }).ToArray()));
                 xmlBuilder.Append(
                     string.Join("", shareInfo.CoObject.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(typeid =>
                         {
-                            return string.Format("<CoObject Name=\"{0}\"/>", typeid);
+                            return string.Format("<CoObject Name=\"{0}\"/>", System.Security.SecurityElement.Escape(typeid));
                         }).ToArray()));
 
                 xmlBuilder.Append("</Root>");
