@@ -287,7 +287,7 @@ namespace ZalvoLio.BLL
                 newInfo.PostalCode = string.IsNullOrWhiteSpace(newInfo.PostalCode) ? string.Empty : newInfo.PostalCode;
                 newInfo.Address = string.IsNullOrWhiteSpace(newInfo.Address) ? string.Empty : newInfo.Address;
                 newInfo.Description = string.IsNullOrWhiteSpace(newInfo.Description) ? string.Empty : newInfo.Description;
-                newInfo.DefaultLinkMan = newInfo.DefaultLinkMan == null ? 0 : 1;
+                newInfo.DefaultLinkMan = newInfo.DefaultLinkMan ?? 0;
                 newInfo.DepartmentTypeID = string.IsNullOrWhiteSpace(newInfo.DepartmentTypeID) ? string.Empty : newInfo.DepartmentTypeID;
                 newInfo.Instrist = string.IsNullOrWhiteSpace(newInfo.Instrist) ? string.Empty : newInfo.Instrist;
                 newInfo.Inactive = newInfo.Inactive == null ? 0 : 1;
