@@ -180,6 +180,19 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void A_changed_entity_becomes_a_modified_row_with_its_identity_key_as_a_number()
+        {
+            var changed = new FileBlock { Id = "12", FileName = "合同.docx", RowState = RowState.Modified };
+            Type mc = typeof(CmdHelper).Assembly.GetType("ZalvoLio.Mobile.Map.MapConverter", true);
+            var t = (DataTable)mc.GetMethod("ToDataTable").Invoke(null, new object[] { new List<object> { changed }, null });
+
+            Assert.Equal(1, t.Rows.Count);
+            Assert.Equal(DataRowState.Modified, t.Rows[0].RowState);
+            Assert.Equal(12, t.Rows[0]["Id"]);
+            Assert.Equal("合同.docx", t.Rows[0]["FileName"]);
+        }
+
+        [Fact]
         public void A_request_naming_a_handler_the_library_does_not_hold_comes_back_as_a_failed_result()
         {
             FetchResult r = new BllBuilder().ExcuteBll("ZalvoLio.Mobile.Bll.NoSuchHandler, ZalvoLio", "{}");
