@@ -49,6 +49,11 @@ namespace ZalvoLio.Tests
             Assert.DoesNotContain("p@ss", File.ReadAllText(settingFileName));
             string read = AutoUpLogic.DbUtility.GetDbConnectionString(dir);
             Assert.Equal(connStr.Replace("Connect Timeout=120", "Connect Timeout=5"), read);
+
+            // A password holding ';' stays one password, and the database stays the chosen one.
+            var parsed = new System.Data.SqlClient.SqlConnectionStringBuilder(DbConfig.GetConnStr("127.0.0.1", "crm", "sa", "p;ss"));
+            Assert.Equal("p;ss", parsed.Password);
+            Assert.Equal("crm", parsed.InitialCatalog);
         }
 
         /// <summary>
