@@ -1182,7 +1182,7 @@ namespace ZalvoLio.Frame.Service
                                 var attachName = Guid.NewGuid().ToString();
                                 if (entity.ContentDisposition != null && entity.ContentDisposition.DispositionType == MIME_DispositionTypes.Attachment)
                                 {
-                                    entity.ContentDisposition.Param_FileName = entity.ContentDisposition.Param_FileName.Replace("\r", "").Replace("\n", "").Replace("FTN APAC FULL", "");
+                                    entity.ContentDisposition.Param_FileName = (entity.ContentDisposition.Param_FileName ?? "").Replace("\r", "").Replace("\n", "").Replace("FTN APAC FULL", "");
                                     attachName += Path.GetExtension(entity.ContentDisposition.Param_FileName);
 
                                     if (i > 0)
@@ -1383,7 +1383,7 @@ namespace ZalvoLio.Frame.Service
                             strRef = Regex.Replace(strRef, @"\b(..\/)+\b", "~/", rOptions);
                             strRef = Regex.Replace(strRef, @"~/", "", rOptions);
                             filePath = Path.Combine(par.WebAppDir, strRef.Replace("/", "\\"));
-                            if (filePath != string.Empty && File.Exists(filePath))
+                            if (filePath != string.Empty && File.Exists(filePath) && Path.GetFullPath(filePath.Replace('\\', Path.DirectorySeparatorChar)).StartsWith(Path.GetFullPath(par.WebAppDir.Replace('\\', Path.DirectorySeparatorChar)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
                             {
                                 var mime_mixPic = new MIME_Entity();
                                 mime_mixPic.ContentDisposition = new MIME_h_ContentDisposition(MIME_DispositionTypes.Inline);
@@ -1461,7 +1461,10 @@ namespace ZalvoLio.Frame.Service
                 smtpMessageStream.Position = 0;               
 
                 smtpClient.EhloHelo(par.SMTPServer);
-                smtpClient.StartTLS();                
+                if (!smtpClient.IsSecureConnection && smtpClient.EsmtpFeatures != null && smtpClient.EsmtpFeatures.Any(f => string.Equals(f, "STARTTLS", StringComparison.OrdinalIgnoreCase)))
+                {
+                    smtpClient.StartTLS();
+                }
 
                 if (par.Authenticate)
                 {
