@@ -180,8 +180,8 @@ namespace ZalvoLio.DAL
                     d.Field5 as BuyerPostCode, i.name as BuyerHy,f.name as BuyerDq,
                     a.DeliveryDate,a.GetMoneyDate,a.Description,a.Subject, a.[TypeID],SumMoney=a.[Sum],a.[PayMoney],a.[ArMoney],a.[SellingDate],a.[CreatorTypeID],a.CreateDate,isNull(c.[Name],'本公司') AS [Seller],d.[Name] AS [Buyer],e.[Name] AS [Creator]    
                     ,Linkman=a.Field2,Job=a.Field3,OfficePhone=a.Field4,MobilePhone=a.Field5,a.LinkmanTypeId,isnull(p.name ,'') as DepartmentName,   ISNULL( k.VirtualProfit,0) as VirtualProfit,
-                    AuditPayMoney=(select sum(nGetMoney) from CRM_SalesRegisterRecord where CoSaleRegisterTypeID=a.TypeID and IsAudit=0),  
-                    NotAuditPayMoney=(select sum(nGetMoney) from CRM_SalesRegisterRecord where CoSaleRegisterTypeID=a.TypeID and IsAudit=1)    
+                    AuditPayMoney=(select sum(nGetMoney) from CRM_SalesRegisterRecord where CoSaleRegisterTypeID=a.TypeID and IsAudit=1),  
+                    NotAuditPayMoney=(select sum(nGetMoney) from CRM_SalesRegisterRecord where CoSaleRegisterTypeID=a.TypeID and IsAudit=0)    
                     FROM [CRM_SalesRegister] AS a    
                     LEFT JOIN [CRM_InterUnit] AS c ON a.[SellerTypeID] = c.[TypeID]    
                     LEFT JOIN [CRM_department] AS p ON a.[department] = p.[TypeID]    
