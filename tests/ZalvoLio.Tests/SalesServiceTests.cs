@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 using ZalvoLio.Business.SalesManage;
 using ZalvoLio.Business.ServiceManage;
@@ -46,6 +48,36 @@ namespace ZalvoLio.Tests
             Assert.Equal("Add", CheckStateTypeDBMap.ToDBString(CheckStateType.Add));
             Assert.Equal("Draft", SignStateTypeDBMap.ToDBString(SignStateType.Draft));
             Assert.Equal("Before sign", SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
+        }
+
+        private class SalesLogDal : SalesLogManagerDAL
+        {
+            private readonly Database _db;
+            public SalesLogDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void The_sales_register_export_hands_back_one_page_of_the_rows()
+        {
+            var db = new DalBllTests.FakeDatabase
+            {
+                OnExecute = c =>
+                {
+                    var t = new DataTable(); t.Columns.Add("TypeID");
+                    for (int i = 1; i <= 5; i++) t.Rows.Add("R" + i);
+                    var ds = new DataSet(); ds.Tables.Add(t); return ds;
+                }
+            };
+            db.ProcedureParameterCounts["spCRM_SalesRegisterListForExport"] = 24;
+            int total;
+
+            DataTable page = new SalesLogDal(db).SelectSalesLogListForExport(new ExchangeLogListFilter(), 1, 2, 0, out total);
+
+            Assert.Equal(5, total);
+            Assert.Equal(2, page.Rows.Count);
+            Assert.Equal("R1", page.Rows[0]["TypeID"]);
+            Assert.Equal("R2", page.Rows[1]["TypeID"]);
         }
     }
 }
