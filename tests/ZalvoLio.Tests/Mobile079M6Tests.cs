@@ -103,6 +103,12 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void A_search_hit_in_text_with_braces_is_shown_as_written()
+        {
+            Assert.Equal("Meeting in room {3} at noon", FullIndexTools.FullIndexKeywords("Meeting in room {3} at noon", new List<string> { "room" }));
+        }
+
+        [Fact]
         public void Mobile_search_quotes_phrases_joins_keywords_with_or_and_gives_no_list_for_no_hits()
         {
             var db = new DalBllTests.FakeDatabase
