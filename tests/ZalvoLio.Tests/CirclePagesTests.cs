@@ -118,6 +118,16 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void Service_request_settings_are_saved_only_by_an_administrator()
+        {
+            SignIn();
+            var c = new Plug_QYHInterunitCircleController();
+
+            string json = Json(c.SaveServiceRequestParameter(new ServiceRequestConfigInfo()), c);
+            Assert.Contains("\"message\":" + Newtonsoft.Json.JsonConvert.SerializeObject(ZalvoLio.Common.Resources.UILang.Base.NOTGOADMINPAGE), json);
+        }
+
+        [Fact]
         public void Service_request_progress_page_opens_blank_for_its_request()
         {
             var view = Assert.IsType<ViewResult>(new Plug_QYHInterunitCircleController().ServiceRequestProgressOperate(5));
