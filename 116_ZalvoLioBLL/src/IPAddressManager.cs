@@ -28,8 +28,8 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                model.StartIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0);
-                model.EndIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0);
+                model.StartIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0));
+                model.EndIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0));
                 this.dal.Add(model);
             }
             catch (CrmCustomException)
@@ -52,8 +52,8 @@ namespace ZalvoLio.BLL
             try
             {
                 // Converted the same way as in Add, so both paths store matching integer values.
-                model.StartIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0);
-                model.EndIPINT = BitConverter.ToUInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0);
+                model.StartIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.StartIP).GetAddressBytes(), 0));
+                model.EndIPINT = (uint)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(IPAddress.Parse(model.EndIP).GetAddressBytes(), 0));
                 this.dal.Update(model);
             }
             catch (CrmCustomException)
