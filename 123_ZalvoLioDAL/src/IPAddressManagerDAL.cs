@@ -152,20 +152,23 @@ namespace ZalvoLio.DAL
             try
             {
                 string strWhere = "";
-                // Every item whose Value is not null appends another block of OR tests, and
-                // nothing joins two blocks, so the text stays valid only while at most one item
-                // has a Value.
+                int keywordIndex = 0;
+                // Every item whose Value is not null appends another block of OR tests, joined to
+                // the previous block by "or", with its own numbered keyword.
                 foreach (var item in list)
                 {
                     if (item.Value != null)
                     {
+                        string keyword = "@keyword" + keywordIndex++;
+                        if (!string.IsNullOrEmpty(strWhere))
+                            strWhere += " or ";
                         // The keyword only ever goes in as a parameter and is joined to the
                         // wildcards inside SQL, so a keyword of "10.0" matches any column that
                         // contains "10.0".
-                        strWhere += " [Country] LIKE '%'+@keyword+'%' or ";
-                        strWhere += " [Local] LIKE '%'+@keyword+'%' or ";
-                        strWhere += " [StartIP] LIKE '%'+@keyword+'%' or ";
-                        strWhere += " [EndIP] LIKE '%'+@keyword+'%' ";
+                        strWhere += " [Country] LIKE '%'+" + keyword + "+'%' or ";
+                        strWhere += " [Local] LIKE '%'+" + keyword + "+'%' or ";
+                        strWhere += " [StartIP] LIKE '%'+" + keyword + "+'%' or ";
+                        strWhere += " [EndIP] LIKE '%'+" + keyword + "+'%' ";
                     }
                 }
                 // When no item has a Value, the statement has no where clause and returns every
@@ -176,12 +179,13 @@ namespace ZalvoLio.DAL
                 // sorts by its value, not letter by letter.
                 string strSql = "SELECT * FROM [CRM_IPInfo] " + strWhere + " ORDER BY [StartIPInt]";
                 var instance = DbInstance.GetSqlStringCommand(strSql);
-                // One @keyword parameter is added per item, even for items whose Value is null, so
-                // the command carries as many parameters as the list has items, all with the same
-                // name.
+                // One numbered keyword parameter is added per item whose Value is not null, in
+                // the order of the clauses above.
+                keywordIndex = 0;
                 foreach (var item in list)
                 {
-                   DbInstance.AddInParameter(instance, "@keyword", DbType.String, item.Value);
+                   if (item.Value != null)
+                       DbInstance.AddInParameter(instance, "@keyword" + keywordIndex++, DbType.String, item.Value);
                 }
                 return DbInstance.ExecuteDataSet(instance).Tables[0];
             }
