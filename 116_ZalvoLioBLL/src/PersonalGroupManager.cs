@@ -90,15 +90,15 @@ namespace ZalvoLio.BLL
                 dataTable.Columns.Add("GroupMember", typeof(string));
 
                 List<PersonalGroupInfo> list = new List<PersonalGroupInfo>();
+                int k = 0;
 
                 for (int i = 0, j = dataTable.Rows.Count; i < j; i++)
                 {
                     PersonalGroupInfo model = new PersonalGroupInfo(dataTable.Rows[i]);
-                    // This reads employees.Tables[i] by row position, so it needs one result table
-                    // per group row, in the same order. Skipping blank IDs can break that
-                    // one-to-one match. When no group has IDs, employees is null and every group
-                    // gets an empty member string.
-                    model.GroupMember = employees == null ? "" : GetEmployeeNameStringByDataTable(employees.Tables[i]);
+                    // employees holds one result table per non-blank ID, in the order of ids, so a
+                    // separate index advances only for groups with IDs. Groups with a blank ID, and
+                    // every group when employees is null, get an empty member string.
+                    model.GroupMember = employees == null || string.IsNullOrWhiteSpace(dataTable.Rows[i]["ReceiverTypeID"].ToString()) ? "" : GetEmployeeNameStringByDataTable(employees.Tables[k++]);
                     list.Add(model);
                 }
                 ListAndTotalCount<PersonalGroupInfo> pgiInfo = new ListAndTotalCount<PersonalGroupInfo>()
