@@ -83,9 +83,7 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(cmd, "@PageIndex", DbType.Int32, pageIndex);
                     DbInstance.AddInParameter(cmd, "@PageSize", DbType.Int32, pageSize);
                     DbInstance.AddOutParameter(cmd, "@RowCount", DbType.Int32, 4);
-                    // The sort field is filled from the ObjectA type ID of the filter, not from a
-                    // sort setting, so changing one changes how the list is ordered.
-                    DbInstance.AddInParameter(cmd, "@SortField", DbType.String, filter.CoObjectATypeID);
+                    DbInstance.AddInParameter(cmd, "@SortField", DbType.String, filter.SortFields);
 
                     DataTable proc = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // The output row count is read only when the page has rows; an empty page
