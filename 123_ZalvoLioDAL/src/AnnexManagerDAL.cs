@@ -283,9 +283,9 @@ namespace ZalvoLio.DAL
                 }
                 using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
-                    // The type is sent as the enum name, so it matches only rows whose CoObject
-                    // holds that same text.
-                    DbInstance.AddInParameter(cmd, "@CoObjectType", DbType.String, crmBizObject.ToString());
+                    // The type is sent through CrmBizObjectTypeDBMap.ToDBString, as it is stored,
+                    // so it matches only rows whose CoObject holds that same text.
+                    DbInstance.AddInParameter(cmd, "@CoObjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(crmBizObject));
                     DbInstance.AddInParameter(cmd, "@CoObjectTypeID", DbType.String, StringExt.ReplaceSqlInjectChar(coObjectTypeID));
                     this.DbInstance.ExecuteNonQuery(cmd);
                 }
