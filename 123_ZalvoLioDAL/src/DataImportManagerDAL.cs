@@ -77,6 +77,20 @@ namespace ZalvoLio.DAL
             }
         }
 
+        private static bool IsAutoAddFor(ImportCustomerSettingInfo setting, string coType)
+        {
+            switch (coType)
+            {
+                case "intclassification2": return setting.Classification2;
+                case "intclassification3": return setting.Classification3;
+                case "intclassification4": return setting.Classification4;
+                case "intclassification6": return setting.Classification6;
+                case "intclassification7": return setting.Classification7;
+                case "intclassification8": return setting.Classification8;
+                default: return setting.Classification1;
+            }
+        }
+
         /// <summary>
         /// 获取客户及联系人分类数据对应的ID
         /// </summary>
@@ -189,9 +203,9 @@ namespace ZalvoLio.DAL
             }
             else
             {
-                // Only setting.Classification1 decides between returning -1 and throwing, whatever
-                // coType is being resolved.
-                if (setting.Classification1)
+                // The auto-add flag of the coType being resolved decides between returning -1 and
+                // throwing.
+                if (IsAutoAddFor(setting, coType))
                     DataID = -1;
                 else
                 {
