@@ -88,9 +88,10 @@ namespace ZalvoLio.BLL
                     DataTable dtTable = new DataViewColWidthManagerDAL().SelectList2(_employeeId,_templateID, pageName, gvID);
                     foreach (DataRow dr in dtTable.Rows)
                     {
-                        // Dictionary.Add throws on a repeated BindName, so two rows for one column
-                        // in this grid end in a ProgramException, not a silent overwrite.
-                        colWidthCollectios.Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
+                        // A repeated BindName, such as one column saved under two templates, is
+                        // skipped and the first row returned wins.
+                        if (!colWidthCollectios.ContainsKey(dr["BindName"].ToString()))
+                            colWidthCollectios.Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
                     }
                 }
                 return colWidthCollectios;
@@ -132,9 +133,10 @@ namespace ZalvoLio.BLL
                         {
                             colWidthCollectios.Add(key, new Dictionary<string, int>());
                         }
-                        // A duplicate BindName within one grid throws from Add; the same BindName
-                        // in different grids is fine.
-                        colWidthCollectios[key].Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
+                        // A duplicate BindName within one grid is skipped and the first row
+                        // returned wins; the same BindName in different grids is fine.
+                        if (!colWidthCollectios[key].ContainsKey(dr["BindName"].ToString()))
+                            colWidthCollectios[key].Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
                     }
                 }
                 return colWidthCollectios;
