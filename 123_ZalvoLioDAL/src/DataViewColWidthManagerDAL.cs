@@ -207,11 +207,11 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                // Unlike the selects, the template ID here is always part of the filter, so it
-                // must be supplied. This removes every grid's settings on the page for that
-                // template.
+                // Unlike the selects, the template ID here is always part of the filter; a null
+                // template ID matches only rows saved with a null TemplateId. This removes every
+                // grid's settings on the page for that template.
                 string sql = @"
-                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and TemplateId=@TemplateId and PageName=@PageName";
+                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "EmployeeId", DbType.String, employeeId);
@@ -246,7 +246,7 @@ namespace ZalvoLio.DAL
                 // This removes all saved column widths of one grid on the page for the given
                 // template.
                 string sql = @"
-                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName";
+                    delete CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "EmployeeId", DbType.String, employeeId);
@@ -283,7 +283,7 @@ namespace ZalvoLio.DAL
                 // to match the lowercased lookup in SelectList1.
                 string sql = @"
                     delete CRM_DataViewColumnWidth 
-                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName and BindName=@BindName";
+                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName and BindName=@BindName";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "EmployeeId", DbType.String, employeeId);
@@ -323,9 +323,9 @@ namespace ZalvoLio.DAL
                 // otherwise it inserts one, all in a single command. One call therefore leaves at
                 // most one row per key when no other writer runs at the same time.
                 string sql = @"
-                    if exists(select 1 from CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName and BindName=@BindName) begin
+                    if exists(select 1 from CRM_DataViewColumnWidth where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName and BindName=@BindName) begin
 	                    update CRM_DataViewColumnWidth set Width=@Width 
-	                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and TemplateId=@TemplateId and PageName=@PageName and BindName=@BindName
+	                    where EmployeeId=@EmployeeId and DataViewID=@DataViewID and (TemplateId=@TemplateId or (@TemplateId is null and TemplateId is null)) and PageName=@PageName and BindName=@BindName
                     end else begin
 	                    INSERT INTO [CRM_DataViewColumnWidth]
                             ([EmployeeId] ,[TemplateId] ,[PageName] ,[DataViewID] ,[BindName] ,[Width])
