@@ -1370,8 +1370,8 @@ namespace ZalvoLio.BLL
             {
                 if (list.Exists(item => item.CoTableField == "FeeName"))
                     sb.Append(list.Find(item => item.CoTableField == "FeeName").TagObjectValue + ":" + newInfo.FeeName + LogInfoManager.Singleton.Seg);
-                else
-                    sb.Append(list.Find(item => item.CoTableField == "FeeName").TagObjectValue + ":" + newInfo.FeeType + LogInfoManager.Singleton.Seg);
+                else if (list.Exists(item => item.CoTableField == "FeeType"))
+                    sb.Append(list.Find(item => item.CoTableField == "FeeType").TagObjectValue + ":" + newInfo.FeeType + LogInfoManager.Singleton.Seg);
             }
             if (list.Exists(item => item.CoTableField == "ServicePrice"))
                 sb.Append(list.Find(item => item.CoTableField == "ServicePrice").TagObjectValue + ":" + newInfo.ServicePrice + LogInfoManager.Singleton.Seg);
@@ -1379,8 +1379,8 @@ namespace ZalvoLio.BLL
             {
                 if (list.Exists(item => item.CoTableField == "QualityName"))
                     sb.Append(list.Find(item => item.CoTableField == "QualityName").TagObjectValue + ":" + newInfo.QualityName + LogInfoManager.Singleton.Seg);
-                else
-                    sb.Append(list.Find(item => item.CoTableField == "QualityName").TagObjectValue + ":" + newInfo.Quality + LogInfoManager.Singleton.Seg);
+                else if (list.Exists(item => item.CoTableField == "Quality"))
+                    sb.Append(list.Find(item => item.CoTableField == "Quality").TagObjectValue + ":" + newInfo.Quality + LogInfoManager.Singleton.Seg);
             }
             if (list.Exists(item => item.CoTableField == "Description"))
                 sb.Append(list.Find(item => item.CoTableField == "Description").TagObjectValue + ":" + newInfo.Description + LogInfoManager.Singleton.Seg);
