@@ -31,6 +31,13 @@ namespace ZalvoLio.BLL
         {
             try
             {
+                // Every date is parsed once before the delete so that a bad date leaves the year
+                // untouched.
+                foreach (string str in (exceptionTimes + "," + workdays).Split(','))
+                {
+                    if (!String.IsNullOrWhiteSpace(str)) DateTime.Parse(str);
+                }
+
                 if (!String.IsNullOrWhiteSpace(currentYear))
                 {
                     // The year is cleared before inserting, so each save replaces that year's
@@ -42,8 +49,8 @@ namespace ZalvoLio.BLL
                 if (!String.IsNullOrWhiteSpace(exceptionTimes))
                 {
                     // Input is a comma-separated date list such as "2024-10-1,2024-10-2"; empty
-                    // entries from doubled or trailing commas are skipped, and any entry
-                    // DateTime.Parse cannot read aborts the save partway, after the delete.
+                    // entries from doubled or trailing commas are skipped; any entry
+                    // DateTime.Parse cannot read has already stopped the save before the delete.
                     string[] arr = exceptionTimes.Split(',');
                     foreach (string str in arr)
                     {
