@@ -94,7 +94,7 @@ namespace ZalvoLio.Business.SalesManage
             try
             {
                 // This removes one helper from the task. The overload below removes all of them.
-                string strSql = @"DELETE  FROM CRM_SalesAssistor WHERE CoSalesTypeID = @SalesTaskTypeId AND EmployeeTypeID=@AssistorTypeID";
+                string strSql = @"DELETE  FROM CRM_SalesAssistor WHERE CoSalesTypeID = @SalesTaskTypeId AND AssistorTypeID=@AssistorTypeID";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "@SalesTaskTypeId", DbType.String, salesTaskTypeId.ReplaceSqlInjectChar());
