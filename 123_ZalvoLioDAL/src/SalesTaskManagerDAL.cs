@@ -800,7 +800,7 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                string sqlStr = "DELETE  FROM CRM_SalesAssistor WHERE CoSalesTypeID = @SalesTaskTypeId AND EmployeeTypeID=@AssistorTypeID";
+                string sqlStr = "DELETE  FROM CRM_SalesAssistor WHERE CoSalesTypeID = @SalesTaskTypeId AND AssistorTypeID=@AssistorTypeID";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sqlStr))
                 {
                     DbInstance.AddInParameter(dbCommand, "@SalesTaskTypeId", DbType.String, salesTaskTypeId.ReplaceSqlInjectChar());
