@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 using ZalvoLio.Business.BBS;
 using ZalvoLio.Business.SystemManage;
@@ -95,6 +97,46 @@ namespace ZalvoLio.Tests
             Assert.Equal(2023, new ChinaDateTime(new DateTime(2024, 2, 9)).Year);
             Assert.Equal(2024, new ChinaDateTime(new DateTime(2024, 2, 10)).Year);
             Assert.Equal(2023, new ChinaDateTime(new DateTime(2024, 1, 1)).Year);
+        }
+
+        [Fact]
+        public void An_ip_range_is_stored_as_integers_that_follow_address_order()
+        {
+            var db = new DalBllTests.FakeDatabase();
+            var mgr = new IPAddressManager(User());
+            typeof(IPAddressManager).GetField("dal", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mgr, new IpDal(db));
+            var range = new IPAddressInfo { StartIP = "1.2.3.4", EndIP = "2.0.0.1" };
+
+            mgr.Add(range);
+
+            Assert.Equal(16909060u, range.StartIPINT);
+            Assert.Equal(33554433u, range.EndIPINT);
+            Assert.Equal(16909060m, Convert.ToDecimal(db.Executed.Single().Parameters["@StartIPINT"].Value));
+        }
+
+        [Fact]
+        public void The_product_list_of_a_document_is_sorted_by_the_filter_s_sort_fields()
+        {
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => { var ds = new DataSet(); ds.Tables.Add().Columns.Add("ID"); return ds; } };
+            int rowCount;
+
+            new ProductDal(db).SelectCoProductList("00001", new ProductSearchFilter { CoObjectATypeID = "C0001", Keywords = "", SortFields = "Name DESC" }, 1, 20, out rowCount);
+
+            Assert.Equal("Name DESC", db.Executed.Single().Parameters["@SortField"].Value);
+        }
+
+        private class IpDal : IPAddressManagerDAL
+        {
+            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
+            public IpDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
+            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
+        }
+
+        private class ProductDal : ProductManagerDAL
+        {
+            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
+            public ProductDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
+            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
         }
     }
 }
