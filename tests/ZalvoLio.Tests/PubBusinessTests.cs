@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Xunit;
 using ZalvoLio.Common.Util;
+using ZalvoLio.Frame.BehindTask;
 using ZalvoLio.Frame.FileFormatTransfer;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CommonBusiness;
@@ -130,6 +133,30 @@ namespace ZalvoLio.Tests
         public void Week_numbers_are_written_in_chinese(int number, string expected)
         {
             Assert.Equal(expected, number.NumberToChineseNumber());
+        }
+
+        [Fact]
+        public void A_large_batch_of_background_tasks_is_sent_in_commands_within_the_server_parameter_limit()
+        {
+            var db = new DalBllTests.FakeDatabase();
+            var tasks = new List<BehindTaskInfo>();
+            for (int i = 0; i < 400; i++)
+            {
+                tasks.Add(new BehindTaskInfo { TaskType = BehindTaskType.TaskAdd, CobjectTypeId = "T" + i, CreatorTypeID = "00001" });
+            }
+
+            new TaskDal(db).InsertTask(tasks);
+
+            // SQL Server takes at most 2100 parameters in one command; each of these tasks needs six.
+            Assert.All(db.Executed, cmd => Assert.InRange(cmd.Parameters.Count, 1, 2100));
+            Assert.Equal(400, db.Executed.Sum(cmd => cmd.Parameters.Count) / 6);
+        }
+
+        private class TaskDal : BehindTaskDAL
+        {
+            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
+            public TaskDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
+            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
         }
     }
 }
