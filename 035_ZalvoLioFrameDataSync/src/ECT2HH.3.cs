@@ -392,11 +392,11 @@ namespace ZalvoLio.Frame.DataSync
                         // Limits the ERP source to non-deleted rows whose id starts with
                         // erpTypeid. The prefix match picks up the whole subtree.
                         string bt = " deleted =0 and  bTypeid like @Typeid";
-                        // "00000" selects every btype row and drops the deleted filter. The
+                        // "00000" selects every btype row but keeps the deleted filter. The
                         // parameter added below is then unused by the SQL.
                         if (erpTypeid == "00000")
                         {
-                            bt = "1=1";
+                            bt = " deleted =0";
                         }
                         // Only HHII and HH366 read PriceType here. The GRASP2 versions select the
                         // same columns without it, and other versions use the unprefixed layout.
