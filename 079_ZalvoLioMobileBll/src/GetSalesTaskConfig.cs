@@ -72,7 +72,8 @@ namespace ZalvoLio.Mobile.Bll
             });
 
             //类型
-            fields.Find(item => item.TagObjectName == "TAG_SALESTASK_STYLE").SortOrder = -999999999;
+            var styleField = fields.Find(item => item.TagObjectName == "TAG_SALESTASK_STYLE");
+            if (styleField != null) styleField.SortOrder = -999999999;
 
             //获取扩展字段
             List<ConstDefineCustomSettingInfo> extFields = salesTaskBll.GetExtFiledsList(sysTemplate.TempletID);
