@@ -125,9 +125,10 @@ namespace ZalvoLio.Web.Controllers
                     }, null, null
 );
                 // The style field is pushed to the lowest sort order so it sorts ahead of every
-                // other field once the list is sorted below. Find must locate this tag; if it is
-                // absent, the assignment throws.
-                list.Find(item => item.TagObjectName == "TAG_SALESTASK_STYLE").SortOrder = -999999999;
+                // other field once the list is sorted below. If the tag is absent, no field is
+                // moved.
+                var styleField = list.Find(item => item.TagObjectName == "TAG_SALESTASK_STYLE");
+                if (styleField != null) styleField.SortOrder = -999999999;
 
                 List<ZalvoLio.Model.ConstDefineCustomSettingInfo> extFiledsList = salesTaskManager.GetExtFiledsList(templateId);
                 if (extFiledsList != null && extFiledsList.Count > 0)
