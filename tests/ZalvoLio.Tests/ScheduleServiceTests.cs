@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Data;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using LumiSoft.Net.Mail;
@@ -9,9 +11,11 @@ using LumiSoft.Net.MIME;
 using Quartz;
 using Quartz.Impl;
 using Xunit;
+using ZalvoLio.Frame.AudioFormatTransfer;
 using ZalvoLio.Frame.Common;
 using ZalvoLio.Frame.Config;
 using ZalvoLio.Frame.FileFormatTransfer;
+using ZalvoLio.FullIndex;
 using ZalvoLio.Model;
 using ZalvoLio.Tool.QuartzJob;
 
@@ -185,6 +189,48 @@ namespace ZalvoLio.Tests
             Assert.Equal("Cost", CrmBizObjectType.Cost.ToDBString());
             Assert.Equal("Fee", CrmBizObjectType.Fee.ToString());
             Assert.Equal(CrmBizObjectType.Cquote, CrmBizObjectTypeDBMap.FromDBString("cquote"));
+        }
+
+        [Fact]
+        public void AFullIndexBuildWhoseTableCannotBeClearedStopsAtTheFailureReport()
+        {
+            // no SQL Server answers, so emptying the index table fails first
+            var results = new List<DataHandResult>();
+            var second = new ManualResetEventSlim();
+            new InitFillFullIndex("Data Source=127.0.0.1,1;Initial Catalog=CRM;User ID=sa;Password=;Connect Timeout=1")
+                .FillFullindexData(9, r => { lock (results) { results.Add(r); if (results.Count > 1) second.Set(); } }, null);
+            Assert.False(second.Wait(TimeSpan.FromSeconds(5)));
+            DataHandResult only = Assert.Single(results);
+            Assert.False(only.isOk);
+            Assert.Equal(9, only.TaskID);
+        }
+
+        [Fact]
+        public void VoiceTasksWhoseFileIsGoneAreMarkedFailedAndLeaveThePendingBatch()
+        {
+            var manager = new AudioFormatTransferManager(WriteSetupConfig("Data Source=127.0.0.1;Initial Catalog=CRM;User ID=sa;Password="), AudioFormat.AUDIO_MP3);
+            var db = new DalBllTests.FakeDatabase
+            {
+                OnExecute = c =>
+                {
+                    if (!c.CommandText.Contains("select top")) return null;
+                    var t = new DataTable();
+                    t.Columns.Add("id", typeof(int)); t.Columns.Add("SouceFilepath");
+                    t.Rows.Add(4, "rec/gone.amr"); t.Rows.Add(5, "");
+                    var ds = new DataSet(); ds.Tables.Add(t); return ds;
+                }
+            };
+            object logic = typeof(AudioFormatTransferManager).GetField("dal", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
+            logic.GetType().GetField("db", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(logic, db);
+
+            List<AudioFormatTransferData> data;
+            manager.FileTransferDataInput(out data);
+
+            Assert.Empty(data);
+            // both tasks are set to -1, so the next poll no longer selects them
+            List<object> failed = db.Executed.FindAll(c => c.CommandText.Contains("TransferState=@TransferState") && (int)c.Parameters["@TransferState"].Value == -1)
+                .ConvertAll(c => c.Parameters["@id"].Value);
+            Assert.Equal(new object[] { 4, 5 }, failed);
         }
 
         [Fact]
