@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Frame.BehindTask;
@@ -157,6 +158,34 @@ namespace ZalvoLio.Tests
             private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
             public TaskDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
             protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
+        }
+
+        private class TestFormValueManageDAL : FormValueManageDAL
+        {
+            private readonly Database _db;
+            public TestFormValueManageDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void A_form_log_for_a_record_the_lookup_does_not_find_keeps_the_current_time()
+        {
+            // no row matches, so the database leaves both output values null
+            var db = new DalBllTests.FakeDatabase
+            {
+                OnExecute = c =>
+                {
+                    c.Parameters["@firstData_Modifer"].Value = DBNull.Value;
+                    c.Parameters["@firstData_ModifyDate"].Value = DBNull.Value;
+                    return null;
+                }
+            };
+            string creator;
+            DateTime time;
+            DateTime before = DateTime.Now;
+            new TestFormValueManageDAL(db).GetFormCreatorAndTime(FormDataType.UpdateCoObjectActivity, "A1", "E01", 3, out creator, out time);
+            Assert.InRange(time, before, DateTime.Now);
+            Assert.Equal("A1", db.Executed[0].Parameters["@CoObjectTypeID"].Value);
         }
     }
 }
