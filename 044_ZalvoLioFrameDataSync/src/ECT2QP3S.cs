@@ -1408,11 +1408,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (Direction == 0)
                 {
-                    ErrMsg = "从CRM到分销同步完成，下列{0}同步发生错误：" + sberr.ToString();
+                    ErrMsg = "从CRM到分销同步完成，下列{0}同步发生错误：" + sberr.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    ErrMsg = "从分销到CRM同步完成，下列{0}同步发生错误：" + sberr.ToString();
+                    ErrMsg = "从分销到CRM同步完成，下列{0}同步发生错误：" + sberr.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
 
                 ErrCode = -1;
@@ -3210,11 +3210,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (Direction == 0)
                 {
-                    ErrMsg = "从CRM到分销同步完成，下列{0}同步发生错误：" + sberr.ToString();
+                    ErrMsg = "从CRM到分销同步完成，下列{0}同步发生错误：" + sberr.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    ErrMsg = "从分销到CRM同步完成，下列{0}同步发生错误：" + sberr.ToString();
+                    ErrMsg = "从分销到CRM同步完成，下列{0}同步发生错误：" + sberr.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
 
                 ErrCode = -1;
