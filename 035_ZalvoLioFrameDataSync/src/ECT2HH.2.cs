@@ -1148,11 +1148,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (Direction == 0)
                 {
-                    ErrMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    ErrMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    ErrMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    ErrMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 ErrCode = -1;
             }
