@@ -1607,11 +1607,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (Direction == 0)
                 {
-                    ErrMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + err.ToString();
+                    ErrMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + err.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    ErrMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + err.ToString();
+                    ErrMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + err.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 ErrCode = -1;
             }
