@@ -827,11 +827,11 @@ namespace ZalvoLio.Frame.DataSync
 			{
 				if (direction == 0)
 				{
-					errMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + errmsg.ToString();
+					errMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + errmsg.ToString().Replace("{", "{{").Replace("}", "}}");
 				}
 				else
 				{
-					errMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + errmsg.ToString();
+					errMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + errmsg.ToString().Replace("{", "{{").Replace("}", "}}");
 				}
 				errCode = -1;
 			}
