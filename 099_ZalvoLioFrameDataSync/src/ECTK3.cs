@@ -777,11 +777,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (Direction == 0)
                 {
-                    ErrMsg = "从CRM到K3同步完成，下列{0}同步发生错误：" + errorMsg.ToString();
+                    ErrMsg = "从CRM到K3同步完成，下列{0}同步发生错误：" + errorMsg.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    ErrMsg = "从K3到CRM同步完成，下列{0}同步发生错误：" + errorMsg.ToString();
+                    ErrMsg = "从K3到CRM同步完成，下列{0}同步发生错误：" + errorMsg.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 ErrCode = -1;
             }
