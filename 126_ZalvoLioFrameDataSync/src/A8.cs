@@ -1730,11 +1730,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (direction == 0)//"CRM ==> ERP"
                 {
-                    errMsg = "从CRM到A8同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    errMsg = "从CRM到A8同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    errMsg = "从A8到CRM同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    errMsg = "从A8到CRM同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 errCode = -1;
             }
