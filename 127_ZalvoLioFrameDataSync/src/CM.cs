@@ -1703,18 +1703,18 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (direction == 0)
                 {
-                    errMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    errMsg = "从CRM到财贸双全同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    errMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + sb.ToString();
+                    errMsg = "从财贸双全到CRM同步完成，下列{0}同步发生错误：" + sb.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
 
                 errCode = -1;
             }
 
-            // "{0}" becomes the module name. A brace inside the collected error text would make
-            // this Format call throw.
+            // "{0}" becomes the module name. Braces in the collected error text are doubled above,
+            // so they come out as written.
             errMsg = string.Format(errMsg, moudle);
         }
 
