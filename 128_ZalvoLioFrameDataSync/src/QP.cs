@@ -698,11 +698,11 @@ namespace ZalvoLio.Frame.DataSync
             {
                 if (direction == 0)
                 {
-                    errMsg = "从CRM到汽配同步完成，下列{0}同步发生错误：" + err.ToString();
+                    errMsg = "从CRM到汽配同步完成，下列{0}同步发生错误：" + err.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 else
                 {
-                    errMsg = "从汽配到CRM同步完成，下列{0}同步发生错误：" + err.ToString();
+                    errMsg = "从汽配到CRM同步完成，下列{0}同步发生错误：" + err.ToString().Replace("{", "{{").Replace("}", "}}");
                 }
                 errCode = -1;
             }
