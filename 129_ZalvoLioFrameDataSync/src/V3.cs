@@ -1921,9 +1921,9 @@ namespace ZalvoLio.Frame.DataSync
             if (errs.Length > 0)
             {
                 if (direction == 0)
-                    errMsg = "从CRM到V3同步完成，下列{0}同步发生错误：" + errs.ToString();
+                    errMsg = "从CRM到V3同步完成，下列{0}同步发生错误：" + errs.ToString().Replace("{", "{{").Replace("}", "}}");
                 else
-                    errMsg = "从V3到CRM同步完成，下列{0}同步发生错误：" + errs.ToString();
+                    errMsg = "从V3到CRM同步完成，下列{0}同步发生错误：" + errs.ToString().Replace("{", "{{").Replace("}", "}}");
                 errCode = -1;
 
             }
