@@ -96,7 +96,7 @@ namespace Install
                         {
                             var entry_dir = Directory.CreateDirectory(dirname);
                             var dir_sec = entry_dir.GetAccessControl();
-                            dir_sec.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+                            dir_sec.AddAccessRule(new FileSystemAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));
                             entry_dir.SetAccessControl(dir_sec);
                         }
                         if (entry.IsFile)
