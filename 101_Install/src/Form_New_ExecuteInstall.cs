@@ -88,7 +88,7 @@ namespace Install {
 					if( !string.IsNullOrWhiteSpace(dir)&&!Directory.Exists( dir ) ) {
 						DirectoryInfo di = Directory.CreateDirectory(dir);
 						DirectorySecurity ds = di.GetAccessControl();
-						ds.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+						ds.AddAccessRule(new FileSystemAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));
 						di.SetAccessControl(ds);
 					}
 
