@@ -322,7 +322,7 @@ namespace ZalvoLio.Tool.IntallLogic
                             DirectoryInfo info = Directory.CreateDirectory(path);
                             //给目录添加访问权限
                             System.Security.AccessControl.DirectorySecurity ds = info.GetAccessControl();
-                            ds.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+                            ds.AddAccessRule(new FileSystemAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow));
                             info.SetAccessControl(ds);
                         }
 
