@@ -58,7 +58,13 @@ namespace ZalvoLio.Tool.IntallLogic
                     {
                         controller.Start();
                         
-                        controller.WaitForStatus(ServiceControllerStatus.Running);
+                        try
+                        {
+                            controller.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(60));
+                        }
+                        catch (System.ServiceProcess.TimeoutException)
+                        {
+                        }
                     }
                 }
             }
