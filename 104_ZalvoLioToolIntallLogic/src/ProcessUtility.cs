@@ -125,7 +125,7 @@ namespace ZalvoLio.Tool.IntallLogic
 				return false;
 			}
 			IntPtr intPtr = ProcessUtility._lopen(FileName, 66);
-			if (intPtr == ProcessUtility.HFILE_ERROR)
+			if (unchecked((int)intPtr.ToInt64()) == ProcessUtility.HFILE_ERROR.ToInt32())
 			{
 				return true;
 			}
