@@ -63,7 +63,7 @@ namespace ZalvoLio.DAL
                 {
                     // The string type ID is converted to Int32 when the command runs. Text that is
                     // not numeric fails and comes back as ProgramException.
-                    DbInstance.AddInParameter(cmd, "employeeTypeID", DbType.Int32, employeeTypeID);
+                    DbInstance.AddInParameter(cmd, "employeeTypeID", DbType.String, employeeTypeID);
                     DataTable dt = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // With no row this returns "" rather than null. A NULL signature also becomes
                     // "", because DBNull.ToString() is empty.
