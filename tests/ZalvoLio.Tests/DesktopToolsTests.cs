@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Reflection;
 using OfficeOpenXml;
 using Xunit;
 using ZalvoLio.Frame.Common;
@@ -70,6 +71,25 @@ namespace ZalvoLio.Tests
 
             Assert.Equal("Data Source=db1;Initial Catalog=crm;User ID=sa;Password=x;ConnectTimeout=5;",
                 ZalvoLio.Tool.IntallLogic.DbUtility.GetDbConnectionString(dir));
+        }
+
+        /// <summary>
+        /// The auto-upgrade (part 050) takes the site's database login from its Setup.config; a
+        /// password holding "=" comes through whole.
+        /// </summary>
+        [Fact]
+        public void AutoUpgrade_ReadsTheSiteDatabaseLoginFromItsSettingsFile()
+        {
+            Setting setting = new Setting();
+            setting.DBConfigInfo.ConStr = DbConfig.Encrypt(DbConfig.GetConnStr("127.0.0.1", "crm", "sa", "pa=ss"));
+            XmlSerializerHelper<Setting>.SaveSettings(setting, Path.Combine(dir, "Setup.config"));
+            AutoUpLogic.InstallInfo.Target = new AutoUpLogic.CrmSiteInfo { PhysicalPath = dir };
+
+            typeof(AutoUpLogic.ConfigCheckDownUtility).GetMethod("dbCon", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(AutoUpLogic.ConfigCheckDownUtility.New(), null);
+
+            AutoUpLogic.DbConnectionInfo login = AutoUpLogic.InstallInfo.DbConnection;
+            Assert.Equal(new[] { "127.0.0.1", "crm", "sa", "pa=ss" }, new[] { login.Server, login.DatabaseName, login.UserName, login.pwd });
         }
 
         /// <summary>A web root without Setup.config has no CRM database to work on.</summary>
