@@ -106,6 +106,19 @@ namespace ZalvoLio.Tests
             Assert.Equal(new[] { "text", null, "oUser" }, new[] { msgtype, eventName, key });
         }
 
+        [Fact]
+        public void ServiceAccountLinkXml_ParsesIntoTheLinkMessage()
+        {
+            var message = Fwh.WeiXinUtil.DeserializeObjectFromXml<Fwh.WeiXinReceivedLinkMessage>(
+                "<xml><ToUserName><![CDATA[gh_account]]></ToUserName><FromUserName><![CDATA[oUser]]></FromUserName>"
+                + "<CreateTime>1351776360</CreateTime><MsgType><![CDATA[link]]></MsgType><Title><![CDATA[官网]]></Title>"
+                + "<Description><![CDATA[官网链接]]></Description><Url><![CDATA[http://example.com/]]></Url><MsgId>1234567890123456</MsgId></xml>");
+
+            Assert.Equal("官网", message.Title);
+            Assert.Equal("http://example.com/", message.Url);
+            Assert.Equal(1234567890123456L, message.MsgId);
+        }
+
         private class FixedTokenReader : IWeiXinAccessTokenReader
         {
             public string GetWeiXinAccessToken(string Key) { return "token"; }
