@@ -994,9 +994,9 @@ namespace ZalvoLio.DAL
 			try
 			{
 				// Compares ModifyDate with the start of today at day granularity, using DATEDIFF
-				// in days with an upper bound of 3. There is no lower bound, so earlier records
-				// also pass.
-				const string sql = @"Select ID From CRM_MyTaskModifyRecord Where TaskTypeID=@TaskTypeID And DATEDIFF(d,convert(varchar(10),getdate(),101),[ModifyDate]) <= 3";
+				// in days from ModifyDate to today with an upper bound of 3, so only records from
+				// the last 3 days (and any dated after today) pass.
+				const string sql = @"Select ID From CRM_MyTaskModifyRecord Where TaskTypeID=@TaskTypeID And DATEDIFF(d,[ModifyDate],convert(varchar(10),getdate(),101)) <= 3";
 				using (var cmd = this.DbInstance.GetSqlStringCommand(sql))
 				{
 					this.DbInstance.AddInParameter(cmd, "TaskTypeID", DbType.String, taskTypeID);
