@@ -330,9 +330,9 @@ namespace ZalvoLio.DAL
                         string beginParam = "DetailBegin" + extraParams.Count;
                         // StartTime and EndTime must be set; .Value on an empty one throws, and
                         // the outer catch wraps that as a ProgramException before any SQL runs.
-                        extraParams.Add(new KeyValuePair<string, object>(beginParam, o2.StartTime.Value));
+                        extraParams.Add(new KeyValuePair<string, object>(beginParam, o2.StartTime.Value.ToString("s")));
                         string endParam = "DetailEnd" + extraParams.Count;
-                        extraParams.Add(new KeyValuePair<string, object>(endParam, o2.EndTime.Value));
+                        extraParams.Add(new KeyValuePair<string, object>(endParam, o2.EndTime.Value.ToString("s")));
                         string dataParam = "DetailData" + extraParams.Count;
                         extraParams.Add(new KeyValuePair<string, object>(dataParam, o2.Data));
                         // Type goes into the text as its integer value, not as a parameter. Each
@@ -403,6 +403,8 @@ namespace ZalvoLio.DAL
                 // list leaves the item with none of that kind. Only the title of the main row
                 // changes; its creation date and creator stay as they were.
                 stringBuilder.Append(@"
+                    set xact_abort on;
+                    begin tran;
                     update CRM_RoutineWork set [Subject]=@Subject where [ID]=@ID;
                     delete CRM_RoutineWorkDetail where [RoutineID]=@ID;--删除原有数据
                     delete CRM_RoutineWorkPerson where [CoID]=@ID;--删除原有数据
@@ -415,9 +417,9 @@ namespace ZalvoLio.DAL
                         string subjectParam = "DetailSubject" + extraParams.Count;
                         extraParams.Add(new KeyValuePair<string, object>(subjectParam, o2.Subject ?? string.Empty));
                         string beginParam = "DetailBegin" + extraParams.Count;
-                        extraParams.Add(new KeyValuePair<string, object>(beginParam, o2.StartTime.Value));
+                        extraParams.Add(new KeyValuePair<string, object>(beginParam, o2.StartTime.Value.ToString("s")));
                         string endParam = "DetailEnd" + extraParams.Count;
-                        extraParams.Add(new KeyValuePair<string, object>(endParam, o2.EndTime.Value));
+                        extraParams.Add(new KeyValuePair<string, object>(endParam, o2.EndTime.Value.ToString("s")));
                         string dataParam = "DetailData" + extraParams.Count;
                         extraParams.Add(new KeyValuePair<string, object>(dataParam, o2.Data));
                         stringBuilder.Append(string.Format(@"
@@ -438,6 +440,7 @@ namespace ZalvoLio.DAL
                         stringBuilder.Append("INSERT INTO [CRM_RoutineWorkPerson] ([CoID] ,[RoutineWorkPerson]) VALUES (@ID ,@" + personParam + ");\r\n");
                     }
                 }
+                stringBuilder.Append("commit tran;\r\n");
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(stringBuilder.ToString()))
                 {
                     DbInstance.AddInParameter(dbCommand, "ID", DbType.String, o.ID.Value);
