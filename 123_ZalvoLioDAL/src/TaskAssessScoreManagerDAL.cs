@@ -379,7 +379,7 @@ namespace ZalvoLio.DAL
                               SelectedName ,
                               SelectType
                             )
-                    SELECT @OwnerTypeID,TypeID,Name,0 FROM dbo.CRM_Employee WHERE TypeID IN({0});", string.Join(",", employees.Select((str, i) => "@Employee" + i)));
+                    SELECT @OwnerTypeID,TypeID,Name,0 FROM dbo.CRM_Employee WHERE TypeID IN({0});", employees.Length > 0 ? string.Join(",", employees.Select((str, i) => "@Employee" + i)) : "NULL");
                 using (var cmd = DbInstance.GetSqlStringCommand(sqlCmd))
                 {
                     DbInstance.AddInParameter(cmd, "@OwnerTypeID", DbType.String, CurrentUserInfo.TypeID);
@@ -569,7 +569,7 @@ namespace ZalvoLio.DAL
                 // are still returned.
                 string sqlCmd = string.Format(@"SELECT TypeID,Name 
                                     FROM  CRM_Employee 
-                                WHERE TypeID IN ({0})", string.Join(",", lstReceiverTypeID.Select((s, i) => "@Receiver" + i)));
+                                WHERE TypeID IN ({0})", lstReceiverTypeID.Count > 0 ? string.Join(",", lstReceiverTypeID.Select((s, i) => "@Receiver" + i)) : "NULL");
 
                 using (var cmd = DbInstance.GetSqlStringCommand(sqlCmd))
                 {
