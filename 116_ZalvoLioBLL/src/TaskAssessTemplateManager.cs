@@ -186,10 +186,17 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                // The KPIs are loaded first, and this throws TASKKPI_NOTINFO when a template has
-                // no KPI rows at all. That message can appear before the missing-template check
-                // below.
-                List<TaskAssessKPIItemInfo> li = this.GetTaskAssessKPIList(id);
+                // The KPIs are loaded first; a template with no KPI rows opens with empty KPI
+                // lists.
+                List<TaskAssessKPIItemInfo> li = new List<TaskAssessKPIItemInfo>();
+                DataTable kpiTable = this.DAL.SelectTaskAssessKPIList(id);
+                if (kpiTable != null)
+                {
+                    foreach (DataRow row in kpiTable.Rows)
+                    {
+                        li.Add(new TaskAssessKPIItemInfo(row));
+                    }
+                }
                 DataTable dt = this.DAL.GetTaskAssessTemplateInfo(id);
                 if (dt == null || dt.Rows.Count <= 0)
                 {
