@@ -378,8 +378,8 @@ namespace ZalvoLio.BLL
             }
             catch (Exception ex)
             {
-                // This handler logs the exception and does not rethrow it.
                 this.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ProgramException(ex.Message);
             }
         }
         #endregion
