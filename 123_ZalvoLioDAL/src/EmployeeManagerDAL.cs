@@ -634,7 +634,7 @@ namespace ZalvoLio.DAL
                 // spCRM_EmployeeCoEditAdd and assigns these values in order. Every value must stay
                 // in exactly the procedure's parameter order, and adding or removing one shifts
                 // all later values onto the wrong parameters. Each experience text is paired with
-                // a length value just before it. Calling .Length means WorkDescription,
+                // a length value just before it. Calling .Length means WorkExperience,
                 // EduExperience, TranExperience, FimalExperience and InRecordExperience must not
                 // be null. The last argument turns isEdit into 1 for an update and 0 for an
                 // insert.
@@ -643,7 +643,7 @@ namespace ZalvoLio.DAL
                                                 model.FlType, model.FlRank, model.CpRank, model.DutyRank, model.ResidenceRank,
                                                 model.ResidenceAddress, model.IdentityNum, model.Marry, model.ChildBirthday, model.Address,
                                                 model.PostCode, model.QqMsn, model.ParentAddress, model.ParentPostCode, model.InstancyLink,
-                                                model.InstancyLinkTel, model.InstancyRelation, model.WorkDescription.Length, model.WorkExperience,
+                                                model.InstancyLinkTel, model.InstancyRelation, model.WorkExperience.Length, model.WorkExperience,
                                                 model.EduExperience.Length, model.EduExperience, model.TranExperience.Length, model.TranExperience,
                                                 model.FimalExperience.Length, model.FimalExperience, model.InRecordExperience.Length, model.InRecordExperience,
                                                 model.IsBorn, isEdit ? 1 : 0);
@@ -770,7 +770,10 @@ namespace ZalvoLio.DAL
                     // Returns true as soon as one row exists. The name comparison follows the
                     // column collation, so case sensitivity is set by the database, not by this
                     // code.
-                    return DbInstance.ExecuteReader(command).Read();
+                    using (IDataReader reader = DbInstance.ExecuteReader(command))
+                    {
+                        return reader.Read();
+                    }
                 }
             }
             catch (CrmCustomException)
