@@ -55,14 +55,19 @@ namespace ZalvoLio.DAL
         public DataSet SelectFamousWordsList(string keywords, int pageIndex, int pageSize)
         {
             // Two result sets come back: Tables[0] is the page, newest ID first, and Tables[1]
-            // holds the count of all rows. For example, pageIndex 3 and pageSize 10 skip the 20
+            // holds the count of all matching rows. For example, pageIndex 3 and pageSize 10 skip the 20
             // highest IDs and take the next 10. pageIndex is 1-based.
-            string strSql = string.Format("SELECT TOP {0} * FROM CRM_DayMotto WHERE ID NOT IN(SELECT TOP {1} ID FROM CRM_DayMotto ORDER BY ID DESC)ORDER BY ID DESC;select count(ID) FROM CRM_DayMotto"
-                , pageSize, pageSize * (pageIndex - 1));
+            string filter = string.IsNullOrEmpty(keywords) ? "1=1" : "Content LIKE @keywords";
+            string strSql = string.Format("SELECT TOP {0} * FROM CRM_DayMotto WHERE {2} AND ID NOT IN(SELECT TOP {1} ID FROM CRM_DayMotto WHERE {2} ORDER BY ID DESC)ORDER BY ID DESC;select count(ID) FROM CRM_DayMotto WHERE {2}"
+                , pageSize, pageSize * (pageIndex - 1), filter);
             try
             {
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
+                    if (!string.IsNullOrEmpty(keywords))
+                    {
+                        DbInstance.AddInParameter(dbCommand, "@keywords", DbType.String, "%" + keywords + "%");
+                    }
                     return DbInstance.ExecuteDataSet(dbCommand);
                 }
             }
