@@ -607,7 +607,7 @@ namespace ZalvoLio.Frame.DataSync
 										//执行
 										try
 										{
-											if (erpdb.ExecuteNonQuery(commandAdd) > 0)
+											if (erpdb.ExecuteNonQuery(commandAdd) == 0)
 											{
 												errmsg.AppendLine(string.Format("【{0}】", row["name"].ToString()));
 											}
