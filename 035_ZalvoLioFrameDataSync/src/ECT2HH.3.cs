@@ -1151,7 +1151,7 @@ namespace ZalvoLio.Frame.DataSync
 								    {
 									    // Insert success is not stamped back to CRM_Commodity, so
 									    // inserted products are selected again on the next run.
-									    if (erpdb.ExecuteNonQuery(insertErpProductCommand) > 0) err.AppendLine(string.Format("【{0}】", DataRow["name"].ToString()));
+									    if (erpdb.ExecuteNonQuery(insertErpProductCommand) == 0) err.AppendLine(string.Format("【{0}】", DataRow["name"].ToString()));
 								    }
 								    catch (Exception ex)
 								    {
@@ -1429,7 +1429,7 @@ namespace ZalvoLio.Frame.DataSync
                                 erpdb.SetParameterValue(insertErpProductCommand, "namepy", GetPYString(DataRow["name"].ToString()));
                                 try
                                 {
-                                    if (erpdb.ExecuteNonQuery(insertErpProductCommand) > 0) err.AppendLine(string.Format("【{0}】", DataRow["name"].ToString()));
+                                    if (erpdb.ExecuteNonQuery(insertErpProductCommand) == 0) err.AppendLine(string.Format("【{0}】", DataRow["name"].ToString()));
                                 }
                                 catch (Exception ex)
                                 {
