@@ -258,9 +258,9 @@ namespace ZalvoLio.Frame.DataSync
                         erpdb.SetParameterValue(addomd, "UserCode", usercode);
                         erpdb.SetParameterValue(addomd, "FullName", dr["Name"]);
                         erpdb.SetParameterValue(addomd, "pycode", GetPYString(dr["Name"].ToString()));
-                        // A positive affected-row count is treated here as the failure case; the
+                        // An affected-row count of 0 is treated here as the failure case; the
                         // rest of this level is then skipped.
-                        if (erpdb.ExecuteNonQuery(addomd) > 0)
+                        if (erpdb.ExecuteNonQuery(addomd) == 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】--{1}", dr["name"], "未能添加"));
                             break;
