@@ -95,6 +95,34 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void A_holiday_list_with_a_date_that_does_not_exist_is_refused_before_the_year_is_cleared()
+        {
+            // With no database, reaching the delete of the stored year would fail on the connection.
+            var ex = Assert.Throws<ProgramException>(() => new ExceptionTimeManager(User()).Save("2024-10-1,2024-2-30", "", "2024"));
+
+            Assert.DoesNotContain("数据库连接", ex.Message);
+        }
+
+        [Fact]
+        public void A_form_task_template_without_form_content_is_refused_before_the_template_is_inserted()
+        {
+            var ex = Assert.Throws<BusinessException>(() => new TaskTempletManager(User()).Add(new TaskTempletDetailInfo { FormID = 5 }, new Dictionary<string, object>()));
+
+            Assert.Equal(ZalvoLio.Common.Resources.UILang.ActionManage.TASK_FORMFIELD_ISEMPTY, ex.Message);
+        }
+
+        [Fact]
+        public void A_custom_schedule_of_plain_paragraphs_stays_editable_on_mobile()
+        {
+            var info = new ScheduleDetailInfo { FormID = 0, IsSimpleModel = false, Content = "<p>客户拜访</p><p>带上合同</p>" };
+
+            typeof(ScheduleManager).GetMethod("InitSchedule", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(new ScheduleManager(User()), new object[] { info });
+
+            Assert.True(info.MobileCanEdit);
+        }
+
+        [Fact]
         public void The_wechat_date_picker_opens_on_the_sunday_before_the_month_and_ends_on_the_saturday_after()
         {
             var result = (System.Web.Mvc.ViewResult)new ZalvoLio.Web.Controllers.WeiXinApp_MyTaskController()
