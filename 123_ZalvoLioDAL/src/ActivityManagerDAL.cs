@@ -187,7 +187,7 @@ namespace ZalvoLio.DAL
                     string sqlString = @"UPDATE [CRM_Activity] SET [IsDeleted] = 1 WHERE [TypeID] = @typeId";
                     using (DbCommand cmd = DbInstance.GetSqlStringCommand(sqlString))
                     {
-                        DbInstance.AddInParameter(cmd, "@typeId", DbType.Int32, typeId);
+                        DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                         DbInstance.ExecuteNonQuery(cmd);
                     }
                     #endregion
@@ -198,7 +198,7 @@ namespace ZalvoLio.DAL
                     string sqlString = @"UPDATE [CRM_Activity] SET [IsDeleted] = 0 WHERE [TypeID] = @typeId";
                     using (DbCommand cmd = DbInstance.GetSqlStringCommand(sqlString))
                     {
-                        DbInstance.AddInParameter(cmd, "@typeId", DbType.Int32, typeId);
+                        DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                         DbInstance.ExecuteNonQuery(cmd);
                     }
                     #endregion
