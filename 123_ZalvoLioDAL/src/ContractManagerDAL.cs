@@ -369,7 +369,7 @@ namespace ZalvoLio.DAL
 
         /// <summary>
         /// Returns the line items of a contract. Only rows with coType=4 are included, so rows
-        /// stored under another coType, including those DeleteContract removes, do not appear here.
+        /// stored under another coType do not appear here.
         /// </summary>
         public DataTable SelectContractCoCommodityList(string contractTypeId)
         {
@@ -862,17 +862,16 @@ namespace ZalvoLio.DAL
                 cmdText.Append("DELETE FROM CRM_ContractRecordPostil WHERE ContractTypeID = @TypeID;");
                 cmdText.Append("DELETE FROM CRM_ContractRecord WHERE ContractTypeID = @TypeID;");
                 // Only line items whose cotype equals @CoType are deleted here, and @CoType is
-                // sent as 2. SelectContractCoCommodityList reads contract items with coType=4, so
-                // the two values differ. Any change to either number must be matched against the
-                // other.
+                // sent as 4, the same value SelectContractCoCommodityList reads contract items
+                // with. Any change to either number must be matched against the other.
                 cmdText.Append("DELETE FROM CRM_SalesCoCommodity WHERE cosalestypeId=@TypeID and cotype=@CoType");
 
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(cmdText.ToString()))
                 {
                     DbInstance.AddInParameter(cmd, "TypeID", DbType.String, contractTypeId);
-                    // The number 2 is sent as a DbType.String value, so SQL Server compares cotype
-                    // against the text "2".
-                    DbInstance.AddInParameter(cmd, "CoType", DbType.String, 2);
+                    // The number 4 is sent as a DbType.String value, so SQL Server compares cotype
+                    // against the text "4".
+                    DbInstance.AddInParameter(cmd, "CoType", DbType.String, 4);
                     DbInstance.ExecuteNonQuery(cmd);
                 }
             }
