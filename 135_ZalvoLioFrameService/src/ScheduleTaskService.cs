@@ -384,6 +384,8 @@ namespace ZalvoLio.Frame.Service
 
         private void ExecuteEmailTask(object state)
         {
+            try
+            {
             int taskID = Convert.ToInt32(state);
             DbCommand cmd = db.GetStoredProcCommand("spCRM_getTaskDetail");
             db.AddInParameter(cmd, "TaskID", DbType.Int32, taskID);
@@ -479,6 +481,11 @@ namespace ZalvoLio.Frame.Service
                     db.ExecuteNonQuery(saveMsg);
                 }
 
+            }
+            }
+            catch (Exception ex)
+            {
+                Logging.Log.Error("执行任务[" + Convert.ToString(state) + "]时发生错误：" + ex.Message);
             }
         }
 
@@ -590,6 +597,8 @@ namespace ZalvoLio.Frame.Service
         {
             lock (this)
             {
+                try
+                {
                 int taskID = Convert.ToInt32(state);
                 if (string.IsNullOrEmpty(m_erpconstr))
                 {
@@ -767,6 +776,11 @@ namespace ZalvoLio.Frame.Service
                     db.AddInParameter(delEmptyTask, "TaskID", DbType.Int32, taskID);
                     db.ExecuteNonQuery(delEmptyTask);
                 }
+                }
+                catch (Exception ex)
+                {
+                    Logging.Log.Error("执行任务[" + Convert.ToString(state) + "]时发生错误：" + ex.Message);
+                }
             }
         }
 
@@ -846,6 +860,8 @@ namespace ZalvoLio.Frame.Service
         /// <param name="state"></param>
         private void ExecuteDataSyncTask_M(object state)
         {
+            try
+            {
             Logging.Log.Error("执行同步。");
             int taskID = Convert.ToInt32(state);
             if (string.IsNullOrEmpty(m_erpconstr))
@@ -972,6 +988,11 @@ namespace ZalvoLio.Frame.Service
                     db.ExecuteNonQuery(sendmessage);
                 }
 
+            }
+            }
+            catch (Exception ex)
+            {
+                Logging.Log.Error("执行任务[" + Convert.ToString(state) + "]时发生错误：" + ex.Message);
             }
         }
         #endregion
@@ -1457,6 +1478,7 @@ namespace ZalvoLio.Frame.Service
                 #endregion
 
                 var smtpMessageStream = new MemoryStream();
+                mailMessage.Bcc = null;
                 mailMessage.ToStream(smtpMessageStream, new MIME_Encoding_EncodedWord(MIME_EncodedWordEncoding.Q, Encoding.UTF8), Encoding.UTF8);
                 smtpMessageStream.Position = 0;               
 
@@ -1471,9 +1493,9 @@ namespace ZalvoLio.Frame.Service
                     smtpClient.Auth(smtpClient.AuthGetStrongestMethod(par.AuthUuserName, par.AuthPwd));
                 }
                 smtpClient.MailFrom(mailMessage.From[0].Address, smtpMessageStream.Length);
-                foreach (Mail_t_Address to in mailMessage.To)
+                foreach (string to in toList.Concat(ccList).Concat(bccList).Distinct(StringComparer.OrdinalIgnoreCase))
                 {
-                    smtpClient.RcptTo(((Mail_t_Mailbox)to).Address);
+                    smtpClient.RcptTo(to);
                 }
                 smtpClient.SendMessage(smtpMessageStream);
             }
