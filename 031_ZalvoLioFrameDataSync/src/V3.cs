@@ -34,10 +34,11 @@ namespace ZalvoLio.Frame.DataSync
             DataRow[] drs = ds.Tables[0].Select(string.Format("ParentID='{0}'", sourceParent));
             // Leaf departments end the recursion here, before any command objects are built.
             if (drs.Length == 0) return;
-            // A V3 department is matched to a CRM one by full name only, anywhere in the tree, not
-            // under a particular parent.
-            DbCommand cmdDeptFac = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname");
+            // A V3 department is matched to a CRM one by full name under this level's destination
+            // parent, so a name may repeat under different parents.
+            DbCommand cmdDeptFac = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(cmdDeptFac, "@Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(cmdDeptFac, "@Parid", DbType.AnsiString, destParent);
 
             // The command is built once per level and reused for every sibling. @Parid is fixed at
             // construction to this level's destination parent, and only UserCode and FullName
@@ -102,11 +103,11 @@ namespace ZalvoLio.Frame.DataSync
                 catch (Exception ex)
                 {
                     errs.AppendLine(string.Format("从CRM到V3同步部门【{0}】发生错误：{1}！", dr["Name"].ToString(), ex.Message));
+                    continue;
                 }
                 // The recursion goes depth-first. The CRM TypeID of this row becomes the next
                 // source parent, and the V3 TypeID just found or created becomes the next
-                // destination parent. If an exception left strNewTypeID empty, the children are
-                // still visited, with an empty destination parent.
+                // destination parent. After an exception the children of this row are skipped.
                 if (ds.Tables[0].Select(string.Format("ParentID='{0}'", dr["Typeid"])).Length != 0) CrmToV3DeptSync(ds, dr["TypeId"].ToString(), strNewTypeID, errs);
             }
         }
@@ -180,6 +181,7 @@ namespace ZalvoLio.Frame.DataSync
                 catch (Exception ex)
                 {
                     errs.AppendLine(string.Format("从V3到CRM同步部门【{0}】发生错误：{1}！", dr["FullName"].ToString(), ex.Message));
+                    continue;
                 }
                 // The ERP column is named ParID here, against ParentID on the CRM side. The filter
                 // and the recursive call both read the V3 TypeId of the current row.

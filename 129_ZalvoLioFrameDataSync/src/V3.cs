@@ -35,8 +35,9 @@ namespace ZalvoLio.Frame.DataSync
             DataRow[] drs = ds.Tables[0].Select(string.Format("ParentID='{0}'", sourceParent));
             // A parent with no children ends the recursion.
             if (drs.Length == 0) { return; }
-            DbCommand getdepatrmentcommand = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname");
+            DbCommand getdepatrmentcommand = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(getdepatrmentcommand, "@Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(getdepatrmentcommand, "@Parid", DbType.AnsiString, destParent);
 
             // The procedure's return value and its @Typeid output are read after each call. Fixed
             // fields are set once and the name fields are set per row.
@@ -179,9 +180,10 @@ namespace ZalvoLio.Frame.DataSync
                 }
                 catch (Exception ex)
                 {
-                    // After an exception the loop continues to the children of this row with an
-                    // empty parent id.
+                    // After an exception the loop continues with the next row; the children of
+                    // this row are skipped.
                     errs.AppendLine((string.Format("从V3到CRM同步部门【{0}】发生错误：{1}！", dr["FullName"].ToString(), ex.Message)));
+                    continue;
                 }
                 if (ds.Tables[0].Select(string.Format("ParID='{0}'", dr["Typeid"])).Length != 0)
                 {
@@ -1657,12 +1659,14 @@ namespace ZalvoLio.Frame.DataSync
                                     //执行
                                     db.ExecuteNonQuery(addCommand);
                                     sqlReturnValue = Convert.ToInt32(erpdb.GetParameterValue(addCommand, "@RETURN_VALUE"));
-                                    // Only -101 is reported here. Other non-zero returns pass
-                                    // silently.
+                                    // -101 is reported as a duplicate code. Any other non-zero
+                                    // return logs only the name.
                                     if (sqlReturnValue == -101)
                                     {
                                         errs.AppendLine(string.Format("【{0}】编号重复", row["FullName"].ToString()));
                                     }
+                                    else if (sqlReturnValue != 0)
+                                        errs.AppendLine(string.Format("【{0}】", row["FullName"].ToString()));
                                 }
                                 //修改
                                 else
