@@ -144,9 +144,10 @@ namespace ZalvoLio.Frame.DataSync
                 }
                 catch (Exception e)
                 {
-                    // An exception is only recorded; the loop goes on, and the child recursion
-                    // below still runs with CRMDepID left empty.
+                    // An exception is recorded and the loop goes on with the next row; the
+                    // children of this row are skipped.
                     Errs.AppendLine(string.Format("从ECT到分销同步部门【{0}】发生错误：{1}！", dr["Name"].ToString(), e.Message));
+                    continue;
                 }
                 // Recursion happens only when the current row has children, and it passes the ERP
                 // TypeID just found or created as the new destination parent.
@@ -214,6 +215,7 @@ namespace ZalvoLio.Frame.DataSync
                 catch (Exception e)
                 {
                     Errs.AppendLine(string.Format("从ECT到分销同步部门【{0}】发生错误：{1}！", dr["FullName"].ToString(), e.Message));
+                    continue;
                 }
                 if (ds.Tables[0].Select(string.Format("ParID='{0}'", dr["Typeid"])).Length > 0)
                 {
