@@ -131,9 +131,9 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     Errs.AppendLine(string.Format("从CRM到A8同步部门【{0}】发生错误：{1}！",
                         dr["Name"].ToString(), e.Message));
+                    continue;
                 }
-                // Children are visited even when the parent failed; destguid is then empty, so
-                // they are looked up or created under an empty parent.
+                // Children of a parent that failed are skipped.
                 if (ds.Tables[0].Select(string.Format("ParentID='{0}'", dr["Typeid"])).Length != 0)
                 {
                     recursiveECT2A8Depsync(ds, dr["TypeId"].ToString(), destguid, Errs, adminid);
@@ -201,6 +201,7 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     Errs.AppendLine(string.Format("从CRM到A8同步部门【{0}】发生错误：{1}！",
                         dr["FullName"].ToString(), e.Message));
+                    continue;
                 }
                 if (ds.Tables[0].Select(string.Format("ParID='{0}'", dr["DTypeid"])).Length != 0)
                 {
@@ -223,8 +224,9 @@ namespace ZalvoLio.Frame.DataSync
             if (results.Length == 0) return;
 
             //查询部门命令
-            DbCommand selomd = erpdb.GetSqlStringCommand("SELECT top 1 TYpeID FROM department where Fullname=@Fullname");
+            DbCommand selomd = erpdb.GetSqlStringCommand("SELECT top 1 TYpeID FROM department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(selomd, "Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(selomd, "Parid", DbType.AnsiString, destParent);
 
             //添加部门命令
             DbCommand addomd = erpdb.GetStoredProcCommand("gp_insertD");
@@ -281,6 +283,7 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     Errs.AppendLine(string.Format("从CRM到A8同步部门【{0}】发生错误：{1}！",
                         dr["Name"].ToString(), e.Message));
+                    continue;
                 }
                 if (ds.Tables[0].Select(string.Format("ParentID='{0}'", dr["Typeid"])).Length != 0)
                 {
@@ -345,6 +348,7 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     Errs.AppendLine(string.Format("从CRM到A8同步部门【{0}】发生错误：{1}！",
                         dr["FullName"].ToString(), e.Message));
+                    continue;
                 }
                 if (ds.Tables[0].Select(string.Format("ParID='{0}'", dr["Typeid"])).Length != 0)
                 {
