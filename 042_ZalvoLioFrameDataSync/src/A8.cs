@@ -61,11 +61,12 @@ namespace ZalvoLio.Frame.DataSync
             if (drs.Length == 0)
                 return;
 
-            // An existing A8 department is matched by full name only, anywhere in the tree. A CRM
-            // department whose name already exists in A8 is not inserted again, and its children
-            // attach under the existing node.
-            DbCommand erpCms = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname");
+            // An existing A8 department is matched by full name under this level's A8 parent. A
+            // CRM department whose name already exists there is not inserted again, and its
+            // children attach under the existing node.
+            DbCommand erpCms = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(erpCms, "@Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(erpCms, "@Parid", DbType.AnsiString, destParent);
 
 
             // 初始化Dept插入命令
