@@ -54,11 +54,12 @@ namespace ZalvoLio.Frame.DataSync
                 return;
             }
 
-            // A department already counts as present in the ERP when any department there has the
-            // same full name, whatever its parent is. A match reuses that TypeID instead of
-            // inserting a new one.
-            DbCommand erpCheckCommand = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname");
+            // A department already counts as present in the ERP when a department under the same
+            // parent has the same full name. A match reuses that TypeID instead of inserting a new
+            // one.
+            DbCommand erpCheckCommand = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(erpCheckCommand, "@Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(erpCheckCommand, "@Parid", DbType.AnsiString, destParent);
 
             DbCommand erpAddDept = erpdb.GetStoredProcCommand("Gp_InsertDForCrm");
             // The return value parameter must be declared so the procedure's status code can be
@@ -227,9 +228,10 @@ namespace ZalvoLio.Frame.DataSync
                 }
                 catch (Exception e)
                 {
-                    // Here the catch does not break. The loop goes on to the recursion below with
-                    // crmDepTypeIdStr still empty.
+                    // Here the catch does not break. The loop goes on with the next row, and the
+                    // children of this row are skipped.
                     errs.AppendLine(string.Format("从A8到CRM同步部门【{0}】发生try--catch错误：{1}！", row["FullName"].ToString(), e.Message));
+                    continue;
                 }
 
                 // Children are looked up by this row's ERP TypeID and created under the CRM TypeID
@@ -954,12 +956,12 @@ namespace ZalvoLio.Frame.DataSync
                             if (erpTypeId == "00000")
                             {
                                 cmd = erpdb.GetSqlStringCommand(@"SELECT p.*,r.preBuyPrice1
-                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0");
+                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0 and p.deleted=0");
                             }
                             else
                             {
                                 cmd = erpdb.GetSqlStringCommand(@"SELECT p.*,r.preBuyPrice1
-                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0 and p.Typeid like @Typeid and sonnum=0");
+                                                                     FROM  Ptype AS p INNER JOIN PType_Price r on p.typeId=r.ptypeId where  p.sonnum=0 and p.deleted=0 and p.Typeid like @Typeid and sonnum=0");
                                 erpTypeId = erpTypeId + "%";
                                 erpdb.AddInParameter(cmd, "@typeId", DbType.AnsiString, erpTypeId);
                             }
