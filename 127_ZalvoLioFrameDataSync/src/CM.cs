@@ -53,11 +53,12 @@ namespace ZalvoLio.Frame.DataSync
                 return;
             }
 
-            // Departments are matched in the ERP by full name only, not by parent. Two CRM
-            // departments with the same name under different parents therefore end up mapped to
-            // the same ERP department.
-            DbCommand isexit = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname");
+            // Departments are matched in the ERP by full name under the same parent, so two CRM
+            // departments with the same name under different parents map to different ERP
+            // departments.
+            DbCommand isexit = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
             erpdb.AddInParameter(isexit, "@Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(isexit, "@Parid", DbType.AnsiString, destParent);
 
             // The parameter list of the insert procedure is read from the server with
             // DiscoverParameters. The switch below sets its constant inputs once, so every
@@ -245,10 +246,10 @@ namespace ZalvoLio.Frame.DataSync
                 }
                 catch (Exception exp)
                 {
-                    // Unlike the direction above, an exception here does not stop the loop.
-                    // Control falls through to the recursion with typeid still empty, so any
-                    // children are then looked up and added under an empty parent id.
+                    // Unlike the direction above, an exception here does not stop the loop. The
+                    // loop goes on with the next row, and the children of this row are skipped.
                     errs.AppendLine(string.Format("从CMSQ到CRM同步部门【{0}】发生错误：{1}！", row["FullName"].ToString(), exp.Message));
+                    continue;
                 }
                 if (ds.Tables[0].Select(string.Format("ParID='{0}'", row["Typeid"])).Length != 0)
                 {
