@@ -340,9 +340,8 @@ namespace ZalvoLio.Frame.DataSync
 										erpdb.SetParameterValue(commandUpdate, "Person", typeId);
 										erpdb.SetParameterValue(commandUpdate, "Bank", FunCommon.GetByteString(row["Field6"], 50));
 										erpdb.SetParameterValue(commandUpdate, "BankAccounts", FunCommon.GetByteString(row["Field2"], 50));
-										// TaxNo is always cleared on update, while the insert
-										// copies it from Field3.
-										erpdb.SetParameterValue(commandUpdate, "TaxNo", "");
+										// TaxNo is copied from Field3, as on insert.
+										erpdb.SetParameterValue(commandUpdate, "TaxNo", FunCommon.GetByteString(row["Field3"], 50));
 										// Balances, limits, area, payment terms and rate are
 										// written back from the target row, so the update leaves
 										// them unchanged.
@@ -1361,12 +1360,13 @@ namespace ZalvoLio.Frame.DataSync
 		}
 		/// <summary>
 		/// Maps one character to a single letter, or "*", by comparing the two bytes it takes in
-		/// the system default encoding against fixed ranges.
+		/// the GB2312 encoding against fixed ranges.
 		/// </summary>
 		public string GetPYChar(string c)
 		{
 			byte[] array = new byte[2];
-			array = System.Text.Encoding.Default.GetBytes(c);
+			array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+			if (array.Length < 2) return "*";
 			// Two bytes form one number, high byte first. For example bytes 0xB0 and 0xA1 give
 			// 0xB0A1, which is 45217.
 			int i = array[0] * 256 + array[1];
