@@ -357,9 +357,7 @@ namespace ZalvoLio.Frame.DataSync
                                     erpdb.SetParameterValue(updateerpcmd, "Person", name);
                                     erpdb.SetParameterValue(updateerpcmd, "Bank", Common.FunCommon.GetByteString(dr["Field6"], 50));
                                     erpdb.SetParameterValue(updateerpcmd, "BankAccounts", Common.FunCommon.GetByteString(dr["Field2"], 50));
-                                    // In this branch the tax number is always sent empty on
-                                    // update.
-                                    erpdb.SetParameterValue(updateerpcmd, "TaxNo", "");
+                                    erpdb.SetParameterValue(updateerpcmd, "TaxNo", Common.FunCommon.GetByteString(dr["Field3"], 50));
                                     erpdb.SetParameterValue(updateerpcmd, "Artotal00", erpRow["Artotal00"]);
                                     erpdb.SetParameterValue(updateerpcmd, "Aptotal00", erpRow["Aptotal00"]);
                                     erpdb.SetParameterValue(updateerpcmd, "YRTotal00", erpRow["YRTotal00"]);
