@@ -332,7 +332,7 @@ namespace ZalvoLio.Frame.DataSync
 
                                 erpdb.SetParameterValue(updateErpCustommerCommand, "Bank", FunCommon.GetByteString(DataRow["Field6"], 50));
                                 erpdb.SetParameterValue(updateErpCustommerCommand, "BankAccounts", FunCommon.GetByteString(DataRow["Field2"], 50));
-                                erpdb.SetParameterValue(updateErpCustommerCommand, "TaxNo", "");
+                                erpdb.SetParameterValue(updateErpCustommerCommand, "TaxNo", FunCommon.GetByteString(DataRow["Field3"], 50));
                                 erpdb.SetParameterValue(updateErpCustommerCommand, "Artotal00", drErp["Artotal00"]);
                                 erpdb.SetParameterValue(updateErpCustommerCommand, "Aptotal00", drErp["Aptotal00"]);
                                 erpdb.SetParameterValue(updateErpCustommerCommand, "YRTotal00", drErp["YRTotal00"]);
