@@ -896,8 +896,8 @@ namespace ZalvoLio.Frame.DataSync
             if (sberr.Length > 0)
             {
                 if (Direction == 0)
-                    ErrMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + sberr.ToString();
-                else ErrMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + sberr.ToString();
+                    ErrMsg = "从CRM到辉煌同步完成，下列{0}同步发生错误：" + sberr.ToString().Replace("{", "{{").Replace("}", "}}");
+                else ErrMsg = "从辉煌到CRM同步完成，下列{0}同步发生错误：" + sberr.ToString().Replace("{", "{{").Replace("}", "}}");
                 ErrCode = -1;
             }
             // ErrMsg is used as a format string here, and zlx fills its {0} slot. The success
