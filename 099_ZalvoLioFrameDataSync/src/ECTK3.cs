@@ -871,7 +871,11 @@ namespace ZalvoLio.Frame.DataSync
         public string GetPYChar(string c)
         {
             byte[] array = new byte[2];
-            array = System.Text.Encoding.Default.GetBytes(c);
+            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+            if (array.Length < 2)
+            {
+                return "*";
+            }
             int i = array[0] * 256 + array[1];
 
             if (i < 45217)
