@@ -99,8 +99,12 @@ namespace ZalvoLio.Frame.DataSync
         public string GetPYChar(string c)
         {
             byte[] array = new byte[2];
-            array = System.Text.Encoding.Default.GetBytes(c);
-            // If Encoding.Default gives only one byte for c, array[1] throws.
+            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+            // A character that encodes to fewer than two bytes has no GB2312 letter.
+            if (array.Length < 2)
+            {
+                return "*";
+            }
             int i = array[0] * 256 + array[1];
 
             // The bounds must stay ascending, because the first test that passes decides the
