@@ -120,10 +120,10 @@ namespace ZalvoLio.Frame.DataSync
         //获得单字拼音首字母   
         public string GetPYChar(string c)
         {
-            // The code assumes Encoding.Default is a double-byte code page. A character that
-            // encodes to a single byte gets "*".
+            // The bytes come from the GB2312 code page, which the bounds below are based on. A
+            // character that encodes to a single byte gets "*".
             byte[] array = new byte[2];
-            array = System.Text.Encoding.Default.GetBytes(c);
+            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             if (array.Length < 2)
             {
                 return "*";
