@@ -201,10 +201,12 @@ public partial class CrmErpDataSync2 : IDataSync
     public string GetPYChar(string c)
     {
         byte[] array = new byte[2];
-        array = System.Text.Encoding.Default.GetBytes(c);
-        // Only the first two bytes are read, so a character that encodes to a single byte in
-        // Encoding.Default makes array[1] throw; GetPYString catches this and returns "" for the
-        // whole string, not just that character.
+        array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+        // A character that encodes to a single byte in GB2312 has no letter and gets "*".
+        if (array.Length < 2)
+        {
+            return "*";
+        }
         int i = array[0] * 256 + array[1];
         // The value is the two-byte code read as a big-endian number, compared against ascending
         // lower bounds; the first bound above it picks the letter, so the thresholds must stay
