@@ -628,7 +628,7 @@ namespace ZalvoLio.Frame.DataSync
                             [AreaTypeID], [otherar], [otherap], [arsaletax], [apbuytax], [preprice], [fax], [otherar00], [otherap00], 
                             [arsaletax00], [apbuytax00], [SendGoods], [SendGoods00], [SendGoodsJ], [SendGoodsJ00], [OrderNo], [LastOperaterID], 
                             [LastOperatDay], [RDate], [BankAcount], [Email], [PreApTotal00], [PreARTotal00], [PreARTotal], [PreAPTotal]
-                            FROM [Btype] where parId like @Typeid and sonnum=0");
+                            FROM [Btype] where deleted=0 and parId like @Typeid and sonnum=0");
                 // The trailing % turns the node id into a prefix match on parId, so the query
                 // selects every leaf (sonnum=0) in the subtree. For example, "00001" becomes
                 // "00001%". The parameter is named typeId while the SQL uses @Typeid, which relies
@@ -645,7 +645,7 @@ namespace ZalvoLio.Frame.DataSync
             }
             else
             {
-                // Unlike type 1, this query for type 2 excludes deleted accounting records.
+                // As for type 1, this query for type 2 excludes deleted accounting records.
                 erpsql = erpdb.GetSqlStringCommand(@"SELECT [typeId], [parid], [leveal], [soncount], [sonnum], [UserCode], [FullName], 
                             [Name], [Area], [TelAndAddress], [PostCode], [Person], [TaxNumber], [BankAndAcount], [Comment], [ARTotal], 
                             [APTotal], [ARTotal00], [APTotal00], [deleted], [Namepy], [Rec], [ParRec], [isclient], [arlimit], [aplimit], 
