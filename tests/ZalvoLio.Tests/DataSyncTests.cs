@@ -62,6 +62,13 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void Pinyin_takes_the_gb2312_initial_of_each_chinese_character_and_a_star_for_a_one_byte_one()
+        {
+            Assert.Equal("kh", Utility.GetPYString("客户"));
+            Assert.Equal("A*B", Utility.GetPYString("A\tB"));
+        }
+
+        [Fact]
         public void A_new_ERP_department_code_is_a_fresh_32_digit_guid()
         {
             string a = Utility.GetGuid();
