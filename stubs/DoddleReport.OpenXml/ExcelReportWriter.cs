@@ -27,7 +27,10 @@ namespace DoddleReport.OpenXml
                 {
                     for (int c = 0; c < item.Length && c < fields.Count; c++)
                     {
-                        sheet.Cells[r, c + 1].Value = item[c] == DBNull.Value ? null : item[c];
+                        // A leading apostrophe marks a cell as text (the callers prefix string
+                        // cells so that "007" stays "007"); it is not written into the cell.
+                        string text = item[c] as string;
+                        sheet.Cells[r, c + 1].Value = text != null && text.StartsWith("'") ? text.Substring(1) : item[c] == DBNull.Value ? null : item[c];
                     }
                     r++;
                 }
