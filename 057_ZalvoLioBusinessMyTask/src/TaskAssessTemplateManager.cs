@@ -220,15 +220,7 @@ namespace ZalvoLio.Business.MyTask
             try
             {
                 // Items are loaded first; a template with no items opens with empty KPI lists.
-                List<TaskAssessKPIItemInfo> list = new List<TaskAssessKPIItemInfo>();
-                DataTable kpiTable = DAL.SelectTaskAssessKPIList(id);
-                if (kpiTable != null)
-                {
-                    foreach (DataRow item in kpiTable.Rows)
-                    {
-                        list.Add(new TaskAssessKPIItemInfo(item));
-                    }
-                }
+                List<TaskAssessKPIItemInfo> list = GetTaskAssessKPIList(id);
                 DataTable dr = DAL.GetTaskAssessTemplateInfo(id);
                 if (dr == null || dr.Rows.Count <= 0)
                 {
@@ -285,15 +277,13 @@ namespace ZalvoLio.Business.MyTask
             {
                 List<TaskAssessKPIItemInfo> list = new List<TaskAssessKPIItemInfo>();
                 DataTable dt = DAL.SelectTaskAssessKPIList(id);
-                // An empty result is reported as a business error rather than returned as an empty
-                // list.
-                if (dt == null || dt.Rows.Count <= 0)
+                // A template without KPI rows gives an empty list.
+                if (dt != null)
                 {
-                    throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASKKPI_NOTINFO);
-                }
-                foreach (DataRow item in dt.Rows)
-                {
-                    list.Add(new TaskAssessKPIItemInfo(item));
+                    foreach (DataRow item in dt.Rows)
+                    {
+                        list.Add(new TaskAssessKPIItemInfo(item));
+                    }
                 }
 
                 return list;

@@ -188,15 +188,7 @@ namespace ZalvoLio.BLL
             {
                 // The KPIs are loaded first; a template with no KPI rows opens with empty KPI
                 // lists.
-                List<TaskAssessKPIItemInfo> li = new List<TaskAssessKPIItemInfo>();
-                DataTable kpiTable = this.DAL.SelectTaskAssessKPIList(id);
-                if (kpiTable != null)
-                {
-                    foreach (DataRow row in kpiTable.Rows)
-                    {
-                        li.Add(new TaskAssessKPIItemInfo(row));
-                    }
-                }
+                List<TaskAssessKPIItemInfo> li = this.GetTaskAssessKPIList(id);
                 DataTable dt = this.DAL.GetTaskAssessTemplateInfo(id);
                 if (dt == null || dt.Rows.Count <= 0)
                 {
@@ -258,15 +250,13 @@ namespace ZalvoLio.BLL
             {
                 List<TaskAssessKPIItemInfo> li = new List<TaskAssessKPIItemInfo>();
                 DataTable dt = this.DAL.SelectTaskAssessKPIList(id);
-                // An empty result is treated as a business error rather than returned as an empty
-                // list.
-                if (dt == null || dt.Rows.Count <= 0)
+                // A template without KPI rows gives an empty list.
+                if (dt != null)
                 {
-                    throw new BusinessException(UILang.ActionManage.TASKKPI_NOTINFO);
-                }
-                foreach (DataRow row in dt.Rows)
-                {
-                    li.Add(new TaskAssessKPIItemInfo(row));
+                    foreach (DataRow row in dt.Rows)
+                    {
+                        li.Add(new TaskAssessKPIItemInfo(row));
+                    }
                 }
                 return li;
             }
