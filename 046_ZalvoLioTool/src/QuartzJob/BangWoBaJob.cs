@@ -589,9 +589,9 @@ namespace ZalvoLio.Tool.QuartzJob
                     db.ExecuteNonQuery(Command);
                 }
                 //服务关联客户
-                string relationCreatorTypeId, relationDepartment;
-                SelectEmployeeTypeId(db, info.servicername, out relationCreatorTypeId, out relationDepartment);
-                InsertCoObjectRelation(db, relationCreatorTypeId, "Service", typeId, "Interunit", interunitTypeId, 0, "");
+                string executeTypeId, department;
+                SelectEmployeeTypeId(db, info.servicername, out executeTypeId, out department);
+                InsertCoObjectRelation(db, executeTypeId, "Service", typeId, "Interunit", interunitTypeId, 0, "");
                 //服务收费更新
                 if(info.paystat == 1 && !string.IsNullOrWhiteSpace(info.cardname))
                 {
@@ -636,10 +636,7 @@ namespace ZalvoLio.Tool.QuartzJob
                     }
                     else
                     {
-                        string executeTypeId, department;
-                        // An existing record keeps its creator and executor; the employee is
-                        // needed here for a newly created fee.
-                        SelectEmployeeTypeId(db, info.servicername, out executeTypeId, out department);
+                        // A newly created fee takes the employee looked up for the relation above.
                         // AddServiceFee takes the owning service from info.CrmTypeID, so it must
                         // hold the existing TypeID before the call.
                         info.CrmTypeID = typeId;
