@@ -155,9 +155,9 @@ namespace ZalvoLio.Tests
 
         private class TaskDal : BehindTaskDAL
         {
-            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
-            public TaskDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
-            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
+            private readonly Database _db;
+            public TaskDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
         }
 
         private class TestFormValueManageDAL : FormValueManageDAL
