@@ -275,6 +275,10 @@ namespace ZalvoLio.Business.SalesManage
                     search.DateLowerLimit = DateTime.Now.AddMonths(-3);
                     search.DateUpperLimit = DateTime.Now;
                 }
+                if (!search.DateUpperLimit.HasValue)
+                {
+                    search.DateUpperLimit = DateTime.Now;
+                }
                 if (string.IsNullOrEmpty(search.EmployeeTypeID))
                 {
                     search.EmployeeTypeID = CurrentUserInfo.TypeID;
@@ -581,7 +585,7 @@ namespace ZalvoLio.Business.SalesManage
                 #region 交货日期、收款日期
                 string deliveryDate = "";
                 List<SalesRegisterCoDateInfo> dateList = new List<SalesRegisterCoDateInfo>();
-                foreach (string row in model.DeliveryDate.TrimEnd(',').Split(','))
+                foreach (string row in (model.DeliveryDate ?? string.Empty).TrimEnd(',').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     string[] cells = row.Split('|');
                     deliveryDate = deliveryDate + cells[0] + ",";
@@ -595,7 +599,7 @@ namespace ZalvoLio.Business.SalesManage
 
                 model.DeliveryDate = deliveryDate;
                 string getMoneyDate = "";
-                foreach (string row in model.GetMoneyDate.TrimEnd(',').Split(','))
+                foreach (string row in (model.GetMoneyDate ?? string.Empty).TrimEnd(',').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     string[] cells = row.Split('|');
                     getMoneyDate = getMoneyDate + cells[0] + ",";
@@ -1924,6 +1928,10 @@ namespace ZalvoLio.Business.SalesManage
                 if (!search.DateLowerLimit.HasValue)
                 {
                     search.DateLowerLimit = DateTime.Now.AddMonths(-3);
+                    search.DateUpperLimit = DateTime.Now;
+                }
+                if (!search.DateUpperLimit.HasValue)
+                {
                     search.DateUpperLimit = DateTime.Now;
                 }
                 if (string.IsNullOrEmpty(search.EmployeeTypeID))
