@@ -169,7 +169,7 @@ namespace ZalvoLio.Business.SalesManage
                     else if (field.Equals("ProductAll"))
                     {
                         boolProduct = true;
-                        if (ColumnName.IndexOf("ProductAll") > 0)
+                        if (ColumnName.IndexOf("ProductAll") >= 0)
                         {
                             var datarow = productData.AsEnumerable().Where(temp => temp["CoSalesTypeID"].ToString().Equals(salesTaskInfo.TypeID));
                             if (datarow.Any())
@@ -734,9 +734,6 @@ namespace ZalvoLio.Business.SalesManage
                     foreach (string id in ids.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         saleTaskIds.Add(int.Parse(id));
-                        // Attachments are removed one id at a time, before the delete call for the
-                        // records.
-                        annexManager.DelAll(CrmBizObjectType.SaleTaskRecord, id);
                     }
                     int result=0;
                     DAL.DeleteSaleTaskRecord(saleTaskIds, out result);
@@ -745,6 +742,12 @@ namespace ZalvoLio.Business.SalesManage
                     if (result == -1)
                     {
                         throw new BusinessException("删除进展记录失败，请直接删除跟单！");
+                    }
+                    // Attachments are removed one id at a time, after the delete call for the
+                    // records has succeeded.
+                    foreach (string id in ids.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        annexManager.DelAll(CrmBizObjectType.SaleTaskRecord, id);
                     }
                 }
             }
