@@ -176,6 +176,7 @@ namespace ZalvoLio.Business.SalesManage
                         double invented = Convert.IsDBNull(eachRow["invented"]) ? 0 : Convert.ToDouble(eachRow["invented"]);//新发现机会
                         double evolve = Convert.IsDBNull(eachRow["evolve"]) ? 0 : Convert.ToDouble(eachRow["evolve"]);//积极发展机会
                         double lose = Convert.IsDBNull(eachRow["lose"]) ? 0 : Convert.ToDouble(eachRow["lose"]);//最终失败机会
+                        double notFinshMoney = Convert.IsDBNull(eachRow["notFinshMoney"]) ? 0 : Convert.ToDouble(eachRow["notFinshMoney"]);//未结束的跟单总金额
 
                         boardSB.Append(@"<tr style=""color:black;background-color:white"">");
                         boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0}</td>", System.Net.WebUtility.HtmlEncode(Convert.ToString(eachRow["Name"])));
@@ -191,8 +192,8 @@ namespace ZalvoLio.Business.SalesManage
                         boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0}</td>", eachRow["SaleTaskCount"]);
                         boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0:C2}</td>", invented);
                         boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0}</td>", target == 0 ? string.Empty : string.Format("{0:p}", (lastMoney + invented) / target));
-                        boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0}</td>", total == 0 ? string.Empty : string.Format("{0:p}", evolve / target));
-                        boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0}</td>", total == 0 ? string.Empty : string.Format("{0:p}", lose / target));
+                        boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0}</td>", notFinshMoney == 0 ? string.Empty : string.Format("{0:p}", evolve / notFinshMoney));
+                        boardSB.AppendFormat(@"<td class=""nowrap"" style=""vertical-align:middle; text-align:center"">{0}</td>", notFinshMoney == 0 ? string.Empty : string.Format("{0:p}", lose / notFinshMoney));
 
                         #region 子状态金额数量
                         foreach (DataRow r in taskResult.Rows)
@@ -451,7 +452,7 @@ namespace ZalvoLio.Business.SalesManage
                                 listItem.Text = (erpEmployeeSaleInfo.Money.HasValue == true ? erpEmployeeSaleInfo.Money.Value : 0).ToString("#0.00");
                           
                                 //销售率
-                                listItem.Value = ((erpEmployeeSaleInfo.Money.HasValue == true ? erpEmployeeSaleInfo.Money.Value : 0) / Convert.ToDecimal(name.Split('|')[1]) * 100).ToString("#0.00");
+                                listItem.Value = Convert.ToDecimal(name.Split('|')[1]) == 0 ? "0" : ((erpEmployeeSaleInfo.Money.HasValue == true ? erpEmployeeSaleInfo.Money.Value : 0) / Convert.ToDecimal(name.Split('|')[1]) * 100).ToString("#0.00");
                             }
                             else
                             {
@@ -476,7 +477,7 @@ namespace ZalvoLio.Business.SalesManage
                                 listItem.Text = (erpEmployeeGather.Gathering.HasValue == true ? erpEmployeeGather.Gathering.Value : 0).ToString("#0.00");
                                
                                 //回款率
-                                listItem.Value = ((erpEmployeeGather.Gathering.HasValue == true ? erpEmployeeGather.Gathering.Value : 0) / Convert.ToDecimal(name.Split('|')[1]) * 100).ToString("#0.00");
+                                listItem.Value = Convert.ToDecimal(name.Split('|')[1]) == 0 ? "0" : ((erpEmployeeGather.Gathering.HasValue == true ? erpEmployeeGather.Gathering.Value : 0) / Convert.ToDecimal(name.Split('|')[1]) * 100).ToString("#0.00");
                                
                             }
                             else
