@@ -101,11 +101,11 @@ namespace ZalvoLio.Web
                         {
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">"+ item.TagObjectValue +"：</td>\r\n");
-                            // The property named by CoTableField must exist on ProductInfo and
-                            // hold a non-null value, otherwise the call throws and the whole form
-                            // fails.
+                            // The property named by CoTableField must exist on ProductInfo,
+                            // otherwise the call throws and the whole form fails; a null value
+                            // renders empty.
                             sb.AppendFormat("<td><input type=\"text\" value=\"{0}\" id=\"{1}\" name=\"{1}\" class=\"textbox1 baseinfo\" /></td>\r\n", 
-                                            t != null ? HttpUtility.HtmlEncode(t.GetProperty(item.CoTableField).GetValue(pi, null).ToString()) : "", item.CoTableField);
+                                            t != null ? HttpUtility.HtmlEncode(Convert.ToString(t.GetProperty(item.CoTableField).GetValue(pi, null))) : "", item.CoTableField);
                             sb.Append("<td class=\"photo\" rowspan=\"10\" valign=\"top\">\r\n");
                             sb.Append("<img style=\"margin-left:5px;\" src=\""+ ResourceRef.ImageUrl("imgs/nophoto.gif", true) +"\" />\r\n");
                             sb.Append("<div class=\"buttons\">\r\n");
@@ -145,17 +145,16 @@ namespace ZalvoLio.Web
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">" + item.TagObjectValue + "：</td>\r\n");
                             sb.AppendFormat("<td><input type=\"text\" value=\"{0}\" id=\"{1}\" class=\"textbox1 baseinfo\" /></td>\r\n",
-                                            t != null ? HttpUtility.HtmlEncode(t.GetProperty(item.CoTableField).GetValue(pi, null).ToString()) : "", item.CoTableField);
+                                            t != null ? HttpUtility.HtmlEncode(Convert.ToString(t.GetProperty(item.CoTableField).GetValue(pi, null))) : "", item.CoTableField);
                             sb.Append("</tr>\r\n");
                         }
                         else if (item.TagObjectName == arr[i] && fieldType == "ext")// 扩展字段显示
                         {
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">" + item.TagObjectValue + "：</td>\r\n");
-                            // A textarea ignores a value attribute, so the encoded product value
-                            // does not show as its content.
-                            sb.AppendFormat("<td><textarea id=\"{0}\" name=\"{0}\" value=\"{1}\" class=\"textbox1 extinfo\"></textarea></td>\r\n",
-                                item.CoTableField, t != null ? HttpUtility.HtmlEncode(t.GetProperty(item.CoTableField).GetValue(pi, null).ToString()) : "");
+                            // The encoded product value is written as the textarea's content.
+                            sb.AppendFormat("<td><textarea id=\"{0}\" name=\"{0}\" class=\"textbox1 extinfo\">{1}</textarea></td>\r\n",
+                                item.CoTableField, t != null ? HttpUtility.HtmlEncode(Convert.ToString(t.GetProperty(item.CoTableField).GetValue(pi, null))) : "");
                             sb.Append("</tr>\r\n");
                         }
                     }
