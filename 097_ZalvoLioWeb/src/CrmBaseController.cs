@@ -33,9 +33,17 @@ namespace ZalvoLio.Web
         public static bool IgnoreAuthorise(string url)
         {
             url = url.ToLower();
+            string root = (HttpRuntime.AppDomainAppVirtualPath ?? "").ToLower().TrimEnd('/');
+            if (root.Length > 0 && url.StartsWith(root + "/"))
+                url = url.Substring(root.Length);
+            url = "/" + url.TrimStart('/');
             foreach (string str in pv_pagearray)
             {
-                if (url.Contains(str))
+                string page = str.Trim().Trim('/');
+                if (page.Length == 0)
+                    continue;
+                page = "/" + page;
+                if (url == page || url.StartsWith(page + "/"))
                     return true;
             }
             return false;
@@ -288,11 +296,11 @@ namespace ZalvoLio.Web
                 return userIP;
             //外网IP取不到时，使用局域网取
             //内部局域网的机器，比如公司内部使用的ip
-            foreach (System.Net.IPAddress ipa in System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName()))
+            foreach (System.Net.IPAddress ipa in System.Net.Dns.GetHostAddresses(System.Web.HttpContext.Current.Request.UserHostAddress))
             {
-                if (ipa.AddressFamily.ToString() == "InterNetwork")
+                if (ipa.IsIPv4MappedToIPv6)
                 {
-                    userIP = ipa.ToString();
+                    userIP = ipa.MapToIPv4().ToString();
                     break;
                 }
             }
