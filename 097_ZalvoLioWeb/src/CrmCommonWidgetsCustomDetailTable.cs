@@ -93,7 +93,7 @@ namespace ZalvoLio.Web
                 if (item.Value != null && item.Value.Count > 0)
                 {
                     // Each table's validateAll call is joined with &&. If no table qualifies, the
-                    // condition becomes empty and the emitted if () is not valid script.
+                    // condition is true and an empty set of details is returned.
                     lst.Add(" " + id + item.Key.ToString() + ".validateAll() ");
                     // Collected rows are keyed as "Detail" plus the sub-table key. For example,
                     // key 3 gives details['Detail3'].
@@ -118,7 +118,7 @@ namespace ZalvoLio.Web
                     }}
                 </script>
                 "
-                , string.Join(" && ", lst), sb.ToString()), true);
+                , lst.Count > 0 ? string.Join(" && ", lst) : "true", sb.ToString()), true);
         }
 
         /// <summary>
