@@ -162,7 +162,7 @@ namespace ZalvoLio.Web
                                     }}, arr);
 
                                     $.foreach_array(function (p) {{
-                                            p.Amount = 1;
+                                            p.Qty = 1;
                                             p.Discount=1;
                                             p.TaxRate = 0;
                                             {0}.rows.add(p);
