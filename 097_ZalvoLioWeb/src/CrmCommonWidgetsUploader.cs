@@ -267,7 +267,7 @@ namespace ZalvoLio.Web
                     if (allowEditList)
                     {
                         if (isCopyAnnex)
-                            sbHtml.AppendFormat(" <a href=\"javascript:{0}.RemoveAnnex(undefined)\">删除</a>", id);
+                            sbHtml.AppendFormat(" <a href=\"javascript:{0}.RemoveAnnex('{1}')\">删除</a>", id, annexInfo.Id);
                         else
                             sbHtml.AppendFormat(" <a href=\"javascript:{0}.RemoveAnnex({1})\">删除</a>", id, annexInfo.Id);
                     }
