@@ -1283,7 +1283,7 @@ namespace ZalvoLio.Web
                 else if (item.TagObjectName == "TAG_SALESTASK_INTERUNITNAME") //.往来单位
                 {
                     sbColumnconfig.AppendFormat(
-                        "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center' }}),\r\n",
+                        "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
                         caption, fieldnsme, ResourceInterunitNameWidth);
                 }
                 else
