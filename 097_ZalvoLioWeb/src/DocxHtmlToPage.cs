@@ -46,7 +46,7 @@ public class DocxHtmlToPage
         _fileName = filename;
         if (!string.IsNullOrWhiteSpace(htmlPath))
         {
-            _htmlPath = htmlPath;
+            _htmlPath = htmlPath.EndsWith(@"\") || htmlPath.EndsWith("/") ? htmlPath : htmlPath + @"\";
         }
     }
 
