@@ -327,14 +327,20 @@ namespace ZalvoLio.PubBusiness.RightManage
         {
             try
             {
+                List<string> typeids = new List<string>();
+                foreach (DataRow dr in DAL.SelectEmployeesByGroup(groupId).Rows)
+                {
+                    typeids.Add(dr["TypeID"].ToString());
+                }
+
                 // The database write happens before any cache is cleared; if it throws, no online
                 // user's rights are touched.
                 DAL.SetGroupEmployees(groupId, employees);
 
-                // Only users listed in employees are refreshed. Anyone removed from the group by
-                // SetGroupEmployees is not in this array, so an online user who lost membership
-                // keeps their cached rights until they are reloaded another way.
-                foreach (string typeid in employees)
+                // Users listed in employees and the group's previous members are both refreshed,
+                // so an online user who lost membership does not keep the group's rights.
+                typeids.AddRange(employees);
+                foreach (string typeid in typeids)
                 {
                     LoginUserInfo user = PubBusiness.OnlineUser.OnlineUserManager.Instance.Get(typeid.GetMd5HashCode(),false);
                     if (user != null)
