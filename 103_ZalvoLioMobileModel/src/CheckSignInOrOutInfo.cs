@@ -28,14 +28,14 @@ namespace ZalvoLio.Mobile.Model
         /// 判断是否显示签到
         /// </summary>
         [DataMember()]
-        [Field("ShowSignInCheckBox", DataType.String)]
+        [Field("ShowSignInCheckBox1", DataType.String)]
         public bool ShowSignInCheckBox1 { get; set; }
 
         /// <summary>
         /// 判断是否显示签退
         /// </summary>
         [DataMember()]
-        [Field("ShowSignOutCheckBox", DataType.String)]
+        [Field("ShowSignOutCheckBox1", DataType.String)]
         public bool ShowSignOutCheckBox1 { get; set; }
 
         /// <summary>
