@@ -95,7 +95,7 @@ namespace ZalvoLio.Mobile.Model {
         /// Im服务
         /// </summary>
         [DataMember]
-        [Field("IsEssenceCRM", DataType.String, false, true)]
+        [Field("EnableImServer", DataType.String, false, true)]
         public bool EnableImServer { get; set; }
 
     }
