@@ -383,7 +383,7 @@ namespace ZalvoLio.Mobile.Model
         /// 工作流实例类型（T：代表主流程，CO：代表变更流程）
         /// </summary>
         [DataMember]
-        [Field("GotoNext", DataType.Int32, false, true)]
+        [Field("WFInstanceTypeId", DataType.String, false, true)]
         public string WFInstanceTypeId { get; set; }
         /// <summary>
         /// 主审批流状态 0:未启动，1:执行中，2:已完成
