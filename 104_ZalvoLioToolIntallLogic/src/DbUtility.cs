@@ -25,9 +25,9 @@ namespace ZalvoLio.Tool.IntallLogic
                 if (conn.IndexOf("ConnectTimeout") < 0 && conn.IndexOf("Timeout") < 0)
                 {
                     if (conn.EndsWith(";"))
-                        conn += "ConnectTimeout=5;";
+                        conn += "Connect Timeout=5;";
                     else
-                        conn += ";ConnectTimeout=5;";
+                        conn += ";Connect Timeout=5;";
                 }
                 else
                 {
@@ -289,12 +289,12 @@ namespace ZalvoLio.Tool.IntallLogic
                             {
                                 foreach (string valname in valnames)
                                 {
-                                    using (RegistryKey impkey = key.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\" + valname + @"\MSSQLServer\CurrentVersion"))
+                                    using (RegistryKey impkey = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" + valname + @"\MSSQLServer\CurrentVersion"))
                                     {
                                         if (ReadRegistryKeySQLVersion(impkey) >= ver)
                                             return true;
                                     }
-                                    using (RegistryKey impkey = key.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\" +
+                                    using (RegistryKey impkey = key.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" +
                                                                                subkey.GetValue(valname).ToString() + @"\MSSQLServer\CurrentVersion"))
                                     {
                                         if (ReadRegistryKeySQLVersion(impkey) >= ver)
