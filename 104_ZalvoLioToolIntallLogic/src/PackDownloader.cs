@@ -163,7 +163,8 @@ namespace ZalvoLio.Tool.IntallLogic
                 }
             }
 
-            File.Move(savefile_temp, savefile);
+            if (!_suspend || ServerDataLen == UrlLength)
+                File.Move(savefile_temp, savefile);
             return new DownloadResult() { DownloadLen = ServerDataLen,TotalLen=UrlLength,LocalFile=savefile };
         }
         #endregion
