@@ -511,9 +511,9 @@ namespace ZalvoLio.Plugin.TaldaTro
                 // StartTime and EndTime are read through .Value, so both must be set on the
                 // filter, or an InvalidOperationException is raised and rethrown as a
                 // ProgramException. The start is widened to the morning of its day and the end to
-                // late night, so whole days are covered, and both are sent as DbType.Time.
-                para.Add("@StartTime", filter.StartTime.Value.ToMorning(), System.Data.DbType.Time);
-                para.Add("@EndTime", filter.EndTime.Value.ToLateNight(), System.Data.DbType.Time);
+                // late night, so whole days are covered, and both are sent as DbType.DateTime.
+                para.Add("@StartTime", filter.StartTime.Value.ToMorning(), System.Data.DbType.DateTime);
+                para.Add("@EndTime", filter.EndTime.Value.ToLateNight(), System.Data.DbType.DateTime);
                 // The unit and product filters use a prefix pattern, "{0}%", so an id of "A01"
                 // also matches "A0123". A blank or whitespace value is sent as an empty string and
                 // never becomes a lone "%". Whatever the procedure does with that empty string
