@@ -992,6 +992,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                 par.Value = "00001";
                                 break;
                             case "@totalmoney":
+                            case "@ntotalmoney":
                                 par.Value = bill.TotalMoney;
                                 break;
                             case "@totalqty":
@@ -1085,7 +1086,6 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                             case "@billstate":
                             case "@cid":
                             case "@rate":
-                            case "@ntotalmoney":
                                 par.Value = 1;
                                 break;
                             case "@vipcardid":
