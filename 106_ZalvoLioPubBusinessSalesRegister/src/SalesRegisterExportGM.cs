@@ -298,10 +298,10 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                head.KtypeId + "\" KTypeID2=\"\" SettleBtypeId=\"\" MTypeID=\"\" IfCheck=\"\" ");
                 mainXml.Append("DifAtype=\"0\" Period=\"" + period + "\"");
 
-                // Draft records the audit state: the through state when the sale order type has an
-                // audit flag, and the not-audited state otherwise.
+                // Draft records the audit state: the not-audited state when the sale order type has an
+                // audit flag, and the through state otherwise.
                 mainXml.Append(" RedWord=\"F\" RedOld=\"F\" InputNo=\"00001\" Draft=\"" +
-                               (GetBillHasApproval((int)VchType.SaleOrder) ? (int)VerifyState.Through : (int)VerifyState.NoAudit) + "\" Total=\"" +
+                               (GetBillHasApproval((int)VchType.SaleOrder) ? (int)VerifyState.NoAudit : (int)VerifyState.Through) + "\" Total=\"" +
                                head.TotalMoney + "\" GatheringDate=\"" + head.ReachDate.ToString("yyyy-MM-dd") +
                                "\" ToDate=\"" + head.ToDate.ToString("yyyy-MM-dd") + "\" ProjectID=\"\" ");
                 mainXml.Append(" ProjectID2=\"\" ETypeID2=\"\" SourceVchcode=\"0\" SourceVchtype=\"0\" " +
