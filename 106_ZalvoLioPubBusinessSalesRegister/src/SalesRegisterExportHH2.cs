@@ -879,7 +879,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         /// <returns></returns>
         public string GetETypeId(string name)
         {
-            string sql = "select typeid from employee where fullname =@fullname";
+            string sql = "select etypeId as typeId from employee where efullname =@fullname";
             object typeId;
             using (DbCommand dbcmd = this.DbInstance.GetSqlStringCommand(sql))
             {
