@@ -403,7 +403,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         {
             try
             {
-                const string sql = @"select a.typeId as stypeId,b.typeId as dtypeId from employee a join department b on a.DtypeID=b.typeid WHERE a.etypeId =@typeId";
+                const string sql = @"select a.STypeID as stypeId,b.typeId as dtypeId from employee a join department b on a.DtypeID=b.typeid WHERE a.typeId =@typeId";
                 using(DbCommand command=DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(command, "@typeId", DbType.String, etypeId);
