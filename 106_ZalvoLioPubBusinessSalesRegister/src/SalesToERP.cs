@@ -104,7 +104,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                             FROM    T_ZalvoLioPliugin_ReturnGoodsItem AS A
                                     LEFT JOIN Crm_Commodity B ON ( A.CommodityTypeID = B.TypeID )
                             WHERE   a.ReturnGoodsTypeID = @ReturnGoodsTypeID
-                            GROUP BY a.OrderingTypeID";
+                            GROUP BY a.ReturnGoodsTypeID";
             DataTable dt = new DataTable();
             using (DbCommand command = DbInstance.GetSqlStringCommand(sql))
             {
