@@ -521,8 +521,8 @@ namespace ZalvoLio.Business.BBS
                     Subject = newInfo.Subject,
                     SelDepartment = newInfo.Department,
                     DescriptionLeft = abstractClear,
-                    BBS_REPLY_EXP = configInfo.BBS_ADD_EXP,
-                    BBS_ADD_EXP = configInfo.BBS_REPLY_EXP,
+                    BBS_REPLY_EXP = configInfo.BBS_REPLY_EXP,
+                    BBS_ADD_EXP = configInfo.BBS_ADD_EXP,
                     SelMes = 1,
                     GroupID = string.Empty,
                     ReceiveTypeID = string.Empty,
@@ -710,9 +710,9 @@ namespace ZalvoLio.Business.BBS
                         // survives. Example: "2024/1/31 10:00:00" keeps the space between date and
                         // time.
                         content = content.Replace(" ", "");
-                        // Braces typed in the subject or reply text would be read as format items
-                        // here and could make Format throw.
-                        content = string.Format(content, DateTime.Now.ToString());
+                        // The placeholder is replaced as plain text, so braces typed in the
+                        // subject or reply text are kept as they are.
+                        content = content.Replace("{0}", DateTime.Now.ToString());
                         MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo()
                         { 
                             MsgType = MessageType.Normal,
