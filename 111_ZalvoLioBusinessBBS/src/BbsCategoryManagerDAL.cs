@@ -296,8 +296,8 @@ namespace ZalvoLio.Business.BBS
                                     a.typeId like '%001003%' {0}  order by a.sortTypeID ,a.sortorder asc ",
                                   isAdmin ? "" : "AND (SUBSTRING([Right],5,1)='1' or SUBSTRING([Right],3,1)='1' or a.ColumnMaster=@EmployeeTypeID)");
            
-            // A non-admin's rights filter can drop the three root rows. They are added back here
-            // without any rights check, so they always come last, after all branch rows.
+            // A non-admin's rights filter can drop the three root rows. Those not already present
+            // are added back here without any rights check, so they come last, after all branch rows.
             if (!isAdmin)
             {
                 strCommand.Append(@"
@@ -311,7 +311,7 @@ namespace ZalvoLio.Business.BBS
                             LEFT JOIN (SELECT STYLE,COUNT(STYLE) AS STYLECOUNT FROM CRM_BBS 
                             WHERE DateDiff(Day,[CreateDate],GETDATE())=0 AND (DATATYPE = 1 OR DATATYPE=10) GROUP BY STYLE) AS C ON (A.TYPEID=C.STYLE)
                             LEFT JOIN CRM_BbsColumn AS h ON a.ParentTypeID = h.TypeID
-                            WHERE a.[TypeID] = '001001' or a.[TypeID] = '001002' or a.[TypeID] = '001003' "
+                            WHERE (a.[TypeID] = '001001' or a.[TypeID] = '001002' or a.[TypeID] = '001003') AND NOT EXISTS (SELECT 1 FROM #TempTable t WHERE t.TypeID = a.[TypeID] COLLATE DATABASE_DEFAULT) "
                     );
             }
             // The temp table is created, filled, read and dropped in one batch on one connection.
@@ -504,6 +504,10 @@ namespace ZalvoLio.Business.BBS
                     stbSQl.Append(string.Format("insert into CRM_BbsColumnCoEmployee(ColumnTypeId,Style,UserRange,DataValue)" +
                         "values(@typeId,'{0}',{1},@itypeId" + intItem.ToString() + ");", item.UseType.ToString(), (int)(item.RangeType)));
                     intItem = intItem + 1;
+                }
+                if (stbSQl.Length == 0)
+                {
+                    return;
                 }
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(stbSQl.ToString()))
                 {
