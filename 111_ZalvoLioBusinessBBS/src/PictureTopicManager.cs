@@ -41,6 +41,7 @@ namespace ZalvoLio.Business.BBS
                 //移动新上传的文件
                 AnnexManager annexMgr = new AnnexManager(CurrentUserInfo);
                 string curPath;
+                var oldPictures = new List<string>();
                 // Only pictures that are new or have changed are moved out of temporary upload
                 // storage. curPath is the folder they were moved into, and it is used below to
                 // rebuild each stored path.
@@ -56,9 +57,8 @@ namespace ZalvoLio.Business.BBS
                         //清除已删除的文件
                         if (!string.IsNullOrWhiteSpace(item.OldPicture))
                         {
-                            // The file being replaced is cleared before the save. If the save then
-                            // fails, the old file is already gone.
-                            annexMgr.ClearFile(item.OldPicture);
+                            // The file being replaced is cleared only after the save succeeds.
+                            oldPictures.Add(item.OldPicture);
                         }
                         //更新文件
                         if (!string.IsNullOrWhiteSpace(item.PicturePath))
@@ -80,6 +80,8 @@ namespace ZalvoLio.Business.BBS
                 {
                     throw new BusinessException(string.Format("图片文章数量最大不能超过{0}个。", maxAmount));
                 }
+
+                oldPictures.ForEach(p => annexMgr.ClearFile(p));
 
                 // Returns the saved IDs as a comma-separated string, in the order the procedure
                 // returned the rows.
