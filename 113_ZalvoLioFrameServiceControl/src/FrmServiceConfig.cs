@@ -135,7 +135,10 @@ namespace ZalvoLio.Frame.ServiceControl
                     GetPrivateProfileString("BackupService", "BackupDay", "1", sb, 255, this.iniFileName);
                     // nudDay only accepts 1 to 45. A stored value outside that range throws, which
                     // ends loading here.
-                    this.nudDay.Value = Convert.ToDecimal(sb.ToString());
+                    if (mode == "Days")
+                    {
+                        this.nudDay.Value = Convert.ToDecimal(sb.ToString());
+                    }
                     // BackupTime holds "HH:mm" in daily mode and an hour count in hourly mode, so
                     // its default depends on the mode.
                     if (mode == "Days")
