@@ -770,7 +770,7 @@ namespace ZalvoLio.BLL
         /// <returns>列的中文名称</returns>
         public string GetColumnCHNName(string htKey, Hashtable dicts)
         {
-            if (string.IsNullOrWhiteSpace(htKey) || dicts == null || htKey == "description")
+            if (string.IsNullOrWhiteSpace(htKey) || dicts == null)
                 return string.Empty;
             string key = htKey.ToLower();
             if (dicts.ContainsKey(key))
