@@ -415,8 +415,8 @@ namespace ZalvoLio.BLL
                     Subject = newInfo.Subject,
                     SelDepartment = newInfo.Department,
                     DescriptionLeft = months,
-                    BBS_REPLY_EXP = innerInfo.BBS_ADD_EXP,
-                    BBS_ADD_EXP = innerInfo.BBS_REPLY_EXP,
+                    BBS_REPLY_EXP = innerInfo.BBS_REPLY_EXP,
+                    BBS_ADD_EXP = innerInfo.BBS_ADD_EXP,
                     SelMes = 1,
                     GroupID = string.Empty,
                     ReceiveTypeID = string.Empty,
@@ -570,9 +570,9 @@ namespace ZalvoLio.BLL
                     StringBuilder sContent = new StringBuilder();
                     sContent.Append("回复通知：");
                     sContent.Append(this.CurrentUserInfo.Name);
-                    // "{0}" marks where the time goes. It is filled in only after spaces are
+                    // The time goes right after "于". It is inserted only after spaces are
                     // stripped, so the space in the time string survives.
-                    sContent.Append("于{0}");
+                    sContent.Append("于");
                     sContent.Append("在【");
                     sContent.Append(bblinfo.Name);
                     sContent.Append("】回复了文章：" + newInfo.Subject);
@@ -588,10 +588,8 @@ namespace ZalvoLio.BLL
                     // quote and the user's name.
                     str = str.Replace(" ", "");
 
-                    // Any "{" or "}" in the subject, name or quoted text would make string.Format
-                    // throw. The resulting exception is wrapped as a ProgramException after the
-                    // post has already been saved.
-                    str = string.Format(str, DateTime.Now.ToString());
+                    // The time is inserted after "于", at its position once spaces are removed.
+                    str = str.Insert(("回复通知：" + this.CurrentUserInfo.Name + "于").Replace(" ", "").Length, DateTime.Now.ToString());
 
                     CrmImMessageInfo info = new CrmImMessageInfo
                     {
