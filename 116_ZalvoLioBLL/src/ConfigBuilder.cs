@@ -125,14 +125,17 @@ namespace ZalvoLio.BLL
                 string key = type.ToString();
                 // Checking before Add avoids the duplicate-key exception Add throws when the key
                 // is already present.
-                if (_cache.ContainsKey(key))
+                lock (_cache.SyncRoot)
                 {
-                    _cache[key] = info;
-                }
-                else
-                {
-                    _cache.Add(key, info);
+                    if (_cache.ContainsKey(key))
+                    {
+                        _cache[key] = info;
+                    }
+                    else
+                    {
+                        _cache.Add(key, info);
 
+                    }
                 }
 
                 return info;
