@@ -746,6 +746,14 @@ namespace ZalvoLio.BLL
 
                     // The contract row is inserted first because every later step needs its new
                     // id: the log, relations, products and reminders.
+                    if (model.IsNullityRemind && model.PresetRemindDay < 0)
+                    {
+                        throw new BusinessException("结束日期不能够大于当前日期。");
+                    }
+                    if (model.IsNullityRemind && Convert.ToDateTime(model.NullityDate.Value.Subtract(new TimeSpan(model.PresetRemindDay, 0, 0, 0, 0)).ToShortDateString()) < Convert.ToDateTime(DateTime.Now.ToShortDateString()))
+                    {
+                        throw new BusinessException("提前的天数，不能大于当前日期。");
+                    }
                     returnTypeId = DAL.InsertContract(model);
                     //插入成功后，接着插入日志
 
@@ -942,8 +950,8 @@ namespace ZalvoLio.BLL
                             boDal.DeleteSingleCoObjectRelation(CrmBizObjectType.Contract, model.TypeID
                                                                   , CrmBizObjectType.Account, updateOldInterunitID, CoObjectDirection.BToA);
                             boDal.InsertCoObjectRelation(CoObjectDirection.BToA,
-                                                        CrmBizObjectType.Contract, model.TypeID,
-                                                        CrmBizObjectType.Account, model.CoInterunit_TypeID, 0, "", "");
+                                                        CrmBizObjectType.Account, model.CoInterunit_TypeID,
+                                                        CrmBizObjectType.Contract, model.TypeID, 0, "", "");
                         }
                         //删除对应审核人消息
                         new MessageManager().Remove(MessageSourceType.ContractFlowContract, model.TypeID);
