@@ -62,9 +62,8 @@ namespace ZalvoLio.BLL
             {
                 throw new BusinessException(UILang.Reprot.CUSTOMREPORT_REPORTNAME_ISEMPTY);
             }
-            // FromID.Value throws InvalidOperationException when FromID has no value, before the
-            // business check runs.
-            if (string.IsNullOrWhiteSpace(item.FromID.Value.ToString()))
+            // A report without a source form is a business error.
+            if (!item.FromID.HasValue)
             {
                 throw new BusinessException(UILang.Reprot.CUSTOMREPORT_FORMNAME_ISEMPTY);
             }
