@@ -32,7 +32,7 @@ namespace ZalvoLio.BLL
               BeginSendTime= DateTime.Now,
               IsRead=false,
               SourceType=MessageSourceType.Contract,
-              SourceTypeID= info.TypeID
+              SourceTypeID= info == null ? null : info.TypeID
           };
           // The content is only built once the guard below passes. The model, though, is filled in
           // before the guard.
@@ -402,6 +402,7 @@ namespace ZalvoLio.BLL
                         // is complete.
                         if (cd.SignType == SignMethodType.Sequence)
                         {
+                            nlst.Clear();
                             foreach (FlowCoEmployeeInfo item in lstqs)
                             {
                                 nlst.Add(item.EmployeeTypeID);
@@ -924,9 +925,9 @@ namespace ZalvoLio.BLL
                             // is not reused.
                             lstsp.Clear();
                             lstsp = new FlowCoEmployeeManager(CrmBizObjectType.Price).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
-                            // Signers are appended to nlst without clearing it first, so the
-                            // signing request also goes to everyone who received the "all
-                            // approved" message.
+                            nlst.Clear();
+                            // nlst is cleared first, so only the signers receive the signing
+                            // request.
                             foreach (FlowCoEmployeeInfo item in lstsp)
                             {
                                     nlst.Add(item.EmployeeTypeID);
@@ -1165,9 +1166,9 @@ namespace ZalvoLio.BLL
                             if (fd.SignType == SignMethodType.Sequence)
                             {
                                 // If FeeMsgRecOKSignOP was off, lstre is the empty list from
-                                // above, not null. In that case it is not reloaded here and no
+                                // above, not null. In that case it is reloaded here so the
                                 // signers are found.
-                                if(lstre==null)
+                                if(lstre==null || lstre.Count == 0)
                                 {
                                 lstre = new FlowCoEmployeeManager(CrmBizObjectType.FeeManage).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
                                 }
