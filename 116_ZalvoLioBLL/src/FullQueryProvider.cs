@@ -71,10 +71,17 @@ namespace ZalvoLio.BLL
                             }
                             else
                             {
-                                // Assumes the topic still exists. If the list is empty, [0]
-                                // throws, which is logged and surfaces as a ProgramException for
-                                // the whole search.
-                                BbsTopicInfo topicInfo = _topicManager.GetTopicInfo(row["CobjectId"].ToString(), true, 1, 20).List[0];
+                                // Topics that no longer exist are dropped from the list:
+                                // GetTopicInfo throws BusinessException for them.
+                                BbsTopicInfo topicInfo;
+                                try
+                                {
+                                    topicInfo = _topicManager.GetTopicInfo(row["CobjectId"].ToString(), true, 1, 20).List[0];
+                                }
+                                catch (BusinessException)
+                                {
+                                    continue;
+                                }
                                 //添加主题访问权限判断
                                 bool topicRight = true;
                                 // Admins, the topic's creator, visitable topics and topics shared
