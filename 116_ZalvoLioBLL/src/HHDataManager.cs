@@ -363,14 +363,15 @@ namespace ZalvoLio.BLL
 
         /// <summary>
         /// vchType must parse as an integer or int.Parse throws FormatException, which is not
-        /// caught here. Any negative total counts as an addition, and so does a positive one for
-        /// type 28. For example, -50 of any type gives 50, and 30 of type 28 gives 30.
+        /// caught here. A negative total counts as an addition for types other than 28, and so does
+        /// a positive one for type 28. For example, -50 of another type gives 50, and 30 of type 28
+        /// gives 30.
         /// </summary>
         public decimal GetYingShouAddTotal(decimal total,string vchType)
         {
             decimal ff = 0;
             int VchType = int.Parse(vchType);
-            if (total < 0)
+            if (VchType != 28 && total < 0)
             {
                 ff = Math.Abs(total);
             }
