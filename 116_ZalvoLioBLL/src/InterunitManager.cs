@@ -215,7 +215,7 @@ namespace ZalvoLio.BLL
 
                 foreach (DataRow item in dt.Rows)
                 {
-                    if (Convert.ToBoolean(item["IsFailed"]))
+                    if (Convert.ToInt32(item["IsFailed"]) != 1 && Convert.ToInt32(item["IsFailed"]) != 2)
                     {
                         error.Add(new { Name = item["Name"].ToString(), Description = item["Description"].ToString() });
                         continue;
