@@ -234,7 +234,7 @@ namespace ZalvoLio.BLL
 
                                 {
 
-                                    string mobile = em.GetEmployeeMobilePhone(msg.ReceiverTypeID);
+                                    string mobile = em.GetEmployeeMobilePhone(tid);
 
                                     if (string.IsNullOrWhiteSpace(mobile))
 
@@ -261,7 +261,7 @@ namespace ZalvoLio.BLL
 
                                     ReceiverName = msg.ReceiverName,   
 
-                                    ReceiverID =msg.ReceiverTypeID,   
+                                    ReceiverID =tid,   
 
                                     RecevierType = SMSRecevierType.Employee,  
 
