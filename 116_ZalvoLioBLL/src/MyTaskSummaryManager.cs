@@ -85,7 +85,7 @@ namespace ZalvoLio.BLL
                     CrmImMessageInfo message = new CrmImMessageInfo()
                     {
                         MsgType = MessageType.System,
-                        Content = "目标总结通知：" + taskInfo.CreatorName + "于" + System.DateTime.Now.ToShortDateString() + "新增了对目标【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + 16 + "]』",
+                        Content = "目标总结通知：" + CurrentUserInfo.Name + "于" + System.DateTime.Now.ToShortDateString() + "新增了对目标【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + 16 + "]』",
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
@@ -186,7 +186,7 @@ namespace ZalvoLio.BLL
                     CrmImMessageInfo message = new CrmImMessageInfo()
                     {
                         MsgType = MessageType.System,
-                        Content = "日程总结通知：" + taskInfo.CreatorName + "于" + System.DateTime.Now.ToShortDateString() + "新增了对日程【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + 16 + "]』",
+                        Content = "日程总结通知：" + CurrentUserInfo.Name + "于" + System.DateTime.Now.ToShortDateString() + "新增了对日程【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + 16 + "]』",
                         SenderName = "管理员",
                         SenderTypeID = "0000000000",
                         BeginSendTime = DateTime.Now,
