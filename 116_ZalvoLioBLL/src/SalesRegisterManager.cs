@@ -266,6 +266,9 @@ namespace ZalvoLio.BLL
                 {
                     //当没有设置日期限定时，默认设定最近3个月
                     search.DateLowerLimit = DateTime.Now.AddMonths(-3);
+                }
+                if (!search.DateUpperLimit.HasValue)
+                {
                     search.DateUpperLimit = DateTime.Now;
                 }
 
@@ -1764,6 +1767,9 @@ namespace ZalvoLio.BLL
                 {
                     //当没有设置日期限定时，默认设定最近3个月
                     search.DateLowerLimit = DateTime.Now.AddMonths(-3);
+                }
+                if (!search.DateUpperLimit.HasValue)
+                {
                     search.DateUpperLimit = DateTime.Now;
                 }
 
