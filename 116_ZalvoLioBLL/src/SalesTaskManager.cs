@@ -266,7 +266,8 @@ namespace ZalvoLio.BLL
                     string salesTaskInterunitTypeId = DAL.getSalesTaskInterunit(salesTask.TypeID);
 
                     // The three-argument overload keeps the stored completion date when the status
-                    // is final, and returns the current time otherwise.
+                    // is final (or uses the current time if none is set), and returns the fixed
+                    // placeholder date otherwise.
                     salesTask.CompleteDate = GetSaleCompleteDate(salesTask.Style, salesTask.StatusID.Value, salesTask.TypeID);
 
                     salesTask.ModifyTypeID = CurrentUserInfo.TypeID;
@@ -467,9 +468,9 @@ namespace ZalvoLio.BLL
             }
         }
         /// <summary>
-        /// Completion date on edit. At the final level the stored completion date is kept, and at
-        /// any other level the current time is used. CompleteDate.Value throws if the stored row
-        /// has no date.
+        /// Completion date on edit. At the final level the stored completion date is kept, or the
+        /// current time is used when no completion date is set yet. At any other level the same
+        /// fixed date as on add is used.
         /// </summary>
         public DateTime GetSaleCompleteDate(string salesTaskStyleId, int statusId, string salesTaskTypeId)
         {
@@ -482,9 +483,14 @@ namespace ZalvoLio.BLL
                 maxStatusId = saleTasklevlList.Where(p => p.CoSalesTaskStyleTypeID == salesTaskStyleId).Max(p => p.ID);
                 if (statusId == maxStatusId.Value)
                 {
-                    return GetSalesTaskDetail(salesTaskTypeId).CompleteDate.Value;
+                    DateTime? storedDate = GetSalesTaskDetail(salesTaskTypeId).CompleteDate;
+                    if (storedDate.HasValue && storedDate.Value.Date != DateTime.Parse("1905-03-14"))
+                    {
+                        return storedDate.Value;
+                    }
+                    return DateTime.Now;
                 }
-                return DateTime.Now;
+                return DateTime.Parse("1905-03-14");
             }
             catch (CrmCustomException)
             {
