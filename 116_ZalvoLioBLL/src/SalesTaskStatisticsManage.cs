@@ -120,8 +120,8 @@ namespace ZalvoLio.BLL
                         sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", dr["SaleTaskCount"]);
                         sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0:C2}</td>", invented);
                         sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Target == 0 ? string.Empty : string.Format("{0:p}", (LastMoney + invented) / Target));
-                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", evolve / Target));
-                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", lose / Target));
+                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", evolve / Total));
+                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", lose / Total));
                         sb.Append("</tr>");
                     }
 
@@ -169,8 +169,8 @@ namespace ZalvoLio.BLL
                         sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", dr["SaleTaskCount"]);
                         sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0:C2}</td>", invented);
                         sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Target == 0 ? string.Empty : string.Format("{0:p}", (LastMoney + invented) / Target));
-                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", evolve / Target));
-                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", lose / Target));
+                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", evolve / Total));
+                        sb.AppendFormat("<td class=\"nowrap\" style=\"vertical-align:middle; text-align:center\">{0}</td>", Total == 0 ? string.Empty : string.Format("{0:p}", lose / Total));
 
                         foreach (DataRow dt in saleReportStates.Rows)
                         {
