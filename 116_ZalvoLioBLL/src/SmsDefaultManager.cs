@@ -39,8 +39,8 @@ namespace ZalvoLio.BLL
                     string SexName = "";
                     //客户名称
                     string ObjectName = "";
-                    // dt, SexName and ObjectName are shared across the loop and not reset, so a
-                    // contact whose lookup finds no row keeps the previous contact's gender and
+                    // dt, SexName and ObjectName are shared across the loop and reset before each
+                    // lookup, so a contact whose lookup finds no row gets an empty gender and
                     // company.
                     DataTable dt = null;
                     SmsGroupManagerDAL Manager = new SmsGroupManagerDAL();
@@ -63,6 +63,8 @@ namespace ZalvoLio.BLL
                             if (s.Content.LastIndexOf("$联系人性别$") != -1 ||
                                 s.Content.LastIndexOf("$客户名称$") != -1)
                             {
+                                SexName = "";
+                                ObjectName = "";
                                 dt = Manager.SelectLinkMan(s.ReceiverID);
                                 if (dt != null && dt.Rows.Count > 0)
                                 {
