@@ -91,9 +91,9 @@ namespace ZalvoLio.BLL
                     string[] ts = item.TypeID.Split(',');
                     foreach (string t in ts)
                     {
-                        // This is a substring test, not a whole-token match: with a history of
-                        // "12,30", a new ID "3" counts as present and is skipped.
-                        if (typeidHis.IndexOf(t) < 0)
+                        // This is a whole-token match: with a history of
+                        // "12,30", a new ID "3" is not present and is added.
+                        if (("," + typeidHis + ",").IndexOf("," + t + ",") < 0)
                         {
                             // A trailing comma is reused, so IDs don't get doubled separators; an
                             // empty history still gets a leading comma, e.g. "" plus "5" gives
