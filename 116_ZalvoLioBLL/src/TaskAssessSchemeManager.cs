@@ -220,7 +220,7 @@ namespace ZalvoLio.BLL
                 }
                 var retValue = new ListAndTotalCount<TaskAssessKPIItemInfo>()
                 {
-                    TotalCount = dt.Rows.Count,
+                    TotalCount = list.Count,
                     List = list
                 };
                 return retValue;
@@ -275,7 +275,7 @@ namespace ZalvoLio.BLL
                     PageSize = int.MaxValue
                 }).List;
                 TaskAssessSchemeInfo Value = new TaskAssessSchemeInfo();
-                if (list != null && list.Count > 0)
+                if (list != null && list.Exists(p => p.TypeID == typeId))
                 {
                     Value = list.Find(p => p.TypeID == typeId);
                     Value.DayKPIList = this.GetSchemeKPIList(typeId).List.FindAll(p => p.Type == TaskAssessType.DayKPIType);
