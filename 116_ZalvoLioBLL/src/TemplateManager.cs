@@ -149,10 +149,9 @@ namespace ZalvoLio.BLL
             try
             {
                 dal = new TemplateManagerDAL();
-                // The name check runs before both update and insert, so saving an existing
-                // template under its own unchanged name is skipped silently; nothing is reported
-                // when the name is taken.
-                if (!dal.IsExists(model.Name))
+                // The name check runs before both update and insert, but an existing template
+                // that keeps its own name passes it; nothing is reported when the name is taken.
+                if (HasOwnName(model) || !dal.IsExists(model.Name))
                 {
                     // An ID greater than zero means an existing template; zero or negative means a
                     // new one.
@@ -175,6 +174,13 @@ namespace ZalvoLio.BLL
                 Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, E));
                 throw new ProgramException(E.Message);
             }
+        }
+
+        private bool HasOwnName(ContentTemplateDetail model)
+        {
+            if (!(model.ID > 0)) return false;
+            DataTable dt = dal.GetById(model.ID.Value);
+            return dt.Rows.Count > 0 && new ContentTemplateDetail(dt.Rows[0]).Name == model.Name;
         }
     }
 }
