@@ -1432,10 +1432,8 @@ namespace ZalvoLio.BLL
                 {
                     this.workFlowSendMsg("AMD", "Add", nextNodeId, model.TypeID, "", "Signatary", model.FlowID.Value, 0);
                 }
-                // The Receiver notice passes an empty opinion, and WorkFlowAMDMsg acts only on
-                // "Add" or "Delete", so this call sends nothing. WorkFlowProcessNode passes "Add"
-                // in the same spot.
-                this.workFlowSendMsg("AMD", "", nextNodeId, model.TypeID, "", "Receiver", model.FlowID.Value, 0);
+                // The Receiver notice passes "Add", as WorkFlowProcessNode does in the same spot.
+                this.workFlowSendMsg("AMD", "Add", nextNodeId, model.TypeID, "", "Receiver", model.FlowID.Value, 0);
             }
             catch (CrmCustomException)
             {
@@ -1626,8 +1624,8 @@ namespace ZalvoLio.BLL
                 SourceTypeID = CoTypeID
             };
             // "4" and "8" share the approval path: the next handlers are told first, then the
-            // creator. Only "8" also clears earlier messages for non-writer styles after the
-            // handler notice.
+            // creator. Only "8" also clears earlier messages for non-writer styles when no
+            // handler notice was sent.
             if (Sign == "4" || Sign == "8")
             {
                 //获取当前节点的下个节点的处理人
@@ -1660,11 +1658,10 @@ namespace ZalvoLio.BLL
                         new MessageManager().SendWithoutException(CIMInfo, lstIds);
                     }
                 }
-                if (style != "Writor" && Sign == "8")
+                if (style != "Writor" && Sign == "8" && lstIds.Count == 0)
                 {
-                    // For "8" this runs after the handler notice was sent, so it also removes that
-                    // notice. It also removes the approval notice that is about to be built for
-                    // the creator, because the same source type and instance are used.
+                    // For "8" with no handler notice sent, older messages are cleared here; when
+                    // a handler notice was sent they were already cleared before it.
                     new MessageManager().Remove(MessageSourceType.WorkFlow, CoTypeID);
                 }
                 // The creator is always told of the approval, even when no next handler was found.
