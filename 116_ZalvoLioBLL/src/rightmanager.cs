@@ -1013,11 +1013,10 @@ namespace ZalvoLio.BLL
             }
             cantEditNames = new List<string>();
             // The single-record path also throws here instead of reporting through cantEditNames.
-            // This branch has no admin shortcut, so admins are also judged by
-            // CheckSingleRecordEditRight.
+            // Admins skip the check, as in the delete path.
             if (preelectionIds.Count == 1)//批量的时候新写检测方法
             {
-                if (CheckSingleRecordEditRight(objectType,module, viewmodule, preelectionIds[0]))
+                if (CurrentUserInfo.IsAdmin || CheckSingleRecordEditRight(objectType,module, viewmodule, preelectionIds[0]))
                 {
                     return preelectionIds;
                 }
