@@ -50,7 +50,7 @@ namespace ZalvoLio.Business.OA
                 throw new BusinessException(UILang.OA.Meet_MeetEndTimeIsEmpty);
             }
 
-            if (meet.StartTime == null)
+            if (meet.EndTime == null)
             {
                 throw new BusinessException(UILang.OA.Meet_MeetEndTimeIsEmpty);
             }
