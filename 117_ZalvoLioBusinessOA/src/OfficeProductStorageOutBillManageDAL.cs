@@ -193,7 +193,7 @@ namespace ZalvoLio.Business.OA
 	                    BEGIN
 
                             --取出平均单价
-			                SELECT @Price=Balance/Amount FROM dbo.Crm_OfficeProductStorage WHERE ProductTypeID=@ProductTypeID;		
+			                SELECT @Price=ISNULL(Balance/NULLIF(Amount,0),0) FROM dbo.Crm_OfficeProductStorage WHERE ProductTypeID=@ProductTypeID;		
 
 		                    UPDATE Crm_OfficeProductStorage SET Amount=Amount + @Amount,Balance=Balance + @Amount*@Price WHERE ProductTypeID=@ProductTypeID
 		
