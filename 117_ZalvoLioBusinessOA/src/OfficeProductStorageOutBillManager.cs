@@ -42,7 +42,7 @@ namespace ZalvoLio.Business.OA
             {
                 throw new ArgumentNullException("model");
             }
-            if (products == null && products.Count == 0)
+            if (products == null || products.Count == 0)
             {
                 throw new BusinessException(UILang.OA.OfficeProductStorageOutBill_NotFindProduct);
             }
