@@ -14,8 +14,8 @@ namespace ZalvoLio.Common.Util
 
         static CrmLogger()
         {
-            _Enable = true;
-            bool.TryParse(ConfigurationManager.AppSettings["LoggerEnabled"], out _Enable);
+            bool enabled;
+            _Enable = !bool.TryParse(ConfigurationManager.AppSettings["LoggerEnabled"], out enabled) || enabled;
         }
 
         /// <summary>
