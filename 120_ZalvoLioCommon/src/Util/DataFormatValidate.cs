@@ -16,7 +16,7 @@ namespace ZalvoLio.Common.Util
         /// <summary>
         /// 小数的正则表达式
         /// </summary>
-        public const string regDecimal = "^-?[0-9]+[.]?[0-9]+$"; 
+        public const string regDecimal = "^-?[0-9]+([.][0-9]+)?$"; 
         /// <summary>
         /// 验证中文的正则表达式
         /// </summary>
@@ -40,7 +40,7 @@ namespace ZalvoLio.Common.Util
         /// <summary>
         /// 验证ip地址的正则表达式
         /// </summary>
-        public const string regIpAddress = @"^([1-9]{1,2}|1\d{1,2}|2[0-4]?\d|25[0-5])\.((\d{1,2}|1\d{1,2}|2[0-4]?\d|25[0-5])\.){2}([1-9]{1,2}|1\d{1,2}|2[0-4]?\d|25[0-5])$"; 
+        public const string regIpAddress = @"^([1-9]\d?|1\d{1,2}|2[0-4]?\d|25[0-5])\.((\d{1,2}|1\d{1,2}|2[0-4]?\d|25[0-5])\.){2}([1-9]\d?|1\d{1,2}|2[0-4]?\d|25[0-5])$"; 
         /// <summary>
         /// 验证非法的文件名(文件系统不兼容)
         /// </summary>
