@@ -45,34 +45,37 @@ namespace ZalvoLio.Common.Util
         {
             DateTime now = DateTime.Now;
             List<string> clearkeys = new List<string>();
-            // Purging happens only here, when a new code is issued. Nothing removes old entries if
-            // no new codes are requested.
-            foreach (string key in _codeCache.Keys)
+            lock (_codeCache)
             {
-                IdentifyingCodeInfo info = GetExistCode(key);
-                if (info != null && info.IsExpired == true)
+                // Purging happens only here, when a new code is issued. Nothing removes old entries if
+                // no new codes are requested.
+                foreach (string key in _codeCache.Keys)
                 {
-                    // An expired code stays in the cache for five more minutes before it is
-                    // purged. For example, a code issued at 10:00 expires at 10:01 and is dropped
-                    // by the first call to this method after 10:06.
-                    if (info.ExpiredTime.AddMinutes(5) < now)
+                    IdentifyingCodeInfo info = GetExistCode(key);
+                    if (info != null && info.IsExpired == true)
                     {
-                        clearkeys.Add(key);
+                        // An expired code stays in the cache for five more minutes before it is
+                        // purged. For example, a code issued at 10:00 expires at 10:01 and is dropped
+                        // by the first call to this method after 10:06.
+                        if (info.ExpiredTime.AddMinutes(5) < now)
+                        {
+                            clearkeys.Add(key);
+                        }
                     }
                 }
-            }
-            // Keys are collected first and removed afterwards, because removing from a Hashtable
-            // while enumerating its Keys throws InvalidOperationException.
-            foreach (string key in clearkeys)
-            {
-                _codeCache.Remove(key);
-            }
+                // Keys are collected first and removed afterwards, because removing from a Hashtable
+                // while enumerating its Keys throws InvalidOperationException.
+                foreach (string key in clearkeys)
+                {
+                    _codeCache.Remove(key);
+                }
 
-            IdentifyingCodeInfo codeinfo = new IdentifyingCodeInfo();
-            // The key is the lower-cased code, so lookups and removal are case-insensitive.
-            // Hashtable.Add throws ArgumentException if that key is already present.
-            _codeCache.Add(codeinfo.Code.ToLower(), codeinfo);
-            return codeinfo;
+                IdentifyingCodeInfo codeinfo = new IdentifyingCodeInfo();
+                // The key is the lower-cased code, so lookups and removal are case-insensitive.
+                // Hashtable.Add throws ArgumentException if that key is already present.
+                _codeCache.Add(codeinfo.Code.ToLower(), codeinfo);
+                return codeinfo;
+            }
         }
 
         /// <summary>
@@ -90,6 +93,7 @@ namespace ZalvoLio.Common.Util
 
             // Lower-cased so that input matches the key form used when the code was stored.
             inputcode = inputcode.ToLower();
+            lock (_codeCache)
             if (_codeCache.ContainsKey(inputcode))
             {
                 return (IdentifyingCodeInfo)_codeCache[inputcode];
@@ -111,6 +115,7 @@ namespace ZalvoLio.Common.Util
             }
 
             inputcode = inputcode.ToLower();
+            lock (_codeCache)
             if (_codeCache.ContainsKey(inputcode))
             {
                 _codeCache.Remove(inputcode);
