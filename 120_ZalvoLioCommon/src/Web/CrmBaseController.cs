@@ -192,7 +192,7 @@ namespace ZalvoLio.Common.Web
         /// Appends one JSON object per row, comma-separated, and recurses into children with level
         /// + 1. Keys template, url, disabled, hasRight and requestAudit are written unquoted, so
         /// the output is a script literal rather than strict JSON. A row whose value equals its own
-        /// parent recurses without end.
+        /// parent is not listed among its own children.
         /// </summary>
         private void ConvertDataTableToJsonTreeData(DataRow[] rows, DataTable dt, DataTableToJsonTreeOption option, int level, ref StringBuilder buf)
         {
@@ -227,7 +227,7 @@ namespace ZalvoLio.Common.Web
 
                 string isRequestApproval = isExistIsAuditField ? (row["IsAudit"] != DBNull.Value && row["IsAudit"].ToString() == "1" ? "true" : "false") : "false";
 
-                string otherValue = isExistOtherValue ? row["Value"].ToString() : "";
+                string otherValue = isExistOtherValue ? row["Value"].ToString().ReplaceJsonEscapeChar() : "";
                 string sonNumber = isExistSonNumber ? row["SonNumber"].ToString().Trim().ReplaceJsonEscapeChar() : "";
 
                 string disabled = "false";
@@ -279,7 +279,7 @@ namespace ZalvoLio.Common.Web
                     }
                 }
 
-                DataRow[] next_rows = GetChildRowsForJsonTree(dt, option.ParentFieldName, tag);
+                DataRow[] next_rows = GetChildRowsForJsonTree(dt, option.ParentFieldName, tag).Where(r => r != row).ToArray();
 
                 // Real children nest recursively; with none but a non-zero SonNumber an empty
                 // children array is written so the client can treat the node as expandable;
@@ -306,7 +306,7 @@ namespace ZalvoLio.Common.Web
 
                 if (isExistOtherValue)
                 {
-                    // Value column text is written without JSON escaping, unlike the other fields.
+                    // Value column text is JSON-escaped like the other fields.
                     buf.Append(",\"otherValue\":\"" + otherValue + "\"");
                 }
 
