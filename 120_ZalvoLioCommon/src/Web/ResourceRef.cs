@@ -12,14 +12,22 @@ using ZalvoLio.Common.Util;
 namespace ZalvoLio.Common.Web
 {
     /// <summary>
-    /// Resource links are collected in static buffers shared by every request; OutputStyleRef and
+    /// Resource links are collected in buffers kept per request in HttpContext.Items; OutputStyleRef and
     /// OutputScriptRef read and clear them.
     /// </summary>
     public static class ResourceRef
     {
         static XmlDocument _CacheSettingXmlDoc;
-        static StringBuilder _styleRefBuf;
-        static StringBuilder _scriptRefBuf;
+        static StringBuilder _styleRefBuf
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items["CRM_StyleRefBuf"] as StringBuilder; }
+            set { HttpContext.Current.Items["CRM_StyleRefBuf"] = value; }
+        }
+        static StringBuilder _scriptRefBuf
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items["CRM_ScriptRefBuf"] as StringBuilder; }
+            set { HttpContext.Current.Items["CRM_ScriptRefBuf"] = value; }
+        }
 
         /// <summary>
         /// 获取应用程序路径
@@ -48,7 +56,7 @@ namespace ZalvoLio.Common.Web
             string virPath = HttpContext.Current.Request.ApplicationPath;
             string u = HttpContext.Current.Request.Url.AbsoluteUri;
             if (virPath == "/")
-                u = u.Replace(HttpContext.Current.Request.Url.PathAndQuery, "");
+                u = u.EndsWith(HttpContext.Current.Request.Url.PathAndQuery) ? u.Substring(0, u.Length - HttpContext.Current.Request.Url.PathAndQuery.Length) : u.Replace(HttpContext.Current.Request.Url.PathAndQuery, "");
             else
                 u = u.Replace(HttpContext.Current.Request.Url.PathAndQuery.Replace(virPath, ""), "");
             if (!u.EndsWith("/"))
