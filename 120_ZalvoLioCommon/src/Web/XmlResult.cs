@@ -44,7 +44,7 @@ namespace ZalvoLio.Common.Web
             // XmlSerializer needs a public type with a parameterless constructor; other types
             // throw here.
             var seralizer = new XmlSerializer(this.Data.GetType());
-            seralizer.Serialize(response.OutputStream, this.Data);
+            seralizer.Serialize(response.Output, this.Data);
         }
     }
 }
