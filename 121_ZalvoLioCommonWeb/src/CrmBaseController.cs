@@ -322,7 +322,7 @@ namespace ZalvoLio.Common.Web
                 }
                 //以上为基本属性
                 //生成子节点
-                DataRow[] childRows = GetChildRowsForJsonTree(dt, option.ParentFieldName, value);
+                DataRow[] childRows = GetChildRowsForJsonTree(dt, option.ParentFieldName, value).Where(r => r != dataRow).ToArray();
                 if (childRows.Length > 0)
                 {
                     buf.Append(",\"children\":[");
@@ -344,8 +344,8 @@ namespace ZalvoLio.Common.Web
                 }
                 if (bValueOther)
                 {
-                    // valueOther is not escaped, unlike the other fields.
-                    buf.Append(",\"otherValue\":\"" + valueOther + "\"");
+                    // valueOther is escaped like the other fields, but not trimmed.
+                    buf.Append(",\"otherValue\":\"" + valueOther.ReplaceJsonEscapeChar() + "\"");
                 }
                 if (!string.IsNullOrEmpty(iconCls))
                 {
@@ -471,7 +471,7 @@ namespace ZalvoLio.Common.Web
 
 
                 //生成子节点
-                DataRow[] childRows = GetChildRowsForJsonTree(dt, option.ParentFieldName, value);
+                DataRow[] childRows = GetChildRowsForJsonTree(dt, option.ParentFieldName, value).Where(r => r != dataRow).ToArray();
                 if (childRows.Length > 0)
                 {
                     buf.Append(",nodes:[");
