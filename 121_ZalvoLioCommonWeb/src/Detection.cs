@@ -6,11 +6,11 @@ namespace ZalvoLio.Common.Web
     {
         /// <summary>
         /// Matches the user agent case-insensitively against iPad, iPhone, Android and Windows
-        /// Phone; a request with no user agent reaches the regex with null.
+        /// Phone; a request with no user agent is matched as empty text.
         /// </summary>
         public static bool IsMobileDev()
         {
-            return System.Text.RegularExpressions.Regex.IsMatch(HttpContext.Current.Request.UserAgent, @"(ipad|iphone|android|windows\sphone)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            return System.Text.RegularExpressions.Regex.IsMatch(HttpContext.Current.Request.UserAgent ?? string.Empty, @"(ipad|iphone|android|windows\sphone)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
         /// <summary>
