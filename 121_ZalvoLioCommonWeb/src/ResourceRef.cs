@@ -195,7 +195,7 @@ namespace ZalvoLio.Common.Web
             string pathQuery = HttpContext.Current.Request.Url.PathAndQuery.ToLower();
 
             if (appPath == "/" || ConfigurationManager.AppSettings["RouterMapToVirtualModel"].ToLower() == "true")
-                url = url.Replace(pathQuery, "");
+                url = url.EndsWith(pathQuery) ? url.Substring(0, url.Length - pathQuery.Length) : url.Replace(pathQuery, "");
             else
                 url = url.Replace(pathQuery.Replace(appPath, ""), "");
 
@@ -581,7 +581,7 @@ namespace ZalvoLio.Common.Web
             {
                 page.Html.ViewContext.Controller.ViewData[_Script] = new StringBuilder(512);
             }
-            (page.Html.ViewContext.Controller.ViewData[_Style] as StringBuilder).Append(StyleFile("Res.aspx?t=c&v=" + StaticResourceMergeCacheVersion() + "&k=" + path));
+            (page.Html.ViewContext.Controller.ViewData[_Style] as StringBuilder).Append("<link href=\"" + BuildStaticPath(_getResourceUrl("Res.aspx?t=c&v=" + StaticResourceMergeCacheVersion() + "&k=" + path), false) + "\" charset=\"utf-8\" rel=\"stylesheet\" type=\"text/css\" />\r\n");
 
             temp.Clear();
             foreach (string s in scripts)
@@ -591,7 +591,7 @@ namespace ZalvoLio.Common.Web
             }
             path = CompressorListString(temp.ToString()).Base64Encode("utf-8");
 
-            (page.Html.ViewContext.Controller.ViewData[_Script] as StringBuilder).Append(ScriptFile("Res.aspx?t=j&v=" + StaticResourceMergeCacheVersion() + "&k=" + path));
+            (page.Html.ViewContext.Controller.ViewData[_Script] as StringBuilder).Append("<script type=\"text/javascript\" charset=\"utf-8\" src=\"" + BuildStaticPath(_getResourceUrl("Res.aspx?t=j&v=" + StaticResourceMergeCacheVersion() + "&k=" + path), false) + "\"></script>\r\n");
         }
 
         /// <summary>
