@@ -485,7 +485,7 @@ namespace ZalvoLio.Common.UIControls
 
             }
 
-            sbHtml.Append(string.Format(CreateDetailHtml(fieldType, displayValue, isSecrecy, valueclassName, warpline,appname)));
+            sbHtml.Append(CreateDetailHtml(fieldType, displayValue, isSecrecy, valueclassName, warpline,appname));
             sbHtml.Append("</div>");
             return sbHtml.ToString();
         }
@@ -639,7 +639,7 @@ namespace ZalvoLio.Common.UIControls
                             }
                             else
                             {
-                                sbHtml.Append(string.Format("<div class=\"{1}\">{0}</div>", HttpUtility.HtmlEncode(disply), valueclassName));
+                                sbHtml.Append(string.Format("<div class=\"{1}\">{0}</div>", fieldType == FormFieldShowType.Textarea ? HttpUtility.HtmlEncode(disply).LineToBR() : HttpUtility.HtmlEncode(disply), valueclassName));
                             }
                 }
             }
@@ -911,7 +911,7 @@ namespace ZalvoLio.Common.UIControls
                     {
                         string editorHtmlElementId = string.Format("{0}_editor", fieldName);
 
-                        sbHtml.AppendFormat("<div style=\" \"><div disable=\"{5}\" placeholder=\"{4}\" for=\"{0}\" html-editor=\"summernote\" id=\"{3}\"></div><textarea {2} style=\" display:none;\"  id=\"{0}\" name=\"HtmlEditor\">{1}</textarea></div>", fieldName, Helper.LocalImageDecode(defaultvalue_name), GetControlValidate(validate), editorHtmlElementId, placeholder, ((isDisabled.HasValue && isDisabled.Value) && (isReadonly.HasValue && isReadonly.Value)).ToString().ToLower());
+                        sbHtml.AppendFormat("<div style=\" \"><div disable=\"{5}\" placeholder=\"{4}\" for=\"{0}\" html-editor=\"summernote\" id=\"{3}\"></div><textarea {2} style=\" display:none;\"  id=\"{0}\" name=\"HtmlEditor\">{1}</textarea></div>", fieldName, HttpUtility.HtmlEncode(Helper.LocalImageDecode(defaultvalue_name)), GetControlValidate(validate), editorHtmlElementId, placeholder, ((isDisabled.HasValue && isDisabled.Value) || (isReadonly.HasValue && isReadonly.Value)).ToString().ToLower());
 
                         break;
 
@@ -943,8 +943,6 @@ namespace ZalvoLio.Common.UIControls
                     {
 
                         string defaultValue = GetControlValue(defaultDataList);
-
-                        defaultValue = ResourceRef.Url("~"+defaultValue);
 
                         bool isDefault = defaultDataList == null || defaultDataList.Count == 0;
                         if (defaultDataList != null && defaultDataList.Count > 0)
