@@ -407,6 +407,12 @@ namespace ZalvoLio.Common.UIControls
                 }
             }
 
+            if (defaultVal != null)
+            {
+                int selectedValue = Convert.ToInt32(defaultVal);
+                sb.Replace(string.Format(@"<option value=""{0}"">", selectedValue), string.Format(@"<option value=""{0}"" selected=""selected"">", selectedValue));
+            }
+
             sb.Append(@"</select>");
 
             // Braces are doubled so string.Format emits literal JavaScript object braces.
@@ -591,6 +597,12 @@ namespace ZalvoLio.Common.UIControls
 						}
 						break;
 				}
+			}
+
+			if (defaultVal != null)
+			{
+				int selectedValue = Convert.ToInt32(defaultVal);
+				sb.Replace(string.Format(@"<option value=""{0}"">", selectedValue), string.Format(@"<option value=""{0}"" selected=""selected"">", selectedValue));
 			}
 
 			sb.Append(@"</select>");
