@@ -337,7 +337,7 @@ namespace ZalvoLio.Common.UIControls
                                     shields.Add(val);
                                 break;
                             case ContentTemplateType.Contact:
-                                if (!mdls.Contains(SoftWareMoudle.Sales))
+                                if (!mdls.Contains(SoftWareMoudle.PSM))
                                     shields.Add(val);
                                 break;
                             case ContentTemplateType.Document:
