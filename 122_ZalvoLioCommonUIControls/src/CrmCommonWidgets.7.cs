@@ -177,7 +177,7 @@ namespace ZalvoLio.Common.UIControls
             }
 
             //周次数量
-            int weekCount = 4;
+            int weekCount = today.WeekCount();
             if (currentDT != null)
             {
                 weekCount = currentDT.Value.WeekCount();
@@ -824,10 +824,14 @@ $('#{0}_enum_m').click(function(){{ {1} }});
                 return htmlContent;
             }
             else {
+                int offset = 0;
                 foreach(Match item in mc) {
                     var itemStr = item.Groups["imgUrl"].Value;
 
-                    htmlContent = htmlContent.Replace(itemStr,string.Format("{0}/{1}", refPath, itemStr));
+                    string newStr = string.Format("{0}/{1}", refPath, itemStr);
+                    int pos = item.Groups["imgUrl"].Index + offset;
+                    htmlContent = htmlContent.Remove(pos, itemStr.Length).Insert(pos, newStr);
+                    offset += newStr.Length - itemStr.Length;
 
                 }
             }
