@@ -128,11 +128,11 @@ namespace ZalvoLio.DAL
                 {
                     if (condition.Length > 0)
                     {
-                        condition.AppendFormat(" AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", filter.ScheduledDate);
+                        condition.AppendFormat(" AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", Convert.ToInt32(filter.ScheduledDate));
                     }
                     else
                     {
-                        condition.AppendFormat(" convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", filter.ScheduledDate);
+                        condition.AppendFormat(" convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", Convert.ToInt32(filter.ScheduledDate));
                     }
                 }
                 #endregion
@@ -796,7 +796,7 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(dbCommand, "@chvBBSTypeID", DbType.String, newInfo.TypeID);
                     DbInstance.AddInParameter(dbCommand, "@EmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
                     DbInstance.AddInParameter(dbCommand, "@Subscribe", DbType.Boolean, Convert.ToInt32(newInfo.Subscribe));
-                    DbInstance.AddInParameter(dbCommand, "@nDataType", DbType.Boolean, newInfo.DataType);
+                    DbInstance.AddInParameter(dbCommand, "@nDataType", DbType.Int32, newInfo.DataType);
                     DbInstance.AddInParameter(dbCommand, "@ParentTypeID", DbType.String, newInfo.ParentTypeID);
                     DbInstance.AddInParameter(dbCommand, "@BBS_REPLY_EXP", DbType.Int32, newInfo.BBS_REPLY_EXP);
                     DbInstance.AddInParameter(dbCommand, "@BBS_ADD_EXP", DbType.Int32, newInfo.BBS_ADD_EXP);
@@ -1435,11 +1435,11 @@ namespace ZalvoLio.DAL
                 {
                     if (condition.Length > 0)
                     {
-                        condition.AppendFormat(" AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", filter.ScheduledDate);
+                        condition.AppendFormat(" AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", Convert.ToInt32(filter.ScheduledDate));
                     }
                     else
                     {
-                        condition.AppendFormat(" convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", filter.ScheduledDate);
+                        condition.AppendFormat(" convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", Convert.ToInt32(filter.ScheduledDate));
                     }
                 }
                 #endregion
