@@ -107,7 +107,7 @@ namespace ZalvoLio.DAL
 		                        ('{2}', {3}, GETDATE(), {4}, {5}, '{6}')
                         END
 
-                        GO
+                        ;
 
                         ", EscapeSqlText(item.CobjectTypeId), string.Join(",", behindTaskTypeArray), EscapeSqlText(item.CreatorTypeID), (int)item.TaskType, (int)item.TaskState, item.ErrorCount, EscapeSqlText(item.CobjectTypeId));
                     }
@@ -122,7 +122,7 @@ namespace ZalvoLio.DAL
                         VALUES
 	                        ('{0}', {1}, GETDATE(), {2}, {3}, '{4}')
 
-                        GO
+                        ;
 
                         ", EscapeSqlText(item.CreatorTypeID), (int)item.TaskType, (int)item.TaskState, item.ErrorCount, EscapeSqlText(item.CobjectTypeId));
                     }
