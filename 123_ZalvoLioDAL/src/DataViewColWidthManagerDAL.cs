@@ -490,10 +490,9 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(dbCommand, "PageName", DbType.String, pageName);
                     for (int i = 0; i < rows.Count; i++)
                     {
-                        // Only the grid ID is cast to lower case in the SQL parameters for this
-                        // batch if it was lowercased by the caller. Here each grid ID is taken as
-                        // it appears in the dictionary key.
-                        DbInstance.AddInParameter(dbCommand, "DataViewID" + i, DbType.String, rows[i][0]);
+                        // Each grid ID from the dictionary key is lowercased here, the same way
+                        // the other methods store it.
+                        DbInstance.AddInParameter(dbCommand, "DataViewID" + i, DbType.String, rows[i][0].ToString().ToLower());
                         DbInstance.AddInParameter(dbCommand, "BindName" + i, DbType.String, rows[i][1]);
                         DbInstance.AddInParameter(dbCommand, "Width" + i, DbType.Int32, rows[i][2]);
                     }
