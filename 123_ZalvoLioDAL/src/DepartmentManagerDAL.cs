@@ -246,9 +246,9 @@ namespace ZalvoLio.DAL
             using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
             {
                 DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
-                // ExecuteScalar returns null when no row has this TypeID, so an unknown id makes
-                // ToString throw NullReferenceException.
-                return DbInstance.ExecuteScalar(cmd).ToString();
+                // ExecuteScalar returns null when no row has this TypeID, so an unknown id yields
+                // an empty string.
+                return Convert.ToString(DbInstance.ExecuteScalar(cmd));
             }
         }
         #endregion
