@@ -260,9 +260,10 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                // This query and the employee queries below use prefixed column names in both
-                // layouts and do not branch on IsHH.
-                string sqlGetDY = "select dfullname,dtypeId from department ";
+                // This query picks its column names by IsHH; the aliases keep the older names
+                // that callers read.
+                string sqlGetDY = IsHH ? "select dfullname,dtypeId from department "
+                    : "select fullname as dfullname,typeId as dtypeId from department ";
                 DataSet dyDataSet = DbInstance.ExecuteDataSet(CommandType.Text, sqlGetDY);
                 DataTable dyDataTable = dyDataSet.Tables[0];
                 return dyDataTable;
@@ -425,7 +426,8 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                string sqlGetDY = "select efullname,ename,etypeId from employee ";
+                string sqlGetDY = IsHH ? "select efullname,ename,etypeId from employee "
+                    : "select fullname as efullname,[name] as ename,typeId as etypeId from employee ";
                 DataSet dyDataSet = DbInstance.ExecuteDataSet(CommandType.Text, sqlGetDY);
                 DataTable dyDataTable = dyDataSet.Tables[0];
                 return dyDataTable;
