@@ -922,8 +922,8 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(cmd, "@dtCreateDateUpperLimit", DbType.DateTime, filter.EndCreateTime);
                     DbInstance.AddInParameter(cmd, "@dtRequestDateLowerLimit", DbType.DateTime, filter.StartRequestTime);
                     DbInstance.AddInParameter(cmd, "@dtRequestDateUpperLimit", DbType.DateTime, filter.EndRequestTime);
-                    DbInstance.AddInParameter(cmd, "@nPageNo ", DbType.Int32, pageSize);
-                    DbInstance.AddInParameter(cmd, "@nPageSize ", DbType.Int32, pageIndex);
+                    DbInstance.AddInParameter(cmd, "@nPageNo ", DbType.Int32, pageIndex);
+                    DbInstance.AddInParameter(cmd, "@nPageSize ", DbType.Int32, pageSize);
                     DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID ", DbType.String, filter.EmployeeTypeID);
                     DbInstance.AddInParameter(cmd, "@nStatus ", DbType.String, filter.ProcessState);
                     DbInstance.AddInParameter(cmd, "@chvCommodityName ", DbType.String, filter.ServiceProduct);
