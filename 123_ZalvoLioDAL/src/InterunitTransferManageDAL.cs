@@ -64,7 +64,7 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(cmd, "@chvHandOverDepartment", DbType.String, cfg.HandOverDepartment);           //移交部门
                     DbInstance.AddInParameter(cmd, "@chvHandOverDepartment1", DbType.String, cfg.HandOverDepartment1);         //自营
                     DbInstance.AddInParameter(cmd, "@chvHandOverDepartment2", DbType.String, cfg.HandOverDepartment2);         //分销
-                    DbInstance.AddInParameter(cmd, "@chvHandOverDepartment3", DbType.String, cfg.HandOverDepartment2);         //生产
+                    DbInstance.AddInParameter(cmd, "@chvHandOverDepartment3", DbType.String, cfg.HandOverDepartment3);         //生产
                     DbInstance.AddInParameter(cmd, "@chvHandOverDepartment4", DbType.String, cfg.HandOverDepartment4);         //生产
                     DbInstance.AddInParameter(cmd, "@intHandOverDepartmentRange", DbType.String, cfg.HandOverDepartmentRange);      //移交部门范围
                     DbInstance.AddInParameter(cmd, "@intHandOverDepartmentRange1", DbType.String, cfg.HandOverDepartmentRange1);    //自营
