@@ -217,14 +217,15 @@ namespace ZalvoLio.DAL
         public int SelectNameCount(string name, int? oldID)
         {
             // With oldID set, that record is left out of the count, so an edit that keeps its own
-            // name is not reported as a duplicate. The count covers every employee's entries, not
-            // just the current user's.
-            string sql = oldID.HasValue ? "select count(0) from CRM_ExMailAddresslist where MailName =@name And Id<>@oldID" : "select count(0) from CRM_ExMailAddresslist where MailName =@name";
+            // name is not reported as a duplicate. The count covers only the current user's
+            // entries.
+            string sql = oldID.HasValue ? "select count(0) from CRM_ExMailAddresslist where MailName =@name And EmployeeTypeID=@employeeTypeId And Id<>@oldID" : "select count(0) from CRM_ExMailAddresslist where MailName =@name And EmployeeTypeID=@employeeTypeId";
             try
             {
                 using (DbCommand comm = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(comm, "name", DbType.String, name);
+                    DbInstance.AddInParameter(comm, "employeeTypeId", DbType.String, CurrentUserInfo.TypeID);
                     if (oldID.HasValue) DbInstance.AddInParameter(comm, "oldID", DbType.Int32, oldID);
                     // COUNT always yields one row, so the scalar is never null here.
                     return Convert.ToInt32(DbInstance.ExecuteScalar(comm));
