@@ -353,7 +353,7 @@ namespace ZalvoLio.DAL
 
                                 IF ISNULL(@GroupType, '') =''
                                     SELECT  1
-                                ELSE IF @GroupType = 'linkman' 
+                                ELSE 
                                     BEGIN
                                         SELECT  a.ID ,
                                                 a.GroupID ,
@@ -361,31 +361,29 @@ namespace ZalvoLio.DAL
                                                 b.TypeID AS MemberTypeId,
                                                 (CASE ISNULL(b.OfficeEMail,'') WHEN '' THEN b.PersonEMail ELSE b.OfficeEMail END) AS MailAddress 
                                         FROM    Crm_EmailGroupMembers AS a
+                                                INNER JOIN dbo.Crm_EmailGroup AS g ON a.GroupID = g.ID
                                                 INNER JOIN dbo.CRM_LinkMan AS b ON a.MemberTypeID = b.TypeID
-                                                WHERE a.GroupID IN ({0}) {1}
-
-                                    END
-                                ELSE IF @GroupType = 'interunit'
-                                    BEGIN
+                                                WHERE g.GroupType = 'linkman' AND a.GroupID IN ({0}) {1}
+                                        UNION ALL
                                         SELECT  a.ID ,
                                                 a.GroupID ,
                                                 b.Name AS MemberName ,
                                                 b.TypeID AS MemberTypeId,
                                                 b.Email AS MailAddress
                                         FROM    Crm_EmailGroupMembers AS a
+                                                INNER JOIN dbo.Crm_EmailGroup AS g ON a.GroupID = g.ID
                                                 INNER JOIN dbo.CRM_Interunit AS b ON a.MemberTypeID = b.TypeID
-                                                WHERE a.GroupID IN ({0}) {1}
-                                    END
-                                ELSE 
-                                    BEGIN
+                                                WHERE g.GroupType = 'interunit' AND a.GroupID IN ({0}) {1}
+                                        UNION ALL
                                         SELECT  a.ID ,
                                                 a.GroupID ,
                                                 b.Name AS MemberName ,
                                                 b.TypeID AS MemberTypeId,
                                                 b.Email AS MailAddress
                                         FROM    Crm_EmailGroupMembers AS a
+                                                INNER JOIN dbo.Crm_EmailGroup AS g ON a.GroupID = g.ID
                                                 INNER JOIN dbo.CRM_Employee AS b ON a.MemberTypeID = b.TypeID
-                                                WHERE a.GroupID IN ({0}) {1}
+                                                WHERE g.GroupType NOT IN ('', 'linkman', 'interunit') AND a.GroupID IN ({0}) {1}
                                     END"
                     , string.Join(",", groupids.Select(groupid => { return "'" + groupid + "'"; }))
                     , exceluedmbrs.Length > 0 ? string.Format(@" AND b.TypeID NOT IN({0})", string.Join(",", exceluedmbrs.Select((objid, index) => { return "@ExcludedMember" + index; }))) : "");
