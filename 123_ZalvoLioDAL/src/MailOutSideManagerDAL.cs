@@ -460,7 +460,7 @@ namespace ZalvoLio.DAL
 				strsql.Append("DELETE dbo.CRM_Email From dbo.CRM_Email a inner join  crm_ExPanmailBox b on a.ExPanMailID=b.ID where " +
 					"b.mailType=@mailType and b.SendMan=@SendTypeID And b.MailSettingID=@MailSettingID;");
 			}
-			strsql.Append("Delete From crm_ExPanmailBox where mailType=@mailType And SendMan=@SendTypeID And MailSettingID=@MailSettingID;");
+			strsql.Append("Delete From crm_ExPanmailBox where mailType=@mailType And " + (mailType == MailType.Reveive ? "ReciveTypeID" : "SendMan") + "=@SendTypeID And MailSettingID=@MailSettingID;");
 			try
 			{
 				using (DbCommand deleteTRCommandStringCommond = base.DbInstance.GetSqlStringCommand(strsql.ToString()))
