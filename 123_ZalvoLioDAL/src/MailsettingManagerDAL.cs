@@ -125,13 +125,13 @@ namespace ZalvoLio.DAL
         }
 
         /// <summary>
-        /// 将所有邮箱变为非默认邮箱，并设置指定邮箱为默认邮箱
+        /// 将同一员工类型的所有邮箱变为非默认邮箱，并设置指定邮箱为默认邮箱
         /// </summary>
         /// <returns></returns>
         public int UpdateMailSettingDefaultMail(int id)
         {
             string strSql = @"
-                Update CRM_ExMailSetting Set [IsDefaultMail]=0 Where [IsDefaultMail]=1;
+                Update CRM_ExMailSetting Set [IsDefaultMail]=0 Where [IsDefaultMail]=1 And [EmployeeTypeID]=(Select [EmployeeTypeID] From CRM_ExMailSetting Where ID=@ID);
                 Update CRM_ExMailSetting Set [IsDefaultMail]=1 Where ID=@ID;
             ";
             try
