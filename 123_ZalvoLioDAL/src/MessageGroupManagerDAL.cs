@@ -300,11 +300,11 @@ namespace ZalvoLio.DAL
 
                     foreach (DataRow dr in ds.Tables[0].Rows)
                     {
-                        _operatorTypeID = dr["EmployeeTypeID"].ToString();
+                        string operatorTypeID = dr["EmployeeTypeID"].ToString();
                         //如果组内当前员工列表中不存在此员工
-                        if (!group.OperatorList.Exists(_operatorInfoCompare))
+                        if (!group.OperatorList.Exists(p => operatorTypeID == p.TypeID))
                         {
-                            delIDList.Add(_operatorTypeID);
+                            delIDList.Add(operatorTypeID);
                         }
                     }
 
