@@ -679,7 +679,7 @@ namespace ZalvoLio.DAL
                         msg.SenderTypeID.XmlEncode(), msg.SenderName.XmlEncode(),
                         receiverTypeID.XmlEncode(),
                         msg.SourceType.ToString().XmlEncode(), msg.SourceTypeID.XmlEncode(),
-                        Convert.ToString(msg.BeginSendTime.Value.ToShortDateString()).XmlDecode()
+                        msg.BeginSendTime.Value.ToString("s", System.Globalization.CultureInfo.InvariantCulture).XmlEncode()
                     );
 
                 }
