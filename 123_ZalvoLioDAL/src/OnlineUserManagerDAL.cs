@@ -132,7 +132,7 @@ namespace ZalvoLio.DAL
                 // DATEDIFF counts minute boundaries crossed, so 10:00:59 to 10:01:00 adds 1 while
                 // 10:00:00 to 10:00:59 adds 0. A NULL previous click time leaves the total
                 // unchanged for this call.
-                string sqlStr = @"UPDATE a SET a.[TotalOnlineTime] = a.[TotalOnlineTime] + DATEDIFF(MINUTE,b.[LatestUserClickTime],@LatestUserClickTime)
+                string sqlStr = @"UPDATE a SET a.[TotalOnlineTime] = a.[TotalOnlineTime] + ISNULL(DATEDIFF(MINUTE,b.[LatestUserClickTime],@LatestUserClickTime),0)
 				FROM [CRM_LoginUser] AS a,[CRM_OnlineUser] AS b
 				WHERE b.UserTypeID=@UserTypeID and a.[InnerObjectTypeID] = b.[UserTypeID] 
 
