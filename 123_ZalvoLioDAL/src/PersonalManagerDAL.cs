@@ -45,7 +45,8 @@ namespace ZalvoLio.DAL
                         // above.
                         DbInstance.AddInParameter(dbComm, "@ParamName" + i, DbType.String, parameterNames[i]);
                     }
-                    IDataReader dr = DbInstance.ExecuteReader(dbComm);
+                    using (IDataReader dr = DbInstance.ExecuteReader(dbComm))
+                    {
 
 
                     Dictionary<string, ConfigItemInfo> items = new Dictionary<string, ConfigItemInfo>();
@@ -67,6 +68,7 @@ namespace ZalvoLio.DAL
                     dr.Dispose();
 
                     return items;
+                    }
                 }
             }
             catch (CrmCustomException)
@@ -99,6 +101,7 @@ namespace ZalvoLio.DAL
                 // The whole batch runs inside one named transaction, so each item's upsert and the
                 // co-object rows go to the server as a single command text built here and sent
                 // once below.
+                sb.AppendLine("SET XACT_ABORT ON;");
                 sb.AppendLine("BEGIN TRANSACTION #Update_UCFG");
                 List<ConfigItemInfo> configItems = new List<ConfigItemInfo>();
                 foreach (var item in newConfig.GetConfigItemList())
