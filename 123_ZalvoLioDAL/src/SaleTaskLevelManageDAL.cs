@@ -133,7 +133,7 @@ namespace ZalvoLio.DAL
                                                  editModel.IsAlert ? 1 : 0,
                                                  editModel.IsShowInReport ? 1 : 0,
                                                  editModel.AlertDate,
-                                                 editModel.IsDeleted.Value ? 0 : 1,
+                                                 editModel.IsDeleted.Value ? 1 : 0,
                                                  editModel.ID);
                         }
                         // Each description is added only after its statement is built. The Count
