@@ -309,7 +309,7 @@ namespace ZalvoLio.DAL
                                     }
                                     else if (!string.IsNullOrWhiteSpace(condition.Value))
                                     {
-                                        conditionStr = string.Format("  >= '{0}'", minNumber);
+                                        conditionStr = string.Format("  >= {0}", minNumber);
                                     }
                                     else if (!string.IsNullOrWhiteSpace(condition.MaxValue))
                                     {
@@ -577,7 +577,7 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(dbCommand, "@chvCreatorTypeID", DbType.String, detailInfo.CreatorTypeID);
                     DbInstance.AddInParameter(dbCommand, "@dtmDate", DbType.String, detailInfo.Date);
                     DbInstance.AddInParameter(dbCommand, "@chvDescription", DbType.String, detailInfo.Description);
-                    DbInstance.AddInParameter(dbCommand, "@id", DbType.Int32, 4);
+                    DbInstance.AddOutParameter(dbCommand, "@id", DbType.Int32, 4);
 
                     DbInstance.ExecuteNonQuery(dbCommand);
 
