@@ -347,7 +347,7 @@ namespace ZalvoLio.DAL
             {
                 using (DbCommand dbCommand = DbInstance.GetStoredProcCommand("spCRM_UpdateFormFieldSetting"))
                 {
-                    DbInstance.AddInParameter(dbCommand, "@CoObject", DbType.String, objectType);
+                    DbInstance.AddInParameter(dbCommand, "@CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(objectType));
                     DbInstance.AddInParameter(dbCommand, "@TemplateId", DbType.Int32, templateid);
                     DbInstance.AddInParameter(dbCommand, "@SettingXML", DbType.String, settingXML);
 
