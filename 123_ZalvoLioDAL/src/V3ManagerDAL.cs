@@ -622,11 +622,12 @@ namespace ZalvoLio.DAL
                     this.DbInstance.AddOutParameter(dbCommand, "@PreTotal", DbType.Decimal,0);
                     this.DbInstance.AddInParameter(dbCommand, "@cid", DbType.String, "0");
                     this.DbInstance.AddOutParameter(dbCommand, "@nPreTotal", DbType.Decimal,0);
-                    // The result is the first column of the first row the procedure returns. A
-                    // null result becomes 0, so a partner with no earlier balance reads as zero.
-                    object obj = this.DbInstance.ExecuteScalar(dbCommand);
-                    if (obj != null)
-                        return (decimal)obj;
+                    // The result is read from the @PreTotal output parameter. A null result
+                    // becomes 0, so a partner with no earlier balance reads as zero.
+                    this.DbInstance.ExecuteNonQuery(dbCommand);
+                    object obj = this.DbInstance.GetParameterValue(dbCommand, "@PreTotal");
+                    if (obj != null && obj != DBNull.Value)
+                        return Convert.ToDecimal(obj);
                     return 0;
                 }
             }
