@@ -2591,9 +2591,12 @@ WHERE a.NodeID=@nodeId and a.flag=1) a";
         {
             try
             {
-                string strSql = "SELECT *,b.NodeName FROM WF_NewFields a inner join WF_Nodes b on a.NodeID=b.NodeID WHERE b.FlowID=" + FlowId;
-
-                return DbInstance.ExecuteDataSet(CommandType.Text, strSql).Tables[0];
+                string strSql = "select a.*,a.ConfigType as FormID,b.Name as FormName from CRM_CustomConfigNew a inner join CRM_CustomHtml b on a.ConfigType=b.ID where a.ConfigType in(select FormID from WF_Nodes where FlowID=@flowId) and a.IsDel=0 order by b.Name,a.Name";
+                using (DbCommand dbCmd = DbInstance.GetSqlStringCommand(strSql))
+                {
+                    DbInstance.AddInParameter(dbCmd, "flowId", DbType.Int32, FlowId);
+                    return DbInstance.ExecuteDataSet(dbCmd).Tables[0];
+                }
             }
             catch (CrmCustomException)
             {
