@@ -112,7 +112,7 @@ namespace ZalvoLio.Frame.DataSync
                         }
                         // Fetches the customer's contacts with the default contact ordered first,
                         // so Rows[0] is treated as the first contact.
-                        cmdsource = db.GetSqlStringCommand("SELECT top 1 Name, Sex, BirthDay, Job, OfficePhone, Fax, OfficeEMail, PersonEMail, \r\n                                                                MailAddress, Address, PostalCode, HomePhone, Description, DefaultLinkMan,MobilePhone\r\n                                                                FROM dbo.CRM_LinkMan  where InterunitTypeID=@InterunitTypeID order by DefaultLinkMan desc ");
+                        cmdsource = db.GetSqlStringCommand("SELECT top 2 Name, Sex, BirthDay, Job, OfficePhone, Fax, OfficeEMail, PersonEMail, \r\n                                                                MailAddress, Address, PostalCode, HomePhone, Description, DefaultLinkMan,MobilePhone\r\n                                                                FROM dbo.CRM_LinkMan  where InterunitTypeID=@InterunitTypeID order by DefaultLinkMan desc ");
                         db.AddInParameter(cmdsource, "InterunitTypeID", DbType.AnsiString);
                         cmdupdatetime = db.GetSqlStringCommand("update CRM_Interunit set updateTime=getdate() where typeid=@TypeID");
                         db.AddInParameter(cmdupdatetime, "TypeID", DbType.AnsiString);
