@@ -438,11 +438,11 @@ namespace ZalvoLio.Frame.Mail.Net
 					break;
 				case "EXPUNGE":
 					{
-						// The count is lowered by one only when the number is below the current
-						// count, so a count of 10 with EXPUNGE 4 gives 9. Int32.MaxValue is passed
+						// The count is lowered by one only when the number is at most the current
+						// count, so a count of 10 with EXPUNGE 4 or 10 gives 9. Int32.MaxValue is passed
 						// for this case, and that value never lowers the count.
 						var num = ImapTools.ToInt32(val, Int32.MaxValue);
-						if (num < _countMessage)
+						if (num <= _countMessage)
 						{
 							_countMessage--;
 						}
