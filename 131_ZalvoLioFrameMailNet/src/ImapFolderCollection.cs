@@ -35,7 +35,7 @@ namespace ZalvoLio.Frame.Mail.Net
 			for (var i = 0; i < _list.Count; i++)
 			{
 				var folder = (ImapFolder) _list[i];
-				if (!_nameTable.Contains(folder.Name))
+				if (folder.Name != null && !_nameTable.Contains(folder.Name))
 				{
 					_nameTable.Add(folder.Name, folder);
 				}
