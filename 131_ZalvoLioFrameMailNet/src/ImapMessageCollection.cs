@@ -69,7 +69,6 @@ namespace ZalvoLio.Frame.Mail.Net
 							String.Format(CultureInfo.InvariantCulture, "ImapMessageCollection already contains message with unique ID '{0}'.", item.UniqueId),
 							"item");
 					}
-					_uidTable.Add(item.UniqueId, item);
 				}
 
 				// IMAP sequence numbers start at 1, so 0 here means the number is unknown.
@@ -82,6 +81,11 @@ namespace ZalvoLio.Frame.Mail.Net
 							"item");
 					}
 					_numTable.Add(item.SequenceNumber, item);
+				}
+
+				if (item.UniqueId != null)
+				{
+					_uidTable.Add(item.UniqueId, item);
 				}
 
 				_list.Add(item);
