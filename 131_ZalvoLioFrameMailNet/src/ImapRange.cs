@@ -21,12 +21,12 @@ namespace ZalvoLio.Frame.Mail.Net {
 		}
 		public ImapRange Combine(ImapRange range) {
 			// Merges only when the other range starts inside this one or right after it, e.g. 1:3
-			// with 4:6 gives 1:6; otherwise it returns null. The result always ends at the
-			// argument's end, so callers pass ranges sorted by start.
+			// with 4:6 gives 1:6; otherwise it returns null. The result always starts at this
+			// range's start and ends at the later of the two ends, so callers pass ranges sorted by start.
 			if (!Contains(range._from) && _to != range._from - 1) {
 				return null;
 			}
-			return new ImapRange(_from, range._to);
+			return new ImapRange(_from, Math.Max(_to, range._to));
 		}
 		public int CompareTo(object obj) {
 			ImapRange r = (ImapRange)obj;
