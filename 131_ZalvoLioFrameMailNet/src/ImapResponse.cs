@@ -63,7 +63,7 @@ namespace ZalvoLio.Frame.Mail.Net {
 								_description = "";
 							}
 							untagged.Add(String.Format(CultureInfo.InvariantCulture, "* {0} {1}",
-								_code, desc.Substring(0, pos2 + 1)));
+								_rawCode, desc.Substring(0, pos2 + 1)));
 						} else {
 							_description = desc;
 						}
@@ -166,7 +166,7 @@ namespace ZalvoLio.Frame.Mail.Net {
 						params2 = number;
 					}
 				}
-				switch (code2) {
+				switch (code1) {
 					case "OK":
 					case "NO":
 					case "BAD":
