@@ -228,18 +228,18 @@ namespace SalesRegisterDataExport
                     erpdb.AddInParameter(command, "@Period", DbType.Int32, 1);
                     erpdb.AddInParameter(command, "@Checked", DbType.Boolean, false);
                     erpdb.AddInParameter(command, "@RedWord", DbType.Boolean, false);
-                    erpdb.AddInParameter(command, "@Explain", DbType.String, 250);
+                    erpdb.AddInParameter(command, "@Explain", DbType.String, "");
                     erpdb.AddInParameter(command, "@ReachDate", DbType.Date, DateTime.Now);
                     erpdb.AddInParameter(command, "@Comment", DbType.String, "CRM交易记录导入");
                     // The operator id is also used as the checker and as dealbtypeid.
                     erpdb.AddInParameter(command, "@Checke", DbType.String, bill.EtypeId);
                     erpdb.AddInParameter(command, "@Tax", DbType.Decimal, 0);
                     erpdb.AddInParameter(command, "@BillStatus", DbType.Int32, 0);
-                    erpdb.AddInParameter(command, "@etypeid2", DbType.String, 25);
-                    erpdb.AddInParameter(command, "@WayMode", DbType.String, 50);
-                    erpdb.AddInParameter(command, "@WayBillCode", DbType.String, 20);
-                    erpdb.AddInParameter(command, "@GoodsNumber", DbType.String, 20);
-                    erpdb.AddInParameter(command, "@PackWay", DbType.String, 20);
+                    erpdb.AddInParameter(command, "@etypeid2", DbType.String, "");
+                    erpdb.AddInParameter(command, "@WayMode", DbType.String, "");
+                    erpdb.AddInParameter(command, "@WayBillCode", DbType.String, "");
+                    erpdb.AddInParameter(command, "@GoodsNumber", DbType.String, "");
+                    erpdb.AddInParameter(command, "@PackWay", DbType.String, "");
                     erpdb.AddInParameter(command, "@TEL", DbType.String, "");
                     erpdb.AddInParameter(command, "@DtypeId", DbType.String, bill.DtypeId);
                     erpdb.AddInParameter(command, "@STypeID", DbType.String, bill.StypeId);
