@@ -465,7 +465,7 @@ namespace ZalvoLio.Frame.Service
             ZalvoLio.IMServer.Installation.DirectServiceInstaller installer = new ZalvoLio.IMServer.Installation.DirectServiceInstaller();
             // The " /s" suffix makes the registered service command line enter runService when the
             // service is started.
-            string servAssemblyFile = Assembly.GetExecutingAssembly().Location + " /s";
+            string servAssemblyFile = "\"" + Assembly.GetExecutingAssembly().Location + "\" /s";
             try
             {
                 if (installer.InstallService(servAssemblyFile, ServiceConst.ServiceInfo.ScheduleTaskServiceName, ServiceConst.ServiceInfo.ScheduleTaskDisplayName, "任我行CRM定时服务"))
