@@ -94,10 +94,9 @@ namespace ZalvoLio.Model
                 this.MyTaskTypeID = sqlReader.ReadString("MyTaskTypeID");
                 this.ReadDate = sqlReader.ReadDateTime("ReadDate");
                 var tempStyleStr = sqlReader.ReadString("Style");
-                // Enum.IsDefined needs the exact member name, case included. A null Style makes
-                // IsDefined throw ArgumentNullException, while an unknown name falls back to
-                // Exector.
-                if (Enum.IsDefined(typeof(ActionCoEmployeeType), tempStyleStr))
+                // Enum.IsDefined needs the exact member name, case included. A null Style or an
+                // unknown name falls back to Exector.
+                if (tempStyleStr != null && Enum.IsDefined(typeof(ActionCoEmployeeType), tempStyleStr))
                 {
                     this.Style = (ActionCoEmployeeType)Enum.Parse(typeof(ActionCoEmployeeType), tempStyleStr);
                 }
