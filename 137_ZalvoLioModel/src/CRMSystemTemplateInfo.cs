@@ -83,11 +83,11 @@ namespace ZalvoLio.Model
                 EnabledForm = temple == null ? false : Convert.ToBoolean(temple);
                 temple = reader.ReadBool("isDefault");
                 isDefault = temple == null ? false : Convert.ToBoolean(temple);
-                // Unlike the other reads, this one has no null check: ToString on a null result
-                // throws NullReferenceException, so a row with no CobjectType cannot be loaded.
+                // Like the other reads, a null result falls back to the default value, so a row
+                // with no CobjectType can still be loaded.
                 temple = reader.ReadString("CobjectType");
                 // The parsed type comes from the CobjectType column.
-                CoObjectType = CrmBizObjectTypeDBMap.FromDBString(temple.ToString());
+                CoObjectType = temple == null ? default(CrmBizObjectType) : CrmBizObjectTypeDBMap.FromDBString(temple.ToString());
                 temple = reader.ReadInt("Flag");
                 Flag = temple == null ? 0 : (int)temple;
                 temple = reader.ReadInt("FlowID");
