@@ -54,12 +54,11 @@ namespace ZalvoLio.Model
                 MailID = value.HasValue ? value.Value : 0;
                 value = reader.ReadInt("Flag");
                 Flag = value.HasValue ? value.Value : 0;
-                // MailSize is read twice to the same effect; MailSettingID is never read from the
-                // row.
+                // MailSize and MailSettingID are read from the row.
                 value = reader.ReadInt("MailSize");
                 MailSize = value.HasValue ? value.Value : 0;
-                value = reader.ReadInt("MailSize");
-                MailSize = value.HasValue ? value.Value : 0;
+                value = reader.ReadInt("MailSettingID");
+                MailSettingID = value.HasValue ? value.Value : 0;
             }
         }
     }
