@@ -129,7 +129,7 @@ namespace ZalvoLio.Model
             Content = reader.ReadString("Content");
             // The cast is applied to the nullable int as it stands, so a null CoObjectType column
             // is not turned into a default type here.
-            CoObjectType = (CrmBizObjectType)reader.ReadInt("CoObjectType");
+            CoObjectType = (CrmBizObjectType?)reader.ReadInt("CoObjectType");
             CoObjectTypeId = reader.ReadString("CoObjectTypeId");
             CreatorTypeID = reader.ReadString("CreatorTypeID");
             CreatorName = reader.ReadString("CreatorName");
