@@ -13,9 +13,8 @@ namespace ZalvoLio.Model
 
     }
     public ContentTemplateDetail(DataRow row) : base(row) {
-			// row.Equals(null) is an instance call, so a null row throws before this check can
-			// run.
-			if (!row.Equals(null)) {
+			// A null row leaves Content unset, as the base constructor allows.
+			if (row != null) {
 				Content = row["content"].ToString();
 			}
 		}
