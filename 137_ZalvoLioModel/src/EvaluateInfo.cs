@@ -43,9 +43,8 @@ namespace ZalvoLio.Model
             // as FromDBString does.
             CoObject = CrmBizObjectTypeDBMap.FromDBString(reader.ReadString("CoObject"));
             CoObjectTypeID = reader.ReadString("CoObjectTypeID");
-            // The rating type is parsed from the CreateTypeID column, and that same column also
-            // fills CreateTypeID below.
-            EvaluateType = EvaluateTypeDBMap.FromDBString(reader.ReadString("CreateTypeID"));
+            // The rating type is parsed from its own Evaluate column.
+            EvaluateType = EvaluateTypeDBMap.FromDBString(reader.ReadString("Evaluate"));
             CreateTypeID = reader.ReadString("CreateTypeID");
             CreateName = reader.ReadString("CreateName");
             CreateDate = reader.ReadDateTime("CreateDate");
