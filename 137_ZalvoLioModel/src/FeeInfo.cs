@@ -205,11 +205,11 @@ namespace ZalvoLio.Model
                 // A missing useDes column value counts as false.
                 this.UseDescription = reader.ReadBool("useDes") ?? false;
                 this.FormID = reader.ReadInt("FormID");
-                // Sum must not be null, since .Value throws otherwise. It is formatted with "F",
+                // A null Sum leaves Amount null. Otherwise it is formatted with "F",
                 // two decimals by default, and parsed back, so 12.345 becomes 12.35 or 12.34
                 // depending on midpoint rounding. Formatting and parsing both use the current
                 // culture.
-                this.Amount = Convert.ToDecimal(string.Format("{0:F}", reader.ReadDecimal("Sum").Value));
+                this.Amount = reader.ReadDecimal("Sum").HasValue ? Convert.ToDecimal(string.Format("{0:F}", reader.ReadDecimal("Sum").Value)) : (Decimal?)null;
                 this.ActualOccurTime = reader.ReadDateTime("RealDate");
                 this.CheckStatus = CheckStateTypeDBMap.FromDBString2(reader.ReadString("Status"));
                 // Claims without a workflow instance show their approval state. Claims with one
