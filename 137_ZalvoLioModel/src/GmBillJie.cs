@@ -107,7 +107,8 @@ namespace ZalvoLio.Model
                     // For invoices, CurrentJieTotal takes the raw column before JieTotal is
                     // replaced. The same inputs give JieTotal -130, YueTotal 300 and NotJieTotal
                     // 330.
-                    CurrentJieTotal = (decimal)reader.ReadDecimal("JieTotal");
+                    if (reader.ReadDecimal("JieTotal") != null)
+                        CurrentJieTotal = (decimal)reader.ReadDecimal("JieTotal");
                     JieTotal = -(Custom2 + JieTotal);
                     YueTotal = VchTotal - CurrentJieTotal - JieTotal;
                     NotJieTotal = VchTotal - JieTotal;
