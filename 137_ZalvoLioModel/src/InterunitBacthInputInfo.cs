@@ -199,7 +199,7 @@ namespace ZalvoLio.Model
                                        PersonEMail = HasCell(row, "LinkMailAddress") ? row["LinkMailAddress"].ToString() : string.Empty,
                                        OfficePhone = HasCell(row, "LinkOfficePhone") ? row["LinkOfficePhone"].ToString() : string.Empty,
                                        Mobilephone = HasCell(row, "LinkMobilePhone") ? row["LinkMobilePhone"].ToString() : string.Empty,
-                                       Job = HasCell(row, "LinkMobilePhone") ? row["LinkMobilePhone"].ToString() : string.Empty,
+                                       Job = HasCell(row, "LinkJob") ? row["LinkJob"].ToString() : string.Empty,
                                        Name = row["LinkName"].ToString(),
                                    };
                 }
@@ -212,7 +212,7 @@ namespace ZalvoLio.Model
                         PersonEMail = HasCell(row, "LinkMailAddress2") ? row["LinkMailAddress2"].ToString() : string.Empty,
                         OfficePhone = HasCell(row, "LinkOfficePhone2") ? row["LinkOfficePhone2"].ToString() : string.Empty,
                         Mobilephone = HasCell(row, "LinkMobilePhone2") ? row["LinkMobilePhone2"].ToString() : string.Empty,
-                        Job = HasCell(row, "LinkMobilePhone2") ? row["LinkMobilePhone2"].ToString() : string.Empty,
+                        Job = HasCell(row, "LinkJob2") ? row["LinkJob2"].ToString() : string.Empty,
                         Name = row["LinkName2"].ToString(),
                     };
                 }
