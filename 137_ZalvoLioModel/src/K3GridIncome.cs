@@ -103,8 +103,8 @@ namespace ZalvoLio.Model
                 {
                     FamountFor_Entry = (decimal)FamountFor_Entry0;
                 }
-                // The discount is read through ReadInt and then widened to the decimal property.
-                int? Fdiscount0 = reader.ReadInt("Fdiscount");
+                // The discount is read through ReadDecimal into the decimal property.
+                decimal? Fdiscount0 = reader.ReadDecimal("Fdiscount");
                 if (Fdiscount0 != null)
                 {
                     Fdiscount = (decimal)Fdiscount0;
