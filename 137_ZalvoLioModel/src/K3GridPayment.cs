@@ -103,9 +103,9 @@ namespace ZalvoLio.Model
                 {
                     FamountFor_Entry = (decimal)FamountFor_Entry0;
                 }
-                // The discount column is read through ReadInt, then widened to the decimal
+                // The discount column is read through ReadDecimal into the decimal
                 // property.
-                int ? Fdiscount0 = reader.ReadInt("Fdiscount");
+                decimal? Fdiscount0 = reader.ReadDecimal("Fdiscount");
                 if (Fdiscount0 != null)
                 {
                     Fdiscount = (decimal) Fdiscount0;
