@@ -30,10 +30,9 @@ namespace ZalvoLio.Model
                 this.FExplanation = reader.ReadString("FExplanation");
                 this.Fbillno = reader.ReadString("Fbillno");
                 this.FselTranTypeName = reader.ReadString("FselTranTypeName");
-                // FsmanagerIdName and FFManagerIDName are both read from "FselTranTypeName", so
-                // they match FselTranTypeName.
-                this.FsmanagerIdName = reader.ReadString("FselTranTypeName");
-                this.FFManagerIDName = reader.ReadString("FselTranTypeName");
+                // FsmanagerIdName and FFManagerIDName are each read from their own column.
+                this.FsmanagerIdName = reader.ReadString("FsmanagerIdName");
+                this.FFManagerIDName = reader.ReadString("FFManagerIDName");
                 this.FdeptIdname = reader.ReadString("FdeptIdname");
                 // FFmanagerIdName is a separate property, filled from its own column, and differs
                 // only in letter case from FFManagerIDName.
