@@ -30,7 +30,7 @@ namespace ZalvoLio.Model
                 // "『[RESLINK:Order|12|3]』 see this", the full match is "[RESLINK:Order|12|3]",
                 // TypeId becomes "12", Type becomes "3" and Content becomes " see this". Any parts
                 // after a further pipe are matched but not used.
-                string regexstr = @"\[RESLINK\:(.+)?\|(\d+)?\|(\d+)?(\|(.+)?)*\]";
+                string regexstr = @"\[RESLINK\:(.+?)?\|(\d+)?\|(\d+)?(\|(.+?)?)*\]";
                 if (!string.IsNullOrWhiteSpace(message))
                 {
                     message.Replace("\r\n", "<br />");
