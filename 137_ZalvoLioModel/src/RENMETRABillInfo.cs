@@ -86,7 +86,8 @@ namespace ZalvoLio.Model
 
                 // The integer in "vchType" is cast straight to RENMETRABillType; a value with no
                 // matching member still casts and is kept as a bare number.
-                BillType = (RENMETRABillType)reader.ReadInt("vchType");
+                int? vchType = reader.ReadInt("vchType");
+                if (vchType != null) this.BillType = (RENMETRABillType)vchType;
                 
             }
         }
