@@ -223,8 +223,8 @@ namespace ZalvoLio.Model
                 string temp = reader.ReadString("CoObject");
                 // CoObject is set only when the text matches a defined enum name or number
                 // exactly. Case matters here, even though Enum.Parse below ignores case. Otherwise
-                // CoObject stays null. A null temp makes Enum.IsDefined throw.
-                if (Enum.IsDefined(typeof(CrmBizObjectType), temp))
+                // CoObject stays null. A null temp also leaves CoObject null.
+                if (temp != null && Enum.IsDefined(typeof(CrmBizObjectType), temp))
                 {
                     this.CoObject = (CrmBizObjectType)Enum.Parse(typeof(CrmBizObjectType), temp, true);
                 }
