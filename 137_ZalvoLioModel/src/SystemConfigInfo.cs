@@ -483,9 +483,8 @@ namespace ZalvoLio.Model {
 				GraspProductType = config.ContainsKey("LinkGraspJXC") && !string.IsNullOrWhiteSpace(config["LinkGraspJXC"].Value) ? (GraspProductType)Convert.ToInt32(config["LinkGraspJXC"].Value) : 0;
 				FirstBuildFullIndexState = config.ContainsKey("FirstBuildFullIndexState") && !string.IsNullOrWhiteSpace(config["FirstBuildFullIndexState"].Value) ? (FirstBuildFullIndexState)Convert.ToInt32(config["FirstBuildFullIndexState"].Value) : FirstBuildFullIndexState.NotBuild;
 
-				// Defaults to 100 when the key is missing; an empty value makes Convert.ToInt32
-				// throw here, because there is no blank check.
-				AllowExportMaxPageCount = config.ContainsKey("AllowExportMaxPageCount") ? Convert.ToInt32(config["AllowExportMaxPageCount"].Value) : 100;
+				// Defaults to 100 when the key is missing or its value is blank.
+				AllowExportMaxPageCount = config.ContainsKey("AllowExportMaxPageCount") && !string.IsNullOrWhiteSpace(config["AllowExportMaxPageCount"].Value) ? Convert.ToInt32(config["AllowExportMaxPageCount"].Value) : 100;
 				// Defaults to true when the key is missing, unlike EnabledRTX on the next line,
 				// which defaults to false.
 				ImShowHeadPic = config.ContainsKey("ImShowHeadPic") ? config["ImShowHeadPic"].Value=="0"?false:true : true;
@@ -497,7 +496,7 @@ namespace ZalvoLio.Model {
         MaxMessageKeepDate = config.ContainsKey("MaxMessageKeepDate") ? string.IsNullOrWhiteSpace(config["MaxMessageKeepDate"].Value) ? 7 : Convert.ToInt32(config["MaxMessageKeepDate"].Value) : 7;
         // An empty or non-boolean string makes Convert.ToBoolean throw.
         RepeatLogin = config.ContainsKey("RepeatLogin") ? Convert.ToBoolean(config["RepeatLogin"].Value) : false;
-        MsgReceiveMethod = (CrmMsgReceiveMethod)(config.ContainsKey("MsgReceiveMethod") ? Convert.ToInt32(config["MsgReceiveMethod"].Value) : 0);
+        MsgReceiveMethod = (CrmMsgReceiveMethod)(config.ContainsKey("MsgReceiveMethod") && !string.IsNullOrWhiteSpace(config["MsgReceiveMethod"].Value) ? Convert.ToInt32(config["MsgReceiveMethod"].Value) : 0);
 
         DateTime outTime;
 				// An unparseable or missing date leaves CountdownTime as it was, without resetting
