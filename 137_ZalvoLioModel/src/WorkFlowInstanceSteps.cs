@@ -94,15 +94,15 @@ namespace ZalvoLio.Model
 
                 this.Opinion = sqlReader.ReadInt("Opinion");
 
-                // NodeType and TimeoutType are not nullable, so the nullable int from the reader
-                // is cast straight to the enum. A stored value outside the enum is kept as an
+                // NodeType and TimeoutType are not nullable, so a null from the reader gives the
+                // enum's default value. A stored value outside the enum is kept as an
                 // undefined member and is not rejected.
-                this.NodeType = (WorkFlowNodeType)sqlReader.ReadInt("NodeType");
+                this.NodeType = (WorkFlowNodeType)sqlReader.ReadInt("NodeType").GetValueOrDefault();
 
                 this.FormID = sqlReader.ReadInt("FormID");
 
 
-                this.TimeoutType = (WorkFlowTimeoutType)sqlReader.ReadInt("TimeoutType");
+                this.TimeoutType = (WorkFlowTimeoutType)sqlReader.ReadInt("TimeoutType").GetValueOrDefault();
 
 
                 // The property is named outTime, but the column it reads is OutTime.
