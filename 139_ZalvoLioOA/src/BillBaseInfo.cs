@@ -237,9 +237,9 @@ namespace ZalvoLio.OA
                 #region 计算执行状态
                 {
                     bool? tempIsCancel = sqlReader.ReadBool("IsCancel");
-                    // .Value throws when IsCancel is null, so the column must always have a value.
-                    // When it is false, IsCancel keeps its default of false.
-                    if (tempIsCancel.Value)
+                    // A null IsCancel column is treated as not cancelled.
+                    // When it is null or false, IsCancel keeps its default of false.
+                    if (tempIsCancel == true)
                     {
                         this.IsCancel = sqlReader.ReadBool("IsCancel").Value;
                     }
