@@ -41,11 +41,11 @@ namespace ZalvoLio.OA
             {
                 throw new BusinessException(UILang.OA.Meet_MeetEndTimeIsEmpty);
             }
-            if (meet.StartTime == null )
+            if (meet.EndTime == null )
             {
                 throw new BusinessException(UILang.OA.Meet_MeetEndTimeIsEmpty);
             }
-            // A missing EndTime makes this comparison false, so it passes here. The next check
+            // EndTime has a value here, so this comparison is meaningful. The next check
             // compares EndTime with the current time.
             if (meet.EndTime <= meet.StartTime)
             {
@@ -73,12 +73,12 @@ namespace ZalvoLio.OA
             // an edit leaves only the newly scheduled set. If reminders are now disabled or there
             // are no members, the meeting ends up with no reminders.
             remindManager.RemoveRemindMessage(RemindMessageType.Business, meet.Id.Value.ToString());
-            // Computed before the RemindEnable check, so it runs even when reminders are off;
-            // StartTime and RemindInterval must both have values here or this throws. Example: a
-            // start of 10:00 with RemindInterval 15 gives 09:45.
-            DateTime lastRemindTime = meet.StartTime.Value.AddMinutes(-meet.RemindInterval.Value);
             if (meet.RemindEnable && meet.Members != null && meet.Members.Count > 0)
             {
+                // Computed only when reminders are on;
+                // StartTime and RemindInterval must both have values here or this throws. Example: a
+                // start of 10:00 with RemindInterval 15 gives 09:45.
+                DateTime lastRemindTime = meet.StartTime.Value.AddMinutes(-meet.RemindInterval.Value);
                 string roomName = new MeetRoomManager().GetDetail(meet.MeetRoomId.Value).Name;
                 string employeeName = new EmployeeManager().GetEmployeeInfoByTypeId(meet.PrincipalTypeID).Name;
                 RemindMessageInfo remindMsg = new RemindMessageInfo()
