@@ -166,7 +166,7 @@ namespace ZalvoLio.PKManage
             {
                 // Only completeNum and lastrecordTime change; the target and edit user stay as
                 // they are. If nothing matches, no row is updated and no error is raised.
-                string sql = @"update crm_pkcoemployee set completeNum =@Num,lastrecordTime=getdate()  from crm_pk a
+                string sql = @"update b set completeNum =@Num,lastrecordTime=getdate()  from crm_pk a
                              left join crm_pkcoemployee b on  a.typeId = b.pktypeId 
                               where CoObjectTypeID =@CoobjectTypeID and CoObject=@coObject and b.pktypeId=@PKTypeID and b.employeeTypeId=@EmployeeTypeID";
 
