@@ -341,7 +341,7 @@ namespace ZalvoLio.PubBusiness.Email
             {
                 // Link rows are removed before mail rows so the join can still see the mails they
                 // belong to.
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand("Delete CRM_EmailReceiver from CRM_EmailReceiver a inner join  CRM_Email b on a.MailID=b.ID where b.MailType=@MailType And b.SenderTypeID=@SenderTypeID;Delete From CRM_Mail Where MailType=@MailType And SenderTypeID=@SenderTypeID"))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand("Delete CRM_EmailReceiver from CRM_EmailReceiver a inner join  CRM_Email b on a.MailID=b.ID where b.MailType=@MailType And b.SenderTypeID=@SenderTypeID;Delete From CRM_Email Where MailType=@MailType And SenderTypeID=@SenderTypeID"))
                 {
                     DbInstance.AddInParameter(dbCommand, "MailType", DbType.Int32, mailType);
                     DbInstance.AddInParameter(dbCommand, "SenderTypeID", DbType.String, SenderTypeID);
