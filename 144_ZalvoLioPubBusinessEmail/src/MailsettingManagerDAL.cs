@@ -187,11 +187,11 @@ namespace ZalvoLio.PubBusiness.Email
         {
             // The order matters. The current default is cleared first and the chosen row is
             // flagged second. Reversing the two statements would clear the new flag as well. The
-            // clear applies to every row, not only rows of one employee type, so at most one
-            // default remains in the whole table. If the id does not exist, all defaults are
-            // cleared and none is set.
+            // clear applies only to rows of the chosen row's employee type, so each employee type
+            // keeps at most one default. If the id does not exist, no default is cleared and none
+            // is set.
             string sql = @"
-                Update CRM_ExMailSetting Set [IsDefaultMail]=0 Where [IsDefaultMail]=1;
+                Update CRM_ExMailSetting Set [IsDefaultMail]=0 Where [IsDefaultMail]=1 And EmployeeTypeID=(Select EmployeeTypeID From CRM_ExMailSetting Where ID=@ID);
                 Update CRM_ExMailSetting Set [IsDefaultMail]=1 Where ID=@ID;
             ";
             try
