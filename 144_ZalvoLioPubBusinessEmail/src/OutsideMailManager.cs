@@ -103,9 +103,8 @@ namespace ZalvoLio.PubBusiness.Email
             if(String.IsNullOrWhiteSpace(item.Subject))
                 throw new BusinessException(Mail.mail_Subject_IsEmpty);
 
-            // When there is no receiver name, the address is blanked as well, so a stray address
-            // without a name is not kept.
-            if(String.IsNullOrWhiteSpace(item.ReciverName))
+            // A blank receiver address is stored as an empty string.
+            if(String.IsNullOrWhiteSpace(item.ReciverMailAddress))
                 item.ReciverMailAddress = "";
 
             // 获取邮件设置
