@@ -29,8 +29,8 @@ namespace ZalvoLio.ERP.Model
                 FExplanation = reader.ReadString("FExplanation");
                 Fbillno = reader.ReadString("Fbillno");
                 FselTranTypeName = reader.ReadString("FselTranTypeName");
-                FsmanagerIdName = reader.ReadString("FselTranTypeName");
-                FFManagerIDName = reader.ReadString("FselTranTypeName");
+                FsmanagerIdName = reader.ReadString("FsmanagerIdName");
+                FFManagerIDName = reader.ReadString("FFManagerIDName");
                 FdeptIdname = reader.ReadString("FdeptIdname");
                 FFmanagerIdName = reader.ReadString("FFmanagerIdName");
                 FempIdName = reader.ReadString("FempIdName");
