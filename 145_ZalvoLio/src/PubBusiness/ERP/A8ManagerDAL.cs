@@ -643,12 +643,12 @@ namespace ZalvoLio.PubBusiness.ERP
                     DataRow dr = dt.NewRow();
                     int k = 0;
                     // Values below are listed in the same order as the columns array. In this
-                    // return bill the third slot is price and the fourth is qty. AddSaleBillDetail
-                    // uses the opposite order, so the two arrays cannot be swapped.
+                    // return bill the third slot is qty and the fourth is price, the same order
+                    // AddSaleBillDetail uses.
                     dr[columns[k++]] = billNumberId;
                     dr[columns[k++]] = pTypeId;
-                    dr[columns[k++]] = price;
                     dr[columns[k++]] = qty;
+                    dr[columns[k++]] = price;
                     dr[columns[k++]] = discount;
                     dr[columns[k++]] = discountSumPrice;
                     dr[columns[k++]] = string.Empty;
@@ -738,7 +738,7 @@ namespace ZalvoLio.PubBusiness.ERP
                         }
                     }
 
-                    DbInstance.ExecuteNonQuery(command);
+                    DbInstance.ExecuteNonQuery(command, DbTransaction);
 
                     // Commit happens only after the procedure returns without error. Any failure
                     // above lands in the catch and rolls back.
@@ -897,7 +897,7 @@ namespace ZalvoLio.PubBusiness.ERP
                         }
                     }
 
-                    DbInstance.ExecuteNonQuery(command);
+                    DbInstance.ExecuteNonQuery(command, DbTransaction);
 
                     // Commit only after a successful insert. Errors roll back in the catch below.
                     DbTransaction.Commit();
@@ -1454,7 +1454,7 @@ namespace ZalvoLio.PubBusiness.ERP
                             }
                         }
                     }
-                    DbInstance.ExecuteNonQuery(command);
+                    DbInstance.ExecuteNonQuery(command, DbTransaction);
                     DbTransaction.Commit();
                 }
 
