@@ -867,6 +867,8 @@ namespace ZalvoLio.PubBusiness.ERP
                                     parameter.Value = EndDate.ToString("yyyy-MM-dd");
                                     break;
                                 case "@szetypeid":  //部门
+                                    parameter.Value = string.IsNullOrEmpty(etypeId) ? "00000" : etypeId;
+                                    break;
                                 case "@szdtypeid":    //客户分类
                                 case "@szbtypeid": //客户
                                 case "@szjsbtypeid": //结算客户
@@ -1087,7 +1089,7 @@ namespace ZalvoLio.PubBusiness.ERP
             sql2 = @"SELECT top " + ((pageIndex - 1) * pageSize) + @" a.KtypeId+'-'+a.PtypeId " + sql2;
             sql3 = @"     SELECT RecordCount=count(*) " + sql3;
 
-            sqlstr = sqlstr + @" and a.KtypeId+'-'+a.PtypeId not in(" + sql2 + ")";
+            sqlstr = sqlstr + @" and a.KtypeId+'-'+a.PtypeId not in(" + sql2 + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
             sqlstr = sqlstr + @sql3;
 
             try
