@@ -68,11 +68,11 @@ namespace ZalvoLio.PubBusiness.ERP
         #region 订货合计
         public System.Data.DataTable GetOrderingTotal(string typeId)
         {
-            // Sums only the stored DiscountSumPrice, without the line-level default, so lines
-            // lacking it add 0 here while their detail rows show Amount times Price. GROUP BY
+            // Sums DiscountSumPrice with the same line-level default as the detail rows, so lines
+            // lacking it add Amount times Price here, as their detail rows show. GROUP BY
             // makes an unknown typeId return no row at all rather than a row of zeros.
             const string sql = @"SELECT  sum(a.Amount) as qty ,
-                                  isnull( sum(a.DiscountSumPrice),0)as sum 
+                                  isnull( sum(isnull(a.DiscountSumPrice,a.amount*b.price)),0)as sum 
                             FROM    T_ZalvoLioPliugin_OrderingItem AS A
                                     LEFT JOIN Crm_Commodity B ON ( A.CommodityTypeID = B.TypeID )
                             WHERE   a.OrderingTypeID = @OrderingTypeID
@@ -89,10 +89,10 @@ namespace ZalvoLio.PubBusiness.ERP
         #region 退货合计
         public System.Data.DataTable GetReturnGoodsTotal(string typeId)
         {
-            // Same as the order total: stored DiscountSumPrice only, and no row when the bill has
-            // no items.
+            // Same as the order total: line-level default for DiscountSumPrice, and no row when the
+            // bill has no items.
             const string sql = @"SELECT  sum(a.Amount) as qty ,
-                                 isnull(sum(a.DiscountSumPrice),0) as sum 
+                                 isnull(sum(isnull(a.DiscountSumPrice,a.amount*b.price)),0) as sum 
                             FROM    T_ZalvoLioPliugin_ReturnGoodsItem AS A
                                     LEFT JOIN Crm_Commodity B ON ( A.CommodityTypeID = B.TypeID )
                             WHERE   a.ReturnGoodsTypeID = @ReturnGoodsTypeID
