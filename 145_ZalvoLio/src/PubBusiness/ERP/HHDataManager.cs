@@ -1008,12 +1008,12 @@ namespace ZalvoLio.PubBusiness.ERP
         public decimal GetYingShouAddTotal(decimal total, string vchType)
         {
             decimal toTotal = 0;
-            // For any type, a negative total counts as an increase, by its absolute value: -150
-            // gives 150. Only type 28 also counts a positive total as an increase: 150 gives 150.
+            // For any type but 28, a negative total counts as an increase, by its absolute value: -150
+            // gives 150. Only type 28 counts a positive total as an increase: 150 gives 150.
             // Any other type with a positive total gives 0. A zero total gives 0 for every type.
             int type = int.Parse(vchType);
             //总金额小于0
-            if (total < 0)
+            if (type != 28 && total < 0)
             {
                 toTotal = Math.Abs(total);
             }
