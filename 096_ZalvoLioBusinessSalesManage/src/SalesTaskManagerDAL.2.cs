@@ -37,7 +37,7 @@ namespace ZalvoLio.Business.SalesManage
                             if (!string.IsNullOrWhiteSpace(conditionInfo.Value) || !string.IsNullOrWhiteSpace(conditionInfo.MaxValue))
                             {
                                 string valueInSQL = string.Empty;
-                                conditionInfo.Value = conditionInfo.Value.Trim();
+                                conditionInfo.Value = (conditionInfo.Value ?? string.Empty).Trim();
                                 if (conditionInfo.Condition.ToLower() == "in")
                                 {
                                     List<string> valueList = conditionInfo.Value.Split(',').Select(str => "'" + str.ReplaceSqlInjectChar() + "'").ToList();
@@ -586,7 +586,7 @@ namespace ZalvoLio.Business.SalesManage
                     DbInstance.AddInParameter(cmd, "@chvCreatorTypeID", DbType.String, detailInfo.CreatorTypeID);
                     DbInstance.AddInParameter(cmd, "@dtmDate", DbType.String, detailInfo.Date);
                     DbInstance.AddInParameter(cmd, "@chvDescription", DbType.String, detailInfo.Description);
-                    DbInstance.AddInParameter(cmd, "@id", DbType.Int32, 4);
+                    DbInstance.AddOutParameter(cmd, "@id", DbType.Int32, 4);
 
                     DbInstance.ExecuteNonQuery(cmd);
                     detailInfo.ID = (Int32)DbInstance.GetParameterValue(cmd, "@Id");
