@@ -909,8 +909,9 @@ namespace ZalvoLio.DAL
                 }
                 else
                 {
-                    // Adds the amount back with no guard, so repeating this call adds it again.
-                    strSql = @"Update CRM_SalesRegisterRecord set IsAudit=0 WHERE ID = @ID;
+                    // Adds the amount back only when the record was still marked audited.
+                    strSql = @"Update CRM_SalesRegisterRecord set IsAudit=0 WHERE ID = @ID AND IsAudit=1;
+                               IF @@ROWCOUNT>0
                                Update CRM_SalesRegister set ArMoney=ArMoney+@money where TypeID=@TypeID";
                 }
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
