@@ -862,8 +862,8 @@ namespace ZalvoLio.Business.SalesManage
             {
                 string strSql = "";
                 // Auditing and un-auditing are exact mirrors: each flips IsAudit and moves ArMoney
-                // by the same money in opposite directions. Calling the same direction twice moves
-                // ArMoney twice.
+                // by the same money in opposite directions. Auditing twice moves ArMoney twice; an
+                // un-audit adds the money back only while the record is still marked audited.
                 if (audit)
                 {
                     //回款审核时，对应的销售出库将该笔款额统计为“应收款额”-
@@ -873,7 +873,8 @@ namespace ZalvoLio.Business.SalesManage
                 else
                 {
                     //回款反审核时，则将该笔款额不统计至对应的销售出库的“应收款额”
-                    strSql = @"Update CRM_Gather set IsAudit=0 WHERE ID = @ID;
+                    strSql = @"Update CRM_Gather set IsAudit=0 WHERE ID = @ID AND IsAudit=1;
+                               IF @@ROWCOUNT>0
                                Update CRM_SalesRegister set ArMoney=ArMoney+@money where TypeID=@TypeID";
                 }
 
