@@ -480,7 +480,7 @@ namespace SalesRegisterDataExport
             {
                 // Department is matched by the employee's department full name, not by an id. When
                 // several rows match, only the first is used.
-                string strSql = "select a.typeId as stypeId,b.typeId as dtypeId from employee a join department b on a.department=b.fullname WHERE a.etypeId =@typeId";
+                string strSql = "select a.STypeID as stypeId,b.typeId as dtypeId from employee a join department b on a.department=b.fullname WHERE a.typeId =@typeId";
                 using (DbCommand comm = erpdb.GetSqlStringCommand(strSql))
                 {
                     erpdb.AddInParameter(comm, "@typeId", DbType.String, etypeId);
@@ -488,8 +488,8 @@ namespace SalesRegisterDataExport
                     DataSet ds = erpdb.ExecuteDataSet(comm);
                     if (ds.Tables[0].Rows.Count > 0)
                     {
-                        // stypeId comes back as the employee's own typeId, read from the employee
-                        // row.
+                        // stypeId comes back as the employee's branch id (STypeID), read from the
+                        // employee row.
                         stypeId = ds.Tables[0].Rows[0]["stypeId"].ToString();
                         return ds.Tables[0].Rows[0]["dtypeId"].ToString();
                     }
