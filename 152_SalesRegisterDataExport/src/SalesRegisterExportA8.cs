@@ -252,7 +252,7 @@ namespace SalesRegisterDataExport
 
                     erpdb.AddInParameter(Command, "@Checked", DbType.Boolean, false);
                     erpdb.AddInParameter(Command, "@RedWord", DbType.Boolean, false);
-                    erpdb.AddInParameter(Command, "@Explain", DbType.String, 250);
+                    erpdb.AddInParameter(Command, "@Explain", DbType.String, "");
                     // This parameter is given no value, so it is sent as DBNull.
                     erpdb.AddInParameter(Command, "@ReachDate", DbType.Date);//转入DBNull
                     erpdb.AddInParameter(Command, "@Comment", DbType.String, "CRM交易记录导入");
@@ -260,11 +260,11 @@ namespace SalesRegisterDataExport
                     erpdb.AddInParameter(Command, "@Checke", DbType.String, bill.EtypeId);
                     erpdb.AddInParameter(Command, "@Tax", DbType.Int32, 0);
                     erpdb.AddInParameter(Command, "@BillStatus", DbType.Int32, 0);
-                    erpdb.AddInParameter(Command, "@etypeid2", DbType.String, 25);
-                    erpdb.AddInParameter(Command, "@WayMode", DbType.String, 50);
-                    erpdb.AddInParameter(Command, "@WayBillCode", DbType.String, 20);
-                    erpdb.AddInParameter(Command, "@GoodsNumber", DbType.String, 20);
-                    erpdb.AddInParameter(Command, "@PackWay", DbType.String, 20);
+                    erpdb.AddInParameter(Command, "@etypeid2", DbType.String, "");
+                    erpdb.AddInParameter(Command, "@WayMode", DbType.String, "");
+                    erpdb.AddInParameter(Command, "@WayBillCode", DbType.String, "");
+                    erpdb.AddInParameter(Command, "@GoodsNumber", DbType.String, "");
+                    erpdb.AddInParameter(Command, "@PackWay", DbType.String, "");
                     erpdb.AddInParameter(Command, "@TEL", DbType.String, "");
                     erpdb.AddInParameter(Command, "@DtypeId", DbType.String, bill.DtypeId);
                     erpdb.AddInParameter(Command, "@STypeID", DbType.String, "");
