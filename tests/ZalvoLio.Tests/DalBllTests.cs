@@ -164,6 +164,57 @@ namespace ZalvoLio.Tests
             Assert.Equal(57, list.TotalCount);
         }
 
+        // ---- sales tasks ----
+
+        [Fact]
+        public void A_middle_sales_stage_marked_deleted_is_written_as_deleted()
+        {
+            var levels = new List<SaleTaskLevelInfo>
+            {
+                new SaleTaskLevelInfo { ID = 1, Bonus = 10, Coef = 10, IsDeleted = false },
+                new SaleTaskLevelInfo { ID = 2, Bonus = 50, Coef = 50, AlertDate = "3", IsDeleted = true },
+                new SaleTaskLevelInfo { ID = 3, Bonus = 100, Coef = 100, IsDeleted = false },
+            };
+
+            new TestSaleTaskLevelManageDAL(_db).Update("S01", levels);
+
+            Assert.Contains("IsDeleted=1", _db.Executed[0].CommandText.Replace(" ", ""));
+            Assert.DoesNotContain("IsDeleted=0", _db.Executed[0].CommandText.Replace(" ", ""));
+        }
+
+        [Fact]
+        public void A_new_stage_detail_takes_the_id_the_procedure_hands_back()
+        {
+            _db.OnExecute = cmd =>
+            {
+                foreach (DbParameter p in cmd.Parameters)
+                    if (p.Direction == ParameterDirection.Output) p.Value = 57;
+                return null;
+            };
+            var detail = new SalesTaskDetailInfo { SalesTaskTypeID = "T1", StatusID = 2 };
+
+            new TestSalesTaskManagerDAL(_db).InsertSalesTaskDetail(detail);
+
+            Assert.Equal(57, detail.ID);
+        }
+
+        [Fact]
+        public void A_number_range_with_only_a_decimal_lower_bound_is_written_as_a_number()
+        {
+            _db.OnExecute = cmd => Table("RecordCount");
+            var filter = new SalesTaskFilter
+            {
+                AdvancedConditionList = new List<AdvancedQueryConditionInfo>
+                {
+                    new AdvancedQueryConditionInfo { FieldName = "Bonus", Condition = "between", DataType = FieldAbstractDataType.Number, Value = "1.5" }
+                }
+            };
+
+            new TestSalesTaskManagerDAL(_db).SelectSalesTaskList(filter, 1, 20, 0, false);
+
+            Assert.Contains("a.[Bonus]   >= 1.5", (string)_db.Executed[0].Parameters["@chvCustormCondition"].Value);
+        }
+
         // ---- helpers ----
 
         private LoginUserInfo Login(string account, string password)
@@ -264,6 +315,20 @@ namespace ZalvoLio.Tests
         {
             private readonly Database _db;
             public TestRightManageDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestSaleTaskLevelManageDAL : SaleTaskLevelManageDAL
+        {
+            private readonly Database _db;
+            public TestSaleTaskLevelManageDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestSalesTaskManagerDAL : SalesTaskManagerDAL
+        {
+            private readonly Database _db;
+            public TestSalesTaskManagerDAL(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
         }
 

@@ -76,6 +76,57 @@ namespace ZalvoLio.Tests
             Assert.Equal("Receiver", db.Executed[1].Parameters["@Style"].Value);
         }
 
+        [Fact]
+        public void Progress_records_the_database_refuses_to_delete_keep_their_attachments()
+        {
+            // The batch answers -1; the user is told to delete the whole task, and the
+            // attachments of the records that stay are not touched.
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => Table(-1) };
+            var mgr = new SalesTaskManager(User());
+            typeof(SalesTaskManager).GetField("DAL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(mgr, new TestDal(db));
+
+            var ex = Assert.Throws<BusinessException>(() => mgr.SalesTaskRecordRemove("3,5"));
+
+            Assert.Contains("删除进展记录失败", ex.Message);
+            Assert.Single(db.Executed);
+        }
+
+        [Fact]
+        public void A_new_sales_task_detail_takes_the_id_the_procedure_hands_back()
+        {
+            var db = new DalBllTests.FakeDatabase
+            {
+                OnExecute = cmd =>
+                {
+                    foreach (DbParameter p in cmd.Parameters)
+                        if (p.Direction == ParameterDirection.Output) p.Value = 57;
+                    return null;
+                }
+            };
+            var detail = new SalesTaskDetailInfo { SalesTaskTypeID = "T1", StatusID = 2 };
+
+            new TestDal(db).InsertSalesTaskDetail(detail);
+
+            Assert.Equal(57, detail.ID);
+        }
+
+        [Fact]
+        public void A_number_range_with_only_an_upper_bound_becomes_an_upper_limit()
+        {
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => Table() };
+            var filter = new SalesTaskFilter
+            {
+                AdvancedConditionList = new List<AdvancedQueryConditionInfo>
+                {
+                    new AdvancedQueryConditionInfo { FieldName = "Bonus", Condition = "between", DataType = FieldAbstractDataType.Number, Value = null, MaxValue = "50" }
+                }
+            };
+
+            new TestDal(db).SelectSalesTaskList("00001", filter, 1, 20, 0, false);
+
+            Assert.Contains("<= '50'", (string)db.Executed[0].Parameters["@chvCustormCondition"].Value);
+        }
+
         private static DataSet Table(params object[] values)
         {
             var t = new DataTable();
