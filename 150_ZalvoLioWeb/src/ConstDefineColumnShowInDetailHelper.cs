@@ -100,7 +100,7 @@ namespace ZalvoLio.Web
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">" + model.TagObjectValue + "：</td>\r\n");
                             sb.AppendFormat("<td><input type=\"text\" value=\"{0}\" id=\"{1}\" name=\"{1}\" class=\"textbox1 baseinfo\" /></td>\r\n"
-                            , type == null ? "" : type.GetProperty(model.CoTableField).GetValue(pi, null).ToString()
+                            , type == null ? "" : Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null))
                             , model.CoTableField);
                             sb.Append("<td class=\"photo\" rowspan=\"10\" valign=\"top\">\r\n");
                             sb.Append("<img style=\"margin-left:5px;\" src=\"" + ResourceRef.ImageUrl("imgs/nophoto.gif") + "\" />\r\n");
@@ -137,7 +137,7 @@ namespace ZalvoLio.Web
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">" + model.TagObjectValue + "：</td>\r\n");
                             sb.AppendFormat("<td><input type=\"text\" value=\"{0}\" id=\"{1}\" class=\"textbox1 baseinfo\" /></td>\r\n"
-                                , type == null ? "" : type.GetProperty(model.CoTableField).GetValue(pi, null).ToString()
+                                , type == null ? "" : Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null))
                                 , model.CoTableField);
                             sb.Append("</tr>\r\n");
                         }
@@ -145,9 +145,9 @@ namespace ZalvoLio.Web
                         {
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">" + model.TagObjectValue + "：</td>\r\n");
-                            sb.AppendFormat("<td><textarea id=\"{0}\" name=\"{0}\" value=\"{1}\" class=\"textbox1 extinfo\"></textarea></td>\r\n"
+                            sb.AppendFormat("<td><textarea id=\"{0}\" name=\"{0}\" class=\"textbox1 extinfo\">{1}</textarea></td>\r\n"
                                 , model.CoTableField
-                                , type == null ? "" : type.GetProperty(model.CoTableField).GetValue(pi, null).ToString());
+                                , type == null ? "" : Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null)));
                             sb.Append("</tr>\r\n");
                         }
                     }
