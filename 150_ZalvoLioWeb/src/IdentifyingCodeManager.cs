@@ -27,27 +27,30 @@ namespace ZalvoLio.Web
 
             List<string> toRemoveKeys = new List<string>();
 
-            foreach (string key in _codeCache.Keys)
+            lock (_codeCache)
             {
-                IdentifyingCodeInfo codeInfo = GetExistCode(key);
-                if (codeInfo != null && codeInfo.IsExpired)
+                foreach (string key in _codeCache.Keys)
                 {
-                    if ((codeInfo.ExpiredTime.AddMinutes(5) < currentTime))
+                    IdentifyingCodeInfo codeInfo = GetExistCode(key);
+                    if (codeInfo != null && codeInfo.IsExpired)
                     {
-                        toRemoveKeys.Add(key);
+                        if ((codeInfo.ExpiredTime.AddMinutes(5) < currentTime))
+                        {
+                            toRemoveKeys.Add(key);
+                        }
                     }
                 }
+
+                foreach (string key in toRemoveKeys)
+                {
+                    _codeCache.Remove(key);
+                }
+
+                IdentifyingCodeInfo newInfo = new IdentifyingCodeInfo();
+                _codeCache.Add(newInfo.Code.ToLower(), newInfo);
+
+                return newInfo;
             }
-
-            foreach (string key in toRemoveKeys)
-            {
-                _codeCache.Remove(key);
-            }
-
-            IdentifyingCodeInfo newInfo = new IdentifyingCodeInfo();
-            _codeCache.Add(newInfo.Code.ToLower(), newInfo);
-
-            return newInfo;
         }
 
         public IdentifyingCodeInfo GetExistCode(string inputcode)
@@ -58,6 +61,7 @@ namespace ZalvoLio.Web
             }
 
             inputcode = inputcode.ToLower();
+            lock (_codeCache)
             if (_codeCache.ContainsKey(inputcode))
             {
                 return (IdentifyingCodeInfo)_codeCache[inputcode];
@@ -76,6 +80,7 @@ namespace ZalvoLio.Web
             }
 
             inputcode = inputcode.ToLower();
+            lock (_codeCache)
             if (_codeCache.ContainsKey(inputcode))
             {
                 _codeCache.Remove(inputcode);
