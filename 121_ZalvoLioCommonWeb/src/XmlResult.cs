@@ -31,7 +31,7 @@ namespace ZalvoLio.Common.Web
             // The runtime type is used, so Data's type must be XML-serializable with a public
             // parameterless constructor.
             XmlSerializer serializer1 = new XmlSerializer(Data.GetType());
-            serializer1.Serialize(httpRes.OutputStream, Data);
+            serializer1.Serialize(httpRes.Output, Data);
         }
     }
 }
