@@ -42,7 +42,7 @@ namespace ZalvoLio.Web
             // The serializer is built from the runtime type, so Data needs a public parameterless
             // constructor for XmlSerializer.
             var xs = new XmlSerializer(Data.GetType());
-            xs.Serialize(response.OutputStream, Data);
+            xs.Serialize(response.Output, Data);
         }
     }
 }
