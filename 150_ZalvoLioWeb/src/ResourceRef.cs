@@ -252,8 +252,7 @@ namespace ZalvoLio.Web
             }
             else
             {
-                // The buffers are static fields, so they are shared by every request and thread in
-                // the application domain.
+                // The buffers are kept per request in HttpContext.Items.
                 if (_styleRefBuf == null)
                     _styleRefBuf = new StringBuilder(512);
                 if (_scriptRefBuf == null)
@@ -499,8 +498,16 @@ namespace ZalvoLio.Web
             return ResourceRef.Url(ResourceRef.GetSystemStaticResourceServer() + s);
         }
         
-        private static StringBuilder _styleRefBuf = null;
-        private static StringBuilder _scriptRefBuf = null;
+        private static StringBuilder _styleRefBuf
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items["CRM_StyleRefBuf"] as StringBuilder; }
+            set { HttpContext.Current.Items["CRM_StyleRefBuf"] = value; }
+        }
+        private static StringBuilder _scriptRefBuf
+        {
+            get { return HttpContext.Current == null ? null : HttpContext.Current.Items["CRM_ScriptRefBuf"] as StringBuilder; }
+            set { HttpContext.Current.Items["CRM_ScriptRefBuf"] = value; }
+        }
         #endregion
 
         #region BACK UP
