@@ -793,7 +793,7 @@ namespace ZalvoLio.Web
         /// <returns></returns>
         public static bool IsMobileDev()
         {
-            return Regex.IsMatch(HttpContext.Current.Request.UserAgent, @"(ipad|iphone|android|windows\sphone)", RegexOptions.IgnoreCase);
+            return Regex.IsMatch(HttpContext.Current.Request.UserAgent ?? string.Empty, @"(ipad|iphone|android|windows\sphone)", RegexOptions.IgnoreCase);
         }
 
         /// <summary>
