@@ -7,8 +7,8 @@ namespace ZalvoLio.Common.Web
     {
         public static bool IsMobileDev()
         {
-            // UserAgent can be null for some clients, and Regex.IsMatch throws on null input.
-            return Regex.IsMatch(HttpContext.Current.Request.UserAgent,@"(ipad|iphone|android|windows\sphone)",RegexOptions.IgnoreCase);
+            // UserAgent can be null for some clients; it is then matched as empty text.
+            return Regex.IsMatch(HttpContext.Current.Request.UserAgent ?? string.Empty,@"(ipad|iphone|android|windows\sphone)",RegexOptions.IgnoreCase);
         }
 
         /// <summary>
