@@ -1576,6 +1576,11 @@ string.Format(@"$('#btnmorecondition').click(function(){{
                         break;
                 }
             }
+            if (defaultVal != null)
+            {
+                int selectedValue = Convert.ToInt32(defaultVal);
+                sbHtml.Replace(string.Format("<option value=\"{0}\">", selectedValue), string.Format("<option value=\"{0}\" selected=\"selected\">", selectedValue));
+            }
             sbHtml.Append("</select>");
 
             string jsCommand = string.Format("var {0}=new crm.widgets.DropDownListBox({{id:'{0}',isMultiSelect:{1},width:{2}{3},disabled:{4}}});window['{0}']={0};globalLeakManager.add('{0}');\r\n",
