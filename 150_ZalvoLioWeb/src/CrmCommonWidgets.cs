@@ -2190,7 +2190,7 @@ string.Format(@"$('#btnmorecondition').click(function(){{
             if (!defaultVal.HasValue) defaultVal = DateTimeExt.CurrentWeek(now);
             DateTime rangeDate = currentDT ?? now;
 
-            int weekCount = 4;
+            int weekCount = DateTimeExt.WeekCount(now);
             if (currentDT.HasValue)
             {
                 weekCount = DateTimeExt.WeekCount(currentDT.Value);
