@@ -98,7 +98,7 @@ namespace ZalvoLio.Web
 
                                     var meval=$.isArray(me.value)?me.value.join(','):me.value;
                                     $.foreach_array(function(item){{
-                                        if(meval.indexOf(item.TypeID)==-1){{
+                                        if((','+meval+',').indexOf(','+item.TypeID+',')==-1){{
                                             texts.push(item.Name);
                                             values.push(item.TypeID);
                                         }}
