@@ -245,7 +245,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                     }
                 }
-                DataRow[] dr = GetChildRowsForJsonTree(dt, option.ParentFieldName, value);
+                DataRow[] dr = GetChildRowsForJsonTree(dt, option.ParentFieldName, value).Where(r => r != item).ToArray();
                 if (dr.Length > 0)
                 {
                     buf.Append(",\"children\":[");
