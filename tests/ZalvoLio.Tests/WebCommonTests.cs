@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -199,6 +200,66 @@ namespace ZalvoLio.Tests
             var w = new StringWriter();
             FileHelper.DataTableToCSV(dt, w);
             Assert.Equal("Name,Note\n\"a,b\",\"say \"\"hi\"\"\"\nplain,\"x\ny\"\n", w.ToString().Replace("\r\n", "\n"));
+        }
+
+        private class WebTreeController : ZalvoLio.Web.Controllers.CrmBaseController
+        {
+            public string Tree(DataTable dt, string rootValue)
+            {
+                return ConvertDataTableToJsonTreeData(dt, new DataTableToJsonTreeOption { TextFieldName = "Name", ValueFieldName = "ID", ParentFieldName = "ParentID", RootNodeParentValue = rootValue });
+            }
+        }
+
+        private class CommonTreeController : ZalvoLio.Common.Web.CrmBaseController
+        {
+            public string Tree(DataTable dt, string rootValue)
+            {
+                return ConvertDataTableToJsonTreeData(dt, new DataTableToJsonTreeOption { TextFieldName = "Name", ValueFieldName = "ID", ParentFieldName = "ParentID", RootNodeParentValue = rootValue });
+            }
+        }
+
+        private static DataTable TreeTable(params string[][] rows)
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("ID");
+            dt.Columns.Add("ParentID");
+            dt.Columns.Add("Name");
+            dt.Columns.Add("Value");
+            foreach (string[] row in rows)
+                dt.Rows.Add(row);
+            return dt;
+        }
+
+        [Fact]
+        public void Tree_lists_a_root_stored_as_its_own_parent_once()
+        {
+            string json = new WebTreeController().Tree(TreeTable(new[] { "0", "0", "All", "" }, new[] { "1", "0", "Sales", "" }), "0");
+            Assert.Equal(1, Regex.Matches(json, "\"text\":\"All\"").Count);
+            Assert.Contains("\"text\":\"Sales\"", json);
+        }
+
+        [Fact]
+        public void Tree_escapes_quotes_in_the_value_column()
+        {
+            string json = new CommonTreeController().Tree(TreeTable(new[] { "1", "0", "Sales", "say \"hi\"" }), "0");
+            Assert.Contains(",\"otherValue\":\"say \\\"hi\\\"\"", json);
+        }
+
+        [Fact]
+        public void Detail_text_holding_braces_is_shown_as_it_stands()
+        {
+            // The helper's settings are read outside a request, as at the host's start.
+            HttpContext.Current = null;
+            string html = ZalvoLio.Common.UIControls.BootsrapClientControlHelper.RenderDetailHtml("Spec", FormFieldShowType.Input, "Spec", new ControlDataInfo { Text = "size {large}" });
+            Assert.Contains(">size {large}</div>", html);
+        }
+
+        [Fact]
+        public void A_request_without_a_user_agent_is_not_a_mobile_device()
+        {
+            Assert.Null(HttpContext.Current.Request.UserAgent);
+            Assert.False(ViewHelper.IsMobileDev());
+            Assert.False(ZalvoLio.Common.Web.Detection.IsMobileDev());
         }
     }
 }
