@@ -31,6 +31,7 @@ namespace Install {
 			CRMServiceUtility.StopCrmServices();
 			CRMToolUtility.StopAllCrmTool();
 
+			try {
 			work.ReportProgress(40);
 
 			// 解压更新包
@@ -196,6 +197,12 @@ namespace Install {
 				}
 			}
 			
+			} catch {
+				CRMServiceUtility.StartCrmServices();
+				CRMToolUtility.StartTray(Path.Combine(InstallInfo.Target.InstallPath, "UtilityTools", "acecrmtray.exe"));
+				throw;
+			}
+
 			work.ReportProgress(100);
 
 
