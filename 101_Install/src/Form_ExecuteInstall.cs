@@ -48,6 +48,8 @@ namespace Install
             worker.ReportProgress(30, null);
             CRMServiceUtility.StopCrmServices();
             CRMToolUtility.StopAllCrmTool();
+            try
+            {
             worker.ReportProgress(40, null);
             var zip_reader = new ZipFile(InstallInfo.PackZipFile);
             float per = zip_reader.Count;
@@ -262,6 +264,13 @@ namespace Install
                         InstallMsgBox.Warning(string.Format("升级数据库失败，但您可以执行“{0}”进行手动升级。", update_sql));
                     }
                 }
+            }
+            }
+            catch
+            {
+                CRMServiceUtility.StartCrmServices();
+                CRMToolUtility.StartTray(Path.Combine(InstallInfo.Target.InstallPath, "UtilityTools", "acecrmtray.exe"));
+                throw;
             }
 
 
