@@ -216,6 +216,7 @@ namespace ZalvoLio.Tool.IntallLogic
             catch (Exception ex)
             {
                 SetAutoUpgradeFlag(6, null);
+                if (InstallInfo.App != null)
                 SendRemindMessage(string.Format("升级到新版本{0}失败", InstallInfo.App.PackVer == 0 ? InstallInfo.App.Ver.ToString() : string.Format("{0}SP{1}", InstallInfo.App.Ver, InstallInfo.App.PackVer)), AutoUpGradeNotifier, DateTime.Now.AddMinutes(10));
                 CrmLogger.Write(string.Format("安装目录{0}自动更新发生错误：{1}", m_installdir, ex.Message));
             }
@@ -244,6 +245,8 @@ namespace ZalvoLio.Tool.IntallLogic
                 CrmLogger.Write(string.Format("安装目录{0}停止服务", m_installdir));
                 stopServer();
             }
+            try
+            {
             //备份数据库
             CrmLogger.Write(string.Format("安装目录{0}备份数据库", m_installdir));
             backDB();
@@ -289,10 +292,14 @@ namespace ZalvoLio.Tool.IntallLogic
             //数据库    
             CrmLogger.Write(string.Format("安装目录{0}升级数据库", m_installdir));
             updateDB();
+            }
+            finally
+            {
             if (m_upgradeTool)
             { 
                 CrmLogger.Write(string.Format("安装目录{0}启动服务", m_installdir));
                 OpenServer();
+            }
             }
             
         }
@@ -410,6 +417,8 @@ namespace ZalvoLio.Tool.IntallLogic
                     }
                 }
                 //拷贝dll
+                try
+                {
                 foreach (FileInfo file in info.GetFiles("*.dll"))
                 {
                     file.CopyTo(Path.Combine(dst, "System32", file.Name), true);
@@ -418,10 +427,14 @@ namespace ZalvoLio.Tool.IntallLogic
                         file.CopyTo(Path.Combine(dst, "SysWOW64", file.Name), true);
                     }
                 }
+                }
+                finally
+                {
                 //启动IIS
                 if (needResetIIS && iis != null)
                 {
                     iis.StartService();
+                }
                 }
             }
         }
@@ -468,6 +481,7 @@ namespace ZalvoLio.Tool.IntallLogic
             catch (Exception ex)
             {
                 CrmLogger.Write(string.Format("安装目录{0}备份数据库发生错误：{1}",m_installdir, ex.Message));
+                throw;
             }
         }
 
@@ -580,7 +594,7 @@ namespace ZalvoLio.Tool.IntallLogic
                 if (!installOK)
                 {
                     CrmLogger.Write("sqlsmo无法安装，请手工安装,自动升级中断");
-                    return;
+                    throw new Exception("sqlsmo无法安装，请手工安装,自动升级中断");
                 }
             }
             DownLastCrmPackage();
@@ -639,7 +653,7 @@ namespace ZalvoLio.Tool.IntallLogic
             if (result == null)
             {
                 CrmLogger.Write(string.Format("安装目录{0}下载CRM升级文件失败！",m_installdir));
-                return;
+                throw new Exception(string.Format("安装目录{0}下载CRM升级文件失败！",m_installdir));
             }
 
             InstallInfo.PackZipFile = result.LocalFile;
