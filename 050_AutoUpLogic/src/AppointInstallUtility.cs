@@ -318,6 +318,7 @@ namespace AutoUpLogic
             catch (Exception ex)
             {
                 CrmLogger.Write("程序包升级安装异常" + ex.Message);
+                OpenServer();
                 throw new Exception(ex.Message);
             }
 
@@ -455,6 +456,8 @@ namespace AutoUpLogic
                     uwsservice.StopService();
                 }
             }
+            try
+            {
             foreach (FileInfo f in dllcheck.GetFiles("*.dll"))
             {
                 f.CopyTo(Path.Combine(sysdir, "System32", f.Name), true);
@@ -463,9 +466,13 @@ namespace AutoUpLogic
                     f.CopyTo(Path.Combine(sysdir, "SysWOW64", f.Name), true);
                 }
             }
+            }
+            finally
+            {
             if (isRestartIIS && uwsservice != null)
             {
                 uwsservice.StartService();
+            }
             }
         }
 
