@@ -172,6 +172,8 @@ namespace Install
                         uws.StopService();
                     }
                 }
+                try
+                {
                 foreach (var file in dir.GetFiles("*.dll"))
                 {
                     file.CopyTo(Path.Combine(sys, "System32", file.Name), true);
@@ -180,9 +182,13 @@ namespace Install
                         file.CopyTo(Path.Combine(sys, "SysWOW64", file.Name), true);
                     }
                 }
+                }
+                finally
+                {
                 if (stopIISNeed && uws != null)
                 {
                     uws.StartService();
+                }
                 }
             }
 
