@@ -164,14 +164,17 @@ namespace Install {
 						}
 					}
 					// 复制文件
+					try {
 					foreach(var fiDog in checkDir.GetFiles("*.dll")) {
 						fiDog.CopyTo(Path.Combine(windowsDir,"System32",fiDog.Name),true);
 						if(Environment.Is64BitOperatingSystem) {
 							fiDog.CopyTo(Path.Combine(windowsDir,"SysWOW64",fiDog.Name),true);
 						}
 					}
+					} finally {
 					if(sv&&uwsService!=null) {
 						uwsService.StartService();
+					}
 					}
 				}
 			}
