@@ -25,9 +25,9 @@ namespace AutoUpLogic
                 if (con.IndexOf("ConnectTimeout") < 0 && con.IndexOf("Timeout") < 0)
                 {
                     if (con.EndsWith(";"))
-                        con += "ConnectTimeout=5;";
+                        con += "Connect Timeout=5;";
                     else
-                        con += ";ConnectTimeout=5;";
+                        con += ";Connect Timeout=5;";
                 }
                 else
                 {
@@ -257,13 +257,13 @@ namespace AutoUpLogic
                                 {
                                     foreach (var instance in instancesx32)
                                     {
-                                        using (var regKeyVersion = x64HKLM.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\" + instance + @"\MSSQLServer\CurrentVersion"))
+                                        using (var regKeyVersion = x64HKLM.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" + instance + @"\MSSQLServer\CurrentVersion"))
                                         {
                                             if (ReadRegistryKeySQLVersion(regKeyVersion) >= ver)
                                                 return true;
                                         }
 
-                                        using (var regKeyVersion = x64HKLM.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\" + regKeyInstanceNamex32.GetValue(instance).ToString() + @"\MSSQLServer\CurrentVersion"))
+                                        using (var regKeyVersion = x64HKLM.OpenSubKey(@"SOFTWARE\Wow6432Node\Microsoft\Microsoft SQL Server\" + regKeyInstanceNamex32.GetValue(instance).ToString() + @"\MSSQLServer\CurrentVersion"))
                                         {
                                             if (ReadRegistryKeySQLVersion(regKeyVersion) >= ver)
                                                 return true;
