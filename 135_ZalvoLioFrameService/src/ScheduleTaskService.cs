@@ -1905,7 +1905,7 @@ namespace ZalvoLio.Frame.Service
             DirectServiceInstaller dsi = new DirectServiceInstaller();
             try
             {
-                bool res = dsi.InstallService(System.Reflection.Assembly.GetExecutingAssembly().Location + " /s",
+                bool res = dsi.InstallService("\"" + System.Reflection.Assembly.GetExecutingAssembly().Location + "\" /s",
                     ServiceConst.ServiceInfo.ScheduleTaskServiceName, ServiceConst.ServiceInfo.ScheduleTaskDisplayName, @"星云CRM定时服务");
                 if (res)
                 {
