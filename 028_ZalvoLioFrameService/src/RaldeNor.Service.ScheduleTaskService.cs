@@ -1877,7 +1877,7 @@ namespace ZalvoLio.Frame.Service
             DirectServiceInstaller ds = new DirectServiceInstaller();
             try
             {
-                bool b = ds.InstallService(Assembly.GetExecutingAssembly().Location + " /s", ServiceConst.ServiceInfo.ScheduleTaskServiceName,
+                bool b = ds.InstallService("\"" + Assembly.GetExecutingAssembly().Location + "\" /s", ServiceConst.ServiceInfo.ScheduleTaskServiceName,
                     ServiceConst.ServiceInfo.ScheduleTaskDisplayName, "云启CRM定时服务");
                 if (b)
                 {
