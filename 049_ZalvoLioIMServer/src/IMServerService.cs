@@ -150,7 +150,7 @@ namespace ZalvoLio.IMServer
             {
                 // The installed command line carries "/s" so the service control manager starts
                 // the service path, not the help prompt.
-                string path = Assembly.GetExecutingAssembly().Location + " /s";
+                string path = "\"" + Assembly.GetExecutingAssembly().Location + "\" /s";
                 if (dsi.InstallService(path, ServiceConst.ServiceInfo.ImServiceName, ServiceConst.ServiceInfo.ImServiceDisplayName, ServiceConst.ServiceInfo.ImServiceDisplayName))
                 {
                     Console.WriteLine(ServiceConst.ServiceInfo.ImServiceDisplayName + "安装完成.");
