@@ -58,8 +58,8 @@ namespace ZalvoLio.Tests
         }
 
         /// <summary>
-        /// A stored connection string without a timeout gets "ConnectTimeout=5" added (upgrade
-        /// logic, part 104).
+        /// A stored connection string without a timeout gets "Connect Timeout=5" added (upgrade
+        /// logic, part 104), a keyword the SQL client accepts.
         /// </summary>
         [Fact]
         public void UpgradeSettingsFile_WithoutTimeout_GetsConnectTimeoutAdded()
@@ -69,8 +69,9 @@ namespace ZalvoLio.Tests
             string settingFileName = Path.Combine(dir, "Setup.config");
             XmlSerializerHelper<Setting>.SaveSettings(setting, settingFileName);
 
-            Assert.Equal("Data Source=db1;Initial Catalog=crm;User ID=sa;Password=x;ConnectTimeout=5;",
-                ZalvoLio.Tool.IntallLogic.DbUtility.GetDbConnectionString(dir));
+            string read = ZalvoLio.Tool.IntallLogic.DbUtility.GetDbConnectionString(dir);
+            Assert.Equal("Data Source=db1;Initial Catalog=crm;User ID=sa;Password=x;Connect Timeout=5;", read);
+            Assert.Equal(5, new System.Data.SqlClient.SqlConnectionStringBuilder(read).ConnectTimeout);
         }
 
         /// <summary>
