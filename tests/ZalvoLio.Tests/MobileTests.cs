@@ -180,6 +180,22 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void A_service_row_maps_its_pass_flag_and_workflow_instance_type_to_their_own_properties()
+        {
+            var t = new DataTable();
+            t.Columns.Add("GotoNext", typeof(int));
+            t.Columns.Add("WFInstanceTypeId", typeof(string));
+            t.Rows.Add(1, "T");
+            var result = new List<object>();
+            Type mc = typeof(CmdHelper).Assembly.GetType("ZalvoLio.Mobile.Map.MapConverter", true);
+            mc.GetMethod("ToList").Invoke(null, new object[] { t, typeof(ZalvoLio.Mobile.Model.ServiceInfo), null, result });
+
+            var s = (ZalvoLio.Mobile.Model.ServiceInfo)result[0];
+            Assert.Equal(1, s.GotoNext);
+            Assert.Equal("T", s.WFInstanceTypeId);
+        }
+
+        [Fact]
         public void A_changed_entity_becomes_a_modified_row_with_its_identity_key_as_a_number()
         {
             var changed = new FileBlock { Id = "12", FileName = "合同.docx", RowState = RowState.Modified };
