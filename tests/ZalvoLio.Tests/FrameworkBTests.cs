@@ -209,5 +209,19 @@ namespace ZalvoLio.Tests
             Assert.Equal("m1@example.com", message.MessageId.Id);
             Assert.Equal("正文", message.ContentString.TrimEnd());
         }
+
+        /// <summary>An IMAP message set holding 1:10 still holds all ten after message 5 is added.</summary>
+        [Fact]
+        public void ImapMessageSet_AddingAMessageInsideARange_KeepsTheWholeRange()
+        {
+            var set = new ZalvoLio.Frame.Mail.Net.ImapMessageSet();
+            set.AddRange(1, 10);
+            set.Add(5);
+
+            object sequence = typeof(ZalvoLio.Frame.Mail.Net.ImapMessageSet)
+                .GetMethod("GetSequence", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(set, new object[] { 0u });
+            Assert.Equal("1:10", sequence.ToString());
+        }
     }
 }
