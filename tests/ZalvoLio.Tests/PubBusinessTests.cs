@@ -187,5 +187,42 @@ namespace ZalvoLio.Tests
             Assert.InRange(time, before, DateTime.Now);
             Assert.Equal("A1", db.Executed[0].Parameters["@CoObjectTypeID"].Value);
         }
+
+        private class TestUserGroupDal : ZalvoLio.PubBusiness.RightManage.UserGroupManagerDAL
+        {
+            private readonly Database _db;
+            public TestUserGroupDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void An_online_employee_saved_out_of_a_rights_group_loses_the_cached_rights()
+        {
+            string typeId = "group-" + Guid.NewGuid().ToString("N");
+            var user = new LoginUserInfo { TypeID = typeId, CacheKey = typeId.GetMd5HashCode(), LoginStyle = LoginStyle.PCWeb, Config = new UserConfigInfo(typeId) };
+            user.Config.ViewRight[RightModuleViewType.BBS] = ViewRightType.All;
+            typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetMethod("AddUserToCache", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance, new object[] { user });
+            // The group holds this employee until the save; the saved member list no longer does.
+            var members = new DataTable();
+            members.Columns.Add("Name");
+            members.Columns.Add("TypeID");
+            members.Rows.Add("张三", typeId);
+            var db = new DalBllTests.FakeDatabase();
+            db.OnExecute = cmd =>
+            {
+                if (cmd.CommandType != CommandType.Text) return null;
+                var ds = new DataSet();
+                ds.Tables.Add(members.Copy());
+                return ds;
+            };
+            var manager = new ZalvoLio.PubBusiness.RightManage.UserGroupManager(user);
+            typeof(ZalvoLio.PubBusiness.RightManage.UserGroupManager).GetField("DAL", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(manager, new TestUserGroupDal(db));
+
+            manager.SaveEmployeesOfGroup(3);
+
+            Assert.Empty(user.Config.ViewRight);
+        }
     }
 }
