@@ -97,7 +97,7 @@ namespace ZalvoLio.Business.BBS
                 }
                 if (filter.ScheduledDate <= 0)
                 {
-                    sbr.AppendFormat(sbr.Length > 0 ? " AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)" : " convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", filter.ScheduledDate);
+                    sbr.AppendFormat(sbr.Length > 0 ? " AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)" : " convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", Convert.ToInt32(filter.ScheduledDate));
                 }
                 if (sbr.Length > 0)
                 {
@@ -891,7 +891,7 @@ namespace ZalvoLio.Business.BBS
                     DbInstance.AddInParameter(dbCommand, "@EmployeeTypeID", DbType.String, usertypeid);//必填
 
                     DbInstance.AddInParameter(dbCommand, "@Subscribe", DbType.Boolean, Convert.ToInt32(newInfo.Subscribe));//必填
-                    DbInstance.AddInParameter(dbCommand, "@nDataType", DbType.Boolean, newInfo.DataType);//必填
+                    DbInstance.AddInParameter(dbCommand, "@nDataType", DbType.Int32, newInfo.DataType);//必填
                     DbInstance.AddInParameter(dbCommand, "@ParentTypeID", DbType.String, newInfo.ParentTypeID);
                     DbInstance.AddInParameter(dbCommand, "@BBS_REPLY_EXP", DbType.Int32, newInfo.BBS_REPLY_EXP);
                     DbInstance.AddInParameter(dbCommand, "@BBS_ADD_EXP", DbType.Int32, newInfo.BBS_ADD_EXP);
@@ -1504,11 +1504,11 @@ namespace ZalvoLio.Business.BBS
                 {
                     if (sbr.Length > 0)
                     {
-                        sbr.AppendFormat(" AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", filter.ScheduledDate);
+                        sbr.AppendFormat(" AND convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", Convert.ToInt32(filter.ScheduledDate));
                     }
                     else
                     {
-                        sbr.AppendFormat(" convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", filter.ScheduledDate);
+                        sbr.AppendFormat(" convert(varchar(10),A.[CreateDate],120)=convert(varchar(10),dateadd(dy,{0},getdate()),120)", Convert.ToInt32(filter.ScheduledDate));
                     }
                 }
                 if (sbr.Length > 0)
