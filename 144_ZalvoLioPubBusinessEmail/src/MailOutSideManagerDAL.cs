@@ -480,7 +480,7 @@ namespace ZalvoLio.PubBusiness.Email
             }
             // This statement runs for every type. For types other than SecrecySendMail it is the
             // only statement.
-            sb.Append("Delete From crm_ExPanmailBox where mailType=@mailType And SendMan=@SendTypeID And MailSettingID=@MailSettingID;");
+            sb.Append("Delete From crm_ExPanmailBox where mailType=@mailType And " + (mailType == MailType.Reveive ? "ReciveTypeID" : "SendMan") + "=@SendTypeID And MailSettingID=@MailSettingID;");
             try
             {
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sb.ToString()))
