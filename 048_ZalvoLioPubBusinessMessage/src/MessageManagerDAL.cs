@@ -732,7 +732,7 @@ namespace ZalvoLio.PubBusiness.Message
                     returnSB.AppendFormat(@"<Msg SenderTypeID=""{0}"" SenderName=""{1}"" ReceiverTypeID=""{2}"" SourceType=""{3}"" SourceTypeID=""{4}"" BeginDate=""{5}""></Msg>"
                         , msg.SenderTypeID.XmlEncode(), msg.SenderName.XmlEncode(), TypeID.XmlEncode()
                         , msg.SourceType.ToString().XmlEncode(), (string.IsNullOrEmpty(msg.SourceTypeID) ? TypeID : msg.SourceTypeID).XmlEncode()
-                        , msg.BeginSendTime.Value.ToShortDateString().XmlDecode());
+                        , msg.BeginSendTime.Value.ToString("s", System.Globalization.CultureInfo.InvariantCulture).XmlEncode());
                 }
                 returnSB.Append("</Root>");
 
