@@ -18,7 +18,7 @@ namespace ZalvoLio.Mobile.Bll
                 // Group 2 (digits) becomes TypeId and group 3 (digits) becomes Type. Group 1 and
                 // the trailing "|..." groups are matched but not used. Both digit groups are
                 // optional, so either value can come back as an empty string.
-                var pattern = @"\[RESLINK\:(.+)?\|(\d+)?\|(\d+)?(\|(.+)?)*\]";
+                var pattern = @"\[RESLINK\:(.+?)?\|(\d+)?\|(\d+)?(\|(.+?)?)*\]";
                 if (!string.IsNullOrWhiteSpace(message))
                 {
                     if (message.IndexOf("[RESLINK:") != -1)
