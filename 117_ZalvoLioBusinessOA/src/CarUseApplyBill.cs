@@ -204,7 +204,7 @@ namespace ZalvoLio.Business.OA
 
                 // IsCancel is assigned only when the column reads true. Otherwise it keeps its
                 // default of false.
-                if (reader.ReadBool("IsCancel").Value) this.IsCancel = reader.ReadBool("IsCancel").Value;
+                if (reader.ReadBool("IsCancel") == true) this.IsCancel = reader.ReadBool("IsCancel").Value;
                 // Order matters: cancelled wins over everything, then any unapproved request is
                 // NotStart, then a recorded return wins over the dates. Only approved, open
                 // requests reach the time-window checks.
