@@ -97,9 +97,8 @@ namespace ZalvoLio.BLL
             }
 
 
-            // With no receiver name the address is blanked as well, so an address never stays
-            // without a name.
-            if (string.IsNullOrWhiteSpace(item.ReciverName))
+            // A blank receiver address is stored as an empty string.
+            if (string.IsNullOrWhiteSpace(item.ReciverMailAddress))
             {
                 item.ReciverMailAddress = "";
             }
@@ -201,7 +200,7 @@ namespace ZalvoLio.BLL
                 throw new BusinessException(UILang.Mail.mail_Subject_IsEmpty);
             }
 
-            // Edit blanks an empty address without checking the name, unlike Add.
+            // Edit blanks an empty address without checking the name, as Add does.
             if (string.IsNullOrWhiteSpace(item.ReciverMailAddress))
             {
                 item.ReciverMailAddress = "";
