@@ -61,9 +61,8 @@ namespace ZalvoLio.Comment
             // ReadInt's result is widened into the long? ID.
             ID = r.ReadInt("ID");
             Content = r.ReadString("Content");
-            // The cast unwraps with .Value, so a row whose CoObjectType is null throws
-            // InvalidOperationException instead of leaving the property null.
-            CoObjectType = (CrmBizObjectType)r.ReadInt("CoObjectType").Value;
+            // A row whose CoObjectType is null leaves the property null.
+            CoObjectType = (CrmBizObjectType?)r.ReadInt("CoObjectType");
             CoObjectTypeId = r.ReadString("CoObjectTypeId");
             CreatorTypeID = r.ReadString("CreatorTypeID");
             CreatorName = r.ReadString("CreatorName");
