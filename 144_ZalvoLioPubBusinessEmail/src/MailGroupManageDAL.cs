@@ -379,9 +379,9 @@ namespace ZalvoLio.PubBusiness.Email
         /// <returns></returns>
         public DataTable SelectGroupMembers(int[] groupids, string[] exceluedmbrs)
         {
-            // The group type is taken only from groupids[0], and that one table is joined for
-            // every listed group. Groups are assumed to share one type. groupids must not be
-            // empty, or indexing it throws.
+            // Only groupids[0] decides whether any members are listed; each listed group is
+            // joined to the table of its own type. groupids must not be empty, or indexing it
+            // throws.
             try
             {
                 List<string> arry = new List<string>();
@@ -403,7 +403,7 @@ namespace ZalvoLio.PubBusiness.Email
 
                                 IF ISNULL(@GroupType, '') =''
                                     SELECT  1
-                                ELSE IF @GroupType = 'linkman' 
+                                ELSE 
                                     BEGIN
                                         SELECT  a.ID ,
                                                 a.GroupID ,
@@ -411,31 +411,29 @@ namespace ZalvoLio.PubBusiness.Email
                                                 b.TypeID AS MemberTypeId,
                                                 (CASE ISNULL(b.OfficeEMail,'') WHEN '' THEN b.PersonEMail ELSE b.OfficeEMail END) AS MailAddress 
                                         FROM    Crm_EmailGroupMembers AS a
+                                                INNER JOIN dbo.Crm_EmailGroup AS g ON a.GroupID = g.ID
                                                 INNER JOIN dbo.CRM_LinkMan AS b ON a.MemberTypeID = b.TypeID
-                                                WHERE a.GroupID IN ({0}) {1}
-
-                                    END
-                                ELSE IF @GroupType = 'interunit'
-                                    BEGIN
+                                                WHERE g.GroupType = 'linkman' AND a.GroupID IN ({0}) {1}
+                                        UNION ALL
                                         SELECT  a.ID ,
                                                 a.GroupID ,
                                                 b.Name AS MemberName ,
                                                 b.TypeID AS MemberTypeId,
                                                 b.Email AS MailAddress
                                         FROM    Crm_EmailGroupMembers AS a
+                                                INNER JOIN dbo.Crm_EmailGroup AS g ON a.GroupID = g.ID
                                                 INNER JOIN dbo.CRM_Interunit AS b ON a.MemberTypeID = b.TypeID
-                                                WHERE a.GroupID IN ({0}) {1}
-                                    END
-                                ELSE 
-                                    BEGIN
+                                                WHERE g.GroupType = 'interunit' AND a.GroupID IN ({0}) {1}
+                                        UNION ALL
                                         SELECT  a.ID ,
                                                 a.GroupID ,
                                                 b.Name AS MemberName ,
                                                 b.TypeID AS MemberTypeId,
                                                 b.Email AS MailAddress
                                         FROM    Crm_EmailGroupMembers AS a
+                                                INNER JOIN dbo.Crm_EmailGroup AS g ON a.GroupID = g.ID
                                                 INNER JOIN dbo.CRM_Employee AS b ON a.MemberTypeID = b.TypeID
-                                                WHERE a.GroupID IN ({0}) {1}
+                                                WHERE g.GroupType NOT IN ('', 'linkman', 'interunit') AND a.GroupID IN ({0}) {1}
                                     END", string.Join(",", groupids.Select(groupid => string.Concat("'", groupid, "'"))), exceluedmbrs.Length != 0 ? " AND b.TypeID NOT IN(" + string.Join(",", arry) + ")" : "");
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
