@@ -106,6 +106,19 @@ namespace ZalvoLio.Tests
             Assert.Equal("001", _db.Executed[0].Parameters["@DepartmentTypeID"].Value);
         }
 
+        // ---- forum: the search text the list procedure is given ----
+
+        [Fact]
+        public void Topic_search_for_yesterday_asks_for_a_day_offset()
+        {
+            _db.OnExecute = cmd => Table("ID");
+            var filter = new BbsSearchFilter { ScheduledDate = BbsSearchDateType.Yesterday, ColumnTypeID = "001001", SortField = "CreateDate" };
+
+            new TestBBsTopicManagerDAL(_db).SelectTopicList("00001", false, filter);
+
+            Assert.Contains("dateadd(dy,-1,getdate())", (string)_db.Executed[0].Parameters["@strSearch"].Value);
+        }
+
         // ---- rights ----
 
         [Fact]
@@ -329,6 +342,13 @@ namespace ZalvoLio.Tests
         {
             private readonly Database _db;
             public TestSalesTaskManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestBBsTopicManagerDAL : BBsTopicManagerDAL
+        {
+            private readonly Database _db;
+            public TestBBsTopicManagerDAL(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
         }
 

@@ -73,5 +73,46 @@ namespace ZalvoLio.Tests
             Assert.Equal(DynamicEnumIDFieldDataType.AutoIncreaseID, DynamicEnumIDFieldDataType.AutoIncreaseID);
             Assert.Equal(DynamicEnumIDFieldDataType.StringTypeID, DynamicEnumIDFieldDataType.StringTypeID);
         }
+
+        [Fact]
+        public void Comment_WithoutAnObjectType_IsStillBuilt()
+        {
+            var table = new DataTable();
+            table.Columns.Add("ID", typeof(int));
+            table.Columns.Add("Content", typeof(string));
+            table.Columns.Add("CoObjectType", typeof(int));
+            table.Columns.Add("CreateDate", typeof(DateTime));
+            table.Rows.Add(3, "noted", DBNull.Value, new DateTime(2020, 5, 6));
+
+            var info = new CommentInfo(table.Rows[0]);
+
+            Assert.Equal("noted", info.Content);
+            Assert.Null(info.CoObjectType);
+        }
+
+        [Fact]
+        public void CoOutMail_ReadsItsMailSetting()
+        {
+            var table = new DataTable();
+            table.Columns.Add("MailSize", typeof(int));
+            table.Columns.Add("MailSettingID", typeof(int));
+            table.Rows.Add(2048, 7);
+
+            var info = new CoOutMailInfo(table.Rows[0]);
+
+            Assert.Equal(2048, info.MailSize);
+            Assert.Equal(7, info.MailSettingID);
+        }
+
+        [Fact]
+        public void Message_WithTwoWrappedLinks_MatchesEachLinkOnItsOwn()
+        {
+            var obj = new MessageHelper().FormatMessage("see 『[RESLINK:Order|12|3]』 and 『[RESLINK:Task|34|5]』");
+
+            Assert.True(obj.isFormatted);
+            Assert.Equal("34", obj.TypeId);
+            Assert.Equal("5", obj.Type);
+            Assert.Equal("see 『[RESLINK:Order|12|3]』 and ", obj.Content);
+        }
     }
 }

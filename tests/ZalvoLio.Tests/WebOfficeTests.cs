@@ -33,5 +33,20 @@ namespace ZalvoLio.Tests
             Assert.Equal("Error", view.ViewName);
             Assert.IsType<string>(view.Model);
         }
+
+        [Fact]
+        public void Car_use_bill_without_a_cancel_flag_loads_as_not_cancelled()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("CarID", typeof(int));
+            table.Columns.Add("IsCancel", typeof(bool));
+            table.Rows.Add(4, System.DBNull.Value);
+
+            var bill = new CarUseApplyBill(table.Rows[0]);
+
+            Assert.Equal(4, bill.CarID);
+            Assert.False(bill.IsCancel);
+            Assert.NotEqual(CarUseApplyBillExecuteStateType.Cancel, bill.ExecuteStateType);
+        }
     }
 }
