@@ -48,5 +48,14 @@ namespace ZalvoLio.Tests
             Assert.False(bill.IsCancel);
             Assert.NotEqual(CarUseApplyBillExecuteStateType.Cancel, bill.ExecuteStateType);
         }
+
+        [Fact]
+        public void A_meeting_edited_without_an_end_time_is_refused_before_the_save()
+        {
+            var meet = new MeetInfo { Subject = "Plan", StartTime = System.DateTime.Now.AddDays(1) };
+
+            var e = Assert.Throws<ZalvoLio.Common.Exception.BusinessException>(() => new MeetManager().Edit(meet));
+            Assert.Equal(ZalvoLio.Common.Resources.UILang.OA.Meet_MeetEndTimeIsEmpty, e.Message);
+        }
     }
 }
