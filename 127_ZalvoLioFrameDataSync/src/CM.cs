@@ -129,10 +129,10 @@ namespace ZalvoLio.Frame.DataSync
                         {
                             errs.AppendLine(string.Format("【{0}】部门不能添加，错误代码【{1}】", row["name"].ToString(),
                                 resultCode.ToString()));
-                            // break ends the loop, so every remaining sibling at this level and
-                            // all of their subtrees are skipped after one failed insert. The later
-                            // catch behaves the same way.
-                            break;
+                            // continue moves on to the next sibling, so only this department and
+                            // its subtree are skipped after one failed insert. The later catch
+                            // behaves the same way.
+                            continue;
                         }
                         // NewTypeID is an output parameter of the insert procedure, and it holds
                         // the id of the ERP department just created.
@@ -147,7 +147,7 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     errs.AppendLine(string.Format("从CRM到CMSQ同步部门【{0}】发生错误：{1}！", row["Name"].ToString(),
                         exp.Message));
-                    break;
+                    continue;
                 }
                 // The child check goes through the same "ParentID='…'" filter that opens the
                 // recursive call. The call itself would return at once when there are no children,
@@ -232,11 +232,11 @@ namespace ZalvoLio.Frame.DataSync
                         // typeid may hold NULL or some leftover text.
                         typeid = db.GetParameterValue(storedProcedure, "@chvTypeID").ToString();
                         // Any non-zero return code is logged with only the department name and
-                        // stops this level's loop. Siblings that come later are skipped.
+                        // skips this department and its subtree. Later siblings are still synced.
                         if (resultCode != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】", row["FullName"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
@@ -518,8 +518,8 @@ namespace ZalvoLio.Frame.DataSync
                                     erpdb.SetParameterValue(storedProcedure, "PostCode", FunCommon.GetByteString(record["Field5"], 50));
                                     erpdb.SetParameterValue(storedProcedure, "Person", FunCommon.GetByteString(Person, 50));
                                     // On insert, Field6 goes to "account" and Field2 goes to
-                                    // "bankacount". The update branch writes Field6 into
-                                    // BankAcount instead.
+                                    // "bankacount". The update branch also writes Field2 into
+                                    // BankAcount.
                                     erpdb.SetParameterValue(storedProcedure, "account", FunCommon.GetByteString(record["Field6"], 50));
                                     erpdb.SetParameterValue(storedProcedure, "bankacount", FunCommon.GetByteString(record["Field2"], 50));
                                     erpdb.SetParameterValue(storedProcedure, "TaxNumber", FunCommon.GetByteString(record["Field3"], 50));
@@ -565,7 +565,7 @@ namespace ZalvoLio.Frame.DataSync
                                     erpdb.SetParameterValue(edit, "@TaxNumber", FunCommon.GetByteString(record["Field3"], 20));
                                     erpdb.SetParameterValue(edit, "@comment", FunCommon.GetByteString(record["Description"], 255));
                                     erpdb.SetParameterValue(edit, "@Email", FunCommon.GetByteString(record["Email"], 50));
-                                    erpdb.SetParameterValue(edit, "@BankAcount", FunCommon.GetByteString(record["Field6"], 50));
+                                    erpdb.SetParameterValue(edit, "@BankAcount", FunCommon.GetByteString(record["Field2"], 50));
                                     try
                                     {
                                         erpdb.ExecuteNonQuery(edit);
@@ -1472,9 +1472,9 @@ namespace ZalvoLio.Frame.DataSync
                             break;
                         case 1:
                             #region 职员 CM 到CRM
-                            // Takes every leaf employee under the ERP node. Unlike the other
-                            // branches, deleted ERP employees are not filtered out here.
-                            cmd = erpdb.GetSqlStringCommand(@"SELECT  TypeID,UserCode, FullName, Tel, Comment, BirthDay,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0");
+                            // Takes every leaf employee under the ERP node. As in the other
+                            // branches, deleted ERP employees are filtered out here.
+                            cmd = erpdb.GetSqlStringCommand(@"SELECT  TypeID,UserCode, FullName, Tel, Comment, BirthDay,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0 and deleted=0");
                             erpTypeId = erpTypeId + "%";
                             erpdb.AddInParameter(cmd, "@typeId", DbType.AnsiString, erpTypeId);
                             recordsetCM = erpdb.ExecuteDataSet(cmd);
@@ -1590,11 +1590,15 @@ namespace ZalvoLio.Frame.DataSync
 
                                         int resultCode =
                                             Convert.ToInt32(erpdb.GetParameterValue(storedProcedure, "@RETURN_VALUE"));// 获得存储过程等输出参数和返回值   
-                                        // Only a duplicate code (-101) is logged. Any other
-                                        // failing return code is ignored.
+                                        // A duplicate code (-101) gets its own message. Any other
+                                        // failing return code is logged with the code.
                                         if (resultCode == -101)
                                         {
                                             sb.AppendLine(string.Format("【{0}】编号重复", record["FullName"].ToString()));
+                                        }
+                                        else if (resultCode != 0)
+                                        {
+                                            sb.AppendLine(string.Format("【{0}】添加错误，错误代码【{1}】", record["FullName"].ToString(), resultCode));
                                         }
                                     }
                                     else
@@ -1665,16 +1669,15 @@ namespace ZalvoLio.Frame.DataSync
                             break;
                         case 1:
                             #region 部门同步 CMSQ到CRM
-                            // With "00000" every ERP department is loaded, including rows marked
-                            // deleted, since there is no deleted filter here.
+                            // With "00000" every ERP department not marked deleted is loaded.
                             if (erpTypeId != "00000")
                             {
-                                cmd = erpdb.GetSqlStringCommand(@"SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid");
+                                cmd = erpdb.GetSqlStringCommand(@"SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid and deleted=0");
                                 erpdb.AddInParameter(cmd, "@typeId", DbType.AnsiString, erpTypeId + "%");
                             }
                             else
                             {
-                                cmd = erpdb.GetSqlStringCommand(@"SELECT TypeId,FullName,Parid FROM dbo.Department");
+                                cmd = erpdb.GetSqlStringCommand(@"SELECT TypeId,FullName,Parid FROM dbo.Department where deleted=0");
                             }
                             recordsetCM = erpdb.ExecuteDataSet(cmd);
                             if (recordsetCM == null || recordsetCM.Tables.Count == 0 || recordsetCM.Tables[0].Rows.Count == 0)
