@@ -164,13 +164,14 @@ namespace ZalvoLio.Frame.DataSync
                     {
                         db.SetParameterValue(adddepatrmentcommand, "@chvName", dr["FullName"]);
                         db.ExecuteNonQuery(adddepatrmentcommand);
-                        // A non-zero return stops this sibling level and reports the name only.
+                        // A non-zero return skips this department and its subtree and reports the
+                        // name only.
                         int addreturn = Convert.ToInt32(db.GetParameterValue(adddepatrmentcommand, "@RETURN_VALUE"));
                         addparent = db.GetParameterValue(adddepatrmentcommand, "@chvTypeID").ToString();
                         if (addreturn != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
@@ -1175,11 +1176,11 @@ namespace ZalvoLio.Frame.DataSync
                         // is used as a prefix.
                         if (erpTypeId == "00000")
                         {
-                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where sonnum=0");
+                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where deleted=0 and sonnum=0");
                         }
                         else
                         {
-                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where Typeid like @Typeid and sonnum=0");
+                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where deleted=0 and Typeid like @Typeid and sonnum=0");
                             erpTypeId = erpTypeId + "%";
                             erpdb.AddInParameter(canSynchronizationCommand, "@typeId", DbType.AnsiString, erpTypeId);
                         }
@@ -1548,7 +1549,7 @@ namespace ZalvoLio.Frame.DataSync
                     }
                     else if (direction == 1)
                     {
-                        canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT  TypeID,UserCode, FullName, Tel, Comment, BirthDay, Job,Mob,Mail,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0");
+                        canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT  TypeID,UserCode, FullName, Tel, Comment, BirthDay, Job,Mob,Mail,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0 and deleted=0");
                         erpTypeId = erpTypeId + "%";
                         erpdb.AddInParameter(canSynchronizationCommand, "@typeId", DbType.AnsiString, erpTypeId);
                         dsRes = erpdb.ExecuteDataSet(canSynchronizationCommand);
@@ -1897,12 +1898,12 @@ namespace ZalvoLio.Frame.DataSync
                         // prefix match on Typeid.
                         if (erpTypeId != "00000")
                         {
-                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid");
+                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid and deleted=0");
                             erpdb.AddInParameter(canSynchronizationCommand, "@typeId", DbType.AnsiString, erpTypeId + "%");
                         }
                         else
                         {
-                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department");
+                            canSynchronizationCommand = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where deleted=0");
                         }
                         dsRes = erpdb.ExecuteDataSet(canSynchronizationCommand);
                         if (dsRes == null || dsRes.Tables.Count == 0 || dsRes.Tables[0].Rows.Count == 0)
