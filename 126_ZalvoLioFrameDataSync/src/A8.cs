@@ -213,12 +213,12 @@ namespace ZalvoLio.Frame.DataSync
                         int result = Convert.ToInt32(db.GetParameterValue(crmAddDept, "@RETURN_VALUE"));
                         // The new TypeID is read before the status code is checked, so on failure
                         // crmDepTypeIdStr may hold a value that is never used, because the loop
-                        // breaks.
+                        // goes on with the next sibling.
                         crmDepTypeIdStr = db.GetParameterValue(crmAddDept, "@chvTypeID").ToString();
                         if (result != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】", row["FullName"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
@@ -1335,9 +1335,9 @@ namespace ZalvoLio.Frame.DataSync
                             #endregion
                         case 1:
                             #region "从A8同步职员到CRM"
-                            // Deleted ERP employees are not filtered out here, unlike customers
-                            // and products.
-                            cmd = erpdb.GetSqlStringCommand("SELECT  TypeID,UserCode, FullName, Tel, Comment, BirthDay, Job,Mob,Mail,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0");
+                            // Deleted ERP employees are filtered out here, as customers and
+                            // products are.
+                            cmd = erpdb.GetSqlStringCommand("SELECT  TypeID,UserCode, FullName, Tel, Comment, BirthDay, Job,Mob,Mail,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0 and deleted=0");
                             erpTypeId = erpTypeId + "%";
                             erpdb.AddInParameter(cmd, "@typeId", DbType.AnsiString, erpTypeId);
 
@@ -1461,11 +1461,15 @@ namespace ZalvoLio.Frame.DataSync
 
                                         db.ExecuteNonQuery(crmAddDept);
                                         result = Convert.ToInt32(erpdb.GetParameterValue(crmAddDept, "@RETURN_VALUE"));
-                                        // Only -101 is reported. Other non-zero return codes leave
-                                        // no error message.
+                                        // -101 is reported as a duplicate code. Other non-zero
+                                        // return codes are reported with the code.
                                         if (result == -101)
                                         {
                                             sb.AppendLine(string.Format("【{0}】编号重复", row["FullName"].ToString()));
+                                        }
+                                        else if (result != 0)
+                                        {
+                                            sb.AppendLine(string.Format("【{0}】添加错误，错误代码【{1}】", row["FullName"].ToString(), result));
                                         }
                                     }
                                     else
@@ -1695,17 +1699,17 @@ namespace ZalvoLio.Frame.DataSync
 
                         case 1:
                             #region 从a8到CLM [部门]
-                            // "00000" reads every ERP department. Any other value limits the rows
+                            // "00000" reads every ERP department not marked deleted. Any other value limits the rows
                             // to that prefix, and the recursion starts from rows whose ParID
                             // equals erpTypeId.
                             if (erpTypeId != "00000")
                             {
-                                cmd = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid");
+                                cmd = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid and deleted=0");
                                 erpdb.AddInParameter(cmd, "@typeId", DbType.AnsiString, erpTypeId + "%");
                             }
                             else
                             {
-                                cmd = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department");
+                                cmd = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where deleted=0");
                             }
                             ds = erpdb.ExecuteDataSet(cmd);
 
