@@ -1312,10 +1312,9 @@ namespace ZalvoLio.PubBusiness.ERP
             staticSelect = "     SELECT RecordCount=count(*) " + staticSelect;
 
             // Rows are excluded by the string KtypeId + '-' + PtypeId, so a stock row is
-            // identified by warehouse and goods together. Neither the page query nor the skip
-            // query has an ORDER BY. Which rows make up a page is left to the server's plan, so
-            // pages can overlap or leave gaps between calls.
-            cmdText = cmdText + " and a.KtypeId+'-'+a.PtypeId not in(" + igoreSelect + ")";
+            // identified by warehouse and goods together. The page query and the skip query are
+            // both ordered by that key, so pages neither overlap nor leave gaps.
+            cmdText = cmdText + " and a.KtypeId+'-'+a.PtypeId not in(" + igoreSelect + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
             // The count query is appended with no separator, and it starts with spaces. The batch
             // therefore returns two result sets: Tables[0] holds the page rows and Tables[1] holds
             // RecordCount over the same filters. The count ignores paging.
