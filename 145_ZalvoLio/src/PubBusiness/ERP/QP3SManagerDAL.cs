@@ -166,7 +166,7 @@ namespace ZalvoLio.PubBusiness.ERP
             subSql2 = @"     SELECT RecordCount=count(*) " + subSql2;
             // Row identity is the stock id and product id joined with '-', so the page is the
             // first pageSize rows whose key is not among the skipped ones.
-            baseSql = baseSql + " and a.KtypeId+'-'+a.PtypeId not in(" + subSql1 + ")";
+            baseSql = baseSql + " and a.KtypeId+'-'+a.PtypeId not in(" + subSql1 + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
             // Appending the count query makes the command return two result sets: the page rows,
             // then the total.
             baseSql = baseSql + subSql2;
