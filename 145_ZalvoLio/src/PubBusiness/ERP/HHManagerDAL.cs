@@ -946,7 +946,7 @@ namespace ZalvoLio.PubBusiness.ERP
             //总的记录数
             strRecordCountSql = @"     SELECT RecordCount=count(*) " + strRecordCountSql;
 
-            strSelectTemplateSql = strSelectTemplateSql + @" and a.KtypeId+'-'+a.PtypeId not in(" + strIdsSql + ")";
+            strSelectTemplateSql = strSelectTemplateSql + @" and a.KtypeId+'-'+a.PtypeId not in(" + strIdsSql + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
 
             strSelectTemplateSql = strSelectTemplateSql + strRecordCountSql;
             
