@@ -2519,7 +2519,7 @@ namespace ZalvoLio.PubBusiness.ERP
             // The key is built as KtypeId + '-' + PtypeId in both the outer query and the
             // subquery, so the two expressions must stay identical or the exclusion stops
             // matching. This is appended after the optional filters, so it joins them with "and".
-            tsql += " and a.KtypeId+'-'+a.PtypeId not in(" + tsqlSkiped + ")";
+            tsql += " and a.KtypeId+'-'+a.PtypeId not in(" + tsqlSkiped + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
 
             // The count query is appended to the same batch, so the returned DataSet holds two
             // tables: first the page rows, then a single RecordCount row over the same filters
