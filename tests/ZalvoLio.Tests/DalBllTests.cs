@@ -228,6 +228,31 @@ namespace ZalvoLio.Tests
             Assert.Contains("a.[Bonus]   >= 1.5", (string)_db.Executed[0].Parameters["@chvCustormCondition"].Value);
         }
 
+        // ---- ERP balances ----
+
+        [Fact]
+        public void A_type_28_voucher_counts_once_as_an_increase_or_a_reduction()
+        {
+            var manager = new HHDataManager();
+
+            Assert.Equal(0m, manager.GetYingShouAddTotal(-40m, "28"));
+            Assert.Equal(40m, manager.GetYingShouReduceTotal(-40m, "28"));
+            Assert.Equal(30m, manager.GetYingShouAddTotal(30m, "28"));
+            Assert.Equal(50m, manager.GetYingShouAddTotal(-50m, "11"));
+        }
+
+        [Fact]
+        public void The_V3_opening_balance_is_the_PreTotal_the_procedure_returns()
+        {
+            _db.OnExecute = cmd => { cmd.Parameters["@PreTotal"].Value = 350.25m; return null; };
+
+            decimal total = new TestV3ManagerDAL(_db).SelectYingShouTotal("0000100001", new DateTime(2024, 1, 1), new DateTime(2024, 3, 31));
+
+            Assert.Equal(350.25m, total);
+            Assert.Equal("Gp_GetBeforeAROrAP", _db.Executed[0].CommandText);
+            Assert.Equal("0000100001", _db.Executed[0].Parameters["@BtypeId"].Value);
+        }
+
         // ---- helpers ----
 
         private LoginUserInfo Login(string account, string password)
@@ -349,6 +374,13 @@ namespace ZalvoLio.Tests
         {
             private readonly Database _db;
             public TestBBsTopicManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestV3ManagerDAL : V3ManagerDAL
+        {
+            private readonly Database _db;
+            public TestV3ManagerDAL(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
         }
 

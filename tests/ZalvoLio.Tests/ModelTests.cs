@@ -60,6 +60,30 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void K3ReceiptAndPaymentLines_KeepTheCentsOfTheDiscount()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Fdiscount", typeof(decimal));
+            table.Rows.Add(12.35m);
+
+            Assert.Equal(12.35m, new K3GridIncome(table.Rows[0]).Fdiscount);
+            Assert.Equal(12.35m, new K3GridPayment(table.Rows[0]).Fdiscount);
+        }
+
+        [Fact]
+        public void RENMETRABill_WithoutAVoucherTypeStillLoads()
+        {
+            var table = new DataTable();
+            table.Columns.Add("BillCode", typeof(string));
+            table.Columns.Add("vchType", typeof(int));
+            table.Rows.Add("XS-001", DBNull.Value);
+
+            var bill = new RENMETRABillInfo(table.Rows[0]);
+
+            Assert.Equal("XS-001", bill.BillCode);
+        }
+
+        [Fact]
         public void SecondSpellings_AreTheSameValue()
         {
             var annex = new AnnexInfo { ID = 7 };
