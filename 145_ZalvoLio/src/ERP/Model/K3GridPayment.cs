@@ -52,11 +52,11 @@ namespace ZalvoLio.ERP.Model
                 {
                     this.FamountFor_Entry = t.Value;
                 }
-                // Fdiscount is read through ReadInt and then stored in the decimal property.
-                i = reader.ReadInt("Fdiscount");
-                if (i.HasValue)
+                // Fdiscount is read through ReadDecimal into the decimal property.
+                t = reader.ReadDecimal("Fdiscount");
+                if (t.HasValue)
                 {
-                    this.Fdiscount = i.Value;
+                    this.Fdiscount = t.Value;
                 }
                 this.FentryAccountId_dspName = reader.ReadString("FentryAccountId_dspName");
                 i = reader.ReadInt("Fquantity");
