@@ -189,10 +189,11 @@ namespace ZalvoLio.ERP.Model
                 this.Comment = reader.ReadString("Comment");
                 this.Summary = reader.ReadString("Summary");
                 this.Explain = reader.ReadString("Explain");
-                // The type comes from "vchType" without a HasValue check: a null throws
-                // InvalidOperationException, and any integer is cast to CMBillType even when no
-                // member matches it.
-                this.BillType = (ZalvoLio.Model.CMBillType)reader.ReadInt("vchType").Value;
+                // The type comes from "vchType"; a null leaves BillType unset, and any integer is
+                // cast to CMBillType even when no member matches it.
+                int? vchType = reader.ReadInt("vchType");
+                if (vchType.HasValue)
+                    this.BillType = (ZalvoLio.Model.CMBillType)vchType.Value;
             }
         }
     }
