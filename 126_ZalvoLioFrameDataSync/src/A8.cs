@@ -103,16 +103,17 @@ namespace ZalvoLio.Frame.DataSync
                         if (result == -301 || result == -501 || result == -511 || result == -502)
                         {
                             errs.AppendLine(string.Format("【{0}】指定的父节点部门已经使用，无法分类", row["name"].ToString()));
-                            // Both error branches and the catch use break, not continue, so the
-                            // first failing department stops every sibling after it and none of
-                            // its own children are visited.
+                            // The siblings share this parent, so they would all be refused the
+                            // same way; break stops them. The other error branch and the catch
+                            // use continue, so only the failing department and its children are
+                            // skipped.
                             break;
                         }
 
                         if (result != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】发生错误，代码【{1}】", row["name"].ToString(), result));
-                            break;
+                            continue;
                         }
 
                         // The new TypeID comes back through the @Typeid output parameter and
@@ -127,7 +128,7 @@ namespace ZalvoLio.Frame.DataSync
                 catch (Exception e)
                 {
                     errs.AppendLine(string.Format("从CRM到A8同步部门【{0}】发生try--catch错误：{1}！", row["Name"].ToString(), e.Message));
-                    break;
+                    continue;
                 }
 
 
