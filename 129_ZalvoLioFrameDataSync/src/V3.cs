@@ -81,11 +81,11 @@ namespace ZalvoLio.Frame.DataSync
                             break;
                         }
                         // Any other non-zero return, such as -1, -2 or -303 from the procedure, is
-                        // reported with its code and also ends this sibling level.
+                        // reported with its code and skips this department and its children.
                         if (addreturn != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】发生错误，代码【{1}】", dr["name"].ToString(), addreturn));
-                            break;
+                            continue;
                         }
                         addparent = erpdb.GetParameterValue(adddepatrmentcommand, "TypeId").ToString();
                     }
@@ -98,9 +98,9 @@ namespace ZalvoLio.Frame.DataSync
                 }
                 catch (Exception ex)
                 {
-                    // An exception also ends this sibling level.
+                    // An exception skips this department and its children.
                     errs.AppendLine((string.Format("从CRM到V3同步部门【{0}】发生错误：{1}！", dr["Name"].ToString(), ex.Message)));
-                    break;
+                    continue;
                 }
                 // The recursion only descends when this row has children. Each child is then
                 // created under addparent, the accounting TypeID just found or created for this
