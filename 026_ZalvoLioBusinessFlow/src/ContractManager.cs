@@ -1145,10 +1145,10 @@ namespace ZalvoLio.Business.Flow
                             bomBLL.InsertCoObjectRelation(
                                 CurrentUserInfo.TypeID,
                                 CoObjectDirection.BToA,
-                                CrmBizObjectType.Contract,
-                                model.TypeID,
                                 CrmBizObjectType.Customer,
                                 model.CoInterunit_TypeID,
+                                CrmBizObjectType.Contract,
+                                model.TypeID,
                                 0,
                                 "",
                                 "");
