@@ -327,7 +327,7 @@ namespace ZalvoLio.Business.InterunitManage
                 List<string> list1 = new List<string>();
                 foreach (DataRow row in dt.Rows)
                 {
-                    if (Convert.ToBoolean(row["IsFailed"]))
+                    if (Convert.ToInt32(row["IsFailed"]) != 1 && Convert.ToInt32(row["IsFailed"]) != 2)
                     {
                         // A failed row is reported by name with its description, and gets no
                         // background task.
