@@ -1417,8 +1417,8 @@ namespace ZalvoLio.Business.InterunitManage
 					this.DbInstance.AddInParameter(cmd, "@dtCreateDateUpperLimit", DbType.DateTime, filter.EndCreateTime);
 					this.DbInstance.AddInParameter(cmd, "@dtRequestDateLowerLimit", DbType.DateTime, filter.StartRequestTime);
 					this.DbInstance.AddInParameter(cmd, "@dtRequestDateUpperLimit", DbType.DateTime, filter.EndRequestTime);
-					this.DbInstance.AddInParameter(cmd, "@nPageNo ", DbType.Int32, pageSize);
-					this.DbInstance.AddInParameter(cmd, "@nPageSize ", DbType.Int32, pageIndex);
+					this.DbInstance.AddInParameter(cmd, "@nPageNo ", DbType.Int32, pageIndex);
+					this.DbInstance.AddInParameter(cmd, "@nPageSize ", DbType.Int32, pageSize);
 					this.DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID ", DbType.String, filter.EmployeeTypeID);
 					this.DbInstance.AddInParameter(cmd, "@nStatus ", DbType.String, filter.ProcessState);
 					this.DbInstance.AddInParameter(cmd, "@chvCommodityName ", DbType.String, filter.ServiceProduct);
