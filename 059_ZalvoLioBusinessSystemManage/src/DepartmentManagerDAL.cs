@@ -187,14 +187,14 @@ namespace ZalvoLio.Business.SystemManage
 
         public string SelectDepartmentName(string typeId)
         {
-            // Has no try/catch, so database errors go up as they are, and a missing row makes
-            // ExecuteScalar return null, so ToString throws.
+            // Has no try/catch, so database errors go up as they are; a missing row makes
+            // ExecuteScalar return null, which gives an empty name.
             string sql = "SELECT name from  CRM_Department WHERE TypeID =@typeId";
 
             using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
             {
                 DbInstance.AddInParameter(dbCommand, "@typeId", DbType.String, typeId);
-                return DbInstance.ExecuteScalar(dbCommand).ToString();
+                return Convert.ToString(DbInstance.ExecuteScalar(dbCommand));
             }
         }
 
