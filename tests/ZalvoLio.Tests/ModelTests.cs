@@ -138,5 +138,61 @@ namespace ZalvoLio.Tests
             Assert.Equal("5", obj.Type);
             Assert.Equal("see 『[RESLINK:Order|12|3]』 and ", obj.Content);
         }
+
+        private static DataRow Row(params object[] columnsAndValues)
+        {
+            var table = new DataTable();
+            for (int i = 0; i < columnsAndValues.Length; i += 2)
+            {
+                table.Columns.Add((string)columnsAndValues[i], columnsAndValues[i + 1] is DBNull ? typeof(string) : columnsAndValues[i + 1].GetType());
+            }
+            DataRow row = table.NewRow();
+            for (int i = 0; i < columnsAndValues.Length; i += 2)
+            {
+                row[i / 2] = columnsAndValues[i + 1];
+            }
+            table.Rows.Add(row);
+            return row;
+        }
+
+        [Fact]
+        public void Evaluation_ReadsItsRatingFromTheEvaluateColumn()
+        {
+            // CRM_CoEvaluate stores the rating in Evaluate (125's EvaluateDAL), the rater's id in CreateTypeID.
+            var info = new EvaluateInfo(Row("CoObject", CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Contract), "CoObjectTypeID", "7",
+                                            "Evaluate", "Poor", "CreateTypeID", "00001"));
+
+            Assert.Equal(EvaluateType.Poor, info.EvaluateType);
+            Assert.Equal("00001", info.CreateTypeID);
+        }
+
+        [Fact]
+        public void Fee_WithAnEmptySum_LoadsWithoutAmount()
+        {
+            Assert.Null(new FeeInfo(Row("TypeID", "F1", "Status", "Signed", "Sum", DBNull.Value)).Amount);
+        }
+
+        [Fact]
+        public void ServiceFee_NotLinkedToAnObject_LoadsWithoutCoObject()
+        {
+            Assert.Null(new ServiceFeeInfo(Row("TypeID", "S1", "CheckStatus", "Signed", "SignStatus", "Signed", "CoObject", DBNull.Value)).CoObject);
+        }
+
+        [Fact]
+        public void ActionCoEmployee_WithAnEmptyStyle_LoadsAsExecutor()
+        {
+            Assert.Equal(ActionCoEmployeeType.Exector, new ActionCoEmployeeInfo(Row("EmployeeTypeID", "00001", "Style", DBNull.Value)).Style);
+        }
+
+        [Fact]
+        public void BatchCustomerRow_GivesEachContactTheJobOfItsJobColumn()
+        {
+            var item = new InterunitBacthInputItemInfo(Row("Name", "Acme", "LinkName", "Li", "LinkJob", "Buyer", "LinkMobilePhone", "13900000001",
+                                                           "LinkName2", "Wang", "LinkJob2", "Clerk", "LinkMobilePhone2", "13900000002"));
+
+            Assert.Equal("Buyer", item.LinkMan1.Job);
+            Assert.Equal("13900000001", item.LinkMan1.Mobilephone);
+            Assert.Equal("Clerk", item.LinkMan2.Job);
+        }
     }
 }
