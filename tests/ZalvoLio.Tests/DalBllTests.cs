@@ -253,6 +253,29 @@ namespace ZalvoLio.Tests
             Assert.Equal("0000100001", _db.Executed[0].Parameters["@BtypeId"].Value);
         }
 
+        // ---- a read that finds no row, paging parameters ----
+
+        [Fact]
+        public void The_name_of_a_department_with_no_row_is_empty()
+        {
+            var manager = new DepartmentManager();
+            SetField(manager, "dmDAL", new TestDepartmentManagerDAL(_db));
+
+            Assert.Equal("", manager.GetDepartmentName("009"));
+        }
+
+        [Fact]
+        public void The_service_analysis_sends_the_page_number_and_the_page_size_in_their_own_parameters()
+        {
+            _db.OnExecute = cmd => { cmd.Parameters["@RowCount"].Value = 0; return Table("ID"); };
+            int rowCount;
+
+            new TestInterunitAnalyzeManageDAL(_db).SelectCoServiceAnalyzeData(new CoServiceAnalyzeFilter(), 2, 20, out rowCount);
+
+            Assert.Equal(2, _db.Executed[0].Parameters["@nPageNo "].Value);
+            Assert.Equal(20, _db.Executed[0].Parameters["@nPageSize "].Value);
+        }
+
         // ---- helpers ----
 
         private LoginUserInfo Login(string account, string password)
@@ -388,6 +411,20 @@ namespace ZalvoLio.Tests
         {
             private readonly Database _db;
             public TestPriceManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestDepartmentManagerDAL : DepartmentManagerDAL
+        {
+            private readonly Database _db;
+            public TestDepartmentManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestInterunitAnalyzeManageDAL : InterunitAnalyzeManageDAL
+        {
+            private readonly Database _db;
+            public TestInterunitAnalyzeManageDAL(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
         }
 
