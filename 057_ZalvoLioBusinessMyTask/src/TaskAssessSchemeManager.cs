@@ -377,7 +377,7 @@ namespace ZalvoLio.Business.MyTask
                 }
                 return new ListAndTotalCount<TaskAssessKPIItemInfo>()
                 {
-                    TotalCount = dt.Rows.Count,
+                    TotalCount = list.Count,
                     List = list
                 };
             }
