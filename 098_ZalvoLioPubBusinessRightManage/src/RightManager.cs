@@ -1182,9 +1182,8 @@ namespace ZalvoLio.PubBusiness.RightManage
             //先检查单个这种默认多见情况
             if (preelectionIds.Count == 1)
             {
-                // Unlike the delete path, there is no admin shortcut here, so even an admin's
-                // single-id edit goes through the per-record DAL check.
-                if (CheckSingleRecordEditRight(objectType, module, viewModule, preelectionIds[0]))
+                // Admins skip the per-record DAL check, as in the delete path.
+                if (this.CurrentUserInfo.IsAdmin || CheckSingleRecordEditRight(objectType, module, viewModule, preelectionIds[0]))
                 {
                     return preelectionIds;
                 }
