@@ -650,11 +650,11 @@ namespace ZalvoLio.Business.Flow
                                 msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                             }
                         }
-                        // For ordered signing, the sign request goes to the list built for the
-                        // final notice with every copyer appended again. This append does not skip
-                        // the current user.
+                        // For ordered signing, the list is cleared and the sign request goes to
+                        // every copyer. This append does not skip the current user.
                         if (info.SignType == SignMethodType.Sequence)
                         {
+                            lstCanNoCheck.Clear();
                             foreach (FlowCoEmployeeInfo temp in lstCopy)
                             {
                                 lstCanNoCheck.Add(temp.EmployeeTypeID);
@@ -841,6 +841,7 @@ namespace ZalvoLio.Business.Flow
                         }
                         if (info.SignType == SignMethodType.Sequence)
                         {
+                            lstCanNoCheck.Clear();
                             foreach (FlowCoEmployeeInfo temp in lstCopy)
                             {
                                 lstCanNoCheck.Add(temp.EmployeeTypeID);
@@ -1541,9 +1542,9 @@ namespace ZalvoLio.Business.Flow
                         }
                         if (info.SignType == SignMethodType.Sequence)
                         {
-                            // lstCheck is then replaced by the copyers. lstCanNoCheck still holds
-                            // the final notice recipients, so the sign request goes to them plus
-                            // all copyers.
+                            // lstCanNoCheck is cleared first, so the sign request goes only to the
+                            // copyers.
+                            lstCanNoCheck.Clear();
                             lstCheck.Clear();
                             lstCheck = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                             foreach (FlowCoEmployeeInfo temp in lstCheck)
@@ -1709,6 +1710,7 @@ namespace ZalvoLio.Business.Flow
                         }
                         if (info.SignType == SignMethodType.Sequence)
                         {
+                            lstCanNoCheck.Clear();
                             lstCheck.Clear();
                             lstCheck = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.CC);
                             foreach (FlowCoEmployeeInfo temp in lstCheck)
