@@ -2042,6 +2042,12 @@ namespace ZalvoLio.Business.Flow
                     if (CurrentUserInfo.TypeID != dr["EmployeeTypeID"].ToString()) userTypeIds.Add(dr["EmployeeTypeID"].ToString());//发送通知消息时，不发送消息给自己
                 }
 
+                if (style != WorkFlowNodeStylesType.Writor._Value && Sign == "8")//直接批准
+                {
+                    //清楚审批人消息
+                    MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID, 0);
+                }
+
                 if (userTypeIds.Count > 0)
                 {
                     bool sendsms = false;
@@ -2058,12 +2064,6 @@ namespace ZalvoLio.Business.Flow
                         wxmessageinfo.toUser = userTypeIds;
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
-                }
-
-                if (style != WorkFlowNodeStylesType.Writor._Value && Sign == "8")//直接批准
-                {
-                    //清楚审批人消息
-                    MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID, 0);
                 }
 
                 //发送工作流审批结果消息
