@@ -3071,9 +3071,9 @@ namespace ZalvoLio.Business.Flow
                 if (style != "Writor")
                 {
                     // For Sign "8" outside the writer style, the instance's workflow messages are
-                    // removed a second time. This runs after any new request was sent above, so it
-                    // also clears that request.
-                    if (Sign == "8")
+                    // removed here only when no new request was sent above; otherwise they were
+                    // already removed before it.
+                    if (Sign == "8" && bjList.Count == 0)
                     {
                         MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID, 0);
                     }
