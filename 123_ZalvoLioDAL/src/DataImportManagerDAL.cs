@@ -49,12 +49,12 @@ namespace ZalvoLio.DAL
                             // HDR=Yes makes the first sheet row the column names. IMEX=1 reads
                             // columns with mixed content as text, which the ReadStringFromDataRow
                             // calls rely on.
-                            return "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + xlsExcelFile + ";Extended Properties=\"Excel 8.0;HDR=Yes;IMEX=1\"";
+                            return "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + xlsExcelFile + ";Extended Properties=\"Excel 12.0 Xml;HDR=Yes;IMEX=1\"";
                         }
                         else if (fileType == "xls")
                         {
                             // The .xls branch uses the Jet provider, and the .xlsx branch uses the
-                            // ACE provider. Both pass the same extended properties.
+                            // ACE provider. Both pass HDR=Yes and IMEX=1.
                             return "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + xlsExcelFile + ";Extended Properties=\"Excel 8.0;HDR=Yes;IMEX=1\"";
                         }
                     }
