@@ -48,7 +48,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         {
                             // HDR=Yes reads the first row as column names. IMEX=1 makes the driver
                             // read mixed-type columns as text.
-                            return @"Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + xlsExcelFile + ";Extended Properties=\"Excel 8.0;HDR=Yes;IMEX=1\"";
+                            return @"Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + xlsExcelFile + ";Extended Properties=\"Excel 12.0 Xml;HDR=Yes;IMEX=1\"";
                         }
                         else if (fileEx == "xls")
                         {
