@@ -42,8 +42,8 @@ namespace ZalvoLio.DAL
                 if (!filter.PageSize.HasValue || filter.PageSize.Value <= 0)
                     filter.PageSize = 30;
 
-                // {0} is the optional keyword clause, {1} is PageIndex*PageSize and {2} is
-                // PageSize. Page 2 with size 30 gives {1}=60 and {2}=30. The last select returns
+                // {0} is the optional keyword clause, {1} is (PageIndex-1)*PageSize and {2} is
+                // PageSize. Page 2 with size 30 gives {1}=30 and {2}=30. The last select returns
                 // the full match count as a separate table after the rows.
                 string sql = string.Format(@"
                     declare @rowcount int;
@@ -62,7 +62,7 @@ namespace ZalvoLio.DAL
                     end else begin
 
                         declare @maxid int;	
-                        select top {1} @maxid=max(ID) from CRM_RoutineWork where 1=1 {0};
+                        select @maxid=isnull(max(ID),0) from (select top {1} ID from CRM_RoutineWork where 1=1 {0} order by ID) AS T;
     
                         select 
                             top {2} 
@@ -79,7 +79,7 @@ namespace ZalvoLio.DAL
                 
                     select @rowcount;
 
-                ", whereSql, filter.PageIndex.Value * filter.PageSize.Value, filter.PageSize.Value);
+                ", whereSql, (filter.PageIndex.Value - 1) * filter.PageSize.Value, filter.PageSize.Value);
 
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
