@@ -145,6 +145,18 @@ namespace ZalvoLio.Tests
             Assert.Equal(3, _db.Executed[0].Parameters["@Flag"].Value);
         }
 
+        [Fact]
+        public void An_administrator_may_edit_a_single_record_the_per_record_check_does_not_show()
+        {
+            SignIn(new LoginUserInfo("00000", "admin", true));
+            _db.OnExecute = cmd => { cmd.Parameters["@canView"].Value = 0; cmd.Parameters["@OpRight"].Value = 0; return null; };
+            List<string> cantEditNames;
+
+            List<string> ids = Rights().GetHasEditRightObjects(CrmBizObjectType.CRM_CUSTOMER, new List<string> { "C001" }, out cantEditNames);
+
+            Assert.Equal(new[] { "C001" }, ids);
+        }
+
         // ---- list filters and paging ----
 
         [Fact]
