@@ -49,6 +49,35 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void SystemConfig_BlankExportLimitAndReceiveMethodTakeTheirDefaults()
+        {
+            var config = new SystemConfigInfo();
+            config.Init(new System.Collections.Concurrent.ConcurrentDictionary<string, ConfigItemInfo>
+            {
+                ["AllowExportMaxPageCount"] = new ConfigItemInfo { ParameterName = "AllowExportMaxPageCount", Value = "" },
+                ["MsgReceiveMethod"] = new ConfigItemInfo { ParameterName = "MsgReceiveMethod", Value = "" }
+            });
+
+            Assert.Equal(100, config.AllowExportMaxPageCount);
+            Assert.Equal((CrmMsgReceiveMethod)0, config.MsgReceiveMethod);
+        }
+
+        [Fact]
+        public void WorkFlowStep_WithoutTimeoutOrNodeTypeIsBuilt()
+        {
+            var table = new DataTable();
+            table.Columns.Add("ID", typeof(int));
+            table.Columns.Add("NodeType", typeof(int));
+            table.Columns.Add("TimeoutType", typeof(int));
+            table.Rows.Add(1, DBNull.Value, DBNull.Value);
+
+            var step = new WorkFlowInstanceSteps(table.Rows[0]);
+
+            Assert.Equal(WorkFlowTimeoutType.NoTimeout, step.TimeoutType);
+            Assert.Equal(WorkFlowNodeType.BeginNode, step.NodeType);
+        }
+
+        [Fact]
         public void SignOffDBMaps_StoreTheNameAndReadItBack()
         {
             Assert.Equal("Sequence", CheckMethodTypeDBMap.ToDBString(CheckMethodType.Sequence));
