@@ -1036,7 +1036,6 @@ namespace ZalvoLio.PubBusiness.ERP
                                     break;
                                 case "@cid":
                                 case "@rate":
-                                case "@ntotalmoney":
                                 case "@billstate":
                                 case "@szperiod":
                                 case "@draft":
@@ -1116,6 +1115,7 @@ namespace ZalvoLio.PubBusiness.ERP
                                     param.Value = "00001";
                                     break;
                                 case "@totalmoney":
+                                case "@ntotalmoney":
                                     param.Value = sum;
                                     break;
                                 case "@totalqty":
