@@ -75,9 +75,9 @@ namespace ZalvoLio.OA
             remindManager.RemoveRemindMessage(RemindMessageType.Business, meet.Id.Value.ToString());
             if (meet.RemindEnable && meet.Members != null && meet.Members.Count > 0)
             {
-                // Computed only when reminders are on;
-                // StartTime and RemindInterval must both have values here or this throws. Example: a
-                // start of 10:00 with RemindInterval 15 gives 09:45.
+                // Computed only when reminders are on; StartTime and RemindInterval must both have
+                // values here or this throws. Example: a start of 10:00 with RemindInterval 15 gives
+                // 09:45.
                 DateTime lastRemindTime = meet.StartTime.Value.AddMinutes(-meet.RemindInterval.Value);
                 string roomName = new MeetRoomManager().GetDetail(meet.MeetRoomId.Value).Name;
                 string employeeName = new EmployeeManager().GetEmployeeInfoByTypeId(meet.PrincipalTypeID).Name;
