@@ -94,7 +94,7 @@ namespace ZalvoLio.Frame.DataSync
                         else if (nReturn != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】", dr["name"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
@@ -170,9 +170,9 @@ namespace ZalvoLio.Frame.DataSync
                         if (nReturn != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
-                            // A non-zero return from the CRM procedure ends the loop for the
-                            // remaining siblings at this level, as in the reverse direction.
-                            break;
+                            // A non-zero return from the CRM procedure skips this department and
+                            // its subtree; later siblings at this level are still synced.
+                            continue;
                         }
                     }
                     else
@@ -1269,11 +1269,11 @@ namespace ZalvoLio.Frame.DataSync
                                 // and its parameter are skipped.
                                 if (erpTypeId == "00000")
                                 {
-                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where sonnum=0");
+                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where deleted=0 and sonnum=0");
                                 }
                                 else
                                 {
-                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where Typeid like @Typeid and sonnum=0");
+                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Area, Standard, preprice1, Comment FROM dbo.ptype where deleted=0 and Typeid like @Typeid and sonnum=0");
                                     erpTypeId = erpTypeId + "%";
                                     erpdb.AddInParameter(cmdBTypeFac, "@typeId", DbType.AnsiString, erpTypeId);
                                 }
@@ -1610,7 +1610,7 @@ namespace ZalvoLio.Frame.DataSync
                             break;
                         case 1:
                             {
-                                cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Tel, Comment, BirthDay, Job,Mob,Mail,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0");
+                                cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeID,UserCode, FullName, Tel, Comment, BirthDay, Job,Mob,Mail,Sex FROM dbo.employee where Typeid like @Typeid and sonnum=0 and deleted=0");
                                 erpTypeId = erpTypeId + "%";
                                 erpdb.AddInParameter(cmdBTypeFac, "@typeId", DbType.AnsiString, erpTypeId);
                                 ds = erpdb.ExecuteDataSet(cmdBTypeFac);
@@ -1952,12 +1952,12 @@ namespace ZalvoLio.Frame.DataSync
                                 // node's children.
                                 if (erpTypeId != "00000")
                                 {
-                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid");
+                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid and deleted=0");
                                     erpdb.AddInParameter(cmdBTypeFac, "@typeId", DbType.AnsiString, erpTypeId + "%");
                                 }
                                 else
                                 {
-                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department");
+                                    cmdBTypeFac = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where deleted=0");
                                 }
                                 ds = erpdb.ExecuteDataSet(cmdBTypeFac);
                                 if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
