@@ -133,10 +133,10 @@ namespace ZalvoLio.Frame.DataSync
                         { }
                         else
                         {
-                            // Any other non-zero code records only the department name and stops
-                            // this level, the same way as above.
+                            // Any other non-zero code records only the department name and skips
+                            // this department and its subtree; later siblings are still synced.
                             errs.AppendLine(String.Format("【{0}】", row["name"].ToString()));
-                            break;
+                            continue;
                         }
   
                     }
@@ -226,7 +226,7 @@ namespace ZalvoLio.Frame.DataSync
                         db.SetParameterValue(pcs, "@chvName", row["FullName"]);
                         db.ExecuteNonQuery(pcs);
                         // RETURN_VALUE is 0 when spCRM_DepartmentAdd succeeds. Any other code
-                        // records the name and stops this level with break.
+                        // records the name and skips this department and its subtree.
                         int returnCmd = Convert.ToInt32(db.GetParameterValue(pcs, "@RETURN_VALUE"));
                         // The new CRM typeId becomes the CRM parent for this A8 row's children in
                         // the recursive call.
@@ -236,7 +236,7 @@ namespace ZalvoLio.Frame.DataSync
                         else
                         {
                             errs.AppendLine(String.Format("【{0}】", row["FullName"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
@@ -1454,16 +1454,16 @@ namespace ZalvoLio.Frame.DataSync
                             CrmToV3DeptSync(dsCrmIntenunit, crmTypeId, erpTypeid, err);
                             break;
                         case 1:
-                            // "00000" takes the whole A8 department table. Any other id takes its
-                            // subtree by prefix.
+                            // "00000" takes every A8 department not marked deleted. Any other id
+                            // takes its subtree by prefix.
                             if (erpTypeid != "00000")
                             {
-                                erpCms = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid");
+                                erpCms = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where Typeid like @Typeid and deleted=0");
                                 erpdb.AddInParameter(erpCms, "@typeId", DbType.AnsiString, erpTypeid + "%");
                             }
                             else
                             {
-                                erpCms = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department");
+                                erpCms = erpdb.GetSqlStringCommand("SELECT TypeId,FullName,Parid FROM dbo.Department where deleted=0");
                             }
 
                             dsErp = erpdb.ExecuteDataSet(erpCms);
