@@ -127,14 +127,14 @@ namespace ZalvoLio.Frame.DataSync
                         if (errcode == -301 || errcode == -501 || errcode == -511 || errcode == -502)
                         {
                             Errs.AppendLine(string.Format("【{0}】指定的父节点部门已经使用，无法分类", dr["name"].ToString()));
-                            // An insert failure stops the remaining siblings at this level and
-                            // their subtrees, but not the caller's loop one level up.
+                            // A parent already in use stops the remaining siblings at this level
+                            // and their subtrees, but not the caller's loop one level up.
                             break;
                         }
                         else if (errcode != 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】", dr["name"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
@@ -202,9 +202,9 @@ namespace ZalvoLio.Frame.DataSync
                         if (errcode != 0) //能否插入，根据返回值判断
                         {
                             Errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
-                            // A nonzero return from spCRM_DepartmentAdd ends the loop for the
-                            // remaining siblings at this level.
-                            break;
+                            // A nonzero return from spCRM_DepartmentAdd skips this department
+                            // and its subtree; later siblings at this level are still synced.
+                            continue;
                         }
                     }
                     else
