@@ -157,8 +157,8 @@ namespace ZalvoLio.Frame.DataSync
                         newid = erpdb.GetParameterValue(cmdInsert, "TypeId").ToString();
 
                         // These return codes all mean the chosen parent cannot take child
-                        // departments. A failure of any kind stops the remaining siblings at this
-                        // level through the break.
+                        // departments, so they stop the remaining siblings at this level through
+                        // the break. Any other failure skips only this department and its subtree.
                         if (result == -301 || result == -501 || result == -511 || result == -502)
                         {
                             Errs.AppendLine(string.Format("【{0}】指定的父节点部门已经使用，无法分类", dr["name"].ToString()));
@@ -167,7 +167,7 @@ namespace ZalvoLio.Frame.DataSync
                         else if (result != 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】", dr["name"].ToString()));
-                            break;
+                            continue;
                         }
                         #endregion
                     }
@@ -237,11 +237,11 @@ namespace ZalvoLio.Frame.DataSync
                         db.ExecuteNonQuery(cmdCrmInsert);
                         int result = Convert.ToInt32(db.GetParameterValue(cmdCrmInsert, "ReturnValue"));
                         newid = db.GetParameterValue(cmdCrmInsert, "chvTypeID").ToString();
-                        // Any non-zero return code stops the rest of the siblings at this level.
+                        // Any non-zero return code skips this department and its subtree.
                         if (result != 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
-                            break;
+                            continue;
                         }
                         #endregion
                     }
