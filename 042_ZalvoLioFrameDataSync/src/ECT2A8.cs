@@ -110,10 +110,9 @@ namespace ZalvoLio.Frame.DataSync
                         if (Message.Length > 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】--{1}", dr["name"], Message));
-                            // A non-empty error message stops the rest of this level, not only
-                            // this row; siblings after it are skipped, while levels already
-                            // entered keep the rows they created.
-                            break;
+                            // A non-empty error message skips this row and its subtree; siblings
+                            // after it are still synced.
+                            continue;
                         }
                         // The procedure returns the new row's _id; the DTypeID read back from it
                         // is what children need as their parent, since strParid is matched against
@@ -183,12 +182,12 @@ namespace ZalvoLio.Frame.DataSync
                         // The output type ID is read before the return code is checked, so on
                         // failure destguid can hold whatever the procedure left there.
                         destguid = db.GetParameterValue(cmdadd, "chvTypeID").ToString();
-                        // Any non-zero return value counts as failure and stops the remaining
-                        // siblings at this level.
+                        // Any non-zero return value counts as failure and skips this department
+                        // and its subtree.
                         if (iReturn != 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
@@ -260,12 +259,12 @@ namespace ZalvoLio.Frame.DataSync
                         erpdb.SetParameterValue(addomd, "UserCode", usercode);
                         erpdb.SetParameterValue(addomd, "FullName", dr["Name"]);
                         erpdb.SetParameterValue(addomd, "pycode", GetPYString(dr["Name"].ToString()));
-                        // An affected-row count of 0 is treated here as the failure case; the
-                        // rest of this level is then skipped.
+                        // An affected-row count of 0 is treated here as the failure case; this
+                        // department and its subtree are then skipped.
                         if (erpdb.ExecuteNonQuery(addomd) == 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】--{1}", dr["name"], "未能添加"));
-                            break;
+                            continue;
                         }
                         // The parameter name differs only in case from the "Fullname" set above;
                         // it is matched to the same parameter, so the lookup reuses the name just
@@ -335,7 +334,7 @@ namespace ZalvoLio.Frame.DataSync
                         if (iReturn != 0)
                         {
                             Errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
-                            break;
+                            continue;
                         }
                     }
                     else
