@@ -1243,11 +1243,11 @@ namespace ZalvoLio.Frame.DataSync
 					{
 						// "00000" takes every leaf product. Any other id is used as a prefix, just
 						// as it is for customers.
-						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where psonnum=0");
+						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where deleted=0 and psonnum=0");
 					}
 					else
 					{
-						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where pTypeid like @Typeid and psonnum=0");
+						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where deleted=0 and pTypeid like @Typeid and psonnum=0");
 						erpTypeid += "%";
 						erpdb.AddInParameter(commandQuery3, "typeId", DbType.AnsiString, erpTypeid);
 					}
@@ -1266,11 +1266,11 @@ namespace ZalvoLio.Frame.DataSync
 					//查询辉煌商品主分类
 					if (erpTypeid == "00000")
 					{
-						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where psonnum=0");
+						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where deleted=0 and psonnum=0");
 					}
 					else
 					{
-						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where pTypeid like @Typeid and psonnum=0");
+						commandQuery3 = erpdb.GetSqlStringCommand(@"SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where deleted=0 and pTypeid like @Typeid and psonnum=0");
 						erpTypeid += "%";
 						erpdb.AddInParameter(commandQuery3, "typeId", DbType.AnsiString, erpTypeid);
 					}
