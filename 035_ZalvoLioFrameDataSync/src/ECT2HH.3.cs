@@ -1196,11 +1196,11 @@ namespace ZalvoLio.Frame.DataSync
 						    // id prefix, the same way as for customers.
 						    if(erpTypeid == "00000")
 						    {
-							    queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where psonnum=0");
+							    queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where deleted=0 and psonnum=0");
 						    }
 						    else
 						    {
-							    queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where pTypeid like @Typeid and psonnum=0");
+							    queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where deleted=0 and pTypeid like @Typeid and psonnum=0");
 							    // The suffix is added after the SQL is built and before the
 							    // parameter is added, so the LIKE gets a prefix such as "0001%".
 							    erpTypeid = erpTypeid + "%";
@@ -1472,11 +1472,11 @@ namespace ZalvoLio.Frame.DataSync
                         // a node prefix.
                         if (erpTypeid == "00000")
                         {
-                            queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where psonnum=0");
+                            queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode, pFullName, Area, Standard FROM dbo.ptype where deleted=0 and psonnum=0");
                         }
                         else
                         {
-                            queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where pTypeid like @Typeid and psonnum=0");
+                            queryErpCommand = erpdb.GetSqlStringCommand("SELECT pTypeID,pUserCode,pFullName, Area, Standard FROM dbo.ptype where deleted=0 and pTypeid like @Typeid and psonnum=0");
                             erpTypeid = erpTypeid + "%";
                             erpdb.AddInParameter(queryErpCommand, "typeId", DbType.AnsiString, erpTypeid);
                         }
