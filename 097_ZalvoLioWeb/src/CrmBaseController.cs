@@ -282,8 +282,10 @@ namespace ZalvoLio.Web
         {
             string userIP = string.Empty;
 
+            System.Net.IPAddress[] addresses = System.Net.Dns.GetHostAddresses(System.Web.HttpContext.Current.Request.UserHostAddress);
+
             //大型企业，分为两堵墙，外网ip，在外面那面墙的机器的请求都来自这里，比如防火墙
-            foreach (System.Net.IPAddress ipa in System.Net.Dns.GetHostAddresses(System.Web.HttpContext.Current.Request.UserHostAddress))
+            foreach (System.Net.IPAddress ipa in addresses)
             {
                 if (ipa.AddressFamily.ToString() == "InterNetwork")//AddressFamily.InterNetwork.ToString() = InterNetwork
                 {
@@ -296,7 +298,7 @@ namespace ZalvoLio.Web
                 return userIP;
             //外网IP取不到时，使用局域网取
             //内部局域网的机器，比如公司内部使用的ip
-            foreach (System.Net.IPAddress ipa in System.Net.Dns.GetHostAddresses(System.Web.HttpContext.Current.Request.UserHostAddress))
+            foreach (System.Net.IPAddress ipa in addresses)
             {
                 if (ipa.IsIPv4MappedToIPv6)
                 {
