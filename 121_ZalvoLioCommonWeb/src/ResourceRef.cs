@@ -581,7 +581,7 @@ namespace ZalvoLio.Common.Web
             {
                 page.Html.ViewContext.Controller.ViewData[_Script] = new StringBuilder(512);
             }
-            (page.Html.ViewContext.Controller.ViewData[_Style] as StringBuilder).Append("<link href=\"" + BuildStaticPath(_getResourceUrl("Res.aspx?t=c&v=" + StaticResourceMergeCacheVersion() + "&k=" + path), false) + "\" charset=\"utf-8\" rel=\"stylesheet\" type=\"text/css\" />\r\n");
+            (page.Html.ViewContext.Controller.ViewData[_Style] as StringBuilder).Append(StyleFile("Res.aspx?t=c&v=" + StaticResourceMergeCacheVersion() + "&k=" + path, false));
 
             temp.Clear();
             foreach (string s in scripts)
@@ -591,7 +591,7 @@ namespace ZalvoLio.Common.Web
             }
             path = CompressorListString(temp.ToString()).Base64Encode("utf-8");
 
-            (page.Html.ViewContext.Controller.ViewData[_Script] as StringBuilder).Append("<script type=\"text/javascript\" charset=\"utf-8\" src=\"" + BuildStaticPath(_getResourceUrl("Res.aspx?t=j&v=" + StaticResourceMergeCacheVersion() + "&k=" + path), false) + "\"></script>\r\n");
+            (page.Html.ViewContext.Controller.ViewData[_Script] as StringBuilder).Append(ScriptFile("Res.aspx?t=j&v=" + StaticResourceMergeCacheVersion() + "&k=" + path, false));
         }
 
         /// <summary>
@@ -716,14 +716,14 @@ namespace ZalvoLio.Common.Web
 
         #region 引用javascript、style文件方法
 
-        public static string ScriptFile(string s)
+        public static string ScriptFile(string s, bool includeVer = true)
         {
-            return "<script type=\"text/javascript\" charset=\"utf-8\" src=\"" + BuildStaticPath(_getResourceUrl(s)) + "\"></script>\r\n";
+            return "<script type=\"text/javascript\" charset=\"utf-8\" src=\"" + BuildStaticPath(_getResourceUrl(s), includeVer) + "\"></script>\r\n";
         }
 
-        public static string StyleFile(string s)
+        public static string StyleFile(string s, bool includeVer = true)
         {
-            return "<link href=\"" + BuildStaticPath(_getResourceUrl(s)) + "\" charset=\"utf-8\" rel=\"stylesheet\" type=\"text/css\" />\r\n";
+            return "<link href=\"" + BuildStaticPath(_getResourceUrl(s), includeVer) + "\" charset=\"utf-8\" rel=\"stylesheet\" type=\"text/css\" />\r\n";
         }
 
         private static string _getResourceUrl(string s)
