@@ -436,6 +436,11 @@ namespace ZalvoLio.BLL
         #endregion
         #region 计划结束日期
         /// <summary>
+        /// The completion date an opportunity carries until it reaches the final level.
+        /// </summary>
+        private static readonly DateTime OpenCompleteDate = DateTime.Parse("1905-03-14");
+
+        /// <summary>
         /// Completion date for a new opportunity. It is the current time when statusId is the
         /// highest level ID defined for the style, and a fixed date otherwise.
         /// </summary>
@@ -455,7 +460,7 @@ namespace ZalvoLio.BLL
                 {
                     return DateTime.Now;
                 }
-                return DateTime.Parse("1905-03-14");
+                return OpenCompleteDate;
             }
             catch (CrmCustomException)
             {
@@ -484,13 +489,13 @@ namespace ZalvoLio.BLL
                 if (statusId == maxStatusId.Value)
                 {
                     DateTime? storedDate = GetSalesTaskDetail(salesTaskTypeId).CompleteDate;
-                    if (storedDate.HasValue && storedDate.Value.Date != DateTime.Parse("1905-03-14"))
+                    if (storedDate.HasValue && storedDate.Value.Date != OpenCompleteDate)
                     {
                         return storedDate.Value;
                     }
                     return DateTime.Now;
                 }
-                return DateTime.Parse("1905-03-14");
+                return OpenCompleteDate;
             }
             catch (CrmCustomException)
             {
