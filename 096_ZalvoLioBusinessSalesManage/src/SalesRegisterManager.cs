@@ -273,7 +273,6 @@ namespace ZalvoLio.Business.SalesManage
                 if (!search.DateLowerLimit.HasValue)
                 {
                     search.DateLowerLimit = DateTime.Now.AddMonths(-3);
-                    search.DateUpperLimit = DateTime.Now;
                 }
                 if (!search.DateUpperLimit.HasValue)
                 {
@@ -1928,7 +1927,6 @@ namespace ZalvoLio.Business.SalesManage
                 if (!search.DateLowerLimit.HasValue)
                 {
                     search.DateLowerLimit = DateTime.Now.AddMonths(-3);
-                    search.DateUpperLimit = DateTime.Now;
                 }
                 if (!search.DateUpperLimit.HasValue)
                 {
