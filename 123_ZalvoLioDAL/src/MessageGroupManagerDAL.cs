@@ -360,12 +360,6 @@ namespace ZalvoLio.DAL
             }
         }
 
-        private static string _operatorTypeID = "";
-        private static bool _operatorInfoCompare(OperatorInfo p)
-        {
-            return _operatorTypeID == p.TypeID;
-        }
-
         public void Delete(List<int> groupIDs)
         {
             try
