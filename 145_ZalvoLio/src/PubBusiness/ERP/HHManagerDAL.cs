@@ -306,7 +306,7 @@ namespace ZalvoLio.PubBusiness.ERP
                                     paramter.Value = "";
                                     break;
                                 case "@enddate":
-                                    paramter.Value = endDate.ToString("yyyy-MM-dd");
+                                    paramter.Value = startDate.AddDays(-1).ToString("yyyy-MM-dd");
                                     break;
                                 case "@operatorid":
                                     paramter.Value = "00000";
