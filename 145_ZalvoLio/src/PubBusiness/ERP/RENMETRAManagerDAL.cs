@@ -412,7 +412,7 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sql = "select btypeid from btype where bfullname=@name";
+                string sql = "select typeId from btype where FullName=@name";
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(cmd, "@name", DbType.String, name);
@@ -1414,8 +1414,8 @@ namespace ZalvoLio.PubBusiness.ERP
             string sql = sqlBase;
             string sql2 = sqlBase;
             sql = @"SELECT top " + pageSize + @"  SUM (ISNULL (Qty, 0)) AS Qty, SUM (ISNULL (TOTAL, 0)) AS TOTAL, SUM (ISNULL (QtyOther, 0)) AS QtyOther,SUM (ISNULL (retailtotal, 0)) AS retailtotal, ptypeid, pname, Ktypeid, Kname,UserCode  " + sql;
-            sql2 = @"SELECT top " + (pageIndex - 1) * pageSize + @" Ktypeid+'-'+ptypeid " + sql2;
-            sql += @" and Ktypeid+'-'+ptypeid not in(" + sql2 + @")   GROUP BY ptypeid, pname, Ktypeid, Kname,UserCode";
+            sql2 = @"SELECT top " + (pageIndex - 1) * pageSize + @" Ktypeid+'-'+ptypeid " + sql2 + @" order by Ktypeid+'-'+ptypeid";
+            sql += @" and Ktypeid+'-'+ptypeid not in(" + sql2 + @")   GROUP BY ptypeid, pname, Ktypeid, Kname,UserCode order by Ktypeid+'-'+ptypeid";
 
             string sqlCount = @"     SELECT RecordCount=count(*) " + sqlBase;
             sql += sqlCount;
