@@ -268,7 +268,7 @@ namespace ZalvoLio.PubBusiness.ERP
                 }
                 else if (filter.EndBuyDate != null)
                 {
-                    sh += "AND (e.OutKtypeTime <= CAST(''" + filter.EndBuyDate.Value + "'' AS DATETIME) or e.OutKtypeTime <= CAST(''" + filter.EndBuyDate.Value
+                    sh += "AND (e.InKtypeTime <= CAST(''" + filter.EndBuyDate.Value + "'' AS DATETIME) or e.OutKtypeTime <= CAST(''" + filter.EndBuyDate.Value
                             + "'' AS DATETIME))";
                 }
 
