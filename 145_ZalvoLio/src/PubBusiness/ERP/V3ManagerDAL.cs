@@ -1070,11 +1070,13 @@ namespace ZalvoLio.PubBusiness.ERP
                             {
                                 case "@operatorid":
                                 case "@stypeid":
-                                // The operator, the branch and the employee are all fixed to
-                                // "00001". The etypeId argument and the other params are never
-                                // used.
-                                case "@etypeid":
+                                // The operator and the branch are fixed to "00001", and so is
+                                // the employee when no etypeId is given. The other params are
+                                // never used.
                                     parameter.Value = "00001";
+                                    break;
+                                case "@etypeid":
+                                    parameter.Value = string.IsNullOrEmpty(etypeId) ? "00001" : etypeId;
                                     break;
                                 case "@btypeid":
                                     // The partner is fixed at "00000", which is the root id that
