@@ -101,9 +101,8 @@ namespace ZalvoLio.PubBusiness.OpenXml
                                                         var temp = r.OrderBy(cell => cell.Start.Column).ToList();
                                                         // rowCount is the position of this group among the
                                                         // non-empty rows, starting at 1. The height is read
-                                                        // by that position, not by the cells' actual row
-                                                        // number.
-                                                        var tempHeight = worksheet.Row(rowCount).Height;
+                                                        // by the cells' actual row number, the group key.
+                                                        var tempHeight = worksheet.Row(r.Key).Height;
                                                         html.AppendFormat("<tr style=\"height:{0}mm\">", calRowHeight(tempHeight));
                                                         var colwidth = 0d;
                                                         //遍历row的每一列
@@ -112,8 +111,8 @@ namespace ZalvoLio.PubBusiness.OpenXml
                                                             //动态交错行的列数目不一致,需要补齐
                                                             var c = temp.Where(x => x.Start.Column == i).FirstOrDefault();
                                                             // This column's own width is the starting value. For
-                                                            // a merged cell, the widths of the merged columns
-                                                            // are added onto it below.
+                                                            // a merged cell, the widths of the other merged
+                                                            // columns are added onto it below.
                                                             colwidth = worksheet.Column(i).Width;
                                                             if (c != null)
                                                             {
@@ -133,7 +132,7 @@ namespace ZalvoLio.PubBusiness.OpenXml
                                                                 {
                                                                     var mm = qMerge.First();
                                                                     //取出colspan，以及colwidth
-                                                                    for (int col = mm.Start.Column; col <= mm.End.Column; col++)
+                                                                    for (int col = mm.Start.Column + 1; col <= mm.End.Column; col++)
                                                                     {
                                                                         colwidth += worksheet.Column(col).Width;
                                                                     }
@@ -168,7 +167,10 @@ namespace ZalvoLio.PubBusiness.OpenXml
                                                             {
                                                                 // Columns with no cell in this row are padded with
                                                                 // blank tds, so every row spans up to the last used
-                                                                // column.
+                                                                // column. Positions covered by a merged range other
+                                                                // than its top-left cell are skipped.
+                                                                if (worksheet.MergedCells.Select(m => new ExcelAddress(m)).Any(a => r.Key >= a.Start.Row && r.Key <= a.End.Row && i >= a.Start.Column && i <= a.End.Column && (r.Key != a.Start.Row || i != a.Start.Column)))
+                                                                    continue;
                                                                 html.AppendFormat("<td style=\"width:{0}mm\" >{1}</td>", calColWidth(colwidth), "&nbsp;");
                                                             }
                                                         }
@@ -504,6 +506,8 @@ namespace ZalvoLio.PubBusiness.OpenXml
                         if (excelWB.Worksheets[wsIndex].Name != tablename)
                             continue;
                         var xlWorksheet = excelWB.Worksheets[wsIndex];
+                        if (xlWorksheet.Dimension == null)
+                            return new DataTable(xlWorksheet.Name);
                         // The first row of the used range supplies the column names, and every
                         // later row becomes a data row.
                         int rowstart = xlWorksheet.Dimension.Start.Row;
@@ -721,10 +725,9 @@ namespace ZalvoLio.PubBusiness.OpenXml
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     string fieldname = dr["DisplayName"].ToString();
-                    if (!dt.Constraints.Contains(fieldname))
-                    {
-                        dt.Columns.Add(fieldname, typeof(object));
-                    }
+                    // A repeated name takes a column of its own under a generated name, so the
+                    // values copied by position below stay in step.
+                    dt.Columns.Add(dt.Columns.Contains(fieldname) ? null : fieldname, typeof(object));
                 }
                 foreach (DataRow dr in ds.Tables[1].Rows)
                 {
