@@ -14,7 +14,9 @@ namespace ZalvoLio.Web.ASPX
         {
             if (!IsPostBack)
             {
-                lbError.InnerHtml = Server.GetLastError().GetBaseException().Message;
+                Exception lastError = Server.GetLastError();
+                if (lastError != null)
+                    lbError.InnerHtml = Server.HtmlEncode(lastError.GetBaseException().Message);
                 Server.ClearError();
             }
         }
