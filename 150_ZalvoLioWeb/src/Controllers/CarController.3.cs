@@ -86,9 +86,8 @@ namespace ZalvoLio.Web.Controllers
                                 if (model.ActualReturnDate < model.PredictReturnDate)
                                 {
                                     // tempdate may carry the time of day from DateTime.Now when no
-                                    // week was given. In that case the comparison is against that
-                                    // clock time, not midnight.
-                                    if (tempdate > model.ActualReturnDate)
+                                    // week was given, so only the calendar dates are compared.
+                                    if (tempdate.Date > model.ActualReturnDate.Value.Date)
                                     {
                                         continue;
                                     }
