@@ -51,6 +51,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
+                if (!new RightManager().HasOperationRight(RightModuleSpecialType.CarManage))
+                {
+                    throw new CrmRightException("对不起，您没有权限。", null, -1);
+                }
                 new CarManager().EditCarState(id, state);
                 return base.CrmJson("OK");
             }
@@ -136,6 +140,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
+                if (!new RightManager().HasOperationRight(RightModuleSpecialType.CarManage))
+                {
+                    throw new CrmRightException("对不起，您没有权限。", null, -1);
+                }
                 if (car != null)
                 {
                     int carId = car.Id.HasValue ? new CarManager().Edit(car, CurrentUserInfo.TypeID, CurrentUserInfo.Name) : new CarManager().Add(car, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
@@ -161,6 +169,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
+                if (!new RightManager().HasOperationRight(RightModuleSpecialType.CarManage))
+                {
+                    throw new CrmRightException("对不起，您没有权限。", null, -1);
+                }
                 new CarManager().Remove(id);
                 return base.CrmJson("OK");
             }
