@@ -611,6 +611,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
+                OperationRightType do_RightType = new RightManager().GetOperationRight(RightModuleOpType.SalesRegister, "");
+                if ((do_RightType & OperationRightType.Audit) != OperationRightType.Audit)
+                {
+                    throw new Exception("没有审核权限");
+                }
                 new ZalvoLio.DAL.SalesLogManagerDAL().GatherMoneyAudit(audit, id, salesRegisterID, money);
                 return CrmJson(true);
             }
