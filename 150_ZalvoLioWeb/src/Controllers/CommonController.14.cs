@@ -339,7 +339,7 @@ namespace ZalvoLio.Web.Controllers
 				// no model.
 				if (coObject != CrmBizObjectType.EnumType)
 				{
-					Dictionary<string, string> optionList = new DynamicOptionManager(coObject, BizObjectID, 0, fieldName).GetList();
+					Dictionary<string, string> optionList = new DynamicOptionManager(coObject, BizObjectID, RowID.HasValue ? RowID.Value : 0, fieldName).GetList();
 					// Only the option values are sent to the view, joined by commas, while the
 					// save path splits on semicolons. A value that contains a comma cannot be told
 					// apart from two values in this view string.
@@ -362,8 +362,8 @@ namespace ZalvoLio.Web.Controllers
 				// Items are separated by semicolons, and empty pieces are dropped, so ";;a;"
 				// yields one item. A null or blank list passes an empty item list to SetItems.
 				string[] itemList = string.IsNullOrWhiteSpace(list) ? new string[0] : list.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-				// A missing rowID is stored as row 0, the same row that DynamicOptionList always
-				// reads.
+				// A missing rowID is stored as row 0, the same row that DynamicOptionList reads
+				// when no RowID is given.
 				int rid = rowID.HasValue ? rowID.Value : 0;
 				new DynamicOptionManager(coObject, BizObjectID, rid, fieldName).SetItems(itemList.ToList());
 				return CrmJson("OK");
