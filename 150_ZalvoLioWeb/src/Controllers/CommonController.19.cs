@@ -194,7 +194,7 @@ namespace ZalvoLio.Web.Controllers
                 return
                     CrmJson(
                         manager.GetGroupMembers(selectedGroup.Select(groupid => Convert.ToInt32(groupid)).ToArray(),
-                        exceluedmbrs.Split(',')));
+                        string.IsNullOrEmpty(exceluedmbrs) ? new string[0] : exceluedmbrs.Split(',')));
             }
             catch (Exception e)
             {
