@@ -156,7 +156,7 @@ namespace ZalvoLio.Web.Controllers
                         #region 查询当前用户是否有查看详情权限操作
                         int iright = 0;
                         string iCreatedByID = "";
-                        rightMgr.GetSingleRecordRight(CrmBizObjectType.InterUnit, RightModuleOpType.AddRecord, RightModuleViewType.AddRecord, objecttypeid, out iright, out iCreatedByID);
+                        rightMgr.GetSingleRecordRight(CrmBizObjectType.InterUnit, RightModuleOpType.InterUnitOper, RightModuleViewType.InterUnitView, objecttypeid, out iright, out iCreatedByID);
                         OperationRightType ioperationRightType = (OperationRightType)iright;
 
                         if ((ioperationRightType & OperationRightType.SeeSecrecy) != OperationRightType.SeeSecrecy && iCreatedByID != CurrentUserInfo.TypeID)
