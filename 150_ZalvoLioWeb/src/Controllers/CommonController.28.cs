@@ -165,7 +165,7 @@ namespace ZalvoLio.Web.Controllers
                             int _rightNumInterunit = 0;
                             string _creatorInterunit = string.Empty;
                             //读取内部单记录权限
-                            _rightManager.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Create, RightModuleViewType.Private, objecttypeid, out _rightNumInterunit, out _creatorInterunit);
+                            _rightManager.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Read, RightModuleViewType.Personal, objecttypeid, out _rightNumInterunit, out _creatorInterunit);
                             //单据权限信息
                             OperationRightType _rightLimitInterunit = (OperationRightType)_rightNumInterunit;
                             //根据权限信息判断当前用户是否为所有人且是否有业务对象级别可读以上权限
