@@ -333,10 +333,9 @@ namespace ZalvoLio.Web.Controllers
                 {
                     FileHelper.DataTableToCSV(dt, sw);
                 }
-                // Response.Redirect ends the request by throwing ThreadAbortException inside this
-                // try; the catch then runs a second redirect unless the abort has already ended
-                // it. Keep the success redirect as the last step.
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(queFileDisplayName+".csv", fn));
+                // Response.Redirect is called without ending the response, so no abort exception
+                // reaches the catch below. Keep the success redirect as the last step.
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(queFileDisplayName+".csv", fn), false);
             }
             catch (Exception ex)
             {
