@@ -57,7 +57,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                content = content.Length > 100 ? content.Substring(0, 100) : content;
+                content = content == null ? string.Empty : (content.Length > 100 ? content.Substring(0, 100) : content);
                 new BBsCategoryManager().SetDescription(id, content);
                 return CrmJson(true);
             }
