@@ -74,10 +74,10 @@ namespace ZalvoLio.Web.Controllers
                {
                    welcomeModel.NewsList.TotalCount = int.Parse(pageSize);
                }
-               // PostDate is passed through as a string, while PostileType must be numeric here.
+               // PostileType is passed through as a string, while PostDate must be numeric here.
                // GetPostileList below passes the type as a string and the date as an int, which
-               // means these are two different overloads.
-               welcomeModel.PostileList = btnLoadPartial[5].ToString() == "1" ? pm.GetPostileList(CurrentUserInfo.TypeID, PostDate, Convert.ToInt32(PostileType), Convert.ToInt32(FriendDays)) : null;//相关批注
+               // means both calls use the same overload.
+               welcomeModel.PostileList = btnLoadPartial[5].ToString() == "1" ? pm.GetPostileList(CurrentUserInfo.TypeID, PostileType, Convert.ToInt32(PostDate), Convert.ToInt32(FriendDays)) : null;//相关批注
                welcomeModel.ReplayList = btnLoadPartial[6].ToString() == "1" ? pm.GetNewReplyList(CurrentUserInfo.TypeID, Convert.ToInt32(lastTopDate)) : null;//新回复
                if (welcomeModel.ReplayList != null)
                {
