@@ -69,7 +69,7 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.interunitStyle = interunitStyle;
 
-                ViewBag.interunitTemplateID = new InterunitManager().GetUseTemplate(interunitStyle);
+                ViewBag.interunitTemplateID = new InterunitManager().GetUseTemplate(interunitStyle) ?? 1;
                 this.SetCustomerListSearchBarFieldShowName(ViewBag.interunitTemplateID);
 
                 ViewBag.PayMoneyIsDisplay = ConfigBuilder.Create<SalesConfigInfo>(true).SalesRegisterIsAudit;                  //设置页面的回款金额是否显示。
