@@ -400,7 +400,7 @@ namespace ZalvoLio.Web.Controllers
                 System.Data.DataTable dt = new FormManage().GetFormUseInfo(formid);
                 if (dt != null)
                 {
-                    return View(dt.ToJsonString());
+                    return View((object)dt.ToJsonString());
                 }
 
                 return View();
