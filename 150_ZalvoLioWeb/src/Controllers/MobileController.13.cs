@@ -66,6 +66,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
+                    targetDate = targetDate ?? DateTime.Today;
                     taskModel = mtbll.GetMyTask(employeeTypeID, TaskType.Weekly, targetDate.Value);
                 }
                 
