@@ -294,7 +294,7 @@ namespace ZalvoLio.Web.Controllers
             double number;
             if (value.Trim().Length == 0 || double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
             {
-                return value;
+                return value.Trim().Length == 0 ? "0" : value;
             }
             throw new FormatException("A calculated field refers to a value that is not a number.");
         }
