@@ -107,9 +107,10 @@ namespace ZalvoLio.Web.Controllers
                 var pItemList = new List<Object>();
                 var dt = DateTime.Now.Date;
                 // DayOfWeek numbers Sunday as 0 and Monday as 1, so "1 - weekNum" steps back to
-                // Monday: a Wednesday (3) gives the Monday two days earlier, while a Sunday (0)
-                // gives the following Monday.
+                // Monday: a Wednesday (3) gives the Monday two days earlier, and a Sunday is
+                // counted as 7 so that it gives the Monday six days earlier.
                 int weekNum = Convert.ToInt32(dt.DayOfWeek.ToString("d"));
+                if (weekNum == 0) { weekNum = 7; }
                 // Despite the name, weekEnd is the Monday that starts the current week, and every
                 // window and label below is measured from it.
                 var weekEnd = dt.AddDays(1 - weekNum);
@@ -140,10 +141,10 @@ namespace ZalvoLio.Web.Controllers
                     }
                     else
                     {
-                        // SortObjCompare orders by CreateDate ascending, so tempList[0] is the
-                        // earliest matching record, not the latest.
+                        // SortObjCompare orders by CreateDate ascending, so the last element is the
+                        // latest matching record.
                         tempList.Sort(new Comparison<Model.SalesTaskDetailInfo>(SortObjCompare));
-                        w8list[7] = Convert.ToString(tempList[0].StatusBonus);
+                        w8list[7] = Convert.ToString(tempList[tempList.Count - 1].StatusBonus);
                     }
                     // Walks from the newest past week (i = 6) back to the oldest (i = 0), so a
                     // missing week can copy the value of the week after it.
@@ -167,7 +168,7 @@ namespace ZalvoLio.Web.Controllers
                         else
                         {
                             tempList.Sort(new Comparison<Model.SalesTaskDetailInfo>(SortObjCompare));
-                            w8list[i] = Convert.ToString(tempList[0].StatusBonus);
+                            w8list[i] = Convert.ToString(tempList[tempList.Count - 1].StatusBonus);
                         }
                     }
                     pItemList.Add(new { typeid = typeid, statuslist = w8list });
