@@ -56,9 +56,8 @@ namespace ZalvoLio.Web.Controllers
             }
             catch (Exception ex)
             {
-                // The result of the redirect is discarded, so the view is still returned, possibly
-                // without ViewBag.ds set.
-                RedirectToErrorPage(ex.Message);
+                // On failure the error page is shown instead of the view.
+                return RedirectToErrorPage(ex.Message);
             }
 
             return View();
