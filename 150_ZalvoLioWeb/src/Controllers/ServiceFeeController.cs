@@ -69,6 +69,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
+                if (!CurrentUserInfo.IsAdmin)
+                    throw new Exception(UILang.Base.NOTGOADMINPAGE);
                 ServiceFeeConfigInfo serviceFeeConfigInfo = new ServiceFeeConfigInfo();
                 JsonSerializer serializer = new JsonSerializer();
                 if (!string.IsNullOrWhiteSpace(employeeJson))
