@@ -120,7 +120,7 @@ namespace ZalvoLio.Web.Controllers
                         new JsonTextReader(new StringReader(JSONFilter)));
                     report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ProductManager().GetAllExportData(columnName, filter, pageIndex, pageSize)));
                 }
-                this.Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, UILang.Product.PRODUCT_DATA_NAME), DataExportHelper.BuildReportFile(report, exportType)));
+                this.Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, UILang.Product.PRODUCT_DATA_NAME), DataExportHelper.BuildReportFile(report, exportType)), false);
             }
             catch (Exception ex)
             {
