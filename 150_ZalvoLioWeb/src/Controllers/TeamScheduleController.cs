@@ -53,8 +53,8 @@ namespace ZalvoLio.Web.Controllers
 
                 if (interval != null)
                 {
-                    // Interval is a count of days, not months; a negative value moves back.
-                    dateTime = dateTime.AddDays((int)interval);
+                    // Interval is a count of months; a negative value moves back.
+                    dateTime = dateTime.AddMonths((int)interval);
                 }
 
                 #endregion
