@@ -144,9 +144,9 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.EnableCodeRule = true;
                 SetTempleate(detail.EditMethod, canViewFields, cantViewFields);
-                // The view's cantViewFields entry is given the canViewFields list; cantViewFields
-                // is passed only to SetTempleate.
-                ViewBag.cantViewFields = canViewFields;
+                // The view's cantViewFields entry is given the cantViewFields list, which is also
+                // passed to SetTempleate.
+                ViewBag.cantViewFields = cantViewFields;
 
                 // The message for this record is marked read only after everything above has
                 // loaded; an exception skips it.
