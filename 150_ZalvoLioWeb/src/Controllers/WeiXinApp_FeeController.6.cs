@@ -265,11 +265,11 @@ namespace ZalvoLio.Web.Controllers
             }, null, null);
             //获取允许修改的字段
             TypeTemplateManager tmpMgr = new TypeTemplateManager(CurrentUserInfo);
-            // The allowed fields come from the first expense item's type only, so this needs at
-            // least one item; with none, Items[0] throws.
-            TypeTemplateInfo typeTmp = tmpMgr.GetTypeTemplateDetails(model.Items[0].FeeType, TypeTemplate.ExpenseTypeOnEdit);
+            // The allowed fields come from the first expense item's type only; with no items,
+            // no field is allowed.
+            TypeTemplateInfo typeTmp = model.Items.Count > 0 ? tmpMgr.GetTypeTemplateDetails(model.Items[0].FeeType, TypeTemplate.ExpenseTypeOnEdit) : null;
             AllowModifyFieldManager modifyMgr = new AllowModifyFieldManager(CurrentUserInfo);
-            List<string> fieldArr = modifyMgr.GetFieldList(0, TaskType.Handle, CrmBizObjectType.EmployeeFee, typeTmp.ID.ToString()).Select(f=>f.FieldName).ToList();
+            List<string> fieldArr = typeTmp == null ? new List<string>() : modifyMgr.GetFieldList(0, TaskType.Handle, CrmBizObjectType.EmployeeFee, typeTmp.ID.ToString()).Select(f=>f.FieldName).ToList();
             foreach (ConstDefineCustomSettingInfo field in fieldList)
             {
                 // A field stays editable only if the expense type's allow-modify list names it;
