@@ -99,6 +99,11 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 if (!UserExists()) { return null; }
+                RightManager rightManager = new RightManager(this.CurrentUserInfo);
+                if (rightManager.GetViewRight(RightModuleViewType.SalaryBillView) == ViewRightType.None)
+                {
+                    throw new BusinessException(Base.NOTGOADMINPAGE, null, -1);
+                }
                 if (!TargetDate.HasValue) { TargetDate = DateTime.Now; }
                 ViewBag.SalaryBillDetail = GetWeiXinUrl("SalaryBillDetail", null);
                 ViewBag.TargetDate = TargetDate;
