@@ -73,9 +73,9 @@ namespace ZalvoLio.Web.Controllers
                     {
                         List<SaleTaskLevelInfo> TaskLeveList = this.ViewBag.TaskLeveList;
                         // When the style changes, keep the current stage, or fall back to stage ID
-                        // 1 when none is set. Single throws unless the chosen ID exists in the
-                        // level list just loaded for this style.
-                        model.StatusID = TaskLeveList.Where(w => w.ID == (model.StatusID.HasValue ? model.StatusID : 1)).Take(1).Single().ID;
+                        // 1 when none is set. If the chosen ID is not in the level list just
+                        // loaded for this style, the first level of that list is used.
+                        model.StatusID = (TaskLeveList.Where(w => w.ID == (model.StatusID.HasValue ? model.StatusID : 1)).Take(1).SingleOrDefault() ?? TaskLeveList[0]).ID;
                     }
                     ChangeStyle(ref model, templateId);
                 }
