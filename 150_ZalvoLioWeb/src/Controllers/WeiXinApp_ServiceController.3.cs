@@ -29,7 +29,7 @@ namespace ZalvoLio.Web.Controllers
         private ActionResult ServiceCommon(ServiceInfo model, CoObjectTypeInfo coObjectType)
         {
             // Both flags are read from the incoming model before it may be replaced at line 61, so
-            // the later branches follow what the request carried, not the reloaded record.
+            // the new-record checks follow what the request carried, not the reloaded record.
             bool modelIsEmptyStyle = string.IsNullOrWhiteSpace(model.Style);
             bool modelIsEmptyId = string.IsNullOrWhiteSpace(model.TypeID);
 
@@ -60,9 +60,8 @@ namespace ZalvoLio.Web.Controllers
             else if (!string.IsNullOrWhiteSpace(model.TypeID))
             {
                 // With only an ID, the stored record is loaded so its Style can decide whether the
-                // form is enabled. The large block below still stays skipped, because it depends
-                // on the original empty Style, so the view gets the reloaded model without field
-                // setup.
+                // form is enabled. The large block below then runs on the reloaded Style, so the
+                // view gets the reloaded model with its field setup.
                 model = serviceManager.GetServiceDetails(model.TypeID);
                 if (serviceManager.GetServiceUseForm(model.Style) || (enableFlow && serviceManager.GetTemplateIDByTypeID(model.Style) ==
                    templateManager.GetDefaultTemplate(CrmBizObjectType.Service).TempletID))
@@ -71,7 +70,7 @@ namespace ZalvoLio.Web.Controllers
                 }
             }
 
-            if (!modelIsEmptyStyle)
+            if (!string.IsNullOrWhiteSpace(model.Style))
             {
                 ViewBag.IsModuleVersion = ModuleValidateManager.Instance.IsModuleableVersion; //是否是模块版 
                 //权限控制
@@ -191,7 +190,7 @@ namespace ZalvoLio.Web.Controllers
                         ? linkmans.Rows.Cast<DataRow>().Select(row => new ControlDataInfo { Value = row["TypeId"].ToString(), Text = row["Name"].ToString() }).ToList()
                         : null;
                     ViewBag.checkKownerList = checkKownerList;
-                    ViewBag.AnnexList = new AnnexManager(CurrentUserInfo).GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.Linkman, CobjectTypeID = model.TypeID });
+                    ViewBag.AnnexList = new AnnexManager(CurrentUserInfo).GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.Service, CobjectTypeID = model.TypeID });
                     ViewBag.EnableCodeRule = true;
                 }
 
@@ -308,7 +307,7 @@ namespace ZalvoLio.Web.Controllers
                 return Redirect2Action("SelectServiceStyle", paraArray);
             }
 
-            // Also reached when only TypeID was given, which renders the reloaded record without
+            // Also reached when only TypeID was given, which renders the reloaded record with its
             // template fields.
             return View("AddService", model);
         }
