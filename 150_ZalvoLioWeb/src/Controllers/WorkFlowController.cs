@@ -807,7 +807,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     else
                     {
-                        Relation[i] = Relation[i - 1];
+                        Relation[i] = i > 0 ? Relation[i - 1] : 0;
                     }
                 }
                 if (nodeList.Count > 0)
