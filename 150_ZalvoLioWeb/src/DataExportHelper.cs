@@ -41,10 +41,10 @@ namespace ZalvoLio.Web
 
                 string decStr = queryString.Base64Decode();
                 // Splitting on both '&' and '=' yields alternating key and value items, so a value
-                // holding '=' or '&' after decoding, or an empty value removed by
-                // RemoveEmptyEntries, shifts the pairs; an odd count makes array[i + 1] throw.
-                string[] array = decStr.Split(new char[] { '&', '=' }, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0, len = array.Length; i < len; i += 2)
+                // holding '=' or '&' after decoding shifts the pairs; an empty value stays as an
+                // empty item, and a trailing unpaired item is skipped.
+                string[] array = decStr.Split(new char[] { '&', '=' }, StringSplitOptions.None);
+                for (int i = 0, len = array.Length; i + 1 < len; i += 2)
                 {
                     // Hashtable.Add throws on a duplicate key, so the decoded string must name
                     // each key once.
