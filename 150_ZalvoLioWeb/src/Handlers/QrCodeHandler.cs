@@ -10,6 +10,7 @@ namespace ZalvoLio.Web.Handlers
 {
     public class QrCodeHandler : IHttpHandler
     {
+        private const int MaxSize = 2000;
         public void ProcessRequest(HttpContext context)
         {
             MultiFormatWriter write = new MultiFormatWriter();
@@ -33,6 +34,12 @@ namespace ZalvoLio.Web.Handlers
             if (!int.TryParse(context.Request["h"], out h))
             {
                 h = 200;
+            }
+
+            if (w > MaxSize || h > MaxSize)
+            {
+                context.Response.StatusCode = 400;
+                return;
             }
 
             Dictionary<EncodeHintType, object> hints = new Dictionary<EncodeHintType, object>();
