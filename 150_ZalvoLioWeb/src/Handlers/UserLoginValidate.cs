@@ -76,6 +76,7 @@ namespace ZalvoLio.Web.Handlers
                 SystemConfigManager.Create<KeySecuryConfigInfo>(true);//必须刷新配置，刷新配置第一才加载     
 
                 bool isContinue = false;
+                string bindMacUserType = null;
 
                 #region 加入对硬件的验证
                 if (OutSidePlugInterfaceManager.Manager.Instance.CheckServiceExists(typeof(OutSidePlugInterface.IPlugin_BindHardwareInfo)))
@@ -98,7 +99,7 @@ namespace ZalvoLio.Web.Handlers
                                 {
                                     if (request.Form["BindMac"] == "true")//绑定
                                     {
-                                        OutSidePlugInterfaceManager.Manager.Instance.BindHardwareInfoPlug.AddMac(userType, loginModel.HardwareMAC, 1);//绑定Mac
+                                        bindMacUserType = userType;//登录验证通过后绑定Mac
                                     }
                                     else
                                     {
@@ -122,6 +123,10 @@ namespace ZalvoLio.Web.Handlers
                     LoginStyle style = isMobile ? LoginStyle.MobileWeb : LoginStyle.PCWeb;
                     string clientIP = UserHelper.GetClientIP();
                     LoginUserInfo loginInfo = UserLoginProcess.UserLogin(loginModel, style, isMobile, clientIP, strLockNum, isIE, nUserRank, out errorMsg);
+                    if (bindMacUserType != null && loginInfo != null)
+                    {
+                        OutSidePlugInterfaceManager.Manager.Instance.BindHardwareInfoPlug.AddMac(bindMacUserType, loginModel.HardwareMAC, 1);//绑定Mac
+                    }
 
                     //更新Session
                     session["CRM_USERINFO"] = loginInfo.CacheKey;
