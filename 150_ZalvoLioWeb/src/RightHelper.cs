@@ -154,9 +154,9 @@ namespace ZalvoLio.Web
                         // ViewRange and OperLimit are read with .Value, so a matching setting with
                         // either one null throws.
                         viewrang = (int)model2.ViewRange.Value;
-						// Add is checked only when OperLimit equals Add exactly, not when Add is
-						// one flag among several.
-						add =model2.OperLimit.Value==OperationRightType.Add;
+						// Add is checked when OperLimit has the Add flag, alone or among
+						// several.
+						add =(model2.OperLimit.Value & OperationRightType.Add)==OperationRightType.Add;
 						viewform=model2.ViewForm.GetValueOrDefault()==true;
                         switch (model2.ViewRange.Value)
                         {
