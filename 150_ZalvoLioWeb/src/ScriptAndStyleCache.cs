@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Web;
 
 namespace ZalvoLio.Web
 {
@@ -12,15 +13,20 @@ namespace ZalvoLio.Web
         /// <summary>
         /// The _SB
         /// </summary>
-        static StringBuilder _sb;
-        /// <summary>
-        /// Initializes static members of the <see cref="CrmCommonWidgetsScriptCache"/> class.
-        /// </summary>
-        static CrmCommonWidgetsScriptCache()
+        static StringBuilder _sb
         {
-            // The buffer is static, so every request in the application domain appends to and
-            // reads from this one shared builder.
-            _sb = new StringBuilder();
+            // Each request keeps its own buffer in HttpContext.Items; outside a request a
+            // throwaway buffer is used.
+            get { return RequestBuffer("CRM_WidgetScriptBuf"); }
+        }
+        internal static StringBuilder RequestBuffer(string key)
+        {
+            if (HttpContext.Current == null)
+                return new StringBuilder();
+            StringBuilder sb = HttpContext.Current.Items[key] as StringBuilder;
+            if (sb == null)
+                HttpContext.Current.Items[key] = sb = new StringBuilder();
+            return sb;
         }
         /// <summary>
         /// Clears this instance.
@@ -92,14 +98,10 @@ namespace ZalvoLio.Web
         /// <summary>
         /// The _SB
         /// </summary>
-        static StringBuilder _sb;
-        /// <summary>
-        /// Initializes static members of the <see cref="CrmCommonWidgetsStyleCache"/> class.
-        /// </summary>
-        static CrmCommonWidgetsStyleCache()
+        static StringBuilder _sb
         {
-            // One static buffer is shared across requests, as in the script cache.
-            _sb = new StringBuilder();
+            // One buffer per request, as in the script cache.
+            get { return CrmCommonWidgetsScriptCache.RequestBuffer("CRM_WidgetStyleBuf"); }
         }
         /// <summary>
         /// Clears this instance.
