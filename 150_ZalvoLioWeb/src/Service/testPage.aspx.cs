@@ -28,13 +28,22 @@ namespace ZalvoLio.Web.Service
         public string value = string.Empty;
         protected void Page_Load(object sender, EventArgs e)
         {
+            if (!Request.IsLocal)
+            {
+                Response.StatusCode = 403;
+                Response.End();
+                return;
+            }
             value = Login();
             value = value.Substring(value.IndexOf("[{") + 1);
             value = value.Substring(0, value.IndexOf("}]") + 1);
             User user = JsonConvert.DeserializeObject<User>(value);
             value = user.Uhash;
 
-            Server.Transfer("ToDoDetail.aspx?uhash=" + value + "&objectType=Service&typeId=0000000698&isContent=2");
+            if (!IsPostBack)
+            {
+                Server.Transfer("ToDoDetail.aspx?uhash=" + value + "&objectType=Service&typeId=0000000698&isContent=2");
+            }
         }
 
         #region 登录
