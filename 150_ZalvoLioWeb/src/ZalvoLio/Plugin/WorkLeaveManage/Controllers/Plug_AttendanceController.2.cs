@@ -272,13 +272,13 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                     }
 
                     //MorningRemark
-                    string MorningAddress = !string.IsNullOrWhiteSpace(morningAddress) || morningLongitude != 0 || morningLatitude != 0 ? "(" + morningAddress + ")" : "";
+                    string MorningAddress = !string.IsNullOrWhiteSpace(morningAddress) || morningLongitude != 0 || morningLatitude != 0 ? "(" + morningAddress.Replace(",", "，") + ")" : "";
                     //NoonRemark
-                    string NoonAddress = !string.IsNullOrWhiteSpace(noonAddress) || noonLongitude != 0 || noonLatitude != 0 ? "(" + noonAddress + ")" : "";
+                    string NoonAddress = !string.IsNullOrWhiteSpace(noonAddress) || noonLongitude != 0 || noonLatitude != 0 ? "(" + noonAddress.Replace(",", "，") + ")" : "";
                     //OverTimeMorningRemark
-                    string Overtime1MorningAddress = !string.IsNullOrWhiteSpace(morningAddress1) || morningLongitude1 != 0 || morningLatitude1 != 0 ? "(" + morningAddress1 + ")" : "";
+                    string Overtime1MorningAddress = !string.IsNullOrWhiteSpace(morningAddress1) || morningLongitude1 != 0 || morningLatitude1 != 0 ? "(" + morningAddress1.Replace(",", "，") + ")" : "";
                     //OverTimeNoonRemark
-                    string Overtime1NoonAddress = !string.IsNullOrWhiteSpace(noonAddress1) || noonLongitude1 != 0 || noonLatitude1 != 0 ? "(" + noonAddress1 + ")" : "";
+                    string Overtime1NoonAddress = !string.IsNullOrWhiteSpace(noonAddress1) || noonLongitude1 != 0 || noonLatitude1 != 0 ? "(" + noonAddress1.Replace(",", "，") + ")" : "";
 
                     //Morning打卡方式;
                     string morningET = "";
@@ -690,7 +690,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                             // markers are removed, and ASCII commas become
                                             // full-width "，" so the later comma split keeps the
                                             // cell whole.
-                                            oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                         else
                                         {
