@@ -50,7 +50,8 @@ namespace PackTool
                 {
                     foreach (object binding in e.Properties["ServerBindings"])
                     {
-                        if (binding.Equals(":" + portNumber + ":"))
+                        string[] parts = binding.ToString().Split(':');
+                        if (parts.Length > 1 && parts[1] == portNumber)
                             return e.Name;
                     }
                 }
@@ -191,7 +192,7 @@ namespace PackTool
             {
                 return;
             }
-            rootEntry.Invoke("Delete", new string[] { "IIsVirtualDir", name });
+            rootEntry.Invoke("Delete", new string[] { "IIsWebVirtualDir", name });
             rootEntry.CommitChanges();
         }
 
@@ -306,9 +307,9 @@ namespace PackTool
             //欲添加数据已存在，则删除
             for (int i = 0; i < list.Count; i++)
             {
-                // This is a prefix match, so ".asp" also matches an ".aspx" entry. Only the first
-                // matching entry is replaced.
-                if (((string)list[i]).ToLower().StartsWith(ext))
+                // The extension must match up to its comma, so ".asp" does not match an ".aspx"
+                // entry. Only the first matching entry is replaced.
+                if (((string)list[i]).ToLower().StartsWith(ext + ","))
                 {
                     list.RemoveAt(i);
                     break;
@@ -339,9 +340,9 @@ namespace PackTool
 
             for (int i = 0; i < list.Count; i++)
             {
-                // This is a prefix match on the lowered extension. Only the first match is removed
+                // The lowered extension must match up to its comma. Only the first match is removed
                 // and saved.
-                if (((string)list[i]).ToLower().StartsWith(ext))
+                if (((string)list[i]).ToLower().StartsWith(ext + ","))
                 {
                     list.RemoveAt(i);
 
