@@ -64,8 +64,10 @@ namespace DataExport
                         if (workbook.Worksheets[i].Name == tablename)
                         {
                             ExcelWorksheet worksheet = workbook.Worksheets[i];
-                            // Dimension is null for a sheet with no cells, so reading it here
-                            // throws on an empty sheet that matches the name.
+                            // Dimension is null for a sheet with no cells, which gives an empty
+                            // table.
+                            if (worksheet.Dimension == null)
+                                return new DataTable(worksheet.Name);
                             int rowStart = worksheet.Dimension.Start.Row;
                             int rowEnd = worksheet.Dimension.End.Row;
                             int columnEnd = worksheet.Dimension.End.Column;
