@@ -650,9 +650,10 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(dbCommand, "@szBtypeid", DbType.String, btypeId);
                     DbInstance.AddInParameter(dbCommand, "@szEtypeid", DbType.String, "");
                     DbInstance.AddInParameter(dbCommand, "@szKtypeid", DbType.String, "");
-                    // The end date is passed as a DateTime although the parameter is declared as a
-                    // string; the start date is not sent at all.
-                    DbInstance.AddInParameter(dbCommand, "@Enddate", DbType.String, endDate);
+                    // The day before the start date is passed, so the total is the opening
+                    // balance; it goes as a DateTime although the parameter is declared as a
+                    // string.
+                    DbInstance.AddInParameter(dbCommand, "@Enddate", DbType.String, startDate.AddDays(-1));
                     // The extra operator parameter is sent only for the older layout. The
                     // procedure on other versions is given one parameter fewer, so the two lists
                     // must stay in step with each version's procedure signature.
