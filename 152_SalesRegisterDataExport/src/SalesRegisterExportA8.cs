@@ -212,8 +212,8 @@ namespace SalesRegisterDataExport
                     erpdb.AddInParameter(command, "@Momth", DbType.Int16, DateTime.Now.Month);
                     erpdb.AddInParameter(command, "@Day", DbType.Int16, DateTime.Now.Day);
                     erpdb.AddInParameter(command, "@BillFlag", DbType.String, "XD");
-                    erpdb.AddInParameter(command, "@BillDate", DbType.Int16, DateTime.Now.Date.ToString("yyyy-MM-dd"));
-                    erpdb.AddInParameter(command, "@StypeId", DbType.Int16, "00001");
+                    erpdb.AddInParameter(command, "@BillDate", DbType.String, DateTime.Now.Date.ToString("yyyy-MM-dd"));
+                    erpdb.AddInParameter(command, "@StypeId", DbType.String, "00001");
                     erpdb.AddOutParameter(command, "@Bcode", DbType.String, 25);
                     erpdb.ExecuteNonQuery(command);
                     billnumber = command.Parameters["@Bcode"].Value.ToString();
@@ -238,13 +238,13 @@ namespace SalesRegisterDataExport
                 using (System.Data.Common.DbCommand Command = erpdb.GetStoredProcCommand("Gp_InsertOrderIndex"))
                 {
                     erpdb.AddInParameter(Command, "@BtypeId", DbType.Int16, 300);
-                    erpdb.AddInParameter(Command, "@EtypeId", DbType.Int16, bill.EtypeId);
-                    erpdb.AddInParameter(Command, "@KtypeId", DbType.Int16, bill.KtypeId);
+                    erpdb.AddInParameter(Command, "@EtypeId", DbType.String, bill.EtypeId);
+                    erpdb.AddInParameter(Command, "@KtypeId", DbType.String, bill.KtypeId);
 
                     // The bill date is always today, not a date carried on the bill.
                     erpdb.AddInParameter(Command, "@BillDate", DbType.String, DateTime.Now.Date.ToString("yyyy-MM-dd"));
 
-                    erpdb.AddInParameter(Command, "@BillCode", DbType.Int16, bill.BillCode);
+                    erpdb.AddInParameter(Command, "@BillCode", DbType.String, bill.BillCode);
                     erpdb.AddInParameter(Command, "@BillType", DbType.Int16, 300);
                     erpdb.AddInParameter(Command, "@TotalMoney", DbType.String, bill.TotalMoney);
                     erpdb.AddInParameter(Command, "@TotalQty", DbType.String, bill.TotalQty);
@@ -334,7 +334,7 @@ namespace SalesRegisterDataExport
                         // but never executed.
                         if (!string.IsNullOrEmpty(item.PtypeId))
                         {
-                            erpdb.ExecuteNonQuery(Command);
+                            erpdb.ExecuteNonQuery(Command, trans);
                         }
 
                     }
