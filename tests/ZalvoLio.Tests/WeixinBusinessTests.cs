@@ -130,4 +130,87 @@ namespace ZalvoLio.Tests
             Assert.Contains("姓名", noName.Message);
         }
     }
+
+    /// <summary>146's ExcelUtility: a sheet shown as HTML, an empty sheet read as a table and a report over two tables.</summary>
+    public class OpenXmlExcelUtilityTests
+    {
+        private static string Save(Action<ExcelPackage> fill)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            using (var package = new ExcelPackage(new FileInfo(path)))
+            {
+                fill(package);
+                package.Save();
+            }
+            return path;
+        }
+
+        [Fact]
+        public void A_merged_title_below_row_one_is_one_td_as_wide_as_its_columns_at_its_own_row_height()
+        {
+            string path = Save(p =>
+            {
+                var sheet = p.Workbook.Worksheets.Add("Sheet1");
+                sheet.Column(1).Width = 10;
+                sheet.Column(2).Width = 20;
+                sheet.Column(3).Width = 30;
+                sheet.Cells[2, 1].Value = "Title";
+                sheet.Cells["A2:C2"].Merge = true;
+                sheet.Row(2).Height = 30;
+                sheet.Cells[3, 1].Value = "a";
+                sheet.Cells[3, 2].Value = "b";
+                sheet.Cells[3, 3].Value = "c";
+            });
+            try
+            {
+                string html = ZalvoLio.PubBusiness.OpenXml.ExcelUtility.ConvertExcel2Html(path);
+                string title = html.Substring(html.IndexOf("<tr"), html.IndexOf("</tr>") - html.IndexOf("<tr"));
+
+                Assert.StartsWith(string.Format("<tr style=\"height:{0}mm\">", 30 * 0.3612), title);
+                Assert.Equal(1, System.Text.RegularExpressions.Regex.Matches(title, "<td").Count);
+                Assert.Contains(string.Format("width:{0}mm;", 60 * 2.117), title);
+                Assert.Contains("colspan=3", title);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void An_empty_sheet_reads_as_an_empty_table()
+        {
+            string path = Save(p =>
+            {
+                p.Workbook.Worksheets.Add("Sheet1").Cells[1, 1].Value = "Name";
+                p.Workbook.Worksheets.Add("Empty");
+            });
+            try
+            {
+                DataTable table = ZalvoLio.PubBusiness.OpenXml.ExcelUtility.WorksheetToDataTable(path, "Empty");
+
+                Assert.Equal("Empty", table.TableName);
+                Assert.Equal(0, table.Rows.Count);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void A_report_whose_header_names_a_column_twice_keeps_every_value()
+        {
+            var ds = new DataSet();
+            ds.Tables.Add(new DataTable { Columns = { "DisplayName" } });
+            ds.Tables[0].Rows.Add("Phone");
+            ds.Tables[0].Rows.Add("Phone");
+            ds.Tables.Add(new DataTable { Columns = { "Tel", "Mobile" } });
+            ds.Tables[1].Rows.Add("010-1", "139");
+
+            var report = ZalvoLio.PubBusiness.OpenXml.ExcelUtility.CreateReportFromDataSet(ds);
+
+            Assert.Equal(new object[] { "010-1", "139" }, System.Linq.Enumerable.Single(report.Source.GetItems()));
+        }
+    }
 }
