@@ -119,4 +119,64 @@ namespace ZalvoLio.Tests
             protected override Database DbInstance { get { return _db; } }
         }
     }
+
+    /// <summary>145's ERP data-access classes on the DAL tests' recording database, whose stored procedures take the named parameters listed here.</summary>
+    public class ErpPubBusinessDalTests
+    {
+        private readonly NamedDatabase _db = new NamedDatabase();
+
+        [Fact]
+        public void The_HH_opening_balance_is_asked_up_to_the_day_before_the_start()
+        {
+            _db.Procedures["Z_GetCurrentTotal"] = new[] { "@szSelect", "@szBtypeid", "@EndDate", "@dQty" };
+            _db.OnExecute = cmd => { cmd.Parameters["@dQty"].Value = 120m; return null; };
+
+            decimal total = new TestHHManagerDAL(_db).SelectYingShouTotal("00003", new DateTime(2024, 3, 1), new DateTime(2024, 3, 31));
+
+            Assert.Equal(120m, total);
+            Assert.Equal("2024-02-29", _db.Executed[0].Parameters["@EndDate"].Value);
+        }
+
+        [Fact]
+        public void The_V3_salesperson_summary_is_asked_for_the_given_employee()
+        {
+            _db.Procedures["Web_QueryMoneyEtypeLine"] = new[] { "@OperatorID", "@EtypeId", "@StartDate" };
+            _db.OnExecute = cmd => { var ds = new DataSet(); ds.Tables.Add(new DataTable { Columns = { "typeid" } }); return ds; };
+
+            new TestV3ManagerDAL(_db).SelectEmployeeSale(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), "00007");
+
+            Assert.Equal("00007", _db.Executed[0].Parameters["@EtypeId"].Value);
+        }
+
+        /// <summary>The recording database whose parameter discovery gives each listed procedure its names; a name from "@d" on is an output.</summary>
+        private class NamedDatabase : DalBllTests.FakeDatabase
+        {
+            public readonly System.Collections.Generic.Dictionary<string, string[]> Procedures = new System.Collections.Generic.Dictionary<string, string[]>();
+
+            protected override void DeriveParameters(System.Data.Common.DbCommand discoveryCommand)
+            {
+                foreach (string name in Procedures[discoveryCommand.CommandText])
+                {
+                    discoveryCommand.Parameters.Add(new System.Data.SqlClient.SqlParameter(name, null)
+                    {
+                        Direction = name.StartsWith("@d") ? ParameterDirection.Output : ParameterDirection.Input
+                    });
+                }
+            }
+        }
+
+        private class TestHHManagerDAL : ZalvoLio.PubBusiness.ERP.HHManagerDAL
+        {
+            private readonly Database _db;
+            public TestHHManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestV3ManagerDAL : ZalvoLio.PubBusiness.ERP.V3ManagerDAL
+        {
+            private readonly Database _db;
+            public TestV3ManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+    }
 }
