@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using System.Web;
 using ZalvoLio.Model;
 using System.Reflection;
 using ZalvoLio.Common.Util;
@@ -32,7 +33,7 @@ namespace ZalvoLio.Web
                     {
                         sb.Append("<div><span class=\"infoColR\">" + list[i].TagObjectValue +
                                   "：</span><span class=\"infoColR\" id=\"" + list[i].TagObjectName + "\">" +
-                                  "</span><span>" + GetFieldValue(list, dr, i) + "</span></div>\r\n");
+                                  "</span><span>" + HttpUtility.HtmlEncode(GetFieldValue(list, dr, i)) + "</span></div>\r\n");
                     }
                 }
                 return sb.ToString();
@@ -100,7 +101,7 @@ namespace ZalvoLio.Web
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">" + model.TagObjectValue + "：</td>\r\n");
                             sb.AppendFormat("<td><input type=\"text\" value=\"{0}\" id=\"{1}\" name=\"{1}\" class=\"textbox1 baseinfo\" /></td>\r\n"
-                            , type == null ? "" : Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null))
+                            , type == null ? "" : HttpUtility.HtmlEncode(Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null)))
                             , model.CoTableField);
                             sb.Append("<td class=\"photo\" rowspan=\"10\" valign=\"top\">\r\n");
                             sb.Append("<img style=\"margin-left:5px;\" src=\"" + ResourceRef.ImageUrl("imgs/nophoto.gif") + "\" />\r\n");
@@ -137,7 +138,7 @@ namespace ZalvoLio.Web
                             sb.Append("<tr>");
                             sb.Append("<td class=\"tdhead\">" + model.TagObjectValue + "：</td>\r\n");
                             sb.AppendFormat("<td><input type=\"text\" value=\"{0}\" id=\"{1}\" class=\"textbox1 baseinfo\" /></td>\r\n"
-                                , type == null ? "" : Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null))
+                                , type == null ? "" : HttpUtility.HtmlEncode(Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null)))
                                 , model.CoTableField);
                             sb.Append("</tr>\r\n");
                         }
@@ -147,7 +148,7 @@ namespace ZalvoLio.Web
                             sb.Append("<td class=\"tdhead\">" + model.TagObjectValue + "：</td>\r\n");
                             sb.AppendFormat("<td><textarea id=\"{0}\" name=\"{0}\" class=\"textbox1 extinfo\">{1}</textarea></td>\r\n"
                                 , model.CoTableField
-                                , type == null ? "" : Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null)));
+                                , type == null ? "" : HttpUtility.HtmlEncode(Convert.ToString(type.GetProperty(model.CoTableField).GetValue(pi, null))));
                             sb.Append("</tr>\r\n");
                         }
                     }
