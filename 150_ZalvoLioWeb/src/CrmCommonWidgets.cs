@@ -589,7 +589,7 @@ namespace ZalvoLio.Web
                 ConstDefineCustomSettingInfo w = wordsList[i];
                 if (w.CoTableField == defaultColumn)
                 {
-                    defaultIndex = i;//调整下拉控件的初始化默认选项
+                    defaultIndex = i + 1;//调整下拉控件的初始化默认选项
                 }
                 sbOptions.AppendFormat(",{{text:'{0}',value:'{1}'}}", w.TagObjectValue.ReplaceJsonEscapeChar(), w.CoTableField.ReplaceJsonEscapeChar());
             }
@@ -1138,7 +1138,7 @@ string.Format(@"$('#btnmorecondition').click(function(){{
             if (!ViewHelper.IsMobileDev())
             {
                 sbControlHtml.AppendFormat("<textarea id=\"{0}\" name=\"{0}\" tabindex=\"{1}\" style=\"display:none\">", controlId, tabIndex);
-                sbControlHtml.Append(defaultVal == "<p></p>" ? "" : ViewHelper.LocalImageDecode(defaultVal));
+                sbControlHtml.Append(defaultVal == "<p></p>" ? "" : HttpUtility.HtmlEncode(ViewHelper.LocalImageDecode(defaultVal)));
                 sbControlHtml.Append("</textarea>");
 
                 var config = isUseSampleConfig ? "KindEditor_config2" : "KindEditor_config1";
@@ -1183,7 +1183,7 @@ string.Format(@"$('#btnmorecondition').click(function(){{
             else
             {
                 sbControlHtml.AppendFormat("<textarea id=\"{0}\" name=\"{0}\" tabindex=\"{1}\" style=\"width:{2};height:{3}px\">", controlId, tabIndex, width > 0 ? width + "px" : "100%", height);
-                sbControlHtml.Append(defaultVal == "<p></p>" ? "" : ViewHelper.LocalImageDecode(defaultVal));
+                sbControlHtml.Append(defaultVal == "<p></p>" ? "" : HttpUtility.HtmlEncode(ViewHelper.LocalImageDecode(defaultVal)));
                 sbControlHtml.Append("</textarea>");
                 string jsScript = string.Format(@" var {0}=new nicEditor({{
                                                     iconsPath: '" + ResourceRef.ResourceUrl("niceditor/nicEditorIcons.gif") + @"',
@@ -1208,7 +1208,7 @@ string.Format(@"$('#btnmorecondition').click(function(){{
         {
             StringBuilder sbControlHtml = new StringBuilder(512);
             sbControlHtml.AppendFormat("<textarea id=\"{0}\" name=\"{0}\" style=\"display:none\">", controlId);
-            sbControlHtml.Append(ViewHelper.LocalImageDecode(content));
+            sbControlHtml.Append(HttpUtility.HtmlEncode(ViewHelper.LocalImageDecode(content)));
             sbControlHtml.Append("</textarea>");
 
             string jsScript = "new crm.widgets.htmlDisplayField({ taregtEl: '" + controlId + "', width: " + (!width.HasValue ? "'100%'" : width.Value.ToString()) + " });";
