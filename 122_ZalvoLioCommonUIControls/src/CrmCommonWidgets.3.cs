@@ -355,7 +355,7 @@ window['{0}']=new crm.widgets.DropDownListBox({{selectData: true", controlId);
             {
                 html.AppendFormat("<textarea id=\"{0}\" name=\"{0}\" tabindex=\"{1}\" style=\"display:none\">",
                                 controlId, tabIndex);
-                html.Append(defaultVal == "<p></p>" ? "" : Helper.LocalImageDecode(defaultVal));
+                html.Append(defaultVal == "<p></p>" ? "" : HttpUtility.HtmlEncode(Helper.LocalImageDecode(defaultVal)));
                 html.Append("</textarea>");
 
                 var config = isUseSampleConfig ? "KindEditor_config2" : "KindEditor_config1";
@@ -400,7 +400,7 @@ window['{0}']=new crm.widgets.DropDownListBox({{selectData: true", controlId);
             {
                 html.AppendFormat("<textarea id=\"{0}\" name=\"{0}\" tabindex=\"{1}\" style=\"width:{2};height:{3}px\">",
                               controlId, tabIndex, width > 0 ? width + "px" : "100%", height);
-                html.Append(defaultVal == "<p></p>" ? "" : Helper.LocalImageDecode(defaultVal));
+                html.Append(defaultVal == "<p></p>" ? "" : HttpUtility.HtmlEncode(Helper.LocalImageDecode(defaultVal)));
                 html.Append("</textarea>");
 
                 var is_build_script = string.Format(@" var {0}=new nicEditor({{
@@ -429,7 +429,7 @@ window['{0}']=new crm.widgets.DropDownListBox({{selectData: true", controlId);
         {
             StringBuilder html = new StringBuilder(512);
             html.AppendFormat("<textarea id=\"{0}\" name=\"{0}\" style=\"display:none\">", controlId);
-            html.Append(Helper.LocalImageDecode(content));
+            html.Append(HttpUtility.HtmlEncode(Helper.LocalImageDecode(content)));
             html.Append("</textarea>");
 
             var is_build_script = "new crm.widgets.htmlDisplayField({ taregtEl: '" + controlId + "', width: " + (width == null ? "'100%'" : width.Value.ToString()) + " });";
