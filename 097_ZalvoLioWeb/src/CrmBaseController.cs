@@ -561,7 +561,7 @@ namespace ZalvoLio.Web
                     if (item2.IsStyle == isCateGory && item2.WorkFlowID == Convert.ToInt32(item["TopFlowID"]))
                     {
                         myViewRight = (int)(item2.ViewRange.Value);
-                        isChecked_Add = (int)item2.OperLimit.Value == (int)OperationRightType.Add;
+                        isChecked_Add = ((int)item2.OperLimit.Value & (int)OperationRightType.Add) == (int)OperationRightType.Add;
                         isChecked_ViewForm = item2.ViewForm == true ? true : false;
 
                         switch (item2.ViewRange.Value)
