@@ -261,5 +261,42 @@ namespace ZalvoLio.Tests
             Assert.False(ViewHelper.IsMobileDev());
             Assert.False(ZalvoLio.Common.Web.Detection.IsMobileDev());
         }
+
+        [Fact]
+        public void Widget_scripts_of_one_request_stay_out_of_another_requests_page()
+        {
+            CrmCommonWidgets.PopupCalendar("d1", true, DateTime.Now);
+            HttpContext mine = HttpContext.Current;
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/Common/", ""), new HttpResponse(new StringWriter()));
+            Assert.Equal("", CrmCommonWidgetsScriptCache.OutputScript(false));
+            HttpContext.Current = mine;
+            Assert.Contains("window['d1']", CrmCommonWidgetsScriptCache.OutputScript(false));
+        }
+
+        [Fact]
+        public void Html_display_field_keeps_stored_rich_text_as_its_textarea_text()
+        {
+            HttpContext.Current.Items["CRM_VirualPath"] = "/";
+            string html = CrmCommonWidgets.htmlDisplayField("c1", "<p>a &lt;b&gt; c</p>");
+            Assert.StartsWith("<textarea id=\"c1\" name=\"c1\" style=\"display:none\">&lt;p&gt;a &amp;lt;b&amp;gt; c&lt;/p&gt;</textarea>", html);
+        }
+
+        [Fact]
+        public void Detail_field_values_are_shown_as_text()
+        {
+            var dt = new DataTable();
+            dt.Columns.Add("Remark");
+            dt.Rows.Add("a <b> c & d");
+            var list = new System.Collections.Generic.List<ConstDefineCustomSettingInfo> { new ConstDefineCustomSettingInfo { TagObjectName = "TAG_REMARK", TagObjectValue = "Remark", CoTableField = "Remark" } };
+            Assert.Contains("<span>a &lt;b&gt; c &amp; d</span>", ConstDefineColumnShowInDetailHelper.GetColumnByCustomDefine(list, dt.Rows[0]));
+        }
+
+        [Fact]
+        public void Export_failure_link_with_an_empty_return_url_reads_back()
+        {
+            System.Collections.Hashtable ht = DataExportHelper.UrlDataWrapout("?" + "message=Failed&url=".Base64Encode());
+            Assert.Equal("Failed", ht["message"]);
+            Assert.Equal("", ht["url"]);
+        }
     }
 }

@@ -113,7 +113,7 @@ namespace ZalvoLio.Tests
         }
 
         /// <summary>A request of the page through its controller, its view rendered with its layout as MVC's RazorView does.</summary>
-        private static string Render(Pages pages)
+        private static string Render(Pages pages, Action during = null)
         {
             const string viewPath = "~/Views/PublicPool/PublicPoolLogIndex.cshtml";
             // The application's virtual path, as the host gives it (MapPath resolves "~/" under it).
@@ -125,6 +125,8 @@ namespace ZalvoLio.Tests
             var http = new HttpContext(new Worker());
             http.Request.Browser = new HttpBrowserCapabilities { Capabilities = new Hashtable { { "browser", "Chrome" }, { "majorversion", "60" }, { "isMobileDevice", "false" } } };
             HttpContext.Current = http;
+            if (during != null)
+                during();
             var controller = new PublicPoolController();
             var routeData = new RouteData();
             routeData.Values["controller"] = "PublicPool";
@@ -146,9 +148,8 @@ namespace ZalvoLio.Tests
             var pages = new Pages("~/Views/PublicPool/PublicPoolLogIndex.cshtml", "~/Views/Shared/LayoutBase.cshtml");
             VirtualPathFactoryManager.RegisterVirtualPathFactory(pages);
             Func<string, string, int> count = (page, text) => page.Split(new[] { text }, StringSplitOptions.None).Length - 1;
-            // A widget of 150 (its static cache) drawn during the first request.
-            ZalvoLio.Web.CrmCommonWidgets.PopupCalendar("d1", true, DateTime.Now);
-            string first = Render(pages);
+            // A widget of 150 (its per-request cache) drawn during the first request.
+            string first = Render(pages, () => ZalvoLio.Web.CrmCommonWidgets.PopupCalendar("d1", true, DateTime.Now));
             string second = Render(pages);
             foreach (string page in new[] { first, second })
             {
