@@ -161,5 +161,39 @@ namespace ZalvoLio.Tests
 
             Assert.Equal(400, context.Response.StatusCode);
         }
+
+        [Fact]
+        public void Error_page_opens_without_a_pending_error_and_shows_one_as_text()
+        {
+            var context = Request();
+            var page = new ZalvoLio.Web.ASPX.Error();
+            var label = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
+            typeof(System.Web.UI.Page).GetField("_context", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, context);
+            typeof(ZalvoLio.Web.ASPX.Error).GetField("lbError", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, label);
+            MethodInfo load = typeof(ZalvoLio.Web.ASPX.Error).GetMethod("Page_Load", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            load.Invoke(page, new object[] { page, EventArgs.Empty });
+            Assert.Equal("", label.InnerHtml);
+
+            context.AddError(new Exception("Value a<b is not allowed"));
+            load.Invoke(page, new object[] { page, EventArgs.Empty });
+            Assert.Equal("Value a&lt;b is not allowed", label.InnerHtml);
+        }
+
+        [Fact]
+        public void Workflow_right_tree_checks_add_when_the_saved_limit_holds_add_among_other_flags()
+        {
+            var types = new System.Data.DataTable();
+            foreach (string c in new[] { "IsCategory", "TopFlowID", "TypeID", "Name", "ParentTypeID" })
+                types.Columns.Add(c);
+            types.Rows.Add("False", "5", "001", "Leave", "000");
+            var model = new UserGroupRightConfigInfo();
+            model.WorkFlowRightSetting.Add(new WorkFlowRightInfo { WorkFlowID = 5, ViewRange = ZalvoLio.Model.ViewRightType.All, OperLimit = OperationRightType.Add | OperationRightType.EditSelf });
+            var args = new object[] { types.Select(), null, new System.Text.StringBuilder(), 0, model };
+
+            typeof(RightHelper).GetMethod("BuildWorkFlowRightConfigTree_Row", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+
+            Assert.Contains("id=\"wf_add_False5\" lang=\"wf_add_000\"  checked />", args[2].ToString());
+        }
     }
 }
