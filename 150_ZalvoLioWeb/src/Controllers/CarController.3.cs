@@ -324,7 +324,7 @@ namespace ZalvoLio.Web.Controllers
                                 // the completion day.
                                 if (model.ActualCompleteDate < model.MaintainEndDate)
                                 {
-                                    if (tempdate > model.ActualCompleteDate)
+                                    if (tempdate.Date > model.ActualCompleteDate.Value.Date)
                                     {
                                         continue;
                                     }
