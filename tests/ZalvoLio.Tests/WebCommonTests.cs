@@ -298,5 +298,11 @@ namespace ZalvoLio.Tests
             Assert.Equal("Failed", ht["message"]);
             Assert.Equal("", ht["url"]);
         }
+
+        [Fact]
+        public void Email_group_members_with_no_one_excluded_are_read_from_the_database()
+        {
+            AtTheDatabase(WebOfficeTests.JsonError(_c.EmailGroupMembers("1", null)));
+        }
     }
 }
