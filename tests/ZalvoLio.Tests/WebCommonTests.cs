@@ -304,5 +304,17 @@ namespace ZalvoLio.Tests
         {
             AtTheDatabase(WebOfficeTests.JsonError(_c.EmailGroupMembers("1", null)));
         }
+
+        [Fact]
+        public void Clearing_a_circle_description_goes_to_the_database()
+        {
+            AtTheDatabase(WebOfficeTests.JsonError(new CompanyPlatformController().SaveCategoryDescription("001001001", null)));
+        }
+
+        [Fact]
+        public void Welcome_postiles_of_all_types_are_read_from_the_database()
+        {
+            AtTheDatabase(ErrorPage(new CrmMainFrameController().WelcomePartial("0,0,0,0,0,1,0,0,0,0,0", "3,0,0,false,3,All,0,10")));
+        }
     }
 }
