@@ -394,7 +394,7 @@ namespace ZalvoLio.Web.Controllers
                     EmployeeSearchFilter filter = j.Deserialize<EmployeeSearchFilter>(new JsonTextReader(new StringReader(JSONFilter)));
                     report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new EmployeeManager().GetAllExportData(columnName, filter, pageIndex, pageSize)));
                 }
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.EmployeeManage.EMPLOYEE_DATA), DataExportHelper.BuildReportFile(report, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.EmployeeManage.EMPLOYEE_DATA), DataExportHelper.BuildReportFile(report, exportType)), false);
             }
             catch (Exception e)
             {
