@@ -59,7 +59,7 @@ namespace ZalvoLio.Web.Controllers
             }
             catch (Exception exp)
             {
-                RedirectToErrorPage(exp.Message);
+                return RedirectToErrorPage(exp.Message);
             }
             return View();
             
