@@ -121,5 +121,12 @@ namespace ZalvoLio.Tests
         {
             AtDatabase(JsonError(SignedIn(() => new ServiceRequestController().Remove(1))));
         }
+
+        [Fact]
+        public void Service_fee_settings_save_is_refused_to_a_non_admin_before_the_database()
+        {
+            var view = Assert.IsType<ViewResult>(SignedIn(() => new ServiceFeeController().SaveServiceFeeConfig(null)));
+            Assert.Equal(ZalvoLio.Common.Resources.UILang.Base.NOTGOADMINPAGE, view.Model);
+        }
     }
 }
