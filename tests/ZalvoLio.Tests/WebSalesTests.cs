@@ -183,6 +183,15 @@ namespace ZalvoLio.Tests
             Assert.Equal("Contracts(" + day + ").xlsx", DataExportHelper.GetDownloadFileDisplayName(DataExportType.Excel, "Contracts"));
             Assert.Equal("Contracts(" + day + ").pdf", DataExportHelper.GetDownloadFileDisplayName(DataExportType.Pdf, "Contracts"));
         }
+
+        [Fact]
+        public void Sales_task_tree_page_goes_to_the_error_page_when_the_tree_cannot_be_read()
+        {
+            SignIn();
+            var expected = Record.Exception(() => new ServiceManager().GetServiceStyleList());
+
+            Assert.Equal(expected.Message, ErrorMessage(new SaleManageController().Index()));
+        }
     }
 
     /// <summary>
