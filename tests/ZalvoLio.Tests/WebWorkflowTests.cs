@@ -103,4 +103,27 @@ namespace ZalvoLio.Tests
             Assert.Equal(day, MyTaskManager.TaskDateTranslate(TaskType.Day, day));
         }
     }
+
+    /// <summary>The team calendar page under a signed-in request (configuration is read before it, as in WebSalesTests).</summary>
+    [Collection("WebSalesTests")]
+    public class WebTeamScheduleTests
+    {
+        [Fact]
+        public void Team_calendar_next_month_button_moves_a_month()
+        {
+            var controller = new TeamScheduleController();
+            Assert.NotNull(ZalvoLio.Frame.Configuration.Configuration.Instance);
+            var user = new LoginUserInfo("00001", "tester", false) { CacheKey = "wf-" + Guid.NewGuid().ToString("N") };
+            ((System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance)).Set(user.CacheKey, user, DateTimeOffset.Now.AddMinutes(5));
+            var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new System.IO.StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(ctx, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            ctx.Session["CRM_USERINFO"] = user.CacheKey;
+            HttpContext.Current = ctx;
+            try { controller.Schedule(1, 2023, 1, 31); }
+            finally { HttpContext.Current = null; }
+            Assert.Equal(new DateTime(2023, 2, 28), controller.ViewBag.Now);
+        }
+    }
 }
