@@ -146,5 +146,41 @@ namespace ZalvoLio.Tests
                 HttpContext.Current = null;
             }
         }
+
+        // The mobile week-target page opened with no date and no task shows the current week: it
+        // looks up today's target and goes on to the schedule right, which fails here. The module
+        // manager is made before the request, since inside one this host cannot read its settings.
+        [Fact]
+        public void MobileWeekTarget_WithNoDateGoesOnToTheScheduleRight()
+        {
+            Assert.NotNull(ZalvoLio.ProductModules.ModuleValidateManager.Instance);
+            var user = new ZalvoLio.Model.LoginUserInfo("0000000000", "admin", true) { CacheKey = "w13-" + System.Guid.NewGuid().ToString("N") };
+            var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
+            cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));
+            var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(ctx, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            ctx.Session["CRM_USERINFO"] = user.CacheKey;
+            HttpContext.Current = ctx;
+            try
+            {
+                var expected = Record.Exception(() => new ZalvoLio.BLL.RightManager().GetViewRight(ZalvoLio.Model.RightModuleViewType.DaySchedule));
+                var view = Assert.IsType<ViewResult>(new MobileController().ViewWeekTarget(null, null, null));
+                Assert.Equal("Error", view.ViewName);
+                Assert.Equal(expected.Message, (string)view.Model);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        // A numeric calculated field of a mobile workflow page counts a form field left empty as 0.
+        [Fact]
+        public void MobileCalculatedField_CountsAnEmptyFieldAsZero()
+        {
+            var operand = (string)typeof(MobileController).GetMethod("ToNumericOperand", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { "" });
+            Assert.Equal("7", ZalvoLio.Web.Evaluator.Eval("7+" + operand).ToString());
+        }
     }
 }
