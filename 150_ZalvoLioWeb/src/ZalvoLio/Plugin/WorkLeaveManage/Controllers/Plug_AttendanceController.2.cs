@@ -707,7 +707,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                         }
                                         else
                                         {
-                                            oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                     }
                                 }
@@ -817,7 +817,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                         {
                                             // The same flattening as the late note, so the note
                                             // fits in one cell.
-                                            oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                         else
                                         {
@@ -838,7 +838,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                         }
                                         else
                                         {
-                                            oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                     }
                                 }
@@ -993,7 +993,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                     {
                                         // The note is flattened the same way so its commas and
                                         // line breaks do not split the line.
-                                        oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                        oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                     }
                                     else
                                     {
@@ -1008,7 +1008,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                     }
                                     else
                                     {
-                                        oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                        oneRecord.Add(signStartNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                     }
                                 }
                             }
@@ -1108,7 +1108,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                     }
                                     else if (Convert.ToInt32(dr["isearly"]) < 0)
                                     {
-                                        oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                        oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                     }
                                     else
                                     {
@@ -1127,7 +1127,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                     }
                                     else
                                     {
-                                        oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                        oneRecord.Add(signEndNote.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                     }
                                 }
                             }
@@ -1317,7 +1317,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                         {
                                             // The overtime note is flattened like the regular
                                             // notes so the line keeps its column count.
-                                            bothRecord.Add(signStartNote1.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            bothRecord.Add(signStartNote1.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                         else
                                         {
@@ -1341,7 +1341,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                         }
                                         else
                                         {
-                                            bothRecord.Add(signStartNote1.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            bothRecord.Add(signStartNote1.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                     }
                                     else
@@ -1490,7 +1490,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                         {
                                             // The overtime note is flattened the same way so its
                                             // commas and line breaks stay inside one cell.
-                                            bothRecord.Add(signEndNote1.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            bothRecord.Add(signEndNote1.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                         else
                                         {
@@ -1518,7 +1518,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                                         }
                                         else
                                         {
-                                            bothRecord.Add(signEndNote1.Replace("\r\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
+                                            bothRecord.Add(signEndNote1.Replace("\r\n", "").Replace("\n", "").Replace("<p", "").Replace("<P", "").Replace("</p>", "").Replace("</P>", "").Replace(",", "，"));
                                         }
                                     }
                                     else
