@@ -182,5 +182,40 @@ namespace ZalvoLio.Tests
             var operand = (string)typeof(MobileController).GetMethod("ToNumericOperand", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { "" });
             Assert.Equal("7", ZalvoLio.Web.Evaluator.Eval("7+" + operand).ToString());
         }
+
+        // The WeChat app settings come from the database; the signed-in user is taken as present.
+        private class SalaryBillPage : WeiXinApp_SalaryBillController
+        {
+            protected override bool UserExists() { return true; }
+        }
+
+        // The WeChat salary-bill detail page checks the salary view right as the password page
+        // does: a user whose right is none gets the no-right message, not the bill.
+        [Fact]
+        public void WeiXinSalaryBillDetail_WithoutTheViewRight_IsRefused()
+        {
+            var user = new ZalvoLio.Model.LoginUserInfo("00001", "tester", false) { CacheKey = "w7s-" + System.Guid.NewGuid().ToString("N"), Config = new ZalvoLio.Model.UserConfigInfo("00001") };
+            user.Config.ViewRight[ZalvoLio.Model.RightModuleViewType.SalaryBillView] = ZalvoLio.Model.ViewRightType.None;
+            var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
+            cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));
+            var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(ctx, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            ctx.Session["CRM_USERINFO"] = user.CacheKey;
+            HttpContext.Current = ctx;
+            try
+            {
+                var controller = new SalaryBillPage();
+                controller.ControllerContext = new ControllerContext(new ServerContext(), new System.Web.Routing.RouteData(), controller);
+
+                var view = Assert.IsType<ViewResult>(controller.SalaryBillDetail(new System.DateTime(2024, 8, 17)));
+                Assert.Equal("ErrorForWeiXin", view.ViewName);
+                Assert.Equal(ZalvoLio.Common.Resources.UILang.Base.NOTGOADMINPAGE, (string)view.Model);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
     }
 }
