@@ -872,7 +872,7 @@ namespace ZalvoLio.Web.Controllers
 
                 Response.Redirect(DataExportHelper.SuccessUrlWrapin(
                     DataExportHelper.GetDownloadFileDisplayName(exportType, FlowManage.ACTIVITY_DATA),
-                    DataExportHelper.BuildReportFile(infodReport, exportType)));
+                    DataExportHelper.BuildReportFile(infodReport, exportType)), false);
             }
             catch (Exception ex)
             {
