@@ -858,7 +858,7 @@ namespace ZalvoLio.Web.Controllers
                     ContractSearchFilter searchFilter = (ContractSearchFilter)serializer.Deserialize(new JsonTextReader(new StringReader(JSONFilter)), typeof(ContractSearchFilter));
                     report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ContractManager().GetAllExportData(columnName, searchFilter, pageIndex, pageSize)));
                 }
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.FlowManage.CONTRACT_DATA_CSVNAME), DataExportHelper.BuildReportFile(report, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.FlowManage.CONTRACT_DATA_CSVNAME), DataExportHelper.BuildReportFile(report, exportType)), false);
             }
             catch (Exception ex)
             {
