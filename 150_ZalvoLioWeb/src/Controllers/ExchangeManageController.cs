@@ -385,7 +385,7 @@ namespace ZalvoLio.Web.Controllers
                     var filter = serializer.Deserialize<ExchangeLogListFilter>(new JsonTextReader(new StringReader(JSONFilter)));
                     reportDoc = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new SalesRegisterManager().GetAllExportData(filter, loginfo, linkmaninfo, pageIndex, pageSize)));
                 }
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.SalesLogManage.SALESLOG_DATA.Replace("。", "")), DataExportHelper.BuildReportFile(reportDoc, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, ZalvoLio.Common.Resources.UILang.SalesLogManage.SALESLOG_DATA.Replace("。", "")), DataExportHelper.BuildReportFile(reportDoc, exportType)), false);
             }
             catch (Exception ex)
             {
