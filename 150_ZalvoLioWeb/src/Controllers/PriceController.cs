@@ -1046,7 +1046,7 @@ namespace ZalvoLio.Web.Controllers
                     var exportData = new PriceManager().GetAllExportData(filter, columnName, pageIndex, pageSize);
                     rpt = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(exportData));
                 }
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, FlowManage.PRICE_DATA), DataExportHelper.BuildReportFile(rpt, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, FlowManage.PRICE_DATA), DataExportHelper.BuildReportFile(rpt, exportType)), false);
             }
             catch (Exception exp)
             {
