@@ -143,7 +143,7 @@ namespace ZalvoLio.Web.Controllers {
                     report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new SalesTaskManager().GetAllExportData(columnName, JSONFilter, advancedConditionJson, salestype, pageIndex, pageSize, 1)));
                 }
 
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, UILang.SalesTaskManage.SALESTASK_DATA_CSVNAME), DataExportHelper.BuildReportFile(report, exportType)));
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, UILang.SalesTaskManage.SALESTASK_DATA_CSVNAME), DataExportHelper.BuildReportFile(report, exportType)), false);
             }
             catch (Exception e)
             {
