@@ -801,7 +801,7 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 Response.Redirect(DataExportHelper.SuccessUrlWrapin(DataExportHelper.GetDownloadFileDisplayName(exportType, Resources.UILang.ServiceManage.SERVICE_DATA_CSVNAME),
-                    DataExportHelper.BuildReportFile(rpt, exportType)));
+                    DataExportHelper.BuildReportFile(rpt, exportType)), false);
             }
             catch (System.Exception ex)
             {
