@@ -2283,8 +2283,10 @@ namespace ZalvoLio.PubBusiness.ERP
                             switch (param.ParameterName.ToLower())
                             {
                                 case "@operatorid":
-                                case "@etypeid":
                                     param.Value = "00001";
+                                    break;
+                                case "@etypeid":
+                                    param.Value = string.IsNullOrEmpty(etypeId) ? "00001" : etypeId;
                                     break;
                                 case "@btypeid":
                                     param.Value = "00000";
