@@ -682,12 +682,14 @@ namespace ZalvoLio.PubBusiness.ERP
                                     break;
                                 case "@ptypeid":
                                 case "@btypeid":
-                                case "@etypeid":
                                 case "@ktypeid":
                                 case "@rtypeid":
                                 case "@dtypeid":
                                 case "@operator":
                                     paramter.Value = "00000";
+                                    break;
+                                case "@etypeid":
+                                    paramter.Value = string.IsNullOrEmpty(etypeId) ? "00000" : etypeId;
                                     break;
                                 case "@begindate":
                                     paramter.Value = BeginDate.ToString("yyyy-MM-dd");
