@@ -925,12 +925,14 @@ namespace ZalvoLio.PubBusiness.ERP
                                 case "@szenddate":
                                     dbPara.Value = EndDate.ToString("yyyy-MM-dd");
                                     break;
-                                case "@szetypeid":
                                 case "@szdtypeid":
                                 case "@szbtypeid":
                                 case "@szjsbtypeid":
                                 case "@szparid":
                                     dbPara.Value = "00000";
+                                    break;
+                                case "@szetypeid":
+                                    dbPara.Value = string.IsNullOrEmpty(etypeId) ? "00000" : etypeId;
                                     break;
                                 case "@pagesize":
                                     dbPara.Value = 50;
