@@ -54,6 +54,8 @@ namespace ZalvoLio.Mobile.Bll
                         var inPowerTypeID = ueNode["InnerObjectTypeID"].ToString();
                         if(cmd.Token.HasAddHardware)
                         {
+                            bool isLogined;
+                            ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance.Login(cmd.Token.Id, cmd.Token.Password ?? "", out isLogined);//验证账号密码后才绑定
                             ZalvoLio.OutSidePlugInterfaceManager.Manager.Instance.BindHardwareInfoPlug.AddMac(inPowerTypeID, cmd.Token.Hardware, 2);//2为手机登陆
                         }
                         //为 inpowertypdID进行判断是否有登陆权限
