@@ -115,13 +115,9 @@ namespace ZalvoLio.Tests
             public override HttpServerUtilityBase Server { get { return new DecodingServer(); } }
         }
 
-        // The WeChat sales-target page reads the user's yearly target analysis (month view of the
-        // given date) through 096's statistics manager; with no SQL Server that query fails and
-        // the page shows the failure on the WeChat error view.
-        [Fact]
-        public void WeiXinSalesTarget_GoesAsFarAsTheTargetAnalysisQuery()
+        // The user is put in the online-user cache and signed in to a new request's session.
+        private static void SignIn(ZalvoLio.Model.LoginUserInfo user)
         {
-            var user = new ZalvoLio.Model.LoginUserInfo("00001", "tester", false) { CacheKey = "w7-" + System.Guid.NewGuid().ToString("N") };
             var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
             cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));
             var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
@@ -129,6 +125,16 @@ namespace ZalvoLio.Tests
                 new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
             ctx.Session["CRM_USERINFO"] = user.CacheKey;
             HttpContext.Current = ctx;
+        }
+
+        // The WeChat sales-target page reads the user's yearly target analysis (month view of the
+        // given date) through 096's statistics manager; with no SQL Server that query fails and
+        // the page shows the failure on the WeChat error view.
+        [Fact]
+        public void WeiXinSalesTarget_GoesAsFarAsTheTargetAnalysisQuery()
+        {
+            var user = new ZalvoLio.Model.LoginUserInfo("00001", "tester", false) { CacheKey = "w7-" + System.Guid.NewGuid().ToString("N") };
+            SignIn(user);
             try
             {
                 var filter = new ZalvoLio.Model.SaleTaskAnalyseFilter { StartDate = new System.DateTime(2024, 8, 1), EndDate = new System.DateTime(2024, 8, 31), EmployeeTypeID = "00001", CreatorName = "tester", Department = "" };
@@ -155,13 +161,7 @@ namespace ZalvoLio.Tests
         {
             Assert.NotNull(ZalvoLio.ProductModules.ModuleValidateManager.Instance);
             var user = new ZalvoLio.Model.LoginUserInfo("0000000000", "admin", true) { CacheKey = "w13-" + System.Guid.NewGuid().ToString("N") };
-            var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
-            cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));
-            var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
-            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(ctx, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
-            ctx.Session["CRM_USERINFO"] = user.CacheKey;
-            HttpContext.Current = ctx;
+            SignIn(user);
             try
             {
                 var expected = Record.Exception(() => new ZalvoLio.BLL.RightManager().GetViewRight(ZalvoLio.Model.RightModuleViewType.DaySchedule));
@@ -196,13 +196,7 @@ namespace ZalvoLio.Tests
         {
             var user = new ZalvoLio.Model.LoginUserInfo("00001", "tester", false) { CacheKey = "w7s-" + System.Guid.NewGuid().ToString("N"), Config = new ZalvoLio.Model.UserConfigInfo("00001") };
             user.Config.ViewRight[ZalvoLio.Model.RightModuleViewType.SalaryBillView] = ZalvoLio.Model.ViewRightType.None;
-            var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
-            cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));
-            var ctx = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
-            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(ctx, new System.Web.SessionState.HttpSessionStateContainer("s", new System.Web.SessionState.SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 10, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
-            ctx.Session["CRM_USERINFO"] = user.CacheKey;
-            HttpContext.Current = ctx;
+            SignIn(user);
             try
             {
                 var controller = new SalaryBillPage();
