@@ -86,7 +86,6 @@ namespace ZalvoLio.PubBusiness.OpenXml
                             // equals the sum of its column widths in mm.
                             html.AppendFormat("<table style='border-collapse: collapse;width:{0}mm' border=1><tbody>", totalwidth*2.117);
                             //取excel的行，交错行
-                            int rowCount = 0;
                             int maxColumnNumber = worksheet.Dimension.End.Column;
                             List<List<string>> newContent = new List<List<string>>(worksheet.Dimension.End.Row);
                             var tt = from c in worksheet.Cells
@@ -96,12 +95,10 @@ namespace ZalvoLio.PubBusiness.OpenXml
                             // empty rows produce no tr element.
                             tt.ToList().ForEach(r =>
                                                     {
-                                                        rowCount++;
                                                         var maxList = new List<string>(maxColumnNumber);
                                                         var temp = r.OrderBy(cell => cell.Start.Column).ToList();
-                                                        // rowCount is the position of this group among the
-                                                        // non-empty rows, starting at 1. The height is read
-                                                        // by the cells' actual row number, the group key.
+                                                        // The height is read by the cells' actual row number,
+                                                        // the group key.
                                                         var tempHeight = worksheet.Row(r.Key).Height;
                                                         html.AppendFormat("<tr style=\"height:{0}mm\">", calRowHeight(tempHeight));
                                                         var colwidth = 0d;
