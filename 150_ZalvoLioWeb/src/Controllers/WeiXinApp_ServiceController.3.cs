@@ -28,9 +28,8 @@ namespace ZalvoLio.Web.Controllers
     {
         private ActionResult ServiceCommon(ServiceInfo model, CoObjectTypeInfo coObjectType)
         {
-            // Both flags are read from the incoming model before it may be replaced at line 61, so
-            // the new-record checks follow what the request carried, not the reloaded record.
-            bool modelIsEmptyStyle = string.IsNullOrWhiteSpace(model.Style);
+            // The flag is read from the incoming model before it may be replaced below, so the
+            // new-record checks follow what the request carried, not the reloaded record.
             bool modelIsEmptyId = string.IsNullOrWhiteSpace(model.TypeID);
 
             ViewBag.ServiceListUrl = GetWeiXinUrl("ServiceList");
