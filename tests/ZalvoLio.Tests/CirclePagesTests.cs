@@ -20,7 +20,7 @@ using ZalvoLio.Web.Controllers;
 namespace ZalvoLio.Tests
 {
     /// <summary>
-    /// The interunit circle's pages of issue 27, run through their actions as MVC runs them for a
+    /// The interunit circle's pages, run through their actions as MVC runs them for a
     /// signed-in user: no SQL Server here, so a page that reads the database ends at that call.
     /// </summary>
     [Collection("HttpContext")]

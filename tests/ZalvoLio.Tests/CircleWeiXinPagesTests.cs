@@ -14,7 +14,7 @@ using ZalvoLio.Plugin.QYHInterunitCircle.Controllers;
 
 namespace ZalvoLio.Tests
 {
-    /// <summary>The interunit circle's WeChat pages (issue 27): each action as MVC runs it, up to its view or its data call.</summary>
+    /// <summary>The interunit circle's WeChat pages: each action as MVC runs it, up to its view or its data call.</summary>
     [Collection("Test collection for ZalvoLio.Tests.WebStartTests")]
     public class CircleWeiXinPagesTests
     {

@@ -11,7 +11,7 @@ namespace ZalvoLio.Tests
     /// message type of a WeChat message, whose setter is not public, is set by name before the
     /// message is serialized and posted.
     /// </summary>
-    public class Biz1Tests
+    public class WeixinAppMessageTests
     {
         [Fact]
         public void The_message_type_of_an_IM_message_is_set_by_name_through_its_non_public_setter()

@@ -15,11 +15,11 @@ using Fwh = ZalvoLio.Frame.WeixinFWH;
 namespace ZalvoLio.Tests
 {
     /// <summary>
-    /// Framework parts B: WeChat's message signature and encryption (Tencent.WXBizMsgCrypt), the
+    /// Framework parts: WeChat's message signature and encryption (Tencent.WXBizMsgCrypt), the
     /// parsing of WeChat's callback XML (enterprise and service accounts), and the MIME header and
     /// address parsing of the mail part (ZalvoLio.Frame.Mail.Mime).
     /// </summary>
-    public class FrameworkBTests
+    public class WeixinCryptAndMimeTests
     {
         // A message encrypted and signed outside this code, by WeChat's published scheme (random 16
         // bytes "0123456789abcdef", 4-byte length, message, app id, PKCS#7 padding to 32 bytes,

@@ -24,7 +24,7 @@ namespace ZalvoLio.Tests
     /// check, business-flow message identity, the polling scheduler and the per-transaction
     /// connection sharing of the Dapper database.
     /// </summary>
-    public class FrameworkATests
+    public class FrameworkServicesTests
     {
         // The binding the SMS provider and the schedule service build in memory; the type names
         // still name the assemblies the program was once split into.

@@ -18,7 +18,7 @@ namespace ZalvoLio.Tests
     /// full search (MobileFullSearch over 081's FullQueryProvider), run as the mobile service runs
     /// them; the data access is checked over the DAL tests' recording database.
     /// </summary>
-    public class Mobile079M6Tests
+    public class MobileLinkedQueryTests
     {
         private static LoginUserInfo User()
         {

@@ -15,7 +15,7 @@ namespace ZalvoLio.Tests
     /// SaveAddCheckOrSign (adding approvers/recipients), run through Excute as the mobile entry
     /// runs them, and the data access written for them.
     /// </summary>
-    public class Mobile079M4Tests
+    public class MobileApprovalCommandTests
     {
         private static FetchResult Run(BllBase bll, string entity)
         {

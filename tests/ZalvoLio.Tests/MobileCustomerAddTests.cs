@@ -13,7 +13,7 @@ namespace ZalvoLio.Tests
     /// 079's customer and contact add commands (AddInterunitView, SaveInterunit, AddLinkManView), the
     /// activity and fee add configurations, and the copy of a field setting into its mobile form.
     /// </summary>
-    public class Mobile079M2Tests
+    public class MobileCustomerAddTests
     {
         private static LoginUserInfo User()
         {

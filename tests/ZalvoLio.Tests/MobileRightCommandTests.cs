@@ -10,7 +10,7 @@ namespace ZalvoLio.Tests
     /// 079's right commands run as the mobile service runs them (Excute(json) with the signed-in
     /// user): GetPurviewInfo, GetDataDetailRight, UserLogin.
     /// </summary>
-    public class Mobile079m1Tests
+    public class MobileRightCommandTests
     {
         private static FetchResult Run(BllBase cmd, bool admin, string parameters)
         {

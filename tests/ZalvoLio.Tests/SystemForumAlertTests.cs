@@ -17,7 +17,7 @@ namespace ZalvoLio.Tests
     /// column's executor/receiver rows and an alert rule are read back, and the lunar year that the
     /// employee lists send to the database.
     /// </summary>
-    public class Biz2Tests
+    public class SystemForumAlertTests
     {
         private static LoginUserInfo User()
         {

@@ -13,7 +13,7 @@ namespace ZalvoLio.Tests
     /// 079's service commands (AddService, AddServiceProcess, GetProcessNoteConfig) and the field-setting
     /// copy the config commands send to the mobile app.
     /// </summary>
-    public class Mobile079M3Tests
+    public class MobileServiceCommandTests
     {
         private static LoginUserInfo User()
         {

@@ -2,9 +2,9 @@ using Xunit;
 
 namespace ZalvoLio.Tests
 {
-    /// <summary>The interunit circle's in-side WeChat service request pages (issue 27), as MVC runs them, up to the WeChat settings.</summary>
+    /// <summary>The interunit circle's in-side WeChat service request pages, as MVC runs them, up to the WeChat settings.</summary>
     [Collection("Test collection for ZalvoLio.Tests.WebStartTests")]
-    public class CircleWeiXinPages2Tests
+    public class CircleWeiXinInSidePagesTests
     {
         /// <summary>
         /// The dispatch page (its first-commit precompiled view), ServiceRequestDetail's OperateServiceRequestUrl

@@ -11,7 +11,7 @@ namespace ZalvoLio.Tests
     /// on: what a note or an evaluation must carry before it reaches the database, and the state a
     /// reviewer is reset to when a check or sign "continues".
     /// </summary>
-    public class Biz3Tests
+    public class CommentCheckAndSignTests
     {
         [Fact]
         public void A_note_without_its_object_type_or_object_id_is_refused_before_the_insert()

@@ -10,7 +10,7 @@ namespace ZalvoLio.Tests
     /// <summary>
     /// 079's schedule list command, the tag-to-tree table (MapHelper) and LorneDor's named enum list.
     /// </summary>
-    public class Mobile079M5Tests
+    public class MobileScheduleListTests
     {
         private static string Cmd(object parameters)
         {
