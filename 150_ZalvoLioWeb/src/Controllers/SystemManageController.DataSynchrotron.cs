@@ -198,7 +198,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 // The configuration to remove is named by the enum name in lower case. For
-                // example, SynchronType.Commodity becomes "product".
+                // example, SynchronType.Commodity becomes "commodity".
                 new DataSynchrotronConfigManager().Remove(obj.ToString().ToLower());
                 return CrmJson("OK");
             }
