@@ -15,7 +15,7 @@ using ZalvoLio.Web;
 namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 {
     /// <summary>
-    /// 话题查看范围、注册审批消息与服务请求分派（.cs、.3.cs、.5.cs 调用）
+    /// 话题查看范围、注册审批消息与服务请求分派（.cs、.ChangeApprovalKey.cs、.Distribution.cs 调用）
     /// </summary>
     public partial class Plug_QYHInterunitCircleController : CrmBaseController
     {

@@ -1,6 +1,0 @@
-namespace ZalvoLio.Web.Controllers
-{
-    public partial class CustomerManageController : CustomerManageBaseController
-    {
-    }
-}
