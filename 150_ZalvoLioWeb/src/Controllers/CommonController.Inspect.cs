@@ -140,7 +140,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    base.ViewBag.hasAddCoObject = (((int) rm.GetOperationRight(coObjectOpType, "")) & 1) == 1;
+                    base.ViewBag.hasAddCoObject = (((int) rm.GetOperationRight(coObjectOpType, "")) & (int) OperationRightType.Add) == (int) OperationRightType.Add;
                 }
                 base.ViewBag.hasDelCoRelation = this.HasCoRelationEdit(rm, mainObjectType, mainObjectTypeId);
             }
@@ -227,7 +227,7 @@ namespace ZalvoLio.Web.Controllers
             int rightValue = 0;
             string creator = "";
             rm.GetSingleRecordRight(mainObjectType, opType, viewType, mainObjectTypeId, out rightValue, out creator);
-            if ((((rightValue & 2) == 2) && (base.CurrentUserInfo.TypeID == creator)) || ((rightValue & 4) == 4))
+            if ((((rightValue & (int) OperationRightType.EditSelf) == (int) OperationRightType.EditSelf) && (base.CurrentUserInfo.TypeID == creator)) || ((rightValue & (int) OperationRightType.EditAll) == (int) OperationRightType.EditAll))
             {
                 return true;
             }
