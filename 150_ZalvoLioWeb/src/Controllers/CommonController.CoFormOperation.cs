@@ -231,8 +231,8 @@ namespace ZalvoLio.Web.Controllers
             // mainObjectId must parse as an int. Otherwise Convert.ToInt32 throws, and this action
             // has no try/catch.
             MeetRoomInfo roomInfo = new MeetRoomManager().GetDetail(Convert.ToInt32(mainObjectId));
-            StringBuilder sbMettail = new StringBuilder();
-            // No chart calls are emitted for a room in the Reparing state, so MeetDetail stays an
+            StringBuilder sbMeetDetail = new StringBuilder();
+            // No chart calls are emitted for a room in the NotUse (禁用) state, so MeetDetail stays an
             // empty string.
             if (roomInfo.State != MeetRoomStateType.NotUse)
             {
@@ -273,20 +273,20 @@ namespace ZalvoLio.Web.Controllers
 
                 // The first chart call marks a time block for the room with TimeType.Past, running
                 // from startTime to the start of the following week.
-                sbMettail.Append("ReserveChart.updateChart(");
-                sbMettail.Append(mainObjectId);
-                sbMettail.Append(",");
-                sbMettail.Append((int)TimeType.Past);
-                sbMettail.Append(",{start:'");
-                sbMettail.Append(startTime);
-                sbMettail.Append("',end:'");
-                sbMettail.Append(weekStart.AddDays(7));
-                sbMettail.Append("'});\r\n");
+                sbMeetDetail.Append("ReserveChart.updateChart(");
+                sbMeetDetail.Append(mainObjectId);
+                sbMeetDetail.Append(",");
+                sbMeetDetail.Append((int)TimeType.Past);
+                sbMeetDetail.Append(",{start:'");
+                sbMeetDetail.Append(startTime);
+                sbMeetDetail.Append("',end:'");
+                sbMeetDetail.Append(weekStart.AddDays(7));
+                sbMeetDetail.Append("'});\r\n");
 
                 foreach (MeetInfo dr in mtlist)
                 {
-                    sbMettail.Append("ReserveChart.updateChart(");
-                    sbMettail.Append(dr.MeetRoomId);
+                    sbMeetDetail.Append("ReserveChart.updateChart(");
+                    sbMeetDetail.Append(dr.MeetRoomId);
                     string otherStr = "";
                     // DateTime.Now is read again for each booking, not taken from the earlier now.
                     // A booking whose start equals the current instant fails both tests and gets
@@ -302,9 +302,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     else
                     {
-                        // The status code 9 is written as a literal here rather than taken from
-                        // TimeType.
-                        otherStr += ",9";
+                        otherStr += "," + (int)TimeType.Past;
                     }
 
                     // A booking that began before this week but is still running is clipped to
@@ -322,11 +320,11 @@ namespace ZalvoLio.Web.Controllers
                     // single-quoted literal in the emitted script. Dates elsewhere are written
                     // with the server's default DateTime format.
                     otherStr += "{ID:" + dr.Id + ",Name:'" + HttpUtility.JavaScriptStringEncode(dr.Subject) + "'});";
-                    sbMettail.Append(otherStr);
+                    sbMeetDetail.Append(otherStr);
                 }
 
             }
-            ViewBag.MeetDetail = sbMettail.ToString();
+            ViewBag.MeetDetail = sbMeetDetail.ToString();
 
             return View();
         }
