@@ -251,9 +251,6 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                var rightManager = new RightManager();
-                // The rightManager created above is not passed in; the right check here builds its
-                // own.
                 GetCoObjectRight(RightModuleOpType.Receivables, RightModuleViewType.ReceivablesView, mainObjectType, mainObjectId);
                 ParameterCheck(mainObjectId);
                 // The 0 argument is passed the same way to the fee, schedule and activity list
@@ -336,8 +333,8 @@ namespace ZalvoLio.Web.Controllers
                 var rightManager = new RightManager();
                 // Reminders use the common relation edit check for delete; the user type ID lets
                 // the view tell the user's own reminders apart.
-                var hasRemind = HasCoRelationEdit(rightManager, mainObjectType, mainObjectId);
-                ViewBag.hasDelCoRelation = hasRemind;
+                var hasDelCoRelation = HasCoRelationEdit(rightManager, mainObjectType, mainObjectId);
+                ViewBag.hasDelCoRelation = hasDelCoRelation;
                 ViewBag.UserTypeID = CurrentUserInfo.TypeID;
                 ParameterCheck(mainObjectId);
                 SetViewBag(mainObjectType, mainObjectId, 1, 30, null);
