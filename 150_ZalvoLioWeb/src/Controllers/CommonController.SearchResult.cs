@@ -46,9 +46,9 @@ namespace ZalvoLio.Web.Controllers
                 if (searchTimeRange == null)
                     searchTimeRange = BbsTopicSearchTimeRange.All;
                 ViewBag.SearchTimeRange = searchTimeRange;
-                ViewBag.SearchBBS = searchBBS == null ? false : (bool)searchBBS;
-                ViewBag.SearchInterunit = searchInterunit == null ? false : (bool)searchInterunit;
-                ViewBag.SearchLinkman = searchLinkMan == null ? false : (bool)searchLinkMan;
+                ViewBag.SearchBBS = searchBBS == true;
+                ViewBag.SearchInterunit = searchInterunit == true;
+                ViewBag.SearchLinkman = searchLinkMan == true;
                 // Selecting no source is treated as selecting all three, so a bare keyword search
                 // covers forum, partner units and contacts.
                 if (!ViewBag.SearchBBS && !ViewBag.SearchInterunit && !ViewBag.SearchLinkman)
@@ -57,15 +57,15 @@ namespace ZalvoLio.Web.Controllers
                 //搜索范围
                 ViewBag.SearchRange = BbsTopicSearchRange.Title;
                 // Title is always searched; author and content are added as flags, e.g. both
-                // checked gives Title | Poster | Content.
-                if (searchAuthor != null && (bool)searchAuthor)
+                // checked gives Title | Author | Content.
+                if (searchAuthor == true)
                     ViewBag.SearchRange |= BbsTopicSearchRange.Author;
-                if (searchContent != null && (bool)searchContent)
+                if (searchContent == true)
                     ViewBag.SearchRange |= BbsTopicSearchRange.Content;
 
                 //贴选择
-                ViewBag.OnlyEliteTopic = onlyEliteTopic == null ? false : (bool)onlyEliteTopic;
-                ViewBag.OnlyRecognitionTopic = onlyRecognitionTopic == null ? false : (bool)onlyRecognitionTopic;
+                ViewBag.OnlyEliteTopic = onlyEliteTopic == true;
+                ViewBag.OnlyRecognitionTopic = onlyRecognitionTopic == true;
 
                 return View();
             }
