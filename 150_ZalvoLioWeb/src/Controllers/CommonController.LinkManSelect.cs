@@ -309,7 +309,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // A missing task type stays null so the view can tell "no type chosen" apart from
                 // any actual TaskType value.
-                ViewBag.TaskStyle = taskType == null ? (int?)null : (int?)taskType;
+                ViewBag.TaskStyle = (int?)taskType;
                 ViewBag.ObjectA = (int)objectA;
                 ViewBag.ObjectATypeId = objectATypeId;
 
