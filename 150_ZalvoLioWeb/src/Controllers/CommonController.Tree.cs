@@ -127,9 +127,9 @@ namespace ZalvoLio.Web.Controllers
 
                 TreeTypeInfo typeInfo = TreeCommonManager.GetTreeTypeInfo(this.CurrentUserInfo, type, coTempletId);
                 string[] defaultValueArray = defaultSelectItems.Split(',');
-                List<string> selectvalues = defaultValueArray.Select(typeid => typeid).ToList<string>();
+                List<string> selectvalues = defaultValueArray.ToList();
                 string[] disabledNodesValueArray = disabledNodes.Split(',');
-                List<string> disabledvalues = disabledNodesValueArray.Select(typeid => typeid).ToList<string>();
+                List<string> disabledvalues = disabledNodesValueArray.ToList();
                 TreeCommonManagerDAL tcmd = new TreeCommonManagerDAL();
                 System.Data.DataTable dt = tcmd.SelectList(typeInfo, this.CurrentUserInfo);
                 if (type == TreeType.ProductCategory || type == TreeType.TaskCategory || type == TreeType.ServiceCategory)
