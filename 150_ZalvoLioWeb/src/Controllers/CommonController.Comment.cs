@@ -430,7 +430,7 @@ namespace ZalvoLio.Web.Controllers
 
         #endregion
 
-        private ZalvoLio.Comment.IComment GetCommentInterace(CrmBizObjectType cobjectType)
+        private ZalvoLio.Comment.IComment GetCommentInterface(CrmBizObjectType cobjectType)
         {
             ZalvoLio.Comment.IComment icomment = null;
             switch (cobjectType)

@@ -37,7 +37,7 @@ namespace ZalvoLio.Web.Controllers
                 //对某些业务对象进行消息提示
                 // 业务对象可以是：工作流微博消息；呼吸墙（登录首页）；分享微博（客户 联系人 机会等）
                 // 对工作流进行消息提示
-                ZalvoLio.Comment.IComment commentinterface = GetCommentInterace(CobjectType);
+                ZalvoLio.Comment.IComment commentinterface = GetCommentInterface(CobjectType);
                 if (commentinterface != null)
                 {
                     commentinterface.AfterAddComnentSendMsg(CobjectTypeId, content, CurrentUserInfo.TypeID, this.CurrentUserInfo.Name);
