@@ -30,9 +30,9 @@ namespace ZalvoLio.Web.Controllers
 
                 // Only the literal "true" in any letter case turns a source on; a missing flag or
                 // any other value leaves it off.
-                ViewBag.SearchBBS = !string.IsNullOrWhiteSpace(Request.QueryString["bbs"]) && Request.QueryString["bbs"].ToString().ToLower() == "true";
-                ViewBag.SearchInterunit = !string.IsNullOrWhiteSpace(Request.QueryString["interunit"]) && Request.QueryString["interunit"].ToString().ToLower() == "true";
-                ViewBag.SearchLinkman = !string.IsNullOrWhiteSpace(Request.QueryString["linkman"]) && Request.QueryString["linkman"].ToString().ToLower() == "true";
+                ViewBag.SearchBBS = !string.IsNullOrWhiteSpace(Request.QueryString["bbs"]) && Request.QueryString["bbs"].ToLower() == "true";
+                ViewBag.SearchInterunit = !string.IsNullOrWhiteSpace(Request.QueryString["interunit"]) && Request.QueryString["interunit"].ToLower() == "true";
+                ViewBag.SearchLinkman = !string.IsNullOrWhiteSpace(Request.QueryString["linkman"]) && Request.QueryString["linkman"].ToLower() == "true";
 
                 // Choosing no source is treated as choosing all three, so CobjectType is never
                 // left empty.
