@@ -161,7 +161,7 @@ namespace ZalvoLio.Web.Controllers
 
                         if ((ioperationRightType & OperationRightType.SeeSecrecy) != OperationRightType.SeeSecrecy && iCreatedByID != CurrentUserInfo.TypeID)
                         {
-                            secrefields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.InterUnit, (int)interunit.UsetempletID.Value);
+                            secrefields = new TemplateFieldManager().GetSecrecyFields(CrmBizObjectType.InterUnit, interunit.UsetempletID.Value);
                         }
                         #endregion
 
