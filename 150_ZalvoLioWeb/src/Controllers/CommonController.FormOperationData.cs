@@ -35,7 +35,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 object basemodel = null, serversinfo = null, contractsigninfo = null, interunitsigninfo = null, pricelistinfo = null;
                 List<string> fields = null, linkfields = null, interunitfields = null;
-                int r = 0;
+                int isSalerClient = 0;
                 switch (fieldtype)
                 {
                     case FormFieldType.服务:
@@ -260,19 +260,19 @@ namespace ZalvoLio.Web.Controllers
                         switch (datatype)
                         {
                             case FormDataType.LinkMan:
-                                r = 5;
+                                isSalerClient = 5;
                                 break;
                             case FormDataType.Recontact:
-                                r = 6;
+                                isSalerClient = 6;
                                 break;
                             case FormDataType.CoInterunit:
-                                r = 2;
+                                isSalerClient = 2;
                                 break;
                             case FormDataType.Interunit:
-                                r = 2;
+                                isSalerClient = 2;
                                 break;
                             default:
-                                r = 0;
+                                isSalerClient = 0;
                                 break;
                         }
                         break;
@@ -288,7 +288,7 @@ namespace ZalvoLio.Web.Controllers
                     contractsigninfo,
                     intersigninfo = interunitsigninfo,
                     pricelist = pricelistinfo,
-                    issalerclient = r,
+                    issalerclient = isSalerClient,
                     fields,
                     linkfields,
                     interunitfields,
@@ -493,7 +493,7 @@ namespace ZalvoLio.Web.Controllers
                                 // The enum member is converted to its underlying int, which
                                 // becomes EnumID. EnumName is the display name from the table.
                                 int value = Convert.ToInt32(Enum.Parse(targetType, key));
-                                ituList.Add(new { EnumID = value, EnumName = names[(object)key] });
+                                ituList.Add(new { EnumID = value, EnumName = names[key] });
                             }
                         }
                         return CrmJson(ituList);
