@@ -177,7 +177,7 @@ namespace ZalvoLio.Web.Controllers
                             break;
                         case FormFieldType.UserDefined:
                             FormValueManager _customManager = new FormValueManager();
-                            Dictionary<string, object> _dataObj = _customManager.GetCustomerValue((int)_formInfo.ID, objecttypeid, datatype.Value, isCoForm, valueid); ;
+                            Dictionary<string, object> _dataObj = _customManager.GetCustomerValue(_formInfo.ID, objecttypeid, datatype.Value, isCoForm, valueid);
                             if (_dataObj != null)
                             {
                                 if (datatype.Value == FormDataType.Header)//请求了具体的某一条流程表单数据
@@ -193,7 +193,7 @@ namespace ZalvoLio.Web.Controllers
                                         if (_readonlyField != null) ViewBag.readonlyFields = _readonlyField.ToJsonString();
                                     }
                                 }
-                                ViewBag.DetailData = _customManager.GetDetailValue((int)_formInfo.ID, Convert.ToInt32(_dataObj["ID"]), objecttypeid, datatype.Value).ToJsonString();
+                                ViewBag.DetailData = _customManager.GetDetailValue(_formInfo.ID, Convert.ToInt32(_dataObj["ID"]), objecttypeid, datatype.Value).ToJsonString();
                             }
                             _data = _dataObj;
                             break;
