@@ -75,7 +75,7 @@ namespace ZalvoLio.Web.Controllers
                     //应收减少
                     decimal arReduce = 0;
                     //付款增加
-                    decimal apArAdd = 0;
+                    decimal apAdd = 0;
                     //付款减少
                     decimal apReduce = 0;
 
@@ -132,13 +132,13 @@ namespace ZalvoLio.Web.Controllers
                         {
                             if (verOfAccount.Apadd.HasValue)
                             {
-                                apArAdd = verOfAccount.Apadd.Value;
+                                apAdd = verOfAccount.Apadd.Value;
                             }
                             else
                             {
                                 // Same reset as the receivable branch, so a missing Apadd never
                                 // carries the previous row's value into the balance.
-                                apArAdd = 0;
+                                apAdd = 0;
 
                             }
                             if (verOfAccount.Apreduce.HasValue)
@@ -150,7 +150,7 @@ namespace ZalvoLio.Web.Controllers
                                 apReduce = 0;
                             }
 
-                            yingshouqian = yingshouqian + apArAdd - apReduce;
+                            yingshouqian = yingshouqian + apAdd - apReduce;
 
                             // Payable amounts go into the same YingShouZeng and YingShouJian
                             // fields as receivables, so the view shows one pair of columns
