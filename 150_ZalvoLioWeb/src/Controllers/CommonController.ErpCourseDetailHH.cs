@@ -39,10 +39,10 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // The first product with a matching id supplies the name. When none matches,
                     // the line keeps the name it was loaded with.
-                    var firstOrDefault = ptypelist.FirstOrDefault(p => p.PTypeId == item.PtypeId);
-                    if (firstOrDefault != null)
+                    var ptype = ptypelist.FirstOrDefault(p => p.PTypeId == item.PtypeId);
+                    if (ptype != null)
                     {
-                        item.Pfullname = firstOrDefault.PFullName;
+                        item.Pfullname = ptype.PFullName;
                     }
                     // Only "1" or an existing "赠品" marks a free-gift line. Any other value,
                     // including null, is cleared to an empty string, so running this a second time
@@ -90,11 +90,11 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // The first account with a matching id fills in the name and code. When none
                     // matches, the row is left as loaded, including its Total.
-                    var firstOrDefault = atypelist.FirstOrDefault(p => p.ATypeId == item.AtypeId);
-                    if (firstOrDefault != null)
+                    var atype = atypelist.FirstOrDefault(p => p.ATypeId == item.AtypeId);
+                    if (atype != null)
                     {
-                        item.AfullName = firstOrDefault.AFullName;
-                        item.Ausercode = firstOrDefault.AUserCode;
+                        item.AfullName = atype.AFullName;
+                        item.Ausercode = atype.AUserCode;
                         //加版本判断
                         if(!hhd.JudgeVerIsHHII()){
                             // Totals are negated only when the version check reports a system
@@ -142,10 +142,10 @@ namespace ZalvoLio.Web.Controllers
 
                 foreach (var item in list)
                 {
-                    var firstOrDefault = ptypelist.FirstOrDefault(p => p.PTypeId == item.PtypeId);
-                    if (firstOrDefault != null)
+                    var ptype = ptypelist.FirstOrDefault(p => p.PTypeId == item.PtypeId);
+                    if (ptype != null)
                     {
-                        item.Pfullname = firstOrDefault.PFullName;
+                        item.Pfullname = ptype.PFullName;
                     }
                     // Same free-gift rule as the return page: "1" or "赠品" becomes "赠品" and
                     // everything else becomes empty.
@@ -194,10 +194,10 @@ namespace ZalvoLio.Web.Controllers
 
                 foreach (var item in list)
                 {
-                    var firstOrDefault = ptypelist.FirstOrDefault(p => p.PTypeId == item.PtypeId);
-                    if (firstOrDefault != null)
+                    var ptype = ptypelist.FirstOrDefault(p => p.PTypeId == item.PtypeId);
+                    if (ptype != null)
                     {
-                        item.Pfullname = firstOrDefault.PFullName;
+                        item.Pfullname = ptype.PFullName;
                     }
                     if (item.Pstutas == "1" || item.Pstutas == "赠品")
                     {
