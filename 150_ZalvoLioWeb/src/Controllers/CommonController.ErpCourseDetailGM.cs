@@ -36,24 +36,24 @@ namespace ZalvoLio.Web.Controllers
                 GMDataManager gm = new GMDataManager();
                 // If SelectBillInfo returns null, the id comparisons below throw a
                 // NullReferenceException. The catch then turns it into the error page.
-                var k = gm.SelectBillInfo(billNumberId);
-                var l = gm.SelectListKtype();
-                var l1 = gm.SelectListEtype();
-                var l2 = gm.SelectListBtype();
+                var bill = gm.SelectBillInfo(billNumberId);
+                var ktypeList = gm.SelectListKtype();
+                var etypeList = gm.SelectListEtype();
+                var btypeList = gm.SelectListBtype();
                 // Each name stays as SelectBillInfo returned it when no matching id is found in
                 // the lookup list. A missing or deleted warehouse, employee or partner therefore
                 // still renders instead of throwing.
-                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KFullName; }
-                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EFullName; }
-                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BFullName; }
+                var ktype = ktypeList.FirstOrDefault(p => p.KTypeId == bill.KtypeId);
+                if (ktype != null) { bill.KName = ktype.KFullName; }
+                var etype = etypeList.FirstOrDefault(p => p.ETypeId == bill.EtypeId);
+                if (etype != null) { bill.EName = etype.EFullName; }
+                var btype = btypeList.FirstOrDefault(p => p.BTypeId == bill.BtypeId);
+                if (btype != null) { bill.BName = btype.BFullName; }
 
                 // DName is taken from the query string as is and is not checked against any lookup
                 // list, so the view shows whatever the caller passed, including null.
-                k.DName = dname;
-                ViewBag.Info = k; 
+                bill.DName = dname;
+                ViewBag.Info = bill; 
                 ViewBag.DataGrid = gm.SelectBillGridSell(billType, billNumberId);
                 return View();
             }
@@ -77,16 +77,16 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 GMDataManager gm = new GMDataManager();
-                var k = gm.SelectBillInfo(billNumberId);
-                var l1 = gm.SelectListEtype();
-                var l2 = gm.SelectListBtype();
-                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EFullName; }
-                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BFullName; }
+                var bill = gm.SelectBillInfo(billNumberId);
+                var etypeList = gm.SelectListEtype();
+                var btypeList = gm.SelectListBtype();
+                var etype = etypeList.FirstOrDefault(p => p.ETypeId == bill.EtypeId);
+                if (etype != null) { bill.EName = etype.EFullName; }
+                var btype = btypeList.FirstOrDefault(p => p.BTypeId == bill.BtypeId);
+                if (btype != null) { bill.BName = btype.BFullName; }
 
-                k.DName = dname;
-                ViewBag.Info = k;
+                bill.DName = dname;
+                ViewBag.Info = bill;
                 ViewBag.UpDataGrid = gm.SelectBillGridIncome(billType, billNumberId);
                 // The bill number comes first here, while every other grid call takes the bill
                 // type first.
@@ -114,19 +114,19 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 GMDataManager gm = new GMDataManager();
-                var k = gm.SelectBillInfo(billNumberId);
-                var l = gm.SelectListKtype();
-                var l1 = gm.SelectListEtype();
-                var l2 = gm.SelectListBtype();
-                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KFullName; }
-                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EFullName; }
-                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BFullName; }
+                var bill = gm.SelectBillInfo(billNumberId);
+                var ktypeList = gm.SelectListKtype();
+                var etypeList = gm.SelectListEtype();
+                var btypeList = gm.SelectListBtype();
+                var ktype = ktypeList.FirstOrDefault(p => p.KTypeId == bill.KtypeId);
+                if (ktype != null) { bill.KName = ktype.KFullName; }
+                var etype = etypeList.FirstOrDefault(p => p.ETypeId == bill.EtypeId);
+                if (etype != null) { bill.EName = etype.EFullName; }
+                var btype = btypeList.FirstOrDefault(p => p.BTypeId == bill.BtypeId);
+                if (btype != null) { bill.BName = btype.BFullName; }
 
-                k.DName = dname;
-                ViewBag.Info = k; 
+                bill.DName = dname;
+                ViewBag.Info = bill; 
                 // Returns reuse the sell grid query. The bill type passed in is what tells a
                 // return apart from a sale.
                 ViewBag.DataGrid = gm.SelectBillGridSell(billType, billNumberId);
@@ -150,19 +150,19 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RENMETRADataManager cm = new RENMETRADataManager();
-                var k = cm.SelectBillInfo(billNumberId);
-                var l = cm.SelectListKtype();
-                var l1 = cm.SelectListEtype();
-                var l2 = cm.SelectListBtype();
-                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KFullName; }
-                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EFullName; }
-                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BFullName; }
+                var bill = cm.SelectBillInfo(billNumberId);
+                var ktypeList = cm.SelectListKtype();
+                var etypeList = cm.SelectListEtype();
+                var btypeList = cm.SelectListBtype();
+                var ktype = ktypeList.FirstOrDefault(p => p.KTypeId == bill.KtypeId);
+                if (ktype != null) { bill.KName = ktype.KFullName; }
+                var etype = etypeList.FirstOrDefault(p => p.ETypeId == bill.EtypeId);
+                if (etype != null) { bill.EName = etype.EFullName; }
+                var btype = btypeList.FirstOrDefault(p => p.BTypeId == bill.BtypeId);
+                if (btype != null) { bill.BName = btype.BFullName; }
 
-                k.DName = dname;
-                ViewBag.Info = k; 
+                bill.DName = dname;
+                ViewBag.Info = bill; 
                 ViewBag.DataGrid = cm.SelectBillGridSell(billType, billNumberId);
                 return View();
             }
@@ -183,17 +183,17 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RENMETRADataManager cm = new RENMETRADataManager();
-                var k = cm.SelectBillInfo(billNumberId);
-                var l1 = cm.SelectListEtype();
-                var l2 = cm.SelectListBtype();
+                var bill = cm.SelectBillInfo(billNumberId);
+                var etypeList = cm.SelectListEtype();
+                var btypeList = cm.SelectListBtype();
 
-                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EFullName; }
-                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BFullName; }
+                var etype = etypeList.FirstOrDefault(p => p.ETypeId == bill.EtypeId);
+                if (etype != null) { bill.EName = etype.EFullName; }
+                var btype = btypeList.FirstOrDefault(p => p.BTypeId == bill.BtypeId);
+                if (btype != null) { bill.BName = btype.BFullName; }
 
-                k.DName = dname;
-                ViewBag.Info = k;
+                bill.DName = dname;
+                ViewBag.Info = bill;
                 ViewBag.UpDataGrid = cm.SelectBillGridIncome(billType, billNumberId);
                 ViewBag.DownDataGrid = cm.SelectBillGridJie(billNumberId, billType);
                 return View();
@@ -217,19 +217,19 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RENMETRADataManager cm = new RENMETRADataManager();
-                var k = cm.SelectBillInfo(billNumberId);
-                var l = cm.SelectListKtype();
-                var l1 = cm.SelectListEtype();
-                var l2 = cm.SelectListBtype();
-                var kname = l.FirstOrDefault(p => p.KTypeId == k.KtypeId);
-                if (kname != null) { k.KName = kname.KFullName; }
-                var ename = l1.FirstOrDefault(p => p.ETypeId == k.EtypeId);
-                if (ename != null) { k.EName = ename.EFullName; }
-                var bname = l2.FirstOrDefault(p => p.BTypeId == k.BtypeId);
-                if (bname != null) { k.BName = bname.BFullName; }
+                var bill = cm.SelectBillInfo(billNumberId);
+                var ktypeList = cm.SelectListKtype();
+                var etypeList = cm.SelectListEtype();
+                var btypeList = cm.SelectListBtype();
+                var ktype = ktypeList.FirstOrDefault(p => p.KTypeId == bill.KtypeId);
+                if (ktype != null) { bill.KName = ktype.KFullName; }
+                var etype = etypeList.FirstOrDefault(p => p.ETypeId == bill.EtypeId);
+                if (etype != null) { bill.EName = etype.EFullName; }
+                var btype = btypeList.FirstOrDefault(p => p.BTypeId == bill.BtypeId);
+                if (btype != null) { bill.BName = btype.BFullName; }
 
-                k.DName = dname;
-                ViewBag.Info = k; 
+                bill.DName = dname;
+                ViewBag.Info = bill; 
                 // The retail return uses the same sell grid query, selected by billType.
                 ViewBag.DataGrid = cm.SelectBillGridSell(billType, billNumberId);
                 return View();
