@@ -74,8 +74,8 @@ namespace ZalvoLio.Web.Controllers
 
                 OperationRightType right = rightManager.GetOperationRight(RightModuleOpType.SaleFee, "");
 
-                // Rights are bit flags, so only the New bit is tested. For example, New|Edit still
-                // gives true, while Edit alone gives false.
+                // Rights are bit flags, so only the Add bit is tested. For example, Add|EditSelf still
+                // gives true, while EditSelf alone gives false.
                 ViewBag.AddFee = (right & OperationRightType.Add) == OperationRightType.Add;//添加货款 权限
                 ViewBag.CoObjectType = (int)objectA;
                 // Null or blank ids become string.Empty, so the view always gets a string and
@@ -159,7 +159,7 @@ namespace ZalvoLio.Web.Controllers
 
                 OperationRightType rightActivity = rightManager.GetOperationRight(RightModuleOpType.SaleActivity, "");
 
-                // Shows the add-activity entry only when the New bit is present in the activity
+                // Shows the add-activity entry only when the Add bit is present in the activity
                 // right.
                 ViewBag.AddActivity = (rightActivity & OperationRightType.Add) == OperationRightType.Add;//添加活动权限
                 ViewBag.CoObjectType = (int)objectA;
@@ -297,7 +297,7 @@ namespace ZalvoLio.Web.Controllers
                 // price-specific right.
                 OperationRightType right = rightManager.GetOperationRight(RightModuleOpType.IndustryExpert, "");
 
-                // Same New-bit test as the other pickers. Other bits in the price right do not
+                // Same Add-bit test as the other pickers. Other bits in the price right do not
                 // affect this flag.
                 ViewBag.AddPrice = (right & OperationRightType.Add) == OperationRightType.Add;//添加价目表 权限
                 ViewBag.CoObjectType = (int)objectA;
