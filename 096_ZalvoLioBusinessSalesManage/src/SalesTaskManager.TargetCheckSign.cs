@@ -440,10 +440,10 @@ namespace ZalvoLio.Business.SalesManage
             try
             {
                 List<SalesTargetInfo> info = new List<SalesTargetInfo>();
-                SalesTaskManagerDAL daotype1 = new SalesTaskManagerDAL();
+                SalesTaskManagerDAL dal = new SalesTaskManagerDAL();
                 // The check is always for the logged-in user. Each returned row becomes one
                 // SalesTargetInfo, and an empty table yields an empty list rather than null.
-                foreach (DataRow dr in daotype1.IsExist(this.CurrentUserInfo.TypeID, type, year, quarter, month).Rows)
+                foreach (DataRow dr in dal.IsExist(this.CurrentUserInfo.TypeID, type, year, quarter, month).Rows)
                 {
                     info.Add(new SalesTargetInfo(dr));
                 }
@@ -507,16 +507,16 @@ namespace ZalvoLio.Business.SalesManage
         {
             try
             {
-                List<SalesTargetInfo> infot = new List<SalesTargetInfo>();
-                SalesTaskManagerDAL daotttt = new SalesTaskManagerDAL();
+                List<SalesTargetInfo> targets = new List<SalesTargetInfo>();
+                SalesTaskManagerDAL dal = new SalesTaskManagerDAL();
                 // employeeLst is passed through as one string. Its format must match what
                 // SelectSalesTarget expects.
-                System.Data.DataTable tjb1 = daotttt.SelectSalesTarget(employeeLst, targetType, nina, q);
-                foreach (System.Data.DataRow dr in tjb1.Rows)
+                System.Data.DataTable dt = dal.SelectSalesTarget(employeeLst, targetType, nina, q);
+                foreach (System.Data.DataRow dr in dt.Rows)
                 {
-                    infot.Add(new SalesTargetInfo(dr));
+                    targets.Add(new SalesTargetInfo(dr));
                 }
-                return infot;
+                return targets;
             }
             catch (CrmCustomException ex)
             {
@@ -538,15 +538,15 @@ namespace ZalvoLio.Business.SalesManage
         {
             try
             {
-                List<SalesTargetInfo> infot = new List<SalesTargetInfo>();
-                SalesTaskManagerDAL daotttt = new SalesTaskManagerDAL();
+                List<SalesTargetInfo> targets = new List<SalesTargetInfo>();
+                SalesTaskManagerDAL dal = new SalesTaskManagerDAL();
                 // An empty table gives an empty list, so callers can test Count instead of null.
-                System.Data.DataTable tjb1 = daotttt.SelectPSalestarget(employeeTypeId, typeId);
-                foreach (System.Data.DataRow dr in tjb1.Rows)
+                System.Data.DataTable dt = dal.SelectPSalestarget(employeeTypeId, typeId);
+                foreach (System.Data.DataRow dr in dt.Rows)
                 {
-                    infot.Add(new SalesTargetInfo(dr));
+                    targets.Add(new SalesTargetInfo(dr));
                 }
-                return infot;
+                return targets;
             }
             catch (CrmCustomException ex)
             {
