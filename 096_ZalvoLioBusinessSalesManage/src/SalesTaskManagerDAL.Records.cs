@@ -1085,12 +1085,6 @@ namespace ZalvoLio.Business.SalesManage
             }
         }
 
-        /// <summary>
-        /// 查询销售任务进展列表
-        /// </summary>
-        /// <param name="salesTaskTypeId"></param>
-        /// <returns></returns>
-
         #region 跟单与目标的其余数据访问
 
         /// <summary>
