@@ -16,7 +16,7 @@ namespace ZalvoLio.Frame.DataSync
         {
             ErrMsg = "";
             bool isOk = true;
-            string TABLENAME = "SYS_Data";
+            string tableName = "SYS_Data";
             // First probe for the SYS_Data table. If it is missing, the SYSData layout is tried
             // next, and that layout reads its version by name instead of by SubNo.
             object o = erpdb.ExecuteScalar(CommandType.Text, @"select 1 from dbo.sysobjects where id = object_id(N'[dbo].[SYS_Data]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
@@ -37,12 +37,12 @@ namespace ZalvoLio.Frame.DataSync
                     return false;
                 }
                 else
-                    TABLENAME = "sysData";
+                    tableName = "sysData";
             }
             try
             {
-                if (TABLENAME == "SYS_Data")
-                    o = erpdb.ExecuteScalar(CommandType.Text, "SELECT SubValue FROM " + TABLENAME + " WHERE SubNo=0");
+                if (tableName == "SYS_Data")
+                    o = erpdb.ExecuteScalar(CommandType.Text, "SELECT SubValue FROM " + tableName + " WHERE SubNo=0");
                 else
                     o = erpdb.ExecuteScalar(CommandType.Text, "select SubValue from sysdata where subname='Version'");
                 if (o == null)
@@ -97,7 +97,7 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     // Printable ASCII is kept unchanged. Every other character becomes one letter
                     // or "*".
-                    if ((int)c >= 33 && (int)c <= 126)
+                    if (c >= 33 && c <= 126)
                     {//判断是不是A-Z/0-9等等..
                         tempStr += c.ToString();
                     }
@@ -122,8 +122,7 @@ namespace ZalvoLio.Frame.DataSync
         {
             // The bytes come from the GB2312 code page, which the bounds below are based on. A
             // character that encodes to a single byte gets "*".
-            byte[] array = new byte[2];
-            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+            byte[] array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             if (array.Length < 2)
             {
                 return "*";
