@@ -98,8 +98,7 @@ namespace ZalvoLio.Frame.DataSync
 
         public string GetPYChar(string c)
         {
-            byte[] array = new byte[2];
-            array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
+            byte[] array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             // A character that encodes to fewer than two bytes has no GB2312 letter.
             if (array.Length < 2)
             {
