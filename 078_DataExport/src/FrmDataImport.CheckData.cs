@@ -49,25 +49,25 @@ namespace DataExport
         {
             DataTable dt = new DataTable("MapField");
             DataColumn TagObjectName = new DataColumn("TagObjectName");
-            TagObjectName.DataType = System.Type.GetType("System.String");
+            TagObjectName.DataType = typeof(string);
             dt.Columns.Add(TagObjectName);
 
             DataColumn isAllowNull = new DataColumn("isAllowNull");
-            isAllowNull.DataType = System.Type.GetType("System.Int32");
+            isAllowNull.DataType = typeof(int);
             dt.Columns.Add(isAllowNull);
 
-            DataColumn allowNull = new DataColumn("FlagField");
-            allowNull.DataType = System.Type.GetType("System.Int32");
-            dt.Columns.Add(allowNull);
+            DataColumn flagField = new DataColumn("FlagField");
+            flagField.DataType = typeof(int);
+            dt.Columns.Add(flagField);
 
             DataColumn TagObjectValue = new DataColumn("TagObjectValue");
-            TagObjectValue.DataType = System.Type.GetType("System.String");
+            TagObjectValue.DataType = typeof(string);
             dt.Columns.Add(TagObjectValue);
 
             // The empty-string default matches the value of the "不映射" entry, so a new row shows
             // "not mapped" and never DBNull.
             DataColumn ExcelCol = new DataColumn("ExcelCol");
-            ExcelCol.DataType = System.Type.GetType("System.String");
+            ExcelCol.DataType = typeof(string);
             ExcelCol.AllowDBNull = true;
             ExcelCol.DefaultValue = string.Empty;
            
@@ -311,19 +311,19 @@ namespace DataExport
             DataTable dtMap = (DataTable)dgFieldMap.DataSource;
 
             DataTable checkDt = new DataTable("checkData");
-            DataColumn auto = new DataColumn("id", System.Type.GetType("System.Int32"));
+            DataColumn auto = new DataColumn("id", typeof(int));
             auto.AutoIncrement = true;
             auto.AutoIncrementSeed = 1;
             auto.AutoIncrementStep = 1;
             checkDt.Columns.Add(auto);
 
-            DataColumn serNo = new DataColumn("SerialNumber", System.Type.GetType("System.String"));
+            DataColumn serNo = new DataColumn("SerialNumber", typeof(string));
             // A value longer than MaxLength makes Rows.Add throw, so codes over 30 and names over
             // 400 characters end the check with an exception.
             serNo.MaxLength = 30;
             checkDt.Columns.Add(serNo);
 
-            DataColumn name = new DataColumn("Name", System.Type.GetType("System.String"));
+            DataColumn name = new DataColumn("Name", typeof(string));
             name.MaxLength = 400;
             checkDt.Columns.Add(name);
 

@@ -345,19 +345,19 @@ namespace DataExport
 
             DataTable dt = new DataTable("MapField");
             DataColumn sCol = new DataColumn("TagObjectName");
-            sCol.DataType = System.Type.GetType("System.String");
+            sCol.DataType = typeof(string);
             dt.Columns.Add(sCol);
             DataColumn isAllowNullCol = new DataColumn("isAllowNull");
-            isAllowNullCol.DataType = System.Type.GetType("System.Int32");
+            isAllowNullCol.DataType = typeof(int);
             dt.Columns.Add(isAllowNullCol);
             DataColumn flagCol = new DataColumn("FlagField");
-            flagCol.DataType = System.Type.GetType("System.Int32");
+            flagCol.DataType = typeof(int);
             dt.Columns.Add(flagCol);
             DataColumn dCol = new DataColumn("TagObjectValue");
-            dCol.DataType = System.Type.GetType("System.String");
+            dCol.DataType = typeof(string);
             dt.Columns.Add(dCol);
             DataColumn mCol = new DataColumn("ExcelCol");
-            mCol.DataType = System.Type.GetType("System.String");
+            mCol.DataType = typeof(string);
             mCol.AllowDBNull = true;
             // An empty default matches the value of the 不映射 choice, so new rows show as unmapped.
             mCol.DefaultValue = string.Empty;
