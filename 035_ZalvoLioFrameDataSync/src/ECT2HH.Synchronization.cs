@@ -81,10 +81,10 @@ namespace ZalvoLio.Frame.DataSync
                                                                 ");
                             db.AddInParameter(getcmd, "Style", DbType.AnsiString, crmTypeid);
 
-                            DataSet dstestcrm = db.ExecuteDataSet(getcmd);
+                            DataSet crmCustomerDs = db.ExecuteDataSet(getcmd);
                             // No pending customers in this style is reported as success with an
                             // explanatory message, not as an error.
-                            if (dstestcrm == null || dstestcrm.Tables.Count == 0 || dstestcrm.Tables[0].Rows.Count == 0)
+                            if (crmCustomerDs == null || crmCustomerDs.Tables.Count == 0 || crmCustomerDs.Tables[0].Rows.Count == 0)
                             {
                                 ErrMsg = "指定的客户主分类下没有客户数据需要同步！";
                                 ErrCode = 0;
@@ -246,18 +246,18 @@ namespace ZalvoLio.Frame.DataSync
                             // reassigned on every branch of every iteration, so no value carries
                             // over between customers.
                             object name = string.Empty;
-                            DataSet dstestc;
+                            DataSet lookupDs;
                             int ret;
                             //循环同步客户
-                            foreach (DataRow dr in dstestcrm.Tables[0].Rows)
+                            foreach (DataRow dr in crmCustomerDs.Tables[0].Rows)
                             {
                                 #region 查询CRM联系人是否有默认联系人
                                 // The CRM TypeID keys the contact lookup for this customer.
                                 db.SetParameterValue(linkManCommand, "InterunitTypeID", dr["TypeID"]);
-                                dstestc = db.ExecuteDataSet(linkManCommand);
-                                if (dstestc != null && dstestc.Tables.Count != 0 && dstestc.Tables[0].Rows.Count != 0)
+                                lookupDs = db.ExecuteDataSet(linkManCommand);
+                                if (lookupDs != null && lookupDs.Tables.Count != 0 && lookupDs.Tables[0].Rows.Count != 0)
                                 {
-                                    DataRow linkManRow = dstestc.Tables[0].Rows[0];
+                                    DataRow linkManRow = lookupDs.Tables[0].Rows[0];
                                     // Each CRM value is passed through GetByteString with a limit
                                     // per target field: 50 for names, fax, post code and bank; 66
                                     // for telephone; 26 for user code; 200 for full name; 1000 for
@@ -271,10 +271,10 @@ namespace ZalvoLio.Frame.DataSync
                                 #endregion
                                 //查询是否存在辉煌客户
                                 erpdb.SetParameterValue(findcmd, "Fullname", dr["name"]);
-                                dstestc = erpdb.ExecuteDataSet(findcmd);
+                                lookupDs = erpdb.ExecuteDataSet(findcmd);
                                 // The lookup assumes a result table is always returned; only the
                                 // row count decides between insert and update.
-                                if (dstestc.Tables[0].Rows.Count == 0)
+                                if (lookupDs.Tables[0].Rows.Count == 0)
                                 {
                                     #region 插入客户
                                     // The CRM serial number becomes the accounting user code, with
@@ -332,7 +332,7 @@ namespace ZalvoLio.Frame.DataSync
                                     // from the existing row: name, short name, pinyin, code,
                                     // balances, warning limits, terms, rate and stop flag. Only
                                     // the contact details come from CRM.
-                                    DataRow erpRow = dstestc.Tables[0].Rows[0];//取其值
+                                    DataRow erpRow = lookupDs.Tables[0].Rows[0];//取其值
                                     // On update, the person is kept from the accounting row. The
                                     // CRM contact found above is not used on this path.
                                     name = erpRow["person"];
@@ -858,8 +858,8 @@ namespace ZalvoLio.Frame.DataSync
                         // yields "nothing to sync".
                         db.AddInParameter(findcmd, "TypeID", DbType.AnsiString, crmTypeid);
 
-                        DataSet dstestcrm = db.ExecuteDataSet(findcmd);
-                        if (dstestcrm == null || dstestcrm.Tables.Count == 0 || dstestcrm.Tables[0].Rows.Count == 0)
+                        DataSet crmCustomerDs = db.ExecuteDataSet(findcmd);
+                        if (crmCustomerDs == null || crmCustomerDs.Tables.Count == 0 || crmCustomerDs.Tables[0].Rows.Count == 0)
                         {
                             ErrMsg = "没有客户数据需要同步！";
                             ErrCode = 0;
@@ -991,17 +991,17 @@ namespace ZalvoLio.Frame.DataSync
                         #endregion
 
                         object name;
-                        DataSet dstestc;
+                        DataSet lookupDs;
                         int ret;
                         //循环同步客户
-                        foreach (DataRow dr in dstestcrm.Tables[0].Rows)
+                        foreach (DataRow dr in crmCustomerDs.Tables[0].Rows)
                         {
                             #region 查询CRM联系人是否有默认联系人
                             db.SetParameterValue(linkManCommand, "InterunitTypeID", dr["TypeID"]);
-                            dstestc = db.ExecuteDataSet(linkManCommand);
-                            if (dstestc != null && dstestc.Tables.Count != 0 && dstestc.Tables[0].Rows.Count != 0)
+                            lookupDs = db.ExecuteDataSet(linkManCommand);
+                            if (lookupDs != null && lookupDs.Tables.Count != 0 && lookupDs.Tables[0].Rows.Count != 0)
                             {
-                                DataRow linkManRow = dstestc.Tables[0].Rows[0];
+                                DataRow linkManRow = lookupDs.Tables[0].Rows[0];
                                 // The contact name passes through GetByteString with the same
                                 // limit of 50 used in the bulk branch.
                                 name = ZalvoLio.Frame.Common.FunCommon.GetByteString(linkManRow["name"], 50);
@@ -1013,8 +1013,8 @@ namespace ZalvoLio.Frame.DataSync
                             #endregion
                             //查询是否存在辉煌客户
                             erpdb.SetParameterValue(findcmd, "Fullname", dr["name"]);
-                            dstestc = erpdb.ExecuteDataSet(findcmd);
-                            if (dstestc.Tables[0].Rows.Count == 0)
+                            lookupDs = erpdb.ExecuteDataSet(findcmd);
+                            if (lookupDs.Tables[0].Rows.Count == 0)
                             {
                                 #region 插入客户
                                 erpdb.SetParameterValue(inserteercmd, "UserCode", Common.FunCommon.GetByteString(dr["SerialNumber"], 26));
@@ -1053,7 +1053,7 @@ namespace ZalvoLio.Frame.DataSync
                             else
                             {
                                 #region 更新客户
-                                DataRow erpRow = dstestc.Tables[0].Rows[0];//取其值
+                                DataRow erpRow = lookupDs.Tables[0].Rows[0];//取其值
                                 // As in the bulk branch, the update keeps the accounting row's own
                                 // person, code, balances and terms.
                                 name = erpRow["person"];
