@@ -538,7 +538,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
                 }
                 // With exclusive allocation on, a customer may go to at most one employee, so more
                 // than one selected employee is refused before any per-customer checks run.
-                if (ps.IsOnlyOne != null && ps.IsOnlyOne == true && employeeList.Count > 1)
+                if (ps.IsOnlyOne == true && employeeList.Count > 1)
                 {
                     throw new Exception("该主分类下公共池客户设置为独占分配,请重新选择使用人。");
                 }
@@ -596,7 +596,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
                     {
                         // Under exclusive allocation, a customer that already has any allocation
                         // is refused, whoever holds it.
-                        if (ps.IsOnlyOne != null && ps.IsOnlyOne == true)
+                        if (ps.IsOnlyOne == true)
                         {
                             if (bll.IsExistsInterunit(item.Value.ToString()))
                             {
@@ -622,7 +622,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
                 // This runs only after every check above has passed. Any failed check throws, so
                 // no customer in the batch is allocated, not even a partial set. A null
                 // IsChangeInterunitManager is treated as false.
-                bll.AllocationInterunit(interunitIDList, employeeIDList, operationType,(ps.IsChangeInterunitManager==null)?false : ps.IsChangeInterunitManager.Value);
+                bll.AllocationInterunit(interunitIDList, employeeIDList, operationType,ps.IsChangeInterunitManager == true);
 
                 return CrmJson(true);
             }
@@ -754,7 +754,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
                 // IDs are comma-separated. Empty parts from stray commas are passed on as they
                 // are.
                 new PublicPoolManger(this.CurrentUserInfo).RecyclebinCustomer(
-                        interunitTypeID.Split(',').Select(typeID => typeID).ToArray()
+                        interunitTypeID.Split(',')
                         );
 
                 return CrmJson(true);
@@ -774,7 +774,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
             try
             {
                 new PublicPoolManger(this.CurrentUserInfo).PoolOut(
-                    interunitTypeID.Split(',').Select(typeID => typeID).ToArray()
+                    interunitTypeID.Split(',')
                     );
                 return CrmJson(true);
             }
@@ -793,7 +793,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.Controllers
             try
             {
                 new PublicPoolManger(this.CurrentUserInfo).BackCustomer(
-                    interunitTypeID.Split(',').Select(typeID => typeID).ToArray()
+                    interunitTypeID.Split(',')
                     );
                 return CrmJson(true);
             }
