@@ -14,11 +14,11 @@ namespace ZalvoLio.Web.Controllers
         private ActionResult PersonalTaskList(TaskType? taskType)
         {
 
-            RightManager rManger = new RightManager();
-            OperationRightType rightRransto = rManger.GetOperationRight(RightModuleOpType.MyTaskOper, "");
-            // Add is true only when every bit of Creation is present in the combined operation
+            RightManager rightManager = new RightManager();
+            OperationRightType operationRight = rightManager.GetOperationRight(RightModuleOpType.MyTaskOper, "");
+            // Add is true only when every bit of Add is present in the combined operation
             // right flags.
-            ViewBag.Add = (rightRransto & OperationRightType.Add) == OperationRightType.Add; //创建分派权限
+            ViewBag.Add = (operationRight & OperationRightType.Add) == OperationRightType.Add; //创建分派权限
             if (!taskType.HasValue)
             {
                 ViewBag.Title = "全部目标";

@@ -8,6 +8,7 @@ using ZalvoLio.Web.Controllers;
 using ZalvoLio.Model;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Web.Controllers
 {
@@ -25,17 +26,17 @@ namespace ZalvoLio.Web.Controllers
                 myTaskMng.SetMyTaskCoEmployee(taskTypeId,  ActionCoEmployeeType.Exector, string.IsNullOrWhiteSpace(exectorLst) ? new List<string>() : exectorLst.Split(',').ToList());
                 myTaskMng.SetMyTaskCoEmployee(taskTypeId, ActionCoEmployeeType.Receiver, string.IsNullOrWhiteSpace(receiverLst) ? new List<string>() : receiverLst.Split(',').ToList());
 
-                AssociatedObjectManager assoism = new AssociatedObjectManager();
-                assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.WorkFlow,string.IsNullOrWhiteSpace(feeLst) ? new List<string>() : feeLst.Split(',').ToList());
-                assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.InterUnit, string.IsNullOrWhiteSpace(interunitLst) ? new List<string>() : interunitLst.Split(',').ToList());
-                assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.Task, string.IsNullOrWhiteSpace(taskLst) ? new List<string>() : taskLst.Split(',').ToList());
-                assoism.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.Opportunity, string.IsNullOrWhiteSpace(salestaskLst) ? new List<string>() : salestaskLst.Split(',').ToList());
+                AssociatedObjectManager associatedObjectManager = new AssociatedObjectManager();
+                associatedObjectManager.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.WorkFlow,string.IsNullOrWhiteSpace(feeLst) ? new List<string>() : feeLst.Split(',').ToList());
+                associatedObjectManager.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.InterUnit, string.IsNullOrWhiteSpace(interunitLst) ? new List<string>() : interunitLst.Split(',').ToList());
+                associatedObjectManager.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.Task, string.IsNullOrWhiteSpace(taskLst) ? new List<string>() : taskLst.Split(',').ToList());
+                associatedObjectManager.BatchSaveCoObject(CrmBizObjectType.Task, taskTypeId, CrmBizObjectType.Opportunity, string.IsNullOrWhiteSpace(salestaskLst) ? new List<string>() : salestaskLst.Split(',').ToList());
 
                 MyTaskBaseInfo task = myTaskMng.GetMyTask(taskTypeId);
                 CrmImMessageInfo crmImMessageInfo = new CrmImMessageInfo();
                 crmImMessageInfo.MsgType = MessageType.Normal;
                 crmImMessageInfo.SenderName = "管理员";
-                crmImMessageInfo.SenderTypeID = "0000000000";
+                crmImMessageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                 crmImMessageInfo.BeginSendTime = DateTime.Now; // SendTime
                 crmImMessageInfo.IsRead = false;
                 crmImMessageInfo.SourceType = MessageSourceType.TaskEvent;

@@ -42,16 +42,16 @@ namespace ZalvoLio.Web.Controllers
             // AnnexList is never set.
             if (!string.IsNullOrWhiteSpace(taskTypeId))
             {
-                MyTaskManager Mtask = new MyTaskManager();
-                var ExctorNodes = Mtask.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Exector, taskTypeId);
-                var ReceiverNodes = Mtask.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Receiver, taskTypeId);
-                var InterunitNodes = Mtask.GetMyTaskCoInterunitList(taskTypeId);
-                var FeeNodes = Mtask.GetMyTaskCoFeeList(taskTypeId);
-                var CoTaskNodes = Mtask.GetMyEventTaskCoMyTask(taskTypeId);
-                var CoSalesTaskNodes = Mtask.GetMyTaskCoSalesTaskList(taskTypeId);
+                MyTaskManager myTaskManager = new MyTaskManager();
+                var exectorNodes = myTaskManager.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Exector, taskTypeId);
+                var ReceiverNodes = myTaskManager.GetMyTaskCoEmployeeList(ActionCoEmployeeType.Receiver, taskTypeId);
+                var InterunitNodes = myTaskManager.GetMyTaskCoInterunitList(taskTypeId);
+                var FeeNodes = myTaskManager.GetMyTaskCoFeeList(taskTypeId);
+                var CoTaskNodes = myTaskManager.GetMyEventTaskCoMyTask(taskTypeId);
+                var CoSalesTaskNodes = myTaskManager.GetMyTaskCoSalesTaskList(taskTypeId);
                 // Executors and receivers use the employee type id as "id" and add an "annex"
                 // field; the other lists carry only id and name.
-                List<object> resultExcLst = ExctorNodes.Select(item => new
+                List<object> resultExcLst = exectorNodes.Select(item => new
                 {
                     id = item.EmployeeTypeID,
                     name = item.EmployeeName,

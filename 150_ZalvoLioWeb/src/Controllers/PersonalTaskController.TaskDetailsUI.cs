@@ -19,8 +19,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                MyTaskManager myTaskManArgs = new MyTaskManager();
-                MyTaskDetailInfo model = myTaskManArgs.GetMyTask(taskTypeId);
+                MyTaskManager myTaskManager = new MyTaskManager();
+                MyTaskDetailInfo model = myTaskManager.GetMyTask(taskTypeId);
                 //多媒体按钮权限
                 ViewBag.EnabledSchedule = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Schedule);
                 ViewBag.EnabledBJ = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Marketing);
@@ -34,7 +34,7 @@ namespace ZalvoLio.Web.Controllers
                 // A task whose Flag is anything but 0 is shown by the separate viewer page, so
                 // none of the rights or lists below are computed for it; the redirect carries the
                 // flag, creator and id so that page can load it.
-                if (model.Flag != 0)
+                if (model.Flag != TaskType.Event)
                 {
                     return Redirect("~/ActionManage/Personal/TaskViewer/?taskType=" + model.Flag.Value.ToString() + "&creatortypeid=" + model.CreatorTypeID+"&taskTypeId="+taskTypeId);
                 }
@@ -44,7 +44,7 @@ namespace ZalvoLio.Web.Controllers
                 bllRight.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, taskTypeId, out rightOwner, out ownerUser);
                 // The record right comes back as an int bit mask and is cast to the flags enum so
                 // single rights can be tested with a bitwise AND.
-                OperationRightType op = (OperationRightType)(long)rightOwner;
+                OperationRightType op = (OperationRightType)rightOwner;
                 ViewBag.IsSelf = ownerUser == CurrentUserInfo.TypeID;
                 // Adding needs both the AllowAddSelf bit and ownership of the task; an AllowAddAll
                 // bit is not checked here.
@@ -68,20 +68,20 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.isChecker = model.Viewpeople == CurrentUserInfo.TypeID;
                 ViewBag.isChecked = false;
                 //判断任务是否审核或回退
-                InspectInfo in_info = new InspectManager().GetInspectInfo(CrmBizObjectType.MyTask, taskTypeId);
-                if (in_info != null)
+                InspectInfo inspectInfo = new InspectManager().GetInspectInfo(CrmBizObjectType.MyTask, taskTypeId);
+                if (inspectInfo != null)
                 {
                     // A missing inspect record or a null IsView both count as not yet reviewed.
-                    ViewBag.isChecked = in_info.IsView == null ? false : in_info.IsView.Value;
+                    ViewBag.isChecked = inspectInfo.IsView == null ? false : inspectInfo.IsView.Value;
                 }
-                ViewBag.InspectInfo = in_info;
+                ViewBag.InspectInfo = inspectInfo;
                 ViewBag.Actions = new MyTaskManageDAL().SelectActions(model.TypeID, true);
                 ViewBag.CoObjectMenus = new AssociatedObjectManager().GetCoCreateMenus(CrmBizObjectType.MyTask);
 
                 ViewBag.UserID = CurrentUserInfo.TypeID;
                 // The task is marked read only after all the loads before it have succeeded; an
                 // exception earlier leaves it unread.
-                myTaskManArgs.SetRead(model.TypeID);
+                myTaskManager.SetRead(model.TypeID);
                 SetTaskCoObjectViewBag(taskTypeId, model.Flag);
                 MyTaskManager myTaskManage = new MyTaskManager();
                 ViewBag.Attention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.MyTask, taskTypeId);

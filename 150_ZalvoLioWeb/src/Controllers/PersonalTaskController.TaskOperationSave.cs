@@ -42,7 +42,7 @@ namespace ZalvoLio.Web.Controllers
                 // split on commas with empty entries kept, so "a,,b" yields three items.
                 List<string> exectorlist = string.IsNullOrWhiteSpace(exectorLst) ? new List<string>() : exectorLst.Split(',').ToList();
                 List<string> recvlist = string.IsNullOrWhiteSpace(receiverLst) ? new List<string>() : receiverLst.Split(',').ToList();
-                List<string> feeLit = string.IsNullOrWhiteSpace(feeLst) ? new List<string>() : feeLst.Split(',').ToList();
+                List<string> feeList = string.IsNullOrWhiteSpace(feeLst) ? new List<string>() : feeLst.Split(',').ToList();
                 List<string> interunitlist = string.IsNullOrWhiteSpace(interunitLst) ? new List<string>() : interunitLst.Split(',').ToList();
                 List<string> salestasklist = string.IsNullOrWhiteSpace(salestaskLst) ? new List<string>() : salestaskLst.Split(',').ToList();
 
@@ -81,11 +81,11 @@ namespace ZalvoLio.Web.Controllers
                 // so targetDate is used only on create.
                 if (!string.IsNullOrWhiteSpace(model.TypeID))
                 {
-                    mgr.EditMyTask(model, exectorlist, recvlist, interunitlist, feeLit, salestasklist, null, richMsg, detailFieldsArr, detailValueXML);
+                    mgr.EditMyTask(model, exectorlist, recvlist, interunitlist, feeList, salestasklist, null, richMsg, detailFieldsArr, detailValueXML);
                 }
                 else
                 {
-                    mgr.CreateMyTask(model, exectorlist, recvlist, interunitlist, feeLit, salestasklist, targetDate, richMsg,
+                    mgr.CreateMyTask(model, exectorlist, recvlist, interunitlist, feeList, salestasklist, targetDate, richMsg,
                                      detailFieldsArr, detailValueXML);
                 }
                 

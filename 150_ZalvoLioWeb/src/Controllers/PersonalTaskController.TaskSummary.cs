@@ -73,8 +73,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                NotepadManager blMamager = new NotepadManager();
-                blMamager.SetComplete(notepadid);
+                NotepadManager notepadManager = new NotepadManager();
+                notepadManager.SetComplete(notepadid);
                 return CrmJson(true);
             }
             catch (Exception err)

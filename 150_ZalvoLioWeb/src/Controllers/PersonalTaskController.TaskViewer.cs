@@ -6,6 +6,7 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Web.Mvc;
 namespace ZalvoLio.Web.Controllers
@@ -30,7 +31,7 @@ namespace ZalvoLio.Web.Controllers
 			ActionResult result;
 			try
 			{
-				global::System.Collections.Generic.HashSet<SoftWareMoudle> softWareMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+				HashSet<SoftWareMoudle> softWareMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
 
 				base.ViewBag.EnabledRC = softWareMoudles.Contains(SoftWareMoudle.PersonalManage);
 				base.ViewBag.EnabledBJ = softWareMoudles.Contains(SoftWareMoudle.Marketing);
@@ -45,7 +46,7 @@ namespace ZalvoLio.Web.Controllers
 				base.ViewBag.EnabledXS = softWareMoudles.Contains(SoftWareMoudle.Chance);
 				if (!TargetDate.HasValue)
 				{
-					TargetDate = new DateTime?(DateTime.Today);
+					TargetDate = DateTime.Today;
 				}
 				DateTime date;
 				if (olddate.HasValue)
@@ -120,42 +121,41 @@ namespace ZalvoLio.Web.Controllers
 					operationRight = rightManager.GetOperationRight(RightModuleOpType.MyTaskOper, "");
 				}
 				base.ViewBag.IsSelf = (creatortypeid == CurrentUserInfo.TypeID);
-				base.ViewBag.CanAdd = (base.ViewBag.IsSelf && ((int)operationRight & 1) == 1);
-				base.ViewBag.Edit = (((int)operationRight & 2) == 2 && base.ViewBag.IsSelf || ((int)operationRight & 4) == 4);
-				base.ViewBag.Delete = (((int)operationRight & 8) == 8 && base.ViewBag.IsSelf || ((int)operationRight & 16) == 16);
+				base.ViewBag.CanAdd = (base.ViewBag.IsSelf && (operationRight & OperationRightType.Add) == OperationRightType.Add);
+				base.ViewBag.Edit = ((operationRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && base.ViewBag.IsSelf || (operationRight & OperationRightType.EditAll) == OperationRightType.EditAll);
+				base.ViewBag.Delete = ((operationRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && base.ViewBag.IsSelf || (operationRight & OperationRightType.DelAll) == OperationRightType.DelAll);
 				ViewRightType viewRight = rightManager.GetViewRight(RightModuleViewType.MyTaskMemberView);
 				SpecialRightType specialRight = rightManager.GetSpecialRight(RightModuleSpecialType.TaskInviteMember);
 				base.ViewBag.Invite = (viewRight != ViewRightType.None && specialRight == SpecialRightType.HasRight);
-				MyTaskManager myTaskManager2 = new MyTaskManager();
 				MyTaskSummaryManager myTaskSummaryManager = new MyTaskSummaryManager();
 				DataTable dataTable = null;
 				switch (taskType)
 				{
 				case TaskType.Month:
 					{
-						DateTime value = TargetDate.Value;
-						DateTime dateTime = value.AddMonths(1).AddDays(-1.0).ToLateNight();
-						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, value, dateTime);
-						base.ViewBag.StartDate = value;
-						base.ViewBag.EndDate = dateTime;
+						DateTime startDate = TargetDate.Value;
+						DateTime endDate = startDate.AddMonths(1).AddDays(-1.0).ToLateNight();
+						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, startDate, endDate);
+						base.ViewBag.StartDate = startDate;
+						base.ViewBag.EndDate = endDate;
 						break;
 					}
 				case TaskType.Day:
 					{
-						DateTime value2 = TargetDate.Value.SundayDate();
-						DateTime dateTime2 = value2.AddDays(6.0).ToLateNight();
-						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, value2, dateTime2);
-						base.ViewBag.StartDate = value2;
-						base.ViewBag.EndDate = dateTime2;
+						DateTime startDate = TargetDate.Value.SundayDate();
+						DateTime endDate = startDate.AddDays(6.0).ToLateNight();
+						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, startDate, endDate);
+						base.ViewBag.StartDate = startDate;
+						base.ViewBag.EndDate = endDate;
 						break;
 					}
 				case TaskType.Week:
 					{
-						DateTime value3 = TargetDate.Value;
-						DateTime dateTime3 = TargetDate.Value.ToLateNight();
-						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, value3, dateTime3);
-						base.ViewBag.StartDate = value3;
-						base.ViewBag.EndDate = dateTime3;
+						DateTime startDate = TargetDate.Value;
+						DateTime endDate = TargetDate.Value.ToLateNight();
+						dataTable = myTaskManager.SelectEmployeeWorkDeatilComment(creatortypeid, startDate, endDate);
+						base.ViewBag.StartDate = startDate;
+						base.ViewBag.EndDate = endDate;
 						break;
 					}
 				}
@@ -191,20 +191,20 @@ namespace ZalvoLio.Web.Controllers
 					{
 						taskAssessType = TaskAssessType.Day;
 					}
-					TaskAssessSchemeInfo kPIScheme = taskAssessSchemeManager.GetKPIScheme(taskAssessType, creatortypeid);
-					if (kPIScheme != null)
+					TaskAssessSchemeInfo kpiScheme = taskAssessSchemeManager.GetKPIScheme(taskAssessType, creatortypeid);
+					if (kpiScheme != null)
 					{
-						base.ViewBag.KPIScheme = kPIScheme;
+						base.ViewBag.KPIScheme = kpiScheme;
 						if (taskAssessType == TaskAssessType.Week)
 						{
-							base.ViewBag.KPISchemeItems = kPIScheme.DayKPIList;
+							base.ViewBag.KPISchemeItems = kpiScheme.DayKPIList;
 						}
 						else if (taskAssessType == TaskAssessType.Day)
 						{
-							base.ViewBag.KPISchemeItems = kPIScheme.WeekKPIList;
+							base.ViewBag.KPISchemeItems = kpiScheme.WeekKPIList;
 						}
-						base.ViewBag.Score = new TaskAssessScoreManager().GetKpiScore(TargetDate.Value, creatortypeid, kPIScheme.TypeID, taskType);
-						base.ViewBag.IsScorer = taskAssessSchemeManager.IsScorer(kPIScheme.TypeID, CurrentUserInfo.TypeID);
+						base.ViewBag.Score = new TaskAssessScoreManager().GetKpiScore(TargetDate.Value, creatortypeid, kpiScheme.TypeID, taskType);
+						base.ViewBag.IsScorer = taskAssessSchemeManager.IsScorer(kpiScheme.TypeID, CurrentUserInfo.TypeID);
 					}
 				}
 				base.ViewBag.AnnexConfigInfo = ConfigBuilder.Create<AnnexConfigInfo>(true);
