@@ -22,7 +22,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
     /// </summary>
     public partial class Plug_AttendanceController : CrmBaseController
     {
-        #region 考勤明细 + [HttpGet] public ActionResult AttendanceDetailDataExport()
+        #region 考勤明细
         /// <summary>
         /// 考勤明细数据导出
         /// </summary>
@@ -126,16 +126,16 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                 string signStartNote1 = null;//加班上班打卡备注;
                 string signEndNote1 = null;//加班下班打卡备注;
 
-                // tl, fm and subjectStrArr are parallel arrays: index j in each one describes the
+                // leaveStartTimes, leaveEndTimes and subjectStrArr are parallel arrays: index j in each one describes the
                 // same leave entry. They are refilled only on days with leave, and are read only
                 // on those days.
-                string[] tl = null;//请假开始时间;
-                string[] fm = null;//请假结束时间;
+                string[] leaveStartTimes = null;//请假开始时间;
+                string[] leaveEndTimes = null;//请假结束时间;
                 string[] subjectStrArr = null;//请假主题;
 
                 // 1 marks an employee who does not need attendance. A blank value counts as 0, and
                 // any other text makes Convert.ToInt32 throw.
-                int noNeedA = 0;//是否是无考勤的职员(1是，0不是);
+                int noAttendanceNeeded = 0;//是否是无考勤的职员(1是，0不是);
 
                 for (int i = 0; i < dCount; i++)
                 {
@@ -236,7 +236,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
 
                     // Compared with "" and not with whitespace, so a value made only of spaces
                     // reaches Convert.ToInt32 and throws.
-                    noNeedA = dr["NoNeedAttendance"].ToString() == "" ? 0 : Convert.ToInt32(dr["NoNeedAttendance"].ToString());
+                    noAttendanceNeeded = dr["NoNeedAttendance"].ToString() == "" ? 0 : Convert.ToInt32(dr["NoNeedAttendance"].ToString());
 
                     string week = string.Empty;
                     // Parsed back from the already formatted date string, so it has no time part.
@@ -427,10 +427,10 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                     // leave.
                     if (!string.IsNullOrWhiteSpace(isLeave))
                     {
-                        // tl and fm must hold the same number of entries in the same order. The
-                        // checks below index fm with every index of tl.
-                        tl = dr["workleavestarttime"].ToString().Split(',');
-                        fm = dr["workleaveEndTime"].ToString().Split(',');
+                        // leaveStartTimes and leaveEndTimes must hold the same number of entries in the same order. The
+                        // checks below index leaveEndTimes with every index of leaveStartTimes.
+                        leaveStartTimes = dr["workleavestarttime"].ToString().Split(',');
+                        leaveEndTimes = dr["workleaveEndTime"].ToString().Split(',');
                         string[] typeIdStrArr = dr["TypeIdStr"].ToString().Split(',');
                         subjectStrArr = dr["subjectStr"].ToString().Split(',');
                         string[] leaveReasonStrArr = dr["BizTypeStr"].ToString().Split(',');
@@ -438,13 +438,13 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                         // A blank scheduled time skips the check and leaves its flag false.
                         if (!string.IsNullOrWhiteSpace(startWorkTime))
                         {
-                            for (int j = 0; j < tl.Length; j++)
+                            for (int j = 0; j < leaveStartTimes.Length; j++)
                             {
                                 // Inclusive on both ends: a scheduled start equal to a leave's
                                 // start or end counts as covered. For example, leave 09:00 to
                                 // 12:00 covers a 09:00 start and also a 12:00 start. The first
                                 // covering leave ends the search.
-                                if (Convert.ToDateTime(startWorkTime) >= Convert.ToDateTime(tl[j]) && Convert.ToDateTime(startWorkTime) <= Convert.ToDateTime(fm[j]))
+                                if (Convert.ToDateTime(startWorkTime) >= Convert.ToDateTime(leaveStartTimes[j]) && Convert.ToDateTime(startWorkTime) <= Convert.ToDateTime(leaveEndTimes[j]))
                                 {
                                     isWorkS = true;
                                     break;
@@ -454,11 +454,11 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
 
                         if (!string.IsNullOrWhiteSpace(endWorkTime))
                         {
-                            for (int j = 0; j < tl.Length; j++)
+                            for (int j = 0; j < leaveStartTimes.Length; j++)
                             {
                                 // The scheduled end time gets the same inclusive check against
                                 // every leave entry.
-                                if (Convert.ToDateTime(endWorkTime) >= Convert.ToDateTime(tl[j]) && Convert.ToDateTime(endWorkTime) <= Convert.ToDateTime(fm[j]))
+                                if (Convert.ToDateTime(endWorkTime) >= Convert.ToDateTime(leaveStartTimes[j]) && Convert.ToDateTime(endWorkTime) <= Convert.ToDateTime(leaveEndTimes[j]))
                                 {
                                     isWorkE = true;
                                     break;
@@ -468,11 +468,11 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
 
                         if (!string.IsNullOrWhiteSpace(overtimeStartWorkTime))
                         {
-                            for (int j = 0; j < tl.Length; j++)
+                            for (int j = 0; j < leaveStartTimes.Length; j++)
                             {
                                 // The overtime start gets the same inclusive check against every
                                 // leave entry.
-                                if (Convert.ToDateTime(overtimeStartWorkTime) >= Convert.ToDateTime(tl[j]) && Convert.ToDateTime(overtimeStartWorkTime) <= Convert.ToDateTime(fm[j]))
+                                if (Convert.ToDateTime(overtimeStartWorkTime) >= Convert.ToDateTime(leaveStartTimes[j]) && Convert.ToDateTime(overtimeStartWorkTime) <= Convert.ToDateTime(leaveEndTimes[j]))
                                 {
                                     isOvertimeWorkS = true;
                                     break;
@@ -482,11 +482,11 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
 
                         if (!string.IsNullOrWhiteSpace(overtimeEndWorkTime))
                         {
-                            for (int j = 0; j < tl.Length; j++)
+                            for (int j = 0; j < leaveStartTimes.Length; j++)
                             {
                                 // The overtime end gets the same inclusive check against every
                                 // leave entry.
-                                if (Convert.ToDateTime(overtimeEndWorkTime) >= Convert.ToDateTime(tl[j]) && Convert.ToDateTime(overtimeEndWorkTime) <= Convert.ToDateTime(fm[j]))
+                                if (Convert.ToDateTime(overtimeEndWorkTime) >= Convert.ToDateTime(leaveStartTimes[j]) && Convert.ToDateTime(overtimeEndWorkTime) <= Convert.ToDateTime(leaveEndTimes[j]))
                                 {
                                     isOvertimeWorkE = true;
                                     break;
@@ -547,7 +547,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                             // An employee exempt from attendance gets "○" for past days and a
                             // blank for future days. The method, late/early and note cells are
                             // always blank for them.
-                            if (noNeedA == 1)
+                            if (noAttendanceNeeded == 1)
                             {
                                 //无需考勤的职员;
                                 if (aci.IsWorkStartTime)
@@ -845,12 +845,12 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                             }
 
                             // The leave column lists every leave subject of the day with a space
-                            // after each. It has one entry per tl item, so subjectStrArr needs at
-                            // least as many entries as tl.
+                            // after each. It has one entry per leaveStartTimes item, so subjectStrArr needs at
+                            // least as many entries as leaveStartTimes.
                             if (!string.IsNullOrWhiteSpace(isLeave))
                             {
                                 string typeDescStr = "";
-                                for (int j = 0; j < tl.Length; j++)
+                                for (int j = 0; j < leaveStartTimes.Length; j++)
                                 {
                                     typeDescStr += subjectStrArr[j] + " ";
                                 }
@@ -1137,7 +1137,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
                             if (!string.IsNullOrWhiteSpace(isLeave))
                             {
                                 string typeDescStr = "";
-                                for (int j = 0; j < tl.Length; j++)
+                                for (int j = 0; j < leaveStartTimes.Length; j++)
                                 {
                                     typeDescStr += subjectStrArr[j] + " ";
                                 }
@@ -1561,10 +1561,10 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
 
                     foreach (var item in arr)
                     {
-                        string[] jj = item.Split(',');
+                        string[] cells = item.Split(',');
                         // Each line's cells fill the columns from left to right, so a cell's
                         // position decides which header it appears under.
-                        dt.Rows.Add(jj);
+                        dt.Rows.Add(cells);
                     }
                 }
                 #endregion
