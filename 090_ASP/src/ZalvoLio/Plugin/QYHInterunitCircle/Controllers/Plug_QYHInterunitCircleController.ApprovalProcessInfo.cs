@@ -31,14 +31,14 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 ViewBag.RegisterId = registerId;
                 // The view receives the approval state as its integer enum value.
                 ViewBag.Checked = (int)Checked;
-                ZalvoLio.Plugin.QYHInterunitCircleCommunity.CommunityManager communityManger = new ZalvoLio.Plugin.QYHInterunitCircleCommunity.CommunityManager(CurrentUserInfo);
+                ZalvoLio.Plugin.QYHInterunitCircleCommunity.CommunityManager communityManager = new ZalvoLio.Plugin.QYHInterunitCircleCommunity.CommunityManager(CurrentUserInfo);
                 #region 获取返回模型列表
                 RefuseReasonFilter filter = new RefuseReasonFilter();
                 filter.PageIndex = 1;
                 // A single page of 10000 is used to load every refusal reason at once; lists
                 // longer than that are cut off.
                 filter.PageSize = 10000;
-                ListAndTotalCount<RefuseReasonInfo> model = communityManger.GetRefuseReasonList(filter);
+                ListAndTotalCount<RefuseReasonInfo> model = communityManager.GetRefuseReasonList(filter);
                 #endregion
                 // Only the list is passed to the view; the total count is dropped.
                 return View(model.List);

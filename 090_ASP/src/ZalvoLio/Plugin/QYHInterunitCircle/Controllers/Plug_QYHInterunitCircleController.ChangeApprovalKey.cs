@@ -27,7 +27,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             {
 
                 OperationRightType operationRightType = new RightManager(this.CurrentUserInfo).GetOperationRight(RightModuleOpType.ql_operation_SaleOrderAdd, "");
-                this.ViewBag.Add = ((int)operationRightType & 1) == 1;
+                this.ViewBag.Add = (operationRightType & OperationRightType.Add) == OperationRightType.Add;
                 this.ViewBag.InterunitID = model.InterunitTypeId;
                 this.ViewBag.LinkManID = model.LinkManTypeId;
                 this.ViewBag.RegisterID = (model.ID != null) ? model.ID.Value : 0;
@@ -80,7 +80,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 //批准
                 CommunityManager cmanager = new CommunityManager(this.CurrentUserInfo);
 
-                CommunityInterunitRegisterInfo registerModel = ((CommunityManager)cmanager).SelectCommunityRegisterByID(
+                CommunityInterunitRegisterInfo registerModel = cmanager.SelectCommunityRegisterByID(
                     new CommunityRegisterFilter { ID = registerId });
                 if (registerModel == null)
                 {

@@ -36,10 +36,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
-                ServiceRequestManager serviceRequstManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
+                ServiceRequestManager serviceRequestManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
 
                 // 获取列表
-                ListAndTotalCount<DistributionSchemeInfo> model = serviceRequstManager.GetDistributionSchemeList(filter);
+                ListAndTotalCount<DistributionSchemeInfo> model = serviceRequestManager.GetDistributionSchemeList(filter);
 
                 // 返回
                 return this.CrmJson(model);
@@ -62,10 +62,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
-                ServiceRequestManager serviceRequstManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
+                ServiceRequestManager serviceRequestManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
 
                 // 调用 删除
-                serviceRequstManager.RemoveDistributionScheme(schemeId);
+                serviceRequestManager.RemoveDistributionScheme(schemeId);
 
                 // 返回操作结果
                 return this.CrmJson(true);
@@ -106,18 +106,18 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     scheme.DistributionSchemeConditionList = serializer.Deserialize<List<DistributionSchemeConditionInfo>>(conditionReader);
                 }
 
-                ServiceRequestManager serviceRequstManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
+                ServiceRequestManager serviceRequestManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
 
                 // 保存
                 if (scheme.Id.HasValue && scheme.Id.Value != 0)
                 {
                     scheme.EditorTypeId = this.CurrentUserInfo.TypeID;
-                    serviceRequstManager.ModifyDistributionScheme(scheme);
+                    serviceRequestManager.ModifyDistributionScheme(scheme);
                 }
                 else
                 {
                     scheme.CreatorTypeId = this.CurrentUserInfo.TypeID;
-                    serviceRequstManager.AddDistributionScheme(scheme);
+                    serviceRequestManager.AddDistributionScheme(scheme);
                 }
 
                 // 返回操作结果
@@ -278,12 +278,12 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 }
 
                 //工作流
-                ServiceManager SerManager = new ServiceManager(this.CurrentUserInfo);
-                int templateID = 0;
-                CRMSystemTemplateInfo templateModel = null;
+                ServiceManager serviceManager = new ServiceManager(this.CurrentUserInfo);
+                int templateID;
+                CRMSystemTemplateInfo templateModel;
                 CRMSystemTemplateManager templateManager = new CRMSystemTemplateManager(this.CurrentUserInfo);
 
-                templateID = SerManager.GetServiceTemplateID(serviceStyleTypeId);
+                templateID = serviceManager.GetServiceTemplateID(serviceStyleTypeId);
                 templateModel = templateManager.GetTemplate(templateID);
 
                 int oldFormId = 0;
@@ -294,9 +294,9 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 if (templateModel != null && templateModel.EnabledFlow && templateModel.FlowID > 0)
                 {
                     flowVersionId = templateModel.FlowID;
-                    WorkFlowManager WkFlowManager = new WorkFlowManager(this.CurrentUserInfo);
+                    WorkFlowManager workFlowManager = new WorkFlowManager(this.CurrentUserInfo);
                     //获取工作流当前第一步：表单ID，工作流当前步骤
-                    WkFlowManager.GetFormIdByCurFlow(string.Empty, templateModel.FlowID, out oldFormId, out workFlowId, out oldFormName, out workFlowArchId);
+                    workFlowManager.GetFormIdByCurFlow(string.Empty, templateModel.FlowID, out oldFormId, out workFlowId, out oldFormName, out workFlowArchId);
                 }
 
                 serviceDepartmentName = HttpUtility.HtmlDecode(serviceDepartmentName);
@@ -304,12 +304,12 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 //分派
                 List<DistributionResultInfo> DistributionResultList = new List<DistributionResultInfo>();
 
-                ServiceRequestManager serviceRequstManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
+                ServiceRequestManager serviceRequestManager = new ZalvoLio.Plugin.TaldaTro.ServiceRequestManager(this.CurrentUserInfo);
 
                 string[] serviceRequestArray = serviceRequestIds.Split(',');
                 foreach (var serviceRequestId in serviceRequestArray)
                 {
-                    ServiceRequestInfo serviceRequestInfo = serviceRequstManager.GetServiceRequestInfo(Convert.ToInt32(serviceRequestId), "");
+                    ServiceRequestInfo serviceRequestInfo = serviceRequestManager.GetServiceRequestInfo(Convert.ToInt32(serviceRequestId), "");
                     if (serviceRequestInfo == null)
                     {
                         continue;

@@ -5,6 +5,7 @@ using ZalvoLio.Business.SystemManage;
 using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Common;
 using ZalvoLio.Common.Web;
+using ZalvoLio.Common.Resources;
 using CrmBaseController = ZalvoLio.Web.CrmBaseController;
 using CrmHandleErrorAttribute = ZalvoLio.Common.Web.CrmHandleErrorAttribute;
 using CrmJsonResult = ZalvoLio.Common.Web.CrmJsonResult;
@@ -126,7 +127,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 
                 CommunityInterunitRegisterInfo registerInfo = new CommunityInterunitRegisterInfo()
                 {
-                    SuggestEmployeeTypeID = "0000000000",
+                    SuggestEmployeeTypeID = ConstDefined.AdminTypeID,
                     LinkManSex = lkInfo.Sex,
                     LinkManMobilePhone = lkInfo.MobilePhone,
                     LinkManName = lkInfo.Name,
@@ -153,7 +154,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
-                UserManager userManager = new UserManager(new Model.LoginUserInfo() { TypeID = "0000000000", IsAdmin = true });
+                UserManager userManager = new UserManager(new Model.LoginUserInfo() { TypeID = ConstDefined.AdminTypeID, IsAdmin = true });
                 userManager.AddOperator(employeeId, loginName, true);
             }
             catch (Exception e)

@@ -36,11 +36,11 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             try
             {
                 ServiceRequestManager manager = new ServiceRequestManager(this.CurrentUserInfo);
-                // Every step saved through this action is marked as coming from the Coreseller
-                // side, whatever the posted value says.
+                // Every step saved through this action is marked as coming from service execution
+                // (ServiceProcess), whatever the posted value says.
                 progress.SourceType = ServiceRequestProgressSourceType.ServiceProcess;
                 int progressId = manager.AddServiceRequestProgress(progress);
-                // Completing a step only moves the request back to Distributed; closing it happens
+                // Completing a step only moves the request back to Dispatching (已派工); closing it happens
                 // when the customer's rating is saved.
                 if (IsCompleted)
                 {
@@ -265,7 +265,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 // fails, the rating is already stored.
                 manager.ModifyServiceRequestEvaluate(model);
                 // The status is also set on the loaded model so that AddProgress and the message
-                // record Closed instead of the old status.
+                // record AlreadyEvaluated (已评价) instead of the old status.
                 model.Status = ServiceRequestStatusType.AlreadyEvaluated;
                 manager.ModifyServiceRequestDistribution(serviceRequestId.ToString(), ServiceRequestStatusType.AlreadyEvaluated);
                 this.AddProgress(model);

@@ -85,9 +85,9 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
               
                 // Fetches the request so the form opens with its current department and engineer;
                 // the empty second argument is passed as the shown code does elsewhere.
-                var SrInfo = serviceRequestManager.GetServiceRequestInfo(serviceRequestId, "");
+                var serviceRequestInfo = serviceRequestManager.GetServiceRequestInfo(serviceRequestId, "");
                
-                return View(SrInfo);
+                return View(serviceRequestInfo);
             }
             catch (Exception ex)
             {
@@ -111,10 +111,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             progressInfo.Remark = "服务请求" + CommunityEntityTool.GetEnumDescription(model.Status) + "。";
             if (model.Status == ServiceRequestStatusType.Dispatching)
             {
-                var excurotInfo = new EmployeeManager(CurrentUserInfo).GetEmployeeInfoByTypeId(model.ExcutorTypeID);
+                var excutorInfo = new EmployeeManager(CurrentUserInfo).GetEmployeeInfoByTypeId(model.ExcutorTypeID);
                 // Replaces the generic status remark; both links carry the engineer's type id and
                 // phone so the page script can open a chat or start a call.
-                progressInfo.Remark = string.Format("服务请求已派工给服务工程师<a href=\"javascript:void(0)\" type-id=\"{0}\" class=\"chat-to-excutor\">{1}</a>，联系方式<a href=\"javascript:void(0)\" mobile-phone=\"{2}\" class=\"call-to-excutor\">{2}</a>", excurotInfo.TypeID, excurotInfo.Name, excurotInfo.MobilePhone);
+                progressInfo.Remark = string.Format("服务请求已派工给服务工程师<a href=\"javascript:void(0)\" type-id=\"{0}\" class=\"chat-to-excutor\">{1}</a>，联系方式<a href=\"javascript:void(0)\" mobile-phone=\"{2}\" class=\"call-to-excutor\">{2}</a>", excutorInfo.TypeID, excutorInfo.Name, excutorInfo.MobilePhone);
             }
             progressInfo.SourceType = ServiceRequestProgressSourceType.System;
             var serviceRequestManager = new ServiceRequestManager(CurrentUserInfo);
@@ -129,14 +129,14 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             {
                 var serviceRequestManager = new ServiceRequestManager(CurrentUserInfo);
               
-                var SrInfo = serviceRequestManager.GetServiceRequestInfo(serviceRequestId, "");
+                var serviceRequestInfo = serviceRequestManager.GetServiceRequestInfo(serviceRequestId, "");
                 // An unknown id is not an error here: nothing is modified and the caller still
                 // receives success.
-                if (SrInfo!=null)
+                if (serviceRequestInfo!=null)
                 {
                     // The current status is passed through so distribution changes department and
                     // engineer only; the bulk save passes null for status instead.
-                    serviceRequestManager.ModifyServiceRequestDistribution(serviceRequestId.ToString(), SrInfo.Status, deparmentTypeId, string.Empty, string.Empty, excutorTypeID);
+                    serviceRequestManager.ModifyServiceRequestDistribution(serviceRequestId.ToString(), serviceRequestInfo.Status, deparmentTypeId, string.Empty, string.Empty, excutorTypeID);
                 }
                 return CrmJson(true);
             }
