@@ -18,15 +18,15 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 
 
                 //获得当前用户在[服务请求管理]插件中的操作类型
-                var serviceRequestManger = new ServiceRequestManager(CurrentUserInfo);
-                var serviceRequestRight = serviceRequestManger.GetServiceRequestRightInfo(CurrentUserInfo.TypeID, InterunitCircleRightObjectType.User);
-                if (serviceRequestRight == null) serviceRequestRight = new ServiceRequestRightInfo() { };
+                var serviceRequestManager = new ServiceRequestManager(CurrentUserInfo);
+                var serviceRequestRight = serviceRequestManager.GetServiceRequestRightInfo(CurrentUserInfo.TypeID, InterunitCircleRightObjectType.User);
+                if (serviceRequestRight == null) serviceRequestRight = new ServiceRequestRightInfo();
                 ViewBag.ServiceRequestRight = serviceRequestRight;
 
                 ViewBag.CurrentUserIsInSide = CurrentUserInfo.IsInSide;
 
                 ViewBag.Edit = false;
-                var serviceRequestInfo = serviceRequestManger.GetServiceRequestInfo(serviceRequestId);
+                var serviceRequestInfo = serviceRequestManager.GetServiceRequestInfo(serviceRequestId);
                 if (string.IsNullOrWhiteSpace(serviceRequestInfo.ProductName)) { serviceRequestInfo.ProductName = serviceRequestInfo.ExtendProductName; }//处理轻服务转服务请求产品问题
                 //编辑:待分配状态，指派者具有编辑权限，或有[服务请求管理]的编辑修改权限
                 //编辑:已分配状态，指派者具有编辑权限，处理者具有编辑权限，或有[服务请求管理]的编辑修改权限
@@ -34,11 +34,11 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     (serviceRequestInfo.Status == ServiceRequestStatusType.Dispatching &&
                     serviceRequestInfo.DistributionEmployeeTypeId == CurrentUserInfo.TypeID))
                 {
-                    var edit = (serviceRequestRight.OperationRight & 16) == 16 &&
+                    var edit = (serviceRequestRight.OperationRight & (int)ServiceRequestRightType.EditSelf) == (int)ServiceRequestRightType.EditSelf &&
                                 (serviceRequestInfo.CreatorTypeId == CurrentUserInfo.TypeID ||
                                 serviceRequestInfo.CurrentUserIsAssigner == true ||
                                 serviceRequestInfo.DistributionEmployeeTypeId == CurrentUserInfo.TypeID) ||
-                                (serviceRequestRight.OperationRight & 32) == 32;
+                                (serviceRequestRight.OperationRight & (int)ServiceRequestRightType.EditAll) == (int)ServiceRequestRightType.EditAll;
 
                     if (edit)
                     {
@@ -47,7 +47,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 }
 
                 //获得当前服务类型申请的进展状态
-                ViewBag.ProgressList = serviceRequestManger.GetServiceRequestProgressList(serviceRequestId);
+                ViewBag.ProgressList = serviceRequestManager.GetServiceRequestProgressList(serviceRequestId);
 
                 ViewBag.OperateServiceRequestUrl = this.GetWeiXinUrl("ServiceRequestOperate");
                 ViewBag.OperateServiceEvaluate = this.GetWeiXinUrl("ServiceRequestEvaluateOperate");

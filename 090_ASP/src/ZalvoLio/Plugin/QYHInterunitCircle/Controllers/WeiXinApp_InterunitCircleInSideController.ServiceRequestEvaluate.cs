@@ -74,8 +74,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             {
                 // The manager is built from CurrentUserInfo, so the detail is looked up for the
                 // signed-in user.
-                var param = new ServiceRequestManager(CurrentUserInfo).GetServiceRequestEvaluateDetail(serviceRequestId);
-                return View(param);
+                var evaluateDetail = new ServiceRequestManager(CurrentUserInfo).GetServiceRequestEvaluateDetail(serviceRequestId);
+                return View(evaluateDetail);
             }
             catch (Exception ex)
             {
