@@ -50,7 +50,7 @@ namespace ZalvoLio.Web.Controllers
                 //修改最后回复时间
                 bllTopicMgr.UpdateReplayCount(newInfo.ColumnTypeID, newInfo.ParentTypeID);
                 //处理员工积分
-                EmployeeIntegral(newInfo.ColumnTypeID, newInfo.TypeID, newInfo.ParentTypeID, newInfo.DataType == 2 || newInfo.DataType == 20, TopicCreatorTypeID);
+                EmployeeIntegral(newInfo.ColumnTypeID, newInfo.TypeID, newInfo.ParentTypeID, newInfo.DataType == (int)BbsTopicType.TopicReply || newInfo.DataType == 20, TopicCreatorTypeID);
 
                 // These fields are set on the returned object only after saving, so the item shows
                 // the current user and time.

@@ -71,9 +71,9 @@ namespace ZalvoLio.Web.Controllers
                     // Passing either of these column right bits grants access; otherwise both bits
                     // 1 and 8 must be set, so holding only one of them still redirects to the
                     // error page.
-                    if (!right[2] && !right[32768])
+                    if (!right[(int)BbsRightType.Manage] && !right[(int)BbsRightType.Master])
                     {
-                        if (!right[1] || !right[8])
+                        if (!right[(int)BbsRightType.ColumnVisible] || !right[(int)BbsRightType.Read])
                         {
                             return RedirectToErrorPage("您无权限查看此文章。");
                         }

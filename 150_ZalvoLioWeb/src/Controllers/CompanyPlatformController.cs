@@ -149,7 +149,7 @@ namespace ZalvoLio.Web.Controllers
                     );
                 // The total is just the length of the returned list, so this endpoint does not
                 // page; the count is whatever the filter produced.
-                result.TotalCount = (int)result.List.Count;
+                result.TotalCount = result.List.Count;
 
                 return CrmJson(result);
             }
@@ -179,13 +179,13 @@ namespace ZalvoLio.Web.Controllers
                 bool isAdmin = CurrentUserInfo.IsAdmin;
 
                 // The rights are a flag set; each ViewBag flag below is true for admins, for
-                // TopicAdmin or Create holders, or for the one specific flag.
+                // Manage or CreateArticle holders, or for the one specific flag.
                 BbsRightType bbsRight = new RightManager().GetBBSRight(id);//当前新闻分类下的权限
 
                 //是否能创建话题
                 ViewBag.BbsRight = bbsRight;
 
-                // Holding TopicAdmin or Create implies every per-topic right here, so removing
+                // Holding Manage or CreateArticle implies every per-topic right here, so removing
                 // those terms would hide actions from category managers.
                 ViewBag.IsDisplayAuthor = isAdmin || (((bbsRight & BbsRightType.Manage) == BbsRightType.Manage) || ((bbsRight & BbsRightType.CreateArticle) == BbsRightType.CreateArticle) || ((bbsRight & BbsRightType.DisplayAuthor) == BbsRightType.DisplayAuthor));
                 //是否能阅读话题'
