@@ -892,7 +892,7 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 //*************系统管理*************************************************
-                bool andePerson = htModuleViewRight.ContainsKey(RightModuleViewType.Organiza.ToString()) && (bool)htModuleViewRight[RightModuleViewType.Organiza.ToString()];
+                bool organizationView = htModuleViewRight.ContainsKey(RightModuleViewType.Organiza.ToString()) && (bool)htModuleViewRight[RightModuleViewType.Organiza.ToString()];
                 bool product = htModuleViewRight.ContainsKey(RightModuleViewType.Product.ToString()) && (bool)htModuleViewRight[RightModuleViewType.Product.ToString()];
                 menuItems.Add("系统管理");
                 if (sbJSArray.Length > 0)
@@ -904,7 +904,7 @@ namespace ZalvoLio.Web.Controllers
                     .Append(@"{items: [");
 
 
-                if (isAdmin || andePerson)
+                if (isAdmin || organizationView)
                 {
                     sbJSArray.Append(@"{ text: '部门|职员', url: '~/SystemManage/EmployeeIndex/' },");
                 }
@@ -924,7 +924,7 @@ namespace ZalvoLio.Web.Controllers
                         { text: '在线导入', url: '~/SystemManage/OnlineImportIndex/' },
                     ");
                 }
-                if (isAdmin || andePerson || product)
+                if (isAdmin || organizationView || product)
                 {
                     sbJSArray.Append(@"'-',");
                 }

@@ -565,14 +565,11 @@ namespace ZalvoLio.Web.Controllers
                     secondStrings = first.Split(':');
                     
 
-                    column.ColumnTypeID = secondStrings[0].ToString();
-                    column.ExecuteFlag = Convert.ToInt32(secondStrings[1].ToString());
+                    column.ColumnTypeID = secondStrings[0];
+                    column.ExecuteFlag = Convert.ToInt32(secondStrings[1]);
                     column.EmployeeTypeID = CurrentUserInfo.TypeID;
                     
-                    int? j = column.ExecuteFlag;
-                    // ExecuteFlag was assigned from an int, so j is never null here and the null
-                    // test adds nothing.
-                    if (j == 1 && j != null)
+                    if (column.ExecuteFlag == 1)
                     {
                         column.ParameterValue = i;
                         i++;
@@ -702,7 +699,6 @@ namespace ZalvoLio.Web.Controllers
                         configItemInfo.Value = "open";
                         configItemInfo.Title = "PersonalPlatform";
                         configItemInfo.Description = "数据窗口显示状态";
-                        configItemInfo.ParameterName = configItemInfo.ParameterName;
                     }
                     configItemInfoDic.Add(configItemInfo.ParameterName, configItemInfo);
                 }

@@ -88,7 +88,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 BitVector32 power = new BitVector32((int)new RightManager().GetBBSRight(columnTypeID));
                 bool canAdmin = (UserHelper.CurrentUser != null) && UserHelper.CurrentUser.IsAdmin;
-                bool canCancel = canAdmin || power[1 << 15] || power[1 << 1];
+                bool canCancel = canAdmin || power[(int)BbsRightType.Master] || power[(int)BbsRightType.Manage];
                 return CrmJson(canCancel);
             }
             catch (Exception ex)
