@@ -99,8 +99,8 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                SalesTaskManager contractManager = new SalesTaskManager();
-                SalesTaskInfo info = contractManager.GetSalesTaskDetail(typeId);
+                SalesTaskManager salesTaskManager = new SalesTaskManager();
+                SalesTaskInfo info = salesTaskManager.GetSalesTaskDetail(typeId);
                 // Printing uses the detail fields of template 1, the same ones SalesOrderTemplate
                 // edits.
                 this.ViewBag.template = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.MyTask, FieldType = FieldTemplateFieldType.All, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Template });
@@ -368,7 +368,7 @@ namespace ZalvoLio.Web.Controllers
                 var config = ConfigBuilder.Create<SalesConfigInfo>(true);
                 // Status 12 blocks opening the progress-note page unless IfCanDelSaleTaskAt9 is
                 // set. The exception text reaches the error page.
-                if (saleTaskInfo.StatusID == 12 && !config.IfCanDelSaleTaskAt9) { throw new BusinessException("跟单完成，不允许添加新的进展记录"); }
+                if (saleTaskInfo.StatusID == (int)SalesTaskStatus.FailFinished && !config.IfCanDelSaleTaskAt9) { throw new BusinessException("跟单完成，不允许添加新的进展记录"); }
                 this.ViewBag.SalesTaskInfo = saleTaskInfo;
                 return View();
             }

@@ -68,57 +68,57 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.CoService = !(salesTaskConfig.Find(p => p.Type == CrmBizObjectType.Service) == null);
                 ViewBag.hasSms = RightHelper.SmsEnable();
 
-                RightManager rihgtManager = new RightManager();
+                RightManager rightManager = new RightManager();
                 int right = 0;
                 string strMemo = "";
                 // The right comes back as a bit set in right, and strMemo holds the user ID that
-                // the PersonalWrite and PersonalDelete checks compare against.
-                rihgtManager.GetSingleRecordRight(CrmBizObjectType.SalesTask, RightModuleOpType.SalesTaskOper, RightModuleViewType.SalesTaskView, typeId, out right, out strMemo);
+                // the EditSelf and DelSelf checks compare against.
+                rightManager.GetSingleRecordRight(CrmBizObjectType.SalesTask, RightModuleOpType.SalesTaskOper, RightModuleViewType.SalesTaskView, typeId, out right, out strMemo);
 
-                OperationRightType R = (OperationRightType)right;
-                // Edit is granted by the full Write bit, or by PersonalWrite only when the memo
+                OperationRightType opRight = (OperationRightType)right;
+                // Edit is granted by the EditAll bit, or by EditSelf only when the memo
                 // returned with the right equals the current user's TypeID, so a personal right
                 // never unlocks another user's record.
-                ViewBag.Edit = (R & OperationRightType.EditAll) == OperationRightType.EditAll || ((R & OperationRightType.EditSelf) == OperationRightType.EditSelf && strMemo == CurrentUserInfo.TypeID);
-                // Delete follows the same rule as Edit: the full Delete bit, or PersonalDelete
+                ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && strMemo == CurrentUserInfo.TypeID);
+                // Delete follows the same rule as Edit: the DelAll bit, or DelSelf
                 // with a memo matching the current user's TypeID.
-                ViewBag.Delete = (R & OperationRightType.DelAll) == OperationRightType.DelAll || ((R & OperationRightType.DelSelf) == OperationRightType.DelSelf && strMemo == CurrentUserInfo.TypeID);
-                ViewBag.Export = (R & OperationRightType.Export) == OperationRightType.Export;
-                ViewBag.Print = (R & OperationRightType.Print) == OperationRightType.Print;
-                ViewBag.ChangeOwner = (R & OperationRightType.ChangeOwner) == OperationRightType.ChangeOwner;
+                ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && strMemo == CurrentUserInfo.TypeID);
+                ViewBag.Export = (opRight & OperationRightType.Export) == OperationRightType.Export;
+                ViewBag.Print = (opRight & OperationRightType.Print) == OperationRightType.Print;
+                ViewBag.ChangeOwner = (opRight & OperationRightType.ChangeOwner) == OperationRightType.ChangeOwner;
                 // Replying is allowed by default and is only taken away below when the task has
                 // failed.
                 ViewBag.WriteLog = true;
 
                 //价目表权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.PriceOper, "");
+                opRight = rightManager.GetOperationRight(RightModuleOpType.PriceOper, "");
                 // Each module's Add flag tests only the Add bit of its operation right; the empty
                 // string asks for the module-wide right rather than a single record's.
-                ViewBag.PriceAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
+                ViewBag.PriceAdd = ((opRight & OperationRightType.Add) == OperationRightType.Add);
 
                 //合同权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.ContractOper, "");
-                ViewBag.ContractAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
+                opRight = rightManager.GetOperationRight(RightModuleOpType.ContractOper, "");
+                ViewBag.ContractAdd = ((opRight & OperationRightType.Add) == OperationRightType.Add);
 
                 //登记表权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.SalesRegisterOper, "");
-                ViewBag.SalesRegisterAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
+                opRight = rightManager.GetOperationRight(RightModuleOpType.SalesRegisterOper, "");
+                ViewBag.SalesRegisterAdd = ((opRight & OperationRightType.Add) == OperationRightType.Add);
 
                 //客户交互权限
-                ViewBag.ScheduleAdd = rihgtManager.GetViewRight(RightModuleViewType.ScheduleView) > ViewRightType.None;
+                ViewBag.ScheduleAdd = rightManager.GetViewRight(RightModuleViewType.ScheduleView) > ViewRightType.None;
 
                 //费用权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.FeeManageOper, "");
-                ViewBag.FeeAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
+                opRight = rightManager.GetOperationRight(RightModuleOpType.FeeManageOper, "");
+                ViewBag.FeeAdd = ((opRight & OperationRightType.Add) == OperationRightType.Add);
 
                 //活动权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.ActivityOper, "");
-                ViewBag.ActivityAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
+                opRight = rightManager.GetOperationRight(RightModuleOpType.ActivityOper, "");
+                ViewBag.ActivityAdd = ((opRight & OperationRightType.Add) == OperationRightType.Add);
 
 
                 //服务权限
-                R = rihgtManager.GetOperationRight(RightModuleOpType.Service, "");
-                ViewBag.ServiceAdd = ((R & OperationRightType.Add) == OperationRightType.Add);
+                opRight = rightManager.GetOperationRight(RightModuleOpType.Service, "");
+                ViewBag.ServiceAdd = ((opRight & OperationRightType.Add) == OperationRightType.Add);
 
 
                 var salesTaskManager = new SalesTaskManager();

@@ -71,8 +71,8 @@ namespace ZalvoLio.Web.Controllers
                     filter.AdvancedConditionList = jserializer.Deserialize<List<Model.AdvancedQueryConditionInfo>>(reader);
                 }
 
-                var manger = new BLL.SalesTaskManager();
-                return CrmJson(manger.GetSalesTaskList(filter, pageIndex.Value, pageSize.Value, 0));
+                var manager = new BLL.SalesTaskManager();
+                return CrmJson(manager.GetSalesTaskList(filter, pageIndex.Value, pageSize.Value, 0));
             }
             catch (Exception ex) { return CrmJson(ex); }
         }
@@ -92,8 +92,8 @@ namespace ZalvoLio.Web.Controllers
                     filter.AdvancedConditionList = jserializer.Deserialize<List<Model.AdvancedQueryConditionInfo>>(reader);
                 }
 
-                var manger = new BLL.SalesTaskManager();
-                return CrmJson(manger.GetSalesTaskList_ColTotal(filter));
+                var manager = new BLL.SalesTaskManager();
+                return CrmJson(manager.GetSalesTaskList_ColTotal(filter));
             }
             catch (Exception ex) { return CrmJson(ex); }
         }
@@ -109,12 +109,11 @@ namespace ZalvoLio.Web.Controllers
                 // DayOfWeek numbers Sunday as 0 and Monday as 1, so "1 - weekNum" steps back to
                 // Monday: a Wednesday (3) gives the Monday two days earlier, and a Sunday is
                 // counted as 7 so that it gives the Monday six days earlier.
-                int weekNum = Convert.ToInt32(dt.DayOfWeek.ToString("d"));
+                int weekNum = (int)dt.DayOfWeek;
                 if (weekNum == 0) { weekNum = 7; }
-                // Despite the name, weekEnd is the Monday that starts the current week, and every
+                // weekStart is the Monday that starts the current week, and every
                 // window and label below is measured from it.
-                var weekEnd = dt.AddDays(1 - weekNum);
-                var w8BeginTime = weekEnd.AddDays(-49);
+                var weekStart = dt.AddDays(1 - weekNum);
                 var list = new BLL.SalesTaskManager().GetStatusListOf8WeeksByIds(typeIdListStr);
 
                 // A null typeIdListStr throws here, and the catch block returns it as a JSON
@@ -150,14 +149,14 @@ namespace ZalvoLio.Web.Controllers
                     // missing week can copy the value of the week after it.
                     for (int i = 6; i >= 0; i--)
                     {
-                        // Week i covers [weekEnd - 7*(7-i), weekEnd - 7*(6-i)): i = 6 is the seven
-                        // days before weekEnd, and i = 0 starts 49 days before it. The start is
+                        // Week i covers [weekStart - 7*(7-i), weekStart - 7*(6-i)): i = 6 is the seven
+                        // days before weekStart, and i = 0 starts 49 days before it. The start is
                         // inclusive and the end exclusive, so each record falls in exactly one
                         // week.
-                        tempList = list.Where(p => (Convert.ToString(p.Type) == "价格提成" || Convert.ToString(p.Type) == "新增利润提成" || Convert.ToString(p.Type) == "利润提成") && p.CreateDate >= weekEnd.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekEnd.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedPriceReviewItemId == typeid).ToList();
+                        tempList = list.Where(p => (Convert.ToString(p.Type) == "价格提成" || Convert.ToString(p.Type) == "新增利润提成" || Convert.ToString(p.Type) == "利润提成") && p.CreateDate >= weekStart.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekStart.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedPriceReviewItemId == typeid).ToList();
                         if (tempList.Count == 0)
                         {
-                            tempList = list.Where(p => Convert.ToString(p.Type) == "服务提成" && p.CreateDate >= weekEnd.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekEnd.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedServiceOrderId == typeid).ToList();
+                            tempList = list.Where(p => Convert.ToString(p.Type) == "服务提成" && p.CreateDate >= weekStart.AddDays(-7 * (7 - i)).Date && p.CreateDate < weekStart.AddDays(-7 * (7 - 1 - i)).Date && p.RelatedServiceOrderId == typeid).ToList();
                         }
                         if (tempList.Count == 0)
                         {
@@ -174,17 +173,17 @@ namespace ZalvoLio.Web.Controllers
                     pItemList.Add(new { typeid = typeid, statuslist = w8list });
                 }
                 // Labels run newest first, from the current week back to the one starting 49 days
-                // before weekEnd, while index 7 of each statuslist holds the current status.
+                // before weekStart, while index 7 of each statuslist holds the current status.
                 var statusWeekList = new string[] 
                 { 
-                    weekEnd.ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(6).ToString("yyyy-MM-dd"),                    
-                    weekEnd.AddDays(- 7).ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(- 1).ToString("yyyy-MM-dd"),
-                    weekEnd.AddDays(- 14).ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(- 8).ToString("yyyy-MM-dd"),
-                    weekEnd.AddDays(- 21).ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(- 15).ToString("yyyy-MM-dd"),
-                    weekEnd.AddDays(- 28).ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(- 22).ToString("yyyy-MM-dd"),
-                    weekEnd.AddDays(- 35).ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(- 29).ToString("yyyy-MM-dd"),
-                    weekEnd.AddDays(- 42).ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(- 36).ToString("yyyy-MM-dd"),
-                    weekEnd.AddDays(- 49).ToString("yyyy-MM-dd") + "~" + weekEnd.AddDays(- 43).ToString("yyyy-MM-dd")
+                    weekStart.ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(6).ToString("yyyy-MM-dd"),                    
+                    weekStart.AddDays(- 7).ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(- 1).ToString("yyyy-MM-dd"),
+                    weekStart.AddDays(- 14).ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(- 8).ToString("yyyy-MM-dd"),
+                    weekStart.AddDays(- 21).ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(- 15).ToString("yyyy-MM-dd"),
+                    weekStart.AddDays(- 28).ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(- 22).ToString("yyyy-MM-dd"),
+                    weekStart.AddDays(- 35).ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(- 29).ToString("yyyy-MM-dd"),
+                    weekStart.AddDays(- 42).ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(- 36).ToString("yyyy-MM-dd"),
+                    weekStart.AddDays(- 49).ToString("yyyy-MM-dd") + "~" + weekStart.AddDays(- 43).ToString("yyyy-MM-dd")
                 };
                 return CrmJson(new { retlist = pItemList, statuslist = statusWeekList });
             }

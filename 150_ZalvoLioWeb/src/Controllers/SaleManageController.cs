@@ -73,8 +73,8 @@ namespace ZalvoLio.Web.Controllers
 
                 // Rights are bit flags: bit value 1 grants add, 512 grants export. For example,
                 // opright 513 enables both.
-                ViewBag.Add = ((int)opright & 1) == 1;
-                ViewBag.Export = ((int)opright & 512) == 512;
+                ViewBag.Add = (opright & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Export = (opright & OperationRightType.Export) == OperationRightType.Export;
                 ViewBag.StyleID = StyleID;
 
                 TreeTypeInfo tti = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo,
