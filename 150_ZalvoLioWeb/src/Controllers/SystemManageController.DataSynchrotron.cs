@@ -117,7 +117,7 @@ namespace ZalvoLio.Web.Controllers
                             IsExpendFifthLevel = true
                         }
                    );
-                    // Only the Graspy6 and GraspA8 products have a commodity tree here.
+                    // Only the V3 and A8 products have a commodity tree here.
                     if (productType == Model.GraspProductType.V3)
                     {
                         var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.V3CommodityStyle, 1);
@@ -138,7 +138,7 @@ namespace ZalvoLio.Web.Controllers
                     // Staff have no category tree on the CRM side. An empty JSON array still gives
                     // the view valid tree data to render.
                     ViewBag.LeftTreeData = "[]";
-                    // Only Graspy6 supplies an employee tree here.
+                    // Only V3 supplies an employee tree here.
                     if (productType == Model.GraspProductType.V3)
                     {
                         var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.V3Employee, 1);
@@ -168,7 +168,7 @@ namespace ZalvoLio.Web.Controllers
                                 IsExpendFifthLevel = true
                             }
                     );
-                    // Only Graspy6 and GraspA8 supply a department tree here.
+                    // Only V3 and A8 supply a department tree here.
                     if (productType == Model.GraspProductType.V3)
                     {
                         var rightTreeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, TreeType.V3Department, 1);

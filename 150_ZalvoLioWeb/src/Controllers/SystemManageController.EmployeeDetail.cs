@@ -29,15 +29,15 @@ namespace ZalvoLio.Web.Controllers
             {
                 ViewBag.WorkFlowEnabled = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.WorkFlow, CurrentUserInfo.TypeID);
                 var bll = new RightManager();
-                var typeId1 = 0;
+                var rightValue = 0;
                 var message = "";
-                bll.GetSingleRecordRight(CrmBizObjectType.Employee, RightModuleOpType.Select, RightModuleViewType.EmployeeDetail,  typeId, out typeId1, out message);
-                var individualCustomerRight = (OperationRightType)typeId1;
-                ViewBag.Edit = (individualCustomerRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((individualCustomerRight & OperationRightType.EditAll) == OperationRightType.EditAll && typeId == CurrentUserInfo.TypeID);
-                ViewBag.Inactive = (individualCustomerRight & OperationRightType.EditAll) == OperationRightType.EditAll && typeId != CurrentUserInfo.TypeID;
-                ViewBag.Delete = (individualCustomerRight & OperationRightType.DelAll) == OperationRightType.DelAll && typeId != CurrentUserInfo.TypeID;
-                ViewBag.Export = (individualCustomerRight & OperationRightType.Export) == OperationRightType.Export;
-                ViewBag.Print = (individualCustomerRight & OperationRightType.Print) == OperationRightType.Print;
+                bll.GetSingleRecordRight(CrmBizObjectType.Employee, RightModuleOpType.Select, RightModuleViewType.EmployeeDetail,  typeId, out rightValue, out message);
+                var employeeRight = (OperationRightType)rightValue;
+                ViewBag.Edit = (employeeRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((employeeRight & OperationRightType.EditAll) == OperationRightType.EditAll && typeId == CurrentUserInfo.TypeID);
+                ViewBag.Inactive = (employeeRight & OperationRightType.EditAll) == OperationRightType.EditAll && typeId != CurrentUserInfo.TypeID;
+                ViewBag.Delete = (employeeRight & OperationRightType.DelAll) == OperationRightType.DelAll && typeId != CurrentUserInfo.TypeID;
+                ViewBag.Export = (employeeRight & OperationRightType.Export) == OperationRightType.Export;
+                ViewBag.Print = (employeeRight & OperationRightType.Print) == OperationRightType.Print;
                 typeId = typeId.ReplaceSqlInjectChar();
                 ViewBag.EmployeePhoto = new AnnexManager().GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.EmployeePhoto, CobjectTypeID = typeId });
                 EmployeeManager employeemanager = new EmployeeManager();
@@ -122,7 +122,7 @@ namespace ZalvoLio.Web.Controllers
             }
             catch (Exception ex)
             {
-                return RedirectToErrorPage(ex.Message.ToString());
+                return RedirectToErrorPage(ex.Message);
             }
 
         }

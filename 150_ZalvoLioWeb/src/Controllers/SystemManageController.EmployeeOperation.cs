@@ -36,13 +36,13 @@ namespace ZalvoLio.Web.Controllers
                     EmployeeManager employeeManager = new EmployeeManager();
                     model = employeeManager.GetEmployeeExtInfoByTypeId(typeId);
 
-                    int column;
-                    string ext;
-                    rightManager.GetSingleRecordRight(CrmBizObjectType.Employee, RightModuleOpType.Employee, RightModuleViewType.List, typeId, out column, out ext);
+                    int rightValue;
+                    string creatorTypeId;
+                    rightManager.GetSingleRecordRight(CrmBizObjectType.Employee, RightModuleOpType.Employee, RightModuleViewType.List, typeId, out rightValue, out creatorTypeId);
 
                     ViewBag.EditDepartment = rightManager.HasOperationRight(RightModuleSpecialType.DepartmentCanModify);
 
-                    if (!(CurrentUserInfo.TypeID == model.TypeID && (column & 2) == 2) && (column & 4) != 4)
+                    if (!(CurrentUserInfo.TypeID == model.TypeID && (rightValue & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf) && (rightValue & (int)OperationRightType.EditAll) != (int)OperationRightType.EditAll)
                     {
                         throw new CrmRightException("对不起，对指定的职员数据您没有修改权限。");
                     }
@@ -233,8 +233,6 @@ namespace ZalvoLio.Web.Controllers
 
             try
             {
-                ListAndTotalCount<EmployeeInfo> list = new ListAndTotalCount<EmployeeInfo>();
-
                 EmployeeManager em = new EmployeeManager();
 
                 filter.IsActive = "0";
@@ -242,7 +240,7 @@ namespace ZalvoLio.Web.Controllers
                 filter.Object = "3";
                 filter.Style = "0";
 
-                list = em.GetList(filter, pageIndex, pageSize, string.Empty, 0);
+                ListAndTotalCount<EmployeeInfo> list = em.GetList(filter, pageIndex, pageSize, string.Empty, 0);
 
 
                 return CrmJson(list);

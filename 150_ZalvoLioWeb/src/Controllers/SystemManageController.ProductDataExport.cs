@@ -36,7 +36,7 @@ namespace ZalvoLio.Web.Controllers
             }
             catch (Exception ex)
             {
-                return RedirectToErrorPage(ex.Message.ToString());
+                return RedirectToErrorPage(ex.Message);
             }
 
         }
@@ -157,10 +157,10 @@ namespace ZalvoLio.Web.Controllers
                 TemplateId = 1,
                 TemplateUsedType = UsedType
             };
-            var c = templateFieldManager.GetFieldList(fieldListFilter, (UsedType == FieldTemplateUsedType.TelephonyList) ? new List<string> { "TAG_EMPLOYEE_CREATEDATE", "TAG_EMPLOYEE_MODIFYDATE" } : null);
-            ViewBag.ExperienceColumns = c.FindAll(item => item.CoTableField.Contains("InRecordExperience") || item.CoTableField.Contains("FimalExperience") || item.CoTableField.Contains("TranExperience") || item.CoTableField.Contains("EduExperience") || item.CoTableField.Contains("WorkExperience"));
-            c.RemoveAll(item => item.CoTableField.Contains("InRecordExperience") || item.CoTableField.Contains("FimalExperience") || item.CoTableField.Contains("TranExperience") || item.CoTableField.Contains("EduExperience") || item.CoTableField.Contains("WorkExperience"));
-            ViewBag.BaseColumns = c;
+            var columns = templateFieldManager.GetFieldList(fieldListFilter, (UsedType == FieldTemplateUsedType.TelephonyList) ? new List<string> { "TAG_EMPLOYEE_CREATEDATE", "TAG_EMPLOYEE_MODIFYDATE" } : null);
+            ViewBag.ExperienceColumns = columns.FindAll(item => item.CoTableField.Contains("InRecordExperience") || item.CoTableField.Contains("FimalExperience") || item.CoTableField.Contains("TranExperience") || item.CoTableField.Contains("EduExperience") || item.CoTableField.Contains("WorkExperience"));
+            columns.RemoveAll(item => item.CoTableField.Contains("InRecordExperience") || item.CoTableField.Contains("FimalExperience") || item.CoTableField.Contains("TranExperience") || item.CoTableField.Contains("EduExperience") || item.CoTableField.Contains("WorkExperience"));
+            ViewBag.BaseColumns = columns;
         }
 
         [HttpGet]
@@ -170,9 +170,9 @@ namespace ZalvoLio.Web.Controllers
             {
                 var rightManager = new RightManager();
                 OperationRightType RightValue = rightManager.GetOperationRight(RightModuleOpType.EmployeeOper, "");
-                ViewBag.Add = ((int)RightValue & (int)OperationRightType.Add) == (int)OperationRightType.Add;
-                ViewBag.Export = ((int)RightValue & (int)OperationRightType.Export) == (int)OperationRightType.Export;
-                ViewBag.ViewDisMission = ((int)RightValue & (int)OperationRightType.ViewMine) == (int)OperationRightType.ViewMine || ((int)RightValue & (int)OperationRightType.ViewFellow) == (int)OperationRightType.ViewFellow;
+                ViewBag.Add = (RightValue & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Export = (RightValue & OperationRightType.Export) == OperationRightType.Export;
+                ViewBag.ViewDisMission = (RightValue & OperationRightType.ViewMine) == OperationRightType.ViewMine || (RightValue & OperationRightType.ViewFellow) == OperationRightType.ViewFellow;
                 ViewBag.SMSSend = ZalvoLio.Web.RightHelper.SmsEnable();
                 ViewBag.IsModuleableVersion = ModuleValidateManager.Instance.IsModuleableVersion;
                 DataTable dtDep = new DepartmentManager().GetDepartments(true);
@@ -192,9 +192,9 @@ namespace ZalvoLio.Web.Controllers
                      TemplateId = 1,
                      TemplateUsedType = FieldTemplateUsedType.Biz
                  };
-                var c = new TemplateFieldManager().GetFieldList(fieldListFilter);
-                ViewBag.ColumnTemplates = DataViewHelper.GetEmployeeColumnBindString(c);
-                    return View(c);
+                var columns = new TemplateFieldManager().GetFieldList(fieldListFilter);
+                ViewBag.ColumnTemplates = DataViewHelper.GetEmployeeColumnBindString(columns);
+                    return View(columns);
             }
             catch (Exception ex)
             {
@@ -208,14 +208,13 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                ListAndTotalCount<EmployeeInfo> employeeList = new ListAndTotalCount<EmployeeInfo>();
                 var employee = new EmployeeManager();
                 filter.Object = "3";
                 if (!string.IsNullOrWhiteSpace(filter.Keywords))
                 {
                     filter.Keywords = Server.UrlDecode(filter.Keywords);
                 }
-                    employeeList = employee.GetList(filter, pageIndex, pageSize, string.Empty, 0);
+                    ListAndTotalCount<EmployeeInfo> employeeList = employee.GetList(filter, pageIndex, pageSize, string.Empty, 0);
                 return CrmJson(employeeList);
             }
             catch (Exception ex)

@@ -266,9 +266,7 @@ namespace ZalvoLio.Web.Controllers
 
                 options.Add(new ListItem("keywords", keywords));
 
-                // This instance is replaced by GetList's result on the next line.
-                var result = new ListAndTotalCount<IPAddressInfo>();
-                result = ipm.GetList(options, pageIndex.Value, pageSize.Value);
+                var result = ipm.GetList(options, pageIndex.Value, pageSize.Value);
 
                 return CrmJson(result);
             }
@@ -573,9 +571,8 @@ namespace ZalvoLio.Web.Controllers
                 {
                     searchFilter.Keywords = Server.UrlDecode(searchFilter.Keywords);
                 }
-                var result = new ListAndTotalCount<ProductInfo>();
                 // The trailing 0 is passed through to GetProductList as it stands.
-                result = new ProductManager().GetProductList(searchFilter, pageIndex, pageSize, 0);
+                var result = new ProductManager().GetProductList(searchFilter, pageIndex, pageSize, 0);
                 return CrmJson(result);
             }
             catch (Exception ex)
