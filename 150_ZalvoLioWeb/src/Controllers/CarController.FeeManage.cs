@@ -39,7 +39,7 @@ namespace ZalvoLio.Web.Controllers
 
                 //车辆费用审核操作权限
                 OperationRightType budgetRight = bll.GetOperationRight(RightModuleOpType.CarFeeManageList, string.Empty);
-                // Checks only the Approval flag in the combined right flags, so other rights
+                // Checks only the Audit flag in the combined right flags, so other rights
                 // granted alongside it do not matter.
                 bool approveRight = (budgetRight & OperationRightType.Audit) == OperationRightType.Audit;
 

@@ -35,12 +35,12 @@ namespace ZalvoLio.Web.Controllers
                 //页面查看权限判断
                 ViewBag.Edit = ((right & OperationRightType.EditAll) == OperationRightType.EditAll && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
                 ViewBag.Delete = ((right & OperationRightType.DelAll) == OperationRightType.DelAll && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
-                // Review and sign need all three conditions: the bill is not in WaitCheck, the
+                // Review and sign need all three conditions: the bill is not in CheckBefore, the
                 // user holds that role, and the record right includes the matching bit.
                 ViewBag.isCheck = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsCheckor && ((right & OperationRightType.Audit) == OperationRightType.Audit);
                 ViewBag.isSign = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsSignPerson && ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 ViewBag.CacnelRight = rightManager.HasOperationRight(RightModuleSpecialType.CarMaintainCancel) || CurrentUserInfo.IsAdmin;
-                // isEnd is true while the bill is neither End nor Invalid, so it gates edit and
+                // isEnd is true while the bill is neither Completed nor Cancel, so it gates edit and
                 // return to bills that are still open.
                 bool isEnd = !(maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Completed || maintenBill.ExecuteStateType == OA.CarMaintainBillExecuteStateType.Cancel);
                 ViewBag.AllowEdit = isEnd && !ViewBag.FlowIsStart && (isCreatorOrHandPerson || CurrentUserInfo.IsAdmin);

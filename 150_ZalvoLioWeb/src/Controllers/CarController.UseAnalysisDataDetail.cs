@@ -50,12 +50,12 @@ namespace ZalvoLio.Web.Controllers
                     tempdate = tempdate.SundayDate();
                 }
 
-                if (interval != null && interval.HasValue)
+                if (interval.HasValue)
                 {
                     // The interval shifts whole weeks from the chosen start. Negative values go
                     // back, so -1 shows the previous seven days and 2 shows the week two weeks
                     // ahead.
-                    tempdate = tempdate.AddDays((int)interval * 7);
+                    tempdate = tempdate.AddDays(interval.Value * 7);
                 }
                 // startDate stays fixed for all seven days, while tempdate is reused as the
                 // current day inside the loop.
@@ -425,7 +425,7 @@ namespace ZalvoLio.Web.Controllers
                                 {
                                     addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【"+((CarMaintainType)model.MaintainType== CarMaintainType.YearDetection?"年检":"维修")+"】【未审】" + HttpUtility.HtmlEncode(model.Subject) + "</a>";
+                                            + v_date + "~" + dateshow + " 【"+(model.MaintainType== CarMaintainType.YearDetection?"年检":"维修")+"】【未审】" + HttpUtility.HtmlEncode(model.Subject) + "</a>";
                                     removestr = "&nbsp;&nbsp;<img alt=\"删除\" title=\"删除\" onclick=\"removeCarMaintain('" + model.ID + "')\" src=\"" + ResourceRef.ImageUrl("imgs/s.gif") + "\" class=\"icon_remove\"/></p>";
                                     // For maintenance, returnstr is the finish button, which ends
                                     // an inspection or repair, rather than a car return.
@@ -447,19 +447,19 @@ namespace ZalvoLio.Web.Controllers
                                         case CarMaintainBillExecuteStateType.Runing:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
+                                            + v_date + "~" + dateshow + " 【" + (model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "<span style='color:Green'>(执行中)</span></a>";
                                             break;
                                         case CarMaintainBillExecuteStateType.NoReturnBack:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
+                                            + v_date + "~" + dateshow + " 【" + (model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "<span style='color:Red'>(超期未还)</span></a>";
                                             break;
                                         default:
                                             addstr = "<p><a href=\"javascript:crm.OA.CarMaintain.details("
                                             + model.ID + ",'车辆维修详情','reLoadPage')\">"
-                                            + v_date + "~" + dateshow + " 【" + ((CarMaintainType)model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
+                                            + v_date + "~" + dateshow + " 【" + (model.MaintainType == CarMaintainType.YearDetection ? "年检" : "维修") + "】"
                                             + HttpUtility.HtmlEncode(model.Subject) + "</a>";
                                             break;
                                     }
