@@ -67,11 +67,11 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Delete = ((opRight & OperationRightType.DelAll) == OperationRightType.DelAll) ||
                     (((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf) && ownerType == CurrentUserInfo.TypeID);
 
-                // Secret fields are visible with the InterunitFuMin right or to the owner, whether
+                // Secret fields are visible with the SeeSecrecy right or to the owner, whether
                 // or not the protection period has ended.
                 ViewBag.SeeSecret = (opRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || ownerType == CurrentUserInfo.TypeID;
 
-                // After protection ends, edit and delete also need the InterunitProtectOver flag.
+                // After protection ends, edit and delete also need the ProtectTime flag.
                 // This runs after Edit and Delete are first set, so it can only narrow them.
                 if (isEnd)
                 {
@@ -104,7 +104,7 @@ namespace ZalvoLio.Web.Controllers
                 opRight = right.GetOperationRight(RightModuleOpType.ContractOper, "");
                 ViewBag.ContractAdd = (opRight & OperationRightType.Add) == OperationRightType.Add;
 
-                // Scheduling has no add right of its own. Any view right other than NoRight allows
+                // Scheduling has no add right of its own. Any view right other than None allows
                 // adding.
                 ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.ScheduleView) != ViewRightType.None;
 
