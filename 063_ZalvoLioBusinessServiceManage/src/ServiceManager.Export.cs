@@ -36,7 +36,7 @@ namespace ZalvoLio.Business.ServiceManage
                 //获取模板业务类
                 TemplateFieldManager templateFieldBll = new TemplateFieldManager(CurrentUserInfo);
                 //最终返回的DataTable
-                DataTable token = new DataTable();
+                DataTable exportTable = new DataTable();
                 // With an empty filter nothing is queried and the returned table has no columns
                 // and no rows. The export is still written to the log.
                 if (string.IsNullOrWhiteSpace(JSONFilter) == false)
@@ -49,12 +49,12 @@ namespace ZalvoLio.Business.ServiceManage
                     
                     if (string.IsNullOrWhiteSpace(advancedConditionList) == false)
                     {
-                        JsonSerializer jseri = new JsonSerializer();
-                        StringReader stringReade = new StringReader(advancedConditionList);
-                        JsonTextReader readerr = new JsonTextReader(stringReade);
+                        JsonSerializer conditionSerializer = new JsonSerializer();
+                        StringReader conditionStringReader = new StringReader(advancedConditionList);
+                        JsonTextReader conditionJsonReader = new JsonTextReader(conditionStringReader);
                         // When given, the advanced conditions replace whatever
                         // AdvancedConditionList the filter JSON carried.
-                        filter.AdvancedConditionList = jseri.Deserialize<List<AdvancedQueryConditionInfo>>(readerr);
+                        filter.AdvancedConditionList = conditionSerializer.Deserialize<List<AdvancedQueryConditionInfo>>(conditionJsonReader);
                     }
                     //获取模板
                     int templateId = new CRMSystemTemplateManager(CurrentUserInfo).GetDefaultTemplate(CrmBizObjectType.Service, null).TempletID;
@@ -102,9 +102,9 @@ namespace ZalvoLio.Business.ServiceManage
                         // it expands into one column per product detail field further down.
                         // Duplicate header texts are added once, so two fields with the same
                         // TagObjectValue share a single column.
-                        if (! token.Columns.Contains(key) && ! field.Equals("ProductAll"))
+                        if (! exportTable.Columns.Contains(key) && ! field.Equals("ProductAll"))
                         {
-                            token.Columns.Add(key, typeof(string));
+                            exportTable.Columns.Add(key, typeof(string));
                         }
                        
                         if (field.Equals("ProductAll") == true)
@@ -116,9 +116,9 @@ namespace ZalvoLio.Business.ServiceManage
                             {
                                 foreach (ConstDefineCustomSettingInfo customInfo in details)
                                 {
-                                    if (!token.Columns.Contains(customInfo.TagObjectValue))
+                                    if (!exportTable.Columns.Contains(customInfo.TagObjectValue))
                                     {
-                                        token.Columns.Add(customInfo.TagObjectValue, typeof(string));
+                                        exportTable.Columns.Add(customInfo.TagObjectValue, typeof(string));
                                     }
                                 }
                             }
@@ -140,7 +140,7 @@ namespace ZalvoLio.Business.ServiceManage
                     //将资源保存到DataTable中
                     foreach (DataRow dr in serviceExportListTable.Rows)
                     {
-                        DataRow item = token.NewRow();
+                        DataRow item = exportTable.NewRow();
                         //获取此资源的自定义控件的值
                         Dictionary<string, object> customFieldValue = fvm.GetValue(FormFieldType.Service, templateId, dr["TypeID"].ToString(), FormDataType.Query);
 
@@ -160,7 +160,7 @@ namespace ZalvoLio.Business.ServiceManage
                             // the row. Only when a field is not a query column is the form
                             // (extended) value used, so a query column always wins over a custom
                             // value with the same name.
-                            if (serviceExportListTable.Columns.Contains(field) && token.Columns.Contains(key))
+                            if (serviceExportListTable.Columns.Contains(field) && exportTable.Columns.Contains(key))
                             {
                                 //这里需要判断列名中包含的字段
                                 if (field.Equals("QuestionClassification"))
@@ -184,7 +184,7 @@ namespace ZalvoLio.Business.ServiceManage
                                 }
 
                             }
-                            else if (!serviceExportListTable.Columns.Contains(field) && token.Columns.Contains(key) && customFieldValue.Count > 0 && customFieldValue.ContainsKey(field))
+                            else if (!serviceExportListTable.Columns.Contains(field) && exportTable.Columns.Contains(key) && customFieldValue.Count > 0 && customFieldValue.ContainsKey(field))
                             {
                                 object obj;
                                 customFieldValue.TryGetValue(field, out obj);
@@ -220,7 +220,7 @@ namespace ZalvoLio.Business.ServiceManage
                                 // The service row is added only after the index-0 product values
                                 // are set. The extra product rows must follow it so they sit
                                 // directly under their service in the export.
-                                token.Rows.Add(item);
+                                exportTable.Rows.Add(item);
                                 if (query.Any<DataRow>())
                                 {
                                     // Every product after the first gets its own row holding only
@@ -232,12 +232,12 @@ namespace ZalvoLio.Business.ServiceManage
                                     {
                                         if (details != null && details.Count > 0)
                                         {
-                                            DataRow tempItem = token.NewRow();
+                                            DataRow tempItem = exportTable.NewRow();
                                             foreach (ConstDefineCustomSettingInfo info in details)
                                             {
                                                 tempItem[info.TagObjectValue] = GetDetailTableValue(info.CoTableField, i, detailTables);
                                             }
-                                            token.Rows.Add(tempItem);
+                                            exportTable.Rows.Add(tempItem);
                                         }
                                     }
                                 }
@@ -246,12 +246,12 @@ namespace ZalvoLio.Business.ServiceManage
                             {
                                 // A service with no products still gets one row, so selecting
                                 // ProductAll never drops a service from the export.
-                                token.Rows.Add(item);
+                                exportTable.Rows.Add(item);
                             }
                         }
                         else
                         {
-                            token.Rows.Add(item);
+                            exportTable.Rows.Add(item);
                         }
                     }
                 }
@@ -259,7 +259,7 @@ namespace ZalvoLio.Business.ServiceManage
                 LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.Export, CrmBizObjectType.Service, "批量导出数据");
                 // The table only holds string-typed columns, keyed by display header text rather
                 // than by field name.
-                return token;
+                return exportTable;
             }
             catch (CrmCustomException)
             {
@@ -307,7 +307,7 @@ namespace ZalvoLio.Business.ServiceManage
                 // use of info.TypeID fails inside the try block.
                 ServiceInfo info = this.GetServiceDetails(typeId);
                 //最终返回的DataTable
-                DataTable token = new DataTable();
+                DataTable exportTable = new DataTable();
 
                 //检查所选的列名，添加表头值到DataTable的列名中
                 List<ConstDefineCustomSettingInfo> details = null;
@@ -318,9 +318,9 @@ namespace ZalvoLio.Business.ServiceManage
                     // may only contain fields from the template, the synthetic LastExecTime, or
                     // extended fields.
                     string key = customFieldInfo.Find(item1 => item1.CoTableField == field).TagObjectValue;
-                    if (!token.Columns.Contains(key) && ! field.Equals("ProductAll"))
+                    if (!exportTable.Columns.Contains(key) && ! field.Equals("ProductAll"))
                     {
-                        token.Columns.Add(key, typeof(string));
+                        exportTable.Columns.Add(key, typeof(string));
                     }
                     if (field.Equals("ProductAll") == true)
                     {
@@ -331,9 +331,9 @@ namespace ZalvoLio.Business.ServiceManage
                         {
                             foreach (ConstDefineCustomSettingInfo customInfo in details)
                             {
-                                if (!token.Columns.Contains(customInfo.TagObjectValue))
+                                if (!exportTable.Columns.Contains(customInfo.TagObjectValue))
                                 {
-                                    token.Columns.Add(customInfo.TagObjectValue, typeof(string));
+                                    exportTable.Columns.Add(customInfo.TagObjectValue, typeof(string));
                                 }
                             }
                         }
@@ -345,7 +345,7 @@ namespace ZalvoLio.Business.ServiceManage
                 //添加行的值
                 //获取项目对象的类型
                 Type t = info.GetType();
-                DataRow item = token.NewRow();
+                DataRow item = exportTable.NewRow();
 
                 //获取扩展字段的值
                 bool flag = false;
@@ -376,7 +376,7 @@ namespace ZalvoLio.Business.ServiceManage
                     }
                     // A property found on ServiceInfo is taken in preference to an extended form
                     // value with the same field name.
-                    if (t.GetProperty(tField) != null && token.Columns.Contains(key) )
+                    if (t.GetProperty(tField) != null && exportTable.Columns.Contains(key) )
                     {
                         // The value is read by reflection, so renaming a ServiceInfo property
                         // silently moves that column to the custom-value branch or leaves it
@@ -406,7 +406,7 @@ namespace ZalvoLio.Business.ServiceManage
                                         item[customDetail.TagObjectValue] = GetDetailTableValue(customDetail.CoTableField, 0, detailTables);
                                     }
                                 }
-                                token.Rows.Add(item);
+                                exportTable.Rows.Add(item);
                                 if (detailsRows.Any<DataRow>())
                                 {
                                     // As in the batch export, the first product fills the main row
@@ -416,12 +416,12 @@ namespace ZalvoLio.Business.ServiceManage
                                     {
                                         if (details != null && details.Count > 0)
                                         {
-                                            DataRow tempItem = token.NewRow();
+                                            DataRow tempItem = exportTable.NewRow();
                                             foreach (ConstDefineCustomSettingInfo customDetail in details)
                                             {
                                                 tempItem[customDetail.TagObjectValue] = GetDetailTableValue(customDetail.CoTableField, i, detailTables);
                                             }
-                                            token.Rows.Add(tempItem);
+                                            exportTable.Rows.Add(tempItem);
                                         }
                                     }
                                 }
@@ -429,16 +429,16 @@ namespace ZalvoLio.Business.ServiceManage
                             else
                             {
                                 // With no matching product the single service row is still added.
-                                token.Rows.Add(item);
+                                exportTable.Rows.Add(item);
                             }
                         }
                         else
                         {
-                            token.Rows.Add(item);
+                            exportTable.Rows.Add(item);
                         }
                     }
                     //自定义控件的值
-                    else if (token.Columns.Contains(key) && customValues.Count > 0 && customValues.ContainsKey(field))
+                    else if (exportTable.Columns.Contains(key) && customValues.Count > 0 && customValues.ContainsKey(field))
                     {
                         object obj;
                         customValues.TryGetValue(field, out obj);
@@ -448,11 +448,11 @@ namespace ZalvoLio.Business.ServiceManage
                 //没有明细表格时，在此添加行
                 if (!flag)
                 {
-                    token.Rows.Add(item);
+                    exportTable.Rows.Add(item);
                 }
                 //记录日志：“导出一条数据”
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Export, CrmBizObjectType.Service, "导出一条数据:" + info.Subject);
-                return token;
+                return exportTable;
             }
             catch (CrmCustomException)
             {
