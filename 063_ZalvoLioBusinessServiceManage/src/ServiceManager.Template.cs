@@ -186,20 +186,20 @@ namespace ZalvoLio.Business.ServiceManage
                         // non-numeric value, which the outer catch turns into a ProgramException.
                         switch (int.Parse(row["showType"].ToString()))
                         {
-                            case 2:
-                            case 9:
-                            case 10:
-                            case 11:
-                            case 13:
-                            case 20:
-                            case 21:
-                            case 52:
+                            case (int)FormFieldShowType.LongTextbox:
+                            case (int)FormFieldShowType.CustomerSelectBox:
+                            case (int)FormFieldShowType.EmployeeSelectBox:
+                            case (int)FormFieldShowType.ProductSelectBox:
+                            case (int)FormFieldShowType.TreeSelectBox:
+                            case (int)FormFieldShowType.ContactSelectBox:
+                            case (int)FormFieldShowType.DepartmentSelectBox:
+                            case (int)FormFieldShowType.EmployeeCoBox:
                                  info.DataType = FieldAbstractDataType.String;
                                  break;
 
-                            case 3:
-                            case 4:
-                            case 5:
+                            case (int)FormFieldShowType.DropDownList:
+                            case (int)FormFieldShowType.Radiobox:
+                            case (int)FormFieldShowType.Checkbox:
                                 info.DataType = FieldAbstractDataType.Number;
                                 break;
 
@@ -237,7 +237,7 @@ namespace ZalvoLio.Business.ServiceManage
                 // least three tables in this order.
                 foreach (DataRow row2 in ds.Tables[1].Rows)
                 {
-                    if (Convert.ToInt32(row2["ShowType"]) != 12)
+                    if (Convert.ToInt32(row2["ShowType"]) != (int)FormFieldShowType.InterunitTemplateImgInput)
                     {
                         list.Add(new AdvancedFieldQueryInfo
                         {
@@ -255,7 +255,7 @@ namespace ZalvoLio.Business.ServiceManage
                 }
                 foreach (DataRow row3 in ds.Tables[2].Rows)
                 {
-                    if (Convert.ToInt32(row3["ShowType"]) != 12)
+                    if (Convert.ToInt32(row3["ShowType"]) != (int)FormFieldShowType.InterunitTemplateImgInput)
                     {
                         list.Add(new AdvancedFieldQueryInfo
                         {
