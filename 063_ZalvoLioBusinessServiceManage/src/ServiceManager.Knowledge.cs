@@ -414,10 +414,8 @@ namespace ZalvoLio.Business.ServiceManage
                 // Table 0 holds the configured field rows and table 1 the single service row; the
                 // method reads only the first service row.
                 DataSet ds = this.DAL.SelectFieldValue(typeId);
-                DataTable TableCustomValue = new DataTable();
-                TableCustomValue = ds.Tables[0];
-                DataTable tableService = new DataTable();
-                tableService = ds.Tables[1];
+                DataTable TableCustomValue = ds.Tables[0];
+                DataTable tableService = ds.Tables[1];
                 // Nothing is returned unless both the configured-field table and the service row
                 // are non-empty; in every other case the list is empty.
                 if (tableService != null && tableService.Rows.Count > 0 && TableCustomValue!=null && TableCustomValue.Rows.Count>0)
