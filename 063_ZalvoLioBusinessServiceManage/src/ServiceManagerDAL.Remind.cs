@@ -34,7 +34,7 @@ namespace ZalvoLio.Business.ServiceManage
                 // example, {"A", "", "B"} becomes <Root><Receiver TypeID="A"/><Receiver
                 // TypeID="B"/></Root>, and an all-blank list becomes <Root></Root>. The IDs are
                 // placed into the XML as they are, with no escaping.
-                string XmlSql = string.Format("<Root>{0}</Root>", string.Join("", receiverLst.Where(str => !String.IsNullOrWhiteSpace(str))
+                string receiversXml = string.Format("<Root>{0}</Root>", string.Join("", receiverLst.Where(str => !String.IsNullOrWhiteSpace(str))
                                                                                              .Select(str => "<Receiver TypeID=\"" + str + "\"/>")));
 
                 using (DbCommand dbCommand = DbInstance.GetStoredProcCommand(@"spCRM_ServiceNoticeUpdate"))
@@ -55,7 +55,7 @@ namespace ZalvoLio.Business.ServiceManage
                     DbInstance.AddInParameter(dbCommand, "@chvInterunitTypeID", DbType.String, msg.CoInterunitTypeID);
                     DbInstance.AddInParameter(dbCommand, "@chvDescription", DbType.String, msg.MsgContent);
                     DbInstance.AddInParameter(dbCommand, "@chvCreatorTypeID", DbType.String, userTypeId);
-                    DbInstance.AddInParameter(dbCommand, "@ReceiverXML", DbType.String, XmlSql);
+                    DbInstance.AddInParameter(dbCommand, "@ReceiverXML", DbType.String, receiversXml);
                     DbInstance.ExecuteNonQuery(dbCommand);
                 }
             }
@@ -373,7 +373,7 @@ namespace ZalvoLio.Business.ServiceManage
         /// </summary>
         public string getServiceInterunit(string TypeId)
         {
-            string sql = string.Format("SELECT InterunitTypeID FROM [CRM_ServiceManage] WHERE [TypeID]=@TypeId");
+            string sql = "SELECT InterunitTypeID FROM [CRM_ServiceManage] WHERE [TypeID]=@TypeId";
             try
             {
                 using (DbCommand DbCmd = DbInstance.GetSqlStringCommand(sql))
@@ -405,7 +405,7 @@ namespace ZalvoLio.Business.ServiceManage
 
             try
             {
-                string sql = string.Format("select count(*) from CRM_ServiceManage");
+                string sql = "select count(*) from CRM_ServiceManage";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     return Convert.ToInt32(DbInstance.ExecuteScalar(dbCommand));
