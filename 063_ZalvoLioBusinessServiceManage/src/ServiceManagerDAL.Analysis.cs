@@ -471,12 +471,12 @@ namespace ZalvoLio.Business.ServiceManage
             // returned rows.
             try
             {
-                StringWriter w;
-                StringWriter DFW;
+                StringWriter customCondition;
+                StringWriter dynamicFields;
                 // Turns the advanced conditions into two strings. One holds the extra condition
                 // text and the other the dynamic field list, and both are passed to the procedure
                 // below.
-                GetMoreFilterStr(filter.AdvancedConditionList,out w,out DFW);
+                GetMoreFilterStr(filter.AdvancedConditionList,out customCondition,out dynamicFields);
                 using (DbCommand DbCommand = this.DbInstance.GetStoredProcCommand("spCRM_ServiceManageList"))
                 {
                     this.DbInstance.AddInParameter(DbCommand, "@chvKeywords", DbType.String, string.IsNullOrWhiteSpace(filter.Key) ? string.Empty : filter.Key.ReplaceSqlInjectChar());
@@ -497,8 +497,8 @@ namespace ZalvoLio.Business.ServiceManage
                     this.DbInstance.AddInParameter(DbCommand, "@nStatus", DbType.Int32, filter.ProcessState);
                     this.DbInstance.AddInParameter(DbCommand, "@FeeType", DbType.Int32, filter.FeeType);
                     this.DbInstance.AddInParameter(DbCommand, "@chvSortOrder ", DbType.String, filter.SortField);
-                    this.DbInstance.AddInParameter(DbCommand, "@chvCustormCondition ", DbType.String, w.ToString());
-                    this.DbInstance.AddInParameter(DbCommand, "@DynamicFields ", DbType.String, DFW.ToString());
+                    this.DbInstance.AddInParameter(DbCommand, "@chvCustormCondition ", DbType.String, customCondition.ToString());
+                    this.DbInstance.AddInParameter(DbCommand, "@DynamicFields ", DbType.String, dynamicFields.ToString());
                     this.DbInstance.AddInParameter(DbCommand, "@nPageNo", DbType.Int32, pageIndex);
                     this.DbInstance.AddInParameter(DbCommand, "@nPageSize", DbType.Int32, pageSize);
                     this.DbInstance.AddInParameter(DbCommand, "@quality", DbType.Int32, filter.Quality);
