@@ -191,11 +191,11 @@ namespace ZalvoLio.Business.ServiceManage
                 // tempId is an int, so concatenating it yields only digits. FieldType 7 selects
                 // the form row of the template.
                 string sql = @"SELECT ID FROM dbo.CRM_CustomHtml WHERE FieldType=7 AND CoTemplateID=" + tempId;
-                DataTable dps = DbInstance.ExecuteDataSet(CommandType.Text, sql).Tables[0];
+                DataTable formTable = DbInstance.ExecuteDataSet(CommandType.Text, sql).Tables[0];
                 // Returns 0 when the template has no form; otherwise it returns the ID from the
                 // first row returned.
-                if (dps.Rows.Count > 0)
-                    return Convert.ToInt32(dps.Rows[0]["ID"]);
+                if (formTable.Rows.Count > 0)
+                    return Convert.ToInt32(formTable.Rows[0]["ID"]);
                 else
                     return 0;
             }
@@ -438,12 +438,12 @@ namespace ZalvoLio.Business.ServiceManage
             {
                 // The join runs from the service through its style to the template in use and its
                 // knowledge column; the filter on c.cobjectType drops rows with no service
-                // template. string.Format has no placeholders here and leaves the text unchanged.
-                string sql = string.Format(@" select b.usetempletID ,d.columnTypeId from crm_servicemanage a 
+                // template.
+                string sql = @" select b.usetempletID ,d.columnTypeId from crm_servicemanage a 
                                             left join  dbo.CRM_ServiceManageStyle b on a.style = b.typeId
                                             left join CRM_SystemTemplet c on b.usetempletID =c.TempletID
                                             left join CRM_ServiceKnowledgeColumn d on d.templateId = b.usetempletID
-                                            where a.typeid=@typeId and c.cobjectType ='service'");
+                                            where a.typeid=@typeId and c.cobjectType ='service'";
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(cmd, "typeId", DbType.String, typeId);
@@ -633,7 +633,7 @@ namespace ZalvoLio.Business.ServiceManage
                 string[] ids = employeeTypeIds.Split(',');
                 string emps ="";
                 int j=0;
-                foreach (var i in ids)
+                foreach (var employeeTypeId in ids)
                 {
                     emps+="@typeId"+j+",";
                     j++;
@@ -647,9 +647,9 @@ namespace ZalvoLio.Business.ServiceManage
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     j = 0;
-                    foreach (var i in ids)
+                    foreach (var employeeTypeId in ids)
                     {
-                        DbInstance.AddInParameter(cmd, "@typeId"+j, DbType.String, i);
+                        DbInstance.AddInParameter(cmd, "@typeId"+j, DbType.String, employeeTypeId);
                         j++;
                     }
                     // After the loop j equals ids.Length, which matches the parameter name already
