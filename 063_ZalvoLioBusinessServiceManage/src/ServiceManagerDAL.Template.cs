@@ -496,16 +496,16 @@ namespace ZalvoLio.Business.ServiceManage
                         }
 
                         //详情
-                        StringBuilder sqlDel2 = new System.Text.StringBuilder();
+                        StringBuilder detailUpdateSql = new System.Text.StringBuilder();
                         // Detail fields only carry the "show in add" flag. Their visibility and
                         // order are left as set above.
                         for (int i = 0; i < detailIDs.Length; i++)
                         {
-                            sqlDel2.Append(string.Format("UPDATE dbo.CRM_ConstDefineCusSetting SET isShowInAdd={0} WHERE CoObject='{1}' AND CoTempletID={2} AND ID={3};", int.Parse(detailIsShowInAdds[i]), Model.CrmBizObjectTypeDBMap.ToDBString(Model.CrmBizObjectType.Service), mainID, int.Parse(detailIDs[i])));
+                            detailUpdateSql.Append(string.Format("UPDATE dbo.CRM_ConstDefineCusSetting SET isShowInAdd={0} WHERE CoObject='{1}' AND CoTempletID={2} AND ID={3};", int.Parse(detailIsShowInAdds[i]), Model.CrmBizObjectTypeDBMap.ToDBString(Model.CrmBizObjectType.Service), mainID, int.Parse(detailIDs[i])));
                         }
-                        if (sqlDel2.Length > 0)
+                        if (detailUpdateSql.Length > 0)
                         {
-                            DbCommand cmd2 = DbInstance.GetSqlStringCommand(sqlDel2.ToString());
+                            DbCommand cmd2 = DbInstance.GetSqlStringCommand(detailUpdateSql.ToString());
                             cmd2.Connection = conn;
                             cmd2.Transaction = tran;
                             cmd2.Parameters.Clear();
@@ -687,7 +687,7 @@ namespace ZalvoLio.Business.ServiceManage
             {
                 // Rows are not limited: if no service template or several are flagged as default,
                 // the table has zero or several rows, and the caller must handle that.
-                string strSql = string.Format(@"SELECT UseForm FROM dbo.CRM_SystemTemplet WHERE cobjecttype='service' and isDefault=1");
+                string strSql = @"SELECT UseForm FROM dbo.CRM_SystemTemplet WHERE cobjecttype='service' and isDefault=1";
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(strSql))
                 {
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
