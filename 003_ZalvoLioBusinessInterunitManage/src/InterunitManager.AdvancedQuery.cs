@@ -250,17 +250,17 @@ namespace ZalvoLio.Business.InterunitManage
                 string[] typeIdArray = typeId.Split(',');
                 for (int i = 0; i < typeIdArray.Length; i++)
                 {
-                    // The name is read before anything is deleted because the record has to still
+                    // The style is read before anything is deleted because the record has to still
                     // exist for the log description. If the id matches no record, the lookup fails
                     // before any step runs for that id.
-                    string name = DAL.SelectInterunitInfo(typeIdArray[i])["style"].ToString();
+                    string styleTypeId = DAL.SelectInterunitInfo(typeIdArray[i])["style"].ToString();
 
                     // The steps for each id are: log, then attachments, then the database row,
                     // then the search index. Nothing here wraps them in a transaction. A failure
                     // partway leaves earlier ids fully removed and the current id partly removed.
                     LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Delete,
                               CrmBizObjectType.Interunit,
-                              GetLogDescriptionByDel(typeIdArray[i], name));
+                              GetLogDescriptionByDel(typeIdArray[i], styleTypeId));
                     //删除单位附件
                     AnnexManager annexMgr = new AnnexManager(this.CurrentUserInfo);
                     // 删除单位对应的全部附件
