@@ -602,7 +602,7 @@ namespace ZalvoLio.Business.InterunitManage
             try
             {
                 monthrange = "";
-                List<int> typeid = new List<int>();
+                List<int> coObjectSumTypes = new List<int>();
                 DataSet ds = DAL.SelectListCobjectSum(styleTypeId);
                 // The data set holds two tables: the first holds the values to count, the second
                 // holds the month range.
@@ -614,7 +614,7 @@ namespace ZalvoLio.Business.InterunitManage
                     {
                         // A null or non-numeric value in the value column makes Convert.ToInt32
                         // throw, and that error is rethrown as a ProgramException.
-                        typeid.Add(Convert.ToInt32(dr["value"]));
+                        coObjectSumTypes.Add(Convert.ToInt32(dr["value"]));
                     }
                 }
 
@@ -625,7 +625,7 @@ namespace ZalvoLio.Business.InterunitManage
                     monthrange = dat.Rows[0]["value"].ToString();
                 }
 
-                return typeid;
+                return coObjectSumTypes;
             }
             catch (CrmCustomException)
             {
