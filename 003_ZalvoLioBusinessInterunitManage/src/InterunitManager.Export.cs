@@ -292,32 +292,32 @@ namespace ZalvoLio.Business.InterunitManage
                             {
                                 var customName = "联系人_" + LinkManColumnsNameList.Find(item => item.CoTableField == columnName).TagObjectValue;
                                 // Some contact field names differ from the LinkManInfo property
-                                // names in case or suffix. mCN maps them so reflection finds the
+                                // names in case or suffix. linkManPropertyName maps them so reflection finds the
                                 // property, while columnName still picks the header.
-                                var mCN = columnName;
+                                var linkManPropertyName = columnName;
                                 //数据库名与类型名称不一致转换
                                 if (columnName == "Sex")
                                 {
-                                    mCN = "SexCnName";
+                                    linkManPropertyName = "SexCnName";
                                 }
                                 else if (columnName == "Classification1")
                                 {
-                                    mCN = "Classification1Name";
+                                    linkManPropertyName = "Classification1Name";
                                 }
                                 else if (columnName == "Mobilephone")
                                 {
-                                    mCN = "MobilePhone";
+                                    linkManPropertyName = "MobilePhone";
                                 }
                                 else if (columnName == "DEPARTMENT")
                                 {
-                                    mCN = "Department";
+                                    linkManPropertyName = "Department";
                                 }
                                 else if (columnName == "Birthday")
                                 {
-                                    mCN = "BirthDay";
+                                    linkManPropertyName = "BirthDay";
                                 }
 
-                                if (m.GetProperty(mCN) != null && dt.Columns.Contains(customName))
+                                if (m.GetProperty(linkManPropertyName) != null && dt.Columns.Contains(customName))
                                 {
                                     // Inactive is read by its original name and shown as 是/否; only
                                     // the string "1" counts as 是. A null value would throw on
@@ -335,7 +335,7 @@ namespace ZalvoLio.Business.InterunitManage
                                     }
                                     else
                                     {
-                                        dr[customName] = m.GetProperty(mCN).GetValue(linkMan, null);
+                                        dr[customName] = m.GetProperty(linkManPropertyName).GetValue(linkMan, null);
                                     }
                                 }
                             }
