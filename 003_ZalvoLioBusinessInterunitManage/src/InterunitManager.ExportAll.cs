@@ -77,31 +77,31 @@ namespace ZalvoLio.Business.InterunitManage
 
                 Boolean hasDiycell = false;
                 //这个可以自定义字段，可以这么取得，下面得到的
-                TemplateFieldManager tfm1 = new TemplateFieldManager(CurrentUserInfo);
-                FieldTemplateListQueryFilter filter1 = new FieldTemplateListQueryFilter();
-                filter1.CobjectType = CrmBizObjectType.Interunit;
-                filter1.FieldType = FieldTemplateFieldType.List;
-                filter1.TemplateId = filter.TempletId;
-                filter1.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
-                List<ConstDefineCustomSettingInfo> list1 = tfm1.GetFieldList(filter1, null, null);
+                TemplateFieldManager interunitFieldManager = new TemplateFieldManager(CurrentUserInfo);
+                FieldTemplateListQueryFilter interunitFieldFilter = new FieldTemplateListQueryFilter();
+                interunitFieldFilter.CobjectType = CrmBizObjectType.Interunit;
+                interunitFieldFilter.FieldType = FieldTemplateFieldType.List;
+                interunitFieldFilter.TemplateId = filter.TempletId;
+                interunitFieldFilter.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
+                List<ConstDefineCustomSettingInfo> interunitFields = interunitFieldManager.GetFieldList(interunitFieldFilter, null, null);
 
-                TemplateFieldManager tfm1b = new TemplateFieldManager(CurrentUserInfo);
-                FieldTemplateListQueryFilter filter1b = new FieldTemplateListQueryFilter();
-                filter1b.CobjectType = CrmBizObjectType.Interunit;
-                filter1b.FieldType = FieldTemplateFieldType.List;
-                filter1b.TemplateId = filter.TempletId;
-                filter1b.TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed;
-                List<ConstDefineCustomSettingInfo> list1b = tfm1b.GetFieldList(filter1b, null, null);
-                if (list1b != null)
+                TemplateFieldManager detailFieldManager = new TemplateFieldManager(CurrentUserInfo);
+                FieldTemplateListQueryFilter detailFieldFilter = new FieldTemplateListQueryFilter();
+                detailFieldFilter.CobjectType = CrmBizObjectType.Interunit;
+                detailFieldFilter.FieldType = FieldTemplateFieldType.List;
+                detailFieldFilter.TemplateId = filter.TempletId;
+                detailFieldFilter.TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed;
+                List<ConstDefineCustomSettingInfo> detailFields = detailFieldManager.GetFieldList(detailFieldFilter, null, null);
+                if (detailFields != null)
                 {
                     // Only dynamic detail-view fields whose show type is neither Label nor Text
                     // are kept. Every non-dynamic field is dropped. The kept fields have no
                     // property on the customer object, and their values are read later from the
                     // form value dictionary.
-                    list1b.RemoveAll(item => (item.IsDynamic && (item.ShowType.Value == FormFieldShowType.FieldType_LabelField || item.ShowType.Value == FormFieldShowType.Text)) || !item.IsDynamic);
-                    if (list1b.Count > 0)
+                    detailFields.RemoveAll(item => (item.IsDynamic && (item.ShowType.Value == FormFieldShowType.FieldType_LabelField || item.ShowType.Value == FormFieldShowType.Text)) || !item.IsDynamic);
+                    if (detailFields.Count > 0)
                     {
-                        list1.AddRange(list1b);
+                        interunitFields.AddRange(detailFields);
                         // This flag controls the batch load of form values and the dictionary
                         // lookup for every row. It is set only when at least one detail field
                         // survives the filter.
@@ -113,32 +113,32 @@ namespace ZalvoLio.Business.InterunitManage
                     // Headers come from the template label (TagObjectValue), not the field code.
                     // Two codes with the same label share one column, and the later value written
                     // to it wins.
-                    string name = list1.Find(item => item.CoTableField == columnName).TagObjectValue;
+                    string name = interunitFields.Find(item => item.CoTableField == columnName).TagObjectValue;
                     if (!dt.Columns.Contains(name))
                     {
                         dt.Columns.Add(name, typeof(string));
                     }
                 }
 
-                List<ConstDefineCustomSettingInfo> list2 = null;
+                List<ConstDefineCustomSettingInfo> linkManFields = null;
 
                 if (exprotcontact)
                 {
-                    TemplateFieldManager tfm2 = new TemplateFieldManager(CurrentUserInfo);
-                    FieldTemplateListQueryFilter filter2 = new FieldTemplateListQueryFilter();
-                    filter2.CobjectType = CrmBizObjectType.LinkMan;
-                    filter2.FieldType = FieldTemplateFieldType.List;
+                    TemplateFieldManager linkManFieldManager = new TemplateFieldManager(CurrentUserInfo);
+                    FieldTemplateListQueryFilter linkManFieldFilter = new FieldTemplateListQueryFilter();
+                    linkManFieldFilter.CobjectType = CrmBizObjectType.LinkMan;
+                    linkManFieldFilter.FieldType = FieldTemplateFieldType.List;
                     // Contact columns always come from contact template 1, whatever customer
                     // template the filter names.
-                    filter2.TemplateId = 1;
-                    filter2.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
-                    list2 = tfm2.GetFieldList(filter2, null, null);
+                    linkManFieldFilter.TemplateId = 1;
+                    linkManFieldFilter.TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed;
+                    linkManFields = linkManFieldManager.GetFieldList(linkManFieldFilter, null, null);
                     foreach (string columnName in ContactColumnName)
                     {
                         // The contact prefix keeps a contact column apart from a customer column
                         // with the same label. Every later lookup of a contact column must build
                         // the name the same way.
-                        string name = "联系人_" + list2.Find(item => item.CoTableField == columnName).TagObjectValue;
+                        string name = "联系人_" + linkManFields.Find(item => item.CoTableField == columnName).TagObjectValue;
 
                         if (!dt.Columns.Contains(name))
                         {
@@ -199,7 +199,7 @@ namespace ZalvoLio.Business.InterunitManage
                             DataRow row = dt.NewRow();
                             foreach (string columnName in ColumnNames)
                             {
-                                string name = list1.Find(items => items.CoTableField == columnName).TagObjectValue;
+                                string name = interunitFields.Find(items => items.CoTableField == columnName).TagObjectValue;
 
                                 // A real property on the customer takes priority. The form value
                                 // dictionary is used only when no property of that name exists.
@@ -278,7 +278,7 @@ namespace ZalvoLio.Business.InterunitManage
                                 DataRow row = dt.NewRow();
                                 foreach (string columnName in ColumnNames)
                                 {
-                                    string name = list1.Find(items => items.CoTableField == columnName).TagObjectValue;
+                                    string name = interunitFields.Find(items => items.CoTableField == columnName).TagObjectValue;
 
                                     if (type.GetProperty(columnName) != null && dt.Columns.Contains(name))
                                     {
@@ -336,7 +336,7 @@ namespace ZalvoLio.Business.InterunitManage
                                 }
                                 foreach (string columnName in ContactColumnName)
                                 {
-                                    string name = "联系人_" + list2.Find(items => items.CoTableField == columnName).TagObjectValue;
+                                    string name = "联系人_" + linkManFields.Find(items => items.CoTableField == columnName).TagObjectValue;
                                     //解决联系人信息中有名称不同的属性，要单独转化。
                                     string str = columnName;
                                     // Some contact column codes differ from the property names on
@@ -394,7 +394,7 @@ namespace ZalvoLio.Business.InterunitManage
                         DataRow row = dt.NewRow();
                         foreach (string columnName in ColumnNames)
                         {
-                            string name = list1.Find(items => items.CoTableField == columnName).TagObjectValue;
+                            string name = interunitFields.Find(items => items.CoTableField == columnName).TagObjectValue;
                             if (type.GetProperty(columnName) != null && dt.Columns.Contains(name))
                             {
                                 if (columnName == "Field1" && type.GetProperty("FullAddress") != null)
