@@ -422,10 +422,10 @@ namespace ZalvoLio.Business.InterunitManage {
                                 FROM CRM_ShareObject a JOIN crm_ShareObjectDetail b ON a.id=b.shareId 
                                     JOIN crm_employee c on b.shareDestObjectTypeId=c.typeId
                                 WHERE a.shareObject='interunit'  and b.shareDestObject='person' AND a.shareObjectTypeId=@ShareObjectTypeId";
-                using (var dCommond = DbInstance.GetSqlStringCommand(sql)) {
-                    DbInstance.AddInParameter(dCommond, "@ShareObjectTypeId", DbType.String,
+                using (var dCommand = DbInstance.GetSqlStringCommand(sql)) {
+                    DbInstance.AddInParameter(dCommand, "@ShareObjectTypeId", DbType.String,
                                                 StringExt.ReplaceSqlInjectChar(interunitTypeID));
-                    return DbInstance.ExecuteDataSet(dCommond).Tables[0];
+                    return DbInstance.ExecuteDataSet(dCommand).Tables[0];
                 }
 
             } catch (CrmCustomException) {
@@ -450,9 +450,9 @@ namespace ZalvoLio.Business.InterunitManage {
                                 FROM CRM_ShareObject a JOIN crm_ShareObjectDetail b on a.id=b.shareId
                                     JOIN CRM_limitTemplet c on b.shareDestObjectTypeId=c.Id
                                 WHERE a.shareObject='interunit'  AND b.shareDestObject='group' AND a.shareObjectTypeId = @ShareObjectTypeId";
-                using (var dCommond = DbInstance.GetSqlStringCommand(sql)) {
-                    DbInstance.AddInParameter(dCommond, "@ShareObjectTypeId", DbType.String, StringExt.ReplaceSqlInjectChar(interunitTypeID));
-                    return DbInstance.ExecuteDataSet(dCommond).Tables[0];
+                using (var dCommand = DbInstance.GetSqlStringCommand(sql)) {
+                    DbInstance.AddInParameter(dCommand, "@ShareObjectTypeId", DbType.String, StringExt.ReplaceSqlInjectChar(interunitTypeID));
+                    return DbInstance.ExecuteDataSet(dCommand).Tables[0];
                 }
             } catch (CrmCustomException) {
                 throw;
@@ -476,9 +476,9 @@ namespace ZalvoLio.Business.InterunitManage {
                                 FROM CRM_ShareObject a JOIN crm_ShareObjectDetail b on a.id=b.shareId
                                     JOIN CRM_department c on b.shareDestObjectTypeId=c.typeId 
                                 WHERE a.shareObject='interunit'  AND b.shareDestObject='dep' AND a.shareObjectTypeId=@ShareObjectTypeId";
-                using (var dCommond = DbInstance.GetSqlStringCommand(sql)) {
-                    DbInstance.AddInParameter(dCommond, "@ShareObjectTypeId", DbType.String, StringExt.ReplaceSqlInjectChar(interunitTypeID));
-                    return DbInstance.ExecuteDataSet(dCommond).Tables[0];
+                using (var dCommand = DbInstance.GetSqlStringCommand(sql)) {
+                    DbInstance.AddInParameter(dCommand, "@ShareObjectTypeId", DbType.String, StringExt.ReplaceSqlInjectChar(interunitTypeID));
+                    return DbInstance.ExecuteDataSet(dCommand).Tables[0];
                 }
             } catch (CrmCustomException) {
                 throw;
@@ -501,9 +501,9 @@ namespace ZalvoLio.Business.InterunitManage {
                                     b.ShareCoOjbect 
                                 FROM CRM_ShareObject a JOIN CRM_ShareObjectRelation b ON a.id=b.shareId
                                     WHERE a.shareObject='interunit' AND a.shareObjectTypeId = @ShareObjectTypeId";
-                using (var dCommond = DbInstance.GetSqlStringCommand(sql)) {
-                    DbInstance.AddInParameter(dCommond, "@ShareObjectTypeId", DbType.String, StringExt.ReplaceSqlInjectChar(interunitTypeID));
-                    return DbInstance.ExecuteDataSet(dCommond).Tables[0];
+                using (var dCommand = DbInstance.GetSqlStringCommand(sql)) {
+                    DbInstance.AddInParameter(dCommand, "@ShareObjectTypeId", DbType.String, StringExt.ReplaceSqlInjectChar(interunitTypeID));
+                    return DbInstance.ExecuteDataSet(dCommand).Tables[0];
                 }
             } catch (CrmCustomException) {
                 throw;
@@ -527,15 +527,15 @@ namespace ZalvoLio.Business.InterunitManage {
             // customer. The enum name is sent as text, so renaming a CrmBizObjectType member
             // changes the value sent.
             try {
-                using (var dCommon = DbInstance.GetStoredProcCommand("spCRM_InterunitShare_CoObjectRight")) {
-                    DbInstance.AddInParameter(dCommon, "@InterunitTypeId", DbType.String, interunitTypeID);
-                    DbInstance.AddInParameter(dCommon, "@CoObject", DbType.String, coObject.ToString());
-                    DbInstance.AddInParameter(dCommon, "@EmployeeTypeId", DbType.String,curUserTypeId);
-                    DbInstance.AddOutParameter(dCommon, "@returnCode", DbType.Int32, 4);
-                    DbInstance.ExecuteNonQuery(dCommon);
+                using (var dCommand = DbInstance.GetStoredProcCommand("spCRM_InterunitShare_CoObjectRight")) {
+                    DbInstance.AddInParameter(dCommand, "@InterunitTypeId", DbType.String, interunitTypeID);
+                    DbInstance.AddInParameter(dCommand, "@CoObject", DbType.String, coObject.ToString());
+                    DbInstance.AddInParameter(dCommand, "@EmployeeTypeId", DbType.String,curUserTypeId);
+                    DbInstance.AddOutParameter(dCommand, "@returnCode", DbType.Int32, 4);
+                    DbInstance.ExecuteNonQuery(dCommand);
                     // Only a return code of exactly 1 counts as true. Every other code, including
                     // 0, gives false.
-                    return Convert.ToInt32(DbInstance.GetParameterValue(dCommon, "@returnCode")) == 1;
+                    return Convert.ToInt32(DbInstance.GetParameterValue(dCommand, "@returnCode")) == 1;
                 }
             } catch (CrmCustomException) {
                 throw;
