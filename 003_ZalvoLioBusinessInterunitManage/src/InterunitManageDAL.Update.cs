@@ -186,110 +186,110 @@ namespace ZalvoLio.Business.InterunitManage
             try
             {
                 // Disposing the command releases it even if execution throws.
-                using (DbCommand cmdSelect = DbInstance.GetStoredProcCommand("spCRM_InterunitEdit"))
+                using (DbCommand cmdEdit = DbInstance.GetStoredProcCommand("spCRM_InterunitEdit"))
                 {
                     // Every parameter name must match a parameter of spCRM_InterunitEdit. A
                     // misspelt or missing name makes the call fail at run time, not at compile
                     // time.
-                    DbInstance.AddInParameter(cmdSelect, "@chvEmployeeTypeID", DbType.String, usertypeid);
-                    DbInstance.AddInParameter(cmdSelect, "@chvTypeID", DbType.String, newInfo.TypeID);
+                    DbInstance.AddInParameter(cmdEdit, "@chvEmployeeTypeID", DbType.String, usertypeid);
+                    DbInstance.AddInParameter(cmdEdit, "@chvTypeID", DbType.String, newInfo.TypeID);
                     // Only the serial number and the description go through ReplaceSqlInjectChar,
                     // and the name goes through ReplaceJsonEscapeChar. The stored values are those
                     // rewritten strings, not the raw input.
-                    DbInstance.AddInParameter(cmdSelect, "@chvSerialNumber", DbType.String, StringExt.ReplaceSqlInjectChar(newInfo.SerialNumber));
-                    DbInstance.AddInParameter(cmdSelect, "@chvName", DbType.String, StringExt.ReplaceJsonEscapeChar(newInfo.Name));             
-                    DbInstance.AddInParameter(cmdSelect, "@chvTelephone", DbType.String, newInfo.Telephone);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvFax", DbType.String, newInfo.Fax);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvEmail", DbType.String, newInfo.Email);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvDescription", DbType.String, StringExt.ReplaceSqlInjectChar(newInfo.Description));             
-                    DbInstance.AddInParameter(cmdSelect, "@chvStyle", DbType.String, newInfo.Style);             
-                    DbInstance.AddInParameter(cmdSelect, "@c1TypeID", DbType.String, newInfo.c1TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@c2TypeID", DbType.String, newInfo.c2TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@c3TypeID", DbType.String, newInfo.c3TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@c4TypeID", DbType.String, newInfo.c4TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@c5TypeID", DbType.String, newInfo.c5TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@c6TypeID", DbType.String, newInfo.c6TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@c7TypeID", DbType.String, newInfo.c7TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@c8TypeID", DbType.String, newInfo.c8TypeID);             
-                    DbInstance.AddInParameter(cmdSelect, "@numDbl1", DbType.Double, newInfo.Dbl1);             
-                    DbInstance.AddInParameter(cmdSelect, "@numDbl2", DbType.Double, newInfo.Dbl2);             
-                    DbInstance.AddInParameter(cmdSelect, "@numDbl3", DbType.Double, newInfo.Dbl3);             
-                    DbInstance.AddInParameter(cmdSelect, "@numDbl4", DbType.Double, newInfo.Dbl4);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField1", DbType.String, newInfo.Field1);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField2", DbType.String, newInfo.Field2);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField3", DbType.String, newInfo.Field3);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField4", DbType.String, newInfo.Field4);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField5", DbType.String, newInfo.Field5);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField6", DbType.String, newInfo.Field6);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField7", DbType.String, newInfo.Field7);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField8", DbType.String, newInfo.Field8);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField9", DbType.String, newInfo.Field9);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField10", DbType.String, newInfo.Field10);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField11", DbType.String, newInfo.Field11);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField12", DbType.String, newInfo.Field12);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField13", DbType.String, newInfo.Field13);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField14", DbType.String, newInfo.Field14);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField15", DbType.String, newInfo.Field15);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField16", DbType.String, newInfo.Field16);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField17", DbType.String, newInfo.Field17);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField18", DbType.String, newInfo.Field18);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField19", DbType.String, newInfo.Field19);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField20", DbType.String, newInfo.Field20);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField21", DbType.String, newInfo.Field21);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField22", DbType.String, newInfo.Field22);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField23", DbType.String, newInfo.Field23);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField24", DbType.String, newInfo.Field24);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField25", DbType.String, newInfo.Field25);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField26", DbType.String, newInfo.Field26);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField27", DbType.String, newInfo.Field27);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField28", DbType.String, newInfo.Field28);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField29", DbType.String, newInfo.Field29);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField30", DbType.String, newInfo.Field30);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField31", DbType.String, newInfo.Field31);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField32", DbType.String, newInfo.Field32);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField33", DbType.String, newInfo.Field33);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField34", DbType.String, newInfo.Field34);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvField35", DbType.String, newInfo.Field35);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvDepartment", DbType.String, newInfo.Department);             
-                    DbInstance.AddInParameter(cmdSelect, "@intDepartmentRange", DbType.Int32, newInfo.DepartmentRange);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvDepartment1", DbType.String, newInfo.Department1);             
-                    DbInstance.AddInParameter(cmdSelect, "@intDepartment1Range", DbType.Int32, newInfo.Department1Range);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvDepartment2", DbType.String, newInfo.Department2);             
-                    DbInstance.AddInParameter(cmdSelect, "@intDepartment2Range", DbType.Int32, newInfo.Department2Range);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvDepartment3", DbType.String, newInfo.Department3);             
-                    DbInstance.AddInParameter(cmdSelect, "@intDepartment3Range", DbType.Int32, newInfo.Department3Range);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvDepartment4", DbType.String, newInfo.Department4);             
-                    DbInstance.AddInParameter(cmdSelect, "@intDepartment4Range", DbType.Int32, newInfo.Department4Range);             
-                    DbInstance.AddInParameter(cmdSelect, "@chvModifyer", DbType.String, username);          
-                    DbInstance.AddInParameter(cmdSelect, "@Classification4Name_DESCRIPTION", DbType.String, newInfo.Classification4Name_DESCRIPTION);             
-                    DbInstance.AddInParameter(cmdSelect, "@Region1", DbType.Int32, newInfo.Region1);             
-                    DbInstance.AddInParameter(cmdSelect, "@Region2", DbType.Int32, newInfo.Region2);             
-                    DbInstance.AddInParameter(cmdSelect, "@Region3", DbType.Int32, newInfo.Region3);             
-                    DbInstance.AddInParameter(cmdSelect, "@Region4", DbType.Int32, newInfo.Region4);
-                    DbInstance.AddInParameter(cmdSelect, "@InterunitMobilePhone", DbType.String, newInfo.InterunitMobilePhone);
-                    DbInstance.AddInParameter(cmdSelect, "@InterunitQQNum", DbType.String, newInfo.InterunitQQNum);
-                    DbInstance.AddInParameter(cmdSelect, "@InterunitSex", DbType.String, newInfo.InterunitSex);
+                    DbInstance.AddInParameter(cmdEdit, "@chvSerialNumber", DbType.String, StringExt.ReplaceSqlInjectChar(newInfo.SerialNumber));
+                    DbInstance.AddInParameter(cmdEdit, "@chvName", DbType.String, StringExt.ReplaceJsonEscapeChar(newInfo.Name));             
+                    DbInstance.AddInParameter(cmdEdit, "@chvTelephone", DbType.String, newInfo.Telephone);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvFax", DbType.String, newInfo.Fax);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvEmail", DbType.String, newInfo.Email);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvDescription", DbType.String, StringExt.ReplaceSqlInjectChar(newInfo.Description));             
+                    DbInstance.AddInParameter(cmdEdit, "@chvStyle", DbType.String, newInfo.Style);             
+                    DbInstance.AddInParameter(cmdEdit, "@c1TypeID", DbType.String, newInfo.c1TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@c2TypeID", DbType.String, newInfo.c2TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@c3TypeID", DbType.String, newInfo.c3TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@c4TypeID", DbType.String, newInfo.c4TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@c5TypeID", DbType.String, newInfo.c5TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@c6TypeID", DbType.String, newInfo.c6TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@c7TypeID", DbType.String, newInfo.c7TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@c8TypeID", DbType.String, newInfo.c8TypeID);             
+                    DbInstance.AddInParameter(cmdEdit, "@numDbl1", DbType.Double, newInfo.Dbl1);             
+                    DbInstance.AddInParameter(cmdEdit, "@numDbl2", DbType.Double, newInfo.Dbl2);             
+                    DbInstance.AddInParameter(cmdEdit, "@numDbl3", DbType.Double, newInfo.Dbl3);             
+                    DbInstance.AddInParameter(cmdEdit, "@numDbl4", DbType.Double, newInfo.Dbl4);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField1", DbType.String, newInfo.Field1);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField2", DbType.String, newInfo.Field2);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField3", DbType.String, newInfo.Field3);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField4", DbType.String, newInfo.Field4);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField5", DbType.String, newInfo.Field5);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField6", DbType.String, newInfo.Field6);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField7", DbType.String, newInfo.Field7);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField8", DbType.String, newInfo.Field8);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField9", DbType.String, newInfo.Field9);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField10", DbType.String, newInfo.Field10);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField11", DbType.String, newInfo.Field11);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField12", DbType.String, newInfo.Field12);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField13", DbType.String, newInfo.Field13);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField14", DbType.String, newInfo.Field14);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField15", DbType.String, newInfo.Field15);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField16", DbType.String, newInfo.Field16);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField17", DbType.String, newInfo.Field17);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField18", DbType.String, newInfo.Field18);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField19", DbType.String, newInfo.Field19);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField20", DbType.String, newInfo.Field20);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField21", DbType.String, newInfo.Field21);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField22", DbType.String, newInfo.Field22);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField23", DbType.String, newInfo.Field23);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField24", DbType.String, newInfo.Field24);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField25", DbType.String, newInfo.Field25);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField26", DbType.String, newInfo.Field26);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField27", DbType.String, newInfo.Field27);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField28", DbType.String, newInfo.Field28);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField29", DbType.String, newInfo.Field29);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField30", DbType.String, newInfo.Field30);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField31", DbType.String, newInfo.Field31);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField32", DbType.String, newInfo.Field32);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField33", DbType.String, newInfo.Field33);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField34", DbType.String, newInfo.Field34);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvField35", DbType.String, newInfo.Field35);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvDepartment", DbType.String, newInfo.Department);             
+                    DbInstance.AddInParameter(cmdEdit, "@intDepartmentRange", DbType.Int32, newInfo.DepartmentRange);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvDepartment1", DbType.String, newInfo.Department1);             
+                    DbInstance.AddInParameter(cmdEdit, "@intDepartment1Range", DbType.Int32, newInfo.Department1Range);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvDepartment2", DbType.String, newInfo.Department2);             
+                    DbInstance.AddInParameter(cmdEdit, "@intDepartment2Range", DbType.Int32, newInfo.Department2Range);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvDepartment3", DbType.String, newInfo.Department3);             
+                    DbInstance.AddInParameter(cmdEdit, "@intDepartment3Range", DbType.Int32, newInfo.Department3Range);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvDepartment4", DbType.String, newInfo.Department4);             
+                    DbInstance.AddInParameter(cmdEdit, "@intDepartment4Range", DbType.Int32, newInfo.Department4Range);             
+                    DbInstance.AddInParameter(cmdEdit, "@chvModifyer", DbType.String, username);          
+                    DbInstance.AddInParameter(cmdEdit, "@Classification4Name_DESCRIPTION", DbType.String, newInfo.Classification4Name_DESCRIPTION);             
+                    DbInstance.AddInParameter(cmdEdit, "@Region1", DbType.Int32, newInfo.Region1);             
+                    DbInstance.AddInParameter(cmdEdit, "@Region2", DbType.Int32, newInfo.Region2);             
+                    DbInstance.AddInParameter(cmdEdit, "@Region3", DbType.Int32, newInfo.Region3);             
+                    DbInstance.AddInParameter(cmdEdit, "@Region4", DbType.Int32, newInfo.Region4);
+                    DbInstance.AddInParameter(cmdEdit, "@InterunitMobilePhone", DbType.String, newInfo.InterunitMobilePhone);
+                    DbInstance.AddInParameter(cmdEdit, "@InterunitQQNum", DbType.String, newInfo.InterunitQQNum);
+                    DbInstance.AddInParameter(cmdEdit, "@InterunitSex", DbType.String, newInfo.InterunitSex);
                     // The dates and numbers are passed as they are on newInfo, so whatever those
                     // members hold reaches the procedure unchanged.
-                    DbInstance.AddInParameter(cmdSelect, "@InterunitBirthday", DbType.DateTime, newInfo.InterunitBirthday);
-                    DbInstance.AddInParameter(cmdSelect, "@Holiday1", DbType.DateTime, newInfo.Holiday1);
-                    DbInstance.AddInParameter(cmdSelect, "@Holiday2", DbType.DateTime, newInfo.Holiday2);
-                    DbInstance.AddInParameter(cmdSelect, "@Holiday3", DbType.DateTime, newInfo.Holiday3);
-                    DbInstance.AddInParameter(cmdSelect, "@Holiday4", DbType.DateTime, newInfo.Holiday4);
-                    DbInstance.AddInParameter(cmdSelect, "@Holiday5", DbType.DateTime, newInfo.Holiday5);
-                    DbInstance.AddInParameter(cmdSelect, "@ManagerTypeID", DbType.String, newInfo.ManagerTypeID);
-                    DbInstance.AddInParameter(cmdSelect, "@UserTypeID1", DbType.String, newInfo.UserTypeID1);
-                    DbInstance.AddInParameter(cmdSelect, "@UserTypeID2", DbType.String, newInfo.UserTypeID2);
-                    DbInstance.AddInParameter(cmdSelect, "@Longitude", DbType.Decimal, newInfo.Longitude);
-                    DbInstance.AddInParameter(cmdSelect, "@Latitude", DbType.Decimal, newInfo.Latitude);
+                    DbInstance.AddInParameter(cmdEdit, "@InterunitBirthday", DbType.DateTime, newInfo.InterunitBirthday);
+                    DbInstance.AddInParameter(cmdEdit, "@Holiday1", DbType.DateTime, newInfo.Holiday1);
+                    DbInstance.AddInParameter(cmdEdit, "@Holiday2", DbType.DateTime, newInfo.Holiday2);
+                    DbInstance.AddInParameter(cmdEdit, "@Holiday3", DbType.DateTime, newInfo.Holiday3);
+                    DbInstance.AddInParameter(cmdEdit, "@Holiday4", DbType.DateTime, newInfo.Holiday4);
+                    DbInstance.AddInParameter(cmdEdit, "@Holiday5", DbType.DateTime, newInfo.Holiday5);
+                    DbInstance.AddInParameter(cmdEdit, "@ManagerTypeID", DbType.String, newInfo.ManagerTypeID);
+                    DbInstance.AddInParameter(cmdEdit, "@UserTypeID1", DbType.String, newInfo.UserTypeID1);
+                    DbInstance.AddInParameter(cmdEdit, "@UserTypeID2", DbType.String, newInfo.UserTypeID2);
+                    DbInstance.AddInParameter(cmdEdit, "@Longitude", DbType.Decimal, newInfo.Longitude);
+                    DbInstance.AddInParameter(cmdEdit, "@Latitude", DbType.Decimal, newInfo.Latitude);
                     // The procedure's RETURN value comes back through this parameter. It is the
                     // method's result, and its meaning is set by spCRM_InterunitEdit.
-                    DbInstance.AddParameter(cmdSelect, "@Error", DbType.Int32, ParameterDirection.ReturnValue, String.Empty, DataRowVersion.Original, null);
+                    DbInstance.AddParameter(cmdEdit, "@Error", DbType.Int32, ParameterDirection.ReturnValue, String.Empty, DataRowVersion.Original, null);
 
-                    DbInstance.ExecuteNonQuery(cmdSelect);
+                    DbInstance.ExecuteNonQuery(cmdEdit);
 
                     // The return value is readable only after the command has run.
-                    return Convert.ToInt32(DbInstance.GetParameterValue(cmdSelect, "@Error"));
+                    return Convert.ToInt32(DbInstance.GetParameterValue(cmdEdit, "@Error"));
                 }
             }
             catch (CrmCustomException)
