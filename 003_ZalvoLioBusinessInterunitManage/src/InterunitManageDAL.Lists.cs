@@ -67,10 +67,10 @@ namespace ZalvoLio.Business.InterunitManage
                     DbInstance.AddInParameter(dbCommand, "@chvDepartment", DbType.String, filter.Department);
                     DbInstance.AddInParameter(dbCommand, "@chvCreatorName", DbType.String, filter.CreatorName.ReplaceSqlInjectChar());
                     DbInstance.AddInParameter(dbCommand, "@chvEmployeeTypeID", DbType.String, usertypeid);
-                    // The casts select the sort and paging members declared on the base filter
+                    // The sort and paging members are declared on the base filter
                     // types.
-                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, ((FilterBase)filter).SortColumn);
-                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, ((FilterBase)filter).SortOrder);
+                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, filter.SortColumn);
+                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, filter.SortOrder);
                     // IsDeleted is sent as the text "1" or "0", not as a boolean. This follows the
                     // Convert.ToInt32 bool mapping, where true is 1 and false is 0.
                     DbInstance.AddInParameter(dbCommand, "@chvDelFlag", DbType.String, Convert.ToInt32(filter.IsDeleted).ToString());
@@ -92,8 +92,8 @@ namespace ZalvoLio.Business.InterunitManage
                     DbInstance.AddInParameter(dbCommand, "@nochange", DbType.Int32, filter.nochange);
                     DbInstance.AddInParameter(dbCommand, "@change", DbType.Int32, filter.change);
                     DbInstance.AddInParameter(dbCommand, "@IsAudit", DbType.Int32, (int)filter.IsAudit);
-                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, ((FilterBaseWithPager)filter).PageIndex);
-                    DbInstance.AddInParameter(dbCommand, "@intCount", DbType.Int32, ((FilterBaseWithPager)filter).PageSize);
+                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, filter.PageIndex);
+                    DbInstance.AddInParameter(dbCommand, "@intCount", DbType.Int32, filter.PageSize);
                     DbInstance.AddInParameter(dbCommand, "@style", DbType.String, filter.Style);
                     // A value of 1 returns every matching row; any other value returns one page.
                     DbInstance.AddInParameter(dbCommand, "@returnAll", DbType.Int32, returnAll);
@@ -114,7 +114,7 @@ namespace ZalvoLio.Business.InterunitManage
                     // Only the first result set is used; any further tables the procedure returns
                     // are dropped.
                     DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
-                    ((FilterBaseWithPager)filter).TotalCount = DbInstance.GetParameterValue(dbCommand, "totalCount") == null ? 0 : (int)DbInstance.GetParameterValue(dbCommand, "totalCount");
+                    filter.TotalCount = DbInstance.GetParameterValue(dbCommand, "totalCount") == null ? 0 : (int)DbInstance.GetParameterValue(dbCommand, "totalCount");
 
                     return dt;
                 }
@@ -248,11 +248,11 @@ namespace ZalvoLio.Business.InterunitManage
                     // The quick query never filters by department; an empty string is always sent.
                     DbInstance.AddInParameter(dbCommand, "@chvDepartment", DbType.String, string.Empty);
 
-                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, ((FilterBaseWithPager)filter).PageIndex);
-                    DbInstance.AddInParameter(dbCommand, "@intCount", DbType.String, ((FilterBaseWithPager)filter).PageSize);
+                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, filter.PageIndex);
+                    DbInstance.AddInParameter(dbCommand, "@intCount", DbType.String, filter.PageSize);
                     
-                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, ((FilterBase)filter).SortColumn);
-                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, ((FilterBase)filter).SortOrder);
+                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, filter.SortColumn);
+                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, filter.SortOrder);
                     
                     DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                     // The paged procedures repeat the total in a RecordCount column on every row,
@@ -261,11 +261,11 @@ namespace ZalvoLio.Business.InterunitManage
                     // covers it before Convert runs.
                     if (dt.Rows.Count > 0)
                     {
-                        ((FilterBaseWithPager)filter).TotalCount = string.IsNullOrWhiteSpace(dt.Rows[0]["RecordCount"].ToString()) ? 0 : System.Convert.ToInt32(dt.Rows[0]["RecordCount"]);
+                        filter.TotalCount = string.IsNullOrWhiteSpace(dt.Rows[0]["RecordCount"].ToString()) ? 0 : System.Convert.ToInt32(dt.Rows[0]["RecordCount"]);
                     }
                     else
                     {
-                        ((FilterBaseWithPager)filter).TotalCount = 0;
+                        filter.TotalCount = 0;
                     }
                     return dt;
                 }
@@ -331,10 +331,10 @@ namespace ZalvoLio.Business.InterunitManage
                     // The delete flag 0 keeps this list to records that are not in the recycle
                     // bin.
                     DbInstance.AddInParameter(dbCommand, "@chvDelFlag", DbType.String, 0);
-                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, ((FilterBaseWithPager)filter).PageIndex);
-                    DbInstance.AddInParameter(dbCommand, "@PageSize", DbType.Int32, ((FilterBaseWithPager)filter).PageSize);
-                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, ((FilterBase)filter).SortColumn);
-                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, ((FilterBase)filter).SortOrder);
+                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, filter.PageIndex);
+                    DbInstance.AddInParameter(dbCommand, "@PageSize", DbType.Int32, filter.PageSize);
+                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, filter.SortColumn);
+                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, filter.SortOrder);
                     DbInstance.AddInParameter(dbCommand, "@returnAll", DbType.Int32, returnAll); //1:返回全部记录 其他:分页
                     DbInstance.AddInParameter(dbCommand, "@IsShared", DbType.Boolean, filter.IsShared);
                     DbInstance.AddInParameter(dbCommand, "@ManagerTypeID", DbType.String, filter.ManagerTypeID);
@@ -354,11 +354,11 @@ namespace ZalvoLio.Business.InterunitManage
                     DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                     if (dt.Rows.Count > 0)
                     {
-                        ((FilterBaseWithPager)filter).TotalCount = string.IsNullOrWhiteSpace(dt.Rows[0]["RecordCount"].ToString()) ? 0 : System.Convert.ToInt32(dt.Rows[0]["RecordCount"]);
+                        filter.TotalCount = string.IsNullOrWhiteSpace(dt.Rows[0]["RecordCount"].ToString()) ? 0 : System.Convert.ToInt32(dt.Rows[0]["RecordCount"]);
                     }
                     else
                     {
-                        ((FilterBaseWithPager)filter).TotalCount = 0;
+                        filter.TotalCount = 0;
                     }
                     return dt;
                 }
@@ -425,10 +425,10 @@ namespace ZalvoLio.Business.InterunitManage
                     DbInstance.AddInParameter(dbCommand, "@chvEmployeeTypeID", DbType.String, usertypeid);
                     // The delete flag 1 restricts the result to records in the recycle bin.
                     DbInstance.AddInParameter(dbCommand, "@chvDelFlag", DbType.String, 1);
-                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, ((FilterBaseWithPager)filter).PageIndex);
-                    DbInstance.AddInParameter(dbCommand, "@PageSize", DbType.Int32, ((FilterBaseWithPager)filter).PageSize);
-                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, ((FilterBase)filter).SortColumn);
-                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, ((FilterBase)filter).SortOrder);
+                    DbInstance.AddInParameter(dbCommand, "@intPageNo", DbType.Int32, filter.PageIndex);
+                    DbInstance.AddInParameter(dbCommand, "@PageSize", DbType.Int32, filter.PageSize);
+                    DbInstance.AddInParameter(dbCommand, "@sortColumn", DbType.String, filter.SortColumn);
+                    DbInstance.AddInParameter(dbCommand, "@sortOrder", DbType.String, filter.SortOrder);
                     DbInstance.AddInParameter(dbCommand, "@returnAll", DbType.Int32, returnAll); //1:返回全部记录 其他:分页
                     DbInstance.AddInParameter(dbCommand, "@ManagerTypeID", DbType.String, filter.ManagerTypeID);
                     DbInstance.AddInParameter(dbCommand, "@UserTypeID1", DbType.String, filter.UserTypeID1);
@@ -445,11 +445,11 @@ namespace ZalvoLio.Business.InterunitManage
                     DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                     if (dt.Rows.Count > 0)
                     {
-                        ((FilterBaseWithPager)filter).TotalCount = string.IsNullOrWhiteSpace(dt.Rows[0]["RecordCount"].ToString()) ? 0 : System.Convert.ToInt32(dt.Rows[0]["RecordCount"]);
+                        filter.TotalCount = string.IsNullOrWhiteSpace(dt.Rows[0]["RecordCount"].ToString()) ? 0 : System.Convert.ToInt32(dt.Rows[0]["RecordCount"]);
                     }
                     else
                     {
-                        ((FilterBaseWithPager)filter).TotalCount = 0;
+                        filter.TotalCount = 0;
                     }
                     return dt;
                 }
