@@ -606,7 +606,7 @@ namespace ZalvoLio.Business.Flow
                     DbInstance.AddInParameter(dbCommand, "@curNode", DbType.Int32, curNodeId);
                     // Processing here always acts on 'Signatary' rows, so this method records
                     // approval decisions only, never reader or writer entries.
-                    DbInstance.AddInParameter(dbCommand, "@Style", DbType.String, "Signatary");
+                    DbInstance.AddInParameter(dbCommand, "@Style", DbType.String, WorkFlowNodeStylesType.Signatary._Value);
                     DbInstance.AddInParameter(dbCommand, "@Remark", DbType.String, remark);
                     DbInstance.AddInParameter(dbCommand, "@disMissNodeId", DbType.Int32, disMissNodeId);
                     // nextOutTime is passed as a string and defaults to empty; nextOutType
