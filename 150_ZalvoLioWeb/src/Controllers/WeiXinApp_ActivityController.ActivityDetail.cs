@@ -57,39 +57,39 @@ namespace ZalvoLio.Web.Controllers
                         isFlowEnd = true;
                         hasModifyFields = this.GetHasModifyFields(moduleModel);
                     }
-                    // CheckModify gives canModify and canWrite for this node; canWrite is then
-                    // reset below but never read afterwards, so Edit depends on canModify alone.
+                    // CheckModify gives canEdit and canDel for this node; canDel is then
+                    // reset below but never read afterwards, so Edit depends on canEdit alone.
+                    int canDel = 0;
+                    int canEdit = 0;
                     int canWrite = 0;
-                    int canModify = 0;
-                    int canCheckP = 0;
-                    new ZalvoLio.Business.Flow.WorkFlowManageDAL().CheckModify(lg.TypeID, (int)wfInstance.NodeID, wfInstance.TypeID, out canModify, out canWrite, out canCheckP);
-                    int canWriteX; int canCheck; int canSign; int canCheckSign; int canModifyCheckSign;
-                    wfManager.GetWorkFlowProcessInfo(wfInstance.TypeID, (int)wfInstance.NodeID, out canWriteX, out canCheck, out canSign, out canCheckSign, out canModifyCheckSign);
-                    if (canWrite == 1 || base.CurrentUserInfo.IsAdmin)
+                    new ZalvoLio.Business.Flow.WorkFlowManageDAL().CheckModify(lg.TypeID, (int)wfInstance.NodeID, wfInstance.TypeID, out canEdit, out canDel, out canWrite);
+                    int canAudit; int canReceive; int action; int signId; int receiveId;
+                    wfManager.GetWorkFlowProcessInfo(wfInstance.TypeID, (int)wfInstance.NodeID, out canAudit, out canReceive, out action, out signId, out receiveId);
+                    if (canDel == 1 || base.CurrentUserInfo.IsAdmin)
                     {
-                        canWrite = 1;
+                        canDel = 1;
                     }
                     else
                     {
-                        canWrite = 0;
+                        canDel = 0;
                     }
                     rm.GetOperationRight(RightModuleOpType.Workflow, ""); //取得用户的工作流实例权限
                     @ViewBag.HasFlow = true;
                     //设置和审批可以进行编辑
-                    @ViewBag.Audit = canWriteX == 1;
+                    @ViewBag.Audit = canAudit == 1;
                     // Edit is granted either by the node's modify right, or to the creator when
                     // the finished flow has modifiable fields; hasModifyFields is only computed
                     // for a completed, denied or dismissed flow, so before the flow ends a creator
-                    // without canModify cannot edit.
-                    @ViewBag.Edit = canModify == 1 || (moduleModel.CreatorTypeID == base.CurrentUserInfo.TypeID && hasModifyFields == true );
+                    // without canEdit cannot edit.
+                    @ViewBag.Edit = canEdit == 1 || (moduleModel.CreatorTypeID == base.CurrentUserInfo.TypeID && hasModifyFields == true );
 
                     // Returning is offered only to the creator, only when the flow was dismissed,
                     // and only if the instance allows the creator to act on a dismissal.
                     @ViewBag.Return = moduleModel.CreatorTypeID == base.CurrentUserInfo.TypeID && wfInstance.IsEnd == ZalvoLio.Model.FlowStatusType.FLOW_DISMISS && wfInstance.CreatorDismiss == 1;
 
 
-                    @ViewBag.WFSignId = canCheckSign;
-                    @ViewBag.Action = canSign;
+                    @ViewBag.WFSignId = signId;
+                    @ViewBag.Action = action;
                     
                     @ViewBag.FlowID = wfInstance.FlowID;
                     @ViewBag.NodeID = wfInstance.NodeID;
@@ -108,7 +108,7 @@ namespace ZalvoLio.Web.Controllers
 
                     // The raw right value is reinterpreted bit for bit as flags, so each right
                     // below is tested with a mask.
-                    OperationRightType optRightCrm = (OperationRightType)(UInt32)optRight;
+                    OperationRightType optRightCrm = (OperationRightType)optRight;
 
                     // CheckStatus is read through Value, so a record with no check status throws
                     // here and the catch sends the user to the error page.
@@ -182,7 +182,7 @@ namespace ZalvoLio.Web.Controllers
                 // The change-log check runs only for non-form records: for a plain record once
                 // submitted, or for a flow record whose WFStatus is 2.
                 if (ViewBag.EnabledDesc && ((string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.CheckStatus == CheckStateType.Checking)
-                    || (!string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.WFStatus == 2)))
+                    || (!string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.WFStatus == (int)FlowStatusType.End)))
                 {
                     // FormID.Value is reached only when EnabledDesc is true, which requires FormID
                     // null or 0; a null FormID would throw here.

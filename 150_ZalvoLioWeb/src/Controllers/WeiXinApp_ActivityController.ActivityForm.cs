@@ -44,7 +44,7 @@ namespace ZalvoLio.Web.Controllers
             bool newAdd = string.IsNullOrEmpty(model.TypeID);
             // True when no activity style is given. With no style, a new activity is redirected,
             // while an existing one skips template loading and keeps the defaults below.
-            bool isActStyle = string.IsNullOrEmpty(model.StyleID);
+            bool noStyle = string.IsNullOrEmpty(model.StyleID);
 
             ViewBag.EnabledFlow = false;
             ViewBag.FlowID = 0;
@@ -65,26 +65,26 @@ namespace ZalvoLio.Web.Controllers
             ViewBag.FormId = 0;
 
             #region 加载活动界面
-            if (!isActStyle)
+            if (!noStyle)
             {
 
                 ViewBag.ActivityListUrl = GetWeiXinUrl("ActivityList");
                 ViewBag.ActivityDetailUrl = GetWeiXinUrl("ActivityDetail");
                 ViewBag.AppKey = AppKey;
                 ViewBag.AppName = AppName.ToString();
-                TypeTemplateInfo t = new TypeTemplateManager(CurrentUserInfo).GetTypeTemplateDetails(model.StyleID, TypeTemplate.Comment);
+                TypeTemplateInfo template = new TypeTemplateManager(CurrentUserInfo).GetTypeTemplateDetails(model.StyleID, TypeTemplate.Comment);
                 // A missing template yields 0, which is also passed on as the template id for the
                 // edit path.
-                int templateId = t?.ID ?? 0;
+                int templateId = template?.ID ?? 0;
                 ViewBag.templateId = templateId;
 
                 if (newAdd)
                 {
                     // 根据活动类型获取活动流程
-                    if ((t != null) && (t.EnabledFlow == true && t.FlowID > 0))
+                    if ((template != null) && (template.EnabledFlow == true && template.FlowID > 0))
                     {
                         ViewBag.EnabledFlow = true;
-                        ViewBag.FlowID = t.FlowID;
+                        ViewBag.FlowID = template.FlowID;
                         WorkFlowManager flow = new WorkFlowManager(CurrentUserInfo);
                         int formID = 0;
                         int nodeforpower = 0;
@@ -92,17 +92,17 @@ namespace ZalvoLio.Web.Controllers
                         flow.GetFormIdByCurFlow("", ViewBag.FlowID, out formID, out curNodeId, out b_statusType, out nodeforpower);
                         // Fills the hide and read-only field lists from the current node of the
                         // template's flow.
-                        flow.GetLimitFieldsByNodeForm(curNodeId, 0, out hideGridFields, out limitEditFields, out canlimitEditFields, CrmBizObjectType.Activity, t.ID??0);
+                        flow.GetLimitFieldsByNodeForm(curNodeId, 0, out hideGridFields, out limitEditFields, out canlimitEditFields, CrmBizObjectType.Activity, template.ID??0);
                     }
-                    if (t != null)
+                    if (template != null)
                     {
                         // A template with a real ID supplies the sign order and message method;
                         // otherwise the user's last activity supplies them, falling back to InAll
                         // and InnerMessage.
-                        if (t.ID != null && t.ID != 0)
+                        if (template.ID != null && template.ID != 0)
                         {
-                            model.CheckType = t.OrderOfSign;
-                            model.SignType = t.WayOfSendMessage;
+                            model.CheckType = template.OrderOfSign;
+                            model.SignType = template.WayOfSendMessage;
                         }
                         else
                         {
@@ -120,18 +120,18 @@ namespace ZalvoLio.Web.Controllers
                         }
                         // Template approvers and signers replace the model's lists only when the
                         // template defines at least one.
-                        if (t.Checker != null && t.Checker.Count > 0)
+                        if (template.Checker != null && template.Checker.Count > 0)
                         {
                             model.AuditorList = new List<KeyValuePair<string, string>>();
-                            t.Checker.ForEach(p =>
+                            template.Checker.ForEach(p =>
                             {
                                 model.AuditorList.Add(new KeyValuePair<string, string>(p.TypeID, p.Name));
                             });
                         }
-                        if (t.Signer != null && t.Signer.Count > 0)
+                        if (template.Signer != null && template.Signer.Count > 0)
                         {
                             model.SignedList = new List<KeyValuePair<string, string>>();
-                            t.Signer.ForEach(p =>
+                            template.Signer.ForEach(p =>
                             {
                                 model.SignedList.Add(new KeyValuePair<string, string>(p.TypeID, p.Name));
                             });
@@ -139,10 +139,10 @@ namespace ZalvoLio.Web.Controllers
 
                         // The description is enabled only when the template does not use it
                         // (UseDes false).
-                        ViewBag.EnabledDesc = !t.UseDes;
+                        ViewBag.EnabledDesc = !template.UseDes;
                         // A form id applies only when the template uses a form and the id is
                         // non-null and non-zero; otherwise 0.
-                        ViewBag.FormId = (t.UseForm && t.FormID != null && t.FormID != 0) ? t.FormID : 0;
+                        ViewBag.FormId = (template.UseForm && template.FormID != null && template.FormID != 0) ? template.FormID : 0;
                     }
 
                     // A customer handed over through TempData becomes the preselected linked
@@ -163,9 +163,9 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // ViewBag.isChange must already be set by the caller, because a null dynamic
                     // value cannot be used in the && test.
-                    if (ViewBag.isChange && t != null && t.ID.HasValue)
+                    if (ViewBag.isChange && template != null && template.ID.HasValue)
                     {
-                        model.FormID = t.FormID;
+                        model.FormID = template.FormID;
                     }
                     RightManager rightManager = new RightManager(CurrentUserInfo);
                     // Applies the saved activity's workflow state, which can set curNodeId and the
@@ -200,18 +200,18 @@ namespace ZalvoLio.Web.Controllers
             // of the form.
             List<ConstDefineCustomSettingInfo> activityFields = new TemplateFieldManager(CurrentUserInfo).GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Activity, TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed }, new List<string>() { "TAG_ACTIVITY_CREATEDATE", "TAG_ACTIVITY_MODIFYDATE" });
             bool isLimitEdit = false;
-            bool showGrid = false;
+            bool allowNull = false;
             foreach (var item in activityFields)
             {
                 // Serial number, subject and department get IsAllowNull 0; every other field gets
                 // 1. The flag is reused here to drive grid display.
                 if (item.TagObjectName == "TAG_ACTIVITY_SERIALNUMBER" || item.TagObjectName == "TAG_ACTIVITY_SUBJECT" || item.TagObjectName == "TAG_Activity_Department")
                 {
-                    showGrid = false;
+                    allowNull = false;
                 }
                 else
                 {
-                    showGrid = true;
+                    allowNull = true;
                 }
                 isLimitEdit = limitEditFields.Contains(item.CoTableField);
                 // The null check is needed because on add EnableCodeRule is never set, and a null
@@ -222,9 +222,9 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 // Fields hidden by the flow node are marked as secret (IsSecrecy 1).
-                bool show = hideGridFields.Contains(item.CoTableField);
-                item.IsSecrecy = show ? 1 : 0;
-                item.IsAllowNull = showGrid ? 1 : 0;
+                bool hidden = hideGridFields.Contains(item.CoTableField);
+                item.IsSecrecy = hidden ? 1 : 0;
+                item.IsAllowNull = allowNull ? 1 : 0;
                 item.CanEdit = isLimitEdit ? 0 : 1;
                 item.SortOrder = item.SortOrder ?? 0;
                 // Sort order 10000 puts the description after CheckType (9998) and SignType

@@ -204,25 +204,25 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.FlowID = workFlowInstanceInfo.FlowID.Value;
                 ViewBag.WFInstanceId = workFlowInstanceInfo.TypeID;
                 nodeId = workFlowInstanceInfo.NodeID.Value;
-                int isModifyField = 0, nextNodeId = 0, isBackToUpFiled = 0;
+                int isModifyField = 0, canDel = 0, canWrite = 0;
                 new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, workFlowInstanceInfo.NodeID.Value, workFlowInstanceInfo.TypeID,
-                    out isModifyField, out nextNodeId, out isBackToUpFiled);
+                    out isModifyField, out canDel, out canWrite);
                 // The CheckModify result overwrites IsEdit on the loaded instance, so the branch
                 // below depends on the current user, not on the stored value.
                 workFlowInstanceInfo.IsEdit = isModifyField;
 
                 // curNodeStatus defaults to 1 and is sent to the view unchanged unless the current
                 // user may modify fields at this node (IsEdit == 1).
-                int prevId = 1, curNodeStatus = 1, nextId = 0;
-                int prevProcessId = 0, prevNodeId = 0, nextProcessId = 0, nextNodeID = 0, curProcessId = 0;
+                int isNodeHandled = 1, curNodeStatus = 1, isEnd = 0;
+                int signId = 0, canReceive = 0, receiveId = 0, action = 0, canAudit = 0;
                 if (workFlowInstanceInfo.IsEdit == 1)
                 {
                     wfm.GetStatusOfInstance(workFlowInstanceInfo.TypeID, workFlowInstanceInfo.FlowID.Value,
-                       out prevId, out curNodeStatus, out nextId);
+                       out isNodeHandled, out curNodeStatus, out isEnd);
                 }
                 else if (workFlowInstanceInfo.IsEnd == FlowStatusType.Success)
                 {
-                    wfm.GetWorkFlowProcessInfo(workFlowInstanceInfo.TypeID, nodeId, out curProcessId, out prevNodeId, out nextNodeID, out prevProcessId, out nextProcessId);
+                    wfm.GetWorkFlowProcessInfo(workFlowInstanceInfo.TypeID, nodeId, out canAudit, out canReceive, out action, out signId, out receiveId);
                 }
                 wfm.GetWorkFlowItem(workFlowInstanceInfo.FlowID.Value);
                 //权限控制相关
