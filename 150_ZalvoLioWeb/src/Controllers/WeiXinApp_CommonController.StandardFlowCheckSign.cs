@@ -122,14 +122,14 @@ namespace ZalvoLio.Web.Controllers
         /// <returns></returns>
         private System.Collections.Generic.List<string> GetObjCheckUserModel(CrmBizObjectType obj, string typeId)
         {
-            // total and pageTotal only satisfy the out parameters of
+            // checkId and signId only satisfy the out parameters of
             // GetCoCheckAndSignInfoForEmployee; their values are never read here.
-            int total = 0;
-            int pageTotal = 0;
+            int checkId = 0;
+            int signId = 0;
             var coEmployee = new FlowCoEmployeeManager(obj, CurrentUserInfo);
-            var rs = coEmployee.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out total, out pageTotal);
+            var rs = coEmployee.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out checkId, out signId);
 
-            System.Collections.Generic.List<string> objSignUserModel = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> objCheckUserModel = new System.Collections.Generic.List<string>();
             // Only CheckUser rows are kept, so an empty or all-cosigner result yields an empty
             // list rather than null, which the view can iterate safely.
             foreach (var checkUser in rs)
@@ -138,10 +138,10 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // The model holds just the employee type IDs, in the order the manager
                     // returned them; duplicates are kept as returned.
-                    objSignUserModel.Add(checkUser.EmployeeTypeID);
+                    objCheckUserModel.Add(checkUser.EmployeeTypeID);
                 }
             }
-            return objSignUserModel;
+            return objCheckUserModel;
 
         }
 
@@ -213,10 +213,10 @@ namespace ZalvoLio.Web.Controllers
         /// <returns></returns>
         private System.Collections.Generic.List<string> GetObjSignUserModel(CrmBizObjectType obj, string typeId)
         {
-            int total = 0;
-            int pageTotal = 0;
+            int checkId = 0;
+            int signId = 0;
             var coEmployee = new FlowCoEmployeeManager(obj, CurrentUserInfo);
-            var rs = coEmployee.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out total, out pageTotal);
+            var rs = coEmployee.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out checkId, out signId);
 
             System.Collections.Generic.List<string> objSignUserModel = new System.Collections.Generic.List<string>();
             foreach (var checkUser in rs)

@@ -45,13 +45,13 @@ namespace ZalvoLio.Web.Controllers
             }
             ViewBag.RowID = rowId;
             ViewBag.CoObject = objectType;
-            List<ConstDefineCustomSettingInfo> temp = new List<ConstDefineCustomSettingInfo>();
-            ServiceCommonFileds(objectType, style, out temp);
+            List<ConstDefineCustomSettingInfo> detailFields = new List<ConstDefineCustomSettingInfo>();
+            ServiceCommonFileds(objectType, style, out detailFields);
             ViewBag.checkProductList = new ProductManager(CurrentUserInfo).GetProductList(typeId, objectType);
             // Reuses the add-product view for editing; ViewBag.RowID tells the view which existing
-            // row the form fills, and temp holds the custom fields that ServiceCommonFileds fills
+            // row the form fills, and detailFields holds the custom fields that ServiceCommonFileds fills
             // by reference.
-            return View("GetAddProductHtml", temp);
+            return View("GetAddProductHtml", detailFields);
         }
 
         /// <summary>
