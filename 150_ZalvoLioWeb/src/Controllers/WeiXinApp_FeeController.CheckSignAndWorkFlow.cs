@@ -206,33 +206,33 @@ namespace ZalvoLio.Web.Controllers
         /// </summary>
         private int WorkFolwConsole(int templateId, int nodeId, ref List<string> cantViewFields, ref List<string> readonlyFields, ref List<string> normalFields, FeeDetail model, WorkFlowManager wfMgr, WorkFlowInstanceInfo instance)
         {
-            int cnaModifyFlow = 0;
-            int cnaInvalidFlow = 0;
-            int cnaTranferFlow = 0;
+            int canEdit = 0;
+            int canDelete = 0;
+            int canWrite = 0;
             // Whether the current user may modify this node decides which status lookup runs
             // below.
-            new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, instance.NodeID.Value, instance.TypeID, out cnaModifyFlow, out cnaInvalidFlow, out cnaTranferFlow);
-            instance.IsEdit = cnaModifyFlow;
+            new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, instance.NodeID.Value, instance.TypeID, out canEdit, out canDelete, out canWrite);
+            instance.IsEdit = canEdit;
             // These defaults stand when neither lookup runs: modification is reported as allowed
             // (1) and the other flags stay 0.
-            int evokerModifyFlowInstance = 1;
-            int isModifyFlow = 1;
+            int isEnd = 1;
+            int curNodeStatus = 1;
             int isTransactInvalid = 0;
-            int isTransactToInvalid = 0;
-            int isTransactToValid = 0;
-            int isInformConsignor = 0;
-            int isInformTransactor = 0;
+            int canReceive = 0;
+            int action = 0;
+            int signId = 0;
+            int canAudit = 0;
             //获取当前节点是否可编辑
             if (instance.IsEdit == 1)
             {
-                // Only this branch can change isModifyFlow, which is the method's return value;
+                // Only this branch can change curNodeStatus, which is the method's return value;
                 // the transacting branch reads node states that are discarded here.
-                wfMgr.GetStatusOfInstance(instance.TypeID, instance.FlowID.Value, out isTransactInvalid, out isModifyFlow, out evokerModifyFlowInstance);
+                wfMgr.GetStatusOfInstance(instance.TypeID, instance.FlowID.Value, out isTransactInvalid, out curNodeStatus, out isEnd);
             }
             else if (instance.IsEnd == FlowStatusType.Handling)
             {
                 //获取流程下节点的状态 
-                wfMgr.GetWorkFlowProcessInfo(instance.TypeID, nodeId, out isInformTransactor, out isTransactToInvalid, out isTransactToValid, out isInformConsignor, out isTransactInvalid);
+                wfMgr.GetWorkFlowProcessInfo(instance.TypeID, nodeId, out canAudit, out canReceive, out action, out signId, out isTransactInvalid);
             }
 
             //获取字段的 编辑权限
@@ -246,7 +246,7 @@ namespace ZalvoLio.Web.Controllers
                 // must run after that call.
                 FullReadOnlyFiled(readonlyFields, model);
             }
-            return isModifyFlow;
+            return curNodeStatus;
         }
 
         private void FullReadOnlyFiled(List<string> readonlyFields, FeeDetail model)

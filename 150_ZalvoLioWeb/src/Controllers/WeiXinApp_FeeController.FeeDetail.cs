@@ -45,11 +45,11 @@ namespace ZalvoLio.Web.Controllers
                 var detail = feeManage.GetFeeDetails(typeId);
                 GetRelationCheckSignInterunit(typeId, detail);
 
-                List<string> canViewFields = new List<string>();
-                List<string> cantViewFields = new List<string>();
+                List<string> hideFields = new List<string>();
+                List<string> readonlyFields = new List<string>();
                 List<string> modifyFileds = new List<string>();
+                bool isFlowEnd = false;
                 bool hasModifyFields = false;
-                bool hasAutoCal = false;
                 if (!string.IsNullOrEmpty(detail.WFInstanceTypeId))
                 {
                     WorkFlowManager workFlowManager = new WorkFlowManager(loginUser);
@@ -58,16 +58,16 @@ namespace ZalvoLio.Web.Controllers
                     //是否终止
                     if (workflowInstance.IsEnd ==FlowStatusType.End || workflowInstance.IsEnd ==FlowStatusType.Reject || workflowInstance.IsEnd ==FlowStatusType.Recall)
                     {
-                        hasModifyFields = true;
-                        hasAutoCal = GetHasModifyFields(detail);
+                        isFlowEnd = true;
+                        hasModifyFields = GetHasModifyFields(detail);
                     }
-                    int IsModify = 0, IsDelete = 0, ReQuoteBiz = 0;
+                    int IsModify = 0, IsDelete = 0, canWrite = 0;
                     // NodeID and FlowID are read with .Value, so an instance with no current node
                     // throws here and the catch sends the user to the error page.
-                    new WorkFlowManageDAL().CheckModify(loginUser.TypeID, workflowInstance.NodeID.Value, workflowInstance.TypeID, out IsModify, out IsDelete, out ReQuoteBiz);
-                    int IsAudit = 0, IsTransfer = 0, IsSign = 0, IsCancel = 0, IsReject = 0;
+                    new WorkFlowManageDAL().CheckModify(loginUser.TypeID, workflowInstance.NodeID.Value, workflowInstance.TypeID, out IsModify, out IsDelete, out canWrite);
+                    int IsAudit = 0, canReceive = 0, signId = 0, receiveId = 0, action = 0;
                     //获取工作流处理信息
-                    workFlowManager.GetWorkFlowProcessInfo(workflowInstance.TypeID, workflowInstance.NodeID.Value, out IsAudit, out IsTransfer, out IsReject, out IsSign, out IsCancel);
+                    workFlowManager.GetWorkFlowProcessInfo(workflowInstance.TypeID, workflowInstance.NodeID.Value, out IsAudit, out canReceive, out action, out signId, out receiveId);
                     //返回
                     if (IsDelete == 1 || loginUser.IsAdmin)
                         IsDelete = 1;
@@ -77,14 +77,14 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.Audit = IsAudit == 1;
                     // Edit is granted by the flow node's modify right, or to the creator alone
                     // when the ended, rejected or recalled flow leaves modifiable fields
-                    // (hasAutoCal).
-                    ViewBag.Edit = IsModify == 1 || (detail.CreatorTypeID == CurrentUserInfo.TypeID && hasAutoCal);
+                    // (hasModifyFields).
+                    ViewBag.Edit = IsModify == 1 || (detail.CreatorTypeID == CurrentUserInfo.TypeID && hasModifyFields);
                     ViewBag.Delete = IsDelete == 1;
                     // Recall is offered only to the creator, only while the flow is unaudited, and
                     // only when the flow lets the creator withdraw (CreatorDismiss == 1).
                     ViewBag.Return = detail.CreatorTypeID == loginUser.TypeID && workflowInstance.IsEnd ==FlowStatusType.Unaudit && workflowInstance.CreatorDismiss == 1;
-                    ViewBag.WFSignId = IsSign;
-                    ViewBag.Action = IsReject;
+                    ViewBag.WFSignId = signId;
+                    ViewBag.Action = action;
                     ViewBag.FlowID = workflowInstance.FlowID.Value;
                     //提供唯一性标志符进行判断
                     ViewBag.NodeID = workflowInstance.NodeID.Value;
@@ -93,7 +93,7 @@ namespace ZalvoLio.Web.Controllers
 
                     var templet = new CRMSystemTemplateManager(loginUser).GetDefaultTemplate(CrmBizObjectType.None, "");
                     int pkCrmtempletId = templet.TempletID;//不同模板中实物状态的字段不同（这是采用的默认模板）
-                    workFlowManager.GetFieldLimitBySysObject(CrmBizObjectType.None, workflowInstance.TypeID, pkCrmtempletId.ToString(), out canViewFields, out cantViewFields, out modifyFileds);//获取当前用户对当前记录的可编辑，可新建
+                    workFlowManager.GetFieldLimitBySysObject(CrmBizObjectType.None, workflowInstance.TypeID, pkCrmtempletId.ToString(), out hideFields, out readonlyFields, out modifyFileds);//获取当前用户对当前记录的可编辑，可新建
                 }
                 else
                 {
@@ -107,7 +107,7 @@ namespace ZalvoLio.Web.Controllers
 
                     if (detail.CheckStatus == CheckStateType.CheckPass)
                     {
-                        hasAutoCal = GetHasModifyFields(detail);
+                        hasModifyFields = GetHasModifyFields(detail);
                     }
                     // Without Edit, a user holding Submit may still edit, but only a record they
                     // own.
@@ -129,24 +129,24 @@ namespace ZalvoLio.Web.Controllers
                 }
                 // IsEnd reports whether the flow was finished, and hasModifyFields whether fields
                 // may still change.
-                ViewBag.IsEnd = hasModifyFields;
-                ViewBag.hasModifyFields = hasAutoCal;
+                ViewBag.IsEnd = isFlowEnd;
+                ViewBag.hasModifyFields = hasModifyFields;
                 // A FormID of null or 0 means no custom form; the plain description is used and no
                 // field log is looked up.
                 ViewBag.EnabledDesc = detail.FormID == null || detail.FormID == 0;
                 ViewBag.ExistsFormFieldLog = false;
                 // Field change logs are looked up only for a custom form whose record is finished:
                 // checked when there is no flow, or with WFStatus 2 when there is one.
-                if (!ViewBag.EnabledDesc && ((string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.CheckStatus == CheckStateType.CheckPass) || (!string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.WFStatus == 2)))
+                if (!ViewBag.EnabledDesc && ((string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.CheckStatus == CheckStateType.CheckPass) || (!string.IsNullOrEmpty(detail.WFInstanceTypeId) && detail.WFStatus == (int)FlowStatusType.End)))
                 {
                     ViewBag.ExistsFormFieldLog = new FieldDataLogManager(CurrentUserInfo).IsExistsFormFieldLog(FormDataType.Fee, detail.TypeID, detail.FormID.Value);
                 }
 
                 ViewBag.EnableCodeRule = true;
-                SetTempleate(detail.EditMethod, canViewFields, cantViewFields);
-                // The view's cantViewFields entry is given the cantViewFields list, which is also
+                SetTempleate(detail.EditMethod, hideFields, readonlyFields);
+                // The view's cantViewFields entry is given the readonlyFields list, which is also
                 // passed to SetTempleate.
-                ViewBag.cantViewFields = cantViewFields;
+                ViewBag.cantViewFields = readonlyFields;
 
                 // The message for this record is marked read only after everything above has
                 // loaded; an exception skips it.

@@ -34,7 +34,7 @@ namespace ZalvoLio.Web.Controllers
         /// </summary>
         private ActionResult FeeCommon(FeeDetail model, string templdateId = "")
         {
-            List<ControlDataInfo> checkList = new List<ControlDataInfo>(), signList = new List<ControlDataInfo>(), manager = new List<ControlDataInfo>();
+            List<ControlDataInfo> checkList = new List<ControlDataInfo>(), signList = new List<ControlDataInfo>();
             ViewBag.FeeListUrl = GetWeiXinUrl("FeeList");
             ViewBag.FeeDetailUrl = GetWeiXinUrl("FeeDetail");
             ViewBag.AppKey = AppKey;
@@ -47,9 +47,9 @@ namespace ZalvoLio.Web.Controllers
             int CurrentNodeId = 0;
             ViewBag.CurNodeStatus = 0;
             ViewBag.IsEnd = 0;
-            List<string> formFields = new List<string>();
-            List<string> SaveButtonHideFields = new List<string>();
-            List<string> CheckButtonHideFields = new List<string>();
+            List<string> hideFields = new List<string>();
+            List<string> readonlyFields = new List<string>();
+            List<string> inputFields = new List<string>();
             ViewBag.EnabledDesc = false;
             ViewBag.FormId = 0;
             if (string.IsNullOrEmpty(model.TypeID))
@@ -118,20 +118,20 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.interunitList = new List<ControlDataInfo>();
                 }
                 // Field limits for a new claim come from the flow's current node, and only when
-                // the default template enables a flow with a positive FlowID. Otherwise formFields
-                // and the hide lists stay empty.
+                // the default template enables a flow with a positive FlowID. Otherwise hideFields
+                // and the other lists stay empty.
                 if (crmSystemTemplateInfo.EnabledFlow&&crmSystemTemplateInfo.FlowID>0)
                 {
                     ViewBag.EnabledFlow = true;
                     ViewBag.FlowID = crmSystemTemplateInfo.FlowID;
                     WorkFlowManager workFlowManager = new WorkFlowManager(this.CurrentUserInfo);
-                    int feetype;
-                    int role = 0;
-                    string objectType;
+                    int curFormId;
+                    int curNodeType = 0;
+                    string curNodeName;
                     // An empty instance id is passed because no workflow instance exists before
                     // the first save.
-                    workFlowManager.GetFormIdByCurFlow("", crmSystemTemplateInfo.FlowID, out feetype, out CurrentNodeId, out objectType, out role);
-                    workFlowManager.GetLimitFieldsByNodeForm(CurrentNodeId, 0, out formFields, out SaveButtonHideFields, out CheckButtonHideFields, CrmBizObjectType.Fee, crmSystemTemplateInfo.TempletID);
+                    workFlowManager.GetFormIdByCurFlow("", crmSystemTemplateInfo.FlowID, out curFormId, out CurrentNodeId, out curNodeName, out curNodeType);
+                    workFlowManager.GetLimitFieldsByNodeForm(CurrentNodeId, 0, out hideFields, out readonlyFields, out inputFields, CrmBizObjectType.Fee, crmSystemTemplateInfo.TempletID);
                 }
                 
             }
@@ -147,7 +147,7 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.FlowID = (int)(wfinfo.FlowID);
                     ViewBag.WFInstanceId = wfinfo.TypeID;
                     CurrentNodeId = (int)(wfinfo.NodeID);
-                    ViewBag.CurNodeStatus = WorkFolwConsole(crmSystemTemplateInfo.TempletID,CurrentNodeId, ref formFields, ref SaveButtonHideFields, ref CheckButtonHideFields, model, workFlowManager, wfinfo);
+                    ViewBag.CurNodeStatus = WorkFolwConsole(crmSystemTemplateInfo.TempletID,CurrentNodeId, ref hideFields, ref readonlyFields, ref inputFields, model, workFlowManager, wfinfo);
                     ViewBag.IsEnd = (int)wfinfo.IsEnd;
                 }
                 else
@@ -158,7 +158,7 @@ namespace ZalvoLio.Web.Controllers
                     // canModify is computed but does not affect the result here.
                     if (model.CheckStatus.Value == CheckStateType.CheckPass)
                     {
-                        FullReadOnlyFiled(SaveButtonHideFields, model);
+                        FullReadOnlyFiled(readonlyFields, model);
                     }
                 }
                 GetFeeSubject();
@@ -166,7 +166,7 @@ namespace ZalvoLio.Web.Controllers
                 // Otherwise the saved approvers, signers and counterpart are loaded.
                 if (ViewBag.ChangeStyle != null && ViewBag.ChangeStyle == true)
                 {
-                    ChangeStyle(model, ref SaveButtonHideFields);
+                    ChangeStyle(model, ref readonlyFields);
                 }
                 else
                 {
@@ -181,7 +181,7 @@ namespace ZalvoLio.Web.Controllers
             ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Sales, CurrentUserInfo.TypeID);
             ViewBag.FeeTypes = new EnumManager(Common.Util.EnumType.MySaleType, CurrentUserInfo).GetList().List;
             ViewBag.CurNodeId = CurrentNodeId;
-            SetTempleate(model.EditMethod, formFields, SaveButtonHideFields);
+            SetTempleate(model.EditMethod, hideFields, readonlyFields);
             // Detail entry renders AddFee2. Every other EditMethod renders AddFee.
             return View(model.EditMethod == FeeInputFormat.Detail ? "AddFee2" : "AddFee", model);
         }
