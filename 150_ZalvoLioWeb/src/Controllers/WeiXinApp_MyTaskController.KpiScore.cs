@@ -41,7 +41,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!this.UserExists()) return null;
 
-                TaskAssessSchemeManager manag = new TaskAssessSchemeManager(this.CurrentUserInfo);
+                TaskAssessSchemeManager manager = new TaskAssessSchemeManager(this.CurrentUserInfo);
 
                 string parentID = string.Empty;
                 // Each task period maps to a parent ID of scoring items. Any other value falls
@@ -63,9 +63,9 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 // Only the scoring items under the chosen period's parent are listed.
-                List<TaskAssessKPIItemInfo> list = manag.GetSchemeKPIList(kpiTypeID, taskCreatorTypeID).List
+                List<TaskAssessKPIItemInfo> list = manager.GetSchemeKPIList(kpiTypeID, taskCreatorTypeID).List
                                                                 .FindAll(p => p.ParentID == parentID);
-                ViewBag.ScorePattern = manag.GetTaskAssessSchemeInfo(kpiTypeID, taskCreatorTypeID).ScorePattern;
+                ViewBag.ScorePattern = manager.GetTaskAssessSchemeInfo(kpiTypeID, taskCreatorTypeID).ScorePattern;
                 ViewBag.TaskTypeID = taskTypeID;
                 ViewBag.TargetDate = targetDate;
                 ViewBag.KPITypeID = kpiTypeID;
@@ -93,19 +93,19 @@ namespace ZalvoLio.Web.Controllers
                 // ViewBag.TargetDate keeps the date that was picked.
                 DateTime startDate = MyTaskManager.TaskDateTranslate(TaskType.Month,targetDate.Value);
 
-                DateTime mondayDate = startDate;
-                DateTime sundayDate = startDate;
+                DateTime gridStartDate = startDate;
+                DateTime gridEndDate = startDate;
                 // DayOfWeek counts from Sunday as 0, so this steps back to the Sunday on or before
                 // startDate. For example, a Wednesday (3) moves back 3 days. The grid therefore
-                // opens on a Sunday, whatever the variable name says.
-                mondayDate = startDate.AddDays(0 - (int)startDate.DayOfWeek);
+                // opens on a Sunday.
+                gridStartDate = startDate.AddDays(0 - (int)startDate.DayOfWeek);
                 // Takes the day before startDate plus one month, then moves forward to the
                 // following Saturday (6). For example, if that day is a Tuesday (2), it adds 4
                 // days. The grid then ends on a whole week.
-                sundayDate = startDate.AddMonths(1).AddDays(-1).AddDays(6 - (int)startDate.AddMonths(1).AddDays(-1).DayOfWeek);
+                gridEndDate = startDate.AddMonths(1).AddDays(-1).AddDays(6 - (int)startDate.AddMonths(1).AddDays(-1).DayOfWeek);
 
-                ViewBag.StartDate = mondayDate;
-                ViewBag.EndDate = sundayDate;
+                ViewBag.StartDate = gridStartDate;
+                ViewBag.EndDate = gridEndDate;
                 ViewBag.TargetDate = targetDate;
                 ViewBag.TaskType = taskType;
                 return View();

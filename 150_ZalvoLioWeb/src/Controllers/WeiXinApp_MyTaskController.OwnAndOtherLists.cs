@@ -301,13 +301,13 @@ namespace ZalvoLio.Web.Controllers
             Hashtable rights = rightManage.GetAllModuleViewRights2();
             // A missing CallCenterModule key counts as no right. A key that is present is cast to
             // bool, so a stored value that is not a bool throws and ends on the error page.
-            bool hasRight1 = rights.ContainsKey(RightModuleViewType.CallCenterModule.ToString()) ? (bool)rights[RightModuleViewType.CallCenterModule.ToString()] : false;
+            bool hasScheduleRight = rights.ContainsKey(RightModuleViewType.CallCenterModule.ToString()) ? (bool)rights[RightModuleViewType.CallCenterModule.ToString()] : false;
             // Schedule access needs the Schedule module among those licensed for the user's
             // TypeID, and then either admin status or the CallCenterModule view right. If the
             // module is not licensed, the right is false even for an admin.
-            hasRight1 = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Schedule) ? CurrentUserInfo.IsAdmin || hasRight1 : false;
+            hasScheduleRight = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Schedule) ? CurrentUserInfo.IsAdmin || hasScheduleRight : false;
 
-            if (!hasRight1)
+            if (!hasScheduleRight)
             {
                 // Callers catch this and pass the message to RedirectToErrorPage, so this text is
                 // what the user sees.
@@ -421,9 +421,9 @@ namespace ZalvoLio.Web.Controllers
                 // This POST action has no UserExists check and no schedule-rights check before
                 // loading schedules. The employees string is passed through unparsed to
                 // GetRecentlySchedule.
-                List<EmployeeInfo> proTable = new TaskAssessScoreManager(base.CurrentUserInfo).GetRecentlySchedule(scheduleDate, employees);
+                List<EmployeeInfo> employeeList = new TaskAssessScoreManager(base.CurrentUserInfo).GetRecentlySchedule(scheduleDate, employees);
 
-                return View(proTable);
+                return View(employeeList);
             }
             catch (Exception exp)
             {

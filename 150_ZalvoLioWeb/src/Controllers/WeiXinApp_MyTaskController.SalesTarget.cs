@@ -30,9 +30,9 @@ namespace ZalvoLio.Web.Controllers
                          };
                 ListAndTotalCount<SaleTaskAnalyseInfo> result = new SalesTaskStatisticsManage(CurrentUserInfo).GetSaleTaskAnalyseList(saleTaskAnalyseFilter, null, null);
 
-                SalesConfigInfo slaseConfigInfo = SystemConfigManager.Create<SalesConfigInfo>(true);
-                ViewBag.Src = slaseConfigInfo.SaleDataSrc;
-                ViewBag.GatherSrc = slaseConfigInfo.GatheringDataSrc;
+                SalesConfigInfo salesConfigInfo = SystemConfigManager.Create<SalesConfigInfo>(true);
+                ViewBag.Src = salesConfigInfo.SaleDataSrc;
+                ViewBag.GatherSrc = salesConfigInfo.GatheringDataSrc;
 
                 if (ViewBag.Src == SaleDataSrcType.Erp || ViewBag.GatherSrc == GatheringDataSrcType.Erp)//erp
                 {

@@ -22,10 +22,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                var reslutList = new ZalvoLio.Business.MyTask.ScheduleManager(CurrentUserInfo).GetScheduleResultList(typeId);
+                var resultList = new ZalvoLio.Business.MyTask.ScheduleManager(CurrentUserInfo).GetScheduleResultList(typeId);
             
                 
-                foreach (var item in reslutList)
+                foreach (var item in resultList)
                 {
                     if (item.resultType == "result" && !string.IsNullOrWhiteSpace(item.Content))
                     {
@@ -46,7 +46,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.From = from;
                 ViewBag.showNoData = showNoData;
                 
-                return View(reslutList);
+                return View(resultList);
             }
             catch (Exception e)
             {
@@ -83,18 +83,18 @@ namespace ZalvoLio.Web.Controllers
                     ObjectReadManager objectReadManager = new ObjectReadManager(CurrentUserInfo);
                     OperationRightType operationRight;
                     int operationRightLong = 0;
-                    string strWhere = "";
-                    ZalvoLio.PubBusiness.RightManage.RightManager manager2 = new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUserInfo);
-                    manager2.GetSingleRecordRight(
+                    string creatorTypeId = "";
+                    ZalvoLio.PubBusiness.RightManage.RightManager rightManager = new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUserInfo);
+                    rightManager.GetSingleRecordRight(
                         CrmBizObjectType.Schedule,
                         RightModuleOpType.GetRecords,
                         RightModuleViewType.Schedule,
                         typeId,
-                        out operationRightLong, out strWhere);
-                    // GetSingleRecordRight returns the right as an int, so it is cast through long
+                        out operationRightLong, out creatorTypeId);
+                    // GetSingleRecordRight returns the right as an int, so it is cast
                     // into the flags enum; any nonzero value counts as some access and only None
                     // is refused.
-                    operationRight = (OperationRightType)(long)operationRightLong;
+                    operationRight = (OperationRightType)operationRightLong;
                     if (operationRight == OperationRightType.None)
                     {
                         return RedirectToErrorPage("您没有权限查看该日程。");
@@ -118,7 +118,7 @@ namespace ZalvoLio.Web.Controllers
                 // The receiver lookup still runs when typeId is empty, and IsReceiver is true only
                 // if the current user appears among the schedule's receivers.
                 var receiverList = manager.GetScheduleCoEmployeeList(typeId, ActionCoEmployeeType.Receiver);
-                ViewBag.IsReceiver = receiverList.Find(item => item.TypeID == CurrentUserInfo.TypeID) != null ? true : false;
+                ViewBag.IsReceiver = receiverList.Find(item => item.TypeID == CurrentUserInfo.TypeID) != null;
 
                 ViewBag.ScheduleDetailUrl = GetWeiXinUrl("ScheduleDetail");
                 // The related message is marked read on every call, including the empty-typeId

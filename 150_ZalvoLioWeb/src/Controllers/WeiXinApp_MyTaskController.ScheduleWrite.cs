@@ -106,13 +106,12 @@ namespace ZalvoLio.Web.Controllers
                 ScheduleDetailInfo info = new ScheduleDetailInfo() { };
                 ObjectRemindMessageInfo remindMessageInfo = null;
                 //任务日程设置信息
-                var scheduleManager = new TaskSetSchemeManager(CurrentUserInfo);
+                var taskSetSchemeManager = new TaskSetSchemeManager(CurrentUserInfo);
                 // An empty string means no limit on that side; each bound is set further down only
                 // when its flag is on.
                 ViewBag.MinDate = string.Empty;
                 ViewBag.MaxDate = string.Empty;
 
-                var scheduleMgr = new ScheduleManager(CurrentUserInfo);
                 // The view right is checked only after the ViewBag is filled; throwing here still
                 // goes through the catch and the error page.
                 if (rtm.GetViewRight(RightModuleViewType.SchedulePlanType) == ViewRightType.None)
@@ -181,7 +180,7 @@ namespace ZalvoLio.Web.Controllers
                 var actConfig = SystemConfigManager.Create<ActionConfigInfo>(true);
                 // The task scheme is looked up per user type; with no scheme the action config
                 // alone decides the date range.
-                var taskConfig = scheduleManager.GetTaskSetSchemeInfo(CurrentUserInfo.TypeID);
+                var taskConfig = taskSetSchemeManager.GetTaskSetSchemeInfo(CurrentUserInfo.TypeID);
                 if (taskConfig != null)
                 {
 

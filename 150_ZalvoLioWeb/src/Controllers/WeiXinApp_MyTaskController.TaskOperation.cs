@@ -40,7 +40,7 @@ namespace ZalvoLio.Web.Controllers
 
 
                 var rightManager = new RightManager(CurrentUserInfo);
-                ViewBag.ScheduleAdd = rightManager.GetViewRight(RightModuleViewType.Schedule) != 0;
+                ViewBag.ScheduleAdd = rightManager.GetViewRight(RightModuleViewType.Schedule) != ViewRightType.None;
 
                 var action = SystemConfigManager.Create<ActionConfigInfo>(true);
                 MyTaskManager myTaskManager = new MyTaskManager(CurrentUserInfo);

@@ -78,11 +78,11 @@ namespace ZalvoLio.Web.Controllers
                     foreach (dynamic v in userFavoriteData)
                     {
                         Type t = v.GetType();
-                        var pName = t.GetProperty("Name");
-                        var pName1 = pName.GetValue(v, null);
-                        var pValue = t.GetProperty("TypeId");
-                        var pValue1 = pValue.GetValue(v, null);
-                        controldata.Add(new ControlDataInfo() { Text = pName1, Value = pValue1 });
+                        var nameProperty = t.GetProperty("Name");
+                        var name = nameProperty.GetValue(v, null);
+                        var typeIdProperty = t.GetProperty("TypeId");
+                        var typeId = typeIdProperty.GetValue(v, null);
+                        controldata.Add(new ControlDataInfo() { Text = name, Value = typeId });
                     }
                     ViewBag.ExectorLst = controldata;
                 }
@@ -93,17 +93,17 @@ namespace ZalvoLio.Web.Controllers
                     foreach (dynamic v in userFavoriteData)
                     {
                         Type t = v.GetType();
-                        var pName = t.GetProperty("Name");
-                        var pName1 = pName.GetValue(v, null);
-                        var pValue = t.GetProperty("TypeId");
-                        var pValue1 = pValue.GetValue(v, null);
-                        controldata.Add(new ControlDataInfo() { Text = pName1, Value = pValue1 });
+                        var nameProperty = t.GetProperty("Name");
+                        var name = nameProperty.GetValue(v, null);
+                        var typeIdProperty = t.GetProperty("TypeId");
+                        var typeId = typeIdProperty.GetValue(v, null);
+                        controldata.Add(new ControlDataInfo() { Text = name, Value = typeId });
                     }
                     ViewBag.ReceiverLst = controldata;
                 }
             }
             RightManager right = new RightManager(this.CurrentUserInfo);
-            ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.ScheduleView) != 0;
+            ViewBag.ScheduleAdd = right.GetViewRight(RightModuleViewType.ScheduleView) != ViewRightType.None;
             //计划与任务绑定
             bool bind = false;
             if (taskType == TaskType.Day && ViewBag.ScheduleAdd)
