@@ -45,12 +45,12 @@ namespace ZalvoLio.Web.Controllers
 
                 base.ViewBag.GoToBackUrl = gotobackurl;
 
-                var LoginUserInfo = CurrentUserInfo;
+                var loginUser = CurrentUserInfo;
 
-                ZalvoLio.Business.SalesManage.SalesTaskManager manager = new ZalvoLio.Business.SalesManage.SalesTaskManager(LoginUserInfo);
+                ZalvoLio.Business.SalesManage.SalesTaskManager manager = new ZalvoLio.Business.SalesManage.SalesTaskManager(loginUser);
 
                 base.ViewBag.EnableSchedule = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance
-                        .IsValid(ZalvoLio.Frame.Const.SoftWareMoudle.MyTask, LoginUserInfo.TypeID);
+                        .IsValid(ZalvoLio.Frame.Const.SoftWareMoudle.MyTask, loginUser.TypeID);
 
                 var salesTask = manager.GetSalesTaskDetail(salesTypeId);
                 // Status 12 counts as finished here; a new record is refused unless the sales
@@ -80,8 +80,8 @@ namespace ZalvoLio.Web.Controllers
                         statusId = salesTask.StatusID == null ? 0 : salesTask.StatusID.Value;
                     }
                 }
-                ZalvoLio.Business.SalesManage.SaleTaskLevelManager salesManager = new ZalvoLio.Business.SalesManage.SaleTaskLevelManager(LoginUserInfo);
-                var statusInfo = salesManager.GetSalesStatusInfo(statusId.Value, salesTask.Style);
+                ZalvoLio.Business.SalesManage.SaleTaskLevelManager levelManager = new ZalvoLio.Business.SalesManage.SaleTaskLevelManager(loginUser);
+                var statusInfo = levelManager.GetSalesStatusInfo(statusId.Value, salesTask.Style);
                 // checkList and signList are only put into ViewBag when the stage requires
                 // checking and signing, so the view sees them as absent rather than empty for
                 // other stages.
@@ -97,12 +97,12 @@ namespace ZalvoLio.Web.Controllers
                         // stage.
                         if (id != null && !isAuto)
                         {
-                            int coid = 0;
-                            int flowcoid = 0;
+                            int checkId = 0;
+                            int signId = 0;
                             FlowCoEmployeeManager sm = new FlowCoEmployeeManager(CrmBizObjectType.SALETASKRECORD, base.CurrentUserInfo);
-                            // coid and flowcoid are required out arguments and are not used
+                            // checkId and signId are required out arguments and are not used
                             // afterwards.
-                            var flowInfo = sm.GetCoCheckAndSignInfoForEmployee(id.Value.ToString(), base.CurrentUserInfo.TypeID, out coid, out flowcoid);
+                            var flowInfo = sm.GetCoCheckAndSignInfoForEmployee(id.Value.ToString(), base.CurrentUserInfo.TypeID, out checkId, out signId);
                             foreach (var item in flowInfo)
                             {
                                 if (item.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
@@ -117,7 +117,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                         else
                         {
-                            DataTable dt = salesManager.GetCheckAndSignEmployee(statusId.Value, salesTask.Style);
+                            DataTable dt = levelManager.GetCheckAndSignEmployee(statusId.Value, salesTask.Style);
                             if (dt != null && dt.Rows.Count > 0)
                             {
                                 foreach (DataRow dr in dt.Rows)
@@ -157,18 +157,18 @@ namespace ZalvoLio.Web.Controllers
                     foreach (dynamic item in items)
                     {
                         Type t = item.GetType();
-                        System.Reflection.PropertyInfo p = t.GetProperty("Name");
-                        var name = p.GetValue(item, null);
-                        System.Reflection.PropertyInfo p1 = t.GetProperty("TypeId");
-                        var typeId = p1.GetValue(item, null);
+                        System.Reflection.PropertyInfo nameProperty = t.GetProperty("Name");
+                        var name = nameProperty.GetValue(item, null);
+                        System.Reflection.PropertyInfo typeIdProperty = t.GetProperty("TypeId");
+                        var typeId = typeIdProperty.GetValue(item, null);
                         receiverLst.Add(new ControlDataInfo { Text = name, Value = typeId });
                     }
                 }
                 ViewBag.ReceiverLst = receiverLst;
 
-                var ss = uManager.GetUserFavoriteSingleData(CrmBizObjectType.SALETASKRECORD, "", FavoriteDataType.Last);
+                var lastToSchedule = uManager.GetUserFavoriteSingleData(CrmBizObjectType.SALETASKRECORD, "", FavoriteDataType.Last);
                 // With no stored last choice, "0" is passed to the view as the schedule default.
-                base.ViewBag.ToSchedule = ss == null ? "0" : ss;
+                base.ViewBag.ToSchedule = lastToSchedule == null ? "0" : lastToSchedule;
 
                 return View();
             }

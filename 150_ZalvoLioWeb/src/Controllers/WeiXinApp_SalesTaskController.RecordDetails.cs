@@ -92,11 +92,11 @@ namespace ZalvoLio.Web.Controllers
 
                 LoginUserInfo currentUserInfo = this.CurrentUserInfo;
 
-                string rightCode;
-                int rightId;
+                string creatorTypeId;
+                int opRight;
                 new RightManager(base.CurrentUserInfo).GetSingleRecordRight(
                     CrmBizObjectType.SalesRegister, RightModuleOpType.CommentView,
-                    RightModuleViewType.Detail, typeId, out rightId, out rightCode);
+                    RightModuleViewType.Detail, typeId, out opRight, out creatorTypeId);
 
                 var currentTemplate = new CRMSystemTemplateManager(currentUserInfo).GetDefaultTemplate(CrmBizObjectType.SalesRegister);
                 int templateId = currentTemplate.TempletID;
@@ -120,10 +120,10 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.DetailFields = null;
                 if (bProductField)
                 {
-                    List<ConstDefineCustomSettingInfo> fieldList = fieldMgr.GetDetailFiled(CrmBizObjectType.SalesRegister, templateId, 1);
+                    List<ConstDefineCustomSettingInfo> fieldList = fieldMgr.GetDetailFiled(CrmBizObjectType.SalesRegister, templateId, (int)PageType.CrmAdd);
                     if (fieldList != null && fieldList.Count > 0)
                     {
-                        fieldList.RemoveAll(item => item.IsShowInAdd == 0);
+                        fieldList.RemoveAll(item => item.IsShowInAdd == (int)PageType.None);
                     }
                     fieldList = bll.SetProductFiledNames(fieldList);
 

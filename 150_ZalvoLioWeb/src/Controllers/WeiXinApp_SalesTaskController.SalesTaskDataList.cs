@@ -45,16 +45,16 @@ namespace ZalvoLio.Web.Controllers
                 }
                 var mgr = new SalesTaskManager(CurrentUserInfo);
 
-                ListAndTotalCount<SalesTaskInfo> obj = mgr.GetSalesTaskList(filter, pageIndex, pageSize, 0);
+                ListAndTotalCount<SalesTaskInfo> salesTasks = mgr.GetSalesTaskList(filter, pageIndex, pageSize, 0);
                 
                 //增加审核与签收人员判断
-                if (obj.List != null)
+                if (salesTasks.List != null)
                 {
                     int checkId, signId;
                     //检查与签字
                     FlowCoEmployeeManager empManager = new FlowCoEmployeeManager(CrmBizObjectType.SalesTask, CurrentUserInfo);
                    
-                    foreach (SalesTaskInfo item in obj.List)
+                    foreach (SalesTaskInfo item in salesTasks.List)
                     {
                         // Reset for each task so ids and flags from the previous item never carry
                         // over. Tasks with no check record keep both flags false.
@@ -74,17 +74,17 @@ namespace ZalvoLio.Web.Controllers
                             // The user may approve only when their own check entry exists and its
                             // opinion is still ToCheck. A processed entry or no entry leaves
                             // AllowCheck false.
-                            item.AllowCheck =  (emp != null && CheckActionTypeDBMap.FromDBString(emp.Opinion) == CheckActionType.Checking ? true : false);
+                            item.AllowCheck =  (emp != null && CheckActionTypeDBMap.FromDBString(emp.Opinion) == CheckActionType.Checking);
                             //判断是否具有签收权限
                             FlowCoEmployeeInfo esign = empList.Find(s => s.ID == signId);
                             // Signing follows the same rule: the user's sign entry must still be
                             // in the ToSign state.
-                            item.AllowSign = (esign != null && SignActionTypeDBMap.FromDBString(esign.Opinion) == SignActionType.NotSigned ? true : false);
+                            item.AllowSign = (esign != null && SignActionTypeDBMap.FromDBString(esign.Opinion) == SignActionType.NotSigned);
                         }
                     }                     
                 }
 
-                return View(obj);
+                return View(salesTasks);
             }
             catch (Exception ex)
             {

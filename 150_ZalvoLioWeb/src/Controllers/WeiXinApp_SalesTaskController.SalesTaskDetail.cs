@@ -37,7 +37,7 @@ namespace ZalvoLio.Web.Controllers
                 int iRight = 0;
                 string operatorID = "";
                 rightManager.GetSingleRecordRight(CrmBizObjectType.SalesTask, RightModuleOpType.Edit, RightModuleViewType.All, typeId, out iRight, out operatorID);
-                OperationRightType viewRight = (OperationRightType)(long)iRight;
+                OperationRightType viewRight = (OperationRightType)iRight;
                 // Edit is allowed with the All right, or with the Owner right only when the
                 // record's operator is the current user.
                 ViewBag.Edit = (viewRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((viewRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && operatorID == base.CurrentUserInfo.TypeID);
@@ -97,13 +97,13 @@ namespace ZalvoLio.Web.Controllers
                 // otherwise DetailFields stays null and the view must allow for that.
                 if (ProductField)
                 {
-                    List<ConstDefineCustomSettingInfo> fs = templateFieldManager.GetDetailFiled(CrmBizObjectType.SalesTask, defTempId, 1);
+                    List<ConstDefineCustomSettingInfo> fs = templateFieldManager.GetDetailFiled(CrmBizObjectType.SalesTask, defTempId, (int)PageType.CrmAdd);
 
                     if (fs != null && fs.Count > 0)
                     {
                         // Detail fields with IsShowInAdd equal to 0 are dropped before naming and
                         // sorting, so only those shown on add reach the view.
-                        fs.RemoveAll((item) => { if (item.IsShowInAdd == 0) return true; return false; });
+                        fs.RemoveAll((item) => { if (item.IsShowInAdd == (int)PageType.None) return true; return false; });
                     }
                     fs = salesTaskManager.SetProductFiledNames(fs);
                     fs.Sort(new Comparison<ConstDefineCustomSettingInfo>(salesTaskManager.SortCoTempleate));
