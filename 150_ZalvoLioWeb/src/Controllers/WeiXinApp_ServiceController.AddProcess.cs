@@ -76,19 +76,19 @@ namespace ZalvoLio.Web.Controllers
                             // Favorites come back untyped, so Name and TypeId are read through
                             // reflection. An item lacking either property makes GetProperty return
                             // null and the call throws, which lands on the error page.
-                            Type replier = replyObj.GetType();
+                            Type replierType = replyObj.GetType();
                             receiverLst.Add(new ControlDataInfo()
                             {
-                                Text = replier.GetProperty("Name").GetValue(replyObj, null),
-                                Value = replier.GetProperty("TypeId").GetValue(replyObj, null)
+                                Text = replierType.GetProperty("Name").GetValue(replyObj, null),
+                                Value = replierType.GetProperty("TypeId").GetValue(replyObj, null)
                             });
                         }
                     }
                     ViewBag.ReceiverLst = receiverLst;
-                    string tmpvar = uem.GetUserFavoriteSingleData(CrmBizObjectType.Schedule, "", FavoriteDataType.ToSchedule);
+                    string toSchedule = uem.GetUserFavoriteSingleData(CrmBizObjectType.Schedule, "", FavoriteDataType.ToSchedule);
                     // When no favorite is stored, the form defaults to "0" for turning the step
                     // into a schedule.
-                    ViewBag.ToSchedule = tmpvar == null ? "0" : tmpvar;
+                    ViewBag.ToSchedule = toSchedule == null ? "0" : toSchedule;
                     return View();
                 }
 
@@ -119,9 +119,9 @@ namespace ZalvoLio.Web.Controllers
                 
                 RightManager objManager = new RightManager(CurrentUserInfo);
                 int operationRight = 0;
-                string decryptData = "";
+                string creatorTypeId = "";
                 // The right is checked for the check-and-confirm operation on this one fee record.
-                objManager.GetSingleRecordRight(CrmBizObjectType.ServiceFee, RightModuleOpType.CheckAndCofirm, RightModuleViewType.PC, typeId, out operationRight, out decryptData);
+                objManager.GetSingleRecordRight(CrmBizObjectType.ServiceFee, RightModuleOpType.CheckAndCofirm, RightModuleViewType.PC, typeId, out operationRight, out creatorTypeId);
                 OperationRightType objOpRight = (OperationRightType)operationRight;
                 // Treats the integer right as bit flags. Approval is granted only when the APPROVE
                 // bits are all set, so a right holding SIGN alone gives isCheck false and isSign

@@ -41,7 +41,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.STime = s_time.ToString("yyyy-MM-dd");
                 ViewBag.ETime = e_time.ToString("yyyy-MM-dd");
                 // A missing style type becomes an empty string, so the view never receives null.
-                ViewBag.StyleTypeId = styleTypeId == null ? "" : styleTypeId.ToString().Trim();
+                ViewBag.StyleTypeId = styleTypeId == null ? "" : styleTypeId.Trim();
                 // The style name arrives URL-encoded and is decoded here before display.
                 ViewBag.styleTypeName = Server.UrlDecode(styleTypeName);
                 ViewBag.ClickOtherUrl = GetWeiXinUrl("ServiceAllList",null);

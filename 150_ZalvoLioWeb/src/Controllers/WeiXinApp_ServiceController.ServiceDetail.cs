@@ -66,9 +66,9 @@ namespace ZalvoLio.Web.Controllers
                 RightManager right = new RightManager(CurrentUserInfo);
                 ViewBag.ServiceProcessAdd = right.GetSpecialRight(RightModuleSpecialType.ServiceProcessManger) == SpecialRightType.Enable;
 
-                List<string> lstSecrecyFieldCode = new List<string>();
-                List<string> lstSecrecyFieldMask = new List<string>();
-                List<string> lstSecrecyFieldLevelCode = new List<string>();
+                List<string> hideFields = new List<string>();
+                List<string> readonlyFields = new List<string>();
+                List<string> inputFields = new List<string>();
                 if (!string.IsNullOrEmpty(model.WFInstanceTypeId))
                 {
                     WorkFlowManager wfLogic = new WorkFlowManager(CurrentUserInfo);
@@ -76,29 +76,29 @@ namespace ZalvoLio.Web.Controllers
 
                     // The -2 and -1 status values are counted as finished together with IsEnd, and
                     // the view receives that as IsEnd.
-                    if (workflow.IsEnd == FlowStatusType.End || (int)workflow.IsEnd == -2 || (int)workflow.IsEnd == -1)
+                    if (workflow.IsEnd == FlowStatusType.End || (int)workflow.IsEnd == (int)FlowStatusType.TimeOutStop || (int)workflow.IsEnd == (int)FlowStatusType.Veto)
                         isEnd = true;
 
-                    int canEdit = 0, canDelete = 0, canBack = 0;
+                    int canDelete = 0, canEdit = 0, canWrite = 0;
                     // NodeID.Value throws if the instance has no node, so a record with a workflow
                     // must carry one.
-                    new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, workflow.NodeID.Value, workflow.TypeID, out canDelete, out canEdit, out canBack);
+                    new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, workflow.NodeID.Value, workflow.TypeID, out canEdit, out canDelete, out canWrite);
 
-                    int canAudit, canReturn, canAction, canSignId;
-                    int flowId;
-                    wfLogic.GetWorkFlowProcessInfo(workflow.TypeID, workflow.NodeID.Value, out canAudit, out canReturn,
-                        out canAction, out canSignId, out flowId);
+                    int canAudit, canReceive, canAction, canSignId;
+                    int receiveId;
+                    wfLogic.GetWorkFlowProcessInfo(workflow.TypeID, workflow.NodeID.Value, out canAudit, out canReceive,
+                        out canAction, out canSignId, out receiveId);
 
-                    // An admin always gets canEdit, yet ViewBag.Edit below is taken from
-                    // canDelete, so this override does not reach the view.
-                    canEdit = (canEdit == 1 || CurrentUserInfo.IsAdmin) ? 1 : 0;
+                    // An admin always gets canDelete, yet ViewBag.Edit below is taken from
+                    // canEdit, so this override does not reach the view.
+                    canDelete = (canDelete == 1 || CurrentUserInfo.IsAdmin) ? 1 : 0;
                     ViewBag.HasFlow = true;
                     ViewBag.Audit = canAudit == 1;
                     // Return is offered only to the record's creator, only when the flow has
                     // failed and only when creator dismissal is set.
                     ViewBag.Return = (model.CreatorTypeID == CurrentUserInfo.TypeID && workflow.IsEnd == FlowStatusType.IsFail &&
                                         workflow.CreatorDismiss == 1);
-                    ViewBag.Edit = canDelete == 1;
+                    ViewBag.Edit = canEdit == 1;
                     ViewBag.WFSignId = canSignId;
                     ViewBag.Action = canAction;
                     ViewBag.FlowID = workflow.FlowID.Value;
@@ -108,7 +108,7 @@ namespace ZalvoLio.Web.Controllers
                     // This fills the secrecy code lists; without a workflow they stay empty and no
                     // field is marked secret.
                     wfLogic.GetFieldLimitBySysObject(CrmBizObjectType.Service, workflow.TypeID, templatId.ToString(),
-                        out lstSecrecyFieldCode, out lstSecrecyFieldMask, out lstSecrecyFieldLevelCode);
+                        out hideFields, out readonlyFields, out inputFields);
 
                 }
                 else
@@ -149,13 +149,13 @@ namespace ZalvoLio.Web.Controllers
                     TemplateId = templateId
                 });
 
-                bool existOwner = false;
+                bool isSecrecy = false;
                 foreach (var item in lstMasterFileds)
                 {
                     // Each field is flagged by exact code match; the flag is rewritten on every
-                    // pass, so existOwner holds nothing beyond one item.
-                    existOwner = lstSecrecyFieldCode.Contains(item.CoTableField);
-                    item.IsSecrecy = existOwner ? 1 : 0;
+                    // pass, so isSecrecy holds nothing beyond one item.
+                    isSecrecy = hideFields.Contains(item.CoTableField);
+                    item.IsSecrecy = isSecrecy ? 1 : 0;
 
                 }
 
@@ -172,8 +172,8 @@ namespace ZalvoLio.Web.Controllers
 
                 foreach (var item in lstExtFileds)
                 {
-                    existOwner = lstSecrecyFieldCode.Contains(item.CoTableField);
-                    item.IsSecrecy = existOwner ? 1 : 0;
+                    isSecrecy = hideFields.Contains(item.CoTableField);
+                    item.IsSecrecy = isSecrecy ? 1 : 0;
                 }
 
                 lstExtFileds.Sort(serviceManager.SortCoTempleate);
@@ -187,12 +187,12 @@ namespace ZalvoLio.Web.Controllers
                 if (ViewBag.ProductField != null)
                 {
                     List<ConstDefineCustomSettingInfo> lstDetailFileds =
-                        tempManager.GetDetailFiled(CrmBizObjectType.Service, templateId, 1);
+                        tempManager.GetDetailFiled(CrmBizObjectType.Service, templateId, (int)PageType.CrmAdd);
                     if (lstDetailFileds != null && lstDetailFileds.Count > 0)
                     {
                         // Detail columns flagged as hidden in the add form are dropped from
                         // display as well.
-                        lstDetailFileds.RemoveAll(delegate(ConstDefineCustomSettingInfo item) { return item.IsShowInAdd == 0; });
+                        lstDetailFileds.RemoveAll(delegate(ConstDefineCustomSettingInfo item) { return item.IsShowInAdd == (int)PageType.None; });
                     }
                     lstDetailFileds = serviceManager.SetProductFiledNames(lstDetailFileds);
                     lstDetailFileds.Sort(serviceManager.SortCoTempleate);
@@ -216,7 +216,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CurrentUserInfo.TypeID, CrmBizObjectType.Service,typeId);
                 // Related messages are marked read before the view renders, so opening the page
                 // counts as reading them.
-                UpdateMessageReadState(CrmBizObjectType.Service, typeId.ToString());
+                UpdateMessageReadState(CrmBizObjectType.Service, typeId);
                 return View(model);
             }
             catch (Exception ex)

@@ -91,7 +91,7 @@ namespace ZalvoLio.Web.Controllers
                 List<string> limitOptionalFields = new List<string>();
                 // 工作流审批验证
                 CRMSystemTemplateInfo templateObj = new CRMSystemTemplateManager(CurrentUserInfo).GetTemplate(templateID);
-                bool serialNumerisModify = true;
+                bool serialNumberLocked = true;
 
                 // An empty ID means a new record, so a serial number is generated, and the flow
                 // starts from the template's configured flow rather than an existing instance.
@@ -104,7 +104,7 @@ namespace ZalvoLio.Web.Controllers
                         // The fallback number does not come from the numbering rule. The flag
                         // therefore stays false, and the serial field then follows the workflow
                         // node's edit limits instead of being forced read-only.
-                        serialNumerisModify = false;
+                        serialNumberLocked = false;
                     }
 
                     if (templateObj.EnabledFlow && templateObj.FlowID > 0)
@@ -113,12 +113,12 @@ namespace ZalvoLio.Web.Controllers
                         ViewBag.FlowID = templateObj.FlowID;
                         WorkFlowManager workFlowManager = new WorkFlowManager(CurrentUserInfo);
 
-                        int nodeId = 0;
-                        int flowIdByForm = 0;
-                        string formNameByForm = "";
+                        int curNodeType = 0;
+                        int curFormId = 0;
+                        string curNodeName = "";
                         // An empty instance ID asks for the starting node of the flow. The only
                         // result used here is curNodeId, which then drives the field limits.
-                        workFlowManager.GetFormIdByCurFlow("", templateObj.FlowID, out flowIdByForm, out curNodeId, out formNameByForm, out nodeId);
+                        workFlowManager.GetFormIdByCurFlow("", templateObj.FlowID, out curFormId, out curNodeId, out curNodeName, out curNodeType);
                         workFlowManager.GetLimitFieldsByNodeForm(curNodeId, 0, out limitViewFields, out limitEditFields, out limitOptionalFields, CrmBizObjectType.Service, templateID);
                     }
                 }
@@ -136,39 +136,39 @@ namespace ZalvoLio.Web.Controllers
                         ViewBag.WFInstanceId = workFlowInstanceInfo.TypeID;
 
                         curNodeId = workFlowInstanceInfo.NodeID.Value;
-                        int flowIdChange = 0;
-                        int formIdChange = 0;
-                        int nodeIdChange = 0;
-                        new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, workFlowInstanceInfo.NodeID.Value, workFlowInstanceInfo.TypeID, out flowIdChange, out formIdChange, out nodeIdChange);
-                        // IsEdit takes the changed flow ID reported by CheckModify. A value of 1
+                        int canEdit = 0;
+                        int canDel = 0;
+                        int canWrite = 0;
+                        new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, workFlowInstanceInfo.NodeID.Value, workFlowInstanceInfo.TypeID, out canEdit, out canDel, out canWrite);
+                        // IsEdit takes the canEdit value reported by CheckModify. A value of 1
                         // means the flow has started and is not finished.
-                        workFlowInstanceInfo.IsEdit = flowIdChange;
+                        workFlowInstanceInfo.IsEdit = canEdit;
 
-                        int curInstanceStatus = 1;
-                        int curInstanceResult = 1;
-                        int curNodeResult = 0;
-                        int curNodeMustApprove = 0;
-                        int curNodeCanEndFlow = 0;
-                        int curNodeCanReject = 0;
-                        int curNodeCanBack = 0;
-                        int curNodeCanSubmit = 0;
+                        int isNodeHandled = 1;
+                        int curNodeStatus = 1;
+                        int isEnd = 0;
+                        int canAudit = 0;
+                        int canReceive = 0;
+                        int action = 0;
+                        int signId = 0;
+                        int receiveId = 0;
 
                         //已启动，未完成
                         if (workFlowInstanceInfo.IsEdit == 1)
                         {
-                            workFlowManager.GetStatusOfInstance(workFlowInstanceInfo.TypeID, workFlowInstanceInfo.FlowID.Value, out curInstanceStatus, out curInstanceResult, out curNodeResult);
+                            workFlowManager.GetStatusOfInstance(workFlowInstanceInfo.TypeID, workFlowInstanceInfo.FlowID.Value, out isNodeHandled, out curNodeStatus, out isEnd);
                         }
                         else
                         {
                             // Any IsEdit other than 1 reports the node as ended (IsEnd = 1) and
                             // reads the node's approval options instead of the instance status.
-                            curNodeResult = 1;
-                            workFlowManager.GetWorkFlowProcessInfo(workFlowInstanceInfo.TypeID, curNodeId, out curNodeMustApprove, out curNodeCanEndFlow, out curNodeCanReject, out curNodeCanBack, out curNodeCanSubmit);
+                            isEnd = 1;
+                            workFlowManager.GetWorkFlowProcessInfo(workFlowInstanceInfo.TypeID, curNodeId, out canAudit, out canReceive, out action, out signId, out receiveId);
                         }
 
                         workFlowManager.GetLimitFieldsByNodeForm(curNodeId, 0, out limitViewFields, out limitEditFields, out limitOptionalFields, CrmBizObjectType.Service, templateID);
-                        ViewBag.CurNodeStatus = curInstanceResult;
-                        ViewBag.IsEnd = curNodeResult;
+                        ViewBag.CurNodeStatus = curNodeStatus;
+                        ViewBag.IsEnd = isEnd;
                     }
                     else //不是新单据，但是没有新建过流程权限
                     {
@@ -202,8 +202,8 @@ namespace ZalvoLio.Web.Controllers
                 bool isSecrecy = false;
                 foreach (ConstDefineCustomSettingInfo customField in templateFields)
                 {
-                    // A null IsAllowNull on a header field counts as 1 here. Extension fields at
-                    // line 247 treat null as 0.
+                    // A null IsAllowNull on a header field counts as 1 here. The extension-field
+                    // loop below treats null as 0.
                     int isAllowNulls = customField.IsAllowNull ?? 1;
 
                     if (ViewBag.IsModuleVersion && customField.TagObjectName == "TAG_Service_InterunitTypeID")
@@ -218,7 +218,7 @@ namespace ZalvoLio.Web.Controllers
                         isAllowNulls = 0;
                     }
                     isModify = limitEditFields.Contains(customField.CoTableField);
-                    if (customField.TagObjectName == "TAG_Service_SerialNumber" && serialNumerisModify)
+                    if (customField.TagObjectName == "TAG_Service_SerialNumber" && serialNumberLocked)
                     {
                         // A serial number built from the rule is always locked. Because isModify
                         // true maps to CanEdit 0 below, setting it here makes the field
