@@ -22,15 +22,13 @@ namespace ZalvoLio.Web.Controllers
                 // page.
                 if (!base.UserExists())
                 {
-                    ViewResult result2 = null;
-                    return result2;
+                    return null;
                 }
                 WorkLeaveManager workLeaveMgt = new WorkLeaveManager(base.CurrentUserInfo);
                 RightManager rightMgr = new RightManager(base.CurrentUserInfo);
                 if (!base.CurrentUserInfo.IsAdmin && (rightMgr.GetOperationRight(RightModuleOpType.OA_WorkLeaveList) & OperationRightType.Add) != OperationRightType.Add)
                 {
-                    ViewResult result3 = null;
-                    return result3;
+                    return null;
                 }
                 base.ViewBag.WorkLeaveListUrl = base.GetWeiXinUrl("WorkLeaveList", null);
                 base.ViewBag.WorkLeaveDetailUrl = base.GetWeiXinUrl("WorkLeaveDetail", null);
@@ -42,7 +40,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     CobjectType = CrmBizObjectType.WorkLeave,
                     TemplateUsedType = FieldTemplateUsedType.NewOrEditUiUsed,
-                    TemplateId = new int?(TempletIDDetail)
+                    TemplateId = TempletIDDetail
                 }, null, null);
                 base.ViewBag.EnabledFlow = false;
                 base.ViewBag.FlowID = 0;
@@ -52,7 +50,7 @@ namespace ZalvoLio.Web.Controllers
                 base.ViewBag.IsEnd = 0;
                 List<string> lstNoDisplayLimitFields = new List<string>();
                 List<string> lstReadOnlyLimitFields = new List<string>();
-                List<string> lstNoShowLimitFields = new List<string>();
+                List<string> lstInputLimitFields = new List<string>();
                 // Flow limits apply only when the default template has flow enabled and a positive
                 // FlowID; otherwise all three limit lists stay empty, so every field is shown and
                 // editable.
@@ -62,34 +60,34 @@ namespace ZalvoLio.Web.Controllers
                     base.ViewBag.FlowID = defaultSysTempInfoDetail.FlowID;
                     WorkFlowManager workFlowMgr = new WorkFlowManager(base.CurrentUserInfo);
                     int FormID = 0;
-                    int bisinessId = 0;
-                    string wfInstanceId = "";
+                    int curNodeType = 0;
+                    string curNodeName = "";
                     // The empty instance id asks for the flow's current node for a new record;
-                    // only CurNodeId is used afterwards, while FormID, wfInstanceId and bisinessId
+                    // only CurNodeId is used afterwards, while FormID, curNodeName and curNodeType
                     // are discarded.
-                    workFlowMgr.GetFormIdByCurFlow("", defaultSysTempInfoDetail.FlowID, out FormID, out CurNodeId, out wfInstanceId, out bisinessId);
-                    workFlowMgr.GetLimitFieldsByNodeForm(new int?(CurNodeId), new int?(0), out lstNoDisplayLimitFields, out lstReadOnlyLimitFields, out lstNoShowLimitFields, CrmBizObjectType.WorkLeave, TempletIDDetail);
+                    workFlowMgr.GetFormIdByCurFlow("", defaultSysTempInfoDetail.FlowID, out FormID, out CurNodeId, out curNodeName, out curNodeType);
+                    workFlowMgr.GetLimitFieldsByNodeForm(CurNodeId, 0, out lstNoDisplayLimitFields, out lstReadOnlyLimitFields, out lstInputLimitFields, CrmBizObjectType.WorkLeave, TempletIDDetail);
                 }
                 base.ViewBag.CurNodeId = CurNodeId;
                 bool isInReadOnly = false;
                 bool isInNoShow = false;
-                foreach (ConstDefineCustomSettingInfo info2 in list)
+                foreach (ConstDefineCustomSettingInfo field in list)
                 {
                     // Start and end times are forced to DateTime so the form takes a time of day
                     // as well as a date.
-                    if (info2.TagObjectName == "TAG_WorkLeave_StartTime" || info2.TagObjectName == "TAG_WorkLeave_EndTime")
+                    if (field.TagObjectName == "TAG_WorkLeave_StartTime" || field.TagObjectName == "TAG_WorkLeave_EndTime")
                     {
-                        info2.ShowType = new FormFieldShowType?(FormFieldShowType.DateTime);
+                        field.ShowType = FormFieldShowType.DateTime;
                     }
                     // Fields are matched by CoTableField, not TagObjectName, so limit lists must
                     // hold table column names.
-                    isInReadOnly = lstReadOnlyLimitFields.Contains(info2.CoTableField);
-                    isInNoShow = lstNoDisplayLimitFields.Contains(info2.CoTableField);
+                    isInReadOnly = lstReadOnlyLimitFields.Contains(field.CoTableField);
+                    isInNoShow = lstNoDisplayLimitFields.Contains(field.CoTableField);
                     // Each field's flags are overwritten from the lists every time, so template
-                    // values for IsSecrecy and CanEdit never survive. The no-show list is not
+                    // values for IsSecrecy and CanEdit never survive. The input list is not
                     // consulted here.
-                    info2.IsSecrecy = new int?(isInNoShow ? 1 : 0);
-                    info2.CanEdit = new int?(isInReadOnly ? 0 : 1);
+                    field.IsSecrecy = isInNoShow ? 1 : 0;
+                    field.CanEdit = isInReadOnly ? 0 : 1;
                 }
                 // Executor, receiver and the work-transfer field are kept off the master form; the
                 // work-transfer field alone goes to the detail section.

@@ -32,7 +32,7 @@ namespace ZalvoLio.Web.Controllers
                 WorkLeaveManager bm = new WorkLeaveManager(CurrentUserInfo);
                 WorkLeaveInfo data = bm.GetWorkLeaveDetail(typeId);
 
-                bool EditAll = false;
+                bool isFlowEnd = false;
 
                 //流程信息 --获取按钮是否可以显示 
                 if (!string.IsNullOrEmpty(data.WFInstanceTypeId))
@@ -41,38 +41,38 @@ namespace ZalvoLio.Web.Controllers
                     WorkFlowManager wfm = new WorkFlowManager(CurrentUserInfo);
                     WorkFlowInstanceInfo wflowInstance = wfm.GetWorkFlowInstanceByTypeId(data.WFInstanceTypeId);
                     // Finished, force-ended and draft instances let the whole form be edited;
-                    // every other state leaves EditAll false, which reaches the view as
+                    // every other state leaves isFlowEnd false, which reaches the view as
                     // ViewBag.IsEnd.
                     if (wflowInstance.IsEnd == FlowStatusType.End || wflowInstance.IsEnd == FlowStatusType.EnforceEnd || wflowInstance.IsEnd == FlowStatusType.Draft)
                     {
                         //审核通过|强制终止|暂时保存 时可编辑全部内容
-                        EditAll = true;
+                        isFlowEnd = true;
                     }
 
-                    int canEdit = 0;
-                    int canModify = 0;
                     int canDelete = 0;
-                    // The out arguments come back in the order canModify, canEdit, canDelete, not
+                    int canEdit = 0;
+                    int canWrite = 0;
+                    // The out arguments come back in the order canEdit, canDelete, canWrite, not
                     // the order the locals are declared in. Keep that order in mind when remapping
                     // the buttons.
-                    new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, (int)wflowInstance.NodeID, wflowInstance.TypeID, out canModify, out canEdit, out canDelete);
+                    new WorkFlowManageDAL().CheckModify(CurrentUserInfo.TypeID, (int)wflowInstance.NodeID, wflowInstance.TypeID, out canEdit, out canDelete, out canWrite);
                     int CurrentNodeStatus;     
                     int ActionType;
                     int WFSignId;
-                    int FlowID;
-                    int NodeID;
-                    wfm.GetWorkFlowProcessInfo(wflowInstance.TypeID, (int)wflowInstance.NodeID, out CurrentNodeStatus, out FlowID, out ActionType, out WFSignId, out NodeID);
+                    int canReceive;
+                    int receiveId;
+                    wfm.GetWorkFlowProcessInfo(wflowInstance.TypeID, (int)wflowInstance.NodeID, out CurrentNodeStatus, out canReceive, out ActionType, out WFSignId, out receiveId);
                     
-                    // An administrator always gets canEdit = 1, whatever the flow node allows.
-                    canEdit = (canEdit == 1 || CurrentUserInfo.IsAdmin) ? 1 : 0;
+                    // An administrator always gets canDelete = 1, whatever the flow node allows.
+                    canDelete = (canDelete == 1 || CurrentUserInfo.IsAdmin) ? 1 : 0;
                     
                     ViewBag.HasFlow = true;
                     // Status 1 of the current node is what shows the approve action.
                     ViewBag.Audit = (CurrentNodeStatus == 1);
-                    ViewBag.Edit = (canModify == 1);
-                    // The delete button is driven by canEdit, so after the line above an
+                    ViewBag.Edit = (canEdit == 1);
+                    // The delete button is driven by canDelete, so after the line above an
                     // administrator always sees it on flow records.
-                    ViewBag.Delete = (canEdit == 1);
+                    ViewBag.Delete = (canDelete == 1);
                     // Withdraw is offered only to the creator of the request, and only when delete
                     // is already allowed.
                     ViewBag.Return = ((ViewBag.Delete) && (data.CreateTypeId == CurrentUserInfo.TypeID));//草稿时个人可以删除
@@ -89,15 +89,15 @@ namespace ZalvoLio.Web.Controllers
                      string ownerTypeId = "";
                     RightManager rightManager = new RightManager(CurrentUserInfo);
                     rightManager.GetSingleRecordRight(CrmBizObjectType.WorkLeave, RightModuleOpType.Access, RightModuleViewType.WorkLeaveDetail, typeId, out rightValue, out ownerTypeId);
-                    OperationRightType rihgt = (OperationRightType)rightValue;
+                    OperationRightType right = (OperationRightType)rightValue;
               
                     // The rights value is a bit set. OtherEdit allows editing any record, while
                     // plain Edit only allows it when the record's owner is the current user.
                     // Delete below follows the same rule.
-                    ViewBag.Edit = ((rihgt & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rihgt & OperationRightType.EditAll) == OperationRightType.EditAll && ownerTypeId == CurrentUserInfo.TypeID);
-                    ViewBag.Delete = ((rihgt & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rihgt & OperationRightType.DelAll) == OperationRightType.DelAll && ownerTypeId == CurrentUserInfo.TypeID);
-                    ViewBag.isCheck = ((rihgt & OperationRightType.Audit) == OperationRightType.Audit);
-                    ViewBag.isSign = ((rihgt & OperationRightType.SignPerson) == OperationRightType.SignPerson);   
+                    ViewBag.Edit = ((right & OperationRightType.EditAll) == OperationRightType.EditAll) || ((right & OperationRightType.EditAll) == OperationRightType.EditAll && ownerTypeId == CurrentUserInfo.TypeID);
+                    ViewBag.Delete = ((right & OperationRightType.DelAll) == OperationRightType.DelAll) || ((right & OperationRightType.DelAll) == OperationRightType.DelAll && ownerTypeId == CurrentUserInfo.TypeID);
+                    ViewBag.isCheck = ((right & OperationRightType.Audit) == OperationRightType.Audit);
+                    ViewBag.isSign = ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);   
                     // Every flow key is set to a neutral value so the view can read the same
                     // ViewBag entries whether or not a flow exists.
                     ViewBag.HasFlow = false;
@@ -110,7 +110,7 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.WFTypeID = "";
                     ViewBag.FlowStatus = FlowStatusType.NotStart;
                 }
-                ViewBag.IsEnd = EditAll;
+                ViewBag.IsEnd = isFlowEnd;
 
                 //模块字段处理----------------------- start
                 //是否启用自定义表单
