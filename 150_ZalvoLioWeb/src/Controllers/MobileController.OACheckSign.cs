@@ -71,14 +71,14 @@ namespace ZalvoLio.Web.Controllers
 
                 BuildCoObjects(CrmBizObjectType.CarUseApplyBill, typeId);
                 RightManager rm = new RightManager();
-                int ret = 0; string failedRightKeys = "";
+                int opRight = 0; string creatorTypeId = "";
                 rm.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill,
                                         RightModuleOpType.AuditCheck,
                                         RightModuleViewType.PowerView,
-                                        typeId.ToString(), out ret, out failedRightKeys);
-                OperationRightType orType = (OperationRightType)ret;
+                                        typeId.ToString(), out opRight, out creatorTypeId);
+                OperationRightType orType = (OperationRightType)opRight;
                 // The right value is a bit set; each right counts as granted only when all of its
-                // bits are present in ret.
+                // bits are present in opRight.
                 ViewBag.isCheck = ((orType & OperationRightType.Audit) == OperationRightType.Audit);
                 // Sign-off needs flow-audit rights and a bill that is not cancelled.
                 ViewBag.isSign = ((orType & OperationRightType.Audit) == OperationRightType.Audit) && !billInfo.IsCancel;
