@@ -67,9 +67,9 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager rightBll = new RightManager();
                 int operationRight = 0;
-                string customerRightFilter = "";
-                rightBll.GetSingleRecordRight(CrmBizObjectType.CarMaintain, RightModuleOpType.Detail, RightModuleViewType.New, typeId.ToString(), out operationRight, out customerRightFilter);
-                OperationRightType right = (OperationRightType)(long)operationRight;
+                string creatorTypeId = "";
+                rightBll.GetSingleRecordRight(CrmBizObjectType.CarMaintain, RightModuleOpType.Detail, RightModuleViewType.New, typeId.ToString(), out operationRight, out creatorTypeId);
+                OperationRightType right = (OperationRightType)operationRight;
                 CheckAndSignManager bll = new CheckAndSignManager(CrmBizObjectType.CarMaintain, typeId.ToString());
                 ViewBag.FlowIsStart = bll.FlowIsStart();
                 ViewBag.isCheck = (((right & OperationRightType.Audit) == OperationRightType.Audit));
