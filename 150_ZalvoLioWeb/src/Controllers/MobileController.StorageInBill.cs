@@ -47,14 +47,14 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.ReturnPage = returnPage;
                 ViewBag.ToDoType = toDoType;
                 ViewBag.ReadMessage = IsOnlyIncludeNotReadMessage;
-                ZalvoLio.BLL.RightManager reightManager = new RightManager();
-                int r1;
-                string r2;
-                reightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageBill, RightModuleOpType.Modify, RightModuleViewType.BillStorageDetailView, typeid.ToString(), out r1, out r2);
-                OperationRightType r = (OperationRightType)r1;
+                RightManager rightManager = new RightManager();
+                int opRight;
+                string creatorTypeId;
+                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageBill, RightModuleOpType.Modify, RightModuleViewType.BillStorageDetailView, typeid.ToString(), out opRight, out creatorTypeId);
+                OperationRightType right = (OperationRightType)opRight;
                 //操作权限 根据权限来决定操作的展现
-                ViewBag.isCheck = (r & OperationRightType.Audit) == OperationRightType.Audit;
-                ViewBag.isSign = (r & OperationRightType.SignPerson) == OperationRightType.SignPerson;
+                ViewBag.isCheck = (right & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = (right & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 //得到自定义详情字段列表
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Products, FieldTemplateKeyType = FieldTemplateKeyType.BillDetail, TemplateId = 1 }, new List<string>() { "TAG_COMMODITY_SERIALNUMBER", "TAG_COMMODITY_NAME", "TAG_COMMODITY_PRICE", "TAG_COMMODITY_UNIT" });
                 ZalvoLio.OA.OfficeProductStorageInBillManager inbillMgr = new ZalvoLio.OA.OfficeProductStorageInBillManager();
