@@ -34,9 +34,9 @@ namespace ZalvoLio.Web.Controllers
                 #region 根据当前登录用户来修改页面权限
                 RightManager rightBll = new RightManager();
                 int intRight = 0;
-                string desc = "";
+                string creatorTypeId = "";
 
-                rightBll.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.Query, RightModuleViewType.OATab7, typeid.ToString(), out intRight, out desc);
+                rightBll.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.Query, RightModuleViewType.OATab7, typeid.ToString(), out intRight, out creatorTypeId);
                 // The right is a bit set, so each permission is tested with a mask instead of
                 // equality.
                 OperationRightType opRight = (OperationRightType)intRight;
@@ -46,13 +46,13 @@ namespace ZalvoLio.Web.Controllers
                 // comparison fails and approval stays allowed.
                 if (ViewBag.IsCheckor == false)
                 {
-                    // The user keeps approval only when the record right includes the FlowCheck
+                    // The user keeps approval only when the record right includes the Audit
                     // bit.
                     ViewBag.isCheck = ViewBag.isCheck && ((opRight & OperationRightType.Audit) == OperationRightType.Audit);
                 }
                 //如果库单上是当前用户，那也有签收权限
                 ViewBag.isSign = true;
-                // Same rule as approval: only an explicit false falls back to the FlowCheck bit,
+                // Same rule as approval: only an explicit false falls back to the Audit bit,
                 // and a missing value leaves signing allowed.
                 if (ViewBag.IsSignPerson == false)
                 {
