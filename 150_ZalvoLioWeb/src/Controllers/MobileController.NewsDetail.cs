@@ -41,9 +41,9 @@ namespace ZalvoLio.Web.Controllers
                     {
                         BitVector32 permission = new BitVector32((int)rm.GetBBSRight(main.ColumnTypeID));
 
-                        if (!(permission[2] | permission[32768]))
+                        if (!(permission[(int)BbsRightType.Manage] | permission[(int)BbsRightType.Master]))
                         {
-                            if (!permission[1] || !permission[8])
+                            if (!permission[(int)BbsRightType.ColumnVisible] || !permission[(int)BbsRightType.Read])
                             {
                                 return RedirectToErrorPage("您无权限查看此文章。");
                             }
@@ -162,7 +162,7 @@ namespace ZalvoLio.Web.Controllers
                 string objectType = newInfo.ColumnTypeID;
                 string objectId = newInfo.TypeID;
                 string parentObjId = newInfo.ParentTypeID;
-                bool isReply = newInfo.DataType == 2 || newInfo.DataType == 20;
+                bool isReply = newInfo.DataType == (int)BbsTopicType.TopicReply || newInfo.DataType == 20;
 
                 EmployeeIntegral(objectType, objectId, parentObjId, isReply, TopicCreatorTypeID);
                 return CrmJson(true);
