@@ -81,7 +81,7 @@ namespace ZalvoLio.Web.Controllers
                 var admin = this.CurrentUserInfo.IsAdmin;
                 var right = new RightManager().GetBBSRight(columnTypeID);
                 ViewBag.BbsRight = right;
-                // Authors are shown to admins or to holders of any of the MngTopic, Moderator or
+                // Authors are shown to admins or to holders of any of the Manage, Master or
                 // DisplayAuthor flags; the flags are tested bitwise, so one set flag is enough.
                 ViewBag.IsDisplayAuthor = admin || (right & BbsRightType.Manage) > 0 || (right & BbsRightType.Master) > 0 || (right & BbsRightType.DisplayAuthor) > 0;
 
@@ -109,12 +109,12 @@ namespace ZalvoLio.Web.Controllers
                 var list = new BBsTopicManager().GetTopicList(searchFilter);
 
                 //分页
-                var CurrentURL = ResourceRef.Url("~/m/CompanyPlatform/GetBbsInfoList/") + "?columnTypeID=" + columnTypeID + "&" + "pageIndex=" + (pageIndex + 1);
+                var nextURL = ResourceRef.Url("~/m/CompanyPlatform/GetBbsInfoList/") + "?columnTypeID=" + columnTypeID + "&" + "pageIndex=" + (pageIndex + 1);
                 // The previous link is built even on page 1, giving pageIndex=0; the pager model
                 // decides whether to show it.
                 var PreviousURL = ResourceRef.Url("~/m/CompanyPlatform/GetBbsInfoList/") + "?columnTypeID=" + columnTypeID + "&" + "pageIndex=" + (pageIndex - 1);
                 var pagerModel = new MobilePagerModel();
-                pagerModel.NextURL = CurrentURL;
+                pagerModel.NextURL = nextURL;
                 pagerModel.PageIndex = pageIndex.Value;
                 pagerModel.PageSize = pageSize;
                 pagerModel.PreviousURL = PreviousURL;
@@ -138,10 +138,10 @@ namespace ZalvoLio.Web.Controllers
         private void EmployeeIntegral(string ColumnTypeID, string typeID, string parentTypeID = "", bool isReplayTopic = false, string topicCreatorTypeID = "")
         {
             //添加登陆人的积分数量
-            BBsCategoryManager BBsCategoryManager = new BBsCategoryManager();
+            BBsCategoryManager categoryManager = new BBsCategoryManager();
             // Points are only given when the category has integral enabled; a missing category
             // throws here.
-            bool isCanIntegral = BBsCategoryManager.GetCategoryInfo(ColumnTypeID).isIntegral;
+            bool isCanIntegral = categoryManager.GetCategoryInfo(ColumnTypeID).isIntegral;
             if (!isCanIntegral)
             {
                 return;
@@ -227,7 +227,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 bool admin = this.CurrentUserInfo.IsAdmin;
                 BbsRightType right = new RightManager().GetBBSRight(columnTypeID);
-                // Posting needs admin or any of MngTopic, Moderator or Add; others are sent to the
+                // Posting needs admin or any of Manage, Master or Add; others are sent to the
                 // error page before the form is built.
                 bool canAdd = admin || (right & BbsRightType.Manage) > 0 || (right & BbsRightType.Master) > 0 || (right & BbsRightType.Add) > 0;
                 if (!canAdd)
