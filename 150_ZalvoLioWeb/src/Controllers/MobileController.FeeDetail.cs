@@ -34,10 +34,10 @@ namespace ZalvoLio.Web.Controllers
 
                 #region 权限控制
                 RightManager rightManager = new RightManager();
-                int rechright;
-                string recname;
-                rightManager.GetSingleRecordRight(CrmBizObjectType.Leave, RightModuleOpType.Reimbursement, RightModuleViewType.Main, typeID, out rechright, out recname);
-                OperationRightType rightType = (OperationRightType)(long)rechright;
+                int opRight;
+                string creatorTypeId;
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Leave, RightModuleOpType.Reimbursement, RightModuleViewType.Main, typeID, out opRight, out creatorTypeId);
+                OperationRightType rightType = (OperationRightType)opRight;
                 ViewBag.isCheck = ((rightType & OperationRightType.Audit) == OperationRightType.Audit);
                 ViewBag.isSign = ((rightType & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 #endregion
