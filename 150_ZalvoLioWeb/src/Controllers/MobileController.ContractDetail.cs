@@ -46,16 +46,15 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 var m_mgr = ConfigBuilder.Create<ContractConfigInfo>(true);
-                var config = m_mgr.FormEnabled;
 
 
                 //权限识别
-                ZalvoLio.BLL.RightManager rightMgr = new BLL.RightManager();
-                int maxRightType = 0;
-                string oOID = "";
-                rightMgr.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.View, RightModuleViewType.LeftMine, typeID, out maxRightType, out oOID);
-                OperationRightType currOpRightType = (OperationRightType)(int)maxRightType;
-                ViewBag.SeeSecret = (currOpRightType & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || oOID == CurrentUserInfo.TypeID;
+                RightManager rightMgr = new RightManager();
+                int opRight = 0;
+                string creatorTypeId = "";
+                rightMgr.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.View, RightModuleViewType.LeftMine, typeID, out opRight, out creatorTypeId);
+                OperationRightType currOpRightType = (OperationRightType)opRight;
+                ViewBag.SeeSecret = (currOpRightType & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || creatorTypeId == CurrentUserInfo.TypeID;
                 ViewBag.isCheck = (currOpRightType & OperationRightType.Audit) == OperationRightType.Audit;
                 ViewBag.isSign = (currOpRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson;
 
