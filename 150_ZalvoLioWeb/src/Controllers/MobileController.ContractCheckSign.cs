@@ -14,37 +14,37 @@ namespace ZalvoLio.Web.Controllers
         /// </summary>
         private void GetContractRelationCheckSign(string typeId)
         {
-            int num;
-            int num2;
-            new FlowCoEmployeeManager(CrmBizObjectType.Contract).GetCoCheckAndSignInfoForEmployee(typeId, base.CurrentUserInfo.TypeID, out num, out num2);
-            base.ViewBag.checkId = num;
-            base.ViewBag.signId = num2;
-            List<FlowCoEmployeeInfo> list = new FlowCoEmployeeManager(CrmBizObjectType.Contract).GetList(typeId, null);
-            List<CheckSignModel> list2 = new List<CheckSignModel>();
-            List<CheckSignModel> list3 = new List<CheckSignModel>();
-            bool flag = false;
-            foreach (FlowCoEmployeeInfo info in list)
+            int checkId;
+            int signId;
+            new FlowCoEmployeeManager(CrmBizObjectType.Contract).GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out checkId, out signId);
+            ViewBag.checkId = checkId;
+            ViewBag.signId = signId;
+            List<FlowCoEmployeeInfo> coEmployees = new FlowCoEmployeeManager(CrmBizObjectType.Contract).GetList(typeId, null);
+            List<CheckSignModel> checkList = new List<CheckSignModel>();
+            List<CheckSignModel> signList = new List<CheckSignModel>();
+            bool flowIsStart = false;
+            foreach (FlowCoEmployeeInfo info in coEmployees)
             {
                 // An employee of a type other than CO or APPROVE lands in neither list but can
                 // still set the started flag.
                 if (info.FlowCoEmployeeType == FlowCoEmployeeType.CO)
                 {
-                    list2.Add(new CheckSignModel { TypeID = info.EmployeeTypeID, Name = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion), AnnexInfo = ViewHelper.GetCheckAnndxInfo(info) });
+                    checkList.Add(new CheckSignModel { TypeID = info.EmployeeTypeID, Name = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion), AnnexInfo = ViewHelper.GetCheckAnndxInfo(info) });
                 }
                 if (info.FlowCoEmployeeType == FlowCoEmployeeType.APPROVE)
                 {
-                    list3.Add(new CheckSignModel { TypeID = info.EmployeeTypeID, Name = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion), AnnexInfo = ViewHelper.GetSignAnnexInfo(info) });
+                    signList.Add(new CheckSignModel { TypeID = info.EmployeeTypeID, Name = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion), AnnexInfo = ViewHelper.GetSignAnnexInfo(info) });
                 }
                 // Any employee with an Opinion other than the literal text "Null" marks the flow
                 // as started, whether they are a reviewer, an approver or another type.
                 if (info.Opinion != "Null")
                 {
-                    flag = true;
+                    flowIsStart = true;
                 }
             }
-            base.ViewBag.flowIsStart = flag;
-            base.ViewBag.checkList = list2;
-            base.ViewBag.signList = list3;
+            ViewBag.flowIsStart = flowIsStart;
+            ViewBag.checkList = checkList;
+            ViewBag.signList = signList;
         }
 
         public ActionResult PersonalTask(string taskTypeID)
@@ -54,15 +54,15 @@ namespace ZalvoLio.Web.Controllers
             TaskType type = myTask.Flag.Value;
             if (type == TaskType.DailyTarget)
             {
-                return base.Redirect(ResourceRef.Url("~/m/Task/ViewDailyTarget/?taskTypeID=" + taskTypeID));
+                return Redirect(ResourceRef.Url("~/m/Task/ViewDailyTarget/?taskTypeID=" + taskTypeID));
             }
             if (type == TaskType.WeekTarget)
             {
-                return base.Redirect(ResourceRef.Url("~/m/Task/ViewWeekTarget/?taskTypeID=" + taskTypeID));
+                return Redirect(ResourceRef.Url("~/m/Task/ViewWeekTarget/?taskTypeID=" + taskTypeID));
             }
             // Every other target type goes to the error page, since only daily and weekly targets
             // have mobile pages.
-            return base.RedirectToErrorPage("手机暂不支持其他类型目标");
+            return RedirectToErrorPage("手机暂不支持其他类型目标");
         }
     }
 }
