@@ -129,7 +129,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     myTask.ContentForm = new TaskAssessSchemeManager().GetFormId(KPISchemeSourceType.OutSide, TaskMemberType.Leader);
                 }
-                myTask.Subject = string.Format("{0}年{1}月第{2}周目标", targetDate.Value.Year, targetDate.Value.Month, targetDate.Value.CurrentWeek(), ViewBag.TaskTitle);
+                myTask.Subject = string.Format("{0}年{1}月第{2}周目标", targetDate.Value.Year, targetDate.Value.Month, targetDate.Value.CurrentWeek());
                 //设定考核表的默认值为0,以免后面判断时触发异常
                 if (!myTask.ContentForm.HasValue)
                 {
