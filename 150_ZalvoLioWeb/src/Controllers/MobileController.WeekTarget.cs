@@ -73,8 +73,6 @@ namespace ZalvoLio.Web.Controllers
 
                 if (taskModel != null)
                 {
-                    var formbll = new FormValueManager();
-
                     taskTypeID = taskModel.TypeID;
                     employeeTypeID = taskModel.CreatorTypeID;
                     this.ViewBag.TaskTypeID = taskModel.TypeID;
@@ -90,12 +88,12 @@ namespace ZalvoLio.Web.Controllers
                         if (taskModel.ContentForm.Value > 0)
                         {
                             var contentFormList = new List<MobileFormInfo>();
-                            var contantDt = new DataTable();
+                            var contentDt = new DataTable();
 
                             GetFormData(taskModel.ContentForm.Value, taskModel.TypeID, FormDataType.Target,
-                                out contentFormList, out contantDt);
+                                out contentFormList, out contentDt);
 
-                            ViewBag.ContentChildForm = contantDt;
+                            ViewBag.ContentChildForm = contentDt;
                             ViewBag.ContentParentForm = contentFormList;
                         }
                     }
