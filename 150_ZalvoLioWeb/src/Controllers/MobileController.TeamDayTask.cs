@@ -55,18 +55,18 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.PersonalGroup = new CommonPersonalGroupManager().GetList(CommonPersonalGroupType.DayTaskOfTeam);
                 ViewBag.TaskDate = taskDate.Value.ToString("yyyy-MM-dd");
 
-                MobilePagerModel model1 = new MobilePagerModel();
+                MobilePagerModel pagerModel = new MobilePagerModel();
                 // If the manager returns null, this line throws and the request goes to the error
                 // page.
-                model1.TotalCount = int.Parse(myTasks.TotalCount.ToString());
-                model1.PageIndex = pageIndex;
-                model1.PageSize = pageSize;
+                pagerModel.TotalCount = myTasks.TotalCount;
+                pagerModel.PageIndex = pageIndex;
+                pagerModel.PageSize = pageSize;
                 // The date is appended with its default string form and is not URL-encoded; the
                 // paging links carry only date, page and group, so other filter values are
                 // dropped.
-                model1.PreviousURL = ResourceRef.Url("~/m/Task/TeamDayTask/") + "?taskDate=" + taskDate + "&pageIndex=" + (pageIndex - 1).ToString() + "&GroupID=" + filter.GroupID;
-                model1.NextURL = ResourceRef.Url("~/m/Task/TeamDayTask/") + "?taskDate=" + taskDate + "&pageIndex=" + (pageIndex + 1).ToString() + "&GroupID=" + filter.GroupID;
-                ViewBag.PagerModel = model1;
+                pagerModel.PreviousURL = ResourceRef.Url("~/m/Task/TeamDayTask/") + "?taskDate=" + taskDate + "&pageIndex=" + (pageIndex - 1).ToString() + "&GroupID=" + filter.GroupID;
+                pagerModel.NextURL = ResourceRef.Url("~/m/Task/TeamDayTask/") + "?taskDate=" + taskDate + "&pageIndex=" + (pageIndex + 1).ToString() + "&GroupID=" + filter.GroupID;
+                ViewBag.PagerModel = pagerModel;
 
                 ViewBag.GroupID = filter.GroupID;
                 return View(list);
