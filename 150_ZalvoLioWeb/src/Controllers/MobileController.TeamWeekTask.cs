@@ -69,7 +69,7 @@ namespace ZalvoLio.Web.Controllers
                 // executor and creator filters are dropped when paging.
                 MobilePagerModel pagerModel = new MobilePagerModel
                 {
-                    TotalCount = int.Parse(list.TotalCount.ToString()),
+                    TotalCount = list.TotalCount,
                     PageIndex = pageIndex,
                     PageSize = pageSize,
                     PreviousURL = ResourceRef.Url("~/m/Task/TeamWeekTask/")
