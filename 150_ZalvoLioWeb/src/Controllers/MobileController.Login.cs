@@ -136,21 +136,21 @@ namespace ZalvoLio.Web.Controllers
 
                 bool bbsViewRight = rightTable.ContainsKey(RightModuleViewType.BBSModelViewRight.ToString()) && (bool)rightTable[RightModuleViewType.BBSModelViewRight.ToString()];
 
-                HashSet<SoftWareMoudle> moudels = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID); //获取当前用户有权限的模块
+                HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID); //获取当前用户有权限的模块
 
-                bool pimModule = moudels.Contains(SoftWareMoudle.MySelf);       //有无个人模块权限
-                bool approveModule = moudels.Contains(SoftWareMoudle.Approve); //是否有签呈（商品应用）模块的权限
-                bool OfficeAutomationModule = moudels.Contains(SoftWareMoudle.OfficeAutomation); //是否有办公自动化模块的权限、
-                bool FlowHistoryModule = moudels.Contains(SoftWareMoudle.FlowHistory);//是否有审批历史模块的权限
-                bool resModule = moudels.Contains(SoftWareMoudle.Res);               //有无资源模块权限
-                bool hasClueModule = moudels.Contains(SoftWareMoudle.Clue);     //有无线索模块权限
-                bool customerModule = moudels.Contains(SoftWareMoudle.Customer);
-                bool partnerModule = moudels.Contains(SoftWareMoudle.Partner);
-                bool WorkFlowModule = moudels.Contains(SoftWareMoudle.WorkFlow); //是否有工作流模块的权限
-                bool viewBBS = moudels.Contains(SoftWareMoudle.BBSform); //是否有论坛模块的权限
-                bool contractModule = moudels.Contains(SoftWareMoudle.Contract);
-                bool honoraryModule = moudels.Contains(SoftWareMoudle.Honorary);
-                bool empowerModule = moudels.Contains(SoftWareMoudle.Empower); //是否有授权模块的权限
+                bool pimModule = modules.Contains(SoftWareMoudle.MySelf);       //有无个人模块权限
+                bool approveModule = modules.Contains(SoftWareMoudle.Approve); //是否有签呈（商品应用）模块的权限
+                bool OfficeAutomationModule = modules.Contains(SoftWareMoudle.OfficeAutomation); //是否有办公自动化模块的权限、
+                bool FlowHistoryModule = modules.Contains(SoftWareMoudle.FlowHistory);//是否有审批历史模块的权限
+                bool resModule = modules.Contains(SoftWareMoudle.Res);               //有无资源模块权限
+                bool hasClueModule = modules.Contains(SoftWareMoudle.Clue);     //有无线索模块权限
+                bool customerModule = modules.Contains(SoftWareMoudle.Customer);
+                bool partnerModule = modules.Contains(SoftWareMoudle.Partner);
+                bool WorkFlowModule = modules.Contains(SoftWareMoudle.WorkFlow); //是否有工作流模块的权限
+                bool viewBBS = modules.Contains(SoftWareMoudle.BBSform); //是否有论坛模块的权限
+                bool contractModule = modules.Contains(SoftWareMoudle.Contract);
+                bool honoraryModule = modules.Contains(SoftWareMoudle.Honorary);
+                bool empowerModule = modules.Contains(SoftWareMoudle.Empower); //是否有授权模块的权限
 
                 // Each menu entry needs the module to be licensed for the user. On top of that,
                 // the user needs either admin status or the matching view right; admin does not
@@ -224,17 +224,16 @@ namespace ZalvoLio.Web.Controllers
                 ListAndTotalCount<CrmImMessageInfo> result = messageManager.GetList(filter);
 
                 MobilePagerModel pagerModel = new MobilePagerModel();
-                // TotalCount is parsed from its text form, so a total beyond the int range throws
-                // and leads to the error page.
-                pagerModel.TotalCount = int.Parse(result.TotalCount.ToString());
+                // TotalCount is already an int and is copied as is.
+                pagerModel.TotalCount = result.TotalCount;
                 pagerModel.PageIndex = (int)pageIndex;
                 pagerModel.PageSize = _PageSize;
                 // The previous and next links are built without bounds, so page 1 gives
                 // pageIndex=0. The view is left to hide the links that fall out of range.
                 pagerModel.PreviousURL = ResourceRef.Url("~/m/MessageManage/") + "?IsOnlyIncludeNotReadMessage=" + filter.IsOnlyIncludeNotReadMessage +
-                    "&pageIndex=" + ((int?)(pageIndex - 1)).ToString();
+                    "&pageIndex=" + (pageIndex - 1).ToString();
                 pagerModel.NextURL = ResourceRef.Url("~/m/MessageManage/") + "?IsOnlyIncludeNotReadMessage=" + filter.IsOnlyIncludeNotReadMessage +
-                "&pageIndex=" + ((int?)(pageIndex + 1)).ToString();
+                "&pageIndex=" + (pageIndex + 1).ToString();
 
                 ViewBag.PagerModel = pagerModel;
                 return View(result);
@@ -263,14 +262,14 @@ namespace ZalvoLio.Web.Controllers
                 toDoType = string.IsNullOrWhiteSpace(toDoType) ? "1" : toDoType;
                 ViewBag.ToDoType = toDoType;
 
-                var result = new PersonalManager().GetTODOList(CurrentUserInfo.TypeID, Convert.ToInt32(toDoType), Convert.ToInt32(pageIndex.Value), Convert.ToInt32(_PageSize), true);
+                var result = new PersonalManager().GetTODOList(CurrentUserInfo.TypeID, Convert.ToInt32(toDoType), pageIndex.Value, _PageSize, true);
 
                 MobilePagerModel pagerModel = new MobilePagerModel();
-                pagerModel.TotalCount = int.Parse(result.TotalCount.ToString());
+                pagerModel.TotalCount = result.TotalCount;
                 pagerModel.PageIndex = (int)pageIndex;
                 pagerModel.PageSize = _PageSize;
-                pagerModel.PreviousURL = ResourceRef.Url("~/m/ViewTodoWork/") + "?toDoType=" + toDoType + "&pageIndex=" + ((int?)(pageIndex - 1)).ToString();
-                pagerModel.NextURL = ResourceRef.Url("~/m/ViewTodoWork/") + "?toDoType=" + toDoType + "&pageIndex=" + ((int?)(pageIndex + 1)).ToString();
+                pagerModel.PreviousURL = ResourceRef.Url("~/m/ViewTodoWork/") + "?toDoType=" + toDoType + "&pageIndex=" + (pageIndex - 1).ToString();
+                pagerModel.NextURL = ResourceRef.Url("~/m/ViewTodoWork/") + "?toDoType=" + toDoType + "&pageIndex=" + (pageIndex + 1).ToString();
 
                 ViewBag.PagerModel = pagerModel;
 
