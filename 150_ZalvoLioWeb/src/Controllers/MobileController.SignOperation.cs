@@ -116,7 +116,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 FormValueManager formValueManager = new FormValueManager();//根据表单获取表单值BLL
-                Dictionary<string, string[]> dictionAry = new Dictionary<string, string[]>();
+                Dictionary<string, string[]> fieldProperties = new Dictionary<string, string[]>();
 
                 //客户主表单默认取数据
                 if (formID.HasValue && formID.Value > 0)//表单不存在则不取值
@@ -133,7 +133,7 @@ namespace ZalvoLio.Web.Controllers
                             formID.Value,
                             int.Parse(objectID.ToString())
                             , typeID
-                            , dataType, out dictionAry);
+                            , dataType, out fieldProperties);
                     }
                     else
                     {
@@ -147,7 +147,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 // When no detail rows are loaded this is the empty dictionary made above, so the
                 // view always gets a dictionary and never null.
-                ViewBag.FieldProperty = dictionAry;
+                ViewBag.FieldProperty = fieldProperties;
 
             }
             catch (Exception ex)
