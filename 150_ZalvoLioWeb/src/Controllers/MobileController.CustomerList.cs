@@ -102,13 +102,13 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager rightManager = new RightManager();
 
-                int comopper;
-                string comowner;
+                int opRight;
+                string creatorTypeId;
                 rightManager.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.SEE,
-                    RightModuleViewType.Detail, typeId, out comopper, out comowner);
-                OperationRightType interunitOperation = (OperationRightType)comopper;
+                    RightModuleViewType.Detail, typeId, out opRight, out creatorTypeId);
+                OperationRightType interunitOperation = (OperationRightType)opRight;
                 ViewBag.SeeSecret = ((interunitOperation & Model.OperationRightType.SeeSecrecy) == Model.OperationRightType.SeeSecrecy)
-                || (comowner == CurrentUserInfo.TypeID);
+                || (creatorTypeId == CurrentUserInfo.TypeID);
 
                 HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
                 bool selfcontactModulesHasRight = modules.Contains(SoftWareMoudle.SELF_CONTACT);
@@ -116,7 +116,7 @@ namespace ZalvoLio.Web.Controllers
                 bool contactRightTypeHasRight = !(contactRightType == ViewRightType.None);
                 ViewBag.ScheduleAdd = selfcontactModulesHasRight && contactRightTypeHasRight;
                 TemplateFieldManager ftmanager = new TemplateFieldManager();
-                List<ConstDefineCustomSettingInfo> Tstmplates = ftmanager.GetFieldList(new FieldTemplateListQueryFilter()
+                List<ConstDefineCustomSettingInfo> templates = ftmanager.GetFieldList(new FieldTemplateListQueryFilter()
                 {
                     CobjectType = CrmBizObjectType.Interunit,
                     FieldType = FieldTemplateFieldType.FORM,
@@ -126,7 +126,7 @@ namespace ZalvoLio.Web.Controllers
                                                                                                     "TAG_INTERUNIT_CREATEDATE",
                                                                                                     "TAG_INTERUNIT_MODIFYDATE",
                 }, null, null);
-                this.ViewBag.Templates = Tstmplates;
+                this.ViewBag.Templates = templates;
                 this.ViewBag.TypeID = typeId;
 
                 return this.View(interunitItem);
@@ -156,9 +156,9 @@ namespace ZalvoLio.Web.Controllers
 
                 TreeTypeInfo treetypeInfo = TreeCommonManager.GetTreeTypeInfo(CurrentUserInfo, type, coTempletId);
 
-                List<string> string_defaultSelectItems = defaultSelectItems.Split(',').Select((string typeid) => { return typeid; }).ToList();
+                List<string> string_defaultSelectItems = defaultSelectItems.Split(',').ToList();
 
-                List<string> string_disabledNodes = disabledNodes.Split(',').Select((string typeid) => { return typeid; }).ToList();
+                List<string> string_disabledNodes = disabledNodes.Split(',').ToList();
 
                 TreeCommonManagerDAL manager = new TreeCommonManagerDAL();
                 DataTable table = manager.SelectList(treetypeInfo, CurrentUserInfo);
@@ -256,7 +256,7 @@ namespace ZalvoLio.Web.Controllers
                     list = iManager.GetInterunitList(f, pageIndex, pageSize, string.Empty);
                 }
                 MobilePagerModel pagerModel = new MobilePagerModel();
-                pagerModel.TotalCount = int.Parse(list.TotalCount.ToString());
+                pagerModel.TotalCount = list.TotalCount;
                 pagerModel.PageIndex = pageIndex;
                 pagerModel.PageSize = pageSize;
                 pagerModel.PreviousURL = ResourceRef.Url("~/m/Customer/ShowCustomersList/") + "?stype=" + stype + "&pageIndex=" + (pageIndex - 1).ToString() + "&keyWords=" + keyWords;
