@@ -190,7 +190,7 @@ namespace ZalvoLio.Web.Controllers
         {
             HashSet<SoftWareMoudle> docModule = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
             // The customer picker is enabled only when the user has rights to the Customer module.
-            ViewBag.EnabledKH = docModule.Contains(SoftWareMoudle.Customer) ? true : false;
+            ViewBag.EnabledKH = docModule.Contains(SoftWareMoudle.Customer);
             ViewBag.KeyWords = keyWords;
             // With no target date the form opens on today at midnight.
             targetDate = targetDate.HasValue ? targetDate : DateTime.Today;
@@ -238,7 +238,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         throw new Exception("日程结束时间不能小于开始时间，请重新输入。");
                     }                    
-                    model.Status = 0;
+                    model.Status = TaskCompleteStateType.NotCompleted;
                     model.IsOpen = true;
                     model.IsRemind = false;
                     model.IsRemindToMobile = false;
@@ -250,21 +250,21 @@ namespace ZalvoLio.Web.Controllers
                     // Participants come as a comma-separated id list; an empty value gives no
                     // participants, and blank items from doubled commas are kept as they are.
                     string hiddCSValue = collection["hiddCSValue"];//获取参与人
-                    List<string> SL = new List<string>();
+                    List<string> participants = new List<string>();
                     if (!string.IsNullOrWhiteSpace(hiddCSValue))
-                        SL = new List<string>(hiddCSValue.Split(','));
+                        participants = new List<string>(hiddCSValue.Split(','));
 
                     string hiddCustomValue = collection["hiddCustomValue"];
-                    List<string> CL = new List<string>();
+                    List<string> customers = new List<string>();
                     // A customer list from the form wins; the customerID argument is used only
                     // when that list is empty.
                     if (!string.IsNullOrWhiteSpace(hiddCustomValue))
-                        CL = new List<string>(hiddCustomValue.Split(','));
+                        customers = new List<string>(hiddCustomValue.Split(','));
                     else
                     {
                         if (!string.IsNullOrWhiteSpace(customerID))
                         {
-                            CL.Add(customerID);
+                            customers.Add(customerID);
                         }
                     }
 
@@ -283,7 +283,7 @@ namespace ZalvoLio.Web.Controllers
                     remindMessageinfo.RemindWeekSpace = 1;
                     model.Type = ScheduleType.CommonSchedule;
 
-                    scheduleManager.CreateSchedule(model, SL, CL, tmpContacter, tmpOpportunity, remindMessageinfo,
+                    scheduleManager.CreateSchedule(model, participants, customers, tmpContacter, tmpOpportunity, remindMessageinfo,
                                                             string.Empty, CrmBizObjectType.ScheduleTask, string.Empty);
                 }
 
