@@ -33,8 +33,8 @@ namespace ZalvoLio.Web.Controllers
                 #endregion
                 if (canProEquipment)
                 {
-                    List<InterunitInfo> lst_Intnuit = scheduleMgr.GetScheduleCoInterunitList(sid);
-                    ViewBag.InterunitLst = lst_Intnuit;
+                    List<InterunitInfo> interunits = scheduleMgr.GetScheduleCoInterunitList(sid);
+                    ViewBag.InterunitLst = interunits;
                 }
                 else
                 {
