@@ -92,13 +92,13 @@ namespace ZalvoLio.Web.Controllers
                 {
                     manager.GetFormIdByCurFlow(instance.TypeID, instance.FlowID.Value, out curFormId, out curNodeId, out curNodeName, out curNodeType);
                     manager.GetStatusOfInstance(instance.TypeID, instance.FlowID.Value, out isNodeHandled, out curNodeStatus, out isEnd);
-                    nodes = manager.GetWorkFlowProcessNode(instance.FlowID.Value, instance.TypeID, curNodeId, 0).FindAll(p => (int)p.NodeType != -1);
+                    nodes = manager.GetWorkFlowProcessNode(instance.FlowID.Value, instance.TypeID, curNodeId, 0).FindAll(p => p.NodeType != WorkFlowNodeType.EndNode);
                 }
                 else
                 {
                     isEnd = 1;
                     manager.GetWorkFlowProcessInfo(instance.TypeID, curNodeId, out canAudit, out canReceive, out action, out signId, out receiveId);
-                    nodes = manager.GetWorkFlowProcessNode(instance.FlowID.Value, instance.TypeID, curNodeId, 1).FindAll(p => (int)p.NodeType != -1);
+                    nodes = manager.GetWorkFlowProcessNode(instance.FlowID.Value, instance.TypeID, curNodeId, 1).FindAll(p => p.NodeType != WorkFlowNodeType.EndNode);
                 }
 
                 int[] showFormNodes = new int[nodes.Count];
