@@ -40,13 +40,13 @@ namespace ZalvoLio.Web.Controllers
 
                 // The right value is a bit set, so each permission is tested separately with a
                 // mask.
-                OperationRightType printRight = (OperationRightType)intRight;
-                ViewBag.isCheck = ((printRight & OperationRightType.Audit) == OperationRightType.Audit);
-                ViewBag.isSign = ((printRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
+                OperationRightType opRight = (OperationRightType)intRight;
+                ViewBag.isCheck = ((opRight & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((opRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
 
                 // The owner of the quote can always see secret fields, even without the ViewSecret
                 // right.
-                ViewBag.SeeSecret = ((printRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy) || ownerTypeId == CurrentUserInfo.TypeID;
+                ViewBag.SeeSecret = ((opRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy) || ownerTypeId == CurrentUserInfo.TypeID;
                 //审批
                 GetPriceRelationCheckSign(typeID);
                 //自定义字段
