@@ -95,8 +95,8 @@ namespace ZalvoLio.Web.Controllers
 
                 if (objectA != null && !string.IsNullOrWhiteSpace(objectATypeId))
                 {
-                    var czzlx = objectA.Value;
-                    switch (czzlx)
+                    var objectAType = objectA.Value;
+                    switch (objectAType)
                     {
                         case CrmBizObjectType.Interunit:
                             var interunitInfo = new InterunitManager().GetInterunitInfo(objectATypeId);
