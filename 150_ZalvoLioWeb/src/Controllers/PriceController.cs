@@ -711,7 +711,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!string.IsNullOrWhiteSpace(ids)) //非空字符串进行删除操作
                 {
-                    var noRightIDs = new List<string>();
+                    List<string> noRightIDs;
                     var list = ids.Split(new[] { CrmConstants.COMMA }, StringSplitOptions.RemoveEmptyEntries).ToList();
                     list = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Price, list, out noRightIDs);
                     if (list != null && list.Count > 0)
