@@ -98,8 +98,8 @@ namespace ZalvoLio.Web.Controllers
                 if (filter.ServiceFeeRange == FlowType.Myself)
                 {
                     RightManager rightManager = new RightManager(CurrentUserInfo);
-                    var view = rightManager.GetOperationRight(RightModuleOpType.ServiceFeeOper, "");
-                    ViewBag.Add = (((int)view & (int)OperationRightType.Add) == (int)OperationRightType.Add) ? true : false;
+                    var opRight = rightManager.GetOperationRight(RightModuleOpType.ServiceFeeOper, "");
+                    ViewBag.Add = (opRight & OperationRightType.Add) == OperationRightType.Add;
                 }
                 else
                 {
@@ -283,7 +283,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!string.IsNullOrEmpty(feeItemsJSON))
                 {
-                    List<ServiceFeeItem> lstItems = new List<ServiceFeeItem>();
+                    List<ServiceFeeItem> lstItems;
                     StringReader sr = new StringReader(feeItemsJSON);
                     JsonTextReader newReader = new JsonTextReader(sr);
                     JsonSerializer serializer = new JsonSerializer();
@@ -292,7 +292,7 @@ namespace ZalvoLio.Web.Controllers
                     sr.Close();
                     serviceFeeInfo.ServiceFeeItemList = lstItems;
                 }
-                CrmMsgSendResult result = new CrmMsgSendResult();
+                CrmMsgSendResult result;
                 new ServiceManager(CurrentUserInfo).AddOrModifyServiceFee(serviceFeeInfo, relationInfo, out result, wxmessageinfo);
                 return CrmJson(new { success = result });
             }
