@@ -75,11 +75,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                new RightManager();
                 var rightType = new RightManager().GetOperationRight(RightModuleOpType.ServiceManageOper, "");
 
-                ViewBag.Add = ((int)rightType & (int)OperationRightType.Add) == (int)OperationRightType.Add;
-                ViewBag.Export = ((int)rightType & (int)OperationRightType.Export) == (int)OperationRightType.Export;
+                ViewBag.Add = (rightType & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Export = (rightType & OperationRightType.Export) == OperationRightType.Export;
                 ViewBag.style = string.IsNullOrWhiteSpace(styleID) ? "00001" : styleID;
                 //附件列名
                 List<ConstDefineCustomSettingInfo> fields = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Service, TemplateUsedType = FieldTemplateUsedType.ListUiUsed });
@@ -150,17 +149,17 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager rightBLL = new RightManager();
                 int intRightValue = 0;
-                string createeEmployeeID = "";
+                string creatorTypeId = "";
                 rightBLL.GetSingleRecordRight(CrmBizObjectType.Service, RightModuleOpType.ServiceManageOper,
-                    RightModuleViewType.ServiceManageView, typeId, out intRightValue, out createeEmployeeID);
+                    RightModuleViewType.ServiceManageView, typeId, out intRightValue, out creatorTypeId);
                 OperationRightType opType = (OperationRightType)intRightValue;
-                ViewBag.Add = ((int)opType & (int)OperationRightType.Add) == (int)OperationRightType.Add;
-                ViewBag.Edit = ((int)opType & (int)OperationRightType.EditAll) == (int)OperationRightType.EditAll ||
-                    (((int)opType & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && createeEmployeeID == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((int)opType & (int)OperationRightType.DelAll) == (int)OperationRightType.DelAll ||
-                    (((int)opType & (int)OperationRightType.DelSelf) == (int)OperationRightType.DelSelf && createeEmployeeID == CurrentUserInfo.TypeID);
-                ViewBag.Export = ((int)opType & (int)OperationRightType.Export) == (int)OperationRightType.Export;
-                ViewBag.Print = ((int)opType & (int)OperationRightType.Print) == (int)OperationRightType.Print;
+                ViewBag.Add = (opType & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Edit = (opType & OperationRightType.EditAll) == OperationRightType.EditAll ||
+                    ((opType & OperationRightType.EditSelf) == OperationRightType.EditSelf && creatorTypeId == CurrentUserInfo.TypeID);
+                ViewBag.Delete = (opType & OperationRightType.DelAll) == OperationRightType.DelAll ||
+                    ((opType & OperationRightType.DelSelf) == OperationRightType.DelSelf && creatorTypeId == CurrentUserInfo.TypeID);
+                ViewBag.Export = (opType & OperationRightType.Export) == OperationRightType.Export;
+                ViewBag.Print = (opType & OperationRightType.Print) == OperationRightType.Print;
                 ViewBag.hasMobile = RightHelper.SmsEnable();
                 ViewBag.CurrentUserInfo = CurrentUserInfo;
                 //附件服务人
@@ -208,17 +207,17 @@ namespace ZalvoLio.Web.Controllers
             {
                 RightManager rightBLL = new RightManager();
                 int intRightValue = 0;
-                string createeEmployeeID = "";
+                string creatorTypeId = "";
                 rightBLL.GetSingleRecordRight(CrmBizObjectType.Service, RightModuleOpType.ServiceManageOper,
-                    RightModuleViewType.ServiceManageView, typeId, out intRightValue, out createeEmployeeID);
+                    RightModuleViewType.ServiceManageView, typeId, out intRightValue, out creatorTypeId);
                 OperationRightType opType = (OperationRightType)intRightValue;
-                ViewBag.Add = ((int)opType & (int)OperationRightType.Add) == (int)OperationRightType.Add;
-                ViewBag.Edit = ((int)opType & (int)OperationRightType.EditAll) == (int)OperationRightType.EditAll ||
-                    (((int)opType & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && createeEmployeeID == CurrentUserInfo.TypeID);
-                ViewBag.Delete = ((int)opType & (int)OperationRightType.DelAll) == (int)OperationRightType.DelAll ||
-                    (((int)opType & (int)OperationRightType.DelSelf) == (int)OperationRightType.DelSelf && createeEmployeeID == CurrentUserInfo.TypeID);
-                ViewBag.Export = ((int)opType & (int)OperationRightType.Export) == (int)OperationRightType.Export;
-                ViewBag.Print = ((int)opType & (int)OperationRightType.Print) == (int)OperationRightType.Print;
+                ViewBag.Add = (opType & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Edit = (opType & OperationRightType.EditAll) == OperationRightType.EditAll ||
+                    ((opType & OperationRightType.EditSelf) == OperationRightType.EditSelf && creatorTypeId == CurrentUserInfo.TypeID);
+                ViewBag.Delete = (opType & OperationRightType.DelAll) == OperationRightType.DelAll ||
+                    ((opType & OperationRightType.DelSelf) == OperationRightType.DelSelf && creatorTypeId == CurrentUserInfo.TypeID);
+                ViewBag.Export = (opType & OperationRightType.Export) == OperationRightType.Export;
+                ViewBag.Print = (opType & OperationRightType.Print) == OperationRightType.Print;
                 ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CrmBizObjectType.Service, typeId);
                 ViewBag.CurrentUserInfo = CurrentUserInfo;
                 //服务流程
