@@ -140,9 +140,9 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 RightManager rightmanager = new RightManager(this.CurrentUserInfo);
-                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.ServiceRequest) == SpecialRightType.HasRight ? true : false;
+                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.ServiceRequest) == SpecialRightType.HasRight;
                 OperationRightType operationresult = rightmanager.GetOperationRight(RightModuleOpType.Service, "");
-                ViewBag.ServiceAdd = (operationresult & OperationRightType.Add) == OperationRightType.Add ? true : false;
+                ViewBag.ServiceAdd = (operationresult & OperationRightType.Add) == OperationRightType.Add;
 
                 return View();
             }
@@ -393,9 +393,9 @@ namespace ZalvoLio.Web.Controllers
             if (model.OperType == (int)TypeOPerType.AddOper)//添加操作时处理
             {
                 RightManager rightmanager = new RightManager(this.CurrentUserInfo);
-                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.ServiceRequest) == SpecialRightType.HasRight ? true : false;
+                ViewBag.RequestOper = rightmanager.GetSpecialRight(RightModuleSpecialType.ServiceRequest) == SpecialRightType.HasRight;
                 OperationRightType operationresult = rightmanager.GetOperationRight(RightModuleOpType.Service, "");
-                ViewBag.ServiceAdd = (operationresult & OperationRightType.Add) == OperationRightType.Add ? true : false;
+                ViewBag.ServiceAdd = (operationresult & OperationRightType.Add) == OperationRightType.Add;
             }
             bool IsAdmin = false;
             string CurTypeID = "";
