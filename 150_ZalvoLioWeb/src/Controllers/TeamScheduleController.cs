@@ -84,8 +84,8 @@ namespace ZalvoLio.Web.Controllers
                 filter.CoInterunitName = string.IsNullOrEmpty(filter.CoInterunitName) ? string.Empty : Server.UrlDecode(filter.CoInterunitName);
                 filter.CreatorName = string.IsNullOrEmpty(filter.CreatorName) ? string.Empty : Server.UrlDecode(filter.CreatorName);
                 // The literal "2" is passed through unchanged as the manager's last argument.
-                var contactList = new TeamTaskManager().GetTeamScheduleList(filter, pageIndex, pageSize, "2");
-                return CrmJson(contactList);
+                var scheduleList = new TeamTaskManager().GetTeamScheduleList(filter, pageIndex, pageSize, "2");
+                return CrmJson(scheduleList);
             }
             catch (Exception ex)
             {
