@@ -53,10 +53,10 @@ namespace ZalvoLio.Web.Controllers
                 // editing all, 0x8 deleting one's own, and 0x10 deleting all. Each flag goes to
                 // the view as the lowercase text "true" or "false" so the page script can read it
                 // as a boolean literal.
-                ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
-                ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
-                ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
-                ViewBag.DeleteAll = (((int)right & 0x10) == 0x10).ToString().ToLower();
+                ViewBag.EditSelf = ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf).ToString().ToLower();
+                ViewBag.EditAll = ((right & OperationRightType.EditAll) == OperationRightType.EditAll).ToString().ToLower();
+                ViewBag.DeleteSelf = ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf).ToString().ToLower();
+                ViewBag.DeleteAll = ((right & OperationRightType.DelAll) == OperationRightType.DelAll).ToString().ToLower();
                 ViewBag.curUserTypeID = CurrentUserInfo.TypeID;
                 if (year != null)
                 {
@@ -118,10 +118,10 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager rmBLL = new RightManager();
                 OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
-                ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
-                ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
-                ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
-                ViewBag.DeleteAll = (((int)right & 0x10) == 0x10).ToString().ToLower();
+                ViewBag.EditSelf = ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf).ToString().ToLower();
+                ViewBag.EditAll = ((right & OperationRightType.EditAll) == OperationRightType.EditAll).ToString().ToLower();
+                ViewBag.DeleteSelf = ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf).ToString().ToLower();
+                ViewBag.DeleteAll = ((right & OperationRightType.DelAll) == OperationRightType.DelAll).ToString().ToLower();
                 ViewBag.curUserTypeID = CurrentUserInfo.TypeID;
 
 
@@ -211,10 +211,10 @@ namespace ZalvoLio.Web.Controllers
                 
                 RightManager rmBLL = new RightManager();
                 OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
-                ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
-                ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
-                ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
-                ViewBag.DeleteAll = (((int)right & 0x10) == 0x10).ToString().ToLower();
+                ViewBag.EditSelf = ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf).ToString().ToLower();
+                ViewBag.EditAll = ((right & OperationRightType.EditAll) == OperationRightType.EditAll).ToString().ToLower();
+                ViewBag.DeleteSelf = ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf).ToString().ToLower();
+                ViewBag.DeleteAll = ((right & OperationRightType.DelAll) == OperationRightType.DelAll).ToString().ToLower();
                 ViewBag.curUserTypeID = CurrentUserInfo.TypeID;
 
 
@@ -340,10 +340,10 @@ namespace ZalvoLio.Web.Controllers
             {
                 RightManager rmBLL = new RightManager();
                 OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
-                ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
-                ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
-                ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
-                ViewBag.DeleteAll = (((int)right & 0x10) == 0x10).ToString().ToLower();
+                ViewBag.EditSelf = ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf).ToString().ToLower();
+                ViewBag.EditAll = ((right & OperationRightType.EditAll) == OperationRightType.EditAll).ToString().ToLower();
+                ViewBag.DeleteSelf = ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf).ToString().ToLower();
+                ViewBag.DeleteAll = ((right & OperationRightType.DelAll) == OperationRightType.DelAll).ToString().ToLower();
                 ViewBag.curUserTypeID = CurrentUserInfo.TypeID;
                 
                 DateTime current = DateTime.Now;
@@ -433,10 +433,10 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager rmBLL = new RightManager();
                 OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
-                ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
-                ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
-                ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
-                ViewBag.DeleteAll = (((int)right & 0x10) == 0x10).ToString().ToLower();
+                ViewBag.EditSelf = ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf).ToString().ToLower();
+                ViewBag.EditAll = ((right & OperationRightType.EditAll) == OperationRightType.EditAll).ToString().ToLower();
+                ViewBag.DeleteSelf = ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf).ToString().ToLower();
+                ViewBag.DeleteAll = ((right & OperationRightType.DelAll) == OperationRightType.DelAll).ToString().ToLower();
                 ViewBag.curUserTypeID = CurrentUserInfo.TypeID;
 
 
@@ -593,10 +593,10 @@ namespace ZalvoLio.Web.Controllers
 
             RightManager rmBLL = new RightManager();
             OperationRightType right = rmBLL.GetOperationRight(RightModuleOpType.MyTaskOper, "");
-            ViewBag.EditSelf = (((int)right & 0x2) == 0x2).ToString().ToLower();
-            ViewBag.EditAll = (((int)right & 0x4) == 0x4).ToString().ToLower();
-            ViewBag.DeleteSelf = (((int)right & 0x8) == 0x8).ToString().ToLower();
-            ViewBag.DeleteAll = (((int)right & 0x10) == 0x10).ToString().ToLower();
+            ViewBag.EditSelf = ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf).ToString().ToLower();
+            ViewBag.EditAll = ((right & OperationRightType.EditAll) == OperationRightType.EditAll).ToString().ToLower();
+            ViewBag.DeleteSelf = ((right & OperationRightType.DelSelf) == OperationRightType.DelSelf).ToString().ToLower();
+            ViewBag.DeleteAll = ((right & OperationRightType.DelAll) == OperationRightType.DelAll).ToString().ToLower();
             ViewBag.curUserTypeID = CurrentUserInfo.TypeID;
 
 
