@@ -71,9 +71,9 @@ namespace ZalvoLio.Web.Controllers
                 // moduleFlag is a sum of permission bits. It is cast to OperationRightType below
                 // and tested with bit masks.
                 int moduleFlag = 0;//权限标志，符号（权限聚合十进制数）
-                string rightString = "";
+                string creatorTypeId = "";
                 rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApply
-                    , RightModuleOpType.CarUseApply, RightModuleViewType.CarUseApplyDetail, typeId.ToString(), out moduleFlag, out rightString);
+                    , RightModuleOpType.CarUseApply, RightModuleViewType.CarUseApplyDetail, typeId.ToString(), out moduleFlag, out creatorTypeId);
                 OperationRightType operationRightType = (OperationRightType)moduleFlag;
                 // Both flags need three things at once: the bill is in a check state other than
                 // 无需审批, the current user is on the pending list that BuildCoObjects produced, and
@@ -106,9 +106,9 @@ namespace ZalvoLio.Web.Controllers
                 //操作权限
                 RightManager rightManager = new RightManager(this.CurrentUserInfo);
                 int moduleFlag = 0;//权限标志，符号（权限聚合十进制数）
-                string rightString = "";
+                string creatorTypeId = "";
                 rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintain
-                    , RightModuleOpType.CarMaintain, RightModuleViewType.CarMaintainDetail, typeId.ToString(), out moduleFlag, out rightString);
+                    , RightModuleOpType.CarMaintain, RightModuleViewType.CarMaintainDetail, typeId.ToString(), out moduleFlag, out creatorTypeId);
                 OperationRightType operationRightType = (OperationRightType)moduleFlag;
                 ViewBag.isCheck = !billInfo.CheckState.Equals(CheckStateType.WithoutCheck) && base.ViewBag.IsCheckor && ((operationRightType & OperationRightType.Audit) == OperationRightType.Audit);
                 ViewBag.isSign = !billInfo.CheckState.Equals(CheckStateType.WithoutCheck) && base.ViewBag.IsSignPerson && ((operationRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson);
