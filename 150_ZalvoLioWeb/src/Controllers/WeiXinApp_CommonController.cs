@@ -114,21 +114,21 @@ namespace ZalvoLio.Web.Controllers
         public ZalvoLio.Common.Web.CrmJsonResult GetLocation(string log, string lat)
         {
             //百度坐标系
-            var req1 =
+            var webRequest =
                 (HttpWebRequest)WebRequest.Create(
                     "http://api.map.baidu.com/geoconv/v1/?from=1&to=5&ak=" + ConfigurationManager.AppSettings["BaiDuMapKey"].ToString() +
                     "&coords=" + string.Format("{0},{1}", log, lat));
-            req1.Method = "GET";
-            req1.ContentType = "text/html;charset=UTF-8";
+            webRequest.Method = "GET";
+            webRequest.ContentType = "text/html;charset=UTF-8";
 
             // Network or HTTP errors throw out of this action instead of being turned into a
             // CrmJson error.
-            Stream resStream1 = ((HttpWebResponse)req1.GetResponse()).GetResponseStream();
+            Stream responseStream = ((HttpWebResponse)webRequest.GetResponse()).GetResponseStream();
 
-            StreamReader streamReader = new StreamReader(resStream1, Encoding.UTF8);
+            StreamReader streamReader = new StreamReader(responseStream, Encoding.UTF8);
             string html = streamReader.ReadToEnd();
             streamReader.Close();
-            resStream1.Close();
+            responseStream.Close();
 
             var locationData = new LocationInfo();
 
@@ -172,25 +172,25 @@ namespace ZalvoLio.Web.Controllers
                 {
                     // For schedules only the SelectedRecord type looks up coworkers; NewRecord
                     // gives no list.
-                    ScheduleManager scheduleSqlServerDAL = new ScheduleManager(CurrentUserInfo);
+                    ScheduleManager scheduleManager = new ScheduleManager(CurrentUserInfo);
                     //根据记录id查询协同人
                     if (ActionCoEmployeeType.SelectedRecord == employeeType)
                     {
-                        result = scheduleSqlServerDAL.GetScheduleCoEmployeeList(typeId,
+                        result = scheduleManager.GetScheduleCoEmployeeList(typeId,
                            ActionCoEmployeeType.SelectedRecord);
                     }
                 }
                 else if (objectType == CrmBizObjectType.MyTask)
                 {
-                    MyTaskManager myTaskSqlViewer = new MyTaskManager(CurrentUserInfo);
+                    MyTaskManager myTaskManager = new MyTaskManager(CurrentUserInfo);
                     //根据任务类型查询协同人
                     if (ActionCoEmployeeType.NewRecord == employeeType)
                     {
-                        result = myTaskSqlViewer.GetMyTaskCoEmployeeList(ActionCoEmployeeType.NewRecord, typeId);
+                        result = myTaskManager.GetMyTaskCoEmployeeList(ActionCoEmployeeType.NewRecord, typeId);
                     }
                     else if (ActionCoEmployeeType.SelectedRecord == employeeType)
                     {
-                        result = myTaskSqlViewer.GetMyTaskCoEmployeeList(ActionCoEmployeeType.SelectedRecord, typeId);
+                        result = myTaskManager.GetMyTaskCoEmployeeList(ActionCoEmployeeType.SelectedRecord, typeId);
                     }
                 }
                 ViewBag.ObjectType = objectType;
@@ -288,12 +288,12 @@ namespace ZalvoLio.Web.Controllers
             {
                 case CrmBizObjectType.InterunitCircle:
                     //内部交流圈详情页
-                    RouteValueDictionary routeValues1 = new RouteValueDictionary
+                    RouteValueDictionary circleRouteValues = new RouteValueDictionary
                     {
                         {"communicateId", typeId},
                         {"appname", appname}
                     };
-                    return RedirectToAction("CommunicateDetail", "WeiXinApp_InterunitCircleInSide", routeValues1);
+                    return RedirectToAction("CommunicateDetail", "WeiXinApp_InterunitCircleInSide", circleRouteValues);
                 case CrmBizObjectType.News:
                     //日报详情
                     return RedirectToAction("DayNewsDetail", "WeiXinApp_DayNews", routeValues);
