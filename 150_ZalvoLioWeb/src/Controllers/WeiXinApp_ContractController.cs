@@ -68,15 +68,15 @@ namespace ZalvoLio.Web.Controllers
                 //获得操作权限
                 RightManager RightMgr = new RightManager(CurrentUserInfo);
                 int maskValue;
-                string principalID;
-                RightMgr.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.Search, RightModuleViewType.Detail, typeId, out maskValue, out principalID);
+                string creatorTypeId;
+                RightMgr.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.Search, RightModuleViewType.Detail, typeId, out maskValue, out creatorTypeId);
                 // The mask is a set of flags; each right below is tested with a bitwise AND, so
                 // one mask can grant several rights at once.
                 OperationRightType operationRight = (OperationRightType)maskValue;
 
-                // Secret fields are visible with the SecrecyLook right or when the current user is
-                // the principal returned for this record.
-                ViewBag.SeeSecret = (((operationRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy) || principalID == CurrentUserInfo.TypeID);
+                // Secret fields are visible with the SeeSecrecy right or when the current user is
+                // the creator returned for this record.
+                ViewBag.SeeSecret = (((operationRight & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy) || creatorTypeId == CurrentUserInfo.TypeID);
                 ViewBag.isCheck = (operationRight & OperationRightType.Audit) == OperationRightType.Audit;
                 ViewBag.isSign = (operationRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
 
@@ -86,8 +86,8 @@ namespace ZalvoLio.Web.Controllers
                 GetContractRelationCheckSign(typeId, model);
 
                 int templateId = TemplateByID.TempletID;
-                var tempMgr1 = new TemplateFieldManager(CurrentUserInfo);
-                List<ConstDefineCustomSettingInfo> baseFields = tempMgr1.GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Contract, TemplateUsedType = FieldTemplateUsedType.Form, TemplateId = templateId });
+                var fieldMgr = new TemplateFieldManager(CurrentUserInfo);
+                List<ConstDefineCustomSettingInfo> baseFields = fieldMgr.GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Contract, TemplateUsedType = FieldTemplateUsedType.Form, TemplateId = templateId });
 
                 //是否显示产品
                 bool isProductField = baseFields.Find(item => item.TagObjectName == "合同产品") != null;
@@ -99,7 +99,7 @@ namespace ZalvoLio.Web.Controllers
                 if (isProductField)
                 {
                     //明细--暂时去掉需要设置才显示的choice
-                    List<ConstDefineCustomSettingInfo> detailFields = tempMgr1.GetDetailFiled(CrmBizObjectType.Contract, templateId, 1);
+                    List<ConstDefineCustomSettingInfo> detailFields = fieldMgr.GetDetailFiled(CrmBizObjectType.Contract, templateId, 1);
                     // An empty or null detail list skips the filter, but it is still passed on to
                     // SetProductFiledNames and Sort, so Sort requires the returned list to be
                     // non-null.
@@ -185,7 +185,7 @@ namespace ZalvoLio.Web.Controllers
                 // Dynamic form values are read with the default template's ID, not the contract's
                 // own template ID, so a contract on another template still reads values stored
                 // under the default one.
-                ViewBag.DynamicPropertys = new FormValueManager(CurrentUserInfo).GetValue(FormFieldType.Contract, (int)TemplateDefault.TempletID, typeId, FormDataType.Master);
+                ViewBag.DynamicPropertys = new FormValueManager(CurrentUserInfo).GetValue(FormFieldType.Contract, TemplateDefault.TempletID, typeId, FormDataType.Master);
 
                 ViewBag.ContractRecord = mgr.GetProgressRecordList(typeId);
 
@@ -358,7 +358,7 @@ namespace ZalvoLio.Web.Controllers
             // A second manager instance is created; the list covers every participant of the
             // contract flow, not only the current user.
             var flowCoEmployeeList = new FlowCoEmployeeManager(CrmBizObjectType.Contract, CurrentUserInfo).GetList(typeId);
-            var checkLIst = new List<CheckSignModel>();
+            var checkList = new List<CheckSignModel>();
             var signList = new List<CheckSignModel>();
 
             foreach (var item in flowCoEmployeeList)
@@ -367,7 +367,7 @@ namespace ZalvoLio.Web.Controllers
                 // A participant of any other flow type is left out of both lists.
                 if (item.FlowCoEmployeeType == FlowCoEmployeeType.Checking)
                 {
-                    checkLIst.Add(new CheckSignModel
+                    checkList.Add(new CheckSignModel
                     {
                         TypeID = item.EmployeeTypeID,
                         AnnexInfo = ViewHelper.GetCheckAnndxInfo(item,
@@ -398,7 +398,7 @@ namespace ZalvoLio.Web.Controllers
 
             }
 
-            ViewBag.checkList = checkLIst;
+            ViewBag.checkList = checkList;
             ViewBag.signList = signList;
         }
     }
