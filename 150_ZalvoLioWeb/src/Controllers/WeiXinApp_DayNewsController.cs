@@ -184,10 +184,10 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.HasCheckSingOver = false;
                     GetBbsRelationCheckSign(model.TypeID, model);
                     int rightValue = 0;
-                    string descript = "";
+                    string creatorTypeId = "";
                     rightBll.GetSingleRecordRight(CrmBizObjectType.BBS, RightModuleOpType.AuditEmployee,
-                        RightModuleViewType.COView, typeId, out rightValue, out descript);
-                    OperationRightType rowRight = (OperationRightType)(long)rightValue;
+                        RightModuleViewType.COView, typeId, out rightValue, out creatorTypeId);
+                    OperationRightType rowRight = (OperationRightType)rightValue;
                     ViewBag.isCheck = ((rowRight & OperationRightType.Audit) == OperationRightType.Audit);
                     ViewBag.isSign = ((rowRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 }
