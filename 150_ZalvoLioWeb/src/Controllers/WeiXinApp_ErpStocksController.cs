@@ -252,11 +252,11 @@ namespace ZalvoLio.Web.Controllers
 
                 if (systemConfig.GraspProductType == GraspProductType.V3)
                 {
-                    V3DataManager erpManger = new V3DataManager(CurrentUserInfo);
-                    erpDataQuery = erpManger;
+                    V3DataManager erpManager = new V3DataManager(CurrentUserInfo);
+                    erpDataQuery = erpManager;
                     // This back-end looks up the customer by name. An empty id stops the statement
                     // with a "customer not found" message.
-                    interunitID = erpManger.GetInterunitTypeIdByName(interunitName);
+                    interunitID = erpManager.GetInterunitTypeIdByName(interunitName);
                     if (string.IsNullOrWhiteSpace(interunitID))
                     {
                         throw new Exception("未找到客户。");
@@ -290,7 +290,7 @@ namespace ZalvoLio.Web.Controllers
 
                     // The bill type code is matched to its display name. When no type matches,
                     // BillName stays unset; when several match, the first one wins.
-                    List<GraspVchType> listVchType = erpManger.SelectListVchType();
+                    List<GraspVchType> listVchType = erpManager.SelectListVchType();
                     decimal t = zeroTotal;
                     foreach (VerificationOfAccount obj in model)
                     {
@@ -315,8 +315,8 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else if (systemConfig.GraspProductType == GraspProductType.A8)
                 {
-                    A8DataManager erpManger = new A8DataManager();
-                    erpDataQuery = erpManger;
+                    A8DataManager erpManager = new A8DataManager();
+                    erpDataQuery = erpManager;
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
@@ -341,7 +341,7 @@ namespace ZalvoLio.Web.Controllers
                             });
                         }
                     }
-                    List<GraspVchType> listVchType = erpManger.SelectListVchType();
+                    List<GraspVchType> listVchType = erpManager.SelectListVchType();
                     // The same running-balance rule applies as in the branch above, starting from
                     // the opening balance the back-end returned.
                     decimal t = zeroTotal;
@@ -363,8 +363,8 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else if (systemConfig.GraspProductType == GraspProductType.CM)
                 {
-                    RENMETRADataManager erpManger = new RENMETRADataManager(CurrentUserInfo);
-                    erpDataQuery = erpManger;
+                    RENMETRADataManager erpManager = new RENMETRADataManager(CurrentUserInfo);
+                    erpDataQuery = erpManager;
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
@@ -406,7 +406,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                     }
 
-                    List<GraspVchType> listVchType = erpManger.SelectListVchType();
+                    List<GraspVchType> listVchType = erpManager.SelectListVchType();
                     foreach (VerificationOfAccount obj in model)
                     {
                         GraspVchType voucherType = listVchType.FirstOrDefault(p => p.Vchtype == obj.BillType);
@@ -422,8 +422,8 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else if (systemConfig.GraspProductType == GraspProductType.HH)
                 {
-                    HHDataManager erpManger = new HHDataManager(CurrentUserInfo);
-                    erpDataQuery = erpManger;
+                    HHDataManager erpManager = new HHDataManager(CurrentUserInfo);
+                    erpDataQuery = erpManager;
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
@@ -454,7 +454,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                     }
 
-                    List<GraspVchType> listVchType = erpManger.SelectListVchType();
+                    List<GraspVchType> listVchType = erpManager.SelectListVchType();
                     foreach (VerificationOfAccount obj in model)
                     {
                         GraspVchType voucherType = listVchType.FirstOrDefault(p => p.Vchtype == obj.BillType);
@@ -464,13 +464,13 @@ namespace ZalvoLio.Web.Controllers
                         // A single Total is split into an increase or a decrease according to bill
                         // type. A side is set only when its amount is positive, so zero and
                         // negative results leave it null.
-                        if (erpManger.GetYingShouAddTotal(obj.Total, obj.BillType) > decimal.Zero)
+                        if (erpManager.GetYingShouAddTotal(obj.Total, obj.BillType) > decimal.Zero)
                         {
-                            obj.YingShouZeng = erpManger.GetYingShouAddTotal(obj.Total, obj.BillType);
+                            obj.YingShouZeng = erpManager.GetYingShouAddTotal(obj.Total, obj.BillType);
                         }
-                        if (erpManger.GetYingShouReduceTotal(obj.Total, obj.BillType) > decimal.Zero)
+                        if (erpManager.GetYingShouReduceTotal(obj.Total, obj.BillType) > decimal.Zero)
                         {
-                            obj.YingShouJian = erpManger.GetYingShouReduceTotal(obj.Total, obj.BillType);
+                            obj.YingShouJian = erpManager.GetYingShouReduceTotal(obj.Total, obj.BillType);
                         }
 
                         #region 重算期初余额
@@ -522,8 +522,8 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else if (systemConfig.GraspProductType == GraspProductType.GM)
                 {
-                    GMDataManager erpManger = new GMDataManager(CurrentUserInfo);
-                    erpDataQuery = erpManger;
+                    GMDataManager erpManager = new GMDataManager(CurrentUserInfo);
+                    erpDataQuery = erpManager;
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
@@ -560,7 +560,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                     }
 
-                    List<GraspVchType> listVchType = erpManger.SelectListVchType();
+                    List<GraspVchType> listVchType = erpManager.SelectListVchType();
                     foreach (VerificationOfAccount obj in model)
                     {
                         GraspVchType voucherType = listVchType.FirstOrDefault(p => p.Vchtype == obj.BillType);
@@ -576,8 +576,8 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else if (systemConfig.GraspProductType == GraspProductType.K3)
                 {
-                    K3DataManager erpManger = new K3DataManager(CurrentUserInfo);
-                    erpDataQuery = erpManger;
+                    K3DataManager erpManager = new K3DataManager(CurrentUserInfo);
+                    erpDataQuery = erpManager;
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
@@ -614,7 +614,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                     }
 
-                    List<GraspVchType> listVchType = erpManger.SelectListVchType();
+                    List<GraspVchType> listVchType = erpManager.SelectListVchType();
                     foreach (VerificationOfAccount obj in model)
                     {
                         GraspVchType voucherType = listVchType.FirstOrDefault(p => p.Vchtype == obj.BillType);
