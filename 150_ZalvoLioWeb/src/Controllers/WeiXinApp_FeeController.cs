@@ -183,7 +183,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 return View("~/Views/WeiXinApp_Common/WeiXinDoDataList.cshtml",
                     new PersonalManager(CurrentUserInfo).GetTODOList(CurrentUserInfo.TypeID,
-                     (int)toDoType, pageIndex, pageSize, true, true, bizType, true));
+                     toDoType, pageIndex, pageSize, true, true, bizType, true));
             }
             catch (Exception exp)
             {
