@@ -51,22 +51,22 @@ namespace ZalvoLio.Web.Controllers
                 GatherInfo model = bll.GetDetails(typeId);
                 RightManager rightBll = new RightManager(CurrentUserInfo);
                 int right = 0;
-                OperationRightType h;
-                string msg = "";
+                OperationRightType opRight;
+                string creatorTypeId = "";
                 if (model.GatherType==GatherType.Order)
                 {
-                    rightBll.GetSingleRecordRight(CrmBizObjectType.Order, RightModuleOpType.View, RightModuleViewType.WeiXinAppGatherDetail, typeId.ToString(), out right, out msg);
-                    h = (OperationRightType)right;
+                    rightBll.GetSingleRecordRight(CrmBizObjectType.Order, RightModuleOpType.View, RightModuleViewType.WeiXinAppGatherDetail, typeId.ToString(), out right, out creatorTypeId);
+                    opRight = (OperationRightType)right;
                 }
                 else if (model.GatherType == GatherType.Invoice)
                 {
-                    rightBll.GetSingleRecordRight(CrmBizObjectType.INVOICE, RightModuleOpType.InvoiceView, RightModuleViewType.WeiXinAppInvoiceGatherDetail, typeId.ToString(), out right, out msg);
-                    h = (OperationRightType)right;
+                    rightBll.GetSingleRecordRight(CrmBizObjectType.INVOICE, RightModuleOpType.InvoiceView, RightModuleViewType.WeiXinAppInvoiceGatherDetail, typeId.ToString(), out right, out creatorTypeId);
+                    opRight = (OperationRightType)right;
                 }
                 else
                     throw new Exception("类型错误。");
-                ViewBag.isCheck = (( (int)h & (int)OperationRightType.Audit) == (int)OperationRightType.Audit);
-                ViewBag.isSign = (((int)h & (int)OperationRightType.SignPerson) == (int)OperationRightType.SignPerson);
+                ViewBag.isCheck = ((opRight & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = ((opRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
 
                 // 获取合并审核签名相关的对象
                 GetGatherRelationCheckSign(typeId.ToString(), model);
