@@ -347,11 +347,11 @@ namespace ZalvoLio.Web.Controllers
                         interunit.AuditStatus = CustomerAuditStatus.Yes;
                     }
 
-                    CRMSystemTemplateInfo cRMSystemTemplateInfo = new InterunitTemplateManager(userInfo).GetTemplate(style);
-                    if (cRMSystemTemplateInfo != null)
+                    CRMSystemTemplateInfo templateInfo = new InterunitTemplateManager(userInfo).GetTemplate(style);
+                    if (templateInfo != null)
                     {
-                        interunit.UsetempletID = cRMSystemTemplateInfo.TempletID;
-                        interunit.PersonCustomer = cRMSystemTemplateInfo.Flag == 1;
+                        interunit.UsetempletID = templateInfo.TempletID;
+                        interunit.PersonCustomer = templateInfo.Flag == 1;
                         // Person customers default to male; company customers have no sex value.
                         interunit.InterunitSex = interunit.PersonCustomer ? SexType.Male : (SexType?)null;
 
@@ -547,11 +547,11 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager right = new RightManager(CurrentUserInfo);
 
-                int right_exception = 0;
+                int opRight = 0;
                 //可操作性：需要对客户的修改或删除权限，或者申请条件下 ↓↓↓
                 string Manager = "";
-                right.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Interunit, RightModuleViewType.InterUnit, typeId, true, out right_exception, out Manager);
-                OperationRightType operate = (OperationRightType)right_exception;
+                right.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Interunit, RightModuleViewType.InterUnit, typeId, true, out opRight, out Manager);
+                OperationRightType operate = (OperationRightType)opRight;
                 // Editing is allowed with the general edit right, or with the own-record edit
                 // right when the current user is the record's manager.
                 ViewBag.Edit = ((operate & OperationRightType.EditAll) == OperationRightType.EditAll || ((operate & OperationRightType.EditSelf) == OperationRightType.EditSelf && Manager == CurrentUserInfo.TypeID));//是否有编辑权限
@@ -561,7 +561,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.Audit = interunitManager.GetInterunitStyleAudit(dr["Style"].ToString());
                 if (isTimeOut)
                 {
-                    // After the protection period, editing also requires EditProtectData on top of
+                    // After the protection period, editing also requires ProtectTime on top of
                     // the normal edit right. This step can only take away edit access, never grant
                     // it.
                     ViewBag.Edit = ViewBag.Edit && (operate & OperationRightType.ProtectTime) != 0;//客户超过保护期需要编辑保护数据权限
@@ -632,7 +632,7 @@ namespace ZalvoLio.Web.Controllers
 
                 ViewBag.isAttention = new BasicObjectManagerDAL().IsConcern(CurrentUserInfo.TypeID, CrmBizObjectType.Interunit, typeId);
 
-                string MaxUpdateTIme = "从未变化";
+                string maxUpdateTime = "从未变化";
                 string Max_ScheduleUpdateTime = "从未关联日程";
                 // The single typeId is split on commas because SelectInterunitStates takes an
                 // array. An id containing a comma would be queried as several ids.
@@ -644,7 +644,7 @@ namespace ZalvoLio.Web.Controllers
                         switch (item["statusFlag"].ToString().ToLower())
                         {
                             case "maxupdatetime":
-                                MaxUpdateTIme = item["statusResult"].ToString() + "无变化";
+                                maxUpdateTime = item["statusResult"].ToString() + "无变化";
                                 break;
                             case "maxcrm_scheduleupdatetime":
                                 // The literal "无" from the status query means no schedule was ever
@@ -661,7 +661,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                     }
                 }
-                ViewBag.MaxUpdateTime = MaxUpdateTIme;
+                ViewBag.MaxUpdateTime = maxUpdateTime;
                 ViewBag.MaxCRM_ScheduleUpdateTime = Max_ScheduleUpdateTime;
                 ViewBag.StyleNeedAudit = interunitManager.NeedAudit(style);
 
@@ -796,11 +796,11 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager right = new RightManager(CurrentUserInfo);
 
-                int right_exception = 0;
+                int opRight = 0;
                 string Manager = "";
                 // Unlike the customer detail page, this overload takes no extra flag.
-                right.GetSingleRecordRight(CrmBizObjectType.LinkMan, RightModuleOpType.LINKMAN, RightModuleViewType.LINKMAN, typeId, out right_exception, out Manager);
-                OperationRightType operate = (OperationRightType)right_exception;
+                right.GetSingleRecordRight(CrmBizObjectType.LinkMan, RightModuleOpType.LINKMAN, RightModuleViewType.LINKMAN, typeId, out opRight, out Manager);
+                OperationRightType operate = (OperationRightType)opRight;
 
                 //是否有查看保密权限（仅联系人，客户，商机有保密权限）
                 ViewBag.SeeSecret = ((operate & OperationRightType.SeeSecrecy) == OperationRightType.SeeSecrecy || Manager == CurrentUserInfo.TypeID);
