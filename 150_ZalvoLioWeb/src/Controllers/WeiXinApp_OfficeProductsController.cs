@@ -63,8 +63,8 @@ namespace ZalvoLio.Web.Controllers
                 //操作敏感权限
                 RightManager rightMgr = new RightManager(this.CurrentUserInfo);
                 int rightValue = 0;
-                string restrictedFieldNames = "";
-                rightMgr.GetSingleRecordRight(CrmBizObjectType.OA_OfficeProductStorageInBill, RightModuleOpType.OfficeProductStorageInBillDetail, RightModuleViewType.OfficeProductStorageInBillDetailDefView, typeId.ToString(), out rightValue, out restrictedFieldNames);
+                string creatorTypeId = "";
+                rightMgr.GetSingleRecordRight(CrmBizObjectType.OA_OfficeProductStorageInBill, RightModuleOpType.OfficeProductStorageInBillDetail, RightModuleViewType.OfficeProductStorageInBillDetailDefView, typeId.ToString(), out rightValue, out creatorTypeId);
                 // rightValue is a bit set; each right below is tested by masking, so other bits
                 // being set does not affect a single check.
                 OperationRightType moduleOpRight = (OperationRightType)rightValue;
@@ -125,8 +125,8 @@ namespace ZalvoLio.Web.Controllers
                 //操作敏感权限
                 RightManager rightMgr = new RightManager(this.CurrentUserInfo);
                 int rightValue = 0;
-                string restrictedFieldNames = "";
-                rightMgr.GetSingleRecordRight(CrmBizObjectType.OA_OfficeProducStorageOutBill, RightModuleOpType.OfficeProductStorageOutBillDetail, RightModuleViewType.OfficeProductStorageOutBillDetailDefView, typeId.ToString(), out rightValue, out restrictedFieldNames);
+                string creatorTypeId = "";
+                rightMgr.GetSingleRecordRight(CrmBizObjectType.OA_OfficeProducStorageOutBill, RightModuleOpType.OfficeProductStorageOutBillDetail, RightModuleViewType.OfficeProductStorageOutBillDetailDefView, typeId.ToString(), out rightValue, out creatorTypeId);
                 OperationRightType moduleOpRight = (OperationRightType)rightValue;
 
 
@@ -193,7 +193,7 @@ namespace ZalvoLio.Web.Controllers
 					}
 
 					// The viewer counts as a pending approver only if listed with a null or
-					// NoCheck state; an entry that has already been acted on gives false.
+					// CheckBefore state; an entry that has already been acted on gives false.
 					ViewBag.IsCheckor = signObj.CoCheckList.Find(item => item.EmplyeeTypeID == this.CurrentUserInfo.TypeID && (item.CheckState == null || item.CheckState == CheckStateType.CheckBefore)) != null;
 				}
 				#endregion
@@ -213,7 +213,7 @@ namespace ZalvoLio.Web.Controllers
 					}
 
 					// The viewer counts as a pending signer only if listed with a null or
-					// SignState NoSign; having signed already gives false.
+					// SignState NotSigned; having signed already gives false.
 					ViewBag.IsSignPerson = signObj.CoSignList.Find(item => item.EmplyeeTypeID == this.CurrentUserInfo.TypeID && (item.SignState == null || item.SignState == SignActionType.NotSigned)) != null;
 				}
 				#endregion
