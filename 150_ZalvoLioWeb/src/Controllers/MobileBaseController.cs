@@ -67,7 +67,7 @@ namespace ZalvoLio.Web.Controllers
                         throw new BusinessException(UILang.Base.CRMVersion_DisabledMyTaskModule);
                     }
                     break;
-                // The route name "Customer" is checked against SoftWareMoudle.CUSTOMER and reports
+                // The route name "Customer" is checked against SoftWareMoudle.Customer and reports
                 // the Interunit message, so the route name, enum member and message key do not
                 // share one spelling.
                 case "Customer":
