@@ -45,7 +45,7 @@ namespace ZalvoLio.Web.Controllers
                             CheckList.Add(new CheckSignModel { TypeID = item.EmplyeeTypeID, Name = ViewHelper.GetCoEmployeeNameString(item.EmplyeeName, item.CheckState), AnnexInfo = ViewHelper.GetCheckAnndxInfo(item) });
                         }
                         // The current user still has to approve only if a matching TypeID entry
-                        // has no check state yet or is NoCheck. Any entry already checked leaves
+                        // has no check state yet or is CheckBefore. Any entry already checked leaves
                         // IsCheckor false.
                         ViewBag.IsCheckor = list.CoCheckList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.CheckState == null) || (item.CheckState == CheckStateType.CheckBefore))) != null;
                     }
@@ -57,7 +57,7 @@ namespace ZalvoLio.Web.Controllers
                             SignList.Add(new CheckSignModel { TypeID = item.EmplyeeTypeID, Name = ViewHelper.GetCoEmployeeNameString(item.EmplyeeName, item.SignState), AnnexInfo = ViewHelper.GetSignAnnexInfo(item) });
                         }
                         // Same rule for signing: only a matching entry that is unsigned (null or
-                        // NotSign) makes IsSignPerson true.
+                        // NotSigned) makes IsSignPerson true.
                         ViewBag.IsSignPerson = list.CoSignList.Find(item => (item.EmplyeeTypeID == CurrentUserInfo.TypeID) && ((item.SignState == null) || (item.SignState == SignActionType.NotSigned))) != null;
                     }
                 }
