@@ -120,9 +120,9 @@ namespace ZalvoLio.Web.Controllers
                     o.ContentLen = 0;
                 }
 
-                int tIDFromRes;
-                new TypeTemplateManager().CreateTypeTemplate(o, out tIDFromRes);
-                return CrmJson(tIDFromRes);
+                int templateID;
+                new TypeTemplateManager().CreateTypeTemplate(o, out templateID);
+                return CrmJson(templateID);
             }
             catch (Exception ex)
             {
