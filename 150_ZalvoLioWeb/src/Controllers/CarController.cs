@@ -70,8 +70,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 base.ViewBag.Id = id;
-                Car model = new Car();
-                model = new CarManager().GetDetail(id);
+                Car model = new CarManager().GetDetail(id);
                 return base.View(model);
             }
             catch (Exception exception)
@@ -211,9 +210,9 @@ namespace ZalvoLio.Web.Controllers
                 }
                 if (billtype == CrmBizObjectType.CarMaintainBill)
                 {
-                    CarMaintainManager manager2 = new CarMaintainManager();
-                    manager2.SaveCoObject(billid, checkorTypeIdLst, signPersonTypeIdLst);
-                    manager2.SendCheckAndSignMsg(billid, checkorTypeIdLst, signPersonTypeIdLst, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
+                    CarMaintainManager maintainManager = new CarMaintainManager();
+                    maintainManager.SaveCoObject(billid, checkorTypeIdLst, signPersonTypeIdLst);
+                    maintainManager.SendCheckAndSignMsg(billid, checkorTypeIdLst, signPersonTypeIdLst, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                 }
                 return base.CrmJson(true);
             }
