@@ -114,7 +114,7 @@ namespace ZalvoLio.Web.Controllers
                         // throws when the user lacks Add right for this style.
                         rm.HasOperationRight(OperationRightType.Add, style);
                         // When the style has approval configured, the user may approve only if the
-                        // interaction right for this style includes the InterunitAudit bit; a
+                        // interaction right for this style includes the Audit bit; a
                         // style without approval is treated as approved.
                         if (manager.hasAudit(style))
                         {
