@@ -71,12 +71,12 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 this.GetModuleRight();
-                CustomReportManager mana = new CustomReportManager();
-                ViewBag.FormList = mana.GetFormList();
+                CustomReportManager manager = new CustomReportManager();
+                ViewBag.FormList = manager.GetFormList();
                 CustomReportInfo info = new CustomReportInfo();
                 if (id.HasValue)
                 {
-                    info = mana.GetItemInfo(id.Value);
+                    info = manager.GetItemInfo(id.Value);
                
                     ViewBag.confield = (new CustomReportConditonlManager()).GetFieldList(0, CustomReportFieldType.SelectedField, id.Value);
 
@@ -201,16 +201,16 @@ namespace ZalvoLio.Web.Controllers
                 JsonTextReader readerrow = new JsonTextReader(new System.IO.StringReader(Server.UrlDecode(rowField)));
                 List<CustomReportFieldInfo> rowlist = serializer.Deserialize<List<CustomReportFieldInfo>>(readerrow);
 
-                JsonTextReader readerpro = new JsonTextReader(new System.IO.StringReader(Server.UrlDecode(colField)));
-                List<CustomReportFieldInfo> prolist = serializer.Deserialize<List<CustomReportFieldInfo>>(readerpro);
-                JsonTextReader readerstart = new JsonTextReader(new System.IO.StringReader(Server.UrlDecode(statField)));
-                List<CustomReportFieldInfo> statlist = serializer.Deserialize<List<CustomReportFieldInfo>>(readerstart);
+                JsonTextReader readercol = new JsonTextReader(new System.IO.StringReader(Server.UrlDecode(colField)));
+                List<CustomReportFieldInfo> collist = serializer.Deserialize<List<CustomReportFieldInfo>>(readercol);
+                JsonTextReader readerstat = new JsonTextReader(new System.IO.StringReader(Server.UrlDecode(statField)));
+                List<CustomReportFieldInfo> statlist = serializer.Deserialize<List<CustomReportFieldInfo>>(readerstat);
 
                 int rid = new CustomReportManager().Edit(report);
                 if (conlist != null && conlist.Count > 0)
                     new CustomReportConditonlManager().Edit(rid, report.FromID.Value, conlist);
                 if (statlist != null && statlist.Count > 0)
-                    new CustomReportTemplateManager().Edit(rid, report.FromID.Value, rowlist, statlist, prolist);
+                    new CustomReportTemplateManager().Edit(rid, report.FromID.Value, rowlist, statlist, collist);
                 return CrmJson("OK");
             }
             catch (Exception ex)
