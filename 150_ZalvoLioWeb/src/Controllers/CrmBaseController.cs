@@ -507,18 +507,18 @@ namespace ZalvoLio.Web.Controllers
                     }
                     System.Web.HttpRequestBase httpRequest = requestContext.HttpContext.Request;
                     //session丢失之后 如果是非下面的页面 则弹出session失效
-                    bool is1 = false;
+                    bool isSessionFreePage = false;
                     string path = httpRequest.Path.ToLower();
                     foreach (string item in pv_pagearray)
                     {
                         if (path.IndexOf(item) != -1)
                         {
-                            is1 = true;
+                            isSessionFreePage = true;
                             break;
                         }
                     }
                     //需要改变跳转的路径  否则子页面跳转到首页面为嵌入模式
-                    if (!is1 && !ZalvoLio.Web.UserHelper.IsAuthenticated)
+                    if (!isSessionFreePage && !ZalvoLio.Web.UserHelper.IsAuthenticated)
                     {
                         if (httpRequest.Headers["X-Requested-With"] == "XMLHttpRequest")
                         {
