@@ -294,11 +294,11 @@ namespace ZalvoLio.Web.Controllers
                 }
                 DataExportManagerDAL dal = new DataExportManagerDAL();
                 DataTable dt = null;
-                string queFileDisplayName = string.Empty;
+                string exportFileDisplayName = string.Empty;
                 switch (resourceType)
                 {
                     case CrmBizObjectType.INTERUNITEMPLOYEE://单位外联人
-                        queFileDisplayName= ZalvoLio.Common.Resources.UILang.CrmCommonWidgets.INTERUNITEMPLOYEE_EXPORT_FILENAME;
+                        exportFileDisplayName= ZalvoLio.Common.Resources.UILang.CrmCommonWidgets.INTERUNITEMPLOYEE_EXPORT_FILENAME;
                         // With no contact columns chosen, the overload without contact columns is
                         // used, so the export holds only unit contact fields.
                         if (ContactColumnName == null)
@@ -313,7 +313,7 @@ namespace ZalvoLio.Web.Controllers
                     // Any type other than INTERUNITEMPLOYEE falls through to the employee export.
                     case CrmBizObjectType.EMPLOYEE://员工
                     default:
-                        queFileDisplayName = ZalvoLio.Common.Resources.UILang.CrmCommonWidgets.EMPLOYEE_EXPORT_FILENAME;
+                        exportFileDisplayName = ZalvoLio.Common.Resources.UILang.CrmCommonWidgets.EMPLOYEE_EXPORT_FILENAME;
                         dt = dal.SelectEmployeeExportData(onlyTargetIds, ColumnName);
                         break;
                 }
@@ -335,7 +335,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 // Response.Redirect is called without ending the response, so no abort exception
                 // reaches the catch below. Keep the success redirect as the last step.
-                Response.Redirect(DataExportHelper.SuccessUrlWrapin(queFileDisplayName+".csv", fn), false);
+                Response.Redirect(DataExportHelper.SuccessUrlWrapin(exportFileDisplayName+".csv", fn), false);
             }
             catch (Exception ex)
             {
@@ -365,13 +365,13 @@ namespace ZalvoLio.Web.Controllers
                 {
                     throw new ArgumentException("Invalid file name.");
                 }
-                string tempFileName= IOHelper.GetTempFileFullName(requestedTempFileName);
+                string tempFileFullName= IOHelper.GetTempFileFullName(requestedTempFileName);
                 // The file is streamed from disk rather than loaded into memory and is kept after
                 // download, so a repeated download of the same link still finds it.
                 var fdr = 
                     new FileDownResult()
                         {
-                            FileFullPath = tempFileName,
+                            FileFullPath = tempFileFullName,
                             FileDisplayName = ht["displayFileName"].ToString(),
                             ReadIntoMemory = false,
                             IsDeleteFile = false
