@@ -58,14 +58,14 @@ namespace ZalvoLio.Web.Controllers
                     if (list.CoCheckList != null && list.CoCheckList.Count > 0)
                     {
                         ViewBag.Checkors = list.CoCheckList.Select(item => new { id = item.EmplyeeTypeID, value = ViewHelper.GetCoEmployeeNameString(item.EmplyeeName, item.CheckState), checkAnnex = ViewHelper.GetCheckAnndxInfo(item) }).ToList().ToJsonString();
-                        ViewBag.IsCheckor = list.CoCheckList.Find(item => item.EmplyeeTypeID == CurrentUserInfo.TypeID && (!item.CheckState.HasValue || (item.CheckState.HasValue && item.CheckState.Value == 0))) != null;
+                        ViewBag.IsCheckor = list.CoCheckList.Find(item => item.EmplyeeTypeID == CurrentUserInfo.TypeID && (!item.CheckState.HasValue || (item.CheckState.HasValue && item.CheckState.Value == CheckStateType.CheckBefore))) != null;
                     }
                     #endregion
                     #region 会审人
                     if (list.CoSignList != null && list.CoSignList.Count > 0)
                     {
                         ViewBag.SignPersons = list.CoSignList.Select(item => new { id = item.EmplyeeTypeID, value = ViewHelper.GetCoEmployeeNameString(item.EmplyeeName, item.SignState), signAnnex = ViewHelper.GetSignAnnexInfo(item) }).ToList().ToJsonString();
-                        ViewBag.IsSignPerson = list.CoSignList.Find(item => item.EmplyeeTypeID == CurrentUserInfo.TypeID && (!item.SignState.HasValue || (item.SignState.HasValue && item.SignState.Value == 0))) != null;
+                        ViewBag.IsSignPerson = list.CoSignList.Find(item => item.EmplyeeTypeID == CurrentUserInfo.TypeID && (!item.SignState.HasValue || (item.SignState.HasValue && item.SignState.Value == SignActionType.NotSigned))) != null;
                     }
                     #endregion
                 }
@@ -178,7 +178,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 OperationRightType aRight = new RightManager().GetOperationRight(RightModuleOpType.OfficeProductBillOper, "");
-                ViewBag.Add = ((OperationRightType)(aRight) & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Add = (aRight & OperationRightType.Add) == OperationRightType.Add;
                 ViewBag.EnabledKH = ModuleValidateManager.Instance.IsValid(Frame.Const.SoftWareMoudle.KH_Moudle, CurrentUserInfo.TypeID);
                 ViewBag.Range = ListDataRange.MyCreate;
                 return View();
@@ -402,13 +402,13 @@ namespace ZalvoLio.Web.Controllers
 
                 RightManager rightManager = new RightManager();
                 int right = 0;
-                string sub = "";
-                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeid.ToString(), out right, out sub);
+                string creatorTypeId = "";
+                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeid.ToString(), out right, out creatorTypeId);
                 OperationRightType aRight = (OperationRightType)right;
-                ViewBag.Edit = ((OperationRightType)(aRight) & OperationRightType.EditAll) == OperationRightType.EditAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.Delete = ((OperationRightType)(aRight) & OperationRightType.DelAll) == OperationRightType.DelAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.isCheck = info.CheckStateCode!=3 && ViewBag.IsCheckor && ((OperationRightType)(aRight) & OperationRightType.Audit) == OperationRightType.Audit;
-                ViewBag.isSign = info.CheckStateCode != 3 && ViewBag.IsSignPerson && ((OperationRightType)(aRight) & OperationRightType.SignPerson) == OperationRightType.SignPerson;
+                ViewBag.Edit = (aRight & OperationRightType.EditAll) == OperationRightType.EditAll && (creatorTypeId == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.Delete = (aRight & OperationRightType.DelAll) == OperationRightType.DelAll && (creatorTypeId == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.isCheck = info.CheckStateCode!=(int)CheckStateType.CheckFailure && ViewBag.IsCheckor && (aRight & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = info.CheckStateCode != (int)CheckStateType.CheckFailure && ViewBag.IsSignPerson && (aRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.Commodity,
@@ -459,7 +459,7 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 OperationRightType aRight = new RightManager().GetOperationRight(RightModuleOpType.OfficeProductOutBillOper, "");
-                ViewBag.Add = ((OperationRightType)(aRight) & OperationRightType.Add) == OperationRightType.Add;
+                ViewBag.Add = (aRight & OperationRightType.Add) == OperationRightType.Add;
                 ViewBag.Range = ListDataRange.MyCreate;
                 return View();
             }
@@ -581,7 +581,6 @@ namespace ZalvoLio.Web.Controllers
                     #region 会签、会审
                     List<string> checkorList = new List<string>();
                     List<string> signPersonList = new List<string>();
-                    List<string> cofeeList = new List<string>();
                     if (!string.IsNullOrWhiteSpace(checkor)) { checkorList = checkor.Split(new char[] { ',' }).ToList(); }
                     if (!string.IsNullOrWhiteSpace(signPerson)) { signPersonList = signPerson.Split(new char[] { ',' }).ToList(); }
                     #endregion
@@ -616,13 +615,13 @@ namespace ZalvoLio.Web.Controllers
                 BuildCoObjects(CrmBizObjectType.OfficeProductStorageOutBill, typeid);
                 RightManager rightManager = new RightManager();
                 int right = 0;
-                string sub = "";
-                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductOutBillOper, RightModuleViewType.OfficeProductOutBillView, typeid.ToString(), out right, out sub);
+                string creatorTypeId = "";
+                rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductOutBillOper, RightModuleViewType.OfficeProductOutBillView, typeid.ToString(), out right, out creatorTypeId);
                 OperationRightType aRight = (OperationRightType)right;
-                ViewBag.Edit = ((OperationRightType)(aRight) & OperationRightType.EditAll) == OperationRightType.EditAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.Delete = ((OperationRightType)(aRight) & OperationRightType.DelAll) == OperationRightType.DelAll && (sub == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
-                ViewBag.isCheck = info.CheckStateCode != 3 && ViewBag.IsCheckor && ((OperationRightType)(aRight) & OperationRightType.Audit) == OperationRightType.Audit;
-                ViewBag.isSign = info.CheckStateCode != 3 && ViewBag.IsSignPerson && ((OperationRightType)(aRight) & OperationRightType.SignPerson) == OperationRightType.SignPerson;
+                ViewBag.Edit = (aRight & OperationRightType.EditAll) == OperationRightType.EditAll && (creatorTypeId == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.Delete = (aRight & OperationRightType.DelAll) == OperationRightType.DelAll && (creatorTypeId == CurrentUserInfo.TypeID || CurrentUserInfo.IsAdmin);
+                ViewBag.isCheck = info.CheckStateCode != (int)CheckStateType.CheckFailure && ViewBag.IsCheckor && (aRight & OperationRightType.Audit) == OperationRightType.Audit;
+                ViewBag.isSign = info.CheckStateCode != (int)CheckStateType.CheckFailure && ViewBag.IsSignPerson && (aRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 ViewBag.DetailFields = new TemplateFieldManager().GetFieldNameDicts(new FieldTemplateFilterBase()
                 {
                     CobjectType = CrmBizObjectType.Commodity,
