@@ -157,8 +157,8 @@ namespace ZalvoLio.Web.Controllers
                 InsideMailInfo mail = new InsideMailInfo();
                 if (id.HasValue)
                 {
-                    var boz = new InsideMailManager();
-                    mail = boz.GetItemInfo(id.Value, false);
+                    var mailManager = new InsideMailManager();
+                    mail = mailManager.GetItemInfo(id.Value, false);
                     if (paction == "replay")
                     {
                         mail.Subject = "RE:" + mail.Subject;
@@ -400,12 +400,12 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.AnnexList = new List<AnnexInfo>();
 
                 OutsideMailInfo mail = new OutsideMailInfo();
-                var boz = new OutsideMailManager();
+                var mailManager = new OutsideMailManager();
                 if (id.HasValue)
                 {
                     if (mailobjtype.HasValue && mailobjtype == CrmBizObjectType.CoOutEmail)
                     {
-                        CoOutMailInfo model = boz.GetCoOutMailInfo(id.Value);
+                        CoOutMailInfo model = mailManager.GetCoOutMailInfo(id.Value);
                         mail.Subject = model.Subject;
                         mail.Content = model.Content;
                         mail.SenderName = model.SenderName;
@@ -414,7 +414,7 @@ namespace ZalvoLio.Web.Controllers
                     else
                     {
                         ViewBag.MailID = id;
-                        mail = boz.GetItemInfo(id.Value);
+                        mail = mailManager.GetItemInfo(id.Value);
                         ViewBag.AnnexList = mail.AnnexList;
                     }
                     if (paction == "replay")
@@ -430,7 +430,7 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    boz.CheckDefaultEmailBox();
+                    mailManager.CheckDefaultEmailBox();
                 }
 
 
@@ -523,7 +523,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     annexList = JsonConvert.DeserializeObject(jsonAnnex, typeof(List<AnnexInfo>)) as List<AnnexInfo>;
                 }
-                var boz = new OutsideMailManager();
+                var mailManager = new OutsideMailManager();
                 int? mailId = mail.ID;
                 if (paction == "edit")//编辑草稿
                 {
@@ -534,9 +534,9 @@ namespace ZalvoLio.Web.Controllers
                         new AnnexManager().DelAll(CrmBizObjectType.Email, id.ToString());
                         insideMailManager.RemoveMail(mail.ID.Value);
                     }
-                    boz.Edit(mail, annexList);
+                    mailManager.Edit(mail, annexList);
                     List<AnnexInfo> list = new AnnexManager().GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.OutMail, CobjectTypeID = mail.ID.Value.ToString() });
-                    boz.AddCoMail(mail, mailId, list, paction);
+                    mailManager.AddCoMail(mail, mailId, list, paction);
                     if (!string.IsNullOrWhiteSpace(Employee))
                     {
                         insideMail.ExPanMailID = mail.ID;
@@ -545,9 +545,9 @@ namespace ZalvoLio.Web.Controllers
                 }
                 else
                 {
-                    boz.Add(mail, annexList, deletedAnnexLst, paction);
+                    mailManager.Add(mail, annexList, deletedAnnexLst, paction);
                     List<AnnexInfo> list = new AnnexManager().GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.OutMail, CobjectTypeID = mail.ID.Value.ToString() });
-                    boz.AddCoMail(mail, mailId, list, paction);
+                    mailManager.AddCoMail(mail, mailId, list, paction);
                     if (!string.IsNullOrWhiteSpace(Employee))
                     {
                         insideMail.ExPanMailID = mail.ID;
@@ -649,8 +649,8 @@ namespace ZalvoLio.Web.Controllers
             {
                 //权限控制
                 SpecialRightType type = new RightManager().GetSpecialRight(RightModuleSpecialType.PublicEmail);
-                bool flag = type == SpecialRightType.Personal ? true : false;
-                if (!flag)
+                bool hasMailRight = type == SpecialRightType.Personal;
+                if (!hasMailRight)
                 {
                     // 抛出异常
                     throw new BusinessException("您没有邮件功能的权限，无法查看邮件信息。");
