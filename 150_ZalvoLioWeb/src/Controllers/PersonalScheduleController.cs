@@ -103,8 +103,8 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.SalesTask);
 
                 var rightManager = new RightManager();
-                var hasRight = rightManager.GetOperationRight(RightModuleOpType.ScheduleAndMemoAddInterunit, "");
-                ViewBag.AddInterunit = ((hasRight & OperationRightType.Add) == OperationRightType.Add);
+                var operationRight = rightManager.GetOperationRight(RightModuleOpType.ScheduleAndMemoAddInterunit, "");
+                ViewBag.AddInterunit = ((operationRight & OperationRightType.Add) == OperationRightType.Add);
                 ViewBag.hasMobile = RightHelper.SmsEnable();
 
                 ViewBag.IsSave = issave.ToString().ToLower();
@@ -164,27 +164,26 @@ namespace ZalvoLio.Web.Controllers
                     var coMyTaskList = scheduleManager.GetScheduleCoMyTaskList(scheduleTypeId);
                     System.IO.StringWriter writer = new System.IO.StringWriter();
                     JsonSerializer ser = new JsonSerializer();
-                    writer = new System.IO.StringWriter();
-                    List<object> list = (from item in coEmployeeList select new { id = item.TypeID, text = item.Name }).ToList<object>();
-                    ser.Serialize(writer, list);
+                    List<object> receiverItems = (from item in coEmployeeList select new { id = item.TypeID, text = item.Name }).ToList<object>();
+                    ser.Serialize(writer, receiverItems);
                     ViewBag.ReceiverLst = writer.ToString();
                     writer.Close();
 
                     writer = new System.IO.StringWriter();
-                    List<object> list2 = (from item in coInterunitList select new { id = item.TypeID, text = item.Name }).ToList<object>();
-                    ser.Serialize(writer, list2);
+                    List<object> interunitItems = (from item in coInterunitList select new { id = item.TypeID, text = item.Name }).ToList<object>();
+                    ser.Serialize(writer, interunitItems);
                     ViewBag.InterunitLst = writer.ToString();
                     writer.Close();
 
                     writer = new System.IO.StringWriter();
-                    List<object> list3 = (from item in coSalesTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
-                    ser.Serialize(writer, list3);
+                    List<object> salesTaskItems = (from item in coSalesTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
+                    ser.Serialize(writer, salesTaskItems);
                     ViewBag.SalesTaskLst = writer.ToString();
                     writer.Close();
 
                     writer = new System.IO.StringWriter();
-                    List<object> list4 = (from item in coMyTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
-                    ser.Serialize(writer, list4);
+                    List<object> eventTaskItems = (from item in coMyTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
+                    ser.Serialize(writer, eventTaskItems);
                     ViewBag.EventTaskLst = writer.ToString();
                     writer.Close();
                 }
@@ -364,17 +363,16 @@ namespace ZalvoLio.Web.Controllers
 
                 System.IO.StringWriter writer = new System.IO.StringWriter();
                 JsonSerializer ser = new JsonSerializer();
-                writer = new System.IO.StringWriter();
-                List<object> list = (from item in coEmployeeList select new { id = item.TypeID, text = item.Name }).ToList<object>();
-                ser.Serialize(writer, list);
+                List<object> receiverItems = (from item in coEmployeeList select new { id = item.TypeID, text = item.Name }).ToList<object>();
+                ser.Serialize(writer, receiverItems);
                 ViewBag.ReceiverLst = writer.ToString();
                 writer.Close();
 
                 if (coInterunitList != null)
                 {
                     writer = new System.IO.StringWriter();
-                    List<object> list2 = (from item in coInterunitList select new { id = item.TypeID, text = item.Name }).ToList<object>();
-                    ser.Serialize(writer, list2);
+                    List<object> interunitItems = (from item in coInterunitList select new { id = item.TypeID, text = item.Name }).ToList<object>();
+                    ser.Serialize(writer, interunitItems);
                     ViewBag.InterunitLst = writer.ToString();
                     writer.Close();
                 }
@@ -382,8 +380,8 @@ namespace ZalvoLio.Web.Controllers
                 if (coSalesTaskList != null)
                 {
                     writer = new System.IO.StringWriter();
-                    List<object> list3 = (from item in coSalesTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
-                    ser.Serialize(writer, list3);
+                    List<object> salesTaskItems = (from item in coSalesTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
+                    ser.Serialize(writer, salesTaskItems);
                     ViewBag.SalesTaskLst = writer.ToString();
                     writer.Close();
                 }
@@ -391,8 +389,8 @@ namespace ZalvoLio.Web.Controllers
                 if (coMyTaskList != null)
                 {
                     writer = new System.IO.StringWriter();
-                    List<object> list4 = (from item in coMyTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
-                    ser.Serialize(writer, list4);
+                    List<object> eventTaskItems = (from item in coMyTaskList select new { id = item.TypeID, text = item.Subject }).ToList<object>();
+                    ser.Serialize(writer, eventTaskItems);
                     ViewBag.EventTaskLst = writer.ToString();
                     writer.Close();
                 }
@@ -400,7 +398,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.CurrentUserInfo = CurrentUserInfo;
                 int operationRightType = 0; string crmCreatorID = "";
                 new RightManager().GetSingleRecordRight(CrmBizObjectType.Schedule, RightModuleOpType.ScheduleOper, RightModuleViewType.ScheduleView, typeId, out operationRightType, out crmCreatorID);
-                OperationRightType orType = (OperationRightType)(int)((long)operationRightType);
+                OperationRightType orType = (OperationRightType)operationRightType;
                 ViewBag.Print = ((orType & OperationRightType.Print) == OperationRightType.Print);
                 ViewBag.AllowEdit = (CurrentUserInfo.TypeID == crmCreatorID && ((orType & OperationRightType.EditSelf) != 0) || (orType & OperationRightType.EditAll) != 0);
                 ViewBag.AllowDel = (CurrentUserInfo.TypeID == crmCreatorID && ((orType & OperationRightType.DelSelf) != 0) || (orType & OperationRightType.DelAll) != 0);
@@ -960,7 +958,7 @@ namespace ZalvoLio.Web.Controllers
                 bool isEdit = Request.QueryString["opaction"].ToLower() == "edit";
                 var p = new RoutineInfo();
                 if (isEdit)
-                    p.ID = Convert.ToInt32(val.HasValue ? val.Value : 0);
+                    p.ID = val.HasValue ? val.Value : 0;
                 p.Subject = form["txtSubject"];
                 p.CreatorTypeID = this.CurrentUserInfo.TypeID;
                 p.CreateTime = DateTime.Now;
@@ -1013,12 +1011,12 @@ namespace ZalvoLio.Web.Controllers
                     var idsNum = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     if (idsNum.Length > 0)
                     {
-                        var num = new List<int>();
+                        var routineIds = new List<int>();
                         foreach (var item in idsNum)
                         {
-                            num.Add(Convert.ToInt32(item));
+                            routineIds.Add(Convert.ToInt32(item));
                         }
-                        new RoutineManager().Remove(num);
+                        new RoutineManager().Remove(routineIds);
                     }
                 }
                 return this.CrmJson("OK");
