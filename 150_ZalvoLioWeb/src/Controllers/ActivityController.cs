@@ -307,7 +307,7 @@ namespace ZalvoLio.Web.Controllers
                 int operationRight = 0;
                 string recordOwner = "";
                 rightManager.GetSingleRecordRight(CrmBizObjectType.Activity, RightModuleOpType.ActivityOper, RightModuleViewType.ActivityView, typeId, out operationRight, out recordOwner);
-                var operationRightType = (OperationRightType)(long)operationRight;
+                var operationRightType = (OperationRightType)operationRight;
                 ViewBag.Edit = ((int)operationRightType & (int)OperationRightType.EditAll) == (int)OperationRightType.EditAll
                     || (((int)operationRightType & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf && recordOwner == CurrentUserInfo.TypeID);
                 ViewBag.Delete = ((int)operationRightType & (int)OperationRightType.DelAll) == (int)OperationRightType.DelAll
@@ -560,12 +560,12 @@ namespace ZalvoLio.Web.Controllers
         private void GetActivityRelationCheckSign(string typeId, bool resubmit)
         {
             typeId = typeId.ReplaceSqlInjectChar();//禁止sql注入
-            int flowId = 0;
-            int flowDetailId = 0;
+            int checkId = 0;
+            int signId = 0;
             FlowCoEmployeeManager flowCoEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.Activity);
-            List<FlowCoEmployeeInfo> coEmployeeInfoList = flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out flowId, out flowDetailId);
-            ViewBag.checkId = flowId;
-            ViewBag.signId = flowDetailId;
+            List<FlowCoEmployeeInfo> coEmployeeInfoList = flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out checkId, out signId);
+            ViewBag.checkId = checkId;
+            ViewBag.signId = signId;
             bool isCheckStart = false;
 
             List<object> checkList = new List<object>();
@@ -625,9 +625,9 @@ namespace ZalvoLio.Web.Controllers
             ViewBag.signList = signList.ToJsonString();
 
             BasicObjectManagerDAL dal = new BasicObjectManagerDAL();
-            var dataTableIntreunit = dal.SelectCoObjectListByObject(CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, 0);
+            var interunitTable = dal.SelectCoObjectListByObject(CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, 0);
 
-            ViewBag.interunitList = (dataTableIntreunit != null && dataTableIntreunit.Rows.Count > 0) ? dataTableIntreunit.Rows.Cast<DataRow>().Select(
+            ViewBag.interunitList = (interunitTable != null && interunitTable.Rows.Count > 0) ? interunitTable.Rows.Cast<DataRow>().Select(
                 row => new { id = row["TypeID"], text = row["Name"] }
                 ).ToList().ToJsonString() : "[]";
         }
@@ -817,12 +817,12 @@ namespace ZalvoLio.Web.Controllers
                     manager.DeleteBatchCoObjectRelation(CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, CoObjectDirection.A);
                     if (!string.IsNullOrEmpty(relation.Interunit))
                     {
-                        var intreunitIds = relation.Interunit.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                        if (intreunitIds != null && intreunitIds.Length > 0)
+                        var interunitIds = relation.Interunit.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        if (interunitIds != null && interunitIds.Length > 0)
                         {
-                            foreach (var intreunitId in intreunitIds)
+                            foreach (var interunitId in interunitIds)
                             {
-                                manager.InsertCoObjectRelation(CoObjectDirection.A, CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, intreunitId.Trim(), 0, "", "");
+                                manager.InsertCoObjectRelation(CoObjectDirection.A, CrmBizObjectType.Activity, typeId, CrmBizObjectType.Interunit, interunitId.Trim(), 0, "", "");
                             }
                         }
                     }
@@ -860,19 +860,19 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                DoddleReport.Report infodReport;
+                DoddleReport.Report report;
                 if (!string.IsNullOrEmpty(typeId))
                 {
-                    infodReport = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ActivityManager().GetExportData(typeId, columnName)));
+                    report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ActivityManager().GetExportData(typeId, columnName)));
                 }
                 else
                 {
-                    infodReport = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ActivityManager().GetAllExportData(filter, columnName, pageIndex, pageSize)));
+                    report = DataExportHelper.CreateReportFromDataTable(DataExportHelper.RemoveHtmlFromDt(new ActivityManager().GetAllExportData(filter, columnName, pageIndex, pageSize)));
                 }
 
                 Response.Redirect(DataExportHelper.SuccessUrlWrapin(
                     DataExportHelper.GetDownloadFileDisplayName(exportType, FlowManage.ACTIVITY_DATA),
-                    DataExportHelper.BuildReportFile(infodReport, exportType)), false);
+                    DataExportHelper.BuildReportFile(report, exportType)), false);
             }
             catch (Exception ex)
             {
@@ -1033,12 +1033,12 @@ namespace ZalvoLio.Web.Controllers
         /// </summary>
         private void GetRelationCheckSignActivity(string typeId)
         {
-            int flowId = 0;
-            int flowDetailId = 0;
+            int checkId = 0;
+            int signId = 0;
             FlowCoEmployeeManager flowCoEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.Activity);
-            flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out flowId, out flowDetailId);
-            ViewBag.checkId = flowId;
-            ViewBag.signId = flowDetailId;
+            flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(typeId, CurrentUserInfo.TypeID, out checkId, out signId);
+            ViewBag.checkId = checkId;
+            ViewBag.signId = signId;
 
             List<FlowCoEmployeeInfo> coEmployeeInfoList = new FlowCoEmployeeManager(CrmBizObjectType.Activity).GetList(typeId);
             List<ListItem> checkList = new List<ListItem>();
