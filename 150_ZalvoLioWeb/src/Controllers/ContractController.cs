@@ -217,11 +217,11 @@ namespace ZalvoLio.Web.Controllers
                     });
                 }
 
-                var hasRight = new RightManager();
-                int addRightType = 0;
+                var rightManager = new RightManager();
+                int operationRight = 0;
                 string ownerId = "";
-                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out addRightType, out ownerId);
-                OperationRightType rights = (OperationRightType)Enum.ToObject(typeof(OperationRightType), addRightType);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out operationRight, out ownerId);
+                OperationRightType rights = (OperationRightType)operationRight;
 
                 ViewBag.Edit = ((rights & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rights & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == CurrentUserInfo.TypeID);
                 ViewBag.Delete = ((rights & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rights & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == CurrentUserInfo.TypeID);
@@ -375,11 +375,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                var hasRight = new RightManager();
-                int addRightType = 0;
+                var rightManager = new RightManager();
+                int operationRight = 0;
                 string ownerId = "";
-                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out addRightType, out ownerId);
-                OperationRightType rights = (OperationRightType)Enum.ToObject(typeof(OperationRightType), addRightType);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out operationRight, out ownerId);
+                OperationRightType rights = (OperationRightType)operationRight;
 
                 ViewBag.Edit = ((rights & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rights & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == CurrentUserInfo.TypeID);
                 ViewBag.Delete = ((rights & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rights & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == CurrentUserInfo.TypeID);
@@ -721,16 +721,16 @@ namespace ZalvoLio.Web.Controllers
             {
                 if (!string.IsNullOrWhiteSpace(typeIds))
                 {
-                    var deletefaileTypeIds = new List<string>();
+                    List<string> cantRemoveNames;
                     List<string> deleteIds = typeIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
-                    deleteIds = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Contract, deleteIds, out deletefaileTypeIds);
+                    deleteIds = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Contract, deleteIds, out cantRemoveNames);
                     if (deleteIds != null && deleteIds.Count > 0)
                     {
                         new ContractManager().Remove(deleteIds);
                     }
-                    if (deletefaileTypeIds != null && deletefaileTypeIds.Count > 0)
+                    if (cantRemoveNames != null && cantRemoveNames.Count > 0)
                     {
-                        throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.Contract, deletefaileTypeIds), null, -1);
+                        throw new CrmRightException(ViewHelper.GetNoRemoveRightObjNameTip(CrmBizObjectType.Contract, cantRemoveNames), null, -1);
                     }
                 }
                 return CrmJson("OK");
@@ -997,11 +997,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                var hasRight = new RightManager();
-                int addRightType = 0;
+                var rightManager = new RightManager();
+                int operationRight = 0;
                 string ownerId = "";
-                hasRight.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out addRightType, out ownerId);
-                OperationRightType rights = (OperationRightType)Enum.ToObject(typeof(OperationRightType), addRightType);
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeId, out operationRight, out ownerId);
+                OperationRightType rights = (OperationRightType)operationRight;
 
                 ViewBag.Edit = ((rights & OperationRightType.EditAll) == OperationRightType.EditAll) || ((rights & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == CurrentUserInfo.TypeID);
                 ViewBag.Delete = ((rights & OperationRightType.DelAll) == OperationRightType.DelAll) || ((rights & OperationRightType.DelSelf) == OperationRightType.DelSelf && ownerId == CurrentUserInfo.TypeID);
