@@ -128,10 +128,10 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.hasSms = RightHelper.SmsEnable();
                 //控制详情页面右上角 修改 删除 导出按钮的显示和隐藏
                 var opRightBLL = new RightManager();
-                int fieldRight;
+                int operationRight;
                 string ownerId;
-                opRightBLL.GetSingleRecordRight(CrmBizObjectType.Exchange, RightModuleOpType.SalesRegisterOper, RightModuleViewType.XchangeApply, typeId, out fieldRight, out ownerId);
-                OperationRightType opRight = (OperationRightType)fieldRight;
+                opRightBLL.GetSingleRecordRight(CrmBizObjectType.Exchange, RightModuleOpType.SalesRegisterOper, RightModuleViewType.XchangeApply, typeId, out operationRight, out ownerId);
+                OperationRightType opRight = (OperationRightType)operationRight;
                 ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll
                     || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == base.CurrentUserInfo.TypeID);
                 ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll
@@ -176,10 +176,10 @@ namespace ZalvoLio.Web.Controllers
                 typeId = typeId.ReplaceSqlInjectChar();
                 //控制详情页面右上角 修改 删除 导出按钮的显示和隐藏
                 var opRightBLL = new RightManager();
-                int fieldRight;
+                int operationRight;
                 string ownerId;
-                opRightBLL.GetSingleRecordRight(CrmBizObjectType.Exchange, RightModuleOpType.SalesRegisterOper, RightModuleViewType.XchangeApply, typeId, out fieldRight, out ownerId);
-                OperationRightType opRight = (OperationRightType)fieldRight;
+                opRightBLL.GetSingleRecordRight(CrmBizObjectType.Exchange, RightModuleOpType.SalesRegisterOper, RightModuleViewType.XchangeApply, typeId, out operationRight, out ownerId);
+                OperationRightType opRight = (OperationRightType)operationRight;
                 ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll
                     || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == base.CurrentUserInfo.TypeID);
                 ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll
@@ -304,7 +304,7 @@ namespace ZalvoLio.Web.Controllers
                     ViewBag.priceProduct = (string.IsNullOrEmpty(sw.ToString())) ? "[]" : sw.ToString();
                 }
                 // 是否为登记销售活动
-                ViewBag.IsToSalesLog = IsToSalesLog == true ? true : false;
+                ViewBag.IsToSalesLog = IsToSalesLog == true;
                 return View();
             }
             catch (Exception exception)
@@ -332,10 +332,10 @@ namespace ZalvoLio.Web.Controllers
                 var bll = new SalesRegisterManager();
                 bll.Save(model, productList,crmBizObject,coObjectID,coObjectOP);
                 var rbll = new RightManager();
-                int fieldRight;
+                int operationRight;
                 string ownerId;
-                rbll.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.InterUnitOper, RightModuleViewType.InterUnitView, model.BuyerTypeID, out fieldRight, out ownerId);
-                OperationRightType opRight = (OperationRightType)fieldRight;
+                rbll.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.InterUnitOper, RightModuleViewType.InterUnitView, model.BuyerTypeID, out operationRight, out ownerId);
+                OperationRightType opRight = (OperationRightType)operationRight;
                 bool hasRight = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll
                     || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && ownerId == base.CurrentUserInfo.TypeID);
                 return this.CrmJson(new { TypeID = model.BuyerTypeID, HasRight = hasRight });
@@ -403,12 +403,12 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                List<string> lackRightObjs = new List<string>();
-                List<string> intb = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
-                intb = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Exchange, intb, out lackRightObjs);
-                if (intb != null && intb.Count > 0)
+                List<string> lackRightObjs;
+                List<string> removeIds = ids.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList<string>();
+                removeIds = new RightManager().GetHasRemoveRightObjects(CrmBizObjectType.Exchange, removeIds, out lackRightObjs);
+                if (removeIds != null && removeIds.Count > 0)
                 {
-                    new SalesRegisterManager().RemoveById(intb);
+                    new SalesRegisterManager().RemoveById(removeIds);
                 }
                 if (lackRightObjs != null && lackRightObjs.Count > 0)
                 {
