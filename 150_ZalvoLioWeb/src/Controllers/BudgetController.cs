@@ -119,12 +119,12 @@ namespace ZalvoLio.Web.Controllers
                 bLogic.SaveBudget(info, relationInfo);
 
                 //发送预算编制消息
-                FlowSendMsgManager sendMsgMag = new FlowSendMsgManager(CurrentUserInfo);
+                FlowSendMsgManager sendMsgManager = new FlowSendMsgManager(CurrentUserInfo);
                 List<string> types = new List<string>();
-                CrmMsgSendResult decodeResult = new CrmMsgSendResult();
+                CrmMsgSendResult sendResult = new CrmMsgSendResult();
 
                 // Signers are notified first, then approvers. Both calls add to the same
-                // decodeResult, so errors from either reach the client.
+                // sendResult, so errors from either reach the client.
                 if (relationInfo != null && !string.IsNullOrWhiteSpace(relationInfo.Signed))
                 {
                     // The plain Split keeps empty entries, so input like "a,,b" yields an empty id
@@ -135,7 +135,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (types != null && types.Count > 0)
                     {
-                        sendMsgMag.AddBudgetSendSign(types, info, ref decodeResult);
+                        sendMsgManager.AddBudgetSendSign(types, info, ref sendResult);
                     }
                 }
 
@@ -150,15 +150,15 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (types != null && types.Count > 0)
                     {
-                        sendMsgMag.AddBudgetSendChk(types, info, ref decodeResult);
+                        sendMsgManager.AddBudgetSendChk(types, info, ref sendResult);
                     }
                 }
 
                 // This is set after SaveBudget, so the client receives the TypeID held by info
                 // once the save has run. The result is returned even when sending reported errors,
                 // and it is not thrown.
-                decodeResult.ObjectTypeID = info.TypeID;
-                return CrmJson(decodeResult);
+                sendResult.ObjectTypeID = info.TypeID;
+                return CrmJson(sendResult);
 
             }
             catch (Exception ex)
@@ -195,7 +195,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.CRM, CrmBizObjectType.None)
                     });
                 }
                 if (info.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
@@ -204,7 +204,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.CRM, CrmBizObjectType.None)
                     });
                 }
                 // "Null" is the stored text for no action yet. Once any participant has recorded
@@ -255,13 +255,13 @@ namespace ZalvoLio.Web.Controllers
                 BudgetPageSet();
 
                 RightManager rManager = new RightManager(CurrentUserInfo);
-                // Rights are read for the Filing module with an empty second argument. Only the
+                // Rights are read for the BudgetOper module with an empty second argument. Only the
                 // Add bit is used, and it controls the new-budget button.
-                OperationRightType localOpRightAddNew = rManager.GetOperationRight(RightModuleOpType.BudgetOper,"");
+                OperationRightType operationRight = rManager.GetOperationRight(RightModuleOpType.BudgetOper,"");
 
                 // This is a bitwise test, so the result is true only when the Add flag is set
                 // within the combined rights value.
-                ViewBag.Add = ((int)localOpRightAddNew & (int)OperationRightType.Add) == (int)OperationRightType.Add;// 新增权限
+                ViewBag.Add = ((int)operationRight & (int)OperationRightType.Add) == (int)OperationRightType.Add;// 新增权限
 
 
                 return View();
@@ -315,7 +315,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                // Any FlowType other than AllFlow, CheckFlow or SignFlow returns the current
+                // Any FlowType other than All, Check or Sign returns the current
                 // user's own budgets.
                 switch (filter.FlowType)
                 {
@@ -348,21 +348,21 @@ namespace ZalvoLio.Web.Controllers
         public ActionResult BudgetDetailsUI(string typeId)
         {
             RightManager rLogic = new RightManager(CurrentUserInfo);
-            int checkRight;
-            string whoHasRight;
-            // Per-record rights: checkRight is a bit set of OperationRightType, and whoHasRight is
+            int operationRight;
+            string creatorTypeId;
+            // Per-record rights: operationRight is a bit set of OperationRightType, and creatorTypeId is
             // the id compared with the current user for the "own" rights.
-            rLogic.GetSingleRecordRight(CrmBizObjectType.Budget, RightModuleOpType.BudgetOper, RightModuleViewType.BudgetView, typeId, out checkRight, out whoHasRight);
-            OperationRightType opRight = (OperationRightType)checkRight;
+            rLogic.GetSingleRecordRight(CrmBizObjectType.Budget, RightModuleOpType.BudgetOper, RightModuleViewType.BudgetView, typeId, out operationRight, out creatorTypeId);
+            OperationRightType opRight = (OperationRightType)operationRight;
 
             ViewBag.isCheck = (opRight & OperationRightType.Audit) == OperationRightType.Audit;
             ViewBag.isSign = (opRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
-            // Edit is allowed with the general Edit right, or with EditOwn when whoHasRight is the
+            // Edit is allowed with EditAll, or with EditSelf when creatorTypeId is the
             // current user.
-            ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && whoHasRight == CurrentUserInfo.TypeID);
+            ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && creatorTypeId == CurrentUserInfo.TypeID);
             // Delete follows the same pattern as Edit, with one addition: an administrator may
             // always delete, whatever the bits are.
-            ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && whoHasRight == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
+            ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && creatorTypeId == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
 
             // This action has no try/catch, so an invalid typeId surfaces through the framework's
             // error handling and not through RedirectToErrorPage.
@@ -413,7 +413,7 @@ namespace ZalvoLio.Web.Controllers
                 if (relation != null)
                 {
                     FlowCoEmployeeManager manager = new FlowCoEmployeeManager(CrmBizObjectType.Budget, CurrentUserInfo);
-                    FlowSendMsgManager sendMsgMag = new FlowSendMsgManager(CurrentUserInfo);
+                    FlowSendMsgManager sendMsgManager = new FlowSendMsgManager(CurrentUserInfo);
 
                     BudgetManager logic = new BudgetManager(CurrentUserInfo);
                     // The budget is loaded before the relation changes and is the object passed to
@@ -426,7 +426,7 @@ namespace ZalvoLio.Web.Controllers
                     List<FlowCoEmployeeInfo> oldSigneds = manager.GetList(typeId, FlowCoEmployeeType.Sign);
 
                     manager.RelationObject(relation, typeId);
-                    CrmMsgSendResult decodeResult = new CrmMsgSendResult();
+                    CrmMsgSendResult sendResult = new CrmMsgSendResult();
                     if (!string.IsNullOrWhiteSpace(relation.Auditor))
                     {
                         // Empty entries are dropped here, so ",a,,b," gives two ids.
@@ -440,7 +440,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                         if (types.Count > 0)
                         {
-                            sendMsgMag.AddBudgetSendChk(types, budget, ref decodeResult);
+                            sendMsgManager.AddBudgetSendChk(types, budget, ref sendResult);
                         }
                     }
 
@@ -456,15 +456,15 @@ namespace ZalvoLio.Web.Controllers
                         }
                         if (types.Count > 0)
                         {
-                            sendMsgMag.AddBudgetSendSign(types, budget, ref decodeResult);
+                            sendMsgManager.AddBudgetSendSign(types, budget, ref sendResult);
                         }
                     }
                     // Send errors are turned into a BusinessException after the relation change
                     // has already been stored. The catch returns them as JSON, so the relation
                     // change is kept even when messages fail.
-                    if (!decodeResult.IsOk)
+                    if (!sendResult.IsOk)
                     {
-                        throw new BusinessException(String.Join("\n", decodeResult.Errors), null, -1);
+                        throw new BusinessException(String.Join("\n", sendResult.Errors), null, -1);
                     }
                 }
                 return CrmJson("OK");
@@ -619,11 +619,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                FlowCoEmployeeManager update = new FlowCoEmployeeManager(CrmBizObjectType.Budget, CurrentUserInfo);
+                FlowCoEmployeeManager coEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.Budget, CurrentUserInfo);
 
                 //切换审批人
-                List<FlowCoEmployeeInfo> oldChecks = update.GetList(typeId, FlowCoEmployeeType.Check);
-                List<FlowCoEmployeeInfo> oldSigneds = update.GetList(typeId, FlowCoEmployeeType.Sign);
+                List<FlowCoEmployeeInfo> oldChecks = coEmployeeManager.GetList(typeId, FlowCoEmployeeType.Check);
+                List<FlowCoEmployeeInfo> oldSigneds = coEmployeeManager.GetList(typeId, FlowCoEmployeeType.Sign);
                 EmployeeManager employeeManager = new EmployeeManager(CurrentUserInfo);
 
                 string name = string.Empty;
@@ -676,7 +676,7 @@ namespace ZalvoLio.Web.Controllers
 
                 // The relation is stored only after the names are resolved, so the name lookup
                 // reflects the state before the change.
-                update.RelationAddObject(flowType, relation, typeId);
+                coEmployeeManager.RelationAddObject(flowType, relation, typeId);
 
                 // flowSubType "101" gives the wording for replacing oneself, and any other value
                 // gives the invitation wording. For example, "Li邀请A,B审批：\n" is followed by the
@@ -695,9 +695,9 @@ namespace ZalvoLio.Web.Controllers
                 BudgetManager bLogic = new BudgetManager(CurrentUserInfo);
                 // The budget is read after the relation change and passed to the message senders.
                 BudgetInfo budget = bLogic.GetBudgetDetail(typeId);
-                FlowSendMsgManager sendMsgMag = new FlowSendMsgManager(CurrentUserInfo);
+                FlowSendMsgManager sendMsgManager = new FlowSendMsgManager(CurrentUserInfo);
                 List<string> members = new List<string>();
-                CrmMsgSendResult decodeResult = new CrmMsgSendResult();
+                CrmMsgSendResult sendResult = new CrmMsgSendResult();
 
                 if (!string.IsNullOrWhiteSpace(relation.Auditor))
                 {
@@ -711,7 +711,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (members.Count > 0)
                     {
-                        sendMsgMag.AddBudgetSendChk(members, budget, ref decodeResult);
+                        sendMsgManager.AddBudgetSendChk(members, budget, ref sendResult);
                     }
                 }
  
@@ -724,15 +724,15 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (members.Count > 0)
                     {
-                        sendMsgMag.AddBudgetSendSign(members, budget, ref decodeResult);
+                        sendMsgManager.AddBudgetSendSign(members, budget, ref sendResult);
                     }
                 }
     
                 // Here send errors are raised as a plain Exception, not a BusinessException as in
                 // BudgetRelationObjectOperation. Both paths end in CrmJson(ex).
-                if (!decodeResult.IsOk)
+                if (!sendResult.IsOk)
                 {
-                    throw new Exception(String.Join("\n", decodeResult.Errors));
+                    throw new Exception(String.Join("\n", sendResult.Errors));
                 }
 
                 return CrmJson("OK");
@@ -847,9 +847,9 @@ namespace ZalvoLio.Web.Controllers
                 bLogic.SaveBudgetAdjust(info, relationInfo);
 
                 //发送预算调整消息
-                FlowSendMsgManager sendMsgMag = new FlowSendMsgManager(CurrentUserInfo);
+                FlowSendMsgManager sendMsgManager = new FlowSendMsgManager(CurrentUserInfo);
                 List<string> types = new List<string>();
-                CrmMsgSendResult decodeResult = new CrmMsgSendResult();
+                CrmMsgSendResult sendResult = new CrmMsgSendResult();
 
                 if (relationInfo != null && !string.IsNullOrWhiteSpace(relationInfo.Signed))
                 {
@@ -859,7 +859,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (types != null && types.Count > 0)
                     {
-                        sendMsgMag.AddBudgetAdjustSendSign(types, info, ref decodeResult);
+                        sendMsgManager.AddBudgetAdjustSendSign(types, info, ref sendResult);
                     }
                 }
 
@@ -874,14 +874,14 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (types != null && types.Count > 0)
                     {
-                        sendMsgMag.AddBudgetAdjustSendChk(types, info, ref decodeResult);
+                        sendMsgManager.AddBudgetAdjustSendChk(types, info, ref sendResult);
                     }
                 }
 
                 // Read after SaveBudgetAdjust, so the client gets the TypeID that info holds after
                 // the save.
-                decodeResult.ObjectTypeID = info.TypeID;
-                return CrmJson(decodeResult);
+                sendResult.ObjectTypeID = info.TypeID;
+                return CrmJson(sendResult);
             }
             catch (Exception ex)
             {
@@ -912,7 +912,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetCheckAnndxInfo(info, AppType.CRM, CrmBizObjectType.None)
                     });
                 }
                 if (info.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
@@ -921,7 +921,7 @@ namespace ZalvoLio.Web.Controllers
                     {
                         info.EmployeeTypeID,
                         EmployeeName = ViewHelper.GetCoEmployeeNameString(info.EmployeeName, info.Opinion),
-                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.CRM, (CrmBizObjectType)(-1))
+                        Attachment = ViewHelper.GetSignAnnexInfo(info, AppType.CRM, CrmBizObjectType.None)
                     });
                 }
                 // "Null" means no action yet. Any other opinion marks the flow as started.
@@ -1022,18 +1022,18 @@ namespace ZalvoLio.Web.Controllers
         public ActionResult BudgetAdjustDetailsUI(string typeId)
         {
             RightManager rLogic = new RightManager(CurrentUserInfo);
-            int checkRight;
-            string whoHasRight;
+            int operationRight;
+            string creatorTypeId;
             // Same rights logic as the budget detail page, checked against the BudgetAdjust object
             // type.
-            rLogic.GetSingleRecordRight(CrmBizObjectType.BudgetAdjust, RightModuleOpType.BudgetOper, RightModuleViewType.BudgetView, typeId, out checkRight, out whoHasRight);
-            OperationRightType opRight = (OperationRightType)checkRight;
+            rLogic.GetSingleRecordRight(CrmBizObjectType.BudgetAdjust, RightModuleOpType.BudgetOper, RightModuleViewType.BudgetView, typeId, out operationRight, out creatorTypeId);
+            OperationRightType opRight = (OperationRightType)operationRight;
 
             ViewBag.isCheck = (opRight & OperationRightType.Audit) == OperationRightType.Audit;
             ViewBag.isSign = (opRight & OperationRightType.SignPerson) == OperationRightType.SignPerson;
-            ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && whoHasRight == CurrentUserInfo.TypeID);
+            ViewBag.Edit = (opRight & OperationRightType.EditAll) == OperationRightType.EditAll || ((opRight & OperationRightType.EditSelf) == OperationRightType.EditSelf && creatorTypeId == CurrentUserInfo.TypeID);
             // Administrators may always delete, whatever the right bits are.
-            ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && whoHasRight == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
+            ViewBag.Delete = (opRight & OperationRightType.DelAll) == OperationRightType.DelAll || ((opRight & OperationRightType.DelSelf) == OperationRightType.DelSelf && creatorTypeId == CurrentUserInfo.TypeID) || CurrentUserInfo.IsAdmin;
 
             GetBudgetAdjustRelationCheckSign(typeId);
             return View(new BudgetManager(CurrentUserInfo).GetBudgetAdjustDetail(typeId));
@@ -1076,7 +1076,7 @@ namespace ZalvoLio.Web.Controllers
                 if (relation != null)
                 {
                     FlowCoEmployeeManager manager = new FlowCoEmployeeManager(CrmBizObjectType.BudgetAdjust, CurrentUserInfo);
-                    FlowSendMsgManager sendMsgMag = new FlowSendMsgManager(CurrentUserInfo);
+                    FlowSendMsgManager sendMsgManager = new FlowSendMsgManager(CurrentUserInfo);
 
                     BudgetManager logic = new BudgetManager(CurrentUserInfo);
                     BudgetInfo budget = logic.GetBudgetAdjustDetail(typeId);
@@ -1088,7 +1088,7 @@ namespace ZalvoLio.Web.Controllers
                     List<FlowCoEmployeeInfo> oldSigneds = manager.GetList(typeId, FlowCoEmployeeType.Sign);
 
                     manager.RelationObject(relation, typeId);
-                    CrmMsgSendResult decodeResult = new CrmMsgSendResult();
+                    CrmMsgSendResult sendResult = new CrmMsgSendResult();
                     if (!string.IsNullOrWhiteSpace(relation.Auditor))
                     {
                         string[] auditArr = relation.Auditor.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -1100,7 +1100,7 @@ namespace ZalvoLio.Web.Controllers
                         }
                         if (types.Count > 0)
                         {
-                            sendMsgMag.AddBudgetAdjustSendChk(types, budget, ref decodeResult);
+                            sendMsgManager.AddBudgetAdjustSendChk(types, budget, ref sendResult);
                         }
                     }
 
@@ -1113,13 +1113,13 @@ namespace ZalvoLio.Web.Controllers
                         }
                         if (types.Count > 0)
                         {
-                            sendMsgMag.AddBudgetAdjustSendSign(types, budget, ref decodeResult);
+                            sendMsgManager.AddBudgetAdjustSendSign(types, budget, ref sendResult);
                         }
                     }
                     // Send errors are raised only after the relation change has been stored.
-                    if (!decodeResult.IsOk)
+                    if (!sendResult.IsOk)
                     {
-                        throw new BusinessException(String.Join("\n", decodeResult.Errors), null, -1);
+                        throw new BusinessException(String.Join("\n", sendResult.Errors), null, -1);
                     }
                 }
                 return CrmJson("OK");
@@ -1259,10 +1259,10 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                FlowCoEmployeeManager update = new FlowCoEmployeeManager(CrmBizObjectType.BudgetAdjust, CurrentUserInfo);
+                FlowCoEmployeeManager coEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.BudgetAdjust, CurrentUserInfo);
 
-                List<FlowCoEmployeeInfo> oldChecks = update.GetList(typeId, FlowCoEmployeeType.Check);
-                List<FlowCoEmployeeInfo> oldSigneds = update.GetList(typeId, FlowCoEmployeeType.Sign);
+                List<FlowCoEmployeeInfo> oldChecks = coEmployeeManager.GetList(typeId, FlowCoEmployeeType.Check);
+                List<FlowCoEmployeeInfo> oldSigneds = coEmployeeManager.GetList(typeId, FlowCoEmployeeType.Sign);
                 EmployeeManager employeeManager = new EmployeeManager(CurrentUserInfo);
 
                 string name = string.Empty;
@@ -1309,7 +1309,7 @@ namespace ZalvoLio.Web.Controllers
                 }
 
                 // The relation is stored after the names are resolved from the old lists.
-                update.RelationAddObject(flowType, relation, typeId);
+                coEmployeeManager.RelationAddObject(flowType, relation, typeId);
 
                 // "101" selects the replace-myself wording, and any other value selects the
                 // invitation wording.
@@ -1325,9 +1325,9 @@ namespace ZalvoLio.Web.Controllers
                 //发送预算调整消息
                 BudgetManager bLogic = new BudgetManager(CurrentUserInfo);
                 BudgetInfo budget = bLogic.GetBudgetAdjustDetail(typeId);
-                FlowSendMsgManager sendMsgMag = new FlowSendMsgManager(CurrentUserInfo);
+                FlowSendMsgManager sendMsgManager = new FlowSendMsgManager(CurrentUserInfo);
                 List<string> members = new List<string>();
-                CrmMsgSendResult decodeResult = new CrmMsgSendResult();
+                CrmMsgSendResult sendResult = new CrmMsgSendResult();
 
                 if (!string.IsNullOrWhiteSpace(relation.Auditor))
                 {
@@ -1339,7 +1339,7 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (members.Count > 0)
                     {
-                        sendMsgMag.AddBudgetAdjustSendChk(members, budget, ref decodeResult);
+                        sendMsgManager.AddBudgetAdjustSendChk(members, budget, ref sendResult);
                     }
                 }
 
@@ -1354,15 +1354,15 @@ namespace ZalvoLio.Web.Controllers
                     }
                     if (members.Count > 0)
                     {
-                        sendMsgMag.AddBudgetAdjustSendSign(members, budget, ref decodeResult);
+                        sendMsgManager.AddBudgetAdjustSendSign(members, budget, ref sendResult);
                     }
                 }
 
                 // A send failure is returned as an error, but the comment and the relation change
                 // are already stored.
-                if (!decodeResult.IsOk)
+                if (!sendResult.IsOk)
                 {
-                    throw new Exception(String.Join("\n", decodeResult.Errors));
+                    throw new Exception(String.Join("\n", sendResult.Errors));
                 }
 
                 return CrmJson("OK");
