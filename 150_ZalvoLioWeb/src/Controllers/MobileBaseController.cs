@@ -68,8 +68,8 @@ namespace ZalvoLio.Web.Controllers
                     }
                     break;
                 // The route name "Customer" is checked against SoftWareMoudle.Customer and reports
-                // the Interunit message, so the route name, enum member and message key do not
-                // share one spelling.
+                // the Interunit message, so the message key does not share the route name's
+                // spelling.
                 case "Customer":
                     if (!ModuleValidateManager.Instance.IsValid(SoftWareMoudle.Customer, CurrentUserInfo.TypeID))
                     {
