@@ -44,20 +44,20 @@ namespace ZalvoLio.Web.Controllers
                 }
                 // The default price template's id drives every field, extension and form-value
                 // lookup below, so all of them describe the same template.
-                int value = new CRMSystemTemplateManager(this.CurrentUserInfo).GetDefaultTemplate(CrmBizObjectType.Price, null).TempletID;
+                int templateId = new CRMSystemTemplateManager(this.CurrentUserInfo).GetDefaultTemplate(CrmBizObjectType.Price, null).TempletID;
                 ViewBag.EnabledForm = false;
                 RightManager rightManager = new RightManager(this.CurrentUserInfo);
                 int operationRight;
-                string checkerTypeID;
-                rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.View, RightModuleViewType.PersonalPrice, typeId, out operationRight, out checkerTypeID);
+                string creatorTypeId;
+                rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.View, RightModuleViewType.PersonalPrice, typeId, out operationRight, out creatorTypeId);
                 OperationRightType operationRightType = (OperationRightType)operationRight;
                 // Each flag tests a single bit of the combined right mask, so the flags can be
                 // true in any combination.
                 ViewBag.isCheck = (operationRightType & OperationRightType.Audit) == OperationRightType.Audit;
                 ViewBag.isSign = (operationRightType & OperationRightType.SignPerson) == OperationRightType.SignPerson;
                 // Locked fields are visible with the LockView right, and also to the user recorded
-                // as the checker of this record.
-                ViewBag.SeeSecret = (operationRightType & OperationRightType.LockView) == OperationRightType.LockView || checkerTypeID == this.CurrentUserInfo.TypeID;
+                // as the creator of this record.
+                ViewBag.SeeSecret = (operationRightType & OperationRightType.LockView) == OperationRightType.LockView || creatorTypeId == this.CurrentUserInfo.TypeID;
                 ZalvoLio.BLL.PriceManager priceMgr = new ZalvoLio.BLL.PriceManager();
                 PriceDetail detailModel = priceMgr.GetDetailsInfo(typeId);
                 // This fills the approver and co-signer lists in ViewBag and must run before the
@@ -68,7 +68,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     CobjectType = CrmBizObjectType.Price,
                     TemplateUsedType = FieldTemplateUsedType.DetailsUiUsed,
-                    TemplateId = value
+                    TemplateId = templateId
                 }, new List<string>
                 {
                     "TAG_Price_Excutor",
@@ -88,9 +88,9 @@ namespace ZalvoLio.Web.Controllers
                 list.Sort(new Comparison<ConstDefineCustomSettingInfo>(priceMgr.SortCoTempleate));
                 ViewBag.MasterFields = list;
                 ViewBag.ProductField = (list.Find((ConstDefineCustomSettingInfo item) => item.TagObjectName == "产品") != null);
-                ViewBag.Field = priceMgr.GetExtFiledsList(value);
-                ViewBag.DynamicPropertys = new FormValueManager(this.CurrentUserInfo).GetValue(FormFieldType.Price, value, typeId, FormDataType.DetailData);
-                List<ConstDefineCustomSettingInfo> detailFields = templateFiledMgr.GetDetailFiled(CrmBizObjectType.Price, value, 1);
+                ViewBag.Field = priceMgr.GetExtFiledsList(templateId);
+                ViewBag.DynamicPropertys = new FormValueManager(this.CurrentUserInfo).GetValue(FormFieldType.Price, templateId, typeId, FormDataType.DetailData);
+                List<ConstDefineCustomSettingInfo> detailFields = templateFiledMgr.GetDetailFiled(CrmBizObjectType.Price, templateId, 1);
                 // Fields not marked for the add form are dropped. This is skipped for a null or
                 // empty list, but SetProductFiledNames still receives that list.
                 if (detailFields != null && detailFields.Count > 0)
@@ -109,60 +109,60 @@ namespace ZalvoLio.Web.Controllers
                 // would end up in the outer catch.
                 foreach (PropertyInfo propertyInfo in properties)
                 {
-                    string text = string.Empty;
+                    string key = string.Empty;
                     switch (propertyInfo.Name)
                     {
                         case "CheckTypeName":
-                            text = "OrderOfSign";
+                            key = "OrderOfSign";
                             break;
                         case "PriceAmount":
-                            text = "ProvidePriceSum";
+                            key = "ProvidePriceSum";
                             break;
                         case "PriceStatusName":
-                            text = "StatusName";
+                            key = "StatusName";
                             break;
                         case "CoInterunit_Email":
-                            text = "Email";
+                            key = "Email";
                             break;
                         case "CoInterunit_Fax":
-                            text = "CompanyFax";
+                            key = "CompanyFax";
                             break;
                         case "CoInterunit_Telphone":
-                            text = "CompanyTelphone";
+                            key = "CompanyTelphone";
                             break;
                         case "CoContact_Name":
-                            text = "LinkManName";
+                            key = "LinkManName";
                             break;
                         case "InterunitName":
-                            text = "CustName";
+                            key = "CustName";
                             break;
                         default:
-                            text = propertyInfo.Name;
+                            key = propertyInfo.Name;
                             break;
                     }
                     if (propertyInfo.Name == "PriceDate" || propertyInfo.Name == "Date1" || propertyInfo.Name == "Date2")
                     {
-                        object value2 = propertyInfo.GetValue(detailModel, null);
-                        if (value2 == null)
+                        object dateValue = propertyInfo.GetValue(detailModel, null);
+                        if (dateValue == null)
                         {
-                            dictionary.Add(text, string.Empty);
+                            dictionary.Add(key, string.Empty);
                         }
                         else
                         {
                             // Dates are shown as day only, and a null date becomes an empty string
                             // rather than being omitted.
-                            dictionary.Add(text, Convert.ToDateTime(value2).ToString("yyyy-MM-dd"));
+                            dictionary.Add(key, Convert.ToDateTime(dateValue).ToString("yyyy-MM-dd"));
                         }
                     }
                     else if (propertyInfo.Name == "PriceAmount")
                     {
                         // A null amount converts to zero. The "C2" format uses the current thread
                         // culture, so the currency symbol follows the server or request culture.
-                        dictionary.Add(text, Convert.ToDecimal(propertyInfo.GetValue(detailModel, null)).ToString("C2"));
+                        dictionary.Add(key, Convert.ToDecimal(propertyInfo.GetValue(detailModel, null)).ToString("C2"));
                     }
                     else
                     {
-                        dictionary.Add(text, propertyInfo.GetValue(detailModel, null));
+                        dictionary.Add(key, propertyInfo.GetValue(detailModel, null));
                     }
                 }
                 ViewBag.ValueDicts = dictionary;
@@ -181,24 +181,24 @@ namespace ZalvoLio.Web.Controllers
 
         private void GetPriceRelationCheckSign(string typeId, PriceDetail model)
         {
-            int value = 0;
-            int value2 = 0;
+            int checkId = 0;
+            int signId = 0;
             FlowCoEmployeeManager flowCoEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo);
             // The two out values are the current user's own check and sign ids for this record.
             // They are passed to the view separately from the full lists.
-            flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(typeId, this.CurrentUserInfo.TypeID, out value, out value2);
-            ViewBag.checkId = value;
-            ViewBag.signId = value2;
-            List<FlowCoEmployeeInfo> list = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(typeId, null);
-            List<CheckSignModel> list2 = new List<CheckSignModel>();
-            List<CheckSignModel> list3 = new List<CheckSignModel>();
-            foreach (FlowCoEmployeeInfo flowCoEmployeeInfo in list)
+            flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(typeId, this.CurrentUserInfo.TypeID, out checkId, out signId);
+            ViewBag.checkId = checkId;
+            ViewBag.signId = signId;
+            List<FlowCoEmployeeInfo> coEmployees = new FlowCoEmployeeManager(CrmBizObjectType.Price, this.CurrentUserInfo).GetList(typeId, null);
+            List<CheckSignModel> checkList = new List<CheckSignModel>();
+            List<CheckSignModel> signList = new List<CheckSignModel>();
+            foreach (FlowCoEmployeeInfo flowCoEmployeeInfo in coEmployees)
             {
                 // Only the two logged-on-user types are kept. The checks are independent ifs, and
                 // any other flow employee type is ignored.
                 if (flowCoEmployeeInfo.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
-                    list2.Add(new CheckSignModel
+                    checkList.Add(new CheckSignModel
                     {
                         TypeID = flowCoEmployeeInfo.EmployeeTypeID,
                         AnnexInfo = ViewHelper.GetCheckAnndxInfo(flowCoEmployeeInfo, AppName, CrmBizObjectType.Price, model.TypeID, model.CreatorName, Convert.ToDateTime(model.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
@@ -206,15 +206,15 @@ namespace ZalvoLio.Web.Controllers
                 }
                 if (flowCoEmployeeInfo.FlowCoEmployeeType == FlowCoEmployeeType.Sign)
                 {
-                    list3.Add(new CheckSignModel
+                    signList.Add(new CheckSignModel
                     {
                         TypeID = flowCoEmployeeInfo.EmployeeTypeID,
                         AnnexInfo = ViewHelper.GetSignAnnexInfo(flowCoEmployeeInfo, AppName, CrmBizObjectType.Price, model.TypeID, model.CreatorName, Convert.ToDateTime(model.CreateDate).ToString("yyyy-MM-dd HH:mm:ss"), model.Subject)
                     });
                 }
             }
-            ViewBag.checkList = list2;
-            ViewBag.signList = list3;
+            ViewBag.checkList = checkList;
+            ViewBag.signList = signList;
         }
     }
 }
