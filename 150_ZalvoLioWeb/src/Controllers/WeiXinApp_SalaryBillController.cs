@@ -114,11 +114,11 @@ namespace ZalvoLio.Web.Controllers
                 filter.EmployeeName = this.CurrentUserInfo.Name;
                 filter.pageindex = 1;
                 filter.pagesize = 1;
-                ListAndTotalCount<SalaryBillRow> counts = manage.GetSalaryBill(filter);
+                ListAndTotalCount<SalaryBillRow> salaryBills = manage.GetSalaryBill(filter);
                 SalaryBillRow row = new SalaryBillRow();
-                if (counts != null && counts.List != null && counts.List.Count > 0)
+                if (salaryBills != null && salaryBills.List != null && salaryBills.List.Count > 0)
                 {
-                    row = counts.List[0];
+                    row = salaryBills.List[0];
                 }
                 return View(row);
             }
