@@ -81,7 +81,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.STime = s_time.ToString("yyyy-MM-dd");
                 ViewBag.ETime = e_time.ToString("yyyy-MM-dd");
                 // Trimmed because the default redirect passes a single space; null becomes empty.
-                ViewBag.StyleTypeId = styleTypeId != null ? styleTypeId.ToString().Trim() : "";
+                ViewBag.StyleTypeId = styleTypeId != null ? styleTypeId.Trim() : "";
                 // The name arrives URL-encoded from the list links, so it is decoded before
                 // display.
                 ViewBag.styleTypeName = Server.UrlDecode(styleTypeName);
@@ -119,7 +119,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.LoadLastBeforeData = loadLastBeforeData;
                 ViewBag.STime = s_time.ToString("yyyy-MM-dd");
                 ViewBag.ETime = e_time.ToString("yyyy-MM-dd");
-                ViewBag.StyleTypeId = styleTypeId != null ? styleTypeId.ToString().Trim() : "";
+                ViewBag.StyleTypeId = styleTypeId != null ? styleTypeId.Trim() : "";
                 ViewBag.styleTypeName = Server.UrlDecode(styleTypeName);
 
                 ViewBag.ClickOtherUrl = GetWeiXinUrl("SalesTaskAllList");
