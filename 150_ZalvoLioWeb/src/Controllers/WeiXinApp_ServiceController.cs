@@ -24,9 +24,9 @@ namespace ZalvoLio.Web.Controllers
             // test.
             base.CheckHasMoudle();
 
-            PubBusiness.ProductModules.ModuleValidateManager dic_validate = PubBusiness.ProductModules.ModuleValidateManager.Instance;
+            PubBusiness.ProductModules.ModuleValidateManager moduleValidateManager = PubBusiness.ProductModules.ModuleValidateManager.Instance;
 
-            if (dic_validate.IsEssenceCRM || !dic_validate.IsValid(Frame.Const.SoftWareMoudle.Service, CurrentUserInfo.TypeID))
+            if (moduleValidateManager.IsEssenceCRM || !moduleValidateManager.IsValid(Frame.Const.SoftWareMoudle.Service, CurrentUserInfo.TypeID))
             {
                 throw new Common.Exception.BusinessException(Base.CRMVersion_DisabledServiceModule);
             }
@@ -110,7 +110,7 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.LoadLastBeforeData = loadLastBeforeData;
                 ViewBag.STime = s_time.ToString("yyyy-MM-dd");
                 ViewBag.ETime = e_time.ToString("yyyy-MM-dd");
-                ViewBag.StyleTypeId = styleTypeId != null ? styleTypeId.ToString().Trim() : "";
+                ViewBag.StyleTypeId = styleTypeId != null ? styleTypeId.Trim() : "";
                 // The name arrives URL-encoded from the query string and is decoded before
                 // display.
                 ViewBag.styleTypeName = Server.UrlDecode(styleTypeName); 
