@@ -280,13 +280,13 @@ namespace ZalvoLio.Web.Controllers
                     {
                         ViewBag.disabled = false;
                     }
-                    List<EmployeeInfo> item = new List<EmployeeInfo>();
-                    item.Add(new EmployeeInfo()
+                    List<EmployeeInfo> employees = new List<EmployeeInfo>();
+                    employees.Add(new EmployeeInfo()
                     {
                         TypeID = CurrentUserInfo.TypeID,
                         Name = CurrentUserInfo.Name
                     });
-                    ViewBag.employeeinfo = item;
+                    ViewBag.employeeinfo = employees;
                     ViewBag.FlowID = FlowID;
 
                 }
@@ -382,7 +382,6 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                WorkFlowManager mgr = new WorkFlowManager();
                 if (string.IsNullOrEmpty(gname)) { gname = ""; }
                 if (string.IsNullOrEmpty(uname)) { uname = ""; }
                 if (string.IsNullOrEmpty(dep)) { dep = "001"; }
@@ -751,9 +750,9 @@ namespace ZalvoLio.Web.Controllers
                                                                       CobjectType = CrmBizObjectType.WorkFlow,
                                                                       CobjectTypeID = TypeID
                                                                   });
-                    int CanAudit = 0, CanReceive = 0, IsCanEdit = 1;
-                    new WorkFlowManageDAL().CheckModify(flow.NodeID.Value, flow.TypeID, out CanAudit, out CanReceive, out IsCanEdit);
-                    flow.IsEdit = CanAudit;
+                    int canEdit = 0, canDel = 0, canWrite = 1;
+                    new WorkFlowManageDAL().CheckModify(flow.NodeID.Value, flow.TypeID, out canEdit, out canDel, out canWrite);
+                    flow.IsEdit = canEdit;
                     CurNodeId = flow.NodeID.Value;
                 }
                 else
@@ -776,11 +775,11 @@ namespace ZalvoLio.Web.Controllers
                 int CurNodeStatus = 1;
                 int IsEnd = 0;
                 string CurNodeName = "";
-                int CanAudit1 = 0;
-                int CanReceive1 = 0;
-                int Action1 = 0;
-                int SignId1 = 0;
-                int ReceiveId1 = 0;
+                int canAudit = 0;
+                int canReceive = 0;
+                int action = 0;
+                int signId = 0;
+                int receiveId = 0;
                 List<WorkFlowInstanceSteps> nodeList = null;
                 if (flow.IsEdit == 1)
                 {
@@ -793,7 +792,7 @@ namespace ZalvoLio.Web.Controllers
                 else
                 {
                     IsEnd = 1;
-                    bll.GetWorkFlowProcessInfo(flow.TypeID, CurNodeId, out CanAudit1, out CanReceive1, out Action1, out SignId1, out ReceiveId1);
+                    bll.GetWorkFlowProcessInfo(flow.TypeID, CurNodeId, out canAudit, out canReceive, out action, out signId, out receiveId);
                     List<WorkFlowInstanceSteps> l = bll.GetWorkFlowProcessNode(flow.FlowID.Value, flow.TypeID, CurNodeId, 1);
                     nodeList = l.FindAll(p => p.NodeType != WorkFlowNodeType.BeginNode);
                 }
@@ -863,11 +862,11 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.IsNodeHandled = IsNodeHandled;
                 ViewBag.CurNodeStatus = CurNodeStatus;
                 ViewBag.IsEnd = IsEnd;
-                ViewBag.CanAudit = CanAudit1;
-                ViewBag.CanReceive = CanReceive1;
-                ViewBag.Action = Action1;
-                ViewBag.SignId = SignId1;
-                ViewBag.ReceiveId = ReceiveId1;
+                ViewBag.CanAudit = canAudit;
+                ViewBag.CanReceive = canReceive;
+                ViewBag.Action = action;
+                ViewBag.SignId = signId;
+                ViewBag.ReceiveId = receiveId;
                 ViewBag.AnnexEdit = CurNodeStatus == 0 && (IsEnd == 0 || IsEnd == 1);
                 ViewBag.MathField = "";
                 ViewBag.PicField = "";
@@ -1380,8 +1379,7 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                List<string> l = new List<string>();
-                l = flowIds.Split(',').ToList();
+                List<string> l = flowIds.Split(',').ToList();
                 WorkFlowManager mgr = new WorkFlowManager();
                 foreach (string item in l)
                 {
