@@ -40,17 +40,17 @@ namespace ZalvoLio.Web
             }
 
             string controlStr = string.Format(@"<input type=""text"" id=""{0}"" name=""{0}"" {1} value=""{2}""  />", id, tabIndex > 0 ? "tabindex=\"" + tabIndex + "\"" : string.Empty, defaultValue);
-            string callback2 = "";
+            string selectValueJs = "";
 
             if (overrideValue)
             {
-                callback2 =
+                selectValueJs =
     @"me.selectValue({{text:texts.join(','),value:values.join(',')}});";
             }
             else
             {
 
-                callback2 = @"
+                selectValueJs = @"
                     var oldValues=me.value,oldText=me.text;
                     if(!$.isEmpty(oldValues,false)){{
                         oldValues+=',';
@@ -106,7 +106,7 @@ namespace ZalvoLio.Web
 
                                 }}
                                 
-                                " + callback2 + @"
+                                " + selectValueJs + @"
 
                                 " + (string.IsNullOrWhiteSpace(callback) ? "" : callback + "(empls);") + @"
 
