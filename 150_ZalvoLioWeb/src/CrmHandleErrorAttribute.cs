@@ -19,8 +19,8 @@ namespace ZalvoLio.Web
             response.ContentEncoding = Encoding.UTF8;
             // Clearing first drops any partial output so the body holds only the JSON error.
             response.ClearContent();
-            var bf = new JsonSerializer();
-            bf.Serialize(response.Output,result);
+            var serializer = new JsonSerializer();
+            serializer.Serialize(response.Output,result);
         }
     }
 }
