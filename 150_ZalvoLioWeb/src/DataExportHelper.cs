@@ -107,18 +107,18 @@ namespace ZalvoLio.Web
         public static Report CreateReportFromDataTable(DataTable dt)
         {
             //---过滤开头是零的字段为字符集类型--------------------BEGIN
-            var obj = new List<string>();
+            var stringColumns = new List<string>();
             for (int i = 0; i < dt.Columns.Count; i++)
             {
                 // Only string-typed columns are prefixed, so numeric and date columns keep their
                 // types.
                 if (dt.Columns[i].DataType.FullName.ToLower() == "system.string")
                 {
-                    obj.Add(dt.Columns[i].ColumnName);
+                    stringColumns.Add(dt.Columns[i].ColumnName);
                 }
             }
 
-            foreach (var field in obj)
+            foreach (var field in stringColumns)
             {
                 for (var i = 0; i < dt.Rows.Count; i++)
                 {
