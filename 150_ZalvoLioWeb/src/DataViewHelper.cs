@@ -129,55 +129,55 @@ namespace ZalvoLio.Web
                             bindName = item.CoTableField;
                         }
                     }
-                    string str3 = item.TagObjectName;
+                    string tagObjectName = item.TagObjectName;
                     // The tests below run in order and the first match wins. "QQ/MSN" is listed in
                     // both the TextWidth group and the contact group, so it always takes
                     // TextWidth. Moving it only in the second list changes nothing.
-                    if (str3 == "TAG_EMPLOYEE_GENDER")
+                    if (tagObjectName == "TAG_EMPLOYEE_GENDER")
                     {
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: 40, sortable: false,itemAlign:'center' }}),\r\n", columnName, bindName);
                     }
-                    else if ((str3 == "TAG_EMPLOYEE_BIRTHDAY") || (str3 == "儿女生日"))
+                    else if ((tagObjectName == "TAG_EMPLOYEE_BIRTHDAY") || (tagObjectName == "儿女生日"))
                     {
                         // A birthday shows only month and day ('MM-dd'), which is why it fits in
                         // the narrow BirthdayWidth of 50.
                         sb.AppendFormat("new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center',formatString:'MM-dd' }}),\r\n", columnName, bindName, BirthdayWidth);
                     }
-                    else if ((str3 == "TAG_EMPLOYEE_STYLE") || (str3 == "TAG_EMPLOYEE_DUTY") || (str3 == "TAG_EMPLOYEE_FIELD2") || (str3 == "归属部门") || (str3 == "直属领导") || (str3 == "毕业院校") || (str3 == "专业") || (str3 == "外语种类") || (str3 == "外语等级") || (str3 == "岗位资格证书") || (str3 == "户籍地址") || (str3 == "身份证号") || (str3 == "现居住地址") || (str3 == "QQ/MSN") || (str3 == "父母信址") || (str3 == "紧急联系人") || (str3 == "与本人关系") || (str3 == "工作流/岗位"))
+                    else if ((tagObjectName == "TAG_EMPLOYEE_STYLE") || (tagObjectName == "TAG_EMPLOYEE_DUTY") || (tagObjectName == "TAG_EMPLOYEE_FIELD2") || (tagObjectName == "归属部门") || (tagObjectName == "直属领导") || (tagObjectName == "毕业院校") || (tagObjectName == "专业") || (tagObjectName == "外语种类") || (tagObjectName == "外语等级") || (tagObjectName == "岗位资格证书") || (tagObjectName == "户籍地址") || (tagObjectName == "身份证号") || (tagObjectName == "现居住地址") || (tagObjectName == "QQ/MSN") || (tagObjectName == "父母信址") || (tagObjectName == "紧急联系人") || (tagObjectName == "与本人关系") || (tagObjectName == "工作流/岗位"))
                     {
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n", columnName, bindName, TextWidth);
                     }
-                    else if (str3 == "TAG_EMPLOYEE_SERIALNUMBER")
+                    else if (tagObjectName == "TAG_EMPLOYEE_SERIALNUMBER")
                     {
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center' }}),\r\n", columnName, bindName, ShortTextWidth);
                     }
-                    else if ((str3 == "QQ/MSN") || (str3 == "TAG_EMPLOYEE_TELEPHONE") || (str3 == "TAG_EMPLOYEE_FAX") || (str3 == "TAG_EMPLOYEE_MOBILEPHONE") || (str3 == "TAG_EMPLOYEE_EMAIL") || (str3 == "TAG_EMPLOYEE_FIELD1") || (str3 == "联系电话"))
+                    else if ((tagObjectName == "QQ/MSN") || (tagObjectName == "TAG_EMPLOYEE_TELEPHONE") || (tagObjectName == "TAG_EMPLOYEE_FAX") || (tagObjectName == "TAG_EMPLOYEE_MOBILEPHONE") || (tagObjectName == "TAG_EMPLOYEE_EMAIL") || (tagObjectName == "TAG_EMPLOYEE_FIELD1") || (tagObjectName == "联系电话"))
                     {
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n", columnName, bindName, ContactWayWidth);
                     }
-                    else if (str3 == "TAG_EMPLOYEE_NAME")
+                    else if (tagObjectName == "TAG_EMPLOYEE_NAME")
                     {
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left',autoWidth:true }}),\r\n", columnName, bindName, ResourceEmployeeNameWidth);
                     }
-                    else if (str3 == "TAG_EMPLOYEE_DESCRIPTION")
+                    else if (tagObjectName == "TAG_EMPLOYEE_DESCRIPTION")
                     {
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n", columnName, bindName, LongTextWidth);
                     }
-                    else if ((str3 == "TAG_EMPLOYEE_CREATEDATE") || (str3 == "TAG_EMPLOYEE_MODIFYDATE"))
+                    else if ((tagObjectName == "TAG_EMPLOYEE_CREATEDATE") || (tagObjectName == "TAG_EMPLOYEE_MODIFYDATE"))
                     {
                         // CrmDateTimeColumn is used for audit create and modify stamps. The other
                         // dates use DateTimeColumn with an explicit format string.
                         sb.AppendFormat("new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center' }}),\r\n", columnName, bindName, CrmDateWidth);
                     }
-                    else if ((str3 == "申请入职日期") || (str3 == "毕业时间"))
+                    else if ((tagObjectName == "申请入职日期") || (tagObjectName == "毕业时间"))
                     {
                         sb.AppendFormat("new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' }}),\r\n", columnName, bindName, DateWidth);
                     }
-                    else if ((((str3 == "民族") || (str3 == "血型")) || ((str3 == "最高学历") || (str3 == "学位"))) || (((((str3 == "政治面貌") || (str3 == "计算机等级")) || (str3 == "户籍性质")) || (str3 == "婚育状况")) || ((str3 == "邮编") || (str3 == "父母邮编"))))
+                    else if ((((tagObjectName == "民族") || (tagObjectName == "血型")) || ((tagObjectName == "最高学历") || (tagObjectName == "学位"))) || (((((tagObjectName == "政治面貌") || (tagObjectName == "计算机等级")) || (tagObjectName == "户籍性质")) || (tagObjectName == "婚育状况")) || ((tagObjectName == "邮编") || (tagObjectName == "父母邮编"))))
                     {
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n", columnName, bindName, ShortTextWidth);
                     }
-                    else if (str3 == "阴历")
+                    else if (tagObjectName == "阴历")
                     {
                         // This is a yes/no flag, shown as text in a 30-wide centred column.
                         sb.AppendFormat("new crm.widgets.DataView.BooleanColumn({{ displayName: '{0}', bindName: '{1}', width: 30, sortable: false,itemAlign:'center',showMode:crm.widgets.DataView.BooleanColumn.ShowMode.YesOrNoText }}),\r\n", columnName, bindName);
@@ -215,8 +215,8 @@ namespace ZalvoLio.Web
             {
                 if ((item.Flag & FormFieldFlagType.Hidden) != FormFieldFlagType.Hidden)
                 {
-                    string str3 = item.TagObjectName;
-                    if ((str3 != null) && (str3 == "归属部门"))
+                    string tagObjectName = item.TagObjectName;
+                    if ((tagObjectName != null) && (tagObjectName == "归属部门"))
                     {
                         bindName = "DepartmentName";
                     }
@@ -393,30 +393,30 @@ namespace ZalvoLio.Web
                 {
                     columnName = ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName).ReplaceJsonEscapeChar();
                     string bindName = item.CoTableField;
-                    string str3 = bindName;
-                    if (str3 != null)
+                    string coTableField = bindName;
+                    if (coTableField != null)
                     {
-                        if (str3 == "TypeName")
+                        if (coTableField == "TypeName")
                         {
                             bindName = "ClassName";
                         }
-                        else if (str3 == "StatusName")
+                        else if (coTableField == "StatusName")
                         {
                             bindName = "ExecuteStatusName";
                         }
-                        else if (str3 == "EmployeeName")
+                        else if (coTableField == "EmployeeName")
                         {
                             bindName = "SignEmployeeName";
                         }
-                        else if (str3 == "OrderOfSign")
+                        else if (coTableField == "OrderOfSign")
                         {
                             bindName = "CheckTypeName";
                         }
-                        else if (str3 == "CustName")
+                        else if (coTableField == "CustName")
                         {
                             bindName = "CoInterunit_Name";
                         }
-                        else if (str3 == "ContractItem")
+                        else if (coTableField == "ContractItem")
                         {
                             bindName = "Description";
                         }
@@ -600,24 +600,24 @@ namespace ZalvoLio.Web
             {
                 if ((item.Flag & FormFieldFlagType.Hidden) != FormFieldFlagType.Hidden)
                 {
-                    string str3 = item.TagObjectName;
-                    if (str3 == "TAG_SALESTASK_BONUS")
+                    string tagObjectName = item.TagObjectName;
+                    if (tagObjectName == "TAG_SALESTASK_BONUS")
                     {
                         bindName = "StatusBonusString";
                     }
-                    else if (str3 == "TAG_SALESTASK_LINKMANOFFICEPHONE")
+                    else if (tagObjectName == "TAG_SALESTASK_LINKMANOFFICEPHONE")
                     {
                         bindName = "Field3";
                     }
-                    else if (str3 == "TAG_SALESTASK_LINKMANMOBILEPHONE")
+                    else if (tagObjectName == "TAG_SALESTASK_LINKMANMOBILEPHONE")
                     {
                         bindName = "Field4";
                     }
-                    else if (str3 == "TAG_SALESTASK_LINKMANJOB")
+                    else if (tagObjectName == "TAG_SALESTASK_LINKMANJOB")
                     {
                         bindName = "Field5";
                     }
-                    else if (str3 == "TAG_SALESTASK_QTY")
+                    else if (tagObjectName == "TAG_SALESTASK_QTY")
                     {
                         bindName = "Qty";
                     }
@@ -691,16 +691,16 @@ namespace ZalvoLio.Web
             {
                 if ((item.Flag & FormFieldFlagType.Hidden) != FormFieldFlagType.Hidden)
                 {
-                    string str3 = item.TagObjectName;
-                    if (str3 == "TAG_SALESTASK_INTERUNITNAME")
+                    string tagObjectName = item.TagObjectName;
+                    if (tagObjectName == "TAG_SALESTASK_INTERUNITNAME")
                     {
                         bindName = "CustomerName";
                     }
-                    else if (str3 == "TAG_SALESTASK_DEPARTMENTNAME")
+                    else if (tagObjectName == "TAG_SALESTASK_DEPARTMENTNAME")
                     {
                         bindName = "SaleTaskDeptName";
                     }
-                    else if (str3 == "TAG_SALESTASK_SUBJECT")
+                    else if (tagObjectName == "TAG_SALESTASK_SUBJECT")
                     {
                         bindName = "SaleTaskIntention";
                     }
@@ -761,19 +761,19 @@ namespace ZalvoLio.Web
                 if ((item.Flag & FormFieldFlagType.Hidden) != FormFieldFlagType.Hidden)
                 {
                     columnName = ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName).ReplaceJsonEscapeChar();
-                    string str3 = item.CoTableField;
+                    string coTableField = item.CoTableField;
                     // These cases only fix the letter case to match the row model; Linkman becomes
                     // LinkMan. The column-kind tests below still compare against the original
                     // spelling.
-                    if (str3 == "Linkman")
+                    if (coTableField == "Linkman")
                     {
                         bindName = "LinkMan";
                     }
-                    else if (str3 == "LinkmanTel")
+                    else if (coTableField == "LinkmanTel")
                     {
                         bindName = "LinkManTel";
                     }
-                    else if (str3 == "Department")
+                    else if (coTableField == "Department")
                     {
                         bindName = "DepartmentName";
                     }
@@ -865,27 +865,27 @@ namespace ZalvoLio.Web
                 if ((item.Flag & FormFieldFlagType.Hidden) != FormFieldFlagType.Hidden)
                 {
                     columnName = ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName).ReplaceJsonEscapeChar();
-                    string str3 = item.CoTableField;
+                    string coTableField = item.CoTableField;
                     // The raw keys differ from the row model in case or form; DEPARTMENT binds to
                     // Department and Sex binds to SexCnName. The column-kind tests below still use
                     // the raw key.
-                    if (str3 == "DEPARTMENT")
+                    if (coTableField == "DEPARTMENT")
                     {
                         bindName = "Department";
                     }
-                    else if (str3 == "Mobilephone")
+                    else if (coTableField == "Mobilephone")
                     {
                         bindName = "MobilePhone";
                     }
-                    else if (str3 == "Sex")
+                    else if (coTableField == "Sex")
                     {
                         bindName = "SexCnName";
                     }
-                    else if (str3 == "Birthday")
+                    else if (coTableField == "Birthday")
                     {
                         bindName = "BirthDay";
                     }
-                    else if (str3 == "Classification1")
+                    else if (coTableField == "Classification1")
                     {
                         bindName = "Classification1Name";
                     }
