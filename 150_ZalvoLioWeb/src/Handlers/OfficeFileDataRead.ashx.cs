@@ -20,9 +20,9 @@ namespace ZalvoLio.Web.Handlers
             string runType = string.Empty;
             string objType = string.Empty;
             string objId = string.Empty;
-            if (context.Request["runType"] != null) runType = context.Request["runType"].ToString();
-            if (context.Request["objType"] != null) objType = context.Request["objType"].ToString();
-            if (context.Request["objId"] != null) objId = context.Request["objId"].ToString();
+            if (context.Request["runType"] != null) runType = context.Request["runType"];
+            if (context.Request["objType"] != null) objType = context.Request["objType"];
+            if (context.Request["objId"] != null) objId = context.Request["objId"];
             LoginUserInfo currUser = WebCurrentUserInfo.CurrentUserInfo;
             if ("1".Equals(runType))
             {
@@ -88,8 +88,8 @@ namespace ZalvoLio.Web.Handlers
                         ContractManager mng = new ContractManager(currUser) { };
                         resultHTML = mng.GetConractDetails(objId).Description;
                     }else if(Convert.ToInt32(objType) == (int)CrmBizObjectType.Topic){
-                        BBsTopicManager manger = new BBsTopicManager(currUser);
-                        resultHTML = manger.GetTopicInfo(objId, true, 0, 0).List.Find(p => p.TypeID == objId).Description;
+                        BBsTopicManager topicManager = new BBsTopicManager(currUser);
+                        resultHTML = topicManager.GetTopicInfo(objId, true, 0, 0).List.Find(p => p.TypeID == objId).Description;
                     }
                     string outHTML = "<!DOCTYPE html PUBLIC \" -//W3C//DTD XHTML 1.0 Strict//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-strict.dtd\"><html><meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" /><head><title> New Document </title></head><body>" + resultHTML + "</body></html>";
                     context.Response.ContentType = "applcation/octet-stream";
