@@ -21,12 +21,12 @@ namespace ZalvoLio.Web.Handlers
             string fileName = string.Empty;
             string filePathAndName = string.Empty;
             string currTypeId = string.Empty;
-            if (context.Request["runType"] != null) runType = context.Request["runType"].ToString();
-            if (context.Request["objType"] != null) objType = context.Request["objType"].ToString();
-            if (context.Request["objId"] != null) objId = context.Request["objId"].ToString();
-            if (context.Request["fileName"] != null) fileName = context.Request["fileName"].ToString();
-            if (context.Request["filePathAndName"] != null) filePathAndName = context.Request["filePathAndName"].ToString();
-            if (context.Request["currTypeId"] != null) currTypeId = context.Request["currTypeId"].ToString();
+            if (context.Request["runType"] != null) runType = context.Request["runType"];
+            if (context.Request["objType"] != null) objType = context.Request["objType"];
+            if (context.Request["objId"] != null) objId = context.Request["objId"];
+            if (context.Request["fileName"] != null) fileName = context.Request["fileName"];
+            if (context.Request["filePathAndName"] != null) filePathAndName = context.Request["filePathAndName"];
+            if (context.Request["currTypeId"] != null) currTypeId = context.Request["currTypeId"];
             LoginUserInfo currUser = ZalvoLio.Common.Web.WebCurrentUserInfo.CurrentUserInfo;
             if ("1".Equals(runType))
             {
