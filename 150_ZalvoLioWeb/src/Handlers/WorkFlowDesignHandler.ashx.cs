@@ -147,7 +147,6 @@ namespace ZalvoLio.Web.Handlers
                         DataTable dt10 = dal.SelectDutyList();
                         strXmlRet = WFDesigner.WFGetDutysToXML(dt10);
 
-                        dal = new WorkFlowManageDAL();
                         break;
 
 
