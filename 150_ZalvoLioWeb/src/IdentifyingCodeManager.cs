@@ -7,18 +7,18 @@ namespace ZalvoLio.Web
 {
     public class IdentifyingCodeManager
     {
-        private static IdentifyingCodeManager _instacce;
+        private static IdentifyingCodeManager _instance;
         private Hashtable _codeCache = new Hashtable();
 
         private IdentifyingCodeManager() { }
 
         public static IdentifyingCodeManager GetInstance()
         {
-            if (_instacce == null)
+            if (_instance == null)
             {
-                _instacce = new IdentifyingCodeManager();
+                _instance = new IdentifyingCodeManager();
             }
-            return _instacce;
+            return _instance;
         }
 
         public IdentifyingCodeInfo GetNewCode()
