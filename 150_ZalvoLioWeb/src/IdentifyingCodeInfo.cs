@@ -124,11 +124,11 @@ namespace ZalvoLio.Web {
         /// 验证码长度为4，不使用[0O,1lL]之类容易混淆的字母和数字组合
         /// </remarks>
         private String BuildCode() {
-            int _codeLenth = 4;
-            var code = new System.Text.StringBuilder(_codeLenth);
+            int codeLength = 4;
+            var code = new System.Text.StringBuilder(codeLength);
             using (var rn = RandomNumberGenerator.Create()) {
                 Hashtable ht = new Hashtable();
-                int count = _codeLenth;
+                int count = codeLength;
                 // A drawn symbol is kept only if it is not already in the code, so all four
                 // characters are distinct. The loop always ends because the map has more than four
                 // entries.
