@@ -222,11 +222,9 @@ namespace ZalvoLio.Web
                     ResourceRef.IncludeRes(m, ref _styleModuleList, ref _scriptModuleList);
                 }
                 //消除重复项
-                _styleModuleList = (from s in _styleModuleList
-                                    select s).Distinct().ToList();
+                _styleModuleList = _styleModuleList.Distinct().ToList();
                 //消除重复项
-                _scriptModuleList = (from s in _scriptModuleList
-                                     select s).Distinct().ToList();
+                _scriptModuleList = _scriptModuleList.Distinct().ToList();
             }
             //4.输出资源文件引用
             if (_isEnableMergeStaticResource)
