@@ -141,24 +141,24 @@ namespace ZalvoLio.Web
                 // Index 0 is the hidden default option and indexes 1 to 4 match DisplayNone,
                 // ViewOwner, ViewDepartment and ViewAll.
                 string[] viewRange ={ "", "", "", "", "" };
-                int viewrang = -1;
+                int viewRangeValue = -1;
                 bool add =false;
 				bool viewform=false;
 
-                foreach (WorkFlowRightInfo model2 in model.WorkFlowRightSetting)
+                foreach (WorkFlowRightInfo rightSetting in model.WorkFlowRightSetting)
                 {
                     // The first setting that matches both kind and id wins; any later duplicates
                     // are ignored.
-                    if (model2.IsStyle == isStyle && model2.WorkFlowID == Convert.ToInt32(row["TopFlowID"]))
+                    if (rightSetting.IsStyle == isStyle && rightSetting.WorkFlowID == Convert.ToInt32(row["TopFlowID"]))
                     {
                         // ViewRange and OperLimit are read with .Value, so a matching setting with
                         // either one null throws.
-                        viewrang = (int)model2.ViewRange.Value;
+                        viewRangeValue = (int)rightSetting.ViewRange.Value;
 						// Add is checked when OperLimit has the Add flag, alone or among
 						// several.
-						add =(model2.OperLimit.Value & OperationRightType.Add)==OperationRightType.Add;
-						viewform=model2.ViewForm.GetValueOrDefault()==true;
-                        switch (model2.ViewRange.Value)
+						add =(rightSetting.OperLimit.Value & OperationRightType.Add)==OperationRightType.Add;
+						viewform=rightSetting.ViewForm.GetValueOrDefault()==true;
+                        switch (rightSetting.ViewRange.Value)
                         {
                             case ViewRightType.DisplayNone:
                                 viewRange[1] = " checked ";
@@ -203,9 +203,9 @@ namespace ZalvoLio.Web
                 buf.Append("<td class=\"tableTreeSplitTd\">&nbsp;</td>");
                 // Add and view-form stay disabled and unchecked unless a saved view range above 0
                 // exists, so the hidden default (-1) and "not allowed" (0) both lock them.
-                buf.Append("<td><input type=\"checkbox\" class=\"input\" id=\"wf_add_"+keyID+"\" lang=\"wf_add_"+row["ParentTypeID"]+"\" " + (viewrang>0?"":"disabled")+" "+(viewrang > 0 && add!= false?"checked":"")+" /><label for=\"wf_add_" + keyID + "\">新增</label></td>");
+                buf.Append("<td><input type=\"checkbox\" class=\"input\" id=\"wf_add_"+keyID+"\" lang=\"wf_add_"+row["ParentTypeID"]+"\" " + (viewRangeValue>0?"":"disabled")+" "+(viewRangeValue > 0 && add!= false?"checked":"")+" /><label for=\"wf_add_" + keyID + "\">新增</label></td>");
                 buf.Append("<td class=\"tableTreeSplitTd\">&nbsp;</td>");
-                buf.Append("<td><input type=\"checkbox\" class=\"input\" id=\"wf_viewform_" + keyID + "\" lang=\"wf_viewform_" + row["ParentTypeID"] + "\" " + (viewrang > 0 ?"": "disabled") + " " + (viewrang > 0 && viewform != false ? "checked" : "") + " /><label for=\"wf_viewform_" + keyID + "\">查看表单</label></td>");   
+                buf.Append("<td><input type=\"checkbox\" class=\"input\" id=\"wf_viewform_" + keyID + "\" lang=\"wf_viewform_" + row["ParentTypeID"] + "\" " + (viewRangeValue > 0 ?"": "disabled") + " " + (viewRangeValue > 0 && viewform != false ? "checked" : "") + " /><label for=\"wf_viewform_" + keyID + "\">查看表单</label></td>");   
                 buf.AppendLine("</tr>");
                 if (isStyle)
                 {//类型了，递归构建
