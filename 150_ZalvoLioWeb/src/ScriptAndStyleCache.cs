@@ -11,7 +11,7 @@ namespace ZalvoLio.Web
     public static class CrmCommonWidgetsScriptCache
     {
         /// <summary>
-        /// The _SB
+        /// The _sb
         /// </summary>
         static StringBuilder _sb
         {
@@ -96,7 +96,7 @@ namespace ZalvoLio.Web
     public static class CrmCommonWidgetsStyleCache
     {
         /// <summary>
-        /// The _SB
+        /// The _sb
         /// </summary>
         static StringBuilder _sb
         {
