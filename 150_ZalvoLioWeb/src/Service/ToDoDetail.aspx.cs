@@ -65,7 +65,7 @@ namespace ZalvoLio.Web.Service
                 }
 
                 // Starts with "&" because every target URL below already has a query string.
-                string oneUrl = "&isAppMobile=true&uhash=" + HttpUtility.UrlEncode(uhash);
+                string mobileQuery = "&isAppMobile=true&uhash=" + HttpUtility.UrlEncode(uhash);
 
                 switch (objectTypeValue)
                 {
@@ -74,16 +74,16 @@ namespace ZalvoLio.Web.Service
                         // detail.
                         if (isContent == "0" || isContent == "1" || isContent == "2")
                         {
-                            this.linkPage = ResourceRef.Url("~/m/Task/PersonalTask/?taskTypeID=" + HttpUtility.UrlEncode(typeId)) + "&targetDate=" + HttpUtility.UrlEncode(targetDate) + "&createTypeId=" + HttpUtility.UrlEncode(createTypeId) + "&isContent=" + HttpUtility.UrlEncode(isContent) + oneUrl;
+                            this.linkPage = ResourceRef.Url("~/m/Task/PersonalTask/?taskTypeID=" + HttpUtility.UrlEncode(typeId)) + "&targetDate=" + HttpUtility.UrlEncode(targetDate) + "&createTypeId=" + HttpUtility.UrlEncode(createTypeId) + "&isContent=" + HttpUtility.UrlEncode(isContent) + mobileQuery;
                         }
                         else if (isContent == "3")
                         {
-                            this.linkPage = ResourceRef.Url("~/m/Task/EventTaskDetail/?typeID=" + HttpUtility.UrlEncode(typeId)) + oneUrl;
+                            this.linkPage = ResourceRef.Url("~/m/Task/EventTaskDetail/?typeID=" + HttpUtility.UrlEncode(typeId)) + mobileQuery;
                         }
                         break;
                     case CrmBizObjectType.Meet:
                     case CrmBizObjectType.Schedule:
-                        this.linkPage = ResourceRef.Url("~/m/Task/EventTaskDetail/?typeID=" + HttpUtility.UrlEncode(typeId)) + oneUrl;
+                        this.linkPage = ResourceRef.Url("~/m/Task/EventTaskDetail/?typeID=" + HttpUtility.UrlEncode(typeId)) + mobileQuery;
                         break;
                     default:
                         // All types other than plans, meetings and appointments go to the
