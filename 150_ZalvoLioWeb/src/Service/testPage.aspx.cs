@@ -2,6 +2,7 @@ using ZalvoLio.Mobile.Bll;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Mobile.Model;
 using ZalvoLio.Mobile.Model.Domain;
+using ZalvoLio.Common.Resources;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -156,7 +157,6 @@ namespace ZalvoLio.Web.Service
 
         private string SaveDayNews()
         {
-            SaveDayNews savedaynews = new SaveDayNews();
             return "";
         }
 
@@ -266,7 +266,7 @@ namespace ZalvoLio.Web.Service
         {
             GetScheduleList news = new GetScheduleList();
             Dictionary<string, object> para = new Dictionary<string, object>();
-            para.Add("userTypeId", "0000000000");
+            para.Add("userTypeId", ConstDefined.AdminTypeID);
             para.Add("userName", "管理员");
             para.Add("days", "0");
             para.Add("nowDate", "2014-7-7");
@@ -372,7 +372,7 @@ namespace ZalvoLio.Web.Service
         {
             GetWeekSchedule schedule = new GetWeekSchedule();
             Dictionary<string, object> para = new Dictionary<string, object>();
-            para.Add("userTypeId", "0000000000");
+            para.Add("userTypeId", ConstDefined.AdminTypeID);
             para.Add("beginDate", "2014-6-29");
             para.Add("endDate", "2014-7-5");
             CmdLight cmdLight = new CmdLight()
@@ -387,7 +387,7 @@ namespace ZalvoLio.Web.Service
         {
             GetMonthSchedule schedule = new GetMonthSchedule();
             Dictionary<string, object> para = new Dictionary<string, object>();
-            para.Add("userTypeId", "0000000000");
+            para.Add("userTypeId", ConstDefined.AdminTypeID);
             para.Add("userName", "管理员");
             para.Add("beginDate", "2013-10-1");
             para.Add("endDate", "2013-10-31");
@@ -453,7 +453,7 @@ namespace ZalvoLio.Web.Service
                 TypeId = "0000000018",
                 KpiList = item,
                 TargetDate = "2013-12-17 00:00:00",
-                TaskCreatorTypeId = "0000000000",
+                TaskCreatorTypeId = ConstDefined.AdminTypeID,
                 TaskType = 5,
                 Comment = "呵呵",
                 SumScore = score,
@@ -471,7 +471,7 @@ namespace ZalvoLio.Web.Service
         #region 往来单位
         private string GetInterunitList()
         {
-            GetInterunitList GetInterunitList = new GetInterunitList();
+            GetInterunitList getInterunitList = new GetInterunitList();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("type", "2");
             CmdLight cmdLight = new CmdLight()
@@ -481,12 +481,12 @@ namespace ZalvoLio.Web.Service
                 Parameters = para,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(GetInterunitList.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(getInterunitList.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
 
         private string GetInterunitDetail()
         {
-            GetInterunitDetail GetInterunit = new GetInterunitDetail();
+            GetInterunitDetail getInterunitDetail = new GetInterunitDetail();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("typeId", "0000539893");
             CmdLight cmdLight = new CmdLight()
@@ -494,12 +494,12 @@ namespace ZalvoLio.Web.Service
                 Parameters = para,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(GetInterunit.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(getInterunitDetail.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
 
         private string GetInterunitLinkMan()
         {
-            GetInterunitLinkMan GetInterunitLinkMan = new GetInterunitLinkMan();
+            GetInterunitLinkMan getInterunitLinkMan = new GetInterunitLinkMan();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("typeId", "0000017747");
             CmdLight cmdLight = new CmdLight()
@@ -507,12 +507,12 @@ namespace ZalvoLio.Web.Service
                 Parameters = para,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(GetInterunitLinkMan.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(getInterunitLinkMan.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
 
         private string AddInterunitView()
         {
-            AddInterunitView AddInterunitView = new AddInterunitView();
+            AddInterunitView addInterunitView = new AddInterunitView();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("styleTypeId", "000010001400002");
             para.Add("styleName", " 意向代理 ");
@@ -521,12 +521,12 @@ namespace ZalvoLio.Web.Service
                 Parameters = para,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(AddInterunitView.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(addInterunitView.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
 
         private string SelectTreeInfo()
         {
-            SelectTreeInfo SelectTreeInfo = new SelectTreeInfo();
+            SelectTreeInfo selectTreeInfo = new SelectTreeInfo();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("type", "10");
             para.Add("coTempleateId", 1);
@@ -535,12 +535,12 @@ namespace ZalvoLio.Web.Service
                 Parameters = para,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(SelectTreeInfo.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(selectTreeInfo.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
 
         private string SaveInterunit()
         {
-            SaveInterunit SaveInterunit = new SaveInterunit();
+            SaveInterunit saveInterunit = new SaveInterunit();
             WeightInterunitListInfo weightInterunit = new WeightInterunitListInfo()
             {
                 SerialNumber = "W-21430wx",
@@ -554,7 +554,7 @@ namespace ZalvoLio.Web.Service
                 Entities = new List<WeightInterunitListInfo>() { weightInterunit },
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(SaveInterunit.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(saveInterunit.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
         #endregion
 
@@ -677,7 +677,7 @@ namespace ZalvoLio.Web.Service
         #region 联系人
         private string GetLinkManList()
         {
-            GetLinkManList GetLinkManList = new GetLinkManList();
+            GetLinkManList getLinkManList = new GetLinkManList();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("keyWords", "");
             CmdLight cmdLight = new CmdLight()
@@ -687,12 +687,12 @@ namespace ZalvoLio.Web.Service
                 Parameters = para,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(GetLinkManList.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(getLinkManList.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
 
         private string GetLinkManDetail()
         {
-            GetLinkManDetail GetLinkManDetail = new GetLinkManDetail();
+            GetLinkManDetail getLinkManDetail = new GetLinkManDetail();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("typeId", "0006741455");
             CmdLight cmdLight = new CmdLight()
@@ -700,7 +700,7 @@ namespace ZalvoLio.Web.Service
                 Parameters = para,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(GetLinkManDetail.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(getLinkManDetail.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
         #endregion
 
@@ -767,7 +767,7 @@ namespace ZalvoLio.Web.Service
 
         private string SaveGoal()
         {
-            SaveGoal GetSchedule = new SaveGoal();
+            SaveGoal saveGoal = new SaveGoal();
             List<EmployeeBase> checkList = new List<EmployeeBase>();
             checkList.Add(new EmployeeBase() { TypeId = "0000000510" });
             List<EmployeeBase> signList = new List<EmployeeBase>();
@@ -795,7 +795,7 @@ namespace ZalvoLio.Web.Service
                 Entities = new List<GoalContentInfo>() { Goal },
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(GetSchedule.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(saveGoal.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
         #endregion
 
@@ -879,7 +879,7 @@ namespace ZalvoLio.Web.Service
 
         private string GetCommodityInfo()
         {
-            GetCommodityInfo GetSchedule = new GetCommodityInfo();
+            GetCommodityInfo getCommodityInfo = new GetCommodityInfo();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("keyWords", "");
             para.Add("MinPrice", "0");
@@ -891,7 +891,7 @@ namespace ZalvoLio.Web.Service
                 PageSize = 30,
                 Token = new Token { Uhash = value }
             };
-            return JsonConvert.SerializeObject(GetSchedule.Excute(JsonConvert.SerializeObject(cmdLight)));
+            return JsonConvert.SerializeObject(getCommodityInfo.Excute(JsonConvert.SerializeObject(cmdLight)));
         }
 
         #endregion
@@ -982,7 +982,7 @@ namespace ZalvoLio.Web.Service
         {
             GetEnumInfo schedule = new GetEnumInfo();
             Dictionary<string, object> para = new Dictionary<string, object>();
-            para.Add("employeeTypeId", "0000000000");
+            para.Add("employeeTypeId", ConstDefined.AdminTypeID);
             CmdLight cmdLight = new CmdLight()
             {
                 Parameters = para,
@@ -1018,7 +1018,7 @@ namespace ZalvoLio.Web.Service
             GetMyTaskWork schedule = new GetMyTaskWork();
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("taskType", "4");
-            para.Add("creatorTypeId", "0000000000");
+            para.Add("creatorTypeId", ConstDefined.AdminTypeID);
             para.Add("targetDate", "2014-06-15");
             CmdLight cmdLight = new CmdLight()
             {
