@@ -17,7 +17,6 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
         /// <param name="isDetailQuery">是否是查询的item值</param>
         public ActionResult AttendanceDetailListData(int year, int month, string department, string employeeStyle, string employee, bool isDetailQuery=false, int pageIndex = 1, int pageSize = 10)
         {
-            DataSet ds = new DataSet();
             ViewBag.Year = year;
             ViewBag.Month = month;
             AttendanceConfigInfo configinfo = SystemConfigManager.Create<AttendanceConfigInfo>(true);
@@ -30,7 +29,7 @@ namespace ZalvoLio.Plugin.WorkLeaveManage.Controllers
             int total = 0;
             // The manager fills total with the full match count for the filters, not just this
             // page, so the view can draw the pager from TotalCount, PageIndex and PageSize.
-            ds=new WorkAttendanceManager(CurrentUserInfo).GetAttendanceDetail(curDate,employee,department,employeeStyle,pageIndex,pageSize,out total);
+            DataSet ds=new WorkAttendanceManager(CurrentUserInfo).GetAttendanceDetail(curDate,employee,department,employeeStyle,pageIndex,pageSize,out total);
             ViewBag.PageIndex = pageIndex;
             ViewBag.PageSize = pageSize;
             ViewBag.TotalCount = total;
