@@ -70,10 +70,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		public DataTable SelectInspectResultList(InspectResultFilter filter)
@@ -103,10 +103,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -137,10 +137,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -172,10 +172,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -204,10 +204,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -232,10 +232,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -261,10 +261,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -295,10 +295,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -333,10 +333,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -363,10 +363,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		public DataRow SelectRevert(int revertid)
@@ -392,10 +392,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 		/// <summary>
@@ -421,10 +421,10 @@ namespace ZalvoLio.DAL
 				base.Logger.Write(string.Format("{0}\r\n{1}", Base.DATA_ACCESS_ERROR, dbex));
 				throw new ProgramException(dbex.Message, null, -1);
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex2));
-				throw new ProgramException(ex2.Message, null, -1);
+				base.Logger.Write(string.Format("{0}\r\n{1}", Base.UNKNOWN_ERROR, ex));
+				throw new ProgramException(ex.Message, null, -1);
 			}
 		}
 	}
