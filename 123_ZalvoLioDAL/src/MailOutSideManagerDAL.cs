@@ -59,18 +59,18 @@ namespace ZalvoLio.DAL
 			{
 				// The stored procedure receives the WHERE text as one string, so every value put
 				// into strWhere above must already be quoted or numeric.
-				using (DbCommand storedProcCommonad = base.DbInstance
+				using (DbCommand storedProcCommand = base.DbInstance
 					.GetStoredProcCommand("spCRM_MailOutSideList_ForCRMNet"))
 				{
-					base.DbInstance.AddInParameter(storedProcCommonad, "filter", DbType.String, strWhere.ToString());
+					base.DbInstance.AddInParameter(storedProcCommand, "filter", DbType.String, strWhere.ToString());
 					
 					// The sort text begins with a comma, so the stored procedure appends it to its
 					// own sort list.
-					base.DbInstance.AddInParameter(storedProcCommonad, "sortOrder", DbType.String, ",ID");
-					base.DbInstance.AddInParameter(storedProcCommonad, "pageIndex", DbType.Int32, filter.PageIndex);
-					base.DbInstance.AddInParameter(storedProcCommonad, "pageSize", DbType.Int32, filter.PageSize);
+					base.DbInstance.AddInParameter(storedProcCommand, "sortOrder", DbType.String, ",ID");
+					base.DbInstance.AddInParameter(storedProcCommand, "pageIndex", DbType.Int32, filter.PageIndex);
+					base.DbInstance.AddInParameter(storedProcCommand, "pageSize", DbType.Int32, filter.PageSize);
 
-					DataSet outsidedataset = base.DbInstance.ExecuteDataSet(storedProcCommonad);
+					DataSet outsidedataset = base.DbInstance.ExecuteDataSet(storedProcCommand);
 					DataTable dt = outsidedataset.Tables[0];
 					// The first column of the first row is read as the total row count for paging;
 					// an empty result leaves filter.TotalCount as it was.
@@ -204,12 +204,12 @@ namespace ZalvoLio.DAL
 				strSql.Append("DELETE dbo.CRM_Email From dbo.CRM_Email a inner join  crm_ExPanmailBox b on a.ExPanMailID=b.ID where " +
 					"b.mailType=@mailType and b.id in(" + string.Join(",", lstId) + ");");
 				strSql.Append("Delete from CRM_ExPanMailBox where id in(" + string.Join(",", lstId) + ");");
-				using (DbCommand deleteCommandStringCommond = base.DbInstance.GetSqlStringCommand(strSql.ToString()))
+				using (DbCommand deleteCommand = base.DbInstance.GetSqlStringCommand(strSql.ToString()))
 				{
 					// Child rows are removed only for mails of type Send; the last statement
 					// removes mailbox rows of any type in the list.
-					base.DbInstance.AddInParameter(deleteCommandStringCommond, "mailType", DbType.Int32, (int)MailType.Send);
-					base.DbInstance.ExecuteNonQuery(deleteCommandStringCommond);
+					base.DbInstance.AddInParameter(deleteCommand, "mailType", DbType.Int32, (int)MailType.Send);
+					base.DbInstance.ExecuteNonQuery(deleteCommand);
 				}
 			}
 			catch (CrmCustomException)
@@ -246,18 +246,18 @@ namespace ZalvoLio.DAL
 					lstCoMailAdr.AddRange(item.lstLinkMan.Select(v => v.Email));
 				if (item.lstInterunit != null && item.lstInterunit.Count > 0)
 					lstCoMailAdr.AddRange(item.lstInterunit.Select(v => v.Email));
-				using (DbCommand updateStringComand = base.DbInstance.GetSqlStringCommand(updateSql))
+				using (DbCommand updateCommand = base.DbInstance.GetSqlStringCommand(updateSql))
 				{
-					base.DbInstance.AddInParameter(updateStringComand, "@ID", DbType.Int32, item.ID);
-					base.DbInstance.AddInParameter(updateStringComand, "Subject", DbType.String, item.Subject);
-					base.DbInstance.AddInParameter(updateStringComand, "Content", DbType.String, item.Content);
-					base.DbInstance.AddInParameter(updateStringComand, "MailType", DbType.Int32, (int)item.MailType);
-					base.DbInstance.AddInParameter(updateStringComand, "ReciveMan", DbType.String, item.ReciverMailAddress);
-					base.DbInstance.AddInParameter(updateStringComand, "CcListAddress", DbType.String, item.CarbonCopyList);
-					base.DbInstance.AddInParameter(updateStringComand, "BcListAddress", DbType.String, item.SecretCopyList);
-					base.DbInstance.AddInParameter(updateStringComand, "CoObjectMailAddress", DbType.String, string.Join(";", lstCoMailAdr));
-					base.DbInstance.AddInParameter(updateStringComand, "TaskID", DbType.Int32, taskId);
-					base.DbInstance.ExecuteNonQuery(updateStringComand);
+					base.DbInstance.AddInParameter(updateCommand, "@ID", DbType.Int32, item.ID);
+					base.DbInstance.AddInParameter(updateCommand, "Subject", DbType.String, item.Subject);
+					base.DbInstance.AddInParameter(updateCommand, "Content", DbType.String, item.Content);
+					base.DbInstance.AddInParameter(updateCommand, "MailType", DbType.Int32, (int)item.MailType);
+					base.DbInstance.AddInParameter(updateCommand, "ReciveMan", DbType.String, item.ReciverMailAddress);
+					base.DbInstance.AddInParameter(updateCommand, "CcListAddress", DbType.String, item.CarbonCopyList);
+					base.DbInstance.AddInParameter(updateCommand, "BcListAddress", DbType.String, item.SecretCopyList);
+					base.DbInstance.AddInParameter(updateCommand, "CoObjectMailAddress", DbType.String, string.Join(";", lstCoMailAdr));
+					base.DbInstance.AddInParameter(updateCommand, "TaskID", DbType.Int32, taskId);
+					base.DbInstance.ExecuteNonQuery(updateCommand);
 				}
 			}
 			catch (CrmCustomException)
@@ -339,18 +339,18 @@ namespace ZalvoLio.DAL
                     ");
 			try
 			{
-				using (DbCommand InfoCommonad = base.DbInstance.GetSqlStringCommand(strsql.ToString()))
+				using (DbCommand infoCommand = base.DbInstance.GetSqlStringCommand(strsql.ToString()))
 				{
-					base.DbInstance.AddInParameter(InfoCommonad, "@ID", DbType.Int32, mailid);
-					base.DbInstance.AddInParameter(InfoCommonad, "@EmployeeTypeID", DbType.String, base.CurrentUserInfo.TypeID);
+					base.DbInstance.AddInParameter(infoCommand, "@ID", DbType.Int32, mailid);
+					base.DbInstance.AddInParameter(infoCommand, "@EmployeeTypeID", DbType.String, base.CurrentUserInfo.TypeID);
 					// Size 14 is only a buffer hint; for Int32 the value itself is what counts.
-					base.DbInstance.AddOutParameter(InfoCommonad, "@MailPreID", DbType.Int32, 14);
-					base.DbInstance.AddOutParameter(InfoCommonad, "@MailNextID", DbType.Int32, 14);
-					DataTable dt = base.DbInstance.ExecuteDataSet(InfoCommonad).Tables[0];
-					object objMailPreID = base.DbInstance.GetParameterValue(InfoCommonad, "@MailPreID");
+					base.DbInstance.AddOutParameter(infoCommand, "@MailPreID", DbType.Int32, 14);
+					base.DbInstance.AddOutParameter(infoCommand, "@MailNextID", DbType.Int32, 14);
+					DataTable dt = base.DbInstance.ExecuteDataSet(infoCommand).Tables[0];
+					object objMailPreID = base.DbInstance.GetParameterValue(infoCommand, "@MailPreID");
 					// TOP 1 with no match leaves the variable NULL, which is returned here as 0.
 					mailPreID = objMailPreID != System.DBNull.Value ? Convert.ToInt32(objMailPreID) : 0;
-					objMailPreID = base.DbInstance.GetParameterValue(InfoCommonad, "@MailNextID");
+					objMailPreID = base.DbInstance.GetParameterValue(infoCommand, "@MailNextID");
 					mailNextID = objMailPreID != System.DBNull.Value ? Convert.ToInt32(objMailPreID) : 0;
 					return dt;
 				}
@@ -414,16 +414,16 @@ namespace ZalvoLio.DAL
 			sbCommand.AppendLine("SET @MailNextID= (SELECT TOP 1 ID FROM CRM_CoEmail WHERE ([MailType] = 0 OR [MailType] = 1) AND InterunitTypeID=@InterunitTypeID AND ID > @ID ORDER BY ID ASC) ");
 			try
 			{
-				using (DbCommand InfoCommonad = base.DbInstance.GetSqlStringCommand(sbCommand.ToString()))
+				using (DbCommand infoCommand = base.DbInstance.GetSqlStringCommand(sbCommand.ToString()))
 				{
-					base.DbInstance.AddInParameter(InfoCommonad, "@ID", DbType.Int32, mailid);
-					base.DbInstance.AddOutParameter(InfoCommonad, "@MailPreID", DbType.Int32, 0);
-					base.DbInstance.AddOutParameter(InfoCommonad, "@MailNextID", DbType.Int32, 0);
-					DataTable dt = base.DbInstance.ExecuteDataSet(InfoCommonad).Tables[0];
+					base.DbInstance.AddInParameter(infoCommand, "@ID", DbType.Int32, mailid);
+					base.DbInstance.AddOutParameter(infoCommand, "@MailPreID", DbType.Int32, 0);
+					base.DbInstance.AddOutParameter(infoCommand, "@MailNextID", DbType.Int32, 0);
+					DataTable dt = base.DbInstance.ExecuteDataSet(infoCommand).Tables[0];
 					// The value named @MailPreID is given to mailNextID and @MailNextID to
 					// mailPreID, so callers receive them in that order.
-					mailNextID = base.DbInstance.GetParameterValue(InfoCommonad, "@MailPreID") != DBNull.Value ? Convert.ToInt32(base.DbInstance.GetParameterValue(InfoCommonad, "@MailPreID")) : 0;
-					mailPreID = base.DbInstance.GetParameterValue(InfoCommonad, "@MailNextID") != DBNull.Value ? Convert.ToInt32(base.DbInstance.GetParameterValue(InfoCommonad, "@MailNextID")) : 0;
+					mailNextID = base.DbInstance.GetParameterValue(infoCommand, "@MailPreID") != DBNull.Value ? Convert.ToInt32(base.DbInstance.GetParameterValue(infoCommand, "@MailPreID")) : 0;
+					mailPreID = base.DbInstance.GetParameterValue(infoCommand, "@MailNextID") != DBNull.Value ? Convert.ToInt32(base.DbInstance.GetParameterValue(infoCommand, "@MailNextID")) : 0;
 					// A missing ID returns null instead of a row.
 					return dt.Rows.Count > 0 ? dt.Rows[0] : null;
 				}
@@ -463,12 +463,12 @@ namespace ZalvoLio.DAL
 			strsql.Append("Delete From crm_ExPanmailBox where mailType=@mailType And " + (mailType == MailType.Reveive ? "ReciveTypeID" : "SendMan") + "=@SendTypeID And MailSettingID=@MailSettingID;");
 			try
 			{
-				using (DbCommand deleteTRCommandStringCommond = base.DbInstance.GetSqlStringCommand(strsql.ToString()))
+				using (DbCommand deleteCommand = base.DbInstance.GetSqlStringCommand(strsql.ToString()))
 				{
-					base.DbInstance.AddInParameter(deleteTRCommandStringCommond, "mailType", DbType.Int32, (int)mailType);
-					base.DbInstance.AddInParameter(deleteTRCommandStringCommond, "SendTypeID", DbType.String, EmployeeTypeID);
-					base.DbInstance.AddInParameter(deleteTRCommandStringCommond, "MailSettingID", DbType.Int32, mailSettingID);
-					base.DbInstance.ExecuteNonQuery(deleteTRCommandStringCommond);
+					base.DbInstance.AddInParameter(deleteCommand, "mailType", DbType.Int32, (int)mailType);
+					base.DbInstance.AddInParameter(deleteCommand, "SendTypeID", DbType.String, EmployeeTypeID);
+					base.DbInstance.AddInParameter(deleteCommand, "MailSettingID", DbType.Int32, mailSettingID);
+					base.DbInstance.ExecuteNonQuery(deleteCommand);
 				}
 			}
 			catch (CrmCustomException)
@@ -500,11 +500,11 @@ namespace ZalvoLio.DAL
 			string selectNotRead = "Select count(ID) From CRM_ExPanmailBox where IsRead=0 And ReciveTypeID=@reciveTypeID And MailSettingID=@mailSettingID";
 			try
 			{
-				using (DbCommand selectNotReadCommandStringCommond = base.DbInstance.GetSqlStringCommand(selectNotRead))
+				using (DbCommand selectNotReadCommand = base.DbInstance.GetSqlStringCommand(selectNotRead))
 				{
-					base.DbInstance.AddInParameter(selectNotReadCommandStringCommond, "reciveTypeID", DbType.String, employeeTypeID);
-					base.DbInstance.AddInParameter(selectNotReadCommandStringCommond, "mailSettingID", DbType.Int32, mailSettingID);
-					return Convert.ToInt32(base.DbInstance.ExecuteScalar(selectNotReadCommandStringCommond));
+					base.DbInstance.AddInParameter(selectNotReadCommand, "reciveTypeID", DbType.String, employeeTypeID);
+					base.DbInstance.AddInParameter(selectNotReadCommand, "mailSettingID", DbType.Int32, mailSettingID);
+					return Convert.ToInt32(base.DbInstance.ExecuteScalar(selectNotReadCommand));
 				}
 			}
 			catch (CrmCustomException)
@@ -533,14 +533,14 @@ namespace ZalvoLio.DAL
 		{
 			try
 			{
-				using (DbCommand storedProcCommonad = base.DbInstance.GetStoredProcCommand("spCRM_SaveGetMailTask"))
+				using (DbCommand storedProcCommand = base.DbInstance.GetStoredProcCommand("spCRM_SaveGetMailTask"))
 				{
-					base.DbInstance.AddInParameter(storedProcCommonad, "@ExecuteAction", DbType.Int32, (int)item.TaskType);
-					base.DbInstance.AddInParameter(storedProcCommonad, "@EmployeeTypeID", DbType.String, item.CreatorTypeID);
-					base.DbInstance.AddInParameter(storedProcCommonad, "@AttachPath", DbType.String, attachPath);
-					base.DbInstance.AddInParameter(storedProcCommonad, "@AttachVirPath", DbType.String, attchVirPath);
-					base.DbInstance.AddInParameter(storedProcCommonad, "@MailCountID", DbType.Int32, mailCountID);
-					base.DbInstance.ExecuteNonQuery(storedProcCommonad);
+					base.DbInstance.AddInParameter(storedProcCommand, "@ExecuteAction", DbType.Int32, (int)item.TaskType);
+					base.DbInstance.AddInParameter(storedProcCommand, "@EmployeeTypeID", DbType.String, item.CreatorTypeID);
+					base.DbInstance.AddInParameter(storedProcCommand, "@AttachPath", DbType.String, attachPath);
+					base.DbInstance.AddInParameter(storedProcCommand, "@AttachVirPath", DbType.String, attchVirPath);
+					base.DbInstance.AddInParameter(storedProcCommand, "@MailCountID", DbType.Int32, mailCountID);
+					base.DbInstance.ExecuteNonQuery(storedProcCommand);
 				}
 			}
 			catch (CrmCustomException)
@@ -607,12 +607,12 @@ namespace ZalvoLio.DAL
 			try
 			{
 				// An empty ids list gives an empty command text.
-				using (DbCommand UpdateMailBoxStringCommonad = base.DbInstance.GetSqlStringCommand(UpdateMailBoxMsg))
+				using (DbCommand updateMailBoxCommand = base.DbInstance.GetSqlStringCommand(UpdateMailBoxMsg))
 				{
 					// An enum is passed as the value; the provider converts it to its integer
 					// value.
-					base.DbInstance.AddInParameter(UpdateMailBoxStringCommonad, "MailType", DbType.Int32, MailType.ReadyToSend);
-					base.DbInstance.ExecuteNonQuery(UpdateMailBoxStringCommonad);
+					base.DbInstance.AddInParameter(updateMailBoxCommand, "MailType", DbType.Int32, MailType.ReadyToSend);
+					base.DbInstance.ExecuteNonQuery(updateMailBoxCommand);
 
 				}
 			}
@@ -735,11 +735,11 @@ namespace ZalvoLio.DAL
 		{
 			try
 			{
-				using (DbCommand selectCoOutMailIDListStrCommond = base.DbInstance.GetSqlStringCommand(
+				using (DbCommand selectCommand = base.DbInstance.GetSqlStringCommand(
 					@"SELECT ID FROM dbo.CRM_CoEmail WHERE MailID=@MailID"))
 				{
-					base.DbInstance.AddInParameter(selectCoOutMailIDListStrCommond, "MailID", DbType.Int32, mailid);
-					return Convert.ToInt32(base.DbInstance.ExecuteScalar(selectCoOutMailIDListStrCommond));
+					base.DbInstance.AddInParameter(selectCommand, "MailID", DbType.Int32, mailid);
+					return Convert.ToInt32(base.DbInstance.ExecuteScalar(selectCommand));
 				}
 			}
 			catch (CrmCustomException)
