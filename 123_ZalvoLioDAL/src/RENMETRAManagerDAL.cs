@@ -119,10 +119,10 @@ namespace ZalvoLio.DAL
                 // come back, and a name with no match yields an empty table rather than an error.
                 string sqlcommand = "SELECT typeid,FullName,ArTotal as yingshou,ApTotal as yingfu,preApTotal,preArTotal FROM BType WHERE FullName=@name";
 
-                using (DbCommand commend = DbInstance.GetSqlStringCommand(sqlcommand))
+                using (DbCommand command = DbInstance.GetSqlStringCommand(sqlcommand))
                 {
-                    DbInstance.AddInParameter(commend, "name", DbType.String, name);
-                    return DbInstance.ExecuteDataSet(commend).Tables[0];
+                    DbInstance.AddInParameter(command, "name", DbType.String, name);
+                    return DbInstance.ExecuteDataSet(command).Tables[0];
                 }
             }
             catch (CrmCustomException)
@@ -150,31 +150,31 @@ namespace ZalvoLio.DAL
             {
                 // Runs the ledger procedure for one partner. The department, employee and store
                 // filters are fixed to "00000", and the operator is fixed to "00001".
-                using (DbCommand commend = DbInstance.GetStoredProcCommand("p_Jxc_WaterAccount"))
+                using (DbCommand command = DbInstance.GetStoredProcCommand("p_Jxc_WaterAccount"))
                 {
                     // cMode :  C客户明细账 S供应商明细账类型
                     if (IsClient(btypeId))
                     {
-                        DbInstance.AddInParameter(commend, "@cMode", DbType.String, "C");
+                        DbInstance.AddInParameter(command, "@cMode", DbType.String, "C");
                     }
                     else
                     {
-                        DbInstance.AddInParameter(commend, "@cMode", DbType.String, "S");
+                        DbInstance.AddInParameter(command, "@cMode", DbType.String, "S");
                     }
                     // "%" is passed as a wildcard for the ledger mode filter.
-                    DbInstance.AddInParameter(commend, "@lMode", DbType.String, "%");
-                    DbInstance.AddInParameter(commend, "@szBtypeID", DbType.String, btypeId);
-                    DbInstance.AddInParameter(commend, "@szDtypeID", DbType.String, "00000");
-                    DbInstance.AddInParameter(commend, "@szEtypeID", DbType.String, "00000");
-                    DbInstance.AddInParameter(commend, "@szKtypeID", DbType.String, "00000");
+                    DbInstance.AddInParameter(command, "@lMode", DbType.String, "%");
+                    DbInstance.AddInParameter(command, "@szBtypeID", DbType.String, btypeId);
+                    DbInstance.AddInParameter(command, "@szDtypeID", DbType.String, "00000");
+                    DbInstance.AddInParameter(command, "@szEtypeID", DbType.String, "00000");
+                    DbInstance.AddInParameter(command, "@szKtypeID", DbType.String, "00000");
                     // Dates go to the procedure as "yyyy-MM-dd" strings, so the time of day is
                     // dropped. For example, 2-Mar 18:30 becomes "…-03-02".
-                    DbInstance.AddInParameter(commend, "@szBeginDate", DbType.String, startDate.ToString("yyyy-MM-dd"));
-                    DbInstance.AddInParameter(commend, "@szEndDate", DbType.String, endDate.ToString("yyyy-MM-dd"));
+                    DbInstance.AddInParameter(command, "@szBeginDate", DbType.String, startDate.ToString("yyyy-MM-dd"));
+                    DbInstance.AddInParameter(command, "@szEndDate", DbType.String, endDate.ToString("yyyy-MM-dd"));
                     // The value is declared Int32 but supplied as the string "00001". ADO.NET
                     // converts it on execution, giving 1.
-                    DbInstance.AddInParameter(commend, "@OperatorID", DbType.Int32, "00001");
-                    return DbInstance.ExecuteDataSet(commend).Tables[0];
+                    DbInstance.AddInParameter(command, "@OperatorID", DbType.Int32, "00001");
+                    return DbInstance.ExecuteDataSet(command).Tables[0];
                 }
             }
             catch (CrmCustomException)
@@ -206,13 +206,13 @@ namespace ZalvoLio.DAL
                 // then throws; that failure is rewrapped as ProgramException.
                 string sqlcommand = "select isclient from btype where typeId=@typeId";
 
-                using (DbCommand commend = DbInstance.GetSqlStringCommand(sqlcommand))
+                using (DbCommand command = DbInstance.GetSqlStringCommand(sqlcommand))
                 {
-                    DbInstance.AddInParameter(commend, "@typeId", DbType.String, btypeId);
-                    int count = (int)DbInstance.ExecuteScalar(commend);
+                    DbInstance.AddInParameter(command, "@typeId", DbType.String, btypeId);
+                    int isClient = (int)DbInstance.ExecuteScalar(command);
                     // Any positive isclient value counts as a customer. Zero or negative values
                     // mean supplier.
-                    if (count > 0)
+                    if (isClient > 0)
                     {
                         return true;
                     }
@@ -394,10 +394,10 @@ namespace ZalvoLio.DAL
             try
             {
                 string sqlcommand = "select b.fullname as depName from employee a join department b on a.department=b.typeId  Where a.TypeID = @etypeId";
-                using (DbCommand commend = DbInstance.GetSqlStringCommand(sqlcommand))
+                using (DbCommand command = DbInstance.GetSqlStringCommand(sqlcommand))
                 {
-                    DbInstance.AddInParameter(commend, "@etypeId", DbType.String, etypeId);
-                    return (string)DbInstance.ExecuteScalar(commend);
+                    DbInstance.AddInParameter(command, "@etypeId", DbType.String, etypeId);
+                    return (string)DbInstance.ExecuteScalar(command);
                 }
             }
             catch (CrmCustomException)
@@ -423,16 +423,16 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                using (DbCommand commend = DbInstance.GetStoredProcCommand("sy_GetJieOneGathering"))
+                using (DbCommand command = DbInstance.GetStoredProcCommand("sy_GetJieOneGathering"))
                 { 
                         // billNumber must parse as an Int32. Empty or non-numeric input makes
                         // Convert throw FormatException, and input too large for Int32 throws
                         // OverflowException; both are rewrapped as ProgramException.
-                        DbInstance.AddInParameter(commend, "@custom1", DbType.Int32, Convert.ToInt32(billNumber));
+                        DbInstance.AddInParameter(command, "@custom1", DbType.Int32, Convert.ToInt32(billNumber));
                         // The procedure requires this output parameter to be bound. Its value is
                         // never read back; only the first result set is returned.
-                        DbInstance.AddOutParameter(commend, "@custom2", DbType.Decimal, 0);
-                        return DbInstance.ExecuteDataSet(commend).Tables[0];
+                        DbInstance.AddOutParameter(command, "@custom2", DbType.Decimal, 0);
+                        return DbInstance.ExecuteDataSet(command).Tables[0];
          
                 }
             }
@@ -461,10 +461,10 @@ namespace ZalvoLio.DAL
                 // Returns every column of the bill header row whose vchcode matches. A missing
                 // bill gives an empty table.
                 string sqlcommand = "select * from dlyndx where vchcode=@vchcode";
-                using (DbCommand commend = DbInstance.GetSqlStringCommand(sqlcommand))
+                using (DbCommand command = DbInstance.GetSqlStringCommand(sqlcommand))
                 {
-                    DbInstance.AddInParameter(commend, "@vchcode", DbType.String, billNumberId);
-                    return DbInstance.ExecuteDataSet(commend).Tables[0];
+                    DbInstance.AddInParameter(command, "@vchcode", DbType.String, billNumberId);
+                    return DbInstance.ExecuteDataSet(command).Tables[0];
 
                 }
             }
@@ -490,12 +490,12 @@ namespace ZalvoLio.DAL
             {
                 // billType is not passed on. The procedure reads bill lines from the "dly" table
                 // set, using the fixed operator "00001".
-                using (DbCommand commend = DbInstance.GetStoredProcCommand("P_XIWA_JXCLoadDly"))
+                using (DbCommand command = DbInstance.GetStoredProcCommand("P_XIWA_JXCLoadDly"))
                 {
-                    DbInstance.AddInParameter(commend, "@Vchcode", DbType.String, billNumberId);
-                    DbInstance.AddInParameter(commend, "@dbname", DbType.String, "dly");
-                    DbInstance.AddInParameter(commend, "@operatorid", DbType.String, "00001");
-                    return DbInstance.ExecuteDataSet(commend).Tables[0];
+                    DbInstance.AddInParameter(command, "@Vchcode", DbType.String, billNumberId);
+                    DbInstance.AddInParameter(command, "@dbname", DbType.String, "dly");
+                    DbInstance.AddInParameter(command, "@operatorid", DbType.String, "00001");
+                    return DbInstance.ExecuteDataSet(command).Tables[0];
                 }
             }
             catch (CrmCustomException)
