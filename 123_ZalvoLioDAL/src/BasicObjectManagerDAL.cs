@@ -37,22 +37,22 @@ namespace ZalvoLio.DAL
             // carrying only the message.
             try
             {
-                string strObejctA = CrmBizObjectTypeDBMap.ToDBString(objectA);
-                string strObejctB = CrmBizObjectTypeDBMap.ToDBString(objectB);
+                string strObjectA = CrmBizObjectTypeDBMap.ToDBString(objectA);
+                string strObjectB = CrmBizObjectTypeDBMap.ToDBString(objectB);
                 //首先看否存在
-                DbCommand dda;
+                DbCommand existsCommand;
                 // This lookup matches all four columns in this exact direction only. A link stored
                 // the other way round, with B as ObjectA, is not seen, and the procedure still
                 // runs.
                 string sqlstr = "SELECT 1 FROM [CRM_CoObject] WHERE [ObjectA]=@objectA and [ObjectATypeID]=@objectATypeId and [ObjectB]=@objectB and [ObjectBTypeID]=@objectBTypeId";
-                dda = DbInstance.GetSqlStringCommand(sqlstr);
-                DbInstance.AddInParameter(dda, "objectA", DbType.String, strObejctA);
-                DbInstance.AddInParameter(dda, "objectATypeId", DbType.String, objectATypeId);
-                DbInstance.AddInParameter(dda, "objectB", DbType.String, strObejctB);
-                DbInstance.AddInParameter(dda, "objectBTypeId", DbType.String, objectBTypeId);
+                existsCommand = DbInstance.GetSqlStringCommand(sqlstr);
+                DbInstance.AddInParameter(existsCommand, "objectA", DbType.String, strObjectA);
+                DbInstance.AddInParameter(existsCommand, "objectATypeId", DbType.String, objectATypeId);
+                DbInstance.AddInParameter(existsCommand, "objectB", DbType.String, strObjectB);
+                DbInstance.AddInParameter(existsCommand, "objectBTypeId", DbType.String, objectBTypeId);
                 // The existence check and the insert are two separate round trips. Two concurrent
                 // callers can both see no row and both insert.
-                DataTable relation = DbInstance.ExecuteDataSet(dda).Tables[0];
+                DataTable relation = DbInstance.ExecuteDataSet(existsCommand).Tables[0];
                 //如果不存在,则插入
                 if (relation.Rows.Count == 0)
                 {
@@ -60,13 +60,13 @@ namespace ZalvoLio.DAL
                     {
                         DbInstance.AddInParameter(dc, "@intDirection", DbType.Int32, Convert.ToInt32(nDirection));
                         DbInstance.AddInParameter(dc, "@chvCreatorTypeID", DbType.String, this.CurrentUserInfo.TypeID);
-                        DbInstance.AddInParameter(dc, "@chvObjectA", DbType.String, strObejctA);
+                        DbInstance.AddInParameter(dc, "@chvObjectA", DbType.String, strObjectA);
                         // In the existence check the type ids were passed raw, but the procedure
                         // receives them through ReplaceSqlInjectChar. If that function changes an
                         // id, the check and the insert look at different values and a duplicate
                         // can get through.
                         DbInstance.AddInParameter(dc, "@chvObjectATypeID", DbType.String, objectATypeId.ReplaceSqlInjectChar());
-                        DbInstance.AddInParameter(dc, "@chvObjectB", DbType.String, strObejctB);
+                        DbInstance.AddInParameter(dc, "@chvObjectB", DbType.String, strObjectB);
                         DbInstance.AddInParameter(dc, "@chvObjectBTypeID", DbType.String, objectBTypeId.ReplaceSqlInjectChar());
                         DbInstance.AddInParameter(dc, "@intRelation", DbType.Int32, nRelation);
                         DbInstance.AddInParameter(dc, "@chvDescription", DbType.String, description.ReplaceSqlInjectChar());
@@ -108,8 +108,8 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                string strObejctA = CrmBizObjectTypeDBMap.ToDBString(objectA);
-                string strObejctB = CrmBizObjectTypeDBMap.ToDBString(objectB);
+                string strObjectA = CrmBizObjectTypeDBMap.ToDBString(objectA);
+                string strObjectB = CrmBizObjectTypeDBMap.ToDBString(objectB);
                 string createTypeId = base.CurrentUserInfo.TypeID;//创建者
                 StringBuilder sbSQL = new StringBuilder();
                 for (int i = 0; i < objectBTypeIds.Length; i++)
@@ -129,23 +129,23 @@ namespace ZalvoLio.DAL
                 }
                 // All blocks go out as one batch in a single round trip. An empty objectBTypeIds
                 // array yields an empty command text, which ExecuteNonQuery is still asked to run.
-                using (DbCommand dda = DbInstance.GetSqlStringCommand(sbSQL.ToString()))
+                using (DbCommand insertCommand = DbInstance.GetSqlStringCommand(sbSQL.ToString()))
                 {
-                    DbInstance.AddInParameter(dda, "objectA", DbType.String, strObejctA);
-                    DbInstance.AddInParameter(dda, "objectATypeId", DbType.String, objectATypeId.ReplaceSqlInjectChar());
-                    DbInstance.AddInParameter(dda, "objectB", DbType.String, strObejctB);
-                    DbInstance.AddInParameter(dda, "direction", DbType.Int32, Convert.ToInt32(nDirection));
-                    DbInstance.AddInParameter(dda, "creatorTypeId", DbType.String, createTypeId);
-                    DbInstance.AddInParameter(dda, "relation", DbType.Int32, nRelation);
-                    DbInstance.AddInParameter(dda, "description", DbType.String, description.ReplaceSqlInjectChar());
+                    DbInstance.AddInParameter(insertCommand, "objectA", DbType.String, strObjectA);
+                    DbInstance.AddInParameter(insertCommand, "objectATypeId", DbType.String, objectATypeId.ReplaceSqlInjectChar());
+                    DbInstance.AddInParameter(insertCommand, "objectB", DbType.String, strObjectB);
+                    DbInstance.AddInParameter(insertCommand, "direction", DbType.Int32, Convert.ToInt32(nDirection));
+                    DbInstance.AddInParameter(insertCommand, "creatorTypeId", DbType.String, createTypeId);
+                    DbInstance.AddInParameter(insertCommand, "relation", DbType.Int32, nRelation);
+                    DbInstance.AddInParameter(insertCommand, "description", DbType.String, description.ReplaceSqlInjectChar());
                     // These names must match the {0} suffixes written into the SQL text above. The
                     // two loops walk the same array, so index i here is the same i used when the
                     // text was built.
                     for (int i = 0; i < objectBTypeIds.Length; i++)
                     {
-                        DbInstance.AddInParameter(dda, "objectBTypeId" + i, DbType.String, objectBTypeIds[i].ReplaceSqlInjectChar());
+                        DbInstance.AddInParameter(insertCommand, "objectBTypeId" + i, DbType.String, objectBTypeIds[i].ReplaceSqlInjectChar());
                     }
-                    DbInstance.ExecuteNonQuery(dda);
+                    DbInstance.ExecuteNonQuery(insertCommand);
                 }
             }
             catch (CrmCustomException)
@@ -354,7 +354,7 @@ namespace ZalvoLio.DAL
                 // The B type id is left out, so every link between this A record and any record of
                 // type B is removed. That is why the helper receives null for objectBTypeId.
                 string delSql = "delete  from CRM_CoObject where (ObjectA=@objectA and ObjectB=@objectB and ObjectATypeID=@objectATypeId)";
-                string reverDelSql = "delete  from CRM_CoObject where (ObjectB=@objectA and ObjectA=@objectB and ObjectBTypeID=@objectATypeId)";
+                string reversedDelSql = "delete  from CRM_CoObject where (ObjectB=@objectA and ObjectA=@objectB and ObjectBTypeID=@objectATypeId)";
                 switch (nDirection)
                 {
                     case CoObjectDirection.Ab:
@@ -363,11 +363,11 @@ namespace ZalvoLio.DAL
                         ExecuteCoObjectDelete(delSql, objectA, objectATypeId, objectB, null);
                         break;
                     case CoObjectDirection.Ba:
-                        ExecuteCoObjectDelete(reverDelSql, objectA, objectATypeId, objectB, null);
+                        ExecuteCoObjectDelete(reversedDelSql, objectA, objectATypeId, objectB, null);
                         break;
                     case CoObjectDirection.Both:
                         ExecuteCoObjectDelete(delSql, objectA, objectATypeId, objectB, null);
-                        ExecuteCoObjectDelete(reverDelSql, objectA, objectATypeId, objectB, null);
+                        ExecuteCoObjectDelete(reversedDelSql, objectA, objectATypeId, objectB, null);
                         break;
                 }
             }
@@ -575,10 +575,10 @@ namespace ZalvoLio.DAL
                     // throws.
                     foreach (DataRow item in dtCoObject.Rows)
                     {
-                        object obj = Convert.ToInt32(item["object"]);
-                        if (!dic.ContainsKey(Convert.ToInt32(obj)))
+                        int objectValue = Convert.ToInt32(item["object"]);
+                        if (!dic.ContainsKey(objectValue))
                         {
-                            dic.Add(Convert.ToInt32(obj), Convert.ToBoolean(item["checked"]));
+                            dic.Add(objectValue, Convert.ToBoolean(item["checked"]));
                         }
                     }
                     // One dictionary is added per result set, even when that set is empty. This
