@@ -852,7 +852,7 @@ namespace ZalvoLio.DAL
                     Object obj = DbInstance.ExecuteScalar(cmd);
                     // ExecuteScalar returns null when the query finds no row. When a row exists,
                     // the constant 1 is returned, so any non-null result means true.
-                    return (obj == null ? false : true);
+                    return obj != null;
                 }
             }
             catch (CrmCustomException)
