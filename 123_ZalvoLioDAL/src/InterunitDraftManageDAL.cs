@@ -277,7 +277,7 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(dbCommand, "@Name", DbType.String, draftName);
                     // ExecuteScalar returns null when no row matches, and that means the name is
                     // free.
-                    return DbInstance.ExecuteScalar(dbCommand) == null ? false : true;
+                    return DbInstance.ExecuteScalar(dbCommand) != null;
                 }
             }
             catch (CrmCustomException)
