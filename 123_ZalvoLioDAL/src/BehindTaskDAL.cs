@@ -45,7 +45,7 @@ namespace ZalvoLio.DAL
                             SET @TaskID=@@IDENTITY";
             try
             {
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(SQL.ToString()))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(SQL))
                 {
                     DbInstance.AddInParameter(dbCommand, "@EmployeeTypeID", DbType.String, item.CreatorTypeID);
                     DbInstance.AddInParameter(dbCommand, "@ExecuteAction", DbType.Int32, item.TaskType);
