@@ -20,7 +20,7 @@ namespace ZalvoLio.DAL
             string strSql = "delete CRM_DataSyncMapInfo where object=@obj";
             try
             {
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql.ToString()))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     // The parameter names are given without "@". The same bare names are used
                     // throughout this class.
@@ -56,7 +56,7 @@ namespace ZalvoLio.DAL
                 // Looks up the mapping by this system's category. nodeTypeId and dep are accepted
                 // but not used in the query.
                 string strSql = "select crmtypeid,erpnodetypeid  from CRM_DataSyncMapInfo where crmtypeid=@styleTypeId and object=@obj and direction=@direction";
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql.ToString()))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "styleTypeId", DbType.String, styleTypeId);
                     // direction must be a numeric string. A non-numeric value throws
@@ -89,7 +89,7 @@ namespace ZalvoLio.DAL
                 // The mirror of SelectCRMStyle, keyed by the external node id instead. styleTypeId
                 // and dep are not used.
                 string strSql = "select crmtypeid,erpnodetypeid from CRM_DataSyncMapInfo where erpnodetypeid=@nodeTypeId and object=@obj and direction=@direction";
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql.ToString()))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "nodeTypeId", DbType.String, nodeTypeId);
                     DbInstance.AddInParameter(dbCommand, "direction", DbType.Int32, Convert.ToInt32(direction));
@@ -124,7 +124,7 @@ namespace ZalvoLio.DAL
                 // both directions for that node are repointed. If nothing matches, nothing changes
                 // and no error is raised.
                 string strSql = @"update CRM_DataSyncMapInfo set crmtypeid=@styleTypeId,dep=@dep where erpnodetypeid=@nodeTypeId and object=@obj";
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql.ToString()))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "nodeTypeId", DbType.String, nodeTypeId);
                     DbInstance.AddInParameter(dbCommand, "dep", DbType.String, dep);
@@ -157,7 +157,7 @@ namespace ZalvoLio.DAL
                 // Matches on this system's category and object kind regardless of direction, and
                 // repoints the external node.
                 string strSql = @"update CRM_DataSyncMapInfo set erpnodetypeid=@nodeTypeId,dep=@dep where crmtypeid=@styleTypeId and object=@obj";
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql.ToString()))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "nodeTypeId", DbType.String, nodeTypeId);
                     DbInstance.AddInParameter(dbCommand, "dep", DbType.String, dep);
@@ -190,7 +190,7 @@ namespace ZalvoLio.DAL
                 // Adds a row unconditionally, so callers must check SelectCRMStyle or
                 // SelectERPStyle first to avoid duplicate mappings.
                 string strSql = @"insert CRM_DataSyncMapInfo(crmtypeid,erpnodetypeid,object,dep,direction) values(@styleTypeId,@nodeTypeId,@obj,@dep,@direction)";
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql.ToString()))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "nodeTypeId", DbType.String, nodeTypeId); 
                     DbInstance.AddInParameter(dbCommand, "dep", DbType.String, dep);
