@@ -66,8 +66,8 @@ namespace ZalvoLio.DAL
                     }
                     // ExecuteScalar returns null when no row matches. Convert.ToInt32(null) gives
                     // 0, so a missing setting reads as width 0.
-                    object mumObject = DbInstance.ExecuteScalar(dbCommand);
-                    return Convert.ToInt32(mumObject);
+                    object width = DbInstance.ExecuteScalar(dbCommand);
+                    return Convert.ToInt32(width);
                 }
             }
             catch (CrmCustomException)
