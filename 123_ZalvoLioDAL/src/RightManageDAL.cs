@@ -1180,13 +1180,13 @@ namespace ZalvoLio.DAL
                     DbInstance.AddOutParameter(command, "@handPerson", DbType.AnsiString, 30);
                     DbInstance.ExecuteNonQuery(command);
 
-                    object o = DbInstance.GetParameterValue(command, "CreatorTypeID");
-                    object oo = DbInstance.GetParameterValue(command, "handPerson");
+                    object creatorTypeId = DbInstance.GetParameterValue(command, "CreatorTypeID");
+                    object handPerson = DbInstance.GetParameterValue(command, "handPerson");
                     // Visibility is inferred from the outputs: the record counts as visible when
                     // the procedure returned a creator or a handler. A record with neither is
                     // reported as not visible.
-                    return ((o == null ? string.Empty : o.ToString()) != string.Empty
-                        || (oo == null ? string.Empty : oo.ToString()) != string.Empty);
+                    return ((creatorTypeId == null ? string.Empty : creatorTypeId.ToString()) != string.Empty
+                        || (handPerson == null ? string.Empty : handPerson.ToString()) != string.Empty);
                 }
             }
             #region
