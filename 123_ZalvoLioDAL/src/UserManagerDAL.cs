@@ -369,12 +369,12 @@ namespace ZalvoLio.DAL
             {
                 // 先从员工表取出员工姓名用于作为登录名
                 string sql = @"SELECT Name FROM CRM_Employee WHERE TypeID =@typeId";
-                DbCommand dbcommom = DbInstance.GetSqlStringCommand(sql);
-                DbInstance.AddInParameter(dbcommom, "@typeId", System.Data.DbType.String, typeId);
+                DbCommand nameCommand = DbInstance.GetSqlStringCommand(sql);
+                DbInstance.AddInParameter(nameCommand, "@typeId", System.Data.DbType.String, typeId);
                 // When the employee is missing, ExecuteScalar returns null and ToString throws.
                 // The general catch then turns that into ProgramException before any login is
                 // created.
-                string strName = DbInstance.ExecuteScalar(dbcommom).ToString();
+                string strName = DbInstance.ExecuteScalar(nameCommand).ToString();
 
                 // The stored procedure reports its outcome through the return value. It is read
                 // after ExecuteNonQuery.
