@@ -298,12 +298,12 @@ namespace ZalvoLio.DAL
                         throw new BusinessException("业务类型错误！");
                 }
 
-                using (DbCommand cmd1 = DbInstance.GetSqlStringCommand(sql))
+                using (DbCommand idCommand = DbInstance.GetSqlStringCommand(sql))
                 {
-                    this.DbInstance.AddInParameter(cmd1, "@typeId", DbType.String, typeId);
+                    this.DbInstance.AddInParameter(idCommand, "@typeId", DbType.String, typeId);
                     // Throws when no record has this typeId, since Rows[0] does not exist; that
                     // error is logged and wrapped as ProgramException.
-                    id = (int)DbInstance.ExecuteDataSet(cmd1).Tables[0].Rows[0]["ID"];
+                    id = (int)DbInstance.ExecuteDataSet(idCommand).Tables[0].Rows[0]["ID"];
                 }
                 // The enum name becomes both the table suffix and the link type, e.g. Fee reads
                 // CRM_Fee with ObjectA and ObjectB equal to 'Fee'.
