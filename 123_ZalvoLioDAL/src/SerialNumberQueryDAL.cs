@@ -68,7 +68,7 @@ namespace ZalvoLio.DAL
             // Returns true only when the ERP database has a sysdata table whose DBVersion row
             // equals one of the two accepted values exactly. A missing table, a missing row or any
             // other value gives false.
-            DataTable dt = new DataTable();
+            DataTable dt;
             //判断是否存在sysdata表
             using (System.Data.Common.DbCommand cmd = DbInstance.GetSqlStringCommand("select 1 from dbo.sysobjects where id = object_id(N'[dbo].[sysdata]') and OBJECTPROPERTY(id, N'IsUserTable') = 1"))
             {
@@ -111,40 +111,40 @@ namespace ZalvoLio.DAL
                     #region 合并SQL条件
                     // Starting from "WHERE 1=1" lets each optional condition be appended with AND,
                     // whichever ones are present.
-                    string Filtr1 = " WHERE 1=1 ";
+                    string traceWhere = " WHERE 1=1 ";
                     if (!string.IsNullOrWhiteSpace(filter.SerialNumber))
                     {
                         // The user text stays a bound parameter, and only the surrounding
                         // wildcards are concatenated in SQL. Any % or _ typed by the user still
                         // acts as a wildcard.
-                        Filtr1 = Filtr1 + " AND st.snNo like '%' + @snNo + '%'";
+                        traceWhere = traceWhere + " AND st.snNo like '%' + @snNo + '%'";
                     }
                     // With both dates the range is inclusive at both ends. With one date only that
                     // bound applies.
                     if ((filter.StartBuyDate != null) && (filter.EndBuyDate != null))
                     {
-                        Filtr1 = Filtr1 + "AND st.dlydate BETWEEN @startBuyDate AND @endBuyDate";
+                        traceWhere = traceWhere + "AND st.dlydate BETWEEN @startBuyDate AND @endBuyDate";
 
                     }
                     else if (filter.StartBuyDate != null)
                     {
-                        Filtr1 = Filtr1 + "AND st.dlydate >= @startBuyDate";
+                        traceWhere = traceWhere + "AND st.dlydate >= @startBuyDate";
                     }
                     else if (filter.EndBuyDate != null)
                     {
-                        Filtr1 = Filtr1 + "AND st.dlydate <= @endBuyDate";
+                        traceWhere = traceWhere + "AND st.dlydate <= @endBuyDate";
                     }
                     // Partner and product names live in btype and ptype, which are joined outside
                     // the subquery, so these conditions go in a second WHERE applied after the
                     // joins.
-                    string Filtr2 = " WHERE 1=1 ";
+                    string joinedWhere = " WHERE 1=1 ";
                     if (!string.IsNullOrWhiteSpace(filter.InterunitTypeID))
                     {
-                        Filtr2 = Filtr2 + " AND b.bfullname LIKE '%' + @interunitName + '%'";
+                        joinedWhere = joinedWhere + " AND b.bfullname LIKE '%' + @interunitName + '%'";
                     }
                     if (!string.IsNullOrWhiteSpace(filter.CommodityTypeID))
                     {
-                        Filtr2 = Filtr2 + " AND d.pname LIKE '%' + @commodityName + '%'";
+                        joinedWhere = joinedWhere + " AND d.pname LIKE '%' + @commodityName + '%'";
                     }
                     #endregion
                     // Traces whose isDeleted is 1 show an empty document number. TOP 50 has no
@@ -173,8 +173,8 @@ namespace ZalvoLio.DAL
                                                             st.state
                                                     FROM      Sn_trace st
                                                             LEFT OUTER JOIN dlyndx dn ON st.vchcode = dn.vchcode
-                                                    " + Filtr1 +
-                            @" ) a LEFT JOIN dbo.btype b ON a.btypeid = b.btypeid LEFT JOIN dbo.Vchtype c ON a.vchtype = c.vchtype LEFT JOIN dbo.ptype d ON a.ptypeid = d.ptypeid " + Filtr2 + "";
+                                                    " + traceWhere +
+                            @" ) a LEFT JOIN dbo.btype b ON a.btypeid = b.btypeid LEFT JOIN dbo.Vchtype c ON a.vchtype = c.vchtype LEFT JOIN dbo.ptype d ON a.ptypeid = d.ptypeid " + joinedWhere + "";
                     using (System.Data.Common.DbCommand cmd = DbInstance.GetSqlStringCommand(sqlStatement))
                     {
                         // All five parameters are added even when their condition was left out of
@@ -193,7 +193,7 @@ namespace ZalvoLio.DAL
                     #region 合并SQL条件
                     // Serial-only search. It uses the same fuzzy match and the same 50-row limit
                     // as FilterType 1, with no date, partner or product condition.
-                    string filter1 = " st.snNo like '%' + @snNo + '%'";
+                    string snNoCondition = " st.snNo like '%' + @snNo + '%'";
                     #endregion
 
                     string sql= "" +
@@ -220,7 +220,7 @@ namespace ZalvoLio.DAL
                                                 st.state
                                         FROM      Sn_trace st
                                                 LEFT OUTER JOIN dlyndx dn ON st.vchcode = dn.vchcode
-                                        WHERE   " + filter1 + @"
+                                        WHERE   " + snNoCondition + @"
                                     ) a
                                     LEFT JOIN dbo.btype b ON a.btypeid = b.btypeid
                                     LEFT JOIN dbo.Vchtype c ON a.vchtype = c.vchtype
@@ -265,50 +265,50 @@ namespace ZalvoLio.DAL
         public DataTable GetSerialNumberV3ORA8(SerialNumberFilter filter)
         {
             // This method does not look at FilterType. Every filter field present is applied.
-            DataTable dtSerialNumberGlorious = new DataTable();
+            DataTable dtSerialNumberGlorious;
             try
             {
                 #region 合并SQL条件
-                string Filtr1 = " WHERE 1=1 ";
+                string serialWhere = " WHERE 1=1 ";
                 if (!string.IsNullOrWhiteSpace(filter.SerialNumber))
                 {
                     // This is an exact match on e.Serial in the final select. The batch first
                     // gathers bills with a fuzzy LIKE on the same serial, and this narrows the
                     // result afterwards.
-                    Filtr1 = Filtr1 + " AND e.serial = @FilterSerial";
+                    serialWhere = serialWhere + " AND e.serial = @FilterSerial";
                 }
                 if (!string.IsNullOrWhiteSpace(filter.InterunitTypeID))
                 {
-                    // Quotes are doubled because Filtr1 is spliced into a T-SQL string literal
+                    // Quotes are doubled because serialWhere is spliced into a T-SQL string literal
                     // that is later run by sp_executesql. Inside that literal, '' becomes a single
                     // quote. @FilterInterunit and @FilterCommodity are bound there from
                     // @interunitName and @commodityName.
-                    Filtr1 = Filtr1 + " AND d.fullname LIKE ''%'' + @FilterInterunit + ''%''";
+                    serialWhere = serialWhere + " AND d.fullname LIKE ''%'' + @FilterInterunit + ''%''";
                 }
                 if (!string.IsNullOrWhiteSpace(filter.CommodityTypeID))
                 {
-                    Filtr1 = Filtr1 + " AND c.fullname LIKE ''%'' + @FilterCommodity + ''%''";
+                    serialWhere = serialWhere + " AND c.fullname LIKE ''%'' + @FilterCommodity + ''%''";
                 }
                 if ((filter.StartBuyDate != null) && (filter.EndBuyDate != null))
                 {
                     // A row matches if either its into-stock time or its out-of-stock time falls
                     // in the range, both ends inclusive. With a single bound, either time meeting
                     // it is enough.
-                    Filtr1 = Filtr1 + "AND ((e.InKtypeTime >= @FilterStart AND e.InKtypeTime <= @FilterEnd) OR (e.OutKtypeTime >= @FilterStart AND e.OutKtypeTime <= @FilterEnd))";
+                    serialWhere = serialWhere + "AND ((e.InKtypeTime >= @FilterStart AND e.InKtypeTime <= @FilterEnd) OR (e.OutKtypeTime >= @FilterStart AND e.OutKtypeTime <= @FilterEnd))";
                 }
                 else if (filter.StartBuyDate != null)
                 {
-                    Filtr1 = Filtr1 + "AND (e.InKtypeTime >= @FilterStart or e.OutKtypeTime >= @FilterStart)";
+                    serialWhere = serialWhere + "AND (e.InKtypeTime >= @FilterStart or e.OutKtypeTime >= @FilterStart)";
                 }
                 else if (filter.EndBuyDate != null)
                 {
-                    Filtr1 = Filtr1 + "AND (e.InKtypeTime <= @FilterEnd or e.OutKtypeTime <= @FilterEnd)";
+                    serialWhere = serialWhere + "AND (e.InKtypeTime <= @FilterEnd or e.OutKtypeTime <= @FilterEnd)";
                 }
                 #endregion
                 // Bills containing the serial are gathered from BillIndex, LendIndex and
                 // SerialAdjustIndex into #temp, ordered by BillDate. One page of them is copied
                 // into #easy, then joined to bill, product and partner names and to the serial
-                // rows, and Filtr1 filters that last join. If @Serial is empty, the batch returns
+                // rows, and serialWhere filters that last join. If @Serial is empty, the batch returns
                 // the empty #temp first. Tables[0] then has #temp's columns rather than the name
                 // columns.
                 string sqlStatement = @"
@@ -547,7 +547,7 @@ LEFT JOIN dbo.billname as b ON a.billtype = b.billtype
 LEFT JOIN dbo.ptype as c ON a.ptypeid = c.typeId 
 LEFT JOIN dbo.btype as d ON a.dealbtypeid = d.typeid 
 inner JOIN gp_inoutPtypeSerial as e ON a.billnumberid = e.billnumberid 
-" + Filtr1 + @"'	
+" + serialWhere + @"'	
 EXEC sp_executesql @SQL, N'@FilterSerial NVARCHAR(4000), @FilterInterunit NVARCHAR(4000), @FilterCommodity NVARCHAR(4000), @FilterStart DATETIME, @FilterEnd DATETIME', @snNO, @interunitName, @commodityName, @startBuyDate, @endBuyDate
 
 --以上代码是exec Gp_QuerySerialBill @OperatorId='00001',@Serial='1',@ModebtnSel=2,@intPageNo=1,@chrRowsReturn='0',@ETypeId='',@DTypeId='',@STypeId='00001',@dealbtypeid='',@KTypeId='',@PTypeId=''
