@@ -236,23 +236,23 @@ namespace ZalvoLio.DAL
                         return null;
                     }
                     var resultDt = ds.Tables[0];
-                    var properyDt = ds.Tables[1];
+                    var propertyDt = ds.Tables[1];
                     // Only the first value row is copied into the metadata. If there is no value
                     // row, every FieldValue keeps its empty string.
                     if (resultDt != null && resultDt.Rows.Count > 0)
                     {
                         var row = resultDt.Rows[0];
-                        foreach (DataRow properyRow in properyDt.Rows)
+                        foreach (DataRow propertyRow in propertyDt.Rows)
                         {
                             // Each metadata row names a column of the same table that SELECT *
                             // returned, so the lookup by FieldName finds a column in the value
                             // row.
-                            properyRow["FieldValue"] = row[properyRow["FieldName"].ToString()];
+                            propertyRow["FieldValue"] = row[propertyRow["FieldName"].ToString()];
                         }
                     }
                     // A table that exists always has columns, so this yields the metadata table.
                     // null covers only an empty column list.
-                    return properyDt.Rows.Count > 0 ? properyDt : null;
+                    return propertyDt.Rows.Count > 0 ? propertyDt : null;
                 }
             }
             catch (CrmCustomException)
@@ -405,26 +405,26 @@ namespace ZalvoLio.DAL
                     if (ds.Tables.Count > 1)
                     {
                         var resultDt = ds.Tables[0];
-                        var properyDt = ds.Tables[1];
+                        var propertyDt = ds.Tables[1];
 
-                        if (properyDt != null)
+                        if (propertyDt != null)
                         {
-                            foreach (DataRow properyRow in properyDt.Rows)
+                            foreach (DataRow propertyRow in propertyDt.Rows)
                             {
                                 // Metadata rows whose column is not in the result are skipped, so
                                 // neither the dictionary nor the renaming touches them.
-                                if (resultDt.Columns.Contains(properyRow["FieldName"].ToString()))
+                                if (resultDt.Columns.Contains(propertyRow["FieldName"].ToString()))
                                 {
                                     // The key is the display name, or the field name plus
                                     // "_NoDisplay" when there is none. For example, column F1 with
                                     // no display name gives "F1_NoDisplay". The value is {
                                     // FieldType, DecimalLength }.
-                                    fieldPropertyDic.Add(!string.IsNullOrWhiteSpace(properyRow["DisplayName"].ToString()) ? properyRow["DisplayName"].ToString() : properyRow["FieldName"] + "_NoDisplay", new string[] { properyRow["FieldType"].ToString(), properyRow["DecimalLength"].ToString() });
+                                    fieldPropertyDic.Add(!string.IsNullOrWhiteSpace(propertyRow["DisplayName"].ToString()) ? propertyRow["DisplayName"].ToString() : propertyRow["FieldName"] + "_NoDisplay", new string[] { propertyRow["FieldType"].ToString(), propertyRow["DecimalLength"].ToString() });
                                     // The column is renamed with the same key as the dictionary,
                                     // so callers can look up each column's type and decimal places
                                     // by its new name. A rename that collides with an existing
                                     // column name also throws.
-                                    resultDt.Columns[properyRow["FieldName"].ToString()].ColumnName = !string.IsNullOrWhiteSpace(properyRow["DisplayName"].ToString()) ? properyRow["DisplayName"].ToString() : properyRow["FieldName"] + "_NoDisplay";
+                                    resultDt.Columns[propertyRow["FieldName"].ToString()].ColumnName = !string.IsNullOrWhiteSpace(propertyRow["DisplayName"].ToString()) ? propertyRow["DisplayName"].ToString() : propertyRow["FieldName"] + "_NoDisplay";
                                 }
                             }
                         }
