@@ -72,7 +72,7 @@ namespace ZalvoLio.DAL
             {
                 // Counts today's posts per category, using only data types 1 and 10. DateDiff by
                 // day equal to 0 means the post was created on the server's current calendar day.
-                string highlighTopicSqlStr = @"
+                string highlightTopicSqlStr = @"
 
                         SELECT 
                             STYLE,COUNT(STYLE) AS STYLECOUNT 
@@ -89,7 +89,7 @@ namespace ZalvoLio.DAL
                         [CRM_BbsColumn] AS a 
                         LEFT JOIN FunCRM_GetEmployeeBBSRigth(@EmployeeTypeID) AS b ON a.[TypeID]=b.[ColumnTypeID]
                         LEFT JOIN ({0}) AS C ON (A.TYPEID=C.STYLE)
-                    ", highlighTopicSqlStr);
+                    ", highlightTopicSqlStr);
                 // The extra select column starts with a comma because it is placed directly after
                 // the fixed field list. A category with no posts today gets 0 instead of NULL.
                 fromTableExt.Append(@"
