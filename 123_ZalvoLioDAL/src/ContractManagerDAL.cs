@@ -959,12 +959,12 @@ namespace ZalvoLio.DAL
                     // An output parameter that holds the total row count for paging. The size
                     // argument has no effect on an Int32.
                     DbInstance.AddOutParameter(cmd, "@RowCount", DbType.Int32, 14);
-                    DataTable te = DbInstance.ExecuteDataSet(cmd).Tables[0];
+                    DataTable result = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // Read @RowCount only after ExecuteDataSet has finished, because output
                     // parameters are filled only when the result has been fully read. The cast to
                     // int throws if the procedure leaves @RowCount NULL.
                     totalCount = (int)DbInstance.GetParameterValue(cmd, "@RowCount");
-                    return te;
+                    return result;
                 }
             }
             catch (CrmCustomException)
@@ -1016,7 +1016,7 @@ namespace ZalvoLio.DAL
 
         public string getContractInterunit(string TypeId)
         {
-            string sql = string.Format("SELECT coInterunitTypeID FROM [CRM_ContractManage] WHERE [TypeID]=@TypeId");
+            string sql = "SELECT coInterunitTypeID FROM [CRM_ContractManage] WHERE [TypeID]=@TypeId";
             try
             {
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
