@@ -859,7 +859,7 @@ namespace ZalvoLio.DAL
         /// </summary>
         public string getPriceInterunit(string TypeId)
         {
-            string cmd = string.Format(@"SELECT coInterunitTypeID FROM [CRM_ProvidePrice] WHERE [TypeID]=@TypeId");
+            string cmd = @"SELECT coInterunitTypeID FROM [CRM_ProvidePrice] WHERE [TypeID]=@TypeId";
 
             try
             {
