@@ -1155,7 +1155,7 @@ namespace ZalvoLio.DAL
         /// </summary>
         public string getSaleRegisterInterunit(string TypeId)
         {
-            string sql = string.Format(@"SELECT BuyerTypeID FROM [CRM_SalesRegister] WHERE [TypeID]=@TypeId");
+            string sql = @"SELECT BuyerTypeID FROM [CRM_SalesRegister] WHERE [TypeID]=@TypeId";
             try
             {
                 using (DbCommand dbCmd = DbInstance.GetSqlStringCommand(sql))
