@@ -1801,12 +1801,12 @@ namespace ZalvoLio.DAL
 
                     // LastMoney is kept only when the new level is 12. At any other level it is
                     // written as 0.
-                    var lastMonyVal = processNoteInfo.SaleTaskLevel == 12 ? processNoteInfo.LastMoney : 0;
+                    var lastMoney = processNoteInfo.SaleTaskLevel == (int)SalesTaskStatus.FailFinished ? processNoteInfo.LastMoney : 0;
                     const string sqlStr = @"UPDATE [CRM_SalesTask] SET [CompleteDate] = @date,[LastMoney] = @LastMoney,[StatusID] = @statusId WHERE [TypeID] = @salesTaskTypeId";
                     using (DbCommand sqlCommand = DbInstance.GetSqlStringCommand(sqlStr))
                     {
                         DbInstance.AddInParameter(sqlCommand, "@date", DbType.DateTime, processNoteInfo.SaleTaskLevelModifDate);
-                        DbInstance.AddInParameter(sqlCommand, "@LastMoney", DbType.Decimal, lastMonyVal.HasValue ? lastMonyVal : 0);
+                        DbInstance.AddInParameter(sqlCommand, "@LastMoney", DbType.Decimal, lastMoney.HasValue ? lastMoney : 0);
                         DbInstance.AddInParameter(sqlCommand, "@statusId", DbType.String, processNoteInfo.SaleTaskLevel);
                         DbInstance.AddInParameter(sqlCommand, "@salesTaskTypeId", DbType.Int32, processNoteInfo.SaleTaskID);
                         DbInstance.ExecuteNonQuery(sqlCommand);
@@ -2581,7 +2581,7 @@ namespace ZalvoLio.DAL
         /// <returns></returns>
         public string getSalesTaskInterunit(string TypeId)
         {
-            string sqlStr = string.Format(@"SELECT InterunitTypeID FROM [CRM_SalesTask] WHERE [TypeID]=@TypeId");
+            string sqlStr = @"SELECT InterunitTypeID FROM [CRM_SalesTask] WHERE [TypeID]=@TypeId";
             try
             {
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sqlStr))
