@@ -197,7 +197,7 @@ namespace ZalvoLio.DAL
             {
                 string strSql = "";
                 strSql = string.Format("select [Name] from dbo.{0}", typeInfo.TableName);
-                strSql += string.Format(" where TypeID=@typeid");
+                strSql += " where TypeID=@typeid";
                 // The same exception as in SelectNodePath: departments are looked up without the
                 // extra filter.
                 if (typeInfo.TableName.ToLower() != "crm_department" && !string.IsNullOrWhiteSpace(typeInfo.SqlWhere))
@@ -498,7 +498,7 @@ namespace ZalvoLio.DAL
                 }
                 // Rows come back sorted by id, not by depth. The path order is only right when ids
                 // grow from root to leaf.
-                strSql += string.Format(" order by id ");
+                strSql += " order by id ";
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(strSql))
                 {
                     for (int i = 0; i < pathIds.Length; i++)
