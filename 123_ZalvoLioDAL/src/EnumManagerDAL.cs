@@ -516,7 +516,7 @@ namespace ZalvoLio.DAL
       // Distinct removes a column listed twice, such as a user field that is also the name field,
       // so it is selected only once. The comparison is case-sensitive, so "[Name]" and "[name]"
       // both stay.
-      filedList = filedList.Select<string, string>(s => s).Distinct().ToList();
+      filedList = filedList.Distinct().ToList();
       return string.Join(",", filedList);
     }
 
