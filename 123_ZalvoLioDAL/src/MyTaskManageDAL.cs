@@ -909,7 +909,7 @@ namespace ZalvoLio.DAL
                     this.DbInstance.AddInParameter(cmd, "@chvExcutorName", DbType.String, filter.ExcutorName.ReplaceSqlInjectChar());
                     this.DbInstance.AddInParameter(cmd, "@chvDepartment", DbType.String,filter.DepartmentTypeId);
                     this.DbInstance.AddInParameter(cmd, "@nStyle", DbType.Int32, filter.ClassID);
-                    this.DbInstance.AddInParameter(cmd, "@chvFlag", DbType.Int32, (int?)filter.TaskStyle);
+                    this.DbInstance.AddInParameter(cmd, "@chvFlag", DbType.Int32, filter.TaskStyle);
                     this.DbInstance.AddInParameter(cmd, "@PageIndex", DbType.Int32, pageIndex);
                     this.DbInstance.AddInParameter(cmd, "@PageSize", DbType.Int32, pageSize);
                     this.DbInstance.AddInParameter(cmd, "@chvSortField", DbType.String, sortField);
@@ -960,7 +960,7 @@ namespace ZalvoLio.DAL
                     this.DbInstance.AddInParameter(cmd, "@chvExcutorName", DbType.String, filter.ExcutorName.ReplaceSqlInjectChar());
                     this.DbInstance.AddInParameter(cmd, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
                     this.DbInstance.AddInParameter(cmd, "@nStyle", DbType.Int32, filter.ClassID);
-                    this.DbInstance.AddInParameter(cmd, "@chvFlag", DbType.String, (int?)filter.TaskStyle);
+                    this.DbInstance.AddInParameter(cmd, "@chvFlag", DbType.String, filter.TaskStyle);
                     this.DbInstance.AddInParameter(cmd, "@PageIndex", DbType.Int32, pageIndex);
                     this.DbInstance.AddInParameter(cmd, "@PageSize", DbType.Int32, pageSize);
                     this.DbInstance.AddInParameter(cmd, "@chvSortField", DbType.String, sortField);
