@@ -39,7 +39,7 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(myConn, "@chvExcutorName", DbType.String, filter.ExcutorName.ReplaceSqlInjectChar());
                     DbInstance.AddInParameter(myConn, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
                     DbInstance.AddInParameter(myConn, "@nStyle", DbType.Int32, filter.ClassID);
-                    DbInstance.AddInParameter(myConn, "@chvFlag", DbType.String, (int?)filter.TaskStyle);
+                    DbInstance.AddInParameter(myConn, "@chvFlag", DbType.String, filter.TaskStyle);
                     DbInstance.AddInParameter(myConn, "@PageIndex", DbType.Int32, pageIndex);
                     DbInstance.AddInParameter(myConn, "@PageSize", DbType.Int32, pageSize);
                     DbInstance.AddInParameter(myConn, "@chvSortField", DbType.String, sortField);
