@@ -2257,7 +2257,7 @@ WHERE a.NodeID=@nodeId and a.flag=1) a";
                     DbInstance.AddInParameter(dbCmd, "@FlowID", DbType.Int32, instance.FlowID);
                     DbInstance.AddInParameter(dbCmd, "@InstanceTypeID", DbType.String, instance.TypeID);
                     DbInstance.AddInParameter(dbCmd, "@curNodeId", DbType.Int32, instance.NodeID);
-                    DbInstance.AddInParameter(dbCmd, "@FlowType", DbType.Int32, (int)WorkFlowType.WF);
+                    DbInstance.AddInParameter(dbCmd, "@FlowType", DbType.Int32, WorkFlowType.WF);
                     DbInstance.AddInParameter(dbCmd, "@gotoNext", DbType.Int32, isGotoNext);
                     DbInstance.AddOutParameter(dbCmd, "@notifyEnd", DbType.Int32, 0);
                     DbInstance.AddOutParameter(dbCmd, "@notifyWritor", DbType.Int32, 0);
@@ -2300,7 +2300,7 @@ WHERE a.NodeID=@nodeId and a.flag=1) a";
                 using (DbCommand dbCmd = DbInstance.GetStoredProcCommand(strSpName))
                 {
                     DbInstance.AddInParameter(dbCmd, "@FlowID", DbType.Int32, flowId);
-                    DbInstance.AddInParameter(dbCmd, "@FlowType", DbType.Int32, (int)WorkFlowType.WF);
+                    DbInstance.AddInParameter(dbCmd, "@FlowType", DbType.Int32, WorkFlowType.WF);
                     DbInstance.AddInParameter(dbCmd, "@TypeId", DbType.String, typeId);
                     DbInstance.AddInParameter(dbCmd, "@ID", DbType.Int32, signId);
                     DbInstance.AddInParameter(dbCmd, "@AutiAction", DbType.Int32, auditAction);
