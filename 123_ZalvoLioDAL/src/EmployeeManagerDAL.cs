@@ -1267,7 +1267,7 @@ namespace ZalvoLio.DAL
 
                 if (!filter.IncludeAdmin)
                 {
-                    excludeIdList.Add("0000000000");
+                    excludeIdList.Add(ConstDefined.AdminTypeID);
                 }
                 if (!filter.Includeself)
                 {
