@@ -435,7 +435,7 @@ namespace ZalvoLio.DAL
                     {
                         for (int i = 0; i < ids.Length; i++)
                         {
-                            // Only EmployeeDepart ids are unquoted. For the style trees the raw
+                            // Only Department ids are unquoted. For the style trees the raw
                             // split piece is bound, quotes included, and it is used both as a
                             // prefix for the LIKE test and as an IN value.
                             DbInstance.AddInParameter(cmd, "@id" + i, DbType.String, type == TreeType.Department ? UnquoteId(ids[i]) : ids[i]);
