@@ -112,7 +112,7 @@ namespace ZalvoLio.DAL
                     // so table 0 has a row. Only the first row is read; the join to CRM_OnlineUser
                     // can return more than one.
                     LoginUserInfo user = new LoginUserInfo(ds.Tables[0].Rows[0]);
-                    // A locked account still gets its user object alongside the LockState error.
+                    // A locked account still gets its user object alongside the IsLockLogin error.
                     // The batch has already raised LogonNumber and LatestLogonTime by this point.
                     if (user.IsLockLogin)
                         authInfo.Error = UserAuthenticationErrorType.IsLockLogin;
