@@ -192,7 +192,7 @@ namespace ZalvoLio.DAL
             }
         }
 
-        const string eidtPwdSql = @"update CRM_LoginUser set Password=@Password,LastEditPassWordTime=getdate() where InnerObjectTypeID=@typeid";
+        const string editPwdSql = @"update CRM_LoginUser set Password=@Password,LastEditPassWordTime=getdate() where InnerObjectTypeID=@typeid";
         /// <summary>
         /// 通过员工编码查询对应登陆名的历史密码
         /// </summary>
