@@ -239,8 +239,8 @@ namespace ZalvoLio.DAL
             try
             {
                 List<string> paramNames = logIds.Select((id, index) => "@Id" + index).ToList();
-                var codStr = string.Format("DELETE CRM_InterunitTelLog WHERE Id IN({0})", string.Join(",", paramNames));
-                using (DbCommand cmd = DbInstance.GetSqlStringCommand(codStr))
+                var deleteSql = string.Format("DELETE CRM_InterunitTelLog WHERE Id IN({0})", string.Join(",", paramNames));
+                using (DbCommand cmd = DbInstance.GetSqlStringCommand(deleteSql))
                 {
                     for (int i = 0; i < logIds.Count; i++)
                     {
@@ -274,8 +274,8 @@ namespace ZalvoLio.DAL
         {
             try
             {
-                var codStr = string.Format("UPDATE CRM_InterunitTelLog SET InterunitTypeID=@InterunitTypeID WHERE Id IN({0})", string.Join(",", logIds));
-                using (DbCommand cmd = DbInstance.GetSqlStringCommand(codStr))
+                var updateSql = string.Format("UPDATE CRM_InterunitTelLog SET InterunitTypeID=@InterunitTypeID WHERE Id IN({0})", string.Join(",", logIds));
+                using (DbCommand cmd = DbInstance.GetSqlStringCommand(updateSql))
                 {
                     DbInstance.AddInParameter(cmd, "@InterunitTypeID", DbType.String, interunitid ?? string.Empty);
                     DbInstance.ExecuteNonQuery(cmd);
