@@ -1225,14 +1225,14 @@ namespace ZalvoLio.DAL
                                         }
                                     case "LTAG_LINKMAN_BIRTHDAY":
                                         {
-                                            DateTime temdtm;
+                                            DateTime birthday;
                                             if (DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
                                                 tempValue = Convert.ToDateTime("1900-1-1");
                                             else
                                             {
                                                 // A date the current culture cannot parse is stored
                                                 // as 1900-1-1, just like an empty cell.
-                                                if (DateTime.TryParse(tempValue.ToString(), out temdtm))
+                                                if (DateTime.TryParse(tempValue.ToString(), out birthday))
                                                     tempValue = Convert.ToDateTime(tempValue);
                                                 else
                                                     tempValue = Convert.ToDateTime("1900-1-1");
@@ -1853,10 +1853,10 @@ namespace ZalvoLio.DAL
                                                 if (DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
                                                     tempValue = 0;
                                             }
-                                            decimal temdecimal;
-                                            if (!decimal.TryParse(tempValue.ToString(), out temdecimal))
-                                                temdecimal = 0;
-                                            DbInstance.SetParameterValue(ModCommand, "numPrice", temdecimal);
+                                            decimal price;
+                                            if (!decimal.TryParse(tempValue.ToString(), out price))
+                                                price = 0;
+                                            DbInstance.SetParameterValue(ModCommand, "numPrice", price);
                                             break;
                                         }
                                     // Cost price can throw when required and empty. A non-numeric
@@ -1873,10 +1873,10 @@ namespace ZalvoLio.DAL
                                                 if (DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
                                                     tempValue = 0;
                                             }
-                                            decimal temdecimal;
-                                            if (!decimal.TryParse(tempValue.ToString(), out temdecimal))
-                                                temdecimal = 0;
-                                            DbInstance.SetParameterValue(ModCommand, "CostsPrice", temdecimal);
+                                            decimal costPrice;
+                                            if (!decimal.TryParse(tempValue.ToString(), out costPrice))
+                                                costPrice = 0;
+                                            DbInstance.SetParameterValue(ModCommand, "CostsPrice", costPrice);
                                             break;
                                         }
                                     case "TAG_COMMODITY_DESCRIPTION":
