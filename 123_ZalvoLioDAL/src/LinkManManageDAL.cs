@@ -738,8 +738,8 @@ namespace ZalvoLio.DAL
                 {
                     DbInstance.AddInParameter(dbCommand, "@ID", DbType.Int32, wefid);
 
-                    DataTable dsReturn = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
-                    return dsReturn.Rows.Count > 0 ? dsReturn.Rows[0] : null;
+                    DataTable dtReturn = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                    return dtReturn.Rows.Count > 0 ? dtReturn.Rows[0] : null;
                 }
             }
             catch (CrmCustomException)
