@@ -219,13 +219,13 @@ namespace ZalvoLio.DAL
                     // The bool flag is sent under an Int32 type, so the procedure receives 1 for a
                     // totals request and 0 otherwise.
                     DbInstance.AddInParameter(cmd, "@isTotal", DbType.Int32, isTotal);
-                    DataSet dt = DbInstance.ExecuteDataSet(cmd);
+                    DataSet ds = DbInstance.ExecuteDataSet(cmd);
                     // The procedure returns two result sets. The first holds the page of rows and
                     // the second holds a single cell with the total row count. If that second
                     // table or its first row is missing, the index throws and the caller gets a
                     // ProgramException instead of a count.
-                    RowCount = int.Parse(dt.Tables[1].Rows[0][0].ToString());
-                    return dt.Tables[0];
+                    RowCount = int.Parse(ds.Tables[1].Rows[0][0].ToString());
+                    return ds.Tables[0];
                 }
             }
             catch (CrmCustomException)
@@ -287,11 +287,11 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(cmd, "@PageIndex", DbType.Int32, pageIndex);
                     DbInstance.AddInParameter(cmd, "@PageSize", DbType.Int32, pageSize);
                     DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
-                    DataSet dt = DbInstance.ExecuteDataSet(cmd);
+                    DataSet ds = DbInstance.ExecuteDataSet(cmd);
                     // As with the statistics query, the total comes from the first cell of the
                     // second result set. A missing second table or an empty one throws.
-                    RowCount = int.Parse(dt.Tables[1].Rows[0][0].ToString());
-                    return dt.Tables[0];
+                    RowCount = int.Parse(ds.Tables[1].Rows[0][0].ToString());
+                    return ds.Tables[0];
                 }
             }
             catch (CrmCustomException)
