@@ -23,34 +23,34 @@ namespace ZalvoLio.DAL
                 filter.ExcutorName = string.IsNullOrEmpty(filter.ExcutorName) ? string.Empty : filter.ExcutorName;
                 // The procedure pages the results itself using @PageIndex and @PageSize, and only
                 // the first result table is returned.
-                using (var myConn = DbInstance.GetStoredProcCommand("spCRM_MyTaskListTeam"))
+                using (var cmd = DbInstance.GetStoredProcCommand("spCRM_MyTaskListTeam"))
                 {
-                    DbInstance.AddInParameter(myConn, "@chvKeywords", DbType.String, filter.Keywords.ReplaceSqlInjectChar());
+                    DbInstance.AddInParameter(cmd, "@chvKeywords", DbType.String, filter.Keywords.ReplaceSqlInjectChar());
 
                     // The status enum is cast to a nullable int and passed as a string parameter.
                     // When no status is set, the procedure receives null.
-                    DbInstance.AddInParameter(myConn, "@chvStatus", DbType.String, (int?)filter.Status);
-                    DbInstance.AddInParameter(myConn, "@chvStyle", DbType.String, filter.DelegationType.HasValue ? filter.DelegationType.Value.ToDataBaseName() : string.Empty);
-                    DbInstance.AddInParameter(myConn, "@dtmDateLowerLimit", DbType.DateTime, filter.StartCreateDate);
-                    DbInstance.AddInParameter(myConn, "@dtmDateUpperLimit", DbType.DateTime, filter.EndCreateDate);
-                    DbInstance.AddInParameter(myConn, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
-                    DbInstance.AddInParameter(myConn, "@chvCreatorName", DbType.String, filter.CreatorName.ReplaceSqlInjectChar());
-                    DbInstance.AddInParameter(myConn, "@chvGroupID", DbType.Int32, filter.GroupID);
-                    DbInstance.AddInParameter(myConn, "@chvExcutorName", DbType.String, filter.ExcutorName.ReplaceSqlInjectChar());
-                    DbInstance.AddInParameter(myConn, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
-                    DbInstance.AddInParameter(myConn, "@nStyle", DbType.Int32, filter.ClassID);
-                    DbInstance.AddInParameter(myConn, "@chvFlag", DbType.String, filter.TaskStyle);
-                    DbInstance.AddInParameter(myConn, "@PageIndex", DbType.Int32, pageIndex);
-                    DbInstance.AddInParameter(myConn, "@PageSize", DbType.Int32, pageSize);
-                    DbInstance.AddInParameter(myConn, "@chvSortField", DbType.String, sortField);
+                    DbInstance.AddInParameter(cmd, "@chvStatus", DbType.String, (int?)filter.Status);
+                    DbInstance.AddInParameter(cmd, "@chvStyle", DbType.String, filter.DelegationType.HasValue ? filter.DelegationType.Value.ToDataBaseName() : string.Empty);
+                    DbInstance.AddInParameter(cmd, "@dtmDateLowerLimit", DbType.DateTime, filter.StartCreateDate);
+                    DbInstance.AddInParameter(cmd, "@dtmDateUpperLimit", DbType.DateTime, filter.EndCreateDate);
+                    DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
+                    DbInstance.AddInParameter(cmd, "@chvCreatorName", DbType.String, filter.CreatorName.ReplaceSqlInjectChar());
+                    DbInstance.AddInParameter(cmd, "@chvGroupID", DbType.Int32, filter.GroupID);
+                    DbInstance.AddInParameter(cmd, "@chvExcutorName", DbType.String, filter.ExcutorName.ReplaceSqlInjectChar());
+                    DbInstance.AddInParameter(cmd, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
+                    DbInstance.AddInParameter(cmd, "@nStyle", DbType.Int32, filter.ClassID);
+                    DbInstance.AddInParameter(cmd, "@chvFlag", DbType.String, filter.TaskStyle);
+                    DbInstance.AddInParameter(cmd, "@PageIndex", DbType.Int32, pageIndex);
+                    DbInstance.AddInParameter(cmd, "@PageSize", DbType.Int32, pageSize);
+                    DbInstance.AddInParameter(cmd, "@chvSortField", DbType.String, sortField);
                     // The procedure sets @RowCount to the total number of matching rows across all
                     // pages. It is read only after ExecuteDataSet has finished, because output
                     // parameters are filled only once the results have been consumed.
-                    DbInstance.AddOutParameter(myConn, "@RowCount", DbType.Int32, 14);
-                    DataTable dataTable = DbInstance.ExecuteDataSet(myConn).Tables[0];
+                    DbInstance.AddOutParameter(cmd, "@RowCount", DbType.Int32, 14);
+                    DataTable dataTable = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // Convert.ToInt32 turns a DBNull output into an exception rather than 0, so
                     // the procedure must always set @RowCount.
-                    rowCount = Convert.ToInt32(DbInstance.GetParameterValue(myConn, "@RowCount"));
+                    rowCount = Convert.ToInt32(DbInstance.GetParameterValue(cmd, "@RowCount"));
                     return dataTable;
                 }
             }
@@ -75,21 +75,21 @@ namespace ZalvoLio.DAL
                 filter.CreatorName = string.IsNullOrEmpty(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.GroupID = filter.GroupID.HasValue ? filter.GroupID : 0;
                 filter.ExcutorName = string.IsNullOrEmpty(filter.ExcutorName) ? string.Empty : filter.ExcutorName;
-                using (var myConn = DbInstance.GetStoredProcCommand("spCRM_MyTaskListForTeamSummary"))
+                using (var cmd = DbInstance.GetStoredProcCommand("spCRM_MyTaskListForTeamSummary"))
                 {
 
-                    DbInstance.AddInParameter(myConn, "@dtmDateLowerLimit", DbType.DateTime, filter.StartCreateDate);
-                    DbInstance.AddInParameter(myConn, "@dtmDateUpperLimit", DbType.DateTime, filter.EndCreateDate);
-                    DbInstance.AddInParameter(myConn, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
-                    DbInstance.AddInParameter(myConn, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
-                    DbInstance.AddInParameter(myConn, "@CreatorTypeID", DbType.String, filter.CreatorTypeIds);
-                    DbInstance.AddInParameter(myConn, "@chvGroupID", DbType.Int32, filter.GroupID);
-                    DbInstance.AddInParameter(myConn, "@intPageNo", DbType.Int32, pageIndex);
-                    DbInstance.AddInParameter(myConn, "@intCount", DbType.Int32, pageSize);
+                    DbInstance.AddInParameter(cmd, "@dtmDateLowerLimit", DbType.DateTime, filter.StartCreateDate);
+                    DbInstance.AddInParameter(cmd, "@dtmDateUpperLimit", DbType.DateTime, filter.EndCreateDate);
+                    DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
+                    DbInstance.AddInParameter(cmd, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
+                    DbInstance.AddInParameter(cmd, "@CreatorTypeID", DbType.String, filter.CreatorTypeIds);
+                    DbInstance.AddInParameter(cmd, "@chvGroupID", DbType.Int32, filter.GroupID);
+                    DbInstance.AddInParameter(cmd, "@intPageNo", DbType.Int32, pageIndex);
+                    DbInstance.AddInParameter(cmd, "@intCount", DbType.Int32, pageSize);
                     // The sort is fixed at -1 and the sortField argument is ignored. Unlike the
                     // team task list, this method returns no total row count.
-                    DbInstance.AddInParameter(myConn, "@chvSort", DbType.String, -1);
-                    DataTable dataTable = DbInstance.ExecuteDataSet(myConn).Tables[0];
+                    DbInstance.AddInParameter(cmd, "@chvSort", DbType.String, -1);
+                    DataTable dataTable = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     return dataTable;
                 }
             }
@@ -204,22 +204,22 @@ namespace ZalvoLio.DAL
                 if (filter.EndDate.HasValue)
                     filter.EndDate = filter.EndDate.Value.ToLateNight();
 
-                using (var myConn = DbInstance.GetStoredProcCommand("spCRM_ScheduleInspect"))
+                using (var cmd = DbInstance.GetStoredProcCommand("spCRM_ScheduleInspect"))
                 {
-                    DbInstance.AddInParameter(myConn, "@chvKeywords", DbType.String, filter.Keywords);
-                    DbInstance.AddInParameter(myConn, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
-                    DbInstance.AddInParameter(myConn, "@dtmStartDate", DbType.DateTime, filter.BeginDate);
-                    DbInstance.AddInParameter(myConn, "@dtmEndDate", DbType.DateTime, filter.EndDate);
-                    DbInstance.AddInParameter(myConn, "@chvCreatorName", DbType.String, filter.CreatorName.ReplaceSqlInjectChar());
-                    DbInstance.AddInParameter(myConn, "@chvGroupID", DbType.Int32, filter.GroupID);
+                    DbInstance.AddInParameter(cmd, "@chvKeywords", DbType.String, filter.Keywords);
+                    DbInstance.AddInParameter(cmd, "@chvDepartment", DbType.String, filter.DepartmentTypeId);
+                    DbInstance.AddInParameter(cmd, "@dtmStartDate", DbType.DateTime, filter.BeginDate);
+                    DbInstance.AddInParameter(cmd, "@dtmEndDate", DbType.DateTime, filter.EndDate);
+                    DbInstance.AddInParameter(cmd, "@chvCreatorName", DbType.String, filter.CreatorName.ReplaceSqlInjectChar());
+                    DbInstance.AddInParameter(cmd, "@chvGroupID", DbType.Int32, filter.GroupID);
                     // The nullable bool maps to 1 for true, 0 for false and null when unset. Null
                     // lets the procedure skip this condition.
-                    DbInstance.AddInParameter(myConn, "@chvStyle", DbType.String, filter.IsOpen.HasValue ? (filter.IsOpen.Value ? 1 : 0) : (int?)null);
-                    DbInstance.AddInParameter(myConn, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
+                    DbInstance.AddInParameter(cmd, "@chvStyle", DbType.String, filter.IsOpen.HasValue ? (filter.IsOpen.Value ? 1 : 0) : (int?)null);
+                    DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
                     // QueryRange is sent as its underlying integer value, so changing the enum's
                     // values changes what the procedure receives.
-                    DbInstance.AddInParameter(myConn, "@Range", DbType.Int32, (int)filter.QueryRange);
-                    DataTable dataTable = DbInstance.ExecuteDataSet(myConn).Tables[0];
+                    DbInstance.AddInParameter(cmd, "@Range", DbType.Int32, (int)filter.QueryRange);
+                    DataTable dataTable = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     return dataTable;
                 }
             }
@@ -299,15 +299,15 @@ namespace ZalvoLio.DAL
                     filter.GroupMembers = string.Join(",", filter.GroupMembers.Split(',').Select(str => "'" + str.Replace("'", "''") + "'"));
                 }
 
-                using (var myConn = DbInstance.GetStoredProcCommand("spCRM_EmployeeWorkTotal3"))
+                using (var cmd = DbInstance.GetStoredProcCommand("spCRM_EmployeeWorkTotal3"))
                 {
-                    DbInstance.AddInParameter(myConn, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
-                    DbInstance.AddInParameter(myConn, "@CreatorTypeID", DbType.String, filter.CreatorTypeIDs);
-                    DbInstance.AddInParameter(myConn, "@chvDepartment", DbType.String, filter.Department);
-                    DbInstance.AddInParameter(myConn, "@chvGroupName", DbType.String, filter.GroupMembers);
-                    DbInstance.AddInParameter(myConn, "@startdate", DbType.DateTime, filter.StartDate);
-                    DbInstance.AddInParameter(myConn, "@enddate", DbType.DateTime, filter.EndDate);
-                    DataTable dataTable = DbInstance.ExecuteDataSet(myConn).Tables[0];
+                    DbInstance.AddInParameter(cmd, "@chvEmployeeTypeID", DbType.String, CurrentUserInfo.TypeID);
+                    DbInstance.AddInParameter(cmd, "@CreatorTypeID", DbType.String, filter.CreatorTypeIDs);
+                    DbInstance.AddInParameter(cmd, "@chvDepartment", DbType.String, filter.Department);
+                    DbInstance.AddInParameter(cmd, "@chvGroupName", DbType.String, filter.GroupMembers);
+                    DbInstance.AddInParameter(cmd, "@startdate", DbType.DateTime, filter.StartDate);
+                    DbInstance.AddInParameter(cmd, "@enddate", DbType.DateTime, filter.EndDate);
+                    DataTable dataTable = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     return dataTable;
                 }
             }
