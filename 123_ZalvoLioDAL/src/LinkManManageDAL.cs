@@ -263,8 +263,8 @@ namespace ZalvoLio.DAL
                     DbInstance.AddInParameter(dbCommand, "@nPageSize", DbType.Int32, pageSize);
                     DbInstance.AddInParameter(dbCommand, "@returnAll", DbType.Int32, returnAll);//是否全部返回
 
-                    DataTable dr = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
-                    return dr;
+                    DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                    return dt;
                 }
             }
             catch (CrmCustomException)
