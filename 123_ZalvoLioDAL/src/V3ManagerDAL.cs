@@ -732,8 +732,8 @@ namespace ZalvoLio.DAL
                 // The partner's client flag decides both which procedure is called and the nType
                 // passed to it. This means one extra query is always made before the statement
                 // itself.
-                bool b = this.IsClient(btypeId);
-                if (!b)
+                bool isClient = this.IsClient(btypeId);
+                if (!isClient)
                 {
                     // Non-client partners use this procedure with nType 1. Clients keep the
                     // default procedure with nType 2.
@@ -742,7 +742,7 @@ namespace ZalvoLio.DAL
                 using (DbCommand dbCommand = this.DbInstance.GetStoredProcCommand(sqlName))
                 {
                     this.DbInstance.AddInParameter(dbCommand, "@OperatorID", DbType.String, "00001");
-                    if (!b)
+                    if (!isClient)
                     {
                         this.DbInstance.AddInParameter(dbCommand, "@nTYpe", DbType.Int32, 1);
                     }
