@@ -220,8 +220,7 @@ namespace ZalvoLio.Business.Flow
                 {
                     foreach (DataRow dr in dt.Rows)
                     {
-                        WorkFlowInstanceInfo item = new WorkFlowInstanceInfo();
-                        item = new WorkFlowInstanceInfo(dr);
+                        WorkFlowInstanceInfo item = new WorkFlowInstanceInfo(dr);
                         // Exctor holds "EmployeeTypeID,Name,Opinion" entries joined by '|'.
                         item.Exctor = GetExcutor(this.Dal, dr["TypeID"].ToString(), Convert.ToInt32(dr["NodeId"].ToString()));
                         // The node's handler ID is filled only in the mode IsAuditMode detects.
@@ -839,17 +838,17 @@ namespace ZalvoLio.Business.Flow
         {
             try
             {
-                List<WorkFlowNodeDetailInfo> listNodeDetai = new List<WorkFlowNodeDetailInfo>();
+                List<WorkFlowNodeDetailInfo> listNodeDetail = new List<WorkFlowNodeDetailInfo>();
                 DataTable dt = this.Dal.SelectWorkFlowNodeDetail(TypeID, NodeID, Style, stepsId, nodeType);
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     foreach (DataRow dr in dt.Rows)
                     {
-                        listNodeDetai.Add(new WorkFlowNodeDetailInfo(dr));
+                        listNodeDetail.Add(new WorkFlowNodeDetailInfo(dr));
                     }
                 }
 
-                return listNodeDetai;
+                return listNodeDetail;
             }
             catch (Common.Exception.CrmCustomException) { throw; }
             catch (Exception ex)
@@ -1039,8 +1038,7 @@ namespace ZalvoLio.Business.Flow
         {
             try
             {
-                DataTable dt = new DataTable();
-                dt = this.Dal.SelectWorkFlowInstanceByTypeId(typeId);
+                DataTable dt = this.Dal.SelectWorkFlowInstanceByTypeId(typeId);
 
                 // This never returns null. Callers in this class rely on that when they read the
                 // subject, creator and dates.
@@ -1615,27 +1613,27 @@ namespace ZalvoLio.Business.Flow
 
             // Unlike WorkFlowProcessNode, this leaves the creator out when the creator is the one
             // submitting.
-            bool notityMaker = (model.NodeID.Value != retNextNodeId && model.CreatorTypeID != CurrentUserInfo.TypeID);
+            bool notifyMaker = (model.NodeID.Value != retNextNodeId && model.CreatorTypeID != CurrentUserInfo.TypeID);
 
             if (isNodeHandled == 1)
             {
-                MsgResult.Errors.AddRange(this.workFlowSendMsg(notityMaker, model.NodeID.Value, "WriteForm", "", retNextNodeId
+                MsgResult.Errors.AddRange(this.workFlowSendMsg(notifyMaker, model.NodeID.Value, "WriteForm", "", retNextNodeId
                     , model.TypeID, "", WorkFlowNodeStylesType.Writor._Value, 0, coSysObject, null, wxmessageinfo).Errors);
             }
             else if (isEnd == 1)
             {
                 // Only the end message uses the caller's style. The other branches set the style
                 // themselves.
-                MsgResult.Errors.AddRange(this.workFlowSendMsg(notityMaker, model.NodeID.Value, "WorkFlowEnd", "", retNextNodeId
+                MsgResult.Errors.AddRange(this.workFlowSendMsg(notifyMaker, model.NodeID.Value, "WorkFlowEnd", "", retNextNodeId
                     , model.TypeID, "", style, 0, coSysObject, null, wxmessageinfo).Errors);
             }
             else
             {
-                MsgResult.Errors.AddRange(this.workFlowSendMsg(notityMaker, model.NodeID.Value, "AMD", "Add", retNextNodeId
+                MsgResult.Errors.AddRange(this.workFlowSendMsg(notifyMaker, model.NodeID.Value, "AMD", "Add", retNextNodeId
                     , model.TypeID, "", WorkFlowNodeStylesType.Signatary._Value, 0, coSysObject, null, wxmessageinfo).Errors);
             }
 
-            MsgResult.Errors.AddRange(this.workFlowSendMsg(notityMaker, model.NodeID.Value, "AMD", "Add", retNextNodeId, model.TypeID, ""
+            MsgResult.Errors.AddRange(this.workFlowSendMsg(notifyMaker, model.NodeID.Value, "AMD", "Add", retNextNodeId, model.TypeID, ""
                     , WorkFlowNodeStylesType.Receiver._Value, 0, coSysObject, null, wxmessageinfo).Errors);
 
             //添加向下流转流程
@@ -2540,8 +2538,8 @@ namespace ZalvoLio.Business.Flow
                 // one of them.
                 if (nodeId != null && formId != null)
                 {
-                    DataTable dtFiedLimit = Dal.SelectFieldLimitByNode(nodeId.Value, formId.Value, objType, sysObjTempId.ToString());
-                    foreach (DataRow dr in dtFiedLimit.Rows)
+                    DataTable dtFieldLimit = Dal.SelectFieldLimitByNode(nodeId.Value, formId.Value, objType, sysObjTempId.ToString());
+                    foreach (DataRow dr in dtFieldLimit.Rows)
                     {
                         // Only IsShow "0" hides a field. Any other value, NULL included, leaves it
                         // visible.
@@ -2637,8 +2635,8 @@ namespace ZalvoLio.Business.Flow
                 {
                     // The same rules apply as in the overload above, but the limits are looked up
                     // for the current user on this instance.
-                    DataTable dtFiedLimit = Dal.SelectFieldLimitByNode(CurrentUserInfo.TypeID, instanceTypeId, nodeId.Value);
-                    foreach (DataRow dr in dtFiedLimit.Rows)
+                    DataTable dtFieldLimit = Dal.SelectFieldLimitByNode(CurrentUserInfo.TypeID, instanceTypeId, nodeId.Value);
+                    foreach (DataRow dr in dtFieldLimit.Rows)
                     {
                         if (dr["IsShow"].ToString() == "0")
                         {
@@ -2677,8 +2675,8 @@ namespace ZalvoLio.Business.Flow
                 inputFields = new List<string>();
                 // The same IsShow and IsInput rules apply here, for the flow linked to a business
                 // object.
-                DataTable dtFiedLimit = Dal.SelectFieldLimitBySysObject(CurrentUserInfo.TypeID, objType, wfInstanceTypeId, sysObjTempId);
-                foreach (DataRow dr in dtFiedLimit.Rows)
+                DataTable dtFieldLimit = Dal.SelectFieldLimitBySysObject(CurrentUserInfo.TypeID, objType, wfInstanceTypeId, sysObjTempId);
+                foreach (DataRow dr in dtFieldLimit.Rows)
                 {
                     if (dr["IsShow"].ToString() == "0")
                     {
@@ -2744,7 +2742,7 @@ namespace ZalvoLio.Business.Flow
                             MsgType = MessageType.MSG_WORKFLOW,
                             Content = CurrentUserInfo.Name + " 对工作流【" + wfInfo.Subject + "】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』",
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.WorkFlowComment,
@@ -2936,7 +2934,7 @@ namespace ZalvoLio.Business.Flow
                         MsgType = MessageType.MSG_WORKFLOW,
                         Content = CurrentUserInfo.Name + " 转发了一条工作流【" + subject + "】给您，批注如下：" + remark + "『[RESLINK:查看详情|" + instanceTypeId + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.WorkFlowComment,
