@@ -5,6 +5,7 @@ using System.Linq;
 using ZalvoLio.Business.MyTask;
 using ZalvoLio.Business.WeiXinManage;
 using ZalvoLio.Common;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Configuration;
@@ -194,7 +195,7 @@ namespace ZalvoLio.Business.Flow
         /// <param name="wxmessageinfo">待办消息内容实体</param>
         public void AddPriceSendChk(List<string> lst, PriceDetail info, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
-            // Quote approval request. SourceType PriceMessage links the message back to the quote.
+            // Quote approval request. SourceType ProPrice links the message back to the quote.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
                 MsgType = MessageType.Remind,
@@ -601,7 +602,7 @@ namespace ZalvoLio.Business.Flow
                     }
                     // info was loaded at the start of this method, so CheckStatus is whatever the
                     // store held at that moment. The "all approved" notice and the sign request
-                    // are sent only when it reads Checked.
+                    // are sent only when it reads CheckPass.
                     if (info.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> lstCheck =
@@ -638,7 +639,7 @@ namespace ZalvoLio.Business.Flow
                             // The sign request below reuses im, so it also goes out from the
                             // administrator, not the approver.
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.Contract,
                                 info.Subject, fe.Opinion, true, fe.Remark);
@@ -827,7 +828,7 @@ namespace ZalvoLio.Business.Flow
                         if (lstCanNoCheck != null && lstCanNoCheck.Count > 0)
                         {
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.Contract,
                                 info.Subject, "yes", true, fe.Remark);
@@ -1058,7 +1059,7 @@ namespace ZalvoLio.Business.Flow
                         if (lstCanNoCheck != null && lstCanNoCheck.Count > 0)
                         {
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.Activity,
                                 info.Subject, fe.Opinion, true, fe.Remark).Errors);
@@ -1257,7 +1258,7 @@ namespace ZalvoLio.Business.Flow
                         if (lstCanNoCheck != null && lstCanNoCheck.Count > 0)
                         {
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.Activity,
                                 info.Subject, "yes", true, fe.Remark).Errors);
@@ -1363,7 +1364,7 @@ namespace ZalvoLio.Business.Flow
                         // im is switched to the administrator sender only for this final notice.
                         // Nothing after it in this branch reuses im.
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.Activity,
                             info.Subject, fe.Opinion, true, fe.Remark).Errors);
@@ -1425,7 +1426,7 @@ namespace ZalvoLio.Business.Flow
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         msgResult.Errors.AddRange(MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.Activity,
                             info.Subject, "yes", true, fe.Remark).Errors);
@@ -1528,7 +1529,7 @@ namespace ZalvoLio.Business.Flow
                         // empty, but the creator is always added, so it is never empty here.
                         lstCanNoCheck.Add(info.CreatorTypeID);
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.Price,
                             info.Subject, fe.Opinion, true, fe.Remark);
@@ -1694,7 +1695,7 @@ namespace ZalvoLio.Business.Flow
                         }
                         lstCanNoCheck.Add(info.CreatorTypeID);
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         // On an ignore that completes approval, "yes" is passed so the result
                         // reads as approved.
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
@@ -1937,7 +1938,7 @@ namespace ZalvoLio.Business.Flow
                         if (lstCanNoCheck != null && lstCanNoCheck.Count > 0)
                         {
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.Fee,
                                 info.Subject, fe.Opinion, true, fe.Remark).Errors);
@@ -2149,7 +2150,7 @@ namespace ZalvoLio.Business.Flow
                         if (lstCanNoCheck != null && lstCanNoCheck.Count > 0)
                         {
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.Fee,
                                 info.Subject, "yes", true, fe.Remark).Errors);
@@ -2262,7 +2263,7 @@ namespace ZalvoLio.Business.Flow
                             lstCanNoCheck.Clear();
                             lstCanNoCheck.Add(info.CreatorTypeID);
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.Fee,
                                 info.Subject, fe.Opinion, true, fe.Remark);
@@ -2320,7 +2321,7 @@ namespace ZalvoLio.Business.Flow
                             lstCanNoCheck.Clear();
                             lstCanNoCheck.Add(info.CreatorTypeID);
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.Fee,
                                 info.Subject, "yes", true, fe.Remark);
@@ -2409,7 +2410,7 @@ namespace ZalvoLio.Business.Flow
                         if (lstCanNoCheck != null && lstCanNoCheck.Count > 0)
                         {
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.MyTask,
                                 info.Subject, fe.Opinion, true, fe.Remark).Errors);
@@ -2537,7 +2538,7 @@ namespace ZalvoLio.Business.Flow
                         if (lstCanNoCheck != null && lstCanNoCheck.Count > 0)
                         {
                             im.SenderName = "管理员";
-                            im.SenderTypeID = "0000000000";
+                            im.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                                 lstCanNoCheck, CrmBizObjectType.MyTask,
                                 info.Subject, "yes", true, fe.Remark).Errors);
@@ -2683,7 +2684,7 @@ namespace ZalvoLio.Business.Flow
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.Budget,
                             info.Subject, fe.Opinion, true, fe.Remark);
@@ -2749,7 +2750,7 @@ namespace ZalvoLio.Business.Flow
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.Budget,
                             info.Subject, "yes", true, fe.Remark);
@@ -2858,7 +2859,7 @@ namespace ZalvoLio.Business.Flow
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.BudgetAdjust,
                             info.Subject, fe.Opinion, true, fe.Remark);
@@ -2922,7 +2923,7 @@ namespace ZalvoLio.Business.Flow
                         lstCanNoCheck.Clear();
                         lstCanNoCheck.Add(info.CreatorTypeID);
                         im.SenderName = "管理员";
-                        im.SenderTypeID = "0000000000";
+                        im.SenderTypeID = ConstDefined.AdminTypeID;
                         MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im,
                             lstCanNoCheck, CrmBizObjectType.BudgetAdjust,
                             info.Subject, "yes", true, fe.Remark);
@@ -3046,7 +3047,7 @@ namespace ZalvoLio.Business.Flow
                     }
                     else
                     {
-                        // For non-writer styles, pending WorkFlowMessage items for this instance
+                        // For non-writer styles, pending WorkFlow messages for this instance
                         // are removed before the new approval request goes out. Moving this after
                         // the send would also remove the request just sent.
                         MessageManager.Instance.Remove(MessageSourceType.WorkFlow, CoTypeID, 0);
@@ -3191,7 +3192,7 @@ namespace ZalvoLio.Business.Flow
         /// <param name="wxmessageinfo">待办消息内容实体</param>
         public void ModifyWorkFlowSend(List<string> lst, WorkFlowInstanceInfo info, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
-            // Workflow modify notices use the WorkFlowInstance object type and the WorkFlowMessage
+            // Workflow modify notices use the WF_WorkFlowInstance object type and the WorkFlow
             // source.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
@@ -3226,8 +3227,8 @@ namespace ZalvoLio.Business.Flow
         /// <param name="wxmessageinfo">待办消息内容实体</param>
         public void ModifyTaskSend(List<string> lst, MyTaskDetailInfo info, ref CrmMsgSendResult msgResult, CRMWeiXinNewsInfo wxmessageinfo = null)
         {
-            // Task modify notices use MyTaskMessage as their source, while the task approval
-            // senders use MyTask.
+            // Task modify notices use MyTask as their source, as the task approval senders
+            // do.
             CrmImMessageInfo im = new CrmImMessageInfo()
             {
                 MsgType = MessageType.Remind,
