@@ -600,8 +600,8 @@ namespace ZalvoLio.Business.Flow
             try
             {
                 // Special characters are stripped before the id reaches the detail query.
-                string typeIdDecoded = StringExt.ReplaceSqlInjectChar(typeId);
-                DataTable dataTable = Dal.GetConractDetails(typeIdDecoded);
+                string safeTypeId = StringExt.ReplaceSqlInjectChar(typeId);
+                DataTable dataTable = Dal.GetConractDetails(safeTypeId);
 
                 if (dataTable != null && dataTable.Rows.Count > 0)
                 {
@@ -665,15 +665,15 @@ namespace ZalvoLio.Business.Flow
         {
             try
             {
-                string typeIdDecoded = StringExt.ReplaceSqlInjectChar(typeId);
-                DataTable dataTable = Dal.GetConractDetails(typeIdDecoded);
+                string safeTypeId = StringExt.ReplaceSqlInjectChar(typeId);
+                DataTable dataTable = Dal.GetConractDetails(safeTypeId);
 
                 // The table must have at least one row; an empty result ends as a
                 // ProgramException. After the row has been cleaned, the table is fetched again so
                 // the returned data contains the generated text.
                 if (GetAbstractAndMobileDescption(dataTable.Rows[0]))
                 {
-                    dataTable = Dal.GetConractDetails(typeIdDecoded);
+                    dataTable = Dal.GetConractDetails(safeTypeId);
                 }
 
                 return dataTable;
@@ -719,7 +719,7 @@ namespace ZalvoLio.Business.Flow
                         MsgType = MessageType.System,
                         Content = CurrentUserInfo.Name + " 对合同【 " + info.Subject + " 】写了新的批注："+Content+"『[RESLINK:查看详情|"+CoObjectTypeId+"|"+(int)CrmBizObjectType.Contract+"]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                          IsRead = false,
                         SourceType = MessageSourceType.ContractComment,
@@ -749,7 +749,7 @@ namespace ZalvoLio.Business.Flow
         {
             try
             {
-                // Only Contract and ContractImplement comments send messages; other object types
+                // Only Contract and ContractExec comments send messages; other object types
                 // are ignored.
                 if (model.CoObjectType == CrmBizObjectType.Contract)
                 {
@@ -790,7 +790,7 @@ namespace ZalvoLio.Business.Flow
                     MsgType = MessageType.System,
                     Content = "合同【 " + info.Subject + " 】的执行，有了新的批注：" + Content + "『[RESLINK:查看详情|" + info.TypeID + "|" + (int)CrmBizObjectType.Contract + "]』",
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.ContractRecordPostil,
@@ -920,7 +920,7 @@ namespace ZalvoLio.Business.Flow
             {
           
                 // This rejects a negative lead time only when the reminder is switched on. With
-                // the reminder off, PresetRemindDay is still used at 881 but is not checked.
+                // the reminder off, PresetRemindDay is still used below but is not checked.
                 if(model.IsNullityRemind && model.PresetRemindDay < 0)
                 {
                     throw new BusinessException("失效提醒结束日期不能够小于当前日期。"); 
@@ -1040,12 +1040,12 @@ namespace ZalvoLio.Business.Flow
                     {
                         ObjectRemindMessageInfo obInfo = new ObjectRemindMessageInfo()
                         {
-                            RemindDate = (DateTime)DateTime.Now,
+                            RemindDate = DateTime.Now,
                             UseRemindType = 2,
                             CreatDate = DateTime.Now,
                             CreatorTypeID = CurrentUserInfo.TypeID,
                             RemindType = RemindType.Month,
-                            BeginRemindDate = Convert.ToDateTime(remindDate),
+                            BeginRemindDate = remindDate,
                             EndRemindDate = Convert.ToDateTime(model.NullityDate),
                             RemindYear =0,
                             RemindMonth =0, 
@@ -1055,10 +1055,10 @@ namespace ZalvoLio.Business.Flow
                             IsFinished = false,
                             IsOverRemind = false,
                             RemindMail = string.Empty,
-                            IsRemindToMobile =(bool)false,
+                            IsRemindToMobile =false,
                             MainCoObject = CrmBizObjectType.Contract,                              
                             MainCoObjectTypeID = model.TypeID,                           
-                            ObjectType = (RemindMessageType)RemindMessageType.OtherSysAutoRemind,
+                            ObjectType = RemindMessageType.OtherSysAutoRemind,
                              RemindReceiverLst = CurrentUserInfo.TypeID, 
                             RemindSubject = "合同失效提醒",
                             RemindDescription = "合同失效提醒。",  
@@ -1083,7 +1083,7 @@ namespace ZalvoLio.Business.Flow
                 else if (!string.IsNullOrWhiteSpace(model.TypeID))
                 {
                     // The current customer link is read before UpdateContract overwrites it, so a
-                    // change of customer can be detected at line 1052.
+                    // change of customer can be detected below.
                     string originalInterunitID = Dal.getContractInterunit(model.TypeID);
                     int result = Dal.UpdateContract(CurrentUserInfo.TypeID, model);
                     if (result != 0)
@@ -1163,7 +1163,7 @@ namespace ZalvoLio.Business.Flow
                 Dal.InsertDate(model.TypeID, model.GatherDateList);
                 // Reminders for this contract created with flag 1 are cleared before being created
                 // again. The collection reminders below are given Flag = 1, so saving repeatedly
-                // does not pile up duplicates. The expiry reminder at line 972 sets no Flag.
+                // does not pile up duplicates. The expiry reminder above sets no Flag.
                 RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.Contract, model.TypeID, 1);
                  if (!string.IsNullOrEmpty(model.TypeID) && model.GatherDateList != null && model.GatherDateList.Count > 0)
                 {
@@ -1178,7 +1178,7 @@ namespace ZalvoLio.Business.Flow
                         // someone else.
                         ObjectRemindMessageInfo obInfo = new ObjectRemindMessageInfo()
                         {
-                            RemindDate = (DateTime)DateTime.Now,
+                            RemindDate = DateTime.Now,
                             UseRemindType = 2,
                             CreatDate = DateTime.Now,
                             CreatorTypeID = CurrentUserInfo.TypeID,
@@ -1193,10 +1193,10 @@ namespace ZalvoLio.Business.Flow
                             IsFinished = false,
                             IsOverRemind = false,
                             RemindMail = string.Empty,
-                            IsRemindToMobile = (bool)false,
+                            IsRemindToMobile = false,
                             MainCoObject = CrmBizObjectType.Contract,
                             MainCoObjectTypeID = model.TypeID,
-                            ObjectType = (RemindMessageType)RemindMessageType.OtherSysAutoRemind,
+                            ObjectType = RemindMessageType.OtherSysAutoRemind,
                             RemindReceiverLst = CurrentUserInfo.TypeID + (CurrentUserInfo.TypeID != model.SignEmployeeID ? "," + model.SignEmployeeID : string.Empty),
                             RemindSubject = "收款提醒：【合同 " + model.Subject + "】设定于" + info.DateValue.Value.ToShortDateString() + "交付第" + index + "次收款。",
                             RemindDescription = "收款提醒。",
@@ -1211,7 +1211,7 @@ namespace ZalvoLio.Business.Flow
                     }
                 }
                  // Every save, new or edited, queues a ReCreateRemindForContractInvalid background
-                 // task for this contract. The task starts in WaitExecute with zero errors.
+                 // task for this contract. The task starts in Wait with zero errors.
                  new BehindTaskManager(CurrentUserInfo).Add(new BehindTaskInfo()
                  {
                      CreatorTypeID = CurrentUserInfo.TypeID,
@@ -1336,7 +1336,7 @@ namespace ZalvoLio.Business.Flow
                 // Product labels come from the global product field template, template id 1. When
                 // that dictionary is empty or null, the list is returned unchanged, with no labels
                 // or sort orders applied.
-                Dictionary<string, string> prodcutDetailDictonary = new TemplateFieldManager(CurrentUserInfo).GetFieldNameDicts(
+                Dictionary<string, string> productFieldNames = new TemplateFieldManager(CurrentUserInfo).GetFieldNameDicts(
                    new FieldTemplateFilterBase()
                    {
                        CobjectType = CrmBizObjectType.Product,
@@ -1353,7 +1353,7 @@ namespace ZalvoLio.Business.Flow
                    }
                    );
 
-                if (prodcutDetailDictonary != null && prodcutDetailDictonary.Count > 0)
+                if (productFieldNames != null && productFieldNames.Count > 0)
                 {
                     foreach (var item in detailFileds)
                     {
@@ -1363,12 +1363,12 @@ namespace ZalvoLio.Business.Flow
                         // six requested keys.
                         if (item.TagObjectName == "TAG_Contract_Commodity_SerialNumber")
                         {
-                            item.TagObjectValue = prodcutDetailDictonary["TAG_COMMODITY_SERIALNUMBER"];
+                            item.TagObjectValue = productFieldNames["TAG_COMMODITY_SERIALNUMBER"];
                             item.SortOrder = 1;
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Name")
                         {
-                            item.TagObjectValue = prodcutDetailDictonary["TAG_COMMODITY_NAME"];
+                            item.TagObjectValue = productFieldNames["TAG_COMMODITY_NAME"];
                             item.SortOrder = 2;
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Qty")
@@ -1377,7 +1377,7 @@ namespace ZalvoLio.Business.Flow
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Price")
                         {
-                            item.TagObjectValue = prodcutDetailDictonary["TAG_COMMODITY_PRICE"];
+                            item.TagObjectValue = productFieldNames["TAG_COMMODITY_PRICE"];
                             item.SortOrder = 4;
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Sum")
@@ -1414,17 +1414,17 @@ namespace ZalvoLio.Business.Flow
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Field1")
                         {
-                            item.TagObjectValue = prodcutDetailDictonary["TAG_COMMODITY_FIELD1"];
+                            item.TagObjectValue = productFieldNames["TAG_COMMODITY_FIELD1"];
                             item.SortOrder = 13;
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Classification1")
                         {
-                            item.TagObjectValue = prodcutDetailDictonary["TAG_COMMODITY_CLASSIFICATION1"];
+                            item.TagObjectValue = productFieldNames["TAG_COMMODITY_CLASSIFICATION1"];
                             item.SortOrder = 14;
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Unit")
                         {
-                            item.TagObjectValue = prodcutDetailDictonary["TAG_COMMODITY_UNIT"];
+                            item.TagObjectValue = productFieldNames["TAG_COMMODITY_UNIT"];
                             item.SortOrder = 15;
                         }
                         else if (item.TagObjectName == "TAG_Contract_Commodity_Note")
@@ -1660,7 +1660,7 @@ namespace ZalvoLio.Business.Flow
                 List<ConstDefineCustomSettingInfo> detailFileds = null;
                 DataTable DetailAllData = new DataTable();
 
-                FormValueManager FormValueManager = new FormValueManager(CurrentUserInfo);
+                FormValueManager formValueManager = new FormValueManager(CurrentUserInfo);
                 foreach (string coColumns in ColumnNames)
                 {
                     // Every entry in ColumnNames, "Commodity" included, must match a CoTableField
@@ -1716,7 +1716,7 @@ namespace ZalvoLio.Business.Flow
                     var subjectInfo = info.GetType();
                     DataRow row = dataTable.NewRow();
 
-                    var CustomerDictonary = FormValueManager.GetValue(FormFieldType.ContractField, templeteID, info.TypeID, FormDataType.Contract);
+                    var customFieldValues = formValueManager.GetValue(FormFieldType.ContractField, templeteID, info.TypeID, FormDataType.Contract);
 
 
                     foreach (string coColumns in ColumnNames)
@@ -1779,10 +1779,10 @@ namespace ZalvoLio.Business.Flow
                         {
                             row[strColumns] = subjectInfo.GetProperty("ReceiverName").GetValue(info, null);
                         }
-                        else if (dataTable.Columns.Contains(strColumns) && CustomerDictonary.Count > 0 && CustomerDictonary.ContainsKey(coColumns))
+                        else if (dataTable.Columns.Contains(strColumns) && customFieldValues.Count > 0 && customFieldValues.ContainsKey(coColumns))
                         {
                             object value;
-                            CustomerDictonary.TryGetValue(coColumns, out value);
+                            customFieldValues.TryGetValue(coColumns, out value);
 
                             row[strColumns] = value;
                         }
@@ -1794,25 +1794,25 @@ namespace ZalvoLio.Business.Flow
                     // rows, and the contract fields appear only on the first.
                     if (ColumnNames.IndexOf("Commodity") >= 0)
                     {
-                        var coEmployeeDetailDataRowListTemp = from temp in DetailAllData.AsEnumerable()
+                        var productRowsQuery = from temp in DetailAllData.AsEnumerable()
                                                               where temp["CoSalesTypeID"].ToString().Equals(info.TypeID)
                                                               select temp;
 
-                        if (coEmployeeDetailDataRowListTemp.Any())
+                        if (productRowsQuery.Any())
                         {
-                            List<DataRow> coEmployeeDetailDataRowList = coEmployeeDetailDataRowListTemp.ToList();
+                            List<DataRow> productRows = productRowsQuery.ToList();
 
                             if (detailFileds != null && detailFileds.Count > 0)
                             {
                                 foreach (var item in detailFileds)
                                 {
-                                    row[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, 0, coEmployeeDetailDataRowList);
+                                    row[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, 0, productRows);
                                 }
                             }
 
                             dataTable.Rows.Add(row);
 
-                            for (int index = 1; index < coEmployeeDetailDataRowListTemp.Count(); index++)
+                            for (int index = 1; index < productRowsQuery.Count(); index++)
                             {
                                 if (detailFileds != null && detailFileds.Count > 0)
                                 {
@@ -1820,7 +1820,7 @@ namespace ZalvoLio.Business.Flow
 
                                     foreach (var item in detailFileds)
                                     {
-                                        rowNext[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, index, coEmployeeDetailDataRowList);
+                                        rowNext[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, index, productRows);
                                     }
 
                                     dataTable.Rows.Add(rowNext);
@@ -1933,8 +1933,8 @@ namespace ZalvoLio.Business.Flow
                 bool isEnterDeatilReplace = false;
 
                 var subjectInfo = info.GetType();
-                FormValueManager FormValueManager = new FormValueManager(CurrentUserInfo);
-                var CustomerDictonary = FormValueManager.GetValue(FormFieldType.ContractField, templeteID, info.TypeID, FormDataType.Contract);
+                FormValueManager formValueManager = new FormValueManager(CurrentUserInfo);
+                var customFieldValues = formValueManager.GetValue(FormFieldType.ContractField, templeteID, info.TypeID, FormDataType.Contract);
 
                 foreach (string coColumns in ColumnName)
                 {
@@ -1993,30 +1993,30 @@ namespace ZalvoLio.Business.Flow
                     else if (coColumns.Equals("Commodity"))
                     {
                         // The row is added to the table inside this branch, and the flag stops it
-                        // from being added a second time at line 1902. Columns listed after
+                        // from being added a second time after the loop. Columns listed after
                         // "Commodity" are still written afterwards into the same attached row.
                         isEnterDeatilReplace = true;
                         if (ColumnName.IndexOf("Commodity") >= 0)
                         {
-                            var coEmployeeDetailDataRowListTemp = from temp in DetailAllData.AsEnumerable()
+                            var productRowsQuery = from temp in DetailAllData.AsEnumerable()
                                                                   where temp["CoSalesTypeID"].ToString().Equals(info.TypeID)
                                                                   select temp;
 
-                            if (coEmployeeDetailDataRowListTemp.Any())
+                            if (productRowsQuery.Any())
                             {
-                                List<DataRow> coEmployeeDetailDataRowList = coEmployeeDetailDataRowListTemp.ToList();
+                                List<DataRow> productRows = productRowsQuery.ToList();
 
                                 if (detailFileds != null && detailFileds.Count > 0)
                                 {
                                     foreach (var item in detailFileds)
                                     {
-                                        row[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, 0, coEmployeeDetailDataRowList);
+                                        row[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, 0, productRows);
                                     }
                                 }
 
                                 dataTable.Rows.Add(row);
 
-                                for (int index = 1; index < coEmployeeDetailDataRowListTemp.Count(); index++)
+                                for (int index = 1; index < productRowsQuery.Count(); index++)
                                 {
                                     if (detailFileds != null && detailFileds.Count > 0)
                                     {
@@ -2024,7 +2024,7 @@ namespace ZalvoLio.Business.Flow
 
                                         foreach (var item in detailFileds)
                                         {
-                                            rowNext[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, index, coEmployeeDetailDataRowList);
+                                            rowNext[item.TagObjectValue] = GetDetailTableValue(item.CoTableField, index, productRows);
                                         }
 
                                         dataTable.Rows.Add(rowNext);
@@ -2041,10 +2041,10 @@ namespace ZalvoLio.Business.Flow
                             dataTable.Rows.Add(row);
                         }
                     }
-                    else if (dataTable.Columns.Contains(strColumns) && CustomerDictonary.Count > 0 && CustomerDictonary.ContainsKey(coColumns))
+                    else if (dataTable.Columns.Contains(strColumns) && customFieldValues.Count > 0 && customFieldValues.ContainsKey(coColumns))
                     {
                         object value;
-                        CustomerDictonary.TryGetValue(coColumns, out value);
+                        customFieldValues.TryGetValue(coColumns, out value);
 
                         row[strColumns] = value;
                     }
@@ -2395,7 +2395,7 @@ namespace ZalvoLio.Business.Flow
                 }
                 // Without bit 1024 in the user's contract operation rights, fields marked
                 // IsSecrecy == 1 are removed from the list.
-                if (((int)new RightManager(CurrentUserInfo).GetOperationRight(RightModuleOpType.ContractOper, "") & 1024) == 0)
+                if (((int)new RightManager(CurrentUserInfo).GetOperationRight(RightModuleOpType.ContractOper, "") & (int)OperationRightType.SeeSecrecy) == 0)
                 {
                     list.RemoveAll(item => item.IsSecrecy == 1);
                 }
@@ -2494,7 +2494,7 @@ namespace ZalvoLio.Business.Flow
                         continue;
                     }
 
-                    ZalvoLio.Model.AdvancedFieldQueryInfo item2 = new ZalvoLio.Model.AdvancedFieldQueryInfo()
+                    ZalvoLio.Model.AdvancedFieldQueryInfo item = new ZalvoLio.Model.AdvancedFieldQueryInfo()
                     {
                         DataType = ZalvoLio.PubBusiness.Template.TemplateFieldManager.GetDataTypeByFormFieldType((ZalvoLio.Model.FormFieldShowType)Convert.ToInt32(row["ShowType"])),
                         DisplayName = row["TagObjectValue"].ToString(),
@@ -2506,7 +2506,7 @@ namespace ZalvoLio.Business.Flow
                         RowID = string.IsNullOrWhiteSpace(row["RowID"].ToString()) ? 0 : Convert.ToInt32(row["RowID"]),//行ID
                         TemplateID = string.IsNullOrWhiteSpace(row["TemplateID"].ToString()) ? 0 : Convert.ToInt32(row["TemplateID"]),
                     };
-                    fieldList.Add(item2);
+                    fieldList.Add(item);
                 }
 
                 foreach (DataRow row in ds.Tables[2].Rows)
@@ -2626,7 +2626,7 @@ namespace ZalvoLio.Business.Flow
 
         public DataTable GetContractGather_Total(ZalvoLio.Model.ExchangeLogListFilter search, int pageIndex, int pageSize)
         {
-            long numerDefaultUpper = 100000000000;
+            long defaultUpperSum = 100000000000;
             try
             {
 
@@ -2647,7 +2647,7 @@ namespace ZalvoLio.Business.Flow
                 }
                 if (!search.UpperSum.HasValue)
                 {
-                    search.UpperSum = numerDefaultUpper;
+                    search.UpperSum = defaultUpperSum;
                 }
                 decimal lower = (decimal)search.LowerSum;
                 decimal upper = (decimal)search.UpperSum;
@@ -2683,7 +2683,7 @@ namespace ZalvoLio.Business.Flow
 
         public ListAndTotalCount<ZalvoLio.Model.ExchageNotAudit> GetContractGather(ZalvoLio.Model.ExchangeLogListFilter search, int pageIndex, int pageSize)
         {
-            long numerDefaultUpper = 100000000000;
+            long defaultUpperSum = 100000000000;
             try
             {
                 search.Init();
@@ -2699,7 +2699,7 @@ namespace ZalvoLio.Business.Flow
                 }
                 if (!search.UpperSum.HasValue)
                 {
-                    search.UpperSum = numerDefaultUpper;
+                    search.UpperSum = defaultUpperSum;
                 }
                 decimal lower = (decimal)search.LowerSum;
                 decimal upper = (decimal)search.UpperSum;
@@ -2739,7 +2739,7 @@ namespace ZalvoLio.Business.Flow
                 ListAndTotalCount<ZalvoLio.Model.ExchageNotAudit> result = new ListAndTotalCount<ZalvoLio.Model.ExchageNotAudit>();
               if (list!=null&&list.Rows.Count>0)
               {
-                  result.TotalCount = Convert.ToInt32(recordCount);
+                  result.TotalCount = recordCount;
               }
               else
               {
