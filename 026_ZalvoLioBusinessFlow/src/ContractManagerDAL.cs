@@ -36,7 +36,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -58,7 +58,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region 获取合同类型名称和ID
@@ -86,7 +86,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
 
         }
         #endregion
@@ -98,12 +98,12 @@ namespace ZalvoLio.Business.Flow
                 string SQLString = string.Format("select top 5 ContractClassID from CRM_ContractManage where ContractClassID={0}",typeId);
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(SQLString))
                 {
-                   return DbInstance.ExecuteDataSet(cmd).Tables[0].Rows.Count > 0 ? true : false;
+                   return DbInstance.ExecuteDataSet(cmd).Tables[0].Rows.Count > 0;
                 }
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
 
         }
         #endregion
@@ -150,7 +150,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region //获取待我审批合同列表
@@ -195,7 +195,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -241,7 +241,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region//获取下属合同列表
@@ -292,7 +292,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region//合同详细信息
@@ -346,7 +346,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
         #endregion
@@ -368,7 +368,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
 
@@ -406,7 +406,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -450,7 +450,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
         #endregion
@@ -473,7 +473,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
         #endregion
@@ -504,7 +504,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
 
         }
 
@@ -526,7 +526,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
         #endregion
@@ -547,7 +547,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
         #endregion
@@ -624,7 +624,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region //修改合同
@@ -692,7 +692,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -714,7 +714,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region//删除合同信息
@@ -743,7 +743,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region//获取我的协同合同列表
@@ -781,7 +781,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
 
         }
         #endregion
@@ -802,7 +802,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
         #endregion
@@ -823,7 +823,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
         #region// 获取批复人员
@@ -844,7 +844,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
         #endregion
@@ -864,7 +864,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         
         }
         #endregion
@@ -886,12 +886,12 @@ namespace ZalvoLio.Business.Flow
                     DbInstance.AddInParameter(cmd, "@CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(szCoObject));
                     DbInstance.AddInParameter(cmd, "@TypeID", DbType.String, szTypeID);
                     DbInstance.AddInParameter(cmd, "@Status", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.CheckPass));
-                    return DbInstance.ExecuteScalar(cmd) != null ? true : false;
+                    return DbInstance.ExecuteScalar(cmd) != null;
                 }
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
 
         }
         #endregion
@@ -914,7 +914,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -934,7 +934,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -951,7 +951,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -969,7 +969,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -1080,7 +1080,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -1506,7 +1506,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -1559,7 +1559,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
         #endregion
 
@@ -1600,7 +1600,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
         }
 
 
@@ -1621,7 +1621,7 @@ namespace ZalvoLio.Business.Flow
             }
             catch (CrmCustomException) { throw; }
             catch (DbException ex) { Logger.Write(UILang.Base.DATA_ACCESS_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
-            catch (Exception ex2) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex2); throw new ProgramException(ex2.Message); }
+            catch (Exception ex) { Logger.Write(UILang.Base.UNKNOWN_ERROR + "\r\n" + ex); throw new ProgramException(ex.Message); }
 
         }
         #endregion
