@@ -952,8 +952,8 @@ namespace ZalvoLio.Business.Flow
                             var value = string.Empty;
                             #region 转换数据
                             // For "in", the field's control type decides how the list is matched.
-                            // Multi-line text and remark fields are forced to StringType, and
-                            // drop-downs become MultiSelect. The system fields are searched first,
+                            // Multi-line text and remark fields are forced to String, and
+                            // drop-downs become EnumableMulti. The system fields are searched first,
                             // and the custom fields only if no match was found there.
                             if (item.Condition.ToLower() == "in")
                             {
@@ -1005,7 +1005,7 @@ namespace ZalvoLio.Business.Flow
                                         }
                                     }
                                 }
-                                // MultiSelect fields hold several values in one column, so each
+                                // EnumableMulti fields hold several values in one column, so each
                                 // wanted value is matched as a substring and the matches are
                                 // joined with OR. For example, Value "x,y" on Field1 gives " (
                                 // a.Field1 like '%x%' or a.Field1 like '%y%' ) ".
