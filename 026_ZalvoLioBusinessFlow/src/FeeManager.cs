@@ -541,7 +541,7 @@ namespace ZalvoLio.Business.Flow
                                 Content = this.CurrentUserInfo.Name + " 对费用【 " + fee.Subject + " 】有了新的批注：" + model.Content +
                                     "『[RESLINK:查看详情|" + fee.TypeID + "|" + ((int)CrmBizObjectType.Fee).ToString() + "]』",
                                 SenderName = "管理员",
-                                SenderTypeID = "0000000000",
+                                SenderTypeID = ConstDefined.AdminTypeID,
                                 BeginSendTime = DateTime.Now,
                                 IsRead = false,
                                 SourceType = MessageSourceType.批注,
@@ -755,7 +755,7 @@ namespace ZalvoLio.Business.Flow
                 //设置为首次提交
                 if (string.IsNullOrWhiteSpace(feeInfo.TypeID))
                 {
-                    // A new claim starts as WaitCheck. The steps below use feeInfo.TypeID as the
+                    // A new claim starts as CheckBefore. The steps below use feeInfo.TypeID as the
                     // new claim's id once InsertFee2 returns.
                     isInsertFee = true;
                     feeInfo.CheckStatus = CheckStateType.CheckBefore;
@@ -827,7 +827,7 @@ namespace ZalvoLio.Business.Flow
                         {
                             IsUpdateFlow = true;
                         }
-                        else if (!string.IsNullOrEmpty(feeInfo.WFInstanceTypeId) && feeInfo.WFStatus.HasValue && feeInfo.WFStatus.Value == 2)
+                        else if (!string.IsNullOrEmpty(feeInfo.WFInstanceTypeId) && feeInfo.WFStatus.HasValue && feeInfo.WFStatus.Value == (int)FlowStatusType.End)
                         {
                             IsUpdateFlow = true;
                         }
@@ -839,7 +839,7 @@ namespace ZalvoLio.Business.Flow
                         // The check status is read again after UpdateFee2, so the decisions below
                         // use the stored state, not the value sent in feeInfo.
                         CheckStateType? checkState = this.GetFeeDetails(feeInfo.TypeID).CheckStatus;
-                        // Co-employees are related again unless the stored state is NoPassed.
+                        // Co-employees are related again unless the stored state is CheckFailure.
                         if (checkState == null || checkState.Value != CheckStateType.CheckFailure)
                         {
                             //相关人
@@ -973,18 +973,18 @@ namespace ZalvoLio.Business.Flow
 
                     if (feeInfo.GotoNext == 1)
                     {
-                        int valid, cantransfer, nodeType;
-                        wfMDal.CheckModify(this.CurrentUserInfo.TypeID, instance.NodeID.Value, instance.TypeID, out valid, out cantransfer, out nodeType);
-                        // The flow advances only when GotoNext is 1 and CheckModify reports valid
+                        int canEdit, canDel, canWrite;
+                        wfMDal.CheckModify(this.CurrentUserInfo.TypeID, instance.NodeID.Value, instance.TypeID, out canEdit, out canDel, out canWrite);
+                        // The flow advances only when GotoNext is 1 and CheckModify reports canEdit
                         // == 1.
-                        if (valid == 1)
+                        if (canEdit == 1)
                         {
                             DataTable dt = wfMDal.SelectNextNodeForWrite(instance);
                             // When the next node's WritorMode is -1, the flow is not advanced
                             // here; isHandNext, style and nextNodeId go back to the caller
                             // instead. Otherwise GotoNext runs and its errors are added to
                             // msgResult.
-                            if (dt.Rows.Count > 0 && Convert.ToInt32(dt.Rows[0]["WritorMode"]) == -1)
+                            if (dt.Rows.Count > 0 && Convert.ToInt32(dt.Rows[0]["WritorMode"]) == (int)WriterHandleMode.ManuallySetForCurrentUser)
                             {
                                 isHandNext = 1;
                                 style = dt.Rows[0]["Style"].ToString();
@@ -1008,7 +1008,7 @@ namespace ZalvoLio.Business.Flow
                     if (config.FeeMsgRecOP)
                     {
                         bool isSendMsg = false;
-                        // Signers are notified when signing is mandatory or when there is no
+                        // Signers are notified when the sign type is 无须签收 or when there is no
                         // auditor.
                         if (feeInfo.SignType == SignMethodType.无须签收)
                         {
@@ -1036,7 +1036,7 @@ namespace ZalvoLio.Business.Flow
                             // recerIds is reused, so the signers are cleared before the auditors
                             // are added.
                             recerIds.Clear();
-                            // With EverySign every auditor is notified; otherwise only the first
+                            // With 全部通过 every auditor is notified; otherwise only the first
                             // auditor in the list is.
                             if (feeInfo.CheckType == CheckMethodType.全部通过)
                             {
@@ -1535,7 +1535,7 @@ namespace ZalvoLio.Business.Flow
                             List<string> lstInterunit = ot.SelectCoObjectListByObject(CurrentUserInfo.TypeID, CrmBizObjectType.Fee, feeData.TypeID, CrmBizObjectType.Interunit, 0, true)
                             .Rows.Cast<DataRow>().Select(row => row["Name"].ToString()).ToList();
 
-                            dr[characterName] = string.Join(",", lstInterunit.Select<string, string>(str => str).ToArray());
+                            dr[characterName] = string.Join(",", lstInterunit.ToArray());
                         }
                     }
                 }
