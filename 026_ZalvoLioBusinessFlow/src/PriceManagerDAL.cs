@@ -195,7 +195,7 @@ namespace ZalvoLio.Business.Flow
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(deleteCmd))
                 {
                     DbInstance.AddInParameter(dbCommand, "@typeId", DbType.String, typeId);
-                    // cotype is the numeric value of SystemModuleType.ProvidePrice and must match
+                    // cotype is the numeric value of ApplicationModuleType.PriceManage and must match
                     // what was stored when the lines were saved.
                     DbInstance.AddInParameter(dbCommand, "@cotype", DbType.Int32, (int)ApplicationModuleType.PriceManage);
                     DbInstance.ExecuteNonQuery(dbCommand);
