@@ -13,7 +13,6 @@ using KPIScoreLogInfo = ZalvoLio.Mobile.Model.KPIScoreLogInfo;
 
 namespace ZalvoLio.Business.MyTask
 {
-    #region  REQ 1809
     /// <summary>
     /// Business methods for scoring, score logs, work-day calculation and the reviewer-to-examinee
     /// list. Each call is scoped to the signed-in user's TypeID. Most methods rethrow
@@ -203,11 +202,11 @@ namespace ZalvoLio.Business.MyTask
                 // The result is true when the date counts as a work day. An exception-time row for
                 // the date decides first: a nonzero IsAdd makes it a work day, and zero makes it a
                 // day off. Only when no row exists do the weekend flags apply.
-                bool blnIsHoliday = true;
-                IDataReader emp = new ExceptionTimeManagerDAL().SelectExceptionTime(dt);
-                if (emp.Read())
+                bool isWorkDay = true;
+                IDataReader reader = new ExceptionTimeManagerDAL().SelectExceptionTime(dt);
+                if (reader.Read())
                 {
-                    blnIsHoliday = Convert.ToInt32(emp["IsAdd"]) == 0 ? false : true;
+                    isWorkDay = Convert.ToInt32(reader["IsAdd"]) != 0;
                 }
                 else
                 {
@@ -215,22 +214,22 @@ namespace ZalvoLio.Business.MyTask
                     // including a weekend day whose flag is false, counts as a work day.
                     if (dt.DayOfWeek == DayOfWeek.Saturday && b6Holiday == true)
                     {
-                        blnIsHoliday = false;
+                        isWorkDay = false;
                     }
                     else if (dt.DayOfWeek == DayOfWeek.Sunday && b7Holiday == true)
                     {
-                        blnIsHoliday = false;
+                        isWorkDay = false;
                     }
                     else
                     {
-                        blnIsHoliday = true;
+                        isWorkDay = true;
                     }
                 }
                 // The reader is closed only on the normal path. If Read or the conversion throws,
                 // control goes to the catch blocks without reaching these calls.
-                emp.Close();
-                emp.Dispose();
-                return blnIsHoliday;
+                reader.Close();
+                reader.Dispose();
+                return isWorkDay;
             }
             catch (CrmCustomException) { throw; }
             catch (Exception ex)
@@ -327,12 +326,12 @@ namespace ZalvoLio.Business.MyTask
                     // Week averages use whole weeks that cover the filter range. The end is moved
                     // forward to Saturday by adding 6 minus DayOfWeek, where Sunday is 0. A
                     // Wednesday end date (3) gains 3 days.
-                    DateTime monthStartDate = filter.StartTime.Value.SundayDate();
-                    DateTime monthEndDate = filter.EndTime.Value.AddDays(6 - (int)filter.EndTime.Value.DayOfWeek);
+                    DateTime weekStartDate = filter.StartTime.Value.SundayDate();
+                    DateTime weekEndDate = filter.EndTime.Value.AddDays(6 - (int)filter.EndTime.Value.DayOfWeek);
                     // Integer division counts whole weeks in the range. If the span from start to
                     // the Saturday end is 13 days apart, that is 14 days inclusive, so the count
                     // is 2. Any partial week is dropped from the divisor.
-                    int weekCount = ((monthEndDate - monthStartDate).Days + 1) / 7;
+                    int weekCount = ((weekEndDate - weekStartDate).Days + 1) / 7;
                     // Counts calendar months inclusive across years. A start in month 11 and an
                     // end in month 2 of the next year gives 12 + (2 - 11) + 1 = 4.
                     int monthCount = (filter.EndTime.Value.Year - filter.StartTime.Value.Year) * 12 + (filter.EndTime.Value.Month - filter.StartTime.Value.Month) + 1;
@@ -343,16 +342,16 @@ namespace ZalvoLio.Business.MyTask
                     ExceptionTimeManager exceptiontimemgr = new ExceptionTimeManager(this.CurrentUserInfo);
                     TaskSetSchemeManager setmgr = new TaskSetSchemeManager(this.CurrentUserInfo);
 
-                    var temidaysCount = (filter.EndTime.Value - filter.StartTime.Value).Days;
+                    var daysApart = (filter.EndTime.Value - filter.StartTime.Value).Days;
                     //判断时间段内是否有工作日
                     exceptiontimemgr.GetWorkDayList(filter.StartTime.Value, filter.EndTime.Value, 0);
                     //判断时间段内有多少调整日
-                    var excountdays = exceptiontimemgr.GetExceptionList(filter.StartTime.Value, filter.EndTime.Value, 0);
+                    var exceptionDays = exceptiontimemgr.GetExceptionList(filter.StartTime.Value, filter.EndTime.Value, 0);
                     // The day divisor is the inclusive day count minus the number of exception
                     // days returned for the range. For example, 29 days apart with 2 exceptions
                     // gives 29 + 1 - 2 = 28. A null or empty exception list leaves the full
                     // inclusive count.
-                    var idaysCount = excountdays != null && excountdays.Count > 0 ? temidaysCount + 1 - excountdays.Count : temidaysCount + 1;
+                    var dayCount = exceptionDays != null && exceptionDays.Count > 0 ? daysApart + 1 - exceptionDays.Count : daysApart + 1;
                     foreach (var item in ids)
                     {
                         // Empty entries are skipped, so a trailing or doubled comma in the id list
@@ -361,14 +360,14 @@ namespace ZalvoLio.Business.MyTask
                         {
 
                             TaskAssessSchemeManager mgr = new TaskAssessSchemeManager(this.CurrentUserInfo);
-                            var schem = mgr.GetKPIScheme(item, null, null);
+                            var scheme = mgr.GetKPIScheme(item, null, null);
                            
                             TaskAssessScoreInfo info = new TaskAssessScoreInfo();
                             info.ExamineeID = item;
                             info.Examinee = empMgr.GetEmployeeInfoByTypeId(item).Name;
                             // An examinee with no scheme is still listed, with every score set to
                             // 0.
-                            if (schem == null)
+                            if (scheme == null)
                             {
                                 info.ScoreOfDay = 0;
                                 info.ScoreOfWeek = 0;
@@ -379,8 +378,8 @@ namespace ZalvoLio.Business.MyTask
                             {
                                 // Each average is guarded so that a zero divisor yields 0 instead
                                 // of dividing by zero.
-                                info.ScoreOfDay = (idaysCount >0)?(GetEmployeeTotalScore(item, TaskType.Day, filter.StartTime.Value, filter.EndTime.Value) /idaysCount):0;
-                                double dblWeekScore = info.ScoreOfWeek = weekCount > 0 ? (GetEmployeeTotalScore(item, TaskType.Week, monthStartDate, monthEndDate) / weekCount) : 0;
+                                info.ScoreOfDay = (dayCount >0)?(GetEmployeeTotalScore(item, TaskType.Day, filter.StartTime.Value, filter.EndTime.Value) /dayCount):0;
+                                double dblWeekScore = info.ScoreOfWeek = weekCount > 0 ? (GetEmployeeTotalScore(item, TaskType.Week, weekStartDate, weekEndDate) / weekCount) : 0;
                                 double dblMonthScore=0;
                                 info.ScoreOfMonth = (monthCount >0)?(GetEmployeeTotalScore(item, TaskType.Month, filter.StartTime.Value, filter.EndTime.Value) / monthCount):0;
                                 dblMonthScore = info.ScoreOfMonth;
@@ -388,7 +387,7 @@ namespace ZalvoLio.Business.MyTask
                                 // per period for the examinee's scheme. With a day score of 80 at
                                 // 50, a week score of 60 at 30 and a month score of 90 at 20, the
                                 // total is 40 + 18 + 18 = 76.
-                                info.TotalScore = info.ScoreOfDay * DAL.SelectPercentage(TaskAssessType.Day, schem.TypeID) / 100 + dblWeekScore * DAL.SelectPercentage(TaskAssessType.Week, schem.TypeID) / 100 + dblMonthScore * DAL.SelectPercentage(TaskAssessType.Month, schem.TypeID) / 100;
+                                info.TotalScore = info.ScoreOfDay * DAL.SelectPercentage(TaskAssessType.Day, scheme.TypeID) / 100 + dblWeekScore * DAL.SelectPercentage(TaskAssessType.Week, scheme.TypeID) / 100 + dblMonthScore * DAL.SelectPercentage(TaskAssessType.Month, scheme.TypeID) / 100;
 
 
                             }
@@ -608,5 +607,4 @@ namespace ZalvoLio.Business.MyTask
             }
         }
     }
-    #endregion
 }
