@@ -167,7 +167,7 @@ namespace ZalvoLio.Business.MyTask
             {
                 MsgType = MessageType.System,
                 SenderName = "管理员",
-                SenderTypeID = "0000000000",
+                SenderTypeID = ConstDefined.AdminTypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
                 SourceType = MessageSourceType.事件目标,
