@@ -6,6 +6,7 @@ namespace ZalvoLio.Business.MyTask
     using ZalvoLio.Common;
     using ZalvoLio.Common.Exception;
     using UILang = ZalvoLio.Common.Resources.UILang;
+    using ConstDefined = ZalvoLio.Common.Resources.ConstDefined;
     using ZalvoLio.Common.Util;
     using ZalvoLio.Frame.Configuration;
     using ZalvoLio.Model;
@@ -167,19 +168,19 @@ namespace ZalvoLio.Business.MyTask
                 }
 
                 string content = Convert.ToString(dr["Content"]);
-                ScheduleDetailInfo updateMode = new ScheduleDetailInfo();
-                updateMode.TypeID = model.TypeID;
+                ScheduleDetailInfo updateModel = new ScheduleDetailInfo();
+                updateModel.TypeID = model.TypeID;
                 if (!string.IsNullOrEmpty(content))
                 {
-                    updateMode.ClearHtmlAbstract = content.ClearHtml();
-                    updateMode.MobileDescription = content.HtmlDataClearingForMobile();
-                    updateMode.Content = content;
+                    updateModel.ClearHtmlAbstract = content.ClearHtml();
+                    updateModel.MobileDescription = content.HtmlDataClearingForMobile();
+                    updateModel.Content = content;
                 }
 
-                updateMode.DataCleaningOk = true;
-                this.DAL.UpdateAbstractAndMobileDescption(updateMode);
+                updateModel.DataCleaningOk = true;
+                this.DAL.UpdateAbstractAndMobileDescption(updateModel);
                 model.DataCleaningOk = true;
-                model.ClearHtmlAbstract = updateMode.ClearHtmlAbstract;
+                model.ClearHtmlAbstract = updateModel.ClearHtmlAbstract;
             }
         }
 
@@ -304,7 +305,7 @@ namespace ZalvoLio.Business.MyTask
                                     MsgType = MessageType.CRMSendMessage,
                                     Content = this.CurrentUserInfo.Name + "于" + DateTime.Now + "新增日程：【 " + newInfo.Subject + " 】抄送给你『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Schedule + "]』",
                                     SenderName = "管理员",
-                                    SenderTypeID = "0000000000",
+                                    SenderTypeID = ConstDefined.AdminTypeID,
                                     BeginSendTime = DateTime.Now,
                                     IsRead = false,
                                     SourceType = MessageSourceType.Schedule,
@@ -361,7 +362,7 @@ namespace ZalvoLio.Business.MyTask
                 // The log description re-reads the saved schedule, so it records stored values
                 // rather than the incoming model.
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Create, CrmBizObjectType.Schedule, this.GetLogDescriptionBy(newInfo.TypeID));
-                // A SchedualClean background task is queued in the Ready state with zero errors
+                // A SchedualClean background task is queued in the Wait state with zero errors
                 // for every create and edit.
                 new BehindTaskManager(this.CurrentUserInfo).Add(new BehindTaskInfo() { CreatorTypeID = this.CurrentUserInfo.TypeID, TaskType = BehindTaskType.SchedualClean, TaskState = BehindTaskStateType.Wait, CobjectTypeId = newInfo.TypeID, ErrorCount = 0 });
             }
@@ -432,7 +433,7 @@ namespace ZalvoLio.Business.MyTask
                     this.SetScheduleCoEmployee(newInfo.TypeID, ActionCoEmployeeType.Receiver, receiverLst);
                 }
 
-                // Earlier BaseRemind messages for this schedule are withdrawn even when no new
+                // Earlier Schedule-source messages for this schedule are withdrawn even when no new
                 // message is sent.
                 MessageManager.Instance.Remove(MessageSourceType.Schedule, newInfo.TypeID);
                 if (receiverLst != null && receiverLst.Count > 0)
@@ -441,7 +442,7 @@ namespace ZalvoLio.Business.MyTask
                     {
                         MsgType = MessageType.CRMSendMessage,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.Schedule,
@@ -520,7 +521,7 @@ namespace ZalvoLio.Business.MyTask
                     {
                         MsgType = MessageType.CRMSendMessage,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.Schedule,
@@ -573,8 +574,8 @@ namespace ZalvoLio.Business.MyTask
 
                     RemindManager.Instance.AppendRemindMessage(this.CurrentUserInfo, remindMessage);
 
-                    BasicObjectManagerDAL coObjDal2 = new BasicObjectManagerDAL();
-                    coObjDal2.InsertCoObjectRelations(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.Schedule, newInfo.TypeID, CrmBizObjectType.ObjectRemindMessage, new string[] { remindMessage.RemindTypeID });
+                    BasicObjectManagerDAL remindLinkDal = new BasicObjectManagerDAL();
+                    remindLinkDal.InsertCoObjectRelations(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.Schedule, newInfo.TypeID, CrmBizObjectType.ObjectRemindMessage, new string[] { remindMessage.RemindTypeID });
                 }
 
                 LogInfoManager.Singleton.AddLog(this.CurrentUserInfo, LogAction.Modify, CrmBizObjectType.Schedule, this.GetLogDescriptionBy(newInfo.TypeID));
@@ -626,7 +627,7 @@ namespace ZalvoLio.Business.MyTask
                         {
                             MsgType = MessageType.CRMSendMessage,
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.Schedule,
@@ -978,9 +979,9 @@ namespace ZalvoLio.Business.MyTask
                     if (!newInfo.IsSimpleModel.Value)
                     {
                         //自定义的日程。
-                        foreach (Match matche in Regex.Matches(newInfo.Content, @"(<(?<tag>[^\s>]+)[^>]*>(.|\n)*?</\k<tag>>)|(<(?<tag>[^\s>]+)[^>]*[/]*>)"))
+                        foreach (Match match in Regex.Matches(newInfo.Content, @"(<(?<tag>[^\s>]+)[^>]*>(.|\n)*?</\k<tag>>)|(<(?<tag>[^\s>]+)[^>]*[/]*>)"))
                         {
-                            if (MobileCanEditTag.IndexOf(matche.Groups["tag"].ToString().ToLower()) < 0)
+                            if (MobileCanEditTag.IndexOf(match.Groups["tag"].ToString().ToLower()) < 0)
                             {
                                 //如果不在这个MobileCanEditTag集合中，那就退出检查。
                                 newInfo.MobileCanEdit = false;
@@ -1361,7 +1362,7 @@ namespace ZalvoLio.Business.MyTask
                             MsgType = MessageType.CRMSendMessage,
                             Content = CurrentUserInfo.Name + " 对日程：【 " + schedule.Subject + " 】有了新的批注：" + model.Content + " 『[RESLINK:查看详情|" + schedule.TypeID + "|" + (int)CrmBizObjectType.Schedule + "]』",
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.ScheduleComment,
@@ -1517,7 +1518,7 @@ namespace ZalvoLio.Business.MyTask
                         {
                             MsgType = MessageType.CRMSendMessage,
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.Schedule,
