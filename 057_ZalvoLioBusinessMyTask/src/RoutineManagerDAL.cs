@@ -364,10 +364,9 @@ namespace ZalvoLio.Business.MyTask
                 {
                     for (int i = 0; i < o.ReceiverList.Count; i++)
                     {
-                        RoutineRelationPersonalInfo r = o.ReceiverList[i];
                         // Style is always written as 2 for co-workers. Only the TypeID of each
                         // entry is used.
-                        sql.Append(string.Format("INSERT INTO [CRM_RoutineCoEmployee] ([RoutineID] ,[Style],[EmployeeTypeID]) VALUES (@NEWID ,'{0}',{1});\r\n", (int)2, string.Format("@EmployeeTypeID{0}", i)));
+                        sql.Append(string.Format("INSERT INTO [CRM_RoutineCoEmployee] ([RoutineID] ,[Style],[EmployeeTypeID]) VALUES (@NEWID ,'{0}',{1});\r\n", (int)ActionCoEmployeeType.Receiver, string.Format("@EmployeeTypeID{0}", i)));
                     }
                 }
 
@@ -481,8 +480,7 @@ namespace ZalvoLio.Business.MyTask
                 {
                     for (int i = 0; i < o.ReceiverList.Count; i++)
                     {
-                        RoutineRelationPersonalInfo r = o.ReceiverList[i];
-                        sql.Append(string.Format("INSERT INTO [CRM_RoutineCoEmployee] ([RoutineID] ,[Style],[EmployeeTypeID]) VALUES (@ID ,'{0}',{1});\r\n", (int)2, string.Format("@EmployeeTypeID{0}", i)));
+                        sql.Append(string.Format("INSERT INTO [CRM_RoutineCoEmployee] ([RoutineID] ,[Style],[EmployeeTypeID]) VALUES (@ID ,'{0}',{1});\r\n", (int)ActionCoEmployeeType.Receiver, string.Format("@EmployeeTypeID{0}", i)));
                     }
                 }
                 sql.Append("commit tran;\r\n");
