@@ -69,7 +69,7 @@ namespace ZalvoLio.Business.MyTask
         {
             try
             {
-                int i = 0;
+                int templateId = 0;
                 int j = 1;
 
                 // A non-null ID means edit: update the header, then drop all its KPI rows so the
@@ -79,19 +79,19 @@ namespace ZalvoLio.Business.MyTask
                 {
                     DAL.UpdateTaskAssessTemplate(tat);
                     DAL.DeleteTaskAssessKPI(tat.ID.Value);
-                    i = tat.ID.Value;
+                    templateId = tat.ID.Value;
                 }
                 else
                 {
                     // New templates are tagged with the current user's TypeID as creator; the
                     // listing query inner-joins on it, so a creator missing from CRM_Employee
                     // hides the template.
-                    i = DAL.InsertTaskAssessTemplate(this.CurrentUserInfo.TypeID, tat);
+                    templateId = DAL.InsertTaskAssessTemplate(this.CurrentUserInfo.TypeID, tat);
                 }
 
                 // Items are written only when a positive template id came back; otherwise nothing
                 // after the header is written.
-                if (i > 0)
+                if (templateId > 0)
                 {
 
                     if (tat.DayKPIList != null && tat.DayKPIList.Count > 0)
@@ -117,7 +117,7 @@ namespace ZalvoLio.Business.MyTask
 
                             // The parent and children are inserted in the list's own order, so a
                             // parent placed after children is still inserted after them.
-                            DAL.InsertTaskAssessKPI(taki, i);
+                            DAL.InsertTaskAssessKPI(taki, templateId);
                         }
                     }
 
@@ -140,7 +140,7 @@ namespace ZalvoLio.Business.MyTask
                                 j++;
                             }
 
-                            DAL.InsertTaskAssessKPI(taki, i);
+                            DAL.InsertTaskAssessKPI(taki, templateId);
                         }
                     }
 
@@ -162,7 +162,7 @@ namespace ZalvoLio.Business.MyTask
                                 j++;
                             }
 
-                            DAL.InsertTaskAssessKPI(taki, i);
+                            DAL.InsertTaskAssessKPI(taki, templateId);
                         }
                     }
 
@@ -221,15 +221,13 @@ namespace ZalvoLio.Business.MyTask
             {
                 // Items are loaded first; a template with no items opens with empty KPI lists.
                 List<TaskAssessKPIItemInfo> list = GetTaskAssessKPIList(id);
-                DataTable dr = DAL.GetTaskAssessTemplateInfo(id);
-                if (dr == null || dr.Rows.Count <= 0)
+                DataTable dt = DAL.GetTaskAssessTemplateInfo(id);
+                if (dt == null || dt.Rows.Count <= 0)
                 {
                     throw new BusinessException(ZalvoLio.Common.Resources.UILang.ActionManage.TASKTEMPLATE_NOTINFO);
                 }
 
-                // The first instance is discarded at once by the next line.
-                TaskAssessTemplateInfo tal = new TaskAssessTemplateInfo();
-                tal = new TaskAssessTemplateInfo(dr.Rows[0]);
+                TaskAssessTemplateInfo tal = new TaskAssessTemplateInfo(dt.Rows[0]);
 
                 tal.DayKPIList = list.FindAll(p => p.Type == TaskAssessType.Day);
                 if (tal.DayKPIList != null && tal.DayKPIList.Count > 0)
