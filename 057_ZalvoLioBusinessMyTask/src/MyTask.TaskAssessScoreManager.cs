@@ -340,7 +340,6 @@ namespace ZalvoLio.Business.MyTask
 
                     var ids = filter.AssessPersonalTypeIds.Split(',');
                     ExceptionTimeManager exceptiontimemgr = new ExceptionTimeManager(this.CurrentUserInfo);
-                    TaskSetSchemeManager setmgr = new TaskSetSchemeManager(this.CurrentUserInfo);
 
                     var daysApart = (filter.EndTime.Value - filter.StartTime.Value).Days;
                     //判断时间段内是否有工作日
