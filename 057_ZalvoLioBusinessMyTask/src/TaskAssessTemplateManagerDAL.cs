@@ -42,18 +42,18 @@ namespace ZalvoLio.Business.MyTask
                         // Page bounds are 1-based and inclusive. Example: PageSize 10, PageIndex 3
                         // gives rows 20 to 29. PageSize and PageIndex must have values or .Value
                         // throws.
-                        int counter1 = filter.PageSize.Value * (filter.PageIndex.Value - 1);
-                        int counter2 = filter.PageSize.Value * (filter.PageIndex.Value) - 1;
+                        int firstRow = filter.PageSize.Value * (filter.PageIndex.Value - 1);
+                        int lastRow = filter.PageSize.Value * (filter.PageIndex.Value) - 1;
                         // Clone copies the columns only, so ImportRow can fill a table of the same
                         // shape.
                         DataTable dtPager = dt.Clone();
                         for (int i = 0; i < totalCount; i++)
                         {
-                            if (i >= counter1 && i <= counter2)
+                            if (i >= firstRow && i <= lastRow)
                             {
                                 dtPager.ImportRow(dt.Rows[i]);
                             }
-                            else if (i > counter2)
+                            else if (i > lastRow)
                             {
                                 // Rows are in order, so no later row can fall inside the page.
                                 break;
