@@ -584,17 +584,17 @@ namespace ZalvoLio.Business.MyTask
             {
                 // This method uses its own data-access instance rather than the shared DAL field.
                 DataTable data = new TaskAssessSchemeManagerDAL().SelectJoinExamineeEmployee();
-                string m_Users = "";
+                string users = "";
                 if (data != null && data.Rows.Count > 0)
                 {
                     foreach (DataRow r in data.Rows)
                     {
                         // Each user id is followed by a comma and the last comma is trimmed off.
                         // Ids "a" and "b" give "a,b", and no rows give an empty string.
-                        m_Users += r[0].ToString()+",";
+                        users += r[0].ToString()+",";
                     }
                 }
-                return m_Users.TrimEnd(',');
+                return users.TrimEnd(',');
             }
             catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
