@@ -153,11 +153,11 @@ namespace ZalvoLio.Business.MyTask
             try
             {
                 // CreateDate is left out, so editing keeps the original creation time.
-                string moraySql = @"update CRM_TaskTemplet set Name=@Name,Content=@Content,Cooperator=@Cooperator,Receiver=@Receiver
+                string updateSql = @"update CRM_TaskTemplet set Name=@Name,Content=@Content,Cooperator=@Cooperator,Receiver=@Receiver
                                     ,CreatorTypeID=@CreatorTypeID,TempletType=@TempletType,FormID=@FormID,MinTask=@MinTask,NormalTask=@NormalTask,SpurtTask=@SpurtTask
                                     ,Subject=@Subject
                                     where ID=@ID";
-                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(moraySql))
+                using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(updateSql))
                 {
                     DbInstance.AddInParameter(dbCommand, "Name", DbType.String, info.Name.ReplaceSqlInjectChar());
                     DbInstance.AddInParameter(dbCommand, "Content", DbType.String, info.Content.ReplaceSqlInjectChar());
