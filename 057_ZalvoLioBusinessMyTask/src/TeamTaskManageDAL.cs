@@ -59,7 +59,7 @@ namespace ZalvoLio.Business.MyTask
                     // rows across all pages, not just the size of this page.
                     DbInstance.AddOutParameter(cmd, "@RowCount", DbType.Int32, 14);
 
-                    DataTable _DataTable = DbInstance.ExecuteDataSet(cmd).Tables[0];
+                    DataTable dt = DbInstance.ExecuteDataSet(cmd).Tables[0];
 
                     // The output parameter is only filled once ExecuteDataSet has consumed the
                     // results, so it must be read after that call. If the procedure leaves it as
@@ -67,7 +67,7 @@ namespace ZalvoLio.Business.MyTask
                     // ProgramException.
                     rowCount = Convert.ToInt32(DbInstance.GetParameterValue(cmd, "@RowCount"));
 
-                    return _DataTable;
+                    return dt;
                 }
             }
             catch (CrmCustomException)
