@@ -57,13 +57,13 @@ namespace ZalvoLio.Business.MyTask
             try
             {
                 List<SignInInfo> list = new List<SignInInfo>();
-                var dr = DAL.SelectSignInList(filter, CurrentUserInfo.TypeID);
-                if (dr != null && dr.Rows.Count > 0)
+                var dt = DAL.SelectSignInList(filter, CurrentUserInfo.TypeID);
+                if (dt != null && dt.Rows.Count > 0)
                 {
                     SignInInfo info = null;
                     ZalvoLio.PubBusiness.CommonBusiness.AnnexManager annexManager = new ZalvoLio.PubBusiness.CommonBusiness.AnnexManager(CurrentUserInfo);
                     ScheduleManager manager = new ScheduleManager(CurrentUserInfo);
-                    foreach (var item in dr.Rows)
+                    foreach (var item in dt.Rows)
                     {
                         info = new SignInInfo(item as System.Data.DataRow);
 
@@ -173,10 +173,10 @@ namespace ZalvoLio.Business.MyTask
             try
             {
                 SignInInfo info = null;
-                var dr = DAL.SelectSignInList(id, CurrentUserInfo.TypeID);
-                if (dr != null && dr.Rows.Count > 0)
+                var dt = DAL.SelectSignInList(id, CurrentUserInfo.TypeID);
+                if (dt != null && dt.Rows.Count > 0)
                 {
-                    info = new SignInInfo(dr.Rows[0]);
+                    info = new SignInInfo(dt.Rows[0]);
                     info.AnnexList = new ZalvoLio.PubBusiness.CommonBusiness.AnnexManager(CurrentUserInfo).GetList(new AnnexFilter()
                     {
                         CobjectType = info.ObjectType,
