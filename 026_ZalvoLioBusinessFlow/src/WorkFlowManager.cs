@@ -1373,20 +1373,20 @@ namespace ZalvoLio.Business.Flow
                 int isNodeAuditByFirstUser;
                 int isNodeHandled;
                 int retNextNodeId;
-                string retNextNodeFormIds;
+                string errorMsg;
 
                 // One DAL call performs the whole transfer. A negative rowCount means it failed;
-                // in that case retNextNodeFormIds holds the error text instead of form IDs, and
+                // in that case errorMsg holds the error text, and
                 // that text becomes the exception message below.
                 int rowCount = Dal.ExecuteProcessNode(flowId, typeId, signId, auditAction, curNodeId, remark, disMissNodeId, isWap,
-                    out isNodeAuditByFirstUser, out isEnd, out isNodeHandled, out retNextNodeId, out retNextNodeFormIds, nextOutTime, nextOutType);
+                    out isNodeAuditByFirstUser, out isEnd, out isNodeHandled, out retNextNodeId, out errorMsg, nextOutTime, nextOutType);
 
                 if (rowCount < 0)
                 {
                     // This is set before the throw because msgResult is passed by ref, so a caller
                     // that catches still sees the failed state.
                     msgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.CantGotoNexErr;
-                    throw new Common.Exception.BusinessException(retNextNodeFormIds);
+                    throw new Common.Exception.BusinessException(errorMsg);
                 }
 
                 // True when the instance has left curNodeId. Only then does the creator get a
@@ -1583,14 +1583,14 @@ namespace ZalvoLio.Business.Flow
             int isEnd;
             int isNodeHandled;
             int retNextNodeId;
-            string retNextNodeFormIds;
+            string errorMsg;
 
             CrmMsgSendResult MsgResult = new CrmMsgSendResult();
 
             // The node is moved without allowing a manual dismissal in it. A negative return is a
-            // failure, and its text comes back in retNextNodeFormIds.
+            // failure, and its text comes back in errorMsg.
             int returnValue = Dal.ExecuteGotoNextNode(model, (int)DismissEventHandleMode.NotAllowUserManualDissmissedInThisNode,
-                out isEnd, out isNodeHandled, out retNextNodeId, out retNextNodeFormIds);
+                out isEnd, out isNodeHandled, out retNextNodeId, out errorMsg);
             if (returnValue < 0)
             {
                 // With throwException false, the failure comes back in Errors with the Failed
@@ -1599,11 +1599,11 @@ namespace ZalvoLio.Business.Flow
                 {
                     // This is thrown as a plain Exception, so callers that wrap errors turn it
                     // into a ProgramException carrying this text.
-                    throw new Exception(retNextNodeFormIds);
+                    throw new Exception(errorMsg);
                 }
                 else
                 {
-                    MsgResult.Errors.Add(retNextNodeFormIds);
+                    MsgResult.Errors.Add(errorMsg);
                     MsgResult.WorkFlowExecuteResult = WorkFlowExecuteResult.CantGotoNexErr;
                     return MsgResult;
                 }
