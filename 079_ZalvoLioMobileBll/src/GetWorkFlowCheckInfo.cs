@@ -39,88 +39,88 @@ namespace ZalvoLio.Mobile.Bll
                 WorkFlowInstanceInfo workFlowInstance = workFlowManager.GetWorkFlowInstanceByTypeId(typeId);
 
                 #region 是否可修改
-                int fisEdit;
-                int disOpinionStatus;
-                int wisEdit;
+                int canEdit;
+                int canDel;
+                int canWrite;
 
-                // NodeID.Value throws when the instance has no current node; disOpinionStatus and
-                // wisEdit are read but not used further.
+                // NodeID.Value throws when the instance has no current node; canDel and
+                // canWrite are read but not used further.
                 workFlowManageDAL.CheckModify(CurrentUser.TypeID,
                        workFlowInstance.NodeID.Value, workFlowInstance.TypeID,
-                       out fisEdit, out disOpinionStatus, out wisEdit);
+                       out canEdit, out canDel, out canWrite);
 
-                workFlowInstance.IsEdit = fisEdit;
+                workFlowInstance.IsEdit = canEdit;
                 #endregion
 
                 // Seeds curNodeId from the instance; in the editable branch GetFormIdByCurFlow
                 // overwrites it, so IsLastExecutor may check a different node.
                 curNodeId = workFlowInstance.NodeID.Value;
 
-                int typeStatus = 0;
-                int flowTypeId = 0;
+                int isEnd = 0;
+                int curFormId = 0;
                 // Defaults of 1 keep the "others approve" test false unless GetStatusOfInstance
                 // runs and returns 0.
-                int flowStatus = 1;
-                int instanceStatus = 1;
+                int isNodeHandled = 1;
+                int curNodeStatus = 1;
 
-                int domainId = 0;
+                int receiveId = 0;
 
-                string metadataName = "";
+                string curNodeName = "";
 
-                int joinStatus = 0;
-                int allowReject = 0;
-                int nowNodeOpinion = 0;
+                int curNodeType = 0;
+                int action = 0;
+                int canAudit = 0;
 
-                int processSignId = 0;
+                int canReceive = 0;
 
                 int signId = 0;
-                // Only the non-editable branch loads allowReject and signId, so an editable
+                // Only the non-editable branch loads action and signId, so an editable
                 // instance reports every action as false and SignId 0.
                 if (workFlowInstance.IsEdit == 1)
                 {
                     workFlowManager.GetFormIdByCurFlow(workFlowInstance.TypeID,
-                       workFlowInstance.FlowID.Value, out flowTypeId, out curNodeId,
-                       out metadataName, out joinStatus);
+                       workFlowInstance.FlowID.Value, out curFormId, out curNodeId,
+                       out curNodeName, out curNodeType);
 
                     workFlowManager.GetStatusOfInstance(workFlowInstance.TypeID,
-                       workFlowInstance.FlowID.Value, out flowStatus, out instanceStatus,
-                       out typeStatus);
+                       workFlowInstance.FlowID.Value, out isNodeHandled, out curNodeStatus,
+                       out isEnd);
                 }
                 else
                 {
-                    // Forcing typeStatus to 1 means that if instanceStatus were 0 here, the
-                    // "others write" button would show, but instanceStatus stays 1 in this branch.
-                    typeStatus = 1;
+                    // Forcing isEnd to 1 means that if curNodeStatus were 0 here, the
+                    // "others write" button would show, but curNodeStatus stays 1 in this branch.
+                    isEnd = 1;
                     workFlowManager.GetWorkFlowProcessInfo(workFlowInstance.TypeID,
-                        curNodeId, out nowNodeOpinion, out processSignId, out allowReject,
-                        out signId, out domainId);
+                        curNodeId, out canAudit, out canReceive, out action,
+                        out signId, out receiveId);
                 }
 
                 bool isShowOtherWiterBtn = false;//是否显示其他人审批按钮
                 bool isShowOtherCheckBtn = false;
-                // The two buttons are exclusive: "others write" needs instanceStatus 0 and
-                // typeStatus 1; "others check" is only considered when that outer test fails.
-                if ((instanceStatus == 0) && ((typeStatus == 0) || (typeStatus == 1)))
+                // The two buttons are exclusive: "others write" needs curNodeStatus 0 and
+                // isEnd 1; "others check" is only considered when that outer test fails.
+                if ((curNodeStatus == 0) && ((isEnd == 0) || (isEnd == 1)))
                 {
                     //其他人审批按钮
-                    if (typeStatus == 1)
+                    if (isEnd == 1)
                     {
                         isShowOtherWiterBtn = true;
                     }
                 }
-                else if (nowNodeOpinion == 1)
+                else if (canAudit == 1)
                 {
                     isShowOtherCheckBtn = true;
                 }
                 
-                // allowReject is a bit mask: 1 reject, 2 veto, 4 pass, 8 pass all. For example 13
+                // action is a bit mask: 1 reject, 2 veto, 4 pass, 8 pass all. For example 13
                 // (1+4+8) allows reject, pass and pass all but not veto.
                 WorkFlowParameterInfo model = new WorkFlowParameterInfo()
                 {
-                    Dismiss =(allowReject & 1) == 1,
-                    Pass = (allowReject & 4) == 4,
-                    AllPass = (allowReject & 8) == 8,
-                    Veto = (allowReject & 2) == 2,
+                    Dismiss =(action & 1) == 1,
+                    Pass = (action & 4) == 4,
+                    AllPass = (action & 8) == 8,
+                    Veto = (action & 2) == 2,
                     NodeId = workFlowInstance.NodeID,
                     TypeId = workFlowInstance.TypeID,
                     SignId = signId,
