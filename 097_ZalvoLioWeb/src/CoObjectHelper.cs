@@ -182,16 +182,16 @@ namespace ZalvoLio.Web
                     throw new Exception("无效的权限类型检查");
             }
 
-            int curRights;
-            string recordOwnerIDs;
-            // curRights is a bit set for this record; recordOwnerIDs is compared whole with the
+            int opRight;
+            string creatorTypeId;
+            // opRight is a bit set for this record; creatorTypeId is compared whole with the
             // user's TypeID.
-            rm.GetSingleRecordRight(mainObjectType, operateType, viewType, mainObjectTypeId, out curRights, out recordOwnerIDs);
+            rm.GetSingleRecordRight(mainObjectType, operateType, viewType, mainObjectTypeId, out opRight, out creatorTypeId);
             // Bit 2 grants edit only when the user owns the record, and bit 4 grants it for any
-            // record. For example, curRights 6 passes for anyone, while 2 passes only for the
+            // record. For example, opRight 6 passes for anyone, while 2 passes only for the
             // owner.
-            if ((((curRights & 2) == 2) && loginUser.TypeID == recordOwnerIDs)
-                || ((curRights & 4) == 4))
+            if ((((opRight & (int)OperationRightType.EditSelf) == (int)OperationRightType.EditSelf) && loginUser.TypeID == creatorTypeId)
+                || ((opRight & (int)OperationRightType.EditAll) == (int)OperationRightType.EditAll))
             {
                 return true;
             }
