@@ -554,17 +554,17 @@ namespace ZalvoLio.Web
                 bool isChecked_Add = false;//保存用于新增状态下
                 bool isChecked_ViewForm = false;//保存用于新增状态下
 
-                foreach (var item2 in model.WorkFlowRightSetting)
+                foreach (var wfRight in model.WorkFlowRightSetting)
                 {
                     // 如果在当前用户权限设置中有已存在的权限，则从用户权限设置里取权限
                     // 否则使用默认设置的权限
-                    if (item2.IsStyle == isCateGory && item2.WorkFlowID == Convert.ToInt32(item["TopFlowID"]))
+                    if (wfRight.IsStyle == isCateGory && wfRight.WorkFlowID == Convert.ToInt32(item["TopFlowID"]))
                     {
-                        myViewRight = (int)(item2.ViewRange.Value);
-                        isChecked_Add = ((int)item2.OperLimit.Value & (int)OperationRightType.Add) == (int)OperationRightType.Add;
-                        isChecked_ViewForm = item2.ViewForm == true ? true : false;
+                        myViewRight = (int)(wfRight.ViewRange.Value);
+                        isChecked_Add = ((int)wfRight.OperLimit.Value & (int)OperationRightType.Add) == (int)OperationRightType.Add;
+                        isChecked_ViewForm = wfRight.ViewForm == true;
 
-                        switch (item2.ViewRange.Value)
+                        switch (wfRight.ViewRange.Value)
                         {
                             case ViewRightType.None:
                                 viewRadioString[1] = " checked ";
