@@ -22,14 +22,12 @@ namespace ZalvoLio.Mobile.Bll
             var p = JsonConvert.DeserializeObject<CmdLight>(cmdJson);
             string mainObjectType = MobileParametersHandle.ReadString(p.Parameters, "MainObjectType");
             string mainObjectID = MobileParametersHandle.ReadString(p.Parameters, "MainObjectID");
-            string pageIndex = p.PageIndex.ToString();
-            string pageSize = p.PageSize.ToString();
             // Queries schedules linked to the main object straight from the data layer as a
             // DataTable.
             var biz = new BasicObjectManagerDAL();
             DataTable objectTable = biz.SelectCoObjectListByObject(CurrentUser.TypeID, (CrmBizObjectType)Convert.ToInt32
                 (mainObjectType), mainObjectID, CrmBizObjectType.Schedule, 0,
-                Convert.ToInt32(pageIndex), Convert.ToInt32(pageSize), string.Empty, null, null, null, true);
+                p.PageIndex, p.PageSize, string.Empty, null, null, null, true);
             List<object> rs = new List<object>();
             int rowCount = 0;
             // A null or empty table gives an empty list with RowCount 0 and still reports success.
@@ -44,9 +42,9 @@ namespace ZalvoLio.Mobile.Bll
                         CreateDate = ((DateTime)dr["CreateDate"]).ToCommonFormat(),
                         CreatorName = dr["CreatorName"].ToString(),
                         Content = string.IsNullOrWhiteSpace(dr["SimpleContent"].ToString()) ? "" : StringExt.ClearHtml(dr["SimpleContent"].ToString()),
-                        IsRoutineWork = dr["IsRoutineWork"].ToString() == "1" ? true : false,
+                        IsRoutineWork = dr["IsRoutineWork"].ToString() == "1",
                         TypeId = dr["TypeID"].ToString(),
-                        Status = dr["Status"].ToString() == "1" ? true : false,
+                        Status = dr["Status"].ToString() == "1",
                         HeadPicture = dr["HeadPicture"].ToString()
                     });
                 }
