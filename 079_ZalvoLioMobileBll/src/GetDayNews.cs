@@ -55,13 +55,13 @@ namespace ZalvoLio.Mobile.Bll
             // Right is read as a string of '0'/'1' flags. Index 11 is the 12th flag and index 2
             // the 3rd. A non-blank Right shorter than 12 characters throws
             // ArgumentOutOfRangeException.
-            bool flag1 = string.IsNullOrWhiteSpace(topic.Right) ? false : (topic.Right.Substring(11, 1) == "1");
-            bool flag2 = string.IsNullOrWhiteSpace(topic.Right) ? false : (topic.Right.Substring(2, 1) == "1");
+            bool canReply = string.IsNullOrWhiteSpace(topic.Right) ? false : (topic.Right.Substring(11, 1) == "1");
+            bool canManage = string.IsNullOrWhiteSpace(topic.Right) ? false : (topic.Right.Substring(2, 1) == "1");
 
             // When IsShowAuthor is 1 the author is shown to everyone. Otherwise only the creator
             // sees it.
             topic.ShowAuthor = (topic.IsShowAuthor != null && topic.IsShowAuthor == 1) ? true : topic.CreatorTypeID == user.TypeID;
-            topic.EnableReply = ((((flag1) || user.IsAdmin) || topic.ColumnMaster == user.TypeID) || flag2);
+            topic.EnableReply = ((((canReply) || user.IsAdmin) || topic.ColumnMaster == user.TypeID) || canManage);
         }
         #endregion
     }
