@@ -91,18 +91,18 @@ namespace ZalvoLio.Mobile.Bll
             }
 
             int rights;
-            string strRights = "";
+            string recordCreatorTypeId = "";
             #region 公共部分
             int executable = 0;
             int modifiable = 0;
-            int childObjectCreatable = 0;
+            int canAudit = 0;
             int currentactionID = 0;
             int signId = 0;
-            int createFlow = 0;
+            int isEnd = 0;
             int checkId = 0;
-            int processCreateFlow = 0;
-            int processExecutable = 0;
-            int processState = 0;
+            int canReceive = 0;
+            int action = 0;
+            int receiveId = 0;
             bool pass = false;
 
             #endregion
@@ -119,40 +119,40 @@ namespace ZalvoLio.Mobile.Bll
                     case CrmBizObjectType.OfficeProductStorageOutBill:
                         OfficeProductStorageOutBillInfo outbill = new OfficeProductStorageOutBillManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = outbill.LastModifyTime.HasValue ? outbill.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductOutBillOper, RightModuleViewType.OfficeProductOutBillView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageOutBill, RightModuleOpType.OfficeProductOutBillOper, RightModuleViewType.OfficeProductOutBillView, typeID, out rights, out recordCreatorTypeId);
                         checkState = outbill.CheckState;
                         break;
                     //用品进库
                     case CrmBizObjectType.OfficeProductStorageInBill:
                         OfficeProductStorageInBillInfo inbill = new OfficeProductStorageInBillManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = inbill.LastModifyTime.HasValue ? inbill.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.OfficeProductStorageInBill, RightModuleOpType.OfficeProductBillOper, RightModuleViewType.OfficeProductBillView, typeID, out rights, out recordCreatorTypeId);
                         checkState = inbill.CheckState;
                         break;
                     //车辆维护
                     case CrmBizObjectType.CarMaintain:
-                        CarMaintainBill caraintain = new CarMaintainManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
-                        info.ModifyDate = caraintain.LastModifyTime.HasValue ? caraintain.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintain, RightModuleOpType.CarMaintainOper, RightModuleViewType.CarMaintainView, typeID, out rights, out strRights);
-                        checkState = caraintain.CheckState;
+                        CarMaintainBill carMaintain = new CarMaintainManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
+                        info.ModifyDate = carMaintain.LastModifyTime.HasValue ? carMaintain.LastModifyTime.Value.ToCommonFormat() : string.Empty;
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarMaintain, RightModuleOpType.CarMaintainOper, RightModuleViewType.CarMaintainView, typeID, out rights, out recordCreatorTypeId);
+                        checkState = carMaintain.CheckState;
                         break;
                     //车辆申请
                     case CrmBizObjectType.CarUseApplyBill:
                         CarUseApplyBill caruse = new CarUseManager(CurrentUser).GetBillInfo(Convert.ToInt32(typeID));
                         info.ModifyDate = caruse.LastModifyTime.HasValue ? caruse.LastModifyTime.Value.ToCommonFormat() : string.Empty;
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, typeID, out rights, out recordCreatorTypeId);
                         checkState = caruse.CheckState;
                         break;
                     // Unreachable given the outer condition. It exists only so that rights and
                     // checkState are definitely assigned before the mask is read.
                     default:
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, typeID, out rights, out strRights);
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, typeID, out rights, out recordCreatorTypeId);
                         checkState = CheckStateType.CheckBefore;
                     break;
                 }
-                // The right mask from GetSingleRecordRight is widened to long before the enum
-                // cast, so each permission below is tested as a flag with the bitwise AND.
-                OperationRightType operationRight = (OperationRightType)(long)rights;
+                // The right mask from GetSingleRecordRight is cast to the enum,
+                // so each permission below is tested as a flag with the bitwise AND.
+                OperationRightType operationRight = (OperationRightType)rights;
                 #region
                 //审核
                 if (checkState != CheckStateType.WaitSigned && new CheckAndSignManager(objectType, typeID, CurrentUser)
@@ -210,10 +210,10 @@ namespace ZalvoLio.Mobile.Bll
                     // This uses the default DateTime string rather than ToCommonFormat, so the
                     // format can differ from other record types.
                     info.ModifyDate = workflow.ModifyDate.HasValue ? workflow.ModifyDate.ToString() : "";
-                    createFlow = 0;
+                    isEnd = 0;
                     executable = 1;
                     modifiable = 1;
-                    childObjectCreatable = 0;
+                    canAudit = 0;
                     currentactionID = 0;
                     List<WorkFlowInstanceSteps> lightInfoList;
                     // Records still open for editing (IsEdit == 1) take their status from
@@ -222,32 +222,32 @@ namespace ZalvoLio.Mobile.Bll
                     // End nodes from the list.
                     if (workflow.IsEdit == 1)
                     {
-                        flow.GetStatusOfInstance(workflow.TypeID, workflow.FlowID.Value, out executable, out modifiable, out createFlow);
+                        flow.GetStatusOfInstance(workflow.TypeID, workflow.FlowID.Value, out executable, out modifiable, out isEnd);
                         // currentactionID goes in as 0 and comes back as the current action. The
                         // audit lookup below depends on that out value.
                         lightInfoList = flow.GetWorkFlowProcessNode(workflow.FlowID.Value, workflow.TypeID, currentactionID, 0, out currentactionID).FindAll(p => p.NodeType != WorkFlowNodeType.EndNode);//非结束节点
                     }
                     else
                     {
-                        // Here createFlow holds the IsEnd status cast to int, not a creation flag,
+                        // Here isEnd holds the IsEnd status cast to int,
                         // so the tests below compare against flow status values.
-                        createFlow = (int)workflow.IsEnd;
-                        flow.GetWorkFlowProcessInfo(workflow.TypeID, workflow.NodeID.Value, out childObjectCreatable, out processCreateFlow, out processExecutable, out signId, out processState);
+                        isEnd = (int)workflow.IsEnd;
+                        flow.GetWorkFlowProcessInfo(workflow.TypeID, workflow.NodeID.Value, out canAudit, out canReceive, out action, out signId, out receiveId);
                         lightInfoList = flow.GetWorkFlowProcessNode(workflow.FlowID.Value, workflow.TypeID, currentactionID, 1, out currentactionID).FindAll(p => p.NodeType != WorkFlowNodeType.EndNode);//非结束节点
                     }
-                    // When modifiable is 0, createFlow must be 0 or 1 for bit 64 to be set. Any
+                    // When modifiable is 0, isEnd must be 0 or 1 for bit 64 to be set. Any
                     // other IsEnd value leaves it unset.
                     if (modifiable == 0)
                     {
-                        if (createFlow == 1 || createFlow == 0)
+                        if (isEnd == 1 || isEnd == 0)
                             info.Right = info.Right | 64;
                     }
-                    if (modifiable==0 && createFlow==1)
+                    if (modifiable==0 && isEnd==1)
                     {
                         info.Right = info.Right | 32;
                         info.Right = info.Right | 8192;
                     }
-                    if (childObjectCreatable ==1 && createFlow==1)
+                    if (canAudit ==1 && isEnd==1)
                     {
                         info.Right = info.Right | 1;
                         info.Right = info.Right | 512;
@@ -286,7 +286,7 @@ namespace ZalvoLio.Mobile.Bll
                             ContractDetail contractDetail = new ContractManager(CurrentUser).GetConractDetails(typeID);
                             info.ModifyDate = contractDetail.ModifyDate.HasValue ? contractDetail.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Contract, RightModuleOpType.ContractOper, RightModuleViewType.ContractView, typeID, out rights, out recordCreatorTypeId);
                             // A null CheckStatus counts as Passed. pass is true only for None or
                             // CheckFailure, so only unsubmitted or rejected records get the extra
                             // delete-related bit below.
@@ -299,7 +299,7 @@ namespace ZalvoLio.Mobile.Bll
                             PriceDetail priceDetail = new PriceManager(CurrentUser).GetDetailsInfo(typeID);
                             info.ModifyDate = priceDetail.ModifyDate.HasValue ? priceDetail.ModifyDate.Value.ToCommonFormat() : string.Empty;
                             
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeID, out rights, out recordCreatorTypeId);
                             var pricecheckstate = priceDetail.CheckStatus ?? CheckStateType.CheckPass;//审核状态
                             pass = pricecheckstate == CheckStateType.CheckBefore || pricecheckstate == CheckStateType.CheckFailure;
                             break;
@@ -310,7 +310,7 @@ namespace ZalvoLio.Mobile.Bll
                             // A null Flag is reported as -1, the same as the initial TaskType.
                             info.TaskType = myTask.Flag.HasValue ? (int)myTask.Flag.Value : -1;
                             info.ModifyDate = myTask.ModifyDate.HasValue ? myTask.ModifyDate.Value.ToCommonFormat() : string.Empty;
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.MyTaskOper, RightModuleViewType.MyTaskView, typeID, out rights, out recordCreatorTypeId);
                             var taskcheckstate = myTask.CheckStatus ?? CheckStateType.CheckPass;//审核状态
                             pass = taskcheckstate == CheckStateType.CheckBefore || taskcheckstate == CheckStateType.CheckFailure;
                             break;
@@ -318,12 +318,12 @@ namespace ZalvoLio.Mobile.Bll
                         // Unreachable given the branch condition. It only ensures rights is
                         // assigned.
                         default:
-                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeID, out rights, out strRights);
+                            rightManager.GetSingleRecordRight(CrmBizObjectType.Price, RightModuleOpType.PriceOper, RightModuleViewType.PriceView, typeID, out rights, out recordCreatorTypeId);
                             break;
 
                     }
                    
-                    OperationRightType operationRight = (OperationRightType)(long)rights;
+                    OperationRightType operationRight = (OperationRightType)rights;
                     if ((operationRight & OperationRightType.EditAll) == OperationRightType.EditAll)
                     {
                         info.Right = info.Right | 512;
@@ -376,12 +376,12 @@ namespace ZalvoLio.Mobile.Bll
                     // right check uses Gather or PayMoney, chosen by the record's GatherType rather
                     // than the requested type, so PaymentClaim is checked as one of those two.
                     ZalvoLio.Model.CrmBizObjectType typeGather = (gatherInfo.GatherType == GatherType.GetMoney) ? ZalvoLio.Model.CrmBizObjectType.Gather : ZalvoLio.Model.CrmBizObjectType.PayMoney;
-                    rightManager.GetSingleRecordRight(typeGather, RightModuleOpType.GatherOper, RightModuleViewType.GatherView, typeID, out rights, out strRights);
+                    rightManager.GetSingleRecordRight(typeGather, RightModuleOpType.GatherOper, RightModuleViewType.GatherView, typeID, out rights, out recordCreatorTypeId);
 
                     // A null CheckState is treated as Passed, the same as the other record types.
                     var gatherCheckState = gatherInfo.CheckState ?? CheckStateType.CheckPass;//审核状态
                     pass = gatherCheckState == CheckStateType.CheckBefore || gatherCheckState == CheckStateType.CheckFailure;
-                    OperationRightType operationRight = (OperationRightType)(long)rights;
+                    OperationRightType operationRight = (OperationRightType)rights;
 
                     if ((operationRight & OperationRightType.EditAll) == OperationRightType.EditAll)
                     {
@@ -499,8 +499,8 @@ namespace ZalvoLio.Mobile.Bll
                     // An empty or whitespace instance id means no workflow was started.
                     if (string.IsNullOrWhiteSpace(insId))//没有发起工作流
                     {
-                        rightManager.GetSingleRecordRight(objectType, opType, viewType, typeID, out rights, out strRights);
-                        OperationRightType operationRight = (OperationRightType)(long)rights;
+                        rightManager.GetSingleRecordRight(objectType, opType, viewType, typeID, out rights, out recordCreatorTypeId);
+                        OperationRightType operationRight = (OperationRightType)rights;
                         if ((operationRight & OperationRightType.EditAll) == OperationRightType.EditAll)
                         {
                             info.Right = info.Right | 1;
@@ -559,13 +559,13 @@ namespace ZalvoLio.Mobile.Bll
                                       out currentactionID);
 
                         flow.GetWorkFlowProcessInfo(workflow.TypeID, workflow.NodeID.Value,
-                                    out childObjectCreatable,
-                                      out processCreateFlow,
-                                      out processExecutable,
+                                    out canAudit,
+                                      out canReceive,
+                                      out action,
                                       out signId,
-                                      out processState);
+                                      out receiveId);
 
-                        if (childObjectCreatable == 1)
+                        if (canAudit == 1)
                         {
                             info.Right = info.Right | 1;
                             info.Right = info.Right | 2048;
@@ -588,11 +588,11 @@ namespace ZalvoLio.Mobile.Bll
                             info.Right = info.Right | 32;
                             info.Right = info.Right | 8192;
                         }
-                        WorkFlowManageDAL i = new WorkFlowManageDAL();
+                        WorkFlowManageDAL nodeDal = new WorkFlowManageDAL();
                         // Node participants are sorted by the Style column. Rows marked
                         // "Signatary" go to CheckList, rows marked "Writor" go to SignList, and
                         // any other Style is ignored.
-                        DataTable dt = i.SelectEmployeeByNode(workflow.TypeID, workflow.NodeID.Value);
+                        DataTable dt = nodeDal.SelectEmployeeByNode(workflow.TypeID, workflow.NodeID.Value);
                         if (dt != null && dt.Rows.Count > 0)
                         {
                             foreach (DataRow dr in dt.Rows)
@@ -630,13 +630,13 @@ namespace ZalvoLio.Mobile.Bll
                                       out currentactionID);
 
                         flow.GetWorkFlowProcessInfo(workflow.TypeID, workflow.NodeID.Value,
-                                    out childObjectCreatable,
-                                      out processCreateFlow,
-                                      out processExecutable,
+                                    out canAudit,
+                                      out canReceive,
+                                      out action,
                                       out signId,
-                                      out processState);
+                                      out receiveId);
 
-                        if (childObjectCreatable == 1)
+                        if (canAudit == 1)
                         {
                             info.Right = info.Right | 1;
                             info.Right = info.Right | 2048;
@@ -655,8 +655,8 @@ namespace ZalvoLio.Mobile.Bll
                             info.Right = info.Right | 32;
                             info.Right = info.Right | 8192;
                         }
-                        WorkFlowManageDAL i = new WorkFlowManageDAL();
-                        DataTable dt = i.SelectEmployeeByNode(workflow.TypeID, workflow.NodeID.Value);
+                        WorkFlowManageDAL nodeDal = new WorkFlowManageDAL();
+                        DataTable dt = nodeDal.SelectEmployeeByNode(workflow.TypeID, workflow.NodeID.Value);
                         if (dt != null && dt.Rows.Count > 0)
                         {
                             foreach (DataRow dr in dt.Rows)
@@ -691,16 +691,16 @@ namespace ZalvoLio.Mobile.Bll
                     // Topic is also excluded from bit 128 at the start.
                     if (topic.NeedAudit && topic.CheckStatus != CheckStateType.CheckPass)
                     {
-                        rightManager.GetSingleRecordRight(CrmBizObjectType.Topic, RightModuleOpType.BbsOper, RightModuleViewType.BBS, typeID, out rights, out strRights);
-                        var modifiedright = (OperationRightType)(long)rights;
-                        if ((modifiedright & OperationRightType.EditAll) == OperationRightType.EditAll)
+                        rightManager.GetSingleRecordRight(CrmBizObjectType.Topic, RightModuleOpType.BbsOper, RightModuleViewType.BBS, typeID, out rights, out recordCreatorTypeId);
+                        var operationRight = (OperationRightType)rights;
+                        if ((operationRight & OperationRightType.EditAll) == OperationRightType.EditAll)
                         {
                             info.Right = info.Right | 2048;
                             info.Right = info.Right | 1024;
                             info.Right = info.Right | 512;
                             info.Right = info.Right | 1;
                         }
-                        if ((modifiedright & OperationRightType.DelAll) == OperationRightType.DelAll)
+                        if ((operationRight & OperationRightType.DelAll) == OperationRightType.DelAll)
                         {
                             info.Right = info.Right | 2;
                             info.Right = info.Right | 1024;
@@ -745,9 +745,9 @@ namespace ZalvoLio.Mobile.Bll
                         // The approve bit needs the current user's own approval entry, found by
                         // the checkId out value, to hold the Pass opinion and the record not to be
                         // WaitSigned. A null result from Find skips the bit.
-                        var flowcheckList = checkorsignList.Find(c => c.ID == checkId);
+                        var myCheck = checkorsignList.Find(c => c.ID == checkId);
 
-                        if (flowcheckList != null && (CheckActionTypeDBMap.FromDBString(flowcheckList.Opinion) == CheckActionType.Agree))
+                        if (myCheck != null && (CheckActionTypeDBMap.FromDBString(myCheck.Opinion) == CheckActionType.Agree))
                         {
                             if (salesRecord.CheckStatus != CheckStateType.WaitSigned)
                             {
@@ -757,10 +757,10 @@ namespace ZalvoLio.Mobile.Bll
                         }
 
                         //签收
-                        var flowsignList = checkorsignList.Find(s => s.ID == signId);
+                        var mySign = checkorsignList.Find(s => s.ID == signId);
                         // The sign bit needs the user's own sign entry, found by signId, to still
                         // read WaitToSign.
-                        if (flowsignList != null && SignActionTypeDBMap.FromDBString(flowsignList.Opinion) == SignActionType.NotSigned)
+                        if (mySign != null && SignActionTypeDBMap.FromDBString(mySign.Opinion) == SignActionType.NotSigned)
                         {
                             info.Right = info.Right | 2;
                         }
@@ -796,7 +796,7 @@ namespace ZalvoLio.Mobile.Bll
                     // absent or Passed.
                     bool enableReply = !detail.RecordCheckStatus.HasValue || detail.RecordCheckStatus.Value == CheckStateType.CheckPass;//销售记录审批状态为空，或者已经审批后，答复/新建联系任务按钮可见。
                     //答复/新建联系任务按钮铺设置项“答复销售任务时不需要9点钟结束联系任务”控制                
-                    if (detail.StatusID == 12)
+                    if (detail.StatusID == (int)SalesTaskStatus.FailFinished)
                     {
                         if (ZalvoLio.PubBusiness.Configuration.SystemConfigManager.Create<SalesConfigInfo>(true).IfCanReplySaleTaskAt9 && enableReply)
                         {
