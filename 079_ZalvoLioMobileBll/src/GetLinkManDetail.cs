@@ -60,16 +60,15 @@ namespace ZalvoLio.Mobile.Bll
                 #region 权限处理 有查看权限或者是自己创建的
 
                 var rightManager = new RightManager(CurrentUser);
-                int opAuthority = 0;
+                int opRight = 0;
                 string creatorTypeId = "";
                 rightManager.GetSingleRecordRight(CrmBizObjectType.LinkMan,
                     RightModuleOpType.View,
                     RightModuleViewType.Core,
                     typeId,
-                    out opAuthority,
+                    out opRight,
                     out creatorTypeId);
-                var opRight = (int)((long)opAuthority);
-                bool isShow = (opRight & 1024) == 1024 || creatorTypeId == CurrentUser.TypeID;
+                bool isShow = (opRight & (int)OperationRightType.SeeSecrecy) == (int)OperationRightType.SeeSecrecy || creatorTypeId == CurrentUser.TypeID;
                 #region 结果处理
                 if (dataResult != null && dataResult.Entities.Count > 0)
                 {
@@ -110,7 +109,7 @@ namespace ZalvoLio.Mobile.Bll
                             IsAllowNull = constDefineCustomSettingInfo.IsAllowNull,
                             Flag = (int)constDefineCustomSettingInfo.Flag,
                             IsDefault = constDefineCustomSettingInfo.IsDefault,
-                            IFStartUse = constDefineCustomSettingInfo.IfStartUse == null ? false : constDefineCustomSettingInfo.IfStartUse.Value,
+                            IFStartUse = constDefineCustomSettingInfo.IfStartUse == true,
                             RowPosition = constDefineCustomSettingInfo.RowPosition,
                             TablePrefix = constDefineCustomSettingInfo.TablePrefix,
                             ShowType = (int)constDefineCustomSettingInfo.ShowType,
