@@ -94,7 +94,7 @@ namespace ZalvoLio.Mobile.Bll
             // joining, so ["A","B","A"] becomes "A,B".
             qInterunitIds = qInterunitIds.Distinct().ToList();
 
-            int qSaveRet = 0; string qStyle = ""; int qNextNodeId = 0; int qCurrentNodeId = 0;
+            int qIsHandNext = 0; string qStyle = ""; int qNextNodeId = 0; int qCurrentNodeId = 0;
             CrmMsgSendResult qMesg = null; int qFlowId = 0;
             qEntity.MasterData.MobilePostData = 1;
             CRMWeiXinNewsInfo qCRMWeiXinNewsInfo = new CRMWeiXinNewsInfo();
@@ -104,7 +104,7 @@ namespace ZalvoLio.Mobile.Bll
 
             // Attachments below read MasterData.TypeID only after this save call, so keep the save
             // first.
-            new FeeManager(CurrentUser).FeeSave2(qEntity.MasterData, null, null, new RelationInfo { Interunit = string.Join(",", qInterunitIds), Auditor = string.Join(",", qAuditorIds), Signed = string.Join(",", qApproverIds) }, null, null,out qSaveRet,out qStyle,out qNextNodeId,out qMesg, out qFlowId, out qCurrentNodeId, null, null, qCRMWeiXinNewsInfo);
+            new FeeManager(CurrentUser).FeeSave2(qEntity.MasterData, null, null, new RelationInfo { Interunit = string.Join(",", qInterunitIds), Auditor = string.Join(",", qAuditorIds), Signed = string.Join(",", qApproverIds) }, null, null,out qIsHandNext,out qStyle,out qNextNodeId,out qMesg, out qFlowId, out qCurrentNodeId, null, null, qCRMWeiXinNewsInfo);
             //处理附件
             if (qEntity.MasterData.Annexs != null && qEntity.MasterData.Annexs.Count > 0)
             {
@@ -120,9 +120,9 @@ namespace ZalvoLio.Mobile.Bll
                 }
                 qAnnexManager.Add(qEntity.MasterData.Annexs);
             }             
-            // The next workflow step is returned only when the save result is 1. Otherwise no
+            // The next workflow step is returned only when qIsHandNext is 1. Otherwise no
             // entities are returned.
-            if (qSaveRet == 1)
+            if (qIsHandNext == 1)
             {
                 List<object> items = new List<object>();
                 items.Add(new WorkFlowNextUserInfo { CoTypeID = qEntity.MasterData.TypeID, WFInstanceID = qEntity.MasterData.WFInstanceTypeId, IsHandNext = true, Style = qStyle, NextNodeID = qNextNodeId, FlowID = qFlowId, CurrentNodeID = qCurrentNodeId, CoSysObject = 0 });
