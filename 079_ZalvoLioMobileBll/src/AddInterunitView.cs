@@ -87,7 +87,7 @@ namespace ZalvoLio.Mobile.Bll
                     //存在是否绑定审批模板
                     if (interunitManager.HasAudit(styleTypeId))
                     {
-                        info.AuditStatus = (((int)rightManager.GetOperationRight(RightModuleOpType.InterUnitOper, styleTypeId) & 2097152) == 2097152) ? CustomerAuditStatus.Audit : CustomerAuditStatus.WaitingAudit;
+                        info.AuditStatus = (((int)rightManager.GetOperationRight(RightModuleOpType.InterUnitOper, styleTypeId) & (int)OperationRightType.AddNoAudit) == (int)OperationRightType.AddNoAudit) ? CustomerAuditStatus.Audit : CustomerAuditStatus.WaitingAudit;
                     }
                     else //不存在绑定审批模板
                     {
@@ -124,9 +124,9 @@ namespace ZalvoLio.Mobile.Bll
                 //得到客户字段
                 if (info.UsetempletID.HasValue)
                 {
-                    var info1 = new CRMSystemTemplateManager(CurrentUser).GetTemplate(info.UsetempletID.Value);
+                    var template = new CRMSystemTemplateManager(CurrentUser).GetTemplate(info.UsetempletID.Value);
                     //个人客户模板
-                    info.PersonCustomer = info1.Flag == 1;
+                    info.PersonCustomer = template.Flag == 1;
 
                     var fieldList = templetManager.GetFieldList(new FieldTemplateListQueryFilter() { CobjectType = CrmBizObjectType.Interunit, FieldType = FieldTemplateFieldType.All, TemplateId = info.UsetempletID.Value, TemplateUsedType = FieldTemplateUsedType.Detail },
                         new List<string>() { "TAG_INTERUNIT_STYLE", "TAG_INTERUNIT_CREATEDATE", "TAG_INTERUNIT_MODIFYDATE", "TAG_INTERUNIT_LINKPERSON", "TAG_INTERUNIT_LINKPERSONTEL", "TAG_INTERUNIT_LINKPERSONMOBILE" });
