@@ -22,9 +22,9 @@ namespace ZalvoLio.Mobile.Bll
 			int OperationState = 0;
 			string WFInstanceTypeID = "";
 			int TaskID = 0;
-			CrmMsgSendResult _CrmMsgSendResult = new CrmMsgSendResult();
+			CrmMsgSendResult msgResult = new CrmMsgSendResult();
 
-			new ServiceManager(base.CurrentUser).ServiceOperation(operKey, entity, entity.ProductList, null, string.Empty, string.Empty, new RelationInfo() { Interunit = entity.Interunit, Signed = entity.Signed, Auditor = entity.Auditor }, out OperationState, out WFInstanceTypeID, out TaskID, ref _CrmMsgSendResult);
+			new ServiceManager(base.CurrentUser).ServiceOperation(operKey, entity, entity.ProductList, null, string.Empty, string.Empty, new RelationInfo() { Interunit = entity.Interunit, Signed = entity.Signed, Auditor = entity.Auditor }, out OperationState, out WFInstanceTypeID, out TaskID, ref msgResult);
 
             if (entity.Annexs != null && entity.Annexs.Count > 0)
             {
