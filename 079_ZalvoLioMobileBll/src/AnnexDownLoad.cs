@@ -37,20 +37,20 @@ namespace ZalvoLio.Mobile.Bll
                 AnnexInfo info = new AnnexManager(this.CurrentUser).GetDetails(Convert.ToInt32(fileID));
 
                 
-                string quest_ext;
+                string filePath;
 
                 //文件夹存储时有两种情况：1.以"~"开头的文件存储方式，小飞机内附件存储方式；2.以"/"开头的文件存储方式，小飞机PC端附件存储方式。
                 //需要根据不同存储方式分别处理，以区分对待。
                 if ("~".Equals(info.FilePath.Substring(0, 1)))
                 {
-                    quest_ext = HttpContext.Current.Server.MapPath(info.FilePath);
+                    filePath = HttpContext.Current.Server.MapPath(info.FilePath);
                 }
                 else {
-                    quest_ext = HttpContext.Current.Server.MapPath("~" + info.FilePath);
+                    filePath = HttpContext.Current.Server.MapPath("~" + info.FilePath);
                 }
 
 
-                if (!System.IO.File.Exists(quest_ext)) //此处是附件不存在的处理！
+                if (!System.IO.File.Exists(filePath)) //此处是附件不存在的处理！
                 {
                     return new FetchResult() { IsSuccess = false, Msg = "文件未找到，可能文件已被删除或移动位置。。" };
                 }
@@ -60,7 +60,7 @@ namespace ZalvoLio.Mobile.Bll
                     Byte[] data=new byte[0];
                     try
                     {
-                        fs = new FileStream(quest_ext, FileMode.Open, FileAccess.Read);
+                        fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
 
                         BinaryReader br = new BinaryReader(fs);
                         br.BaseStream.Seek(0, SeekOrigin.Begin);
