@@ -48,7 +48,7 @@ namespace ZalvoLio.Mobile.Bll
                     imgCompressHeight = jsonCmd.Parameters["imgCompressHeight"] as string;
                 }
 
-                byte[] customerContent = Convert.FromBase64String(fileContent);//将json上传过来的字符串转成byte[]
+                byte[] fileBytes = Convert.FromBase64String(fileContent);//将json上传过来的字符串转成byte[]
 
                 if (string.IsNullOrEmpty(isTemp))
                 {
@@ -69,7 +69,7 @@ namespace ZalvoLio.Mobile.Bll
                 int tempWidth = 0;//压缩图片宽
                 int tempHeight = 0;//压缩图片高
 
-                MemoryStream ms = new MemoryStream(customerContent);
+                MemoryStream ms = new MemoryStream(fileBytes);
 
 
 
@@ -89,7 +89,7 @@ namespace ZalvoLio.Mobile.Bll
                             Msg = "上传成功。",
                             Entities = new List<object>()
                                                 {
-                                                    new AnnexInfo(){FileName=fileName,ExtName="."+ext,FileSize=customerContent.Length,TempPath = imgPath,UploadTime=Convert.ToDateTime(DateTime.Now.ToCommonFormat())}
+                                                    new AnnexInfo(){FileName=fileName,ExtName="."+ext,FileSize=fileBytes.Length,TempPath = imgPath,UploadTime=Convert.ToDateTime(DateTime.Now.ToCommonFormat())}
                                                 }
                         };
             }
