@@ -40,15 +40,15 @@ namespace ZalvoLio.Mobile.Bll
             //图入库序列号、审批方式和签收方式的默认值
             ActivityDetail model = new ActivityDetail();
             model.StyleID = styleTypeId;
-            bool isVisibale = true;
+            bool isRuleSerial = true;
             // When the code rule yields no serial number, a generated one is used instead, and
-            // isVisibale is cleared so the serial field's editability then follows the workflow's
-            // update list.
+            // isRuleSerial is cleared so the serial field's editability then follows the workflow's
+            // read-only list.
             model.SerialNumber = new ZalvoLio.CodeRule.SerialNumberRuleManager(this.CurrentUser).BuildSerialNumber(CrmBizObjectType.Activity, 0);
             if (string.IsNullOrWhiteSpace(model.SerialNumber))
             {
                 model.SerialNumber = ZalvoLio.PubBusiness.CommonBusiness.UtilityManager.GetSerialNumber(CrmBizObjectType.Activity, this.CurrentUser.TypeID);               
-                isVisibale = false;
+                isRuleSerial = false;
             }
             //审批方式和签收方式16.3.3规定从该用户的上一条活动带出
             if (activityType != null)
@@ -94,9 +94,9 @@ namespace ZalvoLio.Mobile.Bll
 
             result.MasterFields.Entity = model;
 
-            List<string> updatedFields = new List<string>();
-            List<string> insertFields = new List<string>();
-            List<string> allowNull = new List<string>();
+            List<string> readonlyFields = new List<string>();
+            List<string> inputFields = new List<string>();
+            List<string> hideFields = new List<string>();
 
             // Without workflow, all three lists stay empty, so every field ends up editable and
             // non-secret.
@@ -104,10 +104,10 @@ namespace ZalvoLio.Mobile.Bll
             {
                 //获取工作流限制的字段
                 WorkFlowManager flowManager = new WorkFlowManager(this.CurrentUser);
-                int flowId; int nodeId; int formId; string formName;
-                flowManager.GetFormIdByCurFlow("", activityType.FlowID.Value, out flowId, out formId, out formName, out nodeId);
+                int curFormId; int curNodeType; int curNodeId; string curNodeName;
+                flowManager.GetFormIdByCurFlow("", activityType.FlowID.Value, out curFormId, out curNodeId, out curNodeName, out curNodeType);
                 // A missing template ID is passed as 0.
-                flowManager.GetLimitFieldsByNodeForm(formId, 0, out allowNull, out updatedFields, out insertFields, CrmBizObjectType.Activity, activityType.ID ?? 0);
+                flowManager.GetLimitFieldsByNodeForm(curNodeId, 0, out hideFields, out readonlyFields, out inputFields, CrmBizObjectType.Activity, activityType.ID ?? 0);
             }
 
             TemplateFieldManager manager = new TemplateFieldManager(CurrentUser);
@@ -118,39 +118,39 @@ namespace ZalvoLio.Mobile.Bll
             // The create and modify date tags are passed as an extra string list to the field
             // lookup.
             var list = manager.GetFieldList(fieldFilter, new string[] { "TAG_ACTIVITY_CREATEDATE", "TAG_ACTIVITY_MODIFYDATE" }.ToList());
-            bool isUpdatedVisible = false;
-            bool isSecerc = false;
+            bool isReadonly = false;
+            bool isSecrecy = false;
             foreach (ConstDefineCustomSettingInfo item in list)
             {
-                int alow;                
+                int isAllowNull;                
                 // Serial number, subject and department are marked required (IsAllowNull = 0);
                 // every other field is nullable.
                 if (item.TagObjectName == "TAG_ACTIVITY_SERIALNUMBER" || item.TagObjectName == "TAG_ACTIVITY_SUBJECT" || item.TagObjectName == "TAG_Activity_Department")
                 {
-                    alow = 0;
+                    isAllowNull = 0;
                 }
                 else
                 {
-                    alow = 1;
+                    isAllowNull = 1;
                 }
-                isUpdatedVisible = updatedFields.Contains(item.CoTableField);
+                isReadonly = readonlyFields.Contains(item.CoTableField);
                 // A code-rule serial number forces the serial field to read-only regardless of the
                 // workflow lists.
-                if (item.TagObjectName == "TAG_ACTIVITY_SERIALNUMBER" & isVisibale)
+                if (item.TagObjectName == "TAG_ACTIVITY_SERIALNUMBER" & isRuleSerial)
                 {
-                    isUpdatedVisible = isVisibale;
+                    isReadonly = isRuleSerial;
                 }
-                isSecerc = allowNull.Contains(item.CoTableField);
+                isSecrecy = hideFields.Contains(item.CoTableField);
                 // The first letter is upper-cased after the workflow lookups, so the lists above
                 // are matched on the original casing; a field named "serialNumber" becomes
                 // "SerialNumber".
                 if (item.CoTableField != null && item.CoTableField.Length > 0)
                     item.CoTableField = char.ToUpper(item.CoTableField[0]) + item.CoTableField.Substring(1);
-                item.IsSecrecy = isSecerc ? 1 : 0;
-                item.IsAllowNull = alow;
+                item.IsSecrecy = isSecrecy ? 1 : 0;
+                item.IsAllowNull = isAllowNull;
                 // CanEdit is inverted: 0 means read-only, and it is set whenever the workflow's
-                // updated-field list names the field.
-                item.CanEdit = isUpdatedVisible ? 0 : 1;
+                // read-only list names the field.
+                item.CanEdit = isReadonly ? 0 : 1;
             }
             #region 规定入库字段CheckType和SignType
             // CheckType and SignType are not template fields, so they are appended as required,
