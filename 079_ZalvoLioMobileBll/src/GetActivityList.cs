@@ -75,16 +75,16 @@ namespace ZalvoLio.Mobile.Bll
                 // These outputs are declared once and reused across rows, so a row sees leftovers
                 // from the previous row unless the call for its branch assigns them.
                 int readbit = 0;
-                string strid = "";
+                string creatorTypeId = "";
 
                 int checkbit = 0;
-                int signbit = 0;
-                int writebit = 0;
+                int receiveId = 0;
+                int canEdit = 0;
                 int depBit = 0;
-                int finishbit = 0;
-                int hnstatus = 0;
+                int signId = 0;
+                int canAudit = 0;
                 int noqualfy = 0;
-                int passnum = 0;
+                int canReceive = 0;
                 string strcourse = "";
                 foreach (ActivityInfoForList item in re.Entities)
                 {
@@ -116,7 +116,7 @@ namespace ZalvoLio.Mobile.Bll
                     // co-employee setup and their rights from the record's read-right bits.
                     if (string.IsNullOrWhiteSpace(item.WFInstanceTypeId))
                     {
-                        foreach (FlowCoEmployeeInfo coItem in new FlowCoEmployeeManager(CrmBizObjectType.Activity, CurrentUser).GetCoCheckAndSignInfoForEmployee(item.TypeID, CurrentUser.TypeID, out depBit, out finishbit))
+                        foreach (FlowCoEmployeeInfo coItem in new FlowCoEmployeeManager(CrmBizObjectType.Activity, CurrentUser).GetCoCheckAndSignInfoForEmployee(item.TypeID, CurrentUser.TypeID, out depBit, out signId))
                         {
                             if (coItem.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                             {
@@ -130,7 +130,7 @@ namespace ZalvoLio.Mobile.Bll
                         // The read-right bits are cast to the flags enum and masked, so each flag
                         // is true only when its bit is set.
                         manager.GetSingleRecordRight(CrmBizObjectType.Activity, RightModuleOpType.Read, RightModuleViewType.CourseSheet, item.TypeID,
-                          out readbit, out strid);
+                          out readbit, out creatorTypeId);
                         right = (OperationRightType)readbit;
 
                         item.AllowCheck = (right & OperationRightType.Audit) == OperationRightType.Audit;//审批权限
@@ -162,10 +162,10 @@ namespace ZalvoLio.Mobile.Bll
                         }
                         // Both calls write noqualfy, and the second one wins; depBit here comes
                         // from CheckModify.
-                        new WorkFlowManageDAL().CheckModify(CurrentUser.TypeID, WFIInfo.NodeID.Value, WFIInfo.TypeID, out writebit, out depBit, out noqualfy);
-                        flowManager.GetWorkFlowProcessInfo(WFIInfo.TypeID, WFIInfo.NodeID.Value, out hnstatus, out passnum, out noqualfy, out finishbit, out signbit);
-                        item.AllowCheck = hnstatus == 1;
-                        item.AllowWriter = writebit == 1;
+                        new WorkFlowManageDAL().CheckModify(CurrentUser.TypeID, WFIInfo.NodeID.Value, WFIInfo.TypeID, out canEdit, out depBit, out noqualfy);
+                        flowManager.GetWorkFlowProcessInfo(WFIInfo.TypeID, WFIInfo.NodeID.Value, out canAudit, out canReceive, out noqualfy, out signId, out receiveId);
+                        item.AllowCheck = canAudit == 1;
+                        item.AllowWriter = canEdit == 1;
                         // Returning needs the depBit flag, the current user as creator and an
                         // instance still in the Edit state.
                         item.AllowReturn = depBit == 1 && item.CreatorTypeID == CurrentUser.TypeID && WFIInfo.IsEnd == FlowStatusType.Draft;
