@@ -20,9 +20,9 @@ namespace ZalvoLio.Mobile.Bll
             CrmBizObjectType type = (CrmBizObjectType)System.Convert.ToInt32(p.Parameters["type"] as string);
             // A missing "typeId" key throws; a value that is not a string becomes null.
             List<AnnexInfo>annexs= UtilityManager.GetAnnexList(this.CurrentUser, type, p.Parameters["typeId"] as string);
-            var rult=new FetchResult { IsSuccess = true,Entities=new List<object>()};
-            annexs.ForEach(annex=>{rult.Entities.Add(annex);});
-            return rult;
+            var result=new FetchResult { IsSuccess = true,Entities=new List<object>()};
+            annexs.ForEach(annex=>{result.Entities.Add(annex);});
+            return result;
         }
     }
 }
