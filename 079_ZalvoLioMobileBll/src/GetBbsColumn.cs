@@ -31,8 +31,8 @@ namespace ZalvoLio.Mobile.Bll
                 //循环查询当前用户具有管理权及发布权的列表
 
                 #region 取得可通过EmployeeTypeID进行权限管理的栏目（包括授权及个人所属权限）
-                var coindition = CmdHelper.CommandText<Model.BbsCategoryInfo>();
-                coindition.Parameters = new List<DbParam>()
+                var command = CmdHelper.CommandText<Model.BbsCategoryInfo>();
+                command.Parameters = new List<DbParam>()
                 {
                     CmdHelper.CreateParam("@EmployeeTypeID",CurrentUser.TypeID,DataType.String,ParamDirection.Input,1)
                 };
@@ -74,7 +74,7 @@ namespace ZalvoLio.Mobile.Bll
 
                 StringBuilder fromSQL = new StringBuilder(512);
                 StringBuilder joinSQL = new StringBuilder(512);
-                fromSQL.AppendFormat(@"
+                fromSQL.Append(@"
                                         [CRM_BbsColumn] AS a 
                                         LEFT JOIN FunCRM_GetEmployeeBBSRigth(@EmployeeTypeID) AS b ON a.[TypeID]=b.[ColumnTypeID]
                                     ");
@@ -89,7 +89,7 @@ namespace ZalvoLio.Mobile.Bll
                 // appended without a leading space.
                 querySQL.Append("ORDER BY a.[SortTypeID] ASC,a.[SortOrder] ASC");
 
-                coindition.Text = querySQL.ToString();
+                command.Text = querySQL.ToString();
                 
 
                 #endregion
@@ -97,7 +97,7 @@ namespace ZalvoLio.Mobile.Bll
                 #region 通过解析查询出的所有栏目，返回移动端当前用户具有发布和管理权限的栏目
                 // Entities are treated as BbsCategoryInfo below because the command was built with
                 // CommandText<Model.BbsCategoryInfo>.
-                FetchResult cs = DbContext.Execute(coindition);
+                FetchResult cs = DbContext.Execute(command);
 
 
                 //返回管理员或管理权限
@@ -108,13 +108,13 @@ namespace ZalvoLio.Mobile.Bll
                     {
                         // The rights are looked up again for each row, so a large column list
                         // costs one RightManager call per column.
-                        var rm1 = new RightManager(CurrentUser).GetBBSRight(entity.TypeID);//数据管理员，栏目管理员，栏目主管，发布权
-                        BitVector32 rightBits1 = new BitVector32((int)rm1);
+                        var bbsRight = new RightManager(CurrentUser).GetBBSRight(entity.TypeID);//数据管理员，栏目管理员，栏目主管，发布权
+                        BitVector32 rightBits = new BitVector32((int)bbsRight);
                         // Columns that need audit get "[审]" appended to their display name, which
                         // changes Name for every caller of this result.
                         if (entity.NeedAudit) entity.Name = entity.Name + "[审]";
 
-                        if ((CurrentUser.IsAdmin || rightBits1[(int)(BbsRightType.Manage)] || rightBits1[(int)(BbsRightType.CreateArticle)] || rightBits1[(int)(BbsRightType.Master)]))
+                        if ((CurrentUser.IsAdmin || rightBits[(int)(BbsRightType.Manage)] || rightBits[(int)(BbsRightType.CreateArticle)] || rightBits[(int)(BbsRightType.Master)]))
                         {
                             entity.HasAdd = true;
                         }
