@@ -44,10 +44,10 @@ namespace ZalvoLio.Mobile.Bll
                 // find fails here in the catch rather than returning an empty entity.
                 var info = new BBsCategoryManager(CurrentUser).GetCategoryInfo(columnTypeId);
 
-                var rm1 = new RightManager(CurrentUser).GetBBSRight(info.TypeID);
+                var bbsRight = new RightManager(CurrentUser).GetBBSRight(info.TypeID);
                 // The rights value is wrapped in a BitVector32 and each BbsRightType value is used
                 // directly as the indexer mask, so each enum value has to be a single bit.
-                BitVector32 rightBits = new BitVector32((int)rm1);
+                BitVector32 rightBits = new BitVector32((int)bbsRight);
 
                 // Flags that the mobile model keeps as int (isIntegral, IsExpand, OptionFinish)
                 // are mapped from bool to 1/0, and a null ID or SonNumber becomes "" or 0.
