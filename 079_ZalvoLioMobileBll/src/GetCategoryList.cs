@@ -37,12 +37,12 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     parentId = cmds.Parameters["parentId"].ToString();
                 }
-                string columType = string.Empty;
+                string columnType = string.Empty;
                 if (cmds.Parameters.ContainsKey("columType") && !string.IsNullOrWhiteSpace(cmds.Parameters["columType"].ToString()))
                 {
-                    // Read with "as", so a value that is not a string leaves columType null and no
+                    // Read with "as", so a value that is not a string leaves columnType null and no
                     // prefix filter is chosen.
-                    columType = cmds.Parameters["columType"] as string;
+                    columnType = cmds.Parameters["columType"] as string;
                 }
                 bool isESCRM = ModuleValidateManager.Instance.IsEssenceCRM;
                 bool isAdmin = CurrentUser.IsAdmin;
@@ -50,15 +50,15 @@ namespace ZalvoLio.Mobile.Bll
                 string filterSql = "";
                 // Each column type selects one category subtree by TypeID prefix, e.g. "2" keeps
                 // TypeIDs starting with 001002.
-                if ("1" == columType)
+                if ("1" == columnType)
                 {
                     filterSql = " a.[TypeID] LIKE '001001%' ";
                 }
-                else if ("2" == columType)
+                else if ("2" == columnType)
                 {
                     filterSql = " a.[TypeID] LIKE '001002%' ";
                 }
-                else if ("3" == columType)
+                else if ("3" == columnType)
                 {
                     filterSql = " a.[TypeID] LIKE '001003%' ";
                 }
@@ -99,16 +99,16 @@ namespace ZalvoLio.Mobile.Bll
                                     ,a.IsEssenceColumn
                                     ,a.NeedAudit
                                     ";
-                StringBuilder buildAppedJoin=new StringBuilder(512);
+                StringBuilder fromClause=new StringBuilder(512);
                 StringBuilder columnAppend = new StringBuilder(512);
-                buildAppedJoin.AppendFormat(@"
+                fromClause.Append(@"
                                         [CRM_BbsColumn] AS a 
                                         LEFT JOIN FunCRM_GetEmployeeBBSRigth(@EmployeeTypeID) AS b ON a.[TypeID]=b.[ColumnTypeID]
                                     ");
                 // The essence edition also returns the column master's name through an extra join.
                 if (isESCRM)
                 {
-                    buildAppedJoin.Append(" LEFT JOIN CRM_Employee AS f ON a.ColumnMaster = f.TypeID ");
+                    fromClause.Append(" LEFT JOIN CRM_Employee AS f ON a.ColumnMaster = f.TypeID ");
                     columnAppend.Append(" ,f.Name AS ColumnMasterName");
                 }
 
@@ -120,7 +120,7 @@ namespace ZalvoLio.Mobile.Bll
                 // they master. The essence edition is limited to 10 rows.
                 sbSql.AppendFormat(@"SELECT " + (isESCRM ? " TOP 10 " : "") + " {1} {3} FROM {2} WHERE {0} {4} ",
                     isAdmin ? filterSql : filterSql + " AND (SUBSTRING(b.[Right],5,1)='1' or SUBSTRING(b.[Right],3,1)='1' or a.ColumnMaster=@EmployeeTypeID)", columns,
-                    buildAppedJoin, columnAppend,
+                    fromClause, columnAppend,
                     isESCRM ? " AND a.IsEssenceColumn=1" : "");
                 if (isESCRM)
                 {
@@ -135,36 +135,36 @@ namespace ZalvoLio.Mobile.Bll
                 var result = DbContext.Execute(cmd);
                 if (result != null && result.Entities.Count > 0)
                 {
-                    foreach (BbsCategoryInfo ss in result.Entities)
+                    foreach (BbsCategoryInfo category in result.Entities)
                     {
                         // Posting rights are fetched separately for every row, as a flag value.
-                        BbsRightType right = new RightManager(CurrentUser).GetBBSRight(ss.TypeID);
-                        // The BitVector32 int indexer tests a mask, so bitInt[32768] checks bit
+                        BbsRightType right = new RightManager(CurrentUser).GetBBSRight(category.TypeID);
+                        // The BitVector32 int indexer tests a mask, so rightBits[32768] checks bit
                         // 0x8000.
-                        BitVector32 bitInt = new BitVector32((Int32)right);
+                        BitVector32 rightBits = new BitVector32((Int32)right);
 
-                        if (ss.NeedAudit)
+                        if (category.NeedAudit)
                         {
                             // Categories that need audit are marked in the displayed name.
-                            ss.Name = ss.Name + "[审]";
+                            category.Name = category.Name + "[审]";
                         }
                         //发表
-                        if (CurrentUser.IsAdmin || bitInt[32768] || bitInt[2] || bitInt[32])
+                        if (CurrentUser.IsAdmin || rightBits[(int)BbsRightType.Master] || rightBits[(int)BbsRightType.Manage] || rightBits[(int)BbsRightType.CreateArticle])
                         {
-                            ss.HasAdd = true;
+                            category.HasAdd = true;
                         }
                         else
                         {
-                            ss.HasAdd = false;
+                            category.HasAdd = false;
                         }
                         // Only leaf categories, with no children, can be clicked.
-                        if (ss.SonNumber == 0)
+                        if (category.SonNumber == 0)
                         {
-                            ss.EnableClick = true;
+                            category.EnableClick = true;
                         }
                         else
                         {
-                            ss.EnableClick = false;
+                            category.EnableClick = false;
                         }
                     }
                 }
