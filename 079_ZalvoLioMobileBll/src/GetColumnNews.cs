@@ -39,7 +39,7 @@ namespace ZalvoLio.Mobile.Bll
                 #endregion
 
                 #region 获取过滤条件
-                var bm = new BBsTopicManager(CurrentUser);
+                var topicManager = new BBsTopicManager(CurrentUser);
                 BbsSearchFilter filter = new BbsSearchFilter
                 {
                     ColumnTypeID = typeId,
@@ -50,7 +50,7 @@ namespace ZalvoLio.Mobile.Bll
                 #endregion
 
                 #region 获取列表
-                var listAndCount = bm.GetTopicList(filter);
+                var listAndCount = topicManager.GetTopicList(filter);
                 BBsTopicManager.SetBbsTopicInfoHeadIcon(listAndCount.List, CurrentUser);
                 #endregion
 
@@ -62,15 +62,15 @@ namespace ZalvoLio.Mobile.Bll
                 result.Entities = new List<object>();
 
                 #region 设置移动端所需权限
-                bool iShit = CurrentUser.IsAdmin;
-                var rm1 = new RightManager(CurrentUser).GetBBSRight(typeId);
-                // hyper combines admin, Manage or Publish, and it grants both author display and
+                bool isAdmin = CurrentUser.IsAdmin;
+                var bbsRight = new RightManager(CurrentUser).GetBBSRight(typeId);
+                // canManageOrPublish combines admin, Manage or Publish, and it grants both author display and
                 // reply rights on its own.
-                bool hyper = iShit || (rm1 & BbsRightType.Manage) != 0 || (rm1 & BbsRightType.CreateArticle) != 0;
+                bool canManageOrPublish = isAdmin || (bbsRight & BbsRightType.Manage) != 0 || (bbsRight & BbsRightType.CreateArticle) != 0;
 
-                bool isDisplayAuthor = hyper || (rm1 & BbsRightType.DisplayAuthor) != 0;
+                bool isDisplayAuthor = canManageOrPublish || (bbsRight & BbsRightType.DisplayAuthor) != 0;
 
-                bool repay = hyper || (rm1 & BbsRightType.WriteBack) != 0;
+                bool canReply = canManageOrPublish || (bbsRight & BbsRightType.WriteBack) != 0;
                 #endregion
                 listAndCount.List.ForEach(item =>
                 {
@@ -83,7 +83,7 @@ namespace ZalvoLio.Mobile.Bll
                         : temp;
                     // Creators always see their own authorship, even without DisplayAuthor rights.
                     item.ShowAuthor = isDisplayAuthor || item.CreatorTypeID == CurrentUser.TypeID;
-                    item.EnableReply = repay;
+                    item.EnableReply = canReply;
                     result.Entities.Add(item);
                 });
 
