@@ -29,8 +29,8 @@ namespace ZalvoLio.Mobile.Bll
         public override FetchResult Excute(string cmdJson)
         {
             JsonConvert.DeserializeObject<CmdLight>(cmdJson);
-            var script = new CRMSystemTemplateManager(CurrentUser).GetDefaultTemplate(CrmBizObjectType.Fee);
-            var blner = new FeeManager(CurrentUser);
+            var template = new CRMSystemTemplateManager(CurrentUser).GetDefaultTemplate(CrmBizObjectType.Fee);
+            var feeManager = new FeeManager(CurrentUser);
             var re = new CrmBizObjectConfigInfo<FeeDetail, FeeItemInfo>();
             re.ConfigData = new System.Collections.Generic.List<object>();
             re.MasterFields = new CrmBizObjectFieldsInfo<FeeDetail>();
@@ -40,7 +40,7 @@ namespace ZalvoLio.Mobile.Bll
             // names a positive flow id; a zero or negative FlowID disables it even if EnabledFlow
             // is true. The phone receives this as the string "1" or "0" under the key
             // "EnableFlow".
-            bool enableFlow = script.EnabledFlow && script.FlowID > 0;
+            bool enableFlow = template.EnabledFlow && template.FlowID > 0;
             re.ConfigData.Add(new System.Collections.Generic.KeyValuePair<string, string>("EnableFlow", enableFlow ? "1" : "0"));
             // This stays true unless the numbering rule returns a blank number. It then decides
             // whether the SerialNumber field is editable.
@@ -50,45 +50,45 @@ namespace ZalvoLio.Mobile.Bll
             // below.
             FeeInputFormat defaultFeeInputFormat = ModuleValidateManager.Instance.IsEssenceCRM ? FeeInputFormat.MultiLine : SystemConfigManager.Create<FeeConfigInfo>().FeeInputFormat;
 
-            var m = new FeeDetail();
+            var model = new FeeDetail();
             // The last claim the current user filed supplies the approval and sign-off methods. A
             // missing claim, or a null value on it, falls back to parallel approval and WriteRead
             // sign-off.
-            FeeDetail detail = blner.GetActivityDetailOfMyLast(CurrentUser.TypeID);
+            FeeDetail detail = feeManager.GetActivityDetailOfMyLast(CurrentUser.TypeID);
             if (detail != null)
             {
-                m.CheckType = detail.CheckType == null ? CheckMethodType.Simultaneity : detail.CheckType.Value;
-                m.SignType = detail.SignType == null ? SignMethodType.BeforeSign : detail.SignType.Value;
+                model.CheckType = detail.CheckType == null ? CheckMethodType.Simultaneity : detail.CheckType.Value;
+                model.SignType = detail.SignType == null ? SignMethodType.BeforeSign : detail.SignType.Value;
             }
             else
             {
-                m.CheckType = CheckMethodType.Simultaneity;
-                m.SignType = SignMethodType.BeforeSign;
+                model.CheckType = CheckMethodType.Simultaneity;
+                model.SignType = SignMethodType.BeforeSign;
             }
-            m.SerialNumber = new SerialNumberRuleManager(CurrentUser).BuildSerialNumber(CrmBizObjectType.Fee, 0);//规则生成系统编号。
+            model.SerialNumber = new SerialNumberRuleManager(CurrentUser).BuildSerialNumber(CrmBizObjectType.Fee, 0);//规则生成系统编号。
             // A null, empty or whitespace-only result from the rule means no usable rule applies.
             // The fallback generator is then used, and the number is treated as not rule-based.
-            if (string.IsNullOrWhiteSpace(m.SerialNumber))//规则生成系统编号为空则自动生成。
+            if (string.IsNullOrWhiteSpace(model.SerialNumber))//规则生成系统编号为空则自动生成。
             {
-                m.SerialNumber = ZalvoLio.PubBusiness.CommonBusiness.UtilityManager.GetSerialNumber(CrmBizObjectType.Fee, CurrentUser.TypeID);
+                model.SerialNumber = ZalvoLio.PubBusiness.CommonBusiness.UtilityManager.GetSerialNumber(CrmBizObjectType.Fee, CurrentUser.TypeID);
                 isSupportBillRule = false;
             }
-            m.Subject = string.Empty;
+            model.Subject = string.Empty;
             // The current time is formatted to the common date format and parsed back. The default
             // therefore holds only the precision that format keeps.
-            m.ActualOccurTime = Convert.ToDateTime(DateTimeExt.ToCommonFormat(DateTime.Now));
-            m.EditMethod = defaultFeeInputFormat;
-            m.Description = string.Empty;
-            m.TypeID = string.Empty;
-            m.Department = CurrentUser.DepartmentTypeId;
-            m.DepartmentName = CurrentUser.DepartmentName;
+            model.ActualOccurTime = Convert.ToDateTime(DateTimeExt.ToCommonFormat(DateTime.Now));
+            model.EditMethod = defaultFeeInputFormat;
+            model.Description = string.Empty;
+            model.TypeID = string.Empty;
+            model.Department = CurrentUser.DepartmentTypeId;
+            model.DepartmentName = CurrentUser.DepartmentName;
 
             // The user of the fee defaults to the person creating the claim. The department
             // defaults to that person's department as well.
-            m.FeeUseTypeID = CurrentUser.TypeID;
-            m.FeeUseName = CurrentUser.Name;
+            model.FeeUseTypeID = CurrentUser.TypeID;
+            model.FeeUseName = CurrentUser.Name;
 
-            re.MasterFields.Entity = m;
+            re.MasterFields.Entity = model;
             // These lists start empty so that, without a flow, nothing is hidden and every field
             // stays editable. When a flow is enabled, the out parameters below replace them.
             System.Collections.Generic.List<string> HideFieldList = new System.Collections.Generic.List<string>();
@@ -99,13 +99,13 @@ namespace ZalvoLio.Mobile.Bll
             {
                 var fManager = new WorkFlowManager(CurrentUser);
                 //根据发起人获取第一个节点和表单
-                int flowVersion = 0, firstNodeId = 0, formId = 0; string viewLimitedCheck = "";
-                // This finds the form bound to the configured flow, starting from an empty
-                // initiator. Only formId is used afterwards.
-                fManager.GetFormIdByCurFlow(string.Empty, script.FlowID, out flowVersion, out formId, out viewLimitedCheck, out firstNodeId);
-                // Node 0 is passed, so the hidden, read-only and detail lists come from the form's
+                int curFormId = 0, curNodeType = 0, curNodeId = 0; string curNodeName = "";
+                // This finds the current node of the configured flow, starting from an empty
+                // initiator. Only curNodeId is used afterwards.
+                fManager.GetFormIdByCurFlow(string.Empty, template.FlowID, out curFormId, out curNodeId, out curNodeName, out curNodeType);
+                // Form 0 is passed, so the hidden, read-only and detail lists come from the node's
                 // starting settings for a new claim.
-                fManager.GetLimitFieldsByNodeForm(formId, 0, out HideFieldList, out ReadOnlyFieldList, out DetailFormFieldItems, CrmBizObjectType.Fee, script != null ? script.TempletID : 0);
+                fManager.GetLimitFieldsByNodeForm(curNodeId, 0, out HideFieldList, out ReadOnlyFieldList, out DetailFormFieldItems, CrmBizObjectType.Fee, template != null ? template.TempletID : 0);
             }
 
             System.Collections.Generic.List<ConstDefineCustomSettingInfo> MasterFieldList = new System.Collections.Generic.List<ConstDefineCustomSettingInfo>();
@@ -200,19 +200,19 @@ namespace ZalvoLio.Mobile.Bll
                         var tempMgr = new TypeTemplateManager(CurrentUser);
                         foreach (var s in items)
                         {
-                            var temple = tempMgr.GetTypeTemplateDetails(s.Id, TypeTemplate.Fee);
-                            var itemModel = new FeeTypeMobileInfo { TypeID = s.Id, TypeName = s.Name, CheckType = temple.OrderOfSign, SignType = temple.WayOfSendMessage };
+                            var typeTemplate = tempMgr.GetTypeTemplateDetails(s.Id, TypeTemplate.Fee);
+                            var itemModel = new FeeTypeMobileInfo { TypeID = s.Id, TypeName = s.Name, CheckType = typeTemplate.OrderOfSign, SignType = typeTemplate.WayOfSendMessage };
                             // The checker and signer lists stay null when the template has none,
                             // so the phone must handle both a null list and a filled one.
-                            if (temple.Checker.IsNotNullOrEmpty())
+                            if (typeTemplate.Checker.IsNotNullOrEmpty())
                             {
                                 itemModel.CheckerList = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
-                                temple.Checker.ForEach(p => itemModel.CheckerList.Add(new System.Collections.Generic.KeyValuePair<string, string>(p.TypeID, p.Name)));
+                                typeTemplate.Checker.ForEach(p => itemModel.CheckerList.Add(new System.Collections.Generic.KeyValuePair<string, string>(p.TypeID, p.Name)));
                             }
-                            if (temple.Signer.IsNotNullOrEmpty())
+                            if (typeTemplate.Signer.IsNotNullOrEmpty())
                             {
                                 itemModel.SingerList = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
-                                temple.Signer.ForEach(p => itemModel.SingerList.Add(new System.Collections.Generic.KeyValuePair<string, string>(p.TypeID, p.Name)));
+                                typeTemplate.Signer.ForEach(p => itemModel.SingerList.Add(new System.Collections.Generic.KeyValuePair<string, string>(p.TypeID, p.Name)));
                             }
                             optionDataSource.Add(itemModel);
                         }
@@ -252,8 +252,8 @@ namespace ZalvoLio.Mobile.Bll
 
             // An empty item entity serves as the blank row the phone copies when it adds fee
             // lines.
-            var scb = new FeeItemInfo();
-            re.Detail1Fields.Entity = scb;
+            var blankItem = new FeeItemInfo();
+            re.Detail1Fields.Entity = blankItem;
             // The whole configuration goes back as a single entity in the result list.
             var r = new FetchResult { IsSuccess = true, Entities = new System.Collections.Generic.List<object> { re } };
             return r;
