@@ -28,15 +28,15 @@ namespace ZalvoLio.Mobile.Bll
                     return new FetchResult { IsSuccess = false, Msg = "请选择要查看联系人的客户。" };
                 }
                 RightManager rm = new RightManager(this.CurrentUser);
-                int rightInt = 0;
+                int opRight = 0;
                 string creatorTypeID = "";
-                // rightInt and creatorTypeID are shared across the loop and overwritten by each
+                // opRight and creatorTypeID are shared across the loop and overwritten by each
                 // row's rights lookup.
-                CmdWrapper cmd1 = CmdHelper.CommandProc<LinkManInfo>();
-                cmd1.Text = "spCRM_CoObjectListTop_2";
+                CmdWrapper linkManCmd = CmdHelper.CommandProc<LinkManInfo>();
+                linkManCmd.Text = "spCRM_CoObjectListTop_2";
                 // Page 1 with a size of 1000000 effectively fetches every contact of the partner
                 // in one call.
-                cmd1.Parameters = new List<DbParam>
+                linkManCmd.Parameters = new List<DbParam>
                 {
                     CmdHelper.CreateParam("@chvObjectA",CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.Interunit),DataType.String,ParamDirection.Input),
                     CmdHelper.CreateParam("@chvObjectATypeID",typeId,DataType.String,ParamDirection.Input),
@@ -48,7 +48,7 @@ namespace ZalvoLio.Mobile.Bll
                     CmdHelper.CreateParam("@isCheckRight",true,DataType.Boolean,ParamDirection.Input)
             	};
                 // The field settings below are loaded only when at least one contact exists.
-                FetchResult fetchResult = DbContext.Execute(cmd1);
+                FetchResult fetchResult = DbContext.Execute(linkManCmd);
                 MoreLinkManInfo mi = new MoreLinkManInfo();
                 if (fetchResult != null && fetchResult.Entities.Count > 0)
                 {
@@ -108,11 +108,11 @@ namespace ZalvoLio.Mobile.Bll
                             indexItem => indexItem.TagObjectName == "TAG_LINKMAN_MOBILEPHONE");
                     foreach (LinkManInfo li in fetchResult.Entities)
                     {
-                        rm.GetSingleRecordRight(CrmBizObjectType.Contact, RightModuleOpType.View, RightModuleViewType.All, li.TypeId, out rightInt, out creatorTypeID);
+                        rm.GetSingleRecordRight(CrmBizObjectType.Contact, RightModuleOpType.View, RightModuleViewType.All, li.TypeId, out opRight, out creatorTypeID);
                         // Without bit 1024, and when the user is not the creator, the mobile
                         // number is hidden if it is confidential or not configured in the
                         // template.
-                        if ((rightInt & 1024) != 1024 && creatorTypeID != CurrentUser.TypeID)
+                        if ((opRight & (int)OperationRightType.SeeSecrecy) != (int)OperationRightType.SeeSecrecy && creatorTypeID != CurrentUser.TypeID)
                         {
                             if ((lstSecrecyField != null && lstSecrecyField.Count > 0 && lstSecrecyField[0].IsSecrecy != null && lstSecrecyField[0].IsSecrecy.Value == 1)
                                 || (lstSecrecyField == null || lstSecrecyField.Count == 0)) li.MobilePhone = "";
