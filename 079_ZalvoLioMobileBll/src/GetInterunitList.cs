@@ -155,12 +155,12 @@ namespace ZalvoLio.Mobile.Bll
                 foreach (WeightInterunitListInfo wi in fetchResult.Entities)
                 {
                     string creatorTypeID = "";
-                    int rightInt = 0;
+                    int opRight = 0;
                     // When the user lacks bit 1024 and did not create the record, the row's
-                    // telephone and address fields are blanked. Example: rightInt 1025 keeps them
+                    // telephone and address fields are blanked. Example: opRight 1025 keeps them
                     // visible, and 1023 blanks them unless the user is the creator.
-                    rm.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Query, RightModuleViewType.SelfIncharge, wi.TypeId, false, out rightInt, out creatorTypeID);
-                    if ((rightInt & 1024) != 1024 && creatorTypeID != CurrentUser.TypeID)
+                    rm.GetSingleRecordRight(CrmBizObjectType.Interunit, RightModuleOpType.Query, RightModuleViewType.SelfIncharge, wi.TypeId, false, out opRight, out creatorTypeID);
+                    if ((opRight & (int)OperationRightType.SeeSecrecy) != (int)OperationRightType.SeeSecrecy && creatorTypeID != CurrentUser.TypeID)
                     {
                         // The template is read per row, because each partner can use a different
                         // UsetempletID.
