@@ -37,7 +37,7 @@ namespace ZalvoLio.Mobile.Bll
 
                 #region 联系人编号的查看权限
                 RightManager rightManager = new RightManager(CurrentUser);
-                int opAuthority = 0;
+                int opRight = 0;
                 string creatorTypeId = "";
 
                 #region 模板字段中是否使用联系人编号
@@ -60,8 +60,7 @@ namespace ZalvoLio.Mobile.Bll
                     foreach (LinkManInfo info in dataResult.Entities)
                     {
                         rightManager.GetSingleRecordRight(CrmBizObjectType.LinkMan, RightModuleOpType.View, RightModuleViewType.Core, info.TypeId,
-                            out opAuthority, out creatorTypeId);
-                        var linkMan = opAuthority;
+                            out opRight, out creatorTypeId);
                         #region 处理密级
                         var secrecyField = new TemplateFieldManager(CurrentUser).GetLinkmanSecrecyFields();
                         if (secrecyField.ContainsKey("OfficePhone"))
