@@ -32,13 +32,13 @@ namespace ZalvoLio.Mobile.Bll
             }
 
             var groupManager = new CommonPersonalGroupManager(CurrentUser);
-            var gourpListResult = groupManager.GetList(groupTypeParam);
+            var groupListResult = groupManager.GetList(groupTypeParam);
 
             var bllResult = new FetchResult()
                 {
                     IsSuccess = true,
-                    RowCount = gourpListResult.List.Count,
-                    Entities = gourpListResult.List.Select(item => (object)new h<int?,string>(item.ID, item.GroupName)).ToList(),
+                    RowCount = groupListResult.List.Count,
+                    Entities = groupListResult.List.Select(item => (object)new h<int?,string>(item.ID, item.GroupName)).ToList(),
                 };
             ((List<object>)bllResult.Entities).Add(new h<int, string> (-1,"全部"));
             return bllResult;
