@@ -78,7 +78,7 @@ namespace ZalvoLio.Mobile.Bll
                     if (dtCheckAndSign != null && dtCheckAndSign.Rows.Count > 0)
                     {
                         List<KeyValuePair<string, string>> lstAuditor = new List<KeyValuePair<string, string>>();
-                        List<KeyValuePair<string, string>> lstSiginer = new List<KeyValuePair<string, string>>();
+                        List<KeyValuePair<string, string>> lstSigner = new List<KeyValuePair<string, string>>();
                         foreach (DataRow rw in dtCheckAndSign.Rows)
                         {
                             FlowUseType flowType = (FlowUseType)Convert.ToInt32(rw["Style"]);
@@ -90,13 +90,13 @@ namespace ZalvoLio.Mobile.Bll
                                     lstAuditor.Add(new KeyValuePair<string, string>(rw["TypeID"].ToString(), rw["Name"].ToString()));
                                     break;
                                 case FlowUseType.Receiver:
-                                    lstSiginer.Add(new KeyValuePair<string, string>(rw["TypeID"].ToString(), rw["Name"].ToString()));
+                                    lstSigner.Add(new KeyValuePair<string, string>(rw["TypeID"].ToString(), rw["Name"].ToString()));
                                     break;
                             }
 
                         }
                         item.Auditor = lstAuditor;
-                        item.Signer = lstSiginer;
+                        item.Signer = lstSigner;
                     }
                 });
             }
