@@ -33,10 +33,10 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     createTypeId = light.Parameters["createTypeId"] as string;
                 }
-                string bbsCategoryConn = "";
+                string style = "";
                 if (light.Parameters.ContainsKey("style") && !string.IsNullOrWhiteSpace(light.Parameters["style"].ToString()))
                 {
-                    bbsCategoryConn = light.Parameters["style"] as string;
+                    style = light.Parameters["style"] as string;
                 }
                 string taskId = "";
                 if (light.Parameters.ContainsKey("typeId") && !string.IsNullOrWhiteSpace(light.Parameters["typeId"].ToString()))
@@ -68,8 +68,8 @@ namespace ZalvoLio.Mobile.Bll
                 if (objType == CrmBizObjectType.Bbs)
                 {
                     BBsCategoryManager cateManager = new BBsCategoryManager(this.CurrentUser);
-                    var cate = cateManager.GetCategoryInfo(bbsCategoryConn);
-                    BbsRightType grantType = new RightManager(this.CurrentUser).GetBBSRight(bbsCategoryConn);
+                    var cate = cateManager.GetCategoryInfo(style);
+                    BbsRightType grantType = new RightManager(this.CurrentUser).GetBBSRight(style);
                     // The grant is a bit mask, so each BbsRightType value is used directly as a
                     // BitVector32 mask, not as a bit index.
                     BitVector32 flag = new BitVector32((int)grantType);
@@ -100,14 +100,14 @@ namespace ZalvoLio.Mobile.Bll
                             string recordCreatorTypeId = "";
                             rightManager.GetSingleRecordRight(CrmBizObjectType.Schedule, RightModuleOpType.ScheduleOper, RightModuleViewType.Schedule, taskId, out rightValue, out recordCreatorTypeId);
                             var taskTypeRight = (OperationRightType)rightValue;
-                            // Modify applies only to records the user created; ModifyAll applies
+                            // EditSelf applies only to records the user created; EditAll applies
                             // to any record.
                             hasRightEditSchedule = ((CurrentUser.TypeID == recordCreatorTypeId) && (taskTypeRight & (OperationRightType.EditSelf)) != 0)
                                 || (taskTypeRight & (OperationRightType.EditAll)) != 0;
-                            var right = rightManager.GetSpecialRight(RightModuleSpecialType.ScheduleProgressModify) == SpecialRightType.NoLimit; //区分日程和项目任务权限
+                            var canModifyProgress = rightManager.GetSpecialRight(RightModuleSpecialType.ScheduleProgressModify) == SpecialRightType.NoLimit; //区分日程和项目任务权限
                             // The special progress-modify right is required on top of the record
                             // right.
-                            hasRightEditSchedule = hasRightEditSchedule && right;
+                            hasRightEditSchedule = hasRightEditSchedule && canModifyProgress;
 
                             // Even with rights, the record must also pass the mobile edit check.
                             if ((new Business.MyTask.ScheduleManager(CurrentUser)).CheckScheduleMobileCanEdit(taskId) && hasRightEditSchedule)
@@ -138,14 +138,14 @@ namespace ZalvoLio.Mobile.Bll
                         var schedule = mgr.GetSchedule(taskId);
 
                         //判断是否日程的创建人
-                        var travelAgency = (CurrentUser.TypeID == schedule.CreatorTypeID);
+                        var isCreator = (CurrentUser.TypeID == schedule.CreatorTypeID);
 
                         //判断是否有协同人
-                        var collarbonemployee = coemployees.Find(item => item.TypeID == CurrentUser.TypeID) != null;
+                        var isCoEmployee = coemployees.Find(item => item.TypeID == CurrentUser.TypeID) != null;
 
                         // Creator or co-employee on schedule progress may edit, independent of the
                         // content-edit result.
-                        hasRightCanEditSchedule = travelAgency || collarbonemployee;
+                        hasRightCanEditSchedule = isCreator || isCoEmployee;
 
                         #endregion
                     }
@@ -154,7 +154,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     // Unlike the other add checks, this one passes the style parameter as the
                     // operation-right key.
-                    hasRightAddInterunit = (rightManager.GetOperationRight(RightModuleOpType.InterUnitOper, bbsCategoryConn) &
+                    hasRightAddInterunit = (rightManager.GetOperationRight(RightModuleOpType.InterUnitOper, style) &
                           OperationRightType.Add) == OperationRightType.Add;
                 }
                 else if (objType == CrmBizObjectType.Linkman)
