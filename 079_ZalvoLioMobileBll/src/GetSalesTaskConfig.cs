@@ -36,7 +36,7 @@ namespace ZalvoLio.Mobile.Bll
 
         public override FetchResult Excute(string cmdJson)
         {
-            int decimalDigits = 1;
+            int discount = 1;
             // "styleTypeId" becomes both the new entity's type and the type used to look up
             // stages.
             string styleTypeId = ((IDictionary<string, object>)JsonConvert.DeserializeObject<CmdLight>(cmdJson).Parameters)["styleTypeId"] as string;
@@ -174,21 +174,21 @@ namespace ZalvoLio.Mobile.Bll
             result.MasterFields.FieldInfo = mfields;
 
             //明细步骤
-            ConstDefineCustomSettingInfo productFiled = fields.Find(item => item.CoTableField == "ProductAll");
-            List<ConstDefineCustomSettingInfo> t_detailsfield = null;
-            if (productFiled != null)
+            ConstDefineCustomSettingInfo productField = fields.Find(item => item.CoTableField == "ProductAll");
+            List<ConstDefineCustomSettingInfo> detailFields = null;
+            if (productField != null)
             {
                 SalesTaskManager offerBll = new SalesTaskManager(this.CurrentUser);
-                t_detailsfield = cdcMgr.GetDetailFiled(CrmBizObjectType.SalesTask, sysTemplate.TempletID, 1);
-                t_detailsfield = offerBll.SetProductFiledNames(t_detailsfield);
-                t_detailsfield.Sort(offerBll.SortCoTempleate);
+                detailFields = cdcMgr.GetDetailFiled(CrmBizObjectType.SalesTask, sysTemplate.TempletID, 1);
+                detailFields = offerBll.SetProductFiledNames(detailFields);
+                detailFields.Sort(offerBll.SortCoTempleate);
             }
 
 
             List<ConstDefineCustomSettingInfoMobile> dfields = new List<ConstDefineCustomSettingInfoMobile>();
-            if (t_detailsfield != null)
+            if (detailFields != null)
             {
-                t_detailsfield.ForEach(item =>
+                detailFields.ForEach(item =>
                 {
                     ConstDefineCustomSettingInfoMobile im = ObjectUtil.CopySameObjectProperty2Other<ConstDefineCustomSettingInfo, ConstDefineCustomSettingInfoMobile>(item);
                     if (map.ContainsKey(im.TagObjectName))
@@ -204,7 +204,7 @@ namespace ZalvoLio.Mobile.Bll
 
             BillDetailProductInfo detailEntity = new BillDetailProductInfo()
             {
-                Discount = decimalDigits,
+                Discount = discount,
                 TaxRate = 0
             };
             result.Detail1Fields.Entity = detailEntity;
