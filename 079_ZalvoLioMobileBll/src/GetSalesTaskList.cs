@@ -65,7 +65,7 @@ namespace ZalvoLio.Mobile.Bll
                             List<FlowCoEmployeeInfo> infos = manager.GetCoCheckAndSignInfoForEmployee(info.CheckRecordID + "", this.CurrentUser.TypeID, out checkId, out signId);
                             FlowCoEmployeeInfo checkInfo = infos.Find(c => c.ID == checkId);
                             // Approval is allowed only while the user's own approval entry still
-                            // has opinion No, meaning no action has been taken yet. Signing
+                            // has opinion Checking, meaning no action has been taken yet. Signing
                             // follows the same rule.
                             info.AllowCheck = checkInfo != null && CheckActionTypeDBMap.FromDBString(checkInfo.Opinion) == CheckActionType.Checking; //是否允许审核
                             FlowCoEmployeeInfo signInfo = infos.Find(s => s.ID == signId);
