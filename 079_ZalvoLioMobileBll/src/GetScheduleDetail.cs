@@ -97,19 +97,19 @@ namespace ZalvoLio.Mobile.Bll
                         schedule.LinkManList = UtilityManager.GetScheduleCoLinkMan(schedule.TypeId, CurrentUser.TypeID);
                         schedule.Annexs =UtilityManager.GetAnnexList(this.CurrentUser, ZalvoLio.Model.CrmBizObjectType.Schedule, schedule.TypeId);
                         //获取当前日程的提醒信息
-                        ObjectRemindMessageInfo remindMesssageInfo = ZalvoLio.PubBusiness.Message.RemindManager.Instance.GetRemindMessageBySystem(ZalvoLio.Model.CrmBizObjectType.Schedule, typeId);
-                        if (remindMesssageInfo != null)
+                        ObjectRemindMessageInfo remindMessageInfo = ZalvoLio.PubBusiness.Message.RemindManager.Instance.GetRemindMessageBySystem(ZalvoLio.Model.CrmBizObjectType.Schedule, typeId);
+                        if (remindMessageInfo != null)
                         {
                             schedule.IsRemind = true;
                             schedule.RemindMessageInfo = new Model.RemindMessageInfo()
                             {
-                                RemindDate = remindMesssageInfo.RemindDate,
-                                AdvanceDay = remindMesssageInfo.AdvanceDay,
-                                AdvanceHours = remindMesssageInfo.AdvanceHours,
-                                AdvanceMinute = remindMesssageInfo.AdvanceMinute,
-                                IsInterval = remindMesssageInfo.IsInterval,
-                                IntervalMinute = remindMesssageInfo.IntervalMinute,
-                                IsRemindToMobile = remindMesssageInfo.IsRemindToMobile,
+                                RemindDate = remindMessageInfo.RemindDate,
+                                AdvanceDay = remindMessageInfo.AdvanceDay,
+                                AdvanceHours = remindMessageInfo.AdvanceHours,
+                                AdvanceMinute = remindMessageInfo.AdvanceMinute,
+                                IsInterval = remindMessageInfo.IsInterval,
+                                IntervalMinute = remindMessageInfo.IntervalMinute,
+                                IsRemindToMobile = remindMessageInfo.IsRemindToMobile,
                                   
                             };
                         }
