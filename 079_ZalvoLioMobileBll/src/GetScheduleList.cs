@@ -74,7 +74,6 @@ namespace ZalvoLio.Mobile.Bll
                 result.OutParams.Add(new OutParam() { Name = "@TotalCount", value = result.Entities==null||result.Entities.Count==0?0: (result.Entities[0] as LightScheduleBaseTdInfo).RecordCount });
                 if (result != null && result.Entities.Count > 0)
                 {
-                    AnnexManager anexManager = new ZalvoLio.PubBusiness.CommonBusiness.AnnexManager(CurrentUser);
                     foreach (LightScheduleBaseTdInfo schedule in result.Entities)
                     {
                         string strTemp = UtilityManager.GetScheduleContent(schedule.TypeId);
