@@ -53,10 +53,10 @@ namespace ZalvoLio.Mobile.Bll
                 FetchResult result = DbContext.Execute(cmdWrapper);
                 if (result != null && result.Entities.Count > 0)
                 {
-                    var anexManager = new ZalvoLio.PubBusiness.CommonBusiness.AnnexManager(CurrentUser);
+                    var annexManager = new ZalvoLio.PubBusiness.CommonBusiness.AnnexManager(CurrentUser);
                     foreach (Model.LightScheduleBaseTdInfo schedule in result.Entities)
                     {
-                        var header = anexManager.GetList(new ZalvoLio.Model.AnnexFilter()
+                        var header = annexManager.GetList(new ZalvoLio.Model.AnnexFilter()
                         {
                             CobjectType = ZalvoLio.Model.CrmBizObjectType.Employee,
                             CobjectTypeID = schedule.CreatorTypeID
