@@ -34,29 +34,6 @@ namespace ZalvoLio.Mobile.Bll
 
             int templateID = manager.GetServiceTemplateID(StyleTypeID);
             
-            // This reminder object is built here but is not added to the returned config.
-            ObjectRemindMessageInfo remindInfo = new ObjectRemindMessageInfo()
-            {
-                RemindSubject = "",
-                RemindDescription = "",
-                UseRemindType = (int)UseRemindType.Sms,
-                RemindDate = DateTime.Now,
-                AdvanceDay = null,
-                AdvanceHours = null,
-                AdvanceMinute = null,
-                IsInterval = false,
-                IntervalMinute = null,
-                BeginRemindDate = DateTime.Now,
-                EndRemindDate = DateTime.Now.AddMinutes(30),
-                RemindType = RemindType.Day,
-                IsOverRemind = false,
-                RemindDay = 1,
-                RemindYear = 1,
-                RemindMonth = 1,
-                RemindWeek = 1,
-                RemindWeekSpace = 1
-            };
-
             List<ZalvoLio.Model.ConstDefineCustomSettingInfo> fieldList = fieldManager.GetFieldList(new FieldTemplateListQueryFilter()
             {
                 CobjectType = CrmBizObjectType.Service,
@@ -102,7 +79,7 @@ namespace ZalvoLio.Mobile.Bll
             // These are the defaults for a new request. Department and executor are sent as
             // "id,name" pairs, for example "D01,Sales". The two dates are today's time reformatted
             // to the common format.
-            ServiceInfoMobile serviceInfoboj = new ServiceInfoMobile()
+            ServiceInfoMobile serviceInfo = new ServiceInfoMobile()
             {
                 Department = CurrentUser.DepartmentTypeId,
                 DepartmentName = string.Format("{0},{1}", CurrentUser.DepartmentTypeId, CurrentUser.DepartmentName),
@@ -118,22 +95,22 @@ namespace ZalvoLio.Mobile.Bll
             CRMSystemTemplateInfo tempInfo = temManager.GetTemplate(templateID);
             List<string> noReadList = new List<string>();
             List<string> noWriteList = new List<string>();
-            List<string> noSecrecyList = new List<string>();
-            int formId;
+            List<string> inputList = new List<string>();
+            int curNodeId;
 
             // Edit and read limits come from the form of the workflow's current node. The empty
             // first argument means no existing record is involved.
             if (tempInfo.EnabledFlow && tempInfo.FlowID > 0)
             {
                 int i;
-                string fn;
+                string curNodeName;
                 WorkFlowManager fm = new WorkFlowManager(this.CurrentUser);
                 // The same out variable i receives two of the outputs, so only the later value
-                // remains. Only formId is used after the call.
-                fm.GetFormIdByCurFlow("", tempInfo.FlowID, out i, out formId, out fn, out i);
+                // remains. Only curNodeId is used after the call.
+                fm.GetFormIdByCurFlow("", tempInfo.FlowID, out i, out curNodeId, out curNodeName, out i);
                 // These lists are filled only when the template runs a workflow. Without one they
                 // stay empty, so every field comes out editable and readable.
-                fm.GetLimitFieldsByNodeForm(formId, 0, out noReadList, out noWriteList, out noSecrecyList, CrmBizObjectType.Service, templateID);
+                fm.GetLimitFieldsByNodeForm(curNodeId, 0, out noReadList, out noWriteList, out inputList, CrmBizObjectType.Service, templateID);
             }
 
             ServiceConfig serviceConfig = new ServiceConfig();
@@ -145,14 +122,14 @@ namespace ZalvoLio.Mobile.Bll
             foreach (var item in fieldList)
             {
                 // A field named in noWriteList becomes CanEdit 0. Every other field is CanEdit 1,
-                // so the flag is the inverse of what this local's name suggests.
-                bool canEdit = noWriteList.Contains(item.CoTableField);
+                // so the flag is the inverse of CanEdit.
+                bool isReadonly = noWriteList.Contains(item.CoTableField);
                 bool isSecrecy = noReadList.Contains(item.CoTableField);
                 cdcsiList.Add(new ZalvoLio.Mobile.Model.ConstDefineCustomSettingInfo()
                 {
                     CoTableField = item.CoTableField,
                     IsShow = item.IsShow,
-                    CanEdit = canEdit ? 0 : 1,
+                    CanEdit = isReadonly ? 0 : 1,
                     TablePrefix = item.TablePrefix,
                     IsDynamic = item.IsDynamic,
                     SortOrder = item.SortOrder,
@@ -189,13 +166,13 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     // The detail columns are checked against the same node limits as the main
                     // fields.
-                    bool canEdit = noWriteList.Contains(item.CoTableField);
+                    bool isReadonly = noWriteList.Contains(item.CoTableField);
                     bool isSecrecy = noReadList.Contains(item.CoTableField);
                     productDetailList.Add(new ZalvoLio.Mobile.Model.ConstDefineCustomSettingInfo()
                     {
                         CoTableField = item.CoTableField,
                         IsShow = item.IsShow,
-                        CanEdit = canEdit ? 0 : 1,
+                        CanEdit = isReadonly ? 0 : 1,
                         TablePrefix = item.TablePrefix,
                         IsDynamic = item.IsDynamic,
                         SortOrder = item.SortOrder,
@@ -227,7 +204,7 @@ namespace ZalvoLio.Mobile.Bll
 
             serviceConfig.DetailField = productDetailList;
             serviceConfig.Cdcsi = cdcsiList;
-            serviceConfig.ServiceInfo = serviceInfoboj;
+            serviceConfig.ServiceInfo = serviceInfo;
             serviceConfig.MapField = MapHelper.getServiceField();
             serviceConfig.ProductMapField = MapHelper.getProductField();
             serviceConfig.MapTreeCode = MapHelper.getTreeCode();
