@@ -62,7 +62,7 @@ namespace ZalvoLio.Mobile.Bll
             serviceObj.AllDayDate = Convert.ToDateTime(DateTime.Now.ToCommonFormat());
             cbo.MasterFields.Entity = serviceObj;
            
-            var mfieldss = new List<ConstDefineCustomSettingInfo>
+            var fields = new List<ConstDefineCustomSettingInfo>
             {
                 new ConstDefineCustomSettingInfo
             {
@@ -134,7 +134,7 @@ namespace ZalvoLio.Mobile.Bll
                 var array = new List<string>{"TAG_Service_Classification1","TAG_Service_FeeType","TAG_Service_Quality","TAG_Service_ServicePrice","TAG_Service_ServiceResult"};
                 if (array.Contains(item.TagObjectName))
                 {
-                    mfieldss.Add(new ConstDefineCustomSettingInfo
+                    fields.Add(new ConstDefineCustomSettingInfo
                     {
                         SortOrder = 0,
                         IsSecrecy = item.IsSecrecy,
@@ -167,7 +167,7 @@ namespace ZalvoLio.Mobile.Bll
                     });
                 }
             }
-            mfieldss .Add(new ConstDefineCustomSettingInfo
+            fields .Add(new ConstDefineCustomSettingInfo
             {
                 SortOrder = 0,
                 IsSecrecy = 0,
@@ -204,7 +204,7 @@ namespace ZalvoLio.Mobile.Bll
             var treemap = MapHelper.getTreeCode();
 
             var mfields = new List<ConstDefineCustomSettingInfoMobile>();
-            mfieldss.ForEach(item =>
+            fields.ForEach(item =>
             {
                 var newItem = item.CopySameObjectProperty2Other<ConstDefineCustomSettingInfo, ConstDefineCustomSettingInfoMobile>();
                 if (map.ContainsKey(newItem.TagObjectName))
