@@ -18,7 +18,7 @@ namespace ZalvoLio.Mobile.Bll
             {
                 return String.Empty;
             }
-            return Convert.ToBase64String(Compress(UTF8Encoding.UTF8.GetBytes(rawString.ToString())));
+            return Convert.ToBase64String(Compress(UTF8Encoding.UTF8.GetBytes(rawString)));
         }
 
         /// <summary>
@@ -50,8 +50,8 @@ namespace ZalvoLio.Mobile.Bll
                 return String.Empty;
             }
 
-            byte[] zippedData = Convert.FromBase64String(zippedString.ToString());
-            return (String)(UTF8Encoding.UTF8.GetString(Decompress(zippedData)));
+            byte[] zippedData = Convert.FromBase64String(zippedString);
+            return UTF8Encoding.UTF8.GetString(Decompress(zippedData));
         }
 
         /// <summary>
