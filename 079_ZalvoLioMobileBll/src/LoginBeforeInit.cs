@@ -39,17 +39,17 @@ namespace ZalvoLio.Mobile.Bll
                     CmdHelper.CreateParam("@VersionType", ((MobileType)Convert.ToInt32(versionType)).ToString())
                 };
                 cmd.Text = "SELECT TOP 1 * FROM dbo.CRM_MobileVersion WHERE IsCurrent = 1 AND VersionType=@VersionType";
-                var fre = DbContext.Execute(cmd);
+                var versionResult = DbContext.Execute(cmd);
 
                 VersionInfo versionInfo;
-                if (fre != null && fre.Entities.Count > 0)
+                if (versionResult != null && versionResult.Entities.Count > 0)
                 {
-                    fre.Entities.Cast<VersionInfo>().ToList().ForEach(o =>
+                    versionResult.Entities.Cast<VersionInfo>().ToList().ForEach(o =>
                     {
                         o.Remark = o.Remark.Replace("<br />", "\n");
                     });
 
-                    versionInfo = (VersionInfo)fre.Entities[0];
+                    versionInfo = (VersionInfo)versionResult.Entities[0];
                 }
                 else
                 {
