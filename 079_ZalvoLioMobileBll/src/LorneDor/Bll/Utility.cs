@@ -27,7 +27,7 @@ namespace LorneDor.Bll
         /// </summary>
         public static List<EnumInfo> GetDynamicEnumList(object enumType, LoginUserInfo user)
         {
-            List<EnumItemInfo<EnumType>> li = new List<EnumItemInfo<EnumType>>();
+            List<EnumItemInfo<EnumType>> li;
             if (enumType is EnumType)
             {
                 li = DynamicEnumManagerProvider.GetList(user, (EnumType)enumType).List;
@@ -56,7 +56,7 @@ namespace LorneDor.Bll
         /// </summary>
         public static List<KeyValuePair<string, string>> GetEnumListWithKeyValue(object enumType, LoginUserInfo user)
         {
-            List<EnumItemInfo<EnumType>> li = new List<EnumItemInfo<EnumType>>();
+            List<EnumItemInfo<EnumType>> li;
             if (enumType is EnumType)
             {
                 li = DynamicEnumManagerProvider.GetList(user, (EnumType)enumType).List;
@@ -362,18 +362,18 @@ namespace LorneDor.Bll
             };
             // Caches the picture per creator so each distinct CreatorTypeID is queried once.
             Dictionary<string, string> dicfilepath = new Dictionary<string, string>();
-            foreach (ToDoInfo scheduleInfo in items)
+            foreach (ToDoInfo toDoInfo in items)
             {
-                if (dicfilepath.ContainsKey(scheduleInfo.CreatorTypeID))
+                if (dicfilepath.ContainsKey(toDoInfo.CreatorTypeID))
                 {
-                    scheduleInfo.HeadPicture = dicfilepath[scheduleInfo.CreatorTypeID];
+                    toDoInfo.HeadPicture = dicfilepath[toDoInfo.CreatorTypeID];
                 }
                 else
                 {
-                    annexFilter.CobjectTypeID = scheduleInfo.CreatorTypeID;
+                    annexFilter.CobjectTypeID = toDoInfo.CreatorTypeID;
                     List<AnnexInfo> annexInfos = annexManager.GetList(annexFilter, true);
-                    scheduleInfo.HeadPicture = annexInfos != null && annexInfos.Count > 0 && !string.IsNullOrWhiteSpace(annexInfos[0].FilePath) ? annexInfos[0].FilePath : "/Resources/imgs/nophoto_weixin_single.png";
-                    dicfilepath.Add(scheduleInfo.CreatorTypeID, scheduleInfo.HeadPicture);
+                    toDoInfo.HeadPicture = annexInfos != null && annexInfos.Count > 0 && !string.IsNullOrWhiteSpace(annexInfos[0].FilePath) ? annexInfos[0].FilePath : "/Resources/imgs/nophoto_weixin_single.png";
+                    dicfilepath.Add(toDoInfo.CreatorTypeID, toDoInfo.HeadPicture);
                 }
             }
         }
@@ -383,7 +383,7 @@ namespace LorneDor.Bll
         /// </summary>
         public static List<KeyValuePair<string, string>> GetDynamicFieldValueRange(object enumType, LoginUserInfo user)
         {
-            List<EnumItemInfo<EnumType>> li = new List<EnumItemInfo<EnumType>>();
+            List<EnumItemInfo<EnumType>> li;
             if (enumType is EnumType)
             {
                 li = DynamicEnumManagerProvider.GetList(user, (EnumType)enumType).List;
