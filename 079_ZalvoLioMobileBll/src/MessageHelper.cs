@@ -129,8 +129,8 @@ namespace ZalvoLio.Mobile.Bll
 
                         // Only Content is kept, so the tag is stripped from the preview while its
                         // type and id are dropped.
-                        var mFomart = messageHelper.FormatMessage(item.LastMessageContent);
-                        item.LastMessageContent = mFomart.Content;
+                        var formatted = messageHelper.FormatMessage(item.LastMessageContent);
+                        item.LastMessageContent = formatted.Content;
                     }
                 }
 
@@ -183,18 +183,18 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     foreach (Model.CrmImMessageInfo item in fetchResult.Entities)
                     {
-                        var mFomart = messageHelper.FormatMessage(item.Content);
+                        var formatted = messageHelper.FormatMessage(item.Content);
                         // The conversion requires Type to be numeric; a message without a tag uses
                         // the default Type. A conversion exception here reaches the outer catch
                         // and fails the whole page, not just this item.
-                        item.ObjectType = Convert.ToInt32(mFomart.Type);
-                        item.Content = mFomart.Content;
+                        item.ObjectType = Convert.ToInt32(formatted.Type);
+                        item.Content = formatted.Content;
 
-                        item.FlowObj = Tool.GetFlowObj(CurrentUser, mFomart.Type, item.TypeId);
+                        item.FlowObj = Tool.GetFlowObj(CurrentUser, formatted.Type, item.TypeId);
 
                         // A goal object is loaded only when no flow object was found and the
                         // message type is 16.
-                        if (item.FlowObj == null && Convert.ToInt32(mFomart.Type) == 16)
+                        if (item.FlowObj == null && Convert.ToInt32(formatted.Type) == 16)
                         {
                             // Failures while loading the goal are swallowed, so one bad goal
                             // leaves GoalObj unset instead of failing the list.
