@@ -38,28 +38,28 @@ namespace ZalvoLio.Mobile.Bll
                 if (!string.IsNullOrWhiteSpace(topic.ParentTypeID))
                     topic = mgr.GetTopicInfo(topic.ParentTypeID);
                 var isVisit = topic.IsVisit;
-                BbsRightType rightInt = rightmgr.GetBBSRight(topic.ColumnTypeID);
+                BbsRightType bbsRight = rightmgr.GetBBSRight(topic.ColumnTypeID);
 
                 if (!CurrentUser.IsAdmin && topic.CreatorTypeID != CurrentUser.TypeID && !isVisit
                     && !rightmgr.ObjectIsShare(CrmBizObjectType.BbsTopic, topic.TypeID, CurrentUser.TypeID))
                 {
-                    BitVector32 rightHere = new BitVector32((int)rightInt);
-                    bool hasRight = rightHere[(int)BbsRightType.Master] || rightHere[(int)BbsRightType.Manage];
+                    BitVector32 rightBits = new BitVector32((int)bbsRight);
+                    bool hasRight = rightBits[(int)BbsRightType.Master] || rightBits[(int)BbsRightType.Manage];
                     if (!hasRight)
                     {
-                        if (!rightHere[(int)BbsRightType.ColumnVisible] || !rightHere[(int)BbsRightType.Read])
+                        if (!rightBits[(int)BbsRightType.ColumnVisible] || !rightBits[(int)BbsRightType.Read])
                             return new FetchResult() { IsSuccess = false, Msg = "您无权限查看此文章。" };
                     }
                 }
 
-                bool hasManageRight = CurrentUser.IsAdmin || (rightInt & BbsRightType.Manage) != 0 || (rightInt & BbsRightType.Master) != 0;
-                var isManager = hasManageRight || (rightInt & BbsRightType.DisplayAuthor) != 0 || topic.CreatorTypeID == CurrentUser.TypeID;
+                bool hasManageRight = CurrentUser.IsAdmin || (bbsRight & BbsRightType.Manage) != 0 || (bbsRight & BbsRightType.Master) != 0;
+                var isManager = hasManageRight || (bbsRight & BbsRightType.DisplayAuthor) != 0 || topic.CreatorTypeID == CurrentUser.TypeID;
 
-                var EnableReply = isManager && (!topic.NeedAudit || topic.Status.Equals(CheckStateType.CheckPass.ToDBString()));
+                var enableReply = isManager && (!topic.NeedAudit || topic.Status.Equals(CheckStateType.CheckPass.ToDBString()));
 
-                BBsCategoryManager bmg = new BBsCategoryManager(CurrentUser);
-                BbsCategoryInfo col = bmg.GetCategoryInfo(topic.ColumnTypeID);
-                topic.EnableReply = col.OptionFinish ? !topic.IsFinish ? EnableReply : false : EnableReply;
+                BBsCategoryManager categoryManager = new BBsCategoryManager(CurrentUser);
+                BbsCategoryInfo col = categoryManager.GetCategoryInfo(topic.ColumnTypeID);
+                topic.EnableReply = col.OptionFinish ? !topic.IsFinish ? enableReply : false : enableReply;
 
                 topic.Annexs = UtilityManager.GetAnnexList(CurrentUser, CrmBizObjectType.BbsTopic, topic.TypeID);
                 return new FetchResult()
