@@ -194,8 +194,8 @@ namespace ZalvoLio.Mobile.Bll
                                 break;
                             case CrmBizObjectType.Activity:
                                 #region 活动
-                                var actMagr = new ZalvoLio.Business.Flow.ActivityManager(CurrentUser);
-                                var actInfo = actMagr.GetActivityDetail(addInfo.TypeID);
+                                var actMgr = new ZalvoLio.Business.Flow.ActivityManager(CurrentUser);
+                                var actInfo = actMgr.GetActivityDetail(addInfo.TypeID);
                                 // Approver and recipient messages for activities are sent only
                                 // when their config switches are on. With a switch off, the people
                                 // are still added but no message goes out.
@@ -218,7 +218,7 @@ namespace ZalvoLio.Mobile.Bll
                                         if (actInfo.CheckType == CheckMethodType.Sequence)
                                         {
                                             flowSendMsgMgr.AddActivitySendChk(new List<string>() { ids[0] }, actInfo, ref resultSend);
-                                            string lastCheckTypeId = actMagr.GetNextCheck(addInfo.TypeID);
+                                            string lastCheckTypeId = actMgr.GetNextCheck(addInfo.TypeID);
                                             if (!string.IsNullOrWhiteSpace(lastCheckTypeId))
                                             {
                                                 var findItems = ids.FindAll(item => item == lastCheckTypeId);
@@ -261,8 +261,8 @@ namespace ZalvoLio.Mobile.Bll
                                 break;
                             case CrmBizObjectType.Fee:
                                 #region 费用
-                                var feeMagr = new ZalvoLio.Business.Flow.FeeManager(CurrentUser);
-                                var feeInfo = feeMagr.GetFeeDetails(addInfo.TypeID);
+                                var feeMgr = new ZalvoLio.Business.Flow.FeeManager(CurrentUser);
+                                var feeInfo = feeMgr.GetFeeDetails(addInfo.TypeID);
                                 // The fee branch follows the same rules as the activity branch,
                                 // with its own config switches deciding whether messages go out.
                                 var feeConfigMod = SystemConfigManager.Create<FeeConfigInfo>(true);
@@ -280,7 +280,7 @@ namespace ZalvoLio.Mobile.Bll
                                         if (feeInfo.CheckType == CheckMethodType.Sequence)
                                         {
                                             flowSendMsgMgr.AddFeeSendChk(new List<string>() { ids[0] }, feeInfo, ref resultSend);
-                                            string lastCheckTypeId = feeMagr.GetNextCheck(addInfo.TypeID);
+                                            string lastCheckTypeId = feeMgr.GetNextCheck(addInfo.TypeID);
                                             if (!string.IsNullOrWhiteSpace(lastCheckTypeId))
                                             {
                                                 var findItems = ids.FindAll(item => item == lastCheckTypeId);
@@ -317,8 +317,8 @@ namespace ZalvoLio.Mobile.Bll
                                 break;
                             case CrmBizObjectType.Price:
                                 #region 价格
-                                var priceMagr = new ZalvoLio.Business.Flow.PriceManager(CurrentUser);
-                                var priceInfo = priceMagr.GetDetailsInfo(addInfo.TypeID);
+                                var priceMgr = new ZalvoLio.Business.Flow.PriceManager(CurrentUser);
+                                var priceInfo = priceMgr.GetDetailsInfo(addInfo.TypeID);
                                 //发送审批人
                                 if (!string.IsNullOrWhiteSpace(relation.Auditor))
                                 {
@@ -336,7 +336,7 @@ namespace ZalvoLio.Mobile.Bll
                                         // messaged on its own.
                                         if (priceInfo.CheckType == CheckMethodType.Sequence)
                                         {
-                                            string lastCheckTypeId = priceMagr.GetNextCheck(addInfo.TypeID);
+                                            string lastCheckTypeId = priceMgr.GetNextCheck(addInfo.TypeID);
                                             if (!string.IsNullOrWhiteSpace(lastCheckTypeId))
                                             {
                                                 var findItems = ids.FindAll(item => item == lastCheckTypeId);
@@ -580,13 +580,13 @@ namespace ZalvoLio.Mobile.Bll
                         #region 工作流
                         var workMgr = new ZalvoLio.Business.Flow.WorkFlowManager(CurrentUser);
                         var instance = workMgr.GetWorkFlowInstanceByTypeId(addInfo.TypeID);
-                        // Despite the name, oldIds holds the requested ids, not the people already
+                        // requestedIds holds the requested ids, not the people already
                         // on the workflow step. Nothing is filtered against current processors
                         // here, and no message is sent in this branch.
-                        List<string> oldIds = addInfo.EmployeeList.Where(p => p.TypeId != "").Select(p => p.TypeId).ToList();
+                        List<string> requestedIds = addInfo.EmployeeList.Where(p => p.TypeId != "").Select(p => p.TypeId).ToList();
                         var flowEmployeeMgr = new EmployeeManager(CurrentUser);
                         string flowEmpNames = "";
-                        var flowEmps = flowEmployeeMgr.GetEmployees(oldIds.ToArray());
+                        var flowEmps = flowEmployeeMgr.GetEmployees(requestedIds.ToArray());
                         // Builds the same up-to-three-names label as the main branch, for example
                         // "A,B,C等".
                         if (flowEmps.Count > 3)
@@ -612,12 +612,12 @@ namespace ZalvoLio.Mobile.Bll
                             // When the client sends no Style, "Signatary" is used. The linked
                             // object type comes from the instance, with WorkFlow as the default.
                             workMgr.AddNewProcessUser(addInfo.TypeID, addInfo.NodeId
-                                , string.IsNullOrWhiteSpace(addInfo.Style) ? "Signatary" : addInfo.Style, oldIds
+                                , string.IsNullOrWhiteSpace(addInfo.Style) ? "Signatary" : addInfo.Style, requestedIds
                                 , instance.CoSysObject.HasValue ? instance.CoSysObject.Value : CrmBizObjectType.WorkFlow);
 
-                            string CommentLabel = CurrentUser.Name + "邀请" + flowEmpNames + "审批：\n";
-                            var coid = addInfo.TypeID;
-                            var cosystm = CrmBizObjectType.WorkFlow;
+                            string commentLabel = CurrentUser.Name + "邀请" + flowEmpNames + "审批：\n";
+                            var coObjectTypeId = addInfo.TypeID;
+                            var coObjectType = CrmBizObjectType.WorkFlow;
                             // A workflow attached to another record has its comment posted on that
                             // record. NodeId is set to 0 there because the node belongs to the
                             // workflow, not to the host object.
@@ -625,21 +625,21 @@ namespace ZalvoLio.Mobile.Bll
                             {
                                 // This reads the same instance again by the same id. The data it
                                 // returns is the same as the instance already loaded.
-                                var sindtance = workMgr.GetWorkFlowInstanceByTypeId(addInfo.TypeID);
-                                coid = sindtance.CoSysObjectTypeID;
-                                cosystm = sindtance.CoSysObject.Value;
+                                var sysInstance = workMgr.GetWorkFlowInstanceByTypeId(addInfo.TypeID);
+                                coObjectTypeId = sysInstance.CoSysObjectTypeID;
+                                coObjectType = sysInstance.CoSysObject.Value;
                                 addInfo.NodeId = 0;
                             }
-                            var com = new CommentInfo()
+                            var comment = new CommentInfo()
                             {
-                                CoObjectType = cosystm,
-                                CoObjectTypeId = coid,
-                                Content = CommentLabel + addInfo.Comment,
+                                CoObjectType = coObjectType,
+                                CoObjectTypeId = coObjectTypeId,
+                                Content = commentLabel + addInfo.Comment,
                                 CreatorTypeID = CurrentUser.TypeID,
                                 NodeID = addInfo.NodeId,
                             };
 
-                            CommentManager.Instance.Add(com);
+                            CommentManager.Instance.Add(comment);
                         }
                         else
                         {
@@ -647,30 +647,30 @@ namespace ZalvoLio.Mobile.Bll
                             // The replace path hands the current user's place on the node to the
                             // first requested id only. An empty list throws here, and the catch
                             // reports that as a failure.
-                            workProc.UpdateProcessUser(CurrentUser.TypeID, addInfo.TypeID, addInfo.NodeId, oldIds[0]);
+                            workProc.UpdateProcessUser(CurrentUser.TypeID, addInfo.TypeID, addInfo.NodeId, requestedIds[0]);
 
                             // The comment wording always says approval, even when the replaced
                             // step is a sign step.
-                            string CommentLabel = CurrentUser.Name + "更换自己为" + flowEmpNames + "审批：\n";
-                            var coid = addInfo.TypeID;
-                            var cosystm = CrmBizObjectType.WorkFlow;
+                            string commentLabel = CurrentUser.Name + "更换自己为" + flowEmpNames + "审批：\n";
+                            var coObjectTypeId = addInfo.TypeID;
+                            var coObjectType = CrmBizObjectType.WorkFlow;
                             if (instance.CoSysObject.HasValue && instance.CoSysObject.Value != CrmBizObjectType.WorkFlow)
                             {
-                                var sindtance = workMgr.GetWorkFlowInstanceByTypeId(addInfo.TypeID);
-                                coid = sindtance.CoSysObjectTypeID;
-                                cosystm = sindtance.CoSysObject.Value;
+                                var sysInstance = workMgr.GetWorkFlowInstanceByTypeId(addInfo.TypeID);
+                                coObjectTypeId = sysInstance.CoSysObjectTypeID;
+                                coObjectType = sysInstance.CoSysObject.Value;
                                 addInfo.NodeId = 0;
                             }
-                            var com = new CommentInfo()
+                            var comment = new CommentInfo()
                             {
-                                CoObjectType = cosystm,
-                                CoObjectTypeId = coid,
-                                Content = CommentLabel + addInfo.Comment,
+                                CoObjectType = coObjectType,
+                                CoObjectTypeId = coObjectTypeId,
+                                Content = commentLabel + addInfo.Comment,
                                 CreatorTypeID = CurrentUser.TypeID,
                                 NodeID = addInfo.NodeId,
                             };
 
-                            CommentManager.Instance.Add(com);
+                            CommentManager.Instance.Add(comment);
                         }
                         #endregion
                         return new FetchResult() { IsSuccess = true };
