@@ -36,7 +36,7 @@ namespace ZalvoLio.Mobile.Bll
 
                 //评分明细信息
                 var scoreSB = new StringBuilder();
-                if (entity.ScorePattern == 2 || entity.ScorePattern == 3)
+                if (entity.ScorePattern == (int)ScorePatternType.Detail || entity.ScorePattern == (int)ScorePatternType.Average)
                 {
                     scoreSB.Append("<Root>");
                     scoreSB.Append("<ScoreInfo  TotalScore=\"" + entity.SumScore + "\">");
@@ -80,7 +80,7 @@ namespace ZalvoLio.Mobile.Bll
                     {
                         scoreSB.Append(
                                     "<ScoreItem HaveRight=\"" +
-                                    (entity.KpiList[i].HaveScoreRight == -1 ? (entity.IsScorer == true ? 1 : 0) : (int)entity.KpiList[i].HaveScoreRight) +
+                                    (entity.KpiList[i].HaveScoreRight == -1 ? (entity.IsScorer == true ? 1 : 0) : entity.KpiList[i].HaveScoreRight) +
                                     "\" ItemId=\"" +
                                      entity.KpiList[i].TypeId +
                                      "\" KPIType=\"" +
