@@ -32,15 +32,15 @@ namespace ZalvoLio.Mobile.Bll
                     {
                         FeeManager fm = new FeeManager(CurrentUser);
                         DataSet ds = fm.GetFeeCheckBeforeValidation(wii.CoSysObjectTypeID);
-                        bool flag = true;
+                        bool isWithinBudget = true;
                         if (ds.Tables.Count == 8)
                         {
                             if (ds.Tables[0].Rows.Count > 0 || ds.Tables[1].Rows.Count > 0 || ds.Tables[2].Rows.Count > 0 || ds.Tables[3].Rows.Count > 0 || ds.Tables[4].Rows.Count > 0 || ds.Tables[5].Rows.Count > 0 || ds.Tables[6].Rows.Count > 0 || ds.Tables[7].Rows.Count > 0)
                             {
-                                flag = false;
+                                isWithinBudget = false;
                             }
                         }
-                        if (!flag && !wfi.IsFeeCheck)
+                        if (!isWithinBudget && !wfi.IsFeeCheck)
                         {
 
                             return new FetchResult(){IsSuccess = false, Msg="该费用已超出预算，请返回确认后再审批。"};
@@ -51,9 +51,9 @@ namespace ZalvoLio.Mobile.Bll
                 }
 
 
-                int result = 0;
-                new WorkFlowManageDAL().CheckSign(CurrentUser.TypeID, wfi.NodeId, wfi.TypeId, out result);
-                if (result != 1)
+                int canSign = 0;
+                new WorkFlowManageDAL().CheckSign(CurrentUser.TypeID, wfi.NodeId, wfi.TypeId, out canSign);
+                if (canSign != 1)
                 {
                     return new FetchResult() { IsSuccess = false, Msg = "您已审批过此流程或此流程状态已变化。" };
                 }
