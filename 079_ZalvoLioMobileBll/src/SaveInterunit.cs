@@ -29,25 +29,25 @@ namespace ZalvoLio.Mobile.Bll
             }
             try
             {
-                string templateID = entity.MasterData.Style;
+                string styleTypeId = entity.MasterData.Style;
                 RightManager rmgr = new RightManager(CurrentUser);
                 InterunitManager mgr = new InterunitManager(CurrentUser);
                 //获取使用的模版ID
-                int? temp = null;
-                if (!string.IsNullOrWhiteSpace(templateID))
+                int? useTempletID = null;
+                if (!string.IsNullOrWhiteSpace(styleTypeId))
                 {
-                    temp = mgr.GetUseTemplate(templateID);
+                    useTempletID = mgr.GetUseTemplate(styleTypeId);
                 }
-                if (temp == null)
+                if (useTempletID == null)
                 {
-                    templateID = string.Empty;
+                    styleTypeId = string.Empty;
                 }
-                if (!string.IsNullOrWhiteSpace(templateID))
+                if (!string.IsNullOrWhiteSpace(styleTypeId))
                 {
-                    rmgr.HasOperationRight(OperationRightType.Add, templateID);
-                    if (mgr.HasAudit(templateID))
+                    rmgr.HasOperationRight(OperationRightType.Add, styleTypeId);
+                    if (mgr.HasAudit(styleTypeId))
                     {
-                        entity.MasterData.AuditStatus = (((int)rmgr.GetOperationRight(RightModuleOpType.InterUnitOper, templateID) & (int)OperationRightType.AddNoAudit) == (int)OperationRightType.AddNoAudit) ? CustomerAuditStatus.Audit : CustomerAuditStatus.WaitingAudit;
+                        entity.MasterData.AuditStatus = (((int)rmgr.GetOperationRight(RightModuleOpType.InterUnitOper, styleTypeId) & (int)OperationRightType.AddNoAudit) == (int)OperationRightType.AddNoAudit) ? CustomerAuditStatus.Audit : CustomerAuditStatus.WaitingAudit;
                     }
                     else
                     {
@@ -58,7 +58,7 @@ namespace ZalvoLio.Mobile.Bll
                 {
                     entity.MasterData.AuditStatus = CustomerAuditStatus.WaitingAudit;
                 }
-                entity.MasterData.UsetempletID = temp;
+                entity.MasterData.UsetempletID = useTempletID;
 
                 rmgr.HasOperationRight(OperationRightType.Add, entity.MasterData.Style);
                 var validateResult =  mgr.CreateInterunit(entity.MasterData, null);
