@@ -33,7 +33,7 @@ namespace ZalvoLio.Mobile.Bll
                         Msg = "参数错误。"
                     };
                 }
-                var m_manager = new WorkAttendanceManager(CurrentUser);
+                var attendanceManager = new WorkAttendanceManager(CurrentUser);
                 DateTime? preSignInTime = null;
                 DateTime? preSignOutTime = null;
                 DateTime? preSignInTime1 = null;
@@ -59,9 +59,9 @@ namespace ZalvoLio.Mobile.Bll
                         }
                     }
                 }
-                if (workSignInfo.SignType == 0)     //签退
+                if (workSignInfo.SignType == (int)WorkSignType.WorkOff)     //签退
                 {
-                    if (!m_manager.isSignOut(out preSignOutTime, out preSignOutId))
+                    if (!attendanceManager.isSignOut(out preSignOutTime, out preSignOutId))
                     {
                         var output = new WorkSignInfo()
                         {
@@ -78,7 +78,7 @@ namespace ZalvoLio.Mobile.Bll
                             SignEndAdressName = cmd.Token.AdressName,
                             SignOutDeviceType = loginStyle,
                         };
-                        m_manager.SignTime(output);
+                        attendanceManager.SignTime(output);
                         return new FetchResult()
                         {
                             IsSuccess = true,
@@ -95,9 +95,9 @@ namespace ZalvoLio.Mobile.Bll
                         };
                     }
                 }
-                else if (workSignInfo.SignType == 1)
+                else if (workSignInfo.SignType == (int)WorkSignType.WorkOn)
                 {
-                    if (!m_manager.isSignIn(out preSignInTime, out preSignInId))
+                    if (!attendanceManager.isSignIn(out preSignInTime, out preSignInId))
                     {
                         var output = new WorkSignInfo()
                         {
@@ -116,7 +116,7 @@ namespace ZalvoLio.Mobile.Bll
                             SignInDeviceType = loginStyle,
                         };
 
-                        m_manager.SignTime(output);
+                        attendanceManager.SignTime(output);
                         return new FetchResult()
                         {
                             IsSuccess = true,
@@ -133,9 +133,9 @@ namespace ZalvoLio.Mobile.Bll
                         };
                     }
                 }
-                else if (workSignInfo.SignType == 2)        //2014年7月10日新增签退1
+                else if (workSignInfo.SignType == (int)WorkSignType.WorkOff1)        //2014年7月10日新增签退1
                 {
-                    if (!m_manager.isSignOut1(out preSignOutTime1, out preSignOutId1))
+                    if (!attendanceManager.isSignOut1(out preSignOutTime1, out preSignOutId1))
                     {
                         var output = new WorkSignInfo()
                         {
@@ -153,7 +153,7 @@ namespace ZalvoLio.Mobile.Bll
                             SignEndAdressName1 = cmd.Token.AdressName,
                             SignOutDeviceType1 = loginStyle,
                         };
-                        m_manager.SignTime(output);
+                        attendanceManager.SignTime(output);
                         return new FetchResult()
                         {
                             IsSuccess = true,
@@ -170,9 +170,9 @@ namespace ZalvoLio.Mobile.Bll
                         };
                     }
                 }
-                else if (workSignInfo.SignType == 3)       //2014年7月10日新增签到1
+                else if (workSignInfo.SignType == (int)WorkSignType.WorkOn1)       //2014年7月10日新增签到1
                 {
-                    if (!m_manager.isSignIn1(out preSignInTime1, out preSignInId1))
+                    if (!attendanceManager.isSignIn1(out preSignInTime1, out preSignInId1))
                     {
                         var output = new WorkSignInfo()
                         {
@@ -191,7 +191,7 @@ namespace ZalvoLio.Mobile.Bll
                             SignInDeviceType1 = loginStyle,
                         };
 
-                        m_manager.SignTime(output);
+                        attendanceManager.SignTime(output);
                         return new FetchResult()
                         {
                             IsSuccess = true,
