@@ -72,22 +72,22 @@ namespace ZalvoLio.Mobile.Bll
         {
             string fileName = parameters["fileName"] as string;
             string isTemp = (parameters["isTemp"] as string) == "0" ? "false" : "true";
-            var filter = string.Empty;
+            var widthText = string.Empty;
             if (parameters.ContainsKey("imgCompressWidth") && !string.IsNullOrWhiteSpace(parameters["imgCompressWidth"].ToString()))
             {
-                filter = parameters["imgCompressWidth"] as string;
+                widthText = parameters["imgCompressWidth"] as string;
             }
-            string height = string.Empty;
+            string heightText = string.Empty;
             if (parameters.ContainsKey("imgCompressHeight") && !string.IsNullOrWhiteSpace(parameters["imgCompressHeight"].ToString()))
             {
-                height = parameters["imgCompressHeight"] as string;
+                heightText = parameters["imgCompressHeight"] as string;
             }
             int width = 0;
-            int h = 0;
+            int height = 0;
             byte[] fileContent = parameters["fileContent"] as byte[];
             //创建一个MemoryStream，这个MemoryStream对象可以把字节数组封装成流进行操作
             MemoryStream memorystream = new MemoryStream(fileContent);
-            string path = AnnexManager.SaveFileStreamToDisk(fileName, memorystream, Convert.ToBoolean(isTemp), int.TryParse(filter, out width) ? width : 0, int.TryParse(height, out h) ? h : 0);
+            string path = AnnexManager.SaveFileStreamToDisk(fileName, memorystream, Convert.ToBoolean(isTemp), int.TryParse(widthText, out width) ? width : 0, int.TryParse(heightText, out height) ? height : 0);
             string[] types = fileName.Split(new char[] { '.' }, StringSplitOptions.RemoveEmptyEntries);
             string ext = types[types.Length - 1].ToLower();
             return new FetchResult() { IsSuccess = true, Msg = "上传成功。", 
