@@ -70,8 +70,8 @@ namespace ZalvoLio.Mobile.Bll
                             #region
                             if (cobjectType == CrmBizObjectType.Fee&& check.CheckOrSingActionType==0)
                             {
-                                FeeManager FeeDAL = new FeeManager(CurrentUser);
-                                DataSet ds = FeeDAL.GetFeeCheckBeforeValidation(check.CoObjectID);
+                                FeeManager feeManager = new FeeManager(CurrentUser);
+                                DataSet ds = feeManager.GetFeeCheckBeforeValidation(check.CoObjectID);
                                 bool isOperate = true;
                                 // The budget check counts as exceeded only when exactly eight
                                 // tables come back and at least one of them has rows. Any other
@@ -107,18 +107,18 @@ namespace ZalvoLio.Mobile.Bll
                             iInfo.Remark = check.Remark;
                             iInfo.LastModifyDate = lastModifyDate;
 
-                            FlowCoEmployeeManager fDAL = new FlowCoEmployeeManager(cobjectType, CurrentUser);
+                            FlowCoEmployeeManager coEmployeeManager = new FlowCoEmployeeManager(cobjectType, CurrentUser);
                             // The opinion is saved before the per-type handlers run. Several of
                             // them below (contract, sales task record) re-read the object and act
                             // on its check status, so they rely on this save having already
                             // updated it.
-                            fDAL.Save(iInfo);
+                            coEmployeeManager.Save(iInfo);
 
                             switch (cobjectType)
                             {
                                 case CrmBizObjectType.BBS:  //论坛主题管理                           
-                                    BBsTopicManager bDal = new BBsTopicManager(CurrentUser);
-                                    bDal.BbsCheckSend(iInfo, ref result, null);
+                                    BBsTopicManager topicManager = new BBsTopicManager(CurrentUser);
+                                    topicManager.BbsCheckSend(iInfo, ref result, null);
                                     break;
                                 case CrmBizObjectType.Activity:  //活动                          
                                     FlowSendMsgManager ADal = new FlowSendMsgManager(CurrentUser);
@@ -133,14 +133,14 @@ namespace ZalvoLio.Mobile.Bll
                                     PDal.PriceCheckSend(iInfo, ref result, null);
                                     break;
                                 case CrmBizObjectType.Contract:  //合同
-                                    ContractManager cDal = new ContractManager(CurrentUser);
-                                    ContractDetail detail = cDal.GetConractDetails(iInfo.CoObjectID);
+                                    ContractManager contractManager = new ContractManager(CurrentUser);
+                                    ContractDetail detail = contractManager.GetConractDetails(iInfo.CoObjectID);
                                     // The receivable amount is changed only when this approval has
                                     // taken the contract to fully passed. A contract with no
                                     // amount is treated as zero.
                                     if (detail.CheckStatus.HasValue&& detail.CheckStatus.Value == CheckStateType.CheckPass)
                                     { 
-                                        cDal.EditArMoney(detail.TypeID, detail.ContractMoney ?? decimal.Zero);
+                                        contractManager.EditArMoney(detail.TypeID, detail.ContractMoney ?? decimal.Zero);
                                     }
                                     FlowSendMsgManager ctmDal = new FlowSendMsgManager(CurrentUser);
                                     ctmDal.ContractCheckSend(iInfo, ref result, null);
@@ -294,10 +294,10 @@ namespace ZalvoLio.Mobile.Bll
                         case CrmBizObjectType.Gather:  //来款来访登记单//回款//付款
                             #region
                             GatherManager gatherManager = new GatherManager(CurrentUser);
-                            GatherInfo detail2 = gatherManager.GetDetails(int.Parse(check.CoObjectID));
+                            GatherInfo gatherDetail = gatherManager.GetDetails(int.Parse(check.CoObjectID));
                             // A Gather record is stored under GetMoney or PayMoney according to
                             // its GatherType: GetMoney, or PayMoney for any other type.
-                            CrmBizObjectType objtype = (detail2.GatherType == GatherType.GetMoney) ? CrmBizObjectType.GetMoney : CrmBizObjectType.PayMoney;
+                            CrmBizObjectType objtype = (gatherDetail.GatherType == GatherType.GetMoney) ? CrmBizObjectType.GetMoney : CrmBizObjectType.PayMoney;
 
                             iInfo = new FlowCoEmployeeInfo();
                             iInfo.CoObjectID = check.CoObjectID;
@@ -309,18 +309,18 @@ namespace ZalvoLio.Mobile.Bll
                             iInfo.Remark = check.Remark;
                             iInfo.LastModifyDate = lastModifyDate;
 
-                            fDAL = new FlowCoEmployeeManager(objtype, CurrentUser);
-                            fDAL.Save(iInfo);
+                            coEmployeeManager = new FlowCoEmployeeManager(objtype, CurrentUser);
+                            coEmployeeManager.Save(iInfo);
 
                             // The record is read again after the save so that the check state
                             // includes this approval. The first read, taken before the save, would
                             // still show the old state.
-                            detail2 = gatherManager.GetDetails(int.Parse(check.CoObjectID));
-                            if (detail2.CheckState == CheckStateType.CheckPass)
+                            gatherDetail = gatherManager.GetDetails(int.Parse(check.CoObjectID));
+                            if (gatherDetail.CheckState == CheckStateType.CheckPass)
                             {
                                 // Registered money is adjusted only once the record is fully
                                 // passed. A missing amount counts as zero.
-                                gatherManager.EditSaleLogMoney(detail2.GatherType, detail2.ID, detail2.CoSaleRegisterTypeID, detail2.nGetMoney ?? decimal.Zero);
+                                gatherManager.EditSaleLogMoney(gatherDetail.GatherType, gatherDetail.ID, gatherDetail.CoSaleRegisterTypeID, gatherDetail.nGetMoney ?? decimal.Zero);
                             }
                             gatherManager.CheckSend(iInfo, ref result, null);
                             #endregion
@@ -355,14 +355,14 @@ namespace ZalvoLio.Mobile.Bll
                             iInfo.Remark = check.Remark;
                             iInfo.LastModifyDate = lastModifyDate;
 
-                            FlowCoEmployeeManager fDAL = new FlowCoEmployeeManager(cobjectType, CurrentUser);
-                            fDAL.Save(iInfo);
+                            FlowCoEmployeeManager coEmployeeManager = new FlowCoEmployeeManager(cobjectType, CurrentUser);
+                            coEmployeeManager.Save(iInfo);
 
                             switch (cobjectType)
                             {
                                 case CrmBizObjectType.BBS:  //论坛主题管理                           
-                                    BBsTopicManager bDal = new BBsTopicManager(CurrentUser);
-                                    bDal.BbsSignSend(iInfo, ref result, null);
+                                    BBsTopicManager topicManager = new BBsTopicManager(CurrentUser);
+                                    topicManager.BbsSignSend(iInfo, ref result, null);
                                     break;
                                 case CrmBizObjectType.Activity:  //活动                          
                                     FlowSendMsgManager ADal = new FlowSendMsgManager(CurrentUser);
@@ -441,10 +441,10 @@ namespace ZalvoLio.Mobile.Bll
                         case CrmBizObjectType.Gather:  //来款来访登记单//回款//付款
                             #region
                             GatherManager gatherManager = new GatherManager(CurrentUser);
-                            GatherInfo detail2 = gatherManager.GetDetails(int.Parse(check.CoObjectID));
+                            GatherInfo gatherDetail = gatherManager.GetDetails(int.Parse(check.CoObjectID));
                             // The same GatherType mapping as on the check path. Sign-off changes
                             // no amounts.
-                            CrmBizObjectType objtype = (detail2.GatherType == GatherType.GetMoney) ? CrmBizObjectType.GetMoney : CrmBizObjectType.PayMoney;
+                            CrmBizObjectType objtype = (gatherDetail.GatherType == GatherType.GetMoney) ? CrmBizObjectType.GetMoney : CrmBizObjectType.PayMoney;
 
                             iInfo = new FlowCoEmployeeInfo();
                             iInfo.CoObjectID = check.CoObjectID;
@@ -456,8 +456,8 @@ namespace ZalvoLio.Mobile.Bll
                             iInfo.Remark = check.Remark;
                             iInfo.LastModifyDate = lastModifyDate;
 
-                            fDAL = new FlowCoEmployeeManager(objtype, CurrentUser);
-                            fDAL.Save(iInfo);
+                            coEmployeeManager = new FlowCoEmployeeManager(objtype, CurrentUser);
+                            coEmployeeManager.Save(iInfo);
 
                             gatherManager.SignSend(iInfo, ref result, null);
                             #endregion
