@@ -73,16 +73,16 @@ namespace ZalvoLio.Mobile.Bll
         public static ZalvoLio.Mobile.Model.ToDoInfo GetFlowObj(ZalvoLio.Model.LoginUserInfo currentUser, string objectType, string typeId)
         {
             ToDoInfo resultObj = null;
-            var result = CmdHelper.CommandProc<ToDoInfo>();
-            result.Text = "spCRM_M_MessageToCheckOrSign";
-            result.Parameters = new List<DbParam>
+            var command = CmdHelper.CommandProc<ToDoInfo>();
+            command.Text = "spCRM_M_MessageToCheckOrSign";
+            command.Parameters = new List<DbParam>
             {
                 CmdHelper.CreateParam("@chvEmplyee", currentUser.TypeID),
                 CmdHelper.CreateParam("@coObject", CrmBizObjectTypeDBMap.ToDBString((CrmBizObjectType)Convert.ToInt32(objectType))),
                 CmdHelper.CreateParam("@typeId", typeId),
                 CmdHelper.CreateParam("@IsEssenceCRM", ModuleValidateManager.Instance.IsEssenceCRM)
             };
-            var data = DbContext.Execute(result);
+            var data = DbContext.Execute(command);
             if (data != null && data.Entities.Count > 0)
             {
                 if (data.Entities.Count == 2)
@@ -114,10 +114,10 @@ namespace ZalvoLio.Mobile.Bll
                     case CrmBizObjectType.HiddenDanger:
                         if (resultObj.FlowID == 0)
                         {
-                            int count = 0;
-                            int historyCount = 0;
+                            int checkId = 0;
+                            int signId = 0;
                             FlowCoEmployeeManager flowCoEmployeeManager = new FlowCoEmployeeManager(crmBizObjectType, currentUser);
-                            List<FlowCoEmployeeInfo> userList = flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(resultObj.TypeID, currentUser.TypeID, out count, out historyCount);
+                            List<FlowCoEmployeeInfo> userList = flowCoEmployeeManager.GetCoCheckAndSignInfoForEmployee(resultObj.TypeID, currentUser.TypeID, out checkId, out signId);
                             resultObj.EmployeeList = new List<LightEmployeeInfo>();
                             resultObj.SignerList = new List<LightEmployeeInfo>();
                             if (userList != null && userList.Count > 0)
@@ -178,12 +178,12 @@ namespace ZalvoLio.Mobile.Bll
 
             if (!string.IsNullOrWhiteSpace(typeId))
             {
-                var result = CmdHelper.CommandText<GoalContentInfo>();
-                result.Parameters = new List<DbParam>
+                var command = CmdHelper.CommandText<GoalContentInfo>();
+                command.Parameters = new List<DbParam>
                 {
                     CmdHelper.CreateParam("@typeId",typeId)
                 };
-                result.Text = @"SELECT  a.* ,
+                command.Text = @"SELECT  a.* ,
 								c.Name AS CreatorName ,
 								c.TypeID AS CreatorTypeID ,
 								a.EditorTypeId ,
@@ -198,20 +198,20 @@ namespace ZalvoLio.Mobile.Bll
 								LEFT JOIN CRM_EMPLOYEE AS ed ON a.EditorTypeID = ed.TypeID
 								LEFT JOIN CRM_MyTask AS e ON a.parTypeID = e.TypeID
 						WHERE   a.TypeID = @typeId";
-                data = DbContext.Execute(result);
+                data = DbContext.Execute(command);
             }
             else
             {
                 if (((int)TaskType.Day).ToString().Equals(taskType))
                 {
-                    var result = CmdHelper.CommandText<GoalContentInfo>();
-                    result.Parameters = new List<DbParam>
+                    var command = CmdHelper.CommandText<GoalContentInfo>();
+                    command.Parameters = new List<DbParam>
                     {
                         CmdHelper.CreateParam("@Flag",TaskType.Day),
                         CmdHelper.CreateParam("@Year",dtDateBegin),
                         CmdHelper.CreateParam("@CreatorTypeID",userTypeId)
                     };
-                    result.Text = @"SELECT a.ID,
+                    command.Text = @"SELECT a.ID,
 								a.TypeID ,
 								a.Subject ,
 								a.ExcutorTypeID ,
@@ -247,19 +247,19 @@ namespace ZalvoLio.Mobile.Bll
 								and a.Flag = @Flag and 
 								a.CreatorTypeID=@CreatorTypeID 
 								order by a.CreateDate desc";
-                    data = DbContext.Execute(result);
+                    data = DbContext.Execute(command);
                 }
                 else if (((int)TaskType.WeeklyTask).ToString().Equals(taskType))
                 {
-                    var result = CmdHelper.CommandText<GoalContentInfo>();
-                    result.Parameters = new List<DbParam>
+                    var command = CmdHelper.CommandText<GoalContentInfo>();
+                    command.Parameters = new List<DbParam>
                     {
                         CmdHelper.CreateParam("@Flag",TaskType.WeeklyTask),
                         CmdHelper.CreateParam("@Year",dtDateEnd),
                         CmdHelper.CreateParam("@PreviousTargetDate",dtDateBegin),
                         CmdHelper.CreateParam("@CreatorTypeID",userTypeId)
                     };
-                    result.Text = @"SELECT a.ID,
+                    command.Text = @"SELECT a.ID,
 								a.TypeID ,
 								a.Subject ,
 								a.ExcutorTypeID ,
@@ -293,18 +293,18 @@ namespace ZalvoLio.Mobile.Bll
 								and DATEPART(week,a.TargetDate) = DATEPART(week,@Year)
 								and a.Flag = @Flag and a.CreatorTypeID=@CreatorTypeID 
 								order by a.CreateDate desc";
-                    data = DbContext.Execute(result);
+                    data = DbContext.Execute(command);
                 }
                 else if (((int)TaskType.Month).ToString().Equals(taskType))
                 {
-                    var result = CmdHelper.CommandText<GoalContentInfo>();
-                    result.Parameters = new List<DbParam>
+                    var command = CmdHelper.CommandText<GoalContentInfo>();
+                    command.Parameters = new List<DbParam>
                     {
                         CmdHelper.CreateParam("@Flag",TaskType.Month),
                         CmdHelper.CreateParam("@Year",dtDateBegin),
                         CmdHelper.CreateParam("@CreatorTypeID",userTypeId)
                     };
-                    result.Text = @"SELECT a.ID,
+                    command.Text = @"SELECT a.ID,
 								a.TypeID ,
 								a.Subject ,
 								a.ExcutorTypeID ,
@@ -339,7 +339,7 @@ namespace ZalvoLio.Mobile.Bll
 								and a.Flag = @Flag and 
 								a.CreatorTypeID=@CreatorTypeID 
 								order by a.CreateDate desc";
-                    data = DbContext.Execute(result);
+                    data = DbContext.Execute(command);
                 }
             }
 
@@ -414,36 +414,36 @@ namespace ZalvoLio.Mobile.Bll
                     scheduleType = ScheduleViewRangeType.all;
                 }
 
-                DateTime? value = !string.IsNullOrWhiteSpace(beginDate) ? Convert.ToDateTime(beginDate) : DateTime.Today;
+                DateTime? targetDate = !string.IsNullOrWhiteSpace(beginDate) ? Convert.ToDateTime(beginDate) : DateTime.Today;
                 if (data != null && data.Entities.Count > 0 && ((GoalContentInfo)data.Entities[0]).CheckStatus != "Veto History")
                 {
-                    value = Convert.ToDateTime(((GoalContentInfo)data.Entities[0]).TargetDate);
+                    targetDate = Convert.ToDateTime(((GoalContentInfo)data.Entities[0]).TargetDate);
                 }
 
-                PersonalManager privateMgr = new PersonalManager(currentUserInfo);
-                DateTime tempBeginReqDate = value.Value.ToMorning();
-                DateTime tempEndReqDate = value.Value.ToLateNight();
+                PersonalManager personalManager = new PersonalManager(currentUserInfo);
+                DateTime tempBeginReqDate = targetDate.Value.ToMorning();
+                DateTime tempEndReqDate = targetDate.Value.ToLateNight();
                 TaskType viewType = (TaskType)Convert.ToInt32(taskType);
                 if (viewType == TaskType.WeeklyTask)
                 {
-                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.WeeklyTask, value.Value).ToMorning();
+                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.WeeklyTask, targetDate.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddDays(6).ToLateNight();
                 }
                 else if (viewType == TaskType.Month)
                 {
                     //当频率为月,时间切换到对应月份并以这个为开始时间
-                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Month, value.Value).ToMorning();
+                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Month, targetDate.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddMonths(1).AddDays(-1).ToLateNight();
                 }
                 else if (viewType == TaskType.Quarter)
                 {
                     //当频率为季度,时间切换到对应月份并以这个为开始时间
-                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Quarter, value.Value).ToMorning();
+                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Quarter, targetDate.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddMonths(3).AddDays(-1).ToLateNight();
                 }
                 else if (viewType == TaskType.Year)
                 {
-                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Year, value.Value).ToMorning();
+                    tempBeginReqDate = MyTaskManager.TaskDateTranslate(TaskType.Year, targetDate.Value).ToMorning();
                     tempEndReqDate = tempBeginReqDate.AddYears(1).AddDays(-1).ToLateNight();
                 }
 
@@ -467,7 +467,7 @@ namespace ZalvoLio.Mobile.Bll
                     OverdueDate = overDueDate,
                 };
 
-                MyWorkDetailInfo workList = privateMgr.GetMyWork(filter);
+                MyWorkDetailInfo workList = personalManager.GetMyWork(filter);
                 if (workList != null && workList.MyWorkList != null && workList.MyWorkList.List.Count > 0)
                 {
                     foreach (var item in workList.MyWorkList.List)
@@ -484,9 +484,9 @@ namespace ZalvoLio.Mobile.Bll
                             CreatorName = item.CreatorName,
                             DelegationType = item.DelegationType == null ? 0 : (int)(item.DelegationType.Value),
                             ExtendField = item.ExtendField,
-                            IsOpen = item.IsOpen == null ? false : item.IsOpen.Value,
+                            IsOpen = item.IsOpen == true,
                             Color = item.Color,
-                            IsRoutineWork = item.IsRoutineWork == null ? false : item.IsRoutineWork.Value,
+                            IsRoutineWork = item.IsRoutineWork == true,
                             Longitude = item.Longitude == null ? 0 : item.Longitude.Value,
                             Latitude = item.Latitude == null ? 0 : item.Latitude.Value,
                             AdressName = item.AdressName,
@@ -528,12 +528,12 @@ namespace ZalvoLio.Mobile.Bll
             if (data != null && data.Entities.Count > 0 && ((GoalContentInfo)data.Entities[0]).CheckStatus != "Veto History")
             {
                 resultObj = (GoalContentInfo)data.Entities[0];
-                int right;
-                string reason;
+                int opRight;
+                string creatorTypeId;
                 if (!string.IsNullOrWhiteSpace(resultObj.TypeId))
                 {
                     rightManager.GetSingleRecordRight(CrmBizObjectType.MyTask, RightModuleOpType.Receive, RightModuleViewType.MyFollowerTask,
-                        resultObj.TypeId, out right, out reason);
+                        resultObj.TypeId, out opRight, out creatorTypeId);
                 }
                 else
                 {
@@ -681,12 +681,12 @@ namespace ZalvoLio.Mobile.Bll
 
             bool enableSaleTask = false;
             var moduleViewRights = rightManager.GetAllModuleViewRights2();
-            TaskSetSchemeManager tempManager = new TaskSetSchemeManager(currentUserInfo);
-            TaskSetSchemeInfo temp = string.IsNullOrWhiteSpace(resultObj.TypeId)
-                ? tempManager.GetTaskSetSchemeInfo(userTypeId) : (resultObj.TaskSetSchemeId == 0 ? null : tempManager.GetTaskSetSchemeInfo(resultObj.TaskSetSchemeId));
-            if (temp != null)
+            TaskSetSchemeManager schemeManager = new TaskSetSchemeManager(currentUserInfo);
+            TaskSetSchemeInfo taskSetScheme = string.IsNullOrWhiteSpace(resultObj.TypeId)
+                ? schemeManager.GetTaskSetSchemeInfo(userTypeId) : (resultObj.TaskSetSchemeId == 0 ? null : schemeManager.GetTaskSetSchemeInfo(resultObj.TaskSetSchemeId));
+            if (taskSetScheme != null)
             {
-                enableSaleTask = (temp.MonthSalesTarget.HasValue ? temp.MonthSalesTarget.Value : false);
+                enableSaleTask = (taskSetScheme.MonthSalesTarget.HasValue ? taskSetScheme.MonthSalesTarget.Value : false);
             }
 
             resultObj.EnableSaleTask = enableSaleTask &&
