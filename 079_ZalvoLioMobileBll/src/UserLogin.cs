@@ -38,8 +38,8 @@ namespace ZalvoLio.Mobile.Bll
                 var dr = uMdal.SelectUserMobileLanded(cmd.Token.Id);
                 if (dr != null)
                 {
-                    var MobileLanded = Convert.ToBoolean(dr["MobileLanded"]);
-                    if (!MobileLanded)
+                    var mobileLanded = Convert.ToBoolean(dr["MobileLanded"]);
+                    if (!mobileLanded)
                     {
                         throw new Exception("您的账号已被禁止手机登陆，请联系管理员。");
                     }
@@ -71,17 +71,17 @@ namespace ZalvoLio.Mobile.Bll
                 
                 }
                 //检查是否允许多设备登录
-                LoginStyle ls = LoginStyle.NULL;
+                LoginStyle loginStyle = LoginStyle.NULL;
                 if (deviceType == "1")
                 {
-                    ls = LoginStyle.Android;
+                    loginStyle = LoginStyle.Android;
                 }
                 else if (deviceType == "3")
                 {
-                    ls = LoginStyle.APP;
+                    loginStyle = LoginStyle.APP;
                 }
                 string outmsg;
-                var user = UserLoginProcess.AppUserLogin(new LoginModel { AccountName = cmd.Token.Id, Password = cmd.Token.Password }, ls, deviceId, out outmsg);
+                var user = UserLoginProcess.AppUserLogin(new LoginModel { AccountName = cmd.Token.Id, Password = cmd.Token.Password }, loginStyle, deviceId, out outmsg);
 
                 var softmodule = ModuleValidateManager.Instance.ModulesOfHasRight(user.TypeID);
                 bool isCrmEnabled = softmodule.Contains(SoftWareMoudle.Crm);
@@ -113,10 +113,10 @@ namespace ZalvoLio.Mobile.Bll
                     }
                 }
                 //任务
-                var sharebutton = RightModuleViewType.Btn_MyTask.ToString();
-                if (rights.ContainsKey(sharebutton) && ((bool)rights[sharebutton]))
+                var myTaskButton = RightModuleViewType.Btn_MyTask.ToString();
+                if (rights.ContainsKey(myTaskButton) && ((bool)rights[myTaskButton]))
                 {
-                    modules.Add(sharebutton);
+                    modules.Add(myTaskButton);
                 }
 
                 if (isRmaEnabled)
