@@ -53,13 +53,13 @@ namespace ZalvoLio.CoAnnexRightValidator
     /// </summary>
     public class Interunit : ICoAnnexRightValidator
     {
-        private OperationRightType r;
+        private OperationRightType opRight;
         private RightManager rm;
         public Interunit()
         {
             rm = new RightManager(WebCurrentUserInfo.CurrentUserInfo);
             // Read once per instance with an empty id; the bits tested below come from this value.
-            r = rm.GetOperationRight(RightModuleOpType.InterunitCreate, "");
+            opRight = rm.GetOperationRight(RightModuleOpType.InterunitCreate, "");
         }
 
         /// <summary>
@@ -89,15 +89,15 @@ namespace ZalvoLio.CoAnnexRightValidator
 
         public bool canRemove(string coMainObjectId)
         {
-            // Removing also needs bit 262144 of the operation right.
-            return canEdit(coMainObjectId) && (((int)r & 262144) == 262144);
+            // Removing also needs the UpLoadDel bit of the operation right.
+            return canEdit(coMainObjectId) && (((int)opRight & (int)OperationRightType.UpLoadDel) == (int)OperationRightType.UpLoadDel);
         }
 
         public bool canView(string coMainObjectId)
         {
-            // Bit 131072 allows viewing; without it, viewing is allowed only if the record is
+            // The UpLoadView bit allows viewing; without it, viewing is allowed only if the record is
             // shared with the user.
-            bool re = ((int)r & 131072) == 131072;
+            bool re = ((int)opRight & (int)OperationRightType.UpLoadView) == (int)OperationRightType.UpLoadView;
             if (!re)
             {
                 InterunitManageDAL interunitManageDAL = new InterunitManageDAL();
