@@ -73,7 +73,7 @@ namespace ZalvoLio.Web
 
             // Dynamic fields are bound through the "DynamicPropertys." prefix, so a field "F1"
             // binds as "DynamicPropertys.F1". Static fields bind by the column name alone.
-            string fieldnsme = string.Format("{0}{1}", item.IsDynamic ? "DynamicPropertys." : "", item.CoTableField);
+            string fieldName = string.Format("{0}{1}", item.IsDynamic ? "DynamicPropertys." : "", item.CoTableField);
 
             // For these business types the editcfg argument is never used. A dynamic field instead
             // gets an empty autowrap div whose id is "{BN:TypeID}" followed by the field name.
@@ -95,7 +95,7 @@ namespace ZalvoLio.Web
                     // "{BN:TypeID}", while "{3}" is replaced by the optional itemTemplate.
                     sb.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme, LongTextWidth,
+                        caption, fieldName, LongTextWidth,
                         item.IsDynamic
                             ? string.Format(",itemTemplate:'<div id=\"{{BN:TypeID}}{0}\" class=\"autowrap\"></div>'",
                                 item.CoTableField)
@@ -105,7 +105,7 @@ namespace ZalvoLio.Web
                 {
                     sb.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' {3} }}),\r\n",
-                        caption, fieldnsme, DateTimeWidth,
+                        caption, fieldName, DateTimeWidth,
                         item.IsDynamic
                             ? string.Format(",itemTemplate:'<div id=\"{{BN:TypeID}}{0}\" class=\"autowrap\"></div>'",
                                 item.CoTableField)
@@ -115,7 +115,7 @@ namespace ZalvoLio.Web
                 {
                     sb.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme, TextWidth,
+                        caption, fieldName, TextWidth,
                         item.IsDynamic
                             ? string.Format(",itemTemplate:'<div id=\"{{BN:TypeID}}{0}\" class=\"autowrap\"></div>'",
                                 item.CoTableField)
@@ -130,25 +130,25 @@ namespace ZalvoLio.Web
                 {
                     sb.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme, LongTextWidth, editcfg);
+                        caption, fieldName, LongTextWidth, editcfg);
                 }
                 else if (item.ShowType == FormFieldShowType.Datetime)
                 {
                     sb.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' {3} }}),\r\n",
-                        caption, fieldnsme, DateTimeWidth, editcfg);
+                        caption, fieldName, DateTimeWidth, editcfg);
                 }
                 else if (item.ShowType == FormFieldShowType.TextNumeric)
                 {
                     sb.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme, TextWidth, editcfg);
+                        caption, fieldName, TextWidth, editcfg);
                 }
                 else
                 {
                     sb.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme, TextWidth, editcfg);
+                        caption, fieldName, TextWidth, editcfg);
                 }
             }
         }
@@ -177,34 +177,34 @@ namespace ZalvoLio.Web
                 }
 
                 string caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
-                string fieldnsme = string.Empty;
+                string fieldName = string.Empty;
 
                 //字段名转换
                 switch (item.CoTableField)
                 {
                     case "WFDuty": //.岗位
-                        fieldnsme = "WorkFllowPostNameString";
+                        fieldName = "WorkFllowPostNameString";
                         break;
                     case "Marry": //.婚姻状况
-                        fieldnsme = "MarryName";
+                        fieldName = "MarryName";
                         break;
                     case "Gender": //.性别
-                        fieldnsme = "GenderName";
+                        fieldName = "GenderName";
                         break;
                     case "ResidenceRank": //.户口性质
-                        fieldnsme = "ResidenceRankName";
+                        fieldName = "ResidenceRankName";
                         break;
                     case "Style": //.职员分类
-                        fieldnsme = "StyleName";
+                        fieldName = "StyleName";
                         break;
                     case "LeaderTypeID": //.直属领导
-                        fieldnsme = "LeaderName";
+                        fieldName = "LeaderName";
                         break;
                     case "Department": //.所属部门
-                        fieldnsme = "DepartmentName";
+                        fieldName = "DepartmentName";
                         break;
                     default:
-                        fieldnsme = item.CoTableField;
+                        fieldName = item.CoTableField;
                         break;
                 }
                 
@@ -213,13 +213,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: 40, sortable: true,sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme);
+                        caption, fieldName);
                 }
                 else if (item.TagObjectName == "TAG_EMPLOYEE_BIRTHDAY" || item.TagObjectName == "儿女生日") //出生日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center',formatString:'MM-dd' }}),\r\n",
-                        caption, fieldnsme, BirthdayWidth);
+                        caption, fieldName, BirthdayWidth);
                 }
                 else if (item.TagObjectName == "TAG_EMPLOYEE_STYLE"
                          || item.TagObjectName == "TAG_EMPLOYEE_DUTY"
@@ -243,19 +243,19 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_EMPLOYEE_SERIALNUMBER") //.编号
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: true,sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth);
+                        caption, fieldName, ShortTextWidth);
                 }
                 else if (item.TagObjectName == "归属部门") //.归属部门
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: true,sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth);
+                        caption, fieldName, ShortTextWidth);
                 }
                 else if (item.TagObjectName == "QQ/MSN"
                   || item.TagObjectName == "TAG_EMPLOYEE_TELEPHONE" //.电话
@@ -267,31 +267,31 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ContactWayWidth);
+                        caption, fieldName, ContactWayWidth);
                 }
                 else if (item.TagObjectName == "TAG_EMPLOYEE_NAME") //职员名称
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: true,sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left',autoWidth:true }}),\r\n",
-                        caption, fieldnsme, ResourceEmployeeNameWidth);
+                        caption, fieldName, ResourceEmployeeNameWidth);
                 }
                 else if (item.TagObjectName == "TAG_EMPLOYEE_DESCRIPTION") //.备注
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, LongTextWidth);
+                        caption, fieldName, LongTextWidth);
                 }
                 else if (item.TagObjectName == "TAG_EMPLOYEE_CREATEDATE") // 创建日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: true,sortMode:'server',sortOrder:'desc',sortCallback:gv_Sort,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.TagObjectName == "TAG_EMPLOYEE_MODIFYDATE") //修改日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.TagObjectName == "入职时间") //入职时间
                 {
@@ -299,7 +299,7 @@ namespace ZalvoLio.Web
                     // "EntryAge" column that does not come from the template list.
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: true,sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'center',formatString:'yyyy-MM-dd' }}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
 
                     // 入职年限
                     sbColumnconfig.AppendFormat(
@@ -310,7 +310,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' }}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
                 }
                 else if (item.TagObjectName == "民族"
                          || item.TagObjectName == "血型"
@@ -326,14 +326,14 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth);
+                        caption, fieldName, ShortTextWidth);
                 }
                 else if (item.TagObjectName == "阴历") //阴历
                 {
                     // The fixed width of 30 holds only a yes/no text.
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.BooleanColumn({{ displayName: '{0}', bindName: '{1}', width: 30, sortable: false,itemAlign:'center',showMode:crm.widgets.DataView.BooleanColumn.ShowMode.YesOrNoText }}),\r\n",
-                        caption, fieldnsme);
+                        caption, fieldName);
                 }
                 else
                 {
@@ -361,7 +361,7 @@ namespace ZalvoLio.Web
 
             StringBuilder sbColumnconfig = new StringBuilder();
 
-            string fieldnsme = string.Empty;
+            string fieldName = string.Empty;
             string caption = string.Empty;
             foreach (var item in list)
             {
@@ -375,11 +375,11 @@ namespace ZalvoLio.Web
                 // raw column.
                 if (map == "归属部门")
                 {
-                    fieldnsme = "DepartmentName";
+                    fieldName = "DepartmentName";
                 }
                 else
                 {
-                    fieldnsme = item.CoTableField;
+                    fieldName = item.CoTableField;
                 }
 
                 caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
@@ -396,7 +396,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_COMMODITY_COSTROUND") //.消费周期
                 {
@@ -404,19 +404,19 @@ namespace ZalvoLio.Web
                     // CostUnitName "月" render as "3月". The bindName is kept for the header only.
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' ,itemTemplate:'{{BN:CostRound}}{{BN:CostUnitName}}'}}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_COMMODITY_REPAIRROUND") //.保修期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' ,itemTemplate:'{{BN:FreeRepairRound}}{{BN:FreeRepairUnitName}}'}}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_COMMODITY_NAME") //.产品名称
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left',autoWidth:true }}),\r\n",
-                        caption, fieldnsme, ResourceProductNameWidth);
+                        caption, fieldName, ResourceProductNameWidth);
                 }
                 else if (item.TagObjectName == "TAG_COMMODITY_UNIT"//.计量单位
                          || item.TagObjectName == "TAG_COMMODITY_FIELD1"//.成本币种
@@ -428,26 +428,26 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth);
+                        caption, fieldName, ShortTextWidth);
                 }
                 else if (item.TagObjectName == "TAG_COMMODITY_PRICE" || item.TagObjectName == "成本单价") //.价格
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CurrencyColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, CurrencyWidth);
+                        caption, fieldName, CurrencyWidth);
                 }
                 else if (item.TagObjectName == "TAG_COMMODITY_DESCRIPTION") //.备注
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, LongTextWidth);
+                        caption, fieldName, LongTextWidth);
                 }
                 else if (item.TagObjectName == "TAG_COMMODITY_CREATEDATE" || item.TagObjectName == "TAG_COMMODITY_MODIFYDATE"
                     ) //.创建日期/修改日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else
                 {
@@ -468,7 +468,7 @@ namespace ZalvoLio.Web
             }
 
             StringBuilder sbColumnconfig = new StringBuilder();
-            var fieldnsme = string.Empty;
+            var fieldName = string.Empty;
             var caption = string.Empty;
 
             foreach (var item in list)
@@ -478,7 +478,7 @@ namespace ZalvoLio.Web
                     continue;
                 }
 
-                fieldnsme = item.CoTableField;
+                fieldName = item.CoTableField;
                 caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
 
                 // These two tags produce no column at all. Empty branches are used so they never
@@ -516,26 +516,26 @@ namespace ZalvoLio.Web
                     {
                         sbColumnconfig.AppendFormat(
                             "new crm.widgets.DataView.CurrencyColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'right' }}),\r\n",
-                            caption, fieldnsme, CurrencyWidth);
+                            caption, fieldName, CurrencyWidth);
                     }
                     else if (item.TagObjectName == "TAG_InterunitProduct_BuyTime") //.购买日期
                     {
                         sbColumnconfig.AppendFormat(
                             "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center' }}),\r\n",
-                            caption, fieldnsme, CrmDateWidth);
+                            caption, fieldName, CrmDateWidth);
                     }
                     else if (item.TagObjectName == "TAG_InterunitProduct_GuaranteeBeginTime") //.保修期起止日
                     {
                         sbColumnconfig.AppendFormat(
                             "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'center' }}),\r\n",
-                            caption, fieldnsme, CrmDateWidth);
+                            caption, fieldName, CrmDateWidth);
                     }
                     else if (item.TagObjectName == "TAG_InterunitProduct_Remark" //.备注
                              || item.ShowType == FormFieldShowType.MultiLineTextBox)
                     {
                         sbColumnconfig.AppendFormat(
                             "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                            caption, fieldnsme, LongTextWidth);
+                            caption, fieldName, LongTextWidth);
                     }
                     else if (item.TagObjectName == "TAG_InterunitProduct_Combox1")
                     {
@@ -553,7 +553,7 @@ namespace ZalvoLio.Web
                     {
                         sbColumnconfig.AppendFormat(
                             "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'right' }}),\r\n",
-                            caption, fieldnsme, NumberWidth);
+                            caption, fieldName, NumberWidth);
                     }
                     else
                     {
@@ -588,38 +588,38 @@ namespace ZalvoLio.Web
 
                 caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
 
-                string fieldnsme = string.Empty;
+                string fieldName = string.Empty;
                 // The switch decides only the bound property. The branch tests below still compare
                 // the original CoTableField, so for example "CustName" binds InterunitName but is
                 // matched as "CustName".
                 switch (item.CoTableField)
                 {
                     case "OrderOfSign": //.会签顺序
-                        fieldnsme = "CheckTypeName";
+                        fieldName = "CheckTypeName";
                         break;
                     case "ProvidePriceSum": //.总报价(价格)
-                        fieldnsme = "PriceAmount";
+                        fieldName = "PriceAmount";
                         break;
                     case "StatusName": //.状态
-                        fieldnsme = "PriceStatusName";
+                        fieldName = "PriceStatusName";
                         break;
                     case "Email": //.Email
-                        fieldnsme = "CoInterunit_Email";
+                        fieldName = "CoInterunit_Email";
                         break;
                     case "CompanyFax": //.传真
-                        fieldnsme = "CoInterunit_Fax";
+                        fieldName = "CoInterunit_Fax";
                         break;
                     case "CompanyTelphone": //.单位电话
-                        fieldnsme = "CoInterunit_Telphone";
+                        fieldName = "CoInterunit_Telphone";
                         break;
                     case "LinkManName": //.联系人
-                        fieldnsme = "CoContact_Name";
+                        fieldName = "CoContact_Name";
                         break;
                     case "CustName": //.客户名称
-                        fieldnsme = "InterunitName";
+                        fieldName = "InterunitName";
                         break;
                     default:
-                        fieldnsme = item.CoTableField;
+                        fieldName = item.CoTableField;
                         break;
                 }
 
@@ -630,13 +630,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,formatString:'yyyy-MM-dd' }}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
                 }
                 else if (item.CoTableField == "CreateDate") //.最后提交日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.CoTableField == "Num1" //.数字文本框
                     || item.CoTableField == "Num2" //.数字文本框
@@ -645,21 +645,21 @@ namespace ZalvoLio.Web
                     // precision:2 fixes two decimals for the custom number fields.
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign: 'right',footerAlign: 'right', precision:2 }}),\r\n",
-                        caption, fieldnsme, NumberWidth);
+                        caption, fieldName, NumberWidth);
                 }
                 else if (item.CoTableField == "ProvidePriceSum" //.总报价(价格)
                          || item.CoTableField == "PriceAmount")
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CurrencyColumn({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign: 'right',footerAlign: 'right' }}),\r\n",
-                        caption, fieldnsme, CurrencyWidth);
+                        caption, fieldName, CurrencyWidth);
                 }
                     //.左对齐
                 else if (item.CoTableField == "Subject") //.主题
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left',autoWidth:true }}),\r\n",
-                        caption, fieldnsme, ResourceSubjectWidth);
+                        caption, fieldName, ResourceSubjectWidth);
                 }
                 else if (item.CoTableField == "LinkManName" //.联系人
                          || item.CoTableField == "CreatorName" //.创建人
@@ -679,13 +679,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.CoTableField == "CustName") //.客户名称
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ResourceInterunitNameWidth);
+                        caption, fieldName, ResourceInterunitNameWidth);
                 }
                 else if (item.CoTableField == "CompanyTelphone" //.单位电话
                          || item.CoTableField == "CompanyFax" //.传真
@@ -693,7 +693,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}', width: {2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ContactWayWidth);
+                        caption, fieldName, ContactWayWidth);
                 }
                 else
                 {
@@ -728,29 +728,29 @@ namespace ZalvoLio.Web
 
                 caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
 
-                string fieldnsme = item.CoTableField;
+                string fieldName = item.CoTableField;
                 // The renamed value is used only as the bind name. The tests that follow compare
                 // item.CoTableField, not the renamed value.
-                switch (fieldnsme)
+                switch (fieldName)
                 {
 
                     case "TypeName": //合同类型
-                        fieldnsme = "ClassName";
+                        fieldName = "ClassName";
                         break;
                     case "StatusName": //执行状态
-                        fieldnsme = "ExecuteStatusName";
+                        fieldName = "ExecuteStatusName";
                         break;
                     case "EmployeeName": //签约人
-                        fieldnsme = "SignEmployeeName";
+                        fieldName = "SignEmployeeName";
                         break;
                     case "OrderOfSign": //会签顺序
-                        fieldnsme = "CheckTypeName";
+                        fieldName = "CheckTypeName";
                         break;
                     case "CustName": //客户名称
-                        fieldnsme = "CoInterunit_Name";
+                        fieldName = "CoInterunit_Name";
                         break;
                     case "ContractItem": //合同条款
-                        fieldnsme = "Description";
+                        fieldName = "Description";
                         break;
                 }
 
@@ -763,13 +763,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false ,formatString:'yyyy-MM-dd'}}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
                 }
                 else if (item.CoTableField == "CreateDate") //.最后提交日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.CoTableField == "Num1" //.数字文本框
                          || item.CoTableField == "Num2" //.数字文本框
@@ -777,7 +777,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}',width:{2},precision:2, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, NumberWidth);
+                        caption, fieldName, NumberWidth);
                 }
                 else if (item.CoTableField == "ContractMoney" //.合同金额
                          || item.CoTableField == "ArMoney" //.应收金额
@@ -786,7 +786,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CurrencyColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, showCurrencySign:true, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, CurrencyWidth);
+                        caption, fieldName, CurrencyWidth);
                 }
                 else if (item.CoTableField == "CheckStatusName" //.审核状态
                          || item.CoTableField == "StatusName" //.执行状态
@@ -808,19 +808,19 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.CoTableField == "CustName") //.客户名称
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ResourceInterunitNameWidth);
+                        caption, fieldName, ResourceInterunitNameWidth);
                 }
                 else if (item.CoTableField == "Subject") //.主题
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left',autoWidth:true }}),\r\n",
-                        caption, fieldnsme, ResourceSubjectWidth);
+                        caption, fieldName, ResourceSubjectWidth);
                 }
                 else
                 {
@@ -844,7 +844,7 @@ namespace ZalvoLio.Web
             }
 
             StringBuilder sbColumnconfig = new StringBuilder();
-            string fieldnsme = null;
+            string fieldName = null;
             string caption = null;
             foreach (var item in list)
             {
@@ -854,7 +854,7 @@ namespace ZalvoLio.Web
                 }
 
                 caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
-                fieldnsme = item.CoTableField;
+                fieldName = item.CoTableField;
 
                 // The lowercase "date1"/"date2" and "combox1"/"combox2" are matched with case
                 // sensitivity, exactly as spelled here.
@@ -865,7 +865,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.CoTableField == "CheckStatusName" //.审核状态
                          || item.CoTableField == "CreatorName" //.创建人
@@ -881,13 +881,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.CoTableField == "Subject") //.主题
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left',autoWidth:true }}),\r\n",
-                        caption, fieldnsme, ResourceSubjectWidth);
+                        caption, fieldName, ResourceSubjectWidth);
                 }
                 else if (item.CoTableField == "Num1" //.数字文本框1
                          || item.CoTableField == "Num2" //.数字文本框2
@@ -897,7 +897,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, NumberWidth);
+                        caption, fieldName, NumberWidth);
                 }
                 else if (item.CoTableField == "combox1") //.下拉列表1
                 {
@@ -934,7 +934,7 @@ namespace ZalvoLio.Web
             }
 
             StringBuilder sbColumnconfig = new StringBuilder();
-            string fieldnsme = null;
+            string fieldName = null;
             string caption = null;
 
             foreach (var item in list)
@@ -944,7 +944,7 @@ namespace ZalvoLio.Web
                     continue;
                 }
 
-                fieldnsme = item.CoTableField;
+                fieldName = item.CoTableField;
                 caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
 
                 if (item.TagObjectName == "TAG_Service_Classification1")
@@ -954,7 +954,7 @@ namespace ZalvoLio.Web
                     // property.
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left',itemTemplate:'<span style=\"color:{{BN:StatusColor}}\">{{BN:{1}}}</span>' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_SerialNumber" //.编码
                          || item.TagObjectName == "TAG_Service_Quality" //.紧急程度
@@ -977,7 +977,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_QuestionClassification") //问题子类
                 {
@@ -1004,13 +1004,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ContactWayWidth);
+                        caption, fieldName, ContactWayWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_Subject") //.服务请求
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ResourceSubjectWidth);
+                        caption, fieldName, ResourceSubjectWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_Advise" //.处理意见
                          || item.TagObjectName == "TAG_Service_ServiceResult" //.服务处理结果
@@ -1019,13 +1019,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, LongTextWidth);
+                        caption, fieldName, LongTextWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_InterunitTypeID") //.服务对象
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ResourceInterunitNameWidth);
+                        caption, fieldName, ResourceInterunitNameWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_Num1" //.数字1
                          || item.TagObjectName == "TAG_Service_Num2" //.数字2
@@ -1035,14 +1035,14 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, NumberWidth);
+                        caption, fieldName, NumberWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_Date1" //.日期1
                          || item.TagObjectName == "TAG_Service_Date2") //.日期2
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' }}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_Reserve") //预约时间
                 {
@@ -1050,20 +1050,20 @@ namespace ZalvoLio.Web
                     // same width as the day-only dates.
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd HH:mm' }}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_ResponseDate" //.响应日期
                          || item.TagObjectName == "TAG_Service_RequestDate") //.请求日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.TagObjectName == "TAG_Service_ServicePrice") //.本次服务费用
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CurrencyColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, showCurrencySign:true, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, CurrencyWidth);
+                        caption, fieldName, CurrencyWidth);
                 }
                 else
                 {
@@ -1086,7 +1086,7 @@ namespace ZalvoLio.Web
             }
 
             StringBuilder sbColumnconfig = new StringBuilder();
-            string fieldnsme = null;
+            string fieldName = null;
             string caption = null;
 
             foreach (var item in list)
@@ -1101,22 +1101,22 @@ namespace ZalvoLio.Web
                 switch (item.TagObjectName)
                 {
                     case "TAG_SALESTASK_BONUS": //.提示象征
-                        fieldnsme = "StatusBonusString";
+                        fieldName = "StatusBonusString";
                         break;
                     case "TAG_SALESTASK_LINKMANOFFICEPHONE": //联系人办公电话
-                        fieldnsme = "Field3";
+                        fieldName = "Field3";
                         break;
                     case "TAG_SALESTASK_LINKMANMOBILEPHONE": //联系人手机
-                        fieldnsme = "Field4";
+                        fieldName = "Field4";
                         break;
                     case "TAG_SALESTASK_LINKMANJOB": //联系人职务
-                        fieldnsme = "Field5";
+                        fieldName = "Field5";
                         break;
                     case "TAG_SALESTASK_QTY": //预计数量
-                        fieldnsme = "Qty";
+                        fieldName = "Qty";
                         break;
                     default:
-                        fieldnsme = item.CoTableField;
+                        fieldName = item.CoTableField;
                         break;
                 }
 
@@ -1126,7 +1126,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth);
+                        caption, fieldName, ShortTextWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_FIELD1" //.区域
                          || item.TagObjectName == "TAG_SALESTASK_LINKMANJOB" //.联系人职务
@@ -1135,7 +1135,7 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_CREATORNAME" //.创建人
                          || item.TagObjectName == "TAG_SALESTASK_STATUS" //.状态
@@ -1147,20 +1147,20 @@ namespace ZalvoLio.Web
                     // define the matching callback.
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: true,sortMode:SortMode.server,sortCallback:sortcb,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_LINKMANOFFICEPHONE" //.联系人办公电话
                          || item.TagObjectName == "TAG_SALESTASK_LINKMANMOBILEPHONE") //.联系人手机
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ContactWayWidth);
+                        caption, fieldName, ContactWayWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_QTY") //.预计数量
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, NumberWidth);
+                        caption, fieldName, NumberWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_LASTMONEY" //.预计成交金额
                          || item.TagObjectName == "TAG_SALESTASK_SUM" //.合同成交金额
@@ -1169,25 +1169,25 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CurrencyColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: true,sortMode:SortMode.server,sortCallback:sortcb,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, CurrencyWidth);
+                        caption, fieldName, CurrencyWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_PLANENDTIME") //.计划结束时间
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: true,sortMode:SortMode.server,sortCallback:sortcb,itemAlign:'center',formatString:'yyyy-MM-dd' }}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_CREATEDATE") //.计划日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: true,sortMode:SortMode.server,sortCallback:sortcb,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_INTERUNITNAME") //.往来单位
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: true,sortMode:SortMode.server,sortCallback:sortcb,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ResourceInterunitNameWidth);
+                        caption, fieldName, ResourceInterunitNameWidth);
                 }
                 else
                 {
@@ -1210,7 +1210,7 @@ namespace ZalvoLio.Web
 
             StringBuilder sbColumnconfig = new StringBuilder();
 
-            string fieldnsme = null;
+            string fieldName = null;
             string caption = null;
             foreach (var item in list)
             {
@@ -1224,16 +1224,16 @@ namespace ZalvoLio.Web
                 switch (item.TagObjectName)
                 {
                     case "TAG_SALESTASK_INTERUNITNAME": //.往来单位
-                        fieldnsme = "CustomerName";
+                        fieldName = "CustomerName";
                         break;
                     case "TAG_SALESTASK_DEPARTMENTNAME": //.办理部门
-                        fieldnsme = "SaleTaskDeptName";
+                        fieldName = "SaleTaskDeptName";
                         break;
                     case "TAG_SALESTASK_SUBJECT": //.意向产品
-                        fieldnsme = "SaleTaskIntention";
+                        fieldName = "SaleTaskIntention";
                         break;
                     default:
-                        fieldnsme = item.CoTableField;
+                        fieldName = item.CoTableField;
                         break;
                 }
                 caption = StringExt.ReplaceJsonEscapeChar(ViewHelper.IsNull(item.TagObjectValue, item.OldTagObjectName));
@@ -1251,20 +1251,20 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_LINKMANOFFICEPHONE" //.联系人办公电话
                          || item.TagObjectName == "TAG_SALESTASK_LINKMANMOBILEPHONE") //.联系人手机
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ContactWayWidth);
+                        caption, fieldName, ContactWayWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_QTY") //.预计数量
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.NumberColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, NumberWidth);
+                        caption, fieldName, NumberWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_LASTMONEY" //.预计成交金额
                          || item.TagObjectName == "TAG_SALESTASK_SUM" //.合同成交金额
@@ -1272,19 +1272,19 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CurrencyColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right' }}),\r\n",
-                        caption, fieldnsme, CurrencyWidth);
+                        caption, fieldName, CurrencyWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_PLANENDTIME") //.计划结束时间
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center',formatString:'yyyy-MM-dd' }}),\r\n",
-                        caption, fieldnsme, DateWidth);
+                        caption, fieldName, DateWidth);
                 }
                 else if (item.TagObjectName == "TAG_SALESTASK_INTERUNITNAME") //.往来单位
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ResourceInterunitNameWidth);
+                        caption, fieldName, ResourceInterunitNameWidth);
                 }
                 else
                 {
@@ -1476,7 +1476,7 @@ namespace ZalvoLio.Web
 
             StringBuilder sbColumnconfig = new StringBuilder();
 
-            string fieldnsme = null;
+            string fieldName = null;
             string caption = null;
             string editCfg = null;
             foreach (var item in list)
@@ -1500,50 +1500,50 @@ namespace ZalvoLio.Web
                 switch (item.CoTableField)
                 {
                     case "Linkman": //.联系人
-                        fieldnsme = "LinkMan";
+                        fieldName = "LinkMan";
                         //.联系人相关字段不允许直接编辑，这里清空此字段配置
                         editCfg = string.Empty;
                         break;
                     case "LinkmanTel": //.公司电话
-                        fieldnsme = "LinkManTel";
+                        fieldName = "LinkManTel";
                         editCfg = string.Empty;
                         break;
                     case "MobilePhone":
-                        fieldnsme = item.CoTableField;
+                        fieldName = item.CoTableField;
                         editCfg = string.Empty;
                         break;
                     case "InterunitSex": //.性别
-                        fieldnsme = "InterunitSexCnName";
+                        fieldName = "InterunitSexCnName";
                         break;
                     case "Department": //.归属部门
-                        fieldnsme = "DepartmentName";
+                        fieldName = "DepartmentName";
                         break;
                     case "Field1": //.地址
-                        fieldnsme = "FullAddress"; //.区域名称
+                        fieldName = "FullAddress"; //.区域名称
                         break;
                     case "Department1":
-                        fieldnsme = "Department1Name";
+                        fieldName = "Department1Name";
                         break;
                     case "Department2":
-                        fieldnsme = "Department2Name";
+                        fieldName = "Department2Name";
                         break;
                     case "Department3":
-                        fieldnsme = "Department3Name";
+                        fieldName = "Department3Name";
                         break;
                     case "Department4":
-                        fieldnsme = "Department4Name";
+                        fieldName = "Department4Name";
                         break;
                     case "ManagerTypeID":
-                        fieldnsme = "ManagerName";
+                        fieldName = "ManagerName";
                         break;
                     case "UserTypeID1":
-                        fieldnsme = "UserTypeID1Name";
+                        fieldName = "UserTypeID1Name";
                         break;
                     case "UserTypeID2":
-                        fieldnsme = "UserTypeID2Name";
+                        fieldName = "UserTypeID2Name";
                         break;
                     default:
-                        fieldnsme = item.CoTableField;
+                        fieldName = item.CoTableField;
                         break;
                 }
 
@@ -1573,40 +1573,40 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: {3},sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left',itemTemplate:'<p id=\"{{BN:TypeID}}MaxUpdateTime\" ></p>' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth, columnIsSort.ToString().ToLower());
+                        caption, fieldName, ShortTextWidth, columnIsSort.ToString().ToLower());
                 }
                 else if (item.CoTableField == "MaxCRM_ScheduleUpdateTime" //.最新活动日期
                     )
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: {3},sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left',itemTemplate:'<p id=\"{{BN:TypeID}}MaxCRM_ScheduleUpdateTime\" ></p>' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth, columnIsSort.ToString().ToLower());
+                        caption, fieldName, ShortTextWidth, columnIsSort.ToString().ToLower());
                 }
                 else if (item.CoTableField == "Label") //.标签
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left',itemTemplate:'<div id=\"{{BN:TypeID}}sign\" class=\"autowrap\"></div>' }}),\r\n",
-                        caption, fieldnsme
+                        caption, fieldName
                         , LongTextWidth);
                 }
                 else if (item.CoTableField == "SaleTaskvSum") //销售利润
                 {
                     sbColumnconfig.AppendFormat(
                      "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right',itemTemplate:'<p style=\"text-align:right\" id=\"{{BN:TypeID}}saletaskvsum\"></p>' }}),\r\n",
-                     caption, fieldnsme, CurrencyWidth);
+                     caption, fieldName, CurrencyWidth);
                 }
                 else if (item.CoTableField == "SaleTaskSum") //成交金额
                 {
                     sbColumnconfig.AppendFormat(
                          "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'right',itemTemplate:'<p style=\"text-align:right\" id=\"{{BN:TypeID}}saletasksum\"></p>' }}),\r\n",
-                         caption, fieldnsme
+                         caption, fieldName
                          , CurrencyWidth);
                 }
                 else if (item.CoTableField == "Field4") //.扩展2[注意:此处Field4是可链接的网址]属于链接列
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left',isUrl:true,itemTemplate:'<a href=\"{{BN:Field4}}\" target=\"_blank\">{{BN:Field4}}</a>' {3} }}),\r\n",
-                        caption, fieldnsme
+                        caption, fieldName
                         , LongTextWidth
                         , editCfg);
                 }
@@ -1635,20 +1635,20 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme
+                        caption, fieldName
                         , TextWidth, editCfg);
                 }
                 else if (item.CoTableField == "ManagerTypeID") //.经办人//ManagerName 表单显示不正常，要改客户列表公共方法,
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2},sortable: {3},sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth, columnIsSort.ToString().ToLower());
+                        caption, fieldName, TextWidth, columnIsSort.ToString().ToLower());
                 }
                 else if (item.CoTableField == "SerialNumber") //.编码
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: {3},sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left' {4} }}),\r\n",
-                        caption, fieldnsme, TextWidth, columnIsSort.ToString().ToLower(), editCfg);
+                        caption, fieldName, TextWidth, columnIsSort.ToString().ToLower(), editCfg);
                 }
                 else if (item.CoTableField == "Description" //.备注
                          || item.CoTableField == "Classification4Name_DESCRIPTION"
@@ -1656,13 +1656,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme, LongTextWidth, editCfg);
+                        caption, fieldName, LongTextWidth, editCfg);
                 }
                 else if (item.CoTableField == "Name") //.客户名称
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: {3},sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left',autoWidth:true {4} }}),\r\n",
-                        caption, fieldnsme, ResourceInterunitNameWidth, columnIsSort.ToString().ToLower(), editCfg);
+                        caption, fieldName, ResourceInterunitNameWidth, columnIsSort.ToString().ToLower(), editCfg);
                 }
                 else if (item.CoTableField == "Telephone" //.电话
                          || item.CoTableField == "Fax" //.传真
@@ -1673,26 +1673,26 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' {3} }}),\r\n",
-                        caption, fieldnsme, ContactWayWidth, editCfg);
+                        caption, fieldName, ContactWayWidth, editCfg);
                 }
                 else if (item.CoTableField == "Email") //.邮箱
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: {3},sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'left' {4} }}),\r\n",
-                        caption, fieldnsme
+                        caption, fieldName
                         , ContactWayWidth, columnIsSort.ToString().ToLower(), editCfg);
                 }
                 else if (item.CoTableField == "InterunitSex") //.性别
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:40, sortable: false,itemAlign:'center' {2} }}),\r\n",
-                        caption, fieldnsme, editCfg);
+                        caption, fieldName, editCfg);
                 }
                 else if (item.CoTableField == "InterunitBirthday") //.生日
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center',formatString:'MM-dd' {3} }}),\r\n",
-                        caption, fieldnsme, BirthdayWidth, editCfg);
+                        caption, fieldName, BirthdayWidth, editCfg);
                 }
                 else if (item.CoTableField == "Holiday1" //.日期1
                          || item.CoTableField == "Holiday2" //.日期2
@@ -1702,19 +1702,19 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.CoTableField == "ModifyDate") //.修改日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else if (item.CoTableField == "CreateDate") //.创建日期
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: {3},sortMode:'server',sortOrder:'asc',sortCallback:gv_Sort,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth, columnIsSort.ToString().ToLower());
+                        caption, fieldName, CrmDateWidth, columnIsSort.ToString().ToLower());
                 }
                 else
                 {
@@ -1754,7 +1754,7 @@ namespace ZalvoLio.Web
             StringBuilder sbColumnconfig = new StringBuilder();
 
 
-            string fieldnsme = null;
+            string fieldName = null;
             string caption = null;
 
             foreach (var item in list)
@@ -1768,22 +1768,22 @@ namespace ZalvoLio.Web
                 switch (item.CoTableField)
                 {
                     case "DEPARTMENT": //.部门
-                        fieldnsme = "Department";
+                        fieldName = "Department";
                         break;
                     case "Mobilephone": //.手机
-                        fieldnsme = "MobilePhone";
+                        fieldName = "MobilePhone";
                         break;
                     case "Sex": //.性别
-                        fieldnsme = "SexCnName";
+                        fieldName = "SexCnName";
                         break;
                     case "Birthday": //.生日
-                        fieldnsme = "BirthDay";
+                        fieldName = "BirthDay";
                         break;
                     case "Classification1": //.联系人类别
-                        fieldnsme = "Classification1Name";
+                        fieldName = "Classification1Name";
                         break;
                     default:
-                        fieldnsme = item.CoTableField;
+                        fieldName = item.CoTableField;
                         break;
                 }
 
@@ -1797,26 +1797,26 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, TextWidth);
+                        caption, fieldName, TextWidth);
                 }
                 else if (item.CoTableField == "PostalCode" //.邮政编码
                          || item.CoTableField == "Hometown") //.籍贯
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ShortTextWidth);
+                        caption, fieldName, ShortTextWidth);
                 }
                 else if (item.CoTableField == "Sex") //.性别
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:40, sortable: false,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme);
+                        caption, fieldName);
                 }
                 else if (item.CoTableField == "Name") //.联系人姓名列
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left',autoWidth:true }}),\r\n",
-                        caption, fieldnsme, ResourceLinkManNameWidth);
+                        caption, fieldName, ResourceLinkManNameWidth);
                     //如果联系人不显示往来单位名称，则该列不显示
                     if (insertInterunitName)
                     {
@@ -1830,13 +1830,13 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, LongTextWidth);
+                        caption, fieldName, LongTextWidth);
                 }
                 else if (item.CoTableField == "Birthday") //.生日
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.DateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center',formatString:'MM-dd' }}),\r\n",
-                        caption, fieldnsme, BirthdayWidth);
+                        caption, fieldName, BirthdayWidth);
                 }
                 else if (item.CoTableField == "OfficePhone" //.办公电话
                          || item.CoTableField == "Fax" //.传真
@@ -1850,20 +1850,20 @@ namespace ZalvoLio.Web
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'left' }}),\r\n",
-                        caption, fieldnsme, ContactWayWidth);
+                        caption, fieldName, ContactWayWidth);
                 }
                 else if (item.CoTableField == "Inactive") //.无效联系人
                 {
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.BooleanColumn({{ displayName: '{0}', bindName: '{1}',width:30, sortable: false,itemAlign:'center',showMode:crm.widgets.DataView.BooleanColumn.ShowMode.CustomTrueOrFalseText,trueText: '<span class=\"red\">是</span>' }}),\r\n",
-                        caption, fieldnsme);
+                        caption, fieldName);
                 }
                 else if (item.ShowType == FormFieldShowType.Datetime && (item.IsSysData ?? 0) == 1)
                 {
                     //.扩展字段里的时期控件
                     sbColumnconfig.AppendFormat(
                         "new crm.widgets.DataView.CrmDateTimeColumn({{ displayName: '{0}', bindName: '{1}',width:{2}, sortable: false,itemAlign:'center' }}),\r\n",
-                        caption, fieldnsme, CrmDateWidth);
+                        caption, fieldName, CrmDateWidth);
                 }
                 else
                 {
