@@ -821,10 +821,10 @@ namespace ZalvoLio.Web
             {
                 StringBuilder buf = new StringBuilder(512);
                 Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-                string objectDicplayStr = nameDict.ContainsKey(mainObject.ToString()) ? nameDict[mainObject.ToString()].ToString() : mainObject.ToString();
-                string noSelectedTip = string.Format("<div class=\"details-notselected\">请先从列表中选择一个{0}。</div>", objectDicplayStr);
+                string objectDisplayStr = nameDict.ContainsKey(mainObject.ToString()) ? nameDict[mainObject.ToString()].ToString() : mainObject.ToString();
+                string noSelectedTip = string.Format("<div class=\"details-notselected\">请先从列表中选择一个{0}。</div>", objectDisplayStr);
                 buf.AppendFormat("{{closeable: false,tabText: '{0}详情', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: '{1}'}},NoSelectedTip:'{1}',coObject:'Detail',Url:'{2}'}}",
-                    objectDicplayStr, noSelectedTip, string.Format("{0}{1}", ResourceRef.GetVirualPath(), ObjectDetailUrlDICT[mainObject]));
+                    objectDisplayStr, noSelectedTip, string.Format("{0}{1}", ResourceRef.GetVirualPath(), ObjectDetailUrlDICT[mainObject]));
                 buf.Append(BuildCoObjectTABItems(exceptionRightList, coObjectTypes));
                 return buf.ToString();
             }
@@ -845,10 +845,10 @@ namespace ZalvoLio.Web
             {
                 StringBuilder buf = new StringBuilder(512);
                 Hashtable nameDict = EnumNameConvert.GetNamedEnumNameDict(typeof(CrmBizObjectType));
-                string objectDicplayStr = nameDict.ContainsKey(mainObject.ToString()) ? nameDict[mainObject.ToString()].ToString() : mainObject.ToString();
-                string noSelectedTip = string.Format("<div class=\"details-notselected\">请先从列表中选择一个{0}。</div>", objectDicplayStr);
+                string objectDisplayStr = nameDict.ContainsKey(mainObject.ToString()) ? nameDict[mainObject.ToString()].ToString() : mainObject.ToString();
+                string noSelectedTip = string.Format("<div class=\"details-notselected\">请先从列表中选择一个{0}。</div>", objectDisplayStr);
                 buf.AppendFormat("{{closeable: false,tabText: '{0}详情', content: {{ t: crm.widgets.LayoutBase.ContentType.String, v: '{1}'}},NoSelectedTip:'{1}',coObject:'Detail',Url:'{2}'}}",
-                    objectDicplayStr, noSelectedTip, string.Format("{0}{1}", ResourceRef.GetVirualPath(), ObjectDetailUrlDICT[mainObject]));
+                    objectDisplayStr, noSelectedTip, string.Format("{0}{1}", ResourceRef.GetVirualPath(), ObjectDetailUrlDICT[mainObject]));
                 buf.Append(BuildCoObjectTABItems(coObjectTypes));
                 return buf.ToString();
             }
@@ -1152,14 +1152,14 @@ namespace ZalvoLio.Web
             }
             string employeeTypeID = WebCurrentUserInfo.CurrentUserInfo.TypeID;
             bool isPraised;
-            bool isEvaed;
-            EvaluateManager.Instance.GetEmployeeEvaluate(bizType, objectTypeID, employeeTypeID, out isPraised, out isEvaed);
+            bool isPoor;
+            EvaluateManager.Instance.GetEmployeeEvaluate(bizType, objectTypeID, employeeTypeID, out isPraised, out isPoor);
 
-            int praise;
-            int evalue;
-            EvaluateManager.Instance.GetEvaluateCount(bizType, objectTypeID, out praise, out evalue);
+            int praiseCount;
+            int poorCount;
+            EvaluateManager.Instance.GetEvaluateCount(bizType, objectTypeID, out praiseCount, out poorCount);
 
-            string scriptText = "raise_" + elID;
+            string elementId = "raise_" + elID;
             if (bizType != CrmBizObjectType.BBS)
             {
                 ZalvoLio.Common.UIControls.CrmCommonWidgetsScriptCache.AppendScript(page,
@@ -1197,10 +1197,10 @@ namespace ZalvoLio.Web
                             }});
                         }}
                     }});
-                ", scriptText, (int)bizType, (int)EvaluateType.Praise, objectTypeID), false);
+                ", elementId, (int)bizType, (int)EvaluateType.Praise, objectTypeID), false);
             }
             return string.Format("<span id=\"span_{0}\" title=\"" + (isPraised ? "取消赞" : "赞") + "\"><a id=\"{0}\" title=\"" + (isPraised ? "取消赞" : "赞") + "\" href=\"javascript:void(0)\" class=\"td-details-chat iconfont " + (isPraised ? "icon_zanmove" : "icon_zan") + "\" ObjectTypeID=\"" + objectTypeID + "\" HasClick=\"" + (isPraised ? "true" : "false") + "\" IsBbs=\"" + (bizType == CrmBizObjectType.BBS ? "true" : "false") + "\"></a></span>(<span id=\"{0}_count\" title=\"点击查看评价记录\" style=\"cursor:pointer;\" ObjectTypeID=\"" + objectTypeID + "\" IsBbs=\"" + (bizType == CrmBizObjectType.BBS ? "true" : "false") + "\">{1}</span>)",
-                scriptText, praise);
+                elementId, praiseCount);
         }
         /// <summary>
         /// 标题自动截取
