@@ -232,7 +232,7 @@ namespace ZalvoLio.Web
                     #region 下拉选择
                     else if (item.ShowType == FormFieldShowType.CHECKBOX || item.ShowType == FormFieldShowType.RADIOBOX || item.ShowType == FormFieldShowType.SELECT)
                     {
-                        List<string> lst1 = new List<string>();
+                        List<string> options = new List<string>();
                         if (!string.IsNullOrWhiteSpace(item.DefaultValueArray))
                         {
                             // Items are split on comma, semicolon and full-width semicolon. Only
@@ -242,12 +242,12 @@ namespace ZalvoLio.Web
                             string[] arr = item.DefaultValueArray.Split(new char[] { ',', ';', '；' });
                             for (int i = 0; i < arr.Length; i += 2)
                             {
-                                lst1.Add(string.Format("{{text:'{0}',value:'{0}'}}", HttpUtility.JavaScriptStringEncode(arr[i])));
+                                options.Add(string.Format("{{text:'{0}',value:'{0}'}}", HttpUtility.JavaScriptStringEncode(arr[i])));
                             }
                         }
 
                         sb.AppendFormat("new crm.widgets.DataView.Column({{ displayName: '{0}', bindName: '{1}',showtype:{2}, width: 100, validater: {{ allowEmpty: {3},emptyErrMsg:'{0}不能为空。'}}, options: [{4}],editable: {5}, editableMode: crm.widgets.DataView.EditableMode.init  }}),",
-                            HttpUtility.JavaScriptStringEncode(item.DisplayName), HttpUtility.JavaScriptStringEncode(item.FieldName), (int)item.ShowType, item.IsAllowNull.ToString().ToLower(), string.Join(",", lst1), canEdit.ToString().ToLower());
+                            HttpUtility.JavaScriptStringEncode(item.DisplayName), HttpUtility.JavaScriptStringEncode(item.FieldName), (int)item.ShowType, item.IsAllowNull.ToString().ToLower(), string.Join(",", options), canEdit.ToString().ToLower());
                     }
                     #endregion
                     #region 数字
