@@ -96,15 +96,15 @@ public class DocxHtmlToPage
                 SetServerDocxToHtmlPath();
 
                 //先把未创建的目录创建后，在进行文件的创建
-                FileStream objFilStream = new FileStream(_htmlPath + _fileName + FileType, FileMode.Create, FileAccess.Write);
-                BinaryWriter objBinWriter = new BinaryWriter(objFilStream);
+                FileStream fileStream = new FileStream(_htmlPath + _fileName + FileType, FileMode.Create, FileAccess.Write);
+                BinaryWriter objBinWriter = new BinaryWriter(fileStream);
 
                 objBinWriter.Write(bytes);
                 objBinWriter.Flush();
 
-                objFilStream.Flush();
+                fileStream.Flush();
                 objBinWriter.Close();
-                objFilStream.Close();
+                fileStream.Close();
                 DocxConvertToHtml();
             }
         }
