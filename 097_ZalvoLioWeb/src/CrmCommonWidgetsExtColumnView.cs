@@ -9,7 +9,7 @@ namespace ZalvoLio.Web
     {
         public static string ExtColumnView(System.Web.Mvc.WebViewPage page, string btnId, string btnText, CrmBizObjectType resourceType, int templateId)
         {
-            string strCreator = string.Format("<input type=\"button\" id=\"{0}\" class=\"bt95\" value=\"{1}\" />", btnId, btnText);
+            string buttonHtml = string.Format("<input type=\"button\" id=\"{0}\" class=\"bt95\" value=\"{1}\" />", btnId, btnText);
 
             string title = string.Empty;
             if (resourceType == CrmBizObjectType.Product)
@@ -31,7 +31,7 @@ namespace ZalvoLio.Web
             // wherever the page emits that cache.
             ZalvoLio.Common.UIControls.CrmCommonWidgets.AppendScriptToCache(page, script);
 
-            return strCreator;
+            return buttonHtml;
         }
     }
 }
