@@ -463,23 +463,23 @@ namespace ZalvoLio.BLL
                 imModel.SourceType = MessageSourceType.Activity;
                 imModel.SourceTypeID = model.TypeID;
 
-                List<string> lisTypeID = lisTypeID = new List<string>();
+                List<string> lisTypeID = new List<string>();
 
                 //判断是否有需要签收的干系人
                 if (configModel.ActivityMsgRecOP)
                 {
                     //取得活动的签收所有干系人
-                    bool ifSingned = false;
+                    bool isSigned = false;
                     if (model.SignType == SignMethodType.Normal)
                     {
-                        ifSingned = true;
+                        isSigned = true;
                     }
                     else if (relation != null && String.IsNullOrWhiteSpace(relation.Auditor))
                     {
-                        ifSingned = true;
+                        isSigned = true;
                     }
 
-                    if (ifSingned)
+                    if (isSigned)
                     {
                         if (relation != null && !String.IsNullOrWhiteSpace(relation.Signed))
                         {
@@ -895,7 +895,7 @@ namespace ZalvoLio.BLL
                             MsgType = MessageType.SystemMgr,
                             Content = "活动【 " + modelTemp.Subject + " 】有了新的批注：" + commentInfo.Content + "『[RESLINK:查看详情|" + commentInfo.TypeID + "|" + ((int)CrmBizObjectType.Activity) + "]』",
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID,
                             BeginSendTime = System.DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.ActivityComment,
