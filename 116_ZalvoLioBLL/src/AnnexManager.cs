@@ -215,10 +215,10 @@ namespace ZalvoLio.BLL
                     // and rows are deleted before the insert.
                     if (annex.CoObject == CrmBizObjectType.CustomerPicture || annex.CoObject == CrmBizObjectType.ProductPicture || annex.CoObject == CrmBizObjectType.ClPicture)
                     {
-                        var datasouce = GetList(new AnnexFilter { CobjectType = annex.CoObject, CobjectTypeID = annex.CoObjectTypeID });
-                        if (datasouce != null && datasouce.Count > 0)
+                        var existingAnnexes = GetList(new AnnexFilter { CobjectType = annex.CoObject, CobjectTypeID = annex.CoObjectTypeID });
+                        if (existingAnnexes != null && existingAnnexes.Count > 0)
                         {
-                            datasouce.ForEach(item => { ClearFile(item.FilePath); });
+                            existingAnnexes.ForEach(item => { ClearFile(item.FilePath); });
                             this.DAL.Delete(annex.CoObject, annex.CoObjectTypeID);
                         }
                     }
