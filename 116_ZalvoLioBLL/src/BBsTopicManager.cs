@@ -29,22 +29,22 @@ namespace ZalvoLio.BLL
         {
             // Builds the serial as "OA-", five user characters, "-", the date, then a random
             // fraction.
-            StringBuilder serialNumer = new StringBuilder(512);
-            serialNumer.Append("OA-");
+            StringBuilder serialNumber = new StringBuilder(512);
+            serialNumber.Append("OA-");
             // Uses the last five characters of the current user's TypeID. A TypeID shorter than
             // five characters makes Substring throw.
-            serialNumer.Append(CurrentUserInfo.TypeID.Substring(CurrentUserInfo.TypeID.Length - 5, 5));
-            serialNumer.Append("-");
-            serialNumer.Append(DateTime.Now.ToString("yyyy-MM-dd"));
+            serialNumber.Append(CurrentUserInfo.TypeID.Substring(CurrentUserInfo.TypeID.Length - 5, 5));
+            serialNumber.Append("-");
+            serialNumber.Append(DateTime.Now.ToString("yyyy-MM-dd"));
             // A new Random is seeded from the clock on every call, so two calls in quick
             // succession can produce the same fraction. Duplicate serials are rejected at insert
             // with code -101.
-            serialNumer.Append(new Random().NextDouble().ToString());
+            serialNumber.Append(new Random().NextDouble().ToString());
             // Takes the first 30 characters. "OA-" (3) + five ID characters (5) + "-" (1) +
             // "yyyy-MM-dd" (10) comes to 19, so 11 characters of the random fraction follow, e.g.
             // "0.123456789". If the random part is shorter, the total drops below 30 and Substring
             // throws ArgumentOutOfRangeException.
-            return serialNumer.ToString().Substring(0, 30);
+            return serialNumber.ToString().Substring(0, 30);
         }
 
         #region 主题的查询
@@ -234,8 +234,8 @@ namespace ZalvoLio.BLL
                     //移除索引
                     FullIndexManager indexManager = new FullIndexManager();
                     indexManager.Remove(CrmBizObjectType.Bulletion, typeId);
-                    MessageManager mMManager = new MessageManager();
-                    mMManager.Remove(MessageSourceType.Bulletion, typeId);
+                    MessageManager messageManager = new MessageManager();
+                    messageManager.Remove(MessageSourceType.Bulletion, typeId);
                 }
             }
             catch (CrmCustomException)
@@ -303,27 +303,27 @@ namespace ZalvoLio.BLL
                         BbsTopicInfo info = this.GetTopicInfo(typeId);
                         if (new BBsCategoryManager().GetCategoryInfo(info.ColumnTypeID).isIntegral)//如果允许加积分
                         {
-                            IntegralManager mana = new IntegralManager();
+                            IntegralManager integralManager = new IntegralManager();
 
                             if (isOp == true)
                             {
                                 // The duplicate check is keyed on the acting user, the action and
                                 // the topic, so marking the same topic again does not award the
                                 // creator twice.
-                                if (!mana.IsExistRecord(this.CurrentUserInfo.TypeID, IntegralAction.SetEssens, CrmBizObjectType.Bulletion, typeId))
+                                if (!integralManager.IsExistRecord(this.CurrentUserInfo.TypeID, IntegralAction.SetEssens, CrmBizObjectType.Bulletion, typeId))
                                 {
                                     // Points go to the topic's creator, while the record is filed
                                     // under the user who performed the marking.
-                                    mana.Add(info.CreatorTypeId, EliteTopicIntegral);
-                                    mana.IntegralRecordAdd(this.CurrentUserInfo.TypeID, IntegralAction.SetEssens, CrmBizObjectType.Bulletion, typeId, 0, EliteTopicIntegral);
+                                    integralManager.Add(info.CreatorTypeId, EliteTopicIntegral);
+                                    integralManager.IntegralRecordAdd(this.CurrentUserInfo.TypeID, IntegralAction.SetEssens, CrmBizObjectType.Bulletion, typeId, 0, EliteTopicIntegral);
                                 }
                             }
                             else
                             {
                                 // Unmarking always deducts, with no check that points were granted
                                 // before. A record is still written with the positive amount.
-                                mana.Remove(info.CreatorTypeId, new IntegralConfigInfo().EliteTopicIntegral);
-                                mana.IntegralRecordAdd(this.CurrentUserInfo.TypeID, IntegralAction.SetEssens, CrmBizObjectType.Bulletion, typeId, 0, EliteTopicIntegral);
+                                integralManager.Remove(info.CreatorTypeId, new IntegralConfigInfo().EliteTopicIntegral);
+                                integralManager.IntegralRecordAdd(this.CurrentUserInfo.TypeID, IntegralAction.SetEssens, CrmBizObjectType.Bulletion, typeId, 0, EliteTopicIntegral);
                             }
                         }
                     }
@@ -384,9 +384,9 @@ namespace ZalvoLio.BLL
                     {
                         throw new BusinessException(UILang.ActionManage.TASK_FORMFIELD_ISEMPTY);
                     }
-                    FormValueManager mana = new FormValueManager();
-                    int ID = mana.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.Bulletion, formValue, true);
-                    mana.SetDetailValues(newInfo.FormId.Value, ID, newInfo.TypeID, FormDataType.Bulletion, detailValueXML);
+                    FormValueManager formValueManager = new FormValueManager();
+                    int ID = formValueManager.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.Bulletion, formValue, true);
+                    formValueManager.SetDetailValues(newInfo.FormId.Value, ID, newInfo.TypeID, FormDataType.Bulletion, detailValueXML);
                 }
                 ///新增投票信息
                 if (null != votoInfo)
@@ -429,7 +429,7 @@ namespace ZalvoLio.BLL
 
                 #region 论坛的消息
 
-                List<string> reciverlists = new List<string>();
+                List<string> receiverList = new List<string>();
                 ///判断信息接收类型
                 BbsCategoryInfo bblinfo = new BBsCategoryManager().GetCategoryInfo(newInfo.ColumnTypeID);
                 //添加发贴通知的人员
@@ -446,7 +446,7 @@ namespace ZalvoLio.BLL
                         {
                             foreach (DataRow row in table.Rows)
                             {
-                                reciverlists.Add(row["InnerObjectTypeID"].ToString());
+                                receiverList.Add(row["InnerObjectTypeID"].ToString());
                             }
                         }
                     }
@@ -458,10 +458,10 @@ namespace ZalvoLio.BLL
                             // Caller-supplied IDs are added as given, without de-duplication or
                             // exclusion of the poster. Only the configured receivers below are
                             // filtered.
-                            foreach (string innerArry in reciverlist.Split(','))
+                            foreach (string receiverId in reciverlist.Split(','))
                             {
 
-                                reciverlists.Add(innerArry);
+                                receiverList.Add(receiverId);
                             }
                         }
                         List<string> lis = this.GetReceiverAddBbs(newInfo.ColumnTypeID);
@@ -471,15 +471,15 @@ namespace ZalvoLio.BLL
                             {
                                 // Configured receivers are skipped when already listed or when
                                 // they are the poster.
-                                if (!reciverlists.Contains(str) && this.CurrentUserInfo.TypeID != str)
+                                if (!receiverList.Contains(str) && this.CurrentUserInfo.TypeID != str)
                                 {
-                                    reciverlists.Add(str);
+                                    receiverList.Add(str);
                                 }
                             }
                         }
                     }
                     //发送贴子消息
-                    if (reciverlists != null && reciverlists.Count > 0)
+                    if (receiverList != null && receiverList.Count > 0)
                     {
                         StringBuilder sContentTopic = new StringBuilder();
                         sContentTopic.Append("新贴通知：");
@@ -497,13 +497,13 @@ namespace ZalvoLio.BLL
                             MsgType = MessageType.UniqueToAll,
                             Content = sContentTopic.ToString(),
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.Bulletion,
                             SourceTypeID = newInfo.TypeID
                         };
-                        new MessageManager().SendWithoutException(mInfoTopic, reciverlists, false);
+                        new MessageManager().SendWithoutException(mInfoTopic, receiverList, false);
                     }
                 }
                 ///更新默认自动通知人列表
@@ -515,7 +515,7 @@ namespace ZalvoLio.BLL
                     {
                         foreach (DataRow row in dtone.Rows)
                         {
-                            reciverlists.Add(row["InnerObjectTypeID"].ToString());
+                            receiverList.Add(row["InnerObjectTypeID"].ToString());
                         }
                     }
                 }
@@ -526,13 +526,13 @@ namespace ZalvoLio.BLL
                     if (this.IsSubscribe(newInfo.ParentTypeID))
                     {
                         if (info.CreatorTypeId != this.CurrentUserInfo.TypeID)
-                            reciverlists.Add(info.CreatorTypeId);
+                            receiverList.Add(info.CreatorTypeId);
                     }
                     else if (newInfo.IsSendPost)
                     {
                         //主帖发表人
                         if (info.CreatorTypeId != this.CurrentUserInfo.TypeID)
-                            reciverlists.Add(info.CreatorTypeId);
+                            receiverList.Add(info.CreatorTypeId);
                     }
 
                     //通知跟贴人
@@ -545,7 +545,7 @@ namespace ZalvoLio.BLL
                         {
                             foreach (DataRow row in dt.Rows)
                             {
-                                reciverlists.Add(row["CreatorTypeID"].ToString());
+                                receiverList.Add(row["CreatorTypeID"].ToString());
                             }
                         }
                     }
@@ -555,16 +555,16 @@ namespace ZalvoLio.BLL
                     {
                         foreach (string str in lis)
                         {
-                            if (!reciverlists.Contains(str) && this.CurrentUserInfo.TypeID != str)
+                            if (!receiverList.Contains(str) && this.CurrentUserInfo.TypeID != str)
                             {
-                                reciverlists.Add(str);
+                                receiverList.Add(str);
                             }
                         }
                     }
                 }
 
                 //发送回帖消息
-                if (newInfo.DataType != 10 && newInfo.DataType != 1 && reciverlists != null && reciverlists.Count > 0)
+                if (newInfo.DataType != 10 && newInfo.DataType != 1 && receiverList != null && receiverList.Count > 0)
                 {
                     string HTMLString = StringExt.ClearHtml(newInfo.Description);
                     StringBuilder sContent = new StringBuilder();
@@ -596,13 +596,13 @@ namespace ZalvoLio.BLL
                         MsgType = MessageType.UniqueToAll,
                         Content = str,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.Bulletion,
                         SourceTypeID = newInfo.TypeID
                     };
-                    new MessageManager().SendWithoutException(info, reciverlists, false);
+                    new MessageManager().SendWithoutException(info, receiverList, false);
                 }
 
                 #endregion
@@ -666,7 +666,7 @@ namespace ZalvoLio.BLL
             newInfo.EmotionIndex = newInfo.EmotionIndex != null ? newInfo.EmotionIndex : 1;
             // When the category offers the finish option, a topic starts unfinished. Otherwise it
             // is finished from the start.
-            newInfo.IsFinish = (bbscInfo.OptionFinish ? false : true);
+            newInfo.IsFinish = !bbscInfo.OptionFinish;
         }
 
         /// <summary>
@@ -699,9 +699,9 @@ namespace ZalvoLio.BLL
                     {
                         throw new BusinessException(UILang.ActionManage.TASK_FORMFIELD_ISEMPTY);
                     }
-                    FormValueManager mana = new FormValueManager();
-                    int ID = mana.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.Bulletion, formValue, true);
-                    mana.SetDetailValues(newInfo.FormId.Value, ID, newInfo.TypeID, FormDataType.Bulletion, detailValueXML);
+                    FormValueManager formValueManager = new FormValueManager();
+                    int ID = formValueManager.SetValue(newInfo.FormId.Value, newInfo.TypeID, FormDataType.Bulletion, formValue, true);
+                    formValueManager.SetDetailValues(newInfo.FormId.Value, ID, newInfo.TypeID, FormDataType.Bulletion, detailValueXML);
                 }
                 string months = newInfo.Description;
                 // This preview is cut from the raw description with HTML intact and is not used
@@ -729,7 +729,7 @@ namespace ZalvoLio.BLL
                 #region 发送消息
 
                 //论坛的消息
-                List<string> reciverlists = new List<string>();
+                List<string> receiverList = new List<string>();
                 //通知我发表的主题内容
                 if (newInfo.IsSendPost)
                 {
@@ -738,7 +738,7 @@ namespace ZalvoLio.BLL
                     // editor.
                     BbsTopicInfo info = this.GetTopicInfo(newInfo.TypeID);
                     if (info.CreatorTypeId != newInfo.CreatorTypeId)//自已发表的自已不收消息了
-                        reciverlists.Add(info.CreatorTypeId);
+                        receiverList.Add(info.CreatorTypeId);
                 }
                 //通知跟贴人
                 if (newInfo.IsSendReply)
@@ -750,12 +750,12 @@ namespace ZalvoLio.BLL
                     {
                         foreach (DataRow row in dt.Rows)
                         {
-                            reciverlists.Add(row["CreatorTypeID"].ToString());
+                            receiverList.Add(row["CreatorTypeID"].ToString());
                         }
                     }
                 }
                 //发送贴子消息
-                if (reciverlists != null && reciverlists.Count > 0)
+                if (receiverList != null && receiverList.Count > 0)
                 {
                     // The category is loaded only when someone is actually notified.
                     BbsCategoryInfo bblinfo = new BBsCategoryManager().GetCategoryInfo(newInfo.ColumnTypeID);
@@ -775,17 +775,17 @@ namespace ZalvoLio.BLL
                         MsgType = MessageType.UniqueToAll,
                         Content = sContentTopic.ToString(),
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.Bulletion,
                         SourceTypeID = newInfo.TypeID
                     };
-                    new MessageManager().SendWithoutException(mInfoTopic, reciverlists, false);
+                    new MessageManager().SendWithoutException(mInfoTopic, receiverList, false);
                 }
 
                 //增加后台搜索队列
-                BehindTaskInfo info1 = new BehindTaskInfo()
+                BehindTaskInfo behindTask = new BehindTaskInfo()
                 {
                     CreatorTypeID = this.CurrentUserInfo.TypeID,
                     TaskType = BehindTaskType.IndexCompany,
@@ -794,7 +794,7 @@ namespace ZalvoLio.BLL
                     ErrorCount = 0
                 };
                 BehindTaskManager btManager = new BehindTaskManager();
-                btManager.Add(info1);
+                btManager.Add(behindTask);
                 #endregion
             }
             catch (CrmCustomException)
@@ -1030,9 +1030,9 @@ namespace ZalvoLio.BLL
                         DataTable dt = DAL.selectBBSByVoteId(VoteId);
                         if (dt != null && dt.Rows.Count > 0)
                         {
-                            List<string> reciverlists = new List<string>();
+                            List<string> receiverList = new List<string>();
                             // Only the creator of the first returned topic is notified.
-                            reciverlists.Add(dt.Rows[0]["CreatorTypeID"].ToString());
+                            receiverList.Add(dt.Rows[0]["CreatorTypeID"].ToString());
 
                             StringBuilder sContentTopic = new StringBuilder();
                             sContentTopic.Append("投票结束通知：");
@@ -1048,13 +1048,13 @@ namespace ZalvoLio.BLL
                                 MsgType = MessageType.UniqueToAll,
                                 Content = sContentTopic.ToString(),
                                 SenderName = "管理员",
-                                SenderTypeID = "0000000000",
+                                SenderTypeID = ConstDefined.AdminTypeID,
                                 BeginSendTime = DateTime.Now,
                                 IsRead = false,
                                 SourceType = MessageSourceType.Msg,
                                 SourceTypeID = dt.Rows[0]["TypeID"].ToString()
                             };
-                            new MessageManager().SendWithoutException(mInfoTopic, reciverlists, false);
+                            new MessageManager().SendWithoutException(mInfoTopic, receiverList, false);
                         }
                     }
                     #endregion
@@ -1255,7 +1255,7 @@ namespace ZalvoLio.BLL
                     filter.KeyWords = StringExt.ReplaceSqlInjectChar(filter.KeyWords);
                 }
                 DataTable table = new BBsTopicManagerDAL().SelectBBSFastSeachResult(employeeTypeID,filter, out recordCount);
-                var result = new ListAndTotalCount<BbsTopicInfo>() { TotalCount = (int)recordCount, List = new List<BbsTopicInfo>() };
+                var result = new ListAndTotalCount<BbsTopicInfo>() { TotalCount = recordCount, List = new List<BbsTopicInfo>() };
                 foreach (DataRow row in table.Rows)
                 {
                     result.List.Add(new BbsTopicInfo(row));
