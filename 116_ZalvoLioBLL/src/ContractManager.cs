@@ -462,7 +462,7 @@ namespace ZalvoLio.BLL
                              + "『[RESLINK:查看详情|"
                              + commentInfo.TypeID + "|" + (int)CrmBizObjectType.Contract + "]』",
                              SenderName = "管理员",
-                             SenderTypeID = "0000000000",
+                             SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID,
                              BeginSendTime = DateTime.Now,
                              IsRead = false,
                              SourceType = MessageSourceType.ContractComment,
@@ -606,7 +606,7 @@ namespace ZalvoLio.BLL
                         Content = CurrentUserInfo.Name + "抄送了合同执行情况【" + record.Content + "】给你" +
                                                 "『[RESLINK:查看详情|" + contractInfo.TypeID + "|" + (int)CrmBizObjectType.Contract + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.ContractFlowContract,
@@ -820,7 +820,7 @@ namespace ZalvoLio.BLL
 
 
                         #region 插入消息提醒
-                        RemindMessageInfo model1 = new RemindMessageInfo()
+                        RemindMessageInfo remindMessage = new RemindMessageInfo()
                         {
                             CreatDate = DateTime.Now
                            , CreatorTypeID = this.CurrentUserInfo.TypeID
@@ -839,15 +839,15 @@ namespace ZalvoLio.BLL
                            , IsRemindToMobile = false
                         };
                         DateTime now = DateTime.Now;
-                        model1.ObjectType = RemindMessageType.ContractDate;
-                        model1.ObjectTypeID = returnTypeId;
-                        model1.ReciveTypeID = CurrentUserInfo.TypeID;
+                        remindMessage.ObjectType = RemindMessageType.ContractDate;
+                        remindMessage.ObjectTypeID = returnTypeId;
+                        remindMessage.ReciveTypeID = CurrentUserInfo.TypeID;
                         // The date and reminder-date slots are both filled from the current time,
                         // not from NullityDate or startTime.
-                        model1.MsgContent = string.Format("合同失效提醒：【日期】{0} 【主题】{1}  【提醒日期】{2}  " +
+                        remindMessage.MsgContent = string.Format("合同失效提醒：【日期】{0} 【主题】{1}  【提醒日期】{2}  " +
                                                           "『[RESLINK:查看详情|" + returnTypeId + "|" + (int)CrmBizObjectType.Contract + "]』",
                                                           now.ToString("yyyy-MM-dd"), model.Subject,now.ToString("yyyy-MM-dd HH:mm:ss"));
-                        new RemindMessageManager().WriteRemindMessage(model1, true);
+                        new RemindMessageManager().WriteRemindMessage(remindMessage, true);
                         #endregion
 
                         #region 插入日程提醒
@@ -877,7 +877,7 @@ namespace ZalvoLio.BLL
                         };
 
                         //提前提醒选项
-                        RemindMessageInfo repInfor = new RemindMessageInfo()
+                        RemindMessageInfo remindInfo = new RemindMessageInfo()
                         {
                             CreatDate = DateTime.Now
                            , CreatorTypeID = CurrentUserInfo.TypeID
@@ -903,7 +903,7 @@ namespace ZalvoLio.BLL
                             , new List<string>()
                             , new List<string>()
                             , new List<string>()
-                            , repInfor, returnTypeId
+                            , remindInfo, returnTypeId
                             , CrmBizObjectType.Contract
                             , "");
                         #endregion
@@ -1058,7 +1058,7 @@ namespace ZalvoLio.BLL
                 ContractManagerDAL DAL = new ContractManagerDAL();
                 BasicObjectManagerDAL boDal = new BasicObjectManagerDAL();
                 ProductManagerDAL providerDAL = new ProductManagerDAL();
-                AnnexManager annemanger = new AnnexManager();
+                AnnexManager annexManager = new AnnexManager();
 
                 foreach (string typeId in listTypeId)
                 {
@@ -1076,7 +1076,7 @@ namespace ZalvoLio.BLL
                         DAL.DeleteContract(typeId);
                         boDal.DeleteConcern(CrmBizObjectType.Contract, typeId);
                         boDal.DeleteBatchCoObjectRelation(CoObjectDirection.BToA, CrmBizObjectType.Contract, typeId);
-                        annemanger.DelAll(CrmBizObjectType.Contract, typeId);
+                        annexManager.DelAll(CrmBizObjectType.Contract, typeId);
                         providerDAL.DeleteProduct(typeId, CrmBizObjectType.Contract);
                     }
                 }
