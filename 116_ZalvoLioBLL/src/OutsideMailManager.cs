@@ -295,23 +295,23 @@ namespace ZalvoLio.BLL
                 info.MailPreID = preid;
                 info.MailNextID = nextid;
 
-                IDataReader dr1 = dal.SelectCoLinkManList(id);
+                IDataReader reader = dal.SelectCoLinkManList(id);
                 info.lstLinkMan = new List<MailReceiverListItem>();
                 // Each reader must be closed before the next one is opened; an exception in the
                 // loop leaves it open.
-                while (dr1.Read())
+                while (reader.Read())
                 {
-                    info.lstLinkMan.Add(new MailReceiverListItem { Email = dr1["ReciveMan"].ToString(), TypeID = dr1["LinkManTypeID"].ToString(), Name = dr1["Name"].ToString() });
+                    info.lstLinkMan.Add(new MailReceiverListItem { Email = reader["ReciveMan"].ToString(), TypeID = reader["LinkManTypeID"].ToString(), Name = reader["Name"].ToString() });
                 }
-                dr1.Close();
+                reader.Close();
 
-                dr1 = dal.SelectCoInterunitList(id);
+                reader = dal.SelectCoInterunitList(id);
                 info.lstInterunit = new List<MailReceiverListItem>();
-                while (dr1.Read())
+                while (reader.Read())
                 {
-                    info.lstInterunit.Add(new MailReceiverListItem { Email = dr1["ReciveMan"].ToString(), TypeID = dr1["InterunitTypeID"].ToString(), Name = dr1["Name"].ToString() });
+                    info.lstInterunit.Add(new MailReceiverListItem { Email = reader["ReciveMan"].ToString(), TypeID = reader["InterunitTypeID"].ToString(), Name = reader["Name"].ToString() });
                 }
-                dr1.Close();
+                reader.Close();
 
                 // Employee receivers come from the internal mail manager, while contacts and
                 // companies come from the readers above.
@@ -449,23 +449,23 @@ namespace ZalvoLio.BLL
         {
             MailOutSideManagerDAL CoMailManagerDAL = new MailOutSideManagerDAL();
             
-            AnnexManagerDAL AnnexManagerDAL = new AnnexManagerDAL();
+            AnnexManagerDAL annexManagerDAL = new AnnexManagerDAL();
             if (OldmailID.HasValue)
             {
                 // The copy id is looked up even when the action is not edit, and then used only
                 // for edit.
-                int coMailiID = CoMailManagerDAL.SelectCoOutMailIDList(OldmailID.Value);
+                int coMailID = CoMailManagerDAL.SelectCoOutMailIDList(OldmailID.Value);
                 // On edit, the old copies and their attachments are deleted before fresh copies
                 // are written, so copies are never duplicated.
                 if(action=="edit"){
                     CoMailManagerDAL.DeleteCoMailByMailID(OldmailID.Value);
-                    AnnexManagerDAL.delAll(CrmBizObjectType.CoOutsideMail, coMailiID.ToString());
+                    annexManagerDAL.delAll(CrmBizObjectType.CoOutsideMail, coMailID.ToString());
                 }
             }
 
             if (item != null)
             {
-                int coMailiID = 0;
+                int coMailID = 0;
                 if (item.lstLinkMan != null && item.lstLinkMan.Count > 0)
                 {
                     foreach (MailReceiverListItem listMan in item.lstLinkMan)
@@ -473,16 +473,16 @@ namespace ZalvoLio.BLL
                         // One copy is written per contact, and the same attachment list is
                         // re-pointed at each new copy id and inserted again, so every copy gets
                         // its own attachment rows.
-                        coMailiID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, listMan.TypeID, listMan.Email, CrmBizObjectType.Linkman);
+                        coMailID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, listMan.TypeID, listMan.Email, CrmBizObjectType.Linkman);
                         if (annexs != null && annexs.Count > 0)
                         {
                             foreach (AnnexInfo annex in annexs)
                             {
                                 annex.CoObject = CrmBizObjectType.CoOutsideMail;
-                                annex.CoObjectTypeID = coMailiID.ToString();
+                                annex.CoObjectTypeID = coMailID.ToString();
                                 annex.CreatorTypeID = this.CurrentUserInfo.TypeID;
                             }
-                            AnnexManagerDAL.Insert(annexs);
+                            annexManagerDAL.Insert(annexs);
                         }
                     }
                 }
@@ -492,16 +492,16 @@ namespace ZalvoLio.BLL
                     {
                         // Companies get copies the same way as contacts; a receiver in both lists
                         // ends up with two copies.
-                        coMailiID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, interunit.TypeID, interunit.Email, CrmBizObjectType.Interunit);
+                        coMailID = CoMailManagerDAL.InsertCoMail(item, item.ID.Value, interunit.TypeID, interunit.Email, CrmBizObjectType.Interunit);
                         if (annexs != null && annexs.Count > 0)
                         {
                             foreach (AnnexInfo annex in annexs)
                             {
                                 annex.CoObject = CrmBizObjectType.CoOutsideMail;
-                                annex.CoObjectTypeID = coMailiID.ToString();
+                                annex.CoObjectTypeID = coMailID.ToString();
                                 annex.CreatorTypeID = this.CurrentUserInfo.TypeID;
                             }
-                            AnnexManagerDAL.Insert(annexs);
+                            annexManagerDAL.Insert(annexs);
                         }
                     }
                 }
