@@ -334,7 +334,7 @@ namespace ZalvoLio.BLL
                 }
                 EmployeeInfo model = GetEmployeeInfoByTypeId(typeId);
                 // A null IsOp counts as not an operator, so the employee is rejected.
-                if (!(model.IsOp.HasValue ? model.IsOp.Value : false))
+                if (!(model.IsOp == true))
                 {
                     throw new BusinessException(UILang.EmployeeManage.EMPLOYEE_SETTING_EMPLOYEEISNOTOPERATOR);
                 }
@@ -366,7 +366,7 @@ namespace ZalvoLio.BLL
                     throw new BusinessException(UILang.EmployeeManage.EMPLOYEE_SETTING_ISNOTADMIN);
                 }
                 EmployeeInfo model = GetEmployeeInfoByTypeId(typeId);
-                if (!(model.IsOp.HasValue ? model.IsOp.Value : false))
+                if (!(model.IsOp == true))
                 {
                     throw new BusinessException(UILang.EmployeeManage.EMPLOYEE_SETTING_EMPLOYEEISNOTOPERATOR);
                 }
@@ -618,7 +618,7 @@ namespace ZalvoLio.BLL
                 // The field list always comes from export template 1 for employees. Each entry
                 // maps a model property name (CoTableField) to its column caption
                 // (TagObjectValue).
-                List<ConstDefineCustomSettingInfo> lstDataSourc = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.HR_EE_Employee, FieldType = FieldTemplateFieldType.ExportFiled, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ExportedTemplate });
+                List<ConstDefineCustomSettingInfo> lstDataSource = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.HR_EE_Employee, FieldType = FieldTemplateFieldType.ExportFiled, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ExportedTemplate });
                 EmployeeInfo model = GetEmployeeInfoByTypeId(typeId);
                 DataTable dt = new DataTable();
                 string DataColumn;
@@ -626,7 +626,7 @@ namespace ZalvoLio.BLL
                 {
                     // Columns are named by caption and created in the order of ColumnName. A
                     // caption that repeats is added only once.
-                    DataColumn = lstDataSourc.Find(item => item.CoTableField == var).TagObjectValue;
+                    DataColumn = lstDataSource.Find(item => item.CoTableField == var).TagObjectValue;
                     if (!dt.Columns.Contains(DataColumn))
                     {
                         dt.Columns.Add(DataColumn, typeof(object));
@@ -636,7 +636,7 @@ namespace ZalvoLio.BLL
                 DataRow dr = dt.NewRow();
                 foreach (string var in ColumnName)
                 {
-                    DataColumn = lstDataSourc.Find(item => item.CoTableField == var).TagObjectValue;
+                    DataColumn = lstDataSource.Find(item => item.CoTableField == var).TagObjectValue;
                     // A property is written only when the model has it and its caption column
                     // exists.
                     if (rowType.GetProperty(var) != null && dt.Columns.Contains(DataColumn))
@@ -702,8 +702,8 @@ namespace ZalvoLio.BLL
         public string GetColumnCHNName(string htKey)
         {
             Hashtable ht = new Hashtable();
-            List<ConstDefineCustomSettingInfo> lstDataSourc = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.HR_EE_Employee, FieldType = FieldTemplateFieldType.ExportFiled, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ExportedTemplate });
-            foreach (ConstDefineCustomSettingInfo var in lstDataSourc)
+            List<ConstDefineCustomSettingInfo> lstDataSource = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.HR_EE_Employee, FieldType = FieldTemplateFieldType.ExportFiled, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ExportedTemplate });
+            foreach (ConstDefineCustomSettingInfo var in lstDataSource)
             {
                 // Hashtable.Add throws if two template entries share a CoTableField, and the
                 // exception is not caught here.
@@ -730,14 +730,14 @@ namespace ZalvoLio.BLL
             // returnAll is passed as 1 with no sort string. pageIndex and pageSize are still
             // handed to the query.
             List<EmployeeInfo> lstDataInfo = GetList(filter, pageIndex, pageSize, "", 1).List;
-            List<ConstDefineCustomSettingInfo> lstDataSourc = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.HR_EE_Employee, FieldType = FieldTemplateFieldType.ExportFiled, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ExportedTemplate });
+            List<ConstDefineCustomSettingInfo> lstDataSource = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.HR_EE_Employee, FieldType = FieldTemplateFieldType.ExportFiled, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.ExportedTemplate });
             DataTable dt = new DataTable();
             string DataColumn;
             foreach (string var in ColumnNames)
             {
                 // The column layout and value mapping repeat GetExportData, so a change to either
                 // should be mirrored in the other.
-                DataColumn = lstDataSourc.Find(item => item.CoTableField == var).TagObjectValue;
+                DataColumn = lstDataSource.Find(item => item.CoTableField == var).TagObjectValue;
                 if (!dt.Columns.Contains(DataColumn))
                 {
                     dt.Columns.Add(DataColumn, typeof(object));
@@ -749,7 +749,7 @@ namespace ZalvoLio.BLL
                 DataRow dr = dt.NewRow();
                 foreach (string var in ColumnNames)
                 {
-                    DataColumn = lstDataSourc.Find(item => item.CoTableField == var).TagObjectValue;
+                    DataColumn = lstDataSource.Find(item => item.CoTableField == var).TagObjectValue;
                     if (rowType.GetProperty(var) != null && dt.Columns.Contains(DataColumn))
                     {
                         if (var == "Gender")
