@@ -127,7 +127,7 @@ namespace ZalvoLio.BLL
             {
                 // Any non-zero result from the data layer counts as present, so a count above one
                 // still returns true.
-                return this.DAL.IsExistOnlineUser(uTypeId) == 0 ? false : true;
+                return this.DAL.IsExistOnlineUser(uTypeId) != 0;
             }
             catch (CrmCustomException)
             {
