@@ -123,7 +123,7 @@ namespace ZalvoLio.BLL
         private bool SubjectIsExist(string name)
         {
             // Any non-zero count, not just 1, counts as existing.
-            return new RoutineManagerDAL().SelectRoutineSubject1(name) == 0 ? false : true;
+            return new RoutineManagerDAL().SelectRoutineSubject1(name) != 0;
             
         }
 
@@ -136,7 +136,7 @@ namespace ZalvoLio.BLL
         /// <returns></returns>
         private bool SubjectIsExist(int ID, string name)
         {
-            return new RoutineManagerDAL().SelectRoutineSubject2(ID,name) == 0 ? false : true;
+            return new RoutineManagerDAL().SelectRoutineSubject2(ID,name) != 0;
         }
     }
 }
