@@ -534,7 +534,7 @@ namespace ZalvoLio.BLL
                 CreatorTypeID = CreatorTypeID.ReplaceSqlInjectChar();
                 // True when a task of the given kind exists for that creator and date; GetMyTask
                 // returning null means no task.
-                return (new MyTaskManager().GetMyTask(CreatorTypeID, taskType, tartgetDate) == null) ? (false) : (true);
+                return new MyTaskManager().GetMyTask(CreatorTypeID, taskType, tartgetDate) != null;
             }
             catch (CrmCustomException)
             {
@@ -672,7 +672,7 @@ namespace ZalvoLio.BLL
                 // Returns true when the query finds no rows. The result reads as the opposite of
                 // the method name. Unlike its neighbours, this method passes taskTypeID on without
                 // ReplaceSqlInjectChar.
-                return (new MyTaskManageDAL().SelectNewTask(taskTypeID).Rows.Count == 0) ? (true) : (false);
+                return new MyTaskManageDAL().SelectNewTask(taskTypeID).Rows.Count == 0;
             }
             catch (CrmCustomException)
             {
@@ -1201,12 +1201,12 @@ namespace ZalvoLio.BLL
                     // the column. IsAdd is set when the user holds any of TopTopic, Deleted or
                     // ImportantTopic. The two sets differ only in Add versus ImportantTopic. For
                     // example, a right of Add alone sets IsDisplayName but not IsAdd.
-                    var boolTop = isAdmin || (right & BbsRightType.TopTopic) != 0 || (right & BbsRightType.Deleted) != 0 || (right & BbsRightType.Add) != 0;
-                    var boolAdd = isAdmin || (right & BbsRightType.TopTopic) != 0 || (right & BbsRightType.Deleted) != 0 || (right & BbsRightType.ImportantTopic) != 0;
-                    var nameTop = new BbsNotify(dr);
-                    nameTop.IsAdd = boolAdd;
-                    nameTop.IsDisplayName = boolTop;
-                    list.List.Add(nameTop);
+                    var isDisplayName = isAdmin || (right & BbsRightType.TopTopic) != 0 || (right & BbsRightType.Deleted) != 0 || (right & BbsRightType.Add) != 0;
+                    var isAdd = isAdmin || (right & BbsRightType.TopTopic) != 0 || (right & BbsRightType.Deleted) != 0 || (right & BbsRightType.ImportantTopic) != 0;
+                    var notify = new BbsNotify(dr);
+                    notify.IsAdd = isAdd;
+                    notify.IsDisplayName = isDisplayName;
+                    list.List.Add(notify);
                 }
 
                 return list;
