@@ -141,7 +141,7 @@ namespace ZalvoLio.BLL
                 // workday, even on a weekend.
                 if (rd.Read())//优先判断例外优时间设置
                 {
-                    isWeekDay = Convert.ToInt32(rd["IsAdd"]) == 0 ? false : true;
+                    isWeekDay = Convert.ToInt32(rd["IsAdd"]) != 0;
                 }
                 else//优先判断考核周期策略
                 {
@@ -198,9 +198,9 @@ namespace ZalvoLio.BLL
 
                 // The weekend flags come from configuration, not from the caller, so every caller
                 // of this method shares the same weekend rule.
-                TaskAssessScoreConfigInfo tasatif = ConfigBuilder.Create<TaskAssessScoreConfigInfo>(true);
-                isWeekDay6 = tasatif.KpiSaturday;
-                isWeekDay7 = tasatif.KpiSunday;
+                TaskAssessScoreConfigInfo scoreConfig = ConfigBuilder.Create<TaskAssessScoreConfigInfo>(true);
+                isWeekDay6 = scoreConfig.KpiSaturday;
+                isWeekDay7 = scoreConfig.KpiSunday;
                 List<DateTime> workDates = new List<DateTime>();
                 // Both ends are inclusive. If dt1 is later than dt2, an empty list is returned.
                 // The dates are stepped as given, so any time-of-day part is kept on every date.
