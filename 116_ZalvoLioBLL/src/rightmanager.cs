@@ -646,7 +646,7 @@ namespace ZalvoLio.BLL
                 ViewRightType viewRight = this.GetViewRight(module);
                 // Any view scope other than None counts as having view rights, whatever its
                 // breadth.
-                return viewRight == ViewRightType.None ? false : true;
+                return viewRight != ViewRightType.None;
             }
             catch (CrmRightException)
             {
@@ -904,7 +904,7 @@ namespace ZalvoLio.BLL
                         OperationRightType right = (OperationRightType)Convert.ToInt32(dr["Right"]);
                         string CreatorTypeID = dr["CreatorTypeID"].ToString();
                         // In the batch path, each returned row is judged on its own Right mask.
-                        // Remove_All passes on its own, while Remove_Selfs passes only when the
+                        // DelAll passes on its own, while DelSelf passes only when the
                         // current user created the row. There is no manager exception here, so
                         // this rule is narrower than the single-record rule in
                         // CheckSingleRecordDelRight.
@@ -1033,8 +1033,8 @@ namespace ZalvoLio.BLL
                     {
                         OperationRightType right = (OperationRightType)Convert.ToInt32(dr["Right"]);
                         string CreatorTypeID = dr["CreatorTypeID"].ToString();
-                        // This is the batch edit rule. Updata_All passes on its own, while
-                        // Updata_Selfs passes only for rows the current user created. The manager
+                        // This is the batch edit rule. EditAll passes on its own, while
+                        // EditSelf passes only for rows the current user created. The manager
                         // exception from CheckSingleRecordEditRight does not apply here.
                         if ((right & OperationRightType.EditAll) == OperationRightType.EditAll || ((right & OperationRightType.EditSelf) == OperationRightType.EditSelf &&
                             CreatorTypeID == base.CurrentUserInfo.TypeID))
