@@ -80,7 +80,7 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                Dictionary<string, int> colWidthCollectios = new Dictionary<string, int>();
+                Dictionary<string, int> colWidthCollections = new Dictionary<string, int>();
                 // A blank page or grid id yields an empty dictionary rather than null, so callers
                 // can always enumerate the result.
                 if (!string.IsNullOrWhiteSpace(pageName) && !string.IsNullOrWhiteSpace(gvID))
@@ -90,11 +90,11 @@ namespace ZalvoLio.BLL
                     {
                         // A repeated BindName, such as one column saved under two templates, is
                         // skipped and the first row returned wins.
-                        if (!colWidthCollectios.ContainsKey(dr["BindName"].ToString()))
-                            colWidthCollectios.Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
+                        if (!colWidthCollections.ContainsKey(dr["BindName"].ToString()))
+                            colWidthCollections.Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
                     }
                 }
-                return colWidthCollectios;
+                return colWidthCollections;
             }
             catch (CrmCustomException ex)
             {
@@ -118,7 +118,7 @@ namespace ZalvoLio.BLL
             {
                 // The outer key is DataViewID and the inner key is BindName; a page with no saved
                 // widths returns an empty outer dictionary.
-                Dictionary<string, Dictionary<string, int>> colWidthCollectios = new Dictionary<string, Dictionary<string, int>>();
+                Dictionary<string, Dictionary<string, int>> colWidthCollections = new Dictionary<string, Dictionary<string, int>>();
                 string key = string.Empty;
 
                 if (!string.IsNullOrWhiteSpace(pageName))
@@ -129,17 +129,17 @@ namespace ZalvoLio.BLL
                         key = dr["DataViewID"].ToString();
                         // Rows for one grid need not be adjacent, so the inner dictionary is
                         // created on the first row seen for each DataViewID.
-                        if (!colWidthCollectios.ContainsKey(key))
+                        if (!colWidthCollections.ContainsKey(key))
                         {
-                            colWidthCollectios.Add(key, new Dictionary<string, int>());
+                            colWidthCollections.Add(key, new Dictionary<string, int>());
                         }
                         // A duplicate BindName within one grid is skipped and the first row
                         // returned wins; the same BindName in different grids is fine.
-                        if (!colWidthCollectios[key].ContainsKey(dr["BindName"].ToString()))
-                            colWidthCollectios[key].Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
+                        if (!colWidthCollections[key].ContainsKey(dr["BindName"].ToString()))
+                            colWidthCollections[key].Add(dr["BindName"].ToString(), Convert.ToInt32(dr["Width"]));
                     }
                 }
-                return colWidthCollectios;
+                return colWidthCollections;
             }
             catch (CrmCustomException ex)
             {
@@ -202,18 +202,18 @@ namespace ZalvoLio.BLL
                 if (colWidthCollctions.Count == 0)
                     return;
 
-                Dictionary<string, int> colWidthCollctions1 = new Dictionary<string, int>();
+                Dictionary<string, int> validColWidths = new Dictionary<string, int>();
                 foreach (string str in colWidthCollctions.Keys)
                 {
                     // Blank column names and non-positive widths are filtered out. If every entry
                     // fails, an empty dictionary still reaches the DAL.
                     if (!string.IsNullOrWhiteSpace(str) && colWidthCollctions[str] > 0)
                     {
-                        colWidthCollctions1.Add(str, colWidthCollctions[str]);
+                        validColWidths.Add(str, colWidthCollctions[str]);
                     }
                 }
 
-                new DataViewColWidthManagerDAL().InsertOrUpdateList(_employeeId, _templateID, pageName, gvID, colWidthCollctions1);
+                new DataViewColWidthManagerDAL().InsertOrUpdateList(_employeeId, _templateID, pageName, gvID, validColWidths);
             }
             catch (CrmCustomException ex)
             {
@@ -242,7 +242,7 @@ namespace ZalvoLio.BLL
                 if (colWidthCollctions.Count == 0)
                     return;
 
-                Dictionary<string, Dictionary<string, int>> colWidthCollctions1 = new Dictionary<string, Dictionary<string, int>>();
+                Dictionary<string, Dictionary<string, int>> validColWidths = new Dictionary<string, Dictionary<string, int>>();
                 Dictionary<string, int> innerColCollection, tempColCollection;
                 foreach (string dataViewID in colWidthCollctions.Keys)
                 {
@@ -251,7 +251,7 @@ namespace ZalvoLio.BLL
                     if (!string.IsNullOrWhiteSpace(dataViewID))
                     {
                         innerColCollection = new Dictionary<string, int>();
-                        colWidthCollctions1.Add(dataViewID, innerColCollection);
+                        validColWidths.Add(dataViewID, innerColCollection);
                         // A null inner dictionary throws when its keys are read, so the whole save
                         // fails rather than skipping that grid.
                         tempColCollection = colWidthCollctions[dataViewID];
@@ -264,7 +264,7 @@ namespace ZalvoLio.BLL
                         }
                     }
                 }
-                new DataViewColWidthManagerDAL().InsertOrUpdateList(_employeeId, _templateID, pageName, colWidthCollctions1);
+                new DataViewColWidthManagerDAL().InsertOrUpdateList(_employeeId, _templateID, pageName, validColWidths);
             }
             catch (CrmCustomException ex)
             {
