@@ -256,7 +256,7 @@ namespace ZalvoLio.BLL
                             MsgType = MessageType.System,
                             Content = "费用【 " + feeDetail.Subject + " 】有了新的批注：" + commentInfo.Content + "『[RESLINK:查看详情|" + feeDetail.TypeID + "|" + (int)CrmBizObjectType.费用 + "]』",
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.批注,
@@ -459,7 +459,7 @@ namespace ZalvoLio.BLL
                         SourceType = MessageSourceType.费用,
                         SourceTypeID = feeInfo.TypeID
                     };
-                    List<string> msgReceivers = msgReceivers = new List<string>();
+                    List<string> msgReceivers = new List<string>();
                     //需要签收同时签收为空才通知签收人
                     if (feeConfig.FeeMsgCtrRecOP)
                     {
@@ -658,7 +658,7 @@ namespace ZalvoLio.BLL
                         SourceType = MessageSourceType.费用,
                         SourceTypeID = feeInfo.TypeID
                     };
-                    List<string> msgReceivers = msgReceivers = new List<string>();
+                    List<string> msgReceivers = new List<string>();
                     //需要签收同时签收为空才通知签收人
                     if (feeConfig.FeeMsgCtrRecOP)
                     {
