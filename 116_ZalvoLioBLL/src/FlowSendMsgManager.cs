@@ -289,10 +289,10 @@ namespace ZalvoLio.BLL
             // Handles one approver's decision on a contract. fe.Opinion selects the branch, and it
             // must be exactly "Yes", "No" or "Null" (ordinal, case-sensitive). Any other value
             // sends nothing.
-            ContractManager CCM = new ContractManager();
+            ContractManager contractManager = new ContractManager();
             // The contract is loaded again by ID, so CheckStatus reflects the state after this
             // decision has been stored. The "all approved" branch depends on that.
-            ContractDetail cd = CCM.GetConractDetails(fe.CoObjectID);
+            ContractDetail cd = contractManager.GetConractDetails(fe.CoObjectID);
             StringBuilder builder = new StringBuilder();
             if (fe != null&&cd!=null)
             {
@@ -450,7 +450,7 @@ namespace ZalvoLio.BLL
                         // These fields stay changed on the shared model from this point on.
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = "0000000000";
+                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -489,8 +489,8 @@ namespace ZalvoLio.BLL
             // Handles one signer's response on a contract. "Yes" tells the creator the contract
             // was signed, and "Null" tells the creator that a remark was made without signing.
             // Other opinions send nothing, including "No".
-            ContractManager CCM = new ContractManager();
-            ContractDetail cd = CCM.GetConractDetails(fe.CoObjectID);
+            ContractManager contractManager = new ContractManager();
+            ContractDetail cd = contractManager.GetConractDetails(fe.CoObjectID);
             StringBuilder builder = new StringBuilder();
             if (fe != null && cd != null)
             {
@@ -551,8 +551,8 @@ namespace ZalvoLio.BLL
         {
             // Handles one approver's decision on an activity. Unlike the contract version, most
             // notifications are controlled by ActivityConfigInfo switches.
-            ActivityManager ACRM = new ActivityManager();
-            ActivityDetail ad = ACRM.GetActivityDetail(fe.CoObjectID);
+            ActivityManager activityManager = new ActivityManager();
+            ActivityDetail ad = activityManager.GetActivityDetail(fe.CoObjectID);
             // The configuration is read once here. Some checks below call ConfigBuilder.Create
             // again, which reads the setting at that later moment.
             ActivityConfigInfo activityModel = ConfigBuilder.Create<ActivityConfigInfo>();
@@ -725,7 +725,7 @@ namespace ZalvoLio.BLL
                     {
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = "0000000000";
+                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -765,8 +765,8 @@ namespace ZalvoLio.BLL
         public void ActivitySignSend(FlowCoEmployeeInfo fe)
         {
             // Handles one signer's response on an activity, controlled by ActivityConfigInfo.
-            ActivityManager ACRM = new ActivityManager();
-            ActivityDetail ad = ACRM.GetActivityDetail(fe.CoObjectID);
+            ActivityManager activityManager = new ActivityManager();
+            ActivityDetail ad = activityManager.GetActivityDetail(fe.CoObjectID);
             StringBuilder builder = new StringBuilder();
             if (fe != null && ad != null)
             {
@@ -804,7 +804,7 @@ namespace ZalvoLio.BLL
                     // ActivityMsgCtrRecOKOP is on and IsSignedSend returns true for this activity.
                     if(activityConfigModel.ActivityMsgCtrRecOKOP)
                      {
-                            if (ACRM.IsSignedSend(ad.TypeID, CrmBizObjectType.Activity))
+                            if (activityManager.IsSignedSend(ad.TypeID, CrmBizObjectType.Activity))
                             {
                                 // A new builder is used so the text of the single-signature
                                 // message is not carried over.
@@ -814,7 +814,7 @@ namespace ZalvoLio.BLL
                                 // The summary is sent from the fixed administrator sender, but
                                 // MsgType stays Remind.
                                 model.SenderName = "管理员";
-                                model.SenderTypeID = "0000000000";
+                                model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                 builder.Append("所有签收人都已经签收。");
                                 builder.Append("活动的基本信息：【活动主题】" + ad.Subject);
                                     builder.Append("【提交人】" + ad.CreatorName);
@@ -856,9 +856,9 @@ namespace ZalvoLio.BLL
         {
             // Handles one approver's decision on a quotation. No configuration switches are
             // involved, and every notification is unconditional.
-            PriceManager PM = new PriceManager();
+            PriceManager priceManager = new PriceManager();
             // This runs before the null guard, so fe must not be null when the method is called.
-            PriceDetail pd = PM.GetDetailsInfo(fe.CoObjectID);
+            PriceDetail pd = priceManager.GetDetailsInfo(fe.CoObjectID);
             if (fe != null && pd != null)
             {
                 #region
@@ -966,7 +966,7 @@ namespace ZalvoLio.BLL
                     {
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = "0000000000";
+                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -1002,8 +1002,8 @@ namespace ZalvoLio.BLL
         {
             // Handles one signer's response on a quotation. Only "Yes" and "Null" notify the
             // creator.
-            PriceManager PM = new PriceManager();
-            PriceDetail pd = PM.GetDetailsInfo(fe.CoObjectID);
+            PriceManager priceManager = new PriceManager();
+            PriceDetail pd = priceManager.GetDetailsInfo(fe.CoObjectID);
             StringBuilder builder = new StringBuilder();
             if (fe != null && pd != null)
             {
@@ -1221,7 +1221,7 @@ namespace ZalvoLio.BLL
                     {
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = "0000000000";
+                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -1307,7 +1307,7 @@ namespace ZalvoLio.BLL
                                 nlst.Clear();
                                 nlst.Add(fd.CreatorTypeID);
                                 model.SenderName = "管理员";
-                                model.SenderTypeID = "0000000000";
+                                model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                 builder.Append("所有签收人都已经签收。");
                                 builder.Append("费用的基本信息：【活动主题】" + fd.Subject);
                                     builder.Append("【提交人】" + fd.CreatorName);
