@@ -100,7 +100,7 @@ namespace ZalvoLio.BLL
                 });
                 if (!string.IsNullOrEmpty(deletedAnnexLst))
                 {
-                    lstAnnex = lstAnnex.Where(a => (!deletedAnnexLst.Split(',').Select(b => b).Contains(a.ID.Value.ToString()))).ToList();
+                    lstAnnex = lstAnnex.Where(a => (!deletedAnnexLst.Split(',').Contains(a.ID.Value.ToString()))).ToList();
                 }
             }
 
@@ -256,15 +256,15 @@ namespace ZalvoLio.BLL
         public void SendMailMsg(List<string> Receiver, List<string> ReceiveMailID, string EmailSubject)
         {
             if (Receiver.Count == 0 || Receiver.Count != ReceiveMailID.Count) { return; }
-            MessageManager msgB = new MessageManager();
+            MessageManager messageManager = new MessageManager();
             for (int i = 0; i < Receiver.Count; i++)
             {
-                msgB.Send(new CrmImMessageInfo()
+                messageManager.Send(new CrmImMessageInfo()
                 {
                     Content = "邮件通知：" + this.CurrentUserInfo.Name + "于" + DateTime.Now + "给你发送了邮件,邮件名称：" + EmailSubject + "『[RESLINK:查看详情|" + ReceiveMailID[i] + "|" + (int)CrmBizObjectType.SGL_InsideMail + "|false]』",
                     MsgType = MessageType.Normal,
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.Email,
