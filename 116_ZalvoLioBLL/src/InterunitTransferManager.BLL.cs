@@ -67,7 +67,7 @@ namespace ZalvoLio.BLL
                     CrmImMessageInfo messageInfo = new CrmImMessageInfo()
                     {
                         IsRead = false,
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         SenderName = "管理员",
                         Content = "移交客户资料通知：" + this.CurrentUserInfo.Name + "于 " + DateTime.Now.ToString() + " 移交了 " + typeIds.Count.ToString() + " 个客户给你",
                         BeginSendTime=System.DateTime.Now,
