@@ -107,7 +107,7 @@ namespace ZalvoLio.BLL
                     message = new CrmImMessageInfo();
                     message.MsgType = MessageType.System;
                     message.SenderName = "管理员";
-                    message.SenderTypeID = "0000000000";
+                    message.SenderTypeID = ConstDefined.AdminTypeID;
                     message.BeginSendTime = DateTime.Now;
                     message.IsRead = false;
                     message.SourceType = MessageSourceType.事件目标;
@@ -195,7 +195,7 @@ namespace ZalvoLio.BLL
                     message = new CrmImMessageInfo();
                     message.MsgType = MessageType.System;
                     message.SenderName = "管理员";
-                    message.SenderTypeID = "0000000000";
+                    message.SenderTypeID = ConstDefined.AdminTypeID;
                     message.BeginSendTime = DateTime.Now;
                     message.IsRead = false;
                     message.SourceType = MessageSourceType.事件目标;
@@ -414,7 +414,7 @@ namespace ZalvoLio.BLL
                     message = new CrmImMessageInfo();
                     message.MsgType = MessageType.System;
                     message.SenderName = "管理员";
-                    message.SenderTypeID = "0000000000";
+                    message.SenderTypeID = ConstDefined.AdminTypeID;
                     message.BeginSendTime = DateTime.Now;
                     message.IsRead = false;
                     message.SourceType = MessageSourceType.事件目标;
@@ -980,7 +980,7 @@ namespace ZalvoLio.BLL
                 MsgType = MessageType.System,
                 Content = "由【" + mytask.CreatorName + "】创建的目标：【 " + mytask.Subject + " 】协同人" + base.CurrentUserInfo.Name + "设置了完成,批注如下："+content+"『[RESLINK:查看详情|" + mytask.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』",
                 SenderName = "管理员",
-                SenderTypeID = "0000000000",
+                SenderTypeID = ConstDefined.AdminTypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
                 SourceType = MessageSourceType.工作总结目标意见,
@@ -1033,7 +1033,7 @@ namespace ZalvoLio.BLL
                         MsgType = MessageType.System,
                         Content = "由 【" + mytask.CreatorName + "】创建的目标：【 " + mytask.Subject + " 】有了新的批注：" + postil.Content+"『[RESLINK:查看详情|"+mytask.TypeID+"|"+(int)CrmBizObjectType.MyTask+"]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.工作总结目标意见,
@@ -1120,7 +1120,7 @@ namespace ZalvoLio.BLL
                         MsgType = MessageType.System,
                         Content = "由：" + mytask.CreatorName + "创建的目标：【 " + mytask.Subject + " 】有了新的总结批注：" + postil.Content + "『[RESLINK:查看详情|" + mytask.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.工作总结意见,
@@ -1176,16 +1176,16 @@ namespace ZalvoLio.BLL
                 // For yearly, quarterly and monthly goals the end date stays equal to the start
                 // date, so only daily and weekly goals get a real range here. A weekly range
                 // covers 7 days, e.g. a start of 2024-08-11 gives an end of 2024-08-17.
-                DateTime endateTime = tartgetDate;
+                DateTime endDateTime = tartgetDate;
                 if (taskType == TaskType.Day)
                 {
-                    endateTime = tartgetDate;
+                    endDateTime = tartgetDate;
                 }
                 else if (taskType == TaskType.Week)
                 {
-                    endateTime = tartgetDate.AddDays(6);
+                    endDateTime = tartgetDate.AddDays(6);
                 }
-                DataTable dt = DAL.SelectMyTaskPostilComment(myTaskTypeId, targetCreator, tartgetDate, endateTime, taskType);
+                DataTable dt = DAL.SelectMyTaskPostilComment(myTaskTypeId, targetCreator, tartgetDate, endDateTime, taskType);
 
                 List<CommentInfo> comments = new List<CommentInfo>();
                 foreach (DataRow row in dt.Rows)
@@ -1221,14 +1221,14 @@ namespace ZalvoLio.BLL
                 tartgetDate = TaskDateTranslate(taskType, tartgetDate);
                 // This follows the same range rule as GetMyTaskCommentList. Weekly goals span
                 // start + 6 days, and every other type passes a single date.
-                DateTime endateTime = tartgetDate;
+                DateTime endDateTime = tartgetDate;
                 if (taskType == TaskType.Day)
                 {
-                    endateTime = tartgetDate;
+                    endDateTime = tartgetDate;
                 }
                 else if (taskType == TaskType.Week)
                 {
-                    endateTime = tartgetDate.AddDays(6);
+                    endDateTime = tartgetDate.AddDays(6);
                 }
 
                 // With a form, the summary id comes from the form value's ID. If no value is
@@ -1242,7 +1242,7 @@ namespace ZalvoLio.BLL
                     }
                 }
 
-                DataTable dt = DAL.SelectMyTaskSummaryCommentList(summaryId, targetCreator, tartgetDate, endateTime, taskType, formid);
+                DataTable dt = DAL.SelectMyTaskSummaryCommentList(summaryId, targetCreator, tartgetDate, endDateTime, taskType, formid);
 
                 List<CommentInfo> comments = new List<CommentInfo>();
                 foreach (DataRow row in dt.Rows)
