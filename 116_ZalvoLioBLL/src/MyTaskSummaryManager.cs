@@ -67,34 +67,34 @@ namespace ZalvoLio.BLL
                 MyTaskManager mtmgr = new MyTaskManager();
                 // The current user is never notified. Someone who is both creator and co-worker
                 // gets added twice.
-                var notityUser = new List<string>();
+                var notifyUsers = new List<string>();
                 var taskInfo = mtmgr.GetMyTask(summary.TaskTypeID);
                 foreach (var item in mtmgr.GetMyTaskCoEmployeeList(ActionCoEmployeeType.MainCreator, summary.TaskTypeID))
                 {
                     if (item.EmployeeTypeID != CurrentUserInfo.TypeID)
-                        notityUser.Add(item.EmployeeTypeID);
+                        notifyUsers.Add(item.EmployeeTypeID);
                 }
                 foreach (var item in mtmgr.GetMyTaskCoEmployeeList(ActionCoEmployeeType.CoWorker, summary.TaskTypeID))
                 {
                     if (item.EmployeeTypeID != CurrentUserInfo.TypeID)
-                        notityUser.Add(item.EmployeeTypeID);
+                        notifyUsers.Add(item.EmployeeTypeID);
                 }
 
-                if (notityUser != null && notityUser.Count > 0)
+                if (notifyUsers != null && notifyUsers.Count > 0)
                 {
                     CrmImMessageInfo message = new CrmImMessageInfo()
                     {
                         MsgType = MessageType.System,
-                        Content = "目标总结通知：" + CurrentUserInfo.Name + "于" + System.DateTime.Now.ToShortDateString() + "新增了对目标【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + 16 + "]』",
+                        Content = "目标总结通知：" + CurrentUserInfo.Name + "于" + System.DateTime.Now.ToShortDateString() + "新增了对目标【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.MyTaskSummary,
                         SourceTypeID = summary.TaskTypeID,
                     };
                     // Send failures do not undo the summary that was already saved.
-                    new MessageManager().SendWithoutException(message, notityUser);
+                    new MessageManager().SendWithoutException(message, notifyUsers);
                 }
             }
             catch (CrmCustomException)
@@ -168,33 +168,33 @@ namespace ZalvoLio.BLL
                     DAL.InsertMyTaskSummary(summary);
                 }
                 MyTaskManager mtmgr = new MyTaskManager();
-                var notityUser = new List<string>();
+                var notifyUsers = new List<string>();
                 var taskInfo = mtmgr.GetMyTask(summary.TaskTypeID);
                 foreach (var item in mtmgr.GetMyTaskCoEmployeeList(ActionCoEmployeeType.MainCreator, summary.TaskTypeID))
                 {
                     if (item.EmployeeTypeID != CurrentUserInfo.TypeID)
-                        notityUser.Add(item.EmployeeTypeID);
+                        notifyUsers.Add(item.EmployeeTypeID);
                 }
                 foreach (var item in mtmgr.GetMyTaskCoEmployeeList(ActionCoEmployeeType.CoWorker, summary.TaskTypeID))
                 {
                     if (item.EmployeeTypeID != CurrentUserInfo.TypeID)
-                        notityUser.Add(item.EmployeeTypeID);
+                        notifyUsers.Add(item.EmployeeTypeID);
                 }
 
-                if (notityUser != null && notityUser.Count > 0)
+                if (notifyUsers != null && notifyUsers.Count > 0)
                 {
                     CrmImMessageInfo message = new CrmImMessageInfo()
                     {
                         MsgType = MessageType.System,
-                        Content = "日程总结通知：" + CurrentUserInfo.Name + "于" + System.DateTime.Now.ToShortDateString() + "新增了对日程【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + 16 + "]』",
+                        Content = "日程总结通知：" + CurrentUserInfo.Name + "于" + System.DateTime.Now.ToShortDateString() + "新增了对日程【 " + taskInfo.Subject + " 】的总结，现通知你。 『[RESLINK:查看详情|" + taskInfo.TypeID + "|" + (int)CrmBizObjectType.MyTask + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.MyTaskSummary,
                         SourceTypeID = summary.TaskTypeID,
                     };
-                    new MessageManager().SendWithoutException(message, notityUser);
+                    new MessageManager().SendWithoutException(message, notifyUsers);
                 }
             }
             catch (CrmCustomException)
