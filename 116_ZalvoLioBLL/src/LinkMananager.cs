@@ -420,7 +420,7 @@ namespace ZalvoLio.BLL
                             ReciveTypeID = CurrentUserInfo.TypeID,//当前用户作为提醒接收者
                             RemindMail = string.Empty,//提醒邮箱
                             IsRemindToMobile = false,//是否提醒到手机
-                            MsgContent = "生日提醒：联系人“" + newInfo.Name + "”今天生日 ,『[RESLINK:查看详情|" + newInfo.TypeID + "|" + 12 + "]』"
+                            MsgContent = "生日提醒：联系人“" + newInfo.Name + "”今天生日 ,『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Linkman + "]』"
                         }, true);
                     }
                 }
