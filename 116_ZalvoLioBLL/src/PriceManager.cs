@@ -587,7 +587,7 @@ namespace ZalvoLio.BLL
                     SourceType = MessageSourceType.Price,
                     SourceTypeID = model.TypeID
                 };
-                List<string> recLst = recLst = new List<string>();
+                List<string> recLst = new List<string>();
                 if (relation != null && !string.IsNullOrWhiteSpace(relation.Signed))
                 {
                     // Signer IDs are split on commas as they are, without trimming. An input like
@@ -1047,7 +1047,7 @@ namespace ZalvoLio.BLL
                             MsgType = MessageType.System,
                             Content = "报价【 " + info.Subject + " 】有了新的批注：" + commentInfo.Content + "『[RESLINK:查看详情|" + info.TypeID + "|" + Convert.ToInt32(CrmBizObjectType.Price) + "]』",
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.PriceComment,
@@ -1189,10 +1189,10 @@ namespace ZalvoLio.BLL
         {
             if (detailFileds != null && detailFileds.Count > 0)
             {
-                Dictionary<string, string> prodcutDetailDictonary = new ZalvoLio.PubBusiness.Template.TemplateFieldManager(CurrentUserInfo).GetFieldNameDicts(
+                Dictionary<string, string> productDetailDictionary = new ZalvoLio.PubBusiness.Template.TemplateFieldManager(CurrentUserInfo).GetFieldNameDicts(
                     new FieldTemplateFilterBase() { CobjectType = CrmBizObjectType.Product, TemplateId = 1, FieldTemplateKeyType = FieldTemplateKeyType.CoTableField },
                     new List<string>(ProductFieldNameKeys.Values));
-                if (prodcutDetailDictonary != null && prodcutDetailDictonary.Count > 0)
+                if (productDetailDictionary != null && productDetailDictionary.Count > 0)
                 {
                     foreach (var item in detailFileds)
                     {
@@ -1210,7 +1210,7 @@ namespace ZalvoLio.BLL
                         string nameKey;
                         if (ProductFieldNameKeys.TryGetValue(key, out nameKey))
                         {
-                            item.TagObjectValue = prodcutDetailDictonary[nameKey];
+                            item.TagObjectValue = productDetailDictionary[nameKey];
                         }
                         item.SortOrder = index + 1;
                     }
