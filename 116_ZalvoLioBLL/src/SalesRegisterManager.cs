@@ -772,7 +772,7 @@ namespace ZalvoLio.BLL
                                                             "『[RESLINK:查看详情|" + model.TypeID + "|" + (int)CrmBizObjectType.SalesRegister + "]』",
                             SenderName = "管理员",//发送者姓名
                             //发送者类型
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             //提醒时间
                             BeginSendTime = Convert.ToDateTime(typeId),
                             //已读状态
@@ -809,7 +809,7 @@ namespace ZalvoLio.BLL
                                                             "『[RESLINK:查看详情|" + model.TypeID + "|" + (int)CrmBizObjectType.SalesRegister + "]』",
                             SenderName = "管理员",//发送者姓名
                             //发送者类型
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             //提醒时间
                             BeginSendTime = Convert.ToDateTime(typeId),
                             //已读状态
@@ -1138,7 +1138,7 @@ namespace ZalvoLio.BLL
                         row[ "交易金额" ] = customerActiveStatisticsInfo.ExchangeSum;
 
                         ResultSumCount += customerActiveStatisticsInfo.ExchangeCount;
-                        ResultSumMoney += (decimal)customerActiveStatisticsInfo.ExchangeSum;
+                        ResultSumMoney += customerActiveStatisticsInfo.ExchangeSum;
 
                         result.Rows.Add( row );
                     }
@@ -1314,7 +1314,7 @@ namespace ZalvoLio.BLL
                         row[ "产品总金额" ] = productExchangeStatisticsInfo.ProductTotalAmount;
                         row[ "交易记录总数" ] = productExchangeStatisticsInfo.ExchangeCount;
 
-                        ResultSumProductCount += (decimal)productExchangeStatisticsInfo.ProductCount;
+                        ResultSumProductCount += productExchangeStatisticsInfo.ProductCount;
                         ResultSumProductTotalAmount += productExchangeStatisticsInfo.ProductTotalAmount;
                         ResultSumExchangeCount += productExchangeStatisticsInfo.ExchangeCount;
 
