@@ -295,10 +295,10 @@ namespace ZalvoLio.BLL
 
                     #region 添加产品信息
                     //删除关联产品信息
-                    ProductManagerDAL productManagerDAL2 = new ProductManagerDAL();
+                    ProductManagerDAL productManagerDAL = new ProductManagerDAL();
                     // Products are fully replaced on every edit. An empty or null selection leaves
                     // the opportunity with no products.
-                    productManagerDAL2.DeleteProduct(salesTask.TypeID, CrmBizObjectType.SalesTask);
+                    productManagerDAL.DeleteProduct(salesTask.TypeID, CrmBizObjectType.SalesTask);
 
                     if (selProducts != null && selProducts.Count > 0)
                     {
@@ -308,7 +308,7 @@ namespace ZalvoLio.BLL
                             seleProduct.Price = seleProduct.Price == null ? 0 : seleProduct.Price;
                             seleProduct.TotalPrice = seleProduct.TotalPrice == null ? 0 : seleProduct.TotalPrice;
                             seleProduct.Discount = seleProduct.Discount == null ? 0 : seleProduct.Discount;
-                            productManagerDAL2.InsertProduct(salesTask.TypeID, seleProduct, CrmBizObjectType.SalesTask);
+                            productManagerDAL.InsertProduct(salesTask.TypeID, seleProduct, CrmBizObjectType.SalesTask);
                         }
                     }
                     #endregion
@@ -334,7 +334,7 @@ namespace ZalvoLio.BLL
                     recvrs = new List<string>();
                     msg.MsgType = MessageType.Info;
                     msg.SenderName = "管理员";
-                    msg.SenderTypeID = "0000000000";
+                    msg.SenderTypeID = ConstDefined.AdminTypeID;
                     msg.BeginSendTime = DateTime.Now;
                     msg.IsRead = false;
                     msg.SourceType = MessageSourceType.SalesLeadExcutorInSalesTask;
@@ -368,10 +368,10 @@ namespace ZalvoLio.BLL
                     recvrs.Clear();
                     // Signed is split without removing empty entries or trimming. Only the current
                     // user's own key is filtered out.
-                    foreach (string str1 in relation.Signed.Split(','))
+                    foreach (string signerId in relation.Signed.Split(','))
                     {
-                        if (CurrentUserInfo.TypeID != str1)
-                            recvrs.Add(str1);
+                        if (CurrentUserInfo.TypeID != signerId)
+                            recvrs.Add(signerId);
                     }
                     if (recvrs != null && recvrs.Count > 0)
                     {
@@ -646,7 +646,7 @@ namespace ZalvoLio.BLL
                         MsgType = MessageType.Info,
                         Content = "跟单【 " + salesTaskInfo.Subject + " 】有了新的批注：" + commentInfo.Content + "『[RESLINK:查看详情|" + commentInfo.TypeID + "|" + (int)(CrmBizObjectType.SalesTask) + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",//admin
+                        SenderTypeID = ConstDefined.AdminTypeID,//admin
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.SalesTaskPostillInSalesTask,
@@ -874,7 +874,7 @@ namespace ZalvoLio.BLL
 
             salesTarget.CreatorTypeID = CurrentUserInfo.TypeID;
 
-            int finsishYear, daysInMonth;
+            int finishYear, daysInMonth;
             string finishWeek;
 
             switch (salesTarget.Flag.HasValue ? salesTarget.Flag.Value : 1)
@@ -912,8 +912,8 @@ namespace ZalvoLio.BLL
                     }
                     break;
                 case 3:
-                    finsishYear = salesTarget.Nian.Value;
-                    daysInMonth = DateTime.DaysInMonth(finsishYear, salesTarget.Yue.Value);
+                    finishYear = salesTarget.Nian.Value;
+                    daysInMonth = DateTime.DaysInMonth(finishYear, salesTarget.Yue.Value);
                     // Yue keeps its value for a monthly target, while Ji and Zhou are set to 0.
                     salesTarget.Subject = salesTarget.Nian + "年第" + salesTarget.Yue + "月任务";
                     salesTarget.Ji = 0;
@@ -1222,7 +1222,7 @@ namespace ZalvoLio.BLL
                         CrmImMessageInfo msg = new CrmImMessageInfo();
                         msg.MsgType = MessageType.Info;
                         msg.SenderName = "管理员";
-                        msg.SenderTypeID = "0000000000";
+                        msg.SenderTypeID = ConstDefined.AdminTypeID;
                         msg.BeginSendTime = DateTime.Now;
                         msg.IsRead = false;
                         msg.SourceType = MessageSourceType.SaleTaskMove;
@@ -1794,7 +1794,7 @@ namespace ZalvoLio.BLL
                             MsgType = MessageType.Info,
                             Content = "购买意向为：【 " + salesTaskInfo.Subject + " 】的跟单有了新的进展" + "『[RESLINK:查看详情|" + salesTaskInfo.TypeID + "|" + (int)(CrmBizObjectType.SalesTask) + "]』",
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.SalesLeadExcutorInSalesTask,
