@@ -74,12 +74,12 @@ namespace ZalvoLio.BLL
 
                 //如果允许日程生成目标，则创建目标并关联日程
                 ZalvoLio.Model.MyTaskDetailInfo myTask = null;
-                RightManager ma = new RightManager();
+                RightManager rightManager = new RightManager();
                 //是否允许在日程中创建目标
-                ZalvoLio.Model.OperationRightType right = ma.GetOperationRight(ZalvoLio.Model.RightModuleOpType.CrmSchedule, "");
+                ZalvoLio.Model.OperationRightType right = rightManager.GetOperationRight(ZalvoLio.Model.RightModuleOpType.CrmSchedule, "");
 
                 // This is a bitwise flag test. Other rights bits in the mask do not matter; only
-                // the CreateSchedule bit decides whether the appointment is tied to a daily
+                // the Add bit decides whether the appointment is tied to a daily
                 // target.
                 if ((right & ZalvoLio.Model.OperationRightType.Add) == ZalvoLio.Model.OperationRightType.Add)
                 {
@@ -111,22 +111,22 @@ namespace ZalvoLio.BLL
                 }
                 SetScheduleCoEmployee(newInfo.TypeID, ZalvoLio.Model.ActionCoEmployeeType.Receiver, receiverLst); //插入抄送人信息
 
-                AssociatedObjectManager objectMag = new AssociatedObjectManager();
-                objectMag.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.Interunit, interunitLst);  //插入相关客户信息
-                objectMag.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.MyTask, eventTaskLst);     //插入相关事件信息
-                objectMag.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.SalesTask, salesTaskLst); //插入相关销售任务信息
+                AssociatedObjectManager objectManager = new AssociatedObjectManager();
+                objectManager.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.Interunit, interunitLst);  //插入相关客户信息
+                objectManager.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.MyTask, eventTaskLst);     //插入相关事件信息
+                objectManager.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.SalesTask, salesTaskLst); //插入相关销售任务信息
 
                 #region send message
                 //新建自动发送System写作消息 寄给抄送人
                 if (receiverLst.Count > 0)
                 {
-                    MessageManager msgMag = new MessageManager();
-                    msgMag.SendWithoutException(new ZalvoLio.Model.CrmImMessageInfo
+                    MessageManager messageManager = new MessageManager();
+                    messageManager.SendWithoutException(new ZalvoLio.Model.CrmImMessageInfo
                     {
                         MsgType = ZalvoLio.Model.MessageType.System,
                         Content = "新日程通知：" + CurrentUserInfo.Name + "于" + DateTime.Now + "新增了一个日程：【 " + newInfo.Subject + " 】指定抄送给你『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)ZalvoLio.Model.CrmBizObjectType.Schedule + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = ZalvoLio.Model.MessageSourceType.Schedule,
@@ -213,16 +213,16 @@ namespace ZalvoLio.BLL
                 coobjectDal.BatchSaveCoObject(ZalvoLio.Model.CrmBizObjectType.Schedule, newInfo.TypeID, ZalvoLio.Model.CrmBizObjectType.SalesTask, salesTaskLst);
 
                 #region send message
-                MessageManager msgMag = new MessageManager();
+                MessageManager messageManager = new MessageManager();
                 //修改自动发送System写作消息 发送给抄送人
-                msgMag.Remove(ZalvoLio.Model.MessageSourceType.Schedule, newInfo.TypeID);
+                messageManager.Remove(ZalvoLio.Model.MessageSourceType.Schedule, newInfo.TypeID);
                 if (receiverLst.Count > 0)
                 {
                     ZalvoLio.Model.CrmImMessageInfo imMessageInfo = new ZalvoLio.Model.CrmImMessageInfo
                     {
                         MsgType = ZalvoLio.Model.MessageType.System,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = ZalvoLio.Model.MessageSourceType.Schedule,
@@ -237,7 +237,7 @@ namespace ZalvoLio.BLL
                     content.Append("【 " + newInfo.Subject + " 】指定给你：");
                     content.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)ZalvoLio.Model.CrmBizObjectType.Schedule + "]』");
                     imMessageInfo.Content = content.ToString();
-                    msgMag.SendWithoutException(imMessageInfo, receiverLst, false, false);
+                    messageManager.SendWithoutException(imMessageInfo, receiverLst, false, false);
                 }
                 #endregion
 
@@ -499,19 +499,19 @@ namespace ZalvoLio.BLL
             }
             if (!newInfo.IsRemind.HasValue)
             {
-                newInfo.IsRemind = new bool?(false);
+                newInfo.IsRemind = false;
             }
             if (!newInfo.HaveSendAlert.HasValue)
             {
-                newInfo.HaveSendAlert = new bool?(false);
+                newInfo.HaveSendAlert = false;
             }
             if (!newInfo.IsCycleRemind.HasValue)
             {
-                newInfo.IsCycleRemind = new bool?(false);
+                newInfo.IsCycleRemind = false;
             }
             if (!newInfo.CycleDay.HasValue)
             {
-                newInfo.CycleDay = new int?(0);
+                newInfo.CycleDay = 0;
             }
             if (!newInfo.CycleTime.HasValue)
             {
@@ -539,7 +539,7 @@ namespace ZalvoLio.BLL
             }
             if (!newInfo.IsRemindToMobile.HasValue)
             {
-                newInfo.IsRemindToMobile = new bool?(false);
+                newInfo.IsRemindToMobile = false;
             }
             if (string.IsNullOrWhiteSpace(newInfo.Result))
             {
@@ -549,7 +549,7 @@ namespace ZalvoLio.BLL
             {
                 // New appointments are open by default, unlike the other flags, which default to
                 // false.
-                newInfo.IsOpen = new bool?(true);
+                newInfo.IsOpen = true;
             }
             if (string.IsNullOrWhiteSpace(newInfo.Content))
             {
@@ -888,7 +888,7 @@ namespace ZalvoLio.BLL
                     Content = "由：" + info.CreatorName + "创建的日程：【 " + info.Subject + " 】有了新的批注："
                                 + postil.Content + " 『[RESLINK:查看详情|" + info.TypeID + "|" + (int)ZalvoLio.Model.CrmBizObjectType.Schedule + "]』",
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = ZalvoLio.Model.MessageSourceType.ScheduleComment,
