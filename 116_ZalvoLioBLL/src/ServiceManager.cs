@@ -661,7 +661,7 @@ namespace ZalvoLio.BLL
                      messageReceivers = new List<string>();
                     im.MsgType = MessageType.Auto;
                     im.SenderName = "管理员";
-                    im.SenderTypeID = "0000000000";
+                    im.SenderTypeID = ConstDefined.AdminTypeID;
                     im.BeginSendTime = DateTime.Now;
                     im.IsRead = false;
                     im.SourceType = MessageSourceType.Services;
@@ -926,7 +926,7 @@ namespace ZalvoLio.BLL
                         Content = " 服务【 " + serviceInfo.Subject + " 】有了新的批注：" + commentInfo.Content + "『[RESLINK:查看详情|" + commentInfo.TypeID + "|"
                         + (int)CrmBizObjectType.Services + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.ServicesComment,
@@ -1021,7 +1021,7 @@ namespace ZalvoLio.BLL
                 CrmImMessageInfo im = new CrmImMessageInfo();
                 im.MsgType = MessageType.Auto;
                 im.SenderName = "管理员";
-                im.SenderTypeID = "0000000000";
+                im.SenderTypeID = ConstDefined.AdminTypeID;
                 im.BeginSendTime = DateTime.Now;
                 im.IsRead = false;
                 im.SourceType = MessageSourceType.Services;
@@ -1150,7 +1150,7 @@ namespace ZalvoLio.BLL
                 // JsonSerializer.
                 var filter =
                     jsonHelper.Deserialize<ServiceFilter>(new JsonTextReader(new StringReader(JSONFilter)));
-                var DataTable = new ServiceManagerDAL().SelectServiceExportList(filter, pageIndex, pageSize, returnAll);
+                var serviceTable = new ServiceManagerDAL().SelectServiceExportList(filter, pageIndex, pageSize, returnAll);
                 //创建可选择的列
                 foreach (var item in ColumnName)
                 {
@@ -1160,17 +1160,17 @@ namespace ZalvoLio.BLL
                         dt.Columns.Add(GetColumnCHNName(item), typeof(object));
                 }
                 //写入值
-                foreach (DataRow drow in DataTable.Rows)
+                foreach (DataRow drow in serviceTable.Rows)
                 {
                     var ndrow = dt.NewRow();
                     foreach (var item in ColumnName)
                     {
                         string itemChnName = GetColumnCHNName(item);
-                        if (DataTable.Columns.Contains(item) && dt.Columns.Contains(itemChnName))
+                        if (serviceTable.Columns.Contains(item) && dt.Columns.Contains(itemChnName))
                         {
                             ndrow[GetColumnCHNName(item)] = drow[item];
                         }
-                        else if (DataTable.Columns.Contains("ServiceState") && dt.Columns.Contains(itemChnName))
+                        else if (serviceTable.Columns.Contains("ServiceState") && dt.Columns.Contains(itemChnName))
                         {
                             ndrow[GetColumnCHNName(item)] = drow["ServiceState"];
                         }
