@@ -50,7 +50,7 @@ namespace ZalvoLio.BLL
                 list = new ListAndTotalCount<MyTaskBaseInfo>();
                 list.List = new List<MyTaskBaseInfo>();
                 // The count is widened to long to fit ListAndTotalCount.TotalCount.
-                list.TotalCount = (int)recordCount;
+                list.TotalCount = recordCount;
 
                 // The total comes from the out parameter, not from the rows, so it can exceed the
                 // number of items in this page; an empty page still carries the full count.
@@ -103,7 +103,7 @@ namespace ZalvoLio.BLL
                 if (dt.Rows.Count > 0)
                 {
                     //记录总数
-                    list.TotalCount = (int)Convert.ToInt32(dt.Rows[0]["RecordCount"]);
+                    list.TotalCount = Convert.ToInt32(dt.Rows[0]["RecordCount"]);
 
                     foreach (DataRow item in dt.Rows)
                     {
@@ -160,11 +160,11 @@ namespace ZalvoLio.BLL
                     if (dt.Columns.Contains("RecordCount"))
                     {
                         //记录总数
-                        list.TotalCount = (int)Convert.ToInt32(dt.Rows[0]["RecordCount"]);
+                        list.TotalCount = Convert.ToInt32(dt.Rows[0]["RecordCount"]);
                     }
                     else
                     {
-                        list.TotalCount = (int)dt.Rows.Count;
+                        list.TotalCount = dt.Rows.Count;
                     }
 
                     foreach (DataRow row in dt.Rows)
