@@ -94,11 +94,11 @@ namespace ZalvoLio.BLL
 
                 //验证发送消息权限是否已被禁用
 
-                RightManager right = new RightManager();
+                RightManager rightManager = new RightManager();
 
                 // A missing right raises CrmRightException. SendWithoutException turns that one
                 // case into a false return.
-                if (!right.HasOperationRight(RightModuleSpecialType.IM掉线短信发送权限))
+                if (!rightManager.HasOperationRight(RightModuleSpecialType.IM掉线短信发送权限))
 
                     throw new CrmRightException("对不起，您没有发送消息的权限。");
 
@@ -459,7 +459,7 @@ namespace ZalvoLio.BLL
 
 
 
-                return new ListAndTotalCount<CrmImMessageInfo>() { TotalCount = (int)filter.TotalCount.Value, List = list };
+                return new ListAndTotalCount<CrmImMessageInfo>() { TotalCount = filter.TotalCount.Value, List = list };
 
             }
 
