@@ -501,7 +501,7 @@ namespace ZalvoLio.BLL
                     {
                         // With no root found, the always-false condition makes the department tree
                         // return no rows at all, so nothing is listed from outside the root.
-                        worksql = string.Format(" 1=2 ");
+                        worksql = " 1=2 ";
                     }
                     treeTypeInfo = new TreeTypeInfo
                     {
