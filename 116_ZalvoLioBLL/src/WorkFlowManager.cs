@@ -129,14 +129,14 @@ namespace ZalvoLio.BLL
 
                 int deleteAuth = 0;
                 int editAuth = 0;
-                int receiveAuth = 0;
+                int writeAuth = 0;
                 int isSign = 0;
                 if (dtWorkFlow != null && dtWorkFlow.Rows.Count > 0)
                 {
                     foreach (DataRow dr in dtWorkFlow.Rows)
                     {
                         WorkFlowInstanceInfo workflowinstance = new WorkFlowInstanceInfo(dr);
-                        dal.CheckModify(Convert.ToInt32(dr["NodeId"].ToString()), dr["typeId"].ToString(), out editAuth, out deleteAuth, out receiveAuth);
+                        dal.CheckModify(Convert.ToInt32(dr["NodeId"].ToString()), dr["typeId"].ToString(), out editAuth, out deleteAuth, out writeAuth);
                         dal.CheckSign(Convert.ToInt32(dr["NodeId"].ToString()), dr["typeId"].ToString(), out isSign);
                         // Delete rights are normalised to 0/1, with admins always 1. Edit and
                         // write rights are passed through as returned.
@@ -151,7 +151,7 @@ namespace ZalvoLio.BLL
 
                         workflowinstance.IsDelete = deleteAuth;
                         workflowinstance.IsEdit = editAuth;
-                        workflowinstance.IsWrite = receiveAuth;
+                        workflowinstance.IsWrite = writeAuth;
                         workflowinstance.IsSign = isSign;
                         workflowinstance.CoInteruint = this.GetCoInterunit(dr["TypeID"].ToString());
                         workFlowList.Add(workflowinstance);
@@ -1232,11 +1232,11 @@ namespace ZalvoLio.BLL
                 //2.表单字段值
                 if (formValue != null && formValue.Keys.Count > 0)
                 {
-                    FormValueManager fvM = new FormValueManager();
+                    FormValueManager formValueManager = new FormValueManager();
                     // SetDetailValues needs the recordId that SetValue returns, so the detail rows
                     // can only be written after the main values.
-                    int recordId = fvM.SetValue(formId, model.TypeID, FormDataType.LumpSumData, formValue, true);
-                    fvM.SetDetailValues(formId, recordId, model.TypeID, FormDataType.LumpSumData, detailValueXML);
+                    int recordId = formValueManager.SetValue(formId, model.TypeID, FormDataType.LumpSumData, formValue, true);
+                    formValueManager.SetDetailValues(formId, recordId, model.TypeID, FormDataType.LumpSumData, detailValueXML);
                 }
                 else
                 {
@@ -1718,8 +1718,7 @@ namespace ZalvoLio.BLL
                     SourceType = MessageSourceType.WorkFlow,
                     SourceTypeID = CoTypeID
                 };
-                string strContent = "";
-                strContent = "请批示报表申报:【报表主题】" + wfi.Subject + "【申报人】" + wfi.CreatorName + "【申报日期】" + wfi.CreateDate + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
+                string strContent = "请批示报表申报:【报表主题】" + wfi.Subject + "【申报人】" + wfi.CreatorName + "【申报日期】" + wfi.CreateDate + "『[RESLINK:查看详情|" + CoTypeID + "|" + (int)CrmBizObjectType.WF_WorkFlowInstance + "]』";
                 CIMInfo.Content = strContent;
                 new MessageManager().SendWithoutException(CIMInfo, lstIds);
             }
