@@ -999,11 +999,11 @@ namespace ZalvoLio.BLL
         /// </summary>
         public void ClearRecover()
         {
-            List<string> tmepTypeIds;
-            DAL.ClearRecover(out tmepTypeIds);
-            if (tmepTypeIds != null && tmepTypeIds.Count > 0)
+            List<string> removedTypeIds;
+            DAL.ClearRecover(out removedTypeIds);
+            if (removedTypeIds != null && removedTypeIds.Count > 0)
             {
-                new FullIndexManager().Remove(CrmBizObjectType.Interunit, tmepTypeIds);
+                new FullIndexManager().Remove(CrmBizObjectType.Interunit, removedTypeIds);
             }
         }
 
@@ -1258,13 +1258,13 @@ namespace ZalvoLio.BLL
             {
                 List<ConstDefineCustomSettingInfo> list = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Interunit, FieldType = FieldTemplateFieldType.Standard, TemplateId = templateID, TemplateUsedType = FieldTemplateUsedType.Export });
                 DataTable Res = new DataTable();
-                String TableName;
+                String columnCaption;
                 foreach (String s in ColumnName)
                 {
-                    TableName = list.Find(p => p.CoTableField == s).TagObjectValue;
-                    if (!Res.Columns.Contains(TableName))
+                    columnCaption = list.Find(p => p.CoTableField == s).TagObjectValue;
+                    if (!Res.Columns.Contains(columnCaption))
                     {
-                        Res.Columns.Add(TableName, typeof(object));
+                        Res.Columns.Add(columnCaption, typeof(object));
                     }
                 }
 
@@ -1274,10 +1274,10 @@ namespace ZalvoLio.BLL
                     ContactList = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Linkman, FieldType = FieldTemplateFieldType.Standard, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Export });
                     foreach (String s in ContactColumnName)
                     {
-                        TableName = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
-                        if (!Res.Columns.Contains(TableName))
+                        columnCaption = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
+                        if (!Res.Columns.Contains(columnCaption))
                         {
-                            Res.Columns.Add(TableName, typeof(object));
+                            Res.Columns.Add(columnCaption, typeof(object));
                         }
                     }
                 }
@@ -1295,10 +1295,10 @@ namespace ZalvoLio.BLL
                         DataRow dr = Res.NewRow();
                         foreach (String s in ColumnName)
                         {
-                            TableName = list.Find(p => p.CoTableField == s).TagObjectValue;
-                            if (t.GetProperty(s) != null && Res.Columns.Contains(TableName))
+                            columnCaption = list.Find(p => p.CoTableField == s).TagObjectValue;
+                            if (t.GetProperty(s) != null && Res.Columns.Contains(columnCaption))
                             {
-                                dr[TableName] = t.GetProperty(s).GetValue(intInfo, null);
+                                dr[columnCaption] = t.GetProperty(s).GetValue(intInfo, null);
                             }
                         }
                         Res.Rows.Add(dr);
@@ -1314,15 +1314,15 @@ namespace ZalvoLio.BLL
                                 DataRow dr = Res.NewRow();
                                 foreach (String s in ColumnName)
                                 {
-                                    TableName = list.Find(p => p.CoTableField == s).TagObjectValue;
-                                    if (t.GetProperty(s) != null && Res.Columns.Contains(TableName))
+                                    columnCaption = list.Find(p => p.CoTableField == s).TagObjectValue;
+                                    if (t.GetProperty(s) != null && Res.Columns.Contains(columnCaption))
                                     {
-                                        dr[TableName] = t.GetProperty(s).GetValue(intInfo, null);
+                                        dr[columnCaption] = t.GetProperty(s).GetValue(intInfo, null);
                                     }
                                 }
                                 foreach (String s in ContactColumnName)
                                 {
-                                    TableName = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
+                                    columnCaption = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
                                     string prop = s;
                                     if (s == "Sex")
                                     {
@@ -1344,23 +1344,23 @@ namespace ZalvoLio.BLL
                                     {
                                         prop = "BirthDay";
                                     }
-                                    if (lmType.GetProperty(prop) != null && Res.Columns.Contains(TableName))
+                                    if (lmType.GetProperty(prop) != null && Res.Columns.Contains(columnCaption))
                                     {
                                         if (s == "Inactive")
                                         {
                                             var str = lmType.GetProperty(s).GetValue(lmInfo, null).ToString();
                                             if (str == "1")
                                             {
-                                                dr[TableName] = "是";
+                                                dr[columnCaption] = "是";
                                             }
                                             else
                                             {
-                                                dr[TableName] = "否";
+                                                dr[columnCaption] = "否";
                                             }
                                         }
                                         else
                                         {
-                                            dr[TableName] = lmType.GetProperty(prop).GetValue(lmInfo, null);
+                                            dr[columnCaption] = lmType.GetProperty(prop).GetValue(lmInfo, null);
                                         }
 
                                     }
@@ -1415,13 +1415,13 @@ namespace ZalvoLio.BLL
 
                 List<ConstDefineCustomSettingInfo> list = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Interunit, FieldType = FieldTemplateFieldType.Standard, TemplateId = filter.TempletId, TemplateUsedType = FieldTemplateUsedType.Export });
                 DataTable Res = new DataTable();
-                String TableName;
+                String columnCaption;
                 foreach (String s in ColumnNames)
                 {
-                    TableName = list.Find(p => p.CoTableField == s).TagObjectValue;
-                    if (!Res.Columns.Contains(TableName))
+                    columnCaption = list.Find(p => p.CoTableField == s).TagObjectValue;
+                    if (!Res.Columns.Contains(columnCaption))
                     {
-                        Res.Columns.Add(TableName, typeof(object));
+                        Res.Columns.Add(columnCaption, typeof(object));
                     }
                 }
                 List<ConstDefineCustomSettingInfo> ContactList = null;
@@ -1430,10 +1430,10 @@ namespace ZalvoLio.BLL
                     ContactList = new TemplateFieldManager().GetFieldList(new FieldTemplateListQueryFilter { CobjectType = CrmBizObjectType.Linkman, FieldType = FieldTemplateFieldType.Standard, TemplateId = 1, TemplateUsedType = FieldTemplateUsedType.Export });
                     foreach (String s in ContactColumnName)
                     {
-                        TableName = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
-                        if (!Res.Columns.Contains(TableName))
+                        columnCaption = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
+                        if (!Res.Columns.Contains(columnCaption))
                         {
-                            Res.Columns.Add(TableName, typeof(object));
+                            Res.Columns.Add(columnCaption, typeof(object));
                         }
                     }
                 }
@@ -1451,10 +1451,10 @@ namespace ZalvoLio.BLL
                             DataRow dr = Res.NewRow();
                             foreach (String s in ColumnNames)
                             {
-                                TableName = list.Find(p => p.CoTableField == s).TagObjectValue;
-                                if (t.GetProperty(s) != null && Res.Columns.Contains(TableName))
+                                columnCaption = list.Find(p => p.CoTableField == s).TagObjectValue;
+                                if (t.GetProperty(s) != null && Res.Columns.Contains(columnCaption))
                                 {
-                                    dr[TableName] = t.GetProperty(s).GetValue(intInfo, null);
+                                    dr[columnCaption] = t.GetProperty(s).GetValue(intInfo, null);
                                 }
                             }
                             Res.Rows.Add(dr);
@@ -1468,15 +1468,15 @@ namespace ZalvoLio.BLL
                                 DataRow dr = Res.NewRow();
                                 foreach (String s in ColumnNames)
                                 {
-                                    TableName = list.Find(p => p.CoTableField == s).TagObjectValue;
-                                    if (t.GetProperty(s) != null && Res.Columns.Contains(TableName))
+                                    columnCaption = list.Find(p => p.CoTableField == s).TagObjectValue;
+                                    if (t.GetProperty(s) != null && Res.Columns.Contains(columnCaption))
                                     {
-                                        dr[TableName] = t.GetProperty(s).GetValue(intInfo, null);
+                                        dr[columnCaption] = t.GetProperty(s).GetValue(intInfo, null);
                                     }
                                 }
                                 foreach (String s in ContactColumnName)
                                 {
-                                    TableName = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
+                                    columnCaption = "联系人_" + ContactList.Find(p => p.CoTableField == s).TagObjectValue;
                                     string prop = s;
                                     if (s == "Sex")
                                     {
@@ -1498,23 +1498,23 @@ namespace ZalvoLio.BLL
                                     {
                                         prop = "BirthDay";
                                     }
-                                    if (lmType.GetProperty(prop) != null && Res.Columns.Contains(TableName))
+                                    if (lmType.GetProperty(prop) != null && Res.Columns.Contains(columnCaption))
                                     {
                                         if (s == "Inactive")
                                         {
                                             var str = lmType.GetProperty(s).GetValue(lmInfo, null).ToString();
                                             if (str == "1")
                                             {
-                                                dr[TableName] = "是";
+                                                dr[columnCaption] = "是";
                                             }
                                             else
                                             {
-                                                dr[TableName] = "否";
+                                                dr[columnCaption] = "否";
                                             }
                                         }
                                         else
                                         {
-                                            dr[TableName] = lmType.GetProperty(prop).GetValue(lmInfo, null);
+                                            dr[columnCaption] = lmType.GetProperty(prop).GetValue(lmInfo, null);
                                         }
                                     }
                                 }
@@ -1530,18 +1530,18 @@ namespace ZalvoLio.BLL
                         {
                             if (s == "Department")
                             {
-                                TableName = "归属部门";
-                                if (t.GetProperty("DepartmentName") != null && Res.Columns.Contains(TableName))
+                                columnCaption = "归属部门";
+                                if (t.GetProperty("DepartmentName") != null && Res.Columns.Contains(columnCaption))
                                 {
-                                    dr[TableName] = t.GetProperty("DepartmentName").GetValue(intInfo, null);
+                                    dr[columnCaption] = t.GetProperty("DepartmentName").GetValue(intInfo, null);
                                 }
                                 continue;
                             }
 
-                            TableName = list.Find(p => p.CoTableField == s).TagObjectValue;
-                            if (t.GetProperty(s) != null && Res.Columns.Contains(TableName))
+                            columnCaption = list.Find(p => p.CoTableField == s).TagObjectValue;
+                            if (t.GetProperty(s) != null && Res.Columns.Contains(columnCaption))
                             {
-                                dr[TableName] = t.GetProperty(s).GetValue(intInfo, null);
+                                dr[columnCaption] = t.GetProperty(s).GetValue(intInfo, null);
                             }
                         }
                         Res.Rows.Add(dr);
