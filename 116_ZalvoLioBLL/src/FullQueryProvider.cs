@@ -54,8 +54,8 @@ namespace ZalvoLio.BLL
                     // The total comes from the DAL and counts every match, including rows skipped
                     // below for an empty type. So it can differ from List.Count.
                     info.TotalCount = (int)totalCount;
-                    var right = new RightManager();
-                    BBsTopicManager _topicManager = new BBsTopicManager();
+                    var rightManager = new RightManager();
+                    BBsTopicManager topicManager = new BBsTopicManager();
                     foreach (DataRow row in result.Rows)
                     {
                         // Rows with no object type are dropped from the list.
@@ -67,7 +67,7 @@ namespace ZalvoLio.BLL
                                 // Records that are not forum topics are still listed when the user
                                 // cannot see them. The flag tells the UI whether to let the user
                                 // open them.
-                                info.List.Add(new FullSearchResultInfo(row, right.CanSeeRecord(objectType, row["CobjectId"].ToString())));
+                                info.List.Add(new FullSearchResultInfo(row, rightManager.CanSeeRecord(objectType, row["CobjectId"].ToString())));
                             }
                             else
                             {
@@ -76,7 +76,7 @@ namespace ZalvoLio.BLL
                                 BbsTopicInfo topicInfo;
                                 try
                                 {
-                                    topicInfo = _topicManager.GetTopicInfo(row["CobjectId"].ToString(), true, 1, 20).List[0];
+                                    topicInfo = topicManager.GetTopicInfo(row["CobjectId"].ToString(), true, 1, 20).List[0];
                                 }
                                 catch (BusinessException)
                                 {
@@ -90,14 +90,14 @@ namespace ZalvoLio.BLL
                                 {
                                     if (!topicInfo.IsVisit)
                                     {
-                                        if (!right.ObjectIsShare(CrmBizObjectType.Topic, row["CobjectId"].ToString(), CurrentUserInfo.TypeID))
+                                        if (!rightManager.ObjectIsShare(CrmBizObjectType.Topic, row["CobjectId"].ToString(), CurrentUserInfo.TypeID))
                                         {
-                                            int topicRightInt = (int)right.GetBBSRight(topicInfo.ColumnTypeID);
+                                            int topicRightInt = (int)rightManager.GetBBSRight(topicInfo.ColumnTypeID);
                                             System.Collections.Specialized.BitVector32 m_iRight = new System.Collections.Specialized.BitVector32(topicRightInt);
                                             //是否是VIP用户 无阅读权限
-                                            if (!m_iRight[2] && !m_iRight[32768])
+                                            if (!m_iRight[(int)BbsRightType.Manage] && !m_iRight[(int)BbsRightType.Master])
                                             {
-                                                if (!m_iRight[1] || !m_iRight[8])
+                                                if (!m_iRight[(int)BbsRightType.ColumnVisible] || !m_iRight[(int)BbsRightType.Read])
                                                 {
                                                     topicRight = false;
                                                 }
