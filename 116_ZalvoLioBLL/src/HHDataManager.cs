@@ -369,17 +369,17 @@ namespace ZalvoLio.BLL
         /// </summary>
         public decimal GetYingShouAddTotal(decimal total,string vchType)
         {
-            decimal ff = 0;
+            decimal amount = 0;
             int VchType = int.Parse(vchType);
             if (VchType != 28 && total < 0)
             {
-                ff = Math.Abs(total);
+                amount = Math.Abs(total);
             }
             if (VchType == 28 && total >0)
             {
-                ff = Math.Abs(total);
+                amount = Math.Abs(total);
             }
-            return ff;
+            return amount;
         }
 
         /// <summary>
@@ -388,23 +388,23 @@ namespace ZalvoLio.BLL
         /// </summary>
         public decimal GetYingShouReduceTotal(decimal total, string vchType)
         {
-            decimal ff = 0;
+            decimal amount = 0;
             int VchType = int.Parse(vchType);
             if (VchType == 28)
             {
                 if (total < 0)
                 {
-                    ff = -total;
+                    amount = -total;
                 }
             }
             else
             {
                 if (total > 0)
                 {
-                    ff = total;
+                    amount = total;
                 }
             }
-            return ff;
+            return amount;
         }
 
         /// <summary>
@@ -413,28 +413,28 @@ namespace ZalvoLio.BLL
         /// </summary>
         public decimal GetYingShouYueTotal(decimal total, string vchtype,string atypeId)
         {
-            decimal ff = 0;
+            decimal amount = 0;
             int VchType = int.Parse(vchtype);
             if (VchType == 28)
             {
                 if (total > 0)
                 {
-                    ff = Math.Abs(total);
+                    amount = Math.Abs(total);
                 }
                 else if (total < 0)
                 {
-                    ff = total;
+                    amount = total;
                 }
             }
             else
             {
                 if (total > 0)
                 {
-                    ff = -Math.Abs(total);
+                    amount = -Math.Abs(total);
                 }
                 else if (total < 0)
                 {
-                    ff = Math.Abs(total);
+                    amount = Math.Abs(total);
                 }
             }
 
@@ -442,17 +442,17 @@ namespace ZalvoLio.BLL
             // example, type 115 with total 25 first gives -25 and returns 25 for this account.
             if (atypeId == "0000100005" && VchType == 115)
             {
-                ff = -ff;
+                amount = -amount;
             }
             else if (atypeId == "0000100005" && VchType == 116)
             {
-                ff = -ff;
+                amount = -amount;
             }
             else if (atypeId == "000030000300002" && VchType == 93)
             {
-                ff = -ff;
+                amount = -amount;
             }
-            return ff;
+            return amount;
         }
 
         /// <summary>
