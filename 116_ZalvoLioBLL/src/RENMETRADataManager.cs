@@ -172,7 +172,7 @@ namespace ZalvoLio.BLL
                 // Both lookup lists are loaded once, before the loop, so each line is filled in
                 // from memory and not by a query per row.
                 var ktypeList = SelectListKtype();
-                var ptyleList = SelectListPtype();
+                var ptypeList = SelectListPtype();
                 if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow dr in dt.Rows)
@@ -194,7 +194,7 @@ namespace ZalvoLio.BLL
                             }
                             // The goods lookup depends on the warehouse test above; when the id is
                             // missing here, the fields stay as they were read.
-                            var ptype = ptyleList.FirstOrDefault(p => p.PTypeId == model.PtypeId);
+                            var ptype = ptypeList.FirstOrDefault(p => p.PTypeId == model.PtypeId);
                             if (ptype != null)
                             {
                                 model.Pfullname = ptype.PFullName;
