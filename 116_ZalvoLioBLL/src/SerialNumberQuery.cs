@@ -22,7 +22,7 @@ namespace ZalvoLio.BLL
                 return null;
             }
             ListAndTotalCount<ZalvoLio.ERP.Model.SerialNumberInfo> returnValue = new ListAndTotalCount<SerialNumberInfo>();
-            DataTable tempDt = new DataTable();
+            DataTable tempDt;
             try
             {
                 switch (type)
