@@ -304,13 +304,13 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                List<EmployeeInfo> List = new List<EmployeeInfo>();
+                List<EmployeeInfo> employees = new List<EmployeeInfo>();
                 DataTable dt = this.DAL.SelectAssessPersonal(typeId);
                 foreach (DataRow row in dt.Rows)
                 {
-                    List.Add(new EmployeeInfo(row));
+                    employees.Add(new EmployeeInfo(row));
                 }
-                return List;
+                return employees;
             }
             catch (CrmCustomException) { throw; }
             catch (Exception ex)
@@ -340,13 +340,13 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                List<EmployeeInfo> List = new List<EmployeeInfo>();
+                List<EmployeeInfo> employees = new List<EmployeeInfo>();
                 DataTable dt = this.DAL.SelectExaminee(typeId);
                 foreach (DataRow row in dt.Rows)
                 {
-                    List.Add(new EmployeeInfo(row));
+                    employees.Add(new EmployeeInfo(row));
                 }
-                return List;
+                return employees;
             }
             catch (CrmCustomException) { throw; }
             catch (Exception ex)
