@@ -194,8 +194,7 @@ namespace ZalvoLio.BLL
                 {
                     throw new BusinessException(UILang.ActionManage.TASKTEMPLATE_NOTINFO);
                 }
-                TaskAssessTemplateInfo ti = new TaskAssessTemplateInfo();
-                ti = new TaskAssessTemplateInfo(dt.Rows[0]);
+                TaskAssessTemplateInfo ti = new TaskAssessTemplateInfo(dt.Rows[0]);
                 ti.DayKPIList = li.FindAll(p =>
                 {
                     return p.Type == TaskAssessType.DayAssess;
