@@ -552,7 +552,6 @@ namespace ZalvoLio.BLL
             filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;//默认集团
             filter.SortField = string.IsNullOrWhiteSpace(filter.SortField) ? string.Empty : filter.SortField;
 
-            List<SaleTaskStateStatisticsInfo> list = new List<SaleTaskStateStatisticsInfo>();
             DataTable dt = this.DAL.SelectSaleTaskStateStatisticsList(filter, true);
 
             return dt;
