@@ -170,10 +170,10 @@ namespace ZalvoLio.BLL
                             // The name is set from the employee manager and then overwritten by
                             // the direct employee row when one is found.
                             info.ReceiverName = new EmployeeManager().GetEmployeeInfoByTypeId(info.ReceiverID).Name;
-                            DataTable dt2 = new EmployeeManagerDAL().SelectEmployees(new String[] { info.ReceiverID });
-                            if (dt2 != null && dt2.Rows.Count > 0)
+                            DataTable dtEmployee = new EmployeeManagerDAL().SelectEmployees(new String[] { info.ReceiverID });
+                            if (dtEmployee != null && dtEmployee.Rows.Count > 0)
                             {
-                                info.ReceiverName = new EmployeeInfo(dt2.Rows[0]).Name;
+                                info.ReceiverName = new EmployeeInfo(dtEmployee.Rows[0]).Name;
                             }
                         }
                     }
