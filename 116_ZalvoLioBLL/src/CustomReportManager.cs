@@ -47,8 +47,8 @@ namespace ZalvoLio.BLL
         /// <returns></returns>
         public CustomReportInfo GetItemInfo(int id)
         {
-            CustomReportManagerDAL val_CustomReportManagerDAL = new CustomReportManagerDAL();
-            DataTable dt = val_CustomReportManagerDAL.SelectReportInfo(id);
+            CustomReportManagerDAL customReportDal = new CustomReportManagerDAL();
+            DataTable dt = customReportDal.SelectReportInfo(id);
             // A missing report is a business error rather than a null result.
             if (dt == null || dt.Rows.Count < 1)
             {
@@ -87,8 +87,8 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                CustomReportManagerDAL val_CustomReportManagerDAL = new CustomReportManagerDAL();
-                DataTable dt = val_CustomReportManagerDAL.SelectForm();
+                CustomReportManagerDAL customReportDal = new CustomReportManagerDAL();
+                DataTable dt = customReportDal.SelectForm();
 
                 List<FormInfo> FormList = new List<FormInfo>();
 
@@ -122,8 +122,8 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                CustomReportManagerDAL val_CustomReportManagerDAL = new CustomReportManagerDAL();
-                DataTable dt = val_CustomReportManagerDAL.SelectWorkFlow(id);
+                CustomReportManagerDAL customReportDal = new CustomReportManagerDAL();
+                DataTable dt = customReportDal.SelectWorkFlow(id);
 
                 List<WorkFlowInfo> FlowList = new List<WorkFlowInfo>();
 
@@ -154,8 +154,8 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                CustomReportManagerDAL val_CustomReportManagerDAL = new CustomReportManagerDAL();
-                DataTable dt = val_CustomReportManagerDAL.SelectReport(TypeID, coObject, IsFlow,report);
+                CustomReportManagerDAL customReportDal = new CustomReportManagerDAL();
+                DataTable dt = customReportDal.SelectReport(TypeID, coObject, IsFlow,report);
 
                 List<CustomReportInfo> list = new List<CustomReportInfo>();
 
@@ -186,8 +186,8 @@ namespace ZalvoLio.BLL
         /// <returns>报表查询条件字段</returns>
         public List<QueryConditonl> GetReportQueryConditonField(int reportId)
         {
-            CustomReportManagerDAL val_CustomReportManagerDAL = new CustomReportManagerDAL();
-            DataTable dt = val_CustomReportManagerDAL.SelectConditionFields(reportId);
+            CustomReportManagerDAL customReportDal = new CustomReportManagerDAL();
+            DataTable dt = customReportDal.SelectConditionFields(reportId);
 
             List<QueryConditonl> list = new List<QueryConditonl>();
 
@@ -203,7 +203,7 @@ namespace ZalvoLio.BLL
                     // One query per condition field, so N fields cost N+1 database calls;
                     // FieldType, FormID and FieldID must all parse as integers or the method
                     // throws.
-                    queryValue = val_CustomReportManagerDAL.SelectConditionFieldsValue(Convert.ToInt32(dr["FieldType"].ToString()), Convert.ToInt32(dr["FormID"].ToString()), Convert.ToInt32(dr["FieldID"].ToString()));
+                    queryValue = customReportDal.SelectConditionFieldsValue(Convert.ToInt32(dr["FieldType"].ToString()), Convert.ToInt32(dr["FormID"].ToString()), Convert.ToInt32(dr["FieldID"].ToString()));
 
                     if (queryValue != null && queryValue.Rows.Count > 0)
                     {
