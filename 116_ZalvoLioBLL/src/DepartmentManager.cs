@@ -32,15 +32,15 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                DataTable varItemTypeInfoList = dmDAL.SelectDepartments(isActive);
+                DataTable departments = dmDAL.SelectDepartments(isActive);
                 // The summary column is added to the table the DAL returned and filled with each
                 // department's name, so callers can bind to either column.
-                varItemTypeInfoList.Columns.Add("summary", Type.GetType("System.String"));
-                foreach (DataRow dr in varItemTypeInfoList.Rows)
+                departments.Columns.Add("summary", Type.GetType("System.String"));
+                foreach (DataRow dr in departments.Rows)
                 {
                     dr["summary"] = dr["Name"].ToString();
                 }
-                return varItemTypeInfoList;
+                return departments;
             }
             catch (CrmCustomException) { throw; }
             catch (Exception e)
