@@ -184,9 +184,9 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                int ndest = new PersonalGroupManagerDAL().Insert(pgi);
+                int insertResult = new PersonalGroupManagerDAL().Insert(pgi);
                 // The DAL returns -1 when the group already exists.
-                if (ndest == -1)
+                if (insertResult == -1)
                 {
                     throw new BusinessException(UILang.PersonalGroup.GROUP_ISEXIST);
                 }
