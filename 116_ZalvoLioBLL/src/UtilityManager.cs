@@ -76,8 +76,8 @@ namespace ZalvoLio.BLL
                                 list = GetDictEnumItems(EnumType.LinkManClassification1, curUser);
                                 break;
                             default:
-                                DynamicOptionManager dat = new DynamicOptionManager(CrmBizObjectType.Linkman, 0, 0, fieldName);
-                                Dictionary<string, string> values = dat.GetList();
+                                DynamicOptionManager optionManager = new DynamicOptionManager(CrmBizObjectType.Linkman, 0, 0, fieldName);
+                                Dictionary<string, string> values = optionManager.GetList();
                                 if (values != null)
                                 {
                                     // Dynamic options use the dictionary value as both ID and
@@ -139,8 +139,8 @@ namespace ZalvoLio.BLL
                                 }
                                 break;
                             default:
-                                DynamicOptionManager dat = new DynamicOptionManager(CrmBizObjectType.Interunit, template, 0, fieldName);
-                                Dictionary<string, string> values = dat.GetList();
+                                DynamicOptionManager optionManager = new DynamicOptionManager(CrmBizObjectType.Interunit, template, 0, fieldName);
+                                Dictionary<string, string> values = optionManager.GetList();
                                 if (values != null)
                                 {
                                     list = values.Select(kv => new EnumItemInfo { ID = kv.Value, Name = kv.Value }).ToList();
