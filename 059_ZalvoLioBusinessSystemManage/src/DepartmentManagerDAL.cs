@@ -164,7 +164,7 @@ namespace ZalvoLio.Business.SystemManage
                     DbInstance.AddInParameter(dbCommand, "@parentTypeId", DbType.String, parentTypeId);
                     DbInstance.AddInParameter(dbCommand, "@name", DbType.String, name);
                     // All matching rows are fetched only to find out whether any exist.
-                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0].Rows.Count > 0 ? true : false;
+                    return DbInstance.ExecuteDataSet(dbCommand).Tables[0].Rows.Count > 0;
                 }
             }
             catch (CrmCustomException)
@@ -250,7 +250,7 @@ namespace ZalvoLio.Business.SystemManage
                     DbInstance.AddInParameter(dbCommand, "@ParentID", DbType.String, depTypeId);
                     // ExecuteScalar returns null only when no row matches, so any child row makes
                     // this true.
-                    return DbInstance.ExecuteScalar(dbCommand) != null ? true : false;
+                    return DbInstance.ExecuteScalar(dbCommand) != null;
                 }
             }
             catch (CrmCustomException)
