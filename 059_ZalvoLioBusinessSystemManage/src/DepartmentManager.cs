@@ -186,8 +186,8 @@ namespace ZalvoLio.Business.SystemManage
         }
 
         /// <summary>
-        /// Null or unknown typeId: the data access call calls ToString on a null scalar, and the
-        /// NullReferenceException is logged and wrapped here.
+        /// Null or unknown typeId: the data access call turns a null scalar into an empty name;
+        /// other errors are logged and wrapped here.
         /// </summary>
         public string GetDepartmentName(string typeId)
         {
