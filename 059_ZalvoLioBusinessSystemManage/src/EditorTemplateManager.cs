@@ -170,7 +170,7 @@ namespace ZalvoLio.Business.SystemManage
             {
                 dal = new EditorTemplateManagerDAL();
                 // The save goes ahead only when no other template with this name exists; an update
-                // may keep its own name. If it does, the
+                // may keep its own name. Otherwise the
                 // method returns without saving, logging or throwing, so the caller cannot tell
                 // that nothing was saved.
                 DataTable current = model.ID > 0 ? dal.GetById(model.ID.Value) : null;
