@@ -60,9 +60,9 @@ namespace ZalvoLio.Business.SystemManage
                     DbInstance.AddOutParameter(cmd, "@intRecordCount", DbType.Int32, 4);
 
 
-                    DataSet dsll = DbInstance.ExecuteDataSet(cmd);
+                    DataSet dataSet = DbInstance.ExecuteDataSet(cmd);
 
-                    DataTable dt = dsll.Tables[0];
+                    DataTable dt = dataSet.Tables[0];
                     // The record count is read only after the result set has been fetched. It is
                     // the total for the whole filter, not the size of this page.
                     count = Convert.ToInt32(DbInstance.GetParameterValue(cmd, "@intRecordCount"));
@@ -918,13 +918,13 @@ namespace ZalvoLio.Business.SystemManage
                 // This toggles the lock flag. It reads the current IsLockLogin value, then writes
                 // 0 if that value is positive and 1 otherwise.
                 int islockLogin;
-                string strSql1 = "SELECT IsLockLogin FROM CRM_Loginuser WHERE InnerObjectTypeID=@typeId";
-                DbCommand dbCommand1 = DbInstance.GetSqlStringCommand(strSql1);
-                DbInstance.AddInParameter(dbCommand1, "@typeId", DbType.String, typeId);
+                string selectSql = "SELECT IsLockLogin FROM CRM_Loginuser WHERE InnerObjectTypeID=@typeId";
+                DbCommand selectCommand = DbInstance.GetSqlStringCommand(selectSql);
+                DbInstance.AddInParameter(selectCommand, "@typeId", DbType.String, typeId);
                 // If the employee has no login row, ExecuteScalar returns null and Convert.ToInt32
                 // turns it into 0. The update then sets 1, but it matches no rows and nothing
                 // changes.
-                islockLogin = Convert.ToInt32(DbInstance.ExecuteScalar(dbCommand1));
+                islockLogin = Convert.ToInt32(DbInstance.ExecuteScalar(selectCommand));
 
                 string strSql = "UPDATE CRM_Loginuser SET IsLockLogin = @islockLogin WHERE InnerObjectTypeID =@typeId";
                 DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSql);
@@ -1312,7 +1312,7 @@ namespace ZalvoLio.Business.SystemManage
                 List<string> excludeList = string.IsNullOrWhiteSpace(filter.ExcludeIds) ? new List<string>() : filter.ExcludeIds.Split(new char[]{','},StringSplitOptions.RemoveEmptyEntries).ToList();
                 if (!filter.IncludeAdmin)
                 {
-                    excludeList.Add("0000000000");                    
+                    excludeList.Add(ConstDefined.AdminTypeID);                    
                 }
                 if (!filter.Includeself)
                 {
