@@ -316,7 +316,7 @@ namespace ZalvoLio.Business.SystemManage
 
                     // This throws a BusinessException when no employee row matches TypeID, so an
                     // edit of a missing employee stops here before any update runs.
-                    var o = GetEmployeeInfoByTypeId(model.TypeID);
+                    var existing = GetEmployeeInfoByTypeId(model.TypeID);
                     DAL.UpdateEmloyee(CurrentUserInfo.TypeID, model);
 
                     // The flag true selects update mode for the extended info, and the create
