@@ -109,16 +109,16 @@ namespace ZalvoLio.Business.SystemManage
         {
             try
             {
-                List<string> paramters = new List<string>();
+                List<string> paramNames = new List<string>();
                 // One named placeholder per ID keeps the values out of the SQL text. For example,
                 // three IDs give "@typeid0,@typeid1,@typeid2".
                 for (int i = 0; i < typeids.Length; i++)
                 {
-                    paramters.Add(string.Format("@typeid{0}", i));
+                    paramNames.Add(string.Format("@typeid{0}", i));
                 }
                 string sql =
                     string.Format(@"DELETE dbo.CRM_DutyCoEmployee WHERE DutyTypeID IN({0});
-                                DELETE dbo.CRM_DutyTable WHERE TypeID IN({0})", string.Join(",", paramters));
+                                DELETE dbo.CRM_DutyTable WHERE TypeID IN({0})", string.Join(",", paramNames));
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     for (int i = 0; i < typeids.Length; i++)
