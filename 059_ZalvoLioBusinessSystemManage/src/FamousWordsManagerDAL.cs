@@ -22,10 +22,10 @@ namespace ZalvoLio.Business.SystemManage
             {
                 // Ordering by newid() draws a fresh random ordering per call, so each request can
                 // return a different motto.
-                var dt = DbInstance.GetSqlStringCommand("Select Top 1 * From CRM_DayMotto Order By newid()");
-                using (dt)
+                var cmd = DbInstance.GetSqlStringCommand("Select Top 1 * From CRM_DayMotto Order By newid()");
+                using (cmd)
                 {
-                    var data = DbInstance.ExecuteDataSet(dt).Tables[0];
+                    var data = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // An empty table yields null, so callers must handle there being no motto at
                     // all.
                     return data.Rows.Count > 0 ? data.Rows[0] : null;
@@ -64,14 +64,14 @@ namespace ZalvoLio.Business.SystemManage
 
             try
             {
-                var dt = DbInstance.GetSqlStringCommand(strSql);
-                using (dt)
+                var cmd = DbInstance.GetSqlStringCommand(strSql);
+                using (cmd)
                 {
                     if (!string.IsNullOrEmpty(keywords))
                     {
-                        DbInstance.AddInParameter(dt, "@keywords", DbType.String, "%" + keywords + "%");
+                        DbInstance.AddInParameter(cmd, "@keywords", DbType.String, "%" + keywords + "%");
                     }
-                    return DbInstance.ExecuteDataSet(dt);
+                    return DbInstance.ExecuteDataSet(cmd);
                 }
             }
             catch (CrmCustomException)
@@ -99,15 +99,15 @@ namespace ZalvoLio.Business.SystemManage
             string strSql = "SELECT * FROM [CRM_DayMotto] where ID=@id";
             try
             {
-                var dt = DbInstance.GetSqlStringCommand(strSql);
+                var cmd = DbInstance.GetSqlStringCommand(strSql);
 
-                using (dt)
+                using (cmd)
                 {
-                    DbInstance.AddInParameter(dt, "@id", DbType.Int32, id);
+                    DbInstance.AddInParameter(cmd, "@id", DbType.Int32, id);
 
                     // Zero rows comes back as an empty table; the manager turns that into a
                     // not-found error.
-                    return DbInstance.ExecuteDataSet(dt).Tables[0];
+                    return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
             catch (CrmCustomException)
@@ -135,14 +135,14 @@ namespace ZalvoLio.Business.SystemManage
             string sql = "insert into CRM_DayMotto ([Content],[Tick]) values (@content,15)";
             try
             {
-                var dt = DbInstance.GetSqlStringCommand(sql);
+                var cmd = DbInstance.GetSqlStringCommand(sql);
 
-                using (dt)
+                using (cmd)
                 {
-                    DbInstance.AddInParameter(dt, "@content", DbType.String, famous.Content);
+                    DbInstance.AddInParameter(cmd, "@content", DbType.String, famous.Content);
 
                     // Returns the affected row count, which the manager ignores.
-                    return DbInstance.ExecuteNonQuery(dt);
+                    return DbInstance.ExecuteNonQuery(cmd);
                 }
             }
             catch (CrmCustomException)
@@ -169,14 +169,14 @@ namespace ZalvoLio.Business.SystemManage
             try
             {
                 string strSql = "update CRM_DayMotto set Content=@content where Id=@id";
-                var dt = DbInstance.GetSqlStringCommand(strSql);
-                using (dt)
+                var cmd = DbInstance.GetSqlStringCommand(strSql);
+                using (cmd)
                 {
-                    DbInstance.AddInParameter(dt, "@content", DbType.String, famous.Content);
+                    DbInstance.AddInParameter(cmd, "@content", DbType.String, famous.Content);
                     // ID is read through .Value, so an entity with no ID throws before any SQL
                     // runs.
-                    DbInstance.AddInParameter(dt, "@id", DbType.String, famous.ID.Value);
-                    return DbInstance.ExecuteNonQuery(dt);
+                    DbInstance.AddInParameter(cmd, "@id", DbType.String, famous.ID.Value);
+                    return DbInstance.ExecuteNonQuery(cmd);
                 }
             }
             catch (CrmCustomException)
@@ -205,11 +205,11 @@ namespace ZalvoLio.Business.SystemManage
                 // The id list is joined straight into the SQL text, e.g. [3,7] gives "in(3,7)"; it
                 // must not be empty.
                 string strSql = "Delete from CRM_DayMotto where id in(" + string.Join(",", ids) + ")";
-                var dt = DbInstance.GetSqlStringCommand(strSql);
-                using (dt)
+                var cmd = DbInstance.GetSqlStringCommand(strSql);
+                using (cmd)
                 {
                     // Returns how many rows were deleted; ids with no row are silently skipped.
-                    return DbInstance.ExecuteNonQuery(dt);
+                    return DbInstance.ExecuteNonQuery(cmd);
                 }
             }
             catch (CrmCustomException)
