@@ -32,14 +32,14 @@ namespace ZalvoLio.Business.SystemManage
         public ListAndTotalCount<FamousWordsInfo> GetFamousWordsList(string keywords, int pageIndex, int pageSize)
         {
             // The DAL call sits outside the try, so its ProgramException passes straight through;
-            // only row mapping and the count read below are wrapped.
+            // only the row mapping below is wrapped.
             List<FamousWordsInfo> list = new List<FamousWordsInfo>();
-            var dt = new FamousWordsManagerDAL().SelectFamousWordsList(keywords, pageIndex, pageSize);
+            var ds = new FamousWordsManagerDAL().SelectFamousWordsList(keywords, pageIndex, pageSize);
             try
             {
                 // The data set holds two result sets from one batch: table 0 is the page of rows,
                 // table 1 the total count.
-                foreach (DataRow row in dt.Tables[0].Rows)
+                foreach (DataRow row in ds.Tables[0].Rows)
                 {
                     list.Add(new FamousWordsInfo(row));
                 }
@@ -54,9 +54,8 @@ namespace ZalvoLio.Business.SystemManage
                 throw new ProgramException(ex.Message);
             }
 
-            // The total counts every motto in the table; the keywords argument does not narrow it
-            // here.
-            return new ListAndTotalCount<FamousWordsInfo> { TotalCount = Convert.ToInt32(dt.Tables[1].Rows[0][0]), List = list };
+            // The total counts every motto matching the keywords, not just this page.
+            return new ListAndTotalCount<FamousWordsInfo> { TotalCount = Convert.ToInt32(ds.Tables[1].Rows[0][0]), List = list };
         }
 
         /// <summary>
