@@ -100,7 +100,7 @@ namespace ZalvoLio.Business.SystemManage
                 }
                 // TotalCount is just the rows returned, as GetList neither pages nor counts beyond
                 // its result.
-                return new ListAndTotalCount<IPAddressInfo> { TotalCount = Convert.ToInt32(dt.Rows.Count), List = list };
+                return new ListAndTotalCount<IPAddressInfo> { TotalCount = dt.Rows.Count, List = list };
             }
             catch (CrmCustomException)
             {
