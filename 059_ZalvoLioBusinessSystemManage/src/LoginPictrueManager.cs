@@ -30,7 +30,7 @@ namespace ZalvoLio.Business.SystemManage
                 }
                 // TotalCount is read from the filter after the query, so the DAL call must fill it
                 // in first.
-                return new ListAndTotalCount<LoginPictrueInfo> { TotalCount = Convert.ToInt32(filter.TotalCount), List = listValue };
+                return new ListAndTotalCount<LoginPictrueInfo> { TotalCount = filter.TotalCount, List = listValue };
             }
             catch (CrmCustomException exp)
             {
