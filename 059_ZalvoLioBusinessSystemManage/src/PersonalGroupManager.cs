@@ -82,8 +82,8 @@ namespace ZalvoLio.Business.SystemManage
         {
             try
             {
-                PersonalGroupManagerDAL gourpDAL = new PersonalGroupManagerDAL();
-                DataTable dt = gourpDAL.PersonalGroup(GroupType, OwnerTypeID,false);
+                PersonalGroupManagerDAL groupDAL = new PersonalGroupManagerDAL();
+                DataTable dt = groupDAL.PersonalGroup(GroupType, OwnerTypeID,false);
                 List<string> typeidlist = new List<string>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -99,7 +99,7 @@ namespace ZalvoLio.Business.SystemManage
                 // are only looked up when at least one id exists.
                 if (dt.Rows.Count > 0)
                 {
-                    dsmem = typeidlist.Count > 0 ? gourpDAL.SelectEmployeeName(typeidlist) : null; //得到所有的名字
+                    dsmem = typeidlist.Count > 0 ? groupDAL.SelectEmployeeName(typeidlist) : null; //得到所有的名字
                     // This column is added to the table before each row is handed to the
                     // PersonalGroupInfo constructor. The constructor may read it from the row.
                     dt.Columns.Add("GroupMember", typeof(string));
@@ -111,7 +111,7 @@ namespace ZalvoLio.Business.SystemManage
                         // Each group's referencing types are joined as "a,b,c,". The trailing
                         // comma is trimmed from GroupTypeLstName after construction, not from
                         // refgroup itself.
-                        foreach (DataRow dr in gourpDAL.SelectGroupType(int.Parse(dt.Rows[i]["ID"].ToString())).Rows)
+                        foreach (DataRow dr in groupDAL.SelectGroupType(int.Parse(dt.Rows[i]["ID"].ToString())).Rows)
                         {
                             refgroup += dr["GroupType"].ToString() + ",";
                         }
@@ -195,10 +195,9 @@ namespace ZalvoLio.Business.SystemManage
                     {
                         List<string> typeIDLst = new List<string>();
                         typeIDLst.Add(dt.Rows[0]["ReceiverTypeID"].ToString());
-                        DataTable dtmember = new DataTable();
                         // Only one type id is passed, so only the first table of the returned set
                         // is read.
-                        dtmember = groupDAL.SelectEmployeeName(typeIDLst).Tables[0];
+                        DataTable dtmember = groupDAL.SelectEmployeeName(typeIDLst).Tables[0];
                         if (dt != null && dtmember.Rows.Count > 0)
                         {
                             pergroup.GroupMember = GetEmployeeNameStringByDataTable(dtmember);  //得到所有的名字
@@ -225,7 +224,7 @@ namespace ZalvoLio.Business.SystemManage
             var defaultgroup = new PersonalGroupManagerDAL().SelectDefalutGroup(CurrentUserInfo.TypeID, GroupType);
             // Returns null when the current user has no default group of this type. Otherwise the
             // row's ID is converted to int.
-            return defaultgroup == null ? null : new Nullable<int>(Convert.ToInt32(defaultgroup["ID"]));
+            return defaultgroup == null ? null : (int?)Convert.ToInt32(defaultgroup["ID"]);
         }
 
         #region DATATABLE转STRING
