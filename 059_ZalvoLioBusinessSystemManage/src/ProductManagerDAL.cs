@@ -297,9 +297,9 @@ namespace ZalvoLio.Business.SystemManage
                     // codes.
                     DbInstance.AddParameter(dbCommand, "@return", DbType.String, System.Data.ParameterDirection.ReturnValue, "", DataRowVersion.Current, null);
                     DbInstance.ExecuteScalar(dbCommand);
-                    string iResult = dbCommand.Parameters["@return"].Value.ToString();
+                    string result = dbCommand.Parameters["@return"].Value.ToString();
                     ProductTypeId = DbInstance.GetParameterValue(dbCommand, "@chvTypeID").ToString();
-                    return iResult;
+                    return result;
                 }
 
             }
@@ -372,8 +372,8 @@ namespace ZalvoLio.Business.SystemManage
                     // way as in ProductAdd.
                     DbInstance.AddParameter(dbCommand, "@return", DbType.String, System.Data.ParameterDirection.ReturnValue, "", DataRowVersion.Current, null);
                     DbInstance.ExecuteScalar(dbCommand);
-                    string iResult = dbCommand.Parameters["@return"].Value.ToString();
-                    return iResult;
+                    string result = dbCommand.Parameters["@return"].Value.ToString();
+                    return result;
                 }
             }
             catch (CrmCustomException)
