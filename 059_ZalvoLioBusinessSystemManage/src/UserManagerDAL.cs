@@ -22,7 +22,7 @@ namespace ZalvoLio.Business.SystemManage
         /// Same update as the one inside UpdateLoginPwd and UpdateLoginPassword; any change to how
         /// a password is stored must be made in all three.
         /// </summary>
-        private const string eidtPwdSql = "update CRM_LoginUser set Password=@Password,LastEditPassWordTime=getdate() where InnerObjectTypeID=@typeid";
+        private const string editPwdSql = "update CRM_LoginUser set Password=@Password,LastEditPassWordTime=getdate() where InnerObjectTypeID=@typeid";
 
         /// <summary>
         /// Accepts either a login name or an employee serial number. When several rows match, only
