@@ -106,8 +106,8 @@ namespace ZalvoLio.Business.SystemManage
                 {
                     foreach (DataRow row in dt.Rows)
                     {
-                        // The format "yyyy-%M-%d" drops the leading zero from the month only,
-                        // giving a key like '2024-1-05', so the page must build its keys the same
+                        // The format "yyyy-%M-%d" drops the leading zeros from month and day,
+                        // giving a key like '2024-1-5', so the page must build its keys the same
                         // way.
                         sb.AppendFormat("'{0}':{1},", Convert.ToDateTime(row["CurTime"]).ToString("yyyy-%M-%d"), Convert.ToBoolean(row["IsAdd"]).ToString().ToLower());
                     }
