@@ -49,7 +49,7 @@ namespace ZalvoLio.Business.ServiceManage
                         MsgType = default(MessageType),
                         Content = this.CurrentUserInfo.Name + " 对服务费用【 " + info.Subject + " 】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + ((int)CrmBizObjectType.ServiceFee) + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.ServiceFeeAudit,

@@ -222,7 +222,7 @@ namespace ZalvoLio.Business.ServiceManage
             {
                 MsgType = MessageType.Notification,
                 SenderName = "管理员",
-                SenderTypeID = "0000000000",
+                SenderTypeID = ConstDefined.AdminTypeID,
                 BeginSendTime = DateTime.Now,
                 IsRead = false,
                 SourceType = MessageSourceType.Services,

@@ -181,9 +181,8 @@ namespace ZalvoLio.Business.ServiceManage
                 {
                     filter.ChargeDateEnd = filter.ChargeDateEnd.Value.ToLateNight();
                 }
-                DataTable dt = new DataTable();
                 filter.CurrentUserTypeId = CurrentUserInfo.TypeID;
-                dt = DAL.SelectServiceFeeListForService(filter, serviceTypeId);
+                DataTable dt = DAL.SelectServiceFeeListForService(filter, serviceTypeId);
                 List<ServiceFeeInfo> clist = new List<ServiceFeeInfo>();
                 foreach (DataRow row in dt.Rows)
                 {
@@ -253,7 +252,7 @@ namespace ZalvoLio.Business.ServiceManage
             try
             {
                 msgResult = new CrmMsgSendResult();
-                FlowCoEmployeeManager CoEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo);
+                FlowCoEmployeeManager coEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.ServiceFee, CurrentUserInfo);
                 // Id greater than 0 means edit. A null, zero or negative Id inserts a new record.
                 if (info.Id != null && info.Id > 0)//编辑
                 {
@@ -269,7 +268,7 @@ namespace ZalvoLio.Business.ServiceManage
                         }
                     }
                     //修改关联的出差申请，协同人员信息
-                    CoEmployeeManager.RelationObject(relationInfo, info.Id.Value.ToString());
+                    coEmployeeManager.RelationObject(relationInfo, info.Id.Value.ToString());
                     //删除msg表中已读未读信息
                     MessageManager.Instance.Remove(MessageSourceType.ServiceFeeAudit, info.Id.Value.ToString());
 
@@ -286,7 +285,7 @@ namespace ZalvoLio.Business.ServiceManage
                     // ProgramException.
                     DAL.InsertServiceFee(info);
                     //关联的出差申请，协同人员信息
-                    CoEmployeeManager.RelationObject(relationInfo, info.Id.Value.ToString());
+                    coEmployeeManager.RelationObject(relationInfo, info.Id.Value.ToString());
                 }
                 // wxmessageinfo is passed by ref and may be replaced or filled in. AppKey is
                 // therefore set only afterwards, and only when an object is present.
@@ -301,7 +300,7 @@ namespace ZalvoLio.Business.ServiceManage
                 // wxmessageinfo.toUser, so clearing it also empties the recipients held by that
                 // object. Ids are split on commas with no trimming, so "01,02" gives ["01","02"]
                 // and "01,,02" also yields an empty entry.
-                List<string> list = list = new List<string>();
+                List<string> list = new List<string>();
                 if (relationInfo != null && !string.IsNullOrWhiteSpace(relationInfo.Signed))
                 {
                     foreach (string strTypeId in relationInfo.Signed.Split(','))
@@ -567,7 +566,7 @@ namespace ZalvoLio.Business.ServiceManage
                             // This changes messageInfo itself. Any later send in this call that
                             // reuses it carries the administrator sender.
                             messageInfo.SenderName = "管理员";
-                            messageInfo.SenderTypeID = "0000000000";
+                            messageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, messageInfo, lst, CrmBizObjectType.ServiceFee, info.Subject, fe.Opinion,
                                             true, fe.Remark, null).Errors);
 
@@ -686,7 +685,7 @@ false, fe.Remark, null).Errors);
                         if (lst != null && lst.Count > 0)
                         {
                             messageInfo.SenderName = "管理员";
-                            messageInfo.SenderTypeID = "0000000000";
+                            messageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                             // Noticers receive the result with opinion "yes", not "Cancel",
                             // because at this point the fee as a whole is approved.
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, messageInfo, lst, CrmBizObjectType.ServiceFee, info.Subject, "yes",
