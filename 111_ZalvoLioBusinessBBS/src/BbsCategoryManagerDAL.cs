@@ -19,7 +19,7 @@ namespace ZalvoLio.Business.BBS
     /// </summary>
     public class BBsCategoryManagerDAL : CrmDalBase
     {
-        public DataTable SelectCategoryList(string usertypeid, bool isAdmin, string ParentTypeId, BBsCategoryOptionType? option = new BBsCategoryOptionType?(), bool isSelect = false)
+        public DataTable SelectCategoryList(string usertypeid, bool isAdmin, string ParentTypeId, BBsCategoryOptionType? option = null, bool isSelect = false)
         {
             // Both column lists are the same except IsExpand. With isSelect every row reports
             // IsExpand=1 instead of the stored value. Keep the two lists in step when adding a
@@ -412,12 +412,12 @@ namespace ZalvoLio.Business.BBS
                     DbInstance.AddOutParameter(storedProcCommand, "@chvTypeID", DbType.String, 30);
                     DbInstance.AddParameter(storedProcCommand, "@Error", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Original, null);
                     DbInstance.ExecuteNonQuery(storedProcCommand);
-                    int num = Convert.ToInt32(DbInstance.GetParameterValue(storedProcCommand, "@Error"));
-                    if (num == 0)
+                    int error = Convert.ToInt32(DbInstance.GetParameterValue(storedProcCommand, "@Error"));
+                    if (error == 0)
                     {
                         newInfo.TypeID = DbInstance.GetParameterValue(storedProcCommand, "@chvTypeID").ToString();
                     }
-                    return num;
+                    return error;
                 }
             }
             catch (CrmCustomException)
