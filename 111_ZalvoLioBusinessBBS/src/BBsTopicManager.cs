@@ -424,7 +424,7 @@ namespace ZalvoLio.Business.BBS
                 // run after it, or the column setting would override the Appry case.
                 this.InitTopicInfo(newInfo);
 
-                // Every new topic starts as CheckUnLocked, whatever status the caller supplied.
+                // Every new topic starts as CheckBefore, whatever status the caller supplied.
                 newInfo.Status = CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore);
                 //初始化送审状态
                 if (newInfo.SendType == null)
@@ -603,7 +603,7 @@ namespace ZalvoLio.Business.BBS
                                 MsgType = MessageType.Normal,
                                 Content = sb1.ToString(),
                                 SenderName = "管理员",
-                                SenderTypeID = "0000000000",
+                                SenderTypeID = ConstDefined.AdminTypeID,
                                 BeginSendTime = DateTime.Now,
                                 IsRead = false,
                                 SourceType = MessageSourceType.BBS,
@@ -718,7 +718,7 @@ namespace ZalvoLio.Business.BBS
                             MsgType = MessageType.Normal,
                             Content = content,
                             SenderName = "管理员",
-                            SenderTypeID = "0000000000",
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.BBSReplay,
@@ -798,7 +798,7 @@ namespace ZalvoLio.Business.BBS
             newInfo.NeedAudit = categoryinfo.NeedAudit;
             newInfo.ReplyFormId = newInfo.ReplyFormId.HasValue ? newInfo.ReplyFormId : 0;
             // OrderOfSign holds the numeric value of a CheckMethodType. Blank means
-            // HqqyMinePrecedence. A non-numeric value throws FormatException, which callers see as
+            // Sequence. A non-numeric value throws FormatException, which callers see as
             // ProgramException.
             newInfo.CheckType = string.IsNullOrWhiteSpace(newInfo.OrderOfSign) ? CheckMethodType.Sequence : (CheckMethodType)(Convert.ToInt32(newInfo.OrderOfSign));
             // The derived texts are rebuilt from the final Description and marked cleaned, so
@@ -919,7 +919,7 @@ namespace ZalvoLio.Business.BBS
                         MsgType = MessageType.Normal,
                         Content = sb1.ToString(),
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.BBS,
@@ -1249,7 +1249,7 @@ namespace ZalvoLio.Business.BBS
                                 MsgType = MessageType.Normal,
                                 Content = sb.ToString(),
                                 SenderName = "管理员",
-                                SenderTypeID = "0000000000",
+                                SenderTypeID = ConstDefined.AdminTypeID,
                                 BeginSendTime = DateTime.Now,
                                 IsRead = false,
                                 SourceType = default(MessageSourceType),
@@ -1280,12 +1280,12 @@ namespace ZalvoLio.Business.BBS
         {
             try
             {
-                DataSet dataTable = DAL.SelectTopicVotoInfo(topicId);
+                DataSet dataSet = DAL.SelectTopicVotoInfo(topicId);
                 // The vote exists only if the first table of the set has rows. BbsVotoInfo reads
                 // the whole DataSet, including any option tables.
-                if (dataTable.Tables[0].Rows.Count > 0)
+                if (dataSet.Tables[0].Rows.Count > 0)
                 {
-                    return new BbsVotoInfo(dataTable);
+                    return new BbsVotoInfo(dataSet);
                 }
                 else
                     return null;
@@ -1398,7 +1398,7 @@ namespace ZalvoLio.Business.BBS
                         integralMgr.Increase(employeeId, integralAction);
                     }
 
-                    // Every rating is stored under StarLevelFour whatever star count was given.
+                    // Every rating is stored under BBS_ThreeDotFiveToFourStar whatever star count was given.
                     // GetRateAverage reads the same key, so both must use the same action for the
                     // average to include it.
                     integralMgr.IntegralRecordAdd(base.CurrentUserInfo.TypeID, IntegralAction.BBS_ThreeDotFiveToFourStar, CrmBizObjectType.Bbs, topicId, starNum);
@@ -1586,8 +1586,8 @@ namespace ZalvoLio.Business.BBS
             try
             {
                 List<string> lst = new List<string>();
-                var dt2 = new BBsTopicManagerDAL().SelectBbsNotifyAdd(columnTypeID);
-                foreach (DataRow dr in dt2.Rows)
+                var dt = new BBsTopicManagerDAL().SelectBbsNotifyAdd(columnTypeID);
+                foreach (DataRow dr in dt.Rows)
                 {
                     lst.Add(dr[0].ToString());
                 }
@@ -1613,8 +1613,8 @@ namespace ZalvoLio.Business.BBS
             try
             {
                 List<string> lst = new List<string>();
-                var dt2 = new BBsTopicManagerDAL().SelectBbsNotifyReplay(columnTypeID);
-                foreach (DataRow dr in dt2.Rows)
+                var dt = new BBsTopicManagerDAL().SelectBbsNotifyReplay(columnTypeID);
+                foreach (DataRow dr in dt.Rows)
                 {
                     lst.Add(dr[0].ToString());
                 }
@@ -1844,10 +1844,10 @@ namespace ZalvoLio.Business.BBS
                     // returned by SelectNextCheck. Other check methods send no further request.
                     if (bbsInfo.CheckType == CheckMethodType.Sequence)
                     {
-                        var dept = new BBsTopicManagerDAL().SelectNextCheck(fe.CoObjectID);
-                        if (dept != null && dept.Rows.Count > 0)
+                        var nextCheck = new BBsTopicManagerDAL().SelectNextCheck(fe.CoObjectID);
+                        if (nextCheck != null && nextCheck.Rows.Count > 0)
                         {
-                            lst.Add(dept.Rows[0]["EmployeeTypeID"].ToString());
+                            lst.Add(nextCheck.Rows[0]["EmployeeTypeID"].ToString());
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(base.CurrentUserInfo, msgInfo, lst, CrmBizObjectType.Bbs, bbsInfo.Subject).Errors);
                             if (wxmessageinfo != null)
                             {
@@ -1879,7 +1879,7 @@ namespace ZalvoLio.Business.BBS
                         // The shared message object now carries the system sender, so every later
                         // send in this call also uses it.
                         msgInfo.SenderName = "管理员";
-                        msgInfo.SenderTypeID = "0000000000";
+                        msgInfo.SenderTypeID = ConstDefined.AdminTypeID;
                         msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(base.CurrentUserInfo, msgInfo, lst, CrmBizObjectType.Bbs, bbsInfo.Subject, fe.Opinion, true, fe.Remark).Errors);
                         if (wxmessageinfo != null)
                         {
@@ -1946,10 +1946,10 @@ namespace ZalvoLio.Business.BBS
                     // same as approval.
                     if (bbsInfo.CheckType == CheckMethodType.Sequence)
                     {
-                        var dept = new BBsTopicManagerDAL().SelectNextCheck(fe.CoObjectID);
-                        if (dept != null && dept.Rows.Count > 0)
+                        var nextCheck = new BBsTopicManagerDAL().SelectNextCheck(fe.CoObjectID);
+                        if (nextCheck != null && nextCheck.Rows.Count > 0)
                         {
-                            lst.Add(dept.Rows[0]["EmployeeTypeID"].ToString());
+                            lst.Add(nextCheck.Rows[0]["EmployeeTypeID"].ToString());
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditRequestMsg(base.CurrentUserInfo, msgInfo, lst, CrmBizObjectType.Bbs, bbsInfo.Subject).Errors);
                             if (wxmessageinfo != null)
                             {
@@ -1975,7 +1975,7 @@ namespace ZalvoLio.Business.BBS
                         lst.Clear();
                         lst.Add(bbsInfo.CreatorTypeID);
                         msgInfo.SenderName = "管理员";
-                        msgInfo.SenderTypeID = "0000000000";
+                        msgInfo.SenderTypeID = ConstDefined.AdminTypeID;
                         msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(base.CurrentUserInfo, msgInfo, lst, CrmBizObjectType.Bbs, bbsInfo.Subject, "yes", true, fe.Remark).Errors);
                         if (wxmessageinfo != null)
                         {
@@ -2245,7 +2245,7 @@ namespace ZalvoLio.Business.BBS
                 if (dt == null || dt.Rows.Count == 0)
                     return ViewRightType.None;
                 // The first cell must hold an integer value of ViewRightType. No rows means
-                // NoView.
+                // None.
                 return (ViewRightType)dt.Rows[0][0];
             }
             catch (CrmCustomException)
@@ -2284,7 +2284,7 @@ namespace ZalvoLio.Business.BBS
                 var annexs = annexMgr.GetList(filter);
                 // Creators without a head attachment, or whose first attachment has a blank path,
                 // get the default picture.
-                item.HeadPicture = annexs != null && annexs.Count > 0 && !string.IsNullOrWhiteSpace(annexs[0].FilePath) ? annexs[0].FilePath : "/Resources/imgs/nophoto_weixin_single.png";
+                item.HeadPicture = annexs != null && annexs.Count > 0 && !string.IsNullOrWhiteSpace(annexs[0].FilePath) ? annexs[0].FilePath : ConstDefined.EmployeeDefaultHeadPicture;
                 dicEmpFilePath.Add(item.CreatorTypeID, item.HeadPicture);
             }
 
