@@ -225,7 +225,7 @@ namespace ZalvoLio.Business.BBS
 
                     // Returns null when no article has the given ID, so callers must check for
                     // null.
-                    return (DataRow)((dt.Rows.Count > 0) ? dt.Rows[0] : null);
+                    return (dt.Rows.Count > 0) ? dt.Rows[0] : null;
                 }
             }
             catch (CrmCustomException)
