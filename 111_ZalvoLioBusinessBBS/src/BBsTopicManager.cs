@@ -587,21 +587,21 @@ namespace ZalvoLio.Business.BBS
                         lstReceiverBbs = BatchValidateTopicReadRight(lstReceiverBbs, newInfo.TypeID, this.CurrentUserInfo.TypeID);
                         if (lstReceiverBbs != null && lstReceiverBbs.Count > 0)
                         {
-                            StringBuilder sb1 = new StringBuilder();
-                            sb1.Append(this.CurrentUserInfo.Name);
-                            sb1.Append(" 于 ");
-                            sb1.Append(DateTime.Now);
-                            sb1.Append(" 在【");
-                            sb1.Append(curcategory.Name);
-                            sb1.Append("】发表了文章：" + newInfo.Subject);
+                            StringBuilder sb = new StringBuilder();
+                            sb.Append(this.CurrentUserInfo.Name);
+                            sb.Append(" 于 ");
+                            sb.Append(DateTime.Now);
+                            sb.Append(" 在【");
+                            sb.Append(curcategory.Name);
+                            sb.Append("】发表了文章：" + newInfo.Subject);
                             // The RESLINK token carries the topic TypeID and the numeric
                             // CrmBizObjectType, so the client can open the topic. Its "|"
                             // separators must be kept.
-                            sb1.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Bbs + "]』");
+                            sb.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Bbs + "]』");
                             MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo()
                             {
                                 MsgType = MessageType.Normal,
-                                Content = sb1.ToString(),
+                                Content = sb.ToString(),
                                 SenderName = "管理员",
                                 SenderTypeID = ConstDefined.AdminTypeID,
                                 BeginSendTime = DateTime.Now,
@@ -694,17 +694,17 @@ namespace ZalvoLio.Business.BBS
                         // plus "...". Example: a 25-character reply shows its first 20 characters
                         // and then "...".
                         string desc = StringExt.ClearHtml(newInfo.Description);
-                        StringBuilder sb1 = new StringBuilder();
-                        sb1.Append(this.CurrentUserInfo.Name);
+                        StringBuilder sb = new StringBuilder();
+                        sb.Append(this.CurrentUserInfo.Name);
                         // "{0}" is a placeholder for the time, filled in only after spaces are
                         // removed.
-                        sb1.Append(" 于{0}");
-                        sb1.Append("在【");
-                        sb1.Append(curcategory.Name);
-                        sb1.Append("】回复了文章：" + newInfo.Subject);
-                        sb1.Append("，内容引文：" + (desc.Length>20 ? desc.Substring(0, 20) +"..." : desc));
-                        sb1.Append("『[RESLINK:查看详情|" + newInfo.ParentTypeID + "|" + (int)CrmBizObjectType.Bbs + "]』");
-                        string content = sb1.ToString();
+                        sb.Append(" 于{0}");
+                        sb.Append("在【");
+                        sb.Append(curcategory.Name);
+                        sb.Append("】回复了文章：" + newInfo.Subject);
+                        sb.Append("，内容引文：" + (desc.Length>20 ? desc.Substring(0, 20) +"..." : desc));
+                        sb.Append("『[RESLINK:查看详情|" + newInfo.ParentTypeID + "|" + (int)CrmBizObjectType.Bbs + "]』");
+                        string content = sb.ToString();
                         // All spaces are removed, including those inside the user name, column
                         // name and subject. The time is inserted after this step so its own space
                         // survives. Example: "2024/1/31 10:00:00" keeps the space between date and
@@ -906,18 +906,18 @@ namespace ZalvoLio.Business.BBS
                 if (lstReceiver != null && lstReceiver.Count > 0)
                 {
                     var curcategory = new BBsCategoryManager(this.CurrentUserInfo).GetCategoryInfo(newInfo.ColumnTypeID);
-                    StringBuilder sb1 = new StringBuilder();
-                    sb1.Append(this.CurrentUserInfo.Name);
-                    sb1.Append(" 于");
-                    sb1.Append(DateTime.Now);
-                    sb1.Append("在【");
-                    sb1.Append(curcategory.Name);
-                    sb1.Append("】修改了文章：" + newInfo.Subject);
-                    sb1.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Bbs + "]』");
+                    StringBuilder sb = new StringBuilder();
+                    sb.Append(this.CurrentUserInfo.Name);
+                    sb.Append(" 于");
+                    sb.Append(DateTime.Now);
+                    sb.Append("在【");
+                    sb.Append(curcategory.Name);
+                    sb.Append("】修改了文章：" + newInfo.Subject);
+                    sb.Append("『[RESLINK:查看详情|" + newInfo.TypeID + "|" + (int)CrmBizObjectType.Bbs + "]』");
                     MessageManager.Instance.SendWithoutException(CurrentUserInfo, new CrmImMessageInfo()
                     {
                         MsgType = MessageType.Normal,
-                        Content = sb1.ToString(),
+                        Content = sb.ToString(),
                         SenderName = "管理员",
                         SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
