@@ -148,7 +148,7 @@ namespace ZalvoLio.PubBusiness.Template
             using (DbConnection conn = DbInstance.CreateConnection())
             {
                 conn.Open();
-                DbTransaction self = conn.BeginTransaction();
+                DbTransaction tran = conn.BeginTransaction();
 
                 try
                 {
@@ -158,7 +158,7 @@ namespace ZalvoLio.PubBusiness.Template
                     // copied field rows below.
                     DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_AddOrEditForm");
                     cmd.Connection = conn;
-                    cmd.Transaction = self;
+                    cmd.Transaction = tran;
 
                     cmd.Parameters.Clear();
                     DbInstance.AddInParameter(cmd, "coobject", System.Data.DbType.String, CrmBizObjectTypeDBMap.ToDBString(type));
@@ -199,7 +199,7 @@ namespace ZalvoLio.PubBusiness.Template
                         }
                         DbCommand command = DbInstance.GetSqlStringCommand(sb.ToString());
                         command.Connection = conn;
-                        command.Transaction = self;
+                        command.Transaction = tran;
                         command.Parameters.Clear();
                         DbInstance.AddInParameter(command, "CoObject", DbType.String, CrmBizObjectTypeDBMap.ToDBString(type));
                         DbInstance.AddInParameter(command, "CoTempletID", DbType.Int32, mainID);
@@ -241,7 +241,7 @@ namespace ZalvoLio.PubBusiness.Template
 
                         DbCommand subCommand = DbInstance.GetSqlStringCommand(subSB.ToString());
                         subCommand.Connection = conn;
-                        subCommand.Transaction = self;
+                        subCommand.Transaction = tran;
                         subCommand.Parameters.Clear();
                         DbInstance.AddInParameter(subCommand, "mainID", DbType.Int32, mainID);
                         DbInstance.AddInParameter(subCommand, "defaultTemplateID", DbType.Int32, defaultTemplateID);
@@ -274,14 +274,14 @@ namespace ZalvoLio.PubBusiness.Template
                         {
                             DbCommand detailCommand = DbInstance.GetSqlStringCommand(detailSB.ToString());
                             detailCommand.Connection = conn;
-                            detailCommand.Transaction = self;
+                            detailCommand.Transaction = tran;
                             detailCommand.Parameters.Clear();
                             detailCommand.ExecuteNonQuery();
                         }
                         #endregion
 
                         // Commit is reached only after all four batches succeed.
-                        self.Commit();
+                        tran.Commit();
 
                     }
                 catch (Exception)
@@ -289,7 +289,7 @@ namespace ZalvoLio.PubBusiness.Template
                     // Any failure undoes every step, including the form add or edit, and the
                     // original exception is rethrown unchanged. Unlike the other methods, it is
                     // not logged or wrapped here.
-                    self.Rollback();
+                    tran.Rollback();
                     throw;
                 }
                 finally
