@@ -127,8 +127,8 @@ namespace ZalvoLio.PubBusiness.Template
                 CRMSystemTemplateInfo dtc = GetDefaultTemplate(type, string.IsNullOrWhiteSpace(CoTypeID) || CoTypeID.ToLower() == "null" ? null : CoTypeID);
                 // True only when the default found for this subtype is the general default with no
                 // subtype of its own.
-                bool added = string.IsNullOrWhiteSpace(dtc.SubType) && dtc.isDefault;
-                dal.SetTemplateSetting(type, mainID, strID, strIsShowAdd, strIsSecrecy, strIsShow, subStrID, strSubIsShowInAdd, strSubIsSecrecy, strSubIsShow, order, strDetailId, strDetailIsShowInAdd, strDetailIsSecrecy, CoTypeID, Name, IsDefault, UseForm, defaultID, added);
+                bool isSystemDefault = string.IsNullOrWhiteSpace(dtc.SubType) && dtc.isDefault;
+                dal.SetTemplateSetting(type, mainID, strID, strIsShowAdd, strIsSecrecy, strIsShow, subStrID, strSubIsShowInAdd, strSubIsSecrecy, strSubIsShow, order, strDetailId, strDetailIsShowInAdd, strDetailIsSecrecy, CoTypeID, Name, IsDefault, UseForm, defaultID, isSystemDefault);
             }
             catch ( CrmCustomException )
             {
