@@ -52,9 +52,9 @@ namespace ZalvoLio.PubBusiness.Template
                             // already in the list, so no duplicate entry is made.
                             if (!itemDic.ContainsKey(fieldInfo.TableName))
                             {
-                                var mfFeild = new MobileFormField { isDetail = true, TableName = fieldInfo.TableName, DetailFields = new List<FormFieldUseInfo>() };
-                                itemDic.Add(fieldInfo.TableName, mfFeild);
-                                mobileFormField.Add(mfFeild);
+                                var mfField = new MobileFormField { isDetail = true, TableName = fieldInfo.TableName, DetailFields = new List<FormFieldUseInfo>() };
+                                itemDic.Add(fieldInfo.TableName, mfField);
+                                mobileFormField.Add(mfField);
                             }
                             itemDic[fieldInfo.TableName].DetailFields.Add(fieldInfo);
                         }
@@ -93,34 +93,34 @@ namespace ZalvoLio.PubBusiness.Template
                 // Only modules the current user type has rights to add a display name here.
                 // FormInfo gets this list, which decides which object types a form may show in the
                 // list.
-                var tempMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+                var rightModules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
                 List<string> objTypeBytmpl = new List<string>();
                 //记录可以显示的对象集合
-                if(tempMoudles.Contains(SoftWareMoudle.Customer))
+                if(rightModules.Contains(SoftWareMoudle.Customer))
                 {
                    objTypeBytmpl.Add( CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Customer ));
                 }
-                if (tempMoudles.Contains(SoftWareMoudle.Sales))
+                if (rightModules.Contains(SoftWareMoudle.Sales))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Order));
                 }
-                if (tempMoudles.Contains(SoftWareMoudle.Marketing))
+                if (rightModules.Contains(SoftWareMoudle.Marketing))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.MarketActivity));
                 }
-                if (tempMoudles.Contains(SoftWareMoudle.Mobile))
+                if (rightModules.Contains(SoftWareMoudle.Mobile))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Mobile));
                 }
-                if (tempMoudles.Contains(SoftWareMoudle.Contacts))
+                if (rightModules.Contains(SoftWareMoudle.Contacts))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Contacts));
                 } 
-                if (tempMoudles.Contains(SoftWareMoudle.BID))
+                if (rightModules.Contains(SoftWareMoudle.BID))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.BidBasic));
                 }
-                if(tempMoudles.Contains(SoftWareMoudle.Applicant))
+                if(rightModules.Contains(SoftWareMoudle.Applicant))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Applicant));
                 }
