@@ -204,17 +204,17 @@ namespace ZalvoLio.PubBusiness.Template
         {
             try
             {
-                List<MobileFormInfo> mobilefilinfos = new List<MobileFormInfo>();
+                List<MobileFormInfo> mobileFormInfos = new List<MobileFormInfo>();
                 DataTable dt = DAL.SelectMobileCustomerValue(formid, coObjectId, datatype, isCoForm, valueid);
                 if (dt != null)
                 {
                     // Every row becomes one MobileFormInfo; a null table gives an empty list.
                     foreach (DataRow dr in dt.Rows)
                     {
-                        mobilefilinfos.Add(new MobileFormInfo(dr));
+                        mobileFormInfos.Add(new MobileFormInfo(dr));
                     }
                 }
-                return mobilefilinfos;
+                return mobileFormInfos;
             }
             catch (CrmCustomException)
             {
