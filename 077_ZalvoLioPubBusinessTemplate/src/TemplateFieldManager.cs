@@ -54,11 +54,11 @@ namespace ZalvoLio.PubBusiness.Template
             }
             if (op != null)
             {
-                var rightMsr = new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUserInfo);
+                var rightManager = new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUserInfo);
                 // Bit 1024 of the operation right for the module decides whether the user may see
                 // confidential fields. Without it, every field with IsSecrecy == 1 is removed from
                 // the list in place.
-                if (((int)rightMsr.GetOperationRight(op.Value, "") & 1024) == 0)
+                if (((int)rightManager.GetOperationRight(op.Value, "") & (int)OperationRightType.SeeSecrecy) == 0)
                 {
                     cols.RemoveAll(item => item.IsSecrecy == 1);
                 }
@@ -418,10 +418,10 @@ namespace ZalvoLio.PubBusiness.Template
                 // The right is read once, before the loop. When the user has bit 1024, every field
                 // is skipped and an empty dictionary is returned. Otherwise every confidential
                 // field maps to true, and a duplicate CoTableField would make Add throw.
-                var isShowCluster = ((int)new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUserInfo).GetOperationRight(RightModuleOpType.LinkmanMode, "") & 1024) != 0;
+                var canSeeSecrecy = ((int)new ZalvoLio.PubBusiness.RightManage.RightManager(CurrentUserInfo).GetOperationRight(RightModuleOpType.LinkmanMode, "") & (int)OperationRightType.SeeSecrecy) != 0;
                 while (reader.Read())
                 {
-                    if(!isShowCluster)
+                    if(!canSeeSecrecy)
                         dict.Add(reader["CoTableField"].ToString(), true);
                 }
                 reader.Close();
