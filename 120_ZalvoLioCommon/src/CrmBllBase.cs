@@ -47,8 +47,8 @@ namespace ZalvoLio.Common
                 // A missing session entry means the login was lost: forms authentication is signed
                 // out so the cookie no longer admits the user, then a BusinessException carries
                 // the message back to the page or AJAX caller.
-                if (Session["CRM_USERINFO"] != null)
-                    return (LoginUserInfo)Session["CRM_USERINFO"];
+                if (Session[Resources.ConstDefined.UserSessionName] != null)
+                    return (LoginUserInfo)Session[Resources.ConstDefined.UserSessionName];
 
                 System.Web.Security.FormsAuthentication.SignOut();
                 throw new BusinessException(Resources.UILang.Base.USER_SESSION_LOST);
