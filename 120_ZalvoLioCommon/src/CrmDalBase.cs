@@ -47,9 +47,9 @@ namespace ZalvoLio.Common
                 // Needs a current HTTP context with session state; outside a request
                 // HttpContext.Current is null.
                 HttpSessionState session = HttpContext.Current.Session;
-                if (session["CRM_USERINFO"] != null)
+                if (session[Resources.ConstDefined.UserSessionName] != null)
                 {
-                    return (LoginUserInfo)session["CRM_USERINFO"];
+                    return (LoginUserInfo)session[Resources.ConstDefined.UserSessionName];
                 }
                 else
                 {
