@@ -16,8 +16,8 @@ namespace ZalvoLio.Common.Web
         public static LoginUserInfo Get(bool throwNotLoginException = true)
         {
             HttpSessionState Session = HttpContext.Current.Session;
-            if (Session["CRM_USERINFO"] != null)
-                return (LoginUserInfo)Session["CRM_USERINFO"];
+            if (Session[Resources.ConstDefined.UserSessionName] != null)
+                return (LoginUserInfo)Session[Resources.ConstDefined.UserSessionName];
 
             if (throwNotLoginException)
                 throw new BusinessException(Resources.UILang.Base.USER_SESSION_LOST);
@@ -27,7 +27,7 @@ namespace ZalvoLio.Common.Web
         public static bool IsAuthenticated()
         {
             HttpSessionState Session = HttpContext.Current.Session;
-            return (Session["CRM_USERINFO"] != null);
+            return (Session[Resources.ConstDefined.UserSessionName] != null);
         }
     }
 }
