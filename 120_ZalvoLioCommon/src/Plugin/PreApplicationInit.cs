@@ -53,9 +53,8 @@ namespace ZalvoLio.Common.Plugin
                     // subfolders overwrite each other.
                     File.Copy(file.FullName, Path.Combine(pluginDefine.FullName, file.Name), true);
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    var message = ex.Message;
                 }
             }
             /*插件初始化*/
@@ -74,8 +73,8 @@ namespace ZalvoLio.Common.Plugin
                         // against its types.
                         BuildManager.AddReferencedAssembly(assembly);
                         // The module type needs a public parameterless constructor.
-                        var init = (IModule)System.Activator.CreateInstance(moduleType);
-                        PluginManager.Current.Modules.Add(init, assembly);
+                        var module = (IModule)System.Activator.CreateInstance(moduleType);
+                        PluginManager.Current.Modules.Add(module, assembly);
                     }
                 }
             }
