@@ -13,7 +13,7 @@ namespace ZalvoLio.Common.Util
     /// </summary>
     public class IdentifyingCodeManager
     {
-        private static IdentifyingCodeManager _instacce = null;
+        private static IdentifyingCodeManager _instance = null;
         private  Hashtable _codeCache = new Hashtable();
 
         /// <summary>
@@ -30,11 +30,11 @@ namespace ZalvoLio.Common.Util
         {
             // The single instance is created lazily on first call and shared by every caller, so
             // all codes live in one cache.
-            if (_instacce == null)
+            if (_instance == null)
             {
-                _instacce = new IdentifyingCodeManager();
+                _instance = new IdentifyingCodeManager();
             }
-            return _instacce;
+            return _instance;
         }
 
         /// <summary>
