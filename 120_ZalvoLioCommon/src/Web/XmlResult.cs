@@ -43,8 +43,8 @@ namespace ZalvoLio.Common.Web
 
             // XmlSerializer needs a public type with a parameterless constructor; other types
             // throw here.
-            var seralizer = new XmlSerializer(this.Data.GetType());
-            seralizer.Serialize(response.Output, this.Data);
+            var serializer = new XmlSerializer(this.Data.GetType());
+            serializer.Serialize(response.Output, this.Data);
         }
     }
 }
