@@ -30,8 +30,8 @@ namespace ZalvoLio.Common.Web
             // Status code and content type are left as they are; only the body is replaced.
             response.ContentEncoding = System.Text.Encoding.UTF8;
             response.ClearContent();
-            var serialize = new JsonSerializer();
-            serialize.Serialize(response.Output, result);
+            var serializer = new JsonSerializer();
+            serializer.Serialize(response.Output, result);
         }
     }
 
