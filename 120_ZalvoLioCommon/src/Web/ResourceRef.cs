@@ -229,8 +229,8 @@ namespace ZalvoLio.Common.Web
                     IncludeRes(s, ref listStyle, ref listScript);
 
                 //去除重复的CSS文件
-                listStyle = listStyle.Select<string, string>(s => s).Distinct().ToList();
-                listScript = listScript.Select<string, string>(s => s).Distinct().ToList();
+                listStyle = listStyle.Distinct().ToList();
+                listScript = listScript.Distinct().ToList();
             }
 
             //生成output cache
