@@ -109,7 +109,7 @@ namespace ZalvoLio.Common.Web
         {
             public string ParentFieldName { get; set; }
             /// <summary>
-            /// Root rows are those whose value field equals this value; see the public
+            /// Root rows are those whose value field equals this value; see the protected
             /// ConvertDataTableToJsonTreeData.
             /// </summary>
             public string RootNodeParentValue { get; set; }
