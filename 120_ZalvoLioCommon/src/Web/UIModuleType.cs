@@ -1,7 +1,8 @@
 namespace ZalvoLio.Common.Web
 {
     /// <summary>
-    /// Numbers are explicit, so stored or transmitted values stay stable if members are reordered.
+    /// Numbers up to SingleFieldEditor are explicit, so those stored or transmitted values stay
+    /// stable if members are reordered.
     /// </summary>
     public enum UIModuleType
     {
