@@ -288,8 +288,8 @@ namespace ZalvoLio.Common.Util
         /// </summary>
         InterunitProductCombox1 = 56,
         /// <summary>
-        /// The highest code in use is 57, so a new category takes the next free number, 58, and
-        /// every existing value stays unchanged.
+        /// A new category takes the next number after the highest code in use, so every existing
+        /// value stays unchanged.
         /// </summary>
         InterunitProductCombox2 = 57,
 
