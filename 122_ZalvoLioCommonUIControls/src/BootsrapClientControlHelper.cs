@@ -104,7 +104,7 @@ namespace ZalvoLio.Common.UIControls
         /// </summary>
         public static bool ShowMorePage(int pageIndex, int pageSize, int total)
         {
-            int totalPages = total % pageSize == 0 ? total / pageSize : System.Convert.ToInt32(total / pageSize) + 1;
+            int totalPages = total % pageSize == 0 ? total / pageSize : total / pageSize + 1;
             if (totalPages>pageIndex)
             {
                 return true;
@@ -259,7 +259,7 @@ namespace ZalvoLio.Common.UIControls
             if (!disabled)
             {
                 sbHtml.Append(string.Format("<div for=\"{0}\" class=\"co-operate-footer\">", containerElementId));
-                sbHtml.Append(string.Format("<div class=\"co-add-icon\"><span class=\"iconfont icon-add\"></span></div>"));
+                sbHtml.Append("<div class=\"co-add-icon\"><span class=\"iconfont icon-add\"></span></div>");
                 sbHtml.Append(string.Format("<div class=\"co-add-button\">新增{0}</div>", title));
                 sbHtml.Append("<div style=\"clear:both;\"></div>");
                 sbHtml.Append("</div>");
@@ -330,7 +330,7 @@ namespace ZalvoLio.Common.UIControls
             {
                 if (!canEdit)
                 {
-                    sbHtml.Append(string.Format("<div class=\"iconfont icon-wushuju no-co-data\"></div>"));
+                    sbHtml.Append("<div class=\"iconfont icon-wushuju no-co-data\"></div>");
                 }
             }
             sbHtml.Append("</div>");
@@ -338,7 +338,7 @@ namespace ZalvoLio.Common.UIControls
             if (canEdit)
             {
                 sbHtml.Append(string.Format("<div for=\"{0}\" class=\"co-operate-footer\">", containerElementId));
-                sbHtml.Append(string.Format("<div class=\"co-add-icon\"><span class=\"iconfont icon-add\"></span></div>"));
+                sbHtml.Append("<div class=\"co-add-icon\"><span class=\"iconfont icon-add\"></span></div>");
                 sbHtml.Append(string.Format("<div class=\"co-add-button\">新增{0}</div>", title));
                 sbHtml.Append("<div style=\"clear:both;\"></div>");
                 sbHtml.Append("</div>");
@@ -379,13 +379,13 @@ namespace ZalvoLio.Common.UIControls
 
                 if (canEdit)
                 {
-                    sbHtml.Append(string.Format("<div class=\"co-add-icon\"><span class=\"iconfont icon-add\"></span></div>"));
+                    sbHtml.Append("<div class=\"co-add-icon\"><span class=\"iconfont icon-add\"></span></div>");
                     sbHtml.Append("<div class=\"co-add-button\">新增关联附近客户</div>");
                     sbHtml.Append("<div style=\"clear:both;\"></div>");
                 }
                 else
                 {
-                    sbHtml.Append(string.Format("<div class=\"co-add-button\"></div>"));
+                    sbHtml.Append("<div class=\"co-add-button\"></div>");
                 }
                 
 
@@ -453,27 +453,27 @@ namespace ZalvoLio.Common.UIControls
         public static string RenderDetailHtml(string CoTableField, FormFieldShowType fieldType, string title, ControlDataInfo displayValue, bool isSecrecy = false, string labelclassName = "", string valueclassName = "detail-content-style", bool showBottomLine = true, AppType appname = AppType.CRM)
         {
 
-            string dispaly = displayValue.Text;
-            if (string.IsNullOrEmpty(dispaly) && fieldType == FormFieldShowType.HTML)
+            string display = displayValue.Text;
+            if (string.IsNullOrEmpty(display) && fieldType == FormFieldShowType.HTML)
             {
                 fieldType = FormFieldShowType.Input;
             }
-            bool warpline = fieldType == FormFieldShowType.HTML && !isSecrecy;
-            if (warpline)
+            bool wrapLine = fieldType == FormFieldShowType.HTML && !isSecrecy;
+            if (wrapLine)
             {
-                warpline = isUseBootStrapResponsiveTable(dispaly);
+                wrapLine = isUseBootStrapResponsiveTable(display);
             }
             if (fieldType == FormFieldShowType.Textarea)
             {
-                dispaly = dispaly.LineToBR();
+                display = display.LineToBR();
             }
             StringBuilder sbHtml = new StringBuilder(512);
-            sbHtml.Append(string.Format("<div class=\"input-group detail-row-style\" {0}>", warpline || !showBottomLine ? "style=\"border:none;\"" : null));
+            sbHtml.Append(string.Format("<div class=\"input-group detail-row-style\" {0}>", wrapLine || !showBottomLine ? "style=\"border:none;\"" : null));
             sbHtml.Append(string.Format("<div class=\"input-group-addon {0}\">{1}</div>", labelclassName ?? string.Empty, title));
             if (fieldType == FormFieldShowType.HTML)
             {
                 sbHtml.Append("<span>&nbsp;</span></div>");
-                if (warpline)
+                if (wrapLine)
                 {
                     sbHtml.Append(string.Format("<div id=\"contentdiv_{0}\" class=\"table-responsive longtext-content-item {1}\" style=\"border:0; border-bottom: 1px solid #DDD;\">", CoTableField, valueclassName));
                 }
@@ -485,7 +485,7 @@ namespace ZalvoLio.Common.UIControls
 
             }
 
-            sbHtml.Append(CreateDetailHtml(fieldType, displayValue, isSecrecy, valueclassName, warpline,appname));
+            sbHtml.Append(CreateDetailHtml(fieldType, displayValue, isSecrecy, valueclassName, wrapLine,appname));
             sbHtml.Append("</div>");
             return sbHtml.ToString();
         }
@@ -501,13 +501,13 @@ namespace ZalvoLio.Common.UIControls
         /// <returns></returns>
         public static string RenderLongTextHtml(string CoTableField, string value, bool isSecrecy = false, string valuestyle = "", string valueclassName = "")
         {
-            bool warpline = !isSecrecy && !string.IsNullOrEmpty(value);
-            if (warpline)
+            bool wrapLine = !isSecrecy && !string.IsNullOrEmpty(value);
+            if (wrapLine)
             {
-                warpline = isUseBootStrapResponsiveTable(value);
+                wrapLine = isUseBootStrapResponsiveTable(value);
             }
             StringBuilder sbHtml = new StringBuilder(512);
-            if (warpline)
+            if (wrapLine)
             {
                 sbHtml.Append(string.Format("<div id=\"contentdiv_{0}\" class=\"table-responsive longtext-content-item\">", CoTableField));
             }
@@ -519,7 +519,7 @@ namespace ZalvoLio.Common.UIControls
             {
                 sbHtml.Append(string.Format("<div {0} {1}>*****</div>", string.IsNullOrEmpty(valueclassName) ? "" : "class=\"" + valueclassName + "\"", valuestyle));
             }
-            else if (warpline)
+            else if (wrapLine)
             {
                 sbHtml.Append(string.Format("<div {0} {1}><table border=\"0\" style=\"border:0;\" class=\"table\"><tr><td style=\"border:0\">{2}</td></tr></table></div>", string.IsNullOrEmpty(valueclassName) ? "" : "class=\"" + valueclassName + "\"", valuestyle, value));
             }
@@ -537,25 +537,25 @@ namespace ZalvoLio.Common.UIControls
         /// <param name="displayValue"></param>
         /// <param name="isSecrecy"></param>
         /// <param name="valueclassName"></param>
-        /// <param name="warpline"></param>
+        /// <param name="wrapLine"></param>
         /// <param name="appname"></param>
         /// <returns></returns>
-        private static string CreateDetailHtml(FormFieldShowType fieldType, ControlDataInfo displayValue, bool isSecrecy, string valueclassName, bool warpline,AppType appname)
+        private static string CreateDetailHtml(FormFieldShowType fieldType, ControlDataInfo displayValue, bool isSecrecy, string valueclassName, bool wrapLine,AppType appname)
         {
-            string disply = displayValue.Text;
+            string display = displayValue.Text;
             string typeId = displayValue.Value;
             StringBuilder sbHtml = new StringBuilder(512);
             if (fieldType == FormFieldShowType.ImageInput)
             {
                 if (isSecrecy)
                 {
-                    disply = "<span>*****</span>";
+                    display = "<span>*****</span>";
                 }
                 else
                 {
-                    disply = string.Format("<img src=\"{0}\" width=\"120\" />", HttpUtility.HtmlEncode(disply));
+                    display = string.Format("<img src=\"{0}\" width=\"120\" />", HttpUtility.HtmlEncode(display));
                 }
-                sbHtml.Append(string.Format("<div class=\"{1}\">{0}</div>", disply, valueclassName));
+                sbHtml.Append(string.Format("<div class=\"{1}\">{0}</div>", display, valueclassName));
             }
             else
             {
@@ -565,13 +565,13 @@ namespace ZalvoLio.Common.UIControls
                 }
                 else if (fieldType == FormFieldShowType.HTML)
                 {
-                    if (warpline)
+                    if (wrapLine)
                     {
-                        sbHtml.Append(string.Format("<table border=\"0\" style=\" border:0;\" class=\"table\"><tr><td>{0}</td></tr></table>", disply,valueclassName));
+                        sbHtml.Append(string.Format("<table border=\"0\" style=\" border:0;\" class=\"table\"><tr><td>{0}</td></tr></table>", display,valueclassName));
                     }
                     else
                     {
-                        sbHtml.Append(disply);
+                        sbHtml.Append(display);
                     }
                 }
                 else
@@ -635,11 +635,11 @@ namespace ZalvoLio.Common.UIControls
                                 {
                                     objectType = CrmBizObjectType.ProductModules;
                                 }
-                                sbHtml.Append(string.Format("<div class=\"{3}\"><a href=\"{2}\" class=\"data-item\" custom_typeid=\"{1}\">{0}</a></div>", HttpUtility.HtmlEncode(disply), HttpUtility.HtmlEncode(typeId), HttpUtility.HtmlEncode(ResourceRef.Url("~/mp/WeiXinApp_Common/GoDetail/" + appname + "/?typeId="+ Uri.EscapeDataString(typeId) + "&objectType="+objectType.ToString())), valueclassName));
+                                sbHtml.Append(string.Format("<div class=\"{3}\"><a href=\"{2}\" class=\"data-item\" custom_typeid=\"{1}\">{0}</a></div>", HttpUtility.HtmlEncode(display), HttpUtility.HtmlEncode(typeId), HttpUtility.HtmlEncode(ResourceRef.Url("~/mp/WeiXinApp_Common/GoDetail/" + appname + "/?typeId="+ Uri.EscapeDataString(typeId) + "&objectType="+objectType.ToString())), valueclassName));
                             }
                             else
                             {
-                                sbHtml.Append(string.Format("<div class=\"{1}\">{0}</div>", fieldType == FormFieldShowType.Textarea ? HttpUtility.HtmlEncode(disply).LineToBR() : HttpUtility.HtmlEncode(disply), valueclassName));
+                                sbHtml.Append(string.Format("<div class=\"{1}\">{0}</div>", fieldType == FormFieldShowType.Textarea ? HttpUtility.HtmlEncode(display).LineToBR() : HttpUtility.HtmlEncode(display), valueclassName));
                             }
                 }
             }
@@ -896,7 +896,7 @@ namespace ZalvoLio.Common.UIControls
                         {
                             sbHtml.Append(string.Format("<option {0}{2}>{1}</option>", GetControlValue(item, 0), HttpUtility.HtmlEncode(item.Text), GetControlSelected(item.Selected)));
                         }
-                        sbHtml.Append(string.Format("</select>"));
+                        sbHtml.Append("</select>");
                     }
 
                     break;
@@ -1162,7 +1162,7 @@ namespace ZalvoLio.Common.UIControls
                 string tmpVal = string.Empty;
                 if (defaultVal != null)
                 {
-                    tmpVal = defaultVal.ToString();
+                    tmpVal = defaultVal;
                 }
                 string tmpName = string.Empty;
                 for (int i = 0; i < itemNames.Length; i++)
