@@ -99,7 +99,7 @@ namespace ZalvoLio.PubBusiness.Email
                 transDownAnnos = new AnnexManager(CurrentUserInfo).GetList(new AnnexFilter() { CobjectType = CrmBizObjectType.Email, CobjectTypeID = item.ID.Value.ToString(), });
                 if (!string.IsNullOrEmpty(deletedAnnexLst))
                 {
-                    var residueLst = transDownAnnos.Where(a => !deletedAnnexLst.Split(',').Select(b => b).Contains(a.Id.Value.ToString())).ToList();
+                    var residueLst = transDownAnnos.Where(a => !deletedAnnexLst.Split(',').Contains(a.Id.Value.ToString())).ToList();
                     transDownAnnos.Clear();
                     transDownAnnos.AddRange(residueLst);
                 }
@@ -260,8 +260,8 @@ namespace ZalvoLio.PubBusiness.Email
                                       "『[RESLINK:查看详情" +
                                       "|" + ReceiveMailID[i] + "|" + (int)CrmBizObjectType.Email + "|false" + "]』";
                 messageInfo.MsgType = MessageType.Normal;
-                messageInfo.SenderName = "管理员";
-                messageInfo.SenderTypeID = "0000000000";
+                messageInfo.SenderName = ConstDefined.AdminName;
+                messageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                 messageInfo.BeginSendTime = DateTime.Now;
                 messageInfo.IsRead = false;
                 messageInfo.SourceType = MessageSourceType.Email;
