@@ -384,13 +384,13 @@ namespace ZalvoLio.PubBusiness.Email
             // throws.
             try
             {
-                List<string> arry = new List<string>();
+                List<string> paramNames = new List<string>();
                 // One numbered parameter per excluded TypeID, for example @exceluedmbr0 and
                 // @exceluedmbr1 for two entries. Their order must match the AddInParameter loop
                 // below.
                 for (int i = 0; i < exceluedmbrs.Length; i++)
                 {
-                    arry.Add(string.Format("@exceluedmbr{0}", i));
+                    paramNames.Add(string.Format("@exceluedmbr{0}", i));
                 }
 
                 // Group IDs are quoted, for example {3,5} becomes '3','5'. The NOT IN filter is
@@ -434,7 +434,7 @@ namespace ZalvoLio.PubBusiness.Email
                                                 INNER JOIN dbo.Crm_EmailGroup AS g ON a.GroupID = g.ID
                                                 INNER JOIN dbo.CRM_Employee AS b ON a.MemberTypeID = b.TypeID
                                                 WHERE g.GroupType NOT IN ('', 'linkman', 'interunit') AND a.GroupID IN ({0}) {1}
-                                    END", string.Join(",", groupids.Select(groupid => string.Concat("'", groupid, "'"))), exceluedmbrs.Length != 0 ? " AND b.TypeID NOT IN(" + string.Join(",", arry) + ")" : "");
+                                    END", string.Join(",", groupids.Select(groupid => string.Concat("'", groupid, "'"))), exceluedmbrs.Length != 0 ? " AND b.TypeID NOT IN(" + string.Join(",", paramNames) + ")" : "");
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     // @GroupID is bound only to find the type of the first group. The row filter
