@@ -196,7 +196,7 @@ namespace ZalvoLio.PubBusiness.Email
                     DbInstance.AddOutParameter(dbCommand, "@sid", DbType.Int32, 0);
                     for (int i = 0; i < length; i++)
                     {
-                        DbInstance.AddInParameter(dbCommand, "ReceiverTypeID" + i.ToString(), DbType.String, ReceiverList[i].ToString());
+                        DbInstance.AddInParameter(dbCommand, "ReceiverTypeID" + i.ToString(), DbType.String, ReceiverList[i]);
                         if (item.MailType != MailType.Draft)//保证草稿邮件发送成功
                         {
                             // Drafts declare no @rid outputs because their SQL never references
