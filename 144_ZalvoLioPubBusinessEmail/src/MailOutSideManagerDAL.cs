@@ -366,12 +366,12 @@ namespace ZalvoLio.PubBusiness.Email
                     // Only the first SELECT returns rows. The later statements just set variables
                     // and output parameters, which are read after execution.
                     DataTable result = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
-                    object mailPreIDoj = DbInstance.GetParameterValue(dbCommand, "@MailPreID");
+                    object neighbourId = DbInstance.GetParameterValue(dbCommand, "@MailPreID");
                     // A neighbour query that finds nothing leaves the output at NULL, which is
                     // turned into 0 here. For example, the newest mail gets mailNextID = 0.
-                    mailPreID = mailPreIDoj != DBNull.Value ? Convert.ToInt32(mailPreIDoj) : 0;
-                    mailPreIDoj = DbInstance.GetParameterValue(dbCommand, "@MailNextID");
-                    mailNextID = mailPreIDoj != DBNull.Value ? Convert.ToInt32(mailPreIDoj) : 0;
+                    mailPreID = neighbourId != DBNull.Value ? Convert.ToInt32(neighbourId) : 0;
+                    neighbourId = DbInstance.GetParameterValue(dbCommand, "@MailNextID");
+                    mailNextID = neighbourId != DBNull.Value ? Convert.ToInt32(neighbourId) : 0;
                     return result;
                 }
             }
