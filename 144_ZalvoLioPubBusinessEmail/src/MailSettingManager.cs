@@ -191,7 +191,7 @@ namespace ZalvoLio.PubBusiness.Email
         /// </summary>
         public List<OutsideMailSettingInfo> GetList(string keywords)
         {
-            List<OutsideMailSettingInfo> istMailSettingInfo = new List<OutsideMailSettingInfo>();
+            List<OutsideMailSettingInfo> mailSettingInfos = new List<OutsideMailSettingInfo>();
             // Lists only the current user's accounts, matched by CurrentUserInfo.TypeID.
             DataTable dataTable = new MailsettingManagerDAL().SelectMailSetingInfoList(keywords, CurrentUserInfo.TypeID);
 
@@ -199,7 +199,7 @@ namespace ZalvoLio.PubBusiness.Email
             {
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    istMailSettingInfo.Add(new OutsideMailSettingInfo(row));
+                    mailSettingInfos.Add(new OutsideMailSettingInfo(row));
                 }
             }
             catch (CrmCustomException ce)
@@ -212,7 +212,7 @@ namespace ZalvoLio.PubBusiness.Email
                 throw new ProgramException(ex.Message);
             }
 
-            return istMailSettingInfo;
+            return mailSettingInfos;
         }
         #endregion
 
