@@ -97,7 +97,7 @@ namespace ZalvoLio.PubBusiness.Email
                     DataTable dtResult = this.DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                     // Any returned row counts as a duplicate; the query's 1 is only a marker and
                     // its value is not read.
-                    return dtResult.Rows.Count > 0 ? true : false;
+                    return dtResult.Rows.Count > 0;
                 }
             }
             catch (CrmCustomException) { throw; }
