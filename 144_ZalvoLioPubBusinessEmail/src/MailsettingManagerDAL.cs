@@ -259,7 +259,7 @@ namespace ZalvoLio.PubBusiness.Email
         {
 
             string sql = @"select * from CRM_ExMailSetting where 1=1 ";
-            // The keyword condition and its parameter must be added under the same test at 250.
+            // The keyword condition and its parameter must be added under the same test.
             // Otherwise the command would reference @keyWords without declaring it, or declare it
             // unused.
             if (!string.IsNullOrWhiteSpace(keyWords))
