@@ -159,7 +159,7 @@ namespace ZalvoLio.PubBusiness.Email
                     // exact string, so "12, 13" leaves attachment 13 in place because " 13"
                     // carries a leading space. An empty entry from a trailing comma matches
                     // nothing.
-                    var deletedAttchIdLst = deletedAnnexLst.Split(',').Select(b => b);
+                    var deletedAttchIdLst = deletedAnnexLst.Split(',');
                     var newlstAnnxs = lstAnnxs.Where(a => !deletedAttchIdLst.Contains(a.Id.Value.ToString())).ToList();
                     // The filtered result is copied back into the same list object rather than
                     // reassigned, so lstAnnxs keeps its identity. With "5,7" and originals 5, 6
