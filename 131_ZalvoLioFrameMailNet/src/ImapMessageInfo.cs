@@ -98,7 +98,7 @@ namespace ZalvoLio.Frame.Mail.Net
                                 displayName = new MimeHeader("Subject", displayName).Value.ToString();
                             }
 
-                            var address = new MailAddress(null, null);
+                            MailAddress address;
                             if (mailbox != null)
                             {
                                 address = new MailAddress(mailbox + "@" + host, displayName);
@@ -312,10 +312,10 @@ namespace ZalvoLio.Frame.Mail.Net
                 _headers = new MimeMessage();
                 _headers.Subject = "Unparsable envelope.";
             }
-            catch (MimeException exception2)
+            catch (MimeException exception)
             {
                 _fields &= ~(ImapListFields.Envelope | ImapListFields.UniqueId);
-                _headersError = exception2;
+                _headersError = exception;
                 _headers = new MimeMessage();
                 _headers.Subject = "Unparsable envelope.";
             }
