@@ -137,9 +137,9 @@ namespace ZalvoLio.Frame.Mail.Net {
                 // The buffer doubles only when it is full and still holds no line end, so a line
                 // of any length fits.
                 if(_bufferLength >= _buffer.Length) {
-                    var ni = new byte[_buffer.Length * 2];
-                    _buffer.CopyTo(ni, 0);
-                    _buffer = ni;
+                    var newBuffer = new byte[_buffer.Length * 2];
+                    _buffer.CopyTo(newBuffer, 0);
+                    _buffer = newBuffer;
                 }
             }
 
