@@ -25,19 +25,19 @@ namespace ZalvoLio.ERP.Model
 
                 // Only the date part is kept. For example, 2019-03-05 14:20 becomes "2019-03-05".
                 // An empty date leaves Fdate null.
-                DateTime? Fdate1 = reader.ReadDateTime("Fdate");
-                if (Fdate1.HasValue)
+                DateTime? date = reader.ReadDateTime("Fdate");
+                if (date.HasValue)
                 {
-                    Fdate = Fdate1.Value.ToString("yyyy-MM-dd");
+                    Fdate = date.Value.ToString("yyyy-MM-dd");
                 }
                 Fsettle_dspName = reader.ReadString("Fsettle_dspName");
                 FRPbank_Pay = reader.ReadString("FRPbank_Pay");
                 // The finance date follows the same rule as Fdate: date part only, and null when
                 // the column is empty.
-                DateTime? FFincDate1 = reader.ReadDateTime("FFincDate");
-                if (FFincDate1.HasValue)
+                DateTime? fincDate = reader.ReadDateTime("FFincDate");
+                if (fincDate.HasValue)
                 {
-                    FFincDate = FFincDate1.Value.ToString("yyyy-MM-dd");
+                    FFincDate = fincDate.Value.ToString("yyyy-MM-dd");
                 }
 
                 FsettleNo = reader.ReadString("FsettleNo");
@@ -49,18 +49,18 @@ namespace ZalvoLio.ERP.Model
                 FcurrencyId_dspName = reader.ReadString("FcurrencyId_dspName");
                 // Amount in the original currency. An empty column leaves 0, so 0 cannot be told
                 // apart from a missing amount.
-                decimal? FamountFor1 = reader.ReadDecimal("FamountFor");
-                if (FamountFor1.HasValue)
+                decimal? amountFor = reader.ReadDecimal("FamountFor");
+                if (amountFor.HasValue)
                 {
-                    FamountFor = FamountFor1.Value;
+                    FamountFor = amountFor.Value;
                 }
                 FbankAcct = reader.ReadString("FbankAcct");
                 FadjustExchangeRate = reader.ReadString("FadjustExchangeRate");
                 // Amount in the base currency, with the same empty-column rule as FamountFor.
-                decimal? Famount1 = reader.ReadDecimal("Famount");
-                if (Famount1.HasValue)
+                decimal? amount = reader.ReadDecimal("Famount");
+                if (amount.HasValue)
                 {
-                    Famount = Famount1.Value;
+                    Famount = amount.Value;
                 }
                 FbillType_dspName = reader.ReadString("FbillType_dspName");
                 FcontractNo = reader.ReadString("FcontractNo");
