@@ -20,10 +20,10 @@ namespace ZalvoLio.ERP.Model
                 FprintCount = reader.ReadString("FprintCount");
                 FpoModeName = reader.ReadString("FpoModeName");
                 // Only the date part is kept, and Fdate stays null when the column is empty.
-                DateTime? Fdate1 = reader.ReadDateTime("Fdate");
-                if (Fdate1.HasValue)
+                DateTime? date = reader.ReadDateTime("Fdate");
+                if (date.HasValue)
                 {
-                    Fdate = Fdate1.Value.ToString("yyyy-MM-dd");
+                    Fdate = date.Value.ToString("yyyy-MM-dd");
                 }
                 FSupplyIdName = reader.ReadString("FSupplyIdName");
                 FExplanation = reader.ReadString("FExplanation");
@@ -36,10 +36,10 @@ namespace ZalvoLio.ERP.Model
                 FempIdName = reader.ReadString("FempIdName");
                 FcheckerIdname = reader.ReadString("FcheckerIdname");
                 // The check date follows the same format rule as Fdate.
-                DateTime? fcheckdate1 = reader.ReadDateTime("fcheckdate");
-                if (fcheckdate1.HasValue)
+                DateTime? checkDate = reader.ReadDateTime("fcheckdate");
+                if (checkDate.HasValue)
                 {
-                    fcheckdate = fcheckdate1.Value.ToString("yyyy-MM-dd");
+                    fcheckdate = checkDate.Value.ToString("yyyy-MM-dd");
                 }
                 fposterIdname = reader.ReadString("fposterIdname");
                 FbillerIdName = reader.ReadString("FbillerIdName");
