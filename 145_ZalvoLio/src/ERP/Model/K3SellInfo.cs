@@ -21,11 +21,11 @@ namespace ZalvoLio.ERP.Model
                 // The raw text is stored first. It is replaced only when the same column also
                 // reads as a date.
                 Fdate = reader.ReadString("Fdate");
-                DateTime? Fdate1 = reader.ReadDateTime("Fdate");
-                if (Fdate1.HasValue)
+                DateTime? date = reader.ReadDateTime("Fdate");
+                if (date.HasValue)
                 {
                     // A readable date overwrites the raw text with its "yyyy-MM-dd" form.
-                    Fdate = Fdate1.Value.ToString("yyyy-MM-dd");
+                    Fdate = date.Value.ToString("yyyy-MM-dd");
                 }
                 FFetchAdd = reader.ReadString("FFetchAdd");
                 FSupplyIdName = reader.ReadString("FSupplyIdName");
@@ -42,10 +42,10 @@ namespace ZalvoLio.ERP.Model
                 // The check date uses the same two-step read as Fdate: raw text first, then the
                 // formatted date if one is available.
                 fcheckdate = reader.ReadString("fcheckdate");
-                DateTime? fcheckdate1 = reader.ReadDateTime("fcheckdate");
-                if (fcheckdate1.HasValue)
+                DateTime? checkDate = reader.ReadDateTime("fcheckdate");
+                if (checkDate.HasValue)
                 {
-                    fcheckdate = fcheckdate1.Value.ToString("yyyy-MM-dd");
+                    fcheckdate = checkDate.Value.ToString("yyyy-MM-dd");
                 }
                 fposterIdname = reader.ReadString("fposterIdname");
                 FsmanagerIdname = reader.ReadString("FsmanagerIdname");
