@@ -26,10 +26,10 @@ namespace ZalvoLio.ERP.Model
                 Inputman = reader.ReadString("checkman");
                 Postman = reader.ReadString("etype");
                 // An empty BillDate leaves DateTime.MinValue.
-                DateTime? Start = reader.ReadDateTime("BillDate");
-                if (Start.HasValue)
+                DateTime? date = reader.ReadDateTime("BillDate");
+                if (date.HasValue)
                 {
-                    BillDate = Start.Value;
+                    BillDate = date.Value;
                 }
                 BillCode = reader.ReadString("BillCode");
                 Handler = reader.ReadString("etype");
@@ -51,10 +51,10 @@ namespace ZalvoLio.ERP.Model
                 {
                     Qty = TotalQty.Value;
                 }
-                int? AlertDay1 = reader.ReadInt("AlertDay");
-                if (AlertDay1.HasValue)
+                int? alertDay = reader.ReadInt("AlertDay");
+                if (alertDay.HasValue)
                 {
-                    AlertDay = AlertDay1.Value;
+                    AlertDay = alertDay.Value;
                 }
                 Packway = reader.ReadString("Packway");
                 // GoodsTel is filled from the "Tel" column.
@@ -63,15 +63,15 @@ namespace ZalvoLio.ERP.Model
                 Atype = reader.ReadString("Atype");
                 // Empty money columns leave 0, so a missing amount and a zero amount look the
                 // same.
-                decimal? PreferenceMoney1 = reader.ReadDecimal("PreferenceMoney");
-                if (PreferenceMoney1.HasValue)
+                decimal? preferenceMoney = reader.ReadDecimal("PreferenceMoney");
+                if (preferenceMoney.HasValue)
                 {
-                    PreferenceMoney = PreferenceMoney1.Value;
+                    PreferenceMoney = preferenceMoney.Value;
                 }
-                decimal? TotalInMoney1 = reader.ReadDecimal("TotalInMoney");
-                if (TotalInMoney1.HasValue)
+                decimal? totalInMoney = reader.ReadDecimal("TotalInMoney");
+                if (totalInMoney.HasValue)
                 {
-                    TotalInMoney = TotalInMoney1.Value;
+                    TotalInMoney = totalInMoney.Value;
                 }
 
             }
