@@ -80,10 +80,10 @@ namespace ZalvoLio.ERP.Model
             if (row != null)
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
-                DateTime? Start = reader.ReadDateTime("BillDate");
-                if (Start.HasValue)
+                DateTime? date = reader.ReadDateTime("BillDate");
+                if (date.HasValue)
                 {
-                    BillDate = Start.Value;
+                    BillDate = date.Value;
                 }
                 BillCode = reader.ReadString("BillCode");
                 BillType = reader.ReadString("BillType");
