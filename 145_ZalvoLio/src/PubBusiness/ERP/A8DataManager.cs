@@ -323,19 +323,19 @@ namespace ZalvoLio.PubBusiness.ERP
                     {
                         // Receivables and payables are read once per branch row and summed. With N
                         // branches this makes 2N DAL calls.
-                        DataTable dt2 = DAL.GetReceivable(retInfo.TypeId, dr["typeid"].ToString());
-                        if (dt2.Rows.Count > 0)
+                        DataTable balanceDt = DAL.GetReceivable(retInfo.TypeId, dr["typeid"].ToString());
+                        if (balanceDt.Rows.Count > 0)
                         {
                             // This is a direct unboxing cast, so it needs "qmTotal" to come back
                             // as a non-null decimal. A DBNull or another numeric type throws
                             // InvalidCastException, which is then logged and wrapped as
                             // ProgramException.
-                            ys = ys + (decimal)dt2.Rows[0]["qmTotal"];
+                            ys = ys + (decimal)balanceDt.Rows[0]["qmTotal"];
                         }
-                        dt2 = DAL.GetPayable(retInfo.TypeId, dr["typeid"].ToString());
-                        if (dt2.Rows.Count > 0)
+                        balanceDt = DAL.GetPayable(retInfo.TypeId, dr["typeid"].ToString());
+                        if (balanceDt.Rows.Count > 0)
                         {
-                            yf = yf + (decimal)dt2.Rows[0]["qmTotal"];
+                            yf = yf + (decimal)balanceDt.Rows[0]["qmTotal"];
                         }
                     }
                 }
@@ -371,21 +371,21 @@ namespace ZalvoLio.PubBusiness.ERP
                 List<PayGatheringTotalInfo> tempList = new List<PayGatheringTotalInfo>();
                 foreach (ListItem item in listItem)
                 {
-                    DataView dt2 = new DataView(dt);
+                    DataView employeeView = new DataView(dt);
                     // The employee typeid is put into the filter inside single quotes without
                     // doubling embedded quotes, so a typeid holding a quote would break the
                     // RowFilter expression.
-                    dt2.RowFilter = "typeid = '" + item.Value + "'";
+                    employeeView.RowFilter = "typeid = '" + item.Value + "'";
                     // ToTable() builds a new table on each call, so this condition and the read
                     // below copy the filtered rows three times. Only the first matching row's "hk"
                     // value is used. Employees with no row in the sale table are left out of the
                     // result, not listed with zero.
-                    if (dt2.ToTable() != null && dt2.ToTable().Rows.Count > 0)
+                    if (employeeView.ToTable() != null && employeeView.ToTable().Rows.Count > 0)
                     {
                         tempList.Add(
                             new PayGatheringTotalInfo
                         {
-                            Gathering = Convert.ToDecimal(dt2.ToTable().Rows[0]["hk"]),
+                            Gathering = Convert.ToDecimal(employeeView.ToTable().Rows[0]["hk"]),
                             Name = item.Text
                         }
                         );
@@ -420,16 +420,16 @@ namespace ZalvoLio.PubBusiness.ERP
             List<SaleInfo> tempList = new List<SaleInfo>();
             foreach (ListItem item in listItem)
             {
-                DataView dt2 = new DataView(dt);
+                DataView employeeView = new DataView(dt);
                 // Same filter as in QueryEmployeePayGathering. Only the first matching row's "xs"
                 // value is taken as the employee's sales money.
-                dt2.RowFilter = "typeid = '" + item.Value + "'";
-                if (dt2.ToTable() != null && dt2.ToTable().Rows.Count > 0)
+                employeeView.RowFilter = "typeid = '" + item.Value + "'";
+                if (employeeView.ToTable() != null && employeeView.ToTable().Rows.Count > 0)
                 {
                     tempList.Add(
                         new SaleInfo
                         {
-                            Money = Convert.ToDecimal(dt2.ToTable().Rows[0]["xs"]),
+                            Money = Convert.ToDecimal(employeeView.ToTable().Rows[0]["xs"]),
                             Name = item.Text
                         }
                         );
@@ -609,7 +609,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     };
                     // Any billType other than 4 is labelled as a payment bill. The type is not
                     // validated before it is cast to A8BillType below.
-                    rptInfo.BillTypeName = billType == 4 ? "收款单" : "付款单";
+                    rptInfo.BillTypeName = billType == (int)A8BillType.Income ? "收款单" : "付款单";
                     DataTable dtSlave = DAL.SelectBillGrid((A8BillType)billType, billNumber);
                     if (dtSlave.Rows.Count > 0)
                     {
@@ -675,7 +675,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     };
                     // Only 11 is labelled as a sales-out bill. Every other value is labelled as a
                     // sales return.
-                    rptInfo.BillTypeName = billType == 11 ? "销售出库单" : "销售退货单";
+                    rptInfo.BillTypeName = billType == (int)A8BillType.Sell ? "销售出库单" : "销售退货单";
                     DataTable dtSlave = DAL.SelectBillGrid((A8BillType)billType, billNumber);
                     if (dtSlave.Rows.Count > 0)
                     {
@@ -757,7 +757,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     };
                     // Only 34 is labelled as a purchase bill. Every other value is labelled as a
                     // purchase return.
-                    rptInfo.BillTypeName = billType == 34 ? "进货单" : "进货退货单";
+                    rptInfo.BillTypeName = billType == (int)A8BillType.Purchase ? "进货单" : "进货退货单";
                     DataTable dtSlave = DAL.SelectBillGrid((A8BillType)billType, billNumber);
                     if (dtSlave.Rows.Count > 0)
                     {
