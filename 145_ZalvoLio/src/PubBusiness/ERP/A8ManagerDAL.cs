@@ -595,9 +595,9 @@ namespace ZalvoLio.PubBusiness.ERP
             if (details == null || details.Rows.Count == 0) return;
             // A dedicated connection and transaction are opened so the command below runs inside
             // them. The connection is closed in finally on every path.
-            DbConnection DbConnection = DbInstance.CreateConnection();
-            DbConnection.Open();
-            DbTransaction DbTransaction = DbConnection.BeginTransaction();
+            DbConnection connection = DbInstance.CreateConnection();
+            connection.Open();
+            DbTransaction transaction = connection.BeginTransaction();
 
             try
             {
@@ -712,8 +712,8 @@ namespace ZalvoLio.PubBusiness.ERP
 
                 using (DbCommand command = DbInstance.GetStoredProcCommand("Gp_InsertSaleBackBillDT"))
                 {
-                    command.Connection = DbConnection;
-                    command.Transaction = DbTransaction;
+                    command.Connection = connection;
+                    command.Transaction = transaction;
 
                     DbInstance.DiscoverParameters(command);
                     foreach (DbParameter param in command.Parameters)
@@ -738,11 +738,11 @@ namespace ZalvoLio.PubBusiness.ERP
                         }
                     }
 
-                    DbInstance.ExecuteNonQuery(command, DbTransaction);
+                    DbInstance.ExecuteNonQuery(command, transaction);
 
                     // Commit happens only after the procedure returns without error. Any failure
                     // above lands in the catch and rolls back.
-                    DbTransaction.Commit();
+                    transaction.Commit();
                 }
 
                 return;
@@ -751,12 +751,12 @@ namespace ZalvoLio.PubBusiness.ERP
             {
                 // Any failure, including a product name that was not found, is replaced by one
                 // generic message. The original exception is not logged or kept.
-                DbTransaction.Rollback();
+                transaction.Rollback();
                 throw new Exception("创建明细单据失败,请确认后重试。");
             }
             finally
             {
-                DbConnection.Close();
+                connection.Close();
             }
         }
 
@@ -767,9 +767,9 @@ namespace ZalvoLio.PubBusiness.ERP
         /// <param name="billNumberId">单据头ID</param>
         public void AddSaleBillDetail(DataTable details, int billNumberId, string ktypeId, string btypeId, string sTypeId, string eTypeId, decimal qty, decimal total)
         {
-            DbConnection DbConnection = DbInstance.CreateConnection();
-            DbConnection.Open();
-            DbTransaction DbTransaction = DbConnection.BeginTransaction();
+            DbConnection connection = DbInstance.CreateConnection();
+            connection.Open();
+            DbTransaction transaction = connection.BeginTransaction();
 
             try
             {
@@ -873,8 +873,8 @@ namespace ZalvoLio.PubBusiness.ERP
 
                 using (DbCommand command = DbInstance.GetStoredProcCommand("Gp_InsertSaleBillDT"))
                 {
-                    command.Connection = DbConnection;
-                    command.Transaction = DbTransaction;
+                    command.Connection = connection;
+                    command.Transaction = transaction;
 
                     DbInstance.DiscoverParameters(command);
                     foreach (DbParameter param in command.Parameters)
@@ -897,22 +897,22 @@ namespace ZalvoLio.PubBusiness.ERP
                         }
                     }
 
-                    DbInstance.ExecuteNonQuery(command, DbTransaction);
+                    DbInstance.ExecuteNonQuery(command, transaction);
 
                     // Commit only after a successful insert. Errors roll back in the catch below.
-                    DbTransaction.Commit();
+                    transaction.Commit();
                 }
 
                 return;
             }
             catch (Exception)
             {
-                DbTransaction.Rollback();
+                transaction.Rollback();
                 throw new Exception("创建明细单据失败,请确认后重试。");
             }
             finally
             {
-                DbConnection.Close();
+                connection.Close();
             }
         }
 
@@ -1308,9 +1308,9 @@ namespace ZalvoLio.PubBusiness.ERP
         /// <param name="billNumberId"></param>
         public void AddOrderBillDetail(DataTable details, int billNumberId, string ktypeId, string btypeId, string sTypeId, string eTypeId, decimal qty, decimal total)
         {
-            DbConnection DbConnection = DbInstance.CreateConnection();
-            DbConnection.Open();
-            DbTransaction DbTransaction = DbConnection.BeginTransaction();
+            DbConnection connection = DbInstance.CreateConnection();
+            connection.Open();
+            DbTransaction transaction = connection.BeginTransaction();
 
             try
             {
@@ -1420,8 +1420,8 @@ namespace ZalvoLio.PubBusiness.ERP
 
                 using (DbCommand command = DbInstance.GetStoredProcCommand("Gp_UpdateOrderBillDT"))
                 {
-                    command.Connection = DbConnection;
-                    command.Transaction = DbTransaction;
+                    command.Connection = connection;
+                    command.Transaction = transaction;
 
                     DbInstance.DiscoverParameters(command);
                     foreach (DbParameter param in command.Parameters)
@@ -1454,20 +1454,20 @@ namespace ZalvoLio.PubBusiness.ERP
                             }
                         }
                     }
-                    DbInstance.ExecuteNonQuery(command, DbTransaction);
-                    DbTransaction.Commit();
+                    DbInstance.ExecuteNonQuery(command, transaction);
+                    transaction.Commit();
                 }
 
                 return;
             }
             catch
             {
-                DbTransaction.Rollback();
+                transaction.Rollback();
                 throw new Exception("创建明细单据失败,请确认后重试。");
             }
             finally
             {
-                DbConnection.Close();
+                connection.Close();
             }
         }
 
@@ -2506,7 +2506,7 @@ namespace ZalvoLio.PubBusiness.ERP
 
             // Both copies are taken before the SELECT prefixes are added, so each derived query
             // gets the same FROM and WHERE text.
-            string tsqlSkiped = tsql;
+            string tsqlSkipped = tsql;
             string tsqlCount = tsql;
 
             // pageSize and the skip count are integers formatted straight into TOP. The stock and
@@ -2515,13 +2515,13 @@ namespace ZalvoLio.PubBusiness.ERP
             // The skip query selects the composite keys of the rows on earlier pages. For example,
             // pageIndex 3 with pageSize 20 gives top 40 keys, and the page then shows the next 20
             // rows not among them. On pageIndex 1 this becomes top 0, so nothing is excluded.
-            tsqlSkiped = string.Format(@"SELECT top {0} a.KtypeId+'-'+a.PtypeId {1}", (pageIndex - 1) * pageSize, tsqlSkiped);
+            tsqlSkipped = string.Format(@"SELECT top {0} a.KtypeId+'-'+a.PtypeId {1}", (pageIndex - 1) * pageSize, tsqlSkipped);
             tsqlCount = @"     SELECT RecordCount=count(*) " + tsqlCount;
 
             // The key is built as KtypeId + '-' + PtypeId in both the outer query and the
             // subquery, so the two expressions must stay identical or the exclusion stops
             // matching. This is appended after the optional filters, so it joins them with "and".
-            tsql += " and a.KtypeId+'-'+a.PtypeId not in(" + tsqlSkiped + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
+            tsql += " and a.KtypeId+'-'+a.PtypeId not in(" + tsqlSkipped + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
 
             // The count query is appended to the same batch, so the returned DataSet holds two
             // tables: first the page rows, then a single RecordCount row over the same filters
