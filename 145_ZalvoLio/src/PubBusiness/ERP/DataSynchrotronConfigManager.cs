@@ -244,12 +244,12 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                var prodConfig = DAL.SelectInterunitConfig(crmTypeId);
+                var interunitConfig = DAL.SelectInterunitConfig(crmTypeId);
 
-                if (prodConfig.Rows.Count > 0)
+                if (interunitConfig.Rows.Count > 0)
                 {
-                    nodetypeId = prodConfig.Rows[0]["erpnodetypeid"].ToString();
-                    dep = prodConfig.Rows[0]["dep"].ToString();
+                    nodetypeId = interunitConfig.Rows[0]["erpnodetypeid"].ToString();
+                    dep = interunitConfig.Rows[0]["dep"].ToString();
                 }
                 else
                 {
