@@ -22,7 +22,7 @@ namespace ZalvoLio.PubBusiness.ERP
             {
                 // This is a parameterised text command; the object name is bound, never
                 // concatenated.
-                using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql.ToString()))
+                using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     this.DbInstance.AddInParameter(cmd, "obj", DbType.String, obj);
                     this.DbInstance.ExecuteNonQuery(cmd);
@@ -136,21 +136,21 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                StringBuilder sqlInsert = new StringBuilder();
+                StringBuilder sqlUpdate = new StringBuilder();
 
-                sqlInsert.Append("update  CRM_DataSyncMapInfo ");
-                sqlInsert.Append("set crmtypeid=@styleTypeId,dep=@dep ");
+                sqlUpdate.Append("update  CRM_DataSyncMapInfo ");
+                sqlUpdate.Append("set crmtypeid=@styleTypeId,dep=@dep ");
                 // Every row matching the node and object is updated, not just one.
-                sqlInsert.Append("where erpnodetypeid=@nodeTypeId and object=@obj ");
+                sqlUpdate.Append("where erpnodetypeid=@nodeTypeId and object=@obj ");
 
-                using (DbCommand cmdInsert = DbInstance.GetSqlStringCommand(sqlInsert.ToString()))
+                using (DbCommand cmdUpdate = DbInstance.GetSqlStringCommand(sqlUpdate.ToString()))
                 {
 
-                    DbInstance.AddInParameter(cmdInsert, "nodeTypeId", DbType.String, nodeTypeId);
-                    DbInstance.AddInParameter(cmdInsert, "dep", DbType.String, dep);
-                    DbInstance.AddInParameter(cmdInsert, "styleTypeId", DbType.String, styleTypeId);
-                    DbInstance.AddInParameter(cmdInsert, "obj", DbType.String, obj);
-                    DbInstance.ExecuteNonQuery(cmdInsert);
+                    DbInstance.AddInParameter(cmdUpdate, "nodeTypeId", DbType.String, nodeTypeId);
+                    DbInstance.AddInParameter(cmdUpdate, "dep", DbType.String, dep);
+                    DbInstance.AddInParameter(cmdUpdate, "styleTypeId", DbType.String, styleTypeId);
+                    DbInstance.AddInParameter(cmdUpdate, "obj", DbType.String, obj);
+                    DbInstance.ExecuteNonQuery(cmdUpdate);
                 }
             }
             catch (Common.Exception.CrmCustomException)
@@ -177,21 +177,21 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                StringBuilder sqlInsert = new StringBuilder();
+                StringBuilder sqlUpdate = new StringBuilder();
 
-                sqlInsert.Append("update  CRM_DataSyncMapInfo ");
-                sqlInsert.Append("set erpnodetypeid=@nodeTypeId,dep=@dep ");
+                sqlUpdate.Append("update  CRM_DataSyncMapInfo ");
+                sqlUpdate.Append("set erpnodetypeid=@nodeTypeId,dep=@dep ");
                 // Every row matching the category and object is updated.
-                sqlInsert.Append("where crmtypeid=@styleTypeId and object=@obj ");
+                sqlUpdate.Append("where crmtypeid=@styleTypeId and object=@obj ");
 
-                using (DbCommand cmdInsert = DbInstance.GetSqlStringCommand(sqlInsert.ToString()))
+                using (DbCommand cmdUpdate = DbInstance.GetSqlStringCommand(sqlUpdate.ToString()))
                 {
 
-                    DbInstance.AddInParameter(cmdInsert, "nodeTypeId", DbType.String, nodeTypeId);
-                    DbInstance.AddInParameter(cmdInsert, "dep", DbType.String, dep);
-                    DbInstance.AddInParameter(cmdInsert, "styleTypeId", DbType.String, styleTypeId);
-                    DbInstance.AddInParameter(cmdInsert, "obj", DbType.String, obj);
-                    DbInstance.ExecuteNonQuery(cmdInsert);
+                    DbInstance.AddInParameter(cmdUpdate, "nodeTypeId", DbType.String, nodeTypeId);
+                    DbInstance.AddInParameter(cmdUpdate, "dep", DbType.String, dep);
+                    DbInstance.AddInParameter(cmdUpdate, "styleTypeId", DbType.String, styleTypeId);
+                    DbInstance.AddInParameter(cmdUpdate, "obj", DbType.String, obj);
+                    DbInstance.ExecuteNonQuery(cmdUpdate);
                 }
             }
             catch (Common.Exception.CrmCustomException)
@@ -303,8 +303,8 @@ namespace ZalvoLio.PubBusiness.ERP
             try
             {
                 StringBuilder sqlSelect = new StringBuilder();
-                // The object is matched against the literal 'commodity', so the caller's obj value
-                // plays no part.
+                // The object is matched against the literal 'commodity'; this method takes no object
+                // argument.
                 sqlSelect.Append("SELECT erpnodetypeid,dep FROM dbo.CRM_DataSyncMapInfo where object='commodity'");
 
 
