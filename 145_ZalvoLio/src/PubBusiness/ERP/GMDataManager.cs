@@ -243,30 +243,30 @@ namespace ZalvoLio.PubBusiness.ERP
             // A null or empty DataSet yields an empty list with TotalCount 0.
             if (ds != null && ds.Tables != null && ds.Tables.Count > 0)
             {
-                DataTable dt1 = ds.Tables[0];
-                if (dt1.Rows.Count > 0)
+                DataTable goodsDt = ds.Tables[0];
+                if (goodsDt.Rows.Count > 0)
                 {
-                    for (int i = 0; i < dt1.Rows.Count; i++)
+                    for (int i = 0; i < goodsDt.Rows.Count; i++)
                     {
                         lt.List.Add(new ErpStockGoodsInfo
                         {
-                            ProductTypeId = dt1.Rows[i]["ProductTypeId"].ToString(),
-                            ProductName = dt1.Rows[i]["ProductName"].ToString(),
-                            StockTypeId = dt1.Rows[i]["StockTypeId"].ToString(),
-                            StockName = dt1.Rows[i]["StockName"].ToString(),
-                            GoodsQty = Convert.ToDecimal(dt1.Rows[i]["GoodsQty"])
+                            ProductTypeId = goodsDt.Rows[i]["ProductTypeId"].ToString(),
+                            ProductName = goodsDt.Rows[i]["ProductName"].ToString(),
+                            StockTypeId = goodsDt.Rows[i]["StockTypeId"].ToString(),
+                            StockName = goodsDt.Rows[i]["StockName"].ToString(),
+                            GoodsQty = Convert.ToDecimal(goodsDt.Rows[i]["GoodsQty"])
                         });
                     }
                 }
 
                 // This assumes a second result table whenever the first exists; a one-table
                 // DataSet throws here.
-                DataTable dt2 = ds.Tables[1];
-                if (dt2.Rows.Count > 0)
+                DataTable countDt = ds.Tables[1];
+                if (countDt.Rows.Count > 0)
                 {
                     // The second table carries the total record count for paging, so TotalCount
                     // can exceed the number of rows in this page.
-                    lt.TotalCount = Convert.ToInt32(dt2.Rows[0]["RecordCount"]);
+                    lt.TotalCount = Convert.ToInt32(countDt.Rows[0]["RecordCount"]);
                 }
                 else
                 {
@@ -547,7 +547,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.DName = GetDepartmentInfo(bill.DTypeId).DFullName;
                     // Only 4 gives the receipt label; every other value, valid or not, is labelled
                     // as a payment bill.
-                    bill.BillTypeName = billType == 4 ? "收款单" : "付款单";
+                    bill.BillTypeName = billType == (int)GMBillType.Income ? "收款单" : "付款单";
                     // billType is cast straight to GMBillType without a check, so a value with no
                     // matching member still reaches the line query.
                     DataTable dtBillitem = DAL.SelectBillGrid(((GMBillType)billType), billNumber);
@@ -619,7 +619,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.KName = GetStockInfo(bill.KTypeId).KFullName;
                     // Only 11 gives the sales-out label; every other value is labelled as a sales
                     // return.
-                    bill.BillTypeName = billType == 11 ? "销售出库单" : "销售退货单";
+                    bill.BillTypeName = billType == (int)GMBillType.Sell ? "销售出库单" : "销售退货单";
                     DataTable dtBillitem = DAL.SelectBillGrid(((GMBillType)billType), billNumber);
                     if (dtBillitem.Rows.Count > 0)
                     {
@@ -702,7 +702,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.KName = GetStockInfo(bill.KTypeId).KFullName;
                     // Only 34 gives the purchase label; every other value is labelled as a
                     // purchase return.
-                    bill.BillTypeName = billType == 34 ? "进货单" : "进货退货单";
+                    bill.BillTypeName = billType == (int)GMBillType.Purchase ? "进货单" : "进货退货单";
                     DataTable dtBillitem = DAL.SelectBillGrid(((GMBillType)billType), billNumber);
                     if (dtBillitem.Rows.Count > 0)
                     {
@@ -867,7 +867,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     foreach (DataRow row in dt.Rows)
                     {
                         // A row is kept only when usedType is not blank and the type is
-                        // receiptBill or incomeBill. For any other bill type the list is always
+                        // Payment or Income. For any other bill type the list is always
                         // empty.
                         if (!string.IsNullOrWhiteSpace(row["usedType"].ToString()) && billType == GMBillType.Payment)
                         {
@@ -897,8 +897,8 @@ namespace ZalvoLio.PubBusiness.ERP
         public List<GmBillJie> SelectBillGridJie(string billNumber,GMBillType billtype)
         {
             List<GmBillJie> result = new List<GmBillJie>();
-            DataTable dt = new DataTable();
-            // Only incomeBill uses the income query; every other type, including values that are
+            DataTable dt;
+            // Only Income uses the income query; every other type, including values that are
             // not payment bills, goes to the payment query.
             if (billtype == GMBillType.Income)
             {
@@ -939,8 +939,8 @@ namespace ZalvoLio.PubBusiness.ERP
             }
             // The trailing comma is trimmed so the list stays well formed. An empty array yields
             // an empty string, which is passed to SelectEmployees as it is.
-            string name0 = sqlStr.ToString().TrimEnd(',');
-            DataTable dt = DAL.SelectEmployees(name0);
+            string nameList = sqlStr.ToString().TrimEnd(',');
+            DataTable dt = DAL.SelectEmployees(nameList);
             List<ListItem> result = new List<ListItem>();
             // The result holds one item per matching employee row and may be in a different order
             // from the input names or have fewer items.
