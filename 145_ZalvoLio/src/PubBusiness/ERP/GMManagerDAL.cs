@@ -56,14 +56,14 @@ namespace ZalvoLio.PubBusiness.ERP
             try
             {
 
-                string sqlInterunit = "SELECT distinct TypeID,parId,FullName,sonnum," +
+                string sqlCommodity = "SELECT distinct TypeID,parId,FullName,sonnum," +
                                         "case when typeId<>'00000' then '00000'+typeid else typeid end as treeid " +
                                         "  FROM pType WHERE " +
                                         "(typeId='00000' or sonnum>0)" +
                                         " AND deleted=0 " +
                                         "order by TypeID";
 
-                return this.DbInstance.ExecuteDataSet(CommandType.Text, sqlInterunit).Tables[0];
+                return this.DbInstance.ExecuteDataSet(CommandType.Text, sqlCommodity).Tables[0];
             }
             catch (CrmCustomException)
             {
@@ -87,14 +87,14 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sqlInterunit = "SELECT distinct TypeID,parId,FullName,sonnum," +
+                string sqlDepartment = "SELECT distinct TypeID,parId,FullName,sonnum," +
                                         "case when typeId<>'00000' then '00000'+typeid else typeid end as treeid " +
                                         "  FROM department WHERE " +
                                         "(typeId='00000' or sonnum>0)" +
                                         " AND deleted=0 " +
                                         "order by TypeID";
 
-                return this.DbInstance.ExecuteDataSet(CommandType.Text, sqlInterunit).Tables[0];
+                return this.DbInstance.ExecuteDataSet(CommandType.Text, sqlDepartment).Tables[0];
             }
             catch (CrmCustomException)
             {
@@ -119,12 +119,12 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sqlInterunit = "SELECT distinct TypeID,parId,FullName,sonnum FROM employee WHERE" +
+                string sqlEmployee = "SELECT distinct TypeID,parId,FullName,sonnum FROM employee WHERE" +
                                         " sonnum>0 and " +
                                         "typeId<>'00000'" +
                                         " AND deleted=0 " +
                                         " order by TypeID";
-                return this.DbInstance.ExecuteDataSet(CommandType.Text, sqlInterunit).Tables[0];
+                return this.DbInstance.ExecuteDataSet(CommandType.Text, sqlEmployee).Tables[0];
             }
             catch (CrmCustomException)
             {
@@ -804,11 +804,11 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             errMsg = "";
             //先判断该数据库是否包含，表名：t_gbl_sysdatacw
-            object i = DbInstance.ExecuteScalar(CommandType.Text,
+            object result = DbInstance.ExecuteScalar(CommandType.Text,
                 @"select 1 from dbo.sysobjects where id = 
                     object_id(N'[dbo].[T_GBL_SysdataCW]') and
                      OBJECTPROPERTY(id, N'IsUserTable') = 1");
-            if (i == null)
+            if (result == null)
             {
                 errMsg = "连接的数据库错误，请选择正确的工贸版数据库!";
                 return false;
@@ -816,17 +816,17 @@ namespace ZalvoLio.PubBusiness.ERP
 
             try
             {
-                i = DbInstance.ExecuteScalar(CommandType.Text, "select subValue from T_GBL_SysdataCW where subname='versionno'");
+                result = DbInstance.ExecuteScalar(CommandType.Text, "select subValue from T_GBL_SysdataCW where subname='versionno'");
 
-                if (i == null)
+                if (result == null)
                 {
                     errMsg = "连接的数据库错误，请选择正确的工贸版数据库!";
                     return false;
                 }
 
-                string ver = (string)i;
+                string ver = (string)result;
 
-                errMsg = "当前程序版本号为：" + ver.ToUpper().ToString();
+                errMsg = "当前程序版本号为：" + ver.ToUpper();
 
                 return true;
             }
@@ -1083,14 +1083,14 @@ namespace ZalvoLio.PubBusiness.ERP
                 sqlstr += string.Format(" and (c.UserCode LIKE '%{0}%' OR c.FullName LIKE '%{0}%')", productNoOrName.ReplaceSqlInjectChar());
             }
 
-            string sql2 = sqlstr;
-            string sql3 = sqlstr;
+            string sqlSkipped = sqlstr;
+            string sqlCount = sqlstr;
             sqlstr = @"SELECT top " + pageSize + @"  c.typeId as ProductTypeId,c.FullName as ProductName,b.typeId as StockTypeId,b.FullName as StockName,a.Qty as GoodsQty " + sqlstr;
-            sql2 = @"SELECT top " + ((pageIndex - 1) * pageSize) + @" a.KtypeId+'-'+a.PtypeId " + sql2;
-            sql3 = @"     SELECT RecordCount=count(*) " + sql3;
+            sqlSkipped = @"SELECT top " + ((pageIndex - 1) * pageSize) + @" a.KtypeId+'-'+a.PtypeId " + sqlSkipped;
+            sqlCount = @"     SELECT RecordCount=count(*) " + sqlCount;
 
-            sqlstr = sqlstr + @" and a.KtypeId+'-'+a.PtypeId not in(" + sql2 + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
-            sqlstr = sqlstr + @sql3;
+            sqlstr = sqlstr + @" and a.KtypeId+'-'+a.PtypeId not in(" + sqlSkipped + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
+            sqlstr = sqlstr + sqlCount;
 
             try
             {
