@@ -177,14 +177,14 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string dbTag = null;
-                bool result = DAL.IsRightDb(out dbTag);
+                string errMsg = null;
+                bool result = DAL.IsRightDb(out errMsg);
                 if (result == false)
                 {
-                    // A failed database check is surfaced as an exception whose message is the tag
+                    // A failed database check is surfaced as an exception whose message is the text
                     // returned by IsRightDb. So this method never returns false: it either returns
                     // true or throws.
-                    throw new Exception(dbTag);
+                    throw new Exception(errMsg);
                 }
                 return result;              
             }
@@ -268,10 +268,10 @@ namespace ZalvoLio.PubBusiness.ERP
                 // This requires a second table holding RecordCount. A DataSet with only one table
                 // makes Tables[1] throw. TotalCount comes from that table, not from the rows on
                 // this page.
-                DataTable dt1 = ds.Tables[1];
-                if (dt1.Rows.Count > 0)
+                DataTable countDt = ds.Tables[1];
+                if (countDt.Rows.Count > 0)
                 {
-                    result.TotalCount = Convert.ToInt32(dt1.Rows[0]["RecordCount"]);
+                    result.TotalCount = Convert.ToInt32(countDt.Rows[0]["RecordCount"]);
                 }
                 else
                 {
@@ -1232,20 +1232,20 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             //组装查询字符串
             StringBuilder sb = new StringBuilder();
-            foreach (string i in name)
+            foreach (string entry in name)
             {
                 sb.Append("'");
                 // Only the text before the first '|' in each entry is used, and single quotes are
                 // doubled, because the names are joined into a quoted, comma-separated list. For
                 // example, {"Li|x", "O'Ne"} gives 'Li','O''Ne'.
-                sb.Append(i.Split('|')[0].Replace("'", "''"));
+                sb.Append(entry.Split('|')[0].Replace("'", "''"));
                 sb.Append("',");
             }
             // Only the trailing comma is removed. An empty names array gives an empty string,
             // which is passed to SelectEmployees as it stands.
-            string newname = sb.ToString().TrimEnd(new char[] { ',' });
+            string nameList = sb.ToString().TrimEnd(new char[] { ',' });
 
-            DataTable result = DAL.SelectEmployees(newname);
+            DataTable result = DAL.SelectEmployees(nameList);
             List<ListItem> listitem = new List<ListItem>();
             foreach (DataRow dr in result.Rows)
             {
