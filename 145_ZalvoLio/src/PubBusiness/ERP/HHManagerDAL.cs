@@ -225,34 +225,34 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("p_hh_AllQuery"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@cmode":
-                                    paramter.Value = 2;
+                                    parameter.Value = 2;
                                     break;
                                 case "@ndx_cond":
-                                    paramter.Value = " and a.draft = 2 ";
+                                    parameter.Value = " and a.draft = 2 ";
                                     break;
                                 case "@detail_cond":
-                                    paramter.Value = " and btypeid like '"+(btypeId ?? string.Empty).Replace("'", "''")+"%' and date between '"+startDate.ToString("yyyy-MM-dd")+"' and '"+endDate.ToString("yyyy-MM-dd")+"'";
+                                    parameter.Value = " and btypeid like '"+(btypeId ?? string.Empty).Replace("'", "''")+"%' and date between '"+startDate.ToString("yyyy-MM-dd")+"' and '"+endDate.ToString("yyyy-MM-dd")+"'";
                                     break;
                                 case "@operatorid":
-                                    paramter.Value = "00000";
+                                    parameter.Value = "00000";
                                     break;
                                 case "@lpower":
-                                    paramter.Value = 1;
+                                    parameter.Value = 1;
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -287,37 +287,37 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("Z_GetCurrentTotal"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@szselect":
-                                    paramter.Value = "btype";
+                                    parameter.Value = "btype";
                                     break;
                                 case "@szbtypeid":
-                                    paramter.Value = btypeId;
+                                    parameter.Value = btypeId;
                                     break;
                                 case "@szatypeid":
                                 case "@szptypeid":
                                 case "@szetypeid":
                                 case "@szktypeid":
-                                    paramter.Value = "";
+                                    parameter.Value = "";
                                     break;
                                 case "@enddate":
-                                    paramter.Value = startDate.AddDays(-1).ToString("yyyy-MM-dd");
+                                    parameter.Value = startDate.AddDays(-1).ToString("yyyy-MM-dd");
                                     break;
                                 case "@operatorid":
-                                    paramter.Value = "00000";
+                                    parameter.Value = "00000";
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -353,41 +353,41 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("GetWldz"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@szbtypeid":
-                                    paramter.Value = btypeId;
+                                    parameter.Value = btypeId;
                                     break;
                                 case "@startdate":
-                                    paramter.Value = startDate.ToString("yyyy-MM-dd");
+                                    parameter.Value = startDate.ToString("yyyy-MM-dd");
                                     break;
                                 case "@enddate":
-                                    paramter.Value = endDate.ToString("yyyy-MM-dd");
+                                    parameter.Value = endDate.ToString("yyyy-MM-dd");
                                     break;
                                 case "@invocetag":
-                                    paramter.Value = "DoNotCare";
+                                    parameter.Value = "DoNotCare";
                                     break;
                                 case "@etypeid":
                                 case "@vchtype":
-                                    paramter.Value = "";
+                                    parameter.Value = "";
                                     break;
                                 case "@operator":
-                                    paramter.Value = "00000";
+                                    parameter.Value = "00000";
                                     break;
                                 case "@cmode":
-                                    paramter.Value = "D"; ;
+                                    parameter.Value = "D"; ;
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -422,42 +422,42 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("p_hh_loaddly"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@dbname":
                                     if (vchType==HHBillType.bt_加工发料||vchType==HHBillType.sr_其他出库)
                                     {
-                                       paramter.Value = "DlyA";
+                                       parameter.Value = "DlyA";
                                        break;
                                     }
                                     else if(vchType==HHBillType.销售出库||vchType==HHBillType.送货单)
                                     {
-                                        paramter.Value = "DlySale";
+                                        parameter.Value = "DlySale";
                                         break;
                                     }
                                     else  if(vchType==HHBillType.收货单||vchType==HHBillType.采购入库)
                                     {
-                                        paramter.Value = "DlyBuy";
+                                        parameter.Value = "DlyBuy";
                                         break;
                                     }
                                     break;
                                 case "@vchcode":
-                                    paramter.Value = vchcode;
+                                    parameter.Value = vchcode;
                                     break;
                                 case "@usedtype":
-                                    paramter.Value = "1";
+                                    parameter.Value = "1";
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -493,26 +493,26 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("Z_GetJieOneGathering"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 
                                 case "@szmode":
-                                       paramter.Value = "dly";
+                                       parameter.Value = "dly";
                                        break;
                                 case "@ngatheringvchcode":
-                                    paramter.Value = vchcode;
+                                    parameter.Value = vchcode;
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -547,25 +547,25 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("p_hh_loaddlyndx"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@vchcode":
-                                    paramter.Value = vchcode;
+                                    parameter.Value = vchcode;
                                     break;
                                 case "@vchtype":
-                                    paramter.Value = vchType;
+                                    parameter.Value = vchType;
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -598,8 +598,8 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             errMsg = "";
             #region 查询当前连接的数据库是否是辉煌（修改标识：未知）
-            object tbTest = this.DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[sysdata]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
-            if (tbTest == null)
+            object result = this.DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[sysdata]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
+            if (result == null)
             {
                 errMsg = "连接的数据库错误，请选择正确的辉煌版数据库!";
                 return false;
@@ -608,14 +608,14 @@ namespace ZalvoLio.PubBusiness.ERP
             try
             {
                 #region 取出版本辉煌的版本号（修改标识：未知）
-                tbTest = this.DbInstance.ExecuteScalar(CommandType.Text, "select SubValue from sysdata where SubName='DBVersion'");
-                if (tbTest == null)
+                result = this.DbInstance.ExecuteScalar(CommandType.Text, "select SubValue from sysdata where SubName='DBVersion'");
+                if (result == null)
                 {
                     errMsg = "连接的数据库错误，请选择正确的辉煌版数据库!";
                     return false;
                 }
-                string version = (string)tbTest;
-                errMsg = "当前程序版本号为：" + version.ToUpper().ToString();
+                string version = (string)result;
+                errMsg = "当前程序版本号为：" + version.ToUpper();
                 return true;
                 #endregion
             }
@@ -671,14 +671,14 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("P_HH_GETSALEORDERLIST"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@cmode":
-                                    paramter.Value = "E";
+                                    parameter.Value = "E";
                                     break;
                                 case "@ptypeid":
                                 case "@btypeid":
@@ -686,43 +686,43 @@ namespace ZalvoLio.PubBusiness.ERP
                                 case "@rtypeid":
                                 case "@dtypeid":
                                 case "@operator":
-                                    paramter.Value = "00000";
+                                    parameter.Value = "00000";
                                     break;
                                 case "@etypeid":
-                                    paramter.Value = string.IsNullOrEmpty(etypeId) ? "00000" : etypeId;
+                                    parameter.Value = string.IsNullOrEmpty(etypeId) ? "00000" : etypeId;
                                     break;
                                 case "@begindate":
-                                    paramter.Value = BeginDate.ToString("yyyy-MM-dd");
+                                    parameter.Value = BeginDate.ToString("yyyy-MM-dd");
                                     break;
                                 case "@enddate":
-                                    paramter.Value = EndDate.ToString("yyyy-MM-dd");
+                                    parameter.Value = EndDate.ToString("yyyy-MM-dd");
                                     break;
                                 case "@vchtype1":
-                                    paramter.Value = 11;
+                                    parameter.Value = 11;
                                     break;
                                 case "@vchtype2":
-                                    paramter.Value = 45;
+                                    parameter.Value = 45;
                                     break;
                                 case "@vchtype3":
-                                    paramter.Value = 142;
+                                    parameter.Value = 142;
                                     break;
                                 case "@vchtype4":
-                                    paramter.Value = 89;
+                                    parameter.Value = 89;
                                     break;
                                 case "@vchtype5":
-                                    paramter.Value = 26;
+                                    parameter.Value = 26;
                                     break;
                                 case "@vchtype6":
                                 case "@incltax":
-                                    paramter.Value = 0;
+                                    parameter.Value = 0;
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -758,32 +758,32 @@ namespace ZalvoLio.PubBusiness.ERP
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("P_HH_QryDataBEbackMoneyStatisticList"))
                 {
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@cmode":
-                                    paramter.Value = "ELIST";
+                                    parameter.Value = "ELIST";
                                     break;
                                 case "@sztypeid":
                                 case "@operatorid":
-                                    paramter.Value = "00000";
+                                    parameter.Value = "00000";
                                     break;
                                 case "@szbegindate":
-                                    paramter.Value = BeginDate.ToString("yyyy-MM-dd");
+                                    parameter.Value = BeginDate.ToString("yyyy-MM-dd");
                                     break;
                                 case "@szenddate":
-                                    paramter.Value = EndDate.ToString("yyyy-MM-dd");
+                                    parameter.Value = EndDate.ToString("yyyy-MM-dd");
                                     break;
                                 default:
-                                    paramter.Value = DBNull.Value;
+                                    parameter.Value = DBNull.Value;
                                     break;
                             }
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = DBNull.Value;
+                                parameter.Value = DBNull.Value;
                             }
                         }
                     }
@@ -937,7 +937,6 @@ namespace ZalvoLio.PubBusiness.ERP
             }
             #endregion
 
-            string strColumnSql = strSelectTemplateSql;
             string strIdsSql = strSelectTemplateSql;
             string strRecordCountSql = strSelectTemplateSql;
 
@@ -989,8 +988,8 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sth = "select  bFullName as BFullName,btypeId as BTypeId,bName as BName from btype where btypeid=@typeId";
-                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sth))
+                string sql = "select  bFullName as BFullName,btypeId as BTypeId,bName as BName from btype where btypeid=@typeId";
+                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
                     this.DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                     return this.DbInstance.ExecuteDataSet(cmd).Tables[0];
@@ -1020,8 +1019,8 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sth = "select eFullName as EFullName,etypeId as ETypeId,eName as EName from employee where etypeid=@typeId";
-                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sth))
+                string sql = "select eFullName as EFullName,etypeId as ETypeId,eName as EName from employee where etypeid=@typeId";
+                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
                     this.DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                     return this.DbInstance.ExecuteDataSet(cmd).Tables[0];
@@ -1051,8 +1050,8 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sth = "select kUserCode as KUserCode,kFullName as KFullName,ktypeId as KTypeId,kName as KName from stock where ktypeid=@typeId";
-                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sth))
+                string sql = "select kUserCode as KUserCode,kFullName as KFullName,ktypeId as KTypeId,kName as KName from stock where ktypeid=@typeId";
+                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
                     this.DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                     return this.DbInstance.ExecuteDataSet(cmd).Tables[0];
@@ -1082,8 +1081,8 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sth = "select pUserCode as PUserCode,pFullName as PFullName,ptypeId as PTypeId,pName as PName,Standard,Type from ptype  Where ptypeId = @typeId";
-                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sth))
+                string sql = "select pUserCode as PUserCode,pFullName as PFullName,ptypeId as PTypeId,pName as PName,Standard,Type from ptype  Where ptypeId = @typeId";
+                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
                     this.DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                     return this.DbInstance.ExecuteDataSet(cmd).Tables[0];
@@ -1113,8 +1112,8 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                string sth = "select DTypeId as DTypeId, dFullName as DFullName from Department where dtypeid=@typeId";
-                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sth))
+                string sql = "select DTypeId as DTypeId, dFullName as DFullName from Department where dtypeid=@typeId";
+                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
                     this.DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                     return this.DbInstance.ExecuteDataSet(cmd).Tables[0];
