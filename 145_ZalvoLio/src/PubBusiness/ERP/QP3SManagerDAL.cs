@@ -54,8 +54,8 @@ namespace ZalvoLio.PubBusiness.ERP
             errMsg = "";
             // First checks that a user table named sysdata exists; ExecuteScalar returns null when
             // the select yields no row.
-            object isU8OK = DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[sysdata]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
-            if (isU8OK == null)
+            object result = DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[sysdata]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
+            if (result == null)
             {
                 errMsg = "连接的数据库错误，请选择正确的汽配汽修数据库!";
                 return false;
@@ -65,8 +65,8 @@ namespace ZalvoLio.PubBusiness.ERP
             {
                 // A sysdata table without a 'Version' row is treated as the wrong database as
                 // well.
-                isU8OK = DbInstance.ExecuteScalar(CommandType.Text, "select SubValue from sysdata where SubName='Version'");
-                if (isU8OK == null)
+                result = DbInstance.ExecuteScalar(CommandType.Text, "select SubValue from sysdata where SubName='Version'");
+                if (result == null)
                 {
                     errMsg = "连接的数据库错误，请选择正确的汽配汽修数据库!";
                     return false;
@@ -75,9 +75,9 @@ namespace ZalvoLio.PubBusiness.ERP
                 {
                     // The cast assumes SubValue is a string column; any other type throws and is
                     // reported through the catch below.
-                    Version = (string)isU8OK;
+                    Version = (string)result;
                     // errMsg carries the upper-cased version string even on success.
-                    errMsg = "当前程序版本号为：" + Version.ToUpper().ToString();
+                    errMsg = "当前程序版本号为：" + Version.ToUpper();
                     return true;
                 }
             }
@@ -86,7 +86,7 @@ namespace ZalvoLio.PubBusiness.ERP
 
                 // Errors in the version lookup become a false result with a message rather than an
                 // exception.
-                errMsg = "发生错误：" + err.Message.ToString();
+                errMsg = "发生错误：" + err.Message;
                 return false;
             }
         }
@@ -156,20 +156,20 @@ namespace ZalvoLio.PubBusiness.ERP
             {
                 baseSql = baseSql + @" and (c.UserCode LIKE '%'+@Keyword+'%' OR c.FullName LIKE '%'+@Keyword+'%')";
             }
-            string subSql1 = baseSql;
-            string subSql2 = baseSql;
+            string skipSql = baseSql;
+            string countSql = baseSql;
             // pageSize is concatenated into the SQL text; filters are parameters only.
             baseSql = @"SELECT top " + pageSize + @"  c.typeId as ProductTypeId,c.FullName as ProductName,b.typeId as StockTypeId,b.FullName as StockName,a.Qty as GoodsQty  " + baseSql;
             // Selects the keys of all rows on earlier pages; for pageIndex 3 and pageSize 20 that
             // is TOP 40, and page 1 gives TOP 0.
-            subSql1 = @"SELECT top " + (pageIndex - 1) * pageSize + @" a.KtypeId+'-'+a.PtypeId " + subSql1;
-            subSql2 = @"     SELECT RecordCount=count(*) " + subSql2;
+            skipSql = @"SELECT top " + (pageIndex - 1) * pageSize + @" a.KtypeId+'-'+a.PtypeId " + skipSql;
+            countSql = @"     SELECT RecordCount=count(*) " + countSql;
             // Row identity is the stock id and product id joined with '-', so the page is the
             // first pageSize rows whose key is not among the skipped ones.
-            baseSql = baseSql + " and a.KtypeId+'-'+a.PtypeId not in(" + subSql1 + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
+            baseSql = baseSql + " and a.KtypeId+'-'+a.PtypeId not in(" + skipSql + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
             // Appending the count query makes the command return two result sets: the page rows,
             // then the total.
-            baseSql = baseSql + subSql2;
+            baseSql = baseSql + countSql;
             try
             {
                 using (System.Data.Common.DbCommand command = this.DbInstance.GetSqlStringCommand(baseSql))
