@@ -482,13 +482,13 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.HandlerName = GetEmployeeInfo(bill.HandlerTypeID).EFullName;
                     bill.DName = GetDepartmentInfo(bill.DTypeId).DFullName;
 
-                    bill.BillTypeName = billType == 4 ? "收款单" : "付款单";
+                    bill.BillTypeName = billType == (int)CMBillType.Income ? "收款单" : "付款单";
 
-                    DataTable table2 = DAL.SelectBillGrid((CMBillType)billType, billNumber);
+                    DataTable itemTable = DAL.SelectBillGrid((CMBillType)billType, billNumber);
 
-                    if (table2.Rows.Count > 0)
+                    if (itemTable.Rows.Count > 0)
                     {
-                        foreach (DataRow row in table2.Rows)
+                        foreach (DataRow row in itemTable.Rows)
                         {
                             // Only lines whose usedType is "1" become items, and all other lines
                             // are skipped. total must parse as a decimal.
@@ -556,13 +556,13 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.DName = GetDepartmentInfo(bill.DTypeId).DFullName;
                     bill.KName = GetStockInfo(bill.KTypeId).KFullName;
 
-                    bill.BillTypeName = billType == 11 ? "销售出库单" : "销售退货单";
+                    bill.BillTypeName = billType == (int)CMBillType.Sell ? "销售出库单" : "销售退货单";
 
-                    DataTable table2 = DAL.SelectBillGrid((CMBillType)billType, billNumber);
+                    DataTable itemTable = DAL.SelectBillGrid((CMBillType)billType, billNumber);
 
-                    if (table2.Rows.Count > 0)
+                    if (itemTable.Rows.Count > 0)
                     {
-                        foreach (DataRow row in table2.Rows)
+                        foreach (DataRow row in itemTable.Rows)
                         {
                             if (row["usedType"].ToString() == "1")
                             {
@@ -644,13 +644,13 @@ namespace ZalvoLio.PubBusiness.ERP
                     bill.DName = GetDepartmentInfo(bill.DTypeId).DFullName;
                     bill.KName = GetStockInfo(bill.KTypeId).KFullName;
 
-                    bill.BillTypeName = billType == 34 ? "进货单" : "进货退货单";
+                    bill.BillTypeName = billType == (int)CMBillType.Purchase ? "进货单" : "进货退货单";
 
-                    DataTable table2 = DAL.SelectBillGrid((CMBillType)billType, billNumber);
+                    DataTable itemTable = DAL.SelectBillGrid((CMBillType)billType, billNumber);
 
-                    if (table2.Rows.Count > 0)
+                    if (itemTable.Rows.Count > 0)
                     {
-                        foreach (DataRow row in table2.Rows)
+                        foreach (DataRow row in itemTable.Rows)
                         {
                             if (row["usedType"].ToString() == "1")
                             {
@@ -889,8 +889,7 @@ namespace ZalvoLio.PubBusiness.ERP
             {
                 List<RENMETRABillJie> array = new List<RENMETRABillJie>();
 
-                // This empty table is always replaced by one of the two queries below.
-                DataTable table = new DataTable();
+                DataTable table;
 
                 // Income bills use a separate query and every other type shares SelectBillGridJie.
                 // billtype is also passed to each row model.
@@ -949,13 +948,13 @@ namespace ZalvoLio.PubBusiness.ERP
             }
 
             // The comma after the last entry is dropped so the list ends in a quoted name.
-            string s = builder.ToString().TrimEnd(',');
+            string nameList = builder.ToString().TrimEnd(',');
 
             List<ListItem> itemList = new List<ListItem>();
 
             // The order and count of the result follow the rows that SelectEmployees returns, not
             // the input array. Names with no matching row are simply absent.
-            foreach (DataRow row in DAL.SelectEmployees(s).Rows)
+            foreach (DataRow row in DAL.SelectEmployees(nameList).Rows)
             {
                 itemList.Add(new ListItem()
                 {
