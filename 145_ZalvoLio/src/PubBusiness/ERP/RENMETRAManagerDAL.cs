@@ -884,7 +884,7 @@ namespace ZalvoLio.PubBusiness.ERP
                 }
                 string verno = (string)returnVal;//10.0.5.64
                 verno = verno.ToUpper();
-                errMsg = "当前程序版本号为：" + verno.ToUpper().ToString();
+                errMsg = "当前程序版本号为：" + verno.ToUpper();
                 return true;
             }
             catch (Exception e)
@@ -1325,10 +1325,10 @@ namespace ZalvoLio.PubBusiness.ERP
             {
                 stockTypeId = "%";
             }
-            string sqlText2 = @" ";
+            string productFilterSql = @" ";
             if (!string.IsNullOrWhiteSpace(productNoOrName))
             {
-                sqlText2 = string.Format(@"  and  (stocks.pname like '%{0}%' or stocks.UserCode LIKE '%{0}%') ", StringExt.ReplaceSqlInjectChar(productNoOrName));
+                productFilterSql = string.Format(@"  and  (stocks.pname like '%{0}%' or stocks.UserCode LIKE '%{0}%') ", StringExt.ReplaceSqlInjectChar(productNoOrName));
             }
             string sqlBase = @"   FROM
                     (
@@ -1411,13 +1411,13 @@ namespace ZalvoLio.PubBusiness.ERP
                         GROUP BY ss.ptypeid, pp.preprice4, pp.FullName, stock.typeId, stock.name,pp.UserCode
                     ) AS stocks
                 where 1=1 
-                " + sqlText2;
+                " + productFilterSql;
 
             string sql = sqlBase;
-            string sql2 = sqlBase;
+            string skipSql = sqlBase;
             sql = @"SELECT top " + pageSize + @"  SUM (ISNULL (Qty, 0)) AS Qty, SUM (ISNULL (TOTAL, 0)) AS TOTAL, SUM (ISNULL (QtyOther, 0)) AS QtyOther,SUM (ISNULL (retailtotal, 0)) AS retailtotal, ptypeid, pname, Ktypeid, Kname,UserCode  " + sql;
-            sql2 = @"SELECT top " + (pageIndex - 1) * pageSize + @" Ktypeid+'-'+ptypeid " + sql2 + @" order by Ktypeid+'-'+ptypeid";
-            sql += @" and Ktypeid+'-'+ptypeid not in(" + sql2 + @")   GROUP BY ptypeid, pname, Ktypeid, Kname,UserCode order by Ktypeid+'-'+ptypeid";
+            skipSql = @"SELECT top " + (pageIndex - 1) * pageSize + @" Ktypeid+'-'+ptypeid " + skipSql + @" order by Ktypeid+'-'+ptypeid";
+            sql += @" and Ktypeid+'-'+ptypeid not in(" + skipSql + @")   GROUP BY ptypeid, pname, Ktypeid, Kname,UserCode order by Ktypeid+'-'+ptypeid";
 
             string sqlCount = @"     SELECT RecordCount=count(*) " + sqlBase;
             sql += sqlCount;
