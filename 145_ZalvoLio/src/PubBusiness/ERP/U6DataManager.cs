@@ -38,9 +38,8 @@ namespace ZalvoLio.PubBusiness.ERP
                 dataSource.Columns.Add("TypeId", typeof(string));
                 dataSource.Columns.Add("ParId", typeof(string));
                 dataSource.Columns.Add("FullName", typeof(string));
-                DataSet ds = new DataSet();
                 U6DataManagerDAL dal = new U6DataManagerDAL();
-                ds = dal.GetCustomerClass();
+                DataSet ds = dal.GetCustomerClass();
                 // A synthetic root 'customer' under '00000' is added first so every customer class
                 // below has a parent.
                 dataSource.Rows.Add("customer", "00000", "客户");
@@ -75,9 +74,8 @@ namespace ZalvoLio.PubBusiness.ERP
                 dataSource.Columns.Add("TypeId", typeof(string));
                 dataSource.Columns.Add("ParId", typeof(string));
                 dataSource.Columns.Add("FullName", typeof(string));
-                DataTable dt = new DataTable();
                 U6DataManagerDAL dal = new U6DataManagerDAL();
-                dt = dal.GetProductClass();
+                DataTable dt = dal.GetProductClass();
                 foreach (DataRow dr in dt.Rows)
                 {
                     // Every product class is placed directly under '00000', so the list is flat
