@@ -326,27 +326,25 @@ namespace ZalvoLio.PubBusiness.ERP
         {
             try
             {
-                // This object is never used. Only the items added to lisResult are returned.
-                var result = new PayGatheringTotalInfo();
                 List<ListItem> lis = GetEmployeeTypeIDByName(names);
                 // The sales query is run once for the whole date range with an empty filter, plus
                 // any extra arguments passed through. The per-employee split happens afterwards in
                 // memory.
                 DataTable dt = DAL.SelectEmployeeSale(startdate, enddate, string.Empty, other);
                 List<PayGatheringTotalInfo> lisResult = new List<PayGatheringTotalInfo>();
-                foreach (var dr in lis)
+                foreach (var item in lis)
                 {
                     DataView dv = new DataView(dt);
                     // Row filtering is done in memory against the full sales result, so only
                     // employees whose typeid appears in it produce an entry. Employees with no
                     // sales rows are left out of the result rather than reported as zero.
-                    dv.RowFilter = "typeid = '" + dr.Value + "'";
+                    dv.RowFilter = "typeid = '" + item.Value + "'";
                     if (dv.ToTable() != null && dv.ToTable().Rows.Count > 0)
                     {
                         lisResult.Add(new PayGatheringTotalInfo()
                         {
                             Gathering = Convert.ToDecimal(dv.ToTable().Rows[0]["hk"]),
-                            Name = dr.Text
+                            Name = item.Text
                         });
                     }
                 }
@@ -379,16 +377,16 @@ namespace ZalvoLio.PubBusiness.ERP
             List<ListItem> lis = GetEmployeeTypeIDByName(names);
             DataTable dt = DAL.SelectEmployeeSale(startdate, enddate, string.Empty, other);
             List<SaleInfo> lisResult = new List<SaleInfo>();
-            foreach (var dr in lis)
+            foreach (var item in lis)
             {
                 DataView dv = new DataView(dt);
-                dv.RowFilter = "typeid = '" + dr.Value + "'";
+                dv.RowFilter = "typeid = '" + item.Value + "'";
                 if (dv.ToTable() != null && dv.ToTable().Rows.Count > 0)
                 {
                     lisResult.Add(new SaleInfo()
                     {
                         Money = Convert.ToDecimal(dv.ToTable().Rows[0]["xs"]),
-                        Name = dr.Text
+                        Name = item.Text
                     });
                 }
             }
@@ -566,7 +564,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     };
                     // Type 4 is labelled as a receipt and every other value as a payment, with no
                     // check that the value is one of the two.
-                    bill.BillTypeName = billType == 4 ? "收款单" : "付款单";
+                    bill.BillTypeName = billType == (int)V3BillType.Income ? "收款单" : "付款单";
                     // The int is cast directly to V3BillType. Any value converts without error,
                     // even one that is not a defined member.
                     var itemDt = DAL.SelectBillGrid((V3BillType)billType, billNumber);
@@ -630,7 +628,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     };
                     // Type 11 is labelled as a sales delivery and any other value as a sales
                     // return.
-                    bill.BillTypeName = billType == 11
+                    bill.BillTypeName = billType == (int)V3BillType.Sell
                         ? "销售出库单"
                         : "销售退货单"; ;
                     var itemDt = DAL.SelectBillGrid((V3BillType)billType, billNumber);
@@ -712,7 +710,7 @@ namespace ZalvoLio.PubBusiness.ERP
                         Items = new List<PurchaseORReturnedPurchaseBillInfoItem>()
                     };
                     // Type 34 is labelled as a purchase and any other value as a purchase return.
-                    bill.BillTypeName = billType == 34
+                    bill.BillTypeName = billType == (int)V3BillType.Purchase
                         ? "进货单"
                         : "进货退货单"; ;
                     var itemDt = DAL.SelectBillGrid((V3BillType)billType, billNumber);
@@ -1001,12 +999,12 @@ namespace ZalvoLio.PubBusiness.ERP
             // This builds a comma-separated list of quoted names, such as 'Ann','O''Neil', for the
             // employee lookup. An empty array yields an empty string here. A null array, or a null
             // element in it, throws before the lookup is reached.
-            string strMore = sb.ToString().TrimEnd(',');
+            string nameList = sb.ToString().TrimEnd(',');
             List<ListItem> lis = new List<ListItem>();
             // Each returned row pairs an employee typeid (Value) with a full name (Text). The sale
             // and collection queries match report rows on Value and label the result with Text, so
             // the caller's own name strings are not echoed back.
-            foreach (DataRow dr in DAL.SelectEmployees(strMore).Rows)
+            foreach (DataRow dr in DAL.SelectEmployees(nameList).Rows)
             {
                 lis.Add(new ListItem()
                 {
