@@ -684,8 +684,8 @@ namespace ZalvoLio.PubBusiness.ERP
 
                     // The result comes only from the output parameter @PreTotal after
                     // ExecuteNonQuery, so the call must run first. Convert.ToDecimal throws on a
-                    // DBNull output, and that is rethrown as ProgramException. startDate and
-                    // endDate are never bound here; only the start date goes in as "yyyy-MM-dd".
+                    // DBNull output, and that is rethrown as ProgramException.
+                    // endDate is never bound here; only the start date goes in as "yyyy-MM-dd".
                     return System.Convert.ToDecimal(DbInstance.GetParameterValue(Command, "@PreTotal"));//应收或应付合计
                 }
             }
@@ -717,11 +717,11 @@ namespace ZalvoLio.PubBusiness.ERP
                 const string cmdText = "SELECT UserDeRowCount as [rowcount] FROM LoginUser WHERE ETypeId = '00001'";
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(cmdText))
                 {
-                    DataTable dv = DbInstance.ExecuteDataSet(cmd).Tables[0];
+                    DataTable dt = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // A single LoginUser row for ETypeId '00001' supplies the value. When no row
                     // exists, the method falls back to 14. A non-numeric or NULL column value
                     // makes Convert.ToInt32 throw, which is wrapped as ProgramException.
-                    return dv.Rows.Count > 0 ? Convert.ToInt32(dv.Rows[0]["rowcount"].ToString()) : 14;
+                    return dt.Rows.Count > 0 ? Convert.ToInt32(dt.Rows[0]["rowcount"].ToString()) : 14;
                 }
             }
             catch (CrmCustomException)
@@ -1298,8 +1298,8 @@ namespace ZalvoLio.PubBusiness.ERP
                 cmdText += @" and (c.UserCode LIKE '%'+@keyword+'%' OR c.FullName LIKE '%'+@keyword+'%')";
 
             //分页处理先取 TOP（PAGESIZE*（PAGEINDEX-1））的数据，再筛选出后PAGESIZE条数据
-            string igoreSelect = cmdText;
-            string staticSelect = cmdText;
+            string ignoreSelect = cmdText;
+            string countSelect = cmdText;
             // pageSize and the skip count are ints and are concatenated into the SQL text. The
             // stock id and the keyword are bound as parameters, so every optional filter appears
             // once in each of the three queries and shares the same parameter.
@@ -1309,18 +1309,18 @@ namespace ZalvoLio.PubBusiness.ERP
             // pageIndex 3, pageSize 20 gives TOP 40, so the outer TOP 20 returns rows 41 to 60.
             // pageIndex 1 gives TOP 0, so nothing is skipped. A pageIndex below 1 makes the TOP
             // count negative, and SQL Server rejects the statement.
-            igoreSelect = @"SELECT top " + (pageIndex - 1) * pageSize + @" a.KtypeId+'-'+a.PtypeId " + igoreSelect;
+            ignoreSelect = @"SELECT top " + (pageIndex - 1) * pageSize + @" a.KtypeId+'-'+a.PtypeId " + ignoreSelect;
 
-            staticSelect = "     SELECT RecordCount=count(*) " + staticSelect;
+            countSelect = "     SELECT RecordCount=count(*) " + countSelect;
 
             // Rows are excluded by the string KtypeId + '-' + PtypeId, so a stock row is
             // identified by warehouse and goods together. The page query and the skip query are
             // both ordered by that key, so pages neither overlap nor leave gaps.
-            cmdText = cmdText + " and a.KtypeId+'-'+a.PtypeId not in(" + igoreSelect + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
+            cmdText = cmdText + " and a.KtypeId+'-'+a.PtypeId not in(" + ignoreSelect + " order by a.KtypeId+'-'+a.PtypeId) order by a.KtypeId+'-'+a.PtypeId ";
             // The count query is appended with no separator, and it starts with spaces. The batch
             // therefore returns two result sets: Tables[0] holds the page rows and Tables[1] holds
             // RecordCount over the same filters. The count ignores paging.
-            cmdText = cmdText + staticSelect;
+            cmdText = cmdText + countSelect;
 
             try
             {
