@@ -19,28 +19,28 @@ namespace ZalvoLio.Model
             if (row != null)
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
-                DateTime? nullable = reader.ReadDateTime("BillDate");
+                DateTime? billDate = reader.ReadDateTime("BillDate");
                 // When BillDate is null, the property stays DateTime.MinValue rather than becoming
                 // nullable.
-                if (nullable.HasValue)
+                if (billDate.HasValue)
                 {
-                    this.BillDate = nullable.Value;
+                    this.BillDate = billDate.Value;
                 }
                 this.BillType = reader.ReadString("BillType");
                 this.Billcode = reader.ReadString("Billcode");
                 this.DtypeId = reader.ReadString("DtypeId");
                 this.Etype = reader.ReadString("Etype");
                 this.Btype = reader.ReadString("Btype");
-                decimal? nullable2 = reader.ReadDecimal("TotalQty");
-                if (nullable2.HasValue)
+                decimal? total = reader.ReadDecimal("TotalQty");
+                if (total.HasValue)
                 {
-                    this.TotalQty = nullable2.Value;
+                    this.TotalQty = total.Value;
                 }
                 // TotalQty and TotalMoney stay 0 when their columns are null.
-                nullable2 = reader.ReadDecimal("TotalMoney");
-                if (nullable2.HasValue)
+                total = reader.ReadDecimal("TotalMoney");
+                if (total.HasValue)
                 {
-                    this.TotalMoney = nullable2.Value;
+                    this.TotalMoney = total.Value;
                 }
                 this.Explain = reader.ReadString("Explain");
                 this.Comment = reader.ReadString("Comment");
