@@ -24,10 +24,10 @@ namespace ZalvoLio.Model
                 this.Inputman = reader.ReadString("checkman");
                 // Postman and Handler both come from "etype".
                 this.Postman = reader.ReadString("etype");
-                DateTime? nullable = reader.ReadDateTime("BillDate");
-                if (nullable.HasValue)
+                DateTime? billDate = reader.ReadDateTime("BillDate");
+                if (billDate.HasValue)
                 {
-                    this.BillDate = nullable.Value;
+                    this.BillDate = billDate.Value;
                 }
                 this.BillCode = reader.ReadString("BillCode");
                 this.Handler = reader.ReadString("etype");
@@ -40,16 +40,16 @@ namespace ZalvoLio.Model
                 this.OutKtype = reader.ReadString("kTypeId");
                 this.IncomeKtype = reader.ReadString("kTypeId");
                 this.KtypeId = reader.ReadString("kTypeId");
-                decimal? nullable2 = reader.ReadDecimal("Preferencemoney");
-                if (nullable2.HasValue)
+                decimal? money = reader.ReadDecimal("Preferencemoney");
+                if (money.HasValue)
                 {
-                    this.Preferencemoney = nullable2.Value;
+                    this.Preferencemoney = money.Value;
                 }
                 this.Atype = reader.ReadString("Atype");
-                nullable2 = reader.ReadDecimal("TotalInMoney");
-                if (nullable2.HasValue)
+                money = reader.ReadDecimal("TotalInMoney");
+                if (money.HasValue)
                 {
-                    this.TotalInMoney = nullable2.Value;
+                    this.TotalInMoney = money.Value;
                 }
                 this.Comment = reader.ReadString("Comment");
                 this.Summary = reader.ReadString("Summary");
