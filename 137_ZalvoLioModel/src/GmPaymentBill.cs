@@ -24,20 +24,20 @@ namespace ZalvoLio.Model
                 this.UsedType = reader.ReadString("UsedType");
                 // Total, LendTotal and DebitTotal each stay 0 when their column is null, so zero
                 // also stands for a missing value.
-                decimal? nullable = reader.ReadDecimal("Total");
-                if (nullable.HasValue)
+                decimal? total = reader.ReadDecimal("Total");
+                if (total.HasValue)
                 {
-                    this.Total = nullable.Value;
+                    this.Total = total.Value;
                 }
-                nullable = reader.ReadDecimal("LendTotal");
-                if (nullable.HasValue)
+                total = reader.ReadDecimal("LendTotal");
+                if (total.HasValue)
                 {
-                    this.LendTotal = nullable.Value;
+                    this.LendTotal = total.Value;
                 }
-                nullable = reader.ReadDecimal("DebitTotal");
-                if (nullable.HasValue)
+                total = reader.ReadDecimal("DebitTotal");
+                if (total.HasValue)
                 {
-                    this.DebitTotal = nullable.Value;
+                    this.DebitTotal = total.Value;
                 }
             }
         }
