@@ -21,10 +21,10 @@ namespace ZalvoLio.Model
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
                 this.Ausercode = reader.ReadString("Ausercode");
                 this.AfullName = reader.ReadString("AfullName");
-                decimal? nullable = reader.ReadDecimal("Total");
-                if (nullable.HasValue)
+                decimal? total = reader.ReadDecimal("Total");
+                if (total.HasValue)
                 {
-                    this.Total = nullable.Value;
+                    this.Total = total.Value;
                 }
                 this.Vchmemo = reader.ReadString("Vchmemo");
                 this.UsedType = reader.ReadString("UsedType");
