@@ -23,17 +23,17 @@ namespace ZalvoLio.Model
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
                 this.Number = reader.ReadString("Number");
                 this.Date = reader.ReadString("Date");
-                decimal? nullable = reader.ReadDecimal("Vchtotal");
-                if (nullable.HasValue)
+                decimal? total = reader.ReadDecimal("Vchtotal");
+                if (total.HasValue)
                 {
-                    this.Vchtotal = nullable.Value;
+                    this.Vchtotal = total.Value;
                 }
-                nullable = reader.ReadDecimal("Jietotal");
-                if (nullable.HasValue)
+                total = reader.ReadDecimal("Jietotal");
+                if (total.HasValue)
                 {
                     // Jietotal is stored with its sign flipped, so a column value of 150.00
                     // becomes -150.00 here.
-                    this.Jietotal = -nullable.Value;
+                    this.Jietotal = -total.Value;
                 }
                 this.Summary = reader.ReadString("Summary");
             }
