@@ -19,10 +19,10 @@ namespace ZalvoLio.Model
             if (row != null)
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
-                DateTime? nullable = reader.ReadDateTime("date");
-                if (nullable.HasValue)
+                DateTime? date = reader.ReadDateTime("date");
+                if (date.HasValue)
                 {
-                    this.Date = nullable.Value;
+                    this.Date = date.Value;
                 }
                 this.Number = reader.ReadString("Number");
                 this.Summary = reader.ReadString("Summary");
@@ -30,10 +30,10 @@ namespace ZalvoLio.Model
                 this.Vchtype = reader.ReadString("Vchtype");
                 this.VchCode = reader.ReadString("Vchcode");
                 this.DtypeId = reader.ReadString("DtypeId");
-                decimal? nullable2 = reader.ReadDecimal("Total");
-                if (nullable2.HasValue)
+                decimal? total = reader.ReadDecimal("Total");
+                if (total.HasValue)
                 {
-                    this.Total = nullable2.Value;
+                    this.Total = total.Value;
                 }
                 // AfullName and VchName are assigned only when non-empty, so an empty column
                 // leaves the property null rather than "".
