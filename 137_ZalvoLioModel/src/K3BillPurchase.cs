@@ -22,17 +22,17 @@ namespace ZalvoLio.Model
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
                 this.FinterId = reader.ReadString("FinterId");
                 this.FBilltype = reader.ReadString("FBilltype");
-                DateTime? nullable = reader.ReadDateTime("Fdate");
-                if (nullable.HasValue)
+                DateTime? date = reader.ReadDateTime("Fdate");
+                if (date.HasValue)
                 {
-                    this.Fdate = nullable.Value.ToString("yyyy-MM-dd");
+                    this.Fdate = date.Value.ToString("yyyy-MM-dd");
                 }
                 // FSettleDate and FcheckDate follow the same rule: they are formatted only when
                 // present.
-                nullable = reader.ReadDateTime("FSettleDate");
-                if (nullable.HasValue)
+                date = reader.ReadDateTime("FSettleDate");
+                if (date.HasValue)
                 {
-                    this.FSettleDate = nullable.Value.ToString("yyyy-MM-dd");
+                    this.FSettleDate = date.Value.ToString("yyyy-MM-dd");
                 }
                 this.Fcheck = reader.ReadString("Fcheck");
                 this.Fbillno = reader.ReadString("Fbillno");
@@ -42,29 +42,29 @@ namespace ZalvoLio.Model
                 this.FItemIdName = reader.ReadString("FItemIdName");
                 this.FItemName = reader.ReadString("FItemName");
                 this.FunitIdName = reader.ReadString("FunitIdName");
-                decimal? nullable2 = reader.ReadDecimal("FauxPrice");
-                if (nullable2.HasValue)
+                decimal? amount = reader.ReadDecimal("FauxPrice");
+                if (amount.HasValue)
                 {
-                    this.FauxPrice = nullable2.Value;
+                    this.FauxPrice = amount.Value;
                 }
                 // FauxQtyMust and FauxQty are read as int, so the columns must convert to
                 // integers. Each stays 0 when its column is null.
-                int? nullable3 = reader.ReadInt("FauxQtyMust");
-                if (nullable3.HasValue)
+                int? qty = reader.ReadInt("FauxQtyMust");
+                if (qty.HasValue)
                 {
-                    this.FauxQtyMust = nullable3.Value;
+                    this.FauxQtyMust = qty.Value;
                 }
-                nullable3 = reader.ReadInt("FauxQty");
-                if (nullable3.HasValue)
+                qty = reader.ReadInt("FauxQty");
+                if (qty.HasValue)
                 {
-                    this.FauxQty = nullable3.Value;
+                    this.FauxQty = qty.Value;
                 }
                 // Famount stays 0 for a null column, so a zero here cannot be told apart from a
                 // missing amount.
-                nullable2 = reader.ReadDecimal("Famount");
-                if (nullable2.HasValue)
+                amount = reader.ReadDecimal("Famount");
+                if (amount.HasValue)
                 {
-                    this.Famount = nullable2.Value;
+                    this.Famount = amount.Value;
                 }
                 this.Fnote = reader.ReadString("Fnote");
                 this.FuserName = reader.ReadString("FuserName");
@@ -74,10 +74,10 @@ namespace ZalvoLio.Model
                 this.FOrderBillNo = reader.ReadString("FOrderBillNo");
                 this.FSourceBillNo = reader.ReadString("FSourceBillNo");
                 this.FSourceTranType = reader.ReadString("FSourceTranType");
-                nullable = reader.ReadDateTime("FcheckDate");
-                if (nullable.HasValue)
+                date = reader.ReadDateTime("FcheckDate");
+                if (date.HasValue)
                 {
-                    this.FcheckDate = nullable.Value.ToString("yyyy-MM-dd");
+                    this.FcheckDate = date.Value.ToString("yyyy-MM-dd");
                 }
                 this.FdeptIdName = reader.ReadString("FdeptIdName");
                 this.FempIdName = reader.ReadString("FempIdName");
