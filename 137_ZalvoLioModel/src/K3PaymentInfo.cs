@@ -22,19 +22,19 @@ namespace ZalvoLio.Model
                 this.FPrintCount = reader.ReadString("FPrintCount");
                 this.FNumber = reader.ReadString("FNumber");
                 this.FCustomer_DspName = reader.ReadString("FCustomer_DspName");
-                DateTime? nullable = reader.ReadDateTime("Fdate");
-                if (nullable.HasValue)
+                DateTime? date = reader.ReadDateTime("Fdate");
+                if (date.HasValue)
                 {
                     // Dates are formatted as yyyy-MM-dd, for example 2024-03-05. A null date
                     // leaves the string null rather than empty.
-                    this.Fdate = nullable.Value.ToString("yyyy-MM-dd");
+                    this.Fdate = date.Value.ToString("yyyy-MM-dd");
                 }
                 this.Fsettle_dspName = reader.ReadString("Fsettle_dspName");
                 this.FRPbank_Pay = reader.ReadString("FRPbank_Pay");
-                nullable = reader.ReadDateTime("FFincDate");
-                if (nullable.HasValue)
+                date = reader.ReadDateTime("FFincDate");
+                if (date.HasValue)
                 {
-                    this.FFincDate = nullable.Value.ToString("yyyy-MM-dd");
+                    this.FFincDate = date.Value.ToString("yyyy-MM-dd");
                 }
                 this.FsettleNo = reader.ReadString("FsettleNo");
                 this.FbankAcct_pay = reader.ReadString("FbankAcct_pay");
@@ -45,19 +45,19 @@ namespace ZalvoLio.Model
                 this.FcurrencyId_dspName = reader.ReadString("FcurrencyId_dspName");
                 // FamountFor and Famount are the only decimal fields. Each stays 0 when its column
                 // is null.
-                decimal? nullable2 = reader.ReadDecimal("FamountFor");
-                if (nullable2.HasValue)
+                decimal? amount = reader.ReadDecimal("FamountFor");
+                if (amount.HasValue)
                 {
-                    this.FamountFor = nullable2.Value;
+                    this.FamountFor = amount.Value;
                 }
                 this.FbankAcct = reader.ReadString("FbankAcct");
                 // FadjustExchangeRate is kept as text, exactly as ReadString returns it; it is not
                 // parsed as a number.
                 this.FadjustExchangeRate = reader.ReadString("FadjustExchangeRate");
-                nullable2 = reader.ReadDecimal("Famount");
-                if (nullable2.HasValue)
+                amount = reader.ReadDecimal("Famount");
+                if (amount.HasValue)
                 {
-                    this.Famount = nullable2.Value;
+                    this.Famount = amount.Value;
                 }
                 this.FbillType_dspName = reader.ReadString("FbillType_dspName");
                 this.FcontractNo = reader.ReadString("FcontractNo");
