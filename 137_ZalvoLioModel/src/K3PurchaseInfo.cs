@@ -21,10 +21,10 @@ namespace ZalvoLio.Model
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
                 this.FprintCount = reader.ReadString("FprintCount");
                 this.FpoModeName = reader.ReadString("FpoModeName");
-                DateTime? nullable = reader.ReadDateTime("Fdate");
-                if (nullable.HasValue)
+                DateTime? date = reader.ReadDateTime("Fdate");
+                if (date.HasValue)
                 {
-                    this.Fdate = nullable.Value.ToString("yyyy-MM-dd");
+                    this.Fdate = date.Value.ToString("yyyy-MM-dd");
                 }
                 this.FSupplyIdName = reader.ReadString("FSupplyIdName");
                 this.FExplanation = reader.ReadString("FExplanation");
@@ -39,10 +39,10 @@ namespace ZalvoLio.Model
                 this.FFmanagerIdName = reader.ReadString("FFmanagerIdName");
                 this.FempIdName = reader.ReadString("FempIdName");
                 this.FcheckerIdname = reader.ReadString("FcheckerIdname");
-                nullable = reader.ReadDateTime("fcheckdate");
-                if (nullable.HasValue)
+                date = reader.ReadDateTime("fcheckdate");
+                if (date.HasValue)
                 {
-                    this.fcheckdate = nullable.Value.ToString("yyyy-MM-dd");
+                    this.fcheckdate = date.Value.ToString("yyyy-MM-dd");
                 }
                 this.fposterIdname = reader.ReadString("fposterIdname");
                 this.FbillerIdName = reader.ReadString("FbillerIdName");
