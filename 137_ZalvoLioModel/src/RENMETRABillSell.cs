@@ -28,51 +28,51 @@ namespace ZalvoLio.Model
                 this.PtypeId = reader.ReadString("PtypeId");
                 // Each numeric column is copied only when it holds a value, so a missing or DBNull
                 // amount leaves the property at 0 rather than throwing.
-                decimal? nullable = reader.ReadDecimal("tax");
-                if (nullable.HasValue)
+                decimal? amount = reader.ReadDecimal("tax");
+                if (amount.HasValue)
                 {
-                    this.Tax = nullable.Value;
+                    this.Tax = amount.Value;
                 }
                 // Qty and ReturnedQty are read as int, so the column must convert to an integer; a
                 // fractional quantity cannot be held here.
-                int? nullable2 = reader.ReadInt("Qty");
-                if (nullable2.HasValue)
+                int? qty = reader.ReadInt("Qty");
+                if (qty.HasValue)
                 {
-                    this.Qty = nullable2.Value;
+                    this.Qty = qty.Value;
                 }
-                nullable = reader.ReadDecimal("Price");
-                if (nullable.HasValue)
+                amount = reader.ReadDecimal("Price");
+                if (amount.HasValue)
                 {
-                    this.Price = nullable.Value;
+                    this.Price = amount.Value;
                 }
-                nullable = reader.ReadDecimal("Total");
-                if (nullable.HasValue)
+                amount = reader.ReadDecimal("Total");
+                if (amount.HasValue)
                 {
-                    this.Total = nullable.Value;
+                    this.Total = amount.Value;
                 }
-                nullable = reader.ReadDecimal("Taxprice");
-                if (nullable.HasValue)
+                amount = reader.ReadDecimal("Taxprice");
+                if (amount.HasValue)
                 {
-                    this.Taxprice = nullable.Value;
+                    this.Taxprice = amount.Value;
                 }
-                nullable = reader.ReadDecimal("Taxtotal");
-                if (nullable.HasValue)
+                amount = reader.ReadDecimal("Taxtotal");
+                if (amount.HasValue)
                 {
-                    this.Taxtotal = nullable.Value;
+                    this.Taxtotal = amount.Value;
                 }
                 // Tax_total and Taxtotal come from two different columns, "Tax_total" and
                 // "Taxtotal", and are kept apart.
-                nullable = reader.ReadDecimal("Tax_total");
-                if (nullable.HasValue)
+                amount = reader.ReadDecimal("Tax_total");
+                if (amount.HasValue)
                 {
-                    this.Tax_total = nullable.Value;
+                    this.Tax_total = amount.Value;
                 }
                 // The "Toqty" column fills ReturnedQty; the property name and the column name
                 // differ.
-                nullable2 = reader.ReadInt("Toqty");
-                if (nullable2.HasValue)
+                qty = reader.ReadInt("Toqty");
+                if (qty.HasValue)
                 {
-                    this.ReturnedQty = nullable2.Value;
+                    this.ReturnedQty = qty.Value;
                 }
             }
         }
