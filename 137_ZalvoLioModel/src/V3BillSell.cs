@@ -29,20 +29,20 @@ namespace ZalvoLio.Model
                     this.Unit1 = reader.ReadString("unit");
                 }
                 // Qty is read as int and stays 0 when "qty" is null.
-                int? nullable = reader.ReadInt("qty");
-                if (nullable.HasValue)
+                int? qty = reader.ReadInt("qty");
+                if (qty.HasValue)
                 {
-                    this.Qty = nullable.Value;
+                    this.Qty = qty.Value;
                 }
-                decimal? nullable2 = reader.ReadDecimal("Price");
-                if (nullable2.HasValue)
+                decimal? amount = reader.ReadDecimal("Price");
+                if (amount.HasValue)
                 {
-                    this.Price = nullable2.Value;
+                    this.Price = amount.Value;
                 }
-                nullable2 = reader.ReadDecimal("TaxTotal");
-                if (nullable2.HasValue)
+                amount = reader.ReadDecimal("TaxTotal");
+                if (amount.HasValue)
                 {
-                    this.TaxTotal = nullable2.Value;
+                    this.TaxTotal = amount.Value;
                 }
                 this.BillComment = reader.ReadString("BillComment");
             }
