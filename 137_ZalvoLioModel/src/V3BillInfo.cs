@@ -46,8 +46,8 @@ namespace ZalvoLio.Model
                 // so each pair is always equal.
                 Inputman = reader.ReadString("checkman");
                 Postman = reader.ReadString("etype");
-                DateTime? temp = reader.ReadDateTime("BillDate");
-                if (temp != null) this.BillDate = (DateTime)temp;
+                DateTime? billDate = reader.ReadDateTime("BillDate");
+                if (billDate != null) this.BillDate = (DateTime)billDate;
                 BillCode = reader.ReadString("BillCode");
                 Handler = reader.ReadString("etype");
                 Department = reader.ReadString("dtype");
@@ -64,16 +64,16 @@ namespace ZalvoLio.Model
                 int? qty = reader.ReadInt("TotalQty");
                 if (qty != null)
                     this.Qty = (int)qty;
-                int? alev = reader.ReadInt("AlertDay");
-                if (alev != null)
-                    this.AlertDay = (int)alev;
+                int? alertDay = reader.ReadInt("AlertDay");
+                if (alertDay != null)
+                    this.AlertDay = (int)alertDay;
                 Packway = reader.ReadString("Packway");
                 // GoodsTel is filled from the "Tel" column.
                 GoodsTel = reader.ReadString("Tel");
                 Comment = reader.ReadString("Comment");
                 Atype = reader.ReadString("Atype");
-                decimal? factor = reader.ReadDecimal("PreferenceMoney");
-                if (factor != null) this.PreferenceMoney = (decimal)factor;
+                decimal? preferenceMoney = reader.ReadDecimal("PreferenceMoney");
+                if (preferenceMoney != null) this.PreferenceMoney = (decimal)preferenceMoney;
                 decimal? total = reader.ReadDecimal("TotalInMoney");
                 if (total != null) this.TotalInMoney = (decimal)total;
             }
