@@ -59,9 +59,9 @@ namespace ZalvoLio.Model
                 Inputman = reader.ReadString("checkman");
                 // Postman and Handler both come from the "etype" column and are always equal here.
                 Postman = reader.ReadString("etype");
-                DateTime? temp = reader.ReadDateTime("BillDate");
+                DateTime? billDate = reader.ReadDateTime("BillDate");
                 // A null date leaves BillDate at DateTime.MinValue rather than failing.
-                if (temp != null) this.BillDate = (DateTime)temp;
+                if (billDate != null) this.BillDate = (DateTime)billDate;
                 
                 BillCode = reader.ReadString("BillCode");
                 Handler = reader.ReadString("etype");
@@ -75,8 +75,8 @@ namespace ZalvoLio.Model
                 OutKtype = reader.ReadString("kTypeId");
                 IncomeKtype = reader.ReadString("kTypeId");
                 KtypeId = reader.ReadString("kTypeId");
-                decimal? factor = reader.ReadDecimal("Preferencemoney");
-                if (factor != null) this.Preferencemoney = (decimal)factor;
+                decimal? preferenceMoney = reader.ReadDecimal("Preferencemoney");
+                if (preferenceMoney != null) this.Preferencemoney = (decimal)preferenceMoney;
                 Atype = reader.ReadString("Atype");
                 decimal? total = reader.ReadDecimal("TotalInMoney");
                 if (total != null) this.TotalInMoney = (decimal)total;
