@@ -52,12 +52,12 @@ namespace ZalvoLio.Model
 
                 // One nullable variable is reused for quantity and both money columns; a null
                 // column keeps zero.
-                decimal? qty = reader.ReadDecimal("TotalQty");
-                if (qty != null) this.TotalQty = (decimal)qty;
-                qty = reader.ReadDecimal("TotalMoney");
-                if (qty != null) this.TotalMoney = (decimal)qty;
-                qty = reader.ReadDecimal("TotalInMoney");
-                if (qty != null) this.TotalInMoney = (decimal)qty;
+                decimal? total = reader.ReadDecimal("TotalQty");
+                if (total != null) this.TotalQty = (decimal)total;
+                total = reader.ReadDecimal("TotalMoney");
+                if (total != null) this.TotalMoney = (decimal)total;
+                total = reader.ReadDecimal("TotalInMoney");
+                if (total != null) this.TotalInMoney = (decimal)total;
                 Explain = reader.ReadString("Explain");
                 Comment = reader.ReadString("Comment");
 
