@@ -74,28 +74,28 @@ namespace ZalvoLio.Model
                 var reader = DbFieldReaderFactory.CreateReader(row);
                 // The nullable result is boxed into object so one temporary can hold int and bool
                 // reads; a database null becomes null and falls back to 0 or false.
-                object temple = reader.ReadInt("TempletID");
-                TempletID = temple == null ? 0 : (int)temple;
+                object value = reader.ReadInt("TempletID");
+                TempletID = value == null ? 0 : (int)value;
                 Name = reader.ReadString("TempletName");
-                temple = reader.ReadInt("SortOrder");
-                SortOrder = temple == null ? 0 : (int)temple;
-                temple = reader.ReadBool("EnabledForm");
-                EnabledForm = temple == null ? false : Convert.ToBoolean(temple);
-                temple = reader.ReadBool("isDefault");
-                isDefault = temple == null ? false : Convert.ToBoolean(temple);
+                value = reader.ReadInt("SortOrder");
+                SortOrder = value == null ? 0 : (int)value;
+                value = reader.ReadBool("EnabledForm");
+                EnabledForm = value == null ? false : Convert.ToBoolean(value);
+                value = reader.ReadBool("isDefault");
+                isDefault = value == null ? false : Convert.ToBoolean(value);
                 // Like the other reads, a null result falls back to the default value, so a row
                 // with no CobjectType can still be loaded.
-                temple = reader.ReadString("CobjectType");
+                value = reader.ReadString("CobjectType");
                 // The parsed type comes from the CobjectType column.
-                CoObjectType = temple == null ? default(CrmBizObjectType) : CrmBizObjectTypeDBMap.FromDBString(temple.ToString());
-                temple = reader.ReadInt("Flag");
-                Flag = temple == null ? 0 : (int)temple;
-                temple = reader.ReadInt("FlowID");
-                FlowID = temple == null ? 0 : (int)temple;
-                temple = reader.ReadBool("EnabledFlow");
-                EnabledFlow = temple == null ? false : Convert.ToBoolean(temple);
-                temple = reader.ReadInt("UseFormID");
-                UseFormID = temple == null ? 0 : (int)temple;
+                CoObjectType = value == null ? default(CrmBizObjectType) : CrmBizObjectTypeDBMap.FromDBString(value.ToString());
+                value = reader.ReadInt("Flag");
+                Flag = value == null ? 0 : (int)value;
+                value = reader.ReadInt("FlowID");
+                FlowID = value == null ? 0 : (int)value;
+                value = reader.ReadBool("EnabledFlow");
+                EnabledFlow = value == null ? false : Convert.ToBoolean(value);
+                value = reader.ReadInt("UseFormID");
+                UseFormID = value == null ? 0 : (int)value;
 
                 // The plain string fields are copied as they are and stay null when the column is
                 // empty.
@@ -103,8 +103,8 @@ namespace ZalvoLio.Model
                 HasValidateRequirementFields = reader.ReadString("HasValidateRequirementFields");
                 TempletTypeName = reader.ReadString("TempletTypeName");
 
-                temple = reader.ReadBool("EnabledQRcode");
-                EnabledQRcode = temple == null ? false : Convert.ToBoolean(temple);
+                value = reader.ReadBool("EnabledQRcode");
+                EnabledQRcode = value == null ? false : Convert.ToBoolean(value);
 
                 Description = reader.ReadString("Description");
             }
