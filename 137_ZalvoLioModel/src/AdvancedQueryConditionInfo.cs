@@ -39,7 +39,7 @@ namespace ZalvoLio.Model
         public AdvancedQueryConditionInfo(DataRow row)
         {
             SqlDbFieldReader reader = new SqlDbFieldReader(row);
-            object obj = null;
+            object isDynamic = null;
             this.ID = reader.ReadInt("ID").Value;
             this.ProjectID = reader.ReadInt("ProjectID").Value;
             this.FieldName = reader.ReadString("FieldName");
@@ -51,11 +51,11 @@ namespace ZalvoLio.Model
             this.RightBracket = reader.ReadString("RightBracket");
             this.FieldShowName = reader.ReadString("FieldShowName");
             this.ShowValue = reader.ReadString("ShowValue");
-            // ReadBool yields a nullable bool; boxed into obj, a null becomes a null reference, so
-            // a DB null gives IsDynamic false.
-            obj = reader.ReadBool("IsDynamic");
+            // ReadBool yields a nullable bool; boxed into isDynamic, a null becomes a null
+            // reference, so a DB null gives IsDynamic false.
+            isDynamic = reader.ReadBool("IsDynamic");
             // DataType is never read from the row and stays at the enum default.
-            this.IsDynamic = (obj != null) && Convert.ToBoolean(obj);
+            this.IsDynamic = (isDynamic != null) && Convert.ToBoolean(isDynamic);
         }
 
         #region 属性
