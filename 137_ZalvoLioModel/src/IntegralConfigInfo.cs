@@ -46,11 +46,11 @@ namespace ZalvoLio.Model
                             // Both values stay as strings; "BBS_ReplayTopic 1 0.5" gives
                             // ReplayIntegral "1" and PostIntegral "0.5". A line with fewer than
                             // three tokens throws.
-                            string[] strArray = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                            Hashtable hashtable = new Hashtable();
-                            hashtable.Add("ReplayIntegral", strArray[1]);
-                            hashtable.Add("PostIntegral", strArray[2]);
-                            this.ReplayTopicIntegral = hashtable;
+                            string[] tokens = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                            Hashtable replayIntegrals = new Hashtable();
+                            replayIntegrals.Add("ReplayIntegral", tokens[1]);
+                            replayIntegrals.Add("PostIntegral", tokens[2]);
+                            this.ReplayTopicIntegral = replayIntegrals;
                         }
                         else if (str.Contains("BBS_EliteTopic"))
                         {
@@ -61,17 +61,17 @@ namespace ZalvoLio.Model
                             // Each token after the key is "range|points"; "3-3.5|0.3" maps the key
                             // "3-3.5" to "0.3". A repeated range makes Hashtable.Add throw
                             // ArgumentException.
-                            Hashtable hashtable2 = new Hashtable();
-                            string[] strArray2 = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                            for (int i = 0; i < strArray2.Length; i++)
+                            Hashtable gradeIntegrals = new Hashtable();
+                            string[] tokens = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                            for (int i = 0; i < tokens.Length; i++)
                             {
-                                if (strArray2[i] != "BBS_TopicGrade")
+                                if (tokens[i] != "BBS_TopicGrade")
                                 {
-                                    string[] strArray3 = strArray2[i].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-                                    hashtable2.Add(strArray3[0], strArray3[1]);
+                                    string[] rangeAndPoints = tokens[i].Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                                    gradeIntegrals.Add(rangeAndPoints[0], rangeAndPoints[1]);
                                 }
                             }
-                            this.TopicGradeIntegral = hashtable2;
+                            this.TopicGradeIntegral = gradeIntegrals;
                         }
                     }
                 }
