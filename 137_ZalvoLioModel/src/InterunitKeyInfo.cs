@@ -64,12 +64,12 @@ namespace ZalvoLio.Model
 
                 // ReadBool's result is boxed so that a null result becomes false. The view-right
                 // properties are plain bool and cannot hold null.
-                object hasInterunitViewRight = reader.ReadBool("HasInterunitViewRight");
-                HasInterunitViewRight = hasInterunitViewRight != null ? Convert.ToBoolean(hasInterunitViewRight) : false;
+                object viewRight = reader.ReadBool("HasInterunitViewRight");
+                HasInterunitViewRight = viewRight != null ? Convert.ToBoolean(viewRight) : false;
                 // The same local is reused for the linkman right. Each read overwrites it before
                 // it is tested, so the interunit value never carries over.
-                hasInterunitViewRight = reader.ReadBool("HasLinkmanViewRight");
-                HasLinkmanViewRight = hasInterunitViewRight != null ? Convert.ToBoolean(hasInterunitViewRight) : false;
+                viewRight = reader.ReadBool("HasLinkmanViewRight");
+                HasLinkmanViewRight = viewRight != null ? Convert.ToBoolean(viewRight) : false;
 
                 Department = reader.ReadString("Department");
                 DepartmentName = reader.ReadString("DepartmentName");
