@@ -103,23 +103,23 @@ namespace ZalvoLio.Model
         /// </summary>
         public OutsideMailInfo(DataRow row) : base(row)
         {
-            ISqlDbFieldReader DbFieldReader = DbFieldReaderFactory.CreateReader(row);
+            ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
             // For outside mail the creation time comes from SendDate, and CreateTime is left null
             // when SendDate is null.
-            CreateTime = DbFieldReader.ReadDateTime("SendDate");
+            CreateTime = reader.ReadDateTime("SendDate");
             // .Value throws when MailSize or ContentLen is null, so both columns must be present
             // and filled.
-            MailSize = DbFieldReader.ReadLong("MailSize").Value;
-            ContentLen =DbFieldReader.ReadLong("ContentLen").Value;
-            MailSettingID = DbFieldReader.ReadInt("MailSettingID");
-            CarbonCopyList = DbFieldReader.ReadString("CcListAddress");
-            SecretCopyList = DbFieldReader.ReadString("BcListAddress");
-            TaskId = DbFieldReader.ReadInt("TaskID");
-            this.ID = DbFieldReader.ReadInt("ID");
-            MailId = DbFieldReader.ReadInt("MailId");
-            HasAnndex = DbFieldReader.ReadBool("HasAnndex");
+            MailSize = reader.ReadLong("MailSize").Value;
+            ContentLen =reader.ReadLong("ContentLen").Value;
+            MailSettingID = reader.ReadInt("MailSettingID");
+            CarbonCopyList = reader.ReadString("CcListAddress");
+            SecretCopyList = reader.ReadString("BcListAddress");
+            TaskId = reader.ReadInt("TaskID");
+            this.ID = reader.ReadInt("ID");
+            MailId = reader.ReadInt("MailId");
+            HasAnndex = reader.ReadBool("HasAnndex");
             // This assigns the hiding property only. A null column becomes enum value 0.
-            MailType = (MailType)(DbFieldReader.ReadInt("MailType") ?? 0);
+            MailType = (MailType)(reader.ReadInt("MailType") ?? 0);
         }
 
         public OutsideMailInfo(DataRow row, List<AnnexInfo> lst):this(row)
@@ -159,22 +159,22 @@ namespace ZalvoLio.Model
         /// </summary>
         public InsideMailInfo(DataRow dr)
         {
-            ISqlDbFieldReader SqlDbFieldReader = DbFieldReaderFactory.CreateReader(dr);
-            this.ID = SqlDbFieldReader.ReadInt("ID");
-            this.Subject = SqlDbFieldReader.ReadString("title");
-            this.Content = SqlDbFieldReader.ReadString("Content");
+            ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(dr);
+            this.ID = reader.ReadInt("ID");
+            this.Subject = reader.ReadString("title");
+            this.Content = reader.ReadString("Content");
             // The cast from long? throws when ContentLen is null.
-            this.ContentLen =(long)SqlDbFieldReader.ReadLong("ContentLen");
+            this.ContentLen =(long)reader.ReadLong("ContentLen");
             // Only the integer 1 counts as read; null or any other value gives false.
-            this.IsRead = SqlDbFieldReader.ReadInt("IsRead") == 1 ? true : false;
-            this.CreateTime =  SqlDbFieldReader.ReadDateTime("CreateDate");
-            this.SenderTypeID = SqlDbFieldReader.ReadString("SenderTypeID");
-            this.SenderName = SqlDbFieldReader.ReadString("SenderName");
-            this.ReciverTypeID = SqlDbFieldReader.ReadString("ReceiverTypeID");
-            this.ReciverName = SqlDbFieldReader.ReadString("ReceiverName");
-            this.ReciverMailAddress = SqlDbFieldReader.ReadString("ReceiverEmail");
-            ExPanMailID = SqlDbFieldReader.ReadInt("ExPanMailID");
-            MailType = (MailType)(SqlDbFieldReader.ReadInt("MailType") ?? 0);
+            this.IsRead = reader.ReadInt("IsRead") == 1;
+            this.CreateTime =  reader.ReadDateTime("CreateDate");
+            this.SenderTypeID = reader.ReadString("SenderTypeID");
+            this.SenderName = reader.ReadString("SenderName");
+            this.ReciverTypeID = reader.ReadString("ReceiverTypeID");
+            this.ReciverName = reader.ReadString("ReceiverName");
+            this.ReciverMailAddress = reader.ReadString("ReceiverEmail");
+            ExPanMailID = reader.ReadInt("ExPanMailID");
+            MailType = (MailType)(reader.ReadInt("MailType") ?? 0);
         }
         public InsideMailInfo(DataRow dr, List<AnnexInfo> AnnList ):this(dr)
         {
@@ -521,10 +521,10 @@ namespace ZalvoLio.Model
             this.Subject = reader.ReadString("Subject");
             this.CreateDate = reader.ReadDateTime("CreateDate");
             // Null counts become 0, so the four counts are never null after this constructor.
-            this.ClickCount = reader.ReadInt("ClickNumber") == null ? 0 : reader.ReadInt("ClickNumber");
-            this.PraiseCount = reader.ReadInt("PraiseNumber") == null ? 0 : reader.ReadInt("PraiseNumber");
-            this.ReplayCount = reader.ReadInt("ReplyNumber") == null ? 0 : reader.ReadInt("ReplyNumber");
-            this.AnnexCount = reader.ReadInt("AnnexNumber") == null ? 0 : reader.ReadInt("AnnexNumber");
+            this.ClickCount = reader.ReadInt("ClickNumber") ?? 0;
+            this.PraiseCount = reader.ReadInt("PraiseNumber") ?? 0;
+            this.ReplayCount = reader.ReadInt("ReplyNumber") ?? 0;
+            this.AnnexCount = reader.ReadInt("AnnexNumber") ?? 0;
             this.CancelImportant = reader.ReadBool("CancelImportant");
 
             this.CreatorTypeID = reader.ReadString("CreatorTypeID");
