@@ -186,13 +186,13 @@ namespace ZalvoLio.Model
                 this.ChargeEmployeeTypeId = reader.ReadString("ChargeEmployeeTypeId");
 
                 //忽略时分秒
-                DateTime? ChargeTDate = reader.ReadDateTime("ChargeDate");
+                DateTime? chargeDate = reader.ReadDateTime("ChargeDate");
                 // The HasValue test repeats the null test. A null ChargeDate stays null.
-                if (ChargeTDate != null && ChargeTDate.HasValue)
+                if (chargeDate != null && chargeDate.HasValue)
                 {
                     // Only the date part is kept. For example, 2015-03-08 14:25:00 becomes
                     // 2015-03-08 00:00:00, so date-range filters compare whole days.
-                    this.ChargeDate = ChargeTDate.Value.Date;
+                    this.ChargeDate = chargeDate.Value.Date;
                 }
 
                 this.DepartmentTypeId = reader.ReadString("DepartmentTypeId");
