@@ -85,18 +85,18 @@ namespace ZalvoLio.Model
                 string DefaultValueArray = reader.ReadString("DefaultValueArray");
                 if (!String.IsNullOrWhiteSpace(DefaultValueArray))
                 {
-                    var s = string.Empty;
+                    var previousItem = string.Empty;
                     // Both separators are the same character, so only ';' splits; empty pieces
                     // between doubled separators are dropped.
                     foreach (var item in DefaultValueArray.Split(new char[] { ';', ';' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         // Only a repeat of the immediately preceding item is skipped, so "a;a;b"
                         // gives a,b but "a;b;a" keeps both a's.
-                        if (item != s)
+                        if (item != previousItem)
                         {
                             FieldValue.Add(new FieldValueInfo() { value = item, dispaly = item });
                         }
-                        s = item;
+                        previousItem = item;
                     }
                 }
                 SortOrder = reader.ReadInt("SortOrder");
