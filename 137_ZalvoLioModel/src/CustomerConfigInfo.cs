@@ -516,28 +516,27 @@ namespace ZalvoLio.Model
             // missing. Only the last five keys are checked first and given defaults when absent.
             if (config != null)
             {
-                string interunitAutoCheck = config["InterunitAutoCheck"].Value;
-                _interunitAutoCheck = string.IsNullOrWhiteSpace(interunitAutoCheck)
+                string rawValue = config["InterunitAutoCheck"].Value;
+                _interunitAutoCheck = string.IsNullOrWhiteSpace(rawValue)
                                           ? 0
-                                          : Convert.ToInt32(interunitAutoCheck);
+                                          : Convert.ToInt32(rawValue);
                 // The same local variable is reused for each raw value. Every comma-separated part
                 // must be an integer, so input like "1,,2" makes Convert.ToInt32 throw a
                 // FormatException.
-                interunitAutoCheck = config["InterunitChangeItemsSetting"].Value;
+                rawValue = config["InterunitChangeItemsSetting"].Value;
                 _interunitChangeItemsSetting =
-                    string.IsNullOrWhiteSpace(interunitAutoCheck)
+                    string.IsNullOrWhiteSpace(rawValue)
                         ? new List<int>()
-                        : interunitAutoCheck.Split(',').Select(order => Convert.ToInt32(order)).ToList();
+                        : rawValue.Split(',').Select(order => Convert.ToInt32(order)).ToList();
                 // The list is sorted so the column order follows the numbers, whatever order they
                 // were stored in.
                 _interunitChangeItemsSetting.Sort();
                 _interunitNameIdentity = config["InterunitNameIdentity"].Value.ToLower() == "yes";
-                interunitAutoCheck = config["InterunitAddressIsShowCountry"].Value;
                 _interunitAddressIsShowCountry = config["InterunitAddressIsShowCountry"].Value.ToLower() == "yes";
-                interunitAutoCheck = config["InterunitProtectTime"].Value;
-                _interunitProtectTime = string.IsNullOrWhiteSpace(interunitAutoCheck) ? 0 : Convert.ToInt32(interunitAutoCheck);
-                interunitAutoCheck = config["InterunitValidateSelectIsPy"].Value;
-                _nameValidateIsByFirstEnLetter = interunitAutoCheck == "1";
+                rawValue = config["InterunitProtectTime"].Value;
+                _interunitProtectTime = string.IsNullOrWhiteSpace(rawValue) ? 0 : Convert.ToInt32(rawValue);
+                rawValue = config["InterunitValidateSelectIsPy"].Value;
+                _nameValidateIsByFirstEnLetter = rawValue == "1";
 
                 if (config.ContainsKey("AllowCreateInLeafDepartment"))
                 {
