@@ -64,7 +64,7 @@ namespace ZalvoLio.Model
                 }
                 else
                 {
-                    IsSecrecy = tmp.Value ? true : false;
+                    IsSecrecy = tmp.Value;
                 }
                 // Kept nullable, so a missing email type stays null instead of 0.
                 EmailType = reader.ReadInt("EmailType");
