@@ -205,7 +205,7 @@ namespace ZalvoLio.Model
                 if (this.ObjectType == CrmBizObjectType.Schedule)
                 {
                     //判断是否过期
-                    this.IsOverdue = (this.EndDate.HasValue && this.EndDate.Value < DateTime.Now) ? true : false;
+                    this.IsOverdue = this.EndDate.HasValue && this.EndDate.Value < DateTime.Now;
 
                     //判断是否是例行会议
                     if (IsRoutineWork == true)
