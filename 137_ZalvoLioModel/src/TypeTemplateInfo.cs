@@ -153,8 +153,8 @@ namespace ZalvoLio.Model
                 this.ModifiedDate = sqlReader.ReadDateTime("ModifiedDate");
                 this.ContentLen = sqlReader.ReadInt("ContentLen");
                 // Only 1 counts as true; 0, null and any other number all give false.
-                this.UseDes = sqlReader.ReadInt("useDes") == 1 ? true : false;
-                this.UseForm = sqlReader.ReadInt("useForm") == 1 ? true : false;
+                this.UseDes = sqlReader.ReadInt("useDes") == 1;
+                this.UseForm = sqlReader.ReadInt("useForm") == 1;
                 // OrderOfSign is stored as text. Only the exact strings Sequence and Simultaneity
                 // are matched, case included; anything else leaves the enum's default value.
                 switch (sqlReader.ReadString("OrderOfSign"))
