@@ -249,7 +249,7 @@ namespace ZalvoLio.Model
                 {
                     // Only the exact string "1" counts as true; "", "0", "true" or any other value
                     // gives false.
-                    return _config["AuditChecked"].Value == "1" ? true : false;
+                    return _config["AuditChecked"].Value == "1";
                 }
                 return false;
             }
@@ -268,7 +268,7 @@ namespace ZalvoLio.Model
             {
                 if (_config.ContainsKey("SignChecked"))
                 {
-                    return _config["SignChecked"].Value == "1" ? true : false;
+                    return _config["SignChecked"].Value == "1";
                 }
                 // A missing key defaults to true here, unlike AuditChecked; a key seeded empty by
                 // the default constructor still reads as false.
@@ -289,7 +289,7 @@ namespace ZalvoLio.Model
             {
                 if (_config.ContainsKey("ShowTopChecked"))
                 {
-                    return _config["ShowTopChecked"].Value == "1" ? true : false;
+                    return _config["ShowTopChecked"].Value == "1";
                 }
                 return false;
             }
@@ -558,7 +558,7 @@ namespace ZalvoLio.Model
             {
                 if (_config.ContainsKey("DetailInListPage"))
                 {
-                    return _config["DetailInListPage"].Value == "1" ? true : false;
+                    return _config["DetailInListPage"].Value == "1";
                 }
                 else
                 {
@@ -581,7 +581,7 @@ namespace ZalvoLio.Model
             {
                 if (_config.ContainsKey("NewFuncIsView"))
                 {
-                    return _config["NewFuncIsView"].Value == "1" ? true : false;
+                    return _config["NewFuncIsView"].Value == "1";
                 }
                 else
                 {
@@ -603,7 +603,7 @@ namespace ZalvoLio.Model
             {
                 if (_config.ContainsKey("ScheduleStreamline"))
                 {
-                    return _config["ScheduleStreamline"].Value == "1" ? true : false;
+                    return _config["ScheduleStreamline"].Value == "1";
                 }
                 else
                 {
