@@ -487,8 +487,8 @@ namespace ZalvoLio.Model {
 				AllowExportMaxPageCount = config.ContainsKey("AllowExportMaxPageCount") && !string.IsNullOrWhiteSpace(config["AllowExportMaxPageCount"].Value) ? Convert.ToInt32(config["AllowExportMaxPageCount"].Value) : 100;
 				// Defaults to true when the key is missing, unlike EnabledRTX on the next line,
 				// which defaults to false.
-				ImShowHeadPic = config.ContainsKey("ImShowHeadPic") ? config["ImShowHeadPic"].Value=="0"?false:true : true;
-				EnabledRTX = config.ContainsKey("EnabledRTX") ? config["EnabledRTX"].Value == "0" ? false : true : false;
+				ImShowHeadPic = config.ContainsKey("ImShowHeadPic") ? config["ImShowHeadPic"].Value != "0" : true;
+				EnabledRTX = config.ContainsKey("EnabledRTX") ? config["EnabledRTX"].Value != "0" : false;
 				RTXServerAddress = config.ContainsKey("RTXServerAddress") ? config["RTXServerAddress"].Value : "127.0.0.1";
 				RTXThirdPartyPort = config.ContainsKey("RTXThirdPartyPort") ? string.IsNullOrWhiteSpace(config["RTXThirdPartyPort"].Value) ? (short?)null : Convert.ToInt16(config["RTXThirdPartyPort"].Value) : (short?)null;
 				RTXSDKServicePort = config.ContainsKey("RTXSDKServicePort") ? string.IsNullOrWhiteSpace(config["RTXSDKServicePort"].Value) ? (int?)null : Convert.ToInt32(config["RTXSDKServicePort"].Value) : (int?)null;
