@@ -343,7 +343,7 @@ namespace ZalvoLio.Model
                 decimal? virtualProfit = reader.ReadDecimal("VirtualProfit");
                 if (virtualProfit.HasValue)
                 {
-                    this.VirtualProfit = new decimal?(virtualProfit.Value);
+                    this.VirtualProfit = virtualProfit.Value;
                 }
 
                 // A null or missing flag is read as false, so isToSalesRegister is never left
