@@ -88,7 +88,7 @@ namespace ZalvoLio.Model
                 num = reader.ReadInt("UsetempletID");
                 // A null template id defaults to 1, so UsetempletID is never null after loading
                 // from a row.
-                UsetempletID = new int?(num.HasValue ? num.Value : 1);
+                UsetempletID = num.HasValue ? num.Value : 1;
             }
         }
     }
