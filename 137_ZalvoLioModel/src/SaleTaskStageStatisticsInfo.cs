@@ -58,14 +58,12 @@ namespace ZalvoLio.Model
                     }
                     else
                     {
-                        decimal temp = 0;
-                        return temp;
+                        return 0;
                     }
                 }
                 else
                 {
-                    decimal temp = 0;
-                    return temp;
+                    return 0;
                 }
             }
         }
