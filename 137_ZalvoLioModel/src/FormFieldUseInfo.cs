@@ -218,34 +218,33 @@ namespace ZalvoLio.Model
             {
                 ISqlDbFieldReader reader = DbFieldReaderFactory.CreateReader(row);
 
-                // Each int column is read twice, and NULL becomes 0 through the ?? fallback. A
-                // missing value therefore cannot be told apart from a stored 0, for example
-                // MaxLength 0 or FormDesignOrder 0.
-                this.FormID = reader.ReadInt("FormID") == null ? 0 : (reader.ReadInt("FormID") ?? 0);
-                this.FieldID = reader.ReadInt("FieldID") == null ? 0 : (reader.ReadInt("FieldID") ?? 0);
+                // NULL becomes 0 through the ?? fallback. A missing value therefore cannot be
+                // told apart from a stored 0, for example MaxLength 0 or FormDesignOrder 0.
+                this.FormID = reader.ReadInt("FormID") ?? 0;
+                this.FieldID = reader.ReadInt("FieldID") ?? 0;
                 // String columns are read as they are, with no trimming or null-to-empty mapping,
                 // so a NULL column stays null.
                 this.TablePrefix = reader.ReadString("TablePrefix");
-                this.isDetail = reader.ReadInt("isDetail") == null ? 0 : (reader.ReadInt("isDetail") ?? 0);
+                this.isDetail = reader.ReadInt("isDetail") ?? 0;
                 this.FieldName = reader.ReadString("FieldName");
-                this.isUsed = reader.ReadInt("isUsed") == null ? 0 : (reader.ReadInt("isUsed") ?? 0);
-                this.FieldType = reader.ReadInt("FieldType") == null ? 0 : (reader.ReadInt("FieldType") ?? 0);
+                this.isUsed = reader.ReadInt("isUsed") ?? 0;
+                this.FieldType = reader.ReadInt("FieldType") ?? 0;
                 this.Caption = reader.ReadString("Caption");
-                this.CustormID = reader.ReadInt("CustormID") == null ? 0 : (reader.ReadInt("CustormID") ?? 0);
-                this.DataType = reader.ReadInt("DataType") == null ? 0 : (reader.ReadInt("DataType") ?? 0);
+                this.CustormID = reader.ReadInt("CustormID") ?? 0;
+                this.DataType = reader.ReadInt("DataType") ?? 0;
                 this.DefaultValue = reader.ReadString("DefaultValue");
-                this.isAllowNull = reader.ReadInt("isAllowNull") == null ? 0 : (reader.ReadInt("isAllowNull") ?? 0);
+                this.isAllowNull = reader.ReadInt("isAllowNull") ?? 0;
                 this.Items = reader.ReadString("Items");
-                this.Digital = reader.ReadInt("Digital") == null ? 0 : (reader.ReadInt("Digital") ?? 0);
-                this.calSum = reader.ReadInt("calSum") == null ? 0 : (reader.ReadInt("calSum") ?? 0);
-                this.getValueFlag = reader.ReadInt("getValueFlag") == null ? 0 : (reader.ReadInt("getValueFlag") ?? 0);
-                this.isSystem = reader.ReadInt("isSystem") == null ? 0 : (reader.ReadInt("isSystem") ?? 0);
-                this.ReadOnly = reader.ReadInt("ReadOnly") == null ? 0 : (reader.ReadInt("ReadOnly") ?? 0);
-                this.MaxLength = reader.ReadInt("MaxLength") == null ? 0 : (reader.ReadInt("MaxLength") ?? 0);
-                this.ShowChineseType = reader.ReadInt("ShowChineseType") == null ? 0 : (reader.ReadInt("ShowChineseType") ?? 0);
-                this.SumShowChineseType = reader.ReadInt("SumShowChineseType") == null ? 0 : (reader.ReadInt("SumShowChineseType") ?? 0);
-                this.DataFormat = reader.ReadInt("DataFormat") == null ? 0 : (reader.ReadInt("DataFormat") ?? 0);
-                this.FormDesignOrder = reader.ReadInt("FormDesignOrder") == null ? 0 : (reader.ReadInt("FormDesignOrder") ?? 0);
+                this.Digital = reader.ReadInt("Digital") ?? 0;
+                this.calSum = reader.ReadInt("calSum") ?? 0;
+                this.getValueFlag = reader.ReadInt("getValueFlag") ?? 0;
+                this.isSystem = reader.ReadInt("isSystem") ?? 0;
+                this.ReadOnly = reader.ReadInt("ReadOnly") ?? 0;
+                this.MaxLength = reader.ReadInt("MaxLength") ?? 0;
+                this.ShowChineseType = reader.ReadInt("ShowChineseType") ?? 0;
+                this.SumShowChineseType = reader.ReadInt("SumShowChineseType") ?? 0;
+                this.DataFormat = reader.ReadInt("DataFormat") ?? 0;
+                this.FormDesignOrder = reader.ReadInt("FormDesignOrder") ?? 0;
 
                 // The expression and mapping columns are stored as raw strings. Any parsing of
                 // them happens in the code that reads them.
