@@ -86,9 +86,9 @@ namespace ZalvoLio.Model
                 CobjectTypeName = dict[cobjectType].ToString();
                 // A direct cast, so a null Enable column throws InvalidOperationException.
                 Enable = (bool) reader.ReadBool("Enable");
-                ShowInDetailsTab = reader.ReadBool("ShowInDetailsTab") == null ? false : reader.ReadBool("ShowInDetailsTab").Value;
+                ShowInDetailsTab = reader.ReadBool("ShowInDetailsTab") == true;
                 // A null sort order defaults to 50.
-                SortOrder = reader.ReadInt("SortOrder") == null ? 50 : (int) reader.ReadInt("SortOrder");
+                SortOrder = reader.ReadInt("SortOrder") ?? 50;
                 // Checks the raw column, so a DBNull or empty id leaves EmployeeTypeId null.
                 if (!string.IsNullOrEmpty(row["EmployeeTypeId"].ToString()))
                 {
