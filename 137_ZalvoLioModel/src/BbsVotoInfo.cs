@@ -75,7 +75,7 @@ namespace ZalvoLio.Model
                 this.AccessPerVoteNumber = reader.ReadInt("AccessPerVoteNum").Value;
                 // A null voteminnum becomes 0, whereas a null TypeID, AccessPerVoteNum or NUM
                 // throws on .Value.
-                this.VoteMinNum = reader.ReadInt("voteminnum") == null ? 0 : reader.ReadInt("voteminnum").Value;
+                this.VoteMinNum = reader.ReadInt("voteminnum") ?? 0;
                 //允许投票多少人
                 reader =DbFieldReaderFactory.CreateReader(ds.Tables[1].Rows[0]);
                 this.AllowVotoPersonalCount = reader.ReadInt("NUM").Value;
