@@ -104,12 +104,11 @@ namespace ZalvoLio.Model
                 {
                     SupportAmount = 0;
                 }
-                // Each coordinate column is read twice: once to test for null, then again to
-                // convert the float to a nullable double.
-                Longitude = sqlReader.ReadFloat("Longitude") == null ? null : (double?)sqlReader.ReadFloat("Longitude");
-                Latitude = sqlReader.ReadFloat("Latitude") == null ? null : (double?)sqlReader.ReadFloat("Latitude");
-                GpsLongitude = sqlReader.ReadFloat("GpsLongitude") == null ? null : (double?)sqlReader.ReadFloat("GpsLongitude");
-                GpsLatitude = sqlReader.ReadFloat("GpsLatitude") == null ? null : (double?)sqlReader.ReadFloat("GpsLatitude");
+                // Each coordinate column is read as a float and converted to a nullable double.
+                Longitude = (double?)sqlReader.ReadFloat("Longitude");
+                Latitude = (double?)sqlReader.ReadFloat("Latitude");
+                GpsLongitude = (double?)sqlReader.ReadFloat("GpsLongitude");
+                GpsLatitude = (double?)sqlReader.ReadFloat("GpsLatitude");
                 Address = sqlReader.ReadString("Address");
                 HeadPhoto = sqlReader.ReadString("HeadPhoto");
             }
