@@ -72,9 +72,9 @@ namespace ZalvoLio.Model
 
 				// The integer is cast to the enum without range checks, so an undefined value such
 				// as 99 is kept as is.
-				ViewRange = dr.ReadInt("ViewRange") == null ? null : (ViewRightType?)dr.ReadInt("ViewRange");
+				ViewRange = (ViewRightType?)dr.ReadInt("ViewRange");
 
-				OperLimit = dr.ReadInt("OperLimit") == null ? null : (OperationRightType?)dr.ReadInt("OperLimit");
+				OperLimit = (OperationRightType?)dr.ReadInt("OperLimit");
 
 				ViewForm = dr.ReadBool("ViewForm");
 
