@@ -38,7 +38,7 @@ namespace ZalvoLio.Model
                 this.headPicture = "";
                 // A null GroupId becomes an empty string, so groupId is never null after a
                 // non-null row. Direct messages carry "" here.
-                this.groupId = reader.ReadString("GroupId") != null ? reader.ReadString("GroupId") : "";
+                this.groupId = reader.ReadString("GroupId") ?? "";
             }
         }
 
