@@ -53,7 +53,7 @@ namespace ZalvoLio.Model
                 RegisterTypeID = dr.ReadString("RegisterTypeID");
                 DateType = dr.ReadInt("DateType").Value;
                 DateValue = dr.ReadDateTime("DateValue").Value;
-                IsOK = dr.ReadBool("IsOK").HasValue ? dr.ReadBool("IsOK").Value : false;
+                IsOK = dr.ReadBool("IsOK") == true;
                 HandleDate = dr.ReadDateTime("HandleDate").HasValue ? dr.ReadDateTime("HandleDate").Value : DateTime.Now;
             }
         }
