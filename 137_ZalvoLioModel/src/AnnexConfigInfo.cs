@@ -44,7 +44,7 @@ namespace ZalvoLio.Model
             {
                 // Every assignment also writes the value back into the config dictionary, keeping
                 // both in step.
-                _UploadFileMaxSize = Convert.ToInt64(value);
+                _UploadFileMaxSize = value;
                 UpdateConfigDicts("UploadFileMaxSize", _UploadFileMaxSize.ToString());
             }
         }
