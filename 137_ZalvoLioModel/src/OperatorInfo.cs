@@ -141,7 +141,7 @@ namespace ZalvoLio.Model
             // gives 90. With no login time it stays 0.
             if (LoginTime != null)
             {
-                DateTime date = Convert.ToDateTime(DateTime.Now);
+                DateTime date = DateTime.Now;
                 StayTime = (int)date.Subtract(LoginTime.Value).TotalMinutes;
             }
             HeadPicture = reader.ReadString("HeadIcon1");
