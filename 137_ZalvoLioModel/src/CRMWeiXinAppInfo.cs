@@ -37,7 +37,7 @@ namespace ZalvoLio.Model
         public string WeiXinCallBackUrl
         {
             // Builds a relative route of the form "mp/{controller}/{action}/weixin". The last
-            // segment is always the lower-cased AppType.WeiXin name, even for a WeiXinH5 app.
+            // segment is always the lower-cased AppType.WeiXin name, even for an HtmlApp app.
             // Example: controller "cfcontract" and action "index" give
             // "mp/cfcontract/index/weixin".
             get
@@ -54,7 +54,7 @@ namespace ZalvoLio.Model
         {
             get
             {
-                // Any AppType other than WeiXinH5 is shown as a message-type app, including values
+                // Any AppType other than HtmlApp is shown as a message-type app, including values
                 // with no matching case.
                 switch (base.WeiXinAppType)
                 {
