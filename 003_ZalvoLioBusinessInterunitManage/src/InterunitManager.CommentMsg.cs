@@ -39,7 +39,7 @@ namespace ZalvoLio.Business.InterunitManage
                         MsgType = default(MessageType),
                         Content = this.CurrentUserInfo.Name + " 对客户【 " + info.Name + " 】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + ((int)CrmBizObjectType.Interunit) + "]』",
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.客户提醒,

@@ -618,16 +618,16 @@ namespace ZalvoLio.Business.InterunitManage
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
-                    List<SyncMapInfo> blobjs = new List<SyncMapInfo>();
+                    List<SyncMapInfo> syncMaps = new List<SyncMapInfo>();
                     foreach (DataRow dr in dt.Rows)
                     {
-                        blobjs.Add(new SyncMapInfo(dr));
+                        syncMaps.Add(new SyncMapInfo(dr));
                     }
 
-                    ltc.List = blobjs;
+                    ltc.List = syncMaps;
                     // The total here is the count of rows returned, not a paged total from the
                     // filter.
-                    ltc.TotalCount = blobjs.Count;
+                    ltc.TotalCount = syncMaps.Count;
                 }
 
                 return ltc;
