@@ -215,10 +215,10 @@ namespace ZalvoLio.Business.InterunitManage
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(Sql))
                 {
                     DbInstance.AddInParameter(cmd, "CoObjectTypeID", DbType.String, interunit);
-                    object objJobCode = DbInstance.ExecuteScalar(cmd);
+                    object handOverCount = DbInstance.ExecuteScalar(cmd);
                     // The null check guards ExecuteScalar returning null. Any count above zero
                     // means at least one handover exists.
-                    return objJobCode != null && Convert.ToInt32(objJobCode) > 0;
+                    return handOverCount != null && Convert.ToInt32(handOverCount) > 0;
                 }
             }
             catch (CrmCustomException)
@@ -246,7 +246,7 @@ namespace ZalvoLio.Business.InterunitManage
             // back into filter.TotalCount as a side effect.
             try
             {
-                DataTable dataTable = new DataTable();
+                DataTable dataTable;
 
                 using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_InterunitMoveLog"))
                 {
