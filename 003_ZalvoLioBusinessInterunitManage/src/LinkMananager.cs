@@ -756,15 +756,15 @@ namespace ZalvoLio.Business.InterunitManage
                         dt.Columns.Add(s);
                     }
                 }
-                foreach (LinkManInfo iitem in cList)
+                foreach (LinkManInfo linkMan in cList)
                 {
-                    Type type = iitem.GetType();
+                    Type type = linkMan.GetType();
                     DataRow row = dt.NewRow();
                     foreach (string cc in ColumnName)
                     {
                         if (cc == "InterunitName")
                         {
-                            row[GetColumnCHNName(cc)] = iitem.InterunitName;
+                            row[GetColumnCHNName(cc)] = linkMan.InterunitName;
                             continue;
                         }
                         string tagObjectValue = fieldsNameInfoList.Find(item => item.CoTableField == cc).TagObjectValue;
@@ -788,7 +788,7 @@ namespace ZalvoLio.Business.InterunitManage
                             // else.
                             if (cn == "Inactive")
                             {
-                                if (type.GetProperty(cn).GetValue(iitem, null).ToString() == "1")
+                                if (type.GetProperty(cn).GetValue(linkMan, null).ToString() == "1")
                                 {
                                     row[tagObjectValue] = "是";
                                 }
@@ -799,7 +799,7 @@ namespace ZalvoLio.Business.InterunitManage
                             }
                             else
                             {
-                                row[tagObjectValue] = type.GetProperty(cn).GetValue(iitem, null);
+                                row[tagObjectValue] = type.GetProperty(cn).GetValue(linkMan, null);
                             }
                         }
                     }
@@ -854,14 +854,14 @@ namespace ZalvoLio.Business.InterunitManage
                 // contact TypeID, or GetLinkManInfo throws and the whole export fails.
                 foreach (string linkManId in typeId.Split(','))
                 {
-                    LinkManInfo iitem = GetLinkManInfo(linkManId);
-                    Type type = iitem.GetType();
+                    LinkManInfo linkMan = GetLinkManInfo(linkManId);
+                    Type type = linkMan.GetType();
                     DataRow row = dt.NewRow();
                     foreach (string cc in ColumnName)
                     {
                         if (cc == "InterunitName")
                         {
-                            row[GetColumnCHNName(cc)] = iitem.InterunitName;
+                            row[GetColumnCHNName(cc)] = linkMan.InterunitName;
                             continue;
                         }
                         string tagObjectValue = fieldsNameInfoList.Find(item => item.CoTableField == cc).TagObjectValue;
@@ -880,7 +880,7 @@ namespace ZalvoLio.Business.InterunitManage
                         {
                             if (cn == "Inactive")
                             {
-                                if (type.GetProperty(cn).GetValue(iitem, null).ToString() == "1")
+                                if (type.GetProperty(cn).GetValue(linkMan, null).ToString() == "1")
                                 {
                                     row[tagObjectValue] = "是";
                                 }
@@ -891,7 +891,7 @@ namespace ZalvoLio.Business.InterunitManage
                             }
                             else
                             {
-                                row[tagObjectValue] = type.GetProperty(cn).GetValue(iitem, null);
+                                row[tagObjectValue] = type.GetProperty(cn).GetValue(linkMan, null);
                             }
                         }
                     }
@@ -1101,24 +1101,24 @@ namespace ZalvoLio.Business.InterunitManage
             List<ConstDefineCustomSettingInfo> listField = templateFieldManager.GetFieldList(fieldTemplateFilterInfo, null, null);
             // Renames the template field names to the LinkManInfo property names so the generic
             // property lookup below can read them. For example, Sex becomes SexCnName.
-            listField.ForEach(action =>
+            listField.ForEach(field =>
             {
-                switch (action.CoTableField)
+                switch (field.CoTableField)
                 {
                     case "DEPARTMENT":
-                        action.CoTableField = "Department";
+                        field.CoTableField = "Department";
                         break;
                     case "Sex":
-                        action.CoTableField = "SexCnName";
+                        field.CoTableField = "SexCnName";
                         break;
                     case "Mobilephone":
-                        action.CoTableField = "MobilePhone";
+                        field.CoTableField = "MobilePhone";
                         break;
                     case "Birthday":
-                        action.CoTableField = "BirthDay";
+                        field.CoTableField = "BirthDay";
                         break;
                     case "Classification1":
-                        action.CoTableField = "Classification1Name";
+                        field.CoTableField = "Classification1Name";
                         break;
                     default: break;
                 }
