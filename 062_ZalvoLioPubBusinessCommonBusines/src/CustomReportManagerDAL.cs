@@ -37,13 +37,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -94,13 +94,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -155,13 +155,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -268,20 +268,20 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                             cmd2.Connection = conn;
                             cmd2.Transaction = tran;
                             int sortorder = 1;
-                            foreach (CustomReportFieldInfo modle in templates)
+                            foreach (CustomReportFieldInfo field in templates)
                             {
-                                DbInstance.SetParameterValue(cmd2, "FieldID", modle.ID);
-                                DbInstance.SetParameterValue(cmd2, "FormID", modle.FormID);
-                                DbInstance.SetParameterValue(cmd2, "Attribute", modle.Attribute);
-                                DbInstance.SetParameterValue(cmd2, "ColSumFlag", modle.ColSumFlag.HasValue ? modle.ColSumFlag.Value : false);
-                                DbInstance.SetParameterValue(cmd2, "RowSumFlag", modle.RowSumFlag.HasValue ? modle.RowSumFlag.Value : false);
+                                DbInstance.SetParameterValue(cmd2, "FieldID", field.ID);
+                                DbInstance.SetParameterValue(cmd2, "FormID", field.FormID);
+                                DbInstance.SetParameterValue(cmd2, "Attribute", field.Attribute);
+                                DbInstance.SetParameterValue(cmd2, "ColSumFlag", field.ColSumFlag.HasValue ? field.ColSumFlag.Value : false);
+                                DbInstance.SetParameterValue(cmd2, "RowSumFlag", field.RowSumFlag.HasValue ? field.RowSumFlag.Value : false);
                                 DbInstance.SetParameterValue(cmd2, "SortOrder", sortorder);
-                                DbInstance.SetParameterValue(cmd2, "Expression", modle.Expression);
-                                DbInstance.SetParameterValue(cmd2, "DisplayName", modle.ReportDisplayName);
-                                DbInstance.SetParameterValue(cmd2, "ColSubTotal", modle.ColSubTotal.HasValue ? modle.ColSubTotal.Value : false);
-                                DbInstance.SetParameterValue(cmd2, "ColSubTotalField", modle.ColSubTotalField);
-                                DbInstance.SetParameterValue(cmd2, "RowSubTotal", modle.RowSubTotal.HasValue ? modle.RowSubTotal.Value : false);
-                                DbInstance.SetParameterValue(cmd2, "RowSubTotalField", modle.RowSubTotalField);
+                                DbInstance.SetParameterValue(cmd2, "Expression", field.Expression);
+                                DbInstance.SetParameterValue(cmd2, "DisplayName", field.ReportDisplayName);
+                                DbInstance.SetParameterValue(cmd2, "ColSubTotal", field.ColSubTotal.HasValue ? field.ColSubTotal.Value : false);
+                                DbInstance.SetParameterValue(cmd2, "ColSubTotalField", field.ColSubTotalField);
+                                DbInstance.SetParameterValue(cmd2, "RowSubTotal", field.RowSubTotal.HasValue ? field.RowSubTotal.Value : false);
+                                DbInstance.SetParameterValue(cmd2, "RowSubTotalField", field.RowSubTotalField);
                                 this.DbInstance.ExecuteNonQuery(cmd2, tran);
                                 sortorder++;
                             }
@@ -336,10 +336,10 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                             cmd3.Connection = conn;
                             cmd3.Transaction = tran;
                             int sortorder = 1;
-                            foreach (var modle in filterFields)
+                            foreach (var field in filterFields)
                             {
-                                DbInstance.SetParameterValue(cmd3, "FieldID", modle.ID);
-                                DbInstance.SetParameterValue(cmd3, "FormID", modle.FormID);
+                                DbInstance.SetParameterValue(cmd3, "FieldID", field.ID);
+                                DbInstance.SetParameterValue(cmd3, "FormID", field.FormID);
                                 DbInstance.SetParameterValue(cmd3, "SortOrder", sortorder);
                                 this.DbInstance.ExecuteNonQuery(cmd3, tran);
                                 sortorder++;
@@ -367,13 +367,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -401,13 +401,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -435,13 +435,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -469,13 +469,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -498,13 +498,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -532,13 +532,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
 
         }
@@ -564,13 +564,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -597,13 +597,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -630,13 +630,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -665,13 +665,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -693,13 +693,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
 
@@ -725,13 +725,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             }
             catch (DbException ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.DATA_ACCESS_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.DATA_ACCESS_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
             catch (Exception ex)
             {
-                base.Logger.Write((object)string.Format("{0}\r\n{1}", (object)UILang.Base.UNKNOWN_ERROR, (object)ex));
-                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, (string)null, -1);
+                base.Logger.Write(string.Format("{0}\r\n{1}", UILang.Base.UNKNOWN_ERROR, ex));
+                throw new ZalvoLio.Common.Exception.ProgramException(ex.Message, null, -1);
             }
         }
     }
