@@ -161,20 +161,20 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                Dictionary<string, List<int>> lst = new Dictionary<string, List<int>>();
+                Dictionary<string, List<int>> prefixesByConfigType = new Dictionary<string, List<int>>();
                 System.Data.IDataReader dr = this.DAL.SelectTablePrefix();
                 while (dr.Read())
                 {
                     var configtype = dr["ConfigType"].ToString();
-                    if (!lst.ContainsKey(configtype))
+                    if (!prefixesByConfigType.ContainsKey(configtype))
                     {
-                        lst.Add(configtype, new List<int>());
+                        prefixesByConfigType.Add(configtype, new List<int>());
                     }
-                    lst[configtype].Add(Convert.ToInt32(dr["TablePrefix"].ToString()));
+                    prefixesByConfigType[configtype].Add(Convert.ToInt32(dr["TablePrefix"].ToString()));
                 }
                 dr.Close();
                 dr.Dispose();
-                return lst;
+                return prefixesByConfigType;
             }
             catch (ZalvoLio.Common.Exception.CrmCustomException e)
             {
