@@ -86,21 +86,21 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             try
             {
                 //只删除对象类型和模板号或者方案主键和类型(系统模板),去除字段和表单相关,一次性整体删除
-                string sbSql = "DELETE FROM dbo.CRM_AllowModifyField WHERE CoObject=@CoObject";
+                string sql = "DELETE FROM dbo.CRM_AllowModifyField WHERE CoObject=@CoObject";
                 // SCHEME settings are keyed by scheme and task type; every other object type is
                 // keyed by template. The other key is ignored, so Delete removes every field and
                 // form in the scope at once.
                 if (objectType == CrmBizObjectType.SCHEME)
                 {
                     //方案用方案号
-                    sbSql += " and SchemeID=@SchemeID and TaskType=@TaskType";
+                    sql += " and SchemeID=@SchemeID and TaskType=@TaskType";
                 }
                 else
                 {
                     //其他用模板文
-                    sbSql += " and TemplateID=@TemplateID";
+                    sql += " and TemplateID=@TemplateID";
                 }
-                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sbSql))
+                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
                     if (objectType == CrmBizObjectType.SCHEME)
                     {
