@@ -137,17 +137,17 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             {
                 return Math.Round(tmpsize, 2) + "KB";
             }
-            tmpsize = ((float)tmpsize / 1024);
+            tmpsize = (tmpsize / 1024);
             if (tmpsize < 1024)
             {
                 return Math.Round(tmpsize, 2) + "MB";
             }
-            tmpsize = ((float)tmpsize / 1024);
+            tmpsize = (tmpsize / 1024);
             if (tmpsize < 1024)
             {
                 return Math.Round(tmpsize, 2) + "GB";
             }
-            tmpsize = ((float)tmpsize / 1024);
+            tmpsize = (tmpsize / 1024);
             if (tmpsize < 1024)
             {
                 return Math.Round(tmpsize, 2) + "TB";
@@ -341,7 +341,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         annex.PreviewStatus = AnnexPreviewStatus.未设置预览;//换成激活状态【未设置预览】，系统才会处理
                 });
 
-                List<int> id = new List<int>();
+                List<int> ids = new List<int>();
 
                 // The returned IDs follow the row order of the insert result.
                 DataTable dt = DAL.Insert(listAnnex);
@@ -349,11 +349,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 {
                     foreach (DataRow row in dt.Rows)
                     {
-                        id.Add(Convert.ToInt32(row["ID"]));
+                        ids.Add(Convert.ToInt32(row["ID"]));
                     }
                 }
 
-                return id;
+                return ids;
             }
             catch (CrmCustomException)
             {
@@ -375,11 +375,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             {
                 // Details are read before the rows are deleted because the file paths cannot be
                 // looked up afterwards.
-                List<AnnexInfo> annex = GetDetails(ids);
+                List<AnnexInfo> annexes = GetDetails(ids);
                 DAL.Delete(ids, biztype);
-                if (annex != null && annex.Count > 0)
+                if (annexes != null && annexes.Count > 0)
                 {
-                    foreach (AnnexInfo item in annex)
+                    foreach (AnnexInfo item in annexes)
                     {
                         // Files are removed only after the rows, so a failed delete leaves no row
                         // pointing at a missing file.
@@ -421,7 +421,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                List<AnnexInfo> list = new List<AnnexInfo>();
+                List<AnnexInfo> list;
                 // The files are cleared before the rows, because the list of paths comes from
                 // those rows.
                 list = GetList(new AnnexFilter { CobjectTypeID = objectAtypeID, CobjectType = objectA });
