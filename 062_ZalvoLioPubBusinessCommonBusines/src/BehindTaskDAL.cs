@@ -47,7 +47,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                             SET @TaskID=@@IDENTITY";
             try
             {
-                using (DbCommand dbCommand = (DbCommand)this.DbInstance.GetSqlStringCommand(strsql.ToString()))
+                using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(strsql))
                 {
                     this.DbInstance.AddInParameter(dbCommand, "@EmployeeTypeID", DbType.String, item.CreatorTypeID);
                     this.DbInstance.AddInParameter(dbCommand, "@ExecuteAction", DbType.Int32, item.TaskType);
@@ -88,7 +88,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 for (int start = 0; start < lst.Count; start += MaxTasksPerCommand)
                 {
                 int end = Math.Min(start + MaxTasksPerCommand, lst.Count);
-                StringBuilder temp = new StringBuilder(512);
+                StringBuilder sql = new StringBuilder(512);
 
                 for (int i = start; i < end; i++)
                 {
@@ -114,7 +114,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         || lst[i].TaskType == BehindTaskType.TaskUpdate
                         || lst[i].TaskType == BehindTaskType.UserOnline)
                     {
-                        temp.AppendFormat(@"
+                        sql.AppendFormat(@"
                         IF NOT EXISTS (SELECT 1 FROM CRM_DispatchTask WHERE [CobjectTypeId]=@CobjectTypeId{0}  AND [ExecuteAction] = @Action{0} ) 
                         BEGIN
 	                        INSERT CRM_DispatchTask
@@ -126,7 +126,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                     }
                     else
                     {
-                        temp.AppendFormat(@"
+                        sql.AppendFormat(@"
                         INSERT CRM_DispatchTask
 	                        (Tasker, ExecuteAction, CreateDate, Status, ErrCount, CobjectTypeId) 
                         VALUES
@@ -135,9 +135,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                     }
                 }
 
-                if (temp.Length > 0)
+                if (sql.Length > 0)
                 {
-                    using (DbCommand dbCommand = (DbCommand)this.DbInstance.GetSqlStringCommand(temp.ToString()))
+                    using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(sql.ToString()))
                     {
                         for (int i = start; i < end; i++)
                         {
@@ -209,7 +209,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             string strsql = @"Delete From CRM_DispatchTask Where TaskID=@id";
             try
             {
-                using (DbCommand dbCommand = (DbCommand)this.DbInstance.GetSqlStringCommand(strsql))
+                using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(strsql))
                 {
                     this.DbInstance.AddInParameter(dbCommand, "id", DbType.Int32, Id);
                     this.DbInstance.ExecuteNonQuery(dbCommand);
@@ -242,7 +242,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             string strsql = @"select a.*,b.Name As TaskName from CRM_DispatchTask a left join CRM_Employee b on a.Tasker=b.TypeID order by " + field.ToString() + @" " + order.ToString();
             try
             {
-                using (DbCommand dbCommand = (DbCommand)this.DbInstance.GetSqlStringCommand(strsql))
+                using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(strsql))
                 {
                     DataTable dt = DbInstance.ExecuteDataSet(dbCommand).Tables[0];
                     return dt;
@@ -275,7 +275,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             string strsql = @"select count(0) from CRM_DispatchTask where CobjectTypeId=@CobjectTypeId and ExecuteAction=@ExecuteAction";
             try
             {
-                using (DbCommand dbCommand = (DbCommand)this.DbInstance.GetSqlStringCommand(strsql))
+                using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(strsql))
                 {
                     this.DbInstance.AddInParameter(dbCommand, "CobjectTypeId", DbType.String, CoObjectTypeID);
                     this.DbInstance.AddInParameter(dbCommand, "ExecuteAction", DbType.Int32, behindTaskType);
