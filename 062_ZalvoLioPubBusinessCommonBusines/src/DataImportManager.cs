@@ -51,14 +51,14 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 }
                 // An empty column mapping is refused here, before the spreadsheet is opened.
                 CheckCustomerSetting(model, mapInfo);
-                DataImportManagerDAL dAL;
-                dAL = new DataImportManagerDAL();
+                DataImportManagerDAL dal;
+                dal = new DataImportManagerDAL();
                 // The sheet to read is taken from model.BasicClass, the sheet name chosen on the
                 // mapping screen.
-                var dt = dAL.SelectListExcelData(model.XlsFilePath, model.BasicClass);
+                var dt = dal.SelectListExcelData(model.XlsFilePath, model.BasicClass);
                 // The returned count is what the method returns. Row-level problems come back
                 // through errorLogFileName rather than as an exception.
-                int i = dAL.InsertCustomerDt(model, dt, mapInfo, out errorLogFileName);
+                int i = dal.InsertCustomerDt(model, dt, mapInfo, out errorLogFileName);
 
                 //记录日志
                 try
@@ -100,12 +100,12 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 // Products have no tree placement check, unlike customers. Only the mapping must
                 // be non-empty.
                 CheckCommoditySetting(model, mapInfo);
-                DataImportManagerDAL dAL;
-                dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectListExcelData(model.XlsFilePath, model.BasicClass);
+                DataImportManagerDAL dal;
+                dal = new DataImportManagerDAL();
+                var dt = dal.SelectListExcelData(model.XlsFilePath, model.BasicClass);
                 // successButHaveErrMsg is set by the DAL, so the import can report partial errors
                 // while still returning a count.
-                int i = dAL.InsertCommodityDt(model, dt, mapInfo, out successButHaveErrMsg);
+                int i = dal.InsertCommodityDt(model, dt, mapInfo, out successButHaveErrMsg);
 
                 //记录日志
                 try
@@ -140,10 +140,10 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 // Customer products are checked only for a non-empty mapping, the same as
                 // products.
                 CheckInterunitProductSetting(model, mapInfo);
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectListExcelData(model.XlsFilePath, model.BasicClass);
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectListExcelData(model.XlsFilePath, model.BasicClass);
                 // The count and the partial error message both come from the DAL insert.
-                int i = dAL.InsertInterunitProductDt(model, dt, mapInfo, out successButHaveErrMsg);
+                int i = dal.InsertInterunitProductDt(model, dt, mapInfo, out successButHaveErrMsg);
 
                 //记录日志
                 try
@@ -177,10 +177,10 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 // Staff imports are checked only for a non-empty mapping. No department placement
                 // rule is applied here.
                 CheckEmployeeSetting(model, mapInfo);
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectListExcelData(model.XlsFilePath, model.BasicClass);
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectListExcelData(model.XlsFilePath, model.BasicClass);
                 // The out message carries row errors while the call itself still succeeds.
-                int i = dAL.InsertEmployeeDt(model, dt, mapInfo, out successButHaveErrMsg);
+                int i = dal.InsertEmployeeDt(model, dt, mapInfo, out successButHaveErrMsg);
 
                 //记录日志
                 try
@@ -305,8 +305,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectSheetList(xlsFilePath);
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectSheetList(xlsFilePath);
                 List<Common.Model.ListItem> list = new List<Common.Model.ListItem>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -336,8 +336,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectSheetSchema(xlsFilePath,tablename);
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectSheetSchema(xlsFilePath,tablename);
                 List<Common.Model.ListItem> list = new List<Common.Model.ListItem>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -365,8 +365,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectCommodityMapData();
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectCommodityMapData();
                 List<DataMapInfo> list = new List<DataMapInfo>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -394,8 +394,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectInterunitProductMapData();
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectInterunitProductMapData();
                 List<DataMapInfo> list = new List<DataMapInfo>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -421,8 +421,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectEmployeeMapData();
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectEmployeeMapData();
                 List<DataMapInfo> list = new List<DataMapInfo>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -450,11 +450,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
+                DataImportManagerDAL dal = new DataImportManagerDAL();
 
                 // This returns an int derived from the customer style. SelectCustomerMapData
                 // passes it on to choose the customer fields.
-                return dAL.SelectDefaultMapData(style);
+                return dal.SelectDefaultMapData(style);
             }
             catch (Common.Exception.CrmCustomException ex)
             {
@@ -475,11 +475,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
+                DataImportManagerDAL dal = new DataImportManagerDAL();
                 // The default map key is resolved first from the style. Any exception from that
                 // lookup is already wrapped as a ProgramException and passes through the
                 // CrmCustomException catch only if it is a CrmCustomException.
-                var dt = dAL.SelectCustomerMapData(SelectDefaultMapData(style));
+                var dt = dal.SelectCustomerMapData(SelectDefaultMapData(style));
                 List<DataMapInfo> list = new List<DataMapInfo>();
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -505,8 +505,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                DataImportManagerDAL dAL = new DataImportManagerDAL();
-                var dt = dAL.SelectLinkmanMapData();
+                DataImportManagerDAL dal = new DataImportManagerDAL();
+                var dt = dal.SelectLinkmanMapData();
                 List<DataMapInfo> list = new List<DataMapInfo>();
                 foreach (DataRow dr in dt.Rows)
                 {
