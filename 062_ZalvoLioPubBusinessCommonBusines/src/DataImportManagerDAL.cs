@@ -95,7 +95,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         /// 获取参数ID
         /// </summary>
         /// <returns></returns>
-        private void GetCoParmID(ImportCustomerSettingInfo setting, DbTransaction tran, DbCommand Classificationcmd, object tempValue, Hashtable sd, string key,string coType, out int DataID)
+        private void GetCoParmID(ImportCustomerSettingInfo setting, DbTransaction tran, DbCommand Classificationcmd, object tempValue, Hashtable mapDict, string key,string coType, out int DataID)
         {
             // An empty or null value is looked up as the empty string, so a blank cell still goes
             // through the procedure and the lookup.
@@ -232,7 +232,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 {
                     // The message joins the cell value and the mapped column's display text. The
                     // exception aborts the whole batch in the caller.
-                    throw new Exception(tempValue.ToString() + "未找到对应的数据" + "\n" + ((DataMapInfo)sd[key]).TagObjectValue + UILang.OnlineImport.NOT_EMPTY);
+                    throw new Exception(tempValue.ToString() + "未找到对应的数据" + "\n" + ((DataMapInfo)mapDict[key]).TagObjectValue + UILang.OnlineImport.NOT_EMPTY);
                 }
             }
             
@@ -273,14 +273,14 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
 
                 // 0 is the MustBeUnique format. 1 is PreventDuplicate. Any other format value
                 // leaves 0.
-                int tepType = 0;
+                int formatType = 0;
                 if (setting.ExcelFormat == ExcelFormatType.Format1)
                 {
-                    tepType = 0;
+                    formatType = 0;
                 }
                 if (setting.ExcelFormat == ExcelFormatType.Format2)
                 {
-                    tepType = 1;
+                    formatType = 1;
                 }
 
 
@@ -486,7 +486,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         // In format 0, a row with both serial number and name blank is skipped
                         // entirely. In format 1, every row enters the mapping loop, and only the
                         // insert condition below filters it.
-                        if ((tepType != 0) || (tepType == 0 && (!string.IsNullOrWhiteSpace(currentInterunitSN) || !string.IsNullOrWhiteSpace(currentInterunitName))))
+                        if ((formatType != 0) || (formatType == 0 && (!string.IsNullOrWhiteSpace(currentInterunitSN) || !string.IsNullOrWhiteSpace(currentInterunitName))))
                         {
                             // Set to true only when the contact-name column has a value. A contact
                             // is inserted only when this is true.
@@ -563,7 +563,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                         {
                                             if (DataImportManagerDALHelper.ObjectIsEmpty(tempValue) && !setting.AutoCreateInterunitCode)
                                             {
-                                                if (tepType == 0)
+                                                if (formatType == 0)
                                                 {
                                                     throw new Exception(item.TagObjectValue + UILang.OnlineImport.NOT_EMPTY);
                                                 }
@@ -594,7 +594,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                         {
                                             if (DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
                                             {
-                                                if (tepType == 0)
+                                                if (formatType == 0)
                                                 {
                                                     throw new Exception(item.TagObjectValue + UILang.OnlineImport.NOT_EMPTY);
                                                 }
@@ -2029,7 +2029,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                 }
                             }
                             DbInstance.SetParameterValue(cmd, "MobilePhone", isAddLinkMan ? DbInstance.GetParameterValue(cmdLinkman, "chvMobilePhone") : string.Empty);
-                            switch (tepType)
+                            switch (formatType)
                             {
                                 case 0:
                                     // In format 0, a customer is inserted only when this row
@@ -2186,11 +2186,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 StringBuilder errorList = new StringBuilder(512);
                 Hashtable mapDict = DataImportManagerDALHelper.ConvertDataMapInfoToDict(fieldMap);
                 string BelongToDepartment = setting.BelongToDepartment;
-                int RepaireRange = 0;
+                int DepartmentRange = 0;
                 DbConnection conn;
                 DbTransaction tran;
                 object tempValue = null;
-                string tempName;
+                string tagName;
                 string Style = setting.Style;
                 int importCount = 0;//导入产品数
 
@@ -2199,11 +2199,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 // When both flags are set, ProductOther wins and the range is 1.
                 if (setting.ProductSelf == true)
                 {
-                    RepaireRange = 0;
+                    DepartmentRange = 0;
                 }
                 if (setting.ProductOther == true)
                 {
-                    RepaireRange = 1;
+                    DepartmentRange = 1;
                 }
 
                 DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_CommodityAddForImportOnline");
@@ -2232,7 +2232,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 DbInstance.AddInParameter(cmd, "chvField14", DbType.String, string.Empty);
                 DbInstance.AddInParameter(cmd, "chvField15", DbType.String, string.Empty);
                 DbInstance.AddInParameter(cmd, "chvDepartment", DbType.String, BelongToDepartment);
-                DbInstance.AddInParameter(cmd, "intDepartmentRange", DbType.Int32, RepaireRange);
+                DbInstance.AddInParameter(cmd, "intDepartmentRange", DbType.Int32, DepartmentRange);
                 DbInstance.AddInParameter(cmd, "intIsOrderFormShow", DbType.Int32, 0);
                 DbInstance.AddInParameter(cmd, "intIsOrderFormPriceShow", DbType.Int32, 0);
                 DbInstance.AddInParameter(cmd, "intAutoCreateCode", DbType.Int32, (setting.ProductCodeAutoCreate) ? 1 : 0);
@@ -2265,9 +2265,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         {
                             foreach (CommodityMapInfo item in fieldMap)
                             {
-                                tempName = item.TagObjectName;
-                                tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tempName, row);
-                                switch (tempName)
+                                tagName = item.TagObjectName;
+                                tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tagName, row);
+                                switch (tagName)
                                 {
                                     case "TAG_COMMODITY_SERIALNUMBER":
                                         if (item.isAllowNull == 0)
@@ -2751,7 +2751,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 DbConnection conn;
                 DbTransaction tran;
                 object tempValue = null;
-                string tempName;
+                string tagName;
                 int importCount = 0;//导入客户产品数
 
                 DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_InterunitProductAddForImportOnline");
@@ -2823,9 +2823,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                             failedProductName = ProductName;
                             foreach (DataMapInfo item in fieldMap)
                             {
-                                tempName = item.TagObjectName;
-                                tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tempName, row);
-                                switch (tempName)
+                                tagName = item.TagObjectName;
+                                tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tagName, row);
+                                switch (tagName)
                                 {
                                     case "TAG_InterunitProduct_Standard":
                                         if (item.isAllowNull == 0)
@@ -3104,9 +3104,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         {
                             foreach (EmployeeMapInfo item in fieldMap)
                             {
-                                string tempName = item.TagObjectName;
-                                tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tempName, row);
-                                if (tempName == "TAG_EMPLOYEE_SERIALNUMBER")
+                                string tagName = item.TagObjectName;
+                                tempValue = DataImportManagerDALHelper.ReadStringFromDataRow(mapDict, tagName, row);
+                                if (tagName == "TAG_EMPLOYEE_SERIALNUMBER")
                                 {
                                     // The serial number and the name are always required, whatever
                                     // isAllowNull says.
@@ -3117,7 +3117,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     DbInstance.SetParameterValue(cmd, "chvSerialNumber", tempValue);
                                     continue;
                                 }
-                                if (tempName == "TAG_EMPLOYEE_NAME")
+                                if (tagName == "TAG_EMPLOYEE_NAME")
                                 {
                                     if (DataImportManagerDALHelper.ObjectIsEmpty(tempValue))
                                     {
@@ -3127,7 +3127,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     DbInstance.SetParameterValue(cmd, "chvName", tempValue);
                                     continue;
                                 }
-                                if (tempName == "TAG_EMPLOYEE_GENDER")
+                                if (tagName == "TAG_EMPLOYEE_GENDER")
                                 {
                                     if (item.isAllowNull == 0)
                                     {
@@ -3155,7 +3155,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     DbInstance.SetParameterValue(cmd, "chvGender", tempValue);
                                     continue;
                                 }
-                                if (tempName == "TAG_EMPLOYEE_MOBILEPHONE")
+                                if (tagName == "TAG_EMPLOYEE_MOBILEPHONE")
                                 {
                                     if (item.isAllowNull == 0)
                                     {
@@ -3174,7 +3174,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     DbInstance.SetParameterValue(cmd, "chvMobilePhone", tempValue);
                                     continue;
                                 }
-                                if (tempName == "TAG_EMPLOYEE_TELEPHONE")
+                                if (tagName == "TAG_EMPLOYEE_TELEPHONE")
                                 {
                                     if (item.isAllowNull == 0)
                                     {
@@ -3193,7 +3193,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     DbInstance.SetParameterValue(cmd, "chvTelephone", tempValue);
                                     continue;
                                 }
-                                if (tempName == "TAG_EMPLOYEE_EMAIL")
+                                if (tagName == "TAG_EMPLOYEE_EMAIL")
                                 {
                                     if (item.isAllowNull == 0)
                                     {
@@ -3212,7 +3212,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     DbInstance.SetParameterValue(cmd, "chvEmail", tempValue);
                                     continue;
                                 }
-                                if (tempName == "TAG_EMPLOYEE_BIRTHDAY")
+                                if (tagName == "TAG_EMPLOYEE_BIRTHDAY")
                                 {
                                     if (item.isAllowNull == 0)
                                     {
@@ -3238,7 +3238,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                     continue;
                                 }
 
-                                if (tempName == "TAG_EMPLOYEE_STYLE")
+                                if (tagName == "TAG_EMPLOYEE_STYLE")
                                 {
                                     if (item.isAllowNull == 0)
                                     {
@@ -3770,7 +3770,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         /// <returns></returns>
         private DateTime? GetDatetimeFromValue(object value)
         {
-            DateTime dt = DateTime.Now;
+            DateTime dt;
             if (value == null || string.IsNullOrWhiteSpace(value.ToString()) || !DateTime.TryParse(value.ToString(), out dt))
             {
                 return null;
