@@ -248,7 +248,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 if (colWidthCollctions.Count == 0) { return; }
 
                 Dictionary<string, Dictionary<string, int>> saveGridViews = new Dictionary<string, Dictionary<string, int>>();
-                Dictionary<string, int> saveCols, saveCols2;
+                Dictionary<string, int> saveCols, viewColWidths;
                 foreach (string gv in colWidthCollctions.Keys)
                 {
                     // A data view with a blank ID is skipped along with all of its columns. A view
@@ -259,11 +259,11 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                         saveCols = new Dictionary<string, int>();
                         saveGridViews.Add(gv, saveCols);
                         // A null column dictionary for a view throws here.
-                        saveCols2 = colWidthCollctions[gv];
-                        foreach (string col in saveCols2.Keys)
+                        viewColWidths = colWidthCollctions[gv];
+                        foreach (string col in viewColWidths.Keys)
                         {
-                            if (!string.IsNullOrWhiteSpace(col) && saveCols2[col] > 0)
-                            { saveCols.Add(col, saveCols2[col]); }
+                            if (!string.IsNullOrWhiteSpace(col) && viewColWidths[col] > 0)
+                            { saveCols.Add(col, viewColWidths[col]); }
                         }
                     }
                 }
