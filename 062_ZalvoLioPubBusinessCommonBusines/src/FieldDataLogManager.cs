@@ -92,9 +92,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             // distinct because the query uses DISTINCT.
             try
             {
-                DataTable drResult = DAL.SelectFieldsOfExistsLog(bizObject, bizTypeId, formId, detailId, detailTabIndex);
+                DataTable dtResult = DAL.SelectFieldsOfExistsLog(bizObject, bizTypeId, formId, detailId, detailTabIndex);
                 List<string> fieldList = new List<string>();
-                foreach (DataRow drData in drResult.Rows)
+                foreach (DataRow drData in dtResult.Rows)
                 {
                     fieldList.Add(drData["FieldName"].ToString());
                 }
