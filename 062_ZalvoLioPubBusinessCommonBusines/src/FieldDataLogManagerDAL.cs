@@ -184,8 +184,8 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                     DbInstance.AddInParameter(dbCommand, "FormID", DbType.Int32, formId);
                     // Every matching ID is loaded only to count rows; on a large log this is a
                     // full fetch rather than an existence test.
-                    DataTable drData = this.DbInstance.ExecuteDataSet(dbCommand).Tables[0];
-                    return drData.Rows.Count > 0;
+                    DataTable dtData = this.DbInstance.ExecuteDataSet(dbCommand).Tables[0];
+                    return dtData.Rows.Count > 0;
                 }
             }
             catch (CrmCustomException)
