@@ -37,16 +37,16 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                List<InspectNoticeInfo> resualt = new List<InspectNoticeInfo>();
+                List<InspectNoticeInfo> result = new List<InspectNoticeInfo>();
                 int totalCount = 0; ;
                 // Notices are filtered for the current user; totalCount comes back from the data
                 // layer for paging.
                 DataTable dt = DAL.SelectInspectNoticeList(CurrentUserInfo.TypeID, filter, out totalCount);
                 foreach (DataRow row in dt.Rows)
                 {
-                    resualt.Add(new InspectNoticeInfo(row));
+                    result.Add(new InspectNoticeInfo(row));
                 }
-                return new ListAndTotalCount<InspectNoticeInfo>() { TotalCount = totalCount, List = resualt };
+                return new ListAndTotalCount<InspectNoticeInfo>() { TotalCount = totalCount, List = result };
             }
             catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
@@ -66,16 +66,16 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                List<InspectResultInfo> resualt = new List<InspectResultInfo>();
+                List<InspectResultInfo> result = new List<InspectResultInfo>();
                 DataTable dt = DAL.SelectInspectResultList(CurrentUserInfo.TypeID, filter);
                 foreach (DataRow row in dt.Rows)
                 {
-                    resualt.Add(new InspectResultInfo(row));
+                    result.Add(new InspectResultInfo(row));
                 }
 
                 // The total is read from a RecordCount column on the first row. An empty result,
                 // or one without that column, reports 0 instead of failing.
-                return new ListAndTotalCount<InspectResultInfo>() { TotalCount = dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("RecordCount") ? Convert.ToInt32(dt.Rows[0]["RecordCount"]) : 0, List = resualt };
+                return new ListAndTotalCount<InspectResultInfo>() { TotalCount = dt != null && dt.Rows.Count > 0 && dt.Columns.Contains("RecordCount") ? Convert.ToInt32(dt.Rows[0]["RecordCount"]) : 0, List = result };
             }
             catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
@@ -197,13 +197,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
         {
             try
             {
-                List<InspectRevertInfo> resualt = new List<InspectRevertInfo>();
+                List<InspectRevertInfo> result = new List<InspectRevertInfo>();
                 DataTable dt = DAL.SelectReverts(inspectid);
                 foreach (DataRow row in dt.Rows)
                 {
-                    resualt.Add(new InspectRevertInfo(row));
+                    result.Add(new InspectRevertInfo(row));
                 }
-                return resualt;
+                return result;
             }
             catch (ZalvoLio.Common.Exception.CrmCustomException)
             {
