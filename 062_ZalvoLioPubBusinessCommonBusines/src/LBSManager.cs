@@ -59,7 +59,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
             double radius = 6378.137; //radius:地球半径   Km
             double radlat1 = Fun_Rad(lat1);
             double radlat2 = Fun_Rad(lat2);
-            double a = (double)Fun_Rad(lat1) - Fun_Rad(lat2);
+            double a = Fun_Rad(lat1) - Fun_Rad(lat2);
             double b = Fun_Rad(lng1) - Fun_Rad(lng2);
             double result = 2d * Math.Asin(Math.Sqrt(Math.Pow(Math.Sin(a / 2d), 2d) + Math.Cos(radlat1) * Math.Cos(radlat2) * Math.Pow(Math.Sin(b / 2d), 2d)));
             // Result in whole metres: km*1000. The *10000 round /10000 step keeps four decimals,
