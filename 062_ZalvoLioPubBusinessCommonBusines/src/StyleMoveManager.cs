@@ -98,7 +98,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                     if (type == TreeType.CrmCustomerType)
                     {
                         string srcFullPathName;
-                        IEnumerable<IPlugin_InterunitStyleChange> plugNumble = Manager.Instance.GetPlugService<IPlugin_InterunitStyleChange>();
+                        IEnumerable<IPlugin_InterunitStyleChange> plugins = Manager.Instance.GetPlugService<IPlugin_InterunitStyleChange>();
 
                         foreach (string item in lst)
                         {
@@ -107,9 +107,9 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                             this.DAL.InterunitStyleMove(item, targetTypeId, this.CurrentUserInfo.TypeID, out srcFullPathName);
                             // Plug-ins run after each node is moved. If a plug-in throws, the
                             // remaining nodes are not moved and earlier moves stay in place.
-                            if (plugNumble!=null)
+                            if (plugins!=null)
                             {
-                                foreach (var itemPlug in plugNumble)
+                                foreach (var itemPlug in plugins)
                                 {
                                     itemPlug.StyleMove(this.CurrentUserInfo,item,srcFullPathName);
                                 }
@@ -131,14 +131,14 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                 else
                 {
                      string srcFullPathName;
-                     IEnumerable<IPlugin_DepartmentChange> plugNumble = Manager.Instance.GetPlugService<IPlugin_DepartmentChange>();
+                     IEnumerable<IPlugin_DepartmentChange> plugins = Manager.Instance.GetPlugService<IPlugin_DepartmentChange>();
 
                     foreach (string item in lst)
                     {
                         this.DAL.DepartmentMove(targetTypeId,item, out srcFullPathName);
-                        if (plugNumble != null)
+                        if (plugins != null)
                         {
-                            foreach (var itemPlug in plugNumble)
+                            foreach (var itemPlug in plugins)
                             {
                                 itemPlug.DepartmentMove(this.CurrentUserInfo, item, srcFullPathName);
                             }
