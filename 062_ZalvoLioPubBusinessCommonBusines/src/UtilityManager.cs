@@ -77,13 +77,13 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                 // For contacts, dynamic options always come from LinkMan with
                                 // template 0. isDynamic, formID and template are ignored here,
                                 // unlike the customer and service sections.
-                                Dictionary<string, string> dynamicOption1 = new DynamicOptionManager(CrmBizObjectType.LinkMan, 0, 0, fieldName, CurrentUserInfo).GetList();
-                                if (dynamicOption1 != null)
+                                Dictionary<string, string> dynamicOption = new DynamicOptionManager(CrmBizObjectType.LinkMan, 0, 0, fieldName, CurrentUserInfo).GetList();
+                                if (dynamicOption != null)
                                 {
                                     // Only the dictionary values are used, as both ID and Name.
                                     // The keys are dropped, so the saved search value is the
                                     // display text itself.
-                                    result = (from kv in dynamicOption1
+                                    result = (from kv in dynamicOption
                                               select new EnumItemInfo<EnumType>() { ID = kv.Value, Name = kv.Value }).ToList();
                                 }
                                 break;
@@ -220,20 +220,20 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                 break;
                             default:
 
-                                Dictionary<string, string> dynamicOption2 = null;
+                                Dictionary<string, string> dynamicOption = null;
 
                                 //增加
                                 if (isDynamic)
                                 {
-                                    dynamicOption2 = new DynamicOptionManager(CrmBizObjectType.Custom, formID, rowID, fieldName, CurrentUserInfo).GetList();
+                                    dynamicOption = new DynamicOptionManager(CrmBizObjectType.Custom, formID, rowID, fieldName, CurrentUserInfo).GetList();
                                 }
                                 else
                                 {
-                                    dynamicOption2 = new DynamicOptionManager(CrmBizObjectType.InterUnit, template, 0, fieldName, CurrentUserInfo).GetList();
+                                    dynamicOption = new DynamicOptionManager(CrmBizObjectType.InterUnit, template, 0, fieldName, CurrentUserInfo).GetList();
                                 }
-                                if (dynamicOption2 != null)
+                                if (dynamicOption != null)
                                 {
-                                    result = (from kv in dynamicOption2
+                                    result = (from kv in dynamicOption
                                               select new EnumItemInfo<EnumType>() { ID = kv.Value, Name = kv.Value }).ToList();
                                 }
                                 break;
@@ -254,15 +254,15 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
                                 // at all.
                                 if (isDynamic)
                                 {
-                                    Dictionary<string, string> dynamicOption2 = null;
+                                    Dictionary<string, string> dynamicOption = null;
                                     //增加
                                     if (isDynamic)
                                     {
-                                        dynamicOption2 = new DynamicOptionManager(CrmBizObjectType.Custom, formID, rowID, fieldName, CurrentUserInfo).GetList();
+                                        dynamicOption = new DynamicOptionManager(CrmBizObjectType.Custom, formID, rowID, fieldName, CurrentUserInfo).GetList();
                                     }
-                                    if (dynamicOption2 != null)
+                                    if (dynamicOption != null)
                                     {
-                                        result = (from kv in dynamicOption2
+                                        result = (from kv in dynamicOption
                                                   select new EnumItemInfo<EnumType>() { ID = kv.Value, Name = kv.Value }).ToList();
                                     }
                                 }
