@@ -271,7 +271,7 @@ namespace ZalvoLio.PubBusiness.CommonBusiness
 
                 int importCount = 0;//插入客户数
 
-                // 0 is the MustBeUnique format. 1 is PreventDuplicate. Any other format value
+                // 0 is the Format1 format. 1 is Format2. Any other format value
                 // leaves 0.
                 int formatType = 0;
                 if (setting.ExcelFormat == ExcelFormatType.Format1)
