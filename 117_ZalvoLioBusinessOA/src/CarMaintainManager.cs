@@ -504,7 +504,7 @@ namespace ZalvoLio.Business.OA
                     {
                         MsgType = MessageType.Notification,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.CarMaintainBill,
@@ -604,8 +604,8 @@ namespace ZalvoLio.Business.OA
             }
         }
         /// <summary>
-        /// Reports one approval action. Approve notifies only the creator and handler. Reject and
-        /// Fallback also notify the other approvers and signers, excluding the creator, handler and
+        /// Reports one approval action. Agree notifies only the creator and handler. Any other
+        /// action also notifies the other approvers and signers, excluding the creator, handler and
         /// acting user.
         /// </summary>
         public void CheckAfterSendMsg(string typeID, CheckActionType state, string comment, string currentUserTypeID, string currentUserName, CRMWeiXinNewsInfo wxmessageinfo = null)
@@ -634,8 +634,8 @@ namespace ZalvoLio.Business.OA
 
                         var msgContent = string.Empty;
                         // Null means neither approved nor rejected. It maps to an empty result
-                        // string below and also covers any state other than Check, Reject or
-                        // Fallback, which leaves msgContent empty.
+                        // string below and also covers any state other than Agree, Refuse or
+                        // Checking, which leaves msgContent empty.
                         bool? isPassed = null;
 
                         var recipients = new List<string>() { bill.CreatorTypeID };
@@ -850,7 +850,7 @@ namespace ZalvoLio.Business.OA
 
                     var msgContent = string.Empty;
 
-                    // For actions other than Sign with no comment, msgContent stays empty and the
+                    // For actions other than Signed with no comment, msgContent stays empty and the
                     // enterprise-chat notice goes out with empty content.
                     if (state == SignActionType.Signed)
                     {
@@ -913,7 +913,7 @@ namespace ZalvoLio.Business.OA
                     {
                         MsgType = MessageType.System,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.CarMaintainBill,
