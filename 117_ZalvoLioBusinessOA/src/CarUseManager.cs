@@ -418,15 +418,15 @@ namespace ZalvoLio.Business.OA
                 if (!string.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.CreatorTypeID != bill.ApplicantTypeID)
                 {
                     msg.Content = string.Format("{0}『[RESLINK:查看详情|{1}|{2}]』", resSubject, bill.ID, (int)CrmBizObjectType.CarUseApplyBill);
-                    List<string> recivers = new List<string>() { bill.ApplicantTypeID };
+                    List<string> receivers = new List<string>() { bill.ApplicantTypeID };
                     
-                    msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, msg, resSubject, recivers, false, false).Errors);
+                    msgResult.Errors.AddRange(MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, msg, resSubject, receivers, false, false).Errors);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.AppKey = "WeiXinApp_Message";
                         wxmessageinfo.messagecontent = string.Format("{0}将车辆使用申请单【{1}】的申请人指定为您", operatorName, bill.Subject);
                         wxmessageinfo.Title = "车辆使用申请";
-                        wxmessageinfo.toUser = recivers;
+                        wxmessageinfo.toUser = receivers;
                         msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
                     }
                 }
@@ -468,7 +468,7 @@ namespace ZalvoLio.Business.OA
                     {
                         MsgType = MessageType.System,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.CarUseApplyBill,
@@ -476,13 +476,13 @@ namespace ZalvoLio.Business.OA
                         Content = string.Format("{0}。『[RESLINK:查看详情|{1}|{2}]』", resSubject, bill.ID, (int)CrmBizObjectType.CarUseApplyBill),
                         Subject = bill.Subject,
                     };
-                    List<string> recivers = new List<string>();
+                    List<string> receivers = new List<string>();
                     //给创建人发消息
-                    recivers.Add(bill.CreatorTypeID);
+                    receivers.Add(bill.CreatorTypeID);
                     //给申请人发消息
                     if (!string.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.ApplicantTypeID != bill.CreatorTypeID)
                     {
-                        recivers.Add(bill.ApplicantTypeID);
+                        receivers.Add(bill.ApplicantTypeID);
                     }
 
                     //给所有的相关人发消息
@@ -495,17 +495,17 @@ namespace ZalvoLio.Business.OA
                             // Approvers and signers are skipped when they match the creator, the
                             // applicant or the current user. Someone who is both approver and
                             // signer is still listed twice.
-                            recivers.AddRange(via.CoCheckList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != this.CurrentUserInfo.TypeID&& item.EmplyeeTypeID != bill.ApplicantTypeID).Select(item => item.EmplyeeTypeID));
+                            receivers.AddRange(via.CoCheckList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != this.CurrentUserInfo.TypeID&& item.EmplyeeTypeID != bill.ApplicantTypeID).Select(item => item.EmplyeeTypeID));
                         }
                         //签收
                         if (via.CoSignList != null && via.CoSignList.Count > 0)
                         {
-                            recivers.AddRange(via.CoSignList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != this.CurrentUserInfo.TypeID&& item.EmplyeeTypeID != bill.ApplicantTypeID).Select(item => item.EmplyeeTypeID));
+                            receivers.AddRange(via.CoSignList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != this.CurrentUserInfo.TypeID&& item.EmplyeeTypeID != bill.ApplicantTypeID).Select(item => item.EmplyeeTypeID));
                         }
                     }
 
                     // The send result is discarded here, so failures show up only as exceptions.
-                    MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, msg, resSubject, recivers, false, false);
+                    MessageManager.Instance.SendWithoutException(this.CurrentUserInfo, msg, resSubject, receivers, false, false);
                     base.AppMessageInit(model.CoObjectTypeId, ref wxmessageinfo);
                     // wxmessageinfo is prepared only after the internal message is sent. If
                     // AppMessageInit leaves it null, no chat message goes out.
@@ -514,7 +514,7 @@ namespace ZalvoLio.Business.OA
                         wxmessageinfo.AppKey = "WeiXinApp_Message";
                         wxmessageinfo.messagecontent = this.CurrentUserInfo.Name + " 对车辆申请：【 " + bill.Subject +" 】有了新的批注：" + model.Content;
                         wxmessageinfo.Title = "车辆申请批注";
-                        wxmessageinfo.toUser = recivers;                       
+                        wxmessageinfo.toUser = receivers;                       
                         CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
                     }
 
@@ -583,23 +583,23 @@ namespace ZalvoLio.Business.OA
                         };
 
                         string resSubject = "";//消息主题
-                        // isSpecial drives the result flag: Agree gives "Yes", Disagree gives
-                        // "No", and Comment or any other action gives "".
-                        bool? isSpecial = null;
-                        List<string> Reviver = new List<string>();//审批申请的接收人
+                        // isPassed drives the result flag: Agree gives "Yes", Refuse gives
+                        // "No", and Checking or any other action gives "".
+                        bool? isPassed = null;
+                        List<string> receivers = new List<string>();//审批申请的接收人
 
                         //发送消息的接收人
-                        Reviver.Add(bill.CreatorTypeID);
+                        receivers.Add(bill.CreatorTypeID);
                         if (!string.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.ApplicantTypeID != bill.CreatorTypeID)
                         {
-                            Reviver.Add(bill.ApplicantTypeID);
+                            receivers.Add(bill.ApplicantTypeID);
                         }
 
                         //同意
                         if (state == CheckActionType.Agree)
                         {
                             resSubject = string.Format("{0}已同意车辆使用申请【{1}】", currentUserName, bill.Subject);
-                            isSpecial = true;
+                            isPassed = true;
                         }
                         else
                         {
@@ -607,29 +607,29 @@ namespace ZalvoLio.Business.OA
                             // signers told as well, minus the creator, the applicant and the
                             // acting user. An approval goes to the creator and applicant alone.
                             CoCheckAndSignList via = new CheckAndSignManager(CrmBizObjectType.CarUseApplyBill, dealBillID.ToString(), this.CurrentUserInfo).GetEmployeeList();
-                            Reviver.AddRange(via.CoCheckList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.ApplicantTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
-                            Reviver.AddRange(via.CoSignList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.ApplicantTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
+                            receivers.AddRange(via.CoCheckList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.ApplicantTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
+                            receivers.AddRange(via.CoSignList.Where(item => item.EmplyeeTypeID != bill.CreatorTypeID && item.EmplyeeTypeID != bill.ApplicantTypeID && item.EmplyeeTypeID != currentUserTypeID).Select(item => item.EmplyeeTypeID));
                             //不同意
                             if (state == CheckActionType.Refuse)
                             {
                                 resSubject = string.Format("{0}已否决车辆使用申请【{1}】", currentUserName, bill.Subject);
-                                isSpecial = false;
+                                isPassed = false;
                             }
                             //批注
                             if (state == CheckActionType.Checking)
                             {
-                                // For any action other than Agree, Disagree or Comment, resSubject
+                                // For any action other than Agree, Refuse or Checking, resSubject
                                 // stays empty and so does the chat text.
                                 resSubject = string.Format("{0}为车辆使用申请【{1}】写了以下审批批注：", currentUserName, bill.Subject);
                             }
                         }
 
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.CarUseApplyBill, bill.Subject, isSpecial.HasValue ? (isSpecial.Value ? "Yes" : "No") : "", false, comment);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receivers, CrmBizObjectType.CarUseApplyBill, bill.Subject, isPassed.HasValue ? (isPassed.Value ? "Yes" : "No") : "", false, comment);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = resSubject;
                             wxmessageinfo.Title = "车辆使用审批结果";
-                            wxmessageinfo.toUser = Reviver;
+                            wxmessageinfo.toUser = receivers;
                             CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
                         }
 
@@ -678,23 +678,23 @@ namespace ZalvoLio.Business.OA
                             SourceTypeID = typeID,
                         };
                         //发送消息的接收人
-                        List<string> Reviver = new List<string>();
+                        List<string> receivers = new List<string>();
                         //创建人
-                        Reviver.Add(bill.CreatorTypeID);
+                        receivers.Add(bill.CreatorTypeID);
                         //申请人
                         if (!string.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.ApplicantTypeID != bill.CreatorTypeID)
                         {
-                            Reviver.Add(bill.ApplicantTypeID);
+                            receivers.Add(bill.ApplicantTypeID);
                         }
 
                         // Only the creator and applicant are told that all approvals passed. The
                         // result is fixed at "Yes" with true.
-                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.CarUseApplyBill, bill.Subject, "Yes", true, null);
+                        MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msg, receivers, CrmBizObjectType.CarUseApplyBill, bill.Subject, "Yes", true, null);
                         if (wxmessageinfo != null)
                         {
                             wxmessageinfo.messagecontent = string.Format("主题为【{0}】的车辆申请已全部审批通过。", bill.Subject);
                             wxmessageinfo.Title = "车辆使用审批结果";
-                            wxmessageinfo.toUser = Reviver;
+                            wxmessageinfo.toUser = receivers;
                             CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
                         }
 
@@ -739,7 +739,7 @@ namespace ZalvoLio.Business.OA
                         {
                             throw new BusinessException(UILang.OA.Car_CarInfoExists);
                         }
-                        // Aborted skips the availability check, so a bill can be aborted even when
+                        // Termination skips the availability check, so a bill can be aborted even when
                         // the car is booked for that period. The car's existence is checked for
                         // every state. A null start or planned return makes .Value throw, which
                         // becomes ProgramException.
@@ -821,7 +821,7 @@ namespace ZalvoLio.Business.OA
                     }
                     else
                     {
-                        // For an action other than Sign with a blank comment, the chat text stays
+                        // For an action other than Signed with a blank comment, the chat text stays
                         // empty.
                         if (!string.IsNullOrWhiteSpace(comment))
                         {
@@ -830,22 +830,22 @@ namespace ZalvoLio.Business.OA
                     }
 
                     //发送消息的接收人
-                    List<string> Reviver = new List<string>();
+                    List<string> receivers = new List<string>();
                     //创建人
-                    Reviver.Add(bill.CreatorTypeID);
+                    receivers.Add(bill.CreatorTypeID);
                     //申请人
                     if (!string.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.ApplicantTypeID != bill.CreatorTypeID)
                     {
-                        Reviver.Add(bill.ApplicantTypeID);
+                        receivers.Add(bill.ApplicantTypeID);
                     }
 
                     // The action is passed in its stored string form through SignActionTypeDBMap.
-                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, Reviver, CrmBizObjectType.CarUseApplyBill, bill.Subject, SignActionTypeDBMap.ToDBString(state), false, comment);
+                    MessageManager.Instance.SendSignResultMsg(this.CurrentUserInfo, msg, receivers, CrmBizObjectType.CarUseApplyBill, bill.Subject, SignActionTypeDBMap.ToDBString(state), false, comment);
                     if (wxmessageinfo != null)
                     {
                         wxmessageinfo.messagecontent = resSubject;
                         wxmessageinfo.Title = "车辆使用签收结果";
-                        wxmessageinfo.toUser = Reviver;
+                        wxmessageinfo.toUser = receivers;
                         CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo);
                     }
 
@@ -879,7 +879,7 @@ namespace ZalvoLio.Business.OA
                     {
                         MsgType = MessageType.Remind,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.CarUseApplyBill,
