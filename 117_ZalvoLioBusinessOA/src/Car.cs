@@ -155,10 +155,10 @@ namespace ZalvoLio.Business.OA
             ModifyDate = reader.ReadDateTime("ModifyDate");
             // A null flag column maps to false, so a NULL and a stored false look the same to
             // callers.
-            bool? r1 = reader.ReadBool("RemindEnable");
-            this.RemindEnable = r1.HasValue ? r1.Value : false;
-            r1 = reader.ReadBool("OfflineSendSms");
-            this.OfflineSendSms = r1.HasValue ? r1.Value : false;
+            bool? flagValue = reader.ReadBool("RemindEnable");
+            this.RemindEnable = flagValue.HasValue ? flagValue.Value : false;
+            flagValue = reader.ReadBool("OfflineSendSms");
+            this.OfflineSendSms = flagValue.HasValue ? flagValue.Value : false;
             this.RemindInterval = reader.ReadInt("RemindInterval");
         }
     }
