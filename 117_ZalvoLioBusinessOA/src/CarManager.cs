@@ -24,7 +24,7 @@ namespace ZalvoLio.Business.OA
         }
         
         //年检事宜发送提醒
-        private void SenRemindMsg(int carid,string operatortypeid,string operatorname)
+        private void SendRemindMsg(int carid,string operatortypeid,string operatorname)
         {
             // GetDetail throws BusinessException when the car is missing, so no reminder or
             // message work below runs for an unknown id.
@@ -50,7 +50,7 @@ namespace ZalvoLio.Business.OA
             // reminder.
             if (car.RemindEnable && !string.IsNullOrWhiteSpace(car.DriverTypeId))
             {
-                // This is a yearly reminder (OncePerYear, RemindYear = 1). The computed time is
+                // This is a yearly reminder (RemindType.Year, RemindYear = 1). The computed time is
                 // used as the begin, end and last remind date, and the first remind date is now.
                 ObjectRemindMessageInfo remindInfo = new ObjectRemindMessageInfo
                 {
