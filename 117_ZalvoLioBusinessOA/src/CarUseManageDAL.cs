@@ -96,7 +96,7 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(cmd, "ID", DbType.Int32, model.ID);
                     DbInstance.AddInParameter(cmd, "Subject", DbType.String, model.Subject);
                     DbInstance.AddInParameter(cmd, "CarID", DbType.Int32, model.CarID);
-                    // Every save, whether create or edit, sends UnCheck. So editing a request
+                    // Every save, whether create or edit, sends CheckBefore. So editing a request
                     // always hands it back for approval, whatever state the model holds.
                     DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.CheckBefore);
                     DbInstance.AddInParameter(cmd, "StartUseDate", DbType.DateTime, model.StartUseDate);
@@ -391,11 +391,11 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(cmd, "PageSize", DbType.Int32, filter.PageSize);
                     DbInstance.AddOutParameter(cmd, "RecordCount", DbType.Int32, sizeof(int));
 
-                    DataTable reslutTable = DbInstance.ExecuteDataSet(cmd).Tables[0];
+                    DataTable resultTable = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // The output parameter is read only after ExecuteDataSet has consumed the
                     // results, because ADO.NET fills output values once the result set is read.
                     filter.TotalCount = Convert.ToInt32(DbInstance.GetParameterValue(cmd, "RecordCount"));
-                    return reslutTable;
+                    return resultTable;
                 }
             }
             catch (CrmCustomException)
