@@ -346,10 +346,10 @@ namespace ZalvoLio.Business.OA
         /// <summary>
         /// 修改
         /// </summary>
-        /// <param name="userTyepId"></param>
+        /// <param name="userTypeId"></param>
         /// <param name="meet"></param>
         /// <returns></returns>
-        public int Update(string userTyepId,MeetInfo meet)
+        public int Update(string userTypeId,MeetInfo meet)
         {
             try
             {
@@ -380,7 +380,7 @@ namespace ZalvoLio.Business.OA
 
                     DbInstance.AddInParameter(cmd, "@remindEnable", DbType.Int32, meet.RemindEnable);
 
-                    DbInstance.AddInParameter(cmd, "@EditorTypeId", DbType.String, userTyepId);
+                    DbInstance.AddInParameter(cmd, "@EditorTypeId", DbType.String, userTypeId);
 
                     DbInstance.AddInParameter(cmd, "@remark", DbType.String, meet.Remark);
 
@@ -434,7 +434,7 @@ namespace ZalvoLio.Business.OA
                                 DELETE FROM dbo.CRM_FullIndexTables WHERE CobjectType=@CoObjectType AND CobjectId=@CoObjectTypeID
                             ";
 
-                using (DbCommand cmd = DbInstance.GetSqlStringCommand(strSql.ToString()))
+                using (DbCommand cmd = DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(cmd, "@id", DbType.Int32, id);
                     // Messages are matched by source kind plus the meeting id as text, so @source
