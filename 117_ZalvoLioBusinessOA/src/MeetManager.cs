@@ -106,7 +106,7 @@ namespace ZalvoLio.Business.OA
 
                 // The reminder window runs from the computed remind time to the meeting start.
                 // Receivers are the member ids joined with commas.
-                ObjectRemindMessageInfo messgeModel = new ObjectRemindMessageInfo
+                ObjectRemindMessageInfo messageModel = new ObjectRemindMessageInfo
                 {
                     RemindDate = DateTime.Now,
                     UseRemindType = 2,//1：普通类型；2：显示提醒次数；3：永久提醒
@@ -137,7 +137,7 @@ namespace ZalvoLio.Business.OA
                     IsSystem = 1//系统提醒
                 };
 
-                PubBusiness.Message.RemindManager.Instance.AppendRemindMessage(CurrentUserInfo, messgeModel);
+                PubBusiness.Message.RemindManager.Instance.AppendRemindMessage(CurrentUserInfo, messageModel);
             }
         }
 
@@ -176,7 +176,7 @@ namespace ZalvoLio.Business.OA
                 {
                      MsgType = MessageType.Tip,
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.Meet,
@@ -486,16 +486,16 @@ namespace ZalvoLio.Business.OA
             try
             {
                 MeetManagerDAL mgrMeetDal = new MeetManagerDAL();
-                bool flag = mgrMeetDal.UpdateIsCancel(meetId, remark);
+                bool cancelled = mgrMeetDal.UpdateIsCancel(meetId, remark);
 
                 // Notices are sent only when the DAL reports that the cancel flag was updated.
-                if (flag)
+                if (cancelled)
                 {
                     CrmImMessageInfo message = new CrmImMessageInfo()
                     {
                          MsgType = MessageType.Tip,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.Meet,
@@ -575,7 +575,7 @@ namespace ZalvoLio.Business.OA
                     {
                          MsgType = MessageType.Tip,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.Meet,
