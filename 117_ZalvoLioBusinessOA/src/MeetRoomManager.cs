@@ -92,7 +92,7 @@ namespace ZalvoLio.Business.OA
                 {
                     MsgType = MessageType.CommonMsg,
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = System.DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.MeetRoom,
@@ -112,7 +112,7 @@ namespace ZalvoLio.Business.OA
                     sbContent.Append("指定你为会议室负责人。");
                     // The new room id is put into the link text, so the message can only be built
                     // after the insert has returned that id.
-                    sbContent.Append("『[RESLINK:查看详情|" + meetRoomId.ToString() + "|44]』");
+                    sbContent.Append("『[RESLINK:查看详情|" + meetRoomId.ToString() + "|" + (int)CrmBizObjectType.MeetRoom + "]』");
                     crmImMessageInfo.Content = sbContent.ToString();
 
 
@@ -124,12 +124,12 @@ namespace ZalvoLio.Business.OA
 
                     #endregion
 
-                    List<string> recepient = new List<string>();
-                    recepient.Add(meetRoom.PrincipalTypeID);
+                    List<string> recipients = new List<string>();
+                    recipients.Add(meetRoom.PrincipalTypeID);
 
                     // SendWithoutException is used so that a failed notice does not fail a room
                     // that has already been saved.
-                    MessageManager.Instance.SendWithoutException(CurrentUserInfo, crmImMessageInfo, null, recepient, isSendEmail, false);
+                    MessageManager.Instance.SendWithoutException(CurrentUserInfo, crmImMessageInfo, null, recipients, isSendEmail, false);
                 }
 
                 #endregion
@@ -202,7 +202,7 @@ namespace ZalvoLio.Business.OA
                 {
                     MsgType = MessageType.CommonMsg,
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = System.DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.MeetRoom,
@@ -219,7 +219,7 @@ namespace ZalvoLio.Business.OA
                     sbContent.Append("系统修改了会议室 ：");
                     sbContent.Append(meetRoom.Name);
                     sbContent.Append("指定你为会议室负责人。");
-                    sbContent.Append("『[RESLINK:查看详情|" + meetRoomId.ToString() + "|44]』");
+                    sbContent.Append("『[RESLINK:查看详情|" + meetRoomId.ToString() + "|" + (int)CrmBizObjectType.MeetRoom + "]』");
 
                     crmImMessageInfo.Content = sbContent.ToString();
 
@@ -228,10 +228,10 @@ namespace ZalvoLio.Business.OA
                     bool isSendEmail = false;
 
                     #endregion
-                    List<string> recepient = new List<string>();
-                    recepient.Add(meetRoom.PrincipalTypeID);
+                    List<string> recipients = new List<string>();
+                    recipients.Add(meetRoom.PrincipalTypeID);
 
-                    MessageManager.Instance.SendWithoutException(CurrentUserInfo, crmImMessageInfo, null, recepient, isSendEmail, false);
+                    MessageManager.Instance.SendWithoutException(CurrentUserInfo, crmImMessageInfo, null, recipients, isSendEmail, false);
                 }
 
                 #endregion
