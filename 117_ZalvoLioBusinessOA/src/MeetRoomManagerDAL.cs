@@ -24,34 +24,34 @@ namespace ZalvoLio.Business.OA
         /// <summary>
         /// 添加会议室
         /// </summary>
-        /// <param name="meet"></param>
+        /// <param name="meetRoom"></param>
         /// <returns></returns>
-        public int Add(MeetRoomInfo meet)
+        public int Add(MeetRoomInfo meetRoom)
         {
             try
             {
                 // FacilityList must not be null, or the loop throws and the caller gets a
                 // ProgramException. An empty list sends an empty string to the procedure.
-                List<string> faitlity = new List<string>();
-                foreach (EnumItemInfo<EnumType> item in meet.FacilityList)
+                List<string> facilityIds = new List<string>();
+                foreach (EnumItemInfo<EnumType> item in meetRoom.FacilityList)
                 {
-                    faitlity.Add(item.ID);
+                    facilityIds.Add(item.ID);
                 }
                 using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_MeetRoomAdd"))
                 {
 
                     //设置过程的参数
-                    DbInstance.AddInParameter(cmd, "@name", DbType.String, meet.Name);
-                    DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meet.MaxNumber);
-                    DbInstance.AddInParameter(cmd, "@location", DbType.String, meet.Location);
-                    DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meet.PrincipalTypeID);
-                    DbInstance.AddInParameter(cmd, "@phone", DbType.String, meet.Phone);
-                    DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meet.Remark);
-                    DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meet.State);
-                    DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meet.CreateTypeId);
+                    DbInstance.AddInParameter(cmd, "@name", DbType.String, meetRoom.Name);
+                    DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meetRoom.MaxNumber);
+                    DbInstance.AddInParameter(cmd, "@location", DbType.String, meetRoom.Location);
+                    DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meetRoom.PrincipalTypeID);
+                    DbInstance.AddInParameter(cmd, "@phone", DbType.String, meetRoom.Phone);
+                    DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meetRoom.Remark);
+                    DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meetRoom.State);
+                    DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meetRoom.CreateTypeId);
                     // The procedure takes facility IDs as one comma-joined string, for example IDs
                     // 3 and 7 become "3,7", so an ID must not contain a comma.
-                    DbInstance.AddInParameter(cmd, "@facitily", DbType.String, string.Join(",", faitlity));
+                    DbInstance.AddInParameter(cmd, "@facitily", DbType.String, string.Join(",", facilityIds));
                     // The size 4 matches the four bytes of an Int32. Whatever the procedure writes
                     // here is the method's return value.
                     DbInstance.AddOutParameter(cmd, "@returnvalue", DbType.Int32, 4);
@@ -116,35 +116,35 @@ namespace ZalvoLio.Business.OA
         /// 修改会议室
         /// </summary>
         /// <param name="userTypeId"></param>
-        /// <param name="meet"></param>
+        /// <param name="meetRoom"></param>
         /// <returns></returns>
-        public int Update(string userTypeId,MeetRoomInfo meet)
+        public int Update(string userTypeId,MeetRoomInfo meetRoom)
         {
             try
             {
                 // Same as in Add: a null FacilityList throws, and an empty one clears nothing on
                 // the client side.
-                List<string> faitlity = new List<string>();
-                foreach (EnumItemInfo<EnumType> item in meet.FacilityList)
+                List<string> facilityIds = new List<string>();
+                foreach (EnumItemInfo<EnumType> item in meetRoom.FacilityList)
                 {
-                    faitlity.Add(item.ID);
+                    facilityIds.Add(item.ID);
                 }
                 using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_MeetRoomEdit"))
                 {
 
                     //设置过程的参数
-                    DbInstance.AddInParameter(cmd, "@Id", DbType.Int32, meet.Id);
-                    DbInstance.AddInParameter(cmd, "@name", DbType.String, meet.Name);
-                    DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meet.MaxNumber);
-                    DbInstance.AddInParameter(cmd, "@location", DbType.String, meet.Location);
-                    DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meet.PrincipalTypeID);
-                    DbInstance.AddInParameter(cmd, "@phone", DbType.String, meet.Phone);
-                    DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meet.Remark);
-                    DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meet.State);
-                    DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meet.CreateTypeId);
+                    DbInstance.AddInParameter(cmd, "@Id", DbType.Int32, meetRoom.Id);
+                    DbInstance.AddInParameter(cmd, "@name", DbType.String, meetRoom.Name);
+                    DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meetRoom.MaxNumber);
+                    DbInstance.AddInParameter(cmd, "@location", DbType.String, meetRoom.Location);
+                    DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meetRoom.PrincipalTypeID);
+                    DbInstance.AddInParameter(cmd, "@phone", DbType.String, meetRoom.Phone);
+                    DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meetRoom.Remark);
+                    DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meetRoom.State);
+                    DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meetRoom.CreateTypeId);
                     // Facility IDs are sent comma-joined, for example "3,7", so the procedure can
                     // replace the room's facility set in one call.
-                    DbInstance.AddInParameter(cmd, "@facitily", DbType.String, string.Join(",", faitlity));
+                    DbInstance.AddInParameter(cmd, "@facitily", DbType.String, string.Join(",", facilityIds));
                     DbInstance.AddOutParameter(cmd, "@returnvalue", DbType.Int32, 4);
                     // The output parameter is declared before this input. The parameters are bound
                     // by name, so their order does not matter to the call.
@@ -415,11 +415,10 @@ namespace ZalvoLio.Business.OA
         {
             try
             {
-                string sqlText = "";
                 // Matches meetings whose span touches the given day: they start on or before it
                 // and end on or after it. Converting @date with style 101 drops the time part. For
                 // example, a meeting from the 3rd to the 5th appears for the 4th.
-                sqlText=@"
+                string sqlText=@"
                              select * from crm_meet
                                       where 
                                            meetroomId=@meetroomId  and IsCancel=0 
