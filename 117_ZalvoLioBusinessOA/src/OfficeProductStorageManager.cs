@@ -61,9 +61,7 @@ namespace ZalvoLio.Business.OA
         {
             try
             {
-                string result = "";
-
-                result = DAL.InsertOutAndInStorageLog(tran, billType, billid);
+                string result = DAL.InsertOutAndInStorageLog(tran, billType, billid);
                 if (!string.IsNullOrWhiteSpace(result))
                 {
                     throw new BusinessException(result, null, -1);
@@ -102,7 +100,7 @@ namespace ZalvoLio.Business.OA
                     }
                 }
 
-                return BulidExportTable(exportColumn, list);
+                return BuildExportTable(exportColumn, list);
             }
             catch (CrmCustomException)
             {
@@ -119,7 +117,7 @@ namespace ZalvoLio.Business.OA
         /// Builds one string-typed column per distinct TagObjectValue, in exportColumn order. Each
         /// cell is filled from the info property named by CoTableField through reflection.
         /// </summary>
-        private DataTable BulidExportTable(List<ExportColumnInfo> exportColumn, List<OfficeProductStorageInfo> list)
+        private DataTable BuildExportTable(List<ExportColumnInfo> exportColumn, List<OfficeProductStorageInfo> list)
         {
             DataTable table = new DataTable();
 
@@ -199,7 +197,6 @@ namespace ZalvoLio.Business.OA
         {
             try
             {
-                ListAndTotalCount<OfficeProductStorageInfo> result = new ListAndTotalCount<OfficeProductStorageInfo>();
                 // Passing true asks the DAL for the totals form of the same storage query. The raw
                 // table is returned without mapping it to info objects.
                 DataTable table = DAL.SelectStorageProdctList(OperatorTypeID, filter, true);
