@@ -707,7 +707,7 @@ namespace ZalvoLio.Business.OA
                     {
                         MsgType = MessageType.System,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.OfficeProductStorageOutBill,
