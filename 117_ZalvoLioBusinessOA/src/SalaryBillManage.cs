@@ -139,7 +139,7 @@ namespace ZalvoLio.Business.OA
                 #endregion
                 // A 17-digit timestamp down to the millisecond, shared by every snapshot of this
                 // import so they form one set.
-                string timespan = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                string timestamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
 
                 //工资条对应列
                 foreach (System.Data.DataColumn col in xlstable.Columns)
@@ -158,7 +158,7 @@ namespace ZalvoLio.Business.OA
                         }
 
                         TemplateSnapshot snap = new TemplateSnapshot();
-                        snap.TemplatID = timespan;
+                        snap.TemplatID = timestamp;
                         snap.ColuName = col.ColumnName;
                         snap.ColuDataName = fieldslist[index].CoTableField;
                         snap.Remark = "";
@@ -179,7 +179,7 @@ namespace ZalvoLio.Business.OA
                 // datarowcount is the full sheet row count, while icout reports the rows actually
                 // imported.
                 datarowcount = xlstable.Rows.Count;
-                DataTable NoTypeIDTable = new DataTable();
+                DataTable NoTypeIDTable;
                 bool issuccess = DAL.SaveSalaryBill(xlstable, snaplist, EmployeeNameExcelCol, fieldslist, this.CurrentUserInfo.TypeID, tempid, sMonth, out NoTypeIDTable, out icout);
                 // Notifications go out only after a successful save that returned rows. Only
                 // non-blank typeid values become recipients.
