@@ -31,7 +31,7 @@ namespace ZalvoLio.OA
                 {
                     base.DbInstance.AddInParameter(cmd, "ID", DbType.Int32, model.ID);
                     base.DbInstance.AddInParameter(cmd, "CarID", DbType.Int32, model.CarID);
-                    // Every save sends CheckState as DoNone, whatever the model holds, so a saved
+                    // Every save sends CheckState as CheckBefore, whatever the model holds, so a saved
                     // bill returns to the not-yet-checked state.
                     base.DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, CheckStateType.CheckBefore);
                     base.DbInstance.AddInParameter(cmd, "MaintainType", DbType.Int32, model.MaintainType);
