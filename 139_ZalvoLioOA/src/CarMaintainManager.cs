@@ -625,7 +625,7 @@ namespace ZalvoLio.OA
                         StringBuilder sb = new StringBuilder(512);
                         sb.Append(currentUserName);
                         // The text starts with the user name, then adds a clause only for Agree,
-                        // Refuse, or AddComment with a comment. Any other action sends just the
+                        // Refuse, or Checking with a comment. Any other action sends just the
                         // name and the link.
                         if (state == CheckActionType.Agree)
                         {
@@ -786,7 +786,7 @@ namespace ZalvoLio.OA
                     };
                     StringBuilder sb = new StringBuilder();
                     sb.Append(currentUserName);
-                    // For any action other than Agree, text is added only when a comment is given.
+                    // For any action other than Signed, text is added only when a comment is given.
                     // Otherwise the message holds just the name and the link.
                     if (state == SignActionType.Signed)
                     {
