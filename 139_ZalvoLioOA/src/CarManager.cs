@@ -17,7 +17,7 @@ namespace ZalvoLio.OA
         /// Rebuilds the annual-inspection reminder and the driver notice for one car; called after
         /// every successful add or edit. Throws through GetDetail if the car row is missing.
         /// </summary>
-        private void SenRemindMsg(int carid, string operatortypeid, string operatorname)
+        private void SendRemindMsg(int carid, string operatortypeid, string operatorname)
         {
             var info = GetDetail(carid);
             //先删除原有提醒记录
@@ -32,14 +32,14 @@ namespace ZalvoLio.OA
             var previousYear = DateTime.Now.Year - 1;
             // Month, day and interval are read with .Value before RemindEnable is checked, so a
             // null in any of them throws even when reminders are turned off.
-            var m = info.YearDetectionMonth.Value;
-            var d = info.YearDetectionDay.Value;
-            var i = info.RemindInterval.Value;
+            var month = info.YearDetectionMonth.Value;
+            var day = info.YearDetectionDay.Value;
+            var interval = info.RemindInterval.Value;
             // RemindInterval is taken as minutes before the inspection date. Example: month 3, day
             // 15, interval 1440, current year 2024 gives 2023-03-14 00:00. An invalid month/day
             // (such as 2/29 in a non-leap previous year) makes this constructor throw, which ends
             // up as a ProgramException.
-            var t = new DateTime(previousYear, m, d).AddMinutes(-i);
+            var remindTime = new DateTime(previousYear, month, day).AddMinutes(-interval);
             // A reminder is only written when reminders are enabled and a driver is set, since the
             // driver is the recipient.
             if (info.RemindEnable && !string.IsNullOrWhiteSpace(info.DriverTypeId))
@@ -47,9 +47,9 @@ namespace ZalvoLio.OA
                 remindMessageInfo.ObjectType = RemindMessageType.CoObject;
                 remindMessageInfo.ObjectTypeID = info.Id.ToString();
                 remindMessageInfo.RemindType = RemindType.OnlyOne;
-                remindMessageInfo.LastRemindDate = t;
-                remindMessageInfo.BeginRemindDate = t;
-                remindMessageInfo.EndRemindDate = t;
+                remindMessageInfo.LastRemindDate = remindTime;
+                remindMessageInfo.BeginRemindDate = remindTime;
+                remindMessageInfo.EndRemindDate = remindTime;
                 remindMessageInfo.IsFinished = false;
                 // Begin, end and last-remind dates all share the same computed time; the yearly
                 // repeat comes from RemindYear.
@@ -69,8 +69,8 @@ namespace ZalvoLio.OA
 
             //消息提醒通知
             var messageMgr = new MessageManager();
-            // The earlier driver notice is removed under SubordinateIndiiduality, while the new
-            // one is sent with SourceType Car, so the two source types differ.
+            // The earlier driver notice is removed under SourceType Car, the same source type the
+            // new one is sent with.
             messageMgr.Remove(MessageSourceType.Car, info.Id.ToString());
             // No notice is sent when the creator is also the driver, because nobody else needs to
             // be told.
@@ -340,9 +340,9 @@ namespace ZalvoLio.OA
                 else
                 {
                     car.Id = carId;
-                    // The Id has to be set before the reminders are rebuilt, because SenRemindMsg
+                    // The Id has to be set before the reminders are rebuilt, because SendRemindMsg
                     // reloads the car by Id.
-                    SenRemindMsg(car.Id.Value, operatortypeid, operatorname);
+                    SendRemindMsg(car.Id.Value, operatortypeid, operatorname);
                 }
                 return carId;
             }
@@ -380,15 +380,15 @@ namespace ZalvoLio.OA
                 {
                     throw new BusinessException(UILang.OA.Car_CarStateIsEmpty);
                 }
-                int uresult = new CarManagerDAL().UpdateCar(car);
-                if (uresult == -2)
+                int updateResult = new CarManagerDAL().UpdateCar(car);
+                if (updateResult == -2)
                 {
                     throw new BusinessException(UILang.OA.Car_CarPlateNumberExists);
                 }
                 // Reminders are rebuilt after every edit that did not fail, because the inspection
                 // date, interval or driver may have changed.
-                SenRemindMsg(car.Id.Value, operatortypeid, operatorname);
-                return uresult;
+                SendRemindMsg(car.Id.Value, operatortypeid, operatorname);
+                return updateResult;
             }
             catch (CrmCustomException)
             {
