@@ -33,7 +33,7 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "StateStr", DbType.String, filter.State);
                     // A check state of 2 is passed to the list procedure. The same value is used
                     // as the approved state throughout this class.
-                    DbInstance.AddInParameter(cmd, "CheckPass", DbType.Int32, 2);
+                    DbInstance.AddInParameter(cmd, "CheckPass", DbType.Int32, (int)CheckStateType.CheckPass);
                     // The size of 4 matches a 32-bit integer output. The procedure sets this to
                     // the total number of matching rows, not the number of rows on this page.
                     DbInstance.AddOutParameter(cmd, "TotalCount", DbType.Int32, 4);
@@ -79,7 +79,7 @@ namespace ZalvoLio.OA
                 string sql = "select Id,PlateNumber,dbo.fun_CarIsAvailable(id,@State,@dt1,@dt2,GetDATE()) as State from crm_car";
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
-                    DbInstance.AddInParameter(cmd, "State", DbType.Int32, 2);
+                    DbInstance.AddInParameter(cmd, "State", DbType.Int32, (int)CheckStateType.CheckPass);
                     DbInstance.AddInParameter(cmd, "dt1", DbType.DateTime, dt1);
                     DbInstance.AddInParameter(cmd, "dt2", DbType.DateTime, dt2);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
@@ -139,7 +139,7 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
                     //审核或签字前的状态：主要用于签字函数：fun_CarUseSignOrCheckStateCount
                     DbInstance.AddInParameter(cmd, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
-                    // Both state arguments carry State_0, so the signing function counts a single
+                    // Both state arguments carry CheckBefore, so the signing function counts a single
                     // state.
                     DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
@@ -255,7 +255,7 @@ namespace ZalvoLio.OA
                     // Only records with CheckState 2 are shown in the timetable. The inline
                     // comments on IsAvailable and TryUseTime describe this value as an approved
                     // dispatch.
-                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, 2);
+                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, (int)CheckStateType.CheckPass);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
@@ -306,7 +306,7 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "carId", DbType.Int32, carId);
                     DbInstance.AddInParameter(cmd, "currDateStart", DbType.DateTime, currDateStart.ToMorning());
                     DbInstance.AddInParameter(cmd, "currDateEnd", DbType.DateTime, currDateEnd.ToLateNight());
-                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, 2);
+                    DbInstance.AddInParameter(cmd, "CheckState", DbType.Int32, (int)CheckStateType.CheckPass);
                     // The maintenance type is stored as its integer enum value.
                     DbInstance.AddInParameter(cmd, "MaintainType", DbType.Int32, (int)type);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
@@ -541,7 +541,7 @@ namespace ZalvoLio.OA
                     // The parameter name differs from @id in the SQL only by case. That match
                     // depends on the server's collation for variable names.
                     DbInstance.AddInParameter(cmd, "Id", DbType.Int32, id);
-                    DbInstance.AddInParameter(cmd, "CheckPass", DbType.Int32, 2);
+                    DbInstance.AddInParameter(cmd, "CheckPass", DbType.Int32, (int)CheckStateType.CheckPass);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
@@ -614,7 +614,7 @@ namespace ZalvoLio.OA
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(cmd, "Id", DbType.Int32, id);
-                    DbInstance.AddInParameter(cmd, "CheckPass", DbType.Int32, 2);
+                    DbInstance.AddInParameter(cmd, "CheckPass", DbType.Int32, (int)CheckStateType.CheckPass);
 
                     object obj = DbInstance.ExecuteScalar(cmd);
                     // When no car has this id, ExecuteScalar returns null and the method returns
@@ -654,7 +654,7 @@ namespace ZalvoLio.OA
                 using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_CarIsAvailable"))
                 {
                     DbInstance.AddInParameter(cmd, "carid", DbType.Int32, id);
-                    DbInstance.AddInParameter(cmd, "carusestate", DbType.Int32, 2);//审核通过的派车单
+                    DbInstance.AddInParameter(cmd, "carusestate", DbType.Int32, (int)CheckStateType.CheckPass);//审核通过的派车单
                     // Both times must have values, because reading Value on an empty
                     // Nullable<DateTime> throws InvalidOperationException before the procedure
                     // runs. The generic catch then wraps it as a ProgramException.
@@ -703,7 +703,7 @@ namespace ZalvoLio.OA
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(cmd, "id", DbType.Int32, id);
-                    DbInstance.AddInParameter(cmd, "checkstate", DbType.Int32, 2);//审核通过的派车单
+                    DbInstance.AddInParameter(cmd, "checkstate", DbType.Int32, (int)CheckStateType.CheckPass);//审核通过的派车单
                     // Here the nullable values are passed as they are, so a missing time reaches
                     // the function as a database null instead of throwing.
                     DbInstance.AddInParameter(cmd, "startdate", DbType.DateTime, time1);
@@ -767,7 +767,7 @@ namespace ZalvoLio.OA
                     // dates stay null.
                     DbInstance.AddInParameter(cmd, "startTime", DbType.DateTime, filter.StartTime.HasValue?filter.StartTime.Value.ToMorning():filter.StartTime);
                     DbInstance.AddInParameter(cmd, "endTime", DbType.DateTime, filter.EndTime.HasValue?filter.EndTime.Value.ToLateNight():filter.EndTime);
-                    // Only fees whose overall check state is State_2 are counted as checked by the
+                    // Only fees whose overall check state is CheckPass are counted as checked by the
                     // procedure.
                     DbInstance.AddInParameter(cmd, "checkStateVal", DbType.Int32, (int)CheckStateType.CheckPass);
                     
