@@ -491,7 +491,7 @@ namespace ZalvoLio.OA
                             SourceTypeID = typeID
                         };
                         StringBuilder msg = new StringBuilder(512);
-                        // Every message starts with the actor's name. For WriteComment with an
+                        // Every message starts with the actor's name. For Checking with an
                         // empty comment only the name and the link remain.
                         msg.Append(currentUserName);
                         //触发动作类型为同意审批、否决审批、添加批注
