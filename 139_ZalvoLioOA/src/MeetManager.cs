@@ -105,9 +105,9 @@ namespace ZalvoLio.OA
                 // One message object is reused for every member, with only ReciveTypeID changed
                 // before each write. WriteRemindMessage must store each call on its own for every
                 // member to get a reminder.
-                foreach (var recive in meet.Members)
+                foreach (var member in meet.Members)
                 {
-                    remindMsg.ReciveTypeID = recive.Value.ToString();
+                    remindMsg.ReciveTypeID = member.Value.ToString();
                     remindManager.WriteRemindMessage(remindMsg, false);
                 }
             }
@@ -116,12 +116,12 @@ namespace ZalvoLio.OA
         {
             try
             {
-                string state = "";
-                // IsAvailable returns the reason for a refusal in state, and that text becomes the
+                string errorMsg = "";
+                // IsAvailable returns the reason for a refusal in errorMsg, and that text becomes the
                 // business error shown to the user.
-                if (new MeetRoomManager().IsAvailable(meet.MeetRoomId.Value, meet.StartTime.Value, meet.EndTime.Value, out state) == false)
+                if (new MeetRoomManager().IsAvailable(meet.MeetRoomId.Value, meet.StartTime.Value, meet.EndTime.Value, out errorMsg) == false)
                 {
-                    throw new BusinessException(state);
+                    throw new BusinessException(errorMsg);
                 }
 
                 if (Configuration.Instance.isTrialVer)
@@ -152,7 +152,7 @@ namespace ZalvoLio.OA
                                     {
                                         MsgType = MessageType.Text,
                                         SenderName = "管理员",
-                                        SenderTypeID = "0000000000",
+                                        SenderTypeID = ConstDefined.AdminTypeID,
                                         BeginSendTime = DateTime.Now,
                                         IsRead = false,
                                         SourceType = MessageSourceType.Meet,
@@ -164,12 +164,12 @@ namespace ZalvoLio.OA
                 if (!string.IsNullOrEmpty(meet.PrincipalTypeID)
                     && meet.PrincipalTypeID != meet.CreateTypeID)
                 {
-                    var sbstandbyForPrincipal = new StringBuilder(512);
-                    sbstandbyForPrincipal.Append("会议通知：系统中新建了一个会议 ：");
-                    sbstandbyForPrincipal.Append(meet.Subject);
-                    sbstandbyForPrincipal.Append("指定你为会议负责人。");
-                    sbstandbyForPrincipal.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』", meetId.ToString(), 43));
-                    imChatMsg.Content = sbstandbyForPrincipal.ToString();
+                    var principalMessage = new StringBuilder(512);
+                    principalMessage.Append("会议通知：系统中新建了一个会议 ：");
+                    principalMessage.Append(meet.Subject);
+                    principalMessage.Append("指定你为会议负责人。");
+                    principalMessage.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』", meetId.ToString(), (int)CrmBizObjectType.Meet));
+                    imChatMsg.Content = principalMessage.ToString();
                     msgBll.SendWithoutException(imChatMsg, new List<string>() { meet.PrincipalTypeID });
                 }
                 // The creator is left out of the invitation list. If the principal is also a
@@ -189,7 +189,7 @@ namespace ZalvoLio.OA
                     sb.Append("会议通知：系统中新建了一个会议 ：");
                     sb.Append(meet.Subject);
                     sb.Append("邀请你参加，请准时参加。");
-                    sb.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』",meetId.ToString(), 43));
+                    sb.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』",meetId.ToString(), (int)CrmBizObjectType.Meet));
                     imChatMsg.Content = sb.ToString();
                     // imChatMsg is reused, so its Content is overwritten after the principal
                     // message has already been sent.
@@ -215,10 +215,10 @@ namespace ZalvoLio.OA
             try
             {
 
-                int state = new MeetManagerDAL().Update(ValidateModel(meet));
+                int meetId = new MeetManagerDAL().Update(ValidateModel(meet));
                 // A result of -2 from Update means the meeting has already started and cannot be
                 // changed. Validation runs before the update, so past times are rejected earlier.
-                if (state == -2)//当前时间已经大于开始时间，不能修改会议
+                if (meetId == -2)//当前时间已经大于开始时间，不能修改会议
                 {
                     throw new BusinessException(UILang.OA.Meet_MeetStartTimeLimit);
                 }
@@ -231,26 +231,26 @@ namespace ZalvoLio.OA
                
                 #region 站内消息
                 var msgBll = new ZalvoLio.BLL.MessageManager();
-                msgBll.Remove(MessageSourceType.Meet, state.ToString());
+                msgBll.Remove(MessageSourceType.Meet, meetId.ToString());
                 var imChatMsg = new CrmImMessageInfo
                 {
                     MsgType = MessageType.Text,
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.Meet,
-                    SourceTypeID = state.ToString()
+                    SourceTypeID = meetId.ToString()
                 };
                 if (!string.IsNullOrEmpty(meet.PrincipalTypeID)
                     && meet.PrincipalTypeID != meet.CreateTypeID)
                 {
-                    var sbstandbyForPrincipal = new StringBuilder(512);
-                    sbstandbyForPrincipal.Append("会议通知：系统中新建了一个会议 ：");
-                    sbstandbyForPrincipal.Append(meet.Subject);
-                    sbstandbyForPrincipal.Append("指定你为会议负责人。");
-                    sbstandbyForPrincipal.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』", state.ToString(), 43));
-                    imChatMsg.Content = sbstandbyForPrincipal.ToString();
+                    var principalMessage = new StringBuilder(512);
+                    principalMessage.Append("会议通知：系统中新建了一个会议 ：");
+                    principalMessage.Append(meet.Subject);
+                    principalMessage.Append("指定你为会议负责人。");
+                    principalMessage.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』", meetId.ToString(), (int)CrmBizObjectType.Meet));
+                    imChatMsg.Content = principalMessage.ToString();
                     msgBll.SendWithoutException(imChatMsg, new List<string>() { meet.PrincipalTypeID });
                 }
                 if (meet.Members != null && meet.Members.Count > 0)
@@ -268,7 +268,7 @@ namespace ZalvoLio.OA
                     sb.Append("会议通知：系统中新建了一个会议 ：");
                     sb.Append(meet.Subject);
                     sb.Append("邀请你参加，请准时参加。");
-                    sb.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』",state.ToString(), 43));
+                    sb.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』",meetId.ToString(), (int)CrmBizObjectType.Meet));
                     imChatMsg.Content = sb.ToString();
                     msgBll.SendWithoutException(imChatMsg, users);
 
@@ -442,30 +442,30 @@ namespace ZalvoLio.OA
             {
                 // Notifications are sent only when the DAL reports that the cancel flag was
                 // updated.
-                bool state = new MeetManagerDAL().UpdateIsCancel(meetId, remark);
-                if (state)
+                bool cancelled = new MeetManagerDAL().UpdateIsCancel(meetId, remark);
+                if (cancelled)
                 {
                     var imChatMsg = new CrmImMessageInfo
                     {
                         MsgType = MessageType.Text,
                         SenderName = "管理员",
-                        SenderTypeID = "0000000000",
+                        SenderTypeID = ConstDefined.AdminTypeID,
                         BeginSendTime = DateTime.Now,
                         IsRead = false,
                         SourceType = MessageSourceType.Meet,
                         SourceTypeID = meetId.ToString()
                     };
                     var meet = GetDetail(meetId);
-                    List<string> receives = new List<string>();
+                    List<string> receivers = new List<string>();
                     // The person cancelling is never notified. Creator and principal each appear
                     // once, even when they are the same employee.
                     if (meet.PrincipalTypeID != employeeTypeId)
                     {
-                        receives.Add(meet.PrincipalTypeID);
+                        receivers.Add(meet.PrincipalTypeID);
                     }
-                    if (meet.CreateTypeID != employeeTypeId && !receives.Contains(meet.CreateTypeID))
+                    if (meet.CreateTypeID != employeeTypeId && !receivers.Contains(meet.CreateTypeID))
                     {
-                        receives.Add(meet.CreateTypeID);
+                        receivers.Add(meet.CreateTypeID);
                     }
                     if (meet.Members != null && meet.Members.Count > 0)
                     {
@@ -475,13 +475,13 @@ namespace ZalvoLio.OA
                             // who is the canceller can still be added, because only the creator id
                             // is compared here.
                             if (member.Value.ToString() != meet.CreateTypeID 
-                                && !receives.Contains(member.Value.ToString()))
+                                && !receivers.Contains(member.Value.ToString()))
                             {
-                                receives.Add(member.Value.ToString());
+                                receivers.Add(member.Value.ToString());
                             }
                         }
                     }
-                    if (receives != null && receives.Count > 0)
+                    if (receivers != null && receivers.Count > 0)
                     {
                         var sb = new StringBuilder();
                         sb.Append("会议通知："+employeeName+"取消了会议 ：");
@@ -489,9 +489,9 @@ namespace ZalvoLio.OA
                         // Only the first 20 characters of the reason are shown, followed by "..."
                         // when it is longer. A null remark throws here.
                         sb.Append("。原因：" + (remark.Length>20?remark.Substring(0,20)+"...":remark));
-                        sb.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』", meetId.ToString(), 43));
+                        sb.Append(string.Format("『[RESLINK:查看详情|{0}|{1}]』", meetId.ToString(), (int)CrmBizObjectType.Meet));
                         imChatMsg.Content = sb.ToString();
-                        new ZalvoLio.BLL.MessageManager().SendWithoutException(imChatMsg, receives);
+                        new ZalvoLio.BLL.MessageManager().SendWithoutException(imChatMsg, receivers);
                     }
 
                 }
@@ -523,7 +523,7 @@ namespace ZalvoLio.OA
                 if (int.TryParse(cobjectId, out meetId))
                 {
                     var bill = GetDetail(meetId);
-                    var item = new CrmImMessageInfo
+                    var message = new CrmImMessageInfo
                     {
                         MsgType = MessageType.Text,
                         SenderName = creatorName,
@@ -533,26 +533,26 @@ namespace ZalvoLio.OA
                         SourceType = MessageSourceType.Meet,
                         SourceTypeID = cobjectId,
                         Content = string.Format("{0}为主题为【{1}】的会议添加了新的批注【{2}】。『[RESLINK:查看详情|{3}|{4}]』", 
-                            creatorName.Replace("\\r\\n", "<br/>"), bill.Subject, commentContent,bill.Id,43)
+                            creatorName.Replace("\\r\\n", "<br/>"), bill.Subject, commentContent,bill.Id,(int)CrmBizObjectType.Meet)
                     };
-                    var receives = new List<string>();
+                    var receivers = new List<string>();
                     // The creator is always a recipient, including when the creator wrote the
                     // comment.
-                    receives.Add(bill.CreateTypeID);
+                    receivers.Add(bill.CreateTypeID);
                     if (!string.IsNullOrWhiteSpace(bill.PrincipalTypeID) && bill.CreateTypeID != bill.PrincipalTypeID)
                     {
-                        receives.Add(bill.PrincipalTypeID);
+                        receivers.Add(bill.PrincipalTypeID);
                     }
                     if (bill.Members != null && bill.Members.Count > 0)
                     {
                         // Members who are the creator or the principal are filtered out, so those
                         // two are not added twice.
-                        receives.AddRange(
-                            bill.Members.Where(item1 => item1.Value.ToString() != bill.CreateTypeID && item1.Value.ToString() != bill.PrincipalTypeID)
-                                .Select(item1 => item1.Value.ToString())
+                        receivers.AddRange(
+                            bill.Members.Where(member => member.Value.ToString() != bill.CreateTypeID && member.Value.ToString() != bill.PrincipalTypeID)
+                                .Select(member => member.Value.ToString())
                                 .ToList());
                     }
-                    new ZalvoLio.BLL.MessageManager().SendWithoutException(item, receives);
+                    new ZalvoLio.BLL.MessageManager().SendWithoutException(message, receivers);
                 }
             }
             catch (CrmCustomException)
