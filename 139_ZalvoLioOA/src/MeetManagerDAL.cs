@@ -38,9 +38,9 @@ namespace ZalvoLio.OA
                 // for example three members "a", "b", "c" become "a,b,c". A value containing a
                 // comma would split into two members.
                 List<string> lstMember = new List<string>();
-                foreach (ListItem var in meet.Members)
+                foreach (ListItem member in meet.Members)
                 {
-                    lstMember.Add(var.Value.ToString());
+                    lstMember.Add(member.Value.ToString());
                 }
 
                 using (DbCommand cmd = DbInstance.GetStoredProcCommand(@"spCRM_AddMeet"))
@@ -137,9 +137,9 @@ namespace ZalvoLio.OA
             {
                 // Members are sent in full as a comma-joined list, the same format Add uses.
                 List<string> lstMember = new List<string>();
-                foreach (ListItem var in meet.Members)
+                foreach (ListItem member in meet.Members)
                 {
-                    lstMember.Add(var.Value.ToString());
+                    lstMember.Add(member.Value.ToString());
                 }
 
                 // The creator is not passed here, so an edit cannot change who created the
@@ -505,7 +505,7 @@ namespace ZalvoLio.OA
                 {
                     DbInstance.AddInParameter(cmd, "@meetId", DbType.Int32, meetId);
                     DbInstance.AddInParameter(cmd, "@remark", DbType.String, remark);
-                    return  (DbInstance.ExecuteNonQuery(cmd) > 0 ? true : false);
+                    return  (DbInstance.ExecuteNonQuery(cmd) > 0);
                 }
             }//------------------------------------
             catch (CrmCustomException)
