@@ -51,12 +51,12 @@ namespace ZalvoLio.OA
                         throw new BusinessException(string.Format(UILang.Base.TrialVer_MAXData_INFO, "会议室", 100));
                     }
                 }
-                int tempReturnValue = new MeetRoomManagerDAL().Add(meetRoom);
+                int meetRoomId = new MeetRoomManagerDAL().Add(meetRoom);
 
                 // The data layer returns -1 when the name is already taken. Any other value is
                 // taken as the new room's id and is used as the message source id and in the link
                 // below.
-                if (tempReturnValue == -1)
+                if (meetRoomId == -1)
                 {
                     throw new BusinessException(UILang.OA.Meet_MeetRoomNameExists);
                 }
@@ -65,11 +65,11 @@ namespace ZalvoLio.OA
                 {
                     MsgType = MessageType.System,
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.MeetRoom,
-                    SourceTypeID = tempReturnValue.ToString()
+                    SourceTypeID = meetRoomId.ToString()
                 };
                 StringBuilder tempMessageContent;
                 // A message goes out only when a principal is set and is someone other than the
@@ -81,14 +81,14 @@ namespace ZalvoLio.OA
                     tempMessageContent.Append("系统消息：系统中新建了一个会议室 ：");
                     tempMessageContent.Append(meetRoom.Name);
                     tempMessageContent.Append("指定你为会议室负责人。");
-                    tempMessageContent.Append("『[RESLINK:查看详情|" + tempReturnValue.ToString() + "|" + (int)ZalvoLio.Model.CrmBizObjectType.MeetRoom + "]』");
+                    tempMessageContent.Append("『[RESLINK:查看详情|" + meetRoomId.ToString() + "|" + (int)ZalvoLio.Model.CrmBizObjectType.MeetRoom + "]』");
                     message.Content = tempMessageContent.ToString();
                     // SendWithoutException is used so that a failed notice does not undo or fail
                     // an Add that has already been stored.
                     new ZalvoLio.BLL.MessageManager().SendWithoutException(message, new List<string>() { meetRoom.PrincipalTypeID }, false, false);
                 }
                 #endregion
-                return tempReturnValue;
+                return meetRoomId;
             }
             catch (CrmCustomException)
             {
@@ -122,9 +122,9 @@ namespace ZalvoLio.OA
 
                 // As in Add, -1 means the new name clashes with another room. Otherwise the return
                 // value is used as the room id for the messages below.
-                int tempReturnValue = new MeetRoomManagerDAL().Update(meetRoom);
+                int meetRoomId = new MeetRoomManagerDAL().Update(meetRoom);
 
-                if (tempReturnValue == -1)
+                if (meetRoomId == -1)
                 {
                     throw new BusinessException(UILang.OA.Meet_MeetRoomNameExists);
                 }
@@ -132,16 +132,16 @@ namespace ZalvoLio.OA
                 ZalvoLio.BLL.MessageManager cmm = new ZalvoLio.BLL.MessageManager();
                 // Earlier messages tied to this room are removed first, so the principal is left
                 // with only the notice for the current data.
-                cmm.Remove(ZalvoLio.Model.MessageSourceType.MeetRoom, tempReturnValue.ToString());
+                cmm.Remove(ZalvoLio.Model.MessageSourceType.MeetRoom, meetRoomId.ToString());
                 ZalvoLio.Model.CrmImMessageInfo message = new ZalvoLio.Model.CrmImMessageInfo
                 {
                     MsgType = MessageType.System,
                     SenderName = "管理员",
-                    SenderTypeID = "0000000000",
+                    SenderTypeID = ConstDefined.AdminTypeID,
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.MeetRoom,
-                    SourceTypeID = tempReturnValue.ToString()
+                    SourceTypeID = meetRoomId.ToString()
                 };
                 StringBuilder tempMessageContent;
                 // The text is the same as the one Add sends, and it goes out again on every edit
@@ -154,12 +154,12 @@ namespace ZalvoLio.OA
                     tempMessageContent.Append("系统消息：系统中新建了一个会议室 ：");
                     tempMessageContent.Append(meetRoom.Name);
                     tempMessageContent.Append("指定你为会议室负责人。");
-                    tempMessageContent.Append("『[RESLINK:查看详情|" + tempReturnValue.ToString() + "|" + (int)ZalvoLio.Model.CrmBizObjectType.MeetRoom + "]』");
+                    tempMessageContent.Append("『[RESLINK:查看详情|" + meetRoomId.ToString() + "|" + (int)ZalvoLio.Model.CrmBizObjectType.MeetRoom + "]』");
                     message.Content = tempMessageContent.ToString();
                     cmm.SendWithoutException(message, new List<string>() { meetRoom.PrincipalTypeID }, false, false);
                 }
                 #endregion
-                return tempReturnValue;
+                return meetRoomId;
             }
             catch (CrmCustomException)
             {
@@ -228,17 +228,17 @@ namespace ZalvoLio.OA
                 List<MeetRoomInfo> tempMeetRooms = new List<MeetRoomInfo>();
                 DataSet tempDataSet = new MeetRoomManagerDAL().Select(tempStateLst);
                 DataTable meetroomtable = tempDataSet.Tables[0];
-                DataTable meetfacilityttable = tempDataSet.Tables[1];
+                DataTable meetfacilitytable = tempDataSet.Tables[1];
                 if (meetroomtable != null && meetroomtable.Rows.Count > 0)
                 {
                     foreach (DataRow dr in meetroomtable.Rows)
                     {
                         MeetRoomInfo tempMeet = new MeetRoomInfo(dr);
-                        if (meetfacilityttable != null && meetfacilityttable.Rows.Count > 0)
+                        if (meetfacilitytable != null && meetfacilitytable.Rows.Count > 0)
                         {
                             // The id comes from the row itself and is numeric, so it is placed
                             // straight into the DataTable filter expression.
-                            DataRow[] dr_facility = meetfacilityttable.Select("meetRoomID=" + dr["Id"].ToString());
+                            DataRow[] dr_facility = meetfacilitytable.Select("meetRoomID=" + dr["Id"].ToString());
                             if (dr_facility.Length > 0)
                             {
                                 List<EnumItemInfo> templst = new List<EnumItemInfo>();
