@@ -24,9 +24,9 @@ namespace ZalvoLio.OA
         /// <summary>
         /// 新建
         /// </summary>
-        /// <param name="meet"></param>
+        /// <param name="meetRoom"></param>
         /// <returns></returns>
-        public int Add(MeetRoomInfo meet)
+        public int Add(MeetRoomInfo meetRoom)
         {
             try
             {
@@ -34,21 +34,21 @@ namespace ZalvoLio.OA
                 // empty FacilityList sends an empty string. FacilityList must not be null, or the
                 // foreach throws and the error is wrapped as ProgramException.
                 var lst=new List<string>();
-                foreach(var item in meet.FacilityList)
+                foreach(var item in meetRoom.FacilityList)
                 {
                     lst.Add(item.ID);
                 }
                  int rtnVal = 0;
                  using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_MeetRoomAdd"))
                     {
-                                DbInstance.AddInParameter(cmd, "@name", DbType.String, meet.Name);
-                                DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meet.MaxNumber);
-                                DbInstance.AddInParameter(cmd, "@location", DbType.String, meet.Location);
-                                DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meet.PrincipalTypeID);
-                                DbInstance.AddInParameter(cmd, "@phone", DbType.String, meet.Phone);
-                                DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meet.Remark);
-                                DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meet.State);
-                                DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meet.CreateTypeId);
+                                DbInstance.AddInParameter(cmd, "@name", DbType.String, meetRoom.Name);
+                                DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meetRoom.MaxNumber);
+                                DbInstance.AddInParameter(cmd, "@location", DbType.String, meetRoom.Location);
+                                DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meetRoom.PrincipalTypeID);
+                                DbInstance.AddInParameter(cmd, "@phone", DbType.String, meetRoom.Phone);
+                                DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meetRoom.Remark);
+                                DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meetRoom.State);
+                                DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meetRoom.CreateTypeId);
                                 DbInstance.AddInParameter(cmd, "@facitily", DbType.String,string.Join(",",lst));
                                 // The procedure reports its outcome through @returnvalue. The
                                 // meaning of the value is defined by spCRM_MeetRoomAdd, and this
@@ -100,16 +100,16 @@ namespace ZalvoLio.OA
         /// <summary>
         /// 修改
         /// </summary>
-        /// <param name="meet"></param>
+        /// <param name="meetRoom"></param>
         /// <returns></returns>
-        public int Update(MeetRoomInfo meet)
+        public int Update(MeetRoomInfo meetRoom)
         {
             try
             {
                   // The facility string is built the same way as in Add. The edit procedure
                   // receives the full facility set for the room.
                   var lst=new List<string>();
-                foreach(var item in meet.FacilityList)
+                foreach(var item in meetRoom.FacilityList)
                 {
                     lst.Add(item.ID);
                 }
@@ -117,15 +117,15 @@ namespace ZalvoLio.OA
                  int rtnVal = 0;
                  using (DbCommand cmd = DbInstance.GetStoredProcCommand("spCRM_MeetRoomEdit"))
                     {
-                                DbInstance.AddInParameter(cmd, "@Id", DbType.Int32, meet.Id);
-                                DbInstance.AddInParameter(cmd, "@name", DbType.String, meet.Name);
-                                DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meet.MaxNumber);
-                                DbInstance.AddInParameter(cmd, "@location", DbType.String, meet.Location);
-                                DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meet.PrincipalTypeID);
-                                DbInstance.AddInParameter(cmd, "@phone", DbType.String, meet.Phone);
-                                DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meet.Remark);
-                                DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meet.State);
-                                DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meet.CreateTypeId);
+                                DbInstance.AddInParameter(cmd, "@Id", DbType.Int32, meetRoom.Id);
+                                DbInstance.AddInParameter(cmd, "@name", DbType.String, meetRoom.Name);
+                                DbInstance.AddInParameter(cmd, "@maxNumber", DbType.Int32, meetRoom.MaxNumber);
+                                DbInstance.AddInParameter(cmd, "@location", DbType.String, meetRoom.Location);
+                                DbInstance.AddInParameter(cmd, "@principalTypeID", DbType.String, meetRoom.PrincipalTypeID);
+                                DbInstance.AddInParameter(cmd, "@phone", DbType.String, meetRoom.Phone);
+                                DbInstance.AddInParameter(cmd, "@Remark", DbType.String, meetRoom.Remark);
+                                DbInstance.AddInParameter(cmd, "@state", DbType.Int32, (int)meetRoom.State);
+                                DbInstance.AddInParameter(cmd, "@createTypeId", DbType.String, meetRoom.CreateTypeId);
                                 DbInstance.AddInParameter(cmd, "@facitily", DbType.String,string.Join(",",lst));
                                 DbInstance.AddOutParameter(cmd, "@returnvalue", DbType.Int32, 4);
                                 DbInstance.ExecuteNonQuery(cmd);
@@ -357,13 +357,11 @@ namespace ZalvoLio.OA
             try
             {
 
-                string sql = "";
-
                 // A meeting matches when the given calendar day falls between the start and end
                 // days. Time of day is ignored: @date is cut to mm/dd/yyyy before DATEDIFF. For
                 // example, a meeting from the 3rd 18:00 to the 4th 09:00 appears for both the 3rd
                 // and the 4th. Cancelled meetings are excluded.
-                sql = @"
+                string sql = @"
                              select * from crm_meet
                                       where 
                                            meetroomId=@meetroomId  and IsCancel=0 
