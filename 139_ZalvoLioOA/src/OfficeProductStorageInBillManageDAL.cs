@@ -194,13 +194,13 @@ namespace ZalvoLio.OA
                 // The IDs are joined straight into the SQL text, e.g. {3,7} gives IN(3,7). An
                 // empty sequence gives IN(), which the server rejects; that error surfaces as
                 // ProgramException.
-                var billids_ = string.Join(",", billids);
+                var idString = string.Join(",", billids);
                 // Detail lines are deleted before their headers, in one batch. No transaction or
                 // check state is applied here, so bills are removed whatever their check state.
                 string sql = string.Format(@"
                         DELETE dbo.CRM_OfficeProductStorageInBill_Products WHERE BillID IN({0});
                         DELETE dbo.CRM_OfficeProductStorageInBill WHERE ID IN({0});
-                        ", billids_);
+                        ", idString);
                 DbInstance.ExecuteNonQuery(CommandType.Text, sql);
             }
             catch (CrmCustomException)
@@ -400,9 +400,9 @@ namespace ZalvoLio.OA
                 // No transaction is required. With tran null the update runs on its own; otherwise
                 // it joins the caller's transaction, so it commits or rolls back together with
                 // posting.
-                string selectSql = "UPDATE dbo.CRM_OfficeProductStorageInBill SET CheckState=@CheckState WHERE ID=@BillID;";
+                string updateSql = "UPDATE dbo.CRM_OfficeProductStorageInBill SET CheckState=@CheckState WHERE ID=@BillID;";
 
-                using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(selectSql))
+                using (DbCommand dbCommand = this.DbInstance.GetSqlStringCommand(updateSql))
                 {
                     this.DbInstance.AddInParameter(dbCommand, "@CheckState", DbType.Int32, state);
                     this.DbInstance.AddInParameter(dbCommand, "@BillID", DbType.Int32, billid);
