@@ -213,7 +213,7 @@ namespace ZalvoLio.OA
                 //产品xml
                 StringBuilder xml = new StringBuilder();
                 //办公用品入库前一个状态实体
-                OfficeProductStorageInBillInfo act42Info = this.GetBillInfo(model.ID.Value);
+                OfficeProductStorageInBillInfo previousBill = this.GetBillInfo(model.ID.Value);
                 // The previous state is read before DAL.Update, so the old supplier ID is still
                 // available when the stale link is removed.
                 this.BuildXML(products, xml);
@@ -223,13 +223,13 @@ namespace ZalvoLio.OA
 
                 BasicObjectManagerDAL basicObjectManagerDAL = new BasicObjectManagerDAL();
                 //供应商关联
-                if (act42Info.SupplierTypeID != model.SupplierTypeID)
+                if (previousBill.SupplierTypeID != model.SupplierTypeID)
                 {
                     //如果不一样，需要先删除原来的
                     basicObjectManagerDAL.DeleteSingleCoObjectRelation(CrmBizObjectType.OfficeProductStorageInBill,
                         model.ID.ToString(),
                         CrmBizObjectType.Supplier,
-                        act42Info.SupplierTypeID,
+                        previousBill.SupplierTypeID,
                         CoObjectDirection.AToB);
 
                     // When the supplier is cleared, the old link is deleted and no new one is
@@ -518,12 +518,12 @@ namespace ZalvoLio.OA
                 // happens.
                 if (!string.IsNullOrWhiteSpace(typeID))
                 {
-                    int inrtypeid = 0;
-                    if (int.TryParse(typeID, out inrtypeid))
+                    int billId = 0;
+                    if (int.TryParse(typeID, out billId))
                     {
                         // Stock is posted inside the approval designer's transaction, so a posting
                         // failure can roll back the approval step along with it.
-                        new OfficeProductStorageManager(currentUserTypeID).Posting(tran,OfficeProductBillType.Register, inrtypeid);
+                        new OfficeProductStorageManager(currentUserTypeID).Posting(tran,OfficeProductBillType.Register, billId);
                     }
                 }
                 else
@@ -555,12 +555,12 @@ namespace ZalvoLio.OA
             {
                 if (!string.IsNullOrWhiteSpace(typeID))
                 {
-                    int inrtypeid = 0;
-                    if (int.TryParse(typeID, out inrtypeid))
+                    int billId = 0;
+                    if (int.TryParse(typeID, out billId))
                     {
                         // The state is written in the caller's transaction. Like posting, a
                         // non-numeric ID is skipped without error.
-                        DAL.UpdateCheckState(tran, inrtypeid, state);
+                        DAL.UpdateCheckState(tran, billId, state);
 
                         //不需要记录日志
                     }
@@ -594,10 +594,10 @@ namespace ZalvoLio.OA
             {
                 if (!string.IsNullOrWhiteSpace(typeID))
                 {
-                    int inrtypeid = 0;
-                    if (int.TryParse(typeID, out inrtypeid))
+                    int billId = 0;
+                    if (int.TryParse(typeID, out billId))
                     {
-                        OfficeProductStorageInBillInfo info = GetBillInfo(inrtypeid);
+                        OfficeProductStorageInBillInfo info = GetBillInfo(billId);
                         CrmImMessageInfo msg = new CrmImMessageInfo()
                         {
                             MsgType = MessageType.Normal,
@@ -667,10 +667,10 @@ namespace ZalvoLio.OA
             // caller as they are, without being logged or wrapped.
             if (!string.IsNullOrWhiteSpace(typeID))
             {
-                int inrtypeid = 0;
-                if (int.TryParse(typeID, out inrtypeid))
+                int billId = 0;
+                if (int.TryParse(typeID, out billId))
                 {
-                    OfficeProductStorageInBillInfo info = GetBillInfo(inrtypeid);
+                    OfficeProductStorageInBillInfo info = GetBillInfo(billId);
                     CrmImMessageInfo msg = new CrmImMessageInfo()
                     {
                         MsgType = MessageType.Normal,
@@ -719,12 +719,12 @@ namespace ZalvoLio.OA
         {
             try
             {
-                int inrtypeid = 0;
+                int billId = 0;
                 // There is no blank check here. A null, blank or non-numeric ID just sends
                 // nothing.
-                if (int.TryParse(typeID, out inrtypeid))
+                if (int.TryParse(typeID, out billId))
                 {
-                    OfficeProductStorageInBillInfo info = GetBillInfo(inrtypeid);
+                    OfficeProductStorageInBillInfo info = GetBillInfo(billId);
 
                     CrmImMessageInfo msg = new CrmImMessageInfo()
                     {
@@ -780,10 +780,10 @@ namespace ZalvoLio.OA
         {
             try
             {
-                int inrtypeid = 0;
-                if (int.TryParse(typeID, out inrtypeid))
+                int billId = 0;
+                if (int.TryParse(typeID, out billId))
                 {
-                    OfficeProductStorageInBillInfo info = GetBillInfo(inrtypeid);
+                    OfficeProductStorageInBillInfo info = GetBillInfo(billId);
                     CrmImMessageInfo msg = new CrmImMessageInfo()
                     {
                         MsgType = MessageType.Normal,
