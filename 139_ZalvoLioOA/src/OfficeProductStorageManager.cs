@@ -80,9 +80,8 @@ namespace ZalvoLio.OA
                 // call aborts the posting with BusinessException, which passes through unchanged.
                 // The caller then decides whether to commit or roll back, so a partly written log
                 // is never committed by this method.
-                string message = "";
                 //出入库日志
-                message = DAL.InsertOutAndInStorageLog(tran, billType, billid);
+                string message = DAL.InsertOutAndInStorageLog(tran, billType, billid);
                 if (!string.IsNullOrWhiteSpace(message))
                 {
                     throw new BusinessException(message);
