@@ -187,10 +187,10 @@ namespace ZalvoLio.OA
             {
                 OfficeProductStorageOutBillInfo bill = GetBillInfo(billid);
 
-                MessageManager MMManager = new MessageManager();
+                MessageManager messageManager = new MessageManager();
                 // Earlier messages for this slip are removed first, so after an edit only the
                 // fresh notices remain.
-                MMManager.Remove(MessageSourceType.OfficeProductStorageOutBill, bill.ID.ToString());
+                messageManager.Remove(MessageSourceType.OfficeProductStorageOutBill, bill.ID.ToString());
                 StringBuilder content = new StringBuilder();
 
                 // One message object is reused for approvers, signers and applicant; only Content
@@ -213,7 +213,7 @@ namespace ZalvoLio.OA
                     content.AppendFormat("『[RESLINK:查看详情|{0}|{1}]』", bill.ID, (int)CrmBizObjectType.OfficeProductStorageOutBill);
 
                     msg.Content = content.ToString();
-                    MMManager.SendWithoutException(msg, checkors);
+                    messageManager.SendWithoutException(msg, checkors);
                 }
 
                 if (signPersons != null && signPersons.Count > 0)
@@ -227,14 +227,14 @@ namespace ZalvoLio.OA
                     content.AppendFormat("『[RESLINK:查看详情|{0}|{1}]』", bill.ID, (int)CrmBizObjectType.OfficeProductStorageOutBill);
 
                     msg.Content = content.ToString();
-                    MMManager.SendWithoutException(msg, signPersons);
+                    messageManager.SendWithoutException(msg, signPersons);
                 }
 
                 //给指定的申请人发送系统消息
                 if (!String.IsNullOrWhiteSpace(bill.ApplicantTypeID) && bill.ApplicantTypeID != bill.CreatorTypeID)
                 {
                     msg.Content = String.Format("“{0}”将办公用品领用“{1}”的申请人指定为您。『[RESLINK:查看详情|{2}|{3}]』", currentUserName, bill.Subject, bill.ID, (int)CrmBizObjectType.OfficeProductStorageOutBill);
-                    MMManager.SendWithoutException(msg, new List<string> { bill.ApplicantTypeID });
+                    messageManager.SendWithoutException(msg, new List<string> { bill.ApplicantTypeID });
                 }
             }
             catch (CrmCustomException)
@@ -499,7 +499,7 @@ namespace ZalvoLio.OA
                         };
                         StringBuilder content = new StringBuilder(512);
                         content.Append(currentUserName);
-                        // The third branch repeats the Approve test, so it is never reached; other
+                        // The third branch repeats the Agree test, so it is never reached; other
                         // actions get only the name and the link.
                         if (state == CheckActionType.Agree)
                         {
