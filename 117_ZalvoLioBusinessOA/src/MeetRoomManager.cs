@@ -338,13 +338,13 @@ namespace ZalvoLio.Business.OA
                             if (rows.Length > 0)
                             {
                                 List<EnumItemInfo<ZalvoLio.Common.Util.EnumType>> enumItemList = new List<EnumItemInfo<ZalvoLio.Common.Util.EnumType>>();
-                                foreach (DataRow row2 in rows)
+                                foreach (DataRow facilityRow in rows)
                                 {
                                     // Facility rows with a blank name are dropped, so a room whose
                                     // facilities are all blank ends up with an empty list.
-                                    if (!string.IsNullOrWhiteSpace(row2["Name"].ToString()))
+                                    if (!string.IsNullOrWhiteSpace(facilityRow["Name"].ToString()))
                                     {
-                                        enumItemList.Add(new EnumItemInfo<ZalvoLio.Common.Util.EnumType>() { ID = row2["ID"].ToString().Trim(), Name = row2["Name"].ToString().Trim() });
+                                        enumItemList.Add(new EnumItemInfo<ZalvoLio.Common.Util.EnumType>() { ID = facilityRow["ID"].ToString().Trim(), Name = facilityRow["Name"].ToString().Trim() });
                                     }
                                 }
                                 info.FacilityList = enumItemList;
