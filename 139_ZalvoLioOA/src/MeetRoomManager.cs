@@ -242,14 +242,14 @@ namespace ZalvoLio.OA
                             if (dr_facility.Length > 0)
                             {
                                 List<EnumItemInfo> templst = new List<EnumItemInfo>();
-                                foreach (DataRow dr2 in dr_facility)
+                                foreach (DataRow facilityRow in dr_facility)
                                 {
                                     // Facilities with a blank name are dropped. A room whose
                                     // facility rows are all blank gets an empty list, while a room
                                     // with no facility rows keeps FacilityList as null.
-                                    if (!string.IsNullOrWhiteSpace(dr2["Name"].ToString()))
+                                    if (!string.IsNullOrWhiteSpace(facilityRow["Name"].ToString()))
                                     {
-                                        templst.Add(new EnumItemInfo { ID = dr2["ID"].ToString().Trim(), Name = dr2["Name"].ToString().Trim() });
+                                        templst.Add(new EnumItemInfo { ID = facilityRow["ID"].ToString().Trim(), Name = facilityRow["Name"].ToString().Trim() });
                                     }
                                 }
                                 tempMeet.FacilityList = templst;
