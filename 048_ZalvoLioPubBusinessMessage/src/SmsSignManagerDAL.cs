@@ -48,10 +48,10 @@ namespace ZalvoLio.PubBusiness.Message
                 using (var cmd = DbInstance.GetSqlStringCommand(cmdText))
                 {
                     DbInstance.AddInParameter(cmd, "employeeTypeID", DbType.String, employeeTypeID);
-                   DataTable tem=DbInstance.ExecuteDataSet(cmd).Tables[0];
-                    if(tem!=null&&tem.Rows.Count>0)
+                   DataTable signTable=DbInstance.ExecuteDataSet(cmd).Tables[0];
+                    if(signTable!=null&&signTable.Rows.Count>0)
                     {
-                        return tem.Rows[0][0].ToString();
+                        return signTable.Rows[0][0].ToString();
                     }
                     return "";
                 }
