@@ -45,10 +45,10 @@ namespace ZalvoLio.PubBusiness.Message
         {
             try
             {
-                string tmprtn = this.dal.InsertVoiceFileBTInfo(fileMsgInfo, crmImMessageInfo, ReceiverIds, CoObject, CoObjectTypeID);
+                string taskId = this.dal.InsertVoiceFileBTInfo(fileMsgInfo, crmImMessageInfo, ReceiverIds, CoObject, CoObjectTypeID);
                 // The DAL returns the new task id as text; an empty or null result counts as
                 // failure.
-                return !string.IsNullOrEmpty(tmprtn);
+                return !string.IsNullOrEmpty(taskId);
             }
             catch (ProgramException)
             {
