@@ -36,7 +36,7 @@ namespace ZalvoLio.PubBusiness.Message
             }
 
             // Names are unique per owner, tested through the current user's TypeID.
-            if (this.NameIsExised(this.CurrentUserInfo, group.Name))
+            if (this.NameIsExisted(this.CurrentUserInfo, group.Name))
             {
                 // 该组名已经存在！
                 throw new BusinessException(UILang.CrmIm.MessageGroup_NameIsExisted);
@@ -72,7 +72,7 @@ namespace ZalvoLio.PubBusiness.Message
 
             // Passing true is meant to leave the group's own current name out, so saving an
             // unchanged name is allowed.
-            if (this.NameIsExised(this.CurrentUserInfo, group.Name, true))
+            if (this.NameIsExisted(this.CurrentUserInfo, group.Name, true))
             {
                 // 该组名已经存在！
                 throw new BusinessException(UILang.CrmIm.MessageGroup_NameIsExisted);
@@ -148,7 +148,7 @@ namespace ZalvoLio.PubBusiness.Message
         /// <param name="CurrentUserInfo">当前登录用户</param>
         /// <param name="groupName">组名</param>
         /// <returns>存在返回True,否则返回False</returns>
-        private bool NameIsExised(LoginUserInfo CurrentUserInfo, string groupName)
+        private bool NameIsExisted(LoginUserInfo CurrentUserInfo, string groupName)
         {
             return new ZalvoLio.PubBusiness.Message.MessageGroupManagerDAL().SelectItemByName(CurrentUserInfo.TypeID, groupName, false).Rows.Count > 0;
         }
@@ -160,7 +160,7 @@ namespace ZalvoLio.PubBusiness.Message
         /// <param name="groupName">组名</param>
         /// <param name="exOldName">是否排除旧组名</param>
         /// <returns>存在返回True,否则返回False</returns>
-        private bool NameIsExised(LoginUserInfo CurrentUserInfo, string groupName, bool exOldName)
+        private bool NameIsExisted(LoginUserInfo CurrentUserInfo, string groupName, bool exOldName)
         {
             return new ZalvoLio.PubBusiness.Message.MessageGroupManagerDAL().SelectItemByName(CurrentUserInfo.TypeID, groupName, exOldName).Rows.Count > 0;
         }
