@@ -321,7 +321,7 @@ namespace ZalvoLio.PubBusiness.Message
                 if (resultDS != null && group.OperatorList != null)
                 {
                     //解析出需要添加的人员列表
-                    List<string> typeIDs = new List<string>();
+                    List<string> addTypeIDs = new List<string>();
                     //解析出需要删除的人员列表
                     List<string> delTypeIDs = new List<string>();
 
@@ -341,7 +341,7 @@ namespace ZalvoLio.PubBusiness.Message
                     {
                         if (resultDS.Tables[0].Select("EmployeeTypeID='" + c.TypeID + "'").Length == 0)
                         {
-                            typeIDs.Add(c.TypeID);
+                            addTypeIDs.Add(c.TypeID);
                         }
                     }
 
@@ -359,9 +359,9 @@ namespace ZalvoLio.PubBusiness.Message
                     }
 
                     //添加人员
-                    if (typeIDs.Count > 0)
+                    if (addTypeIDs.Count > 0)
                     {
-                        for (int i = 0; i < typeIDs.Count; i++)
+                        for (int i = 0; i < addTypeIDs.Count; i++)
                         {
                             valuesSb.AppendFormat(
                             "insert into CRM_MesgGroupCoEmployee (GroupID,EmployeeTypeID) values(@GroupID,@addTypeID{0});", i);
@@ -385,11 +385,11 @@ namespace ZalvoLio.PubBusiness.Message
                                 }
                             }
                             //添加人员参数
-                            if (typeIDs.Count > 0)
+                            if (addTypeIDs.Count > 0)
                             {
-                                for (int i = 0; i < typeIDs.Count; i++)
+                                for (int i = 0; i < addTypeIDs.Count; i++)
                                 {
-                                    DbInstance.AddInParameter(cmd, string.Format("addTypeID{0}", i), DbType.String, typeIDs[i]);
+                                    DbInstance.AddInParameter(cmd, string.Format("addTypeID{0}", i), DbType.String, addTypeIDs[i]);
                                 }
                             }
                             DbInstance.AddInParameter(cmd, "GroupID", DbType.Int32, group.ID);
