@@ -184,7 +184,7 @@ namespace ZalvoLio.PubBusiness.Message
                     // Any nonzero value counts as admin; a database null would fail to parse and
                     // end up as ProgramException.
                     int IsAdmin = int.Parse(DbInstance.GetParameterValue(dbCommand, "@IsAdmin").ToString());
-                    return IsAdmin == 0 ? false : true;
+                    return IsAdmin != 0;
                 }
             }
             catch (DbException e)
