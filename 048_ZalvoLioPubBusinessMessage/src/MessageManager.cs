@@ -257,7 +257,7 @@ namespace ZalvoLio.PubBusiness.Message
                     // Batching keeps each InsertMessage call to at most 300 receivers.
                     tmp.AddRange(tos.Skip(j * 300).Take(300));
 
-                    List<string> tmpReceiverTypeIDs = tmp.Cast<MsgRecieverInfo>()
+                    List<string> tmpReceiverTypeIDs = tmp
                                                                .Select(item => item.TypeID).ToList();
 
                     // The data layer returns the new message IDs joined by '|', in the same order
@@ -265,7 +265,7 @@ namespace ZalvoLio.PubBusiness.Message
                     // position, so that order must be kept.
                     string[] msgIDs = dal.InsertMessage(msg, tmpReceiverTypeIDs).Split('|');
 
-                    LoginUserInfo _LoginUserInfo = null;
+                    LoginUserInfo onlineReceiver = null;
 
                     for (int i = 0; i < msgIDs.Length; i++)
                     {
@@ -275,7 +275,7 @@ namespace ZalvoLio.PubBusiness.Message
                         {
                             // Only a browser login counts as online here. A receiver logged in any
                             // other way goes down the SMS branch.
-                            _LoginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.PCWeb);
+                            onlineReceiver = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.PCWeb);
                             // Each receiver gets its own copy so that ID and receiver fields are
                             // not shared between receivers.
                             CrmImMessageInfo imMsg = new CrmImMessageInfo(msg);
@@ -284,11 +284,11 @@ namespace ZalvoLio.PubBusiness.Message
                             imMsg.ReceiverTypeID = tmp[i].TypeID;
 
 
-                            if (_LoginUserInfo != null)
+                            if (onlineReceiver != null)
                             {
                                 // The message is already stored, so WriteMessage only affects live
                                 // delivery.
-                                WriteMessage(_LoginUserInfo, imMsg);
+                                WriteMessage(onlineReceiver, imMsg);
                             }
                             else if (SendSmsAtOffline)
                             {
@@ -971,49 +971,49 @@ namespace ZalvoLio.PubBusiness.Message
         /// </summary>
         public virtual bool IsSMSSendOfflineForAuditor(CrmBizObjectType bizObj)
         { 
-           var enableContractIsSendSMSForAuditor = false;
+           var enableSendSMSForAuditor = false;
             switch (bizObj)
             {
                case CrmBizObjectType.Expend:
-                   enableContractIsSendSMSForAuditor = SystemConfigManager.Create<FeeConfigInfo>(true).FeeSignSMS;
+                   enableSendSMSForAuditor = SystemConfigManager.Create<FeeConfigInfo>(true).FeeSignSMS;
                    break;
                case CrmBizObjectType.Price:
-                   enableContractIsSendSMSForAuditor = SystemConfigManager.Create<PriceConfigInfo>(true).PriceSignSMS;
+                   enableSendSMSForAuditor = SystemConfigManager.Create<PriceConfigInfo>(true).PriceSignSMS;
                    break;
                case CrmBizObjectType.Contract:
-                   enableContractIsSendSMSForAuditor = SystemConfigManager.Create<ContractConfigInfo>(true).ContractSignSMS;
+                   enableSendSMSForAuditor = SystemConfigManager.Create<ContractConfigInfo>(true).ContractSignSMS;
                    break;
                case CrmBizObjectType.Activity:
-                   enableContractIsSendSMSForAuditor = SystemConfigManager.Create<ActivityConfigInfo>(true).ActivitySignSMS;
+                   enableSendSMSForAuditor = SystemConfigManager.Create<ActivityConfigInfo>(true).ActivitySignSMS;
                    break;
                case CrmBizObjectType.Task:
-                   enableContractIsSendSMSForAuditor = SystemConfigManager.Create<ActionConfigInfo>(true).TaskSignSMS;
+                   enableSendSMSForAuditor = SystemConfigManager.Create<ActionConfigInfo>(true).TaskSignSMS;
                    break;
                 case CrmBizObjectType.BBS:
-                    enableContractIsSendSMSForAuditor = SystemConfigManager.Create<BbsConfigInfo>(true).BBSSignSMS;
+                    enableSendSMSForAuditor = SystemConfigManager.Create<BbsConfigInfo>(true).BBSSignSMS;
                     break;
                 case CrmBizObjectType.StorageInBill:
-                    enableContractIsSendSMSForAuditor = SystemConfigManager.Create<StorageInBillConfigInfo>(true).StorageInBillSignSMS;
+                    enableSendSMSForAuditor = SystemConfigManager.Create<StorageInBillConfigInfo>(true).StorageInBillSignSMS;
                     break;
                 case CrmBizObjectType.StorageOutBill:
-                    enableContractIsSendSMSForAuditor = SystemConfigManager.Create<StorageOutBillConfigInfo>(true).StorageOutBillSignSMS;
+                    enableSendSMSForAuditor = SystemConfigManager.Create<StorageOutBillConfigInfo>(true).StorageOutBillSignSMS;
                     break;
                 case CrmBizObjectType.CarUseApply:
-                    enableContractIsSendSMSForAuditor = SystemConfigManager.Create<CarUseApplyConfigInfo>(true).CarUseApplySignSMS;
+                    enableSendSMSForAuditor = SystemConfigManager.Create<CarUseApplyConfigInfo>(true).CarUseApplySignSMS;
                     break;
                 case CrmBizObjectType.CarMaintain:
-                    enableContractIsSendSMSForAuditor = SystemConfigManager.Create<CarMaintainConfigInfo>(true).CarMaintainSignSMS;
+                    enableSendSMSForAuditor = SystemConfigManager.Create<CarMaintainConfigInfo>(true).CarMaintainSignSMS;
                     break;
                 case CrmBizObjectType.WorkFlow:
-                    enableContractIsSendSMSForAuditor = SystemConfigManager.Create<WorkFlowConfigInfo>(true).WorkFlowSignSMS;
+                    enableSendSMSForAuditor = SystemConfigManager.Create<WorkFlowConfigInfo>(true).WorkFlowSignSMS;
                     break;
                 case CrmBizObjectType.WorkLeave:
                 case CrmBizObjectType.TempWorkLeave:
                 case CrmBizObjectType.WorkTravel:
-                    enableContractIsSendSMSForAuditor = SystemConfigManager.Create<WorkLeaveConfigInfo>(true).WorkLeaveSignSMS;
+                    enableSendSMSForAuditor = SystemConfigManager.Create<WorkLeaveConfigInfo>(true).WorkLeaveSignSMS;
                     break;
             }
-            return enableContractIsSendSMSForAuditor;
+            return enableSendSMSForAuditor;
         }
 
         /// <summary>
@@ -1022,49 +1022,49 @@ namespace ZalvoLio.PubBusiness.Message
         /// </summary>
         public virtual bool IsSMSSendOfflineForReceiver(CrmBizObjectType bizObj)
         {
-            var enableContractIsSendSMSForReceiver = false;
+            var enableSendSMSForReceiver = false;
             switch (bizObj)
             {
                 case CrmBizObjectType.Expend:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<FeeConfigInfo>(true).FeeRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<FeeConfigInfo>(true).FeeRecSMS;
                     break;
                 case CrmBizObjectType.Price:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<PriceConfigInfo>(true).PriceRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<PriceConfigInfo>(true).PriceRecSMS;
                     break;
                 case CrmBizObjectType.Contract:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<ContractConfigInfo>(true).ContractRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<ContractConfigInfo>(true).ContractRecSMS;
                     break;
                 case CrmBizObjectType.Activity:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<ActivityConfigInfo>(true).ActivityRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<ActivityConfigInfo>(true).ActivityRecSMS;
                     break;
                 case CrmBizObjectType.Task:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<ActionConfigInfo>(true).TaskRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<ActionConfigInfo>(true).TaskRecSMS;
                     break;
                 case CrmBizObjectType.BBS:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<BbsConfigInfo>(true).BBSRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<BbsConfigInfo>(true).BBSRecSMS;
                     break;
                 case CrmBizObjectType.StorageInBill:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<StorageInBillConfigInfo>(true).StorageInBillRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<StorageInBillConfigInfo>(true).StorageInBillRecSMS;
                     break;
                 case CrmBizObjectType.StorageOutBill:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<StorageOutBillConfigInfo>(true).StorageOutBillRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<StorageOutBillConfigInfo>(true).StorageOutBillRecSMS;
                     break;
                 case CrmBizObjectType.CarUseApply:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<CarUseApplyConfigInfo>(true).CarUseApplyRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<CarUseApplyConfigInfo>(true).CarUseApplyRecSMS;
                     break;
                 case CrmBizObjectType.CarMaintain:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<CarMaintainConfigInfo>(true).CarMaintainRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<CarMaintainConfigInfo>(true).CarMaintainRecSMS;
                     break;
                 case CrmBizObjectType.WorkFlow:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<WorkFlowConfigInfo>(true).WorkFlowWriteSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<WorkFlowConfigInfo>(true).WorkFlowWriteSMS;
                     break;
                 case CrmBizObjectType.WorkLeave:
                 case CrmBizObjectType.TempWorkLeave:
                 case CrmBizObjectType.WorkTravel:
-                    enableContractIsSendSMSForReceiver = SystemConfigManager.Create<WorkLeaveConfigInfo>(true).WorkLeaveRecSMS;
+                    enableSendSMSForReceiver = SystemConfigManager.Create<WorkLeaveConfigInfo>(true).WorkLeaveRecSMS;
                     break;
             }
-            return enableContractIsSendSMSForReceiver;
+            return enableSendSMSForReceiver;
         }
 
         /// <summary>
@@ -1095,8 +1095,7 @@ namespace ZalvoLio.PubBusiness.Message
 
         public static List<CrmImMsgNumInfo> CheckUserExistsNoReadMsgNumber(string UserTypeid, MessageType messageType, string MessageSourceType)
         {
-            List<CrmImMsgNumInfo> list = new List<CrmImMsgNumInfo>();
-            list = new MessageManagerDAL().CheckUserExistsNoReadMessageNumber(UserTypeid, messageType, MessageSourceType);
+            List<CrmImMsgNumInfo> list = new MessageManagerDAL().CheckUserExistsNoReadMessageNumber(UserTypeid, messageType, MessageSourceType);
             return list; 
         }
 
@@ -1225,9 +1224,9 @@ namespace ZalvoLio.PubBusiness.Message
 
                 List<int> noReadIds = new List<int>();
 
-                int arecordCount = 0;
+                int recordCount = 0;
 
-                DataTable dt = dal.SelectMobileMessageDetailDataList(currentUser.TypeID, parentId, MessageSourceType, pageIndex, pageSize, out arecordCount);
+                DataTable dt = dal.SelectMobileMessageDetailDataList(currentUser.TypeID, parentId, MessageSourceType, pageIndex, pageSize, out recordCount);
 
                 MessageHelper helper = new MessageHelper();
 
@@ -1266,7 +1265,7 @@ namespace ZalvoLio.PubBusiness.Message
                 }
                 return new ListAndTotalCount<MobileMessageInfo>()
                 {
-                    TotalCount = arecordCount,
+                    TotalCount = recordCount,
                     List = msgList
                 };
 
@@ -1356,7 +1355,7 @@ namespace ZalvoLio.PubBusiness.Message
 
                 List<MsgRecieverInfo> tmp = new List<MsgRecieverInfo>();
 
-                string  sb ="";
+                string  newMsgIDs ="";
 
 
                 int nSubLen = tos.Count % 300 == 0 ? tos.Count / 300 : tos.Count / 300 + 1;
@@ -1366,35 +1365,35 @@ namespace ZalvoLio.PubBusiness.Message
                     tmp.Clear();
                     tmp.AddRange(tos.Skip(j * 300).Take(300));
 
-                    List<string> tmpReceiverTypeIDs = tmp.Cast<MsgRecieverInfo>()
+                    List<string> tmpReceiverTypeIDs = tmp
                                                                .Select(item => item.TypeID).ToList();
 
                     // The order of the returned IDs must match tmp, as in Send.
                     string[] msgIDs = dal.InsertMessage(msg, tmpReceiverTypeIDs).Split('|');
 
-                    LoginUserInfo _LoginUserInfo = null;
+                    LoginUserInfo onlineReceiver = null;
 
                     for (int i = 0; i < msgIDs.Length; i++)
                     {
                         if (tmp[i].ReceiveMsg)
                         {
-                            _LoginUserInfo = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.PCWeb);
+                            onlineReceiver = OnlineUserManager.Instance.GetUserByTypeID(tmp[i].TypeID, LoginStyle.PCWeb);
                             CrmImMessageInfo imMsg = new CrmImMessageInfo(msg);
                             imMsg.ID = int.Parse(msgIDs[i]);
                             imMsg.ReceiverName = tmp[i].Name;
                             imMsg.ReceiverTypeID = tmp[i].TypeID;
 
-                            if (_LoginUserInfo != null)
+                            if (onlineReceiver != null)
                             {
-                                WriteMessage(_LoginUserInfo, imMsg);
+                                WriteMessage(onlineReceiver, imMsg);
                             }
                             // Builds the same "id|id|" form as Send, with a trailing separator.
-                            sb = sb + msgIDs[i]+"|";
+                            newMsgIDs = newMsgIDs + msgIDs[i]+"|";
                         }
                     }
                 }
 
-                result.NewMsgIDS = sb.ToString();
+                result.NewMsgIDS = newMsgIDs;
             }
             catch (CrmCustomException cex)
             {
@@ -1420,8 +1419,6 @@ namespace ZalvoLio.PubBusiness.Message
         /// <returns></returns>
         public CrmImMessageInfo UpdateMessageDownLoadState(int ID, string msgContent, string SourceTypeID, bool oldDownLoadState)
         {
-            CrmMsgSendResult result = new CrmMsgSendResult();
-
             try
             {
                 // The returned row, if any, becomes the updated message. No row gives null.
