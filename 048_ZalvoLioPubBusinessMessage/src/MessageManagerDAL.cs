@@ -126,14 +126,14 @@ namespace ZalvoLio.PubBusiness.Message
                 }
                 else 
                 {
-                    msgAmountBase = string.Format(@"
+                    msgAmountBase = @"
                         SET NOCOUNT ON;
                         SELECT SenderTypeID,COUNT(1) AS NotReadMsgCount
                         INTO #MsgAmount
                         FROM dbo.CRM_MessageNoRead 
                         WHERE ReceiverTypeID=@employeeID AND Source='User' AND [Type]='Normal'
                         GROUP BY SenderTypeID
-                    ");
+                    ";
                 }
 
                 if (groupID.HasValue)
@@ -723,29 +723,29 @@ namespace ZalvoLio.PubBusiness.Message
         {
             try
             {
-                var returnSB = new StringBuilder(1024);
-                returnSB.Append("<Root>");
+                var msgXml = new StringBuilder(1024);
+                msgXml.Append("<Root>");
 
                 if (!msg.BeginSendTime.HasValue) { msg.BeginSendTime = DateTime.Now; }
                 foreach (string TypeID in receiverTypeIDs)
                 {
-                    returnSB.AppendFormat(@"<Msg SenderTypeID=""{0}"" SenderName=""{1}"" ReceiverTypeID=""{2}"" SourceType=""{3}"" SourceTypeID=""{4}"" BeginDate=""{5}""></Msg>"
+                    msgXml.AppendFormat(@"<Msg SenderTypeID=""{0}"" SenderName=""{1}"" ReceiverTypeID=""{2}"" SourceType=""{3}"" SourceTypeID=""{4}"" BeginDate=""{5}""></Msg>"
                         , msg.SenderTypeID.XmlEncode(), msg.SenderName.XmlEncode(), TypeID.XmlEncode()
                         , msg.SourceType.ToString().XmlEncode(), (string.IsNullOrEmpty(msg.SourceTypeID) ? TypeID : msg.SourceTypeID).XmlEncode()
                         , msg.BeginSendTime.Value.ToString("s", System.Globalization.CultureInfo.InvariantCulture).XmlEncode());
                 }
-                returnSB.Append("</Root>");
+                msgXml.Append("</Root>");
 
 
                 using (DbCommand dbCmd = DbInstance.GetStoredProcCommand("spCRM_MsgInsert_ForCRMNET"))
                 {
                     DbInstance.AddInParameter(dbCmd, "Msg", DbType.String, msg.Content);
                     DbInstance.AddInParameter(dbCmd, "MsgType", DbType.String, msg.MsgType.HasValue ? msg.MsgType.Value.ToString() : MessageType.Normal.ToString());
-                    DbInstance.AddInParameter(dbCmd, "XMLSTRING", DbType.String, returnSB.ToString());
+                    DbInstance.AddInParameter(dbCmd, "XMLSTRING", DbType.String, msgXml.ToString());
                     DbInstance.AddInParameter(dbCmd, "subject", DbType.String, msg.Subject);
                     DbInstance.AddInParameter(dbCmd, "MessageSourceType", DbType.String, msg.SourceType.ToString());
                     DbInstance.AddInParameter(dbCmd, "IMMessageType", DbType.Int32, (int)msg.IMMessageType.Value);
-                    DbInstance.AddInParameter(dbCmd, "GroupId", DbType.String, string.IsNullOrEmpty(msg.GroupId) ? "" : msg.GroupId.ToString());
+                    DbInstance.AddInParameter(dbCmd, "GroupId", DbType.String, string.IsNullOrEmpty(msg.GroupId) ? "" : msg.GroupId);
                     DbInstance.AddInParameter(dbCmd, "IsDownLoad", DbType.Boolean, msg.IsDownLoad);
 
                     var returnVal = DbInstance.ExecuteScalar(dbCmd);
