@@ -619,8 +619,8 @@ namespace ZalvoLio.PubBusiness.Message
 
                 // The bulk-SMS special right is checked for the current user. Only NoAccess blocks
                 // sending; any other right level is allowed through.
-                RightManager logicRManager = new RightManager(currentuser );
-                SpecialRightType sp = logicRManager.GetSpecialRight(RightModuleSpecialType.群发短信权限);
+                RightManager rightManager = new RightManager(currentuser );
+                SpecialRightType sp = rightManager.GetSpecialRight(RightModuleSpecialType.群发短信权限);
                 if (sp == SpecialRightType.NoAccess)
                 {
                     throw new BusinessException(ZalvoLio.Common.Resources.UILang.SMS.SENDSMS_NORIGHT);
@@ -642,7 +642,7 @@ namespace ZalvoLio.PubBusiness.Message
                 }
 
                 var _smsServiceProvider = GetSmsServiceProvider();
-                List<string> sucessLst = new List<string>();
+                List<string> successLst = new List<string>();
                 List<ListItem> retLst = new List<ListItem>();
                 
                 // Only the first message's content decides the send path. If it contains any
@@ -677,12 +677,12 @@ namespace ZalvoLio.PubBusiness.Message
                         {
                             // Messages marked as tenant marketing pass 1 to the provider; unmarked
                             // or null flags pass 0.
-                            int isPullBlack = o.IsTenentMarketSms != null && o.IsTenentMarketSms.Value == true ? 1 : 0;
+                            int smsType = o.IsTenentMarketSms != null && o.IsTenentMarketSms.Value == true ? 1 : 0;
 
                            string retMsg;
                             var isSent = _smsServiceProvider.SendSMS(config.TengXunAppId, config.TengXunAppKey,
                                 new SMSTelnumber() { phone = o.ReceiverMobile }, o.Content,
-                               out retMsg, isPullBlack);
+                               out retMsg, smsType);
                             if (!isSent)
                             {
                                 retLst.Add(new ListItem()
@@ -693,7 +693,7 @@ namespace ZalvoLio.PubBusiness.Message
                             }
                             else
                             {
-                                sucessLst.Add(o.ReceiverMobile);
+                                successLst.Add(o.ReceiverMobile);
                             }
                         }
                         else 
@@ -712,7 +712,7 @@ namespace ZalvoLio.PubBusiness.Message
                             }
                             else
                             {
-                                sucessLst.Add(o.ReceiverMobile);
+                                successLst.Add(o.ReceiverMobile);
                             }
                         }
                     }
@@ -745,7 +745,7 @@ namespace ZalvoLio.PubBusiness.Message
                         {
                             // On success, every number in the batch counts as sent, and all of the
                             // messages are written to history.
-                            sucessLst = mobiles;
+                            successLst = mobiles;
                         }
                     }
                     else
@@ -765,18 +765,18 @@ namespace ZalvoLio.PubBusiness.Message
                         }
                         else
                         {
-                            sucessLst = mobiles;
+                            successLst = mobiles;
                         }
                     }
                 }
 
                 // If nothing was sent, no history insert is attempted.
-                if (sucessLst != null && sucessLst.Count > 0)
+                if (successLst != null && successLst.Count > 0)
                 {
                     // History is written only for messages whose number is in the success list.
                     // The match is by mobile number, so every message sharing a successful number
                     // is inserted. Failed numbers are returned to the caller instead.
-                    DAL.InsertSms(sms.Where(o => sucessLst.Contains(o.ReceiverMobile)).ToList());
+                    DAL.InsertSms(sms.Where(o => successLst.Contains(o.ReceiverMobile)).ToList());
                 }
 
                 // The returned list holds only failures, pairing each number (or a placeholder
