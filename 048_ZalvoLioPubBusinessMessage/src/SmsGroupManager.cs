@@ -193,10 +193,10 @@ namespace ZalvoLio.PubBusiness.Message
         /// <returns></returns>
         private bool NameIsExist(string name, int? oldID)
         {
-            var tmpobj = new SmsGroupManagerDAL();
+            var dal = new SmsGroupManagerDAL();
             var currType = CurrentUserInfo.TypeID;
-            var lst = tmpobj.SelectName(currType, name, oldID);
-            return lst;
+            var exists = dal.SelectName(currType, name, oldID);
+            return exists;
         }
 
         #endregion 统一逻辑
