@@ -183,8 +183,8 @@ namespace ZalvoLio.PubBusiness.Message
                     }
                     DbInstance.AddInParameter(cmd, "@name", DbType.String, Name);
                     DbInstance.AddInParameter(cmd, "@SMSmsgGroupOwner", DbType.String, CurrentTypeID);
-                    var ds = DbInstance.ExecuteDataSet(cmd).Tables[0];
-                    if (ds != null && ds.Rows.Count > 0)
+                    var dt = DbInstance.ExecuteDataSet(cmd).Tables[0];
+                    if (dt != null && dt.Rows.Count > 0)
                     {
                         return true;
                     }
