@@ -71,8 +71,8 @@ namespace ZalvoLio.PubBusiness.Message
             }
             // The provider call takes the marketing flag as an int. A null IsTenentMarketSms
             // counts as 0, the same as false.
-            int isIntType = template.IsTenentMarketSms.HasValue && template.IsTenentMarketSms.Value ? 1 : 0;
-            ZalvoLio.Frame.SMSService.AddSMSTemplateResult ret = ZalvoLio.Frame.SMSService.TencentSMS.AddSMSTemplate(smsConfig.TengXunAppId, smsConfig.TengXunAppKey, template.TenentTempContent, isIntType);
+            int smsType = template.IsTenentMarketSms.HasValue && template.IsTenentMarketSms.Value ? 1 : 0;
+            ZalvoLio.Frame.SMSService.AddSMSTemplateResult ret = ZalvoLio.Frame.SMSService.TencentSMS.AddSMSTemplate(smsConfig.TengXunAppId, smsConfig.TengXunAppKey, template.TenentTempContent, smsType);
             if (ret.result == 0)//如果审核提交成功，保存腾讯云短信模板Id
             {
                 // A result of 0 with no data is treated as a failure, because there is no id that
@@ -113,7 +113,7 @@ namespace ZalvoLio.PubBusiness.Message
                 {
                     throw new Exception("腾讯云短信模板修改失败!腾讯云短信账户不能为空！");//模板的提交审核接口
                 }
-                int isIntType = template.IsTenentMarketSms.HasValue && template.IsTenentMarketSms.Value ? 1 : 0;
+                int smsType = template.IsTenentMarketSms.HasValue && template.IsTenentMarketSms.Value ? 1 : 0;
                 // With no Tencent id yet, the else branch submits the content as a new template
                 // without deleting anything.
                 if (template.TenentTempId.HasValue)//如果可以去腾讯云修改模板内容
@@ -123,7 +123,7 @@ namespace ZalvoLio.PubBusiness.Message
                     ZalvoLio.Frame.SMSService.SMSTemplateResult result = ZalvoLio.Frame.SMSService.TencentSMS.DelSMSTemplate(smsConfig.TengXunAppId, smsConfig.TengXunAppKey, new List<int>() { template.TenentTempId.Value });
                     if (result.result == 0)
                     {
-                        ZalvoLio.Frame.SMSService.AddSMSTemplateResult ret = ZalvoLio.Frame.SMSService.TencentSMS.AddSMSTemplate(smsConfig.TengXunAppId, smsConfig.TengXunAppKey, template.TenentTempContent, isIntType);
+                        ZalvoLio.Frame.SMSService.AddSMSTemplateResult ret = ZalvoLio.Frame.SMSService.TencentSMS.AddSMSTemplate(smsConfig.TengXunAppId, smsConfig.TengXunAppKey, template.TenentTempContent, smsType);
                         if (ret.result == 0)//如果审核提交成功，保存腾讯云短信模板Id
                         {
                             if (ret.data != null)
@@ -153,7 +153,7 @@ namespace ZalvoLio.PubBusiness.Message
                     // check is always true and the final throw in this branch is never reached.
                     if (template.TemplateCoObject.HasValue)
                     {
-                        ZalvoLio.Frame.SMSService.AddSMSTemplateResult ret = ZalvoLio.Frame.SMSService.TencentSMS.AddSMSTemplate(smsConfig.TengXunAppId, smsConfig.TengXunAppKey, template.TenentTempContent, isIntType);
+                        ZalvoLio.Frame.SMSService.AddSMSTemplateResult ret = ZalvoLio.Frame.SMSService.TencentSMS.AddSMSTemplate(smsConfig.TengXunAppId, smsConfig.TengXunAppKey, template.TenentTempContent, smsType);
                         if (ret.result == 0)//如果审核提交成功，保存腾讯云短信模板Id
                         {
                             if (ret.data != null)
