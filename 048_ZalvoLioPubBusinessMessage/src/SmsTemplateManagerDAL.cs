@@ -70,7 +70,7 @@ namespace ZalvoLio.PubBusiness.Message
         {
             try
             {
-                string fetchUserSelect;
+                string updateSql;
                 if (item.TemplateCoObject.HasValue)
                 {
                     
@@ -83,14 +83,14 @@ namespace ZalvoLio.PubBusiness.Message
                     {
                         // This upsert does not write IsTenentMarketSms, and the insert branch does
                         // not return a new ID.
-                        fetchUserSelect = @"IF EXISTS(SELECT 1 FROM CRM_MobileMsgTemp WHERE TempCoObject=@TempCoObject)
+                        updateSql = @"IF EXISTS(SELECT 1 FROM CRM_MobileMsgTemp WHERE TempCoObject=@TempCoObject)
 	                                UPDATE CRM_MobileMsgTemp 
                                         SET TempName=@TempName,TempContent=@TempContent,TenentTempId=@TenentTempId,TenentTempContent=@TenentTempContent 
                                         WHERE TempCoObject=@TempCoObject
                                ELSE
 	                                INSERT CRM_MobileMsgTemp(EmployeeTypeID,TempName,TempContent,TempCoObject,TenentTempId,TenentTempContent)
 					                                VALUES(@EmployeeTypeID,@TempName,@TempContent,@TempCoObject,@TenentTempId,@TenentTempContent)";
-                        using (DbCommand command = DbInstance.GetSqlStringCommand(fetchUserSelect))
+                        using (DbCommand command = DbInstance.GetSqlStringCommand(updateSql))
                         {
                             DbInstance.AddInParameter(command, "EmployeeTypeID", DbType.String, item.EmployeeTypeID);
                             // A null name becomes an empty string on the upsert path only. The
@@ -109,8 +109,8 @@ namespace ZalvoLio.PubBusiness.Message
                 
                  // SMS_OTHER, SMS_TITLE, SMS_API and a null object all update the row by ID.
                  // TempCoObject stays as it is on this path.
-                 fetchUserSelect = "Update CRM_MobileMsgTemp set [EmployeeTypeID]=@EmployeeTypeID,[TempName]=@TempName,[TempContent]=@TempContent,[TenentTempId]=@TenentTempId,[TenentTempContent]=@TenentTempContent,[IsTenentMarketSms]=@IsTenentMarketSms where ID=@ID";
-                using (DbCommand command = DbInstance.GetSqlStringCommand(fetchUserSelect))
+                 updateSql = "Update CRM_MobileMsgTemp set [EmployeeTypeID]=@EmployeeTypeID,[TempName]=@TempName,[TempContent]=@TempContent,[TenentTempId]=@TenentTempId,[TenentTempContent]=@TenentTempContent,[IsTenentMarketSms]=@IsTenentMarketSms where ID=@ID";
+                using (DbCommand command = DbInstance.GetSqlStringCommand(updateSql))
                 {
                     DbInstance.AddInParameter(command, "ID", DbType.String, item.ID);
                     DbInstance.AddInParameter(command, "EmployeeTypeID", DbType.String, item.EmployeeTypeID);
