@@ -460,8 +460,8 @@ namespace ZalvoLio.Business.SalesManage
             {
                 // The highest stage is judged by ID, not bonus, among non-deleted stages marked
                 // IsAlert.
-                string qury = "SELECT  ID  FROM [CRM_SalesStatus] WHERE [IsDeleted] = 0 and IsAlert=1 AND CoSalesTaskStyleTypeID=@CoSalesTaskStyleTypeID order by id desc";
-                using (DbCommand dbComm = DbInstance.GetSqlStringCommand(qury))
+                string query = "SELECT  ID  FROM [CRM_SalesStatus] WHERE [IsDeleted] = 0 and IsAlert=1 AND CoSalesTaskStyleTypeID=@CoSalesTaskStyleTypeID order by id desc";
+                using (DbCommand dbComm = DbInstance.GetSqlStringCommand(query))
                 {
                     DbInstance.AddInParameter(dbComm, "@CoSalesTaskStyleTypeID", DbType.String, salesTaskStyleTypeID);
                     DataTable dt = DbInstance.ExecuteDataSet(dbComm).Tables[0];
@@ -504,12 +504,12 @@ namespace ZalvoLio.Business.SalesManage
             {
                 // If the type has no non-deleted stages, max(ID) is NULL, the comparison is not
                 // true, and 0 is returned. A deleted stage therefore never counts as the highest.
-                string qury = @"if @statusid=(SELECT  max(ID)  FROM [CRM_SalesStatus] WHERE [IsDeleted] = 0 AND CoSalesTaskStyleTypeID=@CoSalesTaskStyleTypeID)
+                string query = @"if @statusid=(SELECT  max(ID)  FROM [CRM_SalesStatus] WHERE [IsDeleted] = 0 AND CoSalesTaskStyleTypeID=@CoSalesTaskStyleTypeID)
                                 select 1
                                else
                                 select 0
                             ";
-                using (DbCommand dbComm = DbInstance.GetSqlStringCommand(qury))
+                using (DbCommand dbComm = DbInstance.GetSqlStringCommand(query))
                 {
                     DbInstance.AddInParameter(dbComm, "@CoSalesTaskStyleTypeID", DbType.String, salesTaskStyleTypeID);
                     DbInstance.AddInParameter(dbComm, "@statusid", DbType.Int32, statusid);
