@@ -253,7 +253,7 @@ namespace ZalvoLio.Business.SalesManage
                 {
                     DbInstance.AddInParameter(comm, "@typeId", DbType.String, typeId.ReplaceSqlInjectChar());
                     // GatherType 1 limits both payment subtotals to sales payments.
-                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, 1);
+                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, (int)GatherType.SalesRecord);
                     return DbInstance.ExecuteDataSet(comm).Tables[0];
                 }
             }
@@ -320,7 +320,7 @@ namespace ZalvoLio.Business.SalesManage
                     DbInstance.AddInParameter(comm, "@deliveryDate", DbType.String, deliveryDate);
                     DbInstance.AddInParameter(comm, "@linkManTypeID", DbType.String, linkManTypeID);
                     DbInstance.AddInParameter(comm, "@typeId", DbType.String, typeId);
-                    this.DbInstance.ExecuteNonQuery(comm).ToString();
+                    this.DbInstance.ExecuteNonQuery(comm);
                 }
             }
             catch (CrmCustomException) { throw; }
@@ -345,7 +345,7 @@ namespace ZalvoLio.Business.SalesManage
                     // The date is sent as a string and converted by the database.
                     DbInstance.AddInParameter(comm, "@getMoneyDate", DbType.String, getMoneyDate);
                     DbInstance.AddInParameter(comm, "@typeId", DbType.String, typeId);
-                    this.DbInstance.ExecuteNonQuery(comm).ToString();
+                    this.DbInstance.ExecuteNonQuery(comm);
                 }
             }
             catch (CrmCustomException) { throw; }
@@ -485,8 +485,8 @@ namespace ZalvoLio.Business.SalesManage
                 using (DbCommand comm = this.DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(comm, "@typeId", DbType.String, typeId);
-                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, 1);
-                    this.DbInstance.ExecuteNonQuery(comm).ToString();
+                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, (int)GatherType.SalesRecord);
+                    this.DbInstance.ExecuteNonQuery(comm);
                 }
             }
             catch (CrmCustomException) { throw; }
@@ -519,8 +519,8 @@ namespace ZalvoLio.Business.SalesManage
                 using (DbCommand comm = this.DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(comm, "@typeId", DbType.String, typeId);
-                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, 1);
-                    this.DbInstance.ExecuteNonQuery(comm).ToString();
+                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, (int)GatherType.SalesRecord);
+                    this.DbInstance.ExecuteNonQuery(comm);
                 }
             }
             catch (CrmCustomException) { throw; }
@@ -717,7 +717,7 @@ namespace ZalvoLio.Business.SalesManage
                     // here. When no row matches it yields null rather than DBNull, and
                     // Convert.ToDecimal(null) returns 0.
                     object oPayMoney = this.DbInstance.ExecuteScalar(comm);
-                    return oPayMoney == DBNull.Value ? null : new decimal?(Convert.ToDecimal(oPayMoney));
+                    return oPayMoney == DBNull.Value ? null : Convert.ToDecimal(oPayMoney);
                 }
             }
             catch (CrmCustomException) { throw; }
@@ -743,7 +743,7 @@ namespace ZalvoLio.Business.SalesManage
                 using (DbCommand comm = this.DbInstance.GetSqlStringCommand(strSql))
                 {
                     DbInstance.AddInParameter(comm, "CoSaleRegisterTypeID", DbType.String, salesRegisterTypeID.ReplaceSqlInjectChar());
-                    DbInstance.AddInParameter(comm, "GatherType", DbType.Int32, 1);
+                    DbInstance.AddInParameter(comm, "GatherType", DbType.Int32, (int)GatherType.SalesRecord);
                     return DbInstance.ExecuteDataSet(comm).Tables[0];
                 }
             }
@@ -832,7 +832,7 @@ namespace ZalvoLio.Business.SalesManage
                     // The amount is sent as Double, so the SQL arithmetic on PayMoney and ArMoney
                     // receives a floating-point value.
                     DbInstance.AddInParameter(comm, "@nGetMoney", DbType.Double, moneyLogInfo.nGetMoney);
-                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, 1);
+                    DbInstance.AddInParameter(comm, "@GatherType", DbType.Int32, (int)GatherType.SalesRecord);
                     DbInstance.ExecuteNonQuery(comm);
                 }
             }
@@ -1129,18 +1129,18 @@ namespace ZalvoLio.Business.SalesManage
                     if (iEnd > returnCount) iEnd = returnCount;
                     // Clone copies only the schema, which lets ImportRow keep the source columns
                     // and values without touching dsAll.
-                    DataTable dsBak = dsAll.Clone();
+                    DataTable pageTable = dsAll.Clone();
                     // The loop stops at the first row past iEnd, so rows beyond the window are
                     // never visited.
                     for (int i = 0; i < dsCount; i++)
                     {
                         if (i >= iStart && i <= iEnd)
                         {
-                            dsBak.ImportRow(dsAll.Rows[i]);
+                            pageTable.ImportRow(dsAll.Rows[i]);
                         }
                         else if (i > iEnd) break;
                     }
-                    return dsBak;
+                    return pageTable;
                 }
                 // This point is reached only when the result is null or has no rows, and that
                 // empty result is returned as it is.
@@ -1166,7 +1166,7 @@ namespace ZalvoLio.Business.SalesManage
         /// <returns></returns>
         public string getSaleRegisterInterunit(string TypeId)
         {
-            var strSQL = string.Format(@"SELECT BuyerTypeID FROM [CRM_SalesRegister] WHERE [TypeID]=@TypeId");
+            var strSQL = @"SELECT BuyerTypeID FROM [CRM_SalesRegister] WHERE [TypeID]=@TypeId";
             try
             {
                 using (DbCommand comm = DbInstance.GetSqlStringCommand(strSQL))
