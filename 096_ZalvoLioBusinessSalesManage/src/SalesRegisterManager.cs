@@ -591,7 +591,7 @@ namespace ZalvoLio.Business.SalesManage
                     dateList.Add(new SalesRegisterCoDateInfo()
                     {
                         DateType = 1,
-                        IsOK = Convert.ToInt32(cells[1].ToString()) == 1 ? true : false,
+                        IsOK = Convert.ToInt32(cells[1]) == 1,
                         DateValue = Convert.ToDateTime(cells[0])
                     });
                 }
@@ -605,7 +605,7 @@ namespace ZalvoLio.Business.SalesManage
                     dateList.Add(new SalesRegisterCoDateInfo()
                     {
                         DateType = 2,
-                        IsOK = Convert.ToInt32(cells[1].ToString()) == 1 ? true : false,
+                        IsOK = Convert.ToInt32(cells[1]) == 1,
                         DateValue = Convert.ToDateTime(cells[0])
                     });
                 }
@@ -784,8 +784,7 @@ namespace ZalvoLio.Business.SalesManage
                         objectReminderInfo.IsSystem = 1;
                         objectReminderInfo.RemindSalesRegisterLst = model.TypeID;
 
-                        ObjectRemindMessageInfo gObjectReminderInfo = objectReminderInfo;
-                        RemindManager.Instance.AppendRemindMessage(this.CurrentUserInfo, gObjectReminderInfo);
+                        RemindManager.Instance.AppendRemindMessage(this.CurrentUserInfo, objectReminderInfo);
                         getMoneyNo++;
 
                     }
@@ -849,8 +848,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -900,8 +899,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -936,7 +935,7 @@ namespace ZalvoLio.Business.SalesManage
                 filter.PageSize = int.MaxValue;
                 var list = this.GetCustomerSaleStatisticsList(filter).List;
                 var config = SystemConfigManager.Create<SalesConfigInfo>(true);
-                string num = string.Empty, num2 = string.Empty;
+                string sumColumn = string.Empty, rateColumn = string.Empty;
                 using (DataTable table = new DataTable())
                 {
                     table.Columns.Add("客户名称", typeof(Object));
@@ -945,42 +944,40 @@ namespace ZalvoLio.Business.SalesManage
                     table.Columns.Add("行业", typeof(Object));
                     if (config.GatheringDataSrc == GatheringDataSrcType.ContractBalance)
                     {
-                        num = "总合同金额";
-                        num2 = "合同金额占有率";
+                        sumColumn = "总合同金额";
+                        rateColumn = "合同金额占有率";
                     }
                     else
                     {
-                        num = "总交易金额";
-                        num2 = "交易金额占有率";
+                        sumColumn = "总交易金额";
+                        rateColumn = "交易金额占有率";
                     }
-                    table.Columns.Add(num, typeof(Object));
+                    table.Columns.Add(sumColumn, typeof(Object));
                     table.Columns.Add("已收款金额", typeof(Object));
-                    table.Columns.Add(num2, typeof(Object));
+                    table.Columns.Add(rateColumn, typeof(Object));
                     table.Columns.Add("收款比率", typeof(Object));
                     decimal tSum = 0M;
                     decimal tFSum = 0M;
                     decimal tSumAll = 0M;
                     decimal tRateAll = 0M;
-                    int index = 1;
-                    foreach (CustomerSaleStatisticsInfo info2 in list)
+                    foreach (CustomerSaleStatisticsInfo info in list)
                     {
                         DataRow row = table.NewRow();
-                        row["客户名称"] = info2.CustomerName;
-                        row["所属部门"] = info2.DepartmentName;
-                        row["地区"] = info2.RegionName;
-                        row["行业"] = info2.TradeName;
-                        row[num] = info2.SumAmount;
-                        row["已收款金额"] = info2.ReceivedAmount;
-                        row[num2] = (info2.TotalAmount > Decimal.Zero && info2.SumAmount > Decimal.Zero) ?
-                            Math.Round((info2.SumAmount / info2.TotalAmount) * 100, 2) + "%" : "0%";
-                        row["收款比率"] = (info2.ReceivedAmount > Decimal.Zero && info2.SumAmount > Decimal.Zero)
-                            ? Math.Round((info2.ReceivedAmount / info2.SumAmount) * 100, 2) + "%" : "0%";
-                        tSum += info2.SumAmount;
-                        tFSum += info2.ReceivedAmount;
-                        tSumAll += info2.TotalAmount;
-                        tRateAll += Convert.ToDecimal(row[num2].ToString().Replace('%', ' ').Trim());
+                        row["客户名称"] = info.CustomerName;
+                        row["所属部门"] = info.DepartmentName;
+                        row["地区"] = info.RegionName;
+                        row["行业"] = info.TradeName;
+                        row[sumColumn] = info.SumAmount;
+                        row["已收款金额"] = info.ReceivedAmount;
+                        row[rateColumn] = (info.TotalAmount > Decimal.Zero && info.SumAmount > Decimal.Zero) ?
+                            Math.Round((info.SumAmount / info.TotalAmount) * 100, 2) + "%" : "0%";
+                        row["收款比率"] = (info.ReceivedAmount > Decimal.Zero && info.SumAmount > Decimal.Zero)
+                            ? Math.Round((info.ReceivedAmount / info.SumAmount) * 100, 2) + "%" : "0%";
+                        tSum += info.SumAmount;
+                        tFSum += info.ReceivedAmount;
+                        tSumAll += info.TotalAmount;
+                        tRateAll += Convert.ToDecimal(row[rateColumn].ToString().Replace('%', ' ').Trim());
                         table.Rows.Add(row);
-                        index++;
                     }
                     table.Rows.Add("", "", "", "合计：", tSum, tFSum,
                                     "", //占有率
@@ -1012,8 +1009,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -1060,8 +1057,8 @@ namespace ZalvoLio.Business.SalesManage
                 //处理参数
                 filter.Keywords = string.IsNullOrWhiteSpace(filter.Keywords) ? string.Empty : filter.Keywords;
                 filter.CommonityName = string.IsNullOrWhiteSpace(filter.CommonityName) ? string.Empty : filter.CommonityName;
-                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : (int)Decimal.Zero;
-                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : (long)MAX_DATA;
+                filter.LowerSum = filter.LowerSum.HasValue ? filter.LowerSum : Decimal.Zero;
+                filter.UpperSum = filter.UpperSum.HasValue ? filter.UpperSum : MAX_DATA;
                 filter.EmployeeTypeID = this.CurrentUserInfo.TypeID;
                 filter.CreatorName = string.IsNullOrWhiteSpace(filter.CreatorName) ? string.Empty : filter.CreatorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? "001" : filter.Department;
@@ -1105,7 +1102,7 @@ namespace ZalvoLio.Business.SalesManage
                     table.Columns.Add("创建日期", typeof(Object));
                     table.Columns.Add("交易次数", typeof(Object));
                     table.Columns.Add("交易金额", typeof(Object));
-                    var nT = 0;
+                    var exchangeCountSum = 0;
                     decimal tSum = 0M;
 
                     foreach (CustomerActiveStatisticsInfo info in list)
@@ -1119,11 +1116,11 @@ namespace ZalvoLio.Business.SalesManage
                         row["创建日期"] = info.CreateTime;
                         row["交易次数"] = info.ExchangeCount;
                         row["交易金额"] = info.ExchangeSum;
-                        nT = nT + info.ExchangeCount;
+                        exchangeCountSum = exchangeCountSum + info.ExchangeCount;
                         tSum = tSum + info.ExchangeSum;
                         table.Rows.Add(row);
                     }
-                    table.Rows.Add("", "", "", "合计：", "", "", nT, tSum);
+                    table.Rows.Add("", "", "", "合计：", "", "", exchangeCountSum, tSum);
                     return table;
                 }
             }
@@ -1263,7 +1260,7 @@ namespace ZalvoLio.Business.SalesManage
                     table.Columns.Add("存货方式", typeof(Object));
                     decimal productCountSum = 0M;
                     decimal productTotalAmountSum = 0M;
-                    var faceTimeSum = 0;
+                    var exchangeCountSum = 0;
                     foreach (var info in list)
                     {
                         DataRow row = table.NewRow();
@@ -1276,10 +1273,10 @@ namespace ZalvoLio.Business.SalesManage
                         row["存货方式"] = info.ProductStorage;
                         productCountSum += info.ProductCount;
                         productTotalAmountSum += info.ProductTotalAmount;
-                        faceTimeSum += info.ExchangeCount;
+                        exchangeCountSum += info.ExchangeCount;
                         table.Rows.Add(row);
                     }
-                    table.Rows.Add("合计：", productCountSum, productTotalAmountSum, faceTimeSum);
+                    table.Rows.Add("合计：", productCountSum, productTotalAmountSum, exchangeCountSum);
                     return table;
                 }
             }
@@ -1707,9 +1704,9 @@ namespace ZalvoLio.Business.SalesManage
             });
             if (linkmanColumnNames != null)
             {
-                foreach (string val1 in linkmanColumnNames)
+                foreach (string linkmanColumn in linkmanColumnNames)
                 {
-                    val = "联系人" + linkmanFields.Find(item => item.CoTableField == val1).TagObjectValue;
+                    val = "联系人" + linkmanFields.Find(item => item.CoTableField == linkmanColumn).TagObjectValue;
                     if (!table.Columns.Contains(val))
                     {
                         table.Columns.Add(val, typeof(Object));
@@ -1735,20 +1732,20 @@ namespace ZalvoLio.Business.SalesManage
                     {
                         var linkinfo = bll.GetLinkManInfo(log.LinkmanTypeId);
                         type = linkinfo.GetType();
-                        foreach (string val1 in linkmanColumnNames)
+                        foreach (string linkmanColumn in linkmanColumnNames)
                         {
-                            val = "联系人" + linkmanFields.Find(item => item.CoTableField == val1).TagObjectValue;
-                            if (type.GetProperty(val1) != null && table.Columns.Contains(val))
+                            val = "联系人" + linkmanFields.Find(item => item.CoTableField == linkmanColumn).TagObjectValue;
+                            if (type.GetProperty(linkmanColumn) != null && table.Columns.Contains(val))
                             {
-                                if (val1 == "Sex")
+                                if (linkmanColumn == "Sex")
                                 {
                                     row[val] = type.GetProperty("SexCnName").GetValue(linkinfo, null);
                                 }
-                                else if (val1 == "Classification1")
+                                else if (linkmanColumn == "Classification1")
                                 {
                                     row[val] = type.GetProperty("Classification1Name").GetValue(linkinfo, null);
                                 }
-                                else if (val1 == "Inactive")
+                                else if (linkmanColumn == "Inactive")
                                 {
                                     if (type.GetProperty("Inactive").GetValue(linkinfo, null).ToString() == "0")
                                     {
@@ -1761,7 +1758,7 @@ namespace ZalvoLio.Business.SalesManage
                                 }
                                 else
                                 {
-                                    row[val] = type.GetProperty(val1).GetValue(linkinfo, null);
+                                    row[val] = type.GetProperty(linkmanColumn).GetValue(linkinfo, null);
                                 }
                             }
                         }
@@ -1797,9 +1794,9 @@ namespace ZalvoLio.Business.SalesManage
                 });
                 if (linkmanColumnNames != null && linkmanColumnNames.Count > 0)
                 {
-                    foreach (string val1 in linkmanColumnNames)
+                    foreach (string linkmanColumn in linkmanColumnNames)
                     {
-                        val = "联系人" + linkmanFields.Find(item => item.CoTableField == val1).TagObjectValue;
+                        val = "联系人" + linkmanFields.Find(item => item.CoTableField == linkmanColumn).TagObjectValue;
                         if (!table.Columns.Contains(val))
                         {
                             table.Columns.Add(val, typeof(Object));
@@ -1832,20 +1829,20 @@ namespace ZalvoLio.Business.SalesManage
                             type = linkinfo.GetType();
                             if (linkmanColumnNames != null)
                             {
-                                foreach (string val1 in linkmanColumnNames)
+                                foreach (string linkmanColumn in linkmanColumnNames)
                                 {
-                                    val = "联系人" + linkmanFields.Find(item => item.CoTableField == val1).TagObjectValue;
-                                    if (type.GetProperty(val1) != null && table.Columns.Contains(val))
+                                    val = "联系人" + linkmanFields.Find(item => item.CoTableField == linkmanColumn).TagObjectValue;
+                                    if (type.GetProperty(linkmanColumn) != null && table.Columns.Contains(val))
                                     {
-                                        if (val1 == "Sex")
+                                        if (linkmanColumn == "Sex")
                                         {
                                             row[val] = type.GetProperty("SexCnName").GetValue(linkinfo, null);
                                         }
-                                        else if (val1 == "Classification1")
+                                        else if (linkmanColumn == "Classification1")
                                         {
                                             row[val] = type.GetProperty("Classification1Name").GetValue(linkinfo, null);
                                         }
-                                        else if (val1 == "Inactive")
+                                        else if (linkmanColumn == "Inactive")
                                         {
                                             if (type.GetProperty("Inactive").GetValue(linkinfo, null).ToString() == "0")
                                             {
@@ -1858,7 +1855,7 @@ namespace ZalvoLio.Business.SalesManage
                                         }
                                         else
                                         {
-                                            row[val] = type.GetProperty(val1).GetValue(linkinfo, null);
+                                            row[val] = type.GetProperty(linkmanColumn).GetValue(linkinfo, null);
                                         }
                                     }
                                 }
