@@ -251,7 +251,7 @@ namespace ZalvoLio.Business.SalesManage
                             // the fixed administrator name and ID, not under the current approver.
                             // This changes the shared im object, so any send made after this point
                             // would also carry the administrator as sender.
-                            im.SenderName = "管理员"; im.SenderTypeID = "0000000000";
+                            im.SenderName = "管理员"; im.SenderTypeID = ConstDefined.AdminTypeID;
                             MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, fe.Opinion, true, fe.Remark);
                             if (wxmessageinfo != null)
                             {
@@ -341,7 +341,7 @@ namespace ZalvoLio.Business.SalesManage
                             lstsendto.Clear();
                             lstsendto.Add(sinfo.CreatorTypeID);
 
-                            im.SenderName = "管理员"; im.SenderTypeID = "0000000000";
+                            im.SenderName = "管理员"; im.SenderTypeID = ConstDefined.AdminTypeID;
                             // The opinion passed here is the lowercase "yes", not fe.Opinion, so
                             // the final notice after a "Cancel" is reported as a pass.
                             MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, im, lstsendto, CrmBizObjectType.SaleTaskRecord, msgcontent, "yes", true, fe.Remark);
