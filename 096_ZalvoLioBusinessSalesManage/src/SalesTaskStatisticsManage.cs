@@ -90,7 +90,7 @@ namespace ZalvoLio.Business.SalesManage
                 filter.SaleStyleTypeID = string.IsNullOrWhiteSpace(filter.SaleStyleTypeID) ? string.Empty : filter.SaleStyleTypeID;
 
                 DataTable taskResult = DAL.SelectEmployeeLeakAnalyse_ReportStatus(filter.SaleStyleTypeID);
-                DataTable branchActiveCalcRecordList = DAL.SelectEmployeeLeakAnalyseList(filter);
+                DataTable employeeLeakTable = DAL.SelectEmployeeLeakAnalyseList(filter);
                 StringBuilder boardSB = new StringBuilder();
                 bool isSaas = PubBusiness.ProductModules.ModuleValidateManager.Instance.IsECTSaas;
 
@@ -111,7 +111,7 @@ namespace ZalvoLio.Business.SalesManage
 		                <td class=""nowrap"" style=""vertical-align:middle; text-align:center"">&nbsp;漏斗流失系数</td>
                         </tr>");
 
-                    foreach (DataRow eachRow in branchActiveCalcRecordList.Rows)
+                    foreach (DataRow eachRow in employeeLeakTable.Rows)
                     {
                         double target = Convert.IsDBNull(eachRow["Target"]) ? 0 : Convert.ToDouble(eachRow["Target"]);//销售目标
                         double total = Convert.IsDBNull(eachRow["Total"]) ? 0 : Convert.ToDouble(eachRow["Total"]);//跟单总值
@@ -168,7 +168,7 @@ namespace ZalvoLio.Business.SalesManage
                     boardSB.Append(@"</tr>");
                     #endregion
 
-                    foreach (DataRow eachRow in branchActiveCalcRecordList.Rows)
+                    foreach (DataRow eachRow in employeeLeakTable.Rows)
                     {
                         double target = Convert.IsDBNull(eachRow["Target"]) ? 0 : Convert.ToDouble(eachRow["Target"]);//销售目标
                         double total = Convert.IsDBNull(eachRow["Total"]) ? 0 : Convert.ToDouble(eachRow["Total"]);//跟单总值
@@ -435,12 +435,12 @@ namespace ZalvoLio.Business.SalesManage
                             break;
                     }
 
-                    string[] thirdBusinessOjb = filter.names.TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
+                    string[] thirdBusinessObj = filter.names.TrimEnd(",".ToCharArray()).Split(",".ToCharArray());
                     if (config.SaleDataSrc == SaleDataSrcType.Erp)
                     {
-                        var erpEmployeeSaleInfoList = erpDataFinancial.QueryEmployeeSaleInfo(thirdBusinessOjb, filter.StartDate, filter.EndDate);
+                        var erpEmployeeSaleInfoList = erpDataFinancial.QueryEmployeeSaleInfo(thirdBusinessObj, filter.StartDate, filter.EndDate);
 
-                        foreach (var name in thirdBusinessOjb)
+                        foreach (var name in thirdBusinessObj)
                         {
 
 
@@ -465,8 +465,8 @@ namespace ZalvoLio.Business.SalesManage
                     }
                     if (config.GatheringDataSrc == GatheringDataSrcType.Erp)
                     {
-                        var erpEmployeeGatherList = erpDataFinancial.QueryEmployeePayGathering(thirdBusinessOjb, filter.StartDate, filter.EndDate);
-                        foreach (var name in thirdBusinessOjb)
+                        var erpEmployeeGatherList = erpDataFinancial.QueryEmployeePayGathering(thirdBusinessObj, filter.StartDate, filter.EndDate);
+                        foreach (var name in thirdBusinessObj)
                         {
                             var listItem = new Common.Model.ListItem();
                             var erpEmployeeGather = erpEmployeeGatherList.Find(o => o.Name == name.Split('|')[0]);
@@ -752,8 +752,6 @@ namespace ZalvoLio.Business.SalesManage
             filter.SortField = string.IsNullOrWhiteSpace(filter.SortField) ? string.Empty : filter.SortField;
             #endregion
 
-            List<SaleTaskStateStatisticsInfo> infos = new List<SaleTaskStateStatisticsInfo>();
-
             DataTable table = DAL.SelectSaleTaskStateStatisticsList(filter, true);
         
             return table;
@@ -824,8 +822,6 @@ namespace ZalvoLio.Business.SalesManage
                 filter.AssistorName = string.IsNullOrWhiteSpace(filter.AssistorName) ? string.Empty : filter.AssistorName;
                 filter.Department = string.IsNullOrWhiteSpace(filter.Department) ? string.Empty : filter.Department;
                 filter.SortField = string.IsNullOrWhiteSpace(filter.SortField) ? " ORDER BY a.ProductSum desc" : filter.SortField;
-
-                List<SaleTaskProductStatisticsInfo> infos = new List<SaleTaskProductStatisticsInfo>();
 
                 DataTable table = DAL.SelectSaleTaskProductStatisticsList(filter, 0, true);
                
@@ -950,7 +946,6 @@ namespace ZalvoLio.Business.SalesManage
             {
                 filter.EmployeeTypeID = CurrentUserInfo.TypeID;
 
-                List<SaleTaskStageQueryInfo> infos = new List<SaleTaskStageQueryInfo>();
                 DataTable table = DAL.SelectSaleTaskStageQueryList(filter, true);
                
                 return table;
