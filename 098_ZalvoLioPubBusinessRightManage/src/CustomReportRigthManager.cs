@@ -22,8 +22,7 @@ namespace ZalvoLio.PubBusiness.RightManage
         #region 构造函数
 
         /// <summary>
-        /// Builds on the logged-in user passed to the base class; the form-field manager later
-        /// reads the current user's type through the same base.
+        /// Builds on the logged-in user passed to the base class.
         /// </summary>
         public CustomReportRigthManager(LoginUserInfo user)
             : base(user)
@@ -81,14 +80,14 @@ namespace ZalvoLio.PubBusiness.RightManage
             {
                 // This overload grants the opposite way from the first Add: one report against
                 // lists of groups or staff, passed as lists to add and to remove.
-                CustomReportRigthManagerDAL reportRigthDAL = new CustomReportRigthManagerDAL();
+                CustomReportRigthManagerDAL reportRightDAL = new CustomReportRigthManagerDAL();
                 // Checks the report id before any database work, so a missing id raises a business
                 // error and writes no audit entry.
                 if (!rid.HasValue)
                 {
                     throw new BusinessException("表单不能为空。", null, -1);
                 }
-                reportRigthDAL.Insert(isTemplate, (int)rid, delLst, addLst);
+                reportRightDAL.Insert(isTemplate, (int)rid, delLst, addLst);
 
                 // The audit log entry is written only after the stored procedure returns without
                 // error; a failed save leaves no log record.
@@ -194,7 +193,7 @@ namespace ZalvoLio.PubBusiness.RightManage
             try
             {
 
-                List<int> glst = new List<int>();               
+                List<int> reportIds = new List<int>();               
                 DataTable dt = new CustomReportRigthManagerDAL().SelectRightGroupByID(GroupID);
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -203,10 +202,10 @@ namespace ZalvoLio.PubBusiness.RightManage
                         // Column 0 is reportId. Parsing its text means a DBNull becomes an empty
                         // string, which fails with a FormatException and is then wrapped as a
                         // ProgramException. A -1 row means "all reports" and is returned as-is.
-                        glst.Add(Convert.ToInt32(dr[0].ToString()));
+                        reportIds.Add(Convert.ToInt32(dr[0].ToString()));
                     }
                 }
-                return glst;
+                return reportIds;
             }
             catch (CrmCustomException)
             {
@@ -227,7 +226,7 @@ namespace ZalvoLio.PubBusiness.RightManage
             try
             {
 
-                List<int> glst = new List<int>();
+                List<int> reportIds = new List<int>();
                 // Unlike the group lookups, this one has no null or empty check on the table; an
                 // empty table still returns an empty list.
                 DataTable dt = new CustomReportRigthManagerDAL().SelectUserRightByTypeId(employeeTypeId);
@@ -235,9 +234,9 @@ namespace ZalvoLio.PubBusiness.RightManage
                 {
                     // The ids come from the database function for this employee type, which may
                     // merge group and personal grants; duplicates are not removed here.
-                    glst.Add(Convert.ToInt32(dr[0].ToString()));
+                    reportIds.Add(Convert.ToInt32(dr[0].ToString()));
                 }
-                return glst;
+                return reportIds;
             }
             catch (CrmCustomException)
             {
