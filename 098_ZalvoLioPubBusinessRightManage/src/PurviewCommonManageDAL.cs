@@ -55,7 +55,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                         // PurviewType 1 marks a department. The select query resolves this code
                         // against CRM_Department, so the number must stay in step with it.
                         sb.AppendFormat( "<Setting BizObjectID=\"{0}\" PurviewType=\"{1}\" PurviewObjID=\"{2}\"/>",
-                            bizObjID, 1, item );
+                            bizObjID, (int)PurviewType.Department, item );
                     }
                     //被授权群组列表
                     foreach ( var item in groupLst )
@@ -63,7 +63,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                         // PurviewType 2 marks a group. Its name is looked up in CRM_LimitTemplet
                         // by casting that table's numeric ID to text.
                         sb.AppendFormat( "<Setting BizObjectID=\"{0}\" PurviewType=\"{1}\" PurviewObjID=\"{2}\"/>",
-                            bizObjID, 2, item );
+                            bizObjID, (int)PurviewType.UserGroup, item );
                     }
                     //被授权员工列表
                     foreach ( var item in employeeLst )
@@ -71,7 +71,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                         // PurviewType 3 marks an employee. Its name is resolved through
                         // CRM_Employee.TypeID.
                         sb.AppendFormat( "<Setting BizObjectID=\"{0}\" PurviewType=\"{1}\" PurviewObjID=\"{2}\"/>",
-                            bizObjID, 3, item );
+                            bizObjID, (int)PurviewType.Employee, item );
                     }
                     // The module list is optional. When it is null, only department, group and
                     // employee settings are written. The other three lists are enumerated without
@@ -83,7 +83,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                             // PurviewType 0 marks a module. The select query returns the module ID
                             // itself as its display name.
                             sb.AppendFormat("<Setting BizObjectID=\"{0}\" PurviewType=\"{1}\" PurviewObjID=\"{2}\"/>",
-                                bizObjID, 0, item);
+                                bizObjID, (int)PurviewType.ModuleRange, item);
                         }
                     }
                 }
