@@ -357,11 +357,11 @@ namespace ZalvoLio.PubBusiness.RightManage
                     }
                     else
                     {
-                        List<string> superior = user.InterunitStyleAdvancedMoreDepSetting[dr["StyleTypeID"].ToString()];
-                        if (!superior.Contains(dr["DepartmentTypeID"].ToString()))
+                        List<string> departmentIds = user.InterunitStyleAdvancedMoreDepSetting[dr["StyleTypeID"].ToString()];
+                        if (!departmentIds.Contains(dr["DepartmentTypeID"].ToString()))
                         {
-                            superior.Add(dr["DepartmentTypeID"].ToString());
-                            user.InterunitStyleAdvancedMoreDepSetting[dr["StyleTypeID"].ToString()] = superior;
+                            departmentIds.Add(dr["DepartmentTypeID"].ToString());
+                            user.InterunitStyleAdvancedMoreDepSetting[dr["StyleTypeID"].ToString()] = departmentIds;
                         }
                     }
                 }
@@ -378,11 +378,11 @@ namespace ZalvoLio.PubBusiness.RightManage
                     }
                     else
                     {
-                        List<string> superior = user.WorkFlowMoreDepSetting[dr["StyleTypeID"].ToString()];
-                        if (!superior.Contains(dr["DepartmentTypeID"].ToString()))
+                        List<string> departmentIds = user.WorkFlowMoreDepSetting[dr["StyleTypeID"].ToString()];
+                        if (!departmentIds.Contains(dr["DepartmentTypeID"].ToString()))
                         {
-                            superior.Add(dr["DepartmentTypeID"].ToString());
-                            user.WorkFlowMoreDepSetting[dr["StyleTypeID"].ToString()] = superior;
+                            departmentIds.Add(dr["DepartmentTypeID"].ToString());
+                            user.WorkFlowMoreDepSetting[dr["StyleTypeID"].ToString()] = departmentIds;
                         }
                     }
                 }
@@ -556,13 +556,13 @@ namespace ZalvoLio.PubBusiness.RightManage
         {
             try
             {
-                int status;
-                string private_creator;
-                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out status,out CreatorTypeID, out private_creator);
-                // A status of 1 means the record exists and is visible. Any other value throws
+                int canView;
+                string handPerson;
+                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out canView,out CreatorTypeID, out handPerson);
+                // A canView of 1 means the record exists and is visible. Any other value throws
                 // only when throwException is set. The out values are filled either way, so the
                 // caller must check them when throwException is false.
-                if (throwException && status != 1)
+                if (throwException && canView != 1)
                 {
                     string objectName = EnumNameConvert.GetNamedEnumItemDisplayName(objectType);
                     throw new CrmRightException(string.Format("对不起，对指定的{0}数据您没有查看权限。", objectName));
@@ -601,12 +601,12 @@ namespace ZalvoLio.PubBusiness.RightManage
         {
             try
             {
-                int status,OpRight;
-                string CreatorTypeID, private_creator;
-                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out status,out CreatorTypeID, out private_creator);
+                int canView,OpRight;
+                string CreatorTypeID, handPerson;
+                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out canView,out CreatorTypeID, out handPerson);
                 // This message reports a missing view right, not a missing edit right. The
                 // edit-specific message is raised further down.
-                if (status != 1)
+                if (canView != 1)
                 {
                     string objectName = EnumNameConvert.GetNamedEnumItemDisplayName(objectType);
                     throw new CrmRightException(string.Format("对不起，对指定的{0}数据您没有查看权限。", objectName));
@@ -618,9 +618,9 @@ namespace ZalvoLio.PubBusiness.RightManage
                     if (!(this.CurrentUserInfo.TypeID == CreatorTypeID && (OpRight & (int)RightOpString.Edit_Self) == (int)RightOpString.Edit_Self) && (OpRight & (int)RightOpString.Edit) != (int)RightOpString.Edit)
                     {
                         // For Sale, SaleLog, WorkTrace and XchangeApply there is a third way in:
-                        // Edit_Self also counts when the user is the record's private_creator
+                        // Edit_Self also counts when the user is the record's handPerson
                         // returned by the DAL. This differs from CreatorTypeID.
-                        if (!(this.CurrentUserInfo.TypeID == private_creator && (OpRight & (int)RightOpString.Edit_Self) == (int)RightOpString.Edit_Self && (objectType == CrmBizObjectType.Sale || objectType == CrmBizObjectType.SaleLog || objectType == CrmBizObjectType.WorkTrace || objectType == CrmBizObjectType.XchangeApply)))
+                        if (!(this.CurrentUserInfo.TypeID == handPerson && (OpRight & (int)RightOpString.Edit_Self) == (int)RightOpString.Edit_Self && (objectType == CrmBizObjectType.Sale || objectType == CrmBizObjectType.SaleLog || objectType == CrmBizObjectType.WorkTrace || objectType == CrmBizObjectType.XchangeApply)))
                         {
                             throw new CrmRightException(string.Format("对不起，对指定的{0}数据您没有修改权限。", EnumNameConvert.GetNamedEnumItemDisplayName(objectType)));
                         }
@@ -671,20 +671,20 @@ namespace ZalvoLio.PubBusiness.RightManage
         {
             try
             {
-                int status, OpRight;
-                string CreatorTypeID, private_creator;
-                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out status,out CreatorTypeID, out private_creator);
-                if (status != 1)
+                int canView, OpRight;
+                string CreatorTypeID, handPerson;
+                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out canView,out CreatorTypeID, out handPerson);
+                if (canView != 1)
                 {
                     return false;
                 }
                 else
                 {
                     // Same rule as the edit check, using the Delete and Delete_Self bits. The
-                    // private_creator path applies only to the four listed object types.
+                    // handPerson path applies only to the four listed object types.
                     if (!(this.CurrentUserInfo.TypeID == CreatorTypeID && (OpRight & (int)RightOpString.Delete_Self) == (int)RightOpString.Delete_Self) && (OpRight & (int)RightOpString.Delete) != (int)RightOpString.Delete)
                     {
-                        if (!(this.CurrentUserInfo.TypeID == private_creator && (OpRight & (int)RightOpString.Delete_Self) == (int)RightOpString.Delete_Self && (objectType == CrmBizObjectType.Sale || objectType == CrmBizObjectType.SaleLog || objectType == CrmBizObjectType.WorkTrace || objectType == CrmBizObjectType.XchangeApply)))
+                        if (!(this.CurrentUserInfo.TypeID == handPerson && (OpRight & (int)RightOpString.Delete_Self) == (int)RightOpString.Delete_Self && (objectType == CrmBizObjectType.Sale || objectType == CrmBizObjectType.SaleLog || objectType == CrmBizObjectType.WorkTrace || objectType == CrmBizObjectType.XchangeApply)))
                         {
                             return false;
                         }
@@ -713,10 +713,10 @@ namespace ZalvoLio.PubBusiness.RightManage
         {
             try
             {
-                int status, OpRight;
-                string CreatorTypeID, private_creator;
-                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out status, out CreatorTypeID,out private_creator);
-                if (status != 1)
+                int canView, OpRight;
+                string CreatorTypeID, handPerson;
+                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, module, viewMoudle, objectid, out OpRight, out canView, out CreatorTypeID,out handPerson);
+                if (canView != 1)
                 {
                     return false;
                 }
@@ -724,7 +724,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                 {
                     if (!(this.CurrentUserInfo.TypeID == CreatorTypeID && (OpRight & (int)RightOpString.Edit_Self) == (int)RightOpString.Edit_Self) && (OpRight & (int)RightOpString.Edit) != (int)RightOpString.Edit)
                     {
-                        if (!(this.CurrentUserInfo.TypeID == private_creator && (OpRight & (int)RightOpString.Edit_Self) == (int)RightOpString.Edit_Self && (objectType == CrmBizObjectType.Sale || objectType == CrmBizObjectType.SaleLog || objectType == CrmBizObjectType.WorkTrace || objectType == CrmBizObjectType.XchangeApply)))
+                        if (!(this.CurrentUserInfo.TypeID == handPerson && (OpRight & (int)RightOpString.Edit_Self) == (int)RightOpString.Edit_Self && (objectType == CrmBizObjectType.Sale || objectType == CrmBizObjectType.SaleLog || objectType == CrmBizObjectType.WorkTrace || objectType == CrmBizObjectType.XchangeApply)))
                         {
                             return false;
                         }
@@ -896,24 +896,24 @@ namespace ZalvoLio.PubBusiness.RightManage
             try
             {
                 // Only Interunit and Supplier have their own operation module. Every other object
-                // type is checked with the Interunit module, and only the status, not the returned
+                // type is checked with the Interunit module, and only the canView, not the returned
                 // rights, decides the result.
-                RightModuleOpType moduelOp = RightModuleOpType.Interunit;
+                RightModuleOpType moduleOp = RightModuleOpType.Interunit;
                 switch (objectType)
                 {
                     case CrmBizObjectType.Interunit:
-                        moduelOp = RightModuleOpType.Interunit; break;
+                        moduleOp = RightModuleOpType.Interunit; break;
                     case CrmBizObjectType.Supplier:
-                        moduelOp = RightModuleOpType.Supplier; break;
+                        moduleOp = RightModuleOpType.Supplier; break;
                     default: break;
                 }
 
                 int OpRight;
-                int status;
-                string CreatorTypeID, private_creator;
-                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, moduelOp, viewMoudle, objectid, out OpRight,out status,out CreatorTypeID, out private_creator);
+                int canView;
+                string CreatorTypeID, handPerson;
+                DAL.HasSingleRecordRight(this.CurrentUserInfo.TypeID, objectType, moduleOp, viewMoudle, objectid, out OpRight,out canView,out CreatorTypeID, out handPerson);
 
-                return status == 1;
+                return canView == 1;
             }
             catch (CrmRightException) { throw; }
             catch (CrmCustomException) { throw; }
@@ -970,15 +970,15 @@ namespace ZalvoLio.PubBusiness.RightManage
                 DataTable resultTable = DAL.SelectAllModuleRights(all_modules,this.CurrentUserInfo.TypeID);
                 foreach (DataRow dr in resultTable.Rows)
                 {
-                    RightModuleViewType moudleType;
+                    RightModuleViewType moduleType;
                     // Database rows whose Name is not a member of RightModuleViewType are skipped.
                     // Hashtable.Add throws if the same Name arrives twice in the result.
-                    if (Enum.TryParse(dr["Name"].ToString(), out moudleType))
+                    if (Enum.TryParse(dr["Name"].ToString(), out moduleType))
                     {
                         int flag = Convert.ToInt32(dr["Right"]);
-                        ht.Add(moudleType.ToString(), flag != 0);
-                        if (!this.CurrentUserInfo.Config.ViewRight.ContainsKey(moudleType))
-                            this.CurrentUserInfo.Config.ViewRight.TryAdd(moudleType, (ViewRightType)flag);
+                        ht.Add(moduleType.ToString(), flag != 0);
+                        if (!this.CurrentUserInfo.Config.ViewRight.ContainsKey(moduleType))
+                            this.CurrentUserInfo.Config.ViewRight.TryAdd(moduleType, (ViewRightType)flag);
                     }
                 } 
             }
@@ -1008,16 +1008,16 @@ namespace ZalvoLio.PubBusiness.RightManage
                 DataTable resultTable = DAL.SelectAllModuleRights(all_modules, this.CurrentUserInfo.TypeID);
                 foreach (DataRow dr in resultTable.Rows)
                 {
-                    RightModuleSpecialType moudleType;
-                    if (Enum.TryParse(dr["Name"].ToString(), out moudleType))
+                    RightModuleSpecialType moduleType;
+                    if (Enum.TryParse(dr["Name"].ToString(), out moduleType))
                     {
                         int flag = Convert.ToInt32(dr["Right"]);
                         // The returned value is true for any non-zero flag. HasSpecialRight, by
                         // contrast, tests for equality with NoLimit, so the two can disagree for
                         // non-zero values other than NoLimit.
-                        ht.Add(moudleType.ToString(), flag != 0);
-                        if (!this.CurrentUserInfo.Config.SpecialRight.ContainsKey(moudleType))
-                            this.CurrentUserInfo.Config.SpecialRight.TryAdd(moudleType, (SpecialRightType)flag);
+                        ht.Add(moduleType.ToString(), flag != 0);
+                        if (!this.CurrentUserInfo.Config.SpecialRight.ContainsKey(moduleType))
+                            this.CurrentUserInfo.Config.SpecialRight.TryAdd(moduleType, (SpecialRightType)flag);
                     }
                 } 
             }
@@ -1108,7 +1108,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                             string creatorTypeID = dr["CreatorTypeID"].ToString();
                             // Because && binds tighter than ||, this reads as Delete, or else
                             // Delete_Self together with the user being the creator. The batch path
-                            // has no private_creator branch, so it can reject a record that the
+                            // has no handPerson branch, so it can reject a record that the
                             // single-record check would accept.
                             if (((int)objRight & (int)RightOpString.Delete) == (int)RightOpString.Delete
                                 || ((int)objRight & (int)RightOpString.Delete_Self) == (int)RightOpString.Delete_Self
@@ -1207,7 +1207,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                             string creatorTypeID = dr["CreatorTypeID"].ToString();
                             // Same precedence as the delete filter: Edit, or else Edit_Self
                             // together with the user being the creator. There is no
-                            // private_creator branch.
+                            // handPerson branch.
                             if (((int)objRight & (int)RightOpString.Edit) == (int)RightOpString.Edit
                                 || ((int)objRight & (int)RightOpString.Edit_Self) == (int)RightOpString.Edit_Self
                                    && creatorTypeID == this.CurrentUserInfo.TypeID)
@@ -1471,8 +1471,8 @@ namespace ZalvoLio.PubBusiness.RightManage
                 // which is also returned.
                 if (!newId.HasValue)
                 {
-                    UserGroupManager umg = new UserGroupManager(this.CurrentUserInfo);
-                    UserGroupInfo gp = new UserGroupInfo()
+                    UserGroupManager userGroupManager = new UserGroupManager(this.CurrentUserInfo);
+                    UserGroupInfo newGroup = new UserGroupInfo()
                     {
                         Name = string.Empty,
                         IsDefault = false,
@@ -1480,7 +1480,7 @@ namespace ZalvoLio.PubBusiness.RightManage
                         EmployeeTypeID = setting.EmployeeTypeID,
                         CanViewEmployeeStyleIDs = new List<int>()
                     };
-                    setting.ID = umg.CreateGroup(gp);
+                    setting.ID = userGroupManager.CreateGroup(newGroup);
                 }
                 DataTable dtb = DAL.UpdateRightSetting(setting);
                 // The rows returned are the users affected by the update. Removing them from the
@@ -1545,14 +1545,14 @@ namespace ZalvoLio.PubBusiness.RightManage
         {
             try
             {
-                ListAndTotalCount<UserGroupOfBBSRightSettingInfo> UserGroupOfBBSRightSettings = new ListAndTotalCount<UserGroupOfBBSRightSettingInfo>();
+                ListAndTotalCount<UserGroupOfBBSRightSettingInfo> userGroupOfBBSRightSettings = new ListAndTotalCount<UserGroupOfBBSRightSettingInfo>();
                 DataTable dt = DAL.SelectUserGroupOfBBSRightSettings(columnid, rightindex, keywords);
                 foreach (DataRow dr in dt.Rows)
                 {
-                    UserGroupOfBBSRightSettings.List.Add(new UserGroupOfBBSRightSettingInfo(dr));
+                    userGroupOfBBSRightSettings.List.Add(new UserGroupOfBBSRightSettingInfo(dr));
                 }
-                UserGroupOfBBSRightSettings.TotalCount = UserGroupOfBBSRightSettings.List.Count;
-                return UserGroupOfBBSRightSettings;
+                userGroupOfBBSRightSettings.TotalCount = userGroupOfBBSRightSettings.List.Count;
+                return userGroupOfBBSRightSettings;
             }
             catch (CrmCustomException) { throw; }
             catch (System.Data.Common.DbException ex)
