@@ -847,9 +847,9 @@ namespace ZalvoLio.PubBusiness.RightManage
                 settingXML.Append("<InterunitStyleAdvancedMoreDepSetting>");
                 foreach (var item in setting.InterunitStyleAdvancedMoreDepSetting)
                 {
-                    foreach (var item2 in item.Value)
+                    foreach (var departmentTypeId in item.Value)
                     {
-                        settingXML.AppendFormat("<Setting StyleTypeID=\"{0}\" Department=\"{1}\"/>", item.Key, item2);
+                        settingXML.AppendFormat("<Setting StyleTypeID=\"{0}\" Department=\"{1}\"/>", item.Key, departmentTypeId);
                     }
                 }
                 settingXML.Append("</InterunitStyleAdvancedMoreDepSetting>");
@@ -895,9 +895,9 @@ namespace ZalvoLio.PubBusiness.RightManage
                 // InterunitStyleAdvancedMoreDepSetting.
                 foreach (var item in setting.WorkFlowMoreDepSetting)
                 {
-                    foreach (var item2 in item.Value)
+                    foreach (var departmentTypeId in item.Value)
                     {
-                        settingXML.AppendFormat("<Setting StyleTypeID=\"{0}\" Department=\"{1}\"/>", item.Key, item2);
+                        settingXML.AppendFormat("<Setting StyleTypeID=\"{0}\" Department=\"{1}\"/>", item.Key, departmentTypeId);
                     }
                 }
                 settingXML.Append("</WorkFlowMoreDepSetting>");
@@ -1656,10 +1656,10 @@ namespace ZalvoLio.PubBusiness.RightManage
                     // Each missing output falls back to 0 or an empty string, so callers always
                     // get a value for every out argument.
                     OpRight = oOpRight == null ? 0 : Convert.ToInt32(oOpRight);
-                    var oCurView = DbInstance.GetParameterValue(sqlCommand, "canView");
-                    canView = oCurView == null ? 0 : Convert.ToInt32(oCurView);
-                    var oCurID = DbInstance.GetParameterValue(sqlCommand, "CreatorTypeID");
-                    CreatorTypeID = (oCurID == null) ? string.Empty : oCurID.ToString();
+                    var oCanView = DbInstance.GetParameterValue(sqlCommand, "canView");
+                    canView = oCanView == null ? 0 : Convert.ToInt32(oCanView);
+                    var oCreatorTypeID = DbInstance.GetParameterValue(sqlCommand, "CreatorTypeID");
+                    CreatorTypeID = (oCreatorTypeID == null) ? string.Empty : oCreatorTypeID.ToString();
                     var ohandPerson = DbInstance.GetParameterValue(sqlCommand, "handPerson");
                     handPerson = (ohandPerson == null) ? string.Empty : ohandPerson.ToString();
                 }
@@ -1711,8 +1711,8 @@ namespace ZalvoLio.PubBusiness.RightManage
                     DbInstance.AddOutParameter(sqlCommand, "@CreatorTypeID", DbType.AnsiString, 30);
                     DbInstance.AddOutParameter(sqlCommand, "@handPerson", DbType.AnsiString, 30);
                     DbInstance.ExecuteNonQuery(sqlCommand);
-                    var oCurID = DbInstance.GetParameterValue(sqlCommand, "CreatorTypeID");
-                    var CreatorTypeID = (oCurID == null) ? string.Empty : oCurID.ToString();
+                    var oCreatorTypeID = DbInstance.GetParameterValue(sqlCommand, "CreatorTypeID");
+                    var CreatorTypeID = (oCreatorTypeID == null) ? string.Empty : oCreatorTypeID.ToString();
                     var ohandPerson = DbInstance.GetParameterValue(sqlCommand, "handPerson");
                     var handPerson = (ohandPerson == null) ? string.Empty : ohandPerson.ToString();
                     // The record counts as visible when the procedure returns either a creator or
