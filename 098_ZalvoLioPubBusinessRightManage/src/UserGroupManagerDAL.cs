@@ -329,11 +329,11 @@ namespace ZalvoLio.PubBusiness.RightManage
             {
                 // Renames by id with no duplicate check; callers use IsExist(name, id) first if
                 // names must stay unique. No matching id is not an error.
-                using (DbCommand dcCompanyUpdate = this.DbInstance.GetSqlStringCommand("UPDATE dbo.CRM_LimitTemplet SET Name=@Name WHERE ID=@ID"))
+                using (DbCommand dcGroupUpdate = this.DbInstance.GetSqlStringCommand("UPDATE dbo.CRM_LimitTemplet SET Name=@Name WHERE ID=@ID"))
                 {
-                    DbInstance.AddInParameter(dcCompanyUpdate, "@Name", DbType.String, name);
-                    DbInstance.AddInParameter(dcCompanyUpdate, "@ID", DbType.Int32, id);
-                    DbInstance.ExecuteNonQuery(dcCompanyUpdate);
+                    DbInstance.AddInParameter(dcGroupUpdate, "@Name", DbType.String, name);
+                    DbInstance.AddInParameter(dcGroupUpdate, "@ID", DbType.Int32, id);
+                    DbInstance.ExecuteNonQuery(dcGroupUpdate);
                 }
             }
             catch (CrmCustomException)
@@ -358,11 +358,11 @@ namespace ZalvoLio.PubBusiness.RightManage
             {
                 // Passes the group id and name to the procedure, which applies the department's
                 // rights to that group.
-                using (DbCommand dcCompanyUpdate = this.DbInstance.GetStoredProcCommand("spCRM_ApplyEmployeeGroupToUserGroup"))
+                using (DbCommand dcGroupUpdate = this.DbInstance.GetStoredProcCommand("spCRM_ApplyEmployeeGroupToUserGroup"))
                 {
-                    DbInstance.AddInParameter(dcCompanyUpdate, "@GroupID", DbType.Int32, id);
-                    DbInstance.AddInParameter(dcCompanyUpdate, "@Name", DbType.String, name);
-                    DbInstance.ExecuteNonQuery(dcCompanyUpdate);
+                    DbInstance.AddInParameter(dcGroupUpdate, "@GroupID", DbType.Int32, id);
+                    DbInstance.AddInParameter(dcGroupUpdate, "@Name", DbType.String, name);
+                    DbInstance.ExecuteNonQuery(dcGroupUpdate);
                 }
             }
             catch (CrmCustomException)
@@ -397,10 +397,10 @@ namespace ZalvoLio.PubBusiness.RightManage
                 // elements. An empty array yields "<Root></Root>", and a null array throws before
                 // the procedure runs, surfacing as ProgramException.
                 string xml = string.Format("<Root>{0}</Root>", string.Join(System.Environment.NewLine, ids.Select(id => string.Format("<Group ID=\"{0}\" />", id))));
-                using (DbCommand dcDepartDelete = this.DbInstance.GetStoredProcCommand("spCRM_UserGroupDelete"))
+                using (DbCommand dcGroupDelete = this.DbInstance.GetStoredProcCommand("spCRM_UserGroupDelete"))
                 {
-                    DbInstance.AddInParameter(dcDepartDelete, "@GroupIDXML", DbType.String, xml);
-                    DbInstance.ExecuteNonQuery(dcDepartDelete);
+                    DbInstance.AddInParameter(dcGroupDelete, "@GroupIDXML", DbType.String, xml);
+                    DbInstance.ExecuteNonQuery(dcGroupDelete);
                 }
             }
             catch (CrmCustomException)
@@ -481,8 +481,8 @@ namespace ZalvoLio.PubBusiness.RightManage
                         sb.AppendFormat("<Group ID=\"{0}\"/>", item);
                     }
                     sb.Append("</Root>");
-                    string sqlText = "spCRM_AddEmployeeToUserGroup_2";
-                    using (DbCommand dc = this.DbInstance.GetStoredProcCommand(sqlText))
+                    string procName = "spCRM_AddEmployeeToUserGroup_2";
+                    using (DbCommand dc = this.DbInstance.GetStoredProcCommand(procName))
                     {
                         DbInstance.AddInParameter(dc, "@EmployeeTypeID", DbType.String, employeetypeid);
                         DbInstance.AddInParameter(dc, "@GroupXML", DbType.String, sb.ToString());
