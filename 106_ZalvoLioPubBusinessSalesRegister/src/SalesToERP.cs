@@ -31,7 +31,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                     LEFT JOIN Crm_Commodity B ON ( A.CommodityTypeID = B.TypeID )
                             WHERE   a.OrderingTypeID = @OrderingTypeID
                             ORDER BY a.ID";
-            DataTable dt = new DataTable();
+            DataTable dt;
             using (DbCommand command = DbInstance.GetSqlStringCommand(sql))
             {
                 DbInstance.AddInParameter(command, "@OrderingTypeID", DbType.String, typeId);
@@ -61,7 +61,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                     LEFT JOIN Crm_Commodity B ON ( A.CommodityTypeID = B.TypeID )
                             WHERE   a.ReturnGoodsTypeID = @ReturnGoodsTypeID
                             ORDER BY a.ID";
-            DataTable dt = new DataTable();
+            DataTable dt;
             using (DbCommand command = DbInstance.GetSqlStringCommand(sql))
             {
                 DbInstance.AddInParameter(command, "@ReturnGoodsTypeID", DbType.String, typeId);
@@ -82,7 +82,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                     LEFT JOIN Crm_Commodity B ON ( A.CommodityTypeID = B.TypeID )
                             WHERE   a.OrderingTypeID = @OrderingTypeID
                             GROUP BY a.OrderingTypeID";
-            DataTable dt = new DataTable();
+            DataTable dt;
             using (DbCommand command = DbInstance.GetSqlStringCommand(sql))
             {
                 DbInstance.AddInParameter(command, "@OrderingTypeID", DbType.String, typeId);
@@ -105,7 +105,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                     LEFT JOIN Crm_Commodity B ON ( A.CommodityTypeID = B.TypeID )
                             WHERE   a.ReturnGoodsTypeID = @ReturnGoodsTypeID
                             GROUP BY a.ReturnGoodsTypeID";
-            DataTable dt = new DataTable();
+            DataTable dt;
             using (DbCommand command = DbInstance.GetSqlStringCommand(sql))
             {
                 DbInstance.AddInParameter(command, "@ReturnGoodsTypeID", DbType.String, typeId);
@@ -117,7 +117,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
 
         public DataTable SelectSet(GraspProductType productType, CrmBizObjectType crmType)
         {
-            DataTable dt = new DataTable();
+            DataTable dt;
             const string sql = @"select * from CRM_ExportFieldSet where [ErpType]=@erpType and crmType=@crmType";
             try 
             {
