@@ -37,10 +37,10 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             // first and falls back to SYSData.
             errMsg = "";
             bool flag = true;
-            string filedBase = "SYS_Data";//版本表
+            string versionTable = "SYS_Data";//版本表
             // The table name is concatenated, but it is always one of the two constants here,
             // never caller input.
-            object obj = DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[" + filedBase + "]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
+            object obj = DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[" + versionTable + "]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
 
             if (obj == null)
             {//如果找不到表，则不是第三方软件
@@ -52,8 +52,8 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             // unless the second lookup succeeds.
             if (!flag)
             {
-                filedBase = "SYSData";
-                obj = DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[" + filedBase + "]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
+                versionTable = "SYSData";
+                obj = DbInstance.ExecuteScalar(CommandType.Text, "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[" + versionTable + "]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
 
                 if (obj == null)
                 {//如果找不到表，则不是第三方软件
@@ -65,13 +65,13 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             // the version under different keys.
             try
             {
-                if (filedBase == "SYS_Data")
+                if (versionTable == "SYS_Data")
                 {
-                    obj = DbInstance.ExecuteScalar(CommandType.Text, "SELECT SubValue FROM " + filedBase + " WHERE SubNo=0");
+                    obj = DbInstance.ExecuteScalar(CommandType.Text, "SELECT SubValue FROM " + versionTable + " WHERE SubNo=0");
                 }
-                else if (filedBase == "SYSData")
+                else if (versionTable == "SYSData")
                 {
-                    obj = DbInstance.ExecuteScalar(CommandType.Text, "select SubValue from " + filedBase + " where subname='Version'");
+                    obj = DbInstance.ExecuteScalar(CommandType.Text, "select SubValue from " + versionTable + " where subname='Version'");
                 }
 
                 // The table may exist without the version row; that also counts as the wrong
@@ -142,7 +142,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 }
                 string sqlStr = "select * from stock where parId=@parId and deleted=0";
                 List<StockInfo> list = new List<StockInfo>();
-                DataTable dt = new DataTable();
+                DataTable dt;
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sqlStr))
                 {
                     DbInstance.AddInParameter(cmd, "@parId", DbType.String, parentId);
@@ -155,7 +155,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
 
 
                 // TotalCount is the row count of this one query, so it always equals List.Count.
-                return new ListAndTotalCount<StockInfo> { TotalCount = Convert.ToInt32(dt.Rows.Count), List = list };
+                return new ListAndTotalCount<StockInfo> { TotalCount = dt.Rows.Count, List = list };
             }
             catch (Exception ex)
             {
@@ -178,7 +178,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 }
                 string sqlStr = "select * from employee where parId=@parId and deleted=0";
                 List<ERPOperatorInfo> list = new List<ERPOperatorInfo>();
-                DataTable dt = new DataTable();
+                DataTable dt;
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sqlStr))
                 {
                     DbInstance.AddInParameter(cmd, "@parId", DbType.String, parentId);
@@ -189,7 +189,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     }
                 }
 
-                return new ListAndTotalCount<ERPOperatorInfo> { TotalCount = Convert.ToInt32(dt.Rows.Count), List = list };
+                return new ListAndTotalCount<ERPOperatorInfo> { TotalCount = dt.Rows.Count, List = list };
             }
             catch (Exception ex)
             {
@@ -1419,7 +1419,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         /// <returns></returns>
         public string GetAtype(string sTypeid)
         {
-            DataTable objDT = new DataTable();
+            DataTable objDT;
             DbCommand _cmd = DbInstance.GetStoredProcCommand("Web_GetAtype");
             DbInstance.DiscoverParameters(_cmd);
             foreach (DbParameter par in _cmd.Parameters)
