@@ -64,12 +64,12 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     return false;
                 }
 
-                var verion = (string) obj;
-                verion = verion.ToUpper();
+                var version = (string) obj;
+                version = version.ToUpper();
 
                 // On success errMsg is not empty: it carries the version text, so callers must
                 // rely on the return value alone.
-                errMsg = "当前程序版本号为："+verion.ToUpper().ToString();
+                errMsg = "当前程序版本号为："+version.ToUpper();
                 return true;
             }
             catch (Exception ex)
@@ -145,7 +145,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
 
                 // TotalCount is just the number of rows returned for this parent, since the query
                 // does no paging.
-                return new ListAndTotalCount<StockInfo>() { TotalCount = Convert.ToInt32(table.Rows.Count), List = list };
+                return new ListAndTotalCount<StockInfo>() { TotalCount = table.Rows.Count, List = list };
             }
             catch (Exception er)
             {
@@ -183,7 +183,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     }
                 }
 
-                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = Convert.ToInt32(table.Rows.Count), List = list };
+                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = table.Rows.Count, List = list };
             }
             catch (Exception er)
             {
