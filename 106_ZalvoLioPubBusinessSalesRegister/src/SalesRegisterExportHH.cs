@@ -51,7 +51,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     // A non-string SubValue makes the cast throw, which the catch below turns into
                     // a false result.
                     string dbVersion = (string)value;
-                    errMsg = "当前程序版本号为：" + dbVersion.ToUpper().ToString();
+                    errMsg = "当前程序版本号为：" + dbVersion.ToUpper();
                     return true;
                 }
             }
@@ -125,7 +125,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     }
                 }
 
-                return new ListAndTotalCount<StockInfo>() { TotalCount = Convert.ToInt32(dt.Rows.Count), List = lst };
+                return new ListAndTotalCount<StockInfo>() { TotalCount = dt.Rows.Count, List = lst };
             }
             catch (Exception ex)
             {
@@ -163,7 +163,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     }
                 }
 
-                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = Convert.ToInt32(dt.Rows.Count), List = lst };
+                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = dt.Rows.Count, List = lst };
             }
             catch (Exception ex)
             {
@@ -630,8 +630,8 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         {
             try
             {
-                string getPtypeId = @"select ptypeId as typeId from ptype where pfullname=@fullname";
-                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(getPtypeId))
+                string sql = @"select ptypeId as typeId from ptype where pfullname=@fullname";
+                using (DbCommand cmd = this.DbInstance.GetSqlStringCommand(sql))
                 {
                     this.DbInstance.AddInParameter(cmd, "@fullname", DbType.String, fullname);
                     object obj = this.DbInstance.ExecuteScalar(cmd);
@@ -687,7 +687,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         /// </summary>
         public System.Data.DataTable SelectFieldSet(GraspProductType productType , CrmBizObjectType crmType)
         {
-            System.Data.DataTable dt = new System.Data.DataTable();
+            System.Data.DataTable dt;
                     string strSql = "select * from CRM_ExportFieldSet where [ErpType]=@erpType and crmType=@crmType";
                     try
                     {
