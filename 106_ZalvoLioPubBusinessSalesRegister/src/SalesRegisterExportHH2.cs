@@ -36,11 +36,11 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             // ERP database.
             string sql = "select 1 from dbo.sysobjects where id = object_id(N'[dbo].[sysdata]') and OBJECTPROPERTY(id, N'IsUserTable') = 1";
 
-            object typeId = null;
-            typeId = this.DbInstance.ExecuteScalar(CommandType.Text, sql);
+            object result = null;
+            result = this.DbInstance.ExecuteScalar(CommandType.Text, sql);
             // ExecuteScalar returns null when no row matches, which is how a missing table is
             // detected here.
-            if (typeId == null)
+            if (result == null)
             {
                 errMsg = "连接的数据库错误，请选择正确的辉煌版数据库!";
                 return false;
@@ -48,21 +48,21 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
 
             try
             {
-                string sql1 = "select SubValue from sysdata where SubName='DBVersion'";
-                typeId = null;
-                typeId = this.DbInstance.ExecuteScalar(CommandType.Text, sql1);
-                if (typeId == null)
+                string versionSql = "select SubValue from sysdata where SubName='DBVersion'";
+                result = null;
+                result = this.DbInstance.ExecuteScalar(CommandType.Text, versionSql);
+                if (result == null)
                 {
                     errMsg = "连接的数据库错误，请选择正确的辉煌版数据库!";
                     return false;
                 }
                 // This cast throws if SubValue comes back as a non-string or DBNull; the catch
                 // below turns that into a false result with the exception message.
-                string nowVer = (string)typeId;
+                string nowVer = (string)result;
                 nowVer = nowVer.ToUpper();
                 // On success errMsg carries the upper-cased version text rather than an error, so
                 // callers must rely on the return value, not on errMsg being empty.
-                errMsg = "当前程序版本号为：" + nowVer.ToUpper().ToString();
+                errMsg = "当前程序版本号为：" + nowVer.ToUpper();
                 return true;
             }
             catch (Exception ex)
@@ -137,7 +137,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
 
                 ListAndTotalCount<StockInfo> data = new ListAndTotalCount<StockInfo>
                 {
-                    TotalCount = Convert.ToInt32(dTable.Rows.Count),
+                    TotalCount = dTable.Rows.Count,
                     List = list
                 };
                 return data;
@@ -181,7 +181,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
 
                 ListAndTotalCount<ERPOperatorInfo> data = new ListAndTotalCount<ERPOperatorInfo>
                 {
-                    TotalCount = Convert.ToInt32(dTable.Rows.Count),
+                    TotalCount = dTable.Rows.Count,
                     List = list
                 };
                 return data;
@@ -204,43 +204,43 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 // is not passed to it.
                 DbCommand cmd = this.DbInstance.GetStoredProcCommand("p_hh_GetVchNumber");
                 this.DbInstance.DiscoverParameters(cmd);
-                foreach (DbParameter paramter in cmd.Parameters)
+                foreach (DbParameter parameter in cmd.Parameters)
                 {
                     // Output parameters are left untouched so @szNumber can be read back after
                     // execution.
-                    if (paramter.Direction != ParameterDirection.Output)
+                    if (parameter.Direction != ParameterDirection.Output)
                     {
-                        switch (paramter.ParameterName.ToLower())
+                        switch (parameter.ParameterName.ToLower())
                         {
                             case "@nwork":
-                                paramter.Value = 2;
+                                parameter.Value = 2;
                                 break;
                             case "@nvchcode":
                             case "@nvchcodenew":
-                                paramter.Value = 0;
+                                parameter.Value = 0;
                                 break;
                             case "@nvchtype":
-                                paramter.Value = 8;
+                                parameter.Value = 8;
                                 break;
                             case "@szdate":
                                 // The date sent to the procedure and the date put in the bill code
                                 // are both today's date in yyyy-MM-dd.
-                                paramter.Value = DateTime.Now.Date.ToString("yyyy-MM-dd");
+                                parameter.Value = DateTime.Now.Date.ToString("yyyy-MM-dd");
                                 break;
                             case "@sznumberin":
                             case "@szcomputer":
-                                paramter.Value = "";
+                                parameter.Value = "";
                                 break;
 
                             default:
                                 // Any parameter not listed is sent as NULL, so a procedure
                                 // signature with extra inputs still receives a value for each.
-                                paramter.Value = System.DBNull.Value;
+                                parameter.Value = System.DBNull.Value;
                                 break;
                         }
-                        if (paramter.Value == null)
+                        if (parameter.Value == null)
                         {
-                            paramter.Value = System.DBNull.Value;
+                            parameter.Value = System.DBNull.Value;
                         }
                     }
                 }
@@ -266,84 +266,84 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 // it as the new header's Id.
                 DbCommand cmd = this.DbInstance.GetStoredProcCommand("Z_Insertdlyndxorder");
                 this.DbInstance.DiscoverParameters(cmd);
-                foreach (DbParameter paramter in cmd.Parameters)
+                foreach (DbParameter parameter in cmd.Parameters)
                 {
-                    if (paramter.Direction != ParameterDirection.Output)
+                    if (parameter.Direction != ParameterDirection.Output)
                     {
-                        switch (paramter.ParameterName.ToLower())
+                        switch (parameter.ParameterName.ToLower())
                         {
                             case "@ktypeid2":
                             case "@ifcheck":
                             case "@checke":
-                                paramter.Value = "";
+                                parameter.Value = "";
                                 break;
                             case "@date":
                                 // The header date is always the current day, not a value taken
                                 // from the bill.
-                                paramter.Value = DateTime.Now.ToString("yyyy-MM-dd");//获取当前时间
+                                parameter.Value = DateTime.Now.ToString("yyyy-MM-dd");//获取当前时间
                                 break;
                             case "@vchtypestate":
-                                paramter.Value = -1;
+                                parameter.Value = -1;
                                 break;
                             case "@number":
-                                paramter.Value = bill.BillCode;//获取流水号
+                                parameter.Value = bill.BillCode;//获取流水号
                                 break;
                             case "@vchtype":
-                                paramter.Value = 8;
+                                parameter.Value = 8;
                                 break;
                             case "@summary":
-                                paramter.Value = bill.Summary;
+                                parameter.Value = bill.Summary;
                                 break;
                             case "@comment":
-                                paramter.Value = bill.comment;
+                                parameter.Value = bill.comment;
                                 break;
                             case "@btypeid":
-                                paramter.Value = bill.BtypeId;
+                                parameter.Value = bill.BtypeId;
                                 break;
                             case "@etypeid":
-                                paramter.Value = bill.EtypeId;
+                                parameter.Value = bill.EtypeId;
                                 break;
                             case "@ktypeid":
-                                paramter.Value = bill.KtypeId;
+                                parameter.Value = bill.KtypeId;
                                 break;
                             case "@period":
                             case "@draft":
                             case "@defdiscount":
-                                paramter.Value = 0;
+                                parameter.Value = 0;
                                 break;
                             case "@accounte":
-                                paramter.Value = bill.accounte;
+                                parameter.Value = bill.accounte;
                                 break;
                             case "@inputno":
-                                paramter.Value = "00000";
+                                parameter.Value = "00000";
                                 break;
                             case "@redword":
-                                paramter.Value = "F";
+                                parameter.Value = "F";
                                 break;
                             case "@szgatheringdate":
                                 // The gathering date comes from the bill's ReachDate; a null value
                                 // becomes NULL through the check below.
-                                paramter.Value = bill.ReachDate;
+                                parameter.Value = bill.ReachDate;
                                 break;
                             case "@ntotal":
-                                paramter.Value = bill.TotalMoney;
+                                parameter.Value = bill.TotalMoney;
                                 break;
                             case "@nyearperiod":
-                                paramter.Value = 1;
+                                parameter.Value = 1;
                                 break;
                             case "@szprojectid":
-                                paramter.Value = "00001";
+                                parameter.Value = "00001";
                                 break;
 
                             default:
-                                paramter.Value = System.DBNull.Value;
+                                parameter.Value = System.DBNull.Value;
                                 break;
                         }
                         // Null bill properties (Summary, comment, Ids) are sent as SQL NULL rather
                         // than left unset.
-                        if (paramter.Value == null)
+                        if (parameter.Value == null)
                         {
-                            paramter.Value = System.DBNull.Value;
+                            parameter.Value = System.DBNull.Value;
                         }
                     }
                 }
@@ -403,7 +403,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 // This fixed prefix is joined in front of most detail values before they reach
                 // z_insertbakdlyorder, so the procedure receives text of the form prefix plus
                 // value; any change here changes every value sent for every line.
-                string str = "ǎǒǜ";//不需修改
+                string splitChar = "ǎǒǜ";//不需修改
                 foreach (SalesRegisterBillDetail item in detail)
                 {
                     DbCommand cmd = this.DbInstance.GetStoredProcCommand("z_insertbakdlyorder");
@@ -413,20 +413,20 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     // switch below maps by name; a parameter the switch does not list is sent as
                     // DBNull.
                     this.DbInstance.DiscoverParameters(cmd);
-                    foreach (DbParameter paramter in cmd.Parameters)
+                    foreach (DbParameter parameter in cmd.Parameters)
                     {
-                        if (paramter.Direction != ParameterDirection.Output)
+                        if (parameter.Direction != ParameterDirection.Output)
                         {
-                            switch (paramter.ParameterName.ToLower())
+                            switch (parameter.ParameterName.ToLower())
                             {
                                 case "@szrowid":
                                 case "@colrowno":
                                 case "@usedtype":
                                 case "@dunitrate":
                                 case "@nyearperiod":
-                                    // These parameters, like the other cases using str, get the
-                                    // prefix followed by the literal value, e.g. str + "1".
-                                    paramter.Value = str + "1";
+                                    // These parameters, like the other cases using splitChar, get the
+                                    // prefix followed by the literal value, e.g. splitChar + "1".
+                                    parameter.Value = splitChar + "1";
                                     break;
                                 case "@goodsno":
                                 case "@period":
@@ -436,50 +436,50 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                 case "@sideqty":
                                 case "@pgholqty":
                                 case "@dpgholinqty":
-                                    paramter.Value = str + "0";
+                                    parameter.Value = splitChar + "0";
                                     break;
                                 case "@ordercode":
                                 case "@orderdlycode":
                                 case "@ordervchtype":
                                     // These three are sent as plain "0", without the prefix.
-                                    paramter.Value = "0";
+                                    parameter.Value = "0";
                                     break;
                                 case "@prodate":
                                 case "@comment":
                                 case "@blockno":
                                 case "@ktypeid2":
                                 case "@kwtypeid":
-                                    // str is a non-empty literal, so these parameters always
+                                    // splitChar is a non-empty literal, so these parameters always
                                     // receive exactly the prefix with nothing after it.
-                                    paramter.Value = (str ?? "");
+                                    parameter.Value = (splitChar ?? "");
                                     break;
                                 case "@pgmancode":
                                 case "@snmancode":
                                 case "@usefulenddate":
-                                    paramter.Value = "";
+                                    parameter.Value = "";
                                     break;
                                 case "@vchcode"://交货单单号
-                                    paramter.Value = item.BillNumberId;
+                                    parameter.Value = item.BillNumberId;
                                     break;
                                 case "@atypeid":
-                                    paramter.Value = str + "0000100001";
+                                    parameter.Value = splitChar + "0000100001";
                                     break;
                                 case "@btypeid":
                                     // A null btypeId still yields just the prefix here, because
                                     // string concatenation treats null as empty.
-                                    paramter.Value = str + btypeId;
+                                    parameter.Value = splitChar + btypeId;
                                     break;
                                 case "@jhdate":
                                     // DateTime.Now.ToString() uses the current culture's general
                                     // date format, unlike the fixed yyyy-MM-dd used for @date
                                     // below.
-                                    paramter.Value = DateTime.Now.ToString();
+                                    parameter.Value = DateTime.Now.ToString();
                                     break;
                                 case "@szprojectid"://单据所属项目Id
-                                    paramter.Value = "00001";
+                                    parameter.Value = "00001";
                                     break;
                                 case "@vchtype"://单据类别
-                                    paramter.Value = 8;
+                                    parameter.Value = 8;
                                     break;
                                 case "@dassprice":
                                 case "@price"://零售单价
@@ -487,63 +487,63 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                                     // Numeric item values are turned into text by concatenation,
                                     // so their format follows the current culture's ToString of
                                     // that type.
-                                    paramter.Value = str + item.Price;
+                                    parameter.Value = splitChar + item.Price;
                                     break;
                                 case "@costtotal"://成本金额
                                 case "@total"://销售金额
-                                    paramter.Value = str + item.Sum;
+                                    parameter.Value = splitChar + item.Sum;
                                     break;
                                 case "@etypeid"://职员Id
-                                    paramter.Value = str + eTypeId;
+                                    parameter.Value = splitChar + eTypeId;
                                     break;
                                 case "@ktypeid"://发货仓库Id
-                                    paramter.Value = str + ktypeId;
+                                    parameter.Value = splitChar + ktypeId;
                                     break;
                                 case "@ptypeid"://产品Id
-                                    paramter.Value = str + item.PtypeId;
+                                    parameter.Value = splitChar + item.PtypeId;
                                     break;
                                 case "@qty"://数量
-                                    paramter.Value = str + item.Qty;
+                                    parameter.Value = splitChar + item.Qty;
                                     break;
                                 case "@discount":
-                                    paramter.Value = str + item.Discount;
+                                    parameter.Value = splitChar + item.Discount;
                                     break;
                                 case "@discountprice"://折后单价
                                 case "@dassdiscountprice":
-                                    paramter.Value = str + item.DiscountPrice;
+                                    parameter.Value = splitChar + item.DiscountPrice;
                                     break;
                                 case "@taxprice"://含税单价
                                 case "@dasstaxprice":
-                                    paramter.Value = str + item.TaxPrice;
+                                    parameter.Value = splitChar + item.TaxPrice;
                                     break;
                                 case "@taxtotal":
-                                    paramter.Value = str + item.Tax;
+                                    parameter.Value = splitChar + item.Tax;
                                     break;
                                 case "@date"://发单日期
-                                    paramter.Value = str + DateTime.Now.ToString("yyyy-MM-dd");
+                                    parameter.Value = splitChar + DateTime.Now.ToString("yyyy-MM-dd");
                                     break;
                                 case "@tax_total"://税额
-                                    paramter.Value = str + item.TaxTotal;
+                                    parameter.Value = splitChar + item.TaxTotal;
                                     break;
                                 case "@tax"://税率
-                                    paramter.Value = str + item.TaxRate;
+                                    parameter.Value = splitChar + item.TaxRate;
                                     break;
                                 case "@discounttotal":
-                                    paramter.Value = str + item.DiscountTotal;
+                                    parameter.Value = splitChar + item.DiscountTotal;
                                     break;
                                 case "@dassqty":
-                                    paramter.Value = str + item.Qty;
+                                    parameter.Value = splitChar + item.Qty;
                                     break;
 
                                 default:
-                                    paramter.Value = System.DBNull.Value;
+                                    parameter.Value = System.DBNull.Value;
                                     break;
                             }
                             // Any case that assigned null (such as an item property that is null)
                             // is converted to DBNull so the provider sends a SQL NULL.
-                            if (paramter.Value == null)
+                            if (parameter.Value == null)
                             {
-                                paramter.Value = System.DBNull.Value;
+                                parameter.Value = System.DBNull.Value;
                             }
                         }
                     }
@@ -713,43 +713,43 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             // results is returned.
             DbCommand cmd = this.DbInstance.GetStoredProcCommand("Web_SearchOneS");
             this.DbInstance.DiscoverParameters(cmd);
-            foreach (DbParameter paramter in cmd.Parameters)
+            foreach (DbParameter parameter in cmd.Parameters)
             {
-                if (paramter.Direction != ParameterDirection.Output)
+                if (parameter.Direction != ParameterDirection.Output)
                 {
-                    switch (paramter.ParameterName.ToLower())
+                    switch (parameter.ParameterName.ToLower())
                     {
                         case "@parid":
-                            paramter.Value = parid;//父级Id 此处传入的都是最高目录，如果需要查询子级，则需传入对应Id
+                            parameter.Value = parid;//父级Id 此处传入的都是最高目录，如果需要查询子级，则需传入对应Id
                             break;
                         case "@filter":
-                            paramter.Value = "";
+                            parameter.Value = "";
                             break;
                         case "@billtype"://订货单0  订货转化的订单8
-                            paramter.Value = 0;
+                            parameter.Value = 0;
                             break;
                         case "@operatorid":
                             // Passing the staff Id applies the ERP's per-staff permission filter;
                             // a null value is sent as NULL.
-                            paramter.Value = eTypeId;//传入登陆表单职员Id，传入该参数 将会进行权限过滤
+                            parameter.Value = eTypeId;//传入登陆表单职员Id，传入该参数 将会进行权限过滤
                             break;
                         case "@intpagesize":
-                            paramter.Value = 1000;//查询记录数
+                            parameter.Value = 1000;//查询记录数
                             break;
                         case "@intpageno":
-                            paramter.Value = 1;//页码
+                            parameter.Value = 1;//页码
                             break;
                         case "@mode":
-                            paramter.Value = "FullNameOrUserCode";//搜索内容
+                            parameter.Value = "FullNameOrUserCode";//搜索内容
                             break;
 
                         default:
-                            paramter.Value = System.DBNull.Value;
+                            parameter.Value = System.DBNull.Value;
                             break;
                     }
-                    if (paramter.Value == null)
+                    if (parameter.Value == null)
                     {
-                        paramter.Value = System.DBNull.Value;
+                        parameter.Value = System.DBNull.Value;
                     }
                 }
             }
@@ -769,36 +769,36 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             // but no @billtype or @mode.
             DbCommand cmd = this.DbInstance.GetStoredProcCommand("Web_SearchOneD");
             this.DbInstance.DiscoverParameters(cmd);
-            foreach (DbParameter paramter in cmd.Parameters)
+            foreach (DbParameter parameter in cmd.Parameters)
             {
-                if (paramter.Direction != ParameterDirection.Output)
+                if (parameter.Direction != ParameterDirection.Output)
                 {
-                    switch (paramter.ParameterName.ToLower())
+                    switch (parameter.ParameterName.ToLower())
                     {
                         case "@parid":
-                            paramter.Value = parid;//父级Id 此处传入的都是最高目录，如果需要查询子级，则需传入对应Id
+                            parameter.Value = parid;//父级Id 此处传入的都是最高目录，如果需要查询子级，则需传入对应Id
                             break;
                         case "@filter":
-                            paramter.Value = "";
+                            parameter.Value = "";
                             break;
 
                         case "@operatorid":
-                            paramter.Value = eTypeId;//传入登陆表单职员Id，传入该参数 将会进行权限过滤
+                            parameter.Value = eTypeId;//传入登陆表单职员Id，传入该参数 将会进行权限过滤
                             break;
                         case "@intpagesize":
-                            paramter.Value = 1000;//查询记录数
+                            parameter.Value = 1000;//查询记录数
                             break;
                         case "@intpageno":
-                            paramter.Value = 1;//页码
+                            parameter.Value = 1;//页码
                             break;
 
                         default:
-                            paramter.Value = System.DBNull.Value;
+                            parameter.Value = System.DBNull.Value;
                             break;
                     }
-                    if (paramter.Value == null)
+                    if (parameter.Value == null)
                     {
-                        paramter.Value = System.DBNull.Value;
+                        parameter.Value = System.DBNull.Value;
                     }
                 }
             }
@@ -819,52 +819,52 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             // @allotkflag, @include and caller-supplied @billtype values.
             DbCommand cmd = this.DbInstance.GetStoredProcCommand("Web_SearchOneS");
             this.DbInstance.DiscoverParameters(cmd);
-            foreach (DbParameter paramter in cmd.Parameters)
+            foreach (DbParameter parameter in cmd.Parameters)
             {
-                if (paramter.Direction != ParameterDirection.Output)
+                if (parameter.Direction != ParameterDirection.Output)
                 {
-                    switch (paramter.ParameterName.ToLower())
+                    switch (parameter.ParameterName.ToLower())
                     {
                         case "@parid":
-                            paramter.Value = parid;
+                            parameter.Value = parid;
                             break;
                         case "@filter":
-                            paramter.Value = "";
+                            parameter.Value = "";
                             break;
                         case "@stypeid":
-                            paramter.Value = stypeId;
+                            parameter.Value = stypeId;
                             break;
                         case "@allotkflag":
-                            paramter.Value = "-1";
+                            parameter.Value = "-1";
                             break;
                         case "@include":
                             // With 1, only warehouses linked to the given bill type are returned;
                             // 0 would ignore that link.
-                            paramter.Value = 1;//选择关联，只查询关联单据类型对应的仓库，=0查询时会忽略关联单据类型
+                            parameter.Value = 1;//选择关联，只查询关联单据类型对应的仓库，=0查询时会忽略关联单据类型
                             break;
                         case "@billtype":
-                            paramter.Value = billtype;
+                            parameter.Value = billtype;
                             break;
                         case "@operatorid":
-                            paramter.Value = eTypeId;
+                            parameter.Value = eTypeId;
                             break;
                         case "@intpagesize":
-                            paramter.Value = 1000;
+                            parameter.Value = 1000;
                             break;
                         case "@intpageno":
-                            paramter.Value = 1;
+                            parameter.Value = 1;
                             break;
                         case "@mode":
-                            paramter.Value = "FullNameOrUserCode";
+                            parameter.Value = "FullNameOrUserCode";
                             break;
 
                         default:
-                            paramter.Value = System.DBNull.Value;
+                            parameter.Value = System.DBNull.Value;
                             break;
                     }
-                    if (paramter.Value == null)
+                    if (parameter.Value == null)
                     {
-                        paramter.Value = System.DBNull.Value;
+                        parameter.Value = System.DBNull.Value;
                     }
                 }
             }
