@@ -21,10 +21,10 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
         /// </summary>
         public SalesRegisterExportRENMETRA()
         {
-            string str;
-            if (!IsRightDb(out str))
+            string errMsg;
+            if (!IsRightDb(out errMsg))
             {
-                throw new Exception(str);
+                throw new Exception(errMsg);
             }
 
         }
@@ -53,7 +53,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 }
                 string sversion = (string)result;
                 sversion = sversion.ToUpper();
-                errMsg = "当前程序版本号为：" + sversion.ToUpper().ToString();
+                errMsg = "当前程序版本号为：" + sversion.ToUpper();
                 return true;
             }
             catch (Exception ex)
@@ -104,7 +104,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     parentId = "00000";
                 }
                 const string sql = @"select parId,typeId,sonNum,usercode,fullname from stock where parId=@parId and deleted=0";
-                List<StockInfo> departmentList = new List<StockInfo>();
+                List<StockInfo> stockList = new List<StockInfo>();
                 DataTable dt;
                 using (DbCommand command = DbInstance.GetSqlStringCommand(sql))
                 {
@@ -112,13 +112,13 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                     dt = DbInstance.ExecuteDataSet(command).Tables[0];
                     foreach (DataRow dr in dt.Rows)
                     {
-                        departmentList.Add(new StockInfo(dr));
+                        stockList.Add(new StockInfo(dr));
                     }
                 }
                 return new ListAndTotalCount<StockInfo>()
                 {
-                    TotalCount = Convert.ToInt32(dt.Rows.Count),
-                    List = departmentList
+                    TotalCount = dt.Rows.Count,
+                    List = stockList
                 };
             }
             catch (Exception ex)
@@ -153,7 +153,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 }
                 return new ListAndTotalCount<ERPOperatorInfo>()
                 {
-                    TotalCount = Convert.ToInt32(dt.Rows.Count),
+                    TotalCount = dt.Rows.Count,
                     List = operatorList
                 };
             }
