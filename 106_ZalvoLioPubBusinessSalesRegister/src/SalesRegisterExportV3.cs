@@ -136,7 +136,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 // TotalCount is the number of rows returned, not a count across pages.
                 return new ListAndTotalCount<StockInfo>()
                 {
-                    TotalCount = Convert.ToInt32(dt.Rows.Count),
+                    TotalCount = dt.Rows.Count,
                     List = StockList
                 };
             }
@@ -174,7 +174,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 }
                 return new ListAndTotalCount<ERPOperatorInfo>()
                 {
-                    TotalCount = Convert.ToInt32(dt.Rows.Count),
+                    TotalCount = dt.Rows.Count,
                     List = OpList
                 };
             }
@@ -418,7 +418,7 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             listErpField.Add(new ErpFieldInfo { IsMain = true, Text = "币种", Value = "CID" });
             listErpField.Add(new ErpFieldInfo { IsMain = true, Text = "汇率", Value = "Rate" });
             listErpField.Add(new ErpFieldInfo { IsMain = true, Text = "交货时间", Value = "ReachDate" });
-            DataTable erpFieldTable = new DataTable();
+            DataTable erpFieldTable;
             string sql_erp = @"select * from BillHeadControlField where ishow=1 and billType=300";
             try
             {
