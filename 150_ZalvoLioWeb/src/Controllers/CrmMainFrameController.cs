@@ -123,12 +123,12 @@ namespace ZalvoLio.Web.Controllers
             if (!Configuration.Instance.isTrialVer && !Configuration.Instance.isDogRegistered)
             {
                 DateTime now = DateTime.Today;
-                DateTime startUseDay = Convert.ToDateTime(Configuration.Instance.StartUseDate);
-                if (now - startUseDay > TimeSpan.FromDays(30))
+                DateTime startufseday = Convert.ToDateTime(Configuration.Instance.StartUseDate);
+                if (now - startufseday > TimeSpan.FromDays(30))
                 {
                     throw new BusinessException(UILang.Login.LOGIN_DOGREISTER_ERROR);
                 }
-                error = String.Format(UILang.Login.LOGIN_DOGREISTER_INFO, 30 - (now - startUseDay).Days);
+                error = String.Format(UILang.Login.LOGIN_DOGREISTER_INFO, 30 - (now - startufseday).Days);
             }
         }
 
