@@ -142,9 +142,9 @@ namespace ZalvoLio.Frame.DataSync
                                         ErrCode = 0;
                                         return;
                                     }
-                                    DbCommand cmdHHClName = erpdb.GetSqlStringCommand("select 1 from btype where typeId=@typeId and deleted=0");
-                                    erpdb.AddInParameter(cmdHHClName, "typeId", DbType.AnsiString, erpTypeid);
-                                    DataSet ds = erpdb.ExecuteDataSet(cmdHHClName);
+                                    DbCommand cmdHHTypeExists = erpdb.GetSqlStringCommand("select 1 from btype where typeId=@typeId and deleted=0");
+                                    erpdb.AddInParameter(cmdHHTypeExists, "typeId", DbType.AnsiString, erpTypeid);
+                                    DataSet ds = erpdb.ExecuteDataSet(cmdHHTypeExists);
                                     // A missing or deleted ERP target node is an error (ErrCode
                                     // -1), and nothing is written.
                                     if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
@@ -694,13 +694,13 @@ namespace ZalvoLio.Frame.DataSync
 
         private bool IsRepeatName(string clname, int clId)
         {
-            string addr = "";
+            string excludeSelf = "";
             // A positive clId leaves that client out of the count, so a record is not counted as a
             // duplicate of itself. Zero or negative ids, such as the -1 passed on insert, check
             // against all clients.
             if (clId > 0)
-                addr = " and clId<>" + clId;
-            DbCommand cmd = db.GetSqlStringCommand("select count(*) from client where clName=@clName" + addr);
+                excludeSelf = " and clId<>" + clId;
+            DbCommand cmd = db.GetSqlStringCommand("select count(*) from client where clName=@clName" + excludeSelf);
             // The name is trimmed for the check but not when inserted, so names differing only by
             // outer spaces are treated as duplicates here.
             db.AddInParameter(cmd, "clName", DbType.AnsiString, clname.Trim());
