@@ -261,7 +261,7 @@ namespace ZalvoLio.Frame.Service
         /// 清除过期登陆信息
         /// </summary>
         /// <param name="stateInfo"></param>
-        private void ClaerExpiredMessage(object stateInfo)
+        private void ClearExpiredMessage(object stateInfo)
         {
             if (isLoginInfo)
                 return;
@@ -462,9 +462,9 @@ namespace ZalvoLio.Frame.Service
             bool isAutoSync = false;
             if (_autoSync)
             {
-                string[] spilt = _autoTime.Split(new char[] { ':' });
-                int xtHour = int.Parse(spilt[0]);
-                int xtMinute = int.Parse(spilt[1]);
+                string[] timeParts = _autoTime.Split(new char[] { ':' });
+                int xtHour = int.Parse(timeParts[0]);
+                int xtMinute = int.Parse(timeParts[1]);
                 int hour = DateTime.Now.Hour;
                 int minute = DateTime.Now.Minute;
                 if (xtHour == hour && xtMinute == minute)
@@ -555,7 +555,7 @@ namespace ZalvoLio.Frame.Service
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
                     int status, executeaction, direction;
-                    string dep, errmsg, createor, erpnodetypeid, crmtypeid, objects = "", syncType, isSyncVip;
+                    string dep, errmsg, erpnodetypeid, crmtypeid, objects = "", syncType, isSyncVip;
                     bool hasError = false; //出错标记
 
                     //调用数据接口
@@ -674,14 +674,14 @@ namespace ZalvoLio.Frame.Service
                     db.AddInParameter(cmd2, "TaskID", DbType.Int32, taskid);
                     db.AddInParameter(cmd2, "Status", DbType.Int32);
                     db.AddInParameter(cmd2, "Flag", DbType.Int32);
-                    db.SetParameterValue(cmd2, "Status", (object)status);
+                    db.SetParameterValue(cmd2, "Status", status);
                     if (!hasError)
                     {
-                        db.SetParameterValue(cmd2, "Flag", (object)0);
+                        db.SetParameterValue(cmd2, "Flag", 0);
                     }
                     else
                     {
-                        db.SetParameterValue(cmd2, "Flag", (object)1);
+                        db.SetParameterValue(cmd2, "Flag", 1);
                     }
                     db.ExecuteNonQuery(cmd2);
 
@@ -860,14 +860,14 @@ namespace ZalvoLio.Frame.Service
                 db.AddInParameter(cmd2, "TaskID", DbType.Int32, taskid);
                 db.AddInParameter(cmd2, "Status", DbType.Int32);
                 db.AddInParameter(cmd2, "Flag", DbType.Int32);
-                db.SetParameterValue(cmd2, "Status", (object)status);
+                db.SetParameterValue(cmd2, "Status", status);
                 if (!hasError)
                 {
-                    db.SetParameterValue(cmd2, "Flag", (object)0);
+                    db.SetParameterValue(cmd2, "Flag", 0);
                 }
                 else
                 {
-                    db.SetParameterValue(cmd2, "Flag", (object)1);
+                    db.SetParameterValue(cmd2, "Flag", 1);
                 }
                 db.ExecuteNonQuery(cmd2);
 
@@ -959,15 +959,15 @@ namespace ZalvoLio.Frame.Service
                 db.AddInParameter(cmd1, "TaskID", DbType.Int32, taskid);
                 db.AddInParameter(cmd1, "Status", DbType.Int32);
                 db.AddInParameter(cmd1, "Flag", DbType.Int32);
-                db.SetParameterValue(cmd1, "Status", (object)status);
+                db.SetParameterValue(cmd1, "Status", status);
 
                 if (errcode == 0)
                 {
-                    db.SetParameterValue(cmd1, "Flag", (object)0);
+                    db.SetParameterValue(cmd1, "Flag", 0);
                 }
                 else
                 {
-                    db.SetParameterValue(cmd1, "Flag", (object)1);
+                    db.SetParameterValue(cmd1, "Flag", 1);
                 }
                 db.ExecuteNonQuery(cmd1);
 
@@ -1100,9 +1100,9 @@ namespace ZalvoLio.Frame.Service
                 }
 
                 string from, to, cc, bc, subject, date, content;
-                StringBuilder strbAll = new StringBuilder();
-                StringBuilder strbFile = new StringBuilder();
-                StringBuilder strbFileType = new StringBuilder();
+                StringBuilder attachFileNames = new StringBuilder();
+                StringBuilder attachFileSizes = new StringBuilder();
+                StringBuilder attachFileTypes = new StringBuilder();
                 int messageSize;
 
                 bool errFlag = false;
@@ -1164,7 +1164,7 @@ namespace ZalvoLio.Frame.Service
                         }
                         var uid = pop3message.UID;
                         byte[] data = pop3message.MessageToByte();
-                        messageSize = (int)data.Length;
+                        messageSize = data.Length;
                         Mail_Message msg = Mail_Message.ParseFromByte(data);
                         if (msg.From != null && msg.From.Count > 0)
                         {
@@ -1216,9 +1216,9 @@ namespace ZalvoLio.Frame.Service
                         }
 
                         attachFiles.Clear();//文件路径
-                        strbAll.Clear();//文件名
-                        strbFile.Clear();//文件大小
-                        strbFileType.Clear();//文件类型
+                        attachFileNames.Clear();//文件名
+                        attachFileSizes.Clear();//文件大小
+                        attachFileTypes.Clear();//文件类型
 
                         string attachName = string.Empty;
                         int attachCount = 0;
@@ -1235,20 +1235,20 @@ namespace ZalvoLio.Frame.Service
                                     attachName += Path.GetExtension(entity.ContentDisposition.Param_FileName);
                                     if (attachCount > 0)
                                     {
-                                        strbAll.Append("\r\n");
-                                        strbAll.Append(entity.ContentDisposition.Param_FileName);
-                                        strbFile.Append("\r\n");
-                                        strbFile.Append(entity.ContentDisposition.Param_Size);
-                                        strbFileType.Append("\r\n");
-                                        strbFileType.Append(entity.Body.MediaType);
+                                        attachFileNames.Append("\r\n");
+                                        attachFileNames.Append(entity.ContentDisposition.Param_FileName);
+                                        attachFileSizes.Append("\r\n");
+                                        attachFileSizes.Append(entity.ContentDisposition.Param_Size);
+                                        attachFileTypes.Append("\r\n");
+                                        attachFileTypes.Append(entity.Body.MediaType);
                                         attachFiles.Append("\r\n");
                                         attachFiles.Append(attachReceiveAddress + attachName);
                                     }
                                     else
                                     {
-                                        strbAll.Append(entity.ContentDisposition.Param_FileName);
-                                        strbFile.Append(entity.ContentDisposition.Param_Size);
-                                        strbFileType.Append(entity.Body.MediaType);
+                                        attachFileNames.Append(entity.ContentDisposition.Param_FileName);
+                                        attachFileSizes.Append(entity.ContentDisposition.Param_Size);
+                                        attachFileTypes.Append(entity.Body.MediaType);
                                         attachFiles.Append(attachReceiveAddress + attachName);
                                     }
 
@@ -1283,9 +1283,9 @@ namespace ZalvoLio.Frame.Service
                         db.SetParameterValue(Cmd, "MailSize", messageSize);
                         db.SetParameterValue(Cmd, "CcListAddress", cc);
                         db.SetParameterValue(Cmd, "BcListAddress", bc);
-                        db.SetParameterValue(Cmd, "AttachFileNames", strbAll.ToString());
-                        db.SetParameterValue(Cmd, "AttachFileNamesSize", strbFile.ToString());
-                        db.SetParameterValue(Cmd, "AttachFileNamesContentType", strbFileType.ToString());
+                        db.SetParameterValue(Cmd, "AttachFileNames", attachFileNames.ToString());
+                        db.SetParameterValue(Cmd, "AttachFileNamesSize", attachFileSizes.ToString());
+                        db.SetParameterValue(Cmd, "AttachFileNamesContentType", attachFileTypes.ToString());
                         db.SetParameterValue(Cmd, "AllAttachFiles", attachFiles.ToString());
                         db.SetParameterValue(Cmd, "UniqueId", uid);
                         db.ExecuteNonQuery(Cmd);
@@ -1716,19 +1716,19 @@ namespace ZalvoLio.Frame.Service
                 Log.Error("微信消息应用无效");
                 return;
             }
-            WeiXinSendNewsMessage sendtextmessage = new WeiXinSendNewsMessage();
-            sendtextmessage.agentid = _messageweixinapp.AppInfo.WeiXinAppID;
-            sendtextmessage.touser = string.Join("|", info.toUser);
-            sendtextmessage.news = new WeiXinSendNewsArticle();
-            sendtextmessage.news.articles = new List<WeiXinSendNewsArticleItem>();
-            sendtextmessage.news.articles.Add(new WeiXinSendNewsArticleItem
+            WeiXinSendNewsMessage newsMessage = new WeiXinSendNewsMessage();
+            newsMessage.agentid = _messageweixinapp.AppInfo.WeiXinAppID;
+            newsMessage.touser = string.Join("|", info.toUser);
+            newsMessage.news = new WeiXinSendNewsArticle();
+            newsMessage.news.articles = new List<WeiXinSendNewsArticleItem>();
+            newsMessage.news.articles.Add(new WeiXinSendNewsArticleItem
             {
                 title = info.Title,
                 description = info.messagecontent,
                 url = MakeWeiXinNewsSourceUrl(info.JumpPageUrl, info.Parameter),
                 picurl = info.picurl,
             });
-            WeiXinErrResult result = WeiXinAppMessageManager.SendMessage(_messageweixinapp.AccessToken.Access_Token, sendtextmessage);
+            WeiXinErrResult result = WeiXinAppMessageManager.SendMessage(_messageweixinapp.AccessToken.Access_Token, newsMessage);
             if (result.errcode != 0)
             {
                 Log.Error("发送微信消息发生错误：<br/>" + WeiXinErrCodeMessageMap.getErrMsg(result.errcode));
@@ -2041,7 +2041,7 @@ namespace ZalvoLio.Frame.Service
                 this._birthDayTimer = new Timer(new TimerCallback(ConvertBirthDay), null, 9000, 60 * 1000 * 60);
                 this._commonTimer = new Timer(new TimerCallback(execCommonTimeTask), null, 10000, 10 * 60 * 1000);
                 //每5分钟刷新一次
-                this.timerLoginInfo = new Timer(new TimerCallback(ClaerExpiredMessage), null, 5000, 5 * 1000 * 60);
+                this.timerLoginInfo = new Timer(new TimerCallback(ClearExpiredMessage), null, 5000, 5 * 1000 * 60);
                 this.timerSystemAlertMsg = new Timer(new TimerCallback(SendRemindMsg), null, 7000, 1 * 60 * 1000);
                 this._weixinmessage= new Timer(new TimerCallback(DoWeiXinMessageTask), null, 6000, 1 * 60 * 1000);//每分钟检查
             }
@@ -2080,21 +2080,21 @@ namespace ZalvoLio.Frame.Service
         /// </summary>
         public static void StopServcice()
         {
-            ServiceController ServiceController = null;
+            ServiceController scheduleService = null;
             ServiceController[] services = ServiceController.GetServices();
             for (int i = 0; i < services.Length; i++)
             {
                 if (services[i].ServiceName.ToLower() == ServiceConst.ServiceInfo.ScheduleTaskServiceName.ToLower())
                 {
-                    ServiceController = services[i];
+                    scheduleService = services[i];
                     break;
                 }
             }
             try
             {
-                if (ServiceController != null)
+                if (scheduleService != null)
                 {
-                    ServiceController.Stop();
+                    scheduleService.Stop();
                 }
             }
             catch (Exception error)
