@@ -106,10 +106,10 @@ namespace ZalvoLio.Common.GenericsEnumManager
             var dbinfo = SelectEnumDatabaseInfo(CurrentUserInfo.TypeID, CurrentUserInfo.IsAdmin);
             // GetItem throws when the ID no longer exists, so editing a deleted item fails before
             // any update runs.
-            EnumItemInfo<T> oldCustomerTypeInfo = GetItem(o.ID);
+            EnumItemInfo<T> oldItem = GetItem(o.ID);
             // Passing the stored name rather than the ID excludes the current row by name, so
             // renaming an item to its own current name is never reported as a duplicate.
-            if (CheckRepeat(o.Name, dbinfo, true, oldCustomerTypeInfo.Name))
+            if (CheckRepeat(o.Name, dbinfo, true, oldItem.Name))
             {
                 throw new BusinessException(UILang.Base.ENUMITEM_ISEXIST);
             }
@@ -298,20 +298,20 @@ namespace ZalvoLio.Common.GenericsEnumManager
         /// </summary>
         private bool CheckRepeat(string enumname, DynamicEnumDatabaseInfo dbinfo, bool excludeSelf, string oldName)
         {
-            DataTable dr = null;
+            DataTable dt = null;
             if (excludeSelf)
             {
-                dr = _dal.SelectItemByNameAndExcludeSelf(dbinfo, enumname, oldName);
+                dt = _dal.SelectItemByNameAndExcludeSelf(dbinfo, enumname, oldName);
             }
             else
             {
-                dr = _dal.SelectItemByName(dbinfo, enumname);
+                dt = _dal.SelectItemByName(dbinfo, enumname);
             }
 
-            if (dr == null)
+            if (dt == null)
                 return true;
 
-            return dr.Rows.Count > 0;
+            return dt.Rows.Count > 0;
         }
         #endregion
 
