@@ -26,7 +26,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
             // Table name, filter and ORDER BY text come straight from the database description and
             // are inserted into the SQL as is; only values passed as parameters are escaped by the
             // driver.
-            string sql = string.Format("select {0} from [{1}] {2} {3}", GetSqlFiledList(dbInfo), dbInfo.TableName
+            string sql = string.Format("select {0} from [{1}] {2} {3}", GetSqlFieldList(dbInfo), dbInfo.TableName
                     , string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "where " + dbInfo.AnnexQueryFilter
                     , string.IsNullOrEmpty(dbInfo.OrderByString) ? "" : dbInfo.OrderByString);
 
@@ -64,7 +64,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
         {
             // The annex filter is appended with "and", so it must be a bare condition without a
             // leading WHERE or AND.
-            string sql = string.Format("select {0} from [{1}] where [{2}]=@ID {3}", GetSqlFiledList(dbInfo)
+            string sql = string.Format("select {0} from [{1}] where [{2}]=@ID {3}", GetSqlFieldList(dbInfo)
                 , dbInfo.TableName, dbInfo.IDField, string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
 
             try
@@ -106,7 +106,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
         /// <returns></returns>
         public DataTable SelectItemByName(DynamicEnumDatabaseInfo dbInfo, string enumname)
         {
-            string sql = string.Format("select {0} from [{1}] where [{2}]=@Name {3}", GetSqlFiledList(dbInfo), dbInfo.TableName, dbInfo.NameField, string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
+            string sql = string.Format("select {0} from [{1}] where [{2}]=@Name {3}", GetSqlFieldList(dbInfo), dbInfo.TableName, dbInfo.NameField, string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
 
             try
             {
@@ -136,7 +136,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
         {
             // Rows whose name equals the old name are skipped, so a rename only counts as a
             // duplicate when another row already holds the new name.
-            string sql = string.Format("select {0} from [{1}] where [{2}]=@Name and [{2}]<>@OldName {3}", GetSqlFiledList(dbInfo), dbInfo.TableName, dbInfo.NameField, string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
+            string sql = string.Format("select {0} from [{1}] where [{2}]=@Name and [{2}]<>@OldName {3}", GetSqlFieldList(dbInfo), dbInfo.TableName, dbInfo.NameField, string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
 
             try
             {
@@ -283,7 +283,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
                 int paramIndex = 0;
                 foreach (var item in o.Params)
                 {
-                    sqlkey.Append(GetSqlFiledName(item.Key));
+                    sqlkey.Append(GetSqlFieldName(item.Key));
                     sqlkey.Append("=@P");
                     sqlkey.Append(paramIndex++);
                     sqlkey.Append(",");
@@ -360,7 +360,7 @@ namespace ZalvoLio.Common.GenericsEnumManager
                 int paramIndex = 0;
                 foreach (var item in o.Params)
                 {
-                    sqlkey.Append(GetSqlFiledName(item.Key));
+                    sqlkey.Append(GetSqlFieldName(item.Key));
                     sqlkey.Append(",");
                     sqlvalue.Append("@P");
                     sqlvalue.Append(paramIndex++);
@@ -482,29 +482,29 @@ namespace ZalvoLio.Common.GenericsEnumManager
 
         #region internal method
 
-        private string GetSqlFiledList(DynamicEnumDatabaseInfo dbInfo)
+        private string GetSqlFieldList(DynamicEnumDatabaseInfo dbInfo)
         {
             List<string> fields = new List<string>();
-            fields.Add(GetSqlFiledName(dbInfo.IDField));
-            fields.Add(GetSqlFiledName(dbInfo.NameField));
-            fields.Add(GetSqlFiledName(dbInfo.OrderIndexField));
+            fields.Add(GetSqlFieldName(dbInfo.IDField));
+            fields.Add(GetSqlFieldName(dbInfo.NameField));
+            fields.Add(GetSqlFieldName(dbInfo.OrderIndexField));
             if (dbInfo.UserParamFieldNames != null)
             {
                 foreach (string f in dbInfo.UserParamFieldNames)
                 {
-                    fields.Add(GetSqlFiledName(f));
+                    fields.Add(GetSqlFieldName(f));
                 }
             }
 
             //去除重复
-            fields = fields.Select(s => s).Distinct().ToList();
+            fields = fields.Distinct().ToList();
 
             return string.Join(",", fields);
         }
 
-        private string GetSqlFiledName(string filedName)
+        private string GetSqlFieldName(string fieldName)
         {
-            string name = filedName;
+            string name = fieldName;
             // Accepts both "Name" and "[Name]"; e.g. "[a]b]" becomes "[a]]b]" after escaping the
             // inner bracket.
             if (name.Length >= 2 && name.StartsWith("[") && name.EndsWith("]"))
