@@ -23,7 +23,7 @@ namespace ZalvoLio.Common
 		/// <summary>
 		/// 上传文件夹的物理路径
 		/// </summary>
-		private static string _uplaoddir;
+		private static string _uploaddir;
 
 		/// <summary>
 		/// 临时文件夹的相对路径
@@ -33,7 +33,7 @@ namespace ZalvoLio.Common
 		/// <summary>
 		/// 上传文件夹的相对路径
 		/// </summary>
-		private static string _refuplaoddir; 
+		private static string _refuploaddir; 
 
 		/// <summary>
 		/// 当前站点的物理路径
@@ -74,26 +74,26 @@ namespace ZalvoLio.Common
 			// which is why the leading backslash is stripped first.
 			_tempuploaddir = System.IO.Path.Combine(_webrootdir, _tempuploaddir); //临时文件夹物理路径
 
-            _refuplaoddir =System.Configuration.ConfigurationManager.AppSettings["FileFolder"];
-            if (string.IsNullOrWhiteSpace(_refuplaoddir))
+            _refuploaddir =System.Configuration.ConfigurationManager.AppSettings["FileFolder"];
+            if (string.IsNullOrWhiteSpace(_refuploaddir))
             {
-                _refuplaoddir = "/UploadFolder/";
+                _refuploaddir = "/UploadFolder/";
             }
-			if (!_refuplaoddir.EndsWith("/"))
+			if (!_refuploaddir.EndsWith("/"))
 			{
-				_refuplaoddir = string.Concat(_refuplaoddir, "/");
+				_refuploaddir = string.Concat(_refuploaddir, "/");
 			}
-			if (!_refuplaoddir.StartsWith("/"))
+			if (!_refuploaddir.StartsWith("/"))
 			{
-				_refuplaoddir = string.Concat("/", _refuplaoddir);
+				_refuploaddir = string.Concat("/", _refuploaddir);
 			}
 
-			_uplaoddir = _refuplaoddir.Replace('/', '\\');
-			if (_uplaoddir.StartsWith("\\"))
+			_uploaddir = _refuploaddir.Replace('/', '\\');
+			if (_uploaddir.StartsWith("\\"))
 			{
-				_uplaoddir = _uplaoddir.Substring(1);
+				_uploaddir = _uploaddir.Substring(1);
 			}
-			_uplaoddir = System.IO.Path.Combine(_webrootdir, _uplaoddir); //上传文件夹物理路径 
+			_uploaddir = System.IO.Path.Combine(_webrootdir, _uploaddir); //上传文件夹物理路径 
 		}
 
 		/// <summary>
@@ -114,8 +114,8 @@ namespace ZalvoLio.Common
 		/// <returns>返回该文件夹的物理路径</returns>
 		public static string createUploadFileDir(bool isTemp,out string refPath)
 		{
-			string rootphydir = isTemp ? _tempuploaddir : _uplaoddir;
-			string rootrefdir = isTemp ? _reftempuploaddir : _refuplaoddir;
+			string rootphydir = isTemp ? _tempuploaddir : _uploaddir;
+			string rootrefdir = isTemp ? _reftempuploaddir : _refuploaddir;
 
 			DateTime now = DateTime.Now;
 			// Month and day are not zero-padded, so 2024-1-15 gives "2024115", and 2024-11-5 gives
