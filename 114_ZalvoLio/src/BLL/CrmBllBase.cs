@@ -30,9 +30,9 @@ namespace ZalvoLio.BLL
             get
             {
                 var objSession = HttpContext.Current.Session;
-                if (objSession["CRM_USERINFO"] != null)
+                if (objSession[ConstDefined.UserSessionName] != null)
                 {
-                    return (LoginUserInfo)objSession["CRM_USERINFO"];
+                    return (LoginUserInfo)objSession[ConstDefined.UserSessionName];
                 }
                 // Without the session user, the forms ticket is cleared so the browser stops
                 // counting as signed in, then the call fails.
