@@ -36,9 +36,9 @@ namespace ZalvoLio.DAL
                 // Reading the session requires a live request; outside one, HttpContext.Current is
                 // null.
                 var objSession = HttpContext.Current.Session;
-                if (objSession["CRM_USERINFO"] != null)
+                if (objSession[ConstDefined.UserSessionName] != null)
                 {
-                    return (LoginUserInfo)objSession["CRM_USERINFO"];
+                    return (LoginUserInfo)objSession[ConstDefined.UserSessionName];
                 }
                 // A lost session signs the user out of forms authentication before failing, so the
                 // next request goes back to login.
@@ -65,7 +65,7 @@ namespace ZalvoLio.DAL
         {
             // True only when the table exists and holds at least one row; null or empty both give
             // false.
-            return dt != null && dt.Rows.Count > 0 ? true : false;
+            return dt != null && dt.Rows.Count > 0;
         }
     }
 }
