@@ -57,25 +57,25 @@ namespace ZalvoLio.CheckAndSign
             // Each input list is matched by EmplyeeTypeID in both directions: ids not yet stored
             // become adds, stored ids no longer requested become removes, and ids present on both
             // sides are left untouched so their state and remark survive.
-            bool blf = false;
+            bool found = false;
             // The inputs are enumerated once per stored row, so a lazy sequence is re-run each
             // time; a null input throws here, while an empty input marks every stored checker for
             // removal.
             foreach (var item in coCheckEmployeeLst)
             {
-                blf = false;
+                found = false;
                 foreach (var obj in theList.CoCheckList)
                 {
                     // A duplicate id in the input is added twice to the add list; de-duplication,
                     // if any, is left to the stored procedure.
                     if (obj.EmplyeeTypeID.Equals(item))
                     {
-                        blf = true;
+                        found = true;
                         break;
                     }
 
                 }
-                if (blf == false)
+                if (found == false)
                 {//当前列表没有，则新增
                     coCheckLst_add.Add(item);
                     
@@ -85,17 +85,17 @@ namespace ZalvoLio.CheckAndSign
             // Example: stored checkers A,B and requested B,C give add "C" and remove "A".
             foreach (var obj in theList.CoCheckList)
             {
-                blf = false;
+                found = false;
                 foreach (var item in coCheckEmployeeLst)
                 {
                     if (obj.EmplyeeTypeID.Equals(item))
                     {//如果为true，则跳出
-                        blf = true;
+                        found = true;
                         break;
                     }
 
                 }
-                if (blf == false)
+                if (found == false)
                 {//当前字符串不存在，则为待删除项
                     coCheckLst_remove.Add(obj.EmplyeeTypeID);
 
@@ -104,17 +104,17 @@ namespace ZalvoLio.CheckAndSign
 
             foreach (var item in coSignEmployeeLst)
             {
-                blf = false;
+                found = false;
                 foreach (var obj in theList.CoSignList)
                 {
                     if (obj.EmplyeeTypeID.Equals(item))
                     {
-                        blf = true;
+                        found = true;
                         break;
                     }
 
                 }
-                if (blf == false)
+                if (found == false)
                 {//当前列表没有，则新增
                     coSignLst_add.Add(item);
 
@@ -123,17 +123,17 @@ namespace ZalvoLio.CheckAndSign
 
             foreach (var obj in theList.CoSignList)
             {
-                blf = false;
+                found = false;
                 foreach (var item in coSignEmployeeLst)
                 {
                     if (obj.EmplyeeTypeID.Equals(item))
                     {//如果为true，则跳出
-                        blf = true;
+                        found = true;
                         break;
                     }
 
                 }
-                if (blf == false)
+                if (found == false)
                 {//当前字符串不存在，则为待删除项
                     coSignLst_remove.Add(obj.EmplyeeTypeID);
 
@@ -249,7 +249,7 @@ namespace ZalvoLio.CheckAndSign
         {
             try
             {
-                // True also when no checker rows exist at all, because the count of non-Pass rows
+                // True also when no checker rows exist at all, because the count of non-CheckPass rows
                 // is then zero.
                 return (this._dal.SelectCheckNotPassCount(this._cobjectType, this._cobjectTypeID) == 0);
 
@@ -296,8 +296,8 @@ namespace ZalvoLio.CheckAndSign
         {
             try
             {
-                // Started means any checker has left WaitForChecking or any signer has left
-                // UnSign.
+                // Started means any checker has left CheckBefore or any signer has left
+                // NotSigned.
                 return (this._dal.SelectSignOrCheckStateChangedCount(this._cobjectType, this._cobjectTypeID) != 0);
 
             }
@@ -335,7 +335,7 @@ namespace ZalvoLio.CheckAndSign
         {
             try
             {
-                // True when, after this update, every checker row for the object is in Pass; an
+                // True when, after this update, every checker row for the object is in CheckPass; an
                 // unknown employee type id updates nothing and only reports the current count.
                 return this._dal.UpdateItemCheckState(
                     this._cobjectType,
@@ -428,7 +428,7 @@ namespace ZalvoLio.CheckAndSign
         {
             try
             {
-                // True when, after this update, every signer row for the object is OK.
+                // True when, after this update, every signer row for the object is Signed.
                 return this._dal.UpdateItemSignState(
                     this._cobjectType,
                     this._cobjectTypeID,
