@@ -87,8 +87,8 @@ namespace ZalvoLio.CheckAndSign
         {
             try
             {
-                // Counts checker rows in any state other than Pass, so WaitForChecking, Continue
-                // and Reject all count as outstanding.
+                // Counts checker rows in any state other than CheckPass, so CheckBefore, Checking
+                // and CheckFailure all count as outstanding.
                 string sql = @"
                     select 
 	                    count(0) 
@@ -141,7 +141,7 @@ namespace ZalvoLio.CheckAndSign
         {
             try
             {
-                // Counts signer rows whose state is not OK; Continue and UnSign both count as
+                // Counts signer rows whose state is not Signed, so NotSigned rows count as
                 // outstanding.
                 string sql = @"
                     select 
@@ -230,7 +230,7 @@ namespace ZalvoLio.CheckAndSign
                     this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)SignActionType.NotSigned);
 
                     DataSet dstemp= this.DbInstance.ExecuteDataSet(cmd);
-                    // Example: one checker in Pass and all signers in UnSign give 1 + 0 = 1,
+                    // Example: one checker in CheckPass and all signers in NotSigned give 1 + 0 = 1,
                     // meaning the flow has started.
                     return (Convert.ToInt32(dstemp.Tables[0].Rows[0][0]) + Convert.ToInt32(dstemp.Tables[1].Rows[0][0]));
                 }
@@ -270,10 +270,10 @@ namespace ZalvoLio.CheckAndSign
             {
                 // A null remark leaves the stored Remark untouched; an empty string overwrites it
                 // with empty.
-                string strxg = "";
+                string remarkSet = "";
                 if (remark != null)
                 {
-                    strxg = "[Remark]=@Remark,";
+                    remarkSet = "[Remark]=@Remark,";
                 }
                 // The update and the count run as one batch so the returned count already reflects
                 // this change; ExecuteScalar reads the first column of the first result set, which
@@ -283,7 +283,7 @@ namespace ZalvoLio.CheckAndSign
 	                    CRM_CheckAndSignInfo 
                     set 
 	                    [State]=@State,
-	                    " + strxg + @"
+	                    " + remarkSet + @"
 	                    [OperateTime]=getdate()
 	
                     where 
@@ -311,7 +311,7 @@ namespace ZalvoLio.CheckAndSign
                     this.DbInstance.AddInParameter(cmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
                     this.DbInstance.AddInParameter(cmd, "EmplyeeTypeID", DbType.String, employeeTypeID);
                     // State and State2 are separate parameters because the new state may differ
-                    // from Pass, the state being counted against.
+                    // from CheckPass, the state being counted against.
                     this.DbInstance.AddInParameter(cmd, "State", DbType.Int32, (Int32)checkStateType);
                     this.DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (Int32)(CheckStateType.CheckPass));
 
@@ -322,7 +322,7 @@ namespace ZalvoLio.CheckAndSign
                         this.DbInstance.AddInParameter(cmd, "Remark", DbType.String, remark);
                     }
 
-                    // Zero remaining non-Pass checker rows maps to true.
+                    // Zero remaining non-CheckPass checker rows maps to true.
                     return (Convert.ToInt32(this.DbInstance.ExecuteScalar(cmd)) == 0);
 
                 }
@@ -360,19 +360,19 @@ namespace ZalvoLio.CheckAndSign
         {
             try
             {
-                string strxg = "";
+                string remarkSet = "";
                 if (remark != null)
                 {
-                    strxg = "[Remark]=@Remark,";
+                    remarkSet = "[Remark]=@Remark,";
                 }
                 // Same layout as the checker update, restricted to IsCheckor=0 and counting rows
-                // not in OK.
+                // not Signed.
                 string sql = @"
                     update 
 	                    CRM_CheckAndSignInfo 
                     set 
 	                    [State]=@State,
-	                    " + strxg + @"
+	                    " + remarkSet + @"
 	                    [OperateTime]=getdate()
 	
                     where 
@@ -448,7 +448,7 @@ namespace ZalvoLio.CheckAndSign
             try
             {
                 // The stored procedure receives comma-joined id lists plus the initial states for
-                // new rows, WaitForChecking for checkers and UnSign for signers.
+                // new rows, CheckBefore for checkers and NotSigned for signers.
                 using (DbCommand cmd = this.DbInstance.GetStoredProcCommand("spCRM_CheckAndSignInfoSave"))
                 {
                     this.DbInstance.AddInParameter(cmd, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(_cobjectType));
