@@ -56,9 +56,9 @@ namespace ZalvoLio.Frame.DataSync
             // Departments are matched in the ERP by full name under the same parent, so two CRM
             // departments with the same name under different parents map to different ERP
             // departments.
-            DbCommand isexit = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
-            erpdb.AddInParameter(isexit, "@Fullname", DbType.AnsiString);
-            erpdb.AddInParameter(isexit, "@Parid", DbType.AnsiString, destParent);
+            DbCommand isexist = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
+            erpdb.AddInParameter(isexist, "@Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(isexist, "@Parid", DbType.AnsiString, destParent);
 
             // The parameter list of the insert procedure is read from the server with
             // DiscoverParameters. The switch below sets its constant inputs once, so every
@@ -106,8 +106,8 @@ namespace ZalvoLio.Frame.DataSync
 
             foreach (DataRow row in rows)
             {
-                erpdb.SetParameterValue(isexit, "@Fullname", row["name"]);
-                object retvalue = erpdb.ExecuteScalar(isexit);
+                erpdb.SetParameterValue(isexist, "@Fullname", row["name"]);
+                object retvalue = erpdb.ExecuteScalar(isexist);
                 // typeid ends up holding the ERP id of this department, found or newly made, and
                 // it becomes the destParent for the children.
                 object typeid = string.Empty;
@@ -180,11 +180,11 @@ namespace ZalvoLio.Frame.DataSync
 
             // Unlike the direction above, a CRM department is matched by its name together with
             // its parent. Same-named departments under different parents therefore stay separate.
-            DbCommand isexit = db.GetSqlStringCommand("select typeid from CRM_Department where Name=@Name and Parentid=@parenttypeID");
-            db.AddInParameter(isexit, "@Name", DbType.AnsiString);
+            DbCommand isexist = db.GetSqlStringCommand("select typeid from CRM_Department where Name=@Name and Parentid=@parenttypeID");
+            db.AddInParameter(isexist, "@Name", DbType.AnsiString);
             // The parent value is fixed when the command is built. This is correct only because a
             // new command is built for each level of the recursion.
-            db.AddInParameter(isexit, "@parenttypeID", DbType.AnsiString, destParent);
+            db.AddInParameter(isexist, "@parenttypeID", DbType.AnsiString, destParent);
 
             string storedProcedureName = "spCRM_DepartmentAdd";
             DbCommand storedProcedure = db.GetStoredProcCommand(storedProcedureName);
@@ -216,8 +216,8 @@ namespace ZalvoLio.Frame.DataSync
             foreach (DataRow row in rows)
             {
                 // The lookup passes the name from FullName, because ERP rows have no Name column.
-                db.SetParameterValue(isexit, "@name", row["Fullname"]);
-                object exist = db.ExecuteScalar(isexit);
+                db.SetParameterValue(isexist, "@name", row["Fullname"]);
+                object exist = db.ExecuteScalar(isexist);
                 string typeid = string.Empty;
 
                 try
@@ -296,7 +296,7 @@ namespace ZalvoLio.Frame.DataSync
             DataSet recordsetCM = null;
             DataSet recordset = null;
             string spName = string.Empty;
-            string moudle = string.Empty;
+            string module = string.Empty;
             DataRow row;
             #endregion
 
@@ -304,7 +304,7 @@ namespace ZalvoLio.Frame.DataSync
             DbCommand cmdinterunitlinkman;
             DbCommand edit;
             DbCommand update;
-            DbCommand isexit;
+            DbCommand isexist;
             DbCommand storedProcedure;
 
             // The object name is compared in lower case, so "Employee" and "employee" are treated
@@ -314,7 +314,7 @@ namespace ZalvoLio.Frame.DataSync
             {
                 case "interunit":
                 case "isingle":
-                    moudle = "客户";
+                    module = "客户";
                     switch (direction)
                     {
                         case 0:
@@ -473,15 +473,15 @@ namespace ZalvoLio.Frame.DataSync
                             erpdb.AddInParameter(edit, "@Email", DbType.AnsiString);
                             erpdb.AddInParameter(edit, "@BankAcount", DbType.AnsiString);
 
-                            // iz is overwritten by the query just below, so the 1 is never used.
-                            int iz = 1;
+                            // clientFlag is overwritten by the query just below, so the 1 is never used.
+                            int clientFlag = 1;
                             DbCommand isclient = erpdb.GetSqlStringCommand("select isClient from btype where typeId=@typeId");
                             erpdb.AddInParameter(isclient, "@typeId", DbType.AnsiString, erpTypeId);
                             // isClient is taken from the target ERP category and copied onto every
                             // new customer. This makes the category decide whether the rows become
                             // customers or suppliers. If the category row is missing or the column
                             // is NULL, this cast throws and the whole run stops.
-                            iz = (int)erpdb.ExecuteScalar(isclient);
+                            clientFlag = (int)erpdb.ExecuteScalar(isclient);
 
                             foreach (DataRow record in recordsetcrm.Tables[0].Rows)
                             {
@@ -525,7 +525,7 @@ namespace ZalvoLio.Frame.DataSync
                                     erpdb.SetParameterValue(storedProcedure, "TaxNumber", FunCommon.GetByteString(record["Field3"], 50));
                                     erpdb.SetParameterValue(storedProcedure, "Comment", FunCommon.GetByteString(record["Description"], 255));
                                     erpdb.SetParameterValue(storedProcedure, "Email", FunCommon.GetByteString(record["Email"], 100));
-                                    erpdb.SetParameterValue(storedProcedure, "isclient", iz);//判断客户和供应商，供应商为0，客户为1.
+                                    erpdb.SetParameterValue(storedProcedure, "isclient", clientFlag);//判断客户和供应商，供应商为0，客户为1.
                                     try
                                     {
                                         erpdb.ExecuteNonQuery(storedProcedure);
@@ -772,7 +772,7 @@ namespace ZalvoLio.Frame.DataSync
                 case "commodity":
                 case "csingle":
                     #region 商品CRM到CM && CM到CRM
-                    moudle = "商品";
+                    module = "商品";
                     switch (direction)
                     {
                         case 0:
@@ -825,9 +825,9 @@ namespace ZalvoLio.Frame.DataSync
 
                             // An ERP product matches on full name or on user code, so a renamed
                             // product that keeps its code still updates the same row.
-                            isexit = erpdb.GetSqlStringCommand("SELECT top 1 TypeID,UserCode, FullName, standard,type,Area,preprice1 FROM dbo.ptype where (Fullname=@Fullname or usercode=@usercode) and deleted=0");
-                            erpdb.AddInParameter(isexit, "Fullname", DbType.AnsiString);
-                            erpdb.AddInParameter(isexit, "usercode", DbType.AnsiString);
+                            isexist = erpdb.GetSqlStringCommand("SELECT top 1 TypeID,UserCode, FullName, standard,type,Area,preprice1 FROM dbo.ptype where (Fullname=@Fullname or usercode=@usercode) and deleted=0");
+                            erpdb.AddInParameter(isexist, "Fullname", DbType.AnsiString);
+                            erpdb.AddInParameter(isexist, "usercode", DbType.AnsiString);
 
                             spName = "P_BAS_InsertP";
                             storedProcedure = erpdb.GetStoredProcCommand(spName);
@@ -961,12 +961,12 @@ namespace ZalvoLio.Frame.DataSync
 
                             foreach (DataRow record in recordsetcrm.Tables[0].Rows)
                             {
-                                erpdb.SetParameterValue(isexit, "Fullname", record["name"]);
+                                erpdb.SetParameterValue(isexist, "Fullname", record["name"]);
                                 // The code used for the lookup is cut with the same 26-byte limit
                                 // as the value inserted. Without the same cut, a long code would
                                 // never match its own earlier insert.
-                                erpdb.SetParameterValue(isexit, "UserCode", FunCommon.GetByteString(record["SerialNumber"], 26));
-                                recordsetCM = erpdb.ExecuteDataSet(isexit);
+                                erpdb.SetParameterValue(isexist, "UserCode", FunCommon.GetByteString(record["SerialNumber"], 26));
+                                recordsetCM = erpdb.ExecuteDataSet(isexist);
                                 if (recordsetCM.Tables[0].Rows.Count == 0)
                                 {
                                     erpdb.SetParameterValue(storedProcedure, "UserCode", FunCommon.GetByteString(record["SerialNumber"], 26));
@@ -1098,7 +1098,7 @@ namespace ZalvoLio.Frame.DataSync
                                         case "@chvcreatortypeid":
                                             // A fixed creator id is given for records made by the
                                             // sync.
-                                            parameter.Value = "0000000000";
+                                            parameter.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                             break;
                                         case "@intclassification1":
                                             parameter.Value = GoodClassification1;
@@ -1233,7 +1233,7 @@ namespace ZalvoLio.Frame.DataSync
                     #endregion
                     break;
                 case "employee":
-                    moudle = "职员";
+                    module = "职员";
                     switch (direction)
                     {
                         #region 职员
@@ -1274,17 +1274,17 @@ namespace ZalvoLio.Frame.DataSync
                             #region 职员
                             // ERP employees are matched by full name only, whatever node they sit
                             // in.
-                            isexit = erpdb.GetSqlStringCommand(@"SELECT top 1 TypeID FROM dbo.employee where Fullname=@Fullname");
-                            erpdb.AddInParameter(isexit, "@Fullname", DbType.AnsiString);
+                            isexist = erpdb.GetSqlStringCommand(@"SELECT top 1 TypeID FROM dbo.employee where Fullname=@Fullname");
+                            erpdb.AddInParameter(isexist, "@Fullname", DbType.AnsiString);
 
                             // Goes from the employee name to the CRM department name. A CRM
                             // employee name that appears more than once may pick up another
                             // person's department.
-                            DbCommand depentexist = db.GetSqlStringCommand(@"SELECT top 1 Name FROM dbo.CRM_Department WHERE TypeID in (SELECT Department FROM CRM_Employee  WHERE Name=@Name)");
-                            db.AddInParameter(depentexist, "@Name", DbType.AnsiString);
+                            DbCommand cmdCrmDeptName = db.GetSqlStringCommand(@"SELECT top 1 Name FROM dbo.CRM_Department WHERE TypeID in (SELECT Department FROM CRM_Employee  WHERE Name=@Name)");
+                            db.AddInParameter(cmdCrmDeptName, "@Name", DbType.AnsiString);
 
-                            DbCommand exitdept = erpdb.GetSqlStringCommand(@"SELECT top 1 TypeID FROM dbo.Department where Fullname=@Fullname");
-                            erpdb.AddInParameter(exitdept, "@Fullname", DbType.AnsiString);
+                            DbCommand cmdErpDeptByName = erpdb.GetSqlStringCommand(@"SELECT top 1 TypeID FROM dbo.Department where Fullname=@Fullname");
+                            erpdb.AddInParameter(cmdErpDeptByName, "@Fullname", DbType.AnsiString);
 
                             spName = "P_BAS_InsertE";
                             storedProcedure = erpdb.GetStoredProcCommand(spName);
@@ -1346,8 +1346,8 @@ namespace ZalvoLio.Frame.DataSync
 
                             foreach (DataRow record in recordsetcrm.Tables[0].Rows)
                             {
-                                erpdb.SetParameterValue(isexit, "@Fullname", record["name"]);
-                                recordsetCM = erpdb.ExecuteDataSet(isexit);
+                                erpdb.SetParameterValue(isexist, "@Fullname", record["name"]);
+                                recordsetCM = erpdb.ExecuteDataSet(isexist);
                                 try
                                 {
                                     // An employee is inserted only when the department's name also
@@ -1355,19 +1355,19 @@ namespace ZalvoLio.Frame.DataSync
                                     // logged and nothing is written.
                                     if (recordsetCM.Tables[0].Rows.Count == 0)
                                     {
-                                        db.SetParameterValue(depentexist, "@Name", record["name"]);
-                                        DataTable dt1 = null;
-                                        DataTable dt2 = db.ExecuteDataSet(depentexist).Tables[0];
-                                        if (dt2 != null && dt2.Rows.Count > 0)
+                                        db.SetParameterValue(cmdCrmDeptName, "@Name", record["name"]);
+                                        DataTable erpDeptTable = null;
+                                        DataTable crmDeptTable = db.ExecuteDataSet(cmdCrmDeptName).Tables[0];
+                                        if (crmDeptTable != null && crmDeptTable.Rows.Count > 0)
                                         {
-                                            DataRow row2 = dt2.Rows[0];
-                                            erpdb.SetParameterValue(exitdept, "@Fullname", row2["name"]);
-                                            dt1 = erpdb.ExecuteDataSet(exitdept).Tables[0];
+                                            DataRow crmDeptRow = crmDeptTable.Rows[0];
+                                            erpdb.SetParameterValue(cmdErpDeptByName, "@Fullname", crmDeptRow["name"]);
+                                            erpDeptTable = erpdb.ExecuteDataSet(cmdErpDeptByName).Tables[0];
                                         }
-                                        if (dt1 != null && dt1.Rows.Count > 0)
+                                        if (erpDeptTable != null && erpDeptTable.Rows.Count > 0)
                                         {
-                                            DataRow emprow = dt1.Rows[0];
-                                            erpdb.SetParameterValue(storedProcedure, "@Department", FunCommon.GetByteString(emprow["TypeID"], 50));
+                                            DataRow erpDeptRow = erpDeptTable.Rows[0];
+                                            erpdb.SetParameterValue(storedProcedure, "@Department", FunCommon.GetByteString(erpDeptRow["TypeID"], 50));
                                             erpdb.SetParameterValue(storedProcedure, "@UserCode", FunCommon.GetByteString(record["SerialNumber"], 26));
                                             erpdb.SetParameterValue(storedProcedure, "@FullName", FunCommon.GetByteString(record["Name"], 66));
                                             erpdb.SetParameterValue(storedProcedure, "@Tel", FunCommon.GetByteString(record["Telephone"], 20));
@@ -1505,7 +1505,7 @@ namespace ZalvoLio.Frame.DataSync
                                     switch (parameter.ParameterName.ToLower())
                                     {
                                         case "@chvcreatortypeid":
-                                            parameter.Value = "0000000000";
+                                            parameter.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                             break;
                                         case "@nserviceclassification3":
                                             parameter.Value = 0;
@@ -1634,7 +1634,7 @@ namespace ZalvoLio.Frame.DataSync
                     break;
                 #endregion
                 case "department":
-                    moudle = "部门";
+                    module = "部门";
                     switch (direction)
                     {
                         #region 部门
@@ -1695,7 +1695,7 @@ namespace ZalvoLio.Frame.DataSync
                     }
                     break;
                 default:
-                    // An unknown object name leaves moudle empty. errCode stays 0 and the message
+                    // An unknown object name leaves module empty. errCode stays 0 and the message
                     // says the type is not supported.
                     errMsg = "不支持该类型数据同步";
                     break;
@@ -1719,7 +1719,7 @@ namespace ZalvoLio.Frame.DataSync
 
             // "{0}" becomes the module name. Braces in the collected error text are doubled above,
             // so they come out as written.
-            errMsg = string.Format(errMsg, moudle);
+            errMsg = string.Format(errMsg, module);
         }
 
         /// <summary>
@@ -1749,7 +1749,7 @@ namespace ZalvoLio.Frame.DataSync
                 // a failure message.
                 string ver = (string)udt;
                 ver = ver.ToUpper();
-                errMsg = "当前程序版本号为：" + ver.ToUpper().ToString();
+                errMsg = "当前程序版本号为：" + ver.ToUpper();
                 return true;
             }
             catch (Exception mex)
