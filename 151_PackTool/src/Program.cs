@@ -11,7 +11,7 @@ namespace PackTool
 		[STAThread]
 		static void Main(string[] str)
 		{
-            string m_ForPackagetype = "";
+            string forPackagetype = "";
             // Exactly five or six arguments are accepted. The sixth, when present, becomes the
             // package type; otherwise the package type stays empty.
             if (str == null || (str.Length != 6 && str.Length != 5))
@@ -21,7 +21,7 @@ namespace PackTool
             }
             if (str.Length == 6)
             {
-                m_ForPackagetype = str[5];
+                forPackagetype = str[5];
             }
 
             // Only the fourth argument has "%20" turned back into spaces. The other arguments are
@@ -30,7 +30,7 @@ namespace PackTool
 
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new UpdateProcess(str[0], str[1], str[2], str[3], str[4], m_ForPackagetype));
+            Application.Run(new UpdateProcess(str[0], str[1], str[2], str[3], str[4], forPackagetype));
 		}
 	}
 }
