@@ -125,17 +125,17 @@ namespace PackTool
                     Microsoft.Win32.RegistryKey SystemKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("System");
                     Microsoft.Win32.RegistryKey CCSKey = SystemKey.OpenSubKey("CurrentControlSet");
                     Microsoft.Win32.RegistryKey ServicesKey = CCSKey.OpenSubKey("Services");
-                    Microsoft.Win32.RegistryKey ucsKey = ServicesKey.OpenSubKey(strServiceName, false);
+                    Microsoft.Win32.RegistryKey serviceKey = ServicesKey.OpenSubKey(strServiceName, false);
                     //只读打开此键
-                    string ProstrName = System.Convert.ToString(ucsKey.GetValue("ImagePath", string.Empty));
+                    string imagePath = System.Convert.ToString(serviceKey.GetValue("ImagePath", string.Empty));
                     // Keeps only the text before the first "/". For example, "C:\svc\a.exe /run"
                     // becomes "C:\svc\a.exe " with the trailing space kept. A "/" at index 0
                     // leaves the value whole.
-                    if (ProstrName != string.Empty && ProstrName.IndexOf("/") > 0)
+                    if (imagePath != string.Empty && imagePath.IndexOf("/") > 0)
                     {
-                        ProstrName = ProstrName.Substring(0, ProstrName.IndexOf("/"));
+                        imagePath = imagePath.Substring(0, imagePath.IndexOf("/"));
                     }
-                    return ProstrName;
+                    return imagePath;
                 }
                 catch { }
             }
@@ -265,14 +265,14 @@ namespace PackTool
                 {
                     return false;
                 }
-                string xml_version = System.Convert.ToString(key.GetValue("Version", string.Empty));
-                if (xml_version.Length == 0)
+                string version = System.Convert.ToString(key.GetValue("Version", string.Empty));
+                if (version.Length == 0)
                 {
                     return false;
                 }
                 // Only the major part is checked. "10.0.1600" passes because 10 meets the minimum;
                 // "9.00.4035" fails.
-                string[] v = xml_version.Split('.');
+                string[] v = version.Split('.');
                 if (v.Length < 2)
                 {
                     return false;
@@ -297,14 +297,14 @@ namespace PackTool
                 {
                     return false;
                 }
-                string xml_version = System.Convert.ToString(key.GetValue("Version", string.Empty));
-                if (xml_version.Length == 0)
+                string version = System.Convert.ToString(key.GetValue("Version", string.Empty));
+                if (version.Length == 0)
                 {
                     return false;
                 }
                 // Same rule as the SMO check: "10.0.x" passes, a major part below 10 or a value
                 // with no dot fails.
-                string[] v = xml_version.Split('.');
+                string[] v = version.Split('.');
                 if (v.Length < 2)
                 {
                     return false;
