@@ -84,8 +84,8 @@ namespace PackTool
         public VirtualDirectory(string portNumber)
         {
 
-            string iisInfo = GetWebSiteIdentifier(portNumber);
-            string objpath = string.Format("IIS://localhost/W3SVC/{0}/root", iisInfo);
+            string siteIdentifier = GetWebSiteIdentifier(portNumber);
+            string objpath = string.Format("IIS://localhost/W3SVC/{0}/root", siteIdentifier);
             rootEntry = new DirectoryEntry(objpath);
         }
         /// <summary>
@@ -125,20 +125,20 @@ namespace PackTool
             {
                 return false;
             }
-            DirectoryEntry newpVirDir = rootEntry.Children.Add(name, "IIsWebVirtualDir");
+            DirectoryEntry newVirDir = rootEntry.Children.Add(name, "IIsWebVirtualDir");
 
-            newpVirDir.Properties["AppFriendlyName"][0] = name;
+            newVirDir.Properties["AppFriendlyName"][0] = name;
 
-            newpVirDir.Invoke("AppCreate", true);
+            newVirDir.Invoke("AppCreate", true);
 
-            newpVirDir.Properties["AnonymousPasswordSync"][0] = true;
+            newVirDir.Properties["AnonymousPasswordSync"][0] = true;
 
-            newpVirDir.Properties["Path"].Value = path;
+            newVirDir.Properties["Path"].Value = path;
             //2 indicates HighIsolated, 1 indicates LowIsolated and 0 indicates InProcess
-            newpVirDir.Properties["AppIsolated"].Value = 2; //高度隔离
+            newVirDir.Properties["AppIsolated"].Value = 2; //高度隔离
 
             //保存配置
-            newpVirDir.CommitChanges();
+            newVirDir.CommitChanges();
             // The new child is committed first, then the root, so both sides of the change are
             // saved.
             rootEntry.CommitChanges();
@@ -159,23 +159,23 @@ namespace PackTool
             {
                 return false;
             }
-            DirectoryEntry newpVirDir = rootEntry.Children.Add(name, "IIsWebVirtualDir");
+            DirectoryEntry newVirDir = rootEntry.Children.Add(name, "IIsWebVirtualDir");
 
-            newpVirDir.Properties["AppFriendlyName"][0] = name;
+            newVirDir.Properties["AppFriendlyName"][0] = name;
 
-            newpVirDir.Invoke("AppCreate", true);
+            newVirDir.Invoke("AppCreate", true);
 
-            newpVirDir.Properties["AnonymousPasswordSync"][0] = true;
+            newVirDir.Properties["AnonymousPasswordSync"][0] = true;
 
-            newpVirDir.Properties["Path"].Value = path;
+            newVirDir.Properties["Path"].Value = path;
             //2 indicates HighIsolated, 1 indicates LowIsolated and 0 indicates InProcess
-            newpVirDir.Properties["AppIsolated"].Value = 2; //高度隔离
+            newVirDir.Properties["AppIsolated"].Value = 2; //高度隔离
 
             //加入默认文档
-            newpVirDir.Properties["DefaultDoc"].Value = DefaultDoc;
+            newVirDir.Properties["DefaultDoc"].Value = DefaultDoc;
 
             //保存配置
-            newpVirDir.CommitChanges();
+            newVirDir.CommitChanges();
             rootEntry.CommitChanges();
 
             return true;
@@ -371,7 +371,7 @@ namespace PackTool
         {
             // Sets the high bit and keeps the other browse bits. The stored value must unbox as
             // uint.
-            SetProperty(name, "DirBrowseFlags", (uint)GetProperty(name, "DirBrowseFlags") | (uint)0x80000000);
+            SetProperty(name, "DirBrowseFlags", (uint)GetProperty(name, "DirBrowseFlags") | 0x80000000);
         }
 
         /// <summary>
@@ -403,12 +403,12 @@ namespace PackTool
             // Builds the path straight from the site identifier and name, without checking that
             // the directory exists.
             subEntry = new DirectoryEntry("IIS://LOCALHOST/W3SVC/" + identifier + "/ROOT/" + name);
-            string prostr = string.Empty;
+            string physicalPath = string.Empty;
             if (subEntry != null)
             {
-                prostr = (string)subEntry.Properties["Path"].Value;
+                physicalPath = (string)subEntry.Properties["Path"].Value;
             }
-            return prostr;
+            return physicalPath;
         }
         /// <summary>
         /// 设置目录物理路径
@@ -549,11 +549,11 @@ namespace PackTool
                 string[] strmaps = Convert.ToString(entry.Properties["ScriptMaps"][n]).Split(',');
                 if (string.Compare(strmaps[0], ".aspx", true) == 0)
                 {
-                    string strVersion = Path.GetDirectoryName(strmaps[1]);
+                    string handlerDir = Path.GetDirectoryName(strmaps[1]);
                     // Matches when the folder of the .aspx handler contains that version after its
                     // first character. For example, "...\Framework\v4.0.30319\aspnet_isapi.dll"
                     // matches under CLR 4.
-                    if (strVersion.IndexOf(m_verCLR) > 0)
+                    if (handlerDir.IndexOf(m_verCLR) > 0)
                     {
                         bis = true;
                         break;
@@ -572,8 +572,8 @@ namespace PackTool
                 string[] strmaps = Convert.ToString(rootEntry.Properties["ScriptMaps"][n]).Split(',');
                 if (string.Compare(strmaps[0], ".aspx", true) == 0)
                 {
-                    string strVersion = Path.GetDirectoryName(strmaps[1]);
-                    if (strVersion.IndexOf(m_verCLR) > 0)
+                    string handlerDir = Path.GetDirectoryName(strmaps[1]);
+                    if (handlerDir.IndexOf(m_verCLR) > 0)
                     {
                         bis = true;
                         break;
