@@ -560,10 +560,10 @@ namespace ZalvoLio.Frame.Business
 
             if (businessmap.TryDequeue(out Ob))
             {
-                // Ob.Key is the dest object and Ob.Value the source, so the cookie has the form
+                // Ob.Key is the dest object and Ob.Value the source, so mapHash has the form
                 // "{destMD5}_{sourceMD5}". This matches the hash stored by
                 // HandleBusinessMapMessagePersist, which also passes dest first.
-                var massgecookie = GetBusinessMapMessagMD5Hash(Ob.Key,Ob.Value);
+                var mapHash = GetBusinessMapMessagMD5Hash(Ob.Key,Ob.Value);
 
                 // Subscribers are looked up by the source object's type, the same set that was
                 // notified for the original message.
@@ -573,7 +573,7 @@ namespace ZalvoLio.Frame.Business
                     {
                         var smd5 = FunCommon.GetMd5Hash(s);
 
-                        if (!CheckBusinessMessageDealLog(massgecookie, smd5,conBusinessMessageMapLog))
+                        if (!CheckBusinessMessageDealLog(mapHash, smd5,conBusinessMessageMapLog))
                         {
                             bool noContinueCheck;
                             CheckDestMessageDelegate destF = s.CheckDestBusiness;
@@ -588,7 +588,7 @@ namespace ZalvoLio.Frame.Business
                             {
                                 if (noContinueCheck)
                                 {
-                                    SaveBusinessMessageDealLog(massgecookie, smd5,conBusinessMessageMapLog);
+                                    SaveBusinessMessageDealLog(mapHash, smd5,conBusinessMessageMapLog);
                                 }
                                 else
                                 {
