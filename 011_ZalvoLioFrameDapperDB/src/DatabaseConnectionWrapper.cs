@@ -39,8 +39,8 @@ namespace ZalvoLio.Frame.DapperDB
             {
                 // Interlocked keeps the count correct when several threads sharing a transaction
                 // release it at once.
-                int num = Interlocked.Decrement(ref this.refCount);
-                if (num == 0)
+                int remaining = Interlocked.Decrement(ref this.refCount);
+                if (remaining == 0)
                 {
                     this.Connection.Dispose();
                     this.Connection = null;
