@@ -141,17 +141,17 @@ namespace ZalvoLio.SystemAlertManage
             // The DAL writes the total row count across all pages into filter.TotalCount as a side
             // effect. That value is read below, so this call must come first.
             DataTable dt = DAL.SelectAlertList(CurrentUserInfo.TypeID, filter);
-            List<SystemAlertInfo> pBoxes = new List<SystemAlertInfo>();
+            List<SystemAlertInfo> alerts = new List<SystemAlertInfo>();
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    pBoxes.Add(new SystemAlertInfo(row));
+                    alerts.Add(new SystemAlertInfo(row));
                 }
             }
             // TotalCount is the count across all pages, not List.Count. For example, page size 20
             // with 45 matches gives 20 items and TotalCount 45.
-            return new ListAndTotalCount<SystemAlertInfo> { List = pBoxes, TotalCount = filter.TotalCount };
+            return new ListAndTotalCount<SystemAlertInfo> { List = alerts, TotalCount = filter.TotalCount };
         }
 
         /// <summary>
@@ -163,15 +163,15 @@ namespace ZalvoLio.SystemAlertManage
             // The count query does not set filter.TotalCount. The value returned below is whatever
             // the caller's filter already held.
             DataTable dt = DAL.SelectAlertCountList(CurrentUserInfo.TypeID, filter);
-            List<SystemAlertCountInfo> pBoxes = new List<SystemAlertCountInfo>();
+            List<SystemAlertCountInfo> alertCounts = new List<SystemAlertCountInfo>();
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    pBoxes.Add(new SystemAlertCountInfo(row));
+                    alertCounts.Add(new SystemAlertCountInfo(row));
                 }
             }
-            return new ListAndTotalCount<SystemAlertCountInfo> { List = pBoxes, TotalCount = filter.TotalCount };
+            return new ListAndTotalCount<SystemAlertCountInfo> { List = alertCounts, TotalCount = filter.TotalCount };
         }
 
         /// <summary>
@@ -199,16 +199,16 @@ namespace ZalvoLio.SystemAlertManage
             // coObjectTypeIds is a single string listing several IDs, passed to the stored
             // procedure as one parameter.
             DataTable dt = DAL.GetAlertedList(CurrentUserInfo.TypeID, coObjectType, subCoObjectType, coObjectTypeIds);
-            List<SystemAlertInfo> pBoxes = new List<SystemAlertInfo>();
+            List<SystemAlertInfo> alerts = new List<SystemAlertInfo>();
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    pBoxes.Add(new SystemAlertInfo(row));
+                    alerts.Add(new SystemAlertInfo(row));
                 }
             }
             // Never null. When no object has an alert, the list is empty.
-            return pBoxes;
+            return alerts;
         }
         #endregion
     }
