@@ -566,8 +566,8 @@ namespace ZalvoLio.Frame.DataSync
                             #region 查询联系人
                             db.SetParameterValue(cmdseldup, "InterunitTypeID", dr["TypeID"]);
                             ds3 = db.ExecuteDataSet(cmdseldup);
-                            object linkeManCalc1, linkeManComment1, linkeManMobile1, linkeManOfficeEMail1, linkeManAddress1, linkeManPostalCode1, linkeManName1, linkeManOfficePhone1, linkeManJob1, linkeManSex1, linkeManBirthday1;
-                            object linkeManCalc2, linkeManComment2, linkeManMobile2, linkeManOfficeEMail2, linkeManAddress2, linkeManPostalCode2, linkeManName2, linkeManOfficePhone2, linkeManJob2, linkeManSex2, linkeManBirthday2;
+                            object linkManCall1, linkManComment1, linkManMobile1, linkManOfficeEMail1, linkManAddress1, linkManPostalCode1, linkManName1, linkManOfficePhone1, linkManJob1, linkManSex1, linkManBirthday1;
+                            object linkManCall2, linkManComment2, linkManMobile2, linkManOfficeEMail2, linkManAddress2, linkManPostalCode2, linkManName2, linkManOfficePhone2, linkManJob2, linkManSex2, linkManBirthday2;
                             int linkManCount;
                             // Contact slots are filled from the 0, 1 or 2 contact rows found.
                             // linkManCount records how many came from CRM, so the update path can
@@ -577,36 +577,36 @@ namespace ZalvoLio.Frame.DataSync
                                 if (ds3.Tables[0].Rows.Count > 1)
                                 {
                                     fromdr = ds3.Tables[0].Rows[0];
-                                    linkeManPostalCode1 = Utility.ConvertToStr(fromdr["PostalCode"]);
+                                    linkManPostalCode1 = Utility.ConvertToStr(fromdr["PostalCode"]);
                                     // Text values are cut to a byte length. Example: with 50, a
                                     // longer Job is shortened to fit 50 bytes.
-                                    linkeManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                    linkeManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                    linkManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                    linkManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
                                     // The CRM Sex column is text. Only the exact value "Male" maps
                                     // to true; anything else, including null, maps to false.
-                                    linkeManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                    linkeManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                    linkManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                    linkManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                    linkeManCalc1 = string.Empty;
-                                    linkeManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                    linkeManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                    linkeManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                    linkeManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                    linkeManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                    linkManCall1 = string.Empty;
+                                    linkManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                    linkManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                    linkManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                    linkManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                    linkManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
 
                                     fromdr = ds3.Tables[0].Rows[1];
-                                    linkeManPostalCode2 = Utility.ConvertToStr(fromdr["PostalCode"]);
-                                    linkeManJob2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                    linkeManName2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                    linkeManSex2 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                    linkeManBirthday2 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                    linkManPostalCode2 = Utility.ConvertToStr(fromdr["PostalCode"]);
+                                    linkManJob2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                    linkManName2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                    linkManSex2 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                    linkManBirthday2 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                    linkeManCalc2 = string.Empty;
-                                    linkeManOfficePhone2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                    linkeManMobile2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                    linkeManOfficeEMail2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                    linkeManAddress2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                    linkeManComment2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                    linkManCall2 = string.Empty;
+                                    linkManOfficePhone2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                    linkManMobile2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                    linkManOfficeEMail2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                    linkManAddress2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                    linkManComment2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
                                     linkManCount = 2;
                                 }
                                 else
@@ -614,32 +614,32 @@ namespace ZalvoLio.Frame.DataSync
                                     fromdr = ds3.Tables[0].Rows[0];
                                     // In the single-contact case, the postal code is passed as the
                                     // raw column value, not converted to a string.
-                                    linkeManPostalCode1 = fromdr["PostalCode"];
-                                    linkeManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                    linkeManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                    linkeManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                    linkeManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                    linkManPostalCode1 = fromdr["PostalCode"];
+                                    linkManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                    linkManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                    linkManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                    linkManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                    linkeManCalc1 = string.Empty;
-                                    linkeManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                    linkeManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                    linkeManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                    linkeManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                    linkeManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                    linkManCall1 = string.Empty;
+                                    linkManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                    linkManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                    linkManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                    linkManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                    linkManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
 
-                                    linkeManName2 = string.Empty;
-                                    linkeManSex2 = false;
+                                    linkManName2 = string.Empty;
+                                    linkManSex2 = false;
                                     // 1900-01-01 is the placeholder birthday for an empty contact
                                     // slot.
-                                    linkeManBirthday2 = new DateTime(1900, 1, 1);
-                                    linkeManCalc2 = string.Empty;
-                                    linkeManOfficePhone2 = string.Empty;
-                                    linkeManMobile2 = string.Empty;
-                                    linkeManOfficeEMail2 = string.Empty;
-                                    linkeManAddress2 = string.Empty;
-                                    linkeManComment2 = string.Empty;
-                                    linkeManPostalCode2 = string.Empty;
-                                    linkeManJob2 = string.Empty;
+                                    linkManBirthday2 = new DateTime(1900, 1, 1);
+                                    linkManCall2 = string.Empty;
+                                    linkManOfficePhone2 = string.Empty;
+                                    linkManMobile2 = string.Empty;
+                                    linkManOfficeEMail2 = string.Empty;
+                                    linkManAddress2 = string.Empty;
+                                    linkManComment2 = string.Empty;
+                                    linkManPostalCode2 = string.Empty;
+                                    linkManJob2 = string.Empty;
                                     linkManCount = 1;
                                 }
 
@@ -647,30 +647,30 @@ namespace ZalvoLio.Frame.DataSync
                             else
                             {
                                 linkManCount = 0;
-                                linkeManPostalCode1 = string.Empty;
-                                linkeManJob1 = string.Empty;
-                                linkeManName1 = string.Empty;
-                                linkeManSex1 = false;
-                                linkeManBirthday1 = new DateTime(1900, 1, 1);
+                                linkManPostalCode1 = string.Empty;
+                                linkManJob1 = string.Empty;
+                                linkManName1 = string.Empty;
+                                linkManSex1 = false;
+                                linkManBirthday1 = new DateTime(1900, 1, 1);
 
-                                linkeManCalc1 = string.Empty;
-                                linkeManOfficePhone1 = string.Empty;
-                                linkeManMobile1 = string.Empty;
-                                linkeManOfficeEMail1 = string.Empty;
-                                linkeManAddress1 = string.Empty;
-                                linkeManComment1 = string.Empty;
+                                linkManCall1 = string.Empty;
+                                linkManOfficePhone1 = string.Empty;
+                                linkManMobile1 = string.Empty;
+                                linkManOfficeEMail1 = string.Empty;
+                                linkManAddress1 = string.Empty;
+                                linkManComment1 = string.Empty;
 
-                                linkeManName2 = string.Empty;
-                                linkeManSex2 = false;
-                                linkeManBirthday2 = new DateTime(1900, 1, 1);
-                                linkeManCalc2 = string.Empty;
-                                linkeManOfficePhone2 = string.Empty;
-                                linkeManMobile2 = string.Empty;
-                                linkeManOfficeEMail2 = string.Empty;
-                                linkeManAddress2 = string.Empty;
-                                linkeManComment2 = string.Empty;
-                                linkeManPostalCode2 = string.Empty;
-                                linkeManJob2 = string.Empty;
+                                linkManName2 = string.Empty;
+                                linkManSex2 = false;
+                                linkManBirthday2 = new DateTime(1900, 1, 1);
+                                linkManCall2 = string.Empty;
+                                linkManOfficePhone2 = string.Empty;
+                                linkManMobile2 = string.Empty;
+                                linkManOfficeEMail2 = string.Empty;
+                                linkManAddress2 = string.Empty;
+                                linkManComment2 = string.Empty;
+                                linkManPostalCode2 = string.Empty;
+                                linkManJob2 = string.Empty;
                             }
                             #endregion
 
@@ -711,28 +711,28 @@ namespace ZalvoLio.Frame.DataSync
                                                         ZalvoLio.Frame.Common.FunCommon.GetByteString(dr["Field2"], 50));
 
 
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan1", linkeManName1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex1", linkeManSex1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay1", linkeManBirthday1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob1", linkeManJob1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall1", linkeManCalc1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel1", linkeManOfficePhone1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile1", linkeManMobile1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEmail1", linkeManOfficeEMail1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost1", linkeManPostalCode1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress1", linkeManAddress1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment1", linkeManComment1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan2", linkeManName2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex2", linkeManSex2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay2", linkeManBirthday2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob2", linkeManJob2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall2", linkeManCalc2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel2", linkeManOfficePhone2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile2", linkeManMobile2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEMail2", linkeManOfficeEMail2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost2", linkeManPostalCode2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress2", linkeManAddress2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment2", linkeManComment2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan1", linkManName1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex1", linkManSex1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay1", linkManBirthday1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob1", linkManJob1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall1", linkManCall1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel1", linkManOfficePhone1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile1", linkManMobile1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEmail1", linkManOfficeEMail1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost1", linkManPostalCode1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress1", linkManAddress1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment1", linkManComment1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan2", linkManName2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex2", linkManSex2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay2", linkManBirthday2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob2", linkManJob2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall2", linkManCall2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel2", linkManOfficePhone2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile2", linkManMobile2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEMail2", linkManOfficeEMail2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost2", linkManPostalCode2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress2", linkManAddress2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment2", linkManComment2);
                                 #region 插入
                                 try
                                 {
@@ -770,8 +770,8 @@ namespace ZalvoLio.Frame.DataSync
 
                                 // LinkCall is not kept in CRM, so btype's own values are
                                 // preserved.
-                                linkeManCalc1 = fromdr["LinkCall1"];
-                                linkeManCalc2 = fromdr["LinkCall2"];
+                                linkManCall1 = fromdr["LinkCall1"];
+                                linkManCall2 = fromdr["LinkCall2"];
                                 #region 更新被联系人
                                 // Contact slots are kept from btype when CRM gave fewer contacts.
                                 // With 1 contact, slot 2 stays as it was in btype; with 0
@@ -781,40 +781,40 @@ namespace ZalvoLio.Frame.DataSync
                                 {
                                     if (linkManCount == 1)
                                     {
-                                        linkeManName2 = fromdr["LinkMan2"];
-                                        linkeManSex2 = fromdr["LinkSex2"];
-                                        linkeManBirthday2 = fromdr["LinkBirthDay2"];
-                                        linkeManJob2 = fromdr["LinkJob2"];
-                                        linkeManPostalCode2 = fromdr["LinkPost2"];
-                                        linkeManOfficePhone2 = fromdr["LinkTel2"];
-                                        linkeManMobile2 = fromdr["LinkMobile2"];
-                                        linkeManOfficeEMail2 = fromdr["LinkEMail2"];
-                                        linkeManAddress2 = fromdr["LinkAddress2"];
-                                        linkeManComment2 = fromdr["LinkComment2"];
+                                        linkManName2 = fromdr["LinkMan2"];
+                                        linkManSex2 = fromdr["LinkSex2"];
+                                        linkManBirthday2 = fromdr["LinkBirthDay2"];
+                                        linkManJob2 = fromdr["LinkJob2"];
+                                        linkManPostalCode2 = fromdr["LinkPost2"];
+                                        linkManOfficePhone2 = fromdr["LinkTel2"];
+                                        linkManMobile2 = fromdr["LinkMobile2"];
+                                        linkManOfficeEMail2 = fromdr["LinkEMail2"];
+                                        linkManAddress2 = fromdr["LinkAddress2"];
+                                        linkManComment2 = fromdr["LinkComment2"];
                                     }
                                 }
                                 else
                                 {
-                                    linkeManName1 = fromdr["LinkMan1"];
-                                    linkeManSex1 = fromdr["LinkSex1"];
-                                    linkeManBirthday1 = fromdr["LinkBirthDay1"];
-                                    linkeManJob1 = fromdr["LinkJob1"];
-                                    linkeManPostalCode1 = fromdr["LinkPost1"];
-                                    linkeManOfficePhone1 = fromdr["LinkTel1"];
-                                    linkeManMobile1 = fromdr["LinkMobile1"];
-                                    linkeManOfficeEMail1 = fromdr["LinkEMail1"];
-                                    linkeManAddress1 = fromdr["LinkAddress1"];
-                                    linkeManComment1 = fromdr["LinkComment1"];
-                                    linkeManName2 = fromdr["LinkMan2"];
-                                    linkeManSex2 = fromdr["LinkSex2"];
-                                    linkeManBirthday2 = fromdr["LinkBirthDay2"];
-                                    linkeManJob2 = fromdr["LinkJob2"];
-                                    linkeManPostalCode2 = fromdr["LinkPost2"];
-                                    linkeManOfficePhone2 = fromdr["LinkTel2"];
-                                    linkeManMobile2 = fromdr["LinkMobile2"];
-                                    linkeManOfficeEMail2 = fromdr["LinkEMail2"];
-                                    linkeManAddress2 = fromdr["LinkAddress2"];
-                                    linkeManComment2 = fromdr["LinkComment2"];
+                                    linkManName1 = fromdr["LinkMan1"];
+                                    linkManSex1 = fromdr["LinkSex1"];
+                                    linkManBirthday1 = fromdr["LinkBirthDay1"];
+                                    linkManJob1 = fromdr["LinkJob1"];
+                                    linkManPostalCode1 = fromdr["LinkPost1"];
+                                    linkManOfficePhone1 = fromdr["LinkTel1"];
+                                    linkManMobile1 = fromdr["LinkMobile1"];
+                                    linkManOfficeEMail1 = fromdr["LinkEMail1"];
+                                    linkManAddress1 = fromdr["LinkAddress1"];
+                                    linkManComment1 = fromdr["LinkComment1"];
+                                    linkManName2 = fromdr["LinkMan2"];
+                                    linkManSex2 = fromdr["LinkSex2"];
+                                    linkManBirthday2 = fromdr["LinkBirthDay2"];
+                                    linkManJob2 = fromdr["LinkJob2"];
+                                    linkManPostalCode2 = fromdr["LinkPost2"];
+                                    linkManOfficePhone2 = fromdr["LinkTel2"];
+                                    linkManMobile2 = fromdr["LinkMobile2"];
+                                    linkManOfficeEMail2 = fromdr["LinkEMail2"];
+                                    linkManAddress2 = fromdr["LinkAddress2"];
+                                    linkManComment2 = fromdr["LinkComment2"];
                                 }
                                 #endregion
                                 #region 更新分销
@@ -876,28 +876,28 @@ namespace ZalvoLio.Frame.DataSync
                                 erpdb.SetParameterValue(cmdupdate, "SaleZekou", fromdr["SaleZekou"]);
                                 erpdb.SetParameterValue(cmdupdate, "BuyZekou", fromdr["BuyZekou"]);
                                 erpdb.SetParameterValue(cmdupdate, "bankandacount", fromdr["BankAndAcount"]);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMan1", linkeManName1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkSex1", linkeManSex1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay1", linkeManBirthday1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkJob1", linkeManJob1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkCall1", linkeManCalc1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkTel1", linkeManOfficePhone1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMobile1", linkeManMobile1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkEMail1", linkeManOfficeEMail1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkPost1", linkeManPostalCode1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkAddress1", linkeManAddress1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkComment1", linkeManComment1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMan2", linkeManName2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkSex2", linkeManSex2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay2", linkeManBirthday2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkJob2", linkeManJob2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkCall2", linkeManCalc2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkTel2", linkeManOfficePhone2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMobile2", linkeManMobile2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkEMail2", linkeManOfficeEMail2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkPost2", linkeManPostalCode2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkAddress2", linkeManAddress2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkComment2", linkeManComment2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMan1", linkManName1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkSex1", linkManSex1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay1", linkManBirthday1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkJob1", linkManJob1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkCall1", linkManCall1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkTel1", linkManOfficePhone1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMobile1", linkManMobile1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkEMail1", linkManOfficeEMail1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkPost1", linkManPostalCode1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkAddress1", linkManAddress1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkComment1", linkManComment1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMan2", linkManName2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkSex2", linkManSex2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay2", linkManBirthday2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkJob2", linkManJob2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkCall2", linkManCall2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkTel2", linkManOfficePhone2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMobile2", linkManMobile2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkEMail2", linkManOfficeEMail2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkPost2", linkManPostalCode2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkAddress2", linkManAddress2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkComment2", linkManComment2);
                                 try
                                 {
                                     erpdb.ExecuteNonQuery(cmdupdate);
@@ -1509,7 +1509,7 @@ namespace ZalvoLio.Frame.DataSync
         public string GetPYChar(string c)
         {
 
-            byte[] array = new byte[2];
+            byte[] array;
             array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             // A character that encodes to a single byte in GB2312 has no letter and gets "*".
             if (array.Length < 2)
@@ -1879,69 +1879,69 @@ namespace ZalvoLio.Frame.DataSync
                             #region 查询联系人
                             db.SetParameterValue(cmdseldup, "InterunitTypeID", dr["TypeID"]);
                             ds3 = db.ExecuteDataSet(cmdseldup);
-                            object linkeManCalc1, linkeManComment1, linkeManMobile1, linkeManOfficeEMail1, linkeManAddress1, linkeManPostalCode1, linkeManName1, linkeManOfficePhone1, linkeManJob1, linkeManSex1, linkeManBirthday1;
-                            object linkeManCalc2, linkeManComment2, linkeManMobile2, linkeManOfficeEMail2, linkeManAddress2, linkeManPostalCode2, linkeManName2, linkeManOfficePhone2, linkeManJob2, linkeManSex2, linkeManBirthday2;
+                            object linkManCall1, linkManComment1, linkManMobile1, linkManOfficeEMail1, linkManAddress1, linkManPostalCode1, linkManName1, linkManOfficePhone1, linkManJob1, linkManSex1, linkManBirthday1;
+                            object linkManCall2, linkManComment2, linkManMobile2, linkManOfficeEMail2, linkManAddress2, linkManPostalCode2, linkManName2, linkManOfficePhone2, linkManJob2, linkManSex2, linkManBirthday2;
                             int linkManCount;
                             if (ds3 != null && ds3.Tables.Count > 0 && ds3.Tables[0].Rows.Count > 0)
                             {
                                 if (ds3.Tables[0].Rows.Count > 1)
                                 {
                                     fromdr = ds3.Tables[0].Rows[0];
-                                    linkeManPostalCode1 = Utility.ConvertToStr(fromdr["PostalCode"]);
-                                    linkeManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                    linkeManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                    linkeManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                    linkeManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                    linkManPostalCode1 = Utility.ConvertToStr(fromdr["PostalCode"]);
+                                    linkManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                    linkManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                    linkManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                    linkManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                    linkeManCalc1 = string.Empty;
-                                    linkeManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                    linkeManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                    linkeManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                    linkeManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                    linkeManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                    linkManCall1 = string.Empty;
+                                    linkManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                    linkManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                    linkManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                    linkManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                    linkManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
 
                                     fromdr = ds3.Tables[0].Rows[1];
-                                    linkeManPostalCode2 = Utility.ConvertToStr(fromdr["PostalCode"]);
-                                    linkeManJob2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                    linkeManName2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                    linkeManSex2 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                    linkeManBirthday2 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                    linkManPostalCode2 = Utility.ConvertToStr(fromdr["PostalCode"]);
+                                    linkManJob2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                    linkManName2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                    linkManSex2 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                    linkManBirthday2 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                    linkeManCalc2 = string.Empty;
-                                    linkeManOfficePhone2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                    linkeManMobile2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                    linkeManOfficeEMail2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                    linkeManAddress2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                    linkeManComment2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                    linkManCall2 = string.Empty;
+                                    linkManOfficePhone2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                    linkManMobile2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                    linkManOfficeEMail2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                    linkManAddress2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                    linkManComment2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
                                     linkManCount = 2;
                                 }
                                 else
                                 {
                                     fromdr = ds3.Tables[0].Rows[0];
-                                    linkeManPostalCode1 = fromdr["PostalCode"];
-                                    linkeManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                    linkeManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                    linkeManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                    linkeManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                    linkManPostalCode1 = fromdr["PostalCode"];
+                                    linkManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                    linkManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                    linkManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                    linkManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                    linkeManCalc1 = string.Empty;
-                                    linkeManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                    linkeManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                    linkeManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                    linkeManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                    linkeManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                    linkManCall1 = string.Empty;
+                                    linkManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                    linkManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                    linkManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                    linkManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                    linkManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
 
-                                    linkeManName2 = string.Empty;
-                                    linkeManSex2 = false;
-                                    linkeManBirthday2 = new DateTime(1900, 1, 1);
-                                    linkeManCalc2 = string.Empty;
-                                    linkeManOfficePhone2 = string.Empty;
-                                    linkeManMobile2 = string.Empty;
-                                    linkeManOfficeEMail2 = string.Empty;
-                                    linkeManAddress2 = string.Empty;
-                                    linkeManComment2 = string.Empty;
-                                    linkeManPostalCode2 = string.Empty;
-                                    linkeManJob2 = string.Empty;
+                                    linkManName2 = string.Empty;
+                                    linkManSex2 = false;
+                                    linkManBirthday2 = new DateTime(1900, 1, 1);
+                                    linkManCall2 = string.Empty;
+                                    linkManOfficePhone2 = string.Empty;
+                                    linkManMobile2 = string.Empty;
+                                    linkManOfficeEMail2 = string.Empty;
+                                    linkManAddress2 = string.Empty;
+                                    linkManComment2 = string.Empty;
+                                    linkManPostalCode2 = string.Empty;
+                                    linkManJob2 = string.Empty;
                                     linkManCount = 1;
                                 }
 
@@ -1949,30 +1949,30 @@ namespace ZalvoLio.Frame.DataSync
                             else
                             {
                                 linkManCount = 0;
-                                linkeManPostalCode1 = string.Empty;
-                                linkeManJob1 = string.Empty;
-                                linkeManName1 = string.Empty;
-                                linkeManSex1 = false;
-                                linkeManBirthday1 = new DateTime(1900, 1, 1);
+                                linkManPostalCode1 = string.Empty;
+                                linkManJob1 = string.Empty;
+                                linkManName1 = string.Empty;
+                                linkManSex1 = false;
+                                linkManBirthday1 = new DateTime(1900, 1, 1);
 
-                                linkeManCalc1 = string.Empty;
-                                linkeManOfficePhone1 = string.Empty;
-                                linkeManMobile1 = string.Empty;
-                                linkeManOfficeEMail1 = string.Empty;
-                                linkeManAddress1 = string.Empty;
-                                linkeManComment1 = string.Empty;
+                                linkManCall1 = string.Empty;
+                                linkManOfficePhone1 = string.Empty;
+                                linkManMobile1 = string.Empty;
+                                linkManOfficeEMail1 = string.Empty;
+                                linkManAddress1 = string.Empty;
+                                linkManComment1 = string.Empty;
 
-                                linkeManName2 = string.Empty;
-                                linkeManSex2 = false;
-                                linkeManBirthday2 = new DateTime(1900, 1, 1);
-                                linkeManCalc2 = string.Empty;
-                                linkeManOfficePhone2 = string.Empty;
-                                linkeManMobile2 = string.Empty;
-                                linkeManOfficeEMail2 = string.Empty;
-                                linkeManAddress2 = string.Empty;
-                                linkeManComment2 = string.Empty;
-                                linkeManPostalCode2 = string.Empty;
-                                linkeManJob2 = string.Empty;
+                                linkManName2 = string.Empty;
+                                linkManSex2 = false;
+                                linkManBirthday2 = new DateTime(1900, 1, 1);
+                                linkManCall2 = string.Empty;
+                                linkManOfficePhone2 = string.Empty;
+                                linkManMobile2 = string.Empty;
+                                linkManOfficeEMail2 = string.Empty;
+                                linkManAddress2 = string.Empty;
+                                linkManComment2 = string.Empty;
+                                linkManPostalCode2 = string.Empty;
+                                linkManJob2 = string.Empty;
                             }
                             #endregion
 
@@ -2010,28 +2010,28 @@ namespace ZalvoLio.Frame.DataSync
                                                         ZalvoLio.Frame.Common.FunCommon.GetByteString(dr["Field2"], 50));
 
 
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan1", linkeManName1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex1", linkeManSex1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay1", linkeManBirthday1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob1", linkeManJob1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall1", linkeManCalc1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel1", linkeManOfficePhone1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile1", linkeManMobile1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEmail1", linkeManOfficeEMail1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost1", linkeManPostalCode1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress1", linkeManAddress1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment1", linkeManComment1);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan2", linkeManName2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex2", linkeManSex2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay2", linkeManBirthday2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob2", linkeManJob2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall2", linkeManCalc2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel2", linkeManOfficePhone2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile2", linkeManMobile2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEMail2", linkeManOfficeEMail2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost2", linkeManPostalCode2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress2", linkeManAddress2);
-                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment2", linkeManComment2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan1", linkManName1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex1", linkManSex1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay1", linkManBirthday1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob1", linkManJob1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall1", linkManCall1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel1", linkManOfficePhone1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile1", linkManMobile1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEmail1", linkManOfficeEMail1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost1", linkManPostalCode1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress1", linkManAddress1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment1", linkManComment1);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMan2", linkManName2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkSex2", linkManSex2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay2", linkManBirthday2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkJob2", linkManJob2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkCall2", linkManCall2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkTel2", linkManOfficePhone2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile2", linkManMobile2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkEMail2", linkManOfficeEMail2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkPost2", linkManPostalCode2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress2", linkManAddress2);
+                                erpdb.SetParameterValue(cmdFindByFullName, "LinkComment2", linkManComment2);
                                 #region 插入
                                 try
                                 {
@@ -2059,47 +2059,47 @@ namespace ZalvoLio.Frame.DataSync
                             {
                                 fromdr = ds2.Tables[0].Rows[0];
 
-                                linkeManCalc1 = fromdr["LinkCall1"];
-                                linkeManCalc2 = fromdr["LinkCall2"];
+                                linkManCall1 = fromdr["LinkCall1"];
+                                linkManCall2 = fromdr["LinkCall2"];
                                 #region 更新被联系人
                                 if (linkManCount != 0)
                                 {
                                     if (linkManCount == 1)
                                     {
-                                        linkeManName2 = fromdr["LinkMan2"];
-                                        linkeManSex2 = fromdr["LinkSex2"];
-                                        linkeManBirthday2 = fromdr["LinkBirthDay2"];
-                                        linkeManJob2 = fromdr["LinkJob2"];
-                                        linkeManPostalCode2 = fromdr["LinkPost2"];
-                                        linkeManOfficePhone2 = fromdr["LinkTel2"];
-                                        linkeManMobile2 = fromdr["LinkMobile2"];
-                                        linkeManOfficeEMail2 = fromdr["LinkEMail2"];
-                                        linkeManAddress2 = fromdr["LinkAddress2"];
-                                        linkeManComment2 = fromdr["LinkComment2"];
+                                        linkManName2 = fromdr["LinkMan2"];
+                                        linkManSex2 = fromdr["LinkSex2"];
+                                        linkManBirthday2 = fromdr["LinkBirthDay2"];
+                                        linkManJob2 = fromdr["LinkJob2"];
+                                        linkManPostalCode2 = fromdr["LinkPost2"];
+                                        linkManOfficePhone2 = fromdr["LinkTel2"];
+                                        linkManMobile2 = fromdr["LinkMobile2"];
+                                        linkManOfficeEMail2 = fromdr["LinkEMail2"];
+                                        linkManAddress2 = fromdr["LinkAddress2"];
+                                        linkManComment2 = fromdr["LinkComment2"];
                                     }
                                 }
                                 else
                                 {
-                                    linkeManName1 = fromdr["LinkMan1"];
-                                    linkeManSex1 = fromdr["LinkSex1"];
-                                    linkeManBirthday1 = fromdr["LinkBirthDay1"];
-                                    linkeManJob1 = fromdr["LinkJob1"];
-                                    linkeManPostalCode1 = fromdr["LinkPost1"];
-                                    linkeManOfficePhone1 = fromdr["LinkTel1"];
-                                    linkeManMobile1 = fromdr["LinkMobile1"];
-                                    linkeManOfficeEMail1 = fromdr["LinkEMail1"];
-                                    linkeManAddress1 = fromdr["LinkAddress1"];
-                                    linkeManComment1 = fromdr["LinkComment1"];
-                                    linkeManName2 = fromdr["LinkMan2"];
-                                    linkeManSex2 = fromdr["LinkSex2"];
-                                    linkeManBirthday2 = fromdr["LinkBirthDay2"];
-                                    linkeManJob2 = fromdr["LinkJob2"];
-                                    linkeManPostalCode2 = fromdr["LinkPost2"];
-                                    linkeManOfficePhone2 = fromdr["LinkTel2"];
-                                    linkeManMobile2 = fromdr["LinkMobile2"];
-                                    linkeManOfficeEMail2 = fromdr["LinkEMail2"];
-                                    linkeManAddress2 = fromdr["LinkAddress2"];
-                                    linkeManComment2 = fromdr["LinkComment2"];
+                                    linkManName1 = fromdr["LinkMan1"];
+                                    linkManSex1 = fromdr["LinkSex1"];
+                                    linkManBirthday1 = fromdr["LinkBirthDay1"];
+                                    linkManJob1 = fromdr["LinkJob1"];
+                                    linkManPostalCode1 = fromdr["LinkPost1"];
+                                    linkManOfficePhone1 = fromdr["LinkTel1"];
+                                    linkManMobile1 = fromdr["LinkMobile1"];
+                                    linkManOfficeEMail1 = fromdr["LinkEMail1"];
+                                    linkManAddress1 = fromdr["LinkAddress1"];
+                                    linkManComment1 = fromdr["LinkComment1"];
+                                    linkManName2 = fromdr["LinkMan2"];
+                                    linkManSex2 = fromdr["LinkSex2"];
+                                    linkManBirthday2 = fromdr["LinkBirthDay2"];
+                                    linkManJob2 = fromdr["LinkJob2"];
+                                    linkManPostalCode2 = fromdr["LinkPost2"];
+                                    linkManOfficePhone2 = fromdr["LinkTel2"];
+                                    linkManMobile2 = fromdr["LinkMobile2"];
+                                    linkManOfficeEMail2 = fromdr["LinkEMail2"];
+                                    linkManAddress2 = fromdr["LinkAddress2"];
+                                    linkManComment2 = fromdr["LinkComment2"];
                                 }
                                 #endregion
                                 #region 更新分销
@@ -2154,28 +2154,28 @@ namespace ZalvoLio.Frame.DataSync
                                 erpdb.SetParameterValue(cmdupdate, "SaleZekou", fromdr["SaleZekou"]);
                                 erpdb.SetParameterValue(cmdupdate, "BuyZekou", fromdr["BuyZekou"]);
                                 erpdb.SetParameterValue(cmdupdate, "bankandacount", fromdr["BankAndAcount"]);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMan1", linkeManName1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkSex1", linkeManSex1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay1", linkeManBirthday1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkJob1", linkeManJob1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkCall1", linkeManCalc1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkTel1", linkeManOfficePhone1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMobile1", linkeManMobile1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkEMail1", linkeManOfficeEMail1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkPost1", linkeManPostalCode1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkAddress1", linkeManAddress1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkComment1", linkeManComment1);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMan2", linkeManName2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkSex2", linkeManSex2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay2", linkeManBirthday2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkJob2", linkeManJob2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkCall2", linkeManCalc2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkTel2", linkeManOfficePhone2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkMobile2", linkeManMobile2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkEMail2", linkeManOfficeEMail2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkPost2", linkeManPostalCode2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkAddress2", linkeManAddress2);
-                                erpdb.SetParameterValue(cmdupdate, "LinkComment2", linkeManComment2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMan1", linkManName1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkSex1", linkManSex1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay1", linkManBirthday1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkJob1", linkManJob1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkCall1", linkManCall1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkTel1", linkManOfficePhone1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMobile1", linkManMobile1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkEMail1", linkManOfficeEMail1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkPost1", linkManPostalCode1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkAddress1", linkManAddress1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkComment1", linkManComment1);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMan2", linkManName2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkSex2", linkManSex2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkBirthDay2", linkManBirthday2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkJob2", linkManJob2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkCall2", linkManCall2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkTel2", linkManOfficePhone2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkMobile2", linkManMobile2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkEMail2", linkManOfficeEMail2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkPost2", linkManPostalCode2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkAddress2", linkManAddress2);
+                                erpdb.SetParameterValue(cmdupdate, "LinkComment2", linkManComment2);
                                 try
                                 {
                                     erpdb.ExecuteNonQuery(cmdupdate);
@@ -2881,69 +2881,69 @@ namespace ZalvoLio.Frame.DataSync
                         #region 查询联系人
                         db.SetParameterValue(cmdseldup, "InterunitTypeID", dr["TypeID"]);
                         ds3 = db.ExecuteDataSet(cmdseldup);
-                        object linkeManCalc1, linkeManComment1, linkeManMobile1, linkeManOfficeEMail1, linkeManAddress1, linkeManPostalCode1, linkeManName1, linkeManOfficePhone1, linkeManJob1, linkeManSex1, linkeManBirthday1;
-                        object linkeManCalc2, linkeManComment2, linkeManMobile2, linkeManOfficeEMail2, linkeManAddress2, linkeManPostalCode2, linkeManName2, linkeManOfficePhone2, linkeManJob2, linkeManSex2, linkeManBirthday2;
+                        object linkManCall1, linkManComment1, linkManMobile1, linkManOfficeEMail1, linkManAddress1, linkManPostalCode1, linkManName1, linkManOfficePhone1, linkManJob1, linkManSex1, linkManBirthday1;
+                        object linkManCall2, linkManComment2, linkManMobile2, linkManOfficeEMail2, linkManAddress2, linkManPostalCode2, linkManName2, linkManOfficePhone2, linkManJob2, linkManSex2, linkManBirthday2;
                         int linkManCount;
                         if (ds3 != null && ds3.Tables.Count > 0 && ds3.Tables[0].Rows.Count > 0)
                         {
                             if (ds3.Tables[0].Rows.Count > 1)
                             {
                                 fromdr = ds3.Tables[0].Rows[0];
-                                linkeManPostalCode1 = Utility.ConvertToStr(fromdr["PostalCode"]);
-                                linkeManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                linkeManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                linkeManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                linkeManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                linkManPostalCode1 = Utility.ConvertToStr(fromdr["PostalCode"]);
+                                linkManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                linkManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                linkManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                linkManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                linkeManCalc1 = string.Empty;
-                                linkeManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                linkeManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                linkeManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                linkeManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                linkeManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                linkManCall1 = string.Empty;
+                                linkManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                linkManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                linkManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                linkManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                linkManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
 
                                 fromdr = ds3.Tables[0].Rows[1];
-                                linkeManPostalCode2 = Utility.ConvertToStr(fromdr["PostalCode"]);
-                                linkeManJob2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                linkeManName2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                linkeManSex2 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                linkeManBirthday2 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                linkManPostalCode2 = Utility.ConvertToStr(fromdr["PostalCode"]);
+                                linkManJob2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                linkManName2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                linkManSex2 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                linkManBirthday2 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                linkeManCalc2 = string.Empty;
-                                linkeManOfficePhone2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                linkeManMobile2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                linkeManOfficeEMail2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                linkeManAddress2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                linkeManComment2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                linkManCall2 = string.Empty;
+                                linkManOfficePhone2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                linkManMobile2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                linkManOfficeEMail2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                linkManAddress2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                linkManComment2 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
                                 linkManCount = 2;
                             }
                             else
                             {
                                 fromdr = ds3.Tables[0].Rows[0];
-                                linkeManPostalCode1 = fromdr["PostalCode"];
-                                linkeManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
-                                linkeManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
-                                linkeManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
-                                linkeManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
+                                linkManPostalCode1 = fromdr["PostalCode"];
+                                linkManJob1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Job"], 50);
+                                linkManName1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["name"], 50);
+                                linkManSex1 = (Utility.ConvertToStr(fromdr["Sex"]) == "Male");
+                                linkManBirthday1 = Utility.ConvertToDateTime(fromdr["BirthDay"]);
 
-                                linkeManCalc1 = string.Empty;
-                                linkeManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
-                                linkeManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
-                                linkeManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
-                                linkeManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
-                                linkeManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
+                                linkManCall1 = string.Empty;
+                                linkManOfficePhone1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficePhone"], 50);
+                                linkManMobile1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["MobilePhone"], 50);
+                                linkManOfficeEMail1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["OfficeEMail"], 50);
+                                linkManAddress1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Address"], 50);
+                                linkManComment1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(fromdr["Description"], 256);
 
-                                linkeManName2 = string.Empty;
-                                linkeManSex2 = false;
-                                linkeManBirthday2 = new DateTime(1900, 1, 1);
-                                linkeManCalc2 = string.Empty;
-                                linkeManOfficePhone2 = string.Empty;
-                                linkeManMobile2 = string.Empty;
-                                linkeManOfficeEMail2 = string.Empty;
-                                linkeManAddress2 = string.Empty;
-                                linkeManComment2 = string.Empty;
-                                linkeManPostalCode2 = string.Empty;
-                                linkeManJob2 = string.Empty;
+                                linkManName2 = string.Empty;
+                                linkManSex2 = false;
+                                linkManBirthday2 = new DateTime(1900, 1, 1);
+                                linkManCall2 = string.Empty;
+                                linkManOfficePhone2 = string.Empty;
+                                linkManMobile2 = string.Empty;
+                                linkManOfficeEMail2 = string.Empty;
+                                linkManAddress2 = string.Empty;
+                                linkManComment2 = string.Empty;
+                                linkManPostalCode2 = string.Empty;
+                                linkManJob2 = string.Empty;
                                 linkManCount = 1;
                             }
 
@@ -2951,30 +2951,30 @@ namespace ZalvoLio.Frame.DataSync
                         else
                         {
                             linkManCount = 0;
-                            linkeManPostalCode1 = string.Empty;
-                            linkeManJob1 = string.Empty;
-                            linkeManName1 = string.Empty;
-                            linkeManSex1 = false;
-                            linkeManBirthday1 = new DateTime(1900, 1, 1);
+                            linkManPostalCode1 = string.Empty;
+                            linkManJob1 = string.Empty;
+                            linkManName1 = string.Empty;
+                            linkManSex1 = false;
+                            linkManBirthday1 = new DateTime(1900, 1, 1);
 
-                            linkeManCalc1 = string.Empty;
-                            linkeManOfficePhone1 = string.Empty;
-                            linkeManMobile1 = string.Empty;
-                            linkeManOfficeEMail1 = string.Empty;
-                            linkeManAddress1 = string.Empty;
-                            linkeManComment1 = string.Empty;
+                            linkManCall1 = string.Empty;
+                            linkManOfficePhone1 = string.Empty;
+                            linkManMobile1 = string.Empty;
+                            linkManOfficeEMail1 = string.Empty;
+                            linkManAddress1 = string.Empty;
+                            linkManComment1 = string.Empty;
 
-                            linkeManName2 = string.Empty;
-                            linkeManSex2 = false;
-                            linkeManBirthday2 = new DateTime(1900, 1, 1);
-                            linkeManCalc2 = string.Empty;
-                            linkeManOfficePhone2 = string.Empty;
-                            linkeManMobile2 = string.Empty;
-                            linkeManOfficeEMail2 = string.Empty;
-                            linkeManAddress2 = string.Empty;
-                            linkeManComment2 = string.Empty;
-                            linkeManPostalCode2 = string.Empty;
-                            linkeManJob2 = string.Empty;
+                            linkManName2 = string.Empty;
+                            linkManSex2 = false;
+                            linkManBirthday2 = new DateTime(1900, 1, 1);
+                            linkManCall2 = string.Empty;
+                            linkManOfficePhone2 = string.Empty;
+                            linkManMobile2 = string.Empty;
+                            linkManOfficeEMail2 = string.Empty;
+                            linkManAddress2 = string.Empty;
+                            linkManComment2 = string.Empty;
+                            linkManPostalCode2 = string.Empty;
+                            linkManJob2 = string.Empty;
                         }
                         #endregion
 
@@ -3012,28 +3012,28 @@ namespace ZalvoLio.Frame.DataSync
                                                     ZalvoLio.Frame.Common.FunCommon.GetByteString(dr["Field2"], 50));
 
 
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMan1", linkeManName1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkSex1", linkeManSex1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay1", linkeManBirthday1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkJob1", linkeManJob1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkCall1", linkeManCalc1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkTel1", linkeManOfficePhone1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile1", linkeManMobile1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkEmail1", linkeManOfficeEMail1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkPost1", linkeManPostalCode1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress1", linkeManAddress1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkComment1", linkeManComment1);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMan2", linkeManName2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkSex2", linkeManSex2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay2", linkeManBirthday2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkJob2", linkeManJob2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkCall2", linkeManCalc2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkTel2", linkeManOfficePhone2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile2", linkeManMobile2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkEMail2", linkeManOfficeEMail2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkPost2", linkeManPostalCode2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress2", linkeManAddress2);
-                            erpdb.SetParameterValue(cmdFindByFullName, "LinkComment2", linkeManComment2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMan1", linkManName1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkSex1", linkManSex1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay1", linkManBirthday1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkJob1", linkManJob1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkCall1", linkManCall1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkTel1", linkManOfficePhone1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile1", linkManMobile1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkEmail1", linkManOfficeEMail1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkPost1", linkManPostalCode1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress1", linkManAddress1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkComment1", linkManComment1);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMan2", linkManName2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkSex2", linkManSex2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkBirthDay2", linkManBirthday2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkJob2", linkManJob2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkCall2", linkManCall2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkTel2", linkManOfficePhone2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkMobile2", linkManMobile2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkEMail2", linkManOfficeEMail2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkPost2", linkManPostalCode2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkAddress2", linkManAddress2);
+                            erpdb.SetParameterValue(cmdFindByFullName, "LinkComment2", linkManComment2);
                             #region 插入
                             try
                             {
@@ -3061,47 +3061,47 @@ namespace ZalvoLio.Frame.DataSync
                         {
                             fromdr = ds2.Tables[0].Rows[0];
 
-                            linkeManCalc1 = fromdr["LinkCall1"];
-                            linkeManCalc2 = fromdr["LinkCall2"];
+                            linkManCall1 = fromdr["LinkCall1"];
+                            linkManCall2 = fromdr["LinkCall2"];
                             #region 更新被联系人
                             if (linkManCount != 0)
                             {
                                 if (linkManCount == 1)
                                 {
-                                    linkeManName2 = fromdr["LinkMan2"];
-                                    linkeManSex2 = fromdr["LinkSex2"];
-                                    linkeManBirthday2 = fromdr["LinkBirthDay2"];
-                                    linkeManJob2 = fromdr["LinkJob2"];
-                                    linkeManPostalCode2 = fromdr["LinkPost2"];
-                                    linkeManOfficePhone2 = fromdr["LinkTel2"];
-                                    linkeManMobile2 = fromdr["LinkMobile2"];
-                                    linkeManOfficeEMail2 = fromdr["LinkEMail2"];
-                                    linkeManAddress2 = fromdr["LinkAddress2"];
-                                    linkeManComment2 = fromdr["LinkComment2"];
+                                    linkManName2 = fromdr["LinkMan2"];
+                                    linkManSex2 = fromdr["LinkSex2"];
+                                    linkManBirthday2 = fromdr["LinkBirthDay2"];
+                                    linkManJob2 = fromdr["LinkJob2"];
+                                    linkManPostalCode2 = fromdr["LinkPost2"];
+                                    linkManOfficePhone2 = fromdr["LinkTel2"];
+                                    linkManMobile2 = fromdr["LinkMobile2"];
+                                    linkManOfficeEMail2 = fromdr["LinkEMail2"];
+                                    linkManAddress2 = fromdr["LinkAddress2"];
+                                    linkManComment2 = fromdr["LinkComment2"];
                                 }
                             }
                             else
                             {
-                                linkeManName1 = fromdr["LinkMan1"];
-                                linkeManSex1 = fromdr["LinkSex1"];
-                                linkeManBirthday1 = fromdr["LinkBirthDay1"];
-                                linkeManJob1 = fromdr["LinkJob1"];
-                                linkeManPostalCode1 = fromdr["LinkPost1"];
-                                linkeManOfficePhone1 = fromdr["LinkTel1"];
-                                linkeManMobile1 = fromdr["LinkMobile1"];
-                                linkeManOfficeEMail1 = fromdr["LinkEMail1"];
-                                linkeManAddress1 = fromdr["LinkAddress1"];
-                                linkeManComment1 = fromdr["LinkComment1"];
-                                linkeManName2 = fromdr["LinkMan2"];
-                                linkeManSex2 = fromdr["LinkSex2"];
-                                linkeManBirthday2 = fromdr["LinkBirthDay2"];
-                                linkeManJob2 = fromdr["LinkJob2"];
-                                linkeManPostalCode2 = fromdr["LinkPost2"];
-                                linkeManOfficePhone2 = fromdr["LinkTel2"];
-                                linkeManMobile2 = fromdr["LinkMobile2"];
-                                linkeManOfficeEMail2 = fromdr["LinkEMail2"];
-                                linkeManAddress2 = fromdr["LinkAddress2"];
-                                linkeManComment2 = fromdr["LinkComment2"];
+                                linkManName1 = fromdr["LinkMan1"];
+                                linkManSex1 = fromdr["LinkSex1"];
+                                linkManBirthday1 = fromdr["LinkBirthDay1"];
+                                linkManJob1 = fromdr["LinkJob1"];
+                                linkManPostalCode1 = fromdr["LinkPost1"];
+                                linkManOfficePhone1 = fromdr["LinkTel1"];
+                                linkManMobile1 = fromdr["LinkMobile1"];
+                                linkManOfficeEMail1 = fromdr["LinkEMail1"];
+                                linkManAddress1 = fromdr["LinkAddress1"];
+                                linkManComment1 = fromdr["LinkComment1"];
+                                linkManName2 = fromdr["LinkMan2"];
+                                linkManSex2 = fromdr["LinkSex2"];
+                                linkManBirthday2 = fromdr["LinkBirthDay2"];
+                                linkManJob2 = fromdr["LinkJob2"];
+                                linkManPostalCode2 = fromdr["LinkPost2"];
+                                linkManOfficePhone2 = fromdr["LinkTel2"];
+                                linkManMobile2 = fromdr["LinkMobile2"];
+                                linkManOfficeEMail2 = fromdr["LinkEMail2"];
+                                linkManAddress2 = fromdr["LinkAddress2"];
+                                linkManComment2 = fromdr["LinkComment2"];
                             }
                             #endregion
                             #region 更新分销
@@ -3156,28 +3156,28 @@ namespace ZalvoLio.Frame.DataSync
                             erpdb.SetParameterValue(cmdupdate, "SaleZekou", fromdr["SaleZekou"]);
                             erpdb.SetParameterValue(cmdupdate, "BuyZekou", fromdr["BuyZekou"]);
                             erpdb.SetParameterValue(cmdupdate, "bankandacount", fromdr["BankAndAcount"]);
-                            erpdb.SetParameterValue(cmdupdate, "LinkMan1", linkeManName1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkSex1", linkeManSex1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkBirthDay1", linkeManBirthday1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkJob1", linkeManJob1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkCall1", linkeManCalc1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkTel1", linkeManOfficePhone1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkMobile1", linkeManMobile1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkEMail1", linkeManOfficeEMail1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkPost1", linkeManPostalCode1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkAddress1", linkeManAddress1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkComment1", linkeManComment1);
-                            erpdb.SetParameterValue(cmdupdate, "LinkMan2", linkeManName2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkSex2", linkeManSex2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkBirthDay2", linkeManBirthday2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkJob2", linkeManJob2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkCall2", linkeManCalc2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkTel2", linkeManOfficePhone2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkMobile2", linkeManMobile2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkEMail2", linkeManOfficeEMail2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkPost2", linkeManPostalCode2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkAddress2", linkeManAddress2);
-                            erpdb.SetParameterValue(cmdupdate, "LinkComment2", linkeManComment2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkMan1", linkManName1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkSex1", linkManSex1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkBirthDay1", linkManBirthday1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkJob1", linkManJob1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkCall1", linkManCall1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkTel1", linkManOfficePhone1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkMobile1", linkManMobile1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkEMail1", linkManOfficeEMail1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkPost1", linkManPostalCode1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkAddress1", linkManAddress1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkComment1", linkManComment1);
+                            erpdb.SetParameterValue(cmdupdate, "LinkMan2", linkManName2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkSex2", linkManSex2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkBirthDay2", linkManBirthday2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkJob2", linkManJob2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkCall2", linkManCall2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkTel2", linkManOfficePhone2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkMobile2", linkManMobile2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkEMail2", linkManOfficeEMail2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkPost2", linkManPostalCode2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkAddress2", linkManAddress2);
+                            erpdb.SetParameterValue(cmdupdate, "LinkComment2", linkManComment2);
                             try
                             {
                                 erpdb.ExecuteNonQuery(cmdupdate);
