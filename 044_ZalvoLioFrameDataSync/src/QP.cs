@@ -59,10 +59,10 @@ namespace ZalvoLio.Frame.DataSync
             DbCommand sql = null;
             DbCommand erpsql = null;
             DbCommand sqll = null;
-            DbCommand erpsqll = null;
-            DbCommand sql2 = null;
+            DbCommand crmLinkManModify = null;
+            DbCommand crmInterunitModify = null;
             DbCommand sqlUpdate = null;
-            DbCommand erpsql2 = null;
+            DbCommand crmInterunitAdd = null;
             DbCommand commandExist = null;
             DataSet dsInterunit = null;
             DataSet dsLinkman = null;
@@ -586,10 +586,10 @@ namespace ZalvoLio.Frame.DataSync
                             {
                                 return;
                             }
-                            erpsql2 = CrmParametersInit.CrmInterunitAddInit(db, dept, crmTypeId);//添加客户
-                            sqll = sqll = CrmParametersInit.CrmLinkManAddInit(db, Classification1);
-                            sql2 = CrmParametersInit.CrmInterunitModifyInit(db);//修改客户
-                            erpsqll = CrmParametersInit.CrmLinkManModifyInit(db);
+                            crmInterunitAdd = CrmParametersInit.CrmInterunitAddInit(db, dept, crmTypeId);//添加客户
+                            sqll = CrmParametersInit.CrmLinkManAddInit(db, Classification1);
+                            crmInterunitModify = CrmParametersInit.CrmInterunitModifyInit(db);//修改客户
+                            crmLinkManModify = CrmParametersInit.CrmLinkManModifyInit(db);
                             // Each auto-parts customer is matched to a CRM customer by exact Name.
                             // A null scalar means no match, so the customer is added; otherwise it
                             // is modified.
@@ -605,26 +605,26 @@ namespace ZalvoLio.Frame.DataSync
                                 {
                                     if (interunitid == null)
                                     {
-                                        db.SetParameterValue(erpsql2, "chvSerialNumber", Utility.ConvertToStr(dr["UserCode"]));
-                                        db.SetParameterValue(erpsql2, "chvName", Utility.ConvertToStr(dr["FullName"]));
-                                        db.SetParameterValue(erpsql2, "chvTelephone", Utility.ConvertToStr(dr["Tel1"]));
-                                        db.SetParameterValue(erpsql2, "chvFax", Utility.ConvertToStr(dr["Fax"]));
-                                        db.SetParameterValue(erpsql2, "chvEmail", Utility.ConvertToStr(dr["Email"]));
-                                        db.SetParameterValue(erpsql2, "chvDescription", Utility.ConvertToStr(dr["Comment"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvSerialNumber", Utility.ConvertToStr(dr["UserCode"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvName", Utility.ConvertToStr(dr["FullName"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvTelephone", Utility.ConvertToStr(dr["Tel1"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvFax", Utility.ConvertToStr(dr["Fax"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvEmail", Utility.ConvertToStr(dr["Email"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvDescription", Utility.ConvertToStr(dr["Comment"]));
 
-                                        db.SetParameterValue(erpsql2, "chvField1", Utility.ConvertToStr(dr["TelAndAddress"]));
-                                        db.SetParameterValue(erpsql2, "chvField2", Utility.ConvertToStr(dr["BankAndAcount"]));
-                                        db.SetParameterValue(erpsql2, "chvField3", Utility.ConvertToStr(dr["TaxNumber"]));
-                                        db.SetParameterValue(erpsql2, "chvField4", Utility.ConvertToStr(dr["WWW"]));
-                                        db.SetParameterValue(erpsql2, "chvField5", Utility.ConvertToStr(dr["PostCode"]));
-                                        db.SetParameterValue(erpsql2, "chvField6", Utility.ConvertToStr(dr["BankName"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvField1", Utility.ConvertToStr(dr["TelAndAddress"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvField2", Utility.ConvertToStr(dr["BankAndAcount"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvField3", Utility.ConvertToStr(dr["TaxNumber"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvField4", Utility.ConvertToStr(dr["WWW"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvField5", Utility.ConvertToStr(dr["PostCode"]));
+                                        db.SetParameterValue(crmInterunitAdd, "chvField6", Utility.ConvertToStr(dr["BankName"]));
 
-                                        db.ExecuteNonQuery(erpsql2);
+                                        db.ExecuteNonQuery(crmInterunitAdd);
 
                                         // The new CRM TypeID is read from the output parameter. It
                                         // links the contacts inserted next to this customer.
-                                        interunitid = db.GetParameterValue(erpsql2, "chvTypeID");
-                                        ret = System.Convert.ToInt32(erpdb.GetParameterValue(erpsql2, "RETURN_VALUE"));
+                                        interunitid = db.GetParameterValue(crmInterunitAdd, "chvTypeID");
+                                        ret = System.Convert.ToInt32(erpdb.GetParameterValue(crmInterunitAdd, "RETURN_VALUE"));
                                         if (ret != 0)//失败
                                         {
                                             // The add procedure reports -101 for a customer that
@@ -687,23 +687,23 @@ namespace ZalvoLio.Frame.DataSync
                                     }
                                     else
                                     {
-                                        db.SetParameterValue(sql2, "chvSerialNumber", Utility.ConvertToStr(dr["UserCode"]));
-                                        db.SetParameterValue(sql2, "chvName", Utility.ConvertToStr(dr["FullName"]));
-                                        db.SetParameterValue(sql2, "chvTelephone", Utility.ConvertToStr(dr["Tel1"]));
-                                        db.SetParameterValue(sql2, "chvFax", Utility.ConvertToStr(dr["Fax"]));
-                                        db.SetParameterValue(sql2, "chvEmail", Utility.ConvertToStr(dr["Email"]));
-                                        db.SetParameterValue(sql2, "chvDescription", Utility.ConvertToStr(dr["Comment"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvSerialNumber", Utility.ConvertToStr(dr["UserCode"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvName", Utility.ConvertToStr(dr["FullName"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvTelephone", Utility.ConvertToStr(dr["Tel1"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvFax", Utility.ConvertToStr(dr["Fax"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvEmail", Utility.ConvertToStr(dr["Email"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvDescription", Utility.ConvertToStr(dr["Comment"]));
 
-                                        db.SetParameterValue(sql2, "chvField1", Utility.ConvertToStr(dr["TelAndAddress"]));
-                                        db.SetParameterValue(sql2, "chvField2", Utility.ConvertToStr(dr["BankAndAcount"]));
-                                        db.SetParameterValue(sql2, "chvField3", Utility.ConvertToStr(dr["TaxNumber"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvField1", Utility.ConvertToStr(dr["TelAndAddress"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvField2", Utility.ConvertToStr(dr["BankAndAcount"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvField3", Utility.ConvertToStr(dr["TaxNumber"]));
                                         // The modify command leaves out Field4 (WWW), so that CRM
                                         // field is not overwritten on update.
-                                        db.SetParameterValue(sql2, "chvField5", Utility.ConvertToStr(dr["PostCode"]));
-                                        db.SetParameterValue(sql2, "chvField6", Utility.ConvertToStr(dr["BankName"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvField5", Utility.ConvertToStr(dr["PostCode"]));
+                                        db.SetParameterValue(crmInterunitModify, "chvField6", Utility.ConvertToStr(dr["BankName"]));
 
-                                        db.SetParameterValue(sql2, "Typeid", interunitid);
-                                        db.ExecuteNonQuery(sql2);
+                                        db.SetParameterValue(crmInterunitModify, "Typeid", interunitid);
+                                        db.ExecuteNonQuery(crmInterunitModify);
                                         // For an existing customer, each contact is looked up by
                                         // customer id and name. A match is updated in place and no
                                         // match is inserted. Renaming a contact in the auto-parts
@@ -731,18 +731,18 @@ namespace ZalvoLio.Frame.DataSync
                                             }
                                             else
                                             {
-                                                db.SetParameterValue(erpsqll, "TypeID", defaultLinkMan);
-                                                db.SetParameterValue(erpsqll, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
-                                                db.SetParameterValue(erpsqll, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
-                                                db.SetParameterValue(erpsqll, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
-                                                db.SetParameterValue(erpsqll, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
-                                                db.SetParameterValue(erpsqll, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
-                                                db.SetParameterValue(erpsqll, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
-                                                db.SetParameterValue(erpsqll, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
-                                                db.SetParameterValue(erpsqll, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
-                                                db.SetParameterValue(erpsqll, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
-                                                db.SetParameterValue(erpsqll, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
-                                                db.ExecuteNonQuery(erpsqll);
+                                                db.SetParameterValue(crmLinkManModify, "TypeID", defaultLinkMan);
+                                                db.SetParameterValue(crmLinkManModify, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
+                                                db.SetParameterValue(crmLinkManModify, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
+                                                db.ExecuteNonQuery(crmLinkManModify);
                                             }
 
                                         }
@@ -768,18 +768,18 @@ namespace ZalvoLio.Frame.DataSync
                                             }
                                             else
                                             {
-                                                db.SetParameterValue(erpsqll, "TypeID", defaultLinkMan);
-                                                db.SetParameterValue(erpsqll, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
-                                                db.SetParameterValue(erpsqll, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
-                                                db.SetParameterValue(erpsqll, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
-                                                db.SetParameterValue(erpsqll, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
-                                                db.SetParameterValue(erpsqll, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
-                                                db.SetParameterValue(erpsqll, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
-                                                db.SetParameterValue(erpsqll, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
-                                                db.SetParameterValue(erpsqll, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
-                                                db.SetParameterValue(erpsqll, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
-                                                db.SetParameterValue(erpsqll, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
-                                                db.ExecuteNonQuery(erpsqll);
+                                                db.SetParameterValue(crmLinkManModify, "TypeID", defaultLinkMan);
+                                                db.SetParameterValue(crmLinkManModify, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
+                                                db.SetParameterValue(crmLinkManModify, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
+                                                db.SetParameterValue(crmLinkManModify, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
+                                                db.ExecuteNonQuery(crmLinkManModify);
                                             }
                                         }
                                     }
@@ -879,8 +879,8 @@ namespace ZalvoLio.Frame.DataSync
                     // because the sync cannot place any records.
                     DbCommand isExist = erpdb.GetSqlStringCommand("select 1 from btype where typeId=@typeId and deleted=0");
                     erpdb.AddInParameter(isExist, "typeId", DbType.AnsiString, erpTypeid);
-                    DataSet dsisExits = erpdb.ExecuteDataSet(isExist);
-                    if (dsisExits == null || dsisExits.Tables.Count == 0 || dsisExits.Tables[0].Rows.Count == 0)
+                    DataSet dsExists = erpdb.ExecuteDataSet(isExist);
+                    if (dsExists == null || dsExists.Tables.Count == 0 || dsExists.Tables[0].Rows.Count == 0)
                     {
                         ErrMsg = "指定的汽配客户节点不存在！";
                         ErrCode = -1;
@@ -902,8 +902,8 @@ namespace ZalvoLio.Frame.DataSync
                 {
                     DbCommand isExist = erpdb.GetSqlStringCommand("select 1 from btype where typeId=@typeId and deleted=0");
                     erpdb.AddInParameter(isExist, "typeId", DbType.AnsiString, erpTypeid);
-                    DataSet dsisExits = erpdb.ExecuteDataSet(isExist);
-                    if (dsisExits == null || dsisExits.Tables.Count == 0 || dsisExits.Tables[0].Rows.Count == 0)
+                    DataSet dsExists = erpdb.ExecuteDataSet(isExist);
+                    if (dsExists == null || dsExists.Tables.Count == 0 || dsExists.Tables[0].Rows.Count == 0)
                     {
                         ErrMsg = "指定的汽配客户节点不存在！";
                         ErrCode = -1;
@@ -934,11 +934,11 @@ namespace ZalvoLio.Frame.DataSync
             bool blError = false;
             if (type > 0)
             {
-                DbCommand test = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
-                db.AddInParameter(test, "TypeID", DbType.AnsiString, crmTypeid);
+                DbCommand styleQuery = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
+                db.AddInParameter(styleQuery, "TypeID", DbType.AnsiString, crmTypeid);
                 // A missing CRM category sets blError with ErrCode 0. The method keeps going, so a
                 // later empty-data message can replace this one.
-                if (db.ExecuteScalar(test) == null)
+                if (db.ExecuteScalar(styleQuery) == null)
                 {
                     ErrMsg = "指定的crm主分类不存在！";
                     ErrCode = 0;
@@ -1006,7 +1006,7 @@ namespace ZalvoLio.Frame.DataSync
                 // A non-string SubValue makes this cast throw. The catch below then reports it as
                 // an error.
                 string verInfo = (string)obj;
-                errMsg = "当前程序版本号为：" + verInfo.ToUpper().ToString();
+                errMsg = "当前程序版本号为：" + verInfo.ToUpper();
                 return true;
             }
             catch (Exception ex)
@@ -1055,7 +1055,7 @@ namespace ZalvoLio.Frame.DataSync
         /// </summary>
         public string GetPYChar(String c)
         {
-            byte[] array = new byte[2];
+            byte[] array;
             array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             if (array.Length < 2) return "*";
             int i = array[0] * 256 + array[1];
