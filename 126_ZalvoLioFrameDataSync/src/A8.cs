@@ -381,8 +381,8 @@ namespace ZalvoLio.Frame.DataSync
                             // An existing ERP customer is matched by full name among rows that are
                             // not deleted. If several match, only the first one returned is
                             // updated.
-                            DbCommand erpCheckClientCommond = erpdb.GetSqlStringCommand("SELECT * from btype where deleted = 0 and  fullname=@Fullname");
-                            erpdb.AddInParameter(erpCheckClientCommond, "@Fullname", DbType.AnsiString);
+                            DbCommand erpCheckClientCommand = erpdb.GetSqlStringCommand("SELECT * from btype where deleted = 0 and  fullname=@Fullname");
+                            erpdb.AddInParameter(erpCheckClientCommand, "@Fullname", DbType.AnsiString);
 
                             //获得客户的类型
                             int client = 1;
@@ -491,9 +491,9 @@ namespace ZalvoLio.Frame.DataSync
                                     obj = string.Empty;
                                 }
 
-                                erpdb.SetParameterValue(erpCheckClientCommond, "@Fullname", row["name"]);
+                                erpdb.SetParameterValue(erpCheckClientCommand, "@Fullname", row["name"]);
 
-                                deptDs = erpdb.ExecuteDataSet(erpCheckClientCommond);
+                                deptDs = erpdb.ExecuteDataSet(erpCheckClientCommand);
                                 if (deptDs.Tables[0].Rows.Count == 0)
                                 {
                                     // Every text value is cut by FunCommon.GetByteString to the
@@ -1228,10 +1228,10 @@ namespace ZalvoLio.Frame.DataSync
                                 DataTable erpDt = null;//获取部门在erp中的id
                                 // This fills erpDt with the ERP department table. It stays null
                                 // when the CRM employee has no department.
-                                var t = db.ExecuteDataSet(crmQueryDeptCommand);
-                                if (t != null && t.Tables[0].Rows.Count>0)
+                                var crmDeptDs = db.ExecuteDataSet(crmQueryDeptCommand);
+                                if (crmDeptDs != null && crmDeptDs.Tables[0].Rows.Count>0)
                                 {
-                                    DataRow depRow = t.Tables[0].Rows[0];//clm部门名称
+                                    DataRow depRow = crmDeptDs.Tables[0].Rows[0];//clm部门名称
                                     erpdb.SetParameterValue(erpQueryDeptCommand, "@Fullname", depRow["name"]);
                                     erpDt = erpdb.ExecuteDataSet(erpQueryDeptCommand).Tables[0];
                                 }
@@ -1247,7 +1247,7 @@ namespace ZalvoLio.Frame.DataSync
                                             erpdb.SetParameterValue(erpAddEmpCommand, "@FullName", FunCommon.GetByteString(row["Name"], 66));
                                             erpdb.SetParameterValue(erpAddEmpCommand, "@Tel", FunCommon.GetByteString(row["Telephone"], 20));
                                             erpdb.SetParameterValue(erpAddEmpCommand, "@Comment", FunCommon.GetByteString(row["Description"], 256));
-                                            erpdb.SetParameterValue(erpAddEmpCommand, "@Sex", Utility.ConvertToStr(row["Gender"]).ToLower() == "male" ? true : false);
+                                            erpdb.SetParameterValue(erpAddEmpCommand, "@Sex", Utility.ConvertToStr(row["Gender"]).ToLower() == "male");
                                             if (DateTime.TryParse(Utility.ConvertToStr(row["Birthday"]), out d))
                                             {
                                                 // In the CRM, 1900-01-01 means no birthday, and the
@@ -1304,7 +1304,7 @@ namespace ZalvoLio.Frame.DataSync
                                         erpdb.SetParameterValue(erpModifyEmpCommand, "FullName", FunCommon.GetByteString(row["Name"], 66));
                                         erpdb.SetParameterValue(erpModifyEmpCommand, "Tel", FunCommon.GetByteString(row["Telephone"], 20));
                                         erpdb.SetParameterValue(erpModifyEmpCommand, "Comment", FunCommon.GetByteString(row["Description"], 256));
-                                        erpdb.SetParameterValue(erpModifyEmpCommand, "Sex", Utility.ConvertToStr(row["Gender"]).ToLower() == "male" ? true : false);
+                                        erpdb.SetParameterValue(erpModifyEmpCommand, "Sex", Utility.ConvertToStr(row["Gender"]).ToLower() == "male");
                                         if (DateTime.TryParse(Utility.ConvertToStr(row["Birthday"]), out d))
                                         {
                                             if (d == new DateTime(1900, 1, 1))
