@@ -24,7 +24,7 @@ namespace ZalvoLio.PubBusiness.Integral
         /// <summary>
         /// Starts true so the first lookup in the process loads the rules from the database.
         /// </summary>
-        private static bool _cahceIsClear = true;
+        private static bool _cacheIsClear = true;
         private static object _lock = new object();
         /// <summary>
         /// Keys are the IntegralAction names as text and values are the points as text, so callers
@@ -43,7 +43,7 @@ namespace ZalvoLio.PubBusiness.Integral
             {
                 // Unlocked first check skips the lock on every call once the cache has been
                 // filled.
-                if (_cahceIsClear)
+                if (_cacheIsClear)
                 {
                     fillCache();
                 }
@@ -91,7 +91,7 @@ namespace ZalvoLio.PubBusiness.Integral
                     var keyValueArray = keyvalue.Split('=');
                     // A segment without "=" throws an index error and a repeated action throws on
                     // Add; either way nothing is saved.
-                    dicIntegralConfig.Add(keyValueArray[0].ToString(), keyValueArray[1].ToString());
+                    dicIntegralConfig.Add(keyValueArray[0], keyValueArray[1]);
                 }
 
                 dal.Update(dicIntegralConfig);
@@ -99,7 +99,7 @@ namespace ZalvoLio.PubBusiness.Integral
                 // Clearing only after the database update succeeds means a failed save keeps the
                 // old cached rules.
                 _integralCache.Clear();
-                _cahceIsClear = true;
+                _cacheIsClear = true;
             }
             catch (CrmCustomException)
             {
@@ -117,13 +117,13 @@ namespace ZalvoLio.PubBusiness.Integral
         /// </summary>
         private void fillCache()
         {
-            if (_cahceIsClear)
+            if (_cacheIsClear)
             {
                 lock (_lock)
                 {
                     // Checked again inside the lock so that two threads arriving together load the
                     // table only once; without it the second Add would throw on duplicate keys.
-                    if (_cahceIsClear)
+                    if (_cacheIsClear)
                     {
                         var table = dal.SelectIntegralRule();
                         foreach (DataRow row in table.Rows)
@@ -132,7 +132,7 @@ namespace ZalvoLio.PubBusiness.Integral
                         }
                         // Set last so other threads never see the flag cleared while the table is
                         // still half filled.
-                        _cahceIsClear = false;
+                        _cacheIsClear = false;
                     }
                 }
             }
