@@ -84,7 +84,7 @@ namespace ZalvoLio.Business.InterunitService
                     // OperType 1 takes the department from the signed-in user; every other value
                     // takes it from the interunit record for InterunitTypeID, so that ID must
                     // resolve or the lookup result is dereferenced.
-                    if (info.OperType == 1)
+                    if (info.OperType == (int)TypeOPerType.AddOper)
                     {
                         info.Department = this.CurrentUserInfo.DepartmentTypeId;
                     }
