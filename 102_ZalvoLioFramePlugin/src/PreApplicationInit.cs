@@ -63,9 +63,8 @@ namespace ZalvoLio.Frame.Plugin
                     var directory = Directory.CreateDirectory(TempPluginFolder.FullName);
                     File.Copy(file.FullName, Path.Combine(directory.FullName, file.Name), true);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var error = ex.Message;
                 }
             }
 
