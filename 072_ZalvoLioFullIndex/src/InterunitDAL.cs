@@ -129,7 +129,7 @@ namespace ZalvoLio.FullIndex
 
             string fullAddress = row.ReadString("FullAddress");
 
-            string inuninNamePy = row.ReadString("InterunitNamePy");
+            string interunitNamePy = row.ReadString("InterunitNamePy");
             //概要
             buffer.Append(title);
             // Name, serial number and description are separated by char 1, and are written even
@@ -161,10 +161,10 @@ namespace ZalvoLio.FullIndex
                 buffer.Append(",");
                 buffer.Append(fullAddress);
             }
-            if (!string.IsNullOrWhiteSpace(inuninNamePy))
+            if (!string.IsNullOrWhiteSpace(interunitNamePy))
             {
                 buffer.Append(",");
-                buffer.Append(inuninNamePy);
+                buffer.Append(interunitNamePy);
             }
             return buffer.ToString();
         }
