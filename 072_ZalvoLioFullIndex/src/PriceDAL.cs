@@ -116,14 +116,14 @@ namespace ZalvoLio.FullIndex
             // The shared buffer is cleared on each call, so the returned string holds only this
             // row's content.
             buffer.Clear();
-            string t0 = row.ReadString("Subject");
-            string t1 = row.ReadString("description");
+            string subject = row.ReadString("Subject");
+            string description = row.ReadString("description");
             
-            buffer.Append(t0);
+            buffer.Append(subject);
             // The subject and the cleaned description are separated by character code 1, so
             // readers of IndexContent can split the two parts.
             buffer.Append((char)1);
-            buffer.Append(t1.ClearHtml());
+            buffer.Append(description.ClearHtml());
             return buffer.ToString();
         }
 
