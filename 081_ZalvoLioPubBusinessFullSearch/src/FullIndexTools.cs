@@ -16,7 +16,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
         /// <summary>
         /// 全文检索临近词汇数
         /// </summary>
-        private const int conFullSeachStrLen = 20;
+        private const int conFullSearchStrLen = 20;
 
         /// <summary>
         ///  SqlServer是否安装了全文索引
@@ -52,7 +52,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
         /// <summary>
         /// 全文检索解析
         /// </summary>
-        private static string FullSeachHandle(string s, List<string> keywords)
+        private static string FullSearchHandle(string s, List<string> keywords)
         {
             // Returns an empty string when no keyword occurs in this segment, so the caller adds
             // nothing for it.
@@ -76,14 +76,14 @@ namespace ZalvoLio.PubBusiness.FullSearch
                         // First case: a full window fits. For a 100-character string with a
                         // 4-character keyword at 50 and index 0, this gives "..." plus 44
                         // characters from 30 plus "...".
-                        if ((subIndex - conFullSeachStrLen - index >= 0) && (sLength >= (subIndex + conFullSeachStrLen + itemLength)))
-                            temp = string.Concat("...", s.Substring(subIndex - conFullSeachStrLen, 40 + itemLength), "...");
-                        else if (subIndex - conFullSeachStrLen - index >= 0)
-                            temp = string.Concat("...", s.Substring(subIndex - conFullSeachStrLen - index));
-                        else if (sLength >= (subIndex + conFullSeachStrLen + itemLength))
+                        if ((subIndex - conFullSearchStrLen - index >= 0) && (sLength >= (subIndex + conFullSearchStrLen + itemLength)))
+                            temp = string.Concat("...", s.Substring(subIndex - conFullSearchStrLen, 40 + itemLength), "...");
+                        else if (subIndex - conFullSearchStrLen - index >= 0)
+                            temp = string.Concat("...", s.Substring(subIndex - conFullSearchStrLen - index));
+                        else if (sLength >= (subIndex + conFullSearchStrLen + itemLength))
                         {
                             if ((40 + itemLength - index) <= sLength)
-                                temp = string.Concat(s.Substring(index, conFullSeachStrLen + itemLength + subIndex - index), "...");
+                                temp = string.Concat(s.Substring(index, conFullSearchStrLen + itemLength + subIndex - index), "...");
                             else
                                 temp = string.Concat(s.Substring(index), "...");
                         }
@@ -99,7 +99,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
                         }
                         // The next search starts after the keyword plus a trailing window, so
                         // matches close behind this one are skipped.
-                        index = subIndex + itemLength + conFullSeachStrLen;
+                        index = subIndex + itemLength + conFullSearchStrLen;
                         if (index > sLength)
                             subIndex = -1;
                         else
@@ -149,11 +149,11 @@ namespace ZalvoLio.PubBusiness.FullSearch
             string[] ss = s.Split('\x1');
 
             if (ss.Length == 1)
-                return FullSeachHandle(s, keywords);
+                return FullSearchHandle(s, keywords);
 
             for (int i = 1; i < ss.Length; i++)
             {
-                sb.Append(FullSeachHandle(ss[i], keywords));
+                sb.Append(FullSearchHandle(ss[i], keywords));
 
                 // The same roughly 200-character cap applies across parts, checked after each
                 // part.
