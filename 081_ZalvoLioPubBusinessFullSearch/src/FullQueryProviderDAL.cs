@@ -157,7 +157,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
             {
                 // The same column list is used in all four queries so that the result tables share
                 // one shape.
-                string strWhere = "ID,TypeID,Style,Subject,CreateDate,ClickNumber,ReplyNumber";
+                string columns = "ID,TypeID,Style,Subject,CreateDate,ClickNumber,ReplyNumber";
 
                 // The batch returns four tables in a fixed order: pinned, newest, featured,
                 // followed. Callers read them by index, so queries must not be reordered or
@@ -176,7 +176,7 @@ namespace ZalvoLio.PubBusiness.FullSearch
 	                    select top 10 CoObjectTypeID from CRM_MyConcern where CoObject=@CoObject and CoEmployeeTypeID=@CurrentUserID order by id desc
                     )
 
-                ", strWhere);
+                ", columns);
 
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(strSQL))
                 {
