@@ -121,7 +121,7 @@ namespace SalesRegisterDataExport
                     }
                 }
                 // TotalCount is the number of rows returned, which equals the length of List.
-                return new ListAndTotalCount<StockInfo>() { TotalCount = Convert.ToInt32(dt.Rows.Count), List = stockList };
+                return new ListAndTotalCount<StockInfo>() { TotalCount = dt.Rows.Count, List = stockList };
             }
             catch (Exception ex)
             {
@@ -156,7 +156,7 @@ namespace SalesRegisterDataExport
                         operatorList.Add(new ERPOperatorInfo(row));
                     }
                 }
-                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = Convert.ToInt32(dt.Rows.Count), List = operatorList };
+                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = dt.Rows.Count, List = operatorList };
             }
             catch (Exception ex)
             {
@@ -487,11 +487,11 @@ namespace SalesRegisterDataExport
                 using (DbCommand command = erpdb.GetSqlStringCommand(strSql))
                 {
                     erpdb.AddInParameter(command, "@typeId", DbType.String, etypeId);
-                    DataSet dt = erpdb.ExecuteDataSet(command);
-                    if (dt.Tables[0].Rows.Count > 0)
+                    DataSet ds = erpdb.ExecuteDataSet(command);
+                    if (ds.Tables[0].Rows.Count > 0)
                     {
-                        stypeId = dt.Tables[0].Rows[0]["stypeId"].ToString();
-                        return dt.Tables[0].Rows[0]["dtypeId"].ToString(); ;
+                        stypeId = ds.Tables[0].Rows[0]["stypeId"].ToString();
+                        return ds.Tables[0].Rows[0]["dtypeId"].ToString(); ;
                     }
 
                     // No matching row is reported as an exception rather than by an empty return,
