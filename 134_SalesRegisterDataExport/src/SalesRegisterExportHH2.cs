@@ -37,8 +37,8 @@ namespace SalesRegisterDataExport
             ErrMsg = "";
             try
             {
-                string version = "select SubValue from sysdata where SubName='DBVersion'";
-                object result = erpdb.ExecuteScalar(CommandType.Text, version);
+                string versionSql = "select SubValue from sysdata where SubName='DBVersion'";
+                object result = erpdb.ExecuteScalar(CommandType.Text, versionSql);
                 // Only a null scalar counts as the wrong database. Any exception, such as a
                 // missing sysdata table, also returns false, with the exception message in ErrMsg.
                 if (result == null)
@@ -122,7 +122,7 @@ namespace SalesRegisterDataExport
 
                 // TotalCount is the number of rows returned for this one parent; there is no
                 // paging, so it always equals List.Count.
-                return new ListAndTotalCount<StockInfo>() { TotalCount = Convert.ToInt32(dataTable.Rows.Count), List = list };
+                return new ListAndTotalCount<StockInfo>() { TotalCount = dataTable.Rows.Count, List = list };
             }
             catch (Exception e)
             {
@@ -160,7 +160,7 @@ namespace SalesRegisterDataExport
                     }
                 }
 
-                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = Convert.ToInt32(dataTable.Rows.Count), List = list };
+                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = dataTable.Rows.Count, List = list };
             }
             catch (Exception e)
             {
@@ -176,7 +176,7 @@ namespace SalesRegisterDataExport
         {
             try
             {
-                string str = "";
+                string billCode = "";
                 // The procedure hands back the next number for voucher type 8 on today's date
                 // through @szNumber. The bill code is built from that number.
                 using (DbCommand dbcom = erpdb.GetStoredProcCommand("p_hh_GetVchNumber"))
@@ -196,14 +196,14 @@ namespace SalesRegisterDataExport
                     // The number is padded to at least three digits. For example, output 7 gives
                     // "SHD-<today as yyyy-MM-dd>-007", and 1234 stays "1234". Convert.ToInt32
                     // throws if the output is empty or not numeric.
-                    str = "SHD-" + DateTime.Now.Date.ToString("yyyy-MM-dd") + "-" + Convert.ToInt32(dbcom.Parameters["@szNumber"].Value).ToString("000");                }
+                    billCode = "SHD-" + DateTime.Now.Date.ToString("yyyy-MM-dd") + "-" + Convert.ToInt32(dbcom.Parameters["@szNumber"].Value).ToString("000");                }
 
                 //查询种子类型里面的编号格式
                 string secdsql = "Select SNFormat from Vchtype where VchType=8";
                 string geshi = erpdb.ExecuteScalar(CommandType.Text, secdsql).ToString();
 
 
-                return str;
+                return billCode;
             }
             catch (Exception e)
             {
