@@ -49,8 +49,8 @@ namespace SalesRegisterDataExport
             {
                 // ExecuteScalar returns null when no 'versionno' row exists, which is taken to
                 // mean the database is not the expected ERP database.
-                object obj1 = erpdb.ExecuteScalar(CommandType.Text, "select subValue from T_GBL_SysdataCW where subname='versionno'");
-                if (obj1 == null)
+                object version = erpdb.ExecuteScalar(CommandType.Text, "select subValue from T_GBL_SysdataCW where subname='versionno'");
+                if (version == null)
                 {
                     ErrMsg = "连接的数据库错误，请选择正确的A8数据库!";
                     return false;
@@ -59,10 +59,10 @@ namespace SalesRegisterDataExport
                 // ExecuteScalar returns the first column of the first row. If no 'version4' row
                 // exists, ToString on null throws and the catch reports the failure with IsRenmetraNet
                 // unchanged.
-                obj1 = erpdb.ExecuteScalar(CommandType.Text, "select * from T_GBL_SysdataCW where subname='version4'");
+                version = erpdb.ExecuteScalar(CommandType.Text, "select * from T_GBL_SysdataCW where subname='version4'");
                 // IsRenmetraNet decides which header-saving routine AddBillHead uses, so IsRightDb
                 // must run before any bill is added.
-                if (obj1.ToString() == "NET")
+                if (version.ToString() == "NET")
                 {
                     IsRenmetraNet = true;
                 }
@@ -152,7 +152,7 @@ namespace SalesRegisterDataExport
                 // List.Count.
                 return new ListAndTotalCount<StockInfo>()
                 {
-                    TotalCount = Convert.ToInt32(dt.Rows.Count),
+                    TotalCount = dt.Rows.Count,
                     List = lstInfo
                 };
             }
@@ -195,7 +195,7 @@ namespace SalesRegisterDataExport
 
                 return new ListAndTotalCount<ERPOperatorInfo>()
                 {
-                    TotalCount = Convert.ToInt32(dt.Rows.Count),
+                    TotalCount = dt.Rows.Count,
                     List = lstInfo
                 };
             }
@@ -211,7 +211,7 @@ namespace SalesRegisterDataExport
         /// <returns></returns>
         public string GetBillCode()
         {
-            string inputno;
+            string billCode;
 
             try
             {
@@ -233,7 +233,7 @@ namespace SalesRegisterDataExport
                     // The new code is the seed plus one, padded to five digits. For example, a
                     // returned seed of 41 yields "SD-<today>-00042". A DBNull or non-numeric seed
                     // makes Convert.ToInt32 throw.
-                    inputno = "SD-" + DateTime.Now.Date.ToString("yyyy-MM-dd") + "-" +
+                    billCode = "SD-" + DateTime.Now.Date.ToString("yyyy-MM-dd") + "-" +
                         (Convert.ToInt32(comm.Parameters["@szNumber"].Value) + 1).ToString("00000");
 
                     //保存单据编号种子
@@ -243,7 +243,7 @@ namespace SalesRegisterDataExport
                     erpdb.ExecuteNonQuery(comm);
                 }
 
-                return inputno;
+                return billCode;
             }
             catch (Exception ex)
             {
