@@ -37,10 +37,10 @@ namespace SalesRegisterDataExport
             {
                 // The check only tests whether a 'Version' row exists in sysdata; any database
                 // with that row passes, and its value is not compared.
-                object isV3 = erpdb.ExecuteScalar(CommandType.Text, "select SubValue from sysdata where subname='Version'");
+                object version = erpdb.ExecuteScalar(CommandType.Text, "select SubValue from sysdata where subname='Version'");
                 // A missing row gives null, which is read as the wrong kind of database; a query
                 // error, for example a missing table, is reported through the catch block instead.
-                if (isV3 == null)
+                if (version == null)
                 {
                     ErrMsg = "连接的数据库错误，请选择正确的V3数据库!";
                     return false;
@@ -106,7 +106,7 @@ namespace SalesRegisterDataExport
                 }
                 string sql = "select * from stock where parId=@parId and deleted=0";
                 List<StockInfo> stocklist = new List<StockInfo>();
-                DataTable dt = new DataTable();
+                DataTable dt;
                 using (DbCommand cmd = erpdb.GetSqlStringCommand(sql))
                 {
                     erpdb.AddInParameter(cmd, "@parId", DbType.String, parentId);
@@ -119,7 +119,7 @@ namespace SalesRegisterDataExport
                 ListAndTotalCount<StockInfo> result = new ListAndTotalCount<StockInfo>();
                 // The total is the number of rows on this level only; no paging is applied, so it
                 // always equals the list length.
-                result.TotalCount = Convert.ToInt32(dt.Rows.Count);
+                result.TotalCount = dt.Rows.Count;
                 result.List = stocklist;
                 return result;
             }
@@ -145,7 +145,7 @@ namespace SalesRegisterDataExport
                 }
                 string sql = "select * from employee where parId=@parId and deleted=0";
                 List<ERPOperatorInfo> operatorlist = new List<ERPOperatorInfo>();
-                DataTable dt = new DataTable();
+                DataTable dt;
                 using (DbCommand cmd = erpdb.GetSqlStringCommand(sql))
                 {
                     erpdb.AddInParameter(cmd, "@parId", DbType.String, parentId);
@@ -156,7 +156,7 @@ namespace SalesRegisterDataExport
                     }
                 }
                 ListAndTotalCount<ERPOperatorInfo> result = new ListAndTotalCount<ERPOperatorInfo>();
-                result.TotalCount = Convert.ToInt32(dt.Rows.Count);
+                result.TotalCount = dt.Rows.Count;
                 result.List = operatorlist;
                 return result;
             }
