@@ -74,11 +74,11 @@ public class CrmErpDataSync : IDataSync
         // switches below act only on 0 and 1.
         if (Direction == 0)
         {
-            ErrMsg = string.Format("从CRM到工贸版数据同步完成");
+            ErrMsg = "从CRM到工贸版数据同步完成";
         }
         else
         {
-            ErrMsg = string.Format("从工贸版到CRM数据同步完成");
+            ErrMsg = "从工贸版到CRM数据同步完成";
         }
         // This department is used only when new customers are created in CRM.
         if (string.IsNullOrEmpty(Dep))
@@ -125,7 +125,7 @@ public class CrmErpDataSync : IDataSync
                         // 0, and the accounting node is not checked.
                         if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0)
                         {
-                            ErrMsg = string.Format("指定的客户主分类下没有客户数据需要同步！");
+                            ErrMsg = "指定的客户主分类下没有客户数据需要同步！";
                             ErrCode = 0;
                             return;
                         }
@@ -149,7 +149,7 @@ public class CrmErpDataSync : IDataSync
                         ds1 = erpdb.ExecuteDataSet(cmd1);
                         if (ds1 == null || ds1.Tables.Count == 0 || ds1.Tables[0].Rows.Count == 0)
                         {
-                            ErrMsg = string.Format("指定的工贸版版客户节点不存在！");
+                            ErrMsg = "指定的工贸版版客户节点不存在！";
                             ErrCode = -1;
                             return;
                         }
@@ -300,7 +300,7 @@ public class CrmErpDataSync : IDataSync
                         {
                             erpdb.AddInParameter(cmd2, "SettleMode", DbType.Int32, null);
                         }
-                        object value1;
+                        object person;
                         //是否侍服企业
                         object isclient;
                         string ef = "";
@@ -309,7 +309,7 @@ public class CrmErpDataSync : IDataSync
                         DbCommand clientCmd = erpdb.GetSqlStringCommand("select isClient from btype where typeId=@typeId");
                         erpdb.AddInParameter(clientCmd, "typeId", DbType.AnsiString, erpTypeid);
                         // The cast needs a non-null integer. The node is known to exist (checked
-                        // at line 97), but a null isClient on that row still throws, and it would
+                        // above), but a null isClient on that row still throws, and it would
                         // throw outside any per-row handler.
                         isclient = (int)erpdb.ExecuteScalar(clientCmd);
                         #region 同步
@@ -325,11 +325,11 @@ public class CrmErpDataSync : IDataSync
                                 dr = ds2.Tables[0].Rows[0];
                                 // The contact name is cut to 50 here and cut again when it is
                                 // bound. A customer with no contacts sends an empty Person.
-                                value1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(dr["name"], 50);
+                                person = ZalvoLio.Frame.Common.FunCommon.GetByteString(dr["name"], 50);
                             }
                             else
                             {
-                                value1 = string.Empty;
+                                person = string.Empty;
                             }
 
                             erpdb.SetParameterValue(cmdFind, "Fullname", item["name"]);
@@ -348,7 +348,7 @@ public class CrmErpDataSync : IDataSync
                                 // Telephone, Fax, the Field1–Field6 columns and the contact name
                                 // keep their lengths in line with the update mapping below. Change
                                 // both when a column size changes.
-                                erpdb.SetParameterValue(cmd, "Person", FunCommon.GetByteString(value1, 50));
+                                erpdb.SetParameterValue(cmd, "Person", FunCommon.GetByteString(person, 50));
                                 erpdb.SetParameterValue(cmd, "Comment", FunCommon.GetByteString(item["Description"], 1000));
                                 // Email is passed through without the length cut the other fields
                                 // get.
@@ -397,9 +397,9 @@ public class CrmErpDataSync : IDataSync
                             else
                             {
                                 dr = ds3.Tables[0].Rows[0];
-                                // The update path reuses value1 for the contact already stored in
+                                // The update path reuses person for the contact already stored in
                                 // the accounting record, so the CRM contact never replaces it.
-                                value1 = dr["person"];
+                                person = dr["person"];
                                 try
                                 {
                                     // If setting the key throws, an empty key is sent instead, and
@@ -425,7 +425,7 @@ public class CrmErpDataSync : IDataSync
                                 erpdb.SetParameterValue(cmd2, "area", FunCommon.GetByteString(item["TelePhone"], 66));
                                 erpdb.SetParameterValue(cmd2, "Fax", FunCommon.GetByteString(item["Fax"], 50));
                                 erpdb.SetParameterValue(cmd2, "PostCode", FunCommon.GetByteString(item["Field5"], 50));
-                                erpdb.SetParameterValue(cmd2, "Person", FunCommon.GetByteString(value1, 50));
+                                erpdb.SetParameterValue(cmd2, "Person", FunCommon.GetByteString(person, 50));
                                 erpdb.SetParameterValue(cmd2, "Account", FunCommon.GetByteString(item["Field6"], 50));
                                 erpdb.SetParameterValue(cmd2, "bankacount", FunCommon.GetByteString(item["Field2"], 50));
                                 erpdb.SetParameterValue(cmd2, "TaxNumber", FunCommon.GetByteString(item["Field3"], 50));
@@ -506,7 +506,7 @@ public class CrmErpDataSync : IDataSync
                         // before the CRM category is checked.
                         if (ds1 == null || ds1.Tables.Count == 0 || ds1.Tables[0].Rows.Count == 0)
                         {
-                            ErrMsg = string.Format("指定工贸版版本下没有数据！");
+                            ErrMsg = "指定工贸版版本下没有数据！";
                             ErrCode = 0;
                             return;
                         }
@@ -514,11 +514,11 @@ public class CrmErpDataSync : IDataSync
                         // that the category is there.
                         DbCommand checkNode = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
                         db.AddInParameter(checkNode, "TypeID", DbType.AnsiString, crmTypeid);
-                        object s = db.ExecuteScalar(checkNode);
+                        object templetId = db.ExecuteScalar(checkNode);
                         // A category that is missing from CRM still returns code 0, not -1.
-                        if (s == null)
+                        if (templetId == null)
                         {
-                            ErrMsg = string.Format("指定的crm主分类不存在！");
+                            ErrMsg = "指定的crm主分类不存在！";
                             ErrCode = 0;
                             return;
                         }
@@ -543,7 +543,7 @@ public class CrmErpDataSync : IDataSync
                         DbCommand cmd3 = db.GetStoredProcCommand("spCRM_InterunitAdd");
                         db.AddParameter(cmd3, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, System.DBNull.Value);
                         db.AddInParameter(cmd3, "chvSerialNumber", DbType.AnsiString);
-                        db.AddInParameter(cmd3, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                        db.AddInParameter(cmd3, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd3, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmd3, "chvTelephone", DbType.AnsiString);
                         db.AddInParameter(cmd3, "chvFax", DbType.AnsiString);
@@ -609,7 +609,7 @@ public class CrmErpDataSync : IDataSync
                         db.AddInParameter(cmd3, "intDepartment4Range", DbType.Int32, 0);
                         db.AddInParameter(cmd3, "chvModifyer", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmd3, "Classification4Name_DESCRIPTION", DbType.AnsiString, string.Empty);
-                        db.AddInParameter(cmd3, "@ManagerTypeID", DbType.String, "0000000000");
+                        db.AddInParameter(cmd3, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd3, "@UserTypeID1", DbType.String, string.Empty);
                         db.AddInParameter(cmd3, "@UserTypeID2", DbType.String, string.Empty);
                         db.AddInParameter(cmd3, "@Longitude", DbType.Decimal, null);
@@ -620,7 +620,7 @@ public class CrmErpDataSync : IDataSync
 
                         cm4 = db.GetStoredProcCommand("spCRM_LinkManAdd");
                         db.AddInParameter(cm4, "chvInterunitTypeID", DbType.AnsiString);
-                        db.AddInParameter(cm4, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                        db.AddInParameter(cm4, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cm4, "chvName", DbType.AnsiString);
                         db.AddInParameter(cm4, "chvSex", DbType.AnsiString, string.Empty);
                         // The birthday is sent as the string "1900-1-1" and converted as a
@@ -815,7 +815,7 @@ public class CrmErpDataSync : IDataSync
                         {
                             // The empty-result text speaks of a category even though only one
                             // customer was requested.
-                            ErrMsg = string.Format("指定的客户主分类下没有客户数据需要同步！");
+                            ErrMsg = "指定的客户主分类下没有客户数据需要同步！";
                             ErrCode = 0;
                             return;
                         }
@@ -831,7 +831,7 @@ public class CrmErpDataSync : IDataSync
                         ds1 = erpdb.ExecuteDataSet(cmd1);
                         if (ds1 == null || ds1.Tables.Count == 0 || ds1.Tables[0].Rows.Count == 0)
                         {
-                            ErrMsg = string.Format("指定的工贸版版客户节点不存在！");
+                            ErrMsg = "指定的工贸版版客户节点不存在！";
                             ErrCode = -1;
                             return;
                         }
@@ -962,7 +962,7 @@ public class CrmErpDataSync : IDataSync
                         {
                             erpdb.AddInParameter(cmd2, "SettleMode", DbType.Int32, null);
                         }
-                        object value1;
+                        object person;
                         //是否侍服企业
                         object isclient;
                         string ef = "";
@@ -980,11 +980,11 @@ public class CrmErpDataSync : IDataSync
                             if (ds2 != null && ds2.Tables.Count != 0 && ds2.Tables[0].Rows.Count != 0)
                             {
                                 dr = ds2.Tables[0].Rows[0];
-                                value1 = ZalvoLio.Frame.Common.FunCommon.GetByteString(dr["name"], 50);
+                                person = ZalvoLio.Frame.Common.FunCommon.GetByteString(dr["name"], 50);
                             }
                             else
                             {
-                                value1 = string.Empty;
+                                person = string.Empty;
                             }
 
                             erpdb.SetParameterValue(cmdFind, "Fullname", item["name"]);
@@ -996,7 +996,7 @@ public class CrmErpDataSync : IDataSync
                                 erpdb.SetParameterValue(cmd, "FullName", FunCommon.GetByteString(item["Name"], 200));
                                 erpdb.SetParameterValue(cmd, "area", FunCommon.GetByteString(item["telephone"], 66));
                                 erpdb.SetParameterValue(cmd, "Fax", FunCommon.GetByteString(item["Fax"], 50));
-                                erpdb.SetParameterValue(cmd, "Person", FunCommon.GetByteString(value1, 50));
+                                erpdb.SetParameterValue(cmd, "Person", FunCommon.GetByteString(person, 50));
                                 erpdb.SetParameterValue(cmd, "Comment", FunCommon.GetByteString(item["Description"], 1000));
                                 ef = item["Email"].ToString();
                                 erpdb.SetParameterValue(cmd, "Email", ef);
@@ -1036,7 +1036,7 @@ public class CrmErpDataSync : IDataSync
                             else
                             {
                                 dr = ds3.Tables[0].Rows[0];
-                                value1 = dr["person"];
+                                person = dr["person"];
                                 try
                                 {
                                     erpdb.SetParameterValue(cmd2, "TypeID", dr["TypeID"]);
@@ -1054,7 +1054,7 @@ public class CrmErpDataSync : IDataSync
                                 erpdb.SetParameterValue(cmd2, "area", FunCommon.GetByteString(item["TelePhone"], 66));
                                 erpdb.SetParameterValue(cmd2, "Fax", FunCommon.GetByteString(item["Fax"], 50));
                                 erpdb.SetParameterValue(cmd2, "PostCode", FunCommon.GetByteString(item["Field5"], 50));
-                                erpdb.SetParameterValue(cmd2, "Person", FunCommon.GetByteString(value1, 50));
+                                erpdb.SetParameterValue(cmd2, "Person", FunCommon.GetByteString(person, 50));
                                 erpdb.SetParameterValue(cmd2, "Account", FunCommon.GetByteString(item["Field6"], 50));
                                 erpdb.SetParameterValue(cmd2, "bankacount", FunCommon.GetByteString(item["Field2"], 50));
                                 erpdb.SetParameterValue(cmd2, "TaxNumber", FunCommon.GetByteString(item["Field3"], 50));
@@ -1123,29 +1123,29 @@ public class CrmErpDataSync : IDataSync
                         ds1 = erpdb.ExecuteDataSet(cmd1);
                         if (ds1 == null || ds1.Tables.Count == 0 || ds1.Tables[0].Rows.Count == 0)
                         {
-                            ErrMsg = string.Format("指定工贸版版点下没有数据！");
+                            ErrMsg = "指定工贸版版点下没有数据！";
                             ErrCode = 0;
                             return;
                         }
                         DbCommand checkNode2 = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
                         db.AddInParameter(checkNode2, "TypeID", DbType.AnsiString, crmTypeid);
-                        object s2 = db.ExecuteScalar(checkNode2);
-                        if (s2 == null)
+                        object templetId = db.ExecuteScalar(checkNode2);
+                        if (templetId == null)
                         {
-                            ErrMsg = string.Format("指定的crm主分类不存在！");
+                            ErrMsg = "指定的crm主分类不存在！";
                             ErrCode = 0;
                             return;
                         }
                         // These look up the first customer classification of each kind, ordered by
                         // SortOrder, for the category's template. Kind 5 is not looked up; its
                         // parameter is added without a value.
-                        Classification1 = GetFirstClassification(1, s2);
-                        Classification2 = GetFirstClassification(2, s2);
-                        Classification3 = GetFirstClassification(3, s2);
-                        Classification4 = GetFirstClassification(4, s2);
-                        Classification6 = GetFirstClassification(6, s2);
-                        Classification7 = GetFirstClassification(7, s2);
-                        Classification8 = GetFirstClassification(8, s2);
+                        Classification1 = GetFirstClassification(1, templetId);
+                        Classification2 = GetFirstClassification(2, templetId);
+                        Classification3 = GetFirstClassification(3, templetId);
+                        Classification4 = GetFirstClassification(4, templetId);
+                        Classification6 = GetFirstClassification(6, templetId);
+                        Classification7 = GetFirstClassification(7, templetId);
+                        Classification8 = GetFirstClassification(8, templetId);
                         Linkcls1 = db.ExecuteScalar(CommandType.Text, "select top 1 id from CRM_LinkManClassification1 order by SortOrder asc");
                         Classification1 = Classification2 = Classification3 = Classification4 = Classification6 = Classification7 = Classification8 = string.Empty;
                         cm2 = db.GetSqlStringCommand(@"select typeid from CRM_Interunit where Name=@Name");
@@ -1156,7 +1156,7 @@ public class CrmErpDataSync : IDataSync
                         DbCommand cmd4 = db.GetStoredProcCommand("spCRM_InterunitAdd");
                         db.AddParameter(cmd4, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, System.DBNull.Value);
                         db.AddInParameter(cmd4, "chvSerialNumber", DbType.AnsiString);
-                        db.AddInParameter(cmd4, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                        db.AddInParameter(cmd4, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd4, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmd4, "chvTelephone", DbType.AnsiString);
                         db.AddInParameter(cmd4, "chvFax", DbType.AnsiString);
@@ -1222,7 +1222,7 @@ public class CrmErpDataSync : IDataSync
                         db.AddInParameter(cmd4, "intDepartment4Range", DbType.Int32, 0);
                         db.AddInParameter(cmd4, "chvModifyer", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmd4, "Classification4Name_DESCRIPTION", DbType.AnsiString, string.Empty);
-                        db.AddInParameter(cmd4, "@ManagerTypeID", DbType.String, "0000000000");
+                        db.AddInParameter(cmd4, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd4, "@UserTypeID1", DbType.String, string.Empty);
                         db.AddInParameter(cmd4, "@UserTypeID2", DbType.String, string.Empty);
                         db.AddInParameter(cmd4, "@Longitude", DbType.Decimal, null);
@@ -1231,7 +1231,7 @@ public class CrmErpDataSync : IDataSync
 
                         DbCommand cm5 = db.GetStoredProcCommand("spCRM_LinkManAdd");
                         db.AddInParameter(cm5, "chvInterunitTypeID", DbType.AnsiString);
-                        db.AddInParameter(cm5, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                        db.AddInParameter(cm5, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cm5, "chvName", DbType.AnsiString);
                         db.AddInParameter(cm5, "chvSex", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cm5, "dtmBirthday", DbType.DateTime, "1900-1-1");
