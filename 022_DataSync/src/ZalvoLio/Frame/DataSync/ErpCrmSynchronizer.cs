@@ -42,8 +42,8 @@ namespace ZalvoLio.Frame.DataSync
             DbCommand erpsqli = null;
             DbCommand erpsql = null;
             DbCommand erpupdate = null;
-            DbCommand upadeta = null;
-            DbCommand upadetaIU = null;
+            DbCommand crmUpdate = null;
+            DbCommand erpFindByName = null;
             DataSet ds = null;
             DataSet dsl;
             DataSet erpds = null;
@@ -78,7 +78,7 @@ namespace ZalvoLio.Frame.DataSync
                         // A true return means "stop". This covers both an empty source, which
                         // keeps errCode 0, and a missing accounting node, which sets errCode to
                         // -1. In both cases errMsg has already been set by the init method.
-                        if (SynInitFromCrm(ref sqli, ref sqll, ref upadeta, ref upadetaIU, crmTypeId, erpTypeId, ref errMsg, ref errCode, type, ref ds)) return;
+                        if (SynInitFromCrm(ref sqli, ref sqll, ref crmUpdate, ref erpFindByName, crmTypeId, erpTypeId, ref errMsg, ref errCode, type, ref ds)) return;
                         erpsqli = erpdb.GetStoredProcCommand("P_BAS_InsertB");
                         erpdb.AddParameter(erpsqli, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, DBNull.Value);
                         // DiscoverParameters reads the procedure's parameter list from the server.
@@ -185,7 +185,6 @@ namespace ZalvoLio.Frame.DataSync
                                 if (p.Value == null) p.Value = DBNull.Value;
                             }
                         }
-                        isClient = 0;
                         DbCommand commandIsClient = erpdb.GetSqlStringCommand("select isClient from btype where typeId=@typeId");
                         erpdb.AddInParameter(commandIsClient, "typeId", DbType.AnsiString, erpTypeId);
                         // isClient is read once for the target node and applied to every customer
@@ -209,11 +208,11 @@ namespace ZalvoLio.Frame.DataSync
                             {
                                 person = string.Empty;
                             }
-                            erpdb.SetParameterValue(upadetaIU, "Fullname", drr["name"]);
+                            erpdb.SetParameterValue(erpFindByName, "Fullname", drr["name"]);
                             // Customers are matched to accounting records by full name only. If a
                             // name already exists, the record is updated instead of inserted, and
                             // the CRM serial number is not used to match.
-                            nds = erpdb.ExecuteDataSet(upadetaIU);
+                            nds = erpdb.ExecuteDataSet(erpFindByName);
                             if (nds.Tables[0].Rows.Count == 0)
                             {
                                 #region 插入客户
@@ -246,8 +245,8 @@ namespace ZalvoLio.Frame.DataSync
                                     }
                                     else
                                     {
-                                        db.SetParameterValue(upadeta, "TypeID", drr["TypeID"]);
-                                        db.ExecuteNonQuery(upadeta);
+                                        db.SetParameterValue(crmUpdate, "TypeID", drr["TypeID"]);
+                                        db.ExecuteNonQuery(crmUpdate);
                                     }
                                 }
                                 catch (Exception ex)
@@ -317,8 +316,8 @@ namespace ZalvoLio.Frame.DataSync
                                     }
                                     if (iReturn == 0)
                                     {
-                                        db.SetParameterValue(upadeta, "TypeID", drr["TypeID"]);
-                                        db.ExecuteNonQuery(upadeta);
+                                        db.SetParameterValue(crmUpdate, "TypeID", drr["TypeID"]);
+                                        db.ExecuteNonQuery(crmUpdate);
                                     }
                                     else
                                     {
@@ -339,7 +338,7 @@ namespace ZalvoLio.Frame.DataSync
                         if (SynInitFromERP(ref sqli, ref sqll, ref erpsql, ref erpds, ref Classification1, Classification2, Classification3, Classification4, Classification6, Classification7, Classification8, crmTypeId, erpTypeId, ref errMsg, ref errCode, type)) return;
                         erpsqli = CrmParametersInit.CrmInterunitAddInit(db, dept, crmTypeId);
                         erpsql = CrmParametersInit.CrmLinkManAddInit(db, Classification1);
-                        upadeta = CrmParametersInit.CrmInterunitModifyInit(db);
+                        crmUpdate = CrmParametersInit.CrmInterunitModifyInit(db);
                         foreach (DataRow drr in erpds.Tables[0].Rows)
                         {
                             db.SetParameterValue(sqli, "Name", drr["FullName"]);
@@ -398,20 +397,20 @@ namespace ZalvoLio.Frame.DataSync
                                 }
                                 else
                                 {
-                                    db.SetParameterValue(upadeta, "chvSerialNumber", FunCommon.GetByteString(Utility.ConvertToStr((drr["UserCode"].ToString() + drr["typeId"].ToString())), 30));
-                                    db.SetParameterValue(upadeta, "Typeid", typeid);
-                                    db.SetParameterValue(upadeta, "chvName", FunCommon.GetByteString(Utility.ConvertToStr(drr["FullName"]), 400));
-                                    db.SetParameterValue(upadeta, "chvTelephone", FunCommon.GetByteString(Utility.ConvertToStr(drr["area"]), 200));
-                                    db.SetParameterValue(upadeta, "chvFax", FunCommon.GetByteString(Utility.ConvertToStr(drr["fax"]), 200));
-                                    db.SetParameterValue(upadeta, "chvEmail", FunCommon.GetByteString(Utility.ConvertToStr(drr["email"]), 100));
-                                    db.SetParameterValue(upadeta, "chvDescription", FunCommon.GetByteString(Utility.ConvertToStr(drr["comment"]), 8000));
-                                    db.SetParameterValue(upadeta, "chvField1", FunCommon.GetByteString(Utility.ConvertToStr(drr["telAndAddress"]), 100));
-                                    db.SetParameterValue(upadeta, "chvField2", FunCommon.GetByteString(Utility.ConvertToStr(drr["BankAcount"]), 100));
-                                    db.SetParameterValue(upadeta, "chvField3", FunCommon.GetByteString(Utility.ConvertToStr((drr["TaxNumber"])), 100));
-                                    db.SetParameterValue(upadeta, "chvField5", FunCommon.GetByteString(Utility.ConvertToStr((drr["PostCode"])), 100));
-                                    db.SetParameterValue(upadeta, "chvField6", FunCommon.GetByteString(Utility.ConvertToStr(drr["BankAndAcount"]), 100));
+                                    db.SetParameterValue(crmUpdate, "chvSerialNumber", FunCommon.GetByteString(Utility.ConvertToStr((drr["UserCode"].ToString() + drr["typeId"].ToString())), 30));
+                                    db.SetParameterValue(crmUpdate, "Typeid", typeid);
+                                    db.SetParameterValue(crmUpdate, "chvName", FunCommon.GetByteString(Utility.ConvertToStr(drr["FullName"]), 400));
+                                    db.SetParameterValue(crmUpdate, "chvTelephone", FunCommon.GetByteString(Utility.ConvertToStr(drr["area"]), 200));
+                                    db.SetParameterValue(crmUpdate, "chvFax", FunCommon.GetByteString(Utility.ConvertToStr(drr["fax"]), 200));
+                                    db.SetParameterValue(crmUpdate, "chvEmail", FunCommon.GetByteString(Utility.ConvertToStr(drr["email"]), 100));
+                                    db.SetParameterValue(crmUpdate, "chvDescription", FunCommon.GetByteString(Utility.ConvertToStr(drr["comment"]), 8000));
+                                    db.SetParameterValue(crmUpdate, "chvField1", FunCommon.GetByteString(Utility.ConvertToStr(drr["telAndAddress"]), 100));
+                                    db.SetParameterValue(crmUpdate, "chvField2", FunCommon.GetByteString(Utility.ConvertToStr(drr["BankAcount"]), 100));
+                                    db.SetParameterValue(crmUpdate, "chvField3", FunCommon.GetByteString(Utility.ConvertToStr((drr["TaxNumber"])), 100));
+                                    db.SetParameterValue(crmUpdate, "chvField5", FunCommon.GetByteString(Utility.ConvertToStr((drr["PostCode"])), 100));
+                                    db.SetParameterValue(crmUpdate, "chvField6", FunCommon.GetByteString(Utility.ConvertToStr(drr["BankAndAcount"]), 100));
 
-                                    db.ExecuteNonQuery(upadeta);
+                                    db.ExecuteNonQuery(crmUpdate);
 
                                     if (Utility.ConvertToStr(drr["Person"]).Length > 0)
                                     {
@@ -526,8 +525,8 @@ namespace ZalvoLio.Frame.DataSync
                 // customer types and overrides any earlier message with errCode -1.
                 DbCommand commandQuerytypeId = erpdb.GetSqlStringCommand("select 1 from btype where typeId=@typeId and deleted=0");
                 erpdb.AddInParameter(commandQuerytypeId, "typeId", DbType.AnsiString, erpTypeid);
-                DataSet dsexit = erpdb.ExecuteDataSet(commandQuerytypeId);
-                if (dsexit == null || dsexit.Tables.Count == 0 || dsexit.Tables[0].Rows.Count == 0)
+                DataSet dsExist = erpdb.ExecuteDataSet(commandQuerytypeId);
+                if (dsExist == null || dsExist.Tables.Count == 0 || dsExist.Tables[0].Rows.Count == 0)
                 {
                     ErrMsg = "指定的工贸版客户节点不存在！";
                     ErrCode = -1;
@@ -674,8 +673,8 @@ namespace ZalvoLio.Frame.DataSync
         public bool ProductVerIsOK(out string errMsg)
         {
             errMsg = "";
-            object tableResult0 = erpdb.ExecuteScalar(CommandType.Text, @"select 1 from dbo.sysobjects where id = object_id(N'[dbo].[T_GBL_SysdataCW]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
-            if (tableResult0 == null)
+            object tableExists = erpdb.ExecuteScalar(CommandType.Text, @"select 1 from dbo.sysobjects where id = object_id(N'[dbo].[T_GBL_SysdataCW]') and OBJECTPROPERTY(id, N'IsUserTable') = 1");
+            if (tableExists == null)
             {
                 errMsg = "连接的数据库错误，请选择正确的工贸数据库!";
                 return false;
@@ -684,8 +683,8 @@ namespace ZalvoLio.Frame.DataSync
             {
                 try
                 {
-                    object tableResult1 = erpdb.ExecuteScalar(CommandType.Text, "select subValue from T_GBL_SysdataCW where subname='versionno'");
-                    if (tableResult1 == null)
+                    object versionNo = erpdb.ExecuteScalar(CommandType.Text, "select subValue from T_GBL_SysdataCW where subname='versionno'");
+                    if (versionNo == null)
                     {
                         errMsg = "连接的数据库错误，请选择正确的工贸数据库!";
                         return false;
@@ -694,8 +693,8 @@ namespace ZalvoLio.Frame.DataSync
                     {
                         // The direct cast throws if subValue is not a string, for example DBNull.
                         // The catch below turns that into an error message.
-                        string subvalue = (string)tableResult1;
-                        errMsg = string.Format("当前程序版本号为：{0}", subvalue.ToUpper().ToString());
+                        string subvalue = (string)versionNo;
+                        errMsg = string.Format("当前程序版本号为：{0}", subvalue.ToUpper());
                         return true;
                     }
                 }
