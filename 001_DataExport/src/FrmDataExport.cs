@@ -15,7 +15,7 @@ namespace DataExport
     public partial class FrmDataExport : Form
     {
         private decimal crmVer;
-        SMOHelper som = null;
+        SMOHelper smo = null;
         
         /// <summary>
         /// Matches ASCII control characters except tab, line feed and carriage return, which XML
@@ -227,8 +227,8 @@ namespace DataExport
                 this.DataBase = fCon.DataBase;
                 this.User = fCon.User;
                 this.Pwd = fCon.Pwd;
-                som = new SMOHelper(Server, User, Pwd, false);
-                som.Connect();
+                smo = new SMOHelper(Server, User, Pwd, false);
+                smo.Connect();
                 isLoading = false;
                 FillLinkmanField(this.Constr);
             }
@@ -328,17 +328,17 @@ namespace DataExport
         /// <returns></returns>
         public static Report CreateReportFromDataTable(DataTable dt)
         {
-            // Despite the list name, this collects only columns whose type is string. Other column
+            // This collects only columns whose type is string. Other column
             // types are written unchanged.
-            List<string> lstNumberColumnName = new List<string>();
+            List<string> lstStringColumnName = new List<string>();
             for (int i = 0; i < dt.Columns.Count; i++)
             {
                 if (dt.Columns[i].DataType.FullName.ToLower() == "system.string")
                 {
-                    lstNumberColumnName.Add(dt.Columns[i].ColumnName);
+                    lstStringColumnName.Add(dt.Columns[i].ColumnName);
                 }
             }
-            foreach (string columnName in lstNumberColumnName)
+            foreach (string columnName in lstStringColumnName)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
@@ -506,8 +506,8 @@ namespace DataExport
                         //写入文件
                         WriteExcel(report, saveFileDialog1.FileName);
                     }
-                    TimeSpan endTime = DateTime.Now - beginTime;
-                    MessageBox.Show("数据导出完成！" + endTime.TotalSeconds.ToString(), "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    TimeSpan elapsed = DateTime.Now - beginTime;
+                    MessageBox.Show("数据导出完成！" + elapsed.TotalSeconds.ToString(), "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
                 finally
                 {
