@@ -6,20 +6,20 @@ namespace ZalvoLio.FullIndex
 {
     internal class DataFactory
     {
-        private Database _instane = null;
+        private Database _instance = null;
 
         public DataFactory(string con)
         {
             // Each instance wraps one SQL Server database for the given connection string; every
             // DAL builds its own.
-            _instane = new SqlDatabase(con);
+            _instance = new SqlDatabase(con);
         }
 
         public Database DbInstance
         {
             get
             {
-                return _instane;
+                return _instance;
             }
         }
     }
