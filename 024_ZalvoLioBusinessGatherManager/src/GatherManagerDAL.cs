@@ -30,7 +30,7 @@ namespace ZalvoLio.Business.GatherManager
                     DbInstance.AddInParameter(dbCommand, "@Description", DbType.String, model.Description);
                     // New receipts always start unaudited. Amounts are credited to the sale or
                     // contract only later, in UpdateSaleRegisterMoney.
-                    DbInstance.AddInParameter(dbCommand, "@IsAudit", DbType.Int32, (int)0);
+                    DbInstance.AddInParameter(dbCommand, "@IsAudit", DbType.Int32, 0);
                     DbInstance.AddInParameter(dbCommand, "@GatherType", DbType.Int32, (int)model.GatherType);
                     DbInstance.AddInParameter(dbCommand, "@InterunitTypeID", DbType.String, model.InterunitTypeID);
                     DbInstance.AddInParameter(dbCommand, "@LinkerTypeID", DbType.String, model.LinkerTypeID);
@@ -97,7 +97,7 @@ namespace ZalvoLio.Business.GatherManager
                     DbInstance.AddInParameter(dbCommand, "@ngetMoney", DbType.Decimal, model.nGetMoney);
                     DbInstance.AddInParameter(dbCommand, "@Description", DbType.String, model.Description);
                     // Every edit resets the receipt to unaudited.
-                    DbInstance.AddInParameter(dbCommand, "@IsAudit", DbType.Int32, (int)0);
+                    DbInstance.AddInParameter(dbCommand, "@IsAudit", DbType.Int32, 0);
                     DbInstance.AddInParameter(dbCommand, "@GatherType", DbType.Int32, (int)model.GatherType);
                     DbInstance.AddInParameter(dbCommand, "@InterunitTypeID", DbType.String, model.InterunitTypeID);
                     DbInstance.AddInParameter(dbCommand, "@LinkerTypeID", DbType.String, model.LinkerTypeID);
