@@ -31,7 +31,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
             this.ID = rd.ReadInt("ID");
             this.Name = rd.ReadString("Name");
             // A null IsFixTimeScheme column is read as false, meaning a flexible scheme.
-            this.IsFixTimeScheme = rd.ReadBool("IsFixTimeScheme") == null ? false : rd.ReadBool("IsFixTimeScheme").Value;
+            this.IsFixTimeScheme = rd.ReadBool("IsFixTimeScheme") ?? false;
             this.CreatorTypeID = rd.ReadString("CreatorTypeID");
             this.CreatorName = rd.ReadString("CreatorName");
             this.CreateDate = rd.ReadDateTime("CreateDate");
@@ -41,8 +41,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
 
             // A null schedule year or month becomes 0, so 0 means "no schedule period" rather than
             // a real year or month.
-            this.ScheduleYear = rd.ReadInt("ScheduleYear") == null ? 0 : rd.ReadInt("ScheduleYear").Value;
-            this.ScheduleMonth = rd.ReadInt("ScheduleMonth") == null ? 0 : rd.ReadInt("ScheduleMonth").Value;
+            this.ScheduleYear = rd.ReadInt("ScheduleYear") ?? 0;
+            this.ScheduleMonth = rd.ReadInt("ScheduleMonth") ?? 0;
 
 
         }
