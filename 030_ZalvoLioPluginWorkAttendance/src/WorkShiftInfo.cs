@@ -34,11 +34,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
             this.AttendanceLongitude = rd.ReadDouble("AttendanceLongitude");
             this.AttendanceRange = rd.ReadInt("AttendanceRange");
             // A null flag is read as false, which switches off the address check for signing in.
-            this.IsWorkOnUseAddress = rd.ReadBool("IsWorkOnUseAddress") == null ? false : rd.ReadBool("IsWorkOnUseAddress").Value;
-            this.IsWorkOffUseAddress = rd.ReadBool("IsWorkOffUseAddress") == null ? false : rd.ReadBool("IsWorkOffUseAddress").Value;
+            this.IsWorkOnUseAddress = rd.ReadBool("IsWorkOnUseAddress") ?? false;
+            this.IsWorkOffUseAddress = rd.ReadBool("IsWorkOffUseAddress") ?? false;
             // A null value means signing early or late is not allowed.
-            this.IsWorkStartTime = rd.ReadBool("IsWorkStartTime") == null ? false : rd.ReadBool("IsWorkStartTime").Value;
-            this.IsWorkEndTime = rd.ReadBool("IsWorkEndTime") == null ? false : rd.ReadBool("IsWorkEndTime").Value;
+            this.IsWorkStartTime = rd.ReadBool("IsWorkStartTime") ?? false;
+            this.IsWorkEndTime = rd.ReadBool("IsWorkEndTime") ?? false;
             this.CreatorTypeID = rd.ReadString("CreatorTypeID");
             this.CreatorName = rd.ReadString("CreatorName");
             this.CreateDate = rd.ReadDateTime("CreateDate");
