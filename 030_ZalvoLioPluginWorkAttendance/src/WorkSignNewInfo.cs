@@ -18,12 +18,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
         { }
 
         /// <summary>
-        /// The reader is created but nothing is read from the row, so every property keeps its
+        /// Nothing is read from the row, so every property keeps its
         /// default: nulls, and value 0 for SignType and both device types.
         /// </summary>
         public WorkSignNewInfo(DataRow row)
         {
-            ISqlDbFieldReader rd = DbFieldReaderFactory.CreateReader(row);
         }
 
         /// <summary>
