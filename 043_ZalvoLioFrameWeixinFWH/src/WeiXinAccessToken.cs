@@ -16,8 +16,8 @@ namespace ZalvoLio.Frame.WeixinFWH
         
         private PollTimer timer;
         private BackgroundScheduler Scheduler;
-        private object m_lockobj = new object();
-        private object m_lockobj2 = new object();
+        private object m_tokenLock = new object();
+        private object m_ticketLock = new object();
 
         private string access_token;
         private string jsapi_ticket;
@@ -64,7 +64,7 @@ namespace ZalvoLio.Frame.WeixinFWH
         {
             get
             {
-                lock (m_lockobj)
+                lock (m_tokenLock)
                 {
                     if (string.IsNullOrEmpty(access_token))
                     {
@@ -93,7 +93,7 @@ namespace ZalvoLio.Frame.WeixinFWH
         {
             get
             {
-                lock (m_lockobj2)
+                lock (m_ticketLock)
                 {
                     if (string.IsNullOrEmpty(jsapi_ticket))
                     {
@@ -111,11 +111,11 @@ namespace ZalvoLio.Frame.WeixinFWH
 
         public void DoSchedulerTask()
         {
-            lock (m_lockobj)
+            lock (m_tokenLock)
             {
                 access_token = null;
             }
-            lock (m_lockobj2)
+            lock (m_ticketLock)
             {
                 jsapi_ticket = null;
             }
