@@ -196,7 +196,7 @@ namespace ZalvoLio.Frame.WeixinFWH
         /// <returns></returns>
         public static WeiXinAppCallBackInfo LoadFromXml(String xml, WeiXinFWHApp app, WeiXinAuthorizeValidateParam urlValidateParam)
         {
-            string recievedXml = "";
+            string receivedXml = "";
             WeiXinAppCallBackInfo rootobj = WeiXinUtil.DeserializeObjectFromXml<WeiXinAppCallBackInfo>(xml);
 
             if (rootobj.Encrypt != null)
@@ -206,9 +206,9 @@ namespace ZalvoLio.Frame.WeixinFWH
                     throw new Exception(string.Format("无法解析接收的消息：\n:Signature{0}\nTimestamp:{1}\nNonce:{2}\nmsg:{3}",
                         urlValidateParam.Signature, urlValidateParam.Timestamp, urlValidateParam.Nonce, rootobj.Encrypt));
                 }
-                string openID = "";
-                recievedXml = Tencent.Cryptography.AES_decrypt(rootobj.Encrypt, app.WeiXinAppEncodingAESKey, ref openID);
-                if (openID != app.WeiXinAppID)
+                string appID = "";
+                receivedXml = Tencent.Cryptography.AES_decrypt(rootobj.Encrypt, app.WeiXinAppEncodingAESKey, ref appID);
+                if (appID != app.WeiXinAppID)
                 {
                     throw new Exception(string.Format("无法解析接收的消息：\n:Signature{0}\nTimestamp:{1}\nNonce:{2}\nmsg:{3}",
                         urlValidateParam.Signature, urlValidateParam.Timestamp, urlValidateParam.Nonce, rootobj.Encrypt));
@@ -216,15 +216,15 @@ namespace ZalvoLio.Frame.WeixinFWH
             }
             else
             {
-                recievedXml = xml;
+                receivedXml = xml;
             }
             string msgtype;
             string eventName;
             string msgkey;
-            WeiXinUtil.GetMsgTypeAndEvent(recievedXml, out msgtype, out eventName, out msgkey);
+            WeiXinUtil.GetMsgTypeAndEvent(receivedXml, out msgtype, out eventName, out msgkey);
             rootobj.EventName = eventName;
             rootobj.MsgType = msgtype;
-            rootobj.MessageXml = recievedXml;
+            rootobj.MessageXml = receivedXml;
             rootobj.MessageKey = msgkey;
             return rootobj;
         }
