@@ -39,10 +39,10 @@ namespace ZalvoLio.Frame.WeixinFWH
                     name = groupname
                 }
             };
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
-            var jsondata = JsonConvert.SerializeObject(data, sertting);
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            var jsondata = JsonConvert.SerializeObject(data, setting);
             using (MemoryStream ms = new MemoryStream())
             {
                 byte[] b = Encoding.UTF8.GetBytes(jsondata);
@@ -104,10 +104,10 @@ namespace ZalvoLio.Frame.WeixinFWH
             {
               @openid=openid
             };
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
-            var jsondata = JsonConvert.SerializeObject(data, sertting);
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            var jsondata = JsonConvert.SerializeObject(data, setting);
             using (MemoryStream ms = new MemoryStream())
             {
                 byte[] b = Encoding.UTF8.GetBytes(jsondata);
@@ -148,10 +148,10 @@ namespace ZalvoLio.Frame.WeixinFWH
                     name = groupname
                 }
             };
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
-            var jsondata = JsonConvert.SerializeObject(data, sertting);
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            var jsondata = JsonConvert.SerializeObject(data, setting);
             using (MemoryStream ms = new MemoryStream())
             {
                 byte[] b = Encoding.UTF8.GetBytes(jsondata);
@@ -184,10 +184,10 @@ namespace ZalvoLio.Frame.WeixinFWH
                     to_groupid = togroupid
                 }
             };
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
-            var jsondata = JsonConvert.SerializeObject(data, sertting);
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            var jsondata = JsonConvert.SerializeObject(data, setting);
             using (MemoryStream ms = new MemoryStream())
             {
                 byte[] b = Encoding.UTF8.GetBytes(jsondata);
@@ -214,10 +214,10 @@ namespace ZalvoLio.Frame.WeixinFWH
                     @to_groupid = togroupid
                 }
             };
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
-            var jsondata = JsonConvert.SerializeObject(data, sertting);
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            var jsondata = JsonConvert.SerializeObject(data, setting);
             using (MemoryStream ms = new MemoryStream())
             {
                 byte[] b = Encoding.UTF8.GetBytes(jsondata);
@@ -243,10 +243,10 @@ namespace ZalvoLio.Frame.WeixinFWH
                      id=groupid
                }
             };
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
-            var jsondata = JsonConvert.SerializeObject(data, sertting);
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            var jsondata = JsonConvert.SerializeObject(data, setting);
             using (MemoryStream ms = new MemoryStream())
             {
                 byte[] b = Encoding.UTF8.GetBytes(jsondata);
@@ -275,10 +275,10 @@ namespace ZalvoLio.Frame.WeixinFWH
                @openid=openid,
                @remark=remark
             };
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
-            var jsondata = JsonConvert.SerializeObject(data, sertting);
+            setting.NullValueHandling = NullValueHandling.Ignore;
+            var jsondata = JsonConvert.SerializeObject(data, setting);
             using (MemoryStream ms = new MemoryStream())
             {
                 byte[] b = Encoding.UTF8.GetBytes(jsondata);
@@ -337,12 +337,12 @@ namespace ZalvoLio.Frame.WeixinFWH
         /// <returns></returns>
         public static WeiXinUserInfoList BatGetUserInfo(string accesstoken, WeiXinBatGetUserInfoList openid)
         {
-            JsonSerializerSettings sertting = new JsonSerializerSettings();
+            JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
-            sertting.NullValueHandling = NullValueHandling.Ignore;
+            setting.NullValueHandling = NullValueHandling.Ignore;
             // The caller's WeiXinBatGetUserInfoList object is the whole request body, with its
             // null properties omitted.
-            var jsondata = JsonConvert.SerializeObject(openid, sertting);
+            var jsondata = JsonConvert.SerializeObject(openid, setting);
 
             using (MemoryStream ms = new MemoryStream())
             {
