@@ -17,7 +17,7 @@ namespace ZalvoLio.IMServer
         private int MobilePort;
         private int PcPort;
         private string strCon;
-        private string crminstanllpath;
+        private string crmInstallDir;
         private IMServer imserver;
         private DbAccess dba;
         private void GetServiceIni()
@@ -27,10 +27,10 @@ namespace ZalvoLio.IMServer
             {
                 dba = new DbAccess();
             }
-            string ImSeverAddress ;
-            // Ports and install path come only from the database; ImSeverAddress is read and
+            string serverAddress ;
+            // Ports and install path come only from the database; serverAddress is read and
             // discarded.
-            dba.GetImServerConfig(out  PcPort,out MobilePort, out ImSeverAddress, out crminstanllpath);
+            dba.GetImServerConfig(out  PcPort,out MobilePort, out serverAddress, out crmInstallDir);
         }
 		public IMServerService()
 		{
