@@ -143,17 +143,17 @@ namespace ZalvoLio.IMServer
                 var userTable = db.SelectUserList(e.SendUser.UserKey, e.PageIndex, e.PageSize, out recordCount);
                 var pagecount = recordCount % e.PageSize == 0 ? recordCount / e.PageSize : recordCount / e.PageSize + 1;
                 //以下为解析所有的用户
-                List<UserInfo> lu = new List<UserInfo>();
+                List<UserInfo> userList = new List<UserInfo>();
                 if (recordCount > 0)
                 {
                     var lastTime = string.IsNullOrWhiteSpace(e.LastSyncTime) ? DateTime.MinValue : Convert.ToDateTime(e.LastSyncTime);
-                    DateTime m;
+                    DateTime modifyDate;
                     foreach (DataRow row in userTable.Rows)
                     {
-                        m= DataRowReader.ReadDateTime(row, "ModifyDate");
-                        if (lastTime<m)
+                        modifyDate= DataRowReader.ReadDateTime(row, "ModifyDate");
+                        if (lastTime<modifyDate)
                         {
-                            lu.Add(new UserInfo()
+                            userList.Add(new UserInfo()
                              {
 
                                  UserKey = row["TypeID"].ToString(),
@@ -165,7 +165,7 @@ namespace ZalvoLio.IMServer
                              });
                         }
                         else {
-                            lu.Add(new UserInfo()
+                            userList.Add(new UserInfo()
                             {
                                 UserKey = row["TypeID"].ToString(),
                                 OnlineFlag = Convert.ToInt32(row["IsOnline"]),
@@ -178,7 +178,7 @@ namespace ZalvoLio.IMServer
                 {
                     Err = 0,
                     RequestUser = e.SendUser,
-                    AllUser = lu,
+                    AllUser = userList,
                     PageIndex = e.PageIndex,
                     PageCount = pagecount,
                     UserCount = recordCount,
@@ -243,16 +243,16 @@ namespace ZalvoLio.IMServer
                 //判断被发送的用户是否在线
                 if (isOnline(e.ToUser))
                 {
-                    var recever = GetIMServerUser(e.ToUser);
+                    var receiver = GetIMServerUser(e.ToUser);
                     //判断接收人的登录方式是否是手机
-                    if (IsMobileLogin(recever.UserLoginStyle))
+                    if (IsMobileLogin(receiver.UserLoginStyle))
                     {
                         if (IsMobileLogin(sendUser.UserLoginStyle))
                         {
                             e.MsgId = Convert.ToInt32(db.InsertMessage(e).Replace("|", ""));
                         }
                         //判断此时接收人是否在聊天界面，并且是否接收人在和发送消息人聊天
-                        if (recever.OpenIm == 1 && recever.CurrentChatUserKey == sendUser.UserKey)
+                        if (receiver.OpenIm == 1 && receiver.CurrentChatUserKey == sendUser.UserKey)
                         {
                             //改变该消息的已读状态
                             db.UpdateMessageReadState(new int[] { e.MsgId });
@@ -262,7 +262,7 @@ namespace ZalvoLio.IMServer
                         else
                         {
                             //向接收人发送一个具有消息提示的消息通知
-                            users[recever].Send(new CheckNewMessageResponse()
+                            users[receiver].Send(new CheckNewMessageResponse()
                             {
                                 Has = 1,
                                 RequestUser = new UserInfo() { UserKey = e.ToUser.UserKey, UserName = e.ToUser.UserName, UserLoginStyle = e.ToUser.UserLoginStyle },
@@ -365,7 +365,7 @@ namespace ZalvoLio.IMServer
                 if (recordCount > 0)
                 {
                     response.Messages = new List<TextMessage>();
-                    List<int> unReadDts = new List<int>();
+                    List<int> unreadMsgIds = new List<int>();
                     foreach (DataRow row in messageHistory.Rows)
                     {
                         //正文文字
@@ -380,12 +380,12 @@ namespace ZalvoLio.IMServer
                             //没读的记为已读
                         if (!DataRowReader.ReadBoolean(row,"IsRead"))
                         {
-                            unReadDts.Add(Convert.ToInt32(row["SendMsgID"]));
+                            unreadMsgIds.Add(Convert.ToInt32(row["SendMsgID"]));
                         }
                     }
-                    if (unReadDts.Count > 0)
+                    if (unreadMsgIds.Count > 0)
                     {
-                        db.UpdateMessageReadState(unReadDts.ToArray());
+                        db.UpdateMessageReadState(unreadMsgIds.ToArray());
                     }
                 }
                 channel.Send(response);
