@@ -37,12 +37,12 @@ namespace ZalvoLio.Frame.Weixin
         /// </summary>
         public WeiXinUser getSingleUser(string openid)
         {
-            var url = HttpUtil.HttpGet(string.Format(SingleUserInfoUrl, WeiXinAccessToken.Instance.Access_Token, openid), null);
+            var reply = HttpUtil.HttpGet(string.Format(SingleUserInfoUrl, WeiXinAccessToken.Instance.Access_Token, openid), null);
 
-            if (WeiXinErrResult.isErrResult(url))
-                throw new Exception(JsonConvert.DeserializeObject<WeiXinErrResult>(url).ErrMsg);
+            if (WeiXinErrResult.isErrResult(reply))
+                throw new Exception(JsonConvert.DeserializeObject<WeiXinErrResult>(reply).ErrMsg);
 
-            return JsonConvert.DeserializeObject<WeiXinUser>(url);
+            return JsonConvert.DeserializeObject<WeiXinUser>(reply);
         }
 
         /// <summary>
@@ -53,15 +53,15 @@ namespace ZalvoLio.Frame.Weixin
         {
             // An empty next_openid asks for the list from its start.
             string next_openid = string.Empty;
-            var url = HttpUtil.HttpGet(string.Format(AllUserOpenIDUrl, WeiXinAccessToken.Instance.Access_Token, next_openid), null);
+            var reply = HttpUtil.HttpGet(string.Format(AllUserOpenIDUrl, WeiXinAccessToken.Instance.Access_Token, next_openid), null);
 
-            if (WeiXinErrResult.isErrResult(url))
-                throw new Exception(JsonConvert.DeserializeObject<WeiXinErrResult>(url).ErrMsg);
+            if (WeiXinErrResult.isErrResult(reply))
+                throw new Exception(JsonConvert.DeserializeObject<WeiXinErrResult>(reply).ErrMsg);
 
             List<string> openIDList = new List<string>();
-            var UserList = JsonConvert.DeserializeObject<WeiXinUserList>(url);
+            var UserList = JsonConvert.DeserializeObject<WeiXinUserList>(reply);
 
-            var totalPageNum = UserList.total;
+            var totalCount = UserList.total;
 
             var currentNumCount = UserList.count;
 
@@ -72,10 +72,10 @@ namespace ZalvoLio.Frame.Weixin
 
             // For example, total 25000 with pages of 10000 takes three requests: 10000, 20000,
             // then 25000.
-            while (currentNumCount < totalPageNum)
+            while (currentNumCount < totalCount)
             {
-                url = HttpUtil.HttpGet(string.Format(AllUserOpenIDUrl, WeiXinAccessToken.Instance.Access_Token, next_openid), null);
-                UserList = JsonConvert.DeserializeObject<WeiXinUserList>(url);
+                reply = HttpUtil.HttpGet(string.Format(AllUserOpenIDUrl, WeiXinAccessToken.Instance.Access_Token, next_openid), null);
+                UserList = JsonConvert.DeserializeObject<WeiXinUserList>(reply);
                 // A page that returns count 0 never raises the running count, so the loop would
                 // keep requesting.
                 currentNumCount += UserList.count;
