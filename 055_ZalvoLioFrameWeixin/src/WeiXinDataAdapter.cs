@@ -203,8 +203,8 @@ namespace ZalvoLio.Frame.Weixin
             {
                 try
                 {
-                    object t1 = Convert(initialValue, typeof(T));
-                    if (t1 != null) t = (T)t1;
+                    object converted = Convert(initialValue, typeof(T));
+                    if (converted != null) t = (T)converted;
                 }
                 catch (Exception)
                 {
