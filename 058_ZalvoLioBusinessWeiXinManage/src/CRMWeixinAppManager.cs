@@ -24,7 +24,7 @@ namespace ZalvoLio.Business.WeiXinManage
     {
         private WeiXinApp m_imApp = null;
         private WeiXinApp m_bookApp = null;
-        private CRMWeiXinCompanyInfo _winxincompanyinfo = null;
+        private CRMWeiXinCompanyInfo _weixincompanyinfo = null;
         public const char splitChar = '\n';                                                             //微信服务号标签，微信服务号机构，微信服务号用户之间的联合符
         private static readonly CRMWeixinAppManager _instance = new CRMWeixinAppManager();
         private ConcurrentDictionary<string, WeiXinApp> _weixinapplist = new ConcurrentDictionary<string, WeiXinApp>();//微信服务号
@@ -36,7 +36,7 @@ namespace ZalvoLio.Business.WeiXinManage
        
         /// <summary>
         /// The singleton is built once per process. The company row is read in
-        /// IniWeiXinCompanyInfo. If that row is missing, _winxincompanyinfo stays null and the
+        /// IniWeiXinCompanyInfo. If that row is missing, _weixincompanyinfo stays null and the
         /// access below throws, which breaks the type initializer.
         /// </summary>
         private CRMWeixinAppManager()
@@ -45,13 +45,13 @@ namespace ZalvoLio.Business.WeiXinManage
             this.IniWeiXinCompanyInfo();
             // When no callback base is configured, the site's own absolute path is used. It always
             // ends in "/" after this, so URLs built from it can append parts with no separator.
-            if (string.IsNullOrWhiteSpace(this._winxincompanyinfo.WeiXinCallBackBaseUrl))
+            if (string.IsNullOrWhiteSpace(this._weixincompanyinfo.WeiXinCallBackBaseUrl))
             {
-                this._winxincompanyinfo.WeiXinCallBackBaseUrl = ResourceRef.GetWebAbsPath();
+                this._weixincompanyinfo.WeiXinCallBackBaseUrl = ResourceRef.GetWebAbsPath();
             }
-            if (!this._winxincompanyinfo.WeiXinCallBackBaseUrl.EndsWith("/"))
+            if (!this._weixincompanyinfo.WeiXinCallBackBaseUrl.EndsWith("/"))
             {
-                this._winxincompanyinfo.WeiXinCallBackBaseUrl += "/";
+                this._weixincompanyinfo.WeiXinCallBackBaseUrl += "/";
             }
         }
 
@@ -62,10 +62,10 @@ namespace ZalvoLio.Business.WeiXinManage
         {
             // Unlike the constructor, this does not fall back to the site path. An empty value
             // from the database becomes "/".
-            this._winxincompanyinfo.WeiXinCallBackBaseUrl = _dal.GetWeiXinCallBackBaseUrl();
-            if (!this._winxincompanyinfo.WeiXinCallBackBaseUrl.EndsWith("/"))
+            this._weixincompanyinfo.WeiXinCallBackBaseUrl = _dal.GetWeiXinCallBackBaseUrl();
+            if (!this._weixincompanyinfo.WeiXinCallBackBaseUrl.EndsWith("/"))
             {
-                this._winxincompanyinfo.WeiXinCallBackBaseUrl += "/";
+                this._weixincompanyinfo.WeiXinCallBackBaseUrl += "/";
             }
         }
 
@@ -76,7 +76,7 @@ namespace ZalvoLio.Business.WeiXinManage
         {
             get
             {
-                return this._winxincompanyinfo.WeiXinCallBackBaseUrl;
+                return this._weixincompanyinfo.WeiXinCallBackBaseUrl;
             }
         }
 
@@ -85,7 +85,7 @@ namespace ZalvoLio.Business.WeiXinManage
         {
             get
             {
-                return this._winxincompanyinfo.isQyWeiXin;
+                return this._weixincompanyinfo.isQyWeiXin;
             }
         }
 
@@ -103,7 +103,7 @@ namespace ZalvoLio.Business.WeiXinManage
             {
                 return string.Empty;
             }
-            if (string.IsNullOrEmpty(this._winxincompanyinfo.WeiXinCallBackBaseUrl))
+            if (string.IsNullOrEmpty(this._weixincompanyinfo.WeiXinCallBackBaseUrl))
             {
                 throw new Exception("无效的CRM访问路径");
             }
@@ -123,7 +123,7 @@ namespace ZalvoLio.Business.WeiXinManage
                 });
                 querystr = "?" + querystr;
             }
-            return string.Format("{0}{1}/{2}/{3}/{4}/{5}", this._winxincompanyinfo.WeiXinCallBackBaseUrl, "mp", controllername, actioname, AppName, querystr);
+            return string.Format("{0}{1}/{2}/{3}/{4}/{5}", this._weixincompanyinfo.WeiXinCallBackBaseUrl, "mp", controllername, actioname, AppName, querystr);
         }
 
         /// <summary>
@@ -184,12 +184,12 @@ namespace ZalvoLio.Business.WeiXinManage
             DataTable tb = this._dal.SelectCompanyInfo();
             if (tb != null && tb.Rows.Count > 0)
             {
-                this._winxincompanyinfo = new CRMWeiXinCompanyInfo(tb.Rows[0]);
+                this._weixincompanyinfo = new CRMWeiXinCompanyInfo(tb.Rows[0]);
                 // A service account has no separate address-book secret, so the corp secret is
                 // reused. The book token is then built from the same credentials.
-                if (!this._winxincompanyinfo.isQyWeiXin)//微信公众号没有通讯录，只存在通讯录功能
+                if (!this._weixincompanyinfo.isQyWeiXin)//微信公众号没有通讯录，只存在通讯录功能
                 {
-                    this._winxincompanyinfo.WeiXinBookSecret = this._winxincompanyinfo.WeiXinCorpSecret;
+                    this._weixincompanyinfo.WeiXinBookSecret = this._weixincompanyinfo.WeiXinCorpSecret;
                 }
             }
         }
@@ -293,13 +293,13 @@ namespace ZalvoLio.Business.WeiXinManage
         {
             //初始化微信企业信息
             IniWeiXinCompanyInfo();
-            if (string.IsNullOrWhiteSpace(this._winxincompanyinfo.WeiXinCallBackBaseUrl))
+            if (string.IsNullOrWhiteSpace(this._weixincompanyinfo.WeiXinCallBackBaseUrl))
             {
-                this._winxincompanyinfo.WeiXinCallBackBaseUrl = ResourceRef.GetWebAbsPath();
+                this._weixincompanyinfo.WeiXinCallBackBaseUrl = ResourceRef.GetWebAbsPath();
             }
-            if (!this._winxincompanyinfo.WeiXinCallBackBaseUrl.EndsWith("/"))
+            if (!this._weixincompanyinfo.WeiXinCallBackBaseUrl.EndsWith("/"))
             {
-                this._winxincompanyinfo.WeiXinCallBackBaseUrl += "/";
+                this._weixincompanyinfo.WeiXinCallBackBaseUrl += "/";
             }
 
             // Each cached app is cleared under its own lock, so the getters rebuild it with the
@@ -331,17 +331,17 @@ namespace ZalvoLio.Business.WeiXinManage
                     if (m_bookApp == null)
                     {
 
-                        if (string.IsNullOrWhiteSpace(this._winxincompanyinfo.WeiXinCorpId)
-                            || string.IsNullOrWhiteSpace(this._winxincompanyinfo.WeiXinBookSecret))
+                        if (string.IsNullOrWhiteSpace(this._weixincompanyinfo.WeiXinCorpId)
+                            || string.IsNullOrWhiteSpace(this._weixincompanyinfo.WeiXinBookSecret))
                         {
                             throw new Exception("获取CorpID和Secret失败，请检查是否初始化企业信息。");
                         }
-                        WeiXinApp tm_bookApp = new WeiXinApp(new WeiXinAppInfo()
+                        WeiXinApp bookApp = new WeiXinApp(new WeiXinAppInfo()
                         {
-                            WeiXinCorID = this._winxincompanyinfo.WeiXinCorpId,
-                            WeiXinAppSecret = this._winxincompanyinfo.WeiXinBookSecret
+                            WeiXinCorID = this._weixincompanyinfo.WeiXinCorpId,
+                            WeiXinAppSecret = this._weixincompanyinfo.WeiXinBookSecret
                         });
-                        Interlocked.Exchange(ref m_bookApp, tm_bookApp);
+                        Interlocked.Exchange(ref m_bookApp, bookApp);
                     }
                     // The token is read while the lock is held, so a reset cannot null m_bookApp
                     // between the check and this read.
@@ -438,21 +438,21 @@ namespace ZalvoLio.Business.WeiXinManage
         /// <param name="info"></param>
         public List<string> SendAppGraphicMessage(CRMWeiXinNewsInfo info)
         {
-            List<string> lrlt = new List<string>();
+            List<string> errors = new List<string>();
             // A disabled switch gives an empty list, the same as a successful send, so callers
             // cannot tell a skipped send from a delivered one.
             if (this.DisabledWeiXin)
             {
-                return lrlt;
+                return errors;
             }
             if (null == info || info.toUser == null || info.toUser.Count == 0)
             {
-                return lrlt;
+                return errors;
             }
             WeiXinApp app = this.GetApp(info.AppKey);
             if (app == null)
             {
-                return lrlt;
+                return errors;
             }
             WeiXinSendNewsMessage sendMessage = new WeiXinSendNewsMessage();
             sendMessage.agentid = app.AppInfo.WeiXinAppID;
@@ -470,9 +470,9 @@ namespace ZalvoLio.Business.WeiXinManage
             WeiXinSendMessageErrResult result = WeiXinAppMessageManager.SendMessage(app.AccessToken.Access_Token, sendMessage);
             if (result.errcode != 0)
             {
-                lrlt.Add("发送微信消息发生错误：<br/>" + WeiXinErrCodeMessageMap.getErrMsg(result.errcode));
+                errors.Add("发送微信消息发生错误：<br/>" + WeiXinErrCodeMessageMap.getErrMsg(result.errcode));
             }
-            return lrlt;
+            return errors;
         }
 
         /// <summary>
@@ -482,20 +482,20 @@ namespace ZalvoLio.Business.WeiXinManage
         /// <returns></returns>
         public List<string> SendAppTextMessage(CRMWeiXinTextInfo info)
         {
-            List<string> lrlt = new List<string>();
+            List<string> errors = new List<string>();
             // Like the news sender, a disabled switch gives an empty list and nothing is sent.
             if (this.DisabledWeiXin)
             {
-                return lrlt;
+                return errors;
             }
             if (null == info || info.toUser == null || info.toUser.Count == 0)
             {
-                return lrlt;
+                return errors;
             }
             WeiXinApp app = this.GetApp(info.AppKey);
             if (app == null)
             {
-                return lrlt;
+                return errors;
             }
             WeiXinSendTextMessage sendMessage = new WeiXinSendTextMessage();
             sendMessage.agentid = app.AppInfo.WeiXinAppID;
@@ -505,9 +505,9 @@ namespace ZalvoLio.Business.WeiXinManage
             WeiXinSendMessageErrResult result = WeiXinAppMessageManager.SendMessage(app.AccessToken.Access_Token, sendMessage);
             if (result.errcode != 0)
             {
-                lrlt.Add("发送微信消息发生错误：<br/>"+WeiXinErrCodeMessageMap.getErrMsg(result.errcode));
+                errors.Add("发送微信消息发生错误：<br/>"+WeiXinErrCodeMessageMap.getErrMsg(result.errcode));
             }
-            return lrlt;
+            return errors;
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace ZalvoLio.Business.WeiXinManage
             // The state sent to the login page is the one-time key from SavePath. The callback can
             // swap it back for the redirect address only once.
             state = this.SavePath(encodeurl);
-            return string.Format(conWeiXinOAuthUrl, this._winxincompanyinfo.WeiXinCorpId, encodeurl, state);
+            return string.Format(conWeiXinOAuthUrl, this._weixincompanyinfo.WeiXinCorpId, encodeurl, state);
         }
 
         #region 企业会话
@@ -548,19 +548,19 @@ namespace ZalvoLio.Business.WeiXinManage
                     {
                         // The chat app needs its own secret, AES key and token, separate from the
                         // address-book app. Missing credentials fail on first use, not at startup.
-                        if (string.IsNullOrWhiteSpace(this._winxincompanyinfo.WeiXinCorpId)
-                            || string.IsNullOrWhiteSpace(this._winxincompanyinfo.WeiXinImSecret))
+                        if (string.IsNullOrWhiteSpace(this._weixincompanyinfo.WeiXinCorpId)
+                            || string.IsNullOrWhiteSpace(this._weixincompanyinfo.WeiXinImSecret))
                         {
                             throw new Exception("获取企业会话CorpID和Secret失败，请检查是否初始化企业信息。");
                         }
-                        WeiXinApp tm_imApp = new WeiXinApp(new WeiXinAppInfo()
+                        WeiXinApp imApp = new WeiXinApp(new WeiXinAppInfo()
                         {
-                            WeiXinCorID = this._winxincompanyinfo.WeiXinCorpId,
-                            WeiXinAppSecret = this._winxincompanyinfo.WeiXinImSecret,
-                            WeiXinAppEncodingAESKey = this._winxincompanyinfo.WeiXinImEncodingAESKey,
-                            WeiXinAppToken = this._winxincompanyinfo.WeiXinImToken
+                            WeiXinCorID = this._weixincompanyinfo.WeiXinCorpId,
+                            WeiXinAppSecret = this._weixincompanyinfo.WeiXinImSecret,
+                            WeiXinAppEncodingAESKey = this._weixincompanyinfo.WeiXinImEncodingAESKey,
+                            WeiXinAppToken = this._weixincompanyinfo.WeiXinImToken
                         });
-                        Interlocked.Exchange(ref m_imApp, tm_imApp);
+                        Interlocked.Exchange(ref m_imApp, imApp);
                     }
                     return m_imApp;
                 }
@@ -826,9 +826,9 @@ namespace ZalvoLio.Business.WeiXinManage
             }
 
             //2.检查退群员是否存在企业
-            WeiXinUserResult oop_user = WeiXinUserManager.getSingleUser(IMApp.AccessToken.Access_Token, msg.op_user);
+            WeiXinUserResult opUser = WeiXinUserManager.getSingleUser(IMApp.AccessToken.Access_Token, msg.op_user);
             // An unknown quitting user is also ignored without any error.
-            if (oop_user.errcode != 0)
+            if (opUser.errcode != 0)
             {
                 return Errmsgs;
             }
