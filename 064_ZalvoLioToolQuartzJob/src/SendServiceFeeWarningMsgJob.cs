@@ -45,7 +45,7 @@ namespace ZalvoLio.Tool.QuartzJob
                 DbCommand cmd2 = db.GetStoredProcCommand("spCRM_MsgSenDbatch");
 
                 db.AddInParameter(cmd2, "chvMode", DbType.AnsiString, "Normal");
-                db.AddInParameter(cmd2, "chvSenderTypeID", DbType.AnsiString, "0000000000");
+                db.AddInParameter(cmd2, "chvSenderTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                 db.AddInParameter(cmd2, "chvReceiverTypeIDList", DbType.AnsiString);
                 db.AddInParameter(cmd2, "chvContent", DbType.AnsiString);
                 db.AddInParameter(cmd2, "chvType", DbType.AnsiString, "System");
