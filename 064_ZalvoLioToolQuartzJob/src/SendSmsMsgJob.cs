@@ -43,7 +43,7 @@ namespace ZalvoLio.Tool.QuartzJob
                     DbCommand cmd2 = Db.GetStoredProcCommand("spCRM_MsgSenDbatch");
 
                     Db.AddInParameter(cmd2, "chvMode", DbType.AnsiString, "Normal");
-                    Db.AddInParameter(cmd2, "chvSenderTypeID", DbType.AnsiString, "0000000000");
+                    Db.AddInParameter(cmd2, "chvSenderTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                     Db.AddInParameter(cmd2, "chvReceiverTypeIDList", DbType.AnsiString);
                     Db.AddInParameter(cmd2, "chvContent", DbType.AnsiString);
                     Db.AddInParameter(cmd2, "chvType", DbType.AnsiString, "System");
