@@ -57,14 +57,14 @@ namespace ZalvoLio.Tool.QuartzJob
                     // The folder of the executing assembly: for example, C:\Jobs\Lib.dll gives
                     // C:\Jobs. The upgrade executable is looked up under its AutoUpgrade
                     // subfolder.
-                    string nowloaction = System.Reflection.Assembly.GetExecutingAssembly().Location.Substring(0, System.Reflection.Assembly.GetExecutingAssembly().Location.LastIndexOf("\\"));
+                    string assemblyDir = System.Reflection.Assembly.GetExecutingAssembly().Location.Substring(0, System.Reflection.Assembly.GetExecutingAssembly().Location.LastIndexOf("\\"));
 
                     CrmLogger.Write(string.Format("任务文件{0}", jobFile));
-                    CrmLogger.Write(string.Format("自动升级程序{0}", Path.Combine(nowloaction, @"AutoUpgrade", @"ZalvoLio.Tool.Upgrade.exe")));
+                    CrmLogger.Write(string.Format("自动升级程序{0}", Path.Combine(assemblyDir, @"AutoUpgrade", @"ZalvoLio.Tool.Upgrade.exe")));
 
 
                     // 启动升级进程
-                    ZalvoLio.Tool.IntallLogic.ProcessUtility.Run( Path.Combine(nowloaction, @"AutoUpgrade", @"ZalvoLio.Tool.Upgrade.exe"),  "\"" + jobFile+"\" " + isDefault.ToString());
+                    ZalvoLio.Tool.IntallLogic.ProcessUtility.Run( Path.Combine(assemblyDir, @"AutoUpgrade", @"ZalvoLio.Tool.Upgrade.exe"),  "\"" + jobFile+"\" " + isDefault.ToString());
 
                 }
                 catch (Exception ex)
