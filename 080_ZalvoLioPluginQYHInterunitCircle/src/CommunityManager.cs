@@ -254,16 +254,16 @@ namespace ZalvoLio.Plugin.QYHInterunitCircleCommunity
                     // being "1" allows replies in this topic's column, and the character at index
                     // 2 being "1" shows replies. Both checks are false when Right is null, empty
                     // or whitespace.
-                    bool enableReplyByTypeID = (!string.IsNullOrWhiteSpace(r.Right) && r.Right.Substring(11, 1) == "1") ? true : false;
-                    bool showReply = (!string.IsNullOrWhiteSpace(r.Right) && r.Right.Substring(2, 1) == "1") ? true : false;
+                    bool enableReplyByTypeID = (!string.IsNullOrWhiteSpace(r.Right) && r.Right.Substring(11, 1) == "1");
+                    bool showReply = (!string.IsNullOrWhiteSpace(r.Right) && r.Right.Substring(2, 1) == "1");
 
                     // The author is shown when the topic is flagged to show its author, or when
                     // the current user created it. Creators always see their own name.
-                    r.ShowAuthor = (r.IsShowAuthor == 1 || r.CreatorTypeID == CurrentUserInfo.TypeID) ? true : false;
+                    r.ShowAuthor = (r.IsShowAuthor == 1 || r.CreatorTypeID == CurrentUserInfo.TypeID);
                     // Replying is enabled by the column's reply flag, by admin status, by being
                     // the column master (ColumnMaster compared with the user's TypeID), or by the
                     // show-reply flag. Any one of them is enough.
-                    r.EnableReply = (enableReplyByTypeID || CurrentUserInfo.IsAdmin || r.ColumnMaster == CurrentUserInfo.TypeID) || showReply ? true : false;
+                    r.EnableReply = (enableReplyByTypeID || CurrentUserInfo.IsAdmin || r.ColumnMaster == CurrentUserInfo.TypeID) || showReply;
                 }
 
                 return collsModel;
