@@ -99,18 +99,18 @@ namespace ZalvoLio.Tool.Upgrade
         /// 执行升级任务
         /// </summary>
         /// <param name="isUpgradeTool">是否升级优品每次升级是否升级优品工具</param>
-        private void AutoUpgradeInvoking(string confogfile,bool isUpgradeTool,string job="")
+        private void AutoUpgradeInvoking(string configFile,bool isUpgradeTool,string job="")
         {
             // The exception reaches CheckJobXmlFile, which logs it and exits.
-            if (!File.Exists(confogfile))
+            if (!File.Exists(configFile))
             {
-                throw new Exception(string.Format("指定的CRM配置文件{0}不存在", confogfile));
+                throw new Exception(string.Format("指定的CRM配置文件{0}不存在", configFile));
             }
             //解密数据连接串
-            dbconstr = DbConfig.Decrypt(XmlSerializerHelper<Setting>.GetSettings(confogfile).DBConfigInfo.ConStr);
+            dbconstr = DbConfig.Decrypt(XmlSerializerHelper<Setting>.GetSettings(configFile).DBConfigInfo.ConStr);
             // The install directory is two levels above the settings file. For example,
             // C:\App\Config\x.xml gives C:\App.
-            installdir= Path.GetDirectoryName(Path.GetDirectoryName(confogfile)).Replace("\\","\\");
+            installdir= Path.GetDirectoryName(Path.GetDirectoryName(configFile)).Replace("\\","\\");
             CrmLogger.Write(string.Format("{0}软件自动升级", job==""?"任务默认":job));
             AutoUpgrade autoupgrade = new AutoUpgrade(dbconstr, installdir, isUpgradeTool);
             autoupgrade.StartAutoUpgrade();
