@@ -26,7 +26,7 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
         /// </summary>
         BlockingCollection<AudioFormatTransferData> _waitingtransferfile = null;
         CancellationToken ct;
-        CancellationTokenSource canceletoken = null;
+        CancellationTokenSource cancelTokenSource = null;
         //服务启动时会从提供方获取待转存的文件
         //任务需要是先进先出，按添加到提供方的时间顺序转换文件
         //转换文件只做转换，不涉及数据存储，转换完成后将文件名称发送到提供方，提供方再自己做相应的数据存储
@@ -251,8 +251,8 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
         /// </summary>
         public void Start()
         {
-            canceletoken = new CancellationTokenSource();
-            ct = canceletoken.Token;
+            cancelTokenSource = new CancellationTokenSource();
+            ct = cancelTokenSource.Token;
             if (!_dataprovider.ManualDataInput)
             {
                 StartGetDataTask(ct);
@@ -266,8 +266,8 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
         public void Stop()
         {
            
-            canceletoken.Cancel();
-            canceletoken = null;
+            cancelTokenSource.Cancel();
+            cancelTokenSource = null;
         }
 
         /// <summary>
