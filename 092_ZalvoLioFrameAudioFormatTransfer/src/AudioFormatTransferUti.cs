@@ -39,9 +39,9 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
             {
                 Process p = new Process();
                 // -y overwrites an existing output file; both paths are quoted so spaces survive.
-                string temp = string.Format(" -y -i \"{0}\" \"{1}\"", audiosourcefilename, audiodestfilename);
+                string arguments = string.Format(" -y -i \"{0}\" \"{1}\"", audiosourcefilename, audiodestfilename);
                 p.StartInfo.FileName = _executeFileName;
-                p.StartInfo.Arguments = temp;
+                p.StartInfo.Arguments = arguments;
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.RedirectStandardOutput = true;
@@ -70,10 +70,10 @@ namespace ZalvoLio.Frame.AudioFormatTransfer
             {
                 ErrMsg = "";
                 Process p = new Process();
-                string temp = string.Format(" -y -i \"{0}\" \"{1}\"", audiosourcefilename, audiodestfilename);
+                string arguments = string.Format(" -y -i \"{0}\" \"{1}\"", audiosourcefilename, audiodestfilename);
 
                 p.StartInfo.FileName = _executeFileName;
-                p.StartInfo.Arguments = temp;
+                p.StartInfo.Arguments = arguments;
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.CreateNoWindow = true;
                 p.StartInfo.RedirectStandardError = true;
