@@ -24,7 +24,7 @@ namespace ZalvoLio.PubBusiness.Message
         private Common.Util.CrmLogger _logger;
         #endregion
 
-        private static RemindManager _MessageManager = null;
+        private static RemindManager _instance = null;
 
         private static object s_lock = new Object();
 
@@ -33,24 +33,24 @@ namespace ZalvoLio.PubBusiness.Message
             get
             {
                 // This first check skips the lock once the instance exists.
-                if (_MessageManager != null)
+                if (_instance != null)
                 {
-                    return _MessageManager;
+                    return _instance;
                 }
                 lock (s_lock)
                 {
                     // The second check inside the lock stops two threads that both passed the
                     // first check from each building an instance.
-                    if (_MessageManager == null)
+                    if (_instance == null)
                     {
-                        RemindManager msg = new RemindManager();
+                        RemindManager manager = new RemindManager();
 
                         // The instance is published with an atomic exchange, so a thread reading
                         // without the lock sees either null or the fully built instance.
-                        Interlocked.Exchange(ref _MessageManager, msg);
+                        Interlocked.Exchange(ref _instance, manager);
                     }
                 }
-                return _MessageManager;
+                return _instance;
             }
         }
 
@@ -266,7 +266,7 @@ namespace ZalvoLio.PubBusiness.Message
                 var dt = dal.SelectRemindMessageList(currentUser.TypeID,filter,returnAll);
 
                 List<string> coInterUnitList = new List<string>();
-                DataTable tDT = new DataTable();
+                DataTable tDT;
                 foreach (DataRow row in dt.Rows)
                 {
                     ObjectRemindMessageInfo info = new ObjectRemindMessageInfo(row);
@@ -495,16 +495,16 @@ namespace ZalvoLio.PubBusiness.Message
             //生成行数
             foreach (ObjectRemindMessageInfo item in lst)
             {
-                Type t1 = item.GetType();
+                Type itemType = item.GetType();
                 DataRow dr = dt.NewRow();
                 foreach (string rItem in ColumnName)
                 {
                     sName = GetColumnCHNName(rItem);
                     // Values are read by property name through reflection. A name that is not a
                     // property of ObjectRemindMessageInfo leaves that cell empty.
-                    if (t1.GetProperty(rItem) != null && dt.Columns.Contains(sName))
+                    if (itemType.GetProperty(rItem) != null && dt.Columns.Contains(sName))
                     {
-                        dr[sName] = t1.GetProperty(rItem).GetValue(item, null);
+                        dr[sName] = itemType.GetProperty(rItem).GetValue(item, null);
                     }
                 }
                 dt.Rows.Add(dr);
@@ -523,8 +523,8 @@ namespace ZalvoLio.PubBusiness.Message
          {
              // returnAll is true so the export holds every matching reminder, including the joined
              // customer names in CoInterunit.
-             ListAndTotalCount<ObjectRemindMessageInfo> List = GetRemindMessageList(currentUser, filter, true);
-             return BulidExportTable(ColumnName, List.List);
+             ListAndTotalCount<ObjectRemindMessageInfo> remindList = GetRemindMessageList(currentUser, filter, true);
+             return BulidExportTable(ColumnName, remindList.List);
          }
     }
 }
