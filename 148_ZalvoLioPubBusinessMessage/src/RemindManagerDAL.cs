@@ -289,9 +289,9 @@ namespace ZalvoLio.PubBusiness.Message
                 {
                     // A missing MainCoObject is passed as null.
                     DbInstance.AddInParameter(cmd, "@MainCoObject", DbType.String, filter.MainCoObject.HasValue ? filter.MainCoObject.Value.ToDBString() : null);
-                    // The cast to string is taken from the code as written. The keywords go
+                    // The keywords go
                     // through ReplaceSqlInjectChar before they are bound.
-                    DbInstance.AddInParameter(cmd, "@subject", DbType.String, ((string)filter.Keywords).ReplaceSqlInjectChar());
+                    DbInstance.AddInParameter(cmd, "@subject", DbType.String, filter.Keywords.ReplaceSqlInjectChar());
                     // The range is widened to whole days: the start moves to the beginning of its
                     // day and the end moves to the end of its day.
                     DbInstance.AddInParameter(cmd, "@StartRemindDate", DbType.DateTime, filter.StartRemindDate.ToMorning());
