@@ -26,22 +26,22 @@ namespace ZalvoLio.IISComponent
 		{
 			if (string.IsNullOrEmpty(site.Name))
 			{
-				throw new IISOperationException(100);
+				throw new IISOperationException(ConstDef.Site_Name_Create_IsEmpty);
 			}
 
 			if (SiteNameIsExist(site.Name))
 			{
-				throw new IISOperationException(101);
+				throw new IISOperationException(ConstDef.Site_Name_Create_IsUsed);
 			}
 
 			if (string.IsNullOrEmpty(site.RootPath))
 			{
-				throw new IISOperationException(103);
+				throw new IISOperationException(ConstDef.Site_RootPath_Create_IsEmpty);
 			}
 
 			if (!ValidateSiteBindInfo(site))
 			{
-				throw new IISOperationException(102);
+				throw new IISOperationException(ConstDef.Site_BindInfo_Create_IsUsed);
 			}
 
 			// The new ID is a random non-negative int not used by any existing site, so site IDs
@@ -114,17 +114,17 @@ namespace ZalvoLio.IISComponent
 				// clash.
 				if (siteName.ToLower() != site.Name.ToLower() && SiteNameIsExist(site.Name, site.ID))
 				{
-					throw new IISOperationException(202);
+					throw new IISOperationException(ConstDef.Site_Name_Update_IsUsed);
 				}
 
 				if (string.IsNullOrEmpty(site.RootPath))
 				{
-					throw new IISOperationException(204);
+					throw new IISOperationException(ConstDef.Site_RootPath_Update_IsEmpty);
 				}
 
 				if (!ValidateSiteBindInfo(site, site.ID))
 				{
-					throw new IISOperationException(203);
+					throw new IISOperationException(ConstDef.Site_BindInfo_Update_IsUsed);
 				}
 
 				rsServerRoot.Properties["ServerComment"].Value = site.Name;
@@ -194,8 +194,8 @@ namespace ZalvoLio.IISComponent
 					// A binding is refused when either the plain or the secure binding matches
 					// the "ip:port:host" value.
 					if (rs.SchemaClassName == "IIsWebServer" &&
-						(isNUll(rs.Properties["ServerBindings"].Value, string.Empty).ToLower() == val ||
-						isNUll(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val)
+						(ToStringOrDefault(rs.Properties["ServerBindings"].Value, string.Empty).ToLower() == val ||
+						ToStringOrDefault(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val)
 						)
 					{
 						return false;
@@ -219,8 +219,8 @@ namespace ZalvoLio.IISComponent
 				foreach (DirectoryEntry rs in serverRoot.Children)
 				{
 					if (rs.SchemaClassName == "IIsWebServer" &&
-						(isNUll(rs.Properties["ServerBindings"].Value, string.Empty).ToLower() == val ||
-						isNUll(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val) &&
+						(ToStringOrDefault(rs.Properties["ServerBindings"].Value, string.Empty).ToLower() == val ||
+						ToStringOrDefault(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val) &&
 						rs.Name != excludeSiteID.ToString()
 						)
 					{
@@ -291,22 +291,22 @@ namespace ZalvoLio.IISComponent
 			{
 				if (string.IsNullOrEmpty(dir.Name))
 				{
-					throw new IISOperationException(301);
+					throw new IISOperationException(ConstDef.VDIRName_Create_IsEmpty);
 				}
 				if (string.IsNullOrEmpty(dir.RootPath))
 				{
-					throw new IISOperationException(303);
+					throw new IISOperationException(ConstDef.VDIRRootPath_Create_IsEmpty);
 				}
 				if (VirtualDirectoryNameIsExist(dir.ID, dir.Name))
 				{
-					throw new IISOperationException(302);
+					throw new IISOperationException(ConstDef.VDIRName_Create_IsUsed);
 				}
 
 				// The directory is added under the site's "root" node, so its metabase path is the
 				// site root path plus the name.
-				DirectoryEntry vditObj = root.Children.Add(dir.Name, "IIsWebVirtualDir");
+				DirectoryEntry vdirObj = root.Children.Add(dir.Name, "IIsWebVirtualDir");
 				root.CommitChanges();
-				VdirConfig(dir, vditObj);
+				VdirConfig(dir, vdirObj);
 				// Returns -1 both on success and when the site root is not found.
 				return -1;
 			}
@@ -319,10 +319,10 @@ namespace ZalvoLio.IISComponent
 		/// <param name="dir">virtual dir content</param>
 		public void Update(WebVirtualDirectoryInfo dir)
 		{
-			DirectoryEntry vdit = GetDirectoryEntry(GetVirtualDirectoryPathString(dir.ID, dir.Name));
-			if (vdit != null)
+			DirectoryEntry vdir = GetDirectoryEntry(GetVirtualDirectoryPathString(dir.ID, dir.Name));
+			if (vdir != null)
 			{
-				VdirConfig(dir, vdit);
+				VdirConfig(dir, vdir);
 			}
 		}
 
@@ -391,7 +391,7 @@ namespace ZalvoLio.IISComponent
 						&& rs.Name.ToLower() == vDirName.ToLower()
 						)
 					{
-						return isNUll(rs.Properties["Path"].Value, string.Empty);
+						return ToStringOrDefault(rs.Properties["Path"].Value, string.Empty);
 					}
 				}
 			}
@@ -543,11 +543,11 @@ namespace ZalvoLio.IISComponent
 		{
 			if (string.IsNullOrEmpty(filePath))
 			{
-				throw new IISOperationException(401);
+				throw new IISOperationException(ConstDef.ISAPIFilterPath_IsEmpty);
 			}
 			if (!File.Exists(filePath))
 			{
-				throw new IISOperationException(402);
+				throw new IISOperationException(ConstDef.ISAPIFilterPath_NotFound);
 			}
 			DirectoryEntry filtersNode = null;
 
@@ -578,7 +578,7 @@ namespace ZalvoLio.IISComponent
 
 			// FilterLoadOrder is a comma list of filter names; the new filter goes last, for
 			// example "a.dll" then "a.dll,b.dll".
-			string flt = isNUll(filtersNode.Properties["FilterLoadOrder"].Value, string.Empty);
+			string flt = ToStringOrDefault(filtersNode.Properties["FilterLoadOrder"].Value, string.Empty);
 			if (string.IsNullOrEmpty(flt))
 			{
 				flt = fltName;
@@ -680,11 +680,11 @@ namespace ZalvoLio.IISComponent
 		{
 			if (string.IsNullOrEmpty(filePath))
 			{
-				throw new IISOperationException(501);
+				throw new IISOperationException(ConstDef.WildcardMapFilterPath_IsEmpty);
 			}
 			if (!File.Exists(filePath))
 			{
-				throw new IISOperationException(502);
+				throw new IISOperationException(ConstDef.WildcardMapFilterPath_NotFound);
 			}
 
 			DirectoryEntry root = string.IsNullOrEmpty(vDirName) ? GetDirectoryEntry(GetSiteRootPathString(siteID)) : GetDirectoryEntry(GetVirtualDirectoryPathString(siteID, vDirName));
@@ -750,16 +750,16 @@ namespace ZalvoLio.IISComponent
 		{
 			if (string.IsNullOrEmpty(sslConfig.CertPath))
 			{
-				throw new IISOperationException(601);
+				throw new IISOperationException(ConstDef.SSLinfo_CertPath_IsEmpty);
 			}
 			if (!File.Exists(sslConfig.CertPath))
 			{
-				throw new IISOperationException(602);
+				throw new IISOperationException(ConstDef.SSLinfo_CertPath_NotFound);
 			}
 
 			if (!ValidateSSLBindInfo(sslConfig))
 			{
-				throw new IISOperationException(603);
+				throw new IISOperationException(ConstDef.SSLinfo_BindInfo_IsUsed);
 			}
 
 			X509Certificate2 cert = null;
@@ -770,7 +770,7 @@ namespace ZalvoLio.IISComponent
 			catch (Exception ex)
 			{
 				IISOperationLog.Instance.Add(ex);
-				throw new IISOperationException(604);
+				throw new IISOperationException(ConstDef.SSLinfo_Cert_ImportFailed);
 			}
 
 			if (cert != null)
@@ -781,9 +781,9 @@ namespace ZalvoLio.IISComponent
 				siteNode.Properties["SecureBindings"].Value = string.Format("{0}:{1}:{2}", sslConfig.HostIP, sslConfig.SSLPort, sslConfig.HostName);
 				siteNode.Properties["SSLStoreName"].Value = "MY";
 				// The thumbprint replaces any earlier certificate hash on the site.
-				PropertyValueCollection sslHashOjb = siteNode.Properties["SSLCertHash"];
-				sslHashOjb.Clear();
-				sslHashOjb.Add(Util.ConvertThumbprintToStringArray(cert.Thumbprint));
+				PropertyValueCollection sslCertHash = siteNode.Properties["SSLCertHash"];
+				sslCertHash.Clear();
+				sslCertHash.Add(Util.ConvertThumbprintToStringArray(cert.Thumbprint));
 				siteNode.CommitChanges();
 
 				siteNode = string.IsNullOrEmpty(vDirName) ? GetDirectoryEntry(GetSiteRootPathString(siteID)) : GetDirectoryEntry(GetVirtualDirectoryPathString(siteID, vDirName));
@@ -831,7 +831,7 @@ namespace ZalvoLio.IISComponent
 			foreach (DirectoryEntry rs in serverRoot.Children)
 			{
 				// The comparison ignores case on both sides.
-				if (rs.SchemaClassName == "IIsWebServer" && isNUll(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val.ToLower())
+				if (rs.SchemaClassName == "IIsWebServer" && ToStringOrDefault(rs.Properties["SecureBindings"].Value, string.Empty).ToLower() == val.ToLower())
 				{
 					return false;
 				}
@@ -878,11 +878,11 @@ namespace ZalvoLio.IISComponent
 		/// <summary>
 		/// Returns the fallback for null, otherwise the value's ToString.
 		/// </summary>
-		private string isNUll(object v, string nullchar)
+		private string ToStringOrDefault(object v, string fallback)
 		{
 			if (v == null)
 			{
-				return nullchar;
+				return fallback;
 			}
 			return v.ToString();
 		}
@@ -905,7 +905,7 @@ namespace ZalvoLio.IISComponent
 				{
 					if (dir.Name.ToLower() == "root")
 					{
-						siteVdir = isNUll(dir.Properties["Path"].Value, string.Empty);
+						siteVdir = ToStringOrDefault(dir.Properties["Path"].Value, string.Empty);
 						break;
 					}
 				}
@@ -927,7 +927,7 @@ namespace ZalvoLio.IISComponent
 					RootPath = siteVdir,
 					HostIp = ip,
 					HostPort = port,
-					Name = isNUll(site.Properties["ServerComment"].Value, string.Empty)
+					Name = ToStringOrDefault(site.Properties["ServerComment"].Value, string.Empty)
 				});
 			}
 			return rs;
@@ -945,7 +945,7 @@ namespace ZalvoLio.IISComponent
 					// Only the first site with a matching name is listed, and only directories
 					// directly under its "root".
 					if (site.SchemaClassName == "IIsWebServer"
-						&& isNUll(site.Properties["ServerComment"].Value, string.Empty).ToLower() == sitename.ToLower()
+						&& ToStringOrDefault(site.Properties["ServerComment"].Value, string.Empty).ToLower() == sitename.ToLower()
 						)
 					{
 						foreach (DirectoryEntry dir in site.Children)
@@ -959,7 +959,7 @@ namespace ZalvoLio.IISComponent
 										rs.Add(new WebVirtualDirectoryInfo()
 										{
 											Name = vsubdir.Name,
-											RootPath = isNUll(vsubdir.Properties["Path"].Value, string.Empty)
+											RootPath = ToStringOrDefault(vsubdir.Properties["Path"].Value, string.Empty)
 										});
 									}
 								}
