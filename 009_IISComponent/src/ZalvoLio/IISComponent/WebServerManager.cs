@@ -23,11 +23,11 @@ namespace ZalvoLio.IISComponent
         {
             // The IISADMIN service must exist; otherwise reading Status throws
             // InvalidOperationException.
-            ServiceController table = new ServiceController("IISADMIN");
-            if (table.Status == ServiceControllerStatus.Running)
+            ServiceController iisAdmin = new ServiceController("IISADMIN");
+            if (iisAdmin.Status == ServiceControllerStatus.Running)
             {
                 // Stop only asks for the stop and returns without waiting for the Stopped state.
-                table.Stop();
+                iisAdmin.Stop();
             }   
 
         }
@@ -37,11 +37,11 @@ namespace ZalvoLio.IISComponent
         /// </summary>
         public void Pause()
         {
-            ServiceController table = new ServiceController("IISADMIN");
-            if (table.Status == ServiceControllerStatus.Running)
+            ServiceController iisAdmin = new ServiceController("IISADMIN");
+            if (iisAdmin.Status == ServiceControllerStatus.Running)
             {
                 // Pause is requested only from Running; other states are ignored without an error.
-                table.Pause();
+                iisAdmin.Pause();
             }
         }
 
@@ -50,11 +50,11 @@ namespace ZalvoLio.IISComponent
         /// </summary>
         public void Continue()
         {
-            ServiceController table = new ServiceController("IISADMIN");
-            if (table.Status == ServiceControllerStatus.Paused)
+            ServiceController iisAdmin = new ServiceController("IISADMIN");
+            if (iisAdmin.Status == ServiceControllerStatus.Paused)
             {
                 // Continue acts only when the service is Paused.
-                table.Continue();
+                iisAdmin.Continue();
             }
         }
 
@@ -64,11 +64,11 @@ namespace ZalvoLio.IISComponent
         /// </summary>
         public void Start()
         {
-            ServiceController table = new ServiceController("IISADMIN");
-            if (table.Status == ServiceControllerStatus.Stopped)
+            ServiceController iisAdmin = new ServiceController("IISADMIN");
+            if (iisAdmin.Status == ServiceControllerStatus.Stopped)
             {
                 // Start acts only from Stopped, so a service in a pending state is left as it is.
-                table.Start();
+                iisAdmin.Start();
             }
         }
 
