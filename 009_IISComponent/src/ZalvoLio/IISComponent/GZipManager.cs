@@ -247,7 +247,7 @@ namespace ZalvoLio.IISComponent
                 // The same rule is added twice, once through AddAccessRule and once through
                 // ModifyAccessRule; nothing is written until SetAccessControl.
                 dSecurity.ModifyAccessRule(AccessControlModification.Add,
-                    (AccessRule)fsar, out isModified);
+                    fsar, out isModified);
                 df.SetAccessControl(dSecurity);
             }
         }
