@@ -319,7 +319,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
 
                 // The second sign-in period is offered only when the global start-time switch is
                 // on and the user's scheme defines WorkStartTime1. For example, with the switch on
-                // and WorkStartTime1 empty, the list holds SignInTime only.
+                // and WorkStartTime1 empty, the list holds WorkOn only.
                 if (attendconfig.IsWorkStartTime)
                 {
                     signintypelist.Add(WorkSignType.WorkOn);
