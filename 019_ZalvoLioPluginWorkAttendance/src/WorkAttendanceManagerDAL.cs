@@ -568,11 +568,10 @@ namespace ZalvoLio.Plugin.WorkAttendance
         /// <returns></returns>
         public DataTable SelectWorkAttendanceUser()
         {
-            string sql = string.Empty;
             // This method has no try/catch, so database errors reach the caller as thrown and are
             // neither logged nor wrapped. It returns raw coverage rows without any expansion to
             // employees.
-            sql = @"select  *  from T_ZalvoLioPliugin_WorkAttendanceSchemeCoUser ";
+            string sql = @"select  *  from T_ZalvoLioPliugin_WorkAttendanceSchemeCoUser ";
 
             using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
             {
