@@ -35,7 +35,6 @@ namespace ZalvoLio.Plugin.WorkAttendance
         public ListAndTotalCount<WorkErrandInfo> GetListData(WorkErrandFileter filter)
         {
 
-            DataTable list = new DataTable();
             // Widening the dates to whole days makes a range picked as single days include every
             // leg time inside them, e.g. 3rd to 5th becomes 3rd 00:00 to 5th late night.
             filter.WorkErrandStartTime = filter.WorkErrandStartTime == null ? null : (DateTime?)filter.WorkErrandStartTime.Value.ToMorning();
@@ -49,29 +48,29 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 {
                     case FlowType.Myself:
                         {
-                            List<WorkErrandInfo> infos1 = DAL.GetListMine(filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList();
+                            List<WorkErrandInfo> infos = DAL.GetListMine(filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList();
                             // TotalCount is read back from the filter after the query, so the list
                             // DAL methods are expected to write the total into the filter they
                             // receive.
-                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos1 };
+                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos };
                         }
                     case FlowType.Check:
                         {
-                            List<WorkErrandInfo> infos2 = DAL.GetListCheck(filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList(); ;
-                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos2 };
+                            List<WorkErrandInfo> infos = DAL.GetListCheck(filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList();
+                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos };
                         }
                     case FlowType.Sign:
                         {
-                            List<WorkErrandInfo> infos3 = DAL.GetListSign(filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList(); ;
-                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos3 };
+                            List<WorkErrandInfo> infos = DAL.GetListSign(filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList();
+                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos };
                         }
                     case FlowType.All:
                         {
                             // Only the All list passes the current user's TypeID to the query, so
                             // the other lists must take whatever scoping they need from the
                             // filter.
-                            List<WorkErrandInfo> infos4 = DAL.GetListAll(CurrentUserInfo.TypeID, filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList();
-                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos4 };
+                            List<WorkErrandInfo> infos = DAL.GetListAll(CurrentUserInfo.TypeID, filter).Rows.Cast<DataRow>().Select(row => new WorkErrandInfo(row)).ToList();
+                            return new ListAndTotalCount<WorkErrandInfo>() { TotalCount = filter.TotalCount, List = infos };
                         }
                 }
             }
@@ -86,8 +85,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
         {
             try
             {
-                FlowCoEmployeeManager FCobo = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo);
-                BasicObjectManagerDAL DALB = new BasicObjectManagerDAL();
+                FlowCoEmployeeManager flowCoEmployeeManager = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo);
+                BasicObjectManagerDAL basicObjectDal = new BasicObjectManagerDAL();
                 // Every saved errand is stamped with LeaveType 20000 whatever the caller sent, so
                 // a value set on workInfo before the call is overwritten.
                 workInfo.LeaveType = 20000;
@@ -145,7 +144,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     if (DAL.InsertWorkErrandInfo(workInfo, sbItems.ToString(), sbInterunitItems.ToString())=="0")
                     {
                         //保存出差的协办信息
-                        FCobo.RelationObject(relationInfo, workInfo.TypeId);
+                        flowCoEmployeeManager.RelationObject(relationInfo, workInfo.TypeId);
                         //保存出差行的协办人信息
                         if (itemids.Count > 0)
                         {
@@ -153,7 +152,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             {
                                 // Each fellow traveller is linked left-to-right from the errand to
                                 // its id, with the leg's RowIndex kept as the last argument.
-                                DALB.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, itemids[i], 0, "", rowids[i]);
+                                basicObjectDal.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, itemids[i], 0, "", rowids[i]);
                             }
                         }
                     }
@@ -166,15 +165,15 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     if (DAL.UpdateWorkErrandInfo(workInfo, sbItems.ToString(), sbInterunitItems.ToString())=="0")
                     {
                         //保存出差的协办信息
-                        FCobo.RelationObject(relationInfo, workInfo.TypeId);
+                        flowCoEmployeeManager.RelationObject(relationInfo, workInfo.TypeId);
 
                         //出差时调整，重新保存出差行的协办人信息
-                        DALB.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, CoObjectDirection.AToB);
+                        basicObjectDal.DeleteBatchCoObjectRelation(CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, CoObjectDirection.AToB);
                         if (itemids.Count > 0)
                         {
                             for (int i = 0; i < itemids.Count; i++)
                             {
-                                DALB.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, itemids[i], 0, "", rowids[i]);
+                                basicObjectDal.InsertCoObjectRelation(this.CurrentUserInfo.TypeID, CoObjectDirection.AToB, CrmBizObjectType.WorkErrand, workInfo.TypeId, CrmBizObjectType.Interunit, itemids[i], 0, "", rowids[i]);
                             }
                         }
                     }
@@ -225,20 +224,20 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     WorkErrandInfo wInfo = new WorkErrandInfo(dt.Rows[0]);
-                    DataTable dt1 = DAL.SelectWorkErrandItems(wInfo.TypeId);
+                    DataTable itemTable = DAL.SelectWorkErrandItems(wInfo.TypeId);
                     wInfo.Items = new List<WorkErrandItemInfo>();
                     // This runs one query per leg for its fellow travellers, so the number of
                     // queries grows with the number of legs.
-                    foreach (DataRow dr in dt1.Rows)
+                    foreach (DataRow dr in itemTable.Rows)
                     {
                         WorkErrandItemInfo wefInfo = new WorkErrandItemInfo(dr);
                         // ID.Value throws if a leg row has no ID; the exception is then wrapped as
                         // a ProgramException.
-                        DataTable dt2 = DAL.SelectWorkErrandItemsCoInterunitList(wefInfo.ID.Value);
+                        DataTable interunitTable = DAL.SelectWorkErrandItemsCoInterunitList(wefInfo.ID.Value);
                         wefInfo.Items = new List<WorkErrandItemCoInterunitInfo>();
-                        foreach (DataRow dr1 in dt2.Rows)
+                        foreach (DataRow interunitRow in interunitTable.Rows)
                         {
-                            wefInfo.Items.Add(new WorkErrandItemCoInterunitInfo(dr1));
+                            wefInfo.Items.Add(new WorkErrandItemCoInterunitInfo(interunitRow));
                         }
                         wInfo.Items.Add(wefInfo);
                     }
@@ -335,11 +334,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     if (wInfo.CheckStatus == CheckStateType.CheckPass)
                     {
                         List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
-                        List<FlowCoEmployeeInfo> singFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
+                        List<FlowCoEmployeeInfo> signFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
                         //-3.1: 审批人审批通过，所有审批人通过，发送消息给创建人和审批人，审批人（除了自己）
                         list.Clear();
                         list.Add(wInfo.CreateTypeId);
-                        // chkFeAll is iterated without a null check, unlike singFeAll below and
+                        // chkFeAll is iterated without a null check, unlike signFeAll below and
                         // the Cancel branch.
                         foreach (FlowCoEmployeeInfo cEm in chkFeAll)
                         {
@@ -348,9 +347,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
                                 list.Add(cEm.EmployeeTypeID);
                             }
                         }
-                        if (singFeAll != null && singFeAll.Count > 0)
+                        if (signFeAll != null && signFeAll.Count > 0)
                         {
-                            foreach (FlowCoEmployeeInfo cEm in singFeAll)
+                            foreach (FlowCoEmployeeInfo cEm in signFeAll)
                             {
                                 if (this.CurrentUserInfo.TypeID != cEm.EmployeeTypeID)
                                 {
@@ -366,7 +365,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             // The all-passed notice is sent as the administrator with a fixed
                             // sender id instead of the approving user; item keeps this sender for
                             // later sends in this call.
-                            item.SenderTypeID = "0000000000";
+                            item.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, fe.Opinion, true, fe.Remark, null).Errors);
 
                             //信息推送
@@ -383,9 +382,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         if (wInfo.SignType == Model.SignMethodType.Sequence)
                         {
                             list.Clear();
-                            // singFeAll is iterated without a null check here, so a null sign-off
+                            // signFeAll is iterated without a null check here, so a null sign-off
                             // list would throw.
-                            foreach (FlowCoEmployeeInfo cEm in singFeAll)
+                            foreach (FlowCoEmployeeInfo cEm in signFeAll)
                             {
                                 list.Add(cEm.EmployeeTypeID);
                             }
@@ -509,7 +508,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                     {
 
                         List<FlowCoEmployeeInfo> chkFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Check);
-                        List<FlowCoEmployeeInfo> singFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
+                        List<FlowCoEmployeeInfo> signFeAll = new FlowCoEmployeeManager(CrmBizObjectType.WorkErrand, CurrentUserInfo).GetList(fe.CoObjectID, FlowCoEmployeeType.Sign);
 
                         //-3.1: 审批人审批通过，所有审批人通过，发送消息给创建人和审批人（除了自己外）
                         list.Clear();
@@ -524,9 +523,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
                                 }
                             }
                         }
-                        if (singFeAll != null && singFeAll.Count > 0)
+                        if (signFeAll != null && signFeAll.Count > 0)
                         {
-                            foreach (FlowCoEmployeeInfo cEm in singFeAll)
+                            foreach (FlowCoEmployeeInfo cEm in signFeAll)
                             {
                                 if (this.CurrentUserInfo.TypeID != cEm.EmployeeTypeID)
                                 {
@@ -537,7 +536,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         if (list != null && list.Count > 0)
                         {
                             item.SenderName = "管理员";
-                            item.SenderTypeID = "0000000000";
+                            item.SenderTypeID = ConstDefined.AdminTypeID;
                             // The all-passed message passes lower-case "yes", unlike the "Yes"
                             // used in the same notice of the Yes branch.
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, item, list, CrmBizObjectType.WorkErrand, wInfo.Subject, "yes", true, fe.Remark, null).Errors);
@@ -555,9 +554,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         //-4._2:忽略，需要签收，给所有签收人发消息
                         if (wInfo.SignType == Model.SignMethodType.Sequence)
                         {
-                            if (singFeAll != null && singFeAll.Count > 0)
+                            if (signFeAll != null && signFeAll.Count > 0)
                             {
-                                foreach (FlowCoEmployeeInfo cEm in singFeAll)
+                                foreach (FlowCoEmployeeInfo cEm in signFeAll)
                                 {
                                     list.Add(cEm.EmployeeTypeID);
                                 }
