@@ -42,7 +42,6 @@ namespace ZalvoLio.Plugin.WorkAttendance
         /// <returns></returns>
         public ListAndTotalCount<WorkLeaveInfo> GetListData(WorkLeaveFileter filter)
         {
-            DataTable dt = new DataTable();
             //开始日期开始时间从0点开始
             filter.WorkLeaveStartTime = filter.WorkLeaveStartTime == null ? (DateTime?)null : filter.WorkLeaveStartTime.Value.ToMorning();
             //结束日期开始时间从23点59分59秒开始
@@ -59,25 +58,25 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = mines };
 
                     case FlowType.Check://我审批的  
-                        List<WorkLeaveInfo> Censors = DAL.GetListCheck(filter).Rows.Cast<DataRow>().Select(row =>
+                        List<WorkLeaveInfo> checks = DAL.GetListCheck(filter).Rows.Cast<DataRow>().Select(row =>
                         {
                             return new WorkLeaveInfo(row);
                         }).ToList();
-                        return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = Censors };
+                        return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = checks };
 
                     case FlowType.Sign://我签收的       
-                        List<WorkLeaveInfo> Signs = DAL.GetListSign(filter).Rows.Cast<DataRow>().Select(row =>
+                        List<WorkLeaveInfo> signs = DAL.GetListSign(filter).Rows.Cast<DataRow>().Select(row =>
                         {
                             return new WorkLeaveInfo(row);
                         }).ToList();
-                        return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = Signs };
+                        return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = signs };
 
                     case FlowType.All://全部的
-                        List<WorkLeaveInfo> appoints = DAL.GetListAll(CurrentUserInfo.TypeID, filter).Rows.Cast<DataRow>().Select(row =>
+                        List<WorkLeaveInfo> all = DAL.GetListAll(CurrentUserInfo.TypeID, filter).Rows.Cast<DataRow>().Select(row =>
                         {
                             return new WorkLeaveInfo(row);
                         }).ToList();
-                        return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = appoints };
+                        return new ListAndTotalCount<WorkLeaveInfo>() { TotalCount = filter.TotalCount, List = all };
 
                     default:
                         break;
@@ -229,11 +228,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         emps.Add(info.CreateTypeId);
                         //审批已经全部通过时消息发送者为系统
                         msgInfo.SenderName = "管理员";
-                        msgInfo.SenderTypeID = "0000000000";
+                        msgInfo.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                         msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msgInfo, emps, CrmBizObjectType.WorkLeave, info.CreateName + "的请假", fe.Opinion, true, fe.Remark).Errors);
                         if (wxmessageinfo != null)
                         {
-                            wxmessageinfo.messagecontent = string.Format("请假已全部审批通过");
+                            wxmessageinfo.messagecontent = "请假已全部审批通过";
                             wxmessageinfo.Title = "请假审批结果";
                             wxmessageinfo.toUser = emps;
                             msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
@@ -299,11 +298,11 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         emps.Clear();
                         emps.Add(info.CreateTypeId);
                         msgInfo.SenderName = "管理员";
-                        msgInfo.SenderTypeID = "0000000000";
+                        msgInfo.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                         msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(this.CurrentUserInfo, msgInfo, emps, CrmBizObjectType.WorkLeave, info.CreateName + "的请假", "yes", true, fe.Remark).Errors);
                         if (wxmessageinfo != null)
                         {
-                            wxmessageinfo.messagecontent = string.Format("请假已全部审批通过");
+                            wxmessageinfo.messagecontent = "请假已全部审批通过";
                             wxmessageinfo.Title = "请假审批结果";
                             wxmessageinfo.toUser = emps;
                             msgResult.Errors.AddRange(CRMWeixinAppManager.Instance.SendAppGraphicMessage(wxmessageinfo));
@@ -460,9 +459,9 @@ namespace ZalvoLio.Plugin.WorkAttendance
         {
             try
             {
-                AnnexManager attacManager = new AnnexManager(this.CurrentUserInfo);
+                AnnexManager annexManager = new AnnexManager(this.CurrentUserInfo);
                 DAL.DeleteWorkLeaveInfo(typeId);
-                attacManager.DelAll(CrmBizObjectType.WorkLeave, typeId);
+                annexManager.DelAll(CrmBizObjectType.WorkLeave, typeId);
             }
             catch (CrmCustomException)
             {
@@ -505,7 +504,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
             try
             {
                 StringBuilder builder = new StringBuilder();
-                builder.AppendFormat("DELETE FROM T_ZalvoLioPliugin_NoAttendanceUser");
+                builder.Append("DELETE FROM T_ZalvoLioPliugin_NoAttendanceUser");
                 if (!string.IsNullOrWhiteSpace(employeeList))
                 {
                     builder.AppendFormat(" INSERT INTO T_ZalvoLioPliugin_NoAttendanceUser SELECT a AS AttendanceUser,1 as AttendanceType FROM dbo.f_split('{0}',',') ", employeeList.Replace("'", "''"));
