@@ -39,7 +39,6 @@ namespace ZalvoLio.Plugin.WorkAttendance
         /// <returns></returns>
         public ListAndTotalCount<WorkOutInfo> GetListData(WorkOutFileter filter)
         {
-            DataTable table = new DataTable();
             // Null bounds stay null and are not converted. Only a supplied start date goes through
             // ToMorning and only a supplied end date through ToLateNight, before the flow type is
             // checked.
@@ -104,8 +103,8 @@ namespace ZalvoLio.Plugin.WorkAttendance
                 {
                     // New records always start unchecked and unsigned, and the creator is the
                     // current user.
-                    workInfo.CheckStatus = 0;
-                    workInfo.SignStatus = 0;
+                    workInfo.CheckStatus = CheckStateType.CheckBefore;
+                    workInfo.SignStatus = SignStateType.SignBefore;
                     workInfo.CreateTypeId = CurrentUserInfo.TypeID;
                     // Approvers, signers and participants are written only when the insert returns
                     // "0". Any other result leaves the record without relations and raises no
@@ -293,7 +292,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                             // The sign requests sent later in this branch use the same object, so
                             // they also go out under that sender.
                             messageInfo.SenderName = "管理员";//获取发送消息系统管理员名称与类型id
-                            messageInfo.SenderTypeID = "0000000000";
+                            messageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                             msgResult.Errors.AddRange(MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, messageInfo, typeIds, CrmBizObjectType.WorkOut, workInfo.Subject, fe.Opinion, true, fe.Remark, null).Errors);//发消息
 
                             if (wxmessageinfo != null)
@@ -453,7 +452,7 @@ namespace ZalvoLio.Plugin.WorkAttendance
                         if (typeIds != null && typeIds.Count > 0)
                         {
                             messageInfo.SenderName = "管理员";//获取发送消息系统管理员名称与类型id
-                            messageInfo.SenderTypeID = "0000000000";
+                            messageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                             // The completion summary passes the literal "yes" instead of
                             // fe.Opinion. This makes the notice read as a final approval even
                             // though the step that completed it was an ignore.
