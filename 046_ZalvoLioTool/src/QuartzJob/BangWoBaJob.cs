@@ -192,7 +192,7 @@ namespace ZalvoLio.Tool.QuartzJob
             {
                 // These defaults are returned when the remote servicer has no mapped employee, or
                 // when the employee's department join finds nothing.
-                executeTypeId = "0000000000";
+                executeTypeId = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                 department = "001";
                 string StepSql = @"SELECT a.EmployeeTypeID,b.Name as EmployeeName,c.TypeID AS Department,c.Name AS DepartmentName FROM dbo.T_ZalvoLioPlugin_HelpMe_KFList AS a
                                 INNER JOIN dbo.CRM_Employee AS b ON a.EmployeeTypeID = b.TypeID
@@ -376,7 +376,7 @@ namespace ZalvoLio.Tool.QuartzJob
 
                 // A serial number is drawn before the insert. If the insert later fails, that
                 // number is still consumed by the procedure that issued it.
-                string serialNumber = SelectSerialNumberTypeId(db, "Service", "0000000000");
+                string serialNumber = SelectSerialNumberTypeId(db, "Service", ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                 string style = ""; int userTempleteId = 0;
                 SelectServiceStyleUseTempleateId(db, out style, out userTempleteId);
                 string handelStyleName = GetHandelName(info.stat);
@@ -601,12 +601,12 @@ namespace ZalvoLio.Tool.QuartzJob
                     {
                         db.AddInParameter(Command, "@CoObject", DbType.String, "Service");
                         db.AddInParameter(Command, "@CoObjectTypeId", DbType.String, typeId);
-                        object feeIdOjb = db.ExecuteScalar(Command);
+                        object feeIdObj = db.ExecuteScalar(Command);
                         // Only the first fee row tied to this service is used. A missing or empty
                         // result leaves feeId at 0, which means no fee exists yet.
-                        if(feeIdOjb != null && !string.IsNullOrWhiteSpace(feeIdOjb.ToString()))
+                        if(feeIdObj != null && !string.IsNullOrWhiteSpace(feeIdObj.ToString()))
                         {
-                            feeId = Convert.ToInt32(feeIdOjb.ToString());
+                            feeId = Convert.ToInt32(feeIdObj.ToString());
                         }
                     }
                     // An existing fee has its header updated, its items deleted and one item
@@ -813,7 +813,7 @@ namespace ZalvoLio.Tool.QuartzJob
                 else
                 {
                     // With no configured rows at all, both roles fall back to the id "0000000000".
-                    checker = signer = "0000000000";
+                    checker = signer = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                 }
             }
         }
@@ -923,10 +923,10 @@ namespace ZalvoLio.Tool.QuartzJob
                         }
                     }
                     db.ExecuteNonQuery(Command);
-                    int retularValue = Convert.ToInt32(db.GetParameterValue(Command, "@RETURN_VALUE"));
+                    int returnValue = Convert.ToInt32(db.GetParameterValue(Command, "@RETURN_VALUE"));
                     // A return value of 0 is success and yields the new node's TypeID. Any other
                     // value yields an empty string instead of an exception.
-                    if (retularValue == 0)
+                    if (returnValue == 0)
                     {
                         string q = db.GetParameterValue(Command, "@TypeID").ToString();
                         return q;
