@@ -229,7 +229,7 @@ namespace ZalvoLio.PubBusiness.Configuration
         {
             try
             {
-                var dt_old = new DataTable();
+                DataTable dt_old;
                 // A null or empty parameter name is ignored silently.
                 if (string.IsNullOrEmpty(parameter)) return;
 

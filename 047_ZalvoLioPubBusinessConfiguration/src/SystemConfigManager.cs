@@ -81,8 +81,6 @@ namespace ZalvoLio.PubBusiness.Configuration
             {
                 object deleteObject;
                 _cache.TryRemove(key, out deleteObject);
-
-                deleteObject = null;
             }
         }
 
