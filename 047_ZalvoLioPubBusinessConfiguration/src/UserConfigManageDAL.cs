@@ -187,7 +187,7 @@ namespace ZalvoLio.PubBusiness.Configuration
         {
             try
             {
-                var dataSet = new DataSet();
+                DataSet dataSet;
                 StringBuilder sbSQL = new StringBuilder();
                 for (int i = 0; i < objs.Length; i++)
                 {
