@@ -224,16 +224,16 @@ namespace AutoUpLogic
         /// 升级推送文件查询
         /// </summary>
         /// <param name="com"></param>
-        /// <param name="sql0"></param>
+        /// <param name="sql"></param>
         /// <returns></returns>
-        private static DataTable QuerySqlCommand(SqlCommand com, string sql0)
+        private static DataTable QuerySqlCommand(SqlCommand com, string sql)
         {
-            DataSet dt = new DataSet();
-            com.CommandText = sql0;
-            SqlDataAdapter ad0 = new SqlDataAdapter(com);
-            ad0.Fill(dt);
-            DataTable myDt0 = dt.Tables[0];
-            return myDt0;
+            DataSet ds = new DataSet();
+            com.CommandText = sql;
+            SqlDataAdapter adapter = new SqlDataAdapter(com);
+            adapter.Fill(ds);
+            DataTable table = ds.Tables[0];
+            return table;
         }
 
 
@@ -278,7 +278,6 @@ namespace AutoUpLogic
             try
             {
                 ZipFile zipFile = new ZipFile(InstallInfo.PackZipFile);
-                int ziplength = (int)zipFile.Count;
                 zipFile.Close();
 
                 #region 写入更新日志
