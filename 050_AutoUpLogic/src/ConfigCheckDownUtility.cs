@@ -485,18 +485,18 @@ namespace AutoUpLogic
                                 packver = 0;
                             }
                             //判断是否开启补丁包
-                            int count1 = localVers.Where(w => Compar(Convert.ToDecimal(verNode.Attributes["ver"].Value), w)).Count();
-                            int count2 = localVers.Where(w => Equ(Convert.ToDecimal(verNode.Attributes["ver"].Value), w)).Count();
+                            int newerVerCount = localVers.Where(w => IsGreater(Convert.ToDecimal(verNode.Attributes["ver"].Value), w)).Count();
+                            int sameVerCount = localVers.Where(w => IsEqual(Convert.ToDecimal(verNode.Attributes["ver"].Value), w)).Count();
                             //packver较大的包
 
-                            int count3 = localPackVers.Where(w => Compar(packver, Convert.ToDecimal(w))).Count();
+                            int newerPackCount = localPackVers.Where(w => IsGreater(packver, w)).Count();
                             //packver相等的包
-                            int count4 = localPackVers.Where(w => Equ(packver, Convert.ToDecimal(w))).Count();
+                            int samePackCount = localPackVers.Where(w => IsEqual(packver, w)).Count();
                             //升级组合
                             //验证低级版本 LevelupNeedVer=0表示可以直接升级
-                            int count5 = localVers.Where(w => Compar(w, Convert.ToDecimal(verNode.Attributes["LevelupNeedVer"] == null ? "0" : verNode.Attributes["LevelupNeedVer"].Value))).Count();
-                            int count6 = localVers.Where(w => Equ(w, Convert.ToDecimal(verNode.Attributes["LevelupNeedVer"] == null ? "0" : verNode.Attributes["LevelupNeedVer"].Value))).Count();
-                            if ((count1 > 0 && (count5 > 0 || count6 > 0)) || (count2 > 0 && (count3 > 0 || count4 > 0)))
+                            int aboveNeedVerCount = localVers.Where(w => IsGreater(w, Convert.ToDecimal(verNode.Attributes["LevelupNeedVer"] == null ? "0" : verNode.Attributes["LevelupNeedVer"].Value))).Count();
+                            int atNeedVerCount = localVers.Where(w => IsEqual(w, Convert.ToDecimal(verNode.Attributes["LevelupNeedVer"] == null ? "0" : verNode.Attributes["LevelupNeedVer"].Value))).Count();
+                            if ((newerVerCount > 0 && (aboveNeedVerCount > 0 || atNeedVerCount > 0)) || (sameVerCount > 0 && (newerPackCount > 0 || samePackCount > 0)))
                             {
                                 var version = new CrmAppInfo
                                 {
@@ -521,11 +521,11 @@ namespace AutoUpLogic
                 }
             }
         }
-        private bool Compar(decimal val1, decimal val2)
+        private bool IsGreater(decimal val1, decimal val2)
         {        
             return val1 > val2;
         }
-        private bool Equ(decimal val1, decimal val2)
+        private bool IsEqual(decimal val1, decimal val2)
         {
             return val1 == val2;
         }
@@ -537,7 +537,7 @@ namespace AutoUpLogic
             try
             {
                 string sqlClrType = Environment.Is64BitOperatingSystem ? "64" : "86";
-                string msxml = string.Format("dbserver/SQL2008R2FunctionPack/msxml6_x86.msi");
+                string msxml = "dbserver/SQL2008R2FunctionPack/msxml6_x86.msi";
                 string sqlncli = string.Format("dbserver/SQL2008R2FunctionPack/x{0}/sqlncli_x{0}.msi", sqlClrType);
                 string SQLSysClrTypes = string.Format("dbserver/SQL2008R2FunctionPack/x{0}/SQLSysClrTypes_x{0}.msi", sqlClrType);
                 string SharedManagementObjects = string.Format("dbserver/SQL2008R2FunctionPack/x{0}/SharedManagementObjects_x{0}.msi", sqlClrType);
