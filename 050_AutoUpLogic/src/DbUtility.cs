@@ -31,19 +31,19 @@ namespace AutoUpLogic
                 }
                 else
                 {
-                    string[] pp = con.Split(';');
-                    for (int i = 0; i < pp.Length; i++)
+                    string[] parts = con.Split(';');
+                    for (int i = 0; i < parts.Length; i++)
                     {
-                        if (pp[i].IndexOf("ConnectTimeout") >= 0 || pp[i].IndexOf("Timeout") >= 0)
+                        if (parts[i].IndexOf("ConnectTimeout") >= 0 || parts[i].IndexOf("Timeout") >= 0)
                         {
-                            string[] aa = pp[i].Split('=');
-                            if (aa.Length == 2)
-                                aa[1] = "5";
-                            pp[i] = string.Join("=", aa);
+                            string[] pair = parts[i].Split('=');
+                            if (pair.Length == 2)
+                                pair[1] = "5";
+                            parts[i] = string.Join("=", pair);
                             break;
                         }
                     }
-                    con = string.Join(";", pp);
+                    con = string.Join(";", parts);
                 }
                 return con;
             }

@@ -31,19 +31,19 @@ namespace ZalvoLio.Tool.IntallLogic
                 }
                 else
                 {
-                    string[] arg = conn.Split(new char[] { ';' });
-                    for (int i = 0; i < arg.Length; i++)
+                    string[] parts = conn.Split(new char[] { ';' });
+                    for (int i = 0; i < parts.Length; i++)
                     {
-                        if (arg[i].IndexOf("ConnectTimeout") >= 0 || arg[i].IndexOf("Timeout") >= 0)
+                        if (parts[i].IndexOf("ConnectTimeout") >= 0 || parts[i].IndexOf("Timeout") >= 0)
                         {
-                            string[] v = arg[i].Split(new char[] { '=' });
-                            if (v.Length == 2)
-                                v[1] = "5";
-                            arg[i] = string.Join("=", v);
+                            string[] pair = parts[i].Split(new char[] { '=' });
+                            if (pair.Length == 2)
+                                pair[1] = "5";
+                            parts[i] = string.Join("=", pair);
                             break;
                         }
                     }
-                    conn = string.Join(";", arg);
+                    conn = string.Join(";", parts);
                 }
                
                 return conn;
