@@ -92,18 +92,18 @@ namespace AutoUpLogic
             // Windows folder.
             manager.AddWildcardMapFilter(webSiteID, m.WebSiteName, isapiPath, false);
 
-            string exeName = "ASP.NET v4.0.30319";
+            string serviceExtName = "ASP.NET v4.0.30319";
             ZalvoLio.IISComponent.WebServiceExtManager ext = new ZalvoLio.IISComponent.WebServiceExtManager();
             // Existence is tested by DLL path, but Enable is called with the extension name, so
             // both must refer to the same entry.
             if (ext.IsExist(isapiPath))
             {
-                ext.Enable(exeName);
+                ext.Enable(serviceExtName);
 
             }
             else
             {
-                ext.Add(exeName, exeName, isapiPath, false, true);
+                ext.Add(serviceExtName, serviceExtName, isapiPath, false, true);
 
             }
 
@@ -289,13 +289,13 @@ namespace AutoUpLogic
         {
             ServerManager serverManager = new ServerManager();
             ApplicationPool appPool = null;
-            foreach (var app in serverManager.ApplicationPools)
+            foreach (var pool in serverManager.ApplicationPools)
             {
                 // Pool names match case-insensitively, and an existing pool is reused rather than
                 // duplicated.
-                if (app.Name.ToLower() == poolName.ToLower())
+                if (pool.Name.ToLower() == poolName.ToLower())
                 {
-                    appPool = app;
+                    appPool = pool;
                     break;
                 }
             }
