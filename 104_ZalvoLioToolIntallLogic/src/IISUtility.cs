@@ -64,16 +64,16 @@ namespace ZalvoLio.Tool.IntallLogic
             };
             //虚拟目录的映射类型(没有研究)
             string isapipath = Path.Combine(Environment.GetFolderPath(System.Environment.SpecialFolder.Windows), @"microsoft.net\framework\v4.0.30319\aspnet_isapi.dll");
-            int vid = manager.Create(virtualInfo);
+            manager.Create(virtualInfo);
 
             manager.AddWildcardMapFilter(siteID, csi.WebSiteName, isapipath, false);
 
             string serviceExtName = "ASP.NET v4.0.30319";
-            WebServiceExtManager weservicemanagr = new WebServiceExtManager();
-            if (weservicemanagr.IsExist(isapipath))
-                weservicemanagr.Enable(serviceExtName);
+            WebServiceExtManager webServiceExtManager = new WebServiceExtManager();
+            if (webServiceExtManager.IsExist(isapipath))
+                webServiceExtManager.Enable(serviceExtName);
             else
-                weservicemanagr.Add(serviceExtName, serviceExtName, isapipath, false, true);
+                webServiceExtManager.Add(serviceExtName, serviceExtName, isapipath, false, true);
             //创建完 以后  将这个web站点的GZip压缩属性设置可用
             new GZipManager().Enable(new GZipConfigInfo());              
             csi.WebUrl = string.Format("http://{0}{1}/{2}",ip,(siteport==-1||siteport==80?"":":" + siteport ),csi.WebSiteName);            
