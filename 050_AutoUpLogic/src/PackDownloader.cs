@@ -64,15 +64,15 @@ namespace AutoUpLogic
             long readLen = 0;
             if (totalLen == 0) return null;
             long startPos = 0;
-            Stream iStream = null;
-            Stream oStream = null;
+            Stream fileStream = null;
+            Stream contentStream = null;
             if (File.Exists(savefile))
             {
-                iStream = File.OpenWrite(savefile);
-                startPos = readLen = iStream.Length;
+                fileStream = File.OpenWrite(savefile);
+                startPos = readLen = fileStream.Length;
                 if (readLen == totalLen)
                 {
-                    iStream.Close();
+                    fileStream.Close();
                     if (callBack != null)
                     {
                         callBack(totalLen, totalLen);
@@ -84,17 +84,17 @@ namespace AutoUpLogic
                         LocalFile = savefile
                     };
                 }
-                iStream.Seek(startPos, SeekOrigin.Current);
+                fileStream.Seek(startPos, SeekOrigin.Current);
             }
             else
             {
-                string floder = Path.GetDirectoryName(savefile);
-                if (!Directory.Exists(floder))
+                string folder = Path.GetDirectoryName(savefile);
+                if (!Directory.Exists(folder))
                 {
-                    System.IO.Directory.CreateDirectory(floder);
+                    System.IO.Directory.CreateDirectory(folder);
 
                 }
-                iStream = new FileStream(savefile, FileMode.Create);
+                fileStream = new FileStream(savefile, FileMode.Create);
                 startPos = 0;
                 readLen = 0;
             }
@@ -105,20 +105,20 @@ namespace AutoUpLogic
                 {
                     webReq.AddRange((int)startPos);
                 }
-                oStream = webReq.GetResponse().GetResponseStream();
+                contentStream = webReq.GetResponse().GetResponseStream();
                 byte[] bytes = new byte[1024];
                 int n = 0;
 
-                n = oStream.Read(bytes, 0, 1024);
+                n = contentStream.Read(bytes, 0, 1024);
                 while (n > 0 && !_suspend)
                 {
                     readLen += n;
-                    iStream.Write(bytes, 0, n);
+                    fileStream.Write(bytes, 0, n);
                     if (callBack != null)
                     {
                         callBack(totalLen, readLen);
                     }
-                    n = oStream.Read(bytes, 0, 1024);
+                    n = contentStream.Read(bytes, 0, 1024);
                 }
             }
             catch (Exception exp)
@@ -127,16 +127,16 @@ namespace AutoUpLogic
             }
             finally
             {
-                if (iStream != null)
+                if (fileStream != null)
                 {
-                    iStream.Close();
-                    iStream.Dispose();
-                    iStream = null;
+                    fileStream.Close();
+                    fileStream.Dispose();
+                    fileStream = null;
                 }
-                if (oStream != null)
+                if (contentStream != null)
                 {
-                    oStream.Close();
-                    oStream.Dispose();
+                    contentStream.Close();
+                    contentStream.Dispose();
                 }
             }
             return new DownloadResult
