@@ -159,7 +159,7 @@ namespace ZalvoLio.Tool.IntallLogic
                 if (contentStream != null)
                 {
                     contentStream.Close();
-                    contentStream.Dispose(); ;
+                    contentStream.Dispose();
                 }
             }
 
