@@ -120,11 +120,11 @@ namespace ZalvoLio.Tool.QuartzJob
                                                         ");
                 // Only the value 1 counts as "already converted"; any other result, including a
                 // scalar of 0, triggers the conversion below. The log text maps true to "no
-                // conversion needed", so the name does not mean a message can be sent.
-                bool cansend = Convert.ToInt32(sqlDb.ExecuteScalar(dc6)) == 1;
-                CrmLogger.Write(string.Format("{0}检查是否需要将联系人生日从阴历转成当年的阳历结束，检查结果：" + (cansend ? "不需要转换" : "需要转换"), ctx.Job));
+                // conversion needed".
+                bool alreadyConverted = Convert.ToInt32(sqlDb.ExecuteScalar(dc6)) == 1;
+                CrmLogger.Write(string.Format("{0}检查是否需要将联系人生日从阴历转成当年的阳历结束，检查结果：" + (alreadyConverted ? "不需要转换" : "需要转换"), ctx.Job));
 
-                if (!cansend)
+                if (!alreadyConverted)
                 {
                     CrmLogger.Write(string.Format("{0}当年生日从阴历转成当年的阳历开始", ctx.Job));
                     //处理联系人生日
