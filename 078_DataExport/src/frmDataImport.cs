@@ -414,26 +414,26 @@ namespace DataExport {
             // with a separate query inside the same transaction, so a row it just inserted can be
             // seen.
             db.ExecuteNonQuery(Classificationcmd, tran);
-            DbCommand cmd_1;
+            DbCommand idCmd;
             object obj;
             if (coType.Contains("intclassification") || coType.Contains("InterunitExpField1")) {
                 // The table name comes from coType with "int" and "chv" removed. For example,
                 // "intclassification3" maps to CRM_Interunitclassification3, and the match is
                 // limited to the template of the chosen style.
                 string strSql = "select  top 1 ID from CRM_Interunit" + coType.Replace("int", "").Replace("chv", "") + " where Name=@name and CoTempletID=(select UsetempletID from CRM_InterunitStyle where TypeID=@style)";
-                cmd_1 = db.GetSqlStringCommand(strSql);
+                idCmd = db.GetSqlStringCommand(strSql);
             } else {
                 // Any other coType is looked up in the link-man classification table by name
                 // alone.
-                cmd_1 = db.GetSqlStringCommand("select top 1 ID from CRM_LinkManClassification1 where Name=@name");
+                idCmd = db.GetSqlStringCommand("select top 1 ID from CRM_LinkManClassification1 where Name=@name");
             }
             if (coType.Contains("intclassification") || coType.Contains("InterunitExpField1")) {
-                db.AddInParameter(cmd_1, "name", DbType.String, tempValue);
-                db.AddInParameter(cmd_1, "style", DbType.String, setting.Style);
+                db.AddInParameter(idCmd, "name", DbType.String, tempValue);
+                db.AddInParameter(idCmd, "style", DbType.String, setting.Style);
             } else {
-                db.AddInParameter(cmd_1, "name", DbType.String, tempValue);
+                db.AddInParameter(idCmd, "name", DbType.String, tempValue);
             }
-            obj = db.ExecuteScalar(cmd_1, tran);
+            obj = db.ExecuteScalar(idCmd, tran);
             if (obj != null && obj != DBNull.Value) {
                 DataID = Convert.ToInt32(obj);
             } else {
