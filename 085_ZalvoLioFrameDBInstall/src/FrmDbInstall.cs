@@ -124,8 +124,8 @@ namespace ZalvoLio.Frame.DBInstall
 			{
 				DirectorySecurity dirSecurity = dInfo.GetAccessControl();
 				//此处选择民工帐户更灵活，不用指定具体到某个几算机账户和管理员账户
-				FileSystemAccessRule acessEveryOne = new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
-				dirSecurity.AddAccessRule(acessEveryOne);
+				FileSystemAccessRule accessEveryone = new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
+				dirSecurity.AddAccessRule(accessEveryone);
 
 				dInfo.SetAccessControl(dirSecurity); //向某个目录应用安全策略
 			}
@@ -142,16 +142,16 @@ namespace ZalvoLio.Frame.DBInstall
 		/// </summary>
 		private void FrmRestore_Load(object sender, EventArgs e)
 		{
-			SMOHelper m_RestoreCls = new SMOHelper(m_Server, m_User, m_Password, false);
+			SMOHelper restoreHelper = new SMOHelper(m_Server, m_User, m_Password, false);
 			try
 			{
-				m_RestoreCls.Connect();
-				if (m_RestoreCls.CheckDatabaseExists(m_DBName))
+				restoreHelper.Connect();
+				if (restoreHelper.CheckDatabaseExists(m_DBName))
 				{
 					//数据库已经存在，不进行数据库安装
 					ErrExist(100, "指定的数据库名称已经存在，请重新输入!");
 				}
-				m_RestoreCls.RestoreDB(m_DBName, bakFileName, m_DbPath);
+				restoreHelper.RestoreDB(m_DBName, bakFileName, m_DbPath);
 
 				//生成connStr文件
 				Setting setting = new Setting();
