@@ -329,39 +329,39 @@ namespace ZalvoLio.Tool.QuartzJob
                     throw new Exception("没有指定邮件的接收者。");
                 }
 
-                Mail_Message mTest = new Mail_Message();
-                mTest.Subject = par.Subject;
-                mTest.MimeVersion = "1.0";
-                mTest.MessageID = MIME_Utils.CreateMessageID();
-                mTest.Date = DateTime.Now;
-                mTest.From = new Mail_t_MailboxList();
-                mTest.From.Add(new Mail_t_Mailbox(par.EmployeeName, par.EmailAddress));
-                mTest.To = new Mail_t_AddressList();
+                Mail_Message mailMessage = new Mail_Message();
+                mailMessage.Subject = par.Subject;
+                mailMessage.MimeVersion = "1.0";
+                mailMessage.MessageID = MIME_Utils.CreateMessageID();
+                mailMessage.Date = DateTime.Now;
+                mailMessage.From = new Mail_t_MailboxList();
+                mailMessage.From.Add(new Mail_t_Mailbox(par.EmployeeName, par.EmailAddress));
+                mailMessage.To = new Mail_t_AddressList();
                 foreach (string m in ToAddress)
                 {
-                    mTest.To.Add(new Mail_t_Mailbox(null, m));
+                    mailMessage.To.Add(new Mail_t_Mailbox(null, m));
                 }
 
                 if (CcList.Count > 0)
                 {
-                    mTest.Cc = new Mail_t_AddressList();
+                    mailMessage.Cc = new Mail_t_AddressList();
                     foreach (string m in CcList)
                     {
-                        mTest.Cc.Add(new Mail_t_Mailbox(null, m));
+                        mailMessage.Cc.Add(new Mail_t_Mailbox(null, m));
                     }
                 }
 
                 if (BcList.Count > 0)
                 {
-                    mTest.Bcc = new Mail_t_AddressList();
+                    mailMessage.Bcc = new Mail_t_AddressList();
                     foreach (string m in BcList)
                     {
-                        mTest.Bcc.Add(new Mail_t_Mailbox(null, m));
+                        mailMessage.Bcc.Add(new Mail_t_Mailbox(null, m));
                     }
                 }
 
                 MIME_b_MultipartMixed mixed = new MIME_b_MultipartMixed(new MIME_h_ContentType(MIME_MediaTypes.Multipart.mixed) { Param_Boundary = Guid.NewGuid().ToString().Replace('-', '.') });
-                mTest.Body = mixed;
+                mailMessage.Body = mixed;
 
                 //提取富文本中的图片
                 Regex regImg = new Regex(ImageReg);
@@ -458,8 +458,8 @@ namespace ZalvoLio.Tool.QuartzJob
                     }
                 }
                 MemoryStream ms = new MemoryStream();
-                mTest.Bcc = null;
-                mTest.ToStream(ms, new MIME_Encoding_EncodedWord(MIME_EncodedWordEncoding.Q, Encoding.UTF8), Encoding.UTF8);
+                mailMessage.Bcc = null;
+                mailMessage.ToStream(ms, new MIME_Encoding_EncodedWord(MIME_EncodedWordEncoding.Q, Encoding.UTF8), Encoding.UTF8);
                 ms.Position = 0;
                 mail.EhloHelo(par.SMTPServer);
                 if (!mail.IsSecureConnection && mail.EsmtpFeatures != null && mail.EsmtpFeatures.Any(f => string.Equals(f, "STARTTLS", StringComparison.OrdinalIgnoreCase)))
@@ -472,14 +472,14 @@ namespace ZalvoLio.Tool.QuartzJob
                     mail.Auth(mail.AuthGetStrongestMethod(par.AuthUuserName, par.AuthPwd));
                 }
 
-                mail.MailFrom(mTest.From[0].Address, ms.Length);
-                foreach (Mail_t_Address a in mTest.To)
+                mail.MailFrom(mailMessage.From[0].Address, ms.Length);
+                foreach (Mail_t_Address a in mailMessage.To)
                 {
                     mail.RcptTo(((Mail_t_Mailbox)a).Address);
                 }
-                if (mTest.Cc != null)
+                if (mailMessage.Cc != null)
                 {
-                    foreach (Mail_t_Address a in mTest.Cc)
+                    foreach (Mail_t_Address a in mailMessage.Cc)
                     {
                         mail.RcptTo(((Mail_t_Mailbox)a).Address);
                     }
@@ -531,7 +531,7 @@ namespace ZalvoLio.Tool.QuartzJob
                         case (int)ZalvoLio.Frame.BehindTask.BehindTaskType.MailSendTask:// 发送计划任务
                         case (int)ZalvoLio.Frame.BehindTask.BehindTaskType.MailSendFire:// 发送立即邮件
                             {
-                                MailSendParameter sendPar = new MailSendParameter(row, taskAction == 3 ? true : false);
+                                MailSendParameter sendPar = new MailSendParameter(row, taskAction == 3);
                                 EmailID = sendPar.EmailID;
                                 SendEmail(Db, sendPar, ref ErrMsg, out ErrCode);
                                 break;
