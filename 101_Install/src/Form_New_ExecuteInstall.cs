@@ -21,7 +21,6 @@ namespace Install {
 		private void b_work_DoWork( object sender, DoWorkEventArgs e )
 		{
 			BackgroundWorker work = ( BackgroundWorker )sender;
-			string[] args = ( string[] )e.Argument;
 			if( !File.Exists( InstallInfo.PackZipFile ) )
 				throw new Exception( string.Format( "无法找到“{0}”的程序包。", InstallInfo.App ) );
 
@@ -44,17 +43,17 @@ namespace Install {
 
 			// 如果是覆盖安装，写入安装日志
 			if( InstallInfo.isUpgrade ) {
-				TextWriter release_config = new StreamWriter(Path.Combine(InstallInfo.Target.InstallPath, "WebRoot", "bin", "installlog.txt"));
+				TextWriter installLog = new StreamWriter(Path.Combine(InstallInfo.Target.InstallPath, "WebRoot", "bin", "installlog.txt"));
 				try {
-					release_config.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
-					release_config.Close();
+					installLog.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm"));
+					installLog.Close();
 				} catch(Exception ex) {
 					Console.Write(ex.Message);
 				}
 			}
 
             // 解压文件
-            ZipInputStream s = new ZipInputStream( File.Open(InstallInfo.PackZipFile,FileMode.Open) );
+            ZipInputStream zipStream = new ZipInputStream( File.Open(InstallInfo.PackZipFile,FileMode.Open) );
 			try {
 				string dbbak = Path.Combine(InstallInfo.Target.InstallPath, "DataBase", "zalvolio.bak").ToLower();
 				string setupconfig = Path.Combine(InstallInfo.Target.InstallPath, "webroot", "setup.config").ToLower();
@@ -72,7 +71,7 @@ namespace Install {
 				// 逐个解压
 				float writeFileCount = 0;
 				ZipEntry entry;
-				while((entry = s.GetNextEntry()) != null ) {
+				while((entry = zipStream.GetNextEntry()) != null ) {
 
 					writeFileCount++;
 					// 确保文件名是合法的
@@ -125,7 +124,7 @@ namespace Install {
                         }
                         using (FileStream file = new FileStream(outDirFile, FileMode.OpenOrCreate))
                         {
-                            s.CopyTo(file);
+                            zipStream.CopyTo(file);
                         }
                     }
                     catch (Exception ex)
@@ -135,7 +134,7 @@ namespace Install {
 
 				}
 			} finally {
-				s.Close();
+				zipStream.Close();
 			}
 
 			{
