@@ -253,7 +253,6 @@ namespace ZalvoLio.Tool.IntallLogic
             //拷贝新文件
             CrmLogger.Write(string.Format("安装目录{0}拷贝文件", m_installdir));
             ZipFile zipfile = new ZipFile(InstallInfo.PackZipFile);
-            int n = (int)zipfile.Count;
             zipfile.Close();
 
             string dbbackfile = Path.Combine(InstallInfo.Target.InstallPath, "DataBase", "zalvolio.bak").ToLower();
@@ -361,10 +360,10 @@ namespace ZalvoLio.Tool.IntallLogic
         {
             if (System.IO.File.Exists(fileName))
             {
-                DirectoryInfo direInfo = new DirectoryInfo(Path.GetDirectoryName(fileName));
-                if ((direInfo.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                DirectoryInfo dirInfo = new DirectoryInfo(Path.GetDirectoryName(fileName));
+                if ((dirInfo.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                 {
-                    direInfo.Attributes = direInfo.Attributes ^ FileAttributes.ReadOnly;
+                    dirInfo.Attributes = dirInfo.Attributes ^ FileAttributes.ReadOnly;
                 }
                 FileAttributes attr = System.IO.File.GetAttributes(fileName);
                 if ((attr & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
@@ -535,16 +534,16 @@ namespace ZalvoLio.Tool.IntallLogic
                     if (InstallInfo.isUpgrade && crmver.ProductType.ToLower() == productnode.Name.ToLower())
                     {
                         tpackver = appnode.Attributes["PackVer"] == null || !decimal.TryParse(appnode.Attributes["PackVer"].Value, out tpackver) ? 0 : tpackver;
-                        decimal apppatchver = Convert.ToDecimal(appnode.Attributes["ver"].Value);
-                        decimal NeedverLevelup = Convert.ToDecimal(appnode.Attributes["LevelupNeedVer"] == null ? "0" : appnode.Attributes["LevelupNeedVer"].Value);
-                        if (NeedverLevelup > crmver.Ver || apppatchver < crmver.Ver)
+                        decimal appVer = Convert.ToDecimal(appnode.Attributes["ver"].Value);
+                        decimal levelupNeedVer = Convert.ToDecimal(appnode.Attributes["LevelupNeedVer"] == null ? "0" : appnode.Attributes["LevelupNeedVer"].Value);
+                        if (levelupNeedVer > crmver.Ver || appVer < crmver.Ver)
                         {
                             continue;
                         }
 
-                        if (apppatchver > crmver.Ver || (apppatchver == crmver.Ver && tpackver > crmver.PackVer))
+                        if (appVer > crmver.Ver || (appVer == crmver.Ver && tpackver > crmver.PackVer))
                         {
-                            if (app == null || (apppatchver > app.Ver || (apppatchver == app.Ver && tpackver > app.PackVer)))
+                            if (app == null || (appVer > app.Ver || (appVer == app.Ver && tpackver > app.PackVer)))
                             {
                                 app = new CrmAppInfo()
                                 {
