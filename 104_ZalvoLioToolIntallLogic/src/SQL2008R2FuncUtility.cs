@@ -10,37 +10,37 @@ namespace ZalvoLio.Tool.IntallLogic
 		{
 			bool is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
 			bool result;
-			using (RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
+			using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
 			{
-				using (RegistryKey registryKey2 = registryKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server\\SharedManagementObjects\\CurrentVersion"))
+				using (RegistryKey versionKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server\\SharedManagementObjects\\CurrentVersion"))
 				{
-					if (registryKey2 == null)
+					if (versionKey == null)
 					{
 						result = false;
 					}
 					else
 					{
-						string text = Convert.ToString(registryKey2.GetValue("Version", string.Empty));
-						if (text.Length == 0)
+						string version = Convert.ToString(versionKey.GetValue("Version", string.Empty));
+						if (version.Length == 0)
 						{
 							result = false;
 						}
 						else
 						{
-							string[] array = text.Split(new char[]
+							string[] versionParts = version.Split(new char[]
 							{
 								'.'
 							});
-							if (array.Length < 2)
+							if (versionParts.Length < 2)
 							{
 								result = false;
 							}
 							else
 							{
-								int num;
-								if (int.TryParse(array[0], out num))
+								int major;
+								if (int.TryParse(versionParts[0], out major))
 								{
-									result = (num >= 10);
+									result = (major >= 10);
 								}
 								else
 								{
@@ -58,37 +58,37 @@ namespace ZalvoLio.Tool.IntallLogic
 		{
 			bool is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
 			bool result;
-			using (RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
+			using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
 			{
-				using (RegistryKey registryKey2 = registryKey.OpenSubKey("SOFTWARE\\Microsoft\\MSXML 6.0 Parser and SDK\\CurrentVersion"))
+				using (RegistryKey versionKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\MSXML 6.0 Parser and SDK\\CurrentVersion"))
 				{
-					if (registryKey2 == null)
+					if (versionKey == null)
 					{
 						result = false;
 					}
 					else
 					{
-						string text = Convert.ToString(registryKey2.GetValue("PatchLevel", string.Empty));
-						if (text.Length == 0)
+						string version = Convert.ToString(versionKey.GetValue("PatchLevel", string.Empty));
+						if (version.Length == 0)
 						{
 							result = false;
 						}
 						else
 						{
-							string[] array = text.Split(new char[]
+							string[] versionParts = version.Split(new char[]
 							{
 								'.'
 							});
-							if (array.Length < 2)
+							if (versionParts.Length < 2)
 							{
 								result = false;
 							}
 							else
 							{
-								int num;
-								if (int.TryParse(array[0], out num))
+								int major;
+								if (int.TryParse(versionParts[0], out major))
 								{
-									result = (num >= 6);
+									result = (major >= 6);
 								}
 								else
 								{
@@ -106,37 +106,37 @@ namespace ZalvoLio.Tool.IntallLogic
 		{
 			bool is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
 			bool result;
-			using (RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
+			using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
 			{
-				using (RegistryKey registryKey2 = registryKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Native Client\\CurrentVersion"))
+				using (RegistryKey versionKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Native Client\\CurrentVersion"))
 				{
-					if (registryKey2 == null)
+					if (versionKey == null)
 					{
 						result = false;
 					}
 					else
 					{
-						string text = Convert.ToString(registryKey2.GetValue("Version", string.Empty));
-						if (text.Length == 0)
+						string version = Convert.ToString(versionKey.GetValue("Version", string.Empty));
+						if (version.Length == 0)
 						{
 							result = false;
 						}
 						else
 						{
-							string[] array = text.Split(new char[]
+							string[] versionParts = version.Split(new char[]
 							{
 								'.'
 							});
-							if (array.Length < 2)
+							if (versionParts.Length < 2)
 							{
 								result = false;
 							}
 							else
 							{
-								int num;
-								if (int.TryParse(array[0], out num))
+								int major;
+								if (int.TryParse(versionParts[0], out major))
 								{
-									result = (num >= 9);
+									result = (major >= 9);
 								}
 								else
 								{
@@ -154,37 +154,37 @@ namespace ZalvoLio.Tool.IntallLogic
 		{
 			bool is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
 			bool result;
-			using (RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
+			using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
 			{
-				using (RegistryKey registryKey2 = registryKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server\\SQLNCLI10\\CurrentVersion"))
+				using (RegistryKey versionKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server\\SQLNCLI10\\CurrentVersion"))
 				{
-					if (registryKey2 == null)
+					if (versionKey == null)
 					{
 						result = false;
 					}
 					else
 					{
-						string text = Convert.ToString(registryKey2.GetValue("Version", string.Empty));
-						if (text.Length == 0)
+						string version = Convert.ToString(versionKey.GetValue("Version", string.Empty));
+						if (version.Length == 0)
 						{
 							result = false;
 						}
 						else
 						{
-							string[] array = text.Split(new char[]
+							string[] versionParts = version.Split(new char[]
 							{
 								'.'
 							});
-							if (array.Length < 2)
+							if (versionParts.Length < 2)
 							{
 								result = false;
 							}
 							else
 							{
-								int num;
-								if (int.TryParse(array[0], out num))
+								int major;
+								if (int.TryParse(versionParts[0], out major))
 								{
-									result = (num >= 10);
+									result = (major >= 10);
 								}
 								else
 								{
@@ -202,37 +202,37 @@ namespace ZalvoLio.Tool.IntallLogic
 		{
 			bool is64BitOperatingSystem = Environment.Is64BitOperatingSystem;
 			bool result;
-			using (RegistryKey registryKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
+			using (RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Default))
 			{
-				using (RegistryKey registryKey2 = registryKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server 2008 Redist\\SQL Server System CLR Types\\CurrentVersion"))
+				using (RegistryKey versionKey = baseKey.OpenSubKey("SOFTWARE\\Microsoft\\Microsoft SQL Server 2008 Redist\\SQL Server System CLR Types\\CurrentVersion"))
 				{
-					if (registryKey2 == null)
+					if (versionKey == null)
 					{
 						result = false;
 					}
 					else
 					{
-						string text = Convert.ToString(registryKey2.GetValue("Version", string.Empty));
-						if (text.Length == 0)
+						string version = Convert.ToString(versionKey.GetValue("Version", string.Empty));
+						if (version.Length == 0)
 						{
 							result = false;
 						}
 						else
 						{
-							string[] array = text.Split(new char[]
+							string[] versionParts = version.Split(new char[]
 							{
 								'.'
 							});
-							if (array.Length < 2)
+							if (versionParts.Length < 2)
 							{
 								result = false;
 							}
 							else
 							{
-								int num;
-								if (int.TryParse(array[0], out num))
+								int major;
+								if (int.TryParse(versionParts[0], out major))
 								{
-									result = (num >= 10);
+									result = (major >= 10);
 								}
 								else
 								{
@@ -252,23 +252,23 @@ namespace ZalvoLio.Tool.IntallLogic
 			{
 				return true;
 			}
-			string text = Environment.Is64BitOperatingSystem ? "64" : "86";
+			string platform = Environment.Is64BitOperatingSystem ? "64" : "86";
 			if (Environment.OSVersion.Version.Major < 6 && !SQL2008R2FuncUtility.MSXML60Installed()
 				&& !ProcessUtility.WaitRun(Path.Combine(PackDownloader.DownloadSaveDir, "msxml6_x86.msi"), string.Empty))
 			{
 				return false;
 			}
 			if (!SQL2008R2FuncUtility.SQL2005NClientInstalled() && !SQL2008R2FuncUtility.SQL2008NClientInstalled()
-				&& !ProcessUtility.WaitRun(Path.Combine(PackDownloader.DownloadSaveDir, "sqlncli_x" + text + ".msi"), string.Empty))
+				&& !ProcessUtility.WaitRun(Path.Combine(PackDownloader.DownloadSaveDir, "sqlncli_x" + platform + ".msi"), string.Empty))
 			{
 				return false;
 			}
 			if (!SQL2008R2FuncUtility.SQL2008CLRTypesInstalled()
-				&& !ProcessUtility.WaitRun(Path.Combine(PackDownloader.DownloadSaveDir, "SQLSysClrTypes_x" + text + ".msi"), string.Empty))
+				&& !ProcessUtility.WaitRun(Path.Combine(PackDownloader.DownloadSaveDir, "SQLSysClrTypes_x" + platform + ".msi"), string.Empty))
 			{
 				return false;
 			}
-			return ProcessUtility.WaitRun(Path.Combine(PackDownloader.DownloadSaveDir, "SharedManagementObjects_x" + text + ".msi"), string.Empty);
+			return ProcessUtility.WaitRun(Path.Combine(PackDownloader.DownloadSaveDir, "SharedManagementObjects_x" + platform + ".msi"), string.Empty);
 		}
 	}
 }
