@@ -75,9 +75,9 @@ namespace ZalvoLio.Tool.IntallLogic
 				process.StandardInput.AutoFlush = true;
 				process.StandardInput.WriteLine(cmd);
 				process.StandardInput.WriteLine("exit");
-				string result2 = process.StandardOutput.ReadToEnd();
+				string output = process.StandardOutput.ReadToEnd();
 				process.WaitForExit();
-				result = result2;
+				result = output;
 			}
 			catch (Exception)
 			{
@@ -102,10 +102,10 @@ namespace ZalvoLio.Tool.IntallLogic
 				process.StartInfo.RedirectStandardOutput = true;
 				process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
 				process.Start();
-				string text = process.StandardOutput.ReadToEnd();
-				Console.WriteLine(text);
+				string output = process.StandardOutput.ReadToEnd();
+				Console.WriteLine(output);
 				process.WaitForExit();
-				result = text;
+				result = output;
 			}
 			catch (Exception)
 			{
@@ -124,12 +124,12 @@ namespace ZalvoLio.Tool.IntallLogic
 			{
 				return false;
 			}
-			IntPtr intPtr = ProcessUtility._lopen(FileName, 66);
-			if (unchecked((int)intPtr.ToInt64()) == ProcessUtility.HFILE_ERROR.ToInt32())
+			IntPtr handle = ProcessUtility._lopen(FileName, OF_READWRITE | OF_SHARE_DENY_NONE);
+			if (unchecked((int)handle.ToInt64()) == ProcessUtility.HFILE_ERROR.ToInt32())
 			{
 				return true;
 			}
-			ProcessUtility.CloseHandle(intPtr);
+			ProcessUtility.CloseHandle(handle);
 			return false;
 		}
 
