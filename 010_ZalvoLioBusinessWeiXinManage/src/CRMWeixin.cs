@@ -138,8 +138,8 @@ namespace ZalvoLio.Business.WeiXinManage
             }
             if (checkinstalled)
             {
-                var sw = GetCompanyInfo();
-                if (sw != null && sw.isQyWeiXin)
+                var companyInfo = GetCompanyInfo();
+                if (companyInfo != null && companyInfo.isQyWeiXin)
                 {
                     ltemp.ForEach(item =>
                                       {
@@ -484,7 +484,7 @@ namespace ZalvoLio.Business.WeiXinManage
                                         BeginSendTime = DateTime.Now,
                                         Content = msgContent.ToString(),
                                         CreateTime = DateTime.Now,
-                                        SenderTypeID = "0000000000",
+                                        SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID,
                                         SenderName = "管理员",
                                         ReceiverTypeID = task.TaskCreator,
                                         ReceiverName = task.TaskCreatorName,
