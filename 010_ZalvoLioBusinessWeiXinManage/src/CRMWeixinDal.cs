@@ -346,7 +346,7 @@ namespace ZalvoLio.Business.WeiXinManage
 
                 using (DbCommand DbCmd = DbInstance.GetSqlStringCommand(sql))
                 {
-                    DbInstance.AddInParameter(DbCmd, "admintypeid", DbType.AnsiString, "0000000000");
+                    DbInstance.AddInParameter(DbCmd, "admintypeid", DbType.AnsiString, ConstDefined.AdminTypeID);
 
                     return DbInstance.ExecuteDataSet(DbCmd).Tables[0];
                 }
@@ -439,7 +439,7 @@ namespace ZalvoLio.Business.WeiXinManage
 
                 using (DbCommand DbCmd = DbInstance.GetSqlStringCommand(sql))
                 {
-                    DbInstance.AddInParameter(DbCmd, "admintypeid", DbType.String, "0000000000");
+                    DbInstance.AddInParameter(DbCmd, "admintypeid", DbType.String, ConstDefined.AdminTypeID);
                     DbInstance.AddInParameter(DbCmd, "departmentTypeId", DbType.String, departmentTypeId);
 
                     if (!string.IsNullOrWhiteSpace(style))
