@@ -392,9 +392,9 @@ namespace ZalvoLio.Business.UserHome
         /// </summary>
         /// <param name="CreatorTypeID"></param>
         /// <param name="taskType"></param>
-        /// <param name="tartgetDate"></param>
+        /// <param name="targetDate"></param>
         /// <returns></returns>
-        private bool CheckTaskExists(string CreatorTypeID, TaskType taskType, DateTime tartgetDate)
+        private bool CheckTaskExists(string CreatorTypeID, TaskType taskType, DateTime targetDate)
         {
             try
             {
@@ -403,7 +403,7 @@ namespace ZalvoLio.Business.UserHome
                 var state = false;
                 // state is required by the out signature and is discarded; existence is judged
                 // only by a non-null task.
-                return new MyTaskManager(CurrentUserInfo).GetMyTask(CreatorTypeID, taskType, tartgetDate, out state) !=
+                return new MyTaskManager(CurrentUserInfo).GetMyTask(CreatorTypeID, taskType, targetDate, out state) !=
                        null;
             }
             catch (CrmCustomException)
@@ -679,7 +679,7 @@ namespace ZalvoLio.Business.UserHome
                 var recordCount = 0;
                 var dt = new BasicObjectManagerDAL().SelectConcernList(CurrentUserInfo.TypeID, pageIndex,
                     ModuleValidateManager.Instance.IsEssenceCRM, out recordCount);
-                var objSample = new ListAndTotalCount<MyConcernInfo>
+                var result = new ListAndTotalCount<MyConcernInfo>
                 {
                     List = new List<MyConcernInfo>(),
                     TotalCount = recordCount
@@ -694,9 +694,9 @@ namespace ZalvoLio.Business.UserHome
                     // BBS entries override the enum name with the fixed label "文章".
                     if (info.ObjectType == "BBS")
                         info.ObjectTypeName = "文章";
-                    objSample.List.Add(info);
+                    result.List.Add(info);
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -721,16 +721,16 @@ namespace ZalvoLio.Business.UserHome
             try
             {
                 var dt = new InspectManagerDAL().SelectInspectList(CurrentUserInfo.TypeID);
-                var objSample = new ListAndTotalCount<InspectNoticeInfo>
+                var result = new ListAndTotalCount<InspectNoticeInfo>
                 {
                     List = new List<InspectNoticeInfo>(),
                     TotalCount = dt != null ? dt.Rows.Count : 0
                 };
                 foreach (DataRow row in dt.Rows)
                 {
-                    objSample.List.Add(new InspectNoticeInfo(row));
+                    result.List.Add(new InspectNoticeInfo(row));
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -751,16 +751,16 @@ namespace ZalvoLio.Business.UserHome
             try
             {
                 var dt = new InspectManagerDAL().SelectInspectedList(CurrentUserInfo.TypeID);
-                var objSample = new ListAndTotalCount<InspectNoticeInfo>
+                var result = new ListAndTotalCount<InspectNoticeInfo>
                 {
                     List = new List<InspectNoticeInfo>(),
                     TotalCount = dt != null ? dt.Rows.Count : 0
                 };
                 foreach (DataRow row in dt.Rows)
                 {
-                    objSample.List.Add(new InspectNoticeInfo(row));
+                    result.List.Add(new InspectNoticeInfo(row));
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -811,16 +811,16 @@ namespace ZalvoLio.Business.UserHome
                 var recordCount = 0;
                 // recordCount is the DAL's full match count, not the size of this page.
                 var dt = Dal.SelectPostileList(CurrentUserInfo.TypeID, postileType, postDate, pageIndex, out recordCount, postileRange);
-                var objSample = new ListAndTotalCount<PostileInfo>
+                var result = new ListAndTotalCount<PostileInfo>
                 {
                     List = new List<PostileInfo>(),
                     TotalCount = recordCount
                 };
                 foreach (DataRow row in dt.Rows)
                 {
-                    objSample.List.Add(new PostileInfo(row));
+                    result.List.Add(new PostileInfo(row));
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -848,16 +848,16 @@ namespace ZalvoLio.Business.UserHome
                 // follows the server's current culture.
                 var dt = Dal.SelectBirthdayList(CurrentUserInfo.TypeID, startDate.ToShortDateString(),
                     endDate.ToShortDateString());
-                var objSample = new ListAndTotalCount<BirthdayInfo>
+                var result = new ListAndTotalCount<BirthdayInfo>
                 {
                     List = new List<BirthdayInfo>(),
                     TotalCount = dt != null ? dt.Rows.Count : 0
                 };
                 foreach (DataRow row in dt.Rows)
                 {
-                    objSample.List.Add(new BirthdayInfo(row));
+                    result.List.Add(new BirthdayInfo(row));
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -1068,11 +1068,8 @@ namespace ZalvoLio.Business.UserHome
         {
             try
             {
-                // isAdmin is read but not used below.
-                var isAdmin = CurrentUserInfo.IsAdmin;
-
                 var dt = Dal.SelectOrderColumnList(CurrentUserInfo.TypeID);
-                var objSample = new ListAndTotalCount<BbsNotify>
+                var result = new ListAndTotalCount<BbsNotify>
                 {
                     List = new List<BbsNotify>(),
                     TotalCount = dt != null ? dt.Rows.Count : 0
@@ -1081,9 +1078,9 @@ namespace ZalvoLio.Business.UserHome
                 foreach (DataRow row in dt.Rows)
                 {
                     var bn = new BbsNotify(row);
-                    objSample.List.Add(bn);
+                    result.List.Add(bn);
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -1105,15 +1102,15 @@ namespace ZalvoLio.Business.UserHome
             {
                 // Here the current user's own id is also passed through ReplaceSqlInjectChar.
                 var dt = Dal.SelectAllEssenceColumnList(CurrentUserInfo.TypeID.ReplaceSqlInjectChar());
-                var objSample = new ListAndTotalCount<BbsNotify>();
+                var result = new ListAndTotalCount<BbsNotify>();
                 foreach (DataRow row in dt.Rows)
                 {
                     var bn = new BbsNotify(row);
-                    objSample.List.Add(bn);
+                    result.List.Add(bn);
                 }
                 // The total is the number of rows read, so no paging is involved.
-                objSample.TotalCount = objSample.List.Count;
-                return objSample;
+                result.TotalCount = result.List.Count;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -1240,17 +1237,17 @@ namespace ZalvoLio.Business.UserHome
             try
             {
                 var dt = Dal.SelectSortColumnList(CurrentUserInfo.TypeID);
-                var objSample = new ListAndTotalCount<BbsNotify>
+                var result = new ListAndTotalCount<BbsNotify>
                 {
                     List = new List<BbsNotify>(),
                     TotalCount = dt != null ? dt.Rows.Count : 0
                 };
                 foreach (DataRow row in dt.Rows)
                 {
-                    objSample.List.Add(new BbsNotify(row));
+                    result.List.Add(new BbsNotify(row));
                 }
 
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -1277,16 +1274,16 @@ namespace ZalvoLio.Business.UserHome
                 var recordCount = 0;
                 var dt = Dal.SelectMyOrderList(CurrentUserInfo.TypeID, pageSize, pageIndex,
                     out recordCount);
-                var objSample = new ListAndTotalCount<BbsTopicInfo>
+                var result = new ListAndTotalCount<BbsTopicInfo>
                 {
                     List = new List<BbsTopicInfo>(),
                     TotalCount = dt != null ? recordCount : 0
                 };
                 foreach (DataRow dr in dt.Rows)
                 {
-                    objSample.List.Add(new BbsTopicInfo(dr));
+                    result.List.Add(new BbsTopicInfo(dr));
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -1307,16 +1304,16 @@ namespace ZalvoLio.Business.UserHome
             try
             {
                 var dt = Dal.SelectColumnList(CurrentUserInfo.TypeID, columnTypeID);
-                var objSample = new ListAndTotalCount<BbsNotify>
+                var result = new ListAndTotalCount<BbsNotify>
                 {
                     List = new List<BbsNotify>(),
                     TotalCount = dt != null ? dt.Rows.Count : 0
                 };
                 foreach (DataRow row in dt.Rows)
                 {
-                    objSample.List.Add(new BbsNotify(row));
+                    result.List.Add(new BbsNotify(row));
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -1337,16 +1334,16 @@ namespace ZalvoLio.Business.UserHome
             try
             {
                 var dt = Dal.SelectOldOrder(CurrentUserInfo.TypeID);
-                var objSample = new ListAndTotalCount<BbsNotify>
+                var result = new ListAndTotalCount<BbsNotify>
                 {
                     List = new List<BbsNotify>(),
                     TotalCount = dt != null ? dt.Rows.Count : 0
                 };
                 foreach (DataRow row in dt.Rows)
                 {
-                    objSample.List.Add(new BbsNotify(row));
+                    result.List.Add(new BbsNotify(row));
                 }
-                return objSample;
+                return result;
             }
             catch (CrmCustomException)
             {
