@@ -367,12 +367,12 @@ namespace ZalvoLio.Business.UserHome
                 {
                     DbInstance.AddInParameter(cmd, "EmployeeTypeID", DbType.String, curUserTypeID);
                     DbInstance.AddInParameter(cmd, "ParamName", DbType.String, ParamName);
-                    object seletResult = DbInstance.ExecuteScalar(cmd);
+                    object selectResult = DbInstance.ExecuteScalar(cmd);
 
                     // ExecuteScalar gives null when no row exists, and that is returned as null. A
                     // row holding NULL comes back as DBNull, whose ToString is an empty string, so
                     // callers can tell "never saved" apart from "saved empty".
-                    return seletResult == null ? null : seletResult.ToString();
+                    return selectResult == null ? null : selectResult.ToString();
                 }
             }
             catch (CrmCustomException)
