@@ -44,7 +44,7 @@ namespace ZalvoLio.Business.UserHome
                                         SortOrder={5}
                                     WHERE Widget={0} AND EmployeeTypeID=@employeeTypeId;
 
-                                    ", (int)widget.Widget, Convert.ToInt32(widget.IsShow), Convert.ToInt32(widget.IsExpand), Convert.ToInt32(widget.IsAutoReload), Convert.ToInt32(widget.Postion), Convert.ToInt32(widget.SortOrder));
+                                    ", (int)widget.Widget, Convert.ToInt32(widget.IsShow), Convert.ToInt32(widget.IsExpand), Convert.ToInt32(widget.IsAutoReload), Convert.ToInt32(widget.Postion), widget.SortOrder);
                     }
                     using (DbCommand dbCommand = base.DbInstance.GetSqlStringCommand(sqlBuilder.ToString()))
                     {
@@ -101,16 +101,16 @@ namespace ZalvoLio.Business.UserHome
                             where employeeTypeID=@employeeTypeId and widget={3}
                     ", Convert.ToInt32(widget.IsShow), Convert.ToInt32(widget.IsExpand),
                        Convert.ToInt32(widget.IsAutoReload), (int)widget.Widget, Convert.ToInt32(widget.ShowTopTopic),
-                       Convert.ToInt32(widget.TopicMode), Convert.ToInt32(widget.ShowWaitAuditWork), Convert.ToInt32(widget.ShowWaitSignWork),
-                       widget.IncludeObjectType, Convert.ToInt32(widget.PostileDate),
-                       widget.PostileObjectType, Convert.ToInt32(widget.PostileRange), widget.ShowCompletedWork ? 1 : 0);
+                       widget.TopicMode, Convert.ToInt32(widget.ShowWaitAuditWork), Convert.ToInt32(widget.ShowWaitSignWork),
+                       widget.IncludeObjectType, widget.PostileDate,
+                       widget.PostileObjectType, widget.PostileRange, widget.ShowCompletedWork ? 1 : 0);
                 }
                 using (DbCommand dbCommand = base.DbInstance.GetSqlStringCommand(sqlBuilder.ToString()))
                 {
                     base.DbInstance.AddInParameter(dbCommand, "employeeTypeId", DbType.String, widget.EmployeeTypeID);
                     base.DbInstance.AddInParameter(dbCommand, "ScheduleRange", DbType.Int32, (int?)widget.ScheduleRange);
-                    base.DbInstance.AddInParameter(dbCommand, "IncludeObjectType", DbType.String, Convert.ToString(widget.IncludeObjectType) ?? string.Empty);
-                    base.DbInstance.AddInParameter(dbCommand, "PostileObjectType", DbType.String, Convert.ToString(widget.PostileObjectType) ?? string.Empty);
+                    base.DbInstance.AddInParameter(dbCommand, "IncludeObjectType", DbType.String, widget.IncludeObjectType ?? string.Empty);
+                    base.DbInstance.AddInParameter(dbCommand, "PostileObjectType", DbType.String, widget.PostileObjectType ?? string.Empty);
                     base.DbInstance.ExecuteNonQuery(dbCommand);
                 }
             }
@@ -154,21 +154,21 @@ namespace ZalvoLio.Business.UserHome
                         (int)Widget.BBS,
                         (int)Widget.Contract,
                         Convert.ToInt32(widget.ShowTopTopic),
-                        Convert.ToInt32(widget.TopicMode),
+                        widget.TopicMode,
                         Convert.ToInt32(widget.ShowWaitAuditWork),
                         Convert.ToInt32(widget.ShowWaitSignWork),
                         widget.IncludeObjectType,
-                        Convert.ToInt32(widget.PostileDate),
+                        widget.PostileDate,
                         widget.PostileObjectType,
-                        Convert.ToInt32(widget.PostileRange),
+                        widget.PostileRange,
                         widget.ShowCompletedWork ? 1 : 0);
                 }
                 using (DbCommand dbCommand = base.DbInstance.GetSqlStringCommand(sqlBuilder.ToString()))
                 {
                     base.DbInstance.AddInParameter(dbCommand, "employeeTypeId", DbType.String, widget.EmployeeTypeID);
                     base.DbInstance.AddInParameter(dbCommand, "ScheduleRange", DbType.Int32, (int?)widget.ScheduleRange);
-                    base.DbInstance.AddInParameter(dbCommand, "IncludeObjectType", DbType.String, Convert.ToString(widget.IncludeObjectType) ?? string.Empty);
-                    base.DbInstance.AddInParameter(dbCommand, "PostileObjectType", DbType.String, Convert.ToString(widget.PostileObjectType) ?? string.Empty);
+                    base.DbInstance.AddInParameter(dbCommand, "IncludeObjectType", DbType.String, widget.IncludeObjectType ?? string.Empty);
+                    base.DbInstance.AddInParameter(dbCommand, "PostileObjectType", DbType.String, widget.PostileObjectType ?? string.Empty);
                     base.DbInstance.ExecuteNonQuery(dbCommand);
                 }
             }
@@ -240,7 +240,7 @@ namespace ZalvoLio.Business.UserHome
                                     insert into CRM_UserConfigWidget values(17,1,1,1,1,@employeeTypeId,18,0,1,1,0,@Type,'',3,0,0,NULL)
 
                             select * from CRM_UserConfigWidget where employeeTypeID=@employeeTypeId {0} order by postion, sortorder Asc;",
-                            string.IsNullOrWhiteSpace(widget) ? null : string.Format(" and widget =@widget"));
+                            string.IsNullOrWhiteSpace(widget) ? null : " and widget =@widget");
                 using (DbCommand dbCommand = base.DbInstance.GetSqlStringCommand(sqlBuilder.ToString()))
                 {
                     base.DbInstance.AddInParameter(dbCommand, "@employeeTypeId", DbType.String, employeeTypeID);
