@@ -1126,7 +1126,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.AppCode.DAL
                     // A null OperationType is sent as NULL so that the procedure does not filter
                     // on it.
                     DbInstance.AddInParameter(dc, "@OperationType", DbType.Int32
-                        , filter.OperationType == null ? (int?)null : (int)filter.OperationType);
+                        , (int?)filter.OperationType);
                     DbInstance.AddInParameter(dc, "@StartDate", DbType.DateTime, filter.StartDate);
                     DbInstance.AddInParameter(dc, "@EndDate", DbType.DateTime, filter.EndDate);
                     DbInstance.AddInParameter(dc, "@InterunitTypeId", DbType.String, filter.InterunitTypeId);
@@ -1537,7 +1537,7 @@ namespace ZalvoLio.Plugin.PublicPoolManage.AppCode.DAL
                 // sent as NULL so that the procedure applies no exclusion.
                 if (!filter.IncludeAdmin)
                 {
-                    excludeIds.Add("0000000000");
+                    excludeIds.Add(ConstDefined.AdminTypeID);
                 }
                 if (!filter.Includeself)
                 {
