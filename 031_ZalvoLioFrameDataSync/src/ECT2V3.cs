@@ -168,7 +168,7 @@ namespace ZalvoLio.Frame.DataSync
             string CRMDepID;
             DataRow[] drs = ds.Tables[0].Select(string.Format("ParID='{0}'", sourceParent));
             if (drs.Length == 0) return;
-            // Unlike the ERP lookup, this one matches on both name and parent, so a name may
+            // Like the ERP lookup, this one matches on both name and parent, so a name may
             // repeat under different parents.
             DbCommand com = db.GetSqlStringCommand("select typeid from CRM_Department where Name=@Name and Parentid=@parenttypeID");
             db.AddInParameter(com, "Name", DbType.AnsiString);
