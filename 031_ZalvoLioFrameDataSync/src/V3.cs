@@ -399,7 +399,7 @@ namespace ZalvoLio.Frame.DataSync
                                         {
                                             drBTypeInfo = ds1.Tables[0].Rows[0];
                                             LinkMan1 = FunCommon.GetByteString(drBTypeInfo["name"], 50);
-                                            LinkSex1 = ((Utility.ConvertToStr(drBTypeInfo["Sex"]) == "Male") ? 1 : 0) == 1 ? true : false;
+                                            LinkSex1 = ((Utility.ConvertToStr(drBTypeInfo["Sex"]) == "Male") ? 1 : 0) == 1;
                                             LinkBirthday1 = Utility.ConvertToDateTime(drBTypeInfo["BirthDay"]);
                                             LinkJob1 = FunCommon.GetByteString(drBTypeInfo["Job"], 50);
                                             LinkPost1 = Utility.ConvertToStr(drBTypeInfo["PostalCode"]);
@@ -412,7 +412,7 @@ namespace ZalvoLio.Frame.DataSync
 
                                             DataRow drTemp = ds1.Tables[0].Rows[1];
                                             LinkMan2 = FunCommon.GetByteString(drTemp["name"], 50);
-                                            LinkSex2 = ((Utility.ConvertToStr(drTemp["Sex"]) == "Male") ? 1 : 0) == 1 ? true : false;
+                                            LinkSex2 = ((Utility.ConvertToStr(drTemp["Sex"]) == "Male") ? 1 : 0) == 1;
                                             LinkBirthday2 = Utility.ConvertToDateTime(drTemp["BirthDay"]);
                                             LinkJob2 = FunCommon.GetByteString(drTemp["Job"], 50);
                                             LinkPost2 = Utility.ConvertToStr(drTemp["PostalCode"]);
@@ -428,7 +428,7 @@ namespace ZalvoLio.Frame.DataSync
                                         {
                                             drBTypeInfo = ds1.Tables[0].Rows[0];
                                             LinkMan1 = FunCommon.GetByteString(drBTypeInfo["name"], 50);
-                                            LinkSex1 = ((Utility.ConvertToStr(drBTypeInfo["Sex"]) == "Male") ? 1 : 0) == 1 ? true : false;
+                                            LinkSex1 = ((Utility.ConvertToStr(drBTypeInfo["Sex"]) == "Male") ? 1 : 0) == 1;
                                             LinkBirthday1 = Utility.ConvertToDateTime(drBTypeInfo["BirthDay"]);
                                             LinkJob1 = FunCommon.GetByteString(drBTypeInfo["Job"], 50);
                                             // This path passes the postal code raw, while the
@@ -1310,7 +1310,7 @@ namespace ZalvoLio.Frame.DataSync
                                     {
                                         case "@chvcreatortypeid":
                                             // Records created by this sync use a fixed creator id.
-                                            parmater.Value = "0000000000";
+                                            parmater.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                             break;
                                         case "@intclassification1":
                                             parmater.Value = objNature;
@@ -1542,7 +1542,7 @@ namespace ZalvoLio.Frame.DataSync
                                                 erpdb.SetParameterValue(cmdBTypeInfoFac, "@FullName", FunCommon.GetByteString(dr["Name"], 66));
                                                 erpdb.SetParameterValue(cmdBTypeInfoFac, "@Tel", FunCommon.GetByteString(dr["Telephone"], 20));
                                                 erpdb.SetParameterValue(cmdBTypeInfoFac, "@Comment", FunCommon.GetByteString(dr["Description"], 256));
-                                                erpdb.SetParameterValue(cmdBTypeInfoFac, "@Sex", (Utility.ConvertToStr(dr["Gender"]).ToLower() == "male" ? 1 : 0) == 1 ? true : false);
+                                                erpdb.SetParameterValue(cmdBTypeInfoFac, "@Sex", (Utility.ConvertToStr(dr["Gender"]).ToLower() == "male" ? 1 : 0) == 1);
                                                 if (DateTime.TryParse(Utility.ConvertToStr(dr["Birthday"]), out dtmTemp))
                                                 {
                                                     // The two systems use different empty birthdays.
@@ -1588,7 +1588,7 @@ namespace ZalvoLio.Frame.DataSync
                                             erpdb.SetParameterValue(cmdPInfoFac2, "FullName", FunCommon.GetByteString(dr["Name"], 66));
                                             erpdb.SetParameterValue(cmdPInfoFac2, "Tel", FunCommon.GetByteString(dr["Telephone"], 20));
                                             erpdb.SetParameterValue(cmdPInfoFac2, "Comment", FunCommon.GetByteString(dr["Description"], 256));
-                                            erpdb.SetParameterValue(cmdPInfoFac2, "Sex", (Utility.ConvertToStr(dr["Gender"]).ToLower() == "male" ? 1 : 0) == 1 ? true : false);
+                                            erpdb.SetParameterValue(cmdPInfoFac2, "Sex", (Utility.ConvertToStr(dr["Gender"]).ToLower() == "male" ? 1 : 0) == 1);
                                             // The update passes the CRM birthday raw, without the
                                             // 1900/2050 mapping applied on insert.
                                             erpdb.SetParameterValue(cmdPInfoFac2, "BirthDay", dr["Birthday"]);
@@ -1637,7 +1637,7 @@ namespace ZalvoLio.Frame.DataSync
                                     switch (str)
                                     {
                                         case "@chvcreatortypeid":
-                                            parmater.Value = "0000000000";
+                                            parmater.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                             break;
                                         case "@nserviceclassification3":
                                             parmater.Value = 0;
