@@ -216,7 +216,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
             try
             {
 
-                    LoginStyle ____loginstyle = curLoginStyle;
+                    LoginStyle loginStyle = curLoginStyle;
                     Err = user.CacheKey;
                     //如果用户存在，如果只是在线状态停止，另外判断2次登录开关
                     SystemConfigInfo SystemConfig = SystemConfigManager.Create<SystemConfigInfo>(true);
@@ -251,7 +251,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
                             Err = cachedUser.CacheKey;
                             cachedUser.LoginStyle = cachedUser.LoginStyle | curLoginStyle;//添加终端类别
 
-                            ____loginstyle = cachedUser.LoginStyle;
+                            loginStyle = cachedUser.LoginStyle;
                         }
                     }
 
@@ -263,7 +263,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
                         UserConfigManager.LoadConfig(user);
                     }
 
-                    DAL.UpdateOnlineState(true, ____loginstyle, new string[] { user.TypeID });
+                    DAL.UpdateOnlineState(true, loginStyle, new string[] { user.TypeID });
          
                 
                
@@ -299,16 +299,16 @@ namespace ZalvoLio.PubBusiness.OnlineUser
                 TimeSpan ts = now - currentUser.LatestConnectTime.Value;
 
                 currentUser.LatestConnectTime = now;
-                int m = 0;
+                int minutes = 0;
                 if (ts.Minutes >= 1)
                 {
-                    m = ts.Minutes;
+                    minutes = ts.Minutes;
                 }
                 else if (ts.Seconds>10)
                 {
-                    m = 1;
+                    minutes = 1;
                 }
-                DAL.UpdateLastConnectTimeOfCurrentUser(currentUser.TypeID, m);
+                DAL.UpdateLastConnectTimeOfCurrentUser(currentUser.TypeID, minutes);
 
             }
             catch (CrmCustomException)
@@ -351,16 +351,16 @@ namespace ZalvoLio.PubBusiness.OnlineUser
             if (_onlineusercache.Contains(dependkey))
             {
                 string userkey = _onlineusercache[dependkey].ToString();
-                bool ___remove = false;
+                bool shouldRemove = false;
                 if (_onlineusercache[userkey] != null)
                 {
                     ((LoginUserInfo)_onlineusercache[userkey]).LoginStyle = ((LoginUserInfo)_onlineusercache[userkey]).LoginStyle & ~loginstyle;
                     if (((LoginUserInfo)_onlineusercache[userkey]).LoginStyle == 0)
                     {
-                        ___remove = true;
+                        shouldRemove = true;
                     }
                 }
-                if (___remove)
+                if (shouldRemove)
                 {
                     _onlineusercache.Remove(userkey);
                 }
@@ -665,8 +665,8 @@ namespace ZalvoLio.PubBusiness.OnlineUser
             //主动添加登录员工
             if (user == null)
             {
-                bool st;
-                user = Login(typeid, out st);
+                bool isLogined;
+                user = Login(typeid, out isLogined);
                 user.LoginStyle = LoginStyle.WeiXinApp;
                 if (!Add(user, LoginStyle.WeiXinApp, out userKey))
                 {
@@ -692,7 +692,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
         {
             var user = new LoginUserInfo()
             {
-                TypeID = "0000000000",
+                TypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID,
                 IsAdmin = true
             };
             return user;
