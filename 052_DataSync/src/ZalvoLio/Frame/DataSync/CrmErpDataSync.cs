@@ -42,7 +42,7 @@ namespace ZalvoLio.Frame.DataSync
                 errMsg = "从财贸双全到CRM数据同步完成";
 
             // An empty or blank department falls back to "001". It is used only for the CRM
-            // commodity add at 786.
+            // customer and commodity adds.
             if (String.IsNullOrWhiteSpace(dept))
                 dept = "001"; //默认组织机构
 
@@ -408,7 +408,7 @@ namespace ZalvoLio.Frame.DataSync
                     erpdb.DiscoverParameters(sqlInsert);
 
                     // Commodity insert defaults include unit rates of 1, a tax of 17 and goodsprop
-                    // "00001". Per-row values at 595-601 replace only the fields they name.
+                    // "00001". Per-row values set below replace only the fields they name.
                     foreach (DbParameter param in sqlInsert.Parameters)
                     {
                         if (param.Direction != ParameterDirection.Output)
@@ -728,7 +728,7 @@ namespace ZalvoLio.Frame.DataSync
 
                         // The CRM add, contact-add and modify commands come from
                         // CrmParametersInit. The contact command is built with the default linkman
-                        // classification returned at 657.
+                        // classification returned by SynInitFromERP.
                         sqlInsert = CrmParametersInit.CrmInterunitAddInit(db, dept, crmTypeId);
                         sqlList = CrmParametersInit.CrmLinkManAddInit(db, bpDefaultLinkMan);
                         sqlUpdate = CrmParametersInit.CrmInterunitModifyInit(db);
@@ -863,7 +863,7 @@ namespace ZalvoLio.Frame.DataSync
                             switch (paramName)
                             {
                                 case "@chvcreatortypeid":
-                                    param.Value = "0000000000";
+                                    param.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                     break;
                                 case "@chvstyle":
                                     param.Value = 30;
@@ -917,7 +917,7 @@ namespace ZalvoLio.Frame.DataSync
                     }
 
                     // This update stamps ModifyDate with the current time. The CRM-to-ERP
-                    // commodity query at 1004 selects rows whose updateTime is null or earlier
+                    // commodity query in SynInitFromCrm selects rows whose updateTime is null or earlier
                     // than ModifyDate. So a commodity updated here becomes pending again for the
                     // opposite direction.
                     sqlUpdate = db.GetSqlStringCommand(@"update CRM_Commodity set SerialNumber=@chvSerialNumber,[ModifyDate] = GETDATE(),[Name] = @chvName,
@@ -1036,7 +1036,7 @@ namespace ZalvoLio.Frame.DataSync
                 if (type == 1)
                 {
                     // The boolean passed to CrmSyncInterunitInit is true for the single-customer
-                    // case (type 1) and false for the by-class case at 949.
+                    // case (type 1) and false for the by-class case below.
                     sqli = CrmParametersInit.CrmSyncInterunitInit(db, true,crmTypeId);
                     dsInterunit = db.ExecuteDataSet(sqli);
                     if (dsInterunit == null || dsInterunit.Tables.Count == 0 || dsInterunit.Tables[0].Rows.Count == 0)
@@ -1047,7 +1047,7 @@ namespace ZalvoLio.Frame.DataSync
                     }
 
                     // The contacts are ordered by DefaultLinkMan descending, so the default
-                    // contact comes first. Only the first row is read at 216.
+                    // contact comes first. Only the first row is read, by Synchronization.
                     sqll = db.GetSqlStringCommand(@"SELECT top 1 Name, Sex, BirthDay, Job, OfficePhone, Fax, OfficeEMail, PersonEMail, 
                                                                 MailAddress, Address, PostalCode, HomePhone, Description, DefaultLinkMan,MobilePhone
                                                                 FROM dbo.CRM_LinkMan  where InterunitTypeID=@InterunitTypeID order by DefaultLinkMan desc ");
@@ -1093,8 +1093,8 @@ namespace ZalvoLio.Frame.DataSync
                         ErrReturn = true;
                     }
                     // The lookup is by Fullname with top 1, so when several ERP customers share a
-                    // name, an arbitrary one of them is updated. The class variant at 994 also
-                    // returns Comment1 to Comment8, which the update at 308-315 reads back.
+                    // name, an arbitrary one of them is updated. The class variant below also
+                    // returns Comment1 to Comment8, which the customer update in Synchronization reads back.
                     commandQuery = erpdb.GetSqlStringCommand(@"SELECT top 1 [typeId], [parid], [leveal], [soncount], [sonnum], [UserCode], [FullName], [Name], [Area], [TelAndAddress], [PostCode], [Person], [TaxNumber], [BankAndAcount], [Comment], [ARTotal], [APTotal], [ARTotal00], [APTotal00], [deleted], [Namepy], [Rec], [ParRec], [isclient], [arlimit], [aplimit], [AreaTypeID], [otherar], [otherap], [arsaletax], [apbuytax], [preprice], [fax], [otherar00], [otherap00], [arsaletax00], [apbuytax00], [SendGoods], [SendGoods00], [SendGoodsJ], [SendGoodsJ00], [OrderNo], [LastOperaterID], [LastOperatDay], [RDate], [BankAcount], [Email], [PreApTotal00], [PreARTotal00], [PreARTotal], [PreAPTotal],Comment1,Comment2,Comment3,Comment4,Comment5,Comment6,Comment7,Comment8 FROM [Btype] where Fullname=@Fullname");
                     erpdb.AddInParameter(commandQuery, "Fullname", DbType.AnsiString);
                 }
@@ -1121,7 +1121,7 @@ namespace ZalvoLio.Frame.DataSync
                 if (type == 0) //按商品主分类
                 {
                     // Only commodities never synced (updateTime null) or modified since the last
-                    // sync are read. A row leaves this set only when the updateTime stamp at 1021
+                    // sync are read. A row leaves this set only when the updateTime stamp below
                     // is written for it.
                     sqli = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Description, price,Field1,Field2, Name from CRM_Commodity where style=@style and (updateTime is null or updateTime<ModifyDate)");
                     db.AddInParameter(sqli, "style", DbType.AnsiString, crmTypeId);
@@ -1192,7 +1192,7 @@ namespace ZalvoLio.Frame.DataSync
                 db.AddInParameter(crmSql, "TypeID", DbType.AnsiString, crmTypeid);
                 // A null result means no CRM_InterunitStyle row with that TypeID. The flag is set,
                 // but the remaining queries still run. ErrMsg may then be overwritten by the
-                // ERP-side check at 1099, so the last failing check decides the message.
+                // ERP-side check below, so the last failing check decides the message.
                 if (db.ExecuteScalar(crmSql) == null)
                 {
                     ErrMsg = "指定的crm主分类不存在！";
@@ -1201,7 +1201,7 @@ namespace ZalvoLio.Frame.DataSync
                 }
 
                 // For customers, the first linkman classification by SortOrder is returned through
-                // the Classification1 slot. The caller at 657 passes bpDefaultLinkMan there and
+                // the Classification1 slot. The customer sync passes bpDefaultLinkMan there and
                 // later hands it to CrmLinkManAddInit.
                 Classification1 = db.ExecuteScalar(System.Data.CommandType.Text, "select top 1 id from CRM_LinkManClassification1 order by SortOrder asc");
                 Classification2 = string.Empty;
@@ -1217,7 +1217,7 @@ namespace ZalvoLio.Frame.DataSync
                 sqli = db.GetSqlStringCommand("select typeid from CRM_Interunit where Name=@Name");
                 db.AddInParameter(sqli, "Name", DbType.AnsiString);
 
-                // Used at 740 to check whether a contact with this name already belongs to the
+                // Used in Synchronization to check whether a contact with this name already belongs to the
                 // customer.
                 sqll = db.GetSqlStringCommand("SELECT typeid FROM dbo.CRM_LinkMan  where InterunitTypeID=@InterunitTypeID and name=@name ");
                 db.AddInParameter(sqll, "InterunitTypeID", DbType.AnsiString);
@@ -1250,7 +1250,7 @@ namespace ZalvoLio.Frame.DataSync
                 Classification3 = db.ExecuteScalar(System.Data.CommandType.Text, "select top 1 id from CRM_CommodityClassification3 order by SortOrder asc");
 
                 // ExecuteScalar gives null when the classification table has no rows. Zero is used
-                // instead, so the add procedure at 803-811 always receives a value.
+                // instead, so the add procedure spCRM_CommodityAdd always receives a value.
                 if (Classification1 == null) Classification1 = 0;
                 if (Classification2 == null) Classification2 = 0;
                 if (Classification3 == null) Classification3 = 0;
@@ -1312,7 +1312,7 @@ namespace ZalvoLio.Frame.DataSync
                 string ver = (string)id;                
                 ver = ver.ToUpper();
                 // On success errMsg carries the upper-cased version text rather than an error.
-                errMsg = "当前程序版本号为：" + ver.ToUpper().ToString() ;
+                errMsg = "当前程序版本号为：" + ver.ToUpper() ;
                 return true;
             }
             catch (Exception ex)
@@ -1368,7 +1368,7 @@ namespace ZalvoLio.Frame.DataSync
         /// </summary>
         public string GetPYChar(string c)
         {
-            byte[] array = new byte[2];
+            byte[] array;
             // The bytes come from the GB2312 code page, which the thresholds below are based on.
             // Only the first two bytes are read. Any input that encodes to fewer than two bytes
             // returns "*".
