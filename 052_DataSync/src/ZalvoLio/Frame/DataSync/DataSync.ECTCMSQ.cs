@@ -173,7 +173,6 @@ public partial class CrmErpDataSync2 : IDataSync
             string tempStr = ""; //临时字符串，用来存储字符
             string pystr = str;
             //循环读取被转换字符串中的字符
-            string stra;
             foreach (char Char1 in pystr)
             {
                 // Printable ASCII from '!' to '~' is copied unchanged; everything else, including
@@ -183,9 +182,8 @@ public partial class CrmErpDataSync2 : IDataSync
                 else //对中文字符的处理
                     tempStr += GetPYChar(Char1.ToString());
             }
-            stra = tempStr;
 
-            return stra;
+            return tempStr;
         }
         catch (Exception)
         {
@@ -200,7 +198,7 @@ public partial class CrmErpDataSync2 : IDataSync
     /// <returns>拼音声母或符号</returns>
     public string GetPYChar(string c)
     {
-        byte[] array = new byte[2];
+        byte[] array;
         array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
         // A character that encodes to a single byte in GB2312 has no letter and gets "*".
         if (array.Length < 2)
