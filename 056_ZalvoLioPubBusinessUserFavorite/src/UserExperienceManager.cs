@@ -188,11 +188,11 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                if (topFun.Count < top && _systemDefaultMoudleMenu.ContainsKey(MoudleName))
                {
                    //默认的排序项(剔除没有权限的)
-                   var adminConfig = FunKey.Intersect(_systemDefaultMoudleMenu[MoudleName]);
+                   var defaultKeys = FunKey.Intersect(_systemDefaultMoudleMenu[MoudleName]);
                    //剔除在topFun中的项，保证添加的数据不与topFun有重复项
-                   adminConfig = adminConfig.Except(topFun);
+                   defaultKeys = defaultKeys.Except(topFun);
                    //取positionconfig的前top-topFun.Count项
-                   topFun.AddRange(adminConfig.Take(top - topFun.Count));
+                   topFun.AddRange(defaultKeys.Take(top - topFun.Count));
                }
             }
             catch (CrmCustomException)
@@ -238,9 +238,9 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                 if (topFun.Count < top)
                 {
                     //默认的排序项(剔除没有权限的)
-                    var adminConfig = FunKey.Intersect(_systemDefaultAllMenu).Except(topFun);
+                    var defaultKeys = FunKey.Intersect(_systemDefaultAllMenu).Except(topFun);
                     //取positionconfig的前top-topFun.Count项
-                    topFun.AddRange(adminConfig.Take(top - topFun.Count));
+                    topFun.AddRange(defaultKeys.Take(top - topFun.Count));
                 }
             }
             catch (CrmCustomException)
@@ -345,7 +345,7 @@ namespace ZalvoLio.PubBusiness.UserFavorite
         {
             if (menudata == null)
                 return null;
-            Dictionary<string, MenuModel> re = new Dictionary<string, MenuModel>();
+            Dictionary<string, MenuModel> result = new Dictionary<string, MenuModel>();
             try
             {
                 menudata.Keys.ToList().ForEach
@@ -394,20 +394,20 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                                 if (existmenu.Count < top && _systemDefaultMoudleMenu.ContainsKey(key))
                                 {
                                     //默认的排序项(剔除已存在的)
-                                    var adminConfig = _systemDefaultMoudleMenu[key].Except(existmenu).ToList();
+                                    var defaultKeys = _systemDefaultMoudleMenu[key].Except(existmenu).ToList();
                                     // This caps the fill at the smaller of the free slots and the
                                     // defaults left over. For example, with top 5, 3 keys from
-                                    // history and 4 unused defaults, tat is 2, so 5 entries come
+                                    // history and 4 unused defaults, takeCount is 2, so 5 entries come
                                     // before "more".
-                                    int tat = top - existmenu.Count > adminConfig.Count ? adminConfig.Count : top - existmenu.Count;
+                                    int takeCount = top - existmenu.Count > defaultKeys.Count ? defaultKeys.Count : top - existmenu.Count;
 
                                     // existmenu is cleared and reused to hold the default keys
-                                    // still to add. This is only correct because adminConfig was
+                                    // still to add. This is only correct because defaultKeys was
                                     // materialised with ToList above. A deferred Except would read
                                     // existmenu after the Clear and no longer remove keys that
                                     // were already added.
                                     existmenu.Clear();
-                                    existmenu.AddRange(adminConfig.Take(tat));
+                                    existmenu.AddRange(defaultKeys.Take(takeCount));
                                     existmenu.ForEach(menukey =>
                                     {
                                         MenuModel existmenuitem = GetMenuModelByKey(menu, menukey);
@@ -420,10 +420,10 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                                 // The "more" entry, which keeps the full menu tree, always goes
                                 // last, after the history items and then the default items.
                                 topmenu.Children.Add(menu);
-                                re.Add(key, topmenu);
+                                result.Add(key, topmenu);
                             }
                     );
-                return re;
+                return result;
             }
             catch (CrmCustomException)
             {
@@ -495,7 +495,7 @@ namespace ZalvoLio.PubBusiness.UserFavorite
         /// <returns></returns>
         public List<object> GetUserFavoriteData(CrmBizObjectType coobject, string subcoobject, FavoriteDataType datatype)
         {
-            List<object> re = null;
+            List<object> result = null;
             try
             {
                 DataTable dataTable = Dal.GetUserFavoriteData(CurrentUserInfo.TypeID, coobject, subcoobject, datatype);
@@ -508,19 +508,19 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                         case CrmBizObjectType.CoOpportunity:
                             if (datatype == FavoriteDataType.Remark)
                             {
-                                re = new List<object>();
+                                result = new List<object>();
                                 foreach (DataRow item in dataTable.Rows)
                                 {
                                     // Each row becomes an anonymous object. FavoriteData is read
                                     // from the TypeID column and DataKey from the Name column.
                                     // Callers can only read these through reflection or
                                     // serialisation.
-                                    re.Add(new
+                                    result.Add(new
                                     { FavoriteData = item["TypeID"].ToString(), DataKey = item["Name"].ToString() });
                                 }
                                 // An empty table gives an empty list here, while an unhandled
                                 // combination or a null table gives null.
-                                return re;
+                                return result;
                             }
                             break;
                         case CrmBizObjectType.MktSaleClue:
@@ -528,20 +528,20 @@ namespace ZalvoLio.PubBusiness.UserFavorite
                             // same shape.
                             if ((datatype == FavoriteDataType.Remark) || (datatype == FavoriteDataType.WORKFLOW))
                             {
-                                re = new List<object>();
+                                result = new List<object>();
                                 foreach (DataRow item in dataTable.Rows)
                                 {
-                                    re.Add(new
+                                    result.Add(new
                                     { FavoriteData = item["TypeID"].ToString(), DataKey = item["Name"].ToString() });
                                 }
-                                return re;
+                                return result;
                             }
                             break;
                         default:
                             break;
                     }
                 }
-                return re;
+                return result;
             }
             catch (CrmCustomException)
             {
