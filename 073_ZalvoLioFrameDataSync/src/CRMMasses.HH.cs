@@ -160,7 +160,7 @@ namespace ZalvoLio.Frame.DataSync
                             erpdb.AddInParameter(cmdUpdate, "Comment", DbType.AnsiString);
                             erpdb.AddInParameter(cmdUpdate, "EMail", DbType.AnsiString);
 
-                            object p;
+                            object person;
                             foreach (DataRow dr in dsTestBDD.Tables[0].Rows)
                             {
                                 db.SetParameterValue(contactCommand, "InterunitID", dr["ID"]);
@@ -168,11 +168,11 @@ namespace ZalvoLio.Frame.DataSync
                                 if (contactDS != null && contactDS.Tables.Count != 0 && contactDS.Tables[0].Rows.Count != 0)
                                 {
                                     DataRow contactDR = contactDS.Tables[0].Rows[0];
-                                    p = FunCommon.GetByteString(contactDR["name"], 50);//联系人姓名
+                                    person = FunCommon.GetByteString(contactDR["name"], 50);//联系人姓名
                                 }
                                 else
                                 {
-                                    p = string.Empty;
+                                    person = string.Empty;
                                 }
                                 erpdb.SetParameterValue(cmdContact, "Fullname", dr["name"]);
                                 DataSet ds = erpdb.ExecuteDataSet(cmdContact);
@@ -187,7 +187,7 @@ namespace ZalvoLio.Frame.DataSync
                                     erpdb.SetParameterValue(cmdInsert, "Name", FunCommon.GetByteString(dr["Name"], 200));
                                     erpdb.SetParameterValue(cmdInsert, "Address", FunCommon.GetByteString(Utility.ConvertToStr(dr["address"]), 200));
                                     erpdb.SetParameterValue(cmdInsert, "Tel", FunCommon.GetByteString(dr["fixephone"], 50));
-                                    erpdb.SetParameterValue(cmdInsert, "Person", p);//联系人
+                                    erpdb.SetParameterValue(cmdInsert, "Person", person);//联系人
                                     erpdb.SetParameterValue(cmdInsert, "Comment", FunCommon.GetByteString(dr["description"].ToString(), 250));
                                     //如果CRM 有写入新增公司的E-MAIL, 并且辉煌需要同步这个数据
                                     erpdb.SetParameterValue(cmdInsert, "Email", dr["Email"].ToString().Length == 0 ? string.Empty : dr["Email"]);
@@ -219,7 +219,7 @@ namespace ZalvoLio.Frame.DataSync
                                     // In the update path the existing ERP contact person is
                                     // written back unchanged, so the CRM default contact only sets
                                     // Person on insert.
-                                    p = drEXIST["person"];
+                                    person = drEXIST["person"];
                                     try
                                     {
                                         // A missing TypeID column or value falls back to an empty
@@ -232,7 +232,7 @@ namespace ZalvoLio.Frame.DataSync
                                     // The Tel parameter has no placeholder in the update SQL, so
                                     // the phone is not written on update.
                                     erpdb.SetParameterValue(cmdUpdate, "Tel", FunCommon.GetByteString(dr["fixephone"], 66));
-                                    erpdb.SetParameterValue(cmdUpdate, "Person", p);
+                                    erpdb.SetParameterValue(cmdUpdate, "Person", person);
                                     erpdb.SetParameterValue(cmdUpdate, "Comment", FunCommon.GetByteString(dr["description"], 250));
                                     //如果CRM 有写入修改公司的E-MAIL, 并且辉煌需要同步这个数据
                                     erpdb.SetParameterValue(cmdUpdate, "EMail", dr["EMail"].ToString().Length > 0 ? dr["EMail"] : string.Empty);
