@@ -371,7 +371,7 @@ namespace ZalvoLio.Frame.DataSync
                                     erpdb.SetParameterValue(erpccU, "NamePy", aitem["NamePy"]);
                                     erpdb.SetParameterValue(erpccU, "telandAddress", item["address"]);
                                     // The CRM fixed phone goes into the ERP "area" column in both
-                                    // directions; see line 544, which reads it back into
+                                    // directions; the ERP-to-CRM branch reads it back into
                                     // FixePhone.
                                     erpdb.SetParameterValue(erpccU, "area", FunCommon.GetByteString(item["fixephone"], 66));
                                     erpdb.SetParameterValue(erpccU, "Fax", string.Empty);
