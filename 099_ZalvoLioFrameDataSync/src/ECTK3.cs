@@ -401,9 +401,9 @@ namespace ZalvoLio.Frame.DataSync
                                         db.SetParameterValue(cmdInterunitUpdateTime, "TypeID", drCRMInterunit["TypeID"]);
                                         db.ExecuteNonQuery(cmdInterunitUpdateTime);
                                     }
-                                    catch (Exception exinhai)
+                                    catch (Exception ex)
                                     {
-                                        errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), exinhai.Message));
+                                        errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), ex.Message));
                                     }
                                     continue;
                                 }
@@ -418,9 +418,9 @@ namespace ZalvoLio.Frame.DataSync
                                     db.SetParameterValue(cmdInterunitUpdateTime, "TypeID", drCRMInterunit["TypeID"]);
                                     db.ExecuteNonQuery(cmdInterunitUpdateTime);
                                 }
-                                catch (Exception exinhai)
+                                catch (Exception ex)
                                 {
-                                    errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), exinhai.Message));
+                                    errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), ex.Message));
                                     continue;
                                 }
                                 continue;
@@ -441,9 +441,9 @@ namespace ZalvoLio.Frame.DataSync
                                         db.SetParameterValue(cmdInterunitUpdateTime, "TypeID", drCRMInterunit["TypeID"]);
                                         db.ExecuteNonQuery(cmdInterunitUpdateTime);
                                     }
-                                    catch (Exception exinhai)
+                                    catch (Exception ex)
                                     {
-                                        errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), exinhai.Message));
+                                        errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), ex.Message));
                                     }
                                     continue;
                                 }
@@ -457,9 +457,9 @@ namespace ZalvoLio.Frame.DataSync
                                     db.SetParameterValue(cmdInterunitUpdateTime, "TypeID", drCRMInterunit["TypeID"]);
                                     db.ExecuteNonQuery(cmdInterunitUpdateTime);
                                 }
-                                catch (Exception exinhai)
+                                catch (Exception ex)
                                 {
-                                    errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), exinhai.Message));
+                                    errorMsg.AppendLine(string.Format("从CRM到K3同步客户【{0}】发生错误：{1}！", drCRMInterunit["name"].ToString(), ex.Message));
                                 }
                                 continue;
                             }
@@ -518,7 +518,7 @@ namespace ZalvoLio.Frame.DataSync
                         db.AddParameter(cmdInterunitInsert, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, String.Empty, DataRowVersion.Default, DBNull.Value);
 
                         db.AddInParameter(cmdInterunitInsert, "chvSerialNumber", DbType.AnsiString);
-                        db.AddInParameter(cmdInterunitInsert, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                        db.AddInParameter(cmdInterunitInsert, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cmdInterunitInsert, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmdInterunitInsert, "chvTelephone", DbType.AnsiString);
                         db.AddInParameter(cmdInterunitInsert, "chvFax", DbType.AnsiString);
@@ -586,7 +586,7 @@ namespace ZalvoLio.Frame.DataSync
                         db.AddInParameter(cmdInterunitInsert, "chvModifyer", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmdInterunitInsert, "Classification4Name_DESCRIPTION", DbType.AnsiString, string.Empty);
 
-                        db.AddInParameter(cmdInterunitInsert, "@ManagerTypeID", DbType.String, "0000000000");
+                        db.AddInParameter(cmdInterunitInsert, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cmdInterunitInsert, "@UserTypeID1", DbType.String, string.Empty);
                         db.AddInParameter(cmdInterunitInsert, "@UserTypeID2", DbType.String, string.Empty);
                         db.AddInParameter(cmdInterunitInsert, "@InterunitMobilePhone", DbType.String, string.Empty);
@@ -605,7 +605,7 @@ namespace ZalvoLio.Frame.DataSync
                         //客户联系人插入语句
                         DbCommand cmdLinkManInsert = db.GetStoredProcCommand("spCRM_LinkManAdd");
                         db.AddInParameter(cmdLinkManInsert, "chvInterunitTypeID", DbType.AnsiString);
-                        db.AddInParameter(cmdLinkManInsert, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                        db.AddInParameter(cmdLinkManInsert, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                         db.AddInParameter(cmdLinkManInsert, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmdLinkManInsert, "chvSex", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmdLinkManInsert, "dtmBirthday", DbType.DateTime, "1900-1-1");
@@ -758,9 +758,9 @@ namespace ZalvoLio.Frame.DataSync
                                     }
                                 }
                             }
-                            catch (Exception exinhai)
+                            catch (Exception ex)
                             {
-                                errorMsg.AppendLine(string.Format("从K3到CRM同步客户【{0}】发生错误：{1}！", drk3["Fname"].ToString(), exinhai.Message));
+                                errorMsg.AppendLine(string.Format("从K3到CRM同步客户【{0}】发生错误：{1}！", drk3["Fname"].ToString(), ex.Message));
                                 continue;
                             }
                         }
@@ -870,7 +870,7 @@ namespace ZalvoLio.Frame.DataSync
 
         public string GetPYChar(string c)
         {
-            byte[] array = new byte[2];
+            byte[] array;
             array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             if (array.Length < 2)
             {
