@@ -102,7 +102,7 @@ namespace ZalvoLio.PubBusiness.CoObject
             int returnType = new FlowCoEmployeeManagerDAL().CheckAndSign(co);
             if (returnType == 1)
             {
-                // A failed result for a type that is neither Auditor nor Signed falls through
+                // A failed result for a type that is neither Check nor Sign falls through
                 // without an exception.
                 if (co.FlowCoEmployeeType == FlowCoEmployeeType.Check)
                 {
