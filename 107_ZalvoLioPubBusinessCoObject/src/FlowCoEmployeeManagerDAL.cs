@@ -274,16 +274,16 @@ namespace ZalvoLio.PubBusiness.CoObject
                 // (and the Style, if given) is deleted.
                 if (employeeIds != null && employeeIds.Length > 0)
                 {
-                    List<string> tmep=new List<string>();
+                    List<string> placeholders=new List<string>();
                     for (int i = 0; i < employeeIds.Length; i++)
                     {
                         // Each employee id gets its own numbered placeholder. For example, three
                         // ids give "@typeID0,@typeID1,@typeID2", and the loop below binds values
                         // to the same indexes, so the two loops must stay in step.
-                        tmep.Add(string.Format("@typeID{0}",i));
+                        placeholders.Add(string.Format("@typeID{0}",i));
                     }
-                    sql += " and [EmployeeTypeID] in (" + String.Join(",", tmep) + ")";
-                    deletesql += " and [EmployeeTypeID] in (" + String.Join(",", tmep) + ")";
+                    sql += " and [EmployeeTypeID] in (" + String.Join(",", placeholders) + ")";
+                    deletesql += " and [EmployeeTypeID] in (" + String.Join(",", placeholders) + ")";
                 }
                 // Both statements get the same Style and EmployeeTypeID filters, so the rows
                 // returned by the select are exactly the rows the delete removes.
