@@ -162,7 +162,7 @@ namespace SalesRegisterDataExport
                     }
                                                           
                 }
-                return new ListAndTotalCount<StockInfo>() { TotalCount = Convert.ToInt32(dt.Rows.Count), List = stocklist };
+                return new ListAndTotalCount<StockInfo>() { TotalCount = dt.Rows.Count, List = stocklist };
             }
             catch (Exception ex)
             {
@@ -191,7 +191,7 @@ namespace SalesRegisterDataExport
                     }
 
                 }
-                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = Convert.ToInt32(dt.Rows.Count), List = opList };
+                return new ListAndTotalCount<ERPOperatorInfo>() { TotalCount = dt.Rows.Count, List = opList };
             }
             catch (Exception ex)
             {
