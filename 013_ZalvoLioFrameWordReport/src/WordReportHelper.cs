@@ -124,7 +124,7 @@ namespace ZalvoLio.Frame.WordReport
                 customFilePropertiesPart.Properties = new Properties();
             }
             var properties = customFilePropertiesPart.Properties;
-            List<CustomDocumentProperty> newProperts = new List<CustomDocumentProperty>();
+            List<CustomDocumentProperty> newProperties = new List<CustomDocumentProperty>();
 
             if (properties != null)
             {
@@ -143,20 +143,20 @@ namespace ZalvoLio.Frame.WordReport
                     property.FormatId = "{D5CDD505-2E9C-101B-9397-08002B2CF9AE}";
                     property.Name = item.FileName;
                     properties.AppendChild(property);
-                    newProperts.Add(property);
+                    newProperties.Add(property);
                 }
 
                 //重新生成自定义属性ID
                 int iCount = 2;
                 foreach (var obj in properties)
                 {
-                    CustomDocumentProperty property1 = (CustomDocumentProperty)obj;
-                    property1.PropertyId = iCount++;
+                    CustomDocumentProperty customProperty = (CustomDocumentProperty)obj;
+                    customProperty.PropertyId = iCount++;
                 }
 
                 properties.Save();
             }
-            return newProperts;
+            return newProperties;
         }
 
         #endregion
@@ -402,26 +402,26 @@ namespace ZalvoLio.Frame.WordReport
 
             string retVal = null;
             int i, j;
-            FieldChar startchar, sepratorchar;
+            FieldChar startchar, separatorchar;
             var runList = paragraph.Elements<Run>().ToList();
             for (i = 0; i < runList.Count; i++)
             {
                 startchar = runList[i].OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Begin);
                 if (startchar == null)
                     continue;
-                sepratorchar = null;
+                separatorchar = null;
                 // Looks for the first Separate after this Begin. Without one, no later field can
                 // be complete, so the scan stops.
                 for (j = i + 1; j < runList.Count; j++)
                 {
-                    sepratorchar = runList[j].OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
-                    if (sepratorchar != null)
+                    separatorchar = runList[j].OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
+                    if (separatorchar != null)
                         break;
                 }
-                if (sepratorchar == null)
+                if (separatorchar == null)
                     break;
 
-                FieldCode fieldName = null, fieldStr = null, mergeFormat = null;
+                FieldCode docPropertyCode = null, fieldStr = null, mergeFormat = null;
                 Text cellValueText = null;
                 for (int k = i + 1; k < j; k++)
                 {
@@ -436,7 +436,7 @@ namespace ZalvoLio.Frame.WordReport
                         }
                         else if (fieldCode.Text.Trim() == "DOCPROPERTY" && fieldCode.Space == SpaceProcessingModeValues.Preserve)
                         {
-                            fieldName = fieldCode;
+                            docPropertyCode = fieldCode;
                         }
                         else if (fieldCode.Space == null)//空格属性为空的是要求的
                         {
@@ -456,7 +456,7 @@ namespace ZalvoLio.Frame.WordReport
                     }
                 }
 
-                if (fieldName != null && mergeFormat != null && fieldStr != null && cellValueText != null)
+                if (docPropertyCode != null && mergeFormat != null && fieldStr != null && cellValueText != null)
                 {
                     retVal = fieldStr.Text.TrimStart(FiledStyleSpecCharMap[flag]);
                     return retVal;
@@ -476,21 +476,21 @@ namespace ZalvoLio.Frame.WordReport
                 return null;
 
             int i, j;
-            FieldChar startchar, sepratorchar;
+            FieldChar startchar, separatorchar;
             List<Run> runList = paragraph.Elements<Run>().ToList();
             for (i = 0; i < runList.Count; i++)
             {
                 startchar = runList[i].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Begin);
                 if (startchar == null)
                     continue;
-                sepratorchar = null;
+                separatorchar = null;
                 for (j = i + 1; j < runList.Count; j++)
                 {
-                    sepratorchar = runList[j].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
-                    if (sepratorchar != null)
+                    separatorchar = runList[j].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
+                    if (separatorchar != null)
                         break;
                 }
-                if (sepratorchar == null)
+                if (separatorchar == null)
                     break;
 
                 for (int s = i + 1; s < j; s++)
@@ -582,19 +582,19 @@ namespace ZalvoLio.Frame.WordReport
                 return false;
             }).ToList();
 
-            string field1;
+            string fname;
             string val;
             foreach (SimpleField field in fields)
             {
                 if (field.Instruction.HasValue)
                 {
-                    field1 = extractName.Match(field.Instruction.Value.Trim()).Groups["name"].Value.Trim().TrimStart(FiledStyleSpecCharMap[flag]);
+                    fname = extractName.Match(field.Instruction.Value.Trim()).Groups["name"].Value.Trim().TrimStart(FiledStyleSpecCharMap[flag]);
 
-                    val = returnValue(field1);
+                    val = returnValue(fname);
 
                     if (val != null)
                     {
-                        if (htmlField != null && htmlField.IndexOf(field1) >= 0)
+                        if (htmlField != null && htmlField.IndexOf(fname) >= 0)
                         {
                             string html = ReplaceImgPath(WebServerAppPath, val);
                             if (!htmlOk.IsMatch(html))
@@ -611,18 +611,18 @@ namespace ZalvoLio.Frame.WordReport
                                 field.Parent.Remove();
                             }
                         }
-                        else if (ImageField != null && ImageField.IndexOf(field1) >= 0)
+                        else if (ImageField != null && ImageField.IndexOf(fname) >= 0)
                         {
-                            string in_IamgeFilename = val;
+                            string imageFilename = val;
                             if (ImagePathCal != null)
                             {
-                                in_IamgeFilename = ImagePathCal(field1, in_IamgeFilename);
+                                imageFilename = ImagePathCal(fname, imageFilename);
                             }
                             // A missing image file leaves the field untouched.
-                            if (System.IO.File.Exists(in_IamgeFilename))
+                            if (System.IO.File.Exists(imageFilename))
                             {
                                 // Pictures are always 100 x 100 px, whatever the image's own size.
-                                var drawing = CreateImage(doc, in_IamgeFilename, 100, 100);
+                                var drawing = CreateImage(doc, imageFilename, 100, 100);
                                 field.Parent.Append(new Run(drawing));
                                 field.Remove();
                             }
@@ -676,7 +676,7 @@ namespace ZalvoLio.Frame.WordReport
 
             string fname, val;
             int i, j;
-            FieldChar startchar, sepratorchar;
+            FieldChar startchar, separatorchar;
             List<Run> runList;
             foreach (var paragraph in paragraphs)
             {
@@ -686,19 +686,19 @@ namespace ZalvoLio.Frame.WordReport
                     startchar = runList[i].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Begin);
                     if (startchar == null)
                         continue;
-                    sepratorchar = null;
+                    separatorchar = null;
                     for (j = i + 1; j < runList.Count; j++)
                     {
-                        sepratorchar = runList[j].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
-                        if (sepratorchar != null)
+                        separatorchar = runList[j].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
+                        if (separatorchar != null)
                             break;
                     }
                     // Without a Separate, no later field in this paragraph can be complete, so the
                     // scan stops.
-                    if (sepratorchar == null)
+                    if (separatorchar == null)
                         break;
 
-                    FieldCode fieldName = null, fieldStr = null, mergeFormat = null;
+                    FieldCode docPropertyCode = null, fieldStr = null, mergeFormat = null;
                     Text cellValueText = null;
                     Run cellValueRun = null;
                     for (int k = i + 1; k < j; k++)
@@ -712,7 +712,7 @@ namespace ZalvoLio.Frame.WordReport
                             }
                             else if (fieldCode.Text.Trim() == "DOCPROPERTY" && fieldCode.Space == SpaceProcessingModeValues.Preserve)
                             {
-                                fieldName = fieldCode;
+                                docPropertyCode = fieldCode;
                             }
                             else if (fieldCode.Space == null)//空格属性为空的是要求的
                             {
@@ -721,19 +721,19 @@ namespace ZalvoLio.Frame.WordReport
                         }
                         else
                         {
-                            var val1 = runList[k].Descendants<Text>().FirstOrDefault();
-                            if (val1 != null && runList[k].PreviousSibling() != null)
+                            var runText = runList[k].Descendants<Text>().FirstOrDefault();
+                            if (runText != null && runList[k].PreviousSibling() != null)
                             {
                                 if (runList[k].PreviousSibling().OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.End) != null)
                                 {
-                                    cellValueText = val1;
+                                    cellValueText = runText;
                                     cellValueRun = runList[k];
                                 }
                             }
                         }
                     }
 
-                    if (fieldName != null && mergeFormat != null && fieldStr != null && cellValueText != null)
+                    if (docPropertyCode != null && mergeFormat != null && fieldStr != null && cellValueText != null)
                     {
                         fname = fieldStr.Text.TrimStart(FiledStyleSpecCharMap[flag]);
                         val = returnValue(fname);
@@ -757,21 +757,21 @@ namespace ZalvoLio.Frame.WordReport
                             }
                             else if (ImageField != null && ImageField.IndexOf(fname) >= 0)
                             {
-                                string in_IamgeFilename = val;
+                                string imageFilename = val;
                                 if (ImagePathCal != null)
                                 {
-                                    in_IamgeFilename = ImagePathCal(fname, in_IamgeFilename);
+                                    imageFilename = ImagePathCal(fname, imageFilename);
                                 }
-                                if (System.IO.File.Exists(in_IamgeFilename))
+                                if (System.IO.File.Exists(imageFilename))
                                 {
-                                    var drawing = CreateImage(doc, in_IamgeFilename, 100, 100);
+                                    var drawing = CreateImage(doc, imageFilename, 100, 100);
                                     // The picture is inserted right after the separator before the
                                     // field parts are removed. The separator is still in place to
                                     // serve as the anchor.
-                                    sepratorchar.Parent.InsertAfterSelf(new Run(drawing));
+                                    separatorchar.Parent.InsertAfterSelf(new Run(drawing));
 
                                     startchar.Remove();
-                                    fieldName.Remove();
+                                    docPropertyCode.Remove();
                                     fieldStr.Remove();
                                     mergeFormat.Remove();
                                     // Removes the element before the value run, which holds the
@@ -779,7 +779,7 @@ namespace ZalvoLio.Frame.WordReport
                                     // run is still in the tree.
                                     cellValueRun.PreviousSibling().Remove();
                                     cellValueRun.Remove();
-                                    sepratorchar.Remove();
+                                    separatorchar.Remove();
                                 }
                             }
                             else
@@ -788,15 +788,15 @@ namespace ZalvoLio.Frame.WordReport
                                 var txt = (Run)cellValueRun.Clone();
                                 txt.RemoveAllChildren<Text>();
                                 CreateRunChild(txt, val);
-                                sepratorchar.Parent.InsertAfterSelf(txt);
+                                separatorchar.Parent.InsertAfterSelf(txt);
 
                                 startchar.Remove();
-                                fieldName.Remove();
+                                docPropertyCode.Remove();
                                 fieldStr.Remove();
                                 mergeFormat.Remove();
                                 cellValueRun.PreviousSibling().Remove();
                                 cellValueRun.Remove();
-                                sepratorchar.Remove();
+                                separatorchar.Remove();
                             }
                         }
                     }
@@ -825,7 +825,7 @@ namespace ZalvoLio.Frame.WordReport
 
             string fname, val;
             int i, j;
-            FieldChar startchar, sepratorchar;
+            FieldChar startchar, separatorchar;
             List<Run> runList;
             foreach (var paragraph in paragraphs)
             {
@@ -835,14 +835,14 @@ namespace ZalvoLio.Frame.WordReport
                     startchar = runList[i].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Begin);
                     if (startchar == null)
                         continue;
-                    sepratorchar = null;
+                    separatorchar = null;
                     for (j = i + 1; j < runList.Count; j++)
                     {
-                        sepratorchar = runList[j].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
-                        if (sepratorchar != null)
+                        separatorchar = runList[j].ChildElements.OfType<FieldChar>().FirstOrDefault(item => item.FieldCharType == FieldCharValues.Separate);
+                        if (separatorchar != null)
                             break;
                     }
-                    if (sepratorchar == null)
+                    if (separatorchar == null)
                         break;
 
                     for (int k = i + 1; k < j; k++)
@@ -869,14 +869,14 @@ namespace ZalvoLio.Frame.WordReport
                             }
                             else if (ImageField != null && ImageField.IndexOf(fname) >= 0)
                             {
-                                string in_IamgeFilename = val;
+                                string imageFilename = val;
                                 if (ImagePathCal != null)
                                 {
-                                    in_IamgeFilename = ImagePathCal(fname, in_IamgeFilename);
+                                    imageFilename = ImagePathCal(fname, imageFilename);
                                 }
-                                if (!System.IO.File.Exists(in_IamgeFilename))
+                                if (!System.IO.File.Exists(imageFilename))
                                     break;
-                                var drawing = CreateImage(doc, in_IamgeFilename, 100, 100);
+                                var drawing = CreateImage(doc, imageFilename, 100, 100);
                                 // Drops all runs of the paragraph, including other text and
                                 // fields, and keeps only the picture.
                                 paragraph.RemoveAllChildren<Run>();
@@ -1104,9 +1104,9 @@ namespace ZalvoLio.Frame.WordReport
 
                 // Written after the document is disposed, so all changes have been saved into the
                 // stream.
-                using (FileStream stream1 = new FileStream(ReportFileName, FileMode.Create, FileAccess.Write))
+                using (FileStream reportFile = new FileStream(ReportFileName, FileMode.Create, FileAccess.Write))
                 {
-                    stream.WriteTo(stream1);
+                    stream.WriteTo(reportFile);
                 }
             }
         }
@@ -1215,14 +1215,14 @@ namespace ZalvoLio.Frame.WordReport
         }
 
         /// <summary>  创建图片 </summary>
-        private static Drawing CreateImage(WordprocessingDocument wordprocessingDocument, string IamgeFilename, int width, int height)
+        private static Drawing CreateImage(WordprocessingDocument wordprocessingDocument, string imageFilename, int width, int height)
         {
             int cx = Pixel2EMU(width, 96);//96  DPI
             int cy = Pixel2EMU(height, 96);//96 DPI
             string p;
             // The extension match is case-sensitive, so ".PNG" or ".JPG" fall through to the
             // default type.
-            switch (Path.GetExtension(IamgeFilename))
+            switch (Path.GetExtension(imageFilename))
             {
                 case ".tiff":
                 case ".tif":
@@ -1247,7 +1247,7 @@ namespace ZalvoLio.Frame.WordReport
             }
             var imagePart = wordprocessingDocument.MainDocumentPart.AddImagePart(p);
             // FileMode.Open throws if the file disappeared after the caller's existence check.
-            using (FileStream stream = new FileStream(IamgeFilename, FileMode.Open))
+            using (FileStream stream = new FileStream(imageFilename, FileMode.Open))
             {
                 stream.Position = 0;
                 imagePart.FeedData(stream);
