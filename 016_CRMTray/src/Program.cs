@@ -46,11 +46,11 @@ namespace CRMTray
         /// <param name="path">要启动入口</param>
         public static void RunWhenStart(bool Started, string name, string path)
         {
-            RegistryKey loca = Registry.LocalMachine;
+            RegistryKey localMachine = Registry.LocalMachine;
             RegistryKey run;
             try
             {
-                run = loca.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+                run = localMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
             }
             catch (Exception ex)
             {
@@ -62,7 +62,7 @@ namespace CRMTray
                 try
                 {
                     run.SetValue(name, path);
-                    loca.Close();
+                    localMachine.Close();
                 }
                 catch (Exception ex)
                 {
@@ -76,7 +76,7 @@ namespace CRMTray
                     // DeleteValue throws when the value does not exist, and that failure is
                     // ignored here.
                     run.DeleteValue(name);
-                    loca.Close();
+                    localMachine.Close();
                 }
                 catch (Exception)
                 {
