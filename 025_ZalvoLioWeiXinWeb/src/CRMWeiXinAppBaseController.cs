@@ -196,7 +196,7 @@ namespace ZalvoLio.WeiXinWeb
         {
             // Route values are built from the caller's list, and appname is added only when the
             // caller did not supply one.
-            RouteValueDictionary rouetedata = new RouteValueDictionary();
+            RouteValueDictionary routeData = new RouteValueDictionary();
             bool existsappname = false;
             if (parameter != null)
             {
@@ -208,16 +208,16 @@ namespace ZalvoLio.WeiXinWeb
                     {
                         existsappname = true;
                     }
-                    rouetedata.Add(item.Key, item.Value);
+                    routeData.Add(item.Key, item.Value);
                 });
             }
             // Keeps the current app mode in the redirect so the target page resolves the same
             // AppName.
             if (!existsappname)
             {
-                rouetedata.Add("appname", AppName);
+                routeData.Add("appname", AppName);
             }
-            return RedirectToAction(actionname, rouetedata);
+            return RedirectToAction(actionname, routeData);
         }
         /// <summary>
         /// 跳转到指定页面
@@ -229,7 +229,7 @@ namespace ZalvoLio.WeiXinWeb
         protected RedirectToRouteResult Redirect2Action(string actionname, string controllername, List<KeyValuePair<string, object>> parameter = null)
         {
             // Same appname rule as the overload above, but with an explicit controller.
-            RouteValueDictionary rouetedata = new RouteValueDictionary();
+            RouteValueDictionary routeData = new RouteValueDictionary();
             bool existsappname = false;
             if (parameter != null)
             {
@@ -239,15 +239,15 @@ namespace ZalvoLio.WeiXinWeb
                     {
                         existsappname = true;
                     }
-                    rouetedata.Add(item.Key, item.Value);
+                    routeData.Add(item.Key, item.Value);
                 });
              
             }
             if (!existsappname)
             {
-                rouetedata.Add("appname", AppName);
+                routeData.Add("appname", AppName);
             }
-            return RedirectToAction(actionname, controllername, rouetedata);
+            return RedirectToAction(actionname, controllername, routeData);
         }
 
 
