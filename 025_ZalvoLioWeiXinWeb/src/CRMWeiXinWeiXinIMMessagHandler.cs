@@ -21,7 +21,7 @@ namespace ZalvoLio.WeiXinWeb
             private const int conMaxTask = 5;
 
             private CancellationToken ct;
-            private CancellationTokenSource canceletoken;
+            private CancellationTokenSource cancelTokenSource;
 
             private int curTaskCount = 0;
 
@@ -122,7 +122,7 @@ namespace ZalvoLio.WeiXinWeb
             }
 
 
-            private void ProcessMessgaeHandleTask(CancellationToken ct)
+            private void ProcessMessageHandleTask(CancellationToken ct)
             {
                 if (_message.IsEmpty)
                     return;
@@ -171,7 +171,7 @@ namespace ZalvoLio.WeiXinWeb
             {
                 Task.Factory.StartNew(() =>
                 {
-                    ProcessMessgaeHandleTask(ct);
+                    ProcessMessageHandleTask(ct);
 
                 }, ct).ContinueWith(taskresult =>
                 {
@@ -199,11 +199,11 @@ namespace ZalvoLio.WeiXinWeb
             public void Start()
             {
                 //控制只执行一个线程
-                if (canceletoken != null)
+                if (cancelTokenSource != null)
                     return;
 
-                canceletoken = new CancellationTokenSource();
-                ct = canceletoken.Token;
+                cancelTokenSource = new CancellationTokenSource();
+                ct = cancelTokenSource.Token;
                 Start(ct); ;
             }
             
@@ -213,10 +213,10 @@ namespace ZalvoLio.WeiXinWeb
             /// </summary>
             public void Stop()
             {
-                if (canceletoken != null)
+                if (cancelTokenSource != null)
                 {
-                    canceletoken.Cancel();
-                    canceletoken = null;
+                    cancelTokenSource.Cancel();
+                    cancelTokenSource = null;
                 }
             }
 
