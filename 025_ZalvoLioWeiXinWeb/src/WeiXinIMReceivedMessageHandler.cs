@@ -129,20 +129,20 @@ namespace ZalvoLio.WeiXinWeb
                         UploadTime = DateTime.Now,
                         PreviewStatus = AnnexPreviewStatus.UploadFilePreview_Not
                     } });
-                CrmImFileMsgInfo crmImFileMsgInfo2 = new CrmImFileMsgInfo();
+                CrmImFileMsgInfo downloadedFileMsgInfo = new CrmImFileMsgInfo();
                 
                
-                crmImFileMsgInfo2.MediaId = mediaId;
-                crmImFileMsgInfo2.FileAddressUrl = path;
-                crmImFileMsgInfo2.FileName = filename;
+                downloadedFileMsgInfo.MediaId = mediaId;
+                downloadedFileMsgInfo.FileAddressUrl = path;
+                downloadedFileMsgInfo.FileName = filename;
 
-                string content2 = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Save(crmImFileMsgInfo2);
+                string downloadedContent = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImFileMsgInfo>.Save(downloadedFileMsgInfo);
                 foreach (var item in newMsgIDs)
                 {
                     // int.Parse throws if an ID is not numeric. annexs[0] throws when the
                     // attachment insert returned no ID. Both failures land in the catch blocks
                     // after some rows may already be updated.
-                    CrmImMessageInfo tempmsg = MessageManager.Instance.UpdateMessageDownLoadState(int.Parse(item), content2, annexs[0].ToString(), false);
+                    CrmImMessageInfo tempmsg = MessageManager.Instance.UpdateMessageDownLoadState(int.Parse(item), downloadedContent, annexs[0].ToString(), false);
                     // Only file and voice rows are pushed again to a receiver logged in on the
                     // portal. Picture rows are updated in storage but not pushed here.
                     if (tempmsg != null && (tempmsg.IMMessageType == IMMessageType.FileMessage||tempmsg.IMMessageType==IMMessageType.VoiceMessage))
@@ -265,17 +265,16 @@ namespace ZalvoLio.WeiXinWeb
                 // Files go on to attachment storage and immediate sending. Any other media type
                 // handled here is queued as a voice task and returned at once, without calling the
                 // send step.
-                if ((message as WeiXinIMReceivedMessageItem).MsgType == "file")//如果是文件格式
+                if (message.MsgType == "file")//如果是文件格式
                 {
                     crmImMessageInfo.IMMessageType = IMMessageType.FileMessage;
                 }
                 else
                 {
-                    // The message is serialized with XmlUtil, although the variable is named
-                    // msgJson. The queued task gets the message, the receivers and the file info
-                    // so it can send later.
-                    string msgJson = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImMessageInfo>.Save(crmImMessageInfo);
-                    VoiceFileTaskManager.Instance.InsertVoiceFileBTInfo(crmImFileMsgInfo, msgJson, ReceiverIds, CrmBizObjectType.UserImAccessory, string.Empty);
+                    // The message is serialized with XmlSerializerHelper. The queued task gets the
+                    // message, the receivers and the file info so it can send later.
+                    string messageXml = ZalvoLio.Frame.Common.XmlSerializerHelper<CrmImMessageInfo>.Save(crmImMessageInfo);
+                    VoiceFileTaskManager.Instance.InsertVoiceFileBTInfo(crmImFileMsgInfo, messageXml, ReceiverIds, CrmBizObjectType.UserImAccessory, string.Empty);
                     return crmImMessageInfo;
                 }
                 #region 组织数据写入DB
@@ -562,7 +561,7 @@ namespace ZalvoLio.WeiXinWeb
         /// <param name="ReceiverIds"></param>
         private CrmImMessageInfo WeiXinIMReceivedMessageItemToCrmImMessageInfo(WeiXinIMReceivedMessageItem message, List<string> ReceiverIds)
         {
-            CrmImMessageInfo crmImMessageInfo = new CrmImMessageInfo();
+            CrmImMessageInfo crmImMessageInfo;
 
             switch (message.Receiver.Type)
             {
@@ -630,12 +629,12 @@ namespace ZalvoLio.WeiXinWeb
             EmployeeManager employeeManager = new EmployeeManager(null);
             // A null member list means the group no longer exists in the CRM. The
             // BusinessException stops the message before anything is stored or forwarded.
-            List<string> IMGMemmber = IMGroupManager.Instance.GetGroupMemberTypeIdList(message.Receiver.Id);
-            if (IMGMemmber == null)
+            List<string> groupMemberIds = IMGroupManager.Instance.GetGroupMemberTypeIdList(message.Receiver.Id);
+            if (groupMemberIds == null)
             {
                 throw new BusinessException("群聊已删除");
             }
-            ReceiverIds.AddRange(IMGMemmber);
+            ReceiverIds.AddRange(groupMemberIds);
             if (ReceiverIds.Count > 0)
             {
                 // The sender is taken out so a group message is not forwarded back to its author.
