@@ -20,8 +20,8 @@ namespace ZalvoLio.OutSide.BangWoBa
         public static ErrResult ImportClient2BWB(string vendorID, string authcode, List<CRMPostClientData> data)
         {
             // Null properties are left out of the JSON instead of being sent as null.
-            JsonSerializerSettings seting = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
-            string valstr = JsonConvert.SerializeObject(data, seting);
+            JsonSerializerSettings settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
+            string valstr = JsonConvert.SerializeObject(data, settings);
             using (MemoryStream s = new MemoryStream())
             {
                 byte[] datas = System.Text.Encoding.UTF8.GetBytes(valstr);
@@ -41,7 +41,7 @@ namespace ZalvoLio.OutSide.BangWoBa
         {
             if (!isOk)
             {
-                return string.Format(conErrQuryInfo, ErrMsg);
+                return string.Format(conErrQueryInfo, ErrMsg);
             }
             else
             {
@@ -49,10 +49,10 @@ namespace ZalvoLio.OutSide.BangWoBa
                 // customer does not exist.
                 if ( clientinfo == null || clientinfo.Count == 0)
                 {
-                    return string.Format(conErrQuryInfo, "指定的客户数据不存在");
+                    return string.Format(conErrQueryInfo, "指定的客户数据不存在");
                 }
-                JsonSerializerSettings seting = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
-                string valstr = JsonConvert.SerializeObject(clientinfo, seting);
+                JsonSerializerSettings settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
+                string valstr = JsonConvert.SerializeObject(clientinfo, settings);
                 return string.Format(conOkQueryClientInfo, valstr);
             }
         }
@@ -65,12 +65,12 @@ namespace ZalvoLio.OutSide.BangWoBa
         {
             if (!isOk)
             {
-                return string.Format(conErrQuryInfo, ErrMsg);
+                return string.Format(conErrQueryInfo, ErrMsg);
             }
             else
             {
-                JsonSerializerSettings seting = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
-                string valstr = JsonConvert.SerializeObject(new { cid = linkmanid },seting);
+                JsonSerializerSettings settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
+                string valstr = JsonConvert.SerializeObject(new { cid = linkmanid },settings);
                 return string.Format(conOkModifyLinkmanInfo, valstr);
             }
         }
@@ -79,7 +79,7 @@ namespace ZalvoLio.OutSide.BangWoBa
         /// The error and success formats differ only in the status code, and the two success
         /// formats are identical.
         /// </summary>
-        private const string conErrQuryInfo = "APIResult;01;{0}";
+        private const string conErrQueryInfo = "APIResult;01;{0}";
 
         private const string conOkQueryClientInfo = "APIResult;00;{0}";
         private const string conOkModifyLinkmanInfo = "APIResult;00;{0}";
@@ -92,8 +92,8 @@ namespace ZalvoLio.OutSide.BangWoBa
         {
             using (MemoryStream s = new MemoryStream())
             {
-                JsonSerializerSettings seting = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
-                string valstr = JsonConvert.SerializeObject(data, seting);
+                JsonSerializerSettings settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
+                string valstr = JsonConvert.SerializeObject(data, settings);
                 byte[] datas =System.Text.Encoding.UTF8.GetBytes(valstr);
                 s.Write(datas, 0, datas.Length);
                 s.Seek(0, SeekOrigin.Begin);
