@@ -17,20 +17,20 @@ namespace ZalvoLio.Plugin.HelpMeManage
         /// <param name="serviceFeeId"></param>
         public void SyncModifyBangWoBaInterunit(int serviceFeeId, LoginUserInfo currentUser)
         {
-            int nFlag = 0, nInterunitID = 0;
-            DateTime asEndDate = DateTime.Now;
-            HelpMeManager.Instance.GetModifyInterunit(serviceFeeId, out nFlag,
-                   out nInterunitID, out asEndDate);
+            int enableSync = 0, interunitId = 0;
+            DateTime maxEndTime = DateTime.Now;
+            HelpMeManager.Instance.GetModifyInterunit(serviceFeeId, out enableSync,
+                   out interunitId, out maxEndTime);
 
             //如果企业是状态修改则通知帮我吧服务到期时间
-            if (nFlag == 1)
+            if (enableSync == 1)
             {
                 //CRM修改客户信息
                 BangWoBa.ModifyClient(HelpMeManager.Instance.VendorId, HelpMeManager.Instance.AuthCode, new CRMModifyClient()
                 {
                     vendorID = HelpMeManager.Instance.VendorId,
-                    companyid = nInterunitID.ToString(),
-                    serviceendtime = asEndDate.ToString("yyyy-MM-dd HH:mm:ss")
+                    companyid = interunitId.ToString(),
+                    serviceendtime = maxEndTime.ToString("yyyy-MM-dd HH:mm:ss")
                 }, CRMModifyClientAction.update);
             }
         }
