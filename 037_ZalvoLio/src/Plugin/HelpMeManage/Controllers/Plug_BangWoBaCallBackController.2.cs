@@ -130,7 +130,7 @@ namespace ZalvoLio.Plugin.HelpMeManage.Controllers
                                 }
                                 else
                                 {
-                                    string directorEmployeeTypeId = "0000000000";
+                                    string directorEmployeeTypeId = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                     ListItem actualDirectorListItem = HelpMeManager.Instance.GetCrmEmployeeInfo(supportname);
                                     if (actualDirectorListItem != null)
                                     {
