@@ -116,9 +116,9 @@ namespace ZalvoLio.Plugin.HelpMeManage.Controllers
                         for (int pageIndex = 2; pageIndex <= totalPage; pageIndex++)
                         {
                             filter.PageIndex = pageIndex;
-                            var list2 = HelpMeManager.Instance.GetSyncInterunitList(filter, false);
+                            var pageList = HelpMeManager.Instance.GetSyncInterunitList(filter, false);
 
-                            result = BangWoBa.ImportClient2BWB(HelpMeManager.Instance.VendorId, HelpMeManager.Instance.AuthCode, list2);
+                            result = BangWoBa.ImportClient2BWB(HelpMeManager.Instance.VendorId, HelpMeManager.Instance.AuthCode, pageList);
                             if (result.errcode != 0)
                             {
                                 throw new Exception(result.errmsg);
