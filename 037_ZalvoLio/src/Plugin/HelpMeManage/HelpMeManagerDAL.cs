@@ -271,7 +271,7 @@ namespace ZalvoLio.Plugin.HelpMeManage
                 // Works like the insert check, but the record's own row (Id = @Id) is left out of
                 // both checks. Saving an unchanged record therefore passes. If no row has @Id, the
                 // UPDATE touches nothing and the method still returns 0.
-                string insertSql = @"
+                string updateSql = @"
                                 IF EXISTS(SELECT 1 FROM T_ZalvoLioPlugin_HelpMe_KFList WHERE EmployeeTypeID=@EmployeeTypeID AND Id <> @Id)
                                     SET @Error = 1 --职员已绑定帮我吧账号
                                 ELSE IF EXISTS(SELECT 1 FROM T_ZalvoLioPlugin_HelpMe_KFList WHERE BwbId=@BwbId AND Id <> @Id)
@@ -283,15 +283,15 @@ namespace ZalvoLio.Plugin.HelpMeManage
                                 END
                              ";
 
-                using (DbCommand insertDbc = DbInstance.GetSqlStringCommand(insertSql))
+                using (DbCommand updateDbc = DbInstance.GetSqlStringCommand(updateSql))
                 {
-                    DbInstance.AddInParameter(insertDbc, "@Id", DbType.Int32, info.Id);
-                    DbInstance.AddInParameter(insertDbc, "@EmployeeTypeID", DbType.String, info.EmployeeTypeId);
-                    DbInstance.AddInParameter(insertDbc, "@BwbId", DbType.String, info.BwbId);
-                    DbInstance.AddOutParameter(insertDbc, "@Error", DbType.Int32, 4);
-                    DbInstance.ExecuteNonQuery(insertDbc);
+                    DbInstance.AddInParameter(updateDbc, "@Id", DbType.Int32, info.Id);
+                    DbInstance.AddInParameter(updateDbc, "@EmployeeTypeID", DbType.String, info.EmployeeTypeId);
+                    DbInstance.AddInParameter(updateDbc, "@BwbId", DbType.String, info.BwbId);
+                    DbInstance.AddOutParameter(updateDbc, "@Error", DbType.Int32, 4);
+                    DbInstance.ExecuteNonQuery(updateDbc);
 
-                    return Convert.ToInt32(DbInstance.GetParameterValue(insertDbc, "@Error"));
+                    return Convert.ToInt32(DbInstance.GetParameterValue(updateDbc, "@Error"));
                 }
             }
             catch (CrmCustomException)
