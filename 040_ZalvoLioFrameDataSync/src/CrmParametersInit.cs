@@ -35,7 +35,7 @@ namespace ZalvoLio.Frame.DataSync
                             {
                                 // Creator and manager are both set to the fixed type id
                                 // "0000000000".
-                                p.Value = "0000000000";
+                                p.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                 break;
                             }
                             
@@ -165,7 +165,7 @@ namespace ZalvoLio.Frame.DataSync
                             }
                         case "@chvcreatortypeid":
                             {
-                                p.Value = "0000000000";
+                                p.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                 break;
                             }
                         case "@chvdefaultlinkman"://是否为默认联系人，是1，否0
