@@ -117,7 +117,7 @@ namespace ZalvoLio.Frame.DataSync
         ///<returns>拼音</returns>
         public static string GetPYChar(string c)
         {
-            byte[] array = new byte[2];
+            byte[] array;
             // The bytes come from the GB2312 code page, which the thresholds below are based on.
             array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
             // A character that encodes to fewer than two bytes has no GB2312 letter.
