@@ -35,30 +35,30 @@ namespace ZalvoLio.Frame.DataSync
             DataRow[] drs = ds.Tables[0].Select(string.Format("ParentID='{0}'", sourceParent));
             // A parent with no children ends the recursion.
             if (drs.Length == 0) { return; }
-            DbCommand getdepatrmentcommand = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
-            erpdb.AddInParameter(getdepatrmentcommand, "@Fullname", DbType.AnsiString);
-            erpdb.AddInParameter(getdepatrmentcommand, "@Parid", DbType.AnsiString, destParent);
+            DbCommand getdepartmentcommand = erpdb.GetSqlStringCommand("SELECT top 1 TypeID FROM dbo.department where Fullname=@Fullname and Parid=@Parid");
+            erpdb.AddInParameter(getdepartmentcommand, "@Fullname", DbType.AnsiString);
+            erpdb.AddInParameter(getdepartmentcommand, "@Parid", DbType.AnsiString, destParent);
 
             // The procedure's return value and its @Typeid output are read after each call. Fixed
             // fields are set once and the name fields are set per row.
-            DbCommand adddepatrmentcommand = erpdb.GetStoredProcCommand("Gp_InsertDForCrm");
-            erpdb.AddParameter(adddepatrmentcommand, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, DBNull.Value);
-            erpdb.AddInParameter(adddepatrmentcommand, "@Parid", DbType.AnsiString, destParent);
-            erpdb.AddInParameter(adddepatrmentcommand, "@DbName", DbType.AnsiString, "Department");
-            erpdb.AddInParameter(adddepatrmentcommand, "@UserCode", DbType.String);
-            erpdb.AddInParameter(adddepatrmentcommand, "@FullName", DbType.AnsiString);
-            erpdb.AddInParameter(adddepatrmentcommand, "@SimpleName", DbType.AnsiString, string.Empty);
-            erpdb.AddInParameter(adddepatrmentcommand, "@Comment", DbType.AnsiString, string.Empty);
-            erpdb.AddInParameter(adddepatrmentcommand, "@LinkMan", DbType.AnsiString, string.Empty);
-            erpdb.AddInParameter(adddepatrmentcommand, "@Tel", DbType.AnsiString, string.Empty);
-            erpdb.AddInParameter(adddepatrmentcommand, "@Fax", DbType.AnsiString, string.Empty);
-            erpdb.AddInParameter(adddepatrmentcommand, "@PyCode", DbType.AnsiString, string.Empty);
-            erpdb.AddOutParameter(adddepatrmentcommand, "@Typeid", DbType.AnsiString, 25);
+            DbCommand adddepartmentcommand = erpdb.GetStoredProcCommand("Gp_InsertDForCrm");
+            erpdb.AddParameter(adddepartmentcommand, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, DBNull.Value);
+            erpdb.AddInParameter(adddepartmentcommand, "@Parid", DbType.AnsiString, destParent);
+            erpdb.AddInParameter(adddepartmentcommand, "@DbName", DbType.AnsiString, "Department");
+            erpdb.AddInParameter(adddepartmentcommand, "@UserCode", DbType.String);
+            erpdb.AddInParameter(adddepartmentcommand, "@FullName", DbType.AnsiString);
+            erpdb.AddInParameter(adddepartmentcommand, "@SimpleName", DbType.AnsiString, string.Empty);
+            erpdb.AddInParameter(adddepartmentcommand, "@Comment", DbType.AnsiString, string.Empty);
+            erpdb.AddInParameter(adddepartmentcommand, "@LinkMan", DbType.AnsiString, string.Empty);
+            erpdb.AddInParameter(adddepartmentcommand, "@Tel", DbType.AnsiString, string.Empty);
+            erpdb.AddInParameter(adddepartmentcommand, "@Fax", DbType.AnsiString, string.Empty);
+            erpdb.AddInParameter(adddepartmentcommand, "@PyCode", DbType.AnsiString, string.Empty);
+            erpdb.AddOutParameter(adddepartmentcommand, "@Typeid", DbType.AnsiString, 25);
 
             foreach (DataRow dr in drs)
             {
-                erpdb.SetParameterValue(getdepatrmentcommand, "@Fullname", dr["name"]);
-                findd = erpdb.ExecuteScalar(getdepatrmentcommand);
+                erpdb.SetParameterValue(getdepartmentcommand, "@Fullname", dr["name"]);
+                findd = erpdb.ExecuteScalar(getdepartmentcommand);
                 addparent = string.Empty;
                 try
                 {
@@ -66,11 +66,11 @@ namespace ZalvoLio.Frame.DataSync
                     {
                         // A fresh GUID is used as the user code, so the procedure's duplicate
                         // check on user code cannot collide with an earlier row.
-                        erpdb.SetParameterValue(adddepatrmentcommand, "UserCode",Utility.GetGuid());
-                        erpdb.SetParameterValue(adddepatrmentcommand, "FullName", dr["Name"]);
-                        erpdb.ExecuteNonQuery(adddepatrmentcommand);
-                        addreturn = Convert.ToInt32(erpdb.GetParameterValue(adddepatrmentcommand, "ReturnValue"));
-                        addparent = erpdb.GetParameterValue(adddepatrmentcommand, "TypeId").ToString();
+                        erpdb.SetParameterValue(adddepartmentcommand, "UserCode",Utility.GetGuid());
+                        erpdb.SetParameterValue(adddepartmentcommand, "FullName", dr["Name"]);
+                        erpdb.ExecuteNonQuery(adddepartmentcommand);
+                        addreturn = Convert.ToInt32(erpdb.GetParameterValue(adddepartmentcommand, "ReturnValue"));
+                        addparent = erpdb.GetParameterValue(adddepartmentcommand, "TypeId").ToString();
                         // These four codes come from the checks at the top of Gp_InsertDForCrm.
                         // -301 means the parent id is already used in Billindex or Employee, -501
                         // in OrderIndex, -502 in LendIndex and -511 in FapiaoBillIndex. Any of
@@ -87,7 +87,7 @@ namespace ZalvoLio.Frame.DataSync
                             errs.AppendLine(string.Format("【{0}】发生错误，代码【{1}】", dr["name"].ToString(), addreturn));
                             continue;
                         }
-                        addparent = erpdb.GetParameterValue(adddepatrmentcommand, "TypeId").ToString();
+                        addparent = erpdb.GetParameterValue(adddepartmentcommand, "TypeId").ToString();
                     }
                     else
                     {
@@ -128,13 +128,13 @@ namespace ZalvoLio.Frame.DataSync
             DataRow[] drs = ds.Tables[0].Select(string.Format("ParID='{0}'", sourceParent));
             if (drs.Length == 0) { return; }
             // An existing CRM department is matched by name under the current destination parent.
-            DbCommand getdepatrmentcommand = db.GetSqlStringCommand("select typeid from CRM_Department where Name=@Name and Parentid=@parenttypeID");
-            db.AddInParameter(getdepatrmentcommand, "@Name", DbType.AnsiString);
-            db.AddInParameter(getdepatrmentcommand, "@parenttypeID", DbType.AnsiString, destParent);
-            string insertstroedname = "spCRM_DepartmentAdd";
-            DbCommand adddepatrmentcommand = db.GetStoredProcCommand(insertstroedname);
-            db.DiscoverParameters(adddepatrmentcommand);
-            foreach (DbParameter param in adddepatrmentcommand.Parameters)  //参数的初始化设置，样的可以参考ie的储存过程，减小添加后了又要修改的麻烦
+            DbCommand getdepartmentcommand = db.GetSqlStringCommand("select typeid from CRM_Department where Name=@Name and Parentid=@parenttypeID");
+            db.AddInParameter(getdepartmentcommand, "@Name", DbType.AnsiString);
+            db.AddInParameter(getdepartmentcommand, "@parenttypeID", DbType.AnsiString, destParent);
+            string insertstoredname = "spCRM_DepartmentAdd";
+            DbCommand adddepartmentcommand = db.GetStoredProcCommand(insertstoredname);
+            db.DiscoverParameters(adddepartmentcommand);
+            foreach (DbParameter param in adddepartmentcommand.Parameters)  //参数的初始化设置，样的可以参考ie的储存过程，减小添加后了又要修改的麻烦
             {
                 //如果是返回参数，启动一次循环
                 if (param.Direction == ParameterDirection.Output) continue;
@@ -155,19 +155,19 @@ namespace ZalvoLio.Frame.DataSync
             }
             foreach (DataRow dr in drs)
             {
-                db.SetParameterValue(getdepatrmentcommand, "@name", dr["Fullname"]);
-                findd = db.ExecuteScalar(getdepatrmentcommand);
+                db.SetParameterValue(getdepartmentcommand, "@name", dr["Fullname"]);
+                findd = db.ExecuteScalar(getdepartmentcommand);
                 addparent = string.Empty;
                 try
                 {
                     if (findd == null)
                     {
-                        db.SetParameterValue(adddepatrmentcommand, "@chvName", dr["FullName"]);
-                        db.ExecuteNonQuery(adddepatrmentcommand);
+                        db.SetParameterValue(adddepartmentcommand, "@chvName", dr["FullName"]);
+                        db.ExecuteNonQuery(adddepartmentcommand);
                         // A non-zero return skips this department and its subtree and reports the
                         // name only.
-                        int addreturn = Convert.ToInt32(db.GetParameterValue(adddepatrmentcommand, "@RETURN_VALUE"));
-                        addparent = db.GetParameterValue(adddepatrmentcommand, "@chvTypeID").ToString();
+                        int addreturn = Convert.ToInt32(db.GetParameterValue(adddepartmentcommand, "@RETURN_VALUE"));
+                        addparent = db.GetParameterValue(adddepartmentcommand, "@chvTypeID").ToString();
                         if (addreturn != 0)
                         {
                             errs.AppendLine(string.Format("【{0}】", dr["FullName"].ToString()));
@@ -216,7 +216,7 @@ namespace ZalvoLio.Frame.DataSync
             }
             StringBuilder errs = new StringBuilder();
             DbCommand canSynchronizationCommand,findbillindexObjectCommand,findLinkManCommand,findVipCardCommand,
-                getDataSoureceCommand, addCommand, addLinkManCommand,addVipCardCommand, modifyCommand,modifyLinkmanCommand,modifyVipCardCommand,
+                getDataSourceCommand, addCommand, addLinkManCommand,addVipCardCommand, modifyCommand,modifyLinkmanCommand,modifyVipCardCommand,
                 modifyUpdateTimeCommand;
             DataSet dsRes, dsSource,dsLinkMan;
             object findObjectResult, findbillindexObjectResult, findLinkManResult,defaultLinkmanClassId;
@@ -237,8 +237,8 @@ namespace ZalvoLio.Frame.DataSync
                         //判断主分类下是否有客户数据，或者单个客户是否存在
                         if (strObject == "interunit")//主分类
                         {
-                            getDataSoureceCommand = CrmParametersInit.CrmSyncInterunitInit(db, false, crmTypeId);
-                            dsSource = db.ExecuteDataSet(getDataSoureceCommand);
+                            getDataSourceCommand = CrmParametersInit.CrmSyncInterunitInit(db, false, crmTypeId);
+                            dsSource = db.ExecuteDataSet(getDataSourceCommand);
                             // An empty source is not an error: errCode stays 0 and nothing is
                             // written.
                             if (dsSource == null || dsSource.Tables.Count == 0 || dsSource.Tables[0].Rows.Count == 0)
@@ -250,8 +250,8 @@ namespace ZalvoLio.Frame.DataSync
                         }
                         else if (strObject == "isingle")//单个客户
                         {
-                            getDataSoureceCommand = CrmParametersInit.CrmSyncInterunitInit(db, true, crmTypeId);
-                            dsSource = db.ExecuteDataSet(getDataSoureceCommand);
+                            getDataSourceCommand = CrmParametersInit.CrmSyncInterunitInit(db, true, crmTypeId);
+                            dsSource = db.ExecuteDataSet(getDataSourceCommand);
                             if (dsSource == null || dsSource.Tables.Count == 0 || dsSource.Tables[0].Rows.Count == 0)
                             {
                                 errMsg = "没有客户数据需要同步！";
@@ -291,7 +291,7 @@ namespace ZalvoLio.Frame.DataSync
                         erpdb.AddInParameter(findInterunitCommand, "@Fullname", DbType.AnsiString);
                         //遍历参数，
 
-                        bool asclient = erpTypeId.StartsWith("00001") ? true : false;//以客户插入，以供应商插入
+                        bool asclient = erpTypeId.StartsWith("00001");//以客户插入，以供应商插入
 
                         insertStoreName = "Gp_InsertB";//
                         
@@ -332,7 +332,7 @@ namespace ZalvoLio.Frame.DataSync
                                 case "@createdate":
                                     // The creation time is passed as text in a fixed 24-hour
                                     // format, so it does not depend on culture.
-                                    param.Value = Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd HH:mm:ss");
+                                    param.Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                     
                                     break;
                                 default:
@@ -629,9 +629,9 @@ namespace ZalvoLio.Frame.DataSync
                         }
 
                         //查找CRM主分类是否存在
-                        getDataSoureceCommand = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
-                        db.AddInParameter(getDataSoureceCommand, "TypeID", DbType.AnsiString, crmTypeId);
-                        findObjectResult = db.ExecuteScalar(getDataSoureceCommand);
+                        getDataSourceCommand = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
+                        db.AddInParameter(getDataSourceCommand, "TypeID", DbType.AnsiString, crmTypeId);
+                        findObjectResult = db.ExecuteScalar(getDataSourceCommand);
 
                         if (findObjectResult == null)
                         {
@@ -955,9 +955,9 @@ namespace ZalvoLio.Frame.DataSync
                             // Only commodities never stamped, or changed after their last stamp,
                             // are read. A successful add or update stamps updateTime, which keeps
                             // that row out of the next run until it is modified again.
-                            getDataSoureceCommand = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Description, price,Field1,Field2, Name from CRM_Commodity where style=@TypeID and (updateTime is null or updateTime<ModifyDate)");
-                            db.AddInParameter(getDataSoureceCommand, "@TypeID", DbType.AnsiString, crmTypeId);
-                            dsSource = db.ExecuteDataSet(getDataSoureceCommand);
+                            getDataSourceCommand = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Description, price,Field1,Field2, Name from CRM_Commodity where style=@TypeID and (updateTime is null or updateTime<ModifyDate)");
+                            db.AddInParameter(getDataSourceCommand, "@TypeID", DbType.AnsiString, crmTypeId);
+                            dsSource = db.ExecuteDataSet(getDataSourceCommand);
                             if (dsSource == null || dsSource.Tables.Count == 0 || dsSource.Tables[0].Rows.Count == 0)
                             {
                                 errMsg = "没有商品数据需要同步！";
@@ -967,9 +967,9 @@ namespace ZalvoLio.Frame.DataSync
                         }
                         else if (strObject == "csingle")//单个商品
                         {
-                            getDataSoureceCommand = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Description, price,Field1,Field2, Name from CRM_Commodity where TypeID=@TypeID and (updateTime is null or updateTime<ModifyDate)");
-                            db.AddInParameter(getDataSoureceCommand, "@TypeID", DbType.AnsiString, crmTypeId);
-                            dsSource = db.ExecuteDataSet(getDataSoureceCommand);
+                            getDataSourceCommand = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Description, price,Field1,Field2, Name from CRM_Commodity where TypeID=@TypeID and (updateTime is null or updateTime<ModifyDate)");
+                            db.AddInParameter(getDataSourceCommand, "@TypeID", DbType.AnsiString, crmTypeId);
+                            dsSource = db.ExecuteDataSet(getDataSourceCommand);
                             if (dsSource == null || dsSource.Tables.Count == 0 || dsSource.Tables[0].Rows.Count == 0)
                             {
                                 errMsg = "没有商品数据需要同步！";
@@ -1197,13 +1197,13 @@ namespace ZalvoLio.Frame.DataSync
                         //主分类ID
                         defaultLinkmanClassId = db.ExecuteScalar(CommandType.Text, "select top 1 id from CRM_CommodityClassification1 order by SortOrder asc");
                         //副分类Id
-                        object findclassificationIdsecond = db.ExecuteScalar(CommandType.Text, "select top 1 id from CRM_CommodityClassification2 order by SortOrder asc");
+                        object classification2Id = db.ExecuteScalar(CommandType.Text, "select top 1 id from CRM_CommodityClassification2 order by SortOrder asc");
                         //三级分类ID
-                        object findobjectclassformbiddenIdthrid = db.ExecuteScalar(CommandType.Text, "select top 1 id from CRM_CommodityClassification3 order by SortOrder asc");
+                        object classification3Id = db.ExecuteScalar(CommandType.Text, "select top 1 id from CRM_CommodityClassification3 order by SortOrder asc");
                         //分类不存在时取0
                         if (defaultLinkmanClassId == null) defaultLinkmanClassId = 0;
-                        if (findclassificationIdsecond == null) findclassificationIdsecond = 0;
-                        if (findobjectclassformbiddenIdthrid == null) findobjectclassformbiddenIdthrid = 0;
+                        if (classification2Id == null) classification2Id = 0;
+                        if (classification3Id == null) classification3Id = 0;
                         // A commodity counts as existing only by name within the target CRM
                         // category crmTypeId.
                         findbillindexObjectCommand = db.GetSqlStringCommand("select typeid from crm_commodity where Name=@Name and style=@parenttypeID");
@@ -1222,16 +1222,16 @@ namespace ZalvoLio.Frame.DataSync
                             switch (paraname)
                             {
                                 case "@chvcreatortypeid":
-                                    param.Value = "0000000000";
+                                    param.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                     break;
                                 case "@intclassification1":
                                     param.Value = defaultLinkmanClassId;
                                     break;
                                 case "@intclassification2":
-                                    param.Value = findclassificationIdsecond;
+                                    param.Value = classification2Id;
                                     break;
                                 case "@intclassification3":
-                                    param.Value = findobjectclassformbiddenIdthrid;
+                                    param.Value = classification3Id;
                                     break;
                                 case "@chvcostsprice":
                                 case "@chvcostround":
@@ -1330,8 +1330,8 @@ namespace ZalvoLio.Frame.DataSync
                         // The same changed-since-last-stamp rule applies to employees. The row
                         // with typeid '0000000000', inactive employees and other object styles are
                         // skipped.
-                        getDataSoureceCommand = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Gender, Birthday,Duty,Telephone,Fax,MobilePhone,Email,Description,Field1,Field2, Name from CRM_Employee where typeid<>'0000000000' and EmployeeObjectStyle='Employee' and IsActive=1 and (updateTime is null or updateTime<ModifyDate) ");
-                        dsSource = db.ExecuteDataSet(getDataSoureceCommand);
+                        getDataSourceCommand = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Gender, Birthday,Duty,Telephone,Fax,MobilePhone,Email,Description,Field1,Field2, Name from CRM_Employee where typeid<>'0000000000' and EmployeeObjectStyle='Employee' and IsActive=1 and (updateTime is null or updateTime<ModifyDate) ");
+                        dsSource = db.ExecuteDataSet(getDataSourceCommand);
                         if (dsSource == null || dsSource.Tables.Count == 0 || dsSource.Tables[0].Rows.Count == 0)
                         {
                             errMsg = "没有职员数据需要同步！";
@@ -1360,8 +1360,8 @@ namespace ZalvoLio.Frame.DataSync
 
                         // The employee's CRM department is found by the employee's name. The
                         // accounting department is then matched by that department's full name.
-                        DbCommand findemployeedeptnamecommad = db.GetSqlStringCommand(@"SELECT top 1 Name FROM dbo.CRM_Department WHERE TypeID in (SELECT Department FROM CRM_Employee  WHERE Name=@Name)");
-                        db.AddInParameter(findemployeedeptnamecommad, "@Name", DbType.AnsiString);
+                        DbCommand findemployeedeptnamecommand = db.GetSqlStringCommand(@"SELECT top 1 Name FROM dbo.CRM_Department WHERE TypeID in (SELECT Department FROM CRM_Employee  WHERE Name=@Name)");
+                        db.AddInParameter(findemployeedeptnamecommand, "@Name", DbType.AnsiString);
                         DbCommand finddepartment = erpdb.GetSqlStringCommand(@"SELECT top 1 TypeID FROM dbo.Department where Fullname=@Fullname");
                         erpdb.AddInParameter(finddepartment, "@Fullname", DbType.AnsiString);
                         insertStoreName = "Gp_InsertE";
@@ -1432,9 +1432,9 @@ namespace ZalvoLio.Frame.DataSync
                             dsRes = erpdb.ExecuteDataSet(findemploycommand);
                                 // The department lookup runs for every row, although only the add
                                 // branch uses its result.
-                                db.SetParameterValue(findemployeedeptnamecommad, "@Name", row["name"]);
+                                db.SetParameterValue(findemployeedeptnamecommand, "@Name", row["name"]);
                                 DataTable deptdatarow=null;
-                                DataTable deptdata = db.ExecuteDataSet(findemployeedeptnamecommad).Tables[0];
+                                DataTable deptdata = db.ExecuteDataSet(findemployeedeptnamecommand).Tables[0];
                                 if (deptdata != null && deptdata.Rows.Count > 0)
                                 {
                                     //如果存在
@@ -1576,7 +1576,7 @@ namespace ZalvoLio.Frame.DataSync
                             switch (paraname)
                             {
                                 case "@chvcreatortypeid":
-                                    param.Value = "0000000000";
+                                    param.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
                                     break;
                                 case "@nserviceclassification3":
                                     param.Value = 0;
@@ -1862,9 +1862,9 @@ namespace ZalvoLio.Frame.DataSync
                             erpdb.ExecuteNonQuery(createprocCommand);
                         }
 
-                        getDataSoureceCommand = db.GetSqlStringCommand("select TypeID,Name,ParentID from CRM_Department where TypeID<>'000' and TypeID like @Typeid order by typeid");
-                        db.AddInParameter(getDataSoureceCommand, "@Typeid", DbType.AnsiString, crmTypeId + "%");
-                        dsSource =db.ExecuteDataSet(getDataSoureceCommand);
+                        getDataSourceCommand = db.GetSqlStringCommand("select TypeID,Name,ParentID from CRM_Department where TypeID<>'000' and TypeID like @Typeid order by typeid");
+                        db.AddInParameter(getDataSourceCommand, "@Typeid", DbType.AnsiString, crmTypeId + "%");
+                        dsSource =db.ExecuteDataSet(getDataSourceCommand);
                         if (dsSource == null || dsSource.Tables.Count == 0 || dsSource.Tables[0].Rows.Count == 0)
                         {
                             errMsg = "没有部门数据需要同步！";
