@@ -145,7 +145,7 @@ namespace ZalvoLio.Frame.DataSync
 
                         // The VIP flag passed as @client comes only from the prefix of the target
                         // ERP node id.
-                        bool isVip = erpTypeId.StartsWith("00001");
+                        bool isClient = erpTypeId.StartsWith("00001");
                         object LinkMan1, LinkJob1, LinkCall1, LinkTel1, LinkMobile1, LinkEmail1, LinkPost1, LinkAddress1, LinkComment1;
                         object LinkMan2, LinkJob2, LinkCall2, LinkTel2, LinkMobile2, LinkEMail2, LinkPost2, LinkAddress2, LinkComment2;
                         bool LinkSex1, LinkSex2;
@@ -162,7 +162,7 @@ namespace ZalvoLio.Frame.DataSync
                                 {
                                     case "@parid": par.Value = erpTypeId; break;
                                     case "@dbname": par.Value = "btype"; break;
-                                    case "@client": par.Value = isVip; break;
+                                    case "@client": par.Value = isClient; break;
                                     case "@limitdate": par.Value = DateTime.Now; break;
                                     case "@createdate": par.Value = DateTime.Now.ToShortDateString(); break;
                                     case "@price": par.Value = "0"; break;
@@ -237,7 +237,7 @@ namespace ZalvoLio.Frame.DataSync
                                     // FunCommon.GetByteString: 50 for most fields and 256 for the
                                     // comment.
                                     LinkMan1 = FunCommon.GetByteString(drfirstcontact["name"], 50);//联系人姓名
-                                    LinkSex1 = (Utility.ConvertToStr(drfirstcontact["Sex"]) == "Male" ? true : false); //联系人性别
+                                    LinkSex1 = (Utility.ConvertToStr(drfirstcontact["Sex"]) == "Male"); //联系人性别
                                     LinkBirthDay1 = Utility.ConvertToDateTime(drfirstcontact["BirthDay"]);//联系人生日
                                     LinkJob1 = FunCommon.GetByteString(drfirstcontact["Job"], 50);//联系人职位
                                     LinkPost1 = Utility.ConvertToStr(drfirstcontact["PostalCode"]);//联系人邮编
@@ -250,7 +250,7 @@ namespace ZalvoLio.Frame.DataSync
 
                                     DataRow drsecondcontact = dscontact.Tables[0].Rows[1];
                                     LinkMan2 = FunCommon.GetByteString(drsecondcontact["name"], 50);//联系人姓名
-                                    LinkSex2 = (Utility.ConvertToStr(drsecondcontact["Sex"]) == "Male" ? true : false); //联系人性别
+                                    LinkSex2 = (Utility.ConvertToStr(drsecondcontact["Sex"]) == "Male"); //联系人性别
                                     LinkBirthDay2 = Utility.ConvertToDateTime(drsecondcontact["BirthDay"]);//联系人生日
                                     LinkJob2 = FunCommon.GetByteString(drsecondcontact["Job"], 50);//联系人职位
                                     LinkPost2 = Utility.ConvertToStr(drsecondcontact["PostalCode"]);//联系人邮编
@@ -267,7 +267,7 @@ namespace ZalvoLio.Frame.DataSync
                                     drfirstcontact = dscontact.Tables[0].Rows[0];
 
                                     LinkMan1 = FunCommon.GetByteString(drfirstcontact["name"], 50);//联系人姓名
-                                    LinkSex1 = (Utility.ConvertToStr(drfirstcontact["Sex"]) == "Male" ? true : false); //联系人性别
+                                    LinkSex1 = (Utility.ConvertToStr(drfirstcontact["Sex"]) == "Male"); //联系人性别
                                     LinkBirthDay1 = Utility.ConvertToDateTime(drfirstcontact["BirthDay"]);//联系人生日
                                     LinkJob1 = FunCommon.GetByteString(drfirstcontact["Job"], 50);//联系人职位
                                     LinkPost1 = drfirstcontact["PostalCode"];//联系人邮编
@@ -441,12 +441,12 @@ namespace ZalvoLio.Frame.DataSync
                             errCode = 0;
                             return;
                         }
-                        DbCommand cmdexsit = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
-                        db.AddInParameter(cmdexsit, "TypeID", DbType.AnsiString, crmTypeId);
+                        DbCommand cmdexist = db.GetSqlStringCommand("select UsetempletID from CRM_InterunitStyle where TypeID=@TypeID");
+                        db.AddInParameter(cmdexist, "TypeID", DbType.AnsiString, crmTypeId);
 
                         // ExecuteScalar returns null when no row exists, which means the CRM
                         // category is unknown. This ends the run with errCode 0.
-                        if (db.ExecuteScalar(cmdexsit) == null)
+                        if (db.ExecuteScalar(cmdexist) == null)
                         {
                             errMsg = "指定的crm主分类不存在！";
                             errCode = 0;
@@ -464,9 +464,9 @@ namespace ZalvoLio.Frame.DataSync
                         db.AddInParameter(cmdcontact, "@name", DbType.AnsiString);
 
                         cmdfc = CrmParametersInit.CrmInterunitAddInit(db, dept, crmTypeId);
-                        DbCommand cmdvip = cmdvip = CrmParametersInit.CrmLinkManAddInit(db, contactkey);
+                        DbCommand cmdcontactadd = CrmParametersInit.CrmLinkManAddInit(db, contactkey);
                         cmdupdatetime = CrmParametersInit.CrmInterunitModifyInit(db);
-                        DbCommand cmdvipupdatetime = CrmParametersInit.CrmLinkManModifyInit(db);
+                        DbCommand cmdcontactmodify = CrmParametersInit.CrmLinkManModifyInit(db);
                         // Commands are built once and reused for every row; only their parameter
                         // values change per customer.
                         foreach (DataRow dr in ds.Tables[0].Rows)
@@ -525,36 +525,36 @@ namespace ZalvoLio.Frame.DataSync
                                         // ERP sex true becomes "Male", anything else "FeMale".
                                         if (Utility.ConvertToStr(dr["LinkMan1"]).Length > 0)
                                         {
-                                            db.SetParameterValue(cmdvip, "chvInterunitTypeID", result);
-                                            db.SetParameterValue(cmdvip, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
-                                            db.SetParameterValue(cmdvip, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
-                                            db.SetParameterValue(cmdvip, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
-                                            db.SetParameterValue(cmdvip, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
-                                            db.SetParameterValue(cmdvip, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
-                                            db.SetParameterValue(cmdvip, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
-                                            db.SetParameterValue(cmdvip, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
-                                            db.SetParameterValue(cmdvip, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
-                                            db.ExecuteNonQuery(cmdvip);
+                                            db.SetParameterValue(cmdcontactadd, "chvInterunitTypeID", result);
+                                            db.SetParameterValue(cmdcontactadd, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
+                                            db.SetParameterValue(cmdcontactadd, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
+                                            db.ExecuteNonQuery(cmdcontactadd);
                                         }
                                         #endregion
 
                                         #region 第二联系人
                                         if (Utility.ConvertToStr(dr["LinkMan2"]).Length > 0)
                                         {
-                                            db.SetParameterValue(cmdvip, "chvInterunitTypeID", result);
-                                            db.SetParameterValue(cmdvip, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
-                                            db.SetParameterValue(cmdvip, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
-                                            db.SetParameterValue(cmdvip, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
-                                            db.SetParameterValue(cmdvip, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
-                                            db.SetParameterValue(cmdvip, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
-                                            db.SetParameterValue(cmdvip, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
-                                            db.SetParameterValue(cmdvip, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
-                                            db.SetParameterValue(cmdvip, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
-                                            db.ExecuteNonQuery(cmdvip);
+                                            db.SetParameterValue(cmdcontactadd, "chvInterunitTypeID", result);
+                                            db.SetParameterValue(cmdcontactadd, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
+                                            db.SetParameterValue(cmdcontactadd, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
+                                            db.ExecuteNonQuery(cmdcontactadd);
                                         }
                                         #endregion
 
@@ -594,36 +594,36 @@ namespace ZalvoLio.Frame.DataSync
                                         if (contactkey == null)
                                         {
                                             #region 添加客户联系人
-                                            db.SetParameterValue(cmdvip, "chvInterunitTypeID", result);
-                                            db.SetParameterValue(cmdvip, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
-                                            db.SetParameterValue(cmdvip, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
-                                            db.SetParameterValue(cmdvip, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
-                                            db.SetParameterValue(cmdvip, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
-                                            db.SetParameterValue(cmdvip, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
-                                            db.SetParameterValue(cmdvip, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
-                                            db.SetParameterValue(cmdvip, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
-                                            db.SetParameterValue(cmdvip, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvInterunitTypeID", result);
+                                            db.SetParameterValue(cmdcontactadd, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
+                                            db.SetParameterValue(cmdcontactadd, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
 
-                                            db.ExecuteNonQuery(cmdvip);
+                                            db.ExecuteNonQuery(cmdcontactadd);
                                             #endregion
                                         }
                                         else
                                         {
                                             #region 修改联系人
-                                            db.SetParameterValue(cmdvipupdatetime, "TypeID", contactkey);
-                                            db.SetParameterValue(cmdvipupdatetime, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
-                                            db.SetParameterValue(cmdvipupdatetime, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
-                                            db.ExecuteNonQuery(cmdvipupdatetime);
+                                            db.SetParameterValue(cmdcontactmodify, "TypeID", contactkey);
+                                            db.SetParameterValue(cmdcontactmodify, "chvName", Utility.ConvertToStr(dr["LinkMan1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvSex", Utility.ConvertToBool(dr["LinkSex1"]) ? "Male" : "FeMale");
+                                            db.SetParameterValue(cmdcontactmodify, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvJob", Utility.ConvertToStr(dr["LinkJob1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvAddress", Utility.ConvertToStr(dr["LinkAddress1"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvDescription", Utility.ConvertToStr(dr["LinkComment1"]));
+                                            db.ExecuteNonQuery(cmdcontactmodify);
 
                                             #endregion
                                         }
@@ -640,36 +640,36 @@ namespace ZalvoLio.Frame.DataSync
                                         if (contactkey == null)
                                         {
                                             #region 添加客户联系人
-                                            db.SetParameterValue(cmdvip, "chvInterunitTypeID", result);
-                                            db.SetParameterValue(cmdvip, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
-                                            db.SetParameterValue(cmdvip, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
-                                            db.SetParameterValue(cmdvip, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
-                                            db.SetParameterValue(cmdvip, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
-                                            db.SetParameterValue(cmdvip, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
-                                            db.SetParameterValue(cmdvip, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
-                                            db.SetParameterValue(cmdvip, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
-                                            db.SetParameterValue(cmdvip, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
-                                            db.SetParameterValue(cmdvip, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvInterunitTypeID", result);
+                                            db.SetParameterValue(cmdcontactadd, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
+                                            db.SetParameterValue(cmdcontactadd, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
+                                            db.SetParameterValue(cmdcontactadd, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
 
-                                            db.ExecuteNonQuery(cmdvip);
+                                            db.ExecuteNonQuery(cmdcontactadd);
                                             #endregion
                                         }
                                         else
                                         {
                                             #region 修改联系人
-                                            db.SetParameterValue(cmdvipupdatetime, "TypeID", contactkey);
-                                            db.SetParameterValue(cmdvipupdatetime, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
-                                            db.SetParameterValue(cmdvipupdatetime, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
-                                            db.SetParameterValue(cmdvipupdatetime, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
-                                            db.ExecuteNonQuery(cmdvipupdatetime);
+                                            db.SetParameterValue(cmdcontactmodify, "TypeID", contactkey);
+                                            db.SetParameterValue(cmdcontactmodify, "chvName", Utility.ConvertToStr(dr["LinkMan2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvSex", Utility.ConvertToBool(dr["LinkSex2"]) ? "Male" : "FeMale");
+                                            db.SetParameterValue(cmdcontactmodify, "dtmBirthday", Utility.ConvertToDateTime(dr["LinkBirthDay2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvJob", Utility.ConvertToStr(dr["LinkJob2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvPostalCode", Utility.ConvertToStr(dr["LinkPost2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvOfficePhone", Utility.ConvertToStr(dr["LinkTel2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvMobilePhone", Utility.ConvertToStr(dr["LinkMobile2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvOfficeEMail", Utility.ConvertToStr(dr["LinkEMail2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvAddress", Utility.ConvertToStr(dr["LinkAddress2"]));
+                                            db.SetParameterValue(cmdcontactmodify, "chvDescription", Utility.ConvertToStr(dr["LinkComment2"]));
+                                            db.ExecuteNonQuery(cmdcontactmodify);
                                             #endregion
                                         }
                                     }
@@ -738,7 +738,7 @@ namespace ZalvoLio.Frame.DataSync
                 // The cast assumes SubValue is a string. Any other type throws and is reported
                 // through the catch.
                 string version = (string)objResult;
-                errMsg = "当前程序版本号为：" + version.ToUpper().ToString();
+                errMsg = "当前程序版本号为：" + version.ToUpper();
                 return true;
             }
             catch (Exception ex)
