@@ -290,7 +290,7 @@ namespace ZalvoLio.Frame.DataSync
             string objectName = "";
             string sqlName = "";
             DbCommand myCmd, erpCms;
-            DataSet dsCrmIntenunit, dsErp;
+            DataSet dsCrmInterunit, dsErp;
             object obj;
             // strObject is matched case-insensitively. "interunit" and "commodity" sync a whole
             // category, while "isingle" and "csingle" sync the single record whose id is in
@@ -310,8 +310,8 @@ namespace ZalvoLio.Frame.DataSync
                             {
                                 DbCommand cms = CrmParametersInit.CrmSyncInterunitInit(db, false, crmTypeId);
 
-                                dsCrmIntenunit = db.ExecuteDataSet(cms);
-                                if (dsCrmIntenunit == null || dsCrmIntenunit.Tables.Count == 0 || dsCrmIntenunit.Tables[0].Rows.Count == 0)
+                                dsCrmInterunit = db.ExecuteDataSet(cms);
+                                if (dsCrmInterunit == null || dsCrmInterunit.Tables.Count == 0 || dsCrmInterunit.Tables[0].Rows.Count == 0)
                                 {
                                     // Having nothing to sync counts as success, so errCode stays
                                     // 0.
@@ -325,9 +325,9 @@ namespace ZalvoLio.Frame.DataSync
                             {
                                 // 单独传过来了客户ID，需要同步指定客户
                                 DbCommand cms = CrmParametersInit.CrmSyncInterunitInit(db, true, crmTypeId);
-                                dsCrmIntenunit = db.ExecuteDataSet(cms);
+                                dsCrmInterunit = db.ExecuteDataSet(cms);
 
-                                if (dsCrmIntenunit == null || dsCrmIntenunit.Tables.Count == 0 || dsCrmIntenunit.Tables[0].Rows.Count == 0)
+                                if (dsCrmInterunit == null || dsCrmInterunit.Tables.Count == 0 || dsCrmInterunit.Tables[0].Rows.Count == 0)
                                 {
                                     errMsg = "没有客户数据需要同步！";
                                     errCode = 0;
@@ -501,7 +501,7 @@ namespace ZalvoLio.Frame.DataSync
                             #region
                             // Each customer is inserted or updated on its own. A failure is
                             // appended to err and does not stop the loop.
-                            foreach (DataRow crmRow in dsCrmIntenunit.Tables[0].Rows)    //循环每一个客户进行添加或修改
+                            foreach (DataRow crmRow in dsCrmInterunit.Tables[0].Rows)    //循环每一个客户进行添加或修改
                             {
                                 db.SetParameterValue(myCmd, "@InterunitTypeID", crmRow["TypeID"]); //客户id
                                 DataSet dscrm1 = db.ExecuteDataSet(myCmd);
@@ -851,8 +851,8 @@ namespace ZalvoLio.Frame.DataSync
                                 // keeps unchanged items out of later runs.
                                 myCmd = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Description, price,Field1,Field2, Name from CRM_Commodity where style=@TypeID and (updateTime is null or updateTime<ModifyDate)");
                                 db.AddInParameter(myCmd, "@TypeID", DbType.AnsiString, crmTypeId);
-                                dsCrmIntenunit = db.ExecuteDataSet(myCmd);
-                                if (dsCrmIntenunit == null || dsCrmIntenunit.Tables.Count == 0 || dsCrmIntenunit.Tables[0].Rows.Count == 0)
+                                dsCrmInterunit = db.ExecuteDataSet(myCmd);
+                                if (dsCrmInterunit == null || dsCrmInterunit.Tables.Count == 0 || dsCrmInterunit.Tables[0].Rows.Count == 0)
                                 {
                                     errMsg = "没有商品数据需要同步！";
                                     errCode = 0;
@@ -865,8 +865,8 @@ namespace ZalvoLio.Frame.DataSync
                                 // by its own TypeID.
                                 myCmd = db.GetSqlStringCommand("select TypeID,SerialNumber, CreateDate, Description, price,Field1,Field2, Name from CRM_Commodity where TypeID=@TypeID and (updateTime is null or updateTime<ModifyDate)");
                                 db.AddInParameter(myCmd, "@TypeID", DbType.AnsiString, crmTypeId);
-                                dsCrmIntenunit = db.ExecuteDataSet(myCmd);
-                                if (dsCrmIntenunit == null || dsCrmIntenunit.Tables.Count == 0 || dsCrmIntenunit.Tables[0].Rows.Count == 0)
+                                dsCrmInterunit = db.ExecuteDataSet(myCmd);
+                                if (dsCrmInterunit == null || dsCrmInterunit.Tables.Count == 0 || dsCrmInterunit.Tables[0].Rows.Count == 0)
                                 {
                                     errMsg = "没有商品数据需要同步！";
                                     errCode = 0;
@@ -989,7 +989,7 @@ namespace ZalvoLio.Frame.DataSync
                             erpdb.AddInParameter(pcsERPModify, "@TypeID", DbType.String);
                             #endregion
                             #endregion
-                            foreach (DataRow row in dsCrmIntenunit.Tables[0].Rows)
+                            foreach (DataRow row in dsCrmInterunit.Tables[0].Rows)
                             {
                                 #region 根据fullname或者usercode判断是否存在该A8商品,根据结果决定是新增还是更新
                                 erpdb.SetParameterValue(erpCms1, "Fullname", row["name"]);
@@ -1130,7 +1130,7 @@ namespace ZalvoLio.Frame.DataSync
                                         case "@chvcreatortypeid":
                                             // The fixed creator typeId is marked admin by the
                                             // existing comment.
-                                            p.Value = "0000000000"; //admin
+                                            p.Value = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID; //admin
                                             break;
                                         case "@intclassification1":
                                             p.Value = level1;
@@ -1429,8 +1429,8 @@ namespace ZalvoLio.Frame.DataSync
                             myCmd = db.GetSqlStringCommand("select TypeID,Name,ParentID from CRM_Department where TypeID<>'000' and TypeID like @Typeid order by typeid");
                             //以crmTypeId进行过滤
                             db.AddInParameter(myCmd, "@Typeid", DbType.AnsiString, crmTypeId + "%");
-                            dsCrmIntenunit = db.ExecuteDataSet(myCmd);
-                            if (dsCrmIntenunit == null || dsCrmIntenunit.Tables.Count == 0 || dsCrmIntenunit.Tables[0].Rows.Count == 0)
+                            dsCrmInterunit = db.ExecuteDataSet(myCmd);
+                            if (dsCrmInterunit == null || dsCrmInterunit.Tables.Count == 0 || dsCrmInterunit.Tables[0].Rows.Count == 0)
                             {
                                 errMsg = "没有部门数据需要同步！";
                                 errCode = 0;
@@ -1451,7 +1451,7 @@ namespace ZalvoLio.Frame.DataSync
                             // The recursion starts with rows whose ParentID equals crmTypeId. The
                             // node itself is not copied, only its descendants, and they go under
                             // erpTypeid.
-                            CrmToV3DeptSync(dsCrmIntenunit, crmTypeId, erpTypeid, err);
+                            CrmToV3DeptSync(dsCrmInterunit, crmTypeId, erpTypeid, err);
                             break;
                         case 1:
                             // "00000" takes every A8 department not marked deleted. Any other id
