@@ -494,7 +494,7 @@ namespace ZalvoLio.Frame.DataSync
             db.AddParameter(cmdadd, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty,
                 DataRowVersion.Default, DBNull.Value);
             db.AddInParameter(cmdadd, "chvSerialNumber", DbType.AnsiString);
-            db.AddInParameter(cmdadd, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+            db.AddInParameter(cmdadd, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
             db.AddInParameter(cmdadd, "chvName", DbType.AnsiString);
             db.AddInParameter(cmdadd, "chvUnit", DbType.AnsiString);
             db.AddInParameter(cmdadd, "numPrice", DbType.Decimal);

@@ -395,7 +395,7 @@ namespace ZalvoLio.Frame.DataSync
                             // success, and the codes handled below describe duplicates.
                             db.AddParameter(insert,"ReturnValue",DbType.Int32,ParameterDirection.ReturnValue,string.Empty,DataRowVersion.Default,DBNull.Value);
                             db.AddInParameter(insert, "chvSerialNumber", DbType.AnsiString);
-                            db.AddInParameter(insert, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                            db.AddInParameter(insert, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                             db.AddInParameter(insert, "chvName", DbType.AnsiString);
                             db.AddInParameter(insert, "chvTelephone", DbType.AnsiString);
                             db.AddInParameter(insert, "chvFax", DbType.AnsiString, string.Empty);
@@ -451,7 +451,7 @@ namespace ZalvoLio.Frame.DataSync
                             db.AddInParameter(insert, "chvInterunitExpField3", DbType.AnsiString, CrmClassification8);
                             db.AddInParameter(insert, "chvModifyer", DbType.AnsiString, string.Empty);
 
-                            db.AddInParameter(insert, "@ManagerTypeID", DbType.String, "0000000000");
+                            db.AddInParameter(insert, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                             db.AddInParameter(insert, "@UserTypeID1", DbType.String, string.Empty);
                             db.AddInParameter(insert, "@UserTypeID2", DbType.String, string.Empty);
                             db.AddInParameter(insert, "@InterunitMobilePhone", DbType.String, string.Empty);
@@ -471,7 +471,7 @@ namespace ZalvoLio.Frame.DataSync
                             db.AddOutParameter(insert, "chvTypeID", DbType.AnsiString, 30);
                             DbCommand addLinkMan = db.GetStoredProcCommand("spCRM_LinkManAdd");
                             db.AddInParameter(addLinkMan, "chvInterunitTypeID", DbType.AnsiString);
-                            db.AddInParameter(addLinkMan, "chvCreatorTypeID", DbType.AnsiString, "0000000000");
+                            db.AddInParameter(addLinkMan, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
                             db.AddInParameter(addLinkMan, "chvName", DbType.AnsiString);
                             db.AddInParameter(addLinkMan, "chvSex", DbType.AnsiString, string.Empty);
                             // New contacts get a fixed placeholder birthday and are flagged as
