@@ -534,8 +534,8 @@ namespace ZalvoLio.PubBusiness.TreeManage
             TreeTypeInfo tTypeInfo = null;
             // Some display names and filters are read from the database here, so building the
             // description can query once or twice.
-            TemplateFieldManagerDAL DAL = new TemplateFieldManagerDAL();
-            TreeCommonManagerDAL DAL1 = new TreeCommonManagerDAL();
+            TemplateFieldManagerDAL templateFieldDAL = new TemplateFieldManagerDAL();
+            TreeCommonManagerDAL treeDAL = new TreeCommonManagerDAL();
             switch (tType)
             {
                 case TreeType.工作组分类:
@@ -658,7 +658,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                     }
                     else
                     {
-                        rid = DAL1.SelectRootId(currentUserInfo.TypeID, tType, RightModuleViewType.集合模式);
+                        rid = treeDAL.SelectRootId(currentUserInfo.TypeID, tType, RightModuleViewType.集合模式);
                     }
                     string sqlWhere = string.Empty;
                     if (!string.IsNullOrEmpty(rid))
@@ -672,7 +672,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                     {
                         // When the user has no department root, "1=2" is a condition that matches
                         // no rows, so the tree comes back empty instead of unfiltered.
-                        sqlWhere = string.Format(" 1=2 ");
+                        sqlWhere = " 1=2 ";
                     }
                     tTypeInfo = new TreeTypeInfo()
                     {
@@ -745,7 +745,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_InterunitClassification1",
                         ParentIDName = "ParentID",
                         RootID = "000001",
-                        DisplayName = DAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION1", coTempId),
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION1", coTempId),
                         SqlWhere = " CoTempletID=" + coTempId + " "
                     }; break;
                 case TreeType.联系人分类2:
@@ -754,7 +754,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_InterunitClassification2",
                         ParentIDName = "ParentID",
                         RootID = "000001",
-                        DisplayName = DAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION2", coTempId),
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION2", coTempId),
                         SqlWhere = " CoTempletID=" + coTempId + " "
                     }; break;
                 case TreeType.联系人分类3:
@@ -763,7 +763,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_InterunitClassification3",
                         ParentIDName = "ParentID",
                         RootID = "000001",
-                        DisplayName = DAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION3", coTempId),
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION3", coTempId),
                         SqlWhere = " CoTempletID=" + coTempId + " "
                     }; break;
                 case TreeType.联系人分类4:
@@ -772,7 +772,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_InterunitClassification4",
                         ParentIDName = "ParentID",
                         RootID = "000001",
-                        DisplayName = DAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION4", coTempId),
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("TAG_INTERUNIT_CLASSIFICATION4", coTempId),
                         SqlWhere = " CoTempletID=" + coTempId + " "
                     }; break;
                 case TreeType.扩展属性1:
@@ -781,7 +781,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_InterunitClassification6",
                         ParentIDName = "ParentID",
                         RootID = "000001",
-                        DisplayName = DAL.SelectDisplayNameByField("TAG_INTERUNIT_EXPANFIELD1", coTempId),
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("TAG_INTERUNIT_EXPANFIELD1", coTempId),
                         SqlWhere = " CoTempletID=" + coTempId + " "
                     }; break;
                 case TreeType.扩展属性2:
@@ -790,7 +790,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_InterunitClassification7",
                         ParentIDName = "ParentID",
                         RootID = "000001",
-                        DisplayName = DAL.SelectDisplayNameByField("TAG_INTERUNIT_EXPANFIELD2", coTempId),
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("TAG_INTERUNIT_EXPANFIELD2", coTempId),
                         SqlWhere = " CoTempletID=" + coTempId + " "
                     }; break;
                 case TreeType.扩展属性3:
@@ -799,7 +799,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_InterunitClassification8",
                         ParentIDName = "ParentID",
                         RootID = "000001",
-                        DisplayName = DAL.SelectDisplayNameByField("TAG_INTERUNIT_EXPANFIELD3", coTempId),
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("TAG_INTERUNIT_EXPANFIELD3", coTempId),
                         SqlWhere = " CoTempletID=" + coTempId + " "
                     }; break;
                 case TreeType.扩展信息1:
@@ -808,8 +808,8 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_ExpanTableForTree",
                         ParentIDName = "ParentID",
                         RootID = "001",
-                        DisplayName = DAL.SelectDisplayNameByField("Interunit", "Field26", coTempId),
-                        SqlWhere = " CustomConfigID=" + DAL.SelectExpandFieldIDByField("Interunit", "扩展资料20", coTempId) + " "
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("Interunit", "Field26", coTempId),
+                        SqlWhere = " CustomConfigID=" + templateFieldDAL.SelectExpandFieldIDByField("Interunit", "扩展资料20", coTempId) + " "
                     }; break;
                 case TreeType.扩展信息2:
                     tTypeInfo = new TreeTypeInfo()
@@ -817,8 +817,8 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         TableName = "CRM_ExpanTableForTree",
                         ParentIDName = "ParentID",
                         RootID = "001",
-                        DisplayName = DAL.SelectDisplayNameByField("Interunit", "Field27", coTempId),
-                        SqlWhere = " CustomConfigID=" + DAL.SelectExpandFieldIDByField("Interunit", "扩展资料21", coTempId) + " "
+                        DisplayName = templateFieldDAL.SelectDisplayNameByField("Interunit", "Field27", coTempId),
+                        SqlWhere = " CustomConfigID=" + templateFieldDAL.SelectExpandFieldIDByField("Interunit", "扩展资料21", coTempId) + " "
                     }; break;
                 case TreeType.客户类型:
                     TreeTypeInfo ti = new TreeTypeInfo();
@@ -955,8 +955,8 @@ namespace ZalvoLio.PubBusiness.TreeManage
                 tTypeInfo = GetTreeTypeInfo(CurrentUserInfo, type, coTempletId, isManagePage);
                 // Splitting an empty string gives a list holding one empty string, not an empty
                 // list.
-                defaultSelectList = defaultSelectItems.Split(',').Select(typeid => typeid).ToList();
-                disabledNodeList = disabledNodes.Split(',').Select(typeid => typeid).ToList();
+                defaultSelectList = defaultSelectItems.Split(',').ToList();
+                disabledNodeList = disabledNodes.Split(',').ToList();
                 TreeCommonManagerDAL DAL = new TreeCommonManagerDAL();
                 DataTable result = DAL.SelectList(tTypeInfo, CurrentUserInfo.TypeID, isManagePage, isShowOutDepartment);
                 // The subscription tree hides categories whose modules the user has no right to.
@@ -976,7 +976,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                     bool salesManageAccess = hasRightModules.Contains(SoftWareMoudle.销售管理);
                     bool featuresAccess = hasRightModules.Contains(SoftWareMoudle.数据分析);
                     bool mallAccess = hasRightModules.Contains(SoftWareMoudle.销售前端);
-                    bool workFolwAccess = hasRightModules.Contains(SoftWareMoudle.工作流);
+                    bool workFlowAccess = hasRightModules.Contains(SoftWareMoudle.工作流);
                     bool expandFuncAccess = hasRightModules.Contains(SoftWareMoudle.行业扩展应用);
                     bool essence = ModuleValidateManager.Instance.IsEssenceCRM;
                     // Matching rows are collected first and removed after the loop, because
@@ -1034,7 +1034,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         {
                             drList.Add(dr);
                         }
-                        else if (!workFolwAccess && dr["TypeID"].ToString().Length >= 6 && dr["TypeID"].ToString().Substring(0, 6) == "001010")
+                        else if (!workFlowAccess && dr["TypeID"].ToString().Length >= 6 && dr["TypeID"].ToString().Substring(0, 6) == "001010")
                         {
                             drList.Add(dr);
                         }
