@@ -337,9 +337,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                     }
                 }
                 selectString += " order by TypeID";
-                // The format has no arguments, so a literal '{' or '}' in the query would throw
-                // FormatException.
-                string sql = string.Format(selectString);
+                string sql = selectString;
 
                 using (DbCommand command = this.DbInstance.GetSqlStringCommand(sql))
                 {
@@ -424,7 +422,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
             try
             {
                 string selectString = "select TypeID from dbo.crm_department where IsExternal=1";
-                string sql = string.Format(selectString);
+                string sql = selectString;
 
                 using (DbCommand command = this.DbInstance.GetSqlStringCommand(sql))
                 {
