@@ -59,7 +59,7 @@ namespace ZalvoLio.Tool.QuartzJob
         /// <param name="dir"></param>
         /// <param name="filefullpath"></param>
         /// <returns></returns>
-        private string GetFileRelativPath(string dir, string filefullpath)
+        private string GetFileRelativePath(string dir, string filefullpath)
         {
             // A path shorter than the root cannot start with it, and this also keeps the Substring
             // below inside range.
@@ -115,18 +115,18 @@ namespace ZalvoLio.Tool.QuartzJob
 
                 foreach (DataRow dr in t.Rows)
                 {
-                    string orignalfile = Convert.ToString(dr["SouceFilepath"]);
+                    string originalFile = Convert.ToString(dr["SouceFilepath"]);
                     // A row with an empty path or a missing file is left out and marked failed, so
                     // it does not take up room in later batches.
-                    if (!string.IsNullOrWhiteSpace(orignalfile))
+                    if (!string.IsNullOrWhiteSpace(originalFile))
                     {
-                        orignalfile = GetFileFullPath(curDir, orignalfile);
+                        originalFile = GetFileFullPath(curDir, originalFile);
 
-                        if (System.IO.File.Exists(orignalfile))
+                        if (System.IO.File.Exists(originalFile))
                         {
                             lst.Add(new AudioFormatTransferData()
                             {
-                                OrignalFileName = orignalfile,
+                                OrignalFileName = originalFile,
                                 DestFileType = destFormat,
                                 FileKey = dr["id"].ToString()
                             });
@@ -154,14 +154,14 @@ namespace ZalvoLio.Tool.QuartzJob
 
             // State 1 takes the batch out of the pending set until the first poll of the next run
             // resets it.
-            using (DbCommand updatePreviewStatus = db.GetSqlStringCommand("update dbo.CRM_VoiceFileTask set TransferState=@TransferState where id=@id"))
+            using (DbCommand updateTransferState = db.GetSqlStringCommand("update dbo.CRM_VoiceFileTask set TransferState=@TransferState where id=@id"))
             {
-                db.AddInParameter(updatePreviewStatus, "TransferState", DbType.Int32, 1);
-                db.AddInParameter(updatePreviewStatus, "id", DbType.Int32);
+                db.AddInParameter(updateTransferState, "TransferState", DbType.Int32, 1);
+                db.AddInParameter(updateTransferState, "id", DbType.Int32);
                 data.ForEach(item =>
                 {
-                    db.SetParameterValue(updatePreviewStatus, "id", Convert.ToInt32(item.FileKey));
-                    db.ExecuteNonQuery(updatePreviewStatus);
+                    db.SetParameterValue(updateTransferState, "id", Convert.ToInt32(item.FileKey));
+                    db.ExecuteNonQuery(updateTransferState);
                 });
             }
         }
@@ -172,12 +172,12 @@ namespace ZalvoLio.Tool.QuartzJob
         /// <param name="FileKey">文件主键{对应数据库的主键字段}</param>
         public void AudioTransferErr(string FileKey)
         {
-            using (DbCommand updatePreviewStatus = db.GetSqlStringCommand("update dbo.CRM_VoiceFileTask set TransferState=@TransferState where id=@id"))
+            using (DbCommand updateTransferState = db.GetSqlStringCommand("update dbo.CRM_VoiceFileTask set TransferState=@TransferState where id=@id"))
             {
                 // -1 marks the task failed; only state 0 is selected, so it is not retried.
-                db.AddInParameter(updatePreviewStatus, "TransferState", DbType.Int32, (int)(-1));
-                db.AddInParameter(updatePreviewStatus, "id", DbType.Int32, Convert.ToInt32(FileKey));
-                db.ExecuteNonQuery(updatePreviewStatus);
+                db.AddInParameter(updateTransferState, "TransferState", DbType.Int32, -1);
+                db.AddInParameter(updateTransferState, "id", DbType.Int32, Convert.ToInt32(FileKey));
+                db.ExecuteNonQuery(updateTransferState);
             }
         }
 
@@ -191,12 +191,12 @@ namespace ZalvoLio.Tool.QuartzJob
         {
             // The state and the result path are set in one statement, so a task never reads as
             // converted without its path.
-            DbCommand dd = db.GetSqlStringCommand("update dbo.CRM_VoiceFileTask set TransferState=@TransferState,DestFilePath=@DestFilePath where id=@id");
-            db.AddInParameter(dd, "TransferState", DbType.Int32, 2);
+            DbCommand updateResult = db.GetSqlStringCommand("update dbo.CRM_VoiceFileTask set TransferState=@TransferState,DestFilePath=@DestFilePath where id=@id");
+            db.AddInParameter(updateResult, "TransferState", DbType.Int32, 2);
             // The path is stored relative to the CRM root when the output lies under it.
-            db.AddInParameter(dd, "DestFilePath", DbType.String, GetFileRelativPath(curDir, data.DestFileName));
-            db.AddInParameter(dd, "id", DbType.Int32, Convert.ToInt32(data.FileKey));
-            db.ExecuteNonQuery(dd);
+            db.AddInParameter(updateResult, "DestFilePath", DbType.String, GetFileRelativePath(curDir, data.DestFileName));
+            db.AddInParameter(updateResult, "id", DbType.Int32, Convert.ToInt32(data.FileKey));
+            db.ExecuteNonQuery(updateResult);
         }
     }
 }
