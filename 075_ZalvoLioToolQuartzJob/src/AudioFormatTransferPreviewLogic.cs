@@ -60,7 +60,7 @@ namespace ZalvoLio.Tool.QuartzJob
         /// <param name="dir"></param>
         /// <param name="filefullpath"></param>
         /// <returns></returns>
-        private string GetFileRelativPath(string dir, string filefullpath)
+        private string GetFileRelativePath(string dir, string filefullpath)
         {
             // A path shorter than the root cannot start with it, and this check also keeps the
             // Substring below inside range.
@@ -98,9 +98,9 @@ namespace ZalvoLio.Tool.QuartzJob
         {
             // Prepared once and reused per row; rows that cannot be converted get status 2 so the
             // next batch does not select them again.
-            DbCommand updatestatussql = db.GetSqlStringCommand("update dbo.CRM_UploadFile set PreviewStatus=@PreviewStatus where id=@id");
-            db.AddInParameter(updatestatussql, "PreviewStatus", DbType.Int32, 2);
-            db.AddInParameter(updatestatussql, "id", DbType.Int32);
+            DbCommand updateStatus = db.GetSqlStringCommand("update dbo.CRM_UploadFile set PreviewStatus=@PreviewStatus where id=@id");
+            db.AddInParameter(updateStatus, "PreviewStatus", DbType.Int32, (int)ZalvoLio.Model.AnnexPreviewStatus.UploadFilePreview_NotNeed);
+            db.AddInParameter(updateStatus, "id", DbType.Int32);
 
             StringBuilder sb = new StringBuilder();
             // On the first call of a run, rows left at status 1 by an earlier run that stopped
@@ -135,23 +135,23 @@ namespace ZalvoLio.Tool.QuartzJob
                     // marked skipped.
                     if (Convert.ToInt32(dr["Flag"]) == 1)//文件存储在本地
                     {
-                        string orignalfile = Convert.ToString(dr["FilePath"]);
-                        if (!string.IsNullOrWhiteSpace(orignalfile))
+                        string originalFile = Convert.ToString(dr["FilePath"]);
+                        if (!string.IsNullOrWhiteSpace(originalFile))
                         {
-                            orignalfile = GetFileFullPath(curDir, orignalfile);
+                            originalFile = GetFileFullPath(curDir, originalFile);
 
-                            if (System.IO.File.Exists(orignalfile))
+                            if (System.IO.File.Exists(originalFile))
                             {
                                 // The file goes ahead if the utility accepts its extension or the
                                 // extension is exactly ".amr"; a file that is missing, has an
                                 // empty path or has another extension falls through to skipped.
-                                if (FileFormatTransferUtility.isLegalFile(Path.GetExtension(orignalfile)) || Path.GetExtension(orignalfile).Trim() == ".amr")
+                                if (FileFormatTransferUtility.isLegalFile(Path.GetExtension(originalFile)) || Path.GetExtension(originalFile).Trim() == ".amr")
                                 {
                                     bscan = true;
 
                                     lst.Add(new AudioFormatTransferData()
                                     {
-                                        OrignalFileName = orignalfile,
+                                        OrignalFileName = originalFile,
                                         DestFileType = destFormat,
                                         FileKey = dr["id"].ToString()
                                     });
@@ -164,8 +164,8 @@ namespace ZalvoLio.Tool.QuartzJob
                     {
                         // The row is marked skipped straight away, before the rest of the batch is
                         // read, and each row is its own statement, not one transaction.
-                        db.SetParameterValue(updatestatussql, "id", dr["id"]);
-                        db.ExecuteNonQuery(updatestatussql);
+                        db.SetParameterValue(updateStatus, "id", dr["id"]);
+                        db.ExecuteNonQuery(updateStatus);
                     }
                 }
 
@@ -189,7 +189,7 @@ namespace ZalvoLio.Tool.QuartzJob
             // first poll of the next run resets them.
             using (DbCommand updatePreviewStatus = db.GetSqlStringCommand("update dbo.CRM_UploadFile set PreviewStatus=@PreviewStatus where id=@id"))
             {
-                db.AddInParameter(updatePreviewStatus, "PreviewStatus", DbType.Int32, 1);
+                db.AddInParameter(updatePreviewStatus, "PreviewStatus", DbType.Int32, (int)ZalvoLio.Model.AnnexPreviewStatus.UploadFilePreview_Processing);
                 db.AddInParameter(updatePreviewStatus, "id", DbType.Int32);
                 data.ForEach(item =>
                 {
@@ -211,7 +211,7 @@ namespace ZalvoLio.Tool.QuartzJob
             {
                 // -1 marks the row failed; only rows at 0 are selected, so a failed row is never
                 // retried automatically.
-                db.AddInParameter(updatePreviewStatus, "PreviewStatus", DbType.Int32, (int)(-1));
+                db.AddInParameter(updatePreviewStatus, "PreviewStatus", DbType.Int32, (int)ZalvoLio.Model.AnnexPreviewStatus.UploadFilePreview_ERR);
                 db.AddInParameter(updatePreviewStatus, "id", DbType.Int32, Convert.ToInt32(FileKey));
                 db.ExecuteNonQuery(updatePreviewStatus);
             }
@@ -225,9 +225,9 @@ namespace ZalvoLio.Tool.QuartzJob
         /// <param name="curDir">crm程序跟目录</param>
         public void SaveAudioTransferResult(AudioFormatTransferResult data, AudioFormat destFormat, string curDir)
         {
-            DbCommand updatestatussql = db.GetSqlStringCommand("update dbo.CRM_UploadFile set PreviewStatus=@PreviewStatus where id=@id");
-            db.AddInParameter(updatestatussql, "PreviewStatus", DbType.Int32, 3);
-            db.AddInParameter(updatestatussql, "id", DbType.Int32, Convert.ToInt32(data.FileKey));
+            DbCommand updateStatus = db.GetSqlStringCommand("update dbo.CRM_UploadFile set PreviewStatus=@PreviewStatus where id=@id");
+            db.AddInParameter(updateStatus, "PreviewStatus", DbType.Int32, (int)ZalvoLio.Model.AnnexPreviewStatus.UploadFilePreview_OK);
+            db.AddInParameter(updateStatus, "id", DbType.Int32, Convert.ToInt32(data.FileKey));
             // The preview row is inserted first and the status set to 3 only after it; if the
             // insert throws, the row stays at status 1 and is retried after the next restart.
             using (DbCommand dbc = db.GetSqlStringCommand("insert CRM_UploadFilePreview(UploadFileID,FilePath,FileType) values(@UploadFileID,@FilePath,@FileType)"))
@@ -239,11 +239,11 @@ namespace ZalvoLio.Tool.QuartzJob
                 db.SetParameterValue(dbc, "FileType", ZalvoLio.Model.AnnexPreviewFileType.PreviewFileType_MP3);
                 // The stored path is relative to the CRM root when the output lies under it,
                 // otherwise it is the full path.
-                string mp3path = GetFileRelativPath(curDir, data.DestFileName);
+                string mp3path = GetFileRelativePath(curDir, data.DestFileName);
                 db.SetParameterValue(dbc, "FilePath", mp3path);
                 db.ExecuteNonQuery(dbc);
 
-                db.ExecuteNonQuery(updatestatussql);
+                db.ExecuteNonQuery(updateStatus);
             }
         }
     }
