@@ -229,22 +229,22 @@ namespace ZalvoLio.CodeRule
                 string reg = snseed.Replace("%seed%", @"(?<seed>.\d+)");
                 // The placeholder's character offset, plus one, is passed to the procedure as the
                 // counter's start position.
-                int seedindex1 = snseed.IndexOf("%seed%");
+                int seedOffset = snseed.IndexOf("%seed%");
                 //初始化第一次种子
-                string seed1 = System.Text.RegularExpressions.Regex.Match(sn, reg, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups["seed"].Value;
+                string seedText = System.Text.RegularExpressions.Regex.Match(sn, reg, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups["seed"].Value;
                 // If a higher matching number already exists, the next value is one past that
                 // number's counter, and the stored seed is moved forward to match.
-                string exit_sn = DAL.SelectEqualRuleSnMAX(coobject, sn, seedindex1 + 1, seed1);
-                if (!string.IsNullOrWhiteSpace(exit_sn))
+                string existingSn = DAL.SelectEqualRuleSnMAX(coobject, sn, seedOffset + 1, seedText);
+                if (!string.IsNullOrWhiteSpace(existingSn))
                 {
-                    seed1 = System.Text.RegularExpressions.Regex.Match(exit_sn, reg, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups["seed"].Value;
+                    seedText = System.Text.RegularExpressions.Regex.Match(existingSn, reg, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Groups["seed"].Value;
                     int seedvalue;
                     // If the extracted counter does not parse, the freshly generated number is
                     // returned unchanged.
-                    if (int.TryParse(seed1, out seedvalue))
+                    if (int.TryParse(seedText, out seedvalue))
                     {
                         seedvalue++;
-                        sn = snseed.Replace("%seed%", seedvalue.ToString().PadLeft(seed1.Length, '0'));
+                        sn = snseed.Replace("%seed%", seedvalue.ToString().PadLeft(seedText.Length, '0'));
                         new DBSeedStore().UpdateSn(seedkey, seedvalue);
                     }
                 }
