@@ -36,7 +36,7 @@ namespace ZalvoLio.Frame.SeviceIOC
 
             // The root element must be named "module" with no namespace; otherwise Element returns
             // null and no bindings are loaded. Only "bind" children are handled.
-            this.module = new XmlModule(xDocument.Element("module"), (IDictionary<string, IXmlElementHandler>)this.elementHandlers);
+            this.module = new XmlModule(xDocument.Element("module"), this.elementHandlers);
             // Bindings are registered only when OnLoad runs; resolving from Kernel before this
             // point finds nothing.
             this.module.OnLoad(this.kernel);
@@ -54,7 +54,7 @@ namespace ZalvoLio.Frame.SeviceIOC
             };
 
             // Same rule as the file constructor: the document root must be a "module" element.
-            this.module = new XmlModule(document.Element("module"), (IDictionary<string, IXmlElementHandler>)this.elementHandlers);
+            this.module = new XmlModule(document.Element("module"), this.elementHandlers);
             this.module.OnLoad(this.kernel);
         }
 
