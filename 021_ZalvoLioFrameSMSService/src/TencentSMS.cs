@@ -108,7 +108,7 @@ namespace ZalvoLio.Frame.SMSService
         const string sendbatsmsurl = "https://yun.tim.qq.com/v3/tlssmssvr/sendmultisms2?sdkappid={0}&random={1}";
         const string addtemplateurl = "https://yun.tim.qq.com/v3/tlssmssvr/add_template?sdkappid={0}&random={1}";
         const string deltemplateurl = "https://yun.tim.qq.com/v3/tlssmssvr/del_template?sdkappid={0}&random={1}";
-        const string querymplateurl = "https://yun.tim.qq.com/v3/tlssmssvr/get_template?sdkappid={0}&random={1}";
+        const string querytemplateurl = "https://yun.tim.qq.com/v3/tlssmssvr/get_template?sdkappid={0}&random={1}";
         const string addsignurl = "https://yun.tim.qq.com/v3/tlssmssvr/add_sign?sdkappid={0}&random={1}";
         const string delsignurl = "https://yun.tim.qq.com/v3/tlssmssvr/del_sign?sdkappid={0}&random={1}";
         const string querysignurl = "https://yun.tim.qq.com/v3/tlssmssvr/get_sign?sdkappid={0}&random={1}";
@@ -228,10 +228,10 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(sendsmsurl, SdkAppId, rand), strm);
+                string response = HttpUtil.HttpPost(string.Format(sendsmsurl, SdkAppId, rand), strm);
                 // A null or non-JSON reply makes result null, and the next line then throws
                 // instead of returning false.
-                SendSMSResult result = JsonConvert.DeserializeObject<SendSMSResult>(respone);
+                SendSMSResult result = JsonConvert.DeserializeObject<SendSMSResult>(response);
                 Err = result.errmsg;
                 // Success means the service's result code is the string "0". Err carries errmsg
                 // either way.
@@ -315,8 +315,8 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(sendbatsmsurl, SdkAppId, rand), strm);
-                BatSendSMSResult result = JsonConvert.DeserializeObject<BatSendSMSResult>(respone);
+                string response = HttpUtil.HttpPost(string.Format(sendbatsmsurl, SdkAppId, rand), strm);
+                BatSendSMSResult result = JsonConvert.DeserializeObject<BatSendSMSResult>(response);
                 // A null deserialised reply is recorded as an error instead of throwing.
                 if (result == null)
                 {
@@ -380,8 +380,8 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(sendsmsurl, SdkApiId, rand), strm);
-                SendSMSResult result = JsonConvert.DeserializeObject<SendSMSResult>(respone);
+                string response = HttpUtil.HttpPost(string.Format(sendsmsurl, SdkApiId, rand), strm);
+                SendSMSResult result = JsonConvert.DeserializeObject<SendSMSResult>(response);
                 Err = result.errmsg;
                 return result.result == "0";
             }
@@ -426,10 +426,10 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(sendbatsmsurl, SdkApiId, rand), strm);
+                string response = HttpUtil.HttpPost(string.Format(sendbatsmsurl, SdkApiId, rand), strm);
                 // The batch reply is read as a single result, so only the top-level code and
                 // message are seen. A null reply throws.
-                SendSMSResult result = JsonConvert.DeserializeObject<SendSMSResult>(respone);
+                SendSMSResult result = JsonConvert.DeserializeObject<SendSMSResult>(response);
                 Err = result.errmsg;
                 return result.result == "0";
             }
@@ -469,10 +469,10 @@ namespace ZalvoLio.Frame.SMSService
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
                 // The same rand is placed in the URL, the body and the signature.
-                string respone = HttpUtil.HttpPost(string.Format(addtemplateurl, SdkApiId, rand), strm);
+                string response = HttpUtil.HttpPost(string.Format(addtemplateurl, SdkApiId, rand), strm);
                 // The parsed reply is returned as is. A reply that doesn't parse gives null, and
                 // failures are not turned into exceptions here.
-                return JsonConvert.DeserializeObject<AddSMSTemplateResult>(respone);
+                return JsonConvert.DeserializeObject<AddSMSTemplateResult>(response);
             }
         }
 
@@ -504,8 +504,8 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(deltemplateurl, SdkApiId, rand), strm);
-                return JsonConvert.DeserializeObject<CommonResult>(respone);
+                string response = HttpUtil.HttpPost(string.Format(deltemplateurl, SdkApiId, rand), strm);
+                return JsonConvert.DeserializeObject<CommonResult>(response);
             }
         }
 
@@ -535,8 +535,8 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(querymplateurl, SdkApiId, rand), strm);
-                return JsonConvert.DeserializeObject<QuerySMSTemplateResult>(respone);
+                string response = HttpUtil.HttpPost(string.Format(querytemplateurl, SdkApiId, rand), strm);
+                return JsonConvert.DeserializeObject<QuerySMSTemplateResult>(response);
             }
         }
 
@@ -567,8 +567,8 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(addsignurl, SdkApiId, rand), strm);
-                return JsonConvert.DeserializeObject<AddSMSSignResult>(respone);
+                string response = HttpUtil.HttpPost(string.Format(addsignurl, SdkApiId, rand), strm);
+                return JsonConvert.DeserializeObject<AddSMSSignResult>(response);
             }
         }
 
@@ -600,8 +600,8 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(delsignurl, SdkApiId, rand), strm);
-                return JsonConvert.DeserializeObject<CommonResult>(respone);
+                string response = HttpUtil.HttpPost(string.Format(delsignurl, SdkApiId, rand), strm);
+                return JsonConvert.DeserializeObject<CommonResult>(response);
             }
         }
 
@@ -631,8 +631,8 @@ namespace ZalvoLio.Frame.SMSService
                 byte[] bytes = System.Text.Encoding.UTF8.GetBytes(postData);
                 strm.Write(bytes, 0, bytes.Length);
                 strm.Seek(0, SeekOrigin.Begin);
-                string respone = HttpUtil.HttpPost(string.Format(querysignurl, SdkApiId, rand), strm);
-                return JsonConvert.DeserializeObject<QuerySMSSignResult>(respone);
+                string response = HttpUtil.HttpPost(string.Format(querysignurl, SdkApiId, rand), strm);
+                return JsonConvert.DeserializeObject<QuerySMSSignResult>(response);
             }
         }
     }
