@@ -379,7 +379,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircleCommunicate
                         latitude = progress.Latitude,
                         gpsLatitude = progress.GpsLatitude,
                         gpsLongitude = progress.GpsLongitude,
-                        objectType = progress.ObjectType == null ? null : (int?)progress.ObjectType,
+                        objectType = (int?)progress.ObjectType,
                         objectTypeId = progress.ObjectTypeId,
                         createTime = DateTime.Now,
                         creatorTypeId = progress.CreaterTypeId,
