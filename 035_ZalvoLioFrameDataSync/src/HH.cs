@@ -85,9 +85,9 @@ namespace ZalvoLio.Frame.DataSync
 			object typeId;
 			int errcode;
 			DataRow dr;
-            // Holds the object word ("客户" or "商品") that line 740 puts into the {0} slot of the
+            // Holds the object word ("客户" or "商品") that the last string.Format puts into the {0} slot of the
             // final message. It stays empty for unsupported types.
-            string field1 = "";
+            string objectName = "";
 			string sqlstr = "";
 			#region 依据类型确定数据来源
 			// The object name is matched without regard to case. A null strObject throws here,
@@ -97,7 +97,7 @@ namespace ZalvoLio.Frame.DataSync
                 #region "客户数据同步"
                 case "interunit":   //客户
                 case "isingle":     //分销客户
-					field1 = "客户";
+					objectName = "客户";
 					#region 客户数据同步逻辑
 					switch (direction)
 					{
@@ -108,26 +108,26 @@ namespace ZalvoLio.Frame.DataSync
 								// CrmSyncInterunitInit with true. "interunit" gives 2, which calls
 								// it with false, and that branch reports "no customers under the
 								// given main category" when it finds nothing.
-								int c4 = 0;
+								int interunitType = 0;
 								if (strObject.ToLower() == "interunit")
 								{
-									c4 = 2;
+									interunitType = 2;
 								}
 								else
 								{
-									c4 = 1;
+									interunitType = 1;
 								}
 
 								//初始并检验同步源和目标数据
 								if (SynInitFromCrm(ref commandQuery1, ref commandQuery2, ref sqlUpdate, ref commandQuerycPerson,
-									crmTypeId, erpTypeId, ref errMsg, ref errCode, c4, ref ds2))
+									crmTypeId, erpTypeId, ref errMsg, ref errCode, interunitType, ref ds2))
 								{
 									return;
 								}
 								sqlstr = "p_hh_BasicInsertB";
 								commandAdd = erpdb.GetStoredProcCommand(sqlstr);
 								// ReturnValue is added before DiscoverParameters here. For the
-								// update command (line 178) the order is the other way round.
+								// update command the order is the other way round.
 								erpdb.AddParameter(commandAdd, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue,
 								  string.Empty, DataRowVersion.Default, DBNull.Value);
 								erpdb.DiscoverParameters(commandAdd);
@@ -557,7 +557,7 @@ namespace ZalvoLio.Frame.DataSync
                 #region "商品数据同步"
                 case "commodity":	//商品表
                 case "csingle":		//分销商品
-					field1 = "商品";
+					objectName = "商品";
 					// The product kind is passed on as the type code. "csingle" gives -1, which
 					// selects CRM products by typeId. "commodity" gives -2, which selects them by
 					// style.
@@ -835,9 +835,9 @@ namespace ZalvoLio.Frame.DataSync
 				errCode = -1;
 			}
 			#endregion
-			// The {0} slot is filled with field1, for example "客户" gives "下列客户同步发生错误". Messages
+			// The {0} slot is filled with objectName, for example "客户" gives "下列客户同步发生错误". Messages
 			// without a placeholder pass through unchanged.
-			errMsg = string.Format(errMsg, field1);
+			errMsg = string.Format(errMsg, objectName);
 		}
 		#endregion
 
@@ -1317,7 +1317,7 @@ namespace ZalvoLio.Frame.DataSync
 				// A DBVersion value that is not a string (DBNull included) fails this cast. The
 				// catch below then reports it as an error.
 				var scriptSource = (string)obj;
-				errMsg = "当前程序版本号为：" + scriptSource.ToUpper().ToString() ;
+				errMsg = "当前程序版本号为：" + scriptSource.ToUpper() ;
 				return true;
 			}
 			catch (Exception ex)
@@ -1364,7 +1364,7 @@ namespace ZalvoLio.Frame.DataSync
 		/// </summary>
 		public string GetPYChar(string c)
 		{
-			byte[] array = new byte[2];
+			byte[] array;
 			array = System.Text.Encoding.GetEncoding("GB2312").GetBytes(c);
 			if (array.Length < 2) return "*";
 			// Two bytes form one number, high byte first. For example bytes 0xB0 and 0xA1 give
