@@ -142,7 +142,7 @@ namespace ZalvoLio.Tool.QuartzJob
                             }
 
                             // 默认服务
-                            ServiceModuleContext context1 = null;
+                            ServiceModuleContext smsModuleContext = null;
                             // 1 and 2 bind ISMSService to a fixed implementation through an
                             // in-memory Ninject module. Any other value loads a module file named
                             // in the settings.
@@ -156,7 +156,7 @@ namespace ZalvoLio.Tool.QuartzJob
                                     element.Add(new XElement("bind", new XAttribute("service", "ZalvoLio.Frame.SMSService.ISMSService,ZalvoLio.Frame.ISMSService,Version=2.0.0.0,Culture=neutral,PublicKeyToken=3f568ce6dbf23a3a"),
                                                                      new XAttribute("to", "ZalvoLio.Frame.SMSService.DefaultSMS,ZalvoLio.Frame.DefaultSMS,Version=2.0.0.0,Culture=neutral,PublicKeyToken=3f568ce6dbf23a3a")));
                                     defineDocument.Add(element);
-                                    context1 = new ServiceModuleContext(defineDocument);
+                                    smsModuleContext = new ServiceModuleContext(defineDocument);
                                     break;
                                 //腾讯短信
                                 case 2:
@@ -166,7 +166,7 @@ namespace ZalvoLio.Tool.QuartzJob
                                     element1.Add(new XElement("bind", new XAttribute("service", "ZalvoLio.Frame.SMSService.ISMSService,ZalvoLio.Frame.ISMSService,Version=2.0.0.0,Culture=neutral,PublicKeyToken=3f568ce6dbf23a3a"),
                                                                       new XAttribute("to", "ZalvoLio.Frame.SMSService.TencentSMS,ZalvoLio.Frame.TencentSMS,Version=2.0.0.0,Culture=neutral,PublicKeyToken=3f568ce6dbf23a3a")));
                                     defineDocument1.Add(element1);
-                                    context1 = new ServiceModuleContext(defineDocument1);
+                                    smsModuleContext = new ServiceModuleContext(defineDocument1);
                                     break;
                                 //客户自定义
                                 default:
@@ -183,13 +183,13 @@ namespace ZalvoLio.Tool.QuartzJob
                                     // null even though messaging is enabled.
                                     if (File.Exists(_webService))
                                     {
-                                        context1 = new ServiceModuleContext(_webService);
+                                        smsModuleContext = new ServiceModuleContext(_webService);
                                     }
                                     break;
                             }
-                            if (context1 != null)
+                            if (smsModuleContext != null)
                             {
-                                _CRMContext.SMS = context1.Kernel.Get<ISMSService>();
+                                _CRMContext.SMS = smsModuleContext.Kernel.Get<ISMSService>();
                             }
                         }
 
