@@ -69,7 +69,7 @@ namespace ZalvoLio.Frame.FileFormatTransfer
         const int conMaxTask = 2;
         const int conProcessTimeout = 120000;
         BlockingCollection<FileFormatTransferData> _waitingtransferfile = null;
-        CancellationTokenSource canceletoken = null;
+        CancellationTokenSource canceltoken = null;
         private IFileTransferDataProvider _dataprovider = null;
         int curTaskCount = 0;
 
@@ -260,8 +260,8 @@ namespace ZalvoLio.Frame.FileFormatTransfer
 
         public void Start()
         {
-            canceletoken = new CancellationTokenSource();
-            CancellationToken ct = canceletoken.Token;
+            canceltoken = new CancellationTokenSource();
+            CancellationToken ct = canceltoken.Token;
             if (!_dataprovider.ManualDataInput)
             {
                 StartGetDataTask(ct);
@@ -274,10 +274,10 @@ namespace ZalvoLio.Frame.FileFormatTransfer
         /// </summary>
         public void Stop()
         {
-            if (canceletoken != null)
+            if (canceltoken != null)
             {
-                canceletoken.Cancel();
-                canceletoken = null;
+                canceltoken.Cancel();
+                canceltoken = null;
             }
         }
     }
