@@ -5,8 +5,7 @@ namespace ZalvoLio.Frame.FileFormatTransfer
 {
     /// <summary>
     /// 文件格式转换工具: which uploaded files the annex-preview conversion (Annex2PreviewLogic,
-    /// to PDF/SWF) takes. Only isLegalFile is called; the conversion service itself
-    /// (FileFormatTransferService and its data types) is not in the files yet.
+    /// to PDF/SWF) takes.
     /// </summary>
     public static class FileFormatTransferUtility
     {
