@@ -137,19 +137,19 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
-                int num;
+                int validateCode;
                 using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
                 {
                     byte[] buffer = new byte[4];
                     rng.GetBytes(buffer);
-                    num = 100000 + (int)(BitConverter.ToUInt32(buffer, 0) % 899999);
+                    validateCode = 100000 + (int)(BitConverter.ToUInt32(buffer, 0) % 899999);
                 }
                 SmsConfigInfo config = SystemConfigManager.Create<SmsConfigInfo>(true);
                 string sendContent;
-                var loginUserInfo = new LoginUserInfo() { TypeID = "0000000000", Config = new UserConfigInfo() };
-                sendContent = new SmsTemplateManager(loginUserInfo).GetList("0000000000", SmsTemplateCoObject.InterunitCircleValidateCode)[0].TenentTempContent;
+                var loginUserInfo = new LoginUserInfo() { TypeID = ConstDefined.AdminTypeID, Config = new UserConfigInfo() };
+                sendContent = new SmsTemplateManager(loginUserInfo).GetList(ConstDefined.AdminTypeID, SmsTemplateCoObject.InterunitCircleValidateCode)[0].TenentTempContent;
                 sendContent = "{0}" + sendContent;
-                sendContent = string.Format(sendContent, "", num, 2);
+                sendContent = string.Format(sendContent, "", validateCode, 2);
                 switch (config.SMSProviderType)
                 {
                     case SMSProviderType.Tencent:
@@ -173,7 +173,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     Content = sendContent,
                     ReceiverID = "0000000000",
                     RecevierType = SMSRecevierType.Customer,
-                    SenderTypeId = "0000000000"
+                    SenderTypeId = ConstDefined.AdminTypeID
                 });
                 List<ZalvoLio.Common.Model.ListItem> result = SmsDefaultManager.Instance.Send(loginUserInfo, smsInfoList);
                 if (result != null && result.Count > 0)
@@ -181,7 +181,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     throw new Exception("发送验证码时发生错误：" + result[0].Value);
                 }
                 //生成验证码。写入Session（2分钟后过期）
-                Session["Community_ValidateCode_Session"] = Tuple.Create(num.ToString(),
+                Session["Community_ValidateCode_Session"] = Tuple.Create(validateCode.ToString(),
                     (receiverMobile ?? string.Empty).Trim(), DateTime.Now.AddMinutes(2));
                 return CrmJson("ok");
             }
@@ -322,10 +322,10 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 }
 
                 EmployeeExtInfo employee = new EmployeeExtInfo();
-                employee.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.Employee, "0000000000");
+                employee.SerialNumber = UtilityManager.GetSerialNumber(CrmBizObjectType.Employee, ConstDefined.AdminTypeID);
                 employee.EmployeeObjectStyle = EmployeeObjectStyle.InterunitEmployee;
                 employee.EmployeeObjectStyleTypeID = String.Empty;
-                employee.CreatorTypeID = "0000000000";
+                employee.CreatorTypeID = ConstDefined.AdminTypeID;
                 employee.Name = model.InterunitName + "_" + model.LinkManName;
                 employee.Gender = model.LinkManSex;
                 employee.Birthday = model.LinkManBirthDay;
@@ -394,12 +394,12 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     throw new Exception("未找到手机号，帐户信息读取失败。");
                 }
 
-                var annnexList = new AnnexManager(null).GetList(new AnnexFilter()
+                var annexList = new AnnexManager(null).GetList(new AnnexFilter()
                 {
                     CobjectType = CrmBizObjectType.EmployeePhoto,
                     CobjectTypeID = outSideEmployee.OutSideEmployeeTypeID
                 });
-                ViewBag.AnnnexList = annnexList;
+                ViewBag.AnnnexList = annexList;
                 ViewBag.EmployeeTypeID = outSideEmployee.OutSideEmployeeTypeID;
                 return View(outSideEmployee);
             }
@@ -428,7 +428,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     if (empInfo != null)
                     {
                         empInfo.MobilePhone = regmodel.LinkManMobilePhone;
-                        new EmployeeManager(new LoginUserInfo() { TypeID = "0000000000" }).EmployeeEdit(empInfo);
+                        new EmployeeManager(new LoginUserInfo() { TypeID = ConstDefined.AdminTypeID }).EmployeeEdit(empInfo);
                         this.SyncWeiXinSingleEmployee(empInfo.TypeID);
                     }
                 }
@@ -484,7 +484,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     if (empInfo != null)
                     {
                         empInfo.WeiXiNumber = model.WXH;
-                        new EmployeeManager(new LoginUserInfo() { TypeID = "0000000000" }).EmployeeEdit(empInfo);
+                        new EmployeeManager(new LoginUserInfo() { TypeID = ConstDefined.AdminTypeID }).EmployeeEdit(empInfo);
                         this.SyncWeiXinSingleEmployee(empInfo.TypeID);
                     }
                 }
@@ -510,15 +510,15 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     throw new Exception("职员信息不匹配，修改失败。");
                 }
                 var annexMgr = new AnnexManager(null);
-                var existAnnnexList = annexMgr.GetList(new AnnexFilter()
+                var existAnnexList = annexMgr.GetList(new AnnexFilter()
                 {
                     CobjectType = CrmBizObjectType.EmployeePhoto,
                     CobjectTypeID = employeeTypeId
                 });
                 List<int> annexIdList = new List<int>();
-                if (existAnnnexList != null && existAnnnexList.Count > 0)
+                if (existAnnexList != null && existAnnexList.Count > 0)
                 {
-                    foreach (var annex in existAnnnexList)
+                    foreach (var annex in existAnnexList)
                     {
                         annexIdList.Add((int)annex.Id);
                     }
@@ -645,18 +645,18 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 parameters.Add(new KeyValuePair<string, string>("communicateId", communicateId.ToString()));
                 ViewBag.CommunicateDetailUrl = GetWeiXinUrl("CommunicateDetail", AppKey, parameters);
 
-                var parameters1 = new List<KeyValuePair<string, string>>()
+                var objectParameters = new List<KeyValuePair<string, string>>()
                 {
                     new KeyValuePair<string, string>("ObjectType",CrmBizObjectType.Communicate.ToString()),
                     new KeyValuePair<string, string>("TypeId",communicateId.ToString())
                 };
-                parameters1.Add(new KeyValuePair<string, string>("Url", ViewBag.CommunicateDetailUrl));
+                objectParameters.Add(new KeyValuePair<string, string>("Url", ViewBag.CommunicateDetailUrl));
 
-                ViewBag.ScheduleOperateUrl = GetWeiXinUrl("ScheduleSign", "WeiXinApp_MyTask", parameters1);
+                ViewBag.ScheduleOperateUrl = GetWeiXinUrl("ScheduleSign", "WeiXinApp_MyTask", objectParameters);
 
-                ViewBag.SaelsTaskOperateUrl = GetWeiXinUrl("SelectSalesTaskStyle", "WeiXinApp_SalesTask", parameters1);
+                ViewBag.SaelsTaskOperateUrl = GetWeiXinUrl("SelectSalesTaskStyle", "WeiXinApp_SalesTask", objectParameters);
 
-                ViewBag.ServiceProgressOperateUrl = GetWeiXinUrl("SelectServiceStyle", "WeiXinApp_Service", parameters1);
+                ViewBag.ServiceProgressOperateUrl = GetWeiXinUrl("SelectServiceStyle", "WeiXinApp_Service", objectParameters);
 
                 var communicateInfo = new CommunicateManager(CurrentUserInfo).GetCommunicateInfo(communicateId);
                 if (communicateInfo.LastProgressDate != null)
@@ -879,11 +879,11 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                     || (model.Status == ServiceRequestStatusType.Dispatching &&
                     model.DistributionEmployeeTypeId == CurrentUserInfo.TypeID))
                 {
-                    if ((right.OperationRight & 16) == 16
+                    if ((right.OperationRight & (int)ServiceRequestRightType.EditSelf) == (int)ServiceRequestRightType.EditSelf
                         && (model.CreatorTypeId == CurrentUserInfo.TypeID
                         || model.CurrentUserIsAssigner == true
                         || model.DistributionEmployeeTypeId == CurrentUserInfo.TypeID
-                        || (right.OperationRight & 32) == 32))
+                        || (right.OperationRight & (int)ServiceRequestRightType.EditAll) == (int)ServiceRequestRightType.EditAll))
                     {
                         ViewBag.Edit = true;
                     }
@@ -1074,7 +1074,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
-                new UserManager(new LoginUserInfo() { TypeID = "0000000000", IsAdmin = true })
+                new UserManager(new LoginUserInfo() { TypeID = ConstDefined.AdminTypeID, IsAdmin = true })
                     .AddOperator(employeeId, loginName, true);
             }
             catch (Exception ex)
@@ -1094,7 +1094,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
         {
             try
             {
-                new UserManager(new LoginUserInfo() { TypeID = "0000000000", IsAdmin = true })
+                new UserManager(new LoginUserInfo() { TypeID = ConstDefined.AdminTypeID, IsAdmin = true })
                         .RemoveOperator(employeeId, true, true);
             }
             catch (Exception ex)
@@ -1117,7 +1117,7 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
             try
             {
                 DataTable dt = new DataTable();
-                CRMWeixin crmWeixin = new CRMWeixin(new LoginUserInfo() { TypeID = "0000000000" });
+                CRMWeixin crmWeixin = new CRMWeixin(new LoginUserInfo() { TypeID = ConstDefined.AdminTypeID });
                 if (!string.IsNullOrWhiteSpace(employeeTypeId))
                 {
                     dt = crmWeixin.GetIncrementalCRMEmployeeByTypeID(employeeTypeId);
