@@ -149,8 +149,8 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
 
                 SmsTemplateManager mgr = new SmsTemplateManager(CurrentUserInfo);
 
-                ViewBag.ValidateCodeTempleate = mgr.GetList("0000000000", SmsTemplateCoObject.InterunitCircleValidateCode);
-                ViewBag.FailApprovedTempleate = mgr.GetList("0000000000", SmsTemplateCoObject.InterunitCircleFailApproved);
+                ViewBag.ValidateCodeTempleate = mgr.GetList(ZalvoLio.Common.Resources.ConstDefined.AdminTypeID, SmsTemplateCoObject.InterunitCircleValidateCode);
+                ViewBag.FailApprovedTempleate = mgr.GetList(ZalvoLio.Common.Resources.ConstDefined.AdminTypeID, SmsTemplateCoObject.InterunitCircleFailApproved);
 
 
                 SmsConfigInfo smsConfig = SystemConfigManager.Create<SmsConfigInfo>(true);
