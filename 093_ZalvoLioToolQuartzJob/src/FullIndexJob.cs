@@ -76,10 +76,10 @@ namespace ZalvoLio.Tool.QuartzJob
                     {
                         // Convert.ToInt32 returns 0 for a null result, so a missing parameter row
                         // skips the incremental update.
-                        int firstBuildSate = System.Convert.ToInt32(Db.ExecuteScalar(cmd));
+                        int firstBuildState = System.Convert.ToInt32(Db.ExecuteScalar(cmd));
                         // The incremental update runs only when the stored first-build state
                         // equals 2.
-                        if (firstBuildSate == 2)
+                        if (firstBuildState == 2)
                         {
                             new ZalvoLio.FullIndex.BehindTaskManager(crm.DbConnectionStr).IncrementalUpdate();
                         }
