@@ -30,8 +30,8 @@ namespace ZalvoLio.Common.Web
             httpRes.ContentType = ContentType;
             // The runtime type is used, so Data's type must be XML-serializable with a public
             // parameterless constructor.
-            XmlSerializer serializer1 = new XmlSerializer(Data.GetType());
-            serializer1.Serialize(httpRes.Output, Data);
+            XmlSerializer serializer = new XmlSerializer(Data.GetType());
+            serializer.Serialize(httpRes.Output, Data);
         }
     }
 }
