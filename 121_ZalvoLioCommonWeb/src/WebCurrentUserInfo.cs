@@ -36,10 +36,10 @@ namespace ZalvoLio.Common.Web
 
                 if (ret == null)
                 {
-                    var objtoken1 = System.Web.HttpContext.Current.Session["CRM_WEIXINUSERINFO"];
-                    if (objtoken1 != null && !string.IsNullOrWhiteSpace(objtoken1.ToString()))
+                    var weixinToken = System.Web.HttpContext.Current.Session["CRM_WEIXINUSERINFO"];
+                    if (weixinToken != null && !string.IsNullOrWhiteSpace(weixinToken.ToString()))
                     {
-                        ret = OnlineUserManager.Instance.GetWeiXinAuth(objtoken1.ToString(), out CurrentToken);
+                        ret = OnlineUserManager.Instance.GetWeiXinAuth(weixinToken.ToString(), out CurrentToken);
                         if (ret != null)
                         {
                             System.Web.HttpContext.Current.Session["CRM_USERINFO"] = CurrentToken;
@@ -93,10 +93,10 @@ namespace ZalvoLio.Common.Web
 
                 if (ret == null)
                 {
-                    var objtoken1 = System.Web.HttpContext.Current.Session["CRM_WEIXINUSERINFO"];
-                    if (objtoken1 != null && !string.IsNullOrWhiteSpace(objtoken1.ToString()))
+                    var weixinToken = System.Web.HttpContext.Current.Session["CRM_WEIXINUSERINFO"];
+                    if (weixinToken != null && !string.IsNullOrWhiteSpace(weixinToken.ToString()))
                     {
-                        ret = OnlineUserManager.Instance.GetWeiXinAuth(objtoken1.ToString(), out CurrentToken);
+                        ret = OnlineUserManager.Instance.GetWeiXinAuth(weixinToken.ToString(), out CurrentToken);
                         if (ret != null)
                         {
                             System.Web.HttpContext.Current.Session["CRM_USERINFO"] = CurrentToken;
