@@ -173,11 +173,11 @@ namespace ZalvoLio.Common.Web
         {
             // Stops at the first field with an error and throws only that field's first message;
             // the rest are not reported.
-            foreach (ModelState ms1 in ms.Values)
+            foreach (ModelState fieldState in ms.Values)
             {
-                if (ms1.Errors.Count > 0)
+                if (fieldState.Errors.Count > 0)
                 {
-                    throw new ZalvoLio.Common.Exception.BusinessException(ms1.Errors[0].ErrorMessage);
+                    throw new ZalvoLio.Common.Exception.BusinessException(fieldState.Errors[0].ErrorMessage);
                 }
             }
         }
@@ -249,7 +249,7 @@ namespace ZalvoLio.Common.Web
                 string haveRight = bHasRight ? (dataRow[option.HasRightFieldName].ToString().Trim().ReplaceJsonEscapeChar() == "1").ToString().ToLower() : "true";
                 string requestAudit = bIsAudit ? ((dataRow["IsAudit"] != DBNull.Value && dataRow["IsAudit"].ToString() == "1") ? "true" : "false") : "false";
                 string valueOther = bValueOther ? dataRow["Value"].ToString() : "";
-                string solveNumber = bSonNumber ? dataRow["SonNumber"].ToString().Trim().ReplaceJsonEscapeChar() : "";
+                string sonNumber = bSonNumber ? dataRow["SonNumber"].ToString().Trim().ReplaceJsonEscapeChar() : "";
                 // Only one disable rule applies, in this priority: template mismatch, then the
                 // exclusion list, then the explicit list. DisabledExcludingNodes disables every
                 // node not listed.
@@ -329,7 +329,7 @@ namespace ZalvoLio.Common.Web
                     ConvertDataTableToJsonTreeData(childRows, dt, option, level + 1, ref buf);
                     buf.Append("]");
                 }
-                else if (childRows.Length == 0 && !string.IsNullOrWhiteSpace(solveNumber) && solveNumber != "0")
+                else if (childRows.Length == 0 && !string.IsNullOrWhiteSpace(sonNumber) && sonNumber != "0")
                 {
                     buf.Append(",\"children\":[]");
                 }
@@ -431,7 +431,7 @@ namespace ZalvoLio.Common.Web
                 string template = bTemplate ? dataRow[option.UsetempletFieldName].ToString().Trim().ReplaceJsonEscapeChar() : "";
                 string haveRight = bHasRight ? (dataRow[option.HasRightFieldName].ToString().Trim().ReplaceJsonEscapeChar() == "1").ToString().ToLower() : "true";
                 string requestAudit = bIsAudit ? ((dataRow["IsAudit"] != DBNull.Value && dataRow["IsAudit"].ToString() == "1") ? "true" : "false") : "false";
-                string solveNumber = bSonNumber ? dataRow["SonNumber"].ToString().Trim().ReplaceJsonEscapeChar() : "";
+                string sonNumber = bSonNumber ? dataRow["SonNumber"].ToString().Trim().ReplaceJsonEscapeChar() : "";
                 string isexpand = bIsExpand ? ((dataRow["IsExpand"] != DBNull.Value && dataRow["IsExpand"].ToString() == "1") ? "true" : "false") : "true";
                 if (isexternal)
                 {
@@ -478,7 +478,7 @@ namespace ZalvoLio.Common.Web
                     ConvertDataTableToJsonBootstrapTree(childRows, dt, option, level + 1, ref buf);
                     buf.Append("]");
                 }
-                else if (childRows.Length == 0 && !string.IsNullOrWhiteSpace(solveNumber) && solveNumber != "0")
+                else if (childRows.Length == 0 && !string.IsNullOrWhiteSpace(sonNumber) && sonNumber != "0")
                 {
                     buf.Append(",nodes:[]");
                 }
