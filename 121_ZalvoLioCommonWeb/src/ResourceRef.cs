@@ -227,9 +227,9 @@ namespace ZalvoLio.Common.Web
             // afterwards.
             if (!SystemWebParam.ContainsKey("CRM_VirualPath"))
             {
-                var mm = ForGetVirualPath();
-                SystemWebParam.TryAdd("CRM_VirualPath", mm);
-                return mm;
+                var virtualPath = ForGetVirualPath();
+                SystemWebParam.TryAdd("CRM_VirualPath", virtualPath);
+                return virtualPath;
             }
             else
             {
@@ -378,7 +378,7 @@ namespace ZalvoLio.Common.Web
             // Collects the common stylesheets and scripts every page gets, adds the listed
             // modules, then either bundles them or writes one tag per file into ViewData.
             List<string> Files = new List<string>();
-            List<string> Javaripts = new List<string>();
+            List<string> Javascripts = new List<string>();
 
             bool _staticResourceMergeEnabled = StaticResourceMergeEnabled();
 
@@ -409,24 +409,24 @@ namespace ZalvoLio.Common.Web
             Files.Add("fancybox2.1.5/jquery.fancybox-buttons.css");
 
             //建议的公用js
-            Javaripts.Add("jquery/jquery-1.11.1.js");
-            Javaripts.Add("jquery/jquery-crmextend-1.0.js");
-            Javaripts.Add("js/comselect-1.0.js");
+            Javascripts.Add("jquery/jquery-1.11.1.js");
+            Javascripts.Add("jquery/jquery-crmextend-1.0.js");
+            Javascripts.Add("js/comselect-1.0.js");
 
-            Javaripts.Add("fancybox2.1.5/jquery.fancybox.js");
-            Javaripts.Add("fancybox2.1.5/jquery.fancybox-buttons.js");
+            Javascripts.Add("fancybox2.1.5/jquery.fancybox.js");
+            Javascripts.Add("fancybox2.1.5/jquery.fancybox-buttons.js");
 
             if (modules.Length > 0)
             {
-                foreach (string mm in modules)
+                foreach (string moduleName in modules)
                 {
-                    IncludeRes(mm, ref Files, ref Javaripts); //for config file where to find
+                    IncludeRes(moduleName, ref Files, ref Javascripts); //for config file where to find
                 }
 
                 // Distinct keeps the first occurrence of each path, so load order of the common
                 // files is preserved when modules repeat them.
-                Files = Files.Select(s => s).Distinct().ToList();
-                Javaripts = Javaripts.Select(s => s).Distinct().ToList();
+                Files = Files.Distinct().ToList();
+                Javascripts = Javascripts.Distinct().ToList();
             }
 
             if (_staticResourceMergeEnabled)
@@ -435,7 +435,7 @@ namespace ZalvoLio.Common.Web
                 // built; single calls bundle straight away.
                 if (outScripts == null || outStyles == null)
                 {
-                    BuildCssOrJsOutputCache(page, Files, Javaripts);
+                    BuildCssOrJsOutputCache(page, Files, Javascripts);
                 }
                 else
                 {
@@ -443,7 +443,7 @@ namespace ZalvoLio.Common.Web
                     {
                         outStyles.Add(s);
                     }
-                    foreach (var s in Javaripts)
+                    foreach (var s in Javascripts)
                     {
                         outScripts.Add(s);
                     }
@@ -466,7 +466,7 @@ namespace ZalvoLio.Common.Web
                 {
                     (page.Html.ViewContext.Controller.ViewData[_Style] as StringBuilder).Append(StyleFile(s));
                 }
-                foreach (string s in Javaripts)
+                foreach (string s in Javascripts)
                 {
                     (page.Html.ViewContext.Controller.ViewData[_Script] as StringBuilder).Append(ScriptFile(s));
                 }
