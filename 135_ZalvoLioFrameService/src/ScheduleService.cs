@@ -18,7 +18,7 @@ namespace ZalvoLio.Frame.Service
         private List<Annex2PreviewManager> annex2preview = null;
         private List<AudioFormatTransferManager> audioformattransfermanager = null;
         private List<AudioFormatTransferPreviewManager>
-            audioformattransfepreviewrmanager = null;
+            audioformattransferpreviewmanager = null;
 
         private string jobfile = null;//单位CRM定时任务配置XML文件路径
         private bool isDefault = false;//是否使用初始化的crm 系统默认配置文件 setup.config 配置文件
@@ -78,8 +78,8 @@ namespace ZalvoLio.Frame.Service
                  .Build();
 
             // 触发器。
-            ITrigger triggeruDataSync = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/1 * * * ?").ForJob(jobDataSync).Build();
-            s.ScheduleJob(jobDataSync, triggeruDataSync).GetAwaiter().GetResult();
+            ITrigger triggerDataSync = TriggerBuilder.Create().StartNow().WithCronSchedule("0 0/1 * * * ?").ForJob(jobDataSync).Build();
+            s.ScheduleJob(jobDataSync, triggerDataSync).GetAwaiter().GetResult();
 
 
             //全文索引任务，每两分钟执行一次
@@ -105,8 +105,8 @@ namespace ZalvoLio.Frame.Service
                   .WithIdentity(string.Format("{0}--{1}", "发送离线短信消息", jobname), "[发送离线短信消息]")
                 .UsingJobData("zalvolio_ConfigFile", ConfigFile).UsingJobData("zalvolio_DisableSMS", true)
                 .Build();
-            ITrigger triggerSsendOfflineMsg = TriggerBuilder.Create().StartNow().WithCronSchedule("0/30 * * * * ?").ForJob(jobSendOfflineMsg).Build();
-            s.ScheduleJob(jobSendOfflineMsg, triggerSsendOfflineMsg).GetAwaiter().GetResult();
+            ITrigger triggerSendOfflineMsg = TriggerBuilder.Create().StartNow().WithCronSchedule("0/30 * * * * ?").ForJob(jobSendOfflineMsg).Build();
+            s.ScheduleJob(jobSendOfflineMsg, triggerSendOfflineMsg).GetAwaiter().GetResult();
 
             IJobDetail jobSendRemindMsg = JobBuilder.Create<SendRemindWeiXinMsgJob>()
                   .WithIdentity(string.Format("{0}--{1}", "发送提醒(Remind)微信消息", jobname), "[发送提醒(Remind)微信消息]")
@@ -181,10 +181,10 @@ namespace ZalvoLio.Frame.Service
 
         private void CreateAudioTransferPreview(string ConfigFile, AudioFormat format)
         {
-            if (audioformattransfepreviewrmanager == null) 
-                audioformattransfepreviewrmanager = new List<AudioFormatTransferPreviewManager>();
+            if (audioformattransferpreviewmanager == null) 
+                audioformattransferpreviewmanager = new List<AudioFormatTransferPreviewManager>();
             AudioFormatTransferPreviewManager manager = new AudioFormatTransferPreviewManager(ConfigFile, format);
-            audioformattransfepreviewrmanager.Add(manager);
+            audioformattransferpreviewmanager.Add(manager);
 
         }
 
@@ -210,8 +210,8 @@ namespace ZalvoLio.Frame.Service
 
         private void StartAllAudioTransferPreview()
         {
-            if (audioformattransfepreviewrmanager != null)
-                audioformattransfepreviewrmanager.ForEach(item =>
+            if (audioformattransferpreviewmanager != null)
+                audioformattransferpreviewmanager.ForEach(item =>
                 {
                     item.Start();
                 });
@@ -307,13 +307,13 @@ namespace ZalvoLio.Frame.Service
                 });
             audioformattransfermanager = null;
 
-            if (audioformattransfepreviewrmanager != null)
-                audioformattransfepreviewrmanager.ForEach(item =>
+            if (audioformattransferpreviewmanager != null)
+                audioformattransferpreviewmanager.ForEach(item =>
                 {
                     item.Stop();
                     item = null;
                 });
-            audioformattransfepreviewrmanager = null;
+            audioformattransferpreviewmanager = null;
         }
         protected override void OnCustomCommand(int command)
         {
