@@ -494,16 +494,16 @@ namespace ZalvoLio.Frame.Service
             isAuto = false;
             autoTime = "00:00";
             string sql = @"select value from CRM_SystemParameter  where parameter= 'IsAuto';select value from CRM_SystemParameter  where parameter= 'AutoTime'";
-            using (DbCommand db1 = db.GetSqlStringCommand(sql))
+            using (DbCommand cmd = db.GetSqlStringCommand(sql))
             {
                 //CRM_SystemParameter表中IsAuto自动同步，AutoTime自动同步时间
-                DataSet ds1 = db.ExecuteDataSet(db1);
-                if (ds1.Tables[0] != null && ds1.Tables[0].Rows.Count > 0 && ds1.Tables[0].Rows[0][0].ToString() == "1")
+                DataSet ds = db.ExecuteDataSet(cmd);
+                if (ds.Tables[0] != null && ds.Tables[0].Rows.Count > 0 && ds.Tables[0].Rows[0][0].ToString() == "1")
                 {
                     isAuto = true;
-                    if (ds1.Tables[1] != null && ds1.Tables[1].Rows.Count > 0)
+                    if (ds.Tables[1] != null && ds.Tables[1].Rows.Count > 0)
                     {
-                        autoTime = ds1.Tables[1].Rows[0][0].ToString();
+                        autoTime = ds.Tables[1].Rows[0][0].ToString();
                     }
                 }
             }
@@ -568,7 +568,7 @@ namespace ZalvoLio.Frame.Service
                     {
                         if (dataSet.Tables[0].Rows.Count > 0)
                         {
-                            DataTable dt = new DataTable();
+                            DataTable dt;
                             dt = dataSet.Tables[0];
                             foreach (DataRow dr in dt.Rows)
                             {
@@ -1092,7 +1092,7 @@ namespace ZalvoLio.Frame.Service
                     return;
                 }
                 string sender;
-                string reciever;
+                string receiver;
                 string ccList;
                 string bccList;
                 string subject;
@@ -1172,7 +1172,7 @@ namespace ZalvoLio.Frame.Service
                                  ? mailMessage.From[0].Address
                                  : string.Empty;
 
-                        reciever = mailMessage.To != null && mailMessage.To.Count > 0
+                        receiver = mailMessage.To != null && mailMessage.To.Count > 0
                                    ? string.Join(";", mailMessage.To.Cast<Mail_t_Address>().Select(ff => ff.ToString()))
                                    : string.Empty;
                         ccList = mailMessage.Cc != null && mailMessage.Cc.Count > 0
@@ -1247,7 +1247,7 @@ namespace ZalvoLio.Frame.Service
 
                         db.SetParameterValue(cmd, "Subject", subject);
                         db.SetParameterValue(cmd, "Content", content);
-                        db.SetParameterValue(cmd, "ReciveMan", reciever);
+                        db.SetParameterValue(cmd, "ReciveMan", receiver);
                         db.SetParameterValue(cmd, "SendDate", date);
                         db.SetParameterValue(cmd, "SendMan", sender);
                         db.SetParameterValue(cmd, "MailSize", mailSize);
@@ -2086,21 +2086,21 @@ namespace ZalvoLio.Frame.Service
 
         public static void StopServcice()
         {
-            ServiceController contro = null;
+            ServiceController controller = null;
             ServiceController[] services = ServiceController.GetServices();
             for (int i = 0; i < services.Length; i++)
             {
                 if (services[i].ServiceName.ToLower() == ServiceConst.ServiceInfo.ScheduleTaskServiceName.ToLower())
                 {
-                    contro = services[i];
+                    controller = services[i];
                     break;
                 }
             }
             try
             {
-                if (contro != null)
+                if (controller != null)
                 {
-                    contro.Stop();
+                    controller.Stop();
                 }
             }
             catch (Exception exp)
