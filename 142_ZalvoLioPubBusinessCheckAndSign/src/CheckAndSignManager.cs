@@ -231,7 +231,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
         {
             try
             {
-                // True when no reviewer row is in any state but Passed, so a record with no
+                // True when no reviewer row is in any state but CheckPass, so a record with no
                 // reviewers at all counts as passed.
                 return _dal.SelectCheckNotPassCount(_cobjectType, _cobjectTypeID) == 0;
             }
@@ -275,7 +275,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
             try
             {
                 // The flow counts as started as soon as any reviewer or signer row has left its
-                // initial UnHandle state.
+                // initial CheckBefore or NotSigned state.
                 return _dal.SelectSignOrCheckStateChangedCount(_cobjectType, _cobjectTypeID) != 0;
             }
             catch (CrmCustomException ce)
@@ -350,7 +350,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
         {
             try
             {
-                // Resets this reviewer to UnHandle, the same value a newly added reviewer starts
+                // Resets this reviewer to CheckBefore, the same value a newly added reviewer starts
                 // with.
                 _dal.UpdateItemCheckState(_cobjectType, _cobjectTypeID, employeeTypeID, CheckStateType.CheckBefore, remark);
             }
@@ -398,7 +398,7 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
         {
             try
             {
-                // Puts this signer back to UnHandle, the initial state written by Save.
+                // Puts this signer back to NotSigned, the initial state written by Save.
                 _dal.UpdateItemSignState(_cobjectType, _cobjectTypeID, employeeTypeID, SignActionType.NotSigned, remark);
             }
             catch (CrmCustomException ce)
