@@ -94,8 +94,8 @@ namespace ZalvoLio.PubBusiness.CheckAndSign
                 {
                     DbInstance.AddInParameter(dbCmd, "CobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(_cobjectType));
                     DbInstance.AddInParameter(dbCmd, "CobjectTypeID", DbType.String, _cobjectTypeID);
-                    // Counts reviewer rows whose State is anything other than Passed, so both
-                    // UnPass and UnHandle count as outstanding.
+                    // Counts reviewer rows whose State is anything other than CheckPass, so both
+                    // CheckFailure and CheckBefore count as outstanding.
                     DbInstance.AddInParameter(dbCmd, "State", DbType.Int32, (int)CheckStateType.CheckPass);
 
                     return Convert.ToInt32(DbInstance.ExecuteScalar(dbCmd));
