@@ -136,7 +136,7 @@ namespace ZalvoLio.PubBusiness.Comment
                 for (int i = 0; i < idSources.Count; i++)
                 {
                     // One placeholder per ID, so three IDs give "@typeID0,@typeID1,@typeID2"
-                    // inside IN(). The name added at 362 must follow the same index scheme.
+                    // inside IN(). The name added in the loop below must follow the same index scheme.
                     idParams.Add(string.Format("@typeID{0}", i));
                 }
 
