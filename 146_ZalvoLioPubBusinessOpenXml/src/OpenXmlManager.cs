@@ -90,8 +90,8 @@ namespace ZalvoLio.PubBusiness.OpenXml
 
 
                 List<ReportField> masterfields = null;
-                List<ReportField> detailfileds = null;
-                List<ReportField> userinfofiled = null;
+                List<ReportField> detailfields = null;
+                List<ReportField> userinfofields = null;
 
                 //客户、联系人的Html编辑器和图片字段各一个固定处理
                 if (crmBiz == CrmBizObjectType.Contact || crmBiz == CrmBizObjectType.Customer)
@@ -99,17 +99,17 @@ namespace ZalvoLio.PubBusiness.OpenXml
                     if (master_filedset != null && master_filedset.Count > 0)
                     {
                         masterfields = new List<ReportField>();
-                        foreach (var itemfiled in master_filedset)
+                        foreach (var itemfield in master_filedset)
                         {
                             ReportFiledDataType outputDataType = ReportFiledDataType.String;
                             // Html editor and image fields keep their type so the report can
                             // render them as rich content or pictures; every other show type is
                             // written as plain text.
-                            if (itemfiled.ShowType == FormFieldShowType.HTML)
+                            if (itemfield.ShowType == FormFieldShowType.HTML)
                             {
                                 outputDataType = ReportFiledDataType.Html;
                             }
-                            else if (itemfiled.ShowType == FormFieldShowType.ImageInput)
+                            else if (itemfield.ShowType == FormFieldShowType.ImageInput)
                             {
                                 outputDataType = ReportFiledDataType.Image;
                             }
@@ -117,8 +117,8 @@ namespace ZalvoLio.PubBusiness.OpenXml
 
                             masterfields.Add(new ReportField(ReportFieldStyle.SingleLine)
                             {
-                                FileName = itemfiled.CoTableField,
-                                DisplayName = itemfiled.TagObjectValue,
+                                FileName = itemfield.CoTableField,
+                                DisplayName = itemfield.TagObjectValue,
                                 FileType = outputDataType
                             });
                         }
@@ -129,13 +129,13 @@ namespace ZalvoLio.PubBusiness.OpenXml
                     // show type.
                     if (detail_filedset != null && detail_filedset.Count > 0)
                     {
-                        detailfileds = new List<ReportField>();
-                        foreach (var itemfiled in detail_filedset)
+                        detailfields = new List<ReportField>();
+                        foreach (var itemfield in detail_filedset)
                         {
-                            detailfileds.Add(new ReportField(ReportFieldStyle.Table)
+                            detailfields.Add(new ReportField(ReportFieldStyle.Table)
                             {
-                                FileName = itemfiled.CoTableField,
-                                DisplayName = itemfiled.TagObjectValue,
+                                FileName = itemfield.CoTableField,
+                                DisplayName = itemfield.TagObjectValue,
                                 FileType = ReportFiledDataType.String
                             });
                         }
@@ -144,8 +144,8 @@ namespace ZalvoLio.PubBusiness.OpenXml
 
                     // The operator's name line is added only for Contact and Customer, and its key
                     // must match _currentUserName for MakeWordReport to fill it.
-                    userinfofiled = new List<ReportField>();
-                    userinfofiled.Add(new ReportField(ReportFieldStyle.CenterLine)
+                    userinfofields = new List<ReportField>();
+                    userinfofields.Add(new ReportField(ReportFieldStyle.CenterLine)
                     {
                         FileName = _currentUserName,
                         DisplayName = _currentUserShowName,
@@ -154,8 +154,8 @@ namespace ZalvoLio.PubBusiness.OpenXml
                 }
 
                 WordReportHelper.CreateReportDefaultStyle(word_templeate_pathandname,
-                    word_path + word_name, document_title, userinfofiled, masterfields,
-                    new List<ReportField>[] { detailfileds });
+                    word_path + word_name, document_title, userinfofields, masterfields,
+                    new List<ReportField>[] { detailfields });
 
                 return true;
 
@@ -207,21 +207,21 @@ namespace ZalvoLio.PubBusiness.OpenXml
                     if (htmlorimage_filed != null && htmlorimage_filed.Count>0)
                     {
                         htmlOrImageFields = new List<ReportField>();
-                        foreach (var itemfiled in htmlorimage_filed)
+                        foreach (var itemfield in htmlorimage_filed)
                         {
                             ReportFiledDataType outputDataType = ReportFiledDataType.String;
-                            if (itemfiled.ShowType == FormFieldShowType.HTML)
+                            if (itemfield.ShowType == FormFieldShowType.HTML)
                             {
                                 outputDataType = ReportFiledDataType.Html;
                             }
-                            else if (itemfiled.ShowType == FormFieldShowType.ImageInput)
+                            else if (itemfield.ShowType == FormFieldShowType.ImageInput)
                             {
                                 outputDataType = ReportFiledDataType.Image;
                             }
                             htmlOrImageFields.Add(new ReportField(ReportFieldStyle.SingleLine)
                             {
-                                FileName = itemfiled.CoTableField,
-                                DisplayName = itemfiled.TagObjectValue,
+                                FileName = itemfield.CoTableField,
+                                DisplayName = itemfield.TagObjectValue,
                                 FileType = outputDataType
                             });
                         }
@@ -231,7 +231,7 @@ namespace ZalvoLio.PubBusiness.OpenXml
 
                 WordReportHelper.MakeReport(word_templeate_pathandname, word_save_path + word_save_name,
                     master_dt, htmlOrImageFields,
-                (filedName, filePath) =>
+                (fieldName, filePath) =>
                 {
 
                     string path = "";
