@@ -88,12 +88,12 @@ namespace ZalvoLio.PubBusiness.OpenXml
                             //取excel的行，交错行
                             int maxColumnNumber = worksheet.Dimension.End.Column;
                             List<List<string>> newContent = new List<List<string>>(worksheet.Dimension.End.Row);
-                            var tt = from c in worksheet.Cells
+                            var rowGroups = from c in worksheet.Cells
                                      group c by c.Start.Row into r
                                      select r;
                             // Only rows that contain at least one cell form a group, so completely
                             // empty rows produce no tr element.
-                            tt.ToList().ForEach(r =>
+                            rowGroups.ToList().ForEach(r =>
                                                     {
                                                         var maxList = new List<string>(maxColumnNumber);
                                                         var temp = r.OrderBy(cell => cell.Start.Column).ToList();
@@ -127,26 +127,26 @@ namespace ZalvoLio.PubBusiness.OpenXml
                                                                 // is used.
                                                                 if (qMerge.Count() > 0)
                                                                 {
-                                                                    var mm = qMerge.First();
+                                                                    var mergedRange = qMerge.First();
                                                                     //取出colspan，以及colwidth
-                                                                    for (int col = mm.Start.Column + 1; col <= mm.End.Column; col++)
+                                                                    for (int col = mergedRange.Start.Column + 1; col <= mergedRange.End.Column; col++)
                                                                     {
                                                                         colwidth += worksheet.Column(col).Width;
                                                                     }
                                                                     // Cells inside a merge that are not its top-left
                                                                     // cell emit no td, because the spanning td from the
                                                                     // top-left cell already covers them.
-                                                                    if (mm.Start.Address != cellAddress.Start.Address)
+                                                                    if (mergedRange.Start.Address != cellAddress.Start.Address)
                                                                         continue;
-                                                                    if (mm.Start.Column != mm.End.Column)
+                                                                    if (mergedRange.Start.Column != mergedRange.End.Column)
                                                                     {
                                                                         // For example, a merge of B2:D3 gives colspan 1+2=3
                                                                         // and rowspan 1+1=2.
-                                                                        colspan += mm.End.Column - mm.Start.Column;
+                                                                        colspan += mergedRange.End.Column - mergedRange.Start.Column;
                                                                     }
-                                                                    if (mm.Start.Row != mm.End.Row)
+                                                                    if (mergedRange.Start.Row != mergedRange.End.Row)
                                                                     {
-                                                                        rowspan += mm.End.Row - mm.Start.Row;
+                                                                        rowspan += mergedRange.End.Row - mergedRange.Start.Row;
                                                                     }
                                                                 }
                                                                 // Cell text is HTML-encoded. A null value becomes
@@ -555,9 +555,9 @@ namespace ZalvoLio.PubBusiness.OpenXml
         /// <returns></returns>
         public static DataTable GetAllWorksheet(string FileName)
         {
-            DataTable allwoksheet = new DataTable("AllWorksheet");
+            DataTable allworksheet = new DataTable("AllWorksheet");
             // A single string column holds one sheet name per row.
-            allwoksheet.Columns.Add("TABLE_NAME", System.Type.GetType("System.String"));
+            allworksheet.Columns.Add("TABLE_NAME", System.Type.GetType("System.String"));
             using (ExcelPackage package = new ExcelPackage(new FileInfo(FileName)))
             {
                 var excelWB = package.Workbook;
@@ -569,15 +569,15 @@ namespace ZalvoLio.PubBusiness.OpenXml
                         // Sheets with no used range are left out of the list.
                         if (excelWB.Worksheets[wsIndex].Dimension != null)
                         {
-                            DataRow r = allwoksheet.NewRow();
+                            DataRow r = allworksheet.NewRow();
                             r["TABLE_NAME"] = excelWB.Worksheets[wsIndex].Name;
-                            allwoksheet.Rows.Add(r);
+                            allworksheet.Rows.Add(r);
                         }
                     }
-                    allwoksheet.AcceptChanges();
+                    allworksheet.AcceptChanges();
                 }
             }
-            return allwoksheet;
+            return allworksheet;
         }
 
         /// <summary>
