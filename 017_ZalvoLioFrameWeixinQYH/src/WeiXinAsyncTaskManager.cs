@@ -34,11 +34,11 @@ namespace ZalvoLio.Frame.WeixinQYH
         /// <returns></returns>
         public static ZalvoLio.Frame.WeixinQYH.Model.WeiXinAsyncTaskSendErrResult BatchUpdateUser(string accesstoken, string mediaid, WeiXinAsyncTaskCallBackInfo callback = null)
         {
-            var data1 = new { media_id = mediaid, callback = callback };
+            var requestData = new { media_id = mediaid, callback = callback };
             var ss = new JsonSerializerSettings();
             // A null callback is left out of the JSON instead of being sent as null.
             ss.NullValueHandling = NullValueHandling.Ignore;
-            var body = JsonConvert.SerializeObject(data1, ss);
+            var body = JsonConvert.SerializeObject(requestData, ss);
             using (MemoryStream ms = new MemoryStream())
             {
                 //序列化指定对象
@@ -62,10 +62,10 @@ namespace ZalvoLio.Frame.WeixinQYH
         public static ZalvoLio.Frame.WeixinQYH.Model.WeiXinAsyncTaskSendErrResult BatchReplaceUser(string accesstoken, string mediaid, WeiXinAsyncTaskCallBackInfo callback = null)
         {
             // Same request shape as the incremental update; only the endpoint differs.
-            var data1 = new { media_id = mediaid, callback = callback };
+            var requestData = new { media_id = mediaid, callback = callback };
             var ss = new JsonSerializerSettings();
             ss.NullValueHandling = NullValueHandling.Ignore;
-            var body = JsonConvert.SerializeObject(data1, ss);
+            var body = JsonConvert.SerializeObject(requestData, ss);
             using (MemoryStream ms = new MemoryStream())
             {
                 //序列化指定对象
@@ -89,10 +89,10 @@ namespace ZalvoLio.Frame.WeixinQYH
         {
             // Same request shape as the member batch calls, sent to the department replace
             // endpoint.
-            var data1 = new { media_id = mediaid, callback = callback };
+            var requestData = new { media_id = mediaid, callback = callback };
             var ss = new JsonSerializerSettings();
             ss.NullValueHandling = NullValueHandling.Ignore;
-            var body = JsonConvert.SerializeObject(data1, ss);
+            var body = JsonConvert.SerializeObject(requestData, ss);
 
             using (MemoryStream ms = new MemoryStream())
             {
@@ -119,7 +119,7 @@ namespace ZalvoLio.Frame.WeixinQYH
         {
             // Lists are joined with '|', e.g. ["a","b"] becomes "a|b"; a null list leaves the
             // field out, while an empty list sends an empty string.
-            var data1 = new
+            var requestData = new
             {
                 userid = userid == null ? null : string.Join("|", userid),
                 department = depid == null ? null : string.Join("|", depid),
@@ -128,7 +128,7 @@ namespace ZalvoLio.Frame.WeixinQYH
             };
             var ss = new JsonSerializerSettings();
             ss.NullValueHandling = NullValueHandling.Ignore;
-            var body = JsonConvert.SerializeObject(data1, ss);
+            var body = JsonConvert.SerializeObject(requestData, ss);
 
             using (MemoryStream ms = new MemoryStream())
             {
