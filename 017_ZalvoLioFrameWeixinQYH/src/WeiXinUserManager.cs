@@ -141,7 +141,7 @@ namespace ZalvoLio.Frame.WeixinQYH
         /// <returns></returns>
         public static WeiXinDepThumbUserErrResult getDepartmentThumbUser(string accesstoken, int depid, bool includechilddepuser, WeiXinUserStatusFilter status)
         {
-            var result = string.Empty;
+            string result;
             // fetch_child is sent as 1 or 0. Status is the flag value as a number, e.g.
             // Attention|NoAttention gives 5 and All gives 0.
             string weChatAPIURL = string.Format(DepUserThumbListUrl, accesstoken, depid, includechilddepuser ? 1 : 0, (int)status);
