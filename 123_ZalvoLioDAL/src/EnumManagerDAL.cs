@@ -32,7 +32,7 @@ namespace ZalvoLio.DAL
     {
       // AnnexQueryFilter is raw SQL placed after "where", and OrderByString is appended as is, so
       // it must carry its own "order by" keywords.
-      string sql = string.Format("select {0} from [{1}] {2} {3}", GetSqlFiledList(dbInfo), dbInfo.TableName,
+      string sql = string.Format("select {0} from [{1}] {2} {3}", GetSqlFieldList(dbInfo), dbInfo.TableName,
         string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "where " + dbInfo.AnnexQueryFilter,
         string.IsNullOrEmpty(dbInfo.OrderByString) ? "" : dbInfo.OrderByString);
 
@@ -69,7 +69,7 @@ namespace ZalvoLio.DAL
     {
       // AnnexQueryFilter is joined with "and", so it must be a plain condition with no leading
       // keyword.
-      string sql = string.Format("select {0} from [{1}] where [{2}]=@ID {3}", GetSqlFiledList(dbInfo), dbInfo.TableName, dbInfo.IDField,
+      string sql = string.Format("select {0} from [{1}] where [{2}]=@ID {3}", GetSqlFieldList(dbInfo), dbInfo.TableName, dbInfo.IDField,
         string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
 
       try
@@ -113,7 +113,7 @@ namespace ZalvoLio.DAL
     /// <returns></returns>
     public DataTable SelectItemByName(DynamicEnumDatabaseInfo dbInfo, string enumname)
     {
-      string sql = string.Format("select {0} from [{1}] where [{2}]=@Name {3}", GetSqlFiledList(dbInfo), dbInfo.TableName, dbInfo.NameField,
+      string sql = string.Format("select {0} from [{1}] where [{2}]=@Name {3}", GetSqlFieldList(dbInfo), dbInfo.TableName, dbInfo.NameField,
         string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
 
       try
@@ -149,7 +149,7 @@ namespace ZalvoLio.DAL
     /// <returns></returns>
     public DataTable SelectItemByNameAndExcludeSelf(DynamicEnumDatabaseInfo dbInfo, string enumname, string oldname)
     {
-      string sql = string.Format("select {0} from [{1}] where [{2}]=@Name and [{2}]<>@OldName {3}", GetSqlFiledList(dbInfo), dbInfo.TableName, dbInfo.NameField,
+      string sql = string.Format("select {0} from [{1}] where [{2}]=@Name and [{2}]<>@OldName {3}", GetSqlFieldList(dbInfo), dbInfo.TableName, dbInfo.NameField,
         string.IsNullOrEmpty(dbInfo.AnnexQueryFilter) ? "" : "and " + dbInfo.AnnexQueryFilter);
 
 
@@ -300,7 +300,7 @@ namespace ZalvoLio.DAL
         strb.Append(",");
         foreach (KeyValuePair<string, string> pair in o.Params)
         {
-          strb.Append(GetSqlFiledName(pair.Key));
+          strb.Append(GetSqlFieldName(pair.Key));
           strb.Append("=@P");
           strb.Append(paramValues.Count);
           strb.Append(",");
@@ -372,7 +372,7 @@ namespace ZalvoLio.DAL
         strbParams.Append(",");
         foreach (KeyValuePair<string, string> pair in o.Params)
         {
-          strbFields.Append(GetSqlFiledName(pair.Key));
+          strbFields.Append(GetSqlFieldName(pair.Key));
           strbFields.Append(",");
           strbParams.Append("@P");
           strbParams.Append(paramValues.Count);
@@ -497,18 +497,18 @@ namespace ZalvoLio.DAL
     /// </summary>
     /// <param name="dbInfo"></param>
     /// <returns></returns>
-    private string GetSqlFiledList(DynamicEnumDatabaseInfo dbInfo)
+    private string GetSqlFieldList(DynamicEnumDatabaseInfo dbInfo)
     {
       // The ID, name and order columns always come first, followed by any user parameter columns.
-      List<string> filedList = new List<string>();
-      filedList.Add(GetSqlFiledName(dbInfo.IDField));
-      filedList.Add(GetSqlFiledName(dbInfo.NameField));
-      filedList.Add(GetSqlFiledName(dbInfo.OrderIndexField));
+      List<string> fieldList = new List<string>();
+      fieldList.Add(GetSqlFieldName(dbInfo.IDField));
+      fieldList.Add(GetSqlFieldName(dbInfo.NameField));
+      fieldList.Add(GetSqlFieldName(dbInfo.OrderIndexField));
       if (dbInfo.UserParamFieldNames != null)
       {
         foreach (string s in dbInfo.UserParamFieldNames)
         {
-          filedList.Add(GetSqlFiledName(s));
+          fieldList.Add(GetSqlFieldName(s));
         }
       }
 
@@ -516,24 +516,24 @@ namespace ZalvoLio.DAL
       // Distinct removes a column listed twice, such as a user field that is also the name field,
       // so it is selected only once. The comparison is case-sensitive, so "[Name]" and "[name]"
       // both stay.
-      filedList = filedList.Distinct().ToList();
-      return string.Join(",", filedList);
+      fieldList = fieldList.Distinct().ToList();
+      return string.Join(",", fieldList);
     }
 
     /// <summary>
     /// This wraps a name in square brackets unless it already starts with "[" and ends with "]".
     /// For example, "Name" becomes "[Name]", while "[Name]" is left unchanged. A null name throws.
     /// </summary>
-    private string GetSqlFiledName(string filedName)
+    private string GetSqlFieldName(string fieldName)
     {
       string s = "";
-      if (filedName.StartsWith("[") && filedName.EndsWith("]"))
+      if (fieldName.StartsWith("[") && fieldName.EndsWith("]"))
       {
-        s = filedName;
+        s = fieldName;
       }
       else
       {
-        s = "[" + filedName + "]";
+        s = "[" + fieldName + "]";
       }
       return s;
     }
