@@ -40,7 +40,7 @@ namespace ZalvoLio.Tool.QuartzJob
         /// <param name="dir">附件存放路径</param>
         /// <param name="filefullpath">附件全名</param>
         /// <returns></returns>
-        private string GetFileRelativPath(string dir, string filefullpath)
+        private string GetFileRelativePath(string dir, string filefullpath)
         {
             if (filefullpath.Length < dir.Length)
             {
@@ -207,7 +207,7 @@ namespace ZalvoLio.Tool.QuartzJob
                 // to the CRM root.
                 data.DestFileName.ForEach(item =>
                 {
-                    item = GetFileRelativPath(curDir, item);
+                    item = GetFileRelativePath(curDir, item);
                     db.SetParameterValue(cmd, "FilePath", item);
                     db.ExecuteNonQuery(cmd);
                 });

@@ -32,7 +32,7 @@ namespace ZalvoLio.BLL
 
             // The name check and the insert run as separate calls, so uniqueness holds only if no
             // other insert with the same name lands between them.
-            if (NameIsExised(group.Name))
+            if (NameIsExisted(group.Name))
             {
                 throw new BusinessException(Resources.UILang.CrmIm.MessageGroup_NameIsExisted);
             }
@@ -59,7 +59,7 @@ namespace ZalvoLio.BLL
 
             // Passes true so the lookup is told to leave out the group's current name; otherwise
             // saving a group under its own name would count as a duplicate.
-            if (NameIsExised(group.Name, true))
+            if (NameIsExisted(group.Name, true))
             {
                 throw new BusinessException(Resources.UILang.CrmIm.MessageGroup_NameIsExisted);
             }
@@ -137,7 +137,7 @@ namespace ZalvoLio.BLL
         /// 验证该分组名称是否已存在
         /// </summary>
         /// <param name="groupName"></param>
-        private bool NameIsExised(string groupName)
+        private bool NameIsExisted(string groupName)
         {
             return new MessageGroupManagerDAL().SelectItemByName(groupName, false).Rows.Count > 0;
         }
@@ -148,7 +148,7 @@ namespace ZalvoLio.BLL
         /// <param name="groupName"></param>
         /// <param name="exOldName">修改前的组名</param>
         /// <returns></returns>
-        private bool NameIsExised(string groupName, bool exOldName)
+        private bool NameIsExisted(string groupName, bool exOldName)
         {
             return new MessageGroupManagerDAL().SelectItemByName(groupName, exOldName).Rows.Count > 0;
         }
