@@ -31,28 +31,28 @@ namespace ZalvoLio.Web.Controllers
             try
             {
                 ListAndTotalCount<FormInfo> formInfos = new FormManage().GetFormList(formType, filedType, FormName, pageIndex.Value, pageSize.Value);
-                List<FormInfo> businessForms = formInfos.List.Where(p => p.CoObject == FormType.Business).ToList();
-                if (businessForms.Count > 0)
+                List<FormInfo> BusinessFroms = formInfos.List.Where(p => p.CoObject == FormType.Business).ToList();
+                if (BusinessFroms.Count > 0)
                 {
-                    HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                    foreach (var item in businessForms)
+                    HashSet<SoftWareMoudle> s = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+                    foreach (var item in BusinessFroms)
                     {
                         switch (item.FieldType)
                         {
                             case FormFieldType.Client:
-                                if (!modules.Contains(SoftWareMoudle.KH_Moudle))
+                                if (!s.Contains(SoftWareMoudle.KH_Moudle))
                                 {
                                     formInfos.List.Remove(item);
                                 }
                                 break;
                             case FormFieldType.Chance:
-                                if (!modules.Contains(SoftWareMoudle.Chance))
+                                if (!s.Contains(SoftWareMoudle.Chance))
                                 {
                                     formInfos.List.Remove(item);
                                 }
                                 break;
                             case FormFieldType.ContractField:
-                                if (!modules.Contains(SoftWareMoudle.Contract))
+                                if (!s.Contains(SoftWareMoudle.Contract))
                                 {
                                     formInfos.List.Remove(item);
                                 }
