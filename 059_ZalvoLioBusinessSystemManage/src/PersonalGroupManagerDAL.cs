@@ -640,7 +640,7 @@ namespace ZalvoLio.Business.SystemManage
                         // gives group 9 SortOrder 1 and group 4 SortOrder 2, both within groupType
                         // only.
                         DbInstance.AddInParameter(dbCommand, string.Format("SortOrder{0}", i), DbType.String, (i + 1).ToString());
-                        DbInstance.AddInParameter(dbCommand, string.Format("groupid{0}", i), DbType.String, lstIds[i]);
+                        DbInstance.AddInParameter(dbCommand, string.Format("groupid{0}", i), DbType.String, lstIds[i].ToString());
                     }
                     DbInstance.ExecuteNonQuery(dbCommand);
                 }
