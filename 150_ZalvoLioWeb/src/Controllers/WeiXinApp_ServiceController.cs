@@ -24,9 +24,9 @@ namespace ZalvoLio.Web.Controllers
             // test.
             base.CheckHasMoudle();
 
-            PubBusiness.ProductModules.ModuleValidateManager moduleValidateManager = PubBusiness.ProductModules.ModuleValidateManager.Instance;
+            PubBusiness.ProductModules.ModuleValidateManager dic_validate = PubBusiness.ProductModules.ModuleValidateManager.Instance;
 
-            if (moduleValidateManager.IsEssenceCRM || !moduleValidateManager.IsValid(Frame.Const.SoftWareMoudle.Service, CurrentUserInfo.TypeID))
+            if (dic_validate.IsEssenceCRM || !dic_validate.IsValid(Frame.Const.SoftWareMoudle.Service, CurrentUserInfo.TypeID))
             {
                 throw new Common.Exception.BusinessException(Base.CRMVersion_DisabledServiceModule);
             }
