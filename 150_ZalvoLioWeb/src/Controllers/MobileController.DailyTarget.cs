@@ -24,18 +24,18 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                ViewBag.EnabledRC = modules.Contains(SoftWareMoudle.RC);
-                ViewBag.EnabledBJ = modules.Contains(SoftWareMoudle.BJ);
-                ViewBag.EnabledHT = modules.Contains(SoftWareMoudle.HT);
-                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.FY);
-                ViewBag.EnabledFW = modules.Contains(SoftWareMoudle.FW);
-                ViewBag.EnabledHD = modules.Contains(SoftWareMoudle.HD);
-                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.KH);
-                ViewBag.EnabledMB = modules.Contains(SoftWareMoudle.MB);
-                ViewBag.EnabledGZL = modules.Contains(SoftWareMoudle.GZL);
-                ViewBag.EnabledGSPT = modules.Contains(SoftWareMoudle.GSPT);
-                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.XS);
+                HashSet<SoftWareMoudle> mm = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+                ViewBag.EnabledRC = mm.Contains(SoftWareMoudle.RC);
+                ViewBag.EnabledBJ = mm.Contains(SoftWareMoudle.BJ);
+                ViewBag.EnabledHT = mm.Contains(SoftWareMoudle.HT);
+                ViewBag.EnabledFY = mm.Contains(SoftWareMoudle.FY);
+                ViewBag.EnabledFW = mm.Contains(SoftWareMoudle.FW);
+                ViewBag.EnabledHD = mm.Contains(SoftWareMoudle.HD);
+                ViewBag.EnabledKH = mm.Contains(SoftWareMoudle.KH);
+                ViewBag.EnabledMB = mm.Contains(SoftWareMoudle.MB);
+                ViewBag.EnabledGZL = mm.Contains(SoftWareMoudle.GZL);
+                ViewBag.EnabledGSPT = mm.Contains(SoftWareMoudle.GSPT);
+                ViewBag.EnabledXS = mm.Contains(SoftWareMoudle.XS);
                 employeeTypeID = string.IsNullOrWhiteSpace(employeeTypeID) ? CurrentUserInfo.TypeID : employeeTypeID;
 
                 ViewBag.TaskTypeID = "";
