@@ -136,21 +136,21 @@ namespace ZalvoLio.Web.Controllers
 
                 bool bbsViewRight = rightTable.ContainsKey(RightModuleViewType.BBSModelViewRight.ToString()) && (bool)rightTable[RightModuleViewType.BBSModelViewRight.ToString()];
 
-                HashSet<SoftWareMoudle> modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID); //获取当前用户有权限的模块
+                HashSet<SoftWareMoudle> moudels = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID); //获取当前用户有权限的模块
 
-                bool pimModule = modules.Contains(SoftWareMoudle.MySelf);       //有无个人模块权限
-                bool approveModule = modules.Contains(SoftWareMoudle.Approve); //是否有签呈（商品应用）模块的权限
-                bool OfficeAutomationModule = modules.Contains(SoftWareMoudle.OfficeAutomation); //是否有办公自动化模块的权限、
-                bool FlowHistoryModule = modules.Contains(SoftWareMoudle.FlowHistory);//是否有审批历史模块的权限
-                bool resModule = modules.Contains(SoftWareMoudle.Res);               //有无资源模块权限
-                bool hasClueModule = modules.Contains(SoftWareMoudle.Clue);     //有无线索模块权限
-                bool customerModule = modules.Contains(SoftWareMoudle.Customer);
-                bool partnerModule = modules.Contains(SoftWareMoudle.Partner);
-                bool WorkFlowModule = modules.Contains(SoftWareMoudle.WorkFlow); //是否有工作流模块的权限
-                bool viewBBS = modules.Contains(SoftWareMoudle.BBSform); //是否有论坛模块的权限
-                bool contractModule = modules.Contains(SoftWareMoudle.Contract);
-                bool honoraryModule = modules.Contains(SoftWareMoudle.Honorary);
-                bool empowerModule = modules.Contains(SoftWareMoudle.Empower); //是否有授权模块的权限
+                bool pimModule = moudels.Contains(SoftWareMoudle.MySelf);       //有无个人模块权限
+                bool approveModule = moudels.Contains(SoftWareMoudle.Approve); //是否有签呈（商品应用）模块的权限
+                bool OfficeAutomationModule = moudels.Contains(SoftWareMoudle.OfficeAutomation); //是否有办公自动化模块的权限、
+                bool FlowHistoryModule = moudels.Contains(SoftWareMoudle.FlowHistory);//是否有审批历史模块的权限
+                bool resModule = moudels.Contains(SoftWareMoudle.Res);               //有无资源模块权限
+                bool hasClueModule = moudels.Contains(SoftWareMoudle.Clue);     //有无线索模块权限
+                bool customerModule = moudels.Contains(SoftWareMoudle.Customer);
+                bool partnerModule = moudels.Contains(SoftWareMoudle.Partner);
+                bool WorkFlowModule = moudels.Contains(SoftWareMoudle.WorkFlow); //是否有工作流模块的权限
+                bool viewBBS = moudels.Contains(SoftWareMoudle.BBSform); //是否有论坛模块的权限
+                bool contractModule = moudels.Contains(SoftWareMoudle.Contract);
+                bool honoraryModule = moudels.Contains(SoftWareMoudle.Honorary);
+                bool empowerModule = moudels.Contains(SoftWareMoudle.Empower); //是否有授权模块的权限
 
                 // Each menu entry needs the module to be licensed for the user. On top of that,
                 // the user needs either admin status or the matching view right; admin does not
