@@ -190,7 +190,7 @@ namespace ZalvoLio.Web.Controllers
         {
             HashSet<SoftWareMoudle> docModule = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
             // The customer picker is enabled only when the user has rights to the Customer module.
-            ViewBag.EnabledKH = docModule.Contains(SoftWareMoudle.Customer);
+            ViewBag.EnabledKH = docModule.Contains(SoftWareMoudle.Customer) ? true : false;
             ViewBag.KeyWords = keyWords;
             // With no target date the form opens on today at midnight.
             targetDate = targetDate.HasValue ? targetDate : DateTime.Today;
