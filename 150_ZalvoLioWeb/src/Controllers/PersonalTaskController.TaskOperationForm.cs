@@ -19,11 +19,11 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
-                var modules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
-                ViewBag.EnabledRC = modules.Contains(SoftWareMoudle.RC_Moudle);
-                ViewBag.EnabledFY = modules.Contains(SoftWareMoudle.FY_Moudle);
-                ViewBag.EnabledKH = modules.Contains(SoftWareMoudle.KH_Moudle);
-                ViewBag.EnabledXS = modules.Contains(SoftWareMoudle.XS_Moudle);
+                var hs = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+                ViewBag.EnabledRC = hs.Contains(SoftWareMoudle.RC_Moudle);
+                ViewBag.EnabledFY = hs.Contains(SoftWareMoudle.FY_Moudle);
+                ViewBag.EnabledKH = hs.Contains(SoftWareMoudle.KH_Moudle);
+                ViewBag.EnabledXS = hs.Contains(SoftWareMoudle.XS_Moudle);
 
                 var rightManager = new RightManager();
                 MyTaskDetailInfo model;
