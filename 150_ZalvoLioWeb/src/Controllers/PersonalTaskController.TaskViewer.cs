@@ -6,7 +6,6 @@ using ZalvoLio.ProductModules;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Web.Mvc;
 namespace ZalvoLio.Web.Controllers
@@ -31,7 +30,7 @@ namespace ZalvoLio.Web.Controllers
 			ActionResult result;
 			try
 			{
-				HashSet<SoftWareMoudle> softWareMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+				global::System.Collections.Generic.HashSet<SoftWareMoudle> softWareMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
 
 				base.ViewBag.EnabledRC = softWareMoudles.Contains(SoftWareMoudle.PersonalManage);
 				base.ViewBag.EnabledBJ = softWareMoudles.Contains(SoftWareMoudle.Marketing);
