@@ -301,13 +301,13 @@ namespace ZalvoLio.Web.Controllers
             Hashtable rights = rightManage.GetAllModuleViewRights2();
             // A missing CallCenterModule key counts as no right. A key that is present is cast to
             // bool, so a stored value that is not a bool throws and ends on the error page.
-            bool hasScheduleRight = rights.ContainsKey(RightModuleViewType.CallCenterModule.ToString()) ? (bool)rights[RightModuleViewType.CallCenterModule.ToString()] : false;
+            bool hasRight1 = rights.ContainsKey(RightModuleViewType.CallCenterModule.ToString()) ? (bool)rights[RightModuleViewType.CallCenterModule.ToString()] : false;
             // Schedule access needs the Schedule module among those licensed for the user's
             // TypeID, and then either admin status or the CallCenterModule view right. If the
             // module is not licensed, the right is false even for an admin.
-            hasScheduleRight = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Schedule) ? CurrentUserInfo.IsAdmin || hasScheduleRight : false;
+            hasRight1 = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID).Contains(SoftWareMoudle.Schedule) ? CurrentUserInfo.IsAdmin || hasRight1 : false;
 
-            if (!hasScheduleRight)
+            if (!hasRight1)
             {
                 // Callers catch this and pass the message to RedirectToErrorPage, so this text is
                 // what the user sees.
