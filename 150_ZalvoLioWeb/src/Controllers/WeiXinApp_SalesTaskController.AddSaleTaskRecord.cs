@@ -45,12 +45,12 @@ namespace ZalvoLio.Web.Controllers
 
                 base.ViewBag.GoToBackUrl = gotobackurl;
 
-                var loginUser = CurrentUserInfo;
+                var LoginUserInfo = CurrentUserInfo;
 
-                ZalvoLio.Business.SalesManage.SalesTaskManager manager = new ZalvoLio.Business.SalesManage.SalesTaskManager(loginUser);
+                ZalvoLio.Business.SalesManage.SalesTaskManager manager = new ZalvoLio.Business.SalesManage.SalesTaskManager(LoginUserInfo);
 
                 base.ViewBag.EnableSchedule = ZalvoLio.PubBusiness.ProductModules.ModuleValidateManager.Instance
-                        .IsValid(ZalvoLio.Frame.Const.SoftWareMoudle.MyTask, loginUser.TypeID);
+                        .IsValid(ZalvoLio.Frame.Const.SoftWareMoudle.MyTask, LoginUserInfo.TypeID);
 
                 var salesTask = manager.GetSalesTaskDetail(salesTypeId);
                 // Status 12 counts as finished here; a new record is refused unless the sales
@@ -80,7 +80,7 @@ namespace ZalvoLio.Web.Controllers
                         statusId = salesTask.StatusID == null ? 0 : salesTask.StatusID.Value;
                     }
                 }
-                ZalvoLio.Business.SalesManage.SaleTaskLevelManager levelManager = new ZalvoLio.Business.SalesManage.SaleTaskLevelManager(loginUser);
+                ZalvoLio.Business.SalesManage.SaleTaskLevelManager levelManager = new ZalvoLio.Business.SalesManage.SaleTaskLevelManager(LoginUserInfo);
                 var statusInfo = levelManager.GetSalesStatusInfo(statusId.Value, salesTask.Style);
                 // checkList and signList are only put into ViewBag when the stage requires
                 // checking and signing, so the view sees them as absent rather than empty for
