@@ -24,13 +24,14 @@ namespace ZalvoLio.Web.Controllers
         {
             try
             {
+                ViewBag.FullIndexSupported = true;
                 //是否有CRM九度链接相关权限
                 var modelsCanUse = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
                 ViewBag.InterunitEnabled = modelsCanUse.Contains(SoftWareMoudle.Interunit);
 
                 ViewBag.BBSEnabled = modelsCanUse.Contains(SoftWareMoudle.BBS);
                 // Search is offered only when at least one of the two modules is licensed for the
-                // user.
+                // user; the true set above is just the starting value.
                 ViewBag.FullIndexSupported = ViewBag.InterunitEnabled || ViewBag.BBSEnabled;
 
             var cfg = ConfigBuilder.Create<SystemConfigInfo>();
