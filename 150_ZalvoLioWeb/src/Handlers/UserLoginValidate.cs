@@ -33,7 +33,7 @@ namespace ZalvoLio.Web.Handlers
             bool isMobile = false;
             if (!string.IsNullOrWhiteSpace(request.Form["IsMobile"]))
             {             
-                isMobile = bool.Parse(request.Form["IsMobile"]);
+                isMobile = bool.Parse(request.Form["IsMobile"].ToString());
             }
 
             try
