@@ -976,7 +976,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                     bool salesManageAccess = hasRightModules.Contains(SoftWareMoudle.销售管理);
                     bool featuresAccess = hasRightModules.Contains(SoftWareMoudle.数据分析);
                     bool mallAccess = hasRightModules.Contains(SoftWareMoudle.销售前端);
-                    bool workFlowAccess = hasRightModules.Contains(SoftWareMoudle.工作流);
+                    bool workFolwAccess = hasRightModules.Contains(SoftWareMoudle.工作流);
                     bool expandFuncAccess = hasRightModules.Contains(SoftWareMoudle.行业扩展应用);
                     bool essence = ModuleValidateManager.Instance.IsEssenceCRM;
                     // Matching rows are collected first and removed after the loop, because
@@ -1034,7 +1034,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
                         {
                             drList.Add(dr);
                         }
-                        else if (!workFlowAccess && dr["TypeID"].ToString().Length >= 6 && dr["TypeID"].ToString().Substring(0, 6) == "001010")
+                        else if (!workFolwAccess && dr["TypeID"].ToString().Length >= 6 && dr["TypeID"].ToString().Substring(0, 6) == "001010")
                         {
                             drList.Add(dr);
                         }

@@ -93,34 +93,34 @@ namespace ZalvoLio.PubBusiness.Template
                 // Only modules the current user type has rights to add a display name here.
                 // FormInfo gets this list, which decides which object types a form may show in the
                 // list.
-                var rightModules = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
+                var tempMoudles = ModuleValidateManager.Instance.ModulesOfHasRight(CurrentUserInfo.TypeID);
                 List<string> objTypeBytmpl = new List<string>();
                 //记录可以显示的对象集合
-                if(rightModules.Contains(SoftWareMoudle.Customer))
+                if(tempMoudles.Contains(SoftWareMoudle.Customer))
                 {
                    objTypeBytmpl.Add( CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Customer ));
                 }
-                if (rightModules.Contains(SoftWareMoudle.Sales))
+                if (tempMoudles.Contains(SoftWareMoudle.Sales))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Order));
                 }
-                if (rightModules.Contains(SoftWareMoudle.Marketing))
+                if (tempMoudles.Contains(SoftWareMoudle.Marketing))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.MarketActivity));
                 }
-                if (rightModules.Contains(SoftWareMoudle.Mobile))
+                if (tempMoudles.Contains(SoftWareMoudle.Mobile))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Mobile));
                 }
-                if (rightModules.Contains(SoftWareMoudle.Contacts))
+                if (tempMoudles.Contains(SoftWareMoudle.Contacts))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Contacts));
                 } 
-                if (rightModules.Contains(SoftWareMoudle.BID))
+                if (tempMoudles.Contains(SoftWareMoudle.BID))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.BidBasic));
                 }
-                if(rightModules.Contains(SoftWareMoudle.Applicant))
+                if(tempMoudles.Contains(SoftWareMoudle.Applicant))
                 {
                     objTypeBytmpl.Add(CrmBizObjectTypeDBMap.ToDisplayName(CrmBizObjectType.Applicant));
                 }
