@@ -60,8 +60,8 @@ namespace ZalvoLio.Business.SystemManage
             {
                 // The DAL returns -1 when the key is already in use, which becomes a business
                 // error.
-                int bindResult = new KeySecuryManagerDAL().BindKey(loginId, lockNum, lockRank);
-                if (bindResult == -1)
+                int bIsUnUsed = new KeySecuryManagerDAL().BindKey(loginId, lockNum, lockRank);
+                if (bIsUnUsed == -1)
                 {
                     throw new BusinessException(UILang.KeySecuryManager.KEY_USED);
                 }
@@ -87,10 +87,10 @@ namespace ZalvoLio.Business.SystemManage
         {
             try
             {
-                // Any result of zero or less counts as failure, e.g. when no id matches a row; an
-                // empty id list gives 1 and counts as success.
-                bool succeeded = new KeySecuryManagerDAL().SecuryKeyOperation(ids, opFlag) > 0;
-                if (succeeded == false)
+                // Any result of zero or less counts as failure, including an empty id list or an
+                // opFlag other than 10, 20 or 30 if nothing is changed.
+                bool bIsUnUsed = new KeySecuryManagerDAL().SecuryKeyOperation(ids, opFlag) > 0;
+                if (bIsUnUsed == false)
                 {
                     // This message is a fixed literal, not taken from the language resources like
                     // the other errors.
