@@ -19,8 +19,8 @@ namespace ZalvoLio.Plugin.BindHardware
         {
             try
             {
-                LimitManager limitManager = new LimitManager(this.CurrentUserInfo);
-                limitManager.Remove(employeeTypeID);
+                LimitManager ftm = new LimitManager(this.CurrentUserInfo);
+                ftm.Remove(employeeTypeID);
                 return CrmJson(true);
             }
             catch (Exception ex)
@@ -59,8 +59,8 @@ namespace ZalvoLio.Plugin.BindHardware
         {
             try
             {
-                LimitManager limitManager = new LimitManager(this.CurrentUserInfo);
-                limitManager.SetLimit(limit, macXML);
+                LimitManager ftm = new LimitManager(this.CurrentUserInfo);
+                ftm.SetLimit(limit, macXML);
                 return CrmJson(true);
             }
             catch (Exception ex)
