@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.Common;
 using ZalvoLio.Frame.Common;
 using ZalvoLio.Frame.DataSync;
+using ZalvoLio.Common.Resources;
 
 /// <summary>
 /// 2013-07-8,同步工贸版客户数据支持GJPCW1481001，其它部分支持
@@ -543,7 +544,7 @@ public class CrmErpDataSync : IDataSync
                         DbCommand cmd3 = db.GetStoredProcCommand("spCRM_InterunitAdd");
                         db.AddParameter(cmd3, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, System.DBNull.Value);
                         db.AddInParameter(cmd3, "chvSerialNumber", DbType.AnsiString);
-                        db.AddInParameter(cmd3, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cmd3, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd3, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmd3, "chvTelephone", DbType.AnsiString);
                         db.AddInParameter(cmd3, "chvFax", DbType.AnsiString);
@@ -609,7 +610,7 @@ public class CrmErpDataSync : IDataSync
                         db.AddInParameter(cmd3, "intDepartment4Range", DbType.Int32, 0);
                         db.AddInParameter(cmd3, "chvModifyer", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmd3, "Classification4Name_DESCRIPTION", DbType.AnsiString, string.Empty);
-                        db.AddInParameter(cmd3, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cmd3, "@ManagerTypeID", DbType.String, ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd3, "@UserTypeID1", DbType.String, string.Empty);
                         db.AddInParameter(cmd3, "@UserTypeID2", DbType.String, string.Empty);
                         db.AddInParameter(cmd3, "@Longitude", DbType.Decimal, null);
@@ -620,7 +621,7 @@ public class CrmErpDataSync : IDataSync
 
                         cm4 = db.GetStoredProcCommand("spCRM_LinkManAdd");
                         db.AddInParameter(cm4, "chvInterunitTypeID", DbType.AnsiString);
-                        db.AddInParameter(cm4, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cm4, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                         db.AddInParameter(cm4, "chvName", DbType.AnsiString);
                         db.AddInParameter(cm4, "chvSex", DbType.AnsiString, string.Empty);
                         // The birthday is sent as the string "1900-1-1" and converted as a
@@ -1156,7 +1157,7 @@ public class CrmErpDataSync : IDataSync
                         DbCommand cmd4 = db.GetStoredProcCommand("spCRM_InterunitAdd");
                         db.AddParameter(cmd4, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, System.DBNull.Value);
                         db.AddInParameter(cmd4, "chvSerialNumber", DbType.AnsiString);
-                        db.AddInParameter(cmd4, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cmd4, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd4, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmd4, "chvTelephone", DbType.AnsiString);
                         db.AddInParameter(cmd4, "chvFax", DbType.AnsiString);
@@ -1222,7 +1223,7 @@ public class CrmErpDataSync : IDataSync
                         db.AddInParameter(cmd4, "intDepartment4Range", DbType.Int32, 0);
                         db.AddInParameter(cmd4, "chvModifyer", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmd4, "Classification4Name_DESCRIPTION", DbType.AnsiString, string.Empty);
-                        db.AddInParameter(cmd4, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cmd4, "@ManagerTypeID", DbType.String, ConstDefined.AdminTypeID);
                         db.AddInParameter(cmd4, "@UserTypeID1", DbType.String, string.Empty);
                         db.AddInParameter(cmd4, "@UserTypeID2", DbType.String, string.Empty);
                         db.AddInParameter(cmd4, "@Longitude", DbType.Decimal, null);
@@ -1231,7 +1232,7 @@ public class CrmErpDataSync : IDataSync
 
                         DbCommand cm5 = db.GetStoredProcCommand("spCRM_LinkManAdd");
                         db.AddInParameter(cm5, "chvInterunitTypeID", DbType.AnsiString);
-                        db.AddInParameter(cm5, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cm5, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                         db.AddInParameter(cm5, "chvName", DbType.AnsiString);
                         db.AddInParameter(cm5, "chvSex", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cm5, "dtmBirthday", DbType.DateTime, "1900-1-1");

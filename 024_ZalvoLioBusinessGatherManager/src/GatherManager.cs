@@ -9,6 +9,7 @@ using static ZalvoLio.Common.Resources.UILang;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CoObject;
 using ZalvoLio.PubBusiness.Message;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Business.GatherManager
 {
@@ -293,7 +294,7 @@ namespace ZalvoLio.Business.GatherManager
                             // account, and so would any send added after this point in the same
                             // case.
                             imMessageInfo.SenderName = "管理员";
-                            imMessageInfo.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                            imMessageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                             MessageManager.Instance.SendAuditResultMsg(CurrentUserInfo, imMessageInfo, lstResent, CrmBizObjectType.Gather, info.Subject, fe.Opinion, true, fe.Remark);
                             if (wxmessageinfo != null)
                             {
@@ -408,7 +409,7 @@ namespace ZalvoLio.Business.GatherManager
                                 lstResent.Add(info.HandlerTypeID);
                             }
                             imMessageInfo.SenderName = "管理员";
-                            imMessageInfo.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                            imMessageInfo.SenderTypeID = ConstDefined.AdminTypeID;
                             // The opinion passed is the literal "yes", not fe.Opinion ("Cancel"),
                             // so this final notice is sent as an approval result. Unlike the Yes
                             // case, checkers are not added to its recipients.
@@ -738,7 +739,7 @@ namespace ZalvoLio.Business.GatherManager
                             MsgType = default(MessageType),
                             Content = this.CurrentUserInfo.Name + " 对收款【 " + info.Subject + " 】有了新的批注：" + model.Content + "『[RESLINK:查看详情|" + model.CoObjectTypeId + "|" + ((int)CrmBizObjectType.Gather) + "]』",
                             SenderName = "管理员",
-                            SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID,
+                            SenderTypeID = ConstDefined.AdminTypeID,
                             BeginSendTime = DateTime.Now,
                             IsRead = false,
                             SourceType = MessageSourceType.Gather,

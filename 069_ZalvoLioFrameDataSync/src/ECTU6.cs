@@ -7,6 +7,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using System.Data;
 using System.Data.Common;
 using ZalvoLio.Frame.Common;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Frame.DataSync
 {
@@ -713,7 +714,7 @@ namespace ZalvoLio.Frame.DataSync
                             cmd2 = db.GetStoredProcCommand("spCRM_InterunitAdd");
                             db.AddParameter(cmd2, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, DBNull.Value);
                             db.AddInParameter(cmd2, "chvSerialNumber", DbType.AnsiString);
-                            db.AddInParameter(cmd2, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                            db.AddInParameter(cmd2, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                             db.AddInParameter(cmd2, "chvName", DbType.AnsiString);
                             db.AddInParameter(cmd2, "chvTelephone", DbType.AnsiString);
                             db.AddInParameter(cmd2, "chvFax", DbType.AnsiString);
@@ -782,7 +783,7 @@ namespace ZalvoLio.Frame.DataSync
                             // These parameter names keep their '@' prefix, unlike the others, so
                             // the names the procedure sees depend on how the provider treats that
                             // prefix.
-                            db.AddInParameter(cmd2, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                            db.AddInParameter(cmd2, "@ManagerTypeID", DbType.String, ConstDefined.AdminTypeID);
                             db.AddInParameter(cmd2, "@UserTypeID1", DbType.String, string.Empty);
                             db.AddInParameter(cmd2, "@UserTypeID2", DbType.String, string.Empty);
                             db.AddInParameter(cmd2, "@InterunitMobilePhone", DbType.String, string.Empty);
@@ -801,7 +802,7 @@ namespace ZalvoLio.Frame.DataSync
                             // other details are left empty or set to 1900-01-01.
                             cmd3 = db.GetStoredProcCommand("spCRM_LinkManAdd");
                             db.AddInParameter(cmd3, "chvInterunitTypeID", DbType.AnsiString);
-                            db.AddInParameter(cmd3, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                            db.AddInParameter(cmd3, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                             db.AddInParameter(cmd3, "chvName", DbType.AnsiString);
                             db.AddInParameter(cmd3, "chvSex", DbType.AnsiString, string.Empty);
                             db.AddInParameter(cmd3, "dtmBirthday", DbType.DateTime, "1900-1-1");
@@ -1098,7 +1099,7 @@ namespace ZalvoLio.Frame.DataSync
                             cmd4 = db.GetStoredProcCommand("spCRM_CommodityAdd");
                             db.AddParameter(cmd4, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, string.Empty, DataRowVersion.Default, DBNull.Value);
                             db.AddInParameter(cmd4, "chvSerialNumber", DbType.AnsiString);
-                            db.AddInParameter(cmd4, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                            db.AddInParameter(cmd4, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                             db.AddInParameter(cmd4, "chvName", DbType.AnsiString);
                             db.AddInParameter(cmd4, "chvUnit", DbType.AnsiString, string.Empty);
                             db.AddInParameter(cmd4, "numPrice", DbType.Decimal);

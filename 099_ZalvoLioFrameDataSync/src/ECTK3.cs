@@ -8,6 +8,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 
 using ZalvoLio.Frame.Common;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Frame.DataSync
 {
@@ -518,7 +519,7 @@ namespace ZalvoLio.Frame.DataSync
                         db.AddParameter(cmdInterunitInsert, "ReturnValue", DbType.Int32, ParameterDirection.ReturnValue, String.Empty, DataRowVersion.Default, DBNull.Value);
 
                         db.AddInParameter(cmdInterunitInsert, "chvSerialNumber", DbType.AnsiString);
-                        db.AddInParameter(cmdInterunitInsert, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cmdInterunitInsert, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                         db.AddInParameter(cmdInterunitInsert, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmdInterunitInsert, "chvTelephone", DbType.AnsiString);
                         db.AddInParameter(cmdInterunitInsert, "chvFax", DbType.AnsiString);
@@ -586,7 +587,7 @@ namespace ZalvoLio.Frame.DataSync
                         db.AddInParameter(cmdInterunitInsert, "chvModifyer", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmdInterunitInsert, "Classification4Name_DESCRIPTION", DbType.AnsiString, string.Empty);
 
-                        db.AddInParameter(cmdInterunitInsert, "@ManagerTypeID", DbType.String, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cmdInterunitInsert, "@ManagerTypeID", DbType.String, ConstDefined.AdminTypeID);
                         db.AddInParameter(cmdInterunitInsert, "@UserTypeID1", DbType.String, string.Empty);
                         db.AddInParameter(cmdInterunitInsert, "@UserTypeID2", DbType.String, string.Empty);
                         db.AddInParameter(cmdInterunitInsert, "@InterunitMobilePhone", DbType.String, string.Empty);
@@ -605,7 +606,7 @@ namespace ZalvoLio.Frame.DataSync
                         //客户联系人插入语句
                         DbCommand cmdLinkManInsert = db.GetStoredProcCommand("spCRM_LinkManAdd");
                         db.AddInParameter(cmdLinkManInsert, "chvInterunitTypeID", DbType.AnsiString);
-                        db.AddInParameter(cmdLinkManInsert, "chvCreatorTypeID", DbType.AnsiString, ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                        db.AddInParameter(cmdLinkManInsert, "chvCreatorTypeID", DbType.AnsiString, ConstDefined.AdminTypeID);
                         db.AddInParameter(cmdLinkManInsert, "chvName", DbType.AnsiString);
                         db.AddInParameter(cmdLinkManInsert, "chvSex", DbType.AnsiString, string.Empty);
                         db.AddInParameter(cmdLinkManInsert, "dtmBirthday", DbType.DateTime, "1900-1-1");

@@ -6,6 +6,7 @@ using System.Data;
 using ZalvoLio.DAL;
 using ZalvoLio.Common.Util;
 using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 namespace ZalvoLio.BLL
 {
     /// <summary>
@@ -450,7 +451,7 @@ namespace ZalvoLio.BLL
                         // These fields stay changed on the shared model from this point on.
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                        model.SenderTypeID = ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -725,7 +726,7 @@ namespace ZalvoLio.BLL
                     {
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                        model.SenderTypeID = ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -814,7 +815,7 @@ namespace ZalvoLio.BLL
                                 // The summary is sent from the fixed administrator sender, but
                                 // MsgType stays Remind.
                                 model.SenderName = "管理员";
-                                model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                                model.SenderTypeID = ConstDefined.AdminTypeID;
                                 builder.Append("所有签收人都已经签收。");
                                 builder.Append("活动的基本信息：【活动主题】" + ad.Subject);
                                     builder.Append("【提交人】" + ad.CreatorName);
@@ -966,7 +967,7 @@ namespace ZalvoLio.BLL
                     {
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                        model.SenderTypeID = ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -1221,7 +1222,7 @@ namespace ZalvoLio.BLL
                     {
                         model.MsgType = MessageType.System;
                         model.SenderName = "管理员";
-                        model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                        model.SenderTypeID = ConstDefined.AdminTypeID;
                         objMsgBll.SendWithoutException(model, nlst, false);
                     }
                 }
@@ -1307,7 +1308,7 @@ namespace ZalvoLio.BLL
                                 nlst.Clear();
                                 nlst.Add(fd.CreatorTypeID);
                                 model.SenderName = "管理员";
-                                model.SenderTypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                                model.SenderTypeID = ConstDefined.AdminTypeID;
                                 builder.Append("所有签收人都已经签收。");
                                 builder.Append("费用的基本信息：【活动主题】" + fd.Subject);
                                     builder.Append("【提交人】" + fd.CreatorName);

@@ -14,6 +14,7 @@ using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
+using ZalvoLio.Common.Resources;
 
 namespace ZalvoLio.Tool.QuartzJob
 {
@@ -192,7 +193,7 @@ namespace ZalvoLio.Tool.QuartzJob
             {
                 // These defaults are returned when the remote servicer has no mapped employee, or
                 // when the employee's department join finds nothing.
-                executeTypeId = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                executeTypeId = ConstDefined.AdminTypeID;
                 department = "001";
                 string StepSql = @"SELECT a.EmployeeTypeID,b.Name as EmployeeName,c.TypeID AS Department,c.Name AS DepartmentName FROM dbo.T_ZalvoLioPlugin_HelpMe_KFList AS a
                                 INNER JOIN dbo.CRM_Employee AS b ON a.EmployeeTypeID = b.TypeID
@@ -376,7 +377,7 @@ namespace ZalvoLio.Tool.QuartzJob
 
                 // A serial number is drawn before the insert. If the insert later fails, that
                 // number is still consumed by the procedure that issued it.
-                string serialNumber = SelectSerialNumberTypeId(db, "Service", ZalvoLio.Common.Resources.ConstDefined.AdminTypeID);
+                string serialNumber = SelectSerialNumberTypeId(db, "Service", ConstDefined.AdminTypeID);
                 string style = ""; int userTempleteId = 0;
                 SelectServiceStyleUseTempleateId(db, out style, out userTempleteId);
                 string handelStyleName = GetHandelName(info.stat);
@@ -813,7 +814,7 @@ namespace ZalvoLio.Tool.QuartzJob
                 else
                 {
                     // With no configured rows at all, both roles fall back to the id "0000000000".
-                    checker = signer = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID;
+                    checker = signer = ConstDefined.AdminTypeID;
                 }
             }
         }
