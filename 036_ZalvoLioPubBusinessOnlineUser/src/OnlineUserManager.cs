@@ -690,12 +690,7 @@ namespace ZalvoLio.PubBusiness.OnlineUser
         /// <returns></returns>
         public LoginUserInfo GetAppUser(string AccessToken)
         {
-            var user = new LoginUserInfo()
-            {
-                TypeID = ZalvoLio.Common.Resources.ConstDefined.AdminTypeID,
-                IsAdmin = true
-            };
-            return user;
+            return Get(AccessToken);
         }
 
         #endregion

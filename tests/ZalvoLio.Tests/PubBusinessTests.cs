@@ -188,6 +188,18 @@ namespace ZalvoLio.Tests
             Assert.Equal("A1", db.Executed[0].Parameters["@CoObjectTypeID"].Value);
         }
 
+        [Fact]
+        public void An_app_token_gives_the_online_user_it_keys_and_an_unknown_token_no_user()
+        {
+            string typeId = "app-" + Guid.NewGuid().ToString("N");
+            var user = new LoginUserInfo { TypeID = typeId, CacheKey = typeId.GetMd5HashCode(), LoginStyle = LoginStyle.APP };
+            typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetMethod("AddUserToCache", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance, new object[] { user });
+
+            Assert.Same(user, ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance.GetAppUser(user.CacheKey));
+            Assert.Throws<ZalvoLio.Common.Exception.BusinessException>(() => ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance.GetAppUser("no-such-token"));
+        }
+
         private class TestUserGroupDal : ZalvoLio.PubBusiness.RightManage.UserGroupManagerDAL
         {
             private readonly Database _db;
