@@ -45,6 +45,11 @@ namespace ZalvoLio.Plugin.HelpMeManage.Controllers
         {
             try
             {
+                if (string.IsNullOrEmpty(authcode) || authcode != HelpMeManager.Instance.AuthCode)
+                {
+                    return Content(BangWoBa.FormtQueryClientInfo(false, "帮我吧授权码错误。", null));
+                }
+
                 switch (operation)
                 {
                     case "companyinfo":

@@ -44,6 +44,11 @@ namespace ZalvoLio.Plugin.HelpMeManage.Controllers
         {
             try
             {
+                if (string.IsNullOrEmpty(authcode) || authcode != HelpMeManager.Instance.AuthCode)
+                {
+                    return Content(BangWoBa.FormtQueryClientInfo(false, "帮我吧授权码错误。", null));
+                }
+
                 if (operation == "companyinfo")
                 {
                     #region CompanyInfo
