@@ -183,10 +183,12 @@ namespace ZalvoLio.Web.Controllers
                 {
                     if (model.ID.Value > 0)
                     {
+                        new RightManager().HasSingleRecordEditRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, model.ID.Value.ToString());
                         cum.Edit(model, checkorIds, signIds, interunitIds, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                         return CrmJson(true);
                     }
                 }
+                new RightManager().HasOperationRight(RightModuleOpType.CarApplyOper, OperationRightType.Add);
                 cum.Add(model, checkorIds, signIds, interunitIds, CurrentUserInfo.TypeID, CurrentUserInfo.Name);
                 return CrmJson(true);
             }
