@@ -29,6 +29,9 @@ namespace ZalvoLio.Tests
             public override string PathInfo { get { return ""; } }
             public override string HttpMethod { get { return "POST"; } }
             public override string ApplicationPath { get { return "/"; } }
+            public override string Path { get { return _path; } }
+            public override System.Collections.Specialized.NameValueCollection Headers { get { return new System.Collections.Specialized.NameValueCollection(); } }
+            public override Uri Url { get { return new Uri("http://localhost" + _path); } }
         }
 
         private class FakeResponse : HttpResponseBase
@@ -103,6 +106,30 @@ namespace ZalvoLio.Tests
             // A visitor's new session; the request's application path and theme, as ResourceRef keeps them for the request.
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
             System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new System.Web.SessionState.HttpSessionStateContainer("root",
+                new System.Web.SessionState.SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            HttpContext.Current.Items["CRM_VirualPath"] = "/";
+            HttpContext.Current.Items["CRM_Theme"] = "default";
+            try
+            {
+                Assert.Throws<ResponseEnded>(() => ((IController)new CrmMainFrameController()).Execute(request));
+                Assert.Equal("/login", http.FakeResponse.RedirectLocation);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
+        [Fact]
+        public void APagePathHoldingALoginPageFurtherOnStillSendsTheVisitorToTheLoginPage()
+        {
+            WebPluginTests.Start();
+            // The session-free pages as the site's Web.config lists them.
+            typeof(ZalvoLio.Web.Controllers.CrmBaseController).GetField("pv_pagearray", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new[] { "/login", "/crmmainframe/login", "/logout", "/m/login" });
+            var http = new FakeContext("/CrmMainFrame/MainPage/login");
+            var request = new RequestContext(http, RouteTable.Routes.GetRouteData(http));
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://localhost/", ""), new HttpResponse(new StringWriter()));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new System.Web.SessionState.HttpSessionStateContainer("seg",
                 new System.Web.SessionState.SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
             HttpContext.Current.Items["CRM_VirualPath"] = "/";
             HttpContext.Current.Items["CRM_Theme"] = "default";

@@ -508,10 +508,10 @@ namespace ZalvoLio.Web.Controllers
                     System.Web.HttpRequestBase httpRequest = requestContext.HttpContext.Request;
                     //session丢失之后 如果是非下面的页面 则弹出session失效
                     bool isSessionFreePage = false;
-                    string path = httpRequest.Path.ToLower();
+                    string path = httpRequest.AppRelativeCurrentExecutionFilePath.Substring(1).ToLower();
                     foreach (string item in pv_pagearray)
                     {
-                        if (path.IndexOf(item) != -1)
+                        if (path.StartsWith(item))
                         {
                             isSessionFreePage = true;
                             break;
