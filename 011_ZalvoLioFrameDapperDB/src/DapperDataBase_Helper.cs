@@ -108,10 +108,13 @@ namespace ZalvoLio.Frame.DapperDB
         {
             if (tran == null)
             {
-                using (var conn = GetOpenConnecttion())
-                {
-                    return SqlMapper.QueryMultiple(conn.Connection, sql, Validate(param), tran, this.m_commandTimeout, commandType);
-                }
+                var conn = GetOpenConnecttion();
+                // The grid reader is read after this returns: outside a transaction scope the
+                // connection goes to Dapper closed, so Dapper reopens it and the reader closes it after
+                // the last result set; inside one only this call's reference to the shared connection
+                // is released.
+                if (System.Transactions.Transaction.Current == null) conn.Connection.Close(); else conn.Dispose();
+                return SqlMapper.QueryMultiple(conn.Connection, sql, Validate(param), tran, this.m_commandTimeout, commandType);
             }
             else
             {

@@ -136,6 +136,15 @@ namespace ZalvoLio.Tests
             Assert.True(first.IsDisposed);
         }
 
+        [Fact]
+        public void QueryMultiple_OutsideATransaction_ReadsEveryResultSet()
+        {
+            var result = new SqliteDapperDataBase().QueryMultiple<long, long>("select 1; select 2");
+
+            Assert.Equal(new[] { 1L }, result.Item1);
+            Assert.Equal(new[] { 2L }, result.Item2);
+        }
+
         private class CountingTask : ISchedulerTask
         {
             public int Runs;
@@ -159,6 +168,18 @@ namespace ZalvoLio.Tests
             {
                 Interlocked.Increment(ref Opened);
                 return new FakeConnection(ConnectionState.Open);
+            }
+        }
+
+        private class SqliteDapperDataBase : DapperDataBase
+        {
+            public SqliteDapperDataBase() : base("Data Source=:memory:") { }
+
+            public override DbConnection CreateOpenConnection()
+            {
+                var conn = new Mono.Data.Sqlite.SqliteConnection(ConnectionString);
+                conn.Open();
+                return conn;
             }
         }
 
