@@ -119,13 +119,13 @@ namespace ZalvoLio.Frame.DBInstall
 				dInfo.Attributes &= ~FileAttributes.ReadOnly;
 			}
 
-			//添加iis 进程用户对该目录的完全控制权限
+			//添加当前安装用户对该目录的完全控制权限
 			try
 			{
 				DirectorySecurity dirSecurity = dInfo.GetAccessControl();
-				//此处选择民工帐户更灵活，不用指定具体到某个几算机账户和管理员账户
-				FileSystemAccessRule accessEveryone = new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow);
-				dirSecurity.AddAccessRule(accessEveryone);
+				//只授予运行安装的帐户，与安装程序对同一DataBase目录的做法相同
+				FileSystemAccessRule accessUser = new FileSystemAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().User, FileSystemRights.FullControl, AccessControlType.Allow);
+				dirSecurity.AddAccessRule(accessUser);
 
 				dInfo.SetAccessControl(dirSecurity); //向某个目录应用安全策略
 			}
