@@ -66,9 +66,10 @@ namespace ZalvoLio.IISComponent
 				for (int i = 0, l = val.Length; i < l; ++i)
 				{
 					value = val[i].ToString();
-					// Unlike Enable, this indexes field 4 without checking how many fields there
-					// are.
-					if (value.Split(',')[4].IndexOf(keywords) != -1)
+					string[] arr = value.Split(',');
+					// As in Enable, an entry with fewer than five fields, such as the wildcard
+					// "0,*.dll", has no display name and is left as it is.
+					if (arr.Length >= 5 && arr[4].IndexOf(keywords) != -1)
 					{
 						val[i] = "0" + value.Substring(1);
 					}
@@ -88,8 +89,10 @@ namespace ZalvoLio.IISComponent
 				var newValue = new ArrayList();
 				for (int i = 0, l = val.Length; i < l; ++i)
 				{
-					// Keeps only the entries whose display name does not contain the keyword.
-					if (val[i].ToString().Split(',')[4].IndexOf(keywords) == -1)
+					// Keeps the entries without a display name and those whose display name does not
+					// contain the keyword.
+					string[] arr = val[i].ToString().Split(',');
+					if (arr.Length < 5 || arr[4].IndexOf(keywords) == -1)
 					{
 						newValue.Add(val[i]);
 					}
