@@ -94,7 +94,7 @@ namespace ZalvoLio.Business.InterunitManage
             try
             {
                 var dataset = DAL.SelectDraft(draftid);
-                if (dataset.Tables.Count < 2 || dataset.Tables[0].Rows.Count == 0)
+                if (dataset.Tables.Count < 2 || dataset.Tables[0].Rows.Count == 0 || Convert.ToString(dataset.Tables[0].Rows[0]["CreatorTypeID"]) != CurrentUserInfo.TypeID)
                 {
                     throw new BusinessException(CustomerManage.CUSTOMER_DRAFT_NOTFIND);
                 }
@@ -120,6 +120,7 @@ namespace ZalvoLio.Business.InterunitManage
         {
             try
             {
+                GetDraft(draftid);
                 DAL.DeleteDraft(draftid);
             }
             catch (CrmCustomException)

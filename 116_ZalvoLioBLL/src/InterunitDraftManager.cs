@@ -100,8 +100,9 @@ namespace ZalvoLio.BLL
                 //读取草稿信息
                 var ds = DAL.SelectDraft(draftid);
                 // The data set must hold a header table with at least one row and a second table
-                // for the detail rows. Anything less is reported as a missing draft.
-                if (ds.Tables.Count < 2 || ds.Tables[0].Rows.Count == 0)
+                // for the detail rows. Anything less, or another user's draft, is reported as a
+                // missing draft.
+                if (ds.Tables.Count < 2 || ds.Tables[0].Rows.Count == 0 || Convert.ToString(ds.Tables[0].Rows[0]["CreatorTypeID"]) != CurrentUserInfo.TypeID)
                 {
                     throw new BusinessException(CustomerManage.CUSTOMER_DRAFT_NOTFIND);
                 }
@@ -127,6 +128,7 @@ namespace ZalvoLio.BLL
         {
             try
             {
+                GetDraft(draftid);
                 DAL.DeleteDraft(draftid);
             }
             catch (CrmCustomException)

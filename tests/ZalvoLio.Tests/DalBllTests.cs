@@ -119,6 +119,27 @@ namespace ZalvoLio.Tests
             Assert.Contains("dateadd(dy,-1,getdate())", (string)_db.Executed[0].Parameters["@strSearch"].Value);
         }
 
+        // ---- customer import drafts: only the creator's own ----
+
+        [Fact]
+        public void An_import_draft_of_another_user_is_neither_read_nor_deleted()
+        {
+            var header = new DataTable();
+            header.Columns.Add("CreatorTypeID", typeof(string));
+            header.Rows.Add("00002");
+            var drafts = new DataSet();
+            drafts.Tables.Add(header);
+            drafts.Tables.Add(new DataTable());
+            drafts.Tables[1].Columns.Add("DraftId", typeof(int));
+            _db.OnExecute = cmd => drafts;
+            var manager = new InterunitDraftManager();
+            SetField(manager, "DAL", new TestInterunitDraftManageDAL(_db));
+
+            Assert.Throws<BusinessException>(() => manager.GetDraft(5));
+            Assert.Throws<BusinessException>(() => manager.RemoveDraft(5));
+            Assert.DoesNotContain(_db.Executed, cmd => cmd.CommandText.Contains("DELETE"));
+        }
+
         // ---- rights ----
 
         [Fact]
@@ -388,6 +409,13 @@ namespace ZalvoLio.Tests
         {
             private readonly Database _db;
             public TestRightManageDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestInterunitDraftManageDAL : InterunitDraftManageDAL
+        {
+            private readonly Database _db;
+            public TestInterunitDraftManageDAL(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
         }
 

@@ -1,6 +1,10 @@
 using System;
 using System.Data;
+using Microsoft.Practices.EnterpriseLibrary.Data;
 using Xunit;
+using ZalvoLio.Business.InterunitManage;
+using ZalvoLio.Common.Exception;
+using ZalvoLio.Common.Resources;
 using ZalvoLio.Model;
 
 namespace ZalvoLio.Tests
@@ -43,6 +47,38 @@ namespace ZalvoLio.Tests
 
             Assert.Equal(3, label.ID);
             Assert.Equal("#ff0000", label.Color);
+        }
+
+        [Fact]
+        public void ImportDraft_OfAnotherUserIsNeitherReadNorDeleted()
+        {
+            var header = new DataTable();
+            header.Columns.Add("Id", typeof(int));
+            header.Columns.Add("CreatorTypeID", typeof(string));
+            header.Rows.Add(5, "00002");
+            var drafts = new DataSet();
+            drafts.Tables.Add(header);
+            drafts.Tables.Add(new DataTable());
+            drafts.Tables[1].Columns.Add("DraftId", typeof(int));
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => drafts };
+            var manager = new InterunitDraftManager(new LoginUserInfo("00001", "tester", false));
+            typeof(InterunitDraftManager).GetField("DAL", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(manager, new TestDraftDal(db));
+
+            Assert.Equal(UILang.CustomerManage.CUSTOMER_DRAFT_NOTFIND, Assert.Throws<BusinessException>(() => manager.GetDraft(5)).Message);
+            Assert.Throws<BusinessException>(() => manager.RemoveDraft(5));
+            Assert.DoesNotContain(db.Executed, cmd => cmd.CommandText.Contains("DELETE"));
+
+            header.Rows[0]["CreatorTypeID"] = "00001";
+            manager.RemoveDraft(5);
+            Assert.Contains(db.Executed, cmd => cmd.CommandText.Contains("DELETE"));
+        }
+
+        private class TestDraftDal : InterunitDraftManageDAL
+        {
+            private readonly Database _db;
+            public TestDraftDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
         }
 
         [Fact]
