@@ -1618,7 +1618,7 @@ namespace ZalvoLio.PubBusiness.RightManage
 
                 // Apart from Browse and ViewFile, each action also requires Browse. Some actions
                 // are satisfied by other rights: Print by EditStick or by own-record Edit, and
-                // Delete by Print, EditStick or own-record Edit. EditTopScope, EditStick and Elect
+                // Delete by EditStick or own-record Edit. EditTopScope, EditStick and Elect
                 // are granted to the creator without their own bit. Any index not listed returns
                 // false.
                 switch (riIndex)
@@ -1662,7 +1662,6 @@ namespace ZalvoLio.PubBusiness.RightManage
                     case BbsRightIndex.Delete://删除
                         return hasBBSRightByLimitString(BbsRightIndex.Browse, bbsLimitStr)
                             && (hasBBSRightByLimitString(BbsRightIndex.Delete, bbsLimitStr)
-                            || hasBBSRightByLimitString(BbsRightIndex.Printf, bbsLimitStr)
                             || (hasBBSRightByLimitString(BbsRightIndex.Edit, bbsLimitStr) && CurrentUserInfo.TypeID == creatorTypeId)
                             || hasBBSRightByLimitString(BbsRightIndex.EditStick, bbsLimitStr));
 

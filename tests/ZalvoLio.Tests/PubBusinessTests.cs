@@ -200,6 +200,29 @@ namespace ZalvoLio.Tests
             Assert.Throws<ZalvoLio.Common.Exception.BusinessException>(() => ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance.GetAppUser("no-such-token"));
         }
 
+        private class TestRightDal : ZalvoLio.PubBusiness.RightManage.RightManageDAL
+        {
+            private readonly Database _db;
+            public TestRightDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void The_print_right_on_a_forum_column_does_not_allow_deleting_another_users_record()
+        {
+            // browse and print granted, delete not; the user is not the column's master
+            char[] limit = new string('0', 41).ToCharArray();
+            limit[(int)BbsRightIndex.Browse] = '1';
+            limit[(int)BbsRightIndex.Printf] = '1';
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => { cmd.Parameters["@Flag"].Value = false; return null; } };
+            var manager = new ZalvoLio.PubBusiness.RightManage.RightManager(new LoginUserInfo("00001", "tester", false));
+            typeof(ZalvoLio.PubBusiness.RightManage.RightManager).GetField("DAL", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(manager, new TestRightDal(db));
+
+            Assert.True(manager.HasSingleBBSDataRight(BbsRightIndex.Printf, "00002", "001", new string(limit)));
+            Assert.False(manager.HasSingleBBSDataRight(BbsRightIndex.Delete, "00002", "001", new string(limit)));
+        }
+
         private class TestUserGroupDal : ZalvoLio.PubBusiness.RightManage.UserGroupManagerDAL
         {
             private readonly Database _db;
