@@ -57,9 +57,9 @@ namespace ZalvoLio.Business.InterunitManage
                 List<ConstDefineCustomSettingInfo> secFieldList = secFieldManager.GetFieldList(secFilter, null, null);
                 if(secFieldList != null)
                 {
-                    // Member-template fields are kept only when they are dynamic and shown on the
-                    // full-info form (with or without the register form); every other field is
-                    // removed. ShowType.Value throws if a dynamic field has no show type.
+                    // Member-template fields are kept only when they are dynamic and their show type
+                    // is not the full-info form (with or without the register form); every other field
+                    // is removed. ShowType.Value throws if a dynamic field has no show type.
                     secFieldList.RemoveAll(item=> {
                         if (item.IsDynamic)
                         {
