@@ -310,6 +310,12 @@ namespace ZalvoLio.Plugin.QYHInterunitCircle.Controllers
                 else
                 {
                     outSideRegisterId = (int)model.ID;
+                    CommunityInterunitRegisterInfo stored = comManager.SelectCommunityRegisterByID(new CommunityRegisterFilter { ID = model.ID });
+                    if (stored == null || stored.LinkManMobilePhone != model.LinkManMobilePhone)
+                    {
+                        throw new Exception(String.Format("手机号：{0}的注册信息不存在。", model.LinkManMobilePhone));
+                    }
+                    model.OutSideEmployeeTypeID = stored.OutSideEmployeeTypeID;
                     comManager.UpdateCommunityInterunitRegisterCheckStatus(CheckedStatusType.StartApproved, model.ID.Value, "");
                     comManager.UpdateCommunityInterunitRegister(model);
 
