@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ZalvoLio.Business.BBS;
 using ZalvoLio.Mobile.Map;
@@ -23,6 +24,12 @@ namespace ZalvoLio.Mobile.Bll
                 if (string.IsNullOrWhiteSpace(topic.ParentTypeID))
 
                     return new FetchResult() { IsSuccess = false, Msg = "文章编号无效。" };
+
+                var detail = new NewsDetail { CurrentUser = CurrentUser }.Excute(JsonConvert.SerializeObject(new CmdLight { Parameters = new Dictionary<string, object> { { "typeId", topic.ParentTypeID } } }));
+                if (!detail.IsSuccess)
+                    return detail;
+                if (!((BbsTopicInfo)detail.Entities[0]).EnableReply)
+                    return new FetchResult() { IsSuccess = false, Msg = "此文章不允许回复。" };
 
                 if (!string.IsNullOrWhiteSpace(topic.Description))
                 {
