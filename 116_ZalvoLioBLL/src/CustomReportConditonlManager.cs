@@ -108,7 +108,7 @@ namespace ZalvoLio.BLL
                     sbUI.Append("<tr style='background-color:#E9E9E9;color:#0C5812;height:20px;font-weight:bold'>");
                     foreach (DataRow Col in Cols.Rows)
                     {
-                        sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">"+Col["DisplayName"].ToString()+"</td>");
+                        sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">"+System.Net.WebUtility.HtmlEncode(Col["DisplayName"].ToString())+"</td>");
                     }
                     sbUI.Append("</tr>");
                     for (int i = 0; i < dt.Rows.Count; i++)
@@ -136,13 +136,13 @@ namespace ZalvoLio.BLL
                                 }
                                 else
                                 {
-                                    sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">" + GetStr(dt.Rows[i][Col["FieldName"].ToString()].ToString()) + "</td>");
+                                    sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">" + System.Net.WebUtility.HtmlEncode(GetStr(dt.Rows[i][Col["FieldName"].ToString()].ToString())) + "</td>");
                                 }
                                 cellIndex++;
                             }
                             else
                             {
-                                sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">" + GetStr(dt.Rows[i][Col["FieldName"].ToString()].ToString()) + "</td>");
+                                sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">" + System.Net.WebUtility.HtmlEncode(GetStr(dt.Rows[i][Col["FieldName"].ToString()].ToString())) + "</td>");
                             }
                         }
                         sbUI.Append("</tr>");
@@ -192,7 +192,7 @@ namespace ZalvoLio.BLL
                         {
                             for (l = 0; l < rows.Length; l++)
                             {
-                                UIsb[i] += "<td  style=\"vertical-align:middle; text-align:center\" rowspan=\"" + Collength + "\">" + rows[l] + "</td>";
+                                UIsb[i] += "<td  style=\"vertical-align:middle; text-align:center\" rowspan=\"" + Collength + "\">" + System.Net.WebUtility.HtmlEncode(rows[l]) + "</td>";
                             }
                         }
                         while (p < cols.Length)
@@ -220,16 +220,16 @@ namespace ZalvoLio.BLL
                                 DataRow[] summaryField = Cols.Select("fieldName='" + str.Replace("'", "''") + "' and attribute=4");
                                 if (summaryField.Length > 0)
                                 {
-                                    UIsb[i] += "<td style=\"vertical-align:middle; text-align:center\">" + summaryField[0]["displayName"].ToString() + "</td>";
+                                    UIsb[i] += "<td style=\"vertical-align:middle; text-align:center\">" + System.Net.WebUtility.HtmlEncode(summaryField[0]["displayName"].ToString()) + "</td>";
                                 }
                                 else
                                 {
-                                    UIsb[i] += "<td style=\"vertical-align:middle; text-align:center\">" + str + "</td>";
+                                    UIsb[i] += "<td style=\"vertical-align:middle; text-align:center\">" + System.Net.WebUtility.HtmlEncode(str) + "</td>";
                                 }
                             }
                             else
                             {
-                                UIsb[i] += "<td style=\"vertical-align:middle; text-align:center\" colspan=\"" + (l - p) + "\">" + str + "</td>";
+                                UIsb[i] += "<td style=\"vertical-align:middle; text-align:center\" colspan=\"" + (l - p) + "\">" + System.Net.WebUtility.HtmlEncode(str) + "</td>";
                             }
                             p = l;
                         }
@@ -269,14 +269,14 @@ namespace ZalvoLio.BLL
                                 }
                                 else
                                 {
-                                    sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">" + GetStr(dt.Rows[i][fields[k].ToString()].ToString()) + "</td>");
+                                    sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">" + System.Net.WebUtility.HtmlEncode(GetStr(dt.Rows[i][fields[k].ToString()].ToString())) + "</td>");
                                 }
                                 l++;
                             }
                             else
                             {
                                 sbUI.Append("<td style=\"vertical-align:middle; text-align:center\">");
-                                sbUI.Append(GetStr(dt.Rows[i][fields[k].ToString()].ToString()));
+                                sbUI.Append(System.Net.WebUtility.HtmlEncode(GetStr(dt.Rows[i][fields[k].ToString()].ToString())));
                                 sbUI.Append("</td>");
                             }
                         }
