@@ -55,7 +55,7 @@ namespace ZalvoLio.Web
                 value = prop.GetValue(o, null);
                 if (value != null && !string.IsNullOrWhiteSpace(value.ToString()) && !StringExt.HasHtml(value.ToString()))
                 {
-                    attrs.Add(string.Format("custom_{0}=\"{1}\"", prop.Name.ToLower(), value.ToString()));
+                    attrs.Add(string.Format("custom_{0}=\"{1}\"", prop.Name.ToLower(), HttpUtility.HtmlAttributeEncode(value.ToString())));
                     propNames.Add(prop.Name);
                 }
             }

@@ -7,7 +7,7 @@ namespace ZalvoLio.Tests
 {
     /// <summary>
     /// 097's ViewHelper as the web application builds it: the detail pages its object tabs open,
-    /// and the check state shown under a co-check.
+    /// the object attributes it writes, and the check state shown under a co-check.
     /// </summary>
     public class WebViewHelperTests
     {
@@ -17,6 +17,12 @@ namespace ZalvoLio.Tests
             Assert.Equal("Budget/BudgetDetailsUI/", ViewHelper.ObjectDetailUrlDICT[CrmBizObjectType.Budget]);
             Assert.Equal("Gather/Details/", ViewHelper.ObjectDetailUrlDICT[CrmBizObjectType.GatheringObject]);
             Assert.Equal("ServiceFee/ServiceFeeDetail/", ViewHelper.ObjectDetailUrlDICT[CrmBizObjectType.ServiceInfoVisit]);
+        }
+
+        [Fact]
+        public void ObjectHtml_QuoteInAValueStaysInsideItsAttribute()
+        {
+            Assert.Equal("custom_name=\"a&quot; onclick=&quot;x\" object-property-info=\"Name\"", ViewHelper.BuildObjectHtml(new { Name = "a\" onclick=\"x" }));
         }
 
         [Fact]
