@@ -338,7 +338,7 @@ namespace ZalvoLio.Web
             {
                 currInfo = lst[i];
                 scriptbuf.AppendFormat("\t{{Data:{0},BeginTimeH:{1},BeginTimeM:{2},EndTimeH:{3},EndTimeM:{4},Subject:'{5}'}}",
-                    currInfo.Data, currInfo.StartTime.Value.Hour, currInfo.StartTime.Value.Minute, currInfo.EndTime.Value.Hour, currInfo.EndTime.Value.Minute, currInfo.Subject.Replace("'", "\\'"));
+                    currInfo.Data, currInfo.StartTime.Value.Hour, currInfo.StartTime.Value.Minute, currInfo.EndTime.Value.Hour, currInfo.EndTime.Value.Minute, HttpUtility.JavaScriptStringEncode(currInfo.Subject));
                 if (i < j - 1) { scriptbuf.Append(",\r\n"); }
                 else scriptbuf.Append("\r\n");
             }

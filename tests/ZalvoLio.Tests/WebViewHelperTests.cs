@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
 using Xunit;
 using ZalvoLio.Model;
 using ZalvoLio.PubBusiness.CheckAndSign;
@@ -7,7 +10,7 @@ namespace ZalvoLio.Tests
 {
     /// <summary>
     /// 097's ViewHelper as the web application builds it: the detail pages its object tabs open,
-    /// the object attributes it writes, and the check state shown under a co-check.
+    /// the object attributes and routine script data it writes, and the check state shown under a co-check.
     /// </summary>
     public class WebViewHelperTests
     {
@@ -23,6 +26,15 @@ namespace ZalvoLio.Tests
         public void ObjectHtml_QuoteInAValueStaysInsideItsAttribute()
         {
             Assert.Equal("custom_name=\"a&quot; onclick=&quot;x\" object-property-info=\"Name\"", ViewHelper.BuildObjectHtml(new { Name = "a\" onclick=\"x" }));
+        }
+
+        [Fact]
+        public void RoutineScriptData_SubjectStaysInsideItsScriptString()
+        {
+            var buf = new StringBuilder();
+            var time = new DateTime(2024, 1, 1, 9, 30, 0);
+            ViewHelper.OutPutRoutineScriptData(buf, new List<RoutineDetailInfo> { new RoutineDetailInfo { Data = 1, StartTime = time, EndTime = time, Subject = "a\\b\r\n</script>" } }, RoutineType.Day);
+            Assert.Contains("Subject:'a\\\\b\\r\\n\\u003c/script\\u003e'}", buf.ToString());
         }
 
         [Fact]
