@@ -4,6 +4,7 @@ using System.Linq;
 using ZalvoLio.Business.BBS;
 using ZalvoLio.Mobile.Map;
 using ZalvoLio.Model;
+using ZalvoLio.PubBusiness.RightManage;
 using Newtonsoft.Json;
 
 namespace ZalvoLio.Mobile.Bll
@@ -28,7 +29,10 @@ namespace ZalvoLio.Mobile.Bll
                 var detail = new NewsDetail { CurrentUser = CurrentUser }.Excute(JsonConvert.SerializeObject(new CmdLight { Parameters = new Dictionary<string, object> { { "typeId", topic.ParentTypeID } } }));
                 if (!detail.IsSuccess)
                     return detail;
-                if (!((BbsTopicInfo)detail.Entities[0]).EnableReply)
+                var parent = (BbsTopicInfo)detail.Entities[0];
+                var bbsRight = new RightManager(CurrentUser).GetBBSRight(parent.ColumnTypeID);
+                bool canReply = CurrentUser.IsAdmin || (bbsRight & (BbsRightType.Manage | BbsRightType.CreateArticle | BbsRightType.WriteBack)) != 0;
+                if (!canReply || (parent.IsFinish && new BBsCategoryManager(CurrentUser).GetCategoryInfo(parent.ColumnTypeID).OptionFinish))
                     return new FetchResult() { IsSuccess = false, Msg = "此文章不允许回复。" };
 
                 if (!string.IsNullOrWhiteSpace(topic.Description))
