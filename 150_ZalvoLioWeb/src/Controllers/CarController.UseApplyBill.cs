@@ -209,7 +209,7 @@ namespace ZalvoLio.Web.Controllers
                     string[] arrary = ids.Split(new char[] { ',' });
                     RightManager rm = new RightManager();
                     if (!CurrentUserInfo.IsAdmin && arrary.Any(id => !rm.CheckSingleRecordDelRight(CrmBizObjectType.CarUseApplyBill, RightModuleOpType.CarApplyOper, RightModuleViewType.CarApplyView, id)))
-                        throw new ZalvoLio.Common.Exception.CrmRightException("对不起，您没有权限。", null, -1);
+                        throw new ZalvoLio.Common.Exception.CrmRightException("对不起，您没有权限。");
                     cum.Remove(arrary.Select(id => Convert.ToInt32(id)));
                 }
                 return CrmJson(true);

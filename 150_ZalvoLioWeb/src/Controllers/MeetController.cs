@@ -206,7 +206,7 @@ namespace ZalvoLio.Web.Controllers
             {
                 MeetInfo info = new MeetManager().GetDetail(meetId);
                 if (!(CurrentUserInfo.IsAdmin || info.CreateTypeID == CurrentUserInfo.TypeID || info.PrincipalTypeID == CurrentUserInfo.TypeID))
-                    throw new ZalvoLio.Common.Exception.CrmRightException("对不起，您没有权限。", null, -1);
+                    throw new ZalvoLio.Common.Exception.CrmRightException("对不起，您没有权限。");
                 new AnnexManager().DelAll(CrmBizObjectType.Meet, meetId.ToString());
                 new MeetManager().Remove(meetId);
 
