@@ -1592,10 +1592,10 @@ namespace ZalvoLio.DAL
                                     e.[Name] AS Classification2Name 
                             FROM    dbo.CRM_ServiceNotice AS a
                                     LEFT JOIN dbo.CRM_NewCoMessage AS b ON a.TypeID = b.ObjectTypeID
+                                                                        AND b.ObjectType = 'ServiceNotice'
                                     Left join CRM_Employee AS c on a.CreatorTypeID = c.TypeID
                                     Left join CRM_Interunit AS d on a.InterunitTypeID = d.TypeID
                                     LEFT JOIN CRM_ServiceNoticeClass2 AS e ON a.Classification2 = e.[ID]
-                                                                           AND b.ObjectType = 'ServiceNotice'
                             WHERE   a.TypeID = @TypeID"))
                 {
                     DbInstance.AddInParameter(cmd, "@TypeID", DbType.String, remindTypeId);
