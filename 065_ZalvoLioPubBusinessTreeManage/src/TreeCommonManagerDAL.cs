@@ -155,20 +155,20 @@ namespace ZalvoLio.PubBusiness.TreeManage
                 // column with its trailing comma. Both the department and the message-source
                 // branches must keep that order.
                 string selectString = "select [ID],[Name],[TypeID],{1} as [ParentID],{2}[SortOrder] from dbo.{0}";
+                string sqlWhere = typeInfo.SqlWhere;
                 if (typeInfo.TableName == "CRM_Department")
                 {
                     selectString = "select [ID],[Name],[TypeID],{1} as [ParentID],{2} [SortOrder],leaderTypeID,LeaderName,IsExternal from dbo.{0} a left join (select typeId as employeeTypeID,name as LeaderName From crm_Employee) as  b on a.leaderTypeID=b.employeeTypeID";
                     if (!isShowOutDepartment)
                     {
                         // Only an exactly empty SqlWhere gets the "1=1" prefix, so that the
-                        // appended "and" has something in front of it. The filter is written back
-                        // into typeInfo, so a reused TreeTypeInfo keeps the IsExternal condition
-                        // on later calls.
-                        if (typeInfo.SqlWhere == string.Empty)
+                        // appended "and" has something in front of it. The filter goes into a
+                        // local copy, so typeInfo keeps its own SqlWhere for later calls.
+                        if (sqlWhere == string.Empty)
                         {
-                            typeInfo.SqlWhere = "1=1 ";
+                            sqlWhere = "1=1 ";
                         }
-                        typeInfo.SqlWhere = typeInfo.SqlWhere + " and a.IsExternal=0";
+                        sqlWhere = sqlWhere + " and a.IsExternal=0";
                     }
                 }
                 else if (typeInfo.TableName == "CRM_MessageSourceType")
@@ -178,9 +178,9 @@ namespace ZalvoLio.PubBusiness.TreeManage
 
                 // SqlWhere must not be null here. A null value is not equal to string.Empty, so "
                 // where " would be appended with an empty condition.
-                if (typeInfo.SqlWhere != string.Empty)
+                if (sqlWhere != string.Empty)
                 {
-                    selectString += string.Format(" where {0}", typeInfo.SqlWhere);
+                    selectString += string.Format(" where {0}", sqlWhere);
                 }
                 selectString += " order by SortOrder";
                 string sql_temp = string.Format(selectString,
@@ -231,6 +231,7 @@ namespace ZalvoLio.PubBusiness.TreeManage
             try
             {
                 string selectString = string.Empty;
+                string sqlWhere = typeInfo.SqlWhere;
 
                 // An empty parentId switches to a template-row query that never uses @parentid.
                 // That is why the parameter is only added further down when parentId is set. The
@@ -252,15 +253,15 @@ namespace ZalvoLio.PubBusiness.TreeManage
                     // For a department with a leader the name is shown as "Name[Leader]".
                     // Leaderless departments keep the plain name.
                     selectString = "select [ID],case  when  leaderName is null then [name] else [Name]+ '['+ISNULL(LeaderName,'')+']' end as [Name],[TypeID],{1} as [ParentID], [SortOrder],leaderTypeID,LeaderName from dbo.{0} a left join (select typeId as employeeTypeID,name as LeaderName From crm_Employee) as  b on a.leaderTypeID=b.employeeTypeID where {1}=@parentid";
-                    // As in SelectList, the IsExternal filter is written back into
-                    // typeInfo.SqlWhere and stays on the object.
+                    // As in SelectList, the IsExternal filter goes into the local copy of
+                    // SqlWhere and does not stay on typeInfo.
                     if (isOutDel)
                     {
-                        if (typeInfo.SqlWhere == string.Empty)
+                        if (sqlWhere == string.Empty)
                         {
-                            typeInfo.SqlWhere = "1=1 ";
+                            sqlWhere = "1=1 ";
                         }
-                        typeInfo.SqlWhere = typeInfo.SqlWhere + " and a.IsExternal=0";
+                        sqlWhere = sqlWhere + " and a.IsExternal=0";
                     }
                 }
                 else if (typeInfo.TableName == "CRM_InterunitStyle")
@@ -273,9 +274,9 @@ namespace ZalvoLio.PubBusiness.TreeManage
                 }
                 // Every branch already ends in a WHERE clause, so the extra condition is joined
                 // with "and".
-                if (!string.IsNullOrWhiteSpace(typeInfo.SqlWhere))
+                if (!string.IsNullOrWhiteSpace(sqlWhere))
                 {
-                    selectString += string.Format(" and {0}", typeInfo.SqlWhere);
+                    selectString += string.Format(" and {0}", sqlWhere);
                 }
                 selectString += " order by SortOrder";
                 if (typeInfo.TableName == "CRM_LimitTemplet")

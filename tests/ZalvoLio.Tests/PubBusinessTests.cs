@@ -259,5 +259,38 @@ namespace ZalvoLio.Tests
 
             Assert.Empty(user.Config.ViewRight);
         }
+
+        private class TestTreeDal : ZalvoLio.PubBusiness.TreeManage.TreeCommonManagerDAL
+        {
+            private readonly Database _db;
+            public TestTreeDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void A_department_tree_read_without_external_departments_leaves_its_tree_settings_unchanged()
+        {
+            var db = new DalBllTests.FakeDatabase();
+            db.OnExecute = cmd =>
+            {
+                var t = new DataTable();
+                t.Columns.Add("ID", typeof(int));
+                t.Rows.Add(1);
+                var ds = new DataSet();
+                ds.Tables.Add(t);
+                return ds;
+            };
+            var dal = new TestTreeDal(db);
+            var tree = new TreeTypeInfo { TableName = "CRM_Department", ParentIDName = "ParID", SqlWhere = string.Empty, Type = TreeType.部门分类 };
+
+            dal.SelectList(tree, "00001");
+            dal.SelectNode(tree, 5);
+            dal.SelectList(tree, "00001", false, true);
+
+            Assert.Contains("a.IsExternal=0", db.Executed[0].CommandText);
+            Assert.Equal(string.Empty, tree.SqlWhere);
+            Assert.DoesNotContain("IsExternal=0", db.Executed[1].CommandText);
+            Assert.DoesNotContain("IsExternal=0", db.Executed[2].CommandText);
+        }
     }
 }
