@@ -107,8 +107,8 @@ namespace ZalvoLio.Business.GatherManager
                     DbInstance.AddInParameter(dbCommand, "@DepartmentTypeID", DbType.String, model.DepartmentTypeID);
                     DbInstance.AddInParameter(dbCommand, "@CheckType", DbType.String, CheckMethodTypeDBMap.ToDBString(model.CheckType.Value));
                     DbInstance.AddInParameter(dbCommand, "@SignType", DbType.String, SignMethodTypeDBMap.ToDBString(model.SignType.Value));
-                    DbInstance.AddInParameter(dbCommand, "@SignState", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore));
-                    DbInstance.AddInParameter(dbCommand, "@CheckState", DbType.String, SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
+                    DbInstance.AddInParameter(dbCommand, "@SignState", DbType.String, SignStateTypeDBMap.ToDBString(SignStateType.SignBefore));
+                    DbInstance.AddInParameter(dbCommand, "@CheckState", DbType.String, CheckStateTypeDBMap.ToDBString(CheckStateType.CheckBefore));
                     DbInstance.AddInParameter(dbCommand, "@DealDate", DbType.DateTime, model.DealDate);
                     // The receipt to edit is chosen by ID. An ID that matches no row is left to
                     // the procedure to handle.
