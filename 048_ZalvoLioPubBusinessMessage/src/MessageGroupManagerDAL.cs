@@ -22,10 +22,10 @@ namespace ZalvoLio.PubBusiness.Message
     {
         /// <summary>
         /// Returns the IDs of groups with this name for the given creator. An empty table means the
-        /// name is free. When exOldName is true, a second query form is used that compares against
-        /// the group's current name.
+        /// name is free. When exOldName is true, a second query form is used that leaves out the
+        /// current name of the group groupID, so that group may keep its own name.
         /// </summary>
-        public DataTable SelectItemByName(string CurrentTypeID, string name, bool exOldName)
+        public DataTable SelectItemByName(string CurrentTypeID, string name, bool exOldName, int? groupID = null)
         {
             try
             {
@@ -38,8 +38,8 @@ namespace ZalvoLio.PubBusiness.Message
                 {
                     sql = @"
                         declare @oldName varchar(50)
-                        select @oldName=GroupName from CRM_MessageGroupMain where GroupName=@Name1 and CreatorTyepID=@CreatorTyepID
-                        select ID from CRM_MessageGroupMain where GroupName=@Name1 and GroupName<>@oldName and @CreatorTyepID=@CreatorTyepID
+                        select @oldName=GroupName from CRM_MessageGroupMain where ID=@GroupID
+                        select ID from CRM_MessageGroupMain where GroupName=@Name1 and GroupName<>@oldName and CreatorTyepID=@CreatorTyepID
                     ";
                 }
 
@@ -49,6 +49,7 @@ namespace ZalvoLio.PubBusiness.Message
                     // used in both query forms.
                     DbInstance.AddInParameter(cmd, "Name1", DbType.String, name);
                     DbInstance.AddInParameter(cmd, "CreatorTyepID", DbType.String, CurrentTypeID);
+                    DbInstance.AddInParameter(cmd, "GroupID", DbType.Int32, groupID);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
