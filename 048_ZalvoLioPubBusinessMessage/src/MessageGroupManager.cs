@@ -70,9 +70,9 @@ namespace ZalvoLio.PubBusiness.Message
                 throw new BusinessException(UILang.CrmIm.MessageGroup_NameIsEmpty);
             }
 
-            // Passing true is meant to leave the group's own current name out, so saving an
-            // unchanged name is allowed.
-            if (this.NameIsExisted(this.CurrentUserInfo, group.Name, true))
+            // Passing true with the group's ID leaves the group's own current name out, so saving
+            // an unchanged name is allowed.
+            if (this.NameIsExisted(this.CurrentUserInfo, group.Name, true, group.ID))
             {
                 // 该组名已经存在！
                 throw new BusinessException(UILang.CrmIm.MessageGroup_NameIsExisted);
@@ -159,10 +159,11 @@ namespace ZalvoLio.PubBusiness.Message
         /// <param name="CurrentUserInfo">当前登录用户</param>
         /// <param name="groupName">组名</param>
         /// <param name="exOldName">是否排除旧组名</param>
+        /// <param name="groupID">组id</param>
         /// <returns>存在返回True,否则返回False</returns>
-        private bool NameIsExisted(LoginUserInfo CurrentUserInfo, string groupName, bool exOldName)
+        private bool NameIsExisted(LoginUserInfo CurrentUserInfo, string groupName, bool exOldName, int? groupID)
         {
-            return new ZalvoLio.PubBusiness.Message.MessageGroupManagerDAL().SelectItemByName(CurrentUserInfo.TypeID, groupName, exOldName).Rows.Count > 0;
+            return new ZalvoLio.PubBusiness.Message.MessageGroupManagerDAL().SelectItemByName(CurrentUserInfo.TypeID, groupName, exOldName, groupID).Rows.Count > 0;
         }
         #endregion
     }
