@@ -57,9 +57,9 @@ namespace ZalvoLio.BLL
                 throw new BusinessException(Resources.UILang.CrmIm.MessageGroup_NameIsEmpty);
             }
 
-            // Passes true so the lookup is told to leave out the group's current name; otherwise
-            // saving a group under its own name would count as a duplicate.
-            if (NameIsExisted(group.Name, true))
+            // Passes true and the group's ID so the lookup leaves out the group's current name;
+            // otherwise saving a group under its own name would count as a duplicate.
+            if (NameIsExisted(group.Name, true, group.ID))
             {
                 throw new BusinessException(Resources.UILang.CrmIm.MessageGroup_NameIsExisted);
             }
@@ -147,10 +147,11 @@ namespace ZalvoLio.BLL
         /// </summary>
         /// <param name="groupName"></param>
         /// <param name="exOldName">修改前的组名</param>
+        /// <param name="groupID">组ID</param>
         /// <returns></returns>
-        private bool NameIsExisted(string groupName, bool exOldName)
+        private bool NameIsExisted(string groupName, bool exOldName, int? groupID)
         {
-            return new MessageGroupManagerDAL().SelectItemByName(groupName, exOldName).Rows.Count > 0;
+            return new MessageGroupManagerDAL().SelectItemByName(groupName, exOldName, groupID).Rows.Count > 0;
         }
         #endregion
     }

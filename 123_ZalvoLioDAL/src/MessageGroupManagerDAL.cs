@@ -18,7 +18,7 @@ namespace ZalvoLio.DAL
         /// 验证组名是否存在
         /// </summary>
         /// <returns></returns>
-        public DataTable SelectItemByName(string name,bool exOldName)
+        public DataTable SelectItemByName(string name,bool exOldName, int? groupID = null)
         {
             try
             {
@@ -31,8 +31,8 @@ namespace ZalvoLio.DAL
                 {
                     sql = @"
                         declare @oldName varchar(50)
-                        select @oldName=GroupName from CRM_MessageGroupMain where GroupName=@Name1 and CreatorTyepID=@CreatorTyepID
-                        select ID from CRM_MessageGroupMain where GroupName=@Name1 and GroupName<>@oldName and @CreatorTyepID=@CreatorTyepID
+                        select @oldName=GroupName from CRM_MessageGroupMain where ID=@GroupID
+                        select ID from CRM_MessageGroupMain where GroupName=@Name1 and GroupName<>@oldName and CreatorTyepID=@CreatorTyepID
                     ";
                 }
 
@@ -40,6 +40,7 @@ namespace ZalvoLio.DAL
                 {
                     DbInstance.AddInParameter(cmd, "Name1", System.Data.DbType.String, name);
                     DbInstance.AddInParameter(cmd, "CreatorTyepID", System.Data.DbType.String, CurrentUserInfo.TypeID);
+                    DbInstance.AddInParameter(cmd, "GroupID", System.Data.DbType.Int32, groupID);
                     return DbInstance.ExecuteDataSet(cmd).Tables[0];
                 }
             }
