@@ -91,9 +91,9 @@ namespace ZalvoLio.Business.SystemManage
         {
             try
             {
-                // Checks the new name against the siblings under ParentID. A node saved with its
-                // current name also matches itself, so renaming to the same name is rejected.
-                if (!dmDAL.CheckIsExistsName(treeNode.ParentID, treeNode.Name))
+                // Checks the new name against the siblings under ParentID, leaving out the node
+                // itself, so saving it with its current name is allowed.
+                if (!dmDAL.CheckIsExistsName(treeNode.ParentID, treeNode.Name, treeNode.TypeID))
                 {
                     dmDAL.Edit(treeNode);
                 }

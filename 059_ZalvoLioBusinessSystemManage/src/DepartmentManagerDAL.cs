@@ -153,16 +153,17 @@ namespace ZalvoLio.Business.SystemManage
             }
         }
 
-        public bool CheckIsExistsName(string parentTypeId, string name)
+        public bool CheckIsExistsName(string parentTypeId, string name, string typeId = "")
         {
             try
             {
                 string sql = @"SELECT * FROM CRM_Department WHERE 
-                    ParentID=@parentTypeId And Name=@name";
+                    ParentID=@parentTypeId And Name=@name And TypeID<>@typeId";
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(dbCommand, "@parentTypeId", DbType.String, parentTypeId);
                     DbInstance.AddInParameter(dbCommand, "@name", DbType.String, name);
+                    DbInstance.AddInParameter(dbCommand, "@typeId", DbType.String, typeId);
                     // All matching rows are fetched only to find out whether any exist.
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0].Rows.Count > 0;
                 }

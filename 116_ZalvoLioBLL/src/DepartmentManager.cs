@@ -88,9 +88,9 @@ namespace ZalvoLio.BLL
         {
             try
             {
-                // The name check does not exclude the node being edited, so saving a department
-                // under its current name is reported as a duplicate.
-                if (!dmDAL.CheckIsExistsName(treeNode.ParentID, treeNode.Name))
+                // The name check leaves out the node being edited, so saving a department under
+                // its current name is not reported as a duplicate.
+                if (!dmDAL.CheckIsExistsName(treeNode.ParentID, treeNode.Name, treeNode.TypeID))
                 {
                     dmDAL.Edit(treeNode);
                 }

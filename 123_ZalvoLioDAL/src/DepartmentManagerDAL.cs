@@ -196,18 +196,19 @@ namespace ZalvoLio.DAL
         /// <summary>
         /// 检查是否存在此名称
         /// </summary>
-        public bool CheckIsExistsName(string parentTypeId, string name)
+        public bool CheckIsExistsName(string parentTypeId, string name, string typeId = "")
         {
             try
             {
                 // The name check is scoped to one parent, so the same name under two different
-                // parents counts as not existing.
+                // parents counts as not existing; the department typeId itself is left out.
                 string sql = @"SELECT * FROM CRM_Department WHERE 
-                    ParentID=@parentTypeId And Name=@name";
+                    ParentID=@parentTypeId And Name=@name And TypeID<>@typeId";
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(cmd, "@parentTypeId", DbType.String, parentTypeId);
                     DbInstance.AddInParameter(cmd, "@name", DbType.String, name);
+                    DbInstance.AddInParameter(cmd, "@typeId", DbType.String, typeId);
                     DataTable dt = DbInstance.ExecuteDataSet(cmd).Tables[0];
                     // Any match returns true; SELECT * loads whole rows when only their presence
                     // is needed.

@@ -298,6 +298,22 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void A_department_saved_under_its_own_name_is_not_its_own_duplicate()
+        {
+            // The only department named Sales under 001 is 002 itself: a name check finds it
+            // unless it is told to leave 002 out.
+            _db.OnExecute = cmd => cmd.CommandType != CommandType.Text ? null
+                : cmd.Parameters.Contains("@typeId") && "002".Equals(cmd.Parameters["@typeId"].Value) ? Table("ID") : Table("ID", 2);
+            _db.ProcedureParameterCounts["spCRM_DepartmentEdit"] = 2;
+            var manager = new DepartmentManager();
+            SetField(manager, "dmDAL", new TestDepartmentManagerDAL(_db));
+
+            manager.Edit(new DepartmentTreeNode { TypeID = "002", ParentID = "001", Name = "Sales" });
+
+            Assert.Equal("spCRM_DepartmentEdit", _db.Executed[_db.Executed.Count - 1].CommandText);
+        }
+
+        [Fact]
         public void The_service_analysis_sends_the_page_number_and_the_page_size_in_their_own_parameters()
         {
             _db.OnExecute = cmd => { cmd.Parameters["@RowCount"].Value = 0; return Table("ID"); };

@@ -125,6 +125,36 @@ namespace ZalvoLio.Tests
             Assert.Equal("Name DESC", db.Executed.Single().Parameters["@SortField"].Value);
         }
 
+        [Fact]
+        public void A_department_saved_under_its_own_name_is_not_its_own_duplicate()
+        {
+            // The only department named Sales under 001 is 002 itself: a name check finds it
+            // unless it is told to leave 002 out.
+            var db = new DalBllTests.FakeDatabase();
+            db.OnExecute = cmd =>
+            {
+                if (cmd.CommandType != CommandType.Text) return null;
+                var ds = new DataSet();
+                ds.Tables.Add().Columns.Add("ID");
+                if (!(cmd.Parameters.Contains("@typeId") && "002".Equals(cmd.Parameters["@typeId"].Value))) ds.Tables[0].Rows.Add("2");
+                return ds;
+            };
+            db.ProcedureParameterCounts["spCRM_DepartmentEdit"] = 2;
+            var mgr = new DepartmentManager(User());
+            typeof(DepartmentManager).GetField("dmDAL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mgr, new DepartmentDal(db));
+
+            mgr.Edit(new DepartmentTreeNode { TypeID = "002", ParentID = "001", Name = "Sales" });
+
+            Assert.Equal("spCRM_DepartmentEdit", db.Executed.Last().CommandText);
+        }
+
+        private class DepartmentDal : DepartmentManagerDAL
+        {
+            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
+            public DepartmentDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
+            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
+        }
+
         private class IpDal : IPAddressManagerDAL
         {
             private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
