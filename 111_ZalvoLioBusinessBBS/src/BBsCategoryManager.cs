@@ -539,6 +539,10 @@ namespace ZalvoLio.Business.BBS
                 cgi.Description = string.IsNullOrWhiteSpace(cgi.Description) ? string.Empty : cgi.Description;
 
                 int flag = DAL.Update(cgi);
+                if (flag != 0)
+                {
+                    throw new BusinessException(UILang.CompanyPlatform.COLUMN_ISEXISTS);
+                }
 
                 //删除已有的执行人与接受人权限
                 DAL.DeleteExcutorOrReceiver(cgi.TypeID);
@@ -551,13 +555,6 @@ namespace ZalvoLio.Business.BBS
                 if (cgi.ReceiverList != null && cgi.ReceiverList.Count > 0 && !string.IsNullOrWhiteSpace(cgi.TypeID))
                 {
                     this.DAL.InsertExcutorOrReceiver(cgi.ReceiverList, cgi.TypeID);
-                }
-
-                // The duplicate-name result is checked only after the permissions have been
-                // rewritten, so those changes are already in place when this error is raised.
-                if (flag != 0)
-                {
-                    throw new BusinessException(UILang.CompanyPlatform.COLUMN_ISEXISTS);
                 }
                 ZalvoLio.PubBusiness.LogManage.LogInfoManager.Singleton.AddLog(CurrentUserInfo, LogAction.UpdateBBSCategory, CrmBizObjectType.BBSCategory, "栏目TypeID：" + cgi.TypeID + ZalvoLio.PubBusiness.LogManage.LogInfoManager.Singleton.Seg + "栏目名称：" + cgi.Name);
             }

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 using ZalvoLio.Business.BBS;
+using ZalvoLio.Common.Exception;
 using ZalvoLio.Common.Web;
 using ZalvoLio.Model;
 
@@ -74,6 +78,26 @@ namespace ZalvoLio.Tests
             Assert.Null(EmotionResource.Txt2EmotionImg(null));
             Assert.Equal("", EmotionResource.Txt2EmotionImg(""));
             Assert.Equal("你好 :)", EmotionResource.Txt2EmotionImg("你好 :)"));
+        }
+
+        [Fact]
+        public void A_section_renamed_to_a_name_in_use_keeps_its_executors_and_receivers()
+        {
+            // The edit procedure answers 1 when another section already has the name.
+            var db = new DalBllTests.FakeDatabase { OnExecute = cmd => { if (cmd.CommandText == "spCRM_BbsColumnEdit") cmd.Parameters["@Error"].Value = 1; return null; } };
+            var manager = new BBsCategoryManager(User());
+            typeof(BBsCategoryManager).GetField("DAL", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, new CategoryDal(db));
+            var executors = new List<BbsRangeInfo> { new BbsRangeInfo { TypeID = "00002", UseType = FlowUseType.Excutor } };
+
+            Assert.Throws<BusinessException>(() => manager.Edit(new BbsCategoryInfo { TypeID = "001", Name = "Sales", ExcutorList = executors }));
+            Assert.Equal("spCRM_BbsColumnEdit", db.Executed.Single().CommandText);
+        }
+
+        private class CategoryDal : BBsCategoryManagerDAL
+        {
+            private readonly Microsoft.Practices.EnterpriseLibrary.Data.Database _db;
+            public CategoryDal(Microsoft.Practices.EnterpriseLibrary.Data.Database db) { _db = db; }
+            protected override Microsoft.Practices.EnterpriseLibrary.Data.Database DbInstance { get { return _db; } }
         }
     }
 }
