@@ -339,8 +339,8 @@ namespace ZalvoLio.BLL
 
         public string[] GetColField(DataTable dt, DataTable rowDt)
         {
-            string[] cols = new string[dt.Rows.Count - rowDt.Rows.Count - 4];
-            for (int i = rowDt.Rows.Count; i < rowDt.Rows.Count - 4; i++)
+            string[] cols = new string[dt.Columns.Count - rowDt.Rows.Count - 4];
+            for (int i = rowDt.Rows.Count; i < dt.Columns.Count - 4; i++)
             {
                 cols[i - rowDt.Rows.Count] = dt.Columns[i].ColumnName;
             }
@@ -351,7 +351,7 @@ namespace ZalvoLio.BLL
         {
             string[] cols = GetColField(dt, rowDt);
             int Collength = cols[0].Split('-').Length;
-            string[,] cols1 = new string[dt.Rows.Count - rowDt.Rows.Count - 3, Collength];
+            string[,] cols1 = new string[dt.Columns.Count - rowDt.Rows.Count - 3, Collength];
             //将一维的cols转化为cols1 二维数组
             string[] arry1 = null;
             for (int i = 0; i < cols.Length; i++)

@@ -325,6 +325,28 @@ namespace ZalvoLio.Tests
             Assert.Equal(20, _db.Executed[0].Parameters["@nPageSize "].Value);
         }
 
+        // ---- custom reports: the pivot column names split into header rows ----
+
+        [Fact]
+        public void A_pivot_report_s_column_names_are_split_into_header_cells()
+        {
+            // One row field, two pivot columns, then the four trailing columns the helper skips.
+            var report = new DataTable();
+            foreach (var c in new[] { "Dept", "2024-Q1", "2024-Q2", "_Sum", "_Count", "_ReportFlag", "_RowFlag" })
+                report.Columns.Add(c);
+            report.Rows.Add("A", "1", "2", "3", "2", "1", "0");
+            report.Rows.Add("B", "4", "5", "9", "2", "1", "0");
+            var rowFields = new DataTable();
+            rowFields.Columns.Add("displayname");
+            rowFields.Rows.Add("Dept");
+
+            string[,] header = new CustomReportConditonlManager().GetReportAllcols(report, rowFields);
+
+            Assert.Equal("2024", header[0, 0]);
+            Assert.Equal("Q1", header[0, 1]);
+            Assert.Equal("Q2", header[1, 1]);
+        }
+
         // ---- helpers ----
 
         private LoginUserInfo Login(string account, string password)
