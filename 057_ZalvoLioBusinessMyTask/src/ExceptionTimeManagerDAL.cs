@@ -307,7 +307,7 @@ namespace ZalvoLio.Business.MyTask
                     case FestivalType.Spring:      //春节
                         strHolidayDate = "2009-12-30";
                         break;
-                    case FestivalType.Labour:
+                    case FestivalType.DragonBoat:
                         strHolidayDate = "2009-5-5";
                         break;
                     case FestivalType.MiddleAutumn:

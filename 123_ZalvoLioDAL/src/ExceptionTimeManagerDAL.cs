@@ -177,13 +177,13 @@ namespace ZalvoLio.DAL
                 // them has no effect on the result.
                 switch (festival)
                 {
-                    case FestivalType.SpringFestival://春节
+                    case FestivalType.Spring://春节
                         dateStr = "2009-12-30";
                         break;
-                    case FestivalType.QingMing://清明节
+                    case FestivalType.DragonBoat://端午节
                         dateStr = "2009-5-5";
                         break;
-                    case FestivalType.MidAutumn://中秋节
+                    case FestivalType.MiddleAutumn://中秋节
                         dateStr = "2009-8-15";
                         break;
                 }

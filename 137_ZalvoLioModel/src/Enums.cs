@@ -1485,12 +1485,6 @@ namespace ZalvoLio.Model
         Spring = 0,
         DragonBoat = 1,
         MiddleAutumn = 2,
-        // 以下名称供 116/123 的业务与数据访问层使用（在上面的成员之后编号）
-        SpringFestival = 3,
-        QingMing = 4,
-        MidAutumn = 5,
-        // 以下名称供 057 的例外时间（劳动节）使用
-        Labour = 6,
     }
 
     public enum FieldAbstractDataType

@@ -347,6 +347,23 @@ namespace ZalvoLio.Tests
             Assert.Equal("Q2", header[1, 1]);
         }
 
+        // ---- holidays: the lunar date each festival is looked up by ----
+
+        [Fact]
+        public void Each_festival_is_looked_up_by_its_own_lunar_date()
+        {
+            var dal = new TestExceptionTimeManagerDAL(_db);
+            var myTaskDal = new TestMyTaskExceptionTimeManagerDAL(_db);
+            foreach (var festival in new[] { FestivalType.Spring, FestivalType.DragonBoat, FestivalType.MiddleAutumn })
+            {
+                dal.GetChineseFestivalDate(festival, 2024);
+                myTaskDal.GetChineseFestivalDate(festival, 2024);
+            }
+
+            Assert.Equal(new object[] { "2009-12-30", "2009-12-30", "2009-5-5", "2009-5-5", "2009-8-15", "2009-8-15" },
+                _db.Executed.ConvertAll(cmd => cmd.Parameters["@ComputeDate"].Value));
+        }
+
         // ---- helpers ----
 
         private LoginUserInfo Login(string account, string password)
@@ -503,6 +520,20 @@ namespace ZalvoLio.Tests
         {
             private readonly Database _db;
             public TestInterunitAnalyzeManageDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestExceptionTimeManagerDAL : ExceptionTimeManagerDAL
+        {
+            private readonly Database _db;
+            public TestExceptionTimeManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestMyTaskExceptionTimeManagerDAL : ZalvoLio.Business.MyTask.ExceptionTimeManagerDAL
+        {
+            private readonly Database _db;
+            public TestMyTaskExceptionTimeManagerDAL(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
         }
 
