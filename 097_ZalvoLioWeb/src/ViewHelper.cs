@@ -1631,7 +1631,7 @@ namespace ZalvoLio.Web
                     string url;
                     if (item.CRMAction)
                     {
-                        url = item.Action.StartsWith("/") ? item.Action : ("/" + item.Action);
+                        url = item.Action.StartsWith("/") ? item.Action.Substring(1, item.Action.Length - 1) : item.Action;
                     }
                     else
                     {

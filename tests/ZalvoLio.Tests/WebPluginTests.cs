@@ -105,6 +105,44 @@ namespace ZalvoLio.Tests
             HttpContext.Current = context;
         }
 
+        /// <summary>A plug-in whose menu is the given items, each shown.</summary>
+        private class MenuPlugin : IPlugin
+        {
+            public MenuPlugin(params PluginMenuItem[] menu) { Menu = menu.ToList(); }
+            public string Title { get { return "menu"; } }
+            public string Name { get { return "menu"; } }
+            public Version Version { get { return new Version(1, 0); } }
+            public string EntryControllerName { get { return "Plug_Menu"; } }
+            public string ProductTag { get { return "menu"; } }
+            public System.Collections.Generic.List<PluginMenuItem> Menu { get; private set; }
+            public IPluginValidate PluginValidate { get { return null; } }
+            public IPluginRegister PluginRegister { get { return null; } }
+            public System.Collections.Generic.List<PlugRequriedInfo> PlugRequriedInfo { get { return null; } }
+            public string PlugDescription { get { return ""; } }
+            public bool MenuVisible(bool isAdmin, string Identity, PluginMenuItem item) { return true; }
+            public string SQL { get { return ""; } }
+            public bool IsNeedRegister { get { return false; } }
+        }
+
+        [Fact]
+        public void ATopLevelCrmActionMenuItemOpensTheCrmPageAsInASubmenu()
+        {
+            SignIn();
+            try
+            {
+                var top = new PluginMenuItem { Caption = "List", Action = "/Customer/List", CRMAction = true, Shape = MenuShape.Item };
+                var sub = new PluginMenuItem { Caption = "Menu", Shape = MenuShape.Item, SubMenu = new System.Collections.Generic.List<PluginMenuItem>
+                    { new PluginMenuItem { Caption = "List", Action = "/Customer/List", CRMAction = true } } };
+                var menus = ZalvoLio.Web.ViewHelper.MakePlugMenu(new MenuPlugin(top, sub));
+                Assert.Equal("~/Customer/List/", menus[0].MenuScript);
+                Assert.Equal("~/Customer/List/", menus[1].SubMenu.Single().MenuScript);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+
         [Fact]
         public void PublicPoolMoveToPoolReachesTheDatabase()
         {
