@@ -702,7 +702,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
                         IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
-                        TableName = "CRM_ActivityClassification1",
+                        TableName = "CRM_ActivityClassification2",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;
@@ -713,7 +713,7 @@ namespace ZalvoLio.PubBusiness.Dict
                         NameField = "Name",
                         OrderIndexField = "SortOrder",
                         IDFieldDataType = DynamicEnumIDFieldDataType.AutoIncreaseID,
-                        TableName = "CRM_ActivityClassification2",
+                        TableName = "CRM_ActivityClassification1",
                         OrderByString = "Order By SortOrder Asc,ID Desc"
                     };
                     break;

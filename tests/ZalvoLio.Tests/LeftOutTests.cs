@@ -52,6 +52,17 @@ namespace ZalvoLio.Tests
             Assert.Equal("MyOwnList", asked);
         }
 
+        [Theory]
+        [InlineData(EnumType.ActivityClassification1, "CRM_ActivityClassification1")]
+        [InlineData(EnumType.ActivityClassification2, "CRM_ActivityClassification2")]
+        public void Each_activity_classification_list_is_kept_in_its_own_table(EnumType type, string table)
+        {
+            var manager = new EnumManager(type, User());
+            var info = (DynamicEnumDatabaseInfo)typeof(EnumManager).GetMethod("SelectEnumDatabaseInfo", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(manager, new object[] { "E0000012345", true });
+            Assert.Equal(table, info.TableName);
+        }
+
         [Fact]
         public void The_advanced_query_offers_male_and_female_for_a_contact_s_sex()
         {
