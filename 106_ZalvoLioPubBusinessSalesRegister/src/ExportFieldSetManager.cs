@@ -25,11 +25,11 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
             
             if (pType == GraspProductType.HH )
             {
-                return GetV3Fields();
+                return GetHHFields();
             }
             if (pType == GraspProductType.V3)
             {
-                return GetHHFields();
+                return GetV3Fields();
             }
             if (pType == GraspProductType.CMIT)
             {

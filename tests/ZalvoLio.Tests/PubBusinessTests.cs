@@ -17,7 +17,8 @@ namespace ZalvoLio.Tests
     /// <summary>
     /// Rules of the public business parts that jobs rest on: live IM delivery (048), the
     /// nearby-object distance (062), field data types and SMS templates (077/048), annex preview
-    /// formats, and the week labels the widgets show.
+    /// formats, the fields the sales-register export offers each ERP (106), and the week labels the
+    /// widgets show.
     /// </summary>
     public class PubBusinessTests
     {
@@ -84,6 +85,15 @@ namespace ZalvoLio.Tests
         public void Template_field_show_types_map_to_their_data_types(FormFieldShowType showType, FieldAbstractDataType expected)
         {
             Assert.Equal(expected, TemplateFieldManager.GetDataTypeByFormFieldType(showType));
+        }
+
+        [Theory]
+        [InlineData(GraspProductType.V3, "Tel,GoodsNumber,PackWay,WayBillcode,Explain,Comment,ReachDate")]
+        [InlineData(GraspProductType.HH, "Date,Summary,comment")]
+        public void The_sales_register_export_offers_each_erp_its_own_fields(GraspProductType type, string fields)
+        {
+            var list = new ZalvoLio.PubBusiness.SalesRegisterDataExport.ExportFieldSetManager().GetErpFields(type);
+            Assert.Equal(fields, string.Join(",", list.Select(f => f.Value)));
         }
 
         [Fact]
