@@ -1169,10 +1169,10 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 // Looking up the product by full name throws when it is missing, which happens
                 // after the head row has already been inserted.
                 detail.PtypeId = GetPtypeIdByPname(dr["Name"].ToString());
-                // Each detail row takes the bill totals for quantity and amount rather than values
-                // from its own commodity row.
-                detail.Qty = bill.TotalQty;
-                detail.Sum = bill.TotalMoney;
+                // Each detail row takes its own commodity row's quantity and discounted amount, the
+                // values the bill totals add up.
+                detail.Qty = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Amount"].ToString()) ? "0" : dr["Amount"]);
+                detail.Sum = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["DiscountSumPrice"].ToString()) ? "0" : dr["DiscountSumPrice"]);
                 detail.Discount = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Discount"].ToString()) ? "1" : dr["Discount"]);//折扣率
                 detail.DiscountPrice = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["DiscountSumPrice"].ToString()) ? "0" : dr["DiscountSumPrice"]);//折扣金额
                 detail.Total = detail.Sum;
@@ -1233,8 +1233,8 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 detail.BillNumberId = bill.BillNumberId;//单据Id
                 detail.Price = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Price"].ToString()) ? "0" : dr["Price"]);
                 detail.PtypeId = GetPtypeIdByPname(dr["Name"].ToString());
-                detail.Qty = bill.TotalQty;
-                detail.Sum = bill.TotalMoney;
+                detail.Qty = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Amount"].ToString()) ? "0" : dr["Amount"]);
+                detail.Sum = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["DiscountSumPrice"].ToString()) ? "0" : dr["DiscountSumPrice"]);
                 detail.Discount = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Discount"].ToString()) ? "1" : dr["Discount"]);//折扣率
                 detail.DiscountPrice = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["DiscountSumPrice"].ToString()) ? "0" : dr["DiscountSumPrice"]);//折扣金额
                 detail.Total = detail.Sum;
@@ -1630,8 +1630,8 @@ namespace ZalvoLio.PubBusiness.SalesRegisterDataExport
                 detail.BillNumberId = bill.BillNumberId;//单据Id
                 detail.Price = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Price"].ToString()) ? "0" : dr["Price"]);//产品单价
                 detail.PtypeId = GetPtypeIdByPname(dr["Name"].ToString());
-                detail.Qty = bill.TotalQty;//产品数量
-                detail.Sum = bill.TotalMoney;//总金额
+                detail.Qty = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Amount"].ToString()) ? "0" : dr["Amount"]);//产品数量
+                detail.Sum = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["DiscountSumPrice"].ToString()) ? "0" : dr["DiscountSumPrice"]);//金额
                 detail.Discount = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["Discount"].ToString()) ? "1" : dr["Discount"]);//折扣率
                 detail.DiscountPrice = Convert.ToDecimal(string.IsNullOrWhiteSpace(dr["DiscountSumPrice"].ToString()) ? "0" : dr["DiscountSumPrice"]);//折扣金额
                 detail.Total = detail.Sum;//总金额
