@@ -115,20 +115,20 @@ namespace ZalvoLio.Frame.Config
 		public static bool TestDBConnect(string connStr)
 		{
 			bool IsSuccess = false;
-			using(SqlConnection conn = new SqlConnection(connStr))
+			try
 			{
-				try
+				using(SqlConnection conn = new SqlConnection(connStr))
 				{
 					conn.Open();
 					conn.Close();
 					IsSuccess = true;
 				}
-				catch
-				{
-					// Any failure to open, whatever its cause, is reported only as false. The
-					// using block still disposes the connection.
-					return false;
-				}
+			}
+			catch
+			{
+				// A malformed connection string or any failure to open, whatever its cause, is
+				// reported only as false. The using block still disposes the connection.
+				return false;
 			}
 			return IsSuccess;
 		}

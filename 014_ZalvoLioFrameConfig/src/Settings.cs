@@ -102,16 +102,16 @@ namespace ZalvoLio.Frame.Config
         public bool TestDBConnect(string connStr)
         {
             bool flag = false;
-            using (System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(connStr))
+            try
             {
-                try
+                using (System.Data.SqlClient.SqlConnection conn = new System.Data.SqlClient.SqlConnection(connStr))
                 {
                     conn.Open();
                     conn.Close();
                     flag = true;
                 }
-                catch { flag = false; }
             }
+            catch { flag = false; }
             return flag;
         }
     }

@@ -62,16 +62,16 @@ namespace PackTool
         public static bool TestDBConnect(string connStr)
         {
             bool bok = false;
-            using (DbConnection conn = new SqlConnection(connStr))
+            try
             {
-                try
+                using (DbConnection conn = new SqlConnection(connStr))
                 {
                     conn.Open();
                     conn.Close();
                     bok = true;
                 }
-                catch { return false; }
             }
+            catch { return false; }
             return bok;
         }
 

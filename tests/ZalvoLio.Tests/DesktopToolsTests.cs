@@ -191,6 +191,17 @@ namespace ZalvoLio.Tests
                 PackTool.Utility.GetConnStrForNet("db1", "crm", "sa", "pw"));
         }
 
+        /// <summary>A connection string that does not parse fails the connection test like one that does not open.</summary>
+        [Fact]
+        public void ConnectionTest_OfAMalformedConnectionString_IsFalse()
+        {
+            // PackTool puts the user name in as given, so a ';' in it leaves a keyword with no value.
+            string malformed = PackTool.Utility.GetConnStrForNet("127.0.0.1", "crm", "sa;x", "");
+            Assert.False(PackTool.Utility.TestDBConnect(malformed));
+            Assert.False(DbConfig.TestDBConnect(malformed));
+            Assert.False(new DBConfigInfo().TestDBConnect(malformed));
+        }
+
         /// <summary>With no dongle the dog check reads nothing: it reports that no dongle was found.</summary>
         [Fact]
         public void DogCheck_WithoutDongle_FindsNoKey()
