@@ -97,11 +97,10 @@ namespace ZalvoLio.WeiXinWeb
                                 // The PackageId is written back as the acknowledgement of the
                                 // callback.
                                 Response.Write(message.PackageId);
-                                // Response.End throws, so as written the PushMessage call after it
-                                // is not reached.
-                                Response.End();
                                 //异步消息处理
+                                // Queued before Response.End, which throws and ends the request.
                                 CRMWeiXinWeiXinIMMessagHandler.Instance.PushMessage(message);
+                                Response.End();
                             }
                             #endregion
                         }
