@@ -41,6 +41,7 @@ namespace ZalvoLio.Plugin.HelpMeManage
         private HelpMeManager()
         {
             this.DAL = new HelpMeManagerDAL();
+            this._logger = new CrmLogger();
             HelpMeSettingInfo info = this.GetSetting();
             this.m_authCode = info.AuthCode;
             this.m_vendorId = info.VendorId;
