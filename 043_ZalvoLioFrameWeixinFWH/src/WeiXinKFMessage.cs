@@ -36,8 +36,7 @@ namespace ZalvoLio.Frame.WeixinFWH
     public class WeixinKFImageMessage : WeixinKFMessage
     {
         /// <summary>
-        /// The image payload property is named Image, not image, so its JSON key follows that
-        /// casing unless the serializer settings change it.
+        /// The "image" payload goes in the image property.
         /// </summary>
         public WeixinKFImageMessage()
         { this.msgtype = "image"; }
@@ -45,7 +44,7 @@ namespace ZalvoLio.Frame.WeixinFWH
         /// <summary>
         /// 图片
         /// </summary>
-        public Mediaid Image { get; set; }
+        public Mediaid image { get; set; }
     }
     /// <summary>
     /// 客服账号

@@ -119,6 +119,21 @@ namespace ZalvoLio.Tests
             Assert.Equal(1234567890123456L, message.MsgId);
         }
 
+        /// <summary>
+        /// A service-account customer-service image message is written as SenKFMessage writes it,
+        /// with its media id under the key its msgtype names.
+        /// </summary>
+        [Fact]
+        public void KfImageMessage_CarriesItsMediaUnderImage()
+        {
+            // Read from the documented body (names matched in any case), then written back.
+            var message = Newtonsoft.Json.JsonConvert.DeserializeObject<Fwh.WeixinKFImageMessage>("{\"touser\":\"oUser\",\"image\":{\"media_id\":\"M1\"}}");
+            string json = Newtonsoft.Json.JsonConvert.SerializeObject(message, new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore });
+
+            Assert.Contains("\"msgtype\":\"image\"", json);
+            Assert.Contains("\"image\":{\"media_id\":\"M1\"}", json);
+        }
+
         private class FixedTokenReader : IWeiXinAccessTokenReader
         {
             public string GetWeiXinAccessToken(string Key) { return "token"; }
