@@ -174,15 +174,12 @@ namespace ZalvoLio.Frame.WeixinFWH
         /// <returns></returns>
         public static WeiXinErrResult ChangeUserGroup(string accesstoken, string openid, int togroupid)
         {
-            // openid and to_groupid are sent nested inside a group object, as the anonymous type
-            // declares.
+            // openid and to_groupid are sent at the top level of the body, not inside a group
+            // object.
             var data = new
             {
-                group = new
-                {
-                    openid = openid,
-                    to_groupid = togroupid
-                }
+                openid = openid,
+                to_groupid = togroupid
             };
             JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
@@ -208,11 +205,8 @@ namespace ZalvoLio.Frame.WeixinFWH
             // openid_list from the body entirely, while an empty list is sent as [].
             var data = new
             {
-                group = new
-                {
-                    @openid_list = openids,
-                    @to_groupid = togroupid
-                }
+                @openid_list = openids,
+                @to_groupid = togroupid
             };
             JsonSerializerSettings setting = new JsonSerializerSettings();
             //忽略空值
