@@ -166,4 +166,26 @@ namespace ZalvoLio.Tests
             Assert.Equal(0, count(second, "window['d1']"));
         }
     }
+
+    /// <summary>
+    /// The application's virtual path, set as the test assembly loads: the host makes its virtual path
+    /// provider (which the layouts' page lookup reads) once, when HostingEnvironment is first used, and
+    /// only if this is already set, whichever test comes first.
+    /// </summary>
+    internal static class ApplicationVirtualPath
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Set()
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>Marks a module initializer (the attribute that .NET Framework 4.8 lacks).</summary>
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
 }
