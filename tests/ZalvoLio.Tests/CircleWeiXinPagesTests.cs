@@ -172,7 +172,6 @@ namespace ZalvoLio.Tests
                 routeData.Values["action"] = "PhoneValidate";
                 var writer = new StringWriter();
                 // At the application path "/" that ResourceRef reads (as WeiXinLayoutTests hands it).
-                AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ResourceRef)
                     .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
                 var http = new HttpContext(new WidgetLayoutTests.Worker());

@@ -35,7 +35,6 @@ namespace ZalvoLio.Tests
         {
             // the application's paths, as the host sets them (the configuration reads them)
             AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
             // the online-user cache is made outside a request, as at the application's start
             HttpContext.Current = null;
             var cache = (ObjectCache)typeof(OnlineUserManager).GetProperty("_onlineusercache", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(OnlineUserManager.Instance);

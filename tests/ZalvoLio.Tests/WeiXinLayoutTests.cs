@@ -38,7 +38,6 @@ namespace ZalvoLio.Tests
                 var routeData = new RouteData();
                 routeData.Values["controller"] = "WeiXinApp_InterunitCircleInSide";
                 // A request as the host hands it (WidgetLayoutTests' worker), at the application path "/" that ResourceRef reads.
-                AppDomain.CurrentDomain.SetData(".appVPath", "/");
                 ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ZalvoLio.Common.Web.ResourceRef)
                     .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
                 var http = new HttpContext(new WidgetLayoutTests.Worker());

@@ -116,8 +116,6 @@ namespace ZalvoLio.Tests
         private static string Render(Pages pages, Action during = null)
         {
             const string viewPath = "~/Views/PublicPool/PublicPoolLogIndex.cshtml";
-            // The application's virtual path, as the host gives it (MapPath resolves "~/" under it).
-            AppDomain.CurrentDomain.SetData(".appVPath", "/");
             // The site's virtual path that ResourceRef reads once from Web.config (RouterMapToVirtualModel false: the
             // application path "/"); the test host has no web configuration.
             ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ZalvoLio.Common.Web.ResourceRef)
