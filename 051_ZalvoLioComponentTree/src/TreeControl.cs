@@ -156,7 +156,7 @@ namespace ZalvoLio.Component.Tree
 				// tree on the page routes node requests through this control's server method.
 				ajaxDelScript.Append("var "  + this.ClientID + " = function(){TreeListControl.prototype.getTreeNode=this.getTreeNode.bind(this);};");
 				ajaxDelScript.Append(this.ClientID + ".prototype ={getTreeNode:function(UserID,TreeID,Flag,NodeID,NodeKey,ObjectID,ObjectType){"+
-					m_AjaxCall +"(UserID,TreeID,Flag,NodeID,NodeKey,ObjectID,ObjectType,__treecallback);}}");
+					m_AjaxCall +"(UserID,TreeID,Flag,ObjectID,ObjectType,NodeID,NodeKey,__treecallback);}}");
 				ajaxDelScript.Append("</script>");
 				Page.ClientScript.RegisterClientScriptBlock(typeof(TreeControl), this.ClientID + "_Ajax", ajaxDelScript.ToString());				
 				// The instance is created as a startup script so the class from the script block

@@ -145,6 +145,31 @@ namespace ZalvoLio.Tests
             Assert.Equal(new[] { 2L }, result.Item2);
         }
 
+        private class TreePage : System.Web.UI.Page
+        {
+            protected override void FrameworkInitialize()
+            {
+                AppRelativeVirtualPath = "~/t.aspx";
+                var tree = new ZalvoLio.Component.Tree.TreeControl { ID = "t" };
+                tree.onClientGetNode += GetNode;
+                var form = new System.Web.UI.HtmlControls.HtmlForm();
+                form.Controls.Add(tree);
+                Controls.Add(form);
+            }
+
+            [ZalvoLio.Frame.AjaxPro.AjaxMethod]
+            public ZalvoLio.Component.Tree.Node GetNode(string userID, string TreeID, string Flag, string ObjectID, string ObjectType, string NodeID, string NodeKey) { return null; }
+        }
+
+        [Fact]
+        public void TreeChildNodeRequest_PassesTheArgumentsInTheServerHandlersOrder()
+        {
+            var html = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("t.aspx", "http://localhost/t.aspx", ""), new System.Web.HttpResponse(html));
+            new TreePage().ProcessRequest(System.Web.HttpContext.Current);
+            Assert.Contains(".GetNode(UserID,TreeID,Flag,ObjectID,ObjectType,NodeID,NodeKey,__treecallback)", html.ToString());
+        }
+
         private class CountingTask : ISchedulerTask
         {
             public int Runs;
