@@ -317,13 +317,12 @@ namespace ZalvoLio.Web.Controllers
                 {
                     A8DataManager erpManager = new A8DataManager();
                     erpDataQuery = erpManager;
+                    interunitID = erpManager.GetInterunitTypeIdByName(interunitName);
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
                     decimal zeroTotal;
 
-                    // This branch passes interunitID as it stands, because no name lookup is done
-                    // for this back-end.
                     DataTable dt = erpDataQuery.GetErpVerificationOfAccount(interunitID, sDate, eDate, out zeroTotal);
                     if (dt.Rows.Count > 0)
                     {
@@ -365,6 +364,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     RENMETRADataManager erpManager = new RENMETRADataManager(CurrentUserInfo);
                     erpDataQuery = erpManager;
+                    interunitID = erpManager.GetInterunitTypeIdByName(interunitName);
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
@@ -424,6 +424,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     HHDataManager erpManager = new HHDataManager(CurrentUserInfo);
                     erpDataQuery = erpManager;
+                    interunitID = erpManager.GetInterunitTypeIdByName(interunitName);
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
@@ -524,6 +525,7 @@ namespace ZalvoLio.Web.Controllers
                 {
                     GMDataManager erpManager = new GMDataManager(CurrentUserInfo);
                     erpDataQuery = erpManager;
+                    interunitID = erpManager.GetInterunitTypeIdByName(interunitName);
 
                     List<VerificationOfAccount> model = new List<VerificationOfAccount>();
 
