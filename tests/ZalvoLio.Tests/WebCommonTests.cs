@@ -131,6 +131,12 @@ namespace ZalvoLio.Tests
             AtTheDatabase(WebOfficeTests.JsonError(_c.RemoveComment(CrmBizObjectType.Service, "12")));
         }
 
+        [Fact]
+        public void Removing_a_contract_record_comment_goes_to_the_database()
+        {
+            AtTheDatabase(WebOfficeTests.JsonError(_c.RemoveComment(CrmBizObjectType.ContractRecord, "12")));
+        }
+
         // ---- rules ----
 
         [Fact]

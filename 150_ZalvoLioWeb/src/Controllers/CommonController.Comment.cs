@@ -403,6 +403,9 @@ namespace ZalvoLio.Web.Controllers
                     case CrmBizObjectType.ContractSale://销售合同批注
                         new ContractManager().RemoveComment(Int32.Parse(typeID));
                         break;
+                    case CrmBizObjectType.ContractRecord:
+                        ZalvoLio.PubBusiness.Comment.CommentManager.Instance.Remove(CrmBizObjectType.ContractRecord, new List<long> { Int64.Parse(typeID) });
+                        break;
                     case CrmBizObjectType.Fimexpense://财务管理-费用合同批注
                         new FeeManager().RemoveComment(Int32.Parse(typeID));
                         break;
