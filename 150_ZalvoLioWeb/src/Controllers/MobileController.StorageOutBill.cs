@@ -52,11 +52,11 @@ namespace ZalvoLio.Web.Controllers
                 }
                 //如果库单上是当前用户，那也有签收权限
                 ViewBag.isSign = true;
-                // Same rule as approval: only an explicit false falls back to the Audit bit,
+                // Same rule as approval: only an explicit false falls back to the SignPerson bit,
                 // and a missing value leaves signing allowed.
                 if (ViewBag.IsSignPerson == false)
                 {
-                    ViewBag.isSign = ViewBag.isSign && ((opRight & OperationRightType.Audit) == OperationRightType.Audit);
+                    ViewBag.isSign = ViewBag.isSign && ((opRight & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 }
                 #endregion
 
