@@ -35,10 +35,10 @@ namespace ZalvoLio.Web.Controllers
                 //页面查看权限判断
                 ViewBag.Edit = ((right & OperationRightType.EditAll) == OperationRightType.EditAll && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
                 ViewBag.Delete = ((right & OperationRightType.DelAll) == OperationRightType.DelAll && isCreatorOrHandPerson) || CurrentUserInfo.IsAdmin;
-                // Review and sign need all three conditions: the bill is not in CheckBefore, the
+                // Review and sign need all three conditions: the bill is not in CheckFailure, the
                 // user holds that role, and the record right includes the matching bit.
-                ViewBag.isCheck = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsCheckor && ((right & OperationRightType.Audit) == OperationRightType.Audit);
-                ViewBag.isSign = !(maintenBill.CheckState == CheckStateType.CheckBefore) && ViewBag.IsSignPerson && ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);
+                ViewBag.isCheck = !(maintenBill.CheckState == CheckStateType.CheckFailure) && ViewBag.IsCheckor && ((right & OperationRightType.Audit) == OperationRightType.Audit);
+                ViewBag.isSign = !(maintenBill.CheckState == CheckStateType.CheckFailure) && ViewBag.IsSignPerson && ((right & OperationRightType.SignPerson) == OperationRightType.SignPerson);
                 ViewBag.CacnelRight = rightManager.HasOperationRight(RightModuleSpecialType.CarMaintainCancel) || CurrentUserInfo.IsAdmin;
                 // isEnd is true while the bill is neither Completed nor Cancel, so it gates edit and
                 // return to bills that are still open.
