@@ -88,9 +88,9 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.CarManage = rManager.GetSpecialRight(RightModuleSpecialType.CarManage) == SpecialRightType.HasRight;
 
                 OperationRightType cstype = rManager.GetOperationRight(RightModuleOpType.CarApplyOper, "");
-                // Adding a car application is allowed only when the right includes the Delete
+                // Adding a car application is allowed only when the right includes the Add
                 // flag.
-                ViewBag.CarApplyAdd = ((cstype & OperationRightType.DelAll) == OperationRightType.DelAll);
+                ViewBag.CarApplyAdd = ((cstype & OperationRightType.Add) == OperationRightType.Add);
 
                 DateTime selectDt;
                 // All three of year, month and week must be given; if any is missing the current
