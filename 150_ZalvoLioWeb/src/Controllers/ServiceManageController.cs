@@ -39,7 +39,7 @@ namespace ZalvoLio.Web.Controllers
                 dt.Columns.Add("Url", typeof(string));
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    dt.Rows[i]["Url"] = "ServiceIndex/?typeId=" + dt.Rows[i]["TypeID"];
+                    dt.Rows[i]["Url"] = "ServiceIndex/?styleID=" + dt.Rows[i]["TypeID"];
                 }
                 ViewBag.ds = ConvertDataTableToJsonTreeData(dt, new CrmBaseController.DataTableToJsonTreeOption()
                    {
