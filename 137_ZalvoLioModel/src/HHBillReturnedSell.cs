@@ -150,11 +150,11 @@ namespace ZalvoLio.Model
                 {
                     Price = (decimal)price0;
                 }
-                // The Taxprice property is filled from the "taxrate" column.
-                decimal? taxrate0 = reader.ReadDecimal("taxrate");
-                if (taxrate0 != null)
+                // The Taxprice property is filled from the "HanTaxPrice" column, like HanTaxPrice.
+                decimal? taxprice0 = reader.ReadDecimal("HanTaxPrice");
+                if (taxprice0 != null)
                 {
-                    Taxprice = (decimal) taxrate0;
+                    Taxprice = (decimal) taxprice0;
                 }
                 decimal? taxtotal0 = reader.ReadDecimal("taxtotal");
                 if (taxtotal0 != null)

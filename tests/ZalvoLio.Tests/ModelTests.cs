@@ -196,6 +196,12 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void ReturnedSellLine_TaxPriceIsThePriceNotTheRate()
+        {
+            Assert.Equal(11.7m, new HHBillReturnedSell(Row("HanTaxPrice", 11.7m, "taxrate", 17m)).Taxprice);
+        }
+
+        [Fact]
         public void Fee_WithAnEmptySum_LoadsWithoutAmount()
         {
             Assert.Null(new FeeInfo(Row("TypeID", "F1", "Status", "Signed", "Sum", DBNull.Value)).Amount);
