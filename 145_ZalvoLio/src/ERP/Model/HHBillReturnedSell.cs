@@ -144,8 +144,8 @@ namespace ZalvoLio.ERP.Model
                 {
                     this.Price = Price.Value;
                 }
-                // Taxprice is filled from the "taxrate" column, not from a tax price column.
-                decimal? Taxprice = reader.ReadDecimal("taxrate");
+                // Taxprice is filled from the "HanTaxPrice" column, like HanTaxPrice above.
+                decimal? Taxprice = reader.ReadDecimal("HanTaxPrice");
                 if (Taxprice.HasValue)
                 {
                     this.Taxprice = Taxprice.Value;
