@@ -33,7 +33,7 @@ namespace ZalvoLio.Model
                 string regexstr = @"\[RESLINK\:(.+?)?\|(\d+)?\|(\d+)?(\|(.+?)?)*\]";
                 if (!string.IsNullOrWhiteSpace(message))
                 {
-                    message.Replace("\r\n", "<br />");
+                    message = message.Replace("\r\n", "<br />");
                     // The substring check is case-sensitive, but the regex below ignores case. A
                     // lowercase "[reslink:" therefore takes the plain-text branch.
                     if (message.IndexOf("[RESLINK:") != -1)
@@ -60,7 +60,7 @@ namespace ZalvoLio.Model
                     }
                     else
                     {
-                        // Messages without a link marker are returned as is, with Type still "-1".
+                        // Messages without a link marker keep their text, line breaks aside, with Type still "-1".
                         obj.Content = message;
                     }
                 }

@@ -168,6 +168,12 @@ namespace ZalvoLio.Tests
             Assert.Equal("see 『[RESLINK:Order|12|3]』 and ", obj.Content);
         }
 
+        [Fact]
+        public void Message_WithALineBreak_ShowsItAsAnHtmlBreak()
+        {
+            Assert.Equal("a<br />b", new MessageHelper().FormatMessage("a\r\nb").Content);
+        }
+
         private static DataRow Row(params object[] columnsAndValues)
         {
             var table = new DataTable();
