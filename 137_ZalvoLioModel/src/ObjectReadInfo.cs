@@ -59,8 +59,9 @@ namespace ZalvoLio.Model
                 EmployeeTypeID=reader.ReadString("EmployeeTypeID");
                 EmployeeName = reader.ReadString("EmployeeName");
                 CrmBizObjectType tmpCObject;
-                // An unknown or empty CObject text leaves CObject null rather than throwing.
-                if (Enum.TryParse<CrmBizObjectType>(reader.ReadString("CObject"), out tmpCObject))
+                // An unknown or empty CObject text leaves CObject null rather than throwing. Case
+                // is ignored, so the forum's stored 'bbs' gives Bbs.
+                if (Enum.TryParse<CrmBizObjectType>(reader.ReadString("CObject"), true, out tmpCObject))
                 {
                     CObject = tmpCObject;
                 }

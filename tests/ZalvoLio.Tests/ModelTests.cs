@@ -208,6 +208,13 @@ namespace ZalvoLio.Tests
         }
 
         [Fact]
+        public void ForumVoteRecord_KeepsItsStoredObjectType()
+        {
+            // 111's vote list selects 'bbs' as CObject.
+            Assert.Equal(CrmBizObjectType.Bbs, new ObjectReadInfo(Row("ID", 1, "CObject", "bbs")).CObject);
+        }
+
+        [Fact]
         public void Fee_WithAnEmptySum_LoadsWithoutAmount()
         {
             Assert.Null(new FeeInfo(Row("TypeID", "F1", "Status", "Signed", "Sum", DBNull.Value)).Amount);
