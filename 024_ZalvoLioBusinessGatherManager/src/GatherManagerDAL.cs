@@ -488,11 +488,11 @@ namespace ZalvoLio.Business.GatherManager
         /// </summary>
         public void UpdateSaleRegisterMoney(GatherType gatherType, int Id,string typeId, decimal money)
         {
-            // For a sale, the receipt is marked audited and the sale is credited. The join
-            // condition b.flag<>1 leaves out receipts with flag 1, and also those whose flag is
-            // NULL, because a comparison with NULL is not true.
+            // For a sale, the receipt is marked audited and the sale is credited. The join takes
+            // this receipt alone (b.ID=@ID); b.flag<>1 leaves it out when its flag is 1, and also
+            // when its flag is NULL, because a comparison with NULL is not true.
             string sql = @"Update CRM_Gather set IsAudit=1 WHERE ID = @ID;
-                              Update CRM_SalesRegister set payMoney=isnull(payMoney,0)+@money,armoney=armoney-@money   from CRM_SalesRegister  a INNER JOIN CRM_Gather b ON a.typeId=b.cosaleregistertypeId where TypeID=@TypeID and b.flag<>1";
+                              Update CRM_SalesRegister set payMoney=isnull(payMoney,0)+@money,armoney=armoney-@money   from CRM_SalesRegister  a INNER JOIN CRM_Gather b ON a.typeId=b.cosaleregistertypeId where TypeID=@TypeID and b.ID=@ID and b.flag<>1";
             // For a contract, this text replaces the whole script and is the only statement that
             // runs. @ID is still bound but is not referenced.
             if (gatherType == GatherType.Contract)

@@ -270,6 +270,22 @@ namespace ZalvoLio.Tests
             Assert.Empty(user.Config.ViewRight);
         }
 
+        private class TestGatherDal : ZalvoLio.Business.GatherManager.GatherManagerDAL
+        {
+            private readonly Database _db;
+            public TestGatherDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void An_audited_receipt_credits_its_sale_by_its_own_flag_alone()
+        {
+            var db = new DalBllTests.FakeDatabase();
+            new TestGatherDal(db).UpdateSaleRegisterMoney(GatherType.SalesRecord, 5, "S1", 100m);
+            // the join must take receipt 5 itself, not any other receipt of the same sale
+            Assert.Contains("b.ID=@ID and b.flag<>1", db.Executed[0].CommandText);
+        }
+
         private class TestTreeDal : ZalvoLio.PubBusiness.TreeManage.TreeCommonManagerDAL
         {
             private readonly Database _db;
