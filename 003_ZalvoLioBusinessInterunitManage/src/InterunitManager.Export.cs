@@ -145,9 +145,9 @@ namespace ZalvoLio.Business.InterunitManage
                         allcustmize.TryGetValue(info.TypeID, out custmize);
                     }
                     // A record gets a single row when it has no contacts or contacts are not
-                    // exported; otherwise it gets one row per contact, with the record's own
-                    // columns repeated on each row.
-                    if (list.Count == 0 || !exprotcontact)
+                    // exported (or no contact column is chosen); otherwise it gets one row per
+                    // contact, with the record's own columns repeated on each row.
+                    if (list.Count == 0 || !exprotcontact || LinkManColumnsNameList == null)
                     {
                         Type t = info.GetType();
                         DataRow dr = dt.NewRow();

@@ -1289,7 +1289,7 @@ namespace ZalvoLio.BLL
                     InterunitInfo intInfo = GetInterunitInfo(tId);
                     //联系人信息
                     List<LinkManInfo> linkManInfo = linkManMan.GetLinkManList(tId).List;
-                    if (linkManInfo.Count == 0 || !exprotcontact)
+                    if (linkManInfo.Count == 0 || !exprotcontact || ContactList == null)
                     {
                         Type t = intInfo.GetType();
                         DataRow dr = Res.NewRow();
