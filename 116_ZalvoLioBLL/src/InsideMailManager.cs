@@ -131,8 +131,8 @@ namespace ZalvoLio.BLL
                                     v.CoObjectTypeID = lstMailID[i];
                                     v.CreatorTypeID = base.CurrentUserInfo.TypeID;
                                 }
+                                annexDal.Insert(lstAnnex);
                             }
-                            annexDal.Insert(lstAnnex);
                         }
                     }
 

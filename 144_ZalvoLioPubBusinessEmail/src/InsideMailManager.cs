@@ -129,8 +129,8 @@ namespace ZalvoLio.PubBusiness.Email
                                 avatarItem.CoObjectTypeID = insertMailIDLst[i];
                                 avatarItem.CreatorTypeID = CurrentUserInfo.TypeID;
                             }
+                            dal.Insert(transDownAnnos);
                         }
-                        dal.Insert(transDownAnnos);
                     }
                 }
                 if (listAvatar != null && listAvatar.Count > 0)
