@@ -127,7 +127,7 @@ namespace ZalvoLio.PubBusiness.Email
         /// <returns></returns>
         private bool NameIsExist(string name, int? oldID)
         {
-            return new MailAddressBookManagerDAL().SelectNameCount(name, oldID) > 0;
+            return new MailAddressBookManagerDAL().SelectNameCount(name, oldID, CurrentUserInfo.TypeID) > 0;
         }
     }
 }

@@ -188,18 +188,20 @@ namespace ZalvoLio.PubBusiness.Email
         /// </summary>
         /// <param name="name"></param>
         /// <param name="oldID"></param>
+        /// <param name="usertypeid"></param>
         /// <returns></returns>
-        public int SelectNameCount(string name, int? oldID)
+        public int SelectNameCount(string name, int? oldID, string usertypeid)
         {
             string sql =
                 oldID != null ?
-                "select count(0) from CRM_ExMailAddresslist where MailName =@name And Id<>@oldID" :
-                "select count(0) from CRM_ExMailAddresslist where MailName =@name";
+                "select count(0) from CRM_ExMailAddresslist where MailName =@name And EmployeeTypeID=@usertypeid And Id<>@oldID" :
+                "select count(0) from CRM_ExMailAddresslist where MailName =@name And EmployeeTypeID=@usertypeid";
             try
             {
                 using (DbCommand cmd = DbInstance.GetSqlStringCommand(sql))
                 {
                     DbInstance.AddInParameter(cmd, "name", DbType.String, name);
+                    DbInstance.AddInParameter(cmd, "usertypeid", DbType.String, usertypeid);
                     if (oldID != null)
                     {
                         DbInstance.AddInParameter(cmd, "oldID", DbType.Int32, oldID);

@@ -286,6 +286,22 @@ namespace ZalvoLio.Tests
             Assert.Contains("b.ID=@ID and b.flag<>1", db.Executed[0].CommandText);
         }
 
+        private class TestMailBookDal : ZalvoLio.PubBusiness.Email.MailAddressBookManagerDAL
+        {
+            private readonly Database _db;
+            public TestMailBookDal(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        [Fact]
+        public void A_mail_address_book_name_is_checked_in_the_users_own_book_only()
+        {
+            var db = new DalBllTests.FakeDatabase();
+            new TestMailBookDal(db).SelectNameCount("Zhang", null, "E2");
+            Assert.Contains("EmployeeTypeID=@usertypeid", db.Executed[0].CommandText);
+            Assert.Equal("E2", db.Executed[0].Parameters["@usertypeid"].Value);
+        }
+
         private class TestTreeDal : ZalvoLio.PubBusiness.TreeManage.TreeCommonManagerDAL
         {
             private readonly Database _db;
