@@ -108,7 +108,7 @@ namespace ZalvoLio.BLL
             {
                 List<string> receiverMailIDLst;
                 List<string> receiverLst;
-                List<string> lstMailID = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().InsertInsideMail(item, out receiverMailIDLst, out receiverLst);
+                List<string> lstMailID = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().InsertInsideMail(item, out receiverLst, out receiverMailIDLst);
                 if (lstAnnex != null)
                 {
                     if (lstAnnex.Count > 0)
@@ -205,7 +205,7 @@ namespace ZalvoLio.BLL
 
             List<string> receiverMailIDLst;
             List<string> receiverLst;
-            List<string> lstMailID = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().InsertInsideMail(item, out receiverMailIDLst, out receiverLst);
+            List<string> lstMailID = new ZalvoLio.PubBusiness.Email.MailInsideManagerDAL().InsertInsideMail(item, out receiverLst, out receiverMailIDLst);
 
             try
             {
@@ -268,7 +268,7 @@ namespace ZalvoLio.BLL
                     BeginSendTime = DateTime.Now,
                     IsRead = false,
                     SourceType = MessageSourceType.Email,
-                    SourceTypeID = Receiver[i]
+                    SourceTypeID = ReceiveMailID[i]
                 }, Receiver[i], false, false);
             }
         }
