@@ -435,10 +435,9 @@ namespace ZalvoLio.DAL
                     {
                         for (int i = 0; i < ids.Length; i++)
                         {
-                            // Only Department ids are unquoted. For the style trees the raw
-                            // split piece is bound, quotes included, and it is used both as a
-                            // prefix for the LIKE test and as an IN value.
-                            DbInstance.AddInParameter(cmd, "@id" + i, DbType.String, type == TreeType.Department ? UnquoteId(ids[i]) : ids[i]);
+                            // Each split piece is unquoted, for every tree type, and is used
+                            // both as a prefix for the LIKE test and as an IN value.
+                            DbInstance.AddInParameter(cmd, "@id" + i, DbType.String, UnquoteId(ids[i]));
                         }
                         // ExecuteScalar returns null only when no branch of the union yields a
                         // row, so any descendant or any record makes this true.

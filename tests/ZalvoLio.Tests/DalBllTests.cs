@@ -106,6 +106,14 @@ namespace ZalvoLio.Tests
             Assert.Equal("001", _db.Executed[0].Parameters["@DepartmentTypeID"].Value);
         }
 
+        [Fact]
+        public void A_style_category_check_binds_quoted_ids_without_their_quotes()
+        {
+            new TestTreeCommonManagerDAL(_db).IsCategoryHasObj(TreeType.InterunitStyle, "'00001','00002'");
+
+            Assert.Equal("00002", _db.Executed[0].Parameters["@id1"].Value);
+        }
+
         // ---- forum: the search text the list procedure is given ----
 
         [Fact]
