@@ -219,7 +219,7 @@ namespace ZalvoLio.Business.OA
                     // As in the borrowing list, one day serves as both bounds.
                     DbInstance.AddInParameter(dbCommand, "useTimeStart", DbType.DateTime, currDate);
                     DbInstance.AddInParameter(dbCommand, "useTimeEnd", DbType.DateTime, currDate);
-                    DbInstance.AddInParameter(dbCommand, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
+                    DbInstance.AddInParameter(dbCommand, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.CarMaintainBill));
                     DbInstance.AddInParameter(dbCommand, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
                     DbInstance.AddInParameter(dbCommand, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];

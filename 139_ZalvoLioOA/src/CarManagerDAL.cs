@@ -195,9 +195,8 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "id", DbType.Int32, carId);
                     DbInstance.AddInParameter(cmd, "useTimeStart", DbType.DateTime, currDate);
                     DbInstance.AddInParameter(cmd, "useTimeEnd", DbType.DateTime, currDate);
-                    // The object type passed here is the car-use type, even though the rows come
-                    // from CRM_CarMaintain.
-                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
+                    // Maintenance bills keep their signing records under CarMaintainBill.
+                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.CarMaintainBill));
                     //审核或签字前的状态：主要用于签字函数：fun_CarUseSignOrCheckStateCount
                     DbInstance.AddInParameter(cmd, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
                     DbInstance.AddInParameter(cmd, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);

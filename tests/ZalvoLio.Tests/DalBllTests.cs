@@ -372,6 +372,20 @@ namespace ZalvoLio.Tests
                 _db.Executed.ConvertAll(cmd => cmd.Parameters["@ComputeDate"].Value));
         }
 
+        // ---- car use analysis: the signing records each bill type is looked up under ----
+
+        [Fact]
+        public void The_car_use_analysis_looks_up_signing_under_each_bill_s_own_type()
+        {
+            _db.OnExecute = cmd => Table("ID");
+            object dal = Activator.CreateInstance(typeof(ZalvoLio.OA.CarManager).Assembly.GetType("ZalvoLio.OA.CarManagerDAL"));
+            typeof(CrmDalBase).GetField("_DbInstance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dal, _db);
+
+            dal.GetType().GetMethod("UseAnalysisDataDetailMaintainList").Invoke(dal, new object[] { 1, DateTime.Today });
+
+            Assert.Equal("CarMaintainBill", _db.Executed[0].Parameters["@cobjectType"].Value);
+        }
+
         // ---- helpers ----
 
         private LoginUserInfo Login(string account, string password)
