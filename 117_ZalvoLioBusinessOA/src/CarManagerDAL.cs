@@ -160,7 +160,7 @@ namespace ZalvoLio.Business.OA
                     DbInstance.AddInParameter(dbCommand, "useTimeEnd", DbType.DateTime, currDate);
                     // The object type and both state arguments go to
                     // fun_CarUseSignOrCheckStateCount. Both states are set to CheckBefore.
-                    DbInstance.AddInParameter(dbCommand, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
+                    DbInstance.AddInParameter(dbCommand, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.CarUseApplyBill));
                     DbInstance.AddInParameter(dbCommand, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
                     DbInstance.AddInParameter(dbCommand, "State2", DbType.Int32, (int)CheckStateType.CheckBefore);
                     return DbInstance.ExecuteDataSet(dbCommand).Tables[0];

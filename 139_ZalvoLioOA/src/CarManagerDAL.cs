@@ -136,7 +136,7 @@ namespace ZalvoLio.OA
                     DbInstance.AddInParameter(cmd, "useTimeEnd", DbType.DateTime, currDate);
                     // fun_CarUseSignOrCheckStateCount takes the business object type as a database
                     // string, produced through CrmBizObjectTypeDBMap.
-                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.WorkPlanApply));
+                    DbInstance.AddInParameter(cmd, "cobjectType", DbType.String, CrmBizObjectTypeDBMap.ToDBString(CrmBizObjectType.CarUseApplyBill));
                     //审核或签字前的状态：主要用于签字函数：fun_CarUseSignOrCheckStateCount
                     DbInstance.AddInParameter(cmd, "State1", DbType.Int32, (int)CheckStateType.CheckBefore);
                     // Both state arguments carry CheckBefore, so the signing function counts a single

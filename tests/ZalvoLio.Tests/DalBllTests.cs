@@ -382,8 +382,10 @@ namespace ZalvoLio.Tests
             typeof(CrmDalBase).GetField("_DbInstance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dal, _db);
 
             dal.GetType().GetMethod("UseAnalysisDataDetailMaintainList").Invoke(dal, new object[] { 1, DateTime.Today });
+            dal.GetType().GetMethod("UseAnalysisDataDetailCarUseApplyList").Invoke(dal, new object[] { 1, DateTime.Today });
 
             Assert.Equal("CarMaintainBill", _db.Executed[0].Parameters["@cobjectType"].Value);
+            Assert.Equal("CarUseApplyBill", _db.Executed[1].Parameters["@cobjectType"].Value);
         }
 
         // ---- helpers ----
