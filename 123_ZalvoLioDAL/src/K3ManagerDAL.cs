@@ -185,9 +185,8 @@ namespace ZalvoLio.DAL
                     this.DbInstance.AddInParameter(cmd, "@Ndx_cond", DbType.String, " AND a.draft = 2");
                     // Single quotes are stripped from btypeId so it cannot end the quoted value
                     // early. A null id becomes empty, and the trailing % then matches every
-                    // partner. The dates are formatted with the current culture's
-                    // DateTime.ToString.
-                    this.DbInstance.AddInParameter(cmd, "@Detail_cond", DbType.String, string.Format(" AND BtypeID LIKE ''{0}%'' AND Date BETWEEN ''{1}'' AND ''{2}''", (btypeId ?? "").Replace("'", ""), startDate,endDate));
+                    // partner. The dates are written as yyyy-MM-dd, whatever the culture.
+                    this.DbInstance.AddInParameter(cmd, "@Detail_cond", DbType.String, string.Format(" AND BtypeID LIKE ''{0}%'' AND Date BETWEEN ''{1:yyyy-MM-dd}'' AND ''{2:yyyy-MM-dd}''", (btypeId ?? "").Replace("'", ""), startDate,endDate));
                     this.DbInstance.AddInParameter(cmd, "@OperatorID", DbType.String, "00000");
                     this.DbInstance.AddInParameter(cmd, "@lpower", DbType.Int32, 1);
                     // Only the first result set of the procedure is returned.

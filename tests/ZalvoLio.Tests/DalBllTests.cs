@@ -294,6 +294,18 @@ namespace ZalvoLio.Tests
             Assert.Equal("0000100001", _db.Executed[0].Parameters["@BtypeId"].Value);
         }
 
+        [Fact]
+        public void The_K3_day_book_writes_its_dates_the_same_way_whatever_the_culture()
+        {
+            _db.OnExecute = cmd => Table("ID");
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { new TestK3ManagerDAL(_db).SelectErpDayBook("0001", new DateTime(2024, 1, 5), new DateTime(2024, 1, 31)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+
+            Assert.EndsWith("BETWEEN ''2024-01-05'' AND ''2024-01-31''", (string)_db.Executed[0].Parameters["@Detail_cond"].Value);
+        }
+
         // ---- a read that finds no row, paging parameters ----
 
         [Fact]
@@ -523,6 +535,13 @@ namespace ZalvoLio.Tests
         {
             private readonly Database _db;
             public TestV3ManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
+        private class TestK3ManagerDAL : K3ManagerDAL
+        {
+            private readonly Database _db;
+            public TestK3ManagerDAL(Database db) { _db = db; }
             protected override Database DbInstance { get { return _db; } }
         }
 

@@ -150,7 +150,7 @@ namespace ZalvoLio.PubBusiness.ERP
                     DbInstance.AddInParameter(dbCommand, "@cMode", DbType.Int32, 2);
                     DbInstance.AddInParameter(dbCommand, "@Ndx_cond", DbType.String, " AND a.draft = 2");
                     DbInstance.AddInParameter(dbCommand, "@Detail_cond", DbType.String, 
-                        " AND BtypeID LIKE ''" + safeBtypeId + "%'' AND Date BETWEEN ''" + startDate + "'' AND ''" + endDate + "''");
+                        " AND BtypeID LIKE ''" + safeBtypeId + "%'' AND Date BETWEEN ''" + startDate.ToString("yyyy-MM-dd") + "'' AND ''" + endDate.ToString("yyyy-MM-dd") + "''");
                     DbInstance.AddInParameter(dbCommand, "@OperatorID", DbType.String, "00000");
                     DbInstance.AddInParameter(dbCommand, "@lpower", DbType.Int32, 1); 
                     DataSet ds = DbInstance.ExecuteDataSet(dbCommand);
