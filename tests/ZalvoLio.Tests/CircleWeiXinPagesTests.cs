@@ -172,8 +172,7 @@ namespace ZalvoLio.Tests
                 routeData.Values["action"] = "PhoneValidate";
                 var writer = new StringWriter();
                 // At the application path "/" that ResourceRef reads (as WeiXinLayoutTests hands it).
-                ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ResourceRef)
-                    .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
+                ApplicationVirtualPath.ForResourceRef();
                 var http = new HttpContext(new WidgetLayoutTests.Worker());
                 controller.ControllerContext = new ControllerContext(new PageContext(http, writer), routeData, controller);
                 var result = Assert.IsType<PartialViewResult>(controller.PhoneValidate("E1", "13800000000"));

@@ -282,8 +282,7 @@ namespace ZalvoLio.Tests
         [Fact]
         public void Html_display_field_keeps_stored_rich_text_as_its_textarea_text()
         {
-            ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ZalvoLio.Common.Web.ResourceRef)
-                .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
+            ApplicationVirtualPath.ForResourceRef();
             string html = CrmCommonWidgets.htmlDisplayField("c1", "<p>a &lt;b&gt; c</p>");
             Assert.StartsWith("<textarea id=\"c1\" name=\"c1\" style=\"display:none\">&lt;p&gt;a &amp;lt;b&amp;gt; c&lt;/p&gt;</textarea>", html);
         }

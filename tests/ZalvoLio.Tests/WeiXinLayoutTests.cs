@@ -38,8 +38,7 @@ namespace ZalvoLio.Tests
                 var routeData = new RouteData();
                 routeData.Values["controller"] = "WeiXinApp_InterunitCircleInSide";
                 // A request as the host hands it (WidgetLayoutTests' worker), at the application path "/" that ResourceRef reads.
-                ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ZalvoLio.Common.Web.ResourceRef)
-                    .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
+                ApplicationVirtualPath.ForResourceRef();
                 var http = new HttpContext(new WidgetLayoutTests.Worker());
                 http.Request.Browser = new HttpBrowserCapabilities { Capabilities = new System.Collections.Hashtable { { "browser", "Chrome" }, { "majorversion", "60" }, { "isMobileDevice", "false" } } };
                 controller.ControllerContext = new ControllerContext(new HttpContextWrapper(http), routeData, controller);

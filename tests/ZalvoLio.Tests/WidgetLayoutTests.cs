@@ -118,8 +118,7 @@ namespace ZalvoLio.Tests
             const string viewPath = "~/Views/PublicPool/PublicPoolLogIndex.cshtml";
             // The site's virtual path that ResourceRef reads once from Web.config (RouterMapToVirtualModel false: the
             // application path "/"); the test host has no web configuration.
-            ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ZalvoLio.Common.Web.ResourceRef)
-                .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
+            ApplicationVirtualPath.ForResourceRef();
             var http = new HttpContext(new Worker());
             http.Request.Browser = new HttpBrowserCapabilities { Capabilities = new Hashtable { { "browser", "Chrome" }, { "majorversion", "60" }, { "isMobileDevice", "false" } } };
             HttpContext.Current = http;
@@ -176,6 +175,13 @@ namespace ZalvoLio.Tests
         internal static void Set()
         {
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        }
+
+        /// <summary>The same path "/" where ResourceRef keeps it once read from Web.config, which the test host lacks.</summary>
+        internal static void ForResourceRef()
+        {
+            ((System.Collections.Concurrent.ConcurrentDictionary<string, string>)typeof(ZalvoLio.Common.Web.ResourceRef)
+                .GetField("SystemWebParam", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).TryAdd("CRM_VirualPath", "/");
         }
     }
 }
