@@ -659,7 +659,7 @@ namespace ZalvoLio.Web.Controllers
                 switch (taskType)
                 {
                     case TaskType.MonthPlan:
-                        var monthBegin = new DateTime(TargetDate.Year, TargetDate.Month, TargetDate.Day, 0, 0, 0, 0);
+                        var monthBegin = new DateTime(TargetDate.Year, TargetDate.Month, 1, 0, 0, 0, 0);
                         var monthEnd = monthBegin.AddMonths(1).AddDays(-1).ToLateNight();
                         dt = new ScheduleManageDAL().SelectTaskScheduleList(createorid,
                             monthBegin, monthEnd, "", true, false, range);
@@ -722,7 +722,7 @@ namespace ZalvoLio.Web.Controllers
                 switch (taskType)
                 {
                     case TaskType.MonthPlan:
-                        var monthBegin = new DateTime(TargetDate.Year, TargetDate.Month, TargetDate.Day, 0, 0, 0, 0);
+                        var monthBegin = new DateTime(TargetDate.Year, TargetDate.Month, 1, 0, 0, 0, 0);
                         var monthEnd = monthBegin.AddMonths(1).AddDays(-1).ToLateNight();
                         dt = new ScheduleManageDAL().SelectTaskScheduleList(createorid,
                             monthBegin, monthEnd, "", true, false, range);
