@@ -475,7 +475,7 @@ namespace ZalvoLio.Web.Controllers
                                 serviceInfo.LinkManDepartment = linkMan.Department;
 
                             }
-                            ViewBag.ProductData = new ProductManager().GetProductList(typeId, CrmBizObjectType.SalesTask).ToJsonString();
+                            ViewBag.ProductData = new ProductManager().GetProductList(mainObjectId, CrmBizObjectType.SalesTask).ToJsonString();
                             break;
                     }
 
