@@ -120,14 +120,15 @@ namespace ZalvoLio.PubBusiness.Template
                     CRMSystemTemplateManager ct = new CRMSystemTemplateManager(this.CurrentUserInfo);
                     mainID = ct.CreateTemplate(tmp);
                 }
-                // This throws NullReferenceException if there is no default template for this type,
-                // because the override returns null; it surfaces as ProgramException.
-                int defaultID =  GetDefaultTemplate(type, null).TempletID;
+                // With no default template for this type, the override returns null; the template
+                // then stands as its own default, so nothing is copied into it.
+                CRMSystemTemplateInfo dt = GetDefaultTemplate(type, null);
+                int defaultID = dt == null ? mainID.Value : dt.TempletID;
                 // A blank CoTypeID or the literal text "null" (any case) means no subtype.
                 CRMSystemTemplateInfo dtc = GetDefaultTemplate(type, string.IsNullOrWhiteSpace(CoTypeID) || CoTypeID.ToLower() == "null" ? null : CoTypeID);
-                // True only when the default found for this subtype is the general default with no
-                // subtype of its own.
-                bool isSystemDefault = string.IsNullOrWhiteSpace(dtc.SubType) && dtc.isDefault;
+                // True when no general default exists, or when the default found for this subtype
+                // is the general default with no subtype of its own.
+                bool isSystemDefault = dt == null || (string.IsNullOrWhiteSpace(dtc.SubType) && dtc.isDefault);
                 dal.SetTemplateSetting(type, mainID, strID, strIsShowAdd, strIsSecrecy, strIsShow, subStrID, strSubIsShowInAdd, strSubIsSecrecy, strSubIsShow, order, strDetailId, strDetailIsShowInAdd, strDetailIsSecrecy, CoTypeID, Name, IsDefault, UseForm, defaultID, isSystemDefault);
             }
             catch ( CrmCustomException )
