@@ -32,16 +32,6 @@ namespace ZalvoLio.Business.OA
             // Any earlier reminder for this car is removed first, so calling this again after an
             // edit replaces the reminder instead of adding a second one.
             RemindManager.Instance.RemoveRemindMessageByObject(CrmBizObjectType.Car,car.Id.ToString());
-            // The inspection date is built in the year before the current one. Month and day come
-            // from the car record.
-            var nowDate = DateTime.Now.AddYears(-1);
-            // The .Value calls throw if month or day is null. The DateTime constructor throws
-            // ArgumentOutOfRangeException when the day does not exist in that year, such as
-            // February 29 in a non-leap year.
-            nowDate = new DateTime(nowDate.Year, car.YearDetectionMonth.Value, car.YearDetectionDay.Value);
-            // RemindInterval is counted in minutes before the inspection date. For example, 1440
-            // moves the reminder to one day earlier and 0 keeps it on the inspection date.
-            var remindTime = nowDate.AddMinutes(-car.RemindInterval.Value);
             // The driver is the only receiver. The same list is reused for the driver notice
             // below.
             var remindLst = new List<string>() { car.DriverTypeId };
@@ -50,6 +40,16 @@ namespace ZalvoLio.Business.OA
             // reminder.
             if (car.RemindEnable && !string.IsNullOrWhiteSpace(car.DriverTypeId))
             {
+                // The inspection date is built in the year before the current one. Month and day come
+                // from the car record, and are read only here, once reminders are on.
+                var nowDate = DateTime.Now.AddYears(-1);
+                // The .Value calls throw if month or day is null. The DateTime constructor throws
+                // ArgumentOutOfRangeException when the day does not exist in that year, such as
+                // February 29 in a non-leap year.
+                nowDate = new DateTime(nowDate.Year, car.YearDetectionMonth.Value, car.YearDetectionDay.Value);
+                // RemindInterval is counted in minutes before the inspection date. For example, 1440
+                // moves the reminder to one day earlier and 0 keeps it on the inspection date.
+                var remindTime = nowDate.AddMinutes(-car.RemindInterval.Value);
                 // This is a yearly reminder (RemindType.Year, RemindYear = 1). The computed time is
                 // used as the begin, end and last remind date, and the first remind date is now.
                 ObjectRemindMessageInfo remindInfo = new ObjectRemindMessageInfo

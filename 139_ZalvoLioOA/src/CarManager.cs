@@ -27,23 +27,23 @@ namespace ZalvoLio.OA
             remindMessageMgr.RemoveRemindMessage(RemindMessageType.CoObject, info.Id.Value.ToString());
             //提醒消息
             var remindMessageInfo = new RemindMessageInfo();
-            // The reminder is anchored in the previous year; with RemindYear = 1 it recurs yearly,
-            // so the first due time is a year after this anchor.
-            var previousYear = DateTime.Now.Year - 1;
-            // Month, day and interval are read with .Value before RemindEnable is checked, so a
-            // null in any of them throws even when reminders are turned off.
-            var month = info.YearDetectionMonth.Value;
-            var day = info.YearDetectionDay.Value;
-            var interval = info.RemindInterval.Value;
-            // RemindInterval is taken as minutes before the inspection date. Example: month 3, day
-            // 15, interval 1440, current year 2024 gives 2023-03-14 00:00. An invalid month/day
-            // (such as 2/29 in a non-leap previous year) makes this constructor throw, which ends
-            // up as a ProgramException.
-            var remindTime = new DateTime(previousYear, month, day).AddMinutes(-interval);
             // A reminder is only written when reminders are enabled and a driver is set, since the
             // driver is the recipient.
             if (info.RemindEnable && !string.IsNullOrWhiteSpace(info.DriverTypeId))
             {
+                // The reminder is anchored in the previous year; with RemindYear = 1 it recurs yearly,
+                // so the first due time is a year after this anchor.
+                var previousYear = DateTime.Now.Year - 1;
+                // Month, day and interval are read with .Value only here, once reminders are on,
+                // so a car with reminders off needs none of them.
+                var month = info.YearDetectionMonth.Value;
+                var day = info.YearDetectionDay.Value;
+                var interval = info.RemindInterval.Value;
+                // RemindInterval is taken as minutes before the inspection date. Example: month 3, day
+                // 15, interval 1440, current year 2024 gives 2023-03-14 00:00. An invalid month/day
+                // (such as 2/29 in a non-leap previous year) makes this constructor throw, which ends
+                // up as a ProgramException.
+                var remindTime = new DateTime(previousYear, month, day).AddMinutes(-interval);
                 remindMessageInfo.ObjectType = RemindMessageType.CoObject;
                 remindMessageInfo.ObjectTypeID = info.Id.ToString();
                 remindMessageInfo.RemindType = RemindType.OnlyOne;
