@@ -165,6 +165,7 @@ namespace ZalvoLio.Mobile.Bll
                         new WorkFlowManageDAL().CheckModify(CurrentUser.TypeID, WFIInfo.NodeID.Value, WFIInfo.TypeID, out canEdit, out depBit, out noqualfy);
                         flowManager.GetWorkFlowProcessInfo(WFIInfo.TypeID, WFIInfo.NodeID.Value, out canAudit, out canReceive, out noqualfy, out signId, out receiveId);
                         item.AllowCheck = canAudit == 1;
+                        item.AllowSign = canReceive == 1;
                         item.AllowWriter = canEdit == 1;
                         // Returning needs the depBit flag, the current user as creator and an
                         // instance still in the Edit state.
