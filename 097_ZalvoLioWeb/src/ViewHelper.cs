@@ -519,7 +519,7 @@ namespace ZalvoLio.Web
                 o.Status = TaskCompleteStateType.NotCompleted;
             }
             StringBuilder annexinfo = new StringBuilder(256);//默认容量256      
-            annexinfo.Append(GetMyTaskReceiverAnnexInfo(o, false));
+            annexinfo.Append(GetMyTaskReceiverAnnexInfo(o, isAgainSubmit));
             if (WebCurrentUserInfo.CurrentUserInfo.TypeID == o.EmployeeTypeID)
             {
                 annexinfo.Append("<p>【完成状态】");

@@ -116,7 +116,7 @@ namespace ZalvoLio.Tests
         }
 
         // The user is put in the online-user cache and signed in to a new request's session.
-        private static void SignIn(ZalvoLio.Model.LoginUserInfo user)
+        internal static void SignIn(ZalvoLio.Model.LoginUserInfo user)
         {
             var cache = (System.Runtime.Caching.ObjectCache)typeof(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager).GetProperty("_onlineusercache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ZalvoLio.PubBusiness.OnlineUser.OnlineUserManager.Instance);
             cache.Set(user.CacheKey, user, System.DateTimeOffset.Now.AddMinutes(5));

@@ -44,5 +44,23 @@ namespace ZalvoLio.Tests
             Assert.Equal("<p>【审批状态】<span color=\"red\">否决</span></p>", ViewHelper.GetCheckAnndxInfo(check));
             Assert.Contains("icon-jujue", ViewHelper.GetCheckAnndxInfo(check, AppType.MoblieWebPage));
         }
+
+        // A task given to its executor again shows that executor as not having read it yet.
+        [Fact]
+        public void ExecutorAnnexInfo_OfATaskGivenAgainShowsItUnread()
+        {
+            WebMobileTests.SignIn(new LoginUserInfo("00001", "tester", false) { CacheKey = "vh-" + Guid.NewGuid().ToString("N") });
+            try
+            {
+                var executor = new ActionCoEmployeeInfo { EmployeeTypeID = "00002", IsRead = true, ReadDate = new DateTime(2024, 1, 2), Status = TaskCompleteStateType.Completed, FinishDate = new DateTime(2024, 1, 3) };
+                string info = ViewHelper.GetMyTaskExectorAnnexInfo(executor, true);
+                Assert.StartsWith("<p>【查阅状态】<span class=\"red\">未读</span></p>", info);
+                Assert.DoesNotContain("【查阅时间】", info);
+            }
+            finally
+            {
+                System.Web.HttpContext.Current = null;
+            }
+        }
     }
 }
