@@ -110,9 +110,8 @@ namespace ZalvoLio.Web.Controllers
                     // below is tested with a mask.
                     OperationRightType optRightCrm = (OperationRightType)optRight;
 
-                    // CheckStatus is read through Value, so a record with no check status throws
-                    // here and the catch sends the user to the error page.
-                    if (moduleModel.CheckStatus.Value == CheckStateType.Checking)
+                    // A record with no check status is not being checked.
+                    if (moduleModel.CheckStatus == CheckStateType.Checking)
                     {
                         hasModifyFields = this.GetHasModifyFields(moduleModel);
                     }

@@ -243,9 +243,9 @@ namespace ZalvoLio.Web.Controllers
                 //权限控制相关
                 rmr.HasSingleRecordEditRight(CrmBizObjectType.Activity, RightModuleOpType.Edit, RightModuleViewType.Personal, typeId);
 
-                // Without a workflow, fields lock only after approval. CheckStatus must have a
-                // value here, otherwise .Value throws.
-                if (model.CheckStatus.Value == CheckStateType.CheckPass)
+                // Without a workflow, fields lock only after approval; a record with no check
+                // status is not approved.
+                if (model.CheckStatus == CheckStateType.CheckPass)
                 {
                     readonlyFields = getReadonlyFields(model, templateId.ToString());
                 }
