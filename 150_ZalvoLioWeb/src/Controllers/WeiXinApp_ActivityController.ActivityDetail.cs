@@ -178,13 +178,13 @@ namespace ZalvoLio.Web.Controllers
                 ViewBag.EnabledDesc = moduleModel.FormID == null || moduleModel.FormID == 0;//非表单才能有语音工具栏
 
                 ViewBag.ExistsFormFieldLog = false;
-                // The change-log check runs only for non-form records: for a plain record once
+                // The change-log check runs only for form records: for a plain record once
                 // submitted, or for a flow record whose WFStatus is 2.
-                if (ViewBag.EnabledDesc && ((string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.CheckStatus == CheckStateType.Checking)
+                if (!ViewBag.EnabledDesc && ((string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.CheckStatus == CheckStateType.Checking)
                     || (!string.IsNullOrEmpty(moduleModel.WFInstanceTypeId) && moduleModel.WFStatus == (int)FlowStatusType.End)))
                 {
-                    // FormID.Value is reached only when EnabledDesc is true, which requires FormID
-                    // null or 0; a null FormID would throw here.
+                    // FormID.Value is reached only when EnabledDesc is false, so FormID is set and
+                    // not 0.
                     ViewBag.ExistsFormFieldLog = new ZalvoLio.PubBusiness.CommonBusiness.FieldDataLogManager(base.CurrentUserInfo).IsExistsFormFieldLog(FormDataType.ActyInfo, moduleModel.TypeID, moduleModel.FormID.Value);
                 }
 
