@@ -111,7 +111,7 @@ namespace ZalvoLio.Web.Controllers
                 SalaryBillListFilter filter = new SalaryBillListFilter();
                 filter.SalaryStartDate =TargetDate.Value.AddDays(1-TargetDate.Value.Day) ;
                 filter.SalaryEndDate = TargetDate.Value.AddDays(1 - TargetDate.Value.Day).AddMonths(1).AddDays(-1);
-                filter.EmployeeName = this.CurrentUserInfo.Name;
+                filter.TypeID = this.CurrentUserInfo.TypeID;
                 filter.pageindex = 1;
                 filter.pagesize = 1;
                 ListAndTotalCount<SalaryBillRow> salaryBills = manage.GetSalaryBill(filter);
