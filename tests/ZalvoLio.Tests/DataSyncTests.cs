@@ -1,4 +1,7 @@
 using System;
+using System.Data;
+using System.Linq;
+using System.Reflection;
 using Xunit;
 using ZalvoLio.Frame.Common;
 using ZalvoLio.Frame.DataSync;
@@ -9,7 +12,8 @@ namespace ZalvoLio.Tests
     /// Rules of the ERP data-sync parts (ZalvoLio.Frame.DataSync) that the data-sync job rests on
     /// and that run without the ERP or CRM database: how a CRM value is cut to an ERP column's
     /// byte width, how the job's stored SyncType names are read, how the sync maps empty values
-    /// and pinyin codes, and what an unsupported object name answers before any database call.
+    /// and pinyin codes, what an unsupported object name answers before any database call, and
+    /// (on the DAL tests' recording databases) what a CRM-to-K3 customer sync writes.
     /// </summary>
     public class DataSyncTests
     {
@@ -86,6 +90,41 @@ namespace ZalvoLio.Tests
             new V3(NoServer, NoServer).Synchronization(0, "00001", "00001", "voucher", "", out msg, out code);
             Assert.Equal("不支持该类型数据同步", msg);
             Assert.Equal(0, code);
+        }
+
+        [Fact]
+        public void A_K3_supplier_found_by_name_is_updated_to_the_CRM_customer_number()
+        {
+            var crm = new DalBllTests.FakeDatabase();
+            var erp = new DalBllTests.FakeDatabase();
+            crm.OnExecute = cmd =>
+            {
+                if (!cmd.CommandText.Contains("FROM    CRM_Interunit")) return null;
+                var ds = new DataSet();
+                ds.Tables.Add(new DataTable { Columns = { "TypeID", "SerialNumber", "Name", "Telephone", "Fax", "Email", "Field1", "Field2", "Field3", "Field5", "Field6" } });
+                ds.Tables[0].Rows.Add("0000100001", "KH-0007", "Acme", "", "", "", "", "", "", "", "");
+                return ds;
+            };
+            erp.OnExecute = cmd =>
+            {
+                if (!cmd.CommandText.Contains("where Fname=@FName")) return null;
+                var ds = new DataSet();
+                ds.Tables.Add(new DataTable { Columns = { "FItemId", "Fcontact", "FshortName" } });
+                ds.Tables[0].Rows.Add("301", "Li", "Acme");
+                return ds;
+            };
+            var sync = new ECTK3(NoServer, NoServer);
+            typeof(ECTK3).GetField("db", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sync, crm);
+            typeof(ECTK3).GetField("erpdb", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sync, erp);
+
+            string msg;
+            int code;
+            sync.Synchronization(0, "00001", "t_Supplier", "interunit", "", out msg, out code, 0);
+
+            string item = erp.Executed.Single(c => c.CommandText.Contains("UPDATE t_Item")).CommandText;
+            string supplier = erp.Executed.Single(c => c.CommandText.Contains("UPDATE t_Supplier")).CommandText;
+            Assert.Contains("', 'KH-0007', 'Acme', 0, 'KH-0007', 'KH-0007'", item);
+            Assert.EndsWith("'KH-0007', 'KH-0007', 'Acme'", supplier);
         }
     }
 }
