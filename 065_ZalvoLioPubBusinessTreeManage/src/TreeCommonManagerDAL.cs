@@ -176,9 +176,8 @@ namespace ZalvoLio.PubBusiness.TreeManage
                     selectString = "select [ID],[Name],[TypeID],{1} as [ParentID],{2}[SortOrder],Value from dbo.{0}";
                 }
 
-                // SqlWhere must not be null here. A null value is not equal to string.Empty, so "
-                // where " would be appended with an empty condition.
-                if (sqlWhere != string.Empty)
+                // A null or empty SqlWhere (the customer-type tree sets none) adds no WHERE clause.
+                if (!string.IsNullOrWhiteSpace(sqlWhere))
                 {
                     selectString += string.Format(" where {0}", sqlWhere);
                 }

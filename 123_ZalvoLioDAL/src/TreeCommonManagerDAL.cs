@@ -91,9 +91,8 @@ namespace ZalvoLio.DAL
                     // NULL LeaderName.
                     strSql = "select [ID],[Name],[TypeID],{1} as [ParentID],{2} [SortOrder],leaderTypeID,LeaderName from dbo.{0} a left join (select typeId as employeeTypeID,name as LeaderName From crm_Employee) as  b on a.leaderTypeID=b.employeeTypeID";
                 }
-                // Only a literal empty string skips the WHERE clause. A null SqlWhere also skips
-                // it, since Format inserts nothing, giving " where " and a SQL error.
-                if (typeInfo.SqlWhere != string.Empty)
+                // A null or empty SqlWhere skips the WHERE clause, as the other readers skip it.
+                if (!string.IsNullOrWhiteSpace(typeInfo.SqlWhere))
                 {
                     strSql += string.Format(" where {0}", typeInfo.SqlWhere);
                 }

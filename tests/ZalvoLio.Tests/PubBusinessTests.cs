@@ -334,5 +334,25 @@ namespace ZalvoLio.Tests
             Assert.DoesNotContain("IsExternal=0", db.Executed[1].CommandText);
             Assert.DoesNotContain("IsExternal=0", db.Executed[2].CommandText);
         }
+
+        [Fact]
+        public void The_customer_type_tree_with_no_filter_of_its_own_is_read_without_a_where_clause()
+        {
+            var db = new DalBllTests.FakeDatabase();
+            db.OnExecute = cmd =>
+            {
+                var t = new DataTable();
+                t.Columns.Add("ID", typeof(int));
+                t.Rows.Add(1);
+                var ds = new DataSet();
+                ds.Tables.Add(t);
+                return ds;
+            };
+            var tree = ZalvoLio.PubBusiness.TreeManage.TreeCommonManager.GetTreeTypeInfo(new LoginUserInfo { TypeID = "00001" }, TreeType.客户类型);
+
+            new TestTreeDal(db).SelectList(tree, "00001");
+
+            Assert.DoesNotContain(" where ", db.Executed.Single().CommandText);
+        }
     }
 }
