@@ -493,20 +493,19 @@ namespace ZalvoLio.Business.GatherManager
             // when its flag is NULL, because a comparison with NULL is not true.
             string sql = @"Update CRM_Gather set IsAudit=1 WHERE ID = @ID;
                               Update CRM_SalesRegister set payMoney=isnull(payMoney,0)+@money,armoney=armoney-@money   from CRM_SalesRegister  a INNER JOIN CRM_Gather b ON a.typeId=b.cosaleregistertypeId where TypeID=@TypeID and b.ID=@ID and b.flag<>1";
-            // For a contract, this text replaces the whole script and is the only statement that
-            // runs. @ID is still bound but is not referenced.
+            // For a contract, the receipt is marked audited and the contract is credited instead.
             if (gatherType == GatherType.Contract)
             {
                 // A NULL armoney falls back to ContractMoney. For example, a contract of 10000
                 // with armoney NULL and money 2000 ends with armoney 8000 and payMoney 2000.
-                sql = @"Update CRM_ContractManage  set payMoney=isnull(payMoney,0)+@money,armoney=isnull(armoney,ContractMoney)-@money where TypeID=@TypeID";
+                sql = @"Update CRM_Gather set IsAudit=1 WHERE ID = @ID;
+                              Update CRM_ContractManage  set payMoney=isnull(payMoney,0)+@money,armoney=isnull(armoney,ContractMoney)-@money where TypeID=@TypeID";
             }
             try
             {
                 using (DbCommand dbCommand = DbInstance.GetSqlStringCommand(sql))
                 {
-                    // All three parameters are bound in both branches, even though the contract
-                    // text uses only @TypeID and @Money.
+                    // All three parameters are bound, and both texts use them all.
                     DbInstance.AddInParameter(dbCommand, "@ID", DbType.Int32, Id);
                     DbInstance.AddInParameter(dbCommand, "@TypeID", DbType.String, typeId);
                     DbInstance.AddInParameter(dbCommand, "@Money", DbType.Decimal, money);

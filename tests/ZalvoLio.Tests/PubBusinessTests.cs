@@ -286,6 +286,14 @@ namespace ZalvoLio.Tests
             Assert.Contains("b.ID=@ID and b.flag<>1", db.Executed[0].CommandText);
         }
 
+        [Fact]
+        public void A_contract_receipt_signed_off_is_marked_audited()
+        {
+            var db = new DalBllTests.FakeDatabase();
+            new TestGatherDal(db).UpdateSaleRegisterMoney(GatherType.Contract, 5, "C1", 100m);
+            Assert.Contains("Update CRM_Gather set IsAudit=1 WHERE ID = @ID", db.Executed[0].CommandText);
+        }
+
         private class TestMailBookDal : ZalvoLio.PubBusiness.Email.MailAddressBookManagerDAL
         {
             private readonly Database _db;
