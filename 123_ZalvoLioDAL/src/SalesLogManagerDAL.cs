@@ -1105,10 +1105,10 @@ namespace ZalvoLio.DAL
 
                     int maxIndex = pageSize * pageIndex - 1;
 
-                    // A larger returnCount moves the end of the slice out to that index. With the
-                    // numbers above and returnCount 100, rows 40 to 100 are kept. With returnCount
-                    // 0, which became Int32.MaxValue, every row from skipCount onward is kept.
-                    if (maxIndex < returnCount)
+                    // A smaller returnCount caps the end of the slice at that index. With the
+                    // numbers above and returnCount 50, rows 40 to 50 are kept. With returnCount
+                    // 0, which became Int32.MaxValue, the page is kept whole.
+                    if (maxIndex > returnCount)
                     {
                         maxIndex = returnCount;
                     }

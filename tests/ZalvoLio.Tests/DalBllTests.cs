@@ -345,6 +345,20 @@ namespace ZalvoLio.Tests
             Assert.Equal(20, _db.Executed[0].Parameters["@nPageSize "].Value);
         }
 
+        [Fact]
+        public void A_sales_log_export_page_holds_no_more_rows_than_the_page_size()
+        {
+            // 096's copy of the procedure call sends 24 values, so this one's 22 are cached apart.
+            var db = new FakeDatabase("sales123") { OnExecute = cmd => Table("ID", 1, 2, 3, 4, 5, 6, 7, 8) };
+            db.ProcedureParameterCounts["spCRM_SalesRegisterListForExport"] = 22;
+            int totalCount;
+
+            var page = new TestSalesLogManagerDAL(db).SelectSalesLogListForExport(new ExchangeLogListFilter(), 1, 3, 0, out totalCount);
+
+            Assert.Equal(3, page.Rows.Count);
+            Assert.Equal(8, totalCount);
+        }
+
         // ---- custom reports: the pivot column names split into header rows ----
 
         [Fact]
@@ -538,6 +552,13 @@ namespace ZalvoLio.Tests
             protected override Database DbInstance { get { return _db; } }
         }
 
+        private class TestSalesLogManagerDAL : SalesLogManagerDAL
+        {
+            private readonly Database _db;
+            public TestSalesLogManagerDAL(Database db) { _db = db; }
+            protected override Database DbInstance { get { return _db; } }
+        }
+
         private class TestK3ManagerDAL : K3ManagerDAL
         {
             private readonly Database _db;
@@ -589,9 +610,12 @@ namespace ZalvoLio.Tests
             public readonly List<DbCommand> Executed = new List<DbCommand>();
             public Func<DbCommand, DataSet> OnExecute = cmd => new DataSet();
 
-            public FakeDatabase() : this(new FakeFactory()) { }
+            public FakeDatabase() : this("test") { }
 
-            private FakeDatabase(FakeFactory factory) : base("Server=127.0.0.1;Database=test", factory)
+            /// <summary>A database of its own name: the parameter counts of its stored procedures are cached apart.</summary>
+            public FakeDatabase(string database) : this(new FakeFactory(), "Server=127.0.0.1;Database=" + database) { }
+
+            private FakeDatabase(FakeFactory factory, string connectionString) : base(connectionString, factory)
             {
                 factory.Owner = this;
             }
