@@ -486,7 +486,7 @@ namespace ZalvoLio.Tests
             return ds;
         }
 
-        private static DataSet Table(string column, params object[] values)
+        internal static DataSet Table(string column, params object[] values)
         {
             var t = new DataTable();
             t.Columns.Add(column, typeof(int));

@@ -321,15 +321,7 @@ namespace ZalvoLio.Tests
         public void A_department_tree_read_without_external_departments_leaves_its_tree_settings_unchanged()
         {
             var db = new DalBllTests.FakeDatabase();
-            db.OnExecute = cmd =>
-            {
-                var t = new DataTable();
-                t.Columns.Add("ID", typeof(int));
-                t.Rows.Add(1);
-                var ds = new DataSet();
-                ds.Tables.Add(t);
-                return ds;
-            };
+            db.OnExecute = cmd => DalBllTests.Table("ID", 1);
             var dal = new TestTreeDal(db);
             var tree = new TreeTypeInfo { TableName = "CRM_Department", ParentIDName = "ParID", SqlWhere = string.Empty, Type = TreeType.部门分类 };
 
@@ -347,15 +339,7 @@ namespace ZalvoLio.Tests
         public void The_customer_type_tree_with_no_filter_of_its_own_is_read_without_a_where_clause()
         {
             var db = new DalBllTests.FakeDatabase();
-            db.OnExecute = cmd =>
-            {
-                var t = new DataTable();
-                t.Columns.Add("ID", typeof(int));
-                t.Rows.Add(1);
-                var ds = new DataSet();
-                ds.Tables.Add(t);
-                return ds;
-            };
+            db.OnExecute = cmd => DalBllTests.Table("ID", 1);
             var tree = ZalvoLio.PubBusiness.TreeManage.TreeCommonManager.GetTreeTypeInfo(new LoginUserInfo { TypeID = "00001" }, TreeType.客户类型);
 
             new TestTreeDal(db).SelectList(tree, "00001");
